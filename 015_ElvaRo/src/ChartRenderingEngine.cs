@@ -169,12 +169,12 @@ internal partial class ChartRenderingEngine : RenderingEngineBase, IChartRenderi
                     float dx = end.X - start.X;
                     angle = (float)Math.Atan2(end.Y - start.Y, dx);
                 }
-                // These are truncated power series for sin(angle) and cos(angle). The offset is
+                // These are sin(angle) and cos(angle). The offset is
                 // halfWidth·(sin a, −cos a), perpendicular to the segment direction. Example: a =
                 // 0 gives (0, −halfWidth), so a horizontal segment is widened by halfWidth
                 // downwards and upwards.
-                float offsetX = halfWidth * (angle - angle * angle * angle / 6f + angle * angle * angle * angle * angle / 120f - angle * angle * angle * angle * angle * angle * angle / 5040f);
-                float offsetY = (0f - halfWidth) * (1f - angle * angle * 0.5f + angle * angle * angle * angle / 24f - angle * angle * angle * angle * angle * angle / 720f);
+                float offsetX = halfWidth * (float)Math.Sin(angle);
+                float offsetY = (0f - halfWidth) * (float)Math.Cos(angle);
                 // Outer points are the centreline plus the offset, and inner points are the
                 // centreline minus it. The quad below relies on this pairing.
                 startOuter.X = start.X + offsetX;
@@ -211,8 +211,8 @@ internal partial class ChartRenderingEngine : RenderingEngineBase, IChartRenderi
                     float nextDx = nextEnd.X - nextStart.X;
                     nextAngle = (float)Math.Atan2(nextEnd.Y - nextStart.Y, nextDx);
                 }
-                float nextOffsetX = halfWidth * (nextAngle - nextAngle * nextAngle * nextAngle / 6f + nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 120f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 5040f);
-                float nextOffsetY = (0f - halfWidth) * (1f - nextAngle * nextAngle * 0.5f + nextAngle * nextAngle * nextAngle * nextAngle / 24f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 720f);
+                float nextOffsetX = halfWidth * (float)Math.Sin(nextAngle);
+                float nextOffsetY = (0f - halfWidth) * (float)Math.Cos(nextAngle);
                 nextStartOuter.X = nextStart.X + nextOffsetX;
                 nextStartOuter.Y = nextStart.Y + nextOffsetY;
                 nextEndOuter.X = nextEnd.X + nextOffsetX;
@@ -317,7 +317,7 @@ internal partial class ChartRenderingEngine : RenderingEngineBase, IChartRenderi
         // Strip count as in the colour overload. A line list adds one disc, or two when there is a
         // single segment, on top of that strip count.
         int triangleCount = segmentCount * 2 + (segmentCount - 1) * circleSegments;
-        if (roundEndCap)
+        if (roundEndCap || (points[0].X == points[pointCount - 1].X && points[0].Y == points[pointCount - 1].Y))
         {
             triangleCount = segmentCount * 2 + segmentCount * circleSegments;
         }
@@ -415,10 +415,9 @@ internal partial class ChartRenderingEngine : RenderingEngineBase, IChartRenderi
                     float dx = end.X - start.X;
                     angle = (float)Math.Atan2(end.Y - start.Y, dx);
                 }
-                // Truncated series for sin and cos, giving the perpendicular offset halfWidth·(sin
-                // a, −cos a).
-                float offsetX = halfWidth * (angle - angle * angle * angle / 6f + angle * angle * angle * angle * angle / 120f - angle * angle * angle * angle * angle * angle * angle / 5040f);
-                float offsetY = (0f - halfWidth) * (1f - angle * angle * 0.5f + angle * angle * angle * angle / 24f - angle * angle * angle * angle * angle * angle / 720f);
+                // sin and cos, giving the perpendicular offset halfWidth·(sin a, −cos a).
+                float offsetX = halfWidth * (float)Math.Sin(angle);
+                float offsetY = (0f - halfWidth) * (float)Math.Cos(angle);
                 startOuter.X = start.X + offsetX;
                 startOuter.Y = start.Y + offsetY;
                 endOuter.X = end.X + offsetX;
@@ -447,8 +446,8 @@ internal partial class ChartRenderingEngine : RenderingEngineBase, IChartRenderi
                     float nextDx = nextEnd.X - nextStart.X;
                     nextAngle = (float)Math.Atan2(nextEnd.Y - nextStart.Y, nextDx);
                 }
-                float nextOffsetX = halfWidth * (nextAngle - nextAngle * nextAngle * nextAngle / 6f + nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 120f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 5040f);
-                float nextOffsetY = (0f - halfWidth) * (1f - nextAngle * nextAngle * 0.5f + nextAngle * nextAngle * nextAngle * nextAngle / 24f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 720f);
+                float nextOffsetX = halfWidth * (float)Math.Sin(nextAngle);
+                float nextOffsetY = (0f - halfWidth) * (float)Math.Cos(nextAngle);
                 nextStartOuter.X = nextStart.X + nextOffsetX;
                 nextStartOuter.Y = nextStart.Y + nextOffsetY;
                 nextEndOuter.X = nextEnd.X + nextOffsetX;
@@ -833,10 +832,9 @@ internal partial class ChartRenderingEngine : RenderingEngineBase, IChartRenderi
                     float dx = end.X - start.X;
                     angle = (float)Math.Atan2(end.Y - start.Y, dx);
                 }
-                // Truncated sin and cos series, giving the perpendicular offset halfWidth·(sin a,
-                // −cos a).
-                float offsetX = halfWidth * (angle - angle * angle * angle / 6f + angle * angle * angle * angle * angle / 120f - angle * angle * angle * angle * angle * angle * angle / 5040f);
-                float offsetY = (0f - halfWidth) * (1f - angle * angle * 0.5f + angle * angle * angle * angle / 24f - angle * angle * angle * angle * angle * angle / 720f);
+                // sin and cos, giving the perpendicular offset halfWidth·(sin a, −cos a).
+                float offsetX = halfWidth * (float)Math.Sin(angle);
+                float offsetY = (0f - halfWidth) * (float)Math.Cos(angle);
                 startOuter.X = start.X + offsetX;
                 startOuter.Y = start.Y + offsetY;
                 endOuter.X = end.X + offsetX;
@@ -867,8 +865,8 @@ internal partial class ChartRenderingEngine : RenderingEngineBase, IChartRenderi
                     float nextDx = nextEnd.X - nextStart.X;
                     nextAngle = (float)Math.Atan2(nextEnd.Y - nextStart.Y, nextDx);
                 }
-                float nextOffsetX = halfWidth * (nextAngle - nextAngle * nextAngle * nextAngle / 6f + nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 120f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 5040f);
-                float nextOffsetY = (0f - halfWidth) * (1f - nextAngle * nextAngle * 0.5f + nextAngle * nextAngle * nextAngle * nextAngle / 24f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 720f);
+                float nextOffsetX = halfWidth * (float)Math.Sin(nextAngle);
+                float nextOffsetY = (0f - halfWidth) * (float)Math.Cos(nextAngle);
                 nextStartOuter.X = nextStart.X + nextOffsetX;
                 nextStartOuter.Y = nextStart.Y + nextOffsetY;
                 nextEndOuter.X = nextEnd.X + nextOffsetX;

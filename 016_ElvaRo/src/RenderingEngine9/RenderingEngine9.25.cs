@@ -448,16 +448,16 @@ namespace ElvaRo.RenderingEngine9
 
 					float a = fAngle;
 
-					float dx = halfThick * (float)(a - a*a*a/6 + a*a*a*a*a/120 - a*a*a*a*a*a*a/5040);
-					float dy = -halfThick * (float)(1 - a*a/2 + a*a*a*a/24 - a*a*a*a*a*a/720 + a*a*a*a*a*a*a*a/40320);
+					float dx = halfThick * (float)Math.Sin(a);
+					float dy = -halfThick * (float)Math.Cos(a);
 					
 					pL1.X = p0.X + dx;
 					pL1.Y = p0.Y + dy;
 					pR2.X = p2.X + dx;
 					pR2.Y = p2.Y + dy;
 
-					dx = -halfThick * (float)(a - a*a*a/6 + a*a*a*a*a/120 - a*a*a*a*a*a*a/5040);
-					dy = halfThick * (float)(1 - a*a/2 + a*a*a*a/24 - a*a*a*a*a*a/720 + a*a*a*a*a*a*a*a/40320);
+					dx = -halfThick * (float)Math.Sin(a);
+					dy = halfThick * (float)Math.Cos(a);
 					
 					pR1.X = p0.X + dx;
 					pR1.Y = p0.Y + dy;
@@ -491,16 +491,16 @@ namespace ElvaRo.RenderingEngine9
 					}
 
 					float a = fAngleNext;
-					float dx = halfThick * (float)(a - a*a*a/6 + a*a*a*a*a/120 - a*a*a*a*a*a*a/5040);
-					float dy = -halfThick * (float)(1 - a*a/2 + a*a*a*a/24 - a*a*a*a*a*a/720 + a*a*a*a*a*a*a*a/40320);
+					float dx = halfThick * (float)Math.Sin(a);
+					float dy = -halfThick * (float)Math.Cos(a);
 
 					pL1Next.X = p1.X + dx;
 					pL1Next.Y = p1.Y + dy;
 					pR2Next.X = p3.X + dx;
 					pR2Next.Y = p3.Y + dy;
 
-					dx = -halfThick * (float)(a - a*a*a/6 + a*a*a*a*a/120 - a*a*a*a*a*a*a/5040);
-					dy = halfThick * (float)(1 - a*a/2 + a*a*a*a/24 - a*a*a*a*a*a/720 + a*a*a*a*a*a*a*a/40320);
+					dx = -halfThick * (float)Math.Sin(a);
+					dy = halfThick * (float)Math.Cos(a);
 
 					pR1Next.X = p1.X + dx;
 					pR1Next.Y = p1.Y + dy;
