@@ -431,6 +431,7 @@ internal static class ConversionExtensions
         if (count != list.Count)
         {
           i--;
+          count = list.Count;
         }
       }
     }
@@ -980,11 +981,11 @@ internal static class ConversionExtensions
 
   internal static bool IsSameFont(this FontRD font, FontRD other)
   {
-    // Returns true whenever either argument is null. Fields are compared only when both are
-    // present.
+    // Returns true when both arguments are null and false when only one is. Fields are compared
+    // only when both are present.
     if (font == null && other == null) return true;
-    if (font == null && other != null) return true;
-    if (font != null && other == null) return true;
+    if (font == null && other != null) return false;
+    if (font != null && other == null) return false;
     return string.Equals(font.rbhbr, other.rbhbr) && font.rbgfm == other.rbgfm && font.rbegt == other.rbegt
       && font.rbhbv == other.rbhbv && other.rbhbs == font.rbhbs && font.rbhbu == other.rbhbu && font.rbhbt == other.rbhbt;
   }

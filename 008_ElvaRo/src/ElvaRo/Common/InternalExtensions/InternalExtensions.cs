@@ -894,19 +894,19 @@ namespace ElvaRo.Common.InternalExtensions
 
         internal static bool SharedFontEquals(this SharedFont font1, SharedFont font2)
         {
-            // A null on either side counts as equal, so two fonts compare field by field only when
-            // both are present.
-            if(font1 == null && font1 == null)
+            // Two null fonts are equal and a null font never equals a set one, so two fonts
+            // compare field by field only when both are present.
+            if(font1 == null && font2 == null)
             {
                 return true;
             }
             else if (font1 == null && font2 != null)
             {
-                return true;
+                return false;
             }
             else if (font1 != null && font2 == null)
             {
-                return true;
+                return false;
             }
 
             return string.Equals(font1.Family, font2.Family)
