@@ -264,7 +264,7 @@ namespace CoreChart
 
 			Vector3 bottomcenter = new Vector3(position.X, topCirCauleEdge, positionz);
 			a = astart;
-			Matrix roaMatrix = Matrix.RotationY((float)a);
+			Matrix roaMatrix = Matrix.Translation(-positionx, 0, -positionz) * Matrix.RotationY((float)a) * Matrix.Translation(positionx, 0, positionz);
 			Vector3[] circle2 = new Vector3[oricircle1.Length];
 			Vector3[] circle1 = new Vector3[oricircle1.Length];
 			Vector3.TransformCoordinate(oricircle1, ref roaMatrix, circle1);
@@ -273,7 +273,7 @@ namespace CoreChart
 			Vector3[] midcircle1 = new Vector3[midoricircle1.Length];
 			Vector3.TransformCoordinate(midoricircle1, ref roaMatrix, midcircle1);
 
-			Matrix roaMatrixtarget = Matrix.RotationY((float)aend);
+			Matrix roaMatrixtarget = Matrix.Translation(-positionx, 0, -positionz) * Matrix.RotationY((float)aend) * Matrix.Translation(positionx, 0, positionz);
 			Vector3[] midcircle2 = new Vector3[midoricircle1.Length];
 			Vector3.TransformCoordinate(midoricircle1, ref roaMatrixtarget, midcircle2);
 
@@ -300,7 +300,7 @@ namespace CoreChart
 
 			void addVertex(Vector3 point)
 			{
-				verticeslist[vncnt] = new Vertex3D(point.X + positionx, point.Y, point.Z + positionz, ref colorint);
+				verticeslist[vncnt] = new Vertex3D(point.X, point.Y, point.Z, ref colorint);
 				vncnt++;
 			}
 
@@ -350,7 +350,7 @@ namespace CoreChart
 				{
 					a = aend - one;
 				}
-				roaMatrix = Matrix.RotationY((float)(a + one));
+				roaMatrix = Matrix.Translation(-positionx, 0, -positionz) * Matrix.RotationY((float)(a + one)) * Matrix.Translation(positionx, 0, positionz);
 				Vector3.TransformCoordinate(oricircle1, ref roaMatrix, circle2);
 
 				int icircle = 0;
