@@ -232,11 +232,11 @@ internal partial class DirectX9RenderingEngine : global::ElvaRo.RenderingEngine.
                 lb = color_top.IntColorRGBA;
                 rb = color_top.IntColorRGBA;
                 // For a quarter turn the box is moved so its centre stays put while width and
-                // height keep their values. For a 100x20 rectangle at (0,0), left = 50-10 = 40 and
+                // height swap their values. For a 100x20 rectangle at (0,0), left = 50-10 = 40 and
                 // top = -50+10 = -40.
                 float left = (rectangle.Left + (rectangle.Width / 2)) - (rectangle.Height / 2);
                 float top = (rectangle.Top - (rectangle.Width / 2)) + (rectangle.Height / 2);
-                rectangle = new RectangleRD(left, top, rectangle.Width, rectangle.Height);
+                rectangle = new RectangleRD(left, top, rectangle.Height, rectangle.Width);
             }
             else if (rotationAngle == 180 || rotationAngle == -180)
             {
@@ -256,7 +256,7 @@ internal partial class DirectX9RenderingEngine : global::ElvaRo.RenderingEngine.
 
                 float left = (rectangle.Left + (rectangle.Width / 2)) - (rectangle.Height / 2);
                 float top = (rectangle.Top - (rectangle.Width / 2)) + (rectangle.Height / 2);
-                rectangle = new RectangleRD(left, top, rectangle.Width, rectangle.Height);
+                rectangle = new RectangleRD(left, top, rectangle.Height, rectangle.Width);
             }
         }
 

@@ -120,13 +120,13 @@ namespace ElvaRo.RenderingEngine9
                     leftSideColorInt = colorLeft.ToArgb();
                     rightSideColorInt = colorLeft.ToArgb();
 
-                    // The origin is shifted by half the difference of the sides while Width and
-                    // Height stay as given. With left 0, top 0, width 100 and height 20, the new
-                    // left is 40 and the new top is -40.
+                    // The origin is shifted by half the difference of the sides and Width and
+                    // Height swap, so the centre stays put. With left 0, top 0, width 100 and
+                    // height 20, the new left is 40 and the new top is -40.
                     var left = rectF.Left + rectF.Width / 2 - rectF.Height / 2;
                     var top = rectF.Top - rectF.Width / 2 + rectF.Height / 2;
 
-                    rectF = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, rectF.Width, rectF.Height);
+                    rectF = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, rectF.Height, rectF.Width);
                 }
                 else if (angle == 180 || angle == -180)
                 {
@@ -150,7 +150,7 @@ namespace ElvaRo.RenderingEngine9
                     rightSideColorInt = colorRight.ToArgb();
                     var left = rectF.Left + rectF.Width / 2 - rectF.Height / 2;
                     var top = rectF.Top - rectF.Width / 2 + rectF.Height / 2;
-                    rectF = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, rectF.Width, rectF.Height);
+                    rectF = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, rectF.Height, rectF.Width);
                 }
             }
 
