@@ -383,7 +383,7 @@ namespace ElvaRo.Common.InternalExtensions
                 if (list[i] != null)
                 {
                     list[i].Dispose();
-                    if (Count != list.Count) i--;
+                    if (Count != list.Count) { i--; Count = list.Count; }
                 }
             }
             list.Clear();

@@ -438,17 +438,16 @@ namespace ElvaRo.Common.InternalExtensions
             // created.
             if (list == null) return;
 
-            // Count is sampled once, before any Dispose call. If disposing an item removes it from
-            // this list, the count changes and i is stepped back so the element that moved into
-            // slot i is still visited. Only a change relative to the first count is detected, so
-            // once any removal happens every later item also steps i back.
+            // Count is sampled before the loop and again after each detected removal. If disposing
+            // an item removes it from this list, the count changes and i is stepped back so the
+            // element that moved into slot i is still visited.
             int Count = list.Count;
             for (int i = 0; i < list.Count; i++)
             {
                 if (list[i] != null)
                 {
                     list[i].Dispose();
-                    if (Count != list.Count) i--;
+                    if (Count != list.Count) { i--; Count = list.Count; }
                 }
             }
             list.Clear();
