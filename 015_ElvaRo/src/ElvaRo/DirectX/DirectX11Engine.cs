@@ -554,7 +554,7 @@ namespace ElvaRo.DirectX
               int i2 = i1 + 1;
               int i3 = i1 + 2;
 
-              if (iLastStart <= i3)
+              if (iLastStart < i1)
               {
                 break;
               }
@@ -587,7 +587,7 @@ namespace ElvaRo.DirectX
               // The tolerance is passed through unchanged to the point-in-triangle test.
               if (RenderingEngineBase.IsPointInTriangle(vecA, vecB, vecC, vecMouse, tolerance))
               {
-                triangleIndex = bIndexed ? i / 3 : i;
+                triangleIndex = i / 3;
                 return true;
               }
             }
@@ -632,7 +632,7 @@ namespace ElvaRo.DirectX
 
               if (RenderingEngineBase.IsPointInTriangle(vecA, vecB, vecC, vecMouse, tolerance))
               {
-                triangleIndex = i1 / 3;
+                triangleIndex = i / 3;
                 return true;
               }
             }
