@@ -138,7 +138,7 @@ namespace ElvaRo
                 }
 
                 // Adjust widths
-                if (X2 < rbW)
+                if (tempX2 < rbW)
                 {
                     hTC = textureWidth;
                     X2 = tempX2;
@@ -246,6 +246,8 @@ namespace ElvaRo
                     else
                         gb.VertexBuffer = CreateVertextBuffer(vertexData);
                 }
+                if (graphicsBuffers != null)
+                    graphicsBuffers.Dispose();
                 graphicsBuffers = gb;
             }
             else
