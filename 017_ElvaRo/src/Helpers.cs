@@ -112,11 +112,13 @@ internal class LimitedParallelOptions : ParallelOptions
     {
         CancellationToken = source.CancellationToken;
         TaskScheduler = source.TaskScheduler;
-        // With a source degree of -1 (unlimited), Min returns -1, so the cap does not apply; for
-        // example Min(1, -1) is -1.
+        // With a source degree of -1 (unlimited), the cap applies on its own; for example a cap
+        // of 1 with a source of -1 gives 1.
         if (ParallelSettings.Limit.MaxThreads > 0)
         {
-            MaxDegreeOfParallelism = System.Math.Min(ParallelSettings.Limit.MaxThreads, source.MaxDegreeOfParallelism);
+            MaxDegreeOfParallelism = source.MaxDegreeOfParallelism > 0
+                ? System.Math.Min(ParallelSettings.Limit.MaxThreads, source.MaxDegreeOfParallelism)
+                : ParallelSettings.Limit.MaxThreads;
             return;
         }
         MaxDegreeOfParallelism = source.MaxDegreeOfParallelism;

@@ -24,8 +24,10 @@ namespace ElvaRo
 			if (LCMultiThreading.s_Input.MaxDegreeOfParallelism > 0)
 			{
 				// The result never exceeds the parent's limit. Example: limit 1 with a parent of 4
-				// gives 1. A parent value of -1 would win the Min.
-				MaxDegreeOfParallelism = Math.Min(LCMultiThreading.s_Input.MaxDegreeOfParallelism, parentOptions.MaxDegreeOfParallelism);
+				// gives 1. A parent value of -1 keeps this limit.
+				MaxDegreeOfParallelism = parentOptions.MaxDegreeOfParallelism > 0
+					? Math.Min(LCMultiThreading.s_Input.MaxDegreeOfParallelism, parentOptions.MaxDegreeOfParallelism)
+					: LCMultiThreading.s_Input.MaxDegreeOfParallelism;
 			}
 			else
 			{
