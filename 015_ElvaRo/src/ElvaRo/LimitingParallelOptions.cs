@@ -39,7 +39,7 @@ namespace ElvaRo
 			this.TaskScheduler = template.TaskScheduler;
 			// Takes the smaller of the configured cap and the template's degree; with no positive
 			// cap, the template's degree is used as is.
-			if(SM.m_ParallelSettings.MaxDegreeOfParallelism > 0)this.MaxDegreeOfParallelism = Math.Min(SM.m_ParallelSettings.MaxDegreeOfParallelism, template.MaxDegreeOfParallelism);
+			if(SM.m_ParallelSettings.MaxDegreeOfParallelism > 0)this.MaxDegreeOfParallelism = template.MaxDegreeOfParallelism > 0 ? Math.Min(SM.m_ParallelSettings.MaxDegreeOfParallelism, template.MaxDegreeOfParallelism) : SM.m_ParallelSettings.MaxDegreeOfParallelism;
 			else this.MaxDegreeOfParallelism = template.MaxDegreeOfParallelism;
         }
     }
