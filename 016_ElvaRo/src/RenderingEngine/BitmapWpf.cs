@@ -322,8 +322,8 @@ namespace ElvaRo.RenderingEngine
             try
             {
                 var format = ElvaRo.RenderingDefinitions.BitmapSaveFormat.Bmp;
-                // Extensions are compared case-insensitively; an unknown one breaks into the
-                // debugger and then saves as BMP.
+                // Extensions are compared case-insensitively; an unknown one breaks into an
+                // attached debugger and then saves as BMP.
                 switch (Path.GetExtension(fileName).TrimStart('.').ToLower())
                 {
                     case "bmp": format = ElvaRo.RenderingDefinitions.BitmapSaveFormat.Bmp; break;
@@ -333,7 +333,7 @@ namespace ElvaRo.RenderingEngine
                     case "tif":
                     case "tiff": format = ElvaRo.RenderingDefinitions.BitmapSaveFormat.Tif; break;
                     case "wmf": format = ElvaRo.RenderingDefinitions.BitmapSaveFormat.Wmf; break;
-                    default: Debugger.Break(); break;
+                    default: if (Debugger.IsAttached) Debugger.Break(); break;
                 }
 
                 // FileMode.Create truncates any existing file before saving.

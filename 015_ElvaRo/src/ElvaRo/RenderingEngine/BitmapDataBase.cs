@@ -166,7 +166,8 @@ namespace ElvaRo.RenderingEngine
                     // Unknown extensions break into an attached debugger, then carry on and save
                     // as BMP.
                     default:
-                        System.Diagnostics.Debugger.Break();
+                        if (System.Diagnostics.Debugger.IsAttached)
+                            System.Diagnostics.Debugger.Break();
                         break;
                     case "bmp":
                         format = RenderingDefinitions.BitmapSaveFormat.Bmp;
