@@ -100,9 +100,8 @@ namespace ElvaRo.RenderingEngine
                                 IntPtr positionPtr = locked.Scan0;
                                 for (int i = 0; i < bmp.Height; i++)
                                 {
-                                    // The destination offset stays 0 on every pass, so each row
-                                    // lands at the start of the array.
-                                    Marshal.Copy(positionPtr, data, 0, m_iStride);
+                                    // Each row lands at its own packed offset in the array.
+                                    Marshal.Copy(positionPtr, data, i * m_iStride, m_iStride);
                                     positionPtr += locked.Stride;
                                 }
                             }
@@ -150,9 +149,8 @@ namespace ElvaRo.RenderingEngine
                         IntPtr positionPtr = locked.Scan0;
                         for (int i = 0; i < bitmap.Height; i++)
                         {
-                            // The destination offset stays 0 on every pass, so each row lands at
-                            // the start of the array.
-                            Marshal.Copy(positionPtr, m_aData, 0, m_iStride);
+                            // Each row lands at its own packed offset in the array.
+                            Marshal.Copy(positionPtr, m_aData, i * m_iStride, m_iStride);
                             positionPtr += locked.Stride;
                         }
                     }

@@ -91,9 +91,8 @@ namespace ElvaRo.RenderingEngine
                                 IntPtr srcPtr = sourceData.Scan0;
                                 for (int i = 0; i < _bitmap.Height; i++)
                                 {
-                                    // Every row is written at offset 0 of data, so on this path
-                                    // each row overwrites the one before it.
-                                    System.Runtime.InteropServices.Marshal.Copy(srcPtr, data, 0, m_iStride);
+                                    // Each row is written at its own packed offset in data.
+                                    System.Runtime.InteropServices.Marshal.Copy(srcPtr, data, i * m_iStride, m_iStride);
                                     srcPtr += sourceData.Stride;
                                 }
                             }
@@ -140,9 +139,9 @@ namespace ElvaRo.RenderingEngine
                         IntPtr srcPtr = sourceData.Scan0;
                         for (int i = 0; i < _bitmap.Height; i++)
                         {
-                            // As in the frame constructor, each row lands at offset 0 of m_aData
-                            // when the strides differ.
-                            System.Runtime.InteropServices.Marshal.Copy(srcPtr, m_aData, 0, m_iStride);
+                            // As in the frame constructor, each row lands at its own packed offset
+                            // of m_aData when the strides differ.
+                            System.Runtime.InteropServices.Marshal.Copy(srcPtr, m_aData, i * m_iStride, m_iStride);
                             srcPtr += sourceData.Stride;
                         }
                     }
