@@ -106,13 +106,15 @@ namespace ElvaRo.RenderingEngine
 
             PixelFormat format = PixelFormat.Format32bppArgb;
 
-            // The pixel format is inferred from bytes per row: 8 → 64bpp, 2 → 16-bit grey, 1 →
-            // indexed, otherwise 32bpp.
+            // The pixel format is inferred from bytes per row: 8 → 64bpp, 2 → 16-bit grey, 1 (or
+            // one byte per pixel padded to 4-byte rows) → indexed, otherwise 32bpp.
             if (size.Width * 8 == stride)
                 format = PixelFormat.Format64bppArgb;
             else if (size.Width * 2 == stride)
                 format = PixelFormat.Format16bppGrayScale;
             else if (size.Width == stride)
+                format = PixelFormat.Format8bppIndexed;
+            else if (size.Width * 4 != stride && ((int)size.Width + 3) / 4 * 4 == stride)
                 format = PixelFormat.Format8bppIndexed;
 
             Bitmap bitmap = new Bitmap((int)size.Width, (int)size.Height, format);

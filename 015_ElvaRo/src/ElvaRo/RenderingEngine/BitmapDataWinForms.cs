@@ -59,9 +59,8 @@ namespace ElvaRo.RenderingEngine
                                      ImageLockMode.ReadOnly, bitmap.PixelFormat);
                 }
                 
-                // length uses the stride computed above, not the padded GDI+ stride, so only that
-                // many bytes are copied from the lock.
-                int length = m_iStride * bitmap.Height;
+                // length uses the padded GDI+ stride of the lock, so whole rows are copied.
+                int length = bitmapData.Stride * bitmap.Height;
                 byte[] tempBytes = new byte[length];
 
                 if (force32bImaging == false)
@@ -94,7 +93,8 @@ namespace ElvaRo.RenderingEngine
 
         /// <summary>
         /// The pixel format is inferred only from stride/width: 8 bytes per pixel means 64bpp, 2
-        /// means 16-bit grayscale, 1 means 8bpp indexed, and anything else means 32bpp ARGB.
+        /// means 16-bit grayscale, 1 (or one byte per pixel padded to 4-byte rows) means 8bpp
+        /// indexed, and anything else means 32bpp ARGB.
         /// </summary>
         public static unsafe Bitmap GetImage(RenderingDefinitions.IBitmapData data)
         {
@@ -108,6 +108,8 @@ namespace ElvaRo.RenderingEngine
                 format = PixelFormat.Format16bppGrayScale;
             else if (size.Width == stride)
                 format = PixelFormat.Format8bppIndexed;
+            else if (size.Width * 4 != stride && ((int)size.Width + 3) / 4 * 4 == stride)
+                format = PixelFormat.Format8bppIndexed;
 
             Bitmap bitmap = new System.Drawing.Bitmap((int)size.Width, (int)size.Height, format);
             System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits(
@@ -116,13 +118,13 @@ namespace ElvaRo.RenderingEngine
 
             var stride2 = data.GetStride();
             // When the strides differ, each source row is copied and the rest of the destination
-            // row is padded with diff zero bytes.
-            if (stride2 != bitmapData.Stride)
+            // row is padded with diff zero bytes; 16-bit grayscale is always converted per pixel.
+            if (stride2 != bitmapData.Stride || format == PixelFormat.Format16bppGrayScale)
             {
                 IntPtr currentLoc = bitmapData.Scan0; ;
                 var bytes = data.GetData(false);
                 var diff = (bitmapData.Stride - stride2);
-                var paddingArray = new byte[diff];
+                var paddingArray = new byte[Math.Max(diff, 2)];
                 var current = 0;
 
                 for (int i = 0; i < bitmap.Height; i++)
@@ -141,8 +143,8 @@ namespace ElvaRo.RenderingEngine
                                 paddingArray[0] = (byte)(f16a >> 8);
                                 paddingArray[1] = (byte)(f16a & 0xFF);
 
-                                Marshal.Copy(paddingArray, 0, currentLoc, diff);
-                                currentLoc = new IntPtr(currentLoc.ToInt64() + diff);
+                                Marshal.Copy(paddingArray, 0, currentLoc, 2);
+                                currentLoc = new IntPtr(currentLoc.ToInt64() + 2);
                                 current += 2;
                             }
                         }
