@@ -100,7 +100,7 @@ namespace ElvaRo.RenderingEngine9
 				int lC_1 = dd3d.PositionNormalTextured.Length;
 				// The caller's array is reused when its length already matches, to avoid
 				// allocating again on each update. It is replaced only on a size change.
-				if (lC_1 != aV3NormalTextured.Length)
+				if (aV3NormalTextured == null || lC_1 != aV3NormalTextured.Length)
 				{
 					aV3NormalTextured = new Vector3[lC_1];
 				}
@@ -128,7 +128,7 @@ namespace ElvaRo.RenderingEngine9
 				aV3NormalTextured = null;
 
 				int lC_1 = dd3d.PrimitiveVerticesWithNormals.Length;
-				if (lC_1 != aV3NormalNonTextured.Length)
+				if (aV3NormalNonTextured == null || lC_1 != aV3NormalNonTextured.Length)
 				{
 					aV3NormalNonTextured = new Vector3[lC_1];
 				}

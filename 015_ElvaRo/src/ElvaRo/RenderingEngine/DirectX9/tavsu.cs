@@ -43,6 +43,7 @@ namespace ElvaRo.RenderingEngine.DirectX9
 			// The box test below is inclusive. With lastPoint (10,10), a point at (11,9) is
 			// dropped, but a point at (11.01,10) is kept.
 			float tolerance = 1f;
+			bool skipped = false;
 			RenderingDefinitions.PointFloat lastPoint = default(RenderingDefinitions.PointFloat);
 			for (int i = 0; i < segmentCount; i++)
 			{
@@ -53,21 +54,22 @@ namespace ElvaRo.RenderingEngine.DirectX9
 				{
 					lastPoint = points[0];
 				}
-				else if (points[i].X >= lastPoint.X - tolerance && points[i].X <= lastPoint.X + tolerance && points[i].Y >= lastPoint.Y - tolerance && points[i].Y <= lastPoint.Y + tolerance)
+				// A segment whose end lies in the tolerance box of the last kept point is merged
+				// into the next one, which then starts at that kept point. The last segment is
+				// always drawn.
+				if (i < segmentCount - 1 && points[i + 1].X >= lastPoint.X - tolerance && points[i + 1].X <= lastPoint.X + tolerance && points[i + 1].Y >= lastPoint.Y - tolerance && points[i + 1].Y <= lastPoint.Y + tolerance)
 				{
+					skipped = true;
 					continue;
 				}
-				else
-				{
-					lastPoint = points[i];
-				}
 				bool isLast = i == segmentCount - 1;
-				// Only the first segment computes its edges directly. Every later segment reuses
-				// the "next" edges that the previous kept iteration precomputed, so the next*
-				// variables must stay set across skipped iterations.
-				if (i == 0)
+				// The first segment, and the first one after a skipped iteration, computes its
+				// edges directly. Every other segment reuses the "next" edges that the previous
+				// iteration precomputed.
+				if (i == 0 || skipped)
 				{
-					start = points[i];
+					skipped = false;
+					start = lastPoint;
 					end = points[i + 1];
 					// A zero-length first segment keeps angle at 0, which gives a horizontal band
 					// instead of a NaN from the angle helper.
@@ -100,17 +102,15 @@ namespace ElvaRo.RenderingEngine.DirectX9
 					startRight = nextStartRight;
 					endRight = nextEndRight;
 				}
-				if (!isLast)
+				lastPoint = end;
+				// A zero-length following segment is not precomputed; the next iteration then
+				// builds its edges directly.
+				skipped = !isLast && points[i + 2].X == end.X && points[i + 2].Y == end.Y;
+				if (!isLast && !skipped)
 				{
-					// Precomputes the following segment, which starts where this one ends. A
-					// zero-length following segment skips emitting this one and leaves the next*
-					// edges as they were.
+					// Precomputes the following segment, which starts where this one ends.
 					nextStart = end;
 					nextEnd = points[i + 2];
-					if (nextEnd.X == nextStart.X && nextStart.Y == nextEnd.Y)
-					{
-						continue;
-					}
 					nextAngle = RenderingEngineBase.rbidw(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
 					offsetX = halfWidth * (float)Math.Cos(nextAngle - cfPI_Per2);
 					offsetY = halfWidth * (float)Math.Sin(nextAngle - cfPI_Per2);
@@ -196,6 +196,7 @@ namespace ElvaRo.RenderingEngine.DirectX9
 			float offsetY;
 			int vertexIndex = 0;
 			float tolerance = 1f;
+			bool skipped = false;
 			RenderingDefinitions.PointFloat lastPoint = default(RenderingDefinitions.PointFloat);
 			for (int i = 0; i < segmentCount; i++)
 			{
@@ -203,18 +204,19 @@ namespace ElvaRo.RenderingEngine.DirectX9
 				{
 					lastPoint = points[0];
 				}
-				else if (points[i].X >= lastPoint.X - tolerance && points[i].X <= lastPoint.X + tolerance && points[i].Y >= lastPoint.Y - tolerance && points[i].Y <= lastPoint.Y + tolerance)
+				// A segment whose end lies in the tolerance box of the last kept point is merged
+				// into the next one, which then starts at that kept point. The last segment is
+				// always drawn.
+				if (i < segmentCount - 1 && points[i + 1].X >= lastPoint.X - tolerance && points[i + 1].X <= lastPoint.X + tolerance && points[i + 1].Y >= lastPoint.Y - tolerance && points[i + 1].Y <= lastPoint.Y + tolerance)
 				{
+					skipped = true;
 					continue;
 				}
-				else
-				{
-					lastPoint = points[i];
-				}
 				bool isLast = i == segmentCount - 1;
-				if (i == 0)
+				if (i == 0 || skipped)
 				{
-					start = points[i];
+					skipped = false;
+					start = lastPoint;
 					end = points[i + 1];
 					if (start.X != end.X || start.Y != end.Y)
 					{
@@ -243,14 +245,12 @@ namespace ElvaRo.RenderingEngine.DirectX9
 					startRight = nextStartRight;
 					endRight = nextEndRight;
 				}
-				if (!isLast)
+				lastPoint = end;
+				skipped = !isLast && points[i + 2].X == end.X && points[i + 2].Y == end.Y;
+				if (!isLast && !skipped)
 				{
 					nextStart = end;
 					nextEnd = points[i + 2];
-					if (nextEnd.X == nextStart.X && nextStart.Y == nextEnd.Y)
-					{
-						continue;
-					}
 					nextAngle = RenderingEngineBase.rbidw(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
 					offsetX = halfWidth * (float)Math.Cos(nextAngle - cfPI_Per2);
 					offsetY = halfWidth * (float)Math.Sin(nextAngle - cfPI_Per2);
