@@ -175,11 +175,17 @@ namespace ElvaRo.RenderingEngine
                     }
                 }
 
-                // Every slot index is forgotten, even slots still holding items, so new adds
-                // append after index -1 and can overwrite live items.
+                // The free list and the last index are rebuilt around the surviving items, which
+                // keep their slots.
                 m_listFreeLocations.Clear();
 
                 m_iLastIndex = -1;
+                for (int i = 0; i < m_aItems.Length; i++)
+                    if (m_aItems[i] != null)
+                        m_iLastIndex = i;
+                for (int i = 0; i < m_iLastIndex; i++)
+                    if (m_aItems[i] == null)
+                        m_listFreeLocations.Add(i);
 
                 ReleaseAccessToItems();
 

@@ -100,8 +100,8 @@ namespace ElvaRo.RenderingEngine
             int count = 0;
 
             // Every item loses one reference here. Only items that reach 0, or all items when
-            // force is set, are disposed. The free list and the last index are reset even though
-            // surviving items keep their slots.
+            // force is set, are disposed. The free list and the last index are rebuilt around the
+            // surviving items, which keep their slots.
             bool LockReceived = GetAccessToItems(5);
             if (LockReceived)
             {
@@ -120,6 +120,12 @@ namespace ElvaRo.RenderingEngine
                 }
                 m_listFreeLocations.Clear();
                 m_iLastIndex = -1;
+                for (int i = 0; i < m_aItems.Length; i++)
+                    if (m_aItems[i] != null)
+                        m_iLastIndex = i;
+                for (int i = 0; i < m_iLastIndex; i++)
+                    if (m_aItems[i] == null)
+                        m_listFreeLocations.Add(i);
 
                 ReleaseAccessToItems();
                 return count;
