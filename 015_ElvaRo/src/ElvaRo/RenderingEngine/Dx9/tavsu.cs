@@ -429,7 +429,7 @@ namespace ElvaRo.RenderingEngine.Dx9 {
             if (tavtqState.rbekn != null) {
                 avwyk = null;
                 int ai = tavtqState.rbekn.Length;
-                if (ai != avwyj.Length) {
+                if (avwyj == null || ai != avwyj.Length) {
                     avwyj = new Vector3[ai];
                 }
                 var tavtjTransformedPoints = tavtqState.rbekn;
@@ -442,7 +442,7 @@ namespace ElvaRo.RenderingEngine.Dx9 {
             } else if (tavtqState.rbekk != null) {
                 avwyj = null;
                 int ak = tavtqState.rbekk.Length;
-                if (ak != avwyk.Length) {
+                if (avwyk == null || ak != avwyk.Length) {
                     avwyk = new Vector3[ak];
                 }
                 var vertexPoints = tavtqState.rbekk;
