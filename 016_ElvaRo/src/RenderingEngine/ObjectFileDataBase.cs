@@ -752,7 +752,10 @@ namespace ElvaRo.RenderingEngine
                         {
                             if (stream != null)
                             {
-                                image = System.Drawing.Image.FromStream(stream);
+                                // The image is copied so that it does not depend on the stream
+                                // disposed below.
+                                using (System.Drawing.Image streamImage = System.Drawing.Image.FromStream(stream))
+                                    image = new System.Drawing.Bitmap(streamImage);
                             }
                         }
                     }

@@ -563,7 +563,8 @@ namespace ElvaRo.RenderingEngine {
                         using (Stream resourceStreamBitmap = modelAssembly.GetManifestResourceStream(modelTextureResourceName.Replace(" ", "")))
                         {
                             if (resourceStreamBitmap != null)
-                                textureBitmap = Image.FromStream(resourceStreamBitmap);
+                                using (Image streamImage = Image.FromStream(resourceStreamBitmap))
+                                    textureBitmap = new Bitmap(streamImage);
                         }
                     }
                 }
