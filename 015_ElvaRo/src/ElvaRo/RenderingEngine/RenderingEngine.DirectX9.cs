@@ -79,7 +79,7 @@ namespace ElvaRo.RenderingEngine
             }
             else if (pData.VerticesStorageF != null)
             {
-                if (pData.drawMethod == MeshDrawMethod.RenderAsIndexedTriangles)
+                if (pData.drawMethod == MeshDrawMethod.RenderAsStripsOfQuads)
                 {
                     HitTestVertices(pData.VerticesStorageF, (uint[])null, ray, xAxisDimension, out iFirstIntersectedX, out iFirstIntersectedY, out intersectionDistance);
                 }
