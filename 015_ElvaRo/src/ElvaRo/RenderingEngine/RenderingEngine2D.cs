@@ -663,8 +663,8 @@ namespace ElvaRo.RenderingEngine
         }
 
         /// <summary>
-        /// Value-shaded twin of the colour overload. DashDotDot, Dotted and SmallDotted are not all
-        /// mapped here, so unmapped appearances produce no vertices.
+        /// Value-shaded twin of the colour overload. Appearances without a dash pattern produce no
+        /// vertices.
         /// </summary>
         private ValueVertex[] CreateDottedSegment(PointFloat start, PointFloat end, float width, MarkerAppearance appearance, int dotDivider, float startValue, float endValue, ref DottedStatus status)
         {
@@ -677,9 +677,9 @@ namespace ElvaRo.RenderingEngine
             int[] divList = null;
             if (appearance == MarkerAppearance.BigDotted)
                 divList = new int[] { dotDivider * 16, dotDivider * 16 };
-            else if (appearance == MarkerAppearance.DashDot)
+            else if (appearance == MarkerAppearance.DashDot || appearance == MarkerAppearance.DashDotDot)
                 divList = new int[] { dotDivider * 12, dotDivider * 10, dotDivider * 2, dotDivider * 10 };
-            else if (appearance == MarkerAppearance.SmallDotted)
+            else if (appearance == MarkerAppearance.SmallDotted || appearance == MarkerAppearance.Dotted)
                 divList = new int[] { dotDivider * 4, dotDivider * 4 };
             else if (appearance == MarkerAppearance.TinyDotted)
                 divList = new int[] { dotDivider, dotDivider };
