@@ -690,9 +690,9 @@ namespace ElvaRo.RenderingEngine
 			}
 			lJob.Vertices = new BitmapVertex[liNumberOfPointsToDeclare];
 
-			// This is integer division, so an empty centers array throws DivideByZeroException
+			// This is integer division, so an empty centers array uses 0 and yields no vertices
 			// here. A null array fails earlier, at Points.Length.
-			lJob.VerticesPerPoint = liNumberOfPointsToDeclare / liNumPoints;
+			lJob.VerticesPerPoint = liNumPoints > 0 ? liNumberOfPointsToDeclare / liNumPoints : 0;
 
 			//Iterates through the centers array, every center gets
 			//same vertices, just different centers.
