@@ -436,6 +436,11 @@ namespace ElvaRo.RenderingEngine
             indices[i++] = (uint)(14);
             indices[i] = (uint)(15);
 
+            if (lineIndices == null)
+            {
+                return;
+            }
+
             // 0-1-2-3 and 4-5-6-7 form the two Z rings, then four edges join each corner k to
             // corner k+4.
             i = 0;
@@ -645,6 +650,11 @@ namespace ElvaRo.RenderingEngine
             indices[i++] = (uint)(14);
             indices[i++] = (uint)(15);
             indices[i] = (uint)(12);
+
+            if (lineIndices == null)
+            {
+                return;
+            }
 
             // Here the rings are the X = point2.X face (1,2,6,5) and the X = point1.X face
             // (0,4,7,3). The edges 0-1, 3-2, 7-6 and 4-5 run along X.
@@ -857,6 +867,11 @@ namespace ElvaRo.RenderingEngine
             indices[i++] = (uint)(12);
             indices[i++] = (uint)(14);
             indices[i] = (uint)(15);
+
+            if (lineIndices == null)
+            {
+                return;
+            }
 
             i = 0;
 
