@@ -77,7 +77,7 @@ namespace ElvaRo.RenderingEngine
 
         public static double DegreeToRad(double deg)
         {
-            return 180 * deg / Math.PI;
+            return deg * Math.PI / 180;
         }
         /// <summary>
         /// Return XY angle in Rads
