@@ -53,7 +53,7 @@ namespace ElvaRo.RenderingEngine
                     {
                         if (direction == Direction.None)
                         {
-                            centerColor = (color1 = (color2 = (color3 = (color5 = (color6 = (color7 = (color8 = firstColor)))))));
+                            centerColor = (color1 = (color2 = (color3 = (color4 = (color5 = (color6 = (color7 = (color8 = firstColor))))))));
                             return;
                         }
                         ColorRD first = new ColorRD(firstColor);
