@@ -246,8 +246,9 @@ namespace ElvaRo.RenderingEngine.RenderingEngineBase
 				clone.Indices32 = new uint[this.Indices32.Length];
 				Array.Copy(this.Indices32, clone.Indices32, this.Indices32.Length);
 			}
-			// These arrays are shared with the original, not copied. Normals and the Direct3D
+			// These arrays are shared with the original, not copied. The Direct3D
 			// buffers are not carried over.
+			clone.Normals = this.Normals;
 			clone.TextureCoordinates = this.TextureCoordinates;
 			clone.Binormals = this.Binormals;
 			clone.Tangents = this.Tangents;
