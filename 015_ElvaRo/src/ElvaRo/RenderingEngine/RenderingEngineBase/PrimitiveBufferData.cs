@@ -50,6 +50,11 @@ namespace ElvaRo.RenderingEngine.RenderingEngineBase
 				clone.LineVertices = new PrimitiveVertexLine3D[this.LineVertices.Length];
 				this.LineVertices.CopyTo(clone.LineVertices, 0);
 			}
+			if (this.Vertices3DTextured != null && this.Vertices3DTextured.Length != 0)
+			{
+				clone.Vertices3DTextured = new PrimitiveVertex3DTextured[this.Vertices3DTextured.Length];
+				this.Vertices3DTextured.CopyTo(clone.Vertices3DTextured, 0);
+			}
 			clone.PrimitiveType = this.PrimitiveType;
 			clone.IsClone = true;
 			return clone;
@@ -212,12 +217,12 @@ namespace ElvaRo.RenderingEngine.RenderingEngineBase
 				{
 					if (this.PrimitiveType == PrimitiveTopology.LineList)
 					{
-						// With indices, line lists still test vertex parity, not index parity.
-						return 1 < idxCount && vertexCount % 2 == 0;
+						// With indices, line lists test index parity.
+						return 1 < idxCount && idxCount % 2 == 0;
 					}
 					else if (this.PrimitiveType == PrimitiveTopology.DashedLineList)
 					{
-						return 1 < idxCount && vertexCount % 2 == 0;
+						return 1 < idxCount && idxCount % 2 == 0;
 					}
 					else if (this.PrimitiveType == PrimitiveTopology.DashedLineStrip)
 					{
@@ -237,8 +242,8 @@ namespace ElvaRo.RenderingEngine.RenderingEngineBase
 					}
 					else if (this.PrimitiveType == PrimitiveTopology.TriangleStrip)
 					{
-						// Indexed strips here require a multiple of 3 indices.
-						return 2 < idxCount && idxCount % 3 == 0;
+						// Indexed strips here require at least 3 indices.
+						return 2 < idxCount;
 					}
 					else if (this.PrimitiveType == PrimitiveTopology.TriangleFan)
 					{
