@@ -131,12 +131,14 @@ namespace ElvaRo.RenderingEngine
 
 			if (sd.m_IndiceCount == 0)
 			{
+				RestoreDynShapeState(pixelShaderToApply);
 				return;
 			}
 
 			// A shape that has indices but no stride or vertex format is treated as an error.
 			if (sd.rbfkm == 0 || (int)sd.rbfjn == 0)
 			{
+				RestoreDynShapeState(pixelShaderToApply);
 				throw new Exception(tawgm.rbqwg(3151));
 			}
 
@@ -222,6 +224,15 @@ namespace ElvaRo.RenderingEngine
 				FC9.GeometryShader.Set(null);
 				this.m_geometryShader = null;
 			}
+		}
+
+		private void RestoreDynShapeState(PixelShader pixelShader)
+		{
+			this.FC9.PixelShader.Set(pixelShader);
+			this.DynPrimPixShader = pixelShader;
+			DepthStencilStateDescription desc = this.roi_DS_3D_write_read_nReference.Description;
+			RenderingEngineBase.rbhzt(ref this.roi_DS_3D_write_read_nReference);
+			this.roi_DS_3D_write_read_nReference = this.getDepthStencilState(CreationDSstate.DS_writeOn, desc);
 		}
 
 		/// <summary>
