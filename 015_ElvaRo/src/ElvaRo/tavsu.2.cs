@@ -337,11 +337,11 @@ namespace ElvaRo
                     }
 
                     float angle2 = angle;
-                    // These are truncated series for radius*sin(a) and -radius*cos(a), an offset
+                    // These are radius*sin(a) and -radius*cos(a), an offset
                     // perpendicular to the direction (cos a, sin a). Example: a = π/2 with radius
                     // 4 gives about (4.0, 0.0).
-                    float sin_noise1 = (radius * (angle2 - angle2 * angle2 * angle2 / 6 + angle2 * angle2 * angle2 * angle2 * angle2 / 120 - angle2 * angle2 * angle2 * angle2 * angle2 * angle2 * angle2 / 5040));
-                    float cos_noise1 = -(radius * (1 - angle2 * angle2 / 2 + angle2 * angle2 * angle2 * angle2 / 24 - angle2 * angle2 * angle2 * angle2 * angle2 * angle2 / 720));
+                    float sin_noise1 = (radius * (float)Math.Sin(angle2));
+                    float cos_noise1 = -(radius * (float)Math.Cos(angle2));
 
 
                     p32.X = p31.X + sin_noise1;
@@ -380,8 +380,8 @@ namespace ElvaRo
                         beginangle = (float)Math.Atan2(p38.Y - p35.Y, lx);
                     }
                     float angle2 = beginangle;
-                    float sin_noise1 = (radius * (angle2 - angle2 * angle2 * angle2 / 6 + angle2 * angle2 * angle2 * angle2 * angle2 / 120 - angle2 * angle2 * angle2 * angle2 * angle2 * angle2 * angle2 / 5040));
-                    float cos_noise1 = -(radius * (1 - angle2 * angle2 / 2 + angle2 * angle2 * angle2 * angle2 / 24 - angle2 * angle2 * angle2 * angle2 * angle2 * angle2 / 720));
+                    float sin_noise1 = (radius * (float)Math.Sin(angle2));
+                    float cos_noise1 = -(radius * (float)Math.Cos(angle2));
 
                     p36.X = p35.X + sin_noise1;
                     p36.Y = p35.Y + cos_noise1;
@@ -577,10 +577,10 @@ namespace ElvaRo
                         angle = (float)Math.Atan2(endPoint.Y - startPoint.Y, dx);
                     }
 
-                    // This uses the same truncated sin/cos offset as the tube builder; at angle 0
+                    // This uses the same sin/cos offset as the tube builder; at angle 0
                     // the up side lies at (0, -halfWidth).
-                    offsetX = halfWidth * (angle - angle * angle * angle / 6 + angle * angle * angle * angle * angle / 120 - angle * angle * angle * angle * angle * angle * angle / 5040);
-                    offsetY = -halfWidth * (1 - angle * angle / 2 + angle * angle * angle * angle / 24 - angle * angle * angle * angle * angle * angle / 720);
+                    offsetX = halfWidth * (float)Math.Sin(angle);
+                    offsetY = -halfWidth * (float)Math.Cos(angle);
 
 
                     startUp.X = startPoint.X + offsetX;
@@ -619,8 +619,8 @@ namespace ElvaRo
                         float dx = nextEnd.X - nextStart.X;
                         nextAngle = (float)Math.Atan2(nextEnd.Y - nextStart.Y, dx);
                     }
-                    offsetX = halfWidth * (nextAngle - nextAngle * nextAngle * nextAngle / 6 + nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 120 - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 5040);
-                    offsetY = -halfWidth * (1 - nextAngle * nextAngle / 2 + nextAngle * nextAngle * nextAngle * nextAngle / 24 - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 720);
+                    offsetX = halfWidth * (float)Math.Sin(nextAngle);
+                    offsetY = -halfWidth * (float)Math.Cos(nextAngle);
 
                     nextStartUp.X = nextStart.X + offsetX;
                     nextStartUp.Y = nextStart.Y + offsetY;
@@ -793,8 +793,8 @@ namespace ElvaRo
                     }
 
 
-                    offsetX = halfWidth * (angle - angle * angle * angle / 6 + angle * angle * angle * angle * angle / 120 - angle * angle * angle * angle * angle * angle * angle / 5040);
-                    offsetY = -halfWidth * (1 - angle * angle / 2 + angle * angle * angle * angle / 24 - angle * angle * angle * angle * angle * angle / 720);
+                    offsetX = halfWidth * (float)Math.Sin(angle);
+                    offsetY = -halfWidth * (float)Math.Cos(angle);
 
 
                     startUp.X = startPoint.X + offsetX;
@@ -831,8 +831,8 @@ namespace ElvaRo
                         float dx = nextEnd.X - nextStart.X;
                         nextAngle = (float)Math.Atan2(nextEnd.Y - nextStart.Y, dx);
                     }
-                    offsetX = halfWidth * (nextAngle - nextAngle * nextAngle * nextAngle / 6 + nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 120 - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 5040);
-                    offsetY = -halfWidth * (1 - nextAngle * nextAngle / 2 + nextAngle * nextAngle * nextAngle * nextAngle / 24 - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 720);
+                    offsetX = halfWidth * (float)Math.Sin(nextAngle);
+                    offsetY = -halfWidth * (float)Math.Cos(nextAngle);
 
                     nextStartUp.X = nextStart.X + offsetX;
                     nextStartUp.Y = nextStart.Y + offsetY;

@@ -113,12 +113,12 @@ namespace ElvaRo
                         float dx = end.X - start.X;
                         angle = (float)Math.Atan2(end.Y - start.Y, dx);
                     }
-                    // offsetX is a 7th-order Taylor series for halfWidth * sin(angle), and offsetY
-                    // one for -halfWidth * cos(angle). Together they give the perpendicular offset
+                    // offsetX is halfWidth * sin(angle), and offsetY
+                    // is -halfWidth * cos(angle). Together they give the perpendicular offset
                     // from the centre line to each edge. At angle 0 the offset is (0, -halfWidth),
                     // so a horizontal line gets edges halfWidth above and below it.
-                    offsetX = halfWidth * (angle - angle * angle * angle / 6f + angle * angle * angle * angle * angle / 120f - angle * angle * angle * angle * angle * angle * angle / 5040f);
-                    offsetY = -halfWidth * (1f - angle * angle * 0.5f + angle * angle * angle * angle / 24f - angle * angle * angle * angle * angle * angle / 720f);
+                    offsetX = halfWidth * (float)Math.Sin(angle);
+                    offsetY = -halfWidth * (float)Math.Cos(angle);
                     startUpper.X = start.X + offsetX;
                     startUpper.Y = start.Y + offsetY;
                     endUpper.X = end.X + offsetX;
@@ -155,8 +155,8 @@ namespace ElvaRo
                         float dx = nextEnd.X - nextStart.X;
                         nextAngle = (float)Math.Atan2(nextEnd.Y - nextStart.Y, dx);
                     }
-                    offsetX = halfWidth * (nextAngle - nextAngle * nextAngle * nextAngle / 6f + nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 120f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 5040f);
-                    offsetY = -halfWidth * (1f - nextAngle * nextAngle * 0.5f + nextAngle * nextAngle * nextAngle * nextAngle / 24f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 720f);
+                    offsetX = halfWidth * (float)Math.Sin(nextAngle);
+                    offsetY = -halfWidth * (float)Math.Cos(nextAngle);
                     nextStartUpper.X = nextStart.X + offsetX;
                     nextStartUpper.Y = nextStart.Y + offsetY;
                     nextEndUpper.X = nextEnd.X + offsetX;

@@ -463,8 +463,8 @@ namespace ElvaRo
                         angle = (float)Math.Atan2((double)(end.Y - start.Y), (double)dx);
                     }
                     // calculate coordinates for a new surface
-                    offsetX = radius * (angle - angle * angle * angle / 6f + angle * angle * angle * angle * angle / 120f - angle * angle * angle * angle * angle * angle * angle / 5040f);
-                    offsetY = -radius * (1f - angle * angle * 0.5f + angle * angle * angle * angle / 24f - angle * angle * angle * angle * angle * angle / 720f);
+                    offsetX = radius * (float)Math.Sin(angle);
+                    offsetY = -radius * (float)Math.Cos(angle);
                     side1Start.X = start.X + offsetX;
                     side1Start.Y = start.Y + offsetY;
                     side1End.X = end.X + offsetX;
@@ -507,8 +507,8 @@ namespace ElvaRo
                         float dx = nextEnd.X - nextStart.X;
                         nextAngle = (float)Math.Atan2((double)(nextEnd.Y - nextStart.Y), (double)dx);
                     }
-                    offsetX = radius * (nextAngle - nextAngle * nextAngle * nextAngle / 6f + nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 120f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 5040f);
-                    offsetY = -radius * (1f - nextAngle * nextAngle * 0.5f + nextAngle * nextAngle * nextAngle * nextAngle / 24f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 720f);
+                    offsetX = radius * (float)Math.Sin(nextAngle);
+                    offsetY = -radius * (float)Math.Cos(nextAngle);
                     nextSide1Start.X = nextStart.X + offsetX;
                     nextSide1Start.Y = nextStart.Y + offsetY;
                     nextSide1End.X = nextEnd.X + offsetX;
@@ -743,8 +743,8 @@ namespace ElvaRo
                         angle = (float)Math.Atan2((double)(end.Y - start.Y), (double)dx);
                     }
                     // calculate coordinates for a new surface
-                    offsetX = radius * (angle - angle * angle * angle / 6f + angle * angle * angle * angle * angle / 120f - angle * angle * angle * angle * angle * angle * angle / 5040f);
-                    offsetY = -radius * (1f - angle * angle * 0.5f + angle * angle * angle * angle / 24f - angle * angle * angle * angle * angle * angle / 720f);
+                    offsetX = radius * (float)Math.Sin(angle);
+                    offsetY = -radius * (float)Math.Cos(angle);
                     side1Start.X = start.X + offsetX;
                     side1Start.Y = start.Y + offsetY;
                     side1End.X = end.X + offsetX;
@@ -776,8 +776,8 @@ namespace ElvaRo
                         float dx = nextEnd.X - nextStart.X;
                         nextAngle = (float)Math.Atan2((double)(nextEnd.Y - nextStart.Y), (double)dx);
                     }
-                    offsetX = radius * (nextAngle - nextAngle * nextAngle * nextAngle / 6f + nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 120f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 5040f);
-                    offsetY = -radius * (1f - nextAngle * nextAngle * 0.5f + nextAngle * nextAngle * nextAngle * nextAngle / 24f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 720f);
+                    offsetX = radius * (float)Math.Sin(nextAngle);
+                    offsetY = -radius * (float)Math.Cos(nextAngle);
                     nextSide1Start.X = nextStart.X + offsetX;
                     nextSide1Start.Y = nextStart.Y + offsetY;
                     nextSide1End.X = nextEnd.X + offsetX;

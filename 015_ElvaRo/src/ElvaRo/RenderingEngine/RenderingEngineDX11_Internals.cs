@@ -148,12 +148,12 @@ namespace ElvaRo.RenderingEngine
                         float deltaX = end.X - start.X;
                         angle = (float)Math.Atan2(end.Y - start.Y, deltaX);
                     }
-                    // Truncated Taylor series of sin and cos, used instead of Math.Sin/Cos. The
+                    // Sin and cos come from Math.Sin/Cos. The
                     // offset is halfWidth * (sin a, -cos a), which is perpendicular to the
                     // direction (cos a, sin a). Example: a horizontal segment (a = 0) gives offset
                     // (0, -halfWidth), so the "left" edge sits halfWidth above in y.
-                    offsetX = halfWidth * (angle - angle * angle * angle / 6f + angle * angle * angle * angle * angle / 120f - angle * angle * angle * angle * angle * angle * angle / 5040f);
-                    offsetY = (0f - halfWidth) * (1f - angle * angle * 0.5f + angle * angle * angle * angle / 24f - angle * angle * angle * angle * angle * angle / 720f);
+                    offsetX = halfWidth * (float)Math.Sin(angle);
+                    offsetY = (0f - halfWidth) * (float)Math.Cos(angle);
                     startLeft.X = start.X + offsetX;
                     startLeft.Y = start.Y + offsetY;
                     endLeft.X = end.X + offsetX;
@@ -186,8 +186,8 @@ namespace ElvaRo.RenderingEngine
                         float nextDeltaX = nextEnd.X - nextStart.X;
                         nextAngle = (float)Math.Atan2(nextEnd.Y - nextStart.Y, nextDeltaX);
                     }
-                    offsetX = halfWidth * (nextAngle - nextAngle * nextAngle * nextAngle / 6f + nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 120f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 5040f);
-                    offsetY = (0f - halfWidth) * (1f - nextAngle * nextAngle * 0.5f + nextAngle * nextAngle * nextAngle * nextAngle / 24f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 720f);
+                    offsetX = halfWidth * (float)Math.Sin(nextAngle);
+                    offsetY = (0f - halfWidth) * (float)Math.Cos(nextAngle);
                     nextStartLeft.X = nextStart.X + offsetX;
                     nextStartLeft.Y = nextStart.Y + offsetY;
                     nextEndLeft.X = nextEnd.X + offsetX;
