@@ -18,7 +18,7 @@ namespace ElvaRo.RenderingEngine9
         /// <summary>
         /// Tests the pick ray against every triangle of 3D draw data. It returns true when any
         /// triangle is hit, and distance is the nearest hit from the ray origin. intersectionPoint
-        /// holds whatever the last Intersects call wrote, which need not be the nearest hit.
+        /// is the point of that nearest hit.
         /// </summary>
         public override bool IsPositionOverDrawData(DrawData drawData, float x, float y, Ray pickRay, Vector3[] aV3NormalTextured, Vector3[] aV3NormalNonTextured, out float distance, out Vector3 intersectionPoint, bool returnFirst)
         {
@@ -99,11 +99,15 @@ namespace ElvaRo.RenderingEngine9
                         }
                     }
 
-                    if (pickRay.Intersects(ref aDDVerts[i1], ref aDDVerts[i2], ref aDDVerts[i3], out intersectionPoint))
+                    Vector3 hitPoint;
+                    if (pickRay.Intersects(ref aDDVerts[i1], ref aDDVerts[i2], ref aDDVerts[i3], out hitPoint))
                     {
-                        fDistance = Vector3.Distance(pickRay.Position, intersectionPoint);
+                        fDistance = Vector3.Distance(pickRay.Position, hitPoint);
                         if (fDistance < distance)
+                        {
                             distance = fDistance;
+                            intersectionPoint = hitPoint;
+                        }
 
                         // With returnFirst, this returns on the first hit in buffer order, not the
                         // nearest one.

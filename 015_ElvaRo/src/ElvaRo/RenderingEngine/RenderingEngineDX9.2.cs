@@ -438,10 +438,11 @@ namespace ElvaRo.RenderingEngine
                     }
 
                     // Every index must be below vertices.Length.
-                    if (ray.Intersects(ref vertices[index0], ref vertices[index1], ref vertices[index2], out intersection))
+                    SharpDX.Vector3 hitPoint;
+                    if (ray.Intersects(ref vertices[index0], ref vertices[index1], ref vertices[index2], out hitPoint))
                     {
-                        hitDistance = SharpDX.Vector3.Distance(ray.Position, intersection);
-                        if (hitDistance < distance) distance = hitDistance;
+                        hitDistance = SharpDX.Vector3.Distance(ray.Position, hitPoint);
+                        if (hitDistance < distance) { distance = hitDistance; intersection = hitPoint; }
                         // With stopAtFirstHit the method returns on the first hit in buffer order,
                         // which need not be the nearest one.
                         if (stopAtFirstHit) return true;
@@ -583,9 +584,12 @@ namespace ElvaRo.RenderingEngine
 
                         // rbejo, truncated to int, is the target index and must lie within the
                         // array.
+                        lock (vertices)
+                        {
                         index = (int)vertices[index0].rbejo; vertices[index].rbejn.X += (n.X * m_fMultiplier); vertices[index].rbejn.Y += (n.Y * m_fMultiplier); vertices[index].rbejn.Z += (n.Z * m_fMultiplier);
                         index = (int)vertices[index1].rbejo; vertices[index].rbejn.X += (n.X * m_fMultiplier); vertices[index].rbejn.Y += (n.Y * m_fMultiplier); vertices[index].rbejn.Z += (n.Z * m_fMultiplier);
                         index = (int)vertices[index2].rbejo; vertices[index].rbejn.X += (n.X * m_fMultiplier); vertices[index].rbejn.Y += (n.Y * m_fMultiplier); vertices[index].rbejn.Z += (n.Z * m_fMultiplier);
+                        }
                     }
                 });
         }
@@ -634,9 +638,12 @@ namespace ElvaRo.RenderingEngine
                             n.Z *= invL;
                         }
 
+                        lock (vertices)
+                        {
                         index = (int)vertices[index0].rbejo; vertices[index].rbejn.X += (n.X * m_fMultiplier); vertices[index].rbejn.Y += (n.Y * m_fMultiplier); vertices[index].rbejn.Z += (n.Z * m_fMultiplier);
                         index = (int)vertices[index1].rbejo; vertices[index].rbejn.X += (n.X * m_fMultiplier); vertices[index].rbejn.Y += (n.Y * m_fMultiplier); vertices[index].rbejn.Z += (n.Z * m_fMultiplier);
                         index = (int)vertices[index2].rbejo; vertices[index].rbejn.X += (n.X * m_fMultiplier); vertices[index].rbejn.Y += (n.Y * m_fMultiplier); vertices[index].rbejn.Z += (n.Z * m_fMultiplier);
+                        }
                     }
                 });
         }
@@ -691,8 +698,8 @@ namespace ElvaRo.RenderingEngine
                     meshBatch.rbekk[i].rbejm = (SharpDX.Vector3)SharpDX.Vector3.Transform(position, combined);
                     // Normals take the model transform only and are renormalized. Positions take
                     // both model and view.
-                    SharpDX.Vector4 normal = SharpDX.Vector3.Transform(meshBatch.rbekk[i].rbejn, modelTransform);
-                    meshBatch.rbekk[i].rbejn = SharpDX.Vector3.Normalize(new SharpDX.Vector3(normal.X, normal.Y, normal.Z));
+                    SharpDX.Vector3 normal = SharpDX.Vector3.TransformNormal(meshBatch.rbekk[i].rbejn, modelTransform);
+                    meshBatch.rbekk[i].rbejn = SharpDX.Vector3.Normalize(normal);
                 }
             }
         }
@@ -772,14 +779,17 @@ namespace ElvaRo.RenderingEngine
                 rbeuf(partitions[i]);
             });
 
-            // Normalizes each partition's array separately, one vertex per iteration in parallel.
-            // The arrays are not added together here.
+            // Adds the partition arrays together and normalizes the sum into each vertex, one
+            // vertex per iteration in parallel.
             Parallel.For(0, vertexCount, ParallelSettings.rbegm, (int i) =>
             {
+                SharpDX.Vector3 sum = SharpDX.Vector3.Zero;
                 for (int j = 0; j < partitionCount; j++)
                 {
-                    partitions[j].rbevv[i] = SharpDX.Vector3.Normalize(partitions[j].rbevv[i]);
+                    sum += partitions[j].rbevv[i];
                 }
+                SharpDX.Vector3 normal = SharpDX.Vector3.Normalize(sum * m_fMultiplier);
+                vertices[i].rbejn.X = normal.X; vertices[i].rbejn.Y = normal.Y; vertices[i].rbejn.Z = normal.Z;
             });
         }
 
@@ -893,10 +903,13 @@ namespace ElvaRo.RenderingEngine
 
             Parallel.For(0, vertexCount, ParallelSettings.rbegm, (int i) =>
             {
+                SharpDX.Vector3 sum = SharpDX.Vector3.Zero;
                 for (int j = 0; j < partitionCount; j++)
                 {
-                    partitions[j].rbevv[i] = SharpDX.Vector3.Normalize(partitions[j].rbevv[i]);
+                    sum += partitions[j].rbevv[i];
                 }
+                SharpDX.Vector3 normal = SharpDX.Vector3.Normalize(sum * m_fMultiplier);
+                vertices[i].rbejn.X = normal.X; vertices[i].rbejn.Y = normal.Y; vertices[i].rbejn.Z = normal.Z;
             });
         }
 
@@ -1000,10 +1013,13 @@ namespace ElvaRo.RenderingEngine
 
             Parallel.For(0, vertexCount, ParallelSettings.rbegm, (int i) =>
             {
+                SharpDX.Vector3 sum = SharpDX.Vector3.Zero;
                 for (int j = 0; j < partitionCount; j++)
                 {
-                    partitions[j].rbevv[i] = SharpDX.Vector3.Normalize(partitions[j].rbevv[i]);
+                    sum += partitions[j].rbevv[i];
                 }
+                SharpDX.Vector3 normal = SharpDX.Vector3.Normalize(sum * m_fMultiplier);
+                vertices[i].rbejn.X = normal.X; vertices[i].rbejn.Y = normal.Y; vertices[i].rbejn.Z = normal.Z;
             });
         }
         #endregion
