@@ -139,11 +139,10 @@ namespace ElvaRo.RenderingEngine
                                         incremental = 1;
                                     }
 
-                                    // The % binds before the minus, so the bound is pointCount
-                                    // when stepping by 2 and pointCount - 1 when stepping by 1.
+                                    // The bound is pointCount - 1, so point i + 1 always exists.
                                     // With LineColors, 4 points give segments 0-1, 1-2 and 2-3;
                                     // without them, 4 points give only 0-1 and 2-3.
-                                    for(int i = 0; i < pointCount - incremental % 2; i += incremental)
+                                    for(int i = 0; i < pointCount - 1; i += incremental)
                                     {
                                         coords[0] = geometryCommand.LinePoints[i];
                                         coords[1] = geometryCommand.LinePoints[i + 1];
@@ -230,6 +229,7 @@ namespace ElvaRo.RenderingEngine
                                                                 new SharpDX.Direct3D9.VertexElement(0, 12, SharpDX.Direct3D9.DeclarationType.Float1, SharpDX.Direct3D9.DeclarationMethod.Default, SharpDX.Direct3D9.DeclarationUsage.Color, 0),
                                                                 SharpDX.Direct3D9.VertexElement.VertexDeclarationEnd
                                                             } );
+                                        rbeph.VertexDeclaration = rbeof;
 
                                         if(geometryCommand.Indices16 != null)
                                         {
