@@ -561,7 +561,7 @@ namespace ElvaRo.RenderingEngine11
                         else
                         {
                             //Bask untill match or no match
-                            for (int i = mid_value - 1; (cleanVertexs[mid_value].Position.X == cleanVertexs[i].Position.X) && (i >= limit_min); i--)
+                            for (int i = mid_value - 1; (i >= limit_min) && (cleanVertexs[mid_value].Position.X == cleanVertexs[i].Position.X); i--)
                             {
                                 if (cleanVertexs[i].Equals(v))
                                 {

@@ -1130,7 +1130,7 @@ namespace ElvaRo.RenderingEngine
                             return (UInt32)m;
                         }
 
-                        for (var ind = (m - 1); sortedPoints[m].rbejm.X == sortedPoints[ind].rbejm.X && ind >= l; ind--)
+                        for (var ind = (m - 1); ind >= l && sortedPoints[m].rbejm.X == sortedPoints[ind].rbejm.X; ind--)
                         {
                             if (sortedPoints[ind].Equals(point))
                             {
