@@ -414,9 +414,12 @@ namespace ElvaRo.RenderingEngine
 
             m_RefferenceInstants.m_FrameNumber = m_uiFrameCount;
             m_EndInstants.Update();
-            m_DeviceChecks.RestartDirect3D();
-            if (m_GDIItems != null)
-                m_GDIItems.InvalidateAndClear();
+            if (Result.Failure)
+            {
+                m_DeviceChecks.RestartDirect3D();
+                if (m_GDIItems != null)
+                    m_GDIItems.InvalidateAndClear();
+            }
 
             return ConvertFailedPresentationResultsToEngineResults(Result);
         }
@@ -533,6 +536,7 @@ namespace ElvaRo.RenderingEngine
             {
                 if (m_D3DImage != null)
                 {
+                    m_D3DImage.Lock();
                     m_D3DImage.SetBackBuffer(D3DResourceType.IDirect3DSurface9, IntPtr.Zero);
                     m_D3DImage.Unlock();
                 }
