@@ -973,13 +973,13 @@ namespace ElvaRo.RenderingEngine
             float maxHeight = 0f,
             bool cache = true)
         {
-            if (cache)
+            if (cache && maxWidth == 0f && maxHeight == 0f)
             {
                 var localth = rbgdf(new tavuq
                 {
                     rbgkf = text,
-                    rbgjy = tavvt.rbgsk,
-                    rbgjz = tavvt.rbgsk,
+                    rbgjy = fontStyle,
+                    rbgjz = fontWeight,
                     Angle = 0,
                     Color = ColorRD.Azure,
                     rbgke = font,
