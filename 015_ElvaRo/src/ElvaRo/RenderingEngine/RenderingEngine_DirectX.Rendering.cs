@@ -751,7 +751,7 @@ namespace ElvaRo.RenderingEngine
                     arrayIndex = 0;
                 end = data[arrayIndex].Length;
                 int j = 0;
-                while (j < end && written++ <= pointCount)
+                while (j < end && written++ < pointCount)
                 {
                     *(destination++) = data[arrayIndex][j];
                     j++;
