@@ -52,8 +52,8 @@ namespace ElvaRo.RenderingEngine11
 			// The profile holds the top center, roundCount + 1 top arc points, roundCount + 1
 			// bottom arc points, and the bottom center. roundCount 4 gives 12 points.
 			Vector3[] points = new Vector3[roundPoints];
-			points[0] = new Vector3(centerx, top, centerz);	// Center
-			points[roundPoints - 1] = new Vector3(centerx, bottom, centerz);	// Center
+			points[0] = new Vector3(0, top, 0);	// Center
+			points[roundPoints - 1] = new Vector3(0, bottom, 0);	// Center
 
 			// Calc original sample.
 			float x = 0.0f;
@@ -82,7 +82,7 @@ namespace ElvaRo.RenderingEngine11
 				// Set position.
 				points[index].X = x;
 				points[index].Y = y;
-				points[index++].Z = centerz;
+				points[index++].Z = 0;
 
 				// Increase angle.
 				angle += roundAngle;
@@ -106,7 +106,7 @@ namespace ElvaRo.RenderingEngine11
 				// Set position.
 				points[index].X = x;
 				points[index].Y = y;
-				points[index++].Z = centerz;
+				points[index++].Z = 0;
 
 				// Increase angle.
 				angle += roundAngle;

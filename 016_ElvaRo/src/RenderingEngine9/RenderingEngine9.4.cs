@@ -458,8 +458,8 @@ namespace ElvaRo.RenderingEngine9
 
             var aBottomPositions = new Vector3[iBottomPosCount];
 
-            aBottomPositions[0] = new Vector3(centerX, fBottom, centerZ);
-            aBottomPositions[iBottomPosCount - 1] = new Vector3(centerX, ftop, centerZ);
+            aBottomPositions[0] = new Vector3(0, fBottom, 0);
+            aBottomPositions[iBottomPosCount - 1] = new Vector3(0, ftop, 0);
 
             float x = 0;
             float y = 0;
@@ -480,7 +480,7 @@ namespace ElvaRo.RenderingEngine9
 
                 x = radius - cornerRadius + (float)(Math.Cos(dAngle) * cornerRadius);
                 y = fBottomCorners + (float)(Math.Sin(dAngle) * cornerRadius);
-                aBottomPositions[iSupportPos++] = new Vector3(x, y, centerZ);
+                aBottomPositions[iSupportPos++] = new Vector3(x, y, 0);
 
                 dAngle += dAngleStepOnRound;
             }
@@ -497,7 +497,7 @@ namespace ElvaRo.RenderingEngine9
                 }
                 x = radius - cornerRadius + (float)(Math.Cos(dAngle) * cornerRadius);
                 y = ftopCorners + (float)(Math.Sin(dAngle) * cornerRadius);
-                aBottomPositions[iSupportPos++] = new Vector3(x, y, centerZ);
+                aBottomPositions[iSupportPos++] = new Vector3(x, y, 0);
 
                 dAngle += dAngleStepOnRound;
             }

@@ -40,8 +40,8 @@ namespace ElvaRo.RenderingEngine
             // top centre; with capResolution 2 that is 1 + 3 * 2 + 1 = 8 points.
             int profileCount = 1 + (capResolution + 1) * 2 + 1;//center bottom, both caps, center top
             Vector3[] profile = new Vector3[profileCount];
-            profile[0] = new Vector3(centerX, bottom, centerZ);//center bottom
-            profile[profileCount - 1] = new Vector3(centerX, top, centerZ);//center top
+            profile[0] = new Vector3(0f, bottom, 0f);//center bottom
+            profile[profileCount - 1] = new Vector3(0f, top, 0f);//center top
             float profileX = 0f;
             float profileY = 0f;
             int profileIndex = 1;
@@ -59,7 +59,7 @@ namespace ElvaRo.RenderingEngine
                 profileY = bottomCapCenter + (float)(Math.Sin(psi) * roundRadius);
                 profile[profileIndex].X = profileX;
                 profile[profileIndex].Y = profileY;
-                profile[profileIndex++].Z = centerZ;
+                profile[profileIndex++].Z = 0f;
                 psi += psiStep;
             }
             // The top cap starts at 0 degrees, where the bottom cap ended, so the straight wall
@@ -74,7 +74,7 @@ namespace ElvaRo.RenderingEngine
                 profileY = topCapCenter + (float)(Math.Sin(psi) * roundRadius);
                 profile[profileIndex].X = profileX;
                 profile[profileIndex].Y = profileY;
-                profile[profileIndex++].Z = centerZ;
+                profile[profileIndex++].Z = 0f;
                 psi += psiStep;
             }
             // The profile is rotated once per side; current and next hold the two neighbouring
@@ -253,7 +253,7 @@ namespace ElvaRo.RenderingEngine
                 tavsh[] vertices = new tavsh[count];
                 // Per-point colours are used only when they target Color1 and supply exactly one
                 // colour per point; otherwise every point takes color1.
-                bool colorPerPoint = coloringTarget == wpf.PointColoringTarget.Color1 && pointColors.Length == count;
+                bool colorPerPoint = coloringTarget == wpf.PointColoringTarget.Color1 && pointColors != null && pointColors.Length == count;
                 for (int index = 0; index < count; index++)
                 {
                     if (colorPerPoint) { vertices[index].Color = pointColors[index]; }
@@ -507,7 +507,7 @@ namespace ElvaRo.RenderingEngine
                 }
                 else
                 {
-                    for (int first = 0; first < count; first += 3)
+                    for (int first = 0; first + 2 < count; first += 3)
                     {
                         CopyTriangle(target, source, first, colorCode, false);//reversed winding
                     }
