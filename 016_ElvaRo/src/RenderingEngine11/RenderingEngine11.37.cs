@@ -877,7 +877,7 @@ namespace ElvaRo.RenderingEngine11
       if (dd != null)
       {
         // Positions and normals are transformed in place using the first non-null vertex array.
-        // Normals go through the full matrix, including translation, and are not renormalised.
+        // Normals go through the matrix without its translation, and are not renormalised.
         for (int i = 0; i < dd.VertexCount; i++)
         {
           if (dd.TV3 != null)
@@ -886,7 +886,7 @@ namespace ElvaRo.RenderingEngine11
             SharpDX.Vector3.Transform(ref tmpPos, ref transformMatrix, out tmpPos);
 
             dd.TV3[i].Position = tmpPos;
-            SharpDX.Vector3.Transform(ref dd.TV3[i].Normal, ref transformMatrix, out dd.TV3[i].Normal);
+            SharpDX.Vector3.TransformNormal(ref dd.TV3[i].Normal, ref transformMatrix, out dd.TV3[i].Normal);
           }
           else if (dd.V3CI != null)
           {
@@ -895,12 +895,12 @@ namespace ElvaRo.RenderingEngine11
           else if (dd.V3NCI != null)
           {
             SharpDX.Vector3.Transform(ref dd.V3NCI[i].Position, ref transformMatrix, out dd.V3NCI[i].Position);
-            SharpDX.Vector3.Transform(ref dd.V3NCI[i].Normal, ref transformMatrix, out dd.V3NCI[i].Normal);
+            SharpDX.Vector3.TransformNormal(ref dd.V3NCI[i].Normal, ref transformMatrix, out dd.V3NCI[i].Normal);
           }
           else if (dd.V3NV != null)
           {
             SharpDX.Vector3.Transform(ref dd.V3NV[i].Position, ref transformMatrix, out dd.V3NV[i].Position);
-            SharpDX.Vector3.Transform(ref dd.V3NV[i].Normal, ref transformMatrix, out dd.V3NV[i].Normal);
+            SharpDX.Vector3.TransformNormal(ref dd.V3NV[i].Normal, ref transformMatrix, out dd.V3NV[i].Normal);
           }
           else if (dd.V3V != null)
           {

@@ -127,16 +127,16 @@ namespace ElvaRo.RenderingEngine9
                     // transformed, and any later arrays are left untouched.
                     if (dd.PositionNormalTextured != null)
                     {
-                        // Normals go through the full matrix including its translation part, so a
-                        // matrix with translation or non-uniform scale shifts and stretches the
-                        // normals as well as the positions.
+                        // Normals go through the matrix without its translation part, so a
+                        // matrix with non-uniform scale stretches the normals as well as the
+                        // positions.
                         SharpDX.Vector3.Transform(ref dd.PositionNormalTextured[i].Position, ref transformMatrix, out dd.PositionNormalTextured[i].Position);
-                        SharpDX.Vector3.Transform(ref dd.PositionNormalTextured[i].Normal, ref transformMatrix, out dd.PositionNormalTextured[i].Normal);
+                        SharpDX.Vector3.TransformNormal(ref dd.PositionNormalTextured[i].Normal, ref transformMatrix, out dd.PositionNormalTextured[i].Normal);
                     }
                     else if (dd.PositionNormalValue != null)
                     {
                         SharpDX.Vector3.Transform(ref dd.PositionNormalValue[i].Position, ref transformMatrix, out dd.PositionNormalValue[i].Position);
-                        SharpDX.Vector3.Transform(ref dd.PositionNormalValue[i].Normal, ref transformMatrix, out dd.PositionNormalValue[i].Normal);
+                        SharpDX.Vector3.TransformNormal(ref dd.PositionNormalValue[i].Normal, ref transformMatrix, out dd.PositionNormalValue[i].Normal);
                     }
                     else if (dd.PrimitiveVertices != null)
                     {
@@ -160,7 +160,7 @@ namespace ElvaRo.RenderingEngine9
                     else if (dd.PrimitiveVerticesWithNormals != null)
                     {
                         SharpDX.Vector3.Transform(ref dd.PrimitiveVerticesWithNormals[i].Position, ref transformMatrix, out dd.PrimitiveVerticesWithNormals[i].Position);
-                        SharpDX.Vector3.Transform(ref dd.PrimitiveVerticesWithNormals[i].Normal, ref transformMatrix, out dd.PrimitiveVerticesWithNormals[i].Normal);
+                        SharpDX.Vector3.TransformNormal(ref dd.PrimitiveVerticesWithNormals[i].Normal, ref transformMatrix, out dd.PrimitiveVerticesWithNormals[i].Normal);
                     }
                 } // for (int i = 0; i < dd.PrimitiveCount; i++)
             } // if (dd != null)

@@ -243,8 +243,8 @@ namespace ElvaRo.RenderingEngine
                         
                         mesh.rbfjq[i].rbejm = pos;
                         
-                        // The normal goes through the same matrix as the position.
-                        SDXVect.Transform(ref mesh.rbfjq[i].rbejn, ref rbfvy, out mesh.rbfjq[i].rbejn); // transform normal too.                     
+                        // The normal goes through the same matrix as the position, without its translation.
+                        SDXVect.TransformNormal(ref mesh.rbfjq[i].rbejn, ref rbfvy, out mesh.rbfjq[i].rbejn); // transform normal too.                     
                     }
                     else if (mesh.rbfjt != null)
                     {
@@ -253,12 +253,12 @@ namespace ElvaRo.RenderingEngine
                     else if (mesh.rbfju != null)
                     {
                         SDXVect.Transform(ref mesh.rbfju[i].rbejm, ref rbfvy, out mesh.rbfju[i].rbejm);
-                        SDXVect.Transform(ref mesh.rbfju[i].rbejn, ref rbfvy, out mesh.rbfju[i].rbejn);
+                        SDXVect.TransformNormal(ref mesh.rbfju[i].rbejn, ref rbfvy, out mesh.rbfju[i].rbejn);
                     }
                     else if (mesh.rbfjv != null)
                     {
                         SDXVect.Transform(ref mesh.rbfjv[i].rbejm, ref rbfvy, out mesh.rbfjv[i].rbejm);
-                        SDXVect.Transform(ref mesh.rbfjv[i].rbejn, ref rbfvy, out mesh.rbfjv[i].rbejn);
+                        SDXVect.TransformNormal(ref mesh.rbfjv[i].rbejn, ref rbfvy, out mesh.rbfjv[i].rbejn);
                     }
                     else if (mesh.rbfjw != null)
                     {
@@ -721,6 +721,7 @@ namespace ElvaRo.RenderingEngine
                 rbibd[y * rbibe].rbrnz = new SDXVect(tempx, tempy, tempz);
 
                 // Calc end row
+                x1 = rbibe - 1;
                 index = y * rbibe + x1;
                 tempx = 0.0f;
                 tempy = 0.0f;
