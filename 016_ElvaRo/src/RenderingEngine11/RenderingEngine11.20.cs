@@ -227,7 +227,7 @@ namespace ElvaRo.RenderingEngine11
             }
 
             double vi_Alfa = startAngle;
-            Matrix vectorMxInBegin = Matrix.RotationY((float)vi_Alfa);
+            Matrix vectorMxInBegin = Matrix.Translation(-cxmin, 0.0f, -czmin) * Matrix.RotationY((float)vi_Alfa);
             Vector3[] vBegin = new Vector3[v.Length];
             Vector3.TransformCoordinate(v, ref vectorMxInBegin, vBegin);
             // CR1 holds the four corner-circle centers and CR2 the matching points on the bottom
@@ -241,7 +241,7 @@ namespace ElvaRo.RenderingEngine11
 
             // The end cap uses the corner centers rotated to endAngle. Only the swept profile, not
             // a separately rotated one, supplies the rim points at the end.
-            Matrix vectorMxEnd = Matrix.RotationY((float)endAngle);
+            Matrix vectorMxEnd = Matrix.Translation(-cxmin, 0.0f, -czmin) * Matrix.RotationY((float)endAngle);
             Vector3[] vEnd = new Vector3[CR1.Length];
             Vector3.TransformCoordinate(CR1, ref vectorMxEnd, vEnd);
             Vector3[] CR2end = new Vector3[CR2.Length];
@@ -349,7 +349,7 @@ namespace ElvaRo.RenderingEngine11
                 // end cap without a gap caused by accumulated float error.
                 if (si == sectorCount - 1)
                     vi_Alfa = endAngle - sectorStep;
-                Matrix vectorMx = Matrix.RotationY((float)(vi_Alfa + sectorStep));
+                Matrix vectorMx = Matrix.Translation(-cxmin, 0.0f, -czmin) * Matrix.RotationY((float)(vi_Alfa + sectorStep));
                 Vector3.TransformCoordinate(v, ref vectorMx, v2);
 
                 int x2i = 0;

@@ -294,7 +294,7 @@ namespace ElvaRo.RenderingEngine9
 			// Rotation and translation
 			double angleCurrent = startAngle;
 			// The first ring is the profile rotated to startAngle about the Y axis.
-			Matrix aMat = Matrix.RotationY((float)angleCurrent);
+			Matrix aMat = Matrix.Translation(-x, 0.0f, -z) * Matrix.RotationY((float)angleCurrent);
 			Vector3[] aV3Pts = new Vector3[aV3Pts1.Length];
 			Vector3.TransformCoordinate(aV3Pts1, ref aMat, aV3Pts);
 
@@ -309,7 +309,7 @@ namespace ElvaRo.RenderingEngine9
 			Vector3.TransformCoordinate(avNormalTextEnd, ref aMat, avNormalTextEndTrans);
 
 			// Second plane
-			Matrix aMatLast = Matrix.RotationY((float)endAngle);
+			Matrix aMatLast = Matrix.Translation(-x, 0.0f, -z) * Matrix.RotationY((float)endAngle);
 			Vector3[] avNormalTextStartTowards = new Vector3[avNormalTextStart.Length];
 			Vector3.TransformCoordinate(avNormalTextStart, ref aMatLast, avNormalTextStartTowards);
 			Vector3[] avNormalTextEndTowards = new Vector3[avNormalTextEnd.Length];
@@ -470,7 +470,7 @@ namespace ElvaRo.RenderingEngine9
 				}
 
 				// Far ring of this sector, one angleStep past angleCurrent.
-				aMat = Matrix.RotationY((float)angleCurrent + (float)angleStep);
+				aMat = Matrix.Translation(-x, 0.0f, -z) * Matrix.RotationY((float)angleCurrent + (float)angleStep);
 				aV3Pts2 = new Vector3[aV3Pts1.Length];
 				Vector3.TransformCoordinate(aV3Pts1, ref aMat, aV3Pts2);
 

@@ -84,7 +84,7 @@ namespace ElvaRo.RenderingEngine
             }
 
             double sliceStart = avwyn;
-            Matrix startRotation = Matrix.RotationY((float)sliceStart);
+            Matrix startRotation = Matrix.Translation(-centerX, 0.0f, -centerZ) * Matrix.RotationY((float)sliceStart);
             Vector3[] current = new Vector3[profile.Length];
             Vector3.TransformCoordinate(profile, ref startRotation, current);
             Vector3[] arcCenters = new Vector3[4]
@@ -105,7 +105,7 @@ namespace ElvaRo.RenderingEngine
             Vector3.TransformCoordinate(arcCenters, ref startRotation, startCenters);
             Vector3[] startEdges = new Vector3[edgePoints.Length];
             Vector3.TransformCoordinate(edgePoints, ref startRotation, startEdges);
-            Matrix endRotation = Matrix.RotationY((float)avwyo);
+            Matrix endRotation = Matrix.Translation(-centerX, 0.0f, -centerZ) * Matrix.RotationY((float)avwyo);
             Vector3[] endCenters = new Vector3[arcCenters.Length];
             Vector3.TransformCoordinate(arcCenters, ref endRotation, endCenters);
             Vector3[] endEdges = new Vector3[edgePoints.Length];
@@ -177,7 +177,7 @@ namespace ElvaRo.RenderingEngine
             {
                 if (slice == avwyl - 1)
                     sliceStart = avwyo - sliceAngle;
-                Matrix sliceRotation = Matrix.RotationY((float)(sliceStart + sliceAngle));
+                Matrix sliceRotation = Matrix.Translation(-centerX, 0.0f, -centerZ) * Matrix.RotationY((float)(sliceStart + sliceAngle));
                 Vector3.TransformCoordinate(profile, ref sliceRotation, next);
                 point = 0;
                 vertices[vertexIndex++] = new tavsf(current[point].X + centerX, current[point].Y, current[point].Z + centerZ, ref argb);
