@@ -61,7 +61,7 @@ namespace ElvaRo.RenderingEngine11
             // D2D is used only when both the settings request it and it is allowed on this engine.
             m_bD2DEnabled = initSettings.D2DEnabled && m_D2DAllowed;
 
-            var debugDevice = true;
+            var debugDevice = false;
             var singleThreadOnly = false;
             // The threading flags are decided here, before the device exists, because device
             // creation flags cannot be changed afterwards.
