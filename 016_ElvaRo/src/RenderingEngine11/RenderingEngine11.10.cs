@@ -48,9 +48,9 @@ namespace ElvaRo.RenderingEngine11
 			
 			UpdateContourPalette(color);
 			
-			// The entry count only ever grows; a shorter palette keeps the previous larger count
-			// in the per-object buffer.
-			if(values.Length > currentContourPaletteEntryCount){
+			// The count follows the palette just uploaded, so after a shorter palette the shader
+			// only reads the new entries.
+			if(values.Length != currentContourPaletteEntryCount){
 				currentContourPaletteEntryCount = values.Length;
 			}
 			
@@ -338,13 +338,8 @@ namespace ElvaRo.RenderingEngine11
 					m_lastPrimitiveTopology = PrimitiveTopology.TriangleList;
 				}
 				
-				// The layout is only assigned when it differs from the cached one; otherwise this
-				// draw data carries none.
-				if(!(m_lastInputLayout == m_inputLayoutVSTexture))
-				{					
-					dd.InputLayout = m_inputLayoutVSTexture;
-					m_lastInputLayout = m_inputLayoutVSTexture;
-				}
+				// The input layout matches the vertex stride and is set on every new draw data.
+				dd.InputLayout = vertexStrideSize == 36 ? m_inputLayoutVSPos3DColorTexture : m_inputLayoutVSPos3DWithNormalColor;
 				
 				//Same as for drawing data
 				dd.VertexCount = dd.VertexBuffer.Description.SizeInBytes / vertexStrideSize;

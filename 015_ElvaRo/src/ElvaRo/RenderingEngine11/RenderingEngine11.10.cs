@@ -52,10 +52,9 @@ namespace ElvaRo.RenderingEngine11
             // are bound when the shaders read the count.
             UpdateContourPalette(color);
 
-            // The count only grows. After a shorter palette, the shader still sees the largest
-            // count uploaded so far, and the leftover entries come from the earlier, longer
-            // upload.
-            if (values.Length > currentContourPaletteEntryCount)
+            // The count follows the palette just uploaded, so after a shorter palette the shader
+            // only reads the new entries.
+            if (values.Length != currentContourPaletteEntryCount)
             {
                 currentContourPaletteEntryCount = values.Length;
             }
@@ -392,13 +391,11 @@ namespace ElvaRo.RenderingEngine11
                     m_context.InputAssembler.PrimitiveTopology = PrimitiveTopology.TriangleList;
                     m_lastPrimitiveTopology = PrimitiveTopology.TriangleList;
                 }
-                // The input layout is assigned only when it differs from the last one set.
-                // Otherwise this new draw data's layout stays unset.
-                if (m_lastInputLayout != m_inputLayoutVSTexture)
-                {
-                    drawData11.InputLayout = this.m_inputLayoutVSTexture;
-                    m_lastInputLayout = this.m_inputLayoutVSTexture;
-                }
+                // The input layout is chosen to match the vertex stride and is set on every new
+                // draw data.
+                drawData11.InputLayout = vertexStrideSize == 36
+                    ? this.m_inputLayoutVSPos3DColorTexture
+                    : this.m_inputLayoutVSPos3DWithNormalColor;
                 // For example, 3600 bytes at a 36-byte stride give 100 vertices.
                 drawData11.VertexCount = drawData11.VertexBuffer.Description.SizeInBytes / (int)vertexStrideSize;
                 DrawWithDrawData(drawData11);
