@@ -433,10 +433,10 @@ namespace ElvaRo.RenderingEngine11
                 midPoints[segmentCount].Y = midPoints[0].Y;
             }
 
-            // The lowest bit is cleared, so 15 becomes 14. This happens after midPoints is built,
+            // Above one, the lowest bit is cleared, so 15 becomes 14. This happens after midPoints is built,
             // so the line points still use the unrounded count, while the bounds loop below uses
             // the even one.
-            segmentCount &= 0x7ffffffe; // even
+            if (segmentCount > 1) segmentCount &= 0x7ffffffe; // even
             // angleIncInner and angleIncOuter pull both ends of the inner and outer edges inwards
             // by that angle. drawArea is taken from these trimmed edges, not from midPoints.
             double beginInnerAngle = beginAngle + angleIncInner;
