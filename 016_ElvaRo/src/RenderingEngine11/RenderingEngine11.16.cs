@@ -536,7 +536,8 @@ namespace ElvaRo.RenderingEngine11
 
                 Parallel.For(0, iCount, SM.DefaultParallelOptions, delegate(int i)
                 {
-                    // Normals are not copied, so they stay default in the highlighted copy.
+                    // Normals are carried over from the source, so the copy is lit like it.
+                    dd.V3NCI[i] = ddSource.V3NCI[i];
                     dd.V3NCI[i].Position.X = ddSource.V3NCI[i].Position.X;
                     dd.V3NCI[i].Position.Y = ddSource.V3NCI[i].Position.Y;
                     dd.V3NCI[i].Position.Z = ddSource.V3NCI[i].Position.Z;

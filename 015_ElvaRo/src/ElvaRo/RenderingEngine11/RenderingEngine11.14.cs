@@ -382,8 +382,8 @@ namespace ElvaRo.RenderingEngine11
       dd.CurrentVectorSource = ddSource.CurrentVectorSource;
       int iHighlightColor = colorHighlight.ToArgb();
 
-      // Only positions and colours are copied; V3NCI normals are left at their default values in
-      // the copy.
+      // Positions and colours are copied; V3NCI normals are carried over from the source in the
+      // copy.
       if (ddSource.V2CI != null)
       {
         int iCount = ddSource.V2CI.Length;
@@ -404,6 +404,7 @@ namespace ElvaRo.RenderingEngine11
         dd.V3NCI = new Vector3Normal3ColorInt[iCount];
         System.Threading.Tasks.Parallel.For(0, iCount, SM.DefaultParallelOptions, i =>
         {
+          dd.V3NCI[i] = ddSource.V3NCI[i];
           dd.V3NCI[i].Position.X = ddSource.V3NCI[i].Position.X;
           dd.V3NCI[i].Position.Y = ddSource.V3NCI[i].Position.Y;
           dd.V3NCI[i].Position.Z = ddSource.V3NCI[i].Position.Z;
