@@ -39,11 +39,11 @@ namespace ElvaRo.RenderingEngine11 {
         public override void MakeLineSegmentsDrawData(ref ElvaRo.RenderingEngine.DrawData ddRef, PointFloat[] points, float[] angles, float width, LinePattern linePattern,
             int patternScale, LineAntialias aa, int lineColor) {
 
-            // When there are no points, the existing draw data is disposed. Note that ddRef itself
-            // is not cleared.
+            // When there are no points, the existing draw data is disposed and ddRef is cleared.
             if(points == null ||
                 points.Length < 1) {
                 RE11_Extensions.DisposeNullSafe(ddRef);
+                ddRef = null;
                 return;
             }
 

@@ -56,6 +56,7 @@ namespace ElvaRo.RenderingEngine11
             if (points == null || points.Length < 1)
             {
                 ddRef.DisposeNullSafe();
+                ddRef = null;
                 return;
             }
 
