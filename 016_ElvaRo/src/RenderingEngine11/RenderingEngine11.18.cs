@@ -651,8 +651,22 @@ namespace ElvaRo.RenderingEngine11 {
             DrawData11 dd = (DrawData11) MakeLineDrawData3D(aCoordsW, separateLines, lineWidth, lineOptimization, linePattern,
                 patternScale, normal, aColors, LineJointMitering.Mitered);
 
-            // This depends on the call above having produced V3NCI vertices; every vertex gets one
-            // value.
+            // Hairlines come back as V3CI (position and colour only). Their values go into V3V,
+            // the 16-byte position-and-value layout the wireframe builders use for hairlines.
+            if(dd.V3NCI == null && dd.V3CI != null) {
+                dd.V3V = new Vector3Value[dd.V3CI.Length];
+                for(int i = 0; i < dd.V3CI.Length; ++i) {
+                    dd.V3V[i].Position = dd.V3CI[i].Position;
+                    dd.V3V[i].Value = aValues[dd.V3CI[i].Color];
+                }
+                dd.V3CI = null;
+                dd.VertexStride = 16;
+                dd.CurrentVectorSource = DrawData11.VectorSource.V3V;
+                dd.MarkVertexDataDirty();
+                return dd;
+            }
+
+            // Otherwise the call above produced V3NCI vertices; every vertex gets one value.
             dd.V3NV = new Vector3Normal3Value[dd.V3NCI.Length];
             for(int i = 0; i < dd.V3NCI.Length; ++i) {
                 dd.V3NV[i].Position = dd.V3NCI[i].Position;

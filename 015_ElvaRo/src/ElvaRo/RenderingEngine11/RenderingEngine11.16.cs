@@ -31,6 +31,23 @@ namespace ElvaRo.RenderingEngine11
 			for (int ip = 0; ip < aColors.Length; ip++) aColors[ip] = ColorRD.FromArgb(ip);
 			DrawData11 dd = (DrawData11)MakeLineDrawData3D(aCoordsW, separateLines, lineWidth, lineOptimization, linePattern, patternScale, normal, aColors, LineJointMitering.Mitered);
 
+			// Hairline output carries position and colour only. Its values go into V3V, the
+			// 16-byte position-and-value layout the wireframe builders use for hairlines.
+			if (dd.V3NCI == null && dd.V3CI != null)
+			{
+				dd.V3V = new Vector3Value[dd.V3CI.Length];
+				for (int i = 0; i < dd.V3CI.Length; i++)
+				{
+					dd.V3V[i].Position = dd.V3CI[i].Position;
+					dd.V3V[i].Value = aValues[dd.V3CI[i].Color];
+				}
+				dd.V3CI = null;
+				dd.VertexStride = 16;
+				dd.CurrentVectorSource = DrawData11.VectorSource.V3V;
+				dd.MarkVertexDataDirty();
+				return dd;
+			}
+
 			dd.V3NV = new Vector3Normal3Value[dd.V3NCI.Length];
 			for (int i = 0; i < dd.V3NCI.Length; i++)
 			{
