@@ -393,8 +393,8 @@ namespace ElvaRo.RenderingEngine11
 			float py = 0;
 
 			int pos = 0;
-			DX.Vector3 v0 = new DX.Vector3(center.X, top, z);
-			DX.Vector3 v1 = new DX.Vector3(center.X + radius - cornerRadius, y, z);
+			DX.Vector3 v0 = new DX.Vector3(0, top, 0);
+			DX.Vector3 v1 = new DX.Vector3(radius - cornerRadius, y, 0);
 			double angle = (3.0 / 2.0) * Math.PI;
 
 			//half round part
@@ -404,10 +404,10 @@ namespace ElvaRo.RenderingEngine11
 				// off the arc's end.
 				if (i == roundCount) angle = 0;
 
-				px = center.X + radius - cornerRadius + (float)(Math.Cos(angle) * cornerRadius);
+				px = radius - cornerRadius + (float)(Math.Cos(angle) * cornerRadius);
 				py = y + (float)(Math.Sin(angle) * cornerRadius);
 
-				v[pos++] = new DX.Vector3(px, py, z);
+				v[pos++] = new DX.Vector3(px, py, 0);
 				angle += di;
 			}
 
@@ -415,7 +415,7 @@ namespace ElvaRo.RenderingEngine11
 			y = (float)(top + cornerRadius);
 			y2 = (float)(bottom - cornerRadius);
 
-			DX.Vector3 v2 = new DX.Vector3(center.X + radius - cornerRadius, y2, z);
+			DX.Vector3 v2 = new DX.Vector3(radius - cornerRadius, y2, 0);
 
 			angle = 0;
 			//half round part
@@ -424,13 +424,13 @@ namespace ElvaRo.RenderingEngine11
 				// Same exact snap at π/2 for the end of the second arc.
 				if (i == roundCount) angle = RenderingEngineBase.PI_Per2Double;
 
-				px = center.X + radius - cornerRadius + (float)(Math.Cos(angle) * cornerRadius);
+				px = radius - cornerRadius + (float)(Math.Cos(angle) * cornerRadius);
 				py = y2 + (float)(Math.Sin(angle) * cornerRadius);
 
-				v[pos++] = new DX.Vector3(px, py, z);
+				v[pos++] = new DX.Vector3(px, py, 0);
 				angle += di;
 			}
-			DX.Vector3 v3 = new DX.Vector3(center.X, bottom, z);
+			DX.Vector3 v3 = new DX.Vector3(0, bottom, 0);
 
 			angle = startAngle;
 

@@ -75,9 +75,9 @@ namespace ElvaRo.RenderingEngine9
 
 			// This is the point on the axis at the top face. The top triangles of every sector fan
 			// out from it.
-			Vector3 secCenter1 = new Vector3(center.X, upBorder, sliceCenterZ);//center of the arc
+			Vector3 secCenter1 = new Vector3(0, upBorder, 0);//center of the arc
 
-			Vector3 secUp1 = new Vector3(center.X + radius - cornerRadius, upMidBorder, sliceCenterZ);
+			Vector3 secUp1 = new Vector3(radius - cornerRadius, upMidBorder, 0);
 
 			// Starting at three quarter turns puts the first point at upMidBorder - cornerRadius,
 			// which equals upBorder. The upper arc therefore runs from the top face down to the
@@ -93,16 +93,16 @@ namespace ElvaRo.RenderingEngine9
 				{
 					currentAngle = 0;
 				}
-                x = center.X + radius - cornerRadius + (float)(Math.Cos(currentAngle) * cornerRadius);
+                x = radius - cornerRadius + (float)(Math.Cos(currentAngle) * cornerRadius);
 				z = upMidBorder + (float)(Math.Sin(currentAngle) * cornerRadius);
-				roundPoints[rp++] = new Vector3(x, z, sliceCenterZ);
+				roundPoints[rp++] = new Vector3(x, z, 0);
 				currentAngle += roundRotAngle;
 			}
 
 
             upMidBorder = (float)(upBorder + cornerRadius);
             downMidBorder = (float)(downBorder - cornerRadius);
-            Vector3 ctrDownPoint1 = new Vector3(center.X + radius - cornerRadius, downMidBorder, sliceCenterZ);
+            Vector3 ctrDownPoint1 = new Vector3(radius - cornerRadius, downMidBorder, 0);
 
             currentAngle = 0;
             for (int i = 0; i < roundCount + 1; i++)
@@ -113,16 +113,16 @@ namespace ElvaRo.RenderingEngine9
 				{
 					currentAngle = PI_Per2Double;
 				}
-                x = center.X + radius - cornerRadius + (float)(Math.Cos(currentAngle) * cornerRadius);
+                x = radius - cornerRadius + (float)(Math.Cos(currentAngle) * cornerRadius);
                 z = downMidBorder + (float)(Math.Sin(currentAngle) * cornerRadius);
-				roundPoints[rp++] = new Vector3(x, z, sliceCenterZ);
+				roundPoints[rp++] = new Vector3(x, z, 0);
 				currentAngle += roundRotAngle;
 			}
 
 
             // This is the axis point at the bottom face, used as the fan centre for the bottom
             // triangles and for the cap triangles.
-            Vector3 secCenter2 = new Vector3(center.X, downBorder, sliceCenterZ);
+            Vector3 secCenter2 = new Vector3(0, downBorder, 0);
 
 
 			double angle = startAngle;

@@ -60,9 +60,9 @@ namespace ElvaRo.RenderingEngine11
             float ty = 0;
             int k = 0;
 
-            Vector3 pntD = new Vector3(center.X, bottomD, z);
+            Vector3 pntD = new Vector3(0, bottomD, 0);
 
-            Vector3 pntBR = new Vector3(center.X + radius - cornerRadius, bottomRounD, z);
+            Vector3 pntBR = new Vector3(radius - cornerRadius, bottomRounD, 0);
             double angleBR = 3 * Math.PI / 2;
             for (int i = 0; i < roundCount + 1; i++)
             {
@@ -70,27 +70,27 @@ namespace ElvaRo.RenderingEngine11
                 // keeps the corner point free of rounding error, so it lines up with the top arc's
                 // first point.
                 if (i == roundCount) angleBR = 0;
-                tx = center.X + radius - cornerRadius + (float)(Math.Cos(angleBR) * cornerRadius);
+                tx = radius - cornerRadius + (float)(Math.Cos(angleBR) * cornerRadius);
                 ty = bottomRounD + (float)(Math.Sin(angleBR) * cornerRadius);
-                templt[k++] = new Vector3(tx, ty, z);
+                templt[k++] = new Vector3(tx, ty, 0);
                 angleBR += dx;
             }
             bottomRounD = (float)(bottomD + cornerRadius);
             topRounD = (float)(topD - cornerRadius);
 
-            Vector3 pntTR = new Vector3(center.X + radius - cornerRadius, topRounD, z);
+            Vector3 pntTR = new Vector3(radius - cornerRadius, topRounD, 0);
             double angleTR = 0;
             for (int i = 0; i < roundCount + 1; i++)
             {
                 // Same as above: the last top sample is pinned to exactly PI_Per2Double.
                 if (i == roundCount) angleTR = PI_Per2Double;
-                tx = center.X + radius - cornerRadius + (float)(Math.Cos(angleTR) * cornerRadius);
+                tx = radius - cornerRadius + (float)(Math.Cos(angleTR) * cornerRadius);
                 ty = topRounD + (float)(Math.Sin(angleTR) * cornerRadius);
-                templt[k++] = new Vector3(tx, ty, z);
+                templt[k++] = new Vector3(tx, ty, 0);
                 angleTR += dx;
             }
 
-            Vector3 pntT = new Vector3(center.X, topD, z);
+            Vector3 pntT = new Vector3(0, topD, 0);
 
 
             double angle = startAngle;
