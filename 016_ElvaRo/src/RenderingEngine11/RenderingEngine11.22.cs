@@ -259,12 +259,12 @@ namespace ElvaRo.RenderingEngine11
 			{
 				int iCount = dd11.TV2.Length;
 				TextureVector2[] aInput = dd11.TV2;
-				// Only X and Y are copied. Any other TextureVector2 fields, such as tex or Color,
-				// start at their defaults in the new array.
+				// Each vertex is copied whole, so tex and Color are kept, and only X and Y move.
 				TextureVector2[] aOutput = new TextureVector2[iCount];
 
 				for (int i = 0; i < iCount; ++i)
 				{
+					aOutput[i] = aInput[i];
 					aOutput[i].X = aInput[i].X + panX;
 					aOutput[i].Y = aInput[i].Y + panY;
 				}

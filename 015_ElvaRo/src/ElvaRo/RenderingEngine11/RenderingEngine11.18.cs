@@ -279,7 +279,7 @@ namespace ElvaRo.RenderingEngine11
             {
                 dd = new DrawData11(this);
                 dd.PrimitiveTopology = PrimitiveTopology.TriangleStrip;
-                dd.VertexStride = 12;
+                dd.VertexStride = 16;
                 dd.CurrentVectorSource = DrawData11.VectorSource.V3CI;
                 ddRef = dd;
             }
@@ -387,6 +387,7 @@ namespace ElvaRo.RenderingEngine11
 
                 for (int i = 0; i < count; i++)
                 {
+                    newList[i] = currentList[i];
                     newList[i].X = currentList[i].X + panX;
                     newList[i].Y = currentList[i].Y + panY;
                 }
