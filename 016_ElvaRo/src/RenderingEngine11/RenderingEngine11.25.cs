@@ -140,7 +140,7 @@ namespace ElvaRo.RenderingEngine11
 				else if(value == RenderingDefinitions.TextureFilter.None)
 					return SharpDX.Direct3D11.Filter.MinMagMipPoint;
 				else if(value == RenderingDefinitions.TextureFilter.Point)
-					return SharpDX.Direct3D11.Filter.MinPointMagMipLinear;
+					return SharpDX.Direct3D11.Filter.MinMagMipPoint;
 				else 
 					throw new Exception("GetMaxFilter(): value '" + value + "' not supported");
 			}

@@ -94,12 +94,11 @@ namespace ElvaRo.RenderingEngine11
             }
             else if (description.Filter == SharpDX.Direct3D11.Filter.Anisotropic)
             {
-                // From Anisotropic, Point maps to MinPointMagMipLinear, unlike the other branches,
-                // where Point and None share a result.
+                // From Anisotropic, Point and None share a result, as in the other branches.
                 if (value == TextureFilter.Anisotropic) return Filter.Anisotropic;
                 else if (value == TextureFilter.Linear) return Filter.MinPointMagLinearMipPoint;
                 else if (value == TextureFilter.None) return Filter.MinMagMipPoint;
-                else if (value == TextureFilter.Point) return Filter.MinPointMagMipLinear;
+                else if (value == TextureFilter.Point) return Filter.MinMagMipPoint;
                 else throw new Exception("GetMaxFilter(): value '" + value.ToString() + "' not supported");
             }
             // A sampler filter not listed above falls back to point sampling, whatever value is.
