@@ -204,5 +204,20 @@ namespace ElvaRo.Core.Tests
                 Assert.Equal(7, bytes[2 * data.GetStride() + 4]);
             }
         }
+
+        [Fact]
+        public void GetImage_AnIndexedBitmapWithPaddedRows_ComesBackIndexed()
+        {
+            using (var bmp = new Bitmap(5, 3, System.Drawing.Imaging.PixelFormat.Format8bppIndexed))
+            {
+                // Width 5 at one byte per pixel is stored with the padded GDI+ stride 8.
+                var data = new BitmapDataWinForms(bmp);
+                using (Bitmap back = BitmapDataWinForms.GetImage(data))
+                {
+                    // Without the padded-stride rule the stride 8 is read as 32bpp ARGB.
+                    Assert.Equal(System.Drawing.Imaging.PixelFormat.Format8bppIndexed, back.PixelFormat);
+                }
+            }
+        }
     }
 }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
@@ -221,6 +224,112 @@ namespace ElvaRo.WinForms.Charting.Tests
 			// No key is made: any non-empty key is refused and the chart stays unlicensed.
 			Assert.Throws<ArgumentException>(() => LightningChart.SetDeploymentKey("ANY-KEY"));
 			Assert.False(LightningChart.HasDeploymentKeyBeenSet());
+		}
+
+		[Fact]
+		public void XY_OptimizePolygon_KeepsARepeatedPointInsideTheGraphOnce()
+		{
+			// The graph spans x 50..549, y 20..369. The polygon's last point only closes it and is
+			// not visited, so (100,100) (100,100) (200,100) (200,200) leave three distinct corners.
+			using (LightningChart chart = NewXYChart())
+			{
+				MethodInfo optimize = typeof(LightningChart).GetMethod("OptimizePolygon", BindingFlags.Instance | BindingFlags.NonPublic);
+				Type pointType = optimize.GetParameters()[0].ParameterType.GetElementType();
+				float[,] xy = { { 100, 100 }, { 100, 100 }, { 200, 100 }, { 200, 200 }, { 100, 100 } };
+				Array points = Array.CreateInstance(pointType, xy.GetLength(0));
+				for (int i = 0; i < points.Length; i++)
+					points.SetValue(Activator.CreateInstance(pointType, xy[i, 0], xy[i, 1]), i);
+
+				Array kept = (Array)optimize.Invoke(chart, new object[] { points });
+
+				Assert.Equal(3, kept.Length);
+				FieldInfo x = pointType.GetField("X");
+				FieldInfo y = pointType.GetField("Y");
+				Assert.Equal(new[] { 100f, 200f, 200f }, new[] { (float)x.GetValue(kept.GetValue(0)), (float)x.GetValue(kept.GetValue(1)), (float)x.GetValue(kept.GetValue(2)) });
+				Assert.Equal(new[] { 100f, 100f, 200f }, new[] { (float)y.GetValue(kept.GetValue(0)), (float)y.GetValue(kept.GetValue(1)), (float)y.GetValue(kept.GetValue(2)) });
+			}
+		}
+
+		[Fact]
+		public void AreaSeries_LoadFromCSV_LineWithThreeFields_ReportsFailure()
+		{
+			string file = Path.GetTempFileName();
+			try
+			{
+				File.WriteAllText(file, "X Value,Y Value\n1,2,3\n");
+				using (LightningChart chart = NewXYChart())
+				{
+					ViewXY view = chart.ViewXY;
+					AreaSeries area = new AreaSeries(view, view.XAxes[0], view.YAxes[0]);
+					Assert.False(area.LoadFromCSV(file, SeparatorCSV.Comma));
+				}
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void Triggering_SeriesTypeChangedWhileASeriesIsHeld_TakesTheSameIndexInTheNewList()
+		{
+			using (LightningChart chart = NewXYChart())
+			{
+				ViewXY view = chart.ViewXY;
+				AxisX x = view.XAxes[0];
+				view.PointLineSeries.Add(new PointLineSeries(view, x, view.YAxes[0]));
+				view.SampleDataSeries.Add(new SampleDataSeries(view, x, view.YAxes[0]));
+				x.Triggering.TriggerSeriesType = TriggeringSeriesType.PointLineSeries;
+				x.Triggering.TriggerLineSeriesIndex = 0;
+
+				x.Triggering.TriggerSeriesType = TriggeringSeriesType.SampleDataSeries;
+
+				Assert.Equal(0, x.Triggering.TriggerLineSeriesIndex);
+			}
+		}
+
+		[Fact]
+		public void ValueRangePalette_StepsAssignedTheirOwnList_KeepsTheSteps()
+		{
+			ValueRangePalette palette = new ValueRangePalette();
+			int count = palette.Steps.Count;
+			Assert.Equal(4, count);
+
+			palette.Steps = palette.Steps;
+
+			Assert.Equal(count, palette.Steps.Count);
+		}
+
+		private sealed class SelfRemoving : IDisposable
+		{
+			public List<IDisposable> Owner;
+			public void Dispose() { Owner.Remove(this); }
+		}
+
+		private sealed class Counting : IDisposable
+		{
+			public int Disposals;
+			// A second Dispose means the loop stepped back onto this item again; throwing ends
+			// what would otherwise loop forever.
+			public void Dispose() { if (++Disposals > 1) throw new InvalidOperationException("disposed twice"); }
+		}
+
+		[Fact]
+		public void DisposeAllAndClear_AnItemThatRemovesItself_DisposesEveryOtherItemOnce()
+		{
+			var list = new List<IDisposable>();
+			var first = new SelfRemoving { Owner = list };
+			var second = new Counting();
+			var third = new Counting();
+			list.Add(first);
+			list.Add(second);
+			list.Add(third);
+
+			ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(list);
+
+			Assert.Equal(1, second.Disposals);
+			Assert.Equal(1, third.Disposals);
+			Assert.Empty(list);
 		}
 	}
 }

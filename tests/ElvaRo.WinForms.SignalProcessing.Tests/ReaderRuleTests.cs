@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using ElvaRo.WinForms.SignalProcessing;
 using Xunit;
 
@@ -85,6 +86,35 @@ namespace ElvaRo.WinForms.SignalProcessing.Tests
             finally
             {
                 File.Delete(sid);
+            }
+        }
+
+        [Fact]
+        public void ReadAllDataWhileRunningLeavesThePlayingFileOpen()
+        {
+            string playing = SignalFiles.Wav(SignalFiles.Pcm16(1, 2, 3, 4), 1, 8000, 16);
+            string other = SignalFiles.Wav(SignalFiles.Pcm16(5, 6), 1, 8000, 16);
+            try
+            {
+                SignalReader reader = Licensed();
+                Assert.Equal(SignalReader.OpenResult.OK, reader.OpenFile(playing));
+                // The state a started worker leaves: m_thread set, the file open.
+                FieldInfo thread = typeof(SignalReader).GetField("m_thread", BindingFlags.Instance | BindingFlags.NonPublic);
+                FieldInfo fileReader = typeof(SignalReader).GetField("m_fileReader", BindingFlags.Instance | BindingFlags.NonPublic);
+                thread.SetValue(reader, new object());
+
+                Assert.Equal(SignalReader.OpenResult.SignalReaderRunning, reader.ReadAllData(other, out _, out _, out double[][] samples, out _));
+                Assert.Null(samples);
+                Assert.Equal(playing, reader.FileName);
+                Assert.NotNull(fileReader.GetValue(reader)); // the worker's stream is not closed under it
+
+                thread.SetValue(reader, null);
+                ((System.IO.BinaryReader)fileReader.GetValue(reader)).Close();
+            }
+            finally
+            {
+                File.Delete(playing);
+                File.Delete(other);
             }
         }
     }

@@ -168,5 +168,27 @@ namespace ElvaRo.WinForms.Trader.Tests
             Assert.Equal(DataParseStatus.DataContainsErrorMessage, status);
             Assert.Contains("invalid_api_key", error);
         }
+
+        /// <summary>A user's provider configured through its constructor: serves one bar at the given close.</summary>
+        public class FixedCloseProvider : TradingDataProvider
+        {
+            readonly double close;
+            public FixedCloseProvider(double close) { this.close = close; }
+            public override DataFetchStatus GetDataForRange(string symbol, DateTime begin, DateTime end, out OhlcData[] ohlcData, out string errorMessage)
+            {
+                ohlcData = new[] { new OhlcData { DateTime = begin, Close = close } };
+                errorMessage = "";
+                return DataFetchStatus.OK;
+            }
+        }
+
+        [Fact]
+        public void UserDefinedProviderIsTheInstanceGivenWithItsSettings()
+        {
+            var control = new DataAwareControl();
+            control.SetProvider(DataProvider.UserDefined, new FixedCloseProvider(42.5));
+            Fetch(control, "ABC", out OhlcData[] data, out _, out string message);
+            Assert.Equal(42.5, data[0].Close);
+        }
     }
 }

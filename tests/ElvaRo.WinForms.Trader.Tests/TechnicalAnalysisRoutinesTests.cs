@@ -90,5 +90,26 @@ namespace ElvaRo.WinForms.Trader.Tests
             Near(new[] { 2, 3.5 }, TechnicalAnalysisRoutines.CalculateAverageTrueRange(
                 new double[] { 9, 10, 14 }, new double[] { 10, 11, 15 }, new double[] { 8, 9, 13 }, 2));
         }
+
+        [Fact]
+        public void MoneyFlowIndexIsAHundredWhenEveryBarRises()
+        {
+            double[] v = { 1, 2, 3, 4, 5 };
+            double[] volumes = { 1, 1, 1, 1, 1 };
+            // Only positive flow in each window of 2: the ratio is unbounded, the MFI 100.
+            Near(new double[] { 100, 100, 100 }, TechnicalAnalysisRoutines.CalculateMoneyFlowIndex(v, v, v, volumes, 2));
+            // A period longer than the data gives no values instead of throwing.
+            Assert.Null(TechnicalAnalysisRoutines.CalculateMoneyFlowIndex(v, v, v, volumes, 6));
+        }
+
+        [Fact]
+        public void LinearRegressionForecastIsTheLineAtTheBarAfterEachWindow()
+        {
+            // y = 2x + 1: each window's line is the same; its forecast is the next bar's value.
+            TechnicalAnalysisRoutines.CalculateLinearRegression(new double[] { 1, 3, 5, 7, 9 }, 3,
+                out double[] slope, out double[] intercept, out double[] forecast, out double[] r2);
+            Near(new double[] { 2, 2, 2 }, slope);
+            Near(new double[] { 7, 9, 11 }, forecast);
+        }
     }
 }

@@ -297,5 +297,78 @@ namespace ElvaRo.WinForms.Trader.Tests
                 Definitions.MarketStackUrl = savedMarketStackUrl;
             }
         }
+
+        [Fact]
+        public void PlainTextShowsItsTextAtTheAxisValuesItIsGiven()
+        {
+            using (var chart = new TradingChart())
+            {
+                chart.SetData(Bars(new DateTime(2020, 1, 1), 10));
+                var text = new PlainText { TextContent = "Breakout" };
+                text._addTo(chart);
+                double x = chart.DateTimeToXValue(new DateTime(2020, 1, 5));
+                text.SetLocation(x, 15);
+
+                Assert.Equal("Breakout", text._annotationText.Text);
+                Assert.Equal(CoordinateSystem.AxisValues, text._annotationText.LocationCoordinateSystem);
+                Assert.Equal(x, text._annotationText.LocationAxisValues.X);
+                Assert.Equal(15, text._annotationText.LocationAxisValues.Y);
+                text._dispose();
+            }
+        }
+
+        [Fact]
+        public void ASourceSetBeforeAttachingIsKeptAndUsed()
+        {
+            using (var chart = new TradingChart())
+            {
+                chart.SetData(Bars(new DateTime(2020, 1, 1), 30));
+                var sma = new SimpleMovingAverage { PeriodCount = 5 };
+                // No chart yet: the source is only stored.
+                Assert.Null(Record.Exception(() => sma.SetSource(OhlcField.High)));
+                sma.AttachToChart(chart);
+                chart.UpdateIndicators(new List<Indicator> { sma }, IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
+
+                // SMA(5) of the highs 12..41: the last window 37..41 gives 39.
+                Assert.Equal(26, sma._series.PointCount);
+                Assert.Equal(39, sma._series.Points[25].Y, 6);
+            }
+        }
+
+        [Fact]
+        public void SecondarySymbolCandleColoursCanBeSetBeforeItIsOnAChart()
+        {
+            // As the designer or an object initializer sets them: the series type first, then the colours.
+            var symbol = new SecondarySymbol { SeriesType = PriceChartType.CandleStick };
+            symbol.PositiveColor = System.Drawing.Color.Lime;
+            symbol.NegativeColor = System.Drawing.Color.Red;
+
+            Assert.Equal(System.Drawing.Color.Lime, symbol.PositiveColor);
+            Assert.Equal(System.Drawing.Color.Red, symbol.NegativeColor);
+        }
+
+        [Fact]
+        public void DataRefreshRecalculatesTheDrawingTools()
+        {
+            using (var chart = new TradingChart())
+            {
+                chart.SetData(Bars(new DateTime(2020, 1, 1), 30));
+                var cycle = new CycleLines();
+                cycle._addTo(chart);
+                cycle.CreateVerticalLines();
+                // The anchors move without a drag, as after new data.
+                cycle.ControlPoints[0].X = 2;
+                cycle.ControlPoints[1].X = 5;
+
+                // SetData, AddData and the theme change ask for both at once.
+                chart.HandleDrawingToolUpdate(new List<DrawingTool> { cycle }, DrawingToolsUpdateFlags.Appearance | DrawingToolsUpdateFlags.Calculations);
+
+                // The cycle's lines (the anchor series draws no line) fall every 3 bars from bar 2.
+                var lines = chart._viewXY.FreeformPointLineSeries.Where(s => s.Tag == cycle && s.LineVisible).ToList();
+                Assert.Equal(cycle.CycleCount + 1, lines.Count);
+                Assert.Equal(2, lines[0].Points[0].X);
+                Assert.Equal(5, lines[1].Points[0].X);
+            }
+        }
     }
 }
