@@ -100,9 +100,8 @@ namespace ElvaRo.RenderingEngine
                                 IntPtr positionPtr = locked.Scan0;
                                 for (int i = 0; i < bmp.Height; i++)
                                 {
-                                    // The destination offset stays 0 on every pass, so each row
-                                    // lands at the start of the array.
-                                    Marshal.Copy(positionPtr, data, 0, m_iStride);
+                                    // Each row lands at its own packed offset in the array.
+                                    Marshal.Copy(positionPtr, data, i * m_iStride, m_iStride);
                                     positionPtr += locked.Stride;
                                 }
                             }
@@ -150,9 +149,8 @@ namespace ElvaRo.RenderingEngine
                         IntPtr positionPtr = locked.Scan0;
                         for (int i = 0; i < bitmap.Height; i++)
                         {
-                            // The destination offset stays 0 on every pass, so each row lands at
-                            // the start of the array.
-                            Marshal.Copy(positionPtr, m_aData, 0, m_iStride);
+                            // Each row lands at its own packed offset in the array.
+                            Marshal.Copy(positionPtr, m_aData, i * m_iStride, m_iStride);
                             positionPtr += locked.Stride;
                         }
                     }
@@ -322,8 +320,8 @@ namespace ElvaRo.RenderingEngine
             try
             {
                 var format = ElvaRo.RenderingDefinitions.BitmapSaveFormat.Bmp;
-                // Extensions are compared case-insensitively; an unknown one breaks into the
-                // debugger and then saves as BMP.
+                // Extensions are compared case-insensitively; an unknown one breaks into an
+                // attached debugger and then saves as BMP.
                 switch (Path.GetExtension(fileName).TrimStart('.').ToLower())
                 {
                     case "bmp": format = ElvaRo.RenderingDefinitions.BitmapSaveFormat.Bmp; break;
@@ -333,7 +331,7 @@ namespace ElvaRo.RenderingEngine
                     case "tif":
                     case "tiff": format = ElvaRo.RenderingDefinitions.BitmapSaveFormat.Tif; break;
                     case "wmf": format = ElvaRo.RenderingDefinitions.BitmapSaveFormat.Wmf; break;
-                    default: Debugger.Break(); break;
+                    default: if (Debugger.IsAttached) Debugger.Break(); break;
                 }
 
                 // FileMode.Create truncates any existing file before saving.

@@ -100,7 +100,7 @@ namespace ElvaRo.RenderingEngine9
 				int lC_1 = dd3d.PositionNormalTextured.Length;
 				// The caller's array is reused when its length already matches, to avoid
 				// allocating again on each update. It is replaced only on a size change.
-				if (lC_1 != aV3NormalTextured.Length)
+				if (aV3NormalTextured == null || lC_1 != aV3NormalTextured.Length)
 				{
 					aV3NormalTextured = new Vector3[lC_1];
 				}
@@ -128,7 +128,7 @@ namespace ElvaRo.RenderingEngine9
 				aV3NormalTextured = null;
 
 				int lC_1 = dd3d.PrimitiveVerticesWithNormals.Length;
-				if (lC_1 != aV3NormalNonTextured.Length)
+				if (aV3NormalNonTextured == null || lC_1 != aV3NormalNonTextured.Length)
 				{
 					aV3NormalNonTextured = new Vector3[lC_1];
 				}
@@ -294,7 +294,7 @@ namespace ElvaRo.RenderingEngine9
 			// Rotation and translation
 			double angleCurrent = startAngle;
 			// The first ring is the profile rotated to startAngle about the Y axis.
-			Matrix aMat = Matrix.RotationY((float)angleCurrent);
+			Matrix aMat = Matrix.Translation(-x, 0.0f, -z) * Matrix.RotationY((float)angleCurrent);
 			Vector3[] aV3Pts = new Vector3[aV3Pts1.Length];
 			Vector3.TransformCoordinate(aV3Pts1, ref aMat, aV3Pts);
 
@@ -309,7 +309,7 @@ namespace ElvaRo.RenderingEngine9
 			Vector3.TransformCoordinate(avNormalTextEnd, ref aMat, avNormalTextEndTrans);
 
 			// Second plane
-			Matrix aMatLast = Matrix.RotationY((float)endAngle);
+			Matrix aMatLast = Matrix.Translation(-x, 0.0f, -z) * Matrix.RotationY((float)endAngle);
 			Vector3[] avNormalTextStartTowards = new Vector3[avNormalTextStart.Length];
 			Vector3.TransformCoordinate(avNormalTextStart, ref aMatLast, avNormalTextStartTowards);
 			Vector3[] avNormalTextEndTowards = new Vector3[avNormalTextEnd.Length];
@@ -470,7 +470,7 @@ namespace ElvaRo.RenderingEngine9
 				}
 
 				// Far ring of this sector, one angleStep past angleCurrent.
-				aMat = Matrix.RotationY((float)angleCurrent + (float)angleStep);
+				aMat = Matrix.Translation(-x, 0.0f, -z) * Matrix.RotationY((float)angleCurrent + (float)angleStep);
 				aV3Pts2 = new Vector3[aV3Pts1.Length];
 				Vector3.TransformCoordinate(aV3Pts1, ref aMat, aV3Pts2);
 

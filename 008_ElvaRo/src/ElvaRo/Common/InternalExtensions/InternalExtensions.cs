@@ -326,17 +326,16 @@ namespace ElvaRo.Common.InternalExtensions
             // created.
             if (list == null) return;
 
-            // Count is sampled once, before any Dispose call. If disposing an item removes it from
-            // this list, the count changes and i is stepped back so the element that moved into
-            // slot i is still visited. Only a change relative to the first count is detected, so
-            // once any removal happens every later item also steps i back.
+            // Count is sampled before the loop and again after each detected removal. If disposing
+            // an item removes it from this list, the count changes and i is stepped back so the
+            // element that moved into slot i is still visited.
             int Count = list.Count;
             for (int i = 0; i < list.Count; i++)
             {
                 if (list[i] != null)
                 {
                     list[i].Dispose();
-                    if (Count != list.Count) i--;
+                    if (Count != list.Count) { i--; Count = list.Count; }
                 }
             }
             list.Clear();
@@ -894,19 +893,19 @@ namespace ElvaRo.Common.InternalExtensions
 
         internal static bool SharedFontEquals(this SharedFont font1, SharedFont font2)
         {
-            // A null on either side counts as equal, so two fonts compare field by field only when
-            // both are present.
-            if(font1 == null && font1 == null)
+            // Two null fonts are equal and a null font never equals a set one, so two fonts
+            // compare field by field only when both are present.
+            if(font1 == null && font2 == null)
             {
                 return true;
             }
             else if (font1 == null && font2 != null)
             {
-                return true;
+                return false;
             }
             else if (font1 != null && font2 == null)
             {
-                return true;
+                return false;
             }
 
             return string.Equals(font1.Family, font2.Family)
