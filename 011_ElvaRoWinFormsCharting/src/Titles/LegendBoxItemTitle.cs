@@ -66,7 +66,11 @@ namespace ElvaRo.WinForms.Charting.Titles
 		{
 			CreateFont();
 			m_colorUI = ChartExtensions.ToColor(natja);
+			CreateMirrorTitle();
+		}
 
+		private void CreateMirrorTitle()
+		{
 			// The mirror title copies text, font and color. Every setter must update it as well,
 			// or drawing will use stale values.
 			nvjtw = new BorderedFilledTitle(this);
@@ -113,13 +117,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			else if(nvjtw == null)
 			{
 				// After deserialization only the mirror title is missing; the restored font and color are kept.
-				nvjtw = new BorderedFilledTitle(this);
-				nvjtw.m_strTitleText = m_strTitleText;
-				nvjtw.m_font = nvjet;
-				if((object)nvjtw.m_fontRef != null)
-					nvjtw.m_fontRef.Dispose();
-				nvjtw.m_fontRef = ChartExtensions.ToFont(nvjet, nvjtw);
-				ChartTools.AssignColor(ref nvjtw.m_color, natja, ref nvjtw.m_colorUI);
+				CreateMirrorTitle();
 				bUpdate = true;
 			}
 			return bUpdate;
