@@ -883,6 +883,12 @@ namespace ElvaRo.RenderingEngine11
                      });
 
                 }
+                if (!bUseExistingIndexBuffers)
+                {
+                    for (int j = 0; j < vertexRows; ++j)
+                        for (int i = 0; i < vertexCols; ++i)
+                            fillIndices(i, j);
+                }
             }
             // With strip topology, Index holds the strip and OriginalIndex keeps the list form.
             // Otherwise OriginalIndex is a separate copy, so later changes to Index don't change
