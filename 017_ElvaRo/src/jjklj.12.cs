@@ -13,9 +13,9 @@ internal partial class jjklj : RenderingEngineBase, jjknq
     /// </summary>
     public override void mudzu(ref jjksk surfaceData, ref jjksk surfaceCopy, ref jjksk wireframeData, xwbyv fillColorMode, jjkng wireframeColorSource, bool createWireframe, bool wireframeUsesDataColors, int wireframeColor, float lineWidth, jjkmw linePattern, int patternScale, SharpDX.Vector3 wireframeOffset, jjkmy lineStyle, int columnCount, int rowCount, ref SharpDX.Vector3[][] innerVertices, ref SharpDX.Vector3[][] outerVertices, ref PointDouble3DColored[,] points, double baseLevel, ColorRD fillColor, bool invertNormals, bool skipNormals, ref object userState1, ref object userState2, ref jjkmv renderState)
     {
-        // Slots per row are sized for columnCount + 1 cells. For example, columnCount 3 gives 24
-        // slots per row, and rowCount 2 gives count 48.
-        int data_Section_Point_count = (columnCount + 1) * 6;
+        // Slots per row are sized for the columnCount cells written. For example, columnCount 3
+        // gives 18 slots per row, and rowCount 2 gives count 36.
+        int data_Section_Point_count = columnCount * 6;
         int count = rowCount * data_Section_Point_count;
         jjklc surface = null;
         if (surfaceData is jjklc)
@@ -205,7 +205,13 @@ internal partial class jjklj : RenderingEngineBase, jjknq
                         {
                             polyline[l] = polyline[l] + wireframeOffset;
                         }
-                        jjksk segment = mudwk(polyline, true, lineWidth, lineStyle, linePattern, patternScale, jjkmx.mtrbe, fillColor, jjkna.mtskj);
+                        ColorRD[] polylineColors = new ColorRD[polyline.Length];
+                        int[] colorOffsets = (polyline.Length == 8) ? new int[] { 0, 1, 0, 2, 4, 5, 5, 3 } : new int[] { 0, 2, 4, 5, 5, 3 };
+                        for (int l = 0; l < polyline.Length; l++)
+                        {
+                            polylineColors[l] = useColors ? (ColorRD)dataColors[k + colorOffsets[l]] : (ColorRD)lineColor;
+                        }
+                        jjksk segment = mudwk(polyline, true, lineWidth, lineStyle, linePattern, patternScale, jjkmx.mtrbe, polylineColors, jjkna.mtskj);
                         segments.Add(segment);
                     }
                 }

@@ -315,20 +315,21 @@ namespace ElvaRo.RenderingEngine11
                 }                 
 
 
-                // The vector source is not set for patterned lines; the list arrays are stored
-                // here and VertexCount is set after the branch.
+                // Patterned lines store the list arrays and their vector source here;
+                // VertexCount is set after the branch.
                 if (linePattern != LinePattern.Solid)
                 {
                     if (wireframeValuePointColors == true)
                     {
                         dd11.V3V = listV3VWireframe.ToArray();
                         dd11.VertexStride = 16;
-                        
+                        dd11.CurrentVectorSource = DrawData11.VectorSource.V3V;
                     }
                     else
                     {
                         dd11.V3CI = listV3CIWireframe.ToArray();
                         dd11.VertexStride = 16;
+                        dd11.CurrentVectorSource = DrawData11.VectorSource.V3CI;
                     }
                 }
             }
@@ -440,6 +441,7 @@ namespace ElvaRo.RenderingEngine11
                     }
                 }
 
+                DrawData.DisposeAndNull(ref ddWireframe);
                 if (wireframeValuePointColors)
                 {
                     ddWireframe = this.MakeLineDrawData3D(aAllLines, true, lineWidth, lineOptimization, linePattern, patternScale,
@@ -586,10 +588,9 @@ namespace ElvaRo.RenderingEngine11
                                                        ref object /* Object */ m_ibStaticSurface,
                                                        ref DrawDataType3D m_staticSurfaceDrawDataType)
         {
-            // Each column step writes two triangles (6 vertices), and the extra column slot means
-            // the body array is sized for iVertexCols + 1 steps per row, while the loop below
-            // fills only iVertexCols of them per row.
-            int c_LineSegmentCount = (iVertexCols + 1) * 6;
+            // Each column step writes two triangles (6 vertices), and the loop below fills
+            // iVertexCols steps per row, so that is the row stride of the body array.
+            int c_LineSegmentCount = iVertexCols * 6;
             int vertexCountWaterfallBody = iVertexRows * c_LineSegmentCount;
 
             int colorBaseARGB = baseColor.ToArgb();
@@ -800,10 +801,23 @@ namespace ElvaRo.RenderingEngine11
                                 waterfallVectors[idxVector] = waterfallVectors[idxVector] + wireframeOffset;
                             }
 
-                            // Each quad becomes its own line draw data, drawn in baseColor; these
-                            // are combined after the loop into one draw data.
+                            // Each quad becomes its own line draw data, coloured like the line-list
+                            // branch below; these are combined after the loop into one draw data.
+                            ColorRD[] waterfallColors = new ColorRD[waterfallVectors.Length];
+                            int[] colorOffsets = (waterfallVectors.Length == 8) ? new int[] { 0, 1, 0, 2, 4, 5, 5, 3 } : new int[] { 0, 2, 4, 5, 5, 3 };
+                            for (int idxVector = 0; idxVector < waterfallVectors.Length; idxVector++)
+                            {
+                                if (isWireframeSourcePointColoring_)
+                                {
+                                    waterfallColors[idxVector] = (ColorRD)m_l_aWaterfall_WireFrame_LayerHeightColors[idxBodyLayerVertex + colorOffsets[idxVector]];
+                                }
+                                else
+                                {
+                                    waterfallColors[idxVector] = (ColorRD)wireframeColor_;
+                                }
+                            }
                             DrawData colWaterfallLayerHeightWireframe = MakeLineDrawData3D(waterfallVectors, true, wireframeWidth, wireframeLineOptimization,
-                                wireframeLinePattern, wireframeLinePatternScale, LineAntialias.None, baseColor, LineJointMitering.Mitered);
+                                wireframeLinePattern, wireframeLinePatternScale, LineAntialias.None, waterfallColors, LineJointMitering.Mitered);
 
                             colWaterfallHeightLayerWireframes.Add(colWaterfallLayerHeightWireframe);
                         }  // end for

@@ -193,11 +193,13 @@ namespace ElvaRo.RenderingEngine11
 					{
 						dd.V3V = v3v.ToArray();
 						dd.VertexStride = 16;
+						dd.CurrentVectorSource = DrawData11.VectorSource.V3V;
 					}
 					else
 					{
 						dd.V3CI = v3ci.ToArray();
 						dd.VertexStride = 16;
+						dd.CurrentVectorSource = DrawData11.VectorSource.V3CI;
 					}
 				}
 			}
@@ -272,6 +274,7 @@ namespace ElvaRo.RenderingEngine11
 				}
 
 
+				DrawData.DisposeAndNull(ref ddWireframe);
 				if(wireframeValuePointColors)
 				{
 					ddWireframe = MakeLineDrawData3D(lines, true, lineWidth, lineOptimization, linePattern, patternScale, LineAntialias.Normal, linevalues);
@@ -382,7 +385,7 @@ namespace ElvaRo.RenderingEngine11
 			bool m_bPrimarySurfaceSideLit, bool m_bSuppressLighting, 
 			ref object m_vbStaticSurface, ref object m_ibStaticSurface, ref DrawDataType3D m_staticSurfaceDrawDataType)
 		{
-			int iCheckScreenWidth = (iVertexCols + 1) * 6;
+			int iCheckScreenWidth = iVertexCols * 6;
 			int vbLength = iVertexRows * iCheckScreenWidth;
 			DrawData11 dd11 = null;
 			if (dd is DrawData11) dd11 = dd as DrawData11;
@@ -550,8 +553,15 @@ namespace ElvaRo.RenderingEngine11
 							{
 								lineSegment[i] = lineSegment[i] + wireframeOffset;
 							}
+							ColorRD[] segmentColors = new ColorRD[lineSegment.Length];
+							int[] colorOffsets = (lineSegment.Length == 8) ? new int[] { 0, 1, 0, 2, 4, 5, 5, 3 } : new int[] { 0, 2, 4, 5, 5, 3 };
+							for (int i = 0; i < lineSegment.Length; i++)
+							{
+								if (isWireframeUsingSourcePointColors) segmentColors[i] = (ColorRD)surfacePointValueColors[c + colorOffsets[i]];
+								else segmentColors[i] = (ColorRD)wrColor;
+							}
 							var drawdata = MakeLineDrawData3D(lineSegment, true, wireframeWidth, wireframeLineOptimization, wireframeLinePattern, wireframeLinePatternScale,
-							LineAntialias.None, baseColor, LineJointMitering.Mitered);
+							LineAntialias.None, segmentColors, LineJointMitering.Mitered);
 
 							listLines.Add(drawdata);
 						}
