@@ -195,7 +195,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 		int written = 0;
 		for (int i = 0; i < mtrmt.Length; i++)
 		{
-			int best = 0;
+			int best = -1;
 			float bestDepth = float.MinValue;
 			int j;
 			// Skips leading runs that are already used up.

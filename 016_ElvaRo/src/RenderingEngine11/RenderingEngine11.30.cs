@@ -283,7 +283,7 @@ namespace ElvaRo.RenderingEngine11
             // entry. The break below stops the loop once the destination is full.
             for (int iArray = 0; iArray < m_aTriangleSortDataSrc.Length; ++iArray)
             {
-                int iMinIn = 0;
+                int iMinIn = -1;
                 float dMinIn = float.MinValue;
                 int iStartIndex = 0;
                 

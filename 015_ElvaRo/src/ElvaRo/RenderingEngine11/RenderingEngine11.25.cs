@@ -57,7 +57,7 @@ namespace ElvaRo.RenderingEngine11
 
             for (int tri = 0; tri < m_aTriangleSortDataSrc.Length; tri++)
             {
-                int iMaxId = 0;
+                int iMaxId = -1;
 
                 float maxD = float.MinValue;
 
@@ -66,7 +66,7 @@ namespace ElvaRo.RenderingEngine11
                 for (int r = 0; r < aRangeIndex.Length; r++)
                 {
                     int curr = aRangeIndex[r];
-                    if (curr > aRangeMaxIndex[r])
+                    if (curr >= aRangeMaxIndex[r])
                         continue;
                     else
                     {
@@ -78,7 +78,7 @@ namespace ElvaRo.RenderingEngine11
                 for (int r = iIdOffset; r < aRangeIndex.Length; r++)
                 {
                     int curr = aRangeIndex[r];
-                    if (curr > aRangeMaxIndex[r])
+                    if (curr >= aRangeMaxIndex[r])
                         continue;
 
                     if (maxD < m_aTriangleSortDataSrc[curr].Distance0)
@@ -473,7 +473,7 @@ namespace ElvaRo.RenderingEngine11
                 iLength = aCurrentBlockData.Length;
 
                 for (int dataIndex = 0; dataIndex < iLength; dataIndex++)
-                    if (iCopiedCount++ > renderCount)
+                    if (iCopiedCount++ >= renderCount)
                         break; // for
                     else
                         *pFloat++ = aCurrentBlockData[dataIndex];
