@@ -592,6 +592,8 @@ namespace ElvaRo.RenderingEngine11
             verticesCount = (linesCount) * 2 + (linesCount - 1) * arcPointsCount;
             if (allowEndJoint)
                 verticesCount = (linesCount) * 2 + (linesCount) * arcPointsCount;
+            else if (!separateLines && polyLinePoints[0].X == polyLinePoints[len - 1].X && polyLinePoints[0].Y == polyLinePoints[len - 1].Y)
+                verticesCount += arcPointsCount;
 
             if (forceBeginJoint)
                 verticesCount += arcPointsCount;
