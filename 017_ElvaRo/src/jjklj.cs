@@ -1034,6 +1034,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 		}
 		catch(Exception)
 		{
+			throw;
 		}
 
 		if(bToBlink)

@@ -336,6 +336,7 @@ namespace ElvaRo.RenderingEngine11
 			}
 			catch (System.Exception)
 			{
+				throw;
 			}
 
 			if (disposeOldDDs)

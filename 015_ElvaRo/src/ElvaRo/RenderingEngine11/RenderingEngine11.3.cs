@@ -789,7 +789,9 @@ namespace ElvaRo.RenderingEngine11
                         newDD.IndexCount = newDD.Index.Length;
                 }
                 catch (Exception)
-                { }
+                {
+                    throw;
+                }
                 if (disposeOldDDs)
                 {
                     foreach (DrawData11 lstddNEW in lstDD)
