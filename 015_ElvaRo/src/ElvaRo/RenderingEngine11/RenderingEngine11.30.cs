@@ -299,7 +299,7 @@ namespace ElvaRo.RenderingEngine11
                     iVertCount = (aVerts.Length) - 1;
                     // With only two vertices, iVertCount is 1 and one step of 2 still tests the
                     // single segment.
-                    if (2 < iVertCount)
+                    if (1 < iVertCount)
                         iOneStep = 1;
                 }
 
@@ -376,7 +376,7 @@ namespace ElvaRo.RenderingEngine11
                 {
 
                     iVertCount = (aVerts.Length) - 1;
-                    if (2 < iVertCount)
+                    if (1 < iVertCount)
                         iOneStep = 1;
                 }
 
