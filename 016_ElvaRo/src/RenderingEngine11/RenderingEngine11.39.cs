@@ -476,12 +476,12 @@ namespace ElvaRo.RenderingEngine11
                 return;
             }
             dshow.TextFormat tf = GetTextFormat(font);
-            // The rect is built from the location and the layout's width and height as the right
-            // and bottom values, truncated to whole numbers.
+            // The rect runs from the location by the layout's width and height, truncated to whole
+            // numbers.
             mat.RawRectangleF layoutRect = new mat.RawRectangleF((int)location.X,
                                                 (int)location.Y,
-                                                (int)layout.Metrics.Width,
-                                                (int)layout.Metrics.Height);
+                                                (int)(location.X + layout.Metrics.Width),
+                                                (int)(location.Y + layout.Metrics.Height));
             d2d2.SolidColorBrush brush = GetSolidColorBrush(color);
             // The rotation is negated and pivots about the draw location.
             sdx.Matrix3x2 rot = GetRotMatrix(-angle, new sdx.Vector2(location.X, location.Y));

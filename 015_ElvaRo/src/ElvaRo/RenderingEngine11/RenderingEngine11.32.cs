@@ -445,14 +445,13 @@ namespace ElvaRo.RenderingEngine11
             }
 
             SharpDX.DirectWrite.TextFormat format = GetTextFormat(font);
-            // Right and Bottom take the layout's width and height as absolute coordinates, not as
-            // offsets from location.
+            // Right and Bottom add the layout's width and height as offsets from location.
             RawRectangleF TextBox = new RawRectangleF()
             {
                 Left = (int)location.X,
                 Top = (int)location.Y,
-                Right = (int)layout.Metrics.Width,
-                Bottom = (int)layout.Metrics.Height
+                Right = (int)(location.X + layout.Metrics.Width),
+                Bottom = (int)(location.Y + layout.Metrics.Height)
             };
 
             SharpDX.Direct2D1.SolidColorBrush brush = GetSolidColorBrush(color);
