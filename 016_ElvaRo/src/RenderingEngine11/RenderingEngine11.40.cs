@@ -247,7 +247,18 @@ namespace ElvaRo.RenderingEngine11
 			DeliverVertexBuffer(drawData11, true);
 
 			// The shader view is created once per draw data and reused while the texture stays the
-			// same.
+			// same; a view of a replaced texture is released and made again.
+			if (drawData11.PixelShaderView != null)
+			{
+				using (var viewResource = drawData11.PixelShaderView.Resource)
+				{
+					if (viewResource.NativePointer != drawData11.Texture.m_texture.NativePointer)
+					{
+						drawData11.PixelShaderView.Dispose();
+						drawData11.PixelShaderView = null;
+					}
+				}
+			}
 			if (drawData11.PixelShaderView == null)
 			{
 				drawData11.PixelShaderView = new ShaderResourceView(m_device, 

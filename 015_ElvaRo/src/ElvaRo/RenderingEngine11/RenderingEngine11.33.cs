@@ -222,9 +222,20 @@ namespace ElvaRo.RenderingEngine11
             UpdateDepthStencilToOutputMerger(ref sd, ZBufferType.DontUseZBuffer);
             UpdateVertexBuffer(ref currentDrawData, true);
             DeliverVertexBuffer(currentDrawData, true);
+            if (currentDrawData.PixelShaderView != null)
+            {
+                using (var viewResource = currentDrawData.PixelShaderView.Resource)
+                {
+                    if (viewResource.NativePointer != currentDrawData.Texture.m_texture.NativePointer)
+                    {
+                        currentDrawData.PixelShaderView.Dispose();
+                        currentDrawData.PixelShaderView = null;
+                    }
+                }
+            }
             if (currentDrawData.PixelShaderView == null)
             {
-                // The resource view is created once per draw data and kept; it uses the view
+                // The resource view is kept per draw data until its texture changes; it uses the view
                 // format set from the texture during DrawTextBuffer.
                 currentDrawData.PixelShaderView = new D11.ShaderResourceView(m_device, currentDrawData.Texture.m_texture, m_BufferTexViewDescription);
             }
