@@ -80,6 +80,8 @@ namespace ElvaRo.RenderingEngine11
 							break;
 						++item_removed_count;
 					}
+					if (pt == PrimitiveTopology.LineList && (item_removed_count % 2 != 0))
+						--item_removed_count;
 					int left = n - item_removed_count;
 					TextureVector2[] newtv2s = new TextureVector2[left];
 					Array.Copy(tv2s, item_removed_count, newtv2s, 0, left);

@@ -50,9 +50,9 @@ namespace ElvaRo.RenderingEngine11
                         if (cleanVertexs[mid].Equals(v))
                             return (uint)mid;
 
-                        // Walks left from mid while X stays equal. The array is read before "i >=
-                        // min" is checked, so i = -1 throws and ends up in the catch.
-                        for (int i = mid - 1; cleanVertexs[mid].Position.X == cleanVertexs[i].Position.X && i >= min; i--)
+                        // Walks left from mid while X stays equal. "i >= min" is checked before the
+                        // array is read, so the walk stops at min without reading index -1.
+                        for (int i = mid - 1; i >= min && cleanVertexs[mid].Position.X == cleanVertexs[i].Position.X; i--)
                         {
                             if (cleanVertexs[i].Equals(v))
                                 return (uint)i;
@@ -64,6 +64,7 @@ namespace ElvaRo.RenderingEngine11
                             if (cleanVertexs[i].Equals(v))
                                 return (uint)i;
                         }
+                        break;
 
                     }
 
@@ -85,7 +86,7 @@ namespace ElvaRo.RenderingEngine11
 
 
             // An X was never found, or equal-X neighbours held no exact match. When a run of equal
-            // X has no match, min and max stay unchanged, so the loop keeps probing the same mid.
+            // X has no match, the loop is left at once.
             return 0;
         }
         /// <summary>
@@ -558,7 +559,7 @@ namespace ElvaRo.RenderingEngine11
                 int iDataSize = sourceD.Length;
                 int iRemoveIndex = 0;
                 // Line and fan topologies are trimmed vertex by vertex. For TV2 the line-list
-                // count is not rounded down to an even number here, unlike the V2CI branch below.
+                // count is rounded down to an even number here, like the V2CI branch below.
                 if (pt == SharpDX.Direct3D.PrimitiveTopology.LineList || pt == SharpDX.Direct3D.PrimitiveTopology.LineStrip || pt == SharpDX.Direct3D.PrimitiveTopology.TriangleFan)
                 {
                     for (int i = 0; i < iDataSize; i++)
@@ -568,6 +569,9 @@ namespace ElvaRo.RenderingEngine11
                         else
                             break;
                     }
+
+                    if (pt == SharpDX.Direct3D.PrimitiveTopology.LineList && iRemoveIndex % 2 != 0)
+                        iRemoveIndex--;
 
                     int iFinalSize = iDataSize - iRemoveIndex;
 
@@ -778,7 +782,7 @@ namespace ElvaRo.RenderingEngine11
 
                     Array.Copy(sourceD, iRemoveIndex * 3, dd11.TV2, 0, iFinalSize);
                 }
-
+                dd11.VertexCount = dd11.TV2.Length;
             }
             else if (dd11.V2CI != null)
             {
@@ -843,6 +847,7 @@ namespace ElvaRo.RenderingEngine11
 
                     dd11.V2CI = dataNew;
                 }
+                dd11.VertexCount = dd11.V2CI.Length;
             }
             else if (dd11.V3NCI != null)
             {
