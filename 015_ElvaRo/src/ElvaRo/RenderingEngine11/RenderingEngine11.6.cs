@@ -390,7 +390,7 @@ namespace ElvaRo.RenderingEngine11
                 ds.WriteRange(rlb.CircleSectorsVectors);
 
                 m_context.UnmapSubresource(m_constantBufferRoundedLine, 0);
-                if (null != m_geometryShaderParticle)
+                if (null != m_geometryShaderParticle || null != m_geometryShaderLineListRounded || null != m_geometryShaderLineListBeginRounded)
                     m_context.GeometryShader.SetConstantBuffer(12, m_constantBufferRoundedLine);
             }
             ds.Dispose();
