@@ -172,8 +172,8 @@ namespace ElvaRo.RenderingEngine11
 			// profile: bottom center, lower arc, upper arc, top center
 			int profileCount = 1 + (roundCount + 1) * 2 + 1;
 			SharpDX.Vector3[] profile = new SharpDX.Vector3[profileCount];
-			profile[0] = new SharpDX.Vector3(centerX, bottomY, centerZ);
-			profile[profileCount - 1] = new SharpDX.Vector3(centerX, topY, centerZ);
+			profile[0] = new SharpDX.Vector3(0, bottomY, 0);
+			profile[profileCount - 1] = new SharpDX.Vector3(0, topY, 0);
 
 			int profileIndex = 1;
 			double arcAngle = Math.PI * 1.5;
@@ -186,7 +186,7 @@ namespace ElvaRo.RenderingEngine11
 				profile[profileIndex++] = new SharpDX.Vector3(
 					radius - cornerRadius + (float)(Math.Cos(arcAngle) * cornerRadius),
 					lowerArcCenterY + (float)(Math.Sin(arcAngle) * cornerRadius),
-					centerZ);
+					0);
 				arcAngle += roundStep;
 			}
 			arcAngle = 0;
@@ -199,7 +199,7 @@ namespace ElvaRo.RenderingEngine11
 				profile[profileIndex++] = new SharpDX.Vector3(
 					radius - cornerRadius + (float)(Math.Cos(arcAngle) * cornerRadius),
 					upperArcCenterY + (float)(Math.Sin(arcAngle) * cornerRadius),
-					centerZ);
+					0);
 				arcAngle += roundStep;
 			}
 
@@ -491,6 +491,11 @@ namespace ElvaRo.RenderingEngine11
 					case Shape.Hexagon:
 						uint[] aIndex;
 						innerVertices = CreateHexagon(origin, width, height, angle, (ColorRD)iColor1, (ColorRD)iColor2, borderWidth, (ColorRD)iColorBorder, gradientFillPoint, gradientDirection, out aIndex);
+						if (innerVertices == null)
+						{
+							DrawData.DisposeAndNull(ref ref_dd);
+							return;
+						}
 						drawData.Index = aIndex;
 						break;
 				}
@@ -625,8 +630,8 @@ namespace ElvaRo.RenderingEngine11
 				// Border vertices run around the ring, alternating outer and inner corners, so the
 				// strip built by UpdateBorderIndexForHexagonShape fills the band between them. The
 				// inner corners match the fill rim, so the border meets the fill with no gap.
-				av2ci[currentVertexIndex + 0] = new Vector2ColorInt(right.X, 0, iColorBorder);
-				av2ci[currentVertexIndex + 1] = new Vector2ColorInt(halfWidth, 0, iColorBorder);
+				av2ci[currentVertexIndex + 0] = new Vector2ColorInt(halfWidth, 0, iColorBorder);
+				av2ci[currentVertexIndex + 1] = new Vector2ColorInt(right.X, 0, iColorBorder);
 				av2ci[currentVertexIndex + 2] = new Vector2ColorInt(widthOver4, -halfHeight, iColorBorder);
 				av2ci[currentVertexIndex + 3] = new Vector2ColorInt(topRight.X, topRight.Y, iColorBorder);
 				av2ci[currentVertexIndex + 4] = new Vector2ColorInt(-widthOver4, -halfHeight, iColorBorder);
