@@ -563,8 +563,8 @@ namespace ElvaRo.RenderingEngine11
                                 body = TriangulatePolyLineRounded(points, separateLines, width, linePattern, patternScale, aa, lineColor, lineJointMitering, allowEndJoint, forceBeginJoint, colors);
                             else
                                 body = TriangulatePolyLinePatterned(points, separateLines, width, linePattern, patternScale, aa, -1, colors);
-                        } else if (lineJointMitering == LineJointMitering.Mitered) {
-                            // Use mitered triangulation
+                        } else {
+                            // Use mitered triangulation, also for any other joint mitering
 							if (separateLines) {
 								// Separate mitered lines always use the coloured mitered
 								// triangulation, whatever the pattern.
@@ -579,7 +579,7 @@ namespace ElvaRo.RenderingEngine11
                     }
 
                     // joint is never assigned, so body alone becomes the vertex data. A width
-                    // above 1 with mitering neither Rounded nor Mitered leaves body null.
+                    // above 1 with mitering other than Rounded uses the mitered triangulation.
                     if (joint != null) {
                         dd.V2CI = new Vector2ColorInt[joint.Length + body.Length];
                         joint.CopyTo(dd.V2CI, 0);
