@@ -219,7 +219,7 @@ namespace ElvaRo.RenderingEngine11
         c_d2r = 0.017453292519943295;
 
         internal const double
-        c_r2d = 0.017453292519943295;
+        c_r2d = 57.295779513082323;
 
         /// <summary>
         /// Equals 4/3, so a size of 12 scales to 16.
