@@ -530,7 +530,7 @@ namespace ElvaRo.RenderingEngine11
             SizeFloat size = new SizeFloat(rectTarget.Width, rectTarget.Height);
 
             // Wrapping edges when needed. This is needed mostly for simple 1 rectangle background map. We're using tile when needed to have no seam in texture.
-            if (layout == BitmapFillLayout.Tile)
+            if (layout == BitmapFillLayout.Tile && angle == 0)
             {
                 // A tiled target far larger than the visible area is trimmed by whole tile widths.
                 // The tiling phase stays the same, so there is no seam, and far fewer tiles are

@@ -973,8 +973,8 @@ namespace ElvaRo.RenderingEngine11
         }
 
         /// <summary>
-        /// Overload that draws into rectTarget about its centre. For tiled fills whose target
-        /// reaches well past the visible area, it first trims the target by whole tiles.
+        /// Overload that draws into rectTarget about its centre. For unrotated tiled fills whose
+        /// target reaches well past the visible area, it first trims the target by whole tiles.
         /// </summary>
         public override bool DrawRotatedTexturedRect(RED.RectangleRD rectVisible, RED.RectangleRD rectTarget, int texture, RED.BitmapFillLayout layout, int srcImageWidth, int srcImageHeight, RED.ColorRD bitmapTintColor, Double angle, float borderInset)
         {
@@ -984,7 +984,7 @@ namespace ElvaRo.RenderingEngine11
             RED.SizeFloat rectSize = new RED.SizeFloat(rectTarget.Width, rectTarget.Height);
 
             // hotfix for tiled bmp
-            if (layout == RED.BitmapFillLayout.Tile
+            if (layout == RED.BitmapFillLayout.Tile && angle == 0
                 &&
                 (rectTarget.Left < -srcImageWidth
                 || rectTarget.Top < -srcImageHeight
