@@ -63,6 +63,7 @@ namespace ElvaRo.RenderingEngine11
             // e.g. (10,10) then (10.8,9.5) drops the second.
             float overlapDist = 1f;
             PointFloat skipLastPoint = new PointFloat();
+            bool bRecalc = true;
             // Each section's offset corners are computed one step ahead in the "Post" variables
             // and taken over on the next pass, so each section's angle is computed only once.
             for(int i = 0; i < iSections; i++)
@@ -87,7 +88,7 @@ namespace ElvaRo.RenderingEngine11
                 // polyLinePoints[i + 2].
                 bool bLast = (i == iSections - 1);
 
-                if (i == 0)
+                if (bRecalc)
                 {
                     p1 = polyLinePoints[i];
                     p2 = polyLinePoints[i + 1];
@@ -129,13 +130,12 @@ namespace ElvaRo.RenderingEngine11
                 {
                     p1Post = p2;
                     p2Post = polyLinePoints[i + 2];
-                    // When the next point equals the current end, the pass stops here and this
-                    // section writes no triangles.
-                    if (p2Post.X == p1Post.X && p1Post.Y == p2Post.Y)
-                    {
-                        // skip overlapping points
-                        continue;
-                    }
+                    // When the next point equals the current end, the next section has no
+                    // direction to look ahead with and works out its own corners instead.
+                    bRecalc = (p2Post.X == p1Post.X && p1Post.Y == p2Post.Y);
+                }
+                if (!bLast && !bRecalc)
+                {
                     fAnglePost = CalcAngleOfLineVectorFloat(p1Post.X, p1Post.Y, p2Post.X, p2Post.Y);
                     fWidthX = fWidthHalf * (float)Math.Cos(fAnglePost - cfPI_Per2);
                     fWidthY = fWidthHalf * (float)Math.Sin(fAnglePost - cfPI_Per2);
@@ -225,6 +225,7 @@ namespace ElvaRo.RenderingEngine11
             // for the same points.
             float overlapDist = 1f;
             PointFloat skipLastPoint = new PointFloat();
+            bool bRecalc = true;
             for (int i = 0; i < iSections; i++)
             {
                 if (i == 0)
@@ -243,7 +244,7 @@ namespace ElvaRo.RenderingEngine11
 
                 bool bLast = (i == iSections - 1);
 
-                if (i == 0)
+                if (bRecalc)
                 {
                     p1 = polyLinePoints[i];
                     p2 = polyLinePoints[i + 1];
@@ -281,12 +282,11 @@ namespace ElvaRo.RenderingEngine11
                 {
                     p1Post = p2;
                     p2Post = polyLinePoints[i + 2];
-                    // Coincident next point ends this pass before the triangles below are written.
-                    if (p2Post.X == p1Post.X && p1Post.Y == p2Post.Y)
-                    {
-                        // skip overlapping points
-                        continue;
-                    }
+                    // A coincident next point leaves the next section to work out its own corners.
+                    bRecalc = (p2Post.X == p1Post.X && p1Post.Y == p2Post.Y);
+                }
+                if (!bLast && !bRecalc)
+                {
                     fAnglePost = CalcAngleOfLineVectorFloat(p1Post.X, p1Post.Y, p2Post.X, p2Post.Y);
                     fWidthX = fWidthHalf * (float)Math.Cos(fAnglePost - cfPI_Per2);
                     fWidthY = fWidthHalf * (float)Math.Sin(fAnglePost - cfPI_Per2);
@@ -675,6 +675,10 @@ namespace ElvaRo.RenderingEngine11
                 float vx2 = fWidthHalf * (float)Math.Cos(serieAngle + cfPI_Per2);
                 float vy2 = fWidthHalf * (float)Math.Sin(serieAngle + cfPI_Per2);
 
+                // The segment's start edge is handed to the caller for the corner wedge.
+                firstL1.X = p1.X + vx; firstL1.Y = p1.Y + vy;
+                firstR1.X = p1.X + vx2; firstR1.Y = p1.Y + vy2;
+
                 float traversedLength = 0;
                 bool drainSlot = true;
                 // Walks the segment slot by slot; a slot longer than the remaining length ends the
@@ -717,11 +721,6 @@ namespace ElvaRo.RenderingEngine11
                         p2_L.X = p2_slotEnd.X + vx; p2_L.Y = p2_slotEnd.Y + vy;
                         p1_R.X = p1_slotStart.X + vx2; p1_R.Y = p1_slotStart.Y + vy2;
                         p2_R.X = p2_slotEnd.X + vx2; p2_R.Y = p2_slotEnd.Y + vy2;
-
-                        // Remembers the first drawn slot's start edge for the corner wedge in the
-                        // caller; a later drawn slot overwrites it.
-                        firstL1 = p1_L;
-                        firstR1 = p1_R;
 
                         // Thin widths emit line-list pairs, thicker widths two triangles per drawn
                         // slot.

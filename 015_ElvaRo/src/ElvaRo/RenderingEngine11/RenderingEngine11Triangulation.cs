@@ -61,9 +61,10 @@ namespace ElvaRo.RenderingEngine11
             int vertexIndex = 0;
             int col = color;
 
-            // Points within 1 px on both axes of the last kept point are skipped. This drops
-            // segments too short to see and avoids near-zero directions when computing angles.
+            // A point within 1 px on both axes of the last kept point is not kept: its section
+            // starts again from the last kept point. This avoids near-zero directions.
             float tolerance = 1;
+            bool freshCorners = true;
             PointFloat lastPoint = default(PointFloat);
             for (int i = 0; i < segCount; i++)
             {
@@ -76,7 +77,7 @@ namespace ElvaRo.RenderingEngine11
                 {
                     if (polyLinePoints[i].X <= lastPoint.X + tolerance && polyLinePoints[i].X >= lastPoint.X - tolerance && polyLinePoints[i].Y <= lastPoint.Y + tolerance && polyLinePoints[i].Y >= lastPoint.Y - tolerance)
                     {
-                        continue;
+                        freshCorners = true;
                     }
                     else
                     {
@@ -86,11 +87,13 @@ namespace ElvaRo.RenderingEngine11
 
                 lastSeg = (i == segCount - 1);
 
-                // Only the first segment computes its own corners. Later ones reuse the corners
-                // computed for them while the previous segment looked ahead.
-                if (i == 0)
+                // The first segment, and any segment whose corners were not looked ahead, computes
+                // its own corners. Later ones reuse the corners computed for them while the
+                // previous segment looked ahead.
+                if (freshCorners)
                 {
-                    p1 = polyLinePoints[i];
+                    freshCorners = false;
+                    p1 = lastPoint;
                     p2 = polyLinePoints[i + 1];
                     // Coincident start points keep angle1 at its previous value (0 at first), so
                     // the sides are still offset along a fixed direction.
@@ -131,27 +134,29 @@ namespace ElvaRo.RenderingEngine11
                 {
                     pPrevLine = p2;
                     p3 = polyLinePoints[i + 2];
-                    // A zero-length next segment has no direction. The current segment is then
-                    // emitted by nobody in this iteration, and the look-ahead state keeps its
-                    // earlier values.
+                    // A zero-length next segment has no direction. Its corners are not looked
+                    // ahead, and the next segment computes its own.
                     if (p3.X == pPrevLine.X && pPrevLine.Y == p3.Y)
                     {
-                        continue;
+                        freshCorners = true;
                     }
-                    angle2 = CalcAngleOfLineVectorFloat(pPrevLine.X, pPrevLine.Y, p3.X, p3.Y);
-                    cos = (float)(halfWidth * Math.Cos(angle2 - cfPI_Per2));
-                    sin = (float)(halfWidth * Math.Sin(angle2 - cfPI_Per2));
-                    lPrevLine.X = pPrevLine.X + cos;
-                    lPrevLine.Y = pPrevLine.Y + sin;
-                    l3.X = p3.X + cos;
-                    l3.Y = p3.Y + sin;
+                    else
+                    {
+                        angle2 = CalcAngleOfLineVectorFloat(pPrevLine.X, pPrevLine.Y, p3.X, p3.Y);
+                        cos = (float)(halfWidth * Math.Cos(angle2 - cfPI_Per2));
+                        sin = (float)(halfWidth * Math.Sin(angle2 - cfPI_Per2));
+                        lPrevLine.X = pPrevLine.X + cos;
+                        lPrevLine.Y = pPrevLine.Y + sin;
+                        l3.X = p3.X + cos;
+                        l3.Y = p3.Y + sin;
 
-                    cos = (float)(halfWidth * Math.Cos(angle2 + cfPI_Per2));
-                    sin = (float)(halfWidth * Math.Sin(angle2 + cfPI_Per2));
-                    rPrevLine.X = pPrevLine.X + cos;
-                    rPrevLine.Y = pPrevLine.Y + sin;
-                    r3.X = p3.X + cos;
-                    r3.Y = p3.Y + sin;
+                        cos = (float)(halfWidth * Math.Cos(angle2 + cfPI_Per2));
+                        sin = (float)(halfWidth * Math.Sin(angle2 + cfPI_Per2));
+                        rPrevLine.X = pPrevLine.X + cos;
+                        rPrevLine.Y = pPrevLine.Y + sin;
+                        r3.X = p3.X + cos;
+                        r3.Y = p3.Y + sin;
+                    }
                 }
                 // Widths up to 1 emit the centre line as one vertex pair. Wider lines emit
                 // triangles l1-r2-r1 and l1-l2-r2, which cover the quad between the side lines.
@@ -252,6 +257,7 @@ namespace ElvaRo.RenderingEngine11
             int vertexIndex = 0;
 
             float tolerance = 1;
+            bool freshCorners = true;
             PointFloat lastPoint = default(PointFloat);
             for (int i = 0; i < segCount; i++)
             {
@@ -264,7 +270,7 @@ namespace ElvaRo.RenderingEngine11
                 {
                     if (polyLinePoints[i].X <= lastPoint.X + tolerance && polyLinePoints[i].X >= lastPoint.X - tolerance && polyLinePoints[i].Y <= lastPoint.Y + tolerance && polyLinePoints[i].Y >= lastPoint.Y - tolerance)
                     {
-                        continue;
+                        freshCorners = true;
                     }
                     else
                     {
@@ -273,9 +279,10 @@ namespace ElvaRo.RenderingEngine11
                 }
 
                 lastSeg = (i == segCount - 1);
-                if (i == 0)
+                if (freshCorners)
                 {
-                    p1 = polyLinePoints[i];
+                    freshCorners = false;
+                    p1 = lastPoint;
                     p2 = polyLinePoints[i + 1];
                     if (!(p1.X == p2.X && p1.Y == p2.Y))
                     {
@@ -312,22 +319,25 @@ namespace ElvaRo.RenderingEngine11
                     p3 = polyLinePoints[i + 2];
                     if (p3.X == pPrevLine.X && pPrevLine.Y == p3.Y)
                     {
-                        continue;
+                        freshCorners = true;
                     }
-                    angle2 = CalcAngleOfLineVectorFloat(pPrevLine.X, pPrevLine.Y, p3.X, p3.Y);
-                    cos = (float)(halfWidth * Math.Cos(angle2 - cfPI_Per2));
-                    sin = (float)(halfWidth * Math.Sin(angle2 - cfPI_Per2));
-                    lPrevLine.X = pPrevLine.X + cos;
-                    lPrevLine.Y = pPrevLine.Y + sin;
-                    l3.X = p3.X + cos;
-                    l3.Y = p3.Y + sin;
+                    else
+                    {
+                        angle2 = CalcAngleOfLineVectorFloat(pPrevLine.X, pPrevLine.Y, p3.X, p3.Y);
+                        cos = (float)(halfWidth * Math.Cos(angle2 - cfPI_Per2));
+                        sin = (float)(halfWidth * Math.Sin(angle2 - cfPI_Per2));
+                        lPrevLine.X = pPrevLine.X + cos;
+                        lPrevLine.Y = pPrevLine.Y + sin;
+                        l3.X = p3.X + cos;
+                        l3.Y = p3.Y + sin;
 
-                    cos = (float)(halfWidth * Math.Cos(angle2 + cfPI_Per2));
-                    sin = (float)(halfWidth * Math.Sin(angle2 + cfPI_Per2));
-                    rPrevLine.X = pPrevLine.X + cos;
-                    rPrevLine.Y = pPrevLine.Y + sin;
-                    r3.X = p3.X + cos;
-                    r3.Y = p3.Y + sin;
+                        cos = (float)(halfWidth * Math.Cos(angle2 + cfPI_Per2));
+                        sin = (float)(halfWidth * Math.Sin(angle2 + cfPI_Per2));
+                        rPrevLine.X = pPrevLine.X + cos;
+                        rPrevLine.Y = pPrevLine.Y + sin;
+                        r3.X = p3.X + cos;
+                        r3.Y = p3.Y + sin;
+                    }
                 }
 
                 // The start corners take value[i] and the end corners take value[i+1], so the
@@ -800,6 +810,10 @@ namespace ElvaRo.RenderingEngine11
                 PointFloat r1;
                 PointFloat r2;
 
+                // Start corners of the segment, used by the caller to fill the joint.
+                firstL1 = new PointFloat(p1.X + l1diff.X, p1.Y + l1diff.Y);
+                firstR1 = new PointFloat(p1.X + r1diff.X, p1.Y + r1diff.Y);
+
                 float drawnLength = 0f;
                 bool doStateChange = true;
                 // Walks the segment one pattern slot at a time. A slot left over from the previous
@@ -844,11 +858,14 @@ namespace ElvaRo.RenderingEngine11
 
                         r1 = new PointFloat(p1t.X + r1diff.X, p1t.Y + r1diff.Y);
                         l2 = new PointFloat(p2t.X + r1diff.X, p2t.Y + r1diff.Y);
-                        // After the loop, firstL1/firstR1 hold the start corners of the last drawn
-                        // piece. The caller uses them with the previous segment's end corners to
+                        // After the loop, firstL1/firstR1 hold the start corners of the segment.
+                        // The caller uses them with the previous segment's end corners to
                         // fill the joint.
-                        firstL1 = l1;
-                        firstR1 = r1;
+                        if (drawnLength == availablePatternLength)
+                        {
+                            firstL1 = l1;
+                            firstR1 = r1;
+                        }
                         // Widths up to 1 emit a point pair per drawn piece instead of two
                         // triangles.
                         if (width <= 1f)
