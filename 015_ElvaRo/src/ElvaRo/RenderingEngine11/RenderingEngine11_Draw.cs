@@ -50,9 +50,9 @@ namespace ElvaRo.RenderingEngine11
                 }
                 else
                 {
-                    // The vertex array is reallocated only when the point count changes, so
-                    // repeated calls with the same count reuse it.
-                    if (dd.V3CI != null && dd.V3CI.Length != n)
+                    // The vertex array is reallocated only when it is missing or the point count
+                    // changes, so repeated calls with the same count reuse it.
+                    if (dd.V3CI == null || dd.V3CI.Length != n)
                     {
                         dd.V3CI = new RenderingEngine.Vector3ColorInt[n];
                     }
