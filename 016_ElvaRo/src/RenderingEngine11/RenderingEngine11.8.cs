@@ -121,6 +121,7 @@ namespace ElvaRo.RenderingEngine11
         /// <param name="inputData">data for volume</param>
         public override void DrawVolume(VolumeData inputData, bool backFaceRerender)
         {
+            bool oitPrepared = false;
             try
             {
 
@@ -188,6 +189,7 @@ namespace ElvaRo.RenderingEngine11
                 if (didOITRedering)
                 {
                     PrepareRenderWithBlendOIT(m_rectOIT, true);
+                    oitPrepared = true;
                     if (m_bBlendStateChanged)
                     {
                         if (m_blendState != null)
@@ -216,10 +218,17 @@ namespace ElvaRo.RenderingEngine11
                 {
                     RestoreFromBlendOITRendering();
                 }
+                oitPrepared = false;
                 Update3DConstantBuffers(false);
             }
             catch (Exception)
             {
+                // The OIT targets and blend state set up above are put back before the plain
+                // render view is bound.
+                if (oitPrepared)
+                {
+                    RestoreFromBlendOITRendering();
+                }
                 m_context.OutputMerger.SetRenderTargets(m_renderView);
             }
         }

@@ -86,10 +86,10 @@ namespace ElvaRo.RenderingEngine11
             if (v2 != 1f)
                 textureOffsetV = v2 / (height + 1);
 
-            float u0 = 0;
-            float u2 = 1;
-            float v0 = 0;
-            float v1 = 1;
+            float u0 = textureOffsetU;
+            float u2 = u1;
+            float v0 = textureOffsetV;
+            float v1 = v2;
 
             if (mirrorX)
             {
@@ -105,8 +105,8 @@ namespace ElvaRo.RenderingEngine11
             }
 
             // Here the strip order is top-left, top-right, bottom-left, bottom-right. Mirroring
-            // swaps which edge gets 0 and which gets 1, and this path always samples the whole
-            // 0..1 range.
+            // swaps which edge gets the start coordinate and which gets the end, and this path
+            // samples only the used region of the texture.
             vert[0] = new TextureVector2(left, top, 0, 1, white, u0, v0);
             vert[2] = new TextureVector2(left, top + height, 0, 1, white, u0, v1);
             vert[1] = new TextureVector2(left + width, top, 0, 1, white, u2, v0);
@@ -306,6 +306,7 @@ namespace ElvaRo.RenderingEngine11
         }
         public override void DrawVolume(RELib.VolumeData inputData, bool backFaceRerender)
         {
+            var oitPrepared = false;
             try
             {
                 var vd = inputData as VolumeData11;
@@ -404,6 +405,7 @@ namespace ElvaRo.RenderingEngine11
                 if (backUpUseOITValue)
                 {
                     PrepareRenderWithBlendOIT(m_rectOIT, true);
+                    oitPrepared = true;
 
                     if (m_bBlendStateChanged)
                     {
@@ -440,14 +442,18 @@ namespace ElvaRo.RenderingEngine11
                 // before the passes decides both steps, so they stay paired.
                 if (backUpUseOITValue)
                     RestoreFromBlendOITRendering();
+                oitPrepared = false;
 
                 Update3DConstantBuffers(false);
 
 
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-                m_context.OutputMerger.SetRenderTargets(m_renderView);
+                System.Diagnostics.Debug.WriteLine("DrawVolume failed: " + ex);
+                if (oitPrepared)
+                    RestoreFromBlendOITRendering();
+                m_context.OutputMerger.SetRenderTargets(m_stencilView, m_renderView);
             }
         }
         public override int MaxTextureSize()
