@@ -49,6 +49,7 @@ namespace ElvaRo.RenderingEngine11
             {
                 if (m_d3dImageWPF != null)
                 {
+                    m_d3dImageWPF.Lock();
                     m_d3dImageWPF.SetBackBuffer(Windows_Interop.D3DResourceType.IDirect3DSurface9, IntPtr.Zero);
                     m_d3dImageWPF.Unlock();
                 }
@@ -85,6 +86,11 @@ namespace ElvaRo.RenderingEngine11
                     // stale, so both are dropped and rebuilt later.
                     if (m_tex2DHWNoMSWpf.Description.Width != descHWtoPresent.Width || m_tex2DHWNoMSWpf.Description.Height != descHWtoPresent.Height)
                     {
+                        // An alias of a buffer this method does not own is only dropped.
+                        if (m_tex2DHWNoMSWpf == m_auxBuffer || m_tex2DHWNoMSWpf == m_saveBuffer || m_tex2DHWNoMSWpf == m_backBuffer)
+                        {
+                            m_tex2DHWNoMSWpf = null;
+                        }
                         DisposeItem(ref m_tex2DHWNoMSWpf);
                         DisposeItem(ref m_surfaceD9Wpf);
                     }
@@ -162,13 +168,14 @@ namespace ElvaRo.RenderingEngine11
                                     "D3DImage usage took too long.",
                                     "A Critical problem encountered. D3DImage usage took too long. System reverted to using a slower fallback image presentation method. To return using original system either reinitialize engine or set ChartOptions.FallbackWpfImagePresentation back to false.",
                                     this, this, DateTime.Now);
+                                bCheckedQueryData = false;
                                 break;
                             }
                             bCheckedQueryData = true;
                         }
 
-                        // Stays false only if the timeout hit on the first pass, in which case
-                        // nothing is handed to D3DImage for this frame.
+                        // Stays false when the wait timed out, in which case nothing is handed to
+                        // D3DImage for this frame.
                         if (bCheckedQueryData)
                         { // If status was checked, we will send this information to  D3DImage's underlying D3D9.
                             // setup the area we wish to update, eg the complete image

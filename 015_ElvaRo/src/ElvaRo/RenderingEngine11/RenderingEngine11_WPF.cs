@@ -44,6 +44,7 @@ namespace ElvaRo.RenderingEngine11
                 {
                     // Passing IntPtr.Zero releases the D3DImage's reference to the previous DX9
                     // surface so a stale image is not shown.
+                    m_d3dImageWPF.Lock();
                     m_d3dImageWPF.SetBackBuffer(D3DResourceType.IDirect3DSurface9, IntPtr.Zero); // Clear the D3DImage of the current IDirect3dSurface9 image
                     m_d3dImageWPF.Unlock();
                }
@@ -67,7 +68,8 @@ namespace ElvaRo.RenderingEngine11
                 if (m_tex2DHWNoMSWpf != null && m_tex2DHWNoMSWpf.IsDisposed == false && (m_tex2DHWNoMSWpf.Description.Width != tex2DToCopyDesc.Width
                                                                                       || m_tex2DHWNoMSWpf.Description.Height != tex2DToCopyDesc.Height)) 
                 { 
-                    DisposeItem<Texture2D>(ref m_tex2DHWNoMSWpf); 
+                    if (m_tex2DHWNoMSWpf == m_auxBuffer || m_tex2DHWNoMSWpf == m_saveBuffer || m_tex2DHWNoMSWpf == m_backBuffer) m_tex2DHWNoMSWpf = null;
+                    else DisposeItem<Texture2D>(ref m_tex2DHWNoMSWpf); 
                     DisposeItem<SharpDX.Direct3D9.Surface>(ref m_surfaceD9Wpf); 
                 }
 
@@ -132,6 +134,7 @@ namespace ElvaRo.RenderingEngine11
                             // After a timeout the D3DImage path is dropped for this frame and the
                             // bitmap path below runs instead.
                             m_bUseD3DImage = false;
+                            bTimeout = false;
 
                             EmitEngineMessage(MessageSeverity.RecoverableError, EngineMessageType.ImagePresentationTimeout, "D3DImage usage took too long."
                                 , "A Critical problem encountered. D3DImage usage took too long. System reverted to using a slower fallback image presentation method. To return using original system either reinitialize engine or set ChartOptions.FallbackWpfImagePresentation back to false.", this, this, DateTime.Now);
