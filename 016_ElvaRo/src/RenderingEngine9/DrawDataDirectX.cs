@@ -62,6 +62,12 @@ namespace ElvaRo.RenderingEngine9
                 TextureVertices.CopyTo(dd.TextureVertices, 0);
             }
 
+            if (NotColoredPrimitiveVertices != null && NotColoredPrimitiveVertices.Length >= 1)
+            {
+                dd.NotColoredPrimitiveVertices = new NotColored2DVertexDirectX[NotColoredPrimitiveVertices.Length];
+                NotColoredPrimitiveVertices.CopyTo(dd.NotColoredPrimitiveVertices, 0);
+            }
+
             // Type is set after the arrays so the copy carries the same primitive kind as the
             // source.
             dd.Type = Type;

@@ -35,7 +35,7 @@ namespace ElvaRo.RenderingEngine9
         }
 
         /// <summary>
-        /// NotColoredPrimitiveVertices and DxLineVerticesColors are not copied. The copy is marked
+        /// DxLineVerticesColors is not copied. The copy is marked
         /// dirty so its GPU buffers get rebuilt.
         /// </summary>
         public override RenderingEngine.DrawData Copy()
@@ -72,6 +72,11 @@ namespace ElvaRo.RenderingEngine9
             {
                 n.TextureVertices = new TransformedColoredTextured[TextureVertices.Length];
                 this.TextureVertices.CopyTo(n.TextureVertices, 0);
+            }
+            if (NotColoredPrimitiveVertices != null && NotColoredPrimitiveVertices.Length > 0)
+            {
+                n.NotColoredPrimitiveVertices = new NotColored2DVertexDirectX[NotColoredPrimitiveVertices.Length];
+                this.NotColoredPrimitiveVertices.CopyTo(n.NotColoredPrimitiveVertices, 0);
             }
 
             n.Type = this.Type;
