@@ -237,13 +237,15 @@ internal partial class jjkjr : ElvaRo.RenderingEngine.RenderingEngineBase
             {
                 nextStart = end;
                 nextEnd = points[i + 2];
-                // When the following segment has zero length, the pass ends here and this segment
-                // emits no vertices.
+                // When the following segment has zero length, it keeps the current angle.
                 if (nextEnd.X == nextStart.X && nextStart.Y == nextEnd.Y)
                 {
-                    continue;
+                    nextAngle = angle;
                 }
-                nextAngle = RenderingEngineBase.mttvc(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
+                else
+                {
+                    nextAngle = RenderingEngineBase.mttvc(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
+                }
                 float offsetX = halfWidth * (float)Math.Cos((double)(nextAngle - cfPI_Per2));
                 float offsetY = halfWidth * (float)Math.Sin((double)(nextAngle - cfPI_Per2));
                 nextStartLeft.X = nextStart.X + offsetX;
@@ -377,9 +379,12 @@ internal partial class jjkjr : ElvaRo.RenderingEngine.RenderingEngineBase
                 nextEnd = points[i + 2];
                 if (nextEnd.X == nextStart.X && nextStart.Y == nextEnd.Y)
                 {
-                    continue;
+                    nextAngle = angle;
                 }
-                nextAngle = RenderingEngineBase.mttvc(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
+                else
+                {
+                    nextAngle = RenderingEngineBase.mttvc(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
+                }
                 float offsetX = halfWidth * (float)Math.Cos((double)(nextAngle - cfPI_Per2));
                 float offsetY = halfWidth * (float)Math.Sin((double)(nextAngle - cfPI_Per2));
                 nextStartLeft.X = nextStart.X + offsetX;

@@ -691,13 +691,15 @@ namespace ElvaRo.RenderingEngine9
                 {
                     t0 = e0;
                     u0 = polyLinePoints[i + 2];
-                    // When the following segment has zero length, this pass writes no triangles
-                    // and the stored corners stay as they were.
+                    // When the following segment has zero length, it keeps the current angle.
                     if ((u0.X == t0.X) && (t0.Y == u0.Y))
                     {
-                        continue;
+                        angle0 = angle1;
                     }
-                    angle0 = CalcAngleOfLineVectorFloat(t0.X, t0.Y, u0.X, u0.Y);
+                    else
+                    {
+                        angle0 = CalcAngleOfLineVectorFloat(t0.X, t0.Y, u0.X, u0.Y);
+                    }
                     w_cons = w_2 * (float)Math.Cos(angle0 - cfPI_Per2);
                     w_sin = w_2 * (float)Math.Sin(angle0 - cfPI_Per2);
                     t1.X = t0.X + w_cons;
@@ -847,12 +849,15 @@ namespace ElvaRo.RenderingEngine9
                 {
                     t0 = e0;
                     u0 = polyLinePoints[i + 2];
-                    // A zero-length following segment writes no triangles in this pass.
+                    // A zero-length following segment keeps the current angle.
                     if ((u0.X == t0.X) && (t0.Y == u0.Y))
                     {
-                        continue;
+                        angle0 = angle1;
                     }
-                    angle0 = CalcAngleOfLineVectorFloat(t0.X, t0.Y, u0.X, u0.Y);
+                    else
+                    {
+                        angle0 = CalcAngleOfLineVectorFloat(t0.X, t0.Y, u0.X, u0.Y);
+                    }
                     w_cons = w_2 * (float)Math.Cos(angle0 - cfPI_Per2);
                     w_sin = w_2 * (float)Math.Sin(angle0 - cfPI_Per2);
                     t1.X = t0.X + w_cons;

@@ -132,14 +132,16 @@ namespace ElvaRo.RenderingEngine9
                         // The next segment is needed here, so its edge offsets can be handed over
                         // to the following iteration.
                         p31 = polyLinePoints[i + 2];
-                        //if current and next points are the same, do nothing
+                        //if current and next points are the same, keep the previous angle
                         if (p31.X == p21.X && p21.Y == p31.Y)
                         {
-                            // Coincident consecutive points emit no quad for this iteration.
-                            continue;
+                            // Coincident consecutive points reuse the current segment's angle.
+                            angle2 = angle1;
                         }
-
-                        angle2 = CalcAngleOfLineVectorFloat(p21.X, p21.Y, p31.X, p31.Y);
+                        else
+                        {
+                            angle2 = CalcAngleOfLineVectorFloat(p21.X, p21.Y, p31.X, p31.Y);
+                        }
 
                         // calc and set triangles
                         xOffset = halfWidth * (float)Math.Cos(angle2 - cfPI_Per2);

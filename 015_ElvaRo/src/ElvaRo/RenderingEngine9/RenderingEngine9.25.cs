@@ -765,11 +765,11 @@ namespace ElvaRo.RenderingEngine9
 					/* Calc perpendicular segment to the next */
 					nextStart = segEnd;
 					nextEnd = polyLinePoints[pIx + 2];
-					// A zero-length next segment skips drawing the current one as well. Its
-					// precomputed corners are then left over from an earlier segment.
+					// A zero-length next segment keeps the current angle.
 					if (nextEnd.X == nextStart.X && nextStart.Y == nextEnd.Y)
-						continue;
-					angleFromLast = CalcAngleOfLineVectorFloat(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
+						angleFromLast = angleToNext;
+					else
+						angleFromLast = CalcAngleOfLineVectorFloat(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
 					multX = widthHalf * (float)System.Math.Cos(angleFromLast - cfPI_Per2);
 					multY = widthHalf * (float)System.Math.Sin(angleFromLast - cfPI_Per2);
 					n_br.X = nextStart.X + multX;
