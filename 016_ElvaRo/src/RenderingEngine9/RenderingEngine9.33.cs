@@ -646,6 +646,8 @@ namespace ElvaRo.RenderingEngine9
             for (int i = 0; i < ctr; i++)
                 edgeV[i] = edgeVertices[(int)edgeIndexes[i]];
 
+            edgeObj.Dispose();
+
             // The result replaces ddEdge completely. The edge object prepared above is not the one
             // returned.
             ddEdge = (DrawData3DDirectX)MakeLineDrawData3D(edgeV, 

@@ -140,7 +140,7 @@ namespace ElvaRo.RenderingEngine9
                     dd.TextureID = CreateTexture(mesh.Material.texture, 255);
                     dd.Type = DrawDataType3D.TexturedTriangleListPrimitives;
                     EngineMesh current = mesh;
-                    int i_ctr = current.Vertices.Count;
+                    int i_ctr = current.VerticeIndex.Count;
                     dd.Indices32 = null;
                     dd.Indices16 = null;
                     List<PositionNormalTextured> texturedObject = new List<PositionNormalTextured>();
@@ -486,6 +486,8 @@ namespace ElvaRo.RenderingEngine9
 
             for (int i = 0; i < ctr; i++)
                 edgeV[i] = edgeVertices[(int)edgeIndexes[i]];
+
+            edgeObj.Dispose();
 
             // The result replaces ddEdge completely. The edge object prepared above is not the one
             // returned.
