@@ -323,6 +323,8 @@ internal partial class jjkjr : RenderingEngineBase
                                 if (this.mtqcy)
                                 {
                                     vertices = new jjkkn[6];
+                                    for (int vertex = 0; vertex < 6; vertex++)
+                                        vertices[vertex].mtqsc = 1f;
                                     float x0 = (int) (startX + center.X);
                                     float y0 = (int) (startY + center.Y);
                                     float x1 = (x0 + (columns * imageWidth)) - 0.5f;

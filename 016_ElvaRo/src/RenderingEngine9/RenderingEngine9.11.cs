@@ -365,6 +365,8 @@ namespace ElvaRo.RenderingEngine9
 								if (m_bSupportTextureWrappingWhenTiled)
 								{
 									arrayOfVertecies = new TransformedColoredTextured[6];
+									for (int i = 0; i < 6; ++i)
+										arrayOfVertecies[i].Rhw = 1;
 									float x0 = (int)(fsx + location.X);
 									float y0 = (int)(fsy + location.Y);
 									float x1 = x0 + iHorizDraws * srcImageWidth - 0.5f;

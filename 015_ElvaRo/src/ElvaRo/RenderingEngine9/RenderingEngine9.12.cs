@@ -381,6 +381,8 @@ namespace ElvaRo.RenderingEngine9
                                 if (m_bSupportTextureWrappingWhenTiled)
                                 {
                                     verts = new TransformedColoredTextured[6];
+                                    for (int i = 0; i < 6; ++i)
+                                        verts[i].Rhw = 1;
                                     float x1 = (int)(left + location.X);
                                     float y1 = (int)(top + location.Y);
                                     float x2 = x1 + hCount * srcImageWidth - 0.5f;
