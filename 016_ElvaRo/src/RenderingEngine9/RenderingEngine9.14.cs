@@ -769,9 +769,9 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 		int count = list.Count;
 		if (count == 1)
 		{
-			// The original listData is passed on, so invalid or non-DirectX entries are still in
-			// it and ShiftDataX disposes all but the first.
-			return ShiftDataX(listData, oldShiftX);
+			// Only the valid piece goes to ShiftDataX; invalid entries were already disposed above.
+			listData.Clear();
+			return ShiftDataX(new List<RenderingEngine.DrawData> { list[0] }, oldShiftX);
 		}
 		listData.Clear();
 		listData = null;

@@ -722,12 +722,12 @@ namespace ElvaRo.RenderingEngine9
             if (listCopy.Count == 0 || listCopy[0] == null) return null;
 
             int iCount = listCopy.Count;
-            // For one valid piece, the full original list goes to ShiftDataX, which shifts the
-            // first entry and disposes the rest; if an invalid piece came first, it was already
+            // For one valid piece, only that piece goes to ShiftDataX; invalid pieces were already
             // disposed above.
             if (iCount == 1)
             {
-                ElvaRo.RenderingEngine.DrawData dd = ShiftDataX(listData, oldShiftX);
+                listData.Clear();
+                ElvaRo.RenderingEngine.DrawData dd = ShiftDataX(new List<ElvaRo.RenderingEngine.DrawData> { listCopy[0] }, oldShiftX);
                 return dd;
             }
 
