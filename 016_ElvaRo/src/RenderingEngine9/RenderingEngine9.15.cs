@@ -113,7 +113,7 @@ namespace ElvaRo.RenderingEngine9
 								// The step through the vertex array depends on whether per-vertex
 								// colours exist. Without colours the step is 2 and vertices are
 								// read as separate pairs: with 6 vertices the segments are 0-1,
-								// 2-3, 4-5 and the bound is 6 - 0 = 6. With colours the step is 1
+								// 2-3, 4-5 and the bound is 6 - 1 = 5. With colours the step is 1
 								// and each vertex joins the next, like a strip: with 6 vertices
 								// the bound is 6 - 1 = 5, giving segments 0-1 up to 4-5, each
 								// coloured by its first vertex.
@@ -123,7 +123,7 @@ namespace ElvaRo.RenderingEngine9
 									i = 1;
 								}
 								// Draw the lines using only pair of vertices at once
-								for (int t = 0; t < nVertices - i%2; t += i)
+								for (int t = 0; t < nVertices - 1; t += i)
 								{
 									vertices[0] = dxData.DxLineVertices[t];
 									vertices[1] = dxData.DxLineVertices[t + 1];

@@ -163,11 +163,11 @@ namespace ElvaRo.RenderingEngine9
 										// With per-vertex colours the step is 1, so each vertex
 										// starts a segment to the next one and takes that vertex's
 										// colour; without colours the step is 2, so vertices pair
-										// into separate segments. The bound nCount-nDelta%2 keeps
+										// into separate segments. The bound nCount-1 keeps
 										// n+1 inside the array in both cases, e.g. 5 vertices with
 										// step 1 draw segments 0-1 to 3-4, and 6 vertices with
 										// step 2 draw 0-1, 2-3, 4-5.
-										for(int n = 0; n < nCount-nDelta%2; n+=nDelta)
+										for(int n = 0; n < nCount-1; n+=nDelta)
 										{
 											sc_v2[0] = dd.DxLineVertices[n];
 											sc_v2[1] = dd.DxLineVertices[n+1];
