@@ -61,11 +61,13 @@ namespace ElvaRo.RenderingEngine9
 						}
 						else if (dd.PrimitiveVerticesValue != null && (2 < dd.PrimitiveVerticesValue.Length))
 						{
+							m_dxDevice.VertexFormat = VertexFormat.Position | VertexFormat.Diffuse;
+							m_dxDevice.VertexDeclaration = m_vdPositionValue;
 							m_dxDevice.DrawIndexedUserPrimitives<ushort, PositionValue>(
 								SharpDX.Direct3D9.PrimitiveType.TriangleStrip,
 								0,
 								dd.PrimitiveVerticesValue.Length,
-								dd.Indices16.Length / 2,
+								dd.Indices16.Length / 3,
 								dd.Indices16,
 								Format.Index16,
 								dd.PrimitiveVerticesValue);
@@ -228,11 +230,13 @@ namespace ElvaRo.RenderingEngine9
 						}
 						else if (dd.PrimitiveVerticesValue != null && (2 < dd.PrimitiveVerticesValue.Length))
 						{
+							m_dxDevice.VertexFormat = VertexFormat.Position | VertexFormat.Diffuse;
+							m_dxDevice.VertexDeclaration = m_vdPositionValue;
 							m_dxDevice.DrawIndexedUserPrimitives<ushort, PositionValue>(
-								SharpDX.Direct3D9.PrimitiveType.LineList,
+								SharpDX.Direct3D9.PrimitiveType.TriangleList,
 								0,
 								dd.PrimitiveVerticesValue.Length,
-								dd.Indices16.Length / 2,
+								dd.Indices16.Length / 3,
 								dd.Indices16,
 								Format.Index16,
 								dd.PrimitiveVerticesValue);

@@ -61,11 +61,15 @@ namespace ElvaRo.RenderingEngine9
 
                         else if (dd.PrimitiveVerticesValue != null && 2 < dd.PrimitiveVerticesValue.Length)
                         {
+                            //Obsolete in DX9, but still use in practice to improve performance:
+                            m_dxDevice.VertexFormat = SharpDX.Direct3D9.VertexFormat.Position | SharpDX.Direct3D9.VertexFormat.Diffuse;
+                            m_dxDevice.VertexDeclaration = m_vdPositionValue;
+
                             m_dxDevice.DrawIndexedUserPrimitives(
                                 SharpDX.Direct3D9.PrimitiveType.TriangleStrip,
                                 0,
                                 dd.PrimitiveVerticesValue.Length,
-                                dd.Indices16.Length / 2,
+                                dd.Indices16.Length / 3,
                                 dd.Indices16,
                                 SharpDX.Direct3D9.Format.Index16,
                                 dd.PrimitiveVerticesValue);
@@ -273,11 +277,15 @@ namespace ElvaRo.RenderingEngine9
 
                         else if (dd.PrimitiveVerticesValue != null && 2 < dd.PrimitiveVerticesValue.Length)
                         {
+                            //Obsolete in DX9, but still use in practice to improve performance:
+                            m_dxDevice.VertexFormat = SharpDX.Direct3D9.VertexFormat.Position | SharpDX.Direct3D9.VertexFormat.Diffuse;
+                            m_dxDevice.VertexDeclaration = m_vdPositionValue;
+
                             m_dxDevice.DrawIndexedUserPrimitives(
-                                SharpDX.Direct3D9.PrimitiveType.LineList,
+                                SharpDX.Direct3D9.PrimitiveType.TriangleList,
                                 0,
                                 dd.PrimitiveVerticesValue.Length,
-                                dd.Indices16.Length / 2,
+                                dd.Indices16.Length / 3,
                                 dd.Indices16,
                                 SharpDX.Direct3D9.Format.Index16,
                                 dd.PrimitiveVerticesValue);
@@ -856,11 +864,11 @@ namespace ElvaRo.RenderingEngine9
                         m_dxDevice.Indices = dd.vertexIndexs;
 
                         // Set stream source #0 to the vertex buffer containing the triangle vertices, each with a stride of 12 bytes (one Vector3)
-                        m_dxDevice.SetStreamSourceFrequency(0, dd.PrimitiveCount, StreamSource.InstanceData);
+                        m_dxDevice.SetStreamSourceFrequency(0, dd.PrimitiveCount, StreamSource.IndexedData);
                         m_dxDevice.SetStreamSource(0, dd.geometryBuffer, 0, 12);
 
                         // Set stream source #1 to a vertex buffer containing the instance data, each with a stride of 16 bytes (one Vector4)
-                        m_dxDevice.SetStreamSourceFrequency(1, 1, StreamSource.IndexedData);
+                        m_dxDevice.SetStreamSourceFrequency(1, 1, StreamSource.InstanceData);
                         m_dxDevice.SetStreamSource(1, dd.instanceBuffer, 0, 16);
 
                         // Set the vertex declaration that's specifying which vertex stream contains what

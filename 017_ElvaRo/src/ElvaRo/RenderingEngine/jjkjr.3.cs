@@ -47,9 +47,9 @@ namespace ElvaRo.RenderingEngine
             }
             else if (drawData.mtqap != null && 2 < drawData.mtqap.Length)
             {
-              // This branch keeps whatever vertex format and declaration are already set on the
-              // device.
-              mtqfk.DrawIndexedUserPrimitives(val.PrimitiveType.TriangleStrip, 0, drawData.mtqap.Length, drawData.mtqae.Length / 2, drawData.mtqae, val.Format.Index16, drawData.mtqap);
+              mtqfk.VertexFormat = val.VertexFormat.Position | val.VertexFormat.Diffuse;
+              mtqfk.VertexDeclaration = mtqeq;
+              mtqfk.DrawIndexedUserPrimitives(val.PrimitiveType.TriangleStrip, 0, drawData.mtqap.Length, drawData.mtqae.Length / 3, drawData.mtqae, val.Format.Index16, drawData.mtqap);
             }
           }
           else if (drawData.mtqaf != null)
@@ -159,8 +159,9 @@ namespace ElvaRo.RenderingEngine
             }
             else if (drawData.mtqap != null && 2 < drawData.mtqap.Length)
             {
-              // Indexed line lists use two indices per line. For example, 10 indices give 5 lines.
-              mtqfk.DrawIndexedUserPrimitives(val.PrimitiveType.LineList, 0, drawData.mtqap.Length, drawData.mtqae.Length / 2, drawData.mtqae, val.Format.Index16, drawData.mtqap);
+              mtqfk.VertexFormat = val.VertexFormat.Position | val.VertexFormat.Diffuse;
+              mtqfk.VertexDeclaration = mtqeq;
+              mtqfk.DrawIndexedUserPrimitives(val.PrimitiveType.TriangleList, 0, drawData.mtqap.Length, drawData.mtqae.Length / 3, drawData.mtqae, val.Format.Index16, drawData.mtqap);
             }
           }
           else if (drawData.mtqaf != null)
