@@ -135,7 +135,7 @@ internal partial class jjkjr : RenderingEngineBase
 					}
 					// The same rounding to multiples of three is applied to strips as to lists.
 					batchCount -= batchCount % verticesPerPrimitive;
-					mtqfk.DrawIndexedUserPrimitives(primitiveType, start, batchCount, batchCount / verticesPerPrimitive, indices, indexFormat, vertices);
+					mtqfk.DrawIndexedUserPrimitives(primitiveType, start, batchCount, batchCount - 2, indices, indexFormat, vertices);
 				}
 			}
 			else

@@ -190,7 +190,7 @@ namespace ElvaRo.RenderingEngine9
                         }
 
                         chunkSize -= chunkSize % primitiveSize;
-                        m_dxDevice.DrawIndexedUserPrimitives(primitiveType, index, chunkSize, chunkSize/primitiveSize, indices, indexFormat, vertices);
+                        m_dxDevice.DrawIndexedUserPrimitives(primitiveType, index, chunkSize, chunkSize - 2, indices, indexFormat, vertices);
                         index += chunkSize;
                     }
                 }
