@@ -432,8 +432,11 @@ namespace ElvaRo.RenderingEngine9
 				else
 				{
 					// Disable counts
-					CurrentEffectSetValue("DirectionalLightCount", 0);
-					CurrentEffectSetValue("PointLightCount", 0);
+					if(m_currentEffect != null)
+					{
+						m_currentEffect.SetValue("DirectionalLightCount", 0);
+						m_currentEffect.SetValue("PointLightCount", 0);
+					}
 
 				}
 			}
@@ -824,9 +827,9 @@ namespace ElvaRo.RenderingEngine9
 						catch
 						{
 						}
+						m_currentEffect.Technique = null;
 						m_currentEffect.Dispose();
 					}
-					m_currentEffect.Technique = null;
 				}
 
 				if(m_GDIMeasureOnly != null)

@@ -410,8 +410,11 @@ namespace ElvaRo.RenderingEngine9
                 }
                 else
                 {
-                    CurrentEffectSetValue("DirectionalLightCount", 0);
-                    CurrentEffectSetValue("PointLightCount", 0);
+                    if (m_currentEffect != null)
+                    {
+                        m_currentEffect.SetValue("DirectionalLightCount", 0);
+                        m_currentEffect.SetValue("PointLightCount", 0);
+                    }
                 }
             }
             else
@@ -751,10 +754,10 @@ namespace ElvaRo.RenderingEngine9
                         catch(Exception)
                         {
                         }
+                        // The technique is cleared before the effect is disposed.
+                        m_currentEffect.Technique = null;
                         m_currentEffect.Dispose();
                     }
-                    // The technique is cleared even when the effect was already disposed.
-                    m_currentEffect.Technique = null;
                 }
 
 

@@ -820,9 +820,9 @@ namespace CrossPlatformLibrary.SharpDX
                         catch
                         {
                         }
+                        mtqef.Technique = null;
                         mtqef.Dispose();
                     }
-                    mtqef.Technique = null;
                 }
                 if (mtqfr != null)
                 {
