@@ -336,12 +336,15 @@ namespace ElvaRo.RenderingEngine9
             VertexBuffer pOutBuffer = vbIn as VertexBuffer;
             if (pOutBuffer == null)
                 return false;
-            // Every type other than TriangleListPrimitives is given the PositionColored stride,
-            // including the value-based types.
+            // Every type other than the two triangle lists is given the PositionColored stride.
             int iCurrentStreamStride = 0;
             if (type == DrawDataType3D.TriangleListPrimitives)
             {
                 iCurrentStreamStride = PositionNormalColored.StrideSize;
+            }
+            else if (type == DrawDataType3D.TriangleListPrimitivesValue)
+            {
+                iCurrentStreamStride = PositionNormalValue.StrideSize;
             }
             else
             {
@@ -837,8 +840,9 @@ namespace ElvaRo.RenderingEngine9
                 m_listLights.Add(li);
 
                 ct++;
-                // Only the Directional and PointOfLight types are counted for the effect. Any
-                // other type still occupies a device slot but is not passed to the shader.
+                // Only enabled Directional and PointOfLight lights are counted for the effect. Any
+                // other light still occupies a device slot but is not passed to the shader.
+                if (item.m_bEnabled)
                 switch (item.m_type)
                 {
                     case RenderingDefinitions.LightType.Directional:

@@ -341,6 +341,8 @@ namespace ElvaRo.RenderingEngine9
             int vertexStrideSize = 0;
             if (type == DrawDataType3D.TriangleListPrimitives)
                 vertexStrideSize = 28;
+            else if (type == DrawDataType3D.TriangleListPrimitivesValue)
+                vertexStrideSize = PositionNormalValue.StrideSize;
             else
                 vertexStrideSize = 16;
 
@@ -783,8 +785,9 @@ namespace ElvaRo.RenderingEngine9
 
                 idx++;
 
-                // The shader counts include every directional and point light whether it is
-                // enabled or not; other light types go to the device only.
+                // The shader counts include only enabled directional and point lights; other
+                // light types go to the device only.
+                if (l.m_bEnabled)
                 switch (l.m_type)
                 {
                     case LightType.Directional:

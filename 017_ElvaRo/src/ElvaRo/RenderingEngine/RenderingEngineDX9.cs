@@ -796,7 +796,8 @@ namespace ElvaRo.RenderingEngine
                 lightIndex++;
 
                 // Every light is also set as a fixed-function light above; this switch only sorts
-                // the two kinds that the shader handles separately.
+                // the two kinds that the shader handles separately, and only enabled ones.
+                if (light.mtsqi)
                 switch (light.mtsqj)
                 {
                     case jjknc.mtskm:
