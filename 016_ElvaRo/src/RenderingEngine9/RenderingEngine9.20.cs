@@ -355,6 +355,7 @@ namespace ElvaRo.RenderingEngine9
             DrawData.Dispose(reversedDrawData);
             reversedDrawData = CombineDrawData(aReversedXLower, false, true);
 
+            DrawData.Dispose(dd);
             dd = CombineDrawData(aNormalXLower, false, true);
         }
         

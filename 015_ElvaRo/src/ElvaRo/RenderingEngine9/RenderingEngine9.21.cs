@@ -271,6 +271,7 @@ namespace ElvaRo.RenderingEngine9
 				DrawData.Dispose(reversedDrawData);
 				reversedDrawData = CombineDrawData(lstReverseFillData, false, true);
 
+				DrawData.Dispose(dd);
 				dd = CombineDrawData(lstFillData, false, true);
 			}
 		}
