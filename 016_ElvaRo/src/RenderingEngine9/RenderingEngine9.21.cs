@@ -300,7 +300,7 @@ namespace ElvaRo.RenderingEngine9
 			if (zAxisReversed)
 				bPrimarySurfaceSideLit = !bPrimarySurfaceSideLit;
 
-			if (!suppressLighting && useIndexedTriangleList)
+			if (!suppressLighting && (useIndexedTriangleList || isSmoothShading))
 			{
 				// The normal routines take 32-bit indices, so 16-bit data is widened first.
 				uint[] srcIndices32 = drawData.Indices32;
@@ -354,6 +354,7 @@ namespace ElvaRo.RenderingEngine9
 				DrawData.Dispose(drawDataSCache);
 			}
 			drawDataSCache = drawData;	//catch the new DrawData for future reference
+			ddSCache = drawData;
 			dd = drawData;
 
 			if (useVertexBuffers)

@@ -330,7 +330,7 @@ namespace ElvaRo.RenderingEngine9
             if (zAxisReversed)
                 sideLit = !sideLit;
 
-            if (!suppressLighting && useIndexedTriangleList)
+            if (!suppressLighting && (useIndexedTriangleList || isSmoothShading))
             {
                 // Normal averaging needs 32 bit indices, so 16 bit data is widened first. drawData
                 // keeps its own stored format.
@@ -370,6 +370,7 @@ namespace ElvaRo.RenderingEngine9
             if (cachedDD != drawData)
                 DrawData.Dispose(cachedDD);
             cachedDD = drawData;
+            ddSCache = drawData;
             dd = drawData;
 
             if (useVertexBuffers)

@@ -265,7 +265,7 @@ namespace ElvaRo.DxEngine
             bool useMeshWindingOrder_autoSort = (!clockwise);
             if (invertWinding)
                 useMeshWindingOrder_autoSort = !useMeshWindingOrder_autoSort;
-            if (!skipNormals && reuseMesh)
+            if (!skipNormals && (reuseMesh || keepNormals))
             {
                 // The normal routines take 32-bit indices, so 16-bit faces are widened first.
                 uint[] faces = mesh.FacesUInt;
@@ -298,6 +298,7 @@ namespace ElvaRo.DxEngine
             // mesh still in use would destroy the one being returned.
             if (oldSurfaceMesh != mesh)
                 DxMeshBase.ReleaseResources(oldSurfaceMesh);
+            previousMesh = mesh;
             surfaceMesh = mesh;
 
             if (createBuffers)
