@@ -120,12 +120,11 @@ namespace ElvaRo.RenderingEngine9
                 ref Object m_vbStaticSurface, ref Object m_ibStaticSurface, ref DrawDataType3D m_staticSurfaceDrawDataType)
         {
 
-            // Six vertices per quad. The row stride is sized for iVertexCols + 1 quads, while the
-            // loop below fills only iVertexCols quads per row. With 10 columns the stride is 66
-            // and 60 slots are written, leaving 6 default vertices at the end of each row.
-            int nVerts = (iVertexCols + 1) * 6;
-            // Total vertex slots: iVertexRows * nVerts. With 4 rows and 10 columns that is 4 * 66
-            // = 264.
+            // Six vertices per quad, and the loop below fills iVertexCols quads per row. With 10
+            // columns the row stride is 60.
+            int nVerts = iVertexCols * 6;
+            // Total vertex slots: iVertexRows * nVerts. With 4 rows and 10 columns that is 4 * 60
+            // = 240.
             int nPrimitives = iVertexRows * nVerts;
 
 
@@ -279,8 +278,6 @@ namespace ElvaRo.RenderingEngine9
                     for (int nextRow = 0; nextRow < iVertexRows; nextRow++)
                     {
                         // k moves in steps of 6, one quad at a time, within the row stride nVerts.
-                        // Because nVerts counts iVertexCols + 1 quads, the last step of each row
-                        // reads the unfilled default slots.
                         for (int k = nextRow * nVerts; k < nextRow * nVerts + nVerts; k += 6)
                         {
                             v0 = newDD.PrimitiveVerticesWithNormals[k].Position;

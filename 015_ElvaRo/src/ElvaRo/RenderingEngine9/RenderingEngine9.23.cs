@@ -97,7 +97,7 @@ namespace ElvaRo.RenderingEngine9
             #region Fill surface V2
             // Calculate map triangle list
 
-            int primitiveVertexCount = (iVertexCols + 1) * 6;
+            int primitiveVertexCount = iVertexCols * 6;
 
             int surfaceVertexCount = iVertexRows * primitiveVertexCount;
             DrawData3DDirectX dd3 = new DrawData3DDirectX(this);
