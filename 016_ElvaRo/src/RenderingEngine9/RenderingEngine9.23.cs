@@ -382,6 +382,7 @@ namespace ElvaRo.RenderingEngine9
             {
                 try
                 {
+                    settings.deviceType = RenderingDefinitions.DeviceType.Software;
                     m_deviceTypeRE = RenderingDefinitions.DeviceType.Software;
                     CreateGraphicsDeviceCommon(controlParent, settings, cloneEffects);
                 }

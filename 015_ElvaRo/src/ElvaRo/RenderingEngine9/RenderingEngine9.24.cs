@@ -318,7 +318,7 @@ namespace ElvaRo.RenderingEngine9
 			{
 				try
 				{
-	                m_deviceTypeRE = ElvaRo.RenderingDefinitions.DeviceType.Software;
+	                ini.deviceType = m_deviceTypeRE = ElvaRo.RenderingDefinitions.DeviceType.Software;
 					bDeviceCreated = CreateGraphicsDeviceCommon(parentControl, ini, cloneEffects);
 				}
 				catch (ElvaRo.RenderingEngine.EngineException ex)
