@@ -411,14 +411,14 @@ namespace ElvaRo.RenderingEngine9
 
         /// <summary>
         /// Assumes every shape has the same vertex count, so the shape index is the vertex index
-        /// divided by that count. For example, 40 vertices and 4 colours give 10 per shape, so
+        /// divided by that count. For example, 40 vertices for 4 points give 10 per shape, so
         /// vertex 23 takes colour 2. Vertices with TransparentColor keep that colour, so
         /// see-through parts stay invisible.
         /// </summary>
         void SetColorsWitStaticStride(ref FastColored2DVertexDirectX[] aVertices, int iCount, ArgbColorArray aiColor1)
         {
             int aVerticesLength = aVertices.Length;
-            int iVerticeCountPerShape = aVerticesLength / aiColor1.Length;
+            int iVerticeCountPerShape = aVerticesLength / iCount;
             for(int i=0;i<aVerticesLength;i++)
             {
                 if(aVertices[i].Color!= TransparentColor)

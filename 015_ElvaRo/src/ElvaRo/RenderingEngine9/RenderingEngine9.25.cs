@@ -491,11 +491,11 @@ namespace ElvaRo.RenderingEngine9
 		/// use 1st ArgbColor, second part use 2nd ArgbColor.
 		private void SetColorsWitStaticStride(ref FastColored2DVertexDirectX[] aVertices, int iCount, ArgbColorArray aiColor1)
 		{
-			// Example: 40 vertices and 4 colours give stride 10, so vertices 0 to 9 take colour 0,
+			// Example: 40 vertices for 4 points give stride 10, so vertices 0 to 9 take colour 0,
 			// 10 to 19 take colour 1, and so on.
 			int aCount = aVertices.Length;
-			/// /col count
-			int stride = aCount / aiColor1.Length;
+			/// /point count
+			int stride = aCount / iCount;
 			for (int stIx = 0; stIx < aCount; stIx++)
 			{
 				/// No throught space color assigning
