@@ -198,7 +198,7 @@ namespace ElvaRo.RenderingEngine9
             // triangles, or 90 vertices.
             int count = _w * 2 + (_w - 1) * circleCount;
 
-            if (allowEndJoint)
+            if (allowEndJoint || (polyLinePoints[0].X == polyLinePoints[v - 1].X && polyLinePoints[0].Y == polyLinePoints[v - 1].Y))
                 count = _w * 2 + _w * circleCount;
 
             // A begin circle is drawn at the first point of the first segment. This has to be
