@@ -1037,14 +1037,14 @@ namespace ElvaRo.RenderingEngine11
                         Vector3 vVertexColliOut = new Vector3(0);
                         Vector3.TransformCoordinate(ref intersectionPointVector, ref m_worldMatrix, out vVertexColliOut);
 
-                        // As in the volume test, the eye distance of the closest triangle in each
-                        // mesh is kept only when no world coordinate is zero. A later mesh in the
-                        // chain overwrites the distance from an earlier one.
-                        if (vVertexColliOut.X != 0 && vVertexColliOut.Y != 0 && vVertexColliOut.Z != 0)
-                            distance = (float)Math.Sqrt(
+                        // The eye distance of the closest triangle in each mesh is kept unless the
+                        // world point is exactly the origin. A farther hit in a later mesh does
+                        // not replace a nearer one.
+                        if (vVertexColliOut.X != 0 || vVertexColliOut.Y != 0 || vVertexColliOut.Z != 0)
+                            distance = Math.Min(distance, (float)Math.Sqrt(
                                 Math.Pow(vVertexColliOut.X - m_eyePosition.X, 2) +
                                 Math.Pow(vVertexColliOut.Y - m_eyePosition.Y, 2) +
-                                Math.Pow(vVertexColliOut.Z - m_eyePosition.Z, 2));
+                                Math.Pow(vVertexColliOut.Z - m_eyePosition.Z, 2)));
                     }
                 }
 

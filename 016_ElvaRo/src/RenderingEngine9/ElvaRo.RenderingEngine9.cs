@@ -577,15 +577,15 @@ namespace ElvaRo.RenderingEngine9
 					}
 					
 					// Only meshes whose nearest hit was found are turned into world space and
-					// measured from the eye. A later mesh in the chain overwrites the distance of
-					// an earlier one rather than keeping the smaller value.
+					// measured from the eye. A farther hit in a later mesh does not replace a
+					// nearer one.
 					if (minCollDist < float.MaxValue)
 					{
 						SharpDX.Vector3 v3CollPoint;
 						SharpDX.Vector3.TransformCoordinate(ref v3CollisionPoint,ref m_worldTransformMatrice,out v3CollPoint);
 						// Make sure that the coordinates of the collision point exists.
-						if (v3CollPoint.X != 0 && v3CollPoint.Y != 0 && v3CollPoint.Z != 0)
-							distance = (float)Math.Sqrt(Math.Pow(v3CollPoint.X - m_eyePosition.X, 2) + Math.Pow(v3CollPoint.Y - m_eyePosition.Y, 2) + Math.Pow(v3CollPoint.Z - m_eyePosition.Z, 2));
+						if (v3CollPoint.X != 0 || v3CollPoint.Y != 0 || v3CollPoint.Z != 0)
+							distance = Math.Min(distance, (float)Math.Sqrt(Math.Pow(v3CollPoint.X - m_eyePosition.X, 2) + Math.Pow(v3CollPoint.Y - m_eyePosition.Y, 2) + Math.Pow(v3CollPoint.Z - m_eyePosition.Z, 2)));
 					}
 				}
 				// Advances by the count of this mesh even when its type is not a triangle list, so
@@ -638,10 +638,10 @@ namespace ElvaRo.RenderingEngine9
 								var newRay = new SharpDX.Ray(v3NewCamera, pickRay.Direction);
 								if (newRay.Intersects(ref drawData.PrimitiveVerticesWithNormals[drawData.Indices32[lp]].Position, ref drawData.PrimitiveVerticesWithNormals[drawData.Indices32[lp+1]].Position, ref drawData.PrimitiveVerticesWithNormals[drawData.Indices32[lp+2]].Position, out colPoint)) 
 								{
-									// Distance is measured from the original ray origin, not the
-									// shifted one, so hits from exploded and non-exploded calls
-									// are compared on the same scale.
-									collDistance = SharpDX.Vector3.Distance(pickRay.Position, colPoint);
+									// Distance is measured from the shifted ray origin, so hits
+									// from exploded and non-exploded calls are compared on the
+									// same scale.
+									collDistance = SharpDX.Vector3.Distance(v3NewCamera, colPoint);
 									// Keeps the nearest hit only. Because distance starts at
 									// float.MaxValue, the first hit always passes.
 									if (collDistance < distance)
@@ -693,7 +693,7 @@ namespace ElvaRo.RenderingEngine9
 								var newRay = new SharpDX.Ray(v3NewCamera,pickRay.Direction);
 								if (newRay.Intersects(ref drawData.PrimitiveVerticesWithNormals[drawData.Indices16[lp]].Position, ref drawData.PrimitiveVerticesWithNormals[drawData.Indices16[lp+1]].Position, ref drawData.PrimitiveVerticesWithNormals[drawData.Indices16[lp+2]].Position, out colPoint)) 
 								{
-									collDistance = SharpDX.Vector3.Distance(pickRay.Position, colPoint);
+									collDistance = SharpDX.Vector3.Distance(v3NewCamera, colPoint);
 									if (collDistance < distance)
 									{
 										SharpDX.Vector3 vV1 = drawData.PrimitiveVerticesWithNormals[drawData.Indices16[lp]].Position;
@@ -744,7 +744,7 @@ namespace ElvaRo.RenderingEngine9
 											SharpDX.Vector3.TransformCoordinate(ref pickRay.Position,ref tm,out v3NewCamera);
 											var newRay = new SharpDX.Ray(v3NewCamera,pickRay.Direction);
 											if (newRay.Intersects(ref drawData.PrimitiveVerticesWithNormals[lp].Position, ref drawData.PrimitiveVerticesWithNormals[lp+1].Position, ref drawData.PrimitiveVerticesWithNormals[lp+2].Position, out colPoint)) 
-											{	collDistance = SharpDX.Vector3.Distance(pickRay.Position, colPoint);
+											{	collDistance = SharpDX.Vector3.Distance(v3NewCamera, colPoint);
 												if (collDistance < distance)
 												{
 													SharpDX.Vector3 vV1 = drawData.PrimitiveVerticesWithNormals[lp].Position;

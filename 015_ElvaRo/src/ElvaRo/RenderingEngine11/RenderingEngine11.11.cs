@@ -60,10 +60,9 @@ namespace ElvaRo.RenderingEngine11
                             SharpDX.Ray tempPickRay = new SharpDX.Ray(tempV, pickRay.Direction);
                             if (tempPickRay.Intersects(ref vec1, ref vec2, ref vec3, out vIntersectionPoint))
                             {
-                                // Distance is measured from the untranslated ray origin to a hit
-                                // found in slice-local space, so it is only comparable between
-                                // triangles of this same slice.
-                                fNewDist = SharpDX.Vector3.Distance(pickRay.Position, vIntersectionPoint);
+                                // Distance is measured from the shifted ray origin to the hit
+                                // found in slice-local space, so it compares across slices.
+                                fNewDist = SharpDX.Vector3.Distance(tempV, vIntersectionPoint);
                                 if (fNewDist < fDist)
                                 {
                                     // Copies are passed by ref so UpdateCollisionDistance cannot
@@ -123,7 +122,7 @@ namespace ElvaRo.RenderingEngine11
                                 SharpDX.Ray tempPickRay = new SharpDX.Ray(tempV, pickRay.Direction);
                                 if (tempPickRay.Intersects(ref vec1, ref vec2, ref vec3, out vIntersectionPoint))
                                 {
-                                    fNewDist = SharpDX.Vector3.Distance(pickRay.Position, vIntersectionPoint);
+                                    fNewDist = SharpDX.Vector3.Distance(tempV, vIntersectionPoint);
                                     if (fNewDist < fDist)
                                     {
                                         SharpDX.Vector3 V1 = vec1;
@@ -902,10 +901,10 @@ namespace ElvaRo.RenderingEngine11
                     {
                         SharpDX.Vector3 worldPos;
                         SharpDX.Vector3.TransformCoordinate(ref tempIntersectPoint, ref m_worldMatrix, out worldPos);
-                        // As with volumes, a world hit with any zero coordinate is not used as the
-                        // distance, and a later mesh overwrites an earlier mesh's distance.
-                        if (worldPos.X != 0 && worldPos.Y != 0 && worldPos.Z != 0)
-                            distance = (float)Math.Sqrt(Math.Pow(worldPos.X - m_eyePosition.X, 2) + Math.Pow(worldPos.Y - m_eyePosition.Y, 2) + Math.Pow(worldPos.Z - m_eyePosition.Z, 2));
+                        // A world hit exactly at the origin is not used as the distance, and a
+                        // farther hit in a later mesh does not replace a nearer one.
+                        if (worldPos.X != 0 || worldPos.Y != 0 || worldPos.Z != 0)
+                            distance = Math.Min(distance, (float)Math.Sqrt(Math.Pow(worldPos.X - m_eyePosition.X, 2) + Math.Pow(worldPos.Y - m_eyePosition.Y, 2) + Math.Pow(worldPos.Z - m_eyePosition.Z, 2)));
                     }
                 }
                 // The offset grows by this mesh's index or vertex count, even for meshes that are

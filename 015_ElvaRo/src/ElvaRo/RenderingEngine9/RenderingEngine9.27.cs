@@ -621,10 +621,10 @@ namespace ElvaRo.RenderingEngine9
                     {
                         Vector3 p;
                         Vector3.TransformCoordinate(ref hitPoint, ref m_worldTransformMatrice, out p);
-                        // If any world coordinate is exactly zero, distance keeps its previous
-                        // value.
-                        if (p.X != 0 && p.Y != 0 && p.Z != 0)
-                            distance = (float)Math.Sqrt(Math.Pow(p.X - m_eyePosition.X, 2) + Math.Pow(p.Y - m_eyePosition.Y, 2) + Math.Pow(p.Z - m_eyePosition.Z, 2));
+                        // If the world point is exactly the origin, distance keeps its previous
+                        // value. A farther hit in a later mesh does not replace a nearer one.
+                        if (p.X != 0 || p.Y != 0 || p.Z != 0)
+                            distance = Math.Min(distance, (float)Math.Sqrt(Math.Pow(p.X - m_eyePosition.X, 2) + Math.Pow(p.Y - m_eyePosition.Y, 2) + Math.Pow(p.Z - m_eyePosition.Z, 2)));
                     }
                 }
 
@@ -690,9 +690,9 @@ namespace ElvaRo.RenderingEngine9
                                                  ref drawData.PrimitiveVerticesWithNormals[drawData.Indices32[i + 2]].Position,
                                                  out intersectionPoint))
                             {
-                                // The distance is measured from the original ray origin to the hit
+                                // The distance is measured from the shifted ray origin to the hit
                                 // point on the unmoved triangle.
-                                distance = Vector3.Distance(pickRay.Position, intersectionPoint);
+                                distance = Vector3.Distance(newPos, intersectionPoint);
                                 // Only a strictly nearer hit replaces the current result, so on
                                 // equal distances the earlier triangle wins.
                                 if (distance < nearestIntersection)
@@ -755,7 +755,7 @@ namespace ElvaRo.RenderingEngine9
                                                  ref drawData.PrimitiveVerticesWithNormals[drawData.Indices16[i + 1]].Position,
                                                  ref drawData.PrimitiveVerticesWithNormals[drawData.Indices16[i + 2]].Position, out intersectionPoint))
                             {
-                                distance = Vector3.Distance(pickRay.Position, intersectionPoint);
+                                distance = Vector3.Distance(newPos, intersectionPoint);
                                 if (distance < nearestIntersection)
                                 {
                                     Vector3 v3V1, v3V2, v3V3;
@@ -815,7 +815,7 @@ namespace ElvaRo.RenderingEngine9
                                 Ray newRay = new Ray(newPos, pickRay.Direction);
                                 if (newRay.Intersects(ref drawData.PrimitiveVerticesWithNormals[i].Position, ref drawData.PrimitiveVerticesWithNormals[i + 1].Position, ref drawData.PrimitiveVerticesWithNormals[i + 2].Position, out intersectionPoint))
                                 {
-                                    distance = Vector3.Distance(pickRay.Position, intersectionPoint);
+                                    distance = Vector3.Distance(newPos, intersectionPoint);
                                     if (distance < nearestIntersection)
                                     {
                                         Vector3 v3V1, v3V2, v3V3;

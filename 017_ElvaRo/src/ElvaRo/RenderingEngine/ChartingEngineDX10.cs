@@ -711,8 +711,8 @@ namespace ElvaRo.RenderingEngine
                     {
                         Vector3 pos_;
                         Vector3.TransformCoordinate(ref mousePosition, ref mtrjw, out pos_);
-                        if (pos_.X != 0 && pos_.Y != 0 && pos_.Z != 0)
-                            distance = (float)Math.Sqrt(Math.Pow(pos_.X - mttub.X, 2) + Math.Pow(pos_.Y - mttub.Y, 2) + Math.Pow(pos_.Z - mttub.Z, 2));
+                        if (pos_.X != 0 || pos_.Y != 0 || pos_.Z != 0)
+                            distance = Math.Min(distance, (float)Math.Sqrt(Math.Pow(pos_.X - mttub.X, 2) + Math.Pow(pos_.Y - mttub.Y, 2) + Math.Pow(pos_.Z - mttub.Z, 2)));
                     }
                 }
                 // Entries of every topology advance index_base, keeping global numbering aligned
