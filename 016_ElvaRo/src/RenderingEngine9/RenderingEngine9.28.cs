@@ -480,6 +480,15 @@ namespace ElvaRo.RenderingEngine9
       return cn;
     }
 
+    private static int GetTexturedVertexIndex(DrawDataDirectX ddd, int i)
+    {
+      if (ddd.Indices32 != null)
+        return (int)ddd.Indices32[i];
+      if (ddd.Indices16 != null)
+        return ddd.Indices16[i];
+      return i;
+    }
+
     /// <summary>
     /// Wires
     ///  - Transform line points to rotated coordinate system of
@@ -859,16 +868,20 @@ namespace ElvaRo.RenderingEngine9
                 test3 = new Vector3(x + 1, y + 1, 0);
                 test4 = new Vector3(x - 1, y + 1, 0);
 
-                int n = vertices.Length;
+                // An indexed grid that still shares vertices is read through its index list.
+                int n = ddDirectX.Indices32 != null ? ddDirectX.Indices32.Length : (ddDirectX.Indices16 != null ? ddDirectX.Indices16.Length : vertices.Length);
 
                 for (int i = 0; i < n; i += 3)
                 {
-                  v0.X = vertices[i].X;
-                  v0.Y = vertices[i].Y;
-                  v1.X = vertices[i + 1].X;
-                  v1.Y = vertices[i + 1].Y;
-                  v2.X = vertices[i + 2].X;
-                  v2.Y = vertices[i + 2].Y;
+                  int k0 = GetTexturedVertexIndex(ddDirectX, i);
+                  int k1 = GetTexturedVertexIndex(ddDirectX, i + 1);
+                  int k2 = GetTexturedVertexIndex(ddDirectX, i + 2);
+                  v0.X = vertices[k0].X;
+                  v0.Y = vertices[k0].Y;
+                  v1.X = vertices[k1].X;
+                  v1.Y = vertices[k1].Y;
+                  v2.X = vertices[k2].X;
+                  v2.Y = vertices[k2].Y;
 
                   if (CheckIfPointIsInsideTriangle(v0, v1, v2, test1) ||
                       CheckIfPointIsInsideTriangle(v0, v1, v2, test2) ||

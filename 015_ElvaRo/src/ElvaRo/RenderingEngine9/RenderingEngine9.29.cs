@@ -444,6 +444,15 @@ namespace ElvaRo.RenderingEngine9
             }
             return ret;
         }
+
+        private static int GetTexturedVertexIndex(DrawDataDirectX ddd, int i)
+        {
+            if (ddd.Indices32 != null)
+                return (int)ddd.Indices32[i];
+            if (ddd.Indices16 != null)
+                return ddd.Indices16[i];
+            return i;
+        }
         /// <summary>
         /// Returns true if (x, y) lies on any segment or triangle of the draw data. A NaN x means
         /// there is no mouse position, and the method returns false. Draw data that is not DirectX,
@@ -839,7 +848,7 @@ namespace ElvaRo.RenderingEngine9
                     case DrawDataType.TexturedTriangleListPrimitives:
                         // After a non-GPU conversion these vertices form a plain triangle list,
                         // which is what this test expects. An indexed grid that still shares
-                        // vertices is tested as consecutive groups of three as stored.
+                        // vertices is read through its index list, three indices per triangle.
                         if (ddd.TextureVertices != null && ddd.TextureVertices.Length >= 3)
                         {
                             TransformedColoredTextured[] c;
@@ -852,15 +861,18 @@ namespace ElvaRo.RenderingEngine9
                             p2 = new Vector3(x + 1, y + 1, 0);
                             p3 = new Vector3(x - 1, y + 1, 0);
                             c = ddd.TextureVertices;
-                            int iLength = c.Length;
+                            int iLength = ddd.Indices32 != null ? ddd.Indices32.Length : (ddd.Indices16 != null ? ddd.Indices16.Length : c.Length);
                             for (int i = 0; i < iLength; i += 3)
                             {
-                                v0.X = c[i].X;
-                                v0.Y = c[i].Y;
-                                v1.X = c[i + 1].X;
-                                v1.Y = c[i + 1].Y;
-                                v2.X = c[i + 2].X;
-                                v2.Y = c[i + 2].Y;
+                                int k0 = GetTexturedVertexIndex(ddd, i);
+                                int k1 = GetTexturedVertexIndex(ddd, i + 1);
+                                int k2 = GetTexturedVertexIndex(ddd, i + 2);
+                                v0.X = c[k0].X;
+                                v0.Y = c[k0].Y;
+                                v1.X = c[k1].X;
+                                v1.Y = c[k1].Y;
+                                v2.X = c[k2].X;
+                                v2.Y = c[k2].Y;
                                 if (CheckIfPointIsInsideTriangle(v0, v1, v2, p0) ||
                                     CheckIfPointIsInsideTriangle(v0, v1, v2, p1) ||
                                     CheckIfPointIsInsideTriangle(v0, v1, v2, p2) ||
