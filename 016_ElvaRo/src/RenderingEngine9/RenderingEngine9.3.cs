@@ -158,7 +158,7 @@ namespace ElvaRo.RenderingEngine9
             coordsW, null, separateLines, linePattern, patternScale,
             iArgb);
           iCount = aCoords.Length;
-          DrawData3DDirectX[] aDD = new DrawData3DDirectX[iCount - 1];
+          DrawData3DDirectX[] aDD = new DrawData3DDirectX[Math.Max(iCount - 1, 0)];
           // The patterned output comes in start/end pairs, so pair i uses entries 2i and 2i+1.
           Parallel.For(0, iCount / 2, SM.DefaultParallelOptions,
             delegate(int i)
@@ -397,7 +397,7 @@ namespace ElvaRo.RenderingEngine9
           Vector3ColorInt[] aCoords = CreatePatterned3DHairLine(coordsW, null, separateLines, linePattern, patternScale,
                                                   iColors);
           iCount = aCoords.Length;
-          DrawData3DDirectX[] aDD = new DrawData3DDirectX[iCount - 1];
+          DrawData3DDirectX[] aDD = new DrawData3DDirectX[Math.Max(iCount - 1, 0)];
           Parallel.For(0, iCount / 2, SM.DefaultParallelOptions,
             delegate(int i)
             {

@@ -167,7 +167,7 @@ namespace ElvaRo.RenderingEngine9
                 {
                     Vector3ColorInt[] aCoords = CreatePatterned3DHairLine(coordsW, null, separateLines, linePattern, patternScale, iColor);
                     count = aCoords.Length;
-                    DrawData3DDirectX[] aDD = new DrawData3DDirectX[count - 1];
+                    DrawData3DDirectX[] aDD = new DrawData3DDirectX[Math.Max(count - 1, 0)];
 
                     // Patterned output holds dash segments as start/end pairs, so only count/2
                     // iterations run and the slots of aDD from count/2 onward stay null.
@@ -417,7 +417,7 @@ namespace ElvaRo.RenderingEngine9
                     }
                     Vector3ColorInt[] aCoords = CreatePatterned3DHairLine(coordsW, null, separateLines, linePattern, patternScale, aiColors);
                     count = aCoords.Length;
-                    DrawData3DDirectX[] aDD = new DrawData3DDirectX[count - 1];
+                    DrawData3DDirectX[] aDD = new DrawData3DDirectX[Math.Max(count - 1, 0)];
 
                     Parallel.For(0, count/2, SM.DefaultParallelOptions, new Action<int>(delegate(int i)
                     {
