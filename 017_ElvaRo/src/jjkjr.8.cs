@@ -931,14 +931,15 @@ internal partial class jjkjr : RenderingEngineBase
                 }
 
 
-                // hitPoint keeps the last tested intersection, which may not be the closest one.
-                // When nothing hits, it holds whatever the last failed test left, not NaN.
-                if (ray.Intersects(ref verts[i0], ref verts[i1], ref verts[i2], out hitPoint))
+                // hitPoint keeps the point of the nearest hit found so far.
+                SharpDX.Vector3 v3Hit;
+                if (ray.Intersects(ref verts[i0], ref verts[i1], ref verts[i2], out v3Hit))
                 {
-                    distance = SharpDX.Vector3.Distance(ray.Position, hitPoint);
+                    distance = SharpDX.Vector3.Distance(ray.Position, v3Hit);
                     if (distance < closestDistance)
                     {
                         closestDistance = distance;
+                        hitPoint = v3Hit;
                     }
                     if (stopAtFirstHit)
                     {

@@ -96,13 +96,16 @@ namespace ElvaRo.RenderingEngine9
               i3 = dd.Indices32[iV + 2];
             }
           }
-          // intersectionPoint is overwritten by every test, so once the loop ends it holds the
-          // result of the last triangle tested, not the point at the nearest distance.
-          if (pickRay.Intersects(ref av3Vertices[i1], ref av3Vertices[i2], ref av3Vertices[i3], out intersectionPoint))
+          // intersectionPoint keeps the point of the nearest hit found so far.
+          SharpDX.Vector3 v3Hit;
+          if (pickRay.Intersects(ref av3Vertices[i1], ref av3Vertices[i2], ref av3Vertices[i3], out v3Hit))
           {
-            fDistance = SharpDX.Vector3.Distance(pickRay.Position, intersectionPoint);
+            fDistance = SharpDX.Vector3.Distance(pickRay.Position, v3Hit);
             if (fDistance < distance)
+            {
               distance = fDistance;
+              intersectionPoint = v3Hit;
+            }
             // With returnFirst the method returns at the first hit found in array order, which
             // need not be the nearest one.
             if (returnFirst)
