@@ -18,7 +18,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 					SharpDX.Vector3 value = new SharpDX.Vector3(mesh.mtqzu[i].mtpzl.X, mesh.mtqzu[i].mtpzl.Y, mesh.mtqzu[i].mtpzl.Z);
 					SharpDX.Vector3.Transform(ref value, ref transform, out value);
 					mesh.mtqzu[i].mtpzl = value;
-					SharpDX.Vector3.Transform(ref mesh.mtqzu[i].mtpzm, ref transform, out mesh.mtqzu[i].mtpzm);
+					SharpDX.Vector3.TransformNormal(ref mesh.mtqzu[i].mtpzm, ref transform, out mesh.mtqzu[i].mtpzm);
 				}
 				else if (mesh.mtqzx != null)
 				{
@@ -27,12 +27,12 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 				else if (mesh.mtqzy != null)
 				{
 					SharpDX.Vector3.Transform(ref mesh.mtqzy[i].mtpzl, ref transform, out mesh.mtqzy[i].mtpzl);
-					SharpDX.Vector3.Transform(ref mesh.mtqzy[i].mtpzm, ref transform, out mesh.mtqzy[i].mtpzm);
+					SharpDX.Vector3.TransformNormal(ref mesh.mtqzy[i].mtpzm, ref transform, out mesh.mtqzy[i].mtpzm);
 				}
 				else if (mesh.mtqzz != null)
 				{
 					SharpDX.Vector3.Transform(ref mesh.mtqzz[i].mtpzl, ref transform, out mesh.mtqzz[i].mtpzl);
-					SharpDX.Vector3.Transform(ref mesh.mtqzz[i].mtpzm, ref transform, out mesh.mtqzz[i].mtpzm);
+					SharpDX.Vector3.TransformNormal(ref mesh.mtqzz[i].mtpzm, ref transform, out mesh.mtqzz[i].mtpzm);
 				}
 				else if (mesh.mtraa != null)
 				{

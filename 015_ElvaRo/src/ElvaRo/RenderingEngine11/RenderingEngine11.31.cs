@@ -255,8 +255,7 @@ namespace ElvaRo.RenderingEngine11
             for (int i = 0; i < dd11.VertexCount; i++)
             {
                 // Only the first non-null vertex array is transformed. Positions get the full
-                // matrix; normals get the same matrix including translation, so this is meant for
-                // moves, as the summary says.
+                // matrix; normals get it without translation.
                 if(dd11.TV3 != null) // 3d textured
                 {
                     Vector3 oldPos = new Vector3(
@@ -265,7 +264,7 @@ namespace ElvaRo.RenderingEngine11
                                 dd11.TV3[i].Position.Z);
                     Vector3.Transform(ref oldPos, ref transformMatrix, out oldPos);
                     dd11.TV3[i].Position = oldPos;
-                    Vector3.Transform(ref dd11.TV3[i].Normal, ref transformMatrix, out dd11.TV3[i].Normal);
+                    Vector3.TransformNormal(ref dd11.TV3[i].Normal, ref transformMatrix, out dd11.TV3[i].Normal);
                 }
                 else if(dd11.V3CI != null) // 3d color int
                 {
@@ -274,12 +273,12 @@ namespace ElvaRo.RenderingEngine11
                 else if(dd11.V3NCI != null) // 3d normal color int
                 {
                     Vector3.Transform( ref dd11.V3NCI[i].Position, ref transformMatrix, out dd11.V3NCI[i].Position);
-                    Vector3.Transform(ref dd11.V3NCI[i].Normal, ref transformMatrix, out dd11.V3NCI[i].Normal);
+                    Vector3.TransformNormal(ref dd11.V3NCI[i].Normal, ref transformMatrix, out dd11.V3NCI[i].Normal);
                 }
                 else if(dd11.V3NV != null) // 3d normal vertex
                 {
                     Vector3.Transform(ref dd11.V3NV[i].Position, ref transformMatrix, out dd11.V3NV[i].Position);
-                    Vector3.Transform(ref dd11.V3NV[i].Normal, ref transformMatrix, out dd11.V3NV[i].Normal);
+                    Vector3.TransformNormal(ref dd11.V3NV[i].Normal, ref transformMatrix, out dd11.V3NV[i].Normal);
                 }
                 else if(dd11.V3V != null) // 3d (simple) vertex
                 {

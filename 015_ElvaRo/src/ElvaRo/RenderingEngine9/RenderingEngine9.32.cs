@@ -202,14 +202,16 @@ namespace ElvaRo.RenderingEngine9
 					if (dd.PositionNormalTextured != null)
 					{
 						Vector3.Transform(ref dd.PositionNormalTextured[primitiveIndex].Position, ref transformMatrix, out dd.PositionNormalTextured[primitiveIndex].Position);
-						// Normals go through the full matrix, translation included, and are not
-						// renormalised afterwards.
-						Vector3.Transform(ref dd.PositionNormalTextured[primitiveIndex].Normal, ref transformMatrix, out dd.PositionNormalTextured[primitiveIndex].Normal);
+						// Normals go through the matrix without translation and are renormalised
+						// afterwards.
+						Vector3.TransformNormal(ref dd.PositionNormalTextured[primitiveIndex].Normal, ref transformMatrix, out dd.PositionNormalTextured[primitiveIndex].Normal);
+						Vector3.Normalize(ref dd.PositionNormalTextured[primitiveIndex].Normal, out dd.PositionNormalTextured[primitiveIndex].Normal);
 					}
 					else if (dd.PositionNormalValue != null)
 					{
 						Vector3.Transform(ref dd.PositionNormalValue[primitiveIndex].Position, ref transformMatrix, out dd.PositionNormalValue[primitiveIndex].Position);
-						Vector3.Transform(ref dd.PositionNormalValue[primitiveIndex].Normal, ref transformMatrix, out dd.PositionNormalValue[primitiveIndex].Normal);
+						Vector3.TransformNormal(ref dd.PositionNormalValue[primitiveIndex].Normal, ref transformMatrix, out dd.PositionNormalValue[primitiveIndex].Normal);
+						Vector3.Normalize(ref dd.PositionNormalValue[primitiveIndex].Normal, out dd.PositionNormalValue[primitiveIndex].Normal);
 					}
 					else if (dd.PrimitiveVertices != null)
 					{
@@ -232,7 +234,8 @@ namespace ElvaRo.RenderingEngine9
 					else if( dd.PrimitiveVerticesWithNormals != null)
 					{
 						Vector3.Transform(ref dd.PrimitiveVerticesWithNormals[primitiveIndex].Position, ref transformMatrix, out dd.PrimitiveVerticesWithNormals[primitiveIndex].Position);
-						Vector3.Transform(ref dd.PrimitiveVerticesWithNormals[primitiveIndex].Normal, ref transformMatrix, out dd.PrimitiveVerticesWithNormals[primitiveIndex].Normal);
+						Vector3.TransformNormal(ref dd.PrimitiveVerticesWithNormals[primitiveIndex].Normal, ref transformMatrix, out dd.PrimitiveVerticesWithNormals[primitiveIndex].Normal);
+						Vector3.Normalize(ref dd.PrimitiveVerticesWithNormals[primitiveIndex].Normal, out dd.PrimitiveVerticesWithNormals[primitiveIndex].Normal);
 					}
 				}
 			}
