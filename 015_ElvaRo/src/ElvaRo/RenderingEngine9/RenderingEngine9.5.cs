@@ -54,9 +54,9 @@ namespace ElvaRo.RenderingEngine9
             float y = 0;
             int i = 0;
             //CENTER
-            SharpDX.Vector3 vercenter = new SharpDX.Vector3(center.X, bottom, xzDimensionSpace2);
+            SharpDX.Vector3 vercenter = new SharpDX.Vector3(0, bottom, 0);
             //CONNECTING VERTEX FOR ALL SECTORS
-            SharpDX.Vector3 verPieConnectionStart = new SharpDX.Vector3(center.X + radius - cornerRadius, yBottom, xzDimensionSpace2); ;
+            SharpDX.Vector3 verPieConnectionStart = new SharpDX.Vector3(radius - cornerRadius, yBottom, 0); ;
             // The bottom corner arc runs from three quarters of a turn back up to zero. This takes
             // the profile from the lowest point up to the outermost point of the rim.
             double angle = Math.PI * 2 -  PI_Per2Double;
@@ -66,9 +66,9 @@ namespace ElvaRo.RenderingEngine9
                 // repeatedly cannot leave a gap at the join with the top arc.
                 if (ix == roundCount)
                     angle = 0;
-                x = center.X + radius - cornerRadius + (float)(Math.Cos(angle) * cornerRadius);
+                x = radius - cornerRadius + (float)(Math.Cos(angle) * cornerRadius);
                 y = yBottom + (float)(Math.Sin(angle) * cornerRadius);
-                vertices[i++] = new SharpDX.Vector3(x, y, xzDimensionSpace2);
+                vertices[i++] = new SharpDX.Vector3(x, y, 0);
                 angle += step;
             }
             //BOTTOM INNER
@@ -77,7 +77,7 @@ namespace ElvaRo.RenderingEngine9
             // This is the centre of the top corner arc, not a lowest point. It is rotated together
             // with verPieConnectionStart to serve as the fan centre for the upper half of each
             // flat end face.
-            SharpDX.Vector3 verCircleLowestPoint = new SharpDX.Vector3(center.X + radius - cornerRadius, yTop, xzDimensionSpace2);
+            SharpDX.Vector3 verCircleLowestPoint = new SharpDX.Vector3(radius - cornerRadius, yTop, 0);
             angle = 0;
             for (int ix = 0; ix < roundCount + 1; ix++)
             {
@@ -85,13 +85,13 @@ namespace ElvaRo.RenderingEngine9
                 // the top arc ends straight above its centre.
                 if (ix == roundCount)
                     angle = 2 * Math.PI / 4;
-                x = center.X + radius - cornerRadius + (float)(Math.Cos(angle) * cornerRadius);
+                x = radius - cornerRadius + (float)(Math.Cos(angle) * cornerRadius);
                 y = yTop + (float)(Math.Sin(angle) * cornerRadius);
-                vertices[i++] = new SharpDX.Vector3(x, y, xzDimensionSpace2);
+                vertices[i++] = new SharpDX.Vector3(x, y, 0);
                 angle += step;
             }
             //UP INNER
-            SharpDX.Vector3 vertop = new SharpDX.Vector3(center.X, top, xzDimensionSpace2);
+            SharpDX.Vector3 vertop = new SharpDX.Vector3(0, top, 0);
 
 
             angle = startAngle;
