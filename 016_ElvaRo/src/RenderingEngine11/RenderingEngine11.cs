@@ -415,8 +415,7 @@ namespace ElvaRo.RenderingEngine11
             DrawData11 dd11 = dd as DrawData11;
             if (dd11 != null)
             {
-                // Returns the squared distance of the last vertex, not the minimum; the minimum
-                // squared distance is returned through fRefDistance.
+                // Returns the minimum squared distance, which is also returned through fRefDistance.
                 float distance = float.NaN;
                 
                 Vector3Normal3ColorInt[] pts = dd11.V3NCI;
@@ -439,7 +438,7 @@ namespace ElvaRo.RenderingEngine11
                     }
                 }
 
-                return distance;
+                return iCount == 0 ? distance : fRefDistance;
             }
 
             return float.NaN;

@@ -39,7 +39,7 @@ namespace ElvaRo.RenderingEngine9
                         fRefDistance = fDistance;
                     }
                 }
-                return fDistance;
+                return iLength == 0 ? fDistance : fRefDistance;
             }
             return float.NaN;
         }

@@ -86,7 +86,7 @@ namespace ElvaRo.RenderingEngine11
         }
         /// <summary>
         /// Sets fRefDistance to the smallest squared distance from the camera to any vertex. The
-        /// return value is the squared distance of the last vertex, or NaN when there are no
+        /// return value is that smallest squared distance, or NaN when there are no
         /// vertices or the data is not DrawData11.
         /// </summary>
         public override float CalculateWallDistance(RenderingEngine.DrawData dd, ref SharpDX.Vector3 camLocation, ref float fRefDistance)
@@ -109,7 +109,7 @@ namespace ElvaRo.RenderingEngine11
                     if (distance < fRefDistance)
                         fRefDistance = distance;
                 }
-                return distance;
+                return len == 0 ? distance : fRefDistance;
             }
             else
                 return float.NaN;            

@@ -39,7 +39,7 @@ internal partial class RenderingEngine9 : ElvaRo.RenderingEngine.RenderingEngine
 				if (fDistanceSqr < fRefDistance)
 					fRefDistance = fDistanceSqr;
 			}
-			return fDistanceSqr;
+			return nLen == 0 ? fDistanceSqr : fRefDistance;
 		}
 		return float.NaN;
 	}
