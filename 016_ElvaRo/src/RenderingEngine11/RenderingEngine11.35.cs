@@ -863,7 +863,7 @@ namespace ElvaRo.RenderingEngine11
         {
             int aSectors = 3;
             int c = color1;
-            // (0,-1) is turned by 120°, 240° and 360°, so the third corner points up.
+            // (0,-1) is turned by 0°, 120° and 240°, so the first corner points up.
             Vector2 initVec = new Vector2(0, -1);
             float sqrt3 = ((float)((1 / Math.PI) * 2));
             Matrix scaleMatrix = Matrix.Scaling(width * sqrt3, height * sqrt3, 0);
@@ -879,7 +879,7 @@ namespace ElvaRo.RenderingEngine11
             Vector2[] aSectorVectors2 = new Vector2[aSectors];
             for (int i = 0; i < aSectors; i++)
             {
-                Matrix previousRotMatrix = SharpDX.Matrix.RotationZ(((i + 1) * 2 * (float)Math.PI / aSectors));
+                Matrix previousRotMatrix = SharpDX.Matrix.RotationZ((i * 2 * (float)Math.PI / aSectors));
                 aSectorVectors[i] = Vector2.TransformCoordinate(initVec, previousRotMatrix);
                 aSectorVectors[i] = Vector2.TransformCoordinate(aSectorVectors[i], scaleMatrix * rotMatrix);
                 aSectorVectors2[i] = Vector2.TransformCoordinate(initVec, previousRotMatrix);
@@ -1086,7 +1086,7 @@ namespace ElvaRo.RenderingEngine11
             Vector2[] aSectorVectors = new Vector2[aSectors];
             for (int i = 0; i < aSectors; i++)
             {
-                Matrix previousRotMatrix = SharpDX.Matrix.RotationZ(((i + 1) * 2 * (float)Math.PI / aSectors));
+                Matrix previousRotMatrix = SharpDX.Matrix.RotationZ((i * 2 * (float)Math.PI / aSectors));
                 aSectorVectors[i] = Vector2.TransformCoordinate(initVec, previousRotMatrix);
                 aSectorVectors[i] = Vector2.TransformCoordinate(aSectorVectors[i], scaleMatrix * rotMatrix);
             }

@@ -568,10 +568,10 @@ namespace ElvaRo.RenderingEngine9
 
             for (int i = 0; i < iSectors; i++)
             {
-                // Each corner starts from the unit vector (0, -1), turned by 120, 240 or 360
-                // degrees. The third corner is therefore the one straight along (0, -1) before
+                // Each corner starts from the unit vector (0, -1), turned by 0, 120 or 240
+                // degrees. The first corner is therefore the one straight along (0, -1) before
                 // scaling and rotation.
-                SharpDX.Matrix _rotateionMatrix = SharpDX.Matrix.RotationZ((i + 1) * 2f * (float)Math.PI / iSectors);
+                SharpDX.Matrix _rotateionMatrix = SharpDX.Matrix.RotationZ(i * 2f * (float)Math.PI / iSectors);
                 aSectorVectors[i] = SharpDX.Vector2.TransformCoordinate(vectorX, _rotateionMatrix);
                 aSectorVectors[i] = SharpDX.Vector2.TransformCoordinate(aSectorVectors[i], scaleMatrix * rotationMatrix);
 
@@ -841,7 +841,7 @@ namespace ElvaRo.RenderingEngine9
 
             for (int i = 0; i < iSectors; i++)
             {
-                SharpDX.Matrix _rotationMatrix = SharpDX.Matrix.RotationZ((i + 1) * 2f * (float)Math.PI / iSectors);
+                SharpDX.Matrix _rotationMatrix = SharpDX.Matrix.RotationZ(i * 2f * (float)Math.PI / iSectors);
                 aSectorVectors[i] = SharpDX.Vector2.TransformCoordinate(vectorX, _rotationMatrix);
                 aSectorVectors[i] = SharpDX.Vector2.TransformCoordinate(aSectorVectors[i], scaleMatrix * rotationMatrix);
             }

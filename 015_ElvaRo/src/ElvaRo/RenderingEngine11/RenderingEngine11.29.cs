@@ -740,9 +740,9 @@ namespace ElvaRo.RenderingEngine11
             // Loop triangle
             for (int i = 0; i < pointsInTriangle; i++)
             {
-                // Turns the starting point (0, -1) by (i + 1) * 120 degrees, so the corner order
-                // starts at 120 degrees.
-                SharpDX.Matrix triangleRotation = SharpDX.Matrix.RotationZ((float)(i + 1) * 2f * (float)Math.PI / pointsInTriangle);
+                // Turns the starting point (0, -1) by i * 120 degrees, so corner 0 lies on the
+                // starting direction.
+                SharpDX.Matrix triangleRotation = SharpDX.Matrix.RotationZ((float)i * 2f * (float)Math.PI / pointsInTriangle);
 
                 _outer[i] = SharpDX.Vector2.TransformCoordinate(vector, triangleRotation);
                 _outer[i] = SharpDX.Vector2.TransformCoordinate(_outer[i], scaleMatrix * rotateMatrix);
@@ -952,7 +952,7 @@ namespace ElvaRo.RenderingEngine11
             // Loop triangle
             for (int i = 0; i < pointsInTriangle; i++)
             {
-                SharpDX.Matrix triangleRotation = SharpDX.Matrix.RotationZ((float)(i + 1) * 2f * (float)Math.PI / pointsInTriangle);
+                SharpDX.Matrix triangleRotation = SharpDX.Matrix.RotationZ((float)i * 2f * (float)Math.PI / pointsInTriangle);
 
                 _outer[i] = SharpDX.Vector2.TransformCoordinate(vector, triangleRotation);
                 _outer[i] = SharpDX.Vector2.TransformCoordinate(_outer[i], scaleMatrix * rotateMatrix);

@@ -592,9 +592,9 @@ internal partial class RenderingEngine9 : ElvaRo.RenderingEngine.RenderingEngine
 		var rvNotColoredAndOnlyTriangle2 = new Vector2[nTriangleUsedPoints];
 		for (int i = 0; i < nTriangleUsedPoints; i++)
 		{
-			// Starting from (0, -1), the vertices are rotated by 120°, 240° and 360°, giving an
+			// Starting from (0, -1), the vertices are rotated by 0°, 120° and 240°, giving an
 			// equilateral triangle centered on the origin.
-			Matrix rotation2 = Matrix.RotationZ((i + 1) * 2f * (float)Math.PI / nTriangleUsedPoints);
+			Matrix rotation2 = Matrix.RotationZ(i * 2f * (float)Math.PI / nTriangleUsedPoints);
 			rvNotColoredAndOnlyTriangle[i] = Vector2.TransformCoordinate(yAxis, rotation2);
 			rvNotColoredAndOnlyTriangle[i] = Vector2.TransformCoordinate(rvNotColoredAndOnlyTriangle[i], scaling * rotation);
 			rvNotColoredAndOnlyTriangle2[i] = Vector2.TransformCoordinate(yAxis, rotation2);

@@ -148,10 +148,10 @@ namespace ElvaRo.RenderingEngine9
 
                 for (int i = 0; i < branchCountTriangle; i++)
                 {
-                    // Corner i sits at (i + 1) * 120 degrees from the start vector, so the third
-                    // corner (360 degrees) lies on the start direction. Each corner is rotated on
+                    // Corner i sits at i * 120 degrees from the start vector, so the first
+                    // corner (0 degrees) lies on the start direction. Each corner is rotated on
                     // the unit vector first, then scaled, then rotated by the marker angle.
-                    aSectorVectors[i] = Vector2.TransformCoordinate(vec, Matrix.RotationZ((i + 1) * 2 * (float)Math.PI / branchCountTriangle));
+                    aSectorVectors[i] = Vector2.TransformCoordinate(vec, Matrix.RotationZ(i * 2 * (float)Math.PI / branchCountTriangle));
                     aSectorVectors[i] = Vector2.TransformCoordinate(aSectorVectors[i], matrixSize * matrixRotation);
                 }
 
