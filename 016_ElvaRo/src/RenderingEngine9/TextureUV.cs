@@ -127,7 +127,7 @@ namespace ElvaRo.RenderingEngine9 {
         }
 
         public override void UpdateFromStream(System.IO.Stream ms) {
-            if (m_RefCount.Count-- <= 0) {
+            if (--m_RefCount.Count <= 0) {
                 if (m_texture != null)
                 m_texture.Dispose();
             }

@@ -201,10 +201,9 @@ namespace ElvaRo.RenderingEngine9
 
 		public override void UpdateFromStream(System.IO.Stream ms)
 		{
-			// The post-decrement reads the count before lowering it, so a count of 1 gives
-			// refCount 1 and the texture is not disposed here; only a count already at 0 or below
-			// disposes it.
-			Int32 refCount = m_RefCount.Count--;
+			// The pre-decrement lowers the count before reading it, so a count of 1 gives
+			// refCount 0 and the texture is disposed here; a higher count leaves it for other copies.
+			Int32 refCount = --m_RefCount.Count;
 			if (refCount <= 0 && m_texture != null)
 			{
 				m_texture.Dispose();

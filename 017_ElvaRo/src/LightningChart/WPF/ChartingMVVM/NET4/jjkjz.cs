@@ -170,9 +170,9 @@ namespace LightningChart.WPF.ChartingMVVM.NET4
 		/// </summary>
 		public override void muecb(System.IO.Stream stream)
 		{
-			// This is a post-decrement: the test uses the count before it is lowered. The old
-			// texture is disposed only when that earlier count was 0 or less.
-			if (sharedRefCount.Count-- <= 0)
+			// This is a pre-decrement: the count is lowered before the test, so the old texture
+			// is disposed when this was its last holder.
+			if (--sharedRefCount.Count <= 0)
 				if (mtqro != null)
 					mtqro.Dispose();
 			if (mtqrq != null)
