@@ -155,6 +155,15 @@ namespace ElvaRo.RenderingEngineV3
 
                 removedIndexes.Clear();
                 latestIndex = -1;
+                for (int i = 0; i < list.Length; i++)
+                {
+                    if (list[i] != null)
+                    {
+                        for (int j = latestIndex + 1; j < i; j++)
+                            removedIndexes.Add(j);
+                        latestIndex = i;
+                    }
+                }
 
                 releaseSpinLock();
                 return removed;
