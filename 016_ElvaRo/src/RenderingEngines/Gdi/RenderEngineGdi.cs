@@ -398,7 +398,8 @@ namespace ElvaRo.RenderingEngines.Gdi
 			}
 			else
 			{
-				System.Diagnostics.Debugger.Break();
+				if (System.Diagnostics.Debugger.IsAttached)
+					System.Diagnostics.Debugger.Break();
 				// End before start means the range wraps past the last column. Total 10, start 8
 				// and end 1 gives 1 + 1 + 10 - 8 = 4 columns (8, 9, 0, 1).
 				m_iAddedColumnCount = m_iAddedDataEndColumnIndex + 1 + m_iTotalColumnCount - m_iAddedDataStartColumnIndex;

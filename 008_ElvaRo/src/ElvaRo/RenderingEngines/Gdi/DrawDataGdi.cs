@@ -283,7 +283,8 @@ namespace ElvaRo.RenderingEngines.Gdi {
 			if(m_iAddedDataStartColumnIndex <= m_iAddedDataEndColumnIndex)
 				m_iAddedColumnCount = m_iAddedDataEndColumnIndex - m_iAddedDataStartColumnIndex + 1;
 			else {
-				System.Diagnostics.Debugger.Break();
+				if(System.Diagnostics.Debugger.IsAttached)
+					System.Diagnostics.Debugger.Break();
 				m_iAddedColumnCount = m_iAddedDataEndColumnIndex /*passed*/
 					+ 1				/* inclusive */
 					+ m_iTotalColumnCount	/* last col */
