@@ -205,10 +205,9 @@ namespace ElvaRo.RenderingEngines.Gdi
                             m_graphicsSVG.RotateTransform((float)(-angle));
                             m_graphicsSVG.TranslateTransform(x, y, MatrixOrder.Append);
                             m_graphicsSVG.DrawString(textRows[i], font2, textBrush, textLocation, stringFormat);
-                            // Rows advance by their own measured height in the unrotated Y, so for
-                            // a non-zero angle they step straight down instead of along the
-                            // rotated axis.
-                            y += (MeasureString(textRows[i], tempFont)).Height;
+                            // Rows advance by their own measured height in the rotated Y, so for
+                            // a non-zero angle they step along the rotated axis.
+                            textLocation.Y += (MeasureString(textRows[i], tempFont)).Height;
                         }
                     }
 
