@@ -3398,7 +3398,7 @@ internal class GdiRenderer : IDisposable
         for (int r = 0; r < blockCount; r++)
         {
           // Block scanning stops at the first missing block.
-          if (sampleBlocks[series][r] == null)
+          if (sampleBlocks[series][block] == null)
           {
             break;
           }
@@ -3417,6 +3417,7 @@ internal class GdiRenderer : IDisposable
           }
         }
 
+        Array.Resize(ref samples, sampleIndex);
         AssignSeriesLine(data, layout, seriesLines, seriesCount, series, line, samples);
       }
       else if (pointData[series] != null)
@@ -3441,7 +3442,7 @@ internal class GdiRenderer : IDisposable
         int blockCount = ElvaRo.RenderingEngine.Tools.CalculateCountBetweenIndexes(block, data.NewEndIndex[series], blockCapacity);
         for (int r = 0; r < blockCount; r++)
         {
-          if (pointBlocks[series][r] == null)
+          if (pointBlocks[series][block] == null)
           {
             break;
           }

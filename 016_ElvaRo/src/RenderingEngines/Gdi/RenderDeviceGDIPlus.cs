@@ -4416,7 +4416,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
                         for (int blockI = 0; blockI < iBlockCount; blockI++)
                         {
-                            if (aaaBlockData[iSeries][blockI] == null)
+                            if (aaaBlockData[iSeries][block] == null)
                             {
                                 break;
                             }
@@ -4439,6 +4439,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                             }
                         }
 
+                        Array.Resize(ref aPointsSrc, iPoint);
 
                         UpdateRenderingDataArray(properties, gdiRelatedProperties, ddGdi, seriesCount, iSeries, ddGDIFloat, aPointsSrc);
 
@@ -4465,7 +4466,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         int iBlockCount = Tools.CalculateCountBetweenIndexes(block, properties.NewEndIndex[iSeries], blockCount);
                         for (int x = 0; x < iBlockCount; x++)
                         {
-                            if (aaaBlockDataDouble[iSeries][x] == null)
+                            if (aaaBlockDataDouble[iSeries][block] == null)
                             {
                                 break;
                             }

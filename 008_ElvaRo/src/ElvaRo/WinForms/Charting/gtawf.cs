@@ -4403,7 +4403,7 @@ namespace ElvaRo.WinForms.Charting
 						double samplingFrequency = this.m_chart.m_viewXY.m_listSampleDataBlockSeries[j].m_dSamplingFrequency;
 						for (int k = 0; k < chunkCount; k++)
 						{
-							if (sampleData[j][k] == null)
+							if (sampleData[j][chunkIndex] == null)
 							{
 								break;
 							}
@@ -4422,6 +4422,7 @@ namespace ElvaRo.WinForms.Charting
 								chunkIndex = 0;
 							}
 						}
+						Array.Resize<PointFloatRD>(ref samplePoints, pointIndex);
 						this.SetSampleSeriesLine(layout, mapping, segments, seriesCount, j, line, samplePoints);
 					}
 					else if (pointData[j] != null)
@@ -4444,7 +4445,7 @@ namespace ElvaRo.WinForms.Charting
 						int chunkCount = Tools.CalculateCountBetweenIndexes(chunkIndex, layout.NewEndIndex[j], chunkCapacity);
 						for (int n = 0; n < chunkCount; n++)
 						{
-							if (pointChunks[j][n] == null)
+							if (pointChunks[j][chunkIndex] == null)
 							{
 								break;
 							}

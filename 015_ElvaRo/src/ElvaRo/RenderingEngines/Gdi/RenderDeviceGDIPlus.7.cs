@@ -567,10 +567,9 @@ namespace ElvaRo.RenderingEngines.Gdi
                         double samplingFrequency = m_chart.m_viewXY.m_listSampleDataBlockSeries[iSeries].m_dSamplingFrequency;
                         for (int ii = 0; ii < count; ii++)
                         {
-                            // This null test indexes by ii while the reads below use startIndex. A
-                            // null entry ends the walk early, and samples past that point stay at
-                            // their default zero values.
-                            if (aaaBlockData[iSeries][ii] != null)
+                            // A null block at startIndex ends the walk early, and the array is
+                            // trimmed below to the samples actually read.
+                            if (aaaBlockData[iSeries][startIndex] != null)
                             {
                                 for (int j = 0; j < aaaBlockData[iSeries][startIndex].Length; j++)
                                 {
@@ -589,6 +588,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                             startIndex++;
                             if (countEnd <= startIndex) startIndex = 0;
                         }
+                        Array.Resize(ref samples, firstNaNIndex);
                         UpdateRenderingDataArray(properties, gdiRelatedProperties, drawGdi, iSeriesCount, iSeries, ddGDI, samples);
                     }
                     else if (aaData[iSeries] != null)
@@ -614,7 +614,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         int count = Tools.CalculateCountBetweenIndexes(startIndex, properties.NewEndIndex[iSeries], countEnd);
                         for (int ii = 0; ii < count; ii++)
                         {
-                            if (aaaBlockDataDouble[iSeries][ii] != null)
+                            if (aaaBlockDataDouble[iSeries][startIndex] != null)
                             {
                                 for (int j = 0; j < aaaBlockDataDouble[iSeries][startIndex].GetLength(0); j++)
                                 {
@@ -631,7 +631,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                             if (countEnd <= startIndex) startIndex = 0;
                         }
                         // The array is trimmed to the samples actually read, so a break on a null
-                        // block does not leave zero points. The float path above has no such trim.
+                        // block does not leave zero points. The float path above is trimmed the same way.
                         Array.Resize(ref samples, firstNaNIndex);
                         UpdateRenderingDataArray(properties, gdiRelatedProperties, drawGdi, iSeriesCount, iSeries, ddGDI, samples);
                     }
