@@ -892,7 +892,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                                         // for each rectangle.
                                         if (0 < dd.m_colors.Count)
                                         {
-                                            System.Drawing.Brush br = new SolidBrush((dd.m_colors[i]).ToWinFormsColor());
+                                            using (System.Drawing.Brush br = new SolidBrush((dd.m_colors[i]).ToWinFormsColor()))
                                             if (bGraphics)
                                             {
                                                 m_graphics.FillRectangle(br, pointFArray);
@@ -942,6 +942,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                                         {
                                             m_graphicsSVG.FillPolygon(br, aPoints);
                                         }
+                                        br.Dispose();
                                     }
                                     else
                                     {

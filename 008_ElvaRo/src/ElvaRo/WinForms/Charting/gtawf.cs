@@ -993,7 +993,7 @@ namespace ElvaRo.WinForms.Charting
 							triangle[0] = new PointF(geometry.m_points2nd[i].X, geometry.m_points2nd[i++].Y);
 							triangle[1] = new PointF(geometry.m_points2nd[i].X, geometry.m_points2nd[i++].Y);
 							triangle[2] = new PointF(geometry.m_points2nd[i].X, geometry.m_points2nd[i++].Y);
-							if (0 < geometry.m_colors.Count)
+							if (0 < geometry.m_colors.Count && i - 1 < geometry.m_customcolors.Count)
 							{
 								// Triangles of the second vertex list take their colours from the
 								// second colour list, indexed by the last vertex of each triangle.

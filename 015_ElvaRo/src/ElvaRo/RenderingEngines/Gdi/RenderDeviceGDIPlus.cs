@@ -839,15 +839,15 @@ namespace ElvaRo.RenderingEngines.Gdi
                             {
                                 for (int i = 0; i < count; )
                                 {
-                                    // Only the first point gives the corner; the size is the
-                                    // absolute difference of the pair.
+                                    // The smaller coordinates of the pair give the corner; the
+                                    // size is the absolute difference of the pair.
                                     float fx = (float)Math.Abs(dd.m_points[i + 1].X - dd.m_points[i].X);
                                     float fy = (float)Math.Abs(dd.m_points[i + 1].Y - dd.m_points[i].Y);
                                     // This rejects infinite sizes, and NaN sizes as well, because
                                     // any comparison with NaN is false.
                                     if(fx <= float.MaxValue && fy <= float.MaxValue)
                                     {
-                                        RectangleF rect = new RectangleF(dd.m_points[i].X, dd.m_points[i].Y,
+                                        RectangleF rect = new RectangleF(Math.Min(dd.m_points[i].X, dd.m_points[i + 1].X), Math.Min(dd.m_points[i].Y, dd.m_points[i + 1].Y),
                                              fx,
                                              fy);
 
@@ -855,7 +855,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                                         {
                                             // m_colors is indexed by point, so each rectangle
                                             // takes the colour of its first corner.
-                                            Brush indivBrush = new SolidBrush(dd.m_colors[i].ToWinFormsColor());
+                                            using (Brush indivBrush = new SolidBrush(dd.m_colors[i].ToWinFormsColor()))
                                             if (bDrawR)
                                                 m_graphics.FillRectangle(indivBrush, rect);
                                             else if (bDrawSVG)
@@ -886,7 +886,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                                     {
                                         // After the three increments, i - 1 is the last vertex of
                                         // the triangle, so that vertex gives the colour.
-                                        Brush brush = new SolidBrush(dd.m_colors[i - 1].ToWinFormsColor());
+                                        using (Brush brush = new SolidBrush(dd.m_colors[i - 1].ToWinFormsColor()))
 
                                         if (bDrawR)
                                             m_graphics.FillPolygon(brush, aPF);
@@ -975,7 +975,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
                                     if (0 < dd.m_colors.Count)
                                     {
-                                        Brush brush = new SolidBrush(dd.m_colors[i - 1].ToWinFormsColor());
+                                        using (Brush brush = new SolidBrush(dd.m_colors[i - 1].ToWinFormsColor()))
                                         if (bDrawR)
                                             m_graphics.FillPolygon(brush, aPF);
                                         else if (bDrawSVG)
@@ -997,9 +997,9 @@ namespace ElvaRo.RenderingEngines.Gdi
                                     aPF[1] = new PointF(dd.m_points2nd[i].X, dd.m_points2nd[i++].Y);
                                     aPF[2] = new PointF(dd.m_points2nd[i].X, dd.m_points2nd[i++].Y);
 
-                                    if (0 < dd.m_colors.Count)
+                                    if (0 < dd.m_colors.Count && i - 1 < dd.m_customcolors.Count)
                                     {
-                                        Brush brush = new SolidBrush(dd.m_customcolors[i - 1].ToWinFormsColor());
+                                        using (Brush brush = new SolidBrush(dd.m_customcolors[i - 1].ToWinFormsColor()))
                                         if (bDrawR)
                                             m_graphics.FillPolygon(brush, aPF);
                                         else if (bDrawSVG)
