@@ -60,11 +60,11 @@ namespace ElvaRo.Shaders11
         }
 
         /// <summary>
-        /// With a single entry point the pass number is used directly as the shader index.
+        /// With a single entry point every pass number maps to shader index 0.
         /// </summary>
         internal override int GetShaderIndex(int shader)
         {
-            return shader;
+            return 0;
         }
 
         public override int[] GetDefaultMacroValues()
