@@ -55,9 +55,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
         [OnDeserialized]
         private void OnDeserialized(StreamingContext context)
         {
-            // Restores the render color dropped by serialization from the stored UI color, which
-            // carries the alpha too.
-            m_color = m_colorUI.ToColorRD();
+            // Restores the render color dropped by serialization from the stored UI color and
+            // the stored alpha.
+            m_color = new ColorRD((byte)m_iAlpha, m_colorUI.R, m_colorUI.G, m_colorUI.B);
         }
 
         protected override void Dispose(bool disposing)

@@ -58,9 +58,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         [OnDeserialized]
         private void OnDeserialized(StreamingContext context)
         {
-            // Restores the render color dropped by serialization from the stored UI color, which
-            // carries the alpha too.
-            m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
+            // Restores the render color dropped by serialization from the stored UI color and
+            // the stored alpha.
+            m_color = new ColorRD((byte)m_iAlpha, m_colorUI.R, m_colorUI.G, m_colorUI.B);
         }
 
         /// <summary>
