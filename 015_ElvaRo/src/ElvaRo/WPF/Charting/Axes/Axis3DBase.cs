@@ -281,6 +281,11 @@ namespace ElvaRo.WPF.Charting.Axes
             this.m_drawDataBackground2 = null;
             this.m_drawDataBackground3 = null;
 
+            if (this.m_drawDataX1 != null) this.m_drawDataX1.Dispose();
+            if (this.m_drawDataX2 != null) this.m_drawDataX2.Dispose();
+            if (this.m_drawDataBackgroundMinors != null) global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(this.m_drawDataBackgroundMinors);
+            if (this.m_drawDataGridMinors != null) global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(this.m_drawDataGridMinors);
+
             this.m_drawDataX1 = null;
             this.m_drawDataX2 = null;
             this.m_drawDataBackgroundMinors = null;
