@@ -222,7 +222,8 @@ namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
 
         private void LiteZoomBar_Unloaded(object sender, RoutedEventArgs e)
         {
-            Dispose();
+            if (Dispatcher.HasShutdownStarted)
+                Dispose();
         }
 
         ~LiteZoomBar()
@@ -327,10 +328,13 @@ namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
 
             // Remember the user's axis ranges before ZoomToFit changes them. The snapshot restore
             // puts these back.
-            _Chart_Axis_oldMinX = _chart.ViewXY.XAxes[0].m_dMinimum;
-            _Chart_Axis_oldMaxX = _chart.ViewXY.XAxes[0].m_dMaximum;
-            _Chart_Axis_oldMinY = _chart.ViewXY.YAxes[0].m_dMinimum;
-            _Chart_Axis_oldMaxY = _chart.ViewXY.YAxes[0].m_dMaximum;
+            if (!_makingSnapShot)
+            {
+                _Chart_Axis_oldMinX = _chart.ViewXY.XAxes[0].m_dMinimum;
+                _Chart_Axis_oldMaxX = _chart.ViewXY.XAxes[0].m_dMaximum;
+                _Chart_Axis_oldMinY = _chart.ViewXY.YAxes[0].m_dMinimum;
+                _Chart_Axis_oldMaxY = _chart.ViewXY.YAxes[0].m_dMaximum;
+            }
 
             // Same bar and chart size: keep the existing snapshot and only move the selector.
             if (!force
@@ -429,8 +433,8 @@ namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
                 // Blur radius is half the chart-to-control size ratio and at least 2. Example: a
                 // 1200 px chart in a 300 px bar gives 1200 / 300 / 2 = 2. A 2000 px chart in 200
                 // px gives 5. The larger of the X and Y values is used.
-                double scaleFactorX = Math.Max((_chart.ActualWidth) / (this.Width) / 2.0, 2);
-                int scaleFactor = (int)Math.Max(scaleFactorX, Math.Max(_chart.ActualHeight / this.Height / 2.0, 2));
+                double scaleFactorX = Math.Max((_chart.ActualWidth) / (this.ActualWidth) / 2.0, 2);
+                int scaleFactor = (int)Math.Max(scaleFactorX, Math.Max(_chart.ActualHeight / this.ActualHeight / 2.0, 2));
                 BitmapAntialiasOptions opt = new BitmapAntialiasOptions
                 {
                     BlurRadius = scaleFactor
