@@ -303,6 +303,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             // Between 90 and 270 degrees the text is turned by 180 so it does not read upside
             // down. For example, 120 becomes -60. The label box keeps the unflipped rotation.
+            m_AngleText?.Dispose();
             m_AngleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, angleText, m_angleLabelPosition, CreateLabelFont(), m_Configure.m_bAngleLabelUseSeriesColor ? m_seriesColor : m_Configure.m_AngleLabelForeground, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, (m_angleLabelRotation <= 270.0 && m_angleLabelRotation % 360.0 >= 90.0) ? (m_angleLabelRotation - 180.0) : m_angleLabelRotation, ref angleTextBounds);
             // Padding is added after the text object is built, so the text uses the bare measured
             // size and only the background box grows. It grows 10 px in width and 4 px in height.
@@ -319,6 +320,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // A negative rendered angle is moved into 0..360 before the flip test. For example,
             // -45 becomes 315, which flips the amplitude text by 180.
             double amplitudeAxisAngle = (axis.AmplitudeAxisRenderedAngle < 0.0) ? (axis.AmplitudeAxisRenderedAngle + 360.0) : axis.AmplitudeAxisRenderedAngle;
+            m_AmplitudeText?.Dispose();
 
             m_AmplitudeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, amplitudeText, m_amplitudeLabelPosition, CreateLabelFont(), m_Configure.m_bAmplitudeLabelUseSeriesColor ? m_seriesColor : m_Configure.m_AmplitudeLabelForeground, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, (amplitudeAxisAngle <= 360.0 && amplitudeAxisAngle >= 180.0) ? (m_amplitudeLabelRotation - 180.0) : m_amplitudeLabelRotation, ref amplitudeTextBounds);
             m_amplitudeLabelSize.Width += 10f;
