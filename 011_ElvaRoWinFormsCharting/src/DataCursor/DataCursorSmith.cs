@@ -305,7 +305,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             m_ptextRealLabel = new TextPicture(this, null, realLabelText, mRealLabelCoord, QFont, m_Configure.m_bRealLabelUseSeriesColor ? m_cPointColor : m_Configure.m_RealLabelForeground, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, m_dRealLabelRotation, ref render_labelText);
 
 
-            var angleLocation = axis.ValueToCoord(new PointSmith(real, pointSmith.RealValue, null), false).ToPointFloatRD();
+            var angleLocation = axis.ValueToCoord(new PointSmith(real, pointSmith.ImgValue, null), false).ToPointFloatRD();
             // The right end of the horizontal diameter: the viewport X plus half the span, at the
             // viewport Y.
             var mRealLabelCoord_2 = new ElvaRo.RenderingDefinitions.PointFloat((float)(axis.m_drawCenter.X + axis.m_dGridDiameterMax / 2.0), axis.m_drawCenter.Y);
@@ -636,7 +636,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             base.Draw(engine);
 
             //Axis indicator
-            if (m_bShowSmithAxisIndicator && mData.dnoel != null)
+            if (m_bShowSmithAxisIndicator && mData.dnoel != null && m_Configure != null)
             {
                 ColorRD realBackground;
                 if (m_Configure.m_bRealLabelUseSeriesColor)

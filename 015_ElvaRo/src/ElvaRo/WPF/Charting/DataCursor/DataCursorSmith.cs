@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             m_RealAxisLabelDrawing = new ViewXYLabel(this, null, realAbsNorm, m_RealAxisLabelLocation, CreateResultGridTextStyle(), this.m_Configure.m_bRealLabelUseSeriesColor ? m_RealHaircrossLineColor : m_Configure.m_RealLabelForeground, Alignment.Center, Alignment.Center, m_RealAxisLabelAngle, ref realLabelSize1);
 
 
-            var axisRightPoint = ChartHelpers.ToRenderingPointFloat(smithAxisWall.ValueToCoord(new PointSmith(realValue, axisCenterValue.m_dReal, null), false));
+            var axisRightPoint = ChartHelpers.ToRenderingPointFloat(smithAxisWall.ValueToCoord(new PointSmith(realValue, 0, null), false));
             var axisRightPointFloat = new PointFloat((float)(smithAxisWall.m_center.X + smithAxisWall.m_iDiam / 2d), smithAxisWall.m_center.Y);
 
             double distance = Distance(axisRightPoint, axisRightPointFloat);
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         internal override void Render(IRenderingEngine renderingEngine)
         {
             base.Render(renderingEngine);
-            if (this.m_bShowSmithAxisIndicator && m_lastNearestDataPoint.m_Series != null)
+            if (this.m_bShowSmithAxisIndicator && m_lastNearestDataPoint.m_Series != null && m_Configure != null)
             {
                 ColorRD realBackgroundColor;
                 // When the real label uses the series colour, its background is taken from the

@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 m_realLabelText = new TextDrawing(this, null, text, m_realLabelPosition, GetLabelFont(), m_Configure.m_bRealLabelUseSeriesColor ? m_seriesTitleColor : m_Configure.m_RealLabelForeground, EnTextAlign.LeftTop, EnTextAlign.LeftTop, m_realLabelAngle, ref rectangleRD);
 
                 // Haircross start
-                PointFloat labelCenter = DrawingUtils.mttiu(theta_Axis.ValueToCoord(new PointSmith(magAbs, pointSmith.RealValue), false));
+                PointFloat labelCenter = DrawingUtils.mttiu(theta_Axis.ValueToCoord(new PointSmith(magAbs, pointSmith.ImgValue), false));
 
                 // This is the circle centre: the axis left edge plus half the diameter. For
                 // example, a left edge at 100 with a diameter of 200 gives x = 200.
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal override void mtztt(IRenderingEngine engine)
         {
             base.mtztt(engine);
-            if (m_bShowSmithAxisIndicator && m_trackingData.mtxbh != null)
+            if (m_bShowSmithAxisIndicator && m_trackingData.mtxbh != null && m_Configure != null)
             {
                 ColorRD color;
                 if (m_Configure.m_bRealLabelUseSeriesColor)
