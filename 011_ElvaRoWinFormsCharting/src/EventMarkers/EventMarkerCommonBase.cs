@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         [NonSerialized]
         internal ElvaRo.WinForms.Charting.MarkerSymbolData m_uniformData;
 
-        private int m_iIndex;
+        private int m_iIndex = -1;
 
         /// <summary>Event marker title label.</summary>
         internal EventMarkerTitle m_label;

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// </summary>
         [NonSerialized]
         internal MarkerSymbolData m_symbolData;
-        private int m_zIndex;
+        private int m_zIndex = -1;
 
         /// <summary>
         /// Title label, that is placed on left, right, under, or above the marker, depending on the <see cref="UserInteractiveObject.m_enumHorizAlign"/> and <see cref="UserInteractiveObject.m_enumVertAlign"/> values.

@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
         [NonSerialized]
         internal RenderItem m_renderItem;
-        int m_resourceIndex;
+        int m_resourceIndex = -1;
 
         internal CenterClipping m_CenterClipping = CenterClipping.Center;
         internal bool m_bClipInsideGraph = true;
