@@ -398,10 +398,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         {
           iMarkerLineOverWidth = (int)(2 * DpiHelper.DpiXFactor);
         }
-        // Only y is converted from DIPs here, because the base call already received the original
-        // coordinates. x is compared as given.
+        // x and y are converted from DIPs here, because the base call already received the original
+        // coordinates.
         if (useDIP)
         {
+          x = (int)(DpiHelper.DipToPx(x, true));
           y = (int)(DpiHelper.DipToPx(y, false));
         }
         // Is mouse in the rectangle of the marker line?

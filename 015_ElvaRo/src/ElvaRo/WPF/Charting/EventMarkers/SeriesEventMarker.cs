@@ -403,9 +403,10 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 					maximumHitTestDisplacement = (int)(2 * (float)DpiHelper.DpiXFactor);
 				}
 
-				// Only y is converted from DIP to pixels; x is compared unconverted.
+				// Both x and y are converted from DIP to pixels.
 				if (useDIP)
 				{
+					x = (int)DpiHelper.DipToPx((float)x, true);
 					y = (int)DpiHelper.DipToPx((float)y, false);
 				}
 

@@ -364,8 +364,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 if (iTickHalfLength < 2 * global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor)
                     iTickHalfLength = (int)(2 * global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor);
 
-                // Only Y is converted from DIP to pixels here. X is compared against
-                // m_iDrawCenterCursorX as given.
+                // X and Y are converted from DIP to pixels here, as m_iDrawCenterCursorX is in
+                // pixels.
+                if (useDIP == true) x=(int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
                 if (useDIP == true) y=(int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(y, false);
 
                 // Hit when the pointer X is within iTickHalfLength of the drawn cursor centre, and

@@ -666,6 +666,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
                 if (useDIP)
                 {
+                    x = (int)DpiHelper.DipToPx((float)x, true);
                     y = (int)DpiHelper.DipToPx((float)y, false);
                 }
                 // Hit when x lies within plus or minus iWidth of the stored line position. For
