@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             PointFloat[] lowPoints = null;
                                             int[] pointIndices;
-                                            PointFloat[] highPoints = highLowSeriesBase.rbnlj(minX, maxX, this.rbixd, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, 0, minX, 1, out lowPoints, 0.0, out pointIndices);
+                                            PointFloat[] highPoints = highLowSeriesBase.rbnlj(minX, maxX, this.rbixd, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, 0, resolution, 1, out lowPoints, 0.0, out pointIndices);
                                             if (highPoints != null)
                                             {
                                                 // AreaSeries never draws low points, even when low
