@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.Charting
                 if (palette.m_LegendLabelShowMode == LegendLabelShowMode.ValueDependedLogarithmical && isLogarithmic)
                 {
                     double logValue = System.Math.Log(steps[stepIndex].m_dMaxValue, 2.0);
-                    colorBlend.Positions[stepIndex + 1] = (float)((logValue - System.Math.Log(minValue, 2.0)) / linearRange);
+                    colorBlend.Positions[stepIndex + 1] = (float)((logValue - System.Math.Log(minValue, 2.0)) / valueRange);
                     stepValue = logValue - System.Math.Log(stepIndex == 0 ? palette.m_dMinValue : steps[stepIndex - 1].m_dMaxValue, 2.0);
                     segmentSize = stepValue * scaleWidth / valueRange;
                 }
