@@ -84,11 +84,10 @@ namespace ElvaRo.WPF.BindableCharting
                 return null;
             }
 
-            // BitmapFrame.Create is called while the stream is still open; the stream is disposed
-            // once the frame is returned.
+            // The frame is decoded on load, so the stream can be disposed once it is returned.
             using (var _imageStream = _assembly.GetManifestResourceStream(ImageName))
             {
-                return BitmapFrame.Create(_imageStream);
+                return BitmapFrame.Create(_imageStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             }
         }
         #endregion

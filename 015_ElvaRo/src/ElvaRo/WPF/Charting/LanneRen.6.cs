@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.Charting
             // The resource stream is disposed as soon as the frame has been created.
             using (Stream stream = executingAssembly.GetManifestResourceStream(text))
             {
-                result = BitmapFrame.Create(stream);
+                result = BitmapFrame.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             }
             return result;
         }

@@ -86,10 +86,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       using (Stream m_IconStream = m_Assembly.GetManifestResourceStream(m_sEndName))
       {
-        // BitmapFrame.Create without a cache option may decode lazily from the stream, which is
-        // disposed on leaving this block, so a caller could receive a frame whose pixels are
-        // unreadable.
-        return BitmapFrame.Create(m_IconStream);
+        // The frame is decoded on load, so the stream can be disposed on leaving this block.
+        return BitmapFrame.Create(m_IconStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
       }
     }
     /// <summary>
