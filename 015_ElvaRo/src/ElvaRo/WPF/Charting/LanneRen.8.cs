@@ -547,9 +547,9 @@ namespace ElvaRo.WPF.Charting
 									group.Values.Add(series.m_aValues[j]);
 									group.SeriesIndices.Add(j);
 									group.SeriesList.Add(series);
-									// Location grouping keeps the thickest series as the group
-									// thickness, while the range variant sums thicknesses.
-									group.TotalThickness = Math.Max(group.TotalThickness, series.m_iBarThickness);
+									// Location grouping sums series thicknesses, like the range
+									// variant.
+									group.TotalThickness += series.m_iBarThickness;
 									group.AbsSum += Math.Abs(value);
 									break;
 								}
