@@ -297,6 +297,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 				}
 			}
+			transparentPolygons.Sort(new Comparison<Polygon3D>(this.ComparePolygonsByDistance));
 			if (transparentPolygons.Count + opaquePolygons.Count < 1)
 			{
 				return;
@@ -312,8 +313,8 @@ namespace ElvaRo.WinForms.Charting
 			this.m_rd.EnableAntiAlias(true);
 			this.m_rd.SetTexture(0, -1);
 			// Pass 0 draws the opaque polygons and pass 1 the transparent ones, so transparent
-			// surfaces blend over finished opaque geometry. The transparent list is not sorted by
-			// distance here.
+			// surfaces blend over finished opaque geometry. The transparent list is sorted farthest
+			// first above.
 			for (int pass = 0; pass < 2; pass++)
 			{
 				List<Polygon3D> polygons;

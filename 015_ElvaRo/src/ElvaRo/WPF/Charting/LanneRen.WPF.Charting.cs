@@ -247,8 +247,8 @@ namespace ElvaRo.WPF.Charting
         //called during 3D drawing, draws 3D figures (Polygons)
         private void DrawPolygons3D()
         {
-            // Unlike rectangles, transparent polygons are not sorted here, so they are drawn in
-            // list order.
+            // Like rectangles, transparent polygons are sorted farthest first below, so they are
+            // drawn back to front.
             var transparentPolygons = new System.Collections.Generic.List<ElvaRo.WPF.Charting.Views.View3D.Polygon3D>();
             var opaquePolygons = new System.Collections.Generic.List<ElvaRo.WPF.Charting.Views.View3D.Polygon3D>();
             if (m_view3D.m_listPolygons != null)
@@ -270,6 +270,8 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
             }
+
+            transparentPolygons.Sort(ComparePolygonsByCameraDistance);
 
             if (transparentPolygons.Count + opaquePolygons.Count < 1)
             {
