@@ -284,6 +284,17 @@ namespace ElvaRo.WinForms.Charting
                         }
                         solveResult.PointCount = 1;
                     }
+                    if (0 <= solveResult.MinIndex && solveResult.MinIndex < series2.nvjrc)
+                    {
+                        double sampleX = solveResult.MinIndex / series2.m_dSamplingFrequency + series2.m_dFirstSampleTimeStamp;
+                        double distance = Math.Abs(cursorValueX - sampleX);
+                        if (!found || distance < nearestDistance)
+                        {
+                            found = true;
+                            nearestValueX = sampleX;
+                            nearestDistance = distance;
+                        }
+                    }
                 }
                 else if (isDigitalLineSeries) // DigitalLineSeries
                 {

@@ -246,6 +246,17 @@ namespace ElvaRo.WinForms.Charting
 
 						solveResult.PointCount = 1;
 					}
+					if (0 <= solveResult.MinIndex && solveResult.MinIndex < sampleSeries.natwq)
+					{
+						double sampleX = solveResult.MinIndex / sampleSeries.m_dSamplingFrequency + sampleSeries.m_dFirstSampleTimeStamp;
+						double sampleDistance = Math.Abs(cursorX - sampleX);
+						if (!nearestFound || sampleDistance < nearestDistance)
+						{
+							nearestFound = true;
+							nearestX = sampleX;
+							nearestDistance = sampleDistance;
+						}
+					}
 				}
 				else if (isDigital)
 				{

@@ -478,14 +478,13 @@ namespace ElvaRo.WinForms.Charting
             }
             finally
             {
-                // Always runs: completes rendering, restores the DPI-scaled client size (one pixel
-                // larger than the saved value) and image counts, and releases the GDI helper even
-                // after an early return.
+                // Always runs: completes rendering, restores the DPI-scaled client size (the saved
+                // value) and image counts, and releases the GDI helper even after an early return.
                 CompleteRendering(curDeviceType, false);
                 if (restoreClientRect)
                 {
-                    lmtct = lmtcx + 1;
-                    lmtcs = lmtcw + 1;
+                    lmtct = lmtcx;
+                    lmtcs = lmtcw;
 
                     lmtcu = lmtcx;
                     lmtcv = lmtcw;

@@ -138,8 +138,8 @@ namespace ElvaRo.WPF.Charting
                     // samples still gives 0. The range check below rejects anything negative or
                     // past the end.
                     int sampleIndex = (int)((cursor.m_dXValue - sampleSeries.m_dFirstSampleTimeStamp) * sampleSeries.m_dSamplingFrequency + 0.5);
-                    // Nothing is recomputed when the solve already landed on this sample. In that
-                    // case the nearest-value outputs are never updated for sample data series.
+                    // Nothing is recomputed when the solve already landed on this sample. The
+                    // nearest-value outputs are updated afterwards in either case.
                     if (lineResult.MinIndex != sampleIndex && 0 <= sampleIndex && sampleIndex < sampleSeries.m_iPointCount)
                     {
                         // The pixel X is derived from the sample index and not from the cursor, so
@@ -156,6 +156,17 @@ namespace ElvaRo.WPF.Charting
                             lineResult.CoordTop = lineResult.CoordBottom = sampleSeries.m_axisY.ValueToCoord(sampleSeries.m_aSamplesSingle[sampleIndex], false);
                         }
                         lineResult.PointCount = 1;
+                    }
+                    if (0 <= lineResult.MinIndex && lineResult.MinIndex < sampleSeries.m_iPointCount)
+                    {
+                        double sampleX = lineResult.MinIndex / sampleSeries.m_dSamplingFrequency + sampleSeries.m_dFirstSampleTimeStamp;
+                        double distance = Math.Abs(cursorValue - sampleX);
+                        if (!nearestFound || distance < nearestDistance)
+                        {
+                            nearestFound = true;
+                            nearestValue = sampleX;
+                            nearestDistance = distance;
+                        }
                     }
                 }
                 else if (isDigital)
@@ -994,10 +1005,9 @@ namespace ElvaRo.WPF.Charting
                 rbjzw(previousRenderType, false);
                 if (scaleDpi)
                 {
-                    // The restored size is one larger than the saved width and height, while rbixe
-                    // and rbixf get the saved values exactly.
-                    rbixd = rbixh + 1;
-                    rbixc = rbixg + 1;
+                    // The restored size and rbixe and rbixf all get the saved values exactly.
+                    rbixd = rbixh;
+                    rbixc = rbixg;
                     rbixe = rbixh;
                     rbixf = rbixg;
                     rbiwg = true;

@@ -339,10 +339,9 @@ namespace ElvaRo.WPF.ChartingMVVM
           this.mtvtu(previousDeviceType, false);
           if (scaleForDpi)
           {
-            // The restored size is the saved value plus 1, while mturd and mture get the saved
-            // value unchanged. Keep this pairing if the scaling step changes.
-            this.mturc = this.mturg + 1;
-            this.mturb = this.mturf + 1;
+            // The restored size, mturd and mture all get the saved values unchanged.
+            this.mturc = this.mturg;
+            this.mturb = this.mturf;
             this.mturd = this.mturg;
             this.mture = this.mturf;
             this.mtuqf = true;
