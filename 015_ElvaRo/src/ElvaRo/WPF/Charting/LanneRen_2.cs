@@ -787,6 +787,7 @@ namespace ElvaRo.WPF.Charting
                     if (count == 0 || (count > 0 && (result[count - 1].X != point.X || result[count - 1].Y != point.Y))) /* Not Empty */
                     {
                         result.Add(point);
+                        count++;
                     }
                     // Once any inside point is seen, outside points no longer trigger the
                     // end-walk.
@@ -808,10 +809,12 @@ namespace ElvaRo.WPF.Charting
                     if (count == 0 || (count > 0 && (result[count - 1].X != point.X || result[count - 1].Y != point.Y))) /* Not Empty */
                     {
                         result.Add(point);
+                        count++;
                     }
                     if (count > 0 && (result[count - 1].X != points[next].X || result[count - 1].Y != points[next].Y))
                     {
                         result.Add(points[next]);
+                        count++;
                     }
                     // Continue from next, since the for loop's i++ adds the missing one.
                     i = next - 1;
