@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.Charting
                 ElvaRo.WPF.Charting.Series3D.WaterfallSeries3D series = item as ElvaRo.WPF.Charting.Series3D.WaterfallSeries3D;
                 if (series.m_wireframeStyle != SurfaceWireframeType3D.None)
                 {
-                    drawElements = CreateScaleWireframeElementsVertical(x, y, width, height, gridWidth, gridHeight, series.m_lineStyleWireframe, series.m_wireframeStyle, steps, stepIndex, gridWidth, gridHeight, series.m_palette.m_type == PaletteType.Gradient, invert);
+                    drawElements = CreateScaleWireframeElementsVertical(x, y, width, height, series.m_lineStyleWireframe, series.m_wireframeStyle, steps, stepIndex, gridWidth, gridHeight, series.m_palette.m_type == PaletteType.Gradient, invert);
                 }
             }
             else if (item is ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase)
