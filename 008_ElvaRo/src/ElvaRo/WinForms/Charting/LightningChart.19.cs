@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Charting
 							// For example, minimum 0, maximum 100 and a SweepingGap of 10 give 100
 							// * 0.9 = 90. The marker shows only while the scroll position lies in
 							// [XValue, XValue + 90].
-							double sweepFullRange = (Math.Abs(maximum) - Math.Abs(minimum)) * (1 - gap);
+							double sweepFullRange = (maximum - minimum) * (1 - gap);
 							double markerX = item.m_dXValue;
 							double markerMax = markerX + sweepFullRange;
 							if (scrollPosition >= markerX && scrollPosition <= markerMax)

@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting
 								// With minimum 0, maximum 10 and SweepingGap 20, the window is 10
 								// * 0.8 = 8 units, and a marker at X = 3 is drawn only while the
 								// scroll position is between 3 and 11.
-								double sweepWidth = (System.Math.Abs(maximum) - System.Math.Abs(minimum)) * (1.0 - gapFraction);
+								double sweepWidth = (maximum - minimum) * (1.0 - gapFraction);
 								double sweepStart = item.m_dXValue;
 								double sweepEnd = sweepStart + sweepWidth;
 								// Outside this window the marker is skipped entirely in sweeping

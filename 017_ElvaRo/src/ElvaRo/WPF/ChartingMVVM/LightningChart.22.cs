@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // the sweeping gap. Example: span 100, gap 10 percent, value 50 gives
                             // a visible window from 50 to 140.
                             double dGap = axisX.SweepingGap / 100.0;
-                            double dVal1 = (Math.Abs(scrollMax) - Math.Abs(scrollMin)) * (1.0 - dGap);
+                            double dVal1 = (scrollMax - scrollMin) * (1.0 - dGap);
                             double dVal2 = em.m_dXValue;
                             double dVal3 = dVal2 + dVal1;
                             if (m_dScrollPos >= dVal2 && m_dScrollPos <= dVal3)
