@@ -224,9 +224,10 @@ namespace ElvaRo.WPF.Charting
 			ls.m_color = i_lineStyle.m_color;
 			ls.m_enumPattern = i_lineStyle.m_enumPattern;
 			ls.m_dWidth = i_lineStyle.m_dWidth;
-			// Unlike the waterfall builder, there is no check here: a paletteStep outside
-			// stepColors throws.
-			if (i_surfaceWireframeType == WaterfallWireframeType.WireframePalettedByY)
+			// As in the waterfall builder, a paletteStep past the end of stepColors leaves the
+			// line colour as given.
+			if (i_surfaceWireframeType == WaterfallWireframeType.WireframePalettedByY
+				&& paletteStep < stepColors.Count)
 			{
 				ls.m_color = stepColors[paletteStep].m_color;
 			}

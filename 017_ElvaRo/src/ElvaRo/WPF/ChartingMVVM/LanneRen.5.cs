@@ -111,8 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         /// <summary>
         /// Waterfall variant for a top-anchored area. Unlike the other overload it does not force
-        /// relative pattern scaling and does not check paletteIndex, so WireframePalettedByY needs
-        /// a valid index.
+        /// relative pattern scaling; like it, an out-of-range paletteIndex leaves the style colour.
         /// </summary>
         private List<PrimitiveRD> mtvdu(float left, float top, float width, float height, float stepX, float stepY, LineStyle lineStyle, WaterfallWireframeType wireframeType, List<PaletteStep> palette, int paletteIndex, bool paletteGradient)
         {
@@ -120,7 +119,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             wireframeStyle.mtsnw = lineStyle.mtsnw;
             wireframeStyle.m_enumPattern = lineStyle.m_enumPattern;
             wireframeStyle.m_dWidth = lineStyle.m_dWidth;
-            if (wireframeType == WaterfallWireframeType.WireframePalettedByY)
+            if ((wireframeType == WaterfallWireframeType.WireframePalettedByY) && (paletteIndex < palette.Count))
             {
                 wireframeStyle.mtsnw = palette[paletteIndex].mtsnw;
             }
