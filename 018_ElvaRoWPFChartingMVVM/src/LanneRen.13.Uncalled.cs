@@ -1226,6 +1226,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_view3D.CalcCameraProjectionScaling();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
                 }
+                int customTickIndex = 0;
                 for (int i = 0; i < _customTicksCount; i++)
                 {
                     double val = axis.m_aTickValuesMajor0[i];
@@ -1261,12 +1262,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             Axes.CustomAxisTick customTick = null;
-                            // The custom tick is looked up by the same index i as the value in
-                            // anexo. When i is past the end of the sorted list, customTick stays
-                            // null and the tick takes the default path.
-                            if (i < count)
+                            // Custom ticks are matched to tick values in order, skipping hidden or
+                            // out-of-range ones, as the tick values were packed. Past the end of
+                            // the sorted list, customTick stays null and the tick takes the
+                            // default path.
+                            while (customTickIndex < count && (!ticks[customTickIndex].m_bVisible
+                                || ticks[customTickIndex].m_dValue < axis.m_dMinimum || ticks[customTickIndex].m_dValue > axis.m_dMaximum))
                             {
-                                customTick = ticks[i];
+                                customTickIndex++;
+                            }
+                            if (customTickIndex < count)
+                            {
+                                customTick = ticks[customTickIndex++];
                             }
                             bool customTickAdded = false;
                             if (customTick != null)

@@ -1128,6 +1128,7 @@ namespace ElvaRo.WPF.BindableCharting
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
                 }
 
+                int customTickIndex = 0;
                 for (int i = 0; i < aTickValueNumber; i++)
                 {
 
@@ -1164,8 +1165,13 @@ namespace ElvaRo.WPF.BindableCharting
 
 
                             CustomAxisTick tempTick = null;
-                            if (i < iListCount)
-                                tempTick = listCustomTicks[i];
+                            // Custom ticks are matched to tick values in order, skipping hidden or
+                            // out-of-range ones, as the tick values were packed.
+                            while (customTickIndex < iListCount && (!listCustomTicks[customTickIndex].m_bVisible
+                                || listCustomTicks[customTickIndex].m_dValue < axis.m_dMinimum || listCustomTicks[customTickIndex].m_dValue > axis.m_dMaximum))
+                                customTickIndex++;
+                            if (customTickIndex < iListCount)
+                                tempTick = listCustomTicks[customTickIndex++];
 
                             // Tick, Grid and Both styles change the tick length by the custom
                             // length minus the major tick length. Other styles get the default end

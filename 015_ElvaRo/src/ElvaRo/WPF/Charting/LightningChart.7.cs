@@ -1309,10 +1309,14 @@ namespace ElvaRo.WPF.Charting
                                 }
 
                                 CustomAxisTick customAxisTick = null;
-                                // Custom ticks are matched to tick values by index. An index past
-                                // the list leaves the tick without custom styling.
-                                if (i < customAxisTicksCount)
-                                    customAxisTick = customAxisTicks0[i];
+                                // Custom ticks are matched to tick values in order, skipping hidden
+                                // or out-of-range ones. Running past the list leaves the tick
+                                // without custom styling.
+                                while (activeCustomTickIndex < customAxisTicksCount && (!customAxisTicks0[activeCustomTickIndex].m_bVisible
+                                    || customAxisTicks0[activeCustomTickIndex].m_dValue < axis.m_dMinimum || customAxisTicks0[activeCustomTickIndex].m_dValue > axis.m_dMaximum))
+                                    activeCustomTickIndex++;
+                                if (activeCustomTickIndex < customAxisTicksCount)
+                                    customAxisTick = customAxisTicks0[activeCustomTickIndex++];
 
                                 if (customAxisTick != null && (customAxisTick.m_style == CustomTickStyle.UserDefined || customAxisTick.m_style == CustomTickStyle.Tick || customAxisTick.m_style == CustomTickStyle.Grid))
                                 {

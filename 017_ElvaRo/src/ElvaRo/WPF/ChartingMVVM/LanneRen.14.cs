@@ -809,6 +809,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.SetViewMatrix(m_view3D.m_camera.m_labelViewMatrix);
                 }
 
+                int customTickIndex = 0;
                 for (int tickIndex = 0; tickIndex < labelCount; tickIndex++)
                 {
                     double tickValue = axis.m_majorTickValues[tickIndex];
@@ -851,9 +852,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             CustomAxisTick customTick = null;
-                            if (tickIndex < tc)
+                            // Custom ticks are matched to tick values in order, skipping hidden or
+                            // out-of-range ones, as the tick values were packed.
+                            while (customTickIndex < tc && (!customTicks[customTickIndex].m_bVisible
+                                || customTicks[customTickIndex].m_dValue < axis.m_dMinimum || customTicks[customTickIndex].m_dValue > axis.m_dMaximum))
                             {
-                                customTick = customTicks[tickIndex];
+                                customTickIndex++;
+                            }
+                            if (customTickIndex < tc)
+                            {
+                                customTick = customTicks[customTickIndex++];
                             }
 
                             // For these styles, the custom length replaces the style length at the
