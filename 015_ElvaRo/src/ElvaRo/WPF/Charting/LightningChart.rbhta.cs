@@ -447,9 +447,9 @@ namespace ElvaRo.WPF.Charting
      }
      //RENDER ERRORBARS
      RenderSeriesEventMarkers(y0, y1, pls, mode, pass);
-     // This is undone whenever m_aClipAreas is not null, even when it is empty and no clip
-     // geometry was pushed.
-     if (null != pls.m_aClipAreas)
+     // This is undone only when m_aClipAreas is not empty, so it pairs with the clip geometry
+     // pushed above.
+     if (null != pls.m_aClipAreas && 0 < pls.m_aClipAreas.Count)
      {
       this.m_rd.DisableStencil();
      }
