@@ -246,14 +246,16 @@ namespace ElvaRo.WPF.Charting
 			}
 
 			bool UsedF = false;
+			int pushedClips = 0;
 			if ((xAxis.m_clipping.m_regions != null) && (0 < (xAxis.m_clipping.m_regions.Count)))
 			{
 				UsedF = true;
-                // A clip is pushed for every region, but only one PopClip follows the draw.
+                // A clip is pushed for every region, and each one is popped after the draw.
                 foreach (GridClipRegion xAxisPowInRectListEleLev in xAxis.m_clipping.m_regions)
 				{
 					RenderResource timer03 = m_rd.CreateClipRegion(xAxisPowInRectListEleLev.m_rect, 0.0D, ColorRD.White);
 					m_rd.PushClip( timer03);
+					pushedClips++;
 					RenderResource.DisposeResource(ref timer03);
 				}
 			}
@@ -261,7 +263,8 @@ namespace ElvaRo.WPF.Charting
 			m_rd.DrawLineCollection(xAxis.m_triggering.m_minorLineCollection);
 
 			if (UsedF)
-			    m_rd.PopClip();
+			    for (int p = 0; p < pushedClips; p++)
+			        m_rd.PopClip();
 		}
 
 		private void DrawStaticXAxisLinesExt(AxisX xAxis)
