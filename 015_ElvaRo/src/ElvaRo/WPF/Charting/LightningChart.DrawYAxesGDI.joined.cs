@@ -1062,6 +1062,7 @@ namespace ElvaRo.WPF.Charting
                     ddMajorGrid
                     , true);
                     lineStyle.Dispose();
+                    ddMajorGrid.Dispose();
                   }
                   m_rdGDI.SetClipRect(oldClip);
                 } // end of draw grid

@@ -774,6 +774,7 @@ namespace ElvaRo.WPF.Charting
                                     m_rdGDI.DisableStencil();
                                 }
                                 gridLineStyle.Dispose();
+                                majorGrid.Dispose();
                             }
                         }
                         else if (layer == 1)
