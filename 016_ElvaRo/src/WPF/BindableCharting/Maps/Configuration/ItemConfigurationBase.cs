@@ -24,13 +24,15 @@ namespace ElvaRo.WPF.BindableCharting.Maps.Configuration
         /// </summary>
         protected int ReadXmlNodeValueAsInt(XmlReader xmlReader, string s)
         {
-            xmlReader.ReadToFollowing(s);
+            if (xmlReader.NodeType != XmlNodeType.Element || xmlReader.Name != s)
+                xmlReader.ReadToFollowing(s);
             return xmlReader.ReadElementContentAsInt();
         }
 
         protected string ReadXmlNodeValueAsString(XmlReader xmlReader, string s)
         {
-            xmlReader.ReadToFollowing(s);
+            if (xmlReader.NodeType != XmlNodeType.Element || xmlReader.Name != s)
+                xmlReader.ReadToFollowing(s);
             return xmlReader.ReadElementContentAsString();
         }
 
@@ -41,7 +43,8 @@ namespace ElvaRo.WPF.BindableCharting.Maps.Configuration
         protected void ReadFields(XmlReader xml)
         {
             // Move to start of fields
-            xml.ReadToFollowing("fields");
+            if (xml.NodeType != XmlNodeType.Element || xml.Name != "fields")
+                xml.ReadToFollowing("fields");
 
             if (xml.NodeType == XmlNodeType.Element)
             {
@@ -56,7 +59,8 @@ namespace ElvaRo.WPF.BindableCharting.Maps.Configuration
                     m_listFields.Add(subTree.ReadElementContentAsInt());
 
                     string s = "f" + i.ToString();
-                    subTree.ReadToFollowing(s);
+                    if (subTree.NodeType != XmlNodeType.Element || subTree.Name != s)
+                        subTree.ReadToFollowing(s);
                     i++;
                 }
                 subTree.Close();

@@ -17,12 +17,14 @@ namespace ElvaRo.WPF.Charting.Maps.Configuration {
     /// read.
     /// </summary>
     protected int ReadXmlNodeValueAsInt(XmlReader xmlReader, string s) {
-      xmlReader.ReadToFollowing(s);
+      if (xmlReader.NodeType != XmlNodeType.Element || xmlReader.Name != s)
+        xmlReader.ReadToFollowing(s);
       return xmlReader.ReadElementContentAsInt();
     }
 
     protected string ReadXmlNodeValueAsString(XmlReader xmlReader, string s) {
-      xmlReader.ReadToFollowing(s);
+      if (xmlReader.NodeType != XmlNodeType.Element || xmlReader.Name != s)
+        xmlReader.ReadToFollowing(s);
       return xmlReader.ReadElementContentAsString();
     }
 
@@ -31,7 +33,8 @@ namespace ElvaRo.WPF.Charting.Maps.Configuration {
     /// two fields.
     /// </summary>
     protected void ReadFields(XmlReader xml) {
-      xml.ReadToFollowing("fields");
+      if (xml.NodeType != XmlNodeType.Element || xml.Name != "fields")
+        xml.ReadToFollowing("fields");
       if (xml.NodeType == XmlNodeType.Element) {
         List<int> listFields = new List<int>();
         XmlReader xmlNode = xml.ReadSubtree();
@@ -42,7 +45,8 @@ namespace ElvaRo.WPF.Charting.Maps.Configuration {
        while (xmlNode.NodeType == XmlNodeType.Element) {
           m_listFields.Add(xmlNode.ReadElementContentAsInt());
           string s = "f" + i.ToString();
-          xmlNode.ReadToFollowing(s);
+          if (xmlNode.NodeType != XmlNodeType.Element || xmlNode.Name != s)
+            xmlNode.ReadToFollowing(s);
           i++;
         }
         xmlNode.Close();
