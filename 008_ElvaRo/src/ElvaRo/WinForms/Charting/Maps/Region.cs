@@ -295,8 +295,10 @@ namespace ElvaRo.WinForms.Charting.Maps
                 if (length != 0)
                 {
                     m_borderPoints[i] = new PointFloat[length];
-                    arBytes = new byte[length * iBytesInFloat * 2];
-                    reader.Read(arBytes, 0, arBytes.Length);
+                    arBytes = reader.ReadBytes(length * iBytesInFloat * 2);
+                    // ReadBytes returns fewer bytes at end of stream instead of throwing.
+                    if (arBytes.Length != length * iBytesInFloat * 2)
+                        throw new System.IO.EndOfStreamException();
                     counter = 0;
                     for (int j = 0; j < length; j++)
                     {
@@ -336,9 +338,10 @@ namespace ElvaRo.WinForms.Charting.Maps
                 //Get length
                 int length = reader.ReadInt32();
                 m_aTrianglePoints[i] = new PointFloat[length * 3];
-                byte[] arBytes = new byte[length * iBytesInFloat * 2 * 3];
+                byte[] arBytes = reader.ReadBytes(length * iBytesInFloat * 2 * 3);
                 int counter = 0;
-                reader.Read(arBytes, 0, arBytes.Length);
+                if (arBytes.Length != length * iBytesInFloat * 2 * 3)
+                    throw new System.IO.EndOfStreamException();
 
                 float fBuffer = 0;
                 float fBuffer1 = 0;

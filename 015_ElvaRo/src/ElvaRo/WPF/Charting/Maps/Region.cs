@@ -302,6 +302,21 @@ namespace ElvaRo.WPF.Charting.Maps
         }
 
         /// <summary>
+        /// Fills the whole buffer, calling Read until every byte has arrived.
+        /// </summary>
+        static void ReadExact(BinaryReader reader, byte[] aBuffer)
+        {
+            int iOffset = 0;
+            while (iOffset < aBuffer.Length)
+            {
+                int iRead = reader.Read(aBuffer, iOffset, aBuffer.Length - iOffset);
+                if (iRead <= 0)
+                    throw new EndOfStreamException();
+                iOffset += iRead;
+            }
+        }
+
+        /// <summary>
         /// Each border is an Int32 point count followed by count pairs of raw float bytes, X then
         /// Y, copied byte by byte in machine byte order.
         /// </summary>
@@ -326,9 +341,9 @@ namespace ElvaRo.WPF.Charting.Maps
                 rboxn[l] = new PointFloat[iPointsCount];
 
                 aBuffer = new byte[iPointsCount * iBytesInFloat * 2];
-                // The return value of Read is not checked; with fewer bytes left in the stream,
-                // the rest of the buffer stays zero.
-                reader.Read(aBuffer, 0, aBuffer.Length);
+                // The whole buffer is read; too few bytes left in the stream raise
+                // EndOfStreamException.
+                ReadExact(reader, aBuffer);
 
                 iReadCount = 0;
                 for (int i = 0; i < iPointsCount; ++i)
@@ -382,7 +397,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 //Points.
                 byte[] aBuffer = new byte[iPointsCount * iBytesInFloat * 2 * 3];
                 int iReadCount = 0;
-                reader.Read(aBuffer, 0, aBuffer.Length);
+                ReadExact(reader, aBuffer);
                 float xBuffer = 0;
                 float yBuffer = 0;
                 for (int m = 0; m < iPointsCount; ++m)
