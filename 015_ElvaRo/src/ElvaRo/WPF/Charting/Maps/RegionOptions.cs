@@ -219,11 +219,11 @@ namespace ElvaRo.WPF.Charting.Maps
         }
 
         /// <summary>
-        /// The old label style is disposed before the comparison, so assigning the same instance
-        /// leaves a disposed style in place.
+        /// Assigning the same instance returns early, so the current style is not disposed.
         /// </summary>
         void SetLabelStyle(MapItemTitle value)
         {
+            if (value == m_itemNameTextStyle) return;
             if (m_itemNameTextStyle != null) m_itemNameTextStyle.Dispose();
             m_itemNameTextStyle = value;
             if (m_itemNameTextStyle != null)
