@@ -321,6 +321,11 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             this.m_aLines = new LineRecord[iFileCount][];
             this.m_aPopulationField = new int[iFileCount];
             this.m_aPointCountryFieldIndex = new int[iFileCount];
+            for (int i = 0; i < iFileCount; i++)
+            {
+                this.m_aPopulationField[i] = -1;
+                this.m_aPointCountryFieldIndex[i] = -1;
+            }
 
             for (int i = iFileCount - 1; 0 <= i; i--)
             {
@@ -333,7 +338,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                 List<SHPRecord> listRecords = this.ReadDBFData(mapConf.m_strFileName);
                 if (listRecords == null)
                 {
-                    this.m_binaryReader.Dispose();
+                    this.m_binaryReader?.Dispose();
                     this.m_binaryReader = null;
                 }
                 else
@@ -365,7 +370,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                         default:
                             break;
                     }
-                    this.m_binaryReader.Dispose();
+                    this.m_binaryReader?.Dispose();
                     this.m_binaryReader = null;
                     if (!bOK)
                     {
@@ -798,6 +803,10 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                 listSelectedFields.Add(iLineStrokeWidthIndex);
                 iLineStrokeWidthIndex = listSelectedFields.Count - 1;
             }
+            else if (0 <= iLineStrokeWidthIndex)
+            {
+                iLineStrokeWidthIndex = listSelectedFields.IndexOf(iLineStrokeWidthIndex);
+            }
 
             int iFieldCount = listSelectedFields.Count;
             List<string> listKeys = new List<string>(iFieldCount);
@@ -843,14 +852,13 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                     newPoint.ValuesRaw = listValues;
                     newPoint.Polyline = listSHPpoints[iRecordIndex].Polyline;
                     // With no stroke width field the width is 1. A value that fails to parse gives
-                    // 0. Only digits and a decimal point are accepted, so a sign or exponent fails
-                    // to parse.
+                    // 0. Padding, a sign and an exponent are accepted.
                     float fWidth = 1.0f;
                     if (0 <= iLineStrokeWidthIndex)
                     {
                         double dblWidth = 0.0;
                         double.TryParse(this.m_enc.GetString(listValues[iLineStrokeWidthIndex])
-                                    , NumberStyles.AllowDecimalPoint
+                                    , NumberStyles.Float
                                     , CultureInfo.InvariantCulture.NumberFormat
                                     , out dblWidth);
                         fWidth = (float)dblWidth;
@@ -1212,6 +1220,13 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                     // records shape type error
                     // can be empty file
                     return;
+                }
+                // A null record has no coordinates; a placeholder keeps the points paired with
+                // the dBASE rows.
+                if (iRecordsShapeType == 0)
+                {
+                    listPoints.Add(new SHPPoint());
+                    continue;
                 }
                 // Point records are read as X,Y doubles but stored as floats, so the coordinates
                 // lose precision.

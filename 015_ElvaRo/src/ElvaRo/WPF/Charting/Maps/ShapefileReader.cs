@@ -264,6 +264,11 @@ namespace ElvaRo.WPF.Charting.Maps
             m_aLines = new LineRecord[iCount][];
             m_aPopulationField = new int[iCount];
             m_aPointCountryFieldIndex = new int[iCount];
+            for (int i = 0; i < iCount; i++)
+            {
+                m_aPopulationField[i] = -1;
+                m_aPointCountryFieldIndex[i] = -1;
+            }
 
             int layer = iCount - 1;
             while (0 <= layer)
@@ -277,7 +282,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 List<SHPRecord> listRecords = ReadDBFData(mapConf.m_strFileName);
                 if (listRecords == null) 
                 {
-                    m_binaryReader.Dispose();
+                    m_binaryReader?.Dispose();
                     m_binaryReader = null;
                 }
                 else
@@ -308,7 +313,7 @@ namespace ElvaRo.WPF.Charting.Maps
                             break;
                         default: break;
                     }
-                    m_binaryReader.Dispose();
+                    m_binaryReader?.Dispose();
                     m_binaryReader = null;
 
                     if (!bFieldsSelected) return false;
@@ -637,6 +642,8 @@ namespace ElvaRo.WPF.Charting.Maps
                     listSelectedFields.Add(iLineStrokeWidthIndex);
                     iLineStrokeWidthIndex = listSelectedFields.Count - 1;
                 }
+                else
+                    iLineStrokeWidthIndex = listSelectedFields.IndexOf(iLineStrokeWidthIndex);
             }
 
 
@@ -684,7 +691,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 {
                     double dTempWidth = 0;
                     string strTempWidth = m_enc.GetString(listRawFields[iLineStrokeWidthIndex]);
-                    double.TryParse(strTempWidth, NumberStyles.AllowDecimalPoint ,CultureInfo.InvariantCulture, out dTempWidth);
+                    double.TryParse(strTempWidth, NumberStyles.Float ,CultureInfo.InvariantCulture, out dTempWidth);
                     fTempLineWidth = (float)dTempWidth;
                 }
 
@@ -865,7 +872,12 @@ namespace ElvaRo.WPF.Charting.Maps
                 RecordHeader recordHeader = ReadRecordHeader();
                 int iShapeType = ReadInt32();
                 if (iShapeType != 1 && iShapeType !=0) return;
-                if (iShapeType == 0) Debug.WriteLine("ReadPoints: record type null");
+                if (iShapeType == 0)
+                {
+                    Debug.WriteLine("ReadPoints: record type null");
+                    listPoints.Add(new SHPPoint());
+                    continue;
+                }
                 float pX = (float)ReadDouble();
                 float pY = (float)ReadDouble();
                 if (m_aLayerOffsets != null && (m_aLayerOffsets[layer].X != 0 || m_aLayerOffsets[layer].Y != 0)) 
