@@ -396,7 +396,6 @@ namespace ElvaRo
 				effectiveDataGridCount = dataGridEndIndex - dataGridStartIndex + 1;
 				return;
 			}
-			Debugger.Break();
 			effectiveDataGridCount = dataGridEndIndex + 1 + dataGridCount - dataGridStartIndex;
 		}
 

@@ -43,7 +43,6 @@ namespace ElvaRo.WPF.Charting.Primitives
             }
             else
             {
-                System.Diagnostics.Debugger.Break();
                 this.rbfmc = this.rbfmb + 1 + this.rbfly - this.rbfma;
             }
         }
