@@ -72,6 +72,7 @@ namespace ElvaRo.WPF.Charting.Rendering.RenderingEngineDX11
                 var dst = new PositionVertex[n];
                 for (int i = 0; i < n; i++)
                 {
+                    dst[i]   = src[i];
                     dst[i].X = src[i].X + offsetX;
                     dst[i].Y = src[i].Y + offsetY;
                 }
