@@ -338,8 +338,7 @@ internal partial class jjklj : RenderingEngineBase, jjknq
         info.mtqzd = mtrfz;
         info.mtspq = false;
         info.mtspr = true;
-        // Math.Pow(2, 32) is beyond the int range, so the result of this cast is not 2^32.
-        info.mtspv = (int)Math.Pow(2, 32);
+        info.mtspv = mtspv();
         info.mtspu = true;
         info.mtspp = mtrfu;
         info.mtspt = true;

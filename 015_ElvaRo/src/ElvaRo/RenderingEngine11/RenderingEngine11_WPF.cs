@@ -767,9 +767,7 @@ namespace ElvaRo.RenderingEngine11
             renderDeviceInfo.Description = m_strAdapter;
             renderDeviceInfo.FastVertexFormat = false;
             renderDeviceInfo.HardwareVertexProcessing = true;
-            // 2 to the power 32 exceeds int.MaxValue; the double-to-int conversion here does not
-            // produce 4294967296.
-            renderDeviceInfo.IndexBufferMaxSize = (int)Math.Pow(2, 32);
+            renderDeviceInfo.IndexBufferMaxSize = IndexBufferMaxSize();
             renderDeviceInfo.IndexBuffers32Bit = true;
             renderDeviceInfo.PureDevice = m_bHardwareDevice;
             renderDeviceInfo.ShaderModel3 = true;

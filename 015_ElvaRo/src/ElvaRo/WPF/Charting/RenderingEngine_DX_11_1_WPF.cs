@@ -211,10 +211,10 @@ namespace ElvaRo.WPF.Charting
                 {
                     for(int i = 0; i < vd.m_pNormalVertices.Length; i++)
                     {
-                        // TransformNormal ignores the translation part of transMatrix. A move by
-                        // (5, 0, 0) shifts a vertex-data position (1, 2, 3) to (6, 2, 3), but
-                        // leaves a normal-vertex position at (1, 2, 3).
-                        SharpDX.Vector3.TransformNormal(
+                        // TransformCoordinate applies the translation part of transMatrix. A move by
+                        // (5, 0, 0) shifts a normal-vertex position (1, 2, 3) to (6, 2, 3), as it
+                        // does for vertex data.
+                        SharpDX.Vector3.TransformCoordinate(
                             ref vd.m_pNormalVertices[i].pos,
                             ref transMatrix,
                             out vd.m_pNormalVertices[i].pos
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.Charting
             pBuilder.m_strNameRendering = rbfpv;
             pBuilder.m_bIsDoublePrecisionAvailable = false;
             pBuilder.m_bImageIsBGR = true;
-            pBuilder.m_iMaxSize = (int)Math.Pow(2, 32);
+            pBuilder.m_iMaxSize = GetMaxSize();
             pBuilder.m_bShapesMayOverlap = true;
             pBuilder.m_bForceExclusiveMode = rbfpq;
             pBuilder.m_bInverseSupported = true;
