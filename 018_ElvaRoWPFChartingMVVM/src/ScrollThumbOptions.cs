@@ -473,14 +473,19 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// Switching AutoSize on takes the height from the owner bar. Switching it off restores the
-        /// requested height.
+        /// Switching AutoSize on takes the width from a vertical owner bar, else the height.
+        /// Switching it off restores the requested height.
         /// </summary>
         private void autosize_changed(bool n)
         {
             this.m_bAutoSize = n;
             if (this.m_bAutoSize == true)
             {
+                if (this.m_owner is VerticalScrollBar)
+                {
+                    this.m_buttonShape.m_dWidth = this.m_owner.m_size.Width;
+                    return;
+                }
                 this.m_buttonShape.m_dHeight = this.m_owner.m_size.Height;
                 return;
             }

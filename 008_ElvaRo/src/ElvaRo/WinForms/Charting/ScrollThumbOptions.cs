@@ -144,14 +144,21 @@ namespace ElvaRo.WinForms.Charting
         #region Functions for property AutoSize
 
         /// <summary>
-        /// Only the height follows the bar here; the width is left as it is.
+        /// The width follows a vertical bar, the height any other bar.
         /// </summary>
         private void SetAutoSize(bool value)
         {
             m_bAutoSize = value;
             if (m_bAutoSize == true && ownerScrollBar != null)
             {
-                m_buttonShape.m_dHeight = ownerScrollBar.m_size.Height;
+                if (ownerScrollBar is VerticalScrollBar)
+                {
+                    m_buttonShape.m_dWidth = ownerScrollBar.m_size.Width;
+                }
+                else
+                {
+                    m_buttonShape.m_dHeight = ownerScrollBar.m_size.Height;
+                }
             }
             else
             {

@@ -98,7 +98,14 @@ namespace ElvaRo.WPF.Charting
             m_bAutoSize = autoSize;
             if (m_bAutoSize && m_scrollBar != null)
             {
-                m_buttonShape.m_dHeight = m_scrollBar.m_size.Height;
+                if (m_scrollBar is VerticalScrollBar)
+                {
+                    m_buttonShape.m_dWidth = m_scrollBar.m_size.Width;
+                }
+                else
+                {
+                    m_buttonShape.m_dHeight = m_scrollBar.m_size.Height;
+                }
             }
             else
             {
