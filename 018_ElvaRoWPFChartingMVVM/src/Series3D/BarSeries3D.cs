@@ -808,9 +808,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         double num5 = m_dBarWidth + ((0.0 < seriesVisibleCount) ? barSpacing : 0.0);
                         barStep = num5 * worldPerPixel;
                         // Spacing between groups shares out the width not used by bars across
-                        // seriesMaxValueCount - 1 gaps; with one value per series this divides by
-                        // zero and gives infinity or NaN.
-                        groupSpacing = (view.m_dimensions.m_dWidth - view.m_barViewOptions.m_dBarSeriesTotalWidth) / (seriesMaxValueCount - 1.0);
+                        // seriesMaxValueCount - 1 gaps, at least one.
+                        groupSpacing = (view.m_dimensions.m_dWidth - view.m_barViewOptions.m_dBarSeriesTotalWidth) / Math.Max(1.0, seriesMaxValueCount - 1.0);
                         double num6 = m_aValues[valueIndex].m_status.m_dBarWidthSum + (seriesVisibleCount - 1.0) * barSpacing + ((0.0 < seriesVisibleCount) ? groupSpacing : 0.0);
                         // The group's left edge in pixels scales its index by width per group,
                         // then is changed to world units with worldPerPixel.
@@ -1162,6 +1161,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 m_bIsDrawDataDirty = true;
                 m_aValues = null;
                 m_iActualPointCount = 0;
+                m_iMousedBarIndex = -1;
                 andcj = 0.0;
                 m_bMinMaxCalculated = false;
                 SetCurrentValue(ValuesProperty, m_aValues);

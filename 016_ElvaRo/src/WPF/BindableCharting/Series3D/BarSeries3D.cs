@@ -540,9 +540,9 @@ namespace ElvaRo.WPF.BindableCharting.Series3D {
 					double dXBarWidthD	= m_dBarWidth + ((0 < dSeriesCount) ? dBarGapD : 0);
 					dXBarWidthGapV		= dXBarWidthD * dDVCoeff;
 					// The group spacing is the width left after all series bars, shared between
-					// dGroupCount - 1 gaps. For example, width 100, bar total 60 and 5 groups give
-					// a gap of 10. A single group divides by zero.
-					double dGroupWidthUnitIndex	= (view3D.m_dimensions.m_dWidth - view3D.m_barViewOptions.m_dBarSeriesTotalWidth) / (dGroupCount - 1);
+					// dGroupCount - 1 gaps, at least one. For example, width 100, bar total 60 and
+					// 5 groups give a gap of 10.
+					double dGroupWidthUnitIndex	= (view3D.m_dimensions.m_dWidth - view3D.m_barViewOptions.m_dBarSeriesTotalWidth) / Math.Max(1, dGroupCount - 1);
 					dGroupGapD			= dGroupWidthUnitIndex;
 					double dGroupWidthD			= (m_aValues[i].m_barGroupData.m_dBarWidthSum + ((dSeriesCount - 1) * dBarGapD) + ((0 < dSeriesCount) ? dGroupGapD : 0));
 					double dXValueD		= m_aValues[i].m_barGroupData.m_dX * view3D.m_dimensions.m_dWidth / (double)dGroupCount;
@@ -906,6 +906,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D {
 				m_bIsDrawDataDirty		= true;
 				m_aValues				= null;
 				m_iActualPointCount		= 0;
+				m_iMousedBarIndex		= -1;
 				m_dYValueAbsSum			= 0;
 				m_bMinMaxCalculated		= false;
 				SetCurrentValue(ValuesProperty, m_aValues);

@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 					barStep = step * xUnitsPerPixel;
 					// The width left over after all bar series is spread over the gaps between
 					// value groups, one fewer than the largest value count.
-					groupSpacing = (view.m_dimensions.m_dWidth - view.m_barViewOptions.m_dBarSeriesTotalWidth) / (seriesMaxValueCount - 1);
+					groupSpacing = (view.m_dimensions.m_dWidth - view.m_barViewOptions.m_dBarSeriesTotalWidth) / Math.Max(1d, seriesMaxValueCount - 1);
 					double groupPixels = value.m_barGroup.m_dWidth + (seriesVisibleCount - 1) * barSpacing + (0 < seriesVisibleCount ? groupSpacing : 0);
 					// Groups start at equal fractions of the view width, one per value index, and
 					// the result is turned into axis units with xUnitsPerPixel.
@@ -936,6 +936,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 m_bChanged = true;
                 m_aValues = null;
                 m_iActualPointCount = 0;
+                m_iBarIndexUnderUserInteractiveDevice = -1;
                 m_dTotal = 0;
                 m_bMinMaxCalculated = false;
             }

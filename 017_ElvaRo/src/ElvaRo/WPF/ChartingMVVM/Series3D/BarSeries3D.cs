@@ -757,9 +757,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
           double barStepWidth = m_dBarWidth + (0.0 < visibleSeriesCount ? barSpacing : 0.0);
           barStep = barStepWidth * xUnitsPerWorldUnit;
-          // The free width left after all bars is split into maxValueCount-1 gaps. A single value
-          // group divides by zero here.
-          groupGap = (view.m_dimensions.m_dWidth - view.m_barViewOptions.m_dBarSeriesTotalWidth) / (maxValueCount - 1.0);
+          // The free width left after all bars is split into maxValueCount-1 gaps, at least one.
+          groupGap = (view.m_dimensions.m_dWidth - view.m_barViewOptions.m_dBarSeriesTotalWidth) / Math.Max(1.0, maxValueCount - 1.0);
           double groupWidth = m_aValues[valueIndex].mtwte.mtwuk + (visibleSeriesCount - 1.0) * barSpacing + (0.0 < visibleSeriesCount ? groupGap : 0.0);
           double groupPosition = m_aValues[valueIndex].mtwte.mtwuh * view.m_dimensions.m_dWidth / maxValueCount;
           groupStep = groupWidth * xUnitsPerWorldUnit;
@@ -1104,6 +1103,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         mtyin = true;
         m_aValues = null;
         m_iActualPointCount = 0;
+        muato = -1;
         muatr = 0.0;
         m_bMinMaxCalculated = false;
         SetCurrentValue(ValuesProperty, m_aValues);
