@@ -7,6 +7,7 @@ using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.WinForms.Charting.Axes;
 using System;
 using System.ComponentModel;
+using System.Runtime.Serialization;
 using IntensityGridBuffer = ElvaRo.RenderingEngine.DrawData;
 namespace ElvaRo.WinForms.Charting.SeriesPolar
 {
@@ -70,6 +71,13 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		private void ConstructInternal()
 		{
 			Title.m_strTitleText = Localization.Strings.LegendItemDefaultTitleIntensityGridPolarSeries;
+		}
+
+		[OnDeserialized]
+		private void OnDeserializedRebuildAngles(StreamingContext context)
+		{
+			m_dBeginAngle = m_dBeginAngleUI.DegToRad();
+			m_dEndAngle = m_dEndAngleUI.DegToRad();
 		}
 
 		[Description("Set subnode owners.")]

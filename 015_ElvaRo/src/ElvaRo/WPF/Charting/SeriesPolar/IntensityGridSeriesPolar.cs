@@ -7,6 +7,7 @@ using ElvaRo.WPF.Charting.Views.ViewRound;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.Serialization;
 using ElvaRo.WPF.Charting.DataCursor;
 namespace ElvaRo.WPF.Charting.SeriesPolar
 {
@@ -63,6 +64,12 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		private void Initialize()
 		{
 			m_title.m_strTitleText = tawgm.rbqwg(65447);
+		}
+		[OnDeserialized]
+		private void OnDeserializedRebuildAngles(StreamingContext context)
+		{
+			m_dBeginAngleRad = m_dBeginAngleUI.DegToRad();
+			m_dEndAngleRad = m_dEndAngleUI.DegToRad();
 		}
 		/// <summary>
 		/// Nothing happens until draw data exists. If no grid is stored yet, the passed array
