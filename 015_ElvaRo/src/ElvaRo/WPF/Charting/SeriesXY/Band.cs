@@ -960,12 +960,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						}
 						else
 						{
-							// The return value of the conversion is ignored here. Only NaN stops
-							// the update, so a failed conversion that leaves coord at 0 still sets
-							// the edge.
+							// The edge is set only when the conversion succeeds and does not give
+							// NaN.
 							double coord = 0;
-							m_axisX.CoordToValue(m_iMouseX, out coord, false, false);
-							if (!double.IsNaN(coord))
+							if (m_axisX.CoordToValue(m_iMouseX, out coord, false, false) && !double.IsNaN(coord))
 							{
 								if (m_bResizedVertAxis)
 									ValueBegin = (coord);
