@@ -81,10 +81,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [System.Runtime.Serialization.OnDeserialized]
         protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
-            // Fields marked NonSerialized come back null after deserialization. The cache list and
-            // the lock object are therefore recreated here before any draw or setter uses them.
+            // Fields marked NonSerialized come back null after deserialization. The cache list, the
+            // point cache arrays and the lock object are therefore recreated here before any draw
+            // or setter uses them.
             m_listPointsCacheHighlightOff = new List<LineCollectionPointCacheItem>();
             m_thisLock = new object();
+            m_aPointsDoubleCache = new PointDouble2D[m_iCachePointCount];
+            m_aPointsFloat = new RenderingDefinitions.PointFloat[m_iCachePointCount];
         }
         #endregion
 
@@ -627,7 +630,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             double dYValue = Double.NaN;
             m_axisY.CoordToValue((float)y, out dYValue, useDIP);
 
-            int segmentCount = m_aLineSegments.Length;
+            int segmentCount = m_aLineSegments != null ? m_aLineSegments.Length : 0;
 
             float pixelYGraphTop = 0;
             float pixelYGraphHeight = 0;
@@ -812,6 +815,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal void PointStrokeInvalidate(double dMinX, double dMaxX, int iLayer)
         {
             FreeDataLineStroke(iLayer, true);
+            if (iLayer == 0 && m_polyLineHighlightOff != null)
+            {
+                m_polyLineHighlightOff.Dispose();
+                m_polyLineHighlightOff = null;
+            }
+            else if (iLayer != 0 && m_polyLineHighlightOn != null)
+            {
+                m_polyLineHighlightOn.Dispose();
+                m_polyLineHighlightOn = null;
+            }
 
             if (m_Chart == null || m_Chart.m_rd == null)
             {
@@ -898,8 +911,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
         /// <summary>
-        /// After Clear, Lines returns null. The draw and hit-test paths check for null, but
-        /// GetSegmentsAtPoint reads Length directly.
+        /// After Clear, Lines returns null. The draw and hit-test paths check for null.
         /// </summary>
         public override void Clear()
         {
@@ -1171,12 +1183,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
         /// <summary>
-        /// A row is accepted only when it splits into exactly four fields, in the order AX, AY, BX,
-        /// BY.
+        /// A row is accepted only when, after trailing separators are removed, it splits into
+        /// exactly four fields, in the order AX, AY, BX, BY.
         /// </summary>
         bool ParseLineFromCSV(string strLine, char cSeparator, List<SegmentLine> list)
         {   
-            string[] split = strLine.Split(cSeparator);
+            string[] split = strLine.TrimEnd(cSeparator).Split(cSeparator);
             if (split.Length != 4)
             {
                 return false;

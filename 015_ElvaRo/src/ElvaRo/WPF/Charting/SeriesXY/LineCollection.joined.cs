@@ -283,10 +283,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            // Non-serialized fields are not restored, so the buffer list and the lock are rebuilt
-            // here. Without them, drawing and Lines_Changed would hit null.
+            // Non-serialized fields are not restored, so the buffer list, the lock and the point
+            // cache arrays are rebuilt here. Without them, drawing and Lines_Changed would hit null.
             m_ddLines0 = new List<VariableBufferGroup>();
             m_lineSegmentsLock = new object();
+            m_aCachePoints = new PointDouble2D[m_iCachePointCount];
+            m_aCachePointCoords = new PointFloat[m_iCachePointCount];
         }
 
         internal override void rbriy(ChartNode source)
@@ -1040,7 +1042,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             double dy = 0;
             m_axisY.CoordToValue((float)y, out dy, useDIP);
 
-            int count = m_aLineSegments.Length;
+            int count = m_aLineSegments != null ? m_aLineSegments.Length : 0;
             float topDIP;
             float heightDIP;
             m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
