@@ -1560,7 +1560,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (IsCustomColoringActive() && m_aCustomColorIndices != null)
 			{
 				// When the highlighted index is not listed, the color at slot 0 is used.
-				int colorIndex = m_aCustomColorIndices[0];
+				int colorIndex = 0;
 				for (int i = 0; i < m_aCustomColorIndices.Length; i++)
 				{
 					if (muanp == m_aCustomColorIndices[i])
@@ -1794,9 +1794,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					int mid = (int)Math.Ceiling(((double)low + (double)high) / 2.0);
 					if (items[mid].X < x)
-						low = mid;
-					else
 						high = mid - 1;
+					else
+						low = mid;
 				}
 			}
 			else

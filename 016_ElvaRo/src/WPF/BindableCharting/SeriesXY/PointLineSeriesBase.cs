@@ -1780,7 +1780,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			if (IsCustomColoringActive() && m_aCustomColorIndices != null)
 			{
 				// When the highlighted index is not listed, the color at slot 0 is used.
-				int colorIndex = m_aCustomColorIndices[0];
+				int colorIndex = 0;
 				for (int i = 0; i < m_aCustomColorIndices.Length; i++)
 				{
 					if (m_iIndexToClosestDataPointForDataCursor == m_aCustomColorIndices[i])
@@ -2014,9 +2014,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				{
 					int mid = (int)Math.Ceiling(((double)low + (double)high) / 2.0);
 					if (items[mid].X < x)
-						low = mid;
-					else
 						high = mid - 1;
+					else
+						low = mid;
 				}
 			}
 			else
