@@ -1571,12 +1571,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 							if ( Math.Abs( firstX - pnt2.X ) < Math.Abs( secondX - pnt2.X ) )
 							{
-								nearestIndex = ( isOriginalPoint[p] && firstPointCount == 1 ) ? firstIndex : -firstIndex;
+								nearestIndex = ( isOriginalPoint[p + 1] && firstPointCount == 1 ) ? firstIndex : -firstIndex;
 								nearestPointCount = firstPointCount;
 							}
 							else
 							{
-								nearestIndex = ( isOriginalPoint[p] && secondPointCount == 1 ) ? secondIndex : -secondIndex;
+								nearestIndex = ( isOriginalPoint[p + 1] && secondPointCount == 1 ) ? secondIndex : -secondIndex;
 								nearestPointCount = secondPointCount;
 							}
 						}
@@ -2147,7 +2147,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						nearestX = projection.X;
 					}
 
-					if ( minDistance <= previousDistance )
+					if ( minDistance < previousDistance )
 					{
 						double	valueX;
 						m_axisX.CoordToValuePx( (int) nearestPoint.X, out valueX, false );

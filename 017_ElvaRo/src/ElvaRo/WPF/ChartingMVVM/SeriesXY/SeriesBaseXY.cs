@@ -1716,12 +1716,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 								if (Math.Abs(firstX - p2.X) < Math.Abs(lastX - p2.X))
 								{
-									nearestIndex = sourceFlags[i] && sourceFlags[i] && firstCount == 1 ? firstIndex : -firstIndex;
+									nearestIndex = sourceFlags[i + 1] && firstCount == 1 ? firstIndex : -firstIndex;
 									nearestCount = firstCount;
 								}
 								else
 								{
-									nearestIndex = sourceFlags[i] && sourceFlags[i] && lastCount == 1 ? lastIndex : -lastIndex;
+									nearestIndex = sourceFlags[i + 1] && lastCount == 1 ? lastIndex : -lastIndex;
 									nearestCount = lastCount;
 								}
 							}
@@ -2346,7 +2346,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						dCoordX = p.X;
 					}
 
-					if (minDistSq <= dBlocked)
+					if (minDistSq < dBlocked)
 					{
 						double val;
 						m_axisX.muddw((int)nearest.X, out val, false);
