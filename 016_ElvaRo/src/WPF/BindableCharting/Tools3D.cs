@@ -90,11 +90,11 @@ namespace ElvaRo.WPF.BindableCharting {
             double b = (double)v.X * w.X + (double)v.Y * w.Y + (double)v.Z * w.Z;
             double c = (double)u.X * w.X + (double)u.Y * w.Y + (double)u.Z * w.Z;
             double d = (double)v.X * v.X + (double)v.Y * v.Y + (double)v.Z * v.Z;
-            // p is the denominator |w|^2*|v|^2 - (v.w)^2. It is zero when the segments are
-            // parallel, and the method returns false in that case.
+            // p is the denominator |w|^2*|v|^2 - (v.w)^2. It is near zero, relative to
+            // |w|^2*|v|^2, when the segments are parallel, and the method returns false then.
             double p = ((double)w.X * w.X + (double)w.Y * w.Y + (double)w.Z * w.Z) * d - b * b;
 
-            if (System.Math.Abs(p) < tolerance)
+            if (System.Math.Abs(p) <= w.LengthSquared() * d * 1.1920929E-07)
                 return false;
 
             double sc = (a * b - c * d) / p;

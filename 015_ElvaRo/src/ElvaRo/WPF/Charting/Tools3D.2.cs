@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting
             // The determinant is near zero only for parallel segments, where the closest pair is
             // not unique.
             double denom = g * f - c * c;
-            if (Math.Abs(denom) < eps)
+            if (Math.Abs(denom) <= g * f * 1.1920929E-07)
             {
                 return false;
             }
