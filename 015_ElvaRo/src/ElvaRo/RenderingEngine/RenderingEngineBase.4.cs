@@ -84,9 +84,9 @@ namespace ElvaRo.RenderingEngine
         /// </summary>
         public static double XYV3AngleRAD(Vector3 v1, Vector3 v2)
         {
-            // Acos gives NaN when either vector has zero length or when rounding pushes the ratio
-            // just outside [-1,1]; both cases report 0. Otherwise the result is in [0, π].
-            double radXY = Math.Acos(Vector3.Dot(v1, v2) / (v1.Length() * v2.Length()));
+            // The ratio is clamped to [-1,1] against rounding. Acos gives NaN when either vector
+            // has zero length, which reports 0. Otherwise the result is in [0, π].
+            double radXY = Math.Acos(Math.Max(-1.0, Math.Min(1.0, (double)(Vector3.Dot(v1, v2) / (v1.Length() * v2.Length())))));
             if (double.IsNaN(radXY))
                 return 0;
             return radXY;

@@ -90,10 +90,10 @@ namespace ElvaRo.RenderingEngine
     /// </summary>
     public static double AngleBetween(Vector3 v1, Vector3 v2)
     {
-      double angle = System.Math.Acos(Vector3.Dot(v1, v2) / (v1.Length() * v2.Length()));
+      double angle = System.Math.Acos(System.Math.Max(-1.0, System.Math.Min(1.0, (double)(Vector3.Dot(v1, v2) / (v1.Length() * v2.Length())))));
 
-      // Acos yields NaN when either vector has zero length (0/0), or when rounding pushes the
-      // cosine outside [-1, 1]. Both cases are reported as 0.
+      // The cosine is clamped to [-1, 1] against rounding. Acos yields NaN when either vector has
+      // zero length (0/0), which is reported as 0.
       if (double.IsNaN(angle))
       {
         return 0;

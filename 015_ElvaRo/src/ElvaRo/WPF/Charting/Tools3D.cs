@@ -106,9 +106,10 @@ namespace ElvaRo.WPF.Charting
 		// Vector angle..
 		internal static double Angle(Vector3 vec0, Vector3 vec1)
 		{
-			// The ratio can drift slightly beyond ±1 from rounding, which makes Acos return NaN. A
-			// zero-length vector also gives NaN. Both cases return 0.
-			double theta = System.Math.Acos(Vector3.Dot(vec0, vec1) / (vec0.Length() * vec1.Length()));
+			// The ratio can drift slightly beyond ±1 from rounding, so it is clamped before Acos. A
+			// zero-length vector gives NaN, which returns 0.
+			double ratio = Vector3.Dot(vec0, vec1) / (vec0.Length() * vec1.Length());
+			double theta = System.Math.Acos(System.Math.Max(-1.0, System.Math.Min(1.0, ratio)));
 			if (double.IsNaN(theta)) return 0.0;
 			return theta;
 		}
