@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		public PaletteStepList Steps {
 			get { return m_listSteps; }
 			set {
-				rblhj();
+				if( !ReferenceEquals(value, m_listSteps) ) { rblhj(); }
 				m_listSteps = value;
 				if (m_listSteps != null){
 					foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { ps.SetSubNodeOwners(this); } }

@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.BindableCharting {
 		public PaletteStepList Steps {
 			get { return m_listSteps; }
 			set {
-				DisposePaletteSteps();
+				if( !ReferenceEquals(value, m_listSteps) ) { DisposePaletteSteps(); }
 				m_listSteps = value;
 				if (m_listSteps != null){
 					foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { ps.SetSubNodeOwners(this); } }

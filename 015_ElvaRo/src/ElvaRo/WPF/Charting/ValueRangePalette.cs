@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.Charting {
 		public PaletteStepList Steps {
 			get { return m_listSteps; }
 			set {
-				rblhj();
+				if( !ReferenceEquals(value, m_listSteps) ) { rblhj(); }
 				m_listSteps = value;
 				if (m_listSteps != null){
 					foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { ps.SetNewParent(this); } }
