@@ -1508,9 +1508,8 @@ namespace ElvaRo.WPF.BindableCharting.Views
 							int scaleWidth = 0;
 							int scaleTextRightWidth = 0;
 							// Scale width for a persistence layer uses the layer's own format
-							// string on the minimum value and on each step maximum. The palette
-							// must have at least one legend step, because the last step is read
-							// directly.
+							// string on the minimum value and on each step maximum. The last step
+							// is measured only when the palette has at least one legend step.
 							string strB1Text = pIntLayer.m_palette.m_dMinValue.ToString(pIntLayer.m_strLegendBoxValuesFormat);
 							RectangleRD size2 = measureString(strB1Text, fontValueText);
 							scaleTextLeftWidth = (int)size2.Width;
@@ -1522,8 +1521,11 @@ namespace ElvaRo.WPF.BindableCharting.Views
 								if (scaleWidth < size2.Width)
 									scaleWidth = (int)size2.Width;
 							}
-							size2 = measureString(pIntLayer.m_palette.m_listSortedPaletteStepsForLegendBox[iColumnCount - 1].m_dMaxValue.ToString(pIntLayer.m_strLegendBoxValuesFormat), fontValueText);
-							scaleTextRightWidth = (int)size2.Width;
+							if (0 < iColumnCount)
+							{
+								size2 = measureString(pIntLayer.m_palette.m_listSortedPaletteStepsForLegendBox[iColumnCount - 1].m_dMaxValue.ToString(pIntLayer.m_strLegendBoxValuesFormat), fontValueText);
+								scaleTextRightWidth = (int)size2.Width;
+							}
 							if (scaleWidth < scaleTextLeftWidth)
 								scaleWidth = scaleTextLeftWidth;
 							if (scaleWidth < scaleTextRightWidth)

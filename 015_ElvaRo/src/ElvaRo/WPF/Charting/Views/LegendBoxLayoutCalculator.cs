@@ -1569,10 +1569,13 @@ namespace ElvaRo.WPF.Charting.Views
                             if (nMaxWidth < rectValue.Width)
                                 nMaxWidth = (int)rectValue.Width;
                         }
-                        // The last step is indexed directly, so this assumes the palette has at
-                        // least one sorted step.
-                        rectValue = measureString.Invoke(intSeries.m_palette.m_listSortedPaletteStepsForLegendBox[nCount - 1].m_dMaxValue.ToString(intSeries.m_strLegendBoxValuesFormat), fontValueText);
-                        iRightWidth = (int)rectValue.Width;
+                        // The last step is measured only when the palette has at least one
+                        // sorted step.
+                        if (0 < nCount)
+                        {
+                            rectValue = measureString.Invoke(intSeries.m_palette.m_listSortedPaletteStepsForLegendBox[nCount - 1].m_dMaxValue.ToString(intSeries.m_strLegendBoxValuesFormat), fontValueText);
+                            iRightWidth = (int)rectValue.Width;
+                        }
 
                         if (nMaxWidth < iLeftWidth)
                             nMaxWidth = iLeftWidth;
