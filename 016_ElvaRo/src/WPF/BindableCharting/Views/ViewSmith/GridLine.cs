@@ -525,6 +525,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
             {
                 // Updated (based on value)
                 UpdateCircleData();
+                if (Tree.m_Axis.m_View == null) return;
                 m_bValueDirty = false;
                 m_bCutPointDirty = true;
             }

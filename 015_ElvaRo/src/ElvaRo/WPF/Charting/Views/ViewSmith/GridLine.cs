@@ -461,6 +461,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
             if (m_bValueDirty)
             {
                 UpdateCircleData();
+                if (Tree.m_Axis.m_View == null) return;
                 m_bValueDirty = false;
                 m_bCutPointDirty = true;
             }
