@@ -513,14 +513,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
 			// by an empty list, and each new series is given this view as owner.
 			set
 			{
-				foreach(SeriesBaseRound series in m_listSmithLineSeries)
+				if(value!=m_listSmithLineSeries)
 				{
-					if(series!=null)
+					foreach(SeriesBaseRound series in m_listSmithLineSeries)
 					{
-						series.Dispose();
+						if(series!=null)
+						{
+							series.Dispose();
+						}
 					}
+					m_listSmithLineSeries.Clear();
 				}
-				m_listSmithLineSeries.Clear();
 				m_listSmithLineSeries=value;
 				if(m_listSmithLineSeries!=null)
 				{
@@ -552,7 +555,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
 			// null before calling rjpox and notifying.
 			set
 			{
-				if(m_listEventMarkers!=null)
+				if(m_listEventMarkers!=null&&value!=m_listEventMarkers)
 				{
 					m_listEventMarkers.DisposeAllAndClear();
 				}
@@ -587,7 +590,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
 			// assignment.
 			set
 			{
-				if(m_listAnnotations!=null)
+				if(m_listAnnotations!=null&&value!=m_listAnnotations)
 				{
 					m_listAnnotations.DisposeAllAndClear();
 				}

@@ -427,11 +427,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
       {
         // The old series are disposed before the list is replaced, so series shared with the new
         // list end up disposed.
-        foreach (SeriesRound.SeriesBaseRound oldSeries in this.m_listSmithLineSeries)
-          if (oldSeries != null)
-            oldSeries.Dispose();
+        if (value != this.m_listSmithLineSeries)
+        {
+          foreach (SeriesRound.SeriesBaseRound oldSeries in this.m_listSmithLineSeries)
+            if (oldSeries != null)
+              oldSeries.Dispose();
 
-        this.m_listSmithLineSeries.Clear();
+          this.m_listSmithLineSeries.Clear();
+        }
         // A null value is replaced by an empty list, so the getter never returns null before
         // Dispose.
         this.m_listSmithLineSeries = value;
@@ -464,7 +467,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
 
       set
       {
-        if (this.m_listEventMarkers != null)
+        if (this.m_listEventMarkers != null && value != this.m_listEventMarkers)
           this.m_listEventMarkers.DisposeAllAndClear();
 
         this.m_listEventMarkers = value;
@@ -497,7 +500,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
 
       set
       {
-        if (m_listAnnotations != null)
+        if (m_listAnnotations != null && value != m_listAnnotations)
           m_listAnnotations.DisposeAllAndClear();
 
         this.m_listAnnotations = value;
