@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             nextLocInd[prev] = next;
                             prevLocInd[next] = prev;
                         }
-                        currentIndex = nextLocInd[currentIndex];
+                        currentIndex = nextLocInd[bestIndex];
                     }
 
                     if (bestIndex != -1)
@@ -837,7 +837,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     AxisX axisX = item.RelatedAxisX;
 
                     if (axisY == null || axisX == null)
+                    {
                         item.SetRelatedAxesByMaxTitleOYOccurance();
+                        axisY = item.RelatedAxisY;
+                        axisX = item.RelatedAxisX;
+                    }
 
                     if ((axisY == null) || (axisX == null))
                         return;

@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 listNext[ prevPoint ] = nextPoint;
                                 listPrevious[ nextPoint ] = prevPoint;
                             }
-                            indexRepresentative = listNext[ indexRepresentative ];
+                            indexRepresentative = listNext[ iIndex ];
                         }
 
                         // The reordered arrays replace the item's arrays only when at least one
