@@ -344,10 +344,10 @@ namespace ElvaRo.RenderingEngine
                     lActualBoundingBox.Width = OBRENIXTextHelpers.mtrdh(lLayout.Metrics.Width, mtrng.X);
                     lActualBoundingBox.Height = OBRENIXTextHelpers.mtrdh(lLayout.Metrics.Height, mtrng.Y);
                 }
-                mtrqy(lLayout, true);
                 // Y holds how far ink overhangs beyond the layout box vertically: bottom minus top
                 // overhang minus layout height, rounded up.
                 lActualBoundingBox.Y = (float)System.Math.Ceiling(lLayout.OverhangMetrics.Bottom - lLayout.OverhangMetrics.Top - lLayout.Metrics.Height);
+                mtrqy(lLayout, true);
                 return lActualBoundingBox;
             }
             else
@@ -466,9 +466,8 @@ namespace ElvaRo.RenderingEngine
             }
             var locTextFormat = GetTextFormat(fontStyle);
             // RawRectangleF takes left, top, right, bottom, so the layout width and height are
-            // passed as the right and bottom coordinates. All values are truncated to whole
-            // pixels.
-            RawRectangleF locLayoutQuad = new RawRectangleF((int)position.X, (int)position.Y, (int)layout.Metrics.Width, (int)layout.Metrics.Height);
+            // added to the position. All values are truncated to whole pixels.
+            RawRectangleF locLayoutQuad = new RawRectangleF((int)position.X, (int)position.Y, (int)position.X + (int)layout.Metrics.Width, (int)position.Y + (int)layout.Metrics.Height);
             var brush = mtrtv(color);
             // The angle is negated and given in degrees. Rotation is about the text position.
             Matrix3x2 lNewTransformMtx = CreateRotationMatrix(-angle, new Vector2(position.X, position.Y));

@@ -100,9 +100,9 @@ namespace ElvaRo.WPF.Charting
                         r.Height = TextLayoutHelper.ScaleToUnits(textLayout.Metrics.Height, rbfxc.Y);
                     }
 
-                    SW_Dispose(textLayout, true);
-
                     r.Y = (float)Math.Ceiling(textLayout.OverhangMetrics.Bottom - textLayout.OverhangMetrics.Top - textLayout.Metrics.Height);
+
+                    SW_Dispose(textLayout, true);
                     return r;
                 }
                 else
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             TextFormat message_directWriteTextFormat = SW_getTextFormatFromCache(font);
-            RawRectangleF layoutRect = new RawRectangleF((int)position.X, (int)position.Y, (int)textLayout.Metrics.Width, (int)textLayout.Metrics.Height);
+            RawRectangleF layoutRect = new RawRectangleF((int)position.X, (int)position.Y, (int)position.X + (int)textLayout.Metrics.Width, (int)position.Y + (int)textLayout.Metrics.Height);
 
             SharpDX.Direct2D1.SolidColorBrush ColorBrush = SW_getBrushFromColorCache(color);
             // The angle is negated before the clockwise rotation about position. The transform
