@@ -538,10 +538,14 @@ internal partial class DirectXRenderingEngine : RenderingEngineBase
       }
       this.ReleaseResources();
     }
-    // The guard is cleared on the normal and exception paths so a later call can initialize again.
-    lock (this.mtqfq)
+    // The guard is cleared on the normal, early-return and exception paths so a later call can
+    // initialize again.
+    finally
     {
-      this.mtqfp = false;
+      lock (this.mtqfq)
+      {
+        this.mtqfp = false;
+      }
     }
     return result;
   }
@@ -648,6 +652,10 @@ internal partial class DirectXRenderingEngine : RenderingEngineBase
     // Early exit still detaches the surface and releases the lock taken in RenderBeginScene.
     if (!this.m_bRenderingResourcesCreated || null == this.mtqfk)
     {
+      if (!this.m_bRenderingResourcesCreated)
+      {
+        this.m_d3dImage.Lock();
+      }
       this.m_d3dImage.SetBackBuffer(D3DResourceType.IDirect3DSurface9, IntPtr.Zero);
       this.m_d3dImage.Unlock();
       return 0.0;

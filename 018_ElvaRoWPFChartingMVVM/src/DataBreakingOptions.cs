@@ -27,10 +27,17 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal bool m_bEnabled;
         internal double m_dValue = double.NaN;
         /// <summary>
-        /// m_bValueIsNaN caches double.IsNaN(m_dValue). It is only updated when Value changes.
+        /// m_bValueIsNaN caches double.IsNaN(m_dValue). It is updated when Value changes and after
+        /// deserialization.
         /// </summary>
         [NonSerialized()]
         internal bool m_bValueIsNaN = true;
+
+        [System.Runtime.Serialization.OnDeserialized()]
+        private void RestoreValueIsNaN(System.Runtime.Serialization.StreamingContext context)
+        {
+            m_bValueIsNaN = double.IsNaN(m_dValue);
+        }
 
 
         public DataBreakingOptions()

@@ -12,6 +12,12 @@ namespace ElvaRo.WPF.BindableCharting
         [System.NonSerialized()]
         internal bool m_bValueIsNaN = true;
 
+        [System.Runtime.Serialization.OnDeserialized()]
+        private void RestoreValueIsNaN(System.Runtime.Serialization.StreamingContext context)
+        {
+            m_bValueIsNaN = double.IsNaN(m_dValue);
+        }
+
         public DataBreakingOptions() : base() { }
         public DataBreakingOptions(ChartNode owner) : base(owner) { }
 

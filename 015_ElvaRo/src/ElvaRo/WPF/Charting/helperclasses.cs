@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Runtime.Serialization;
 using System.Windows.Media.Imaging;
 using System.Windows.Interop;
 using System.Windows;
@@ -47,6 +48,12 @@ namespace ElvaRo.WPF.Charting
 
         [NonSerialized()]
         internal bool m_bValueIsNaN = true;
+
+        [OnDeserialized()]
+        private void RestoreValueIsNaN(StreamingContext context)
+        {
+            m_bValueIsNaN = double.IsNaN(m_dValue);
+        }
         #endregion
 
         #region Constructor
