@@ -602,9 +602,12 @@ namespace ElvaRo
 
                 this.rbesw();
             }
-            lock (this.rbepn)
+            finally
             {
-                rbepm = false;
+                lock (this.rbepn)
+                {
+                    rbepm = false;
+                }
             }
             return flag8;
         }
@@ -743,6 +746,10 @@ namespace ElvaRo
             // buffer.
             if (this.rbifo == false || this.rbeph == null)
             {
+                if (this.rbifo == false)
+                {
+                    this.rbicw.Lock();
+                }
                 this.rbicw.SetBackBuffer(D3DResourceType.IDirect3DSurface9, IntPtr.Zero);
                 this.rbicw.Unlock();
                 return 0.0;
