@@ -822,6 +822,7 @@ namespace ElvaRo
            
             ohLineRO.rbfju = null;
             ohLineRO.rbfkm = 28;
+            ohLineRO.rbfjn = tavuf.ppejf.rbfjv;
 
             ohLineRO.rbrfh();
             return ohLineRO;
