@@ -52,9 +52,9 @@ internal class ImageData : IImageData
                 case "jpg": { format = BackendImageFormat.Jpeg; break; }
                 case "png": { format = BackendImageFormat.Png; break; }
                 case "tiff": { format = BackendImageFormat.Tiff; break; }
-                // An unknown extension falls back to Bmp after the debugger break, so the file is
-                // still written.
-                default: { Debugger.Break(); break; } // should not happen
+                // An unknown extension falls back to Bmp, breaking only when a debugger is attached,
+                // so the file is still written.
+                default: { if (Debugger.IsAttached) { Debugger.Break(); } break; } // should not happen
             }
             // FileMode.Create truncates an existing file; any I/O or encoder exception ends as
             // false.
@@ -314,7 +314,7 @@ internal class ImageDataWPFSource : ImageData
             // block ends is valid.
             var img = System.Windows.Media.Imaging.BitmapSource.Create(
                 (int)imgSize.Width, (int)imgSize.Height, 96.0, 96.0,
-                PixelFormats.Bgra32, null, ptr,
+                (imageData is ImageData && ((ImageData)imageData).isAlphaPremultiplied) ? PixelFormats.Pbgra32 : PixelFormats.Bgra32, null, ptr,
                 bits.Length, imageData.getStride());
 
             return img;
@@ -451,7 +451,7 @@ internal class ImageDataBitmap : ImageData
             bmpData = bmp.LockBits(new System.Drawing.Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, bmp.PixelFormat);
         }
 
-        int byteCount = stride * bmp.Height;
+        int byteCount = bmpData.Stride * bmp.Height;
         byte[] array = new byte[byteCount];
 
         if (!forceRGBA)
@@ -497,7 +497,7 @@ internal class ImageDataBitmap : ImageData
         // Read back the texture
         SizeFloat imgSize = imageData.getSize();
         int imgStride = imageData.getStride();
-        PixelFormat format = PixelFormat.Format32bppArgb;
+        PixelFormat format = (imageData is ImageData && ((ImageData)imageData).isAlphaPremultiplied) ? PixelFormat.Format32bppPArgb : PixelFormat.Format32bppArgb;
         // The pixel format is guessed from bytes per row: 8 per pixel gives 64-bit ARGB, 2 gives
         // 16-bit grayscale, 1 gives 8-bit indexed, anything else 32-bit ARGB.
         if (imgSize.Width * 8 == imgStride)

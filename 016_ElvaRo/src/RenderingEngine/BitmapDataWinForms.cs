@@ -104,7 +104,7 @@ namespace ElvaRo.RenderingEngine
             SizeFloat size = data.GetSize();
             int stride = data.GetStride();
 
-            PixelFormat format = PixelFormat.Format32bppArgb;
+            PixelFormat format = (data is BitmapDataBase && ((BitmapDataBase)data).m_bConvertedToPremultiplied) ? PixelFormat.Format32bppPArgb : PixelFormat.Format32bppArgb;
 
             // The pixel format is inferred from bytes per row: 8 → 64bpp, 2 → 16-bit grey, 1 (or
             // one byte per pixel padded to 4-byte rows) → indexed, otherwise 32bpp.

@@ -201,7 +201,7 @@ namespace ElvaRo.RenderingEngine
                 IntPtr buff = (IntPtr)ptr;
                 // BitmapSource.Create copies the buffer, so the source stays valid after the
                 // pinning block ends.
-                return BitmapSource.Create((int)size.Width, (int)size.Height, 96, 96, PixelFormats.Bgra32, null, buff, data.Length, image.GetStride());
+                return BitmapSource.Create((int)size.Width, (int)size.Height, 96, 96, (image is BitmapDataBase && ((BitmapDataBase)image).m_bConvertedToPremultiplied) ? PixelFormats.Pbgra32 : PixelFormats.Bgra32, null, buff, data.Length, image.GetStride());
             }
         }
 

@@ -101,7 +101,7 @@ namespace ElvaRo.RenderingEngine
             if (data == null) return null;
             RenderingDefinitions.SizeFloat size = data.GetSize();
             var stride = data.GetStride();
-            var format = PixelFormat.Format32bppArgb;
+            var format = (data is BitmapDataBase && ((BitmapDataBase)data).m_bConvertedToPremultiplied) ? PixelFormat.Format32bppPArgb : PixelFormat.Format32bppArgb;
             if (size.Width * 4 * 2 == stride)
                 format = PixelFormat.Format64bppArgb;
             else if (size.Width * 2 == stride)
