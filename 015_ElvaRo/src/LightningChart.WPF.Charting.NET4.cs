@@ -402,10 +402,9 @@ internal partial class RenderingEngine : ElvaRo.RenderingEngine.RenderingEngineB
             if (builder.rbexb == null)
             {
                 builder.rbexb = new tavsq(this);
-                // The copy below owns its own data, so the temporary x is disposed at the end only
-                // when a new tavsq was created for it.
-                disposeSource = true;
             }
+            // The copy below owns its own data, so the temporary x is disposed at the end.
+            disposeSource = true;
 
             tavsr source = x as tavsr;
             if (source.rbekl != null)
@@ -684,8 +683,8 @@ internal partial class RenderingEngine : ElvaRo.RenderingEngine.RenderingEngineB
         // upper center point. For example, 3 steps give 10 points.
         Vector3[] vertexGemLevelCoordinates = new Vector3[1 + (roundingSteps + 1) * 2 + 1];
 
-        vertexGemLevelCoordinates[0] = new Vector3(moveX, e, moveZ);
-        vertexGemLevelCoordinates[-1 + vertexGemLevelCoordinates.Length] = new Vector3(moveX, f, moveZ);
+        vertexGemLevelCoordinates[0] = new Vector3(0, e, 0);
+        vertexGemLevelCoordinates[-1 + vertexGemLevelCoordinates.Length] = new Vector3(0, f, 0);
 
         float pointX = 0;
         float pointY = 0;
@@ -704,7 +703,7 @@ internal partial class RenderingEngine : ElvaRo.RenderingEngine.RenderingEngineB
             pointX = ((float)(xWidth - zWidth + (float)(Math.Cos(angle) * zWidth)));
             pointY = ((float)(moveYTop + (float)(Math.Sin(angle) * zWidth)));
 
-            vertexGemLevelCoordinates[coordinateIndex++] = new Vector3(pointX, pointY, moveZ);
+            vertexGemLevelCoordinates[coordinateIndex++] = new Vector3(pointX, pointY, 0);
 
             angle += stepDeltaCutConeRadian;
         }
@@ -722,7 +721,7 @@ internal partial class RenderingEngine : ElvaRo.RenderingEngine.RenderingEngineB
             pointX = ((float)(xWidth - zWidth + (float)(Math.Cos(angle) * zWidth)));
             pointY = ((float)(moveYBottom + (float)(Math.Sin(angle) * zWidth)));
 
-            vertexGemLevelCoordinates[coordinateIndex++] = new Vector3(pointX, pointY, moveZ);
+            vertexGemLevelCoordinates[coordinateIndex++] = new Vector3(pointX, pointY, 0);
 
             angle += stepDeltaCutConeRadian;
         }

@@ -343,10 +343,10 @@ internal partial class jjkjr : ElvaRo.RenderingEngine.RenderingEngineBase
 					if (closure.mtqnf == null)
 					{
 						closure.mtqnf = new jjkjn(this);
-						// A freshly created target only copies from the source, so the source is
-						// disposed at the end.
-						disposeSource = true;
 					}
+					// The target only copies from the source, so the source is disposed at the
+					// end.
+					disposeSource = true;
 					jjkjo sourceShape = source as jjkjo;
 					if (sourceShape.mtqao != null)
 					{
@@ -604,8 +604,8 @@ internal partial class jjkjr : ElvaRo.RenderingEngine.RenderingEngineBase
 		// The profile has 2 + 2 × (cornerSegments + 1) points; 3 segments give 10.
 		int profileCount = 1 + (cornerSegments + 1) * 2 + 1;
 		Vector3[] profile = new Vector3[profileCount];
-		profile[0] = new Vector3(centerX, bottom, centerZ);
-		profile[profileCount - 1] = new Vector3(centerX, top, centerZ);
+		profile[0] = new Vector3(0f, bottom, 0f);
+		profile[profileCount - 1] = new Vector3(0f, top, 0f);
 		float px = 0f;
 		float py = 0f;
 		int profileIndex = 1;
@@ -620,7 +620,7 @@ internal partial class jjkjr : ElvaRo.RenderingEngine.RenderingEngineBase
 			}
 			px = radius - cornerRadius + (float)(Math.Cos(angle) * (double)cornerRadius);
 			py = lowerArcCenter + (float)(Math.Sin(angle) * (double)cornerRadius);
-			profile[profileIndex++] = new Vector3(px, py, centerZ);
+			profile[profileIndex++] = new Vector3(px, py, 0f);
 			angle += arcStep;
 		}
 		angle = 0.0;
@@ -633,7 +633,7 @@ internal partial class jjkjr : ElvaRo.RenderingEngine.RenderingEngineBase
 			}
 			px = radius - cornerRadius + (float)(Math.Cos(angle) * (double)cornerRadius);
 			py = upperArcCenter + (float)(Math.Sin(angle) * (double)cornerRadius);
-			profile[profileIndex++] = new Vector3(px, py, centerZ);
+			profile[profileIndex++] = new Vector3(px, py, 0f);
 			angle += arcStep;
 		}
 		double rotation = 0.0;
