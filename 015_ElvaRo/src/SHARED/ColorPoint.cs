@@ -17,9 +17,9 @@ namespace SHARED
         public string Range 
         {
             get { return m_strRange; }
-            // Raises the change under the name "Color", not "Range"; listeners that filter by name
-            // will see a Color change.
-            set { if (value == m_strRange) return; m_strRange = value; NotifyPropertyChanged("Color"); }
+            // Raises the change under the name "Range"; listeners that filter by name
+            // will see a Range change.
+            set { if (value == m_strRange) return; m_strRange = value; NotifyPropertyChanged("Range"); }
         }
 
         public List<String> Names 
