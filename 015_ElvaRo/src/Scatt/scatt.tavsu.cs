@@ -116,7 +116,7 @@ namespace Scatt
             bufferInfo.ElementCount = 0;
 
             // The write order checks arrays by presence, not by ContentType, so the first non-null
-            // array wins; PointVertices is never written here.
+            // array wins; PointVertices is checked last.
             if (VBuff.NormalColorVertices != null)
             {
                 using (SharpDX.DataStream ds = dxVertexBuffer.Lock(0, iLockSize, LockFlags.None))
@@ -152,6 +152,15 @@ namespace Scatt
                     dxVertexBuffer.Unlock();
                 }
                 bufferInfo.ElementCount = VBuff.MeshVertices.Length;
+            }
+            else if (VBuff.PointVertices != null)
+            {
+                using (SharpDX.DataStream ds = dxVertexBuffer.Lock(0, iLockSize, LockFlags.None))
+                {
+                    ds.WriteRange(VBuff.PointVertices);
+                    dxVertexBuffer.Unlock();
+                }
+                bufferInfo.ElementCount = VBuff.PointVertices.Length;
             }
 
             return dxVertexBuffer;
@@ -197,9 +206,9 @@ namespace Scatt
 
             if (dxIndexBuffer != null && !dxIndexBuffer.IsDisposed)
             {
-                // Reused only when large enough; a buffer created with a different index width is
-                // still reused if its byte size suffices.
-                if (((BufferInfo)dxIndexBuffer.Tag).SizeInBytes < ibuffSize)
+                // Reused only when large enough and created with the same index width.
+                if (((BufferInfo)dxIndexBuffer.Tag).SizeInBytes < ibuffSize
+                    || (dxIndexBuffer.Description.Format == SharpDX.Direct3D9.Format.Index16) != b16bitIndices)
                 {
                     DisposeIndexBuffer(dxIndexBuffer);
                     dxIndexBuffer = null;
@@ -359,7 +368,9 @@ namespace Scatt
             format = ElvaRo.WPF.Charting.PixelFormat.ARGB;
 
             //last is bool bgrRequired
-            return LCbmp.LockAsBinary(false);
+            byte[] data = LCbmp.LockAsBinary(false);
+            backBuffer.Dispose();
+            return data;
         }
 
         #endregion
@@ -509,9 +520,9 @@ namespace Scatt
 
             if (rbeoc != null)
             {
-                rbeoc.SetValue(("cuiNumberOfSpotSources"), rbeqm);
-                // Both shader counts are set from the directional count rbeqm, and the directional
-                // lights are collected in spotSources.
+                rbeoc.SetValue(("cuiNumberOfSpotSources"), rbeqn);
+                // The directional count rbeqm is set here, and the directional lights are
+                // collected in spotSources.
                 rbeoc.SetValue(("cuiNumberOfDirectionalSources"), rbeqm);
                 rbeoc.SetValue(("LightPointPosition"), lightPointPosition);
 
@@ -915,7 +926,7 @@ namespace Scatt
 
                         RenderFromTriangles(ref temp,
                             triangle,
-                            quadColor2,
+                            uiC2,
                             false);
 
                         color2Primitives.Add(temp);
@@ -927,7 +938,7 @@ namespace Scatt
                         temp = null;
                         RenderFromTriangles(ref temp,
                             triangle,
-                            quadColor1,
+                            uiC1,
                             false);
 
                         color1Primitives.Add(temp);
@@ -940,7 +951,7 @@ namespace Scatt
 
                         RenderFromTriangles(ref temp,
                             triangle,
-                            quadColor2,
+                            uiC2,
                             false);
 
                         color2Primitives.Add(temp);
@@ -953,6 +964,7 @@ namespace Scatt
             // start is replaced by the colour-2 result.
             RDPrimitiveRenderer.Free(quadsInFrontOfZero);
             quadsInFrontOfZero = GetRenderer(color2Primitives, false, true);
+            RDPrimitiveRenderer.Free(primRenderer);
             primRenderer = GetRenderer(color1Primitives, false, true);
         }
 
