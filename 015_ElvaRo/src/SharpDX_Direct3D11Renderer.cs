@@ -258,6 +258,7 @@ partial class SharpDX_Direct3D11Renderer : RenderingEngineBase
 
 	private void UpdateCpuWritableBuffer(ref TCustomVertexAttribs indicies)
 	{
+		bool updateRequested = indicies != null && indicies.updateFlag;
 		if (indicies != null) {
 			indicies.updateFlag = false;
 		}
@@ -277,7 +278,7 @@ partial class SharpDX_Direct3D11Renderer : RenderingEngineBase
 
 			indicies.IndexBuffer = Buffer.Create(rbfoz, BindFlags.IndexBuffer, indicies.IndexArray, dataSize, ResourceUsage.Dynamic, CpuAccessFlags.Write);
 		}
-		else if (indicies.updateFlag) {
+		else if (updateRequested) {
 			// The buffer is the same size, it can just be updated.
 			UpdateCpuWritableBuffer(indicies.IndexBuffer, indicies.IndexArray);
 			indicies.updateFlag = false;
