@@ -240,7 +240,7 @@ internal class SmithGridLine
 		{
 			Arc.EndAngle += 360.0;
 		}
-		if (AxisPoint.Y > EndPoint.Y)
+		if (AxisPoint.Y > (EndPoint.IsNaN ? 0f : EndPoint.Y))
 		{
 			LabelAngle = Arc.rbmfu;
 		}
@@ -360,7 +360,7 @@ internal class SmithGridLine
 				}
 			}
 		}
-		if (AxisPoint.Y > EndPoint.Y)
+		if (AxisPoint.Y > (EndPoint.IsNaN ? 0f : EndPoint.Y))
 		{
 			LabelAngle = Arc.rbmfu;
 		}
@@ -425,6 +425,10 @@ internal class SmithGridLine
 		if (m_valueChanged)
 		{
 			CreateArc();
+			if (Owner.Axis.m_View == null)
+			{
+				return;
+			}
 			m_valueChanged = false;
 			m_geometryChanged = true;
 		}

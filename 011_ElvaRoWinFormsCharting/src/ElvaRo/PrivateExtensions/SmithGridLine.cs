@@ -281,7 +281,7 @@ namespace ElvaRo.PrivateExtensions
                 m_transformParameters.lalwr += 360;
             }
 
-            if (m_AxisPointRD.Y > Pivot.Y)
+            if (m_AxisPointRD.Y > (Pivot.IsNaN ? 0f : Pivot.Y))
             {
                 m_Angle = m_transformParameters.lalwp;
             }
@@ -427,7 +427,7 @@ namespace ElvaRo.PrivateExtensions
 
             // The label angle follows the end nearest the axis point: the start angle when the
             // axis point lies above the pivot, otherwise the end angle.
-            if (m_AxisPointRD.Y > Pivot.Y)
+            if (m_AxisPointRD.Y > (Pivot.IsNaN ? 0f : Pivot.Y))
             {
                 m_Angle = m_transformParameters.lalwp;
             }

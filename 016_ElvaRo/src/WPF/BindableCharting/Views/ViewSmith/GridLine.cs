@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
 
             // CircleAngle is the angle at the end of the arc that lies on the unit circle. That
             // end is the start exactly when UpdateInitialPoints chose CirclePoint as the start.
-            if (this.CirclePoint.Y > this.CutPoint.Y)
+            if (this.CirclePoint.Y > (this.CutPoint.IsNaN ? 0f : this.CutPoint.Y))
             {
                 CircleAngle = Arc.StartAngle;
             }
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
             }
 
             // Re-evaluate circlePoint
-            if (CirclePoint.Y > CutPoint.Y)
+            if (CirclePoint.Y > (CutPoint.IsNaN ? 0f : CutPoint.Y))
             {
                 CircleAngle = Arc.StartAngle;
             }

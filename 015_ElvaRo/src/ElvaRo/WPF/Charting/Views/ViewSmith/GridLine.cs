@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
             //Calculates the point of gridline where text label should be drawn
             //So on left: CirclePoint.Value > cutPoint.Value use StartAngle
             //              else use EndAngle
-            if (CirclePoint.Y > CutPoint.Y)
+            if (CirclePoint.Y > (CutPoint.IsNaN ? 0f : CutPoint.Y))
             {
                 CircleAngle = Arc.StartAngle;
             }
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
             }
             // The label goes at whichever arc end lies on the outer circle side, matching
             // UpdateInitialAngles.
-            if (CirclePoint.Y > CutPoint.Y)
+            if (CirclePoint.Y > (CutPoint.IsNaN ? 0f : CutPoint.Y))
             {
                 CircleAngle = Arc.StartAngle;
             }
