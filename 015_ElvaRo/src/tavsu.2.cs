@@ -774,6 +774,10 @@ internal partial class tavsu : ElvaRo.RenderingEngine.RenderingEngineBase
                     // Each batch is rounded down to a whole number of triangles. With rbeoz = 1000
                     // and 2400 vertices, the calls cover 999, 999 and 402 vertices.
                     leftToTake -= leftToTake % vertsOfOperation;
+                    if (leftToTake == 0)
+                    {
+                        break;
+                    }
                     rbeph.DrawIndexedUserPrimitives(primitiveType, taken, leftToTake, (int)(leftToTake / vertsOfOperation), indices, d3dFormat, vertices);
                     taken += leftToTake;
                 }
@@ -800,6 +804,10 @@ internal partial class tavsu : ElvaRo.RenderingEngine.RenderingEngineBase
                         leftToTake = rbeoz;
                     }
                     leftToTake -= leftToTake % vertsOfOperation;
+                    if (leftToTake == 0)
+                    {
+                        break;
+                    }
                     rbeph.DrawIndexedUserPrimitives(primitiveType, taken, leftToTake, (int)(leftToTake / vertsOfOperation), indices, d3dFormat, vertices);
                     taken += leftToTake;
                 }

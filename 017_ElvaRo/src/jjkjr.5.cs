@@ -105,6 +105,10 @@ internal partial class jjkjr : RenderingEngineBase
 					// straddles two draw calls. Example: with a limit of 1000 and 2500 vertices,
 					// batches are 999, 999 and 502→501, and the last vertex is dropped.
 					batchCount -= batchCount % verticesPerPrimitive;
+					if (batchCount == 0)
+					{
+						break;
+					}
 					mtqfk.DrawIndexedUserPrimitives(primitiveType, start, batchCount, batchCount / verticesPerPrimitive, indices, indexFormat, vertices);
 				}
 			}
@@ -135,6 +139,10 @@ internal partial class jjkjr : RenderingEngineBase
 					}
 					// The same rounding to multiples of three is applied to strips as to lists.
 					batchCount -= batchCount % verticesPerPrimitive;
+					if (batchCount == 0)
+					{
+						break;
+					}
 					mtqfk.DrawIndexedUserPrimitives(primitiveType, start, batchCount, batchCount - 2, indices, indexFormat, vertices);
 				}
 			}

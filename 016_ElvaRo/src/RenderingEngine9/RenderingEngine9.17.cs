@@ -168,6 +168,8 @@ namespace ElvaRo.RenderingEngine9
 						// Each slice is trimmed to whole triangles. For example, a limit of 1000
 						// gives slices of 999 vertices, which is 333 triangles.
 						sliceCount -= sliceCount % verticesPerPrimitive;
+						if( sliceCount == 0 )
+							break;
 
 						m_dxDevice.DrawIndexedUserPrimitives<U, T>( primitiveType, startIndex, sliceCount, sliceCount / verticesPerPrimitive, indices, indexFormat, vertices );
 						startIndex += sliceCount;
