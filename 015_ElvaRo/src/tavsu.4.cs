@@ -17,9 +17,9 @@ internal partial class tavsu : RenderingEngineBase {
     /// at column + 1, so those arrays need columnCount + 1 columns.
     /// </summary>
     public override void rbrch(ref tawbn mesh, ref tawbn secondaryMesh, ref tawbn wireframeMesh, jjbmd fillColorMode, tavwj wireframeColorMode, bool createWireframe, bool useDataColors, int wireframeColor, float lineWidth, tavvz linePattern, int patternFactor, Vector3 offset, tavwb lineStyle, int columnCount, int rowCount, ref Vector3[][] upperPoints, ref Vector3[][] lowerPoints, ref PointDouble3DColored[,] dataPoints, double baseLevel, ColorRD fillColor, bool normalsFlag, bool skipNormals, ref object meshCache, ref object wireframeCache, ref tavvy meshType) {
-        // Sized for columnCount + 1 cells per row, but the loop below writes only columnCount
-        // cells. For example, columnCount 4 gives 30 slots per row, and 24 of them are filled.
-        int verticesPerRow = (columnCount + 1) * 6;
+        // Sized for the columnCount cells per row that the loop below writes. For example,
+        // columnCount 4 gives 24 slots per row.
+        int verticesPerRow = columnCount * 6;
         int vertexCount = rowCount * verticesPerRow;
         tavsq surface = new tavsq(this);
         surface.rbekj = tavvy.rbelq;
@@ -69,6 +69,7 @@ internal partial class tavsu : RenderingEngineBase {
                 } else {
                     currentUpper = nextUpper;
                     currentLower = nextLower;
+                    currentDataColor = nextDataColor;
                     if (perPointFill) {
                         currentColor = nextColor;
                     } else {

@@ -493,6 +493,7 @@ internal partial class tavum : tawen, tavwt
                 {
                     baseStart = baseEnd;
                     topStart = topEnd;
+                    startPointColor = endPointColor;
                     if (colorByPoint)
                     {
                         startColor = endColor;

@@ -86,6 +86,7 @@ internal partial class jjklj : RenderingEngineBase, jjknq
                 {
                     startInner = endInner;
                     startOuter = endOuter;
+                    startDataColor = endDataColor;
                     if (useDataColors)
                     {
                         startColor = endColor;

@@ -664,6 +664,7 @@ namespace ElvaRo.RenderingEngine11
                         // base points instead of reading them again.
                         vertexA = vertexB;
                         vertexBase0 = vertexBase1;
+                        pointColor = pointBColor;
                         // With FromSurfacePoints the left colour carries over from the previous
                         // right point; otherwise every body vertex gets the base colour.
                         if (is_FromSurfacePoints) { bodyColorA = bodyColorB; } else { bodyColorA = colorBaseARGB; }

@@ -192,6 +192,7 @@ namespace ElvaRo.RenderingEngine9
                         // First vertices of primitive 1 have already been calculated. They are the same as on previous primitive.
                         v0 = v2;
                         v1 = v3;
+                        c0 = c2;
 
                         if (surfaceAreaFillColoring)
                             c1 = c3;

@@ -150,6 +150,7 @@ namespace ElvaRo.RenderingEngine9
                         {
                             pt_N = pt_O;
                             pt_N_end2 = pt_O_end2;
+                            color_W = color_W_2;
                             if (bParFromSP) color_O = color_O_2; else color_O = color_N;
                         }
 
