@@ -648,13 +648,13 @@ internal partial class tavsu : RenderingEngineBase
 				// The nearest hit of this node is moved by rbemh before its distance to rbicv is
 				// measured.
 				Vector3.TransformCoordinate(ref nearestPoint, ref rbemh, out transformed);
-				// A transformed point with any zero coordinate is skipped and leaves avwyl
+				// A transformed point lying exactly at the origin is skipped and leaves avwyl
 				// unchanged.
-				if (transformed.X != 0f && transformed.Y != 0f && transformed.Z != 0f)
+				if (transformed.X != 0f || transformed.Y != 0f || transformed.Z != 0f)
 				{
-					// Each node with a kept hit overwrites avwyl, so the last such node in the
-					// chain decides the reported distance, not the closest one.
-					avwyl = (float)Math.Sqrt(Math.Pow(transformed.X - rbicv.X, 2.0) + Math.Pow(transformed.Y - rbicv.Y, 2.0) + Math.Pow(transformed.Z - rbicv.Z, 2.0));
+					// Each node with a kept hit updates avwyl only when closer, so the closest
+					// such node in the chain decides the reported distance.
+					avwyl = Math.Min(avwyl, (float)Math.Sqrt(Math.Pow(transformed.X - rbicv.X, 2.0) + Math.Pow(transformed.Y - rbicv.Y, 2.0) + Math.Pow(transformed.Z - rbicv.Z, 2.0)));
 				}
 			}
 
@@ -707,10 +707,9 @@ internal partial class tavsu : RenderingEngineBase
 						Ray localRay = new Ray(origin, avwyk.Direction);
 						if (localRay.Intersects(ref geometry.rbekk[geometry.rbekc[i]].rbejm, ref geometry.rbekk[geometry.rbekc[i + 1]].rbejm, ref geometry.rbekk[geometry.rbekc[i + 2]].rbejm, out hit))
 						{
-							// The distance is taken from the original ray origin even though the
-							// hit point came from the shifted ray, so in this branch the two are
-							// in different frames.
-							distance = Vector3.Distance(avwyk.Position, hit);
+							// The distance is taken from the shifted ray origin, since the hit
+							// point came from the shifted ray, so both are in the same frame.
+							distance = Vector3.Distance(localRay.Position, hit);
 							if (distance < nearest)
 							{
 								Vector3 p0 = geometry.rbekk[geometry.rbekc[i]].rbejm;
@@ -755,7 +754,7 @@ internal partial class tavsu : RenderingEngineBase
 						Ray localRay = new Ray(origin, avwyk.Direction);
 						if (localRay.Intersects(ref geometry.rbekk[geometry.rbekb[j]].rbejm, ref geometry.rbekk[geometry.rbekb[j + 1]].rbejm, ref geometry.rbekk[geometry.rbekb[j + 2]].rbejm, out hit))
 						{
-							distance = Vector3.Distance(avwyk.Position, hit);
+							distance = Vector3.Distance(localRay.Position, hit);
 							if (distance < nearest)
 							{
 								Vector3 p0 = geometry.rbekk[geometry.rbekb[j]].rbejm;
@@ -799,7 +798,7 @@ internal partial class tavsu : RenderingEngineBase
 						Ray localRay = new Ray(origin, avwyk.Direction);
 						if (localRay.Intersects(ref geometry.rbekk[k].rbejm, ref geometry.rbekk[k + 1].rbejm, ref geometry.rbekk[k + 2].rbejm, out hit))
 						{
-							distance = Vector3.Distance(avwyk.Position, hit);
+							distance = Vector3.Distance(localRay.Position, hit);
 							if (distance < nearest)
 							{
 								Vector3 p0 = geometry.rbekk[k].rbejm;

@@ -856,8 +856,8 @@ internal partial class jjklj : RenderingEngineBase, jjknq
                     position = data.mtqzy[data.mtrae[i + 2]].mtpzl;
                     Vector3 v2 = new Vector3(position.X, position.Y, position.Z);
                     // With translate set, the ray origin is shifted by -offset so it can be tested
-                    // against untranslated vertices. The distance is still measured from the
-                    // original ray position, so hits from both paths compare on the same scale.
+                    // against untranslated vertices. The distance is measured from the shifted
+                    // origin, the frame the hit was found in.
                     if (translate)
                     {
                         Matrix translation = Matrix.Translation(new Vector3(-offset.X, -offset.Y, -offset.Z));
@@ -866,7 +866,7 @@ internal partial class jjklj : RenderingEngineBase, jjknq
                         Ray localRay = new Ray(origin, ray.Direction);
                         if (localRay.Intersects(ref v0, ref v1, ref v2, out hitPoint))
                         {
-                            distance = Vector3.Distance(ray.Position, hitPoint);
+                            distance = Vector3.Distance(localRay.Position, hitPoint);
                             if (distance < closest)
                             {
                                 Vector3 c0 = v0;
@@ -925,7 +925,7 @@ internal partial class jjklj : RenderingEngineBase, jjknq
                             Ray localRay = new Ray(origin, ray.Direction);
                             if (localRay.Intersects(ref v0, ref v1, ref v2, out hitPoint))
                             {
-                                distance = Vector3.Distance(ray.Position, hitPoint);
+                                distance = Vector3.Distance(localRay.Position, hitPoint);
                                 if (distance < closest)
                                 {
                                     Vector3 c0 = v0;

@@ -819,7 +819,7 @@ namespace ElvaRo
                                 SharpDX.Ray ray = new SharpDX.Ray(vector9, avwyk.Direction);
                                 if (ray.Intersects(ref vector4, ref a, ref c, out rbejg))
                                 {
-                                    rbejf = SharpDX.Vector3.Distance(avwyk.Position, rbejg);
+                                    rbejf = SharpDX.Vector3.Distance(ray.Position, rbejg);
                                     if (rbejf < num)
                                     {
                                         SharpDX.Vector3 vector12 = vector4;
@@ -871,7 +871,7 @@ namespace ElvaRo
                                 SharpDX.Ray ray = new SharpDX.Ray(vector29, avwyk.Direction);
                                 if (ray.Intersects(ref vector24, ref a, ref c, out rbejg))
                                 {
-                                    rbejf = SharpDX.Vector3.Distance(avwyk.Position, rbejg);
+                                    rbejf = SharpDX.Vector3.Distance(ray.Position, rbejg);
                                     if (rbejf < num)
                                     {
                                         SharpDX.Vector3 vector32 = vector24;

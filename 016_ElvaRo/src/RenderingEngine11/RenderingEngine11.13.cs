@@ -66,10 +66,9 @@ namespace ElvaRo.RenderingEngine11
                                 var expRay = new Ray(rayPos, pickRay.Direction);
                                 if (expRay.Intersects(ref vert0, ref vert1, ref vert2, out collisionVtmp))
                                 {
-                                    // The distance is measured from the untranslated pickRay
-                                    // origin to a point found with the shifted ray, so in explode
-                                    // mode it differs from the true hit distance by the shift.
-                                    distance = Vector3.Distance(pickRay.Position, collisionVtmp);
+                                    // The distance is measured from the shifted ray origin, the
+                                    // frame the hit was found in.
+                                    distance = Vector3.Distance(expRay.Position, collisionVtmp);
                                     if (distance < minDistance)
                                     {
                                         // The vertices are copied into locals before passing them
@@ -135,7 +134,7 @@ namespace ElvaRo.RenderingEngine11
                                     var expRay = new Ray(rayPos, pickRay.Direction);
                                     if (expRay.Intersects(ref vert0, ref vert1, ref vert2, out collisionVtmp))
                                     {
-                                        distance = Vector3.Distance(pickRay.Position, collisionVtmp);
+                                        distance = Vector3.Distance(expRay.Position, collisionVtmp);
                                         if (distance < minDistance)
                                         {
                                             var vertex0 = vert0;

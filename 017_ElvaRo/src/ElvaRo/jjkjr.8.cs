@@ -863,12 +863,13 @@ namespace ElvaRo
                         // The nearest hit point is transformed with mtqck before the distance to
                         // mttub is measured.
                         Vector3.TransformCoordinate(ref nearestPoint, ref mtqck, out transformed);
-                        // A transformed point with any coordinate exactly 0 does not set distance.
-                        if (transformed.X != 0f && transformed.Y != 0f && transformed.Z != 0f)
+                        // A transformed point exactly at the origin does not set distance.
+                        if (transformed.X != 0f || transformed.Y != 0f || transformed.Z != 0f)
                         {
                             // This is the Euclidean distance between the transformed hit point and
-                            // mttub. For example, a difference of (3, 4, 0) gives 5.
-                            distance = (float)Math.Sqrt(Math.Pow(transformed.X - mttub.X, 2.0) + Math.Pow(transformed.Y - mttub.Y, 2.0) + Math.Pow(transformed.Z - mttub.Z, 2.0));
+                            // mttub, e.g. a difference of (3, 4, 0) gives 5; the smallest over the
+                            // chain is kept.
+                            distance = Math.Min(distance, (float)Math.Sqrt(Math.Pow(transformed.X - mttub.X, 2.0) + Math.Pow(transformed.Y - mttub.Y, 2.0) + Math.Pow(transformed.Z - mttub.Z, 2.0)));
                         }
                     }
                 }

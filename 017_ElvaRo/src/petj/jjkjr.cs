@@ -59,9 +59,9 @@ namespace petj
                                 if (shiftedRay.Intersects(ref shape.mtqan[shape.mtqaf[i]].mtpzl, ref shape.mtqan[shape.mtqaf[i + 1]].mtpzl,
                                     ref shape.mtqan[shape.mtqaf[i + 2]].mtpzl, out hitLocation))
                                 {
-                                    // The distance is measured from the unshifted ray origin to a
-                                    // hit found with the shifted ray.
-                                    distanceFar = SharpDX.Vector3.Distance(ray.Position, hitLocation);
+                                    // The distance is measured from the shifted ray origin, the
+                                    // frame the hit was found in.
+                                    distanceFar = SharpDX.Vector3.Distance(shiftedRay.Position, hitLocation);
                                     // Only a strictly nearer hit replaces the result, so with
                                     // equal distances the first triangle in index order wins.
                                     if (distanceFar < num)
@@ -116,7 +116,7 @@ namespace petj
                                 if (shiftedRay.Intersects(ref shape.mtqan[shape.mtqae[j]].mtpzl, ref shape.mtqan[shape.mtqae[j + 1]].mtpzl,
                                     ref shape.mtqan[shape.mtqae[j + 2]].mtpzl, out hitLocation))
                                 {
-                                    distanceFar = SharpDX.Vector3.Distance(ray.Position, hitLocation);
+                                    distanceFar = SharpDX.Vector3.Distance(shiftedRay.Position, hitLocation);
                                     if (distanceFar < num)
                                     {
                                         SharpDX.Vector3 p0 = shape.mtqan[shape.mtqae[j]].mtpzl;
@@ -170,7 +170,7 @@ namespace petj
                                 if (shiftedRay.Intersects(ref shape.mtqan[j].mtpzl, ref shape.mtqan[j + 1].mtpzl,
                                     ref shape.mtqan[j + 2].mtpzl, out hitLocation))
                                 {
-                                    distanceFar = SharpDX.Vector3.Distance(ray.Position, hitLocation);
+                                    distanceFar = SharpDX.Vector3.Distance(shiftedRay.Position, hitLocation);
                                     if (distanceFar < num)
                                     {
                                         SharpDX.Vector3 p0 = shape.mtqan[j].mtpzl;

@@ -926,13 +926,13 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
                 if (nearestDistance < float.MaxValue)
                 {
                     SharpDX.Vector3.TransformCoordinate(ref nearestPoint, ref fcwht, out var worldPoint);
-                    // As in model picking, a world point with any zero coordinate does not update
-                    // distance.
-                    if ((worldPoint.X != 0.0f) && (worldPoint.Y != 0.0f) && (worldPoint.Z != 0.0f))
+                    // A world point exactly at the origin does not update distance; the smallest
+                    // distance over the chain is kept.
+                    if ((worldPoint.X != 0.0f) || (worldPoint.Y != 0.0f) || (worldPoint.Z != 0.0f))
                     {
-                        distance = (float)System.Math.Sqrt((System.Math.Pow((worldPoint.X - fcvvu.X), 2)) +
+                        distance = System.Math.Min(distance, (float)System.Math.Sqrt((System.Math.Pow((worldPoint.X - fcvvu.X), 2)) +
                                                         (System.Math.Pow((worldPoint.Y - fcvvu.Y), 2)) +
-                                                        (System.Math.Pow((worldPoint.Z - fcvvu.Z), 2)));
+                                                        (System.Math.Pow((worldPoint.Z - fcvvu.Z), 2))));
                     }
                 }
             }

@@ -887,9 +887,9 @@ namespace ElvaRo.DirectX
           {
             Vector3 vectorT;
             Vector3.TransformCoordinate(ref nearestPoint, ref m_matViewCurrent, out vectorT);
-            if (vectorT.X != 0f && vectorT.Y != 0f && vectorT.Z != 0f)
+            if (vectorT.X != 0f || vectorT.Y != 0f || vectorT.Z != 0f)
             {
-              pfDistanceOUT = (float)Math.Sqrt(Math.Pow(vectorT.X - m_vecCameraPosition.X, 2) + Math.Pow(vectorT.Y - m_vecCameraPosition.Y, 2) + Math.Pow(vectorT.Z - m_vecCameraPosition.Z, 2));
+              pfDistanceOUT = Math.Min(pfDistanceOUT, (float)Math.Sqrt(Math.Pow(vectorT.X - m_vecCameraPosition.X, 2) + Math.Pow(vectorT.Y - m_vecCameraPosition.Y, 2) + Math.Pow(vectorT.Z - m_vecCameraPosition.Z, 2)));
             }
           }
         }
