@@ -720,9 +720,9 @@ internal class tavtc : tawca
 
     public override void rbreo(Stream stream)
     {
-        // Post-decrement: the texture is disposed only when the count was already zero or below
-        // before this call.
-        if (referenceCounter.Count-- <= 0 && rbfbk != null)
+        // Pre-decrement: the texture is disposed when this wrapper was its last holder (count at
+        // most 1 before this call).
+        if (--referenceCounter.Count <= 0 && rbfbk != null)
         {
             rbfbk.Dispose();
         }

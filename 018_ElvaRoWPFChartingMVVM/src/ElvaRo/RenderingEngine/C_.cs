@@ -585,9 +585,9 @@ internal class D3D9Texture : tasot
 	/// </summary>
 	public override void anggy(Stream stream)
 	{
-		// The comparison uses the count before the decrement, so the old texture is disposed only
-		// when the shared count was already 0 or below; a count of 1 is only lowered to 0.
-		if (refCounter.RefCount-- <= 0 && texture != null)
+		// The count is lowered before the comparison, so the old texture is disposed when this was
+		// its last holder (count at most 1 before this call).
+		if (--refCounter.RefCount <= 0 && texture != null)
 		{
 			texture.Dispose();
 		}
