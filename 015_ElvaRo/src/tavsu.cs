@@ -745,7 +745,8 @@ internal partial class tavsu : RenderingEngineBase
 		count = valid.Count;
 		if (count == 1)
 		{
-			return rbrao(items, offsetX);
+			items.Clear();
+			return rbrao(new List<tawbn> { valid[0] }, offsetX);
 		}
 		items.Clear();
 		items = null;
