@@ -351,6 +351,8 @@ internal partial class tavum : RenderingEngineBase, tavwt
       {
         for (int index = 0; index < length && vertices[index].rbejo > limit; ++index)
           ++sourceIndex;
+        if (topology == PrimitiveTopology.LineList && sourceIndex % 2 != 0)
+          --sourceIndex;
         int newLength = length - sourceIndex;
         tavsk[] tavskArray = new tavsk[newLength];
         Array.Copy((Array) vertices, sourceIndex, (Array) tavskArray, 0, newLength);
@@ -477,6 +479,7 @@ internal partial class tavum : RenderingEngineBase, tavwt
         buffer.rbfjp = new tavsk[newLength];
         Array.Copy((Array) vertices, removed * 3, (Array) buffer.rbfjp, 0, newLength);
       }
+      buffer.rbfkk = buffer.rbfjp.Length;
     }
     else if (buffer.rbfjr != null)
     {
@@ -514,6 +517,7 @@ internal partial class tavum : RenderingEngineBase, tavwt
         Array.Copy((Array) vertices, removed * 4, (Array) tavshArray, 0, newLength);
         buffer.rbfjr = tavshArray;
       }
+      buffer.rbfkk = buffer.rbfjr.Length;
     }
     else if (buffer.rbfju != null)
       throw new Exception(tawgm.rbqwg(3618));
