@@ -197,10 +197,10 @@ internal partial class tavum : RenderingEngineBase, tavwt
 			}
 			triangleCount = rows * columns * 2;
 			int tileCount = columns * rows;
-			Vector2[] tileCorners = new Vector2[4 * tileCount];
+			Vector2[] tileCorners = new Vector2[4 * Math.Max(tileCount, 0)];
 			int cornerIndex = 0;
-			// This check runs after the array allocation. A zero or negative size gives zero rows
-			// or columns, and then nothing is drawn.
+			// A zero or negative size gives zero or negative rows or columns, and then nothing is
+			// drawn.
 			if (triangleCount < 1)
 			{
 				return false;

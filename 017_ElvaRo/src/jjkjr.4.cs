@@ -183,7 +183,7 @@ internal partial class jjkjr : RenderingEngineBase
                         // the method is not reached.
                         primitiveCount = (rows * columns) * 2;
                         int tileCount = columns * rows;
-                        Vector2[] tileCorners = new Vector2[4 * tileCount];
+                        Vector2[] tileCorners = new Vector2[4 * Math.Max(tileCount, 0)];
                         int cornerIndex = 0;
                         if (primitiveCount < 1)
                         {

@@ -252,7 +252,7 @@ namespace ElvaRo.RenderingEngine11
                         { rows = (int)Math.Ceiling((double)height / srcImageHeight); }
                         size1 = rows * cols * 2;
                         int tlens = cols * rows;
-                        Vector2[] points = new Vector2[4 * tlens];
+                        Vector2[] points = new Vector2[4 * Math.Max(tlens, 0)];
                         int it = 0;
                         // A count below one, which comes from a zero or negative target size,
                         // draws nothing and returns false. This happens before any reference is

@@ -212,7 +212,7 @@ namespace ElvaRo.RenderingEngine9
 
 						iDrawPrimCount = iVertDraws * iHorizDraws * 2;
 						int iPrimCount = iHorizDraws * iVertDraws;
-						SharpDX.Vector2[] arrayOfOriginalPositions = new SharpDX.Vector2[4 * iPrimCount];
+						SharpDX.Vector2[] arrayOfOriginalPositions = new SharpDX.Vector2[4 * Math.Max(iPrimCount, 0)];
 
 						int iVertexCount = 0;
 

@@ -643,7 +643,7 @@ namespace ElvaRo.RenderingEngine11
                         vertexCount = nTilesY * nTilesX * 2;
                         int nQuad = nTilesX * nTilesY;
 
-                        SharpDX.Vector2[] vectorQuad = new SharpDX.Vector2[4 * nQuad];
+                        SharpDX.Vector2[] vectorQuad = new SharpDX.Vector2[4 * Math.Max(nQuad, 0)];
                         int iQuad = 0;
 
                         // check vertex count, if invalid, this is an error

@@ -244,7 +244,7 @@ namespace ElvaRo.RenderingEngine9
                             vCount = (int)Math.Ceiling(height / ((double)srcImageHeight));
                         int prims = vCount * hCount * 2;
                         int nTileCount = hCount * vCount;
-                        SharpDX.Vector2[] xf = new SharpDX.Vector2[4 * nTileCount];
+                        SharpDX.Vector2[] xf = new SharpDX.Vector2[4 * Math.Max(nTileCount, 0)];
                         int nTiles = 0;
 
                         if (prims < 1)
