@@ -476,19 +476,19 @@ internal partial class DirectX9RenderingEngine : global::ElvaRo.RenderingEngine.
             globalPoints[globalSegmentCount].Y = globalPoints[0].Y;
         }
 
-        // The count is rounded down to an even number for the inner and outer stepping;
-        // globalPoints keeps its odd count. For example 31 becomes 30.
-        globalSegmentCount &= ~1;
+        // The count is rounded down to an even number, never below 2, for the inner and outer
+        // stepping; globalPoints keeps its odd count. For example 31 becomes 30.
+        globalSegmentCount = Math.Max(globalSegmentCount & ~1, 2);
 
 
         // The slice margins pull the inner and outer edges in from both ends by different amounts,
         // giving a gap between neighbouring sectors.
         double angle1Temp = angle1 + innerSliceMargin;
-        double angle3Temp = angle3 - innerSliceMargin;
+        double angle3Temp = angle1 + angleDif_global - innerSliceMargin;
         double innerStep = (angle3Temp - angle1Temp) / globalSegmentCount;
 
         double startTemp = angle1 + outerSliceMargin;
-        double endTemp = angle3 - outerSliceMargin;
+        double endTemp = angle1 + angleDif_global - outerSliceMargin;
         double outerStep = (endTemp - startTemp) / globalSegmentCount;
 
         double outerRadiusTemp = outerRadius;
@@ -641,7 +641,7 @@ internal partial class DirectX9RenderingEngine : global::ElvaRo.RenderingEngine.
         if (border)
         {
             // Takes every point pair in order. Slot i+1 is overwritten on the next pass, so the
-            // result holds globalPoints[0], [2], [4]… and then the last odd-indexed point.
+            // result holds globalPoints[0], [2], [4]… and then the last point of the arc.
             PointFloat[] borderLinePoints = new PointFloat[globalPoints.Length / 2 + 1];
             for (int i = 0; i < globalPoints.Length / 2; i++)
             {
@@ -650,6 +650,7 @@ internal partial class DirectX9RenderingEngine : global::ElvaRo.RenderingEngine.
                 borderLinePoints[i] = point1;
                 borderLinePoints[i + 1] = point2;
             }
+            borderLinePoints[borderLinePoints.Length - 1] = globalPoints[globalPoints.Length - 1];
             int[] borderColors = new int[borderLinePoints.Length];
             for (int i = 0; i < borderLinePoints.Length; i++)
             {

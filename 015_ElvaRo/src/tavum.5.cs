@@ -66,17 +66,17 @@ internal partial class tavum : ElvaRo.RenderingEngine.RenderingEngineBase, tavwt
       arcPoints[pointCount].X = arcPoints[0].X;
       arcPoints[pointCount].Y = arcPoints[0].Y;
     }
-    // The count is rounded down to an even number here, after the arc points have been filled. An
-    // odd count such as 31 becomes 30 for the bounds loop, so that loop can skip the final step of
-    // the arc.
-    pointCount = pointCount & 0x7FFFFFFE;
+    // The count is rounded down to an even number, never below 2, here, after the arc points have
+    // been filled. An odd count such as 31 becomes 30 for the bounds loop, so that loop can skip
+    // the final step of the arc.
+    pointCount = Math.Max(pointCount & 0x7FFFFFFE, 2);
     double innerStart = startAngle + innerAngleInset;
-    double innerEnd = endAngle - innerAngleInset;
+    double innerEnd = start + sweep - innerAngleInset;
     // The inner and outer edges are inset separately at both ends. A positive inset shortens that
     // edge symmetrically, and these edges are used only for the bounds.
     double innerStep = (innerEnd - innerStart) / pointCount;
     double outerStart = startAngle + outerAngleInset;
-    double outerEnd = endAngle - outerAngleInset;
+    double outerEnd = start + sweep - outerAngleInset;
     double outerStep = (outerEnd - outerStart) / pointCount;
     double outerRadius = radius;
     double innerRadius = outerRadius - thickness;
@@ -194,6 +194,7 @@ internal partial class tavum : ElvaRo.RenderingEngine.RenderingEngineBase, tavwt
         reducedPoints[pairIndex] = first;
         reducedPoints[pairIndex + 1] = second;
       }
+      reducedPoints[reducedPoints.Length - 1] = arcPoints[arcPoints.Length - 1];
       int[] reducedColors = new int[reducedPoints.Length];
       for (int colorIndex = 0; colorIndex < reducedPoints.Length; colorIndex++)
       {

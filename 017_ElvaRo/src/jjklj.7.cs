@@ -109,17 +109,17 @@ internal partial class jjklj : RenderingEngineBase, jjknq
 
 
 
-        // Clearing the lowest bit rounds the count down to even, so 31 becomes 30. arcPoints keeps
-        // its earlier length.
-        pointCount = pointCount & 0x7FFFFFFE;
+        // Clearing the lowest bit rounds the count down to even, so 31 becomes 30, but never below
+        // 2. arcPoints keeps its earlier length.
+        pointCount = Math.Max(pointCount & 0x7FFFFFFE, 2);
 
         double innerStart = startAngle + innerInset;
-        double innerEnd = endAngle - innerInset;
+        double innerEnd = arcStart + sweep - innerInset;
         double innerStep = (innerEnd - innerStart) / pointCount;
 
 
         double outerStart = startAngle + outerInset;
-        double outerEnd = endAngle - outerInset;
+        double outerEnd = arcStart + sweep - outerInset;
         double outerStep = (outerEnd - outerStart) / pointCount;
 
         double outerRadius = radius;
@@ -245,6 +245,7 @@ internal partial class jjklj : RenderingEngineBase, jjknq
                 halfPoints[pair] = first;
                 halfPoints[pair + 1] = second;
             }
+            halfPoints[halfPoints.Length - 1] = arcPoints[arcPoints.Length - 1];
             int[] halfColors = new int[halfPoints.Length];
             for (int colorIndex = 0; colorIndex < halfPoints.Length; colorIndex++)
             {

@@ -511,8 +511,8 @@ namespace ElvaRo.RenderingEngine11 {
             float lthi = (float)thickness;
             if (separateLines) {
                 // Pairs of arc points form dashes. Writing [i + 1] lets the next pass overwrite
-                // it, so the result is every even-index point followed by the last odd one, not
-                // separate segments.
+                // it, so the result is every even-index point, and the last slot then takes the
+                // final arc point so the arc reaches its end.
                 var pointsSeparateLines = new PointFloat[innerArc.Length / 2 + 1];
                 for (int i = 0; i < innerArc.Length / 2; i++) {
                     PointFloat p1 = innerArc[i * 2];
@@ -520,6 +520,7 @@ namespace ElvaRo.RenderingEngine11 {
                     pointsSeparateLines[i] = p1;
                     pointsSeparateLines[i + 1] = p2;
                 }
+                pointsSeparateLines[pointsSeparateLines.Length - 1] = innerArc[innerArc.Length - 1];
                 int[] ci2 = new int[pointsSeparateLines.Length];
                 for (int i = 0; i < pointsSeparateLines.Length; i++) {
                     ci2[i] = colorInner.ToArgb();

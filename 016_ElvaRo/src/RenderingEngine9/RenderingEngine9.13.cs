@@ -469,6 +469,7 @@ namespace ElvaRo.RenderingEngine9
                     linePoints[pairIndex] = firstPoint;
                     linePoints[pairIndex + 1] = secondPoint;
                 }
+                linePoints[linePoints.Length - 1] = arcPoints[arcPoints.Length - 1];
                 int[] lineColors = new int[linePoints.Length];
                 for (int colorIndex = 0; colorIndex < linePoints.Length; colorIndex++)
                 {

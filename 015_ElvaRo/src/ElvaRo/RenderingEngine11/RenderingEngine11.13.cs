@@ -440,11 +440,11 @@ namespace ElvaRo.RenderingEngine11
             // angleIncInner and angleIncOuter pull both ends of the inner and outer edges inwards
             // by that angle. drawArea is taken from these trimmed edges, not from midPoints.
             double beginInnerAngle = beginAngle + angleIncInner;
-            double endInnerAngle = endAngle - angleIncInner;
+            double endInnerAngle = beginA + sectorLength - angleIncInner;
             double angleStepInner = (endInnerAngle - beginInnerAngle) / segmentCount;
 
             double beginOuterAngle = beginAngle + angleIncOuter;
-            double endOuterAngle = endAngle - angleIncOuter;
+            double endOuterAngle = beginA + sectorLength - angleIncOuter;
             double angleStepOuter = (endOuterAngle - beginOuterAngle) / segmentCount;
             double outerRadius = radius;
 
@@ -554,6 +554,7 @@ namespace ElvaRo.RenderingEngine11
                     longBorderPoints[i] = point1;
                     longBorderPoints[i+1] = point2;
                 }
+                longBorderPoints[longBorderPoints.Length - 1] = midPoints[midPoints.Length - 1];
                 // There is one colour per line point, all set to the inner colour. The outer
                 // colour is not used for arcs.
                 int[] colors = new int[longBorderPoints.Length];
