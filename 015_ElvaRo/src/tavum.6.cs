@@ -634,7 +634,7 @@ tavum : ElvaRo.RenderingEngine.RenderingEngineBase, ElvaRo.RenderingEngine.Abstr
 
             // Worked example for the right cut: XL 0, width 200 and maxx 150 give fCoordX 0.75, so
             // three quarters of the texture show.
-            if (x2 < maxx)
+            if (XR < maxx)
             {
                 // X right is fully visible
                 fCoordX = fCoordXTmp;

@@ -757,9 +757,7 @@ namespace ElvaRo.RenderingEngine11
                     vMin = 0;
                     yMin = minY;
                 }
-                // This test uses xMax as passed in, while the clip below uses minX and maxX. The
-                // result differs when the x inputs are given in reversed order.
-                if (xMax < maxBackBufferX)
+                if (maxX < maxBackBufferX)
                 {
                     uMax = u11Max;
                     xMax = maxX;

@@ -761,7 +761,7 @@ namespace ElvaRo.RenderingEngine11
                 }
 
                 // calculate right
-                if (xMax < right)
+                if (xMaxTmp < right)
                 {
                     uRight = fU;
                     xMax = xMaxTmp;

@@ -512,7 +512,7 @@ namespace ElvaRo.RenderingEngine
     vMin = 0;
     y1 = minY;
    }
-   if (x2 < clipRight)
+   if (maxX < clipRight)
    {
     uMax = textureWidth;
     x2 = maxX;
