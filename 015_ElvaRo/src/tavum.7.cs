@@ -535,6 +535,15 @@ internal partial class tavum
 				mesh.rbfju[l].rbejm.Y += offsetY;
 			}
 		}
+		else if (mesh.rbfjs != null)
+		{
+			count = mesh.rbfjs.Length;
+			for (int n = 0; n < count; n++)
+			{
+				mesh.rbfjs[n].rbejm.X += offsetX;
+				mesh.rbfjs[n].rbejm.Y += offsetY;
+			}
+		}
 		mesh.rbrfh();
 	}
 	/// <summary>

@@ -530,6 +530,15 @@ namespace ElvaRo.RenderingEngine11
 					dd.V3NCI[i].Position.Y += shiftY;
 				}
 			}
+			else if (dd.V2V != null)
+			{// Array(2)
+				num = dd.V2V.Length;
+				for (int i = 0; i < num; i++)
+				{
+					dd.V2V[i].Position.X += shiftX;
+					dd.V2V[i].Position.Y += shiftY;
+				}
+			}
 			dd.MarkVertexDataDirty();
 		}
 		#endregion

@@ -432,8 +432,8 @@ namespace ElvaRo.RenderingEngine11
         }
 
         /// <summary>
-        /// Shifts the X and Y of the first present source in place. V2V is not handled here, but
-        /// the vertex buffer is still marked dirty.
+        /// Shifts the X and Y of the first present source in place, and marks the vertex buffer
+        /// dirty.
         /// </summary>
         void ShiftDrawDataXY(DrawData11 dd, float shiftX, float shiftY)
         {
@@ -477,6 +477,15 @@ namespace ElvaRo.RenderingEngine11
                     {
                         dd.V3NCI[i].Position.X += shiftX;
                         dd.V3NCI[i].Position.Y += shiftY;
+                    }
+                }
+                else if (dd.V2V != null)
+                {
+                    iCount = dd.V2V.Length;
+                    for (int i = 0; i < iCount; i++)
+                    {
+                        dd.V2V[i].Position.X += shiftX;
+                        dd.V2V[i].Position.Y += shiftY;
                     }
                 }
                 else { }
