@@ -426,10 +426,10 @@ internal partial class tavum : tawen, tavwt
 
     public override void rbrch(ref tawbn avwyh, ref tawbn avwyi, ref tawbn avwyj, tawen.jjbmd avwyk, tavwj avwyl, bool avwym, bool avwyn, int avwyo, float avwyp, tavvz avwyq, int avwyr, Vector3 avwys, tavwb avwyt, int avwyu, int avwyv, ref Vector3[][] avwyw, ref Vector3[][] avwyx, ref PointDouble3DColored[,] avwyy, double avwyz, ColorRD avwza, bool avwzb, bool avwzc, ref object avwzd, ref object avwze, ref tavvy avwzf)
     {
-        // Each segment contributes two triangles (6 vertices); avwyu+1 segments per strip are
-        // reserved, e.g. avwyu=10 gives 66 per strip, while only avwyu*6 are filled by the loop
+        // Each segment contributes two triangles (6 vertices); avwyu segments per strip are
+        // reserved, e.g. avwyu=10 gives 60 per strip, all filled by the loop
         // below.
-        int stripVertexCount = (avwyu + 1) * 6;
+        int stripVertexCount = avwyu * 6;
         int vertexCount = avwyv * stripVertexCount;
         tavuf surface = null;
         if (avwyh is tavuf)
@@ -613,7 +613,15 @@ internal partial class tavum : tawen, tavwt
                         {
                             outlinePoints[pointIndex] += avwys;
                         }
-                        tawbn part = this.rbqyx(outlinePoints, true, avwyp, avwyt, avwyq, avwyr, tavwa.rbfla, avwza, tavwd.rbgtu);
+                        // Colours follow the line-list branch below: the point colour of the
+                        // matching vertex slot, or the outline colour.
+                        ColorRD[] partColors = new ColorRD[outlinePoints.Length];
+                        int[] colorOffsets = (outlinePoints.Length == 8) ? new int[] { 0, 1, 0, 2, 4, 5, 5, 3 } : new int[] { 0, 2, 4, 5, 5, 3 };
+                        for (int colorIndex = 0; colorIndex < outlinePoints.Length; colorIndex++)
+                        {
+                            partColors[colorIndex] = usePointColors ? (ColorRD)pointColors[vertex + colorOffsets[colorIndex]] : (ColorRD)outlineColor;
+                        }
+                        tawbn part = this.rbqyx(outlinePoints, true, avwyp, avwyt, avwyq, avwyr, tavwa.rbfla, partColors, tavwd.rbgtu);
                         parts.Add(part);
                     }
                 }
