@@ -937,13 +937,14 @@ internal partial class tavum : RenderingEngineBase, tavwt
 
                                 if (merged.rbfka != null)
                                 {
-                                    merged.rbfka[offset] = (uint)offset;
-                                    merged.rbfka[offset + 1] = (uint)offset + 1;
-                                    merged.rbfka[offset + 2] = (uint)offset + 2;
+                                    merged.rbfka[indexOffset] = (uint)offset;
+                                    merged.rbfka[indexOffset + 1] = (uint)offset + 1;
+                                    merged.rbfka[indexOffset + 2] = (uint)offset + 2;
 
-                                    merged.rbfka[offset + 3] = (uint)offset + 3;
-                                    merged.rbfka[offset + 4] = (uint)offset + 4;
-                                    merged.rbfka[offset + 5] = (uint)offset + 5;
+                                    merged.rbfka[indexOffset + 3] = (uint)offset + 3;
+                                    merged.rbfka[indexOffset + 4] = (uint)offset + 4;
+                                    merged.rbfka[indexOffset + 5] = (uint)offset + 5;
+                                    indexOffset += 6;
                                 }
 
                                 offset += 6;

@@ -232,17 +232,17 @@ namespace ElvaRo.RenderingEngine11
 
                                 if (Comb.Index != null)
                                 {
-                                    // Joint indices are written at positions equal to the vertex
-                                    // positions. This keeps indices aligned only while the index
-                                    // count and vertex count have advanced together up to this
-                                    // point.
-                                    Comb.Index[iDstVertice] = (UInt32)iDstVertice;
-                                    Comb.Index[iDstVertice + 1] = (UInt32)iDstVertice + 1;
-                                    Comb.Index[iDstVertice + 2] = (UInt32)iDstVertice + 2;
+                                    // Joint indices go to the next free index slot and point at
+                                    // the six joint vertices; the index position then moves past
+                                    // them.
+                                    Comb.Index[iIndVerticeCount] = (UInt32)iDstVertice;
+                                    Comb.Index[iIndVerticeCount + 1] = (UInt32)iDstVertice + 1;
+                                    Comb.Index[iIndVerticeCount + 2] = (UInt32)iDstVertice + 2;
 
-                                    Comb.Index[iDstVertice + 3] = (UInt32)iDstVertice + 3;
-                                    Comb.Index[iDstVertice + 4] = (UInt32)iDstVertice + 4;
-                                    Comb.Index[iDstVertice + 5] = (UInt32)iDstVertice + 5;
+                                    Comb.Index[iIndVerticeCount + 3] = (UInt32)iDstVertice + 3;
+                                    Comb.Index[iIndVerticeCount + 4] = (UInt32)iDstVertice + 4;
+                                    Comb.Index[iIndVerticeCount + 5] = (UInt32)iDstVertice + 5;
+                                    iIndVerticeCount += 6;
                                 }
 
                                 // The tail's vertices start after the six joint slots, so

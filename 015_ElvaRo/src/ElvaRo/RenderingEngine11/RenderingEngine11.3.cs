@@ -701,13 +701,14 @@ namespace ElvaRo.RenderingEngine11
                                     {
                                         //It should not happen that DrawData11.Index is not null when using Thick PolylineRendering.
                                         Debug.WriteLine("Index field of DrawData11 was found for Thick-polyline rendering. Check that following assignment is correct");
-                                        newDD.Index[iVerticeCountInBufferOld + 0] = (uint)(iVerticeCountInBufferOld + 0);
-                                        newDD.Index[iVerticeCountInBufferOld + 1] = (uint)(iVerticeCountInBufferOld + 1);
-                                        newDD.Index[iVerticeCountInBufferOld + 2] = (uint)(iVerticeCountInBufferOld + 2);
+                                        newDD.Index[iIndexBufferCount + 0] = (uint)(iVerticeCountInBufferOld + 0);
+                                        newDD.Index[iIndexBufferCount + 1] = (uint)(iVerticeCountInBufferOld + 1);
+                                        newDD.Index[iIndexBufferCount + 2] = (uint)(iVerticeCountInBufferOld + 2);
 
-                                        newDD.Index[iVerticeCountInBufferOld + 3] = (uint)(iVerticeCountInBufferOld + 3);
-                                        newDD.Index[iVerticeCountInBufferOld + 4] = (uint)(iVerticeCountInBufferOld + 4);
-                                        newDD.Index[iVerticeCountInBufferOld + 5] = (uint)(iVerticeCountInBufferOld + 5);
+                                        newDD.Index[iIndexBufferCount + 3] = (uint)(iVerticeCountInBufferOld + 3);
+                                        newDD.Index[iIndexBufferCount + 4] = (uint)(iVerticeCountInBufferOld + 4);
+                                        newDD.Index[iIndexBufferCount + 5] = (uint)(iVerticeCountInBufferOld + 5);
+                                        iIndexBufferCount += 6;
                                     }
                                     iVerticeCountInBufferOld += 6;
                                 }
