@@ -290,8 +290,8 @@ internal class tavum : RenderingEngineBase, tavwt
 
     /// <summary>
     /// Returns null for fewer than two points. Otherwise it returns 2 vertices per segment (a line
-    /// pair) when lineWidth &lt;= 1, or 6 (two triangles) above that. Skipped segments add nothing,
-    /// so the result can be an empty array.
+    /// pair) when lineWidth &lt;= 1, or 6 (two triangles) above that. Every segment adds its
+    /// vertices, so the result is not empty.
     /// </summary>
     private tavsh[] rbetn(ElvaRo.RenderingDefinitions.PointFloat[] points,
         float lineWidth, tavvz lineStyle, int styleParameter,
@@ -341,6 +341,7 @@ internal class tavum : RenderingEngineBase, tavwt
         float tolerance = 1f;
         ElvaRo.RenderingDefinitions.PointFloat lastPoint;
         lastPoint = default(ElvaRo.RenderingDefinitions.PointFloat);
+        bool restartSegment = false;
         for (int i = 0; i < segmentCount; i++)
         {
             if (i == 0)
@@ -351,19 +352,23 @@ internal class tavum : RenderingEngineBase, tavwt
             {
                 // A point within tolerance (1) on both axes of the last kept point is skipped. The
                 // test is against the last kept point, not the previous one: with (0,0), (0.5,0),
-                // (1.5,0), the point (0.5,0) is dropped. A skipped iteration leaves the next*
-                // values from the last processed iteration, and the following segment uses those.
+                // (1.5,0), the point (0.5,0) is dropped. A skipped point's segment starts at the
+                // last kept point instead, and its geometry is computed afresh.
                 if (points[i].X >= lastPoint.X - tolerance && points[i].X <= lastPoint.X + tolerance && points[i].Y >= lastPoint.Y - tolerance && points[i].Y <= lastPoint.Y + tolerance)
                 {
-                    continue;
+                    restartSegment = true;
                 }
-                lastPoint = points[i];
+                else
+                {
+                    lastPoint = points[i];
+                }
             }
             bool isLast = i == segmentCount - 1;
-            if (i == 0)
+            if (i == 0 || restartSegment)
             {
-                segStart = points[i];
+                segStart = lastPoint;
                 segEnd = points[i + 1];
+                restartSegment = false;
                 // For a zero-length first segment the angle stays at its initial 0.
                 if (segStart.X != segEnd.X || segStart.Y != segEnd.Y)
                 {
@@ -404,23 +409,26 @@ internal class tavum : RenderingEngineBase, tavwt
                 nextEnd = points[i + 2];
                 if (nextEnd.X == nextStart.X && nextStart.Y == nextEnd.Y)
                 {
-                    // This continue also leaves the current segment unwritten, and the next*
-                    // values keep their previous contents.
-                    continue;
+                    // The next* offsets are not updated here, so the next iteration computes its
+                    // own geometry.
+                    restartSegment = true;
                 }
-                nextAngle = RenderingEngineBase.rbidw(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
-                x = halfWidth * (float)Math.Cos(nextAngle - RenderingEngineBase.cfPI_Per2);
-                y = halfWidth * (float)Math.Sin(nextAngle - RenderingEngineBase.cfPI_Per2);
-                nextStartLeft.X = nextStart.X + x;
-                nextStartLeft.Y = nextStart.Y + y;
-                nextEndLeft.X = nextEnd.X + x;
-                nextEndLeft.Y = nextEnd.Y + y;
-                x = halfWidth * (float)Math.Cos(nextAngle + RenderingEngineBase.cfPI_Per2);
-                y = halfWidth * (float)Math.Sin(nextAngle + RenderingEngineBase.cfPI_Per2);
-                nextStartRight.X = nextStart.X + x;
-                nextStartRight.Y = nextStart.Y + y;
-                nextEndRight.X = nextEnd.X + x;
-                nextEndRight.Y = nextEnd.Y + y;
+                else
+                {
+                    nextAngle = RenderingEngineBase.rbidw(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
+                    x = halfWidth * (float)Math.Cos(nextAngle - RenderingEngineBase.cfPI_Per2);
+                    y = halfWidth * (float)Math.Sin(nextAngle - RenderingEngineBase.cfPI_Per2);
+                    nextStartLeft.X = nextStart.X + x;
+                    nextStartLeft.Y = nextStart.Y + y;
+                    nextEndLeft.X = nextEnd.X + x;
+                    nextEndLeft.Y = nextEnd.Y + y;
+                    x = halfWidth * (float)Math.Cos(nextAngle + RenderingEngineBase.cfPI_Per2);
+                    y = halfWidth * (float)Math.Sin(nextAngle + RenderingEngineBase.cfPI_Per2);
+                    nextStartRight.X = nextStart.X + x;
+                    nextStartRight.Y = nextStart.Y + y;
+                    nextEndRight.X = nextEnd.X + x;
+                    nextEndRight.Y = nextEnd.Y + y;
+                }
             }
 
             // Thin lines are emitted as a start and end pair only. No offsets are used.

@@ -180,6 +180,7 @@ internal partial class jjkjr : ElvaRo.RenderingEngine.RenderingEngineBase
 
         // The corners of the segment after this one are worked out one step ahead and taken over
         // on the next pass. That way each segment's geometry is computed only once.
+        bool restartSegment = false;
         for (int i = 0; i < segmentCount; i++)
         {
             if (i == 0)
@@ -188,20 +189,23 @@ internal partial class jjkjr : ElvaRo.RenderingEngine.RenderingEngineBase
             }
             else
             {
-                // A point within 1 unit of the last kept point, on both X and Y, is skipped
-                // together with its segment. This thins dense data so that many tiny quads are not
-                // emitted.
+                // A point within 1 unit of the last kept point, on both X and Y, does not start a
+                // segment; that segment starts at the last kept point instead.
                 if (points[i].X >= lastPoint.X - tolerance && points[i].X <= lastPoint.X + tolerance && points[i].Y >= lastPoint.Y - tolerance && points[i].Y <= lastPoint.Y + tolerance)
                 {
-                    continue;
+                    restartSegment = true;
                 }
-                lastPoint = points[i];
+                else
+                {
+                    lastPoint = points[i];
+                }
             }
             bool isLast = i == segmentCount - 1;
-            if (i == 0)
+            if (i == 0 || restartSegment)
             {
-                start = points[i];
+                start = lastPoint;
                 end = points[i + 1];
+                restartSegment = false;
                 // A segment of zero length has no direction. In that case angle keeps its earlier
                 // value, which on the first segment is 0, so the band lies horizontal.
                 if (start.X != end.X || start.Y != end.Y)
@@ -327,6 +331,7 @@ internal partial class jjkjr : ElvaRo.RenderingEngine.RenderingEngineBase
         int vertexIndex = 0;
         float tolerance = 1f;
         PointFloat lastPoint = default(PointFloat);
+        bool restartSegment = false;
         for (int i = 0; i < segmentCount; i++)
         {
             if (i == 0)
@@ -337,15 +342,19 @@ internal partial class jjkjr : ElvaRo.RenderingEngine.RenderingEngineBase
             {
                 if (points[i].X >= lastPoint.X - tolerance && points[i].X <= lastPoint.X + tolerance && points[i].Y >= lastPoint.Y - tolerance && points[i].Y <= lastPoint.Y + tolerance)
                 {
-                    continue;
+                    restartSegment = true;
                 }
-                lastPoint = points[i];
+                else
+                {
+                    lastPoint = points[i];
+                }
             }
             bool isLast = i == segmentCount - 1;
-            if (i == 0)
+            if (i == 0 || restartSegment)
             {
-                start = points[i];
+                start = lastPoint;
                 end = points[i + 1];
+                restartSegment = false;
                 if (start.X != end.X || start.Y != end.Y)
                 {
                     angle = RenderingEngineBase.mttvc(start.X, start.Y, end.X, end.Y);

@@ -38,6 +38,7 @@ internal partial class jjklj : RenderingEngineBase, jjknq
         int vertexColor = color;
         float tolerance = 1;
         PointFloat lastPoint = new PointFloat();
+        bool restartSegment = false;
         for (int index = 0; index < segmentCount; ++index)
         {
             // The first point is always kept and becomes the reference for the closeness test.
@@ -47,21 +48,23 @@ internal partial class jjklj : RenderingEngineBase, jjknq
             }
             else
             {
-                // A point is skipped when it lies within 1 unit of the last kept point on both X
-                // and Y, a square box rather than a circle. For example, (10.5, 9.2) is skipped
-                // after (10, 10), but (11.5, 10) is kept.
+                // A point within 1 unit of the last kept point on both X and Y, a square box rather
+                // than a circle, does not start a segment; that segment starts at the last kept
+                // point instead. For example, (10.5, 9.2) is passed over after (10, 10).
                 if (points[index].X >= lastPoint.X - tolerance && points[index].X <= lastPoint.X + tolerance && points[index].Y >= lastPoint.Y - tolerance && points[index].Y <= lastPoint.Y + tolerance)
-                    continue;
-                lastPoint = points[index];
+                    restartSegment = true;
+                else
+                    lastPoint = points[index];
             }
 
             bool isLast = index == segmentCount - 1;
             // Only the first segment computes its own edges. Later segments take the edges
             // prepared as "next" in the previous pass, so the order of these two blocks matters.
-            if (index == 0)
+            if (index == 0 || restartSegment)
             {
-                segStart = points[index];
+                segStart = lastPoint;
                 segEnd = points[index + 1];
+                restartSegment = false;
                 // A zero-length first segment keeps the previous angle value, which is 0 here,
                 // instead of calling mttvc with identical points.
                 if (segStart.X != segEnd.X || segStart.Y != segEnd.Y)
@@ -98,12 +101,11 @@ internal partial class jjklj : RenderingEngineBase, jjknq
             {
                 nextStart = segEnd;
                 nextEnd = points[index + 2];
-                // When the following segment has zero length, the loop moves on before this
-                // segment writes any vertices.
+                // When the following segment has zero length, it keeps the current angle.
                 if (nextEnd.X == nextStart.X && nextStart.Y == nextEnd.Y)
-                    continue;
-
-                nextAngle = mttvc(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
+                    nextAngle = angle;
+                else
+                    nextAngle = mttvc(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
                 offsetX = halfWidth * (float)Math.Cos((double)(nextAngle - cfPI_Per2));
                 offsetY = halfWidth * (float)Math.Sin((double)(nextAngle - cfPI_Per2));
                 nextStartA.X = nextStart.X + offsetX;
@@ -200,6 +202,7 @@ internal partial class jjklj : RenderingEngineBase, jjknq
         int vertexIndex = 0;
         float tolerance = 1;
         PointFloat lastPoint = new PointFloat();
+        bool restartSegment = false;
         for (int index = 0; index < segmentCount; ++index)
         {
             if (index == 0)
@@ -209,15 +212,17 @@ internal partial class jjklj : RenderingEngineBase, jjknq
             else
             {
                 if (points[index].X >= lastPoint.X - tolerance && points[index].X <= lastPoint.X + tolerance && points[index].Y >= lastPoint.Y - tolerance && points[index].Y <= lastPoint.Y + tolerance)
-                    continue;
-                lastPoint = points[index];
+                    restartSegment = true;
+                else
+                    lastPoint = points[index];
             }
 
             bool isLast = index == segmentCount - 1;
-            if (index == 0)
+            if (index == 0 || restartSegment)
             {
-                segStart = points[index];
+                segStart = lastPoint;
                 segEnd = points[index + 1];
+                restartSegment = false;
                 if (segStart.X != segEnd.X || segStart.Y != segEnd.Y)
                     angle = mttvc(segStart.X, segStart.Y, segEnd.X, segEnd.Y);
                 offsetX = halfWidth * (float)Math.Cos((double)(angle - cfPI_Per2));
@@ -249,9 +254,9 @@ internal partial class jjklj : RenderingEngineBase, jjknq
                 nextStart = segEnd;
                 nextEnd = points[index + 2];
                 if (nextEnd.X == nextStart.X && nextStart.Y == nextEnd.Y)
-                    continue;
-
-                nextAngle = mttvc(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
+                    nextAngle = angle;
+                else
+                    nextAngle = mttvc(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
                 offsetX = halfWidth * (float)Math.Cos((double)(nextAngle - cfPI_Per2));
                 offsetY = halfWidth * (float)Math.Sin((double)(nextAngle - cfPI_Per2));
                 nextStartA.X = nextStart.X + offsetX;

@@ -63,7 +63,7 @@ namespace ElvaRo.RenderingEngine11
             // e.g. (10,10) then (10.8,9.5) drops the second.
             float overlapDist = 1f;
             PointFloat skipLastPoint = new PointFloat();
-            bool bRecalc = true;
+            bool restartSection = false;
             // Each section's offset corners are computed one step ahead in the "Post" variables
             // and taken over on the next pass, so each section's angle is computed only once.
             for(int i = 0; i < iSections; i++)
@@ -74,24 +74,27 @@ namespace ElvaRo.RenderingEngine11
                 }
                 else
                 {
-                    // drop points overlapping last point
+                    // drop points overlapping last point: the section then starts at the last kept
+                    // point and its corners are computed afresh.
                     if( polyLinePoints[i].X >= skipLastPoint.X-overlapDist && polyLinePoints[i].X <= skipLastPoint.X+overlapDist && polyLinePoints[i].Y >= skipLastPoint.Y - overlapDist && polyLinePoints[i].Y <= skipLastPoint.Y + overlapDist)
                     {
-                        // A dropped point writes no vertices for its section, so the output can be
-                        // shorter than the preallocated buffer.
-                        continue;
+                        restartSection = true;
                     }
-                    skipLastPoint = polyLinePoints[i];
+                    else
+                    {
+                        skipLastPoint = polyLinePoints[i];
+                    }
                 }
 
                 // The last section has no following edge, so the look-ahead below must not read
                 // polyLinePoints[i + 2].
                 bool bLast = (i == iSections - 1);
 
-                if (bRecalc)
+                if (i == 0 || restartSection)
                 {
-                    p1 = polyLinePoints[i];
+                    p1 = skipLastPoint;
                     p2 = polyLinePoints[i + 1];
+                    restartSection = false;
                     if (p1.X != p2.X || p1.Y != p2.Y)
                     {
                         fAngle = CalcAngleOfLineVectorFloat(p1.X, p1.Y, p2.X, p2.Y);
@@ -130,13 +133,16 @@ namespace ElvaRo.RenderingEngine11
                 {
                     p1Post = p2;
                     p2Post = polyLinePoints[i + 2];
-                    // When the next point equals the current end, the next section has no
-                    // direction to look ahead with and works out its own corners instead.
-                    bRecalc = (p2Post.X == p1Post.X && p1Post.Y == p2Post.Y);
-                }
-                if (!bLast && !bRecalc)
-                {
-                    fAnglePost = CalcAngleOfLineVectorFloat(p1Post.X, p1Post.Y, p2Post.X, p2Post.Y);
+                    // When the next point equals the current end, the next section keeps the
+                    // current angle.
+                    if (p2Post.X == p1Post.X && p1Post.Y == p2Post.Y)
+                    {
+                        fAnglePost = fAngle;
+                    }
+                    else
+                    {
+                        fAnglePost = CalcAngleOfLineVectorFloat(p1Post.X, p1Post.Y, p2Post.X, p2Post.Y);
+                    }
                     fWidthX = fWidthHalf * (float)Math.Cos(fAnglePost - cfPI_Per2);
                     fWidthY = fWidthHalf * (float)Math.Sin(fAnglePost - cfPI_Per2);
                     p1L_Post.X = p1Post.X + fWidthX;
@@ -187,8 +193,8 @@ namespace ElvaRo.RenderingEngine11
                 }
             }
 
-            // Trims the unused tail left by skipped sections; the returned length is a multiple of
-            // 2 for thin lines or 6 for thick lines.
+            // Trims the unused tail left by thin lines; the returned length is a multiple of 2 for
+            // thin lines or 6 for thick lines.
             Array.Resize(ref pts, ptsIndex);
             return pts;
         }
@@ -225,7 +231,7 @@ namespace ElvaRo.RenderingEngine11
             // for the same points.
             float overlapDist = 1f;
             PointFloat skipLastPoint = new PointFloat();
-            bool bRecalc = true;
+            bool restartSection = false;
             for (int i = 0; i < iSections; i++)
             {
                 if (i == 0)
@@ -234,20 +240,25 @@ namespace ElvaRo.RenderingEngine11
                 }
                 else
                 {
-                    // drop points overlapping last point
+                    // drop points overlapping last point: the section then starts at the last kept
+                    // point and its corners are computed afresh.
                     if (polyLinePoints[i].X >= skipLastPoint.X-overlapDist && polyLinePoints[i].X <= skipLastPoint.X+overlapDist && polyLinePoints[i].Y >= skipLastPoint.Y-overlapDist && polyLinePoints[i].Y <= skipLastPoint.Y+overlapDist)
                     {
-                        continue;
+                        restartSection = true;
                     }
-                    skipLastPoint = polyLinePoints[i];
+                    else
+                    {
+                        skipLastPoint = polyLinePoints[i];
+                    }
                 }
 
                 bool bLast = (i == iSections - 1);
 
-                if (bRecalc)
+                if (i == 0 || restartSection)
                 {
-                    p1 = polyLinePoints[i];
+                    p1 = skipLastPoint;
                     p2 = polyLinePoints[i + 1];
+                    restartSection = false;
                     if (p1.X != p2.X || p1.Y != p2.Y)
                     {
                         fAngle = CalcAngleOfLineVectorFloat(p1.X, p1.Y, p2.X, p2.Y);
@@ -282,12 +293,15 @@ namespace ElvaRo.RenderingEngine11
                 {
                     p1Post = p2;
                     p2Post = polyLinePoints[i + 2];
-                    // A coincident next point leaves the next section to work out its own corners.
-                    bRecalc = (p2Post.X == p1Post.X && p1Post.Y == p2Post.Y);
-                }
-                if (!bLast && !bRecalc)
-                {
-                    fAnglePost = CalcAngleOfLineVectorFloat(p1Post.X, p1Post.Y, p2Post.X, p2Post.Y);
+                    // A coincident next point keeps the current angle for the next section.
+                    if (p2Post.X == p1Post.X && p1Post.Y == p2Post.Y)
+                    {
+                        fAnglePost = fAngle;
+                    }
+                    else
+                    {
+                        fAnglePost = CalcAngleOfLineVectorFloat(p1Post.X, p1Post.Y, p2Post.X, p2Post.Y);
+                    }
                     fWidthX = fWidthHalf * (float)Math.Cos(fAnglePost - cfPI_Per2);
                     fWidthY = fWidthHalf * (float)Math.Sin(fAnglePost - cfPI_Per2);
                     p1L_Post.X = p1Post.X + fWidthX;

@@ -624,6 +624,7 @@ namespace ElvaRo.RenderingEngine9
 
             int j = 0;
             int maskX = 1;
+            bool restartSegment = false;
             for (int i = 0; i < pointCount0; i++)
             {
                 if (i == 0)
@@ -632,11 +633,11 @@ namespace ElvaRo.RenderingEngine9
                 }
                 else
                 {
-                    // A point that lies within one unit of the last kept point, on both axes, adds
-                    // no segment. This thins dense data down to about pixel spacing.
+                    // A point that lies within one unit of the last kept point, on both axes, does
+                    // not start a segment: this segment starts at the last kept point instead.
                     if (polyLinePoints[i].X >= point0.X - maskX && polyLinePoints[i].X <= point0.X + maskX && polyLinePoints[i].Y >= point0.Y - maskX && polyLinePoints[i].Y <= point0.Y + maskX)
                     {
-                        continue;
+                        restartSegment = true;
                     }
                     else
                     {
@@ -646,10 +647,11 @@ namespace ElvaRo.RenderingEngine9
 
                 bool bIsLastPoint = (i == (pointCount0 - 1));
 
-                if (i == 0)
+                if (i == 0 || restartSegment)
                 {
-                    s0 = polyLinePoints[i];
+                    s0 = point0;
                     e0 = polyLinePoints[i + 1];
+                    restartSegment = false;
                     // For a zero-length first segment, angle1 keeps its initial 0, so the ribbon
                     // is offset along a fixed direction.
                     if ((s0.X != e0.X) || (s0.Y != e0.Y))
@@ -790,6 +792,7 @@ namespace ElvaRo.RenderingEngine9
 
             int j = 0;
             int maskX = 1;
+            bool restartSegment = false;
             for (int i = 0; i < pointCount0; i++)
             {
                 if (i == 0)
@@ -802,7 +805,7 @@ namespace ElvaRo.RenderingEngine9
                     // coloured overload.
                     if (polyLinePoints[i].X >= point0.X - maskX && polyLinePoints[i].X <= point0.X + maskX && polyLinePoints[i].Y >= point0.Y - maskX && polyLinePoints[i].Y <= point0.Y + maskX)
                     {
-                        continue;
+                        restartSegment = true;
                     }
                     else
                     {
@@ -812,10 +815,11 @@ namespace ElvaRo.RenderingEngine9
 
                 bool bIsLastPoint = (i == (pointCount0 - 1));
 
-                if (i == 0)
+                if (i == 0 || restartSegment)
                 {
-                    s0 = polyLinePoints[i];
+                    s0 = point0;
                     e0 = polyLinePoints[i + 1];
+                    restartSegment = false;
                     if ((s0.X != e0.X) || (s0.Y != e0.Y))
                     {
                         angle1 = CalcAngleOfLineVectorFloat(s0.X, s0.Y, e0.X, e0.Y);

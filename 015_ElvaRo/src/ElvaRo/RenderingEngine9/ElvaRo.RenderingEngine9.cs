@@ -51,10 +51,11 @@ namespace ElvaRo.RenderingEngine9
             int k = 0;
 
             { //Cull check
-                // A point lying within 1 unit of the last kept point on both axes is skipped. No
-                // quad is emitted for it, which cuts vertex count for dense data.
+                // A point lying within 1 unit of the last kept point on both axes does not start a
+                // segment; that segment starts at the last kept point instead.
                 float cullDistance = 1;
                 PointFloat lastPoint = new PointFloat();
+                bool restartSegment = false;
 
                 for (int i = 0; i < pointAmount - 1; i++)
                 {
@@ -70,9 +71,12 @@ namespace ElvaRo.RenderingEngine9
                             polyLinePoints[i].Y >= lastPoint.Y - cullDistance &&
                             polyLinePoints[i].Y <= lastPoint.Y + cullDistance)
                         {
-                            continue;
+                            restartSegment = true;
                         }
-                        lastPoint = polyLinePoints[i];
+                        else
+                        {
+                            lastPoint = polyLinePoints[i];
+                        }
                     }
 
                     lastLine = (i == (pointAmount - 2));
@@ -80,10 +84,11 @@ namespace ElvaRo.RenderingEngine9
                     // Only the first drawn segment computes its own edge points. Later ones reuse
                     // the edges computed for the following segment in the previous iteration, so
                     // adjoining segments share the offset at their common point.
-                    if (i == 0)
+                    if (i == 0 || restartSegment)
                     {
-                        p11 = polyLinePoints[i];
+                        p11 = lastPoint;
                         p21 = polyLinePoints[i + 1];
+                        restartSegment = false;
 
                         //if previous and current points are the same, keep the previous angle
                         if (p11.X != p21.X || p11.Y != p21.Y)

@@ -711,6 +711,7 @@ namespace ElvaRo.RenderingEngine9
 
 			PointFloat lastCached;
 			lastCached = new PointFloat();
+			bool restartSegment = false;
 			for (int pIx = 0; pIx < segmentCount; pIx++)
 			{
 				if (pIx == 0)
@@ -719,19 +720,21 @@ namespace ElvaRo.RenderingEngine9
 				}
 				else
 				{
-					// Points within 1 unit in both X and Y of the last kept point are skipped, so
-					// dense data does not produce overlapping slivers.
+					// A point within 1 unit in both X and Y of the last kept point does not start a
+					// segment; the segment starts at the last kept point instead.
 					if (polyLinePoints[pIx].X >= lastCached.X - intmetricZoomRatio && polyLinePoints[pIx].X <= lastCached.X + intmetricZoomRatio &&
 						polyLinePoints[pIx].Y >= lastCached.Y - intmetricZoomRatio && polyLinePoints[pIx].Y <= lastCached.Y + intmetricZoomRatio)
-						continue;
-					lastCached = polyLinePoints[pIx];
+						restartSegment = true;
+					else
+						lastCached = polyLinePoints[pIx];
 				}
 
 				lastSegment = (pIx == segmentCount - 1) ? true : false;
-				if (pIx == 0)
+				if (pIx == 0 || restartSegment)
 				{
-					segStart = polyLinePoints[pIx];
+					segStart = lastCached;
 					segEnd = polyLinePoints[pIx + 1];
+					restartSegment = false;
 					if (segStart.X != segEnd.X || segStart.Y != segEnd.Y)
 						angleToNext = CalcAngleOfLineVectorFloat(segStart.X, segStart.Y, segEnd.X, segEnd.Y);
 

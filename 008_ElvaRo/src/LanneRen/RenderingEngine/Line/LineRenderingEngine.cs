@@ -117,18 +117,19 @@ namespace LanneRen.RenderingEngine.Line
                 // Generate points when it's not last iteration
                 if (!lastIteration)
                 {
-                    // The next segment starts at the current end point. If it has zero length, its
-                    // geometry is not computed and no vertices are emitted for the current
-                    // segment.
+                    // The next segment starts at the current end point. If it has zero length, it
+                    // keeps the current angle.
                     p1_p = p2;
                     p2_p = points[i+2];
 
                     if (p2_p.X == p1_p.X && p1_p.Y == p2_p.Y)
                     {
-                        continue;
+                        angleP1 = angleP_P2;
                     }
-
-                    angleP1 = GetAngle(p1_p.X, p1_p.Y, p2_p.X, p2_p.Y);
+                    else
+                    {
+                        angleP1 = GetAngle(p1_p.X, p1_p.Y, p2_p.X, p2_p.Y);
+                    }
 
                     // Calculate line width pixels
                     x = halfWidth * (float)Math.Cos(angleP1 - cfPI_Per2); y = halfWidth * (float)Math.Sin(angleP1 - cfPI_Per2);
@@ -303,10 +304,12 @@ namespace LanneRen.RenderingEngine.Line
 
                     if (p2_p.X == p1_p.X && p1_p.Y == p2_p.Y)
                     {
-                        continue;
+                        angleP1 = angleP_P2;
                     }
-
-                    angleP1 = GetAngle(p1_p.X, p1_p.Y, p2_p.X, p2_p.Y);
+                    else
+                    {
+                        angleP1 = GetAngle(p1_p.X, p1_p.Y, p2_p.X, p2_p.Y);
+                    }
 
                     // Calculate line width pixels
                     x = halfWidth * (float)Math.Cos(angleP1 - cfPI_Per2); y = halfWidth * (float)Math.Sin(angleP1 - cfPI_Per2);
