@@ -756,8 +756,8 @@ namespace ElvaRo.RenderingEngine
             // Every point gets the same vertex block size, so each parallel iteration can compute
             // its own start index and write a disjoint range without any locking. For example,
             // with a border the block is 4*3 + 4*6 = 36 vertices. An empty centerPoints array
-            // makes this a division by zero.
-            int vertexCountPerPoint = totalVectorCount / iPointCount;
+            // gives a block size of zero and an empty result.
+            int vertexCountPerPoint = iPointCount > 0 ? totalVectorCount / iPointCount : 0;
 
 
             //make things in parallel
