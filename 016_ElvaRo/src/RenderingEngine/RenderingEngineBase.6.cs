@@ -690,12 +690,11 @@ namespace ElvaRo.RenderingEngine
 			}
 			else
 			{
-				// Sine and cosine approximated with Taylor series
-				float fXl = lineWPer2 * (angleA - angleA * angleA * angleA / 6 + angleA * angleA * angleA * angleA * angleA / 120 -
-					angleA * angleA * angleA * angleA * angleA * angleA * angleA / 5040);
+				// Sine and cosine of the line angle
+				float fXl = lineWPer2 * (float)Math.Sin(angleA);
 				// The Y offset is the negated cosine. Together with the X offset, it is
 				// perpendicular to the line direction at half the line width.
-				float fYl = -lineWPer2 * (1 - angleA * angleA * 0.5f + angleA * angleA * angleA * angleA / 24 - angleA * angleA * angleA * angleA * angleA * angleA / 720);
+				float fYl = -lineWPer2 * (float)Math.Cos(angleA);
 
 				A1L.X = A1.X + fXl;
 				A1L.Y = A1.Y + fYl;
