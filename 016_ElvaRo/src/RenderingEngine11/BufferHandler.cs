@@ -92,6 +92,7 @@ namespace ElvaRo.RenderingEngine11
             m_cleanupTimer.Interval = new TimeSpan(TimeSpan.TicksPerMillisecond * m_CleanupInterval);
             // The weak listener stops the timer from keeping this handler alive.
             DispatcherTickEventManager.AddListener(m_cleanupTimer, this);
+            m_cleanupTimer.Start();
         }
 
         #region IDisposable, ~
@@ -304,8 +305,10 @@ namespace ElvaRo.RenderingEngine11
                     try
                     {
                         int index = -1;
-                        // Buffers added since the last sort sit unsorted past m_iFreeBufferCount,
-                        // so the list is re-sorted before the binary search relies on it.
+                        // Entries removed since the last sort leave m_iFreeBufferCount past the
+                        // end, so the list is re-sorted before the binary search relies on it.
+                        // Buffers added since then wait unsorted past m_iFreeBufferCount for the
+                        // sort at frame start (StartDrawingFrame).
                         if (m_BuffersFree.Count < m_iFreeBufferCount)
                         {
                             this.SortFreeBuffers();
