@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             sbtop.m_dWidth = newValue;
             if (sbtop.m_bAutoSize == true)
             {
-                sbtop.m_buttonShape.m_dWidth = sbtop.m_owner.m_size.Width;
+                sbtop.m_buttonShape.m_dWidth = sbtop.m_owner is VerticalScrollBar ? sbtop.m_owner.m_size.Width : sbtop.m_owner.m_size.Height;
             }
             else
             {

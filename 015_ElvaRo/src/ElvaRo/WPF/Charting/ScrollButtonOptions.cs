@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (m_bAutoSize && m_scrollBar != null)
                     {
-                        m_buttonShape.m_dWidth = m_scrollBar.m_size.Width;
+                        m_buttonShape.m_dWidth = m_scrollBar is VerticalScrollBar ? m_scrollBar.m_size.Width : m_scrollBar.m_size.Height;
                     }
                     else
                     {
