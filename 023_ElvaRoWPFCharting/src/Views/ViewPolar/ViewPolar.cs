@@ -98,16 +98,20 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             }
             set
             {
-                // The old axes are disposed before the list is replaced. An axis shared with the
-                // incoming list would therefore be disposed while still in use.
-                foreach (Charting.Axes.AxisPolar axis in m_listAxesPolar)
+                // The old axes are disposed before the list is replaced, unless the same list is
+                // passed back. An axis shared with another incoming list would therefore be
+                // disposed while still in use.
+                if (value != m_listAxesPolar)
                 {
-                    if (axis != null)
+                    foreach (Charting.Axes.AxisPolar axis in m_listAxesPolar)
                     {
-                        axis.Dispose();
+                        if (axis != null)
+                        {
+                            axis.Dispose();
+                        }
                     }
+                    m_listAxesPolar.Clear();
                 }
-                m_listAxesPolar.Clear();
                 m_listAxesPolar = value;
                 if (m_listAxesPolar != null)
                 {
