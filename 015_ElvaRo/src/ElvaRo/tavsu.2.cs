@@ -48,16 +48,17 @@ namespace ElvaRo
                     PointFloat start = points[i];
                     PointFloat end = points[i + 1];
                     PointFloat lastLeft, lastRight, firstLeft, firstRight;
+                    bool cornerVisible = state != null && state.rbevo;
                     tavsx[] pieces = rbets(start, end, width, pattern, patternScale, values[i], values[i + 1], ref state, out firstLeft, out firstRight, out lastLeft, out lastRight);
                     if (pieces.Length > 0)
                     {
                         vertices.AddRange(pieces);
                     }
                     PointFloat intersection;
-                    // The two corner triangles are added only when the run in progress at the end
-                    // of this segment is visible and rbiei yields a crossing point. One triangle
-                    // fans to the left edges and one to the right edges.
-                    if (state.rbevo && RenderingEngineBase.rbiei(firstLeft, firstRight, previousLeft, previousRight, out intersection))
+                    // The two corner triangles are added only when the run in progress at the
+                    // corner where this segment starts is visible and rbiei yields a crossing
+                    // point. One triangle fans to the left edges and one to the right edges.
+                    if (cornerVisible && RenderingEngineBase.rbiei(firstLeft, firstRight, previousLeft, previousRight, out intersection))
                     {
                         tavsx[] joint = new tavsx[3];
                         joint[0].rbejo = intersection.X;
@@ -177,11 +178,15 @@ namespace ElvaRo
                         rightStart.Y = pieceStart.Y + rightY;
                         rightEnd.X = pieceEnd.X + rightX;
                         rightEnd.Y = pieceEnd.Y + rightY;
-                        // Every drawn piece overwrites all four outputs, so after the loop they
+                        // The first outputs take the piece that opens the segment, and every
+                        // drawn piece overwrites the last outputs, so after the loop those
                         // describe the last drawn piece of the segment. When no piece is drawn,
                         // they stay at the origin.
-                        firstLeft = leftStart;
-                        firstRight = rightStart;
+                        if (travelled == step)
+                        {
+                            firstLeft = leftStart;
+                            firstRight = rightStart;
+                        }
                         lastLeft = leftEnd;
                         lastRight = rightEnd;
 
@@ -912,7 +917,8 @@ namespace ElvaRo
             tavvz drawPattern = tavvz.rbgto;
             int patternScale = 0;
 
-            // Only the listed patterns set a scale; any other pattern leaves it at 0.
+            // Only the listed patterns set a scale; any other pattern leaves it at 0, which is
+            // raised to 1 below.
             if (pattern == tavvz.rbgsl)
             {
                 patternScale = 2 * size;
@@ -923,7 +929,7 @@ namespace ElvaRo
             }
             else if (pattern == tavvz.rbgtj)
             {
-                // Example: size 12 gives round(2.4) = 2; sizes 0 to 2 give 0.
+                // Example: size 12 gives round(2.4) = 2; sizes 0 to 2 give 0, raised to 1 below.
                 patternScale = (int)Math.Round((double)size / 5);
             }
             else if (pattern == tavvz.rbgto)
@@ -933,6 +939,11 @@ namespace ElvaRo
             else if (pattern == tavvz.rbgtm)
             {
                 patternScale = 8;
+            }
+            // A scale of 0 gives zero-length dash runs, and rbets would never get along the line.
+            if (patternScale < 1)
+            {
+                patternScale = 1;
             }
             tawbn result = null;
             rbqyq(tavwn.rbgun, ref result, points, segmentPairs, width, drawPattern, patternScale, style, color, lineOptions, endCap, startCap, false);

@@ -397,12 +397,13 @@ namespace ElvaRo.RenderingEngine11
                         if (colors != null)
                             color = colors[i];
 
+                        bool cornerDrawn = State != null && State.bSlotDrawn;
                         var t = CalculateLineTriangles(p1, p2, width, linePattern, patternScale, color, ref State, out PointFloat firstL, out PointFloat firstR, out PointFloat lastL, out PointFloat lastR);
                         if (t.Length != 0)
                             triangles.AddRange(t);
 
                         // add slot in shared bracket
-                        if (State.bSlotDrawn)
+                        if (cornerDrawn)
                         {
                             // The intersection of the two offset edges is the tip of the corner
                             // wedge; parallel edges give no intersection and no fill.

@@ -612,12 +612,13 @@ namespace ElvaRo.RenderingEngine9
 					PointFloat pFirstR1;
 					PointFloat pLastL1;
 					PointFloat pLastR1;
+					bool bCornerDrawn = pattState != null && pattState.bSlotDrawn;
 					var vlines = CalculateLineTriangles(p1, p2, width, linePattern, patternScale, values[n], values[n+1], ref pattState, out pFirstL1, out pFirstR1, out pLastL1, out pLastR1);
 					if (vlines.Length > 0)
 						vertices.AddRange(vlines);
 
 					/// There was a dash / gap started at end of previous line segment.
-					if (pattState.bSlotDrawn)
+					if (bCornerDrawn)
 					{
 						/// Check for intersection between consequent slots.
 						PointFloat pCrossing;

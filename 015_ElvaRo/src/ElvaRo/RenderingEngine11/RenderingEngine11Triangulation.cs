@@ -442,6 +442,7 @@ namespace ElvaRo.RenderingEngine11
                     PointFloat right;
                     PointFloat listL;
                     PointFloat listR;
+                    bool cornerDrawn = State != null && State.bSlotDrawn;
                     Vector2ColorInt[] pointsquad = CalculateLineTriangles(p1, p2, width, linePattern, patternScale, color, ref State, out listL, out listR, out left, out right);
                     if (pointsquad.Length == 0)
                     { }
@@ -449,9 +450,9 @@ namespace ElvaRo.RenderingEngine11
                         plistVectors.AddRange(pointsquad);
                     // When the pattern is drawing at a joint, the gap between this segment's start
                     // edge and the previous segment's end edge is filled. The fill uses two
-                    // triangles fanned from the point where those two edges cross. State is
-                    // non-null here because the call above creates it.
-                    if (State.bSlotDrawn )
+                    // triangles fanned from the point where those two edges cross. The state is
+                    // read before the call, at the joint where this segment starts.
+                    if (cornerDrawn)
                     {
                         PointFloat intersect;
                         bool hres = LineIntersection(listL, listR, prevL1, prevR1, out intersect);

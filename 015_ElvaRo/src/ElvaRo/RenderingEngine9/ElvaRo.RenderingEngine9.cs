@@ -870,6 +870,7 @@ namespace ElvaRo.RenderingEngine9
                     // The out parameters here are in a different order from the separated call.
                     // actCap1_/actCap2_ receive the start edge of this segment and last1/last2 its
                     // end edge.
+                    bool cornerDrawn = pStatus != null && pStatus.bSlotDrawn;
                     FastPaletted2DVertexDirectX[] line = CalculateLineTriangles(p1, p2, width, linePattern, patternScale, values[j], values[j + 1], ref pStatus
                         , out actCap1_, out actCap2_, out last1, out last2);
                     if (line.Length > 0)
@@ -878,7 +879,7 @@ namespace ElvaRo.RenderingEngine9
                     // When a dash continues across the shared point, the wedge between the
                     // previous segment's end edge and this segment's start edge is filled. Two
                     // triangles fan from the intersection of those edges.
-                    if (pStatus.bSlotDrawn)
+                    if (cornerDrawn)
                     {
                         PointFloat p;
                         // No triangles are added when LineIntersection reports no intersection.

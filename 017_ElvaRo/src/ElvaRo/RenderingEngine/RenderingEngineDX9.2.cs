@@ -306,6 +306,7 @@ namespace ElvaRo.RenderingEngine
                     PointFloat startPoint = points[indexDistance];
                     PointFloat endPoint = points[indexDistance + 1];
 
+                    bool cornerDrawn = quadraticGenerationHelp != null && quadraticGenerationHelp.drawSet;
                     VertexInfo3DQuadList[] value = GetQuadraticLineSegment(startPoint, endPoint, lineWidth, symbolType, patternScale, colors[indexDistance], colors[indexDistance + 1], ref quadraticGenerationHelp, out PointFloat c, out PointFloat d, out PointFloat a, out PointFloat b);
 
                     if (value.Length != 0)
@@ -316,7 +317,7 @@ namespace ElvaRo.RenderingEngine
                     // When the pattern is in a drawn part at the joint, the intersection of the
                     // current start corners with the previous end corners is filled with two
                     // triangles. This closes the wedge left between the two segments.
-                    if (quadraticGenerationHelp.drawSet == true && GetIntersectionPoint(c, d, JoinA, JoinB, out PointFloat JoinE))
+                    if (cornerDrawn && GetIntersectionPoint(c, d, JoinA, JoinB, out PointFloat JoinE))
                     {
                         VertexInfo3DQuadList[] array = new VertexInfo3DQuadList[3];
                         array[0].X = JoinE.X;
