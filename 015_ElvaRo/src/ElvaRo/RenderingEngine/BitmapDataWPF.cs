@@ -163,8 +163,8 @@ namespace ElvaRo.RenderingEngine
         }
 
         /// <summary>
-        /// Works on any IBitmapData, not only this instance, and always reads the bytes as Bgra32,
-        /// so the stride must be at least width * 4.
+        /// Works on any IBitmapData, not only this instance, and reads the bytes as Bgra32 (Pbgra32
+        /// when the data is marked premultiplied), so the stride must be at least width * 4.
         /// </summary>
         public BitmapSource GetImage(RenderingDefinitions.IBitmapData image)
         {
@@ -181,7 +181,7 @@ namespace ElvaRo.RenderingEngine
                 fixed (byte* buffer = &bitmap[0])
                 {
                     var ptr = new IntPtr(buffer);
-                    source = BitmapSource.Create((int)size.Width, (int)size.Height, 96d, 96d, PixelFormats.Bgra32, null,
+                    source = BitmapSource.Create((int)size.Width, (int)size.Height, 96d, 96d, (image is BitmapDataBase && ((BitmapDataBase)image).m_bConvertedToPremultiplied) ? PixelFormats.Pbgra32 : PixelFormats.Bgra32, null,
                         ptr, bitmap.Length, image.GetStride());
                 }
             }
