@@ -69,6 +69,28 @@ namespace ElvaRo.Core.Tests
             Assert.Equal(12f, distance, 3);
             Assert.Equal(2f, hit.Z, 3);
         }
+
+        [Fact]
+        public void IsMouseOverEngineMesh_Engine9_HitsAFlatMeshInTheZeroPlane()
+        {
+            var engine = new ElvaRo.RenderingEngine9.RenderingEngine9();
+            engine.CurrentEffectSetValue("WorldProjection", Matrix.Identity);
+            // One triangle lying in z = 0, so the hit point has a zero Z.
+            var dd = new DrawData3DDirectX(engine)
+            {
+                Type = DrawDataType3D.TriangleListPrimitives,
+                PrimitiveVerticesWithNormals = new PositionNormalColored[3],
+            };
+            dd.PrimitiveVerticesWithNormals[0].Position = new Vector3(0, 0, 0);
+            dd.PrimitiveVerticesWithNormals[1].Position = new Vector3(10, 0, 0);
+            dd.PrimitiveVerticesWithNormals[2].Position = new Vector3(0, 10, 0);
+            var mesh = new EngineMesh(0, MeshType.Face) { DrawData = dd };
+            float distance;
+            EngineMesh over;
+            bool hit = engine.IsMouseOverEngineMesh(mesh, 0, 0, new Ray(new Vector3(2, 2, -10), Vector3.UnitZ), out distance, out over);
+            Assert.True(hit);
+            Assert.Same(mesh, over);
+        }
     }
 
     public class WireframeTests
@@ -125,6 +147,180 @@ namespace ElvaRo.Core.Tests
 
             Assert.NotEqual(keptId, newId);
             Assert.Same(kept, container.GetItem(keptId));
+        }
+    }
+
+    public class ThinPolyLineTests
+    {
+        [Fact]
+        public void MakeLineDrawData_ThinLineWithARepeatedPoint_StaysInsideItsBand_Engine9()
+        {
+            DrawData dd = null;
+            // The repeated point makes the segment after the first one zero-length.
+            PointFloat[] points = { new PointFloat(100, 100), new PointFloat(200, 100), new PointFloat(200, 100), new PointFloat(300, 100) };
+            new ElvaRo.RenderingEngine9.RenderingEngine9().MakeLineDrawData(LineDrawDataType.Undefined, ref dd, points, false, 1f,
+                LinePattern.Solid, 1, LineAntialias.None, -1, LineJointMitering.Mitered, false, false);
+            var v = ((ElvaRo.RenderingEngine9.DrawDataDirectX)dd).FastPrimitiveVertices;
+            Assert.NotEmpty(v);
+            // Half a pixel either side of y = 100; unset look-ahead corners put vertices at (0, 0).
+            Assert.All(v, p => Assert.InRange(p.Y, 99f, 101f));
+        }
+
+        [Fact]
+        public void MakeLineDrawData_ThinLineWithAPointNextToTheLastKeptOne_StillReachesTheLastPoint_Engine11()
+        {
+            var engine = new ElvaRo.RenderingEngine11.RenderingEngine11();
+            DrawData dd = null;
+            // (0.5, 0) lies within one pixel of (0, 0), so it does not start a segment of its own.
+            PointFloat[] points = { new PointFloat(0, 0), new PointFloat(0.5f, 0), new PointFloat(10, 0), new PointFloat(20, 0) };
+            int[] colors = { -1, -1, -1, -1 };
+            engine.MakeLineDrawData(LineDrawDataType.Undefined, ref dd, points, false, 0.5f, LinePattern.Solid, 1,
+                LineAntialias.None, -1, LineJointMitering.Mitered, false, false, colors);
+            float right = float.MinValue;
+            foreach (var v in ((DrawData11)dd).V2CI)
+                right = System.Math.Max(right, v.X);
+            // Without the fix the stale look-ahead is drawn again and the line stops at x = 10.
+            Assert.Equal(20f, right);
+        }
+    }
+
+    public class IndexedTextureHitTests
+    {
+        [Fact]
+        public void IsMouseOverDrawData_IndexedTexturedGrid_FindsThePointInTheSecondTriangle_Engine9()
+        {
+            var engine = new ElvaRo.RenderingEngine9.RenderingEngine9();
+            // A 2 x 2 intensity grid keeps its four shared vertices and an index list.
+            var dd = new ElvaRo.RenderingEngine9.DrawDataDirectX(engine)
+            {
+                Type = DrawDataType.TexturedTriangleListPrimitives,
+                TextureVertices = new[]
+                {
+                    new TransformedColoredTextured(0, 0, 0, 1, -1, 0, 0), new TransformedColoredTextured(10, 0, 0, 1, -1, 0, 0),
+                    new TransformedColoredTextured(0, 10, 0, 1, -1, 0, 0), new TransformedColoredTextured(10, 10, 0, 1, -1, 0, 0),
+                },
+                Indices32 = new uint[] { 0, 1, 2, 2, 1, 3 },
+            };
+            Assert.True(engine.IsMouseOverDrawData(dd, 8, 8));
+        }
+    }
+
+    public class DrawDataCopyTests
+    {
+        [Fact]
+        public void Copy_KeepsNotColoredVertices_SoTheCopyCanBeDrawn_Engine9()
+        {
+            var engine = new ElvaRo.RenderingEngine9.RenderingEngine9();
+            var dd = new DrawDataDirectX(engine)
+            {
+                Type = DrawDataType.TriangleListPrimitives,
+                NotColoredPrimitiveVertices = new[] { new NotColored2DVertexDirectX(0, 0, 1), new NotColored2DVertexDirectX(1, 0, 2), new NotColored2DVertexDirectX(0, 1, 3) }
+            };
+            Assert.True(dd.IsValid());
+            var copy = (DrawDataDirectX)dd.Copy();
+            Assert.True(copy.IsValid());
+            Assert.Equal(new[] { 1f, 2f, 3f }, System.Array.ConvertAll(copy.NotColoredPrimitiveVertices, v => v.Z));
+        }
+    }
+
+    public class ShiftCombineTests
+    {
+        [Fact]
+        public void CombineDrawData_WithShift_KeepsTheOneValidPieceAfterAnEmptyOne_Engine9()
+        {
+            var engine = new ElvaRo.RenderingEngine9.RenderingEngine9();
+            var empty = new ElvaRo.RenderingEngine9.DrawDataDirectX(engine);
+            var valid = new ElvaRo.RenderingEngine9.DrawDataDirectX(engine)
+            {
+                Type = DrawDataType.TriangleListPrimitives,
+                FastPrimitiveVertices = new FastColored2DVertexDirectX[3],
+            };
+            DrawData result = engine.CombineDrawData(new System.Collections.Generic.List<DrawData> { empty, valid }, 0f);
+            Assert.Same(valid, result);
+        }
+    }
+
+    public class SurfaceNormalTests
+    {
+        [Fact]
+        public void MakeSurfaceSeriesDrawData3D_SmoothShadedNonIndexed_GetsUnitNormals_Engine9()
+        {
+            var engine = new ElvaRo.RenderingEngine9.RenderingEngine9();
+            DrawData dd = null, cache = null;
+            // A flat 2 x 2 grid, indexed [column][row].
+            Vector3[][] grid = { new[] { new Vector3(0, 0, 0), new Vector3(0, 0, 1) }, new[] { new Vector3(1, 0, 0), new Vector3(1, 0, 1) } };
+            int[] colors = null;
+            int cx = 0, cz = 0, sx = 2, sz = 2;
+            object vb = null, ib = null;
+            DrawDataType3D type = DrawDataType3D.TriangleListPrimitives;
+            engine.MakeSurfaceSeriesDrawData3D(ref dd, ref cache, RenderingEngineBase.SurfaceFillStyle.SolidColor, 4, new ColorRD(255, 1, 2, 3),
+                null, 255, false, false, 2, 2, ref grid, ref colors, null, 2, false, ref cx, ref cz, ref sx, ref sz,
+                true, false, false, false, true, ref vb, ref ib, ref type, null);
+            var v = ((DrawData3DDirectX)dd).PrimitiveVerticesWithNormals;
+            Assert.Equal(6, v.Length);
+            // Smooth shading keeps the averaged normals; without them every normal stays zero.
+            Assert.All(v, p => Assert.Equal(1f, p.Normal.Length(), 3));
+        }
+    }
+
+    public class PatternedLine3DTests
+    {
+        [Fact]
+        public void UpdateLineDrawData3D_OnePointDashedLine_DoesNotThrow_Engine9()
+        {
+            DrawData dd = null;
+            // One point gives no dash at all, so the patterned output is empty.
+            var ex = Record.Exception(() => new ElvaRo.RenderingEngine9.RenderingEngine9().UpdateLineDrawData3D(ref dd, new[] { new SharpDX.Vector3(1, 2, 3) },
+                false, 2f, LineOptimization.Normal, LinePattern.Dash, 1, LineAntialias.None, new ColorRD(255, 1, 2, 3), LineJointMitering.Mitered));
+            Assert.Null(ex);
+        }
+    }
+
+    public class TextureRectangleClipTests
+    {
+        [Fact]
+        public void MakeRectangleTextureDrawData_ReversedX_ClipsTheRightEdgeAtTheBackBuffer_Engine11()
+        {
+            var engine = new ElvaRo.RenderingEngine11.RenderingEngine11();
+            DrawData dd = null;
+            // Back buffer is 600 wide with no margins; the quad spans x 100..700, given right to left.
+            engine.MakeRectangleTextureDrawData(ref dd, -1, 700, 100, 0, 100, true, false);
+            var v = ((DrawData11)dd).TV2;
+            float right = float.MinValue;
+            foreach (var p in v)
+                right = System.Math.Max(right, p.X);
+            Assert.Equal(600f, right);
+        }
+    }
+
+    public class ShiftDrawData2DTests
+    {
+        [Fact]
+        public void ShiftDrawData2D_ValueVertices_ReturnsAShiftedCopy_Engine11()
+        {
+            var engine = new ElvaRo.RenderingEngine11.RenderingEngine11();
+            var dd = new DrawData11(engine);
+            dd.V2V = new[] { new Vector2Value(10, 20, 1) };
+            var shifted = (DrawData11)engine.ShiftDrawData2D(dd, 5, 7);
+            Assert.Equal(15f, shifted.V2V[0].Position.X);
+            Assert.Equal(27f, shifted.V2V[0].Position.Y);
+            // The source is left where it was.
+            Assert.Equal(10f, dd.V2V[0].Position.X);
+        }
+    }
+
+    public class LineCornerPointTests
+    {
+        [Fact]
+        public void CalculateLineCornerPoints_LeftPointingLine_OffsetsByHalfTheWidth()
+        {
+            // A line at 2.5 rad (pointing up-left); half width 10.
+            PointFloat a1 = new PointFloat(0, 0), a2 = new PointFloat(-8, 6);
+            PointFloat a1L, a1R, a2L, a2R;
+            RenderingEngineBase.CalculateLineCornerPoints(2.5f, 10f, a1, a2, out a1L, out a1R, out a2L, out a2R);
+            double offset = System.Math.Sqrt(a1L.X * a1L.X + a1L.Y * a1L.Y);
+            // The truncated Taylor series gives an offset of about 10.23 here.
+            Assert.Equal(10.0, offset, 3);
         }
     }
 }

@@ -16,5 +16,21 @@ namespace ElvaRo.Core.Tests
             engine.MakePointDrawData3D(ref dd, new[] { new Vector3(1, 2, 3) }, null, null, null, new PointShapeData(Shape.Rectangle, 4, 4), true);
             Assert.Equal(new Vector3(1, 2, 3), ((DrawData11)dd).V3CI[0].Position);
         }
+
+        [Fact]
+        public void UpdatePointShapeDrawData_TriangleLinearDown_GivesTheTipTheFirstColor()
+        {
+            var engine = new ElvaRo.RenderingEngine11.RenderingEngine11();
+            DrawData dd = null;
+            var psd = new PointShapeData(Shape.Triangle, 20, 20, 111, 222, 0, 0, 0f, 0f);
+            psd.gradientFillPoint = GradientFillPoint.Linear;
+            psd.gradientDirection = Direction.Down;
+            engine.UpdatePointShapeDrawData(ref dd, 100, 100, psd);
+            Vector2ColorInt[] v = ((DrawData11)dd).V2CI;
+            Vector2ColorInt tip = v[0];
+            foreach (Vector2ColorInt p in v)
+                if (p.Y < tip.Y) tip = p;
+            Assert.Equal(111, tip.Color);
+        }
     }
 }

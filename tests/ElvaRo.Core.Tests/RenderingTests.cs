@@ -219,5 +219,19 @@ namespace ElvaRo.Core.Tests
                 }
             }
         }
+
+        [Fact]
+        public void GetImage_PremultipliedSemiTransparentData_KeepsItsColour()
+        {
+            // One BGRA pixel, premultiplied: red 200 at alpha 128 is stored as 100.
+            var data = new BitmapDataBase(new byte[] { 0, 0, 100, 128 }, new SizeFloat(1, 1), 4);
+
+            using (Bitmap back = BitmapDataWinForms.GetImage(data))
+            {
+                System.Drawing.Color c = back.GetPixel(0, 0);
+                Assert.Equal(128, c.A);
+                Assert.InRange(c.R, 196, 204);
+            }
+        }
     }
 }

@@ -300,6 +300,36 @@ namespace ElvaRo.WinForms.Charting.Tests
 			Assert.Equal(count, palette.Steps.Count);
 		}
 
+		[Fact]
+		public void RegionOptions_LabelStyleAssignedItself_StaysUndisposed()
+		{
+			// Assigning the style a region options object already holds (as a binding or a property
+			// grid does) must not dispose it and then keep it in use.
+			using (ElvaRo.WinForms.Charting.Maps.RegionOptions options = new ElvaRo.WinForms.Charting.Maps.RegionOptions())
+			{
+				ElvaRo.WinForms.Charting.Maps.MapItemTitle style = options.LabelStyle;
+				options.LabelStyle = style;
+
+				Assert.Same(style, options.LabelStyle);
+				Assert.False(style.m_bIsDisposed);
+			}
+		}
+
+		[Fact]
+		public void LineCollection_Cleared_GetSegmentsAtPointFindsNone()
+		{
+			using (LightningChart chart = NewXYChart())
+			{
+				ViewXY view = chart.ViewXY;
+				LineCollection lines = new LineCollection(view, view.XAxes[0], view.YAxes[0]);
+				view.LineCollections.Add(lines);
+				lines.Lines = new[] { new SegmentLine(0, 0, 10, 10) };
+				lines.Clear();
+
+				Assert.Empty(lines.GetSegmentsAtPoint(300, 200, false));
+			}
+		}
+
 		private sealed class SelfRemoving : IDisposable
 		{
 			public List<IDisposable> Owner;

@@ -102,5 +102,63 @@ namespace ElvaRo.WinForms.Charting.Tests
 					Directory.Delete(cache, true);
 			}
 		}
+
+		[Fact]
+		public void ShapefileReader_ReadFileAsync_LineLayerFromConfiguration_ReadsTheLine()
+		{
+			// A one-line polyline shapefile and its dBASE table (NAME, WIDTH "  2.5"), converted from
+			// a saved configuration as MapConverter's worker does.
+			string shp = Path.Combine(Path.GetTempPath(), "lines-" + Guid.NewGuid().ToString("N") + ".shp");
+			string dbf = Path.ChangeExtension(shp, ".dbf");
+			try
+			{
+				Action<BinaryWriter, int> writeBE = (w, v) => { w.Write((byte)(v >> 24)); w.Write((byte)(v >> 16)); w.Write((byte)(v >> 8)); w.Write((byte)v); };
+				using (BinaryWriter w = new BinaryWriter(File.Create(shp)))
+				{
+					writeBE(w, 9994);
+					for (int i = 0; i < 5; i++) writeBE(w, 0);
+					writeBE(w, 50 + 4 + 40); // file length in 16-bit words
+					w.Write(1000); w.Write(3); // version, polyline
+					for (int i = 0; i < 8; i++) w.Write(0.0);
+					writeBE(w, 1); writeBE(w, 40); // record 1, 80 bytes of content
+					w.Write(3);
+					foreach (double d in new[] { 10.0, 20.0, 11.0, 21.0 }) w.Write(d);
+					w.Write(1); w.Write(2); w.Write(0); // one part of two points, starting at 0
+					foreach (double d in new[] { 10.0, 20.0, 11.0, 21.0 }) w.Write(d);
+				}
+				using (BinaryWriter w = new BinaryWriter(File.Create(dbf)))
+				{
+					w.Write((byte)3); w.Write((byte)124); w.Write((byte)1); w.Write((byte)1);
+					w.Write(1); w.Write((short)(32 + 2 * 32 + 1)); w.Write((short)(1 + 10 + 5));
+					w.Write(new byte[20]);
+					foreach (var field in new[] { Tuple.Create("NAME", 'C', 10), Tuple.Create("WIDTH", 'N', 5) })
+					{
+						byte[] name = new byte[11];
+						System.Text.Encoding.ASCII.GetBytes(field.Item1).CopyTo(name, 0);
+						w.Write(name); w.Write((byte)field.Item2); w.Write(new byte[4]);
+						w.Write((byte)field.Item3); w.Write(new byte[15]);
+					}
+					w.Write((byte)0x0D);
+					w.Write(System.Text.Encoding.ASCII.GetBytes(" River       2.5"));
+					w.Write((byte)0x1A);
+				}
+
+				var line = new ElvaRo.WinForms.Charting.Maps.Configuration.LineConfiguration { m_iNameFieldIndex = 0, m_iLineStrokeWidthField = 1, m_iColor = 0 };
+				line.m_listFields.AddRange(new[] { 0, 1 });
+				var conf = new ElvaRo.WinForms.Charting.Maps.Configuration.MapConfiguration { m_strFileName = shp };
+				conf.m_listLayers.Add(new ElvaRo.WinForms.Charting.Maps.Configuration.LayerConfiguration { m_strName = "rivers", m_layerType = MapLayer.LayerType.River, m_layerData = line });
+
+				ShapefileReader reader = new ShapefileReader();
+				Assert.True(reader.ReadFileAsync(conf));
+				Assert.Single(reader.m_aLines[0]);
+				Assert.Equal("River", reader.m_aLines[0][0].Name);
+				Assert.Equal(2.5f, reader.m_aLines[0][0].Width);
+			}
+			finally
+			{
+				File.Delete(shp);
+				File.Delete(dbf);
+			}
+		}
 	}
 }
