@@ -63,6 +63,7 @@ namespace ElvaRo.RenderingEngine11
             // e.g. (10,10) then (10.8,9.5) drops the second.
             float overlapDist = 1f;
             PointFloat skipLastPoint = new PointFloat();
+            bool restartSection = false;
             // Each section's offset corners are computed one step ahead in the "Post" variables
             // and taken over on the next pass, so each section's angle is computed only once.
             for(int i = 0; i < iSections; i++)
@@ -73,24 +74,27 @@ namespace ElvaRo.RenderingEngine11
                 }
                 else
                 {
-                    // drop points overlapping last point
+                    // drop points overlapping last point: the section then starts at the last kept
+                    // point and its corners are computed afresh.
                     if( polyLinePoints[i].X >= skipLastPoint.X-overlapDist && polyLinePoints[i].X <= skipLastPoint.X+overlapDist && polyLinePoints[i].Y >= skipLastPoint.Y - overlapDist && polyLinePoints[i].Y <= skipLastPoint.Y + overlapDist)
                     {
-                        // A dropped point writes no vertices for its section, so the output can be
-                        // shorter than the preallocated buffer.
-                        continue;
+                        restartSection = true;
                     }
-                    skipLastPoint = polyLinePoints[i];
+                    else
+                    {
+                        skipLastPoint = polyLinePoints[i];
+                    }
                 }
 
                 // The last section has no following edge, so the look-ahead below must not read
                 // polyLinePoints[i + 2].
                 bool bLast = (i == iSections - 1);
 
-                if (i == 0)
+                if (i == 0 || restartSection)
                 {
-                    p1 = polyLinePoints[i];
+                    p1 = skipLastPoint;
                     p2 = polyLinePoints[i + 1];
+                    restartSection = false;
                     if (p1.X != p2.X || p1.Y != p2.Y)
                     {
                         fAngle = CalcAngleOfLineVectorFloat(p1.X, p1.Y, p2.X, p2.Y);
@@ -129,14 +133,16 @@ namespace ElvaRo.RenderingEngine11
                 {
                     p1Post = p2;
                     p2Post = polyLinePoints[i + 2];
-                    // When the next point equals the current end, the pass stops here and this
-                    // section writes no triangles.
+                    // When the next point equals the current end, the next section keeps the
+                    // current angle.
                     if (p2Post.X == p1Post.X && p1Post.Y == p2Post.Y)
                     {
-                        // skip overlapping points
-                        continue;
+                        fAnglePost = fAngle;
                     }
-                    fAnglePost = CalcAngleOfLineVectorFloat(p1Post.X, p1Post.Y, p2Post.X, p2Post.Y);
+                    else
+                    {
+                        fAnglePost = CalcAngleOfLineVectorFloat(p1Post.X, p1Post.Y, p2Post.X, p2Post.Y);
+                    }
                     fWidthX = fWidthHalf * (float)Math.Cos(fAnglePost - cfPI_Per2);
                     fWidthY = fWidthHalf * (float)Math.Sin(fAnglePost - cfPI_Per2);
                     p1L_Post.X = p1Post.X + fWidthX;
@@ -187,8 +193,8 @@ namespace ElvaRo.RenderingEngine11
                 }
             }
 
-            // Trims the unused tail left by skipped sections; the returned length is a multiple of
-            // 2 for thin lines or 6 for thick lines.
+            // Trims the unused tail left by thin lines; the returned length is a multiple of 2 for
+            // thin lines or 6 for thick lines.
             Array.Resize(ref pts, ptsIndex);
             return pts;
         }
@@ -225,6 +231,7 @@ namespace ElvaRo.RenderingEngine11
             // for the same points.
             float overlapDist = 1f;
             PointFloat skipLastPoint = new PointFloat();
+            bool restartSection = false;
             for (int i = 0; i < iSections; i++)
             {
                 if (i == 0)
@@ -233,20 +240,25 @@ namespace ElvaRo.RenderingEngine11
                 }
                 else
                 {
-                    // drop points overlapping last point
+                    // drop points overlapping last point: the section then starts at the last kept
+                    // point and its corners are computed afresh.
                     if (polyLinePoints[i].X >= skipLastPoint.X-overlapDist && polyLinePoints[i].X <= skipLastPoint.X+overlapDist && polyLinePoints[i].Y >= skipLastPoint.Y-overlapDist && polyLinePoints[i].Y <= skipLastPoint.Y+overlapDist)
                     {
-                        continue;
+                        restartSection = true;
                     }
-                    skipLastPoint = polyLinePoints[i];
+                    else
+                    {
+                        skipLastPoint = polyLinePoints[i];
+                    }
                 }
 
                 bool bLast = (i == iSections - 1);
 
-                if (i == 0)
+                if (i == 0 || restartSection)
                 {
-                    p1 = polyLinePoints[i];
+                    p1 = skipLastPoint;
                     p2 = polyLinePoints[i + 1];
+                    restartSection = false;
                     if (p1.X != p2.X || p1.Y != p2.Y)
                     {
                         fAngle = CalcAngleOfLineVectorFloat(p1.X, p1.Y, p2.X, p2.Y);
@@ -281,13 +293,15 @@ namespace ElvaRo.RenderingEngine11
                 {
                     p1Post = p2;
                     p2Post = polyLinePoints[i + 2];
-                    // Coincident next point ends this pass before the triangles below are written.
+                    // A coincident next point keeps the current angle for the next section.
                     if (p2Post.X == p1Post.X && p1Post.Y == p2Post.Y)
                     {
-                        // skip overlapping points
-                        continue;
+                        fAnglePost = fAngle;
                     }
-                    fAnglePost = CalcAngleOfLineVectorFloat(p1Post.X, p1Post.Y, p2Post.X, p2Post.Y);
+                    else
+                    {
+                        fAnglePost = CalcAngleOfLineVectorFloat(p1Post.X, p1Post.Y, p2Post.X, p2Post.Y);
+                    }
                     fWidthX = fWidthHalf * (float)Math.Cos(fAnglePost - cfPI_Per2);
                     fWidthY = fWidthHalf * (float)Math.Sin(fAnglePost - cfPI_Per2);
                     p1L_Post.X = p1Post.X + fWidthX;
@@ -383,12 +397,13 @@ namespace ElvaRo.RenderingEngine11
                         if (colors != null)
                             color = colors[i];
 
+                        bool cornerDrawn = State != null && State.bSlotDrawn;
                         var t = CalculateLineTriangles(p1, p2, width, linePattern, patternScale, color, ref State, out PointFloat firstL, out PointFloat firstR, out PointFloat lastL, out PointFloat lastR);
                         if (t.Length != 0)
                             triangles.AddRange(t);
 
                         // add slot in shared bracket
-                        if (State.bSlotDrawn)
+                        if (cornerDrawn)
                         {
                             // The intersection of the two offset edges is the tip of the corner
                             // wedge; parallel edges give no intersection and no fill.
@@ -675,6 +690,10 @@ namespace ElvaRo.RenderingEngine11
                 float vx2 = fWidthHalf * (float)Math.Cos(serieAngle + cfPI_Per2);
                 float vy2 = fWidthHalf * (float)Math.Sin(serieAngle + cfPI_Per2);
 
+                // The segment's start edge is handed to the caller for the corner wedge.
+                firstL1.X = p1.X + vx; firstL1.Y = p1.Y + vy;
+                firstR1.X = p1.X + vx2; firstR1.Y = p1.Y + vy2;
+
                 float traversedLength = 0;
                 bool drainSlot = true;
                 // Walks the segment slot by slot; a slot longer than the remaining length ends the
@@ -717,11 +736,6 @@ namespace ElvaRo.RenderingEngine11
                         p2_L.X = p2_slotEnd.X + vx; p2_L.Y = p2_slotEnd.Y + vy;
                         p1_R.X = p1_slotStart.X + vx2; p1_R.Y = p1_slotStart.Y + vy2;
                         p2_R.X = p2_slotEnd.X + vx2; p2_R.Y = p2_slotEnd.Y + vy2;
-
-                        // Remembers the first drawn slot's start edge for the corner wedge in the
-                        // caller; a later drawn slot overwrites it.
-                        firstL1 = p1_L;
-                        firstR1 = p1_R;
 
                         // Thin widths emit line-list pairs, thicker widths two triangles per drawn
                         // slot.

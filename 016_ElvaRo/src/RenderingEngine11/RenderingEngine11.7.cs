@@ -252,7 +252,7 @@ namespace ElvaRo.RenderingEngine11
                         { rows = (int)Math.Ceiling((double)height / srcImageHeight); }
                         size1 = rows * cols * 2;
                         int tlens = cols * rows;
-                        Vector2[] points = new Vector2[4 * tlens];
+                        Vector2[] points = new Vector2[4 * Math.Max(tlens, 0)];
                         int it = 0;
                         // A count below one, which comes from a zero or negative target size,
                         // draws nothing and returns false. This happens before any reference is
@@ -530,7 +530,7 @@ namespace ElvaRo.RenderingEngine11
             SizeFloat size = new SizeFloat(rectTarget.Width, rectTarget.Height);
 
             // Wrapping edges when needed. This is needed mostly for simple 1 rectangle background map. We're using tile when needed to have no seam in texture.
-            if (layout == BitmapFillLayout.Tile)
+            if (layout == BitmapFillLayout.Tile && angle == 0)
             {
                 // A tiled target far larger than the visible area is trimmed by whole tile widths.
                 // The tiling phase stays the same, so there is no seam, and far fewer tiles are

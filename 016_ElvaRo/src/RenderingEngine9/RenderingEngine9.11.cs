@@ -212,7 +212,7 @@ namespace ElvaRo.RenderingEngine9
 
 						iDrawPrimCount = iVertDraws * iHorizDraws * 2;
 						int iPrimCount = iHorizDraws * iVertDraws;
-						SharpDX.Vector2[] arrayOfOriginalPositions = new SharpDX.Vector2[4 * iPrimCount];
+						SharpDX.Vector2[] arrayOfOriginalPositions = new SharpDX.Vector2[4 * Math.Max(iPrimCount, 0)];
 
 						int iVertexCount = 0;
 
@@ -365,6 +365,8 @@ namespace ElvaRo.RenderingEngine9
 								if (m_bSupportTextureWrappingWhenTiled)
 								{
 									arrayOfVertecies = new TransformedColoredTextured[6];
+									for (int i = 0; i < 6; ++i)
+										arrayOfVertecies[i].Rhw = 1;
 									float x0 = (int)(fsx + location.X);
 									float y0 = (int)(fsy + location.Y);
 									float x1 = x0 + iHorizDraws * srcImageWidth - 0.5f;

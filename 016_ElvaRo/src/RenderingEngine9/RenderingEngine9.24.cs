@@ -411,14 +411,14 @@ namespace ElvaRo.RenderingEngine9
 
         /// <summary>
         /// Assumes every shape has the same vertex count, so the shape index is the vertex index
-        /// divided by that count. For example, 40 vertices and 4 colours give 10 per shape, so
+        /// divided by that count. For example, 40 vertices for 4 points give 10 per shape, so
         /// vertex 23 takes colour 2. Vertices with TransparentColor keep that colour, so
         /// see-through parts stay invisible.
         /// </summary>
         void SetColorsWitStaticStride(ref FastColored2DVertexDirectX[] aVertices, int iCount, ArgbColorArray aiColor1)
         {
             int aVerticesLength = aVertices.Length;
-            int iVerticeCountPerShape = aVerticesLength / aiColor1.Length;
+            int iVerticeCountPerShape = aVerticesLength / iCount;
             for(int i=0;i<aVerticesLength;i++)
             {
                 if(aVertices[i].Color!= TransparentColor)
@@ -624,6 +624,7 @@ namespace ElvaRo.RenderingEngine9
 
             int j = 0;
             int maskX = 1;
+            bool restartSegment = false;
             for (int i = 0; i < pointCount0; i++)
             {
                 if (i == 0)
@@ -632,11 +633,11 @@ namespace ElvaRo.RenderingEngine9
                 }
                 else
                 {
-                    // A point that lies within one unit of the last kept point, on both axes, adds
-                    // no segment. This thins dense data down to about pixel spacing.
+                    // A point that lies within one unit of the last kept point, on both axes, does
+                    // not start a segment: this segment starts at the last kept point instead.
                     if (polyLinePoints[i].X >= point0.X - maskX && polyLinePoints[i].X <= point0.X + maskX && polyLinePoints[i].Y >= point0.Y - maskX && polyLinePoints[i].Y <= point0.Y + maskX)
                     {
-                        continue;
+                        restartSegment = true;
                     }
                     else
                     {
@@ -646,10 +647,11 @@ namespace ElvaRo.RenderingEngine9
 
                 bool bIsLastPoint = (i == (pointCount0 - 1));
 
-                if (i == 0)
+                if (i == 0 || restartSegment)
                 {
-                    s0 = polyLinePoints[i];
+                    s0 = point0;
                     e0 = polyLinePoints[i + 1];
+                    restartSegment = false;
                     // For a zero-length first segment, angle1 keeps its initial 0, so the ribbon
                     // is offset along a fixed direction.
                     if ((s0.X != e0.X) || (s0.Y != e0.Y))
@@ -691,13 +693,15 @@ namespace ElvaRo.RenderingEngine9
                 {
                     t0 = e0;
                     u0 = polyLinePoints[i + 2];
-                    // When the following segment has zero length, this pass writes no triangles
-                    // and the stored corners stay as they were.
+                    // When the following segment has zero length, it keeps the current angle.
                     if ((u0.X == t0.X) && (t0.Y == u0.Y))
                     {
-                        continue;
+                        angle0 = angle1;
                     }
-                    angle0 = CalcAngleOfLineVectorFloat(t0.X, t0.Y, u0.X, u0.Y);
+                    else
+                    {
+                        angle0 = CalcAngleOfLineVectorFloat(t0.X, t0.Y, u0.X, u0.Y);
+                    }
                     w_cons = w_2 * (float)Math.Cos(angle0 - cfPI_Per2);
                     w_sin = w_2 * (float)Math.Sin(angle0 - cfPI_Per2);
                     t1.X = t0.X + w_cons;
@@ -788,6 +792,7 @@ namespace ElvaRo.RenderingEngine9
 
             int j = 0;
             int maskX = 1;
+            bool restartSegment = false;
             for (int i = 0; i < pointCount0; i++)
             {
                 if (i == 0)
@@ -800,7 +805,7 @@ namespace ElvaRo.RenderingEngine9
                     // coloured overload.
                     if (polyLinePoints[i].X >= point0.X - maskX && polyLinePoints[i].X <= point0.X + maskX && polyLinePoints[i].Y >= point0.Y - maskX && polyLinePoints[i].Y <= point0.Y + maskX)
                     {
-                        continue;
+                        restartSegment = true;
                     }
                     else
                     {
@@ -810,10 +815,11 @@ namespace ElvaRo.RenderingEngine9
 
                 bool bIsLastPoint = (i == (pointCount0 - 1));
 
-                if (i == 0)
+                if (i == 0 || restartSegment)
                 {
-                    s0 = polyLinePoints[i];
+                    s0 = point0;
                     e0 = polyLinePoints[i + 1];
+                    restartSegment = false;
                     if ((s0.X != e0.X) || (s0.Y != e0.Y))
                     {
                         angle1 = CalcAngleOfLineVectorFloat(s0.X, s0.Y, e0.X, e0.Y);
@@ -847,12 +853,15 @@ namespace ElvaRo.RenderingEngine9
                 {
                     t0 = e0;
                     u0 = polyLinePoints[i + 2];
-                    // A zero-length following segment writes no triangles in this pass.
+                    // A zero-length following segment keeps the current angle.
                     if ((u0.X == t0.X) && (t0.Y == u0.Y))
                     {
-                        continue;
+                        angle0 = angle1;
                     }
-                    angle0 = CalcAngleOfLineVectorFloat(t0.X, t0.Y, u0.X, u0.Y);
+                    else
+                    {
+                        angle0 = CalcAngleOfLineVectorFloat(t0.X, t0.Y, u0.X, u0.Y);
+                    }
                     w_cons = w_2 * (float)Math.Cos(angle0 - cfPI_Per2);
                     w_sin = w_2 * (float)Math.Sin(angle0 - cfPI_Per2);
                     t1.X = t0.X + w_cons;

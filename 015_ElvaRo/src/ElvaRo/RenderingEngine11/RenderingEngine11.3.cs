@@ -86,7 +86,7 @@ namespace ElvaRo.RenderingEngine11
         }
         /// <summary>
         /// Sets fRefDistance to the smallest squared distance from the camera to any vertex. The
-        /// return value is the squared distance of the last vertex, or NaN when there are no
+        /// return value is that smallest squared distance, or NaN when there are no
         /// vertices or the data is not DrawData11.
         /// </summary>
         public override float CalculateWallDistance(RenderingEngine.DrawData dd, ref SharpDX.Vector3 camLocation, ref float fRefDistance)
@@ -109,7 +109,7 @@ namespace ElvaRo.RenderingEngine11
                     if (distance < fRefDistance)
                         fRefDistance = distance;
                 }
-                return distance;
+                return len == 0 ? distance : fRefDistance;
             }
             else
                 return float.NaN;            
@@ -701,13 +701,14 @@ namespace ElvaRo.RenderingEngine11
                                     {
                                         //It should not happen that DrawData11.Index is not null when using Thick PolylineRendering.
                                         Debug.WriteLine("Index field of DrawData11 was found for Thick-polyline rendering. Check that following assignment is correct");
-                                        newDD.Index[iVerticeCountInBufferOld + 0] = (uint)(iVerticeCountInBufferOld + 0);
-                                        newDD.Index[iVerticeCountInBufferOld + 1] = (uint)(iVerticeCountInBufferOld + 1);
-                                        newDD.Index[iVerticeCountInBufferOld + 2] = (uint)(iVerticeCountInBufferOld + 2);
+                                        newDD.Index[iIndexBufferCount + 0] = (uint)(iVerticeCountInBufferOld + 0);
+                                        newDD.Index[iIndexBufferCount + 1] = (uint)(iVerticeCountInBufferOld + 1);
+                                        newDD.Index[iIndexBufferCount + 2] = (uint)(iVerticeCountInBufferOld + 2);
 
-                                        newDD.Index[iVerticeCountInBufferOld + 3] = (uint)(iVerticeCountInBufferOld + 3);
-                                        newDD.Index[iVerticeCountInBufferOld + 4] = (uint)(iVerticeCountInBufferOld + 4);
-                                        newDD.Index[iVerticeCountInBufferOld + 5] = (uint)(iVerticeCountInBufferOld + 5);
+                                        newDD.Index[iIndexBufferCount + 3] = (uint)(iVerticeCountInBufferOld + 3);
+                                        newDD.Index[iIndexBufferCount + 4] = (uint)(iVerticeCountInBufferOld + 4);
+                                        newDD.Index[iIndexBufferCount + 5] = (uint)(iVerticeCountInBufferOld + 5);
+                                        iIndexBufferCount += 6;
                                     }
                                     iVerticeCountInBufferOld += 6;
                                 }
@@ -789,7 +790,9 @@ namespace ElvaRo.RenderingEngine11
                         newDD.IndexCount = newDD.Index.Length;
                 }
                 catch (Exception)
-                { }
+                {
+                    throw;
+                }
                 if (disposeOldDDs)
                 {
                     foreach (DrawData11 lstddNEW in lstDD)

@@ -51,10 +51,11 @@ namespace ElvaRo.RenderingEngine9
             int k = 0;
 
             { //Cull check
-                // A point lying within 1 unit of the last kept point on both axes is skipped. No
-                // quad is emitted for it, which cuts vertex count for dense data.
+                // A point lying within 1 unit of the last kept point on both axes does not start a
+                // segment; that segment starts at the last kept point instead.
                 float cullDistance = 1;
                 PointFloat lastPoint = new PointFloat();
+                bool restartSegment = false;
 
                 for (int i = 0; i < pointAmount - 1; i++)
                 {
@@ -70,9 +71,12 @@ namespace ElvaRo.RenderingEngine9
                             polyLinePoints[i].Y >= lastPoint.Y - cullDistance &&
                             polyLinePoints[i].Y <= lastPoint.Y + cullDistance)
                         {
-                            continue;
+                            restartSegment = true;
                         }
-                        lastPoint = polyLinePoints[i];
+                        else
+                        {
+                            lastPoint = polyLinePoints[i];
+                        }
                     }
 
                     lastLine = (i == (pointAmount - 2));
@@ -80,10 +84,11 @@ namespace ElvaRo.RenderingEngine9
                     // Only the first drawn segment computes its own edge points. Later ones reuse
                     // the edges computed for the following segment in the previous iteration, so
                     // adjoining segments share the offset at their common point.
-                    if (i == 0)
+                    if (i == 0 || restartSegment)
                     {
-                        p11 = polyLinePoints[i];
+                        p11 = lastPoint;
                         p21 = polyLinePoints[i + 1];
+                        restartSegment = false;
 
                         //if previous and current points are the same, keep the previous angle
                         if (p11.X != p21.X || p11.Y != p21.Y)
@@ -132,14 +137,16 @@ namespace ElvaRo.RenderingEngine9
                         // The next segment is needed here, so its edge offsets can be handed over
                         // to the following iteration.
                         p31 = polyLinePoints[i + 2];
-                        //if current and next points are the same, do nothing
+                        //if current and next points are the same, keep the previous angle
                         if (p31.X == p21.X && p21.Y == p31.Y)
                         {
-                            // Coincident consecutive points emit no quad for this iteration.
-                            continue;
+                            // Coincident consecutive points reuse the current segment's angle.
+                            angle2 = angle1;
                         }
-
-                        angle2 = CalcAngleOfLineVectorFloat(p21.X, p21.Y, p31.X, p31.Y);
+                        else
+                        {
+                            angle2 = CalcAngleOfLineVectorFloat(p21.X, p21.Y, p31.X, p31.Y);
+                        }
 
                         // calc and set triangles
                         xOffset = halfWidth * (float)Math.Cos(angle2 - cfPI_Per2);
@@ -863,6 +870,7 @@ namespace ElvaRo.RenderingEngine9
                     // The out parameters here are in a different order from the separated call.
                     // actCap1_/actCap2_ receive the start edge of this segment and last1/last2 its
                     // end edge.
+                    bool cornerDrawn = pStatus != null && pStatus.bSlotDrawn;
                     FastPaletted2DVertexDirectX[] line = CalculateLineTriangles(p1, p2, width, linePattern, patternScale, values[j], values[j + 1], ref pStatus
                         , out actCap1_, out actCap2_, out last1, out last2);
                     if (line.Length > 0)
@@ -871,7 +879,7 @@ namespace ElvaRo.RenderingEngine9
                     // When a dash continues across the shared point, the wedge between the
                     // previous segment's end edge and this segment's start edge is filled. Two
                     // triangles fan from the intersection of those edges.
-                    if (pStatus.bSlotDrawn)
+                    if (cornerDrawn)
                     {
                         PointFloat p;
                         // No triangles are added when LineIntersection reports no intersection.

@@ -244,7 +244,7 @@ namespace ElvaRo.RenderingEngine9
                             vCount = (int)Math.Ceiling(height / ((double)srcImageHeight));
                         int prims = vCount * hCount * 2;
                         int nTileCount = hCount * vCount;
-                        SharpDX.Vector2[] xf = new SharpDX.Vector2[4 * nTileCount];
+                        SharpDX.Vector2[] xf = new SharpDX.Vector2[4 * Math.Max(nTileCount, 0)];
                         int nTiles = 0;
 
                         if (prims < 1)
@@ -381,6 +381,8 @@ namespace ElvaRo.RenderingEngine9
                                 if (m_bSupportTextureWrappingWhenTiled)
                                 {
                                     verts = new TransformedColoredTextured[6];
+                                    for (int i = 0; i < 6; ++i)
+                                        verts[i].Rhw = 1;
                                     float x1 = (int)(left + location.X);
                                     float y1 = (int)(top + location.Y);
                                     float x2 = x1 + hCount * srcImageWidth - 0.5f;

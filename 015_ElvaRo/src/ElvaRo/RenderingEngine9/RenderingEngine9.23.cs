@@ -97,7 +97,7 @@ namespace ElvaRo.RenderingEngine9
             #region Fill surface V2
             // Calculate map triangle list
 
-            int primitiveVertexCount = (iVertexCols + 1) * 6;
+            int primitiveVertexCount = iVertexCols * 6;
 
             int surfaceVertexCount = iVertexRows * primitiveVertexCount;
             DrawData3DDirectX dd3 = new DrawData3DDirectX(this);
@@ -150,6 +150,7 @@ namespace ElvaRo.RenderingEngine9
                         {
                             pt_N = pt_O;
                             pt_N_end2 = pt_O_end2;
+                            color_W = color_W_2;
                             if (bParFromSP) color_O = color_O_2; else color_O = color_N;
                         }
 

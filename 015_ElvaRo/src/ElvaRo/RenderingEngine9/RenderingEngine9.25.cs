@@ -491,11 +491,11 @@ namespace ElvaRo.RenderingEngine9
 		/// use 1st ArgbColor, second part use 2nd ArgbColor.
 		private void SetColorsWitStaticStride(ref FastColored2DVertexDirectX[] aVertices, int iCount, ArgbColorArray aiColor1)
 		{
-			// Example: 40 vertices and 4 colours give stride 10, so vertices 0 to 9 take colour 0,
+			// Example: 40 vertices for 4 points give stride 10, so vertices 0 to 9 take colour 0,
 			// 10 to 19 take colour 1, and so on.
 			int aCount = aVertices.Length;
-			/// /col count
-			int stride = aCount / aiColor1.Length;
+			/// /point count
+			int stride = aCount / iCount;
 			for (int stIx = 0; stIx < aCount; stIx++)
 			{
 				/// No throught space color assigning
@@ -711,6 +711,7 @@ namespace ElvaRo.RenderingEngine9
 
 			PointFloat lastCached;
 			lastCached = new PointFloat();
+			bool restartSegment = false;
 			for (int pIx = 0; pIx < segmentCount; pIx++)
 			{
 				if (pIx == 0)
@@ -719,19 +720,21 @@ namespace ElvaRo.RenderingEngine9
 				}
 				else
 				{
-					// Points within 1 unit in both X and Y of the last kept point are skipped, so
-					// dense data does not produce overlapping slivers.
+					// A point within 1 unit in both X and Y of the last kept point does not start a
+					// segment; the segment starts at the last kept point instead.
 					if (polyLinePoints[pIx].X >= lastCached.X - intmetricZoomRatio && polyLinePoints[pIx].X <= lastCached.X + intmetricZoomRatio &&
 						polyLinePoints[pIx].Y >= lastCached.Y - intmetricZoomRatio && polyLinePoints[pIx].Y <= lastCached.Y + intmetricZoomRatio)
-						continue;
-					lastCached = polyLinePoints[pIx];
+						restartSegment = true;
+					else
+						lastCached = polyLinePoints[pIx];
 				}
 
 				lastSegment = (pIx == segmentCount - 1) ? true : false;
-				if (pIx == 0)
+				if (pIx == 0 || restartSegment)
 				{
-					segStart = polyLinePoints[pIx];
+					segStart = lastCached;
 					segEnd = polyLinePoints[pIx + 1];
+					restartSegment = false;
 					if (segStart.X != segEnd.X || segStart.Y != segEnd.Y)
 						angleToNext = CalcAngleOfLineVectorFloat(segStart.X, segStart.Y, segEnd.X, segEnd.Y);
 
@@ -765,11 +768,11 @@ namespace ElvaRo.RenderingEngine9
 					/* Calc perpendicular segment to the next */
 					nextStart = segEnd;
 					nextEnd = polyLinePoints[pIx + 2];
-					// A zero-length next segment skips drawing the current one as well. Its
-					// precomputed corners are then left over from an earlier segment.
+					// A zero-length next segment keeps the current angle.
 					if (nextEnd.X == nextStart.X && nextStart.Y == nextEnd.Y)
-						continue;
-					angleFromLast = CalcAngleOfLineVectorFloat(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
+						angleFromLast = angleToNext;
+					else
+						angleFromLast = CalcAngleOfLineVectorFloat(nextStart.X, nextStart.Y, nextEnd.X, nextEnd.Y);
 					multX = widthHalf * (float)System.Math.Cos(angleFromLast - cfPI_Per2);
 					multY = widthHalf * (float)System.Math.Sin(angleFromLast - cfPI_Per2);
 					n_br.X = nextStart.X + multX;

@@ -892,7 +892,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                                         // for each rectangle.
                                         if (0 < dd.m_colors.Count)
                                         {
-                                            System.Drawing.Brush br = new SolidBrush((dd.m_colors[i]).ToWinFormsColor());
+                                            using (System.Drawing.Brush br = new SolidBrush((dd.m_colors[i]).ToWinFormsColor()))
                                             if (bGraphics)
                                             {
                                                 m_graphics.FillRectangle(br, pointFArray);
@@ -942,6 +942,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                                         {
                                             m_graphicsSVG.FillPolygon(br, aPoints);
                                         }
+                                        br.Dispose();
                                     }
                                     else
                                     {
@@ -4416,7 +4417,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
                         for (int blockI = 0; blockI < iBlockCount; blockI++)
                         {
-                            if (aaaBlockData[iSeries][blockI] == null)
+                            if (aaaBlockData[iSeries][block] == null)
                             {
                                 break;
                             }
@@ -4439,6 +4440,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                             }
                         }
 
+                        Array.Resize(ref aPointsSrc, iPoint);
 
                         UpdateRenderingDataArray(properties, gdiRelatedProperties, ddGdi, seriesCount, iSeries, ddGDIFloat, aPointsSrc);
 
@@ -4465,7 +4467,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         int iBlockCount = Tools.CalculateCountBetweenIndexes(block, properties.NewEndIndex[iSeries], blockCount);
                         for (int x = 0; x < iBlockCount; x++)
                         {
-                            if (aaaBlockDataDouble[iSeries][x] == null)
+                            if (aaaBlockDataDouble[iSeries][block] == null)
                             {
                                 break;
                             }
