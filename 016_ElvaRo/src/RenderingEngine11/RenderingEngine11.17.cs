@@ -336,7 +336,7 @@ namespace ElvaRo.RenderingEngine11
             // The line ends default to the original points. Only arrow and caliper tips pull them
             // inward, so the line does not poke through the tip.
             RD.PointFloat beginLineJointPoint = coords[0];
-            RD.PointFloat endLineJointPoint = coords[1];
+            RD.PointFloat endLineJointPoint = coords[iNumberOfCoords - 1];
             int cOpColor = lineColor;
 
             //
@@ -666,7 +666,7 @@ namespace ElvaRo.RenderingEngine11
                                                                             patternScale, aa, -1, colors);
                     }
                 }
-                else if (lineJointMitering == RD.LineJointMitering.Mitered)
+                else
                 {
                     if (separateLines)
                     {
@@ -695,7 +695,7 @@ namespace ElvaRo.RenderingEngine11
                 else
                     dd.V2CI = aMainTriangles;
             }
-            // If no mitering branch matched, V2CI is null at this point.
+            // Joint styles other than rounded are triangulated as mitered, so V2CI is set here.
             dd.VertexCount = dd.V2CI.Length;
             dd.VertexStride = 12;
             dd.CurrentVectorSource = DrawData11.VectorSource.V2CI;

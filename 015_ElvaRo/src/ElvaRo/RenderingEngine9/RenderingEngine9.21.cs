@@ -285,7 +285,7 @@ namespace ElvaRo.RenderingEngine9
 
 			int coordCount = coords.Length;
 			PointFloat point0 = coords[0];
-			PointFloat point1 = coords[1];
+			PointFloat point1 = coords[coordCount - 1];
 			int iColor = lineColor;
 
 			// Draw begin arrow tip

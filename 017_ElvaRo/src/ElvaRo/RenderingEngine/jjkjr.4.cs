@@ -243,10 +243,8 @@ ref jjksk lineResult, ref jjksk startResult, ref jjksk endResult)
 
         int count = points.Length;
         ElvaRo.RenderingDefinitions.PointFloat firstPoint = points[0];
-        // lastPoint starts as points[1] and is only correct when there are exactly two points or
-        // an end arrow replaces it below. With more points and no end arrow, the last point of the
-        // copied line is overwritten with the second point.
-        ElvaRo.RenderingDefinitions.PointFloat lastPoint = points[1];
+        // lastPoint starts as the last point; only an end arrow replaces it below.
+        ElvaRo.RenderingDefinitions.PointFloat lastPoint = points[count - 1];
         int argb = color;
 
         ElvaRo.RenderingDefinitions.PointFloat[] linePoints;
