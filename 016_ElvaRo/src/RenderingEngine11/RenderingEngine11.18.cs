@@ -85,6 +85,7 @@ namespace ElvaRo.RenderingEngine11 {
                 MakeLineDrawData(LineDrawDataType.Undefined, ref dd2, points, true, width, linePattern, patternScale,
                 aa, lineColor, LineJointMitering.Rounded, true, true);
 
+                RE11_Extensions.DisposeNullSafe(ddRef);
                 ddRef = dd2;
                 return;
             }
@@ -338,6 +339,7 @@ namespace ElvaRo.RenderingEngine11 {
                         // len / 2 cylinders are built from it.
                         len = vecCoords.Length;
 
+                        if(1 < len) {
                         DrawData[] aDD = new DrawData[len - 1];
 
                         // Pairs are read at 2i and 2i+1, so a trailing unpaired point is ignored.
@@ -361,6 +363,7 @@ namespace ElvaRo.RenderingEngine11 {
 
                         ElvaRo.RenderingEngine.DrawData.Dispose(dd);
                         dd = (DrawData11) CombineDrawData(new List<ElvaRo.RenderingEngine.DrawData>(aDD), false, true);
+                        }
                     }
                 }
                 else if(drawDataType3D == DrawDataType3D.LineListPrimitives) {
@@ -541,6 +544,7 @@ namespace ElvaRo.RenderingEngine11 {
                         linePattern, patternScale, iaColors);
                     len = vecCoords.Length;
 
+                    if(1 < len) {
                     DrawData[] aDD = new DrawData[len - 1];
 
                     Parallel.For(0, len / 2, SM.DefaultParallelOptions, (i) => {
@@ -567,6 +571,7 @@ namespace ElvaRo.RenderingEngine11 {
 
                     ElvaRo.RenderingEngine.DrawData.Dispose(dd);
                     dd = (DrawData11) CombineDrawData(new List<ElvaRo.RenderingEngine.DrawData>(aDD), false, true);
+                    }
                 }
             }
             else if(type == DrawDataType3D.LinesDxLine) {

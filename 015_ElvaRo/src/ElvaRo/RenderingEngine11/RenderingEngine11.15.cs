@@ -570,6 +570,8 @@ namespace ElvaRo.RenderingEngine11
                         patternScale, iColor);
                     count = aCoords.Length;
 
+                    if (1 < count)
+                    {
                     DrawData[] aDD = new DrawData[count - 1];
                     Parallel.For(0, count / 2, SM.DefaultParallelOptions, (i) =>
                     {
@@ -592,6 +594,7 @@ namespace ElvaRo.RenderingEngine11
 
                     DrawData.Dispose(dd);
                     dd = (DrawData11)CombineDrawData(new List<DrawData>(aDD), false, true);
+                    }
                 }
             }
             else if (drawDataType == DrawDataType3D.LineListPrimitives) //long line: not optimized, each segment is a triangle based tube

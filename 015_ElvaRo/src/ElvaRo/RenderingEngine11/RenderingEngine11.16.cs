@@ -188,6 +188,8 @@ namespace ElvaRo.RenderingEngine11
 					// Patterned output is segment pairs, so only cCount / 2 slots are filled. The
 					// remaining slots of this cCount - 1 array stay null when it is passed to
 					// CombineDrawData.
+					if (1 < cCount)
+					{
 					DrawData[] aDD = new DrawData[cCount - 1];
 					// Each iteration writes only its own slot, so the parallel loop does not race
 					// on aDD.
@@ -209,6 +211,7 @@ namespace ElvaRo.RenderingEngine11
 					});
 					DrawData.Dispose(dd);
 					dd = (DrawData11)CombineDrawData(new List<DrawData>(aDD), false, true);
+					}
 				}
 			}
 			else if (type == DrawDataType3D.LinesDxLine)
