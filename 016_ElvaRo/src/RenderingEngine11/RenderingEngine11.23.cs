@@ -413,7 +413,15 @@ namespace ElvaRo.RenderingEngine11
 
           m_context.OutputMerger.SetDepthStencilState(m_stencilState, 0);
 
-          m_context.OutputMerger.SetRenderTargets(m_renderView);
+          if (dssd.IsDepthEnabled)
+          {
+            if (m_stencilView == null || m_stencilView.IsDisposed)
+              CreateDepthStencilView();
+
+            m_context.OutputMerger.SetRenderTargets(m_stencilView, m_renderView);
+          }
+          else
+            m_context.OutputMerger.SetRenderTargets(m_renderView);
         }
       }
       else if (state == RenderState.ZWriteEnable || state == RenderState.ZEnable)

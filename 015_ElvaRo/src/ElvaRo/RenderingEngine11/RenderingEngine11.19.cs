@@ -419,7 +419,15 @@ namespace ElvaRo.RenderingEngine11
                 {
                     m_stencilState = CreateStencilState(RenderingEngine11.StencilUsage.DoNotUseStencil, dstsD);
                     m_context.OutputMerger.SetDepthStencilState(m_stencilState, 0);
-                    m_context.OutputMerger.SetRenderTargets(m_renderView);
+                    if (dstsD.IsDepthEnabled)
+                    {
+                        if (m_stencilView == null || m_stencilView.IsDisposed)
+                            CreateDepthStencilView();
+
+                        m_context.OutputMerger.SetRenderTargets(m_stencilView, m_renderView);
+                    }
+                    else
+                        m_context.OutputMerger.SetRenderTargets(m_renderView);
                 }
             }
             else if (state == RenderState.ZWriteEnable || state == RenderState.ZEnable)

@@ -182,8 +182,20 @@ namespace ElvaRo.RenderingEngine.CSTest3.WPF
                 {
                     mtrem = mtrrn(lhkma.mtrvr, val);
                     mtred.OutputMerger.SetDepthStencilState(mtrem, 0);
-                    // Binding only the color target detaches the depth buffer completely.
-                    mtred.OutputMerger.SetRenderTargets(mtree);
+                    if (val.IsDepthEnabled)
+                    {
+                        if (mtrjl == null || ((DisposeBase)mtrjl).IsDisposed)
+                        {
+                            mtrrl();
+                        }
+
+                        mtred.OutputMerger.SetRenderTargets(mtrjl, mtree);
+                    }
+                    else
+                    {
+                        // Binding only the color target detaches the depth buffer completely.
+                        mtred.OutputMerger.SetRenderTargets(mtree);
+                    }
                 }
 
                 return;
