@@ -119,7 +119,7 @@ namespace ElvaRo.RenderingEngine11
                     }
                     // After a store the surface is drawn from the stored buffers as an indexed
                     // triangle list.
-                    drawDataType = DrawDataType3D.TriangleListPrimitives;
+                    drawDataType = dd.TV3 != null ? DrawDataType3D.TexturedTriangleListPrimitives : DrawDataType3D.TriangleListPrimitives;
                 }
                 // Marks the index data as changed so it is uploaded again before the next draw.
                 dd.IndexDataDirty = true;
@@ -248,12 +248,12 @@ namespace ElvaRo.RenderingEngine11
                 m_context.MapSubresource(buffer, MapMode.WriteNoOverwrite, 0, out iStream);
                 if (iStream != null)
                 {
-                    // Each vertex is taken as 20 bytes with the value float at byte 16 of the
-                    // vertex, so vertex n's value sits at 16 + 20 * n; for example the third
-                    // vertex (n = 2) is written at byte 56.
-                    Int32 iVertexStride = 20;
+                    // Each vertex is taken as 28 bytes with the value float at byte 24 of the
+                    // vertex, so vertex n's value sits at 24 + 28 * n; for example the third
+                    // vertex (n = 2) is written at byte 80.
+                    Int32 iVertexStride = 28;
                     Single fValue;
-                    Int32 iByteOffset = 16;
+                    Int32 iByteOffset = 24;
                     Int32 iStreamPos = 0;
                     // Vertices are walked row by row, sizeX per row, so the vertex order in the
                     // buffer must match sizeY rows of sizeX values or the values land on the wrong

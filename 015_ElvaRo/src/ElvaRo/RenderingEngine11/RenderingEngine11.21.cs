@@ -95,7 +95,7 @@ namespace ElvaRo.RenderingEngine11
                             StoreVertexBufferDataFrom3DVertices(vbStaticSurface, dd, false);
                             if (!bUseExistingIndexBuffers)
                                 ibStaticSurface = StoreIndexBufferDataFromIndices(ibStaticSurface, dd, false);
-                            drawDataType = ElvaRo.RenderingDefinitions.DrawDataType3D.TriangleListPrimitives;
+                            drawDataType = dd.TV3 != null ? ElvaRo.RenderingDefinitions.DrawDataType3D.TexturedTriangleListPrimitives : ElvaRo.RenderingDefinitions.DrawDataType3D.TriangleListPrimitives;
                         }
                         // Marks the index data as changed so it is re-read at the next draw.
                         dd.IndexDataDirty = true;
@@ -188,12 +188,12 @@ namespace ElvaRo.RenderingEngine11
                 DataBox dataBox = m_context.MapSubresource(buffer, SharpDX.Direct3D11.MapMode.WriteNoOverwrite, SharpDX.Direct3D11.MapFlags.None, out stream);
                 if (stream != null)
                 {
-                    // Each vertex is 24 bytes wide and the value field sits 16 bytes into it, so
-                    // the k-th value written lands at byte 16 + 24*k. For example, the third
-                    // vertex's value goes at 16 + 24*2 = 64.
-                    int stride = 24;
+                    // Each vertex is 28 bytes wide and the value field sits 24 bytes into it, so
+                    // the k-th value written lands at byte 24 + 28*k. For example, the third
+                    // vertex's value goes at 24 + 28*2 = 80.
+                    int stride = 28;
                     float val;
-                    int offset = 16;
+                    int offset = 24;
                     int iRelOffset = 0;
                     // The outer loop runs over sizeY and the inner over sizeX, so vertices are
                     // expected in row order with sizeX per row. The buffer must hold at least
