@@ -525,7 +525,7 @@ namespace ElvaRo.RenderingEngine11
             }
             // On a full refresh, copying restarts at the oldest block, and the buffer is written
             // from offset zero with WriteDiscard. Otherwise the new blocks are appended after the
-            // used floats with a plain Write, which keeps the earlier contents.
+            // used floats with WriteNoOverwrite, which keeps the earlier contents.
             if (drawData.m_bForceVBRefresh)
             {
                 drawData.m_iAddedDataStartBlockIndex = drawData.m_iAllDataStartIndex;
@@ -545,7 +545,7 @@ namespace ElvaRo.RenderingEngine11
 
                 // WriteDiscard hands back a fresh buffer whose old contents are undefined, so it
                 // is only correct when everything is rewritten from zero.
-                MapMode mapMode = bRequireVbAndCbUpdate ? MapMode.WriteDiscard : MapMode.Write;
+                MapMode mapMode = bRequireVbAndCbUpdate ? MapMode.WriteDiscard : MapMode.WriteNoOverwrite;
                 DataBox data;
 
                 lock (m_context)
