@@ -708,7 +708,7 @@ namespace ElvaRo.RenderingEngine11
             {
                 *(pFloat++) = aaData[iDataIndex][iBlockData];
             }
-            vbCount += blockLength;
+            vbCount += blockLength - iRenderIndex;
 
 
             int blockCount = aaData.GetLength(0);
@@ -754,7 +754,9 @@ namespace ElvaRo.RenderingEngine11
                 case DrawData11.VectorSource.Hairline: ds.WriteRange(dd.Hairline); break;
                 case DrawData11.VectorSource.TV2:
                     {
-                        DataBox db = context.MapSubresource(buffer, 0, SharpDX.Direct3D11.MapMode.WriteDiscard, MapFlags.None);
+                        DataBox db;
+                        lock (context)
+                            db = context.MapSubresource(buffer, 0, SharpDX.Direct3D11.MapMode.WriteDiscard, MapFlags.None);
                         IntPtr ptr0 = new IntPtr(db.DataPointer.ToInt64());
                         float* pFloat = (float*)ptr0.ToPointer();
                         int* pInt32 = (int*)pFloat;
