@@ -742,9 +742,9 @@ namespace ElvaRo.RenderingEngine11
                 }
                 else
                 {
-                    // In separate mode the flag alternates on each pass. Combined with the extra i
-                    // += 1, it is true on every pass, and that gates the line2 prediction below.
-                    separatedNextTriangle = !separatedNextTriangle;
+                    // In separate mode the flag stays true on every pass, and that gates the line2
+                    // prediction below.
+                    separatedNextTriangle = true;
                     continuationPossible = true;
                 }
 

@@ -636,9 +636,9 @@ namespace ElvaRo.RenderingEngine11
                 }
                 else
                 {
-                    // In separated mode the flag flips on each pass, which alternates the end-disc
-                    // decision between pairs.
-                    shortLineForHalfUsed = !shortLineForHalfUsed;
+                    // In separated mode the flag stays true on every pass, as in the colour
+                    // overload, so every pair gets the same end-disc decision.
+                    shortLineForHalfUsed = true;
                     cornersSet = true;
                 }
 
