@@ -203,9 +203,9 @@ namespace ElvaRo.RenderingEngine11
                     Font = font,
                     FontQuality = m_fontsQuality,
                 });
-                // The layout stays owned by the cached buffer. The extra native reference lets the
-                // caller release its copy without destroying the cached layout.
-                Marshal.AddRef(Buffer.Layout.NativePointer);
+                // A cached buffer keeps its layout. The extra native reference lets the caller
+                // release its copy without destroying the cached layout; a one-off layout passes to the caller.
+                if (!Buffer.RemoveAfterUse) { Marshal.AddRef(Buffer.Layout.NativePointer); }
                 // The buffer is only borrowed for its layout, so it is marked free at once and
                 // becomes eligible for cleanup again.
                 Buffer.IsInUse = false;
@@ -612,6 +612,10 @@ namespace ElvaRo.RenderingEngine11
             // and closed only when no frame is already open.
             RenderBuffer(buf, rt, false, !m_Open);
             buf.IsInUse = false;
+            if (buf.RemoveAfterUse && buf.Layout != null)
+            {
+                DisposeTextBuffer(ref buf);
+            }
         }
 
         /// <summary>

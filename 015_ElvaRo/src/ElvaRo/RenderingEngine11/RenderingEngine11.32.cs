@@ -210,8 +210,9 @@ namespace ElvaRo.RenderingEngine11
 
                 // An extra COM reference is added because the layout stays owned by the cache; the
                 // caller must release it, as the measuring and direct drawing paths do with
-                // ReleaseReference.
-                int refcount = System.Runtime.InteropServices.Marshal.AddRef(buf.Layout.NativePointer);
+                // ReleaseReference. A one-off layout is not cached and passes to the caller.
+                if (!buf.RemoveAfterUse)
+                    System.Runtime.InteropServices.Marshal.AddRef(buf.Layout.NativePointer);
                 // The buffer is only borrowed for its layout here, so it is marked unused again at
                 // once and stays eligible for cache cleanup.
                 buf.IsInUse = false;
@@ -582,6 +583,8 @@ namespace ElvaRo.RenderingEngine11
             // target.
             RenderBuffer(Buf, Engine, false, !m_Open);
             Buf.IsInUse = false;
+            if (Buf.RemoveAfterUse && Buf.Layout != null)
+                DisposeTextBuffer(ref Buf);
         }
         #endregion
         #region Render

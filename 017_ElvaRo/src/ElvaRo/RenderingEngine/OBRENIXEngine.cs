@@ -240,8 +240,9 @@ namespace ElvaRo.RenderingEngine
                 CachedItemRD lCachedPrinter = GetCachedItem(new TextParamsRD() { m_strTextToRender = text, m_src_height = SizeModeRD.Automatic, m_src_width = SizeModeRD.Automatic, m_f64Angle = 0, m_color = ColorRD.Azure, m_fontsSTYLE = fontStyle, m_fontsQuality = m_fontsQuality });
                 // The cache keeps its own reference, so an extra COM reference is added here. The
                 // caller must release the returned layout (as the mtrqy(..., true) calls do)
-                // without disposing the cached item.
-                System.Runtime.InteropServices.Marshal.AddRef(lCachedPrinter.m_objLayout.NativePointer);
+                // without disposing the cached item. A one-off layout passes to the caller.
+                if (!lCachedPrinter.m_blRemoveAfterRendering)
+                    System.Runtime.InteropServices.Marshal.AddRef(lCachedPrinter.m_objLayout.NativePointer);
                 // The item is handed out and not drawn, so it is cleared right away to stay
                 // evictable.
                 lCachedPrinter.m_blChanged = false;
@@ -592,6 +593,8 @@ namespace ElvaRo.RenderingEngine
             DrawCachedItem(lCachedITem, lCurrentRT, false, mtrok == false);
 
             lCachedITem.m_blChanged = false;
+            if (lCachedITem.m_blRemoveAfterRendering && lCachedITem.m_objLayout != null)
+                DisposeCachedItem(ref lCachedITem);
         }
 
 
