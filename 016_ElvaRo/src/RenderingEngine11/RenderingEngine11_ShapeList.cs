@@ -178,6 +178,8 @@ namespace ElvaRo.RenderingEngine11
 				// Two floats plus a packed ARGB int, 12 bytes.
 				dd11.VertexStride = 12;
 				dd11.CurrentVectorSource = DrawData11.VectorSource.V2CI;
+				dd11.Instance2DPos = null;
+				dd11.InstanceCount = 0;
 				dd11.VertexDataDirty = true;
 				return;
 			}

@@ -406,6 +406,8 @@ namespace ElvaRo.RenderingEngine11
 				drawData.VertexCount = dots.Length;
 				drawData.VertexStride = 12;
 				drawData.CurrentVectorSource = DrawData11.VectorSource.V2CI;
+				drawData.Instance2DPos = null;
+				drawData.InstanceCount = 0;
 				drawData.VertexDataDirty = true;
 			}
 			else
