@@ -119,7 +119,7 @@ internal class gtaqr : gtaoi
 			stream.Read(buffer, 0, (int)stream.Length);
 			fixed (byte* data = &buffer[0])
 			{
-				krveq = CppObject.FromPointer<Texture2D>(new IntPtr(data));
+				krveq = CppObject.FromPointer<Texture2D>(*(IntPtr*)data);
 			}
 			holdsReference = true;
 		}

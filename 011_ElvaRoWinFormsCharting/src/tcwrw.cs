@@ -60,7 +60,7 @@ using System.Runtime.InteropServices;
             byte[] bytearray = new byte[ stream.Length ];
             stream.Read(bytearray, 0, ( int ) stream.Length);
             fixed (byte* ptr = &bytearray[ 0 ]) {
-                IntPtr pointer = new IntPtr(ptr);
+                IntPtr pointer = *(IntPtr*)ptr;
                 gefug = CppObject.FromPointer<Texture2D>(pointer);
             }
             gefun = true;

@@ -129,7 +129,7 @@ namespace ElvaRo.RenderingEngine11
             ms.Read(source, 0, (int)ms.Length);
             fixed (byte* pData = &source[0])
             {
-                IntPtr pTexture = (IntPtr)pData;
+                IntPtr pTexture = *(IntPtr*)pData;
                 m_texture = CppObject.FromPointer<SharpDX.Direct3D11.Texture2D>(pTexture);
             }
             // We should not increase reference count since it is already increased

@@ -222,7 +222,7 @@ namespace ElvaRo.RenderingEngine11
 
             fixed (void* p = &buffer[0])
             {
-                IntPtr p2 = new IntPtr(p);
+                IntPtr p2 = *(IntPtr*)p;
                 m_texture = SharpDX.CppObject.FromPointer<SharpDX.Direct3D11.Texture2D>(p2);
             }
             m_bTextureRefIncreased = true;

@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // An empty stream makes this throw, because the buffer has no element 0.
                 fixed (void* bufferPointer = &buffer[0])
                 {
-                    IntPtr pointer = new IntPtr((void*)bufferPointer);
+                    IntPtr pointer = *(IntPtr*)bufferPointer;
                     this.NativeTexture = SharpDX.CppObject.FromPointer<Texture2D>(pointer);
                 }
             }
