@@ -433,6 +433,11 @@ namespace ElvaRo.RenderingEngine9
             dd3dDX.Instance3DPos = Instance3DPos;
             dd3dDX.InstanceColor = InstanceColor;
             dd3dDX.Instance3DGeometry = Instance3DGeometry;
+            dd3dDX.DxLineVectors = DxLineVectors;
+            dd3dDX.PointWidth = PointWidth;
+            dd3dDX.PointHeight = PointHeight;
+            dd3dDX.PointDepth = PointDepth;
+            dd3dDX.Is3DPoints = Is3DPoints;
 
             return dd3dDX;
         }

@@ -259,6 +259,11 @@ namespace ElvaRo.RenderingEngine9
             n.Instance3DPos = Instance3DPos;
             n.InstanceColor = InstanceColor;
             n.Instance3DGeometry = Instance3DGeometry;
+            n.DxLineVectors = DxLineVectors;
+            n.PointWidth = PointWidth;
+            n.PointHeight = PointHeight;
+            n.PointDepth = PointDepth;
+            n.Is3DPoints = Is3DPoints;
             
 
             return n;
