@@ -38,6 +38,12 @@ namespace ElvaRo.RenderingEngine9
                 DxLineVertices.CopyTo(dd.DxLineVertices, 0);
             }
 
+            if (DxLineVerticesColors != null && DxLineVerticesColors.Length >= 1)
+            {
+                dd.DxLineVerticesColors = new SharpDX.ColorBGRA[DxLineVerticesColors.Length];
+                DxLineVerticesColors.CopyTo(dd.DxLineVerticesColors, 0);
+            }
+
             if (FastPalettedPrimitiveVertices != null && FastPalettedPrimitiveVertices.Length >= 1)
             {
                 dd.FastPalettedPrimitiveVertices = new FastPaletted2DVertexDirectX[FastPalettedPrimitiveVertices.Length];
@@ -232,12 +238,12 @@ namespace ElvaRo.RenderingEngine9
                 int iCnt = IndexCount;
                 if (iCnt > 0)
                 {
-                    // For indexed lines the parity rule is still applied to the vertex count, not
-                    // the index count.
+                    // For indexed lines the parity rule is applied to the index count, not
+                    // the vertex count.
                     if (Type == DrawDataType.LineListPrimitives)
-                        return iCnt >= 2 && vCnt % 2 == 0;
+                        return iCnt >= 2 && iCnt % 2 == 0;
                     else if (Type == DrawDataType.LinesDxLine)
-                        return iCnt >= 2 && vCnt % 2 == 0;
+                        return iCnt >= 2 && iCnt % 2 == 0;
                     else if (Type == DrawDataType.LineStripDxLine)
                         return iCnt >= 2 && vCnt >= 2;
                     else if (Type == DrawDataType.LineStripPrimitives) 

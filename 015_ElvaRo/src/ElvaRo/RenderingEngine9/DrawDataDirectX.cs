@@ -35,7 +35,7 @@ namespace ElvaRo.RenderingEngine9
         }
 
         /// <summary>
-        /// DxLineVerticesColors is not copied. The copy is marked
+        /// DxLineVerticesColors is copied as well. The copy is marked
         /// dirty so its GPU buffers get rebuilt.
         /// </summary>
         public override RenderingEngine.DrawData Copy()
@@ -51,6 +51,11 @@ namespace ElvaRo.RenderingEngine9
             {
                 n.DxLineVertices = new SharpDX.Mathematics.Interop.RawVector2[DxLineVertices.Length];
                 this.DxLineVertices.CopyTo(n.DxLineVertices, 0);
+            }
+            if (DxLineVerticesColors != null && DxLineVerticesColors.Length > 0)
+            {
+                n.DxLineVerticesColors = new SharpDX.ColorBGRA[DxLineVerticesColors.Length];
+                this.DxLineVerticesColors.CopyTo(n.DxLineVerticesColors, 0);
             }
             
             if (FastPalettedPrimitiveVertices != null && FastPalettedPrimitiveVertices.Length > 0)
@@ -245,9 +250,9 @@ namespace ElvaRo.RenderingEngine9
                 if (0 < indexCount)
                 {
                     if (Type == DrawDataType.LineListPrimitives)
-                        return 1 < indexCount && 0 == vertCount % 2;
+                        return 1 < indexCount && 0 == indexCount % 2;
                     if (Type == DrawDataType.LinesDxLine)
-                        return 1 < indexCount && 0 == vertCount % 2;
+                        return 1 < indexCount && 0 == indexCount % 2;
                     if (Type == DrawDataType.LineStripDxLine)
                         return 1 < indexCount && 1 < vertCount;
                     if (Type == DrawDataType.LineStripPrimitives)
