@@ -182,8 +182,8 @@ namespace ElvaRo.RenderingEngine9
 								// When vertices are paletted by value, the declaration is rebuilt
 								// so the 4 bytes after the 12-byte transformed position are read
 								// as one float value in the colour slot instead of a packed
-								// colour. Unlike the strip case below, this declaration is not
-								// assigned to the device here before drawing.
+								// colour. As in the strip case below, this declaration is
+								// assigned to the device before drawing.
 								if (m_IsPrimitiveVerticesPalettedByValue)
 								{
 									if (m_vdColored2DVertex != null) m_vdColored2DVertex.Dispose();
@@ -214,6 +214,7 @@ namespace ElvaRo.RenderingEngine9
 									                                                        	});
 								}
 								
+								if (m_IsPrimitiveVerticesPalettedByValue) m_dxDevice.VertexDeclaration = m_vdColored2DVertex;
 								if (dxData.Indices16 != null) SlicingDrawIndexedUserPrimitives<Colored2DVertexDirectX, ushort>(PrimitiveType.TriangleList, dxData.PrimitiveVertices, dxData.Indices16);
 								else if (dxData.Indices32 != null) SlicingDrawIndexedUserPrimitives<Colored2DVertexDirectX, uint>(PrimitiveType.TriangleList, dxData.PrimitiveVertices, dxData.Indices32);
 									else SlicingDrawUserPrimitives<Colored2DVertexDirectX>(PrimitiveType.TriangleList, dxData.PrimitiveVertices, true);
@@ -225,6 +226,7 @@ namespace ElvaRo.RenderingEngine9
 								{
 									m_vdColored2DVertex.Dispose();
 									m_vdColored2DVertex = new VertexDeclaration(m_dxDevice, Colored2DVertexDirectX.VertexElements);
+									m_dxDevice.VertexDeclaration = m_vdColored2DVertex;
 								}
 							}
 							else if (dxData.FastPalettedPrimitiveVertices != null && dxData.FastPalettedPrimitiveVertices.Length >= 3)
@@ -288,6 +290,7 @@ namespace ElvaRo.RenderingEngine9
 								{
 									m_vdColored2DVertex.Dispose();
 									m_vdColored2DVertex = new VertexDeclaration(m_dxDevice, Colored2DVertexDirectX.VertexElements);
+									m_dxDevice.VertexDeclaration = m_vdColored2DVertex;
 								}
 							}
 						else if (dxData.FastPalettedPrimitiveVertices != null && dxData.FastPalettedPrimitiveVertices.Length >= 3)
@@ -387,6 +390,7 @@ namespace ElvaRo.RenderingEngine9
 								{
 									m_vdPalettedFastColored2DVertex.Dispose();
 									m_vdPalettedFastColored2DVertex = new VertexDeclaration(m_dxDevice, FastPaletted2DVertexDirectX.VertexElements);
+									m_dxDevice.VertexDeclaration = m_vdColored2DVertex;
 								}
 							}
 						else if (dxData.NotColoredPrimitiveVertices != null && dxData.NotColoredPrimitiveVertices.Length >= 3)

@@ -249,6 +249,7 @@ namespace ElvaRo.RenderingEngine
                                         // paletted layout.
                                         rbeof.Dispose();
                                         rbeof = new SharpDX.Direct3D9.VertexDeclaration(rbeph, LightweightVertex2.Declaration);
+                                        rbeph.VertexDeclaration = rbeof;
                                     }
                                     else
                                     {
@@ -336,6 +337,7 @@ namespace ElvaRo.RenderingEngine
 
                                         rbeof.Dispose();
                                         rbeof = new SharpDX.Direct3D9.VertexDeclaration(rbeph, LightweightVertex2.Declaration);
+                                        rbeph.VertexDeclaration = rbeof;
                                     }
                                     else
                                     {
@@ -484,6 +486,7 @@ namespace ElvaRo.RenderingEngine
                                         // Put rbeoh back to the CDlightweightVertex2 layout once
                                         // the paletted quad has been drawn.
                                         rbeoh = new SharpDX.Direct3D9.VertexDeclaration(rbeph, CDlightweightVertex2.Declaration);
+                                        rbeph.VertexDeclaration = rbeof;
                                     }
                                 }
                                 else if(geometryCommand.CDlightweight1Vertices != null && geometryCommand.CDlightweight1Vertices.Length >= 3)
