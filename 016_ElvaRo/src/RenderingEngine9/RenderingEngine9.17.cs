@@ -153,25 +153,27 @@ namespace ElvaRo.RenderingEngine9
 			if( primitiveType == PrimitiveType.TriangleList )
 			{
 				int vertexCount = vertices.Length;
+				int indexCount = indices.Length;
 				int verticesPerPrimitive = 3;
 
-				// Large vertex arrays are drawn in slices that stay under the device limit.
-				if( vertexCount > m_iMaxVertexBufferPrimitiveCount )
+				// Large index arrays are drawn in slices that stay under the device limit; every
+				// slice keeps the whole vertex array in range.
+				if( indexCount > m_iMaxVertexBufferPrimitiveCount )
 				{
 					int startIndex = 0;
 					int sliceCount = 0;
-					while( startIndex < vertexCount )
+					while( startIndex < indexCount )
 					{
-						sliceCount = vertexCount - startIndex;
+						sliceCount = indexCount - startIndex;
 						if( sliceCount > m_iMaxVertexBufferPrimitiveCount )
 							sliceCount = m_iMaxVertexBufferPrimitiveCount;
 						// Each slice is trimmed to whole triangles. For example, a limit of 1000
-						// gives slices of 999 vertices, which is 333 triangles.
+						// gives slices of 999 indices, which is 333 triangles.
 						sliceCount -= sliceCount % verticesPerPrimitive;
 						if( sliceCount == 0 )
 							break;
 
-						m_dxDevice.DrawIndexedUserPrimitives<U, T>( primitiveType, startIndex, sliceCount, sliceCount / verticesPerPrimitive, indices, indexFormat, vertices );
+						m_dxDevice.DrawIndexedUserPrimitives<U, T>( primitiveType, startIndex, 0, 0, vertexCount, sliceCount / verticesPerPrimitive, indices, indexFormat, vertices );
 						startIndex += sliceCount;
 					}
 					return;
@@ -710,7 +712,10 @@ namespace ElvaRo.RenderingEngine9
 								{
 									fixed( byte* ptr2 = bytes2, ptr = bytes )
 									{
-										*((int*) (ptr2 + indx2)) = *((int*) (ptr + indx));
+										if( colorComponentByteCount == 4 )
+											*((int*) (ptr2 + indx2)) = *((int*) (ptr + indx));
+										else
+											ptr2[ indx2 ] = ptr[ indx ];
 									}
 								}
 							}

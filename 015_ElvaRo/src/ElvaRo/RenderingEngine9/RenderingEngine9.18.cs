@@ -149,21 +149,22 @@ namespace ElvaRo.RenderingEngine9
             if (primitiveType == PrimitiveType.TriangleList)
             {
                 var vNum = vertices.Length;
+                var iNum = indices.Length;
                 var primitiveSize = 3; // triangle
-                if (vNum > m_iMaxVertexBufferPrimitiveCount)
+                if (iNum > m_iMaxVertexBufferPrimitiveCount)
                 {
                     var index = 0;
                     var chunkSize = 0;
-                    while (index < vNum)
+                    while (index < iNum)
                     {
-                        chunkSize = vNum - index;
+                        chunkSize = iNum - index;
                         if (chunkSize > m_iMaxVertexBufferPrimitiveCount)
                         {
                             chunkSize = m_iMaxVertexBufferPrimitiveCount;
                         }
 
                         chunkSize -= chunkSize % primitiveSize;
-                        m_dxDevice.DrawIndexedUserPrimitives(primitiveType, index, chunkSize, chunkSize / primitiveSize, indices, indexFormat, vertices);
+                        m_dxDevice.DrawIndexedUserPrimitives(primitiveType, index, 0, 0, vNum, chunkSize / primitiveSize, indices, indexFormat, vertices);
                         index += chunkSize;
                     }
                 }

@@ -538,7 +538,10 @@ namespace ElvaRo.RenderingEngine.DX9
                                             // zero.
                                             idx = byteInPixel * (yy * width + xx);
                                             realPixelIndex = byteInPixel * (yy * newWidth + xx);
-                                            *((int*)(realPixelsPtr + realPixelIndex)) = *((int*)(rectBoundsPtr + idx));
+                                            if (byteInPixel == 4)
+                                                *((int*)(realPixelsPtr + realPixelIndex)) = *((int*)(rectBoundsPtr + idx));
+                                            else
+                                                realPixelsPtr[realPixelIndex] = rectBoundsPtr[idx];
                                         }
                                     }
                                 }
