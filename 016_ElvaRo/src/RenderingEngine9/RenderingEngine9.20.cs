@@ -380,7 +380,7 @@ namespace ElvaRo.RenderingEngine9
             int iLen = coords.Length;
 
             PointFloat pNew0 = coords[0];
-            PointFloat pNew1 = coords[1];
+            PointFloat pNew1 = coords[iLen - 1];
             int arrowsColor;
             arrowsColor = lineColor;
 
