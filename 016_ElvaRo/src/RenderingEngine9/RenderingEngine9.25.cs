@@ -628,6 +628,7 @@ namespace ElvaRo.RenderingEngine9
 							FastPaletted2DVertexDirectX[] ptsFull = new FastPaletted2DVertexDirectX[3];
 							ptsFull[0].X = pCrossing.X;
 							ptsFull[0].Y = pCrossing.Y;
+							ptsFull[0].Value = ptsFull[1].Value = ptsFull[2].Value = values[n];
 							ptsFull[1].X = p2Prev.X;
 							ptsFull[1].Y = p2Prev.Y;
 							ptsFull[2].X = pFirstL1.X;

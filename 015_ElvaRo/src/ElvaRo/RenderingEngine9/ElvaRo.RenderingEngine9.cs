@@ -889,6 +889,7 @@ namespace ElvaRo.RenderingEngine9
 
                             cap[0].X = p.X;
                             cap[0].Y = p.Y;
+                            cap[0].Value = cap[1].Value = cap[2].Value = values[j];
                             cap[1].X = actCap1.X;
                             cap[1].Y = actCap1.Y;
                             cap[2].X = actCap1_.X;
