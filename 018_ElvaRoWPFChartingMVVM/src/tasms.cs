@@ -61,9 +61,11 @@ internal class ClipboardMetafileHelper
 						// SetClipboardData returns the same handle, so success is judged by handle
 						// equality rather than by non-zero.
 						res = SetClipboardData((uint)CF_ENHMETAFILE, hEMF).Equals(hEMF);
-						CloseClipboard();
 					}
+					CloseClipboard();
 				}
+				if (!res)
+					DeleteEnhMetaFile(hEMF);
 			}
 			// The handle from GetHenhmetafile is deleted here whether or not the clipboard step
 			// succeeded, so the metafile object is not used for drawing after this call.

@@ -99,9 +99,11 @@ namespace ElvaRo.RenderingEngines.Gdi
 							IntPtr _hRes = SetClipboardData(CF_ENHMETAFILE, _hEMF2);
 							// On success the system owns _hEMF2, so it must not be deleted here.
 							bResult = _hRes.Equals(_hEMF2);
-							CloseClipboard();
 						}
+						CloseClipboard();
 					}
+					if (!bResult)
+						DeleteEnhMetaFile(_hEMF2);
 				}
 				// Frees the handle taken from mf whether or not the clipboard step worked.
 				DeleteEnhMetaFile(_hEMF);

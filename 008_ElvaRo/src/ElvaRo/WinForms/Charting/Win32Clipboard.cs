@@ -41,13 +41,16 @@ namespace ElvaRo
 				// The clipboard takes ownership of the handle it is given, so a copy is passed and
 				// the source handle stays ours to delete.
 				nint dst = CopyEnhMetaFile(henhmetafile, new System.IntPtr(0));
-				// EmptyClipboard is called only after OpenClipboard succeeds because of the
-				// short-circuit; if either fails the clipboard is not closed here.
-				if (!dst.Equals(System.IntPtr.Zero) && OpenClipboard(hWnd) && EmptyClipboard())
+				// An opened clipboard is closed even when emptying it fails; the copy is deleted
+				// unless the clipboard took it.
+				if (!dst.Equals(System.IntPtr.Zero) && OpenClipboard(hWnd))
 				{
-					result = SetClipboardData(CF_ENHMETAFILE, dst).Equals(dst);
+					if (EmptyClipboard())
+						result = SetClipboardData(CF_ENHMETAFILE, dst).Equals(dst);
 					CloseClipboard();
 				}
+				if (!result && !dst.Equals(System.IntPtr.Zero))
+					DeleteEnhMetaFile(dst);
 				DeleteEnhMetaFile(henhmetafile);
 			}
 			return result;

@@ -109,10 +109,12 @@ namespace ElvaRo.RenderingEngines.Gdi
                             // SetClipboardData returns the handle it was given on success and zero
                             // on failure.
                             bResult = hRes.Equals(hEMF2);
-
-                            CloseClipboard();
                         }
+
+                        CloseClipboard();
                     }
+                    if (!bResult)
+                        DeleteEnhMetaFile(hEMF2);
 
                 }
                 // Runs whether or not the clipboard step worked; on success the clipboard owns
