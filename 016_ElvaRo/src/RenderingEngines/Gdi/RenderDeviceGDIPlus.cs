@@ -718,7 +718,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                                     }
                                     else if (bGraphicsSVG)
                                     {
-                                        m_graphicsSVG.FillEllipse(dd.m_brush, dd.m_points[i].X - dd.m_fPointWidth / 2, dd.m_points[i].Y - dd.m_fPointHeight / 2, dd.m_fPointWidth, dd.m_fPointHeight);
+                                        m_graphicsSVG.FillEllipse(br, dd.m_points[i].X - dd.m_fPointWidth / 2, dd.m_points[i].Y - dd.m_fPointHeight / 2, dd.m_fPointWidth, dd.m_fPointHeight);
                                     }
                                 }
                             }
@@ -3018,7 +3018,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                     aTriangle[0] = pointA;
                     aTriangle[1] = pointB;
                     aTriangle[2] = pointC;
-                    if (fStartLowMinY < fStartHighMinY)
+                    if (fStartHighMinY < fStartLowMinY)
                     {
                         ddList.Add(MakeTriangleDrawData(aTriangle, fillColor, false));
                     }
@@ -3387,7 +3387,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
             int nCoords = coords.Length;
             PointFloat beginC = new ElvaRo.RenderingDefinitions.PointFloat(coords[0].X, coords[0].Y);
-            PointFloat endC = new ElvaRo.RenderingDefinitions.PointFloat(coords[1].X, coords[1].Y);
+            PointFloat endC = new ElvaRo.RenderingDefinitions.PointFloat(coords[nCoords - 1].X, coords[nCoords - 1].Y);
 
             ColorRD color = lineStyle.m_color;
 
@@ -3930,6 +3930,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         internal DrawDataGdi MakeMultiColorRectListDrawData(RenderingDefinitions.PointFloat[] centerPoints, WPF.BindableCharting.PointShapeStyle pointShapeStyle, int[] primaryColors)
         {
             ElvaRo.RenderingDefinitions.PointFloat[] aDots = null;
+            ColorRD[] aColors = null;
 
             int centerPointCount = centerPoints.Length;
             int vertexCount = 4;
@@ -3980,6 +3981,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 int verticesPerSquare = 2/*triangles*/ * 3/*vertices*/;
                 // The array holds six points per rectangle.
                 aDots = new RenderingDefinitions.PointFloat[centerPoints.Length * verticesPerTriangle * verticesPerSquare];
+                aColors = new ColorRD[aDots.Length];
                 int iVC = 0;
 
                 int shadowDarkening = pointShapeStyle.m_color2.ToArgb();
@@ -4018,6 +4020,11 @@ namespace ElvaRo.RenderingEngines.Gdi
                     aDots[iVC].X = centerPoints[i].X + rightX_2;
                     aDots[iVC].Y = centerPoints[i].Y + rightY_2;
                     iVC++;
+
+                    for (int k = iVC - verticesPerSquare; k < iVC; k++)
+                    {
+                        aColors[k] = ColorRD.FromArgb(color);
+                    }
                 }
             }
             else
@@ -4025,6 +4032,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 // Four triangles of three points each per centre, all sharing the centre as a
                 // vertex.
                 aDots = new RenderingDefinitions.PointFloat[centerPointCount * vertexCount * 3];
+                aColors = new ColorRD[aDots.Length];
                 int iVC = 0;
                 int color;
                 for (int i = 0; i < centerPointCount; i++)
@@ -4050,10 +4058,15 @@ namespace ElvaRo.RenderingEngines.Gdi
                         aDots[iVC].X = centerPoints[i].X + pointCache[nextIndex].X;
                         aDots[iVC].Y = centerPoints[i].Y + pointCache[nextIndex].Y;
                         iVC++;
+
+                        for (int k = iVC - 3; k < iVC; k++)
+                        {
+                            aColors[k] = ColorRD.FromArgb(color);
+                        }
                     }
                 }
             }
-            drawData.AddPoints(aDots);
+            drawData.AddPoints(aDots, aColors);
             return drawData;
         }
 

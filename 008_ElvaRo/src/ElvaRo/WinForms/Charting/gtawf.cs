@@ -3480,7 +3480,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			int count = points.Length;
 			PointFloatRD lineStart = new PointFloatRD(points[0].X, points[0].Y);
-			PointFloatRD lineEnd = new PointFloatRD(points[1].X, points[1].Y);
+			PointFloatRD lineEnd = new PointFloatRD(points[count - 1].X, points[count - 1].Y);
 			ColorRD color = lineStyle.natja;
 			if (startArrow == ArrowStyle.Arrow || startArrow == ArrowStyle.Caliper)
 			{
@@ -3978,6 +3978,7 @@ namespace ElvaRo.WinForms.Charting
 		internal DrawDataGdi dyclv(PointFloatRD[] points, PointShapeStyle style, int[] argbColors)
 		{
 			PointFloatRD[] vertices = null;
+			ColorRD[] colors = null;
 			int pointCount = points.Length;
 			int cornerCount = 4;
 			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.TriangleList);
@@ -4015,6 +4016,7 @@ namespace ElvaRo.WinForms.Charting
 				int triangleCount = 2;
 				int verticesPerTriangle = 3;
 				vertices = new PointFloatRD[points.Length * triangleCount * verticesPerTriangle];
+				colors = new ColorRD[vertices.Length];
 				int index = 0;
 				for (int j = 0; j < pointCount; j++)
 				{
@@ -4036,11 +4038,16 @@ namespace ElvaRo.WinForms.Charting
 					vertices[index].X = points[j].X + x6;
 					vertices[index].Y = points[j].Y + y6;
 					index++;
+					for (int c = index - triangleCount * verticesPerTriangle; c < index; c++)
+					{
+						colors[c] = ColorRD.FromArgb(argbColors[j]);
+					}
 				}
 			}
 			else
 			{
 				vertices = new PointFloatRD[pointCount * cornerCount * 3];
+				colors = new ColorRD[vertices.Length];
 				int index = 0;
 				for (int k = 0; k < pointCount; k++)
 				{
@@ -4060,10 +4067,14 @@ namespace ElvaRo.WinForms.Charting
 						vertices[index].X = points[k].X + corners[nextCorner].X;
 						vertices[index].Y = points[k].Y + corners[nextCorner].Y;
 						index++;
+						for (int c = index - 3; c < index; c++)
+						{
+							colors[c] = ColorRD.FromArgb(argbColors[k]);
+						}
 					}
 				}
 			}
-			geometry.AddPoints(vertices);
+			geometry.AddPoints(vertices, colors);
 			return geometry;
 		}
 

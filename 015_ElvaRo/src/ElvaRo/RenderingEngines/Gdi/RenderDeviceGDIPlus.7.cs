@@ -50,6 +50,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         internal DrawDataGdi MakeMultiColorRectListDrawData(PointFloat[] centerPoints, PointShapeStyle pointShapeStyle, int[] primaryColors)
         {
             PointFloat[] aRectPoints = null;
+            ColorRD[] aColors = null;
 
             int iPointCount = centerPoints.Length;
             int iInitialRectPointCount = 4;
@@ -98,6 +99,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 int iTrianglePoints = 3;
 
                 aRectPoints = new PointFloat[centerPoints.Length * iRepeatedPoints * iTrianglePoints];
+                aColors = new ColorRD[aRectPoints.Length];
                 int iRectPoint = 0;
                 int iPointColor;
                 int iColor2 = pointShapeStyle.m_color2RD.ToArgb();
@@ -162,6 +164,9 @@ namespace ElvaRo.RenderingEngines.Gdi
                     aRectPoints[iRectPoint].X = centerPoints[iPoint].X + fCX;
                     aRectPoints[iRectPoint].Y = centerPoints[iPoint].Y + fCY;
                     iRectPoint++;
+
+                    for (int k = iRectPoint - iRepeatedPoints * iTrianglePoints; k < iRectPoint; k++)
+                        aColors[k] = ColorRD.FromArgb(iPointColor);
                 }
             }
             else
@@ -170,6 +175,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 int iColor2 = pointShapeStyle.m_color2RD.ToArgb();
                 // use gradient fill where color2 has priority
                 aRectPoints = new PointFloat[iPointCount * iInitialRectPointCount * 3]; // triangles => *3
+                aColors = new ColorRD[aRectPoints.Length];
                 for (int iRectPoint = 0, iPoint = 0; iPoint < iPointCount; iPoint++)
                 {
                     iPointColor = primaryColors[iPoint];
@@ -189,10 +195,13 @@ namespace ElvaRo.RenderingEngines.Gdi
                         aRectPoints[iRectPoint].X = (centerPoints[iPoint].X + aTempPoints[iNextPointIndex].X);
                         aRectPoints[iRectPoint].Y = (centerPoints[iPoint].Y + aTempPoints[iNextPointIndex].Y);
                         iRectPoint++;
+
+                        for (int k = iRectPoint - 3; k < iRectPoint; k++)
+                            aColors[k] = ColorRD.FromArgb(iPointColor);
                     }
                 }
             }
-            ddGdi.AddPoints(aRectPoints);
+            ddGdi.AddPoints(aRectPoints, aColors);
 
             return ddGdi;
         }
