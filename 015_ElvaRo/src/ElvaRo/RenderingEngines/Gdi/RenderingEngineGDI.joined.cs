@@ -87,7 +87,8 @@ namespace ElvaRo.RenderingEngines.Gdi
             m_bDisposing = true;
             if (disposing)
             {
-                m_TextureUVContainer.Dispose();
+                if (m_TextureUVContainer != null)
+                    m_TextureUVContainer.Dispose();
                 if (m_Device != null)
                     m_Device.Dispose();
             }
@@ -1799,7 +1800,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
                 // The highlight rebuilds the source's own triangle points in the highlight color.
                 DrawData dd = dddgdi;
-                MakeTriangleDrawData(ref dd, aPoints, colorHighlight, true);
+                MakeTriangleDrawData(ref dd, aPoints, colorHighlight.ToArgb(), true);
                 return dd;
             }
             if (ddSource != null)
@@ -2270,7 +2271,8 @@ namespace ElvaRo.RenderingEngines.Gdi
         /// <param name="color"></param>
         public void MakeTriangleStripDrawData(ref DrawData dd, PointFloat[] pf, int color)
         {
-            Debugger.Break();
+            if (Debugger.IsAttached)
+                Debugger.Break();
             int iPointCount = pf.Length;
             int iTriangleCount = pf.Length / 3;
             if (iTriangleCount * 3 != iPointCount)

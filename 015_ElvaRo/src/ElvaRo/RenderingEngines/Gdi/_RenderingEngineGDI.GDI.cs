@@ -88,7 +88,8 @@ namespace ElvaRo.RenderingEngines.Gdi
             // both cases.
             if (disposing)
             {
-                m_TextureUVContainer.Dispose();
+                if (m_TextureUVContainer != null)
+                    m_TextureUVContainer.Dispose();
 
                 if(m_Device != null) m_Device.Dispose();
                 
@@ -1549,10 +1550,10 @@ namespace ElvaRo.RenderingEngines.Gdi
 				{
 					pf[di] = new PointFloat(dd.m_points[di].X, dd.m_points[di].Y);
 				}
-				// The source data is passed as the ref target, but the float overload of
-				// MakeTriangleDrawData replaces it with null, so this returns null.
+				// The source data is passed as the ref target; the int overload replaces it with
+				// the triangles in the highlight colour.
 				dump = dd;
-				MakeTriangleDrawData(ref dump, pf, colorHighlight, true);
+				MakeTriangleDrawData(ref dump, pf, colorHighlight.ToArgb(), true);
 				return dump;
 			}
 			else if(ddSource != null)
@@ -1878,7 +1879,8 @@ namespace ElvaRo.RenderingEngines.Gdi
 
 		public void MakeTriangleStripDrawData(ref DrawData dd, PointFloat[] pf, int color)
 		{
-			Debugger.Break();
+			if (Debugger.IsAttached)
+				Debugger.Break();
 			// Same grouping as a triangle list: every three points form one triangle, not a strip.
 			int vertexCount = pf.Length;
 			int vertexCount3 = pf.Length / 3;
