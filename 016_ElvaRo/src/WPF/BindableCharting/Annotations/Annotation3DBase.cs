@@ -301,7 +301,10 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 			{
 				this.m_lineStyleTargetCrosshair.SetSubNodeOwners(this);//NodeRecurse
 			}
-			CreateLineStyleCrosshair();
+			else
+			{
+				CreateLineStyleCrosshair();
+			}
 		}
 
 		/// <summary>This is main wheel adjustment method.
