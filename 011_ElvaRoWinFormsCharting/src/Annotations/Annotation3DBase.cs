@@ -647,7 +647,6 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
                 SharpDX.Vector3 dirDelta = ptRst - viewPie3D.m_camera.relativeViewPos;
                 m_mousePlane = new SharpDX.Plane(ptRst, dirDelta);
-                m_mousePlane.D = distance;
 
                 SharpDX.Vector3 mouseEndPoint = viewPie3D.m_camera.relativeViewPos + m_ptMouseDirection;
 

@@ -212,9 +212,11 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 // normal is zero and no plane is defined.
                 Vector3 planeNormal = worldPos - ownerView.m_camera.m_vLocation;
                 m_plane = new Plane(worldPos, planeNormal);
-                // Overrides the plane distance with the camera-to-target distance, so the
-                // intersected plane is not the one built through the current target point.
-                m_plane.D = cameraTargetDistance;
+                // Sets the plane distance so that the plane passes through the current target
+                // point.
+                planeNormal.Normalize();
+                m_plane.Normal = planeNormal;
+                m_plane.D = -Vector3.Dot(planeNormal, worldPos);
                 Vector3 newWorldPos;
                 // When the ray misses the plane, the target keeps its previous value.
                 if (m_plane.Intersects(ref ray, out newWorldPos))

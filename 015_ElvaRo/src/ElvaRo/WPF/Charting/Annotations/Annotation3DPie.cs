@@ -186,9 +186,6 @@ namespace ElvaRo.WPF.Charting.Annotations
                     //Finally, create the Plane based on a point on the plane and a normal direction (towards the viewer)
                     m_planePolygon3DCoords = new SharpDX.Plane(vTargetScreenCoord, vPlaneFront);
 
-                    //Modify the nature of this Plane into a orthogonal presented on the distance from the origo
-                    m_planePolygon3DCoords.D = fDistance;
-
                     //Evaluate the intersection, which retuns the collision point in out variable vIntersectionPoint, if ther is intersection..
                     //..it will become the new target point for the annotation
                     //..otherwise, there is not much to do..

@@ -207,10 +207,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				var dirToTarget = vPosPrev - vpi.m_camera.relativeViewPos;
 
 				_scrollPlane = new SharpDX.Plane(vPosPrev, dirToTarget);
-				// Overwrites the plane offset that the constructor derived from the target point
-				// with the camera-to-target distance, so the fallback drag lands on this plane
-				// rather than the one through the target.
-				_scrollPlane.D = scrollDist;// Get rid of the little inaccuracity
 
 				SharpDX.Vector3 vColPoint;
 				bool intersect = _scrollPlane.Intersects(ref vRay, out vColPoint);
