@@ -561,7 +561,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             m_storedLocation = new PointDoubleXY();
             // Only page 0 starts dirty, so the first render after loading rebuilds it.
             m_pageDirty = new bool[2] { true, false };
-            m_dArrowEndScale = 1.0;
+            m_dArrowEndScale = Math.Sqrt(m_dArrowEndAspectRatio);
             m_dragMode = DragMode.None;
             m_hitResizeNibIndex = -1;
             m_resizeNibIndexOnButtonDown = -1;

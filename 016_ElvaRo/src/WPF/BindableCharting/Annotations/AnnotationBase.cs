@@ -206,8 +206,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         internal ArrowStyle m_arrowStyleEnd = ArrowStyle.Arrow;
         internal double m_dArrowEndAspectRatio = 1.0;
         /// <summary>
-        /// Not serialized, so it resets to 1.0 on load even when m_dArrowEndAspectRatio was saved
-        /// with another value.
+        /// Not serialized; it is derived again from m_dArrowEndAspectRatio on load.
         /// </summary>
         [NonSerialized]
         internal double m_dArrowEndAspectRatioSquareRooted = 1.0;
@@ -365,7 +364,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             // A freshly deserialized annotation starts with slot 0 marked dirty so its draw data
             // is rebuilt before first use; slot 1 stays clean.
             m_aIsDrawDataDirty = new bool[2] { true, false };
-            m_dArrowEndAspectRatioSquareRooted = 1.0;
+            m_dArrowEndAspectRatioSquareRooted = Math.Sqrt(m_dArrowEndAspectRatio);
             m_eSelectedState = SelectedState.Idle;
             m_iMouseOverResizeNibIndex = -1;
             m_iMouseOverResizeNibIndexMouseDown = -1;

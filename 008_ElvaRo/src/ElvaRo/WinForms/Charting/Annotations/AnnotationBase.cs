@@ -667,7 +667,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             navhc = new PointDoubleXY();
             navfi = new bool[] { true, false };
-            navhb = 1.0;
+            navhb = Math.Sqrt(m_dArrowEndAspectRatio);
             navfj = shtrq.hkqpp;
             navfl = -1;
             m_iResizeNibIndex = -1;
