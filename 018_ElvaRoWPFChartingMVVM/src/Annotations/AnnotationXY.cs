@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     double d2 = m_chart.m_iMarginLeft;
                     double d3 = m_chart.m_iClientSizeW - m_chart.m_iMarginRight;
                     double d4 = m_axisX.m_dLogMinimum;
-                    double d5 = m_axisX.m_dLogMinimum;
+                    double d5 = m_axisX.m_dLogMaximum;
                     // When the X axis has a display block, its pixel span and value span replace
                     // the whole-graph width and axis limits used as defaults.
                     if (m_axisX.m_activeAxisRange != null)
@@ -582,8 +582,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     float c3 = (float)m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMin);
 
                     // anfxf and anfxg are only updated when the matching edge lies inside the
-                    // range, so they can keep values from an earlier call. Both take the XMin
-                    // coordinate c0.
+                    // range, so they can keep values from an earlier call.
                     if (minimum <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= maximum)
                     {
                         anfxf = c0;
@@ -591,7 +590,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     }
                     if (minimum <= m_boundsAxisValues.m_dXMax && m_boundsAxisValues.m_dXMax <= maximum)
                     {
-                        anfxg = c0;
+                        anfxg = c1;
                         m_bLocationInsideXRange = true;
                     }
                     if (m_axisY.m_bReversed)

@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                     double dPixelLeft = m_chart.m_iMarginLeft;
                     double dPixelRight = m_chart.m_iClientSizeW - m_chart.m_iMarginRight;
                     double dLogMinimum = m_axisX.m_dLogMinimum;
-                    double dLogMaximum = m_axisX.m_dLogMinimum;
+                    double dLogMaximum = m_axisX.m_dLogMaximum;
                     if (m_axisX.m_activeAxisRange != null)
                     {
                         dPixelW = m_axisX.m_activeAxisRange.DrawRectangle.Width;
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                     }
                     if (xAxisMin <= m_boundsAxisValues.m_dXMax && m_boundsAxisValues.m_dXMax <= xAxisMax)
                     {
-                        m_fRightInsideXRange = fLeft;
+                        m_fRightInsideXRange = fRight;
                         m_bLocationInsideXRange = true;
                     }
 
@@ -1571,7 +1571,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             }
             else
             {
-                if (m_axisX == null)
+                if (m_axisX != null)
                 {
                     if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listXAxes != null)
                     {

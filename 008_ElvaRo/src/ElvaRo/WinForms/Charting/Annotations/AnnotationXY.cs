@@ -567,7 +567,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     double d2 = m_Chart.lmtkp;
                     double d3 = m_Chart.lmtct - m_Chart.lmtkr;
                     double d4 = natkp.m_dLogMinimum;
-                    double d5 = natkp.m_dLogMinimum;
+                    double d5 = natkp.m_dLogMaximum;
                     // When the X axis has a display block, its pixel span and value span replace
                     // the whole-graph width and axis limits used as defaults.
                     if (natkp.navbu != null)
@@ -584,8 +584,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     float c3 = (float)amzcq.anapc(m_boundsAxisValues.m_dYMin);
 
                     // anfxf and anfxg are only updated when the matching edge lies inside the
-                    // range, so they can keep values from an earlier call. Both take the XMin
-                    // coordinate c0.
+                    // range, so they can keep values from an earlier call.
                     if (minimum <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= maximum)
                     {
                         anfxf = c0;
@@ -593,7 +592,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     }
                     if (minimum <= m_boundsAxisValues.m_dXMax && m_boundsAxisValues.m_dXMax <= maximum)
                     {
-                        anfxg = c0;
+                        anfxg = c1;
                         anfxe = true;
                     }
                     if (amzcq.m_bReversed)

@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 					double left = m_Chart.rbjex;
 					double right = m_Chart.rbixd - m_Chart.rbjez;
 					double rangeStart = m_axisX.m_dLogMinimum;
-					double rangeEnd = m_axisX.m_dLogMinimum;
+					double rangeEnd = m_axisX.m_dLogMaximum;
 					if (m_axisX.m_activeAxisRange != null)
 					{
 						width = m_axisX.m_activeAxisRange.DrawRectangle.Width;
@@ -744,7 +744,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 					}
 					if (minimum <= m_boundsAxisValues.m_dXMax && m_boundsAxisValues.m_dXMax <= maximum)
 					{
-						rbqva = xMinCoord;
+						rbqva = xMaxCoord;
 						rbquy = true;
 					}
 					if (m_axisY.m_bReversed)
