@@ -904,7 +904,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 // AxisX applies extra conditions: scroll mode and scale breaks can each make the
                 // change throw.
-                if (((AxisX)axis).m_enumScrollMode != XAxisScrollMode.None && axis.m_scaleType == ScaleType.Logarithmic)
+                if (((AxisX)axis).m_enumScrollMode != XAxisScrollMode.None && newValue == ScaleType.Logarithmic)
                 {
                     throw new Exception("Set ScrollMode to 'None' to apply Logarithmic scale.");
                 }

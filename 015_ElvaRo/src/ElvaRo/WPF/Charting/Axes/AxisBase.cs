@@ -925,7 +925,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 // AxisX applies extra conditions: scroll mode and scale breaks can each make the
                 // change throw.
-                if (((AxisX)axis).m_enumScrollMode != XAxisScrollMode.None && axis.m_scaleType == ScaleType.Logarithmic)
+                if (((AxisX)axis).m_enumScrollMode != XAxisScrollMode.None && newValue == ScaleType.Logarithmic)
                 {
                     throw new Exception("Set ScrollMode to 'None' to apply Logarithmic scale.");
                 }
