@@ -257,9 +257,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         private static object CoerceSize(DependencyObject obj, object vNewValue)
         {
             AxisDragNib3D thisObject = (AxisDragNib3D)obj;
-            // The value is read without a null check, so a null Size throws here rather than
-            // reaching SizeInit's null branch.
+            // A null Size passes through to SizeInit's null branch.
             SizeDoubleXY new_value = (SizeDoubleXY)vNewValue;
+            if (new_value == null)
+                return vNewValue;
 
             // Negative sides are clamped to zero. NaN is not below zero, so it passes through.
             double dHeight = new_value.m_dHeight;

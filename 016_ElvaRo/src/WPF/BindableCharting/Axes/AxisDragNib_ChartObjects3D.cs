@@ -229,6 +229,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             AxisDragNib nib = (AxisDragNib)d;
             SizeDoubleXY sizeNew = (SizeDoubleXY)value;
+            if (sizeNew == null)
+                return value;
             // A negative side makes a new clamped copy owned by this nib rather than editing the
             // caller's object. For example, width -3 and height 5 become a new size of 0 by 5. A
             // size that is already non-negative is returned as the same instance.
@@ -469,6 +471,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             AxisDragNib3D nib = (AxisDragNib3D)d;
             SizeDoubleXY sizeNew = (SizeDoubleXY)value;
+            if (sizeNew == null)
+                return value;
             // Same clamping as in AxisDragNib: only a size with a negative side is replaced by a
             // new copy, so the caller's object is left unchanged.
             double height = sizeNew.m_dHeight;

@@ -257,8 +257,9 @@ namespace ElvaRo.WPF.Charting.Axes
         private static object CoerceSize(DependencyObject obj, object vNewValue)
         {
             AxisDragNib thisObject = (AxisDragNib)obj;
-            // The value is read without a null check, so a null Size throws here.
             SizeDoubleXY new_value = (SizeDoubleXY)vNewValue;
+            if (new_value == null)
+                return vNewValue;
 
             // Negative sides are clamped to zero. NaN is not below zero, so it passes through.
             double dHeight = new_value.m_dHeight;
