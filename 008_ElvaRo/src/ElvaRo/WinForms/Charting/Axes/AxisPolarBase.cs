@@ -1117,12 +1117,18 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			// Set inside values
 			m_bAllowRangeChangedEvent = false; // Disable event calls
-			// The minimum field is written before both SetCurrentValue calls so that
-			// CoerceMaxAmplitude checks the new maximum against the new minimum.
-			m_dMinAmplitude = validMin;
-
-			SetCurrentValue(MinAmplitudeProperty, m_dMinAmplitude);
-			SetCurrentValue(MaxAmplitudeProperty, validMax);
+			// The maximum is set first when it grows, so that each coercion checks the new value
+			// against a bound that already lies on the correct side of it.
+			if (validMax > m_dMaxAmplitude)
+			{
+				SetCurrentValue(MaxAmplitudeProperty, validMax);
+				SetCurrentValue(MinAmplitudeProperty, validMin);
+			}
+			else
+			{
+				SetCurrentValue(MinAmplitudeProperty, validMin);
+				SetCurrentValue(MaxAmplitudeProperty, validMax);
+			}
 
 			m_bAllowRangeChangedEvent = true; // Enable event calls
 
