@@ -375,9 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     {
                         if ((m_GridOptionsImg == null) || (m_GridOptionsImg.m_bIsGridlineSettingsDirty == false))
                         {
-                            // m_AngularTickStyle is dereferenced without a null check, so this
-                            // requires the tick style to exist.
-                            if ((m_AngularTickStyle.Visible == false) || (m_vertexBufferTickMarks != null))
+                            if ((m_AngularTickStyle == null) || (m_AngularTickStyle.Visible == false) || (m_vertexBufferTickMarks != null))
                             {
                                 return (m_bAngularLabelsVisible == true) && (m_vertexBufferAngularGrid == null);
                             }
@@ -871,9 +869,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if(point is PointSmith)
             {
                 p = point as PointSmith;
-                // A PointSmith that is already normalized is rescaled from the reference. Points
-                // of other IPointSmith types are copied and then converted with Normalize_Internal.
-                if(p.m_bNormalized) 
+                // A PointSmith that is not yet normalized is scaled by the reference. Points of
+                // other IPointSmith types are copied and then converted with Normalize_Internal.
+                if(!p.m_bNormalized) 
                 {
                     p = p.GetNormalized_Internal(m_dRefValue);
                 }

@@ -301,8 +301,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 		/// <summary>
 		/// The grid must be rebuilt if flagged, if either grid's line settings changed, or if
-		/// visible ticks or labels have no cached geometry. m_AngularTickStyle is read without a
-		/// null check.
+		/// visible ticks or labels have no cached geometry. A null m_AngularTickStyle counts as
+		/// having no visible ticks.
 		/// </summary>
 		internal bool IsGridDrawDataDirty
 		{
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return m_bIsGridDrawDataDirty ||
 					this.m_GridOptionsReal != null && this.m_GridOptionsReal.m_bIsGridlineSettingsDirty ||
 					this.m_GridOptionsImg != null && this.m_GridOptionsImg.m_bIsGridlineSettingsDirty ||
-					(this.m_AngularTickStyle.Visible && m_ddAngularTicks == null) ||
+					(this.m_AngularTickStyle != null && this.m_AngularTickStyle.Visible && m_ddAngularTicks == null) ||
 					(m_bAngularLabelsVisible && m_ddGridAngular == null);
 			}
 		}
@@ -830,12 +830,12 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		public PointFloat ValueToUCValue(IPointSmith point) 
 		{
 			PointSmith value;
-			// A PointSmith that is already normalised goes through Normalized again, so the result
-			// depends on how Normalized treats that flag.
+			// A PointSmith that is already normalised is used as it is; otherwise it goes through
+			// Normalized.
 			if(point is PointSmith )
 			{
 				value = point as PointSmith;
-				if (value.m_bNormalized)
+				if (!value.m_bNormalized)
 					value = value.Normalized(m_dRefValue);
 			}
 			else

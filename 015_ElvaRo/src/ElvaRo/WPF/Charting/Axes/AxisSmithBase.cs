@@ -383,9 +383,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         if ((m_GridOptionsImg == null) || (m_GridOptionsImg.m_bIsGridlineSettingsDirty == false))
                         {
-                            // m_AngularTickStyle is dereferenced without a null check, so this
-                            // requires the tick style to exist.
-                            if ((m_AngularTickStyle.Visible == false) || (anfdn != null))
+                            if ((m_AngularTickStyle == null) || (m_AngularTickStyle.Visible == false) || (anfdn != null))
                             {
                                 return (m_bAngularLabelsVisible == true) && (anfdm == null);
                             }
@@ -879,9 +877,9 @@ namespace ElvaRo.WPF.Charting.Axes
             if(point is PointSmith)
             {
                 p = point as PointSmith;
-                // A PointSmith that is already normalized is rescaled from the reference. Points
-                // of other IPointSmith types are copied and then converted with amzeu.
-                if(p.m_bNormalized) 
+                // A PointSmith that is not yet normalized is scaled by the reference. Points of
+                // other IPointSmith types are copied and then converted with amzeu.
+                if(!p.m_bNormalized) 
                 {
                     p = p.amwhh(m_dRefValue);
                 }

@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 // The grid is dirty when any grid setting has changed, when visible angular ticks
                 // have no cached execution, or when visible angular labels have no drawer yet.
-                if (!mucyb && (m_GridOptionsReal == null || !m_GridOptionsReal.m_bIsGridlineSettingsDirty) && (m_GridOptionsImg == null || !m_GridOptionsImg.m_bIsGridlineSettingsDirty) && (!m_AngularTickStyle.Visible || mucye != null))
+                if (!mucyb && (m_GridOptionsReal == null || !m_GridOptionsReal.m_bIsGridlineSettingsDirty) && (m_GridOptionsImg == null || !m_GridOptionsImg.m_bIsGridlineSettingsDirty) && (m_AngularTickStyle == null || !m_AngularTickStyle.Visible || mucye != null))
                 {
                     return m_bAngularLabelsVisible && mucyd == null;
                 }
@@ -1014,9 +1014,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (point is PointSmith)
             {
                 p = point as PointSmith;
-                // A PointSmith flagged as normalized goes through mttjz, and other values through
+                // A PointSmith not yet normalized goes through mttjz, and other values through
                 // mtwpb. Both take the reference value.
-                if (p.m_bNormalized)
+                if (!p.m_bNormalized)
                 {
                     p = p.mttjz(m_dRefValue);
                 }
