@@ -2790,7 +2790,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         }
                     }
                     m_dBeforeZoomMin = Math.Pow(m_dLogBase, logMin);
-                    m_dBeforeZoomMax = Math.Pow(m_dLogBase, m_dLogMinimum + newRange);
+                    m_dBeforeZoomMax = Math.Pow(m_dLogBase, logMin + newRange);
                 }
                 // A reversed or empty result is widened by the minimum range.
                 if (m_dBeforeZoomMax <= m_dBeforeZoomMin)

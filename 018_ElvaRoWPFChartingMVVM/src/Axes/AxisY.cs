@@ -2858,7 +2858,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 
 					m_dBeforeZoomMin = System.Math.Pow(m_dLogBase, dynamicVisualTicks);
-					m_dBeforeZoomMax = System.Math.Pow(m_dLogBase, m_dLogMinimum + dValueMultiply);
+					m_dBeforeZoomMax = System.Math.Pow(m_dLogBase, dynamicVisualTicks + dValueMultiply);
 				}
 
 				// The new maximum must exceed the new minimum. If adding cdMinRange is lost to

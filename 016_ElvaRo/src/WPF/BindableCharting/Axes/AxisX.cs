@@ -2578,7 +2578,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             {
                                 if (custGrids[i].m_style == CustomTickStyle.Grid ||
                                     custGrids[i].m_style == CustomTickStyle.Both)
-                                    aCustomTickColor[iCountColor] = custGrids[i].m_color.ToArgb();
+                                    aCustomTickColor[n] = custGrids[i].m_color.ToArgb();
                             }
 
                             ret2[n++] = custGrids[i].m_dValue;
@@ -2871,7 +2871,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         }
                     }
                     m_dBeforeZoomMin = Math.Pow(m_dLogBase, logMin);
-                    m_dBeforeZoomMax = Math.Pow(m_dLogBase, m_dLogMinimum + newRange);
+                    m_dBeforeZoomMax = Math.Pow(m_dLogBase, logMin + newRange);
                 }
                 // A reversed or empty result is widened by the minimum range.
                 if (m_dBeforeZoomMax <= m_dBeforeZoomMin)

@@ -2890,7 +2890,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         }
                     }
                     m_dBeforeZoomMin = Math.Pow(m_dLogBase, logMinimum);
-                    m_dBeforeZoomMax = Math.Pow(m_dLogBase, m_dLogMinimum + newRange);
+                    m_dBeforeZoomMax = Math.Pow(m_dLogBase, logMinimum + newRange);
                 }
                 // Forces the maximum above the minimum by cdMinRange. If that addition is lost to
                 // rounding, rbqcl widens the limits.

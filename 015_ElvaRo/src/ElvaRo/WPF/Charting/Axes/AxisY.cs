@@ -2386,7 +2386,7 @@ namespace ElvaRo.WPF.Charting.Axes
                             log_X * (pointEnd1.Y - bottom + divHeight * Math.Log(m_dTouchV1, m_dLogBase) / log_X) / divHeight;
                     }
                     m_dBeforeZoomMin = (Math.Pow(m_dLogBase, min2));
-                    m_dBeforeZoomMax = (Math.Pow(m_dLogBase, m_dLogMinimum + log_X));
+                    m_dBeforeZoomMax = (Math.Pow(m_dLogBase, min2 + log_X));
                 }
                 // The new maximum is kept above the minimum, by at least cdMinRange.
                 if (m_dBeforeZoomMax <= m_dBeforeZoomMin)
@@ -2484,7 +2484,7 @@ namespace ElvaRo.WPF.Charting.Axes
                             {
                                 if (custGrids[i].m_style == CustomTickStyle.Grid ||
                                     custGrids[i].m_style == CustomTickStyle.TickAndGrid)
-                                    aCustomTickColor[iCountColor] = custGrids[i].m_color.ToArgb();
+                                    aCustomTickColor[n] = custGrids[i].m_color.ToArgb();
                             }
 
                             ret2[n++] = custGrids[i].m_dValue;

@@ -2792,7 +2792,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 
 				m_dBeforeZoomMin = Math.Pow(m_dLogBase, num13);
-				m_dBeforeZoomMax = Math.Pow(m_dLogBase, m_dLogMinimum + num4);
+				m_dBeforeZoomMax = Math.Pow(m_dLogBase, num13 + num4);
 			}
 
 			// A collapsed or inverted result is widened by cdMinRange, so the range always keeps a
