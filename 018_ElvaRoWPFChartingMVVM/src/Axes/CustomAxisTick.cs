@@ -74,6 +74,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             // UI
             SetCurrentValue(ColorProperty, m_colorUI);
+            SetCurrentValue(LineLengthProperty, m_iLength);
 
             #endregion
         }

@@ -69,6 +69,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			SetCurrentValue(LabelTextProperty, m_strText);
 			SetCurrentValue(AxisValueProperty, m_dValue);
 			SetCurrentValue(ColorProperty, m_colorUI);
+			SetCurrentValue(LineLengthProperty, m_iLength);
 		}
 
 		/// <summary>
@@ -251,8 +252,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		}
 
 		/// <summary>
-		/// The default is 5 while m_iLength starts at 10, so a tick made by the shorter
-		/// constructors draws at 10 until LineLength is set.
+		/// The default is 5 while m_iLength starts at 10, so the shorter constructors seed
+		/// LineLength from m_iLength to keep the two in step.
 		/// </summary>
 		public static readonly DependencyProperty LineLengthProperty =
 			RegisterDependencyProperty<int, CustomAxisTick>("LineLength",

@@ -78,6 +78,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             // UI
             SetCurrentValue(ColorProperty, m_colorUI);
+            SetCurrentValue(LineLengthProperty, m_iLength);
 
             #endregion
         }

@@ -49,6 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			SetCurrentValue( LabelTextProperty, m_strText );
 			SetCurrentValue( AxisValueProperty, m_dValue );
 			SetCurrentValue( ColorProperty, m_colorUI );
+			SetCurrentValue( LineLengthProperty, m_iLength );
 		}
 
 
