@@ -229,9 +229,9 @@ namespace ElvaRo.WPF.BindableCharting {
 				// content and the intensity scale is visible.
 				bool drawColorScaleBox = isPersistentIntensityInLegendBoxXY && legendBoxXY.m_legendBoxIntensityScale.m_bVisible;
 
-				// Span layouts fill row by row. The other layout branch fills column by column, so
+				// The horizontal row-span layout fills row by row. The other layout branch fills column by column, so
 				// the item order on screen differs between them.
-				if( legendBoxXY.m_layout == LegendBoxLayout.VerticalColumnSpan || legendBoxXY.m_layout == LegendBoxLayout.HorizontalRowSpan ) 
+				if( legendBoxXY.m_layout == LegendBoxLayout.HorizontalRowSpan ) 
 				{
 					// Batch draw optimization: Collect all text items into one list to be drawn at once...
 					int horizontalScrollBarValue = legendBoxXY.m_horizontalScrollBar != null ? (int)legendBoxXY.m_horizontalScrollBar.Value : 0;
