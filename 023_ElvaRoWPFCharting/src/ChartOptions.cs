@@ -197,5 +197,9 @@ namespace ElvaRo.WPF.Charting
 
 		internal MessageSeverity m_eChartMessageMinimumLevel = MessageSeverity.Warning;
 
+        protected override System.Windows.Freezable CreateInstanceCore()
+        {
+            return new ChartOptions();
+        }
     }
 }

@@ -414,14 +414,20 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     // The counter is raised while the change travels up and lowered afterwards.
                     // This stops the relay from starting a render of its own, and the single
-                    // render request below does it instead. An exception in the relay would leave
-                    // the counter raised.
+                    // render request below does it instead. The counter is lowered even when the
+                    // relay throws.
                     ++Chart.m_iBeginEndUpdateCount;
                 }
-                ChildPropertyChanged(this, this, flags, param);
-                lock (Chart.m_renderingStateLock)
+                try
                 {
-                    --Chart.m_iBeginEndUpdateCount;
+                    ChildPropertyChanged(this, this, flags, param);
+                }
+                finally
+                {
+                    lock (Chart.m_renderingStateLock)
+                    {
+                        --Chart.m_iBeginEndUpdateCount;
+                    }
                 }
 
                 Chart.RequestRenderingWpf();
@@ -923,6 +929,11 @@ namespace ElvaRo.WPF.BindableCharting
         #endregion Dependency property implementations
 
         #region Freezable implementations
+        protected override Freezable CreateInstanceCore()
+        {
+            return new ChartOptions();
+        }
+
         /// <summary>
         /// Copies the private state of the source instance into this instance.
         /// </summary>

@@ -209,5 +209,10 @@ namespace ElvaRo.WinForms.Charting
             // sent by default.
             set { m_eChartMessageMinimumLevel = value; }
         }
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return new ChartOptions();
+        }
     }
 }

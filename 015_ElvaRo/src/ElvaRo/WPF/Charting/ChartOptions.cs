@@ -189,5 +189,8 @@ namespace ElvaRo.WPF.Charting {
 				m_eChartMessageMinimumLevel = value;
 			}
 		}
+		protected override System.Windows.Freezable CreateInstanceCore() {
+			return new ChartOptions();
+		}
 	}
 }

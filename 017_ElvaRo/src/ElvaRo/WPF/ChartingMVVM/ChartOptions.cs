@@ -381,5 +381,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_bWheelRequiresFocus = options.m_bWheelRequiresFocus;
             base.ClonePrivates(sourceFreezable);
         }
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return new ChartOptions();
+        }
     }
 }
