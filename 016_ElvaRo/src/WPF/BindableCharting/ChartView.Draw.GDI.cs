@@ -136,10 +136,11 @@ namespace ElvaRo.WPF.BindableCharting
                 foreach (var marker in listEventMarkers)
                 {
                     bool bMultipleReturnValue = false;
-                    if (marker != null)
+                    if (marker == null)
                     {
-                        marker.SetSubNodeOwners(ls);
+                        continue;
                     }
+                    marker.SetSubNodeOwners(ls);
 
                     float resultX, resultY, resultY2;
                     // A marker whose location cannot be resolved is skipped. When the series gives
@@ -358,7 +359,7 @@ namespace ElvaRo.WPF.BindableCharting
                             // coordinates come back through listPoints, and the thresholds are
                             // shared by both marker lists.
                             PointFloat[] listPoints2 = ls.PointsToCoords(xAxisMin, xAxisMax, m_iClientSizeW,
-                                m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, xAxisMin, 1, out listPoints, 0, out listThresholds);
+                                m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, firstValueToDraw, 1, out listPoints, 0, out listThresholds);
                             if (listPoints2 != null)
                             {
                                 // An AreaSeries never draws low point markers, even when low
