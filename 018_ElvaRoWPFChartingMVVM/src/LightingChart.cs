@@ -32,8 +32,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		public ChildObjectCollection()
 		{
-			// Handlers and Owner are set here only; the copy and capacity constructors leave
-			// TriggerCollectionChanged null, so their AddRange and RemoveRange calls would throw.
 			Handlers = new List<CollectionChangedEventHandler>();
 			Owner = new WeakReference(null);
 			// The collection listens to its own CollectionChanged so every single-item change is
@@ -53,7 +51,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </param>
 		public ChildObjectCollection(IEnumerable<T> collection)
 			: base(collection)
-		{ }
+		{
+			TriggerCollectionChanged = this;
+			TriggerCollectionChanged.CollectionChanged +=
+				new NotifyCollectionChangedEventHandler(TriggerCollectionChanged_CollectionChanged);
+		}
 
 		/// <summary>
 		///  Initializes a new instance of the ChildObjectCollection class
@@ -64,7 +66,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </param>
 		public ChildObjectCollection(int capacity)
 			: base(capacity)
-		{ }
+		{
+			TriggerCollectionChanged = this;
+			TriggerCollectionChanged.CollectionChanged +=
+				new NotifyCollectionChangedEventHandler(TriggerCollectionChanged_CollectionChanged);
+		}
 
 		#endregion
 
@@ -433,7 +439,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			foreach (ChartNode item in items)
 			{
 				// Frozen items or owners keep their current owner.
-				if (item.m_owner != owner     // Don't define anything again
+				if (item != null
+					&& item.m_owner != owner     // Don't define anything again
 					&& !item.IsDisposed   // nothing changes
 					&& !owner.IsDisposed) // nothing changes
 				{
@@ -449,11 +456,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// <param name="owner"></param>
 		protected static void SetSubNodeOwners(IList items, LightningChart owner)
 		{
-			// Unlike the node overload, null items or non-ChartNode elements are not checked for
-			// here and would throw.
-			foreach (ChartNode item in items)
+			foreach (object obj in items)
 			{
-				if (item.m_owner != owner     // Don't define anything again
+				ChartNode item = obj as ChartNode;
+				if (item != null
+					&& item.m_owner != owner     // Don't define anything again
 					&& !item.IsDisposed)  // nothing changes
 				{
 					item.SetSubNodeOwners(owner);

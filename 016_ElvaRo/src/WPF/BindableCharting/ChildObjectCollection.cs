@@ -26,9 +26,9 @@ namespace ElvaRo.WPF.BindableCharting
             InvokeCollectionChanged(sender, e);
         }
 
-        public ChildObjectCollection(IEnumerable<T> collection) : base(collection) { }
+        public ChildObjectCollection(IEnumerable<T> collection) : base(collection) { m_thisAsINotifyCollectionChanged = this; m_thisAsINotifyCollectionChanged.CollectionChanged += new NotifyCollectionChangedEventHandler(ChildObjectCollection_CollectionChanged); }
 
-        public ChildObjectCollection(int capacity) : base(capacity) { }
+        public ChildObjectCollection(int capacity) : base(capacity) { m_thisAsINotifyCollectionChanged = this; m_thisAsINotifyCollectionChanged.CollectionChanged += new NotifyCollectionChangedEventHandler(ChildObjectCollection_CollectionChanged); }
 
         public void AddRange(IList<T> collection)
         {
@@ -199,14 +199,14 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     // Items already owned by this owner, and disposed items or owners, are
                     // skipped.
-                    if ((item.m_owner != owner) && !item.IsDisposed && !owner.IsDisposed) { item.SetSubNodeOwners(owner); }
+                    if ((item != null) && (item.m_owner != owner) && !item.IsDisposed && !owner.IsDisposed) { item.SetSubNodeOwners(owner); }
                 }
             }
         }
         protected static void SetSubNodeOwners(IList items, LightningChart owner)
         {
-            foreach (ChartNode item in items)
-            { if ((item.m_owner != owner) && !item.IsDisposed) { item.SetSubNodeOwners(owner); } }
+            foreach (object obj in items)
+            { ChartNode item = obj as ChartNode; if ((item != null) && (item.m_owner != owner) && !item.IsDisposed) { item.SetSubNodeOwners(owner); } }
         }
     }
 }

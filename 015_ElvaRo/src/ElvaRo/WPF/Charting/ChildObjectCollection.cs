@@ -27,9 +27,9 @@ namespace ElvaRo.WPF.Charting
             InvokeCollectionChanged(sender, e);
         }
 
-        public ChildObjectCollection(IEnumerable<T> collection) : base(collection) { }
+        public ChildObjectCollection(IEnumerable<T> collection) : base(collection) { m_thisAsINotifyCollectionChanged = this; m_thisAsINotifyCollectionChanged.CollectionChanged += new NotifyCollectionChangedEventHandler(ChildObjectCollection_CollectionChanged); }
 
-        public ChildObjectCollection(int capacity) : base(capacity) { }
+        public ChildObjectCollection(int capacity) : base(capacity) { m_thisAsINotifyCollectionChanged = this; m_thisAsINotifyCollectionChanged.CollectionChanged += new NotifyCollectionChangedEventHandler(ChildObjectCollection_CollectionChanged); }
 
         public void AddRange(IList<T> collection)
         {
@@ -185,14 +185,14 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Items already owned by this owner, and disposed items or owners, are
                     // skipped.
-                    if ((item.m_Parent != owner) && !item.IsDisposed && !owner.IsDisposed) { item.SetNewParent(owner); }
+                    if ((item != null) && (item.m_Parent != owner) && !item.IsDisposed && !owner.IsDisposed) { item.SetNewParent(owner); }
                 }
             }
         }
         protected static void SetSubNodeOwners(IList items, LightningChart owner)
         {
-            foreach (ChartNode item in items)
-            { if ((item.m_Parent != owner) && !item.IsDisposed) { item.SetNewParent(owner); } }
+            foreach (object obj in items)
+            { ChartNode item = obj as ChartNode; if ((item != null) && (item.m_Parent != owner) && !item.IsDisposed) { item.SetNewParent(owner); } }
         }
         /// <summary>
         /// Disposes the items that are disposable and empties the collection (016 ChildObjectCollection.cs:179-191).
