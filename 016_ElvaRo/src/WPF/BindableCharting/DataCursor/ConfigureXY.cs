@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
 
         // YAxisLabelBackground
         [Description("YAxisLabelBackground. This is a dependency property.")]
-        public bool YAxisLabelBackground { get => (bool)GetValue(YAxisLabelBackgroundProperty); set => SetValue(YAxisLabelBackgroundProperty, value); }
+        public Color YAxisLabelBackground { get => (Color)GetValue(YAxisLabelBackgroundProperty); set => SetValue(YAxisLabelBackgroundProperty, value); }
 
         public static readonly DependencyProperty XAxisLabelForegroundProperty = RegisterDependencyProperty<Color, ConfigureXY>(
             nameof(XAxisLabelForeground), Colors.Yellow, XAxisLabelForegroundChanged, null, null);
@@ -298,6 +298,9 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         void UpdateBindableProperties()
         {
             SetCurrentValue(XAxisLabelVisibleProperty, m_bXAxisLabelVisible);
+            SetCurrentValue(YAxisLabelVisibleProperty, m_bYAxisLabelVisible);
+            SetCurrentValue(XAxisLineVisibleProperty, m_bXAxisLineVisible);
+            SetCurrentValue(YAxisLineVisibleProperty, m_bYAxisLineVisible);
             SetCurrentValue(XAxisLabelUseSeriesColorProperty, m_bXAxisLabelUseSeriesColor);
             SetCurrentValue(YAxisLabelUseSeriesColorProperty, m_bYAxisLabelUseSeriesColor);
 

@@ -403,6 +403,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
     /// </summary>
     private void InitializeDPV_6oy() {
       SetCurrentValue(XAxisLabelVisibleProperty, m_bXAxisLabelVisible);
+      SetCurrentValue(YAxisLabelVisibleProperty, m_bYAxisLabelVisible);
+      SetCurrentValue(XAxisLineVisibleProperty, m_bXAxisLineVisible);
+      SetCurrentValue(YAxisLineVisibleProperty, m_bYAxisLineVisible);
       SetCurrentValue(XAxisLabelUseSeriesColorProperty, m_bXAxisLabelUseSeriesColor);
       SetCurrentValue(YAxisLabelUseSeriesColorProperty, m_bYAxisLabelUseSeriesColor);
       SetCurrentValue(YAxisLabelBorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_YAxisLabelBorderColor));
