@@ -123,9 +123,9 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         /// </summary>
         private void UpdateBindableProperties()
         {
-            // This pushes m_bShowColorIndicator, not m_bShowPolarAxisIndicator, into the
+            // This pushes m_bShowPolarAxisIndicator into the
             // ShowPolarAxisIndicator property.
-            SetCurrentValue(ShowPolarAxisIndicatorProperty, m_bShowColorIndicator);
+            SetCurrentValue(ShowPolarAxisIndicatorProperty, m_bShowPolarAxisIndicator);
             SetCurrentValue(ShowResultTableProperty, m_bShowResultTable);
             SetCurrentValue(TrackingPointStyleProperty, m_trackingPointStyle);
             SetCurrentValue(ConfigureProperty, m_Configure);
