@@ -367,7 +367,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
             double indicatorLabelAngle = 0;
             PointFloat labelLocation = new PointFloat();
             // This call writes the indicator pattern to m_ImgHaircrossLineBundle through its out
-            // parameter, so it replaces the circle pattern filled just above.
+            // parameter, so it replaces the circle pattern filled just above, which is freed first.
+            m_ImgHaircrossLineBundle?.Dispose();
             smithAxisWall.CreateValueIndicator(imgSmithValue.m_dReal, AxisSmith.AxisSuggestedLocation.Bottom, this.m_Configure.m_ImgLineStyle, new ViewSmithDataCursorResultGridTextStyle("Calibri", 12), (ColorRD)Color.FromArgb(255, 255, 255, 255), graphArea, axisRadius, out m_ImgHaircrossLineBundle, out indicatorLabel, ref indicatorLabelAngle, out labelLocation);
         }
 

@@ -354,6 +354,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // The out parameter replaces m_ddSmithAxisLineImg built above, so the imaginary line
             // drawn in Render is the grid arc for the normalised imaginary value. The text item,
             // angle and point outputs are not used.
+            m_ddSmithAxisLineImg.NullSafeDispose();
             axis.MakeGridDrawDataint(imgTextPosPSmith.ImgValue_Internal, AxisSmith.AxisDirection.Img, m_Configure.m_ImgLineStyle, new SharedFont("comic saints", 12), (ColorRD)Color.FromArgb(255, 255, 255, 255), rectangleRD, maxDiameter, out m_ddSmithAxisLineImg, out batchTextDrawItem, ref rotationAngle, out PointFloat pftest);
             #endregion
 
@@ -601,7 +602,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             // Labels and circles are drawn only while a closest item exists. The positions and
             // texts used here are the ones stored by the last UpdateData.
-            if (m_bShowSmithAxisIndicator && m_dataCursorItems.ClosestItem != null)
+            if (m_bShowSmithAxisIndicator && m_dataCursorItems.ClosestItem != null && m_Configure != null)
             {
                 ColorRD realStrokeColor = new ColorRD();
                 ColorRD imgStrokeColor = new ColorRD();

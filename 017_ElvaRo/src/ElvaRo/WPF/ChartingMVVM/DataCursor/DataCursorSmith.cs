@@ -351,8 +351,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                     X = 0.0f,
                     Y = 0.0f
                 };
-                // The imaginary guide drawing is replaced here through the out parameter,
-                // overwriting the arc created just above.
+                // The imaginary guide drawing is replaced here through the out parameter; the arc
+                // created just above is freed first.
+                m_imgLine?.Dispose();
                 theta_Axis.mudan(pointSmith3.RealValue, AxisSmith.rasob.mtylb, m_Configure.m_ImgLineStyle, new Font(StringResources.mudtt(80743), 12f), (ColorRD)System.Windows.Media.Color.FromArgb(255, 255, 255, 255), viewRect, halfDiameter, out m_imgLine, out valueLabel, ref num4, out pointFloat2);
               
             }
