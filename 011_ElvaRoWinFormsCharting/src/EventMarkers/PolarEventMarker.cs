@@ -99,7 +99,10 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     // always reassigned when any axis exists.
                     if (m_Chart.m_viewPolar.m_listAxesPolar.Count <= this.m_iAssignPolarAxisIndex)
                         this.m_iAssignPolarAxisIndex = 0;
-                    natkr = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                    if (m_iAssignPolarAxisIndex == -1)
+                        natkr = null;
+                    else
+                        natkr = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                 }
             }
 

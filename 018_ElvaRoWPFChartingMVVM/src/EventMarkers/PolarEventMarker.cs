@@ -120,9 +120,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                     {
                         m_iAssignPolarAxisIndex = 0;
                     }
-                    // A negative stored index such as -1 is not caught by the check above, so this
-                    // lookup runs with it as it is.
-                    m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                    // A stored index of -1 leaves the marker without an axis.
+                    if (m_iAssignPolarAxisIndex == -1)
+                        m_axisPolar = null;
+                    else
+                        m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                 }
             }
 
@@ -319,7 +321,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         }
         /// <summary>
         /// Maps the index to an axis in the owner's polar list; -1 clears the axis and any other
-        /// out-of-range index throws. Nothing happens until the marker has an owner.
+        /// out-of-range index throws. Without an owner the index is only stored.
         /// </summary>
         internal static void AssignPolarAxisIndexChanged(DependencyObject dobj, DependencyPropertyChangedEventArgs e)
         {
@@ -327,6 +329,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
             int index = (int)e.NewValue;
             ViewPolar viewPolar = (ViewPolar)that.m_owner;
+            if (viewPolar == null)
+                that.m_iAssignPolarAxisIndex = index;
             if (viewPolar != null)
             {
                 Axis oldAxis = that.m_axisPolar;

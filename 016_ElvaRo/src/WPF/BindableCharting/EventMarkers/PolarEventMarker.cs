@@ -182,7 +182,10 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
                 // axis instead of failing.
                 if (m_chart.m_viewPolar.m_listAxesPolar.Count <= m_iAssignPolarAxisIndex)
                     m_iAssignPolarAxisIndex = 0; // Set default assigning to first axis.
-                m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                if (m_iAssignPolarAxisIndex == -1)
+                    m_axisPolar = null;
+                else
+                    m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
             }
             return b;
         }
@@ -261,6 +264,8 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
             PolarEventMarker mark = (PolarEventMarker)d;
             Int32 val = (Int32)e.NewValue;
             ViewPolar view = (ViewPolar)mark.m_owner;
+            if (view == null)
+                mark.m_iAssignPolarAxisIndex = val;
             if (view != null)
             {
                 AxisPolar oldAxis = mark.m_axisPolar;

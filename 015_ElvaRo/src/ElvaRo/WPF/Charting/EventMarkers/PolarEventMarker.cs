@@ -93,11 +93,14 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             bool changed = base.SetNewParent(owner);
             if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && 0<m_Chart.m_viewPolar.m_listAxesPolar.Count)
             {
-                // An index that is out of range falls back to the first axis. A negative stored
-                // index (such as -1) is not caught by this check.
+                // An index that is out of range falls back to the first axis; -1 leaves the
+                // marker without an axis.
                 if (m_Chart.m_viewPolar.m_listAxesPolar.Count <= m_iAssignPolarAxisIndex)
                     m_iAssignPolarAxisIndex = 0;
-                m_axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                if (m_iAssignPolarAxisIndex == -1)
+                    m_axisPolar = null;
+                else
+                    m_axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
             }
             return changed;
         }

@@ -120,7 +120,10 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 					m_iAssignPolarAxisIndex = 0;
 				}
 
-				m_axisPolar = this.m_QueueAsynchronousTask.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+				if (m_iAssignPolarAxisIndex == -1)
+					m_axisPolar = null;
+				else
+					m_axisPolar = this.m_QueueAsynchronousTask.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
 			}
 			
 			return bChanged;		
@@ -255,6 +258,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			int iNew = (int)e.NewValue;
 
 			ViewPolar viewParent = (ViewPolar)d.m_ViewAxisOwner;
+			if (viewParent == null)
+				d.m_iAssignPolarAxisIndex = iNew;
 			if (viewParent != null)
 			{
 				AxisPolar axisOld = d.m_axisPolar;
