@@ -273,9 +273,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                         Double dX, dY;
                         m_axisSmith.CoordToValue(rD.X, rD.Y, out dX, out dY);
 
-                        // retrieveNewPosition false keeps the snapped or dragged m_pPos instead of
-                        // re-deriving it from the converted values.
-                        SetPosition(dX, dY, false, false);
+                        // m_pPos stays as snapped or dragged. The drag steps already stored these
+                        // values, so the final PositionChanged is raised here directly.
+                        SetValues(dX, dY);
+                        m_bPositionNeedsUpdating = false;
+                        invalidate(true);
                     }
                     else
                     {

@@ -131,9 +131,11 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 						double imgValue;
 						double realValue;
 						m_axisSmith.CoordToValue(coordsTemp.X, coordsTemp.Y, out realValue, out imgValue, false);
-						// RecalculatePoint is false so the snapped pixel position is kept instead
-						// of being replaced by a value-to-pixel round trip.
-						UpdatePosition(realValue, imgValue, false, false);
+						// The snapped pixel position is kept as it is. The drag steps already
+						// stored these values, so the final event is raised here directly.
+						SetImgRealPair(realValue, imgValue);
+						m_bPositionDirty = false;
+						EmitPosChanged();
 					}
 					else
 					{

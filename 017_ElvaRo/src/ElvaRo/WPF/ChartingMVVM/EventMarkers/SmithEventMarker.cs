@@ -206,9 +206,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                     {
                         double real, img;
                         m_axis.CoordToValue(ppt.X, ppt.Y, out real, out img, false);
-                        // updateCoord is false so the snapped or dragged coordinate stays as it is
-                        // and is not round-tripped through ValueToCoord.
-                        SetValues(real, img, false, false);
+                        // The snapped or dragged coordinate stays as it is. The drag steps already
+                        // stored these values, so the final update is raised here directly.
+                        StoreValues(real, img);
+                        m_bPositionDirty = false;
+                        UpdateAfterValueChange(true);
                     }
                     else
                     {
