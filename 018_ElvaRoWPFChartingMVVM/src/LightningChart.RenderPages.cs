@@ -446,8 +446,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         
                         if ((ls.m_iBinCountToRender >= 1) || bHasSeriesMarkers)
                         {
-                            global::tasqq ar = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr];
                             var iVisibleRange0Count = axisX.m_drawingSettings.ListVisibleRangePage0.Count;
+                            global::tasqq ar = (0 <= axisX.mudcr && axisX.mudcr < iVisibleRange0Count) ? axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr] : null;
                             
                             float fSegmentTop;
                             float fSegmentHeight;
@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 clipAreasDrawDatas.Add(null);
                             }
 
-                            if (_renderDepth && !gdiSkipClip)
+                            if (_renderDepth && isGDI && !gdiSkipClip)
                             {
                                 m_rdGDI.SetClipRect(rectClipResult);
                             }
@@ -643,8 +643,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        rectClipInter = new RectangleRD(axisRange.DrawRectangle.X, fSegmentTop,
-                            axisRange.DrawRectangle.Width, fSegmentHeight);
+                        RectangleRD rectRange = axisRange != null ? axisRange.DrawRectangle : rectClipOrig;
+                        rectClipInter = new RectangleRD(rectRange.X, fSegmentTop,
+                            rectRange.Width, fSegmentHeight);
                     }
 
                     rectClipInter.Intersect(rectClipOrig);

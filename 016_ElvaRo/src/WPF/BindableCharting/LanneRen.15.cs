@@ -127,11 +127,11 @@ namespace ElvaRo.WPF.BindableCharting
                         {
                             m_multiSeriesCommonProperties.SetupState[i] = bHasSeriesMarkers; // state: index data on/off
 
-                            // This assumes m_iVisibleRangeIndex0 is a valid index into
-                            // ListVisibleRangePage0. CreateClipRectForBlockSeries range-checks it
+                            // When m_iVisibleRangeIndex0 is not a valid index into
+                            // ListVisibleRangePage0, ar stays null. CreateClipRectForBlockSeries range-checks it
                             // again only before applying the range.
-                            AxisRange ar = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0];
                             var iVisibleRange0Count = axisX.m_drawingSettings.ListVisibleRangePage0.Count;
+                            AxisRange ar = (0 <= axisX.m_iVisibleRangeIndex0 && axisX.m_iVisibleRangeIndex0 < iVisibleRange0Count) ? axisX.m_drawingSettings.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0] : null;
 
                             if (1 < ls.m_iPointCountToRender)
                             {
@@ -256,8 +256,9 @@ namespace ElvaRo.WPF.BindableCharting
                     }
                     else
                     {
-                        rectClipInter = new RectangleRD(axisRange.DrawRectangle.X, fSegmentTop,
-                            axisRange.DrawRectangle.Width, fSegmentHeight);
+                        RectangleRD rectRange = axisRange != null ? axisRange.DrawRectangle : rectClipOrig;
+                        rectClipInter = new RectangleRD(rectRange.X, fSegmentTop,
+                            rectRange.Width, fSegmentHeight);
                     }
 
                     rectClipInter.Intersect(rectClipOrig);
@@ -359,8 +360,8 @@ namespace ElvaRo.WPF.BindableCharting
                         
                         if ((ls.m_iBinCountToRender >= 1) || bHasSeriesMarkers)
                         {
-                            AxisRange ar = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0];
                             var iVisibleRange0Count = axisX.m_drawingSettings.ListVisibleRangePage0.Count;
+                            AxisRange ar = (0 <= axisX.m_iVisibleRangeIndex0 && axisX.m_iVisibleRangeIndex0 < iVisibleRange0Count) ? axisX.m_drawingSettings.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0] : null;
                             
                             float fSegmentTop;
                             float fSegmentHeight;
@@ -427,7 +428,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 clipAreasDrawDatas.Add(null);
                             }
 
-                            if (_renderDepth && !gdiSkipClip)
+                            if (_renderDepth && isGDI && !gdiSkipClip)
                             {
                                 m_rdGDI.SetClipRect(rectClipResult);
                             }
@@ -566,7 +567,7 @@ namespace ElvaRo.WPF.BindableCharting
                 }
 
                 // for each assigned visible range
-                if(axisX.m_drawingSettings.ListVisibleRangePage0 != null && 0 <= axisX.m_drawingSettings.ListVisibleRangePage0.Count)
+                if(axisX.m_drawingSettings.ListVisibleRangePage0 != null && 0 < axisX.m_drawingSettings.ListVisibleRangePage0.Count)
                 {
                     for (int j = 0; j < axisX.m_drawingSettings.ListVisibleRangePage0.Count; j++)
                     {

@@ -460,10 +460,9 @@ namespace ElvaRo.WPF.BindableCharting
                     m_rdGDI.SetClipRect(rectGridSegmentClip);
                     bDrewSegment = true;
                 }
-                // The check 0 <= Count is true whenever the list exists, so an empty list falls
-                // into this branch and draws no grid. The else branch draws over the full axis
-                // range only when the list is null.
-                if (axisX.m_drawingSettings.ListVisibleRangePage0 != null && 0 <= axisX.m_drawingSettings.ListVisibleRangePage0.Count)
+                // A missing or empty list falls to the else branch, which draws over the full axis
+                // range.
+                if (axisX.m_drawingSettings.ListVisibleRangePage0 != null && 0 < axisX.m_drawingSettings.ListVisibleRangePage0.Count)
                 {
                     for (int i = 0; i < axisX.m_drawingSettings.ListVisibleRangePage0.Count; i++)
                     {

@@ -837,9 +837,8 @@ namespace ElvaRo.WPF.Charting
           this.m_rd.SetClipRect(segmentRect);
           clipSet = true;
         }
-        // A non-null list always passes the count check, so an empty list draws nothing, while a
-        // null list falls back to drawing once over the axis minimum and maximum.
-        if (xAxis.m_segments.ListVisibleRangePage0 != null && 0 <= xAxis.m_segments.ListVisibleRangePage0.Count)
+        // A null or empty list falls back to drawing once over the axis minimum and maximum.
+        if (xAxis.m_segments.ListVisibleRangePage0 != null && 0 < xAxis.m_segments.ListVisibleRangePage0.Count)
         {
           for (int rangeIndex = 0; rangeIndex < xAxis.m_segments.ListVisibleRangePage0.Count; rangeIndex++)
           {

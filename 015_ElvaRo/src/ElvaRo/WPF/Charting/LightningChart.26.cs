@@ -625,9 +625,8 @@ namespace ElvaRo.WPF.Charting
                     this.m_rdGDI.SetClipRect(rect);
                     doSegmentedXArea = true;
                 }
-                // The count test is always true for a list that is not null, so the else branch
-                // runs only when the list is null. It then draws the whole axis range.
-                if (a.m_segments.ListVisibleRangePage0 != null && 0 <= a.m_segments.ListVisibleRangePage0.Count)
+                // A null or empty list goes to the else branch, which draws the whole axis range.
+                if (a.m_segments.ListVisibleRangePage0 != null && 0 < a.m_segments.ListVisibleRangePage0.Count)
 				{
 					for (int j = 0; j < a.m_segments.ListVisibleRangePage0.Count; j++)
 					{
