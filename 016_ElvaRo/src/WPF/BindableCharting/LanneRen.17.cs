@@ -204,6 +204,10 @@ namespace ElvaRo.WPF.BindableCharting
                     continue;
                 }
                 lineCollections.RaiseBeforeSeriesRenderingEvent(ref skipThisAxisX);
+                if (skipThisAxisX)
+                {
+                    continue;
+                }
                 // The before-rendering event may change the clip, so every collection starts again
                 // from the saved original rectangle. Without this, one collection's segment clip
                 // would carry over to the next one.

@@ -515,6 +515,10 @@ namespace ElvaRo.WPF.Charting
 							if (axisY != null)
 							{
 								collection.RaiseBeforeSeriesRenderingEvent(ref skipSeries);
+								if (skipSeries)
+								{
+									continue;
+								}
 								graphArea = fullArea;
 								float offset;
 								float size;
