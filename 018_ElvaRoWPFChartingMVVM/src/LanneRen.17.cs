@@ -601,9 +601,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_bMapDataDirty = true;
 				return;
 			}
-			// A reversed Y axis renders in inverted screen coordinates. The state is reset to
-			// Screen at the end so later drawing is unaffected.
-			if (map.m_axisY.m_bReversed == true)
+			// Culling is switched off when exactly one axis is reversed, as in the intensity path.
+			// The state is reset at the end so later drawing is unaffected.
+			if (map.m_axisY.m_bReversed ^ map.m_axisX.m_bReversed)
 			{
 				m_rd.SetRenderState(RenderState.CullMode, Cull.None);
 			}
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
 				}
-				amxwi(map, seriesLayerIndex, (map.m_aLayers.Length - 1));
+				amxwi(map, Math.Max(0, seriesLayerIndex), (map.m_aLayers.Length - 1));
 				RenderHighlightedArea(map);
 			}
 		}

@@ -174,9 +174,8 @@ namespace ElvaRo.WPF.BindableCharting
                 return;
             }
 
-            // Here only the Y axis decides culling, unlike the intensity path, which looks at both
-            // axes.
-            if (map.m_yAxis.m_bReversed)
+            // Culling is switched off when exactly one axis is reversed, as in the intensity path.
+            if (map.m_yAxis.m_bReversed ^ map.m_xAxis.m_bReversed)
             {
                 m_rd.SetRenderState(RenderState.CullMode, Cull.None);
             }
@@ -403,7 +402,7 @@ namespace ElvaRo.WPF.BindableCharting
                     m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
                 }
 
-                DrawMapToCurrentSurface(map, intensitySeriesBeforeLayer, map.m_aLayers.Length - 1);
+                DrawMapToCurrentSurface(map, Math.Max(0, intensitySeriesBeforeLayer), map.m_aLayers.Length - 1);
                 DrawHighlightedMapItem(map);
             }
         }

@@ -659,9 +659,8 @@ namespace ElvaRo.WPF.Charting
                 rbjed = true;
                 return;
             }
-            // The flag chosen here depends only on the Y axis reversal. In rbjvl the X axis
-            // reversal is combined in as well.
-            if (map.m_axisY.m_bReversed)
+            // Culling is switched off when exactly one axis is reversed, as in rbjvl.
+            if (map.m_axisY.m_bReversed ^ map.m_axisX.m_bReversed)
             {
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
             }
@@ -844,7 +843,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                 }
-                DrawMap(map, splitLayerIndex, map.m_aLayers.Length - 1);
+                DrawMap(map, global::System.Math.Max(0, splitLayerIndex), map.m_aLayers.Length - 1);
                 rbjvo(map);
             }
         }
