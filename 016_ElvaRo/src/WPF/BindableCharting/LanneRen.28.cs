@@ -281,6 +281,8 @@ namespace ElvaRo.WPF.BindableCharting
                                                 m_rdGDI.AddDrawDataToStencil(DDbg);
                                                 m_rdGDI.ExcludeDrawDataFromStencil(DDclipArea);
                                                 m_rdGDI.ApplyStencil();
+                                                DrawData.Dispose(DDbg);
+                                                DrawData.Dispose(DDclipArea);
                                             }
 
                                             // For SVG output the clip is applied only after the
@@ -431,6 +433,8 @@ namespace ElvaRo.WPF.BindableCharting
                                                 m_rdGDI.AddDrawDataToStencil(DDbg);
                                                 m_rdGDI.ExcludeDrawDataFromStencil(DDclipArea);
                                                 m_rdGDI.ApplyStencil();
+                                                DrawData.Dispose(DDbg);
+                                                DrawData.Dispose(DDclipArea);
                                             }
 
                                             if (!bNotSVG)
@@ -510,8 +514,8 @@ namespace ElvaRo.WPF.BindableCharting
             // the clip-area call.
             float yGraphTop = 0.0f, yGraphHeight = 0.0f;
             float yValueCoord;
-            // This flag is shared by all lines in the loop. Once a handler cancels one line, every
-            // later line in the same call is skipped as well.
+            // This flag is reset for each line, so a handler cancelling one line skips only that
+            // line.
             bool bIsCancelled = false;
             YAxesLayout enumSecondaryYAxisLayout = YAxesLayout.Layered;
             if (m_viewXY.m_axisLayout != null)
@@ -549,6 +553,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 
 
+                            bIsCancelled = false;
                             constantLineSeries.RaiseBeforeSeriesRenderingEvent(ref bIsCancelled);
                             if (!bIsCancelled)
                             {

@@ -64,6 +64,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         constantLine.m_axisY.GetGraphSegmentTopAndHeight(
                             out segmentTop,
                             out segmentHeight);
+                        skipLine = false;
                         constantLine.RaiseBeforeSeriesRenderingEvent(ref skipLine);
                         if (!skipLine) {
                             float gap = -1;
