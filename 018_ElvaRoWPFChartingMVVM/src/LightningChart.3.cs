@@ -1014,12 +1014,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Off the dispatcher thread, a marker action is posted after the
                             // events. BeginInvoke at the same priority runs in posting order, so
                             // once amykn is signalled the queued handlers have run. After 10 s
-                            // this throws outside the try block and leaves RenderFrame.
+                            // the frame is released and this throws out of RenderFrame.
                             dcnem dispatcherSignal = new dcnem();
                             dispatcherSignal.amykn = new System.Threading.ManualResetEvent(false);
                             base.Dispatcher.BeginInvoke(new Action(dispatcherSignal.amyko));
                             if (!dispatcherSignal.amykn.WaitOne(10000))
                             {
+                                base.Dispatcher.BeginInvoke(new Action(dispatcherSignal.amykn.Dispose));
+                                m_bWaitingForFrame = false;
+                                lock (m_renderingStateLock)
+                                {
+                                    if (m_renderingState == RenderingState.Drawing)
+                                        m_renderingState = RenderingState.DrawingEnabled;
+                                }
+                                if (m_spinLockAllowRendering.IsHeld)
+                                    m_spinLockAllowRendering.Exit();
                                 throw new Exception("Event precessing from STA in LightningChart timed out while raising.");
                             }
                             dispatcherSignal.amykn.Dispose();

@@ -942,12 +942,19 @@ namespace ElvaRo.WPF.BindableCharting
                     if (!bDispatcherThreadAccess)
                     {
                         // Off the dispatcher thread, this blocks until the dispatcher has
-                        // processed the posted events, for at most 10 s. A timeout throws out of
-                        // the method, and FinishDrawChartMain is then not called.
+                        // processed the posted events, for at most 10 s. A timeout releases the
+                        // frame through FinishDrawChartMain and then throws out of the method.
                         System.Threading.ManualResetEvent mre = new System.Threading.ManualResetEvent(false);
                         this.Dispatcher.BeginInvoke(new Action(() => { mre.Set(); }));
                         if(!mre.WaitOne(10000))
                         {
+                            this.Dispatcher.BeginInvoke(new Action(() => { mre.Dispose(); }));
+                            lock (m_renderingStateLock)
+                            {
+                                if (m_renderingState == RenderingState.Drawing)
+                                    m_renderingState = RenderingState.DrawingEnabled;
+                            }
+                            FinishDrawChartMain();
                             throw new Exception("Timeout on thread sync. Main thread did not respond fast enough!");
                         }
                         mre.Dispose();

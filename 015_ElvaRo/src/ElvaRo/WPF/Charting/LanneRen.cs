@@ -863,7 +863,18 @@ namespace ElvaRo.WPF.Charting
                         barrier.m_mre = new global::System.Threading.ManualResetEvent(false);
                         Dispatcher.BeginInvoke((Delegate)new Action(barrier.Signal), new object[0]);
                         if (!barrier.m_mre.WaitOne(10000))
+                        {
+                            Dispatcher.BeginInvoke(new Action(barrier.m_mre.Dispose));
+                            m_bWaitingForFrame = false;
+                            lock (m_renderStateLock)
+                            {
+                                if (m_viewXYRenderState == LightningChart.ViewXYRenderState.Rendering)
+                                    m_viewXYRenderState = LightningChart.ViewXYRenderState.Idle;
+                            }
+                            if (m_lockRender.IsHeld)
+                                m_lockRender.Exit();
                             throw new Exception("Deadlock?");
+                        }
                         barrier.m_mre.Dispose();
                     }
                 }

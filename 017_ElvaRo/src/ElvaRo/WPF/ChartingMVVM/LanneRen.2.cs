@@ -1023,6 +1023,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 						base.Dispatcher.BeginInvoke(new Action(dispatcherSync.Set), new object[0]);
 						if (!dispatcherSync.Signal.WaitOne(10000))
 						{
+							base.Dispatcher.BeginInvoke(new Action(dispatcherSync.Signal.Dispose), new object[0]);
+							this.m_bWaitingForFrame = false;
+							lock (this.m_stateLock)
+							{
+								if (this.m_renderState == RenderState.Rendering)
+									this.m_renderState = RenderState.Idle;
+							}
+							if (this.m_renderLock.IsHeld)
+								this.m_renderLock.Exit();
 							throw new Exception(EncodedStrings.Get(34512));
 						}
 						dispatcherSync.Signal.Dispose();
