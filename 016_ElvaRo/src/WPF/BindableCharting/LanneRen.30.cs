@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.BindableCharting
 				}
 				else if (m_chartType == ActiveView.ViewPie3D)
 				{
-					m_viewPie3D.Zoom(Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7), (dScaleFactor < 1) ? -1 : 1);
+					m_viewPie3D.Zoom(Math.Pow(m_viewPie3D.m_zoomPanOptions.m_dZoomFactor, 0.7), (dScaleFactor < 1) ? -1 : 1);
 				}
 
 				#endregion

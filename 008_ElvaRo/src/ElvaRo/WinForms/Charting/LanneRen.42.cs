@@ -668,7 +668,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     else if (m_chartType == ActiveView.ViewPie3D)
                     {
-                        m_viewPie3D.ZoomCameraDistance(Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7), _rate < 1 ? -1 : 1);
+                        m_viewPie3D.ZoomCameraDistance(Math.Pow(m_viewPie3D.m_zoomPanOptions.m_dZoomFactor, 0.7), _rate < 1 ? -1 : 1);
                         paint_enabled = true;
                     }
                     else if (m_chartType == ActiveView.ViewPolar || m_chartType == ActiveView.ViewSmith)

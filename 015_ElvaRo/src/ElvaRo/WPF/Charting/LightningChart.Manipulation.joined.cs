@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else if (m_chartType == ActiveView.ViewPie3D)
                 {
-                    m_viewPie3D.ZoomCameraDistance(Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7), (dScaleFactor < 1) ? -1 : 1);
+                    m_viewPie3D.ZoomCameraDistance(Math.Pow(m_viewPie3D.m_zoomPanOptions.m_dZoomFactor, 0.7), (dScaleFactor < 1) ? -1 : 1);
                 }
                 else if (m_chartType == ActiveView.ViewPolar || m_chartType == ActiveView.ViewSmith)
                 {

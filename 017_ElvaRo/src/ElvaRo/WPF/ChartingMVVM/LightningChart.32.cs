@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else if (this.m_chartType == ActiveView.ViewPie3D)
                 {
-                    double spinTowardsX_deg = Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7);
+                    double spinTowardsX_deg = Math.Pow(m_viewPie3D.m_zoomPanOptions.m_dZoomFactor, 0.7);
                     this.m_viewPie3D.MT_Zoom(spinTowardsX_deg, dDeltaZoomAreaScale < 1.0 ? -1 : +1);
                 }
                 else if (this.m_chartType == ActiveView.ViewPolar || this.m_chartType == ActiveView.ViewSmith)
