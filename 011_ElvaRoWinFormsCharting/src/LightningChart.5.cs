@@ -294,7 +294,8 @@ namespace ElvaRo.WinForms.Charting
 
             // Exports run in Sync update mode until SetGlobalChartUpdate restores the captured
             // type.
-            m_renderOptions.UpdateType = ChartUpdateTypes.Sync;
+            if ((object)m_renderOptions != null)
+                m_renderOptions.UpdateType = ChartUpdateTypes.Sync;
         }
         /// <summary>
         /// Runs once on the first SwapChainFrameDone after a sized file export; it unsubscribes

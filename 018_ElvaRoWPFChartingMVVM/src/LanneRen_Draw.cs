@@ -196,7 +196,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 WaitForFrameTime(waitTime);
             }
-            m_renderOptions.UpdateType = ChartUpdateTypes.Sync;
+            if (m_renderOptions != null)
+                m_renderOptions.UpdateType = ChartUpdateTypes.Sync;
         }
 
         /// <summary>

@@ -792,7 +792,8 @@ namespace ElvaRo.WPF.BindableCharting
 			}
 
 			// Rest of the saving to file can be rendered now as fast as possible.
-			m_renderOptions.UpdateType = ChartUpdateTypes.Sync;
+			if (m_renderOptions != null)
+				m_renderOptions.UpdateType = ChartUpdateTypes.Sync;
 		}
 
 		// This is used when rendering was requested to another dimension than current chart size.

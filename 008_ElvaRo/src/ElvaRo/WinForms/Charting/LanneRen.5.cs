@@ -828,7 +828,8 @@ namespace ElvaRo.WinForms.Charting
 
 			// The caller's update type is returned in updateType so that ibiiy can restore it.
 			// Until then, rendering is forced to Sync.
-			m_renderOptions.UpdateType = ChartUpdateTypes.Sync;
+			if (m_renderOptions != null)
+				m_renderOptions.UpdateType = ChartUpdateTypes.Sync;
 		}
 
 		private void ibijc()

@@ -299,7 +299,8 @@ namespace ElvaRo.WPF.Charting
       {
         RenderViaDC_CalculateWaitingTime( minElapsedTime );
       }
-      m_renderOptions.UpdateType = ChartUpdateTypes.Sync;
+      if( m_renderOptions != null )
+        m_renderOptions.UpdateType = ChartUpdateTypes.Sync;
     }
 
     /// <summary>

@@ -327,7 +327,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (0 < pauseRenderingTime)
 				WaitForFrameInterval(pauseRenderingTime);
 
-			m_renderOptions.UpdateType = ChartUpdateTypes.Sync;
+			if (m_renderOptions != null)
+				m_renderOptions.UpdateType = ChartUpdateTypes.Sync;
 		}
 
 
