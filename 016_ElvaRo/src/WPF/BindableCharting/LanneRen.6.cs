@@ -113,6 +113,7 @@ namespace ElvaRo.WPF.BindableCharting
 		{
 			m_bMouseIsOver = false;
 			m_mouseEventArgsAtLeave = true;
+			m_mouseStateAtLeave = new InteractiveDeviceButtonState(new System.Windows.Input.MouseEventArgs(Mouse.PrimaryDevice, Environment.TickCount).ToUserDeviceEventArgs(this, UserInteractiveDeviceEventType.Moved));
 			// The reset is skipped while a button is held at leave, so a drag that goes outside
 			// and comes back can continue.
 			if (!m_mouseStateAtLeave.IsAnyButtonDown())

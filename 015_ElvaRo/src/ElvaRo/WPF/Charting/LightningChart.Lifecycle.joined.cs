@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.Charting
         }
 
         // Whether the pointer left the chart since it last entered, and the button states then (016 LightningChart.Fields
-        // m_mouseEventArgsAtLeave / m_mouseStateAtLeave; the latter is set by nothing in any flavour, as in 016).
+        // m_mouseEventArgsAtLeave / m_mouseStateAtLeave; the latter is recorded in OnMouseLeave, as in 016).
         internal bool m_mouseEventArgsAtLeave;
         internal ElvaRo.WPF.Charting.Views.DeviceButtonStates m_mouseStateAtLeave;
 
@@ -376,6 +376,7 @@ namespace ElvaRo.WPF.Charting
         {
             rbjdj = false;
             m_mouseEventArgsAtLeave = true;
+            m_mouseStateAtLeave = new ElvaRo.WPF.Charting.Views.DeviceButtonStates(new System.Windows.Input.MouseEventArgs(Mouse.PrimaryDevice, Environment.TickCount).ToUserDeviceEventArgs(this, UserInteractiveDeviceEventType.Moved));
             // The reset is skipped while a button is held at leave, so a drag that goes outside
             // and comes back can continue.
             if (!m_mouseStateAtLeave.IsAnyButtonPressed())
