@@ -40,7 +40,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		}
 		// The placement is cached in amxab. It is recomputed only when none exists or when this
 		// title equals view.anaby.amuyx.
-		if (m_titlePosition == null || (view != null && m_title == view.m_mousedObject.Item))
+		if (m_titlePosition == null || (view != null && view.m_mousedObject != null && m_title == view.m_mousedObject.Item))
 		{
 			m_titlePosition = CalculateTitlePlacement(view, amxcp);
 		}
@@ -60,7 +60,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		m_title.UpdateDrawRectWPF();
 		m_PaintRectangle(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, bLinePrimitive: false);
 		items.AddRange(m_title.m_shadow.CreateShadowTexts(titleItem));
-		if (view != null && m_title == view.m_mousedObject.Item && m_title.m_mouseHighlight != 0)
+		if (view != null && view.m_mousedObject != null && m_title == view.m_mousedObject.Item && m_title.m_mouseHighlight != 0)
 		{
 			titleItem.m_color = GetHighlightColor(m_title);
 		}

@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // so if we calculate this each time we only get the last titles position.
                 // Or we can add position field to the ChartTitle class.
                 if (m_titlePosition == null ||
-                    (view != null && m_title == view.m_mousedObject.Item))
+                    (view != null && view.m_mousedObject != null && m_title == view.m_mousedObject.Item))
                 {
                     // The position is cached in m_titlePosition. It is worked out again only on
                     // the first call or while this title is the moused item, so dragging moves it.
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 
                 // Observe mouse status 
-                if (view != null &&
+                if (view != null && view.m_mousedObject != null &&
                     m_title == view.m_mousedObject.Item &&
                     m_title.m_mouseHighlight != ElvaRo.WPF.BindableCharting.Highlight.None)
                 {
