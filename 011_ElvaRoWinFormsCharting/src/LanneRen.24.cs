@@ -713,7 +713,8 @@ namespace ElvaRo.WinForms.Charting
                                     || series.m_intensitySeriesStencil.m_listSubtractiveStencilData is null
                                     || 0 >= series.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
                                 {
-                                    this.m_rd.mcrim(this.oapjc);
+                                    if (series.m_aClipAreas is null || series.m_aClipAreas.Count == 0)
+                                        this.m_rd.mcrim(this.oapjc);
                                 }
                             }
                         }
@@ -784,7 +785,8 @@ namespace ElvaRo.WinForms.Charting
                                     series.m_intensitySeriesStencil.m_listSubtractiveStencilData is null
                                     || 0 >= series.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
                                 {
-                                    this.m_rd.mcrim(this.oapjc);
+                                    if (series.m_aClipAreas is null || series.m_aClipAreas.Count == 0)
+                                        this.m_rd.mcrim(this.oapjc);
                                 }
                             }
                         }

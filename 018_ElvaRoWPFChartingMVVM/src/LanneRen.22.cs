@@ -747,7 +747,7 @@ public partial class LightningChart : IWeakEventListener
 
                                                 if (isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listAdditiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
                                                 {
-                                                    if (isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listSubtractiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
+                                                    if ((isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listSubtractiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count) && (isb.m_aClipAreas == null || isb.m_aClipAreas.Count == 0))
                                                     {
                                                         m_rd.DrawDataAsStencil(m_ddFillChartStencil);
                                                     }
@@ -823,7 +823,7 @@ public partial class LightningChart : IWeakEventListener
 
                                                 if (isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listAdditiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
                                                 {
-                                                    if (isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listSubtractiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
+                                                    if ((isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listSubtractiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count) && (isb.m_aClipAreas == null || isb.m_aClipAreas.Count == 0))
                                                     {
                                                         m_rd.DrawDataAsStencil(m_ddFillChartStencil);
                                                     }
@@ -922,6 +922,7 @@ public partial class LightningChart : IWeakEventListener
 
             // Restores the cull mode that the per-series setting to None replaced.
             this.m_rd.SetRenderState(RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
+            this.m_rd.SetClipRect(rectClip);
         }
 
     /// <summary>

@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                                                 if (isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listAdditiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
                                                 {
-                                                    if (isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listSubtractiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
+                                                    if ((isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listSubtractiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count) && (isb.m_aClipAreas == null || isb.m_aClipAreas.Count == 0))
                                                     {
                                                         m_rd.DrawDataAsStencil(m_ddFillChartStencil);
                                                     }
@@ -798,7 +798,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                                                 if (isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listAdditiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
                                                 {
-                                                    if (isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listSubtractiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
+                                                    if ((isb.m_intensitySeriesStencil == null || isb.m_intensitySeriesStencil.m_listSubtractiveStencilData == null || 0 >= isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count) && (isb.m_aClipAreas == null || isb.m_aClipAreas.Count == 0))
                                                     {
                                                         m_rd.DrawDataAsStencil(m_ddFillChartStencil);
                                                     }
@@ -897,6 +897,7 @@ namespace ElvaRo.WPF.BindableCharting
 
             // Restores the cull mode that the per-series setting to None replaced.
             this.m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+            this.m_rd.SetClipRect(rectClip);
         }
 
         /// <summary>

@@ -522,7 +522,8 @@ namespace ElvaRo.WinForms.Charting {
 												if (( intensityGridSeries.m_intensitySeriesStencil == null ) ||
 													( intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData == null ) ||
 													( 0 >= intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count )) {
-													this.m_rd.DrawDataAsStencil(lmtke);
+													if (intensityGridSeries.m_aClipAreas == null || intensityGridSeries.m_aClipAreas.Count == 0)
+														this.m_rd.DrawDataAsStencil(lmtke);
 												}
 											}
 										}
@@ -576,7 +577,8 @@ namespace ElvaRo.WinForms.Charting {
 											if (( intensityGridSeries.m_intensitySeriesStencil == null ) ||
 												( intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData == null ) ||
 												( 0 >= intensityGridSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count )) {
-												this.m_rd.DrawDataAsStencil(lmtke);
+												if (intensityGridSeries.m_aClipAreas == null || intensityGridSeries.m_aClipAreas.Count == 0)
+													this.m_rd.DrawDataAsStencil(lmtke);
 											}
 										}
 									}
@@ -641,6 +643,7 @@ namespace ElvaRo.WinForms.Charting {
 			}
 			// Restores the state set before each series was drawn.
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
+			this.m_rd.SetClipRect(oGraphArea);
 		}
 
 		/// <summary>

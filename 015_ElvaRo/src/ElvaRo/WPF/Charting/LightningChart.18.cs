@@ -711,7 +711,8 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if ((series.m_intensitySeriesStencil == null) || (series.m_intensitySeriesStencil.m_listSubtractiveStencilData == null) || (0 >= series.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count))
                                 {
-                                    m_rd.DrawDataAsStencil(rbjem);
+                                    if ((series.m_aClipAreas == null) || (series.m_aClipAreas.Count == 0))
+                                        m_rd.DrawDataAsStencil(rbjem);
                                 }
                             }
                         }
@@ -786,7 +787,8 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if ((series.m_intensitySeriesStencil == null) || (series.m_intensitySeriesStencil.m_listSubtractiveStencilData == null) || (0 >= series.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count))
                                 {
-                                    m_rd.DrawDataAsStencil(rbjem);
+                                    if ((series.m_aClipAreas == null) || (series.m_aClipAreas.Count == 0))
+                                        m_rd.DrawDataAsStencil(rbjem);
                                 }
                             }
                         }
@@ -875,6 +877,7 @@ namespace ElvaRo.WPF.Charting
             // After all series, the cull mode that was switched to None at the start of
             // each series is set to Counterclockwise.
             m_rd.SetRenderState(T105.CullMode, T703.Counterclockwise);
+            m_rd.SetClipRect(graphArea);
         }
 
         /// <summary>

@@ -705,7 +705,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 												|| intSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData == null
 												|| 0 >= intSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
 											{
-												m_rd.mttdg(mtuyl);
+												if (intSeries.m_aClipAreas == null || intSeries.m_aClipAreas.Count == 0)
+													m_rd.mttdg(mtuyl);
 											}
 										}
 									}
@@ -784,7 +785,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 												|| intSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData == null
 												|| 0 >= intSeries.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
 											{
-												m_rd.mttdg(mtuyl);
+												if (intSeries.m_aClipAreas == null || intSeries.m_aClipAreas.Count == 0)
+													m_rd.mttdg(mtuyl);
 											}
 										}
 									}
