@@ -814,6 +814,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // The bar icon is centred with float division (width 15 gives +7.5),
                             // while the point icon below uses integer division (+7).
+                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref seriesForDrawingIcon.m_ddLegendIcon);
                             seriesForDrawingIcon.m_ddLegendIcon = m_rd.Make3DBarShape2DDrawData(new ElvaRo.RenderingDefinitions.PointFloat(x_rect + iRectWidth / 2f, y_rect),
                                 new ElvaRo.RenderingDefinitions.SizeFloat(iRectWidth, iRectHeight),
                                 (global::ElvaRo.RenderingDefinitions.BarShape3D)(series3D as ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D).m_shape,

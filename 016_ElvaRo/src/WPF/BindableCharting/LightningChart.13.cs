@@ -35,6 +35,7 @@ namespace ElvaRo.WPF.BindableCharting
 						//Small optimization : creates the LegendIcon Draw data only when the legend ui is changed.
 						if ((sb3d.m_ddLegendIcon == null) || (legendBoxBase.m_bDraggedByUser) || isScrollbarsVisible)
 						{
+							ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref sb3d.m_ddLegendIcon);
 							sb3d.m_ddLegendIcon = m_rd.Make3DBarShape2DDrawData(new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2.0f, iconY), new ElvaRo.RenderingDefinitions.SizeFloat(iconWidth, iconHeight), (ElvaRo.RenderingDefinitions.BarShape3D)(sb as ElvaRo.WPF.BindableCharting.Series3D.BarSeries3D).m_shape, sb3d.m_material.m_material.m_diffuseColor);
 						}
 						// The clip rectangle is centered vertically on iconY and uses iconWidth

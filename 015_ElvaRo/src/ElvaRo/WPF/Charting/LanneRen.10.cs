@@ -52,6 +52,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						// a scrollbar is visible, since scrolling moves the icon position.
 						if (targetSeries.m_ddLegendIcon == null || legendBox.m_bDraggedByUser || bScrollbarVisible)
 						{
+							global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref targetSeries.m_ddLegendIcon);
 							targetSeries.m_ddLegendIcon = m_rd.Make3DBarShape2DDrawData(new ElvaRo.RenderingDefinitions.PointFloat(iIconX + iIconWidth / 2f, iIconY), new ElvaRo.RenderingDefinitions.SizeFloat(iIconWidth, iIconHeight),
 								(global::ElvaRo.RenderingDefinitions.BarShape3D)(target as ElvaRo.WPF.Charting.Series3D.BarSeries3D).m_shape, targetSeries.m_material.m_material.m_diffuseColor);
 						}
