@@ -113,7 +113,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 // world height of 100, a range of 2 and a Y axis from 0 to 10, this is 100 * 2 /
                 // 10 = 20 world units, and the shaders receive half of it (10) as
                 // FastContourZoneHeightPer2.
-                double dFastContourZoneHeight = (m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange) / (series.m_axisY.m_dMaximum - series.m_axisY.m_dMinimum);
+                double dFastContourZoneHeight = 0;
+                if (series.m_axisY != null)
+                    dFastContourZoneHeight = (m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange) / (series.m_axisY.m_dMaximum - series.m_axisY.m_dMinimum);
 
                 amxtd(series);
 

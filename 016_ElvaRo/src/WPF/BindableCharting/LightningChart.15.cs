@@ -114,7 +114,9 @@ namespace ElvaRo.WPF.BindableCharting
                 // world height of 100, a range of 2 and a Y axis from 0 to 10, this is 100 * 2 /
                 // 10 = 20 world units, and the shaders receive half of it (10) as
                 // FastContourZoneHeightPer2.
-                double dFastContourZoneHeight = (m_view3D.m_dimensions.m_dHeight * surfaceSeries.m_dFastContourZoneRange) / (surfaceSeries.m_yAxis.m_dMaximum - surfaceSeries.m_yAxis.m_dMinimum);
+                double dFastContourZoneHeight = 0;
+                if (surfaceSeries.m_yAxis != null)
+                    dFastContourZoneHeight = (m_view3D.m_dimensions.m_dHeight * surfaceSeries.m_dFastContourZoneRange) / (surfaceSeries.m_yAxis.m_dMaximum - surfaceSeries.m_yAxis.m_dMinimum);
 
                 SetFadeaway(surfaceSeries);
 

@@ -110,7 +110,9 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 // For example, with view height 100, m_dFastContourZoneRange 10 and natwb spanning
                 // 0 to 50, the result is 100 * 10 / 50 = 20. The shader branches below then pass
                 // half of it, 10, as SpecularExponent.
-                double fastContourZoneHeight = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.m_YAxis.m_dMaximum - series.m_YAxis.m_dMinimum);
+                double fastContourZoneHeight = 0;
+                if (series.m_YAxis != null)
+                    fastContourZoneHeight = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.m_YAxis.m_dMaximum - series.m_YAxis.m_dMinimum);
                 ibiqe(series);
                 // With suppressed lighting, a null list is passed in place of the scene lights.
                 if (!series.m_bSuppressLighting)

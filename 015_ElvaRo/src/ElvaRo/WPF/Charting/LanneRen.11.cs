@@ -109,7 +109,9 @@ namespace ElvaRo.WPF.Charting
 				// 100, zone range 2, rbmov span 50 gives 4, and half of it (2) goes to the shader.
 				// Equal minimum and maximum make this an infinite or NaN double rather than
 				// throwing.
-				double vValueRange = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.m_axisY.m_dMaximum - series.m_axisY.m_dMinimum);
+				double vValueRange = 0;
+				if ((object)series.m_axisY != null)
+					vValueRange = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.m_axisY.m_dMaximum - series.m_axisY.m_dMinimum);
 				SetFadeWalls(series);
 				// With suppressed lighting, null is passed instead of the light list.
 				if (!series.m_bSuppressLighting)

@@ -103,7 +103,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bool bIsRelativeShell = surface3D.IsFermiRelativeShell();
                 bool bIsFermiSurface = surface3D.IsFermiSurface();
                 // Calulate fast mode contour thickness in relation with view3d values
-                double dContourV3D = this.m_view3D.m_dimensions.m_dHeight * surface3D.m_dFastContourZoneRange / (surface3D.m_yAxis.m_dMaximum - surface3D.m_yAxis.m_dMinimum);
+                double dContourV3D = 0;
+                if (surface3D.m_yAxis != null)
+                    dContourV3D = this.m_view3D.m_dimensions.m_dHeight * surface3D.m_dFastContourZoneRange / (surface3D.m_yAxis.m_dMaximum - surface3D.m_yAxis.m_dMinimum);
                 this.UpdateMultiLights(surface3D);
                 // With lighting suppressed, a null light list is passed so that lights from an
                 // earlier series do not carry over into this one.
