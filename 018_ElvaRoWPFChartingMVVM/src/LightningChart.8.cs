@@ -324,13 +324,13 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceGridSeries3D)
     {
       SurfaceWireframeType3D surfaceWireframeType3D = (series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceGridSeries3D).m_wireframeType;
-      if (surfaceWireframeType3D == SurfaceWireframeType3D.Dots || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByY || surfaceWireframeType3D == SurfaceWireframeType3D.DotsSourcePointColored)
+      if (surfaceWireframeType3D == SurfaceWireframeType3D.Dots || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByY || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByValue || surfaceWireframeType3D == SurfaceWireframeType3D.DotsSourcePointColored)
         return true;
     }
     else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceMeshSeries3D)
     {
       SurfaceWireframeType3D surfaceWireframeType3D = (series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceMeshSeries3D).m_wireframeType;
-      if (surfaceWireframeType3D == SurfaceWireframeType3D.Dots || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByY || surfaceWireframeType3D == SurfaceWireframeType3D.DotsSourcePointColored)
+      if (surfaceWireframeType3D == SurfaceWireframeType3D.Dots || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByY || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByValue || surfaceWireframeType3D == SurfaceWireframeType3D.DotsSourcePointColored)
         return true;
     }
     return false;

@@ -628,12 +628,12 @@ namespace ElvaRo.WPF.BindableCharting {
         private bool IsDottedWireframe(SurfaceSeries3DBase series) {
             if (series is SurfaceGridSeries3D) {
                 SurfaceWireframeType3D t = (series as SurfaceGridSeries3D).m_wireframeType;
-                if (t == SurfaceWireframeType3D.Dots || t == SurfaceWireframeType3D.DotsPalettedByY || t == SurfaceWireframeType3D.DotsSourcePointColored)
+                if (t == SurfaceWireframeType3D.Dots || t == SurfaceWireframeType3D.DotsPalettedByY || t == SurfaceWireframeType3D.DotsPalettedByValue || t == SurfaceWireframeType3D.DotsSourcePointColored)
                     return true;
             }
             else if (series is SurfaceMeshSeries3D) {
                 SurfaceWireframeType3D t = (series as SurfaceMeshSeries3D).m_wireframeType;
-                if (t == SurfaceWireframeType3D.Dots || t == SurfaceWireframeType3D.DotsPalettedByY || t == SurfaceWireframeType3D.DotsSourcePointColored)
+                if (t == SurfaceWireframeType3D.Dots || t == SurfaceWireframeType3D.DotsPalettedByY || t == SurfaceWireframeType3D.DotsPalettedByValue || t == SurfaceWireframeType3D.DotsSourcePointColored)
                     return true;
             }
             return false;

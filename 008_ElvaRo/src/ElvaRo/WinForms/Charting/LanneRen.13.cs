@@ -651,6 +651,7 @@ namespace ElvaRo.WinForms.Charting
                     (series as SurfaceGridSeries3D).m_wireframeType;
                 if (m_wireframeType == SurfaceWireframeType3D.Dots ||
                     m_wireframeType == SurfaceWireframeType3D.DotsPalettedByY ||
+                    m_wireframeType == SurfaceWireframeType3D.DotsPalettedByValue ||
                     m_wireframeType == SurfaceWireframeType3D.DotsSourcePointColored)
                 {
                     return true;
@@ -662,6 +663,7 @@ namespace ElvaRo.WinForms.Charting
                     (series as SurfaceMeshSeries3D).m_wireframeType;
                 if (m_wireframeType2 == SurfaceWireframeType3D.Dots ||
                     m_wireframeType2 == SurfaceWireframeType3D.DotsPalettedByY ||
+                    m_wireframeType2 == SurfaceWireframeType3D.DotsPalettedByValue ||
                     m_wireframeType2 == SurfaceWireframeType3D.DotsSourcePointColored)
                 {
                     return true;

@@ -626,6 +626,7 @@ namespace ElvaRo.WPF.Charting
 				SurfaceWireframeType3D m_wrtype = ((surfaceSeries) as SurfaceGridSeries3D).m_wireframeType;
 				if (m_wrtype == SurfaceWireframeType3D.Dots || 
 					m_wrtype == SurfaceWireframeType3D.DotsPalettedByY || 
+					m_wrtype == SurfaceWireframeType3D.DotsPalettedByValue || 
 					m_wrtype == SurfaceWireframeType3D.DotsSourcePointColored)
 				{
 					return true;
@@ -636,6 +637,7 @@ namespace ElvaRo.WPF.Charting
 				SurfaceWireframeType3D m_wrtype = ((surfaceSeries) as SurfaceMeshSeries3D).m_wireframeType;
 				if (m_wrtype == SurfaceWireframeType3D.Dots || 
 					m_wrtype == SurfaceWireframeType3D.DotsPalettedByY || 
+					m_wrtype == SurfaceWireframeType3D.DotsPalettedByValue || 
 					m_wrtype == SurfaceWireframeType3D.DotsSourcePointColored)
 				{
 					return true;

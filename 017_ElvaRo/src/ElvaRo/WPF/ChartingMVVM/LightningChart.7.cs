@@ -403,13 +403,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
         private bool IsWireframeDots(Series3D.SurfaceSeries3DBase series) {
             if (series is Series3D.SurfaceGridSeries3D) {
                 var gridType = (series as Series3D.SurfaceGridSeries3D).m_wireframeType;
-                if (gridType == SurfaceWireframeType3D.Dots || gridType == SurfaceWireframeType3D.DotsPalettedByY || gridType == SurfaceWireframeType3D.DotsSourcePointColored) {
+                if (gridType == SurfaceWireframeType3D.Dots || gridType == SurfaceWireframeType3D.DotsPalettedByY || gridType == SurfaceWireframeType3D.DotsPalettedByValue || gridType == SurfaceWireframeType3D.DotsSourcePointColored) {
                     return true;
                 }
             }
             else if (series is Series3D.SurfaceMeshSeries3D) {
                 var meshType = (series as Series3D.SurfaceMeshSeries3D).m_wireframeType;
-                if (meshType == SurfaceWireframeType3D.Dots || meshType == SurfaceWireframeType3D.DotsPalettedByY || meshType == SurfaceWireframeType3D.DotsSourcePointColored) {
+                if (meshType == SurfaceWireframeType3D.Dots || meshType == SurfaceWireframeType3D.DotsPalettedByY || meshType == SurfaceWireframeType3D.DotsPalettedByValue || meshType == SurfaceWireframeType3D.DotsSourcePointColored) {
                     return true;
                 }
             }
