@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             AppendCategIfTextLength(ref lineText, titleFont, amxcp, ref lineRect, titleLeft);
                         }
                         labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
-                        texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].m_rectTextMeasured));
+                        texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured));
                         titleHeight += lineHeight;
                         // The text is measured again so the title bounds use the shortened text.
                         measured = amxcp.Invoke(lineText, titleFont);
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     string lineText = titleLines[line];
                     labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
-                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X - lineHeight / 2), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[line].m_rectTextMeasured));
+                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X - lineHeight / 2), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[labels.Count - 1].m_rectTextMeasured));
                     RectangleRD lineSize = amxcp.Invoke(lineText, titleFont);
                     titleWidth += (int)lineSize.Height;
                     int lineWidth = (int)lineSize.Width;
@@ -194,9 +194,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     string lineText = titleLines[line];
                     labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
-                    // labels[line] addresses this line's label only while the title labels are the
-                    // first entries in the list.
-                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lineItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].m_rectTextMeasured);
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lineItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
                     lineItem.m_rectFTextMeasured = amxcp.Invoke(lineText, titleFont);
                     texts.Add(lineItem);
                 }
@@ -207,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     string lineText = titleLines[line];
                     labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
-                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[line].m_rectTextMeasured));
+                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[labels.Count - 1].m_rectTextMeasured));
                 }
             }
             if ((surfaceLegend != null) && surfaceLegend.m_bVisible)

@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.BindableCharting
                         listItemTexts.Add(new TextWithDimensions(strRow, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
                         listBatchTexts.Add(new ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurface, null, strRow,
                             new ElvaRo.RenderingDefinitions.PointFloat(posX + pointTitleStartOffset.X, posY + (r + iRateOfFreedomTitle) * iRowH + pointTitleStartOffset.Y), fontSeriesTitle, titleBrush,
-	                            ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref listItemTexts[r].m_rectTextMeasured));
+	                            ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured));
 
                         // Height grows only for rows that were kept, so the hit box covers the
                         // drawn rows only.
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.BindableCharting
                     listItemTexts.Add(new TextWithDimensions(strRow, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
                     listBatchTexts.Add(new ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurface, null, strRow,
                         new ElvaRo.RenderingDefinitions.PointFloat(posX + (r + iRateOfFreedomTitle) * iRowH + pointTitleStartOffset.X - iRowH / 2, posY + pointTitleStartOffset.Y), fontSeriesTitle, titleBrush,
-	                        ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref listItemTexts[r].m_rectTextMeasured));
+	                        ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured));
 
                     ElvaRo.RenderingDefinitions.RectangleRD rowBBox = m_measureString(strRow, fontSeriesTitle);
                     // Rotated rows add their height to the width of the hit box.
@@ -513,7 +513,7 @@ namespace ElvaRo.WPF.BindableCharting
                         listItemTexts.Add(new TextWithDimensions(strRow, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
                         listBatchTexts.Add(new ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurface, null, strRow,
                             new ElvaRo.RenderingDefinitions.PointFloat(posX + pointTitleStartOffset.X, posY + (r + iRateOfFreedomTitle) * iRowH + pointTitleStartOffset.Y),
-	                            fontSeriesTitle, titleBrush, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref listItemTexts[r].m_rectTextMeasured));
+	                            fontSeriesTitle, titleBrush, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured));
 
                         // The width comes from the rectangle after clipping, not from a new
                         // measurement.
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.BindableCharting
                     listItemTexts.Add(new TextWithDimensions(strRow, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
                     listBatchTexts.Add(new ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurface, null, strRow,
                         new ElvaRo.RenderingDefinitions.PointFloat(posX + (r + iRateOfFreedomTitle) * iRowH + pointTitleStartOffset.X, posY + pointTitleStartOffset.Y),
-	                        fontSeriesTitle, titleBrush, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref listItemTexts[r].m_rectTextMeasured));
+	                        fontSeriesTitle, titleBrush, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured));
 
                     ElvaRo.RenderingDefinitions.RectangleRD rowBBox = m_measureString(strRow, fontSeriesTitle);
                     titleTextBBoxAreaWidth += (int)rowBBox.Height;

@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.BindableCharting
                     listItemTexts.Add(new TextWithDimensions(str, Rectangle.Empty, false));
                     BatchTextDrawItem titleItem = new BatchTextDrawItem(lbSurface, null, str,
                         (new PointFloat(posX + pointTitleStartOffset.X, posY + (iMultipierIndex + iRow) * iRowHeightOnTitle + pointTitleStartOffset.Y)).ToRenderingType(), fontSeriesTitle,
-                        colorTitle, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0, ref listItemTexts[iMultipierIndex].m_rectTextMeasured);
+                        colorTitle, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
                     titleItem.m_rectFTextMeasured = m_measureString(str, fontSeriesTitle);
                     listBatchTexts.Add(titleItem);
                 }
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.BindableCharting
                     listItemTexts.Add(new TextWithDimensions(str, Rectangle.Empty, false));
                     listBatchTexts.Add(new BatchTextDrawItem(lbSurface, null, str,
                         (new PointFloat(posX + (iMultipierIndex + iRow) * iRowHeightOnTitle + pointTitleStartOffset.X,
-                        posY + pointTitleStartOffset.Y)).ToRenderingType(), fontSeriesTitle, colorTitle, Alignment.Far.ToRenderingType(), Alignment.Near.ToRenderingType(), 90, ref listItemTexts[iMultipierIndex].m_rectTextMeasured));
+                        posY + pointTitleStartOffset.Y)).ToRenderingType(), fontSeriesTitle, colorTitle, Alignment.Far.ToRenderingType(), Alignment.Near.ToRenderingType(), 90, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured));
                 }
                 #endregion its title
             }
@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                             listBatchTexts.Add(new BatchTextDrawItem(GetLegendBoxSurface(legendBox), null, str, 
                                 (new PointFloat(posX + pointTitleStartOffset.X, posY + (iMultipierIndex + iRow) * iRowHeightOnTitle + pointTitleStartOffset.Y)).ToRenderingType(), fontSeriesTitle,
-                                colorTitle, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0, ref listItemTexts[iMultipierIndex].m_rectTextMeasured));
+                                colorTitle, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured));
                             iHeight += iRowHeightOnTitle;
                             int k = (int) m_measureString(str, fontSeriesTitle).Width;
                             if (iSeriesTitleMaxW < k)
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     listBatchTexts.Add(new BatchTextDrawItem(GetLegendBoxSurface(legendBox), null, str, (new PointFloat(posX + (iMultipierIndex + iRow) * iRowHeightOnTitle + 
                         pointTitleStartOffset.X - iRowHeightOnTitle / 2, posY + pointTitleStartOffset.Y)).ToRenderingType(), fontSeriesTitle, colorTitle, Alignment.Far.ToRenderingType(), Alignment.Near.ToRenderingType(), 90, 
-                        ref listItemTexts[iMultipierIndex].m_rectTextMeasured));
+                        ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured));
 
                     Rectangle tempRect = m_measureString(str, fontSeriesTitle);
                     // For rotated text, the widths of the rows add up to the total width, and the

@@ -233,9 +233,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     var sl = strLInes[i];
                     texts.Add(new LegendText(sl, RectangleRD.Empty, false));
-                    // texts[i] is indexed from the list start, so it matches only while texts was
-                    // empty on entry; the horizontal branch uses the last element instead.
-                    drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (i + nTitlePos) * iCharHgt + titleOffset.X - iCharHgt / 2, y + titleOffset.Y), font, colTi, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Far, 90, ref texts[i].m_rectTextMeasured));
+                    drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (i + nTitlePos) * iCharHgt + titleOffset.X - iCharHgt / 2, y + titleOffset.Y), font, colTi, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Far, 90, ref texts[texts.Count - 1].m_rectTextMeasured));
                     var bounds = rbjbe.Invoke(sl, font);
                     iTitleWidth += (int)bounds.Height;
                     int iTmp = (int)bounds.Width;
@@ -374,7 +372,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     var sl = strLInes[i];
                     texts.Add(new LegendText(sl, RectangleRD.Empty, false));
-                    drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (i + nTitlePos) * iCharHgt + titleOffset.X, y + titleOffset.Y), font, m_colorTitleText, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Far, 90, ref texts[i].m_rectTextMeasured));
+                    drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + (i + nTitlePos) * iCharHgt + titleOffset.X, y + titleOffset.Y), font, m_colorTitleText, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Far, 90, ref texts[texts.Count - 1].m_rectTextMeasured));
                     var bounds = rbjbe.Invoke(sl, font);
                     iTitleWidth += (int)bounds.Height;
                     int iTmp = (int)bounds.Width;

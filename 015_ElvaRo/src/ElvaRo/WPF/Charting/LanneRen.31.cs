@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting
                             new ElvaRo.RenderingDefinitions.PointFloat(left + titleOffset.X,
                             top + (lineIndex + firstRow) * lineHeight + titleOffset.Y),
                             titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
-                            ref textItems[lineIndex].m_rectTextMeasured));
+                            ref textItems[textItems.Count - 1].m_rectTextMeasured));
                         boundsHeight += lineHeight;
                         lineBounds = rbjbe(line, titleFont);
                         int lineWidth = (int)lineBounds.Width;
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Charting
                     textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
                         new ElvaRo.RenderingDefinitions.PointFloat(left + (lineIndex + firstRow) * lineHeight + titleOffset.X - lineHeight / 2, top + titleOffset.Y),
                         titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0,
-                        ref textItems[lineIndex].m_rectTextMeasured));
+                        ref textItems[textItems.Count - 1].m_rectTextMeasured));
                     RectangleRD lineSize = rbjbe(line, titleFont);
                     boundsWidth += (int)lineSize.Height;
                     int lineWidth = (int)lineSize.Width;
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.Charting
                             titleFont, titleColor,
                             global::ElvaRo.RenderingDefinitions.Alignment.Far,
                             global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
-                            ref textItems[lineIndex].m_rectTextMeasured));
+                            ref textItems[textItems.Count - 1].m_rectTextMeasured));
                         boundsHeight += lineHeight;
                         if (boundsWidth < lineWidth)
                         {
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting
                         top + titleOffset.Y),
                         titleFont, titleColor,
                         global::ElvaRo.RenderingDefinitions.Alignment.Far,
-                        global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textItems[lineIndex].m_rectTextMeasured));
+                        global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textItems[textItems.Count - 1].m_rectTextMeasured));
                     RectangleRD lineSize = rbjbe(line, titleFont);
                     boundsWidth += (int)lineSize.Height;
                     int lineWidth = (int)lineSize.Width;

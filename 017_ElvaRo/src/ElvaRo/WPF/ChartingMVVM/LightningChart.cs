@@ -183,11 +183,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             mtvsz(ref line, titleFont, mtuvd, ref clipRect, boundsX);
                         }
                         texts.Add(new jjktx(line, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
-                        // The label binds to texts[lineIndex], which assumes texts held no entries
-                        // before this call and that no earlier line was skipped; a skipped line
-                        // shifts the indexes.
                         labels.Add(new jjkoa(legend, null, line, new ElvaRo.RenderingDefinitions.PointFloat(
-                            originX + titleOffset.X, originY + (lineIndex + firstLine) * lineHeight + titleOffset.Y), titleFont, titleColor, jjkmq.mtrvx, jjkmq.mtrvx, 0.0f, ref texts[lineIndex].mtsnr));
+                            originX + titleOffset.X, originY + (lineIndex + firstLine) * lineHeight + titleOffset.Y), titleFont, titleColor, jjkmq.mtrvx, jjkmq.mtrvx, 0.0f, ref texts[texts.Count - 1].mtsnr));
                         boundsHeight += lineHeight;
                         // Width is measured again after shortening so the hit-test rectangle
                         // matches the text that is actually drawn.
@@ -219,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Rotated by 90 degrees, each line's width becomes vertical extent and its
                     // height horizontal extent, which is why the bounds below swap the two.
                     labels.Add(new jjkoa(legend, null, line, new ElvaRo.RenderingDefinitions.PointFloat(
-                        originX + (lineIndex + firstLine) * lineHeight + titleOffset.X - lineHeight/2, originY + titleOffset.Y), titleFont, titleColor, jjkmq.mtrvx, jjkmq.mtrvw, 90.0f, ref texts[lineIndex].mtsnr));
+                        originX + (lineIndex + firstLine) * lineHeight + titleOffset.X - lineHeight/2, originY + titleOffset.Y), titleFont, titleColor, jjkmq.mtrvx, jjkmq.mtrvw, 90.0f, ref texts[texts.Count - 1].mtsnr));
                     ElvaRo.RenderingDefinitions.RectangleRD lineRect = mtuvd(line, titleFont);
                     boundsWidth += (int)lineRect.Height;
                     Int32 lineWidth = (Int32)lineRect.Width;
@@ -349,7 +346,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         texts.Add(new jjktx(line, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
                         labels.Add(new jjkoa(legend, null, line, new ElvaRo.RenderingDefinitions.PointFloat(
-                            originX + titleOffset.X, originY + (lineIndex + firstLine) * lineHeight + titleOffset.Y), titleFont, titleColor, jjkmq.mtrvx, jjkmq.mtrvx, 0.0f, ref texts[lineIndex].mtsnr));
+                            originX + titleOffset.X, originY + (lineIndex + firstLine) * lineHeight + titleOffset.Y), titleFont, titleColor, jjkmq.mtrvx, jjkmq.mtrvx, 0.0f, ref texts[texts.Count - 1].mtsnr));
                         boundsHeight += lineHeight;
                         // The clip rectangle width is used here, so a shortened line is recorded
                         // at its clipped width rather than at the width of its shortened text.
@@ -370,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     String line = titleLines[lineIndex];
                     texts.Add(new jjktx(line, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
                     labels.Add(new jjkoa(legend, null, line, new ElvaRo.RenderingDefinitions.PointFloat(
-                        originX + (lineIndex + firstLine) * lineHeight + titleOffset.X, originY + titleOffset.Y), titleFont, titleColor, jjkmq.mtrvx, jjkmq.mtrvw, 90.0f, ref texts[lineIndex].mtsnr));
+                        originX + (lineIndex + firstLine) * lineHeight + titleOffset.X, originY + titleOffset.Y), titleFont, titleColor, jjkmq.mtrvx, jjkmq.mtrvw, 90.0f, ref texts[texts.Count - 1].mtsnr));
                     ElvaRo.RenderingDefinitions.RectangleRD lineRect = mtuvd(line, titleFont);
                     boundsWidth += (int)lineRect.Height;
                     Int32 lineWidth = (Int32)lineRect.Width;
