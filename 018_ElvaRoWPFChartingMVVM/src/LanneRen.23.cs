@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // point data yet.
                                         int test = 0;
                                         if (0 == dataIndex) {
-                                                if (0 == series.m_ddPointsList0.Count)
+                                                if (0 == series.m_ddPointsList0[iActivePageIndex].ListDrawData.Count)
                                                         test = 1;
                                         }
                                         else {

@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.BindableCharting
                                         // point data yet.
                                         int test = 0;
                                         if (0 == sweepPageIndex) {
-                                                if (0 == ls.m_ddPointsList0.Count)
+                                                if (0 == ls.m_ddPointsList0[iActivePageIndex].ListDrawData.Count)
                                                         test = 1;
                                         }
                                         else {
