@@ -166,7 +166,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 			m_bMapDataDirty = true;
 			UpdateMapRenderingData();
-			WriteMapLayers(map, m_iRenderIntensitySeriesBeforeLayerIndex, map.m_aLayers.Length - 1);
+			WriteMapLayers(map, System.Math.Max(0, m_iRenderIntensitySeriesBeforeLayerIndex), map.m_aLayers.Length - 1);
 		}
 	}
 

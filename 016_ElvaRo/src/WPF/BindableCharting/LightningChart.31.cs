@@ -751,7 +751,7 @@ namespace ElvaRo.WPF.BindableCharting
 				RefreshMap();
 				// The remaining sorted layers are drawn over the intensity series, after another
 				// refresh.
-				DrawMapToCurrentSurfaceGDI(map, iGridRenderLayer, map.m_aLayers.Length - 1);
+				DrawMapToCurrentSurfaceGDI(map, Math.Max(0, iGridRenderLayer), map.m_aLayers.Length - 1);
 				}
 			}
 

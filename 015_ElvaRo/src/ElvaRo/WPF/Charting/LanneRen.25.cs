@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.Charting
 			m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 			rbjed = true;
 			this.rbjvd();
-			this.rbkac(map, layerIndex, map.m_aLayers.Length - 1);
+			this.rbkac(map, Math.Max(0, layerIndex), map.m_aLayers.Length - 1);
 		}
 
 
