@@ -452,12 +452,14 @@ namespace ElvaRo.WPF.BindableCharting
 				if (blockAxisY == null || bs.m_axisX == null)
 					continue;
 
-				// The visible range is read before the index is range checked. An index outside
-				// ListVisibleRangePage0 throws here.
-				var curRange = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0];
-				RectangleRD clipRecForRange = curRange.DrawRectangle;
-
+				// The visible range is read only when the index is inside ListVisibleRangePage0;
+				// otherwise the sweep page clip is used.
 				int rangeCount = axisX.m_drawingSettings.ListVisibleRangePage0.Count;
+				RectangleRD curRangeRect = (0 <= axisX.m_iVisibleRangeIndex0 && axisX.m_iVisibleRangeIndex0 < rangeCount)
+					? axisX.m_drawingSettings.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0].DrawRectangle
+					: rectClipSweepPage;
+				RectangleRD clipRecForRange = curRangeRect;
+
 				if (0 <= axisX.m_iVisibleRangeIndex0 && axisX.m_iVisibleRangeIndex0 < rangeCount)
 				{
 					clipRecForRange.Intersect(rectClipSweepPage);
@@ -483,7 +485,7 @@ namespace ElvaRo.WPF.BindableCharting
 							}
 							else
 							{
-								clipRegion = new RectangleRD(curRange.DrawRectangle.X, segmentTop, curRange.DrawRectangle.Width, segmentHeight);
+								clipRegion = new RectangleRD(curRangeRect.X, segmentTop, curRangeRect.Width, segmentHeight);
 							}
 
 							clipRegion.Intersect(rectClipSweepPage);
@@ -493,7 +495,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 					if (0 == sweepPageIndex && 0 <= axisX.m_iVisibleRangeIndex0 && axisX.m_iVisibleRangeIndex0 < rangeCount)
 					{
-						RectangleRD rYIntersected = curRange.DrawRectangle;
+						RectangleRD rYIntersected = curRangeRect;
 						rYIntersected.Intersect(cropY);
 						cropY = rYIntersected;
 					}
