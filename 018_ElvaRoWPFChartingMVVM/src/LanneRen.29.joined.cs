@@ -812,6 +812,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rdGDI.RestoreClipRect();
                     }
 
+                    dd.Dispose();
                     styleMajorGrid.Dispose();
                 }
             }

@@ -814,6 +814,7 @@ namespace ElvaRo.WPF.BindableCharting
                         m_rdGDI.DisableStencil();
                     }
 
+                    dd.Dispose();
                     styleMajorGrid.Dispose();
                 }
             }
