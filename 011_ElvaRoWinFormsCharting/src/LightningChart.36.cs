@@ -339,12 +339,14 @@ namespace ElvaRo.WinForms.Charting
                   if (series.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Top)
                   {
                     titleY = series.nvkds[boundsIndex].Top;
+                    alignV = Alignment.Far;
                     if (outerBorder)
                       titleY += dWidth;
                   }
                   else if (series.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Bottom)
                   {
                     titleY = series.nvkds[boundsIndex].Top + series.nvkds[boundsIndex].Height;
+                    alignV = Alignment.Near;
                     if (outerBorder)
                       titleY -= dWidth;
                   }

@@ -546,7 +546,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (ser.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Left)
                             {
-                                // Left, Right, Top and Bottom keep the Center alignment set above.
+                                // Left and Right keep the Center alignment set above; Top and
+                                // Bottom align the text inward from the edge.
                                 // Only the anchor point moves to the edge of ancvk[validIndex].
                                 x = ser.m_rectBB[validIndex].Left;
                                 if (limitTitleInsideFlag)
@@ -576,6 +577,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (ser.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Top)
                             {
                                 y = ser.m_rectBB[validIndex].Top;
+                                titleVAlign = Alignment.Far;
                                 if (limitTitleInsideFlag)
                                 {
                                     y += borderSize;
@@ -584,6 +586,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (ser.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Bottom)
                             {
                                 y = ser.m_rectBB[validIndex].Top + ser.m_rectBB[validIndex].Height;
+                                titleVAlign = Alignment.Near;
                                 if (limitTitleInsideFlag)
                                 {
                                     y -= borderSize;

@@ -499,6 +499,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 if (polygonSeries.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Top)
                                 {
                                     fY = polygonSeries.m_rectFill0[iPageIndex].Top;
+                                    enumLoVertAlign = Alignment.Far;
                                     if (bSeriesBorder)
                                     {
                                         fY += fBorderOffset;
@@ -508,6 +509,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 {
                                     fY = polygonSeries.m_rectFill0[iPageIndex].Top +
                                          polygonSeries.m_rectFill0[iPageIndex].Height;
+                                    enumLoVertAlign = Alignment.Near;
                                     if (bSeriesBorder)
                                     {
                                         fY -= fBorderOffset;

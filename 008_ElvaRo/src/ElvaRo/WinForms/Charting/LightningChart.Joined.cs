@@ -7686,6 +7686,7 @@ namespace ElvaRo.WinForms.Charting
                                 if (polygonSeries.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Top)
                                 {
                                     fY = polygonSeries.naujx[iPageIndex].Top;
+                                    enumLoVertAlign = Alignment.Far;
                                     if (bSeriesBorder)
                                     {
                                         fY += fBorderOffset;
@@ -7695,6 +7696,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     fY = polygonSeries.naujx[iPageIndex].Top +
                                          polygonSeries.naujx[iPageIndex].Height;
+                                    enumLoVertAlign = Alignment.Near;
                                     if (bSeriesBorder)
                                     {
                                         fY -= fBorderOffset;

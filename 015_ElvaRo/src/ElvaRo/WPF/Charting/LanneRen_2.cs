@@ -198,6 +198,7 @@ namespace ElvaRo.WPF.Charting
                         if (series.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Top)
                         {
                             posY = series.rbnwo[boundsIndex].Top;
+                            verticalAlign = Alignment.Far;
                             if (outerBorder == true)
                             {
                                 posY += borderWidth;
@@ -206,6 +207,7 @@ namespace ElvaRo.WPF.Charting
                         else if (series.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Bottom)
                         {
                             posY = series.rbnwo[boundsIndex].Top + series.rbnwo[boundsIndex].Height;
+                            verticalAlign = Alignment.Near;
                             if (outerBorder == true)
                             {
                                 posY -= borderWidth;

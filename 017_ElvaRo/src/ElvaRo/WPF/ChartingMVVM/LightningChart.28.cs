@@ -227,6 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (polygonSeries.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Top)
                                     {
                                         marginVert = polygonSeries.m_polyBoundingRects[archive_index].Top;
+                                        alignVert = Alignment.Far;
                                         if (limitBorderTopLeft)
                                         {
                                             marginVert += borderWidth;
@@ -235,6 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     else if (polygonSeries.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Bottom)
                                     {
                                         marginVert = polygonSeries.m_polyBoundingRects[archive_index].Top + polygonSeries.m_polyBoundingRects[archive_index].Height;
+                                        alignVert = Alignment.Near;
                                         if (limitBorderTopLeft)
                                             marginVert -= borderWidth;
                                     }
