@@ -756,6 +756,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                       if (drawItem.axisY.m_bCustomTicksEnabled)
                       {
+                        m_listGridFillRectsY.Clear();
                         int customTickCount = drawItem.axisY.m_listSortedCustomAxisTicks.Count;
                         if (customTickCount > 1)
                         {

@@ -790,6 +790,7 @@ namespace ElvaRo.WPF.Charting
 
                       if (drawItem.axisY.m_bCustomTicksEnabled)
                       {
+                        m_listGridFillRectsY.Clear();
                         int customTickCount = drawItem.axisY.m_listSortedCustomAxisTicks.Count;
                         if (customTickCount > 1)
                         {
