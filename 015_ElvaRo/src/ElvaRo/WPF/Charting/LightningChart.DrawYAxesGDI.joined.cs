@@ -1628,7 +1628,7 @@ namespace ElvaRo.WPF.Charting
 				// Tick coordinates come in pairs, so each pair of entries gives one grid line and
 				// the loop advances by two. An odd trailing point is never read because halfLength
 				// rounds down; for example, 7 ticks give 3 lines and 6 grid points.
-				for(int i = 0; i < length; i+=2)
+				for(int i = 0; i + 1 < length; i+=2)
 				{
 					if(isXAxis)
 					{
