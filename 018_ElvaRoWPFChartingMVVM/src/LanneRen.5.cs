@@ -619,13 +619,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_strDestinationGDIFilename = memo;
 
                 m_bTriggerGDIRender = true;
-                // m_bTriggerGDIRender is set just before this render call.
-                amxpc(this, this, 1024u, "");
-
-                m_bExporting = false;
-                m_renderingState = s0;
-                m_iBeginEndUpdateCount = s1;
-                m_strDestinationGDIFilename = oldm_resizeMessage;
+                // m_bTriggerGDIRender is set just before this render call. If the render throws,
+                // the state is still restored.
+                try
+                {
+                    amxpc(this, this, 1024u, "");
+                }
+                finally
+                {
+                    m_bExporting = false;
+                    m_renderingState = s0;
+                    m_iBeginEndUpdateCount = s1;
+                    m_strDestinationGDIFilename = oldm_resizeMessage;
+                }
             }
         }
 

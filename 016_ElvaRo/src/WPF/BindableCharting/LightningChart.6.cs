@@ -351,16 +351,21 @@ namespace ElvaRo.WPF.BindableCharting {
                 
                 // This call performs the render synchronously on the calling thread, which is why
                 // the state can be restored immediately after it returns. If it throws, the
-                // restore lines below are skipped and the chart keeps the export state.
-                ChildPropertyChanged(this, this, 1024u, "");
-
-                //Restore state and end update.
-                m_bExporting = false;
-                // m_destinationGDI and m_bTriggerGDIRender are not restored here; only the
-                // rendering state, update count, filename and export flag are.
-                m_renderingState = stateBackup;
-                m_iBeginEndUpdateCount = iCount;
-                m_strDestinationGDIFilename = fileNameBackup;
+                // restore lines below still run.
+                try
+                {
+                    ChildPropertyChanged(this, this, 1024u, "");
+                }
+                finally
+                {
+                    //Restore state and end update.
+                    m_bExporting = false;
+                    // m_destinationGDI and m_bTriggerGDIRender are not restored here; only the
+                    // rendering state, update count, filename and export flag are.
+                    m_renderingState = stateBackup;
+                    m_iBeginEndUpdateCount = iCount;
+                    m_strDestinationGDIFilename = fileNameBackup;
+                }
             }
         }
 
