@@ -109,6 +109,10 @@ namespace ElvaRo.WinForms.Charting
 
                 if (!this.m_rd.mcrho())
                 {
+                    this.m_rd.mcroq(0, ref previousTarget, true);
+                    this.m_rd.mcroc(previousClip);
+                    this.qbufw(visibleSeries, pass, axisX, rangeMin, rangeMax, false, stage);
+                    this.m_rd.mcrjl(false);
                     return;
                 }
 

@@ -100,9 +100,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (graphIndex == 1) { m_rd.SetClipRect(axisX.mudcq); }
                 else { m_rd.SetClipRect(axisX.mudcp); }
                 m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BlurEffect, null));         // add blur effect
-                // If angge reports false after the blur effect is added, the method returns
-                // without drawing the overlay.
-                if (!m_rd.CurrentEffectLoaded()) { return; }
+                // If angge reports false after the blur effect is added, the series are drawn
+                // straight to the restored target instead of the overlay.
+                if (!m_rd.CurrentEffectLoaded())
+                {
+                    m_rd.SetRenderTarget(0, ref destSamplext, true);
+                    m_rd.SetClipRect(rectForClip);
+                    RenderPointLineSeries(validseries, graphIndex, axisX, destWidth, destHeight, false, highlightParam, -1);
+                    m_rd.EnableAntiAlias(false);
+                    return;
+                }
                 m_rd.SetRenderTarget(0, ref destSamplext, true);                                          // blur effect introduction on series image
                 destSamplext = -1;
                 // Render sample image to final buffer

@@ -246,7 +246,15 @@ namespace ElvaRo.WPF.BindableCharting
                 
                 //Make sure BlurEffect was found
                 if (!m_rd.CurrentEffectLoaded())
+                {
+                    m_rd.SetRenderTarget(0, ref iBackupRenderTarget, true);
+                    iBackupRenderTarget = -1;
+                    m_rd.SetClipRect(rectBackup);
+                    DoDrawLineSeries(lLineSeriesFiltered, sweepPageIndex, axisX, xAxisMin, xAxisMax, false, pageCount);
+                    m_rd.SetClipRect(rectBackup);
+                    m_rd.EnableAntiAlias(false);    //disable antialias
                     return;
+                }
 
                 //2nd pass rendering - render texture to graph area with pixel shader
                 m_rd.SetRenderTarget(0, ref iBackupRenderTarget, true);

@@ -102,6 +102,10 @@ namespace ElvaRo.WinForms.Charting
             m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BlurEffect, null));
             if (!m_rd.CurrentEffectLoaded())
             {
+                m_rd.SetRenderTarget(0, ref previousTarget, true);
+                m_rd.SetClipRect(previousClip);
+                DrawLineSeriesList(seriesToDraw, areaIndex, axisX, xMin, xMax, bRenderingLegendItem: false, layer, -1);
+                m_rd.EnableAntiAlias(false);
                 return;
             }
             m_rd.SetRenderTarget(0, ref previousTarget, true);

@@ -91,10 +91,16 @@ namespace ElvaRo.WPF.Charting
      this.m_rd.SetClipRect(axisX.m_rectPrimaryRange);
     //Render blur effect
     this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BlurEffect, null));
-    // If the blur effect could not be set up, the method returns while the offscreen target is
-    // still bound, and it skips the rbhnn(false) reset at the end.
+    // If the blur effect could not be set up, the target and clip are put back and the lines are
+    // drawn straight to it.
     if (!this.m_rd.CurrentEffectLoaded())
+    {
+     this.m_rd.SetRenderTarget(0, ref renderTarget, /*clearColor*/true);
+     this.m_rd.SetClipRect(viewXYBackground);
+     this.DrawPointLineSeries(plsTobeDrawn, mode, axisX, y0, y1, false, pass, -1);
+     this.m_rd.EnableAntiAlias(false);
      return;
+    }
     //Go back to rendertarget bitmap width and height
     this.m_rd.SetRenderTarget(0, ref renderTarget, /*clearColor*/true);
     // Once renderTarget has been handed back to the renderer it is set to -1 so the index is not

@@ -98,10 +98,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     this.m_rd.mttdv(axisX.mudcp);
                 }
                 this.m_rd.mudvj(this.m_rd.mudvl(EffectFlags.BlurEffect, null));
-                // If the blur effect could not be made current, the method returns before
-                // restoring previousTarget and the saved clip, and before resetting anti-aliasing.
+                // If the blur effect could not be made current, previousTarget and the saved clip
+                // are restored and the series are drawn straight to it.
                 if (!this.m_rd.muebe())
                 {
+                    this.m_rd.mtrqk(0, ref previousTarget, true);
+                    this.m_rd.mttdv(rectangleRD);
+                    this.mtvri(lineSeriesBases, rangeIndex, axisX, minValue, maxValue, false, stage, -1);
+                    this.m_rd.mtten(false);
                     return;
                 }
                 this.m_rd.mtrqk(0, ref previousTarget, true);
