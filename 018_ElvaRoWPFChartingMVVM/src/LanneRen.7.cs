@@ -201,7 +201,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         }
                         tickColor = labelColor.CalculateGradient(axisLineColor, 50.0);
                     }
-                    viewXY.m_listYAxes[i].SetCurrentValue(AxisBase.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
+                    viewXY.m_listYAxes[i].SetCurrentValue(AxisBase.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(labelColor));
                     viewXY.m_listYAxes[i].m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
                     viewXY.m_listYAxes[i].SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
                     viewXY.m_listYAxes[i].m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor.CalculateGradient(ColorRD.White, 30.0)));

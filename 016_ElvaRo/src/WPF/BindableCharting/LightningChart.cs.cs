@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.BindableCharting
                             gridcolor = labelsColor.CalculateGradient(__axisColor, 50);
                         }
 
-                        viewXY.m_listYAxes[i].SetCurrentValue(ElvaRo.WPF.BindableCharting.Axes.AxisBase.LabelsColorProperty, __axisColor.ToPlatColor());
+                        viewXY.m_listYAxes[i].SetCurrentValue(ElvaRo.WPF.BindableCharting.Axes.AxisBase.LabelsColorProperty, labelsColor.ToPlatColor());
                         viewXY.m_listYAxes[i].m_title.SetCurrentValue(ElvaRo.WPF.BindableCharting.Titles.TitleBase.ColorProperty, __axisColor.ToPlatColor());
                         viewXY.m_listYAxes[i].SetCurrentValue(ElvaRo.WPF.BindableCharting.Axes.AxisBase.AxisColorProperty, __axisColor.ToPlatColor());
                         viewXY.m_listYAxes[i].m_scaleNib.SetCurrentValue(ElvaRo.WPF.BindableCharting.Axes.AxisDragNib.ColorProperty, (__axisColor.CalculateGradient(ColorRD.White, 30)).ToPlatColor());
