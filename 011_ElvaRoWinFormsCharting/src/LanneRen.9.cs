@@ -613,9 +613,8 @@ namespace ElvaRo.WinForms.Charting
 									localData.series.Add(series.m_aValues[j]);
 									localData.index.Add(j);
 									localData.listOfbarSeries.Add(series);
-									// Here the group height is the thickest bar, whereas the other
-									// fill method sums thicknesses.
-									localData.height = Math.Max(localData.height,series.m_iBarThickness);
+									// The group height sums thicknesses, as in the other fill method.
+									localData.height += series.m_iBarThickness;
 									if(stackValue < 0) localData.sumOfbarValue += -stackValue;
 									else localData.sumOfbarValue += stackValue;
 									break;

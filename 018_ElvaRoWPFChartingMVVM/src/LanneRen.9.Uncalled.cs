@@ -534,9 +534,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 										barData.mapping.Add(series.m_aValues[k]);
 										barData.indexMapping.Add(k);
 										barData.barPointsWithOrder.Add(series);
-										// At a shared location bars overlap, so the group
-										// thickness is the widest series rather than a sum.
-										barData.totalBarThickness = System.Math.Max(barData.totalBarThickness, series.m_iBarThickness);
+										// Side-by-side bars at a shared location sum their thicknesses.
+										barData.totalBarThickness += series.m_iBarThickness;
 										if (dVal < 0)
 										{
 											// totalBarsThickness sums absolute distances from base

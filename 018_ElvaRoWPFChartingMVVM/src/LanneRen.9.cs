@@ -613,10 +613,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     barGroupData.m_listValues.Add( bsi.m_aValues[ j ] );
                                     barGroupData.m_listValueIndexes.Add( j );
                                     barGroupData.m_listBarSeries.Add( bsi );
-                                    // In location grouping, horizontal bars store the largest
-                                    // single thickness instead of a sum, unlike the vertical and
-                                    // index paths.
-                                    barGroupData.m_iBarsThicknessSum = Math.Max( barGroupData.m_iBarsThicknessSum, bsi.m_iBarThickness );
+                                    // In location grouping, horizontal bars sum the thicknesses,
+                                    // like the vertical and index paths.
+                                    barGroupData.m_iBarsThicknessSum += bsi.m_iBarThickness;
                                     if( val < 0 )
                                     {
                                         barGroupData.m_dAbsValuesSum += -val;
@@ -756,8 +755,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     barLocation = bsi.m_aValues[ iBarI ].Location;
                                     // As in the horizontal version, only the first match per
-                                    // series is taken, but here the thicknesses are summed rather
-                                    // than maximised.
+                                    // series is taken, and the thicknesses are summed.
                                     if( barLocation == barGroupData.m_dLocation )
                                     {
                                         barGroupData.m_listValues.Add( bsi.m_aValues[ iBarI ] );

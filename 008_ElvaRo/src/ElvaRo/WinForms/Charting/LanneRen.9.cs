@@ -572,10 +572,9 @@ namespace ElvaRo.WinForms.Charting
                                     group.Values.Add(series.m_aValues[valueIndex]);
                                     group.SeriesIndices.Add(valueIndex);
                                     group.Series.Add(series);
-                                    // Location groups take the thickest series as their thickness.
-                                    // Index groups, and location groups in ibimm, sum thicknesses
-                                    // instead.
-                                    group.LastIndex = Math.Max(group.LastIndex, series.m_iBarThickness);
+                                    // Location groups sum thicknesses, as index groups and
+                                    // location groups in ibimm do.
+                                    group.LastIndex += series.m_iBarThickness;
                                     if (bar_y_value < 0)
                                     {
                                         // Width accumulates absolute deviations from each series

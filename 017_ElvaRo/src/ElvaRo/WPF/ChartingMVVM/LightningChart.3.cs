@@ -391,9 +391,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									group.mtwub.Add(series.m_aValues[valueIndex]);
 									group.mtwuc.Add(valueIndex);
 									group.mtwud.Add(series);
-									// In this ByLocation path the group thickness is the widest
-									// series rather than the sum of all series.
-									group.mtwuf = System.Math.Max(group.mtwuf, series.m_iBarThickness);
+									// The group thickness is the sum of all series.
+									group.mtwuf += series.m_iBarThickness;
 									if (delta < 0) {
 										group.mtwug += -delta;
 									} else {
