@@ -423,7 +423,8 @@ namespace ElvaRo.WinForms.Charting
             }
             if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
             {
-                qbucx(axisCount);
+                if (noSweepingAxes)
+                    qbucx(axisCount);
                 qbues(false, true);
             }
             qbufb();

@@ -325,7 +325,8 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
 				{
-					qbuig(xAxisCount);
+					if (bNoSweeping)
+						qbuig(xAxisCount);
 					qbuki(bFront: false, bMajor: true);
 				}
 				qbuix();

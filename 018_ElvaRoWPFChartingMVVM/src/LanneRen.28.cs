@@ -396,7 +396,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                 {
-                    AdjustTransform(xAxes_count);
+                    if (sweep_nontransient_is_absent)
+                        AdjustTransform(xAxes_count);
                     amycj(false, true);
                 }
 

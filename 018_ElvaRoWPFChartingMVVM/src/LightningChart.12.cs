@@ -598,7 +598,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (this.m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                 {
-                    AdjustTransform(countX);
+                    if (layeredAxesLayout)
+                        AdjustTransform(countX);
 
                     amxwz(false, true);  //AxisY Rings
                 }

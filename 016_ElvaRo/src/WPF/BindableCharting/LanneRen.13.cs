@@ -497,10 +497,11 @@ namespace ElvaRo.WPF.BindableCharting
             }
 
             // Grids in front of the series are drawn after every page pass so they cover the
-            // series. Here the batch does not depend on whether any axis is sweeping.
+            // series. As behind the series, the batch X grids are skipped when an axis is sweeping.
             if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
             {
-                DrawXAxisGridsInBatch(iXAxisCount);
+                if (bNoSweepingAxis)
+                    DrawXAxisGridsInBatch(iXAxisCount);
                 DrawYAxes(false, true);
             }
 

@@ -378,7 +378,8 @@ namespace ElvaRo.WPF.BindableCharting
 
                 if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                 {
-                    DrawXAxisGridsInBatchGDI(iXCount);
+                    if (bDrawAllXGridsInBackgroundOrFront)
+                        DrawXAxisGridsInBatchGDI(iXCount);
                     DrawYAxesGDI(false, true);
                 }
 

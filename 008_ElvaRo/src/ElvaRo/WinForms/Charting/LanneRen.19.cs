@@ -358,7 +358,8 @@ namespace ElvaRo.WinForms.Charting
 			m_viewXY.DrawMarginEdge();
 			if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
 			{
-				ibits(xAxisCount);
+				if (noScrollingAxis)
+					ibits(xAxisCount);
 				ibivz(false, true, true);
 			}
 			// These are drawn after the data and the front grid, so they appear on top of the

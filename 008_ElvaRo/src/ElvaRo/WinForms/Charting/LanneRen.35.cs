@@ -392,7 +392,8 @@ namespace ElvaRo.WinForms.Charting
                 #region reRender X axis Grid
                 if (XAxisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                 {
-                    AuxDrawingLayer(iAxesLen);
+                    if (triggerAxesOnly)
+                        AuxDrawingLayer(iAxesLen);
 
                     ProcessAxisLabelEffectsFar(false, true, false);
                 }

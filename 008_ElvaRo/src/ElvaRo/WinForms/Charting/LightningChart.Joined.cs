@@ -6936,7 +6936,8 @@ namespace ElvaRo.WinForms.Charting
 
                 if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                 {
-                    DrawXAxisGridsInBatchGDI(iXCount);
+                    if (bDrawAllXGridsInBackgroundOrFront)
+                        DrawXAxisGridsInBatchGDI(iXCount);
                     ibivz(false, true, false);
                 }
 

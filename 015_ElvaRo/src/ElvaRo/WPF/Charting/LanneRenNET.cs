@@ -933,7 +933,8 @@ namespace ElvaRo.WPF.Charting
                 m_viewXY.rblot(null, false);
                 if (axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                 {
-                    rbjzv(xAxisCount);
+                    if (noSweeping)
+                        rbjzv(xAxisCount);
                     DrawYAxesGDI(false, true);
                 }
                 rbjwp(false);

@@ -571,7 +571,8 @@ namespace ElvaRo.WPF.Charting
                         this.m_viewXY.RenderMarginBorder(this.m_rd, false);
                         if (this.m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                         {
-                            this.rbjuc(xAxisCount);
+                            if (noSweeping)
+                                this.rbjuc(xAxisCount);
                             this.DrawYAxes(false, true);
                         }
                         this.rbjwp(true);

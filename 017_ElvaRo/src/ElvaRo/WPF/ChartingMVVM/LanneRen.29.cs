@@ -269,7 +269,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                   this.m_viewXY.mtxnq((Axes.AxisX) null, false);
                   if (xAxesLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                   {
-                    this.mtvtt(xAxisCount);
+                    if (noSweeping)
+                      this.mtvtt(xAxisCount);
                     this.mtvqd(false, true, false);
                   }
                   this.mtvqn(false);

@@ -564,7 +564,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 					m_viewXY.mtxnq(this.m_rd, false);
 					if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
 					{
-						mtvoa(count);
+						if (b1)
+							mtvoa(count);
 						mtvqd(false, true, true);
 					}
 
