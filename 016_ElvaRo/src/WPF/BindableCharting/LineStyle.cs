@@ -304,8 +304,8 @@ namespace ElvaRo.WPF.BindableCharting
         }
         internal LineStyle Clone()
         {
-            // Copies the mirror fields into a fresh LineStyle. The copy's dependency properties
-            // keep the values its constructor set.
+            // Copies the mirror fields into a fresh LineStyle, then pushes them into the copy's
+            // dependency properties.
             var ls = new LineStyle();
             ChartTools.SetColorRD(ref ls.m_color, m_color, ref ls.m_colorUI);
             ls.m_colorInt = m_colorInt;
@@ -314,6 +314,7 @@ namespace ElvaRo.WPF.BindableCharting
             ls.m_enumPattern = m_enumPattern;
             ls.m_dWidth = m_dWidth;
             ls.m_iPatternScale = m_iPatternScale;
+            ls.UpdateBindablePropertys();
             return ls;
         }
         public override string ToString()

@@ -119,6 +119,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             copy.m_enumPattern = m_enumPattern;
             copy.m_dWidth = m_dWidth;
             copy.m_iPatternScale = m_iPatternScale;
+            copy.ApplyDefaults();
             return copy;
         }
 
