@@ -581,6 +581,8 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			{
 				List<string> items = new List<string>(m_records.Count);
 
+				if( this.comboBoxItemFieldName.SelectedItem == null )
+					return;
 				string field = this.comboBoxItemFieldName.SelectedItem.ToString();
 				var keys = m_records[0].Keys;
 				int indexField = -1;
@@ -642,6 +644,8 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 
 				// set areas checked
 				this.checkedListBoxStoredItems.ClearSelected();
+				for( int i = 0; i < this.checkedListBoxStoredItems.Items.Count; ++i )
+					this.checkedListBoxStoredItems.SetItemChecked(i, false);
 				bool bInverted = this.checkBoxInvertedFilter.Checked;
 				// A record is checked when its value for the filter field equals one of the chosen
 				// values. In inverted mode it is checked when the value differs from one of them.

@@ -582,6 +582,8 @@ namespace ElvaRo.WPF.Charting.Maps
 			{
 				List<string> items = new List<string>(m_records.Count);
 
+				if( this.comboBoxItemFieldName.SelectedItem == null )
+					return;
 				string field = this.comboBoxItemFieldName.SelectedItem.ToString();
 				var keys = m_records[0].Keys;
 				int indexField = -1;
@@ -643,6 +645,8 @@ namespace ElvaRo.WPF.Charting.Maps
 
 				// set areas checked
 				this.checkedListBoxStoredItems.ClearSelected();
+				for( int i = 0; i < this.checkedListBoxStoredItems.Items.Count; ++i )
+					this.checkedListBoxStoredItems.SetItemChecked(i, false);
 				bool bInverted = this.checkBoxInvertedFilter.Checked;
 				// A record is checked when its value for the filter field equals one of the chosen
 				// values. In inverted mode it is checked when the value differs from one of them.
