@@ -76,7 +76,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
                 // Setting both selections fires both SelectedIndexChanged handlers. This fills the
                 // name list and rereads the file with ASCII, the first encoding entry.
-                comboBoxNameFieldIndex.SelectedIndex = 0;
+                if (0 < comboBoxNameFieldIndex.Items.Count)
+                    comboBoxNameFieldIndex.SelectedIndex = 0;
                 comboBoxNameEncoding.SelectedIndex = 0;
 
                 // True only when ReadDBFData returned a list.
