@@ -107,6 +107,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 		/// </summary>
 		public StencilArea()
 		{
+			Construct();
 		}
 
 		/// <summary>

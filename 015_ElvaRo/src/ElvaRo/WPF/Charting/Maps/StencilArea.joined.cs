@@ -108,6 +108,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// </summary>
 		public StencilArea()
 		{
+			Construct();
 		}
 
 		/// <summary>

@@ -60,6 +60,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// </summary>
         public StencilArea()
         {
+            _InitStencilArea();
         }
 
         /// <summary>
