@@ -169,6 +169,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             m_textureLock = new object();
             m_bitmapLock = new object();
+            m_webRequestLock = new object();
         }
 
         public Tile(IChartNode owner, int tileProviderIndex, DateTime timeStamp, int tilex, int tiley, int zoomLevel,

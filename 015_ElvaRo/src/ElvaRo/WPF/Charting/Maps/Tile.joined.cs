@@ -158,6 +158,7 @@ namespace ElvaRo.WPF.Charting.Maps
         {
             m_textureLock = new object();
             m_bitmapLock = new object();
+            m_webRequestLock = new object();
         }
 
         public Tile(IChartNode owner, int tileProviderIndex, DateTime timeStamp, int tilex, int tiley, int zoomLevel,
