@@ -170,7 +170,8 @@ namespace ElvaRo.WPF.Charting.Maps
         private void StopFetchingTimer()
         {
             // A due time of Infinite stops the timer. The period argument has no effect then.
-            m_timer.Change(System.Threading.Timeout.Infinite, 5000);
+            if (m_timer != null)
+                m_timer.Change(System.Threading.Timeout.Infinite, 5000);
         }
 
         private void RestartFetchingTimer()
@@ -188,6 +189,9 @@ namespace ElvaRo.WPF.Charting.Maps
 
             if (layerType != TileLayer.LayerType.Satellite && layerType != TileLayer.LayerType.TerrainDay)
                 return false;
+
+            if (m_timer == null)
+                m_timer = new System.Threading.Timer(m_timerRestartFetching);
 
             // m_strCacheFolder already ends in a backslash, so this path contains a doubled
             // separator. Windows accepts it. The tile file name is built from this string.
@@ -322,9 +326,8 @@ namespace ElvaRo.WPF.Charting.Maps
                     cancel = progressArgs.Cancel;
                 }
 
-                // Past the last zoom, a handler leaving Cancel false stops the run. Setting Cancel
-                // to true keeps m_bRunning true.
-                m_bRunning = cancel;
+                // Past the last zoom, the run stops whatever the handler sets Cancel to.
+                m_bRunning = false;
 
                 if (!m_bRunning)
                 {

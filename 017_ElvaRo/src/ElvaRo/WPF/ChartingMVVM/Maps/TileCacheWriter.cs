@@ -148,7 +148,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 		private void StopProcTimer()
 		{
-			m_aProcTimer.Change(System.Threading.Timeout.Infinite, PROCTIMER_INTERVAL);
+			if(m_aProcTimer != null)
+				m_aProcTimer.Change(System.Threading.Timeout.Infinite, PROCTIMER_INTERVAL);
 		}
 
 		private void StartProcTimer()
@@ -179,6 +180,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				&& layerType != TileLayer.LayerType.TerrainNight
 				)
 				return false;
+
+			if(this.m_aProcTimer == null)
+				this.m_aProcTimer = new System.Threading.Timer(new TimerCallback(OnProcTimer));
 
 			this.m_sLayerFolder = this.m_sRootFolder + @"layer\" + layerType.ToString() + @"\";
 			this.m_eLayerType = layerType;
@@ -289,7 +293,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 					this.Progress(this, e);
 					bCancel = e.Cancel;
 				}
-				this.m_bProcRunning = bCancel;
+				this.m_bProcRunning = false;
 				if(this.m_bProcRunning == false)
 					this.m_eThreadPause.Set();
 				return;
