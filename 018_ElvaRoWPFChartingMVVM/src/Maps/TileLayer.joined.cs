@@ -832,7 +832,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				}
 
 				m_htTilesInMemory.Clear();
-				m_htTilesInMemory = hashTilesNew;						
+				foreach (DictionaryEntry de in hashTilesNew)
+				{
+					m_htTilesInMemory.Add(de.Key, de.Value);
+				}
 			}
 			
 			DisposeDisposableTextures();
@@ -998,6 +1001,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				return;
 			}
 
+			bool bDeferred = false;
+			bool bCancelRequests = false;
 			lock (m_tilesLock) {
 				if (m_eState == State.Fetching || m_eState == State.FetchPending) {
 					m_eState = State.FetchPending;
@@ -1012,15 +1017,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 					// zoom, in-flight tiles stay wanted.
 					int iDestZoomLevel = GetZoomForResolution(lat, lon, lat + height, lon + width, viewWidth, viewHeight);
 					if (m_iZoomLevel != iDestZoomLevel) {
-						lock (m_htTilesInMemory) {
-							// cancel if requested/pending
-							CancelTileRequests(m_htTilesInMemory);
-						}
+						bCancelRequests = true;
 					}
 					// create pending timer
 
 					RestartPendingCreateTimer();
-					return;
+					bDeferred = true;
 
 				}
 				else if (m_eState == State.FetchDisabled) {
@@ -1033,6 +1035,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 					
 					m_eState = State.Idle;
 				}
+			}
+
+			if (bCancelRequests) {
+				lock (m_htTilesInMemory) {
+					// cancel if requested/pending
+					CancelTileRequests(m_htTilesInMemory);
+				}
+			}
+			if (bDeferred) {
+				return;
 			}
 
 			CreateLayer(lat, lon, height, width, viewWidth, viewHeight);

@@ -829,7 +829,10 @@ namespace ElvaRo.WinForms.Charting.Maps
 				}
 
 				m_hashTiles.Clear();
-				m_hashTiles = hashTilesNew;						
+				foreach (DictionaryEntry de in hashTilesNew)
+				{
+					m_hashTiles.Add(de.Key, de.Value);
+				}
 			}
 			
 			DisposeDisposableTextures();
@@ -995,6 +998,8 @@ namespace ElvaRo.WinForms.Charting.Maps
 				return;
 			}
 
+			bool bDeferred = false;
+			bool bCancelRequests = false;
 			lock (m_tilesLock) {
 				if (m_eState == State.Fetching || m_eState == State.FetchPending) {
 					m_eState = State.FetchPending;
@@ -1009,15 +1014,12 @@ namespace ElvaRo.WinForms.Charting.Maps
 					// zoom, in-flight tiles stay wanted.
 					int iDestZoomLevel = GetZoomForResolution(lat, lon, lat + height, lon + width, viewWidth, viewHeight);
 					if (m_iZoomLevel != iDestZoomLevel) {
-						lock (m_hashTiles) {
-							// cancel if requested/pending
-							CancelTileRequests(m_hashTiles);
-						}
+						bCancelRequests = true;
 					}
 					// create pending timer
 
 					RestartPendingCreateTimer();
-					return;
+					bDeferred = true;
 
 				}
 				else if (m_eState == State.FetchDisabled) {
@@ -1030,6 +1032,16 @@ namespace ElvaRo.WinForms.Charting.Maps
 					
 					m_eState = State.Idle;
 				}
+			}
+
+			if (bCancelRequests) {
+				lock (m_hashTiles) {
+					// cancel if requested/pending
+					CancelTileRequests(m_hashTiles);
+				}
+			}
+			if (bDeferred) {
+				return;
 			}
 
 			CreateLayer(lat, lon, height, width, viewWidth, viewHeight);
