@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.BindableCharting
         {
             double w = (_xMax - _xMin) / (double)10;
             double h = (_yMax - _yMin) / (double)10;
-            double centerX = 15 * w;
+            double centerX = 5 * w;
             double centerY = 5 * h;
 
             double R = 5;
@@ -559,10 +559,10 @@ namespace ElvaRo.WPF.BindableCharting
           if (Math.Abs(dV_Dc) < Rad)
           {
             double ang = Math.Acos(dV_Dc / Rad);//angle from line
-            // Geometrically, d * tan(acos(d / R)) equals sqrt(R^2 - d^2), which is the half chord.
+            // The offset is sqrt(R^2 - d^2), which is the half chord.
             // For example, R = 5 and d = 3 give an offset of 4 on either side of the center's
             // projection.
-            double ExtPSoff = dV_Dc * Math.Tan(ang);//angle offset from middle point of line
+            double ExtPSoff = Math.Sqrt(Rad * Rad - dV_Dc * dV_Dc);//angle offset from middle point of line
             double Pspt_on_line1 = vline - ExtPSoff;//point on line bottom to top
             double Pspt_on_line2 = vline + ExtPSoff;//other point on line
 
@@ -615,6 +615,8 @@ namespace ElvaRo.WPF.BindableCharting
             {
               k = (a2.Y - a1.Y) / (a2.X - a1.X);
               l = (b2.Y - b1.Y) / (b2.X - b1.X);
+              if (k == l)
+                return false;
               intersection.X = (b1.Y - l * b1.X + k * a1.X - a1.Y) / (k - l);
               intersection.Y = k * (intersection.X - a1.X) + a1.Y;
             }
@@ -1050,7 +1052,7 @@ namespace ElvaRo.WPF.BindableCharting
           float distanceSq = (toPositionLengthSq * directionLengthSq - dotSq) / directionLengthSq;
           // t is not clamped, so the closest point may lie behind the ray origin on the infinite
           // line.
-          float t = Vector3.Dot(toPosition, direction) / directionLengthSq;
+          float t = -Vector3.Dot(toPosition, direction) / directionLengthSq;
           closestPoint = (searchRay.Position + t * direction).ToRDPointFloat3D();
           return distanceSq;
         }
@@ -1476,14 +1478,14 @@ namespace ElvaRo.WPF.BindableCharting
 
         private static bool PolygonInside(RenderingDefinitions.PointFloat[] polygonA, RenderingDefinitions.PointFloat[] polygonB)
         {
-          // The extents are read from corners 0, 1 and 2 only. This presumes the corner order
-          // top-left, top-right, bottom-right, as built above.
+          // Each corner of polygonB is tested against the outline of polygonA, so rotated
+          // polygons are handled as well.
           float xMin1 = polygonA[0].X, xMax1 = polygonA[1].X, yMin1 = polygonA[0].Y, yMax1 = polygonA[2].Y;
           for (int i = 0; i < polygonA.Length; i++)
           {
             // polygonB is indexed by polygonA's length, so both arrays are expected to have the
             // same number of corners.
-            if (polygonB[i].X < xMin1 || xMax1 < polygonB[i].X || polygonB[i].Y < yMin1 || yMax1 < polygonB[i].Y)
+            if (!PointInsidePolygon(polygonB[i], polygonA))
               return false;
           }
           return true;
@@ -1670,7 +1672,7 @@ namespace ElvaRo.WPF.BindableCharting
           right.Normalize();
           // Both vectors are normalized copies. Opposite directions also count as parallel,
           // because the absolute value of the dot product is used.
-          return Math.Abs(Math.Abs(Vector3.Dot(left, right)) - 1) < m_dCompareEpsilon;
+          return MathUtil.NearEqual(Math.Abs(Vector3.Dot(left, right)), 1f);
         }
 
 
