@@ -74,6 +74,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             : base(owner, shape, color1, color2, color3, borderColor, width, height, borderWidth, angle, bodyThickness, gradientFill, linearGradientDirection, bitmapImage)
         {
             onConstruct();
+            m_enumShape = shape;
+            SetCurrentValue(ShapeProperty, shape);
         }
     }
 }

@@ -92,6 +92,6 @@ namespace ElvaRo.WPF.BindableCharting
             GradientFillPoint gradientFill,
             Direction linearGradientDirection,
             System.Windows.Media.Imaging.BitmapFrame bitmapImage) :
-            base(owner, shape, color1, color2, color3, borderColor, width, height, borderWidth, angle, bodyThickness, gradientFill, linearGradientDirection, bitmapImage) { Construct(); }
+            base(owner, shape, color1, color2, color3, borderColor, width, height, borderWidth, angle, bodyThickness, gradientFill, linearGradientDirection, bitmapImage) { Construct(); m_enumShape = shape; this.SetCurrentValue(ShapeProperty, shape); }
     }
 }
