@@ -640,24 +640,22 @@ internal partial class DirectX9RenderingEngine : global::ElvaRo.RenderingEngine.
         float lineWidth = (float)cornerRadius;
         if (border)
         {
-            // Takes every point pair in order. Slot i+1 is overwritten on the next pass, so the
-            // result holds globalPoints[0], [2], [4]… and then the last point of the arc.
-            PointFloat[] borderLinePoints = new PointFloat[globalPoints.Length / 2 + 1];
+            // Takes every point pair in order into its own two slots, so each pair is one dash.
+            PointFloat[] borderLinePoints = new PointFloat[globalPoints.Length / 2 * 2];
             for (int i = 0; i < globalPoints.Length / 2; i++)
             {
                 PointFloat point1 = globalPoints[i * 2];
                 PointFloat point2 = globalPoints[i * 2 + 1];
-                borderLinePoints[i] = point1;
-                borderLinePoints[i + 1] = point2;
+                borderLinePoints[i * 2] = point1;
+                borderLinePoints[i * 2 + 1] = point2;
             }
-            borderLinePoints[borderLinePoints.Length - 1] = globalPoints[globalPoints.Length - 1];
             int[] borderColors = new int[borderLinePoints.Length];
             for (int i = 0; i < borderLinePoints.Length; i++)
             {
                 borderColors[i] = color_outerStart.IntColorRGBA;
             }
             GeometryBundle border_bundle = dx9_gb;
-            BreakGeometryLine(LineRenderType.LineStrip, ref border_bundle, borderLinePoints, false, lineWidth, lineDashStyle, dashSpace, LineCapType.Flat, colorTempStart, LineJoinType.Miter, true, false, borderColors, false);
+            BreakGeometryLine(LineRenderType.LineStrip, ref border_bundle, borderLinePoints, true, lineWidth, lineDashStyle, dashSpace, LineCapType.Flat, colorTempStart, LineJoinType.Miter, true, false, borderColors, false);
             geometry_bundle = border_bundle as DX9GeometryBundle;
             return;
         }

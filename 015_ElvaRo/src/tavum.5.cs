@@ -184,24 +184,22 @@ internal partial class tavum : ElvaRo.RenderingEngine.RenderingEngineBase, tavwt
     float lineWidth = (float)thickness;
     if (alternatePoints)
     {
-      // The reduced array holds half the points plus one. Each pass writes the pair into slots i
-      // and i+1, so the next pass overwrites slot i+1.
-      ElvaRo.RenderingDefinitions.PointFloat[] reducedPoints = new ElvaRo.RenderingDefinitions.PointFloat[arcPoints.Length / 2 + 1];
+      // Each pass writes the pair into its own two slots, so each pair is one dash.
+      ElvaRo.RenderingDefinitions.PointFloat[] reducedPoints = new ElvaRo.RenderingDefinitions.PointFloat[arcPoints.Length / 2 * 2];
       for (int pairIndex = 0; pairIndex < arcPoints.Length / 2; pairIndex++)
       {
         ElvaRo.RenderingDefinitions.PointFloat first = arcPoints[pairIndex * 2];
         ElvaRo.RenderingDefinitions.PointFloat second = arcPoints[pairIndex * 2 + 1];
-        reducedPoints[pairIndex] = first;
-        reducedPoints[pairIndex + 1] = second;
+        reducedPoints[pairIndex * 2] = first;
+        reducedPoints[pairIndex * 2 + 1] = second;
       }
-      reducedPoints[reducedPoints.Length - 1] = arcPoints[arcPoints.Length - 1];
       int[] reducedColors = new int[reducedPoints.Length];
       for (int colorIndex = 0; colorIndex < reducedPoints.Length; colorIndex++)
       {
         reducedColors[colorIndex] = color.rbhbh();
       }
       tawbn reducedTarget = lineBuffer;
-      this.rbqyq(tavwn.rbgun, ref reducedTarget, reducedPoints, false, lineWidth, lineStyle, lineStyleParameter, tavwa.rbfla, colorValue, tavwd.rbgtu, true, false, reducedColors, false);
+      this.rbqyq(tavwn.rbgun, ref reducedTarget, reducedPoints, true, lineWidth, lineStyle, lineStyleParameter, tavwa.rbfla, colorValue, tavwd.rbgtu, true, false, reducedColors, false);
     }
     else
     {

@@ -237,15 +237,14 @@ internal partial class jjklj : RenderingEngineBase, jjknq
         if (alternatePoints)
         {
 
-            PointFloat[] halfPoints = new PointFloat[(arcPoints.Length / 2) + 1];
+            PointFloat[] halfPoints = new PointFloat[arcPoints.Length / 2 * 2];
             for (int pair = 0; pair < arcPoints.Length / 2; pair++)
             {
                 PointFloat first = arcPoints[(pair * 2)];
                 PointFloat second = arcPoints[(pair * 2) + 1];
-                halfPoints[pair] = first;
-                halfPoints[pair + 1] = second;
+                halfPoints[pair * 2] = first;
+                halfPoints[pair * 2 + 1] = second;
             }
-            halfPoints[halfPoints.Length - 1] = arcPoints[arcPoints.Length - 1];
             int[] halfColors = new int[halfPoints.Length];
             for (int colorIndex = 0; colorIndex < halfPoints.Length; colorIndex++)
             {
@@ -254,7 +253,7 @@ internal partial class jjklj : RenderingEngineBase, jjknq
 
             jjksk halfPolyline = arcData;
 
-            mudwd(jjknk.mtsld, ref halfPolyline, halfPoints, false, lineWidth, lineStyle, lineOption, jjkmx.mtrbe, innerColorValue, jjkna.mtskj, true, false, halfColors, false);
+            mudwd(jjknk.mtsld, ref halfPolyline, halfPoints, true, lineWidth, lineStyle, lineOption, jjkmx.mtrbe, innerColorValue, jjkna.mtskj, true, false, halfColors, false);
 
         }
         else

@@ -510,23 +510,21 @@ namespace ElvaRo.RenderingEngine11 {
             }
             float lthi = (float)thickness;
             if (separateLines) {
-                // Pairs of arc points form dashes. Writing [i + 1] lets the next pass overwrite
-                // it, so the result is every even-index point, and the last slot then takes the
-                // final arc point so the arc reaches its end.
-                var pointsSeparateLines = new PointFloat[innerArc.Length / 2 + 1];
+                // Pairs of arc points form dashes. Each pair is written to its own two slots, so
+                // the list holds one start and end point per dash.
+                var pointsSeparateLines = new PointFloat[innerArc.Length / 2 * 2];
                 for (int i = 0; i < innerArc.Length / 2; i++) {
                     PointFloat p1 = innerArc[i * 2];
                     PointFloat p2 = innerArc[i * 2 + 1];
-                    pointsSeparateLines[i] = p1;
-                    pointsSeparateLines[i + 1] = p2;
+                    pointsSeparateLines[i * 2] = p1;
+                    pointsSeparateLines[i * 2 + 1] = p2;
                 }
-                pointsSeparateLines[pointsSeparateLines.Length - 1] = innerArc[innerArc.Length - 1];
                 int[] ci2 = new int[pointsSeparateLines.Length];
                 for (int i = 0; i < pointsSeparateLines.Length; i++) {
                     ci2[i] = colorInner.ToArgb();
                 }
                 DrawData dd1 = ddv;
-                MakeLineDrawData(LineDrawDataType.Undefined, ref dd1, pointsSeparateLines, false, lthi, linePattern, linePatternScale, LineAntialias.None, ci, LineJointMitering.Mitered, true, false, ci2);
+                MakeLineDrawData(LineDrawDataType.Undefined, ref dd1, pointsSeparateLines, true, lthi, linePattern, linePatternScale, LineAntialias.None, ci, LineJointMitering.Mitered, true, false, ci2);
             } else {
                 int[] ci2 = new int[innerArc.Length];
                 for (int i = 0; i < innerArc.Length; i++) {

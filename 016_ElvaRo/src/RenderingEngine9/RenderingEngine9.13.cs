@@ -461,15 +461,14 @@ namespace ElvaRo.RenderingEngine9
             {
                 // The separate-lines path collects the arc points pairwise into a shorter array
                 // and draws it with one colour.
-                ElvaRo.RenderingDefinitions.PointFloat[] linePoints = new ElvaRo.RenderingDefinitions.PointFloat[arcPoints.Length / 2 + 1];
+                ElvaRo.RenderingDefinitions.PointFloat[] linePoints = new ElvaRo.RenderingDefinitions.PointFloat[arcPoints.Length / 2 * 2];
                 for (int pairIndex = 0; pairIndex < arcPoints.Length / 2; pairIndex++)
                 {
                     ElvaRo.RenderingDefinitions.PointFloat firstPoint = arcPoints[pairIndex * 2];
                     ElvaRo.RenderingDefinitions.PointFloat secondPoint = arcPoints[pairIndex * 2 + 1];
-                    linePoints[pairIndex] = firstPoint;
-                    linePoints[pairIndex + 1] = secondPoint;
+                    linePoints[pairIndex * 2] = firstPoint;
+                    linePoints[pairIndex * 2 + 1] = secondPoint;
                 }
-                linePoints[linePoints.Length - 1] = arcPoints[arcPoints.Length - 1];
                 int[] lineColors = new int[linePoints.Length];
                 for (int colorIndex = 0; colorIndex < linePoints.Length; colorIndex++)
                 {
@@ -478,7 +477,7 @@ namespace ElvaRo.RenderingEngine9
                 // MakeLineDrawData may replace the object it is handed, so its result is written
                 // back to drawData.
                 ElvaRo.RenderingEngine.DrawData separateLineDrawData = drawDataX;
-                MakeLineDrawData(LineDrawDataType.Undefined, ref separateLineDrawData, linePoints, false, lineWidth, linePattern, linePatternScale, LineAntialias.None, colorInnerInt, LineJointMitering.Mitered, true, false, lineColors);
+                MakeLineDrawData(LineDrawDataType.Undefined, ref separateLineDrawData, linePoints, true, lineWidth, linePattern, linePatternScale, LineAntialias.None, colorInnerInt, LineJointMitering.Mitered, true, false, lineColors);
                 drawData = separateLineDrawData as DrawDataDirectX;
                 return;
             }

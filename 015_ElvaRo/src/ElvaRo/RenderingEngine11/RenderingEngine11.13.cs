@@ -546,15 +546,14 @@ namespace ElvaRo.RenderingEngine11
             // goes to the line builder as one continuous polyline.
             if (separateLines)
             {
-                var longBorderPoints = new PointFloat[midPoints.Length / 2 + 1];
+                var longBorderPoints = new PointFloat[midPoints.Length / 2 * 2];
                 for (int i = 0; i < midPoints.Length / 2; i++)
                 {
                     var point1 = midPoints[i * 2];
                     var point2 = midPoints[i * 2 + 1];
-                    longBorderPoints[i] = point1;
-                    longBorderPoints[i+1] = point2;
+                    longBorderPoints[i * 2] = point1;
+                    longBorderPoints[i * 2 + 1] = point2;
                 }
-                longBorderPoints[longBorderPoints.Length - 1] = midPoints[midPoints.Length - 1];
                 // There is one colour per line point, all set to the inner colour. The outer
                 // colour is not used for arcs.
                 int[] colors = new int[longBorderPoints.Length];
@@ -564,7 +563,7 @@ namespace ElvaRo.RenderingEngine11
                 }
                 DrawData dataToGive = d;
                 MakeLineDrawData(LineDrawDataType.Undefined, ref dataToGive,
-                    longBorderPoints, false, floatThickness, linePattern, linePatternScale,
+                    longBorderPoints, true, floatThickness, linePattern, linePatternScale,
                     LineAntialias.None, argb32top, LineJointMitering.Mitered, true, false, colors, false);
 
             }
