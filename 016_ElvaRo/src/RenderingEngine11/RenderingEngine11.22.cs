@@ -151,9 +151,9 @@ namespace ElvaRo.RenderingEngine11
 			{
 				dd = new DrawData11(this);
 				dd.PrimitiveTopology = SharpDX.Direct3D.PrimitiveTopology.TriangleStrip;
-				// The stride is 12 here too, even though the V3CI source is used. Any change to
+				// The 16-byte stride matches Vector3ColorInt (three floats and one int). Any change to
 				// Vector3ColorInt must be checked against this value.
-				dd.VertexStride = 12;
+				dd.VertexStride = 16;
 				dd.CurrentVectorSource = DrawData11.VectorSource.V3CI;
 				ddRef = dd;
 			}

@@ -24,9 +24,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 vertexGeometry = new jjklc(this);
                 vertexGeometry.mtran = SharpDX.Direct3D.PrimitiveTopology.TriangleStrip;
-                // Stride of 12 is set only when the geometry is created here, so a reused geometry
-                // keeps whatever stride and layout it already had.
-                vertexGeometry.mtraq = 12;
+                // Stride of 16 matches the jjksi vertex; it is set only when the geometry is created
+                // here, so a reused geometry keeps whatever stride and layout it already had.
+                vertexGeometry.mtraq = 16;
                 vertexGeometry.mtqzr = jjklc.qmcfl.mtqzx;
                 geometry = vertexGeometry;
             }
