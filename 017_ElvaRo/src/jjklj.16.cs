@@ -130,14 +130,11 @@ internal partial class jjklj : RenderingEngineBase, jjknq
                     angle = (float)Math.Atan2(curveEndPoint.Y - curveStartPoint.Y, dx);
                 }
 
-                // Taylor series of sin and cos to the seventh and sixth power, scaled by half the
-                // width, give the offset perpendicular to the segment. The series stays accurate
-                // near zero; at angle = pi/2 the sine term is about 1.0000 and the cosine term
-                // about 0.0000, so a vertical segment is offset sideways by lineWidth/2. Near +-pi
-                // the truncated series drifts: at pi the cosine part gives about -1.21 instead of
-                // -1, widening leftward segments by roughly a fifth.
-                float right_sin = (radiusHalf * (angle - (angle * angle * angle) / 6 + angle * angle * angle * angle * angle / 120 - angle * angle * angle * angle * angle * angle * angle / 5040));
-                float ulos_cos = (-radiusHalf * (1 - angle * angle * 0.5f + angle * angle * angle * angle / 24 - angle * angle * angle * angle * angle * angle / 720));
+                // Sin and cos of the angle, scaled by half the width, give the offset
+                // perpendicular to the segment; a vertical segment is offset sideways by
+                // lineWidth/2.
+                float right_sin = radiusHalf * (float)Math.Sin(angle);
+                float ulos_cos = -radiusHalf * (float)Math.Cos(angle);
                 curvePlusRadiusStartPoint.X = curveStartPoint.X + right_sin;
                 curvePlusRadiusStartPoint.Y = curveStartPoint.Y + ulos_cos;
                 curvePlusRadiusEndPoint.X = curveEndPoint.X + right_sin;
@@ -177,8 +174,8 @@ internal partial class jjklj : RenderingEngineBase, jjknq
                         angle2 = (float)Math.Atan2(curveNextEndPoint.Y - curveNextStartPoint.Y, dxNext);
                     }
 
-                    float right_sin = (radiusHalf * (angle2 - (angle2 * angle2 * angle2) / 6 + angle2 * angle2 * angle2 * angle2 * angle2 / 120 - angle2 * angle2 * angle2 * angle2 * angle2 * angle2 * angle2 / 5040));
-                    float ulos_cos = (-radiusHalf * (1 - angle2 * angle2 * 0.5f + angle2 * angle2 * angle2 * angle2 / 24 - angle2 * angle2 * angle2 * angle2 * angle2 * angle2 / 720));
+                    float right_sin = radiusHalf * (float)Math.Sin(angle2);
+                    float ulos_cos = -radiusHalf * (float)Math.Cos(angle2);
 
                     curveNextPlusRadiusStartPoint.X = curveNextStartPoint.X + right_sin;
                     curveNextPlusRadiusStartPoint.Y = curveNextStartPoint.Y + ulos_cos;
@@ -370,8 +367,8 @@ internal partial class jjklj : RenderingEngineBase, jjknq
                     angle = (float)Math.Atan2(curveEndPoint.Y - curveStartPoint.Y, dx);
                 }
 
-                float right_sin = (radiusHalf * (angle - (angle * angle * angle) / 6 + angle * angle * angle * angle * angle / 120 - angle * angle * angle * angle * angle * angle * angle / 5040));
-                float ulos_cos = (-radiusHalf * (1 - angle * angle * 0.5f + angle * angle * angle * angle / 24 - angle * angle * angle * angle * angle * angle / 720));
+                float right_sin = radiusHalf * (float)Math.Sin(angle);
+                float ulos_cos = -radiusHalf * (float)Math.Cos(angle);
                 curvePlusRadiusStartPoint.X = curveStartPoint.X + right_sin;
                 curvePlusRadiusStartPoint.Y = curveStartPoint.Y + ulos_cos;
                 curvePlusRadiusEndPoint.X = curveEndPoint.X + right_sin;
@@ -408,8 +405,8 @@ internal partial class jjklj : RenderingEngineBase, jjknq
                     angle2 = (float)Math.Atan2(curveNextEndPoint.Y - curveNextStartPoint.Y, dxNext);
                 }
 
-                float right_sin = (radiusHalf * (angle2 - (angle2 * angle2 * angle2) / 6 + angle2 * angle2 * angle2 * angle2 * angle2 / 120 - angle2 * angle2 * angle2 * angle2 * angle2 * angle2 * angle2 / 5040));
-                float ulos_cos = (-radiusHalf * (1 - angle2 * angle2 * 0.5f + angle2 * angle2 * angle2 * angle2 / 24 - angle2 * angle2 * angle2 * angle2 * angle2 * angle2 / 720));
+                float right_sin = radiusHalf * (float)Math.Sin(angle2);
+                float ulos_cos = -radiusHalf * (float)Math.Cos(angle2);
 
                 curveNextPlusRadiusStartPoint.X = curveNextStartPoint.X + right_sin;
                 curveNextPlusRadiusStartPoint.Y = curveNextStartPoint.Y + ulos_cos;

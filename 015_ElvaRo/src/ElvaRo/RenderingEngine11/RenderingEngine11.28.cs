@@ -146,20 +146,12 @@ namespace ElvaRo.RenderingEngine11
                         angle = (float)Math.Atan2(diff2, diff1);
                     }
 
-                    // These are truncated Taylor series: dcos follows sin(angle) and dsin follows
-                    // -cos(angle), both scaled by half the width. Together they give the offset
-                    // perpendicular to the segment. Example: angle 0 and width 4 give dcos 0 and
-                    // dsin -2, so the edges lie 2 units on either side of the line.
-                    dcos = halfLineWidth * (float)(
-                            angle -
-                            (angle * angle * angle / 6.0f) +
-                            (angle * angle * angle * angle * angle / 120.0f) -
-                            (angle * angle * angle * angle * angle * angle * angle / 5040.0f));
-                    dsin = -halfLineWidth * (float)(
-                            1.0f -
-                            (angle * angle * 0.5f) +
-                            (angle * angle * angle * angle / 24.0f) -
-                            (angle * angle * angle * angle * angle * angle / 720.0f));
+                    // dcos is sin(angle) and dsin is -cos(angle), both scaled by half the width.
+                    // Together they give the offset perpendicular to the segment. Example: angle 0
+                    // and width 4 give dcos 0 and dsin -2, so the edges lie 2 units on either side
+                    // of the line.
+                    dcos = halfLineWidth * (float)Math.Sin(angle);
+                    dsin = -halfLineWidth * (float)Math.Cos(angle);
 
                     // The suffix 1 marks the +offset side and 2 the -offset side. The suffix b
                     // marks the end point of the segment.
@@ -204,16 +196,8 @@ namespace ElvaRo.RenderingEngine11
                     }
 
 
-                    dcos = halfLineWidth * (float)(
-                            nextAngle -
-                            (nextAngle * nextAngle * nextAngle / 6.0f) +
-                            (nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 120.0f) -
-                            (nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 5040.0f));
-                    dsin = -halfLineWidth * (float)(
-                            1.0f -
-                            (nextAngle * nextAngle * 0.5f) +
-                            (nextAngle * nextAngle * nextAngle * nextAngle / 24.0f) -
-                            (nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 720.0f));
+                    dcos = halfLineWidth * (float)Math.Sin(nextAngle);
+                    dsin = -halfLineWidth * (float)Math.Cos(nextAngle);
 
                     v_next_1t.X = v_curr_1t.X + dcos;
                     v_next_1t.Y = v_curr_1t.Y + dsin;
@@ -416,16 +400,8 @@ namespace ElvaRo.RenderingEngine11
                         angle = (float)Math.Atan2(diff2, diff1);
                     }
 
-                    dcos = halfLineWidth * (float)(
-                            angle -
-                            (angle * angle * angle / 6.0f) +
-                            (angle * angle * angle * angle * angle / 120.0f) -
-                            (angle * angle * angle * angle * angle * angle * angle / 5040.0f));
-                    dsin = -halfLineWidth * (float)(
-                            1.0f -
-                            (angle * angle * 0.5f) +
-                            (angle * angle * angle * angle / 24.0f) -
-                            (angle * angle * angle * angle * angle * angle / 720.0f));
+                    dcos = halfLineWidth * (float)Math.Sin(angle);
+                    dsin = -halfLineWidth * (float)Math.Cos(angle);
 
                     v_next_1.X = v_curr_1.X + dcos;
                     v_next_1.Y = v_curr_1.Y + dsin;
@@ -468,16 +444,8 @@ namespace ElvaRo.RenderingEngine11
                     }
 
 
-                    dcos = halfLineWidth * (float)(
-                            nextAngle -
-                            (nextAngle * nextAngle * nextAngle / 6.0f) +
-                            (nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 120.0f) -
-                            (nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 5040.0f));
-                    dsin = -halfLineWidth * (float)(
-                            1.0f -
-                            (nextAngle * nextAngle * 0.5f) +
-                            (nextAngle * nextAngle * nextAngle * nextAngle / 24.0f) -
-                            (nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 720.0f));
+                    dcos = halfLineWidth * (float)Math.Sin(nextAngle);
+                    dsin = -halfLineWidth * (float)Math.Cos(nextAngle);
 
                     v_next_1t.X = v_curr_1t.X + dcos;
                     v_next_1t.Y = v_curr_1t.Y + dsin;
