@@ -798,10 +798,8 @@ internal partial class tavum : ElvaRo.RenderingEngine.RenderingEngineBase, tavwt
 			else
 			{
 				count = vertices.Length - 1;
-				// The step stays at 2 unless more than two segments exist. With 3 vertices the
-				// count is 2, so only the pair (0,1) is tested. From 4 vertices on, every
-				// consecutive pair is tested.
-				if (2 < count)
+				// A strip joins each vertex to the next, so every consecutive pair is tested.
+				if (0 < count)
 				{
 					step = 1;
 				}
@@ -861,7 +859,7 @@ internal partial class tavum : ElvaRo.RenderingEngine.RenderingEngineBase, tavwt
 			else
 			{
 				count = vertices.Length - 1;
-				if (2 < count)
+				if (0 < count)
 				{
 					step = 1;
 				}

@@ -820,9 +820,8 @@ internal partial class DirectXRenderingEngine : RenderingEngineBase, RenderingEn
 			else
 			{
 				count = vertices.Length - 1;
-				// In non-pairwise mode the step stays 2 when there are three or fewer vertices.
-				// With two or three vertices, only the first edge is tested.
-				if (2 < count)
+				// In non-pairwise mode every edge of the strip is tested.
+				if (0 < count)
 				{
 					step = 1;
 				}
@@ -889,7 +888,7 @@ internal partial class DirectXRenderingEngine : RenderingEngineBase, RenderingEn
 			else
 			{
 				count = polylines.Length - 1;
-				if (2 < count)
+				if (0 < count)
 				{
 					step = 1;
 				}
