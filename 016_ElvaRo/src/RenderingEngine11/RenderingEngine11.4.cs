@@ -272,6 +272,7 @@ namespace ElvaRo.RenderingEngine11
 					dd.TV2 = new TextureVector2[left];
 					Array.Copy(tv2s, item_removed_trangle_count * 3, dd.TV2, 0, left);
 				}
+				dd.VertexCount = dd.TV2.Length;
 			}
 			else if (dd.V2CI != null)
 			{
@@ -329,6 +330,7 @@ namespace ElvaRo.RenderingEngine11
 					Array.Copy(v2cis, item_removed_trangle_count * 4, newv2cis, 0, left);
 					dd.V2CI = newv2cis;
 				}
+				dd.VertexCount = dd.V2CI.Length;
 			}
 			else if (dd.V3NCI != null)
 			{
