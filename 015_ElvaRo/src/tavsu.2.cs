@@ -33,12 +33,12 @@ internal partial class tavsu : ElvaRo.RenderingEngine.RenderingEngineBase
                     {
                         rbeph.VertexFormat = VertexFormat.Position | VertexFormat.Normal | VertexFormat.Diffuse;
                         rbeph.VertexDeclaration = rbeok;
-                        rbeph.DrawIndexedUserPrimitives(PrimitiveType.TriangleStrip, 0, vertexBuffers.rbekk.Length, vertexBuffers.rbekb.Length / 3, vertexBuffers.rbekb, Format.Index16, vertexBuffers.rbekk);
+                        rbeph.DrawIndexedUserPrimitives(PrimitiveType.TriangleStrip, 0, vertexBuffers.rbekk.Length, vertexBuffers.rbekb.Length - 2, vertexBuffers.rbekb, Format.Index16, vertexBuffers.rbekk);
                         break;
                     }
                     if ((vertexBuffers.rbekm != null) && (2 < vertexBuffers.rbekm.Length))
                     {
-                        rbeph.DrawIndexedUserPrimitives(PrimitiveType.TriangleStrip, 0, vertexBuffers.rbekm.Length, vertexBuffers.rbekb.Length / 2, vertexBuffers.rbekb, Format.Index16, vertexBuffers.rbekm);
+                        rbeph.DrawIndexedUserPrimitives(PrimitiveType.TriangleStrip, 0, vertexBuffers.rbekm.Length, vertexBuffers.rbekb.Length - 2, vertexBuffers.rbekb, Format.Index16, vertexBuffers.rbekm);
                         break;
                     }
                 }
@@ -51,7 +51,7 @@ internal partial class tavsu : ElvaRo.RenderingEngine.RenderingEngineBase
                         // The lambda reads vertexBuffers at each call. Per-instance colours that
                         // DrawInstanced writes into rbekk are therefore seen by every repeated
                         // draw.
-                        Action drawVertices = () => rbeph.DrawIndexedUserPrimitives(PrimitiveType.TriangleStrip, 0, vertexBuffers.rbekk.Length, vertexBuffers.rbekc.Length / 3, vertexBuffers.rbekc, Format.Index32, vertexBuffers.rbekk);
+                        Action drawVertices = () => rbeph.DrawIndexedUserPrimitives(PrimitiveType.TriangleStrip, 0, vertexBuffers.rbekk.Length, vertexBuffers.rbekc.Length - 2, vertexBuffers.rbekc, Format.Index32, vertexBuffers.rbekk);
 
                         if (vertexBuffers.rbela)
                         {
@@ -67,14 +67,14 @@ internal partial class tavsu : ElvaRo.RenderingEngine.RenderingEngineBase
                     {
                         rbeph.VertexFormat = VertexFormat.Position | VertexFormat.Diffuse;
                         rbeph.VertexDeclaration = rbeon;
-                        rbeph.DrawIndexedUserPrimitives(PrimitiveType.TriangleStrip, 0, vertexBuffers.rbekm.Length, vertexBuffers.rbekc.Length / 3, vertexBuffers.rbekc, Format.Index32, vertexBuffers.rbekm);
+                        rbeph.DrawIndexedUserPrimitives(PrimitiveType.TriangleStrip, 0, vertexBuffers.rbekm.Length, vertexBuffers.rbekc.Length - 2, vertexBuffers.rbekc, Format.Index32, vertexBuffers.rbekm);
                         break;
                     }
                     if ((vertexBuffers.rbeko != null) && (2 < vertexBuffers.rbeko.Length))
                     {
                         rbeph.VertexFormat = VertexFormat.Position | VertexFormat.Normal | VertexFormat.Diffuse;
                         rbeph.VertexDeclaration = rbeol;
-                        rbeph.DrawIndexedUserPrimitives(PrimitiveType.TriangleStrip, 0, vertexBuffers.rbeko.Length, vertexBuffers.rbekc.Length / 3, vertexBuffers.rbekc, Format.Index32, vertexBuffers.rbeko);
+                        rbeph.DrawIndexedUserPrimitives(PrimitiveType.TriangleStrip, 0, vertexBuffers.rbeko.Length, vertexBuffers.rbekc.Length - 2, vertexBuffers.rbekc, Format.Index32, vertexBuffers.rbeko);
                         break;
                     }
                 }
@@ -533,7 +533,7 @@ internal partial class tavsu : ElvaRo.RenderingEngine.RenderingEngineBase
 
                     rbeph.VertexDeclaration = rbeoq;
                     // Four strip indices give two triangles, which form one quad per instance.
-                    rbeph.DrawIndexedPrimitive(PrimitiveType.TriangleStrip, 0, 0, 3, 0, 2);
+                    rbeph.DrawIndexedPrimitive(PrimitiveType.TriangleStrip, 0, 0, 4, 0, 2);
 
                     // Both frequencies are reset because they persist on the device; without this,
                     // every later non-instanced draw would be repeated or read per-instance data.

@@ -47,14 +47,14 @@ namespace ElvaRo.RenderingEngine9
 						{
 							m_dxDevice.VertexFormat = PositionNormalColored.Format;
 							m_dxDevice.VertexDeclaration = m_vdPositionNormalColored;
-							// The primitive count is the index count divided by three. For
-							// example, 12 indices give 4 primitives. The vertex count passed is
+							// The primitive count is the index count minus two. For
+							// example, 12 indices give 10 primitives. The vertex count passed is
 							// the full array length, so every index must be below it.
 							m_dxDevice.DrawIndexedUserPrimitives<ushort, PositionNormalColored>(
 								SharpDX.Direct3D9.PrimitiveType.TriangleStrip,
 								0,
 								dd.PrimitiveVerticesWithNormals.Length,
-								dd.Indices16.Length / 3,
+								dd.Indices16.Length - 2,
 								dd.Indices16,
 								Format.Index16,
 								dd.PrimitiveVerticesWithNormals);
@@ -67,7 +67,7 @@ namespace ElvaRo.RenderingEngine9
 								SharpDX.Direct3D9.PrimitiveType.TriangleStrip,
 								0,
 								dd.PrimitiveVerticesValue.Length,
-								dd.Indices16.Length / 3,
+								dd.Indices16.Length - 2,
 								dd.Indices16,
 								Format.Index16,
 								dd.PrimitiveVerticesValue);
@@ -88,7 +88,7 @@ namespace ElvaRo.RenderingEngine9
 								   SharpDX.Direct3D9.PrimitiveType.TriangleStrip,
 								   0,
 								   dd.PrimitiveVerticesWithNormals.Length,
-								   dd.Indices32.Length / 3,
+								   dd.Indices32.Length - 2,
 								   dd.Indices32,
 								   Format.Index32,
 								   dd.PrimitiveVerticesWithNormals);
@@ -113,7 +113,7 @@ namespace ElvaRo.RenderingEngine9
 								SharpDX.Direct3D9.PrimitiveType.TriangleStrip,
 								0,
 								dd.PrimitiveVerticesValue.Length,
-								dd.Indices32.Length / 3,
+								dd.Indices32.Length - 2,
 								dd.Indices32,
 								Format.Index32,
 								dd.PrimitiveVerticesValue);
@@ -126,7 +126,7 @@ namespace ElvaRo.RenderingEngine9
 							   SharpDX.Direct3D9.PrimitiveType.TriangleStrip,
 							   0,
 							   dd.PositionNormalValue.Length,
-							   dd.Indices32.Length / 3,
+							   dd.Indices32.Length - 2,
 							   dd.Indices32,
 							   Format.Index32,
 							   dd.PositionNormalValue);
@@ -148,7 +148,7 @@ namespace ElvaRo.RenderingEngine9
 							m_dxDevice.VertexFormat = prevFormat;
 							m_dxDevice.VertexDeclaration = prevDeclaration;
 						}
-						else if ((dd.PrimitiveVertices != null) && (dd.PrimitiveVertices.Length > 2))
+						else if ((dd.PrimitiveVertices != null) && (dd.PrimitiveVertices.Length > 2) && !dd.Is3DPoints)
 						{
 							VertexDeclaration prevDeclaration = m_dxDevice.VertexDeclaration;
 							VertexFormat prevFormat = m_dxDevice.VertexFormat;
@@ -698,7 +698,7 @@ namespace ElvaRo.RenderingEngine9
 						// bound above.
 						m_dxDevice.VertexDeclaration = m_vdInstanced3DRect;
 						// Two triangles from the four-index strip make one quad for each instance.
-						m_dxDevice.DrawIndexedPrimitive(SharpDX.Direct3D9.PrimitiveType.TriangleStrip, 0, 0, 3, 0, 2);
+						m_dxDevice.DrawIndexedPrimitive(SharpDX.Direct3D9.PrimitiveType.TriangleStrip, 0, 0, 4, 0, 2);
 						// The frequencies must be reset. Otherwise later non-instanced draws would
 						// still treat stream 0 as instanced.
 						m_dxDevice.ResetStreamSourceFrequency(0);

@@ -47,13 +47,13 @@ namespace ElvaRo.RenderingEngine9
                             m_dxDevice.VertexFormat = SharpDX.Direct3D9.VertexFormat.PositionNormal | SharpDX.Direct3D9.VertexFormat.Diffuse;
                             m_dxDevice.VertexDeclaration = m_vdPositionNormalColored;
 
-                            // The primitive count is taken as the index count divided by three.
-                            // For example, 300 indices give 100 primitives.
+                            // The primitive count is taken as the index count minus two.
+                            // For example, 300 indices give 298 primitives.
                             m_dxDevice.DrawIndexedUserPrimitives(
                                 SharpDX.Direct3D9.PrimitiveType.TriangleStrip,
                                 0,
                                 dd.PrimitiveVerticesWithNormals.Length,
-                                dd.Indices16.Length / 3,
+                                dd.Indices16.Length - 2,
                                 dd.Indices16,
                                 SharpDX.Direct3D9.Format.Index16,
                                 dd.PrimitiveVerticesWithNormals);
@@ -69,7 +69,7 @@ namespace ElvaRo.RenderingEngine9
                                 SharpDX.Direct3D9.PrimitiveType.TriangleStrip,
                                 0,
                                 dd.PrimitiveVerticesValue.Length,
-                                dd.Indices16.Length / 3,
+                                dd.Indices16.Length - 2,
                                 dd.Indices16,
                                 SharpDX.Direct3D9.Format.Index16,
                                 dd.PrimitiveVerticesValue);
@@ -92,7 +92,7 @@ namespace ElvaRo.RenderingEngine9
                                         SharpDX.Direct3D9.PrimitiveType.TriangleStrip,
                                         0,
                                         dd.PrimitiveVerticesWithNormals.Length,
-                                        dd.Indices32.Length / 3,
+                                        dd.Indices32.Length - 2,
                                         dd.Indices32,
                                         SharpDX.Direct3D9.Format.Index32,
                                         dd.PrimitiveVerticesWithNormals);
@@ -117,7 +117,7 @@ namespace ElvaRo.RenderingEngine9
                                 SharpDX.Direct3D9.PrimitiveType.TriangleStrip,
                                 0,
                                 dd.PrimitiveVerticesValue.Length,
-                                dd.Indices32.Length / 3,
+                                dd.Indices32.Length - 2,
                                 dd.Indices32,
                                 SharpDX.Direct3D9.Format.Index32,
                                 dd.PrimitiveVerticesValue);
@@ -133,7 +133,7 @@ namespace ElvaRo.RenderingEngine9
                                 SharpDX.Direct3D9.PrimitiveType.TriangleStrip,
                                 0,
                                 dd.PositionNormalValue.Length,
-                                dd.Indices32.Length / 3,
+                                dd.Indices32.Length - 2,
                                 dd.Indices32,
                                 SharpDX.Direct3D9.Format.Index32,
                                 dd.PositionNormalValue);
@@ -164,7 +164,7 @@ namespace ElvaRo.RenderingEngine9
                             m_dxDevice.VertexDeclaration = vd;
                         }
 
-                        else if (dd.PrimitiveVertices != null && dd.PrimitiveVertices.Length > 2)
+                        else if (dd.PrimitiveVertices != null && dd.PrimitiveVertices.Length > 2 && !dd.Is3DPoints)
                         {
                             //Obsolete in DX9, but still use in practice to improve performance:
 
@@ -875,7 +875,7 @@ namespace ElvaRo.RenderingEngine9
                         m_dxDevice.VertexDeclaration = m_vdInstanced3DRect;
 
                         // Make the actual draw call
-                        m_dxDevice.DrawIndexedPrimitive(PrimitiveType.TriangleStrip, 0, 0, 3, 0, 2);
+                        m_dxDevice.DrawIndexedPrimitive(PrimitiveType.TriangleStrip, 0, 0, 4, 0, 2);
 
                         // Both stream frequencies are reset after the draw. Without this, later
                         // non-instanced draws would still be repeated or would read instance data.
