@@ -244,7 +244,10 @@ namespace SharpDX.Direct3D9
     {
         public IndexBuffer(Device device, int sizeInBytes, Usage usage, Pool pool, bool sixteenBit) : base(device, sizeInBytes)
         {
+            Description = new IndexBufferDescription { SizeInBytes = sizeInBytes, Usage = usage, Pool = pool, Format = sixteenBit ? Format.Index16 : Format.Index32 };
         }
+
+        public IndexBufferDescription Description { get; private set; }
 
         public DataStream Lock(int offset, int size, LockFlags flags) { return LockMemory(); }
         public void Unlock() { UnlockMemory(); }

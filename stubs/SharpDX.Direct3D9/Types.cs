@@ -194,6 +194,14 @@ namespace SharpDX.Direct3D9
         public VertexFormat Format;
     }
 
+    public struct IndexBufferDescription
+    {
+        public int SizeInBytes;
+        public Usage Usage;
+        public Pool Pool;
+        public Format Format;
+    }
+
     public class AdapterDetails
     {
         public string Description = "";

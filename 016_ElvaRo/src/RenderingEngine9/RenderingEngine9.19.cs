@@ -457,6 +457,8 @@ namespace ElvaRo.RenderingEngine9
 
             if (bCreateNewBuffer)
             {
+                if (iByteCount <= 0)
+                    return null;
 
                 if (isDynamic)
                 {
@@ -561,7 +563,7 @@ namespace ElvaRo.RenderingEngine9
             if ((pOutIndexBuffer != null) && (!pOutIndexBuffer.IsDisposed))
             {
                 BufferExtInfo tag = pOutIndexBuffer.Tag as BufferExtInfo;
-                if (tag.SizeInBytes < iByteCount)
+                if ((tag.SizeInBytes < iByteCount) || (pOutIndexBuffer.Description.Format != format))
                 {
                     DisposeIndexBuffer(pOutIndexBuffer);
                     pOutIndexBuffer = null;
@@ -713,7 +715,9 @@ namespace ElvaRo.RenderingEngine9
             height = (int)size.Height;
             format = ElvaRo.WPF.BindableCharting.PixelFormat.ARGB;
 
-            return bm.GetData(false);
+            var data = bm.GetData(false);
+            pBackBufferSurface.Dispose();
+            return data;
         }
 
         /// <summary>
@@ -886,7 +890,7 @@ namespace ElvaRo.RenderingEngine9
                 }
                 for (int i = 0; i < m_iEnabledPointLightCount; i++)
                 {
-                    m_currentEffect.SetValue(String.Format("PointLightPosition[{0}]", i), pointLightsEnabled[i].m_location.ToVector3());
+                    m_currentEffect.SetValue(String.Format("PointLightPosition[{0}]", i), pointLightsEnabled[i].m_bLocationFromCamera ? cameraLocation : pointLightsEnabled[i].m_location.ToVector3());
                     m_currentEffect.SetValue(String.Format("PointLightDiffuseColor[{0}]", i), pointLightsEnabled[i].m_diffuseColor.ToRawColor4());
                     m_currentEffect.SetValue(String.Format("PointLightSpecularColor[{0}]", i), pointLightsEnabled[i].m_specularColor.ToRawColor4());
                     m_currentEffect.SetValue(String.Format("PointLightAttn012[{0}]", i), new Vector3((float)pointLightsEnabled[i].m_dAttn0, (float)pointLightsEnabled[i].m_dAttn1, (float)pointLightsEnabled[i].m_dAttn2));

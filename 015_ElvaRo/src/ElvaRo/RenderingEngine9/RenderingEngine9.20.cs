@@ -449,6 +449,7 @@ namespace ElvaRo.RenderingEngine9
 
             if (reCreate)
             {
+                if (bufferSize <= 0) return null;
                 if (isDynamic) currentVB = new VertexBufferExt(this, m_dxDevice, bufferSize, Usage.Dynamic | Usage.WriteOnly, format, Pool.Default);
                 else
                 {
@@ -540,9 +541,8 @@ namespace ElvaRo.RenderingEngine9
             if (currentIB != null && !currentIB.IsDisposed)
             {
                 BufferExtInfo bi = (indexBuffer as IndexBufferExt).Tag as BufferExtInfo;
-                // Growth alone forces a new buffer. A buffer first created for one index width
-                // stays at that width even if later data uses the other.
-                if (bi.SizeInBytes < indexBufferSize)
+                // Growth, or a change of index width, forces a new buffer.
+                if (bi.SizeInBytes < indexBufferSize || currentIB.Description.Format != (is16bit ? Format.Index16 : Format.Index32))
                 {
                     DisposeIndexBuffer(currentIB);
                     currentIB = null;
@@ -695,7 +695,9 @@ namespace ElvaRo.RenderingEngine9
 
             // Pixel bytes come straight from the backbuffer surface; width and height are taken
             // from the bitmap data, not from the device parameters.
-            return bitmapData.GetData(false);
+            var data = bitmapData.GetData(false);
+            backBuffer.Dispose();
+            return data;
         }
 
         public override IBitmapData CaptureRenderTargetToBitmap(int texture = -1)
@@ -829,9 +831,8 @@ namespace ElvaRo.RenderingEngine9
 
                 for (int i = 0; i < m_iEnabledPointLightCount; i++)
                 {
-                    // Point-light positions come from m_location only; the camera-location setting
-                    // is not applied for the shader.
-                    m_currentEffect.SetValue(string.Format("PointLightPosition[{0}]", i), pointLights[i].m_location.ToVector3());
+                    // Point lights that follow the camera get the camera position, as on the device.
+                    m_currentEffect.SetValue(string.Format("PointLightPosition[{0}]", i), pointLights[i].m_bLocationFromCamera ? cameraLocation : pointLights[i].m_location.ToVector3());
                     m_currentEffect.SetValue(string.Format("PointLightDiffuseColor[{0}]", i), pointLights[i].m_diffuseColor.ToRawColor4());
                     m_currentEffect.SetValue(string.Format("PointLightSpecularColor[{0}]", i), pointLights[i].m_specularColor.ToRawColor4());
                     m_currentEffect.SetValue(string.Format("PointLightAttn012[{0}]", i), new Vector3((float)pointLights[i].m_dAttn0, (float)pointLights[i].m_dAttn1, (float)pointLights[i].m_dAttn2));
