@@ -338,8 +338,9 @@ internal partial class tavsu : RenderingEngineBase {
             rbepe = Surface.CreateDepthStencil(rbeph, m_iBackBufferW, m_iBackBufferH, Format.D24S8, multisample, quality, false);
             // The device's current depth stencil is disposed here, so no other field may keep
             // using that surface afterwards.
-            if (rbeph.DepthStencilSurface != null && !rbeph.DepthStencilSurface.IsDisposed) {
-                rbeph.DepthStencilSurface.Dispose();
+            Surface currentDepthStencil = rbeph.DepthStencilSurface;
+            if (currentDepthStencil != null && !currentDepthStencil.IsDisposed) {
+                currentDepthStencil.Dispose();
             }
             rbeph.DepthStencilSurface = rbepe;
         }

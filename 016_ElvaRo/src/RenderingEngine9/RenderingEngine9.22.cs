@@ -315,10 +315,9 @@ namespace ElvaRo.RenderingEngine9
 
                             for (int i = 0; i < pointList.Length; i++)
                             {
-                                // Only wireframeOffset.X is added here, and it is added to all
-                                // three components. The line-list branch below adds the X, Y and Z
-                                // offsets to their own components.
-                                pointList[i] = pointList[i] + wireframeOffset.X;
+                                // The X, Y and Z offsets are added to their own components, as in
+                                // the line-list branch below.
+                                pointList[i] = pointList[i] + wireframeOffset;
                             }
 
                             DrawData lineDD = MakeLineDrawData3D(pointList, true, wireframeWidth, wireframeLineOptimization,
@@ -553,9 +552,10 @@ namespace ElvaRo.RenderingEngine9
 
                 // The surface returned by the getter is disposed before it is replaced, so no
                 // further reference to that surface is released later.
-                if (m_dxDevice.DepthStencilSurface != null && !m_dxDevice.DepthStencilSurface.IsDisposed)
+                Surface currentDepthStencil = m_dxDevice.DepthStencilSurface;
+                if (currentDepthStencil != null && !currentDepthStencil.IsDisposed)
                 {
-                    m_dxDevice.DepthStencilSurface.Dispose();
+                    currentDepthStencil.Dispose();
                 }
                 m_dxDevice.DepthStencilSurface = m_surfaceSaveDepthStencil;
             }

@@ -441,8 +441,9 @@ namespace ElvaRo.RenderingEngine9
                 m_surfaceSaveDepthStencil = Surface.CreateDepthStencil(m_dxDevice, m_iBackBufferW, m_iBackBufferH, Format.D24S8, mst, iQuality, false);
 
                 // Update the actual depth stencil surface of the device:
-                if (m_dxDevice.DepthStencilSurface != null && !m_dxDevice.DepthStencilSurface.IsDisposed)
-                    m_dxDevice.DepthStencilSurface.Dispose();       // clean first the old depth stencil surface
+                Surface currentDepthStencil = m_dxDevice.DepthStencilSurface;
+                if (currentDepthStencil != null && !currentDepthStencil.IsDisposed)
+                    currentDepthStencil.Dispose();       // clean first the old depth stencil surface
                 m_dxDevice.DepthStencilSurface = m_surfaceSaveDepthStencil;
             }
         }
