@@ -689,7 +689,7 @@ namespace ElvaRo.RenderingEngine9
                     if (p11.X != p21.X || p11.Y != p21.Y)
                     {
                         // The angle comes from Atan2 here, not CalcAngleOfLineVectorFloat, so it
-                        // stays in [−π, π] for the series that follows.
+                        // stays in [−π, π] for the offset that follows.
                         float dx = (p21.X - p11.X);
                         float dy = (p21.Y - p11.Y);
                         angle1 = (float)Math.Atan2(dy, dx);
@@ -697,14 +697,12 @@ namespace ElvaRo.RenderingEngine9
 
                     // calc and set triangles
 
-                    float xOffset = halfWidth * (angle1 - (angle1 * angle1 * angle1) / 6 + (angle1 * angle1 * angle1 * angle1 * angle1) / 120 - (angle1 * angle1 * angle1 * angle1 * angle1 * angle1 * angle1) / 5040);
-                    // The two series are the Taylor expansions of sin and cos around zero, so
-                    // xOffset is about halfWidth·sin(angle1) and yOffset about
+                    float xOffset = halfWidth * (float)Math.Sin(angle1);
+                    // xOffset is halfWidth·sin(angle1) and yOffset
                     // −halfWidth·cos(angle1). That is the same offset as halfWidth·(cos,
                     // sin)(angle1 − π/2) in the thin variants. Example: angle1 = 0 gives (0,
                     // −halfWidth). Atan2 keeps angle1 within [−π, π].
-                    float yOffset = -halfWidth * (1 - angle1 * angle1 * 0.5f + (angle1 * angle1 * angle1 * angle1) / 24 - (angle1 * angle1 * angle1 * angle1 * angle1 * angle1) / 720
-                        + (angle1 * angle1 * angle1 * angle1 * angle1 * angle1 * angle1 * angle1) / 40320);
+                    float yOffset = -halfWidth * (float)Math.Cos(angle1);
 
                     p12.X = p11.X + xOffset;
                     p12.Y = p11.Y + yOffset;
@@ -750,11 +748,10 @@ namespace ElvaRo.RenderingEngine9
 
                     // calc and set triangles
 
-                    float xOffset = halfWidth * (angle2 - (angle2 * angle2 * angle2) / 6 + (angle2 * angle2 * angle2 * angle2 * angle2) / 120 - (angle2 * angle2 * angle2 * angle2 * angle2 * angle2 * angle2) / 5040);
-                    // Same series expansion as for angle1. p15/p16 become next iteration's
+                    float xOffset = halfWidth * (float)Math.Sin(angle2);
+                    // Same offset as for angle1. p15/p16 become next iteration's
                     // p12/p13, so both segments meeting at p21 are offset by the same formula.
-                    float yOffset = -halfWidth * (1 - angle2 * angle2 * 0.5f + (angle2 * angle2 * angle2 * angle2) / 24 - (angle2 * angle2 * angle2 * angle2 * angle2 * angle2) / 720
-                        + (angle2 * angle2 * angle2 * angle2 * angle2 * angle2 * angle2 * angle2) / 40320);
+                    float yOffset = -halfWidth * (float)Math.Cos(angle2);
 
                     p15.X = p21.X + xOffset;
                     p15.Y = p21.Y + yOffset;

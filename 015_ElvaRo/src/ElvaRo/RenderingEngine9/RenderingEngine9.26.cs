@@ -317,10 +317,10 @@ namespace ElvaRo.RenderingEngine9
                         chi1 = (float)Math.Atan2(deltaY, deltaX);
                     }
 
-                    //cosinus and sinus series
+                    //cosinus and sinus
 
-                    float cosinus = w * (float)(chi1 - (chi1 * chi1 * chi1) / 6 + (chi1 * chi1 * chi1 * chi1 * chi1) / 120 - (chi1 * chi1 * chi1 * chi1 * chi1 * chi1 * chi1) / 5040);
-                    float sinus = -w * (float)(1 - (chi1 * chi1) / 2 + (chi1 * chi1 * chi1 * chi1) / 24 - (chi1 * chi1 * chi1 * chi1 * chi1 * chi1) / 720);
+                    float cosinus = w * (float)Math.Sin(chi1);
+                    float sinus = -w * (float)Math.Cos(chi1);
 
                     c1_R.X = p1_R.X + cosinus;
                     c1_R.Y = p1_R.Y + sinus;
@@ -335,7 +335,7 @@ namespace ElvaRo.RenderingEngine9
                 else
                 {
                     // This reuses the geometry precomputed in the previous iteration for this
-                    // segment, which saves a second Atan2 and series evaluation.
+                    // segment, which saves a second Atan2 and sine/cosine evaluation.
                     chi1 = chi2;
                     p1_R = prevP1;
                     p2_R = prevP2;
@@ -360,10 +360,10 @@ namespace ElvaRo.RenderingEngine9
                         chi2 = (float)Math.Atan2(deltaY, deltaX);
                     }
 
-                    //cosinus and sinus series
+                    //cosinus and sinus
 
-                    float cosinus = w * (float)(chi2 - (chi2 * chi2 * chi2) / 6 + (chi2 * chi2 * chi2 * chi2 * chi2) / 120 - (chi2 * chi2 * chi2 * chi2 * chi2 * chi2 * chi2) / 5040);
-                    float sinus = -w * (float)(1 - (chi2 * chi2) / 2 + (chi2 * chi2 * chi2 * chi2) / 24 - (chi2 * chi2 * chi2 * chi2 * chi2 * chi2) / 720);
+                    float cosinus = w * (float)Math.Sin(chi2);
+                    float sinus = -w * (float)Math.Cos(chi2);
 
                     prevC1_R.X = prevP1.X + cosinus;
                     prevC1_R.Y = prevP1.Y + sinus;
@@ -564,9 +564,9 @@ namespace ElvaRo.RenderingEngine9
                         chiPrev = (float)Math.Atan2(_y, _x);
                     }
 
-                    //cosinus and sinus series
-                    float cosinus = w_2 * (chiPrev - (chiPrev * chiPrev * chiPrev) / 6 + (chiPrev * chiPrev * chiPrev * chiPrev * chiPrev) / 120 - (chiPrev * chiPrev * chiPrev * chiPrev * chiPrev * chiPrev * chiPrev) / 5040);
-                    float sinus = -w_2 * (1 - chiPrev * chiPrev / 2 + (chiPrev * chiPrev * chiPrev * chiPrev) / 24 - (chiPrev * chiPrev * chiPrev * chiPrev * chiPrev * chiPrev) / 720);
+                    //cosinus and sinus
+                    float cosinus = w_2 * (float)Math.Sin(chiPrev);
+                    float sinus = -w_2 * (float)Math.Cos(chiPrev);
 
                     _p1.X = p1.X + cosinus;
                     _p1.Y = p1.Y + sinus;
@@ -608,9 +608,9 @@ namespace ElvaRo.RenderingEngine9
                         float _y = c2.Y - prevC.Y;
                         chi = (float)Math.Atan2(_y, _x);
                     }
-                    //cosinus and sinus series
-                    float cosinus = w_2 * (chi - (chi * chi * chi) / 6 + (chi * chi * chi * chi * chi) / 120 - (chi * chi * chi * chi * chi * chi * chi) / 5040);
-                    float sinus = -w_2 * (1 - chi * chi / 2 + (chi * chi * chi * chi) / 24 - (chi * chi * chi * chi * chi * chi) / 720);
+                    //cosinus and sinus
+                    float cosinus = w_2 * (float)Math.Sin(chi);
+                    float sinus = -w_2 * (float)Math.Cos(chi);
 
                     c11.X = prevC.X + cosinus;
                     c11.Y = prevC.Y + sinus;
@@ -765,10 +765,10 @@ namespace ElvaRo.RenderingEngine9
                         float _y = p2.Y - p1.Y;
                         chiPrev = (float)Math.Atan2(_y, _x);
                     }
-                    //cosinus and sinus series
+                    //cosinus and sinus
 
-                    float cosinus = w_2 * (chiPrev - (chiPrev * chiPrev * chiPrev) / 6 + (chiPrev * chiPrev * chiPrev * chiPrev * chiPrev) / 120 - (chiPrev * chiPrev * chiPrev * chiPrev * chiPrev * chiPrev * chiPrev) / 5040);
-                    float sinus = -w_2 * (1 - chiPrev * chiPrev / 2 + (chiPrev * chiPrev * chiPrev * chiPrev) / 24 - (chiPrev * chiPrev * chiPrev * chiPrev * chiPrev * chiPrev) / 720);
+                    float cosinus = w_2 * (float)Math.Sin(chiPrev);
+                    float sinus = -w_2 * (float)Math.Cos(chiPrev);
                     _p1.X = p1.X + cosinus;
                     _p1.Y = p1.Y + sinus;
                     _p2.X = p2.X + cosinus;
@@ -806,9 +806,9 @@ namespace ElvaRo.RenderingEngine9
                         chi = (float)Math.Atan2(_y, _x);
                     }
 
-                    //cosinus and sinus series
-                    float cosinus = w_2 * (chi - (chi * chi * chi) / 6 + (chi * chi * chi * chi * chi) / 120 - (chi * chi * chi * chi * chi * chi * chi) / 5040);
-                    float sinus = -w_2 * (1 - chi * chi / 2 + (chi * chi * chi * chi) / 24 - (chi * chi * chi * chi * chi * chi) / 720);
+                    //cosinus and sinus
+                    float cosinus = w_2 * (float)Math.Sin(chi);
+                    float sinus = -w_2 * (float)Math.Cos(chi);
 
                     c11.X = prevC.X + cosinus;
                     c11.Y = prevC.Y + sinus;
