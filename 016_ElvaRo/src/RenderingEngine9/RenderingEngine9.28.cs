@@ -207,8 +207,9 @@ namespace ElvaRo.RenderingEngine9
           }
 
           // The index arrays are always built as 32-bit values. For the 16-bit format they are
-          // cast down, which only holds while every vertex index fits in 16 bits.
-          if (m_indexBufferFormat == IndexBufferFormat.Format32)
+          // cast down, which only holds while every vertex index fits in 16 bits; a grid too
+          // large for the GPU keeps 32-bit indices, as it is expanded below.
+          if (m_indexBufferFormat == IndexBufferFormat.Format32 || !gpu)
           {
             ddi.Indices32 = tempIndices;
           }
@@ -231,7 +232,7 @@ namespace ElvaRo.RenderingEngine9
             DrawDataDirectX ddc = new DrawDataDirectX(this);
             ddc.TextureVertices = tv;
             ddc.Type = DrawDataType.TexturedTriangleListPrimitives;
-            if (m_indexBufferFormat == IndexBufferFormat.Format32)
+            if (m_indexBufferFormat == IndexBufferFormat.Format32 || !gpu)
             {
               ddc.Indices32 = tempCross;
             }

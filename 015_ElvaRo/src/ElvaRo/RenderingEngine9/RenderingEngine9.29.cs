@@ -212,8 +212,9 @@ namespace ElvaRo.RenderingEngine9
                     }
 
                     // Only one index array is filled, matching the device index format. The 16-bit
-                    // path requires every index to stay within 0..65535.
-                    if (m_indexBufferFormat == IndexBufferFormat.Format32)
+                    // path requires every index to stay within 0..65535, so a surface too large for
+                    // the GPU keeps 32-bit indices; it is expanded below.
+                    if (m_indexBufferFormat == IndexBufferFormat.Format32 || !useGPU)
                         ddd.Indices32 = vIndices32;
                     else
                         ddd.Indices16 = ConvertIndices32To16(vIndices32);
@@ -234,7 +235,7 @@ namespace ElvaRo.RenderingEngine9
                         DrawDataDirectX cddd = new DrawDataDirectX(this);
                         cddd.TextureVertices = originalVertices;
                         cddd.Type = DrawDataType.TexturedTriangleListPrimitives;
-                        if (m_indexBufferFormat == IndexBufferFormat.Format32)
+                        if (m_indexBufferFormat == IndexBufferFormat.Format32 || !useGPU)
                             cddd.Indices32 = vIndicesCross32;
                         else
                             cddd.Indices16 = ConvertIndices32To16(vIndicesCross32);
