@@ -876,8 +876,12 @@ namespace ElvaRo.RenderingEngine11
 
       if (dd != null)
       {
+        SharpDX.Matrix normalMatrix;
+        SharpDX.Matrix.Invert(ref transformMatrix, out normalMatrix);
+        normalMatrix = normalMatrix == SharpDX.Matrix.Zero ? transformMatrix : SharpDX.Matrix.Transpose(normalMatrix);
         // Positions and normals are transformed in place using the first non-null vertex array.
-        // Normals go through the matrix without its translation, and are not renormalised.
+        // Normals go through the inverse transpose of the matrix without its translation, and
+        // are renormalised.
         for (int i = 0; i < dd.VertexCount; i++)
         {
           if (dd.TV3 != null)
@@ -886,7 +890,8 @@ namespace ElvaRo.RenderingEngine11
             SharpDX.Vector3.Transform(ref tmpPos, ref transformMatrix, out tmpPos);
 
             dd.TV3[i].Position = tmpPos;
-            SharpDX.Vector3.TransformNormal(ref dd.TV3[i].Normal, ref transformMatrix, out dd.TV3[i].Normal);
+            SharpDX.Vector3.TransformNormal(ref dd.TV3[i].Normal, ref normalMatrix, out dd.TV3[i].Normal);
+            dd.TV3[i].Normal.Normalize();
           }
           else if (dd.V3CI != null)
           {
@@ -895,12 +900,14 @@ namespace ElvaRo.RenderingEngine11
           else if (dd.V3NCI != null)
           {
             SharpDX.Vector3.Transform(ref dd.V3NCI[i].Position, ref transformMatrix, out dd.V3NCI[i].Position);
-            SharpDX.Vector3.TransformNormal(ref dd.V3NCI[i].Normal, ref transformMatrix, out dd.V3NCI[i].Normal);
+            SharpDX.Vector3.TransformNormal(ref dd.V3NCI[i].Normal, ref normalMatrix, out dd.V3NCI[i].Normal);
+            dd.V3NCI[i].Normal.Normalize();
           }
           else if (dd.V3NV != null)
           {
             SharpDX.Vector3.Transform(ref dd.V3NV[i].Position, ref transformMatrix, out dd.V3NV[i].Position);
-            SharpDX.Vector3.TransformNormal(ref dd.V3NV[i].Normal, ref transformMatrix, out dd.V3NV[i].Normal);
+            SharpDX.Vector3.TransformNormal(ref dd.V3NV[i].Normal, ref normalMatrix, out dd.V3NV[i].Normal);
+            dd.V3NV[i].Normal.Normalize();
           }
           else if (dd.V3V != null)
           {

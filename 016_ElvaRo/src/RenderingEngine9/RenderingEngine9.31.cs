@@ -118,6 +118,9 @@ namespace ElvaRo.RenderingEngine9
             var dd = drawData as DrawData3DDirectX;
             if (dd != null)
             {
+                SharpDX.Matrix normalMatrix;
+                SharpDX.Matrix.Invert(ref transformMatrix, out normalMatrix);
+                normalMatrix = normalMatrix == SharpDX.Matrix.Zero ? transformMatrix : SharpDX.Matrix.Transpose(normalMatrix);
                 // The loop runs PrimitiveCount times and indexes every vertex array with the same
                 // i, so each array must hold at least PrimitiveCount entries or the access throws.
                 for (int i = 0; i < dd.PrimitiveCount; i++)
@@ -127,16 +130,18 @@ namespace ElvaRo.RenderingEngine9
                     // transformed, and any later arrays are left untouched.
                     if (dd.PositionNormalTextured != null)
                     {
-                        // Normals go through the matrix without its translation part, so a
-                        // matrix with non-uniform scale stretches the normals as well as the
-                        // positions.
+                        // Normals go through the inverse transpose of the matrix without its
+                        // translation part and are renormalised, so non-uniform scale keeps them
+                        // perpendicular to the surface.
                         SharpDX.Vector3.Transform(ref dd.PositionNormalTextured[i].Position, ref transformMatrix, out dd.PositionNormalTextured[i].Position);
-                        SharpDX.Vector3.TransformNormal(ref dd.PositionNormalTextured[i].Normal, ref transformMatrix, out dd.PositionNormalTextured[i].Normal);
+                        SharpDX.Vector3.TransformNormal(ref dd.PositionNormalTextured[i].Normal, ref normalMatrix, out dd.PositionNormalTextured[i].Normal);
+                        dd.PositionNormalTextured[i].Normal.Normalize();
                     }
                     else if (dd.PositionNormalValue != null)
                     {
                         SharpDX.Vector3.Transform(ref dd.PositionNormalValue[i].Position, ref transformMatrix, out dd.PositionNormalValue[i].Position);
-                        SharpDX.Vector3.TransformNormal(ref dd.PositionNormalValue[i].Normal, ref transformMatrix, out dd.PositionNormalValue[i].Normal);
+                        SharpDX.Vector3.TransformNormal(ref dd.PositionNormalValue[i].Normal, ref normalMatrix, out dd.PositionNormalValue[i].Normal);
+                        dd.PositionNormalValue[i].Normal.Normalize();
                     }
                     else if (dd.PrimitiveVertices != null)
                     {
@@ -160,7 +165,8 @@ namespace ElvaRo.RenderingEngine9
                     else if (dd.PrimitiveVerticesWithNormals != null)
                     {
                         SharpDX.Vector3.Transform(ref dd.PrimitiveVerticesWithNormals[i].Position, ref transformMatrix, out dd.PrimitiveVerticesWithNormals[i].Position);
-                        SharpDX.Vector3.TransformNormal(ref dd.PrimitiveVerticesWithNormals[i].Normal, ref transformMatrix, out dd.PrimitiveVerticesWithNormals[i].Normal);
+                        SharpDX.Vector3.TransformNormal(ref dd.PrimitiveVerticesWithNormals[i].Normal, ref normalMatrix, out dd.PrimitiveVerticesWithNormals[i].Normal);
+                        dd.PrimitiveVerticesWithNormals[i].Normal.Normalize();
                     }
                 } // for (int i = 0; i < dd.PrimitiveCount; i++)
             } // if (dd != null)

@@ -234,6 +234,8 @@ namespace ElvaRo.RenderingEngine
             // Transform all stored objects. 
             if (mesh != null)
             {
+                var normalMatrix = SharpDX.Matrix.Invert(rbfvy);
+                normalMatrix = normalMatrix == SharpDX.Matrix.Zero ? rbfvy : SharpDX.Matrix.Transpose(normalMatrix);
                 for (int i = 0; i < mesh.rbfkk; i++)
                 {
                     if (mesh.rbfjq != null)
@@ -243,8 +245,9 @@ namespace ElvaRo.RenderingEngine
                         
                         mesh.rbfjq[i].rbejm = pos;
                         
-                        // The normal goes through the same matrix as the position, without its translation.
-                        SDXVect.TransformNormal(ref mesh.rbfjq[i].rbejn, ref rbfvy, out mesh.rbfjq[i].rbejn); // transform normal too.                     
+                        // The normal goes through the inverse transpose of the matrix, without its translation, renormalised.
+                        SDXVect.TransformNormal(ref mesh.rbfjq[i].rbejn, ref normalMatrix, out mesh.rbfjq[i].rbejn); // transform normal too.
+                        mesh.rbfjq[i].rbejn.Normalize();
                     }
                     else if (mesh.rbfjt != null)
                     {
@@ -253,12 +256,14 @@ namespace ElvaRo.RenderingEngine
                     else if (mesh.rbfju != null)
                     {
                         SDXVect.Transform(ref mesh.rbfju[i].rbejm, ref rbfvy, out mesh.rbfju[i].rbejm);
-                        SDXVect.TransformNormal(ref mesh.rbfju[i].rbejn, ref rbfvy, out mesh.rbfju[i].rbejn);
+                        SDXVect.TransformNormal(ref mesh.rbfju[i].rbejn, ref normalMatrix, out mesh.rbfju[i].rbejn);
+                        mesh.rbfju[i].rbejn.Normalize();
                     }
                     else if (mesh.rbfjv != null)
                     {
                         SDXVect.Transform(ref mesh.rbfjv[i].rbejm, ref rbfvy, out mesh.rbfjv[i].rbejm);
-                        SDXVect.TransformNormal(ref mesh.rbfjv[i].rbejn, ref rbfvy, out mesh.rbfjv[i].rbejn);
+                        SDXVect.TransformNormal(ref mesh.rbfjv[i].rbejn, ref normalMatrix, out mesh.rbfjv[i].rbejn);
+                        mesh.rbfjv[i].rbejn.Normalize();
                     }
                     else if (mesh.rbfjw != null)
                     {

@@ -252,10 +252,13 @@ namespace ElvaRo.RenderingEngine11
             if (dd11 == null)
                 return;
 
+            Matrix normalMatrix;
+            Matrix.Invert(ref transformMatrix, out normalMatrix);
+            normalMatrix = normalMatrix == Matrix.Zero ? transformMatrix : Matrix.Transpose(normalMatrix);
             for (int i = 0; i < dd11.VertexCount; i++)
             {
                 // Only the first non-null vertex array is transformed. Positions get the full
-                // matrix; normals get it without translation.
+                // matrix; normals get its inverse transpose without translation, renormalised.
                 if(dd11.TV3 != null) // 3d textured
                 {
                     Vector3 oldPos = new Vector3(
@@ -264,7 +267,8 @@ namespace ElvaRo.RenderingEngine11
                                 dd11.TV3[i].Position.Z);
                     Vector3.Transform(ref oldPos, ref transformMatrix, out oldPos);
                     dd11.TV3[i].Position = oldPos;
-                    Vector3.TransformNormal(ref dd11.TV3[i].Normal, ref transformMatrix, out dd11.TV3[i].Normal);
+                    Vector3.TransformNormal(ref dd11.TV3[i].Normal, ref normalMatrix, out dd11.TV3[i].Normal);
+                    dd11.TV3[i].Normal.Normalize();
                 }
                 else if(dd11.V3CI != null) // 3d color int
                 {
@@ -273,12 +277,14 @@ namespace ElvaRo.RenderingEngine11
                 else if(dd11.V3NCI != null) // 3d normal color int
                 {
                     Vector3.Transform( ref dd11.V3NCI[i].Position, ref transformMatrix, out dd11.V3NCI[i].Position);
-                    Vector3.TransformNormal(ref dd11.V3NCI[i].Normal, ref transformMatrix, out dd11.V3NCI[i].Normal);
+                    Vector3.TransformNormal(ref dd11.V3NCI[i].Normal, ref normalMatrix, out dd11.V3NCI[i].Normal);
+                    dd11.V3NCI[i].Normal.Normalize();
                 }
                 else if(dd11.V3NV != null) // 3d normal vertex
                 {
                     Vector3.Transform(ref dd11.V3NV[i].Position, ref transformMatrix, out dd11.V3NV[i].Position);
-                    Vector3.TransformNormal(ref dd11.V3NV[i].Normal, ref transformMatrix, out dd11.V3NV[i].Normal);
+                    Vector3.TransformNormal(ref dd11.V3NV[i].Normal, ref normalMatrix, out dd11.V3NV[i].Normal);
+                    dd11.V3NV[i].Normal.Normalize();
                 }
                 else if(dd11.V3V != null) // 3d (simple) vertex
                 {

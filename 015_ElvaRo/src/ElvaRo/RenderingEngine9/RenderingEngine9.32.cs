@@ -195,6 +195,9 @@ namespace ElvaRo.RenderingEngine9
 			DrawData3DDirectX dd = drawData as DrawData3DDirectX;
 			if (dd != null)
 			{
+				Matrix normalMatrix;
+				Matrix.Invert(ref transformMatrix, out normalMatrix);
+				normalMatrix = normalMatrix == Matrix.Zero ? transformMatrix : Matrix.Transpose(normalMatrix);
 				// Only the first non-null vertex array is transformed; the else-if chain means one
 				// draw data holds a single vertex layout.
 				for (int primitiveIndex = 0; primitiveIndex < dd.PrimitiveCount; primitiveIndex++)
@@ -202,15 +205,15 @@ namespace ElvaRo.RenderingEngine9
 					if (dd.PositionNormalTextured != null)
 					{
 						Vector3.Transform(ref dd.PositionNormalTextured[primitiveIndex].Position, ref transformMatrix, out dd.PositionNormalTextured[primitiveIndex].Position);
-						// Normals go through the matrix without translation and are renormalised
-						// afterwards.
-						Vector3.TransformNormal(ref dd.PositionNormalTextured[primitiveIndex].Normal, ref transformMatrix, out dd.PositionNormalTextured[primitiveIndex].Normal);
+						// Normals go through the inverse transpose of the matrix without
+						// translation and are renormalised afterwards.
+						Vector3.TransformNormal(ref dd.PositionNormalTextured[primitiveIndex].Normal, ref normalMatrix, out dd.PositionNormalTextured[primitiveIndex].Normal);
 						Vector3.Normalize(ref dd.PositionNormalTextured[primitiveIndex].Normal, out dd.PositionNormalTextured[primitiveIndex].Normal);
 					}
 					else if (dd.PositionNormalValue != null)
 					{
 						Vector3.Transform(ref dd.PositionNormalValue[primitiveIndex].Position, ref transformMatrix, out dd.PositionNormalValue[primitiveIndex].Position);
-						Vector3.TransformNormal(ref dd.PositionNormalValue[primitiveIndex].Normal, ref transformMatrix, out dd.PositionNormalValue[primitiveIndex].Normal);
+						Vector3.TransformNormal(ref dd.PositionNormalValue[primitiveIndex].Normal, ref normalMatrix, out dd.PositionNormalValue[primitiveIndex].Normal);
 						Vector3.Normalize(ref dd.PositionNormalValue[primitiveIndex].Normal, out dd.PositionNormalValue[primitiveIndex].Normal);
 					}
 					else if (dd.PrimitiveVertices != null)
@@ -234,7 +237,7 @@ namespace ElvaRo.RenderingEngine9
 					else if( dd.PrimitiveVerticesWithNormals != null)
 					{
 						Vector3.Transform(ref dd.PrimitiveVerticesWithNormals[primitiveIndex].Position, ref transformMatrix, out dd.PrimitiveVerticesWithNormals[primitiveIndex].Position);
-						Vector3.TransformNormal(ref dd.PrimitiveVerticesWithNormals[primitiveIndex].Normal, ref transformMatrix, out dd.PrimitiveVerticesWithNormals[primitiveIndex].Normal);
+						Vector3.TransformNormal(ref dd.PrimitiveVerticesWithNormals[primitiveIndex].Normal, ref normalMatrix, out dd.PrimitiveVerticesWithNormals[primitiveIndex].Normal);
 						Vector3.Normalize(ref dd.PrimitiveVerticesWithNormals[primitiveIndex].Normal, out dd.PrimitiveVerticesWithNormals[primitiveIndex].Normal);
 					}
 				}
