@@ -142,11 +142,11 @@ namespace ElvaRo.RenderingEngine9
                 bool bDisposeMiddleData = false;
                 if (drawdataind is DrawDataDirectX)
                 {
+                    // dd receives copies of the intermediate arrays, so the intermediate
+                    // data is released at the end.
+                    bDisposeMiddleData = true;
                     if (dd == null)
                     {
-                        // A new dd receives copies of the intermediate arrays, so the intermediate
-                        // data is released at the end.
-                        bDisposeMiddleData = true;
                         dd = new DrawData3DDirectX(this);
                     }
                     DrawDataDirectX dpd = drawdataind as DrawDataDirectX;
@@ -255,7 +255,7 @@ namespace ElvaRo.RenderingEngine9
                         dd.PrimitiveVerticesValue = datain.PrimitiveVerticesValue;
                         dd.PrimitiveVerticesWithNormals = datain.PrimitiveVerticesWithNormals;
 
-                        if (0 <= dd.TextureID)
+                        if (0 <= datain.TextureID)
                         {
                             if (datain.Texture != null)
                             {
