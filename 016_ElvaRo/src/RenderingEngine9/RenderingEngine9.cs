@@ -547,6 +547,8 @@ namespace ElvaRo.RenderingEngine9 {
 				this.CreateGraphicsDevice(false);
 			}
 			if (!this.FrontBufferAvailable) {
+				// EndRenderWPF still unlocks on this path, so the image is locked here too.
+				m_d3dImageWPF.Lock();
 				return;
 			}
 			// Any size mismatch or change in front buffer availability forces a reset: DeviceEx
