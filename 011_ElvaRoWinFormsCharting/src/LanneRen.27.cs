@@ -480,7 +480,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else if (reversed)
 					{
-						fillRect.X = annotation.nvjfz.nvkty.Right;
+						fillRect.X = annotation.nvjfz.nvkty.Left;
 						fillRect.Width = oapci - fillRect.X;
 					}
 					else

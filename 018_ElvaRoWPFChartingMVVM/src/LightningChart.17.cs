@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD areaLeft = new RectangleRD(0, 0, m_viewXY.m_drawRoundGraphRectInside.Left, m_iClientSizeH);
                 RectangleRD areaTop = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, 0, m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Top);
                 RectangleRD areaRight = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Right, 0, m_iClientSizeW - m_viewXY.m_drawRoundGraphRectInside.Right, areaLeft.Height);
-                RectangleRD areaBottom = new RectangleRD(0, m_viewXY.m_drawRoundGraphRectInside.Bottom, areaTop.Width, m_iClientSizeH - m_viewXY.m_drawRoundGraphRectInside.Bottom);
+                RectangleRD areaBottom = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, m_viewXY.m_drawRoundGraphRectInside.Bottom, areaTop.Width, m_iClientSizeH - m_viewXY.m_drawRoundGraphRectInside.Bottom);
                 listRegions.AddRange(new RectangleRD[] { areaLeft, areaTop, areaRight, areaBottom }
                 );
             }
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     } else {
                         if (bReversed) { // Left to Right.
-                            areaXGraphMargins.X = annotation.m_axisX.mudcq.Right; // From break to the right.
+                            areaXGraphMargins.X = annotation.m_axisX.mudcq.Left; // From the page start to the right.
                             areaXGraphMargins.Width = m_iClientSizeW - areaXGraphMargins.X;
                         } else {// Right to Left.
                             areaXGraphMargins.X = 0; // From left to the break starting point.

@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.BindableCharting
                                                                                                             m_iClientSizeW - m_viewXY.m_drawRoundGraphRectInside.Right,
                                                                                                             rectLeftMarginClip.Height);
 
-            ElvaRo.RenderingDefinitions.RectangleRD rectBottomMarginClip = new ElvaRo.RenderingDefinitions.RectangleRD(0,
+            ElvaRo.RenderingDefinitions.RectangleRD rectBottomMarginClip = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left,
                                                                                                             m_viewXY.m_drawRoundGraphRectInside.Bottom,
                                                                                                             rectTopMarginClip.Width,
                                                                                                             m_iClientSizeH - m_viewXY.m_drawRoundGraphRectInside.Bottom);
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     if (bReversedXAxis)
                     {
-                        rectClipFill.X = annotation.m_axisX.m_rectClipSweepPage1.Right;
+                        rectClipFill.X = annotation.m_axisX.m_rectClipSweepPage1.Left;
                         rectClipFill.Width = m_iClientSizeW - rectClipFill.X;
                     }
                     else

@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting {
                 RectangleRD leftRect = new RectangleRD(0f, 0f, this.m_viewXY.natrc.Left, (float)this.lmtcs);
                 RectangleRD topRect = new RectangleRD(this.m_viewXY.natrc.Left, 0f, this.m_viewXY.natrc.Width, this.m_viewXY.natrc.Top);
                 RectangleRD rightRect = new RectangleRD(this.m_viewXY.natrc.Right, 0f, (float)this.lmtct - this.m_viewXY.natrc.Right, leftRect.Height);
-                RectangleRD bottomRect = new RectangleRD(0f, this.m_viewXY.natrc.Bottom, topRect.Width, (float)this.lmtcs - this.m_viewXY.natrc.Bottom);
+                RectangleRD bottomRect = new RectangleRD(this.m_viewXY.natrc.Left, this.m_viewXY.natrc.Bottom, topRect.Width, (float)this.lmtcs - this.m_viewXY.natrc.Bottom);
 
                 clipRects.AddRange(new RectangleRD[] {
                     leftRect,
@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting {
                             bounds = new RectangleRD(0f, 0f, (float)this.lmtct, (float)this.lmtcs);
                         }
                     } else if (reversed) {
-                        bounds.X = annotation.natkp.navbm.Right;
+                        bounds.X = annotation.natkp.navbm.Left;
                         bounds.Width = (float)this.lmtct - bounds.X;
                     } else {
                         bounds.X = 0f;

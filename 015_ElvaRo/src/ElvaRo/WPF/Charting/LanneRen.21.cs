@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.Charting {
                             clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc);
                         }
                     } else if (reversed) {
-                        clipRect.X = annotation.m_axisX.m_rectSecondaryRange.Right;
+                        clipRect.X = annotation.m_axisX.m_rectSecondaryRange.Left;
                         clipRect.Width = rbixd - clipRect.X;
                     } else {
                         clipRect.X = 0f;

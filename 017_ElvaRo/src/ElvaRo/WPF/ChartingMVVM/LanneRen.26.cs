@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD clipRectLeft = new RectangleRD(0, 0, m_viewXY.mtxxn.Left, mturb);
                 RectangleRD clipRectTop = new RectangleRD(m_viewXY.mtxxn.Left, 0, m_viewXY.mtxxn.Width, m_viewXY.mtxxn.Top);
                 RectangleRD clipRectRight = new RectangleRD(m_viewXY.mtxxn.Right, 0, mturc - m_viewXY.mtxxn.Right, clipRectLeft.Height);
-                RectangleRD clipRectBottom = new RectangleRD(0, m_viewXY.mtxxn.Bottom, clipRectTop.Width, mturb - m_viewXY.mtxxn.Bottom);
+                RectangleRD clipRectBottom = new RectangleRD(m_viewXY.mtxxn.Left, m_viewXY.mtxxn.Bottom, clipRectTop.Width, mturb - m_viewXY.mtxxn.Bottom);
                 clipRectRDs.AddRange(new RectangleRD[] { clipRectLeft, clipRectTop, clipRectRight, clipRectBottom });
             }
 
@@ -577,7 +577,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (xAxisReversed)
                         {
-                            clipRectRD.X = annotationRef.mtwmv.mudcq.Right;
+                            clipRectRD.X = annotationRef.mtwmv.mudcq.Left;
                             clipRectRD.Width = mturc - clipRectRD.X;
                         }
                         else
