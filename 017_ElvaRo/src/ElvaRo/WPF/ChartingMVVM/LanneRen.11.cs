@@ -698,9 +698,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_view3D.m_listAnnotations[i]?.muegn(m_view3D);
 
-                    // The list is indexed without a null guard after the null-conditional call
-                    // above, so a null entry in the list is not tolerated here.
-                    if (m_view3D.m_listAnnotations[i].m_bVisible)
+                    if (m_view3D.m_listAnnotations[i] != null && m_view3D.m_listAnnotations[i].m_bVisible)
                         annotations.Add(m_view3D.m_listAnnotations[i]);
                 }
             }
@@ -711,7 +709,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_viewPie3D.m_listAnnotations[i]?.muegn(m_viewPie3D);
 
-                    if (m_viewPie3D.m_listAnnotations[i].m_bVisible)
+                    if (m_viewPie3D.m_listAnnotations[i] != null && m_viewPie3D.m_listAnnotations[i].m_bVisible)
                         annotations.Add(m_viewPie3D.m_listAnnotations[i]);
                 }
             }
