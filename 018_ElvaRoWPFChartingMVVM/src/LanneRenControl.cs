@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Renders the high/low bar series of one X axis. a_dataIndex 0 uses the vertical layout
         /// rectangle and the per-array bar lists indexed by GetDataArrayIndex. Any other value uses
         /// the horizontal rectangle and the horizontal and temp lists. Antialias and clip are
-        /// restored only at the end, so the early returns skip that restore.
+        /// restored only at the end, so the early return skips that restore.
         /// </summary>
         // Body: 016's DoDrawHighLowSeries (LightningChart.23.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRenControl.Uncalled.cs.
@@ -195,13 +195,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             rectVisRange.Intersect(rectClipSweepPage);
 
-                            // If less than one pixel of the visible range is left, this returns
-                            // from the whole method rather than only skipping this series. The
-                            // series that follow are not drawn, and the final anti-alias and clip
-                            // restore is skipped as well.
+                            // If less than one pixel of the visible range is left, only this
+                            // series is skipped.
                             if (rectVisRange.Width < 1f)
                             {
-                                return;
+                                continue;
                             }
                             rectSeriesClip = rectVisRange;
                         }
@@ -376,6 +374,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 m_rd.SetDepthStencilSurface(objSurfacePrev);
                             }
+                            if (objSurfacePrev != null)
+                                m_rd.DisposeSurface(objSurfacePrev);
                         }
                         dd = null;
                     }
@@ -527,11 +527,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 ddSingle = highLowSeries.m_ddLineListHigh0[iPage].ListDrawData[0];
                             }
 
-                            // The high line turns on the vertex-buffer path unconditionally, so
-                            // the solid-pattern and page-count condition used for the low line
-                            // does not apply here. ddSingle can be null at this point.
-                            bUseVertexBufLines = true;
-                            if (m_rd.IsDrawDataTooBigForVertexBuffer(ddSingle))
+                            // The high line uses the same solid-pattern and page-count condition
+                            // as the low line. ddSingle can be null at this point.
+                            bUseVertexBufLines = highLowSeries.m_lineStyle.m_enumPattern == LinePattern.Solid
+                                    && (xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping && a_renderBarIndex > 1);
+                            if (bUseVertexBufLines && ddSingle != null && m_rd.IsDrawDataTooBigForVertexBuffer(ddSingle))
                             {
                                 bUseVertexBufLines = false;
                                 if (highLowSeries.m_vbPageHighLine0 != null)
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     highLowSeries.m_vbPageHighLine0 = null;
                                 }
                             }
-                            if (iPage < highLowSeries.m_ddLineListHigh0.Count && highLowSeries.m_ddLineListHigh0[iPage].ListDrawData.Count > 0)
+                            if (bUseVertexBufLines && iPage < highLowSeries.m_ddLineListHigh0.Count && highLowSeries.m_ddLineListHigh0[iPage].ListDrawData.Count > 0)
                             {
                                 // The low and high lines share m_iVertexStrideSize, so this
                                 // overwrites the stride stored for the low line. The low buffer
@@ -791,7 +791,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             }//End-of-foreach HighLowSeriesBase...
             // Anti-alias is restored to its value on entry, and the clip is reset to the whole
-            // sweep page. Both are skipped by the early returns above.
+            // sweep page. Both are skipped by the early return above.
             m_rd.EnableAntiAlias(bPrevAntiAlias);
             m_rd.SetClipRect(rectClipSweepPage);
         } // private void RenderBars(IList<HighLowSeriesBase> a_seriesList, int a_dataIndex, AxisX xAxis, double a_min, double a_max, bool a_bDrawToOffscreenBuffer, int a_renderBarIndex)

@@ -66,13 +66,17 @@ namespace ElvaRo.WPF.BindableCharting
             }
             else
             {
-                if (!stockSeries.m_bVisible || stockSeries.m_axisY == null || stockSeries.m_bCancelRendering)
+                if (!stockSeries.m_bVisible || stockSeries.m_axisY == null)
                 {
                     return;
                 }
                 stockSeries.m_bCancelRendering = false;
                 // User event.
                 stockSeries.RaiseBeforeSeriesRenderingEvent(ref stockSeries.m_bCancelRendering);
+                if (stockSeries.m_bCancelRendering)
+                {
+                    return;
+                }
                 this.MakeStockSeriesDrawData(stockSeries, xAxisMin, xAxisMax, sweepPageIndex, firstValueToDraw);
             }
         }
@@ -250,13 +254,11 @@ namespace ElvaRo.WPF.BindableCharting
                             }
                             rectVisRange.Intersect(rectClipSweepPage);
 
-                            // If less than one pixel of the visible range is left, this returns
-                            // from the whole method rather than only skipping this series. The
-                            // series that follow are not drawn, and the final anti-alias and clip
-                            // restore is skipped as well.
+                            // If less than one pixel of the visible range is left, only this
+                            // series is skipped.
                             if (rectVisRange.Width < 1f)
                             {
-                                return;
+                                continue;
                             }
                             rectSeriesClip = rectVisRange;
                         }
@@ -431,6 +433,8 @@ namespace ElvaRo.WPF.BindableCharting
                             {
                                 m_rd.SetDepthStencilSurface(objSurfacePrev);
                             }
+                            if (objSurfacePrev != null)
+                                m_rd.DisposeSurface(objSurfacePrev);
                         }
                         dd = null;
                     }
@@ -582,11 +586,11 @@ namespace ElvaRo.WPF.BindableCharting
                                 ddSingle = highLowSeries.m_ddLineListHigh0[iPage].ListDrawData[0];
                             }
 
-                            // The high line turns on the vertex-buffer path unconditionally, so
-                            // the solid-pattern and page-count condition used for the low line
-                            // does not apply here. ddSingle can be null at this point.
-                            bUseVertexBufLines = true;
-                            if (m_rd.IsDrawDataTooBigForVertexBuffer(ddSingle))
+                            // The high line uses the same solid-pattern and page-count condition
+                            // as the low line. ddSingle can be null at this point.
+                            bUseVertexBufLines = highLowSeries.m_lineStyle.m_enumPattern == LinePattern.Solid
+                                    && (axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && pageCount > 1);
+                            if (bUseVertexBufLines && ddSingle != null && m_rd.IsDrawDataTooBigForVertexBuffer(ddSingle))
                             {
                                 bUseVertexBufLines = false;
                                 if (highLowSeries.m_vbPageHighLine0 != null)
@@ -595,7 +599,7 @@ namespace ElvaRo.WPF.BindableCharting
                                     highLowSeries.m_vbPageHighLine0 = null;
                                 }
                             }
-                            if (iPage < highLowSeries.m_ddLineListHigh0.Count && highLowSeries.m_ddLineListHigh0[iPage].ListDrawData.Count > 0)
+                            if (bUseVertexBufLines && iPage < highLowSeries.m_ddLineListHigh0.Count && highLowSeries.m_ddLineListHigh0[iPage].ListDrawData.Count > 0)
                             {
                                 // The low and high lines share m_iVertexStrideSize, so this
                                 // overwrites the stride stored for the low line. The low buffer
@@ -846,7 +850,7 @@ namespace ElvaRo.WPF.BindableCharting
 
             }//End-of-foreach HighLowSeriesBase...
             // Anti-alias is restored to its value on entry, and the clip is reset to the whole
-            // sweep page. Both are skipped by the early returns above.
+            // sweep page. Both are skipped by the early return above.
             m_rd.EnableAntiAlias(bPrevAntiAlias);
             m_rd.SetClipRect(rectClipSweepPage);
         }

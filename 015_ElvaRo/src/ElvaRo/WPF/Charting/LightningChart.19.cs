@@ -40,8 +40,8 @@ namespace ElvaRo.WPF.Charting
         /// Draws every high-low series of the list against one horizontal axis. boundsIndex 0
         /// selects the main grid bounds and the primary data lists, and any other value selects the
         /// secondary bounds and the "2" data lists. The renderer's antialiasing is restored, and
-        /// the clip is reset to the grid bounds, only when the loop completes; the early returns
-        /// leave both as they were set for the last series.
+        /// the clip is reset to the grid bounds, only when the loop completes; the early return
+        /// leaves both as they were set for the last series.
         /// </summary>
         private void RenderHighLowSeries(
             IList<ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase> seriesList, int boundsIndex, ElvaRo.WPF.Charting.Axes.AxisX axisX, double minX, double maxX, bool renderAll, int pageCount)
@@ -199,12 +199,11 @@ namespace ElvaRo.WPF.Charting
                                     segmentBounds.Width -= 0.5f;
                                 }
                                 segmentBounds.Intersect(gridBounds);
-                                // A segment narrower than one pixel after the intersection ends
-                                // the whole method, not just this series. Any series still to come
-                                // in the list is not drawn.
+                                // A segment narrower than one pixel after the intersection skips
+                                // this series only.
                                 if (segmentBounds.Width < 1f)
                                 {
-                                    return;
+                                    continue;
                                 }
                                 clipRect = segmentBounds;
                             }
@@ -344,6 +343,8 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             m_rd.SetDepthStencilSurface(savedTargetReverse);
                                         }
+                                        if (savedTargetReverse != null)
+                                            m_rd.DisposeSurface(savedTargetReverse);
                                     }
                                     repository = null;
                                 }
@@ -497,12 +498,10 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             lineRepository = highLow.rbnka[dataIndex].ListDrawData[0];
                                         }
-                                        // Unlike the low line, the high line tries the cache
-                                        // whatever the line pattern or the scroll mode. If the
-                                        // high data is empty, lineRepository is still null when
-                                        // NeedsCacheReset is called here.
-                                        useLineCache = true;
-                                        if (m_rd.IsDrawDataTooBigForVertexBuffer(lineRepository))
+                                        // Like the low line, the high line uses the cache only
+                                        // for solid lines in sweeping mode with several pages.
+                                        useLineCache = highLow.m_lineStyle.m_enumPattern == LinePattern.Solid && (axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && pageCount > 1);
+                                        if (useLineCache && lineRepository != null && m_rd.IsDrawDataTooBigForVertexBuffer(lineRepository))
                                         {
                                             useLineCache = false;
                                             if (highLow.rbnkh != null)
@@ -511,7 +510,7 @@ namespace ElvaRo.WPF.Charting
                                                 highLow.rbnkh = null;
                                             }
                                         }
-                                        if (dataIndex < highLow.rbnka.Count && 0 < highLow.rbnka[dataIndex].ListDrawData.Count)
+                                        if (useLineCache && dataIndex < highLow.rbnka.Count && 0 < highLow.rbnka[dataIndex].ListDrawData.Count)
                                         {
                                             highLow.rbnkh = m_rd.StoreVertexBufferDataFromVertices(highLow.rbnkh, lineRepository, true, out highLow.rbnop);
                                             useLineCache = highLow.rbnkh != null;
