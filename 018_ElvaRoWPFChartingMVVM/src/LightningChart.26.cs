@@ -184,6 +184,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // series clip, keeping the two paired.
                     if (hasClip)
                         m_rdGDI.RestoreClipRect();
+                    if (seriesClip != null)
+                        seriesClip.Dispose();
                 }
                 // These five lists are filled side by side under the same deferLabel condition, so
                 // one index addresses the same label in each of them.

@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 					ElvaRo.RenderingEngines.Gdi.DrawDataGdi drawDataClipAreas = null;
 					// Clip-area draw data is rebuilt for each series in both the shadow pass and
-					// the fill pass. Only the fill pass disposes its copy.
+					// the fill pass. Each pass disposes its copy.
 					bool bClipAreasExist = (barSeries.m_aClipAreas != null);
 					if (bClipAreasExist)
 					{
@@ -247,6 +247,11 @@ namespace ElvaRo.WPF.BindableCharting
 					if (bClipAreasExist)
 					{
 						m_rdGDI.DisableStencil();
+					}
+
+					if (drawDataClipAreas != null)
+					{
+						drawDataClipAreas.Dispose();
 					}
 				}
 

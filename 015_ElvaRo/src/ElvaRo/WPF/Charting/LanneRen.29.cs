@@ -269,6 +269,10 @@ namespace ElvaRo.WPF.Charting
                     {
                         m_rdGDI.DisableStencil();
                     }
+                    if (clipGeometry != null)
+                    {
+                        clipGeometry.Dispose();
+                    }
                 }
                 List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>> listsLabels = new List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>>();
                 List<ElvaRo.WPF.Charting.SeriesXY.BarSeries> listDrawLabelsAfterRect = new List<ElvaRo.WPF.Charting.SeriesXY.BarSeries>();
