@@ -146,8 +146,8 @@ namespace ElvaRo.WinForms.Charting {
 
                         rotationPoint.Y = 0.5f;
 
-                        double direction = 0;
-                        double gradientAngle = 0;
+                        double direction = fill.m_dGradientDirection % 360;
+                        double gradientAngle = (angle % 360 + direction) % 360;
 
                         if ((fill.m_enumGradientFillType == GradientFill.Cylindrical) || (fill.m_enumGradientFillType == GradientFill.Linear))
                         {

@@ -154,12 +154,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// about its own middle.
 					origin.X = 0.5F;
 					origin.Y = 0.5F;
-					double direction = 0d;
-					double totalAngle = 0d;
+					double direction = fill.m_dGradientDirection % 360.0;
+					double totalAngle = (angle % 360.0 + direction) % 360.0;
 					if (fill.m_enumGradientFillType == GradientFill.Cylindrical || fill.m_enumGradientFillType == GradientFill.Linear)
 					{
-						// A round fill in a square rect keeps the rect size, with direction and
-						// totalAngle left at 0.
+						// A round fill in a square rect keeps the rect size.
 						if (rectangular || rect.Width != rect.Height)
 						{
 							// C# % keeps the sign, so a negative direction stays negative here.

@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.BindableCharting
                     {
                         // Scaling both axes by √2 makes the ellipse pass through the rectangle's
                         // corners, so the stretched radial shape covers it. For example, w = 100
-                        // gives 142. These enlarged w and h also carry into the fill step below.
+                        // gives 142. The fill step resets w and h to the rectangle size.
                         w = (float)(w * Math.Sqrt(2)) + 1;
                         h = (float)(h * Math.Sqrt(2)) + 1;
                         m_rd.MakeEllipseSectorDrawData(ctrStencil, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(objectAngle),
@@ -403,13 +403,13 @@ namespace ElvaRo.WPF.BindableCharting
                         // offset twice.
                         anchor.X = 0.5f;
                         anchor.Y = 0.5f;
-                        double angConvUsed = 0.0f;
-                        double gradWithAngle = 0.0f;
+                        double angConvUsed = fill.m_dGradientDirection % 360;
+                        double gradWithAngle = (objectAngle % 360 + angConvUsed) % 360;
                         if (fill.m_enumGradientFillType == GradientFill.Cylindrical || fill.m_enumGradientFillType == GradientFill.Linear)
                         { // Cylindrical support for vertical. 
                             // A square non-rectangular shape skips the enlargement and keeps the
                             // rectangle size, so fillW and fillH stay at rect.Width and
-                            // rect.Height and the gradient angle stays 0.
+                            // rect.Height.
                             if (bRectangle == true || (rect.Width != rect.Height))
                             {
 

@@ -318,8 +318,8 @@ namespace ElvaRo.WinForms.Charting
                         focusPoint.X = 0.5f;
                         focusPoint.Y = 0.5f;
 
-                        double dir2 = 0;
-                        double teta = 0;
+                        double dir2 = bf.m_dGradientDirection % 360;
+                        double teta = (((angle % 360.0) + dir2) % 360.0);
                         if ((bf.m_enumGradientFillType == GradientFill.Cylindrical)
                             || (bf.m_enumGradientFillType == GradientFill.Linear))
                         {

@@ -3627,13 +3627,13 @@ namespace ElvaRo.WinForms.Charting
                         // offset twice.
                         anchor.X = 0.5f;
                         anchor.Y = 0.5f;
-                        double angConvUsed = 0.0f;
-                        double gradWithAngle = 0.0f;
+                        double angConvUsed = fill.m_dGradientDirection % 360;
+                        double gradWithAngle = (objectAngle % 360 + angConvUsed) % 360;
                         if (fill.m_enumGradientFillType == GradientFill.Cylindrical || fill.m_enumGradientFillType == GradientFill.Linear)
                         { // Cylindrical support for vertical. 
                             // A square non-rectangular shape skips the enlargement and keeps the
                             // rectangle size, so fillW and fillH stay at rect.Width and
-                            // rect.Height and the gradient angle stays 0.
+                            // rect.Height.
                             if (bRectangle == true || (rect.Width != rect.Height))
                             {
 

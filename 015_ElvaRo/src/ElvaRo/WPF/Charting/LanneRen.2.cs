@@ -236,16 +236,16 @@ namespace ElvaRo.WPF.Charting
                         // the middle for the calls below.
                         center.X = 0.5f;
                         center.Y = 0.5f;
-                        double gradientDirection = 0;
-                        double r = 0;
+                        double gradientDirection = fill.m_dGradientDirection % 360;
+                        double r = ((angle % 360) + gradientDirection) % 360;
                         if (
                             fill.m_enumGradientFillType == GradientFill.Cylindrical
                             ||
                             fill.m_enumGradientFillType == GradientFill.Linear
                             )
                         {
-                            // For square bounds without forceUseCircularGradient, r stays 0 and a,
-                            // b keep the bounds size. Otherwise a, b become the box that encloses
+                            // For square bounds without forceUseCircularGradient, a, b keep the
+                            // bounds size. Otherwise a, b become the box that encloses
                             // the rotated rectangle. For 200x100 at 30°: a = ceil(200·cos30 +
                             // 100·sin30) = 224 and b = ceil(200·sin30 + 100·cos30) = 187.
                             if (forceUseCircularGradient || bounds.Width != bounds.Height)

@@ -286,13 +286,12 @@ namespace ElvaRo.WPF.ChartingMVVM {
                         // gradient a second time.
                         pointGradientFocus.X = 0.5f;
                         pointGradientFocus.Y = 0.5f;
-                        double angleRotation = 0;
-                        double angleGradientIn2DSystem = 0;
+                        double angleRotation = fill.m_dGradientDirection % 360.0;
+                        double angleGradientIn2DSystem = ((dAngleDegrees % 360.0) + angleRotation) % 360.0;
                         if (fill.m_enumGradientFillType == GradientFill.Cylindrical || fill.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            // A square that is not forced into 2D keeps the plain rectangle size
-                            // and a gradient angle of 0. Only the other cases get the enlarged
-                            // bounding box and the combined angle.
+                            // A square that is not forced into 2D keeps the plain rectangle size.
+                            // Only the other cases get the enlarged bounding box.
                             if (bForce2DModeIfApplicable == true || rectBounds.Width != rectBounds.Height)
                             {
                                 // angleGradientIn2DSystem combines the shape rotation with the
