@@ -459,6 +459,10 @@ namespace ElvaRo.WPF.Charting.FileIO
             for (int i = 0; i < recordIndexes.Count; i++)
             {
                 int recordIndex = recordIndexes[i];
+                if (m_polygonShapes.Count <= recordIndex)
+                {
+                    continue;
+                }
                 List<byte[]> values = new List<byte[]>();
                 string title;
                 PolygonItem polygon;
@@ -842,9 +846,9 @@ namespace ElvaRo.WPF.Charting.FileIO
             shape.Header = ReadRecordHeader();
             int recordStart = m_position;
             int shapeType = ReadInt32LittleEndian();
-            // A null-shape record with zero content length comes back as a shape with no parts,
-            // which the caller drops without stopping the read.
-            if (shapeType == 0 && shape.Header.ContentLength == 0)
+            // A null-shape record (content length 2 words, the type only) comes back as a shape
+            // with no parts, which the caller drops without stopping the read.
+            if (shapeType == 0 && shape.Header.ContentLength == 2)
             {
                 return shape;
             }
@@ -1026,7 +1030,7 @@ namespace ElvaRo.WPF.Charting.FileIO
             shape.Header = ReadRecordHeader();
             shape.Bounds = new double[4];
             int shapeType = ReadInt32LittleEndian();
-            if (shapeType == 0 && shape.Header.ContentLength == 0)
+            if (shapeType == 0 && shape.Header.ContentLength == 2)
             {
                 return shape;
             }
@@ -1301,8 +1305,8 @@ namespace ElvaRo.WPF.Charting.FileIO
                 PolygonShape polygon = polygons[i].Shape;
                 for (int part = 0; part < polyline.Parts.Length; part++)
                 {
-                    // A null part, left by a collapsed polyline part, would throw here.
-                    foreach (PointDouble2D point in polyline.Parts[part])
+                    // A null part, left by a collapsed polyline part, is skipped.
+                    foreach (PointDouble2D point in polyline.Parts[part] ?? new PointDouble2D[0])
                     {
                         if (IsPointInBounds(polygon.Bounds, point))
                         {

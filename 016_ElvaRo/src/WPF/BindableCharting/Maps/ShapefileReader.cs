@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                             {
                                 foreach (ISHPRecord record in listRecords)
                                 {
-                                    if (this.m_enc.GetString(record.ValuesRaw[iDBFNameField]) == strDeletedItemName)
+                                    if (record.ValuesRaw[iDBFNameField] != null && this.m_enc.GetString(record.ValuesRaw[iDBFNameField]) == strDeletedItemName)
                                     {
                                         record.ValuesRaw[iDBFNameField] = null;
                                     }
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             for (int i = iFileCount - 1; 0 <= i; i--)
             {
                 bool bOK = false;
-                this.m_binaryReader = new BinaryReader(File.Open(mapConf.m_strFileName, FileMode.Open));
+                this.m_binaryReader = new BinaryReader(File.Open(mapConf.m_strFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                 int iShapeType = this.ReadSHPFileContent(true, i);
                 this.m_enc = mapConf.m_listLayers[i].m_encoding;
 
@@ -572,6 +572,10 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             for (int i = 0; i < listExcludedIndices.Count; i++)
             {
                 int iRecordIndex = listExcludedIndices[i];
+                if (this.m_listPolygonsSHP.Count <= iRecordIndex)
+                {
+                    continue;
+                }
                 List<byte[]> listValuesRaw = new List<byte[]>();
                 for (int j = 0; j < listSelectedFields.Count; j++)
                 {
@@ -895,7 +899,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                 Polygon polygon = areaRecords[i].Polygon;
                 for (int j = 0; j < polyLine.Parts.Length; j++)
                 {
-                    foreach (var pathPoint in polyLine.Parts[j])
+                    foreach (var pathPoint in polyLine.Parts[j] ?? new PointDouble2D[0])
                     {
                         if (PointInsideBox(polygon.BoundingBox, pathPoint))
                         {
@@ -1078,7 +1082,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             int iRecordsShapeType = this.ReadInt32();
             // A null-shape record has no content beyond its type. It is returned with NumParts 0,
             // and ReadPolylines then drops it rather than ending the read.
-            if (iRecordsShapeType == 0 && line.RecordHeader.ContentLength == 0)
+            if (iRecordsShapeType == 0 && line.RecordHeader.ContentLength == 2)
             {
                 return line;
             }
@@ -1270,7 +1274,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                 }
                 else
                 {
-                     System.Diagnostics.Debugger.Break();
+                     if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 }
             }
         }
@@ -1287,7 +1291,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             polygon.BoundingBox = new double[4];
             int shapeType = this.ReadInt32();
             // A null-shape record returns with NumParts 0 and an unfilled bounding box of zeros.
-            if (shapeType == 0 && polygon.RecordHeader.ContentLength == 0)
+            if (shapeType == 0 && polygon.RecordHeader.ContentLength == 2)
             {
                 return polygon;
             }
@@ -1410,7 +1414,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             // Only the extension is replaced, so callers may pass either the .shp or the .dbf
             // path.
             string fileString = @file.Substring(0, @file.LastIndexOf(".")) + ".dbf";
-            this.m_binaryReader = new BinaryReader(File.Open(fileString, FileMode.Open));
+            this.m_binaryReader = new BinaryReader(File.Open(fileString, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
 
             this.m_binaryReader.ReadByte(); // version
             this.m_binaryReader.ReadByte(); // date

@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             for (int i = iFileCount - 1; 0 <= i; i--)
             {
                 bool bOK = false;
-                this.m_binaryReader = new BinaryReader(File.Open(mapConf.m_strFileName, FileMode.Open));
+                this.m_binaryReader = new BinaryReader(File.Open(mapConf.m_strFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                 int iShapeType = this.ReadSHPFileContent(true, i);
                 this.m_enc = mapConf.m_listLayers[i].m_encoding;
 
@@ -1091,7 +1091,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             int iRecordsShapeType = this.ReadInt32();
             // A null-shape record has no content beyond its type. It is returned with NumParts 0,
             // and ReadPolylines then drops it rather than ending the read.
-            if (iRecordsShapeType == 0 && line.RecordHeader.ContentLength == 0)
+            if (iRecordsShapeType == 0 && line.RecordHeader.ContentLength == 2)
             {
                 return line;
             }
@@ -1424,7 +1424,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             // Only the extension is replaced, so callers may pass either the .shp or the .dbf
             // path.
             string fileString = @file.Substring(0, @file.LastIndexOf(".")) + ".dbf";
-            this.m_binaryReader = new BinaryReader(File.Open(fileString, FileMode.Open));
+            this.m_binaryReader = new BinaryReader(File.Open(fileString, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
 
             this.m_binaryReader.ReadByte(); // version
             this.m_binaryReader.ReadByte(); // date

@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting.Maps
                     if (0 < listSelectedNames.Count)
                         foreach (string s in listSelectedNames)
                             foreach (SHPRecord record in listRecords)
-                                if (m_enc.GetString(record.ValuesRaw[iNameFieldIndex]) == s)
+                                if (record.ValuesRaw[iNameFieldIndex] != null && m_enc.GetString(record.ValuesRaw[iNameFieldIndex]) == s)
                                     record.ValuesRaw[iNameFieldIndex] = null;
                 }
                 ChartTools.DisposeAndNull(ref m_binaryReader);
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.Charting.Maps
             while (0 <= layer)
             {
                 bool bFieldsSelected = false;
-                m_binaryReader = new BinaryReader(File.Open(mapConf.m_strFileName, System.IO.FileMode.Open));
+                m_binaryReader = new BinaryReader(File.Open(mapConf.m_strFileName, System.IO.FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                 int iData = ReadSHPFileContent(true, layer);
 
                 m_enc = mapConf.m_listLayers[layer].m_encoding;
@@ -446,6 +446,7 @@ namespace ElvaRo.WPF.Charting.Maps
             for (int i = 0; i < listSelectedRecords.Count; i++)
             {
                 int iRecord = listSelectedRecords[i];
+                if (m_listPolygonsSHP.Count <= iRecord) continue;
                 List<byte[]> listRawFields = new List<byte[]>();
                 for (int j = 0; j < listSelectedFields.Count; j++)
                     if (listSelectedFields[j] < listRecords[iRecord].ValuesRaw.Count)
@@ -782,7 +783,7 @@ namespace ElvaRo.WPF.Charting.Maps
             line.RecordHeader = ReadRecordHeader();
             int i16bitMark = m_iCount16bitWords;
             int iShapeType = ReadInt32();
-            if (iShapeType == 0 && line.RecordHeader.ContentLength == 0) return line; // null line
+            if (iShapeType == 0 && line.RecordHeader.ContentLength == 2) return line; // null line
             if (iShapeType != 3) return null;  // polyline type
             line.BoundingBox = new double[4];
 
@@ -902,7 +903,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 {
                     if (0 < aPolygon.NumParts)
                         m_listPolygonsSHP.Add(aPolygon);
-                    else
+                    else if (Debugger.IsAttached)
                         Debugger.Break();
                 }
                 else
@@ -918,7 +919,7 @@ namespace ElvaRo.WPF.Charting.Maps
             polygon.RecordHeader = ReadRecordHeader();
             polygon.BoundingBox = new double[4];
             int iShapeType = ReadInt32();
-            if(iShapeType == 0 && polygon.RecordHeader.ContentLength == 0) return polygon; // null polygon
+            if(iShapeType == 0 && polygon.RecordHeader.ContentLength == 2) return polygon; // null polygon
             if (iShapeType != 5) return null;
 
 
@@ -1005,7 +1006,7 @@ namespace ElvaRo.WPF.Charting.Maps
             }
             m_iCount16bitWords = 0;
             string strFilenameDBF = file.Substring(0, file.LastIndexOf(".")) + ".dbf";
-            m_binaryReader = new BinaryReader(File.Open(strFilenameDBF, System.IO.FileMode.Open));
+            m_binaryReader = new BinaryReader(File.Open(strFilenameDBF, System.IO.FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
             int iFileType = m_binaryReader.ReadByte();
             int iYear = m_binaryReader.ReadByte() + 1900;
             int iMonth = m_binaryReader.ReadByte();
