@@ -182,6 +182,36 @@ namespace ElvaRo.Core.Tests
             // Without the fix the stale look-ahead is drawn again and the line stops at x = 10.
             Assert.Equal(20f, right);
         }
+
+        [Fact]
+        public void MakeLineAndArrowTips_ThreePointsWithoutTips_LineReachesTheLastPoint_Engine9()
+        {
+            DrawData line = null, begin = null, end = null;
+            // An L-shaped line: right, then down to (200, 200). No tips, so no end is moved.
+            PointFloat[] points = { new PointFloat(100, 100), new PointFloat(200, 100), new PointFloat(200, 200) };
+            new ElvaRo.RenderingEngine9.RenderingEngine9().MakeLineAndArrowTips(points, 2f, LinePattern.Solid, 1, LineAntialias.None,
+                LineJointMitering.Mitered, -1, ArrowStyle.None, ArrowStyle.None, 1f, ref line, ref begin, ref end);
+            float bottom = float.MinValue;
+            foreach (var v in ((ElvaRo.RenderingEngine9.DrawDataDirectX)line).FastPrimitiveVertices)
+                bottom = System.Math.Max(bottom, v.Y);
+            // Without the fix the last point is replaced by the second one and the line stops at y = 100.
+            Assert.InRange(bottom, 199f, 201f);
+        }
+
+        [Fact]
+        public void MakeLineAndArrowTips_ThreePointsNoTips_EndsAtTheLastPoint_Engine11()
+        {
+            var engine = new ElvaRo.RenderingEngine11.RenderingEngine11();
+            DrawData line = null, begin = null, end = null;
+            PointFloat[] points = { new PointFloat(0, 0), new PointFloat(10, 0), new PointFloat(10, 10) };
+            engine.MakeLineAndArrowTips(points, 1f, LinePattern.Solid, 1, LineAntialias.None, LineJointMitering.Mitered, -1,
+                ArrowStyle.None, ArrowStyle.None, 1f, ref line, ref begin, ref end);
+            float bottom = float.MinValue;
+            foreach (var v in ((DrawData11)line).V2CI)
+                bottom = System.Math.Max(bottom, v.Y);
+            // Without the fix the last point is replaced by the second one, so the line stays at y = 0.
+            Assert.Equal(10f, bottom);
+        }
     }
 
     public class IndexedTextureHitTests
@@ -271,6 +301,16 @@ namespace ElvaRo.Core.Tests
             DrawData dd = null;
             // One point gives no dash at all, so the patterned output is empty.
             var ex = Record.Exception(() => new ElvaRo.RenderingEngine9.RenderingEngine9().UpdateLineDrawData3D(ref dd, new[] { new SharpDX.Vector3(1, 2, 3) },
+                false, 2f, LineOptimization.Normal, LinePattern.Dash, 1, LineAntialias.None, new ColorRD(255, 1, 2, 3), LineJointMitering.Mitered));
+            Assert.Null(ex);
+        }
+
+        [Fact]
+        public void UpdateLineDrawData3D_OnePointDashedLine_DoesNotThrow_Engine11()
+        {
+            DrawData dd = null;
+            // One point gives no dash at all, so the patterned output is empty.
+            var ex = Record.Exception(() => new ElvaRo.RenderingEngine11.RenderingEngine11().UpdateLineDrawData3D(ref dd, new[] { new SharpDX.Vector3(1, 2, 3) },
                 false, 2f, LineOptimization.Normal, LinePattern.Dash, 1, LineAntialias.None, new ColorRD(255, 1, 2, 3), LineJointMitering.Mitered));
             Assert.Null(ex);
         }

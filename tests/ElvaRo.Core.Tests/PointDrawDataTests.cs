@@ -32,5 +32,19 @@ namespace ElvaRo.Core.Tests
                 if (p.Y < tip.Y) tip = p;
             Assert.Equal(111, tip.Color);
         }
+
+        [Fact]
+        public void MakeShapeListDrawData_RebuiltAsDots_DropsTheEarlierInstances()
+        {
+            var engine = new ElvaRo.RenderingEngine11.RenderingEngine11();
+            DrawData dd = null;
+            var centers = new[] { new PointFloat(10, 10), new PointFloat(20, 20), new PointFloat(30, 30) };
+            engine.MakeShapeListDrawData(ref dd, centers, new PointShapeData(Shape.Rectangle, 8, 8), false, false);
+            engine.MakeShapeListDrawData(ref dd, centers, new PointShapeData(Shape.Rectangle, 1, 1), true, true);
+            var dd11 = (DrawData11)dd;
+            Assert.Equal(3, dd11.V2CI.Length);
+            Assert.Equal(0, dd11.InstanceCount);
+            Assert.Null(dd11.Instance2DPos);
+        }
     }
 }

@@ -23,5 +23,18 @@ namespace ElvaRo.WPF.BindableCharting.Tests
             Assert.False(MathRoutines.PointInsidePolygon(new PointFloat(4, 2), u));
             Assert.False(MathRoutines.PointInsidePolygon(new PointFloat(1.5f, -1), u));
         }
+
+        [Fact]
+        public void ParallelLinesHaveNoIntersectionButCrossingLinesDo()
+        {
+            PointFloat p;
+            // y = x and y = x + 1 never meet.
+            Assert.False(MathRoutines.CalcTwoLinesIntersection(new PointFloat(0, 0), new PointFloat(1, 1), new PointFloat(0, 1), new PointFloat(1, 2), out p));
+
+            // y = x and y = 2 - x cross at (1, 1).
+            Assert.True(MathRoutines.CalcTwoLinesIntersection(new PointFloat(0, 0), new PointFloat(1, 1), new PointFloat(0, 2), new PointFloat(2, 0), out p));
+            Assert.Equal(1f, p.X, 4);
+            Assert.Equal(1f, p.Y, 4);
+        }
     }
 }

@@ -358,6 +358,23 @@ namespace ElvaRo.WinForms.Charting.Tests
 					Assert.Equal(expected[i][0], p.X, 4);
 					Assert.Equal(expected[i][1], p.Y, 4);
 				}
+				// A PointSmith in ohms is normalised against the reference value like the series point.
+				PointFloat raw = view.Axis.ValueToUCValue(new PointSmith(50, 50));
+				Assert.Equal(0.2f, raw.X, 4);
+				Assert.Equal(0.4f, raw.Y, 4);
+			}
+		}
+
+		[Fact]
+		public void Polar_SetRange_MovesTheAmplitudeRangeWhollyAboveTheOldOne()
+		{
+			using (LightningChart chart = NewChart(ActiveView.ViewPolar))
+			{
+				var axis = chart.ViewPolar.Axes[0];
+				axis.SetRange(0, 10);
+				axis.SetRange(20, 30);
+				Assert.Equal(20, axis.MinAmplitude);
+				Assert.Equal(30, axis.MaxAmplitude);
 			}
 		}
 
