@@ -166,6 +166,7 @@ namespace SharpDX.Direct3D9
         public void DrawUserPrimitives<T>(PrimitiveType type, int primitiveCount, T[] data) where T : struct { }
         public void DrawUserPrimitives<T>(PrimitiveType type, int startIndex, int primitiveCount, T[] data) where T : struct { }
         public void DrawIndexedUserPrimitives<S, T>(PrimitiveType type, int minimumVertexIndex, int vertexCount, int primitiveCount, S[] indexData, Format indexDataFormat, T[] vertexData) where S : struct where T : struct { }
+        public void DrawIndexedUserPrimitives<S, T>(PrimitiveType type, int startIndex, int startVertex, int minimumVertexIndex, int vertexCount, int primitiveCount, S[] indexData, Format indexDataFormat, T[] vertexData) where S : struct where T : struct { }
 
         protected override void Dispose(bool disposing)
         {
@@ -243,7 +244,10 @@ namespace SharpDX.Direct3D9
     {
         public IndexBuffer(Device device, int sizeInBytes, Usage usage, Pool pool, bool sixteenBit) : base(device, sizeInBytes)
         {
+            Description = new IndexBufferDescription { SizeInBytes = sizeInBytes, Usage = usage, Pool = pool, Format = sixteenBit ? Format.Index16 : Format.Index32 };
         }
+
+        public IndexBufferDescription Description { get; private set; }
 
         public DataStream Lock(int offset, int size, LockFlags flags) { return LockMemory(); }
         public void Unlock() { UnlockMemory(); }

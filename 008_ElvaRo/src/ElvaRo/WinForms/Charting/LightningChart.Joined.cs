@@ -3627,13 +3627,13 @@ namespace ElvaRo.WinForms.Charting
                         // offset twice.
                         anchor.X = 0.5f;
                         anchor.Y = 0.5f;
-                        double angConvUsed = 0.0f;
-                        double gradWithAngle = 0.0f;
+                        double angConvUsed = fill.m_dGradientDirection % 360;
+                        double gradWithAngle = (objectAngle % 360 + angConvUsed) % 360;
                         if (fill.m_enumGradientFillType == GradientFill.Cylindrical || fill.m_enumGradientFillType == GradientFill.Linear)
                         { // Cylindrical support for vertical. 
                             // A square non-rectangular shape skips the enlargement and keeps the
                             // rectangle size, so fillW and fillH stay at rect.Width and
-                            // rect.Height and the gradient angle stays 0.
+                            // rect.Height.
                             if (bRectangle == true || (rect.Width != rect.Height))
                             {
 
@@ -6936,7 +6936,8 @@ namespace ElvaRo.WinForms.Charting
 
                 if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                 {
-                    DrawXAxisGridsInBatchGDI(iXCount);
+                    if (bDrawAllXGridsInBackgroundOrFront)
+                        DrawXAxisGridsInBatchGDI(iXCount);
                     ibivz(false, true, false);
                 }
 
@@ -7686,6 +7687,7 @@ namespace ElvaRo.WinForms.Charting
                                 if (polygonSeries.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Top)
                                 {
                                     fY = polygonSeries.naujx[iPageIndex].Top;
+                                    enumLoVertAlign = Alignment.Far;
                                     if (bSeriesBorder)
                                     {
                                         fY += fBorderOffset;
@@ -7695,6 +7697,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     fY = polygonSeries.naujx[iPageIndex].Top +
                                          polygonSeries.naujx[iPageIndex].Height;
+                                    enumLoVertAlign = Alignment.Near;
                                     if (bSeriesBorder)
                                     {
                                         fY -= fBorderOffset;
