@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         /// <summary>Identifies the BorderWidth dependency property.</summary>
         public static readonly DependencyProperty BorderWidthProperty = RegisterDependencyProperty<double, PointShapeStyleBase<SHAPE>>(nameof(BorderWidth),
-            10.0,
+            0.0,
             OnBorderWidthChanged,
             CoerceBorderWidth);
 
@@ -418,11 +418,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if(restore)
             {
-                // Restoring does not push the restored size to WidthProperty or HeightProperty, so
-                // the properties can keep showing the image size while drawing uses the explicit
-                // size.
                 m_dWidth  = m_dSettedWidth;
                 m_dHeight = m_dSettedHeight;
+                SetCurrentValue(HeightProperty, m_dHeight);
+                SetCurrentValue(WidthProperty, m_dWidth);
             }
             else
             {
@@ -689,10 +688,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             if(m_bitmapImage != null)
             {
                 // Uses pixel dimensions directly, while SetBitmapImage uses the rendering bitmap
-                // size. No rendering bitmap is created here, and the size is not taken from the
-                // image even for a bitmap shape.
+                // size. The size is not taken from the image even for a bitmap shape.
                 m_iBitmapWidth = m_bitmapImage.PixelWidth;
                 m_iBitmapHeight = m_bitmapImage.PixelHeight;
+                m_renderingBitmap = ChartTools.Make32BitBitmapData(m_bitmapImage);
             }
 
             SetCurrentValue(ShapeProperty, m_enumShape);
@@ -708,6 +707,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             SetCurrentValue(BitmapImageTintColorProperty, m_colorBitmapImageTintUI);
             SetCurrentValue(BorderWidthProperty, m_dBorderWidth);
             SetCurrentValue(BodyThicknessProperty, m_dBodyThickness);
+            SetCurrentValue(BitmapImageProperty, m_bitmapImage);
         }
 
 

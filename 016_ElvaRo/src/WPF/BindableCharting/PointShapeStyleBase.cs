@@ -80,12 +80,12 @@ namespace ElvaRo.WPF.BindableCharting
             UpdateColorsFromColorRD();
 
             m_bitmapImage = bitmapImage;
-            // Only the pixel size is taken from the image here. The 32-bit bitmap data is built in
-            // SetBitmapImage, not on this path.
+            // The pixel size is taken from the image and the 32-bit bitmap data is built here.
             if(m_bitmapImage != null)
             {
                 m_iBitmapImageWidth = m_bitmapImage.PixelWidth;
                 m_iBitmapImageHeight = m_bitmapImage.PixelHeight;
+                m_bitmapData = ChartTools.Make32BitBitmapData(m_bitmapImage);
             }
 
             // The order matters less than the fact that every backing field is already set when
@@ -103,6 +103,7 @@ namespace ElvaRo.WPF.BindableCharting
             SetCurrentValue(BitmapImageTintColorProperty, m_colorBitmapImageTintUI);
             SetCurrentValue(BorderWidthProperty, m_dBorderWidth);
             SetCurrentValue(BodyThicknessProperty, m_dBodyThickness);
+            SetCurrentValue(BitmapImageProperty, m_bitmapImage);
 
         }
 
@@ -197,7 +198,11 @@ namespace ElvaRo.WPF.BindableCharting
                 }
             }
             else
+            {
                 updateHeightAndWidth(true);
+                SetCurrentValue(HeightProperty, m_dHeight);
+                SetCurrentValue(WidthProperty, m_dWidth);
+            }
         }
         /// <summary>
         /// Replaces the image, drops any textures built from the old image, and builds 32-bit pixel
@@ -266,6 +271,8 @@ namespace ElvaRo.WPF.BindableCharting
                 }
             }
             updateHeightAndWidth(true);
+            SetCurrentValue(HeightProperty, m_dHeight);
+            SetCurrentValue(WidthProperty, m_dWidth);
         }
 
         #region Internal variables (Not shown in the Object Inspector, but used internally)
@@ -607,7 +614,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary>
         /// Identifies the BorderWidth dependency property.
         /// </summary>
-        public static readonly DependencyProperty BorderWidthProperty = RegisterDependencyProperty<double, PointShapeStyleBase<SHAPE>>("BorderWidth", 10d, BorderWidthChanged, CoerceBorderWidth);
+        public static readonly DependencyProperty BorderWidthProperty = RegisterDependencyProperty<double, PointShapeStyleBase<SHAPE>>("BorderWidth", 0d, BorderWidthChanged, CoerceBorderWidth);
         /// <summary>
         /// Identifies the BodyThickness dependency property.
         /// </summary>
