@@ -309,7 +309,11 @@ namespace ElvaRo.WinForms.Charting.TypeConverters
         {
 
             if (child.ItemType != SerializedThings.Fields) return;
-            var prop = type.GetField(child.ItemName);
+            var prop = type.GetField(child.ItemName,
+                System.Reflection.BindingFlags.Instance |
+                System.Reflection.BindingFlags.Static |
+                System.Reflection.BindingFlags.Public |
+                System.Reflection.BindingFlags.NonPublic);
             if (prop != null)
             {
                 var value = DeSerialize(child);

@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Serialization
             {
                 return;
             }
-            FieldInfo field = objType.GetField(val.ItemName);
+            FieldInfo field = objType.GetField(val.ItemName, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
             if (field != null)
             {
                 object value = Deserialize(val);

@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.Charting.Serialization
             {
                 return;
             }
-            FieldInfo field = objType.GetField(val.ItemName);
+            FieldInfo field = objType.GetField(val.ItemName, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
             if (field != null)
             {
                 object value = Deserialize(val);
