@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 				SetValue(MaterialProperty, value);
 			}
 		}
-		public static readonly DependencyProperty XAxisBindingProperty = DependencyProperty.Register("XAxisBindingProperty", typeof(Axis3DBinding), typeof(SeriesBase3D), new PropertyMetadata(Axis3DBinding.Primary, XAxisBindingChanged));
+		public static readonly DependencyProperty XAxisBindingProperty = DependencyProperty.Register("XAxisBinding", typeof(Axis3DBinding), typeof(SeriesBase3D), new PropertyMetadata(Axis3DBinding.Primary, XAxisBindingChanged));
 
 		[DefaultValue(Axis3DBinding.Primary)]
 		[Description("Gets or sets X axis binding. This is a dependency property.")]
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 				SetValue(XAxisBindingProperty, value);
 			}
 		}
-		public static readonly DependencyProperty YAxisBindingProperty = DependencyProperty.Register("YAxisBindingProperty", typeof(Axis3DBinding), typeof(SeriesBase3D), new PropertyMetadata(Axis3DBinding.Primary, YAxisBindingChanged));
+		public static readonly DependencyProperty YAxisBindingProperty = DependencyProperty.Register("YAxisBinding", typeof(Axis3DBinding), typeof(SeriesBase3D), new PropertyMetadata(Axis3DBinding.Primary, YAxisBindingChanged));
 
 		[DefaultValue(Axis3DBinding.Primary)]
 		[Description("Gets or sets Y axis binding. This is a dependency property.")]
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 				SetValue(YAxisBindingProperty, value);
 			}
 		}
-		public static readonly DependencyProperty ZAxisBindingProperty = DependencyProperty.Register("ZAxisBindingProperty", typeof(Axis3DBinding), typeof(SeriesBase3D), new PropertyMetadata(Axis3DBinding.Primary, ZAxisBindingChanged));
+		public static readonly DependencyProperty ZAxisBindingProperty = DependencyProperty.Register("ZAxisBinding", typeof(Axis3DBinding), typeof(SeriesBase3D), new PropertyMetadata(Axis3DBinding.Primary, ZAxisBindingChanged));
 
 		[DefaultValue(Axis3DBinding.Primary)]
 		[Description("Gets or sets Z axis binding. This is a dependency property.")]
