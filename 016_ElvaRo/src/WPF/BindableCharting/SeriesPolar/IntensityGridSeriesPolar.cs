@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
         public IntensityGridSeriesPolar(Views.ViewPolar.ViewPolar owner, AxisPolar axisPolar)
             : base(owner)
         {
-            m_polarAxis = axisPolar;
+            m_axisPolar = axisPolar;
 
             Construct();
         }
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
             double angle = polar.m_Angle.DegToRad();
             double amplitude = polar.m_Amplitude;
 
-            if (m_dBeginAngle <= angle && angle <= m_dEndAngle &&
+            if (m_data != null && m_dBeginAngle <= angle && angle <= m_dEndAngle &&
                 m_dMinAmplitude <= amplitude && amplitude <= m_dMaxAmplitude)
             {
                 int data_angleCount = m_data.GetLength(0);

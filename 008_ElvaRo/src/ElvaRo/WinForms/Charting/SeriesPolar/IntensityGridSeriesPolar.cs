@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		public IntensityGridSeriesPolar(ViewPolar owner, AxisPolar axisPolar)
 			: base(owner)
 		{
-			m_refDxAxisPolar = axisPolar;
+			m_axisPolar = axisPolar;
 			ConstructInternal();
 		}
 

@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			PointPolar pointPolar = m_axis.CoordToValue(coord, false);
 			double dAngularCoordRad = pointPolar.m_dY.DegToRad();
 			double rbkqv = pointPolar.m_dX;
-			if (m_dBeginAngleRad <= dAngularCoordRad && dAngularCoordRad <= m_dEndAngleRad && m_dMinAmplitude <= rbkqv && rbkqv <= m_dMaxAmplitude)
+			if (m_data != null && m_dBeginAngleRad <= dAngularCoordRad && dAngularCoordRad <= m_dEndAngleRad && m_dMinAmplitude <= rbkqv && rbkqv <= m_dMaxAmplitude)
 			{
 				int num = m_data.GetLength(0);
 				int num2 = m_data.GetLength(1);

@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			// stored range.
 			double angle = ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.DegToRad(pointPolar.Angle);
 			double amplitude = pointPolar.Amplitude;
-			bool inside = this.m_dBeginAngleRad <= angle && angle <= this.m_dEndAngleRad && this.m_dMinAmplitude <= amplitude && amplitude <= this.m_dMaxAmplitude;
+			bool inside = this.m_aData != null && this.m_dBeginAngleRad <= angle && angle <= this.m_dEndAngleRad && this.m_dMinAmplitude <= amplitude && amplitude <= this.m_dMaxAmplitude;
 			if (inside)
 			{
 				int angleCount = this.m_aData.GetLength(0);
