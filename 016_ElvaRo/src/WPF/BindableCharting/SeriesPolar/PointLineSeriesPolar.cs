@@ -63,9 +63,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
         {
             PointLineSeriesPolar t = (PointLineSeriesPolar)d;
             string x = (string)e.NewValue;
-            if (t.m_strLegendBoxValuesFormat != x)
+            if (t.m_strUnitsText != x)
             {
-                t.m_strLegendBoxValuesFormat = x;
+                t.m_strUnitsText = x;
                 t.InvalidateChart(RegenFlags.None);
             }
         }

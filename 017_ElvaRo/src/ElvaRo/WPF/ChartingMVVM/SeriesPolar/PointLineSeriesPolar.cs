@@ -180,8 +180,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		{
 			PointLineSeriesPolar polarLine = (PointLineSeriesPolar)d;
 			string value = (string)e.NewValue;
-			if (polarLine.m_strLegendBoxValuesFormat == value) return;
-			polarLine.m_strLegendBoxValuesFormat = value;
+			if (polarLine.m_strUnitsText == value) return;
+			polarLine.m_strUnitsText = value;
 			polarLine.InvalidateChart(0u, null);
 		}
 
