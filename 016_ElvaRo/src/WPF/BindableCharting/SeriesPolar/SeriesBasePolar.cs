@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 				}
 				// The count check keeps an index beyond the chart's polar axis list from throwing;
 				// in that case the series stays without an axis.
-				if (m_chart.m_viewPolar.m_listAxesPolar != null && m_chart.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex)
+				if (m_iAssignPolarAxisIndex >= 0 && m_chart.m_viewPolar.m_listAxesPolar != null && m_chart.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex)
 				{
 					m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
 					retBool = true;
@@ -552,6 +552,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 					this.UpdatePrecalculatedPoints();
 					return true;
 				}
+				success = false;
 			}
 			catch
 			{

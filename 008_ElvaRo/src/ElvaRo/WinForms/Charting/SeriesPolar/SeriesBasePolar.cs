@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 {
                     // The Count check guards the index lookup. If it fails, the result stays
                     // whatever base.CheckAxes returned.
-                    if(m_Chart.m_viewPolar.m_listAxesPolar != null && m_Chart.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex)
+                    if(m_iAssignPolarAxisIndex >= 0 && m_Chart.m_viewPolar.m_listAxesPolar != null && m_Chart.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex)
                     {
                         m_axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                         bAxisCheckOK = true;
@@ -592,6 +592,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                     PreCalculate();
                     return true;
                 }
+                success = false;
             }
             catch
             {

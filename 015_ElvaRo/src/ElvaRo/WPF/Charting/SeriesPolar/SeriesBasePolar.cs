@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                 {
                     // The Count check guards the index lookup. If it fails, the result stays
                     // whatever base.CheckAxes returned.
-                    if(m_Chart.m_viewPolar.m_listAxesPolar != null && m_Chart.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex)
+                    if(m_iAssignPolarAxisIndex >= 0 && m_Chart.m_viewPolar.m_listAxesPolar != null && m_Chart.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex)
                     {
                         _axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                         bAxisCheckOK = true;
@@ -670,6 +670,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                     rboba();
                     return true;
                 }
+                success = false;
             }
             catch
             {

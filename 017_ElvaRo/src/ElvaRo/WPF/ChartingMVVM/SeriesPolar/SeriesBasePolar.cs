@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 {
                     // The Count check guards the index lookup. If it fails, the result stays
                     // whatever base.CheckAxes returned.
-                    if(m_chart.m_viewPolar.m_listAxesPolar != null && m_chart.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex)
+                    if(m_iAssignPolarAxisIndex >= 0 && m_chart.m_viewPolar.m_listAxesPolar != null && m_chart.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex)
                     {
                         m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                         bAxisCheckOK = true;
@@ -603,6 +603,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     invalidateDrawData();
                     return true;
                 }
+                success = false;
             }
             catch
             {
