@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             nauba %= nauaq;
                         }
                     }
-                    if (nauau < nauar && ciSampleBlocksInitCount < nauaq - ciSampleBlocksInitCount)
+                    if (nauau < nauar && ciSampleBlocksInitCount <= nauaq - ciSampleBlocksInitCount)
                     {
                         nauau += nauaq - ciSampleBlocksInitCount;
                         if (nauaq <= nauau)
@@ -325,10 +325,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     nauas = 0;
                 }
-                // An occupied write slot returns -1 without storing the block. By that point
-                // nauat has already been raised.
+                // An occupied write slot returns -1 without storing the block.
                 if (lockedBlocks[nauas] != null)
                 {
+                    nauat--;
+                    this.inhwl("BlockSeriesBase.AddBlock", false);
                     return -1;
                 }
                 lockedBlocks[nauas] = block;

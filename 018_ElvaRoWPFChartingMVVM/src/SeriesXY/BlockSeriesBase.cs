@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             m_iStartBlockIndexForReader %= m_iBlockCapacity;
                         }
                     }
-                    if ((m_iFirstNewBlockIndex < m_iStartBlockIndexForAllData) && (ciSampleBlocksInitCount < (m_iBlockCapacity - ciSampleBlocksInitCount)))
+                    if ((m_iFirstNewBlockIndex < m_iStartBlockIndexForAllData) && (ciSampleBlocksInitCount <= (m_iBlockCapacity - ciSampleBlocksInitCount)))
                     {
                         m_iFirstNewBlockIndex += m_iBlockCapacity - ciSampleBlocksInitCount;
                         if (m_iBlockCapacity <= m_iFirstNewBlockIndex)
@@ -396,6 +396,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 if (m_blocks[m_iNextBlockAddIndex] != null)
                 {
                     // BLOCK is not NULL.
+                    m_iBlocksInUseCount--;
+                    TraceSection("blockadd1", false);
                     return -1;
                 }
                 m_blocks[m_iNextBlockAddIndex] = block;

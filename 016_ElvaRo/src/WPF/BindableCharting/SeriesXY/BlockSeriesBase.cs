@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                             // From normalized positions.
                             if (m_iFirstNewBlockIndex < m_iStartBlockIndexForAllData)
                             {
-                                if (ciSampleBlocksInitCount < (m_iBlockCapacity - ciSampleBlocksInitCount))
+                                if (ciSampleBlocksInitCount <= (m_iBlockCapacity - ciSampleBlocksInitCount))
                                 {
                                     m_iFirstNewBlockIndex += (m_iBlockCapacity - ciSampleBlocksInitCount);
 
@@ -405,6 +405,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                         // the caller it was not added.
                         if (m_aaSamples[m_iNextBlockAddIndex] != null)
                         {
+                            m_iBlocksInUseCount--;
+                            ModifyingDataPoints("AddBlockData", false);
                             return -1; 
                         }
 

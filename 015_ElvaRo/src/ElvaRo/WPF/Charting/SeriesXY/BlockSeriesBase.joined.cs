@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             // From normalized positions.
                             if (rbnct < m_iStartBlockIndexForAllData)
                             {
-                                if (ciSampleBlocksInitCount < (m_iBlockCapacity - ciSampleBlocksInitCount))
+                                if (ciSampleBlocksInitCount <= (m_iBlockCapacity - ciSampleBlocksInitCount))
                                 {
                                     rbnct += (m_iBlockCapacity - ciSampleBlocksInitCount);
 
@@ -423,6 +423,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         // the caller it was not added.
                         if (m_aaSamples[rbncr] != null)
                         {
+                            rbncs--;
+                            ModifyingDataPoints("AddBlockData", false);
                             return -1; 
                         }
 
