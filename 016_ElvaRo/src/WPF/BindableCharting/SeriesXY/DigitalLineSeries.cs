@@ -721,9 +721,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
             // Bins are rebuilt from scratch when there are none yet, the draw width changed, no
             // previous scale is stored, or the per-pixel scale changed by a finite amount with a
-            // log below -6, meaning less than one millionth.
+            // log above -6, meaning more than one millionth.
             if (m_aBinPoints == null || m_iLastBinSizeWidth != iBinSizeWidth || double.IsNaN(m_dLastPixelAsXRange)
-                || (double.NegativeInfinity < dPixelRangeChangeLog && dPixelRangeChangeLog < -6.0))
+                || (double.NegativeInfinity < dPixelRangeChangeLog && -6.0 < dPixelRangeChangeLog))
             {
                 m_iLastBinSizeWidth = iBinSizeWidth;
                 UpdateBinSize(iBinSizeWidth);
@@ -1243,7 +1243,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         internal override PointDouble2D GetSeriesDataPointFromBlock(int blockIndex, int subIndex)
         {
-            double x = this.m_dFirstSampleTimeStamp + (this.m_aSampleIndex[blockIndex] * 32.0) / this.m_dSamplingFrequency;
+            double x = this.m_dFirstSampleTimeStamp + ((this.m_aSampleIndex[blockIndex] + subIndex) * 32.0) / this.m_dSamplingFrequency;
             uint data = m_aaSamples[blockIndex][subIndex];
             // At block level a word reads as high when any of its 32 bits is set.
             double y = (data == 0) ? m_dDigitalLow : m_dDigitalHigh;
@@ -1454,8 +1454,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     return result;
 
                 bool limitToYSegment = ((m_eLimitYToSegment != LimitYToSegment.None) || m_bLimitYToStackSegment);
-                int startBlockIndex, indexToBlockStart;
-                long lWantedDataIndex = GetIndexBelowOrAtX(x, out startBlockIndex, out indexToBlockStart);
+                int startBlockIndex, indexAtBlock;
+                long lWantedDataIndex = GetIndexBelowOrAtX(x, out startBlockIndex, out indexAtBlock);
+                int indexToBlockStart = m_aSampleIndex[startBlockIndex];
                 PointDouble2D dataPointBelow;
                 if (!GetPointAtIndex(lWantedDataIndex, ref startBlockIndex, ref indexToBlockStart, out dataPointBelow, limitToYSegment, false))
                 {
@@ -1552,9 +1553,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 long lDataPointIndex = 0;
 
                 iStartBlockIndex = m_iStartBlockIndexForAllData;
-                // Iteration starts from the start block but seeds the word offset from block 0's
-                // index.
-                iStartIndex = m_aSampleIndex[0];
+                // Iteration starts from the start block and seeds the word offset from that
+                // block's index.
+                iStartIndex = m_aSampleIndex[iStartBlockIndex];
                 // Snapping visits every bit in the series, so its cost grows with the full bit
                 // count.
                 while (true)
@@ -1892,7 +1893,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         public static readonly DependencyProperty DigitalHighProperty
             = DependencyProperty.Register("DigitalHigh",
                 typeof(double), typeof(DigitalLineSeries),
-                  new PropertyMetadata(0.0, DigitalHighChanged));
+                  new PropertyMetadata(5.0, DigitalHighChanged));
 
         public static readonly DependencyProperty DigitsProperty
             = DependencyProperty.Register("Digits",

@@ -964,7 +964,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (m_aBinPoints is null ||
                 m_nLastRenderedWidth != graphWidth || 
                 double.IsNaN(m_dUsedPixelValueDifference) ||
-                ( (double.NegativeInfinity < mnDiffLog) && (mnDiffLog < -6) )  
+                ( (double.NegativeInfinity < mnDiffLog) && (-6 < mnDiffLog) )  
                 )
             {
                 // Reset optimization values

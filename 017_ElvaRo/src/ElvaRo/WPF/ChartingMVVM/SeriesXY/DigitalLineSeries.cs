@@ -913,12 +913,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             double newStep = (yAxisXValues[1] - yAxisXValues[0]) / m_axisX.m_activeAxisRange.DrawRectangle.Width;
             if (newStep < 0)
                 newStep = -newStep;
-            // The log10 of the step difference is below -6 when the step moved by less than 1e-6.
-            // An exact match gives negative infinity, which is excluded, so only a tiny nonzero
-            // drift forces a rebuild here. A NaN cached step is handled by the explicit IsNaN
-            // test.
+            // The log10 of the step difference is above -6 when the step moved by more than 1e-6.
+            // An exact match gives negative infinity, which is excluded. A NaN cached step is
+            // handled by the explicit IsNaN test.
             double pixelStep = Math.Log10(Math.Abs(newStep - m_dCachedStep));
-            if ((m_aBinPoints == null) || (m_iCachedWidth != width) || (double.IsNaN(m_dCachedStep)) || ((double.NegativeInfinity < pixelStep) && (pixelStep < -6)))
+            if ((m_aBinPoints == null) || (m_iCachedWidth != width) || (double.IsNaN(m_dCachedStep)) || ((double.NegativeInfinity < pixelStep) && (-6 < pixelStep)))
             {
                 m_iCachedWidth = width;
                 UpdateBinSize(width);
@@ -1839,7 +1838,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // The snap-to-nearest mode walks every stored bit from the start, so its cost
                 // grows with the bit count.
                 int dataArrayIndex = m_iStartBlockIndexForAllData;
-                int precedingSamples = m_aSampleIndex[0];
+                int precedingSamples = m_aSampleIndex[dataArrayIndex];
                 for (int i = 0; ; i++)
                 {
                     PointDouble2D dataPoint;
@@ -2151,7 +2150,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary>
         /// DigitalHigh dependency property.
         /// </summary>
-        public static readonly DependencyProperty DigitalHighProperty = DependencyProperty.Register(StringTable.mudtt(50730), typeof(double), typeof(DigitalLineSeries), new PropertyMetadata(0d, new PropertyChangedCallback(OnDigitalHighChanged)));
+        public static readonly DependencyProperty DigitalHighProperty = DependencyProperty.Register(StringTable.mudtt(50730), typeof(double), typeof(DigitalLineSeries), new PropertyMetadata(5d, new PropertyChangedCallback(OnDigitalHighChanged)));
 
         /// <summary>
         /// Digits dependency property.
