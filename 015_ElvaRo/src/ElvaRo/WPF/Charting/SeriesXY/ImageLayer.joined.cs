@@ -200,12 +200,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             var series = (ImageLayer) d;
             var iActiveLayer = (int) e.NewValue;
-            if (series.m_iActiveLayer == iActiveLayer)
+            if (series.m_iRenderingLayer == iActiveLayer)
             {
                 return;
             }
 
-            series.m_iActiveLayer = iActiveLayer;
+            series.m_iRenderingLayer = iActiveLayer;
             series.OnPropertyChanged(series, series, 0u, "");
         }
 
@@ -793,10 +793,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                 return (byte) (sum/bytes.Count);
             }
-            int r = aPalette[0].R;
-            int g = aPalette[0].G;
-            int b = aPalette[0].B;
-            int a = aPalette[0].A;
+            int r = aPalette[bytes[0]].R;
+            int g = aPalette[bytes[0]].G;
+            int b = aPalette[bytes[0]].B;
+            int a = aPalette[bytes[0]].A;
 
             for (int i = 1; i < bytes.Count; i++)
             {

@@ -89,11 +89,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     {
       ImageLayer node = (ImageLayer)o;
       int val = (int)e.NewValue;
-      if (node.m_iRenderingLayerValue == val)
+      if (node.m_iRenderingLayer == val)
       {
         return;
       }
-      node.m_iRenderingLayerValue = val;
+      node.m_iRenderingLayer = val;
       node.InvalidateChart(0u, null);
     });
 
