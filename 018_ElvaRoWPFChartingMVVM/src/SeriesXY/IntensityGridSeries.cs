@@ -377,6 +377,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                 }
                             }
                         });
+                        swapDimensions = false;
                     }
                 }
                 else if (m_fillStyle == IntensityFillStyle.Paletted && m_palette.rblhf.Count > 0)
@@ -388,6 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     m_fPixelMapMaxValue = (float)m_palette.rblhf[m_palette.rblhf.Count - 1].m_dMaxValue;
                     float maxColorValue = 16777215f;
                     FillColorIndices(m_pixelBuffer, m_fPixelMapMinValue, m_fPixelMapMaxValue, maxColorValue, sizeX, sizeY);
+                    swapDimensions = false;
                 }
                 else if (m_fillStyle == IntensityFillStyle.Toned)
                 {
@@ -976,7 +978,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     if (iSizeX <= m_iCursoredCol) m_iCursoredCol = iSizeX - 1;
                     if (m_iCursoredCol < 0) m_iCursoredCol = 0;
 
-                    ptScreen.X = left - m_fCursoredCellWidth * m_iCursoredCol + m_fCursoredCellWidth / 2;
+                    ptScreen.X = left - m_fCursoredCellWidth * m_iCursoredCol - m_fCursoredCellWidth / 2;
                 }
                 else
                 {
@@ -1082,7 +1084,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 if (revY)
                 {
-                    m_axisY.CoordToValue(m_iCursoredRow * m_fCursoredCellHeight - bottom, out y);
+                    m_axisY.CoordToValue(bottom + m_iCursoredRow * m_fCursoredCellHeight, out y);
                 }
                 else
                 {

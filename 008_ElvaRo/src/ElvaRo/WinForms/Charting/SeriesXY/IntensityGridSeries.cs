@@ -273,8 +273,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY {
 				int iGridSizeX = 0;
 				int iGridSizeY = 0;
 				// Pixel rendering reads the grid size only from m_aFastValuesData; if that list is
-				// empty nothing is drawn.
-				if( m_aFastValuesData.Count > 0 ) {
+				// missing or empty nothing is drawn.
+				if( m_aFastValuesData != null && m_aFastValuesData.Count > 0 ) {
 					if( m_fastDataOrder == IntensityGridValuesDataOrder.RowsColumns ) {
 						iGridSizeY = m_aFastValuesData.Count;
 						if( iGridSizeY > 0 )
@@ -342,6 +342,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY {
 								}
 							}
 						}
+						bTransponedBitmapData = false;
 					}
 				} else if( m_fillStyle == IntensityFillStyle.Paletted && m_palette.m_listSortedScaledPaletteSteps.Count > 0 ) {
 					// Each palette step stores its upper bound in m_dMaxValue, so the first and
@@ -354,6 +355,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY {
 					float fPalCount = 256.0f * 256.0f * 256.0f - 1f;
 
 					ComputePalettePixelColors( m_aBitmapBytes, m_fPixelMapMinValue, m_fPixelMapMaxValue, fPalCount, iGridSizeX, iGridSizeY );
+					bTransponedBitmapData = false;
 
 				} else if( m_fillStyle == IntensityFillStyle.Toned ) {
 					fixed( byte* pBitmapPtr = &m_aBitmapBytes[ 0 ] ) {
@@ -786,7 +788,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY {
 						m_iCursoredCol = columns - 1;
 					if( m_iCursoredCol < 0 )
 						m_iCursoredCol = 0;
-					screenCoordinates.X = left - ( m_fCursoredCellWidth * m_iCursoredCol ) + ( m_fCursoredCellWidth / 2 );
+					screenCoordinates.X = left - ( m_fCursoredCellWidth * m_iCursoredCol ) - ( m_fCursoredCellWidth / 2 );
 				} else {
 					m_fCursoredCellWidth = ( right - left ) / m_iSizeX;
 					m_iCursoredCol = (int)( ( refPos.X - left ) * columns / ( right - left ) );
@@ -885,7 +887,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY {
 				}
 				double dCursoredValue1;
 				if( yReversed ) {
-					m_axisY.CoordToValue( ( m_iCursoredRow * m_fCursoredCellHeight ) - top, out dCursoredValue1 );
+					m_axisY.CoordToValue( top + ( m_iCursoredRow * m_fCursoredCellHeight ), out dCursoredValue1 );
 				} else {
 					m_axisY.CoordToValue( bottom - ( m_iCursoredRow * m_fCursoredCellHeight ), out dCursoredValue1 );
 				}

@@ -269,6 +269,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                 }
                             }
                         });
+                        swapDimensions = false;
                     }
                 }
                 else if (m_fillStyle == IntensityFillStyle.Paletted && m_palette.rblhf.Count > 0)
@@ -280,6 +281,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     m_fPixelMapMaxValue = (float)m_palette.rblhf[m_palette.rblhf.Count - 1].m_dMaxValue;
                     float maxColorValue = 16777215f;
                     FillPalettedPixels(m_aPixels, m_fPixelMapMinValue, m_fPixelMapMaxValue, maxColorValue, sizeX, sizeY);
+                    swapDimensions = false;
                 }
                 else if (m_fillStyle == IntensityFillStyle.Toned)
                 {
@@ -670,7 +672,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         m_iCursoredCol = sizeX - 1;
                     if (m_iCursoredCol < 0)
                         m_iCursoredCol = 0;
-                    cursorPoint.X = xMinCoord - m_fCursoredCellWidth * m_iCursoredCol + m_fCursoredCellWidth / 2f;
+                    cursorPoint.X = xMinCoord - m_fCursoredCellWidth * m_iCursoredCol - m_fCursoredCellWidth / 2f;
                 }
                 else
                 {
