@@ -347,29 +347,38 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                 // cursor lies inside or on the triangle.
                                 if (0 <= w0 && 0 <= w1 && 0 <= w2)
                                 {
-                                    // The value, colour and data X/Y are written straight to
-                                    // shared fields from inside the parallel body. If several
-                                    // triangles contain the cursor, whichever thread writes last
-                                    // wins.
-                                    m_dCursoredValue =
-                                        m_data[iArr[posA + iPos1], iArr[posA + iPos2]].Value * w0
-                                    + m_data[iArr[posA + 2 + iPos1], iArr[posA + 2 + iPos2]].Value * w1
-                                    + m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].Value * w2;
+                                    // The value, colour, data X/Y, cursored indices and screen
+                                    // position are written together under the lock. If several
+                                    // triangles contain the cursor, the first one written wins.
+                                    lock (objLock)
+                                    {
+                                        if (m_iCursoredCol < 0)
+                                        {
+                                            m_iCursoredCol = iArr[posA + iPos1];
+                                            m_iCursoredRow = iArr[posA + iPos2];
+                                            scCoord = new PointFloat((float)(p1X * w0 + p2X * w1 + p3X * w2), (float)(p1Y * w0 + p2Y * w1 + p3Y * w2));
 
-                                    m_colorCursored =
-                                        ChartTools.CalcColor(m_data[iArr[posA + iPos1], iArr[posA + iPos2]].Color) * w0
-                                    + ChartTools.CalcColor(m_data[iArr[posA + 2 + iPos1], iArr[posA + 2 + iPos2]].Color) * w1
-                                    + ChartTools.CalcColor(m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].Color) * w2;
+                                            m_dCursoredValue =
+                                                m_data[iArr[posA + iPos1], iArr[posA + iPos2]].Value * w0
+                                            + m_data[iArr[posA + 2 + iPos1], iArr[posA + 2 + iPos2]].Value * w1
+                                            + m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].Value * w2;
 
-                                    closestValue.m_X =
-                                        m_data[iArr[posA + iPos1], iArr[posA + iPos2]].X * w0
-                                    + m_data[iArr[posA + 2 + iPos1], iArr[posA + 2 + iPos2]].X * w1
-                                    + m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].X * w2;
+                                            m_colorCursored =
+                                                ChartTools.CalcColor(m_data[iArr[posA + iPos1], iArr[posA + iPos2]].Color) * w0
+                                            + ChartTools.CalcColor(m_data[iArr[posA + 2 + iPos1], iArr[posA + 2 + iPos2]].Color) * w1
+                                            + ChartTools.CalcColor(m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].Color) * w2;
 
-                                    closestValue.m_Y =
-                                        m_data[iArr[posA + iPos1], iArr[posA + iPos2]].Y * w0
-                                    + m_data[iArr[posA + 2 + iPos1], iArr[posA + 2 + iPos2]].Y * w1
-                                    + m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].Y * w2;
+                                            closestValue.m_X =
+                                                m_data[iArr[posA + iPos1], iArr[posA + iPos2]].X * w0
+                                            + m_data[iArr[posA + 2 + iPos1], iArr[posA + 2 + iPos2]].X * w1
+                                            + m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].X * w2;
+
+                                            closestValue.m_Y =
+                                                m_data[iArr[posA + iPos1], iArr[posA + iPos2]].Y * w0
+                                            + m_data[iArr[posA + 2 + iPos1], iArr[posA + 2 + iPos2]].Y * w1
+                                            + m_data[iArr[posA + 4 + iPos1], iArr[posA + 4 + iPos2]].Y * w2;
+                                        }
+                                    }
 
                                     tupleClosest = new Tuple<int, int, PointFloat>(
                                         iArr[posA + iPos1], iArr[posA + iPos2],
@@ -390,7 +399,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     lock (objLock)
                     {
-                        if (0 <= tupleClosest.Item1)
+                        if (0 <= tupleClosest.Item1 && m_iCursoredCol < 0)
                         {
                             m_iCursoredCol = tupleClosest.Item1;
                             m_iCursoredRow = tupleClosest.Item2;
