@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 			double min = double.MaxValue;
 			double max = double.MinValue;
-			int iNextBlock = 0;
+			int iNextBlock = m_iStartBlockIndexForAllData;
 			int index = 0;
 			int i = 0;
 			while (i < m_iActualPointCount)
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				int iNextBlock = m_iStartBlockIndexForAllData;
 				int index = 0;
-				m_axisY.CoordToValue(y, out var value2, useDIP);
+				m_axisY.CoordToValue(y, out var value2, false);
 				m_axisY.GetGraphSegmentTopAndHeight(out var top, out var height);
 				PointFloat mousePoint = m_chart.m_viewXY.ValueToCoordNonDPI(value, value2, top, height, m_axisX, m_axisY);
 				m_axisX.muddw(0, out var xAtStart, false);

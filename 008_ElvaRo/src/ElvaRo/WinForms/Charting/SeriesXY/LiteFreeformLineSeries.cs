@@ -309,7 +309,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             double retValMin = double.MaxValue;
             // Double.MinValue is the most negative double, so any finite Y raises the maximum.
             double retValMax = Double.MinValue;
-            int blockIndex = 0;
+            int blockIndex = nauar;
             int indexToBlockStart = 0;
 
             // The scan covers every point because freeform X values need not be sorted, so no
@@ -766,7 +766,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 int indexToBlockStart = 0;
 
                 double yValue;
-                m_axisY.CoordToValue(y, out yValue, useDIP);
+                m_axisY.CoordToValue(y, out yValue, false);
 
                 // Convert test point to internal coordinates.
                 PointFloat pFloatInternal = CommonInternalExtension.ToPointFloat(m_Chart.m_viewXY.LocationToValueCoord(xValue, yValue, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY));
