@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			int relativeEnd = GetIndexBelowOrAtX(xRangeMax, out startBlockIndexTmp, out indexAtBlockTmp);
 
 			int indexToBlockStart;
-			indexToBlockStart = m_aSampleIndex[startBlockIndex] + indexAtBlock;
+			indexToBlockStart = m_aSampleIndex[startBlockIndex];
 
 			// relativeEnd is the floor point of xRangeMax, so the point just after xRangeMax is
 			// not included.

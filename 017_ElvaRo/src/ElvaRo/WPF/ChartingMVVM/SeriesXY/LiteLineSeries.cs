@@ -820,7 +820,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       var min = double.MaxValue;
       var max = double.MinValue;
       var endIndex = this.FindBlockForX(xRangeMax, out _, out _);
-      var blockStartIndex = this.m_aSampleIndex[blockIndex] + indexInBlock;
+      var blockStartIndex = this.m_aSampleIndex[blockIndex];
       for (var index = startIndex; index <= endIndex; index++)
       {
         if (this.FindPointBlock(index, ref blockIndex, ref blockStartIndex, out var y))
