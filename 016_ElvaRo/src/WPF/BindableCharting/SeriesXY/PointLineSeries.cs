@@ -289,7 +289,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				return;
 			lock (this.m_lockDataPoints)
 			{
-				this.Points[index].X = xValue;
+				if(m_pointsType == PointsType.Points)
+					this.Points[index].X = xValue;
+				else
+					this.PointsWithErrors[index].X = xValue;
 			}
 		}
 		#endregion
@@ -340,7 +343,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				return;
 			lock (this.m_lockDataPoints)
 			{
-				this.Points[index].Y = yValue;
+				if(m_pointsType == PointsType.Points)
+					this.Points[index].Y = yValue;
+				else
+					this.PointsWithErrors[index].Y = yValue;
 			}
 		}
 		#endregion
@@ -359,7 +365,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 					SeriesPointCollection l_points = this.m_points;
 					if(m_iActualPointCount > 0)
 					{
+						int countBefore = l_points.Count;
 						l_points.RemoveAllBefore(xValue);
+						removedPointCount = countBefore - l_points.Count;
 						if(l_points.Count > 0)
 						{
 							// XMin/XMax are refreshed from the surviving first and last points,
@@ -375,9 +383,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 					SeriesErrorPointCollection l_points = this.PointsWithErrors;
 					if(m_iActualPointCount > 0)
 					{
+						int countBefore = l_points.Count;
 						l_points.RemoveAllBefore(xValue);
-						m_stat.XMin = l_points[0].X;
-						m_stat.XMax = l_points[m_iActualPointCount-1].X;
+						removedPointCount = countBefore - l_points.Count;
+						if(l_points.Count > 0)
+						{
+							m_stat.XMin = l_points[0].X;
+							m_stat.XMax = l_points[m_iActualPointCount-1].X;
+						}
 					}
 					m_stat.PointCount = m_iActualPointCount;
 				}
@@ -1645,11 +1658,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
     /// <inheritdoc/>
 		public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
 		{
-			// A -1 from the seek, meaning every X is below the range, is turned into a scan from
-			// index 0.
+			// A -1 from the seek, meaning every X is below the range, leaves nothing to scan.
 			int startPointIndex = this.SeekVisibleRangeStartPointIndex(xRangeMin, 0);
 			if(startPointIndex < 0)
-				startPointIndex = 0;
+				startPointIndex = m_iActualPointCount;
 			double dMin = double.MaxValue;
 			double dMax = double.MinValue;
 			double yValue;
@@ -2170,12 +2182,19 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
       else if(this.m_pointsType == PointsType.ErrorPoints) {
         func = new ChartTools.CSVLoadHelperMethod((line) => {
           var data = line.Split(new char[] { separValues });
-          if(data.Length != 3)
+          if(data.Length != 3 && data.Length != 6)
             return false;
           SeriesErrorPoint sp = new SeriesErrorPoint();
 
           sp.X = this.ParseDouble(data[0]);
           sp.Y = this.ParseDouble(data[1]);
+          if(data.Length == 6)
+          {
+            sp.ErrorXMinus = this.ParseDouble(data[2]);
+            sp.ErrorXPlus = this.ParseDouble(data[3]);
+            sp.ErrorYMinus = this.ParseDouble(data[4]);
+            sp.ErrorYPlus = this.ParseDouble(data[5]);
+          }
           listErrorPoints.Add(sp);
 
           return true;
@@ -2420,6 +2439,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 					coerceValue.SubscribeToCollectionChanged();
 					int pointCount = coerceValue.Count;
 					series.m_pointsWithErrors = coerceValue;
+					series.m_iErrorPointCountHolder = pointCount;
 					// Mirrors SetPoints for error points: count, seek hints, regression and X
 					// statistics are all refreshed from the new collection.
 					series.m_iActualPointCount = pointCount;		

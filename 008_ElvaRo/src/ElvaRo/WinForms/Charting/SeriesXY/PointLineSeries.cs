@@ -994,7 +994,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 lock (m_lockAxisTransformValues)
                 {
-                    m_points[index].X = xValue;
+                    if (m_pointsType == PointsType.Points)
+                        m_points[index].X = xValue;
+                    else
+                        m_pointsWithErrors[index].X = xValue;
                 }
             }
         }
@@ -1038,7 +1041,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 lock (m_lockAxisTransformValues)
                 {
-                    m_points[index].Y = yValue;
+                    if (m_pointsType == PointsType.Points)
+                        m_points[index].Y = yValue;
+                    else
+                        m_pointsWithErrors[index].Y = yValue;
                 }
             }
         }
@@ -1456,11 +1462,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
         {
             // The search always starts from zero, so a stale range hint cannot cut the range. A
-            // missing start is treated as index 0.
+            // missing start leaves nothing to scan.
             int iStartIndex = SeekVisibleRangeStartPointIndex(xRangeMin, 0);
             if (iStartIndex < 0)
             {
-                iStartIndex = 0;
+                iStartIndex = m_iPointsArrayUsedSize;
             }
             //
             double yMax0 = double.MinValue;
@@ -1963,8 +1969,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 updateValuesWithRow = (s) =>
                 {
                     string[] a = s.Split(new char[] { cSep1 });
-                    // A row must have exactly two fields in points mode and three in error-points
-                    // mode. Any other row is rejected.
+                    // A row must have exactly two fields in points mode and three or six in
+                    // error-points mode. Any other row is rejected.
                     if (a.Length != 2)
                     {
                         return false;
@@ -1981,13 +1987,20 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 updateValuesWithRow = (s) =>
                 {
                     string[] a = s.Split(new char[] { cSep1 });
-                    if (a.Length != 3)
+                    if (a.Length != 3 && a.Length != 6)
                     {
                         return false;
                     }
                     SeriesErrorPoint pt = new SeriesErrorPoint();
                     pt.X = SafeParse(a[0]);
                     pt.Y = SafeParse(a[1]);
+                    if (a.Length == 6)
+                    {
+                        pt.ErrorXMinus = SafeParse(a[2]);
+                        pt.ErrorXPlus = SafeParse(a[3]);
+                        pt.ErrorYMinus = SafeParse(a[4]);
+                        pt.ErrorYPlus = SafeParse(a[5]);
+                    }
                     aPtList2.Add(pt);
                     return true;
                 };

@@ -1008,7 +1008,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 lock (m_lockPointsChanged)
                 {
-                    m_points[index].X = xValue;
+                    if (m_pointsType == PointsType.Points)
+                        m_points[index].X = xValue;
+                    else
+                        m_pointsWithErrors[index].X = xValue;
                 }
             }
         }
@@ -1052,7 +1055,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 lock (m_lockPointsChanged)
                 {
-                    m_points[index].Y = yValue;
+                    if (m_pointsType == PointsType.Points)
+                        m_points[index].Y = yValue;
+                    else
+                        m_pointsWithErrors[index].Y = yValue;
                 }
             }
         }
@@ -1504,11 +1510,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
         {
             // The search always starts from zero, so a stale range hint cannot cut the range. A
-            // missing start is treated as index 0.
+            // missing start leaves nothing to scan.
             int iStartIndex = SeekVisibleRangeStartPointIndex(xRangeMin, 0);
             if (iStartIndex < 0)
             {
-                iStartIndex = 0;
+                iStartIndex = m_iPointsArrayUsedSize;
             }
             //
             double yMax0 = double.MinValue;
@@ -2054,8 +2060,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 updateValuesWithRow = (s) =>
                 {
                     string[] a = s.Split(new char[] { cSep1 });
-                    // A row must have exactly two fields in points mode and three in error-points
-                    // mode. Any other row is rejected.
+                    // A row must have exactly two fields in points mode and three or six in
+                    // error-points mode. Any other row is rejected.
                     if (a.Length != 2)
                     {
                         return false;
@@ -2072,13 +2078,20 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 updateValuesWithRow = (s) =>
                 {
                     string[] a = s.Split(new char[] { cSep1 });
-                    if (a.Length != 3)
+                    if (a.Length != 3 && a.Length != 6)
                     {
                         return false;
                     }
                     SeriesErrorPoint pt = new SeriesErrorPoint();
                     pt.X = ConvertStringToDouble(a[0]);
                     pt.Y = ConvertStringToDouble(a[1]);
+                    if (a.Length == 6)
+                    {
+                        pt.ErrorXMinus = ConvertStringToDouble(a[2]);
+                        pt.ErrorXPlus = ConvertStringToDouble(a[3]);
+                        pt.ErrorYMinus = ConvertStringToDouble(a[4]);
+                        pt.ErrorYPlus = ConvertStringToDouble(a[5]);
+                    }
                     aPtList2.Add(pt);
                     return true;
                 };

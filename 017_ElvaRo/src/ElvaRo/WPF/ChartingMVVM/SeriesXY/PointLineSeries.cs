@@ -985,7 +985,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 lock (m_lockPointsChanged)
                 {
-                    m_points[index].X = xValue;
+                    if (m_pointsType == PointsType.Points)
+                        m_points[index].X = xValue;
+                    else
+                        m_pointsWithErrors[index].X = xValue;
                 }
             }
         }
@@ -1029,7 +1032,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 lock (m_lockPointsChanged)
                 {
-                    m_points[index].Y = yValue;
+                    if (m_pointsType == PointsType.Points)
+                        m_points[index].Y = yValue;
+                    else
+                        m_pointsWithErrors[index].Y = yValue;
                 }
             }
         }
@@ -1551,11 +1557,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
         {
             // The search always starts from zero, so a stale range hint cannot cut the range. A
-            // missing start is treated as index 0.
+            // missing start leaves nothing to scan.
             int iStartIndex = SeekVisibleRangeStartPointIndex(xRangeMin, 0);
             if (iStartIndex < 0)
             {
-                iStartIndex = 0;
+                iStartIndex = m_iPointCount;
             }
             //
             double yMax0 = double.MinValue;
@@ -2112,8 +2118,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 updateValuesWithRow = (s) =>
                 {
                     string[] a = s.Split(new char[] { cSep1 });
-                    // A row must have exactly two fields in points mode and three in error-points
-                    // mode. Any other row is rejected.
+                    // A row must have exactly two fields in points mode and three or six in
+                    // error-points mode. Any other row is rejected.
                     if (a.Length != 2)
                     {
                         return false;
@@ -2130,13 +2136,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 updateValuesWithRow = (s) =>
                 {
                     string[] a = s.Split(new char[] { cSep1 });
-                    if (a.Length != 3)
+                    if (a.Length != 3 && a.Length != 6)
                     {
                         return false;
                     }
                     SeriesErrorPoint pt = new SeriesErrorPoint();
                     pt.X = ParseCsvDouble(a[0]);
                     pt.Y = ParseCsvDouble(a[1]);
+                    if (a.Length == 6)
+                    {
+                        pt.ErrorXMinus = ParseCsvDouble(a[2]);
+                        pt.ErrorXPlus = ParseCsvDouble(a[3]);
+                        pt.ErrorYMinus = ParseCsvDouble(a[4]);
+                        pt.ErrorYPlus = ParseCsvDouble(a[5]);
+                    }
                     aPtList2.Add(pt);
                     return true;
                 };
