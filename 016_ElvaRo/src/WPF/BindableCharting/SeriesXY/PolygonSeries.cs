@@ -483,7 +483,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 				m_bDataVisible = true;
 				// Build data points for drawing
-				PointDouble2DCollection aPoints = m_aPoints;
+				PointDouble2D[] aPoints = new PointDouble2D[actualPointCount];
+				for (int i = 0; i < actualPointCount; i++)
+					aPoints[i] = m_aPoints[i];
 
 				#region Outline closed
 				// Closes the outline by repeating the first point at the end, so the border is
@@ -496,7 +498,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 						X = aPoints[0].X,
 						Y = aPoints[0].Y
 					};
-					aPoints.Add(closingPoint);
+					Array.Resize(ref aPoints, actualPointCount + 1);
+					aPoints[actualPointCount] = closingPoint;
 				}
 				#endregion
 
@@ -566,10 +569,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 				// Convert values to coords                
 				m_chart.m_viewXY.ValuesToCoords(sweepPageIndex, m_aPoints, fGraphSegmentTop, fSegmentHeight, xAxisMin, xAxisMax, m_axisX, m_axisY, ref m_aCoords);
-				// When triangles are dirty, m_aCoords is replaced by a flat triangle list, three
-				// points per triangle, which MakeTriangleDrawData below consumes.
-				CalculateTriangulation();
-
 				if (m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.CenterOfGravity)
 				{
 					//Need the same end and start point to calculate center of gravity
@@ -579,6 +578,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 					PointFloat center = ChartTools.CalcPolygonCenterOfGravity(pointsclosed);
 					m_pnCenterOfGravity = new PointFloat(center.X, center.Y);		//Save value to property
 				}
+				// When triangles are dirty, m_aCoords is replaced by a flat triangle list, three
+				// points per triangle, which MakeTriangleDrawData below consumes.
+				CalculateTriangulation();
 				#region Fill
 				// Build fill (if regular series)
 				if (sweepPageIndex == 0)
@@ -1083,10 +1085,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		protected void OnDeserialized(StreamingContext context)
 		{
 			// Binary deserialization runs no constructor or field initializer, so non-serialized
-			// state is rebuilt here: the highlight colour from its serialized UI copy, and an
-			// empty page rectangle list.
+			// state is rebuilt here: the highlight colour from its serialized UI copy, empty paged
+			// lists, and dirty triangles.
 			SetSimpleHighLightColor(m_colorSimpleHighlightUI);
 			m_rectFill0 = new List<RectangleRD>();
+			m_ddFillStencil0 = new List<PagedDrawData>();
+			m_ddBorder0 = new List<PagedDrawData>();
+			m_ddBorder0FillWidth1 = new List<PagedDrawData>();
+			m_bTrianglesDirty = true;
 			m_rectFill1 = default(RectangleRD);
 		}
 		#endregion

@@ -678,22 +678,22 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				// ear test degenerate.
 				RemoveDuplicatePoints(ref naukb);
 
+				// The centroid is worked out only when the title is placed at the center of
+				// gravity; the ring is closed first because the helper expects a closed
+				// outline.
+				if (naukb != null && naukb.Length > 0 && m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.CenterOfGravity)
+				{
+					// calculate centroid only if needed.
+					RenderingDefinitions.PointFloat[] pointsF = new RenderingDefinitions.PointFloat[naukb.Length + 1];
+					Array.Copy(naukb, pointsF, naukb.Length);
+					pointsF[naukb.Length] = pointsF[0];
+					RenderingDefinitions.PointFloat center = ChartTools.CalcPolygonCenterOfGravity(pointsF);
+					nauka = new RenderingDefinitions.PointFloat(center.X, center.Y);
+				}
 				TriangulatePolygon();
 
 				if (naukb != null && naukb.Length > 0)
 				{
-					// The centroid is worked out only when the title is placed at the center of
-					// gravity; the ring is closed first because the helper expects a closed
-					// outline.
-					if (m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.CenterOfGravity)
-					{
-						// calculate centroid only if needed.
-						RenderingDefinitions.PointFloat[] pointsF = new RenderingDefinitions.PointFloat[naukb.Length + 1];
-						Array.Copy(naukb, pointsF, naukb.Length);
-						pointsF[naukb.Length] = pointsF[0];
-						RenderingDefinitions.PointFloat center = ChartTools.CalcPolygonCenterOfGravity(pointsF);
-						nauka = new RenderingDefinitions.PointFloat(center.X, center.Y);
-					}
 					if (nPanelIndex == 0)
 					{
 						DrawData tempJ = null;

@@ -645,13 +645,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// Consecutive duplicates must be removed before triangulating, because a zero-length
 			// edge fails the ear area test and can stall clipping.
 			this.RemoveDuplicatePoints(ref this.rbnws);
-			this.TriangulateScreenPoints();
 
 			if (this.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.CenterOfGravity)
 			{
 				// The centre of gravity helper expects a closed ring, so the first point is
-				// repeated at the end. At this point rbnws already holds triangle vertices, so the
-				// ring is built from them.
+				// repeated at the end.
 				PointFloat[] aTemp = new PointFloat[this.rbnws.Length + 1];
 				System.Array.Copy(this.rbnws, aTemp, this.rbnws.Length);
 				// last point = first point
@@ -660,6 +658,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				this.rbnwr = new PointFloat(centerGrav.X,
 					centerGrav.Y);
 			}
+			this.TriangulateScreenPoints();
 			#endregion
 			#region create fill shape
 			if (iGraphSegmentIndex == 0)	// main graph

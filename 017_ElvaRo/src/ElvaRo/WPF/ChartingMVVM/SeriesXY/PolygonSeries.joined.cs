@@ -164,10 +164,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // Convert values to coords
                 m_chart.m_viewXY.anapf(indexOfDrawingThread, m_aPoints, offsetX, offsetY, minValuesSegmentAxes, maxValuesSegmentAxes, m_axisX, m_axisY, ref m_polygonTriangles);
-                // When triangles are dirty, m_polygonTriangles is replaced by a flat triangle list,
-                // three points per triangle, which MakeTriangleDrawData below consumes.
                 FixPolygonTriangles(ref m_polygonTriangles);
-                CalculatePolygonTriangles();
 
                 if (m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.CenterOfGravity)
                 {
@@ -179,6 +176,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     PointDouble2D center = ChartTools.CalcPolygonCenterOfGravity(pointsclosed);
                     m_centerOfGravity = new PointFloat((float)center.X, (float)center.Y);		//Save value to property
                 }
+                // When triangles are dirty, m_polygonTriangles is replaced by a flat triangle list,
+                // three points per triangle, which MakeTriangleDrawData below consumes.
+                CalculatePolygonTriangles();
                 // Build fill
                 if (indexOfDrawingThread == 0)
                 {
