@@ -189,7 +189,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Register the FirstSampleTimeStamp dependency property
         /// </summary>
         public static readonly DependencyProperty FirstSampleTimeStampProperty = DependencyProperty.Register("FirstSampleTimeStamp",
-            typeof(double), typeof(SampleDataBlockSeries), new PropertyMetadata(1.0, FirstSampleTimeStampChanged));
+            typeof(double), typeof(SampleDataBlockSeries), new PropertyMetadata(0.0, FirstSampleTimeStampChanged));
 
 		/// <summary>
 		/// Register the SamplesProperty dependency proeprty
@@ -1320,22 +1320,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                     double x;
 
-                    // Blocks are read from index 0 rather than the live start block. Saved order
-                    // matches the ring only when data begins at block 0.
-                    int blockIndex = 0;
-                    int subIndex = 0;
+                    // Blocks are read from the live start block and the walk wraps around the
+                    // ring, so saved order matches the series order.
+                    int blockIndex = nauar;
+                    int subIndex = naucj[blockIndex];
                     for (int i=0; i < natwq; i++)
                     {
                         x = m_dFirstSampleTimeStamp + i / m_dSamplingFrequency;
+                        mjlpl(i, ref blockIndex, ref subIndex, out double yValue);
                         line = String.Format("{0}" + cValueSepar + "{1}", ChartTools.DoubleValueToLineCSV(x, cfloatPoint),
-                            ChartTools.DoubleValueToLineCSV(data[blockIndex][subIndex], cfloatPoint));
-
-                        subIndex++;
-                        if (data[blockIndex].Length <= subIndex)
-                        {
-                            subIndex = 0;
-                            blockIndex++;
-                        }
+                            ChartTools.DoubleValueToLineCSV(yValue, cfloatPoint));
 
                         sw.WriteLine(line);
                     }
