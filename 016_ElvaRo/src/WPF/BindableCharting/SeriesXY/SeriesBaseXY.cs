@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
                             }
                             CalculateYCoordinateValues(pd1, pd2, m_bContinuousOverScaleBreak, out fLeftX, out fRightX, out fInterpolateXMin, out fInterpolateXMax, out fLeftY, out fRightY, axisRange);
                             if (-1 < fLeftX && fLeftX < 1) {
-                                coordCenterY = (int)(fRightY + ((fInterpolateXMax - fCenterX) / fLeftX * fRightX));
+                                coordCenterY = (int)((fLeftY + fRightY) / 2);
                             }
                             else {
                                 coordCenterY = (int)(fLeftY + (fCenterX - fInterpolateXMin) / fLeftX * fRightX);
@@ -1091,13 +1091,12 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
                     high = lastHigh;
                     bool isMidNaN = ChartTools.IsNaN(midDiff);
                     if (isMidNaN) {
-                        // Walks outward past NaN neighbours. The index check comes after the read,
-                        // so low can reach -1 and high can reach actualPointCount before the bound
-                        // check ends the loop.
-                        while (ChartTools.IsNaN(reader.GetXAtIndex(low)) && 0 <= low) {
+                        // Walks outward past NaN neighbours. The index check comes before the read,
+                        // so low stops at 0 and high stops at actualPointCount - 1.
+                        while (0 < low && ChartTools.IsNaN(reader.GetXAtIndex(low))) {
                             low--;
                         }
-                        while (ChartTools.IsNaN(reader.GetXAtIndex(high)) && high < actualPointCount) {
+                        while (high < actualPointCount - 1 && ChartTools.IsNaN(reader.GetXAtIndex(high))) {
                             high++;
                         }
                     }
@@ -2090,6 +2089,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
                     p2 = alRes1[ii + 1];
                     clipState.p1Orig = p1;
                     clipState.p2Orig = p2;
+                    top = bReversedY ? rectGraphArea.Top : rectGraphArea.Bottom;
 
                     double currEndY = m_axisY.m_dMinimum;
                     for (int i = 0; i < m_aCombinedClipAreas.Count; i++) {

@@ -1215,13 +1215,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					high = lastHigh;
 					bool isMidNaN = ChartTools.IsNaN(midDiff);
 					if (isMidNaN) {
-						// Walks outward past NaN neighbours. The index check comes after the read,
-						// so low can reach -1 and high can reach actualPointCount before the bound
-						// check ends the loop.
-						while (ChartTools.IsNaN(reader.getX(low)) && 0 <= low) {
+						// Walks outward past NaN neighbours. The index check comes before the read,
+						// so low stops at 0 and high stops at actualPointCount - 1.
+						while (0 < low && ChartTools.IsNaN(reader.getX(low))) {
 							low--;
 						}
-						while (ChartTools.IsNaN(reader.getX(high)) && high < actualPointCount) {
+						while (high < actualPointCount - 1 && ChartTools.IsNaN(reader.getX(high))) {
 							high++;
 						}
 					}
