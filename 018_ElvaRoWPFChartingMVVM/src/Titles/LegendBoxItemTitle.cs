@@ -200,14 +200,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             //font may need to be recreated
             if (_this.m_fontRef == value && value != null) return;
 
-            // From here on the internal title holds the same font object as this node, not one
-            // created separately as in Construct. Its previous font is disposed first.
+            // The internal title gets its own font built from the shared font, as in Construct.
+            // Its previous font is disposed first.
             _this.m_fontRef = value;
             _this.m_fontUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(_this.m_fontRef);
             if (_this.m_titleInternal.m_fontRef != null)
                 _this.m_titleInternal.m_fontRef.Dispose();
             _this.m_titleInternal.m_font = _this.m_fontUI;
-            _this.m_titleInternal.m_fontRef = _this.m_fontRef;
+            _this.m_titleInternal.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(_this.m_fontUI, _this.m_titleInternal);
 
             // Font and text changes clear the cached draw position. Color changes leave it as is.
             _this.m_drawPosRD = RectangleRD.Empty;//Redraw
@@ -293,9 +293,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             base.ClonePrivates(sourceFreezable);
             LegendBoxItemTitle source = sourceFreezable as LegendBoxItemTitle;
 
-            // This is a reference assignment, so the clone and its source share one internal
-            // title.
-            this.m_titleInternal = source.m_titleInternal;
+            BorderedFilledTitle sourceTitle = source.m_titleInternal;
+            m_titleInternal.m_strTitleText = sourceTitle.m_strTitleText;
+            m_titleInternal.m_font = sourceTitle.m_font;
+            if (m_titleInternal.m_fontRef != null)
+                m_titleInternal.m_fontRef.Dispose();
+            m_titleInternal.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(sourceTitle.m_font, m_titleInternal);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_titleInternal.m_color, sourceTitle.m_color, ref m_titleInternal.m_colorUI);
             this.m_drawPosRD = source.m_drawPosRD;
         }
         #endregion

@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 				legendBoxItemTitle.m_borderedFilledTitle.m_fontRef.Dispose();
 			}
 			legendBoxItemTitle.m_borderedFilledTitle.m_font = legendBoxItemTitle.m_font;
-			legendBoxItemTitle.m_borderedFilledTitle.m_fontRef = legendBoxItemTitle.m_fontRef;
+			legendBoxItemTitle.m_borderedFilledTitle.m_fontRef = legendBoxItemTitle.m_font.ToPlatFont(legendBoxItemTitle.m_borderedFilledTitle);
 			// The cached measurement is cleared so the text is measured again with the new font.
 			legendBoxItemTitle.m_rectTextMeasured = RectangleRD.Empty;
 			legendBoxItemTitle.InvalidateChart(65536u, null);
@@ -237,7 +237,15 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 		{
 			base.ClonePrivates(sourceFreezable);
 			LegendBoxItemTitle legendBoxItemTitle = sourceFreezable as LegendBoxItemTitle;
-			m_borderedFilledTitle = legendBoxItemTitle.m_borderedFilledTitle;
+			BorderedFilledTitle sourceTitle = legendBoxItemTitle.m_borderedFilledTitle;
+			m_borderedFilledTitle.m_strTitleText = sourceTitle.m_strTitleText;
+			m_borderedFilledTitle.m_font = sourceTitle.m_font;
+			if (m_borderedFilledTitle.m_fontRef != null)
+			{
+				m_borderedFilledTitle.m_fontRef.Dispose();
+			}
+			m_borderedFilledTitle.m_fontRef = sourceTitle.m_font.ToPlatFont(m_borderedFilledTitle);
+			ChartTools.SetColorRD(ref m_borderedFilledTitle.m_color, sourceTitle.m_color, ref m_borderedFilledTitle.m_colorUI);
 			m_rectTextMeasured = legendBoxItemTitle.m_rectTextMeasured;
 		}
 	}

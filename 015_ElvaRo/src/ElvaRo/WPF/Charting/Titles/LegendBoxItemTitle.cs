@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.Charting.Titles
 				legendBoxItemTitle.m_titleInternal.m_fontRef.Dispose();
 			}
 			legendBoxItemTitle.m_titleInternal.m_font = legendBoxItemTitle.m_font;
-			legendBoxItemTitle.m_titleInternal.m_fontRef = legendBoxItemTitle.m_fontRef;
+			legendBoxItemTitle.m_titleInternal.m_fontRef = legendBoxItemTitle.m_font.ToPlatFont(legendBoxItemTitle.m_titleInternal);
 			// The cached measurement is cleared so the text is measured again with the new font.
 			legendBoxItemTitle.m_rectTextMeasured = RectangleRD.Empty;
 			legendBoxItemTitle.SetProperty(65536u, null);
@@ -238,7 +238,15 @@ namespace ElvaRo.WPF.Charting.Titles
 		{
 			base.ClonePrivates(sourceFreezable);
 			LegendBoxItemTitle legendBoxItemTitle = sourceFreezable as LegendBoxItemTitle;
-			m_titleInternal = legendBoxItemTitle.m_titleInternal;
+			BorderedFilledTitle sourceTitle = legendBoxItemTitle.m_titleInternal;
+			m_titleInternal.m_strTitleText = sourceTitle.m_strTitleText;
+			m_titleInternal.m_font = sourceTitle.m_font;
+			if (m_titleInternal.m_fontRef != null)
+			{
+				m_titleInternal.m_fontRef.Dispose();
+			}
+			m_titleInternal.m_fontRef = sourceTitle.m_font.ToPlatFont(m_titleInternal);
+			ChartTools.SetColorRD(ref m_titleInternal.m_color, sourceTitle.m_color, ref m_titleInternal.m_colorUI);
 			m_rectTextMeasured = legendBoxItemTitle.m_rectTextMeasured;
 		}
 	}
