@@ -123,14 +123,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		{
 		}
 
-		/// <summary>
-		/// The Visible argument sets only the cached field, not the dependency property, so the
-		/// Visible getter still returns the registered default of true.
-		/// </summary>
 		public ThinBorder( IChartNode Owner, bool Visible = true )
 			: base( Owner )
 		{
 			m_Visible = Visible;
+			SetValue( VisibleProperty, Visible );
 			ChartTools.SetColorAndUpdateColorRD( ref m_ColorUI, DefaultColors.GraphBorder, ref anaba );
 		}
 

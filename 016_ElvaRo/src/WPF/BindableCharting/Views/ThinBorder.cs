@@ -90,9 +90,10 @@ namespace ElvaRo.WPF.BindableCharting.Views
         /// <param name="Visible">Flag to set visibility of border</param>
         public ThinBorder( IChartNode Owner, bool Visible = true ) : base( Owner )
 		{
-			// Only the cached flag is set here, not the dependency property, so Visible still
-			// reports its metadata default of true when false is passed.
+			// The cached flag is set first, so setting the dependency property to match it
+			// triggers no redraw during construction.
 			m_Visible = Visible;
+			SetValue( VisibleProperty, Visible );
 			ChartTools.SetColor( ref m_ColorUI, DefaultColors.GraphBorder, ref m_Color );
 		}
 		#endregion
