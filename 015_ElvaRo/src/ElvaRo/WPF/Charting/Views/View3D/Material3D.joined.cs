@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// <summary>
 		/// DEPENDENCY PROPERTY: Ambient color.
 		/// </summary>
-	    public static readonly DependencyProperty AmbientColorProperty = DependencyProperty.Register("AmbientColor", typeof (Color), typeof (Material3D), new PropertyMetadata(Colors.LightGray, AmbientColorChanged));
+	    public static readonly DependencyProperty AmbientColorProperty = DependencyProperty.Register("AmbientColor", typeof (Color), typeof (Material3D), new PropertyMetadata(Colors.Black, AmbientColorChanged));
 		/// <summary>
 		/// DEPENDENCY PROPERTY: Material color.
 		/// </summary>
