@@ -833,8 +833,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         public void LoadFromFile(string fileName)
         {
             m_strModelFileName = fileName;
-            // An empty name only records the name and keeps the previously loaded model data.
-            if (fileName.Length == 0)
+            // A null or empty name only records the name and keeps the previously loaded model data.
+            if (string.IsNullOrEmpty(fileName))
                 return;
             using (var objStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                 this.LoadFromStream(objStream);
@@ -953,7 +953,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             TextureWrapMode textureWrapMode,
             int[] indices = null)
         {
-            return Create(positions, null, textureCoordinates, bitmap, TextureWrapMode.Border, indices);
+            return Create(positions, null, textureCoordinates, bitmap, textureWrapMode, indices);
         }
 
         /// <summary>
@@ -1027,6 +1027,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             else
                 m_aNormals = null;
             m_aColors = new int[positions.Length];
+            m_aIndices = null;
+            m_bitmapData = null;
             // Each step handles one triangle, and index / 3 is its number. For example, index 6
             // reads color and normal 2.
             for (var index = 0; index < positions.Length; index += 3)
@@ -1078,6 +1080,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             else
                 m_aNormals = null;
             m_aColors = new int[positions.Length];
+            m_aIndices = null;
+            m_bitmapData = null;
             for (var index = 0; index < positions.Length; index += 3)
             {
                 m_aPositions[index] = positions[index].ToVector3();
@@ -1658,7 +1662,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             var inverse = m_worldTransformMatrice;
             inverse.Invert();
             var dir = new SharpDX.Vector3(pickRay.Direction.X, pickRay.Direction.Y, pickRay.Direction.Z);
-            SharpDX.Vector3.TransformCoordinate(ref dir, ref inverse, out dir);
+            SharpDX.Vector3.TransformNormal(ref dir, ref inverse, out dir);
             var org = new SharpDX.Vector3(pickRay.Position.X, pickRay.Position.Y, pickRay.Position.Z);
             SharpDX.Vector3.TransformCoordinate(ref org, ref inverse, out org);
             var pickRay2 = new SharpDX.Ray(org, dir);
