@@ -283,6 +283,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 				{
 					m_centerW.Dispose();
 				}
+				FreeDrawData();
 			}
 			// The references are cleared even when not disposing.
 			m_rotation = null;
@@ -497,6 +498,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 			// The old draw data is released before the point checks, so a polygon that has shrunk
 			// below three points draws nothing.
 			DrawData.DisposeAndNull(ref m_dd);
+			DrawData.DisposeAndNull(ref m_ddClockwise);
 			if (m_aPoints == null)
 			{
 				return;
@@ -1203,6 +1205,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 				return;
 			}
 			polygon.SetMaterial(newValue);
+			polygon.FreeDrawData();
 			polygon.InvalidateChart(0, null);
 		}
 

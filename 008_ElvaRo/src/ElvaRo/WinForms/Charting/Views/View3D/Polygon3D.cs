@@ -152,6 +152,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     printDocument.Dispose();
                 }
+                mtuov();
             }
             // The references are cleared whether or not disposing is true; only the disposing path
             // calls Dispose on them.
@@ -368,6 +369,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtqyh);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtyzm);
             // Fewer than three points cannot form a cap. The check comes after the mtqyh call so
             // that call happens even when no new mesh is built; mtyin is not cleared in that case.
             if (m_aPoints == null || m_aPoints.Length < 3)
@@ -1148,6 +1150,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             polygon.SetMaterial(newValue);
+            polygon.mtuov();
             polygon.InvalidateChart(0u);
         }
         internal static void OnPointsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -172,6 +172,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				{
 					m_shiftBoxToLocalForAxis.Dispose();
 				}
+				InvalidateDrawableObject();
 			}
 			m_rotation = null;
 			m_material = null;
@@ -350,6 +351,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				InternalSetMaterial(value);
+				InvalidateDrawableObject();
 				OnPropertyChanged(this, this, (uint)0, "");
 			}
 		}
@@ -496,6 +498,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				UpdateUsedAxisReferences();
 			}
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawableObjID);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawableObjIDForNormalSearch);
 			// Fewer than three points cannot form a face, so the drawable object stays released
 			// and nothing is drawn.
 			if (m_aPoints == null || m_aPoints.Length < 3)

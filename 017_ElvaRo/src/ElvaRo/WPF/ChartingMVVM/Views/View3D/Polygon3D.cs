@@ -152,6 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     m_centerW.Dispose();
                 }
+                mtuov();
             }
             // The references are cleared whether or not disposing is true; only the disposing path
             // calls Dispose on them.
@@ -368,6 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_dd);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtyzm);
             // Fewer than three points cannot form a cap. The check comes after the mtqyh call so
             // that call happens even when no new mesh is built; mtyin is not cleared in that case.
             if (m_aPoints == null || m_aPoints.Length < 3)
@@ -1164,6 +1166,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             polygon.SetMaterial(newValue);
+            polygon.mtuov();
             polygon.InvalidateChart(0u);
         }
         internal static void OnPointsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
