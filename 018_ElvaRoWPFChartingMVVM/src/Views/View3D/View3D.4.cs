@@ -474,6 +474,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// On a logarithmic axis a value range has no fixed world length, because it depends on
 			// where the range sits. The range is also centred on zero, which gives negative
 			// values.
+			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
+				series.UpdateAxis();
 			if (series.m_axisX.m_scaleType == ScaleType.Logarithmic || series.m_axisY.m_scaleType == ScaleType.Logarithmic
 				|| series.m_axisZ.m_scaleType == ScaleType.Logarithmic)
 			{

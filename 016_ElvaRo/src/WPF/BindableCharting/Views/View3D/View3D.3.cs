@@ -491,6 +491,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 		{
 			// Ranges are found by mapping a span centred on zero, which is only length-preserving
 			// on a linear scale, so logarithmic axes are rejected.
+			if ((series.m_xAxis == null) || (series.m_yAxis == null) || (series.m_zAxis == null)){
+				series.UpdateAxesFromOwner();
+			}
 			if (series.m_xAxis.m_scaleType == ScaleType.Logarithmic || series.m_yAxis.m_scaleType == ScaleType.Logarithmic || series.m_zAxis.m_scaleType == ScaleType.Logarithmic)
 				throw new Exception("Range can't be evaluated for logarithmic axes");
 			// Mapping plus and minus half of each range and taking the absolute difference gives

@@ -82,6 +82,11 @@ using ElvaRo.Common.InternalEnums;
     public PointDouble3D ConvertSeriesValueRangesTo3DWorldRanges(SeriesBase3D series, double xValueRange, double yValueRange,
                                 double zValueRange)
     {
+      if (series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null)
+      {
+        series.PullNodesViewInL();
+      }
+
       if (series.m_XAxis.m_scaleType == ScaleType.Logarithmic ||
           series.m_YAxis.m_scaleType == ScaleType.Logarithmic ||
           series.m_ZAxis.m_scaleType == ScaleType.Logarithmic)

@@ -51,14 +51,16 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			// The range is measured as the world span of a value interval centred on zero, which
 			// is only valid on a linear axis, so logarithmic axes are rejected.
+			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
+			{
+				series.UpdateAxisReferences();
+			}
 			if (series.m_axisX.m_scaleType == ScaleType.Logarithmic || series.m_axisY.m_scaleType == ScaleType.Logarithmic || series.m_axisZ.m_scaleType == ScaleType.Logarithmic)
 			{
 				throw new Exception("This function does not work with logarithmic scales.");
 			}
 
 			// The interval runs from -range/2 to +range/2, and its world length is taken per axis.
-			// With the shown rejection, this method assumes the series axes are already present
-			// and does not poll them.
 			PointDouble3D pointWorldMin = ConvertSeriesValueTo3DWorldCoord(series, -(xValueRange / 2),
 				-(yValueRange / 2), -(zValueRange / 2));
 			PointDouble3D pointWorldMax = ConvertSeriesValueTo3DWorldCoord(series, xValueRange / 2,
