@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                     if (bIsLinearX)
                     {
                         if (bReversedX)
-                            tmp.X = (float)(viewWidth / 2 - (surfacePoint.X - minX) * RangeX);
+                            tmp.X = (float)(-viewWidth / 2 + (surfacePoint.X - minX) * RangeX);
                         else // X NOT reversed
                             tmp.X = (float)(-viewWidth / 2 + (surfacePoint.X - minX) * RangeX);
                     }
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                     if (bIsLinearY)
                     {
                         if (bReversedY)
-                            tmp.Y = (float)(viewHeight / 2 - (surfacePoint.Y - minY) * RangeY);
+                            tmp.Y = (float)(-viewHeight / 2 + (surfacePoint.Y - minY) * RangeY);
                         else // Y NOT reversed
                             tmp.Y = (float)(-viewHeight / 2 + (surfacePoint.Y - minY) * RangeY);
                     }
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                     if (bIsLinearZ)
                     {
                         if (bReversedZ)
-                            tmp.Z = (float)(viewDepth / 2 - (surfacePoint.Z - minZ) * RangeZ);
+                            tmp.Z = (float)(-viewDepth / 2 + (surfacePoint.Z - minZ) * RangeZ);
                         else // Z NOT reversed
                             tmp.Z = (float)(-viewDepth / 2 + (surfacePoint.Z - minZ) * RangeZ);
                     }
