@@ -1108,14 +1108,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // Log axes scale the exponents rather than the values. Dividing log(min) and
                 // multiplying log(max) by the same factor moves both ends outward when min is
                 // above 1. Example with base 10 and factor 2: 10..1000 gives exponents 1 and 3, so
-                // 1 and 6, and a new range of 10..1000000. A minimum below 1 has a negative
-                // exponent, and dividing it moves that end toward 1.
+                // 1 and 6, and a new range of 10..1000000. A negative exponent is multiplied for
+                // the minimum and divided for the maximum, so both ends still move outward.
                 double logMin = Math.Log(axis.m_dMinimum, axis.m_dLogBase);
-                logMin = logMin / factor;
+                logMin = logMin < 0 ? logMin * factor : logMin / factor;
                 newMin = Math.Pow(axis.m_dLogBase, logMin);
 
                 double logMax = Math.Log(axis.m_dMaximum, axis.m_dLogBase);
-                logMax = logMax * factor;
+                logMax = logMax < 0 ? logMax / factor : logMax * factor;
                 newMax = Math.Pow(axis.m_dLogBase, logMax);
 
                 // Math.Pow overflows to infinity for large exponents, so the maximum is capped to

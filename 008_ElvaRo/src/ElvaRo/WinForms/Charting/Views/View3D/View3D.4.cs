@@ -748,10 +748,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             else
             {
                 // Logarithmic
-                double newMin = Math.Log(axis.m_dMinimum, axis.m_dLogBase) / zoomOutFactor;
+                double newMin = Math.Log(axis.m_dMinimum, axis.m_dLogBase);
+                newMin = newMin < 0 ? newMin * zoomOutFactor : newMin / zoomOutFactor;
                 double newMinValue = Math.Pow(axis.m_dLogBase, newMin);
 
-                newMin = Math.Log(axis.m_dMaximum, axis.m_dLogBase) * zoomOutFactor;
+                newMin = Math.Log(axis.m_dMaximum, axis.m_dLogBase);
+                newMin = newMin < 0 ? newMin / zoomOutFactor : newMin * zoomOutFactor;
                 double newMaxValue = Math.Pow(axis.m_dLogBase, newMin);
                 // Math.Pow overflows to infinity for large exponents times the factor, and
                 // SetRange then receives Double.MaxValue instead of an infinite maximum.
