@@ -335,19 +335,17 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             catch (OutOfMemoryException e)
             {
-                // Chart is used here without a null check, so loading through a constructor
-                // without a chart depends on no exception being raised.
-                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                m_Chart?.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     "The Volume image is too large to be rendered by GPU.", "", false, e);
             }
             catch (FileNotFoundException e)
             {
-                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                m_Chart?.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Requested file was not found.", "", false, e);
             }
             catch (DirectoryNotFoundException e)
             {
-                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                m_Chart?.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Requested file was not found.", "", false, e);
             }
         }
@@ -394,22 +392,22 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             catch (OutOfMemoryException e)
             {
-                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                m_Chart?.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     "The Volume Image is too large to be rendered by GPU.", e.StackTrace, false, e);
             }
             catch (FileNotFoundException e)
             {
-                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                m_Chart?.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Requested path was not found.", e.StackTrace, false, e);
             }
             catch (DirectoryNotFoundException e)
             {
-                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                m_Chart?.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Requested path was not found.", e.StackTrace, false, e);
             }
             catch (Exception e)
             {
-                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                m_Chart?.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     e.Message, e.StackTrace, false, e);
             }
         }
@@ -677,10 +675,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         m_imgOutOfDate = false;
                     }
 
-                    // Runs after a too-large warning too, and when the GPU object was dropped
-                    // without the data flag being set, so an existing byte buffer always gets a
-                    // GPU object attempt here.
-                    if (m_volume == null)
+                    // Runs when the GPU object was dropped without the data flag being set, so an
+                    // existing byte buffer that fits the GPU limit always gets a GPU object attempt here.
+                    if (m_volume == null && m_width <= m_Chart.m_rd.MaxTextureSize() && m_height <= m_Chart.m_rd.MaxTextureSize())
                     {
                         m_volume = m_Chart.m_rd.CreateVolume(m_imgData, m_width, m_height, m_amountOfSlices);
                     }
@@ -749,10 +746,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             float posZ = m_zAxis.ValueToCoordinate(m_position.Z, m_view.m_dimensions.m_dDepth);
 
             Matrix matScaling = Matrix.Scaling((float)m_size.m_dWidth, (float)m_size.m_dHeight, (float)m_size.m_dDepth);
-            // SharpDX uses row vectors, so this product applies rotation first, then scaling along
-            // the world axes, then translation. Get_Outlines also rotates before it offsets by
-            // position, so the two should be changed together.
-            m_matReal = matRotation * matScaling * Matrix.Translation(posX, posY, posZ);
+            // SharpDX uses row vectors, so this product applies scaling along the model axes
+            // first, then rotation, then translation, as Get_Outlines does with its sized box.
+            m_matReal = matScaling * matRotation * Matrix.Translation(posX, posY, posZ);
         }
 
         private void AxisBindingsChanged()
@@ -836,9 +832,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             Matrix _matVolInv = m_matReal;
             _matVolInv.Invert();
             Vector3 rayDir = new Vector3(ptRay.Direction.X, ptRay.Direction.Y, ptRay.Direction.Z);
-            // The direction goes through TransformCoordinate as well, so translation and the
-            // perspective divide are applied to it like to a point.
-            Vector3.TransformCoordinate(ref rayDir, ref _matVolInv, out rayDir);
+            Vector3.TransformNormal(ref rayDir, ref _matVolInv, out rayDir);
             Vector3 rayPos = new Vector3(ptRay.Position.X, ptRay.Position.Y, ptRay.Position.Z);
             Vector3.TransformCoordinate(ref rayPos, ref _matVolInv, out rayPos);
             Ray localRay = new Ray(rayPos, rayDir);

@@ -403,11 +403,13 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             }
             catch (System.OutOfMemoryException ex)
             {
-                m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, "The model is too big.", "", false, ex);
+                if (m_chart != null)
+                    m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, "The model is too big.", "", false, ex);
             }
             catch (FileNotFoundException e)
             {
-                m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "Path is wrong.", "", false, e);
+                if (m_chart != null)
+                    m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "Path is wrong.", "", false, e);
             }
         }
 
@@ -443,7 +445,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             try
             {
                 // Unlike the collection overload, every failure here, including the exception
-                // thrown below, ends as a chart message and nothing is rethrown.
+                // thrown below, ends as a chart message when a chart is set and nothing is rethrown.
                 ElvaRo.RenderingDefinitions.IBitmapData[] images = ChartTools.LoadImagesToIBitmapDataArray(folderPath, true);
                 if (images != null)
                 {
@@ -457,15 +459,18 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             }
             catch (System.OutOfMemoryException ex)
             {
-                m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, "The model is too big.", ex.StackTrace, false, ex);
+                if (m_chart != null)
+                    m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, "The model is too big.", ex.StackTrace, false, ex);
             }
             catch (FileNotFoundException e)
             {
-                m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "Path is wrong.", e.StackTrace, false, e);
+                if (m_chart != null)
+                    m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "Path is wrong.", e.StackTrace, false, e);
             }
             catch (Exception e)
             {
-                m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, e.Message, e.StackTrace, false, e);
+                if (m_chart != null)
+                    m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, e.Message, e.StackTrace, false, e);
             }
         }
 
@@ -552,7 +557,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             // The owner must be a View3D, because the chosen axis object is read from it.
             View3D owner = m_owner as View3D;
 
-            if (m_xAxisBinding == Axis3DBinding.Primary)
+            if (owner == null)
+                m_xAxis = null;
+            else if (m_xAxisBinding == Axis3DBinding.Primary)
                 m_xAxis = owner.m_XAxisPrimary3D;
             else
                 m_xAxis = owner.m_XAxisSecondary3D;
@@ -565,7 +572,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             m_yAxisBinding = value;
             View3D owner = m_owner as View3D;
 
-            if (m_yAxisBinding == Axis3DBinding.Primary)
+            if (owner == null)
+                m_yAxis = null;
+            else if (m_yAxisBinding == Axis3DBinding.Primary)
                 m_yAxis = owner.m_YAxisPrimary3D;
             else
                 m_yAxis = owner.m_YAxisSecondary3D;
@@ -578,7 +587,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             m_zAxisBinding = value;
             View3D owner = m_owner as View3D;
 
-            if (m_zAxisBinding == Axis3DBinding.Primary)
+            if (owner == null)
+                m_zAxis = null;
+            else if (m_zAxisBinding == Axis3DBinding.Primary)
                 m_zAxis = owner.m_ZAxisPrimary3D;
             else
                 m_zAxis = owner.m_ZAxisSecondary3D;
@@ -854,8 +865,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                     }
 
                     // This runs whether or not the upload branch ran, so a volume is created
-                    // whenever none exists at this point.
-                    if (m_volume == null)
+                    // whenever none exists at this point and the map fits the renderer limit.
+                    if (m_volume == null && m_width <= m_chart.m_rd.MaxTextureSize() && m_height <= m_chart.m_rd.MaxTextureSize())
                         m_volume = m_chart.m_rd.CreateVolume(this.m_imgData, this.m_width, this.m_height, this.m_amountOfSlices);
                     // When no volume is obtained, nothing is pushed. The return also skips
                     // clearing the dirty flag, so the next rebuild tries again.
@@ -913,10 +924,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             float y = m_yAxis.ValueToCoordW(m_position.Y, owner.m_dimensions.m_dHeight);
             float z = m_zAxis.ValueToCoordW(m_position.Z, owner.m_dimensions.m_dDepth);
             Matrix scalingMatrix = Matrix.Scaling((float)(m_size.m_dWidth), (float)(m_size.m_dHeight), (float)(m_size.m_dDepth));
-            // SharpDX uses row vectors, so a point is rotated first, then scaled, then moved. Size
-            // therefore stretches along the world axes after rotation, and a non-uniform size on a
-            // rotated volume no longer gives a rotated box.
-            m_worldTransformMatrice = rotationMatrix * scalingMatrix * Matrix.Translation(x, y, z);
+            // SharpDX uses row vectors, so a point is scaled first, then rotated, then moved. Size
+            // therefore stretches along the volume's own axes before rotation, as in GetPoints.
+            m_worldTransformMatrice = scalingMatrix * rotationMatrix * Matrix.Translation(x, y, z);
         }
 
         private void UpdateAxesFromOwner()
@@ -976,7 +986,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             worldTransformInversed.Invert();
 
             SharpDX.Vector3 rayDirViewSpace = new SharpDX.Vector3(pickRay.Direction.X, pickRay.Direction.Y, pickRay.Direction.Z);
-            SharpDX.Vector3.TransformCoordinate(ref rayDirViewSpace, ref worldTransformInversed, out rayDirViewSpace);
+            SharpDX.Vector3.TransformNormal(ref rayDirViewSpace, ref worldTransformInversed, out rayDirViewSpace);
             SharpDX.Vector3 rayOriViewSpace = new SharpDX.Vector3(pickRay.Position.X, pickRay.Position.Y, pickRay.Position.Z);
             SharpDX.Vector3.TransformCoordinate(ref rayOriViewSpace, ref worldTransformInversed, out rayOriViewSpace);
 

@@ -166,17 +166,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             catch (OutOfMemoryException e)
             {
-                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, 
+                this.m_Chart?.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, 
                     "Not enough memory to execute this action.", "", false, e);
             }
             catch (System.IO.FileNotFoundException e)
             {
-                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
+                this.m_Chart?.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
                     "Failed to find file", "", false, e);
             }
             catch (System.IO.DirectoryNotFoundException e)
             {
-                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
+                this.m_Chart?.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, 
                     "Failed to find file", "", false, e);
             }
         }
@@ -225,22 +225,22 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             catch (OutOfMemoryException e)
             {
-                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                this.m_Chart?.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     "Not enough memory to execute this action.", e.StackTrace, false, e);
             }
             catch (System.IO.FileNotFoundException e)
             {
-                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                this.m_Chart?.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Failed to find folder.", e.StackTrace, false, e);
             }
             catch (System.IO.DirectoryNotFoundException e)
             {
-                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                this.m_Chart?.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Failed to find folder.", e.StackTrace, false, e);
             }
             catch (Exception e)
             {
-                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                this.m_Chart?.ReportChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     e.Message, e.StackTrace, false, e);
             }
         }
@@ -1350,7 +1350,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     // This covers a shader that is missing while the image data is still marked
                     // current.
-                    if (m_shader == null)
+                    if (m_shader == null && m_width <= m_Chart.m_rd.MaxTextureSize() && m_height <= m_Chart.m_rd.MaxTextureSize())
                     {
                         m_shader = m_Chart.m_rd.CreateVolume(m_imgData, m_width, m_height, m_amountOfSlices);
                     }
@@ -1478,10 +1478,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Resize Matrix
             SharpDX.Matrix resizeMatrix = SharpDX.Matrix.Scaling((float)m_size.m_dWidth, (float)m_size.m_dHeight, (float)m_size.m_dDepth);
 
-            // SharpDX multiplies row vectors, so a point is rotated first, then scaled by Size,
-            // then translated. Because the scale follows the rotation, an unequal Size stretches
-            // along the chart axes, not along the model's own axes.
-            m_modelMatrix = m_rotationMatrix * resizeMatrix * SharpDX.Matrix.Translation(fOffsetX, fOffsetY, fOffsetZ);
+            // SharpDX multiplies row vectors, so a point is scaled by Size first, then rotated,
+            // then translated. An unequal Size stretches along the model's own axes, as in
+            // GetBoundingBoxCorners.
+            m_modelMatrix = resizeMatrix * m_rotationMatrix * SharpDX.Matrix.Translation(fOffsetX, fOffsetY, fOffsetZ);
         }
 
         /// <summary>
@@ -1532,7 +1532,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             invertedModelMatrix.Invert();
 
             SharpDX.Vector3 newMousePositionDirection = new SharpDX.Vector3(mousePositionToPerform.Direction.X, mousePositionToPerform.Direction.Y, mousePositionToPerform.Direction.Z);
-            SharpDX.Vector3.TransformCoordinate(ref newMousePositionDirection, ref invertedModelMatrix, out newMousePositionDirection);
+            SharpDX.Vector3.TransformNormal(ref newMousePositionDirection, ref invertedModelMatrix, out newMousePositionDirection);
 
             SharpDX.Vector3 newMousePositionPosition = new SharpDX.Vector3(mousePositionToPerform.Position.X, mousePositionToPerform.Position.Y, mousePositionToPerform.Position.Z);
             SharpDX.Vector3.TransformCoordinate(ref newMousePositionPosition, ref invertedModelMatrix, out newMousePositionPosition);
