@@ -1433,7 +1433,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             Vector3 v1, v2, v3, v4;
 
             float nxConst = -1f;
-            if (m_wallType == WallType.Front)
+            if (m_wallType == WallType.Left)
             {
                 nxConst = 1f;
             }

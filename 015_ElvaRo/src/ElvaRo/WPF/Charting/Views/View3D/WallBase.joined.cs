@@ -1532,9 +1532,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 
 			
-			// Only the Right wall gets +X. Left and any other YZ grid use -X.
+			// Only the Left wall gets +X. Right and any other YZ grid use -X.
 			float normalX = -1.0f;
-			if (this.m_wallType == WallType.Right)
+			if (this.m_wallType == WallType.Left)
 			{
 				normalX = 1.0f;
 			}

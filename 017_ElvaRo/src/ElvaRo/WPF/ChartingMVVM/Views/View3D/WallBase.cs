@@ -1448,7 +1448,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             Vector3 v1, v2, v3, v4;
 
             float nxConst = -1f;
-            if (m_wallType == WallType.Front)
+            if (m_wallType == WallType.Left)
             {
                 nxConst = 1f;
             }
