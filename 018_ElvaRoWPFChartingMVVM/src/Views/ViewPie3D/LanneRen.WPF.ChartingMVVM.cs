@@ -219,17 +219,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         }
 
         /// <summary>
-        /// m_materialData is not serialized, so it is rebuilt here. The colour and power fields are
-        /// reset to the same values the constructor uses.
+        /// m_materialData is not serialized, so it is rebuilt here from the stored colour and power
+        /// fields.
         /// </summary>
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
             this.m_materialData.m_diffuseColor = RenderingDefinitions.ColorRD.White;
-            this.m_materialData.m_ambientColor = this.m_ambientColor = RenderingDefinitions.ColorRD.Black;
-            this.m_materialData.m_emissiveColor = this.m_emissiveColor = RenderingDefinitions.ColorRD.Black;
-            this.m_materialData.m_specularColor = this.m_specularColor = RenderingDefinitions.ColorRD.LightGray;
-            this.m_power = 5;
+            this.m_materialData.m_ambientColor = this.m_ambientColor;
+            this.m_materialData.m_emissiveColor = this.m_emissiveColor;
+            this.m_materialData.m_specularColor = this.m_specularColor;
             this.m_materialData.m_fSpecularPower = (float)this.m_power;
         }
 

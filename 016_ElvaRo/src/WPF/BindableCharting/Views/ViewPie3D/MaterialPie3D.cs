@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
     /// </summary>
     private double m_power = 5;
     /// <summary>
-    /// Not serialized; OnDeserialized rebuilds it with fixed defaults.
+    /// Not serialized; OnDeserialized rebuilds it from the stored colour fields and power.
     /// </summary>
     [NonSerialized]
     internal Material m_material;
@@ -123,19 +123,17 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
     }
 
     /// <summary>
-    /// After deserialization, every material field is reset to the constructor defaults, not to the
-    /// stored colour fields or power.
+    /// After deserialization, the material is rebuilt from the stored colour fields and power, with
+    /// diffuse set to white.
     /// </summary>
     [System.Runtime.Serialization.OnDeserialized]
     protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)  
     {
       m_material.m_diffuseColor = ColorRD.White;
-      // The chained assignment sets the field and the material entry to the same colour in one
-      // statement.
-      m_material.m_ambientColor = m_ambientColor = ColorRD.Black;
-      m_material.m_emissiveColor = m_emissiveColor = ColorRD.Black;
-      m_material.m_specularColor = m_specularColor = ColorRD.LightGray;
-      m_power = 5.0;
+      // Each material entry is copied from its stored field.
+      m_material.m_ambientColor = m_ambientColor;
+      m_material.m_emissiveColor = m_emissiveColor;
+      m_material.m_specularColor = m_specularColor;
       m_material.m_fSpecularPower = (float)m_power;
     }
 
