@@ -2135,9 +2135,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
             base.ClonePrivates(sourceFreezable);
             ViewPie3D obj = sourceFreezable as ViewPie3D;
-            // The material reference is assigned as is, while the legend box and zoom options are
-            // cloned.
-            m_material = obj.m_material;
+            // The material, legend box and zoom options are cloned.
+            if (obj.m_material != null)
+            {
+                m_material = (MaterialPie3D)obj.m_material.Clone();
+            }
             m_bRotationInProgress = obj.m_bRotationInProgress;
             m_iPrevAnnotationCount = obj.m_iPrevAnnotationCount;
             m_iCountOfOnMouseMoveCoordOnSameLocation = obj.m_iCountOfOnMouseMoveCoordOnSameLocation;

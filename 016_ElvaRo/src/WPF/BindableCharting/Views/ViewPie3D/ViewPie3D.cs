@@ -2225,9 +2225,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
 
             var source = sourceFreezable as ViewPie3D;
 
-            // The material reference is shared with the source instance, while the legend box and
-            // zoom options are cloned.
-            m_material = source.m_material;
+            // The material, legend box and zoom options are cloned.
+            if (source.m_material != null) m_material = (MaterialPie3D)source.m_material.Clone();
             m_bRotatingCamera = source.m_bRotatingCamera;
             m_iAnnotationCount = source.m_iAnnotationCount;
             m_iCountOfOnMouseMoveCoordOnSameLocation = source.m_iCountOfOnMouseMoveCoordOnSameLocation;
