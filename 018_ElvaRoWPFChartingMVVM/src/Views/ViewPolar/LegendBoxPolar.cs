@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             WpfFont value = (WpfFont)e.NewValue;
 
             // Setting the same non-null font is a no-op. A null value still falls through, so the
-            // old font is disposed and released.
+            // old font is disposed and a default font replaces it.
             if (legendBoxCore.m_fontCategoryRef == value && value != null)
                 return;
 
@@ -227,7 +227,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             }
             
             legendBoxCore.m_fontCategoryRef = value;
-            legendBoxCore.m_fontFamilyCategoryRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendBoxCore.m_fontCategoryRef);
+            if (value == null)
+                legendBoxCore.InitializeFontCategory();
+            else
+                legendBoxCore.m_fontFamilyCategoryRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendBoxCore.m_fontCategoryRef);
 
             legendBoxCore.InvalidateChart(16u, null);
         }

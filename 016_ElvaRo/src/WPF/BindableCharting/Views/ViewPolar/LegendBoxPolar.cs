@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
             LegendBoxPolar legend = (LegendBoxPolar)d;
             WpfFont newValue = (WpfFont)e.NewValue;
             // Returning only when the same non-null font is set again means a null value still
-            // falls through, so the old font is disposed and a null reference is stored.
+            // falls through, so the old font is disposed and a default font replaces it.
             if (legend.m_fontCategoryRef == newValue && newValue != null)
             {
                 return;
@@ -270,9 +270,18 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                 legend.m_fontCategoryRef.Dispose();
             }
             legend.m_fontCategoryRef = newValue;
-            // The shared font is always derived from the current reference, keeping the two fields
-            // in step.
-            legend.m_fontCategory = legend.m_fontCategoryRef.ToSharedFont();
+            if (newValue == null)
+            {
+                // A null font is never kept: a fresh default one is created and written back to
+                // the CategoryFont property, which re-enters CategoryFontChanged with the new object.
+                legend.CreateFontCategory();
+            }
+            else
+            {
+                // The shared font is always derived from the current reference, keeping the two fields
+                // in step.
+                legend.m_fontCategory = legend.m_fontCategoryRef.ToSharedFont();
+            }
             legend.InvalidateChart(16u, null);
         }
 
