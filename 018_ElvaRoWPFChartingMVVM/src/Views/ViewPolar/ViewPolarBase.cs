@@ -1369,12 +1369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 
             if (oldValue != newValue)
             {
-                // The current markers are disposed before the switch, and the old collection is
-                // then released from ownership.
-                if (view.m_listEventMarkers != null)
-                {
-                    view.m_listEventMarkers.DisposeAllAndClear();
-                }
+                // The old collection is released from ownership, and its markers stay with it.
                 view.m_listEventMarkers = newValue;
                 if (oldValue != null)
                 {

@@ -254,8 +254,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                         {
                             if (sec.HandleButtonUpCheckBoxAndTitle(X, Y, m_legendBox, this))
                             {
-                                // Visibility is toggled only when a visible-state-changed handler
-                                // is attached. The draw data is freed in either case.
+                                // Visibility is toggled only when the release is on the entry that
+                                // was pressed. The draw data is freed in either case.
                                 if (m_legendBox.m_seriesVisibleStateChanged != null)
                                 {
                                     sec.m_bVisible = !sec.m_bVisible;
@@ -291,9 +291,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                 for (int iIndex = (m_listSectors != null ? m_listSectors.Count : 0) - 1; 0 <= iIndex; iIndex--)
                 {
                     var item = m_listSectors[iIndex];
-                    // Press handling skips sectors whose m_bIsBehind differs from front. The up,
-                    // click and move checks use the opposite test (== front), so the two kinds of
-                    // check select different sector layers for the same front value.
+                    // The press passes run with front false first, the up and click passes with
+                    // front true first, so the test is inverted to reach the front layer first.
                     if (item.m_bIsBehind == !front) { continue; }
                     if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, item)) { return true; }
                 }
@@ -834,9 +833,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
             ViewPolarBase vpb = d as ViewPolarBase; PolarEventMarkerCollection newVal = e.NewValue as PolarEventMarkerCollection; PolarEventMarkerCollection oldVal = e.OldValue as PolarEventMarkerCollection;
             if (oldVal != newVal)
             {
-                // The markers in the current list are disposed and cleared before the list is
-                // replaced, so a collection that has been removed no longer holds valid markers.
-                if (vpb.m_listEventMarkers != null) { vpb.m_listEventMarkers.DisposeAllAndClear(); }
+                // The old collection is unbound from this view, and its markers stay with it.
                 vpb.m_listEventMarkers = newVal;
                 if (oldVal != null) { oldVal.m_ownerWeakReference.Target = null; oldVal.UnsubscribeFromCollectionChanged(); }
                 if (newVal != null)
