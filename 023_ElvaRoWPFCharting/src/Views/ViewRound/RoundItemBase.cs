@@ -138,6 +138,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		private void CreateDefaultPalette()
 		{
 			this.m_palette = new ValueRangePalette();
+			this.m_palette.SetNewParent(this);
 		}
 		
 		#endregion

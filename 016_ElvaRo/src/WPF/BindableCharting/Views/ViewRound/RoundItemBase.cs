@@ -98,6 +98,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound
 		private void CreateValueRangePalette()
 		{
 			m_palette = new ValueRangePalette();
+			m_palette.SetSubNodeOwners(this);
 			// Fires ValueRangePaletteChanged, which returns at once because m_palette already
 			// equals the new value. So construction does not invalidate the chart.
 			SetCurrentValue(ValueRangePaletteProperty, m_palette);

@@ -76,6 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
         private void FInitPalette()
         {
             m_palette = new ValueRangePalette();
+            m_palette.SetSubNodeOwners(this);
             // SetCurrentValue keeps the property's binding and local-value state, and raises
             // FOnValueRangePalettePropertyChanged, which then returns early because m_palette
             // already equals the new value.
