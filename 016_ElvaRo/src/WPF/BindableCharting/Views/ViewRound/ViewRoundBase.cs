@@ -1075,7 +1075,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 				// press.
 				for(int i = m_listRoundAxisTitles.Count - 1; 0 <= i; i--) {
 					if(m_listRoundAxisTitles[i].m_objectRelated is TitleBase) {
-						TitleBase title = m_listRoundAxisTitles[i].m_titleRelated as TitleBase;
+						TitleBase title = m_listRoundAxisTitles[i].m_objectRelated as TitleBase;
 						if(HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, title)) {
 							return true;
 						}
@@ -2191,7 +2191,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 			RightToLeftZoomActionRound r2lza = zpo.m_rightToLeftZoomAction;
 			// A right-to-left drag runs the configured action. Left-to-right always performs a
 			// rectangle zoom-in, and a purely vertical drag does neither.
-			if(stopX < startX && r2lza != RightToLeftZoomActionRound.ZoomOut) {
+			if(stopX < startX) {
 				#region --- Check zoom stack ---
 				if(r2lza == RightToLeftZoomActionRound.PopFromZoomStack) {
 					if(m_stackZoomLevels.Count > 0) {
@@ -2201,7 +2201,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 						// the entry below it is used, so that one right-to-left drag actually
 						// changes the view. An empty stack falls back to zooming to the labels
 						// area.
-						if(tempZoomDef.ZoomCenter == m_pucZoomCenter && tempZoomDef.ZoomFactor == m_dZoomScale) {
+						if(tempZoomDef.ZoomCenter.X == m_pucZoomCenter.X && tempZoomDef.ZoomCenter.Y == m_pucZoomCenter.Y && tempZoomDef.ZoomFactor == m_dZoomScale) {
 							if(m_stackZoomLevels.Count > 0) {
 								tempZoomDef = m_stackZoomLevels.Pop();
 							} else {
@@ -2273,7 +2273,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 			if(bChangeScaleAndCenter) {
 				// Every other completed zoom pushes the resulting center and scale, which a later
 				// PopFromZoomStack drag can return to. The scale is stored as a float.
-				m_stackZoomLevels.Push(new ZoomDefinition { ZoomCenter = m_pucZoomCenter, ZoomFactor = (float)m_dZoomScale });
+				m_stackZoomLevels.Push(new ZoomDefinition { ZoomCenter = new PointUnitCircle(m_pucZoomCenter.X, m_pucZoomCenter.Y), ZoomFactor = (float)m_dZoomScale });
 			}
 		}
 		public void ZoomByFactor(PointInt zoomCenterCoord, float zoomFactor, bool UseDIP = true) {

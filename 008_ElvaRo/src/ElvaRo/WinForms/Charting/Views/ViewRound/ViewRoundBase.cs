@@ -1446,7 +1446,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 {
                     if (m_vecTitleItems[i].m_objectRelated is TitleBase)
                     {
-                        TitleBase tb = m_vecTitleItems[i].m_titleRelated as TitleBase;
+                        TitleBase tb = m_vecTitleItems[i].m_objectRelated as TitleBase;
                         if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, tb))
                         {
                             return true;

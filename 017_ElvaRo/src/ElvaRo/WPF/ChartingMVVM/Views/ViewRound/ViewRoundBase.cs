@@ -2246,7 +2246,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						// When the popped state equals the current one, the entry before it is
 						// popped instead. If none is left, the action falls back to
 						// zoom-to-labels-area.
-						if (state.Center==this.m_pucZoomCenter && state.Scale==this.m_dZoomScale)
+						if (state.Center.X==this.m_pucZoomCenter.X && state.Center.Y==this.m_pucZoomCenter.Y && state.Scale==this.m_dZoomScale)
 						{
 							if (this.m_zoomStack.Count <= 0)
 							{
@@ -2319,7 +2319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				ZoomState current=new ZoomState()
 				{
-					Center = this.m_pucZoomCenter,
+					Center = new PointUnitCircle(this.m_pucZoomCenter.X, this.m_pucZoomCenter.Y),
 					Scale = (float)this.m_dZoomScale
 				};
 				this.m_zoomStack.Push(current);
