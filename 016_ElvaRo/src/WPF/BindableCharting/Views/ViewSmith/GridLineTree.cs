@@ -290,6 +290,12 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
                 // Next value candidate has been calculated. Round it.
                 totalValue = RoundValue(nextValue, totalValue, ref valueStr);
 
+                // Rounding gave no usable value
+                if (totalValue <= 0)
+                {
+                    break;
+                }
+
                 // Rounded valued did not decrease
                 if (prevValue <= totalValue)
                 {

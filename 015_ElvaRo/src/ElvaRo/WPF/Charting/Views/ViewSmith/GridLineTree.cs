@@ -276,6 +276,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                     break;
                 }
                 value = RoundValue(value, startValue, ref valueStr);
+                if (value <= 0)
+                {
+                    break;
+                }
                 startValue = value;
                 // A value that does not decrease is counted; more than five such steps abort
                 // construction.
