@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				{
 					foreach (SmithSeriesPoint t in serie.Points)
 					{
-						dataPoint = ((AxisRoundBase)Axis).ValueToCoord(t, false);
+						dataPoint = ((AxisRoundBase)m_Axis).ValueToCoord(t, false);
 
 						// Points of clipped series that fall outside the plot circle do not widen
 						// the bounds.

@@ -537,7 +537,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                 {
                     foreach (SmithSeriesPoint ss in series.Points)
                     {
-                        pf = ((AxisRoundBase) Axis).ValueToCoord(ss, false);
+                        pf = ((AxisRoundBase) m_Axis).ValueToCoord(ss, false);
                         if (series.ClipInsideGraph && pf.DistanceSquareTo(centerP.ToRenderingType()) > drawingDSq)
                             continue;
 

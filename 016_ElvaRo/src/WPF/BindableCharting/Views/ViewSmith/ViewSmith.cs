@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
                 {
                     foreach (SmithSeriesPoint ss in series.Points)
                     {
-                        pf = ((AxisRoundBase) Axis).ValueToCoord(ss, false);
+                        pf = ((AxisRoundBase) m_Axis).ValueToCoord(ss, false);
                         if (series.ClipInsideGraph && pf.DistanceSquareTo(centerP.ToRenderingType()) > drawingDSq)
                             continue;
 
