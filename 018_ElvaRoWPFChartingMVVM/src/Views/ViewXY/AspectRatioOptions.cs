@@ -228,10 +228,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (m_aspectRatio == ViewAspectRatio.Manual)
                 {
-                    // When the mode becomes Manual, the field is refreshed from the
-                    // ManualAspectRatioWH dependency property of the options object reachable
-                    // through the view.
-                    m_dManualAspectRatioWH = viewxy.ZoomPanOptions.AspectRatioOptions.ManualAspectRatioWH;
+                    // When the mode becomes Manual, the ManualAspectRatioWH dependency property
+                    // takes the current field value, so a ratio derived while Off is kept.
+                    SetCurrentValue(ManualAspectRatioWHProperty, m_dManualAspectRatioWH);
                 }
             }
             if (m_aspectRatio == ViewAspectRatio.Off)

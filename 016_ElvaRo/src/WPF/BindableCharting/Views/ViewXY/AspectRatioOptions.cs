@@ -163,10 +163,10 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             {
                 if (eVAROld != m_aspectRatio && m_aspectRatio == ViewAspectRatio.Manual)
                 {
-                    // On entering Manual, the field takes the current ManualAspectRatioWH property
+                    // On entering Manual, the ManualAspectRatioWH property takes the current field
                     // value, so any ratio that UpdateAspectRatio computed while the mode was Off
-                    // is replaced.
-                    m_dManualAspectRatioWH = viewXY.ZoomPanOptions.AspectRatioOptions.ManualAspectRatioWH;
+                    // is kept.
+                    SetCurrentValue(ManualAspectRatioWHProperty, m_dManualAspectRatioWH);
                 }
             }
 
