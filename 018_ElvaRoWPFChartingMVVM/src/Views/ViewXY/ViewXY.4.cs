@@ -797,7 +797,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // The stop value is mirrored about the zoom origin's pixel. Example: origin at 400
                 // and stop 350 give 350..450, and stop 470 gives 330..470 after the swap.
                 // startValue is used only when no X axis is found.
-                int AroundValue = (int)axisX.ValueToCoord(axisX.m_dZoomOrigin, true);
+                int AroundValue = (int)axisX.ValueToCoord(axisX.m_dZoomOrigin, false);
 
                 firstStartValue = stopValue;
                 int diff = AroundValue - firstStartValue;

@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             AxisX axis = GetZoomingXAxis();
             if (axis != null)
             {
-                int originCoord = (int)axis.ValueToCoord(axis.m_dZoomOrigin, true);
+                int originCoord = (int)axis.ValueToCoord(axis.m_dZoomOrigin, false);
                 minX = stopX;
                 int span = originCoord - minX;
                 maxX = originCoord + span;

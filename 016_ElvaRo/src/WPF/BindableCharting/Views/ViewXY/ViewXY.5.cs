@@ -776,9 +776,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             AxisX xAxis = GetFirstVisibleZoomableXAxis();
             if (xAxis != null)
             {
-                // This uses the DPI-aware ValueToCoord, while the Y version uses
-                // ValueToCoordNonDPI.
-                int zoomOriginCoord = (int)xAxis.ValueToCoord(xAxis.m_dZoomOrigin, true);
+                // Like the Y version, this uses ValueToCoordNonDPI.
+                int zoomOriginCoord = (int)xAxis.ValueToCoordNonDPI(xAxis.m_dZoomOrigin);
                 minX = stopX;
                 int minXDistance = zoomOriginCoord - minX;
                 maxX = zoomOriginCoord + minXDistance;
