@@ -814,11 +814,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 }
                                 else
                                 {
-                                    // These assignments override the ordered pair written just
-                                    // above, so the final bounds follow the rectangle corners
-                                    // directly.
-                                    zoomXAxis.m_dBeforeZoomMin = xMax;
-                                    zoomXAxis.m_dBeforeZoomMax = xMin;
+                                    zoomXAxis.m_dBeforeZoomMin = Math.Min(xMax, xMin);
+                                    zoomXAxis.m_dBeforeZoomMax = Math.Max(xMax, xMin);
                                 }
                             }
                             else
@@ -847,8 +844,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 }
                                 else
                                 {
-                                    zoomYAxis.m_dBeforeZoomMin = yMax;
-                                    zoomYAxis.m_dBeforeZoomMax = yMin;
+                                    zoomYAxis.m_dBeforeZoomMin = Math.Min(yMax, yMin);
+                                    zoomYAxis.m_dBeforeZoomMax = Math.Max(yMax, yMin);
                                 }
                             }
                             else

@@ -813,10 +813,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						}
 						else
 						{
-							// This overwrites the sorted values just set, so the order from the
-							// mouse positions is what is finally stored.
-							axisX.m_dBeforeZoomMin = minXNew;
-							axisX.m_dBeforeZoomMax = maxXNew;
+							axisX.m_dBeforeZoomMin = System.Math.Min(minXNew, maxXNew);
+							axisX.m_dBeforeZoomMax = System.Math.Max(minXNew, maxXNew);
 						}
 					}
 					else
@@ -848,8 +846,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						}
 						else
 						{
-							axisY.m_dBeforeZoomMin = minYNew;
-							axisY.m_dBeforeZoomMax = maxYNew;
+							axisY.m_dBeforeZoomMin = System.Math.Min(minYNew, maxYNew);
+							axisY.m_dBeforeZoomMax = System.Math.Max(minYNew, maxYNew);
 						}
 					}
 					else

@@ -464,8 +464,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 						}
 						else
 						{
-							axisXMaster.m_dBeforeZoomMin = dXStart;
-							axisXMaster.m_dBeforeZoomMax = dXEnd;
+							axisXMaster.m_dBeforeZoomMin = Math.Min(dXStart, dXEnd);
+							axisXMaster.m_dBeforeZoomMax = Math.Max(dXStart, dXEnd);
 						}
 					}
 					else
@@ -499,8 +499,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 						}
 						else
 						{
-							axisYMaster.m_dBeforeZoomMin = dYStart;
-							axisYMaster.m_dBeforeZoomMax = dYStop;
+							axisYMaster.m_dBeforeZoomMin = Math.Min(dYStart, dYStop);
+							axisYMaster.m_dBeforeZoomMax = Math.Max(dYStart, dYStop);
 						}
 					}
 					else
