@@ -308,12 +308,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     newRangeX = aRange;
                     newRangeY = newRangeX /  aPhysical;
                 }
-                // Both axes stay centred on their fitted midpoints. Only the minimum is written
-                // here; the maximum is not set in this method.
+                // Both axes stay centred on their fitted midpoints.
                 axisX.m_dMinimum = midPoint - newRangeX / 2;
+                axisX.m_dMaximum = midPoint + newRangeX / 2;
                 axisX.SetCurrentValue(AxisX.MinimumProperty, axisX.m_dMinimum);
+                axisX.SetCurrentValue(AxisX.MaximumProperty, axisX.m_dMaximum);
                 axisY.m_dMinimum = axisYmid - newRangeY / 2;
+                axisY.m_dMaximum = axisYmid + newRangeY / 2;
                 axisY.SetCurrentValue(AxisY.MinimumProperty, axisY.m_dMinimum);
+                axisY.SetCurrentValue(AxisY.MaximumProperty, axisY.m_dMaximum);
             }
             if (m_autoLabelLocator != null)
             {

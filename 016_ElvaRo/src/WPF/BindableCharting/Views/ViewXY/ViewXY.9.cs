@@ -414,10 +414,14 @@ public partial class ViewXY : View2D
 				
 				// apply new values
 				axisX.m_dMinimum = xCenter-newWidth/2;
+				axisX.m_dMaximum = xCenter+newWidth/2;
 				axisX.SetCurrentValue(AxisBase.MinimumProperty, axisX.m_dMinimum);
+				axisX.SetCurrentValue(AxisBase.MaximumProperty, axisX.m_dMaximum);
 
 				axisY.m_dMinimum = yCenter-newHeight/2;
+				axisY.m_dMaximum = yCenter+newHeight/2;
 				axisY.SetCurrentValue(AxisBase.MinimumProperty, axisY.m_dMinimum);
+				axisY.SetCurrentValue(AxisBase.MaximumProperty, axisY.m_dMaximum);
 
 			}
 		}
