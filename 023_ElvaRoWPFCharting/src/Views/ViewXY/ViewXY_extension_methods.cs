@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // The jagged output is reused unless the row count or the first row's length differs.
             // A new outer array has all rows null.
             if ((xyArray == null) || (xyArray.Length != AnonObj.RowCount)
-                                          || (xyArray[0].Length != AnonObj.ColumnCount))
+                                          || (AnonObj.RowCount > 0 && xyArray[0].Length != AnonObj.ColumnCount))
             {
                 xyArray = new global::ElvaRo.RenderingDefinitions.IntensityRenderingPoint[AnonObj.RowCount][];
             }

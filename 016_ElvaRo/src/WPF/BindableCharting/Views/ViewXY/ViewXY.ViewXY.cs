@@ -616,7 +616,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			}
 
 			//// initialize array if it is empty
-			if (renderingPoints == null || renderingPoints.Length != colCount || renderingPoints[0].Length != rowCount)
+			if (renderingPoints == null || renderingPoints.Length != colCount || (colCount > 0 && renderingPoints[0].Length != rowCount))
 			{
 				renderingPoints = new ElvaRo.RenderingDefinitions.IntensityRenderingPoint[colCount][];
 			}
