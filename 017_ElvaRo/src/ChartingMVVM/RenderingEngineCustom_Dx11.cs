@@ -564,7 +564,7 @@ namespace ChartingMVVM
                     proc.mElement.mPositionColor3D = new PositionColor3D[_count];
                     xElement = proc.mElement;
                 }
-                else if (proc.mElement.mPositionColor3D != null && proc.mElement.mPositionColor3D.Length != _count)
+                else if (proc.mElement.mPositionColor3D == null || proc.mElement.mPositionColor3D.Length != _count)
                 {
                     proc.mElement.mPositionColor3D = new PositionColor3D[_count];
                 }
