@@ -812,9 +812,8 @@ internal partial class DirectXRenderingEngine : RenderingEngineBase, RenderingEn
 			int step = 2;
 			if (pairwise)
 			{
-				// In pairwise mode with an odd length, index + 1 can reach Length on the final
-				// step.
-				count = vertices.Length;
+				// In pairwise mode with an odd length, the trailing unpaired vertex is not tested.
+				count = vertices.Length - 1;
 				step = 2;
 			}
 			else
@@ -882,7 +881,7 @@ internal partial class DirectXRenderingEngine : RenderingEngineBase, RenderingEn
 			int step = 2;
 			if (pairwise)
 			{
-				count = polylines.Length;
+				count = polylines.Length - 1;
 				step = 2;
 			}
 			else
