@@ -59,6 +59,7 @@ namespace ElvaRo.DxEngine
                 mesh.TexturedVertices = null;
                 if (mesh.Vertices == null || mesh.Vertices.Length != pointCount)
                     mesh.Vertices = new VertexPositionNormalColorDiffuse[pointCount];
+                mesh.VertexDefinitionType = VertexDefinitionType.PositionNormalColorDiffuse;
                 int i1 = color.ToInteger();
                 if (!useColorTable)
                     for (int i = 0; i < pointCount; i++)
@@ -313,7 +314,7 @@ namespace ElvaRo.DxEngine
                     vertexDefinitionType = VertexDefinitionType.PositionNormalTexture;
                     return;
                 }
-                vertexDefinitionType = VertexDefinitionType.PositionNormalColorDiffuse;
+                vertexDefinitionType = mesh.VertexDefinitionType;
             }
         }
 
