@@ -353,7 +353,7 @@ namespace ElvaRo.ExplicitRenderingEngine.PermaRenderingEngine.Primitives
 
                 // Normals are computed here only when per-vertex normals were skipped during
                 // filling, which happens when xhanl is true.
-                if (!xhanl)
+                if (xhanl)
                 {
                     if (isTextured)
                         mtqld(context.mtqnf.mtqzu, invert, true);
@@ -699,6 +699,8 @@ namespace ElvaRo.ExplicitRenderingEngine.PermaRenderingEngine.Primitives
                     }
                 }
 
+                jjksk.mttrk(ref xhamr);
+
                 if (xhanb)
                     xhamr = mtqip(points, true, xhamw, xhamu, xhamx, xhamy, jjkmx.mtpzm, values);
                 else
@@ -802,7 +804,7 @@ namespace ElvaRo.ExplicitRenderingEngine.PermaRenderingEngine.Primitives
 
                 foreach (Vector3[] path in xhamr)
                 {
-                    pieces[pieceIndex] = mudwk(path, false, (float)xhamv, jjkmy.mtpzm, jjkmw.mtsiy, 1, jjkmx.mtpzm, (ColorRD)xhams, jjkna.mtski);
+                    pieces[pieceIndex] = mudwk(path, false, (float)xhamt, jjkmy.mtpzm, jjkmw.mtsiy, 1, jjkmx.mtpzm, (ColorRD)xhams, jjkna.mtski);
 
                     pieceIndex++;
                 }
