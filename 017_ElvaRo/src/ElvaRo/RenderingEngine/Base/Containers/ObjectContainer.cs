@@ -83,7 +83,7 @@ namespace ElvaRo.RenderingEngine.Base.Containers {
 
         /// <summary>
         /// Lowers each item's count by one and disposes the items that reach zero, or every item
-        /// when force is true. Free slots and MaxIndex are reset even when some items survive.
+        /// when force is true. Free slots and MaxIndex are rebuilt around the items that survive.
         /// </summary>
         public int DisposeStaticMemebers(bool force = false)
         {
@@ -101,6 +101,16 @@ namespace ElvaRo.RenderingEngine.Base.Containers {
                 }
                 FreeSlots.Clear();
                 MaxIndex = -1;
+                for (int i = 0; i < ObjectArray.Length; i++) {
+                    if (ObjectArray[i] != null) {
+                        MaxIndex = i;
+                    }
+                }
+                for (int i = 0; i < MaxIndex; i++) {
+                    if (ObjectArray[i] == null) {
+                        FreeSlots.Add(i);
+                    }
+                }
                 UnlockIt();
                 return cleared;
             }
