@@ -576,10 +576,11 @@ namespace ElvaRo.RenderingEngine.CSTest3.WPF
                 mtrqk(renderTarget);
                 if (release)
                 {
-                    // Only a copy of the handle is released. The caller's variable keeps its old
-                    // value and must not be used again.
+                    // A copy of the handle is released, and its reset value is written back to the
+                    // caller's variable.
                     int handleCopy = handle;
                     mttfk.mttqz(ref handleCopy);
+                    handle = handleCopy;
                 }
             }
         }
