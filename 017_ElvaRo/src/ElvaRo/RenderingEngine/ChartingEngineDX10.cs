@@ -470,16 +470,16 @@ namespace ElvaRo.RenderingEngine
                         int l = p_.Length;
                         if (bIndices)
                             l = num_indices;
-                        // Stops once a triangle's last vertex reaches til, which is l - 3, so the
-                        // final triangle in the array is never tested; with l = 9 only the
-                        // triangles starting at 0 and 3 are checked.
+                        // Stops once a triangle's first vertex passes til, which is l - 3, so only
+                        // a trailing partial triangle is skipped; with l = 9 the triangles starting
+                        // at 0, 3 and 6 are checked.
                         int til = l - 3;
                         for (int i = 0; i < l; i += 3)
                         {
                             int k0 = i;
                             int k1 = k0 + 1;
                             int k2 = k0 + 2;
-                            if (til <= k2) break;
+                            if (til < k0) break;
                             if (bIndices)
                             {
                                 k0 = (int)ui.mtrae[i];
