@@ -116,8 +116,8 @@ namespace ElvaRo.RenderingEngine
                                 mtqfd.Begin();
 
                                 // The step is 2 for independent segments and 1 for a connected,
-                                // per-segment shaded run; counter % 2 is then 0 or 1 and sets the
-                                // loop bound.
+                                // per-segment shaded run; either way the loop stops one point
+                                // short so i + 1 stays in range.
                                 int counter = 2;
                                 if (pVO.ColorShades != null)
                                     counter = 1;
@@ -127,7 +127,7 @@ namespace ElvaRo.RenderingEngine
                                 // are taken as separate pairs (step 2). Example: 5 points without
                                 // shades draw 0-1 and 2-3 and leave point 4 unused; with shades
                                 // they draw 0-1, 1-2, 2-3, 3-4.
-                                for (int i = 0; i < drawLen - (counter % 2); i += counter)
+                                for (int i = 0; i < drawLen - 1; i += counter)
                                 {
 
                                     v3d[0] = pVO._3DLinePoints[i];
