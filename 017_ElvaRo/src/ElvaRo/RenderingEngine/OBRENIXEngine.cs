@@ -127,14 +127,13 @@ namespace ElvaRo.RenderingEngine
 
         /// <summary>
         /// Disposes the texture, the rectangle buffer and the layout, then nulls the caller's
-        /// reference through ref. Callers must not touch the item afterwards, and m_objLayout must
-        /// be non-null here.
+        /// reference through ref. Callers must not touch the item afterwards. A null m_objLayout
+        /// is skipped.
         /// </summary>
         private static void DisposeCachedItem(ref CachedItemRD item)
         {
             if (item.m_objUnderlyingTexture != null)
             {
-                item.m_objUnderlyingTexture.Dispose();
                 if (!item.m_objUnderlyingTexture.m_blAllocatedViaNonDeviceAPI)
                 {
                     item.m_objUnderlyingTexture.Dispose();
@@ -148,7 +147,10 @@ namespace ElvaRo.RenderingEngine
                 item.m_underlyingRectangle = null;
             }
 
-            item.m_objLayout.Dispose();
+            if (item.m_objLayout != null)
+            {
+                item.m_objLayout.Dispose();
+            }
             item.m_objLayout = null;
             item = null;
         }
@@ -496,9 +498,11 @@ namespace ElvaRo.RenderingEngine
         }
         private CachedItemRD GetCachedItem(TextParamsRD textParams)
         {
-            // If the lock can't be taken after 11 attempts, the method carries on without it and
-            // only releases it when it was acquired.
-            var lHasLock = TryAcquireLock(ref mtroc, 10);
+            // Waits until the lock is taken and releases it on every exit path.
+            var lHasLock = false;
+            mtroc.Enter(ref lHasLock);
+            try
+            {
 
 
             CachedItemRD lSpecific = null;
@@ -556,11 +560,15 @@ namespace ElvaRo.RenderingEngine
             }
             // The item is flagged as in use so eviction skips it until the caller clears the flag.
             lSpecific.m_blChanged = true;
-            if (lHasLock == true)
-            {
-                ReleaseLock(ref mtroc);
-            }
             return lSpecific;
+            }
+            finally
+            {
+                if (lHasLock == true)
+                {
+                    ReleaseLock(ref mtroc);
+                }
+            }
         }
 
 
