@@ -617,6 +617,7 @@ namespace ElvaRo.RenderingEngine
 			{
                 if(this.m_d3dImage != null)
 				{
+                    this.m_d3dImage.Lock();
                     this.m_d3dImage.SetBackBuffer(D3DResourceType.IDirect3DSurface9, System.IntPtr.Zero);
                     this.m_d3dImage.Unlock();
 				}
@@ -733,6 +734,7 @@ namespace ElvaRo.RenderingEngine
                             if ((Environment.TickCount - startTicks) > this.m_iPresentTimeout)
                             {
                                 this.m_bXamlEnabled = false;
+                                bSynchronized = false;
 
                                 this.RaiseEngineMessage(MessageSeverity.RecoverableError, EngineMessageType.ImagePresentationTimeout, "QA Timeout 1", "Image presentation timed out, there is no WPF surface update performed.", this, this, DateTime.Now);
 
