@@ -734,7 +734,7 @@ namespace ElvaRo.RenderingEngine
 			if(renderData.mtqob)
 				num += pointCount * renderData.mtqog * 2 * 3;		//borders
 			renderData.mtqmd = new jjknu[num];
-			renderData.mtqoa = num / pointCount;
+			renderData.mtqoa = pointCount > 0 ? num / pointCount : 0;
 
 			// Parallel loop
 			Parallel.For(0, pointCount, jjkim.mtpwk, renderData.mtqok);
@@ -828,8 +828,8 @@ namespace ElvaRo.RenderingEngine
 			}
 
 			if(dx < 0)
-				return (float)Math.PI + (float)Atan(dy/dx);
-			return 2*(float)Math.PI + (float)Atan(dy/dx);
+				return -(float)Math.PI + (float)Atan(dy/dx);
+			return (float)Atan(dy/dx);
 		}
 
 		// This works only from A to B and does not support backgradients. Rectangles could do that
