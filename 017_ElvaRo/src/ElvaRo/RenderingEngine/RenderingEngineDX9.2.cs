@@ -320,6 +320,9 @@ namespace ElvaRo.RenderingEngine
                     if (cornerDrawn && GetIntersectionPoint(c, d, JoinA, JoinB, out PointFloat JoinE))
                     {
                         VertexInfo3DQuadList[] array = new VertexInfo3DQuadList[3];
+                        array[0].Color = colors[indexDistance];
+                        array[1].Color = colors[indexDistance];
+                        array[2].Color = colors[indexDistance];
                         array[0].X = JoinE.X;
                         array[0].Y = JoinE.Y;
                         array[1].X = JoinA.X;
@@ -505,7 +508,7 @@ namespace ElvaRo.RenderingEngine
 
             int cycleUntil = pointCount - 1;
             int endIndex = cycleUntil * 2 + (cycleUntil - 1) * vertexAmount;
-            if (roundEnd) endIndex = cycleUntil * 2 + cycleUntil * vertexAmount;
+            if (roundEnd || (points[0].X == points[pointCount - 1].X && points[0].Y == points[pointCount - 1].Y)) endIndex = cycleUntil * 2 + cycleUntil * vertexAmount;
             if (roundStart) endIndex += vertexAmount;
 
             // Upper bound on vertices: 3 per triangle. The array is trimmed at the end.
