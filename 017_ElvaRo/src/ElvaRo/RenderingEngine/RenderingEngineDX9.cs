@@ -699,7 +699,9 @@ namespace ElvaRo.RenderingEngine
             //out par
             pixelFormat = ElvaRo.WPF.ChartingMVVM.PixelFormat.ARGB;
 
-            return buffer.muedk(false);
+            byte[] pixels = buffer.muedk(false);
+            renderTarget.Dispose();
+            return pixels;
         }
 
         #endregion //Snapshot and saving to file
@@ -817,7 +819,7 @@ namespace ElvaRo.RenderingEngine
             if (mtqef != null)
             {
                 mtqef.SetValue(jjkxj.mudtt(1616), mtqgp);
-                mtqef.SetValue(jjkxj.mudtt(1720), mtqgp);
+                mtqef.SetValue(jjkxj.mudtt(1720), mtqgq);
 
                 //Set untransformed light position
                 mtqef.SetValue(jjkxj.mudtt(2510), lightPosition);
