@@ -407,11 +407,8 @@ namespace ElvaRo.RenderingEngine
             List<SoftwareRenderingEngine_IndexedMotif> objectsToDispose = new List<SoftwareRenderingEngine_IndexedMotif>();
             foreach (object o in objectsList)
                 objectsToDispose.Add(o as SoftwareRenderingEngine_IndexedMotif);
-            // Entries from the second one onward are released through DisposeResource before their
-            // arrays are copied below. The copies rely on the arrays still being readable
-            // afterwards.
-            for (int i = 1; i < objectsList.Count; i++)
-                IRenderingEngineObject.DisposeResource(objectsList[i]);
+            // Entries from the second one onward are released through DisposeResource once their
+            // arrays have been copied below.
             objectsList.Clear();
             objectsList = null;
 
@@ -474,6 +471,8 @@ namespace ElvaRo.RenderingEngine
                         InvokeMessageEvent(MessageSeverity.RecoverableError, EngineMessageType.MemoryAllocationError, EngineMessageType.MemoryAllocationError.ToStringI(), "jjkjr.cs: function - MergeObjects()", this, retObj, DateTime.Now);
                         // On a second allocation failure, null is returned after the error is
                         // reported.
+                        for (int i = 1; i < totalObjectsCount; i++)
+                            IRenderingEngineObject.DisposeResource(objectsToDispose[i]);
                         return null;
                     }
                 }
@@ -492,6 +491,8 @@ namespace ElvaRo.RenderingEngine
                     }
                 }
             }
+            for (int i = 1; i < totalObjectsCount; i++)
+                IRenderingEngineObject.DisposeResource(objectsToDispose[i]);
             return retObj;
         }
 
