@@ -124,7 +124,7 @@ namespace ElvaRo.RenderingEngine
             // A ring needs two triangles per segment to bridge the inner and outer outlines.
             int vertexCount = pointCount * state.mtqol * 3 * 2;
             state.mtqmd = new jjkjt[vertexCount];
-            state.mtqoa = vertexCount / pointCount;
+            state.mtqoa = pointCount > 0 ? vertexCount / pointCount : 0;
             state.mtqoo = state.mtqop;
             // A single point is filled inline to avoid the Parallel.For overhead. An empty array
             // produces an empty result.
@@ -272,9 +272,9 @@ namespace ElvaRo.RenderingEngine
                 state.mtqou = 24;
             }
             state.mtqmd = new jjkjt[pointCount * (state.mtqot + state.mtqou) * 3];
-            // The fill and border triangles are filled per point through mtqpa, with 72 as the
-            // per-point stride stored in mtqoy.
-            state.mtqoy = 72;
+            // The fill and border triangles are filled per point through mtqpa, with the
+            // per-point vertex count as the stride stored in mtqoy.
+            state.mtqoy = (state.mtqot + state.mtqou) * 3;
             Parallel.For(0, pointCount, jjkim.mtpwk, state.mtqpa);
             return state.mtqmd;
         }
@@ -832,7 +832,7 @@ namespace ElvaRo.RenderingEngine
                     jjkjn accessorDXV = new jjkjn(this);
                     accessorDXV.mtqah = mtqig(facetGroupChild.mttsk.mttsg, 255);
                     accessorDXV.mtqam = jjkmv.mtqbw;
-                    int trisCount = facetGroupChild.mttsh.Count;
+                    int trisCount = facetGroupChild.mttsl.Count;
                     accessorDXV.mtqaf = null;
                     accessorDXV.mtqae = null;
                     List<jjkkg> vertices = new List<jjkkg>();
