@@ -516,7 +516,7 @@ namespace ElvaRo.RenderingEngine
 
             mtqfk.VertexDeclaration = mtqet;
             // Four vertices drawn as a two-triangle strip make one quad for each instance.
-            mtqfk.DrawIndexedPrimitive(val.PrimitiveType.TriangleStrip, 0, 0, 3, 0, 2);
+            mtqfk.DrawIndexedPrimitive(val.PrimitiveType.TriangleStrip, 0, 0, 4, 0, 2);
 
             // The stream frequencies are reset, otherwise later non-instanced draws on this device
             // would still be treated as instanced.
