@@ -286,8 +286,8 @@ namespace ElvaRo.RenderingEngine {
             float pointX = 0;
             float pointY = 0;
             int profileCount = 0;
-            SharpDX.Vector3 bottomCenter = new SharpDX.Vector3(center.X, minY, offsetZ);
-            SharpDX.Vector3 bottomArcCenter = new SharpDX.Vector3(center.X + radius - roundingRadius, innerMinY, offsetZ);
+            SharpDX.Vector3 bottomCenter = new SharpDX.Vector3(0f, minY, 0f);
+            SharpDX.Vector3 bottomArcCenter = new SharpDX.Vector3(radius - roundingRadius, innerMinY, 0f);
             // The bottom rounding sweeps a quarter circle from 3π/2 up to 0 around
             // bottomArcCenter. It starts at the bottom tangent point and ends at the outer wall.
             double angle = 4.71238898038469;
@@ -297,14 +297,14 @@ namespace ElvaRo.RenderingEngine {
                 if (step == roundingDivisions) {
                     angle = 0;
                 }
-                pointX = center.X + radius - roundingRadius + (float)(Math.Cos(angle) * roundingRadius);
+                pointX = radius - roundingRadius + (float)(Math.Cos(angle) * roundingRadius);
                 pointY = innerMinY + (float)(Math.Sin(angle) * roundingRadius);
-                profile[profileCount++] = new SharpDX.Vector3(pointX, pointY, offsetZ);
+                profile[profileCount++] = new SharpDX.Vector3(pointX, pointY, 0f);
                 angle = angle + angleStep;
             }
             innerMinY = (float)(minY + roundingRadius);
             innerMaxY = (float)(maxY - roundingRadius);
-            SharpDX.Vector3 topArcCenter = new SharpDX.Vector3(center.X + radius - roundingRadius, innerMaxY, offsetZ);
+            SharpDX.Vector3 topArcCenter = new SharpDX.Vector3(radius - roundingRadius, innerMaxY, 0f);
             angle = 0;
             // The top rounding sweeps from 0 to PI_Per2Double around topArcCenter. Its last step
             // is pinned the same way as the bottom one.
@@ -312,12 +312,12 @@ namespace ElvaRo.RenderingEngine {
                 if (step == roundingDivisions) {
                     angle = PI_Per2Double;
                 }
-                pointX = center.X + radius - roundingRadius + (float)(Math.Cos(angle) * roundingRadius);
+                pointX = radius - roundingRadius + (float)(Math.Cos(angle) * roundingRadius);
                 pointY = innerMaxY + (float)(Math.Sin(angle) * roundingRadius);
-                profile[profileCount++] = new SharpDX.Vector3(pointX, pointY, offsetZ);
+                profile[profileCount++] = new SharpDX.Vector3(pointX, pointY, 0f);
                 angle = angle + angleStep;
             }
-            SharpDX.Vector3 topCenter = new SharpDX.Vector3(center.X, maxY, offsetZ);
+            SharpDX.Vector3 topCenter = new SharpDX.Vector3(0f, maxY, 0f);
             double sectorAngle = startAngle;
             SharpDX.Matrix rotation = SharpDX.Matrix.RotationY((float)sectorAngle);
             SharpDX.Vector3[] current = null;
@@ -339,7 +339,7 @@ namespace ElvaRo.RenderingEngine {
             SharpDX.Vector3.TransformCoordinate(ref faceReference, ref endFaceRotation, out endFacePoint);
             // The label anchor sits at the mid angle between start and end, at mid height.
             SharpDX.Matrix midRotation = SharpDX.Matrix.RotationY((float)(startAngle + endAngle) / 2);
-            midPoint = new SharpDX.Vector3(topArcCenter.X / 2, (minY + maxY) / 2, 0f);
+            midPoint = new SharpDX.Vector3((center.X + topArcCenter.X) / 2, (minY + maxY) / 2, 0f);
             SharpDX.Vector3 rotatedMidPoint;
             SharpDX.Vector3.TransformCoordinate(ref midPoint, ref midRotation, out rotatedMidPoint);
             midPoint = rotatedMidPoint;
