@@ -84,10 +84,10 @@ namespace ElvaRo.RenderingEngine
         private void mtrtj(jjksx image, int x, int y, int width, int height, ref jjklc quad, ColorRD color, bool restoreClip = true)
         {
             // Check and manage our GPU state.
-            if (mtrny == null)
+            if (mtrny == null && mtrfd != null)
             {
-                // The blend state is created once, on the first call, and is shared by every later
-                // draw.
+                // The blend state is created once, on the first call with a device, and is shared
+                // by every later draw.
                 mtrny = new BlendState(mtrfd, mtrnx);
             }
 
