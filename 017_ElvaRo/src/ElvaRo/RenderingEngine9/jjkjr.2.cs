@@ -64,8 +64,8 @@ internal partial class jjkjr : ElvaRo.RenderingEngine.RenderingEngineBase
       for (int i = 0; i < mesh.mtqan.Length; i++) {
         SharpDX.Vector3 position = mesh.mtqan[i].mtpzl;
         mesh.mtqan[i].mtpzl = (SharpDX.Vector3)SharpDX.Vector3.Transform(position, combined);
-        SharpDX.Mathematics.Interop.RawVector4 normal = (SharpDX.Mathematics.Interop.RawVector4)SharpDX.Vector3.Transform(mesh.mtqan[i].mtpzm, world);
-        mesh.mtqan[i].mtpzm = SharpDX.Vector3.Normalize(new SharpDX.Vector3(normal.X, normal.Y, normal.Z));
+        SharpDX.Vector3 normal = SharpDX.Vector3.TransformNormal(mesh.mtqan[i].mtpzm, world);
+        mesh.mtqan[i].mtpzm = SharpDX.Vector3.Normalize(normal);
       }
     }
   }
