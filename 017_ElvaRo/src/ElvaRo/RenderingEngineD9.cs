@@ -52,7 +52,7 @@ namespace ElvaRo
                 else if (_row_data[0].Contains("#"))
                 {
                 }
-                else if (_row_data[0].Contains("v "))
+                else if (_row_data[0] == "v")
                 {
                     _vertexPos.Add(new Vector3(float.Parse(_row_data[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(_row_data[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(_row_data[3], System.Globalization.CultureInfo.InvariantCulture)));
                 }
@@ -1025,7 +1025,7 @@ namespace ElvaRo
                 {
                     for (int i = 0; i < _renderSource.mVertices.Length; i++)
                     {
-                        Vector3.TransformNormal(ref _renderSource.mVertices[i].pos, ref xTransformMatrix, out _renderSource.mVertices[i].pos);
+                        Vector3.TransformCoordinate(ref _renderSource.mVertices[i].pos, ref xTransformMatrix, out _renderSource.mVertices[i].pos);
                     }
 
                     // Normals are recomputed after the transform. A device index buffer is
