@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.Charting.JJklj {
 				mtred.PixelShader.SetSampler( 0, null );
 				mtrlm = null;
 			}
-			mtred.OutputMerger.SetRenderTargets( mtree );
+			mtred.OutputMerger.SetRenderTargets( mtrjl, mtree );
 		}
 	}
 }
