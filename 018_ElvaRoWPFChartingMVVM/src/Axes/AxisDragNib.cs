@@ -208,6 +208,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (thisObject.m_size != newValue)
             {
                 thisObject.m_size = newValue;
+                if (newValue != null)
+                    newValue.SetSubNodeOwners(thisObject);
                 thisObject.InvalidateChart(0u, null);
             }
             else if (thisObject.m_size != null)

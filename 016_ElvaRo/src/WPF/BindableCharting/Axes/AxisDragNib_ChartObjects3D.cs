@@ -198,6 +198,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             // The previous size instance is replaced here without being disposed.
             nib.m_size = NewValue;
+            if (NewValue != null)
+            {
+                NewValue.SetSubNodeOwners(nib);
+            }
             nib.InvalidateChart();
         }
 

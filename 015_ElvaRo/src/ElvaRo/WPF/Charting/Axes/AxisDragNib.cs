@@ -208,6 +208,8 @@ namespace ElvaRo.WPF.Charting.Axes
             if (thisObject.m_size != newValue)
             {
                 thisObject.m_size = newValue;
+                if (newValue != null)
+                    newValue.SetNewParent(thisObject);
                 thisObject.SetProperty(0u, null);
             }
             else if (thisObject.m_size != null)

@@ -169,6 +169,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
       
       // Any other value, including null, is cached and a redraw is requested.
       nib.m_size = size;
+      if (size != null)
+      {
+        size.SetOwner(nib);
+      }
       nib.RaiseChanged(0, null);
     } // OnSizeChanged
     
