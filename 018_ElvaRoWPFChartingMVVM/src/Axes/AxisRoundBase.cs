@@ -1601,6 +1601,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				// Only the angular geometry and grid are invalidated. The amplitude axis layout is
 				// unaffected.
 				m_dAngularAxisRenderedAngleRad = value;
+				SetValue(AngularAxisRenderedAngleKey, m_dAngularAxisRenderedAngleRad.RadToDeg());
 				m_bIsAngularDirty = true;
 				m_bIsAngularGridDirty = true;
 				RaiseAngularAxisAngleChanged();

@@ -1620,6 +1620,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				// Only the angular geometry and grid are invalidated. The amplitude axis layout is
 				// unaffected.
 				m_dAngularAxisRenderedAngleRad = value;
+				SetValue(AngularAxisRenderedAngleKey, m_dAngularAxisRenderedAngleRad.RadToDeg());
 				m_bIsAngularAxisDrawDataDirty = true;
 				m_bIsGridDrawDataDirty = true;
 				RaiseAngularAxisAngleChanged();

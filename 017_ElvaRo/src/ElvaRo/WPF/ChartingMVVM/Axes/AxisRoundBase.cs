@@ -1615,6 +1615,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					return;
 				}
 				m_dAngularAxisRenderedAngleRad = value;
+				this.SetValue(AngularAxisRenderedAngleKey, m_dAngularAxisRenderedAngleRad.RadToDeg());
 				this.mucyc = true;
 				this.mucyb = true;
 				muczb();
