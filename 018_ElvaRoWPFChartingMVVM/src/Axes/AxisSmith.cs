@@ -222,6 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				if (m_bIsAngularGridDirty || this.m_GridOptionsReal.m_bIsGridlineSettingsDirty || this.m_GridOptionsImg.m_bIsGridlineSettingsDirty)
 				{
 					this.anfge.DisposeAllAndClear();
+					this.anfgf.DisposeAllAndClear();
 					this.m_listRealLabels.DisposeAllAndClear();
 					this.m_listImgLabels.DisposeAllAndClear();
 

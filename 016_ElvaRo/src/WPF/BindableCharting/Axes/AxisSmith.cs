@@ -217,6 +217,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				if (m_bIsGridDrawDataDirty || this.m_GridOptionsReal.m_bIsGridlineSettingsDirty || this.m_GridOptionsImg.m_bIsGridlineSettingsDirty)
 				{
 					this.m_ddGridReal.DisposeAllAndClear();
+					this.m_ddGridImg.DisposeAllAndClear();
 					this.m_listRealLabels.DisposeAllAndClear();
 					this.m_listImgLabels.DisposeAllAndClear();
 

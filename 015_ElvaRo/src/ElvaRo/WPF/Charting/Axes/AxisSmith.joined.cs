@@ -218,6 +218,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				if (m_bUpdateMeshedGrid || this.m_GridOptionsReal.m_bIsGridlineSettingsDirty || this.m_GridOptionsImg.m_bIsGridlineSettingsDirty)
 				{
 					this.m_ddGridReal.DisposeAllAndClear();
+					this.m_ddGridImg.DisposeAllAndClear();
 					this.m_listRealLabels.DisposeAllAndClear();
 					this.m_listImgLabels.DisposeAllAndClear();
 

@@ -242,6 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     {
                         mRealGridLines.DisposeAllAndClear();
                         mImgGridValArrays.DisposeAllAndClear();
+                        mImagGridLines.DisposeAllAndClear();
                         mImagGridValArrays.DisposeAllAndClear();
                         // These two line styles serve every standard line of their axis and are
                         // disposed after the loop. Per-line styles from GridOptionsRtOriginal are
