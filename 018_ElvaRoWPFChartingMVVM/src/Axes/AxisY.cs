@@ -317,9 +317,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			// Deactivate last added axis' auto attached state.
 			m_ownerView = owner;
-			// Unlike the single-argument constructor, this one dereferences owner without a null
-			// check.
-			if (owner.m_listYAxes != null)
+			if (owner != null && owner.m_listYAxes != null)
 			{
 				global::System.Collections.Generic.IList<global::ElvaRo.WPF.ChartingMVVM.Axes.AxisY> tmp13 = owner.m_listYAxes;
 				foreach (global::ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY in tmp13 ?? global::tasph<global::ElvaRo.WPF.ChartingMVVM.Axes.AxisY>.amsyy)
@@ -330,7 +328,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			Construct();
 			// The axis is added to the list only after Construct, so a fully built axis is
 			// attached.
-			if (attachToView)
+			if (attachToView && m_ownerView != null)
 			{
 				m_ownerView.m_listYAxes.Add(this);
 			}
@@ -3343,7 +3341,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				(global::ElvaRo.WPF.ChartingMVVM.Titles.AxisYTitle)e.NewValue;
 			if (axis.m_title == newValue && newValue != null)
 			{
-				axis.m_title.SetSubNodeOwners(axis.m_title);
+				axis.m_title.SetSubNodeOwners(axis);
 				return;
 			}
 			axis.SetTitle(newValue);
@@ -3360,7 +3358,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				(global::ElvaRo.WPF.ChartingMVVM.Titles.AxisYTitle)e.NewValue;
 			if (axis.m_units == newValue && newValue != null)
 			{
-				axis.m_units.SetSubNodeOwners(axis.m_units);
+				axis.m_units.SetSubNodeOwners(axis);
 				return;
 			}
 			axis.SetUnits(newValue);

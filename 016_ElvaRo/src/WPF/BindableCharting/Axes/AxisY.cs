@@ -251,11 +251,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         public AxisY(Views.ViewXY.ViewXY owner, bool attachToView) : base(owner)
         {
             m_viewXY = owner;
-            if (null != owner.m_listYAxes)
+            if (null != owner && null != owner.m_listYAxes)
                 foreach (AxisY axis in owner.m_listYAxes)
                     axis.m_bCreatedInternally = false;
             Construct();
-            if (attachToView)
+            if (attachToView && null != m_viewXY)
                 m_viewXY.m_listYAxes.Add(this);
         }
 
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else
             {
-                axis.m_title.SetSubNodeOwners(axis.m_title);
+                axis.m_title.SetSubNodeOwners(axis);
             }
         }
         /// <summary>
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else
             {
-                axis.m_units.SetSubNodeOwners(axis.m_units);
+                axis.m_units.SetSubNodeOwners(axis);
             }
         }
         /// <summary>

@@ -2123,7 +2123,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             //Calculate title gaps
             Double titleMargin = 0;
             FillTitleAndUnitInfo(m_title, ref m_titleSize, ref titleMargin);
-            titleAlignment = ChartExtensions.TitleToAlignment(m_title.m_enumHorizAlign);
+            titleAlignment = (m_title != null) ? ChartExtensions.TitleToAlignment(m_title.m_enumHorizAlign) : Charting.Alignment.Center;
 
             Double unitMargin = 0;
             FillTitleAndUnitInfo(m_units, ref m_unitsSize, ref unitMargin);
@@ -2131,7 +2131,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (m_unitsSize > 0)
                 m_unitsSize += 4;
 
-            Charting.Alignment unitAlignment = ChartExtensions.TitleToAlignment(m_units.m_enumHorizAlign);
+            Charting.Alignment unitAlignment = (m_units != null) ? ChartExtensions.TitleToAlignment(m_units.m_enumHorizAlign) : Charting.Alignment.Center;
 
             bool adjustTitle = false;
             if (layout != null)

@@ -260,11 +260,11 @@ namespace ElvaRo.WPF.Charting.Axes
         public AxisY(Views.ViewXY.ViewXY owner, bool attachToView) : base(owner)
         {
             m_viewXY = owner;
-            if (null != owner.m_listYAxes)
+            if (null != owner && null != owner.m_listYAxes)
                 foreach (AxisY axis in owner.m_listYAxes)
                     axis.m_bCreatedInternally = false;
             Construct();
-            if (attachToView)
+            if (attachToView && null != m_viewXY)
                 m_viewXY.m_listYAxes.Add(this);
         }
 
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else
             {
-                axis.m_title.SetNewParent(axis.m_title);
+                axis.m_title.SetNewParent(axis);
             }
         }
         /// <summary>
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else
             {
-                axis.m_units.SetNewParent(axis.m_units);
+                axis.m_units.SetNewParent(axis);
             }
         }
         /// <summary>

@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			mtxij = owner;
 
 			// Order axes
-			if( null != owner.m_listYAxes )
+			if( null != owner && null != owner.m_listYAxes )
 			{
 				foreach( AxisY axis in owner.m_listYAxes )
 				{// Clear first
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			Construct();
 
-			if( attachToView )
+			if( attachToView && null != mtxij )
 			{
 				mtxij.m_listYAxes.Add(this);
 			}
@@ -1893,13 +1893,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			#region Title
 			MeasureTitle(m_title, ref mudig, ref titleDistance, ref context);
-			titleAlignment = jjkrh.mttkq(m_title.m_enumHorizAlign);
+			titleAlignment = (null != m_title) ? jjkrh.mttkq(m_title.m_enumHorizAlign) : titleAlignment;
 			#endregion // Title
 			#region Units
 			MeasureTitle(m_units, ref mudih, ref unitsDistance, ref context);
 			// Units get 4 extra pixels of width.
 			mudih += 4;
-			Alignment unitsAlignment = jjkrh.mttkq(m_units.m_enumHorizAlign);
+			Alignment unitsAlignment = (null != m_units) ? jjkrh.mttkq(m_units.m_enumHorizAlign) : ElvaRo.WPF.ChartingMVVM.Alignment.BeforeAxis;
 			#endregion // Units
 			
 			// Shared and if there is units or title, use auto margin
@@ -2359,7 +2359,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 				}
 				mucsh = Math.Pow(m_dLogBase, logValue);
-				mucsi = Math.Pow(m_dLogBase, mucrm + range);
+				mucsi = Math.Pow(m_dLogBase, logValue + range);
 			}
 			// An inverted or empty result is pushed apart by cdMinRange, and mucsx is called if
 			// they are still equal.
@@ -2690,7 +2690,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// Setting the same title again only re-initialises it and skips the relayout.
 			if (axisY.m_title == newValue && newValue != null)
 			{
-				axisY.m_title.muegn(axisY.m_title);
+				axisY.m_title.muegn(axisY);
 				return;
 			}
 			axisY.SetTitle(newValue);
@@ -2706,7 +2706,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			var newValue = (AxisYTitle)e.NewValue;
 			if (axisY.m_units == newValue && newValue != null)
 			{
-				axisY.m_units.muegn(axisY.m_units);
+				axisY.m_units.muegn(axisY);
 				return;
 			}
 			axisY.SetUnits(newValue);
