@@ -103,8 +103,8 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 		/// </summary>
 		void backgroundWorkerGC_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			this.backgroundWorkerGC.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(backgroundWorkerGC_RunWorkerCompleted);
-			if (m_bStartNewBackgroundWorker == true)
+			((BackgroundWorker)sender).RunWorkerCompleted -= new RunWorkerCompletedEventHandler(backgroundWorkerGC_RunWorkerCompleted);
+			if (m_bStartNewBackgroundWorker == true && this.backgroundWorkerGC != null)
 			{
 				// The worker is no longer busy inside its completion handler, so RunWorkerAsync
 				// can be called here. The flag is cleared only after the call succeeds.

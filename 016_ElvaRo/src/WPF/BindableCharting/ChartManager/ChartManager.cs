@@ -156,8 +156,8 @@ namespace ElvaRo.WPF.BindableCharting.ChartManager
 		/// </summary>
 		void backgroundWorkerGC_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			backgroundWorkerGC.RunWorkerCompleted -= backgroundWorkerGC_RunWorkerCompleted;
-			if (m_bStartNewBackgroundWorker)
+			((BackgroundWorker)sender).RunWorkerCompleted -= backgroundWorkerGC_RunWorkerCompleted;
+			if (m_bStartNewBackgroundWorker && backgroundWorkerGC != null)
 			{
 				// The flag is cleared only after RunWorkerAsync returns; a set of
 				// MemoryGarbageCollecting made in between sees it still true and does not queue a

@@ -148,9 +148,9 @@ namespace ElvaRo.WPF.Charting.ChartManager
         void backgroundWorkerGC_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Can unsubscribe.
-            backgroundWorkerGC.RunWorkerCompleted -= backgroundWorkerGC_RunWorkerCompleted;
+            ((BackgroundWorker)sender).RunWorkerCompleted -= backgroundWorkerGC_RunWorkerCompleted;
 
-            if(m_bStartNewBackgroundWorker)
+            if(m_bStartNewBackgroundWorker && backgroundWorkerGC != null)
             {
                 // The worker is restarted before the flag is cleared, so a setter call arriving in
                 // between still sees a restart in progress.

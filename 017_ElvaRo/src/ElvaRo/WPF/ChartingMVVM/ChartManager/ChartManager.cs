@@ -104,8 +104,8 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 		/// </summary>
 		private void GC_OnRunWorkerCompleted(Object sender, RunWorkerCompletedEventArgs e)
 		{
-			backgroundWorkerGC.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(GC_OnRunWorkerCompleted);
-			if (m_bStartNewBackgroundWorker == true)
+			((BackgroundWorker)sender).RunWorkerCompleted -= new RunWorkerCompletedEventHandler(GC_OnRunWorkerCompleted);
+			if (m_bStartNewBackgroundWorker == true && backgroundWorkerGC != null)
 			{
 				backgroundWorkerGC.RunWorkerAsync();
 				m_bStartNewBackgroundWorker = false;
