@@ -30,9 +30,9 @@ namespace ElvaRo.WPF.BindableCharting
 
         public static double RoundToNearestInterval(double value, double interval)
         {
-            // value % interval keeps the sign of value. For positive input, 0.7 with interval 0.5
-            // gives candidates 0.5 and 1.0 and returns 0.5. A tie picks the upper candidate.
-            double vv = value - (value % interval);
+            // vv is the multiple of interval at or below value. 0.7 with interval 0.5 gives
+            // candidates 0.5 and 1.0 and returns 0.5. A tie picks the upper candidate.
+            double vv = Math.Floor(value / interval) * interval;
             double vv2 = vv + interval;
             return value - vv < vv2 - value ? vv : vv2;
         }

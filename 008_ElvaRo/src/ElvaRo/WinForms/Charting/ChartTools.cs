@@ -1211,10 +1211,10 @@ namespace ElvaRo.WinForms.Charting
             if (firstRowIndex + segmentHeight > height)
                 segmentHeight = height - firstRowIndex;
 
-            Bitmap retBitmap = new Bitmap(segmentWidth, segmentHeight, bitmapIn.PixelFormat);
+            Bitmap retBitmap = new Bitmap(segmentWidth, segmentHeight, bmp.PixelFormat);
 
             BitmapData bmpData = bmp.LockBits(new System.Drawing.Rectangle(0, 0, width, height),
-            ImageLockMode.ReadOnly, bitmapIn.PixelFormat);
+            ImageLockMode.ReadOnly, bmp.PixelFormat);
 
             BitmapData retBitmapData = retBitmap.LockBits(new System.Drawing.Rectangle(0, 0, segmentWidth, segmentHeight),
                 ImageLockMode.WriteOnly, retBitmap.PixelFormat);
@@ -1295,9 +1295,9 @@ namespace ElvaRo.WinForms.Charting
         /// <returns></returns>
         public static double RoundToNearestInterval(double value, double interval)
         {
-            // value % interval keeps the sign of value. For positive input, 0.7 with interval 0.5
-            // gives candidates 0.5 and 1.0 and returns 0.5. A tie picks the upper candidate.
-            double vv = value - (value % interval);
+            // vv is the multiple of interval at or below value. 0.7 with interval 0.5 gives
+            // candidates 0.5 and 1.0 and returns 0.5. A tie picks the upper candidate.
+            double vv = Math.Floor(value / interval) * interval;
             double vv2 = vv + interval;
             return value - vv < vv2 - value ? vv : vv2;
         }
@@ -1595,17 +1595,17 @@ namespace ElvaRo.WinForms.Charting
             {
                 ret[i] = new double[newHeight];
             }
-            for (int v1 = 0; v1 < newWidth - 1; v1++)
+            for (int v1 = 0; v1 < newWidth; v1++)
             {
                 int x1 = v1 / factorX;
-                int x2 = x1 + 1;
+                int x2 = Math.Min(x1 + 1, widthOriginal - 1);
                 // Fraction of the way from x1 to x2, in steps of 1/factor. Example: factor 4 and
                 // v1 = 6 give x1 = 1 and 0.5.
                 double fractalX = (v1 % factorX) * multX;
-                for (int v2 = 0; v2 < newHeight - 1; v2++)
+                for (int v2 = 0; v2 < newHeight; v2++)
                 {
                     int y1 = v2 / factorY;
-                    int y2 = y1 + 1;
+                    int y2 = Math.Min(y1 + 1, heightOriginal - 1);
                     double fractalY = (v2 % factorY) * multY;
                     double dataValue = PerformBilinearInterpolation(fractalX, fractalY,
                         sourceArray[x1][y1],
@@ -2223,9 +2223,8 @@ namespace ElvaRo.WinForms.Charting
                 arcSeconds = -arcSeconds;
 
             double arcMinutesConvedred = (arcMinutes * 60 + arcSeconds) / 3600.0;
-            // The sign comes only from degrees, and minutes and seconds are added. Example: -54,
-            // 20, 15 gives -53.6625.
-            double retVal = (degrees + arcMinutesConvedred);
+            // Minutes and seconds take the sign of degrees. Example: -54, 20, 15 gives -54.3375.
+            double retVal = degrees < 0 ? degrees - arcMinutesConvedred : degrees + arcMinutesConvedred;
 
             return retVal;
         }

@@ -876,14 +876,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					Color newColor = new Color();
 					var dataValueSub = i - minValue;
-					// Index of the lower colour of the segment that holds i. Because i < maxValue,
-					// the index stays below paletteSize − 1, so paletteIndex + 1 is a valid entry.
+					// Index of the lower colour of the segment that holds i. The upper entry is
+					// clamped to the last colour, so it is always a valid entry.
 					var paletteIndex = (int)((dataValueSub / (maxValue - minValue)) * (paletteSize - 1));
+					var nextIndex = Math.Min(paletteIndex + 1, paletteSize - 1);
 					var progress = (dataValueSub % paletteStep) / paletteStep;
-					newColor.B = (byte)(colorsB[paletteIndex] + progress * (colorsB[paletteIndex + 1] - colorsB[paletteIndex]));
-					newColor.G = (byte)(colorsG[paletteIndex] + progress * (colorsG[paletteIndex + 1] - colorsG[paletteIndex]));
-					newColor.R = (byte)(colorsR[paletteIndex] + progress * (colorsR[paletteIndex + 1] - colorsR[paletteIndex]));
-					newColor.A = (byte)(colorsA[paletteIndex] + progress * (colorsA[paletteIndex + 1] - colorsA[paletteIndex]));
+					newColor.B = (byte)(colorsB[paletteIndex] + progress * (colorsB[nextIndex] - colorsB[paletteIndex]));
+					newColor.G = (byte)(colorsG[paletteIndex] + progress * (colorsG[nextIndex] - colorsG[paletteIndex]));
+					newColor.R = (byte)(colorsR[paletteIndex] + progress * (colorsR[nextIndex] - colorsR[paletteIndex]));
+					newColor.A = (byte)(colorsA[paletteIndex] + progress * (colorsA[nextIndex] - colorsA[paletteIndex]));
 					if (currIndex >= colors.Length) break;
 					colors[currIndex++] = newColor;
 				}
@@ -1043,10 +1044,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (firstColumnIndex + segmentWidth > bitmapWidth) segmentWidth = bitmapWidth - firstColumnIndex;
 				if (firstRowIndex + segmentHeight > bitmapHeight) segmentHeight = bitmapHeight - firstRowIndex;
 
-				var bmpOut = new System.Drawing.Bitmap(segmentWidth, segmentHeight, bitmapIn.PixelFormat);
+				var bmpOut = new System.Drawing.Bitmap(segmentWidth, segmentHeight, bitmap.PixelFormat);
 				System.Drawing.Imaging.BitmapData originalBitmapData =
 					bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmapWidth, bitmapHeight),
-					System.Drawing.Imaging.ImageLockMode.ReadOnly, bitmapIn.PixelFormat);
+					System.Drawing.Imaging.ImageLockMode.ReadOnly, bitmap.PixelFormat);
 				System.Drawing.Imaging.BitmapData bitmapOutData =
 					bmpOut.LockBits(new System.Drawing.Rectangle(0, 0, segmentWidth, segmentHeight),
 					System.Drawing.Imaging.ImageLockMode.ReadWrite, bmpOut.PixelFormat);
@@ -1209,10 +1210,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			/// <returns>Returns rounded value.</returns>
 			public static double RoundToNearestInterval(double value, double interval)
 			{
-				// value % interval keeps the sign of value. For 7 and 5 the lower bound is 5 and
+				// The lower bound is the multiple of interval at or below value. For 7 and 5 the lower bound is 5 and
 				// the upper bound 10. 7 − 5 = 2 < 3, so the result is 5. An exact tie goes to the
 				// upper value.
-				var intervalLower = value - (value % interval);
+				var intervalLower = Math.Floor(value / interval) * interval;
 				var intervalUpper = intervalLower + interval;
 
 				return ((value - intervalLower) < (intervalUpper - value)) ? intervalLower : intervalUpper;
@@ -1551,18 +1552,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int i = 0; i < new_cols; i++)
                     targetArray[i] = new double[new_rows];
 
-                for (int x_grid = 0; x_grid < new_cols - 1; x_grid++)
+                for (int x_grid = 0; x_grid < new_cols; x_grid++)
                 {
                     // Source cell to the left, plus the fractional position inside that cell in
                     // 0..1. With factor 4, x_grid = 6 gives cell 1 and 0.5.
                     int x_source_left = x_grid / factorX;
-                    int x_source_right = x_source_left + 1;
+                    int x_source_right = Math.Min(x_source_left + 1, no_cols - 1);
                     double x_exact = (x_grid % factorX) * exact_factorX;
 
-                    for (int y_grid = 0; y_grid < new_rows - 1; y_grid++)
+                    for (int y_grid = 0; y_grid < new_rows; y_grid++)
                     {
                         int y_source_left = y_grid / factorY;
-                        int y_source_right = y_source_left + 1;
+                        int y_source_right = Math.Min(y_source_left + 1, no_rows - 1);
                         double y_exact = (y_grid % factorY) * exact_factorY;
 
                         double val = GetInterpolation(x_exact,
@@ -1732,7 +1733,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 d = double.NaN;
                 try
                 {
-                    double.TryParse(s, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d);
+                    if (!double.TryParse(s, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d)) return false;
                 }
                 catch
                 {
@@ -1748,7 +1749,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 d = float.NaN;
                 try
                 {
-                    float.TryParse(s, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d);
+                    if (!float.TryParse(s, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d)) return false;
                 }
                 catch
                 {
@@ -1764,7 +1765,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 double d = double.NaN;
                 try
                 {
-                    double.TryParse(s, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d);
+                    if (!double.TryParse(s, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d)) d = double.NaN;
                 }
                 catch
                 {
@@ -2185,7 +2186,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (arcSeconds < 0) arcSeconds = -arcSeconds;
                 var sum = (arcMinutes * 60d + arcSeconds) / 3600;
-                var result = degrees + sum;
+                var result = degrees < 0 ? degrees - sum : degrees + sum;
                 return result;
             }
 
@@ -2239,10 +2240,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             /// <returns>Distacnce in pixels.</returns>
             internal static double CalculateDistanceLatitude(double zoomLevel, double latitude)
             {
-                // Metres per pixel shrink with cos(latitude). Any multiple of 90°, including the
-                // equator, returns 0, which keeps the division away from the cos = 0 case at the
-                // poles.
-                if (latitude % 90 != 0.0)
+                // Metres per pixel shrink with cos(latitude). Odd multiples of 90° return 0,
+                // which keeps the division away from the cos = 0 case at the poles.
+                if (latitude % 90 != 0.0 || latitude % 180 == 0.0)
                     return (360.0 * zoomLevel) / (Math.Cos(MathRoutines.DegreesAsRadians(latitude)) * 6371000.0 * 2.0 * Math.PI);
                 return 0.0;
             }
@@ -2578,7 +2578,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            path += string.Format("/Process on {0}.txt", now);
+                            path += string.Format("/Process on {0}.txt", now.ToString("yyyy-MM-dd HH-mm-ss", CultureInfo.InvariantCulture));
                         }
 
                         using (StreamWriter outputFile = new StreamWriter(File.Create(path)))
