@@ -354,11 +354,11 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         {
             masterchart = chart;
             // This overload replaces the options with defaults and does not remove handlers from
-            // the previous options or chart first. The new zoombar is created but is not added to
-            // chartGrid here.
+            // the previous options or chart first.
             ZoomChartOptions = new ZoomBarOptions();
             Add_eventhandlers();
             create_zoombar();
+            chartGrid.Children.Add(zoombar);
             InvalidateRanges(masterchart.ViewXY.XAxes[0].Minimum, masterchart.ViewXY.XAxes[0].Maximum);
         }
         /// <summary>
@@ -375,6 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             ZoomChartOptions = options;
             Add_eventhandlers();
             create_zoombar();
+            chartGrid.Children.Add(zoombar);
             InvalidateRanges(masterchart.ViewXY.XAxes[0].Minimum, masterchart.ViewXY.XAxes[0].Maximum);
         }
 
@@ -564,7 +565,8 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             ChartEventMarker EventMarker1 = new ChartEventMarker() { VerticalPosition = ChartEventMarkerVerticalPosition.GraphCenter };
             using (MemoryStream memory = new MemoryStream())
             {
-                GetResourceImage("ZoombarRectangle.png").Save(memory, ImageFormat.Png);
+                using (System.Drawing.Image image = GetResourceImage("ZoombarRectangle.png"))
+                    image.Save(memory, ImageFormat.Png);
                 memory.Position = 0;
                 EventMarker1.Symbol.BitmapImage = System.Windows.Media.Imaging.BitmapFrame.Create(memory);
             }
@@ -583,7 +585,8 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             ElvaRo.WPF.ChartingMVVM.EventMarkers.ChartEventMarker EventMarker2 = new ElvaRo.WPF.ChartingMVVM.EventMarkers.ChartEventMarker() { VerticalPosition = ChartEventMarkerVerticalPosition.GraphCenter };
             using (MemoryStream memory = new MemoryStream())
             {
-                GetResourceImage("ZoombarRectangle.png").Save(memory, ImageFormat.Png);
+                using (System.Drawing.Image image = GetResourceImage("ZoombarRectangle.png"))
+                    image.Save(memory, ImageFormat.Png);
                 memory.Position = 0;
                 EventMarker2.Symbol.BitmapImage = System.Windows.Media.Imaging.BitmapFrame.Create(memory);
             }
@@ -813,9 +816,9 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 zoombar.ViewXY.ChartEventMarkers.DisposeAllAndClear();
                 created_view_stuff();
             }
-            // Markers 0 and 1 of the zoombar are the range handles. Copying starts at master index
-            // 2, so the master's first two markers are not copied.
-            for (int i = 2; i < masterchart.ViewXY.ChartEventMarkers.Count; i++)
+            // Markers 0 and 1 of the zoombar are the range handles; every master marker is copied
+            // after them.
+            for (int i = 0; i < masterchart.ViewXY.ChartEventMarkers.Count; i++)
             {
                 ElvaRo.WPF.ChartingMVVM.EventMarkers.ChartEventMarker Marker = new ElvaRo.WPF.ChartingMVVM.EventMarkers.ChartEventMarker(masterchart.ViewXY,
                     ConvertPointShape(masterchart.ViewXY.ChartEventMarkers[i].m_symbol),
@@ -1424,10 +1427,9 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 }
             }
             using (Stream imageStream = ass.GetManifestResourceStream(ResourceName))
+            using (Bitmap source = new Bitmap(imageStream))
             {
-                // The Bitmap is built while the stream is open and is returned after the stream is
-                // closed.
-                return new Bitmap(imageStream);
+                return new Bitmap(source);
             }
         }
 

@@ -1119,10 +1119,9 @@ namespace ElvaRo.WPF.Charting.CustomControls
 				m_zoomChart.ViewXY.ChartEventMarkers.DisposeAllAndClear();
 				InvalidateAutoranging();
 			}
-			// The loop starts at index 2 because the overview's first two event markers are its
-			// own range handles made by InvalidateAutoranging. Source markers at indices 0 and 1
-			// are therefore not copied.
-			for (int i = 2; i < m_chart.ViewXY.ChartEventMarkers.Count; i++)
+			// The overview's first two event markers are its own range handles made by
+			// InvalidateAutoranging; every source marker is copied after them.
+			for (int i = 0; i < m_chart.ViewXY.ChartEventMarkers.Count; i++)
 			{
 				var eventMarker = new ChartEventMarker(
 					m_chart.ViewXY,

@@ -1400,9 +1400,9 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 				innerChart2.m_viewXY.ChartEventMarkers.DisposeAllAndClear();
 				ChartEventMarkersToMarkers();
 			}
-			// Main chart markers are copied from index 2 onward. markerBegin and markerEnd were
-			// re-added first by ChartEventMarkersToMarkers.
-			for (int i = 2; i < innerChart1.m_viewXY.ChartEventMarkers.Count; i++)
+			// All main chart markers are copied. markerBegin and markerEnd were re-added first by
+			// ChartEventMarkersToMarkers.
+			for (int i = 0; i < innerChart1.m_viewXY.ChartEventMarkers.Count; i++)
 			{
 				ChartEventMarker newViewSeries = new ChartEventMarker(innerChart1.m_viewXY, CopyPointStyle(innerChart1.m_viewXY.ChartEventMarkers[i].m_symbol), innerChart1.m_viewXY.ChartEventMarkers[i].m_enumVertPosition, innerChart1.m_viewXY.ChartEventMarkers[i].m_bBindToXAxis, innerChart2.m_viewXY.XAxes[0], innerChart1.m_viewXY.ChartEventMarkers[i].m_dXValue, new ElvaRo.WinForms.Charting.Titles.EventMarkerTitle() { Visible = false }, new PointInt() { X = innerChart1.m_viewXY.ChartEventMarkers[i].m_offset.X, Y = innerChart1.m_viewXY.ChartEventMarkers[i].m_offset.Y })
 				{

@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         private void ZoomBar_PropertyChanged(object sender, ZoomBarOptions.PropertyChangedInOptions e)
         {
             m_chartSmaller.BeginUpdate();
-            if (e.PropToChange == PropertyToChange.ShowYAxisRange)
+            if (e.PropToChange == PropertyToChange.ShowYAxisRange && m_rectYRange != null)
             {
                 m_rectYRange.m_bVisible = m_zoomOptions.ShowYMinMax;
                 m_rectUpRange.m_bVisible = m_zoomOptions.ShowYMinMax;
@@ -219,7 +219,14 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             {
                 // Handlers move from the old options object to the new one, so the old object no
                 // longer drives this control.
-                UnInstallPropertyChanges();
+                if (m_zoomOptions != null)
+                {
+                    this.m_zoomOptions.SeriesToUse.PointlineSeries.PropertyChanged -= ZoomBar_PropertyChanged_SeriesToUse;
+                    this.m_zoomOptions.SeriesToUse.FreeformPointlineSeries.PropertyChanged -= ZoomBar_PropertyChanged_SeriesToUse2;
+                    this.m_zoomOptions.SeriesToUse.AreaSeries.PropertyChanged -= ZoomBar_PropertyChanged_SeriesToUse3;
+                    this.m_zoomOptions.SeriesToUse.HighlowSeries.PropertyChanged -= ZoomBar_PropertyChanged_SeriesToUse4;
+                    this.m_zoomOptions.PropertyChanged -= ZoomBar_PropertyChanged;
+                }
                 this.m_zoomOptions = value;
                 InstallPropertyChanges();
             }
@@ -265,6 +272,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         /// </summary>
         public ZoomBar()
         {
+            InitializeComponent();
             InitializeWithChart();
         }
 
@@ -496,6 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             CreateInnerLanneRen();
             // Unlike the constructors, this selects the new chart's whole X range.
             SetRange(m_chartLarger.m_viewXY.m_listXAxes[0].m_dMinimum, m_chartLarger.m_viewXY.m_listXAxes[0].m_dMaximum);
+            chartGrid.Children.Add(m_chartSmaller);
         }
 
         /// <summary>
@@ -511,6 +520,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             InstallPropertyChanges();
             CreateInnerLanneRen();
             SetRange(m_chartLarger.m_viewXY.m_listXAxes[0].m_dMinimum, m_chartLarger.m_viewXY.m_listXAxes[0].m_dMaximum);
+            chartGrid.Children.Add(m_chartSmaller);
         }
 
         /// <summary>
@@ -744,7 +754,9 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                     m_rectDownRange.Visible = true;
                     m_rectYRange.Visible = true;
                 }
+                m_chartLarger.m_viewXY.YAxes[0].RangeChanged -= OnLargerChartYRangeChanged;
                 m_chartLarger.m_viewXY.YAxes[0].RangeChanged += OnLargerChartYRangeChanged;
+                m_chartLarger.m_viewXY.XAxes[0].RangeChanged -= OnLargerChartXRangeChanged;
                 m_chartLarger.m_viewXY.XAxes[0].RangeChanged += OnLargerChartXRangeChanged;
             }
             else if (m_chartLarger.m_viewXY.YAxes.Count > 1 && m_zoomOptions.ShowYMinMax)
@@ -1017,8 +1029,10 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             };
             using (MemoryStream memory = new MemoryStream())
             {
-                System.Drawing.Image bitmap = getBitmapFromEmbededDLL();
-                bitmap.Save(memory, System.Drawing.Imaging.ImageFormat.Png);
+                using (System.Drawing.Image bitmap = getBitmapFromEmbededDLL())
+                {
+                    bitmap.Save(memory, System.Drawing.Imaging.ImageFormat.Png);
+                }
                 // The bitmap is re-encoded as PNG into memory so BitmapFrame can decode it from a
                 // stream; Position is reset to 0 so decoding starts at the first byte.
                 memory.Position = 0;
@@ -1050,8 +1064,10 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
 
             using (MemoryStream memory = new MemoryStream())
             {
-                System.Drawing.Image bitmap = getBitmapFromEmbededDLL();
-                bitmap.Save(memory, System.Drawing.Imaging.ImageFormat.Png);
+                using (System.Drawing.Image bitmap = getBitmapFromEmbededDLL())
+                {
+                    bitmap.Save(memory, System.Drawing.Imaging.ImageFormat.Png);
+                }
                 memory.Position = 0;
                 dragableRedBoundaryRight.Symbol.BitmapImage = BitmapFrame.Create(memory);
             }
@@ -1291,14 +1307,14 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             // Clearing the overview's markers also removes the two boundary markers, so their drag
             // handlers are detached first and UpdateBandsAndEventMarkers makes a new pair at the
             // current band edges.
-            if (m_chartLarger.m_viewXY.ChartEventMarkers.Count > 0)
+            if (m_chartLarger.m_viewXY.ChartEventMarkers.Count > 0 && dragableRedBoundaryLeft != null)
             {
                 dragableRedBoundaryLeft.DraggedByUser -= changableRedBoundary_DraggedByUser;
                 dragableRedBoundaryRight.DraggedByUser -= changableRedBoundary_DraggedByUser;
                 ChartObjectUtils.RemoveObjectFromlist(m_chartSmaller.m_viewXY.ChartEventMarkers);
                 UpdateBandsAndEventMarkers();
             }
-            for (int i = 2; i < m_chartLarger.m_viewXY.ChartEventMarkers.Count; i++)
+            for (int i = 0; i < m_chartLarger.m_viewXY.ChartEventMarkers.Count; i++)
             {
                 ChartEventMarker testi = new ChartEventMarker(m_chartLarger.m_viewXY, getPointShapeStyle(m_chartLarger.m_viewXY.ChartEventMarkers[i].m_symbol),
                     m_chartLarger.m_viewXY.ChartEventMarkers[i].m_enumVertPosition, m_chartLarger.m_viewXY.ChartEventMarkers[i].m_bBindToXAxis, m_chartSmaller.m_viewXY.XAxes[0], m_chartLarger.m_viewXY.ChartEventMarkers[i].m_dXValue, new Titles.EventMarkerTitle { Visible = false }, new PointInt { X = m_chartLarger.m_viewXY.ChartEventMarkers[i].m_offset.X, Y = m_chartLarger.m_viewXY.ChartEventMarkers[i].m_offset.Y });
@@ -2039,8 +2055,9 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 }
             }
             using (Stream stream = asm.GetManifestResourceStream(resourceName))
+            using (System.Drawing.Bitmap source = new System.Drawing.Bitmap(stream))
             {
-                return new System.Drawing.Bitmap(stream);
+                return new System.Drawing.Bitmap(source);
             }
         }
 
