@@ -263,6 +263,14 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
+        /// Hash based on the calendar day and volume, consistent with Equals.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return this.Date.Date.GetHashCode() ^ this.Volume.GetHashCode();
+        }
+
+        /// <summary>
         /// Every record yields the same empty text. None of the date, price or volume fields appear
         /// in the result.
         /// </summary>

@@ -237,8 +237,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 		}
 
 		/// <summary>
-		/// GetHashCode is not overridden alongside this, so equal values may hash differently in
-		/// dictionaries or sets.
+		/// GetHashCode is overridden alongside this, so equal values hash alike in dictionaries
+		/// or sets.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
@@ -257,6 +257,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// i.e. by reference, so two distinct but equal boxed numbers or built strings do not
 			// match.
 			return S.Close == this.Close && S.Date.Day == this.Date.Day && S.Date.Month == this.Date.Month && S.Date.Year == this.Date.Year && S.High == this.High && S.Low == this.Low && S.Open == this.Open && S.Tag == this.Tag && S.Transaction == this.Transaction && S.Volume == this.Volume;
+		}
+
+		/// <summary>
+		/// Hash based on the calendar day and volume, consistent with Equals.
+		/// </summary>
+		public override int GetHashCode()
+		{
+			return this.Date.Date.GetHashCode() ^ this.Volume.GetHashCode();
 		}
 
 		/// <summary>
