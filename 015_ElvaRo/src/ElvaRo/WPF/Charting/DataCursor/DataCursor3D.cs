@@ -1352,14 +1352,14 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 		/// <summary>
 		/// Fields marked NonSerialized come back as defaults, so they are rebuilt to the same
-		/// values the constructor sets. Configure3D is also recreated here, which replaces any
-		/// deserialized configuration.
+		/// values the constructor sets. Configure3D is made only when none was deserialized.
 		/// </summary>
 		[OnDeserialized]
 		private void OnDeserializedMethod(StreamingContext context)
 		{
 			this.rbpjl = new tawed();
-			this.m_configure = new Configure3D(this);
+			if (this.m_configure == null)
+				this.m_configure = new Configure3D(this);
 			this.rbpjq = new AxisLinePoints(this);
 
 			this.m_projectionDepth = 0.55f;

@@ -1002,12 +1002,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             p.Y += (float)(m_dAxisIndicatorWidth / 2);
             p.Z += d;
             coords[1] = m_view3D.ComputePositionScreen(p, m_fUnit).ToPointFloat3D();
-            // The third corner is set directly in screen space at the tip's X, shifted by half the
-            // width in Y and sharing the second corner's depth. This part is not projected from
-            // world space.
-            coords[2].X = coords[0].X;
-            coords[2].Y = coords[0].Y - (float)(m_dAxisIndicatorWidth / 2);
-            coords[2].Z = coords[1].Z;
+            // The third corner is offset by the full width in Y from the second corner in world
+            // space, then projected to screen space like the other corners.
+            p.Y -= (float)m_dAxisIndicatorWidth;
+            coords[2] = m_view3D.ComputePositionScreen(p, m_fUnit).ToPointFloat3D();
 
             rEngine.DrawTriangles(ref m_drawData3D.m_trianglesIdYAxisIndicator, m_drawData3D.m_vaYAxisIndicatorTriangleCoords, color.Color);
         }
@@ -1503,7 +1501,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         void OnDeserialization(System.Runtime.Serialization.StreamingContext sc)
         {
             m_drawData3D = new DataCursorDrawData3D();
-            m_configure = new Configure3D(this);
+            if (m_configure == null)
+            {
+                m_configure = new Configure3D(this);
+            }
             m_axisIndicatorCoords = new AxisIndicatorCoords3D(this);
             m_fUnit = 0.55f;
             m_strDefaultFormatX = "#,##0.0000000";
