@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             // Seeds the dependency properties from the fields so the property values match the
             // initial field state.
-            SetCurrentValue(ShowPolarAxisIndicatorProperty, this.m_bShowColorIndicator);
+            SetCurrentValue(ShowPolarAxisIndicatorProperty, this.m_bShowPolarAxisIndicator);
             SetCurrentValue(ShowResultTableProperty, this.m_bShowResultTable);
 
             SetCurrentValue(TrackingPointStyleProperty, this.m_trackingPointStyle);

@@ -136,9 +136,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         private void UpdateDependencyProperties()
         {
-            // This pushes m_bShowColorIndicator, not m_bShowPolarAxisIndicator. The indicator
-            // field is set to true in InitializeCursor, while the property default is false.
-            SetCurrentValue(ShowPolarAxisIndicatorProperty, m_bShowColorIndicator);
+            // This pushes m_bShowPolarAxisIndicator. The indicator field is set to true in
+            // InitializeCursor, while the property default is false.
+            SetCurrentValue(ShowPolarAxisIndicatorProperty, m_bShowPolarAxisIndicator);
             SetCurrentValue(DataCursor.ShowResultTableProperty, m_bShowResultTable);
             SetCurrentValue(TrackingPointStyleProperty, m_trackingPointStyle);
             SetCurrentValue(ConfigureProperty, m_Configure);
@@ -283,6 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // Text rotation follows the on-screen angle: degrees plus the axis' rendered offset
             // converted from radians, mirrored when the axis is reversed, and wrapped to [0, 360).
             m_angleLabelRotation = axis.m_bReversed ? (360.0 - angle + axis.m_dAngularAxisRenderedAngleRad * 180.0 / Math.PI) % 360 : (angle + axis.m_dAngularAxisRenderedAngleRad * 180.0 / Math.PI) % 360;
+            mucjh?.Dispose();
             mucjh = new jjkoa(this, null, angleText, m_angleLabelPosition, mucjq(),
                 m_Configure.m_bAngleLabelUseSeriesColor ? m_seriesColor : m_Configure.m_AngleLabelForeground,
                 jjkmq.mtsix, jjkmq.mtsix, m_angleLabelRotation <= 270 && m_angleLabelRotation % 360 >= 90 ? m_angleLabelRotation - 180 : m_angleLabelRotation, ref angleTextRect);
@@ -301,6 +302,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // The angle is first brought into [0, 360] so the flip test below also works for
             // negative rendered angles.
             double amplitudeAxisAngle = axis.AmplitudeAxisRenderedAngle < 0 ? axis.AmplitudeAxisRenderedAngle + 360 : axis.AmplitudeAxisRenderedAngle;
+            mucji?.Dispose();
             mucji = new jjkoa(this, null, amplitudeText, m_amplitudeLabelPosition, mucjq(),
                 m_Configure.m_bAmplitudeLabelUseSeriesColor ? m_seriesColor : m_Configure.m_AmplitudeLabelForeground,
                 jjkmq.mtsix, jjkmq.mtsix, amplitudeAxisAngle <= 360 && amplitudeAxisAngle >= 180 ? m_amplitudeLabelRotation - 180 : m_amplitudeLabelRotation, ref amplitudeTextRect);
@@ -762,8 +764,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                     m_amplitudeCircle.Dispose();
                 if (m_angleLine != null)
                     m_angleLine.Dispose();
-                // Rendered label texts are disposed here but not in FreeDrawData, so they live
-                // until the cursor is disposed.
+                // Rendered label texts are disposed here and when replaced, but not in
+                // FreeDrawData.
                 mucji?.Dispose();
                 mucjh?.Dispose();
                 m_Configure?.Dispose();
