@@ -287,10 +287,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         series.mtzpe = null;
                     }
 
-                    if (hasClipAreas)
+                    if (hasClipAreas && series.m_shadow.m_bVisible)
                     {
-                        // Each clip-area state opened above is closed here, whether shadows were
-                        // drawn or not.
+                        // The clip-area state opened for the shadow pass above is closed here,
+                        // only when shadows were drawn.
                         m_rd.mttdk();
                     }
 
