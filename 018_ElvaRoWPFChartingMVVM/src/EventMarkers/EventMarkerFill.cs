@@ -274,6 +274,12 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			evdFill.m_enumGradientFillType = source.m_enumGradientFillType;
 			evdFill.m_enumGradientDirection = source.m_enumGradientDirection;
 			evdFill.m_enumStyle = source.m_enumStyle;
+			evdFill.SetCurrentValue(BitmapProperty, evdFill.m_bitmapFill);
+			evdFill.SetCurrentValue(ColorProperty, evdFill.m_colorUI);
+			evdFill.SetCurrentValue(GradientColorProperty, evdFill.m_colorGradientUI);
+			evdFill.SetCurrentValue(GradientDirectionProperty, evdFill.m_enumGradientDirection);
+			evdFill.SetCurrentValue(GradientFillProperty, evdFill.m_enumGradientFillType);
+			evdFill.SetCurrentValue(StyleProperty, evdFill.m_enumStyle);
 			return evdFill;
 		}
 

@@ -310,6 +310,12 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             result.m_enumGradientDirection = ThatFill.m_enumGradientDirection;
             result.m_enumGradientFillType = ThatFill.m_enumGradientFillType;
             result.m_enumStyle = ThatFill.m_enumStyle;
+            result.SetCurrentValue(BitmapProperty, result.m_bitmapFill);
+            result.SetCurrentValue(ColorProperty, result.m_colorUI);
+            result.SetCurrentValue(GradientColorProperty, result.m_colorGradientUI);
+            result.SetCurrentValue(GradientDirectionProperty, result.m_enumGradientDirection);
+            result.SetCurrentValue(GradientFillProperty, result.m_enumGradientFillType);
+            result.SetCurrentValue(StyleProperty, result.m_enumStyle);
             return result;
         }
 
