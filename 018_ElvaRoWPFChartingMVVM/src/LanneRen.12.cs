@@ -72,9 +72,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			m_rd.SetTexture(0, -1);
 
+			polygons3DTransparent.Sort(amxrp);
+
 			int loopCount = 2;
-			// Two passes, opaque then transparent; transparent polygons are not sorted by distance
-			// here, only by list order.
+			// Two passes, opaque then transparent; transparent polygons are drawn back to front.
 			for (int loop = 0; loop < loopCount; loop++)
 			{
 				// loop == 0 draw opaque polygons

@@ -308,6 +308,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             m_rd.mudvy(0, -1);
 
+            Comparison<Polygon3D> oPolygonComparison = mtvkd;
+            listTransparentPolygons.Sort(oPolygonComparison);
+
             // Draw only visible polygons
             for (int i = 0; i < 2; i++)
             {
