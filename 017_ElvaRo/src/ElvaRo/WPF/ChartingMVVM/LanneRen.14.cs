@@ -1202,8 +1202,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // The blend mode changes before the label backgrounds are drawn. Leaving the additive
             // mode here would brighten the backgrounds.
-            m_rd.SetRenderState<BlendFactor>(RenderStateKind.SourceBlend, BlendFactor.One);
-            m_rd.SetRenderState<BlendFactor>(RenderStateKind.DestinationBlend, BlendFactor.SourceAlpha);
+            m_rd.SetRenderState<BlendFactor>(RenderStateKind.SourceBlend, BlendFactor.SourceAlpha);
+            m_rd.SetRenderState<BlendFactor>(RenderStateKind.DestinationBlend, BlendFactor.InverseSourceAlpha);
             m_rd.SetRenderState<BlendFactor>(RenderStateKind.SourceBlendAlpha, BlendFactor.InverseSourceAlpha);
             m_rd.SetRenderState<BlendFactor>(RenderStateKind.DestinationBlendAlpha, BlendFactor.InverseSourceAlpha);
 
