@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								if (roundItemBase is ElvaRo.WPF.ChartingMVVM.SeriesPolar.AreaSeriesPolar areaSeriesPolar2)
 								{
 									colorPrev = areaSeriesPolar2.muasc;
-									if (roundItemBase.IsHighlighted())
+									if (bIsHighlighted)
 									{
 										// The highlight colour is mixed 50/50 into the series' own
 										// colour for this frame only. The original value kept in
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										areaSeriesPolar2.muasc = colorPrev.mtssg(colorNow, 50.0);
 									}
 								}
-								else if (roundItemBase.IsHighlighted())
+								else if (bIsHighlighted)
 								{
 									PolarSeriesBase.m_lineStyle.mtsnw = colorPrev.mtssg(colorNow, 50.0);
 								}
