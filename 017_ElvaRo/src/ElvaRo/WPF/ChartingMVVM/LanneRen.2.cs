@@ -53,7 +53,25 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			// A false result means RenderFrameCore has already finished the frame itself (capture
 			// or incomplete frame) and released the lock, so the cleanup below is skipped.
-			if (!this.RenderFrameCore())
+			bool frameDone;
+			try
+			{
+				frameDone = this.RenderFrameCore();
+			}
+			catch
+			{
+				this.m_bWaitingForFrame = false;
+				if (this.m_renderState == RenderState.Rendering)
+				{
+					this.m_renderState = RenderState.Idle;
+				}
+				if (this.m_renderLock.IsHeld)
+				{
+					this.m_renderLock.Exit();
+				}
+				throw;
+			}
+			if (!frameDone)
 			{
 				return;
 			}
