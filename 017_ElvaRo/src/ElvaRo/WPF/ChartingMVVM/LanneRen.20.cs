@@ -150,8 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (renderMode == 0)
                     {
                         // A negative region index means no region is selected for this highlight
-                        // mode, so nothing is filled; the outline and title code below still index
-                        // the lists with it.
+                        // mode, so nothing is filled, outlined or titled in point render mode.
                         if (0 <= regionIndex)
                         {
                             if (enumSeries.muamf != null && enumSeries.muamf.Count > 0)
@@ -199,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
                     global::jjksk outlineGeometry = null;
-                    if (renderMode == 0 && enumSeries.muamh != null && enumSeries.muamh.Count > 0 && enumSeries.muamh[regionIndex].mtwzb.Count > 0)
+                    if (renderMode == 0 && 0 <= regionIndex && enumSeries.muamh != null && enumSeries.muamh.Count > 0 && enumSeries.muamh[regionIndex].mtwzb.Count > 0)
                     {
                         outlineGeometry = enumSeries.muamh[regionIndex].mtwzb[0];
                     }
@@ -219,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // after the outline and before the title is laid out.
                     m_rd.mttdk();
 
-                    if (enumSeries.muamn && enumSeries.m_title.m_bVisible)
+                    if (enumSeries.muamn && enumSeries.m_title.m_bVisible && (renderMode == 1 || 0 <= regionIndex))
                     {
                         bool autoPlace = enumSeries.m_title.m_bAutoPlacement && m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement;
 
@@ -241,21 +240,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                         float titleX = 0;
                         float titleY = 0;
 
-                        var polygonBounds = enumSeries.muaml[regionIndex];
-                        if (renderMode == 1)
-                            polygonBounds = enumSeries.muamm;
+                        var polygonBounds = enumSeries.muamm;
+                        if (renderMode == 0)
+                            polygonBounds = enumSeries.muaml[regionIndex];
 
                         if (enumSeries.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Left)
                         {
                             titleX = polygonBounds.Left;
                             if (outerBorder)
                                 titleX += borderWidth;
+                            horizAlign = Alignment.Far;
                         }
                         else if (enumSeries.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Right)
                         {
                             titleX = polygonBounds.Left + polygonBounds.Width;
                             if (outerBorder)
                                 titleX -= borderWidth;
+                            horizAlign = Alignment.Near;
                         }
                         else if (enumSeries.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Center)
                         {
@@ -506,16 +507,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (enumSeries.mtwmv == null || enumSeries.mtwmw == null)
                     enumSeries.muegn(m_viewXY);
 
-                // willBeEmpty is declared outside the loop, so once one collection reports it will
-                // be empty, all later collections in this call are skipped too.
-                if (enumSeries.mtwmv != axisX || willBeEmpty)
+                // willBeEmpty is reset for each collection, and only a collection that reports it
+                // will be empty is skipped.
+                if (enumSeries.mtwmv != axisX)
                     continue;
 
                 ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = enumSeries.mtwmw;
                 if (axisY != null)
                 {
                     // Check will be empty.
+                    willBeEmpty = false;
                     enumSeries.muaob(ref willBeEmpty);
+                    if (willBeEmpty)
+                        continue;
 
                     var seriesRect = baseRect;
                     float segmentTop, segmentHeight;
