@@ -487,7 +487,7 @@ namespace ElvaRo.WinForms.Charting {
 										SetWireframePaletteShaderValues(intensityGridSeries);
 										this.m_rd.CurrentEffectBegin();
 										this.m_rd.CurrentEffectBeginPass(0);
-										if (iPass == 0 && intensityGridSeries.naugd.Count > 0 && intensityGridSeries.naugd != null && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
+										if (iPass == 0 && intensityGridSeries.naugd != null && intensityGridSeries.naugd.Count > 0 && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
 											this.m_rd.DrawWithDrawData(intensityGridSeries.naugd[iIndx].paodn[0]);
 										}
 										if (iPass == 1 && intensityGridSeries.nauge != null) {
@@ -497,7 +497,7 @@ namespace ElvaRo.WinForms.Charting {
 										this.m_rd.CurrentEffectEnd();
 									}
 									else {
-										if (iPass == 0 && intensityGridSeries.naugd.Count > 0 && intensityGridSeries.naugd != null && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
+										if (iPass == 0 && intensityGridSeries.naugd != null && intensityGridSeries.naugd.Count > 0 && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
 											this.m_rd.DrawWithDrawData(intensityGridSeries.naugd[iIndx].paodn[0]);
 										}
 										if (iPass == 1 && intensityGridSeries.nauge != null) {

@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 									m_rd.mudvm();
 									m_rd.mudvo(0);
-									if (bufferIndex == 0 && intSeries.muaci.Count > 0 && intSeries.muaci != null && 0 < intSeries.muaci.Count
+									if (bufferIndex == 0 && intSeries.muaci != null && intSeries.muaci.Count > 0 && 0 < intSeries.muaci.Count
 											&& 0 < intSeries.muaci[iSurface].mtwzb.Count)
 									{
 										m_rd.mttde(intSeries.muaci[iSurface].mtwzb[0]);
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 								else
 								{
-									if (bufferIndex == 0 && intSeries.muaci.Count > 0 && intSeries.muaci != null && 0 < intSeries.muaci.Count
+									if (bufferIndex == 0 && intSeries.muaci != null && intSeries.muaci.Count > 0 && 0 < intSeries.muaci.Count
 											&& 0 < intSeries.muaci[iSurface].mtwzb.Count)
 									{
 										m_rd.mttde(intSeries.muaci[iSurface].mtwzb[0]);
