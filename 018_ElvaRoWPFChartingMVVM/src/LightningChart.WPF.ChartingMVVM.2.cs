@@ -53,10 +53,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (validseries.Count < 1) { return; }
 
             #region Draw to bitmap
-            // Series are drawn straight to the target unless enhanced anti-aliasing is None, or is
-            // IfNotSupportedByHardware while anfzw returns false. In those two cases they go
-            // through the off-screen blur overlay below.
-            if (!((m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.Off) ||
+            // Series are drawn straight to the target unless enhanced anti-aliasing is On, or is
+            // IfNotSupportedByHardware while the device has no anti-aliasing. In those two cases
+            // they go through the off-screen blur overlay below.
+            if (!((m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.On) ||
                  (m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.IfNotSupportedByHardware && (!m_rd.IsAntiAliasSupported()))))
             {
                 RenderPointLineSeries(validseries, graphIndex, axisX, destWidth, destHeight, false, highlightParam);

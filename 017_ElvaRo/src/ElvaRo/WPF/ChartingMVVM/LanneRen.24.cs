@@ -48,8 +48,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // Direct rendering is used when enhanced AA is off, or set to IfNotSupportedByHardware
             // while mudux reports true; every other setting takes the off-screen path.
-            if (!(this.m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.None ||
-                  (this.m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.IfNotSupportedByHardware && !this.m_rd.mudux())))
+            if (this.m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.Off ||
+                  (this.m_renderOptions.m_renderOptionsViewXY.m_enhancedAA == EnhancedAntiAliasing.IfNotSupportedByHardware && this.m_rd.mudux()))
             {
                 this.mtvri(lineSeriesBases, rangeIndex, axisX, minValue, maxValue, false, stage, -1);
             }
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									}
 								}
 								mtvsu(minValue, maxValue, series, rangeIndex, stage);
-								if (series.m_aClipAreas != null)
+								if (series.m_aClipAreas != null && 0 < series.m_aClipAreas.Count)
 								{
 									m_rd.mttdk();
 								}
