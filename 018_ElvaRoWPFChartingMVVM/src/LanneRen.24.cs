@@ -658,7 +658,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												paLowHighPositions,
 												pssLowPointsHighlighted.ToPointShapeData(),
 												series.m_bUserInteraction == false, false,
-												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
+												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
 
 											series.m_ddPointsListLow0[iPageIndex].AddDrawData(ddShapesLow);
 										}
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												arrayOfCoordinates,
 												pssHighPointsHighlighted.ToPointShapeData(),
 												series.m_bUserInteraction == false, false,
-												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
+												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
 
 											series.mtzyu[iPageIndex].AddDrawData(ddShapesHigh);
 										}
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												paLowHighPositions,
 												pssLowPointsHighlighted.ToPointShapeData(),
 												series.m_bUserInteraction == false, false,
-												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
+												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
 
 											series.mtzyt.Add(ddShapesLow);
 										}
@@ -695,7 +695,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												arrayOfCoordinates,
 												pssHighPointsHighlighted.ToPointShapeData(),
 												series.m_bUserInteraction == false, false,
-												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
+												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
 
 											series.mtzyv.Add(ddShapesHigh);
 										}

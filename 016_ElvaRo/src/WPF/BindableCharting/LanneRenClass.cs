@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.BindableCharting
 												paLowHighPositions.ToRenderingType(),
 												pssLowPointsHighlighted.ToPointShapeData(),
 												hls.m_bUserInteraction == false, false,
-												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
+												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
 
 											hls.m_ddPointsListLow0[iPageIndex].AddDrawData(ddShapesLow);
 										}
@@ -658,7 +658,7 @@ namespace ElvaRo.WPF.BindableCharting
 												arrayOfCoordinates.ToRenderingType(),
 												pssHighPointsHighlighted.ToPointShapeData(),
 												hls.m_bUserInteraction == false, false,
-												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
+												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
 
 											hls.m_ddPointsListHigh0[iPageIndex].AddDrawData(ddShapesHigh);
 										}
@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.BindableCharting
 												paLowHighPositions.ToRenderingType(),
 												pssLowPointsHighlighted.ToPointShapeData(),
 												hls.m_bUserInteraction == false, false,
-												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
+												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
 
 											hls.m_ddPointsListLow1.Add(ddShapesLow);
 										}
@@ -683,7 +683,7 @@ namespace ElvaRo.WPF.BindableCharting
 												arrayOfCoordinates.ToRenderingType(),
 												pssHighPointsHighlighted.ToPointShapeData(),
 												hls.m_bUserInteraction == false, false,
-												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
+												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
 
 											hls.m_ddPointsListHigh1.Add(ddShapesHigh);
 										}

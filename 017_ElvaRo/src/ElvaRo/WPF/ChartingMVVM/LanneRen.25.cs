@@ -461,13 +461,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 										if (highlightLow != null)
 										{
 											global::jjksk pointData = null;
-											this.m_rd.mttdy(ref pointData, lowPoints, global::jjkrh.mttlf(highlightLow), !series.m_bUserInteraction, false, highColors, pointColoringTarget);
+											this.m_rd.mttdy(ref pointData, lowPoints, global::jjkrh.mttlf(highlightLow), !series.m_bUserInteraction, false, lowColors, pointColoringTarget);
 											series.mtzys[bufferIndex].mtwyz(pointData);
 										}
 										if (highlightHigh != null)
 										{
 											global::jjksk pointData = null;
-											this.m_rd.mttdy(ref pointData, highPoints, global::jjkrh.mttlf(highlightHigh), !series.m_bUserInteraction, false, lowColors, pointColoringTarget);
+											this.m_rd.mttdy(ref pointData, highPoints, global::jjkrh.mttlf(highlightHigh), !series.m_bUserInteraction, false, highColors, pointColoringTarget);
 											series.mtzyu[bufferIndex].mtwyz(pointData);
 										}
 									}
@@ -476,13 +476,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 										if (highlightLow != null)
 										{
 											global::jjksk pointData = null;
-											this.m_rd.mttdy(ref pointData, lowPoints, global::jjkrh.mttlf(highlightLow), !series.m_bUserInteraction, false, highColors, pointColoringTarget);
+											this.m_rd.mttdy(ref pointData, lowPoints, global::jjkrh.mttlf(highlightLow), !series.m_bUserInteraction, false, lowColors, pointColoringTarget);
 											series.mtzyt.Add(pointData);
 										}
 										if (highlightHigh != null)
 										{
 											global::jjksk pointData = null;
-											this.m_rd.mttdy(ref pointData, highPoints, global::jjkrh.mttlf(highlightHigh), !series.m_bUserInteraction, false, lowColors, pointColoringTarget);
+											this.m_rd.mttdy(ref pointData, highPoints, global::jjkrh.mttlf(highlightHigh), !series.m_bUserInteraction, false, highColors, pointColoringTarget);
 											series.mtzyv.Add(pointData);
 										}
 									}
