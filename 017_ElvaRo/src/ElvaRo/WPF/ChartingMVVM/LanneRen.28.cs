@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         float pixelUpperSample = (float)Math.Round(xAxis.GetCoordinateOfValue((nMinIndex + 1) / dls.m_dSamplingFrequency + dls.m_dFirstSampleTimeStamp, axisXMin, axisXMax));
 
                         // On equal pixel distance the upper sample (nMinIndex + 1) is taken.
-                        if (Math.Abs(pixelLowerSample - r_digital.NearestX) < Math.Abs(pixelUpperSample - r_digital.NearestX))
+                        if (Math.Abs(pixelLowerSample - r_digital.NearestX) < Math.Abs(pixelUpperSample - r_digital.NearestX) || nMinIndex + 1 >= dls.m_lPointCount)
                         {
                             r_digital.MinIndex = nMinIndex;
                         }
