@@ -352,10 +352,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 
 
-						// This continue also skips restoring the viewport, so the graph viewport
-						// stays active for the cursors that follow.
+						// The viewport is restored before this continue, so the graph viewport
+						// does not stay active for the cursors that follow.
 						if (!bHasPoints && mtvti(cursorCoord))
 						{
+							mtuzw.MultiViewSetViewport(rectOld);
 							continue;
 						}
 
