@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         ElvaRo.RenderingDefinitions.PointFloat[] lowPositions = null;
                         int[] colorIndices = null;
-                        ElvaRo.RenderingDefinitions.PointFloat[] highPositions = series.mtzzr(minimum, maximum, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minimum, 1, out lowPositions, 0d, out colorIndices);
+                        ElvaRo.RenderingDefinitions.PointFloat[] highPositions = series.mtzzr(minimum, maximum, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, offset, 1, out lowPositions, 0d, out colorIndices);
                         if (highPositions != null)
                         {
                             // An AreaSeries never gets low markers, even when low points are

@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         if (highLowSeries.m_pointStyleHigh != null || highLowSeries.m_pointStyleLow != null) {
                                             PointFloat[] lowPoints = null;
                                             int[] colorIndices = null;
-                                            PointFloat[] highPoints = highLowSeries.mtzzr(minimum, maximum, mturc, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minimum, 1, out lowPoints, 0, out colorIndices);
+                                            PointFloat[] highPoints = highLowSeries.mtzzr(minimum, maximum, mturc, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, offset, 1, out lowPoints, 0, out colorIndices);
 
                                             if (highPoints != null) {
                                                 //Points styles to draw
