@@ -531,9 +531,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 						RectangleRD savedLabelRect = series.m_labelStyle.mtsnr;
 						// mtsnr temporarily holds the measured text size. The old value is put
 						// back, but only if the label passes the bounds test below.
-						series.m_labelStyle.mtsnr = this.mtuvd(series.m_aValues[rectIndex].Text, font);
-						jjkoa label = new jjkoa(series, null, series.m_aValues[rectIndex].Text, new PointFloat((float)labelX, labelY), font, series.m_labelStyle.mtsnw, (jjkmq)horizontalAlignment, (jjkmq)verticalAlignment, (double)series.m_labelStyle.m_dAngle, ref series.m_labelStyle.mtsnr);
-						label.mtsoa = this.mtuvd(series.m_aValues[rectIndex].Text, font);
+						series.m_labelStyle.mtsnr = this.mtuvd(series.m_aValues[valueIndex].Text, font);
+						jjkoa label = new jjkoa(series, null, series.m_aValues[valueIndex].Text, new PointFloat((float)labelX, labelY), font, series.m_labelStyle.mtsnw, (jjkmq)horizontalAlignment, (jjkmq)verticalAlignment, (double)series.m_labelStyle.m_dAngle, ref series.m_labelStyle.mtsnr);
+						label.mtsoa = this.mtuvd(series.m_aValues[valueIndex].Text, font);
 						PointFloat labelCenter = this.mtvij(label, this.mtuvd);
 						// Label rectangle: the rotated label's center plus or minus half the
 						// measured size.
