@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							break;
 						}
 						// A title is drawn here only when its text is non-empty.
-						if (entries[entryIndex].m_strItemText != null && entries[entryIndex].m_strItemText.Length > 0 && entries[entryIndex].m_bIsTitle)
+						if (entries[entryIndex].m_bIsTitle)
 						{
 							advanceSource = false;
 							string titleText = "";
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							RectangleRD titleSize = this.mtuvd.Invoke(titleText, legendBoxXY.m_layoutData.m_titleFont);
 							RectangleRD titleRect = new RectangleRD((float)titleX, (float)titleY, titleSize.Width, titleSize.Height);
 							// A title wholly outside the box is not added at all.
-							if (this.ClipToLegendBox(legendBoxXY, ref titleRect, false))
+							if (titleText.Length > 0 && this.ClipToLegendBox(legendBoxXY, ref titleRect, false))
 							{
 								// Shortened only when clipping left less width than the measured
 								// text needs, starting from titleX.
