@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 WaterfallSeries3D waterfallSeries = series as WaterfallSeries3D;
                 if (waterfallSeries.m_wireframeStyle != SurfaceWireframeType3D.None)
                 {
-                    strokePathList = GetPaletteStrokePathVertical(paletteXIn, paletteYIn, stepWidth, stepHeight, paletteWidth, paletteHeight, waterfallSeries.m_lineStyleWireframe,
+                    strokePathList = GetPaletteStrokePathVertical(paletteXIn, paletteYIn, stepWidth, stepHeight, waterfallSeries.m_lineStyleWireframe,
                         waterfallSeries.m_wireframeStyle, csteps, stepIndex, paletteWidth, paletteHeight, waterfallSeries.m_palette.m_type == PaletteType.Gradient, bIsOffline);
                 }
             }
