@@ -635,14 +635,24 @@ namespace ElvaRo.WPF.ChartingMVVM
 									if (drawBuffer != null)
 									{
 										series.mtzyt.Add(drawBuffer);
-										m_rd.mtten(series.m_pointStyleLow.m_bAntialiasing);
+										if (series.m_pointStyleLow != null)
+										{
+											m_rd.mtten(series.m_pointStyleLow.m_bAntialiasing);
+										}
 										m_rd.mttde(drawBuffer);
 									}
 									global::jjksk highPoints = m_rd.mtqhv(series.mtzyv, false, true);
 									if (highPoints != null)
 									{
 										series.mtzyv.Add(highPoints);
-										m_rd.mtten(series.m_pointStyleHigh.m_bAntialiasing);
+										if (series.m_pointStyleHigh != null)
+										{
+											m_rd.mtten(series.m_pointStyleHigh.m_bAntialiasing);
+										}
+										else if (series.m_pointStyle != null)
+										{
+											m_rd.mtten(series.m_pointStyle.m_bAntialiasing);
+										}
 										m_rd.mttde(highPoints);
 									}
 									if (overlayClipMask != null)
