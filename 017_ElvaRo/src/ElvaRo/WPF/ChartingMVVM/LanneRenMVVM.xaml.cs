@@ -568,6 +568,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						RestoreUpdateType(UpdateType);
 						ReportVectorFormatNotSupported();
+						return false;
 					}
 
 				try
@@ -1186,6 +1187,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						break;
 					}
 
+					stream.Position = 0;
 					System.Windows.Forms.Clipboard.SetImage(System.Drawing.Image.FromStream(stream));
 					stream.Close();
 
