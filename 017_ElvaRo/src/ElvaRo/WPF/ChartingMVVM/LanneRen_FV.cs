@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         mtvqp(axis, 0, iSweepMode, fX, m_viewXY.mtxxm.Height, i, axis.m_dMinimum, axis.m_dMaximum, labelDecimalsDefined, aligned, alignLabelsMinMax, isMainAxis, true, ref ticks2, ref ticks, ref listViewXYAxes, drawWithDirectX);
                         if (ticks2.Count > 0) { if (drawWithDirectX) m_rd.mttdr(ticks2, false); else mtuzw.mttdr(ticks2); }
                         //draw labels & gridlines & add labels to the list
-                        if (0 < listViewXYAxes.Count) m_viewXY.mtxxf.AddRange(listViewXYAxes);
+                        if (0 < listViewXYAxes.Count) { m_viewXY.mtxxf.AddRange(listViewXYAxes); listViewXYAxes.Clear(); }
                         ExtensionsClass.DisposeAllAndClear(ticks2);
                     }
                     else //part of the scaleBreaks area redrawn & part (rest) using slide
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 axis.mudcp.Width = iWidth2;
                             }
 
-                            if (drawWithDirectX) { if (0 < listViewXYAxes.Count) m_viewXY.mtxxf.AddRange(listViewXYAxes); m_rd.mttdv(RectangleRD.Empty); } else mtuzw.mttdv(RectangleRD.Empty);
+                            if (drawWithDirectX) { if (0 < listViewXYAxes.Count) { m_viewXY.mtxxf.AddRange(listViewXYAxes); listViewXYAxes.Clear(); } m_rd.mttdv(RectangleRD.Empty); } else mtuzw.mttdv(RectangleRD.Empty);
                             ExtensionsClass.DisposeAllAndClear(ticks21);
                         }
 
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 axis.mudcq.Width = iWidth3;
                             }
 
-                            if (drawWithDirectX) { if (0 < listGridStripLineLabels.Count) m_viewXY.mtxxf.AddRange(listGridStripLineLabels); m_rd.mttdv(RectangleRD.Empty); } else mtuzw.mttdv(RectangleRD.Empty);
+                            if (drawWithDirectX) { if (0 < listGridStripLineLabels.Count) { m_viewXY.mtxxf.AddRange(listGridStripLineLabels); listGridStripLineLabels.Clear(); } m_rd.mttdv(RectangleRD.Empty); } else mtuzw.mttdv(RectangleRD.Empty);
                             ExtensionsClass.DisposeAllAndClear(ticks3);
                         }
                     }
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             mtuzw.mttdr(ticks2);
                         }
                     }
-                    if (0 < listGridStripLineLabels.Count) m_viewXY.mtxxf.AddRange(listGridStripLineLabels);
+                    if (0 < listGridStripLineLabels.Count) { m_viewXY.mtxxf.AddRange(listGridStripLineLabels); listGridStripLineLabels.Clear(); }
                     ExtensionsClass.DisposeAllAndClear(ticks2);
                 }
                 // While mtuzk is set, the saved positions and alignments are written back to each
