@@ -33,12 +33,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Check for each X axis, if it is visible
                 foreach (AxisX axisX in m_viewXY.m_listXAxes)
                 {
-                    // axisX is null-checked only here. The accesses below do not guard it, so a
-                    // null entry in the X axis list throws.
-                    if (axisX != null)
+                    // A null entry in the X axis list is skipped.
+                    if (axisX == null)
                     {
-                        axisX.muegn(m_viewXY);
+                        continue;
                     }
+                    axisX.muegn(m_viewXY);
                     if (axisX.m_bVisible)
                     {
                         bLogarithmicAxis |= axisX.m_scaleType == ScaleType.Logarithmic;
