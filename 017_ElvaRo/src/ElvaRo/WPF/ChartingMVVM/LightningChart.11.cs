@@ -349,6 +349,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// outlines.
 				OffsetPolygons(region.mubru, map.mublz, map.mubma);
 				List<global::jjksk> item4 = new List<global::jjksk>(region.mubru);
+				if (region.mubrw != null)
+				{
+					global::jjkrh.mttkg(region.mubrw);
+				}
 				region.mubrw = m_rd.mtqhv(item4, false, false);
 				item4.Clear();
 				if (region.mubry != null)
