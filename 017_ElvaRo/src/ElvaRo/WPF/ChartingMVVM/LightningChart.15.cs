@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 float width = (float)label.m_size.Width;
                 label.m_size.Height = labelRect.Height;
                 float height = (float)label.m_size.Height;
-                RectangleRD oldClip = RectangleRD.Empty;
+                RectangleRD oldClip = m_rd.GetCurrentClip();
                 // The fallback area is the whole chart size and is used when there is no ViewXY.
                 RectangleRD viewportSeries = new RectangleRD(0, 0, Convert.ToSingle(mturc), Convert.ToSingle(mturb));
                 if (m_viewXY != null)
