@@ -808,10 +808,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 RenderVisual gridVisual;
                                 if (axisX.m_bCustomTicksEnabled)
                                 {
-                                    // This computes lengths from the unclipped tick vector while
-                                    // drawing clipped points, so the two arrays may differ in
-                                    // length when ticks fall outside.
-                                    int[] heights = axisX.GetCustomGridLineLengths(MajorTickVector, customTickGridLengths, customTickVisible, m_iHeight, m_iWidth, axisX.m_majorGrid);
+                                    // This computes lengths from the same clipped points that are
+                                    // drawn.
+                                    int[] heights = axisX.GetCustomGridLineLengths(majorGridPoints, customTickGridLengths, customTickVisible, m_iHeight, m_iWidth, axisX.m_majorGrid);
                                     gridVisual = m_wpfRenderer.DrawLines(ToWpfPoints(majorGridPoints, true), true, Style, false, heights);
                                 }
                                 else
@@ -1017,8 +1016,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             majorTickObjects.Add(null);
                         }
 
-                        // Cached major ticks are reused. Custom ticks are drawn into a temporary
-                        // object and released right after use.
+                        // Major tick geometry is released after use, so it is rebuilt each pass.
+                        // Custom ticks are drawn into a temporary object and released right after
+                        // use.
                         if (majorTickObjects[iAxisIndex] == null)
                         {
                             PointFloat[] majorTickLines = ClipVerticalLines(MajorTickVector, state.Left, state.Right);
@@ -1042,7 +1042,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                         {
                             m_rd.ApplyVisualObject(majorTickObjects[iAxisIndex]);
-                            GObject.DisposeGObject(majorTickObjects);
+                            GObject.DisposeGObject(majorTickObjects[iAxisIndex]);
+                            majorTickObjects[iAxisIndex] = null;
                         }
                     }
                     else
