@@ -1093,15 +1093,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 			}
 
-			// Here ancsv is tested before being reset, the reverse of the point-line path; a true
-			// value left from before stops this draw.
+			series.m_bCancelRendering = false;
+			series.muaob(ref series.m_bCancelRendering);
 			if ( !series.m_bVisible || series.m_axisY == null || series.m_bCancelRendering )
 			{
 				return;
 			}
 
-			series.m_bCancelRendering = false;
-			series.muaob(ref series.m_bCancelRendering);
 			amxyv( series, xMin, xMax, dataIndex, position );
 		}
 		#endregion

@@ -1063,15 +1063,12 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            // A set rbnuf flag from an earlier check skips the series before the flag is reset and
-            // checked again.
+            series.m_bCancelRendering = false;
+            series.RaiseBeforeSeriesRenderingEvent(ref series.m_bCancelRendering);
             if (!series.m_bVisible || series.m_axisY == null || series.m_bCancelRendering)
             {
                 return;
             }
-
-            series.m_bCancelRendering = false;
-            series.RaiseBeforeSeriesRenderingEvent(ref series.m_bCancelRendering);
 
             UpdateStockSeriesGeometry(series, visibleXMin, visibleXMax, segment, auxValue);
         }

@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					int pointsRefreshMode = 0;
 					if (0 == layer)
 					{
-						if (0 == series.muakb.Count)
+						if (0 == series.muakb[drawDataIndex].mtwzb.Count)
 						{
 							pointsRefreshMode = 1;
 						}
@@ -940,14 +940,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 			}
 
-			// A set muajw flag from an earlier call skips the update; otherwise it is reset and
-			// re-evaluated before rendering.
+			// The muajw flag is reset and re-evaluated in every call; a set flag skips the update.
+			series.muajw = false;
+			series.muaob(ref series.muajw);
 			if (!series.m_bVisible || null == series.mtwmw || series.muajw)
 			{
 				return;
 			}
-			series.muajw = false;
-			series.muaob(ref series.muajw);
 			mtvsb(series, xMin, xMax, layer, rangeParameter);
 		}
 	}
