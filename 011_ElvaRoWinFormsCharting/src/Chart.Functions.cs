@@ -965,9 +965,9 @@ namespace ElvaRo.WinForms.Charting
                clipSet = true;
             }
 
-            // Count is never negative, so this test passes whenever vumsz is not null, and the
-            // else branch runs only for a null vumsz.
-            if (xAxis.nvkuc.vumsz != null && 0 <= xAxis.nvkuc.vumsz.Count)
+            // Only a non-empty vumsz is drawn per segment; otherwise the full min-max range is
+            // drawn.
+            if (xAxis.nvkuc.vumsz != null && 0 < xAxis.nvkuc.vumsz.Count)
             {
                for (int i = 0; i < xAxis.nvkuc.vumsz.Count; i++)
                {

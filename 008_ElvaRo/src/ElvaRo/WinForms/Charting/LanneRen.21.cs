@@ -44,9 +44,9 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.SetClipRect(gridBounds);
 					bClipped = true;
 				}
-				// Count is never negative, so any non-null segment list takes this branch, and an
-				// empty list draws no grid.
-				if (axisX.navbq.yxkhn != null && 0 <= axisX.navbq.yxkhn.Count) {
+				// Only a non-empty segment list is drawn per segment; otherwise the full min-max
+				// range is drawn.
+				if (axisX.navbq.yxkhn != null && 0 < axisX.navbq.yxkhn.Count) {
 					for (int j = 0; j < axisX.navbq.yxkhn.Count; j++) {
 						// navbn holds the current segment index, which other drawing code reads.
 						axisX.navbn = j;

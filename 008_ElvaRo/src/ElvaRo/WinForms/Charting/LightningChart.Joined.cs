@@ -1328,7 +1328,7 @@ namespace ElvaRo.WinForms.Charting
                     lmtlq.dycla(rectGridSegmentClip);
                     bDrewSegment = true;
                 }
-                if (axisX.navbq.yxkhn != null && 0 <= axisX.navbq.yxkhn.Count)
+                if (axisX.navbq.yxkhn != null && 0 < axisX.navbq.yxkhn.Count)
                 {
                     for (int i = 0; i < axisX.navbq.yxkhn.Count; i++)
                     {

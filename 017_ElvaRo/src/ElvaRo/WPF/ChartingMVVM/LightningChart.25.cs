@@ -41,9 +41,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     mtuzw.mttdv(newClip);
                     bsegm = true;
                 }
-                // The count check is always true, so any non-null mtwxz list, even an empty one,
-                // uses the per-item loop, and an empty list draws nothing for that axis.
-                if (axisX.mudcu.mtwxz != null && 0 <= axisX.mudcu.mtwxz.Count)
+                // Only a non-empty mtwxz list uses the per-item loop; otherwise the full min-max
+                // range is drawn for that axis.
+                if (axisX.mudcu.mtwxz != null && 0 < axisX.mudcu.mtwxz.Count)
                 {
                     for (int j = 0; j < axisX.mudcu.mtwxz.Count; ++j)
                     {
@@ -1072,7 +1072,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // after this reshape.
                 mtuyc = true;
                 mtvpb();
-                mtvua(map, GISVisibilityCondition, map.mubla.Length - 1);
+                mtvua(map, Math.Max(0, GISVisibilityCondition), map.mubla.Length - 1);
             }
         }
         /// <summary>
