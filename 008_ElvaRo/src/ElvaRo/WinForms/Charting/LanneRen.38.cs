@@ -803,13 +803,13 @@ namespace ElvaRo.WinForms.Charting
 
 			// Draw using bufferized, sorted and preprocessed data.
 			int neIndex = -1;
-			// neIndex counts positions in the sorted list, so with z-ordering it may not match the
-			// order used when the data was generated.
+			// neIndex is the series' position in seriesList, the order used when the data was
+			// generated, also when z-ordering sorts the draw order.
 			IList<SeriesXY.BlockSeriesBase> sortedSeries = this.m_viewXY.m_bApplyZIndex ? seriesList.OrderBy( s => s.m_iZIndex ).ToList<SeriesXY.BlockSeriesBase>() : seriesList;
             
             foreach ( ElvaRo.WinForms.Charting.SeriesXY.BlockSeriesBase ser in sortedSeries )
 			{
-				neIndex++;
+				neIndex = seriesList.IndexOf( ser );
 				if ( ( ser.m_bVisible ) && ( ser.m_iAssignXAxisIndex >= 0 ) && ( ser.m_iAssignYAxisIndex >= 0 ) )
 				{
 					// Check Do draw block if allowed and there is something to draw.
@@ -820,11 +820,11 @@ namespace ElvaRo.WinForms.Charting
 						if ( ( builtAxisY != null ) && ( ser.natkp != null ) )
 						{
 							// Get current tick.
-							Lcal axisSegment = axisX.navbq.yxkhn[ axisX.navbn ];
+							int tickCount = axisX.navbq.yxkhn.Count;
+							Lcal axisSegment = ( ( axisX.navbn >= 0 ) && ( axisX.navbn < tickCount ) ) ? axisX.navbq.yxkhn[ axisX.navbn ] : null;
 
 							// Initial clip value is X-axis segment area.
-							ElvaRo.RenderingDefinitions.RectangleRD neSecondaryClipRegion = axisSegment.oqoit;
-							int tickCount = axisX.navbq.yxkhn.Count;
+							ElvaRo.RenderingDefinitions.RectangleRD neSecondaryClipRegion = axisSegment != null ? axisSegment.oqoit : neDefaultClip;
 							if ( ( axisX.navbn >= 0 ) && ( axisX.navbn < tickCount ) )
 							{
 								neSecondaryClipRegion.Intersect( neDefaultClip );
@@ -847,7 +847,7 @@ namespace ElvaRo.WinForms.Charting
                                         // When the border is drawn behind the series, the clip is
                                         // held to the X segment width rather than the full view
                                         // width.
-                                        if ( !m_viewXY.Border.m_RenderBehindSeries )
+                                        if ( !m_viewXY.Border.m_RenderBehindSeries || axisSegment == null )
                                         {
                                             eqclipShell = new ElvaRo.RenderingDefinitions.RectangleRD( this.m_viewXY.natrc.Left, maSegmentTop, this.m_viewXY.natrc.Width, maSegmentHeight );
                                         }

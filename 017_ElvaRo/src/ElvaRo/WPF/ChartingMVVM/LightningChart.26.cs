@@ -37,6 +37,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             float markerHeight;
             int[] ids;
             PointFloat[] points = mtvjl(axisX, axisY, stackIndex, out markerTop, out markerHeight, out ids);
+            if (ids == null || ids.Length == 0)
+            {
+                ma.mucdp = -1000;
+                return;
+            }
             jjkqy segment = null;
             
             // A single id goes through the overload that returns a new segment. Several ids fill
@@ -487,8 +492,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     bool rightAxis = axisX.mudds(axisXAssingIndex);
 
                     // The series' scroll origin, first index and, for freeform series, the
-                    // extra-point count are swapped out for this draw. They are restored inside
-                    // the path loop only when the axis is not on the right.
+                    // extra-point count are swapped out for this draw. They are restored only
+                    // when the axis is not on the right.
                     double lsXAxisAssingOldStackOffsetCorrected = ls.muakf;
                     int lsIndexFirstPointOldStackOffsetCorrected = ls.mtzrn;
                     int extraPointsRendered = 0;
@@ -515,7 +520,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                     List<PointFloat[]> segments = ls.muejo(graphForceToValueStart, graphForceToValueStop, this.mturc, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, axisXAssingIndex, graphForceToValueDiff, scrollEarlierPointCount, 0, false, out drawPointIds, true);
 
                     if (segments == null)
-                        continue;
+                    {
+                        if (!rightAxis)
+                        {
+                            ls.muakf = lsXAxisAssingOldStackOffsetCorrected;
+                            ls.mtzrn = lsIndexFirstPointOldStackOffsetCorrected;
+                            if (plsf != null)
+                                plsf.mtzvp = extraPointsRendered;
+                        }
+                        segments = new List<PointFloat[]>();
+                    }
 
                     if (clipCalculatedToSegment)
                     {
@@ -748,9 +762,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             foreach (var si in seriesByZ)
             {
-                // The counter moves up before the visibility checks, so skipped series still take
-                // a slot and the indexes match the batch arrays.
-                linesDrawOrder++;
+                // The slot is the series' list position, taken before the visibility checks, so
+                // the indexes match the batch arrays.
+                linesDrawOrder = series.IndexOf(si);
 
 
                 if (!si.m_bVisible)
@@ -765,11 +779,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (axisY == null || si.mtwmv == null)
                     continue;
 
-                // The stack is read before the range check on mudcr below. The intersection is
+                // The stack is read only when mudcr is in range. The intersection is
                 // applied only when the index is in range.
-                jjkut stackX = axisX.mudcu.mtwxz[axisX.mudcr];
+                jjkut stackX = (0 <= axisX.mudcr && axisX.mudcr < axisX.mudcu.mtwxz.Count) ? axisX.mudcu.mtwxz[axisX.mudcr] : null;
 
-                RectangleRD rectAxisXStack = stackX.mtwyo;
+                RectangleRD rectAxisXStack = stackX != null ? stackX.mtwyo : clipRect;
 
                 int axisXStackStart = axisX.mudcu.mtwxz.Count;
                 if (0 <= axisX.mudcr && axisX.mudcr < axisXStackStart)
@@ -791,7 +805,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             RectangleRD segment = new RectangleRD();
                             // When the border is drawn behind the series, the clip is limited to
                             // the stack's own width, not the whole graph area.
-                            if (!m_viewXY.Border.m_RenderBehindSeries)
+                            if (!m_viewXY.Border.m_RenderBehindSeries || stackX == null)
                                 segment = new RectangleRD(m_viewXY.mtxxn.Left, markerTop, m_viewXY.mtxxn.Width, markerHeight);
                             else
                                 segment = new RectangleRD(stackX.mtwyo.X, markerTop, stackX.mtwyo.Width, markerHeight);
