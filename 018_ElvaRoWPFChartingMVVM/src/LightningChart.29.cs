@@ -170,9 +170,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD origClip = this.m_rdGDI.GetClipRect();
                     this.m_rdGDI.SetClipRect(new RectangleRD(xStart, graphTop, xEnd - xStart, graphBottom - graphTop - 1));
                     this.m_rdGDI.DrawPrimitive(e, true); // draw lines inside.
-                    e.Dispose();
                     this.m_rdGDI.SetClipRect(origClip);
                 }
+                e.Dispose();
             }
             else if (breakRange.m_style != AxisRangeGapStyle.None)
             {

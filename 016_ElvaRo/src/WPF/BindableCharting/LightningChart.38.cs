@@ -156,11 +156,9 @@ namespace ElvaRo.WPF.BindableCharting
                     RectangleRD rdCurrentClip = m_rdGDI.GetClipRect();
                     m_rdGDI.SetClipRect(new RectangleRD(fX, fTop, fX2 - fX, fBottom - fTop - 1));
                     m_rdGDI.DrawWithDrawData(dd);
-                    // The draw data is disposed only inside this branch, so when the gap is
-                    // clamped away it is left to be released elsewhere.
-                    dd.Dispose();
                     m_rdGDI.SetClipRect(rdCurrentClip);
                 }
+                dd.Dispose();
             }
             else if (er.m_style != AxisRangeGapStyle.Jump)
             {

@@ -748,10 +748,9 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rdGDI.GetClipRect();
                 this.m_rdGDI.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(gapLeft, top, gapRight - gapLeft, bottom - top - 1));
                 this.m_rdGDI.DrawWithDrawData(linesPath, true);
-                // The path is disposed only when the gap was drawn.
-                linesPath.Dispose();
                 this.m_rdGDI.SetClipRect(previousClip);
             }
+            linesPath.Dispose();
             break;
         default:
             // Styles other than None are reported as an information message instead of being

@@ -767,10 +767,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					RectangleRD rectDestBackUp = mtuzw.mttdu();
 					mtuzw.mttdv(new RectangleRD(x, gridTop, (rightCoord - x), (gridBottom - gridTop - 1)));
 					mtuzw.mttde(lineDiagonal, true);
-					// lineDiagonal is disposed only inside this branch.
-					lineDiagonal.Dispose();
 					mtuzw.mttdv(rectDestBackUp);
 				}
+				// lineDiagonal is disposed whether or not it was drawn.
+				lineDiagonal.Dispose();
 			}
 			else
 				if (scaleBreak.m_style != AxisRangeGapStyle.None)
