@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 pointsNoMargin = new PointFloat[iPointWanted * 2];
                 int k = 0;
-                for (int i = 0; i < iPointCount; i += 2)
+                for (int i = 0; i + 1 < iPointCount; i += 2)
                 {
                     if (bIsVertical)
                     {
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // determine Start X
             if (ChartTools.CalcRealNum(axis.m_miniScale.m_dStartXAxis))
             {
-                if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
+                if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left || axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center || axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
                 {
                     if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
                         iStartX = m_viewXY.m_iMarginLeft + axis.m_miniScale.m_offset.X;
@@ -216,14 +216,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         iStartX = (int)((m_viewXY.m_iMarginLeft + mturc - m_viewXY.m_iMarginRight) / 2) + axis.m_miniScale.m_offset.X - iMatrixLengthX / 2;
                     else if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
                         iStartX = mturc - m_viewXY.m_iMarginRight + axis.m_miniScale.m_offset.X - iMatrixLengthX;
-                    // In the aligned branch referencePointX is added twice in total, here and
-                    // again after the if/else.
                     iStartX += referencePointX;
                 }
                 else
                     iStartX = (int)axisx.ConvToScreen(axis.m_miniScale.m_dStartXAxis,false);
-
-                iStartX += referencePointX;
             }
             else
                 iStartX = (int)axisx.ConvToScreen(axis.m_miniScale.m_dStartXAxis, false);
@@ -232,7 +228,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (ChartTools.CalcRealNum(axis.m_miniScale.m_dStartYAxis))
             {
                 // For Top alignment, fRXEnd is used as the top edge and fRYEnd as the bottom edge.
-                if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
+                if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Top || axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Center || axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
                 {
                     if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
                         fStartY = fRXEnd + axis.m_miniScale.m_offset.Y;
@@ -244,11 +240,6 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                     fStartY = axis.ConvToScreen(axis.m_miniScale.m_dStartYAxis);
-
-                // The reference offsets are added again here, on top of any added inside the
-                // aligned branch.
-                iStartX += referencePointX;
-                fStartY += referencePointY;
             }
             else
                 fStartY = axis.ConvToScreen(axis.m_miniScale.m_dStartYAxis);
