@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             legendBoxTextBackgroundLowerArray.Add(new TextBackground(lgs, null, from, v0,
                                 titleFont, textForeColor, LabelAlignment.Near, LabelAlignment.Near, 0,
-                                ref legendBoxTextLowerArray[i].m_iLabelIndex));
+                                ref legendBoxTextLowerArray[legendBoxTextLowerArray.Count - 1].m_iLabelIndex));
 
                             titleTotalHeight += h;
                             var rect = mtuvd(from, titleFont);
@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         legendBoxTextBackgroundLowerArray.Add(new TextBackground(lgs, null, from, v0,
                             titleFont, textForeColor, LabelAlignment.Near, LabelAlignment.Far,
-                            90, ref legendBoxTextLowerArray[i].m_iLabelIndex));
+                            90, ref legendBoxTextLowerArray[legendBoxTextLowerArray.Count - 1].m_iLabelIndex));
 
                         var rect2 = mtuvd(from, titleFont);
                         titleTotalWidth += (int)rect2.Height;
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         legendBoxTextBackgroundLowerArray.Add(new TextBackground(lgs, null, from,
                             new PointFloat(iOffsetX + titleTextOffset.X, iOffsetY + (i + sum) * h + titleTextOffset.Y),
                             titleFont, textForeColor, LabelAlignment.Near, LabelAlignment.Near, 0,
-                            ref legendBoxTextLowerArray[i].m_iLabelIndex));
+                            ref legendBoxTextLowerArray[legendBoxTextLowerArray.Count - 1].m_iLabelIndex));
                     }
                 }
             }
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     legendBoxTextBackgroundLowerArray.Add(new TextBackground(lgs, null, from,
                         new PointFloat(iOffsetX + (i + sum) * h + titleTextOffset.X, iOffsetY + titleTextOffset.Y),
                         titleFont, textForeColor, LabelAlignment.Near, LabelAlignment.Far, 90,
-                        ref legendBoxTextLowerArray[i].m_iLabelIndex));
+                        ref legendBoxTextLowerArray[legendBoxTextLowerArray.Count - 1].m_iLabelIndex));
                 }
             }
 
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             var itemsCount = 0;
             var fl2 = palette.IsLogScale();
 
-            double m = 1;
+            double m = l[0].m_dMaxValue - palette.m_dMinValue;
             double fSum;
 
             LegendLabelShowMode legLabelMode = palette.m_LegendLabelShowMode;
@@ -418,9 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 default:
                     // Linear mode: the first step's width is its value span over the whole palette
-                    // span, scaled to the bar length f. m stays 1 here, so the first step gets f /
-                    // d pixels per unit of span only when d is the value range; d of zero divides
-                    // by zero.
+                    // span, scaled to the bar length f; d of zero divides by zero.
                     fSum = f * m / d;
                     break;
                 case LegendLabelShowMode.ValueDependedLogarithmical:
