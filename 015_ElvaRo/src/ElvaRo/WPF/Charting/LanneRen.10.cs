@@ -413,9 +413,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 
 				foreach (ElvaRo.WPF.Charting.Views.View3D.VolumeModel m in volList)
 				{
-					// Assumes every visible model got render data in the loop above; a model whose
-					// data is still null after the rebuild would fail here.
-					if (m.Visible)
+					if (m.Visible && m.m_volume != null)
 					{
 						// Assigns the mode flag on the render data and keeps it for accumulating
 						// the frame-wide approximation flag.

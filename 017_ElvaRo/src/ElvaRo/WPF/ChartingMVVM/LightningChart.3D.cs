@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 foreach (VolumeModel vm in vml)
                 {
-                    if (vm.Visible)
+                    if (vm.Visible && vm.mtzjh != null)
                     {
                         // Records the transparency mode on the geometry and sets the chart flag
                         // when any model needs shader approximation; that flag makes every model
