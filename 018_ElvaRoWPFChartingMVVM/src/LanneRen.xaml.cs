@@ -675,9 +675,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 
                 foreach (MeshModel model in modelList) {
-                    // This pass has no null check on the model, unlike the first pass, and
-                    // additionally skips models whose mesh is still null after the rebuild.
-                    if (model.m_bVisible && model.m_meshModelRenderingOrder == renderingOrder && model.m_mesh != null) {
+                    // Like the first pass this skips null entries, and it also skips models whose
+                    // mesh is still null after the rebuild.
+                    if (model != null && model.m_bVisible && model.m_meshModelRenderingOrder == renderingOrder && model.m_mesh != null) {
                         // Ambient and specular default to white and keep those values when fill is
                         // off; they feed the DiffuseColor and SpecularColor effect values for
                         // textured models.

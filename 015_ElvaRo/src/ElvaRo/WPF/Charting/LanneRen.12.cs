@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.Charting {
                 m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 
                 foreach (MeshModel model in models) {
-                    if (!model.m_bVisible || model.m_meshModelRenderingOrder != renderingOrder || model.m_mesh == null) {
+                    if (model == null || !model.m_bVisible || model.m_meshModelRenderingOrder != renderingOrder || model.m_mesh == null) {
                         continue;
                     }
                     // set material

@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             foreach (ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel model in models)
             {
-                if (!model.m_bVisible || model.m_meshModelRenderingOrder != renderingOrder || model.mtyxb == null)
+                if (model == null || !model.m_bVisible || model.m_meshModelRenderingOrder != renderingOrder || model.mtyxb == null)
                 {
                     continue;
                 }
