@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting
 
         void UpdateRectangle()
         {
-            m_rectGraph = new ElvaRo.RenderingDefinitions.RectangleRD(((float)m_viewXY.m_iMarginLeft), ((float)m_viewXY.m_iMarginTop), ((float)(m_iChartWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginLeft)), ((float)(m_iChartHeight - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom)));
+            m_rectGraph = new ElvaRo.RenderingDefinitions.RectangleRD(((float)m_viewXY.m_iMarginLeft), ((float)m_viewXY.m_iMarginTop), ((float)(m_iChartWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight)), ((float)(m_iChartHeight - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom)));
         }
 
         // SaveLegendBoxDraggingInfoBeforeOnSize / UpdateLegendBoxDraggingInfoAfterOnSize (first commit; LanneRen.3 calls them as ibihs/ibiht

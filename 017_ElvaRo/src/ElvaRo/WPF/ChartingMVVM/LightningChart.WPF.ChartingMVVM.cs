@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         }
         private void mtvcz()
         {
-            mtuqy = new RectangleRD(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, mturc - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginLeft, mturb - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
+            mtuqy = new RectangleRD(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, mturc - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, mturb - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
         }
         private void mtvda()
         {
@@ -251,6 +251,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
             float width2, height2;
             width2 = rectBounds.Width;
             height2 = rectBounds.Height;
+            width = rectBounds.Width;
+            height = rectBounds.Height;
             PointFloat coords = new PointFloat(rectBounds.X + width2 / 2.0f, rectBounds.Y + height2 / 2.0f);
             switch (fill.m_enumGradientFillType)
             {
