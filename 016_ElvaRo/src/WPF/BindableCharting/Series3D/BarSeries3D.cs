@@ -407,28 +407,28 @@ namespace ElvaRo.WPF.BindableCharting.Series3D {
 		#region DATA
 
 		public double GetXValue(int valueIndex) {
-			if (0 <= valueIndex && valueIndex < m_aValues.Count) {
+			if (m_aValues != null && 0 <= valueIndex && valueIndex < m_aValues.Count) {
 				return m_aValues[valueIndex].X;
 			}
 			return 0.0;
 		}
 
 		public double GetYValue(int valueIndex) {
-			if (0 <= valueIndex && valueIndex < m_aValues.Count) {
+			if (m_aValues != null && 0 <= valueIndex && valueIndex < m_aValues.Count) {
 				return m_aValues[valueIndex].Y;
 			}
 			return 0.0;
 		}
 
 		public double GetZValue(int valueIndex) {
-			if (0 <= valueIndex && valueIndex < m_aValues.Count) {
+			if (m_aValues != null && 0 <= valueIndex && valueIndex < m_aValues.Count) {
 				return m_aValues[valueIndex].Z;
 			}
 			return 0.0;
 		}
 
 		public string GetText(int valueIndex) {
-			if (0 <= valueIndex && valueIndex < m_aValues.Count) {
+			if (m_aValues != null && 0 <= valueIndex && valueIndex < m_aValues.Count) {
 				return m_aValues[valueIndex].Text;
 			}
 			return "";
