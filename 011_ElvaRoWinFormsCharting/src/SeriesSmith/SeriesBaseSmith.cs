@@ -314,11 +314,10 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                                 {
                                     if ((int)p.Y + (m_pointStyle.Height / 2.0 + m_pointStyle.m_dBorderWidth / 2 + high) > mousePosition.Y)//Top limit
                                     {
-                                        nearestCoord = new PointFloat(mousePosition.X, mousePosition.Y); //place the marker into point
+                                        nearestCoord = new PointFloat(p.X, p.Y); //place the marker into point
                                         result = new PointDouble3D(points[i].m_Img, points[i].m_Real, Double.NaN);
-                                        // The distance is always 0, because nearestCoord was just
-                                        // set to the mouse position; later hits overwrite earlier
-                                        // ones, so the last matching point wins.
+                                        // Later hits overwrite earlier ones, so the last matching
+                                        // point wins.
                                         dMaxDistance = MathRoutines.RelativeDistanceOfPoints(mousePosition, nearestCoord);
                                         iIndex = i;
 

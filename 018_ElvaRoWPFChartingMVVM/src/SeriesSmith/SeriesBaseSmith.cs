@@ -349,11 +349,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                             ((int)pt.Y - (m_pointStyle.m_dHeight / 2d + m_pointStyle.m_dBorderWidth / 2d + highlightDelta)) < (mouseCoord.Y) &&
                         ((int)pt.Y + (m_pointStyle.Height / 2d + m_pointStyle.m_dBorderWidth / 2d) + highlightDelta) > (mouseCoord.Y))
                         {
-                            nearestCoord = new PointFloat(mouseCoord.X, mouseCoord.Y);
+                            nearestCoord = new PointFloat(pt.X, pt.Y);
                             // The components are stored here in imaginary, real order.
                             result = new PointDouble3D(points[i].m_Img, points[i].m_Real, double.NaN);
-                            // The distance is always zero, because nearestCoord was just set to
-                            // the mouse position.
                             distanceMin = MathRoutines.RelativeDistanceOfPoints(mouseCoord, nearestCoord);
                             index = i;
                             bNearestSolved = true;

@@ -434,13 +434,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesSmith
                           && (int)pt.Y - (m_pointStyle.m_dHeight / 2 + m_pointStyle.m_dBorderWidth / 2 + highlightSizeIncrease) < pos.Y
                           && (int)pt.Y + (m_pointStyle.Height / 2 + m_pointStyle.m_dBorderWidth / 2 + highlightSizeIncrease) > pos.Y))
                         {
-                            screenCoordinates = new ElvaRo.RenderingDefinitions.PointFloat(pos.X, pos.Y);
+                            screenCoordinates = new ElvaRo.RenderingDefinitions.PointFloat(pt.X, pt.Y);
                             // Note that the imaginary part is placed first and the real part
                             // second here, the reverse of the snap branch.
                             result = new PointDouble3D(pnts[i].ImgValue, pnts[i].RealValue, double.NaN);
 
-                            // The distance is from pos to itself, so any marker hit sets the
-                            // minimum to zero and the line search below is skipped.
+                            // The distance is from pos to the marker centre; any marker hit
+                            // skips the line search below.
                             minDistance = MathRoutines.RelativeDistanceOfPoints(pos, screenCoordinates);
                             index = i;
                             pointsFound = true;

@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                             (int)pt2.Y - (m_pointStyle.m_dHeight / 2 + m_pointStyle.m_dBorderWidth / 2 + iHighlightPixels) < pt.Y &&
                             (int)pt2.Y + (m_pointStyle.Height / 2 + m_pointStyle.m_dBorderWidth / 2 + iHighlightPixels) > pt.Y)
                         {
-                            ptFound = new PointFloat(pt.X, pt.Y);
+                            ptFound = new PointFloat(pt2.X, pt2.Y);
                             foundPointDouble = new PointDouble3D(localPoints[index].m_Img, localPoints[index].m_Real, double.NaN);
                             foundPointDouble.Tag = localPoints[index].Tag;
                             distancePixels = MathRoutines.RelativeDistanceOfPoints(pt, ptFound);
