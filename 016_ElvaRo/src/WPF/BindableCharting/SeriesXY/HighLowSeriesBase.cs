@@ -3496,7 +3496,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
       if (impl.m_colorExceed == value)
         return;
 
-      impl.m_colorExceed = value;
+      impl.SetExceedColor((System.Windows.Media.Color)e.NewValue);
 
       impl.InvalidateChart(32);
     }
@@ -3513,7 +3513,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
       if (impl.m_colorDeceed == value)
         return;
 
-      impl.m_colorDeceed = value;
+      impl.SetDeceedColor((System.Windows.Media.Color)e.NewValue);
 
       impl.InvalidateChart(32);
     }
@@ -3579,7 +3579,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
       if (impl.m_colorSimpleHighlight == value)
         return;
 
-      impl.m_colorSimpleHighlight = value;
+      impl.SetSimpleHightLightColor((System.Windows.Media.Color)e.NewValue);
 
       impl.InvalidateChart(32);
     }

@@ -2824,7 +2824,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
 
-            s.m_colorExceed = value;
+            s.SetExceedColorUI((System.Windows.Media.Color)e.NewValue);
             s.InvalidateChart(32u, null);
         }
 
@@ -2839,7 +2839,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
 
-            s.m_colorDeceed = value;
+            s.SetDeceedColorUI((System.Windows.Media.Color)e.NewValue);
             s.InvalidateChart(32u, null);
         }
 
@@ -2899,7 +2899,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
 
-            s.m_colorSimpleHighlight = value;
+            s.SetSimpleHighlightColorUI((System.Windows.Media.Color)e.NewValue);
             s.InvalidateChart(32u, null);
         }
 
