@@ -804,6 +804,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 						this.m_oTriggerLineSeries as PointLineSeries);
 				}
 				ViewXY viewXY = this.m_oAxisX.m_owner as ViewXY;
+				switch (this.m_enumTriggerSeriesType)
+				{
+					case TriggeringSeriesType.SampleDataBlockSeries:
+						return viewXY.m_listSampleDataBlockSeries == null ? -1 : viewXY.m_listSampleDataBlockSeries.IndexOf(this.m_oTriggerLineSeries as SampleDataBlockSeries);
+					case TriggeringSeriesType.LiteLineSeries:
+						return viewXY.m_listLiteLineSeries == null ? -1 : viewXY.m_listLiteLineSeries.IndexOf(this.m_oTriggerLineSeries as LiteLineSeries);
+					case TriggeringSeriesType.DigitalLineSeries:
+						return viewXY.m_listDigitalLineSeries == null ? -1 : viewXY.m_listDigitalLineSeries.IndexOf(this.m_oTriggerLineSeries as DigitalLineSeries);
+				}
 				if (viewXY.m_listSampleDataSeries == null)
 					return -1;
 				return viewXY.m_listSampleDataSeries.IndexOf(

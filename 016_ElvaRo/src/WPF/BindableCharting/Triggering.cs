@@ -510,6 +510,15 @@ namespace ElvaRo.WPF.BindableCharting
                 if (m_enumTriggerSeriesType == TriggeringSeriesType.PointLineSeries)
                     return ((ViewXY)(m_XAxis.m_owner)).m_listPointLineSeries.IndexOf(m_triggerSeries as PointLineSeries);
                 ViewXY view = (ViewXY)(m_XAxis.m_owner as ViewXY);
+                switch (m_enumTriggerSeriesType)
+                {
+                    case TriggeringSeriesType.SampleDataBlockSeries:
+                        return view.m_listSampleDataBlockSeries == null ? -1 : view.m_listSampleDataBlockSeries.IndexOf(m_triggerSeries as SampleDataBlockSeries);
+                    case TriggeringSeriesType.LiteLineSeries:
+                        return view.m_listLiteLineSeries == null ? -1 : view.m_listLiteLineSeries.IndexOf(m_triggerSeries as LiteLineSeries);
+                    case TriggeringSeriesType.DigitalLineSeries:
+                        return view.m_listDigitalLineSeries == null ? -1 : view.m_listDigitalLineSeries.IndexOf(m_triggerSeries as DigitalLineSeries);
+                }
                 if (view.m_listSampleDataSeries == null) return -1;
                 return view.m_listSampleDataSeries.IndexOf(m_triggerSeries as SampleDataSeries);
             }
