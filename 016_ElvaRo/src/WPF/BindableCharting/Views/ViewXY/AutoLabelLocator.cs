@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			{
 				lock (m_listItems[i1])
 				{
-					if (m_listItems[i1].m_aAvailableLocations != null)
+					if (m_listItems[i1].m_aAvailableLocations != null && m_listItems[i1].m_aAvailableLocationsAsValues != null)
 						if (0 < m_listItems[i1].m_aAvailableLocations.Length)
 						{
 							PointFloat[] aPointsOrig = m_listItems[i1].m_aAvailableLocations;
@@ -644,8 +644,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 		}
 
 		/// <summary>
-		/// Puts every item at its candidate 0 before the switching pass. The screen array is
-		/// null-checked but the value array is read, so both must be aligned.
+		/// Puts every item at its candidate 0 before the switching pass. Items without a value
+		/// array are skipped.
 		/// </summary>
 		void RandomizeLocations()
 		{
@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			{
 				lock (m_listItems[i])
 				{
-					if (m_listItems[i].m_aAvailableLocations != null)
+					if (m_listItems[i].m_aAvailableLocations != null && m_listItems[i].m_aAvailableLocationsAsValues != null)
 						if (0 < m_listItems[i].m_aAvailableLocationsAsValues.Length)
 						{
 							m_listItems[i].m_locationCenterAsValue = m_listItems[i].m_aAvailableLocationsAsValues[0];
@@ -2188,7 +2188,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 					return true;
 			}
 			#endregion
-			if (autoLabelItem.m_aAvailableLocations == null)
+			if (autoLabelItem.m_aAvailableLocations == null || autoLabelItem.m_aAvailableLocationsAsValues == null)
 				return false;
 			// A change of output destination since the last calculation invalidates all stored
 			// positions.
