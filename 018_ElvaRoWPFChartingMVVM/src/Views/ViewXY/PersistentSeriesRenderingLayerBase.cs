@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal AxisX m_xAxis;
         [NonSerialized]
         internal ElvaRo.RenderingDefinitions.IBitmapData m_renderTextureHandleCreatedByDriver;
-        internal new bool m_bAntiAliasing;
+        internal new bool m_bAntiAliasing = true;
         [NonSerialized]
         internal ColorRD m_clearColorRD = ColorRD.Transparent;
         internal float m_fAlphaFactor = 1f;

@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         internal bool m_bTextureRecreatingCloneFromOldTexture = false;
         internal bool m_bTexturePresentedOnBackbufferAtLeastOnce = false;
 
-        internal bool m_bAntiAliasing;
+        internal bool m_bAntiAliasing = true;
         [NonSerialized]
         internal int m_texture = -1;
         [NonSerialized]
