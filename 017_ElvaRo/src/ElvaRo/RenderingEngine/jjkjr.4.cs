@@ -230,7 +230,7 @@ namespace ElvaRo.RenderingEngine
         // Each list is merged into a single primitive. secondaryResult is released a second time
         // here after being replaced at the top, so what is released is the empty placeholder, not
         // a caller's object.
-        jjksk.mtsbk(secondaryResult); secondaryResult = this.mtqhv(secondaryList, false, true); primaryResult = this.mtqhv(primaryList, false, true);
+        jjksk.mtsbk(secondaryResult); secondaryResult = this.mtqhv(secondaryList, false, true); jjksk.mtsbk(primaryResult); primaryResult = this.mtqhv(primaryList, false, true);
         
     }
 
