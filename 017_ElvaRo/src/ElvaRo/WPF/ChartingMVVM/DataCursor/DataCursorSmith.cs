@@ -223,6 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 // The real label sits vertical, at 90 degrees, or at 270 degrees when the axis is
                 // reversed.
                 m_realLabelAngle = theta_Axis.m_bReversed ? 270 : 90;
+                m_realLabelText?.Dispose();
                 m_realLabelText = new TextDrawing(this, null, text, m_realLabelPosition, GetLabelFont(), m_Configure.m_bRealLabelUseSeriesColor ? m_seriesTitleColor : m_Configure.m_RealLabelForeground, EnTextAlign.LeftTop, EnTextAlign.LeftTop, m_realLabelAngle, ref rectangleRD);
 
                 // Haircross start
@@ -303,6 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
                 // Angles in the left half-plane (90 to 180 and -90 to -180) are turned by 180
                 // degrees so the text never reads upside down. For example, 120 becomes -60.
+                m_imgLabelText?.Dispose();
                 m_imgLabelText = new TextDrawing(this, null, text2, m_imgLabelPosition, GetLabelFont(), m_Configure.m_bImgLabelUseSeriesColor ? m_seriesTitleColor : m_Configure.m_ImgLabelForeground, EnTextAlign.LeftTop, EnTextAlign.LeftTop, ((m_imgLabelAngle <= 180.0 && m_imgLabelAngle >= 90.0) || (m_imgLabelAngle >= -180.0 && m_imgLabelAngle <= -90.0)) ? m_imgLabelAngle - 180 : m_imgLabelAngle, ref rectangleRD2);
                 m_imgLabelSize.Width += 10f;
                 m_imgLabelSize.Height += 4f;
@@ -355,6 +357,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 // created just above is freed first.
                 m_imgLine?.Dispose();
                 theta_Axis.mudan(pointSmith3.RealValue, AxisSmith.rasob.mtylb, m_Configure.m_ImgLineStyle, new Font(StringResources.mudtt(80743), 12f), (ColorRD)System.Windows.Media.Color.FromArgb(255, 255, 255, 255), viewRect, halfDiameter, out m_imgLine, out valueLabel, ref num4, out pointFloat2);
+                valueLabel?.Dispose();
               
             }
         }
