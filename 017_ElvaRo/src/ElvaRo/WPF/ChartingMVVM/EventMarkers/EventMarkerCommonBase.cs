@@ -465,7 +465,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             // Hit areas are in pixels, so DIP input is converted first. The bounds are inclusive
             // on all sides, and a hit on either the inner or the outer rectangle counts.
             if (useDIP)
-                UserInteractiveObject.PixelsToDIP(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 
             return (m_innerArea.X <= x && x <= m_innerArea.Right && m_innerArea.Y <= y && y <= m_innerArea.Bottom) ||
                 (m_outerArea.X <= x && x <= m_outerArea.Right && m_outerArea.Y <= y && y <= m_outerArea.Bottom);
