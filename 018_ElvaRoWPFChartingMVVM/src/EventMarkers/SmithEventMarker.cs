@@ -283,8 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                     {
                         //Position changed
                         UpdateValuesFromPosition();
-                        // Intermediate steps notify subscribers with an empty PointSmith, not the
-                        // current values.
+                        // Intermediate steps notify subscribers with the values just stored.
                         RaisePositionChanged();
                     }
                 }
@@ -370,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                 SmithPositionChangedEventArgs arg = new SmithPositionChangedEventArgs();
                 arg.CancelRendering = false;
                 arg.Marker = this; 
-                arg.NewPosition = new PointSmith();
+                arg.NewPosition = new PointSmith(m_dReal, m_dImg);
                 PositionChangedLcEvent?.Invoke(this, arg);
                 
                 return arg.CancelRendering;

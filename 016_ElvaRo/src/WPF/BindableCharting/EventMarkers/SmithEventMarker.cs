@@ -139,8 +139,8 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 					}
 					else
 					{
-						// During the drag only the pixels drive the values; events carry no
-						// finished position yet.
+						// During the drag only the pixels drive the values; events carry the
+						// values just stored.
 						UpdatePositionFromCoords();
 						EmitCoordsChanged();
 					}
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 				{
 					CancelRendering = false,
 					Marker = this,
-					NewPosition = new PointSmith()
+					NewPosition = new PointSmith(m_dReal, m_dImg, null)
 				};
 				PositionChanged(this, pos);
 				return pos.CancelRendering;

@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                     else
                     {
                         UpdateValuesFromCoord();
-                        // Mid-drag notices carry an empty PointSmith, not the new values.
+                        // Mid-drag notices carry the values just stored.
                         RaiseDragPositionChanged();
                     }
                 }
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                 {
                     CancelRendering = false,
                     Marker = this,
-                    NewPosition = new PointSmith()
+                    NewPosition = new PointSmith(m_dReal, m_dImg, null)
                 };
 
                 m_positionChanged(this, args);
