@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // of drawn now. The shadow loop runs first, so its items come
                                     // before the text items.
                                     if (annotation.m_bLayerGrouping) {
-                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted.RDConv(), oFS, annotation.m_textStyle.m_colorRD, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextDS);
+                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted.RDConv(), oFS, annotation.m_textStyle.m_shadow.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextDS);
                                         oTDO.m_pnAnchor = ptAlignmentCenter.RDConv();
                                         annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                                     } else {
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         RectangleRD oRectTextHCS = new RectangleRD(oRectText.X, oRectText.Y, oRectText.Width, oRectText.Height);
                                         PointFloat fptHCSOriginStatic = new PointFloat(oPtTextOriginAdjusted.X + iaOffsetX[iii], oPtTextOriginAdjusted.Y + iaOffsetY[iii]);
                                         if (annotation.m_bLayerGrouping) {
-                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic.RDConv(), oFS, annotation.m_textStyle.m_colorRD, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextHCS);
+                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic.RDConv(), oFS, annotation.m_textStyle.m_shadow.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextHCS);
                                             oTDO.m_pnAnchor = ptAlignmentCenter.RDConv();
                                             annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                                         } else {

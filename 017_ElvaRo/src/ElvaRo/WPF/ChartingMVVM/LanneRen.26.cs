@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                     if (annotation.m_bLayerGrouping)
                                     {
-                                        global::jjkoa location2 = new global::jjkoa(annotation, null, rowString, location1, font, annotation.m_textStyle.mtsnw, global::jjkmq.mtsix, global::jjkmq.mtsix, annotation.m_dAngle, ref locationRect);
+                                        global::jjkoa location2 = new global::jjkoa(annotation, null, rowString, location1, font, annotation.m_textStyle.m_shadow.mtsnw, global::jjkmq.mtsix, global::jjkmq.mtsix, annotation.m_dAngle, ref locationRect);
                                         location2.mtsod = xyScale;
                                         annotation.mudns.Add(location2);
                                     }
@@ -742,7 +742,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                         if (annotation.m_bLayerGrouping)
                                         {
-                                            global::jjkoa location2 = new global::jjkoa(annotation, null, rowString, location1, font, annotation.m_textStyle.mtsnw, global::jjkmq.mtsix, global::jjkmq.mtsix, annotation.m_dAngle, ref locationRect);
+                                            global::jjkoa location2 = new global::jjkoa(annotation, null, rowString, location1, font, annotation.m_textStyle.m_shadow.mtxcl, global::jjkmq.mtsix, global::jjkmq.mtsix, annotation.m_dAngle, ref locationRect);
                                             location2.mtsod = xyScale;
                                             annotation.mudns.Add(location2);
                                         }
