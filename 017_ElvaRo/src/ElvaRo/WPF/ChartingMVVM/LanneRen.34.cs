@@ -217,6 +217,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     if (hasShadowClip)
                         mtuzw.mttdk();
+                    if (shadowClip != null)
+                        shadowClip.Dispose();
                 }
                 // These five lists run in parallel, one entry per deferred label. The entries at
                 // index k belong together.
