@@ -94,8 +94,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal bool		m_bVisible = true;
 		/// <summary>
 		/// The field starts at 10, while LineLengthProperty defaults to 5; the parameterless and
-		/// three-argument constructors never set LineLength, so the property reads 5 while the
-		/// field holds 10.
+		/// one-argument constructors chain to the three-argument one, which seeds LineLength from
+		/// this field, so both read 10.
 		/// </summary>
 		internal int		m_iLength = 10;
 		internal CustomTickStyle	m_style;
