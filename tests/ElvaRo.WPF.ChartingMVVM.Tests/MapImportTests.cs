@@ -74,5 +74,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Tests
             Assert.True(ShapeFileReader.IsPointInPolygon(new PointDouble2D(1.01, 1.01), LShape));
             Assert.False(ShapeFileReader.IsPointInPolygon(new PointDouble2D(1.05, 1.05), LShape));
         }
+    
+
+        [Fact]
+        public void StockSeriesData_SameDayDifferentTime_CollapsesInHashSet()
+        {
+            var morning = new StockSeriesData(new DateTime(2020, 3, 2, 9, 30, 0), 10, 11, 12, 9, 100, 0);
+            var evening = new StockSeriesData(new DateTime(2020, 3, 2, 16, 0, 0), 10, 11, 12, 9, 100, 0);
+            Assert.True(morning.Equals(evening));
+            var set = new HashSet<StockSeriesData> { morning, evening };
+            Assert.Single(set);
+        }
     }
 }

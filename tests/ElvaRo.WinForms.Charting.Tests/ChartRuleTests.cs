@@ -361,5 +361,108 @@ namespace ElvaRo.WinForms.Charting.Tests
 			Assert.Equal(1, third.Disposals);
 			Assert.Empty(list);
 		}
+	
+
+		[Fact]
+		public void PolarSeries_LoadFromCSV_LineWithThreeFields_ReportsFailure()
+		{
+			string file = Path.GetTempFileName();
+			try
+			{
+				File.WriteAllText(file, "Angle,Amplitude\n1,2,3\n");
+				using (LightningChart chart = ChartJobTests.NewChart(ActiveView.ViewPolar))
+				{
+					var view = chart.ViewPolar;
+					var series = new ElvaRo.WinForms.Charting.SeriesPolar.PointLineSeriesPolar(view, view.Axes[0]);
+					Assert.False(series.LoadFromCSV(file, SeparatorCSV.Comma));
+				}
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void PointLineSeries_ErrorPoints_LoadFromCSV_ReadsWhatSaveToCSVWrote()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "pointline-errorpoints.csv");
+			using (LightningChart chart = NewXYChart())
+			{
+				ViewXY view = chart.ViewXY;
+				PointLineSeries saved = new PointLineSeries(view, view.XAxes[0], view.YAxes[0]) { PointsType = PointsType.ErrorPoints };
+				saved.PointsWithErrors = new[] { new SeriesErrorPoint(1, 2, 0.5, 0.25, 1, 2), new SeriesErrorPoint(3, 4, 1, 1, 0.5, 0.5) };
+				Assert.True(saved.SaveToCSV(file, SeparatorCSV.Comma));
+
+				PointLineSeries loaded = new PointLineSeries(view, view.XAxes[0], view.YAxes[0]) { PointsType = PointsType.ErrorPoints };
+				Assert.True(loaded.LoadFromCSV(file, SeparatorCSV.Comma));
+				SeriesErrorPoint[] points = loaded.PointsWithErrors;
+				Assert.Equal(2, points.Length);
+				Assert.Equal(3, points[1].X);
+				Assert.Equal(4, points[1].Y);
+				Assert.Equal(0.5, points[0].ErrorXMinus);
+				Assert.Equal(0.25, points[0].ErrorXPlus);
+				Assert.Equal(1, points[0].ErrorYMinus);
+				Assert.Equal(2, points[0].ErrorYPlus);
+			}
+		}
+
+		[Fact]
+		public void SampleDataBlockSeries_SaveToCSV_AfterOldSamplesDeleted_WritesTheLiveSamples()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "sampledatablock-live.csv");
+			using (LightningChart chart = NewXYChart())
+			{
+				ViewXY view = chart.ViewXY;
+				SampleDataBlockSeries series = new SampleDataBlockSeries(view, view.XAxes[0], view.YAxes[0]) { SamplingFrequency = 1 };
+				series.AddSamples(new float[] { 1, 2 }, false);
+				series.AddSamples(new float[] { 3, 4 }, false);
+				series.AddSamples(new float[] { 5, 6 }, false);
+				// The first block goes; without compacting, the live data starts at ring block 1.
+				series.DeleteSamplesBeforeX(2, false);
+				Assert.True(series.SaveToCSV(file, SeparatorCSV.Comma));
+
+				string[] lines = File.ReadAllLines(file);
+				Assert.Equal(5, lines.Length);
+				double[] expected = { 3, 4, 5, 6 };
+				for (int i = 0; i < expected.Length; i++)
+					Assert.Equal(expected[i], double.Parse(lines[i + 1].Split(',')[1], System.Globalization.CultureInfo.InvariantCulture));
+			}
+		}
+
+		[Fact]
+		public void ThinBorder_CreatedHidden_ShowsWhenMadeVisible()
+		{
+			// View3DBase and ViewRoundBase build their margin border as new ThinBorder(this, false).
+			ElvaRo.WinForms.Charting.Views.ThinBorder border = new ElvaRo.WinForms.Charting.Views.ThinBorder(null, false);
+			Assert.False(border.Visible);
+			border.Visible = true;
+			Assert.True(border.anglw());
+		}
+
+		[Fact]
+		public void MeshModel_ClearingModelFile_KeepsTheModel()
+		{
+			ElvaRo.WinForms.Charting.Views.View3D.MeshModel model = new ElvaRo.WinForms.Charting.Views.View3D.MeshModel();
+			model.ModelFile = null;
+			Assert.Null(model.ModelFile);
+		}
+
+		[Fact]
+		public void VolumeModel_FromMissingFolderWithoutChart_ReportsNoNullReference()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			ElvaRo.WinForms.Charting.Views.View3D.VolumeModel model = new ElvaRo.WinForms.Charting.Views.View3D.VolumeModel(folder);
+			Assert.NotNull(model);
+		}
+
+		[Fact]
+		public void RoundToNearestInterval_NegativeValueGoesToTheNearestMultiple()
+		{
+			// Axis fitting rounds a negative minimum to the major division (AxisXYBase.cs:557).
+			Assert.Equal(-10.0, ChartTools.RoundToNearestInterval(-8.0, 5.0));
+			Assert.Equal(-5.0, ChartTools.RoundToNearestInterval(-6.0, 5.0));
+			Assert.Equal(5.0, ChartTools.RoundToNearestInterval(7.0, 5.0));
+		}
 	}
 }
