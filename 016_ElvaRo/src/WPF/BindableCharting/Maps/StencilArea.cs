@@ -391,9 +391,12 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			for (int i = 0; i < len; i++)
 			{
 				this.m_listPolygonData.Add(aaPoints[i]);
-				// Copies the hole flag at the same index from this instance's own list, not from
-				// aaPoints, so this instance must already hold at least aaPoints.Count hole flags.
-				this.m_listPolygonHoleData.Add(this.m_listPolygonHoleData[i]);
+				// Triangulated polygons carry no hole flag: a flag already set at this index through
+				// ListPolygonHoleData is kept, otherwise the polygon is not a hole.
+				if (this.m_listPolygonHoleData.Count < this.m_listPolygonData.Count)
+				{
+					this.m_listPolygonHoleData.Add(false);
+				}
 			}
 		}
 		/// <summary>

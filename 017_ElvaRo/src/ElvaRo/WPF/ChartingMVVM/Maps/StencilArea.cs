@@ -323,10 +323,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             for (int iArr = 0; iArr < lengthArr; ++iArr)
             {
                 m_listPolygonData.Add(aaPoints[iArr]);
-                // The flag is read from this area's own hole list at the source index instead of
-                // from the source collection, so it requires this list to already hold at least
-                // aaPoints.Count entries.
-                m_listPolygonHoleData.Add(m_listPolygonHoleData[iArr]);
+                // Converted polygons carry no hole flag: a flag already set at this index through
+                // ListPolygonHoleData is kept, otherwise the polygon is not a hole.
+                if (m_listPolygonHoleData.Count < m_listPolygonData.Count)
+                {
+                    m_listPolygonHoleData.Add(false);
+                }
             }
         }
 
