@@ -278,7 +278,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             m_tileOwner = null;
             m_bitmapId = -1;
             m_tileLayer = null;
-            m_webGetReq = null;
+            lock (m_syncW)
+            {
+                if (m_webGetReq != null)
+                    Abort2();
+            }
         }
 
         void IDDContainer.FreeDrawData()

@@ -203,7 +203,13 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             m_tileOwner = null;
             m_texture = -1;
             m_tileLayer = null;
-            m_webRequest = null;
+            lock (m_webRequestLock)
+            {
+                if (m_webRequest != null)
+                {
+                    AbortWebRequest();
+                }
+            }
         }
 
         void IDDContainer.FreeDrawData()

@@ -214,7 +214,13 @@ namespace ElvaRo.WinForms.Charting.Maps
             m_tileOwner = null;
             m_tileImage = -1;
             m_tileLayer = null;
-            m_webRequest = null;
+            lock (m_webRequestLock)
+            {
+                if (m_webRequest != null)
+                {
+                    AbortWebRequest();
+                }
+            }
         }
 
         void IDDContainer.FreeDrawData()

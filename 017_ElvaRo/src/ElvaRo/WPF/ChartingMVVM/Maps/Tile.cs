@@ -152,7 +152,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             m_tileOwner = null;
             m_ddRefIndex = -1;
             m_ownerTileLayer = null;
-            m_httpReq = null;
+            lock (m_httpReqLock)
+            {
+                if (m_httpReq != null)
+                {
+                    _DestroyHttpReqAsync();
+                }
+            }
         }
 
         /// <summary>
