@@ -307,7 +307,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             if (!_tileThreadAlive)
             {
                 e.tile.DataAcquired -= new Tile.OnDataAcquiredHandler(DownloadTileCompleted);
-                this._parent.TileOnBitmap(e.tile.m_tileId);
+                TileLayer parent = this._parent;
+                if (parent != null)
+                {
+                    parent.TileOnBitmap(e.tile.m_tileId);
+                }
                 return;
             }
             // A tile being invalidated keeps that state instead of being marked valid.
