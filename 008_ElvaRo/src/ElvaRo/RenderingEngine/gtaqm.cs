@@ -357,6 +357,7 @@ namespace ElvaRo.RenderingEngine
 					component.apfmk = new gtank[numRemPts];
 					Array.Copy(compVertices, compCount * 3, component.apfmk, 0, numRemPts);
 				}
+				component.apflo = component.apfmk.Length;
 			}
 			else if (component.apfmm != null)
 			{

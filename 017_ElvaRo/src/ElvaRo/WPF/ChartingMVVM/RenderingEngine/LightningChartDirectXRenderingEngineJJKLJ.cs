@@ -510,7 +510,8 @@ namespace ElvaRo.WPF.ChartingMVVM.RenderingEngine
                         if (!(data[i].mtpzo > threshold)) break;
                         ONE++;
                     }
-
+                    if (topology == PrimitiveTopology.LineList && (ONE % 2) != 0) //keep line list vertices in pairs
+                        ONE--;
                     int REMAIN = len - ONE;
                     jjkjh[] newdata = new jjkjh[REMAIN];
                     Array.Copy(data, ONE, newdata, 0, REMAIN);
@@ -659,7 +660,7 @@ namespace ElvaRo.WPF.ChartingMVVM.RenderingEngine
                     if (topology == PrimitiveTopology.LineList && (ONE % 2) != 0) //keep line list vertices in pairs
                         ONE--;
                     int REMAIN = len - ONE;
-                    // Unlike the method above, the vertex count field is not reset in this method.
+                    // As in the method above, the vertex count field is reset after trimming.
                     shape.mtqzt = new jjkjh[REMAIN];
                     Array.Copy(data, ONE, shape.mtqzt, 0, REMAIN);
                 }
@@ -677,6 +678,7 @@ namespace ElvaRo.WPF.ChartingMVVM.RenderingEngine
                     shape.mtqzt = new jjkjh[REMAIN];
                     Array.Copy(data, ONE * 3, shape.mtqzt, 0, REMAIN);
                 }
+                shape.mtrao = shape.mtqzt.Length;
             }
             else if (shape.mtqzv != null)
             {
@@ -728,6 +730,7 @@ namespace ElvaRo.WPF.ChartingMVVM.RenderingEngine
                     Array.Copy(data, ONE * 4, newdata, 0, REMAIN);
                     shape.mtqzv = newdata;
                 }
+                shape.mtrao = shape.mtqzv.Length;
             }
             else if (shape.mtqzy != null)
             {
