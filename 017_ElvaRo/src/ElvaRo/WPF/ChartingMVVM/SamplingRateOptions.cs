@@ -56,15 +56,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Only the fields are set here. Enabled, ManualSamplingRate, TargetFPS and Inerthness
             // read through GetValue and report their registered defaults (true, 512, 25, 100)
-            // until assigned. Assigning 256 to ManualSamplingRate then matches the field and
-            // raises no notification.
+            // until assigned. The fields start with the same values.
             m_enabled = true;
-            m_manualSamplingRate = 256;
+            m_manualSamplingRate = 512;
             m_targetFPS = 25;
             // Each instance gets its own range, created without an owner. SetOwner hands it this
             // object as owner.
             m_samplingRateRange = new RangeInt(128,512);
-            m_inerthness = 200;
+            m_inerthness = 100;
         }
 
     #endregion
@@ -174,8 +173,11 @@ namespace ElvaRo.WPF.ChartingMVVM
       {
         // A range whose bounds equal the current ones is ignored, and the current instance is
         // kept.
-        if (samplingRateOptions.m_samplingRateRange.m_min == newValue.m_min && samplingRateOptions.m_samplingRateRange.m_max == newValue.m_max)
+        if (newValue != null && samplingRateOptions.m_samplingRateRange.m_min == newValue.m_min && samplingRateOptions.m_samplingRateRange.m_max == newValue.m_max)
                     return;
+                samplingRateOptions.m_samplingRateRange.Dispose();
+                if (newValue != null)
+                    newValue.SetOwner((IChartNodeInt) samplingRateOptions);
                 samplingRateOptions.m_samplingRateRange = newValue;
       }
       else
