@@ -769,7 +769,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, ElvaRo.Common.InternalEnums.PositionOverStatus modifiedBy, bool useClipping, bool deviceAbsolute, bool isDifferent)
         {
-            if (!m_bUserInteraction || !m_bVisible) return false;
+            if (!m_bUserInteraction || !m_bVisible || !m_bEnabled) return false;
 
             bool bIsHorizontal;
             // The flag selects the drag axis: true means pointer Y and rectangle height are used,
@@ -949,10 +949,10 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (iScrollBarLength - iScrollBoxLength == 0) dNewValue = m_dMinimum;
                         else dNewValue = m_dLastScrollBarValueOnDrag + iSlideOffset * (m_dMaximum - m_dMinimum) / iScrollBarLength + m_iCursorDeltaOnDrag;
-                        // A forward slide must never produce a value below the drag start value.
-                        // If it does, the value is pinned to Maximum, and the clamp below then
-                        // limits it to the last full page.
-                        if (dNewValue < m_dLastScrollBarValueOnDrag) dNewValue = m_dMaximum;
+                        // A forward slide must never produce a value below the drag start value
+                        // plus the handler's offset. If it does, the value is pinned to Maximum,
+                        // and the clamp below then limits it to the last full page.
+                        if (dNewValue < m_dLastScrollBarValueOnDrag + m_iCursorDeltaOnDrag) dNewValue = m_dMaximum;
                     }
                     if (dNewValue < m_dMinimum) dNewValue = m_dMinimum;
                     // The upper bound for dragging and stepping forward is Maximum - LargeChange +

@@ -1234,8 +1234,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs args,
             UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus mode, bool process, bool exclusive, bool forward)
         {
-            // Ignored while interaction is off or the bar is hidden.
-            if (!m_bUserInteraction || !m_bVisible)
+            // Ignored while interaction is off or the bar is hidden or disabled.
+            if (!m_bUserInteraction || !m_bVisible || !m_bEnabled)
                 return false;
             bool isVertical;
             // Orientation comes from the concrete type. Any other subclass is rejected with an
@@ -1431,9 +1431,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             newValue = m_dMinimum;
                         else
                             newValue = m_dDragStartValue + delta * (m_dMaximum - m_dMinimum) / trackLength + m_iDragCorrection;
-                        // Dragging forward never lands below the start value; such a result goes
-                        // to Maximum, and the clamp below brings it down to the upper limit.
-                        if (newValue < m_dDragStartValue)
+                        // Dragging forward never lands below the start value plus the correction;
+                        // such a result goes to Maximum, and the clamp below brings it down to the
+                        // upper limit.
+                        if (newValue < m_dDragStartValue + m_iDragCorrection)
                             newValue = m_dMaximum;
                     }
                     if (newValue < m_dMinimum)
