@@ -241,6 +241,10 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
     /// </summary>
     [NonSerialized()]
     internal bool m_bShouldRecreate2DPoints = true;
+    [NonSerialized()]
+    private bool m_bScreenListStale;
+    [NonSerialized()]
+    private bool m_bCursorPointsStale;
 
     /// <summary>
     /// Data cursor is on a line segment.
@@ -1926,7 +1930,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
                   if (newDist < fMinDistToCamera)
                   {
                     fMinDistToCamera = newDist;
-                    m_iLastHitIndex = i;
+                    m_iLastHitIndex = (m_aCoordsW != null && i < m_aCoordsW.Length) ? m_aCoordsW[i].Index : i;
                     m_bPointHit = true;
                   }
                 }
@@ -1994,6 +1998,20 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
     }
 
     /// <summary>
+    /// Hands one change of m_bShouldRecreate2DPoints to both screen caches, so the sorted hit-test list and the
+    /// cursor points are each rebuilt once, whichever is read first.
+    /// </summary>
+    private void SplitPositionsChanged()
+    {
+      if (m_bShouldRecreate2DPoints)
+      {
+        m_bShouldRecreate2DPoints = false;
+        m_bScreenListStale = true;
+        m_bCursorPointsStale = true;
+      }
+    }
+
+    /// <summary>
     /// Sorts points by distance to camera and updates their screen positions, when positions have changed.
     /// </summary>
     /// <returns></returns>
@@ -2001,9 +2019,10 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
     {
       PointLineSeries3D that = this;
       // Recompute and sort only if positions have changed
-      if (m_bShouldRecreate2DPoints)
+      SplitPositionsChanged();
+      if (m_bScreenListStale)
       {
-        m_bShouldRecreate2DPoints = false;
+        m_bScreenListStale = false;
 
         SortByCameraDistance(m_chart.m_view3D);
 
@@ -2485,7 +2504,8 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
       PointDouble3D valueResult = PointDouble3D.NaN;
       locatedPoint = RenderingDefinitions.PointFloat.NaN;
 
-      bool bUpdate = this.m_bShouldRecreate2DPoints;
+      SplitPositionsChanged();
+      bool bUpdate = this.m_bCursorPointsStale;
 
       // In snap mode, or when the line is hidden, the cursor jumps to the nearest point on screen
       // and never lands on a segment.
@@ -2527,7 +2547,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
         positionsInside = owner.Point3DToCoordW(this);
         this.m_cursorScreenPoints = owner.Convert3DWorldCoordsToScreenCoords(positionsInside);
         this.m_iCursorTrackIndex = -1;
-        this.m_bShouldRecreate2DPoints = false;
+        this.m_bCursorPointsStale = false;
       }
 
       state.OnLine = false;

@@ -239,6 +239,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// </summary>
     [NonSerialized()]
     internal bool m_bPositionsChanged = true;
+    [NonSerialized()]
+    private bool m_bScreenListStale;
+    [NonSerialized()]
+    private bool m_bCursorPointsStale;
 
     /// <summary>
     /// Data cursor is on a line segment.
@@ -1924,7 +1928,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                   if (newDist < fMinDistToCamera)
                   {
                     fMinDistToCamera = newDist;
-                    m_iLastHitIndex = i;
+                    m_iLastHitIndex = (m_worldPositions != null && i < m_worldPositions.Length) ? m_worldPositions[i].Index : i;
                     m_bPointHit = true;
                   }
                 }
@@ -1992,6 +1996,20 @@ namespace ElvaRo.WinForms.Charting.Series3D
     }
 
     /// <summary>
+    /// Hands one change of m_bPositionsChanged to both screen caches, so the sorted hit-test list and the
+    /// cursor points are each rebuilt once, whichever is read first.
+    /// </summary>
+    private void SplitPositionsChanged()
+    {
+      if (m_bPositionsChanged)
+      {
+        m_bPositionsChanged = false;
+        m_bScreenListStale = true;
+        m_bCursorPointsStale = true;
+      }
+    }
+
+    /// <summary>
     /// Sorts points by distance to camera and updates their screen positions, when positions have changed.
     /// </summary>
     /// <returns></returns>
@@ -1999,9 +2017,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
     {
       PointLineSeries3D that = this;
       // Recompute and sort only if positions have changed
-      if (m_bPositionsChanged)
+      SplitPositionsChanged();
+      if (m_bScreenListStale)
       {
-        m_bPositionsChanged = false;
+        m_bScreenListStale = false;
 
         SortByCameraDistance(m_Chart.m_view3D);
 
@@ -2477,7 +2496,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
       PointDouble3D valueResult = PointDouble3D.NaN;
       locatedPoint = PointFloat.NaN;
 
-      bool bUpdate = this.m_bPositionsChanged;
+      SplitPositionsChanged();
+      bool bUpdate = this.m_bCursorPointsStale;
 
       // In snap mode, or when the line is hidden, the cursor jumps to the nearest point on screen
       // and never lands on a segment.
@@ -2519,7 +2539,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         positionsInside = owner.PointAxesValuesObjectToCoordW(this);
         this.m_cursorScreenPoints = owner.dgndy(positionsInside);
         this.m_iCursorTrackIndex = -1;
-        this.m_bPositionsChanged = false;
+        this.m_bCursorPointsStale = false;
       }
 
       state.OnLine = false;

@@ -241,6 +241,10 @@ namespace ElvaRo.WPF.Charting.Series3D
     /// </summary>
     [NonSerialized()]
     internal bool needModelUpdate = true;
+    [NonSerialized()]
+    private bool m_bScreenListStale;
+    [NonSerialized()]
+    private bool m_bCursorPointsStale;
 
     /// <summary>
     /// Data cursor is on a line segment.
@@ -1926,7 +1930,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                   if (newDist < fMinDistToCamera)
                   {
                     fMinDistToCamera = newDist;
-                    m_iLastHitIndex = i;
+                    m_iLastHitIndex = (m_closePointBufferForGetClosest != null && i < m_closePointBufferForGetClosest.Length) ? m_closePointBufferForGetClosest[i].Index : i;
                     m_bPointHit = true;
                   }
                 }
@@ -1994,6 +1998,20 @@ namespace ElvaRo.WPF.Charting.Series3D
     }
 
     /// <summary>
+    /// Hands one change of needModelUpdate to both screen caches, so the sorted hit-test list and the
+    /// cursor points are each rebuilt once, whichever is read first.
+    /// </summary>
+    private void SplitPositionsChanged()
+    {
+      if (needModelUpdate)
+      {
+        needModelUpdate = false;
+        m_bScreenListStale = true;
+        m_bCursorPointsStale = true;
+      }
+    }
+
+    /// <summary>
     /// Sorts points by distance to camera and updates their screen positions, when positions have changed.
     /// </summary>
     /// <returns></returns>
@@ -2001,9 +2019,10 @@ namespace ElvaRo.WPF.Charting.Series3D
     {
       PointLineSeries3D that = this;
       // Recompute and sort only if positions have changed
-      if (needModelUpdate)
+      SplitPositionsChanged();
+      if (m_bScreenListStale)
       {
-        needModelUpdate = false;
+        m_bScreenListStale = false;
 
         SortByCameraDistance(m_Chart.m_view3D);
 
@@ -2485,7 +2504,8 @@ namespace ElvaRo.WPF.Charting.Series3D
       PointDouble3D valueResult = PointDouble3D.NaN;
       locatedPoint = RenderingDefinitions.PointFloat.NaN;
 
-      bool bUpdate = this.needModelUpdate;
+      SplitPositionsChanged();
+      bool bUpdate = this.m_bCursorPointsStale;
 
       // In snap mode, or when the line is hidden, the cursor jumps to the nearest point on screen
       // and never lands on a segment.
@@ -2527,7 +2547,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         positionsInside = owner.PointAxesValuesObjectToCoordW(this);
         this.m_cursorScreenPoints = owner.Convert3DWorldCoordToScreenCoords(positionsInside);
         this.m_iCursorTrackIndex = -1;
-        this.needModelUpdate = false;
+        this.m_bCursorPointsStale = false;
       }
 
       state.OnLine = false;

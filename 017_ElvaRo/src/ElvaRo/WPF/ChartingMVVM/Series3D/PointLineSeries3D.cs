@@ -66,6 +66,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         [NonSerialized]
         internal bool m_bRequireDrawing = true;
         [NonSerialized]
+        private bool m_bScreenListStale;
+        [NonSerialized]
+        private bool m_bCursorPointsStale;
+        [NonSerialized]
         private PointWithIndex[] m_screenPoints;
         [NonSerialized]
         private int m_nLastMouseHoveringIndex;
@@ -1623,7 +1627,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                                     if (num < closestDistance)
                                     {
                                         closestDistance = num;
-                                        m_nLastHitTestIndex = j;
+                                        m_nLastHitTestIndex = (m_pointsInPixels != null && j < m_pointsInPixels.Length) ? m_pointsInPixels[j].Index : j;
                                         m_bUserInteractivePoint = true;
                                     }
                                 }
@@ -1677,9 +1681,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             // The screen positions are rebuilt only when drawing has been invalidated. Clearing
             // the flag first means the cached list is reused until the next invalidation.
-            if (m_bRequireDrawing)
+            _SplitRequireDrawing();
+            if (m_bScreenListStale)
             {
-                m_bRequireDrawing = false;
+                m_bScreenListStale = false;
                 SortPointsByCameraDistance(m_chart.m_view3D);
                 PointInt[] screenCoordinates = m_chart.m_view3D.ConvertSeriesPointsToScreenCoords(this, m_pointsInScreenCoord2D_3D);
                 if (screenCoordinates != null)
@@ -1713,6 +1718,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         }
                     });
                 }
+            }
+        }
+
+        private void _SplitRequireDrawing()
+        {
+            if (m_bRequireDrawing)
+            {
+                m_bRequireDrawing = false;
+                m_bScreenListStale = true;
+                m_bCursorPointsStale = true;
             }
         }
 
@@ -1902,7 +1917,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             var view3d = m_owner as View3D;
             PointDouble3D result = PointDouble3D.NaN;
-            bool requireDrawing = m_bRequireDrawing;
+            _SplitRequireDrawing();
+            bool requireDrawing = m_bCursorPointsStale;
 
             // Snapping, or a hidden line, uses the nearest point on screen only. The segment
             // tracking below is skipped.
@@ -1934,7 +1950,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 m_screenPoints = view3d.Convert3DWorldCoordsToScreenCoords(view3d.PointAxesValuesObjectToCoordW(this));
                 m_nLastMouseHoveringIndex = -1;
-                m_bRequireDrawing = false;
+                m_bCursorPointsStale = false;
             }
 
             bool onLine = false;
