@@ -645,6 +645,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			{
 				PointDouble3D curPt = GetDataPoint(i);
 
+				// Points whose X, Y and Z are all double.MinValue are never drawn, so they are skipped.
+				if (curPt.X == double.MinValue && curPt.Y == double.MinValue && curPt.Z == double.MinValue)
+					continue;
+
 				if (curPt.X < minX)
 					minX = curPt.X;
 				if (curPt.Y < minY)

@@ -441,6 +441,8 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 			for (int i = 0; i < count; i ++)
 			{
 				PointDouble3D p = GetPoint(i);
+				// Points whose X, Y and Z are all double.MinValue are never drawn, so they are skipped.
+				if (p.X == double.MinValue && p.Y == double.MinValue && p.Z == double.MinValue) continue;
 				if (p.X < minX) minX = p.X;
 				if (p.Y < minY) minY = p.Y;
 				if (p.Z < minZ) minZ = p.Z;

@@ -715,6 +715,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			{
 				PointDouble3D p = whdfg( i );
 
+				// Points whose X, Y and Z are all double.MinValue are never drawn, so they are skipped.
+				if ( p.X == double.MinValue && p.Y == double.MinValue && p.Z == double.MinValue )
+					continue;
+
 				if ( p.X < minx )
 					minx = p.X;
 				if ( p.Y < miny )

@@ -702,6 +702,8 @@ namespace ElvaRo.WPF.Charting.Series3D
             for (int i = 0; i < iValueCount; i++)
             {
                 PointDouble3D valuesXYZ = GetPoint(i);
+                // Points whose X, Y and Z are all double.MinValue are never drawn, so they are skipped.
+                if (valuesXYZ.X == double.MinValue && valuesXYZ.Y == double.MinValue && valuesXYZ.Z == double.MinValue) { continue; }
                 if (valuesXYZ.X < XMIN) { XMIN = valuesXYZ.X; }
                 if (valuesXYZ.Y < YMIN) { YMIN = valuesXYZ.Y; }
                 if (valuesXYZ.Z < ZMIN) { ZMIN = valuesXYZ.Z; }

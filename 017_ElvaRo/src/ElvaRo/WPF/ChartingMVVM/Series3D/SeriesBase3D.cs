@@ -774,11 +774,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 yMax = (this as BarSeries3D).m_dBaseLevel;
             }
 
-            // Unlike ConvertToWorldPoints, this loop does not skip points whose X, Y and Z are all
-            // double.MinValue, so such a point pulls every minimum down to double.MinValue.
+            // Like ConvertToWorldPoints, this loop skips points whose X, Y and Z are all
+            // double.MinValue, because such points are never drawn.
             for (int i = 0; i < n; i++)
             {
                 PointDouble3D p = this.GetPoint(i);
+
+                if (p.X == double.MinValue && p.Y == double.MinValue && p.Z == double.MinValue)
+                    continue;
 
                 if (p.X < xMin) xMin = p.X;
                 if (p.Y < yMin) yMin = p.Y;
