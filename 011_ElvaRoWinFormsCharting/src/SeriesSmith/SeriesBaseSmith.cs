@@ -297,7 +297,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                     // each side to match.
                     if (m_mouseHighlight != Highlight.None)
                         high = 2;
-                    for (int i = 0; i < PointCount; ++i)
+                    for (int i = 0; i < Math.Min(PointCount, m_PreCalculatedPF.Length); ++i)
                     {
                         // Uses the screen coordinates stored by the last calculation, so this
                         // search needs PolarCalculateIfNeeded to have run since the points
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                     #region Find point by snapping...
                     // Checks every vertex; the strict comparison for the second vertex of each
                     // segment keeps the lower index when two distances are equal.
-                    for (int i = 0; i < PointCount - 1; i++)
+                    for (int i = 0; i < Math.Min(PointCount, m_PreCalculatedPF.Length) - 1; i++)
                     {
                         PointFloat p1 = m_PreCalculatedPF[i];
                         PointFloat p2 = m_PreCalculatedPF[i + 1];
@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
                     if (!bPointHit)
                     {
                         #region Find point by workset
-                        for (int i = 0; i < PointCount - 1; i++)
+                        for (int i = 0; i < Math.Min(PointCount, m_PreCalculatedPF.Length) - 1; i++)
                         {
                             PointFloat p1 = m_PreCalculatedPF[i];
                             PointFloat p2 = m_PreCalculatedPF[i + 1];

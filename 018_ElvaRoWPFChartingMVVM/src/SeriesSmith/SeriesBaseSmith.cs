@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                     int highlightDelta = 0;
                     if (m_mouseHighlight != Highlight.None)
                         highlightDelta = 2;
-                    for (int i = 0; i < m_iPointCount; i++)
+                    for (int i = 0; i < Math.Min(m_iPointCount, m_PreCalculatedPF.Length); i++)
                     {
                         PointFloat pt = m_PreCalculatedPF[i];
                         // The hit box spans half the marker size plus half the border, widened by
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                 {
                     // Only segment endpoints are compared. Ties go to the earlier point through
                     // <=, and the later point must be strictly closer to take over.
-                    for (int i = 0; i < m_iPointCount - 1; i++)
+                    for (int i = 0; i < Math.Min(m_iPointCount, m_PreCalculatedPF.Length) - 1; i++)
                     {
                         PointFloat pt0 = m_PreCalculatedPF[i];
                         PointFloat pt1 = m_PreCalculatedPF[i + 1];
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                     // The line is searched only when no marker was hit. A hit on the line itself
                     // keeps the previous index.
                     if (!bNearestSolved)
-                        for (int i = 0; i < m_iPointCount - 1; i++)
+                        for (int i = 0; i < Math.Min(m_iPointCount, m_PreCalculatedPF.Length) - 1; i++)
                         {
                             PointFloat pt0 = m_PreCalculatedPF[i];
                             PointFloat pt1 = m_PreCalculatedPF[i + 1];

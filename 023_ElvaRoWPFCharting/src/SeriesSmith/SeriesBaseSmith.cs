@@ -241,12 +241,14 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                 m_axisSmith.ValueToCoord(p.RealValue, p.ImgValue, out temp_data[ptri].X, out temp_data[ptri].Y, false);
                 m_PreCalculatedPF[ptri].X = temp_data[ptri].X;
                 m_PreCalculatedPF[ptri].Y = temp_data[ptri].Y;
+                rdx += temp_data[ptri].X;
+                rdy += temp_data[ptri].Y;
                 ptri++;
             }
 
             if (m_title.m_bVisible)
             {
-                // rdx and rdy stay 0. With points this gives (0,0); with no points 0/0 gives NaN.
+                // The title goes to the mean of the point positions; with no points 0/0 gives NaN.
                 m_rdLegendPoint = new PointFloat(rdx / m_iPointCount, rdy / m_iPointCount);
             }
 
@@ -427,7 +429,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
 
                         // This uses the positions cached by the last draw, so points added since
                         // then cannot be hit until the next redraw.
-                        for (int i = 0; i < m_iPointCount; i++)
+                        for (int i = 0; i < Math.Min(m_iPointCount, m_PreCalculatedPF.Length); i++)
                         {
                             PointFloat pt = m_PreCalculatedPF[i];
                             // This is an axis-aligned box test against half the symbol size plus
@@ -458,7 +460,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                     {
                         // Only segment end points are compared here. With fewer than two points
                         // the loop does not run.
-                        for (int i = 0; i < m_iPointCount - 1; i++)
+                        for (int i = 0; i < Math.Min(m_iPointCount, m_PreCalculatedPF.Length) - 1; i++)
                         {
                             //find the line end point that lies closest to the coordinate-------
 
@@ -490,7 +492,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                     else if(foundPoint == false)
                     {
                         // Segments are searched only when no symbol was hit.
-                        for (int i = 0; i < m_iPointCount - 1; i++)
+                        for (int i = 0; i < Math.Min(m_iPointCount, m_PreCalculatedPF.Length) - 1; i++)
                         {
                             //find the coordinate that lies closest to the line PF[i] - PF[i+1]-------
                             var pF1 = m_PreCalculatedPF[i];

@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesSmith
                     }
 
 
-                    for (int i = 0; i < m_iActualPointCount; ++i)
+                    for (int i = 0; i < Math.Min(m_iActualPointCount, m_PreCalculatedPF.Length); ++i)
                     {
                         ElvaRo.RenderingDefinitions.PointFloat pt = m_PreCalculatedPF[i];
 
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesSmith
                 if (m_chart.m_viewSmith.m_dataCursor.m_bSnapToNearestDataPoint)
                 {
                     //find nearest point (mouse based search) assumption that data is row from left to right and top to bottom
-                    for (int i = 0; i < m_iActualPointCount - 1; i++)
+                    for (int i = 0; i < Math.Min(m_iActualPointCount, m_PreCalculatedPF.Length) - 1; i++)
                     {
                         ElvaRo.RenderingDefinitions.PointFloat start = m_PreCalculatedPF[i];
                         ElvaRo.RenderingDefinitions.PointFloat end = m_PreCalculatedPF[i + 1];
@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesSmith
                 }
                 else if (!pointsFound)
                 {
-                    for (int i = 0; i < m_iActualPointCount - 1; ++i)
+                    for (int i = 0; i < Math.Min(m_iActualPointCount, m_PreCalculatedPF.Length) - 1; ++i)
                     {
                         ElvaRo.RenderingDefinitions.PointFloat pt1, pt2;
                         pt1 = m_PreCalculatedPF[i];

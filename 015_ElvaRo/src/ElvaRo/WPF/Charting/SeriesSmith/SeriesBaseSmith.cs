@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
 
                     // Does not stop at the first hit, so the last marker in index order that
                     // contains the cursor wins.
-                    for (int index = 0; index < m_iPointCount; index++)
+                    for (int index = 0; index < Math.Min(m_iPointCount, m_PreCalculatedPF.Length); index++)
                     {
                         PointFloat pt2 = m_PreCalculatedPF[index];
 
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                 {
                     // Takes the nearest vertex; ties with the earlier point go to the later
                     // segment because of the <= test.
-                    for (int index = 0; index < m_iPointCount - 1; index++)
+                    for (int index = 0; index < Math.Min(m_iPointCount, m_PreCalculatedPF.Length) - 1; index++)
                     {
                         PointFloat pt2 = m_PreCalculatedPF[index];
                         PointFloat ptNext = m_PreCalculatedPF[index + 1];
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                     // Without snapping, lines are tested only when no marker was hit.
                     if (!ptFoundFlag)
                     {
-                        for (int index = 0; index < m_iPointCount - 1; index++)
+                        for (int index = 0; index < Math.Min(m_iPointCount, m_PreCalculatedPF.Length) - 1; index++)
                         {
                             PointFloat pt2 = m_PreCalculatedPF[index];
                             PointFloat ptNext = m_PreCalculatedPF[index + 1];

@@ -204,6 +204,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                 m_PreCalculatedPF[i].X = coords[i].X;
                 m_PreCalculatedPF[i].Y = coords[i].Y;
 
+                xsum += coords[i].X;
+                ysum += coords[i].Y;
+
                 i++;
             }
 
@@ -356,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                         iStrokeOffset = 2;
                     }
 
-                    for (int i = 0; i < mtrbu; i++)
+                    for (int i = 0; i < Math.Min(mtrbu, m_PreCalculatedPF.Length); i++)
                     {
                         PointFloat pt2 = m_PreCalculatedPF[i];
 
@@ -389,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                 if (mtqcj.m_viewSmith.m_dataCursor.m_bSnapToNearestDataPoint)
                 {
                     // Search real points and return those coordinates.
-                    for (int ii = 0; ii < mtrbu - 1; ii++)
+                    for (int ii = 0; ii < Math.Min(mtrbu, m_PreCalculatedPF.Length) - 1; ii++)
                     {
                         PointFloat pt = m_PreCalculatedPF[ii];
                         PointFloat pt2 = m_PreCalculatedPF[ii + 1];
@@ -424,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                     if (!bFoundPoint)
                     {
                         // Search real samples and interpolate between them and return interpolated coordinates
-                        for (int ii = 0; ii < mtrbu - 1; ii++)
+                        for (int ii = 0; ii < Math.Min(mtrbu, m_PreCalculatedPF.Length) - 1; ii++)
                         {
                             PointFloat pt = m_PreCalculatedPF[ii];
                             PointFloat pt2 = m_PreCalculatedPF[ii + 1];
