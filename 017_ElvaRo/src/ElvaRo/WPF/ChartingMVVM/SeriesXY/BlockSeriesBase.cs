@@ -321,6 +321,8 @@ public abstract class BlockSeriesBase<BLOCKDATATYPE> : BlockSeriesBase
 			}
 			if (m_blocks[mtzpx] != null)
 			{
+				mtzpy--;
+				mtzsi(jjkxj.mudtt(54877), false);
 				return -1;
 			}
 			m_blocks[mtzpx] = block;
