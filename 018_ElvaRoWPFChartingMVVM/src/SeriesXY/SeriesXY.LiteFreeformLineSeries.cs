@@ -840,7 +840,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					int pointIndex = 0;
 					int block = m_iStartBlockIndexForAllData;
-					int blockStart = m_aSampleIndex[pointIndex];
+					int blockStart = m_aSampleIndex[block];
 					while (TryGetPoint(pointIndex, ref block, ref blockStart, out var point))
 					{
 						PointFloat pointCoord = view.ValueToCoordNonDPI(point.X, point.Y, top, height, m_axisX, m_axisY);

@@ -1108,14 +1108,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             if (cursor.m_bSnapToNearestDataPoint)
             {
 
-                int blockIndex = 0;
-
-
                 // These names are swapped relative to GetPointAtIndex's parameters:
                 // indexToBlockStart here is passed as the start block and blockLength as the
                 // block's starting index.
                 int indexToBlockStart = m_iStartBlockIndexForAllData;
-                int blockLength = m_aSampleIndex[blockIndex];
+                int blockLength = m_aSampleIndex[indexToBlockStart];
 
 
 

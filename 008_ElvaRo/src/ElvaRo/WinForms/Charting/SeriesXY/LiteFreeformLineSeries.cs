@@ -1117,14 +1117,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if (cursor.m_bSnapToNearestDataPoint)
             {
 
-                int blockIndex = 0;
-
-
                 // These names are swapped relative to GetPointAtIndex's parameters:
                 // indexToBlockStart here is passed as the start block and blockLength as the
                 // block's starting index.
                 int indexToBlockStart = nauar;
-                int blockLength = naucj[blockIndex];
+                int blockLength = naucj[indexToBlockStart];
 
 
 

@@ -620,9 +620,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       {
         int index = 0;
         int pointBlockIndex = this.m_iRingBufferStart;
-        // This takes the offset of array slot 0, while the other branch takes the start block's
-        // offset; the two match only when the ring starts at 0.
-        int blockLengthAdd = this.m_iBlockLengthIterativeAdd[index];
+        // This takes the start block's offset, as the other branch does.
+        int blockLengthAdd = this.m_iBlockLengthIterativeAdd[pointBlockIndex];
         // Runs until GetPointAt fails, which covers every point up to the count.
         while (true)
         {

@@ -204,9 +204,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			double visibleYMin = double.MaxValue;
 			double visibleYMax = double.MinValue;
 
-			// Starts the block walk at slot 0, not at m_iFirstBlockIndex, so index i is counted
-			// from slot 0 once the ring has wrapped.
-			int blockIndex = 0;
+			// Starts the block walk at m_iFirstBlockIndex, so index i is counted from the oldest
+			// live block.
+			int blockIndex = m_iFirstBlockIndex;
 			int restCount = 0;
 
 			for (int i = 0; i < m_iPointCount; i++)
@@ -809,9 +809,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (cursor.m_bSnapToNearestDataPoint)
 			{
 				int blockIndex = m_iFirstBlockIndex;
-				// Uses slot 0's rest count rather than that of m_iFirstBlockIndex; the two agree
-				// only while the ring has not wrapped.
-				int restCount = m_aBlockRestCounts[0];
+				// Uses the rest count of m_iFirstBlockIndex, the block the walk starts from.
+				int restCount = m_aBlockRestCounts[blockIndex];
 				// Ends only when GetXYValue reports no more points.
 				for (int i = 0; ; i++)
 				{
