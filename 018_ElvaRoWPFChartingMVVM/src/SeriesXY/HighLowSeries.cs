@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="append">True to grow the buffer when the new points do not fit</param>
         internal void HandlePointsChanged(HighLowSeriesPoint[] values, bool append)
         {
-            if (values == null || values.Length == 0)
+            if (values == null || (append && values.Length == 0))
             {
                 return;
             }
@@ -671,8 +671,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    // A null array leaves an empty buffer. HandlePointsChanged then returns early,
-                    // so draw data is not updated and no DataChanged is raised.
+                    // A null array leaves an empty buffer, which HandlePointsChanged reports like
+                    // any other replacement.
                     obj.m_points = new HighLowSeriesPoint[0];
                 }
 
@@ -683,7 +683,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 obj.m_stat.PointCount = 0;
 
                 // Report to series (buffer) that new data is available.
-                obj.HandlePointsChanged(newValue, false);
+                obj.HandlePointsChanged(newValue ?? new HighLowSeriesPoint[0], false);
             }
             // Report a property change situation; but ensure the DirectX graphics have updated.
             obj.InvalidateChart(BufferSwapWaitTime, null);

@@ -271,9 +271,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </remarks>
         internal void AddValues(HighLowSeriesPoint[] values, bool reallocateArray)
         {
-            // A null or empty input leaves the points, the statistics and the change flags
-            // untouched and raises no invalidation.
-            if (values == null || values.Length == 0)
+            // A null input, or an empty one to append, leaves the points, the statistics and the
+            // change flags untouched and raises no invalidation.
+            if (values == null || (reallocateArray && values.Length == 0))
             {
                 return;
             }
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // The count must be reset before appending, otherwise the new points would be
                 // placed after the old ones.
                 m_iPointCount = 0;
-                AddValues(value, false);
+                AddValues(value ?? new HighLowSeriesPoint[0], false);
                 OnPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
             }
         }

@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		internal void AddValues_Internal(HighLowSeriesPoint[] values, bool bCopy)
 		{
-			if (values == null || values.Length == 0)
+			if (values == null || (bCopy && values.Length == 0))
 				return;
 			lock (m_dataLock)
 			{
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				// replace the old data instead of following it.
 				hlSeries.m_i32PointCount = 0;
 				hlSeries.m_stat.PointCount = 0;
-				hlSeries.AddValues_Internal(oValue, false);
+				hlSeries.AddValues_Internal(oValue ?? new HighLowSeriesPoint[0], false);
 			}
             hlSeries.ChartPropertyChanged(1u << 5, null);
 		}
