@@ -42,6 +42,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		{
 			// nvjet is whatever the base set. The font object is built from it, and the text color
 			// from the inherited color via hqdnc.
+			if (m_fontRef != null) m_fontRef.Dispose();
 			m_fontRef = ChartTools.hqdst(nvjet, this);
 			ChartTools.cyjfg(ref nvjes, ChartTools.hqdnc(nvjes), ref m_colorUI);
 		}
@@ -67,6 +68,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			// Font is converted to the rendering form and wrapped again as a font object owned by
 			// this title.
 			nvjet = ChartTools.hqdsr(font);
+			if (m_fontRef != null) m_fontRef.Dispose();
 			m_fontRef = ChartTools.hqdst(nvjet, this);
 			m_dAngle = angle;
 			if(m_shadow != null && m_shadow != shadow)

@@ -73,6 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             // Rebuilds the font from m_fontUI and round-trips m_color so that m_colorUI matches
             // it. The public constructor that takes text and styling does not run these steps.
+            if (m_fontRef != null) m_fontRef.Dispose();
             m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
             ChartTools.SetColorAndUpdateColorWPF(ref m_color, ChartTools.CalcColor(m_color), ref m_colorUI);
         }
@@ -99,6 +100,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_enumHorizAlign = horizAlign;
 
             m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font);
+            if (m_fontRef != null) m_fontRef.Dispose();
             m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
             m_dAngle = angle;
             // The previous shadow is disposed unless it is the one passed in. shadow may be null,

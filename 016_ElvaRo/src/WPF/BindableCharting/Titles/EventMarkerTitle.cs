@@ -99,6 +99,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_enumVertAlign = vertAlign;
             m_enumHorizAlign = horizAlign;
 
+            if (m_fontRef != null) m_fontRef.Dispose();
             m_fontRef = font;
             m_font = font.ToSharedFont();
             m_dAngle = angle;

@@ -26,6 +26,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         internal EventMarkerTitle(IChartNode owner, global::gtaxp fontPreset) : base(owner, fontPreset)
         {
             // Builds the font from the natjb that the base constructor set up.
+            if (m_fontRef != null) m_fontRef.Dispose();
             m_fontRef = ChartExtensions.ToFont(m_font, this);
             // The text colour is derived from the base default colour through cwmxn.
             ChartTools.AssignColor(ref m_color, ChartExtensions.ToColorRD(m_color), ref m_colorUI);
@@ -48,6 +49,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             this.m_enumVertAlign = vertAlign;
             this.m_enumHorizAlign = horizAlign;
             this.m_font = ChartExtensions.ToFontInfo(font);
+            if (this.m_fontRef != null) this.m_fontRef.Dispose();
             this.m_fontRef = ChartExtensions.ToFont(this.m_font, this);
             this.m_dAngle = angle;
             if ((this.m_shadow != null) && !ReferenceEquals(this.m_shadow, shadow))

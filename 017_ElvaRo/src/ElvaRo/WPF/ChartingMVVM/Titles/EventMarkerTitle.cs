@@ -136,6 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
     {
       // The font reference is rebuilt from mtsaa with this instance as its owner. The colour is
       // passed through mtufq again, so mtsnw and m_colorUI agree.
+      if (m_fontRef != null) m_fontRef.Dispose();
       m_fontRef = mtsaa.mtqrg(this);
       ChartTools.mtufq(ref mtsnw, mtsnw.mttis(), ref m_colorUI);
       SetCurrentValue(EventMarkerTitle.FontProperty, m_fontRef);
@@ -173,6 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
       m_enumVertAlign = vertAlign;
       m_enumHorizAlign = horizAlign;
       mtsaa = font.mttmd();
+      if (m_fontRef != null) m_fontRef.Dispose();
       m_fontRef = mtsaa.mtqrg(this);
       m_dAngle = angle;
       // The shadow built by the base constructor is disposed unless the caller passed that same
