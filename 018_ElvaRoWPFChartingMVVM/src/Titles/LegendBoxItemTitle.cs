@@ -185,6 +185,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // m_colorUI and m_fontRef.
             SetColorInternal(m_colorUI);
             m_fontUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontRef);
+            // m_titleInternal is not serialized either; it is rebuilt as in Construct.
+            m_titleInternal = new BorderedFilledTitle(this);
+            m_titleInternal.m_strTitleText = this.m_strTitleText;
+            m_titleInternal.m_font = m_fontUI;
+            if (m_titleInternal.m_fontRef != null)
+                m_titleInternal.m_fontRef.Dispose();
+            m_titleInternal.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontUI, m_titleInternal);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
+            m_drawPosRD = RectangleRD.Empty;
         }
         #endregion
 

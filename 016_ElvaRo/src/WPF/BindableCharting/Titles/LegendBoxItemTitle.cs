@@ -174,6 +174,17 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 		{
 			SetColor(m_colorUI);
 			m_font = m_fontRef.ToSharedFont();
+			// The renderer is not serialized; it is rebuilt as in Construct.
+			m_borderedFilledTitle = new BorderedFilledTitle(this);
+			m_borderedFilledTitle.m_strTitleText = m_strTitleText;
+			m_borderedFilledTitle.m_font = m_font;
+			if (m_borderedFilledTitle.m_fontRef != null)
+			{
+				m_borderedFilledTitle.m_fontRef.Dispose();
+			}
+			m_borderedFilledTitle.m_fontRef = m_font.ToPlatFont(m_borderedFilledTitle);
+			ChartTools.SetColorRD(ref m_borderedFilledTitle.m_color, m_color, ref m_borderedFilledTitle.m_colorUI);
+			m_rectTextMeasured = RectangleRD.Empty;
 		}
 
 		internal static void FontChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -175,6 +175,17 @@ namespace ElvaRo.WPF.Charting.Titles
 		{
 			SetColor(m_colorUI);
 			m_font = m_fontRef.ToSharedFont();
+			// The renderer is not serialized; it is rebuilt as in Construct.
+			m_titleInternal = new BorderedFilledTitle(this);
+			m_titleInternal.m_strTitleText = m_strTitleText;
+			m_titleInternal.m_font = m_font;
+			if (m_titleInternal.m_fontRef != null)
+			{
+				m_titleInternal.m_fontRef.Dispose();
+			}
+			m_titleInternal.m_fontRef = m_font.ToPlatFont(m_titleInternal);
+			ChartTools.SetColorRD(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
+			m_rectTextMeasured = RectangleRD.Empty;
 		}
 
 		internal static void FontChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -38,8 +38,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
     {
       LegendBoxItemTitle item = (LegendBoxItemTitle)i;
       WpfFont font = (WpfFont)ul_.NewValue;
-      // This returns only when the same non-null font arrives again, as happens from CreateFont.
-      if (item.m_fontRef == font && font != null) return; // Font assigned in constructor and here is the same.
+      // This returns when the same font arrives again, as happens from CreateFont, or when the font is
+      // null, in which case the current font stays in use.
+      if (font == null || item.m_fontRef == font) return; // Font assigned in constructor and here is the same.
       item.m_fontRef = font;
       // m_font is always derived from m_fontRef, and the inner title gets both. From here on, the
       // inner title holds the same font reference object as this item.
@@ -120,14 +121,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
     }
 
     /// <summary>
-    /// The clone refers to the source's own m_title object, not a copy. Changes through either one
-    /// reach both.
+    /// The clone keeps its own m_title object and takes the source's title text into it.
     /// </summary>
     protected override void ClonePrivates(Freezable sourceFreezable)
     {
       base.ClonePrivates(sourceFreezable);
       LegendBoxItemTitle ns = sourceFreezable as LegendBoxItemTitle;
-      m_title = ns.m_title;
+      m_title.m_strTitleText = ns.m_title.m_strTitleText;
       m_textRect = ns.m_textRect;
     }
     #endregion
@@ -260,6 +260,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
       // This recomputes m_colorRD from the restored m_colorUI.
       SetColor(m_colorUI);
       m_font = m_fontRef.mttmd();
+      m_title = new BorderedFilledTitle(this);
+      m_title.m_strTitleText = m_strTitleText;
+      m_title.mtsaa = m_font;
+      if (m_title.m_fontRef != null) m_title.m_fontRef.Dispose();
+      m_title.m_fontRef = m_font.mtqrg(m_title);
+      ChartTools.mtufq(ref m_title.mtsnw, m_colorRD, ref m_title.m_colorUI);
+      m_textRect = RectangleRD.Empty;
     }
     #endregion
     #endregion
