@@ -621,19 +621,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
 		/// <summary>
-		/// Only PointLineSeries and SampleDataSeries are searched; every other type is cast to
-		/// SampleDataSeries. Returns -1 when there is no axis, view or series, or when the series
-		/// is not in the list.
+		/// Only PointLineSeries and SampleDataSeries are searched. Returns -1 when there is no axis,
+		/// view or series, when the series is not of the current type (as after a type change), or
+		/// when the series is not in the list.
 		/// </summary>
 		internal int FindSeriesIndex_InView()
 		{
 			if (m_axisX != null && m_axisX.VIEW != null && TRIGGERLINESERIES_PARENT != null)
 			{
 				if (m_enumTriggerSeriesType == TriggeringSeriesType.PointLineSeries)
-					return ((ViewXY)m_axisX.VIEW).m_listPointLineSeries.IndexOf((SeriesXY.PointLineSeries)TRIGGERLINESERIES_PARENT);
+					return (TRIGGERLINESERIES_PARENT is SeriesXY.PointLineSeries) ? ((ViewXY)m_axisX.VIEW).m_listPointLineSeries.IndexOf((SeriesXY.PointLineSeries)TRIGGERLINESERIES_PARENT) : -1;
 
 				ViewXY view = m_axisX.VIEW as ViewXY;
-				if (view.m_listSampleDataSeries == null) return -1;
+				if (view.m_listSampleDataSeries == null || m_enumTriggerSeriesType != TriggeringSeriesType.SampleDataSeries || !(TRIGGERLINESERIES_PARENT is SeriesXY.SampleDataSeries)) return -1;
 				return view.m_listSampleDataSeries.IndexOf((SeriesXY.SampleDataSeries)TRIGGERLINESERIES_PARENT);
 			}
 
