@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.Charting
     {
       if ((destinationType == typeof(WpfFont)) || (destinationType == typeof(string))) return true;
 
-      return base.CanConvertTo(destinationType);
+      return base.CanConvertTo(null, destinationType);
     }
 
     public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.Charting
     {
       if ((destinationType == typeof(WpfFont)) || (destinationType == typeof(string))) return true;
 
-      return base.CanConvertFrom(destinationType);
+      return base.CanConvertFrom(null, destinationType);
     }
 
     public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)

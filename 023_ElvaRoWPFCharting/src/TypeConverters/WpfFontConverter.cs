@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.Charting.TypeConverters
       {
         return true;
       }
-      return base.CanConvertTo(destinationType);
+      return base.CanConvertTo(null, destinationType);
     }
 
     public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting.TypeConverters
       {
         return true;
       }
-      return base.CanConvertFrom(sourceType);
+      return base.CanConvertFrom(null, sourceType);
     }
 
     public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)

@@ -28,7 +28,7 @@ namespace ElvaRo.WinForms.Charting.TypeConverters
         {
             if (destinationType == typeof(WpfFont) || destinationType == typeof(string))
                 return true;
-            return base.CanConvertTo(destinationType);
+            return base.CanConvertTo(null, destinationType);
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace ElvaRo.WinForms.Charting.TypeConverters
         {
             if (destinationType == typeof(WpfFont) || destinationType == typeof(string))
                 return true;
-            return base.CanConvertFrom(destinationType);
+            return base.CanConvertFrom(null, destinationType);
         }
 
         /// <summary>

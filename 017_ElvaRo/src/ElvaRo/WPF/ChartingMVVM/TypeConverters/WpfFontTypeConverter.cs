@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.ChartingMVVM.TypeConverters
         {
             if (destinationType == typeof(WpfFont) || destinationType == typeof(string))
                 return true;
-            return base.CanConvertTo(destinationType);
+            return base.CanConvertTo(null, destinationType);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM.TypeConverters
         {
             if (destinationType == typeof(WpfFont) || destinationType == typeof(string))
                 return true;
-            return base.CanConvertFrom(destinationType);
+            return base.CanConvertFrom(null, destinationType);
         }
 
         /// <summary>
