@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         }
         /// <summary>
         /// Starts true to match the VisibleProperty default; the constructor then overwrites it
-        /// with its Visible argument, which the dependency property itself does not receive.
+        /// with its Visible argument, which it also passes to the dependency property.
         /// </summary>
         internal bool m_Visible = true;
         
@@ -126,6 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         public ThinBorder(IChartNode Owner, bool Visible = true) : base(Owner)
         {
             this.m_Visible = Visible;
+            this.Visible = Visible;
             // Sets m_ColorUI and m_ColorRD together from the same default that ColorProperty
             // registers, so the first change check compares against the real starting color.
             ChartTools.Convert(ref this.m_ColorUI, DefaultColors.Chart_BorderColor, ref this.m_ColorRD);
