@@ -22,14 +22,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     {
 
         [Description("Gets or sets ambient color. This is a dependency property.")]
-        [DefaultValue(typeof(Color), "LightGray")]
+        [DefaultValue(typeof(Color), "Black")]
         public Color AmbientColor
         {
             get { return (Color)GetValue(AmbientColorProperty); }
             set { SetValue(AmbientColorProperty, value); }
         }
 
-        public static readonly DependencyProperty AmbientColorProperty = DependencyProperty.Register("AmbientColor", typeof(Color), typeof(Material3D), new PropertyMetadata(Colors.LightGray, (target, e) =>
+        public static readonly DependencyProperty AmbientColorProperty = DependencyProperty.Register("AmbientColor", typeof(Color), typeof(Material3D), new PropertyMetadata(Colors.Black, (target, e) =>
          {
              Material3D t = (target as Material3D);
              // The incoming colour is converted to ColorRD and back, so both the comparison and

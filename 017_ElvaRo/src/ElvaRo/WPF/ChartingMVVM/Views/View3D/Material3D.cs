@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		public static readonly DependencyProperty AmbientColorProperty =
                 DependencyProperty.Register(jjkxj.mudtt(68571), typeof(Color), typeof(Material3D),
-                new PropertyMetadata(Colors.LightGray, (d, e) => OnAmbientColorChanged((Material3D)d, e)));
+                new PropertyMetadata(Colors.Black, (d, e) => OnAmbientColorChanged((Material3D)d, e)));
 
         public static readonly DependencyProperty DiffuseColorProperty =
                 DependencyProperty.Register(jjkxj.mudtt(68141), typeof(Color), typeof(Material3D),
