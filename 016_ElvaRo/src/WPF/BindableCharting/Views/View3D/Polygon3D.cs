@@ -729,11 +729,15 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 
 		/// <summary>
 		/// This fills m_aPointsConvertedW relative to the bounding-box center in X and Z and
-		/// replaces m_centerW. It does nothing when there are no points.
+		/// replaces m_centerW. With no points it only clears m_aPointsConvertedW.
 		/// </summary>
 		private void ConvertValuesToWorld(View3DBase view3D)
 		{
 			int iCoordCount = m_aPoints != null ? m_aPoints.Count : 0;
+			if (iCoordCount < 1)
+			{
+				m_aPointsConvertedW = null;
+			}
 			if (view3D == null || iCoordCount < 1)
 			{
 				return;

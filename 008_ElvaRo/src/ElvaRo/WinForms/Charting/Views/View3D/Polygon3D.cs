@@ -594,6 +594,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void UpdateLocalPoints(View3DBase view)
         {
             int pointCount = m_aPoints != null ? m_aPoints.Length : 0;
+            if (pointCount < 1)
+            {
+                coords = null;
+            }
             if (view == null || pointCount < 1)
             {
                 return;

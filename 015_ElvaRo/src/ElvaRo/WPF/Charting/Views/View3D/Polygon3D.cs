@@ -731,6 +731,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		private void FirstClearAllPointsOverflow(View3DBase view3DOwner)
 		{
 			int iDataPointCount = m_aPoints == null ? 0 : m_aPoints.Length;
+			if (iDataPointCount < 1)
+			{
+				m_arcfcp_XBounds = null;
+			}
 			if (view3DOwner == null || iDataPointCount < 1)
 			{
 				return;

@@ -593,6 +593,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private void UpdateLocalPoints(View3DBase view)
         {
             int pointCount = m_aPoints != null ? m_aPoints.Length : 0;
+            if (pointCount < 1)
+            {
+                m_aPointsConvertedW = null;
+            }
             if (view == null || pointCount < 1)
             {
                 return;
