@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         sceneY = (float)(-mtzgd / 2d + (y - mtzge) * mtzgf);
                 }
                 else
-                    sceneY = mtygx.mucqg(y, mtzgd);
+                    sceneY = mtygy.mucqg(y, mtzgd);
 
                 if (mtzgg)
                 {
