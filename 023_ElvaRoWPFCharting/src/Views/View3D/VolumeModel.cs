@@ -114,14 +114,18 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         }
 
         /// <summary>
-        /// View3D members are read without a null check, so the model must already have a View3D
-        /// owner before an axis binding is set.
+        /// Without a View3D owner the axis is cleared; UpdateModelMatrix resolves it again once
+        /// the model has one.
         /// </summary>
         private void SetXAxisBinding(Axis3DBinding value)
         {
             m_xAxisBinding = value;
             View3D view = m_Parent as View3D;
-            if (m_xAxisBinding == Axis3DBinding.Primary)
+            if (view == null)
+            {
+                m_xAxis = null;
+            }
+            else if (m_xAxisBinding == Axis3DBinding.Primary)
             {
                 m_xAxis = view.m_XAxisPrimary3D;
             }
@@ -138,7 +142,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             m_yAxisBinding = value;
             View3D view = m_Parent as View3D;
-            if (m_yAxisBinding == Axis3DBinding.Primary)
+            if (view == null)
+            {
+                m_yAxis = null;
+            }
+            else if (m_yAxisBinding == Axis3DBinding.Primary)
             {
                 m_yAxis = view.m_YAxisPrimary3D;
             }
@@ -153,7 +161,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             m_zAxisBinding = value;
             View3D view = m_Parent as View3D;
-            if (m_zAxisBinding == Axis3DBinding.Primary)
+            if (view == null)
+            {
+                m_zAxis = null;
+            }
+            else if (m_zAxisBinding == Axis3DBinding.Primary)
             {
                 m_zAxis = view.m_ZAxisPrimary3D;
             }

@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D {
     }
 
     /// <summary>
-    /// Needs an owning View3D, because the axis is looked up from it at once.
+    /// Looks the axis up at once from the owning View3D when there is one; otherwise it is resolved later.
     /// </summary>
     private void XAxisBinding_SetValue(Axis3DBinding value)
     {
@@ -134,7 +134,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D {
 
       View3D owner = Owner as View3D;
 
-      if (m_xAxisBinding == Axis3DBinding.Primary)
+      if (owner == null)
+      {
+        this.m_XAxis3D = null;
+      }
+      else if (m_xAxisBinding == Axis3DBinding.Primary)
       {
         this.m_XAxis3D = owner.m_XAxisPrimary3D;
       }
@@ -152,7 +156,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D {
 
       View3D owner = Owner as View3D;
 
-      if (m_yAxisBinding == Axis3DBinding.Primary)
+      if (owner == null)
+      {
+        this.m_YAxis3D = null;
+      }
+      else if (m_yAxisBinding == Axis3DBinding.Primary)
       {
         this.m_YAxis3D = owner.m_YAxisPrimary3D;
       }
@@ -170,7 +178,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D {
 
       View3D owner = Owner as View3D;
 
-      if (m_zAxisBinding == Axis3DBinding.Primary)
+      if (owner == null)
+      {
+        this.m_ZAxis3D = null;
+      }
+      else if (m_zAxisBinding == Axis3DBinding.Primary)
       {
         this.m_ZAxis3D = owner.m_ZAxisPrimary3D;
       }
@@ -1008,7 +1020,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D {
       inverseWvp.Invert();
 
       Vector3 rayDir = new Vector3(rayFromCamera.Direction.X, rayFromCamera.Direction.Y, rayFromCamera.Direction.Z);
-      Vector3.TransformCoordinate(ref rayDir, ref inverseWvp, out rayDir);
+      Vector3.TransformNormal(ref rayDir, ref inverseWvp, out rayDir);
       Vector3 rayPos = new Vector3(rayFromCamera.Position.X, rayFromCamera.Position.Y, rayFromCamera.Position.Z);
       Vector3.TransformCoordinate(ref rayPos, ref inverseWvp, out rayPos);
 
