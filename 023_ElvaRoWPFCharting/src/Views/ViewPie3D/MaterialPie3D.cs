@@ -90,17 +90,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
             m_DXMaterial.m_specularColor = m_specularColor;
         }
         /// <summary>
-        /// Refills the holder after loading with the same defaults as Init. The colour and power
-        /// fields are reset to these defaults as well.
+        /// Refills the holder after loading from the restored colour and power fields.
         /// </summary>
         [OnDeserialized()]
         protected void OnDeserialized(StreamingContext context)
         {
             m_DXMaterial.m_diffuseColor = ColorRD.White;
-            m_DXMaterial.m_ambientColor = m_ambientColor = ColorRD.Black;
-            m_DXMaterial.m_emissiveColor = m_emissiveColor = ColorRD.Black;
-            m_DXMaterial.m_specularColor = m_specularColor = ColorRD.LightGray;
-            m_power = 5.0f;
+            m_DXMaterial.m_ambientColor = m_ambientColor;
+            m_DXMaterial.m_emissiveColor = m_emissiveColor;
+            m_DXMaterial.m_specularColor = m_specularColor;
             m_DXMaterial.m_specularPower = (float)m_power;
         }
         /// <summary>

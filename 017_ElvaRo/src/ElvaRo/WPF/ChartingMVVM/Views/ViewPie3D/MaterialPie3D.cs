@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
         /// <summary>
         /// The render-side material is left out of serialization; OnDeserialized rebuilds it from
-        /// fixed defaults after loading.
+        /// the restored fields after loading.
         /// </summary>
         [NonSerialized]
         internal RenderingEngineBase.MaterialData materialPie3D;
@@ -126,19 +126,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         }
 
         /// <summary>
-        /// Serialized fields are overwritten here, so after loading the material always holds the
-        /// defaults, not the saved colors or power.
+        /// The render material is rebuilt here from the restored fields, so after loading it holds
+        /// the saved colors and power.
         /// </summary>
         [OnDeserialized]
         void OnDeserialized(StreamingContext context)
         {
             this.materialPie3D.diffuseColor = ColorRD.White;
-            // Each assignment sets the field and the render material to the same value in one
-            // step.
-            this.materialPie3D.ambientColor = m_ambientColor = ColorRD.Black;
-            this.materialPie3D.emissiveColor = m_emissiveColor = ColorRD.Black;
-            this.materialPie3D.specularColor = m_specularColor = ColorRD.LightGray;
-            m_power = 5.0;
+            // Each assignment copies a restored field into the render material.
+            this.materialPie3D.ambientColor = m_ambientColor;
+            this.materialPie3D.emissiveColor = m_emissiveColor;
+            this.materialPie3D.specularColor = m_specularColor;
             this.materialPie3D.specularPower = (float)m_power;
         }
 
