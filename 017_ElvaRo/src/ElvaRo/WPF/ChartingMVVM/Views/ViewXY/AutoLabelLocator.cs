@@ -1019,6 +1019,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if( ( axisY == null ) || ( axisX == null ) )
                     {
                         data.ResolveAxes();
+                        axisY = data.m_axisY;
+                        axisX = data.m_axisX;
                     }
 
                     if( ( axisY == null ) || ( axisX == null ) )
