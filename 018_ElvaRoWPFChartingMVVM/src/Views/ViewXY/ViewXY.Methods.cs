@@ -950,8 +950,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         }
 
         /// <summary>
-        /// Takes the cursor as it is assigned. Unlike the adoption method above, it neither
-        /// disposes the previous cursor nor hooks the new one to this view.
+        /// Takes the cursor as it is assigned and hooks it to this view. Unlike the adoption
+        /// method above, it does not dispose the previous cursor, which the caller may set again.
         /// </summary>
         internal static void anaro(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -961,6 +961,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (view.m_dataCursor == newCursor) return;
 
             view.m_dataCursor = newCursor;
+            if (newCursor != null) newCursor.SetSubNodeOwners(view);
 
             view.InvalidateChart(0, null);
         }

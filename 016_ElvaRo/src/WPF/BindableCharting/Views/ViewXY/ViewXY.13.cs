@@ -798,6 +798,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             // Storing the cursor in the field lets drawing read it without a dependency-property
             // lookup.
             viewXY.m_dataCursor = newValue;
+            if (newValue != null)
+                newValue.SetSubNodeOwners(viewXY);
 
             viewXY.InvalidateChart();
         }

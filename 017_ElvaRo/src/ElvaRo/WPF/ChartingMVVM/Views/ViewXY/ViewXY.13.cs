@@ -714,8 +714,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             /// <summary>
-            /// Stores a cursor set through the property. Unlike mtyca, it neither disposes the
-            /// previous cursor nor calls muegn on the new one; it only triggers an update. Null is
+            /// Stores a cursor set through the property and, like the map handler, calls muegn on
+            /// the new one, then triggers an update. The previous cursor is not disposed, since
+            /// the caller may set it again. Null is
             /// accepted and leaves no cursor.
             /// </summary>
             internal static void mtydi(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -730,6 +731,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
 
                 ch.m_dataCursor = newCursor;
+
+                if (ch.m_dataCursor != null)
+                {
+                    ch.m_dataCursor.muegn(ch);
+                }
                 
                 ch.mtvhe(0x0, null);
             }
