@@ -419,7 +419,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             : mZoomFactor * graphSegmentLength;
 
                         int pixelsLeft = (int)(pMouseCoord - ((rangeTmp * graphSegmentDeltaLeft) / graphSegmentLength));
-                        int pixelsRight = (int)(pMouseCoord + ((rangeTmp * graphSegmentDeltaLeft) / graphSegmentLength));
+                        int pixelsRight = (int)(pMouseCoord + ((rangeTmp * graphSegmentDeltaRight) / graphSegmentLength));
 
                         axis.CoordToValue(pixelsLeft, out double min, true, false);
                         axis.CoordToValue(pixelsRight, out double max, true, false);

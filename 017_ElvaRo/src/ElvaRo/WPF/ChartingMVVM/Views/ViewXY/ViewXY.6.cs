@@ -509,9 +509,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // descending order.
                         double newWidth = bZoomIn ? ((1.0 / zoomFactor) * diff) : (zoomFactor * diff);
                         int coordMin = (int)(coordX - ((newWidth * leftPart) / ((double)diff)));
-                        // Both ends use leftPart, so this span is symmetric around the pointer
-                        // coordinate.
-                        int coordMax = (int)(coordX + ((newWidth * leftPart) / ((double)diff)));
+                        // Each end uses its own pixel share, so the pointer coordinate stays
+                        // fixed.
+                        int coordMax = (int)(coordX + ((newWidth * rightPart) / ((double)diff)));
                         double valueMin;
                         axis.CoordToValue(coordMin, out valueMin, true, false);
                         double valueMax;
