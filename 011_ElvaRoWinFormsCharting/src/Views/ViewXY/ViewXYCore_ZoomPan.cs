@@ -733,16 +733,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                             refAxisX.nvkrs = tempMax;
                         }
                         // With zoom about origin, the range mirrors one edge across the zoom
-                        // origin: for origin 0 and an edge at 4, the range is 4 to -4. In either
-                        // branch, the values set just above are overwritten, and the minimum may
-                        // end up larger than the maximum.
+                        // origin: for origin 0 and an edge at 4, the range is 4 to -4, and the
+                        // minimum may end up larger than the maximum. Otherwise the ordered
+                        // values are kept.
                         if (m_zoomPanOptions.m_bRectangleZoomAboutOrigin) {
                            refAxisX.nvkrr = tempMax;
                             refAxisX.nvkrs = refAxisX.m_dZoomOrigin + (refAxisX.m_dZoomOrigin - tempMax);
                         }
                         else {
-                            refAxisX.nvkrr = tempMax;
-                            refAxisX.nvkrs = tempMin;
+                            refAxisX.nvkrr = Math.Min(tempMax, tempMin);
+                            refAxisX.nvkrs = Math.Max(tempMax, tempMin);
                         }
                     }
                     else {
@@ -766,8 +766,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                             refAxisY.nvkrs = refAxisY.m_dZoomOrigin+(refAxisY.m_dZoomOrigin-tempMax);
                         }
                         else {
-                            refAxisY.nvkrr = tempMax;
-                            refAxisY.nvkrs = tempMin;
+                            refAxisY.nvkrr = Math.Min(tempMax, tempMin);
+                            refAxisY.nvkrs = Math.Max(tempMax, tempMin);
                         }
                     }
                     else {

@@ -804,8 +804,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						}
 						else
 						{
-							axisXAspectZoom.m_dBeforeZoomMin = cozix2;
-							axisXAspectZoom.m_dBeforeZoomMax = cozix1;
+							axisXAspectZoom.m_dBeforeZoomMin = Math.Min(cozix2, cozix1);
+							axisXAspectZoom.m_dBeforeZoomMax = Math.Max(cozix2, cozix1);
 						}
 					}
 					else
@@ -837,8 +837,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						}
 						else
 						{
-							axisYAspectZoom.m_dBeforeZoomMin = cziy1;
-							axisYAspectZoom.m_dBeforeZoomMax = cziy2;
+							axisYAspectZoom.m_dBeforeZoomMin = Math.Min(cziy1, cziy2);
+							axisYAspectZoom.m_dBeforeZoomMax = Math.Max(cziy1, cziy2);
 						}
 					}
 					else

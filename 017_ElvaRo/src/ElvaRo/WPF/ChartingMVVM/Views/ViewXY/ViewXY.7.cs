@@ -842,8 +842,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         }
                         else
                         {
-                            aspectXAxis.mucsh = xStart;
-                            aspectXAxis.mucsi = xStop;
+                            aspectXAxis.mucsh = global::System.Math.Min(xStart, xStop);
+                            aspectXAxis.mucsi = global::System.Math.Max(xStart, xStop);
                         }
                     }
                     else
@@ -874,8 +874,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         }
                         else
                         {
-                            aspectYAxis.mucsh = yStart;
-                            aspectYAxis.mucsi = yStop;
+                            aspectYAxis.mucsh = global::System.Math.Min(yStart, yStop);
+                            aspectYAxis.mucsi = global::System.Math.Max(yStart, yStop);
                         }
                     }
                     else
