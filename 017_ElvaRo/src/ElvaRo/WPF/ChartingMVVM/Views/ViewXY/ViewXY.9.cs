@@ -156,11 +156,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					yrange = xrange / dAspect;
 				}
 
-				// Only the minimum is written back, centred on the old midpoint; the maximum is
-				// not set in this block.
+				// Minimum and maximum are written back, centred on the old midpoint.
 				xAxis.m_dMinimum = dMidX - xrange * .5;
 				xAxis.SetCurrentValue(AxisBase.MinimumProperty, xAxis.m_dMinimum);
+				xAxis.m_dMaximum = dMidX + xrange * .5;
+				xAxis.SetCurrentValue(AxisBase.MaximumProperty, xAxis.m_dMaximum);
 				
+				yAxis.m_dMaximum = dMidY + yrange * .5;
+				yAxis.SetCurrentValue(AxisBase.MaximumProperty, yAxis.m_dMaximum);
 				yAxis.m_dMinimum = dMidY - yrange * .5;
 				yAxis.SetCurrentValue(AxisBase.MinimumProperty, yAxis.m_dMinimum);	
 		
