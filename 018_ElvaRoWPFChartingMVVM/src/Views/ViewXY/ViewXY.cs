@@ -576,12 +576,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         public IList<HighLowSeriesBase> GetAllHighLowSeries()
         {
             List<HighLowSeriesBase> listSeries = new List<HighLowSeriesBase>();
-            int iCountHL = m_listHighLowSeries.Count;
+            int iCountHL = m_listHighLowSeries != null ? m_listHighLowSeries.Count : 0;
             for (int i = 0; i < iCountHL; i++)
                 listSeries.Add(m_listHighLowSeries[i]);
             // Area series are returned together with high-low series under the HighLowSeriesBase
             // type.
-            int iCountA = m_listAreaSeries.Count;
+            int iCountA = m_listAreaSeries != null ? m_listAreaSeries.Count : 0;
             for (int i = 0; i < iCountA; i++)
                 listSeries.Add(m_listAreaSeries[i]);
             return listSeries;

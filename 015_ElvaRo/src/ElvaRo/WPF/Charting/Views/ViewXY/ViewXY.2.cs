@@ -168,14 +168,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             else
             {
                 //HighLowSeries= HighLowSeriesBase
-                int nCount= m_listHighLowSeries.Count;
+                int nCount= m_listHighLowSeries != null ? m_listHighLowSeries.Count : 0;
                 for( int i= 0; i < nCount; i++ )
                 {
                     listSeries.Add(m_listHighLowSeries[i]);
                 }
 
                 //AreaSeries= HighLowSeriesBase
-                nCount= m_listAreaSeries.Count;
+                nCount= m_listAreaSeries != null ? m_listAreaSeries.Count : 0;
                 for( int i= 0; i < nCount; i++ )
                 {
                     listSeries.Add(m_listAreaSeries[i]);

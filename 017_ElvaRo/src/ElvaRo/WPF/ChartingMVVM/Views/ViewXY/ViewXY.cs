@@ -166,14 +166,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             else
             {
                 //Data 1
-                int iCount1 = m_listHighLowSeries.Count;
+                int iCount1 = m_listHighLowSeries != null ? m_listHighLowSeries.Count : 0;
                 for (int i = 0; i < iCount1; i++)
                 {
                     listResult.Add(m_listHighLowSeries[i]);
                 }
 
                 //Data 2
-                int iCount2 = m_listAreaSeries.Count;
+                int iCount2 = m_listAreaSeries != null ? m_listAreaSeries.Count : 0;
                 for (int i = 0; i < iCount2; i++)
                 {
                     listResult.Add(m_listAreaSeries[i]);
