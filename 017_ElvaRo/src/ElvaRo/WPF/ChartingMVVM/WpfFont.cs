@@ -284,7 +284,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_dFontSize = value;
             this.m_strSizeDescriptor = this.m_dFontSize.ToString("f1");
             this.SetCurrentValue(SizeProperty, value);
+            this.ApplyHeightToWPFHeight();
             WpfFont_ChangeProps(this);
+            this.AxisTitleNeedRecalculateSize();
             BroadcastPropertyChanged(this, this, (UInt32)PropertyID.PropertyValue);
         }
         }
@@ -567,6 +569,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             SizeInternal = emSize * (double)(1.0f / 0.75f);
             m_bBold = fontStyle.HasFlag(System.Drawing.FontStyle.Bold);
             m_bItalic = fontStyle.HasFlag(System.Drawing.FontStyle.Italic);
+            this.SetCurrentValue(BoldProperty, m_bBold);
+            this.SetCurrentValue(ItalicProperty, m_bItalic);
             m_fontStyle = m_bItalic ? FontStyles.Italic : FontStyles.Normal;
             Construct();   
         }
@@ -581,6 +585,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             SizeInternal = font.Size * (double)(1.0f / 0.75f);
             m_bBold = font.Bold;
             m_bItalic = font.Italic;
+            this.SetCurrentValue(BoldProperty, m_bBold);
+            this.SetCurrentValue(ItalicProperty, m_bItalic);
             Construct();
         }
 
