@@ -249,14 +249,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     return (ColorRD)value;
                 }
-                // A culture of null throws here, unlike ParseColor, which falls back to the
-                // current culture. A non-string value other than a byte array or ColorRD also
-                // fails at this point.
+                // A culture of null falls back to the current culture, as in ParseColor. A
+                // non-string value other than a byte array or ColorRD fails at this point.
                 string str1 = value as string;
                 System.ComponentModel.TypeConverter converter1 = System.ComponentModel.TypeDescriptor.GetConverter(typeof(int));
                 // The separator is the first character of the culture's list separator, so a comma
                 // list will not split under a culture that uses a semicolon.
-                char ListSeparator = culture.TextInfo.ListSeparator[0];
+                char ListSeparator = (culture ?? System.Globalization.CultureInfo.CurrentCulture).TextInfo.ListSeparator[0];
                 if (str1.IndexOf(ListSeparator) == -1)
                 {
                     // Text with no separator is parsed as one packed integer color.
