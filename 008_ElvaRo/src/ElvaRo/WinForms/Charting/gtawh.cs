@@ -1581,7 +1581,7 @@ using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
             arcSteps = Math.Min(arcSteps, 50000); //Maximum arc steps.
 
             //Remove the last tesselation - helps with intersection?
-            arcSteps = (arcSteps & ~1);
+            arcSteps = Math.Max(arcSteps & ~1, 2);
 
             // The inner and outer edges are each pulled in from both ends by their own angle
             // increment. The step sizes are then spread over arcSteps - 1 gaps, so the last step

@@ -1342,9 +1342,8 @@ namespace ElvaRo.RenderingEngines.Gdi
                 // returned.
                 steps = Math.Min(steps, 50000);
                 // Clearing the lowest bit makes the count even, e.g. 31 becomes 30. A count of 1
-                // becomes 0; then the loops below do nothing and dAngleInc divides by -1, leaving
-                // only the border array filled with defaults.
-                steps &= ~1; //even number of steps
+                // becomes 2, so there are always two steps to divide the span between.
+                steps = Math.Max(steps & ~1, 2); //even number of steps
 
                 //We need two circles... the inner has its own begin and end angles
                 double beginAngleInner = beginAngle + angleIncInner;

@@ -1938,8 +1938,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             segmentCount = System.Math.Min(segmentCount, 50000);
             // & -2 clears the lowest bit, rounding the count down to an even number. Example: 31
-            // becomes 30 and 12 stays 12.
-            segmentCount &= -2;
+            // becomes 30 and 12 stays 12. A count of 1 becomes 2, not 0.
+            segmentCount = System.Math.Max(segmentCount & -2, 2);
 
             // The inner and outer edges are inset from both ends by their own angle offsets. So
             // the two edges can span different arcs, which tapers the segment ends.
