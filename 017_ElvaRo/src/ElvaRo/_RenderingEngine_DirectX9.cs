@@ -916,12 +916,11 @@ namespace ElvaRo
                         colorRightTop = colorEnd.ToColorIndex();
                         colorLeftBottom = colorStart.ToColorIndex();
                         colorRightBottom = colorStart.ToColorIndex();
-                        // The rectangle is shifted by (W - H)/2, right and up, while its width and
-                        // height are kept. For a 100x20 rectangle at (0,0), left = 40 and top =
-                        // -40.
+                        // The rectangle is turned a quarter about its centre, so width and height
+                        // swap. For a 100x20 rectangle at (0,0), left = 40 and top = -40.
                         float left = rectangle.Left + rectangle.Width / 2 - rectangle.Height / 2;
                         float top = rectangle.Top - rectangle.Width / 2 + rectangle.Height / 2;
-                        rectangle = new RectangleRD(left, top, rectangle.Width, rectangle.Height);
+                        rectangle = new RectangleRD(left, top, rectangle.Height, rectangle.Width);
                     }
                     else if (angle == 180 || angle == -180)
                     {
@@ -942,7 +941,7 @@ namespace ElvaRo
                         colorRightBottom = colorEnd.ToColorIndex();
                         float left = rectangle.Left + rectangle.Width / 2 - rectangle.Height / 2;
                         float top = rectangle.Top - rectangle.Width / 2 + rectangle.Height / 2;
-                        rectangle = new RectangleRD(left, top, rectangle.Width, rectangle.Height);
+                        rectangle = new RectangleRD(left, top, rectangle.Height, rectangle.Width);
                     }
                 }
 
