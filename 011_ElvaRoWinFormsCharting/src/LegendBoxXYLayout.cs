@@ -84,7 +84,10 @@ internal class LegendBoxXYLayout
 			}
 			// The scaled check box size is stored before measuring because row height and item
 			// widths read it. Example: a base of 13 at scale 1.5 gives 19 after truncation.
-			m_view.m_listLegendBoxes[i].nvjij = (int)((float)m_view.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * scale);
+			if (m_view.m_listLegendBoxes[i] != null)
+			{
+				m_view.m_listLegendBoxes[i].nvjij = (int)((float)m_view.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * scale);
+			}
 			MeasureLegendBox(i, measureText, width, height, margin, scale);
 		}
 		UpdateAutoSpacing();
@@ -155,6 +158,10 @@ internal class LegendBoxXYLayout
 		}
 		foreach (LegendBoxXY legendBox in m_view.m_listLegendBoxes)
 		{
+			if (legendBox == null)
+			{
+				continue;
+			}
 			// Height counts the border on both edges but width does not. Example: content height
 			// 60 with border 2 reserves 64.
 			int height = legendBox.m_renderingVariables.cyjlg + legendBox.m_iBorderWidth * 2;
@@ -1064,7 +1071,6 @@ internal class LegendBoxXYLayout
 					string minText = layer.m_palette.m_dMinValue.ToString(layer.m_strLegendBoxValuesFormat);
 					RectangleRD labelRect = measureText(minText, valueFont);
 					int minLabelWidth = (int)labelRect.Width;
-					// Assumes at least one step, since the last step is read after the loop.
 					int stepCount = layer.m_palette.m_listSortedPaletteStepsForLegendBox.Count;
 					// The last step is measured separately below, so this loop covers all steps
 					// but the last.
@@ -1076,8 +1082,12 @@ internal class LegendBoxXYLayout
 							maxLabelWidth = (int)labelRect.Width;
 						}
 					}
-					labelRect = measureText(layer.m_palette.m_listSortedPaletteStepsForLegendBox[stepCount - 1].m_dMaxValue.ToString(layer.m_strLegendBoxValuesFormat), valueFont);
-					int lastLabelWidth = (int)labelRect.Width;
+					int lastLabelWidth = 0;
+					if (0 < stepCount)
+					{
+						labelRect = measureText(layer.m_palette.m_listSortedPaletteStepsForLegendBox[stepCount - 1].m_dMaxValue.ToString(layer.m_strLegendBoxValuesFormat), valueFont);
+						lastLabelWidth = (int)labelRect.Width;
+					}
 					if (maxLabelWidth < minLabelWidth)
 					{
 						maxLabelWidth = minLabelWidth;

@@ -96,7 +96,7 @@ internal class taweo
     public void rbllo(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY viewXY, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, double width, double height, int padding, float scale)
     {
         view = viewXY;
-        if (view.m_listLegendBoxes == null && view.m_listLegendBoxes.Count < 1)
+        if (view.m_listLegendBoxes == null || view.m_listLegendBoxes.Count < 1)
         {
             return;
         }
@@ -108,7 +108,8 @@ internal class taweo
             }
             // The check box size is rescaled on every layout, so a DPI change takes effect without
             // rebuilding the box.
-            view.m_listLegendBoxes[i].m_iCheckBoxSize = (int)((float)view.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * scale);
+            if (((object)view.m_listLegendBoxes[i]) != null)
+                view.m_listLegendBoxes[i].m_iCheckBoxSize = (int)((float)view.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * scale);
             // Every box is measured before any is positioned. Positioning and margin sums need the
             // final sizes of all boxes.
             MeasureLegendBox(i, measureText, width, height, padding, scale);
@@ -186,6 +187,10 @@ internal class taweo
         }
         foreach (ElvaRo.WPF.Charting.Views.ViewXY.LegendBoxXY legendBox in view.m_listLegendBoxes)
         {
+            if (((object)legendBox) == null)
+            {
+                continue;
+            }
             // Top and bottom boxes reserve their outer height including the border on both sides.
             // Left and right boxes reserve only the measured width, without a border.
             int boxHeight = legendBox.m_layoutInfo.Height + legendBox.m_iBorderWidth * 2;
@@ -1161,8 +1166,11 @@ internal class taweo
                             widestLabel = (int)labelSize.Width;
                         }
                     }
-                    labelSize = state.MeasureText.Invoke(intensityLayer.m_palette.rblhg[stepCount - 1].m_dMaxValue.ToString(intensityLayer.m_strLegendBoxValuesFormat), valueFont);
-                    maxLabelWidth = (int)labelSize.Width;
+                    if (0 < stepCount)
+                    {
+                        labelSize = state.MeasureText.Invoke(intensityLayer.m_palette.rblhg[stepCount - 1].m_dMaxValue.ToString(intensityLayer.m_strLegendBoxValuesFormat), valueFont);
+                        maxLabelWidth = (int)labelSize.Width;
+                    }
                     if (widestLabel < minLabelWidth)
                     {
                         widestLabel = minLabelWidth;

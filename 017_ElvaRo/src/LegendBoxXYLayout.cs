@@ -57,7 +57,7 @@ class LegendBoxXYLayout
     public void Layout(ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY view, ElvaRo.WPF.ChartingMVVM.LanneRen.wjugf measureText, double width, double height, int margin, float scale)
     {
         m_view = view;
-        if (m_view.m_listLegendBoxes == null && m_view.m_listLegendBoxes.Count < 1)
+        if (m_view.m_listLegendBoxes == null || m_view.m_listLegendBoxes.Count < 1)
             return;
         for (int index = 0; index < m_view.m_listLegendBoxes.Count; index++)
         {
@@ -65,7 +65,8 @@ class LegendBoxXYLayout
                 m_view.m_listLegendBoxes[index].muegn(m_view);
             // mtxgo must be set before MeasureLegendBox, because row height, item widths and scale
             // offsets all read it. Example: a base of 16 at scale 1.5 gives 24.
-            m_view.m_listLegendBoxes[index].mtxgo = (int)(m_view.m_listLegendBoxes[index].m_iLegendBoxCheckBoxSizeBase * scale);
+            if (m_view.m_listLegendBoxes[index] != null)
+                m_view.m_listLegendBoxes[index].mtxgo = (int)(m_view.m_listLegendBoxes[index].m_iLegendBoxCheckBoxSizeBase * scale);
             MeasureLegendBox(index, measureText, width, height, margin, scale);
         }
         // Reserved space is taken from the freshly measured sizes before positioning, because
@@ -133,6 +134,8 @@ class LegendBoxXYLayout
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.Views.ViewXY.LegendBoxXY legendBox in m_view.m_listLegendBoxes)
                 {
+                    if (legendBox == null)
+                        continue;
                     // Vertical reservation includes both borders. Example: 60 plus 2 × 1 gives 62.
                     // Left and right reservations use the width alone.
                     int boxHeight = legendBox.mtxte.mtwvl + legendBox.m_iBorderWidth * 2;
@@ -193,7 +196,8 @@ class LegendBoxXYLayout
     }
     /// <summary>
     /// Layered always maps to slot 0. Stacked uses the box's index only within the Y axis count and
-    /// otherwise falls back to 0. Segmented returns the box's index as given.
+    /// otherwise falls back to 0. Segmented uses the box's index only within the segment count and
+    /// otherwise falls back to 0.
     /// </summary>
     private int GetSegmentIndex(ElvaRo.WPF.ChartingMVVM.YAxesLayout axesLayout, ElvaRo.WPF.ChartingMVVM.Views.ViewXY.LegendBoxXY legendBox)
     {
@@ -204,7 +208,7 @@ class LegendBoxXYLayout
             if (0 <= legendBox.m_iSegmentIndex && legendBox.m_iSegmentIndex < m_view.m_listYAxes.Count)
                 return legendBox.m_iSegmentIndex;
         }
-        else if (axesLayout == ElvaRo.WPF.ChartingMVVM.YAxesLayout.Segmented)
+        else if (axesLayout == ElvaRo.WPF.ChartingMVVM.YAxesLayout.Segmented && 0 <= legendBox.m_iSegmentIndex && legendBox.m_iSegmentIndex < m_view.m_axisLayout.m_listYAxisSegments.Count)
             return legendBox.m_iSegmentIndex;
         return 0;
     }
@@ -958,8 +962,11 @@ class LegendBoxXYLayout
                             if (maxLabelWidth < labelRect.Width)
                                 maxLabelWidth = (int)labelRect.Width;
                         }
-                        labelRect = measureText(intensityLayer.m_palette.mtxed[stepCount - 1].m_dMaxValue.ToString(intensityLayer.m_strLegendBoxValuesFormat), valueFont);
-                        lastLabelWidth = (int)labelRect.Width;
+                        if (0 < stepCount)
+                        {
+                            labelRect = measureText(intensityLayer.m_palette.mtxed[stepCount - 1].m_dMaxValue.ToString(intensityLayer.m_strLegendBoxValuesFormat), valueFont);
+                            lastLabelWidth = (int)labelRect.Width;
+                        }
                         if (maxLabelWidth < minLabelWidth)
                             maxLabelWidth = minLabelWidth;
                         if (maxLabelWidth < lastLabelWidth)

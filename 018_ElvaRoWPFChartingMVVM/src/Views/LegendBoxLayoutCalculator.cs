@@ -77,13 +77,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if(this.m_viewXY.m_listLegendBoxes[i] != null)
                 {
-                    // The null check covers only this call. A null entry still throws on the next
-                    // line when the checkbox size is read.
                     this.m_viewXY.m_listLegendBoxes[i].SetSubNodeOwners(viewXY);
                 }
                 // The base checkbox size is scaled by the DPI or zoom factor and truncated. For
                 // example, a base of 13 and a factor of 1.5 give 19.
-                this.m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSize = (int)((float)this.m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * fScaleFactor);
+                if (this.m_viewXY.m_listLegendBoxes[i] != null)
+                    this.m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSize = (int)((float)this.m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * fScaleFactor);
                 this.PrepareLegendBoxXY(i, measureText, dGraphWidth, dGraphHeight, iTitlesMargin, fScaleFactor);
             }
 
@@ -160,6 +159,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     foreach (LegendBoxXY legendBoxXY in (((System.Collections.Generic.IList<LegendBoxXY>)this.m_viewXY.m_listLegendBoxes) ?? new List<LegendBoxXY>()))
                     {
+                        if (legendBoxXY == null)
+                            continue;
                         // Only the height gets the border added on both sides. The width is used
                         // as it stands.
                         int iHeightWithBorders = legendBoxXY.m_layoutResult.Height + legendBoxXY.m_iBorderWidth * 2;

@@ -102,14 +102,13 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			// two loops needs all sizes.
 			for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
 			{
-				// Only the owner assignment is guarded. The checkbox line below reads the list
-				// entry directly, so a null entry in the list is not tolerated here.
 				if (m_viewXY.m_listLegendBoxes[i] != null)
 				{
 					m_viewXY.m_listLegendBoxes[i].SetSubNodeOwners(m_viewXY);
 				}
 				// apply element position
-				m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSize = (int)(m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * dpiCoeff);
+				if (m_viewXY.m_listLegendBoxes[i] != null)
+					m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSize = (int)(m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * dpiCoeff);
 				// calculate the size of the xy legend box in pixels.
 				CalculateSizeOfXYLegendBox(i, measureString, width, height, bounds, dpiCoeff);
 			}
@@ -186,6 +185,8 @@ namespace ElvaRo.WPF.BindableCharting.Views
 				if (m_viewXY.m_listLegendBoxes != null)
 					foreach (LegendBoxXY box in m_viewXY.m_listLegendBoxes)
 					{
+						if (box == null)
+							continue;
 						// Vertical reservations include the border on both sides. The left and
 						// right reservations use the rendered width only.
 						int iHeight = box.m_renderingSpecs.iH + box.m_iBorderWidth * 2;

@@ -91,7 +91,8 @@ namespace ElvaRo.WPF.Charting.Views
 
                 // The checkbox size is scaled to DPI and truncated; for example, a base of 16 at
                 // 1.5 gives 24 px.
-                m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSize = (int)(m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * dpiCoeff);
+                if (m_viewXY.m_listLegendBoxes[i] != null)
+                    m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSize = (int)(m_viewXY.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * dpiCoeff);
                 CalculateSizeOfXYLegendBox(i, measureString, width, height, bounds, dpiCoeff);
             }
 
@@ -176,6 +177,8 @@ namespace ElvaRo.WPF.Charting.Views
                 {
                     foreach (LegendBoxXY legendBox in m_viewXY.m_listLegendBoxes)
                     {
+                        if (legendBox == null)
+                            continue;
                         // Top and bottom margins include the border on both sides. For example,
                         // content 40 px high with a border of 2 gives 44 px.
                         int iH = legendBox.m_renderingSpecs.iH + legendBox.m_iBorderWidth * 2;
@@ -260,8 +263,8 @@ namespace ElvaRo.WPF.Charting.Views
 
         /// <summary>
         /// Maps a box to its gap slot. Layered always uses slot 0. Stacked uses the box's index
-        /// when it is within the Y-axis count, and 0 otherwise. Segmented uses the stored index as
-        /// it is.
+        /// when it is within the Y-axis count, and 0 otherwise. Segmented does the same within the
+        /// segment count.
         /// </summary>
         private int GetSegmentIndex(YAxesLayout yAxesLayout, LegendBoxXY legendBox)
         {
@@ -276,7 +279,8 @@ namespace ElvaRo.WPF.Charting.Views
             }
             else if (yAxesLayout == YAxesLayout.Segmented)
             {
-                return legendBox.m_iSegmentIndex;
+                if (0 <= legendBox.m_iSegmentIndex && legendBox.m_iSegmentIndex < m_viewXY.m_axisLayout.m_listYAxisSegments.Count)
+                    return legendBox.m_iSegmentIndex;
             }
             return 0;
         }
