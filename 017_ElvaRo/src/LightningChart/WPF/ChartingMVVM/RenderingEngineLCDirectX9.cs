@@ -55,7 +55,7 @@ namespace LightningChart.WPF.ChartingMVVM
                     // 255 or the state colour has alpha below 255. Bits 24 to 31 of the packed
                     // colour hold the alpha.
                     if (lines2?.mLineStrip != null && lines2.mLineStrip.Length > 0)
-                        if ((uint)(lines2.mLineStrip[0].color >> 24) < 255u
+                        if (((uint)lines2.mLineStrip[0].color >> 24) < 255u
                             || dp.DrawState.StateChange.mColor.A < 255)
                         {
                             bTransparent = true;
@@ -217,9 +217,9 @@ namespace LightningChart.WPF.ChartingMVVM
                 this.SetState(GlobalState.SHADECOLOR, false);
 
                 DrawPolygon dp = pLines;
-                RenderingEngineLineInfo lines = dp.UserObject as RenderingEngineLineInfo;
                 while (dp != null)
                 {
+                    RenderingEngineLineInfo lines = dp.UserObject as RenderingEngineLineInfo;
                     dp.DrawState.StateChange.color = baseColor;
 
                     ApplyStateChange(dp.DrawState.StateChange);
