@@ -690,8 +690,9 @@ namespace LightningChart4
                     }
                     else if (prim.VerticesFloat3Array != null)
                     {
-                        // Plain float3 vertex arrays never use a geometry shader here.
-                        if (_CurrentGeometryShader != null)
+                        // Plain float3 vertex arrays use no geometry shader here unless the arrow
+                        // path above bound one.
+                        if (!geometryShader && _CurrentGeometryShader != null)
                         {
                             _D3DDeviceContext.GeometryShader.Set(null);
                             _CurrentGeometryShader = null;
