@@ -385,6 +385,7 @@ internal class MapLayerFilesForm : System.Windows.Forms.Form
         itemRectangle.Offset(this.layerTypesListBox.Location);
         this.layerTypeComboBox.Location = itemRectangle.Location;
         this.layerTypeComboBox.Size = itemRectangle.Size;
+        this.layerTypeComboBox.SelectedIndex = -1;
         this.layerTypeComboBox.Show();
     }
 
@@ -392,6 +393,10 @@ internal class MapLayerFilesForm : System.Windows.Forms.Form
     {
         // Only rows picked from the combo box reach here. layerTypeNames must therefore be valid
         // enum names for GetLayerTypes.
+        if (this.layerTypeComboBox.SelectedIndex < 0)
+        {
+            return;
+        }
         this.layerTypesListBox.Items[this.editedTypeIndex] = this.layerTypeComboBox.SelectedItem.ToString();
         this.layerTypeComboBox.Hide();
     }

@@ -315,6 +315,7 @@ namespace ChartingMVVM_NET6.net47_maps
 			rect.Offset(mapLayerType_listBox.Location);
 			comboBox_layerType.Location = rect.Location;
 			comboBox_layerType.Size = rect.Size;
+			comboBox_layerType.SelectedIndex = -1;
 			comboBox_layerType.Show();
 		}
 
@@ -322,6 +323,7 @@ namespace ChartingMVVM_NET6.net47_maps
 		{
 			// Stores the display name, which layerTypeList later passes to Enum.Parse, so each
 			// name in arrayLayerNames must match a LayerType member.
+			if(comboBox_layerType.SelectedIndex < 0) { return; }
 			mapLayerType_listBox.Items[movingIndex] = this.comboBox_layerType.SelectedItem.ToString();
 			comboBox_layerType.Hide();
 		}
