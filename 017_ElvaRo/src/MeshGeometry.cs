@@ -157,7 +157,7 @@ internal class MeshGeometry
         //--------------------------------
         if (this.Data.UseNormals)
         {
-            if (this.Data.Normals != null && this.Data.Normals.Length != 0)
+            if (this.Normals.Count == 0 && this.Data.Normals != null && this.Data.Normals.Length != 0)
             {
                 this.Normals.AddRange(this.Data.Normals);
             }
@@ -211,6 +211,7 @@ internal class MeshGeometry
         copy.Data = this.Data;
         copy.RenderOptions = new jjkso();
         copy.RenderOptions.mttse = this.RenderOptions.mttse;
+        copy.RenderOptions.mttsg = this.RenderOptions.mttsg;
         copy.PrimitiveType = this.PrimitiveType;
         if (this.NormalIndices != null && 0 < this.NormalIndices.Count)
         {
