@@ -30,8 +30,8 @@ class ObjectDumper
 		// visited.
 		int seed = new Random((int)DateTime.Now.ToFileTime()).Next();
 		string value = Dump(target, "", 0, seed);
-		// This constructor always overwrites the file, and the append argument is not used.
-		using (StreamWriter streamWriter = new StreamWriter(path))
+		// The append argument decides whether existing content is kept or overwritten.
+		using (StreamWriter streamWriter = new StreamWriter(path, append))
 		{
 			streamWriter.WriteLine(value);
 			streamWriter.Flush();
