@@ -569,13 +569,16 @@ namespace SocketLib.Rendering
 
                     count = dashState.mtqmq.Length;
 
-                    dashState.mtqmn = new GLShape[count - 1];
+                    if (count > 1)
+                    {
+                        dashState.mtqmn = new GLShape[count - 1];
 
-                    Parallel.For(0, count / 2, ParallelSettings.mtpwk,
-                        new Action<int>(dashState.mtqms));
+                        Parallel.For(0, count / 2, ParallelSettings.mtpwk,
+                            new Action<int>(dashState.mtqms));
 
-                    GLShape.mtsbk(series);
-                    series = Merge(new List<GLShape>(dashState.mtqmn), false, true) as SocketLibGPULineSeries;
+                        GLShape.mtsbk(series);
+                        series = Merge(new List<GLShape>(dashState.mtqmn), false, true) as SocketLibGPULineSeries;
+                    }
                 }
             }
             else if (mode == LineDrawMode.mtqbp)
@@ -613,7 +616,7 @@ namespace SocketLib.Rendering
 
                     count = dashState.mtqmq.Length;
 
-                    // Only this pair-mode dashed path checks for enough dash vertices. With fewer
+                    // This pair-mode dashed path checks for enough dash vertices. With fewer
                     // than two it keeps the original series instead of merging.
                     if (count > 1)
                     {
@@ -785,13 +788,16 @@ namespace SocketLib.Rendering
 
                     count = tubeState.mtqmq.Length;
 
-                    tubeState.mtqmn = new GLShape[count - 1];
+                    if (count > 1)
+                    {
+                        tubeState.mtqmn = new GLShape[count - 1];
 
-                    Parallel.For(0, count / 2, ParallelSettings.mtpwk,
-                        new Action<int>(tubeState.mtqna));
+                        Parallel.For(0, count / 2, ParallelSettings.mtpwk,
+                            new Action<int>(tubeState.mtqna));
 
-                    GLShape.mtsbk(series);
-                    series = Merge(new List<GLShape>(tubeState.mtqmn), false, true) as SocketLibGPULineSeries;
+                        GLShape.mtsbk(series);
+                        series = Merge(new List<GLShape>(tubeState.mtqmn), false, true) as SocketLibGPULineSeries;
+                    }
                 }
             }
             else if (mode == LineDrawMode.mtqbr)
