@@ -312,8 +312,8 @@ internal class MeshGeometry : IndexedGeometry
     }
 
     /// <summary>
-    /// Vertex, triangle and index arrays are copied, but texture coordinates, binormals, tangents,
-    /// colors and positions are shared with the original.
+    /// Vertex, triangle and index arrays are copied, but texture coordinates, normals, binormals,
+    /// tangents, colors and positions are shared with the original.
     /// </summary>
     public override RenderObject Clone()
     {
@@ -363,6 +363,7 @@ internal class MeshGeometry : IndexedGeometry
         }
         // These arrays are shared by reference, so edits through either mesh affect both.
         copy.TexCoords = TexCoords;
+        copy.Normals = Normals;
         copy.Binormals = Binormals;
         copy.Tangents = Tangents;
         copy.VertexColors = VertexColors;
@@ -416,6 +417,16 @@ internal class ScreenGeometry : IndexedGeometry
         {
             copy.NormalVertices = new ScreenNormalVertex[NormalVertices.Length];
             NormalVertices.CopyTo(copy.NormalVertices, 0);
+        }
+        if (TexturedVertices3D != null && TexturedVertices3D.Length != 0)
+        {
+            copy.TexturedVertices3D = new ScreenVertex3DTextured[TexturedVertices3D.Length];
+            TexturedVertices3D.CopyTo(copy.TexturedVertices3D, 0);
+        }
+        if (Colors != null && Colors.Length != 0)
+        {
+            copy.Colors = new ColorBGRA[Colors.Length];
+            Colors.CopyTo(copy.Colors, 0);
         }
         copy.PrimitiveType = PrimitiveType;
         copy.IsCopy = true;
@@ -584,11 +595,11 @@ internal class ScreenGeometry : IndexedGeometry
             {
                 if (PrimitiveType == ScreenPrimitiveType.LineList)
                 {
-                    return 1 < indexCount && count % 2 == 0;
+                    return 1 < indexCount && indexCount % 2 == 0;
                 }
                 if (PrimitiveType == ScreenPrimitiveType.AntialiasedLineList)
                 {
-                    return 1 < indexCount && count % 2 == 0;
+                    return 1 < indexCount && indexCount % 2 == 0;
                 }
                 if (PrimitiveType == ScreenPrimitiveType.AntialiasedLineStrip)
                 {
@@ -608,7 +619,7 @@ internal class ScreenGeometry : IndexedGeometry
                 }
                 if (PrimitiveType == ScreenPrimitiveType.TriangleStrip)
                 {
-                    return 2 < indexCount && indexCount % 3 == 0;
+                    return 2 < indexCount;
                 }
                 if (PrimitiveType == ScreenPrimitiveType.TriangleFan)
                 {
