@@ -270,6 +270,11 @@ internal partial class jjkjr : RenderingEngineBase
                 }
             }
 
+            if (drawTarget != null)
+            {
+                drawTarget.Dispose();
+            }
+
             drawTarget = result;
             return;
         }
@@ -810,7 +815,7 @@ internal partial class jjkjr : RenderingEngineBase
 
                 pointAmount = linePoints.Length;
 
-                jjkjn[] multipleDrawTarget = new jjkjn[pointAmount - 1];
+                jjkjn[] multipleDrawTarget = new jjkjn[Math.Max(pointAmount - 1, 0)];
 
                 // mttwd returns points in pairs, so only pointAmount / 2 slots are filled. The
                 // remaining slot of the pointAmount - 1 array stays null when merged.
@@ -864,8 +869,8 @@ internal partial class jjkjr : RenderingEngineBase
 
                 result = (jjkjn)mtqhv(new List<jjkjn>(multipleDrawTarget));
 
-                // Line-list segments here get a cylinder sized by length but are never rotated or
-                // moved, unlike the strip branches.
+                // Line-list segments here get a cylinder sized by length, then rotated and moved
+                // the same way as in the strip branches.
                 void MultipleLineStrip(int index)
                 {
                     jjkjn tempD3D = new jjkjn(this);
@@ -876,6 +881,17 @@ internal partial class jjkjr : RenderingEngineBase
                     Vector3 diff = position2 - position1;
 
                     tempD3D = mtqim(new Color4(lineColor), new Vector3(0f, 0f, diff.Length()), new Vector2(lineWidth, lineWidth), numSegs);
+
+                    Matrix rotation1 = Matrix.Translation(position1 + diff / 2);
+                    position1 += diff;
+
+                    diff.Normalize();
+
+                    float xAngle = (float)(Math.Atan2(diff.X, diff.Z));
+                    float zAngle = (float)(Math.Acos(diff.Y) + PI_Per2Double);
+
+                    Matrix lineElementAngle = Matrix.RotationYawPitchRoll(xAngle, zAngle, 0f);
+                    mtqke(ref tempD3D, ref lineElementAngle, ref rotation1);
 
                     multipleDrawTarget[index] = tempD3D;
                 }
@@ -911,6 +927,17 @@ internal partial class jjkjr : RenderingEngineBase
                     Vector3 diff = position2 - position1;
 
                     tempD3D = mtqim(new Color4(lineColor), new Vector3(0f, 0f, diff.Length()), new Vector2(lineWidth, lineWidth), numSegs);
+
+                    Matrix rotation1 = Matrix.Translation(position1 + diff / 2);
+                    position1 += diff;
+
+                    diff.Normalize();
+
+                    float xAngle = (float)(Math.Atan2(diff.X, diff.Z));
+                    float zAngle = (float)(Math.Acos(diff.Y) + PI_Per2Double);
+
+                    Matrix lineElementAngle = Matrix.RotationYawPitchRoll(xAngle, zAngle, 0f);
+                    mtqke(ref tempD3D, ref lineElementAngle, ref rotation1);
 
                     multipleDrawTargetWithHits[index] = tempD3D;
                 }
@@ -1075,7 +1102,7 @@ internal partial class jjkjr : RenderingEngineBase
 
                 pointAmount1 = linePoints.Length;
 
-                jjkjn[] multipleDrawTarget = new jjkjn[pointAmount1 - 1];
+                jjkjn[] multipleDrawTarget = new jjkjn[Math.Max(pointAmount1 - 1, 0)];
 
                 Parallel.For(0, (pointAmount1 / 2), jjkim.mtpwk, MultipleLine);
 

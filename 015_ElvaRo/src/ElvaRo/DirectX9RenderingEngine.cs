@@ -685,7 +685,7 @@ namespace ElvaRo
                     count = vertices.Length;
                     // Cap vertices come in pairs, so count/2 tubes are built. The array is sized
                     // count-1, which leaves some slots unused and null for the merge.
-                    DirectX9GraphicsBuffers3D[] segments = new DirectX9GraphicsBuffers3D[count - 1];
+                    DirectX9GraphicsBuffers3D[] segments = new DirectX9GraphicsBuffers3D[Math.Max(count - 1, 0)];
                     Parallel.For(0, count / 2, ParallelSettings.Options, index => BuildStripTubeSegmentFromVertices(index, vertices, lineWidth, segmentCount, segments));
                     _graphicsBuffers.Dispose();
                     _graphicsBuffers = (DirectX9GraphicsBuffers3D)MergeGraphicsBuffers(new List<DirectX9GraphicsBuffers3D>(segments));
@@ -800,7 +800,7 @@ namespace ElvaRo
                     }
                     LineVertex[] vertices = CreateLineVertices(positions, null, isLineList, capsType, capSegmentCount, argbColors);
                     pointCount = vertices.Length;
-                    DirectX9GraphicsBuffers3D[] segments = new DirectX9GraphicsBuffers3D[pointCount - 1];
+                    DirectX9GraphicsBuffers3D[] segments = new DirectX9GraphicsBuffers3D[Math.Max(pointCount - 1, 0)];
                     Parallel.For(0, pointCount / 2, ParallelSettings.Options, index => BuildStripTubeSegmentFromVertices(index, vertices, lineWidth, segmentCount, segments));
                     lineBuffers.Dispose();
                     lineBuffers = (DirectX9GraphicsBuffers3D)MergeGraphicsBuffers(new List<DirectX9GraphicsBuffers3D>(segments));
