@@ -252,6 +252,8 @@ internal class jjklc : jjksk
 		this.mtqzx = jjkli.mtrdr<jjksi>(source.mtqzx);
 		this.mtqzy = jjkli.mtrdr<jjkjc>(source.mtqzy);
 		this.mtqzz = jjkli.mtrdr<jjkjd>(source.mtqzz);
+		this.mtraa = jjkli.mtrdr<jjksj>(source.mtraa);
+		this.mtraf = jjkli.mtrdr<uint>(source.mtraf);
 		this.mtrac = jjkli.mtrdr<PointFloat>(source.mtrac);
 		this.mtqaz = jjkli.mtrdr<Vector2>(source.mtqaz);
 		this.mtqba = jjkli.mtrdr<Vector3>(source.mtqba);
@@ -485,6 +487,10 @@ internal class jjklc : jjksk
 			if (this.mtqzv != null)
 			{
 				return this.mtqzv.Length;
+			}
+			if (this.mtqzw != null)
+			{
+				return this.mtqzw.Length;
 			}
 			if (this.mtqzx != null)
 			{
