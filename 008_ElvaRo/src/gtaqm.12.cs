@@ -366,7 +366,6 @@ internal partial class gtaqm : RenderingEngineBase, gtast
 			}
 			throw new Exception(gtbbp.ljpln(61780) + filter.ToString() + gtbbp.ljpln(61693));
 		}
-		// This is the only branch here where Point and PE_NONE give different results.
 		if (description.Filter == Filter.MinMagLinearMipPoint)
 		{
 			if (filter == TextureFilter.Anisotropic)
@@ -379,7 +378,7 @@ internal partial class gtaqm : RenderingEngineBase, gtast
 			}
 			if (filter == TextureFilter.PE_NONE)
 			{
-				return Filter.MinPointMagMipLinear;
+				return Filter.MinPointMagLinearMipPoint;
 			}
 			if (filter == TextureFilter.Point)
 			{

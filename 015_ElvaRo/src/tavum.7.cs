@@ -33,7 +33,7 @@ internal partial class tavum
 		if (description.Filter == Filter.MinLinearMagPointMipLinear)
 		{
 			if (filter == TextureFilter.Anisotropic) { return Filter.Anisotropic; }
-			if (filter == TextureFilter.Linear) { return Filter.MinLinearMagMipPoint; }
+			if (filter == TextureFilter.Linear) { return Filter.MinLinearMagPointMipLinear; }
 			if (filter == TextureFilter.None) { return Filter.MinMagMipPoint; }
 			if (filter == TextureFilter.Point) { return Filter.MinMagMipPoint; }
 			throw new Exception(tawgm.rbqwg(54666) + filter.ToString() + tawgm.rbqwg(54552));
@@ -42,7 +42,7 @@ internal partial class tavum
 		{
 			if (filter == TextureFilter.Anisotropic) { return Filter.Anisotropic; }
 			if (filter == TextureFilter.Linear) { return Filter.MinMagLinearMipPoint; }
-			if (filter == TextureFilter.None) { return Filter.MinPointMagMipLinear; }
+			if (filter == TextureFilter.None) { return Filter.MinPointMagLinearMipPoint; }
 			if (filter == TextureFilter.Point) { return Filter.MinPointMagLinearMipPoint; }
 			throw new Exception(tawgm.rbqwg(54666) + filter.ToString() + tawgm.rbqwg(54552));
 		}

@@ -153,7 +153,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 			}
 			if (textureFilter == ElvaRo.RenderingDefinitions.TextureFilter.Linear)
 			{
-				return SharpDX.Direct3D11.Filter.MinLinearMagMipPoint;
+				return SharpDX.Direct3D11.Filter.MinLinearMagPointMipLinear;
 			}
 			if (textureFilter == ElvaRo.RenderingDefinitions.TextureFilter.None)
 			{
@@ -177,7 +177,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 			}
 			if (textureFilter == ElvaRo.RenderingDefinitions.TextureFilter.None)
 			{
-				return SharpDX.Direct3D11.Filter.MinPointMagMipLinear;
+				return SharpDX.Direct3D11.Filter.MinPointMagLinearMipPoint;
 			}
 			if (textureFilter == ElvaRo.RenderingDefinitions.TextureFilter.Point)
 			{
@@ -1013,6 +1013,15 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 			{
 				mesh.mtqzy[l].mtpzl.X += dx;
 				mesh.mtqzy[l].mtpzl.Y += dy;
+			}
+		}
+		else if (mesh.mtqzw != null)
+		{
+			num = mesh.mtqzw.Length;
+			for (int n = 0; n < num; n++)
+			{
+				mesh.mtqzw[n].mtpzl.X += dx;
+				mesh.mtqzw[n].mtpzl.Y += dy;
 			}
 		}
 		// This runs for the other layouts after their vertices change, and also when none of the

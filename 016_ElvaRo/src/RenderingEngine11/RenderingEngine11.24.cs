@@ -498,7 +498,7 @@ namespace ElvaRo.RenderingEngine11
                 if (value == TextureFilter.Linear)
                     return SharpDX.Direct3D11.Filter.MinMagLinearMipPoint;
                 if (value == TextureFilter.None)
-                    return SharpDX.Direct3D11.Filter.MinPointMagMipLinear;
+                    return SharpDX.Direct3D11.Filter.MinPointMagLinearMipPoint;
                 if (value == TextureFilter.Point)
                     return SharpDX.Direct3D11.Filter.MinPointMagLinearMipPoint;
                 throw new Exception("GetMinFilter(): value '" + value.ToString() +

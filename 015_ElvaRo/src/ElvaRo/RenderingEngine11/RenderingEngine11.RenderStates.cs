@@ -423,7 +423,7 @@ namespace ElvaRo.RenderingEngine11
 			if(description.Filter == SharpDX.Direct3D11.Filter.MinLinearMagPointMipLinear)
 			{
 				if(value == TextureFilter.Anisotropic) return SharpDX.Direct3D11.Filter.Anisotropic;
-				if(value == TextureFilter.Linear) return SharpDX.Direct3D11.Filter.MinLinearMagMipPoint;
+				if(value == TextureFilter.Linear) return SharpDX.Direct3D11.Filter.MinLinearMagPointMipLinear;
 				if(value == TextureFilter.None) return SharpDX.Direct3D11.Filter.MinMagMipPoint;
 				if(value == TextureFilter.Point) return SharpDX.Direct3D11.Filter.MinMagMipPoint;
 				throw new System.Exception("GetMinFilter(): value '" + value.ToString() + "' not supported");
@@ -432,9 +432,7 @@ namespace ElvaRo.RenderingEngine11
 			{
 				if(value == TextureFilter.Anisotropic) return SharpDX.Direct3D11.Filter.Anisotropic;
 				if(value == TextureFilter.Linear) return SharpDX.Direct3D11.Filter.MinMagLinearMipPoint;
-				// Here None and Point give different results: None gives MinPointMagMipLinear, and
-				// Point gives MinPointMagLinearMipPoint.
-				if(value == TextureFilter.None) return SharpDX.Direct3D11.Filter.MinPointMagMipLinear;
+				if(value == TextureFilter.None) return SharpDX.Direct3D11.Filter.MinPointMagLinearMipPoint;
 				if(value == TextureFilter.Point) return SharpDX.Direct3D11.Filter.MinPointMagLinearMipPoint;
 				throw new System.Exception("GetMinFilter(): value '" + value.ToString() + "' not supported");
 			}
