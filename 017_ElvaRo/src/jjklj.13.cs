@@ -554,7 +554,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 			}
 			end = blocks[block].Length;
 			int k = 0;
-			while (k < end && copied++ <= total)
+			while (k < end && copied++ < total)
 			{
 				*(output++) = blocks[block][k];
 				k++;
@@ -763,6 +763,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 	/// </summary>
 	private void mtrrk(ref jjklc drawData)
 	{
+		bool dirty = drawData.mttrn;
 		drawData.mttrn = false;
 		if (drawData == null || drawData.mtrae == null || drawData.mtrae.Length <= 1)
 		{
@@ -774,7 +775,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 			ElvaRo.RenderingEngine.RenderingEngineBase.mttqz(ref drawData.mtrai);
 			drawData.mtrai = SharpDX.Direct3D11.Buffer.Create(mtrfd, SharpDX.Direct3D11.BindFlags.IndexBuffer, drawData.mtrae, byteCount, SharpDX.Direct3D11.ResourceUsage.Dynamic, SharpDX.Direct3D11.CpuAccessFlags.Write, SharpDX.Direct3D11.ResourceOptionFlags.None, 0);
 		}
-		else if (drawData.mttrn)
+		else if (dirty)
 		{
 			UpdateCpuWritableBuffer(drawData.mtrai, drawData.mtrae);
 			drawData.mttrn = false;

@@ -121,7 +121,8 @@ namespace ElvaRo.RenderingEngine.DirectX
 
         private void UpdateIndexBuffer(ref gtaqf mesh)
         {
-            // The dirty flag is cleared before the null check, so this line throws on a null mesh.
+            // The dirty flag is read and cleared before the null check, so a null mesh throws here.
+            bool dirty = mesh.wscah;
             mesh.wscah = false;
             if (mesh == null || mesh.apfmv == null || mesh.apfmv.Length <= 1) return;
             // Size in bytes assumes 4-byte indices, for example 300 indices need 1200 bytes. A
@@ -134,7 +135,7 @@ namespace ElvaRo.RenderingEngine.DirectX
                 mesh.apfna = Buffer.Create(fcwbx, BindFlags.IndexBuffer, mesh.apfmv, num, ResourceUsage.Dynamic,
                     CpuAccessFlags.Write);
             }
-            else if (mesh.wscah)
+            else if (dirty)
             {
                 ceiel(mesh.apfna, mesh.apfmv);
                 mesh.wscah = false;
