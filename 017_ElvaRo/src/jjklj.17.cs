@@ -444,8 +444,8 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
     {
         lhknx<T> state;
         state.mtqqq = vertices;
-        // The last-column index shrinks by one after each row's edge normal, so the third normal
-        // of each row lands on successively earlier columns.
+        // The last-column index and the vertex index are shifted left by one after each row's
+        // edge normal, for the third normal of that row; lastColumn is restored before the next row.
         int lastColumn = (columns - 1);
         float sign = (invert ? -1f : 1f);
         for (int row = 0; (row < rows); row++)
@@ -504,6 +504,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
             }
             state.mtqqq[((row * columns) + lastColumn)].muelt = new SharpDX.Vector3(normalX, normalY, normalZ);
             lastColumn = (lastColumn - 1);
+            index = (index - 1);
             normalX = 0f;
             normalY = 0f;
             normalZ = 0f;
@@ -552,6 +553,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
                 normalZ = (normalZ * scale);
             }
             state.mtqqq[((row * columns) + lastColumn)].muelt = new SharpDX.Vector3(normalX, normalY, normalZ);
+            lastColumn = (lastColumn + 1);
         }
     }
 
