@@ -590,7 +590,10 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 			mtrmz.BeginDraw();
 		}
 		// The radius is a fixed 2 units, and only the centre is scaled.
-		mtrmz.FillEllipse(new SharpDX.Direct2D1.Ellipse(new SharpDX.Vector2(mtrst(point.X, true), mtrst(point.Y, false)), 2f, 2f), new SharpDX.Direct2D1.SolidColorBrush(mtrmz, new SharpDX.Color4(color)));
+		using (SharpDX.Direct2D1.SolidColorBrush brush = new SharpDX.Direct2D1.SolidColorBrush(mtrmz, new SharpDX.Color4(color)))
+		{
+			mtrmz.FillEllipse(new SharpDX.Direct2D1.Ellipse(new SharpDX.Vector2(mtrst(point.X, true), mtrst(point.Y, false)), 2f, 2f), brush);
+		}
 		if (!mtrok)
 		{
 			mtrmz.EndDraw();
@@ -605,7 +608,10 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 		{
 			mtrmz.BeginDraw();
 		}
-		mtrmz.DrawLine(point, point2, new SharpDX.Direct2D1.SolidColorBrush(mtrmz, new SharpDX.Color4(color)));
+		using (SharpDX.Direct2D1.SolidColorBrush brush = new SharpDX.Direct2D1.SolidColorBrush(mtrmz, new SharpDX.Color4(color)))
+		{
+			mtrmz.DrawLine(point, point2, brush);
+		}
 		if (!mtrok)
 		{
 			mtrmz.EndDraw();
@@ -625,7 +631,10 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 		{
 			mtrmz.BeginDraw();
 		}
-		mtrmz.DrawRectangle(rect, new SharpDX.Direct2D1.SolidColorBrush(mtrmz, new SharpDX.Color4(color)));
+		using (SharpDX.Direct2D1.SolidColorBrush brush = new SharpDX.Direct2D1.SolidColorBrush(mtrmz, new SharpDX.Color4(color)))
+		{
+			mtrmz.DrawRectangle(rect, brush);
+		}
 		if (!mtrok)
 		{
 			mtrmz.EndDraw();
@@ -645,7 +654,10 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 		// Rotates about the centre. SharpDX takes the angle in radians. The transform is reset to
 		// identity after the draw so later drawing is not rotated.
 		mtrmz.Transform = SharpDX.Matrix3x2.Rotation(angle, point);
-		mtrmz.DrawEllipse(new SharpDX.Direct2D1.Ellipse(point, radiusX, radiusY), new SharpDX.Direct2D1.SolidColorBrush(mtrmz, new SharpDX.Color4(color)));
+		using (SharpDX.Direct2D1.SolidColorBrush brush = new SharpDX.Direct2D1.SolidColorBrush(mtrmz, new SharpDX.Color4(color)))
+		{
+			mtrmz.DrawEllipse(new SharpDX.Direct2D1.Ellipse(point, radiusX, radiusY), brush);
+		}
 		mtrmz.Transform = SharpDX.Matrix3x2.Identity;
 		if (!mtrok)
 		{

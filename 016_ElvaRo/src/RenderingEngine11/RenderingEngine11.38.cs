@@ -530,7 +530,10 @@ namespace ElvaRo.RenderingEngine11
             // Coordinates arrive in pixels and are converted to DIPs, because the render target
             // runs at the text DPI. A 2-DIP radius keeps the mark the same apparent size at any
             // DPI.
-            m_d2dRenderTarget.FillEllipse(new Ellipse(new Vector2(ToTextDIP(point.X, true), ToTextDIP(point.Y, false)), 2f, 2f), new SharpDX.Direct2D1.SolidColorBrush(m_d2dRenderTarget, new Color4(color)));
+            using (var brush = new SharpDX.Direct2D1.SolidColorBrush(m_d2dRenderTarget, new Color4(color)))
+            {
+                m_d2dRenderTarget.FillEllipse(new Ellipse(new Vector2(ToTextDIP(point.X, true), ToTextDIP(point.Y, false)), 2f, 2f), brush);
+            }
             if (!m_Open)
             {
                 m_d2dRenderTarget.EndDraw();
@@ -545,7 +548,10 @@ namespace ElvaRo.RenderingEngine11
             {
                 m_d2dRenderTarget.BeginDraw();
             }
-            m_d2dRenderTarget.DrawLine(from2, to2, new SharpDX.Direct2D1.SolidColorBrush(m_d2dRenderTarget, new Color4(color)));
+            using (var brush = new SharpDX.Direct2D1.SolidColorBrush(m_d2dRenderTarget, new Color4(color)))
+            {
+                m_d2dRenderTarget.DrawLine(from2, to2, brush);
+            }
             if (!m_Open)
             {
                 m_d2dRenderTarget.EndDraw();
@@ -565,7 +571,10 @@ namespace ElvaRo.RenderingEngine11
             {
                 m_d2dRenderTarget.BeginDraw();
             }
-            m_d2dRenderTarget.DrawRectangle(rect, new SharpDX.Direct2D1.SolidColorBrush(m_d2dRenderTarget, new Color4(color)));
+            using (var brush = new SharpDX.Direct2D1.SolidColorBrush(m_d2dRenderTarget, new Color4(color)))
+            {
+                m_d2dRenderTarget.DrawRectangle(rect, brush);
+            }
             if (!m_Open)
             {
                 m_d2dRenderTarget.EndDraw();
@@ -584,7 +593,10 @@ namespace ElvaRo.RenderingEngine11
             // The rotation is about the ellipse center, and the transform is reset to identity
             // afterwards so later D2D drawing is not rotated.
             m_d2dRenderTarget.Transform = Matrix3x2.Rotation(angle, center2);
-            m_d2dRenderTarget.DrawEllipse(new Ellipse(center2, radiusX, radiusY), new SharpDX.Direct2D1.SolidColorBrush(m_d2dRenderTarget, new Color4(color)));
+            using (var brush = new SharpDX.Direct2D1.SolidColorBrush(m_d2dRenderTarget, new Color4(color)))
+            {
+                m_d2dRenderTarget.DrawEllipse(new Ellipse(center2, radiusX, radiusY), brush);
+            }
             m_d2dRenderTarget.Transform = Matrix3x2.Identity;
             if (!m_Open)
             {

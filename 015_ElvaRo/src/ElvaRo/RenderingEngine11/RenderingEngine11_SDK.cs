@@ -475,8 +475,8 @@ namespace ElvaRo.RenderingEngine11
         {
             if(!m_Open)
                 m_d2dRenderTarget.BeginDraw();
-            m_d2dRenderTarget.FillEllipse(new D2D1.Ellipse(new SDX.Vector2(ToTextDIP(point.X, true), ToTextDIP(point.Y, false)), 2, 2),
-                new D2D1.SolidColorBrush(m_d2dRenderTarget, new SDX.Color4(color)));
+            using (var brush = new D2D1.SolidColorBrush(m_d2dRenderTarget, new SDX.Color4(color)))
+                m_d2dRenderTarget.FillEllipse(new D2D1.Ellipse(new SDX.Vector2(ToTextDIP(point.X, true), ToTextDIP(point.Y, false)), 2, 2), brush);
             if(!m_Open)
                 m_d2dRenderTarget.EndDraw();
         }
@@ -488,7 +488,8 @@ namespace ElvaRo.RenderingEngine11
 
             if(!m_Open)
                 m_d2dRenderTarget.BeginDraw();
-            m_d2dRenderTarget.DrawLine(p0, p1, new D2D1.SolidColorBrush(m_d2dRenderTarget, new SDX.Color4(color)));
+            using (var brush = new D2D1.SolidColorBrush(m_d2dRenderTarget, new SDX.Color4(color)))
+                m_d2dRenderTarget.DrawLine(p0, p1, brush);
             if(!m_Open)
                 m_d2dRenderTarget.EndDraw();
         }
@@ -503,7 +504,8 @@ namespace ElvaRo.RenderingEngine11
                 };
             if(!m_Open)
                 m_d2dRenderTarget.BeginDraw();
-            m_d2dRenderTarget.DrawRectangle(r, new D2D1.SolidColorBrush(m_d2dRenderTarget, new SDX.Color4(color)));
+            using (var brush = new D2D1.SolidColorBrush(m_d2dRenderTarget, new SDX.Color4(color)))
+                m_d2dRenderTarget.DrawRectangle(r, brush);
             if(!m_Open)
                 m_d2dRenderTarget.EndDraw();
         }
@@ -516,7 +518,8 @@ namespace ElvaRo.RenderingEngine11
             if(!m_Open)
                 m_d2dRenderTarget.BeginDraw();
             m_d2dRenderTarget.Transform = Matrix3x2.Rotation(angle, d);
-            m_d2dRenderTarget.DrawEllipse(new D2D1.Ellipse(d, wD, hD), new D2D1.SolidColorBrush(m_d2dRenderTarget, new SDX.Color4(color)));
+            using (var brush = new D2D1.SolidColorBrush(m_d2dRenderTarget, new SDX.Color4(color)))
+                m_d2dRenderTarget.DrawEllipse(new D2D1.Ellipse(d, wD, hD), brush);
             m_d2dRenderTarget.Transform = Matrix3x2.Identity;
             if(!m_Open)
                 m_d2dRenderTarget.EndDraw();
