@@ -848,7 +848,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
                     vertices = mtqju(state.mtqmb, separateSegments, width, antialiasing, patternScale, pattern, -1, state.mtqng);
                 }
             }
-            else if (jointStyle == jjkna.mtskj)
+            else
             {
                 if (separateSegments)
                 {
@@ -863,8 +863,8 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
                     vertices = mtqju(state.mtqmb, separateSegments, width, antialiasing, patternScale, pattern, -1, state.mtqng);
                 }
             }
-            // Joint styles other than the default and the handled one leave the vertices null,
-            // which the length read below does not allow.
+            // Joint styles other than the default are built as mitered (mtskj), so the vertices are
+            // set before the length read below.
             target.mtqzv = vertices;
         }
         target.mtrao = target.mtqzv.Length;
