@@ -39,8 +39,8 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
     // - 1 as the two axis points.
     int length = 1 + (cornerSections + 1) * 2 + 1;
     var circleVertices = new SharpDX.Vector3[length];
-    circleVertices [0] = new SharpDX.Vector3(centerX, topY, z);
-    circleVertices [length - 1] = new SharpDX.Vector3(centerX, bottomY, z);
+    circleVertices [0] = new SharpDX.Vector3(0f, topY, 0f);
+    circleVertices [length - 1] = new SharpDX.Vector3(0f, bottomY, 0f);
     float x = 0, y = 0;
     int veIndex = 1;
     // The top arc starts at 3π/2 and advances towards 2π.
@@ -55,7 +55,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
       y = yTopTop + (float) (Math.Sin (sectionAngle) * cornerRadius);
       circleVertices [veIndex].X = x;
       circleVertices [veIndex].Y = y;
-      circleVertices [veIndex++].Z = z;
+      circleVertices [veIndex++].Z = 0f;
       sectionAngle += sectionAngleDelta;
     }
     // The bottom arc runs upward from angle 0.
@@ -69,7 +69,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
       y = yBottomBottom + (float) (Math.Sin (sectionAngle) * cornerRadius);
       circleVertices [veIndex].X = x;
       circleVertices [veIndex].Y = y;
-      circleVertices [veIndex++].Z = z;
+      circleVertices [veIndex++].Z = 0f;
       sectionAngle += sectionAngleDelta;
     }
     double angle = 0d;
@@ -499,7 +499,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
         break;
       }
       
-      rpScatterPoints.mtrao = rpScatterPoints.mtqzv.Length;
+      rpScatterPoints.mtrao = rpScatterPoints.mtqzv != null ? rpScatterPoints.mtqzv.Length : 0;
       // The vertex stride is 12 bytes: two floats and one int colour. Each instance position is 8
       // bytes.
       rpScatterPoints.mtraq = 12;
@@ -658,7 +658,7 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
     }
     
     if (les < 1000) {
-      for (int n = 0; n < les; n += 3) {
+      for (int n = 0; n + 2 < les; n += 3) {
         state.mtqmd [n].mtpzo = state.mtqpt [n].X;
         state.mtqmd [n].mtpzp = state.mtqpt [n].Y;
         state.mtqmd [n].mtpzj = state.mtqmk;

@@ -108,7 +108,7 @@ namespace ElvaRo.RenderingEngine11
             {
                 if (iPrimitiveVertexCount < 1000)
                 {
-                    for (int i = 0; i < iPrimitiveVertexCount; i += 3)
+                    for (int i = 0; i + 2 < iPrimitiveVertexCount; i += 3)
                     {
                         aPrimitiveVertices[i + 0].X = pf[i + 0].X;
                         aPrimitiveVertices[i + 0].Y = pf[i + 0].Y;
