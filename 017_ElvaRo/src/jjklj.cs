@@ -949,12 +949,13 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
 
 							if(part.mtrae != null)
 							{
-								part.mtrae[iNextIndex] = (uint)iNextIndex;
-								part.mtrae[iNextIndex + 1] = (uint)iNextIndex + 1;
-								part.mtrae[iNextIndex + 2] = (uint)iNextIndex + 2;
-								part.mtrae[iNextIndex + 3] = (uint)iNextIndex + 3;
-								part.mtrae[iNextIndex + 4] = (uint)iNextIndex + 4;
-								part.mtrae[iNextIndex + 5] = (uint)iNextIndex + 5;
+								part.mtrae[iOldMeshupCount] = (uint)iNextIndex;
+								part.mtrae[iOldMeshupCount + 1] = (uint)iNextIndex + 1;
+								part.mtrae[iOldMeshupCount + 2] = (uint)iNextIndex + 2;
+								part.mtrae[iOldMeshupCount + 3] = (uint)iNextIndex + 3;
+								part.mtrae[iOldMeshupCount + 4] = (uint)iNextIndex + 4;
+								part.mtrae[iOldMeshupCount + 5] = (uint)iNextIndex + 5;
+								iOldMeshupCount += 6;
 							}
 
 							iNextIndex += 6;
