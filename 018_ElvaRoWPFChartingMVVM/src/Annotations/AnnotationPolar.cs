@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
         /// <summary>
         /// Returns true only when the resolved axis instance changed, so callers request a redraw
-        /// only then. Before the chart is loaded nothing happens and the index stays pending for
+        /// only then. Before the chart is loaded only the index is stored, pending for
         /// UpdateOwner.
         /// </summary>
         private bool AssignPolarAxis(int index)
@@ -377,6 +377,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     return true;
                 }
+            }
+            else
+            {
+                m_iAssignPolarAxisIndex = index;
             }
 
             return false;

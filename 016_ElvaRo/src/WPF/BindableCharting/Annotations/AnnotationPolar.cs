@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 
         /// <summary>
         /// Returns true only when the resolved axis instance changed, so callers request a redraw
-        /// only then. Before the chart is loaded nothing happens and the index stays pending for
+        /// only then. Before the chart is loaded only the index is stored, pending for
         /// UpdateOwner.
         /// </summary>
         private bool AssignPolarAxis(int index)
@@ -381,6 +381,10 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 {
                     return true;
                 }
+            }
+            else
+            {
+                m_iAssignPolarAxisIndex = index;
             }
 
             return false;
