@@ -170,12 +170,12 @@ namespace ElvaRo.WinForms.Charting
                     if (fileName is not null)
                     {
                         if (!fileName.ToLowerInvariant().EndsWith(".txt"))
-                            path = path + String.Format("{0}.txt", fileName);
+                            path = System.IO.Path.Combine(path, String.Format("{0}.txt", fileName));
                         else
-                            path = path + @"\" + fileName;
+                            path = System.IO.Path.Combine(path, fileName);
                     }
                     else
-                        path = path + String.Format("chartDiagnostics({0}).txt", dateTime.ToString("yyyy-MM-dd HH-mm-ss", System.Globalization.CultureInfo.InvariantCulture));
+                        path = System.IO.Path.Combine(path, String.Format("chartDiagnostics({0}).txt", dateTime.ToString("yyyy-MM-dd HH-mm-ss", System.Globalization.CultureInfo.InvariantCulture)));
 
                     // Create a file to write to.
                     using (System.IO.StreamWriter sw = new System.IO.StreamWriter(System.IO.File.Create(path)))
@@ -270,23 +270,19 @@ namespace ElvaRo.WinForms.Charting
             var startInfo = new System.Diagnostics.ProcessStartInfo
             {
                 WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden,
-                FileName = "systeminfo.exe"
+                FileName = "systeminfo.exe",
+                Arguments = @"/fo LIST",
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                CreateNoWindow = true
             };
-            var outputPath = System.IO.Path.GetTempFileName();
-            try
+            using (var dxDiagProcess = System.Diagnostics.Process.Start(startInfo))
             {
-                startInfo.Arguments = @"/fo LIST > " + outputPath;
-                using (var dxDiagProcess = System.Diagnostics.Process.Start(startInfo))
-                {
-                    dxDiagProcess.WaitForExit();
-                    if (dxDiagProcess.ExitCode != 0)
-                        throw new Exception("Windows System Hotfix info tool could not complete. Error code: " + dxDiagProcess.ExitCode);
-                }
-                return System.IO.File.ReadAllText(outputPath);
-            }
-            finally
-            {
-                try { TryDelete(outputPath); } catch { }
+                string output = dxDiagProcess.StandardOutput.ReadToEnd();
+                dxDiagProcess.WaitForExit();
+                if (dxDiagProcess.ExitCode != 0)
+                    throw new Exception("Windows System Hotfix info tool could not complete. Error code: " + dxDiagProcess.ExitCode);
+                return output;
             }
         }
     }
