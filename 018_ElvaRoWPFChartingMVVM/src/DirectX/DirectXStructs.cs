@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DirectX {
 	}
 	/// <summary>
 	/// Matrix (64) plus six colors (96) plus nineteen 4-byte scalars (76) plus the 8-byte dummy2
-	/// gives 244 bytes. Reordering fields shifts every offset the shader reads.
+	/// and the 12-byte dummy3 gives 256 bytes. Reordering fields shifts every offset the shader reads.
 	/// </summary>
 	struct PerViewVars {
 		public Matrix transformationViewport;
@@ -68,6 +68,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DirectX {
 		/// Trailing pad after rotCenterX. Keep it in step with any fields added above.
 		/// </summary>
 		private Vector2 dummy2;
+		private Vector3 dummy3;
 	}
 	/// <summary>
 	/// Six Vector4 fields give 96 bytes, already 16-byte aligned.
