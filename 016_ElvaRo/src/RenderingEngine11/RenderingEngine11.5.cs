@@ -285,12 +285,10 @@ namespace ElvaRo.RenderingEngine11
                 }
 
                 EngineMesh mesh = meshWireframe;
-                // DrawData is read once from the first wireframe mesh, so every mesh in the chain
-                // is textured with the first mesh's TextureID. meshWireframe must not be null
-                // here.
-                DrawData11 dd = mesh.DrawData as DrawData11;
+                // Each mesh in the chain is textured with its own DrawData's TextureID.
                 for (; mesh != null; mesh = mesh.Next)
                 {
+                    DrawData11 dd = mesh.DrawData as DrawData11;
                     mesh.Material.material.m_emissiveColor = HighLightColor;
                     SetMaterial(mesh.Material.material);
                     SetTexture(0, dd.TextureID);

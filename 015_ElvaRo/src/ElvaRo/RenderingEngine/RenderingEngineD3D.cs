@@ -603,13 +603,12 @@ namespace ElvaRo.RenderingEngine
 					CheckUpdate();
 
 				tawbs image = wireImages;
-				DynamicShape firstShape = image.rbgjc as DynamicShape;
-				// Every wireframe image uses the rbeke of the first image in the list.
+				// Every wireframe image uses its own rbeke.
 				for (; image != null; image = image.rbibk)
 				{
 					image.rbibe.rbiay.rbihq = color;
 					this.rbmko(image.rbibe.rbiay);
-					this.rbqyl(0, firstShape.rbeke);
+					this.rbqyl(0, (image.rbgjc as DynamicShape).rbeke);
 					if (stereo)
 						this.rbred(this.rbfwn, true);
 					this.rbhme(image.rbgjc);

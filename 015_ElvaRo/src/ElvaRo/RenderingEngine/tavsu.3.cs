@@ -131,17 +131,14 @@ namespace ElvaRo.RenderingEngine
         this.rbhnr(tavuz.rbgmu, false);
 
         tawbs pdl = avwyi;
-        // avwyi must be non-null whenever avwyk is true, because rbgjc is read before the loop
-        // tests for null. The rbeke of this first item is passed for every item of the chain.
-        var fillStyle = pdl.rbgjc as tavsq;
-
+        // Each item of the chain passes its own rbeke.
         while (pdl != null)
         {
             pdl.rbibe.rbiay.rbihq = avwyn;
 
             rbmko(pdl.rbibe.rbiay);
 
-            rbqyl(0, fillStyle.rbeke);
+            rbqyl(0, (pdl.rbgjc as tavsq).rbeke);
             rbrap(pdl.rbgjc);
           
           pdl = pdl.rbibk;

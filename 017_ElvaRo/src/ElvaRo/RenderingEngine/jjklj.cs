@@ -541,13 +541,11 @@ namespace ElvaRo.RenderingEngine
 
                 jjksp args = strokeArgs;
 
-                jjklc datami = (args.mtrzl as jjklc);
-
                 while (args != null)
                 {
                     args.mttsk.mttse.mttyy = color;
                     mtyqq(args.mttsk.mttse);
-                    mudvy(0, datami.mtqah);
+                    mudvy(0, (args.mtrzl as jjklc).mtqah);
                     if (clipToRenderArea)
                         muebq(mtrmr, true);
                     mttde(args.mtrzl);

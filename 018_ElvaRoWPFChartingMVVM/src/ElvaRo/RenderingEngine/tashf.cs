@@ -245,13 +245,12 @@ namespace ElvaRo.RenderingEngine
 				if (amuex)
 					amunq();
 				tasol geo2 = outlineFirst;
-				var series2 = geo2.amuxh as tasgy;
 
 				for (; geo2 != null; geo2 = geo2.amwpt)
 				{
 					geo2.amwpn.amwph.amwvw = color;
 					anbca(geo2.amwpn.amwph);
-					angay(0, series2.amszs);
+					angay(0, (geo2.amuxh as tasgy).amszs);
 					amwbf(geo2.amuxh);
 				}
 				// Fill mode must go back to Solid, or every later draw would be rendered as
