@@ -412,7 +412,7 @@ namespace ImageLasting
                         _p3[0] = pTemp;
                         _p3[1] = pBgColCross;
                         _p3[2] = pFgColCross;
-                        amwcb(ref _item, _p3, backgroundColor, false);
+                        amwcb(ref _item, _p3, _iBgColorARGB, false);
                         _gListBgPairs.Add(_item);
                         //foreground 
                         
@@ -420,7 +420,7 @@ namespace ImageLasting
                         _p3[1] = pFinalCross;
                         _p3[2] = pCross;
                         _item = null;
-                        amwcb(ref _item, _p3, foregroundColor, false);
+                        amwcb(ref _item, _p3, _iFgColorARGB, false);
                         _gListFgPairs.Add(_item);
                     }
                     else
@@ -430,7 +430,7 @@ namespace ImageLasting
                         _p3[0] = pTemp;
                         _p3[1] = pBgColCross;
                         _p3[2] = pCross;
-                        amwcb(ref _item, _p3, backgroundColor, false);
+                        amwcb(ref _item, _p3, _iBgColorARGB, false);
                         _gListBgPairs.Add(_item);
                     }
 
@@ -464,7 +464,7 @@ namespace ImageLasting
             // _iSegmentCount - 1.
             int _iSegmentCount = points.Length;
             PointFloat _p0FinalTemp = points[0];
-            PointFloat _pnFinalTemp = points[1];
+            PointFloat _pnFinalTemp = points[_iSegmentCount - 1];
             int _iColorLog = color;
 
             if (startStyle == tasid.amvft || startStyle == tasid.amvfv)
