@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (axisState.amykj == null || !(axisState.amykj.m_bVisible)) continue; //Skips for loop
 
                     //Optimization: When recalculating the axis, which is not related to the AxisGrid, this part is skipped.
-                    if (bUpdateAxisGrid == true && !(axisState.amykj.m_majorGrid == null) && (axisState.amykj.m_majorGrid.m_bVisible) == false)
+                    if (bUpdateAxisGrid == true && !drawState.amyjr && !(axisState.amykj.m_majorGrid == null) && (axisState.amykj.m_majorGrid.m_bVisible) == false)
                     {
                         if (axisGridStrips == XYAxisGridStrips.None || axisGridStrips == XYAxisGridStrips.X) continue; //Skips for loop
                     }
