@@ -244,7 +244,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D bSeries = listLegendBoxSeries[iSeries] as ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D;
 
                                 // Only point line and bar series get an icon, title and checkbox
-                                // here. Every other entry is handed to the surface routine amxlg.
+                                // here. Every other entry whose m_axisY is set is handed to the
+                                // surface routine amxlg.
                                 if (plSeries != null || bSeries != null)
                                 {
                                     DrawSeriesIconAndTitle(m_legendBox3D,
@@ -255,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     textX, textY, m_legendBox3D.m_bShowCheckboxes,
                                     ref listToolTipAreas);
                                 }
-                                else //Must be surface series then
+                                else if (listLegendBoxSeries[iSeries].m_axisY != null) //Must be surface series then
                                 {
                                     SurfaceSeries3DBase surfaceSeries = listLegendBoxSeries[iSeries] as SurfaceSeries3DBase;
                                     amxlg(surfaceX, surfaceY, checkBoxX, checkBoxY, surfaceSeries, legendState.amzlx,
