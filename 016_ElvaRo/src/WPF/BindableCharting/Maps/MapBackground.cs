@@ -362,19 +362,19 @@ namespace ElvaRo.WPF.BindableCharting.Maps
         /// </summary>
         public static readonly DependencyProperty LongitudeMinProperty = DependencyProperty.Register(
             StringTable.Get(40061), typeof(double), typeof(MapBackground),
-            new PropertyMetadata(0d, new PropertyChangedCallback(OnLongitudeMinChanged)));
+            new PropertyMetadata(-180d, new PropertyChangedCallback(OnLongitudeMinChanged)));
 
         public static readonly DependencyProperty LongitudeMaxProperty = DependencyProperty.Register(
             StringTable.Get(40047), typeof(double), typeof(MapBackground),
-            new PropertyMetadata(0d, new PropertyChangedCallback(OnLongitudeMaxChanged)));
+            new PropertyMetadata(180d, new PropertyChangedCallback(OnLongitudeMaxChanged)));
 
         public static readonly DependencyProperty LatitudeMinProperty = DependencyProperty.Register(
             StringTable.Get(40348), typeof(double), typeof(MapBackground),
-            new PropertyMetadata(0d, new PropertyChangedCallback(OnLatitudeMinChanged)));
+            new PropertyMetadata(-90d, new PropertyChangedCallback(OnLatitudeMinChanged)));
 
         public static readonly DependencyProperty LatitudeMaxProperty = DependencyProperty.Register(
             StringTable.Get(40320), typeof(double), typeof(MapBackground),
-            new PropertyMetadata(0d, new PropertyChangedCallback(OnLatitudeMaxChanged)));
+            new PropertyMetadata(90d, new PropertyChangedCallback(OnLatitudeMaxChanged)));
 
         public static readonly DependencyProperty ImageProperty = DependencyProperty.Register(
             StringTable.Get(40372), typeof(BitmapFrame), typeof(MapBackground),
