@@ -89,11 +89,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             if (m_strUrl != strXMLURL || 12 < elapsed.TotalHours || m_rawData == null)
             {
                 m_previousTime = DateTime.Now;
-                m_strUrl = strXMLURL;
                 using (WebClient client = new WebClient())
                 {
                     m_rawData = client.DownloadData(strXMLURL);
                 }
+                m_strUrl = strXMLURL;
                 // The parsed lists and cached result come from the old data, so all of them are
                 // dropped together.
                 m_listCCodes.Clear();
@@ -215,11 +215,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                     {
                                         maxLat = xmlRS.ReadContentAsFloat();
                                     }
-                                    // The rectangle takes the north edge as its Y origin and a
+                                    // The rectangle takes the south edge as its Y origin and a
                                     // positive height. For example, WEST 5, SOUTH 45, EAST 10,
-                                    // NORTH 55 gives (5, 55, 5, 10). A missing attribute counts as
+                                    // NORTH 55 gives (5, 45, 5, 10). A missing attribute counts as
                                     // 0.
-                                    cName.pattern.Add(new RectangleRD(minLong, maxLat, maxLong - minLong, maxLat - minLat));
+                                    cName.pattern.Add(new RectangleRD(minLong, minLat, maxLong - minLong, maxLat - minLat));
 
                                     xmlRS.MoveToElement();
                                     xmlRS.Read(); //start because empty chars
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 
             // The view rectangle is built with a positive-height origin at the minimum latitude,
-            // unlike the country rectangles above, which use the north edge. Both go through the
+            // like the country rectangles above, which use the south edge. Both go through the
             // same containment and intersection tests.
             float minX = (float)m_tileLayer.dMiddleViewLongMin;
             float minY = (float)m_tileLayer.dMiddleViewLatMin;
