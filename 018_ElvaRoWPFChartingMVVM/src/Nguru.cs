@@ -542,7 +542,7 @@ internal class tasme : taskv
   public taslh amvxr
   {
     get => (taslh) amvsl[(object) tastd.anfys(17843)];
-    set => amvsl[(object) tastd.anfys(17853)] = (object) value.ToString();
+    set => amvsl[(object) tastd.anfys(17853)] = (object) value;
   }
 
   public taslc amvxs
