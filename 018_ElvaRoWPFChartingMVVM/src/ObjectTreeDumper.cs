@@ -57,7 +57,7 @@ internal class ObjectTreeDumper
         string childIndent = indent + StringTable.Get(89814);
         string result = "";
         Type type = obj.GetType();
-        string ns = type.Namespace;
+        string ns = type.Namespace ?? "";
 
         if (depth == 0)
         {

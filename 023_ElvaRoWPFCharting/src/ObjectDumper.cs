@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting
       // PRIMITIVE = very-well-implemented/very-known type of data = DO NOT PRINT PROPERTIES
       // IsPrimitive:
       // Gets a Boolean value indicating whether the current Type represents one of the primitive types. Byte Char Double Int16 Int32 Int64 IntPtr SByte Single UInt16 UInt32 UInt64 UIntPtr
-      if (obj.GetType().Namespace.Contains("LightningChart") == false)
+      if ((obj.GetType().Namespace ?? "").Contains("LightningChart") == false)
         toReturn += "\"" + obj.ToString() + "\"";
       else if (obj.GetType().IsPrimitive == true) // DO NOT PRINT PROPERTIES OF THE BELOW
         toReturn += "\"" + obj.ToString() + "\"";

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.BindableCharting.Serialization
             var procatts = new Attribute[] { new ProcessedAttribute(ProcessKey) };
             System.ComponentModel.TypeDescriptor.AddAttributes((object)item, procatts);
 
-            string ns = type.Namespace;
+            string ns = type.Namespace ?? "";
 
             if (CurDepth == 0)
             {

@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting.Serialization
             string PropDump = "";
 
             Type itemType = item.GetType();
-            string Namespace = itemType.Namespace;
+            string Namespace = itemType.Namespace ?? "";
             if (CurDepth == 0)
             {
                 PropDump = itemType.Name + " propertydump: " + (WriteHashes ? "( " + item.GetHashCode() + ")" : ""); // do not display hashes by default                
@@ -108,8 +108,8 @@ namespace ElvaRo.WPF.Charting.Serialization
             }
 
 
-            // Objects outside namespaces containing "LightningChart." are written with ToString
-            // and not walked; a type with no namespace would throw here.
+            // Objects outside namespaces containing "LightningChart.", including types with no
+            // namespace, are written with ToString and not walked.
             if (!Namespace.Contains("LightningChart."))
             {
                 PropDump = PropDump + "'" + item.ToString() + "'";
