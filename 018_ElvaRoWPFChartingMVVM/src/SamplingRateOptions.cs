@@ -30,17 +30,16 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// Field defaults: enabled, manual rate 256, target 25 FPS, range 128 to 512 and inertia
-        /// 200. Several differ from the property metadata defaults (manual 512, inertia 100), and
-        /// the getters return these fields.
+        /// Field defaults: enabled, manual rate 512, target 25 FPS, range 128 to 512 and inertia
+        /// 100. They match the property metadata defaults, and the getters return these fields.
         /// </summary>
         private void Init()
         {
             m_enabled = true;
-            m_manualSamplingRate = 256;
+            m_manualSamplingRate = 512;
             m_targetFPS = 25;
             m_samplingRateRange = new RangeInt(128, 512);
-            m_inerthness = 200;
+            m_inerthness = 100;
         }
 
         /// <summary>
@@ -119,12 +118,15 @@ namespace ElvaRo.WPF.ChartingMVVM
             var pt = (SamplingRateOptions)d;
             var value = (RangeInt)e.NewValue;
             // With a range already set, a range with equal bounds is ignored. Otherwise the new
-            // range is stored without being subscribed, so only the first range assigned while
-            // empty gets AddClient.
+            // range is subscribed and stored.
             if (pt.SamplingRateRange != null)
             {
                 if (value != null && pt.m_samplingRateRange.m_min == value.m_min && pt.m_samplingRateRange.m_max == value.m_max){
                     return;
+                }
+                if (value != null)
+                {
+                    value.SetSubNodeOwners(pt);
                 }
                 pt.m_samplingRateRange = value;
             }
