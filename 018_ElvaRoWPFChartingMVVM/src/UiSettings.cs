@@ -80,11 +80,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		internal void NotifyListeners()
 		{
-			foreach (WeakReference reference in m_listeners)
+			WeakReference[] snapshot;
+			lock (m_listeners)
+			{
+				snapshot = m_listeners.ToArray();
+			}
+			foreach (WeakReference reference in snapshot)
 			{
 				// Entries whose listener was collected are skipped here rather than removed.
-				if (reference.IsAlive)
-					(reference.Target as tasow).anglc(this);
+				tasow target = reference.Target as tasow;
+				if (target != null)
+					target.anglc(this);
 			}
 		}
 

@@ -46,11 +46,13 @@ return
 false;
 }
 internal void rjqpc() {
-// This loop takes no lock, so subscribing or unsubscribing from another thread during notification
-// can throw.
-foreach (WeakReference er in m_listeners) {
-// IsAlive is checked first because Target becomes null once the listener has been collected.
-if (er.IsAlive) { (er.Target as xtpai).rjxjz(this);
+// A copy taken under the lock is walked, so subscribing or unsubscribing during notification is safe.
+WeakReference[] snapshot;
+lock (m_listeners) { snapshot = m_listeners.ToArray(); }
+foreach (WeakReference er in snapshot) {
+// Target is read once, because it becomes null once the listener has been collected.
+xtpai target = er.Target as xtpai;
+if (target != null) { target.rjxjz(this);
 }
 }
 }

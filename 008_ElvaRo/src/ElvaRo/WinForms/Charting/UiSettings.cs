@@ -116,12 +116,18 @@ namespace ElvaRo.WinForms.Charting
 
         internal void OnUiSettingsChanged()
         {
-            // Collected nodes are skipped here but stay in the list until they are unregistered.
-            foreach (WeakReference wr in m_delegatedNodes)
+            WeakReference[] snapshot;
+            lock (m_delegatedNodes)
             {
-                if (wr.IsAlive)
+                snapshot = m_delegatedNodes.ToArray();
+            }
+            // Collected nodes are skipped here but stay in the list until they are unregistered.
+            foreach (WeakReference wr in snapshot)
+            {
+                IUiSettingsListener target = wr.Target as IUiSettingsListener;
+                if (target != null)
                 {
-                    (wr.Target as IUiSettingsListener).UiSettingsChanged(this);
+                    target.UiSettingsChanged(this);
                 }
             }
         }

@@ -86,8 +86,9 @@ namespace ElvaRo.WPF.BindableCharting
 				return;
 			foreach (WeakReference reference in m_listeners.ToArray())
 			{
-				if (reference.IsAlive)
-					(reference.Target as DrawableBGListenerNode).UiSettingsChanged(this);
+				DrawableBGListenerNode target = reference.Target as DrawableBGListenerNode;
+				if (target != null)
+					target.UiSettingsChanged(this);
 			}
 		}
 
