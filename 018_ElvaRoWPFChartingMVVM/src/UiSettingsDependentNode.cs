@@ -28,6 +28,8 @@ internal abstract class UiSettingsDependentNode : ChartNode, tasow, IDDContainer
 
 	protected override void Dispose(bool disposing)
 	{
+		if (m_uiSettings != null)
+			m_uiSettings.angli(this);
 		m_uiSettings = null;
 		base.Dispose(disposing);
 	}

@@ -61,6 +61,10 @@ namespace ElvaRo.WPF.Charting
 
 		protected override void Dispose(bool disposing)
 		{
+			if (m_uiSettings != null)
+			{
+				m_uiSettings.rjxkf(this);
+			}
 			m_uiSettings = null;
 			base.Dispose(disposing);
 		}
