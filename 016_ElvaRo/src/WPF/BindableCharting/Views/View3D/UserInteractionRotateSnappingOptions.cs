@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
              "SnapToVertAngle0",
              typeof(bool), typeof(UserInteractionRotateSnappingOptions),
              new System.Windows.PropertyMetadata(
-                 false,
+                 true,
                  OnSnapToAngleChanged));
 
         public static readonly DependencyProperty SnapToVertAngle45Property = DependencyProperty.Register(
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             UserInteractionRotateSnappingOptions val = sourceFreezable as UserInteractionRotateSnappingOptions;
             m_bSnapEnabled = val.m_bSnapEnabled;
             m_dSnapTolerance = val.m_dSnapTolerance;
-            m_eEnabledVertAngles = SnapAngles.a0;
+            m_eEnabledVertAngles = val.m_eEnabledVertAngles;
         }
 
         #endregion clone

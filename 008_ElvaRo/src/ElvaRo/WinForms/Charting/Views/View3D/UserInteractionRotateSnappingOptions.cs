@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
              "SnapToVertAngle0",
              typeof(bool), typeof(UserInteractionRotateSnappingOptions),
              new PropertyMetadata(
-                 false,
+                 true,
                  OnSnapToAngleChanged));
 
         public static readonly DependencyProperty SnapToVertAngle45Property = DependencyProperty.Register(
