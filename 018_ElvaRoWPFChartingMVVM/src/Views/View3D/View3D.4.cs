@@ -604,6 +604,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			local.left = rect.Left;
 			local.top = rect.Top;
 
+			// Retrieve scaling
+			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
+				series.UpdateAxis();
+
 			// The cast goes through object so the compiler accepts it; it throws
 			// InvalidCastException at run time if the axis is not of that type.
 			local.xAxis = (Axes.AxisX3D)(object)series.m_axisX;

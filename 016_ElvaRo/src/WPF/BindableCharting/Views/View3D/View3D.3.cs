@@ -610,6 +610,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 			float offsetX = rect.Left;
 			float offsetY = rect.Top;
 
+			if ((series.m_xAxis == null) || (series.m_yAxis == null) || (series.m_zAxis == null)){
+				series.UpdateAxesFromOwner();
+			}
 			AxisX3D axisX = (AxisX3D)series.m_xAxis;
 			AxisY3D axisY = (AxisY3D)series.m_yAxis;
 			AxisZ3D axisZ = (AxisZ3D)series.m_zAxis;

@@ -218,6 +218,10 @@ using ElvaRo.Common.InternalEnums;
       b.tibxk = b3dModelRectangle.Left;
       b.tibxm = b3dModelRectangle.Top;
 
+      if (series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null)
+      {
+        series.PullNodesViewInL();
+      }
       b.tibww = (AxisX3D)series.m_XAxis;
       AxisY3D b1 = (AxisY3D)series.m_YAxis;
       b.tibxh = (AxisZ3D)series.m_ZAxis;

@@ -186,6 +186,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			generic.viewLeft = chartArea.Left;
 			generic.viewTop = chartArea.Top;
 
+			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
+			{
+				series.UpdateAxisReferences();
+			}
 			generic.XAxis = (AxisX3D)series.m_axisX;
 			AxisY3D YAxis = (AxisY3D)series.m_axisY;
 			generic.ZAxis = (AxisZ3D)series.m_axisZ;

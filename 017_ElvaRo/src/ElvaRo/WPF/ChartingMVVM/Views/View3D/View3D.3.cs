@@ -748,8 +748,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             obj.m_marginLeft = rect.Left;
             obj.m_marginTop = rect.Top;
 
-            // Unlike the world-coordinate version, this does not refresh the axes. The series must
-            // already have resolved axes, or the access below throws.
+            if (series.m_xAxis == null || series.m_yAxis == null || series.m_zAxis == null)
+                series.RefreshAxesReferenceProperties();
+
             obj.m_axisX = (AxisX3D)series.m_xAxis;
             AxisY3D axisY = (AxisY3D)series.m_yAxis;
             obj.m_axisZ = (AxisZ3D)series.m_zAxis;
