@@ -194,10 +194,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
     [System.Runtime.Serialization.OnDeserialized]
     protected void OnDeserialized( System.Runtime.Serialization.StreamingContext context )
     {
-      // The new timer starts stopped even when m_bEnabled was serialized as true, so fitting
-      // resumes only when Enabled is set again.
+      // The new timer gets the stored interval and is started again if m_bEnabled was
+      // serialized as true.
       m_tmrUpdate = new System.Windows.Forms.Timer();
       m_tmrUpdate.Tick += new EventHandler( OnTimerTick );
+      m_tmrUpdate.Interval = (int)m_uiUpdateIntervalMs;
+      if( m_bEnabled )
+        m_tmrUpdate.Start();
     }
 
     /// <summary>

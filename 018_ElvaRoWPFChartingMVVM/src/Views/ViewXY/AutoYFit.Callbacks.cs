@@ -66,9 +66,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         protected void OnDeserialized(StreamingContext context)
         {
             // Serialization skips the field and the constructors, so the timer has to be built
-            // here. Its interval is set again when Enabled next changes.
+            // here. Its interval is set here, and it is started again if it was enabled.
             this._timer = new DispatcherTimer();
             this._timer.Tick += this.TimerTick;
+            this._timer.Interval = new TimeSpan(0, 0, 0, 0, (int)this.m_uiUpdateIntervalMs);
+            if (this.m_bEnabled)
+            {
+                this._timer.Start();
+            }
         }
 
         private static void EnabledPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

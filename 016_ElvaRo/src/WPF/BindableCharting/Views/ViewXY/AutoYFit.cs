@@ -174,6 +174,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             // instance fails on its first Enabled or UpdateInterval change.
             m_timerAutoFit = new DispatcherTimer();
             m_timerAutoFit.Tick += m_timerAutoFit_Tick;
+            m_timerAutoFit.Interval = new System.TimeSpan(0, 0, 0, 0, (int)m_uiUpdateIntervalMs);
+            if (m_bEnabled) m_timerAutoFit.Start();
         }
 
         /// <summary>

@@ -81,13 +81,18 @@ public class AutoYFit: ChartNode
 
 	/// <summary>
 	/// Timer is not serialized, so a new one is created and wired after deserialization. Its
-	/// interval and running state are not restored here, so setting Enabled again restarts it.
+	/// interval is set here, and it is started again if it was enabled.
 	/// </summary>
 	[System.Runtime.Serialization.OnDeserialized()]
 	private void f_RecoverTransientStateAutoYFit(System.Runtime.Serialization.StreamingContext sc)
 	{
 		a_pTimerAutoYFit = new Timer();
 		a_pTimerAutoYFit.Tick += new EventHandler( f_TimerAutoYFit );
+		a_pTimerAutoYFit.Interval = (int)m_uiUpdateIntervalMs;
+		if (m_bEnabled)
+		{
+			a_pTimerAutoYFit.Start();
+		}
 	}
 
 	internal bool		m_bEnabled = false;
