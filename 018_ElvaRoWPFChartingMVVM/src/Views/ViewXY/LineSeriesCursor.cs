@@ -240,7 +240,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
         void SetValueAtXAxisProxy(double value)
         {
-            m_bPositionSetByDrag = false;
             // Only a real change of value notifies listeners and the owner. This check also ends
             // the re-entrant call that DMXValue makes through the property callback.
             if (this.m_dXValue != value)
@@ -561,12 +560,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         }
 
         /// <summary>
-        /// No equality guard is needed here, because SetValueAtXAxisProxy does its own comparison
-        /// and also handles the re-entrant call.
+        /// Only a new value clears the drag flag; the drag's re-entry through DMXValue arrives
+        /// with the value already stored and keeps it. SetValueAtXAxisProxy does its own
+        /// comparison and also handles the re-entrant call.
         /// </summary>
         internal static void OnValueAtXAxisChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             LineSeriesCursor cursor = (LineSeriesCursor)d;
+            if (cursor.m_dXValue != (double)e.NewValue)
+                cursor.m_bPositionSetByDrag = false;
             cursor.SetValueAtXAxisProxy((double)e.NewValue);
         }
 

@@ -238,7 +238,6 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 
         void SetValueAtXAxisProxy(double value)
         {
-            m_bPositionSetByDrag = false;
             // Only a real change of value notifies listeners and the owner. This check also ends
             // the re-entrant call that UpdateValue makes through the property callback.
             if (this.m_dXValue != value)
@@ -556,12 +555,15 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         }
 
         /// <summary>
-        /// No equality guard is needed here, because SetValueAtXAxisProxy does its own comparison
-        /// and also handles the re-entrant call.
+        /// Only a new value clears the drag flag; the drag's re-entry through UpdateValue arrives
+        /// with the value already stored and keeps it. SetValueAtXAxisProxy does its own
+        /// comparison and also handles the re-entrant call.
         /// </summary>
         internal static void OnValueAtXAxisChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             LineSeriesCursor cursor = (LineSeriesCursor)d;
+            if (cursor.m_dXValue != (double)e.NewValue)
+                cursor.m_bPositionSetByDrag = false;
             cursor.SetValueAtXAxisProxy((double)e.NewValue);
         }
 
