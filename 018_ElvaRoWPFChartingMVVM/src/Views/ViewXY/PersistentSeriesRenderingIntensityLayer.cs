@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		}
 
 		public static readonly DependencyProperty UnitsTextProperty = DependencyProperty.Register("UnitsText", typeof(string), typeof(PersistentSeriesRenderingIntensityLayer), new PropertyMetadata("Hz", new PropertyChangedCallback(OnUnitsTextChanged)));
-		internal string m_strUnitsText = "dB";
+		internal string m_strUnitsText = "Hz";
         internal static void OnUnitsTextChanged(DependencyObject owner, DependencyPropertyChangedEventArgs args)
 		{
             PersistentSeriesRenderingIntensityLayer view = (PersistentSeriesRenderingIntensityLayer)owner;
