@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal AxisX m_xAxis;
         [NonSerialized]
         internal ElvaRo.RenderingDefinitions.IBitmapData m_renderTextureHandleCreatedByDriver;
-        internal new bool m_bAntiAliasing = true;
+        internal new bool m_bAntiAliasing = false;
         [NonSerialized]
         internal ColorRD m_clearColorRD = ColorRD.Transparent;
         internal float m_fAlphaFactor = 1f;
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 		}
 
-		public static readonly DependencyProperty AntiAliasingProperty = DependencyProperty.Register("AntiAliasing", typeof(bool), typeof(PersistentSeriesRenderingLayerBase), new PropertyMetadata(true, new PropertyChangedCallback(OnAntiAliasingChanged)));
+		public static readonly DependencyProperty AntiAliasingProperty = DependencyProperty.Register("AntiAliasing", typeof(bool), typeof(PersistentSeriesRenderingLayerBase), new PropertyMetadata(false, new PropertyChangedCallback(OnAntiAliasingChanged)));
 		internal static void OnAntiAliasingChanged(DependencyObject owner, DependencyPropertyChangedEventArgs args)
 		{
             PersistentSeriesRenderingLayerBase view = (PersistentSeriesRenderingLayerBase)owner;
