@@ -145,6 +145,9 @@ namespace ElvaRo.WPF.BindableCharting
             // m_fontStyle carries only the italic state; bold does not affect it.
             m_fontStyle = m_bItalic ? FontStyles.Italic : FontStyles.Normal;
 
+            SetCurrentValue(BoldProperty, m_bBold);
+            SetCurrentValue(ItalicProperty, m_bItalic);
+
             Construct();
         }
 
@@ -162,6 +165,9 @@ namespace ElvaRo.WPF.BindableCharting
             InternalSize = font.Size * PointToDip;
             m_bBold = font.Bold;
             m_bItalic = font.Italic;
+
+            SetCurrentValue(BoldProperty, m_bBold);
+            SetCurrentValue(ItalicProperty, m_bItalic);
 
             Construct();
         }
@@ -203,8 +209,8 @@ namespace ElvaRo.WPF.BindableCharting
         protected virtual void Construct()
         {
             EnsureFontFamily();
-            // This is the only place the ratio is set, so a later family change keeps the ratio
-            // read here.
+            // The ratio is read here from the current family; a later family change reads it
+            // again in OnFamilyChanged.
             m_fLinespacingRatio = (float)m_ffWpfFontFamily.LineSpacing;
             UpdateHeight();
         }
@@ -277,6 +283,8 @@ namespace ElvaRo.WPF.BindableCharting
 
                 if (font.m_ffWpfFontFamily == null)
                     font.EnsureFontFamily();
+
+                font.m_fLinespacingRatio = (float)font.m_ffWpfFontFamily.LineSpacing;
 
                 font.UpdateHeight();
 
@@ -518,11 +526,17 @@ namespace ElvaRo.WPF.BindableCharting
             }
             set
             {
+                bool changed = value != m_dFontSize;
                 //set directly to Size property
                 InternalSize = value;
                 // InternalSize has already stored the value, so OnSizeChanged returns early for
                 // this call.
                 SetValue(SizeProperty, value);
+                if (changed)
+                {
+                    UpdateHeight();
+                    InvalidateChart(0u, null);
+                }
             }
         }
 

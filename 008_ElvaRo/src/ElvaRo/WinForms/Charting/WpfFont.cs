@@ -146,6 +146,9 @@ namespace ElvaRo.WinForms.Charting
             // m_fontStyle carries only the italic state; bold does not affect it.
             m_fontStyle = m_bItalic ? FontStyles.Italic : FontStyles.Normal;
 
+            SetCurrentValue(BoldProperty, m_bBold);
+            SetCurrentValue(ItalicProperty, m_bItalic);
+
             Construct();
         }
 
@@ -163,6 +166,9 @@ namespace ElvaRo.WinForms.Charting
             InternalSize = font.Size * PointToDip;
             m_bBold = font.Bold;
             m_bItalic = font.Italic;
+
+            SetCurrentValue(BoldProperty, m_bBold);
+            SetCurrentValue(ItalicProperty, m_bItalic);
 
             Construct();
         }
@@ -204,8 +210,8 @@ namespace ElvaRo.WinForms.Charting
         protected virtual void Construct()
         {
             EnsureFontFamily();
-            // This is the only place the ratio is set, so a later family change keeps the ratio
-            // read here.
+            // The ratio is read here from the current family; a later family change reads it
+            // again in OnFamilyChanged.
             m_fLinespacingRatio = (float)m_ffWpfFontFamily.LineSpacing;
             UpdateHeight();
         }
@@ -272,6 +278,8 @@ namespace ElvaRo.WinForms.Charting
 
                 if (font.m_ffWpfFontFamily == null)
                     font.EnsureFontFamily();
+
+                font.m_fLinespacingRatio = (float)font.m_ffWpfFontFamily.LineSpacing;
 
                 font.UpdateHeight();
 
@@ -415,11 +423,17 @@ namespace ElvaRo.WinForms.Charting
             }
             set
             {
+                bool changed = value != m_dFontSize;
                 //set directly to Size property
                 InternalSize = value;
                 // InternalSize has already stored the value, so OnSizeChanged returns early for
                 // this call.
                 SetValue(SizeProperty, value);
+                if (changed)
+                {
+                    UpdateHeight();
+                    ExecPropertyChanged(this, this, 0u, null);
+                }
             }
         }
 

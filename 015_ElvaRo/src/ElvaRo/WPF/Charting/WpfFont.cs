@@ -95,6 +95,7 @@ namespace ElvaRo.WPF.Charting
 			font.m_ffWpfFontFamily = family;
 			if (font.m_ffWpfFontFamily == null)
 				font.EnsureFontFamily();
+			font.m_fLineSpacing = (float)font.m_ffWpfFontFamily.LineSpacing;
 			font.CalculateHeight();
 
 			UpdateOwnerFonts(font);
@@ -263,6 +264,7 @@ namespace ElvaRo.WPF.Charting
 					return;
 				m_dFontSize = value;
 				m_strSizeDescriptor = m_dFontSize.ToString(global::tawgm.rbqwg(48695));
+				CalculateHeight();
 
 				this.SetCurrentValue(SizeProperty, value);
 
@@ -439,6 +441,8 @@ namespace ElvaRo.WPF.Charting
 			SizeInternal = emSize * (96f / 72f);
 			m_bBold = fontStyle.HasFlag(System.Drawing.FontStyle.Bold);
 			m_bItalic = fontStyle.HasFlag(System.Drawing.FontStyle.Italic);
+			SetCurrentValue(BoldProperty, m_bBold);
+			SetCurrentValue(ItalicProperty, m_bItalic);
 			m_fontStyle = (m_bItalic) ? System.Windows.FontStyles.Italic : System.Windows.FontStyles.Normal;
 			Construct();
 		}
@@ -451,6 +455,8 @@ namespace ElvaRo.WPF.Charting
 			SizeInternal = font.Size * (double)(96f / 72f);
 			m_bBold = font.Bold;
 			m_bItalic = font.Italic;
+			SetCurrentValue(BoldProperty, m_bBold);
+			SetCurrentValue(ItalicProperty, m_bItalic);
 			Construct();
 		}
 
