@@ -72,6 +72,7 @@ internal class ImageData : gtass
 				format = gtasq.dciki;
 				break;
 			case "jpg":
+			case "jpeg":
 				format = gtasq.dcikk;
 				break;
 			case "gif":

@@ -326,7 +326,8 @@ namespace ElvaRo.RenderingEngine
                 {
                     case "bmp": format = ElvaRo.RenderingDefinitions.BitmapSaveFormat.Bmp; break;
                     case "gif": format = ElvaRo.RenderingDefinitions.BitmapSaveFormat.Gif; break;
-                    case "jpg": format = ElvaRo.RenderingDefinitions.BitmapSaveFormat.Jpg; break;
+                    case "jpg":
+                    case "jpeg": format = ElvaRo.RenderingDefinitions.BitmapSaveFormat.Jpg; break;
                     case "png": format = ElvaRo.RenderingDefinitions.BitmapSaveFormat.Png; break;
                     case "tif":
                     case "tiff": format = ElvaRo.RenderingDefinitions.BitmapSaveFormat.Tif; break;

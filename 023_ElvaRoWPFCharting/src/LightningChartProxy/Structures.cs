@@ -157,7 +157,8 @@ namespace LightningChartProxy
                 {
                     case "bmp": format = lnewn.wgemi; break;
                     case "gif": format = lnewn.wgemj; break;
-                    case "jpg": format = lnewn.wgemk; break;
+                    case "jpg":
+                    case "jpeg": format = lnewn.wgemk; break;
                     case "png": format = lnewn.wgeml; break;
                     case "tif": format = lnewn.wgemm; break;
                     case "wmf": format = lnewn.wgemn; break;

@@ -176,6 +176,7 @@ namespace ElvaRo.RenderingEngine
                         format = RenderingDefinitions.BitmapSaveFormat.Gif;
                         break;
                     case "jpg":
+                    case "jpeg":
                         format = RenderingDefinitions.BitmapSaveFormat.Jpg;
                         break;
                     case "png":

@@ -94,6 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM.tools.ImageAdapter
                           tasjj.amvju;
                         break;
                     case "jpg":
+                    case "jpeg":
                         format =
                           tasjj.amvjv;
                         break;
