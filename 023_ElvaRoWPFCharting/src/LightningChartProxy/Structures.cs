@@ -613,8 +613,8 @@ namespace LightningChartProxy
             if (TryLock())
             {
                 // Each stored node loses one reference. Only nodes that reach zero, or all nodes
-                // when forced, are disposed and removed. Surviving nodes stay in their slots, but
-                // freeSlots and top are reset, so Add can place new nodes over them.
+                // when forced, are disposed and removed. Surviving nodes stay in their slots, and
+                // freeSlots and top are rebuilt around them.
                 for (int i = 0; i < items.Length; i++)
                 {
                     if (items[i] != null)
@@ -634,6 +634,20 @@ namespace LightningChartProxy
 
                 freeSlots.Clear();
                 top = -1;
+                for (int i = 0; i < items.Length; i++)
+                {
+                    if (items[i] != null)
+                    {
+                        top = i;
+                    }
+                }
+                for (int i = 0; i < top; i++)
+                {
+                    if (items[i] == null)
+                    {
+                        freeSlots.Add(i);
+                    }
+                }
                 Unlock();
                 return returnValue;
             }

@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM.tools.Resources
 
         /// <summary>
         /// Drops one reference from every item and disposes those at zero, or all of them when
-        /// force is set. Slots are emptied, so the free list and next index are reset.
+        /// force is set. The free list and next index are rebuilt around the items that remain.
         /// </summary>
         public int ReleaseAll(bool force = false)
         {
@@ -115,6 +115,20 @@ namespace ElvaRo.WPF.ChartingMVVM.tools.Resources
                 }
                 m_freeIndexes.Clear();
                 m_lastIndex = -1;
+                for (int i = 0; i < m_items.Length; i++)
+                {
+                    if ((object)m_items[i] != null)
+                    {
+                        m_lastIndex = i;
+                    }
+                }
+                for (int i = 0; i < m_lastIndex; i++)
+                {
+                    if ((object)m_items[i] == null)
+                    {
+                        m_freeIndexes.Add(i);
+                    }
+                }
                 Unlock();
                 return releasedCount;
             }
