@@ -17,8 +17,8 @@ namespace ElvaRo.WPF.SignalProcessing
         internal float m_fFactor;
 
         /// <summary>
-        /// Number of valid shorts in m_arrSamples; the worker resets it to zero after each
-        /// hand-off.
+        /// Number of valid shorts in m_arrSamples; the worker removes the shorts it has handed
+        /// off and moves any later ones to the front.
         /// </summary>
         internal int m_iCurrentLength;
 
@@ -85,15 +85,16 @@ namespace ElvaRo.WPF.SignalProcessing
                     lock (lockObject)
                     {
                         int num = 0;
-                        for (int i = 0; i < iCurrentLength; i += 2)
+                        for (int i = 0; i + 1 < iCurrentLength; i += 2)
                         {
                             array[0][num] = arrSamples[i] * m_fFactor;
                             array[1][num] = arrSamples[i + 1] * m_fFactor;
                             num++;
                         }
-                        // Resetting inside the lock keeps the capture thread from appending
-                        // between the copy and the reset.
-                        m_iCurrentLength = 0;
+                        // Updating inside the lock keeps the capture thread from appending
+                        // between the copy and the update; later samples are kept.
+                        System.Array.Copy(arrSamples, iCurrentLength, arrSamples, 0, m_iCurrentLength - iCurrentLength);
+                        m_iCurrentLength -= iCurrentLength;
                     }
                     if (this.DataGenerated != null)
                     {

@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                     {
                         int k = 0;
 
-                        for (int i = 0; i < N; i += 2)
+                        for (int i = 0; i + 1 < N; i += 2)
                         {
                             // Example: sample 1000 with divider 0.5 becomes 500.0.
                             data[0][k] = dataBuffer[i] * (double)this.Volume;
@@ -81,9 +81,10 @@ namespace ElvaRo.WinForms.SignalProcessing
                             k++;
                         }
 
-                        // Resetting the length marks the batch as consumed so the same samples are
-                        // not reported twice.
-                        this.WriteIndex = 0;
+                        // Removing the batch marks it as consumed so the same samples are not
+                        // reported twice; samples appended after N was read move to the front.
+                        System.Array.Copy(dataBuffer, N, dataBuffer, 0, this.WriteIndex - N);
+                        this.WriteIndex -= N;
                     }
 
                     if (DataGenerated != null)
