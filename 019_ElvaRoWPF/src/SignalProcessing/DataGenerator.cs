@@ -679,7 +679,10 @@ namespace ElvaRo.WPF.SignalProcessing
 
                     foreach (RandomNoiseComponent noise in noises)
                     {
-                        sum += noise.GetNoiseValue(random);
+                        lock (random)
+                        {
+                            sum += noise.GetNoiseValue(random);
+                        }
                     }
 
                     foreach (SquareComponent square in squares)
