@@ -609,7 +609,8 @@ namespace ElvaRo.WPF.SignalProcessing
                     for (int c = 0; c < iEnabledRandomNoiseCount; c++)
                     {
                         noise = aRandomNoises[c];
-                        value += noise.GetRandomValue(rand);
+                        lock (rand)
+                            value += noise.GetRandomValue(rand);
                     }
                     // 3rd, add the square components.
                     SquareComponent comp2;
@@ -721,8 +722,13 @@ namespace ElvaRo.WPF.SignalProcessing
                 if (Started != null)
                     Started(new StartedEventArgs(m_uiSamplingFrequency, sizeof(float) * 8, m_listSlaves.Count + 1));
                 timer_Tick(sender, e);
-                (m_generatingTimerOrThread as DispatcherTimer).Tick -= new EventHandler(timer_TickFirst);
-                (m_generatingTimerOrThread as DispatcherTimer).Tick += new EventHandler(timer_Tick);
+                DispatcherTimer timer = sender as DispatcherTimer;
+                if (timer != null)
+                {
+                    timer.Tick -= new EventHandler(timer_TickFirst);
+                    if (m_generatingTimerOrThread != null)
+                        timer.Tick += new EventHandler(timer_Tick);
+                }
             }
         }
 

@@ -810,7 +810,8 @@ namespace ElvaRo.WinForms.SignalProcessing
                         for (int j1 = 0; j1 < noises.Length; j1++)
                         {
                             var noiseChannel = noises[j1];
-                            sum += noiseChannel.GetRandomValue(random);
+                            lock (random)
+                                sum += noiseChannel.GetRandomValue(random);
                         }
 
                         // squares
