@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.SignalProcessing
         {
             get
             {
-                return (bool)GetValue(IsReaderEnabledProperty);
+                return ((bool?)GetValue(IsReaderEnabledProperty)).GetValueOrDefault();
             }
             set
             {
@@ -510,14 +510,14 @@ namespace ElvaRo.WPF.SignalProcessing
         }
         private void RaiseStoppedEvent()
         {
+            // Dependency properties can only be set on the thread that owns the element, and
+            // the core may raise this from a worker thread. Dispatcher.Invoke blocks until the
+            // flag is updated, so handlers see IsReaderEnabled already false. When the flag is
+            // already false, as after StopRequest, no change callback fires and no second stop
+            // flag is set.
+            Dispatcher.Invoke(new Action(IsReaderDisable));
             if (Stopped != null)
             {
-                // Dependency properties can only be set on the thread that owns the element, and
-                // the core may raise this from a worker thread. Dispatcher.Invoke blocks until the
-                // flag is updated, so handlers see IsReaderEnabled already false. When the flag is
-                // already false, as after StopRequest, no change callback fires and no second stop
-                // flag is set.
-                Dispatcher.Invoke(new Action(IsReaderDisable));
                 StaticTools.FireEvent(this, m_Core.m_bThreadInvoking, Stopped);
             }
         }

@@ -471,13 +471,13 @@ namespace ElvaRo.WPF.SignalProcessing
         /// </summary>
         private void OnStopped()
         {
+            // Dispatcher.Invoke runs OnStop on this element's thread and waits for it, because
+            // a dependency property must be set on the thread that owns it. Listeners are told
+            // only after IsReaderEnabled already reads false.
+            this.Dispatcher.Invoke(new Action(OnStop));
+
             if (this.Stopped != null)
             {
-                // Dispatcher.Invoke runs OnStop on this element's thread and waits for it, because
-                // a dependency property must be set on the thread that owns it. Listeners are told
-                // only after IsReaderEnabled already reads false.
-                this.Dispatcher.Invoke(new Action(OnStop));
-
                 this.Dispatch(m_classSignalReader.ThreadInvoking, this.Stopped);
             }
         }
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.SignalProcessing
         [Description("Starts or stops this signal reader.")]
         public bool IsReaderEnabled
         {
-            get { return (bool)GetValue(IsReaderEnabledProperty); }
+            get { return ((bool?)GetValue(IsReaderEnabledProperty)).GetValueOrDefault(); }
             set { SetValue(IsReaderEnabledProperty, value); }
         }
 
