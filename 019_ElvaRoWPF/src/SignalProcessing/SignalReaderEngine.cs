@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.SignalProcessing
 		{
 			return SignalReader.WavHeaderReadResult.InvalidWavFormat;
 		}
-		if (wavInfo.sChannels <= 0 || wavInfo.iSampleRate <= 0 || wavInfo.sBitsPerSample < 8)
+		if (wavInfo.sChannels <= 0 || wavInfo.iSampleRate <= 0 || (wavInfo.sBitsPerSample != 8 && wavInfo.sBitsPerSample != 16))
 		{
 			return SignalReader.WavHeaderReadResult.InvalidWavFormat;
 		}
@@ -746,6 +746,10 @@ namespace ElvaRo.WPF.SignalProcessing
 	private void ReadBinaryHeader()
 	{
 		m_binaryFileInput.BaseStream.Position = 0L;
+		if (m_binaryFileInput.BaseStream.Length < sizeof(int) + sizeof(double))
+		{
+			return;
+		}
 		int channels = m_binaryFileInput.ReadInt32();
 		double samplingRate = Math.Round(m_binaryFileInput.ReadDouble());
 		if (channels <= 0 || channels > int.MaxValue / 4 || !(samplingRate >= 1.0 && samplingRate <= int.MaxValue))
@@ -890,11 +894,13 @@ namespace ElvaRo.WPF.SignalProcessing
 
 	public SignalReader.OpenResult ReadFilePreview(string filepath, out int channels, out int sampleRate, out double[][] preview, out SignalReader.Marker[] markers)
     {
-        CloseFile();
         preview = null;
         channels = 0;
         sampleRate = 0;
         markers = null;
+        if (m_readThread != null)
+            return SignalReader.OpenResult.SignalReaderRunning;
+        CloseFile();
         m_filepath = filepath;
 
         // License check before decoding the file
