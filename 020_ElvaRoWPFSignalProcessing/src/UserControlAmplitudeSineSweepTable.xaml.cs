@@ -34,9 +34,11 @@ namespace ElvaRo.WPF.SignalProcessing
                 // removing rows in this table.
                 oldData.CollectionChanged -= new NotifyCollectionChangedEventHandler(lookupTable.AmplitudeSineSweeps_CollectionChanged);
             }
+            lookupTable.AmplitudeSineSweeps_CollectionChanged(null, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             if (newData != null)
             {
                 newData.CollectionChanged += new NotifyCollectionChangedEventHandler(lookupTable.AmplitudeSineSweeps_CollectionChanged);
+                lookupTable.AmplitudeSineSweeps_CollectionChanged(newData, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, newData));
             }
         }
 

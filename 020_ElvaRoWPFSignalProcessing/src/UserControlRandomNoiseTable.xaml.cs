@@ -28,12 +28,14 @@ namespace ElvaRo.WPF.SignalProcessing
                 // table.
                 oldValue.CollectionChanged -= control!.OnNoisesCollectionChanged;
             }
+            control!.OnNoisesCollectionChanged(control, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
 
             if (newValue != null)
             {
-                // Only changes made after assignment create rows; items already in the collection
-                // get none here.
+                // Items already in the collection get their rows here; later changes arrive
+                // through the subscription.
                 newValue.CollectionChanged += control!.OnNoisesCollectionChanged;
+                control.OnNoisesCollectionChanged(newValue, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, newValue));
             }
         }
 

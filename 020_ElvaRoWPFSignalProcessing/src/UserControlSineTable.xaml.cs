@@ -26,12 +26,14 @@ namespace ElvaRo.WPF.SignalProcessing
             {
                 oldValue.CollectionChanged -= control!.OnSinesCollectionChanged;
             }
+            control!.OnSinesCollectionChanged(control, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
 
             if (newValue != null)
             {
-                // Only changes made after assignment create rows; items already in the collection
-                // get none here.
+                // Items already in the collection get their rows here; later changes arrive
+                // through the subscription.
                 newValue.CollectionChanged += control!.OnSinesCollectionChanged;
+                control.OnSinesCollectionChanged(newValue, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, newValue));
             }
         }
 

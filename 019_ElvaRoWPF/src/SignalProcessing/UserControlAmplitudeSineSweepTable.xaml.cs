@@ -48,9 +48,11 @@ namespace ElvaRo.WPF.SignalProcessing
             {
                 oldValue.CollectionChanged -= new NotifyCollectionChangedEventHandler(userControlAmplitudeSineSweepTable.AmplitudeSineSweeps_CollectionChanged);
             }
+            userControlAmplitudeSineSweepTable.AmplitudeSineSweeps_CollectionChanged(null, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             if (newValue != null)
             {
                 newValue.CollectionChanged += new NotifyCollectionChangedEventHandler(userControlAmplitudeSineSweepTable.AmplitudeSineSweeps_CollectionChanged);
+                userControlAmplitudeSineSweepTable.AmplitudeSineSweeps_CollectionChanged(newValue, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, newValue));
             }
         }
         /// <summary>

@@ -50,9 +50,11 @@ namespace ElvaRo.WPF.SignalProcessing
 			{
 				oldNoises.CollectionChanged -= table.OnNoisesCollectionChanged;
 			}
+			table.OnNoisesCollectionChanged(table, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
 			if (newNoises != null)
 			{
 				newNoises.CollectionChanged += table.OnNoisesCollectionChanged;
+				table.OnNoisesCollectionChanged(newNoises, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, newNoises));
 			}
 		}
 

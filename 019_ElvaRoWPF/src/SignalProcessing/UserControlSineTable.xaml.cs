@@ -28,9 +28,11 @@ namespace ElvaRo.WPF.SignalProcessing
             {
                 oOldValue.CollectionChanged -= new System.Collections.Specialized.NotifyCollectionChangedEventHandler(obj.NotifyCollectionChangedEventHandler);
             }
+            obj.NotifyCollectionChangedEventHandler(null, new System.Collections.Specialized.NotifyCollectionChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction.Reset));
             if (oNewValue != null)
             {
                 oNewValue.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(obj.NotifyCollectionChangedEventHandler);
+                obj.NotifyCollectionChangedEventHandler(oNewValue, new System.Collections.Specialized.NotifyCollectionChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction.Add, oNewValue));
             }
         }
 

@@ -38,9 +38,11 @@ namespace ElvaRo.WPF.SignalProcessing
             ObservableCollection<SquareComponent> oldSquares = e.OldValue as ObservableCollection<SquareComponent>;
 
             // The table listens only to the current collection. Rows built from the previous one
-            // stay until a Reset or a Remove.
+            // are removed and the new collection's items get theirs.
             if (oldSquares != null) oldSquares.CollectionChanged -= unit.CollectionChanged;
+            unit.CollectionChanged(null, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             if (squares != null) squares.CollectionChanged += unit.CollectionChanged;     
+            if (squares != null) unit.CollectionChanged(squares, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, squares));
 
         }
         /// <summary>
