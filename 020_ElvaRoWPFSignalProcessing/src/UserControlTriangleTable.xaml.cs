@@ -30,11 +30,14 @@ namespace ElvaRo.WPF.SignalProcessing
             {
                 oldComponents.CollectionChanged -= table.Squares_CollectionChanged;
             }
+            table.Squares_CollectionChanged(null, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             if (newComponents != null)
             {
-                // Only changes made after assignment create rows; items already in the new
-                // collection get no row.
+                // Items already in the new collection get their rows here; later changes arrive
+                // through the subscription.
                 newComponents.CollectionChanged += table.Squares_CollectionChanged;
+                if (newComponents.Count > 0)
+                    table.Squares_CollectionChanged(newComponents, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, new List<TriangleComponent>(newComponents)));
             }
         }
 

@@ -38,9 +38,12 @@ namespace ElvaRo.WPF.SignalProcessing
             ObservableCollection<TriangleComponent> oldTriangles = e.OldValue as ObservableCollection<TriangleComponent>;
 
             // Moves the subscription to the new collection so a table never follows two lists.
-            // Rows already built from the old list are not cleared here.
+            // Rows already built from the old list are cleared and rebuilt from the new list.
             if (oldTriangles != null) oldTriangles.CollectionChanged -= unit.CollectionChanged;
             if (triangles != null) triangles.CollectionChanged += unit.CollectionChanged;     
+            unit.CollectionChanged(null, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            if (triangles != null && triangles.Count > 0)
+                unit.CollectionChanged(triangles, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, new List<TriangleComponent>(triangles)));
 
         }
         /// <summary>
@@ -53,8 +56,8 @@ namespace ElvaRo.WPF.SignalProcessing
 
 
         /// <summary>
-        /// Keeps one row per component. Rows are created only from Add events, so items already in
-        /// a collection when it is bound get no row.
+        /// Keeps one row per component. Rows are created only from Add events; items already in
+        /// a collection when it is bound are passed in as one Add event.
         /// </summary>
         void CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
