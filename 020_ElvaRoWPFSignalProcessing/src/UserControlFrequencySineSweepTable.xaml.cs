@@ -20,8 +20,8 @@ namespace ElvaRo.WPF.SignalProcessing
         public static readonly DependencyProperty FrequencySineSweepsProperty = DependencyProperty.Register("FrequencySineSweeps", typeof(ObservableCollection<FrequencySineSweepComponent>), typeof(UserControlFrequencySineSweepTable), new PropertyMetadata(OnComponentsPropertyChanged));
 
         /// <summary>
-        /// Only the event subscription changes here. Rows are created and removed solely in
-        /// response to CollectionChanged notifications.
+        /// The event subscription moves here and the old collection's rows are cleared. Rows are
+        /// otherwise created and removed in response to CollectionChanged notifications.
         /// </summary>
         private static void OnComponentsPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
@@ -33,6 +33,7 @@ namespace ElvaRo.WPF.SignalProcessing
                 // Detaching from the old collection stops its later changes from adding or
                 // removing rows in this table.
                 oldData.CollectionChanged -= new NotifyCollectionChangedEventHandler(lookupTable.FrequencySineSweeps_CollectionChanged);
+                lookupTable.FrequencySineSweeps_CollectionChanged(oldData, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             }
             if (newData != null)
             {

@@ -47,6 +47,7 @@ namespace ElvaRo.WPF.SignalProcessing
             if (oldValue != null)
             {
                 oldValue.CollectionChanged -= new NotifyCollectionChangedEventHandler(userControlFrequencySineSweepTable.FrequencySineSweeps_CollectionChanged);
+                userControlFrequencySineSweepTable.FrequencySineSweeps_CollectionChanged(oldValue, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             }
             if (newValue != null)
             {
