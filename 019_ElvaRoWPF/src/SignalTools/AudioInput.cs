@@ -160,8 +160,8 @@ namespace ElvaRo.WPF.SignalTools
             CustomWeakEventManager.AddListener(this);
 
             m_oAudioThread = new AudioInputWorker();
-            // This handler is added here and again in _record, so while recording it runs twice
-            // per block until _record removes one copy.
+            // This handler is added here; _record removes any copy before adding its own, so
+            // while recording it runs once per block.
             m_oAudioThread.DataGenerated += Notify_DataGenerated;
 
             //empty events (fast checking in the scanning thread)
@@ -353,6 +353,7 @@ namespace ElvaRo.WPF.SignalTools
                 bool _bNewData = false;
                 object _lock = m_oAudioThread.m_sync;
 
+                m_oAudioThread.DataGenerated -= this.Notify_DataGenerated;
                 m_oAudioThread.DataGenerated += new DataGeneratedEventHandler(this.Notify_DataGenerated);
 
                 // Fails if the worker thread is still running from an earlier run; the loop is
