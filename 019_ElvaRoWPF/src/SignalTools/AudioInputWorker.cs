@@ -91,19 +91,20 @@ namespace ElvaRo.WPF.SignalTools
             var l_data = this.m_data;//copy values
             while (!this.m_bAudioWorkerStop)
             {
-                // Read outside the lock, so the value may grow before the lock is taken; only
-                // numBytes samples are converted and the counter is then reset, which drops any
-                // newer samples.
+                // Read outside the lock only to check for data; it is read again under the lock
+                // before the samples are converted and the counter is reset.
                 int numBytes = this.m_nDataCounter;
                 if (numBytes > 0)
                 {
                     // numBytes counts interleaved shorts, so each channel gets half of them. An
-                    // odd count would read one element past the data.
-                    double[][] ar_Data = { new double[numBytes / 2], new double[numBytes / 2] }; 
+                    // odd count drops its last short.
+                    double[][] ar_Data;
                     lock (l_sync)
                     {
+                        numBytes = this.m_nDataCounter;
+                        ar_Data = new double[][] { new double[numBytes / 2], new double[numBytes / 2] };
                         var j = 0;
-                        for (var i = 0; i < numBytes; i += 2)
+                        for (var i = 0; i + 1 < numBytes; i += 2)
                         {
                             // Applies the volume factor, where 100 percent gives 1.0.
                             ar_Data[0][j] = (double)(l_data[i])* this.m_fFactor;
