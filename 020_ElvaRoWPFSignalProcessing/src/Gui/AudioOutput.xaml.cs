@@ -42,7 +42,10 @@ namespace ElvaRo.WPF.SignalProcessing.Gui
 
     private void viewUserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
-      this.Output.DataContext = e.NewValue;
+      // The control's context is the data source; it is handed on to the output component
+      // that the grid shows, once Output has been set.
+      if (this.Output != null)
+        this.Output.DataContext = e.NewValue;
     }
   }
 }
