@@ -1331,12 +1331,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
           // separator. Numbers are formatted with the matching decimal separator so that
           // LoadFromCSV can read them back.
           streamWriter.WriteLine(global::jjkxj.mudtt(60858) + value.ToString() + global::jjkxj.mudtt(60804) + value.ToString() + global::jjkxj.mudtt(60806) + value.ToString() + global::jjkxj.mudtt(60824));
-          // Iterates m_aValues.Length, not m_iActualPointCount. After AddValues has grown the
+          // Iterates m_iActualPointCount, not m_aValues.Length. After AddValues has grown the
           // cache, the spare slots past the count are null.
-          int count = m_aValues.Length;
+          int count = m_iActualPointCount;
           for (int i = 0; i < count; i++)
           {
-            // This slot can be null when the array is longer than the value count.
             BarSeriesValue3D barSeriesValue = m_aValues[i];
             string str = string.Format(global::jjkxj.mudtt(60829) + value.ToString() + global::jjkxj.mudtt(60817) + value.ToString() + global::jjkxj.mudtt(60821) + value.ToString() + global::jjkxj.mudtt(60905), ChartTools.mtuei(barSeriesValue.X, value2), ChartTools.mtuei(barSeriesValue.Y, value2), ChartTools.mtuei(barSeriesValue.Z, value2), barSeriesValue.Text);
             streamWriter.WriteLine(str);
