@@ -1532,6 +1532,7 @@ private void OnLegendBoxDeserialized(System.Runtime.Serialization.StreamingConte
 	m_iCheckBoxBorderWidth= 3;
 	m_iCheckBoxSize = m_iLegendBoxCheckBoxSizeBase;
   m_rectLegendBox= new RectangleRD();
+  m_routedEventStore = new LegendBoxRoutedEventStore();
 
   m_colorHighlightSeriesTitle= m_colorHighlightSeriesTitleUI.ToColorRD();
   m_colorBorder = m_colorBorderUI.ToColorRD();

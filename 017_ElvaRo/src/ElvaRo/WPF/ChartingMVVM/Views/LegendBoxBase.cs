@@ -1482,6 +1482,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             mtxfy = 3;
             mtxgo = m_iLegendBoxCheckBoxSizeBase;
             mtxfx = default(RectangleRD);
+            m_pendingHandlers = new global::jjktt();
 
             // Render colours are rebuilt from the serialized WPF colours, the reverse of the step
             // in Initialize.
