@@ -132,8 +132,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 jjkjh[] clone = new jjkjh[NLen];
                 for (int i = 0; i < NLen; i++)
                 {
-                    // Only the position fields are copied into the new element. Any other field of
-                    // jjkjh in the new array stays at its default value.
+                    // The whole element is copied into the new array, then its position is shifted.
+                    clone[i] = source[i];
                     clone[i].mtpzo = source[i].mtpzo + offsetX;
                     clone[i].mtpzp = source[i].mtpzp + offsetY;
                 }
@@ -149,8 +149,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     clone[i].mtpzo = source[i].mtpzo + offsetX;
                     clone[i].mtpzp = source[i].mtpzp + offsetY;
-                    // The mtpzj field is carried over here, unlike the jjkjh branch above, which
-                    // copies only positions.
+                    // The mtpzj field is carried over here as well.
                     clone[i].mtpzj = source[i].mtpzj;
                 }
                 vertexGeometry.mtqzv = clone;
