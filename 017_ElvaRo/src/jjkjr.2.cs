@@ -162,7 +162,7 @@ internal partial class jjkjr : ElvaRo.RenderingEngine.RenderingEngineBase
 			// Only vertex 0 is tested. The plane is flat, so its normal stands for the whole face.
 			// The test compares the angle between that normal and the camera-to-vertex vector with
 			// a right angle.
-			if (ElvaRo.RenderingEngine.RenderingEngineBase.mttvr(mesh.mtqaq[0].mtpzm, mesh.mtqaq[0].mtpzl - cameraPosition) < PI_Per2Double)
+			if (mesh.mtqaq.Length > 0 && ElvaRo.RenderingEngine.RenderingEngineBase.mttvr(mesh.mtqaq[0].mtpzm, mesh.mtqaq[0].mtpzl - cameraPosition) < PI_Per2Double)
 			{
 				this.mtqkd(mesh.mtqaq);
 			}

@@ -664,7 +664,7 @@ namespace ElvaRo.RenderingEngine9
         // The angle is measured between the first vertex's normal and the vector from the camera
         // to that vertex. Below a quarter turn the normal points away from the camera, so every
         // normal is flipped to face it. One vertex is enough because all six lie in one plane.
-        if( CalcAngleBetweenVectors(ddLocal.PositionNormalTextured[0].Normal, ddLocal.PositionNormalTextured[0].Position - cameraLocation) < (PI_Per2Double) )
+        if( ddLocal.PositionNormalTextured.Length > 0 && CalcAngleBetweenVectors(ddLocal.PositionNormalTextured[0].Normal, ddLocal.PositionNormalTextured[0].Position - cameraLocation) < (PI_Per2Double) )
           FlipNormals(ddLocal.PositionNormalTextured);
         }
       // Image not used

@@ -670,8 +670,7 @@ namespace ElvaRo.RenderingEngine9
                 // If the normal points within a right angle of the direction from the camera to
                 // the surface, the face is turned away from the viewer, so the normals are flipped
                 // to face the camera.
-                float ang = RenderingEngine.RenderingEngineBase.CalcAngleBetweenVectors(dd1.PositionNormalTextured[0].Normal, dd1.PositionNormalTextured[0].Position - cameraLocation);
-                if(PI_Per2Double > ang)
+                if(dd1.PositionNormalTextured.Length > 0 && PI_Per2Double > RenderingEngine.RenderingEngineBase.CalcAngleBetweenVectors(dd1.PositionNormalTextured[0].Normal, dd1.PositionNormalTextured[0].Position - cameraLocation))
                 {
                     FlipNormals(dd1.PositionNormalTextured);
                 }
