@@ -811,17 +811,21 @@ internal partial class jjkjr : RenderingEngineBase
                             var corn2 = new Vector3(positionX + 1, positionY + 1, 0);
                             var corn3 = new Vector3(positionX - 1, positionY + 1, 0);
 
-                            var cnt = pts.Length;
-                            for (int a = 0; a < cnt; a += 3)
+                            uint[] idx = section.mtqaf ?? (section.mtqae != null ? mtqkf(section.mtqae) : null);
+                            var cnt = idx != null ? idx.Length : pts.Length;
+                            for (int a = 0; a + 2 < cnt; a += 3)
                             {
-                                v1.X = pts[a].mtpzo;
-                                v1.Y = pts[a].mtpzp;
+                                int p0 = idx != null ? (int)idx[a] : a;
+                                int p1 = idx != null ? (int)idx[a + 1] : a + 1;
+                                int p2 = idx != null ? (int)idx[a + 2] : a + 2;
+                                v1.X = pts[p0].mtpzo;
+                                v1.Y = pts[p0].mtpzp;
 
-                                v2.X = pts[a + 1].mtpzo;
-                                v2.Y = pts[a + 1].mtpzp;
+                                v2.X = pts[p1].mtpzo;
+                                v2.Y = pts[p1].mtpzp;
 
-                                v3.X = pts[a + 2].mtpzo;
-                                v3.Y = pts[a + 2].mtpzp;
+                                v3.X = pts[p2].mtpzo;
+                                v3.Y = pts[p2].mtpzp;
 
 
                                 if (mttve(v1, v2, v3, corn0) || mttve(v1, v2, v3, corn1) ||
