@@ -689,10 +689,13 @@ internal partial class jjklj : RenderingEngineBase, jjknq
                     PointFloat endB = new PointFloat();
                     endB.X = dashEnd.X + offsetBX;
                     endB.Y = dashEnd.Y + offsetBY;
-                    // Overwritten for every drawn dash, so after the loop these hold the last
+                    // Set only for the first drawn dash, so after the loop these hold the first
                     // drawn dash's start edges.
-                    dashStartA = startA;
-                    dashStartB = startB;
+                    if (vertices.Count == 0)
+                    {
+                        dashStartA = startA;
+                        dashStartB = startB;
+                    }
                     // Thin lines emit a two-vertex line per dash. Thick lines emit two triangles.
                     if (lineWidth <= 1f)
                     {

@@ -743,8 +743,11 @@ namespace ElvaRo.RenderingEngine9
 						pR2.X = pB1.X + dx2;
 						pR2.Y = pB1.Y + dy2;
 
-						firstL1 = pL1;
-						firstR1 = pR1;
+						if (result.Count == 0)
+						{
+							firstL1 = pL1;
+							firstR1 = pR1;
+						}
 						lastL1 = pL2;
 						lastR1 = pR2;
 

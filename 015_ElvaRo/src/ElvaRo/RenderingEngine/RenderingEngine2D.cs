@@ -495,8 +495,8 @@ namespace ElvaRo.RenderingEngine
 
         /// <summary>
         /// Emits dash quads along start→end, resuming the phase held in status. The out parameters
-        /// give the left and right edge points of the last drawn dash and are used by the caller
-        /// for corner fills.
+        /// give the start edge of the first drawn dash and the end edge of the last one, and are
+        /// used by the caller for corner fills.
         /// </summary>
         private SimpleVertex[] CreateDottedSegment(PointFloat start, PointFloat end, float width, MarkerAppearance appearance, int dotDivider, int color, ref DottedStatus status, out PointFloat startLeft, out PointFloat startRight, out PointFloat endLeft, out PointFloat endRight)
         {
@@ -612,8 +612,11 @@ namespace ElvaRo.RenderingEngine
                         point2Right.X = endPoint.X + dx2;
                         point2Right.Y = endPoint.Y + dy2;
 
-                        startLeft = point1;
-                        startRight = point1Right;
+                        if (retList.Count == 0)
+                        {
+                            startLeft = point1;
+                            startRight = point1Right;
+                        }
                         // Thin lines are emitted as two-point pairs instead of a quad, so this
                         // vertex list does not always form triangles.
                         if (width <= 1f)

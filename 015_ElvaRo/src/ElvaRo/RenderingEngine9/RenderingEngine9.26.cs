@@ -109,11 +109,14 @@ namespace ElvaRo.RenderingEngine9
                         nl.X = end.X + xsinA;
                         nl.Y = end.Y + ysinA;
 
-                        // Each drawn piece overwrites these values. The caller gets the edges of
-                        // the first and the last drawn piece on this segment only as far as the
-                        // last write leaves them.
-                        firstL1 = l;
-                        firstR1 = r;
+                        // The first drawn piece sets firstL1/firstR1 and each drawn piece overwrites
+                        // lastL1/lastR1, so the caller gets the start edges of the first and the end
+                        // edges of the last drawn piece on this segment.
+                        if (results.Count == 0)
+                        {
+                            firstL1 = l;
+                            firstR1 = r;
+                        }
                         lastL1 = nr;
                         lastR1 = nl;
                         

@@ -440,10 +440,13 @@ namespace ElvaRo.RenderingEngine
                         b.Y = point1.Y + deltaYneg1;
                         d.X = point2.X + deltaXneg1;
                         d.Y = point2.Y + deltaYneg1;
-                        // Corners of the last drawn piece are reported back to the caller for
-                        // joint filling.
-                        cornerA = a;
-                        cornerB = b;
+                        // The start corners of the first drawn piece and the end corners of the last
+                        // drawn piece are reported back to the caller for joint filling.
+                        if (result.Count == 0)
+                        {
+                            cornerA = a;
+                            cornerB = b;
+                        }
                         cornerC = c;
                         cornerD = d;
 
