@@ -1786,11 +1786,15 @@ namespace ElvaRo.WinForms.Charting
             outputDouble = double.NaN;
             try
             {
-                // TryParse does not throw on bad text. It sets the output to 0 and the method
-                // still returns true.
-                double.TryParse(strText,
+                // TryParse does not throw on bad text. It sets the output to 0, so the method
+                // sets NaN and returns false.
+                if (!double.TryParse(strText,
                         System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowDecimalPoint
-        , System.Globalization.CultureInfo.InvariantCulture, out outputDouble);
+        , System.Globalization.CultureInfo.InvariantCulture, out outputDouble))
+                {
+                    outputDouble = double.NaN;
+                    return false;
+                }
             }
             catch
             {
@@ -1808,9 +1812,13 @@ namespace ElvaRo.WinForms.Charting
             outputFloat = float.NaN;
             try
             {
-                float.TryParse(strText,
+                if (!float.TryParse(strText,
                         System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowDecimalPoint
-        , System.Globalization.CultureInfo.InvariantCulture, out outputFloat);
+        , System.Globalization.CultureInfo.InvariantCulture, out outputFloat))
+                {
+                    outputFloat = float.NaN;
+                    return false;
+                }
             }
             catch
             {
@@ -1828,9 +1836,10 @@ namespace ElvaRo.WinForms.Charting
             double outputDouble = double.NaN;
             try
             {
-                double.TryParse(strText,
+                if (!double.TryParse(strText,
                         System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowDecimalPoint
-        , System.Globalization.CultureInfo.InvariantCulture, out outputDouble);
+        , System.Globalization.CultureInfo.InvariantCulture, out outputDouble))
+                    outputDouble = double.NaN;
             }
             catch
             {
@@ -1983,7 +1992,7 @@ namespace ElvaRo.WinForms.Charting
         {
             var xyz = ConvertMapCoordTo3DPointOnSphere(coordinate, sphereRadius);
             phi = Math.Asin(xyz.Z / sphereRadius) * 180 / Math.PI;
-            theta = -Math.Acos(xyz.X / Math.Sqrt(xyz.X * xyz.X + xyz.Y + xyz.Y)) * 180 / Math.PI;
+            theta = -Math.Acos(xyz.X / Math.Sqrt(xyz.X * xyz.X + xyz.Y * xyz.Y)) * 180 / Math.PI;
         }
         private static MapCoordinate[] CalculateLatitudeCoords(MapCoordinate beginPoint, MapCoordinate endPoint, double angleStep, bool ignoreLatitudeRange)
         {
@@ -2268,10 +2277,10 @@ namespace ElvaRo.WinForms.Charting
         /// <returns></returns>
         internal static double ChangeLatitudeToDeg(double arcLength, double lat)
         {
-            // Any latitude that is a multiple of 90 (0, ±90, ...) returns 0. Otherwise, metres
+            // A latitude at a pole (an odd multiple of 90) returns 0. Otherwise, metres
             // along a parallel are turned into degrees with Earth radius 6371000 m scaled by
             // cos(lat).
-            if (lat % 90 == 0)
+            if (Math.Abs(lat % 180) == 90)
                 return 0;
             // alpha = L * 360/(2*PI*r*cos(lat*PI/180))
             return (360 * arcLength) / (Math.Cos(MathRoutines.DegreesAsRadians(lat))

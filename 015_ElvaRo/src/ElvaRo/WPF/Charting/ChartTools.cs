@@ -166,13 +166,12 @@ namespace ElvaRo.WPF.Charting
             // create fully-qualified resource name
             // note that you need to use proper details for your own setup!
             string name = resourceAssembly.GetName().Name + ".Resources." + resourceName;
-            // WPF's BitmapFrame.Create decodes before the using block closes the stream, unlike
-            // the System.Drawing variant above.
+            // BitmapCacheOption.OnLoad decodes before the using block closes the stream.
             using (Stream resourceStream = resourceAssembly.GetManifestResourceStream(name))
             {
                 if (resourceStream != null)
                 {
-                    return BitmapFrame.Create(resourceStream);
+                    return BitmapFrame.Create(resourceStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                 }
             }
             return null;
@@ -1722,11 +1721,15 @@ namespace ElvaRo.WPF.Charting
             outputDouble = double.NaN;
             try
             {
-                // TryParse does not throw on bad text. It sets the output to 0 and the method
-                // still returns true.
-                double.TryParse(strText,
+                // TryParse does not throw on bad text. It sets the output to 0, so the method
+                // sets NaN and returns false.
+                if (!double.TryParse(strText,
                         System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowDecimalPoint
-        , System.Globalization.CultureInfo.InvariantCulture, out outputDouble);
+        , System.Globalization.CultureInfo.InvariantCulture, out outputDouble))
+                {
+                    outputDouble = double.NaN;
+                    return false;
+                }
             }
             catch
             {
@@ -1744,9 +1747,13 @@ namespace ElvaRo.WPF.Charting
             outputFloat = float.NaN;
             try
             {
-                float.TryParse(strText,
+                if (!float.TryParse(strText,
                         System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowDecimalPoint
-        , System.Globalization.CultureInfo.InvariantCulture, out outputFloat);
+        , System.Globalization.CultureInfo.InvariantCulture, out outputFloat))
+                {
+                    outputFloat = float.NaN;
+                    return false;
+                }
             }
             catch
             {
@@ -1764,9 +1771,10 @@ namespace ElvaRo.WPF.Charting
             double outputDouble = double.NaN;
             try
             {
-                double.TryParse(strText,
+                if (!double.TryParse(strText,
                         System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowDecimalPoint
-        , System.Globalization.CultureInfo.InvariantCulture, out outputDouble);
+        , System.Globalization.CultureInfo.InvariantCulture, out outputDouble))
+                    outputDouble = double.NaN;
             }
             catch
             {
@@ -1919,7 +1927,7 @@ namespace ElvaRo.WPF.Charting
         {
             var xyz = ConvertMapCoordTo3DPointOnSphere(coordinate, sphereRadius);
             phi = Math.Asin(xyz.Z / sphereRadius) * 180 / Math.PI;
-            theta = -Math.Acos(xyz.X / Math.Sqrt(xyz.X * xyz.X + xyz.Y + xyz.Y)) * 180 / Math.PI;
+            theta = -Math.Acos(xyz.X / Math.Sqrt(xyz.X * xyz.X + xyz.Y * xyz.Y)) * 180 / Math.PI;
         }
         private static MapCoordinate[] CalculateLatitudeCoords(MapCoordinate beginPoint, MapCoordinate endPoint, double angleStep, bool ignoreLatitudeRange)
         {
@@ -2227,10 +2235,10 @@ namespace ElvaRo.WPF.Charting
         /// <returns></returns>
         internal static double ChangeLatitudeToDeg(double arcLength, double lat)
         {
-            // Any latitude that is a multiple of 90 (0, ±90, ...) returns 0. Otherwise, metres
+            // A latitude at a pole (an odd multiple of 90) returns 0. Otherwise, metres
             // along a parallel are turned into degrees with Earth radius 6371000 m scaled by
             // cos(lat).
-            if (lat % 90 == 0)
+            if (Math.Abs(lat % 180) == 90)
                 return 0;
             // alpha = L * 360/(2*PI*r*cos(lat*PI/180))
             return (360 * arcLength) / (Math.Cos(MathRoutines.DegreesAsRadians(lat))
