@@ -116,7 +116,8 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             if (masterchart != null)
             {
                 if (masterchart.ViewXY != null)
-                    masterchart.ViewXY.YAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
+                    for (int i = 0; i < masterchart.ViewXY.YAxes.Count; i++)
+                        masterchart.ViewXY.YAxes[i].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
 
                 if (masterchart.ViewXY != null)
                     masterchart.ViewXY.XAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
@@ -209,7 +210,14 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 // Handlers are moved from the old options to the new ones so that only the current
                 // options drive the zoombar. The zoombar is not rebuilt, so new series flags take
                 // effect only on later copies or property-change events.
-                remove_eventhandlers();
+                if (ZoomChartOptions != null)
+                {
+                    ZoomChartOptions.SeriesToUse.PointlineSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.PointsAndLines.PropertyChangedInOptions>(s_ZoomSeriesPropertyChanged);
+                    ZoomChartOptions.SeriesToUse.FreeformPointlineSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.PointsAndLines.PropertyChangedInOptions>(s_FreeformZoomSeriesPropertyChanged);
+                    ZoomChartOptions.SeriesToUse.AreaSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(AreaSeries_ZoomSeriesPropertyChanged);
+                    ZoomChartOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(HighlowSeries_ZoomSeriesPropertyChanged);
+                    ZoomChartOptions.ZoombarProperyChanged -= new EventHandler<ZoomBarOptions.PropertyChangedInOptions>(OpenGLChart1_ZoombarProperyChanged);
+                }
                 ZoomChartOptions = value;
                 Add_eventhandlers();
             }
@@ -267,8 +275,9 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         {
             zoombar.BeginUpdate();
             // The loop runs over the master's series count but indexes the zoombar's collection.
-            // The two counts are expected to match, which the Copy methods keep when the series
-            // type is enabled.
+            // The series are copied first when the two counts differ, so the counts match.
+            if (masterchart.ViewXY.HighLowSeries.Count != zoombar.ViewXY.HighLowSeries.Count)
+                CopyHighLowSeries();
             for (int i = 0; i < masterchart.ViewXY.HighLowSeries.Count; i++)
             {
                 if (e.PropertyToChange == PropertyToChange.Lines)
@@ -296,6 +305,8 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         private void AreaSeries_ZoomSeriesPropertyChanged(object sender, ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions e)
         {
             zoombar.BeginUpdate();
+            if (masterchart.ViewXY.AreaSeries.Count != zoombar.ViewXY.AreaSeries.Count)
+                CopyAreaSeries();
             for (int i = 0; i < masterchart.ViewXY.AreaSeries.Count; i++)
             {
                 if (e.PropertyToChange == PropertyToChange.Lines)
@@ -317,6 +328,8 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         private void s_FreeformZoomSeriesPropertyChanged(object sender, ZoomBarOptions.PointsAndLines.PropertyChangedInOptions e)
         {
             zoombar.BeginUpdate();
+            if (masterchart.ViewXY.FreeformPointLineSeries.Count != zoombar.ViewXY.FreeformPointLineSeries.Count)
+                CopyFreeformPointLineSeries();
             for (int i = 0; i < masterchart.ViewXY.FreeformPointLineSeries.Count; i++)
             {
                 if (e.PropertyToChange == PropertyToChange.Lines)
@@ -333,6 +346,8 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         private void s_ZoomSeriesPropertyChanged(object sender, ZoomBarOptions.PointsAndLines.PropertyChangedInOptions e)
         {
             zoombar.BeginUpdate();
+            if (masterchart.ViewXY.PointLineSeries.Count != zoombar.ViewXY.PointLineSeries.Count)
+                CopyPointLineSeries();
             for (int i = 0; i < masterchart.ViewXY.PointLineSeries.Count; i++)
             {
                 if (e.PropertyToChange == PropertyToChange.Lines)
@@ -352,9 +367,12 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         /// <param name="chart"> Changes the masterChart to this chart.</param>
         public void UpdateReference(ref LightningChart chart)
         {
+            // This overload replaces the options with defaults. The old zoombar is taken out of
+            // chartGrid and disposed with its handlers first.
+            if (zoombar != null)
+                chartGrid.Children.Remove(zoombar);
+            this.Dispose();
             masterchart = chart;
-            // This overload replaces the options with defaults and does not remove handlers from
-            // the previous options or chart first.
             ZoomChartOptions = new ZoomBarOptions();
             Add_eventhandlers();
             create_zoombar();
@@ -370,6 +388,8 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         {
             // Dispose clears the old handlers and the old zoombar first, so the rebuild starts
             // from an empty state.
+            if (zoombar != null)
+                chartGrid.Children.Remove(zoombar);
             this.Dispose();
             masterchart = chart;
             ZoomChartOptions = options;
@@ -538,9 +558,10 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             if (ZoomChartOptions.SeriesToUse.LiteLineSeries)
                 CopyLiteLineSeries();
 
-            // The markers are created after the series copy. CopyChartEventMarkers may have
-            // cleared them and rebuilt them itself.
-            created_view_stuff();
+            // The markers are created after the series copy, unless CopyChartEventMarkers has
+            // already cleared them and rebuilt them itself.
+            if (zoombar.ViewXY.ChartEventMarkers.Count == 0)
+                created_view_stuff();
             // Auto scaling comes last so that ZoomToFit sees all copied data, then resets the
             // outer band edges to the fitted axis.
             AutoScaleZoombar();
@@ -780,10 +801,9 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         }
         private void CopyLineCollections()
         {
-            // On a count mismatch the old copies are cleared, but a matching count is not cleared,
-            // so the loop then appends a second set. The other point and area Copy methods work
-            // the same way.
-            if (masterchart.ViewXY.LineCollections.Count != zoombar.ViewXY.LineCollections.Count)
+            // The old copies are cleared first, so re-copying replaces them instead of appending.
+            // The other point, area, sample block and digital Copy methods work the same way.
+            if (zoombar.ViewXY.LineCollections.Count > 0)
                 zoombar.ViewXY.LineCollections.DisposeAllAndClear();
             for (int i = 0; i < masterchart.ViewXY.LineCollections.Count; i++)
             {
@@ -811,8 +831,11 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             {
                 // The handles are unsubscribed before being disposed, and created_view_stuff
                 // recreates them with fresh handlers.
-                zoombar.ViewXY.ChartEventMarkers[0].DraggedByUser -= new MouseEventHandler(EventMarkers_DraggedByUser);
-                zoombar.ViewXY.ChartEventMarkers[1].DraggedByUser -= new MouseEventHandler(EventMarkers_DraggedByUser);
+                if (zoombar.ViewXY.ChartEventMarkers.Count > 1)
+                {
+                    zoombar.ViewXY.ChartEventMarkers[0].DraggedByUser -= new MouseEventHandler(EventMarkers_DraggedByUser);
+                    zoombar.ViewXY.ChartEventMarkers[1].DraggedByUser -= new MouseEventHandler(EventMarkers_DraggedByUser);
+                }
                 zoombar.ViewXY.ChartEventMarkers.DisposeAllAndClear();
                 created_view_stuff();
             }
@@ -835,7 +858,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
 
         private void CopyHighLowSeries()
         {
-            if (masterchart.ViewXY.HighLowSeries.Count != zoombar.ViewXY.HighLowSeries.Count)
+            if (zoombar.ViewXY.HighLowSeries.Count > 0)
                 zoombar.ViewXY.HighLowSeries.DisposeAllAndClear();
             for (int i = 0; i < masterchart.ViewXY.HighLowSeries.Count; i++)
             {
@@ -882,7 +905,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
 
         private void CopyAreaSeries()
         {
-            if (masterchart.ViewXY.AreaSeries.Count != zoombar.ViewXY.AreaSeries.Count)
+            if (zoombar.ViewXY.AreaSeries.Count > 0)
                 zoombar.ViewXY.AreaSeries.DisposeAllAndClear();
             for (int i = 0; i < masterchart.ViewXY.AreaSeries.Count; i++)
             {
@@ -914,7 +937,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
 
         private void CopyFreeformPointLineSeries()
         {
-            if (masterchart.ViewXY.FreeformPointLineSeries.Count != zoombar.ViewXY.FreeformPointLineSeries.Count)
+            if (zoombar.ViewXY.FreeformPointLineSeries.Count > 0)
                 zoombar.ViewXY.FreeformPointLineSeries.DisposeAllAndClear();
             for (int i = 0; i < masterchart.ViewXY.FreeformPointLineSeries.Count; i++)
             {
@@ -970,7 +993,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         }
         private void CopyPointLineSeries()
         {
-            if (masterchart.ViewXY.PointLineSeries.Count != zoombar.ViewXY.PointLineSeries.Count)
+            if (zoombar.ViewXY.PointLineSeries.Count > 0)
                 zoombar.ViewXY.PointLineSeries.DisposeAllAndClear();
             for (int i = 0; i < masterchart.ViewXY.PointLineSeries.Count; i++)
             {
@@ -994,7 +1017,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         }
         private void CopySampleDataBlockSeries()
         {
-            if (masterchart.ViewXY.SampleDataBlockSeries.Count != zoombar.ViewXY.SampleDataBlockSeries.Count)
+            if (zoombar.ViewXY.SampleDataBlockSeries.Count > 0)
                 zoombar.ViewXY.SampleDataBlockSeries.DisposeAllAndClear();
             for (int i = 0; i < masterchart.ViewXY.SampleDataBlockSeries.Count; i++)
             {
@@ -1020,7 +1043,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
 
         private void CopyDigitalLineSeries()
         {
-            if (zoombar.ViewXY.DigitalLineSeries.Count != masterchart.ViewXY.DigitalLineSeries.Count)
+            if (zoombar.ViewXY.DigitalLineSeries.Count > 0)
                 zoombar.ViewXY.DigitalLineSeries.DisposeAllAndClear();
             for (int i = 0; i < masterchart.ViewXY.DigitalLineSeries.Count; i++)
             {

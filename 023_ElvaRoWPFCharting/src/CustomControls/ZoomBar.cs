@@ -220,8 +220,15 @@ namespace ElvaRo.WPF.Charting.CustomControls
 			set
 			{
 				// Handlers are moved from the old options object to the new one; a null value
-				// leaves the control with no options bound.
-				Unbinding();
+				// leaves the control with no options bound. The chart handlers stay.
+				if (m_zoomBarOptions != null)
+				{
+					m_zoomBarOptions.SeriesToUse.PointlineSeries.OptionsPropertyChanged -= OnPointlineOptionsChanged;
+					m_zoomBarOptions.SeriesToUse.FreeformPointlineSeries.OptionsPropertyChanged -= OnFreeformPointlineOptionsChanged;
+					m_zoomBarOptions.SeriesToUse.AreaSeries.OptionsPropertyChanged -= OnAreaOptionsChanged;
+					m_zoomBarOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged -= OnHighlowOptionsChanged;
+					m_zoomBarOptions.OptionsPropertyChanged -= OnZoomBarOptionsChanged;
+				}
 				m_zoomBarOptions = value;
 				Binding();
 			}
@@ -273,6 +280,8 @@ namespace ElvaRo.WPF.Charting.CustomControls
 		private void OnHighlowOptionsChanged(object sender, ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions e)
 		{
 			m_zoomChart.BeginUpdate();
+			if (m_chart.ViewXY.HighLowSeries.Count != m_zoomChart.ViewXY.HighLowSeries.Count)
+				InvalidateHighlowSeries();
 			for (int i = 0; i < m_chart.ViewXY.HighLowSeries.Count; i++)
 			{
 				if (e.PropertyToChange == PropertyToChange.Lines)
@@ -299,6 +308,8 @@ namespace ElvaRo.WPF.Charting.CustomControls
 		private void OnAreaOptionsChanged(object sender, ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions e)
 		{
 			m_zoomChart.BeginUpdate();
+			if (m_chart.ViewXY.AreaSeries.Count != m_zoomChart.ViewXY.AreaSeries.Count)
+				InvalidateAreaSeries();
 			for (int i = 0; i < m_chart.ViewXY.AreaSeries.Count; i++)
 			{
 				if (e.PropertyToChange == PropertyToChange.Lines)
@@ -321,6 +332,8 @@ namespace ElvaRo.WPF.Charting.CustomControls
 		private void OnFreeformPointlineOptionsChanged(object sender, ZoomBarOptions.PointsAndLines.PropertyChangedInOptions e)
 		{
 			m_zoomChart.BeginUpdate();
+			if (m_chart.ViewXY.FreeformPointLineSeries.Count != m_zoomChart.ViewXY.FreeformPointLineSeries.Count)
+				InvalidateFreeformPointlineSeries();
 			for (int i = 0; i < m_chart.ViewXY.FreeformPointLineSeries.Count; i++)
 			{
 				if (e.PropertyToChange == PropertyToChange.Lines)
@@ -338,6 +351,8 @@ namespace ElvaRo.WPF.Charting.CustomControls
 		private void OnPointlineOptionsChanged(object sender, ZoomBarOptions.PointsAndLines.PropertyChangedInOptions e)
 		{
 			m_zoomChart.BeginUpdate();
+			if (m_chart.ViewXY.PointLineSeries.Count != m_zoomChart.ViewXY.PointLineSeries.Count)
+				InvalidatePointlineSeries();
 			for (int i = 0; i < m_chart.ViewXY.PointLineSeries.Count; i++)
 			{
 				if (e.PropertyToChange == PropertyToChange.Lines)
@@ -354,25 +369,31 @@ namespace ElvaRo.WPF.Charting.CustomControls
 
 		/// <summary>
 		/// Disposes the current overview chart and builds a new one for the given chart with
-		/// default options. Nothing here adds the new overview chart to chartGrid.
+		/// default options. The old overview chart leaves chartGrid and the new one is added.
 		/// </summary>
 		public void UpdateReference(ref LightningChart chart)
 		{
+			if (m_zoomChart != null)
+				chartGrid.Children.Remove(m_zoomChart);
 			Dispose();
 			m_chart = chart;
 			m_zoomBarOptions = new ZoomBarOptions();
 			Binding();
 			Initialize();
+			chartGrid.Children.Add(m_zoomChart);
 			DoAutoRange(m_chart.ViewXY.XAxes[0].Minimum, m_chart.ViewXY.XAxes[0].Maximum);
 		}
 
 		public void UpdateReference(ref LightningChart chart, ZoomBarOptions options)
 		{
+			if (m_zoomChart != null)
+				chartGrid.Children.Remove(m_zoomChart);
 			Dispose();
 			m_chart = chart;
 			m_zoomBarOptions = options;
 			Binding();
 			Initialize();
+			chartGrid.Children.Add(m_zoomChart);
 			DoAutoRange(m_chart.ViewXY.XAxes[0].Minimum, m_chart.ViewXY.XAxes[0].Maximum);
 		}
 
@@ -684,7 +705,9 @@ namespace ElvaRo.WPF.Charting.CustomControls
 			{
 				InvalidateLiteLineSeries();
 			}
-			InvalidateAutoranging();
+			// The handles are made here unless InvalidateChartEventMarkers has already made them.
+			if (m_zoomChart.ViewXY.ChartEventMarkers.Count == 0)
+				InvalidateAutoranging();
 			InvalidateAutoscale();
 			m_zoomChart.ViewXY.LegendBoxes[0].Visible = false;
 			m_zoomChart.EndUpdate();
@@ -1077,10 +1100,9 @@ namespace ElvaRo.WPF.Charting.CustomControls
 
 		private void InvalidateLineCollections()
 		{
-			// Existing copies are cleared only when the counts differ, yet the loop always adds a
-			// copy of every source item, so equal counts leave both the old and new copies in
-			// place. The same pattern is used for the other series types that compare counts.
-			if (m_chart.ViewXY.LineCollections.Count != m_zoomChart.ViewXY.LineCollections.Count)
+			// Existing copies are cleared first, so re-copying replaces them instead of appending.
+			// The point, area, sample block and digital line methods below work the same way.
+			if (m_zoomChart.ViewXY.LineCollections.Count > 0)
 			{
 				m_zoomChart.ViewXY.LineCollections.DisposeAllAndClear();
 			}
@@ -1114,8 +1136,11 @@ namespace ElvaRo.WPF.Charting.CustomControls
 			// detached first so the disposed markers no longer call back.
 			if (m_chart.ViewXY.ChartEventMarkers.Count != m_zoomChart.ViewXY.ChartEventMarkers.Count)
 			{
-				m_rightMarker.DraggedByUser -= onMarkerDraggedByUser;
-				m_leftMarker.DraggedByUser -= onMarkerDraggedByUser;
+				if (m_rightMarker != null)
+				{
+					m_rightMarker.DraggedByUser -= onMarkerDraggedByUser;
+					m_leftMarker.DraggedByUser -= onMarkerDraggedByUser;
+				}
 				m_zoomChart.ViewXY.ChartEventMarkers.DisposeAllAndClear();
 				InvalidateAutoranging();
 			}
@@ -1149,7 +1174,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
 
 		private void InvalidateHighlowSeries()
 		{
-			if (m_chart.ViewXY.HighLowSeries.Count != m_zoomChart.ViewXY.HighLowSeries.Count)
+			if (m_zoomChart.ViewXY.HighLowSeries.Count > 0)
 			{
 				m_zoomChart.ViewXY.HighLowSeries.DisposeAllAndClear();
 			}
@@ -1201,7 +1226,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
 
 		private void InvalidateAreaSeries()
 		{
-			if (m_chart.ViewXY.AreaSeries.Count != m_zoomChart.ViewXY.AreaSeries.Count)
+			if (m_zoomChart.ViewXY.AreaSeries.Count > 0)
 			{
 				m_zoomChart.ViewXY.AreaSeries.DisposeAllAndClear();
 			}
@@ -1237,7 +1262,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
 
 		private void InvalidateFreeformPointlineSeries()
 		{
-			if (m_chart.ViewXY.FreeformPointLineSeries.Count != m_zoomChart.ViewXY.FreeformPointLineSeries.Count)
+			if (m_zoomChart.ViewXY.FreeformPointLineSeries.Count > 0)
 			{
 				m_zoomChart.ViewXY.FreeformPointLineSeries.DisposeAllAndClear();
 			}
@@ -1301,7 +1326,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
 
 		private void InvalidatePointlineSeries()
 		{
-			if (m_chart.ViewXY.PointLineSeries.Count != m_zoomChart.ViewXY.PointLineSeries.Count)
+			if (m_zoomChart.ViewXY.PointLineSeries.Count > 0)
 			{
 				m_zoomChart.ViewXY.PointLineSeries.DisposeAllAndClear();
 			}
@@ -1331,7 +1356,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
 
 		private void InvalidateSampleDataBlockSeries()
 		{
-			if (m_chart.ViewXY.SampleDataBlockSeries.Count != m_zoomChart.ViewXY.SampleDataBlockSeries.Count)
+			if (m_zoomChart.ViewXY.SampleDataBlockSeries.Count > 0)
 			{
 				m_zoomChart.ViewXY.SampleDataBlockSeries.DisposeAllAndClear();
 			}
@@ -1363,7 +1388,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
 
 		private void InvalidateDigitalLineSeries()
 		{
-			if (m_zoomChart.ViewXY.DigitalLineSeries.Count != m_chart.ViewXY.DigitalLineSeries.Count)
+			if (m_zoomChart.ViewXY.DigitalLineSeries.Count > 0)
 			{
 				m_zoomChart.ViewXY.DigitalLineSeries.DisposeAllAndClear();
 			}
