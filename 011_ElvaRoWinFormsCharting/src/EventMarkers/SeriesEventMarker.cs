@@ -1151,7 +1151,6 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                             if (xySeries is HighLowSeriesBase)
                             {
                                 (xySeries as HighLowSeriesBase).SetUpSensibleCoordsForTransition(ref nearestY, solveResult, true, ref coordY, ref coordY2, xMin, xMax);
-                                coordY = coordY2;
                                 showTooltip = coordY2 != coordY;
                             }
                             else if (xySeries is FreeformPointLineSeries)

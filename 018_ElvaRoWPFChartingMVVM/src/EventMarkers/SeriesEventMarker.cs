@@ -1102,7 +1102,6 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
               if (series is HighLowSeriesBase)
               {
                 (series as HighLowSeriesBase).CalculateYCoordinate(ref snappedX, lineSolvingResult, true, ref markerY, ref markerLowY, xMin, xMax);
-                markerY = markerLowY;
                 levelsDiffer = (markerLowY != markerY);
               }
               else if (series is FreeformPointLineSeries)

@@ -1158,12 +1158,6 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
                                         xAxisMin,
                                         xAxisMax
                                         );
-                                    // For high-low series the marker is placed at the high
-                                    // coordinate. yLow takes yHigh here, so
-                                    // renderHighLowExtraMarker compares two equal values after
-                                    // this line.
-                                    yLow = yHigh;
-
                                     // True only when the high and low coordinates differ. The
                                     // caller then draws a second marker.
                                     renderHighLowExtraMarker = (yHigh != yLow);

@@ -1118,9 +1118,6 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 							{
 								var owner = load as HighLowSeriesBase;
 								owner.SolveCoordinatesOfSampleClosestToMarkerx(ref sampleCoordX, findSolveResult, true, ref aCoordTop, ref aCoordBottom, aAxisXMin, aAxisXMax);
-								// aCoordTop is set equal to aCoordBottom, so the aUseYValueRange
-								// test that follows is always false.
-								aCoordTop = aCoordBottom;
 								aUseYValueRange = aCoordBottom != aCoordTop;
 							}
 							else if (load is FreeformPointLineSeries)

@@ -1331,9 +1331,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                             if (series is HighLowSeriesBase)
                             {
                                 (series as HighLowSeriesBase).UpdateEventMarkerCoordinateY(ref coordX, tempResult, true, ref normalPasteCoordinateY, ref eventMarkerCoordinateY, xMinimum, xMaximum);
-                                normalPasteCoordinateY = eventMarkerCoordinateY;
-                                // Compared after the assignment above; this records whether the
-                                // series produced two distinct Y positions.
+                                // This records whether the series produced two distinct Y
+                                // positions.
                                 singularPosition = eventMarkerCoordinateY != normalPasteCoordinateY;
                             }
                             else if (series is FreeformPointLineSeries)
