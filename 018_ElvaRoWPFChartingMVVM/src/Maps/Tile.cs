@@ -221,6 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             m_syncBitmapId = new Object();
             m_syncBitmap = new Object();
             m_syncW = new Object();
+            m_bitmapId = -1;
         }
 
         /// <summary>

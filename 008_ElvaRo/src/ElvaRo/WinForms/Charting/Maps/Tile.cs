@@ -170,6 +170,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             m_textureLock = new object();
             m_bitmapLock = new object();
             m_webRequestLock = new object();
+            m_tileImage = -1;
         }
 
         public Tile(IChartNode owner, int tileProviderIndex, DateTime timeStamp, int tilex, int tiley, int zoomLevel,

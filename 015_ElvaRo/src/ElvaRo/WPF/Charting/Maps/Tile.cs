@@ -220,6 +220,7 @@ namespace ElvaRo.WPF.Charting.Maps
             m_syncBitmapId = new Object();
             m_syncBitmap = new Object();
             m_syncW = new Object();
+            m_bitmapId = -1;
         }
 
         /// <summary>

@@ -159,6 +159,7 @@ namespace ElvaRo.WPF.Charting.Maps
             m_textureLock = new object();
             m_bitmapLock = new object();
             m_webRequestLock = new object();
+            m_texture = -1;
         }
 
         public Tile(IChartNode owner, int tileProviderIndex, DateTime timeStamp, int tilex, int tiley, int zoomLevel,

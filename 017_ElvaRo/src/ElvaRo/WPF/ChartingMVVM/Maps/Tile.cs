@@ -96,6 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             m_tileDrawDataLock = new object();
             m_tileImageLock = new object();
             m_httpReqLock = new object();
+            m_ddRefIndex = -1;
         }
 
         /// <summary>
