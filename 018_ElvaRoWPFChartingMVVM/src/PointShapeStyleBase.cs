@@ -1020,10 +1020,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             return coerceToValue;
         }
         /// <summary>
-        /// Freezable cloning always creates a PointShapeStyle, whatever the SHAPE argument of the
-        /// instance.
+        /// Freezable cloning creates an instance of the same type as this one.
         /// </summary>
-        protected override Freezable CreateInstanceCore() => new PointShapeStyle();
+        protected override Freezable CreateInstanceCore() => (Freezable)Activator.CreateInstance(GetType());
 
         /// <summary>
         /// The bitmap size and resource ownership flag are not dependency properties, so they are
@@ -1032,9 +1031,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         protected override void ClonePrivates(Freezable sourceFreezable)
         {
             base.ClonePrivates(sourceFreezable);
-            // Throws a NullReferenceException if the source is not a PointShapeStyle.
+            // Throws a NullReferenceException if the source is not a PointShapeStyleBase<SHAPE>.
             var objSource = sourceFreezable as
-                PointShapeStyle;
+                PointShapeStyleBase<SHAPE>;
 
             m_bDeleteBitmaps = objSource.m_bDeleteBitmaps;
             m_iBitmapHeight = objSource.m_iBitmapHeight;

@@ -869,9 +869,8 @@ namespace ElvaRo.WPF.BindableCharting
         /// </returns>
         protected override Freezable CreateInstanceCore()
         {
-            // Clones are always created as PointShapeStyle, whatever SHAPE this base was built
-            // with.
-            return new PointShapeStyle();
+            // Clones are created as the same type as this instance.
+            return (Freezable)Activator.CreateInstance(GetType());
         }
         /// <summary>
         /// Copies all private information from the sourceFreezable to this instance.
@@ -883,7 +882,7 @@ namespace ElvaRo.WPF.BindableCharting
             // texture-dispose flag and image size, but not its texture handles, which keep their
             // -1 default.
             base.ClonePrivates(sourceFreezable);
-            PointShapeStyle castedSource = sourceFreezable as PointShapeStyle;
+            PointShapeStyleBase<SHAPE> castedSource = sourceFreezable as PointShapeStyleBase<SHAPE>;
             m_bAllowTextureDispose = castedSource.m_bAllowTextureDispose;
             m_iBitmapImageHeight = castedSource.m_iBitmapImageHeight;
             m_iBitmapImageWidth = castedSource.m_iBitmapImageWidth;
