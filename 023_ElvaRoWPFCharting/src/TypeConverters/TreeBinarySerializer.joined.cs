@@ -281,8 +281,8 @@ namespace ElvaRo.WPF.Charting.Serialization
 
             PropertyInfo[] props = val.GetType().GetProperties();
             res.Collection = true;
-            res.Childs = new ItemDataSet[props.Length];
-            int i = 0;
+            int i = (res.Childs != null) ? res.Childs.Length : 0;
+            Array.Resize(ref res.Childs, i + props.Length);
             foreach (PropertyInfo prop in props)
             {
                 ItemDataSet r = new ItemDataSet();

@@ -424,8 +424,8 @@ namespace ElvaRo.WPF.BindableCharting.Serialization
             System.Reflection.PropertyInfo[] fis = item.GetType().GetProperties();
 
             ds.Collection = true;
-            ds.Childs = new ItemDataSet[fis.Length];
-            int i = 0;
+            int i = (ds.Childs != null) ? ds.Childs.Length : 0;
+            Array.Resize<ItemDataSet>(ref ds.Childs, i + fis.Length);
 
             foreach (var fi in fis)
             {
