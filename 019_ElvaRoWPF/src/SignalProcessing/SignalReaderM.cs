@@ -715,9 +715,9 @@ namespace ElvaRo.WPF.SignalProcessing
             m_iSamplingFrequency = wavInfo.iSampleRate;
             m_iBitsPerSample = wavInfo.sBitsPerSample;
 
-            // Widths under 8 bits give 0 bytes per sample and fail here, which also keeps the
-            // division below from being by zero.
-            if (!IsHeaderValid(m_iBitsPerSample / 8))
+            // Only 8 and 16 bit widths are decoded, so any other width fails here, which also
+            // keeps the division below from being by zero.
+            if ((m_iBitsPerSample != 8 && m_iBitsPerSample != 16) || !IsHeaderValid(m_iBitsPerSample / 8))
                 return SignalReader.WavHeaderReadResult.InvalidWavFormat;
 
             //Jump 44 byte what is the length of wav header
