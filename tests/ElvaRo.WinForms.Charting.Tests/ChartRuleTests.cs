@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.Series3D;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using Xunit;
@@ -463,6 +464,33 @@ namespace ElvaRo.WinForms.Charting.Tests
 			Assert.Equal(-10.0, ChartTools.RoundToNearestInterval(-8.0, 5.0));
 			Assert.Equal(-5.0, ChartTools.RoundToNearestInterval(-6.0, 5.0));
 			Assert.Equal(5.0, ChartTools.RoundToNearestInterval(7.0, 5.0));
+		}
+
+		[Fact]
+		public void TextToDoubleNumber_BadText_FailsWithNaN()
+		{
+			// Series import reads cells through this (SeriesBase3D.cs:789) and expects NaN for bad text.
+			double d;
+			Assert.False(ChartTools.TextToDoubleNumber("abc", '.', out d));
+			Assert.True(double.IsNaN(d));
+		}
+
+		[Fact]
+		public void PointLineSeries3D_MinMaxValues_SkipGapPoints()
+		{
+			using (LightningChart chart = ChartJobTests.NewChart(ActiveView.View3D))
+			{
+				var view = chart.View3D;
+				PointLineSeries3D series = new PointLineSeries3D(view, Axis3DBinding.Primary, Axis3DBinding.Primary, Axis3DBinding.Primary);
+				// The middle point is a gap (X, Y and Z all double.MinValue): it is never drawn and
+				// must not pull the minimums down.
+				series.Points = new[] { new SeriesPoint3D(-5, 2, 300), new SeriesPoint3D(double.MinValue, double.MinValue, double.MinValue), new SeriesPoint3D(40, 8, 310) };
+				view.PointLineSeries3D.Add(series);
+
+				Assert.True(series.GetMinMaxValues(out PointDouble3D min, out PointDouble3D max));
+				Assert.Equal(new[] { -5.0, 2, 300 }, new[] { min.X, min.Y, min.Z });
+				Assert.Equal(new[] { 40.0, 8, 310 }, new[] { max.X, max.Y, max.Z });
+			}
 		}
 	}
 }

@@ -141,5 +141,37 @@ namespace ElvaRo.WinForms.SignalProcessing.Tests
                 expectedStart += b.Samples[0].Length / 1000.0;
             }
         }
+
+        [Fact]
+        public void AudioSampleCollectorKeepsSamplesAppendedWhileItWaitsForTheLock()
+        {
+            var collector = new AudioSampleCollector();
+            var left = new List<double>();
+            collector.DataGenerated += args => { lock (left) left.AddRange(args.Samples[0]); };
+            Assert.True(collector.Start(16));
+            try
+            {
+                lock (collector.SyncRoot)
+                {
+                    collector.RawData[0] = 1; collector.RawData[1] = -1;
+                    collector.WriteIndex = 2;
+                    // the worker reads WriteIndex (2) outside the lock and then waits here
+                    System.Threading.Thread.Sleep(300);
+                    collector.RawData[2] = 2; collector.RawData[3] = -2;
+                    collector.WriteIndex = 4;
+                }
+                for (int wait = 0; wait < 200; wait++)
+                {
+                    lock (left) if (left.Count >= 2) break;
+                    System.Threading.Thread.Sleep(10);
+                }
+                lock (left)
+                    Assert.Equal(new[] { 1.0, 2.0 }, left);
+            }
+            finally
+            {
+                collector.Stop();
+            }
+        }
     }
 }
