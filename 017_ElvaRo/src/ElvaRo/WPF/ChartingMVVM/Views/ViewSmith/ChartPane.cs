@@ -102,8 +102,8 @@ internal class axis_smith_grid
     { }
 
     /// <summary>
-    /// The copy shares the same Geometry instance as its source. Mirror assigns into that
-    /// geometry's fields, so any change made through one line is seen through the other.
+    /// ArcDef is a struct, so the copy holds its own Geometry values and Mirror changes only
+    /// the copy's.
     /// </summary>
     internal axis_smith_grid(axis_smith_grid line) : this(line.Owner, line.LineType, line.Parent, line.Value, line.Level)
     {
