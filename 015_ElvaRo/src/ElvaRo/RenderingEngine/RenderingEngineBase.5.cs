@@ -553,7 +553,7 @@ namespace ElvaRo.RenderingEngine
 		/// </summary>
 		public static void rbife(float angle, float halfWidth, PointFloat start, PointFloat end, out PointFloat corner1, out PointFloat corner2, out PointFloat corner3, out PointFloat corner4)
 		{
-			// Exactly vertical and exactly horizontal lines skip the series and are built as
+			// Exactly vertical and exactly horizontal lines skip the sin/cos offset and are built as
 			// axis-aligned rectangles. The far end is extended by 1 so the end pixel is covered.
 			if (angle == cfPI_Per2 || angle == -cfPI_Per2)
 			{
@@ -599,12 +599,10 @@ namespace ElvaRo.RenderingEngine
 				corner4.Y = corner2.Y = start.Y + halfWidth;
 				return;
 			}
-			// These are Taylor series around zero for sin and cos of the angle. offsetX
-			// approximates halfWidth·sin(angle) and offsetY approximates −halfWidth·cos(angle),
-			// and the approximation is closest for angles near zero. The offset is perpendicular
+			// offsetX is halfWidth·sin(angle) and offsetY is −halfWidth·cos(angle). The offset is perpendicular
 			// to the line, so both sides are pushed out by halfWidth.
-			float offsetX = halfWidth * (angle - angle * angle * angle / 6f + angle * angle * angle * angle * angle / 120f - angle * angle * angle * angle * angle * angle * angle / 5040f);
-			float offsetY = -halfWidth * (1f - angle * angle * 0.5f + angle * angle * angle * angle / 24f - angle * angle * angle * angle * angle * angle / 720f);
+			float offsetX = halfWidth * (float)Math.Sin(angle);
+			float offsetY = -halfWidth * (float)Math.Cos(angle);
 			corner1.X = start.X + offsetX;
 			corner1.Y = start.Y + offsetY;
 			corner3.X = end.X + offsetX;

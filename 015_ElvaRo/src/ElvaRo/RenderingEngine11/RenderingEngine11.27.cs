@@ -435,12 +435,10 @@ namespace ElvaRo.RenderingEngine11
                     }
 
                     float vecXTmp, vecYTmp, tmpAngle = angleCurr;
-                    // Truncated Taylor series stand in for sin and cos of the angle, giving the
-                    // offset (r·sinθ, -r·cosθ), which is perpendicular to the direction. Atan2
-                    // returns angles in [-π, π], where the truncation drifts: at θ = π the sine
-                    // series gives about -0.075·r instead of 0.
-                    vecXTmp = (float)(radius * (tmpAngle - (tmpAngle * tmpAngle * tmpAngle) / 6 + ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 120) - ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 5040)));
-                    vecYTmp = (float)(-radius * (1 - tmpAngle * tmpAngle * 0.5f + ((tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 24) - ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 720)));
+                    // Sin and cos of the angle give the
+                    // offset (r·sinθ, -r·cosθ), which is perpendicular to the direction.
+                    vecXTmp = (float)(radius * (float)Math.Sin(tmpAngle));
+                    vecYTmp = (float)(-radius * (float)Math.Cos(tmpAngle));
 
                     leftCurrBottom.X = lineStart.X + vecXTmp;
                     leftCurrBottom.Y = lineStart.Y + vecYTmp;
@@ -489,8 +487,8 @@ namespace ElvaRo.RenderingEngine11
                     }
 
                     float vecXTmp, vecYTmp, tmpAngle = angleNext;
-                    vecXTmp = (float)(radius * (tmpAngle - (tmpAngle * tmpAngle * tmpAngle) / 6 + ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 120) - ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 5040)));
-                    vecYTmp = (float)(-radius * (1 - tmpAngle * tmpAngle * 0.5f + ((tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 24) - ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 720)));
+                    vecXTmp = (float)(radius * (float)Math.Sin(tmpAngle));
+                    vecYTmp = (float)(-radius * (float)Math.Cos(tmpAngle));
 
                     leftNextBottom.X = nextLineStart.X + vecXTmp;
                     leftNextBottom.Y = nextLineStart.Y + vecYTmp;
@@ -687,8 +685,8 @@ namespace ElvaRo.RenderingEngine11
                     }
 
                     float vecXTmp, vecYTmp, tmpAngle = angleCurr;
-                    vecXTmp = (float)(radius * (tmpAngle - (tmpAngle * tmpAngle * tmpAngle) / 6 + ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 120) - ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 5040)));
-                    vecYTmp = (float)(-radius * (1 - tmpAngle * tmpAngle * 0.5f + ((tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 24) - ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 720)));
+                    vecXTmp = (float)(radius * (float)Math.Sin(tmpAngle));
+                    vecYTmp = (float)(-radius * (float)Math.Cos(tmpAngle));
 
                     leftCurrBottom.X = lineStart.X + vecXTmp;
                     leftCurrBottom.Y = lineStart.Y + vecYTmp;
@@ -730,8 +728,8 @@ namespace ElvaRo.RenderingEngine11
                     }
 
                     float vecXTmp, vecYTmp, tmpAngle = angleNext;
-                    vecXTmp = (float)(radius * (tmpAngle - (tmpAngle * tmpAngle * tmpAngle) / 6 + ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 120) - ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 5040)));
-                    vecYTmp = (float)(-radius * (1 - tmpAngle * tmpAngle * 0.5f + ((tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 24) - ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 720)));
+                    vecXTmp = (float)(radius * (float)Math.Sin(tmpAngle));
+                    vecYTmp = (float)(-radius * (float)Math.Cos(tmpAngle));
 
                     leftNextBottom.X = nextLineStart.X + vecXTmp;
                     leftNextBottom.Y = nextLineStart.Y + vecYTmp;
@@ -916,8 +914,8 @@ namespace ElvaRo.RenderingEngine11
 
                     }
                     float vecX, vecY, tmpAngle = angleCurr;
-                    vecX = (float)(currRadius * (tmpAngle - (tmpAngle * tmpAngle * tmpAngle) / 6 + ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 120) - ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 5040)));
-                    vecY = (float)(-currRadius * (1 - tmpAngle * tmpAngle * 0.5f + ((tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 24) - ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 720)));
+                    vecX = (float)(currRadius * (float)Math.Sin(tmpAngle));
+                    vecY = (float)(-currRadius * (float)Math.Cos(tmpAngle));
 
                     cornerLCTmpBottom.X = segment1.X + vecX;
                     cornerLCTmpBottom.Y = segment1.Y + vecY;
@@ -960,8 +958,8 @@ namespace ElvaRo.RenderingEngine11
                         angleNext = (float)Math.Atan2(dy, dx);
                     }
                     float vecX, vecY, tmpAngle = angleNext;
-                    vecX = (float)(currRadius * (tmpAngle - (tmpAngle * tmpAngle * tmpAngle) / 6 + ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 120) - ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 5040)));
-                    vecY = (float)(-currRadius * (1 - tmpAngle * tmpAngle * 0.5f + ((tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 24) - ((tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle * tmpAngle) / 720)));
+                    vecX = (float)(currRadius * (float)Math.Sin(tmpAngle));
+                    vecY = (float)(-currRadius * (float)Math.Cos(tmpAngle));
 
                     cornerLNTmpBottom.X = linePoints.X + vecX;
                     cornerLNTmpBottom.Y = linePoints.Y + vecY;

@@ -147,14 +147,12 @@ namespace ElvaRo.RenderingEngine
                         float deltaX = pointD.X - pointA.X;
                         atanValueNext = (float)Math.Atan2((pointD.Y - pointA.Y), deltaX);
                     }
-                    // The next two expressions are Taylor series of sine and cosine of the segment
-                    // angle (sine up to x^7, cosine up to x^8). Together they give a perpendicular
+                    // The next two expressions are sine and cosine of the segment
+                    // angle. Together they give a perpendicular
                     // offset of half the line width, which is the segment direction turned by -90
                     // degrees. For an angle of 0 the offset is (0, -lineWidthHalf).
-                    float offsetX = lineWidthHalf * (float)(atanValueNext - atanValueNext * atanValueNext * atanValueNext / 6 + atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext / 120
-                        - atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext / 5040);
-                    float offsetY = -lineWidthHalf * (float)(1 - atanValueNext * atanValueNext * 0.5f + atanValueNext * atanValueNext * atanValueNext * atanValueNext / 24 - atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext / 720
-                        + atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext / 40320);
+                    float offsetX = lineWidthHalf * (float)Math.Sin(atanValueNext);
+                    float offsetY = -lineWidthHalf * (float)Math.Cos(atanValueNext);
 
                     borderCapPointA.X = pointA.X + offsetX; borderCapPointA.Y = pointA.Y + offsetY;
                     borderCapPointC.X = pointD.X + offsetX; borderCapPointC.Y = pointD.Y + offsetY;
@@ -186,10 +184,8 @@ namespace ElvaRo.RenderingEngine
                         float deltaX = pointC.X - pointB.X;
                         atanValue = (float)Math.Atan2((pointC.Y - pointB.Y), deltaX);
                     }
-                    float nextOffsetX = lineWidthHalf * (float)(atanValue - atanValue * atanValue * atanValue / 6 + atanValue * atanValue * atanValue * atanValue * atanValue / 120
-                        - atanValue * atanValue * atanValue * atanValue * atanValue * atanValue * atanValue / 5040);
-                    float nextOffsetY = -lineWidthHalf * (float)(1 - atanValue * atanValue * 0.5f + atanValue * atanValue * atanValue * atanValue / 24 - atanValue * atanValue * atanValue * atanValue * atanValue * atanValue / 720
-                        + atanValue * atanValue * atanValue * atanValue * atanValue * atanValue * atanValue * atanValue / 40320);
+                    float nextOffsetX = lineWidthHalf * (float)Math.Sin(atanValue);
+                    float nextOffsetY = -lineWidthHalf * (float)Math.Cos(atanValue);
 
 
                     borderPointA.X = pointB.X + nextOffsetX; borderPointA.Y = pointB.Y + nextOffsetY;
@@ -575,13 +571,11 @@ namespace ElvaRo.RenderingEngine
                     {
                         atanValueNext = (float)Math.Atan2(pointD.Y - pointA.Y, pointD.X - pointA.X);
                     }
-                    // Taylor series of sine (to x^7) and cosine (to x^6) of the segment angle give
+                    // Sine and cosine of the segment angle give
                     // the perpendicular half-width offset. For an angle of 0 it is (0,
                     // -lineWidthHalf).
-                    float offsetX = lineWidthHalf * (atanValueNext - atanValueNext * atanValueNext * atanValueNext / 6 + atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext / 120
-                        - atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext / 5040);
-                    float offsetY = -lineWidthHalf * (1 - atanValueNext * atanValueNext * 0.5f + atanValueNext * atanValueNext * atanValueNext * atanValueNext / 24
-                        - atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext / 720);
+                    float offsetX = lineWidthHalf * (float)Math.Sin(atanValueNext);
+                    float offsetY = -lineWidthHalf * (float)Math.Cos(atanValueNext);
 
                     borderCapPointA.X = pointA.X + offsetX; borderCapPointA.Y = pointA.Y + offsetY;
                     borderCapPointC.X = pointD.X + offsetX; borderCapPointC.Y = pointD.Y + offsetY;
@@ -608,10 +602,8 @@ namespace ElvaRo.RenderingEngine
                     {
                         atanValue = (float)Math.Atan2(pointC.Y - pointB.Y, pointC.X - pointB.X);
                     }
-                    float nextOffsetX = lineWidthHalf * (atanValue - atanValue * atanValue * atanValue / 6 + atanValue * atanValue * atanValue * atanValue * atanValue / 120
-                        - atanValue * atanValue * atanValue * atanValue * atanValue * atanValue * atanValue / 5040);
-                    float nextOffsetY = -lineWidthHalf * (1 - atanValue * atanValue * 0.5f + atanValue * atanValue * atanValue * atanValue / 24
-                        - atanValue * atanValue * atanValue * atanValue * atanValue * atanValue / 720);
+                    float nextOffsetX = lineWidthHalf * (float)Math.Sin(atanValue);
+                    float nextOffsetY = -lineWidthHalf * (float)Math.Cos(atanValue);
 
                     borderPointA.X = pointB.X + nextOffsetX; borderPointA.Y = pointB.Y + nextOffsetY;
                     borderPointB.X = pointC.X + nextOffsetX; borderPointB.Y = pointC.Y + nextOffsetY;
@@ -769,12 +761,11 @@ namespace ElvaRo.RenderingEngine
                         float deltaX = pointD.X - pointA.X;
                         atanValueNext = (float)Math.Atan2((pointD.Y - pointA.Y), deltaX);
                     }
-                    // Taylor series of sine (to x^7) and cosine (to x^6) of the angle give the
+                    // Sine and cosine of the angle give the
                     // perpendicular half-width offset. B and E lie on one side of the segment, C
                     // and F on the other.
-                    float coordinateX = lineWidthHalf * (float)(atanValueNext - atanValueNext * atanValueNext * atanValueNext / 6 + atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext / 120
-                        - atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext / 5040);
-                    float coordinateY = -lineWidthHalf * (float)(1 - atanValueNext * atanValueNext * 0.5f + atanValueNext * atanValueNext * atanValueNext * atanValueNext / 24 - atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext * atanValueNext / 720);
+                    float coordinateX = lineWidthHalf * (float)Math.Sin(atanValueNext);
+                    float coordinateY = -lineWidthHalf * (float)Math.Cos(atanValueNext);
 
                     pointB.X = pointA.X + coordinateX; pointB.Y = pointA.Y + coordinateY;//B
                     pointE.X = pointD.X + coordinateX; pointE.Y = pointD.Y + coordinateY;//E
@@ -807,9 +798,8 @@ namespace ElvaRo.RenderingEngine
                         float deltaX2 = nextPointD.X - nextPointA.X;
                         atanValue = (float)Math.Atan2((nextPointD.Y - nextPointA.Y), deltaX2);
                     }
-                    float coordinateXJ = lineWidthHalf * (float)(atanValue - atanValue * atanValue * atanValue / 6 + atanValue * atanValue * atanValue * atanValue * atanValue / 120
-                        - atanValue * atanValue * atanValue * atanValue * atanValue * atanValue * atanValue / 5040);
-                    float coordinateYJ = -lineWidthHalf * (float)(1 - atanValue * atanValue * 0.5f + atanValue * atanValue * atanValue * atanValue / 24 - atanValue * atanValue * atanValue * atanValue * atanValue * atanValue / 720);
+                    float coordinateXJ = lineWidthHalf * (float)Math.Sin(atanValue);
+                    float coordinateYJ = -lineWidthHalf * (float)Math.Cos(atanValue);
                     nextPointB.X = nextPointA.X + coordinateXJ; nextPointB.Y = nextPointA.Y + coordinateYJ;
                     nextPointE.X = nextPointD.X + coordinateXJ; nextPointE.Y = nextPointD.Y + coordinateYJ;
                     nextPointC.X = nextPointA.X - coordinateXJ; nextPointC.Y = nextPointA.Y - coordinateYJ;

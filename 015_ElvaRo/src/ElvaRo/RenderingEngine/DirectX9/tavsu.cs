@@ -715,20 +715,17 @@ namespace ElvaRo.RenderingEngine.DirectX9
 						float deltaX = end.X - start.X;
 						angle = (float)Math.Atan2(end.Y - start.Y, deltaX);
 					}
-					// Truncated Taylor series. offsetX approximates halfWidth * sin(angle) and
-					// offsetY approximates -halfWidth * cos(angle), which is the same left normal
-					// as cos/sin(angle - π/2) in the other builders. The series is close near 0,
-					// but the error grows toward ±π. At π, offsetX comes out about -0.075 *
-					// halfWidth rather than 0, and offsetY about 0.976 * halfWidth rather than
-					// halfWidth.
-					float offsetX = halfWidth * (angle - angle * angle * angle / 6f + angle * angle * angle * angle * angle / 120f - angle * angle * angle * angle * angle * angle * angle / 5040f);
-					float offsetY = -halfWidth * (1f - angle * angle * 0.5f + angle * angle * angle * angle / 24f - angle * angle * angle * angle * angle * angle / 720f + angle * angle * angle * angle * angle * angle * angle * angle / 40320f);
+					// offsetX is halfWidth * sin(angle) and
+					// offsetY is -halfWidth * cos(angle), which is the same left normal
+					// as cos/sin(angle - π/2) in the other builders.
+					float offsetX = halfWidth * (float)Math.Sin(angle);
+					float offsetY = -halfWidth * (float)Math.Cos(angle);
 					startLeft.X = start.X + offsetX;
 					startLeft.Y = start.Y + offsetY;
 					endLeft.X = end.X + offsetX;
 					endLeft.Y = end.Y + offsetY;
 					// The right edge mirrors the left offset through the centre line, so both
-					// sides are exactly halfWidth away in the series' approximation.
+					// sides are exactly halfWidth away.
 					startRight.X = start.X - offsetX;
 					startRight.Y = start.Y - offsetY;
 					endRight.X = end.X - offsetX;
@@ -760,8 +757,8 @@ namespace ElvaRo.RenderingEngine.DirectX9
 						float deltaX = nextEnd.X - nextStart.X;
 						nextAngle = (float)Math.Atan2(nextEnd.Y - nextStart.Y, deltaX);
 					}
-					float offsetX = halfWidth * (nextAngle - nextAngle * nextAngle * nextAngle / 6f + nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 120f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 5040f);
-					float offsetY = -halfWidth * (1f - nextAngle * nextAngle * 0.5f + nextAngle * nextAngle * nextAngle * nextAngle / 24f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 720f + nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 40320f);
+					float offsetX = halfWidth * (float)Math.Sin(nextAngle);
+					float offsetY = -halfWidth * (float)Math.Cos(nextAngle);
 					nextStartLeft.X = nextStart.X + offsetX;
 					nextStartLeft.Y = nextStart.Y + offsetY;
 					nextEndLeft.X = nextEnd.X + offsetX;
