@@ -221,6 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             m_syncBitmapId = new Object();
             m_syncBitmap = new Object();
             m_syncW = new Object();
+            m_bitmapId = -1;
         }
 
         /// <summary>
@@ -278,7 +279,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             m_tileOwner = null;
             m_bitmapId = -1;
             m_tileLayer = null;
-            m_webGetReq = null;
+            lock (m_syncW)
+            {
+                if (m_webGetReq != null)
+                    Abort2();
+            }
         }
 
         void IDDContainer.FreeDrawData()

@@ -170,12 +170,12 @@ namespace ElvaRo.WinForms.Charting
                     if (fileName is not null)
                     {
                         if (!fileName.ToLowerInvariant().EndsWith(".txt"))
-                            path = path + String.Format("{0}.txt", fileName);
+                            path = System.IO.Path.Combine(path, String.Format("{0}.txt", fileName));
                         else
-                            path = path + @"\" + fileName;
+                            path = System.IO.Path.Combine(path, fileName);
                     }
                     else
-                        path = path + String.Format("chartDiagnostics({0}).txt", dateTime.ToString("yyyy-MM-dd HH-mm-ss", System.Globalization.CultureInfo.InvariantCulture));
+                        path = System.IO.Path.Combine(path, String.Format("chartDiagnostics({0}).txt", dateTime.ToString("yyyy-MM-dd HH-mm-ss", System.Globalization.CultureInfo.InvariantCulture)));
 
                     // Create a file to write to.
                     using (System.IO.StreamWriter sw = new System.IO.StreamWriter(System.IO.File.Create(path)))
@@ -270,23 +270,19 @@ namespace ElvaRo.WinForms.Charting
             var startInfo = new System.Diagnostics.ProcessStartInfo
             {
                 WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden,
-                FileName = "systeminfo.exe"
+                FileName = "systeminfo.exe",
+                Arguments = @"/fo LIST",
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                CreateNoWindow = true
             };
-            var outputPath = System.IO.Path.GetTempFileName();
-            try
+            using (var dxDiagProcess = System.Diagnostics.Process.Start(startInfo))
             {
-                startInfo.Arguments = @"/fo LIST > " + outputPath;
-                using (var dxDiagProcess = System.Diagnostics.Process.Start(startInfo))
-                {
-                    dxDiagProcess.WaitForExit();
-                    if (dxDiagProcess.ExitCode != 0)
-                        throw new Exception("Windows System Hotfix info tool could not complete. Error code: " + dxDiagProcess.ExitCode);
-                }
-                return System.IO.File.ReadAllText(outputPath);
-            }
-            finally
-            {
-                try { TryDelete(outputPath); } catch { }
+                string output = dxDiagProcess.StandardOutput.ReadToEnd();
+                dxDiagProcess.WaitForExit();
+                if (dxDiagProcess.ExitCode != 0)
+                    throw new Exception("Windows System Hotfix info tool could not complete. Error code: " + dxDiagProcess.ExitCode);
+                return output;
             }
         }
     }
@@ -1790,11 +1786,15 @@ namespace ElvaRo.WinForms.Charting
             outputDouble = double.NaN;
             try
             {
-                // TryParse does not throw on bad text. It sets the output to 0 and the method
-                // still returns true.
-                double.TryParse(strText,
+                // TryParse does not throw on bad text. It sets the output to 0, so the method
+                // sets NaN and returns false.
+                if (!double.TryParse(strText,
                         System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowDecimalPoint
-        , System.Globalization.CultureInfo.InvariantCulture, out outputDouble);
+        , System.Globalization.CultureInfo.InvariantCulture, out outputDouble))
+                {
+                    outputDouble = double.NaN;
+                    return false;
+                }
             }
             catch
             {
@@ -1812,9 +1812,13 @@ namespace ElvaRo.WinForms.Charting
             outputFloat = float.NaN;
             try
             {
-                float.TryParse(strText,
+                if (!float.TryParse(strText,
                         System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowDecimalPoint
-        , System.Globalization.CultureInfo.InvariantCulture, out outputFloat);
+        , System.Globalization.CultureInfo.InvariantCulture, out outputFloat))
+                {
+                    outputFloat = float.NaN;
+                    return false;
+                }
             }
             catch
             {
@@ -1832,9 +1836,10 @@ namespace ElvaRo.WinForms.Charting
             double outputDouble = double.NaN;
             try
             {
-                double.TryParse(strText,
+                if (!double.TryParse(strText,
                         System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowDecimalPoint
-        , System.Globalization.CultureInfo.InvariantCulture, out outputDouble);
+        , System.Globalization.CultureInfo.InvariantCulture, out outputDouble))
+                    outputDouble = double.NaN;
             }
             catch
             {
@@ -1987,7 +1992,7 @@ namespace ElvaRo.WinForms.Charting
         {
             var xyz = ConvertMapCoordTo3DPointOnSphere(coordinate, sphereRadius);
             phi = Math.Asin(xyz.Z / sphereRadius) * 180 / Math.PI;
-            theta = -Math.Acos(xyz.X / Math.Sqrt(xyz.X * xyz.X + xyz.Y + xyz.Y)) * 180 / Math.PI;
+            theta = -Math.Acos(xyz.X / Math.Sqrt(xyz.X * xyz.X + xyz.Y * xyz.Y)) * 180 / Math.PI;
         }
         private static MapCoordinate[] CalculateLatitudeCoords(MapCoordinate beginPoint, MapCoordinate endPoint, double angleStep, bool ignoreLatitudeRange)
         {
@@ -2272,10 +2277,10 @@ namespace ElvaRo.WinForms.Charting
         /// <returns></returns>
         internal static double ChangeLatitudeToDeg(double arcLength, double lat)
         {
-            // Any latitude that is a multiple of 90 (0, ±90, ...) returns 0. Otherwise, metres
+            // A latitude at a pole (an odd multiple of 90) returns 0. Otherwise, metres
             // along a parallel are turned into degrees with Earth radius 6371000 m scaled by
             // cos(lat).
-            if (lat % 90 == 0)
+            if (Math.Abs(lat % 180) == 90)
                 return 0;
             // alpha = L * 360/(2*PI*r*cos(lat*PI/180))
             return (360 * arcLength) / (Math.Cos(MathRoutines.DegreesAsRadians(lat))

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.BindableCharting.Serialization
             var procatts = new Attribute[] { new ProcessedAttribute(ProcessKey) };
             System.ComponentModel.TypeDescriptor.AddAttributes((object)item, procatts);
 
-            string ns = type.Namespace;
+            string ns = type.Namespace ?? "";
 
             if (CurDepth == 0)
             {
@@ -424,8 +424,8 @@ namespace ElvaRo.WPF.BindableCharting.Serialization
             System.Reflection.PropertyInfo[] fis = item.GetType().GetProperties();
 
             ds.Collection = true;
-            ds.Childs = new ItemDataSet[fis.Length];
-            int i = 0;
+            int i = (ds.Childs != null) ? ds.Childs.Length : 0;
+            Array.Resize<ItemDataSet>(ref ds.Childs, i + fis.Length);
 
             foreach (var fi in fis)
             {

@@ -170,6 +170,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             m_textureLock = new object();
             m_bitmapLock = new object();
             m_webRequestLock = new object();
+            m_tileImage = -1;
         }
 
         public Tile(IChartNode owner, int tileProviderIndex, DateTime timeStamp, int tilex, int tiley, int zoomLevel,
@@ -214,7 +215,13 @@ namespace ElvaRo.WinForms.Charting.Maps
             m_tileOwner = null;
             m_tileImage = -1;
             m_tileLayer = null;
-            m_webRequest = null;
+            lock (m_webRequestLock)
+            {
+                if (m_webRequest != null)
+                {
+                    AbortWebRequest();
+                }
+            }
         }
 
         void IDDContainer.FreeDrawData()

@@ -96,6 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             m_tileDrawDataLock = new object();
             m_tileImageLock = new object();
             m_httpReqLock = new object();
+            m_ddRefIndex = -1;
         }
 
         /// <summary>
@@ -152,7 +153,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             m_tileOwner = null;
             m_ddRefIndex = -1;
             m_ownerTileLayer = null;
-            m_httpReq = null;
+            lock (m_httpReqLock)
+            {
+                if (m_httpReq != null)
+                {
+                    _DestroyHttpReqAsync();
+                }
+            }
         }
 
         /// <summary>
