@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             masterchart.AfterRendering -= new LightningChart.AfterRenderingEventHandler(MasterChart_AfterRendering);
         }
 
-        private void remove_eventhandlers()
+        private void remove_optionhandlers()
         {
             if (ZoomChartOptions != null)
             {
@@ -95,6 +95,10 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 ZoomChartOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(HighlowSeries_ZoomSeriesPropertyChanged);
                 ZoomChartOptions.ZoombarProperyChanged -= new EventHandler<ZoomBarOptions.PropertyChangedInOptions>(OpenGLChart1_ZoombarProperyChanged);
             }
+        }
+        private void remove_eventhandlers()
+        {
+            remove_optionhandlers();
             if (zoombar != null)
             {
                 zoombar.ViewXY.Bands[0].ValuesChanged -= OpenGLChart1_BandValuesChanged;
@@ -210,14 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 // Handlers are moved from the old options to the new ones so that only the current
                 // options drive the zoombar. The zoombar is not rebuilt, so new series flags take
                 // effect only on later copies or property-change events.
-                if (ZoomChartOptions != null)
-                {
-                    ZoomChartOptions.SeriesToUse.PointlineSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.PointsAndLines.PropertyChangedInOptions>(s_ZoomSeriesPropertyChanged);
-                    ZoomChartOptions.SeriesToUse.FreeformPointlineSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.PointsAndLines.PropertyChangedInOptions>(s_FreeformZoomSeriesPropertyChanged);
-                    ZoomChartOptions.SeriesToUse.AreaSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(AreaSeries_ZoomSeriesPropertyChanged);
-                    ZoomChartOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(HighlowSeries_ZoomSeriesPropertyChanged);
-                    ZoomChartOptions.ZoombarProperyChanged -= new EventHandler<ZoomBarOptions.PropertyChangedInOptions>(OpenGLChart1_ZoombarProperyChanged);
-                }
+                remove_optionhandlers();
                 ZoomChartOptions = value;
                 Add_eventhandlers();
             }

@@ -113,6 +113,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // below matches and the color callback returns early.
             m_colorUI = ChartTools.CalcColor(m_color);
 
+            CreateTitleInternal();
+
+            //Do not remove
+            SetCurrentValue(ColorProperty, m_colorUI);
+            //Do not remove
+        }
+
+        /// <summary>
+        /// Builds the internal title from the text, font and colour; Construct and OnDeserialized call it.
+        /// </summary>
+        private void CreateTitleInternal()
+        {
             // The internal title is a plain BorderedFilledTitle owned by this node. Its existing
             // font is disposed and rebuilt from this node's m_fontUI.
             m_titleInternal = new BorderedFilledTitle(this);
@@ -123,10 +135,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_titleInternal.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontUI, m_titleInternal);
             // The internal title takes m_color directly and derives its own m_colorUI from it.
             ChartTools.SetColorAndUpdateColorWPF(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
-
-            //Do not remove
-            SetCurrentValue(ColorProperty, m_colorUI);
-            //Do not remove
         }
 
         //Create title font
@@ -185,14 +193,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // m_colorUI and m_fontRef.
             SetColorInternal(m_colorUI);
             m_fontUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontRef);
-            // m_titleInternal is not serialized either; it is rebuilt as in Construct.
-            m_titleInternal = new BorderedFilledTitle(this);
-            m_titleInternal.m_strTitleText = this.m_strTitleText;
-            m_titleInternal.m_font = m_fontUI;
-            if (m_titleInternal.m_fontRef != null)
-                m_titleInternal.m_fontRef.Dispose();
-            m_titleInternal.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontUI, m_titleInternal);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
+            CreateTitleInternal();
             m_drawPosRD = RectangleRD.Empty;
         }
         #endregion

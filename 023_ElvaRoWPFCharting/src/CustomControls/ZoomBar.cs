@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
 			m_chart.AfterRendering += Lc1AfterRendering;
 		}
 
-		private void Unbinding()
+		private void UnbindingOptions()
 		{
 			if (m_zoomBarOptions != null)
 			{
@@ -127,6 +127,11 @@ namespace ElvaRo.WPF.Charting.CustomControls
 				m_zoomBarOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged -= OnHighlowOptionsChanged;
 				m_zoomBarOptions.OptionsPropertyChanged -= OnZoomBarOptionsChanged;
 			}
+		}
+
+		private void Unbinding()
+		{
+			UnbindingOptions();
 			if (m_zoomChart != null)
 			{
 				m_leftBarender.ValuesChanged -= onBarenderScrolledByUser;
@@ -221,14 +226,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
 			{
 				// Handlers are moved from the old options object to the new one; a null value
 				// leaves the control with no options bound. The chart handlers stay.
-				if (m_zoomBarOptions != null)
-				{
-					m_zoomBarOptions.SeriesToUse.PointlineSeries.OptionsPropertyChanged -= OnPointlineOptionsChanged;
-					m_zoomBarOptions.SeriesToUse.FreeformPointlineSeries.OptionsPropertyChanged -= OnFreeformPointlineOptionsChanged;
-					m_zoomBarOptions.SeriesToUse.AreaSeries.OptionsPropertyChanged -= OnAreaOptionsChanged;
-					m_zoomBarOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged -= OnHighlowOptionsChanged;
-					m_zoomBarOptions.OptionsPropertyChanged -= OnZoomBarOptionsChanged;
-				}
+				UnbindingOptions();
 				m_zoomBarOptions = value;
 				Binding();
 			}

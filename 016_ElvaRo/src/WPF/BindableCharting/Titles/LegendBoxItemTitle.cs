@@ -112,6 +112,16 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 		{
 			CreateFont();
 			m_colorUI = m_color.ToPlatColor();
+			CreateBorderedFilledTitle();
+			// m_colorUI already holds this value, so ColorChanged makes no further change.
+			SetCurrentValue(ColorProperty, m_colorUI);
+		}
+
+		/// <summary>
+		/// Builds the renderer from the text, font and colour; Construct and OnDeserialized call it.
+		/// </summary>
+		private void CreateBorderedFilledTitle()
+		{
 			m_borderedFilledTitle = new BorderedFilledTitle(this);
 			m_borderedFilledTitle.m_strTitleText = m_strTitleText;
 			m_borderedFilledTitle.m_font = m_font;
@@ -124,8 +134,6 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 			// m_fontRef.
 			m_borderedFilledTitle.m_fontRef = m_font.ToPlatFont(m_borderedFilledTitle);
 			ChartTools.SetColorRD(ref m_borderedFilledTitle.m_color, m_color, ref m_borderedFilledTitle.m_colorUI);
-			// m_colorUI already holds this value, so ColorChanged makes no further change.
-			SetCurrentValue(ColorProperty, m_colorUI);
 		}
 
 		protected virtual void CreateFont()
@@ -174,16 +182,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 		{
 			SetColor(m_colorUI);
 			m_font = m_fontRef.ToSharedFont();
-			// The renderer is not serialized; it is rebuilt as in Construct.
-			m_borderedFilledTitle = new BorderedFilledTitle(this);
-			m_borderedFilledTitle.m_strTitleText = m_strTitleText;
-			m_borderedFilledTitle.m_font = m_font;
-			if (m_borderedFilledTitle.m_fontRef != null)
-			{
-				m_borderedFilledTitle.m_fontRef.Dispose();
-			}
-			m_borderedFilledTitle.m_fontRef = m_font.ToPlatFont(m_borderedFilledTitle);
-			ChartTools.SetColorRD(ref m_borderedFilledTitle.m_color, m_color, ref m_borderedFilledTitle.m_colorUI);
+			CreateBorderedFilledTitle();
 			m_rectTextMeasured = RectangleRD.Empty;
 		}
 

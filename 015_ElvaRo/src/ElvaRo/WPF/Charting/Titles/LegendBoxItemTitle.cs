@@ -113,6 +113,16 @@ namespace ElvaRo.WPF.Charting.Titles
 		{
 			CreateFont();
 			m_colorUI = m_color.ToPlatColor();
+			CreateTitleInternal();
+			// m_colorUI already holds this value, so ColorChanged makes no further change.
+			SetCurrentValue(ColorProperty, m_colorUI);
+		}
+
+		/// <summary>
+		/// Builds the renderer from the text, font and colour; Construct and OnDeserialized call it.
+		/// </summary>
+		private void CreateTitleInternal()
+		{
 			m_titleInternal = new BorderedFilledTitle(this);
 			m_titleInternal.m_strTitleText = m_strTitleText;
 			m_titleInternal.m_font = m_font;
@@ -125,8 +135,6 @@ namespace ElvaRo.WPF.Charting.Titles
 			// m_fontRef.
 			m_titleInternal.m_fontRef = m_font.ToPlatFont(m_titleInternal);
 			ChartTools.SetColorRD(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
-			// m_colorUI already holds this value, so ColorChanged makes no further change.
-			SetCurrentValue(ColorProperty, m_colorUI);
 		}
 
 		protected virtual void CreateFont()
@@ -175,16 +183,7 @@ namespace ElvaRo.WPF.Charting.Titles
 		{
 			SetColor(m_colorUI);
 			m_font = m_fontRef.ToSharedFont();
-			// The renderer is not serialized; it is rebuilt as in Construct.
-			m_titleInternal = new BorderedFilledTitle(this);
-			m_titleInternal.m_strTitleText = m_strTitleText;
-			m_titleInternal.m_font = m_font;
-			if (m_titleInternal.m_fontRef != null)
-			{
-				m_titleInternal.m_fontRef.Dispose();
-			}
-			m_titleInternal.m_fontRef = m_font.ToPlatFont(m_titleInternal);
-			ChartTools.SetColorRD(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
+			CreateTitleInternal();
 			m_rectTextMeasured = RectangleRD.Empty;
 		}
 

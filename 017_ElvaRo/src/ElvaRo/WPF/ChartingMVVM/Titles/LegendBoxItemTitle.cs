@@ -203,6 +203,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
       // The font comes first because the next steps read m_font.
       CreateFont();
       m_colorUI = m_colorRD.mttmc();
+      CreateTitle();
+      // m_colorUI already holds this value, so OnColorChanged returns without calling mtvhe during
+      // construction.
+      SetCurrentValue(LegendBoxItemTitle.ColorProperty, m_colorUI);
+    }
+
+    /// <summary>
+    /// Builds the inner title from the text, font and colour; Construct and OnDeserialized call it.
+    /// </summary>
+    private void CreateTitle()
+    {
       m_title = new BorderedFilledTitle(this);
       m_title.m_strTitleText = m_strTitleText;
       m_title.mtsaa = m_font;
@@ -211,9 +222,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
       if (m_title.m_fontRef != null) m_title.m_fontRef.Dispose();
       m_title.m_fontRef = m_font.mtqrg(m_title);
       ChartTools.mtufq(ref m_title.mtsnw, m_colorRD, ref m_title.m_colorUI);
-      // m_colorUI already holds this value, so OnColorChanged returns without calling mtvhe during
-      // construction.
-      SetCurrentValue(LegendBoxItemTitle.ColorProperty, m_colorUI);
     }
     #region Default font
     /// <summary>
@@ -260,12 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
       // This recomputes m_colorRD from the restored m_colorUI.
       SetColor(m_colorUI);
       m_font = m_fontRef.mttmd();
-      m_title = new BorderedFilledTitle(this);
-      m_title.m_strTitleText = m_strTitleText;
-      m_title.mtsaa = m_font;
-      if (m_title.m_fontRef != null) m_title.m_fontRef.Dispose();
-      m_title.m_fontRef = m_font.mtqrg(m_title);
-      ChartTools.mtufq(ref m_title.mtsnw, m_colorRD, ref m_title.m_colorUI);
+      CreateTitle();
       m_textRect = RectangleRD.Empty;
     }
     #endregion
