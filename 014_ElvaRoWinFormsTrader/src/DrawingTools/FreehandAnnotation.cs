@@ -8,9 +8,6 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal ElvaRo.WinForms.Charting.SeriesXY.FreeformPointLineSeries _lineSeries;
         internal ElvaRo.WinForms.Charting.SeriesXY.PolygonSeries _polygonSeries;
         private const double DefaultBorderWidth = 2;
-        /// <summary>
-        /// Not applied in Initialize. It reaches the series only when set after binding.
-        /// </summary>
         internal bool limitYToStackSegment;
         internal System.Drawing.Color _fillColor = Definitions.DeepYellow;
         internal System.Drawing.Color _borderColor = Definitions.DeepYellow;
@@ -51,6 +48,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // Kept out of auto-fit so that drawing an annotation does not rescale the axes.
             this._lineSeries.IncludeInAutoFit = false;
             this._lineSeries.LineStyle.Color = this.BorderColor;
+            this._lineSeries.LimitYToStackSegment = this.LimitYToStackSegment;
             this._view.FreeformPointLineSeries.Add(_lineSeries);
             this._polygonSeries = new ElvaRo.WinForms.Charting.SeriesXY.PolygonSeries(this._view, this._xAxis, this._yAxis);
             this._polygonSeries.Tag = this;
@@ -72,6 +70,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             // Only the size comes from FontSize. The family stays whatever the title font already
             // uses.
             this._polygonSeries.Title.Font                                                                  = new System.Drawing.Font((this._polygonSeries.Title.Font).Name, (float)this.FontSize);
+            this._polygonSeries.LimitYToStackSegment = this.LimitYToStackSegment;
             this._view.PolygonSeries.Add(this._polygonSeries);
 
             // Two control points are always created. The first is shown while drawing and the

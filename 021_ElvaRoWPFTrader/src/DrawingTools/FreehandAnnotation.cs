@@ -268,6 +268,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			_pointLineSeries.ShowInLegendBox = false;
 			_pointLineSeries.IncludeInAutoFit = false;
 			_pointLineSeries.LineStyle.Color = this.BorderColor;
+			_pointLineSeries.LimitYToStackSegment = this.LimitYToStackSegment;
 			_chart.FreeformPointLineSeries.Add(_pointLineSeries);
 			_polygonSeries = new PolygonSeries(_chart, _axisX, _axisY);
 			_polygonSeries.Tag = this;
@@ -289,6 +290,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			_polygonSeries.Title.Text = AnnotationText;
 			_polygonSeries.Title.Color = TextColor;
 			_polygonSeries.Title.Font.Size = FontSize;
+			_polygonSeries.LimitYToStackSegment = this.LimitYToStackSegment;
 			_chart.PolygonSeries.Add(_polygonSeries);
 
 			// Both control points are bound to the point-line series. The first is shown while
