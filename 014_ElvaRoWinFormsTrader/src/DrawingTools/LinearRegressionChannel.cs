@@ -474,8 +474,8 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 ControlPoint point1 = _controlPoints[0];
                 ControlPoint point2 = _controlPoints[1];
 
-                // In the Idle state the points and the trend line are hidden. Only Finished sets
-                // LineVisible back, and no state here sets Visible back to true.
+                // In the Start state the points and the trend line are hidden. The later states
+                // show them again.
                 if (_state == DrawingToolState.Start)
                 {
                     point1.Visible = false;
@@ -486,12 +486,14 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 {
                     point1.Visible = true;
                     point2.Visible = true;
+                    _lineSeries.Visible = true;
                     _lineSeries.LineVisible = true;
                 }
                 else
                 {
                     point1.Visible = true;
                     point2.Visible = true;
+                    _lineSeries.Visible = true;
                 }
 
                 // Identical points would give a zero-length segment. Recalculation is skipped

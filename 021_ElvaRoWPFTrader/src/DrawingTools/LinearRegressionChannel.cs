@@ -739,12 +739,14 @@ namespace ElvaRo.WPF.Trader.DrawingTools
       {
         cp1.Visible = true;
         cp2.Visible = true;
+        this._MainLine.Visible = true;
         this._MainLine.LineVisible = true;
       }
       else
       {
         cp1.Visible = true;
         cp2.Visible = true;
+        this._MainLine.Visible = true;
       }
       // Coincident control points would give a zero-length line and an undefined slope, so the
       // main line is updated only when they differ.
