@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // stay the same as the formula in BorderWidthPropertyChanged.
             textField.AutoSizePadding = (int)(BorderWidth / 2.0 + 2);
             textField.Text = this.TextContent;
-            textField.LocationCoordinateSystem = CoordinateSystem.ScreenCoordinates;
+            textField.LocationCoordinateSystem = CoordinateSystem.AxisValues;
             // The annotation starts hidden and is only shown by UpdateVisibility when _drawinPhase is
             // true.
             textField.Visible = false;
