@@ -89,6 +89,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             OwnerChart = ownerChart;
             OwnerView = ownerView;            
+            ID = System.Guid.NewGuid().ToString();
         }
         #endregion
 
