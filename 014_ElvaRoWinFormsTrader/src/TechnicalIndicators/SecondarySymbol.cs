@@ -100,6 +100,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 LimitYToStackSegment = LimitYToStackSegment,
                 Visible = (SeriesType == PriceChartType.Line || SeriesType == PriceChartType.Mountain)
             };
+            ChartRoutines.UpdateLineAndPointStyle(ohibv, LineWidth, LineColor);
             ohibv.MouseDown += Series_MouseDown;
             _view.PointLineSeries.Add(ohibv);
 

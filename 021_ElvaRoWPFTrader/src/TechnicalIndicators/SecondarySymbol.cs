@@ -402,6 +402,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _lineSeries.Highlight = Highlight.None;
             _lineSeries.LineStyle.Color = LineColor;
             _lineSeries.PointStyle.Color1 = LineColor;
+            ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, LineColor);
             _lineSeries.CursorTrackEnabled = TrackIndicator;
             _lineSeries.LimitYToStackSegment = LimitYToStackSegment;
             _lineSeries.Visible = SeriesType == PriceChartType.Line || SeriesType == PriceChartType.Mountain;
