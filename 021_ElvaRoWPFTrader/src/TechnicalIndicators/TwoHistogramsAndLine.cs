@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       // Clears the existing points so that this call replaces the line data instead of appending
       // to it.
       lineSeries.Points = null;
-      Array.Sort(xValues);
+      Array.Sort(xValues, yValues);
       lineXValues = xValues;
       double[] chartXValues = OwnerChart.GetXValues();
       OhlcData[] ohlcData = OwnerChart.GetOhlcData();
