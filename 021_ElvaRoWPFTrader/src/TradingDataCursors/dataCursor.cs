@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
@@ -536,6 +537,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 		}
 
 		// -------- Update LineCollection --------
+		var doneGroups = new List<CustomSeries>();
 		foreach (var series in customListSeries.OfType<LineCollection>())
 		{
 		  if (series.Visible && series.Lines.Length > 0 && !(series.Tag is Volume))
@@ -547,6 +549,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 						#region fit this namespace routine
 						CustomSeries lseries = (CustomSeries)series.Tag;
 						bool grouped = lseries.IsGroup();
+						if (grouped && doneGroups.Contains(lseries)) continue;
 						// Solves across the custom series' sampled x values and returns the
 						// nearest sample, its y value and the line collection that owns it.
 						bool succesfuldSample = solveY(valueOfMouseX, lseries.GetSolveData(), out bar, out double curYValAtX, out double closestYValue, out LineCollection theseries);
@@ -587,10 +590,9 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 					}
 					if (succesfuldSample)
 					  nRelevantSerie++;
-					// A grouped custom series leaves the LineCollection loop after its first
-					// collection. Since all collections of the group return the same solve data,
-					// one pass covers them.
-					if(grouped){break;}
+					// A grouped custom series is handled only at its first collection. Since all
+					// collections of the group return the same solve data, one pass covers them.
+					if(grouped){doneGroups.Add(lseries); continue;}
 						else { continue; }
 
 					}
