@@ -242,9 +242,12 @@ namespace InteractiveExamples
             ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view = _chart.ViewXY;
 
             //get user input
+            int seriesCount;
+            int appendCountPerRound;
+            double xLen;
             try
             {
-                _seriesCount = int.Parse(textBoxSeriesCount.Text);
+                seriesCount = int.Parse(textBoxSeriesCount.Text);
             }
             catch
             {
@@ -254,7 +257,7 @@ namespace InteractiveExamples
 
             try
             {
-                _appendCountPerRound = int.Parse(textBoxAppendCountPerRound.Text);
+                appendCountPerRound = int.Parse(textBoxAppendCountPerRound.Text);
             }
             catch
             {
@@ -264,13 +267,17 @@ namespace InteractiveExamples
 
             try
             {
-                _xLen = double.Parse(textBoxXLen.Text);
+                xLen = double.Parse(textBoxXLen.Text);
             }
             catch
             {
                 MessageBox.Show("Invalid X-Axis length text input");
                 return;
             }
+
+            _seriesCount = seriesCount;
+            _appendCountPerRound = appendCountPerRound;
+            _xLen = xLen;
 
             //Prepare input data - allocate memory for the buffer
             _data = CreateInputData(_seriesCount, _appendCountPerRound);
@@ -474,9 +481,9 @@ namespace InteractiveExamples
         private void PrefillChartWithData()
         {
             // Prefill covers about 90% of the X length, and the division by 32 turns points into
-            // uint words. The divisions are integer divisions, so a short length gives zero
-            // rounds: 9000 / 1000 / 32 = 0 for the default 10000 length and 1000 words per round.
-            int roundsToPrefill = (int)(0.9 * _xLen) / _appendCountPerRound / 32;
+            // uint words. The quotient is cut to whole rounds, so a short length gives zero
+            // rounds: 9000 / 1000 / 32 = 0.28 gives 0 for the default 10000 length and 1000 words.
+            int roundsToPrefill = (int)(0.9 * _xLen / _appendCountPerRound / 32);
             int framesWithData = roundsToPrefill * _appendCountPerRound / 32;
 
             // Each iteration writes only to its own series index, so the series are filled in
@@ -494,7 +501,7 @@ namespace InteractiveExamples
                 }
             });
 
-            _pointsAppended += framesWithData * 32 * 32;
+            _pointsAppended += (long)framesWithData * 32 * 32;
             _iRound = _iRound + roundsToPrefill;
             double newScrollPosition = _pointsAppended * XInterval;
             _chart.ViewXY.XAxes[0].ScrollPosition = newScrollPosition;
@@ -723,7 +730,7 @@ namespace InteractiveExamples
             }
             else if (sender == button5000M)
             {
-                totalPointCount = 50000000UL * 1000;
+                totalPointCount = 5000000UL * 1000;
                 seriesCount = 16;
             }
             else if (sender == button10000M)
