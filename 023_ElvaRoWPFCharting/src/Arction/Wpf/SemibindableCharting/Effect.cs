@@ -935,10 +935,17 @@ namespace Arction.Wpf.SemibindableCharting
                 m_device.m_pipelinePS_DX10_C4_AutoRecLines = _pipelinePS_DX10_C4_AutoRecLines;
             }
 
-            // These two device slots are always cleared after a pass, regardless of what was saved
-            // for them.
-            m_device.m_pipelineVS_DX10_AutoRecEnvelope = null;
-            m_device.m_pipelinePS_DX10_RecPoint = null;
+            // These two device slots are restored after a pass in the same way as the others.
+            if (this._pipelineVS_DX10_AutoRecEnvelope != null)
+            {
+                m_device.m_pipelineVS_DX10_AutoRecEnvelope = _pipelineVS_DX10_AutoRecEnvelope;
+            }
+
+
+            if (this._pipelinePS_DX10_RecPoint != null)
+            {
+                m_device.m_pipelinePS_DX10_RecPoint = _pipelinePS_DX10_RecPoint;
+            }
         }
 
         internal virtual void UpdateShaders()
