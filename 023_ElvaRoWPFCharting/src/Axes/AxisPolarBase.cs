@@ -1477,10 +1477,9 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         internal void PolarDrawingCoordsToValue(double x, double y, double radius, out double angleRad, out double amplitude, bool useDip = true)
         {
-            // In DIP mode the input is multiplied by the chart's render width and height, not by
-            // the DPI factors used in the forward transform, so the two directions scale by
-            // different factors.
-            PointFloat pointF = useDip ? new PointFloat(this.m_chart.m_dRenderWidth, this.m_chart.m_dRenderHeight) : new PointFloat(1, 1);
+            // In DIP mode the input is multiplied by the DPI factors, undoing the division in the
+            // forward transform.
+            PointFloat pointF = useDip ? new PointFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor) : new PointFloat(1, 1);
 
             double num = ((x * pointF.X) - PointFloatCenter.X);
             double num2 = (PointFloatCenter.Y - (y * pointF.Y));
