@@ -227,8 +227,8 @@ namespace ElvaRo.WPF.Charting
             if (value is string)
             {
                 string[] tokens = ((string)value).Split(new char[] { ',' });
-                double cx = Convert.ToDouble(tokens[0]);
-                double cy = Convert.ToDouble(tokens[1]);
+                double cx = Convert.ToDouble(tokens[0], culture);
+                double cy = Convert.ToDouble(tokens[1], culture);
                 return new SizeDouble(cx, cy);
             }
             else
@@ -268,10 +268,10 @@ namespace ElvaRo.WPF.Charting
             if (value is string)
             {
                 string[] tokens = ((string)value).Split(new char[] { ',' });
-                // Same culture dependence as SizeDoubleConverter: parsing uses the thread culture
-                // and splits only on commas.
-                double x = Convert.ToDouble(tokens[0]);
-                double y = Convert.ToDouble(tokens[1]);
+                // Parsing uses the supplied culture (the thread culture when none is given) and
+                // splits only on commas.
+                double x = Convert.ToDouble(tokens[0], culture);
+                double y = Convert.ToDouble(tokens[1], culture);
                 return new PointDouble(x, y);
             }
             else
