@@ -53,10 +53,11 @@ namespace ElvaRo.WPF.Charting.CustomControls
             }
             set
             {
-                // Replacing the collection loads its names, but CollectionChanged stays hooked to
-                // the first collection only. Later adds and removes on the new one do not reload
-                // the picker.
+                // Replacing the collection moves the CollectionChanged hook to the new one and
+                // loads its names, so later adds and removes on it reload the picker.
+                halfDonuts.CollectionChanged -= OnCollectionChange;
                 halfDonuts = value;
+                halfDonuts.CollectionChanged += OnCollectionChange;
                 Load();
             }
         }
@@ -119,7 +120,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
         void RemoveSlice_Click(object sender, RoutedEventArgs e)
         {
             // The index is passed unchecked to RemoveSlice. Its range rules belong to HalfDonut.
-            if (int.TryParse(RemoveIndex.Text, out int indexF))
+            if (int.TryParse(RemoveIndex.Text, out int indexF) && CBHalfDonutLV.SelectedIndex >= 0)
             {
 
                 HalfDonuts[CBHalfDonutLV.SelectedIndex].RemoveSlice(indexF);
@@ -131,7 +132,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
         /// </summary>
         void OffsetRadialChanged(object sender, TextChangedEventArgs e)
         {
-            if (int.TryParse(OffsetRadial.Text, out int result))
+            if (int.TryParse(OffsetRadial.Text, out int result) && CBHalfDonutLV.SelectedIndex >= 0)
             {
 
                 HalfDonuts[CBHalfDonutLV.SelectedIndex].MarkerTextOffsetRadialPercentage = result;
@@ -181,7 +182,8 @@ namespace ElvaRo.WPF.Charting.CustomControls
         }
         void MiddleTextText_TextChanged(object sender, TextChangedEventArgs e)
         {
-            HalfDonuts[CBHalfDonutLV.SelectedIndex].MiddleText = MiddleTextText.Text;
+            if (CBHalfDonutLV.SelectedIndex >= 0)
+                HalfDonuts[CBHalfDonutLV.SelectedIndex].MiddleText = MiddleTextText.Text;
         }
         /// <summary>
         /// Reloads every editor from the chosen chart. Events are detached first, so writing these
@@ -266,7 +268,8 @@ namespace ElvaRo.WPF.Charting.CustomControls
         }
         void MarkerText_TextChanged(object sender, TextChangedEventArgs e)
         {
-            HalfDonuts[CBHalfDonutLV.SelectedIndex].CustomMarkerText = MarkerText.Text;
+            if (CBHalfDonutLV.SelectedIndex >= 0)
+                HalfDonuts[CBHalfDonutLV.SelectedIndex].CustomMarkerText = MarkerText.Text;
         }
         /// <summary>
         /// Only previews the typed colour in the swatch. Unreadable text leaves the last good fill
