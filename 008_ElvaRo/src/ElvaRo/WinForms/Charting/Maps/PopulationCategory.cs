@@ -137,11 +137,11 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// <summary>
         /// The previous title is disposed before being replaced. Passing null installs a fresh
         /// default title, so m_cityTitle is never null after initialise. Assigning the same
-        /// instance that is already held would dispose it and then keep it.
+        /// instance that is already held keeps it without disposing it.
         /// </summary>
         private void SetCityTitle( MapItemTitle style )
         {
-            if( m_cityTitle != null ) m_cityTitle.Dispose( );
+            if( m_cityTitle != null && !ReferenceEquals( m_cityTitle, style ) ) m_cityTitle.Dispose( );
 
             m_cityTitle = style;
 
