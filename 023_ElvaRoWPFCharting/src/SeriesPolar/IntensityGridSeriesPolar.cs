@@ -338,6 +338,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                 // Assigning the current title again does nothing and fires no rendering event.
                 if (value != m_title)
                 {
+                    m_title = value;
                     ownReferencedObject(value);
                     fireRenderingEvent(this, this);
                 }
