@@ -309,7 +309,6 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		[OnDeserialized()]
 		protected void OnDeserialized(StreamingContext context)
 		{
-			m_bClipInsideGraph = true;
 			m_bNeedsUpdate = true;
 			m_pointCenter = new PointFloat(-1f, -1f);
 			m_rectSectorBounds = default(RectangleRD);
