@@ -361,11 +361,10 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         /// </summary>
         internal override void FreeDrawDataIDs()
         {
-            m_RD_area_fill_data_id.FreeResources();
-            m_RD_points_dataID.FreeResources();
-            m_RD_stroke_data_id.FreeResources();
-            // The references are nulled after FreeResources, so a second call reaches
-            // FreeResources on null.
+            if (m_RD_area_fill_data_id != null) m_RD_area_fill_data_id.FreeResources();
+            if (m_RD_points_dataID != null) m_RD_points_dataID.FreeResources();
+            if (m_RD_stroke_data_id != null) m_RD_stroke_data_id.FreeResources();
+            // The references are nulled after FreeResources, so a second call skips them.
             m_RD_area_fill_data_id = null;
             m_RD_points_dataID = null;
             m_RD_stroke_data_id = null;

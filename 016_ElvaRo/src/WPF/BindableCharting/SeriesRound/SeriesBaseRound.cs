@@ -338,11 +338,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
         internal override void FreeLegendBoxIconData()
         {
 
-            // Dispose is called on these fields before they are set to null, so at that point they
-            // have to hold objects.
-            m_ddLegendIconLine.Dispose();
-            m_ddLegendIconPoint.Dispose();
-            m_ddLegendIconArea.Dispose();
+            // The fields are null until the legend icons are made and after a free, so they are
+            // disposed only when set.
+            if (m_ddLegendIconLine != null) m_ddLegendIconLine.Dispose();
+            if (m_ddLegendIconPoint != null) m_ddLegendIconPoint.Dispose();
+            if (m_ddLegendIconArea != null) m_ddLegendIconArea.Dispose();
             m_ddLegendIconLine = null;
             m_ddLegendIconPoint = null;
             m_ddLegendIconArea = null;
