@@ -825,8 +825,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (this.m_eventState == InteractionState.Drag)
 			{
 				renderingBecauseMouseEvent = true;
-				double newBeginValue = double.MinValue;
-				double newEndValue = double.MinValue;
+				double newBeginValue = this.m_dValueBegin;
+				double newEndValue = this.m_dValueEnd;
 
 				if (this.m_enumBinding == AxisBinding.YAxis)
 				{
@@ -1031,8 +1031,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							double newValueBegin = 0;
 							double newValueEnd = 0;
 							// Values are assigned only if both shifted coordinates convert
-							// successfully. Otherwise the initial double.MinValue values are
-							// passed to SetValues.
+							// successfully. Otherwise the current values are passed to
+							// SetValues and the band stays put.
 							if (this.m_axisX.CoordToValue((int)newCoordBeginValue + mouseMoveDistance, out newValueBegin, false) &&
 								this.m_axisX.CoordToValue((int)newCoordEndValue + mouseMoveDistance, out newValueEnd, false))
 							{

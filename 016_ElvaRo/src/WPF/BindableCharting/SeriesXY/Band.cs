@@ -770,9 +770,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             if (m_interactionState == InteractionState.Drag)
             {
                 bStateChanged = true;
-                // Both stay double.MinValue when the matching axis is null.
-                double dBegin = double.MinValue;
-                double dEnd = double.MinValue;
+                // Both keep the current values when the axis is null or a conversion fails.
+                double dBegin = m_dValueBegin;
+                double dEnd = m_dValueEnd;
                 if (m_enumBinding == AxisBinding.YAxis)
                 {
                     if (m_axisY != null)

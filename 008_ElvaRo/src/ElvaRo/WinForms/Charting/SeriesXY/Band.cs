@@ -672,10 +672,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 #region drag
                 ret = true;
 
-                // Double.MinValue stays in place only when no axis branch assigns a value. It then
-                // reaches SetValues unchanged.
-                double valueB = Double.MinValue;
-                double valueE = Double.MinValue;
+                // The current values stay in place when no axis branch assigns a value, so the
+                // band stays put.
+                double valueB = m_dValueBegin;
+                double valueE = m_dValueEnd;
 
                 if (m_enumBinding == AxisBinding.YAxis)
                 {
@@ -879,7 +879,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         double valueB2 = 0;
                         double valueE2 = 0;
                         // Both edges move only if both shifted pixel positions convert to values.
-                        // Otherwise the values stay at Double.MinValue.
+                        // Otherwise the values stay at the current ones.
                         if (m_axisX.CoordToValue((int)fposStart + diff, out valueB2, false, false) && m_axisX.CoordToValue((int)fposEnd + diff, out valueE2, false, false))
                         {
                             if (m_bUseLimits)

@@ -683,10 +683,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
 			{
 				ret1 = true;
-				// Both values start at Double.MinValue. If no branch assigns them, for instance
-				// when the axis is null or a conversion fails, SetValues still receives that
-				// value.
-				double newBegin = Double.MinValue, newEnd = Double.MinValue;
+				// Both values start at the current ones. If no branch assigns them, for instance
+				// when the axis is null or a conversion fails, the band stays put.
+				double newBegin = m_dValueBegin, newEnd = m_dValueEnd;
 
 				if (m_enumBinding != AxisBinding.YAxis)
 				{
