@@ -93,8 +93,8 @@ namespace ElvaRo.WPF.Charting
     {
       if ((value as string) != null)
       {
-        // Here the size is parsed with the caller's culture.
-        return ParseWpfFont(value as string, culture);
+        // The size is read with the invariant culture, matching the text written by ConvertTo.
+        return ParseWpfFont(value as string, CultureInfo.InvariantCulture);
       }
 
       return base.ConvertFrom(context, culture, value);

@@ -71,8 +71,7 @@ namespace ElvaRo.WPF.Charting.TypeConverters
       }
       if ((value is string) && (destinationType == typeof(ElvaRo.WPF.Charting.WpfFont)))
       {
-        // This path always parses with the invariant culture, unlike ConvertFrom, which uses the
-        // caller's culture.
+        // This path always parses with the invariant culture, as ConvertFrom does.
         return ParseFont((value as string), System.Globalization.CultureInfo.InvariantCulture);
       }
       return base.ConvertTo(value, destinationType);
@@ -107,9 +106,8 @@ namespace ElvaRo.WPF.Charting.TypeConverters
     {
       if (value is string)
       {
-        // The caller's culture reaches FontSizeConverter, so a size written by ConvertTo with a
-        // '.' decimal may read differently under a culture that uses ','.
-        return ParseFont((value as string), culture);
+        // The size is read with the invariant culture, matching the text written by ConvertTo.
+        return ParseFont((value as string), System.Globalization.CultureInfo.InvariantCulture);
       }
       return base.ConvertFrom(context, culture, value);
     }
