@@ -747,7 +747,9 @@ public class RenderOptionsCommon : ChartNode
         {
             if (prop.CanRead)
             {
-                object pv = prop.GetValue(obj, null);
+                object pv;
+                try { pv = prop.GetValue(obj, null); }
+                catch { continue; }
                 if (pv != null)
                 {
                     try

@@ -290,7 +290,9 @@ namespace ElvaRo.WPF.Charting.Views
             {
                 if (propInfo.CanRead)
                 {
-                    var val = propInfo.GetValue(node, null);
+                    object val;
+                    try { val = propInfo.GetValue(node, null); }
+                    catch { continue; }
                     if (val != null)
                     {
                         try
