@@ -150,12 +150,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 {
                     m_listAnnotations.DisposeAllAndClear();
                 }
+                if (m_listIntensityGridSeries != null)
+                {
+                    m_listIntensityGridSeries.DisposeAllAndClear();
+                }
                 if (m_zoomPanOptions != null)
                 {
                     m_zoomPanOptions.Dispose();
                 }
             }
             m_zoomPanOptions = null;
+            m_listIntensityGridSeries = null;
             m_listSectors = null;
             m_listEventMarkers = null;
             m_listPolarLineSeries = null;
@@ -371,9 +376,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 for (int i = m_listSectors != null ? m_listSectors.Count : 0; i-- > 0;)
                 {
                     Sector sector = m_listSectors[i];
-                    // The press test uses != !front, but the release, click and move tests use !=
-                    // front. As written, press and release select opposite layers for the same
-                    // value of front.
+                    // The caller passes front reversed for the press passes (false before the
+                    // series, true after), so != !front takes the same layers in the same order
+                    // as the release, click and move passes.
                     if (sector.m_bIsBehind != !front)
                     {
                         if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, sector))
