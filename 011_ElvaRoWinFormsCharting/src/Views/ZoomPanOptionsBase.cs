@@ -627,6 +627,22 @@ namespace ElvaRo.WinForms.Charting.Views
 			{
 				bReturn |= this.m_zoomRectFill.ChangeParentChartNode(this);
 			}
+			if(this.m_rectangleZoomingThreshold == null) 
+			{
+				this.ConstructRectangleZoomingThreshold();
+			}
+			else 
+			{
+				bReturn |= this.m_rectangleZoomingThreshold.ChangeParentChartNode(this);
+			}
+			if(this.m_zoomOutRectLine == null) 
+			{
+				this.ConstructZoomOutRectLine();
+			}
+			else 
+			{
+				bReturn |= this.m_zoomOutRectLine.ChangeParentChartNode(this);
+			}
 			return  bReturn;
 		}
 		#endregion

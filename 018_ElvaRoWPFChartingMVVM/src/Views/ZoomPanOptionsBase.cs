@@ -481,6 +481,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			else { bReturn |= m_zoomRectLine.SetSubNodeOwners(this); }
 			if (m_zoomOutRectFill != null) { bReturn |= m_zoomOutRectFill.SetSubNodeOwners(this); }
 			if (m_zoomRectFill != null) { bReturn |= m_zoomRectFill.SetSubNodeOwners(this); }
+			if (m_rectangleZoomingThreshold == null) { InitRectangleZoomingThreshold(); }
+			else { bReturn |= m_rectangleZoomingThreshold.SetSubNodeOwners(this); }
+			if (m_zoomOutRectLine == null) { InitZoomOutRectLine(); }
+			else { bReturn |= m_zoomOutRectLine.SetSubNodeOwners(this); }
 			return bReturn;
 		}
 

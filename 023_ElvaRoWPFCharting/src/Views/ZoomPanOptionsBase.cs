@@ -524,6 +524,24 @@ namespace ElvaRo.WPF.Charting.Views
 				bOwnerUpdated |= m_zoomRectFill.rjxjy(this);
 			}
 
+			if (m_rectangleZoomingThreshold == null)
+			{
+				CreateDefaultRectangleZoomingThreshold();
+			}
+			else
+			{
+				bOwnerUpdated |= m_rectangleZoomingThreshold.rjxjy(this);
+			}
+
+			if (m_zoomOutRectLine == null)
+			{
+				CreateDefaultZoomOutRectLine();
+			}
+			else
+			{
+				bOwnerUpdated |= m_zoomOutRectLine.rjxjy(this);
+			}
+
 			return bOwnerUpdated;
 		}
 

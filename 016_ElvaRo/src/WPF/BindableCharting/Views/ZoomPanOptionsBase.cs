@@ -536,6 +536,24 @@ namespace ElvaRo.WPF.BindableCharting.Views
 				bOwnerUpdated |= m_zoomRectFill.SetSubNodeOwners(this);
 			}
 
+			if (m_rectangleZoomingThreshold == null)
+			{
+				CreateDefaultRectangleZoomingThreshold();
+			}
+			else
+			{
+				bOwnerUpdated |= m_rectangleZoomingThreshold.SetSubNodeOwners(this);
+			}
+
+			if (m_zoomOutRectLine == null)
+			{
+				CreateDefaultZoomOutRectLine();
+			}
+			else
+			{
+				bOwnerUpdated |= m_zoomOutRectLine.SetSubNodeOwners(this);
+			}
+
 			return bOwnerUpdated;
 		}
 

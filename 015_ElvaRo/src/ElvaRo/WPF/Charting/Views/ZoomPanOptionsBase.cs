@@ -483,6 +483,10 @@ namespace ElvaRo.WPF.Charting.Views
 			else { bReturn |= m_zoomRectLine.SetNewParent(this); }
 			if (m_zoomOutRectFill != null) { bReturn |= m_zoomOutRectFill.SetNewParent(this); }
 			if (m_zoomRectFill != null) { bReturn |= m_zoomRectFill.SetNewParent(this); }
+			if (m_rectangleZoomingThreshold == null) { InitRectangleZoomingThreshold(); }
+			else { bReturn |= m_rectangleZoomingThreshold.SetNewParent(this); }
+			if (m_zoomOutRectLine == null) { InitZoomOutRectLine(); }
+			else { bReturn |= m_zoomOutRectLine.SetNewParent(this); }
 			return bReturn;
 		}
 
