@@ -66,10 +66,11 @@ namespace ElvaRo.WPF.Charting
       {
         WpfFont font = (value as WpfFont);
         double Size = font.SizeInternal;
-        // Text form is the family followed by "B" and/or "I", then ";Sz" and the invariant size.
-        // Example: a bold 12 font in Arial gives "ArialB;Sz12".
-        return font.m_ffWpfFontFamily.ToString() + (font.Bold ? "B" : "") +
-          (font.m_bItalic ? "I" : "") + ";Sz" + Size.ToString(CultureInfo.InvariantCulture);
+        // Text form is the family, then ";" and the invariant size, then a ";" style token for bold and/or italic.
+        // Example: a regular 12 font in Arial gives "Arial;12".
+        return font.m_ffWpfFontFamily.ToString() + ";" + Size.ToString(CultureInfo.InvariantCulture) +
+          (font.Bold ? ";" + global::tawgm.rbqwg(58398) : "") +
+          (font.m_bItalic ? ";" + global::tawgm.rbqwg(58371) : "");
       }
       else if ((value as string) != null && destinationType == typeof(WpfFont))
       {
