@@ -180,10 +180,10 @@ namespace TordeZo.Media
             Player.Stopped += Player_OnStopped;
             Player.AudioOutputError += AudioOutput_AudioOutputError;
             
-            // The AGC runs once per interleaved sample, so its coefficient uses the per-channel
+            // The AGC runs once per interleaved sample, so its coefficient uses the interleaved
             // sample rate.
             agc.Initialize(
-                (double)SampleRate / Channels, 
+                (double)SampleRate * Channels, 
                 startGainLog,
                 waveFile.WaveFormat == WaveFormat.Uncompressed32Bit);
         
@@ -281,6 +281,10 @@ namespace TordeZo.Media
         {
             // Player.Position is used as the index into the gain ring. It must stay below
             // GainLogArray.Length.
+            if ((Player == null) || (Player.Position == -1))
+            {
+                return GainLog;
+            }
             return GainLogArray[Player.Position];
         }
 
@@ -368,9 +372,10 @@ namespace TordeZo.Media
                 Player.FramePlayingCompleted -= AudioOutput_PlayFrameCompleted;
                 Player.Stopped -= Player_OnStopped;
                 Player.AudioOutputError -= AudioOutput_AudioOutputError;
-                // Player is disposed but not set to null, so Position and Play may still reach the
+                // Player is disposed and set to null, so Position and Play no longer reach the
                 // disposed object.
                 Player.Dispose();
+                Player = null;
             }
         }
 
