@@ -108,7 +108,7 @@ namespace TordeZo.Media
                     break;
                 case WaveFormat.Uncompressed24Bit:
                 case WaveFormat.Uncompressed32Bit:
-                    requiredLengthInBytes = (int)(sampleCount * waveFile.BlockAlign);
+                    requiredLengthInBytes = sampleCount * waveFile.BlockAlign;
                     reader = new UncompressedSamplesReader(
                         binaryReader, 
                         waveFile.DataPosition, 
@@ -200,11 +200,14 @@ namespace TordeZo.Media
             }
 
             // Calc dB
+            if (calculations == 0)
+            {
+                throw new Exception("No samples available in the requested time span");
+            }
             for (int i = 0; i < FftSize / 2; i++)
             {
                 // The average power is scaled by 16 before conversion to dB, and the calibration
-                // offset is added. If no frame was computed, calculations is 0; the division then
-                // gives NaN or infinity instead of throwing.
+                // offset is added. At least one frame has been computed at this point.
                 frequencyData[i] = (float)(10 * Math.Log10(interimFrequencyData[i] / calculations * 16)) + calibrationLevel;
             }
 
