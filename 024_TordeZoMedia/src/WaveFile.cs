@@ -173,6 +173,7 @@ namespace TordeZo.Media
             if (dataLength < 16)
                 throw new ArgumentException("Not a wav file - missing format Chunk.");
 
+            long chunkStart = reader.BaseStream.Position;
             WaveFormat = (WaveFormat)reader.ReadUInt16();
             Channels = reader.ReadInt16();
             SampleRate = reader.ReadInt32();
@@ -181,8 +182,7 @@ namespace TordeZo.Media
             BitsPerSample = reader.ReadInt16();
 
             // Extension fields are only consumed for formats listed here; any extra bytes in the
-            // fmt chunk beyond what is read stay unread, so the next chunk ID is read from
-            // whatever follows.
+            // fmt chunk beyond what is read are skipped by the declared chunk size afterwards.
             switch (WaveFormat)
             {
                 case WaveFormat.ImaAdpcm:
@@ -199,6 +199,8 @@ namespace TordeZo.Media
                     Guid extensionSubFormat = new Guid(reader.ReadBytes(16)); // guid
                     break;
             }
+
+            reader.BaseStream.Position = chunkStart + dataLength;
         }
 
         private void ParseBextChunk(BinaryReader reader, int dataLength)
