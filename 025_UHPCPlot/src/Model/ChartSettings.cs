@@ -209,12 +209,13 @@ namespace UHPC_Plot.Model
                 // Only the first view with an empty or null name is renamed per run, because of
                 // the break. The loop cannot change the dictionary while enumerating it, so the
                 // re-keying happens after the loop.
-                foreach (UserView userView in LoadedSettings.UserViewsMap.Values)
+                foreach (KeyValuePair<string, UserView> userViewEntry in LoadedSettings.UserViewsMap)
                 {
+                    UserView userView = userViewEntry.Value;
                     if (userView != null && string.IsNullOrEmpty(userView.ViewName))
                     {
                         nameMigrationError = true;
-                        oldKey = userView.ViewName;
+                        oldKey = userViewEntry.Key;
                         string viewName = "Nameless View";
                         int num = 1;
                         // This picks the first free name: "Nameless View", then "Nameless View_1",
