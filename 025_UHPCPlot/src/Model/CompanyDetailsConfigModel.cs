@@ -26,7 +26,7 @@ namespace UHPC_Plot.Model
                     return new CompanyDetailsModel();
                 }
 
-                return JsonConvert.DeserializeObject<CompanyDetailsModel>(configResult.text);
+                return JsonConvert.DeserializeObject<CompanyDetailsModel>(configResult.text) ?? new CompanyDetailsModel();
             }
             catch (Exception exc)
             {
