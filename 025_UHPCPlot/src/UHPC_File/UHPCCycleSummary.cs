@@ -465,15 +465,15 @@ namespace UHPC_Plot.UHPC_File
             }
 
             // The first cycle anchors the discharge end at minus the discharge capacity, so the
-            // charge end is the charge minus that negative value. Later cycles chain from the
+            // charge end is the charge plus that negative value. Later cycles chain from the
             // previous ChargeEndPointCapacity instead.
             if (LastCycle == null)
             {
                 DischargeEndPointCapacity = -DischargeCapacity;
-                // Here the discharge end is negated, so subtracting it adds the discharge back.
+                // Here the discharge end is negative, so adding it takes the discharge off.
                 // For example, discharge 5 and charge 6 give a discharge end of -5 and a charge
-                // end of 11.
-                ChargeEndPointCapacity = ChargeCapacity - DischargeEndPointCapacity;
+                // end of 1.
+                ChargeEndPointCapacity = ChargeCapacity + DischargeEndPointCapacity;
                 ChargeSlippage = 0;
                 DischargeSlippage = 0;
             }
