@@ -392,7 +392,7 @@ namespace UHPC_Plot.UHPC_File {
       }
 
       if (Q & V) {
-        dVdQCycle = v;
+        dVdQCycle = new List<double>(v);
       }
 
       if (!Q & V) {
@@ -502,7 +502,7 @@ namespace UHPC_Plot.UHPC_File {
       }
 
       if (Q & V) {
-        dVdQCycle = v;
+        dVdQCycle = new List<double>(v);
       }
 
       if (!Q & V) {
@@ -1661,7 +1661,7 @@ namespace UHPC_Plot.UHPC_File {
                 this.RawColumns[(int)Enums.RawUHPCColumns.NextTemp].AddData(Convert.ToDouble(separator[8]));
                 this.RawColumns[(int)Enums.RawUHPCColumns.Temperature].AddData(Convert.ToDouble(separator[9]));
                 if (MainWindow.INSTANCE.ContainsChamberTemperature && dataColumnIndices.ContainsKey("Chamber Temperature") &&
-                    separator.Length >= dataColumnIndices["Chamber Temperature"]) {
+                    separator.Length > dataColumnIndices["Chamber Temperature"]) {
                   this.RawColumns[(int)Enums.RawUHPCColumns.ChamberTemperature].AddData(Convert.ToDouble(separator[dataColumnIndices["Chamber Temperature"]]));
                 }
                 else {
