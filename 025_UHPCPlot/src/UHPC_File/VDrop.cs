@@ -31,7 +31,7 @@ namespace UHPC_Plot.UHPC_File
         {
             // A gap over 1.0 between the first two times means 1 s sampling, so the drop is
             // measured from the second point.
-            if (Times[1] - Times[0] > 1.0) return (Voltages[1] - Voltages[Voltages.Count - 1]);
+            if (Times.Count > 1 && Times[1] - Times[0] > 1.0) return (Voltages[1] - Voltages[Voltages.Count - 1]);
             // With fine sampling the drop is measured from the third point; two or fewer points
             // give 0.0.
             if (Voltages.Count > 2) return (Voltages[2] - Voltages[Voltages.Count - 1]); // data is in 1ms, not 1 s intervals
