@@ -39,7 +39,7 @@ namespace UHPC_Plot.UserControls
             try
             {
                 // Validate memory value
-                if (!double.TryParse(MinimumFreeMemoryTB.Text, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out double memoryValue))
+                if (!double.TryParse(MinimumFreeMemoryTB.Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double memoryValue))
                 {
                     DialogUtils.showModernErrorDialog("Invalid value for Minimum Free Memory. Please enter a valid number.");
                     return;
