@@ -20,8 +20,9 @@ namespace ElvaRo.WPF.SignalProcessing
         public static readonly DependencyProperty FrequencySineSweepsProperty = DependencyProperty.Register("FrequencySineSweeps", typeof(ObservableCollection<FrequencySineSweepComponent>), typeof(UserControlFrequencySineSweepTable), new PropertyMetadata(OnComponentsPropertyChanged));
 
         /// <summary>
-        /// The event subscription moves here and the old collection's rows are cleared. Rows are
-        /// otherwise created and removed in response to CollectionChanged notifications.
+        /// The event subscription moves here, the old collection's rows are cleared and the new
+        /// collection's items get rows. Rows are otherwise created and removed in response to
+        /// CollectionChanged notifications.
         /// </summary>
         private static void OnComponentsPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
@@ -38,6 +39,7 @@ namespace ElvaRo.WPF.SignalProcessing
             if (newData != null)
             {
                 newData.CollectionChanged += new NotifyCollectionChangedEventHandler(lookupTable.FrequencySineSweeps_CollectionChanged);
+                lookupTable.FrequencySineSweeps_CollectionChanged(newData, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, newData));
             }
         }
 

@@ -17,8 +17,8 @@ namespace ElvaRo.WPF.SignalProcessing
             new PropertyMetadata(
                 new PropertyChangedCallback(FrequencySineSweepsPropertyChanged)));
         /// <summary>
-        /// Rows are built only from collection change notifications after the collection is bound;
-        /// items already in the collection when it is assigned get no rows here.
+        /// Rows follow the collection's change notifications; items already in the collection when
+        /// it is assigned get their rows in FrequencySineSweepsPropertyChanged.
         /// </summary>
         public UserControlFrequencySineSweepTable()
         {
@@ -52,6 +52,7 @@ namespace ElvaRo.WPF.SignalProcessing
             if (newValue != null)
             {
                 newValue.CollectionChanged += new NotifyCollectionChangedEventHandler(userControlFrequencySineSweepTable.FrequencySineSweeps_CollectionChanged);
+                userControlFrequencySineSweepTable.FrequencySineSweeps_CollectionChanged(newValue, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, newValue));
             }
         }
         /// <summary>
