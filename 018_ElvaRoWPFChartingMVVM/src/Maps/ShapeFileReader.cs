@@ -425,6 +425,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             for (int j = 0; j < itemsToRead.Count; j++)
             {
                 num3 = itemsToRead[j];
+                if (polygonShapes.Count <= num3 || polygonShapes[num3].partCount == 0)
+                {
+                    continue;
+                }
                 List<byte[]> list3 = new List<byte[]>();
                 for (int i = 0; i < indicesToDisplay.Count; i++)
                 {
@@ -668,7 +672,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 if (0 <= valueIndex)
                 {
                     double result = 0.0;
-                    double.TryParse(encodingToUse.GetString(list4[valueIndex]), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out result);
+                    double.TryParse(encodingToUse.GetString(list4[valueIndex]), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
                     num = (float)result;
                 }
                 polylineItem.value = num;
@@ -764,7 +768,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             polylineShape.header = ReadRecordHeader();
             int startPosition = position;
             int num = ReadLittleEndianInt();
-            if (num == 0 && polylineShape.header.contentLength == 0)
+            if (num == 0 && polylineShape.header.contentLength == 2)
             {
                 return polylineShape;
             }
@@ -861,6 +865,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 {
                     return;
                 }
+                if (num == 0)
+                {
+                    list.Add(new PointItem());
+                    continue;
+                }
                 float num2 = (float)ReadDoubleLittleEndian();
                 float num3 = (float)ReadDoubleLittleEndian();
                 if (layerOffsets != null && (layerOffsets[layerIndex].X != 0.0 || layerOffsets[layerIndex].Y != 0.0))
@@ -885,11 +894,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 {
                     break;
                 }
-                if (0 < item.partCount)
-                {
-                    polygonShapes.Add(item);
-                }
-                else
+                polygonShapes.Add(item);
+                if (item.partCount == 0 && Debugger.IsAttached)
                 {
                     Debugger.Break();
                 }
@@ -901,7 +907,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             polygonShape.header = ReadRecordHeader();
             polygonShape.bounds = new double[4];
             int num = ReadLittleEndianInt();
-            if (num == 0 && polygonShape.header.contentLength == 0)
+            if (num == 0 && polygonShape.header.contentLength == 2)
             {
                 return polygonShape;
             }
@@ -1112,7 +1118,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 PolygonShape polygon = polygonItems[i].polygon;
                 for (int j = 0; j < polylineShape.parts.Length; j++)
                 {
-                    PointDouble2D[] array = polylineShape.parts[j];
+                    PointDouble2D[] array = polylineShape.parts[j] ?? new PointDouble2D[0];
                     foreach (PointDouble2D doubles in array)
                     {
                         if (!IsInsideBounds(polygon.bounds, doubles))

@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.Charting.FileIO
             for (int i = 0; i < recordIndexes.Count; i++)
             {
                 int recordIndex = recordIndexes[i];
-                if (m_polygonShapes.Count <= recordIndex)
+                if (m_polygonShapes.Count <= recordIndex || m_polygonShapes[recordIndex].PartCount == 0)
                 {
                     continue;
                 }
@@ -478,8 +478,8 @@ namespace ElvaRo.WPF.Charting.FileIO
                 polygon.Title = title;
                 polygon.FieldNames = fieldNames;
                 polygon.Color = color;
-                // The shape is taken at the record's index, which assumes no empty shapes were
-                // dropped before it.
+                // The shape is taken at the record's index; empty shapes are kept in the list so
+                // the positions match the records.
                 polygon.Shape = m_polygonShapes[recordIndex];
                 polygon.ValuesRaw = values;
                 // Clipping only applies when the clip layer has been read and is not null;
@@ -726,10 +726,10 @@ namespace ElvaRo.WPF.Charting.FileIO
                     if (widthFieldIndex >= 0)
                     {
                         double parsedWidth = 0d;
-                        // Parsing uses the invariant culture and allows only a decimal point, so
-                        // signs, spaces and thousands separators fail; a failed parse leaves a
-                        // width of 0.
-                        double.TryParse(m_textEncoding.GetString(values[widthFieldIndex]), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out parsedWidth);
+                        // Parsing uses the invariant culture and allows the spaces that pad dBase
+                        // numbers; thousands separators fail, and a failed parse leaves a width
+                        // of 0.
+                        double.TryParse(m_textEncoding.GetString(values[widthFieldIndex]), NumberStyles.Float, CultureInfo.InvariantCulture, out parsedWidth);
                         width = (float)parsedWidth;
                     }
                     polyline.Width = width;
@@ -975,11 +975,16 @@ namespace ElvaRo.WPF.Charting.FileIO
             {
                 ReadRecordHeader();
                 int shapeType = ReadInt32LittleEndian();
-                // Null-shape records (type 0) are still read as points, so point indexes stay
-                // aligned with the attribute records.
+                // Null-shape records (type 0) hold no coordinates; each adds an empty point, so
+                // point indexes stay aligned with the attribute records.
                 if (shapeType != 1 && shapeType != 0)
                 {
                     return;
+                }
+                if (shapeType == 0)
+                {
+                    points.Add(new PointItem());
+                    continue;
                 }
                 // Coordinates are narrowed to float here, before the offset is applied.
                 float x = (float)ReadDouble();
@@ -1011,13 +1016,10 @@ namespace ElvaRo.WPF.Charting.FileIO
                 {
                     break;
                 }
-                // Empty shapes are skipped; with a debugger attached the run breaks here to flag
-                // them.
-                if (shape.PartCount > 0)
-                {
-                    m_polygonShapes.Add(shape);
-                }
-                else if (Debugger.IsAttached)
+                // Empty shapes are kept so positions match the records; with a debugger attached
+                // the run breaks here to flag them.
+                m_polygonShapes.Add(shape);
+                if (shape.PartCount == 0 && Debugger.IsAttached)
                 {
                     Debugger.Break();
                 }

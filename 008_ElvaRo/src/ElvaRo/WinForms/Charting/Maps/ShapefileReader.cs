@@ -573,7 +573,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             for (int i = 0; i < listExcludedIndices.Count; i++)
             {
                 int iRecordIndex = listExcludedIndices[i];
-                if (this.m_listPolygonsSHP.Count <= iRecordIndex)
+                if (this.m_listPolygonsSHP.Count <= iRecordIndex || this.m_listPolygonsSHP[iRecordIndex].NumParts == 0)
                 {
                     continue;
                 }
@@ -1265,7 +1265,8 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         /// <summary>
         /// Reads polygon records in file order until the file length is reached or a record fails
-        /// to parse. Records with no parts, such as null shapes, are not added to the list.
+        /// to parse. Records with no parts, such as null shapes, are kept so that list positions
+        /// match the records.
         /// </summary>
         private void ReadPolygons(int layer)
         {
@@ -1277,14 +1278,10 @@ namespace ElvaRo.WinForms.Charting.Maps
                 {
                     break;
                 }
-                else if (0 < shape.NumParts)
+                this.m_listPolygonsSHP.Add(shape);
+                if (shape.NumParts == 0 && System.Diagnostics.Debugger.IsAttached)
                 {
-                    this.m_listPolygonsSHP.Add(shape);
-                }
-                else
-                {
-                    if (System.Diagnostics.Debugger.IsAttached)
-                        System.Diagnostics.Debugger.Break();
+                    System.Diagnostics.Debugger.Break();
                 }
             }
         }

@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.Charting.Maps
             for (int i = 0; i < listSelectedRecords.Count; i++)
             {
                 int iRecord = listSelectedRecords[i];
-                if (m_listPolygonsSHP.Count <= iRecord) continue;
+                if (m_listPolygonsSHP.Count <= iRecord || m_listPolygonsSHP[iRecord].NumParts == 0) continue;
                 List<byte[]> listRawFields = new List<byte[]>();
                 for (int j = 0; j < listSelectedFields.Count; j++)
                     if (listSelectedFields[j] < listRecords[iRecord].ValuesRaw.Count)
@@ -901,9 +901,8 @@ namespace ElvaRo.WPF.Charting.Maps
                 Polygon aPolygon = ReadPolygon(layer);
                 if (aPolygon != null)
                 {
-                    if (0 < aPolygon.NumParts)
-                        m_listPolygonsSHP.Add(aPolygon);
-                    else if (Debugger.IsAttached)
+                    m_listPolygonsSHP.Add(aPolygon);
+                    if (aPolygon.NumParts == 0 && Debugger.IsAttached)
                         Debugger.Break();
                 }
                 else
