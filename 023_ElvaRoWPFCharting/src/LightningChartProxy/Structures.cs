@@ -395,10 +395,9 @@ namespace LightningChartProxy
                     System.Drawing.Imaging.ImageLockMode.ReadOnly, ((System.Drawing.Image)lcBitmap).PixelFormat);
                 }
 
-                // The byte count uses the unpadded width, so for 32bpp only width * 4 * height
-                // bytes are copied. When Stride is larger, the rows in pixelBytes do not line up
-                // with the stride stored below.
-                int byteCount = bytesPerLine * ((System.Drawing.Image)lcBitmap).Height;
+                // The byte count uses the locked stride, so the rows in pixelBytes line up with
+                // the stride stored below.
+                int byteCount = bitmapData.Stride * ((System.Drawing.Image)lcBitmap).Height;
                 byte[] pixelBytes = new byte[byteCount];
 
                 // PixelFormat.Format8bppIndexed image format
