@@ -143,9 +143,9 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
             if (m_PreCalculatedPF == null || m_PreCalculatedPF.Length != PointCount)
                 m_PreCalculatedPF = new PointFloat[PointCount];
 
-            // Loops over PointCount rather than m_aPoints.Length, because the array may have spare
+            // Loops over iCount rather than m_aPoints.Length, because the array may have spare
             // capacity past the last valid point.
-            while (i < PointCount)
+            while (i < iCount)
             {
                 var p1 = m_aPoints[i];
                 //Get point coordinates in graph coordinate system, calculation is more accurate

@@ -214,8 +214,8 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
             RD_1E_POINT_ARRAY.SafeDispose(ref m_RD_stroke_data_local_line);
             RD_1E_POINT_ARRAY.SafeDispose(ref m_RD_points_data_local);
 
-            // The count is read once without the lock. A count larger than the array while points
-            // are appended would throw in the loop.
+            // The count is read once without the lock; the loop below uses only this count, so
+            // points appended meanwhile wait for the next draw.
             int iLen = m_iPointCount;
             PointFloat[] temp_data = null;
 
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                 this.m_PreCalculatedPF = new PointFloat[this.m_iPointCount];
             }
 
-            while (ptri < m_iPointCount)
+            while (ptri < iLen)
             {
                 SmithSeriesPoint p = m_aPoints[ptri];
                 // Each point is converted from its complex value to a screen position. The same
