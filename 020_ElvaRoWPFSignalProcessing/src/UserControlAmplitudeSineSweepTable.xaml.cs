@@ -20,8 +20,9 @@ namespace ElvaRo.WPF.SignalProcessing
         public static readonly DependencyProperty AmplitudeSineSweepsProperty = DependencyProperty.Register("AmplitudeSineSweeps", typeof(ObservableCollection<AmplitudeSineSweepComponent>), typeof(UserControlAmplitudeSineSweepTable), new PropertyMetadata(OnComponentsPropertyChanged));
 
         /// <summary>
-        /// Only the event subscription changes here. Rows are created and removed solely in
-        /// response to CollectionChanged notifications.
+        /// The event subscription moves here and the rows are rebuilt for the new collection.
+        /// Afterwards rows are created and removed solely in response to CollectionChanged
+        /// notifications.
         /// </summary>
         private static void OnComponentsPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {

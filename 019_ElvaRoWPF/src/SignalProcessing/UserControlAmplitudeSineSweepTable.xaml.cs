@@ -17,8 +17,8 @@ namespace ElvaRo.WPF.SignalProcessing
             new PropertyMetadata(
                 new PropertyChangedCallback(AmplitudeSineSweepsPropertyChanged)));
         /// <summary>
-        /// Rows are built only from collection change notifications after the collection is bound;
-        /// items already in the collection when it is assigned get no rows here.
+        /// Rows follow the collection's change notifications; items already in the collection when
+        /// it is assigned get their rows in AmplitudeSineSweepsPropertyChanged.
         /// </summary>
         public UserControlAmplitudeSineSweepTable()
         {

@@ -11,8 +11,8 @@ namespace ElvaRo.WPF.SignalProcessing
     internal partial class UserControlSineTable : UserControl
     {
         /// <summary>
-        /// Rows are created only from CollectionChanged notifications. Items already in a
-        /// collection when it is assigned get no rows here.
+        /// Rows are created from CollectionChanged notifications. Items already in a collection
+        /// when it is assigned get their rows in DataSource_ValueChanged.
         /// </summary>
         public static readonly DependencyProperty SinesProperty =
             DependencyProperty.Register("Sines", typeof(ObservableCollection<SineComponent>), typeof(UserControlSineTable), new PropertyMetadata(DataSource_ValueChanged));

@@ -56,8 +56,8 @@ namespace ElvaRo.WPF.SignalProcessing
 
 
         /// <summary>
-        /// Mirrors collection changes as rows. Only Add creates rows, so items present before
-        /// binding are not shown.
+        /// Mirrors collection changes as rows. Only Add creates rows; items present before
+        /// binding are passed in as one Add by SquaresChanged.
         /// </summary>
         void CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
