@@ -15,6 +15,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Tests
             var w = new BinaryWriter(body);
             for (int i = 0; i < squares.Length; i++)
             {
+                if (squares[i] == null) { BigEndian(w, i + 1); BigEndian(w, 2); w.Write(0); continue; }
                 double x0 = squares[i][0], y0 = squares[i][1], x1 = squares[i][2], y1 = squares[i][3];
                 BigEndian(w, i + 1); BigEndian(w, (44 + 4 + 16 * 5) / 2);
                 w.Write(5); w.Write(x0); w.Write(y0); w.Write(x1); w.Write(y1);

@@ -47,6 +47,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Tests
         }
 
         [Fact]
+        public void AnAreaAfterANullShapeIsReadWithItsOwnName()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "mvvm-nullshape")).FullName;
+            string shp = MapFiles.WritePolygons(dir, new[] { null, new double[] { 20, 5, 30, 15 } },
+                new[] { "NAME" }, new[] { new[] { "Empty" }, new[] { "Beta" } }, new[] { false, false });
+
+            var config = new MapConfiguration { m_strFileName = shp };
+            config.m_listLayers.Add(new LayerConfiguration
+            {
+                m_strName = "areas", m_layerType = MapLayer.LayerType.Land,
+                m_layerData = new PolygonConfiguration { m_iNameFieldIndex = 0, m_iColor1 = 7 },
+            });
+            var reader = new ShapeFileReader();
+            Assert.True(reader.ReadCachedShp(config));
+
+            // The null shape stands for the first row and gives no area; the square keeps "Beta".
+            var areas = reader.polygonLayers[0];
+            Assert.Equal(new[] { "Beta" }, areas.Select(a => a.itemName));
+            Assert.Equal(20.0, areas[0].polygon.parts[0][0].X);
+        }
+
+        [Fact]
         public void ConcaveRingIsCutIntoTrianglesThatCoverItOnceInEitherOrientation()
         {
             var converter = new MapConverter(true);

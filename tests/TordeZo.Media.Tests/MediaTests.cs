@@ -29,6 +29,19 @@ namespace TordeZo.Media.Tests
         }
 
         [Fact]
+        public void ParseSkipsFmtBytesBeyondTheFieldsItReads()
+        {
+            // A PCM fmt chunk of 18 bytes, carrying an extension size of 0.
+            byte[] data = WavBuilder.Pcm24(new int[8000]);
+            byte[] bytes = WavBuilder.Build(1, 1, 8000, 3, 24, data, "kn 97dB SPL", "2026-03-04", 0, new byte[2]);
+            var wave = new WaveFile();
+            wave.Parse(new BinaryReader(new MemoryStream(bytes)));
+
+            Assert.Equal("kn 97dB SPL", wave.Description);
+            Assert.Equal(bytes.Length - data.Length, wave.DataPosition);
+        }
+
+        [Fact]
         public void ParseRejectsFilesThatAreNotRiffWave()
         {
             byte[] bytes = WavBuilder.Build(1, 1, 8000, 3, 24, new byte[3]);

@@ -235,6 +235,27 @@ namespace UHPCPlot.Tests
         }
 
         [Fact]
+        public void OpenFile_StoresThePlaceholderForARowWithoutItsChamberTemperature()
+        {
+            List<string> rows = TwoCycles().Select(r => r + ",30").ToList();
+            rows[2] = TwoCycles()[2];
+            var (file, status) = Read(WriteFile("short.csv", rows, columns: Columns + ",Chamber Temperature"));
+
+            Assert.Equal(Enums.FileLoadStatus.OK, status);
+            Assert.Equal(-255d, file.RawColumns[(int)Enums.RawUHPCColumns.ChamberTemperature].DoubleData()[2]);
+        }
+
+        [Fact]
+        public void CycleSummary_FirstCycleStartingOnDischargeEndsTheChargeAtChargeMinusDischarge()
+        {
+            var cycle = new UHPCCycleSummary { StartsOnDischarge = true, DischargeTripCapacity = 5, DischargeEndCapacity = 5, ChargeTripCapacity = 6, ChargeEndCapacity = 6 };
+            cycle.CalculateCapacities(null);
+
+            Assert.Equal(-5, cycle.DischargeEndPointCapacity, 9);
+            Assert.Equal(1, cycle.ChargeEndPointCapacity, 9);
+        }
+
+        [Fact]
         public void OpenFile_TrimsLargeFilesButKeepsFlaggedRows()
         {
             UHPCFile.MaxDataPoints = 5;
