@@ -99,8 +99,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                 series.Add(m_listSampleDataBlockSeries[i]);
             }
 
-            var qutc = m_listFreeformPointLineSeries != null ? m_listFreeformPointLineSeries.Count : 0;
-            for (int i = qutc - 1; 0 <= i; --i)
+            var fplsc = m_listFreeformPointLineSeries != null ? m_listFreeformPointLineSeries.Count : 0;
+            for (int i = fplsc - 1; 0 <= i; --i)
             {// freeform point line series
                 series.Add(m_listFreeformPointLineSeries[i]);
             }
