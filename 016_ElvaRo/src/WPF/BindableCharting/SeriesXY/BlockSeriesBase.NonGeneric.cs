@@ -953,13 +953,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 double w = (maxX - minX) * 1.2;
                 double min = minX - w / 10;
-                int first = GetIndexBelowOrAtX(min, out var nn, out var numn);
-                nauaw = nn;
-                nauax = numn;
+                int first = GetIndexBelowOrAtX(min, out var blockIndex, out var indexInBlock);
+                nauaw = blockIndex;
+                nauax = indexInBlock;
                 double max = min + w;
-                int hit = GetIndexBelowOrAtX(max, out nn, out numn);
+                int hit = GetIndexBelowOrAtX(max, out blockIndex, out indexInBlock);
                 m_iPointCountToRender = hit - first + 1;
-                nauav = nn;
+                nauav = blockIndex;
             }
             else
             {
