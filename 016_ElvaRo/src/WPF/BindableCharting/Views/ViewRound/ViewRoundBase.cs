@@ -2325,14 +2325,14 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 
 			// The offset between margin and padded-area centers, with Y flipped, is divided by the
 			// radius at the new scale to give a unit-circle zoom center.
-			ElvaRo.RenderingDefinitions.PointFloat teho = m_rectfMarginArea.CenterWithOffset() - m_rectZoomPadArea.CenterWithOffset();
-			teho.Y *= -1;
-			ElvaRo.RenderingDefinitions.PointFloat temp2 = teho / (float)radius;
+			ElvaRo.RenderingDefinitions.PointFloat centerOffset = m_rectfMarginArea.CenterWithOffset() - m_rectZoomPadArea.CenterWithOffset();
+			centerOffset.Y *= -1;
+			ElvaRo.RenderingDefinitions.PointFloat zoomCenter = centerOffset / (float)radius;
 
 			// The scale is set before the center, so BeforePanning and Panned handlers already see
 			// the new scale.
 			bZoomChange |= SetZoomScale((float)zoomFactor);
-			SetZoomCenter(new PointUnitCircle(temp2.ToChart()));
+			SetZoomCenter(new PointUnitCircle(zoomCenter.ToChart()));
 		}
 
 		protected double CalcRadius(double zoomFactor, AxisRoundBase axis) {
