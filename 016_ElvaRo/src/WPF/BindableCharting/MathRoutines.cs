@@ -1409,39 +1409,39 @@ namespace ElvaRo.WPF.BindableCharting
           p3_2 = resultMatrix2[2];
           p4_2 = resultMatrix2[3];
 
-          RenderingDefinitions.PointFloat vysledek;
+          RenderingDefinitions.PointFloat intersection;
           //finding out, whether if at least one side of  rectangle 1 intersects with at least one side of rectangle 2
-          if (LineIntersection(p1_1, p2_1, p1_2, p2_2, out vysledek))
+          if (LineIntersection(p1_1, p2_1, p1_2, p2_2, out intersection))
             return true;
-          if (LineIntersection(p2_1, p3_1, p1_2, p2_2, out vysledek))
+          if (LineIntersection(p2_1, p3_1, p1_2, p2_2, out intersection))
             return true;
-          if (LineIntersection(p3_1, p4_1, p1_2, p2_2, out vysledek))
+          if (LineIntersection(p3_1, p4_1, p1_2, p2_2, out intersection))
             return true;
-          if (LineIntersection(p4_1, p1_1, p1_2, p2_2, out vysledek))
+          if (LineIntersection(p4_1, p1_1, p1_2, p2_2, out intersection))
             return true;
-          if (LineIntersection(p1_1, p2_1, p2_2, p3_2, out vysledek))
+          if (LineIntersection(p1_1, p2_1, p2_2, p3_2, out intersection))
             return true;
-          if (LineIntersection(p2_1, p3_1, p2_2, p3_2, out vysledek))
+          if (LineIntersection(p2_1, p3_1, p2_2, p3_2, out intersection))
             return true;
-          if (LineIntersection(p3_1, p4_1, p2_2, p3_2, out vysledek))
+          if (LineIntersection(p3_1, p4_1, p2_2, p3_2, out intersection))
             return true;
-          if (LineIntersection(p4_1, p1_1, p2_2, p3_2, out vysledek))
+          if (LineIntersection(p4_1, p1_1, p2_2, p3_2, out intersection))
             return true;
-          if (LineIntersection(p1_1, p2_1, p3_2, p4_2, out vysledek))
+          if (LineIntersection(p1_1, p2_1, p3_2, p4_2, out intersection))
             return true;
-          if (LineIntersection(p2_1, p3_1, p3_2, p4_2, out vysledek))
+          if (LineIntersection(p2_1, p3_1, p3_2, p4_2, out intersection))
             return true;
-          if (LineIntersection(p3_1, p4_1, p3_2, p4_2, out vysledek))
+          if (LineIntersection(p3_1, p4_1, p3_2, p4_2, out intersection))
             return true;
-          if (LineIntersection(p4_1, p1_1, p3_2, p4_2, out vysledek))
+          if (LineIntersection(p4_1, p1_1, p3_2, p4_2, out intersection))
             return true;
-          if (LineIntersection(p1_1, p2_1, p4_2, p1_2, out vysledek))
+          if (LineIntersection(p1_1, p2_1, p4_2, p1_2, out intersection))
             return true;
-          if (LineIntersection(p2_1, p3_1, p4_2, p1_2, out vysledek))
+          if (LineIntersection(p2_1, p3_1, p4_2, p1_2, out intersection))
             return true;
-          if (LineIntersection(p3_1, p4_1, p4_2, p1_2, out vysledek))
+          if (LineIntersection(p3_1, p4_1, p4_2, p1_2, out intersection))
             return true;
-          if (LineIntersection(p4_1, p1_1, p4_2, p1_2, out vysledek))
+          if (LineIntersection(p4_1, p1_1, p4_2, p1_2, out intersection))
             return true;
           // No edge crossing can still mean one rectangle lies wholly inside the other, so
           // containment is checked both ways.
