@@ -1982,7 +1982,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 
       if (fMinDistToCamera < float.MaxValue)
       {
-        dxsxzAssign(ref minDistance, fMinDistToCamera);
+        AssignMinimumDistance(ref minDistance, fMinDistToCamera);
         return true;
       }
 
@@ -1992,7 +1992,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
     /// <summary>
     /// Assigns the minimum distance.
     /// </summary>
-    private static void dxsxzAssign(ref float target, float value)
+    private static void AssignMinimumDistance(ref float target, float value)
     {
       target = value;
     }
