@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
         /// </summary>
         public ZoomPanOptionsPie3D()
         {
-            this.indprivate_init();
+            this.InitializeInstance();
         }
 
         #endregion Public constructor
@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
         {
             // Stored after the base constructor has run; the parameterless constructor leaves it unset.
             this.m_owner = owner;
-            this.indprivate_init();
+            this.InitializeInstance();
         }
 
         #endregion Public constructor with owner
@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
 
         #region Private constructor
 
-        private void indprivate_init()
+        private void InitializeInstance()
         {
             // Object initialization.
         }
