@@ -52,15 +52,15 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         internal ValueTitle3DBar(IChartNode owner, FontUsage fontUsage) : base(owner, fontUsage)
         {
             // Runs after the base constructor, so m_worldOffset exists when construction ends.
-            m_construct();
+            Construct();
         }
 
         /// <summary>
         /// Constructor helper.
         /// </summary>
-        private void m_construct()
+        private void Construct()
         {
-            m_ioCreateOffset();
+            CreateWorldOffset();
         }
         #region IDisposable
         /// <summary>
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         /// <summary>
         /// Creates offset object.
         /// </summary>
-        private void m_ioCreateOffset()
+        private void CreateWorldOffset()
         {
             if (m_worldOffset != null)
             {
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         /// <summary>
         /// Setter for member. Manages disposition if required.
         /// </summary>
-        private void m_ioSetWorldOffset(PointDoubleXYZ newOffset)
+        private void SetWorldOffset(PointDoubleXYZ newOffset)
         {
             // Re-assigning the current offset keeps it from being disposed; null is replaced by a
             // new zero offset, so WorldOffset does not return null after a set.
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             }
             else
             {
-                m_ioCreateOffset();
+                CreateWorldOffset();
             }
         }
 
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         public PointDoubleXYZ WorldOffset
         {
             get { return m_worldOffset; }
-            set { m_ioSetWorldOffset(value); InvalidateChart(0); }
+            set { SetWorldOffset(value); InvalidateChart(0); }
         }
     }
 }
