@@ -111,14 +111,14 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         /// </summary>
         internal TitleBase(IChartNode owner, FontUsage fontUsage) : base(owner)
         {
-            // Must be assigned before m_construct, because CreateFont reads it.
+            // Must be assigned before Construct, because CreateFont reads it.
             m_fontUsage = fontUsage;
-            m_construct();
+            Construct();
         }
         /// <summary>
         /// Constructor helper.
         /// </summary>
-        private void m_construct()
+        private void Construct()
         {
             CreateShadow();
             CreateFont();
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             bool modified = base.SetSubNodeOwners(ownerNode);
             if (m_shadow == null)
             {
-                m_construct();
+                Construct();
                 modified = true;
             }
             else
