@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 		#region Serialization
 		[OnDeserialized()]
-		private void m_OnDeserializedMethod(StreamingContext notUsed)
+		private void OnDeserialized(StreamingContext notUsed)
 		{
 			// The rendering colours are not serialized and are rebuilt from the UI colours.
 			SetColor(m_colorUI);
