@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                     // m_webRequest to detect that it has been superseded.
                     par.request = m_webRequest;
                     m_fetchStatus = Tile.FetchStatus.Requesting;
-                    m_webRequest.BeginGetResponse(new AsyncCallback(m_webRequestCallback), par);
+                    m_webRequest.BeginGetResponse(new AsyncCallback(OnWebResponse), par);
                 }
             }
             catch (Exception)
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                     m_bCanceled = false;
                     par.request = m_webRequest;
                     m_fetchStatus = Tile.FetchStatus.Requesting;
-                    m_webRequest.BeginGetResponse(new AsyncCallback(m_webRequestCallback), par);
+                    m_webRequest.BeginGetResponse(new AsyncCallback(OnWebResponse), par);
                 }
             }
             catch (Exception)
@@ -559,7 +559,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
         /// Runs on a thread-pool thread when the response arrives. Every path ends either in
         /// TileReady with AddToCache true or in TileFetchFailure.
         /// </summary>
-        private void m_webRequestCallback(IAsyncResult ar)
+        private void OnWebResponse(IAsyncResult ar)
         {
             HttpWebResponse httpWResp = null;
             try
