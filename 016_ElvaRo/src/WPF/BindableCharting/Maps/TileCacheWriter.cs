@@ -154,10 +154,10 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             // The timer is created stopped. It is armed only through RestartFetchingTimer and acts
             // as a watchdog: if no tile reports back within 5 s, the next batch is requested
             // anyway.
-            m_timer = new System.Threading.Timer(m_timerRestartFetching);
+            m_timer = new System.Threading.Timer(OnFetchingTimeout);
         }
 
-        private void m_timerRestartFetching(object o)
+        private void OnFetchingTimeout(object o)
         {
             // Disarm the timer first so a new batch does not trigger a second timeout while it is
             // being queued.
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                 return false;
 
             if (m_timer == null)
-                m_timer = new System.Threading.Timer(m_timerRestartFetching);
+                m_timer = new System.Threading.Timer(OnFetchingTimeout);
 
             // m_strCacheFolder already ends in a backslash, so this path contains a doubled
             // separator. Windows accepts it. The tile file name is built from this string.
