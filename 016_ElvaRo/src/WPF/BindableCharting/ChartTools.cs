@@ -457,11 +457,11 @@ namespace ElvaRo.WPF.BindableCharting
             return center;
         }
 
-        internal static double RoundToNearestLog(double d, double baseee)
+        internal static double RoundToNearestLog(double d, double logBase)
         {
-            double log = Math.Log(d, baseee);
-            double v1 = Math.Pow(baseee, (int)Math.Floor(log));
-            double v2 = Math.Pow(baseee, (int)Math.Ceiling(log));
+            double log = Math.Log(d, logBase);
+            double v1 = Math.Pow(logBase, (int)Math.Floor(log));
+            double v2 = Math.Pow(logBase, (int)Math.Ceiling(log));
 
             return d - v1 < v2 - d ? v1 : v2;
         }
