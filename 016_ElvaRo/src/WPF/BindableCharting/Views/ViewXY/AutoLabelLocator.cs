@@ -2342,16 +2342,16 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 
 						if (iYAxis != null && iXAxis != null)
 						{
-							double dtemp;
+							double xValue;
 							// The drawn position is stored back as axis values, raised to the axis
 							// minimum if below it. Locked and print layouts read this form
 							// location.
-							iXAxis.CoordToValue((int)pnLocation.X, out dtemp, false, true);
-							if (dtemp < iXAxis.m_dMinimum) dtemp = iXAxis.m_dMinimum;
-							double dtemp2;
-							iYAxis.CoordToValue(pnLocation.Y, out dtemp2, true);
-							if (dtemp2 < iYAxis.m_dMinimum) dtemp2 = iYAxis.m_dMinimum;
-							autoLabelItem.m_locationFormAsValues = new PointDouble2D(dtemp, dtemp2);
+							iXAxis.CoordToValue((int)pnLocation.X, out xValue, false, true);
+							if (xValue < iXAxis.m_dMinimum) xValue = iXAxis.m_dMinimum;
+							double yValue;
+							iYAxis.CoordToValue(pnLocation.Y, out yValue, true);
+							if (yValue < iYAxis.m_dMinimum) yValue = iYAxis.m_dMinimum;
+							autoLabelItem.m_locationFormAsValues = new PointDouble2D(xValue, yValue);
 						}
 
 						if (PointInsideGraph(pnLocation) == false)
