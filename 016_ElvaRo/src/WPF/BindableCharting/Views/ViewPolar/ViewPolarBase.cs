@@ -597,9 +597,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
             // 90.9 becomes 100.
             double zoomedRange = zoomIn ? range / zoomMultiplier : range * zoomMultiplier;
             double iAmplitude;
-            double dumm;
+            double angle;
             // Only the amplitude under the cursor is used; the angle output is discarded.
-            axis.CoordToValue(iCoordX, iCoordY, outerRadius, out dumm, out iAmplitude, false);
+            axis.CoordToValue(iCoordX, iCoordY, outerRadius, out angle, out iAmplitude, false);
             double amplitudePosition;
             #region Beginupdate
             // Raises the begin/end update count under the rendering lock so the SetRange below is
