@@ -108,7 +108,7 @@ namespace Ralrarex.Plugins.Devices.MultiAdapter
                 {
                     // SMI errors are mapped by their numeric code. Any other failure is wrapped
                     // together with the method name.
-                    throw CommunicationErrorHandler.CreateException((int) ex.ErrorCode);
+                    throw CommunicationErrorHandler.CreateException(ex.ErrorCode);
                 }
                 catch (Exception ex)
                 {
@@ -130,7 +130,7 @@ namespace Ralrarex.Plugins.Devices.MultiAdapter
                 }
                 catch (SmiException ex)
                 {
-                    throw CommunicationErrorHandler.CreateException((int) ex.ErrorCode);
+                    throw CommunicationErrorHandler.CreateException(ex.ErrorCode);
                 }
                 catch (Exception ex)
                 {
@@ -150,7 +150,7 @@ namespace Ralrarex.Plugins.Devices.MultiAdapter
                 }
                 catch (SmiException ex)
                 {
-                    throw CommunicationErrorHandler.CreateException((int) ex.ErrorCode);
+                    throw CommunicationErrorHandler.CreateException(ex.ErrorCode);
                 }
                 catch (Exception ex)
                 {
@@ -220,7 +220,7 @@ namespace Ralrarex.Plugins.Devices.MultiAdapter
             }
             catch (SmiException ex)
             {
-                throw CommunicationErrorHandler.CreateException((int) ex.ErrorCode);
+                throw CommunicationErrorHandler.CreateException(ex.ErrorCode);
             }
             catch (Exception ex)
             {
@@ -323,7 +323,7 @@ namespace Ralrarex.Plugins.Devices.MultiAdapter
         private Event MapEvent(SmiIolEvent smiEvent)
         {
             return new Event(MapMode(smiEvent.IolEventMode()), MapInstance(smiEvent.IolEventInstance()),
-                MapType(smiEvent.IolEventType()), (int) smiEvent.EventCode, DateTime.Now);
+                MapType(smiEvent.IolEventType()), smiEvent.EventCode, DateTime.Now);
         }
 
         private Ralrarex.Common.Devices.IoLink.EventType MapType(SmiIolEvent.EvType iolEventType)
