@@ -70,7 +70,7 @@ namespace CyreNia.Behaviour
                     // DragEnter; this only fires on entering an item, so scrolling happens as
                     // items are crossed.
                     double tolerance = 30;
-                    double verticalPos = e.GetPosition((IInputElement)AssociatedObject).Y;
+                    double verticalPos = e.GetPosition(AssociatedObject).Y;
                     if (verticalPos > AssociatedObject.ActualHeight - tolerance)
                     {
                         sv.ScrollToVerticalOffset(sv.VerticalOffset+20);

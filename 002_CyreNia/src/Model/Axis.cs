@@ -103,7 +103,7 @@ namespace CyreNia.Model
     /// Constructor with axisProperties set - Name defaults to null and number will be set to the default
     /// </summary>
     /// <param name="axisProperties"></param>
-    public Axis (AxisProperties axisProperties) : this ((string) null, 1, axisProperties)
+    public Axis (AxisProperties axisProperties) : this (null, 1, axisProperties)
     {
     }
 

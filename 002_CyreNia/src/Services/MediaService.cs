@@ -73,7 +73,7 @@ namespace CyreNia.Services
 
         public TimeSpan Position => HasMedia ? player.Position : TimeSpan.Zero;
 
-        public TimeSpan? Duration => HasMedia && player.NaturalDuration.HasTimeSpan ? player.NaturalDuration.TimeSpan : (TimeSpan?)null;
+        public TimeSpan? Duration => HasMedia && player.NaturalDuration.HasTimeSpan ? player.NaturalDuration.TimeSpan : null;
 
         public void Open(string path)
         {

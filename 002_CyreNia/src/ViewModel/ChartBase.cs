@@ -383,7 +383,7 @@ namespace CyreNia.ViewModel
 
 
                     //Increase the X position for the next legendbox by using the width of the current legendbox
-                    xPos = xPos + (int)chart.MeasureText(m.Label.Text, m.Label.Font).X + 25;
+                    xPos = xPos + chart.MeasureText(m.Label.Text, m.Label.Font).X + 25;
                 }
 
             }
