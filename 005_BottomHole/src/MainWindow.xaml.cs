@@ -661,7 +661,7 @@ namespace BottomHole
                 if (lcuWell.ViewXY.PointLineSeries.Count == 0) return;
                 for (int k = lcuWell.ViewXY.PointLineSeries.Count - 1; k >= 0; k--)
                 {
-                    if (((PointLineSeriesBase)lcuWell.ViewXY.PointLineSeries[k]).PointCount > 0)
+                    if (lcuWell.ViewXY.PointLineSeries[k].PointCount > 0)
                     {
                         RefreshBHCValue();
                         SolveSurfaceConcentrationAndDateTimeAndDischarge();
@@ -1523,7 +1523,7 @@ namespace BottomHole
 
         private void AddCustomTick(SeriesPoint point)
         {
-            var axisTick = new CustomAxisTick(lcuWell.ViewXY.YAxes[0], point.Y, dmslib.ConvertDouble.ToDouble((double)point.X, nrOfImportantDigits).ToString());
+            var axisTick = new CustomAxisTick(lcuWell.ViewXY.YAxes[0], point.Y, dmslib.ConvertDouble.ToDouble(point.X, nrOfImportantDigits).ToString());
             lcuWell.ViewXY.YAxes[0].CustomTicks.Add(axisTick);
             lcuWell.ViewXY.YAxes[0].InvalidateCustomTicks();
         }
@@ -1561,7 +1561,7 @@ namespace BottomHole
             int serieNr = 0;
             if (FindPointAtYValue(lcuWell.ViewXY.YAxes[0].Minimum, out point, out serieNr))
             {
-                lblBHChannelValue.Content = dmslib.ConvertDouble.ToDouble((double)point.X, nrOfImportantDigits).ToString();
+                lblBHChannelValue.Content = dmslib.ConvertDouble.ToDouble(point.X, nrOfImportantDigits).ToString();
                 rctColors.ArrowPosition = point.X;
             }
             else
@@ -1577,13 +1577,13 @@ namespace BottomHole
             // a range of 20 to 60 and surface 10, it is at 70.
             if (FindPointAtYValue(lcuWell.ViewXY.YAxes[0].Maximum + wellParameters.SurfaceVolume, out point, out serieNr))
             {
-                lblSurfaceChannelValue.Content = dmslib.ConvertDouble.ToDouble((double)point.X, nrOfImportantDigits).ToString();
+                lblSurfaceChannelValue.Content = dmslib.ConvertDouble.ToDouble(point.X, nrOfImportantDigits).ToString();
                 DateTime dateTime = DateTime.ParseExact((string)point.Tag, dateTimeFormat, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
                 lblCurrentDataTime.Content = dateTime.ToString("T");
 
-                lblDischargeTotal.Content = dmslib.ConvertDouble.ToDouble((double)point.Y, nrOfImportantDigits).ToString();
+                lblDischargeTotal.Content = dmslib.ConvertDouble.ToDouble(point.Y, nrOfImportantDigits).ToString();
                 if (point.Y > (wellParameters.SurfaceVolume + wellParameters.WellboreVolume))
-                    lblBHDischargeTotal.Content = dmslib.ConvertDouble.ToDouble((double)point.Y - (wellParameters.SurfaceVolume + wellParameters.WellboreVolume), nrOfImportantDigits).ToString();
+                    lblBHDischargeTotal.Content = dmslib.ConvertDouble.ToDouble(point.Y - (wellParameters.SurfaceVolume + wellParameters.WellboreVolume), nrOfImportantDigits).ToString();
                 else
                     lblBHDischargeTotal.Content = "-";
             }
@@ -1729,7 +1729,7 @@ namespace BottomHole
             }
             SelectChannels selChan = new SelectChannels(dbList, ldData, mainData, serverIpList,
                 primaryServer, secondaryServer, selectedDbIndex, selectedJobIndex, useModifiedData, !lockCreatingData, createNewChannels, dictionary);
-            selChan.Owner = (Window)this;
+            selChan.Owner = this;
             if (selChan.ShowWindow(out selectedDbIndex, out selectedJobIndex, out useModifiedData, out createNewChannels))
             {
                 // The volume unit follows the discharge channel's unit, so the well volumes are
