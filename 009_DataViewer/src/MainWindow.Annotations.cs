@@ -55,7 +55,7 @@ namespace DataViewer
             annotation.LocationCoordinateSystem = CoordinateSystem.ScreenCoordinates;
             annotation.LocationScreenCoords = new PointDoubleXY((float)(ResizeWindow.GetWindowCoordinates(this).Width / 2.0f), (float)(ResizeWindow.GetWindowCoordinates(this).Height / 4.0f));
             annotation.Sizing = AnnotationXYSizing.ScreenCoordinates;
-            annotation.TextStyle.Font = new WpfFont(System.Drawing.FontFamily.GenericMonospace, (double)ldData.chartViewSettings.AnnotationFontSize, System.Drawing.FontStyle.Regular);
+            annotation.TextStyle.Font = new WpfFont(System.Drawing.FontFamily.GenericMonospace, ldData.chartViewSettings.AnnotationFontSize, System.Drawing.FontStyle.Regular);
             annotation.Text = "";
             annotation.AllowTargetMove = false;
             annotation.AllowRotate = false;
@@ -541,7 +541,7 @@ namespace DataViewer
                 iAv++;
             }
             // If no point lies in [xStart, xEnd], length is 0 and the result is NaN (0.0 / 0).
-            average = average / (double)length;
+            average = average / length;
 
             return average;
         }

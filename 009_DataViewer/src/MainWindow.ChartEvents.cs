@@ -124,7 +124,7 @@ namespace DataViewer
                     ucTimeAndValueBox.SetForeground(System.Windows.Media.Brushes.Black);
                 }
 
-                ucCrossPointTimeAndValue.SetColor(new SolidColorBrush((System.Windows.Media.Color)chart.ViewXY.PointLineSeries[selectedSerie].LineStyle.Color));
+                ucCrossPointTimeAndValue.SetColor(new SolidColorBrush(chart.ViewXY.PointLineSeries[selectedSerie].LineStyle.Color));
 
                 ucCrossPointTimeAndValue.Visibility = Visibility.Visible;
             }
@@ -162,7 +162,7 @@ namespace DataViewer
                         // The cast assumes every point line series here derives from
                         // ProgressiveSingleLineSeriesBase. SolveYValueAtXValue can return a Y span
                         // at one X, so the midpoint of YMin and YMax stands in for it.
-                        LineSeriesValueSolveResult valueSolveResult = ((ProgressiveSingleLineSeriesBase)chart.ViewXY.PointLineSeries[i]).SolveYValueAtXValue(theNearestPointValueX0);
+                        LineSeriesValueSolveResult valueSolveResult = chart.ViewXY.PointLineSeries[i].SolveYValueAtXValue(theNearestPointValueX0);
 
                         if (valueSolveResult.SolveStatus == LineSeriesSolveStatus.Ok)
                         {

@@ -297,7 +297,7 @@ namespace DataViewer
                         {
                             tag = channels[i].unitConnection + channels[i].channelName
                             ,
-                            lineColor = (Color)(((Brush)brush).GetValue(SolidColorBrush.ColorProperty))
+                            lineColor = (Color)(brush.GetValue(SolidColorBrush.ColorProperty))
                             ,
                             lineThickness = MyGlobals.DefaultLineThickness
                         });

@@ -305,7 +305,7 @@ namespace DataViewer
                                         if (modifiedData)
                                         {
                                             if (channelList[i].isBinary)
-                                                value = (int)db.ReadModifiedData<int>(channelList[i].identifier, channelList[i].unitConnection, idList[k]);
+                                                value = db.ReadModifiedData<int>(channelList[i].identifier, channelList[i].unitConnection, idList[k]);
                                             else
                                                 value = db.ReadModifiedData<float>(channelList[i].identifier, channelList[i].unitConnection, idList[k]);
                                         }
@@ -347,7 +347,7 @@ namespace DataViewer
                                         if (modifiedData)
                                         {
                                             if (channelList[l].isBinary)
-                                                value = (int)db.ReadModifiedData<int>(channelList[l].identifier, channelList[l].unitConnection, idList[k]);
+                                                value = db.ReadModifiedData<int>(channelList[l].identifier, channelList[l].unitConnection, idList[k]);
                                             else
                                                 value = db.ReadModifiedData<float>(channelList[l].identifier, channelList[l].unitConnection, idList[k]);
                                         }

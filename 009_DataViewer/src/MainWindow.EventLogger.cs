@@ -589,7 +589,7 @@ namespace DataViewer
                         SaveSettings();
                     }
 
-                    annotationList.TextStyle.Font = new WpfFont(System.Drawing.FontFamily.GenericMonospace, (float)ldData.chartViewSettings.AnnotationFontSize, System.Drawing.FontStyle.Regular);
+                    annotationList.TextStyle.Font = new WpfFont(System.Drawing.FontFamily.GenericMonospace, ldData.chartViewSettings.AnnotationFontSize, System.Drawing.FontStyle.Regular);
 
                     string tempStr = "";
                     int maxCounter = 0;
