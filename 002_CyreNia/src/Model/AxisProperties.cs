@@ -529,11 +529,10 @@ namespace CyreNia.Model
             // Some extra leeway here to prevent rounding errors at the outer edges of the range. 
             if (range <= max * (1.0 + 1e-9)) return null;
 
-            string axisProperties = ErrorStrings.PositionRangeTooLarge;
+            string format = ErrorStrings.PositionRangeTooLarge;
             // The format arguments are {0} the maximum in units, {1} the unit name, and {2} the
             // turn limit used.
-            string message = string.Format(axisProperties, max, UnitName, analog ? MaxAnalogTurns : MaxControllerTurns);
-            return message;
+            return string.Format(format, max, UnitName, analog ? MaxAnalogTurns : MaxControllerTurns);
         }
         
         protected override string PositionRangeError(object o, bool signed)

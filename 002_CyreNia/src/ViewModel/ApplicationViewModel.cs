@@ -392,8 +392,7 @@ namespace CyreNia.ViewModel
 
             if (dataService.SelectedProject == null || !Caretaker.Instance.HasKey(dataService.SelectedProject.Id)) return false;
             var saveMementoEq = Caretaker.Instance.GetMemento(dataService.SelectedProject.Id).Equals(new ProjectMemento(dataService.SelectedProject));
-            var ret = !saveMementoEq;
-            return ret;
+            return !saveMementoEq;
         }
 
         public bool ConfirmClose()

@@ -124,8 +124,7 @@ namespace CyreNia.ViewModel
                     var connected = dataService.SelectedShow.Profiles.FirstOrDefault(x => x.Axis.IsConnected);
                     if (connected != null)
                     { 
-                        var state = !this.isRecording;
-                        return state;
+                        return !this.isRecording;
                     }
                 }
                 return false;
