@@ -717,7 +717,6 @@ namespace DataViewer
 
         private string GetCVQuery(List<ChannelViewType> channels, int firstIndexInGroup, int lastIndexInGroup, DateTime startDt, int count)
         {
-            string ret = "";
             string channelNames = "";
             for (int i = firstIndexInGroup; i <= lastIndexInGroup; i++)
                 channelNames += string.Format(",[{0}],[{1}]", EscapeSqlIdentifier(channels[i].channelName), EscapeSqlIdentifier(channels[i].channelName + "_1"));
@@ -725,16 +724,13 @@ namespace DataViewer
             string dataTable = DB.GetDataTableName(channels[firstIndexInGroup].identifier, channels[firstIndexInGroup].unitConnection);
             // Rows are taken after startDt in Id order, limited to count, with a value column and
             // a "_1" column per channel.
-            ret = string.Format("select top {0} Id,DateTime{1} from [{2}] where DateTime > '{3}' order by Id", count, channelNames, EscapeSqlIdentifier(dataTable), DateTimeFunction.ConvertToSqlFormat(startDt));
-            return ret;
+            return string.Format("select top {0} Id,DateTime{1} from [{2}] where DateTime > '{3}' order by Id", count, channelNames, EscapeSqlIdentifier(dataTable), DateTimeFunction.ConvertToSqlFormat(startDt));
         }
 
         private string GetCVQueryTop1(List<ChannelViewType> channels, int firstIndexInGroup)
         {
-            string ret = "";
             string dataTable = DB.GetDataTableName(channels[firstIndexInGroup].identifier, channels[firstIndexInGroup].unitConnection);
-            ret = string.Format("select top 1 Id,DateTime from [{0}] order by Id desc", EscapeSqlIdentifier(dataTable));
-            return ret;
+            return string.Format("select top 1 Id,DateTime from [{0}] order by Id desc", EscapeSqlIdentifier(dataTable));
         }
     }
 }
