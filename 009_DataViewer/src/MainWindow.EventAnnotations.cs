@@ -76,7 +76,7 @@ namespace DataViewer
             {
                 ev.annotation.Text = ev.eventData.eventID;
                 ev.annotation.SizeScreenCoords.Height = GetEventAnnotationBaseHeight();
-                ev.annotation.SizeScreenCoords.Width = 40;
+                ev.annotation.SizeScreenCoords.Width = EVENTS_ANN_WIDTH_STYLE_0;
             }
             else //Draw the text list or in vertical/horizontal direction.
             {
@@ -92,7 +92,7 @@ namespace DataViewer
                 }
 
                 // There is a 4 pixel gap between lines, so three lines give 3 * base height + 8.
-                float height = texts.Count * GetEventAnnotationBaseHeight() + (texts.Count - 1) * 4;
+                float height = texts.Count * GetEventAnnotationBaseHeight() + (texts.Count - 1) * EVENTS_ANN_DISTANCE;
                 float width = 1;
                 foreach (string text in texts)
                 {
@@ -154,7 +154,7 @@ namespace DataViewer
                                     // Each collision moves the annotation down one line height
                                     // plus the 4 pixel gap, matching the line spacing used in the
                                     // size calculation.
-                                    tempStartYCoord += GetEventAnnotationBaseHeight() + 4;
+                                    tempStartYCoord += GetEventAnnotationBaseHeight() + EVENTS_ANN_DISTANCE;
                                     if (!chart.ViewXY.YAxes[0].CoordToValue(tempStartYCoord, out y, true))
                                     {
                                         // Both branches break out to restart the scan of j from
@@ -238,7 +238,7 @@ namespace DataViewer
             while (tempCoordHeight < coordHeight)
             {
                 cordHeights.Add(tempCoordHeight);
-                tempCoordHeight += GetAnnotationBaseHeight((float)ann.TextStyle.Font.Size) + 4;
+                tempCoordHeight += GetAnnotationBaseHeight((float)ann.TextStyle.Font.Size) + EVENTS_ANN_DISTANCE;
             }
             // Null is returned when the height is smaller than half a line, and CheckIfCover then
             // treats it as no collision.

@@ -525,14 +525,14 @@ namespace DataViewer
                             annotationList.LocationScreenCoords.X = (float)ldData.chartViewSettings.EventListPosition[0];
 
                         if (ldData.chartViewSettings.EventListPosition[1] < margin.Top || ldData.chartViewSettings.EventListPosition[1] + annotationList.SizeScreenCoords.Height > margin.Bottom)
-                            annotationList.LocationScreenCoords.Y = (float)(margin.Top + 10 + GetEventAnnotationBaseHeight() + 4);
+                            annotationList.LocationScreenCoords.Y = (float)(margin.Top + 10 + GetEventAnnotationBaseHeight() + EVENTS_ANN_DISTANCE);
                         else
                             annotationList.LocationScreenCoords.Y = (float)ldData.chartViewSettings.EventListPosition[1];
                     }
                     else
                     {
                         annotationList.LocationScreenCoords.X = (float)(margin.Left + 0.005 * (margin.Right - margin.Left));
-                        annotationList.LocationScreenCoords.Y = (float)(margin.Top + 10 + GetEventAnnotationBaseHeight() + 4);
+                        annotationList.LocationScreenCoords.Y = (float)(margin.Top + 10 + GetEventAnnotationBaseHeight() + EVENTS_ANN_DISTANCE);
                     }
 
                     
@@ -577,7 +577,7 @@ namespace DataViewer
                     if (annotationList.LocationScreenCoords.X < margin.Left || annotationList.LocationScreenCoords.Y < margin.Top)
                     {
                         annotationList.LocationScreenCoords.X = (float)(margin.Left + 0.005 * (margin.Right - margin.Left));
-                        annotationList.LocationScreenCoords.Y = (float)(margin.Top + 10 + GetEventAnnotationBaseHeight() + 4);
+                        annotationList.LocationScreenCoords.Y = (float)(margin.Top + 10 + GetEventAnnotationBaseHeight() + EVENTS_ANN_DISTANCE);
                     }
 
                     // The settings are saved only when the position actually changed, so a refresh
