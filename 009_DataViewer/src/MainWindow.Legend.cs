@@ -518,7 +518,7 @@ namespace DataViewer
         /// <summary>
         /// HIDE OR SHOW THE SELECTED SERIES FROM THE CHART
         /// </summary>
-        private void ShowOrHideSerie2(object sender)
+        private void ShowOrHideSerieFromValueBox(object sender)
         {
             // Only acts in chart view. The sender must be a ucValueBox whose Tag is a legend key.
             if (dataViewerOption != Constants.CHARTVIEW) return;

@@ -60,7 +60,7 @@ namespace DataViewer
                 if (mousePos.X > point1.X - (0.5 * closestElement.Width) && mousePos.X < point1.X + (1.5 * closestElement.Width) &&
                     mousePos.Y > point1.Y && mousePos.Y < point1.Y + closestElement.Height)
                 {
-                    ShowOrHideSerie2(closestElement);
+                    ShowOrHideSerieFromValueBox(closestElement);
                     return;
                 }
             }
