@@ -27,7 +27,6 @@ namespace DMS
     public ExportOfflineJobs(CloudExport cloudExport, dmslib.MainData mainData, List<JobResponse> jobsToExport, dct.LngDictionary dictionary)
     {
       this.cloudExport = cloudExport;
-      CancellationToken token= cts.Token;
       this.mainData = mainData;
       this.jobsToExport = jobsToExport;
       this.dictionary = dictionary;
