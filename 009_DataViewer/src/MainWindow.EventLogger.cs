@@ -452,9 +452,6 @@ namespace DataViewer
 
             }            
 
-            double yMax = chart.ViewXY.YAxes[0].Maximum - chart.ViewXY.YAxes[0].Minimum;
-
-
             // Callouts sit 10 px below the top of the graph margin rectangle.
             float height2 = (float)chart.ViewXY.GetMarginsRect(true).Top + 10;
 

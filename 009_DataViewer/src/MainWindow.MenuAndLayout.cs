@@ -457,7 +457,6 @@ namespace DataViewer
         private void cmXAxisSetZero_Click(object sender, RoutedEventArgs e)
         {            
             if (!ldData.chartViewSettings.axisX.durationMode) return;
-            Point mousePossition = Mouse.GetPosition(canvas);
             try
             {
                 DateTime dt = DateTime.Now;

@@ -35,8 +35,6 @@ namespace DataViewer
             else
                 Title = titleFromArguments + " - " + allSettings.channelList[0].jobName;
 
-            List<ChannelViewType> cvt = allSettings.channelList;
-
             ChartViewSettingsType cvst = allSettings.chartViewSettings;
 
             lblTitle.Content = allSettings.WindowTitle;
