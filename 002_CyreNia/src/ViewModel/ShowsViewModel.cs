@@ -352,13 +352,13 @@ namespace CyreNia.ViewModel
                     {
                         // If the removed show was selected, selection moves to the item before it.
                         // Removing the first item gives -1, and then nothing is reselected.
-                        var index2 = -1;
+                        var indexToSelect = -1;
                         // ToList takes a copy so items can be removed from sti while iterating the
                         // matches.
                         foreach (var si in sti.Where(x => x.Show.Id.Equals(show.Id)).ToList())
                         {
                             if (si.IsSelected)
-                                index2 = sti.IndexOf(si) - 1;
+                                indexToSelect = sti.IndexOf(si) - 1;
                             si.IsSelected = false;
                             sti.Remove(si);
                         }
@@ -371,8 +371,8 @@ namespace CyreNia.ViewModel
                             break;
                         }
 
-                        if (index2 >= 0 && index2 < sti.Count)
-                            sti[index2].IsSelected = true;
+                        if (indexToSelect >= 0 && indexToSelect < sti.Count)
+                            sti[indexToSelect].IsSelected = true;
                     }
                     break;
             }
