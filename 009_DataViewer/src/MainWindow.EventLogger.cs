@@ -123,18 +123,18 @@ namespace DataViewer
                 // during the loop.
                 for (int i = this.eventListWithAnnotations.Count-1; i >= 0 ; i--)
                 {
-                    int index2 = -1;
+                    int matchIndex = -1;
 
                     if(this.eventListWithAnnotations[i].eventData != null)
                     {
                         // A marker only matches when the database ID, the time and the text are
                         // all equal, so an event edited in the log is removed here and added again
                         // further down.
-                        index2 = currentEvents.FindIndex(x => x.databaseID == this.eventListWithAnnotations[i].eventData.databaseID && x.Datetime == this.eventListWithAnnotations[i].eventData.Datetime && x.Text == this.eventListWithAnnotations[i].eventData.Text);
+                        matchIndex = currentEvents.FindIndex(x => x.databaseID == this.eventListWithAnnotations[i].eventData.databaseID && x.Datetime == this.eventListWithAnnotations[i].eventData.Datetime && x.Text == this.eventListWithAnnotations[i].eventData.Text);
                       
-                        if(index2!= -1)
+                        if(matchIndex!= -1)
                         {
-                            if(currentEvents[index2].Deleted == true)
+                            if(currentEvents[matchIndex].Deleted == true)
                             {
                                 RemoveEvent(this.eventListWithAnnotations[i]);
                                 shouldRefreshAnnotations = true;
@@ -143,7 +143,7 @@ namespace DataViewer
 
                         // This can call RemoveEvent a second time for an entry the Deleted branch
                         // has already removed. List.Remove on a missing item just returns false.
-                        if (currentEvents.Count == 0 || index2 == -1)
+                        if (currentEvents.Count == 0 || matchIndex == -1)
                         {
                             RemoveEvent(this.eventListWithAnnotations[i]);
                             shouldRefreshAnnotations = true;
@@ -453,10 +453,10 @@ namespace DataViewer
             }            
 
             // Callouts sit 10 px below the top of the graph margin rectangle.
-            float height2 = (float)chart.ViewXY.GetMarginsRect(true).Top + 10;
+            float startYCoord = (float)chart.ViewXY.GetMarginsRect(true).Top + 10;
 
-            SetAnnotationsSizeAndStyle(this.eventListWithAnnotations, height2, ldData.chartViewSettings.EventAnnotationStyle);
-            SetAnnotationPosition(this.eventListWithAnnotations, height2, ldData.chartViewSettings.EventAnnotationStyle);
+            SetAnnotationsSizeAndStyle(this.eventListWithAnnotations, startYCoord, ldData.chartViewSettings.EventAnnotationStyle);
+            SetAnnotationPosition(this.eventListWithAnnotations, startYCoord, ldData.chartViewSettings.EventAnnotationStyle);
 
             UpdateEventAnnotationList(ldData.chartViewSettings.EventAnnotationStyle);
 
