@@ -517,7 +517,7 @@ namespace CyreNia.Services
 		    // UI, so the work is queued to the dispatcher thread.
 		    if (dispatcher != null && !dispatcher.CheckAccess())
 		    {
-		        dispatcher.BeginInvoke((Action) (() => AddFoundConnections(res)));
+		        dispatcher.BeginInvoke(() => AddFoundConnections(res));
                 return;
             }
 

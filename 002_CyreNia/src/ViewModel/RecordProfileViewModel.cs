@@ -186,10 +186,10 @@ namespace CyreNia.ViewModel
                         // If the user cancels, the field keeps its old value. The deferred
                         // notification pushes that value back to the bound checkbox after the
                         // current binding update has finished.
-                        Application.Current.Dispatcher.BeginInvoke((Action)(() =>
+                        Application.Current.Dispatcher.BeginInvoke(() =>
                         {
                             RaisePropertyChanged("IsSelected");
-                        }));
+                        });
                         return;
                     }
                     selectedCheck = false;
