@@ -80,9 +80,7 @@ namespace DataViewer
             }
             else //Draw the text list or in vertical/horizontal direction.
             {
-                string temp = GetEventText(ev.eventData, false);
-
-                ev.annotation.Text = temp;
+                ev.annotation.Text = GetEventText(ev.eventData, false);
                 StringReader str = new StringReader(ev.annotation.Text);
                 string line = "";
                 List<string> texts = new List<string>();

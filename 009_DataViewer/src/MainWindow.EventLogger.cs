@@ -665,10 +665,10 @@ namespace DataViewer
                     tempLine += " " + line + Environment.NewLine;
                 else
                 {
-                    string temp3 = ev.SenderName + ", ";
-                    temp3 += dictionary.Translate(ev.TypeOfEvent.ToString()) + ", ";
-                    temp3 += dictionary.Translate(ev.EventState.ToString());
-                    tempLine += " " + temp3 + ". " + line + Environment.NewLine;
+                    string details = ev.SenderName + ", ";
+                    details += dictionary.Translate(ev.TypeOfEvent.ToString()) + ", ";
+                    details += dictionary.Translate(ev.EventState.ToString());
+                    tempLine += " " + details + ". " + line + Environment.NewLine;
                 }
 
                 text += tempLine;
