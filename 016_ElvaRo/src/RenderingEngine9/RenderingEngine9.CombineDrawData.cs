@@ -18,32 +18,32 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 	//MakeMultiColorRectListDrawData
 	public override RenderingEngine.DrawData MakeMultiColorRectListDrawData(PointFloat[] centerPoints, float width, float height, float borderWidth, float angle, Shape shape, GradientFillPoint gradientFill, Direction linearGradientDirection, ColorRD color1, ColorRD color2, ColorRD color3, ColorRD colorBorder, int[] primaryColors)
 	{
-		FastColored2DVertexDirectX[] array = null;
-		int num = centerPoints.Length;
-		int num2 = 4;
+		FastColored2DVertexDirectX[] vertices = null;
+		int markerCount = centerPoints.Length;
+		int cornerCount = 4;
 		// Scale by half the size so the unit square from -1 to 1 spans exactly width by height,
 		// e.g. width 10 gives corners at x = -5 and x = +5.
-		SharpDX.Matrix left = SharpDX.Matrix.Scaling(width / 2f, height / 2f, 0f);
+		SharpDX.Matrix scaling = SharpDX.Matrix.Scaling(width / 2f, height / 2f, 0f);
 		// The angle is in degrees and is negated before conversion to radians, so a positive angle
 		// turns the marker the other way from RotationZ's positive direction; 90 degrees becomes
 		// -PI/2.
-		SharpDX.Matrix right = SharpDX.Matrix.RotationZ((0f - angle) * 3.1415927f / 180f);
+		SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ((0f - angle) * 3.1415927f / 180f);
 		// Corner offsets from the marker centre, in the order (1,-1), (1,1), (-1,1), (-1,-1), so
 		// consecutive entries share an edge and entry 3 closes back to entry 0.
-		SharpDX.Vector2[] array2 = new SharpDX.Vector2[num2];
-		array2[0].X = 1f;
-		array2[0].Y = -1f;
-		array2[1].X = 1f;
-		array2[1].Y = 1f;
-		array2[2].X = -1f;
-		array2[2].Y = 1f;
-		array2[3].X = -1f;
-		array2[3].Y = -1f;
+		SharpDX.Vector2[] cornerOffsets = new SharpDX.Vector2[cornerCount];
+		cornerOffsets[0].X = 1f;
+		cornerOffsets[0].Y = -1f;
+		cornerOffsets[1].X = 1f;
+		cornerOffsets[1].Y = 1f;
+		cornerOffsets[2].X = -1f;
+		cornerOffsets[2].Y = 1f;
+		cornerOffsets[3].X = -1f;
+		cornerOffsets[3].Y = -1f;
 		// The offsets are computed once and added to every centre, so every marker shares the same
 		// size and rotation.
-		for (int i = 0; i < num2; i++)
+		for (int i = 0; i < cornerCount; i++)
 		{
-			array2[i] = SharpDX.Vector2.TransformCoordinate(array2[i], left * right);
+			cornerOffsets[i] = SharpDX.Vector2.TransformCoordinate(cornerOffsets[i], scaling * rotation);
 		}
 		// Linear, unfilled and single-colour markers need two triangles each; only a radial
 		// gradient with two distinct colours takes the four-triangle fan below.
@@ -51,30 +51,30 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 		{
 			// Triangle one uses corners 3, 0 and 2, triangle two uses corners 0, 1 and 2; they
 			// share the diagonal from corner 0 to corner 2.
-			float x = array2[3].X;
-			float x2 = array2[0].X;
-			float x3 = array2[2].X;
-			float y = array2[3].Y;
-			float y2 = array2[0].Y;
-			float y3 = array2[2].Y;
-			float x4 = array2[0].X;
-			float x5 = array2[1].X;
-			float x6 = array2[2].X;
-			float y4 = array2[0].Y;
-			float y5 = array2[1].Y;
-			float y6 = array2[2].Y;
-			int num3 = 2;
-			int num4 = 3;
+			float x = cornerOffsets[3].X;
+			float x2 = cornerOffsets[0].X;
+			float x3 = cornerOffsets[2].X;
+			float y = cornerOffsets[3].Y;
+			float y2 = cornerOffsets[0].Y;
+			float y3 = cornerOffsets[2].Y;
+			float x4 = cornerOffsets[0].X;
+			float x5 = cornerOffsets[1].X;
+			float x6 = cornerOffsets[2].X;
+			float y4 = cornerOffsets[0].Y;
+			float y5 = cornerOffsets[1].Y;
+			float y6 = cornerOffsets[2].Y;
+			int trianglesPerMarker = 2;
+			int verticesPerTriangle = 3;
 			// Six vertices per marker: two triangles of three vertices, so 100 markers need 600
 			// vertices.
-			array = new FastColored2DVertexDirectX[centerPoints.Length * num3 * num4];
-			int num5 = 0;
+			vertices = new FastColored2DVertexDirectX[centerPoints.Length * trianglesPerMarker * verticesPerTriangle];
+			int vertexIndex = 0;
 			int color;
 			// argb holds color2 until a marker without a gradient replaces it. Once replaced it is
 			// never restored, so later markers keep the previous marker's primary colour as their
 			// second colour.
 			int argb = color2.ToArgb();
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < markerCount; j++)
 			{
 				// primaryColors is indexed per centre point and must be at least as long as
 				// centerPoints; color1 and color3 are not used for fill colours.
@@ -123,65 +123,65 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 				}
 				// The two shared diagonal corners (0 and 2) get the same colour in both triangles,
 				// so the two halves blend without a seam.
-				array[num5].X = centerPoints[j].X + x;
-				array[num5].Y = centerPoints[j].Y + y;
-				array[num5].Color = color2Triangle;
-				num5++;
-				array[num5].X = centerPoints[j].X + x2;
-				array[num5].Y = centerPoints[j].Y + y2;
-				array[num5].Color = color2Triangle2;
-				num5++;
-				array[num5].X = centerPoints[j].X + x3;
-				array[num5].Y = centerPoints[j].Y + y3;
-				array[num5].Color = color3Triangle;
-				num5++;
-				array[num5].X = centerPoints[j].X + x4;
-				array[num5].Y = centerPoints[j].Y + y4;
-				array[num5].Color = color2Triangle2;
-				num5++;
-				array[num5].X = centerPoints[j].X + x5;
-				array[num5].Y = centerPoints[j].Y + y5;
-				array[num5].Color = color3Triangle2;
-				num5++;
-				array[num5].X = centerPoints[j].X + x6;
-				array[num5].Y = centerPoints[j].Y + y6;
-				array[num5].Color = color3Triangle;
-				num5++;
+				vertices[vertexIndex].X = centerPoints[j].X + x;
+				vertices[vertexIndex].Y = centerPoints[j].Y + y;
+				vertices[vertexIndex].Color = color2Triangle;
+				vertexIndex++;
+				vertices[vertexIndex].X = centerPoints[j].X + x2;
+				vertices[vertexIndex].Y = centerPoints[j].Y + y2;
+				vertices[vertexIndex].Color = color2Triangle2;
+				vertexIndex++;
+				vertices[vertexIndex].X = centerPoints[j].X + x3;
+				vertices[vertexIndex].Y = centerPoints[j].Y + y3;
+				vertices[vertexIndex].Color = color3Triangle;
+				vertexIndex++;
+				vertices[vertexIndex].X = centerPoints[j].X + x4;
+				vertices[vertexIndex].Y = centerPoints[j].Y + y4;
+				vertices[vertexIndex].Color = color2Triangle2;
+				vertexIndex++;
+				vertices[vertexIndex].X = centerPoints[j].X + x5;
+				vertices[vertexIndex].Y = centerPoints[j].Y + y5;
+				vertices[vertexIndex].Color = color3Triangle2;
+				vertexIndex++;
+				vertices[vertexIndex].X = centerPoints[j].X + x6;
+				vertices[vertexIndex].Y = centerPoints[j].Y + y6;
+				vertices[vertexIndex].Color = color3Triangle;
+				vertexIndex++;
 			}
 		}
 		else
 		{
-			int color4;
-			int argb2 = color2.ToArgb();
+			int centerColor;
+			int outerColor = color2.ToArgb();
 			// The radial fan has four triangles per marker, one per edge, at three vertices each,
 			// so 12 vertices per marker.
-			array = new FastColored2DVertexDirectX[num * num2 * 3];
-			int num6 = 0;
-			for (int k = 0; k < num; k++)
+			vertices = new FastColored2DVertexDirectX[markerCount * cornerCount * 3];
+			int fanVertexIndex = 0;
+			for (int k = 0; k < markerCount; k++)
 			{
-				color4 = primaryColors[k];
-				for (int l = 0; l < num2; l++)
+				centerColor = primaryColors[k];
+				for (int l = 0; l < cornerCount; l++)
 				{
 					// The fan centre carries the marker's primary colour and the outer corners
 					// carry color2, so the gradient runs outward from the centre.
-					array[num6].X = centerPoints[k].X;
-					array[num6].Y = centerPoints[k].Y;
-					array[num6].Color = color4;
-					num6++;
-					array[num6].X = centerPoints[k].X + array2[l].X;
-					array[num6].Y = centerPoints[k].Y + array2[l].Y;
-					array[num6].Color = argb2;
-					num6++;
+					vertices[fanVertexIndex].X = centerPoints[k].X;
+					vertices[fanVertexIndex].Y = centerPoints[k].Y;
+					vertices[fanVertexIndex].Color = centerColor;
+					fanVertexIndex++;
+					vertices[fanVertexIndex].X = centerPoints[k].X + cornerOffsets[l].X;
+					vertices[fanVertexIndex].Y = centerPoints[k].Y + cornerOffsets[l].Y;
+					vertices[fanVertexIndex].Color = outerColor;
+					fanVertexIndex++;
 					// Wrap from the last corner back to corner 0 to close the fourth edge.
-					int num7 = l + 1;
-					if (l == num2 - 1)
+					int nextCorner = l + 1;
+					if (l == cornerCount - 1)
 					{
-						num7 = 0;
+						nextCorner = 0;
 					}
-					array[num6].X = centerPoints[k].X + array2[num7].X;
-					array[num6].Y = centerPoints[k].Y + array2[num7].Y;
-					array[num6].Color = argb2;
-					num6++;
+					vertices[fanVertexIndex].X = centerPoints[k].X + cornerOffsets[nextCorner].X;
+					vertices[fanVertexIndex].Y = centerPoints[k].Y + cornerOffsets[nextCorner].Y;
+					vertices[fanVertexIndex].Color = outerColor;
+					fanVertexIndex++;
 				}
 			}
 		}
@@ -191,11 +191,11 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 		// only one of the two arrays is filled.
 		if (!m_bFastVerticesSupported)
 		{
-			drawDataDirectX.PrimitiveVertices = ConvertFastVerticesToVertices(array);
+			drawDataDirectX.PrimitiveVertices = ConvertFastVerticesToVertices(vertices);
 		}
 		else
 		{
-			drawDataDirectX.FastPrimitiveVertices = array;
+			drawDataDirectX.FastPrimitiveVertices = vertices;
 		}
 		return drawDataDirectX;
 	}
