@@ -230,8 +230,8 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 			}
 			return drawData;
 		}
-		RenderingEngine.DrawData drawData2 = null;
-		List<RenderingEngine.DrawData> list = new List<RenderingEngine.DrawData>();
+		RenderingEngine.DrawData target = null;
+		List<RenderingEngine.DrawData> appended = new List<RenderingEngine.DrawData>();
 		// The first valid entry becomes the target that the others are appended to. When
 		// disposeOldDDs is false, that target is a copy, so the caller's objects are left
 		// untouched.
@@ -241,56 +241,56 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 			{
 				continue;
 			}
-			RenderingEngine.DrawData drawData3 = listDatum as RenderingEngine.DrawData;
+			RenderingEngine.DrawData entry = listDatum as RenderingEngine.DrawData;
 			// Null and invalid entries are skipped and never disposed here.
-			if (drawData3 == null || !drawData3.IsValid(false))
+			if (entry == null || !entry.IsValid(false))
 			{
 				continue;
 			}
-			if (drawData2 == null)
+			if (target == null)
 			{
 				if (disposeOldDDs)
 				{
-					drawData2 = drawData3;
+					target = entry;
 				}
 				else
 				{
-					drawData2 = drawData3.Copy();
+					target = entry.Copy();
 				}
 			}
 			else
 			{
-				list.Add(drawData3);
+				appended.Add(entry);
 			}
 		}
 		if (disposeOldDDs)
 		{
 			listData.Clear();
 		}
-		if (drawData2 == null)
+		if (target == null)
 		{
 			return null;
 		}
-		if (list.Count == 0)
+		if (appended.Count == 0)
 		{
-			return drawData2;
+			return target;
 		}
 		// The merge assumes all entries share the target's concrete type and buffer kind. A
 		// foreach cast to DrawDataDirectX throws InvalidCastException for any other kind, and the
 		// outer catch then disposes the target and returns null.
-		if (drawData2 is DrawDataDirectX)
+		if (target is DrawDataDirectX)
 		{
-			DrawDataType type = ((DrawDataDirectX)drawData2).Type;
-			DrawDataDirectX drawDataDirectX = (DrawDataDirectX)drawData2;
+			DrawDataType type = ((DrawDataDirectX)target).Type;
+			DrawDataDirectX drawDataDirectX = (DrawDataDirectX)target;
 			try
 			{
 				if (type == DrawDataType.LineListPrimitives || type == DrawDataType.LineStripPrimitives || type == DrawDataType.TriangleListPrimitives || type == DrawDataType.Dots)
 				{
-					int num = drawDataDirectX.VerticeCount;
-					// num2 is the write offset, starting at the target's existing vertex count;
-					// num becomes the total after appending.
-					int num2 = num;
-					foreach (DrawDataDirectX item in list)
+					int totalVertexCount = drawDataDirectX.VerticeCount;
+					// writeOffset starts at the target's existing vertex count;
+					// totalVertexCount becomes the total after appending.
+					int writeOffset = totalVertexCount;
+					foreach (DrawDataDirectX item in appended)
 					{
 						if (item != null)
 						{
@@ -298,12 +298,12 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 							{
 								if (item.FastPrimitiveVertices != null)
 								{
-									num += item.FastPrimitiveVertices.Length;
+									totalVertexCount += item.FastPrimitiveVertices.Length;
 								}
 							}
 							else if (item.PrimitiveVertices != null)
 							{
-								num += item.PrimitiveVertices.Length;
+								totalVertexCount += item.PrimitiveVertices.Length;
 							}
 						}
 					}
@@ -314,11 +314,11 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 					{
 						if (m_bFastVerticesSupported)
 						{
-							Array.Resize(ref drawDataDirectX.FastPrimitiveVertices, num);
+							Array.Resize(ref drawDataDirectX.FastPrimitiveVertices, totalVertexCount);
 						}
 						else
 						{
-							Array.Resize(ref drawDataDirectX.PrimitiveVertices, num);
+							Array.Resize(ref drawDataDirectX.PrimitiveVertices, totalVertexCount);
 						}
 					}
 					catch (OutOfMemoryException)
@@ -328,11 +328,11 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 						{
 							if (m_bFastVerticesSupported)
 							{
-								Array.Resize(ref drawDataDirectX.FastPrimitiveVertices, num);
+								Array.Resize(ref drawDataDirectX.FastPrimitiveVertices, totalVertexCount);
 							}
 							else
 							{
-								Array.Resize(ref drawDataDirectX.PrimitiveVertices, num);
+								Array.Resize(ref drawDataDirectX.PrimitiveVertices, totalVertexCount);
 							}
 						}
 						catch (OutOfMemoryException)
@@ -341,14 +341,14 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 							drawDataDirectX.Dispose();
 							if (disposeOldDDs)
 							{
-								list.DisposeAllAndClear();
+								appended.DisposeAllAndClear();
 							}
 							return null;
 						}
 					}
 					// Vertex arrays are concatenated in list order with no index remapping, which
 					// works because these primitive types are drawn unindexed.
-					foreach (DrawDataDirectX item2 in list)
+					foreach (DrawDataDirectX item2 in appended)
 					{
 						if (item2 == null || item2 == drawDataDirectX)
 						{
@@ -358,40 +358,40 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 						{
 							if (item2.FastPrimitiveVertices != null)
 							{
-								int num3 = item2.FastPrimitiveVertices.Length;
-								Array.Copy(item2.FastPrimitiveVertices, 0, drawDataDirectX.FastPrimitiveVertices, num2, num3);
-								num2 += num3;
+								int fastVertexCount = item2.FastPrimitiveVertices.Length;
+								Array.Copy(item2.FastPrimitiveVertices, 0, drawDataDirectX.FastPrimitiveVertices, writeOffset, fastVertexCount);
+								writeOffset += fastVertexCount;
 							}
 						}
 						else if (item2.PrimitiveVertices != null)
 						{
-							int num4 = item2.PrimitiveVertices.Length;
-							Array.Copy(item2.PrimitiveVertices, 0, drawDataDirectX.PrimitiveVertices, num2, num4);
-							num2 += num4;
+							int vertexCount = item2.PrimitiveVertices.Length;
+							Array.Copy(item2.PrimitiveVertices, 0, drawDataDirectX.PrimitiveVertices, writeOffset, vertexCount);
+							writeOffset += vertexCount;
 						}
 					}
 				}
 				else if (type == DrawDataType.LinesDxLine || type == DrawDataType.LineStripDxLine)
 				{
-					int num5 = drawDataDirectX.VerticeCount;
-					int num6 = num5;
-					foreach (DrawDataDirectX item3 in list)
+					int totalLineVertexCount = drawDataDirectX.VerticeCount;
+					int lineWriteOffset = totalLineVertexCount;
+					foreach (DrawDataDirectX item3 in appended)
 					{
 						if (item3 != null && item3.DxLineVertices != null)
 						{
-							num5 += item3.DxLineVertices.Length;
+							totalLineVertexCount += item3.DxLineVertices.Length;
 						}
 					}
 					try
 					{
-						Array.Resize(ref drawDataDirectX.DxLineVertices, num5);
+						Array.Resize(ref drawDataDirectX.DxLineVertices, totalLineVertexCount);
 					}
 					catch (OutOfMemoryException)
 					{
 						GC.Collect();
 						try
 						{
-							Array.Resize(ref drawDataDirectX.DxLineVertices, num5);
+							Array.Resize(ref drawDataDirectX.DxLineVertices, totalLineVertexCount);
 						}
 						catch (OutOfMemoryException)
 						{
@@ -399,42 +399,42 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 							drawDataDirectX.Dispose();
 							if (disposeOldDDs)
 							{
-								list.DisposeAllAndClear();
+								appended.DisposeAllAndClear();
 							}
 							return null;
 						}
 					}
-					foreach (DrawDataDirectX item4 in list)
+					foreach (DrawDataDirectX item4 in appended)
 					{
 						if (item4 != null && item4.DxLineVertices != null)
 						{
-							int num7 = item4.DxLineVertices.Length;
-							Array.Copy(item4.DxLineVertices, 0, drawDataDirectX.DxLineVertices, num6, num7);
-							num6 += num7;
+							int lineVertexCount = item4.DxLineVertices.Length;
+							Array.Copy(item4.DxLineVertices, 0, drawDataDirectX.DxLineVertices, lineWriteOffset, lineVertexCount);
+							lineWriteOffset += lineVertexCount;
 						}
 					}
 				}
 				else if (type == DrawDataType.TexturedTriangleListPrimitives)
 				{
-					int num8 = drawDataDirectX.VerticeCount;
-					int num9 = num8;
-					foreach (DrawDataDirectX item5 in list)
+					int totalTextureVertexCount = drawDataDirectX.VerticeCount;
+					int textureWriteOffset = totalTextureVertexCount;
+					foreach (DrawDataDirectX item5 in appended)
 					{
 						if (item5 != null && item5.TextureVertices != null)
 						{
-							num8 += item5.TextureVertices.Length;
+							totalTextureVertexCount += item5.TextureVertices.Length;
 						}
 					}
 					try
 					{
-						Array.Resize(ref drawDataDirectX.TextureVertices, num8);
+						Array.Resize(ref drawDataDirectX.TextureVertices, totalTextureVertexCount);
 					}
 					catch (OutOfMemoryException)
 					{
 						GC.Collect();
 						try
 						{
-							Array.Resize(ref drawDataDirectX.TextureVertices, num8);
+							Array.Resize(ref drawDataDirectX.TextureVertices, totalTextureVertexCount);
 						}
 						catch (OutOfMemoryException)
 						{
@@ -442,18 +442,18 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 							drawDataDirectX.Dispose();
 							if (disposeOldDDs)
 							{
-								list.DisposeAllAndClear();
+								appended.DisposeAllAndClear();
 							}
 							return null;
 						}
 					}
-					foreach (DrawDataDirectX item6 in list)
+					foreach (DrawDataDirectX item6 in appended)
 					{
 						if (item6 != null && item6.TextureVertices != null)
 						{
-							int num10 = item6.TextureVertices.Length;
-							Array.Copy(item6.TextureVertices, 0, drawDataDirectX.TextureVertices, num9, num10);
-							num9 += num10;
+							int textureVertexCount = item6.TextureVertices.Length;
+							Array.Copy(item6.TextureVertices, 0, drawDataDirectX.TextureVertices, textureWriteOffset, textureVertexCount);
+							textureWriteOffset += textureVertexCount;
 						}
 					}
 				}
@@ -467,50 +467,50 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 			{
 				if (disposeOldDDs)
 				{
-					foreach (DrawDataDirectX item7 in list)
+					foreach (DrawDataDirectX item7 in appended)
 					{
 						if (item7 != null)
 						{
 							item7.Dispose();
 						}
 					}
-					list.Clear();
+					appended.Clear();
 				}
-				list = null;
+				appended = null;
 			}
 			return drawDataDirectX;
 		}
-		if (drawData2 is DrawData3DDirectX)
+		if (target is DrawData3DDirectX)
 		{
-			_ = ((DrawData3DDirectX)drawData2).Type;
-			DrawData3DDirectX drawData3DDirectX = (DrawData3DDirectX)drawData2;
+			_ = ((DrawData3DDirectX)target).Type;
+			DrawData3DDirectX drawData3DDirectX = (DrawData3DDirectX)target;
 			try
 			{
-				int num11 = drawData3DDirectX.PrimitiveCount;
-				int num12 = drawData3DDirectX.IndexCount;
-				int primCountStart = num11;
-				int idxCountStart = num12;
-				foreach (DrawData3DDirectX item8 in list)
+				int totalPrimitiveCount = drawData3DDirectX.PrimitiveCount;
+				int totalIndexCount = drawData3DDirectX.IndexCount;
+				int primCountStart = totalPrimitiveCount;
+				int idxCountStart = totalIndexCount;
+				foreach (DrawData3DDirectX item8 in appended)
 				{
 					if (item8 != null)
 					{
-						num11 += item8.PrimitiveCount;
-						num12 += item8.IndexCount;
+						totalPrimitiveCount += item8.PrimitiveCount;
+						totalIndexCount += item8.IndexCount;
 					}
 				}
 				// The primitive type comes from the first appended item rather than from the
 				// target, so all items are expected to match.
-				Type primitiveType = ((DrawData3DDirectX)list[0]).GetPrimitiveType();
+				Type primitiveType = ((DrawData3DDirectX)appended[0]).GetPrimitiveType();
 				try
 				{
-					drawData3DDirectX.ResizeByType(primitiveType, num11, num12);
+					drawData3DDirectX.ResizeByType(primitiveType, totalPrimitiveCount, totalIndexCount);
 				}
 				catch (OutOfMemoryException)
 				{
 					GC.Collect();
 					try
 					{
-						drawData3DDirectX.ResizeByType(primitiveType, num11, num12);
+						drawData3DDirectX.ResizeByType(primitiveType, totalPrimitiveCount, totalIndexCount);
 					}
 					catch (OutOfMemoryException)
 					{
@@ -518,14 +518,14 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 						drawData3DDirectX.Dispose();
 						if (disposeOldDDs)
 						{
-							list.Clear();
+							appended.Clear();
 						}
 						return null;
 					}
 				}
 				// Items with no primitives are skipped so their index counts do not shift the
 				// following offsets.
-				foreach (DrawData3DDirectX item9 in list)
+				foreach (DrawData3DDirectX item9 in appended)
 				{
 					if (item9 != null && item9.PrimitiveCount > 0)
 					{
@@ -544,16 +544,16 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 			{
 				if (disposeOldDDs)
 				{
-					foreach (DrawData3DDirectX item10 in list)
+					foreach (DrawData3DDirectX item10 in appended)
 					{
 						if (item10 != null)
 						{
 							item10.Dispose();
 						}
 					}
-					list.Clear();
+					appended.Clear();
 				}
-				list = null;
+				appended = null;
 			}
 			return drawData3DDirectX;
 		}
