@@ -562,7 +562,7 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 
 	/// <summary>
 	/// Merges indexed 3D data into the first entry, disposing every other entry before copying from
-	/// it; list holds the same references, so the copy reads from disposed objects.
+	/// it; entries holds the same references, so the copy reads from disposed objects.
 	/// </summary>
 	private RenderingEngine.DrawData CombineDrawData(List<DrawData3DDirectX> listData)
 	{
@@ -580,10 +580,10 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 			listData.Clear();
 			return result;
 		}
-		List<DrawData3DDirectX> list = new List<DrawData3DDirectX>();
+		List<DrawData3DDirectX> entries = new List<DrawData3DDirectX>();
 		foreach (object listDatum in listData)
 		{
-			list.Add(listDatum as DrawData3DDirectX);
+			entries.Add(listDatum as DrawData3DDirectX);
 		}
 		for (int i = 1; i < listData.Count; i++)
 		{
@@ -591,54 +591,54 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 		}
 		listData.Clear();
 		listData = null;
-		DrawData3DDirectX drawData3DDirectX = list[0];
-		int count = list.Count;
-		int num = 0;
-		if (drawData3DDirectX.Type == DrawDataType3D.TriangleListPrimitives || drawData3DDirectX.Type == DrawDataType3D.LineListPrimitives)
+		DrawData3DDirectX target = entries[0];
+		int count = entries.Count;
+		int totalIndexCount = 0;
+		if (target.Type == DrawDataType3D.TriangleListPrimitives || target.Type == DrawDataType3D.LineListPrimitives)
 		{
-			int num2 = 0;
+			int totalVertexCount = 0;
 			for (int i = 0; i < count; i++)
 			{
-				DrawData3DDirectX drawData3DDirectX2 = list[i];
-				if (drawData3DDirectX2 == null)
+				DrawData3DDirectX entry = entries[i];
+				if (entry == null)
 				{
 					continue;
 				}
-				if (drawData3DDirectX2.PrimitiveVerticesWithNormals != null)
+				if (entry.PrimitiveVerticesWithNormals != null)
 				{
-					num2 += drawData3DDirectX2.PrimitiveVerticesWithNormals.Length;
+					totalVertexCount += entry.PrimitiveVerticesWithNormals.Length;
 				}
-				if (drawData3DDirectX2.Indices16 != null)
+				if (entry.Indices16 != null)
 				{
-					num += drawData3DDirectX2.Indices16.Length;
+					totalIndexCount += entry.Indices16.Length;
 				}
-				else if (drawData3DDirectX2.Indices32 != null)
+				else if (entry.Indices32 != null)
 				{
-					num += drawData3DDirectX2.Indices32.Length;
+					totalIndexCount += entry.Indices32.Length;
 				}
 			}
-			int num3 = 0;
-			int num4 = 0;
+			int vertexOffset = 0;
+			int indexOffset = 0;
 			// The original vertex and index lengths are the offsets where appending starts.
-			num3 = drawData3DDirectX.PrimitiveVerticesWithNormals.Length;
-			if (drawData3DDirectX.Indices16 != null)
+			vertexOffset = target.PrimitiveVerticesWithNormals.Length;
+			if (target.Indices16 != null)
 			{
-				num4 = drawData3DDirectX.Indices16.Length;
+				indexOffset = target.Indices16.Length;
 			}
-			else if (drawData3DDirectX.Indices32 != null)
+			else if (target.Indices32 != null)
 			{
-				num4 = drawData3DDirectX.Indices32.Length;
+				indexOffset = target.Indices32.Length;
 			}
 			try
 			{
-				Array.Resize(ref drawData3DDirectX.PrimitiveVerticesWithNormals, num2);
-				if (drawData3DDirectX.Indices16 != null)
+				Array.Resize(ref target.PrimitiveVerticesWithNormals, totalVertexCount);
+				if (target.Indices16 != null)
 				{
-					Array.Resize(ref drawData3DDirectX.Indices16, num);
+					Array.Resize(ref target.Indices16, totalIndexCount);
 				}
-				else if (drawData3DDirectX.Indices32 != null)
+				else if (target.Indices32 != null)
 				{
-					Array.Resize(ref drawData3DDirectX.Indices32, num);
+					Array.Resize(ref target.Indices32, totalIndexCount);
 				}
 			}
 			catch (OutOfMemoryException)
@@ -646,37 +646,37 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 				GC.Collect();
 				try
 				{
-					Array.Resize(ref drawData3DDirectX.PrimitiveVerticesWithNormals, num2);
-					if (drawData3DDirectX.Indices16 != null)
+					Array.Resize(ref target.PrimitiveVerticesWithNormals, totalVertexCount);
+					if (target.Indices16 != null)
 					{
-						Array.Resize(ref drawData3DDirectX.Indices16, num);
+						Array.Resize(ref target.Indices16, totalIndexCount);
 					}
-					else if (drawData3DDirectX.Indices32 != null)
+					else if (target.Indices32 != null)
 					{
-						Array.Resize(ref drawData3DDirectX.Indices32, num);
+						Array.Resize(ref target.Indices32, totalIndexCount);
 					}
 				}
 				catch (OutOfMemoryException)
 				{
-					EmitEngineMessage(MessageSeverity.RecoverableError, EngineMessageType.MemoryAllocationError, SharedExtensions.ToString<EngineMessageType>(EngineMessageType.MemoryAllocationError), "Unable to combine vertex draw data.", this, drawData3DDirectX, DateTime.Now);
+					EmitEngineMessage(MessageSeverity.RecoverableError, EngineMessageType.MemoryAllocationError, SharedExtensions.ToString<EngineMessageType>(EngineMessageType.MemoryAllocationError), "Unable to combine vertex draw data.", this, target, DateTime.Now);
 					return null;
 				}
 			}
 			for (int j = 1; j < count; j++)
 			{
-				DrawData3DDirectX drawData3DDirectX3 = list[j];
-				if (drawData3DDirectX3 != null && drawData3DDirectX3.PrimitiveVerticesWithNormals != null)
+				DrawData3DDirectX source = entries[j];
+				if (source != null && source.PrimitiveVerticesWithNormals != null)
 				{
-					int num5 = drawData3DDirectX3.PrimitiveVerticesWithNormals.Length;
-					Array.Copy(drawData3DDirectX3.PrimitiveVerticesWithNormals, 0, drawData3DDirectX.PrimitiveVerticesWithNormals, num3, num5);
-					// Indices must be copied before num3 advances, because each copied index is
+					int vertexCount = source.PrimitiveVerticesWithNormals.Length;
+					Array.Copy(source.PrimitiveVerticesWithNormals, 0, target.PrimitiveVerticesWithNormals, vertexOffset, vertexCount);
+					// Indices must be copied before vertexOffset advances, because each copied index is
 					// offset by the number of vertices already in the target.
-					CopyIndexBuffer(drawData3DDirectX, ref num4, num3, drawData3DDirectX3);
-					num3 += num5;
+					CopyIndexBuffer(target, ref indexOffset, vertexOffset, source);
+					vertexOffset += vertexCount;
 				}
 			}
 		}
-		return drawData3DDirectX;
+		return target;
 	}
 
 	/// <summary>
@@ -690,24 +690,24 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 		// dstIndex unchanged.
 		if (ddDst.Indices16 != null && ddSrc.Indices16 != null)
 		{
-			int num = ddSrc.Indices16.Length;
-			Array.Copy(ddSrc.Indices16, 0, ddDst.Indices16, dstIndex, num);
-			for (int i = dstIndex; i < dstIndex + num; i++)
+			int index16Count = ddSrc.Indices16.Length;
+			Array.Copy(ddSrc.Indices16, 0, ddDst.Indices16, dstIndex, index16Count);
+			for (int i = dstIndex; i < dstIndex + index16Count; i++)
 			{
 				// The 16-bit sum wraps silently once the merged vertex count passes 65535.
 				ddDst.Indices16[i] += (ushort)iVerticeCount;
 			}
-			dstIndex += num;
+			dstIndex += index16Count;
 		}
 		else if (ddDst.Indices32 != null && ddSrc.Indices32 != null)
 		{
-			int num2 = ddSrc.Indices32.Length;
-			Array.Copy(ddSrc.Indices32, 0, ddDst.Indices32, dstIndex, num2);
-			for (int j = dstIndex; j < dstIndex + num2; j++)
+			int index32Count = ddSrc.Indices32.Length;
+			Array.Copy(ddSrc.Indices32, 0, ddDst.Indices32, dstIndex, index32Count);
+			for (int j = dstIndex; j < dstIndex + index32Count; j++)
 			{
 				ddDst.Indices32[j] += (uint)iVerticeCount;
 			}
-			dstIndex += num2;
+			dstIndex += index32Count;
 		}
 	}
 
