@@ -745,48 +745,48 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 		{
 			return null;
 		}
-		List<DrawDataDirectX> list = new List<DrawDataDirectX>();
+		List<DrawDataDirectX> validEntries = new List<DrawDataDirectX>();
 		foreach (RenderingEngine.DrawData listDatum in listData)
 		{
-			DrawDataDirectX drawDataDirectX = listDatum as DrawDataDirectX;
-			if (drawDataDirectX != null)
+			DrawDataDirectX entry = listDatum as DrawDataDirectX;
+			if (entry != null)
 			{
-				if (drawDataDirectX.IsValid(false))
+				if (entry.IsValid(false))
 				{
-					list.Add(drawDataDirectX);
+					validEntries.Add(entry);
 				}
 				else
 				{
 					// Invalid entries are disposed here, unlike in the overload above.
-					drawDataDirectX.Dispose();
+					entry.Dispose();
 				}
 			}
 		}
-		if (list.Count == 0 || list[0] == null)
+		if (validEntries.Count == 0 || validEntries[0] == null)
 		{
 			return null;
 		}
-		int count = list.Count;
+		int count = validEntries.Count;
 		if (count == 1)
 		{
 			// Only the valid piece goes to ShiftDataX; invalid entries were already disposed above.
 			listData.Clear();
-			return ShiftDataX(new List<RenderingEngine.DrawData> { list[0] }, oldShiftX);
+			return ShiftDataX(new List<RenderingEngine.DrawData> { validEntries[0] }, oldShiftX);
 		}
 		listData.Clear();
 		listData = null;
-		DrawDataDirectX drawDataDirectX2 = list[0];
-		List<RenderingEngine.DrawData> list2 = new List<RenderingEngine.DrawData>(count);
-		list2.Add(drawDataDirectX2);
-		drawDataDirectX2 = ShiftDataX(list2, oldShiftX) as DrawDataDirectX;
-		list.RemoveAt(0);
-		// list2 holds the shifted object twice; CombineDrawData treats the duplicate as the target
+		DrawDataDirectX first = validEntries[0];
+		List<RenderingEngine.DrawData> toCombine = new List<RenderingEngine.DrawData>(count);
+		toCombine.Add(first);
+		first = ShiftDataX(toCombine, oldShiftX) as DrawDataDirectX;
+		validEntries.RemoveAt(0);
+		// toCombine holds the shifted object twice; CombineDrawData treats the duplicate as the target
 		// itself and skips copying it.
-		list2.Add(drawDataDirectX2);
-		list2.AddRange(list);
-		list.Clear();
-		list = null;
-		return CombineDrawData(list2, isMiteredThickPolyLine);
+		toCombine.Add(first);
+		toCombine.AddRange(validEntries);
+		validEntries.Clear();
+		validEntries = null;
+		return CombineDrawData(toCombine, isMiteredThickPolyLine);
 	}
 
 	//ShiftDataX
@@ -834,8 +834,8 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 				{
 					if (drawDataDirectX.FastPrimitiveVertices != null)
 					{
-						int num = drawDataDirectX.FastPrimitiveVertices.Length;
-						for (int j = 0; j < num; j++)
+						int fastVertexCount = drawDataDirectX.FastPrimitiveVertices.Length;
+						for (int j = 0; j < fastVertexCount; j++)
 						{
 							// Only X moves, which shifts the geometry sideways for scrolling; Y is
 							// left as is.
@@ -845,8 +845,8 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 				}
 				else if (drawDataDirectX.PrimitiveVertices != null)
 				{
-					int num2 = drawDataDirectX.PrimitiveVertices.Length;
-					for (int k = 0; k < num2; k++)
+					int vertexCount = drawDataDirectX.PrimitiveVertices.Length;
+					for (int k = 0; k < vertexCount; k++)
 					{
 						drawDataDirectX.PrimitiveVertices[k].X += oldShiftX;
 					}
@@ -856,8 +856,8 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 			{
 				if (drawDataDirectX.DxLineVertices != null)
 				{
-					int num3 = drawDataDirectX.DxLineVertices.Length;
-					for (int l = 0; l < num3; l++)
+					int lineVertexCount = drawDataDirectX.DxLineVertices.Length;
+					for (int l = 0; l < lineVertexCount; l++)
 					{
 						drawDataDirectX.DxLineVertices[l].X += oldShiftX;
 					}
@@ -865,8 +865,8 @@ internal partial class RenderingEngine9 : RenderingEngineBase
 			}
 			else if (drawDataDirectX.Type == DrawDataType.TexturedTriangleListPrimitives && drawDataDirectX.TextureVertices != null)
 			{
-				int num4 = drawDataDirectX.TextureVertices.Length;
-				for (int m = 0; m < num4; m++)
+				int textureVertexCount = drawDataDirectX.TextureVertices.Length;
+				for (int m = 0; m < textureVertexCount; m++)
 				{
 					drawDataDirectX.TextureVertices[m].X += oldShiftX;
 				}
