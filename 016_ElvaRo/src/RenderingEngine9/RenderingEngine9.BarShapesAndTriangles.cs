@@ -384,8 +384,8 @@ namespace ElvaRo.RenderingEngine9
         public override DrawData MakeCenteredTriangleDrawData(PointFloat center, PointFloat[] pf, ColorRD color, bool clockwise)
         {
             DrawDataDirectX dd = new DrawDataDirectX(this);
-            int num = pf.Length;
-            FastColored2DVertexDirectX[] aVerts = new FastColored2DVertexDirectX[num * 3];
+            int pointCount = pf.Length;
+            FastColored2DVertexDirectX[] aVerts = new FastColored2DVertexDirectX[pointCount * 3];
 
             dd.Type = DrawDataType.TriangleListPrimitives;
             int curColor = color.ToArgb();
@@ -393,7 +393,7 @@ namespace ElvaRo.RenderingEngine9
             // reverses its winding.
             if (clockwise)
             {
-                for (int i = 0; i < num - 1; i++)
+                for (int i = 0; i < pointCount - 1; i++)
                 {
                     aVerts[i * 3] = new FastColored2DVertexDirectX(center.X, center.Y, curColor);
                     aVerts[i * 3 + 1] = new FastColored2DVertexDirectX(pf[i].X, pf[i].Y, curColor);
@@ -402,7 +402,7 @@ namespace ElvaRo.RenderingEngine9
             }
             else
             {
-                for (int i = 0; i < num - 1; i++)
+                for (int i = 0; i < pointCount - 1; i++)
                 {
                     aVerts[i * 3] = new FastColored2DVertexDirectX(center.X, center.Y, curColor);
                     aVerts[i * 3 + 1] = new FastColored2DVertexDirectX(pf[i + 1].X, pf[i + 1].Y, curColor);
@@ -623,15 +623,15 @@ namespace ElvaRo.RenderingEngine9
                 ddRef = dd;
             }
 
-            int num = verts.Length;
+            int vertexCount = verts.Length;
             if (m_bFastVerticesSupported)
             {
-                FastColored2DVertexDirectX[] aVerts = new FastColored2DVertexDirectX[num];
+                FastColored2DVertexDirectX[] aVerts = new FastColored2DVertexDirectX[vertexCount];
                 // Below 1000 vertices a plain loop is used. At or above that count, Parallel.For
                 // is used, and each index is written by a single iteration.
-                if (num < 1000)
+                if (vertexCount < 1000)
                 {
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < vertexCount; i++)
                     {
                         aVerts[i].X = verts[i].X;
                         aVerts[i].Y = verts[i].Y;
@@ -640,7 +640,7 @@ namespace ElvaRo.RenderingEngine9
                 }
                 else
                 {
-                    Parallel.For(0, num, SM.DefaultParallelOptions, (i) =>
+                    Parallel.For(0, vertexCount, SM.DefaultParallelOptions, (i) =>
                     {
                         aVerts[i].X = verts[i].X;
                         aVerts[i].Y = verts[i].Y;
@@ -657,12 +657,12 @@ namespace ElvaRo.RenderingEngine9
             {
                 // The old array is reused when its length matches. X, Y, Color and RHW are all
                 // rewritten, so no old data remains.
-                if (dd.PrimitiveVertices == null || dd.PrimitiveVertices.Length != num)
-                    dd.PrimitiveVertices = new Colored2DVertexDirectX[num];
+                if (dd.PrimitiveVertices == null || dd.PrimitiveVertices.Length != vertexCount)
+                    dd.PrimitiveVertices = new Colored2DVertexDirectX[vertexCount];
 
-                if (num < 1000)
+                if (vertexCount < 1000)
                 {
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < vertexCount; i++)
                     {
                         dd.PrimitiveVertices[i].X = verts[i].X;
                         dd.PrimitiveVertices[i].Y = verts[i].Y;
@@ -674,7 +674,7 @@ namespace ElvaRo.RenderingEngine9
                 }
                 else
                 {
-                    Parallel.For(0, num, SM.DefaultParallelOptions, (i) =>
+                    Parallel.For(0, vertexCount, SM.DefaultParallelOptions, (i) =>
                     {
                         dd.PrimitiveVertices[i].X = verts[i].X;
                         dd.PrimitiveVertices[i].Y = verts[i].Y;
@@ -706,13 +706,13 @@ namespace ElvaRo.RenderingEngine9
                 dd.Type = DrawDataType.TriangleStripPrimitives;
                 ddRef = dd;
             }
-            int num = verts.Length;
+            int vertexCount = verts.Length;
             if (m_bFastVerticesSupported)
             {
-                FastColored2DVertexDirectX[] aVerts = new FastColored2DVertexDirectX[num];
-                if (num < 1000)
+                FastColored2DVertexDirectX[] aVerts = new FastColored2DVertexDirectX[vertexCount];
+                if (vertexCount < 1000)
                 {
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < vertexCount; i++)
                     {
                         aVerts[i].X = verts[i].X;
                         aVerts[i].Y = verts[i].Y;
@@ -721,7 +721,7 @@ namespace ElvaRo.RenderingEngine9
                 }
                 else
                 {
-                    Parallel.For(0, num, SM.DefaultParallelOptions, (i) =>
+                    Parallel.For(0, vertexCount, SM.DefaultParallelOptions, (i) =>
                     {
                         aVerts[i].X = verts[i].X;
                         aVerts[i].Y = verts[i].Y;
@@ -734,12 +734,12 @@ namespace ElvaRo.RenderingEngine9
             }
             else
             {
-                if (dd.PrimitiveVertices == null || dd.PrimitiveVertices.Length != num)
-                    dd.PrimitiveVertices = new Colored2DVertexDirectX[num];
+                if (dd.PrimitiveVertices == null || dd.PrimitiveVertices.Length != vertexCount)
+                    dd.PrimitiveVertices = new Colored2DVertexDirectX[vertexCount];
 
-                if (num < 1000)
+                if (vertexCount < 1000)
                 {
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < vertexCount; i++)
                     {
                         dd.PrimitiveVertices[i].X = verts[i].X;
                         dd.PrimitiveVertices[i].Y = verts[i].Y;
@@ -749,7 +749,7 @@ namespace ElvaRo.RenderingEngine9
                 }
                 else
                 {
-                    Parallel.For(0, num, SM.DefaultParallelOptions, (i) =>
+                    Parallel.For(0, vertexCount, SM.DefaultParallelOptions, (i) =>
                     {
                         dd.PrimitiveVertices[i].X = verts[i].X;
                         dd.PrimitiveVertices[i].Y = verts[i].Y;
@@ -779,13 +779,13 @@ namespace ElvaRo.RenderingEngine9
                 dd.Type = DrawDataType3D.TriangleStripPrimitives;
                 ddRef = dd;
             }
-            int num = verts.Length;
-            PositionColored[] aVerts = new PositionColored[num];
+            int vertexCount = verts.Length;
+            PositionColored[] aVerts = new PositionColored[vertexCount];
             // The 3D path stays serial up to 100000 vertices, a much higher threshold than the 2D
             // methods use.
-            if (num < 100000)
+            if (vertexCount < 100000)
             {
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < vertexCount; i++)
                 {
                     aVerts[i].X = verts[i].X;
                     aVerts[i].Y = verts[i].Y;
@@ -795,7 +795,7 @@ namespace ElvaRo.RenderingEngine9
             }
             else
             {
-                Parallel.For(0, num, SM.DefaultParallelOptions, (i) =>
+                Parallel.For(0, vertexCount, SM.DefaultParallelOptions, (i) =>
                 {
                     aVerts[i].X = verts[i].X;
                     aVerts[i].Y = verts[i].Y;

@@ -227,9 +227,9 @@ namespace ElvaRo.RenderingEngine9
                 newDData.Type = ElvaRo.RenderingDefinitions.DrawDataType3D.TexturedTriangleListPrimitives;
                 if (sourceDDataTmp.Indices32 != null)
                 {
-                    int num = sourceDDataTmp.Indices32.Length;
-                    newDData.PositionNormalTextured = new PositionNormalTextured[num];
-                    for (int i = 0; i < num; i++)
+                    int indexCount = sourceDDataTmp.Indices32.Length;
+                    newDData.PositionNormalTextured = new PositionNormalTextured[indexCount];
+                    for (int i = 0; i < indexCount; i++)
                     {
                         // Every index must be within the source vertex array, otherwise this
                         // throws.
@@ -238,9 +238,9 @@ namespace ElvaRo.RenderingEngine9
                 }
                 else if (sourceDDataTmp.Indices16 != null)
                 {
-                    int num = sourceDDataTmp.Indices16.Length;
-                    newDData.PositionNormalTextured = new PositionNormalTextured[num];
-                    for (int i = 0; i < num; i++)
+                    int indexCount = sourceDDataTmp.Indices16.Length;
+                    newDData.PositionNormalTextured = new PositionNormalTextured[indexCount];
+                    for (int i = 0; i < indexCount; i++)
                     {
                         newDData.PositionNormalTextured[i] = sourceDDataTmp.PositionNormalTextured[sourceDDataTmp.Indices16[i]];
                     }
@@ -250,18 +250,18 @@ namespace ElvaRo.RenderingEngine9
             {
                 if (sourceDDataTmp.Indices32 != null)
                 {
-                    int num = sourceDDataTmp.Indices32.Length;
-                    newDData.PrimitiveVerticesWithNormals = new PositionNormalColored[num];
-                    for (int i = 0; i < num; i++)
+                    int indexCount = sourceDDataTmp.Indices32.Length;
+                    newDData.PrimitiveVerticesWithNormals = new PositionNormalColored[indexCount];
+                    for (int i = 0; i < indexCount; i++)
                     {
                         newDData.PrimitiveVerticesWithNormals[i] = sourceDDataTmp.PrimitiveVerticesWithNormals[sourceDDataTmp.Indices32[i]];
                     }
                 }
                 else if (sourceDDataTmp.Indices16 != null)
                 {
-                    int num = sourceDDataTmp.Indices16.Length;
-                    newDData.PrimitiveVerticesWithNormals = new PositionNormalColored[num];
-                    for (int i = 0; i < num; i++)
+                    int indexCount = sourceDDataTmp.Indices16.Length;
+                    newDData.PrimitiveVerticesWithNormals = new PositionNormalColored[indexCount];
+                    for (int i = 0; i < indexCount; i++)
                     {
                         newDData.PrimitiveVerticesWithNormals[i] = sourceDDataTmp.PrimitiveVerticesWithNormals[sourceDDataTmp.Indices16[i]];
                     }
@@ -286,7 +286,7 @@ namespace ElvaRo.RenderingEngine9
                 newDData.Type = DrawDataType.TriangleListPrimitives;
                 if (sourceDDataTmp.Indices32 != null)
                 {
-                    int num = sourceDDataTmp.Indices32.Length;
+                    int indexCount = sourceDDataTmp.Indices32.Length;
                     if (fastVertexFormat)
                     {
                         // Large index counts can make this allocation fail. After one full
@@ -294,15 +294,15 @@ namespace ElvaRo.RenderingEngine9
                         // caller.
                         try
                         {
-                            newDData.FastPrimitiveVertices = new FastColored2DVertexDirectX[num];
+                            newDData.FastPrimitiveVertices = new FastColored2DVertexDirectX[indexCount];
                         }
                         catch (OutOfMemoryException ex)
                         {
                             Debug.Print("{0}ConvertIndexedTriangleListToNonIndexedTriangleList failed: {1}", DateTime.Now.ToString(), ex.ToString());
                             GC.Collect();
-                            newDData.FastPrimitiveVertices = new FastColored2DVertexDirectX[num];
+                            newDData.FastPrimitiveVertices = new FastColored2DVertexDirectX[indexCount];
                         }
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < indexCount; i++)
                         {
                             // Repeated indices copy the same vertex into several slots, so shared
                             // vertices become separate values.
@@ -313,15 +313,15 @@ namespace ElvaRo.RenderingEngine9
                     {
                         try
                         {
-                            newDData.PrimitiveVertices = new Colored2DVertexDirectX[num];
+                            newDData.PrimitiveVertices = new Colored2DVertexDirectX[indexCount];
                         }
                         catch (OutOfMemoryException ex)
                         {
                             Debug.Print("{0} ConvertIndexedTriangleListToNonIndexedTriangleList failed: {1}", DateTime.Now.ToString(), ex.ToString());
                             GC.Collect();
-                            newDData.PrimitiveVertices = new Colored2DVertexDirectX[num];
+                            newDData.PrimitiveVertices = new Colored2DVertexDirectX[indexCount];
                         }
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < indexCount; i++)
                         {
                             newDData.PrimitiveVertices[i] = sourceDDataTmp.PrimitiveVertices[sourceDDataTmp.Indices32[i]];
                         }
@@ -329,20 +329,20 @@ namespace ElvaRo.RenderingEngine9
                 }
                 else if (sourceDDataTmp.Indices16 != null)
                 {
-                    int num = sourceDDataTmp.Indices16.Length;
+                    int indexCount = sourceDDataTmp.Indices16.Length;
                     if (fastVertexFormat)
                     {
                         try
                         {
-                            newDData.FastPrimitiveVertices = new FastColored2DVertexDirectX[num];
+                            newDData.FastPrimitiveVertices = new FastColored2DVertexDirectX[indexCount];
                         }
                         catch (OutOfMemoryException ex)
                         {
                             Debug.Print("{0} ConvertIndexedTriangleListToNonIndexedTriangleList failed: {1}", DateTime.Now.ToString(), ex.ToString());
                             GC.Collect();
-                            newDData.FastPrimitiveVertices = new FastColored2DVertexDirectX[num];
+                            newDData.FastPrimitiveVertices = new FastColored2DVertexDirectX[indexCount];
                         }
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < indexCount; i++)
                         {
                             newDData.FastPrimitiveVertices[i] = sourceDDataTmp.FastPrimitiveVertices[sourceDDataTmp.Indices16[i]];
                         }
@@ -351,15 +351,15 @@ namespace ElvaRo.RenderingEngine9
                     {
                         try
                         {
-                            newDData.PrimitiveVertices = new Colored2DVertexDirectX[num];
+                            newDData.PrimitiveVertices = new Colored2DVertexDirectX[indexCount];
                         }
                         catch (OutOfMemoryException ex)
                         {
                             Debug.Print("{0} ConvertIndexedTriangleListToNonIndexedTriangleList failed: {1}", DateTime.Now.ToString(), ex.ToString());
                             GC.Collect();
-                            newDData.PrimitiveVertices = new Colored2DVertexDirectX[num];
+                            newDData.PrimitiveVertices = new Colored2DVertexDirectX[indexCount];
                         }
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < indexCount; i++)
                         {
                             newDData.PrimitiveVertices[i] = sourceDDataTmp.PrimitiveVertices[sourceDDataTmp.Indices16[i]];
                         }
@@ -371,36 +371,36 @@ namespace ElvaRo.RenderingEngine9
                 newDData.Type = DrawDataType.TexturedTriangleListPrimitives;
                 if (sourceDDataTmp.Indices32 != null)
                 {
-                    int num = sourceDDataTmp.Indices32.Length;
+                    int indexCount = sourceDDataTmp.Indices32.Length;
                     try
                     {
-                        newDData.TextureVertices = new TransformedColoredTextured[num];
+                        newDData.TextureVertices = new TransformedColoredTextured[indexCount];
                     }
                     catch (OutOfMemoryException ex)
                     {
                         Debug.Print("{0} ConvertIndexedTriangleListToNonIndexedTriangleList failed: {1}", DateTime.Now.ToString(), ex.ToString());
-                        newDData.TextureVertices = new TransformedColoredTextured[num];
+                        newDData.TextureVertices = new TransformedColoredTextured[indexCount];
                         GC.Collect();
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < indexCount; i++)
                     {
                         newDData.TextureVertices[i] = sourceDDataTmp.TextureVertices[sourceDDataTmp.Indices32[i]];
                     }
                 }
                 else if (sourceDDataTmp.Indices16 != null)
                 {
-                    int num = sourceDDataTmp.Indices16.Length;
+                    int indexCount = sourceDDataTmp.Indices16.Length;
                     try
                     {
-                        newDData.TextureVertices = new TransformedColoredTextured[num];
+                        newDData.TextureVertices = new TransformedColoredTextured[indexCount];
                     }
                     catch (OutOfMemoryException ex)
                     {
                         Debug.Print("{0} ConvertIndexedTriangleListToNonIndexedTriangleList failed: {1}", DateTime.Now.ToString(), ex.ToString());
                         GC.Collect();
-                        newDData.TextureVertices = new TransformedColoredTextured[num];
+                        newDData.TextureVertices = new TransformedColoredTextured[indexCount];
                     }
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < indexCount; i++)
                     {
                         newDData.TextureVertices[i] = sourceDDataTmp.TextureVertices[sourceDDataTmp.Indices16[i]];
                     }
