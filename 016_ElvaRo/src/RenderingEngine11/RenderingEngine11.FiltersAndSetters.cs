@@ -417,11 +417,11 @@ namespace ElvaRo.RenderingEngine11
 			// re-upload is triggered.
 			if (oldShiftX == 0) return result;
 
-			int num = 0;
+			int vertexCount = 0;
 			// Shift instance data positions or vertex positions
 			if (result.Instance2DPos != null)
 			{// Instanced line drawing
-				for (int i = 0, num2 = result.Instance2DPos.Length; i < num2; i++)
+				for (int i = 0, instanceCount = result.Instance2DPos.Length; i < instanceCount; i++)
 				{
 					result.Instance2DPos[i].X += oldShiftX;
 				}
@@ -429,8 +429,8 @@ namespace ElvaRo.RenderingEngine11
 			}
 			else if (result.TV2 != null)
 			{// Array(2)
-				num = result.TV2.Length;
-				for (int i = 0; i < num; i++)
+				vertexCount = result.TV2.Length;
+				for (int i = 0; i < vertexCount; i++)
 				{
 					result.TV2[i].X += oldShiftX;
 				}
@@ -438,8 +438,8 @@ namespace ElvaRo.RenderingEngine11
 			}
 			else if (result.V2CI != null)
 			{// Array(2)
-				num = result.V2CI.Length;
-				for (int i = 0; i < num; i++)
+				vertexCount = result.V2CI.Length;
+				for (int i = 0; i < vertexCount; i++)
 				{
 					result.V2CI[i].X += oldShiftX;
 				}
@@ -447,8 +447,8 @@ namespace ElvaRo.RenderingEngine11
 			}
 			else if (result.V3NCI != null)
 			{// Array(3)
-				num = result.V3NCI.Length;
-				for (int i = 0; i < num; i++)
+				vertexCount = result.V3NCI.Length;
+				for (int i = 0; i < vertexCount; i++)
 				{
 					result.V3NCI[i].Position.X += oldShiftX;
 				}
@@ -456,8 +456,8 @@ namespace ElvaRo.RenderingEngine11
 			}
 			else if (result.V2V != null)
 			{// Array(2)
-				num = result.V2V.Length;
-				for (int i = 0; i < num; i++)
+				vertexCount = result.V2V.Length;
+				for (int i = 0; i < vertexCount; i++)
 				{
 					result.V2V[i].Position.X += oldShiftX;
 				}
@@ -487,15 +487,15 @@ namespace ElvaRo.RenderingEngine11
 
 		private void ShiftDrawDataXY(DrawData11 dd, float shiftX, float shiftY)
 		{
-			int num;
+			int vertexCount;
 			if (shiftX == 0 && shiftY == 0)
 				return;
-			num = 0;
+			vertexCount = 0;
 			// Instance data positions:
 			if (dd.Instance2DPos != null)
 			{// Instanced line drawing
-				num = dd.Instance2DPos.Length;
-				for (int i = 0; i < num; i++)
+				vertexCount = dd.Instance2DPos.Length;
+				for (int i = 0; i < vertexCount; i++)
 				{
 					dd.Instance2DPos[i].X += shiftX;
 					dd.Instance2DPos[i].Y += shiftY;
@@ -505,8 +505,8 @@ namespace ElvaRo.RenderingEngine11
 			}
 			if (dd.TV2 != null)
 			{// Array(2)
-				num = dd.TV2.Length;
-				for (int i = 0; i < num; i++)
+				vertexCount = dd.TV2.Length;
+				for (int i = 0; i < vertexCount; i++)
 				{
 					dd.TV2[i].X += shiftX;
 					dd.TV2[i].Y += shiftY;
@@ -514,8 +514,8 @@ namespace ElvaRo.RenderingEngine11
 			}
 			else if (dd.V2CI != null)
 			{// Array(2)
-				num = dd.V2CI.Length;
-				for (int i = 0; i < num; i++)
+				vertexCount = dd.V2CI.Length;
+				for (int i = 0; i < vertexCount; i++)
 				{
 					dd.V2CI[i].X += shiftX;
 					dd.V2CI[i].Y += shiftY;
@@ -523,8 +523,8 @@ namespace ElvaRo.RenderingEngine11
 			}
 			else if (dd.V3NCI != null)
 			{// Array(3)
-				num = dd.V3NCI.Length;
-				for (int i = 0; i < num; i++)
+				vertexCount = dd.V3NCI.Length;
+				for (int i = 0; i < vertexCount; i++)
 				{
 					dd.V3NCI[i].Position.X += shiftX;
 					dd.V3NCI[i].Position.Y += shiftY;
@@ -532,8 +532,8 @@ namespace ElvaRo.RenderingEngine11
 			}
 			else if (dd.V2V != null)
 			{// Array(2)
-				num = dd.V2V.Length;
-				for (int i = 0; i < num; i++)
+				vertexCount = dd.V2V.Length;
+				for (int i = 0; i < vertexCount; i++)
 				{
 					dd.V2V[i].Position.X += shiftX;
 					dd.V2V[i].Position.Y += shiftY;
@@ -802,12 +802,12 @@ namespace ElvaRo.RenderingEngine11
 				// array for the geometry kind present is non-null.
 				if (aV3NormalTextured == null || cnt != aV3NormalTextured.Length)
 					aV3NormalTextured = new SharpDX.Vector3[cnt];
-				var array = polyDD.TV3;
+				var sourceVertices = polyDD.TV3;
 				for (int i = 0; i < cnt; i++)
 				{
 					// Each position is moved into world space so hit testing can compare against
 					// transformed points.
-					var v3 = new SharpDX.Vector3(array[i].Position.X, array[i].Position.Y, array[i].Position.Z);
+					var v3 = new SharpDX.Vector3(sourceVertices[i].Position.X, sourceVertices[i].Position.Y, sourceVertices[i].Position.Z);
 					SharpDX.Vector3.Transform(ref v3, ref worldTransform, out transformed);
 					aV3NormalTextured[i].X = transformed.X;
 					aV3NormalTextured[i].Y = transformed.Y;
@@ -820,10 +820,10 @@ namespace ElvaRo.RenderingEngine11
 				int cnt = polyDD.V3NCI.Length;
 				if (aV3NormalNonTextured == null || cnt != aV3NormalNonTextured.Length)
 					aV3NormalNonTextured = new SharpDX.Vector3[cnt];
-				var array = polyDD.V3NCI;
+				var sourceVertices = polyDD.V3NCI;
 				for (int i = 0; i < cnt; i++)
 				{
-					var v3 = new SharpDX.Vector3(array[i].Position.X, array[i].Position.Y, array[i].Position.Z);
+					var v3 = new SharpDX.Vector3(sourceVertices[i].Position.X, sourceVertices[i].Position.Y, sourceVertices[i].Position.Z);
 					SharpDX.Vector3.Transform(ref v3, ref worldTransform, out transformed);
 					aV3NormalNonTextured[i].X = transformed.X;
 					aV3NormalNonTextured[i].Y = transformed.Y;
