@@ -40,10 +40,10 @@ namespace ElvaRo.RenderingEngine11
             // Sector count grows with the square root of the diameter, so wider lines get smoother
             // caps. For lineWidth 8 this is 4 + 2*4 = 12 sectors; it is capped at 32 just below,
             // which also caps the constant buffer size.
-            int num = 4 + 2 * (int)Math.Sqrt(lineWidth + lineWidth);
-            if (num > 32)
+            int sectorCount = 4 + 2 * (int)Math.Sqrt(lineWidth + lineWidth);
+            if (sectorCount > 32)
             {
-                num = 32;
+                sectorCount = 32;
             }
             if (useConstantWidth)
             {
@@ -51,31 +51,31 @@ namespace ElvaRo.RenderingEngine11
                 radius = 1;
             }
             Vector2 v = new Vector2(1, 0);
-            Matrix matrix = Matrix.Scaling(radius);
-            Matrix j = Matrix.Identity;
-            Vector2[] vectors = new Vector2[num];
+            Matrix scaling = Matrix.Scaling(radius);
+            Matrix rotation = Matrix.Identity;
+            Vector2[] vectors = new Vector2[sectorCount];
 
             //rotate the line and find out all the line end points
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < sectorCount; i++)
             {
                 vectors[i] = v;
-                vectors[i] = Vector2.TransformCoordinate(vectors[i], j * matrix);
+                vectors[i] = Vector2.TransformCoordinate(vectors[i], rotation * scaling);
                 // The rotation for the next vertex is built after the current one is written, so
-                // vertex 0 uses the identity and vertex i sits at angle i*2*PI/num, evenly spaced
+                // vertex 0 uses the identity and vertex i sits at angle i*2*PI/sectorCount, evenly spaced
                 // around a full circle.
-                j = Matrix.RotationZ((i + 1) * 2 * (float)(Math.PI) / num);
+                rotation = Matrix.RotationZ((i + 1) * 2 * (float)(Math.PI) / sectorCount);
             }
             RoundedLine_buffer data = new RoundedLine_buffer();
             data.CircleSectorsVectors = vectors;
-            data.CircleSectorsCount = num;
+            data.CircleSectorsCount = sectorCount;
             // Filler that pads the count up to a 16-byte boundary so the vector array starts on a
             // new register.
             data.v3dummy = new Vector3(1, 2, 3);
 
             // Layout written below: a 4-byte sector count, a 12-byte Vector3, then 8 bytes per
-            // Vector2 sector vector. For num = 8 that is 8*8 + 4 + 12 = 80 bytes, already a
+            // Vector2 sector vector. For sectorCount = 8 that is 8*8 + 4 + 12 = 80 bytes, already a
             // multiple of 16.
-            int size = 8 * num + 4 + 12;
+            int size = 8 * sectorCount + 4 + 12;
 
             // Constant buffer sizes must be a multiple of 16 bytes.
             IncSizeToMod16(ref size);
