@@ -27,7 +27,7 @@ namespace ElvaRo.RenderingEngine11
                     // copied below takes its default value.
                     DepthStencilStateDescription description = new DepthStencilStateDescription();
                     description.DepthWriteMask = DepthWriteMask.All;
-                    ZBufferType value0 = (ZBufferType)value.ToUInt32(CultureInfo.InvariantCulture);
+                    ZBufferType zBufferType = (ZBufferType)value.ToUInt32(CultureInfo.InvariantCulture);
                     // The stencil settings of the current state are carried over so that switching
                     // depth mode keeps them. The old object is released here because
                     // UpdateDepthStencilToOutputMerger then sees a null state and always creates
@@ -58,8 +58,8 @@ namespace ElvaRo.RenderingEngine11
                     }
                     // This must run before the render targets are bound, because it decides
                     // whether a depth-stencil state is bound at all.
-                    UpdateDepthStencilToOutputMerger(ref description, value0);
-                    if (value0 == ZBufferType.UseZBuffer)
+                    UpdateDepthStencilToOutputMerger(ref description, zBufferType);
+                    if (zBufferType == ZBufferType.UseZBuffer)
                     {
                         // A depth view is needed only in this mode. It is created lazily and
                         // recreated after disposal, for example after a resize.
@@ -71,27 +71,27 @@ namespace ElvaRo.RenderingEngine11
                         m_context.OutputMerger.SetRenderTargets(m_renderView);
                     // Depth clipping follows the depth mode. The rasterizer state is only flagged
                     // as dirty here and is rebuilt later from m_rsDesc.
-                    m_rsDesc.IsDepthClipEnabled = value0 == ZBufferType.UseZBuffer;
+                    m_rsDesc.IsDepthClipEnabled = zBufferType == ZBufferType.UseZBuffer;
                     m_bRasterizerStateChanged = true;
                     break;
                 case RenderState.CullMode:
-                    Cull value1 = (Cull)value.ToUInt32(CultureInfo.InvariantCulture);
-                    CullMode cullMode1;
+                    Cull cull = (Cull)value.ToUInt32(CultureInfo.InvariantCulture);
+                    CullMode cullMode;
                     // The mapping is inverted on purpose: a Clockwise request culls front faces
                     // and a Counterclockwise request culls back faces. Any other value turns
                     // culling off.
-                    if (value1 == Cull.Clockwise)
-                        cullMode1 = CullMode.Front;
-                    else if (value1 == Cull.Counterclockwise)
-                        cullMode1 = CullMode.Back;
+                    if (cull == Cull.Clockwise)
+                        cullMode = CullMode.Front;
+                    else if (cull == Cull.Counterclockwise)
+                        cullMode = CullMode.Back;
                     else
-                        cullMode1 = CullMode.None;
+                        cullMode = CullMode.None;
 
                     // The dirty flag is set only on a real change, so a repeated request does not
                     // force a rasterizer state rebuild.
-                    if (m_rsDesc.CullMode != cullMode1)
+                    if (m_rsDesc.CullMode != cullMode)
                     {
-                        m_rsDesc.CullMode = cullMode1;
+                        m_rsDesc.CullMode = cullMode;
                         m_bRasterizerStateChanged = true;
                         m_DebugInfo = "MultiSample = " + m_rsDesc.IsMultisampleEnabled.ToString();
                     }
@@ -102,66 +102,66 @@ namespace ElvaRo.RenderingEngine11
                     // and then edits only render target 0. The change flag is ORed in, so an
                     // earlier pending change in the same frame is never cleared.
                     m_blendStateDescription = CheckBlendState(m_blendStateDescription);
-                    BlendOperation result10 =
+                    BlendOperation alphaBlendOperation =
                         (BlendOperation)value.ToUInt32(CultureInfo.InvariantCulture);
                     // For example, setting Add twice leaves the flag as it was, while setting Add
                     // and then Subtract marks the state for a rebuild.
                     m_bBlendStateChanged |=
                         !(m_blendStateDescription.RenderTarget[0]
-                            .AlphaBlendOperation == result10);
-                    m_blendStateDescription.RenderTarget[0].AlphaBlendOperation = result10;
+                            .AlphaBlendOperation == alphaBlendOperation);
+                    m_blendStateDescription.RenderTarget[0].AlphaBlendOperation = alphaBlendOperation;
                 }
                     break;
                 case RenderState.BlendOperation:
                 {
                     m_blendStateDescription = CheckBlendState(m_blendStateDescription);
-                    BlendOperation result11 =
+                    BlendOperation blendOperation =
                         (BlendOperation)value.ToUInt32(CultureInfo.InvariantCulture);
                     m_bBlendStateChanged |=
-                        !(m_blendStateDescription.RenderTarget[0].BlendOperation == result11);
-                    m_blendStateDescription.RenderTarget[0].BlendOperation = result11;
+                        !(m_blendStateDescription.RenderTarget[0].BlendOperation == blendOperation);
+                    m_blendStateDescription.RenderTarget[0].BlendOperation = blendOperation;
                 }
                     break;
                 case RenderState.SourceBlendAlpha:
                 {
                     m_blendStateDescription = CheckBlendState(m_blendStateDescription);
-                    BlendOption result12 =
+                    BlendOption sourceAlphaBlend =
                         (BlendOption)value.ToUInt32(CultureInfo.InvariantCulture);
                     m_bBlendStateChanged |=
-                        !(m_blendStateDescription.RenderTarget[0].SourceAlphaBlend == result12);
-                    m_blendStateDescription.RenderTarget[0].SourceAlphaBlend = result12;
+                        !(m_blendStateDescription.RenderTarget[0].SourceAlphaBlend == sourceAlphaBlend);
+                    m_blendStateDescription.RenderTarget[0].SourceAlphaBlend = sourceAlphaBlend;
                 }
                     break;
                 case RenderState.SourceBlend:
                 {
                     m_blendStateDescription = CheckBlendState(m_blendStateDescription);
-                    BlendOption result13 =
+                    BlendOption sourceBlend =
                         (BlendOption)value.ToUInt32(CultureInfo.InvariantCulture);
                     m_bBlendStateChanged |=
-                        !(m_blendStateDescription.RenderTarget[0].SourceBlend == result13);
-                    m_blendStateDescription.RenderTarget[0].SourceBlend = result13;
+                        !(m_blendStateDescription.RenderTarget[0].SourceBlend == sourceBlend);
+                    m_blendStateDescription.RenderTarget[0].SourceBlend = sourceBlend;
                 }
                     break;
                 case RenderState.DestinationBlendAlpha:
                 {
                     m_blendStateDescription = CheckBlendState(m_blendStateDescription);
-                    BlendOption result14 =
+                    BlendOption destinationAlphaBlend =
                         (BlendOption)value.ToUInt32(CultureInfo.InvariantCulture);
                     m_bBlendStateChanged |=
                         !(m_blendStateDescription.RenderTarget[0]
-                            .DestinationAlphaBlend == result14);
+                            .DestinationAlphaBlend == destinationAlphaBlend);
                     m_blendStateDescription.RenderTarget[0].DestinationAlphaBlend =
-                        result14;
+                        destinationAlphaBlend;
                 }
                     break;
                 case RenderState.DestinationBlend:
                 {
                     m_blendStateDescription = CheckBlendState(m_blendStateDescription);
-                    BlendOption result15 =
+                    BlendOption destinationBlend =
                         (BlendOption)value.ToUInt32(CultureInfo.InvariantCulture);
                     m_bBlendStateChanged |=
-                        !(m_blendStateDescription.RenderTarget[0].DestinationBlend == result15);
-                    m_blendStateDescription.RenderTarget[0].DestinationBlend = result15;
+                        !(m_blendStateDescription.RenderTarget[0].DestinationBlend == destinationBlend);
+                    m_blendStateDescription.RenderTarget[0].DestinationBlend = destinationBlend;
                 }
                     break;
 
@@ -169,10 +169,10 @@ namespace ElvaRo.RenderingEngine11
                 {
                     // The incoming value is cast directly to the Direct3D fill mode, so the
                     // numbering of the caller's enum must match the Direct3D values.
-                    FillMode fillMode2 = (FillMode)value.ToUInt32(CultureInfo.InvariantCulture);
-                    if (m_rsDesc.FillMode != fillMode2)
+                    FillMode fillMode = (FillMode)value.ToUInt32(CultureInfo.InvariantCulture);
+                    if (m_rsDesc.FillMode != fillMode)
                     {
-                        m_rsDesc.FillMode = fillMode2;
+                        m_rsDesc.FillMode = fillMode;
                         m_bRasterizerStateChanged = true;
                         m_DebugInfo = "MultiSample = " + m_rsDesc.IsMultisampleEnabled.ToString();
                     }
