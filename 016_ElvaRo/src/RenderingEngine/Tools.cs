@@ -15,7 +15,7 @@ namespace ElvaRo.RenderingEngine {
 		/// </summary>
 		public static PointColored[] TriangulateSector(PointColored[] centerPoints, float shapeWidth, float shapeHeight, float angle, int color, float width, out Vector2[] edgePoints) {
 			
-			PointColored[] list = null;
+			PointColored[] triangleVertices = null;
 			Vector2 origin = new Vector2(1, 0);
 
 			// The segment count grows with the square root of the size. Example: 10 by 10 gives 4
@@ -50,8 +50,8 @@ namespace ElvaRo.RenderingEngine {
 			int gaugeCountLocal = centerPoints.Length;
 			// Two triangles per ring segment, six vertices, per center point. An empty
 			// centerPoints gives an empty array.
-			list = new PointColored[gaugeCountLocal * resolution * 3 * 2];
-			int index2 = 0;
+			triangleVertices = new PointColored[gaugeCountLocal * resolution * 3 * 2];
+			int vertexIndex = 0;
 			float x;
 			float y;
 			for (int k = 0; k < gaugeCountLocal; ++k) {
@@ -64,51 +64,51 @@ namespace ElvaRo.RenderingEngine {
 					// next) together cover one quad of the ring. next wraps to 0 to close it.
 					x = centerPoint.X + ringInnerVertex[i].X;
 					y = centerPoint.Y + ringInnerVertex[i].Y;
-					list[index2].X = x;
-					list[index2].Y = y;
-					list[index2].Color = arcColor;
-					index2++;
+					triangleVertices[vertexIndex].X = x;
+					triangleVertices[vertexIndex].Y = y;
+					triangleVertices[vertexIndex].Color = arcColor;
+					vertexIndex++;
 
 					x = centerPoint.X + ringOuterVertex[i].X;
 					y = centerPoint.Y + ringOuterVertex[i].Y;
-					list[index2].X = x;
-					list[index2].Y = y;
-					list[index2].Color = arcColor;
-					index2++;
+					triangleVertices[vertexIndex].X = x;
+					triangleVertices[vertexIndex].Y = y;
+					triangleVertices[vertexIndex].Color = arcColor;
+					vertexIndex++;
 
 					x = centerPoint.X + ringInnerVertex[next].X;
 					y = centerPoint.Y + ringInnerVertex[next].Y;
-					list[index2].X = x;
-					list[index2].Y = y;
-					list[index2].Color = arcColor;
-					index2++;
+					triangleVertices[vertexIndex].X = x;
+					triangleVertices[vertexIndex].Y = y;
+					triangleVertices[vertexIndex].Color = arcColor;
+					vertexIndex++;
 
 
 					x = centerPoint.X + ringOuterVertex[i].X;
 					y = centerPoint.Y + ringOuterVertex[i].Y;
-					list[index2].X = x;
-					list[index2].Y = y;
-					list[index2].Color = arcColor;
-					index2++;
+					triangleVertices[vertexIndex].X = x;
+					triangleVertices[vertexIndex].Y = y;
+					triangleVertices[vertexIndex].Color = arcColor;
+					vertexIndex++;
 
 					x = centerPoint.X + ringOuterVertex[next].X;
 					y = centerPoint.Y + ringOuterVertex[next].Y;
-					list[index2].X = x;
-					list[index2].Y = y;
-					list[index2].Color = arcColor;
-					index2++;
+					triangleVertices[vertexIndex].X = x;
+					triangleVertices[vertexIndex].Y = y;
+					triangleVertices[vertexIndex].Color = arcColor;
+					vertexIndex++;
 
 
 					x = centerPoint.X + ringInnerVertex[next].X;
 					y = centerPoint.Y + ringInnerVertex[next].Y;
-					list[index2].X = x;
-					list[index2].Y = y;
-					list[index2].Color = arcColor;
-					index2++;
+					triangleVertices[vertexIndex].X = x;
+					triangleVertices[vertexIndex].Y = y;
+					triangleVertices[vertexIndex].Color = arcColor;
+					vertexIndex++;
 				}
 
 			}
-			return list;
+			return triangleVertices;
 		}
 
 		/// <summary>
@@ -116,7 +116,7 @@ namespace ElvaRo.RenderingEngine {
 		/// </summary>
 		public static PointFloat[] TriangulateSector(PointFloat[] centerPoints, float shapeWidth, float shapeHeight, float angle, int color, float width, out Vector2[] edgePoints) {
 			
-			PointFloat[] list = null;
+			PointFloat[] triangleVertices = null;
 			Vector2 origin = new Vector2(1, 0);
 
 			int resolution = 4 + 2 * (int)Math.Sqrt(shapeHeight + shapeWidth);
@@ -137,8 +137,8 @@ namespace ElvaRo.RenderingEngine {
 			edgePoints = ringInnerVertex;
 			
 			int gaugeCountLocal = centerPoints.Length;
-			list = new PointFloat[gaugeCountLocal * resolution * 3 * 2];
-			int index2 = 0;
+			triangleVertices = new PointFloat[gaugeCountLocal * resolution * 3 * 2];
+			int vertexIndex = 0;
 			float x;
 			float y;
 			for (int k = 0; k < gaugeCountLocal; ++k) {
@@ -149,46 +149,46 @@ namespace ElvaRo.RenderingEngine {
 						next = 0;
 					x = centerPoint.X + ringInnerVertex[i].X;
 					y = centerPoint.Y + ringInnerVertex[i].Y;
-					list[index2].X = x;
-					list[index2].Y = y;
-					index2++;
+					triangleVertices[vertexIndex].X = x;
+					triangleVertices[vertexIndex].Y = y;
+					vertexIndex++;
 
 					x = centerPoint.X + ringOuterVertex[i].X;
 					y = centerPoint.Y + ringOuterVertex[i].Y;
-					list[index2].X = x;
-					list[index2].Y = y;
-					index2++;
+					triangleVertices[vertexIndex].X = x;
+					triangleVertices[vertexIndex].Y = y;
+					vertexIndex++;
 
 					x = centerPoint.X + ringInnerVertex[next].X;
 					y = centerPoint.Y + ringInnerVertex[next].Y;
-					list[index2].X = x;
-					list[index2].Y = y;
-					index2++;
+					triangleVertices[vertexIndex].X = x;
+					triangleVertices[vertexIndex].Y = y;
+					vertexIndex++;
 
 
 					x = centerPoint.X + ringOuterVertex[i].X;
 					y = centerPoint.Y + ringOuterVertex[i].Y;
-					list[index2].X = x;
-					list[index2].Y = y;
-					index2++;
+					triangleVertices[vertexIndex].X = x;
+					triangleVertices[vertexIndex].Y = y;
+					vertexIndex++;
 
 					x = centerPoint.X + ringOuterVertex[next].X;
 					y = centerPoint.Y + ringOuterVertex[next].Y;
-					list[index2].X = x;
-					list[index2].Y = y;
-					index2++;
+					triangleVertices[vertexIndex].X = x;
+					triangleVertices[vertexIndex].Y = y;
+					vertexIndex++;
 
 
 					x = centerPoint.X + ringInnerVertex[next].X;
 					y = centerPoint.Y + ringInnerVertex[next].Y;
-					list[index2].X = x;
-					list[index2].Y = y;
-					index2++;
+					triangleVertices[vertexIndex].X = x;
+					triangleVertices[vertexIndex].Y = y;
+					vertexIndex++;
 				}
 
 			}// for all gauges
 
-			return list;
+			return triangleVertices;
 		}
 
 		/// <summary>
@@ -200,7 +200,7 @@ namespace ElvaRo.RenderingEngine {
 			int listLength = centers.Length;
 			int m_iResolution = aEdge.Length;
 			//create vertices
-			PointFloatColored[] list1 = new PointFloatColored[listLength * m_iResolution * 3];
+			PointFloatColored[] triangleVertices = new PointFloatColored[listLength * m_iResolution * 3];
 			int c1 = color1;
 			int c2 = color2;
 			// With a center gradient both colors are color1, which gives a solid fill.
@@ -212,27 +212,27 @@ namespace ElvaRo.RenderingEngine {
 				for (int j = 0; j < m_iResolution; ++j) {
 					PointFloat tmp1 = centers[i];
 
-					list1[listCounter].X = tmp1.X;
-					list1[listCounter].Y = tmp1.Y;
-					list1[listCounter].Color = c1;
+					triangleVertices[listCounter].X = tmp1.X;
+					triangleVertices[listCounter].Y = tmp1.Y;
+					triangleVertices[listCounter].Color = c1;
 					listCounter++;
 
-					list1[listCounter].X = tmp1.X + aEdge[j].X;
-					list1[listCounter].Y = tmp1.Y + aEdge[j].Y;
-					list1[listCounter].Color = c2;
+					triangleVertices[listCounter].X = tmp1.X + aEdge[j].X;
+					triangleVertices[listCounter].Y = tmp1.Y + aEdge[j].Y;
+					triangleVertices[listCounter].Color = c2;
 					listCounter++;
 
 					int next = j + 1;
 					if (j == m_iResolution - 1)
 						next = 0;
 
-					list1[listCounter].X = tmp1.X + aEdge[next].X;
-					list1[listCounter].Y = tmp1.Y + aEdge[next].Y;
-					list1[listCounter].Color = c2;
+					triangleVertices[listCounter].X = tmp1.X + aEdge[next].X;
+					triangleVertices[listCounter].Y = tmp1.Y + aEdge[next].Y;
+					triangleVertices[listCounter].Color = c2;
 					listCounter++;
 				}
 			}
-			return list1;
+			return triangleVertices;
 		} //TriangulateCircleList()
 
 		public static PointFloatColored[] TriangulateCrossList(PointFloat[] centerPoints, float shapeWidth, float shapeHeight, float angle, ArgbColorArray color1, ArgbColorArray color2, ArgbColorArray colorBorder, float borderWidth, GradientFillPoint gradientFill) {
@@ -256,7 +256,7 @@ namespace ElvaRo.RenderingEngine {
 			float halfWidth = borderWidth;
 
 			int gagueCount = centerPoints.Length;
-			PointFloatColored[] list = null;
+			PointFloatColored[] triangleVertices = null;
 
 			int verticeCount = 12;
 			// The plus outline is walked in order around the center. Every outline point is
@@ -311,46 +311,46 @@ namespace ElvaRo.RenderingEngine {
 			}
 			// 12 fill triangles per point, plus 24 border triangles (two per outline edge) when a
 			// border is drawn.
-			list = new PointFloatColored[gagueCount * (verticesPerObject + bufferSize) * 3];
+			triangleVertices = new PointFloatColored[gagueCount * (verticesPerObject + bufferSize) * 3];
 
-			int index2 = 0;
+			int vertexIndex = 0;
 			for (int k = 0; k < gagueCount; ++k) {
 				if (drawBorder) {
 					// Two triangles for each of the 12 edges, bridging the border outline and the
 					// fill outline. They are written before the fill triangles of the same point.
 					Vector2[] a = new Vector2[]{ outlineArray[1], outlineArray[2], vertexArray[2], outlineArray[1], vertexArray[2], vertexArray[1], outlineArray[2], outlineArray[3], vertexArray[2], vertexArray[2], outlineArray[3], vertexArray[3], outlineArray[3], outlineArray[4], vertexArray[4], outlineArray[3], vertexArray[4], vertexArray[3], outlineArray[4], outlineArray[5], vertexArray[4], vertexArray[4], outlineArray[5], vertexArray[5], vertexArray[5], outlineArray[5], outlineArray[6], vertexArray[6], vertexArray[5], outlineArray[6], outlineArray[6], outlineArray[7], vertexArray[7], vertexArray[6], outlineArray[6], vertexArray[7], vertexArray[8], outlineArray[7], outlineArray[8], vertexArray[8], vertexArray[7], outlineArray[7], outlineArray[9], vertexArray[8], outlineArray[8], vertexArray[9], vertexArray[8], outlineArray[9], vertexArray[10], outlineArray[9], outlineArray[10], vertexArray[10], vertexArray[9], outlineArray[9], outlineArray[11], vertexArray[10], outlineArray[10], outlineArray[11], vertexArray[11], vertexArray[10], outlineArray[11], outlineArray[0], vertexArray[11], outlineArray[0], vertexArray[0], vertexArray[11], outlineArray[1], vertexArray[1], outlineArray[0], vertexArray[1], vertexArray[0], outlineArray[0] };
 					for (int t = 0; t < a.Length; ++t) {
-						list[index2].X = centerPoints[k].X + a[t].X;
-						list[index2].Y = centerPoints[k].Y + a[t].Y;
+						triangleVertices[vertexIndex].X = centerPoints[k].X + a[t].X;
+						triangleVertices[vertexIndex].Y = centerPoints[k].Y + a[t].Y;
 						// Colors are indexed by point, so every ArgbColorArray needs an entry for
 						// each center point.
-						list[index2].Color = cBorder[k];
-						index2++;
+						triangleVertices[vertexIndex].Color = cBorder[k];
+						vertexIndex++;
 					}
 				}
 				// main vertices
 				for (int i = 0; i < verticesPerObject; ++i) {
-					list[index2].X = centerPoints[k].X;
-					list[index2].Y = centerPoints[k].Y;
-					list[index2].Color = c1[k];
-					index2++;
+					triangleVertices[vertexIndex].X = centerPoints[k].X;
+					triangleVertices[vertexIndex].Y = centerPoints[k].Y;
+					triangleVertices[vertexIndex].Color = c1[k];
+					vertexIndex++;
 
-					list[index2].X = centerPoints[k].X + vertexArray[i].X;
-					list[index2].Y = centerPoints[k].Y + vertexArray[i].Y;
-					list[index2].Color = c2[k];
-					index2++;
+					triangleVertices[vertexIndex].X = centerPoints[k].X + vertexArray[i].X;
+					triangleVertices[vertexIndex].Y = centerPoints[k].Y + vertexArray[i].Y;
+					triangleVertices[vertexIndex].Color = c2[k];
+					vertexIndex++;
 
 					int next = i + 1;
 					if (i == verticeCount - 1)
 						next = 0;
 
-					list[index2].X = centerPoints[k].X + vertexArray[next].X;
-					list[index2].Y = centerPoints[k].Y + vertexArray[next].Y;
-					list[index2].Color = c2[k];
-					index2++;
+					triangleVertices[vertexIndex].X = centerPoints[k].X + vertexArray[next].X;
+					triangleVertices[vertexIndex].Y = centerPoints[k].Y + vertexArray[next].Y;
+					triangleVertices[vertexIndex].Color = c2[k];
+					vertexIndex++;
 				}
 			} // for all gauges
-			return list;
+			return triangleVertices;
 		} //TriangulateCrossList()
 
 		public static PointFloatColored[] TriangulateCrossAimList(PointFloat[] centerPoints, float shapeWidth, float shapeHeight, float angle, ArgbColorArray color1, ArgbColorArray color2, ArgbColorArray colorBorder, float borderWidth, GradientFillPoint gradientFill) {
@@ -375,7 +375,7 @@ namespace ElvaRo.RenderingEngine {
 				drawBorder = true;
 			}
 
-			PointFloatColored[] list = null;
+			PointFloatColored[] triangleVertices = null;
 			Vector2[] vertices = new Vector2[verticesPerFan];
 			// One spike in unit space: tip at the center, base 0.35 either side at distance 1.
 			// Four copies a quarter turn apart point inward from the shape edge.
@@ -423,9 +423,9 @@ namespace ElvaRo.RenderingEngine {
 				// Two border triangles per spike.
 				fanVerticesLength += gagueCount * vertexCount * 2 * 3;
 			}
-			list = new PointFloatColored[fanVerticesLength];
+			triangleVertices = new PointFloatColored[fanVerticesLength];
 
-			int index2 = 0;
+			int vertexIndex = 0;
 			for (int k = 0; k < gagueCount; ++k) {
 				if (drawBorder) {
 					const int verticesPerCrossFan = verticesPerFan - 1;
@@ -434,35 +434,35 @@ namespace ElvaRo.RenderingEngine {
 					for (int i = 0; i < vertexCount; ++i) {
 						// Quad between the enlarged base (fanVertex2) and the spike's base
 						// corners. crossVertexIndex starts at 1 to skip the tip.
-						list[index2].X = centerPoints[k].X + fanVertex2[crossVertexIndex2 + 0].X;
-						list[index2].Y = centerPoints[k].Y + fanVertex2[crossVertexIndex2 + 0].Y;
-						list[index2].Color = cBorder[k];
-						index2++;
+						triangleVertices[vertexIndex].X = centerPoints[k].X + fanVertex2[crossVertexIndex2 + 0].X;
+						triangleVertices[vertexIndex].Y = centerPoints[k].Y + fanVertex2[crossVertexIndex2 + 0].Y;
+						triangleVertices[vertexIndex].Color = cBorder[k];
+						vertexIndex++;
 
-						list[index2].X = centerPoints[k].X + fanVertex2[crossVertexIndex2 + 1].X;
-						list[index2].Y = centerPoints[k].Y + fanVertex2[crossVertexIndex2 + 1].Y;
-						list[index2].Color = cBorder[k];
-						index2++;
+						triangleVertices[vertexIndex].X = centerPoints[k].X + fanVertex2[crossVertexIndex2 + 1].X;
+						triangleVertices[vertexIndex].Y = centerPoints[k].Y + fanVertex2[crossVertexIndex2 + 1].Y;
+						triangleVertices[vertexIndex].Color = cBorder[k];
+						vertexIndex++;
 
-						list[index2].X = centerPoints[k].X + fanVertex[crossVertexIndex + 1].X;
-						list[index2].Y = centerPoints[k].Y + fanVertex[crossVertexIndex + 1].Y;
-						list[index2].Color = cBorder[k];
-						index2++;
+						triangleVertices[vertexIndex].X = centerPoints[k].X + fanVertex[crossVertexIndex + 1].X;
+						triangleVertices[vertexIndex].Y = centerPoints[k].Y + fanVertex[crossVertexIndex + 1].Y;
+						triangleVertices[vertexIndex].Color = cBorder[k];
+						vertexIndex++;
 
-						list[index2].X = centerPoints[k].X + fanVertex2[crossVertexIndex2 + 0].X;
-						list[index2].Y = centerPoints[k].Y + fanVertex2[crossVertexIndex2 + 0].Y;
-						list[index2].Color = cBorder[k];
-						index2++;
+						triangleVertices[vertexIndex].X = centerPoints[k].X + fanVertex2[crossVertexIndex2 + 0].X;
+						triangleVertices[vertexIndex].Y = centerPoints[k].Y + fanVertex2[crossVertexIndex2 + 0].Y;
+						triangleVertices[vertexIndex].Color = cBorder[k];
+						vertexIndex++;
 
-						list[index2].X = centerPoints[k].X + fanVertex[crossVertexIndex + 1].X;
-						list[index2].Y = centerPoints[k].Y + fanVertex[crossVertexIndex + 1].Y;
-						list[index2].Color = cBorder[k];
-						index2++;
+						triangleVertices[vertexIndex].X = centerPoints[k].X + fanVertex[crossVertexIndex + 1].X;
+						triangleVertices[vertexIndex].Y = centerPoints[k].Y + fanVertex[crossVertexIndex + 1].Y;
+						triangleVertices[vertexIndex].Color = cBorder[k];
+						vertexIndex++;
 
-						list[index2].X = centerPoints[k].X + fanVertex[crossVertexIndex + 0].X;
-						list[index2].Y = centerPoints[k].Y + fanVertex[crossVertexIndex + 0].Y;
-						list[index2].Color = cBorder[k];
-						index2++;
+						triangleVertices[vertexIndex].X = centerPoints[k].X + fanVertex[crossVertexIndex + 0].X;
+						triangleVertices[vertexIndex].Y = centerPoints[k].Y + fanVertex[crossVertexIndex + 0].Y;
+						triangleVertices[vertexIndex].Color = cBorder[k];
+						vertexIndex++;
 						crossVertexIndex2 += verticesPerCrossFan;
 						crossVertexIndex += verticesPerFan;
 					}
@@ -470,23 +470,23 @@ namespace ElvaRo.RenderingEngine {
 				// main vertices
 				for (int i = 0; i < vertexCount; ++i) {
 					// The tip gets c1 and the base corners c2.
-					list[index2].X = centerPoints[k].X + fanVertex[i * verticesPerFan].X;
-					list[index2].Y = centerPoints[k].Y + fanVertex[i * verticesPerFan].Y;
-					list[index2].Color = c1[k];
-					index2++;
+					triangleVertices[vertexIndex].X = centerPoints[k].X + fanVertex[i * verticesPerFan].X;
+					triangleVertices[vertexIndex].Y = centerPoints[k].Y + fanVertex[i * verticesPerFan].Y;
+					triangleVertices[vertexIndex].Color = c1[k];
+					vertexIndex++;
 
-					list[index2].X = centerPoints[k].X + fanVertex[i * verticesPerFan + 1].X;
-					list[index2].Y = centerPoints[k].Y + fanVertex[i * verticesPerFan + 1].Y;
-					list[index2].Color = c2[k];
-					index2++;
+					triangleVertices[vertexIndex].X = centerPoints[k].X + fanVertex[i * verticesPerFan + 1].X;
+					triangleVertices[vertexIndex].Y = centerPoints[k].Y + fanVertex[i * verticesPerFan + 1].Y;
+					triangleVertices[vertexIndex].Color = c2[k];
+					vertexIndex++;
 
-					list[index2].X = centerPoints[k].X + fanVertex[i * verticesPerFan + 2].X;
-					list[index2].Y = centerPoints[k].Y + fanVertex[i * verticesPerFan + 2].Y;
-					list[index2].Color = c2[k];
-					index2++;
+					triangleVertices[vertexIndex].X = centerPoints[k].X + fanVertex[i * verticesPerFan + 2].X;
+					triangleVertices[vertexIndex].Y = centerPoints[k].Y + fanVertex[i * verticesPerFan + 2].Y;
+					triangleVertices[vertexIndex].Color = c2[k];
+					vertexIndex++;
 				}
 			} // for all gauges
-			return list;
+			return triangleVertices;
 		} //TriangulateCrossAimList()
 
 		public static PointFloatColored[] TriangulateFlagList(PointFloat[] centerPoints, float shapeWidth, float shapeHeight, float angle, ArgbColorArray color1, ArgbColorArray color2, ArgbColorArray color3, ArgbColorArray colorBorder, float borderWidth, float stickThickness, Shape enumShape, GradientFillPoint gradientFill) {
@@ -634,7 +634,7 @@ namespace ElvaRo.RenderingEngine {
 			ArgbColorArray cBot = color3;
 			ArgbColorArray cBorder = colorBorder;
 			int gaugeCount = centerPoints.Length;
-			PointFloatColored[] list = new PointFloatColored[gaugeCount * verticesPerObject * 3];
+			PointFloatColored[] triangleVertices = new PointFloatColored[gaugeCount * verticesPerObject * 3];
 
 			// Skipped at zero angle. Otherwise every template point, including border and bolt,
 			// turns about the point position.
@@ -689,7 +689,7 @@ namespace ElvaRo.RenderingEngine {
 			}
 			int triangleCount;
 	
-			int index2 = 0;
+			int vertexIndex = 0;
 			for (int k = 0; k < gaugeCount; ++k) {
 				PointFloat currentCenterPreShifter;
 				currentCenterPreShifter.X = centerPoints[k].X;
@@ -697,72 +697,72 @@ namespace ElvaRo.RenderingEngine {
 
 				if (drawBorder) {
 					for (int i = 0; i < bufferLength; i++) {
-						list[index2].Color = cBorder[k];
-						list[index2].X = currentCenterPreShifter.X + BorderTriangles[i].X;
-						list[index2].Y = currentCenterPreShifter.Y + BorderTriangles[i].Y;
-						index2++;
+						triangleVertices[vertexIndex].Color = cBorder[k];
+						triangleVertices[vertexIndex].X = currentCenterPreShifter.X + BorderTriangles[i].X;
+						triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + BorderTriangles[i].Y;
+						vertexIndex++;
 					}
 				}
 				// flag vertices
 				triangleCount = 6;
 				for (int i = 0; i < triangleCount; ++i) {
-					list[index2 + i].Color = cTop[k];
+					triangleVertices[vertexIndex + i].Color = cTop[k];
 				}
 
-				list[index2].X = currentCenterPreShifter.X + f2.X; list[index2].Y = currentCenterPreShifter.Y + f2.Y;
-				index2++;
-				list[index2].X = currentCenterPreShifter.X + f3.X; list[index2].Y = currentCenterPreShifter.Y + f3.Y;
-				index2++;
-				list[index2].X = currentCenterPreShifter.X + f4.X; list[index2].Y = currentCenterPreShifter.Y + f4.Y;
-				index2++;
+				triangleVertices[vertexIndex].X = currentCenterPreShifter.X + f2.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + f2.Y;
+				vertexIndex++;
+				triangleVertices[vertexIndex].X = currentCenterPreShifter.X + f3.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + f3.Y;
+				vertexIndex++;
+				triangleVertices[vertexIndex].X = currentCenterPreShifter.X + f4.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + f4.Y;
+				vertexIndex++;
 
-				list[index2].X = currentCenterPreShifter.X + f4.X; list[index2].Y = currentCenterPreShifter.Y + f4.Y;
-				index2++;
-				list[index2].X = currentCenterPreShifter.X + f1.X; list[index2].Y = currentCenterPreShifter.Y + f1.Y;
-				index2++;
-				list[index2].X = currentCenterPreShifter.X + f2.X; list[index2].Y = currentCenterPreShifter.Y + f2.Y;
-				index2++;
+				triangleVertices[vertexIndex].X = currentCenterPreShifter.X + f4.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + f4.Y;
+				vertexIndex++;
+				triangleVertices[vertexIndex].X = currentCenterPreShifter.X + f1.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + f1.Y;
+				vertexIndex++;
+				triangleVertices[vertexIndex].X = currentCenterPreShifter.X + f2.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + f2.Y;
+				vertexIndex++;
 
 				// stick vertices
 				for (int i = 0; i < triangleCount; ++i) {
-					list[index2 + i].Color = cMid[k];
+					triangleVertices[vertexIndex + i].Color = cMid[k];
 				}
 
-				list[index2].X = currentCenterPreShifter.X + s1.X; list[index2].Y = currentCenterPreShifter.Y + s1.Y;
-				index2++;
-				list[index2].X = currentCenterPreShifter.X + s2.X; list[index2].Y = currentCenterPreShifter.Y + s2.Y;
-				index2++;
-				list[index2].X = currentCenterPreShifter.X + s3.X; list[index2].Y = currentCenterPreShifter.Y + s3.Y;
-				index2++;
-				list[index2].X = currentCenterPreShifter.X + s3.X; list[index2].Y = currentCenterPreShifter.Y + s3.Y;
-				index2++;
-				list[index2].X = currentCenterPreShifter.X + s4.X; list[index2].Y = currentCenterPreShifter.Y + s4.Y;
-				index2++;
-				list[index2].X = currentCenterPreShifter.X + s1.X; list[index2].Y = currentCenterPreShifter.Y + s1.Y;
-				index2++;
+				triangleVertices[vertexIndex].X = currentCenterPreShifter.X + s1.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + s1.Y;
+				vertexIndex++;
+				triangleVertices[vertexIndex].X = currentCenterPreShifter.X + s2.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + s2.Y;
+				vertexIndex++;
+				triangleVertices[vertexIndex].X = currentCenterPreShifter.X + s3.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + s3.Y;
+				vertexIndex++;
+				triangleVertices[vertexIndex].X = currentCenterPreShifter.X + s3.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + s3.Y;
+				vertexIndex++;
+				triangleVertices[vertexIndex].X = currentCenterPreShifter.X + s4.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + s4.Y;
+				vertexIndex++;
+				triangleVertices[vertexIndex].X = currentCenterPreShifter.X + s1.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + s1.Y;
+				vertexIndex++;
 
 				// The third color is used only by the bolt.
 				if (drawLightning) {
 					for (int i = 0; i < triangleCount; ++i) {
-						list[index2 + i].Color = cBot[k];
+						triangleVertices[vertexIndex + i].Color = cBot[k];
 					}
-					list[index2].X = currentCenterPreShifter.X + l1.X; list[index2].Y = currentCenterPreShifter.Y + l1.Y;
-					index2++;
-					list[index2].X = currentCenterPreShifter.X + l2.X; list[index2].Y = currentCenterPreShifter.Y + l2.Y;
-					index2++;
-					list[index2].X = currentCenterPreShifter.X + l3.X; list[index2].Y = currentCenterPreShifter.Y + l3.Y;
-					index2++;
+					triangleVertices[vertexIndex].X = currentCenterPreShifter.X + l1.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + l1.Y;
+					vertexIndex++;
+					triangleVertices[vertexIndex].X = currentCenterPreShifter.X + l2.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + l2.Y;
+					vertexIndex++;
+					triangleVertices[vertexIndex].X = currentCenterPreShifter.X + l3.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + l3.Y;
+					vertexIndex++;
 
-					list[index2].X = currentCenterPreShifter.X + l4.X; list[index2].Y = currentCenterPreShifter.Y + l4.Y;
-					index2++;
-					list[index2].X = currentCenterPreShifter.X + l5.X; list[index2].Y = currentCenterPreShifter.Y + l5.Y;
-					index2++;
-					list[index2].X = currentCenterPreShifter.X + l6.X; list[index2].Y = currentCenterPreShifter.Y + l6.Y;
-					index2++;
+					triangleVertices[vertexIndex].X = currentCenterPreShifter.X + l4.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + l4.Y;
+					vertexIndex++;
+					triangleVertices[vertexIndex].X = currentCenterPreShifter.X + l5.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + l5.Y;
+					vertexIndex++;
+					triangleVertices[vertexIndex].X = currentCenterPreShifter.X + l6.X; triangleVertices[vertexIndex].Y = currentCenterPreShifter.Y + l6.Y;
+					vertexIndex++;
 				}
 
 			} // for all gauges
-			return list;
+			return triangleVertices;
 		} //TriangulateFlagList()
 		
 		public static void Swap<T>(ref T t1, ref T t2) {
