@@ -409,8 +409,8 @@ namespace ElvaRo.RenderingEngine11
 			// data is being disposed skip this block instead of running it again.
 			if (0 <= texture && !m_bInTextureDispose)
 			{
-				bool b = false;
-				m_lockTextureDispose.Enter(ref b);
+				bool lockTaken = false;
+				m_lockTextureDispose.Enter(ref lockTaken);
 				m_bInTextureDispose = true;
 				try
 				{
@@ -435,7 +435,7 @@ namespace ElvaRo.RenderingEngine11
 				{
 					m_bInTextureDispose = false;
 					// Exit is called only if Enter really took the lock.
-					if (b)
+					if (lockTaken)
 						m_lockTextureDispose.Exit(false);
 				}
 			}

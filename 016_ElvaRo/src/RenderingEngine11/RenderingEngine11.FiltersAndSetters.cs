@@ -620,9 +620,9 @@ namespace ElvaRo.RenderingEngine11
 
 		public override object StoreVertexBufferDataFrom3DVertices(object vertexBuffer, RenderingEngine.DrawData drawData, bool isDynamic)
 		{
-			int foo; 
+			int unusedStride; 
 			// The stride output is discarded; 3D callers go through the same path as 2D vertices.
-			return StoreVertexBufferDataFromVertices(vertexBuffer, drawData, isDynamic, out foo);
+			return StoreVertexBufferDataFromVertices(vertexBuffer, drawData, isDynamic, out unusedStride);
 		}
 		#endregion
 
