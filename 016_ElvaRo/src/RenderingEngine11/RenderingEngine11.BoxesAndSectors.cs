@@ -355,14 +355,14 @@ namespace ElvaRo.RenderingEngine11 {
             double b = beginAngle;
             double e = endAngle;
 
-            bool fullc = false;
+            bool isFullCircle = false;
 
             // % keeps the sign of the dividend, so a negative sweep stays negative. A span that is
             // a whole number of turns, including zero, is taken as a full circle.
             double span = (e - b) % full;
             if (Math.Abs(span) < 0.00001 || Math.Abs(span - full) < 0.00001) {
                 span = full;
-                fullc = true;
+                isFullCircle = true;
             }
 
             // Segment count grows with the square root of the radius: span * sqrt(radius / 2).
@@ -386,7 +386,7 @@ namespace ElvaRo.RenderingEngine11 {
             double ang = span / segments;
             // For a full circle the last point is not computed; it is copied from the first below,
             // so the arc closes exactly despite rounding.
-            int endIndex = fullc ? segments : segments + 1;
+            int endIndex = isFullCircle ? segments : segments + 1;
             for (int i = 0; i < endIndex; i++) {
                 px = (float)(cx + Math.Cos(bb) * radius);
                 py = (float)(cy - Math.Sin(bb) * radius);
@@ -394,7 +394,7 @@ namespace ElvaRo.RenderingEngine11 {
                 innerArc[i].Y = py;
                 bb += ang;
             }
-            if (fullc) {
+            if (isFullCircle) {
                 innerArc[segments].X = innerArc[0].X;
                 innerArc[segments].Y = innerArc[0].Y;
             }

@@ -251,8 +251,8 @@ namespace ElvaRo.RenderingEngine11
                         if (srcImageHeight > 0)
                         { rows = (int)Math.Ceiling((double)height / srcImageHeight); }
                         size1 = rows * cols * 2;
-                        int tlens = cols * rows;
-                        Vector2[] points = new Vector2[4 * Math.Max(tlens, 0)];
+                        int tileCount = cols * rows;
+                        Vector2[] points = new Vector2[4 * Math.Max(tileCount, 0)];
                         int it = 0;
                         // A count below one, which comes from a zero or negative target size,
                         // draws nothing and returns false. This happens before any reference is
@@ -349,7 +349,7 @@ namespace ElvaRo.RenderingEngine11
 
                             // Each tile's corners 0,1,3 and 3,1,2 form two triangles. This order
                             // must match the UV layout written in the first loop.
-                            for (int i = 0; i < tlens; i++)
+                            for (int i = 0; i < tileCount; i++)
                             {
                                 arr[ict].X = points[(i) * 4].X;
                                 arr[ict++].Y = points[(i) * 4].Y;

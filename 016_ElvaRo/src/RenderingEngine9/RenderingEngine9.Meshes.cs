@@ -774,7 +774,7 @@ namespace ElvaRo.RenderingEngine9
             double theta = 0;
             double delta = (Math.PI * 2) / slices;
 
-            float hlerp = 0f;
+            float heightFraction = 0f;
 
             for (int i = 0; i < slices; i++)
             {
@@ -851,18 +851,18 @@ namespace ElvaRo.RenderingEngine9
                         }
                         else
                         {
-                            hlerp = (float)j / (float)(stacks - 1);
-                            lc = ColorLerp(color2, color1, hlerp);
+                            heightFraction = (float)j / (float)(stacks - 1);
+                            lc = ColorLerp(color2, color1, heightFraction);
                         }
 
-                        hlerp = (float)(j + 1) / (float)(stacks - 1);
-                        if (1f <= hlerp)
+                        heightFraction = (float)(j + 1) / (float)(stacks - 1);
+                        if (1f <= heightFraction)
                         {
                             rc = color1;
                         }
                         else
                         {
-                            rc = ColorLerp(color2, color1, hlerp);
+                            rc = ColorLerp(color2, color1, heightFraction);
                         }
                     }
 
