@@ -11,7 +11,7 @@ using ElvaRo.WPF.BindableCharting;
 
 using d2d2 = SharpDX.Direct2D1;
 using d3d11 = SharpDX.Direct3D11;
-using dshow = SharpDX.DirectWrite;
+using dwrite = SharpDX.DirectWrite;
 using dxgi = SharpDX.DXGI;
 using mat = SharpDX.Mathematics.Interop;
 using sdx = SharpDX;
@@ -162,14 +162,14 @@ namespace ElvaRo.RenderingEngine11
         /// <param name="fMaxWidth">maximum width for text area</param>
         /// <param name="fMaxHeight">maximum height for text</param>
         /// <returns>A text layout object</returns>
-        public dshow.TextLayout GetLayout(string text,
+        public dwrite.TextLayout GetLayout(string text,
                                     SharedFont font,
                                     float fMaxWidth = 0, float fMaxHeight = 0)
         {
             return GetLayout(text, font, Alignment.Center, Alignment.Center, fMaxWidth, fMaxHeight);
         }
 
-        internal dshow.TextLayout GetLayout(TextSettings Settings, bool Search = true)
+        internal dwrite.TextLayout GetLayout(TextSettings Settings, bool Search = true)
         {
             return GetLayout(Settings.Text, Settings.Font, Alignment.Near, Alignment.Near, 0, 0, Search);
         }
@@ -186,7 +186,7 @@ namespace ElvaRo.RenderingEngine11
         /// <param name="search"> Search a buffer</param>
         /// <returns>A text layout object</returns>
         /// 
-        public dshow.TextLayout GetLayout(string text,
+        public dwrite.TextLayout GetLayout(string text,
                                     SharedFont font,
                                     Alignment hLayout, Alignment vLayout,
                                     float fMaxWidth = 0, float fMaxHeight = 0, bool search = true)
@@ -213,9 +213,9 @@ namespace ElvaRo.RenderingEngine11
             }
             else
             {
-                dshow.TextRange trange = new dshow.TextRange(0, text.Length);
-                dshow.TextFormat tf = GetTextFormat(font, hLayout, vLayout);
-                dshow.TextLayout targetLayout = new dshow.TextLayout(m_dwFactory, text,
+                dwrite.TextRange trange = new dwrite.TextRange(0, text.Length);
+                dwrite.TextFormat tf = GetTextFormat(font, hLayout, vLayout);
+                dwrite.TextLayout targetLayout = new dwrite.TextLayout(m_dwFactory, text,
                                                      tf,
                                                      fMaxWidth, fMaxHeight);
 
@@ -270,7 +270,7 @@ namespace ElvaRo.RenderingEngine11
             {
                 // Return size depends on the rendertarget's dpi, hence the scaling should also be taken into account
 
-                dshow.TextLayout Layout = GetLayout(text, font, 0, 0);
+                dwrite.TextLayout Layout = GetLayout(text, font, 0, 0);
                 if (Layout != null)
                 {
                     RectangleRD RetRect = new RectangleRD();
@@ -302,7 +302,7 @@ namespace ElvaRo.RenderingEngine11
 
             // Return size depends on the rendertarget's dpi, hence the scaling should also be taken into account
 
-            dshow.TextLayout Layout = GetLayout(text, font, 0, 0);
+            dwrite.TextLayout Layout = GetLayout(text, font, 0, 0);
             if (Layout != null)
             {
                 RectangleRD RetRect = new RectangleRD(0, 0,
@@ -426,7 +426,7 @@ namespace ElvaRo.RenderingEngine11
                     break;
 
                 case TextEngine.Direct:
-                    dshow.TextLayout targetLayout = GetLayout(textSettings.Text, textSettings.Font, textSettings.AlignHPos, textSettings.AlignVPos);
+                    dwrite.TextLayout targetLayout = GetLayout(textSettings.Text, textSettings.Font, textSettings.AlignHPos, textSettings.AlignVPos);
                     if (targetLayout != null)
                     {
                         DrawTextDirect(textSettings.Text, targetLayout, location, textSettings.Font, textSettings.Color, textSettings.Angle);
@@ -464,7 +464,7 @@ namespace ElvaRo.RenderingEngine11
         }
 
         private void DrawTextDirect(String text,
-            dshow.TextLayout layout,
+            dwrite.TextLayout layout,
             PointFloat location,
             SharedFont font,
             ColorRD color,
@@ -475,7 +475,7 @@ namespace ElvaRo.RenderingEngine11
                 Console.WriteLine("Tried to use layout text rendering without DX11 D2D support.");
                 return;
             }
-            dshow.TextFormat tf = GetTextFormat(font);
+            dwrite.TextFormat tf = GetTextFormat(font);
             // The rect runs from the location by the layout's width and height, truncated to whole
             // numbers.
             mat.RawRectangleF layoutRect = new mat.RawRectangleF((int)location.X,
@@ -545,7 +545,7 @@ namespace ElvaRo.RenderingEngine11
             if (!getbuffer)
             {
                 // If not found from existing buffers
-                dshow.TextLayout layout = GetLayout(settings, false); // Search = false; is important
+                dwrite.TextLayout layout = GetLayout(settings, false); // Search = false; is important
                 buf = new TextBuffer(settings, layout, m_uiFrameCount, m_sizeTextDpiFactor);
                 if (layout != null)   // Bad layout does not throw error because layout might be legally null
                 {
@@ -726,7 +726,7 @@ namespace ElvaRo.RenderingEngine11
             {
                 whiteBrush = GetSolidColorBrush(buffer.Settings.Color);
             }
-            dshow.TextLayout layout = buffer.Layout;
+            dwrite.TextLayout layout = buffer.Layout;
             if (layout == null)
             {
                 DisposeTextBuffer(ref buffer);
@@ -1081,9 +1081,9 @@ namespace ElvaRo.RenderingEngine11
         /// </summary>
         /// <param name="font">Shared font to use</param>
         /// <returns>A text format object</returns>
-        private dshow.TextFormat GetTextFormat(SharedFont font)
+        private dwrite.TextFormat GetTextFormat(SharedFont font)
         {
-            dshow.TextFormat format = null;
+            dwrite.TextFormat format = null;
             if (System.Threading.Monitor.TryEnter(m_TextFormats, c_DMT) == false)
             {
                 throw (new System.Exception("Deadlock in TextFormats handling!"));
