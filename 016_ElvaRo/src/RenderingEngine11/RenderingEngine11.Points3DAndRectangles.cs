@@ -111,31 +111,31 @@ namespace ElvaRo.RenderingEngine11
             dd3.Instance3DSizes = sizes3D;
             // The mesh arrays are shared with d and not copied. That is why d is disposed only at
             // the end, after its arrays have been moved over.
-            DrawData11 drawData110 = d as DrawData11;
-            dd3.Hairline = drawData110.Hairline;
-            dd3.HairlineColor = drawData110.HairlineColor;
-            dd3.Index = drawData110.Index;
-            dd3.IndexCount = drawData110.IndexCount;
-            dd3.PrimitiveTopology = drawData110.PrimitiveTopology;
-            dd3.TV2 = drawData110.TV2;
-            dd3.TV3 = drawData110.TV3;
-            dd3.V2CI = drawData110.V2CI;
-            dd3.V2V = drawData110.V2V;
-            dd3.V3CI = drawData110.V3CI;
-            dd3.V3NCI = drawData110.V3NCI;
-            dd3.V3NV = drawData110.V3NV;
-            dd3.V3V = drawData110.V3V;
-            dd3.VertexCount = drawData110.VertexCount;
-            dd3.TextureID = drawData110.TextureID;
+            DrawData11 shapeData = d as DrawData11;
+            dd3.Hairline = shapeData.Hairline;
+            dd3.HairlineColor = shapeData.HairlineColor;
+            dd3.Index = shapeData.Index;
+            dd3.IndexCount = shapeData.IndexCount;
+            dd3.PrimitiveTopology = shapeData.PrimitiveTopology;
+            dd3.TV2 = shapeData.TV2;
+            dd3.TV3 = shapeData.TV3;
+            dd3.V2CI = shapeData.V2CI;
+            dd3.V2V = shapeData.V2V;
+            dd3.V3CI = shapeData.V3CI;
+            dd3.V3NCI = shapeData.V3NCI;
+            dd3.V3NV = shapeData.V3NV;
+            dd3.V3V = shapeData.V3V;
+            dd3.VertexCount = shapeData.VertexCount;
+            dd3.TextureID = shapeData.TextureID;
             // The texture is copied with a shallow copy so that dd3 has its own TextureUV object,
             // which survives d being disposed below.
-            if (drawData110.Texture != null)
-                dd3.Texture = drawData110.Texture.ShallowCopy() as TextureUV;
-            dd3.VertexStride = drawData110.VertexStride;
+            if (shapeData.Texture != null)
+                dd3.Texture = shapeData.Texture.ShallowCopy() as TextureUV;
+            dd3.VertexStride = shapeData.VertexStride;
             dd3.InstanceCount = coordsW.Length;
             // 12 bytes per instance is one Vector3 position, matching Instance3DPos.
             dd3.InstanceStride = 12;
-            dd3.CurrentVectorSource = drawData110.CurrentVectorSource;
+            dd3.CurrentVectorSource = shapeData.CurrentVectorSource;
             dd3.InstanceDataDirty = true;
             dd3.IndexDataDirty = true;
             dd3.VertexDataDirty = true;
