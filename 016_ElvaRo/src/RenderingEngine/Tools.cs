@@ -23,9 +23,9 @@ namespace ElvaRo.RenderingEngine {
 			int resolution = 4 + 2 * (int)Math.Sqrt(shapeHeight + shapeWidth);
 			int arcColor = color;
 
-			Matrix translationOuter = Matrix.Scaling(shapeWidth / 2, shapeHeight / 2, 0);
-			Matrix translationOther = Matrix.Scaling((shapeWidth - width * 2) / 2, (shapeHeight - width * 2) / 2, 0);
-			Matrix translationInner = Matrix.Identity;
+			Matrix outerScaling = Matrix.Scaling(shapeWidth / 2, shapeHeight / 2, 0);
+			Matrix innerScaling = Matrix.Scaling((shapeWidth - width * 2) / 2, (shapeHeight - width * 2) / 2, 0);
+			Matrix stepRotation = Matrix.Identity;
 			// Degrees to radians, negated.
 			Matrix rotation = Matrix.RotationZ( -angle * (float)Math.PI / 180 );
 			Vector2[] ringOuterVertex = new Vector2[resolution];
@@ -36,11 +36,11 @@ namespace ElvaRo.RenderingEngine {
 				// SharpDX multiplies row vectors, so the step rotation acts first, then the
 				// elliptical scaling, then the marker rotation. Scaling before the step rotation
 				// would give a circle of radius shapeWidth / 2 instead of an ellipse.
-				ringInnerVertex[j] = Vector2.TransformCoordinate(origin, translationInner * translationOther * rotation);
-				ringOuterVertex[j] = Vector2.TransformCoordinate(origin, translationInner * translationOuter * rotation);
+				ringInnerVertex[j] = Vector2.TransformCoordinate(origin, stepRotation * innerScaling * rotation);
+				ringOuterVertex[j] = Vector2.TransformCoordinate(origin, stepRotation * outerScaling * rotation);
 				// Set after use, so vertex j sits at j * 360 / resolution degrees, with vertex 0
 				// at zero degrees through the identity.
-				translationInner = Matrix.RotationZ( (j + 1) * 2 * (float)Math.PI / resolution );
+				stepRotation = Matrix.RotationZ( (j + 1) * 2 * (float)Math.PI / resolution );
 			}
 
 			// Hands out the inner ring array itself: local coordinates around 0, already scaled
@@ -120,18 +120,18 @@ namespace ElvaRo.RenderingEngine {
 			Vector2 origin = new Vector2(1, 0);
 
 			int resolution = 4 + 2 * (int)Math.Sqrt(shapeHeight + shapeWidth);
-			Matrix translationOuter = Matrix.Scaling(shapeWidth / 2, shapeHeight / 2, 0);
-			Matrix translationOther = Matrix.Scaling((shapeWidth - width * 2) / 2, (shapeHeight - width * 2) / 2, 0);
-			Matrix translationInner = Matrix.Identity;
+			Matrix outerScaling = Matrix.Scaling(shapeWidth / 2, shapeHeight / 2, 0);
+			Matrix innerScaling = Matrix.Scaling((shapeWidth - width * 2) / 2, (shapeHeight - width * 2) / 2, 0);
+			Matrix stepRotation = Matrix.Identity;
 			Matrix rotation = Matrix.RotationZ( -angle * (float)Math.PI / 180 );
 			Vector2[] ringOuterVertex = new Vector2[resolution];
 			Vector2[] ringInnerVertex = new Vector2[resolution];
 
 			// Create outer and inner boundaries.
 			for (int j = 0; j < resolution; ++j) {
-				ringInnerVertex[j] = Vector2.TransformCoordinate(origin, translationInner * translationOther * rotation);
-				ringOuterVertex[j] = Vector2.TransformCoordinate(origin, translationInner * translationOuter * rotation);
-				translationInner = Matrix.RotationZ( (j + 1) * 2 * (float)Math.PI / resolution );
+				ringInnerVertex[j] = Vector2.TransformCoordinate(origin, stepRotation * innerScaling * rotation);
+				ringOuterVertex[j] = Vector2.TransformCoordinate(origin, stepRotation * outerScaling * rotation);
+				stepRotation = Matrix.RotationZ( (j + 1) * 2 * (float)Math.PI / resolution );
 			}
 
 			edgePoints = ringInnerVertex;
@@ -383,8 +383,8 @@ namespace ElvaRo.RenderingEngine {
 			vertices[1].X = -0.35f; vertices[1].Y = -1.0f;
 			vertices[2].X = 0.35f; vertices[2].Y = -1.0f;
 
-			Matrix translation1 = Matrix.Scaling(shapeWidth / 2, shapeHeight / 2, 0);
-			Matrix translation2 = Matrix.Identity;
+			Matrix spikeScaling = Matrix.Scaling(shapeWidth / 2, shapeHeight / 2, 0);
+			Matrix stepRotation = Matrix.Identity;
 			Matrix rotation = Matrix.RotationZ( -angle * (float)Math.PI / 180 );
 			Vector2[] fanVertex = new Vector2[vertexCount * verticesPerFan];
 			float angleStep = 2 * (float)Math.PI / vertexCount;
@@ -395,26 +395,26 @@ namespace ElvaRo.RenderingEngine {
 				// In row-vector order: quarter-turn step, then scaling, then marker rotation.
 				// Horizontal spikes therefore reach shapeWidth / 2 and vertical ones shapeHeight /
 				// 2.
-				fanVertex[i * verticesPerFan] = Vector2.TransformCoordinate(fanVertex[i * verticesPerFan], translation2 * translation1 * rotation);
-				fanVertex[i * verticesPerFan + 1] = Vector2.TransformCoordinate(fanVertex[i * verticesPerFan + 1], translation2 * translation1 * rotation);
-				fanVertex[i * verticesPerFan + 2] = Vector2.TransformCoordinate(fanVertex[i * verticesPerFan + 2], translation2 * translation1 * rotation);
-				translation2 = Matrix.RotationZ( (i + 1) * angleStep );
+				fanVertex[i * verticesPerFan] = Vector2.TransformCoordinate(fanVertex[i * verticesPerFan], stepRotation * spikeScaling * rotation);
+				fanVertex[i * verticesPerFan + 1] = Vector2.TransformCoordinate(fanVertex[i * verticesPerFan + 1], stepRotation * spikeScaling * rotation);
+				fanVertex[i * verticesPerFan + 2] = Vector2.TransformCoordinate(fanVertex[i * verticesPerFan + 2], stepRotation * spikeScaling * rotation);
+				stepRotation = Matrix.RotationZ( (i + 1) * angleStep );
 			}
 
 			Vector2[] fanVertex2 = null;
 			if (drawBorder) {
 				// Only the base corners are enlarged, so each border is a strip beyond the spike's
 				// base, not around its sides.
-				Matrix translation3 = Matrix.Scaling(shapeWidth / 2 * (1 + borderWidthRelative), shapeHeight / 2 * (1 + borderWidthRelative), 0);
+				Matrix borderScaling = Matrix.Scaling(shapeWidth / 2 * (1 + borderWidthRelative), shapeHeight / 2 * (1 + borderWidthRelative), 0);
 				const int verticesPerCrossFan = verticesPerFan - 1; // always 2
 				fanVertex2 = new Vector2[vertexCount * verticesPerCrossFan];
-				translation2 = Matrix.Identity;
+				stepRotation = Matrix.Identity;
 				for (int i = 0; i < vertexCount; ++i) {
 					fanVertex2[i * verticesPerCrossFan] = vertices[1];
 					fanVertex2[i * verticesPerCrossFan + 1] = vertices[2];
-					fanVertex2[i * verticesPerCrossFan] = Vector2.TransformCoordinate(fanVertex2[i * verticesPerCrossFan], translation2 * translation3 * rotation);
-					fanVertex2[i * verticesPerCrossFan + 1] = Vector2.TransformCoordinate(fanVertex2[i * verticesPerCrossFan + 1], translation2 * translation3 * rotation);
-					translation2 = Matrix.RotationZ( (i + 1) * angleStep );
+					fanVertex2[i * verticesPerCrossFan] = Vector2.TransformCoordinate(fanVertex2[i * verticesPerCrossFan], stepRotation * borderScaling * rotation);
+					fanVertex2[i * verticesPerCrossFan + 1] = Vector2.TransformCoordinate(fanVertex2[i * verticesPerCrossFan + 1], stepRotation * borderScaling * rotation);
+					stepRotation = Matrix.RotationZ( (i + 1) * angleStep );
 				}
 			}
 
