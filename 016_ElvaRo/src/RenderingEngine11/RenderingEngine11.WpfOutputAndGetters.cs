@@ -123,10 +123,10 @@ namespace ElvaRo.RenderingEngine11
                 Query queryGPURendered = null;
                 // On a remote desktop session or with the remote desktop adapter vendor, the
                 // shared-surface path is not attempted and the bitmap copy is used instead.
-                bool bOld = m_iVendorId == m_iRemoteDeskTopVendorId || Windows_Forms.SystemInformation.TerminalServerSession;
+                bool bRemoteDesktop = m_iVendorId == m_iRemoteDeskTopVendorId || Windows_Forms.SystemInformation.TerminalServerSession;
 
                 bool bD9QueryResult = false;
-                if (m_bUseD3DImage && m_bHardwareDevice && FrontBufferAvailable  && !bOld && !m_bHeadless)
+                if (m_bUseD3DImage && m_bHardwareDevice && FrontBufferAvailable  && !bRemoteDesktop && !m_bHeadless)
                 {
                     // The query is created once and reused across frames; false means the D3D9
                     // device for sharing could not be set up, so presentation falls through to the
