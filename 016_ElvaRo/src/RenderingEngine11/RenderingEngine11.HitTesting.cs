@@ -1021,13 +1021,13 @@ namespace ElvaRo.RenderingEngine11
                         }
                         // mesh, the head of the chain, is always passed here, never localmesh.
                         // innerDistance and mouseOverMesh are updated through ref.
-                        var temp = CheckIntersectionPoint(mesh, ref pickRay, ref innerDistance, ref mouseOverMesh, mouseMeshVrtIndex + vertex0, ref pos0, ref pos1,
+                        var hitPoint = CheckIntersectionPoint(mesh, ref pickRay, ref innerDistance, ref mouseOverMesh, mouseMeshVrtIndex + vertex0, ref pos0, ref pos1,
                                                    ref pos2);
 
                         if (innerDistance < minDistInner)
                         {
                             minDistInner = innerDistance;
-                            intersectionPointVector = temp;
+                            intersectionPointVector = hitPoint;
                         }
                     }
 

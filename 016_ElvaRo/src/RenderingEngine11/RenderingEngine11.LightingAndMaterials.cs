@@ -316,11 +316,11 @@ namespace ElvaRo.RenderingEngine11
     {
       float fConvert = (float)size / 16.0f;
       int iConvert = (int)fConvert;
-      float temp = (float)iConvert;
+      float fTruncated = (float)iConvert;
 
       // Float division by 16 is exact for buffer-sized integers, so a mismatch means the size had
       // a remainder.
-      if (temp != fConvert)
+      if (fTruncated != fConvert)
       {
         size = (iConvert + 1) * 16;
       }
