@@ -60,9 +60,9 @@ namespace ElvaRo.RenderingEngine11
                             // (5,2,3) give expRay origin (4,2,3) with the same direction.
                             if (explode)
                             {
-                                var trainslationMatrix = Matrix.Translation(new Vector3(-translation.X, -translation.Y, -translation.Z));
+                                var translationMatrix = Matrix.Translation(new Vector3(-translation.X, -translation.Y, -translation.Z));
                                 Vector3 rayPos;
-                                Vector3.TransformCoordinate(ref pickRay.Position, ref trainslationMatrix, out rayPos);
+                                Vector3.TransformCoordinate(ref pickRay.Position, ref translationMatrix, out rayPos);
                                 var expRay = new Ray(rayPos, pickRay.Direction);
                                 if (expRay.Intersects(ref vert0, ref vert1, ref vert2, out collisionVtmp))
                                 {
@@ -127,10 +127,10 @@ namespace ElvaRo.RenderingEngine11
 
                                 if (explode)
                                 {
-                                    var trainslationMatrix =
+                                    var translationMatrix =
                                        Matrix.Translation(new Vector3(-translation.X, -translation.Y, -translation.Z));
                                     Vector3 rayPos;
-                                    Vector3.TransformCoordinate(ref pickRay.Position, ref trainslationMatrix, out rayPos);
+                                    Vector3.TransformCoordinate(ref pickRay.Position, ref translationMatrix, out rayPos);
                                     var expRay = new Ray(rayPos, pickRay.Direction);
                                     if (expRay.Intersects(ref vert0, ref vert1, ref vert2, out collisionVtmp))
                                     {
@@ -275,9 +275,9 @@ namespace ElvaRo.RenderingEngine11
         {
             distance = float.MaxValue;
 
-            var qe = drawData as DrawData11;
+            var dd = drawData as DrawData11;
             intersectionPoint = new Vector3(float.NaN, float.NaN, float.NaN);
-            if ( qe == null)
+            if ( dd == null)
             {
                 return false;
             }
@@ -305,28 +305,28 @@ namespace ElvaRo.RenderingEngine11
             // then the override positions, then V3NCI, V3CI and TV3. With none of these, the
             // length stays 0 and no triangles are tested.
             int length = 0;
-            if (qe.Index != null)
+            if (dd.Index != null)
             {
-                length = qe.Index.Length;
+                length = dd.Index.Length;
             }
             else if (normals != null)
             {
                 length = normals.Length;
             }
-            else if (qe.V3NCI != null)
+            else if (dd.V3NCI != null)
             {
-                length = qe.V3NCI.Length;
+                length = dd.V3NCI.Length;
             }
-            else if (qe.V3CI != null)
+            else if (dd.V3CI != null)
             {
-                length = qe.V3CI.Length;
+                length = dd.V3CI.Length;
             }
-            else if (qe.TV3 != null)
+            else if (dd.TV3 != null)
             {
-                length = qe.TV3.Length;
+                length = dd.TV3.Length;
             }
 
-            if (qe.PrimitiveTopology == PrimitiveTopology.TriangleList)
+            if (dd.PrimitiveTopology == PrimitiveTopology.TriangleList)
             {
                 // Because i is uint, length - 2 is promoted, and a length of 0 or 1 gives a small
                 // negative bound that is never reached by the uint counter, so the loop does not
@@ -338,11 +338,11 @@ namespace ElvaRo.RenderingEngine11
                     var vertex1 = i + 1;
                     var vertex2 = i + 2;
 
-                    if (qe.Index != null)
+                    if (dd.Index != null)
                     {
-                        vertex0 = qe.Index[i];
-                        vertex1 = qe.Index[i + 1];
-                        vertex2 = qe.Index[i + 2];
+                        vertex0 = dd.Index[i];
+                        vertex1 = dd.Index[i + 1];
+                        vertex2 = dd.Index[i + 2];
                     }
                     var pos0 = new Vector3();
                     var pos1 = new Vector3();
@@ -354,31 +354,31 @@ namespace ElvaRo.RenderingEngine11
                         pos1 = normals[vertex1];
                         pos2 = normals[vertex2];
                     }
-                    else if (qe.V3NCI != null)
+                    else if (dd.V3NCI != null)
                     {
-                        pos0 = qe.V3NCI[vertex0].Position;
-                        pos1 = qe.V3NCI[vertex1].Position;
-                        pos2 = qe.V3NCI[vertex2].Position;
+                        pos0 = dd.V3NCI[vertex0].Position;
+                        pos1 = dd.V3NCI[vertex1].Position;
+                        pos2 = dd.V3NCI[vertex2].Position;
                     }
-                    else if (qe.V3CI != null)
+                    else if (dd.V3CI != null)
                     {
-                        pos0 = qe.V3CI[vertex0].Position;
-                        pos1 = qe.V3CI[vertex1].Position;
-                        pos2 = qe.V3CI[vertex2].Position;
+                        pos0 = dd.V3CI[vertex0].Position;
+                        pos1 = dd.V3CI[vertex1].Position;
+                        pos2 = dd.V3CI[vertex2].Position;
                     }
-                    else if (qe.TV3 != null)
+                    else if (dd.TV3 != null)
                     {
-                        pos0.X = qe.TV3[vertex0].Position.X;
-                        pos0.Y = qe.TV3[vertex0].Position.Y;
-                        pos0.Z = qe.TV3[vertex0].Position.Z;
+                        pos0.X = dd.TV3[vertex0].Position.X;
+                        pos0.Y = dd.TV3[vertex0].Position.Y;
+                        pos0.Z = dd.TV3[vertex0].Position.Z;
 
-                        pos1.X = qe.TV3[vertex1].Position.X;
-                        pos1.Y = qe.TV3[vertex1].Position.Y;
-                        pos1.Z = qe.TV3[vertex1].Position.Z;
+                        pos1.X = dd.TV3[vertex1].Position.X;
+                        pos1.Y = dd.TV3[vertex1].Position.Y;
+                        pos1.Z = dd.TV3[vertex1].Position.Z;
 
-                        pos2.X = qe.TV3[vertex2].Position.X;
-                        pos2.Y = qe.TV3[vertex2].Position.Y;
-                        pos2.Z = qe.TV3[vertex2].Position.Z;
+                        pos2.X = dd.TV3[vertex2].Position.X;
+                        pos2.Y = dd.TV3[vertex2].Position.Y;
+                        pos2.Z = dd.TV3[vertex2].Position.Z;
                     }
 
                     if (pickRay.Intersects(ref pos0, ref pos1, ref pos2, out intersectionPoint))
@@ -394,7 +394,7 @@ namespace ElvaRo.RenderingEngine11
                     }
                 }
             }
-            else if (qe.PrimitiveTopology == PrimitiveTopology.TriangleStrip)
+            else if (dd.PrimitiveTopology == PrimitiveTopology.TriangleStrip)
             {
                 // Without an index buffer, the strip triangle for step i is (i+2, i, i+1), and
                 // each field advances by one per step. This vertex order is used for every
@@ -408,11 +408,11 @@ namespace ElvaRo.RenderingEngine11
                 // are tested.
                 for (int i = 0; i < length - 2; i++)
                 {
-                    if (qe.Index != null)
+                    if (dd.Index != null)
                     {
-                        vertex0 = qe.Index[i + 2];
-                        vertex1 = qe.Index[i];
-                        vertex2 = qe.Index[i + 1];
+                        vertex0 = dd.Index[i + 2];
+                        vertex1 = dd.Index[i];
+                        vertex2 = dd.Index[i + 1];
                     }
 
                     var pos0 = new Vector3();
@@ -425,31 +425,31 @@ namespace ElvaRo.RenderingEngine11
                         pos1 = normals[vertex1];
                         pos2 = normals[vertex2];
                     }
-                    else if (qe.V3NCI != null)
+                    else if (dd.V3NCI != null)
                     {
-                        pos0 = qe.V3NCI[vertex0].Position;
-                        pos1 = qe.V3NCI[vertex1].Position;
-                        pos2 = qe.V3NCI[vertex2].Position;
+                        pos0 = dd.V3NCI[vertex0].Position;
+                        pos1 = dd.V3NCI[vertex1].Position;
+                        pos2 = dd.V3NCI[vertex2].Position;
                     }
-                    else if (qe.V3CI != null)
+                    else if (dd.V3CI != null)
                     {
-                        pos0 = qe.V3CI[vertex0].Position;
-                        pos1 = qe.V3CI[vertex1].Position;
-                        pos2 = qe.V3CI[vertex2].Position;
+                        pos0 = dd.V3CI[vertex0].Position;
+                        pos1 = dd.V3CI[vertex1].Position;
+                        pos2 = dd.V3CI[vertex2].Position;
                     }
-                    else if (qe.TV3 != null)
+                    else if (dd.TV3 != null)
                     {
-                        pos0.X = qe.TV3[vertex0].Position.X;
-                        pos0.Y = qe.TV3[vertex0].Position.Y;
-                        pos0.Z = qe.TV3[vertex0].Position.Z;
+                        pos0.X = dd.TV3[vertex0].Position.X;
+                        pos0.Y = dd.TV3[vertex0].Position.Y;
+                        pos0.Z = dd.TV3[vertex0].Position.Z;
 
-                        pos1.X = qe.TV3[vertex1].Position.X;
-                        pos1.Y = qe.TV3[vertex1].Position.Y;
-                        pos1.Z = qe.TV3[vertex1].Position.Z;
+                        pos1.X = dd.TV3[vertex1].Position.X;
+                        pos1.Y = dd.TV3[vertex1].Position.Y;
+                        pos1.Z = dd.TV3[vertex1].Position.Z;
 
-                        pos2.X = qe.TV3[vertex2].Position.X;
-                        pos2.Y = qe.TV3[vertex2].Position.Y;
-                        pos2.Z = qe.TV3[vertex2].Position.Z;
+                        pos2.X = dd.TV3[vertex2].Position.X;
+                        pos2.Y = dd.TV3[vertex2].Position.Y;
+                        pos2.Z = dd.TV3[vertex2].Position.Z;
                     }
 
                     if (pickRay.Intersects(ref pos0, ref pos1, ref pos2, out intersectionPoint))
@@ -464,7 +464,7 @@ namespace ElvaRo.RenderingEngine11
                             return true;
                     }
 
-                    if (qe.Index == null)
+                    if (dd.Index == null)
                     {
                         vertex0++;
                         vertex1++;
@@ -472,7 +472,7 @@ namespace ElvaRo.RenderingEngine11
                     }
                 }
             }
-            else if (qe.PrimitiveTopology == PrimitiveTopology.PointList)//1
+            else if (dd.PrimitiveTopology == PrimitiveTopology.PointList)//1
             {
                 // The stored matrix is transposed before Vector4.Transform, so that its layout
                 // matches the row-vector convention of that call.
@@ -482,9 +482,9 @@ namespace ElvaRo.RenderingEngine11
                 {
                     // Point lists are read only from V3CI, and this overrides the length chosen
                     // above. A PointList without V3CI fails here.
-                    length = qe.V3CI.Length;
-                    var pixWidth = qe.PointWidth;
-                    var pixHeight = qe.PointHeight;
+                    length = dd.V3CI.Length;
+                    var pixWidth = dd.PointWidth;
+                    var pixHeight = dd.PointHeight;
 
                     var rotateMatrix = Matrix.RotationZ(cfPI_Per2);
                     // A point's size in pixels becomes a fraction of the back buffer. For example,
@@ -517,9 +517,9 @@ namespace ElvaRo.RenderingEngine11
                     for (int i = 0; i < length; i++)
                     {
                         var drawDataPosition = new Vector3();
-                        if (qe.V3CI != null)
+                        if (dd.V3CI != null)
                         {
-                            drawDataPosition = qe.V3CI[i].Position;
+                            drawDataPosition = dd.V3CI[i].Position;
                         }
 
                         var center = new Vector4(drawDataPosition, 1.0f);
