@@ -139,22 +139,22 @@ namespace ElvaRo.RenderingEngine9
                 {
                     // The half-pixel shift lines texels up with pixels for pre-transformed
                     // vertices.
-                    float xxx = centerPoints[iRect].X + 0.5f;
-                    float yyy = centerPoints[iRect].Y - 0.5f;
+                    float pixelX = centerPoints[iRect].X + 0.5f;
+                    float pixelY = centerPoints[iRect].Y - 0.5f;
 
                     rectList[il++] = new TransformedColoredTextured
-                    (xxx + xerr1, yyy + yerr1, 0.0f, 1.0f, dwColor, tu0, tv0);
+                    (pixelX + xerr1, pixelY + yerr1, 0.0f, 1.0f, dwColor, tu0, tv0);
                     rectList[il++] = new TransformedColoredTextured
-                    (xxx + xerr2, yyy + yerr2, 0.0f, 1.0f, dwColor, tu1, tv0);
+                    (pixelX + xerr2, pixelY + yerr2, 0.0f, 1.0f, dwColor, tu1, tv0);
                     rectList[il++] = new TransformedColoredTextured
-                    (xxx + xerr3, yyy + yerr3, 0.0f, 1.0f, dwColor, tu0, tv1);
+                    (pixelX + xerr3, pixelY + yerr3, 0.0f, 1.0f, dwColor, tu0, tv1);
 
                     rectList[il++] = new TransformedColoredTextured
-                    (xxx + xerr11, yyy + yerr11, 0.0f, 1.0f, dwColor, tu1, tv0);
+                    (pixelX + xerr11, pixelY + yerr11, 0.0f, 1.0f, dwColor, tu1, tv0);
                     rectList[il++] = new TransformedColoredTextured
-                    (xxx + xerr12, yyy + yerr12, 0.0f, 1.0f, dwColor, tu1, tv1);
+                    (pixelX + xerr12, pixelY + yerr12, 0.0f, 1.0f, dwColor, tu1, tv1);
                     rectList[il++] = new TransformedColoredTextured
-                    (xxx + xerr13, yyy + yerr13, 0.0f, 1.0f, dwColor, tu0, tv1);
+                    (pixelX + xerr13, pixelY + yerr13, 0.0f, 1.0f, dwColor, tu0, tv1);
                 }
             }
             return rectList;
@@ -352,31 +352,31 @@ namespace ElvaRo.RenderingEngine9
                 float flTextWidth = itemBatch.m_rectFTextMeasured.Width;
                 float flTextHeight = itemBatch.m_rectFTextMeasured.Height;
 
-                // Despite the name, this is the angle in radians (degrees * pi/180) with its sign
-                // negated to match the clockwise GDI+ rotation, not a cosine.
-                float flAngCos = (float)(0.017453292519943295d * (-itemBatch.m_dAngle));
+                // The angle in radians (degrees * pi/180) with its sign negated to match the
+                // clockwise GDI+ rotation.
+                float flAngleRad = (float)(0.017453292519943295d * (-itemBatch.m_dAngle));
 
                 float flR1x, flR1y, flR2x, flR2y;
-                RotateRect(flTextWidth, flTextHeight, flAngCos, out flR1x, out flR2x, out flR1y, out flR2y);
+                RotateRect(flTextWidth, flTextHeight, flAngleRad, out flR1x, out flR2x, out flR1y, out flR2y);
 
-                float xx = 0.0f;
-                float yy = 0.0f;
+                float alignOffsetX = 0.0f;
+                float alignOffsetY = 0.0f;
 
                 if (itemBatch.m_enumHorizontalAlign == Alignment.Near)
                 {
-                    xx = -flR1x;
+                    alignOffsetX = -flR1x;
                 }
                 else if (itemBatch.m_enumHorizontalAlign == Alignment.Far)
                 {
-                    xx = -flR2x;
+                    alignOffsetX = -flR2x;
                 }
                 if (itemBatch.m_enumVerticalAlign == Alignment.Near)
                 {
-                    yy = -flR1y;
+                    alignOffsetY = -flR1y;
                 }
                 else if (itemBatch.m_enumVerticalAlign == Alignment.Far)
                 {
-                    yy = -flR2y;
+                    alignOffsetY = -flR2y;
                 }
 
                 // The rotated box extents set the size of the bitmap requested; ceiling is used so
@@ -429,8 +429,8 @@ namespace ElvaRo.RenderingEngine9
                 // The texture is placed so that its center (half the box size) sits at the aligned
                 // location; adding 0.5 before the int cast rounds to the nearest pixel.
                 DrawTexture(textRenderingTexture,
-                (int)(itemBatch.m_pnLocation.X + xx - iMaxDimension/2.0f+0.5f),
-                (int)(itemBatch.m_pnLocation.Y + yy - iMaxDimension2 / 2.0f + 0.5f), textRenderingTextureInfo.Size - 1, textRenderingTextureInfo.Size - 1);
+                (int)(itemBatch.m_pnLocation.X + alignOffsetX - iMaxDimension/2.0f+0.5f),
+                (int)(itemBatch.m_pnLocation.Y + alignOffsetY - iMaxDimension2 / 2.0f + 0.5f), textRenderingTextureInfo.Size - 1, textRenderingTextureInfo.Size - 1);
 
 
                 textRenderingTextureInfo.GraphicsContext.Transform = matrixBackup; 
@@ -632,33 +632,33 @@ namespace ElvaRo.RenderingEngine9
                         yMax = perimeterPoints[it].Y;
                 }
 
-                float xx = 0.0f;
-                float yy = 0.0f;
+                float alignOffsetX = 0.0f;
+                float alignOffsetY = 0.0f;
 
                 // Near alignment shifts the text by minus the largest rotated X, so the rotated
                 // box ends at location.X; Far shifts by minus the smallest X, so the box starts
                 // there; Center leaves the box centered on location.
                 if (horizontalAlign == Alignment.Near)
                 {
-                    xx = -xMin;
+                    alignOffsetX = -xMin;
                 }
                 else if (horizontalAlign == Alignment.Far)
                 {
-                    xx = -xMax;
+                    alignOffsetX = -xMax;
                 }
                 if (verticalAlign == Alignment.Near)
                 {
-                    yy = -yMin;
+                    alignOffsetY = -yMin;
                 }
                 else if (verticalAlign == Alignment.Far)
                 {
-                    yy = -yMax;
+                    alignOffsetY = -yMax;
                 }
 
                 // The translation is cut to whole pixels so hardware-font glyphs land on pixel
                 // boundaries.
                 Matrix movementMatrix = Matrix.Translation(
-                    (int)(location.X + xx), (int)(location.Y + yy), 0.0f); 
+                    (int)(location.X + alignOffsetX), (int)(location.Y + alignOffsetY), 0.0f); 
 
                 if (dxFont != null)
                 {
