@@ -117,7 +117,7 @@ namespace ElvaRo.RenderingEngine11
             //////////////////////////////////
             //GPU Rendering Wait status Query
             //////////////////////////////////
-            bool bWPFPresentationFailed = false;
+            bool bD3DImagePresented = false;
             if (m_tex2DHWNoMSWpf != null)
             {
                 Query queryGPURendered = null;
@@ -219,9 +219,9 @@ namespace ElvaRo.RenderingEngine11
 
                             m_bD3DImageUsed = true;
 
-                            // Despite its name, true here means the shared-surface presentation
-                            // succeeded, which skips the bitmap fallback below.
-                            bWPFPresentationFailed = true;
+                            // True: the shared-surface presentation succeeded, which skips the
+                            // bitmap fallback below.
+                            bD3DImagePresented = true;
                         }
                     }
                 }
@@ -230,7 +230,7 @@ namespace ElvaRo.RenderingEngine11
                 // Fallback WPF Image Presentation Method
                 /////////////////////////////////
 
-                if (!bWPFPresentationFailed) // if present using d3dImage Failed, the following code will try to present with a regular System.Windows.Media.Image object.
+                if (!bD3DImagePresented) // if present using d3dImage Failed, the following code will try to present with a regular System.Windows.Media.Image object.
                 { // : Create CPU-readable texture resources and copy surface data there
                     Texture2DDescription descGPU = m_tex2DHWNoMSWpf.Description;
                     // The staging texture is recreated only on size change; it must have a single
