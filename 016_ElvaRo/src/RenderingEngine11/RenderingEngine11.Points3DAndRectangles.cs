@@ -321,11 +321,10 @@ namespace ElvaRo.RenderingEngine11
                         
             float xc = center.X;
             float zc = center.Z;
-            // 6 triangles times 3 vertices gives 18 vertices. The name counts vertices, not
-            // triangles.
-            int triangleCount = 6 * 3;
+            // 6 triangles times 3 vertices gives 18 vertices.
+            int vertexCount = 6 * 3;
             int index = 0;
-            Vector3Normal3ColorInt[] aVN = new Vector3Normal3ColorInt[triangleCount];
+            Vector3Normal3ColorInt[] aVN = new Vector3Normal3ColorInt[vertexCount];
             if (reversed)
             {
                 // The vertex order sets each triangle's winding, and the normal calculation below
