@@ -25,11 +25,11 @@ namespace ElvaRo.RenderingEngine
         /// <param name="vertex1">Second vertex of the target triangle.</param>
         /// <param name="vertex2">Third vertex of the target triangle.</param>
         /// <param name="distance">The distance from the ray origin to the triangle, if an intersection occurs.</param>
-        /// <param name="intersectionPoint">Contains the determinant and the triangle's u and v barycentric coordinates.</param>
+        /// <param name="determinantAndUV">Contains the determinant and the triangle's u and v barycentric coordinates.</param>
         /// <returns> True if ray intersects triangle.</returns>
-        public static bool RayIntersectsTriangle(ref Ray ray, ref Vector3 vertex0, ref Vector3 vertex1, ref Vector3 vertex2, out float distance, out Vector3 intersectionPoint)
+        public static bool RayIntersectsTriangle(ref Ray ray, ref Vector3 vertex0, ref Vector3 vertex1, ref Vector3 vertex2, out float distance, out Vector3 determinantAndUV)
         {
-            intersectionPoint = new Vector3();
+            determinantAndUV = new Vector3();
             // Find vectors for two edges sharing V1
             Vector3 edge1;
             edge1.X = vertex1.X - vertex0.X;
@@ -117,7 +117,7 @@ namespace ElvaRo.RenderingEngine
             // The returned vector is not the hit position. X holds the determinant and Y, Z hold
             // the barycentric u and v. Rebuild the point as vertex0 + u*edge1 + v*edge2, or as
             // ray.Position + distance times the normalized direction.
-            intersectionPoint = new Vector3(determinant, uParameter, vParameter);
+            determinantAndUV = new Vector3(determinant, uParameter, vParameter);
             distance = wParameter;
             return true;
         }
