@@ -76,26 +76,26 @@ namespace ElvaRo.RenderingEngine9
             // The incoming rectangle is in floats and the device viewport takes integers, so each
             // field is truncated toward zero; a width of 99.9 becomes 99. Depth is always reset to
             // the full 0 to 1 range, whatever the previous viewport held.
-            var viewport = new RawViewport();
-            viewport.X = (int)viewPort.X;
-            viewport.Y = (int)viewPort.Y;
-            viewport.Width = (int)viewPort.Width;
-            viewport.Height = (int)viewPort.Height;
-            viewport.MinDepth = 0.0f;
-            viewport.MaxDepth = 1.0f;
+            var deviceViewport = new RawViewport();
+            deviceViewport.X = (int)viewPort.X;
+            deviceViewport.Y = (int)viewPort.Y;
+            deviceViewport.Width = (int)viewPort.Width;
+            deviceViewport.Height = (int)viewPort.Height;
+            deviceViewport.MinDepth = 0.0f;
+            deviceViewport.MaxDepth = 1.0f;
 
             // When no device exists yet, nothing is applied and RectangleRD.Empty is returned, so
             // a caller that restores the "previous" viewport later restores an empty one.
-            var old = RectangleRD.Empty;
+            var previous = RectangleRD.Empty;
             if (m_dxDevice != null)
             {
                 // The old viewport is read before the new one is assigned; swapping these two
                 // steps would return the new viewport instead of the previous one.
-                old = new RectangleRD(m_dxDevice.Viewport.X, m_dxDevice.Viewport.Y,
+                previous = new RectangleRD(m_dxDevice.Viewport.X, m_dxDevice.Viewport.Y,
                                       m_dxDevice.Viewport.Width, m_dxDevice.Viewport.Height);
-                m_dxDevice.Viewport = viewport;
+                m_dxDevice.Viewport = deviceViewport;
             }
-            return old;
+            return previous;
         }
         #endregion
 
