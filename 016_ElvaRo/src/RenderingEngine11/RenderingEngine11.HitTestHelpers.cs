@@ -298,7 +298,7 @@ namespace ElvaRo.RenderingEngine11
         private static bool IsMouseOverThickGSLine(Vector2ColorInt[] aVerts, RenderingDefinitions.PointFloat[] aInstances, float x, float y, float fLineWPer2)
         {
 
-            bool lmo = false;
+            bool mouseOver = false;
             if (aVerts != null && aVerts.Length >= 3)
             {
 
@@ -308,7 +308,7 @@ namespace ElvaRo.RenderingEngine11
                 // Because the length is a multiple of 4, i + 1 never goes past the end when i
                 // starts at 1 and steps by 4.
                 if ((aVerts.Length % iStep) != 0)
-                    return lmo;
+                    return mouseOver;
 
 
 
@@ -331,7 +331,7 @@ namespace ElvaRo.RenderingEngine11
             }
 
 
-            return lmo;
+            return mouseOver;
 
         }
 
@@ -344,7 +344,7 @@ namespace ElvaRo.RenderingEngine11
         private static bool IsMouseOverThickGSLine(Vector2Value[] aVerts, RenderingDefinitions.PointFloat[] aInstances, float x, float y, float fLineWPer2)
         {
 
-            bool lmo = false;
+            bool mouseOver = false;
             if (aVerts != null && aVerts.Length >= 3)
             {
 
@@ -352,7 +352,7 @@ namespace ElvaRo.RenderingEngine11
                 int listStep = 4;
 
                 if ((aVerts.Length % iStep) != 0)
-                    return lmo;
+                    return mouseOver;
 
 
 
@@ -375,7 +375,7 @@ namespace ElvaRo.RenderingEngine11
             }
 
 
-            return lmo;
+            return mouseOver;
 
         }
 
