@@ -635,10 +635,10 @@ namespace ElvaRo.RenderingEngine11
         }
         public override RenderingDefinitions.DrawDataType3D Get3DDDType(object dd)
         {
-            DrawData11 dqDD = dd as DrawData11;
-            if (dqDD != null)
+            DrawData11 drawData11 = dd as DrawData11;
+            if (drawData11 != null)
             {
-                switch (dqDD.CurrentVectorSource)
+                switch (drawData11.CurrentVectorSource)
                 {
                     case DrawData11.VectorSource.TV3:
                         return RenderingDefinitions.DrawDataType3D.TexturedTriangleListPrimitives;
@@ -650,7 +650,7 @@ namespace ElvaRo.RenderingEngine11
                     case DrawData11.VectorSource.V3V:
                         return RenderingDefinitions.DrawDataType3D.TriangleListPrimitivesValue;
                     case DrawData11.VectorSource.Hairline:
-                        if (dqDD.PrimitiveTopology == SharpDX.Direct3D.PrimitiveTopology.LineList)
+                        if (drawData11.PrimitiveTopology == SharpDX.Direct3D.PrimitiveTopology.LineList)
                         {
                             return RenderingDefinitions.DrawDataType3D.LineListPrimitives;
                         }
