@@ -9,17 +9,17 @@ namespace WelveLioTestAPI
     [ToolboxItem(false)]
     internal class stkia : UserControl
     {
-        internal delegate void clqmj(object sender, TriangleComponent component);
-        internal delegate void clqmk(object sender);
+        internal delegate void ComponentChangedHandler(object sender, TriangleComponent component);
+        internal delegate void RemoveRequestedHandler(object sender);
 
-        internal event clqmj xawgd;
-        internal event clqmk xawge;
+        internal event ComponentChangedHandler ComponentChanged;
+        internal event RemoveRequestedHandler RemoveRequested;
 
         /// <summary>
         /// One row editing this component in place; listeners get this same instance on every
         /// change.
         /// </summary>
-        internal TriangleComponent etghi = new TriangleComponent();
+        internal TriangleComponent ComponentData = new TriangleComponent();
 
         /// <summary>
         /// Set while values are pushed into the fields so their change events don't write back or
@@ -46,19 +46,19 @@ namespace WelveLioTestAPI
         /// </summary>
         private void ReadValues()
         {
-            etghi.m_bEnabled = enabledCheckBox.Checked;
-            etghi.m_dAmplitude = (double)amplitudeUpDown.Value;
-            etghi.m_dOffset = (double)offsetUpDown.Value;
-            etghi.m_dFrequency = (double)frequencyUpDown.Value;
-            etghi.m_dDelayMs = (double)delayUpDown.Value;
-            etghi.m_dSymmetry = (double)symmetryUpDown.Value;
+            ComponentData.m_bEnabled = enabledCheckBox.Checked;
+            ComponentData.m_dAmplitude = (double)amplitudeUpDown.Value;
+            ComponentData.m_dOffset = (double)offsetUpDown.Value;
+            ComponentData.m_dFrequency = (double)frequencyUpDown.Value;
+            ComponentData.m_dDelayMs = (double)delayUpDown.Value;
+            ComponentData.m_dSymmetry = (double)symmetryUpDown.Value;
         }
         private void numericUpDown_ValueChanged(object sender, EventArgs e)
         {
             if (!updatingControls)
             {
                 ReadValues();
-                xawgd?.Invoke(this, etghi);
+                ComponentChanged?.Invoke(this, ComponentData);
             }
         }
         private void enabledCheckBox_CheckedChanged(object sender, EventArgs e)
@@ -66,27 +66,27 @@ namespace WelveLioTestAPI
             if (!updatingControls)
             {
                 ReadValues();
-                xawgd?.Invoke(this, etghi);
+                ComponentChanged?.Invoke(this, ComponentData);
             }
         }
         private void removeButton_Click(object sender, EventArgs e)
         {
-            xawge?.Invoke(this);
+            RemoveRequested?.Invoke(this);
         }
         /// <summary>
-        /// Shows etghi in the fields without raising a change.
+        /// Shows ComponentData in the fields without raising a change.
         /// </summary>
-        internal void mginf()
+        internal void UpdateControls()
         {
             updatingControls = true;
-            enabledCheckBox.Checked = etghi.m_bEnabled;
+            enabledCheckBox.Checked = ComponentData.m_bEnabled;
             // Assigning outside a field's Minimum/Maximum throws, e.g. a negative amplitude or a
             // frequency below 0.001.
-            amplitudeUpDown.Value = (decimal)etghi.m_dAmplitude;
-            offsetUpDown.Value = (decimal)etghi.m_dOffset;
-            frequencyUpDown.Value = (decimal)etghi.m_dFrequency;
-            delayUpDown.Value = (decimal)etghi.m_dDelayMs;
-            decimal num = (decimal)etghi.m_dSymmetry;
+            amplitudeUpDown.Value = (decimal)ComponentData.m_dAmplitude;
+            offsetUpDown.Value = (decimal)ComponentData.m_dOffset;
+            frequencyUpDown.Value = (decimal)ComponentData.m_dFrequency;
+            delayUpDown.Value = (decimal)ComponentData.m_dDelayMs;
+            decimal num = (decimal)ComponentData.m_dSymmetry;
             // Symmetry above 1 is cut to 1 so it fits the field; the component keeps its own value
             // until the next edit.
             if (num > 1m)

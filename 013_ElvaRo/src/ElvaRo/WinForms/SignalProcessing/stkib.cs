@@ -36,9 +36,9 @@ internal class triangle : UserControl
 		stkia obj = new stkia();
 		((Control)obj).Parent = (Control)(object)panel3;
 		((Control)panel3).Controls.Add((Control)(object)obj);
-		obj.xawgd += Item_Changed;
-		obj.xawge += Item_Removed;
-		triangleComponents.Add(obj.etghi);
+		obj.ComponentChanged += Item_Changed;
+		obj.RemoveRequested += Item_Removed;
+		triangleComponents.Add(obj.ComponentData);
 		ArrangeItems();
 		if (this.TriangleComponentsChanged != null)
 		{
@@ -48,7 +48,7 @@ internal class triangle : UserControl
 	private void Item_Removed(object sender)
 	{
 		((Control)panel3).Controls.Remove((Control)sender);
-		triangleComponents.Remove(((stkia)sender).etghi);
+		triangleComponents.Remove(((stkia)sender).ComponentData);
 		ArrangeItems();
 		if (this.TriangleComponentsChanged != null)
 		{
@@ -89,10 +89,10 @@ internal class triangle : UserControl
 			((Control)obj).Parent = (Control)(object)panel3;
 			((Control)panel3).Controls.Add((Control)(object)obj);
 			TriangleComponent triangleComponent = new TriangleComponent(item);
-			obj.etghi = triangleComponent;
-			obj.mginf();
-			obj.xawgd += Item_Changed;
-			obj.xawge += Item_Removed;
+			obj.ComponentData = triangleComponent;
+			obj.UpdateControls();
+			obj.ComponentChanged += Item_Changed;
+			obj.RemoveRequested += Item_Removed;
 			triangleComponents.Add(triangleComponent);
 		}
 		ArrangeItems();
