@@ -233,14 +233,14 @@ namespace ElvaRo.WPF.SignalProcessing
         {
             // This goes through the dependency property, so OnIsGeneratorEnabledChanged starts the
             // backend. WPF raises no change callback when the value is already true, so repeated
-            // calls do not call vbldm again. Like any SetValue, it must run on the element's UI
+            // calls do not call StartMe again. Like any SetValue, it must run on the element's UI
             // thread.
             IsGeneratorEnabled = true;
         }
 
         public void StopRequest()
         {
-            // This takes the same path. The callback calls vblih when the value becomes false, and
+            // This takes the same path. The callback calls RequestStop when the value becomes false, and
             // it has the same UI-thread requirement.
             IsGeneratorEnabled = false;
         }
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.SignalProcessing
         #region DependencyProperty event handlers and callbacks
 
         /// <summary>
-        /// Mirrors WaveformFrequencySweepSines into the backend list vblhw. Items of any other type
+        /// Mirrors WaveformFrequencySweepSines into the backend list m_listFrequencySweepSineComponents. Items of any other type
         /// are skipped by the as-cast.
         /// </summary>
         private void WaveformFrequencySweepSines_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.SignalProcessing
 
         /// <summary>
         /// Same pattern as WaveformFrequencySweepSines_CollectionChanged: amplitude sweep items are
-        /// mirrored into vblhx under vblhl, removal matches by Id, and Reset clears the list.
+        /// mirrored into m_listAmplitudeSweepSineComponents under m_lockComps, removal matches by Id, and Reset clears the list.
         /// </summary>
         private void WaveformAmplitudeSweepSines_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.SignalProcessing
         }
 
         /// <summary>
-        /// Same pattern, mirroring random noise items into vblhs.
+        /// Same pattern, mirroring random noise items into m_listWaveFormRandomNoiseComponents.
         /// </summary>
         private void WaveformRandomNoises_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.SignalProcessing
         }
 
         /// <summary>
-        /// Same pattern, mirroring sine items into vblhu.
+        /// Same pattern, mirroring sine items into m_listWaveFormSineComponents.
         /// </summary>
         private void WaveformSines_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.SignalProcessing
         }
 
         /// <summary>
-        /// Same pattern, mirroring square items into vblht.
+        /// Same pattern, mirroring square items into m_listWaveFormSquareComponents.
         /// </summary>
         private void WaveformSquares_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -609,7 +609,7 @@ namespace ElvaRo.WPF.SignalProcessing
         }
 
         /// <summary>
-        /// Same pattern, mirroring triangle items into vblhv.
+        /// Same pattern, mirroring triangle items into m_listWaveFormTriangleComponents.
         /// </summary>
         private void WaveformTriangles_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.SignalProcessing
         /// <summary>
         /// Rebuilds the whole backend list for the sender's component kind from the current UI
         /// collection, so the backend order follows the UI order. The new list is filled outside
-        /// the lock, and only the reference swap happens under vblhl, which keeps the lock brief. A
+        /// the lock, and only the reference swap happens under m_lockComps, which keeps the lock brief. A
         /// sender of any other type changes nothing.
         /// </summary>
         private void Component_PropertyChanged(object sender, System.EventArgs e)
@@ -827,7 +827,7 @@ namespace ElvaRo.WPF.SignalProcessing
 
             if (DataGenerated != null)
             {
-                // vblcp mirrors ThreadInvoking. When it is set, Dispatcher.Invoke runs the
+                // m_bThreadInvoking mirrors ThreadInvoking. When it is set, Dispatcher.Invoke runs the
                 // handlers on this element's UI thread and blocks the raising thread until they
                 // return. Otherwise the handlers run on whatever thread raised the backend event.
                 if (m_backend.m_bThreadInvoking)
@@ -843,7 +843,7 @@ namespace ElvaRo.WPF.SignalProcessing
 
 
         /// <summary>
-        /// A non-null new master gets this backend through vblia. vblib on the old master is called
+        /// A non-null new master gets this backend through AddSlave. RemoveSlave on the old master is called
         /// only when the new value is null.
         /// </summary>
         private static void OnMasterGeneratorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -870,7 +870,7 @@ namespace ElvaRo.WPF.SignalProcessing
         }
         /// <summary>
         /// This runs on every assignment of the collection property, including the ones in the
-        /// constructor. It replaces vblhx with instances built from the new collection's items.
+        /// constructor. It replaces m_listAmplitudeSweepSineComponents with instances built from the new collection's items.
         /// </summary>
         private static void OnWaveformAmplitudeSweepSinesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -887,7 +887,7 @@ namespace ElvaRo.WPF.SignalProcessing
             }
         }
         /// <summary>
-        /// Same as above for frequency sweeps, replacing vblhw.
+        /// Same as above for frequency sweeps, replacing m_listFrequencySweepSineComponents.
         /// </summary>
         private static void OnWaveformFrequencySweepSinesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -904,7 +904,7 @@ namespace ElvaRo.WPF.SignalProcessing
             }
         }
         /// <summary>
-        /// Same as above for squares, replacing vblht.
+        /// Same as above for squares, replacing m_listWaveFormSquareComponents.
         /// </summary>
         private static void OnWaveformSquaresChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -921,7 +921,7 @@ namespace ElvaRo.WPF.SignalProcessing
             }
         }
         /// <summary>
-        /// Same as above for triangles, replacing vblhv.
+        /// Same as above for triangles, replacing m_listWaveFormTriangleComponents.
         /// </summary>
         private static void OnWaveformTrianglesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -938,7 +938,7 @@ namespace ElvaRo.WPF.SignalProcessing
             }
         }
         /// <summary>
-        /// Same as above for random noise, replacing vblhs.
+        /// Same as above for random noise, replacing m_listWaveFormRandomNoiseComponents.
         /// </summary>
         private static void OnWaveformRandomNoisesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -955,7 +955,7 @@ namespace ElvaRo.WPF.SignalProcessing
             }
         }
         /// <summary>
-        /// Same as above for sines, replacing vblhu.
+        /// Same as above for sines, replacing m_listWaveFormSineComponents.
         /// </summary>
         private static void OnWaveformSinesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -985,7 +985,7 @@ namespace ElvaRo.WPF.SignalProcessing
             var obj = d as SignalGenerator;
             if (obj != null)
             {
-                // Backend_DataGenerated checks vblcp before deciding whether to marshal
+                // Backend_DataGenerated checks m_bThreadInvoking before deciding whether to marshal
                 // DataGenerated to the UI thread.
                 obj.m_backend.m_bThreadInvoking = (bool)e.NewValue;
             }
