@@ -39,7 +39,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         private volatile int customLicenseData1 = int.MinValue; // License restrictions
 
         [NonSerialized]
-        private AudioSampleCollector saveDataForFFTp = null;
+        private AudioSampleCollector sampleCollector = null;
 
         [NonSerialized]
         private DirectSoundCapture capture;
@@ -52,10 +52,10 @@ namespace ElvaRo.WinForms.SignalProcessing
         [NonSerialized]
         internal bool isSelfDllLicensed = false;
 
-        internal bool drumSide = DefaultIsStereo;
-        internal int drumSampleResolution = DefaultBitPerSample;
-        internal int drumSamplingweight = DefaultSamplesPerSecond;
-        internal int drumVolumey = MaxVolumePercent;
+        internal bool isStereo = DefaultIsStereo;
+        internal int bitsPerSample = DefaultBitPerSample;
+        internal int samplesPerSecond = DefaultSamplesPerSecond;
+        internal int volumePercent = MaxVolumePercent;
         [NonSerialized]
         internal byte[] licenseData = InternalUtils.CreateLicenseBuffer();
         /// <summary>
@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         /// false, so setting it to true is the stop signal.
         /// </summary>
         [NonSerialized]
-        internal volatile bool exitParameter = true;
+        internal volatile bool captureStopped = true;
 
         [NonSerialized]
         private DataGeneratedEventHandler dataGenerated;
@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.SignalProcessing
             // the finalizer.
             customDataReceiver = new Action<object, CustomDataEventArgs>(MethodsCustomDataEventReceiver);
             CustomWeakEventAggregator.Subscribe(customDataReceiver);
-            saveDataForFFTp = new AudioSampleCollector();
+            sampleCollector = new AudioSampleCollector();
             dataGenerated = null;
             started = null;
             stopped = null;
@@ -215,13 +215,13 @@ namespace ElvaRo.WinForms.SignalProcessing
         /// </summary>
         ~AudioInput()
         {
-            // Clearing the handlers and setting exitParameter ends any capture loop still running
+            // Clearing the handlers and setting captureStopped ends any capture loop still running
             // for this instance.
             CustomWeakEventAggregator.Unsubscribe(customDataReceiver);
             dataGenerated = null;
             started = null;
             stopped = null;
-            exitParameter = true;
+            captureStopped = true;
         }
 
         #endregion
@@ -335,19 +335,19 @@ namespace ElvaRo.WinForms.SignalProcessing
                 DirectSoundCapture capture = new DirectSoundCapture(this.recordingDevice.DriverGuid);
 
                 // Stereo means 2 channels, otherwise 1.
-                int iFinishedChannelCount = (this.drumSide) ? 2 : 1;
+                int iFinishedChannelCount = (this.isStereo) ? 2 : 1;
                 // This is the block align in bytes per frame. For 16-bit stereo, 2 * 16 / 8 = 4.
                 // For 8-bit mono, 1 * 8 / 8 = 1.
-                int byteRate = iFinishedChannelCount * this.drumSampleResolution / 8;
+                int byteRate = iFinishedChannelCount * this.bitsPerSample / 8;
 
                 // Set the audio recording format.
                 WaveFormat waveFormat = WaveFormat.CreateCustomFormat(
                     WaveFormatEncoding.Pcm,
-                    this.drumSamplingweight,
+                    this.samplesPerSecond,
                     iFinishedChannelCount,
-                    byteRate * this.drumSamplingweight,
+                    byteRate * this.samplesPerSecond,
                     byteRate,
-                    this.drumSampleResolution);
+                    this.bitsPerSample);
 
                 // Set the recording buffer description.
                 CaptureBufferDescription bufferDescription =
@@ -387,13 +387,13 @@ namespace ElvaRo.WinForms.SignalProcessing
 
         /// <summary>
         /// This is the capture thread body. It raises Started, sets up DirectSound on the UI
-        /// thread, polls the looping buffer into the collector until exitParameter turns true, then
+        /// thread, polls the looping buffer into the collector until captureStopped turns true, then
         /// cleans up and raises Stopped.
         /// </summary>
         private void OnCapturing()
         {
             // Notify
-            InternalUtils.InvokeHandlers(this, this.onThreadNotifyEvents, this.started, new object[] { new StartedEventArgs(this.drumSamplingweight, this.drumSampleResolution, ((this.drumSide) ? 2 : 1)) });
+            InternalUtils.InvokeHandlers(this, this.onThreadNotifyEvents, this.started, new object[] { new StartedEventArgs(this.samplesPerSecond, this.bitsPerSample, ((this.isStereo) ? 2 : 1)) });
 
             this.ReleaseDirectSound();
             bool isSetupOk = false;
@@ -411,31 +411,31 @@ namespace ElvaRo.WinForms.SignalProcessing
             if (isSetupOk == true)
             {
                 int prevPos = 0;
-                int newOffsetMe = 0;
-                bool processMe = false;
+                int newValueCount = 0;
+                bool hasNewValues = false;
 
-                object collectLock = this.saveDataForFFTp.SyncRoot;
+                object collectLock = this.sampleCollector.SyncRoot;
 
                 // Subscribe on data
-                this.saveDataForFFTp.DataGenerated += new DataGeneratedEventHandler(MethodsForStreamerEventHandlerOnDataGeneratedp);
-                // If the collector cannot start, exitParameter is set to true and the loop below
+                this.sampleCollector.DataGenerated += new DataGeneratedEventHandler(MethodsForStreamerEventHandlerOnDataGeneratedp);
+                // If the collector cannot start, captureStopped is set to true and the loop below
                 // is skipped. Cleanup and Stopped still follow.
-                if (this.saveDataForFFTp.Start(this.soundBuffer.Capabilities.BufferBytes) == false)
+                if (this.sampleCollector.Start(this.soundBuffer.Capabilities.BufferBytes) == false)
                 {
-                    this.exitParameter = true;
+                    this.captureStopped = true;
                 }
                 else
                 {
-                    this.exitParameter = false;
+                    this.captureStopped = false;
                     // Start
                     this.soundBuffer.Start(true);
                 }
 
                 // No more notifications required, the buffer just loops on itself.
-                int currentDrumVolume = this.drumVolumey;
+                int currentVolume = this.volumePercent;
                 // The buffer loops on itself, so the position is polled instead of waiting for
                 // notifications.
-                while (this.exitParameter == false)
+                while (this.captureStopped == false)
                 {
                     int capturePos = this.soundBuffer.CurrentRealPosition;
                     if (capturePos < prevPos)
@@ -444,37 +444,37 @@ namespace ElvaRo.WinForms.SignalProcessing
                         // over the tail and the head, then halved to get 16-bit values. Example:
                         // 352800 bytes total, prevPos 352000, capturePos 800 gives (800 + 800) / 2
                         // = 800 values.
-                        newOffsetMe = (this.soundBuffer.Capabilities.BufferBytes - prevPos + capturePos) / 2;
-                        processMe = true;
+                        newValueCount = (this.soundBuffer.Capabilities.BufferBytes - prevPos + capturePos) / 2;
+                        hasNewValues = true;
                     }
                     else if (capturePos > prevPos)
                     {
                         // Bytes written since the last poll, halved because each Int16 takes two
                         // bytes. Example: 4000 new bytes give 2000 values.
-                        newOffsetMe = (capturePos - prevPos) / 2;
-                        processMe = true;
+                        newValueCount = (capturePos - prevPos) / 2;
+                        hasNewValues = true;
                     }
 
-                    // The trackbar scroll handler writes drumVolumey directly while capturing. The
+                    // The trackbar scroll handler writes volumePercent directly while capturing. The
                     // change is applied to the collector here, once per poll.
-                    if (this.drumVolumey != currentDrumVolume)
+                    if (this.volumePercent != currentVolume)
                     {
-                        currentDrumVolume = this.drumVolumey;
-                        this.saveDataForFFTp.Volume = this.drumVolumey / 100.0f;
+                        currentVolume = this.volumePercent;
+                        this.sampleCollector.Volume = this.volumePercent / 100.0f;
                     }
 
 
-                    if (processMe == true)
+                    if (hasNewValues == true)
                     {
                         // The collector's SyncRoot is held, so the raw data and WriteIndex are not
                         // read while they are being advanced.
                         lock (collectLock)
                         {
                             // Read raw
-                            this.soundBuffer.Read<Int16>(this.saveDataForFFTp.RawData, this.saveDataForFFTp.WriteIndex, newOffsetMe, prevPos, LockFlags.None);
-                            this.saveDataForFFTp.WriteIndex += newOffsetMe;
+                            this.soundBuffer.Read<Int16>(this.sampleCollector.RawData, this.sampleCollector.WriteIndex, newValueCount, prevPos, LockFlags.None);
+                            this.sampleCollector.WriteIndex += newValueCount;
                         }
-                        processMe = false;
+                        hasNewValues = false;
                     }
 
                     prevPos = capturePos;
@@ -487,9 +487,9 @@ namespace ElvaRo.WinForms.SignalProcessing
                 this.soundBuffer.Stop();
 
                 // No more data flow
-                this.saveDataForFFTp.DataGenerated -= new DataGeneratedEventHandler(MethodsForStreamerEventHandlerOnDataGeneratedp);
+                this.sampleCollector.DataGenerated -= new DataGeneratedEventHandler(MethodsForStreamerEventHandlerOnDataGeneratedp);
 
-                this.saveDataForFFTp.Stop();
+                this.sampleCollector.Stop();
             }
 
             this.ReleaseDirectSound();
@@ -582,7 +582,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         [DefaultValue(DefaultBitPerSample)]
         public int BitsPerSample
         {
-            get { return drumSampleResolution; }
+            get { return bitsPerSample; }
             set
             {
                 // Ignored while a capture thread exists, because the format is fixed at setup.
@@ -593,7 +593,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                 {
                     value = DefaultBitPerSample;
                 }
-                drumSampleResolution = value;
+                bitsPerSample = value;
             }
         }
 
@@ -616,7 +616,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                     {
                         // The flag is cleared before the thread starts, so the loop is not skipped
                         // by a stale stop request.
-                        this.exitParameter = false;
+                        this.captureStopped = false;
                         this.thread = new Thread(new ThreadStart(OnCapturing));
                         this.thread.Name =  ObfuscatedString.f_015( ObfuscatedString.StringType_22);
                         this.thread.Start();
@@ -626,7 +626,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                 {
                     // This only requests the stop. The thread finishes its current poll, cleans up
                     // and clears the thread field itself.
-                    this.exitParameter = true;
+                    this.captureStopped = true;
                 }
 
                 // The checkbox is synced only when the control is parented. The handler is
@@ -655,13 +655,13 @@ namespace ElvaRo.WinForms.SignalProcessing
         [DefaultValue(true)]
         public bool IsStereo
         {
-            get { return drumSide; }
+            get { return isStereo; }
             set
             {
                 // Ignored while capturing, because the channel count is fixed at setup.
                 if (this.thread != null)
                     return;
-                drumSide = value;
+                isStereo = value;
             }
         }
 
@@ -698,13 +698,13 @@ namespace ElvaRo.WinForms.SignalProcessing
                             // Slow
                             if (base.Parent != null)
                             {
-                                base.Invoke(new Action(() => this.drumRangeInteger.SelectedItem = info));
+                                base.Invoke(new Action(() => this.recordingDeviceComboBox.SelectedItem = info));
                             }
                         }
                         else
                         {
                             // Fast
-                            this.drumRangeInteger.SelectedItem = value;
+                            this.recordingDeviceComboBox.SelectedItem = value;
                         }
 
                         occ = true;
@@ -729,7 +729,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         [DefaultValue(DefaultSamplesPerSecond)]
         public int SamplesPerSecond
         {
-            get { return drumSamplingweight; }
+            get { return samplesPerSecond; }
             set
             {
                 // Ignored while capturing. Negative rates are clamped to 0.
@@ -737,11 +737,11 @@ namespace ElvaRo.WinForms.SignalProcessing
                     return;
                 if (value < 0)
                 {
-                    drumSamplingweight = 0;
+                    samplesPerSecond = 0;
                 }
                 else
                 {
-                    drumSamplingweight = value;
+                    samplesPerSecond = value;
                 }
             }
         }
@@ -769,7 +769,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         [DefaultValue(MaxVolumePercent)]
         public int Volume
         {
-            get { return this.drumVolumey; }
+            get { return this.volumePercent; }
             set
             {
                 // The stored volume is clamped to 0..100, and only while no capture thread exists.
@@ -777,15 +777,15 @@ namespace ElvaRo.WinForms.SignalProcessing
                 {
                     if (value > MaxVolumePercent)
                     {
-                        this.drumVolumey = MaxVolumePercent;
+                        this.volumePercent = MaxVolumePercent;
                     }
                     else if (value < 0)
                     {
-                        this.drumVolumey = 0;
+                        this.volumePercent = 0;
                     }
                     else
                     {
-                        this.drumVolumey = value;
+                        this.volumePercent = value;
                     }
                 }
 
@@ -796,12 +796,12 @@ namespace ElvaRo.WinForms.SignalProcessing
                     {
                         base.Invoke(new Action(() =>
                         {
-                            this.wormTrackBar.Value = value;
+                            this.volumeTrackBar.Value = value;
                             this.volumeValueLabel.Txt = value.ToString();
                         }));
                         return;
                     }
-                    this.wormTrackBar.Value = value;
+                    this.volumeTrackBar.Value = value;
                     this.volumeValueLabel.Txt = value.ToString();
                 }
             }
@@ -819,16 +819,16 @@ namespace ElvaRo.WinForms.SignalProcessing
             this.InitializeComponent();
 
             // The initial state is taken from the designer controls: volume 100 and recording off.
-            this.drumVolumey = this.wormTrackBar.Value;
-            this.exitParameter = !this.recordingEnabledCheckBox.Checked;
+            this.volumePercent = this.volumeTrackBar.Value;
+            this.captureStopped = !this.recordingEnabledCheckBox.Checked;
 
-            this.drumRangeInteger.Items.Clear();
+            this.recordingDeviceComboBox.Items.Clear();
             List<RecordingDeviceInfo> devices = GetRecordingDevices();
             if (devices.Count > 0)
             {
                 foreach (RecordingDeviceInfo recordingDeviceInfo in devices)
                 {
-                    this.drumRangeInteger.Items.Add(recordingDeviceInfo);
+                    this.recordingDeviceComboBox.Items.Add(recordingDeviceInfo);
                 }
                 // The first enumerated device becomes the default selection.
                 RecordingDevice = devices[0];
@@ -849,9 +849,9 @@ namespace ElvaRo.WinForms.SignalProcessing
             dataGenerated = null;
             started = null;
             stopped = null;
-            // Setting exitParameter ends the capture loop, and the cleared handlers get no more
+            // Setting captureStopped ends the capture loop, and the cleared handlers get no more
             // events.
-            this.exitParameter = true;
+            this.captureStopped = true;
             base.Dispose(disposing);
         }
 
@@ -903,7 +903,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         private void OnRecordingDeviceSelectedIndexChanged(object sender, EventArgs e)
         {
             // A selection that is not a RecordingDeviceInfo clears the device.
-            RecordingDeviceInfo info = this.drumRangeInteger.SelectedItem as RecordingDeviceInfo;
+            RecordingDeviceInfo info = this.recordingDeviceComboBox.SelectedItem as RecordingDeviceInfo;
             if (info == null)
             {
                 this.recordingDevice = null;
@@ -916,8 +916,8 @@ namespace ElvaRo.WinForms.SignalProcessing
         {
             // This runs even while capturing. The capture loop detects the change and passes it to
             // the collector.
-            this.drumVolumey = this.wormTrackBar.Value;
-            this.volumeValueLabel.Txt = this.drumVolumey.ToString();
+            this.volumePercent = this.volumeTrackBar.Value;
+            this.volumeValueLabel.Txt = this.volumePercent.ToString();
         }
 
         
@@ -951,8 +951,8 @@ namespace ElvaRo.WinForms.SignalProcessing
             {
                 // Values set before the control was parented are pushed to the controls once it
                 // has a parent.
-                this.wormTrackBar.Value = this.drumVolumey;
-                this.volumeValueLabel.Txt = this.drumVolumey.ToString();
+                this.volumeTrackBar.Value = this.volumePercent;
+                this.volumeValueLabel.Txt = this.volumePercent.ToString();
             }
         }
 
@@ -971,14 +971,14 @@ namespace ElvaRo.WinForms.SignalProcessing
 
         private CheckBox recordingEnabledCheckBox;
         private Panel spacerPanel1;
-        private UserControlLabel labelFormylabel;
+        private UserControlLabel deviceCaptionLabel;
         private Panel spacerPanel2;
-        private ComboBox drumRangeInteger;
+        private ComboBox recordingDeviceComboBox;
         private Panel spacerPanel3;
-        private UserControlLabel panelForDrawedvolumuetextpanel;
-        private TrackBar wormTrackBar;
+        private UserControlLabel volumeCaptionLabel;
+        private TrackBar volumeTrackBar;
         private Panel spacerPanel4;
-        private Panel domInvisiblePanel;
+        private Panel spacerPanel5;
         private UserControlLabel volumeValueLabel;
 
 
@@ -990,15 +990,15 @@ namespace ElvaRo.WinForms.SignalProcessing
             this.recordingEnabledCheckBox = new CheckBox();
             this.spacerPanel1 = new Panel();
             this.spacerPanel2 = new Panel();
-            this.drumRangeInteger = new ComboBox();
+            this.recordingDeviceComboBox = new ComboBox();
             this.spacerPanel3 = new Panel();
-            this.wormTrackBar = new TrackBar();
+            this.volumeTrackBar = new TrackBar();
             this.spacerPanel4 = new Panel();
-            this.domInvisiblePanel = new Panel();
+            this.spacerPanel5 = new Panel();
             this.volumeValueLabel = new UserControlLabel();
-            this.panelForDrawedvolumuetextpanel = new UserControlLabel();
-            this.labelFormylabel = new UserControlLabel();
-            ((System.ComponentModel.ISupportInitialize)(this.wormTrackBar)).BeginInit();
+            this.volumeCaptionLabel = new UserControlLabel();
+            this.deviceCaptionLabel = new UserControlLabel();
+            ((System.ComponentModel.ISupportInitialize)(this.volumeTrackBar)).BeginInit();
             base.SuspendLayout();
             // 
             // recordingEnabledCheckBox
@@ -1033,17 +1033,17 @@ namespace ElvaRo.WinForms.SignalProcessing
             this.spacerPanel2.TabIndex = 18;
             this.spacerPanel2.Visible = false;
             // 
-            // drumRangeInteger
+            // recordingDeviceComboBox
             // 
-            this.drumRangeInteger.Dock = DockStyle.Left;
-            this.drumRangeInteger.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.drumRangeInteger.FormattingEnabled = true;
-            this.drumRangeInteger.Location = new System.Drawing.Point(226, 0);
-            this.drumRangeInteger.Margin = new Padding(4);
-            this.drumRangeInteger.Name = ObfuscatedString.f_015( ObfuscatedString.StringType_27);
-            this.drumRangeInteger.Size = new System.Drawing.Size(255, 24);
-            this.drumRangeInteger.TabIndex = 19;
-            this.drumRangeInteger.SelectedIndexChanged += new EventHandler(this.OnRecordingDeviceSelectedIndexChanged);
+            this.recordingDeviceComboBox.Dock = DockStyle.Left;
+            this.recordingDeviceComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.recordingDeviceComboBox.FormattingEnabled = true;
+            this.recordingDeviceComboBox.Location = new System.Drawing.Point(226, 0);
+            this.recordingDeviceComboBox.Margin = new Padding(4);
+            this.recordingDeviceComboBox.Name = ObfuscatedString.f_015( ObfuscatedString.StringType_27);
+            this.recordingDeviceComboBox.Size = new System.Drawing.Size(255, 24);
+            this.recordingDeviceComboBox.TabIndex = 19;
+            this.recordingDeviceComboBox.SelectedIndexChanged += new EventHandler(this.OnRecordingDeviceSelectedIndexChanged);
             // 
             // spacerPanel3
             // 
@@ -1054,18 +1054,18 @@ namespace ElvaRo.WinForms.SignalProcessing
             this.spacerPanel3.Size = new System.Drawing.Size(11, 28);
             this.spacerPanel3.TabIndex = 20;
             // 
-            // wormTrackBar
+            // volumeTrackBar
             // 
-            this.wormTrackBar.Dock = DockStyle.Left;
-            this.wormTrackBar.Location = new System.Drawing.Point(562, 0);
-            this.wormTrackBar.Margin = new Padding(4);
-            this.wormTrackBar.Maximum = MaxVolumePercent;
-            this.wormTrackBar.Name =  ObfuscatedString.f_015(ObfuscatedString.StringType_29);
-            this.wormTrackBar.Size = new System.Drawing.Size(139, 28);
-            this.wormTrackBar.TabIndex = 23;
-            this.wormTrackBar.TickStyle = System.Windows.Forms.TickStyle.None;
-            this.wormTrackBar.Value = MaxVolumePercent;
-            this.wormTrackBar.Scroll += new EventHandler(this.OnVolumeTrackBarScroll);
+            this.volumeTrackBar.Dock = DockStyle.Left;
+            this.volumeTrackBar.Location = new System.Drawing.Point(562, 0);
+            this.volumeTrackBar.Margin = new Padding(4);
+            this.volumeTrackBar.Maximum = MaxVolumePercent;
+            this.volumeTrackBar.Name =  ObfuscatedString.f_015(ObfuscatedString.StringType_29);
+            this.volumeTrackBar.Size = new System.Drawing.Size(139, 28);
+            this.volumeTrackBar.TabIndex = 23;
+            this.volumeTrackBar.TickStyle = System.Windows.Forms.TickStyle.None;
+            this.volumeTrackBar.Value = MaxVolumePercent;
+            this.volumeTrackBar.Scroll += new EventHandler(this.OnVolumeTrackBarScroll);
             // 
             // spacerPanel4
             // 
@@ -1077,15 +1077,15 @@ namespace ElvaRo.WinForms.SignalProcessing
             this.spacerPanel4.TabIndex = 22;
             this.spacerPanel4.Visible = false;
             // 
-            // domInvisiblePanel
+            // spacerPanel5
             // 
-            this.domInvisiblePanel.Dock = DockStyle.Left;
-            this.domInvisiblePanel.Location = new System.Drawing.Point(701, 0);
-            this.domInvisiblePanel.Margin = new Padding(4);
-            this.domInvisiblePanel.Name = ObfuscatedString.f_015( ObfuscatedString.StringType_31);
-            this.domInvisiblePanel.Size = new System.Drawing.Size(11, 28);
-            this.domInvisiblePanel.TabIndex = 25;
-            this.domInvisiblePanel.Visible = false;
+            this.spacerPanel5.Dock = DockStyle.Left;
+            this.spacerPanel5.Location = new System.Drawing.Point(701, 0);
+            this.spacerPanel5.Margin = new Padding(4);
+            this.spacerPanel5.Name = ObfuscatedString.f_015( ObfuscatedString.StringType_31);
+            this.spacerPanel5.Size = new System.Drawing.Size(11, 28);
+            this.spacerPanel5.TabIndex = 25;
+            this.spacerPanel5.Visible = false;
             // 
             // volumeValueLabel
             // 
@@ -1097,46 +1097,46 @@ namespace ElvaRo.WinForms.SignalProcessing
             this.volumeValueLabel.TabIndex = 26;
             this.volumeValueLabel.Txt = ObfuscatedString.f_015(ObfuscatedString.StringType_33);
             // 
-            // panelForDrawedvolumuetextpanel
+            // volumeCaptionLabel
             // 
-            this.panelForDrawedvolumuetextpanel.Dock = DockStyle.Left;
-            this.panelForDrawedvolumuetextpanel.Location = new System.Drawing.Point(492, 0);
-            this.panelForDrawedvolumuetextpanel.Margin = new Padding(5);
-            this.panelForDrawedvolumuetextpanel.Name = ObfuscatedString.f_015( ObfuscatedString.StringType_34);
-            this.panelForDrawedvolumuetextpanel.Size = new System.Drawing.Size(59, 28);
-            this.panelForDrawedvolumuetextpanel.TabIndex = 21;
-            this.panelForDrawedvolumuetextpanel.Txt =  ObfuscatedString.f_015(ObfuscatedString.StringType_35);
+            this.volumeCaptionLabel.Dock = DockStyle.Left;
+            this.volumeCaptionLabel.Location = new System.Drawing.Point(492, 0);
+            this.volumeCaptionLabel.Margin = new Padding(5);
+            this.volumeCaptionLabel.Name = ObfuscatedString.f_015( ObfuscatedString.StringType_34);
+            this.volumeCaptionLabel.Size = new System.Drawing.Size(59, 28);
+            this.volumeCaptionLabel.TabIndex = 21;
+            this.volumeCaptionLabel.Txt =  ObfuscatedString.f_015(ObfuscatedString.StringType_35);
             // 
-            // labelFormylabel
+            // deviceCaptionLabel
             // 
-            this.labelFormylabel.Dock = DockStyle.Left;
-            this.labelFormylabel.Location = new System.Drawing.Point(93, 0);
-            this.labelFormylabel.Margin = new Padding(5);
-            this.labelFormylabel.Name = ObfuscatedString.f_015( ObfuscatedString.StringType_36);
-            this.labelFormylabel.Size = new System.Drawing.Size(122, 28);
-            this.labelFormylabel.TabIndex = 17;
-            this.labelFormylabel.Txt = ObfuscatedString.f_015(ObfuscatedString.StringType_37);
+            this.deviceCaptionLabel.Dock = DockStyle.Left;
+            this.deviceCaptionLabel.Location = new System.Drawing.Point(93, 0);
+            this.deviceCaptionLabel.Margin = new Padding(5);
+            this.deviceCaptionLabel.Name = ObfuscatedString.f_015( ObfuscatedString.StringType_36);
+            this.deviceCaptionLabel.Size = new System.Drawing.Size(122, 28);
+            this.deviceCaptionLabel.TabIndex = 17;
+            this.deviceCaptionLabel.Txt = ObfuscatedString.f_015(ObfuscatedString.StringType_37);
             // 
             // AudioInput
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(8F, 16F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             base.Controls.Add(this.volumeValueLabel);
-            base.Controls.Add(this.domInvisiblePanel);
-            base.Controls.Add(this.wormTrackBar);
+            base.Controls.Add(this.spacerPanel5);
+            base.Controls.Add(this.volumeTrackBar);
             base.Controls.Add(this.spacerPanel4);
-            base.Controls.Add(this.panelForDrawedvolumuetextpanel);
+            base.Controls.Add(this.volumeCaptionLabel);
             base.Controls.Add(this.spacerPanel3);
-            base.Controls.Add(this.drumRangeInteger);
+            base.Controls.Add(this.recordingDeviceComboBox);
             base.Controls.Add(this.spacerPanel2);
-            base.Controls.Add(this.labelFormylabel);
+            base.Controls.Add(this.deviceCaptionLabel);
             base.Controls.Add(this.spacerPanel1);
             base.Controls.Add(this.recordingEnabledCheckBox);
             base.Margin = new Padding(4);
             base.Name =  ObfuscatedString.f_015(ObfuscatedString.StringType_38);
             base.Size = new System.Drawing.Size(753, 28);
             base.ParentChanged += new EventHandler(this.OnParentChanged);
-            ((System.ComponentModel.ISupportInitialize)(this.wormTrackBar)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.volumeTrackBar)).EndInit();
             base.ResumeLayout(false);
             base.PerformLayout();
 
