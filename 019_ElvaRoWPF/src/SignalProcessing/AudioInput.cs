@@ -244,9 +244,9 @@ namespace ElvaRo.WPF.SignalProcessing
     {
       // While input is enabled, every coercion returns the controller's current value, so format
       // changes have no effect during capture. Otherwise negative rates become 0.
-      AudioInput disc = o as AudioInput;
-      if (disc.IsInputEnabled) {
-        return disc.m_oInputController.m_iSamplesPerSecond;
+      AudioInput audioInput = o as AudioInput;
+      if (audioInput.IsInputEnabled) {
+        return audioInput.m_oInputController.m_iSamplesPerSecond;
       } else {
         if ((int)value < 0) {
           return 0;
@@ -277,9 +277,9 @@ namespace ElvaRo.WPF.SignalProcessing
     private static object CoerceIsStereoProperty(DependencyObject o, object value)
     {
       // Mono or stereo cannot change while capturing. Otherwise any value is accepted.
-      AudioInput disc = o as AudioInput;
-      if (disc.IsInputEnabled) {
-        return disc.m_oInputController.m_bIsStereo;
+      AudioInput audioInput = o as AudioInput;
+      if (audioInput.IsInputEnabled) {
+        return audioInput.m_oInputController.m_bIsStereo;
       } else {
         return value;
       }
@@ -287,9 +287,9 @@ namespace ElvaRo.WPF.SignalProcessing
 
     private static void OnIsStereoPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      AudioInput disc = d as AudioInput;
-      if (disc != null) {
-        disc.m_oInputController.m_bIsStereo = (bool)e.NewValue;
+      AudioInput audioInput = d as AudioInput;
+      if (audioInput != null) {
+        audioInput.m_oInputController.m_bIsStereo = (bool)e.NewValue;
       }
     }
 
@@ -297,9 +297,9 @@ namespace ElvaRo.WPF.SignalProcessing
     private static object CoerceBitsPerSampleProperty(DependencyObject o, object value)
     {
       // Only 8 or 16 bits are accepted. Any other value is coerced to 16.
-      AudioInput disc = o as AudioInput;
-      if (disc.IsInputEnabled) {
-        return disc.m_oInputController.m_iBitsPerSample;
+      AudioInput audioInput = o as AudioInput;
+      if (audioInput.IsInputEnabled) {
+        return audioInput.m_oInputController.m_iBitsPerSample;
       } else {
         int bits = (int)value;
         if (bits == 8 || bits == 16) {
@@ -318,14 +318,14 @@ namespace ElvaRo.WPF.SignalProcessing
     //// Enabled
     private static void OnEnabledPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      AudioInput disc = d as AudioInput;
-      if (disc != null) {
+      AudioInput audioInput = d as AudioInput;
+      if (audioInput != null) {
         if ((bool)e.NewValue) {
           // Enabling starts the controller directly. Disabling only sets the stop flag, so capture
           // may still deliver data afterwards.
-          disc.m_oInputController.StartMe();
+          audioInput.m_oInputController.StartMe();
         } else {
-          disc.m_oInputController.m_bShouldAudioInputStop = true;
+          audioInput.m_oInputController.m_bShouldAudioInputStop = true;
         }
       }
     }
@@ -339,9 +339,9 @@ namespace ElvaRo.WPF.SignalProcessing
     private static object CoerceVolumeProperty(DependencyObject o, object value)
     {
       // Clamped to 0..100 when input is disabled.
-      AudioInput disc = o as AudioInput;
-      if (disc.IsInputEnabled) {
-        return disc.m_oInputController.m_iVolume;
+      AudioInput audioInput = o as AudioInput;
+      if (audioInput.IsInputEnabled) {
+        return audioInput.m_oInputController.m_iVolume;
       } else {
         int vol = (int)value;
 
@@ -357,9 +357,9 @@ namespace ElvaRo.WPF.SignalProcessing
 
     private static void OnVolumePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      AudioInput disc = d as AudioInput;
-      if (disc != null) {
-        disc.m_oInputController.m_iVolume = (int)e.NewValue;
+      AudioInput audioInput = d as AudioInput;
+      if (audioInput != null) {
+        audioInput.m_oInputController.m_iVolume = (int)e.NewValue;
       }
     }
 
@@ -368,9 +368,9 @@ namespace ElvaRo.WPF.SignalProcessing
     {
       // A device is accepted only if its DriverGuid matches a device currently enumerated. A null
       // value or an unknown device keeps the controller's current device.
-      AudioInput disc = o as AudioInput;
-      if (disc.IsInputEnabled) {
-        return disc.m_oInputController.m_recordingDevice;
+      AudioInput audioInput = o as AudioInput;
+      if (audioInput.IsInputEnabled) {
+        return audioInput.m_oInputController.m_recordingDevice;
       }
 
       Guid deviceGuid = Guid.Empty;
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.SignalProcessing
       }
 
       //// Return the old value
-      return disc.m_oInputController.m_recordingDevice;
+      return audioInput.m_oInputController.m_recordingDevice;
     }
 
     private static void OnRecordingDevicePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
