@@ -33,7 +33,7 @@ internal class triangle : UserControl
 	public event TriangleComponentsChangedHandler TriangleComponentsChanged;
 	private void syncGui_Click(object sender, EventArgs e)
 	{
-		stkia obj = new stkia();
+		PropertyBoxTriangleComponent obj = new PropertyBoxTriangleComponent();
 		obj.Parent = panel3;
 		panel3.Controls.Add(obj);
 		obj.ComponentChanged += Item_Changed;
@@ -48,7 +48,7 @@ internal class triangle : UserControl
 	private void Item_Removed(object sender)
 	{
 		panel3.Controls.Remove((Control)sender);
-		triangleComponents.Remove(((stkia)sender).ComponentData);
+		triangleComponents.Remove(((PropertyBoxTriangleComponent)sender).ComponentData);
 		ArrangeItems();
 		if (this.TriangleComponentsChanged != null)
 		{
@@ -69,7 +69,7 @@ internal class triangle : UserControl
 	private void ArrangeItems()
 	{
 		int num = 0;
-		foreach (stkia control in panel3.Controls)
+		foreach (PropertyBoxTriangleComponent control in panel3.Controls)
 		{
 			control.Location = new System.Drawing.Point(0, num);
 			num += control.Height;
@@ -85,7 +85,7 @@ internal class triangle : UserControl
 		panel3.Controls.Clear();
 		foreach (TriangleComponent item in components)
 		{
-			stkia obj = new stkia();
+			PropertyBoxTriangleComponent obj = new PropertyBoxTriangleComponent();
 			obj.Parent = panel3;
 			panel3.Controls.Add(obj);
 			TriangleComponent triangleComponent = new TriangleComponent(item);

@@ -7,7 +7,7 @@ using ElvaRo.WinForms.SignalProcessing;
 namespace WelveLioTestAPI
 {
     [ToolboxItem(false)]
-    internal class stkia : UserControl
+    internal class PropertyBoxTriangleComponent : UserControl
     {
         internal delegate void ComponentChangedHandler(object sender, TriangleComponent component);
         internal delegate void RemoveRequestedHandler(object sender);
@@ -36,7 +36,7 @@ namespace WelveLioTestAPI
         private Button removeButton;
         private NumericUpDown symmetryUpDown;
 
-        public stkia()
+        public PropertyBoxTriangleComponent()
         {
             InitializeComponent();
         }
@@ -109,7 +109,7 @@ namespace WelveLioTestAPI
 
         private void InitializeComponent()
         {
-            ComponentResourceManager resources = new ComponentResourceManager(typeof(stkia));
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(PropertyBoxTriangleComponent));
             enabledCheckBox = new CheckBox();
             amplitudeUpDown = new NumericUpDown();
             offsetUpDown = new NumericUpDown();
