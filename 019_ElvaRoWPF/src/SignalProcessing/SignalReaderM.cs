@@ -851,14 +851,14 @@ namespace ElvaRo.WPF.SignalProcessing
             int iSizeOfInt = 4;
             // This counts 4-byte words, not bundles; the loop below turns words into bundles by
             // cycling channelCounter.
-            int bundelCount = bytesRead / iSizeOfInt;
+            int bundleCount = bytesRead / iSizeOfInt;
             int idxStart = 0;
             int int32value = 0;
             int markerValue = 0;
             markerType = 0;
             int channelCounter = 0;    //0..m_iChannelCount - 1 which channel index is to be written next time
             SignalReader.ReadSampleBundlesStatus status = SignalReader.ReadSampleBundlesStatus.AllSamplesRead;
-            for (int bundleIdx = 0; bundleIdx < bundelCount; bundleIdx++)
+            for (int bundleIdx = 0; bundleIdx < bundleCount; bundleIdx++)
             {
                 //Convert 4 byte chunks from byte to int32 and then to dobule
                 idxStart = bundleIdx * iSizeOfInt;
