@@ -282,17 +282,17 @@ namespace UHPC_Plot.Model
             this.SaveSettingsToFile();
         }
 
-        private string MigrateUserMapValue(string oldValue, string verison)
+        private string MigrateUserMapValue(string oldValue, string version)
         {
             // Only the two version strings "pre 2.12.0" and "2.12.0 to 2.13.0" are recognised. Any
             // other string, or a value missing from the mapping, logs the problem and returns the
             // sentinel "ERROR". The caller checks for that sentinel to decide whether to reset the
             // views.
-            if (verison == "pre 2.12.0" && GlobalVariables.legacyUserMapAxisDescriptionsPreV2_12_0.TryGetValue(oldValue, out string newValuePreV2_12_0))
+            if (version == "pre 2.12.0" && GlobalVariables.legacyUserMapAxisDescriptionsPreV2_12_0.TryGetValue(oldValue, out string newValuePreV2_12_0))
             {
                 return newValuePreV2_12_0;
             }
-            else if (verison == "2.12.0 to 2.13.0" && GlobalVariables.legacyUserMapAxisDescriptionsV2_12_X.TryGetValue(oldValue, out string newValueV2_12_X))
+            else if (version == "2.12.0 to 2.13.0" && GlobalVariables.legacyUserMapAxisDescriptionsV2_12_X.TryGetValue(oldValue, out string newValueV2_12_X))
             {
                 return newValueV2_12_X;
             }
