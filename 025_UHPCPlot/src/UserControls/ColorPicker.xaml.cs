@@ -18,13 +18,13 @@ namespace UHPC_Plot.UserControls
         /// <summary>
         /// Raises PropertyChanged on every set, even when the value is unchanged.
         /// </summary>
-        private System.Windows.Media.Color selectedcColor;
+        private System.Windows.Media.Color selectedColor;
         public System.Windows.Media.Color SelectedColor
         {
-            get { return selectedcColor; }
+            get { return selectedColor; }
             set
             {
-                selectedcColor = value;
+                selectedColor = value;
                 this.OnPropertyChanged("SelectedColor");
             }
         }
