@@ -225,13 +225,13 @@ namespace ElvaRo.WPF.SignalProcessing
     /// Defaults are 44100 Hz, stereo, 16 bits, volume 100, input disabled, and no device.
     /// </summary>
     public static readonly DependencyProperty SamplesPerSecondProperty =
-        DependencyProperty.Register("SamplesPerSecond", typeof(int), typeof(AudioInput), new PropertyMetadata(44100, OnSamplesPerSecondPropertyChanged, CoerceSamplesPerSecondProperty));
+        DependencyProperty.Register("SamplesPerSecond", typeof(int), typeof(AudioInput), new PropertyMetadata(AudioInputM.DefaultSamplesPerSecond, OnSamplesPerSecondPropertyChanged, CoerceSamplesPerSecondProperty));
     public static readonly DependencyProperty IsStereoProperty =
         DependencyProperty.Register("IsStereo", typeof(bool), typeof(AudioInput), new PropertyMetadata(true, OnIsStereoPropertyChanged, CoerceIsStereoProperty));
     public static readonly DependencyProperty BitsPerSampleProperty =
-        DependencyProperty.Register("BitsPerSample", typeof(int), typeof(AudioInput), new PropertyMetadata(16, OnBitsPerSamplePropertyChanged, CoerceBitsPerSampleProperty));
+        DependencyProperty.Register("BitsPerSample", typeof(int), typeof(AudioInput), new PropertyMetadata(AudioInputM.DefaultBitPerSample, OnBitsPerSamplePropertyChanged, CoerceBitsPerSampleProperty));
     public static readonly DependencyProperty VolumeProperty =
-        DependencyProperty.Register("Volume", typeof(int), typeof(AudioInput), new PropertyMetadata(100, OnVolumePropertyChanged, CoerceVolumeProperty));
+        DependencyProperty.Register("Volume", typeof(int), typeof(AudioInput), new PropertyMetadata(AudioInputM.DefaultVolume, OnVolumePropertyChanged, CoerceVolumeProperty));
     public static readonly DependencyProperty IsInputEnabledProperty =
         DependencyProperty.Register("IsInputEnabled", typeof(bool), typeof(AudioInput), new PropertyMetadata(false, OnEnabledPropertyChanged, CoerceIsInputEnabledProperty));
     public static readonly DependencyProperty RecordingDeviceProperty =
@@ -302,11 +302,11 @@ namespace ElvaRo.WPF.SignalProcessing
         return audioInput.m_oInputController.m_iBitsPerSample;
       } else {
         int bits = (int)value;
-        if (bits == 8 || bits == 16) {
+        if (bits == 8 || bits == AudioInputM.DefaultBitPerSample) {
           return value;
         }
 
-        return 16;
+        return AudioInputM.DefaultBitPerSample;
       }
     }
 
