@@ -256,11 +256,11 @@ namespace ElvaRo.WPF.SignalProcessing
     /// <summary>
     /// Balance of left and right speakers.
     /// </summary>
-    public static readonly DependencyProperty BalanceProperty = DependencyProperty.Register("Balance", typeof(int), typeof(AudioOutput), new PropertyMetadata(0, PropertyChangedCallback_Balance, BalanceCoerce));
+    public static readonly DependencyProperty BalanceProperty = DependencyProperty.Register("Balance", typeof(int), typeof(AudioOutput), new PropertyMetadata(AudioOutputM.DefaultBalance, PropertyChangedCallback_Balance, BalanceCoerce));
     /// <summary>
     /// Sample resolution.
     /// </summary>
-    public static readonly DependencyProperty BitsPerSampleProperty = DependencyProperty.Register("BitsPerSample", typeof(int), typeof(AudioOutput), new PropertyMetadata(16, PropertyChangedCallback_SampleResolution, SampleResolutionCoerce));
+    public static readonly DependencyProperty BitsPerSampleProperty = DependencyProperty.Register("BitsPerSample", typeof(int), typeof(AudioOutput), new PropertyMetadata(AudioOutputM.DefaultBitsPerSample, PropertyChangedCallback_SampleResolution, SampleResolutionCoerce));
 
     /// <summary>
     /// Is currently outputting the audio or should stop.
@@ -279,12 +279,12 @@ namespace ElvaRo.WPF.SignalProcessing
     /// <summary>
     /// Sampling frequency (Samples per seconds)
     /// </summary>
-    public static readonly DependencyProperty SamplesPerSecondProperty = DependencyProperty.Register("SamplesPerSecond", typeof(int), typeof(AudioOutput), new PropertyMetadata(44100, PropertyChangedCallback_SampleFrequency, SampleFrequencyCoerce));
+    public static readonly DependencyProperty SamplesPerSecondProperty = DependencyProperty.Register("SamplesPerSecond", typeof(int), typeof(AudioOutput), new PropertyMetadata(AudioOutputM.DefaultSamplesPerSecond, PropertyChangedCallback_SampleFrequency, SampleFrequencyCoerce));
 
     /// <summary>
     /// Volume level (0-100)
     /// </summary>
-    public static readonly DependencyProperty VolumeProperty = DependencyProperty.Register("Volume", typeof(int), typeof(AudioOutput), new PropertyMetadata(100, PropertyChangedCallback_Volume, VolumeCoerce));
+    public static readonly DependencyProperty VolumeProperty = DependencyProperty.Register("Volume", typeof(int), typeof(AudioOutput), new PropertyMetadata(AudioOutputM.DefaultVolume, PropertyChangedCallback_Volume, VolumeCoerce));
     #endregion
 
     #region Callbacks and CoerceValueCallback
