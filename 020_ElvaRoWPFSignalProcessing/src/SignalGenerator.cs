@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.SignalProcessing
         ///<include file='SignalGenerator.xml' path='//Class[@name=\"SignalGenerator\"]/FactorProperty/*' />
         public static readonly DependencyProperty FactorProperty =
             DependencyProperty.Register(yrumn.vblqh(26923), typeof(double), typeof(SignalGenerator),
-                new PropertyMetadata(1.0, new PropertyChangedCallback(OnFactorChanged)));
+                new PropertyMetadata(SignalGeneratorM.DefaultFactor, new PropertyChangedCallback(OnFactorChanged)));
 
         ///<include file='SignalGenerator.xml' path='//Class[@name=\"SignalGenerator\"]/IsGeneratorEnabledProperty/*' />
         public static readonly DependencyProperty IsGeneratorEnabledProperty =
@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.SignalProcessing
         ///<include file='SignalGenerator.xml' path='//Class[@name=\"SignalGenerator\"]/SamplingFrequencyProperty/*' />
         public static readonly DependencyProperty SamplingFrequencyProperty =
             DependencyProperty.Register(yrumn.vblqh(26945), typeof(int), typeof(SignalGenerator),
-                new PropertyMetadata(10000, new PropertyChangedCallback(OnSamplingFrequencyChanged)));
+                new PropertyMetadata(SignalGeneratorM.DefaultSamplingFrequency, new PropertyChangedCallback(OnSamplingFrequencyChanged)));
 
         ///<include file='SignalGenerator.xml' path='//Class[@name=\"SignalGenerator\"]/MultiCoreProcessingProperty/*' />
         public static readonly DependencyProperty MultiCoreProcessingProperty =
@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.SignalProcessing
         ///<include file='SignalGenerator.xml' path='//Class[@name=\"SignalGenerator\"]/OutputIntervalProperty/*' />
         public static readonly DependencyProperty OutputIntervalProperty =
             DependencyProperty.Register(yrumn.vblqh(28317), typeof(int), typeof(SignalGenerator),
-                new PropertyMetadata(1, new PropertyChangedCallback(OnOutputIntervalChanged)));
+                new PropertyMetadata(SignalGeneratorM.DefaultOutputInterval, new PropertyChangedCallback(OnOutputIntervalChanged)));
 
         ///<include file='SignalGenerator.xml' path='//Class[@name=\"SignalGenerator\"]/MasterGeneratorProperty/*' />
         public static readonly DependencyProperty MasterGeneratorProperty =
