@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.SignalProcessing
         /// <summary>
         /// Dependency property for Factor.
         /// </summary>
-        public static readonly DependencyProperty FactorProperty = DependencyProperty.Register("Factor", typeof(double), typeof(SignalReader), new PropertyMetadata(1.0, FactorPropertyChanged));
+        public static readonly DependencyProperty FactorProperty = DependencyProperty.Register("Factor", typeof(double), typeof(SignalReader), new PropertyMetadata(SignalReaderM.DefaultFactor, FactorPropertyChanged));
         /// <summary>
         /// Dependency property for FileName.
         /// </summary>
@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.SignalProcessing
         /// <summary>
         /// Dependency property for OutputInterval.
         /// </summary>
-        public static readonly DependencyProperty OutputIntervalProperty = DependencyProperty.Register("OutputInterval", typeof(uint), typeof(SignalReader), new PropertyMetadata((uint)10, OutputIntervalPropertyChanged));
+        public static readonly DependencyProperty OutputIntervalProperty = DependencyProperty.Register("OutputInterval", typeof(uint), typeof(SignalReader), new PropertyMetadata(SignalReaderM.DefaultOutputInterval, OutputIntervalPropertyChanged));
         /// <summary>
         /// Dependency property for ThreadInvoking.
         /// </summary>
