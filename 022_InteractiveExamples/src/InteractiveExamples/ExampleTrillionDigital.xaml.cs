@@ -121,7 +121,7 @@ namespace InteractiveExamples
         #endregion
 
         #region Methods
-        private void updatefps(object? sender, EventArgs e)
+        private void UpdateTotalDataPoints(object? sender, EventArgs e)
         {
             if (_chart == null) { return; }
             TotalDataPoints.Content = (_pointsAppended * _seriesCount).ToString("N0");
