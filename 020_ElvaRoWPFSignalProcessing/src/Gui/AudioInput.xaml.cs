@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.SignalProcessing.Gui
     {
       // Returns null when the DataContext is anything other than an AudioInput.
       get => this.DataContext as ElvaRo.WPF.SignalProcessing.AudioInput;
-      set => this.DataContext = (object) value;
+      set => this.DataContext = value;
     }
 
     private void userControlAI_DataContextChanged(

@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.SignalProcessing.Gui
     {
       // gridBase inherits the control's DataContext unless the setter has given it one of its own.
       get => this.gridBase.DataContext as ElvaRo.WPF.SignalProcessing.AudioOutput;
-      set => this.gridBase.DataContext = (object) value;
+      set => this.gridBase.DataContext = value;
     }
 
     private void sliderBalance_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
