@@ -103,7 +103,7 @@ namespace UHPC_Plot
                     && !MainWindow.INSTANCE.AlreadyShowedPromptDisconnectStepEndpointsCC
                     && !pvm.Summary
                     && ChartSettings.LoadedSettings.ConnectStepsInCellData
-                    && (Enums.yDetails)(object)XYSelectionList.SelectedValue == Enums.yDetails.CrossCapacity)
+                    && (Enums.yDetails)XYSelectionList.SelectedValue == Enums.yDetails.CrossCapacity)
                     {
                         // A false return means the user chose not to be reminded again, which
                         // turns the prompt off permanently; any other result only suppresses it
@@ -122,7 +122,7 @@ namespace UHPC_Plot
                         && !MainWindow.INSTANCE.AlreadyShowedPromptDisconnectStepEndpointsCC
                         && !pvm.Summary
                         && ChartSettings.LoadedSettings.ConnectStepsInCellData
-                        && (Enums.yDetails)(object)XYSelectionList.SelectedValue == Enums.yDetails.CrossEnergy)
+                        && (Enums.yDetails)XYSelectionList.SelectedValue == Enums.yDetails.CrossEnergy)
                     {
                         if (!DialogUtils.getModernErrorDialogWithRemindMeAgain("Cross Energy is best viewed with Step End Points disconnected. This can be done in\r\n" +
                             "Settings -> Chart Settings -> Connect Step Endpoints = false", "Don't remind me again"))
@@ -1186,11 +1186,11 @@ namespace UHPC_Plot
                 {
                     pvm.SelectedXValue = (Enums.CycleSummaryAxisType)Enums.GetEnumValueFromDescription<Enums.CycleSummaryAxisType>(graphDetails.XAxis);
                     pvm.SelectedYValue = (Enums.CycleSummaryAxisType)Enums.GetEnumValueFromDescription<Enums.CycleSummaryAxisType>(graphDetails.YAxis);
-                    // In Summary mode the values are CycleSummaryAxisType and are cast through
-                    // object into the title helpers; it is the Summary flag that selects summary
+                    // In Summary mode the values are CycleSummaryAxisType and are cast to the
+                    // xDetails/yDetails that the title helpers take; it is the Summary flag that selects summary
                     // titles.
-                    pvm.XAxis = UHPCFile.getXAxisTitle(pvm.Summary, (Enums.xDetails)(object)pvm.SelectedXValue);
-                    pvm.YAxis = UHPCFile.yAxisTitle(pvm.Summary, (Enums.yDetails)(object)pvm.SelectedYValue);
+                    pvm.XAxis = UHPCFile.getXAxisTitle(pvm.Summary, (Enums.xDetails)pvm.SelectedXValue);
+                    pvm.YAxis = UHPCFile.yAxisTitle(pvm.Summary, (Enums.yDetails)pvm.SelectedYValue);
                     pvm.pVMModel.XAxisUnit = graphDetails.XAxisUnit;
                     pvm.pVMModel.YAxisUnit = graphDetails.YAxisUnit;
                     pvm.pVMModel.ShowGroupStatistics = graphDetails.ShowGroupStatistics;
