@@ -260,14 +260,14 @@ namespace TordeZo.Media
 
                     // Blocks times 505 samples per block, divided by rate. Example: 100 blocks at
                     // 16000 Hz give about 3.16 s.
-                    return ((double)DataLength / (double)BlockAlign) * 505d / SampleRate;
+                    return ((double)DataLength / BlockAlign) * 505d / SampleRate;
 
                 case WaveFormat.Uncompressed24Bit:
                 case WaveFormat.Uncompressed32Bit:
 
                     // Bytes over frame size gives frames per channel; dividing by rate gives
                     // seconds.
-                    return (double)DataLength / (double)BlockAlign / (double)SampleRate;
+                    return (double)DataLength / BlockAlign / SampleRate;
 
                 default:
                     throw new Exception("Unsupported format!");
