@@ -41,7 +41,7 @@ namespace TordeZo.Media
             // The bext date holds only the calendar day; TimeReference counts samples since
             // midnight, so dividing by SampleRate gives the recording start. Example: 48000 at
             // 16000 Hz adds 3000 ms.
-            masterClock = masterClock.Add(TimeSpan.FromMilliseconds((double)waveFile.TimeReference / (double)waveFile.SampleRate * 1000));
+            masterClock = masterClock.Add(TimeSpan.FromMilliseconds((double)waveFile.TimeReference / waveFile.SampleRate * 1000));
             
             // Gap is how far the requested start lies after the first recorded sample; it sets how
             // much source data is skipped.
