@@ -203,12 +203,12 @@ namespace ElvaRo.WPF.SignalProcessing
             try
             {
                 DirectSoundCapture directSoundCapture = new DirectSoundCapture(m_recordingDevice.DriverGuid);
-                int num = m_bIsStereo ? 2 : 1;
+                int channelCount = m_bIsStereo ? 2 : 1;
                 // Block align: 2 channels × 16 bits / 8 = 4 bytes per frame; at 44100 Hz that is
                 // 176400 bytes per second.
-                int num2 = num * m_iBitsPerSample / 8;
-                int num3 = num2 * m_iSamplesPerSecond;
-                WaveFormat waveFormat = WaveFormat.CreateCustomFormat(WaveFormatEncoding.Pcm, m_iSamplesPerSecond, num, num3, num2, m_iBitsPerSample);
+                int blockAlign = channelCount * m_iBitsPerSample / 8;
+                int averageBytesPerSecond = blockAlign * m_iSamplesPerSecond;
+                WaveFormat waveFormat = WaveFormat.CreateCustomFormat(WaveFormatEncoding.Pcm, m_iSamplesPerSecond, channelCount, averageBytesPerSecond, blockAlign, m_iBitsPerSample);
                 CaptureBufferDescription description = new CaptureBufferDescription
                 {
                     BufferBytes = waveFormat.AverageBytesPerSecond * 2,
@@ -257,9 +257,9 @@ namespace ElvaRo.WPF.SignalProcessing
             });
             if (bOk)
             {
-                int num = 0;
-                int num2 = 0;
-                bool flag = false;
+                int prevPos = 0;
+                int newValueCount = 0;
+                bool hasNewValues = false;
                 object lockObject = m_dataBuffer.m_lockObject;
                 // Subscribed for the run only; removed again at its end.
                 m_dataBuffer.DataGenerated += m_dataBuffer_DataGenerated;
@@ -272,42 +272,42 @@ namespace ElvaRo.WPF.SignalProcessing
                     m_bShouldAudioInputStop = false;
                     m_captureBuffer.Start(true);
                 }
-                int num3 = m_iVolume;
+                int currentVolume = m_iVolume;
                 while (!m_bShouldAudioInputStop)
                 {
                     int currentRealPosition = m_captureBuffer.CurrentRealPosition;
                     // The write cursor wrapped round the circular buffer, so the byte count spans
                     // the end and the start.
-                    if (currentRealPosition < num)
+                    if (currentRealPosition < prevPos)
                     {
-                        int num4 = m_captureBuffer.Capabilities.BufferBytes - num + currentRealPosition;
+                        int wrappedByteCount = m_captureBuffer.Capabilities.BufferBytes - prevPos + currentRealPosition;
                         // Bytes are halved to get the number of 16-bit shorts to read.
-                        num2 = num4 / 2;
-                        flag = true;
+                        newValueCount = wrappedByteCount / 2;
+                        hasNewValues = true;
                     }
-                    else if (currentRealPosition > num)
+                    else if (currentRealPosition > prevPos)
                     {
-                        num2 = (currentRealPosition - num) / 2;
-                        flag = true;
+                        newValueCount = (currentRealPosition - prevPos) / 2;
+                        hasNewValues = true;
                     }
-                    if (m_iVolume != num3)
+                    if (m_iVolume != currentVolume)
                     {
-                        num3 = m_iVolume;
+                        currentVolume = m_iVolume;
                         // Volume 100 gives a factor of 1.0, and 50 gives 0.5.
                         m_dataBuffer.m_fFactor = (float)m_iVolume / 100f;
                     }
-                    if (flag)
+                    if (hasNewValues)
                     {
                         lock (lockObject)
                         {
-                            // Appends at the current fill length, reading from byte offset num.
-                            m_captureBuffer.Read(m_dataBuffer.m_arrSamples, m_dataBuffer.m_iCurrentLength, num2, num, LockFlags.None);
-                            m_dataBuffer.m_iCurrentLength += num2;
+                            // Appends at the current fill length, reading from byte offset prevPos.
+                            m_captureBuffer.Read(m_dataBuffer.m_arrSamples, m_dataBuffer.m_iCurrentLength, newValueCount, prevPos, LockFlags.None);
+                            m_dataBuffer.m_iCurrentLength += newValueCount;
                         }
-                        flag = false;
+                        hasNewValues = false;
                     }
                     // The last read position moves forward even when nothing was read.
-                    num = currentRealPosition;
+                    prevPos = currentRealPosition;
                     Thread.Sleep(10);
                 }
                 m_captureBuffer.Stop();
