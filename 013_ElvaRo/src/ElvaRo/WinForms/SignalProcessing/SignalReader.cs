@@ -869,29 +869,29 @@ namespace ElvaRo.WinForms.SignalProcessing {
             }
             channelCount = this.m_iChannelCount;
             samplingFrequency = this.m_iSamplingFrequency;
-            long num2 = this.m_lLength;
-            int num3 = 0;
+            long totalBundleCount = this.m_lLength;
+            int bundlesRead = 0;
             int markerTypeRead = 0;
-            List<double[][]> list = new List<double[][]>();
-            List<Marker> list2 = new List<Marker>();
+            List<double[][]> chunks = new List<double[][]>();
+            List<Marker> markerList = new List<Marker>();
             // Loops until Length bundles are read. A marker-only call adds no samples, so the next
             // pass continues from the byte after the marker.
-            while (num3 < num2) {
+            while (bundlesRead < totalBundleCount) {
                 int samplesCountRead = 0;
-                int count = (int)(num2 - num3);
+                int count = (int)(totalBundleCount - bundlesRead);
                 double[][] samplesDeInterlaced = new double[this.m_iChannelCount][];
                 ReadSampleBundlesStatus status = (this.m_eFileFormat == FileFormat.Wav) ? this.ReadI16(count, ref samplesDeInterlaced, out samplesCountRead, out markerTypeRead) : this.ReadSingle(count, ref samplesDeInterlaced, out samplesCountRead, out markerTypeRead);
-                num3 += samplesCountRead;
+                bundlesRead += samplesCountRead;
                 if (samplesCountRead > 0) {
-                    list.Add(samplesDeInterlaced);
+                    chunks.Add(samplesDeInterlaced);
                 }
                 if (status == ReadSampleBundlesStatus.Marker) {
                     Marker item = new Marker {
                         Type = markerTypeRead,
-                        TimeStamp = (num3 + 1.0) / ((double)this.m_iSamplingFrequency)
+                        TimeStamp = (bundlesRead + 1.0) / this.m_iSamplingFrequency
                     };
 
-                    list2.Add(item);
+                    markerList.Add(item);
                 }
                 if (status == ReadSampleBundlesStatus.SamplesPartiallyReadEndOfFile) {
                     this.m_bIsRunningMustBeStopped = true;
@@ -899,31 +899,31 @@ namespace ElvaRo.WinForms.SignalProcessing {
                 }
             }
             // Total length of all collected chunks, used to allocate each output channel once.
-            int num6 = 0;
-            foreach (double[][] numArray3 in list) {
-                if ((numArray3 != null) && (numArray3[0] != null)) {
-                    num6 += numArray3[0].Length;
+            int totalSampleCount = 0;
+            foreach (double[][] chunk in chunks) {
+                if ((chunk != null) && (chunk[0] != null)) {
+                    totalSampleCount += chunk[0].Length;
                 }
             }
             // If no samples were read, samples stays null while markers may still be filled.
-            if (num6 > 0) {
+            if (totalSampleCount > 0) {
                 double[][] destinationArray = new double[this.m_iChannelCount][];
                 for (int j = 0; j < this.m_iChannelCount; j++) {
-                    destinationArray[j] = new double[num6];
+                    destinationArray[j] = new double[totalSampleCount];
                 }
                 int destinationIndex = 0;
-                foreach (double[][] numArray4 in list) {
-                    int length = numArray4[0].Length;
+                foreach (double[][] chunk in chunks) {
+                    int length = chunk[0].Length;
                     for (int k = 0; k < this.m_iChannelCount; k++) {
                         // Chunks are appended per channel in read order, keeping channels aligned
                         // by index.
-                        Array.Copy(numArray4[k], 0, destinationArray[k], destinationIndex, length);
+                        Array.Copy(chunk[k], 0, destinationArray[k], destinationIndex, length);
                     }
                     destinationIndex += length;
                 }
                 samples = destinationArray;
             }
-            markers = list2.ToArray();
+            markers = markerList.ToArray();
             this.CloseFile();
             return result;
         }
