@@ -77,19 +77,19 @@ namespace ElvaRo.WPF.SignalProcessing
                 if (iCurrentLength > 0)
                 {
                     // Pairs are taken as left then right, so an odd count drops its last sample.
-                    double[][] array = new double[2][]
+                    double[][] data = new double[2][]
                     {
                         new double[iCurrentLength / 2],
                         new double[iCurrentLength / 2]
                     };
                     lock (lockObject)
                     {
-                        int num = 0;
+                        int frameIndex = 0;
                         for (int i = 0; i + 1 < iCurrentLength; i += 2)
                         {
-                            array[0][num] = arrSamples[i] * m_fFactor;
-                            array[1][num] = arrSamples[i + 1] * m_fFactor;
-                            num++;
+                            data[0][frameIndex] = arrSamples[i] * m_fFactor;
+                            data[1][frameIndex] = arrSamples[i + 1] * m_fFactor;
+                            frameIndex++;
                         }
                         // Updating inside the lock keeps the capture thread from appending
                         // between the copy and the update; later samples are kept.
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.SignalProcessing
                     {
                         // Raised outside the lock so slow handlers do not block the capture
                         // thread.
-                        this.DataGenerated(new DataGeneratedEventArgs(array, -1.0, DataGeneratedStatus.Ok));
+                        this.DataGenerated(new DataGeneratedEventArgs(data, -1.0, DataGeneratedStatus.Ok));
                     }
                 }
                 Thread.Sleep(1);

@@ -71,14 +71,14 @@ namespace ElvaRo.WinForms.SignalProcessing
 
                     lock (locker)
                     {
-                        int k = 0;
+                        int frameIndex = 0;
 
                         for (int i = 0; i + 1 < N; i += 2)
                         {
                             // Example: sample 1000 with divider 0.5 becomes 500.0.
-                            data[0][k] = dataBuffer[i] * (double)this.Volume;
-                            data[1][k] = dataBuffer[i + 1] * (double)this.Volume;
-                            k++;
+                            data[0][frameIndex] = dataBuffer[i] * (double)this.Volume;
+                            data[1][frameIndex] = dataBuffer[i + 1] * (double)this.Volume;
+                            frameIndex++;
                         }
 
                         // Removing the batch marks it as consumed so the same samples are not
