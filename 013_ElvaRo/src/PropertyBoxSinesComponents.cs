@@ -134,11 +134,11 @@ internal class wavetable : System.Windows.Forms.UserControl
     /// </summary>
     private void ArrangeRows()
     {
-        int num = 0;
+        int rowTop = 0;
         foreach (SineComponentControl item in panelRows.Controls)
         {
-            item.Location = new Point(0, num);
-            num += item.Height;
+            item.Location = new Point(0, rowTop);
+            rowTop += item.Height;
         }
     }
 

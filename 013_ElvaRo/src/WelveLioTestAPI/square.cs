@@ -77,13 +77,13 @@ namespace WelveLioTestAPI
         private void UpdateLayout()
         {
             // Each row starts where the previous one ends; rows 20 high sit at 0, 20, 40.
-            int num = 0;
+            int rowTop = 0;
             // The cast assumes linesPanel holds only PropertyBoxSquareComponent rows; any other control there would
             // throw.
             foreach (PropertyBoxSquareComponent control in linesPanel.Controls)
             {
-                control.Location = new Point(0, num);
-                num += control.Height;
+                control.Location = new Point(0, rowTop);
+                rowTop += control.Height;
             }
         }
         /// <summary>

@@ -68,11 +68,11 @@ internal class triangle : UserControl
 	/// </summary>
 	private void ArrangeItems()
 	{
-		int num = 0;
+		int rowTop = 0;
 		foreach (PropertyBoxTriangleComponent control in panel3.Controls)
 		{
-			control.Location = new System.Drawing.Point(0, num);
-			num += control.Height;
+			control.Location = new System.Drawing.Point(0, rowTop);
+			rowTop += control.Height;
 		}
 	}
 	/// <summary>
