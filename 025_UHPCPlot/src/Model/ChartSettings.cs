@@ -217,12 +217,12 @@ namespace UHPC_Plot.Model
                         nameMigrationError = true;
                         oldKey = userViewEntry.Key;
                         string viewName = "Nameless View";
-                        int num = 1;
+                        int suffix = 1;
                         // This picks the first free name: "Nameless View", then "Nameless View_1",
                         // "Nameless View_2", and so on.
                         while (LoadedSettings.UserViewsMap.ContainsKey(viewName))
                         {
-                            viewName = "Nameless View_" + num++;
+                            viewName = "Nameless View_" + suffix++;
                         }
                         userView.ViewName = viewName;
                         defaultView = userView;
