@@ -1078,7 +1078,7 @@ namespace ElvaRo.WPF.SignalProcessing
                     markerList.Add(new SignalReader.Marker
                     {
                         Type = readStatusInt,
-                        TimeStamp = (double)(totalReadBundles + 1) / (double)m_iSamplingFrequency
+                        TimeStamp = (double)(totalReadBundles + 1) / m_iSamplingFrequency
                     });
                 }
                 if (readStatus == SignalReader.ReadSampleBundlesStatus.SamplesPartiallyReadEndOfFile)
@@ -1090,12 +1090,12 @@ namespace ElvaRo.WPF.SignalProcessing
 
             //Count samples
             int totalBundleCountInAllArrays = 0;
-            foreach (double[][] array in allSamplesList)
+            foreach (double[][] srcArray in allSamplesList)
             {
                 // Channel 0 stands for all channels, since every read cuts all channel arrays to
                 // the same length.
-                if (array != null && array[0] != null)
-                    totalBundleCountInAllArrays += array[0].Length;
+                if (srcArray != null && srcArray[0] != null)
+                    totalBundleCountInAllArrays += srcArray[0].Length;
             }
 
             //Copy the sample arrays

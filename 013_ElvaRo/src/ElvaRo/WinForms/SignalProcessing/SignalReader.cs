@@ -870,25 +870,25 @@ namespace ElvaRo.WinForms.SignalProcessing {
             channelCount = this.m_iChannelCount;
             samplingFrequency = this.m_iSamplingFrequency;
             long totalBundleCount = this.m_lLength;
-            int bundlesRead = 0;
+            int totalReadBundles = 0;
             int markerTypeRead = 0;
-            List<double[][]> chunks = new List<double[][]>();
+            List<double[][]> allSamplesList = new List<double[][]>();
             List<Marker> markerList = new List<Marker>();
             // Loops until Length bundles are read. A marker-only call adds no samples, so the next
             // pass continues from the byte after the marker.
-            while (bundlesRead < totalBundleCount) {
+            while (totalReadBundles < totalBundleCount) {
                 int samplesCountRead = 0;
-                int count = (int)(totalBundleCount - bundlesRead);
+                int count = (int)(totalBundleCount - totalReadBundles);
                 double[][] samplesDeInterlaced = new double[this.m_iChannelCount][];
                 ReadSampleBundlesStatus status = (this.m_eFileFormat == FileFormat.Wav) ? this.ReadI16(count, ref samplesDeInterlaced, out samplesCountRead, out markerTypeRead) : this.ReadSingle(count, ref samplesDeInterlaced, out samplesCountRead, out markerTypeRead);
-                bundlesRead += samplesCountRead;
+                totalReadBundles += samplesCountRead;
                 if (samplesCountRead > 0) {
-                    chunks.Add(samplesDeInterlaced);
+                    allSamplesList.Add(samplesDeInterlaced);
                 }
                 if (status == ReadSampleBundlesStatus.Marker) {
                     Marker item = new Marker {
                         Type = markerTypeRead,
-                        TimeStamp = (bundlesRead + 1.0) / this.m_iSamplingFrequency
+                        TimeStamp = (totalReadBundles + 1.0) / this.m_iSamplingFrequency
                     };
 
                     markerList.Add(item);
@@ -899,25 +899,25 @@ namespace ElvaRo.WinForms.SignalProcessing {
                 }
             }
             // Total length of all collected chunks, used to allocate each output channel once.
-            int totalSampleCount = 0;
-            foreach (double[][] chunk in chunks) {
-                if ((chunk != null) && (chunk[0] != null)) {
-                    totalSampleCount += chunk[0].Length;
+            int totalBundleCountInAllArrays = 0;
+            foreach (double[][] srcArray in allSamplesList) {
+                if ((srcArray != null) && (srcArray[0] != null)) {
+                    totalBundleCountInAllArrays += srcArray[0].Length;
                 }
             }
             // If no samples were read, samples stays null while markers may still be filled.
-            if (totalSampleCount > 0) {
+            if (totalBundleCountInAllArrays > 0) {
                 double[][] destinationArray = new double[this.m_iChannelCount][];
                 for (int j = 0; j < this.m_iChannelCount; j++) {
-                    destinationArray[j] = new double[totalSampleCount];
+                    destinationArray[j] = new double[totalBundleCountInAllArrays];
                 }
                 int destinationIndex = 0;
-                foreach (double[][] chunk in chunks) {
-                    int length = chunk[0].Length;
+                foreach (double[][] srcArray in allSamplesList) {
+                    int length = srcArray[0].Length;
                     for (int k = 0; k < this.m_iChannelCount; k++) {
                         // Chunks are appended per channel in read order, keeping channels aligned
                         // by index.
-                        Array.Copy(chunk[k], 0, destinationArray[k], destinationIndex, length);
+                        Array.Copy(srcArray[k], 0, destinationArray[k], destinationIndex, length);
                     }
                     destinationIndex += length;
                 }
