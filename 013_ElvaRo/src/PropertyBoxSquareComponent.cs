@@ -169,12 +169,12 @@ internal class PropertyBoxSquareComponent : System.Windows.Forms.UserControl
         numericDelay.Value = (decimal)ComponentData.m_dDelayMs;
         // Symmetry above 1 is cut to 1 to fit the control's maximum, e.g. 1.5 shows as 1. The data
         // itself is not changed until the next edit reads the controls back.
-        decimal num = (decimal)ComponentData.m_dSymmetry;
-        if (num > decimal.One)
+        decimal symmetry = (decimal)ComponentData.m_dSymmetry;
+        if (symmetry > decimal.One)
         {
-            num = decimal.One;
+            symmetry = decimal.One;
         }
-        numericSymmetry.Value = num;
+        numericSymmetry.Value = symmetry;
         // Not reset in a finally block, so if an assignment above throws, the row stays silent
         // from then on.
         updatingControls = false;

@@ -86,14 +86,14 @@ namespace WelveLioTestAPI
             offsetUpDown.Value = (decimal)ComponentData.m_dOffset;
             frequencyUpDown.Value = (decimal)ComponentData.m_dFrequency;
             delayUpDown.Value = (decimal)ComponentData.m_dDelayMs;
-            decimal num = (decimal)ComponentData.m_dSymmetry;
+            decimal symmetry = (decimal)ComponentData.m_dSymmetry;
             // Symmetry above 1 is cut to 1 so it fits the field; the component keeps its own value
             // until the next edit.
-            if (num > 1m)
+            if (symmetry > 1m)
             {
-                num = 1m;
+                symmetry = 1m;
             }
-            symmetryUpDown.Value = num;
+            symmetryUpDown.Value = symmetry;
             // Not reset if an assignment above throws, which would then block all later edits.
             updatingControls = false;
         }
