@@ -38,29 +38,29 @@ namespace CSharpSignalToolsDemo
         {
             add
             {
-                SineSweepListChangedEventHandler ssl = m_eventSineSweepListChanged;
-                SineSweepListChangedEventHandler ssl2;
+                SineSweepListChangedEventHandler current = m_eventSineSweepListChanged;
+                SineSweepListChangedEventHandler expected;
                 do
                 {
-                    ssl2 = ssl;
-                    SineSweepListChangedEventHandler ssl3 = (SineSweepListChangedEventHandler)Delegate.Combine(ssl2, value);
+                    expected = current;
+                    SineSweepListChangedEventHandler updated = (SineSweepListChangedEventHandler)Delegate.Combine(expected, value);
                     // Lock-free subscribe: the swap succeeds only if no other thread changed the
                     // handler since it was read, otherwise the loop retries with the newer value.
-                    ssl = Interlocked.CompareExchange(ref m_eventSineSweepListChanged, ssl3, ssl2);
-                } while (ssl != ssl2);
+                    current = Interlocked.CompareExchange(ref m_eventSineSweepListChanged, updated, expected);
+                } while (current != expected);
             }
             remove
             {
-                SineSweepListChangedEventHandler ssl = m_eventSineSweepListChanged;
-                SineSweepListChangedEventHandler ssl2;
+                SineSweepListChangedEventHandler current = m_eventSineSweepListChanged;
+                SineSweepListChangedEventHandler expected;
                 do
                 {
-                    ssl2 = ssl;
-                    SineSweepListChangedEventHandler ssl3 = (SineSweepListChangedEventHandler)Delegate.Remove(ssl2, value);
+                    expected = current;
+                    SineSweepListChangedEventHandler updated = (SineSweepListChangedEventHandler)Delegate.Remove(expected, value);
                     // Same retry loop for unsubscribing; removing a handler that was never added
                     // leaves the chain unchanged.
-                    ssl = Interlocked.CompareExchange(ref m_eventSineSweepListChanged, ssl3, ssl2);
-                } while (ssl != ssl2);
+                    current = Interlocked.CompareExchange(ref m_eventSineSweepListChanged, updated, expected);
+                } while (current != expected);
             }
         }
 

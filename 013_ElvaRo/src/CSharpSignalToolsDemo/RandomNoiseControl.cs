@@ -84,28 +84,28 @@ namespace CSharpSignalToolsDemo
         {
             add
             {
-                RandomNoiseChangedEventHandler rnc = m_eventRandomNoiseChanged;
-                RandomNoiseChangedEventHandler rnc2;
+                RandomNoiseChangedEventHandler current = m_eventRandomNoiseChanged;
+                RandomNoiseChangedEventHandler expected;
                 do
                 {
-                    rnc2 = rnc;
-                    RandomNoiseChangedEventHandler rnc3 = (RandomNoiseChangedEventHandler)Delegate.Combine(rnc2, value);
+                    expected = current;
+                    RandomNoiseChangedEventHandler updated = (RandomNoiseChangedEventHandler)Delegate.Combine(expected, value);
                     // Lock-free subscribe: retries until no other thread has replaced the handler
                     // chain between read and swap.
-                    rnc = Interlocked.CompareExchange(ref m_eventRandomNoiseChanged, rnc3, rnc2);
-                } while (rnc != rnc2);
+                    current = Interlocked.CompareExchange(ref m_eventRandomNoiseChanged, updated, expected);
+                } while (current != expected);
             }
             remove
             {
-                RandomNoiseChangedEventHandler rnc = m_eventRandomNoiseChanged;
-                RandomNoiseChangedEventHandler rnc2;
+                RandomNoiseChangedEventHandler current = m_eventRandomNoiseChanged;
+                RandomNoiseChangedEventHandler expected;
                 do
                 {
-                    rnc2 = rnc;
-                    RandomNoiseChangedEventHandler rnc3 = (RandomNoiseChangedEventHandler)Delegate.Remove(rnc2, value);
+                    expected = current;
+                    RandomNoiseChangedEventHandler updated = (RandomNoiseChangedEventHandler)Delegate.Remove(expected, value);
                     // Same retry loop for unsubscribing.
-                    rnc = Interlocked.CompareExchange(ref m_eventRandomNoiseChanged, rnc3, rnc2);
-                } while (rnc != rnc2);
+                    current = Interlocked.CompareExchange(ref m_eventRandomNoiseChanged, updated, expected);
+                } while (current != expected);
             }
         }
 
@@ -113,26 +113,26 @@ namespace CSharpSignalToolsDemo
         {
             add
             {
-                RandomNoiseDeletedEventHandler rnd = m_eventRandomNoiseDeleted;
-                RandomNoiseDeletedEventHandler rnd2;
+                RandomNoiseDeletedEventHandler current = m_eventRandomNoiseDeleted;
+                RandomNoiseDeletedEventHandler expected;
                 do
                 {
-                    rnd2 = rnd;
-                    RandomNoiseDeletedEventHandler rnd3 = (RandomNoiseDeletedEventHandler)Delegate.Combine(rnd2, value);
+                    expected = current;
+                    RandomNoiseDeletedEventHandler updated = (RandomNoiseDeletedEventHandler)Delegate.Combine(expected, value);
                     // Same compare-and-swap pattern for the delete event.
-                    rnd = Interlocked.CompareExchange(ref m_eventRandomNoiseDeleted, rnd3, rnd2);
-                } while (rnd != rnd2);
+                    current = Interlocked.CompareExchange(ref m_eventRandomNoiseDeleted, updated, expected);
+                } while (current != expected);
             }
             remove
             {
-                RandomNoiseDeletedEventHandler rnd = m_eventRandomNoiseDeleted;
-                RandomNoiseDeletedEventHandler rnd2;
+                RandomNoiseDeletedEventHandler current = m_eventRandomNoiseDeleted;
+                RandomNoiseDeletedEventHandler expected;
                 do
                 {
-                    rnd2 = rnd;
-                    RandomNoiseDeletedEventHandler rnd3 = (RandomNoiseDeletedEventHandler)Delegate.Remove(rnd2, value);
-                    rnd = Interlocked.CompareExchange(ref m_eventRandomNoiseDeleted, rnd3, rnd2);
-                } while (rnd != rnd2);
+                    expected = current;
+                    RandomNoiseDeletedEventHandler updated = (RandomNoiseDeletedEventHandler)Delegate.Remove(expected, value);
+                    current = Interlocked.CompareExchange(ref m_eventRandomNoiseDeleted, updated, expected);
+                } while (current != expected);
             }
         }
 
