@@ -56,7 +56,7 @@ namespace CSharpSignalToolsDemo
             m_component.m_dOffset = (double)m_numericOffset.Value;
         }
 
-        private void m_RadionButtonStatusChanged(object sender, EventArgs e)
+        private void OnStatusCheckedChanged(object sender, EventArgs e)
         {
             if (!inChangedEvent)
             {
@@ -193,7 +193,7 @@ namespace CSharpSignalToolsDemo
             this.m_checkBoxstatus.Size = new System.Drawing.Size(15, 14);
             this.m_checkBoxstatus.TabIndex = 0;
             this.m_checkBoxstatus.UseVisualStyleBackColor = true;
-            this.m_checkBoxstatus.CheckedChanged += new System.EventHandler(this.m_RadionButtonStatusChanged);
+            this.m_checkBoxstatus.CheckedChanged += new System.EventHandler(this.OnStatusCheckedChanged);
             // m_numericAmplitude
             this.m_numericAmplitude.DecimalPlaces = 2;
             this.m_numericAmplitude.Location = new System.Drawing.Point(64, 0);
