@@ -68,13 +68,13 @@ namespace ElvaRo.WinForms.SignalProcessing
         [field: NonSerialized]
         internal object m_listComponentsLock = new object();
         internal SignalGenerator m_masterGenerator = null;
-        internal double m_dFactor = 1.0;
+        internal double m_dFactor = DefaultFactor;
         internal string m_strGeneratorName = "";
         internal bool m_bMultiCoreProcessing = true;
         internal bool m_bThreadInvoking = false;
         internal ThreadType m_threadType = ThreadType.Thread;
-        internal uint m_uiOutputInterval = 1;
-        internal uint m_uiSamplingFrequency = 10000;
+        internal uint m_uiOutputInterval = DefaultOutputInterval;
+        internal uint m_uiSamplingFrequency = DefaultSamplingFrequency;
         internal List<RandomNoiseComponent> m_listWaveFormRandomNoiseComponents;
         internal List<SquareComponent> m_listWaveFormSquareComponents;
         internal List<SineComponent> m_listWaveFormSineComponents;
