@@ -36,11 +36,11 @@ namespace ElvaRo.WinForms.SignalProcessing {
         internal const bool DefaultThreadInvoking = false;
         internal ThreadType m_threadType;
         internal const ThreadType DefaultThreadType = ThreadType.Thread;
-        internal double m_dFactor = 1.0;
+        internal double m_dFactor = DefaultFactor;
         internal const double DefaultFactor = 1.0;
         [NonSerialized]
         internal string m_strFileName = "";
-        internal uint m_uiOutputInterval = 10;
+        internal uint m_uiOutputInterval = DefaultOutputInterval;
         internal const uint DefaultOutputInterval = 10;
         [NonSerialized]
         internal byte[] m_pcAuthenticationData = InternalUtils.CreateLicenseBuffer();
