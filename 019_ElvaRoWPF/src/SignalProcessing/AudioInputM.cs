@@ -56,11 +56,11 @@ namespace ElvaRo.WPF.SignalProcessing
 
         internal bool m_bThreadInvoking = false;
 
-        internal int m_iBitsPerSample = 16;
+        internal int m_iBitsPerSample = DefaultBitPerSample;
 
-        internal int m_iSamplesPerSecond = 44100;
+        internal int m_iSamplesPerSecond = DefaultSamplesPerSecond;
 
-        internal int m_iVolume = 100;
+        internal int m_iVolume = DefaultVolume;
 
         internal RecordingDeviceInfo m_recordingDevice = null;
 
