@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.SignalProcessing
         #region Fields set by the user
         internal SignalGenerator m_masterGenerator = null;
         object m_generatingTimerOrThread = null;
-        internal double m_dFactor = 1;
+        internal double m_dFactor = DefaultFactor;
         internal string m_strGeneratorName = "";
 
         internal bool m_bMultiCoreProcessing = true;
