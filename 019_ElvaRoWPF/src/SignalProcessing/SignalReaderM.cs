@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.SignalProcessing
         internal const double DefaultFactor = 1.0;
         internal const uint DefaultOutputInterval = 10;
         internal const bool DefaultIsReaderEnabled = false;
-        internal double m_dFactor = 1.0;
+        internal double m_dFactor = DefaultFactor;
         internal int m_iBitsPerSample;
         internal int m_iChannelCount = 0;
         internal int m_iSamplingFrequency = 0;
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.SignalProcessing
         internal string m_strFileName = "";
         internal bool m_bThreadInvoking = false;
         internal ThreadType m_threadType = ThreadType.Thread;
-        internal uint m_uiOutputInterval = 10;
+        internal uint m_uiOutputInterval = DefaultOutputInterval;
         [System.NonSerialized]
         internal byte[] m_featureNumbers = StaticTools.CreateFeatureNumbersArray();
 
