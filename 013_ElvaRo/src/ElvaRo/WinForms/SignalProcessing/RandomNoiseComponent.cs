@@ -117,11 +117,10 @@ namespace ElvaRo.WinForms.SignalProcessing
             // same seed and return equal values, so the overload that takes a shared Random is
             // better for bulk generation.
             System.Random rnd = new Random();
-            double i_max = this.m_dAmplitude * 2;
+            double peakToPeak = this.m_dAmplitude * 2;
             // The result is uniform in [offset - amplitude, offset + amplitude). With amplitude 10
             // and offset 0, NextDouble 0.25 gives 20*0.25 - 10 = -5.
-            double dValue = ((i_max * rnd.NextDouble()) - i_max / 2) + m_dOffset;
-            return dValue;
+            return ((peakToPeak * rnd.NextDouble()) - peakToPeak / 2) + m_dOffset;
         }
 
         /// <summary>
@@ -129,9 +128,8 @@ namespace ElvaRo.WinForms.SignalProcessing
         /// </summary>
         internal double GetRandomValue(Random rnd)
         {
-            double i_max = this.m_dAmplitude * 2;
-            double dValue = ((i_max * rnd.NextDouble()) - i_max / 2) + m_dOffset;
-            return dValue;
+            double peakToPeak = this.m_dAmplitude * 2;
+            return ((peakToPeak * rnd.NextDouble()) - peakToPeak / 2) + m_dOffset;
         }
         /// <summary>
         /// The event snapshot includes the current amplitude.
