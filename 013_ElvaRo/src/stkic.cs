@@ -1,4 +1,4 @@
-// Stand-in for the hidden-string lookup stkic that the 013 files call: it decodes nothing and
+// Stand-in for the hidden-string lookup stkic that the WinForms signal tools call: it decodes nothing and
 // returns a token made from the id, unique per id.
 
 /// <summary>
