@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.SignalProcessing
                             // Every row is subscribed to its removal request before it goes into
                             // the panel.
                             UserControlAmplitudeSineSweepRow newRow = new UserControlAmplitudeSineSweepRow();
-                            newRow.RemovedRow += new UserControlAmplitudeSineSweepRow.delegRemovedRow(UserAmplitudeSineSweepRowRemoved);
+                            newRow.RemovedRow += new UserControlAmplitudeSineSweepRow.RemovedRowHandler(UserAmplitudeSineSweepRowRemoved);
                             AmplitudeSineSweepComponent component = obj as AmplitudeSineSweepComponent;
                             // An item that is not a component leaves the row with its own default
                             // component.
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.SignalProcessing
                                 {
                                     // Unsubscribed before removal so the detached row no longer
                                     // calls back into this table.
-                                    removeRow.RemovedRow -= new UserControlAmplitudeSineSweepRow.delegRemovedRow(UserAmplitudeSineSweepRowRemoved);
+                                    removeRow.RemovedRow -= new UserControlAmplitudeSineSweepRow.RemovedRowHandler(UserAmplitudeSineSweepRowRemoved);
                                     stackPanelRows.Children.Remove(removeRow);
                                 }
                             }
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.SignalProcessing
                         {
                             removeRow = stackPanelRows.Children[0] as UserControlAmplitudeSineSweepRow;
                             if (removeRow != null)
-                                removeRow.RemovedRow -= new UserControlAmplitudeSineSweepRow.delegRemovedRow(UserAmplitudeSineSweepRowRemoved);
+                                removeRow.RemovedRow -= new UserControlAmplitudeSineSweepRow.RemovedRowHandler(UserAmplitudeSineSweepRowRemoved);
                             stackPanelRows.Children.RemoveAt(0);
                         }
                     }

@@ -15,9 +15,9 @@ namespace ElvaRo.WPF.SignalProcessing
         /// Raised with the row itself as sender; the owning table maps it back to the row's
         /// component.
         /// </summary>
-        internal delegate void delegRemovedRow(object sender);
+        internal delegate void RemovedRowHandler(object sender);
 
-        internal event delegRemovedRow RemovedRow;
+        internal event RemovedRowHandler RemovedRow;
 
         /// <summary>
         /// Each row starts with its own default component, which the Component setter replaces. A

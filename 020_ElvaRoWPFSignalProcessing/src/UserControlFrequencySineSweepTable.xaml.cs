@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.SignalProcessing
                             // Every row is subscribed to its removal request before it goes into
                             // the panel.
                             UserControlFrequencySineSweepRow newRow = new UserControlFrequencySineSweepRow();
-                            newRow.RemovedRow += new UserControlFrequencySineSweepRow.delegRemovedRow(UserFrequencySineSweepRowRemoved);
+                            newRow.RemovedRow += new UserControlFrequencySineSweepRow.RemovedRowHandler(UserFrequencySineSweepRowRemoved);
                             FrequencySineSweepComponent component = obj as FrequencySineSweepComponent;
                             // An item that is not a component leaves the row with its own default
                             // component.
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.SignalProcessing
                                 {
                                     // Unsubscribed before removal so the detached row no longer
                                     // calls back into this table.
-                                    removeRow.RemovedRow -= new UserControlFrequencySineSweepRow.delegRemovedRow(UserFrequencySineSweepRowRemoved);
+                                    removeRow.RemovedRow -= new UserControlFrequencySineSweepRow.RemovedRowHandler(UserFrequencySineSweepRowRemoved);
                                     stackPanelRows.Children.Remove(removeRow);
                                 }
                             }
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.SignalProcessing
                         {
                             removeRow = stackPanelRows.Children[0] as UserControlFrequencySineSweepRow;
                             if (removeRow != null)
-                                removeRow.RemovedRow -= new UserControlFrequencySineSweepRow.delegRemovedRow(UserFrequencySineSweepRowRemoved);
+                                removeRow.RemovedRow -= new UserControlFrequencySineSweepRow.RemovedRowHandler(UserFrequencySineSweepRowRemoved);
                             stackPanelRows.Children.RemoveAt(0);
                         }
                     }
