@@ -24,16 +24,16 @@ namespace ElvaRo.WPF.SignalProcessing
                 }
             }
             // values[0] and values[1] must be boxed doubles. For 200 and 80: width 100, height 40,
-            // base10 50.
+            // quarterWidth 50.
             double width = (double)values[0] / 2d;
             double height = (double)values[1]/2d;
-            int base10 = (int)(width / 2d);
+            int quarterWidth = (int)(width / 2d);
             string geometryString = "";
             if ((parameter as string) == "Intermediate Lines")
             {
                 int X1 = 0;
                 int Y1 = 0;
-                int X2 = (int)(base10);
+                int X2 = quarterWidth;
                 int Y2 = (int)(height);
                 int X3 = (int)(width);
                 int Y3 = 0;
@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.SignalProcessing
             }
             else
             {
-                int X1 = base10;
+                int X1 = quarterWidth;
                 int Y1 = 0; 
                 int X2 = 0;
                 int Y2 = (int)(height);
