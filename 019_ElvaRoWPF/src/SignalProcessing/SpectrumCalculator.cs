@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.SignalProcessing
       double[] sampleOut = new double[fftLen];
       // Truncates toward zero. Example: fftLen 1000 at 33.3 percent gives overlap 333 and jump
       // 667.
-      int overlap = (int)((overlapPercent / 100.0) * (double)fftLen);
+      int overlap = (int)((overlapPercent / 100.0) * fftLen);
       int jump = fftLen - overlap;
       int i = -1;
       int o = 0;
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.SignalProcessing
 
       float[] sampleIn = new float[fftLen];
       float[] sampleOut = new float[fftLen];
-      int overlap = (int)((overlapPercent / 100.0) * (double)fftLen);
+      int overlap = (int)((overlapPercent / 100.0) * fftLen);
       int jump = fftLen - overlap;
       int i = -1;
       int o = 0;
