@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.SignalProcessing
             double[] resFFTData = new double[order];
 
             // Example: order 1024 at 50% gives 512 overlapped samples and a step of 512.
-            int overlappedSamplesCount = (int)((overlapPercent / 100.0) * (double)order);
+            int overlappedSamplesCount = (int)((overlapPercent / 100.0) * order);
             int allSamplesCount = order - overlappedSamplesCount;
 
             int sampleNum = -1;
@@ -316,7 +316,7 @@ namespace ElvaRo.WinForms.SignalProcessing
             float[] sampleArray = new float[order];
             float[] resFFTData = new float[order];
 
-            int overlappedSamplesCount = (int)((overlapPercent / 100.0) * (double)order);
+            int overlappedSamplesCount = (int)((overlapPercent / 100.0) * order);
             int allSamplesCount = order - overlappedSamplesCount;
 
             int sampleNum = -1;
