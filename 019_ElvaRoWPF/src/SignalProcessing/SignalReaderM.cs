@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.SignalProcessing
             m_i64OutputIntervalTicks = TimeSpan.FromMilliseconds(m_uiOutputInterval).Ticks;
             m_i64TicksLastOutputted = m_i64StartTicks;
 
-            m_dSampleInterval = 1.0 / (double) m_iSamplingFrequency;
+            m_dSampleInterval = 1.0 / m_iSamplingFrequency;
             m_i64SamplesOutputtedTimerMode = 0;
 
             // DispatcherTimer ticks on the dispatcher of the thread that creates it, so Timer mode
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.SignalProcessing
             m_i64OutputIntervalTicks = TimeSpan.FromMilliseconds(m_uiOutputInterval).Ticks;
             m_i64TicksLastOutputted = m_i64StartTicks;
 
-            m_dSampleInterval = 1.0 / (double)m_iSamplingFrequency;
+            m_dSampleInterval = 1.0 / m_iSamplingFrequency;
             m_i64SamplesOutputtedTimerMode = 0;
 
             long i64RequiredSamples = 0;
