@@ -416,7 +416,7 @@ namespace InteractiveExamples
             Dispatcher.Invoke(() =>
             {
                 //update chart information
-                FpsCounter.Content = ((double)_framesRenderedCount / (double)_stopWatch.ElapsedMilliseconds * 1000.0d).ToString("0.0");
+                FpsCounter.Content = ((double)_framesRenderedCount / _stopWatch.ElapsedMilliseconds * 1000.0d).ToString("0.0");
                 // On-screen points are the visible X span capped by the points appended so far,
                 // times the series count. Before the view fills up, the appended count is the
                 // smaller value.
