@@ -27,15 +27,15 @@ namespace ElvaRo.WinForms.SignalProcessing
             this.dataGeneratorThread = null;
         }
 
-        internal bool Start(int npeds)
+        internal bool Start(int bufferSizeInBytes)
         {
             if (this.dataGeneratorThread != null)
             {
                 return false;
             }
 
-            // Example: npeds 2048 gives 1024 shorts, at most 512 samples per channel.
-            this.RawData = new short[npeds / 2];
+            // Example: bufferSizeInBytes 2048 gives 1024 shorts, at most 512 samples per channel.
+            this.RawData = new short[bufferSizeInBytes / 2];
             this.WriteIndex = 0;
             this.killThread = false;
             this.dataGeneratorThread = new Thread(GeneratorThread);
