@@ -88,13 +88,13 @@ namespace ElvaRo.WPF.SignalProcessing
 
         public class OnNewSamplesEventArgs
         {
-            public double[][] SamplesLeftRigth;
+            public double[][] SamplesLeftRight;
 
             public AudioInputM.OnNewSamplesStatus Status;
 
             public OnNewSamplesEventArgs(double[][] samplesLeftRight, AudioInputM.OnNewSamplesStatus status)
             {
-                SamplesLeftRigth = samplesLeftRight;
+                SamplesLeftRight = samplesLeftRight;
                 Status = status;
             }
         }
