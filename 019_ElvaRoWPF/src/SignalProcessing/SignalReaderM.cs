@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.SignalProcessing
         }
 
         #endregion
-        #region Pubilc properties
+        #region Public properties
 
 
         [Description("Sampling frequency. The number of output points calculated per second.")]
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.SignalProcessing
         }
 
         #endregion
-        #region Pubilc methods
+        #region Public methods
 
         /// <summary>
         /// Starts reading the file.
@@ -749,7 +749,7 @@ namespace ElvaRo.WPF.SignalProcessing
         }
 
         #endregion
-        #region privsate event handlers
+        #region Private event handlers
 
         private void m_generatorTimerFirst_Tick(object sender, EventArgs e)
         {
