@@ -969,15 +969,15 @@ namespace ElvaRo.WPF.SignalProcessing
                 // Only 8 and 16 bit sample widths are decoded here.
                 if (iBytesInSample == 2)     // 16 bit signed int
                 {
-                    short int16GalvoPosition = 0;
+                    short int16Sample = 0;
                     // The two bytes are copied in machine byte order, which matches WAV's
                     // little-endian order on little-endian hosts.
                     for (int byteIdx = 0; byteIdx < bytesRead; byteIdx += iBytesInSample)
                     {
-                        ((byte*)&int16GalvoPosition)[0] = data[byteIdx];
-                        ((byte*)&int16GalvoPosition)[1] = data[byteIdx + 1];
+                        ((byte*)&int16Sample)[0] = data[byteIdx];
+                        ((byte*)&int16Sample)[1] = data[byteIdx + 1];
                         //Only 2 bytes per sample, which needs to be converted to signed INT16
-                        samples[iChannelCounter][bundlesRead] = int16GalvoPosition * m_dFactor;    // signed 16 bit per sample
+                        samples[iChannelCounter][bundlesRead] = int16Sample * m_dFactor;    // signed 16 bit per sample
                         //When sweeping the channels all are read and when iChannelCount == 0 new sample counter is incremented:
                         iChannelCounter++;
                         if (iChannelCounter >= iChannelCount)
