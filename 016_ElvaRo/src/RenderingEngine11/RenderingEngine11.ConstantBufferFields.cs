@@ -1,4 +1,3 @@
-// Members of RenderingEngine11 that the pieces here lack, taken as they stand from 015_ElvaRo/src/ElvaRo/RenderingEngine11/RenderingEngine11.23.cs.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;

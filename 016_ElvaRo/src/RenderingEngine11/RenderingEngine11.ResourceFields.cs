@@ -1,4 +1,3 @@
-// Members of RenderingEngine11 that the pieces here lack, taken as they stand from 015_ElvaRo/src/ElvaRo/RenderingEngine11/RenderingEngine11.cs.
 using System;
 using System.Collections.Concurrent;
 using System.Drawing;
