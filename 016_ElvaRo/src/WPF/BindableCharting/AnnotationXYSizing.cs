@@ -1,4 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/AnnotationXYSizing.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System.ComponentModel;
 using System.Linq;
 

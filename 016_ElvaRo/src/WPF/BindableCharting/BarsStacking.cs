@@ -1,4 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/BarsStacking.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System.Collections.Generic;
 using System.ComponentModel;
 

@@ -1,4 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/BeforeRenderingEventArgs.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 namespace ElvaRo.WPF.BindableCharting
 {
 	/// <summary>

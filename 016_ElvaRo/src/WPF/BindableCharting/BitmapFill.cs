@@ -1,4 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/BitmapFill.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System;
 using ElvaRo.Common.InternalExtensions;
 using System.ComponentModel;

@@ -1,4 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/BoundsDoubleXY.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System;
 using System.Windows;
 using System.ComponentModel;

@@ -1,5 +1,3 @@
-// Joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/ClipArea.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-// ClipArea: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/VisualObjects.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using System.ComponentModel;
 using System.Diagnostics;

@@ -1,4 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/Cull.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -1,4 +1,3 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/EngineInitResult.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.RenderingDefinitions;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/GridOptionsAngular.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -1,4 +1,3 @@
-// Joined from 023_ElvaRoWPFCharting/src/GridOptionsSmithExtraLine.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 #region Using directives
 
 using System;

@@ -1,4 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/IColoredPoint.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System.Windows.Media;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -1,4 +1,3 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/LineSeriesAlgorithms.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using System.Windows;
 

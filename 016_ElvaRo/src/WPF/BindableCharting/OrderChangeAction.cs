@@ -1,5 +1,3 @@
-// Joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/OrderChangeAction.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-// OrderChangeAction: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using DrawingColor = System.Drawing.Color;
 using ElvaRo.WPF.BindableCharting.Annotations;
 using ElvaRo.WPF.BindableCharting.Axes;

@@ -1,5 +1,3 @@
-// Joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/PointDouble.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-// PointDouble: joined from 023_ElvaRoWPFCharting/src/Common.cs (the 023_ElvaRoWPFCharting flavour's copy); 008 and 011 hold none.
 using Colors = System.Windows.Media.Colors;
 using ElvaRo.RenderingDefinitions;
 using SharpDX.Direct3D;

@@ -1,4 +1,3 @@
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/PointDoubleXYZRange.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System;
 
 

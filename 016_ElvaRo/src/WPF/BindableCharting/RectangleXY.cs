@@ -1,4 +1,3 @@
-// Joined from 011_ElvaRoWinFormsCharting/src/RectangleXY.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System;
 using ElvaRo.RenderingDefinitions;
 

@@ -1,5 +1,4 @@
 using CultureInfo = System.Globalization.CultureInfo; // RenderDeviceInfo.ToString formats the memory size invariantly
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/RendererTypes.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.RenderingDefinitions;
 using System;
 using System.ComponentModel;

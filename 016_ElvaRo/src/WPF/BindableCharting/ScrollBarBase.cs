@@ -1,5 +1,3 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/ScrollBarBase.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-// ScrollBarBase: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ScrollBarBase.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,4 +1,3 @@
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesEventMarkerList.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.WPF.BindableCharting.EventMarkers;
 using System.Collections.Generic;
 

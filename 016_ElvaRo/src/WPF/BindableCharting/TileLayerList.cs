@@ -1,4 +1,3 @@
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/TileLayerList.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.WPF.BindableCharting.Maps;
 using System.Collections.Generic;
 

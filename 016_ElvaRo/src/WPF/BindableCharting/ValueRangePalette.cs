@@ -1,4 +1,3 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/ValueRangePalette.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;

@@ -1,4 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/Annotations/AnnotationPolar.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.Annotations;

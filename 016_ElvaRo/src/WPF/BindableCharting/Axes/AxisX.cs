@@ -1,4 +1,3 @@
-// Joined from 011_ElvaRoWinFormsCharting/src/Axes/AxisX.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;

@@ -1,4 +1,3 @@
-// Joined from 023_ElvaRoWPFCharting/src/Axes/Scalebreak.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 namespace ElvaRo.WPF.BindableCharting.Axes
 {
     using System;

@@ -1,4 +1,3 @@
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Maps/Int32ObservableCollection.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 namespace ElvaRo.WPF.BindableCharting.Maps
 {
     using System.Collections.Specialized;

@@ -1,4 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/Maps/Line.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System;
 using System.Runtime.Serialization;
 using System.IO;

@@ -1,4 +1,3 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Maps/LineLayer.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 namespace ElvaRo.WPF.BindableCharting.Maps
 {
 	/// <summary>

@@ -1,4 +1,3 @@
-// Joined from 023_ElvaRoWPFCharting/src/Maps/PointLayer.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using ElvaRo.RenderingDefinitions;

@@ -1,4 +1,3 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Maps/SHPRecord.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.WPF.BindableCharting.Maps.Interfaces;
 
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/Series3D/BarSeries3DCollection.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System.Collections.ObjectModel;
 
 namespace ElvaRo.WPF.BindableCharting.Series3D

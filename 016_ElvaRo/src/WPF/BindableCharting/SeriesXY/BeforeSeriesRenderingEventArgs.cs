@@ -1,4 +1,3 @@
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/BeforeSeriesRenderingEventArgs.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 namespace ElvaRo.WPF.BindableCharting.SeriesXY;
 
 /// <summary>

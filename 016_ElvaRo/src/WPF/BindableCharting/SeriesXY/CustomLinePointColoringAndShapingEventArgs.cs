@@ -1,5 +1,3 @@
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/CustomLinePointColoringAndShapingEventArgs.cs (this flavour holds no copy), namespace adapted.
-
 namespace ElvaRo.WPF.BindableCharting.SeriesXY;
 
 /// <summary>

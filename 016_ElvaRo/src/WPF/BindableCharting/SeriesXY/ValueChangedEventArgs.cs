@@ -1,4 +1,3 @@
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/ValueChangedEventArgs.cs (this flavour holds no copy), namespace adapted.
 namespace ElvaRo.WPF.BindableCharting.SeriesXY;
 
 /// <summary>

@@ -1,5 +1,3 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/BorderedFilledTitle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-// BorderedFilledTitle: joined from 018_ElvaRoWPFChartingMVVM/src/Titles/BorderedFilledTitle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.Linq;
 using System.Windows;

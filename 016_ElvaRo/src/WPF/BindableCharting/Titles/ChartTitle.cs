@@ -1,4 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/Titles/ChartTitle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System;
 using System.Linq;
 using System.Windows;

@@ -1,4 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/Titles/RoundAxisTitle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System.ComponentModel;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WPF.BindableCharting.Axes;

@@ -1,5 +1,3 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/RoundSeriesTitle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-// RoundSeriesTitle: joined from 018_ElvaRoWPFChartingMVVM/src/Titles/RoundSeriesTitle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.ComponentModel;
 using System.Windows;
 using System;

@@ -1,5 +1,3 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Views/LegendBoxObject.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-// LegendBoxObject: joined from 018_ElvaRoWPFChartingMVVM/src/Views/LegendBoxObject.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using RD1=ElvaRo.RenderingDefinitions;
 using C1=ElvaRo.WPF.BindableCharting;
 using VwT=ElvaRo.WPF.BindableCharting.Views;

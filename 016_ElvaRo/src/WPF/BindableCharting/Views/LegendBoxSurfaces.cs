@@ -1,5 +1,3 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Views/LegendBoxSurfaces.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-// LegendBoxSurfaces: joined from 018_ElvaRoWPFChartingMVVM/src/Views/LegendBoxSurfaces.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.Windows;
 using System.Windows.Media;

@@ -1,4 +1,3 @@
-// Joined from 023_ElvaRoWPFCharting/src/Views/ZoomPanOptionsBase.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.WPF.BindableCharting.Axes;
 using System;
 using System.ComponentModel;

@@ -1,4 +1,3 @@
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/View3D/Annotation3DCollection.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {
     using global::ElvaRo.WPF.BindableCharting.Annotations;

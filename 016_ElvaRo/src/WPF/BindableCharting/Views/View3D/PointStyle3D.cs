@@ -1,4 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/PointStyle3D.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using System;

@@ -1,4 +1,3 @@
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/View3D/ZoomPanOptions3DBase.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using System;
 using System.ComponentModel;

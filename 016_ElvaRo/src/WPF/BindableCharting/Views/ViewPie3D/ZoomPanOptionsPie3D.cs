@@ -1,4 +1,3 @@
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/ViewPie3D/ZoomPanOptionsPie3D.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
 {

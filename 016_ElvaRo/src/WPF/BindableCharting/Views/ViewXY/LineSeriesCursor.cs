@@ -1,5 +1,3 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Views/ViewXY/LineSeriesCursor.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-// LineSeriesCursor: joined from 018_ElvaRoWPFChartingMVVM/src/Views/ViewXY/LineSeriesCursor.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using ElvaRo.RenderingDefinitions;
 using System;
 using System.Collections.Generic;
