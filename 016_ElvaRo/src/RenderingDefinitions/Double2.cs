@@ -1,5 +1,3 @@
-// Double2: stands only in 011's scrambled tcwty.cs; joined from there into the core, where every
-// flavour's callers find it in the namespace they name.
 using System;
 
 namespace ElvaRo.RenderingDefinitions {

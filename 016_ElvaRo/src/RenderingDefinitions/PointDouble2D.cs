@@ -1,6 +1,5 @@
-// PointDouble2D (ElvaRo.RenderingDefinitions): declared nowhere. Written from its callers in the
-// flavours (ConversionExtensions' TopLeftDouble/BottomRightDouble/DistanceSquared, RenderUtility2D):
-// the engine-side twin of each flavour's public PointDouble2D, a plain pair of double coordinates.
+// PointDouble2D (ElvaRo.RenderingDefinitions): the engine-side twin of the public PointDouble2D, a plain pair
+// of double coordinates (ConversionExtensions' TopLeftDouble/BottomRightDouble/DistanceSquared, RenderUtility2D).
 using System;
 
 namespace ElvaRo.RenderingDefinitions {

@@ -1,6 +1,5 @@
-// RectFloat3D: declared in no part; written from its callers (015/016 FrameBoxObject, 016 View3D.2,
-// View3D.8 MakeBoxBordersDrawData, VolumeModel), which build it from a corner and a size and read
-// its eight corners.
+// RectFloat3D: its users (FrameBoxObject, View3D MakeBoxBordersDrawData, VolumeModel) build it from a corner
+// and a size and read its eight corners.
 using System;
 
 namespace ElvaRo.RenderingDefinitions

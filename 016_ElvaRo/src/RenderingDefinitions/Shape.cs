@@ -52,7 +52,7 @@ namespace ElvaRo.RenderingDefinitions
         Basic,
         None_Active,
         UserCursorActive,
-        // The hexagon point that 008's GDI device and 015's Direct3D 11 engine draw (CreateHexagons).
+        // The hexagon point that the GDI device and the Direct3D 11 engine draw (CreateHexagons).
         Hexagon
     }
 }

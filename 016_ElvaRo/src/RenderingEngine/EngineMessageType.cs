@@ -95,8 +95,8 @@ namespace ElvaRo.WPF.BindableCharting
         [Description("Error with concurrency control.")]
         LockError,
 
-        // OK follows LockError, as in 017's first-commit copy of this enum (LCEnums.cs: OK = 25);
-        // 008's engine-message handler and 015's engines report a successful device init with it.
+        // OK follows LockError (OK = 25); the engine-message handler and the engines report a successful
+        // device init with it.
         [Description("All ok.")]
         OK
     }

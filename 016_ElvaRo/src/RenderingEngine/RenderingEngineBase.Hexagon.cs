@@ -1,10 +1,5 @@
-// Joined from 015_ElvaRo/src/ElvaRo/RenderingEngine/RenderingEngineBase.5.cs (rbibt :978, rbifl :1057,
-// rbifn<TVertex> :1113, m_aBorderIndex :164): the hexagon helpers the WinForms GDI device (008 gtawf
-// CreateHexagonGeometry) calls. 015's types are the core's same-meaning ones: tavvv = GradientFillPoint
-// (rbgsl Solid, rbgsq Edge, rbgsm Linear), tavvs = Direction (rbgsl None, rbgsh/rbgsi Down/Vertical,
-// rbgsf/rbgsj Right/Horizontal, rbgfj Left, rbgsg Up: the pairs RenderingEngine11.TriangulateRectList
-// colours alike), the vertex interface jjbmk (rbrob X, rbroc Y, rbroe Color) = IXYColorContainer,
-// tawcb.rbiei = LineIntersection.
+// The hexagon helpers the WinForms GDI device calls (CreateHexagonGeometry). Down and Vertical, and
+// Right and Horizontal, colour alike, as the pairs in RenderingEngine11.TriangulateRectList do.
 using System;
 using ElvaRo.RenderingDefinitions;
 

@@ -421,7 +421,7 @@ namespace ElvaRo.RenderingEngine11
 				}
 				else if (skipPresent && !m_bIsWPFControl)
 				{
-					m_context.Flush(); // #161 X11 threading issue: IntelliTrace ghost command buffer data.
+					m_context.Flush(); // Threading issue: IntelliTrace ghost command buffer data.
 				}
 				
 				//This doesn't throw exception
@@ -534,7 +534,7 @@ namespace ElvaRo.RenderingEngine11
 				// The back buffer may only be set and marked dirty while the D3DImage is locked,
 				// and the lock must be released on every path.
 				m_d3dImageWPF.Lock();
-				// #160 - Exit crash in OnWpfImageChanged: server execution failed!
+				// Exit crash in OnWpfImageChanged: server execution failed!
 				if(m_surfaceD9Wpf != null && !m_surfaceD9Wpf.IsDisposed)
 				{
 					m_d3dImageWPF.SetBackBuffer(System.Windows.Interop.D3DResourceType.IDirect3DSurface9, m_surfaceD9Wpf.NativePointer);

@@ -16,7 +16,7 @@ using Device = SharpDX.Direct3D11.Device;
 namespace ElvaRo.RenderingEngine11
 {
     /// <summary>
-    /// Members of the Direct3D 11 engine that its callers use and no copy of the engine holds.
+    /// Members of the Direct3D 11 engine that its callers use.
     /// </summary>
     internal partial class RenderingEngine11
     {

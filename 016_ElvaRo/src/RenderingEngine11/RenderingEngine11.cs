@@ -97,7 +97,7 @@ namespace ElvaRo.RenderingEngine11
         [NonSerialized]
         PointFloat m_pfLineOffset = new PointFloat(0.5f, 0.5f);//offset
 
-        // Joined from 015 RenderingEngine11.cs (RenderOptions.LineOffset sets it).
+        // RenderOptions.LineOffset sets it.
         public PointFloat LineOffset
         {
             get => m_pfLineOffset;

@@ -1,4 +1,3 @@
-// Members of RenderingEngine9 that the pieces here lack, taken as they stand from 015_ElvaRo/src/ElvaRo/RenderingEngine9 (RenderingEngine9.3, .9, .10, .11, RenderingEngine9.cs).
 using System;
 using System.Collections.Generic;
 using ElvaRo;

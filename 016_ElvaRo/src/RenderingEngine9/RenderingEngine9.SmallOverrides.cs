@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 namespace ElvaRo.RenderingEngine9
 {
     /// <summary>
-    /// Members of the Direct3D 9 engine that its callers use and no copy of the engine holds.
+    /// Members of the Direct3D 9 engine that its callers use.
     /// What the Direct3D 9 engine has no drawing for throws NotSupportedException; those charts
     /// need the Direct3D 11 engine.
     /// </summary>

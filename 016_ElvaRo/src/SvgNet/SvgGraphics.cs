@@ -11,9 +11,8 @@ namespace ElvaRo.SvgNet
 {
 	/// <summary>
 	/// A drawing surface with the GDI+ Graphics calls that the GDI devices make when they export
-	/// to SVG: each call adds an SVG element, drawn with the current world transform and clip;
-	/// WriteSVGString returns the document. Written from the devices' calls
-	/// (RenderDeviceGDIPlus, Destination.FileSVG).
+	/// to SVG (RenderDeviceGDIPlus, Destination.FileSVG): each call adds an SVG element, drawn with
+	/// the current world transform and clip; WriteSVGString returns the document.
 	/// </summary>
 	internal class SvgGraphics
 	{

@@ -53,7 +53,7 @@ namespace ElvaRo.Common.InternalEnums
         NeedsUpdateData,    // Data must be rebuilt
         RenderingEngineChanged = EngineChanged,
         SizeChanged = Resize,
-        // The names 016's ViewSmith passes where 023's ViewSmith passes EngineChanged and None.
+        // The names ViewSmith passes for EngineChanged and None.
         ControlRecreation = EngineChanged,
         EngineCountChange = None,
     }
@@ -227,7 +227,7 @@ namespace ElvaRo.Common.InternalEnums
         OnFront,
         // The name the GDI pass uses for Behind (its Direct3D twin passes Behind at the same place).
         OnlyBackgroundObjects = Behind,
-        // Other passes' names for the behind pass (LightningChart.19 / .25 in 016's chart).
+        // Other passes' names for the behind pass (LightningChart.19 / .25).
         Default = Behind,
         DrawFirst = Behind
     }
@@ -295,7 +295,7 @@ namespace ElvaRo.Common.InternalEnums
     internal enum Destination { Form, Print, ClipboardEMF, FileImage, FileEMF, FileSVG, FileWMF }
 
     /// <summary>
-    /// Change flags that a round view's ChildPropertyChanged tests (bit values as its twins in the other flavours test them).
+    /// Change flags that a round view's ChildPropertyChanged tests.
     /// </summary>
     [Flags]
     internal enum PropertyApplyFlags : uint

@@ -111,7 +111,6 @@ namespace ElvaRo.RenderingEngines.Gdi
 			return bResult;
 		}
 
-		// Joined from 015's copy of this helper (the chart's WMF export calls it).
 		/// <summary>
 		/// Reads the EMF file, converts it with GDI+ and writes the WMF bytes to outputFilename,
 		/// replacing any existing file. Returns false if there is no handle or either conversion

@@ -159,7 +159,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 // Print is the one destination that is re-initialised even when the same value is
                 // assigned again.
                 if (m_Context.m_destination != value
-                    ||                                                      //Do this also when re-asigning the same destination as Print rendering requires it. #1248
+                    ||                                                      //Do this also when re-asigning the same destination as Print rendering requires it.
                     m_Context.m_destination == Destination.Print)
                 {
                     m_Context.m_destination = value;
