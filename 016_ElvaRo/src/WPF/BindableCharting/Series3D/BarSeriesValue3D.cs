@@ -1,5 +1,4 @@
-// BarSeriesValue3D: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/VisualObjects.cs (BarSeriesValue3D), made to this
-// flavour's bindable point form (a Freezable with dependency properties, as HighLowSeriesPoint) so that
+// BarSeriesValue3D in the bindable point form (a Freezable with dependency properties, as HighLowSeriesPoint) so that
 // BarSeriesValue3DCollection can hold it. The draw fields are the ones the chart and BarSeries3D use
 // (LightningChart.17 groups the values, BarSeries3D.RebuildDrawData reads the group placement).
 using System;

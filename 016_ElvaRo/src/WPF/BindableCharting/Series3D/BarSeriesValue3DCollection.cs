@@ -1,5 +1,5 @@
-// BarSeriesValue3DCollection: declared in no part. Written from its caller BarSeries3D (the Values dependency property,
-// ValuesChanged, LoadFromCSV), in the form of this flavour's other point collections (HighLowSeriesPointCollection):
+// BarSeriesValue3DCollection: the collection behind BarSeries3D's Values dependency property (ValuesChanged,
+// LoadFromCSV), in the form of the other point collections (HighLowSeriesPointCollection):
 // a change of the collection keeps the owning series' point count in step, then invalidates it.
 namespace ElvaRo.WPF.BindableCharting.Series3D
 {

@@ -1,5 +1,4 @@
-// EInvalidate: declared in no part. Written from its caller SeriesBase3D, which passes these members (cast to uint) to
-// InvalidateChart / ChildPropertyChanged. The values are the numbers the 015 and 017 SeriesBase3D pass at the same places:
+// EInvalidate: SeriesBase3D passes these members (cast to uint) to InvalidateChart / ChildPropertyChanged:
 // InvalidateData 32, ShowInLegendBox 16, Material/IncludeInAutoFit/Visible 0, axis bindings 96.
 using System;
 

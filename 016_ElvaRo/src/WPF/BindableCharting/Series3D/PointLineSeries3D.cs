@@ -1,4 +1,4 @@
-// Joined from the WinForms flavour's PointLineSeries3D: the same 3D draw-data scheme as this flavour's engine, View3DBase.Point3DToCoordW
+// PointLineSeries3D: the same 3D draw-data scheme as the engine, View3DBase.Point3DToCoordW
 // and LightningChart.13/.16; its members carry the names those callers read.
 using System;
 using System.Collections;

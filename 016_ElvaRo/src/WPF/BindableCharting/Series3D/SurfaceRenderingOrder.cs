@@ -1,5 +1,4 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (enum SurfaceRenderingOrder; this flavour holds no copy),
-// adapted to ElvaRo.WPF.BindableCharting. View3D (Views/View3D/View3D.2.cs) splits the surface series by it.
+// View3D (Views/View3D/View3D.2.cs) splits the surface series by it.
 namespace ElvaRo.WPF.BindableCharting
 {
     /// <summary>

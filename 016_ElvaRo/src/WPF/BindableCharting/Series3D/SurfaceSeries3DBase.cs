@@ -1,7 +1,6 @@
-// SurfaceSeries3DBase: declared in no flavour in this bindable form. Written from its subclasses
-// (SurfaceGridSeries3D, SurfaceMeshSeries3D, WaterfallSeries3D) and the chart's surface drawing
-// (DrawSurfaceSeries3D, the wireframe and contour-line passes, legend and palette code); the set of
-// hooks follows 008_ElvaRo/src/ElvaRo/WinForms/Charting/Series3D/SurfaceSeries3DBase.cs.
+// SurfaceSeries3DBase: the hooks that its subclasses (SurfaceGridSeries3D, SurfaceMeshSeries3D, WaterfallSeries3D)
+// and the chart's surface drawing (DrawSurfaceSeries3D, the wireframe and contour-line passes, legend and palette
+// code) use.
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -46,7 +45,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
         internal bool m_bDisableZTest;
         internal double m_dColorSaturation = 80;
         internal double m_dContourLineWidth = 1;
-        /// <summary> Far-edge fade in percent for the chart's surface drawing (LightningChart.17); 0 = no fade (015/018 declare the same field beside these). </summary>
+        /// <summary> Far-edge fade in percent for the chart's surface drawing (LightningChart.17); 0 = no fade. </summary>
         internal double m_dFadeAway;
         /// <summary> Whether View3D draws this surface before or after the point-line series (View3D.2's series order); no setter, so the default. </summary>
         internal SurfaceRenderingOrder m_renderingOrder = SurfaceRenderingOrder.BeforePointLineSeries;

@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
             // Runs after base.Construct so the fill colour is set together with the base defaults.
             // It syncs the UI colour with the default render colour.
             SetFillColor(m_fillColor.ToPlatColor());
-            // The field is set before the property, so FillColorPropertyChanged returns early (017's form).
+            // The field is set before the property, so FillColorPropertyChanged returns early.
             SetCurrentValue(FillColorProperty, m_fillColorUI);
         }
 
@@ -68,8 +68,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
         }
 
         /// <summary>
-        /// Identifies FillColor dependency property (017 AreaSeriesPolar's bindable form, which the chart's
-        /// polar drawing reads: LanneRen.7, LightningChart.cs).
+        /// Identifies FillColor dependency property (the chart's polar drawing reads it: LanneRen.7, LightningChart.cs).
         /// </summary>
         public static readonly System.Windows.DependencyProperty FillColorProperty = System.Windows.DependencyProperty.Register("FillColor", typeof(Color), typeof(AreaSeriesPolar),
             new System.Windows.PropertyMetadata(Color.FromArgb(120, System.Windows.Media.Colors.SteelBlue.R, System.Windows.Media.Colors.SteelBlue.G,
@@ -82,7 +81,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
             if (source.m_fillColorUI == color)
                 return;
             // The render colour is always derived from the UI colour, so the two never drift
-            // apart; 48 = the flags 017 passes here.
+            // apart.
             source.SetFillColor(color);
             source.InvalidateChart(48u);
         }

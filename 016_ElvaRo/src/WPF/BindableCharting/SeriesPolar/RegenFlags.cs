@@ -1,6 +1,5 @@
-// RegenFlags: declared in no part. Written from its callers (IntensityGridSeriesPolar, PointLineSeriesPolar), which pass
-// RegenFlags.DrawData or RegenFlags.None to InvalidateChart(uint). The values are the numbers 017's PointLineSeriesPolar/
-// IntensityGridSeriesPolar pass at the same setters (32, 0); ViewRoundBase.ChildPropertyChanged frees the series' draw data on 32.
+// RegenFlags: IntensityGridSeriesPolar and PointLineSeriesPolar pass RegenFlags.DrawData or RegenFlags.None to
+// InvalidateChart(uint); ViewRoundBase.ChildPropertyChanged frees the series' draw data on 32.
 namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 {
 	/// <summary>

@@ -316,8 +316,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesSmith
         #region IDataCursor
 
         /// <summary>
-        /// Finds minimum and maximum values from axis X range (joined from 023 SeriesBaseSmith.cs; 011 and
-        /// 015 have the same body).
+        /// Finds minimum and maximum values from axis X range.
         /// </summary>
         public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax)
         {
@@ -359,7 +358,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesSmith
 
     
 
-        // IDataCursor takes the flavour's PointFloat; the search (GetNearestDataPointRD) works in the engine's.
+        // IDataCursor takes the public PointFloat; the search (GetNearestDataPointRD) works in the engine's.
         PointDouble3D IDataCursor<PointDouble3D>.GetNearestDataPoint(ElvaRo.WPF.BindableCharting.PointFloat pos, global::ElvaRo.WPF.BindableCharting.DataCursor.DataCursor cursor, out ElvaRo.WPF.BindableCharting.PointFloat screenCoordinates, out float distance)
         {
             PointDouble3D value = GetNearestDataPointRD(pos.ToRenderingType(), cursor, out ElvaRo.RenderingDefinitions.PointFloat coord, out distance);

@@ -1,7 +1,6 @@
 // BarSeriesValueList: BarSeries.m_aValues in the form the chart and the axes read it (m_aValues.Count, foreach, and
-// m_aValues[i].m_rectText = ... writing the label cache into the stored value). No other flavour declares it (there it is a
-// BarSeriesValue[]): a view over the series' array, whose indexer hands out the stored value by reference; the series
-// replaces the array as before (implicit conversions both ways).
+// m_aValues[i].m_rectText = ... writing the label cache into the stored value): a view over the series' array,
+// whose indexer hands out the stored value by reference; the series replaces the array (implicit conversions both ways).
 using System.Collections;
 using System.Collections.Generic;
 

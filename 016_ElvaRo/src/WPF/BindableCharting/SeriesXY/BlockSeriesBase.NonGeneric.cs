@@ -1,5 +1,4 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/BlockSeriesBase.cs (the non-generic base; this flavour holds only the generic half), adapted to ElvaRo.WPF.BindableCharting.
-// BlockSeriesBase: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesXY/BlockSeriesBase.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// The non-generic base of BlockSeriesBase.
 using System;
 using System.Runtime.CompilerServices;
 using ElvaRo.RenderingEngine;
@@ -1904,7 +1903,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         internal string m_strUsingDataPointLastUpdate;
         [System.NonSerialized]
         internal double m_dPrevUpdateXMin;
-        /// <summary> The generic half's name (BlockSeriesBase.cs, all blocks deleted) for the X minimum of the last packing pass: one field in 015 (rbndy). </summary>
+        /// <summary> The generic half's name (BlockSeriesBase.cs) for the X minimum of the last packing pass. </summary>
         internal double m_dColumnPackingXMin { get { return m_dPrevUpdateXMin; } set { m_dPrevUpdateXMin = value; } }
         [System.NonSerialized]
         internal double m_dPrevUpdateXMax;

@@ -1,6 +1,5 @@
-// ChangeChanged: declared in no part. Written from its caller IntensityGridSeries, which passes ChangeChanged.XYValue when
-// the cell positions were recalculated and ChangeChanged.Outline after a range change. 018's IntensityGridSeries names the
-// same two cases MustReconstruct|ValuesChanged and Refresh; the values are the bits ViewXY.ChildPropertyChanged reads
+// ChangeChanged: IntensityGridSeries passes ChangeChanged.XYValue when the cell positions were recalculated and
+// ChangeChanged.Outline after a range change; the values are the bits ViewXY.ChildPropertyChanged reads
 // (InvalidateFlags): 32 frees the series' draw data, 0 redraws.
 namespace ElvaRo.WPF.BindableCharting.SeriesXY
 {

@@ -1,6 +1,5 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/DrawPoint.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-// DrawPoint: declared nowhere in the repository. Written from its caller, PointLineSeriesBase's
-// cursor hit search (CheckSegment, CheckBlock, BinarySearchX), which reads the drawn line per screen X.
+// DrawPoint: PointLineSeriesBase's cursor hit search (CheckSegment, CheckBlock, BinarySearchX) reads the
+// drawn line per screen X.
 using System;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesXY

@@ -638,9 +638,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
     /// <param name="xValue">X value</param>
     public void DeletePointsBeforeX(double xValue)
     {
-      // Written from its caller (AxisX scroll drop, as for PointLineSeries): the collection drops
+      // For AxisX's scroll drop, as for PointLineSeries: the collection drops
       // the points, and the incremental resume indexes shift down by the removed count, clamped
-      // at -1 (015 HighLowSeriesBase.DeletePointsBeforeX).
+      // at -1.
       lock (m_lockDataPoints)
       {
         if (m_iActualPointCount < 1 || m_points == null)
@@ -2531,8 +2531,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
     }
 
     /// <summary>
-    /// Written from its callers (LightningChart.DoComposeHighLowSeriesDD in LanneRenClass.cs and the
-    /// GDI high-low pass in ChartView.Draw.GDI.cs): the line-pass twin of PointsToCoords. It converts
+    /// Called by LightningChart.DoComposeHighLowSeriesDD (LanneRenClass.cs) and the GDI high-low pass
+    /// (ChartView.Draw.GDI.cs): the line-pass twin of PointsToCoords. It converts
     /// the samples from the line pass' resume point on (m_iLinePreviousUpdateLastSampleIndex, less
     /// seekStartPointsRewind) into pixel columns for the area fill and the high and low lines, and
     /// moves the m_*LinePreviousUpdate* state forward as PointsToCoords does for the point state.

@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         /// <summary>
         /// Barycentric weights of point p in the triangle (x1,y1), (x2,y2), (x3,y3): p = w0*P1 + w1*P2 + w2*P3,
-        /// all three non-negative when p lies inside or on the triangle (joined from 015's IntensityMeshSeries).
+        /// all three non-negative when p lies inside or on the triangle.
         /// </summary>
         private static void CalculateBarycentricWeights(RenderingDefinitions.PointFloat p,
             double x1, double y1, double x2, double y2, double x3, double y3,
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// projected onto the grid's outer edge when the cursor is outside the mesh. Every early
         /// exit returns NaN coordinates and float.MaxValue distance.
         /// </summary>
-        // IDataCursor takes the flavour's PointFloat; the search (GetNearestDataPointRD) works in the engine's.
+        // IDataCursor takes the public PointFloat; the search (GetNearestDataPointRD) works in the engine's.
         PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(ElvaRo.WPF.BindableCharting.PointFloat pos, global::ElvaRo.WPF.BindableCharting.DataCursor.DataCursor cursor, out ElvaRo.WPF.BindableCharting.PointFloat screenCoordinates, out float distance)
         {
             PointDouble2D value = GetNearestDataPointRD(pos.ToRenderingType(), cursor, out ElvaRo.RenderingDefinitions.PointFloat coord, out distance);

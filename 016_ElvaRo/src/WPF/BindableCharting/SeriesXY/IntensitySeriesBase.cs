@@ -1,6 +1,5 @@
-// IntensitySeriesBase: written from its subclasses (IntensityGridSeries, IntensityMeshSeries) and
-// its callers (the intensity drawing, legend box and stencil code); no copy of it stands in any
-// flavour. Modelled on 008's WinForms IntensitySeriesBase and on the paged draw data of PolygonSeries.
+// IntensitySeriesBase: the base of IntensityGridSeries and IntensityMeshSeries, used by the intensity drawing,
+// legend box and stencil code; its draw data is paged as PolygonSeries' is.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -49,8 +48,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			series.InvalidateChart((uint)ChartPropertyFlags.OwnerObjPropertyChanged, null);
 		}
 
-		// The data entry (m_data and the size that the grid's hit test and the mesh read): joined from 015's IntensitySeriesBase
-		// (Data / SetData / CreateNewDataArray), in this flavour's dependency property form.
+		// The data entry (m_data and the size that the grid's hit test and the mesh read): Data / SetData /
+		// CreateNewDataArray, in dependency property form.
 
 		/// <summary>
 		/// The data, indexed [column (X), row (Y)]; the size follows its dimensions. This is a dependency property.

@@ -1017,7 +1017,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         #endregion
 
         /// <summary>
-        /// Finds the data point and the its screen coordinates which is nearest to the specified reference coordinates. 
+        /// Finds the data point and the its screen coordinates which is nearest to the specified reference coordinates.
         /// Data cursor class uses this method to get the coordinates and nearest data point to place the data cursor and pointer on.
         /// This method is meant for internal use and should not be used separately.
         /// </summary>
@@ -1026,8 +1026,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// <param name="screenCoordinates">If found, screen coordinates of the data point are set to this parameter.</param>
         /// <param name="closestDistance">Set to the maximum float value.</param>
         /// <returns>The data point if found, otherwise structure containing NaNs.</returns>
-        /// 
-        // IDataCursor takes the flavour's PointFloat; the search below works in the engine's (IntensityMeshSeries' form).
+        ///
+        // IDataCursor takes the public PointFloat; the search below works in the engine's (IntensityMeshSeries' form).
         PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(ElvaRo.WPF.BindableCharting.PointFloat pos, DataCursor.DataCursor cursor, out ElvaRo.WPF.BindableCharting.PointFloat screenCoordinates, out float closestDistance)
         {
             PointDouble2D value = GetNearestDataPointRD(pos.ToRenderingType(), cursor, out RC.PointFloat coord, out closestDistance);

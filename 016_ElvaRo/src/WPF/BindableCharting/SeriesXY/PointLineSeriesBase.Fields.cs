@@ -6,9 +6,9 @@ using System.Collections.Generic;
 namespace ElvaRo.WPF.BindableCharting.SeriesXY
 {
     /// <summary>
-    /// The point line series' rendering and update state that the series classes of this flavour
+    /// The point line series' rendering and update state that the series classes
     /// (PointLineSeries, FreeformPointLineSeries, HighLowSeriesBase, ProgressiveSingleLineSeriesBase)
-    /// share; typed from their assignments.
+    /// share.
     /// </summary>
     public partial class PointLineSeriesBase
     {
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         /// <summary>
         /// Index of the line and point draw data page for the X axis' active range, in the form of
-        /// HighLowSeriesBase.GetActivePageIndex (015's copy of this class holds the same as rbnlp): while the
+        /// HighLowSeriesBase.GetActivePageIndex: while the
         /// axis scrolls there is one page, index 0; otherwise a page is added when none holds the range.
         /// </summary>
         internal virtual int GetActivePageIndex()

@@ -1114,7 +1114,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		/// outline edges is searched. When nothing is found the values and screen coordinates are
 		/// NaN.
 		/// </summary>
-		// IDataCursor takes the flavour's PointFloat; the search (GetNearestDataPointRD) works in the engine's.
+		// IDataCursor takes the public PointFloat; the search (GetNearestDataPointRD) works in the engine's.
 		PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(ElvaRo.WPF.BindableCharting.PointFloat pos, global::ElvaRo.WPF.BindableCharting.DataCursor.DataCursor cursor, out ElvaRo.WPF.BindableCharting.PointFloat screenCoordinates, out float distance)
 		{
 		    PointDouble2D value = GetNearestDataPointRD(pos.ToRenderingType(), cursor, out ElvaRo.RenderingDefinitions.PointFloat coord, out distance);

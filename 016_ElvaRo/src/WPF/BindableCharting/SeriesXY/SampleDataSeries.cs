@@ -1,9 +1,7 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/SampleDataSeries.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-// SampleDataSeries: declared nowhere in the repository. Written from its callers (the view's
-// SampleDataSeries list, ZoomBar, AxisX's scroll drop, SeriesEventMarker, LanneRenNET's cursor
-// solver, ProgressiveSingleLineSeriesBase, and the programs 002/005/009/025) on the pattern of
-// PointLineSeries and SampleDataBlockSeries: Y samples at even X steps of 1 / SamplingFrequency,
-// starting at FirstSampleTimeStamp, kept as double or float by SampleFormat.
+// SampleDataSeries: Y samples at even X steps of 1 / SamplingFrequency, starting at FirstSampleTimeStamp, kept as
+// double or float by SampleFormat, on the pattern of PointLineSeries and SampleDataBlockSeries. The view's
+// SampleDataSeries list, ZoomBar, AxisX's scroll drop, SeriesEventMarker, LanneRenNET's cursor solver and
+// ProgressiveSingleLineSeriesBase use it.
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -575,7 +573,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         #endregion
 
-        // Joined from 015 SampleDataSeries (its scroll-drop and old-data-dropped regions), for AxisX's scroll handling.
+        // The scroll-drop and old-data-dropped members, for AxisX's scroll handling.
         #region Scroll drop of draw data
 
         /// <summary>

@@ -1,9 +1,7 @@
-// ChangeTypes, ViewXYInvalidationFlags, Events.EvtCmnFlags: declared in no part. Written from their callers
-// (FreeformPointLineSeries, SampleDataBlockSeries, LiteLineSeries, PointDouble2DCollection), which pass them to
-// InvalidateChart/ChildPropertyChanged(uint) or as a collection's change flag. The values are this flavour's change
-// flags as ViewXY.ChildPropertyChanged reads them (32 frees the series' draw data, 0 is a plain redraw) and the numbers
-// the twins pass at the same statements (015/017 FreeformPointLineSeries Clear/IndividualPointColoring: 0; 017
-// LiteLineSeries points set: 32, LimitYToStackSegment: 0; every XY point collection of this flavour: 32).
+// ChangeTypes, ViewXYInvalidationFlags, Events.EvtCmnFlags: FreeformPointLineSeries, SampleDataBlockSeries,
+// LiteLineSeries and PointDouble2DCollection pass them to InvalidateChart/ChildPropertyChanged(uint) or as a
+// collection's change flag. The values are the change flags as ViewXY.ChildPropertyChanged reads them (32 frees
+// the series' draw data, 0 is a plain redraw).
 namespace ElvaRo.WPF.BindableCharting.SeriesXY
 {
 	/// <summary>

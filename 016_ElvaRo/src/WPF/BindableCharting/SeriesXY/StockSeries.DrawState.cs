@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 	/// <summary>
 	/// The drawing state that the chart keeps on a stock series (LightningChart.23/.24/.25 build and draw it,
-	/// LanneRen.27 the GDI drawing, the legend box its icons). Written from those callers: sweep page 0 keeps
+	/// LanneRen.27 the GDI drawing, the legend box its icons). Sweep page 0 keeps
 	/// one PagedDrawData per X axis range (GetAndAddActivePageIndex), sweep page 1 plain lists.
 	/// </summary>
 	public partial class StockSeries

@@ -1,4 +1,4 @@
-// UpdateStatus: declared in no part. Written from its caller DigitalLineSeries, which passes UpdateStatus.UpdateDirectXData
+// UpdateStatus: DigitalLineSeries passes UpdateStatus.UpdateDirectXData
 // to InvalidateChart when its data or layout changed; the value is the bit with which ViewXY.ChildPropertyChanged frees a
 // series' draw data (32), so that the next frame builds it again.
 namespace ElvaRo.WPF.BindableCharting.SeriesXY

@@ -1,7 +1,6 @@
-// ValueTypeCollection<T>: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/Maps/ValueTypeCollection.cs (written there
-// from its subclass), adapted to this flavour's callers: the owner reference is m_ownerWeakReference (as in
-// ChildObjectCollection<T>), and the constructors are the ones SampleDoubleCollection and SampleSingleCollection call.
-// An observable list of values that holds its owner weakly, so a subclass can ask a live owner to redraw on change.
+// ValueTypeCollection<T>: an observable list of values that holds its owner weakly (m_ownerWeakReference, as in
+// ChildObjectCollection<T>), so a subclass can ask a live owner to redraw on change. The constructors are the ones
+// SampleDoubleCollection and SampleSingleCollection call.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
