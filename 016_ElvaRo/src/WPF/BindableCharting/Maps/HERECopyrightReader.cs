@@ -1,9 +1,8 @@
-// HERECopyrightReader: written from its callers (TileLayer.GetCopyright: new HERECopyrightReader(this), AreaMatch, Clear,
-// ReadCopyright; TileLayer.OnDeserialized drops it; Map.GetCopyrightForAllLayers reads HEREProvider Name/Text/Link), joining
-// 015 Maps/HERECopyrightReader.cs (fetch of Map.MapHttpRequestPrefix + its copyright URI with the HERE api key, JSON parse,
-// zoom/style/view filter) and the JSON classes of 017 Maps/HereApiClasses.cs and Resources.cs (nested below, the members read)
-// into this flavour's HEREArea (label, boxes) and HEREScheme (area type, copyright text, zoom range). The request is made as
-// this flavour's Tile fetch makes its own (WebRequest). Any failure gives an empty list.
+// HERECopyrightReader (TileLayer.GetCopyright: new HERECopyrightReader(this), AreaMatch, Clear, ReadCopyright;
+// TileLayer.OnDeserialized drops it; Map.GetCopyrightForAllLayers reads HEREProvider Name/Text/Link): fetches
+// Map.MapHttpRequestPrefix + its copyright URI with the HERE api key, parses the JSON (the classes nested below, the
+// members read) and filters by zoom/style/view into HEREArea (label, boxes) and HEREScheme (area type, copyright
+// text, zoom range). The request is made as the Tile fetch makes its own (WebRequest). Any failure gives an empty list.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -100,7 +99,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			return m_listProviders;
 		}
 
-		// Style of the response's resources that each layer type draws (015 HasValidLayerType).
+		// Style of the response's resources that each layer type draws.
 		private static string GetStyleName(TileLayer.LayerType layerType)
 		{
 			switch (layerType)

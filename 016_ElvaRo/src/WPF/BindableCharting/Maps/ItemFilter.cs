@@ -1,5 +1,5 @@
-// Written from its only caller, FieldSelector.buttonSelectItemFilter_Click (declared in no part):
-// a dialog that picks one field of the shape records and the values of that field to filter by.
+// A dialog that picks one field of the shape records and the values of that field to filter by
+// (FieldSelector.buttonSelectItemFilter_Click opens it).
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -1,5 +1,4 @@
-// Joined from 023_ElvaRoWPFCharting/src/Maps/Map.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting;
-// scrambled members named as 023's current copy names them; hidden strings through this flavour's StringTable stand-in.
+// Hidden strings go through the StringTable stand-in.
 namespace ElvaRo.WPF.BindableCharting.Maps
 {
 	using ElvaRo.WPF.BindableCharting.Axes;

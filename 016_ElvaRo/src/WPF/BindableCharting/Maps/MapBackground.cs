@@ -1,5 +1,4 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/Maps/MapBackground.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting:
-// the native background handle is the chart texture (LanneRen.18 creates it from m_imageData), freed through the chart.
+// The native background handle is the chart texture (LanneRen.18 creates it from m_imageData), freed through the chart.
 using System;
 using System.ComponentModel;
 using System.Windows;

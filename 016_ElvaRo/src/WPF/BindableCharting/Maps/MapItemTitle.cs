@@ -1,6 +1,5 @@
-// MapItemTitle: joined from 023_ElvaRoWPFCharting/src/Maps/MapItemTitle.cs (this flavour holds no copy), adapted to
-// ElvaRo.WPF.BindableCharting: the title's font usage replaces 023's node flags in the constructor, the colour is set in
-// both the field and its dependency property as the other titles here do, and SetFont is the call CityOptions makes to
+// MapItemTitle: the constructor sets the title's font usage, the colour is set in both the field and its
+// dependency property as the other titles here do, and SetFont is the call CityOptions makes to
 // give a population category's title its font (TitleBase.m_ioCreateFont).
 using System;
 using System.ComponentModel;

@@ -1,6 +1,5 @@
-// PopulationCategory: joined from 023_ElvaRoWPFCharting/src/Maps/PopulationCategory.cs (this flavour holds no copy), made to
-// this flavour's bindable form: LabelStyle, PointStyle and MinPopulation are dependency properties (CityOptions sets
-// PointStyleProperty), and a change invalidates the chart (023 NotifyChange with the node flags).
+// PopulationCategory: LabelStyle, PointStyle and MinPopulation are dependency properties (CityOptions sets
+// PointStyleProperty), and a change invalidates the chart.
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;

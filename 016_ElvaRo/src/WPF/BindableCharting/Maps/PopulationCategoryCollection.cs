@@ -1,6 +1,6 @@
-// PopulationCategoryCollection: declared in no part (008 has a WinForms list of other members). Written from its caller
-// CityOptions (PopulationCategories dependency property: m_ownerWeakReference, Subscribe/UnsubscribeFromCollectionChanged,
-// Add, Clear, indexer, Count), as this flavour's other child collections (StencilAreaCollection).
+// PopulationCategoryCollection: the collection behind CityOptions' PopulationCategories dependency property
+// (m_ownerWeakReference, Subscribe/UnsubscribeFromCollectionChanged, Add, Clear, indexer, Count), in the form of
+// the other child collections (StencilAreaCollection).
 namespace ElvaRo.WPF.BindableCharting.Maps
 {
 	/// <summary>

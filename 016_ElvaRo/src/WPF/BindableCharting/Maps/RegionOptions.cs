@@ -1,6 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/Maps/RegionOptions.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
-// RegionOptions: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Maps/RegionOptions.cs (the 015_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.BindableCharting, and the base-class members under the names that 017/018 use (ChildPropertyChanged, SetSubNodeOwners).
 using System;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;

@@ -1,4 +1,4 @@
-// Written from its callers (MapLayer.Dispose / FreeDrawData): declared in no part; only the two members they call.
+// Only the two members that MapLayer.Dispose / FreeDrawData call.
 using System;
 
 namespace ElvaRo.WPF.BindableCharting.Maps

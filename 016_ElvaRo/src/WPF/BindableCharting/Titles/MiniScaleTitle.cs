@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         public MiniScaleTitle(IChartNode owner)
             : base(owner, FontUsage.MiniScaleTitle)
         {
-            // Both public constructors pass FontUsage.MiniScaleTitle (018's FreezableType = this flavour's FontUsage). The parameterless
+            // Both public constructors pass FontUsage.MiniScaleTitle. The parameterless
             // constructor reaches this one with a null owner.
             ConstructInternal();
         }

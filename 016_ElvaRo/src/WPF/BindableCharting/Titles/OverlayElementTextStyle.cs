@@ -1,5 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/Titles/OverlayElementTextStyle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting
-// (018 FontUsage.amyvv = the overlay element title font, 011 ResourcesRD.OverlayElementTitle).
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         internal bool m_bLockAutoPosition = false;
         #endregion --- [internal MEMBER VARIABLES] ---
 
-        // 018's auto-label slot (tasrq anbyv) is BorderedFilledTitle.m_autoLabelItem here.
+        // The auto-label slot is BorderedFilledTitle.m_autoLabelItem.
 
         #region --- [MISC. FUNCTIONS] ---
         /// <summary>

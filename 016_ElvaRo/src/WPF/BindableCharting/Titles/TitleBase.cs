@@ -1,6 +1,4 @@
-// TitleBase: written in this flavour's bindable form (dependency properties, WPF Color, WpfFont), after
-// the field set of 011_ElvaRoWinFormsCharting/src/Titles/TitleBase.cs and the pattern of
-// LegendBoxItemTitle; no WPF copy of the class stands in the repo.
+// TitleBase in the bindable form (dependency properties, WPF Color, WpfFont), on the pattern of LegendBoxItemTitle.
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;

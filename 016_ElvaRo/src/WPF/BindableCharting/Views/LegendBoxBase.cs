@@ -1,8 +1,6 @@
-// LegendBoxBase: the base of LegendBoxXY, LegendBoxRound, LegendBox3DBase and their subclasses. The
-// other flavours' copies (011, 015, 017) hold another internal design; this one is written from the
-// callers here: the subclasses, LegendBoxLayoutCalculator, the views' legend handling and the
-// chart's legend drawing. It holds the legend box's settings as dependency properties and the state
-// that the layout and the mouse handling keep between frames.
+// LegendBoxBase: the base of LegendBoxXY, LegendBoxRound, LegendBox3DBase and their subclasses. It holds the
+// legend box's settings as dependency properties and the state that the layout and the mouse handling keep
+// between frames.
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -44,7 +42,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
         public static readonly DependencyProperty UnitsColorProperty = DependencyProperty.Register("UnitsColor", typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(Colors.White, OnColorChanged));
         public static readonly DependencyProperty ShowCheckboxesProperty = DependencyProperty.Register("ShowCheckboxes", typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, OnShowCheckboxesChanged));
         public static readonly DependencyProperty ShowIconsProperty = DependencyProperty.Register("ShowIcons", typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, OnShowIconsChanged));
-        // AutoSize/Width/Height and their callbacks as 017's LegendBoxBase has them (LegendBoxLayoutCalculator
+        // AutoSize/Width/Height and their callbacks (LegendBoxLayoutCalculator
         // writes them back with SetCurrentValue after a layout or a mouse resize).
         public static readonly DependencyProperty AutoSizeProperty = DependencyProperty.Register("AutoSize", typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, OnAutoSizeChanged));
         public static readonly DependencyProperty WidthProperty = DependencyProperty.Register("Width", typeof(int), typeof(LegendBoxBase), new PropertyMetadata(0, OnWidthChanged));
@@ -238,7 +236,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
         }
 
         /// <summary>
-        /// Frees the legend icon data of the view that owns this box (017 LegendBoxBase's form): the
+        /// Frees the legend icon data of the view that owns this box: the
         /// layout calls it when the box's size changed.
         /// </summary>
         internal void FreeSeriesIconData()
@@ -449,7 +447,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
         #endregion
 
         #region Rendered rectangle and scroll bars
-        /// <summary> Keeps the rectangle the box was drawn at, with the size that was passed in (015 LegendBoxBase). </summary>
+        /// <summary> Keeps the rectangle the box was drawn at, with the size that was passed in. </summary>
         internal void SetRenderedRect(int x, int y, int width, int height)
         {
             m_renderedRect.X = x;
@@ -459,8 +457,8 @@ namespace ElvaRo.WPF.BindableCharting.Views
         }
         #endregion
 
-        // DrawHorizontalScrollBar / DrawVerticalScrollBar: joined from 015 Views/LegendBoxBase.cs, with the ScrollBarBase
-        // draw-data and state names that the chart's own scroll-bar drawing uses (LightningChart.5 DrawScrollBar).
+        // DrawHorizontalScrollBar / DrawVerticalScrollBar, with the ScrollBarBase draw-data and state names that the
+        // chart's own scroll-bar drawing uses (LightningChart.5 DrawScrollBar).
         #region DrawHorizontalScrollBar
         internal void DrawHorizontalScrollBar(global::ElvaRo.RenderingEngine.IRenderingEngine renderEngine)
         {

@@ -464,8 +464,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         #endregion
 
         /// <summary>
-        /// Flags this fill adds to every change it relays (017 and 023 BitmapFill3D add 32, then 64, at the
-        /// same place): 32 = the owner's mesh data is reloaded, 64 = its texture is rebuilt.
+        /// Flags this fill adds to every change it relays: 32 = the owner's mesh data is reloaded, 64 = its texture
+        /// is rebuilt.
         /// </summary>
         internal enum Flags : uint
         {

@@ -1,6 +1,4 @@
-// DrawableBGListenerNode: 015_ElvaRo/src/ElvaRo/WPF/Charting/DrawableBGListenerNode.cs declares it on a
-// base (BGListenerNode) that no flavour holds; the settings-following part is 018's
-// UiSettingsDependentNode.cs. Written here on ChartNode with the members FrameBoxObject and View3D use.
+// DrawableBGListenerNode: a ChartNode that follows the UI settings, with the members FrameBoxObject and View3D use.
 using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WPF.BindableCharting

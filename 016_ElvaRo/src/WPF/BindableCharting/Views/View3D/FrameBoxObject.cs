@@ -7,7 +7,7 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {
-    using PointFloat3D = ElvaRo.RenderingDefinitions.PointFloat3D; // engine-side 3D points (the flavour's public PointFloat3D is MeshModel's API type)
+    using PointFloat3D = ElvaRo.RenderingDefinitions.PointFloat3D; // engine-side 3D points (the public PointFloat3D is MeshModel's API type)
 	#region class FrameBoxObject
 	
 	/// <summary>

@@ -16,10 +16,10 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
     using ElvaRo.WPF.BindableCharting.TypeConverters;
     using ElvaRo.WPF.BindableCharting.Axes;
     using SharpDX;
-    using PointDouble3D = ElvaRo.WPF.BindableCharting.PointDouble3D; // the flavour's public point (IDataCursor<PointDouble3D>, NaN)
-    using Cull = ElvaRo.WPF.BindableCharting.Cull; // public Cull/ShadeMode properties: the flavour's public enums
+    using PointDouble3D = ElvaRo.WPF.BindableCharting.PointDouble3D; // the public point (IDataCursor<PointDouble3D>, NaN)
+    using Cull = ElvaRo.WPF.BindableCharting.Cull; // public Cull/ShadeMode properties: the public enums
     using ShadeMode = ElvaRo.WPF.BindableCharting.ShadeMode;
-    using PointFloat3D = ElvaRo.WPF.BindableCharting.PointFloat3D; // public Create/CreateFromTriangles and TriangleTraced points: the flavour's public type
+    using PointFloat3D = ElvaRo.WPF.BindableCharting.PointFloat3D; // public Create/CreateFromTriangles and TriangleTraced points: the public type
 
     /// <summary>
     /// Mesh model.
@@ -1518,7 +1518,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 m_zAxis = view3d.m_ZAxisSecondary3D;
         }
 
-        // IDataCursor takes the flavour's PointFloat; the search (GetNearestDataPointRD) works in the engine's.
+        // IDataCursor takes the public PointFloat; the search (GetNearestDataPointRD) works in the engine's.
         PointDouble3D IDataCursor<PointDouble3D>.GetNearestDataPoint(ElvaRo.WPF.BindableCharting.PointFloat pos, global::ElvaRo.WPF.BindableCharting.DataCursor.DataCursor cursor, out ElvaRo.WPF.BindableCharting.PointFloat screenCoordinates, out float distance)
         {
             PointDouble3D value = GetNearestDataPointRD(pos.ToRenderingType(), cursor, out ElvaRo.RenderingDefinitions.PointFloat coord, out distance);

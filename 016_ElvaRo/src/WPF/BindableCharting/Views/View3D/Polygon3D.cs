@@ -1030,7 +1030,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 	
 		#region IDataCursor<PointDouble3D> Members
 
-		// IDataCursor takes the flavour's PointFloat; the search (GetNearestDataPointRD) works in the engine's.
+		// IDataCursor takes the public PointFloat; the search (GetNearestDataPointRD) works in the engine's.
 		PointDouble3D IDataCursor<PointDouble3D>.GetNearestDataPoint(ElvaRo.WPF.BindableCharting.PointFloat pos, global::ElvaRo.WPF.BindableCharting.DataCursor.DataCursor cursor, out ElvaRo.WPF.BindableCharting.PointFloat screenCoordinates, out float distance)
 		{
 		    PointDouble3D value = GetNearestDataPointRD(pos.ToRenderingType(), cursor, out ElvaRo.RenderingDefinitions.PointFloat coord, out distance);

@@ -2,8 +2,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {
 	/// <summary>
 	/// Flag words the 3D view passes to ChildPropertyChanged for its own property changes. DataCursor
-	/// is the value 017's View3D.OnDataCursor3DChanged passes at the same place (1024: the chart then
-	/// frees its draw data and repaints).
+	/// is 1024: the chart then frees its draw data and repaints.
 	/// </summary>
 	internal static class PropertyCategory
 	{

@@ -1,5 +1,4 @@
-// UiSettings: joined from 018_ElvaRoWPFChartingMVVM/src/UiSettings.cs (WPF: a Freezable) with 008's
-// member names (UiSettings.cs there); the listeners are the chart nodes that draw from these settings
+// UiSettings (WPF: a Freezable): the listeners are the chart nodes that draw from these settings
 // (DrawableBGListenerNode). FrameBox is the one settings class here.
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
-// The change callbacks of View3D's axis, wall, clipping, collection and frame box dependency properties (View3D.9.cs registers them), written
-// after 018's View3D.9.cs callbacks (OnXAxisPrimaryChanged ... OnClipDrawingOnAxesRangeChanged) in this view's own form
-// (BarViewOptionsChanged, LegendBoxChanged): an unchanged value returns at once, otherwise the view's setter in
-// View3D.2.cs takes the value and the chart is invalidated.
+// The change callbacks of View3D's axis, wall, clipping, collection and frame box dependency properties (View3D.9.cs
+// registers them), in this view's own form (BarViewOptionsChanged, LegendBoxChanged): an unchanged value returns at
+// once, otherwise the view's setter in View3D.2.cs takes the value and the chart is invalidated.
 using System.Windows;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Series3D;

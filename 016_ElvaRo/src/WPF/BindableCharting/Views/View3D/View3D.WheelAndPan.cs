@@ -721,8 +721,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 
         /// <summary>
         /// Lays out the legend box for the 3D series. Returns null when the owner is not a chart.
-        /// Joined from 015 View3D.CalculateLegendBoxLayout, with this flavour's rendering specs and the
-        /// shared legend helpers (LegendBoxLayoutCalculator, ViewBase, LightningChart.UpdateSeriesItemSizeOnLegendBox3D).
+        /// Uses the shared legend helpers (LegendBoxLayoutCalculator, ViewBase,
+        /// LightningChart.UpdateSeriesItemSizeOnLegendBox3D).
         /// </summary>
         internal LegendBox3DRenderingSpecs CalculateLegendBoxRenderingSpecs(float dpiCoeff, LightningChart.delegateMeasureString measureString)
         {

@@ -21,7 +21,7 @@ using ElvaRo.WPF.BindableCharting.Views.ViewPie3D;
 
 namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {
-    using PointFloat3D = ElvaRo.RenderingDefinitions.PointFloat3D; // engine-side 3D points (the flavour's public PointFloat3D is MeshModel's API type)
+    using PointFloat3D = ElvaRo.RenderingDefinitions.PointFloat3D; // engine-side 3D points (the public PointFloat3D is MeshModel's API type)
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat; // the zoom-to-fit area sizes go to the engine-side helpers (SizeToPF, GrowAreaByAspectRatio)
     /// <summary>
     /// 3D view base class.

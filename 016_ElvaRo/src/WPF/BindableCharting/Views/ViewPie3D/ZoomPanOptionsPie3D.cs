@@ -135,8 +135,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
 
         #region Public methods
 
-        // 017's GetAutoFitRange (a series range over the owner's GetSeries(), which no 016 view has and nothing
-        // here calls) is left out of this join; View3D's ZoomPanOptions3D holds the auto-fit range.
+        // View3D's ZoomPanOptions3D holds the auto-fit range.
 
         /// <summary>
         /// Returns string that describes current values.

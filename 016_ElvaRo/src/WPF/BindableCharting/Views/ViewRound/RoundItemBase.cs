@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound
 			}
 
 			item.SetValueRangePalette(pal);
-			item.InvalidateChart(SeriesPolar.RegenFlags.DrawData); // palette colours: the item's draw data is rebuilt (023/011 palette setters pass 32)
+			item.InvalidateChart(SeriesPolar.RegenFlags.DrawData); // palette colours: the item's draw data is rebuilt
 		}
 
 

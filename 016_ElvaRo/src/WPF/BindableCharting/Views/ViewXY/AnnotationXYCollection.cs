@@ -1,5 +1,4 @@
-// AnnotationXYCollection: declared nowhere in the repository; the typed child collection that its callers
-// (ViewXY.Annotations) register as a dependency property, written like this flavour's other collections.
+// AnnotationXYCollection: the typed child collection that ViewXY.Annotations registers as a dependency property.
 using ElvaRo.WPF.BindableCharting.Annotations;
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 {
