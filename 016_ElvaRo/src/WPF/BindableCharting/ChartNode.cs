@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.BindableCharting
         }
         internal static void ThrowChartExceptionsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            // Fixing issue #384 - ...since the dependency property is returning an object type ...
+            // ...since the dependency property is returning an object type ...
             if (e.NewValue == e.OldValue)
                 return;
 
@@ -851,7 +851,7 @@ namespace ElvaRo.WPF.BindableCharting
         }
         internal static void AllowDPIChangeInduceWindowResizeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            // Fixing issue #384 - ...since the dependency property is returning an object type ...
+            // ...since the dependency property is returning an object type ...
             if (e.NewValue == e.OldValue)
                 return;
             ((ChartOptions)d).m_bAllowDPIChangeInduceWindowResize = (bool)e.NewValue;
@@ -864,7 +864,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// <param name="e">Event args</param>
         internal static void MouseInteractionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            // Fixing issue #384 - ...since the dependency property is returning an object type ...
+            // ...since the dependency property is returning an object type ...
             if (e.NewValue == e.OldValue)
                 return;
             ChartOptions chart = (ChartOptions)d;
@@ -886,7 +886,7 @@ namespace ElvaRo.WPF.BindableCharting
 
         private static void RaiseEventsAfterDrawChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            // Fixing issue #384 - ...since the dependency property is returning an object type ...
+            // ...since the dependency property is returning an object type ...
             if (e.NewValue == e.OldValue)
                 return;
             ChartOptions chart = (ChartOptions)d;

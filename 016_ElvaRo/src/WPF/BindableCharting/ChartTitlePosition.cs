@@ -1,6 +1,6 @@
-// ChartTitlePosition: declared nowhere in the repository. The chart's CalculateTitlePosition and
-// CalculateTitlePositionGDI fill one, and the title drawing reads it (cached in m_titlePosition, null
-// when it must be worked out again); the fields are those that they set.
+// ChartTitlePosition: the chart's CalculateTitlePosition and CalculateTitlePositionGDI fill one, and the
+// title drawing reads it (cached in m_titlePosition, null when it must be worked out again); the fields
+// are those that they set.
 namespace ElvaRo.WPF.BindableCharting
 {
     /// <summary>

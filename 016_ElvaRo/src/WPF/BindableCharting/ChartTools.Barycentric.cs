@@ -1,5 +1,5 @@
-// ChartTools.CalculateBarycentricCoeffs, joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/ChartTools.cs (CalculateBarycentricCoordinates,
-// the same 23 parameters) under the name the intensity grid series call (SeriesXY/IntensityGridSeries, SeriesPolar/IntensityGridSeriesPolar).
+// ChartTools.CalculateBarycentricCoeffs, which the intensity grid series call (SeriesXY/IntensityGridSeries,
+// SeriesPolar/IntensityGridSeriesPolar).
 namespace ElvaRo.WPF.BindableCharting
 {
     internal static partial class ChartTools

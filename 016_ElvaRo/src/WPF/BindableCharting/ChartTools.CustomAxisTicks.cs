@@ -1,7 +1,6 @@
-// ChartTools' custom axis tick helpers: AxisBase.UpdateSortedCustomAxisTickList calls these three (as 015 AxisBase:3899 and
-// 018 AxisBase:3861 do); no flavour declares them, so they are written from that caller and the lists' readers
-// (ChartDrawing.Draw3DAxis draws ticks from the tick list, the 3D walls draw grid lines from the grid list). Kept apart
-// from ChartTools.cs because the axis types are not in the real csproj yet.
+// ChartTools' custom axis tick helpers, which AxisBase.UpdateSortedCustomAxisTickList calls
+// (ChartDrawing.Draw3DAxis draws ticks from the tick list, the 3D walls draw grid lines from the grid list).
+// Kept apart from ChartTools.cs because the axis types are not in the real csproj yet.
 using System.Collections.Generic;
 using ElvaRo.WPF.BindableCharting.Axes;
 

@@ -1,5 +1,4 @@
-// ChartTools.GatherDataOptions and GatherData, joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/ChartTools.cs
-// (GatherDataOptions, GatherApplicationInformation(ExceptionInfo, ...)) under the name ChartException calls. Kept apart
+// ChartTools.GatherDataOptions and GatherData, which ChartException calls. Kept apart
 // from ChartTools.cs because the chart and ErrorHandlingClasses are not in the real csproj yet.
 using System;
 

@@ -1,5 +1,5 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/ChartTools.cs (ConvertImageToFormat32bppArgb, the engine-point
-// SolvePointBetweenPoints): the GDI engine (RenderDeviceGDIPlus) calls them; no copy stands in this flavour.
+// ConvertImageToFormat32bppArgb and the engine-point SolvePointBetweenPoints: the GDI engine
+// (RenderDeviceGDIPlus) calls them.
 using System;
 using System.Drawing;
 

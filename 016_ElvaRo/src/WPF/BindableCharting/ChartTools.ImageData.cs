@@ -1,8 +1,8 @@
-// Written from its callers (SeriesXY/ImageLayer.AddImageData and the batch add convert each LayerImageData.Image, a
-// BitmapFrame, to the chart's internal format and skip the entry when the result is null): no part holds
-// ConvertImageToIBitmapData; the core's BitmapDataWpf is the IBitmapData made from a BitmapFrame.
-// ConvertToIBitmap, written from its caller too (VolumeModel.LoadFromSliceMap reads width * height * 4 bytes from the result and
-// reports a FileNotFoundException as a wrong path): the image file read as Maps/TileDiskCache reads its tile files, through the
+// ConvertImageToIBitmapData: SeriesXY/ImageLayer.AddImageData and the batch add convert each LayerImageData.Image,
+// a BitmapFrame, to the chart's internal format with it and skip the entry when the result is null; the core's
+// BitmapDataWpf is the IBitmapData made from a BitmapFrame.
+// ConvertToIBitmap (VolumeModel.LoadFromSliceMap reads width * height * 4 bytes from the result and reports a
+// FileNotFoundException as a wrong path): the image file read as Maps/TileDiskCache reads its tile files, through the
 // engine's BitmapDataWpf(Stream), which always stores 32 bits per pixel.
 using System.IO;
 using System.Windows.Media.Imaging;

@@ -1,6 +1,6 @@
-// Written from its caller (SeriesXY/FreeformPointLineSeries.CalcPolyLineStyleDrawDataInfo passes its LineStyle): the
-// line-style form of the engine's RenderingEngineBase.CalcPolyLineStyleDrawDataInfo (core, FastLine region), which
-// takes the style's width, pattern, pattern scale, anti-aliasing and joint mitering; no part holds this overload.
+// The line-style form of the engine's RenderingEngineBase.CalcPolyLineStyleDrawDataInfo (core, FastLine region),
+// which takes the style's width, pattern, pattern scale, anti-aliasing and joint mitering.
+// SeriesXY/FreeformPointLineSeries.CalcPolyLineStyleDrawDataInfo passes its LineStyle.
 namespace ElvaRo.WPF.BindableCharting
 {
     internal static partial class ChartTools

@@ -1,5 +1,4 @@
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ChartTools.cs (CalculateMapDistance, the PointFloat and the
-// degree forms): Maps/ShapefileReader calls it with two of this flavour's PointFloats; no copy stands in this flavour.
+// CalculateMapDistance, the PointFloat and the degree forms: Maps/ShapefileReader calls it with two PointFloats.
 using System;
 
 namespace ElvaRo.WPF.BindableCharting

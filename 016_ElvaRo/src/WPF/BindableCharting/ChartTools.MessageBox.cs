@@ -1,8 +1,7 @@
 // ChartTools.ShowMessageBox and the MessageButtons/MessageIcon/MessageResult it takes and returns, for Maps/MapConverter
-// (file errors, "select a new file location?" retries). ShowMessageBox is joined from 017_ElvaRo/src/ElvaRo/WPF/
-// ChartingMVVM/ChartTools.cs (the WinForms message box under the chart's own types); the three converters are joined
-// from 018_ElvaRoWPFChartingMVVM/src/Extensions/ConversionExtensions.cs. No part declares the three enums: their
-// members are the ones those converters map, in the order of the WinForms types they stand for.
+// (file errors, "select a new file location?" retries). ShowMessageBox shows the WinForms message box under the
+// chart's own types; the three enums hold the members that the converters map, in the order of the WinForms types
+// they stand for.
 using Forms = System.Windows.Forms;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -1,6 +1,5 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/ChartTools.cs (ImageFromResource, ImageFromResourceFullName,
-// AdjustBitmapAlpha): Maps/TileLayer calls them (the fetch-failed tile image, tile layer alpha); no copy
-// stands in this flavour.
+// ImageFromResource, ImageFromResourceFullName and AdjustBitmapAlpha: Maps/TileLayer calls them (the
+// fetch-failed tile image, tile layer alpha).
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;

@@ -1,10 +1,7 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/ChartTools.cs (GetBaseProviders(BitmapFrame[]) :599, GetBaseProvidersFromFolder
-// :629, CreateMapForBaseProvider :1075; 018 ChartTools.cs:561/591/1037 hold the same bodies) and ChartTools.3.cs (AddImageToComplexImage,
-// IsImageFile), under the names that VolumeModel.LoadFromSlices calls: ConvertImagesToIBitmapDataArray, LoadImagesToIBitmapDataArray and
-// CreateMap. The joined type names are this flavour's: IBaseProvider = IBitmapData (GetSize/GetData(false)), AlignedProviderWPF/
-// AlignedProviderForCS = the engine's BitmapDataWpf/BitmapDataWinForms, SimpleProvider(bytes, size, stride) = BitmapDataBase. The bool
-// of the two loaders goes to those constructors' force-32-bit flag (the tiles are copied at 4 bytes per pixel); CreateMap's bool is
-// 015's dispose flag.
+// The helpers VolumeModel.LoadFromSlices calls: ConvertImagesToIBitmapDataArray, LoadImagesToIBitmapDataArray and
+// CreateMap, with AddImageToComplexImage and IsImageFile. The bool of the two loaders goes to the
+// BitmapDataWpf/BitmapDataWinForms constructors' force-32-bit flag (the tiles are copied at 4 bytes per pixel);
+// CreateMap's bool is a dispose flag.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -9,10 +9,6 @@ namespace ElvaRo.WPF.BindableCharting
 {
     /// <summary>
     /// Helpers shared by the chart's classes: colours, numbers, timers and the CSV separators.
-    /// IsNaN, ColorHSVA, CalcGradient, RoundToNearestInterval, Sleep and IsTimerEnabled are joined
-    /// from 015_ElvaRo/src/ElvaRo/WPF/Charting/ChartTools*.cs, DeleteFile from
-    /// 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ChartTools.cs; the others are written from their
-    /// callers in this flavour.
     /// </summary>
     internal static partial class ChartTools
     {
@@ -406,11 +402,10 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary>
         /// Picks the nearer of the two neighbouring powers by linear distance, not log distance.
         /// Example: 30 in base 10 lies between 10 and 100, 20 &lt; 70, so the result is 10.
-        /// (Joined from 015_ElvaRo ChartTools.)
         /// </summary>
         /// <summary>
-        /// Area in square pixels of a polygon (PolygonSeries' triangulation tests its sign). Joined from
-        /// 015_ElvaRo/src/ElvaRo/WPF/Charting/ChartTools.cs, on the engine points PolygonSeries holds.
+        /// Area in square pixels of a polygon (PolygonSeries' triangulation tests its sign), on the
+        /// engine points PolygonSeries holds.
         /// </summary>
         internal static double CalcPolygonArea(ElvaRo.RenderingDefinitions.PointFloat[] points)
         {
@@ -427,7 +422,7 @@ namespace ElvaRo.WPF.BindableCharting
 
         /// <summary>
         /// Polygon center of gravity (PolygonSeries passes its coordinates with the first point repeated
-        /// at the end). Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/ChartTools.cs.
+        /// at the end).
         /// </summary>
         internal static ElvaRo.RenderingDefinitions.PointFloat CalcPolygonCenterOfGravity(ElvaRo.RenderingDefinitions.PointFloat[] points)
         {

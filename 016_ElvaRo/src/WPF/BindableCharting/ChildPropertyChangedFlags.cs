@@ -4,10 +4,7 @@ namespace ElvaRo.WPF.BindableCharting
 {
 	/// <summary>
 	/// What a changed child asks of the 3D view (View3D.ChildPropertyChanged): which draw data to
-	/// free, whether annotations are reordered. The values are the ones 018 declares for this enum
-	/// (FreeSeriesDrawData 0x20, FreeAllSeriesDrawDataOfAxis 0x80, FreeAllSeriesDrawDataOf3DAxis 0x800,
-	/// ChangeAnnotationOrder 0x2000, FreeAllSeriesLegendIcons 0x10, View3DRotationAndOrZoomChanged
-	/// 0x200000) and that 017's View3D tests at the same places (SeriesBase3D sends 32 to free its data).
+	/// free, whether annotations are reordered. SeriesBase3D sends 32 to free its data.
 	/// </summary>
 	[Flags]
 	internal enum ChildPropertyChangedFlags : uint

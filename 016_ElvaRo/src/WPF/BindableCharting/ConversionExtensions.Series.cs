@@ -1,6 +1,5 @@
-// Series list conversions of ConversionExtensions, joined from 015_ElvaRo/src/ConversionExtensions.cs (ToBlockSeriesList, one
-// overload per block series list there; here one generic form for the view's four series collections). Kept apart from
-// ConversionExtensions.cs because the series types are not in the real csproj yet.
+// Series list conversions of ConversionExtensions: one generic ToBlockSeriesList for the view's four series
+// collections. Kept apart from ConversionExtensions.cs because the series types are not in the real csproj yet.
 using System.Collections.Generic;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 

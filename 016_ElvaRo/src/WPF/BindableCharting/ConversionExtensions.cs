@@ -3,13 +3,13 @@ using System.Collections.Generic;
 namespace ElvaRo.WPF.BindableCharting
 {
     /// <summary>
-    /// Converts this flavour's public points, sizes and enums to the rendering core's internal types of the
+    /// Converts the public points, sizes and enums to the rendering core's internal types of the
     /// same names where they are handed to the engine, and engine points, sizes and enums back. Each enum pair has the same
     /// members with the same values, so a cast carries them across; points and sizes are copied field-wise.
     /// </summary>
     internal static partial class ConversionExtensions
     {
-        // The platform size of a flavour SizeInt (GetLastOutputStreamSize; the WinForms flavour's ToPlatSize gives its Size).
+        // The platform size of a public SizeInt (GetLastOutputStreamSize).
         internal static System.Windows.Size ToPlatSize(this SizeInt size)
         {
             return new System.Windows.Size(size.Width, size.Height);

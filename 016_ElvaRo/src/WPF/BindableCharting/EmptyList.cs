@@ -1,5 +1,5 @@
-// EmptyList<T>: declared nowhere in the repository. Its callers enumerate a chart list that may be null
-// with "foreach (var item in list ?? EmptyList<T>.Value)", so Value is an empty sequence of T (a list: some callers keep it in an IList<T> variable).
+// EmptyList<T>: callers enumerate a chart list that may be null with
+// "foreach (var item in list ?? EmptyList<T>.Value)", so Value is an empty sequence of T (a list: some callers keep it in an IList<T> variable).
 using System.Collections.Generic;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -1,6 +1,5 @@
-// Fill: written in this flavour's bindable form (dependency properties, WPF Color), after the field set
-// of 008_ElvaRo/src/ElvaRo/WinForms/Charting/Fill.cs and the callers here (SetCurrentValue of its
-// properties, m_ddFill/m_ddStencil in the chart's fill drawing); no WPF copy of the class stands in the repo.
+// Fill in the bindable form (dependency properties, WPF Color); the chart's fill drawing keeps its
+// draw data in m_ddFill/m_ddStencil.
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;
@@ -108,8 +107,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 		/// <summary>
 		/// Builds a new Fill with the same owner, a copy of the bitmap fill, the colours, the gradient
-		/// settings and the style (the chart's legend icon and bar fills); null gives null. Joined from
-		/// 015_ElvaRo/src/ElvaRo/WPF/Charting/Fill.cs (HandleFill, called at the same places).
+		/// settings and the style (the chart's legend icon and bar fills); null gives null.
 		/// </summary>
 		internal static Fill Clone(Fill fill, bool shareResources)
 		{

@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.BindableCharting
         NoEffect = None,
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
         Default = None,
-        /// <summary> The name the polar and Smith series test for "no highlight" (008 SeriesBasePolar tests Highlight.Off there). </summary>
+        /// <summary> The name the polar and Smith series test for "no highlight". </summary>
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
         Off = None
     }

@@ -1,6 +1,5 @@
-// IChartNodeInt of this flavour: the internal chart-tree node. The other flavours name its two
-// methods otherwise (018 OnChartObjectPropertyChanged/IsCallFromChild, 015 OnPropertyChanged/SetNewParent);
-// the members here are those that this flavour's implementers (ChartNode, Tile, TileCacheWriter) write.
+// IChartNodeInt: the internal chart-tree node. The members here are those that its implementers
+// (ChartNode, Tile, TileCacheWriter) write.
 namespace ElvaRo.WPF.BindableCharting
 {
     /// <summary>

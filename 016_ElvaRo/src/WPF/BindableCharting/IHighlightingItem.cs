@@ -1,5 +1,4 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/IHighlightingItem.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting:
-// IHighlightingItemInt lists what this flavour's HighlightingItemBase implements and its views call (SetHover, SetInternalHL).
+// IHighlightingItemInt lists what HighlightingItemBase implements and its views call (SetHover, SetInternalHL).
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.BindableCharting

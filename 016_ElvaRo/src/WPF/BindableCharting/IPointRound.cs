@@ -1,4 +1,4 @@
-// IPointRound: declared nowhere in the repository. It is the common marker of the round views'
+// IPointRound: the common marker of the round views'
 // points (IPointPolar, IPointSmith, IPointUnitCircle, PointRound); the axes' ValueToCoord(IPointRound)
 // cast it to the concrete point kind, so it carries no members of its own.
 namespace ElvaRo.WPF.BindableCharting

@@ -1,5 +1,3 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Views/DeviceButtonStates.cs (this flavour holds no copy), under the
-// name that this flavour's callers use (LanneRen.6: InteractiveDeviceButtonState, IsAnyButtonDown).
 namespace ElvaRo.WPF.BindableCharting
 {
 /// <summary>

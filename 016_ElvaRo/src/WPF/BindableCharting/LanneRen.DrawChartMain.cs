@@ -447,8 +447,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 if (drawingShouldNotBeDelayed) break;
                                 ChartTools.Sleep(iWaitTime);
                                 break;
-                            // Off (m_eFpsLimitType's only value: no part sets it) draws at once, as 015's twin of this pacing
-                            // draws when its wait mode is neither timer nor sleep; UpdateType LimitedFrameRate threw here.
+                            // Off (m_eFpsLimitType's only value: nothing sets it) draws at once.
                             case FRLimitTypesInt.Off:
                                 break;
                             default: throw new NotImplementedException("Unrecognized delayed rendering type encountered.");

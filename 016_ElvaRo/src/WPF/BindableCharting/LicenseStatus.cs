@@ -1,7 +1,7 @@
 namespace ElvaRo.WPF.BindableCharting
 {
     /// <summary>
-    /// Written from its callers (no part declares it): the values the chart compares with the int
+    /// The values the chart compares with the int
     /// CustomLicense.Status (LanneRen.2 licence notice switch, LanneRen.6 trial notice click).
     /// No licence code produces a status, so these constants only name what the callers test; the
     /// licence check stays as it is.
@@ -30,9 +30,8 @@ namespace ElvaRo.WPF.BindableCharting
     }
 
     /// <summary>
-    /// Written from its caller (DrawHintTexts, no part declares it): the registration status that
-    /// hides the hint texts. Its value is not established by any licence code, so it is one that no
-    /// status takes and the hints stay shown.
+    /// The registration status that hides the hint texts (DrawHintTexts). Its value is not established
+    /// by any licence code, so it is one that no status takes and the hints stay shown.
     /// </summary>
     internal static class RegStatus
     {

@@ -1,7 +1,6 @@
-// The chart counters' accessors, joined from 018_ElvaRoWPFChartingMVVM/src/LanneRen.cs:651-720 (GetTotalChartCount,
-// GetProcessorCount, GetCreatedChartCount, GetDisposedChartCount, SetTotalChartCount) under the names this flavour's callers
-// use: GetCreatedChartsCount/GetDisposedChartsCount (ErrorHandlingClasses), GetProcessorCountFromAffinity (LanneRen.cs,
-// Maps/TileLayer), UpdateTotalChartCount (LanneRen.cs constructor, LightningChart.5 Dispose). Counters: GCF.LanneRen.cs.
+// The chart counters' accessors: GetCreatedChartsCount/GetDisposedChartsCount (ErrorHandlingClasses),
+// GetProcessorCountFromAffinity (LanneRen.cs, Maps/TileLayer), UpdateTotalChartCount (LanneRen.cs constructor,
+// LightningChart.5 Dispose). Counters: GCF.LanneRen.cs.
 using System.Diagnostics;
 
 namespace ElvaRo.WPF.BindableCharting

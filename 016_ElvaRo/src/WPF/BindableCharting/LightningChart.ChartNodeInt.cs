@@ -1,8 +1,5 @@
-// The chart's IChartNodeInt side, joined from 011_ElvaRoWinFormsCharting/src/LanneRen.5.cs (ysris/ysrit = this
-// flavour's ChildPropertyChanged/SetSubNodeOwners): the chart is the root node of its tree, so it is its own Chart and
-// Parent, and ChildPropertyChanged is where every node's change arrives last. The 011 handler's WinForms back colour
-// and its undeclared helpers (effect-timer gate, scroll bar and auto-label refreshes) have no counterpart here; the
-// title, background, axis, draw-data and repaint parts use this flavour's members.
+// The chart's IChartNodeInt side: the chart is the root node of its tree, so it is its own Chart and
+// Parent, and ChildPropertyChanged is where every node's change arrives last.
 namespace ElvaRo.WPF.BindableCharting
 {
     public sealed partial class LightningChart
@@ -60,8 +57,7 @@ namespace ElvaRo.WPF.BindableCharting
             }
 
             // Bit 32768 suppresses the repaint for this notice. While exporting (Export sets the GDI target and
-            // restores it right after this call; 018 renders its capture frame inside the same call) the frame is
-            // drawn at once; otherwise a repaint is requested.
+            // restores it right after this call) the frame is drawn at once; otherwise a repaint is requested.
             if ((transactionCode & 32768u) != 32768u)
             {
                 if (m_bExporting)
@@ -77,7 +73,7 @@ namespace ElvaRo.WPF.BindableCharting
             InvalidateChart(0u, null);
         }
 
-        /// <summary> The form that the file loader calls with the chart as the sender (017's timer-callback shape). </summary>
+        /// <summary> The form that the file loader calls with the chart as the sender. </summary>
         internal void InvalidateChart(object sender)
         {
             InvalidateChart(0u, null);

@@ -1,8 +1,8 @@
-// DrawXAxes, the Direct3D pass LanneRen.13 calls (no part holds a body under this name): 018_ElvaRoWPFChartingMVVM/src/LanneRen.19.cs:708
-// holds it under a scrambled name, and it is the same walk as this flavour's GDI twin DrawXAxesGDI (LanneRen.26): per visible X axis,
-// sweeping pages / visible ranges / plain, each through the 17-argument DrawXAxis (LightningChart.21), titles batched per page, vertical
-// labels last. Taken from DrawXAxesGDI with the engine m_rd, DrawXAxis/DrawXAxisGap and DrawRotatedStringBatch(list, false) as 018 calls
-// them; 018 keeps the axes' draw data between frames, so the GDI pass's per-axis FreeDrawData is not taken over.
+// DrawXAxes, the Direct3D pass LanneRen.13 calls: the same walk as the GDI twin DrawXAxesGDI (LanneRen.26): per
+// visible X axis, sweeping pages / visible ranges / plain, each through the 17-argument DrawXAxis (LightningChart.21),
+// titles batched per page, vertical labels last, with the engine m_rd, DrawXAxis/DrawXAxisGap and
+// DrawRotatedStringBatch(list, false). The axes' draw data is kept between frames, so the GDI pass's per-axis
+// FreeDrawData is not done here.
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Axes;

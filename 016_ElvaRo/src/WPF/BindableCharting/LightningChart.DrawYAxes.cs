@@ -1,21 +1,18 @@
 // DrawYAxes, the Direct3D pass LanneRen.13 calls (grids behind or in front of the series, then ticks, labels and
-// titles): no part holds a body under this name (018_ElvaRoWPFChartingMVVM/src/LanneRen.18.cs:18 holds it under a
-// scrambled name). It is this flavour's GDI twin DrawYAxesGDI (LightningChart.40.cs, same two flags, same walk over
-// the visible Y axes) on the engine m_rd, with the Direct3D twins this flavour holds and nothing else calls:
-// AddYAxisTitleToTextBatch (its second list = the view's m_listMousedYAxisTitles, which 018 refills at the end of the
-// pass and the view hit-tests), DrawMiniScale, DrawRectFillRotatedBordered(.., false), MakeGridLinesFromTickCoords; the
-// lines are made as the X pass (LightningChart.21) and 018 make them, into the axis' own draw data m_ddMinorGrid/
-// m_ddMajorGrid/m_ddMinorTicks/m_ddMajorTicks (AxisY.FreeDrawData releases them).
-// Where the two differ, 018's statement stands (mapped to this flavour's names): the skeleton, the tick/label walk,
-// the end-point and log labels, the grid strips and the mini scale grouping are the GDI twin's (018 has the same
-// statements); from 018: the palette-axis effect, the custom-tick re-sort, the scale nibs, hidden major ticks having
-// no length, the axis active area (X and width per tick side), the label size measured for Direct3D only while
-// unknown, stored values kept only without custom ticks, the grid strip list cleared per grid pass, grid lines and
-// minor ticks made once per draw-data life, custom grid colours from the in-range points, the axis line at the
-// segment top, title/units offsets (visible ticks + gap + labels), their cached measured size, hit rectangles
-// (m_rectDraw + UpdateDrawRectWPF), and the label/mini scale/title lists handed to the auto label locator.
-// Also from 018: the highlighted axis-line inner rect (the X pass' colours) and the moused title/units colour
-// (MouseTitleHighlightColor, as LanneRen.11 does). Left out: 018's EnableAntiAlias(true)/(false) pair.
+// titles). It follows the GDI twin DrawYAxesGDI (LightningChart.40.cs, same two flags, same walk over the visible
+// Y axes) on the engine m_rd, with the Direct3D helpers AddYAxisTitleToTextBatch (its second list is the view's
+// m_listMousedYAxisTitles, refilled at the end of the pass and hit-tested by the view), DrawMiniScale,
+// DrawRectFillRotatedBordered(.., false) and MakeGridLinesFromTickCoords; the lines are made as the X pass
+// (LightningChart.21) makes them, into the axis' own draw data m_ddMinorGrid/m_ddMajorGrid/m_ddMinorTicks/
+// m_ddMajorTicks (AxisY.FreeDrawData releases them).
+// Beyond the GDI twin, this pass has the palette-axis effect, the custom-tick re-sort, the scale nibs, hidden major
+// ticks having no length, the axis active area (X and width per tick side), the label size measured for Direct3D
+// only while unknown, stored values kept only without custom ticks, the grid strip list cleared per grid pass, grid
+// lines and minor ticks made once per draw-data life, custom grid colours from the in-range points, the axis line at
+// the segment top, title/units offsets (visible ticks + gap + labels), their cached measured size, hit rectangles
+// (m_rectDraw + UpdateDrawRectWPF), the label/mini scale/title lists handed to the auto label locator, the
+// highlighted axis-line inner rect (the X pass' colours) and the moused title/units colour
+// (MouseTitleHighlightColor, as LanneRen.11 does).
 using System;
 using System.Collections.Generic;
 
@@ -245,8 +242,8 @@ namespace ElvaRo.WPF.BindableCharting
                   (int)drawItem.axisY.m_dAxisThickness / 2;
               }
 
-              // Custom ticks are re-sorted before they are read when a change asked for it (018's pass and the
-              // X pass, LightningChart.21, do this here).
+              // Custom ticks are re-sorted before they are read when a change asked for it (the X pass,
+              // LightningChart.21, does this here too).
               if (drawItem.axisY.m_bCustomTicksEnabled && drawItem.axisY.m_bCustomTicksSortPending)
                 drawItem.axisY.UpdateSortedCustomAxisTickList();
 
@@ -1020,7 +1017,7 @@ namespace ElvaRo.WPF.BindableCharting
                   if (drawItem.axisY.m_majorGrid != null
                       && drawItem.axisY.m_majorGrid.m_bVisible)
                   {
-                    // the grid lines are made once and kept until the axis frees its draw data (018 and the X pass do so)
+                    // the grid lines are made once and kept until the axis frees its draw data (as the X pass does)
                     if (drawItem.axisY.m_ddMajorGrid == null)
                     {
                     if (drawItem.axisY.m_bCustomTicksEnabled)
@@ -1095,7 +1092,7 @@ namespace ElvaRo.WPF.BindableCharting
                     && 0 < rectAxis.Height
                   )
                   {
-                    // A palette axis draws its line through the multi-colour line effect (018's pass; the
+                    // A palette axis draws its line through the multi-colour line effect (the
                     // largest step count of all Y axes sizes the effect, as mySeriesPaletteMaxStepCount
                     // above is gathered for). If the effect does not load, this axis is not drawn.
                     bool usesPalette = drawItem.axisY.m_bUsePalette && drawItem.axisY.m_series != null
@@ -1116,7 +1113,7 @@ namespace ElvaRo.WPF.BindableCharting
                       rectAxis
                       , drawItem.axisY.m_axisColor
                     );
-                    // a highlighted axis line gets an inner rectangle one pixel in (018's pass, the X pass' colours)
+                    // a highlighted axis line gets an inner rectangle one pixel in (the X pass' colours)
                     if (drawItem.axisY.IsHighlighted())
                     {
                       if (drawItem.axisY.m_mouseHighlight == Highlight.Simple)
@@ -1188,7 +1185,7 @@ namespace ElvaRo.WPF.BindableCharting
                     m_rd.DrawWithDrawData(drawItem.axisY.m_ddMajorTicks);
                   } // end of major ticks drawing
 
-                  // Scale nibs (018's pass, in the X pass' names, LightningChart.21): drawn at both segment ends
+                  // Scale nibs (in the X pass' names, LightningChart.21): drawn at both segment ends
                   // while mouse scaling is allowed; the top one is the maximum unless the axis is reversed.
                   if (drawItem.axisY.AllowMouseScaling(this.m_viewXY))
                   {
@@ -1351,7 +1348,7 @@ namespace ElvaRo.WPF.BindableCharting
                       , false
                     );
 
-                    // the moused title is drawn in its highlight colour (018's pass, LanneRen.11's statement)
+                    // the moused title is drawn in its highlight colour (as LanneRen.11 does)
                     if (this.m_viewXY.m_mousedObject.Item == drawItem.axisY.m_title
                         && drawItem.axisY.m_title.m_mouseHighlight != Highlight.None)
                       batchItem.m_color = MouseTitleHighlightColor(drawItem.axisY.m_title);
@@ -1463,7 +1460,7 @@ namespace ElvaRo.WPF.BindableCharting
                       , false
                     );
 
-                    // the moused title is drawn in its highlight colour (018's pass, LanneRen.11's statement)
+                    // the moused title is drawn in its highlight colour (as LanneRen.11 does)
                     if (this.m_viewXY.m_mousedObject.Item == drawItem.axisY.m_units
                         && drawItem.axisY.m_units.m_mouseHighlight != Highlight.None)
                       batchItem.m_color = MouseTitleHighlightColor(drawItem.axisY.m_units);
@@ -1581,7 +1578,7 @@ namespace ElvaRo.WPF.BindableCharting
           batchAxisLabels
         );
         // The labels, mini scale texts and titles of the Y axes are obstacles the automatic label placement
-        // keeps clear of (018's pass registers the three lists here).
+        // keeps clear of; the three lists are registered here.
         this.m_viewXY.m_autoLabelLocator.AddNonMovableTitle(batchAxisLabels);
         this.m_viewXY.m_autoLabelLocator.AddNonMovableTitle(miniScaleItems);
         this.m_viewXY.m_autoLabelLocator.AddNonMovableTitle(batchAxisTitle);

@@ -1,8 +1,6 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/LightningChart.Engine.cs (that flavour's creation of the chart's engine, which
-// follows 018 LanneRen.5 engineInit), adapted to ElvaRo.WPF.BindableCharting: this flavour calls RecreateRenderDevice
-// (InitializeRenderingDevice in LanneRen.8, LanneRen.3) and holds none; its own names are m_deviceTypeCurrent,
-// m_listEngineInitResults (GetLastEngineInitResults), GenEngineInitSettings and HandleChartMessage. ControlLoadedWPF (the Loaded
-// handler LanneRen.cs registers) is joined from 017 LanneRen.38 mtvxv / 018 LanneRen.34 OnChartLoaded.
+// The creation of the chart's engine: RecreateRenderDevice, which InitializeRenderingDevice (LanneRen.8, LanneRen.3)
+// calls, with m_deviceTypeCurrent, m_listEngineInitResults (GetLastEngineInitResults), GenEngineInitSettings and
+// HandleChartMessage. ControlLoadedWPF is the Loaded handler LanneRen.cs registers.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -36,9 +34,8 @@ namespace ElvaRo.WPF.BindableCharting
         }
 
         /// <summary>
-        /// Loaded handler: with a size, the engine is created if there is none, and the XY view's graph area is taken.
-        /// 017/018 only flag the engine start here and create it on their next render; this flavour creates it where it
-        /// is asked for (InitializeRenderingDevice). Their two unnamed steps before and after have no counterpart here.
+        /// Loaded handler: with a size, the engine is created if there is none (InitializeRenderingDevice), and the XY
+        /// view's graph area is taken.
         /// </summary>
         private void ControlLoadedWPF(object sender, RoutedEventArgs e)
         {
@@ -118,7 +115,7 @@ namespace ElvaRo.WPF.BindableCharting
                     m_rd = engine;
                     m_deviceTypeCurrent = candidate;
                     m_iRenderEngine = d11 ? 11 : 9;
-                    // GetRenderDeviceInfo's MaxAntiAliasLevel (set nowhere else): the started engine's, as 018 LanneRen.5 keeps it here.
+                    // GetRenderDeviceInfo's MaxAntiAliasLevel (set nowhere else): the started engine's.
                     m_maxAntiAliasLevel = engine.MaxAntiAliasLevel();
                     // The string measurer is bound to one engine instance (LanneRen.2's engine swap rebinds it too).
                     UpdateEngineDelegates(null);

@@ -19,14 +19,14 @@ namespace ElvaRo.WPF.BindableCharting
         internal bool m_bMapDataDirty;
         internal MultiSeriesCommonProperties m_multiSeriesCommonProperties;
         internal ElvaRo.WPF.BindableCharting.Views.LegendBoxLayoutCalculator m_legendBoxLayoutCalculator;
-        /// <summary> The chart size when the dragged legend boxes were last placed (LegendBoxLayoutCalculator; double.MinValue until then, as 015 keeps the pair). </summary>
+        /// <summary> The chart size when the dragged legend boxes were last placed (LegendBoxLayoutCalculator; double.MinValue until then). </summary>
         internal double m_dChartPreviousHeight = double.MinValue;
         internal double m_dChartPreviousWidth = double.MinValue;
         /// <summary> Zero threshold of the label-angle test (CalculateLabelEllipseAlignedCenter); the axes keep the same value as m_cdDIT. </summary>
         private const double cdDIT = 1e-301;
-        /// <summary> sqrt(2), the scale of the manipulation-delta threshold (LanneRen.30; 008 and 018 keep it as m_dSqrt2 = Math.Sqrt(2d)). </summary>
+        /// <summary> sqrt(2), the scale of the manipulation-delta threshold (LanneRen.30). </summary>
         private static readonly double Sqrt2 = System.Math.Sqrt(2d);
-        /// <summary> The theme, name and background brush the ColorTheme/ChartName/Background property callbacks store (018 LanneRen.cs keeps the last two with these defaults; ColorTheme's property default is Dark). </summary>
+        /// <summary> The theme, name and background brush the ColorTheme/ChartName/Background property callbacks store (ColorTheme's property default is Dark). </summary>
         internal ColorTheme m_colorTheme = ColorTheme.Dark;
         internal string m_strChartName = "";
         internal System.Windows.Media.Brush m_backgroundBrush = System.Windows.Media.Brushes.Black;
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.BindableCharting
         internal bool m_bDebugHelpReq;
         internal Double2 m_d2UserInteractiveDeviceDownEventCoord;
         // This chart is a WPF control: GenEngineInitSettings (LanneRen.8) hands it to the engines as wpfControl, which picks their WPF
-        // presentation (hidden HwndSource, shared surface, D3DImage); 015's engine start sets wpfControl = true. Nothing else sets it.
+        // presentation (hidden HwndSource, shared surface, D3DImage). Nothing else sets it.
         internal bool m_bIsWpfControl = true;
         internal int m_iID;
         internal bool m_bDrawingFirstTime;
@@ -299,8 +299,7 @@ namespace ElvaRo.WPF.BindableCharting
         // and LightningChart.5 compares the first with the engine's DirectX version (11).
         private const int FeatureNumberViewPie3D = 11;
         private const int FeatureNumberViewSmith = 12;
-        // FeatureNumberTraderPro: the licence result the frame loop waits 4000 ms on. Declared in no copy; its value is the
-        // literal that 015 ThemeBasics and 017 ChartApplicationPalettes have where 018 LightningChart.34 names it (254, 231, 21).
+        // FeatureNumberTraderPro: the licence result the frame loop waits 4000 ms on.
         private const int FeatureNumberTraderPro = 21;
         /// <summary> True when the current engine is the Direct3D 11 one (GetDirectX() gives 11). </summary>
         internal bool IsDirect3D11Rendering

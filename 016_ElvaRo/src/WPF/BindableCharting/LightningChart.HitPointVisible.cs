@@ -1,8 +1,8 @@
-// IsHitPointVisible, written from its callers (Series3D/PointLineSeries3D.cs hit tests, joined from 008, where the call is the
-// undeclared ibiof(this, worldPoint): "a hit is kept only if the 3D hit point is visible, so segments hidden behind the view
-// clipping are ignored"). With drawing clipped to the axes range, the 3D pass (LanneRenBack) sets six clip planes that keep
-// the box of the view's dimensions centred at the origin (|x| <= width / 2, |y| <= height / 2, |z| <= depth / 2); a world
-// point outside that box is not drawn, so it is not hit. The series argument is the caller's; the box is the same for all.
+// IsHitPointVisible: the 3D series hit tests (Series3D/PointLineSeries3D.cs) keep a hit only if the 3D hit point is
+// visible, so segments hidden behind the view clipping are ignored. With drawing clipped to the axes range, the 3D pass
+// (LanneRenBack) sets six clip planes that keep the box of the view's dimensions centred at the origin (|x| <= width / 2,
+// |y| <= height / 2, |z| <= depth / 2); a world point outside that box is not drawn, so it is not hit. The series
+// argument is the caller's; the box is the same for all.
 using System;
 using ElvaRo.WPF.BindableCharting.Series3D;
 

@@ -1,9 +1,8 @@
-// UpdateManipulationPoints / UpdateManipulationStartPoint (OnManipulationDelta in LanneRen.30 calls them): joined from the MVVM
-// chart's (018 LanneRen.34) two touch helpers that its own OnManipulationDelta reaches at the same statements under scrambled
-// names: the touch-point/rotation-angle helper (GetTouchRotationAngle; its result goes to ZoomViewXY as the angle of the touch
-// points, here too) and the gesture-centre helper (UpdateGestureCenter; its two fields are the touch pan anchor that
-// ViewXY.StartPanning(.., touch) sets, m_fTouchDownX/Y here). 018 GetActualPoint's twin is this flavour's GetActualPoint.
-// The three point arrays are allocated nowhere else (Dispose nulls them); they are created here before the first use.
+// UpdateManipulationPoints / UpdateManipulationStartPoint (OnManipulationDelta in LanneRen.30 calls them): the
+// touch-point/rotation-angle helper (its result goes to ZoomViewXY as the angle of the touch points) and the
+// gesture-centre helper (its two fields are the touch pan anchor that ViewXY.StartPanning(.., touch) sets,
+// m_fTouchDownX/Y). The three point arrays are allocated nowhere else (Dispose nulls them); they are created here
+// before the first use.
 using System.Collections.Generic;
 using System.Windows.Input;
 
@@ -71,9 +70,8 @@ namespace ElvaRo.WPF.BindableCharting
             m_fTouchDownY = (int)(ysum / touch.Length);
         }
 
-        // The gesture start, joined from 018 LanneRen.34 / 017 LanneRen.38 OnManipulationStarting/Started: the chart is the
-        // manipulation container, and each gesture starts with the state OnManipulationDelta reads reset (018's names by their
-        // reads in 018 LightningChart.34 = LanneRen.30 here): first pan/round-zoom flags set, the round-zoom start distance 0 and
+        // The gesture start: the chart is the manipulation container, and each gesture starts with the state
+        // OnManipulationDelta (LanneRen.30) reads reset: first pan/round-zoom flags set, the round-zoom start distance 0 and
         // scale 1, handled/inertia cleared, the 20 ms update stopwatch restarted (created stopped, so the delta gate never opened),
         // scale product 1, translation sum 0, and the gesture not yet running (its start points are taken on the first update).
         protected override void OnManipulationStarting(ManipulationStartingEventArgs e)
@@ -97,8 +95,8 @@ namespace ElvaRo.WPF.BindableCharting
             m_translationSum.X = 0;
             m_translationSum.Y = 0;
             m_bManipulationRunning = false;
-            // The XY pinch zoom picks its axes and anchors on the first step of a gesture until ResetTouchState (first commit, no
-            // other caller) clears them: 017 mtyaq / 018 anaox, called here for the active XY view.
+            // The XY pinch zoom picks its axes and anchors on the first step of a gesture until ResetTouchState clears them;
+            // it is called here for the active XY view.
             if (m_chartType == ActiveView.ViewXY)
                 m_viewXY.ResetTouchState();
         }

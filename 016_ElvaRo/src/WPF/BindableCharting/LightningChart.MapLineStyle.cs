@@ -1,7 +1,6 @@
-// GetLayerLineStyle (DrawRegionGDI's helper, LightningChart.31): joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/LightningChart.15.cs
-// (scrambled there as rbjvh, the same five parameters), which 015's GDI region draw (LanneRen.25:386-400) calls in the same statement
-// sequence as DrawRegionGDI: the flag tells whether border lines are shown (the layer type's options or the line layer's draw style),
-// the style is the options style or, with DrawStyle.Individual, the region's own border style.
+// GetLayerLineStyle (DrawRegionGDI's helper, LightningChart.31): the flag tells whether border lines are shown (the
+// layer type's options or the line layer's draw style), the style is the options style or, with DrawStyle.Individual,
+// the region's own border style.
 using ElvaRo.WPF.BindableCharting.Maps;
 using Region = ElvaRo.WPF.BindableCharting.Maps.Region;
 

@@ -1,6 +1,6 @@
-// The chart's message handling, which its partial files and ChartNode.HandleChartMessage call and none
-// of them declares: HandleChartMessage, the ChartMessage event, ConstructChartMessageEvent and the
-// last-message state that the frame end (LanneRen.3.cs) reports again. Written from those callers.
+// The chart's message handling, which its partial files and ChartNode.HandleChartMessage call:
+// HandleChartMessage, the ChartMessage event, ConstructChartMessageEvent and the
+// last-message state that the frame end (LanneRen.3.cs) reports again.
 using System;
 using System.ComponentModel;
 using System.Diagnostics;

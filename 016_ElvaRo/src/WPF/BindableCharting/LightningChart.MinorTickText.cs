@@ -1,8 +1,6 @@
-// AddMinorTickText, joined from 018_ElvaRoWPFChartingMVVM/src/LanneRen.20.cs:18 (a 14-parameter label helper that 018 keeps under another
-// name; the X-axis passes LightningChart.21/.37 and the Y-axis pass LightningChart.40 call it with the same 14 arguments): on a sparse
-// logarithmic axis it labels the middle minor tick (labelPositions.Length / divisor) with the axis end-point format, unless the label
-// would overlap one already batched. 018's members under this flavour's names: the end-point format GetAxisEndPointLabelFormat, the
-// engine's MeasureString, RectangleRD.IntersectsWith, BatchTextDrawItem.m_strText.
+// AddMinorTickText, a 14-parameter label helper that the X-axis passes LightningChart.21/.37 and the Y-axis pass
+// LightningChart.40 call: on a sparse logarithmic axis it labels the middle minor tick (labelPositions.Length / divisor)
+// with the axis end-point format (GetAxisEndPointLabelFormat), unless the label would overlap one already batched.
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Axes;

@@ -1,7 +1,7 @@
-// OnRender / OnRenderSizeChanged (BE8's finding B2/B3, REQUESTS 21:26): RequestRenderingWpf (LanneRen.8) sets m_bRequestRenderingPending
-// and calls InvalidateVisual, which only OnRender answers; HandleRenderSizeChanged (LightningChart.5) had no caller. The MVVM chart
-// (018 LanneRen.34:106/183) overrides both: OnRenderSizeChanged passes the new size to its size handler, OnRender draws the frame.
-// Here OnRender clears the pending flag (nothing else does) and draws through DoDrawChart (LanneRen.2), the chart's draw entry.
+// OnRender / OnRenderSizeChanged: RequestRenderingWpf (LanneRen.8) sets m_bRequestRenderingPending and calls
+// InvalidateVisual, which only OnRender answers. OnRenderSizeChanged passes the new size to HandleRenderSizeChanged
+// (LightningChart.5). OnRender clears the pending flag (nothing else does) and draws through DoDrawChart (LanneRen.2),
+// the chart's draw entry.
 using System.Windows;
 using System.Windows.Media;
 

@@ -1,6 +1,5 @@
-// LanneRen_PreviewKeyDown / LanneRen_PreviewKeyUp / LanneRen_PreviewLostKeyboardFocus (the ctor in LanneRen.cs subscribes them,
-// LightningChart.5 Dispose unhooks the first): joined from the WPF MVVM chart's (017) three keyboard handlers of the same
-// shapes (KeyDown, KeyUp, KeyboardFocusChanged), under the callers' names. One flag: a key-up of a key other than Tab or Alt
+// LanneRen_PreviewKeyDown / LanneRen_PreviewKeyUp / LanneRen_PreviewLostKeyboardFocus (the ctor in LanneRen.cs subscribes
+// them, LightningChart.5 Dispose unhooks the first). One flag: a key-up of a key other than Tab or Alt
 // keeps the next focus loss from happening (the focus change is marked handled); any key-down clears it.
 using System.Windows.Input;
 

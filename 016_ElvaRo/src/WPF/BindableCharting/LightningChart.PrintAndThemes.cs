@@ -47,8 +47,8 @@ namespace ElvaRo.WPF.BindableCharting {
 
         /// <summary>
         /// Gets the render device info: the engine's device details while an engine exists, and the chart's
-        /// anti-aliasing level, device type and DPI settings. Joined from 018 LanneRen.5 GetRenderDeviceInfo (this
-        /// flavour has no engine state or deferred engine start, so an existing engine stands for both).
+        /// anti-aliasing level, device type and DPI settings. There is no separate engine state or deferred
+        /// engine start, so an existing engine stands for both.
         /// </summary>
         public RenderDeviceInfo GetRenderDeviceInfo()
         {

@@ -1,9 +1,8 @@
-// RefreshMapLineDrawData (LanneRen.17: the line layers' pass of the map draw-data rebuild, returning the layer's drawn lines),
-// joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/LightningChart.14.cs (scrambled there as rbjve; 015 LightningChart.14:160 calls it
-// with the same eleven arguments at the same statement). Names as in LightningChart.RefreshRegion.cs; the line's polylines, label
-// points and label angles are Line.m_aaLinePoints/m_polylineLabelPoints/m_polylineLengths (015 rboro/rborp/rborq, filled by Line's
-// reader in the same order), its cached draw data Line.m_ddDrawData (Map.ClearMapItem frees it), its label rectangle and re-measure
-// flag Line.m_boundingRect/m_dataChanged (015 Line rbkue/rboll: same place in the class, set again on deserialization).
+// RefreshMapLineDrawData (LanneRen.17: the line layers' pass of the map draw-data rebuild, returning the layer's drawn
+// lines). Names as in LightningChart.RefreshRegion.cs; the line's polylines, label points and label angles are
+// Line.m_aaLinePoints/m_polylineLabelPoints/m_polylineLengths (filled by Line's reader in the same order), its cached
+// draw data Line.m_ddDrawData (Map.ClearMapItem frees it), its label rectangle and re-measure flag
+// Line.m_boundingRect/m_dataChanged (set again on deserialization).
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;

@@ -1,9 +1,8 @@
-// RefreshRegionDrawData (LanneRen.17: the per-region pass of the map draw-data rebuild) and its path-in-range test, joined from
-// 015_ElvaRo/src/ElvaRo/WPF/Charting/LightningChart.15.cs (scrambled there as rbjvf/rbjvi; 015 LightningChart.14:139 calls rbjvf with
-// the same twelve arguments at the same statement). Names are this flavour's: the region's draw data and border lists
-// (m_ddDrawDataBorders/m_ddDrawDataArea/m_ddDrawDataAreaCombined/m_listADrawBorderCoords, as Map.ClearMapItem frees them), the chart's
-// five map-name lists (m_listMapItemNames ... m_listMapItemNameRectangleLayers, read by LanneRen.17), GetLayerLineStyle (015 rbjvh),
-// the engine's PanDrawData for the cached-data shift (015 m_rd.rbjvg), m_drawRoundGraphRectInside for the graph area (015 rblup).
+// RefreshRegionDrawData (LanneRen.17: the per-region pass of the map draw-data rebuild) and its path-in-range test.
+// It uses the region's draw data and border lists (m_ddDrawDataBorders/m_ddDrawDataArea/m_ddDrawDataAreaCombined/
+// m_listADrawBorderCoords, as Map.ClearMapItem frees them), the chart's five map-name lists (m_listMapItemNames ...
+// m_listMapItemNameRectangleLayers, read by LanneRen.17), GetLayerLineStyle, the engine's PanDrawData for the
+// cached-data shift, and m_drawRoundGraphRectInside for the graph area.
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

@@ -1,7 +1,5 @@
-// The pass-throughs to the base control's mouse handlers that OnMouseMove/Down/Up/DoubleClick (LanneRen.6) call
-// once the chart has sorted out its own handling of the event: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/
-// LightningChart.32.cs (CallBaseOnMouseMove/Down/Up/DoubleClick; 018 LanneRen.4 and 023 LanneRen.cs run
-// base.OnMouse*(eventArgs) at the same places).
+// The pass-throughs to the base control's mouse handlers (CallBaseOnMouseMove/Down/Up/DoubleClick) that
+// OnMouseMove/Down/Up/DoubleClick (LanneRen.6) call once the chart has sorted out its own handling of the event.
 namespace ElvaRo.WPF.BindableCharting
 {
     public sealed partial class LightningChart

@@ -1,7 +1,5 @@
-// The chart's built-in dynamic themes (LightningChart.6 GetTheme*, LanneRen.7 SetDynamicTheme read them),
-// declared in no file of this flavour: joined from the WinForms twin (011 LanneRen.2.cs, the same fields,
-// properties and values; 018 LanneRen.cs declares the same set). Colour strings carry the '#' that the WPF
-// ColorConverter behind ChartTools.ConvertFromString needs.
+// The chart's built-in dynamic themes (LightningChart.6 GetTheme*, LanneRen.7 SetDynamicTheme read them).
+// Colour strings carry the '#' that the WPF ColorConverter behind ChartTools.ConvertFromString needs.
 using System.Windows.Media;
 
 namespace ElvaRo.WPF.BindableCharting

@@ -1,5 +1,4 @@
-// DrawVerticalScrollBar, joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/LightningChart.3.cs (RenderVerticalScrollBar; no WPF
-// part holds one) under this flavour's names, as the horizontal twin DrawScrollBar (LightningChart.5.cs) spells them: m_rectBar,
+// DrawVerticalScrollBar, with the names the horizontal twin DrawScrollBar (LightningChart.5.cs) uses: m_rectBar,
 // m_bFocused/m_ddFocusRect, m_ddButton1/2, m_ddButton1Icon/2Icon, m_ddScrollThumb, ScrollBarState/MouseOverItem, m_texture/m_bitmapData.
 // LanneRen.2 draws every chart-level vertical scroll bar with it.
 using ElvaRo.Common.InternalExtensions;

@@ -1,5 +1,5 @@
-// The Win32 pieces HandleWMDPIChangedEvent (LanneRen.cs) calls and no part declares: user32 SetWindowPos, the SWP_* flags it
-// passes (values as 008 LanneRen.2.cs declares them at the same call) and LoWord (the low word of WM_DPICHANGED's wParam).
+// The Win32 pieces HandleWMDPIChangedEvent (LanneRen.cs) calls: user32 SetWindowPos, the SWP_* flags it
+// passes and LoWord (the low word of WM_DPICHANGED's wParam).
 using System;
 using System.Runtime.InteropServices;
 

@@ -795,7 +795,7 @@ namespace ElvaRo.WPF.BindableCharting
         }
 
         // The callbacks of the ActiveView, Options, ChartRenderOptions, OutputStream and EffectAnimator properties (GCF.LanneRen
-        // registers them; no flavour declares them): each hands the new value to the chart's setter for it (SetActiveView,
+        // registers them): each hands the new value to the chart's setter for it (SetActiveView,
         // SetChartOptions, SetChartRenderOptions, SetOutputSream), which nothing else calls.
         internal static void ActiveViewChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary> The name the chart's surface shaders use for Uniform (stepped zones; same value). </summary>
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
         Step = Uniform,
-        /// <summary> The name ValueRangePalette's colour lookup tests for the clear-step branch (015 and 018 test it at the same place; same value as Uniform). </summary>
+        /// <summary> The name ValueRangePalette's colour lookup tests for the clear-step branch (same value as Uniform). </summary>
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
         Default = Uniform
     }

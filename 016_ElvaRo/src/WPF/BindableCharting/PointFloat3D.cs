@@ -1,4 +1,4 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/PointFloat3D.cs (itself 018_ElvaRoWPFChartingMVVM/src/PointFloat3D.cs; this flavour holds no public copy, the core's is internal), adapted to ElvaRo.WPF.BindableCharting.
+// The public PointFloat3D; the core's is internal.
 using System;
 using System.ComponentModel;
 

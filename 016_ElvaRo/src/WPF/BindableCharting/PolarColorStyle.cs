@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.BindableCharting
         [Description("Paletted by Value, various colors set by the palette, applied over base color.")]
         PalettedByValue,
 
-        /// <summary> The single-colour name DataCursorSmith tests (011 DataCursorSmith takes LineStyle.Color in that branch). </summary>
+        /// <summary> The single-colour name DataCursorSmith tests. </summary>
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
         Single = LineStyle
     }

@@ -1,5 +1,4 @@
-// Range<T>: joined from 018_ElvaRoWPFChartingMVVM/src/Range.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting:
-// the change callbacks and the property sync take the names that RangeInt and the joined RangeRGB call (MinChanged,
+// Range<T>: the change callbacks and the property sync take the names that RangeInt and RangeRGB call (MinChanged,
 // MaxChanged, UpdatePropertyValues); notifications go through ChartNode.InvalidateChart.
 using System;
 using System.Windows;

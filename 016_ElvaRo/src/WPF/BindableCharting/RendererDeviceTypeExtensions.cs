@@ -1,5 +1,3 @@
-// Joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/ExtensionsClass.cs (this flavour holds no copy; 018 calls the same two
-// extensions in GetRenderDeviceInfo), adapted to ElvaRo.WPF.BindableCharting.
 namespace ElvaRo.WPF.BindableCharting
 {
     /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the hidden-string table StringTable that the files joined from 018 call: it
+// Stand-in for the hidden-string table StringTable that the chart's files call: it
 // decodes nothing and returns a token made from the id, unique per id.
 
 namespace ElvaRo.WPF.BindableCharting

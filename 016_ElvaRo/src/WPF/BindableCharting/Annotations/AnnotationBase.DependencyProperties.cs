@@ -1,8 +1,8 @@
-// AnnotationBase dependency properties: declared in no part. The property-changed handlers (AnnotationBase.8.cs), the
-// Construct code that sets them (AnnotationBase.cs SetCurrentValue) and four of the CLR wrappers (AnnotationBase.8.cs) are
-// in the files; the registrations that join them are written here (ArrowStyle as the rendering definitions' type, which the handlers
-// and fields use), one per handler (with the coerce/validate callbacks of AnnotationBase.8.cs where it holds them), named as the other flavours' public
-// annotation properties (AllowRotate, BorderVisible, CornerRoundRadius ...), with the field defaults of AnnotationBase.cs.
+// AnnotationBase dependency properties. The property-changed handlers (AnnotationBase.8.cs), the
+// Construct code that sets them (AnnotationBase.cs SetCurrentValue) and four of the CLR wrappers (AnnotationBase.8.cs)
+// live elsewhere; here are the registrations, one per handler (with the coerce/validate callbacks of AnnotationBase.8.cs
+// where it holds them), with the field defaults of AnnotationBase.cs. ArrowStyle is the rendering definitions' type,
+// which the handlers and fields use.
 using System.ComponentModel;
 using System.Windows;
 

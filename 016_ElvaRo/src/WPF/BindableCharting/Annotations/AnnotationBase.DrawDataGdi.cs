@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 m_iAutoSizePadding,
                 out ElvaRo.RenderingDefinitions.PointFloat pnTextLocationRD,
                 out ElvaRo.RenderingDefinitions.PointFloat pnTextAnchorRD);
-            // The engine fills its own point type; the flavour points carry it on.
+            // The engine fills its own point type; the public points carry it on.
             pnTextLocation = new PointFloat(pnTextLocationRD);
             pnTextAnchor = new PointFloat(pnTextAnchorRD);
 

@@ -1,5 +1,5 @@
-// AnnotationBase.SelectedState and AnnotationBase.MouseOverState: declared nowhere in the repository;
-// the members are those that the annotations, views and the chart set and test.
+// AnnotationBase.SelectedState and AnnotationBase.MouseOverState: the members are those that the
+// annotations, views and the chart set and test.
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
 	public abstract partial class AnnotationBase

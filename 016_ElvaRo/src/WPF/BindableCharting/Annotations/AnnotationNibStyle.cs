@@ -1,6 +1,5 @@
-// AnnotationNibStyle: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Annotations/AnnotationNibStyle.cs (this flavour holds no
-// copy), made to this flavour's bindable form: Color, Alpha and SizeFactor are dependency properties as in Shadow, and a
-// change invalidates the chart (015 InvalidateNode with no flags).
+// AnnotationNibStyle: Color, Alpha and SizeFactor are dependency properties as in Shadow, and a
+// change invalidates the chart.
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;

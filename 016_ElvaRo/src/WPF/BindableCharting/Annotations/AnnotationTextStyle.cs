@@ -1,8 +1,6 @@
-// AnnotationTextStyle: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Annotations/AnnotationTextStyle.cs (this flavour holds
-// no copy), made to this flavour's bindable form as TitleBase does it: the font comes from DefaultFonts for the usage
-// the annotation passes (015 FontInitialization/FontConstruction = FontUsage/DefaultFonts here), the WPF font is kept in
-// m_fontRef beside the engine font m_font, and the public settings are dependency properties whose handlers update the
-// fields and invalidate the chart (015 NotifyChanged).
+// AnnotationTextStyle, in the bindable form TitleBase uses: the font comes from DefaultFonts for the usage
+// the annotation passes, the WPF font is kept in m_fontRef beside the engine font m_font, and the public
+// settings are dependency properties whose handlers update the fields and invalidate the chart.
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
     using ElvaRo.Common.InternalExtensions;

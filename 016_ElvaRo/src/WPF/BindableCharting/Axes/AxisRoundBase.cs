@@ -927,8 +927,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		internal ViewRoundBase m_ViewBase;
 
 		/// <summary>
-		/// Radii limited to the view circle when limitToView (Sector clips its ring with it); joined from 015 AxisRoundBase.LimitValues
-		/// (017 mucyw), the view's clip radius being ViewRoundBase.m_fRadius (015 mtyiw at the same field position).
+		/// Radii limited to the view circle when limitToView (Sector clips its ring with it); the view's
+		/// clip radius is ViewRoundBase.m_fRadius.
 		/// </summary>
 		internal void UpdateRadius(out double first, out double second, double firstValue, double secondValue, bool limitToView)
 		{

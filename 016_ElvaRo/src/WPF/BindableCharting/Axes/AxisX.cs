@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         internal XAxisExplicitAutoPlacementSide m_eExplicitAutoPlacementSide = XAxisExplicitAutoPlacementSide.Bottom;
 
         internal List<ScaleBreak> m_listScaleBreaksFromUser = new List<ScaleBreak>();
-        /// <summary> User scale-break count at the last ViewXY.XAxisScaleBreakCountChanged test (011 m_iScaleBreakCountAtLastCalc). </summary>
+        /// <summary> User scale-break count at the last ViewXY.XAxisScaleBreakCountChanged test. </summary>
         [NonSerialized]
         internal int m_iLastScaleBreakCount;
         #endregion
@@ -873,7 +873,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         }
 
         /// <summary>
-        /// Written from its callers (event markers bound to the axis): with clipping on, whether the value lies in a
+        /// For event markers bound to the axis: with clipping on, whether the value lies in a
         /// visible range of the sweep page (scale breaks are left out of those ranges); before the ranges are laid out,
         /// the axis minimum and maximum. Without clipping every value is valid.
         /// </summary>
@@ -2508,7 +2508,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
         /// <summary>
         /// Custom major ticks (or grid lines) of the X axis inside axisMin..axisMax: AxisY.CalculateTickMajor's body for the
-        /// range that the caller draws (LightningChart.21 passes the visible X range; written from that caller and the Y twin).
+        /// range that the caller draws (LightningChart.21 passes the visible X range).
         /// </summary>
         internal double[] CalculateTickMajor(double axisMin, double axisMax, ref bool[] aVisible, ref double[] aCustomTickLen, ref int[] aCustomTickColor, bool drawGrid, bool drawTicks, ref double iMaxTickLen)
         {

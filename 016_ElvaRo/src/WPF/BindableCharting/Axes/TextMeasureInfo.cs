@@ -1,5 +1,4 @@
-// TextMeasureInfo: joined from 011_ElvaRoWinFormsCharting/src/Axes/TextMeasureInfo.cs (Lcal = AxisRange here).
-// The X axis's measured layout, read by AxisX.cs: the axis areas of the main layer and of a
+// TextMeasureInfo: the X axis's measured layout, read by AxisX.cs: the axis areas of the main layer and of a
 // split axis's second layer, the label format of each layer, and the pan state across scale breaks.
 using System.Collections.Generic;
 

@@ -1,9 +1,8 @@
 namespace ElvaRo.WPF.BindableCharting
 {
 	/// <summary>
-	/// Change flags that the axis tick styles pass to InvalidateChart (written from AxisTickStyle and
-	/// AxisTickStyleRound; no file declares them). The values are the ones the 018 twins of these
-	/// handlers pass: 0 for a tick line length, visibility, alignment or colour change (a redraw), 1024
+	/// Change flags that the axis tick styles (AxisTickStyle, AxisTickStyleRound) pass to InvalidateChart:
+	/// 0 for a tick line length, visibility, alignment or colour change (a redraw), 1024
 	/// for a round tick mark width change (the round views free all draw data on it).
 	/// </summary>
 	internal static class UpdateFlags

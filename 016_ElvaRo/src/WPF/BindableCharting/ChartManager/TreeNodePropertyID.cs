@@ -2,8 +2,7 @@ namespace ElvaRo.WPF.BindableCharting.ChartManager
 {
 	/// <summary>
 	/// Change codes that ChartManager passes to a chart's ChildPropertyChanged when a series is dragged
-	/// from one chart to another (written from ChartManager's calls; no file declares it). The value is
-	/// the one the 011 and 015 ChartManager twins pass at the same calls (16, 0x10).
+	/// from one chart to another.
 	/// </summary>
 	internal enum TreeNodePropertyID : uint
 	{

@@ -1,7 +1,5 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/DataCursor/DataCursor3D.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting:
-// 018 names mapped to this flavour's by declaration order (DataCursor base virtuals), bodies and the 015/017 twins; the cursor
-// state is the flavour's DataCursorItems3D; dependency property names as in 017's twin.
-// Configuration (the flavour's Configure3D) as 017's twin holds it: per-axis haircross lines and value indicators, indicator colours.
+// The cursor state is DataCursorItems3D. Configuration (Configure3D): per-axis haircross lines and value
+// indicators, indicator colours.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -62,7 +60,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         /// </summary>
         internal LineStyle m_lineStyle;
         /// <summary>
-        /// Axis line and axis value indicator settings (017's DataCursor3D holds and reads them).
+        /// Axis line and axis value indicator settings.
         /// </summary>
         internal Configure3D m_configure;
 
@@ -1175,7 +1173,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         /// <param name="axisX"></param>
         /// <param name="axisY"></param>
         /// <param name="axisZ"></param>
-        // The cursor state (DataCursorItems3D) keeps the triangles as this flavour's PointFloat3D; the engine takes its own.
+        // The cursor state (DataCursorItems3D) keeps the triangles as the public PointFloat3D; the engine takes its own.
         private static PointFloat3D ToCursorPoint(SharpDX.Vector3 v)
         {
             return new PointFloat3D(v.X, v.Y, v.Z);

@@ -1,8 +1,5 @@
-// DataCursorXY: joined from 017_ElvaRo ChartingMVVM DataCursor/DataCursorXY.cs (this flavour's bindable lineage: the same DataCursor
-// virtuals, ConfigureXY and DataCursorItems2D), names mapped to this flavour's by declaration order and bodies; FormatCursorValue's
-// body (017's auto-format branch kept) and the result-table row names come from 018's copy (BuiltInStrings). Left out: 017's result-content event (nothing in this
-// flavour draws ResultTable custom rows), the view/axis label-size bookkeeping (no reader here) and the intensity cursor-data flags (no such
-// setting here: all rows are shown).
+// DataCursorXY: FormatCursorValue formats automatically, and the result-table row names come from BuiltInStrings.
+// ResultTable custom rows are not drawn, and all rows are shown.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,6 +1,6 @@
-// DrawCommand: declared in no part. Written from its caller SeriesEventMarker, which adds DrawCommand.DontDraw to the flags it
-// passes to InvalidateChart when a PositionChanged handler set CancelRendering, as the other nodes do with the chart's
-// cancel-rendering bit (AnnotationXY 32768u, InvalidateFlags.CancelRendering).
+// DrawCommand: SeriesEventMarker adds DrawCommand.DontDraw to the flags it passes to InvalidateChart when a
+// PositionChanged handler set CancelRendering, as the other nodes do with the chart's cancel-rendering bit
+// (AnnotationXY 32768u, InvalidateFlags.CancelRendering).
 namespace ElvaRo.WPF.BindableCharting.EventMarkers
 {
 	/// <summary>

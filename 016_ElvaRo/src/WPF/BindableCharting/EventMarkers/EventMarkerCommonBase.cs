@@ -79,8 +79,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 
         /// <summary>
         /// The name the chart's marker drawing (LanneRen.11, LightningChart.30/.SmithView) and
-        /// ChartEventMarker use for the marker's graph coordinates: the same fields as m_iX/m_iY
-        /// (015's chart writes m_iX from m_rectSymbolPage0 at the same place).
+        /// ChartEventMarker use for the marker's graph coordinates: the same fields as m_iX/m_iY.
         /// </summary>
         internal int m_iNonBindXCoordinate { get { return m_iX; } set { m_iX = value; } }
         internal int m_iNonBindYCoordinate { get { return m_iY; } set { m_iY = value; } }

@@ -1,5 +1,3 @@
-// Joined from 015_ElvaRo/src/ElvaRo/Common/InternalExtensions/InternalExtensions.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting:
-// its aliases point at this flavour's types, and the members that do not fit this flavour are left out.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -259,7 +257,7 @@ namespace ElvaRo.Common.InternalExtensions
             return new ElvaRo.RenderingDefinitions.PointDouble2D(p.X, p.Y);
         }
 
-        /// <summary> The engine-side double point as the series-side one (015 keeps the pair). </summary>
+        /// <summary> The engine-side double point as the series-side one. </summary>
         static internal ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D RDConv(this ElvaRo.RenderingDefinitions.PointDouble2D p)
         {
             return new ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D(p.X, p.Y);
@@ -444,7 +442,7 @@ namespace ElvaRo.Common.InternalExtensions
             return dx * dx + dy * dy;
         }
 
-        // The flavour PointFloat's Length/DistanceTo/AngleToPoint/Rotate (PointTypes.cs) for the engine
+        // The public PointFloat's Length/DistanceTo/AngleToPoint/Rotate (PointTypes.cs) for the engine
         // points that the Smith and polar code (GridLineTree, MathRoutines, AxisSmith, Sector) holds.
         static internal float Length(this RDPoint p)
         {
@@ -977,7 +975,7 @@ namespace ElvaRo.Common.InternalExtensions
             return new RDPoint3D(source.X, source.Y, source.Z);
         }
 
-        /// <summary> The flavour's public 3D point (MeshModel's Create arguments) as a SharpDX vector. </summary>
+        /// <summary> The public 3D point (MeshModel's Create arguments) as a SharpDX vector. </summary>
         internal static Vector3 ToVector3(this ElvaRo.WPF.BindableCharting.PointFloat3D source)
         {
             return new Vector3(source.X, source.Y, source.Z);
@@ -1046,8 +1044,7 @@ namespace ElvaRo.Common.InternalExtensions
             return new PointIntXY((int)point.X, (int)point.Y);
         }
 
-        // Joined from 015_ElvaRo/src/ElvaRo/Common/InternalExtensions/InternalExtensions.cs (the polar, round
-        // and 3D views turn their Double2 event positions into points with it).
+        // The polar, round and 3D views turn their Double2 event positions into points with it.
         /// <summary>
         /// Only Closest and Direct are supported, and any other rounding type throws.
         /// </summary>

@@ -1,6 +1,5 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Maps/LanneRen.WPF.Charting.NET4.cs (class PolynomialRegression; this
-// flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.Mathematics: the names PointLineSeries and MathRoutines
-// use (Factors for the coefficients, Fit for the evaluation at many x) and this folder's Matrix (GetColumnVector).
+// PolynomialRegression, as PointLineSeries and MathRoutines use it (Factors for the coefficients, Fit for the
+// evaluation at many x), on this folder's Matrix (GetColumnVector).
 namespace ElvaRo.WPF.BindableCharting.Mathematics
 {
 	using System;

@@ -1,5 +1,4 @@
-// Joined from 023_ElvaRoWPFCharting/src/TypeConverters/GeneralTypeConverter.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting
-// and to this flavour's TreeBinarySerializer (SerializedThings, ItemDataSet.WriteTo/ReadFrom).
+// Works with TreeBinarySerializer (SerializedThings, ItemDataSet.WriteTo/ReadFrom).
 using System;
 using System.ComponentModel;
 using System.Globalization;
