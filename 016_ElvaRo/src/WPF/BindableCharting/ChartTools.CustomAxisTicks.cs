@@ -1,6 +1,5 @@
 // ChartTools' custom axis tick helpers, which AxisBase.UpdateSortedCustomAxisTickList calls
 // (ChartDrawing.Draw3DAxis draws ticks from the tick list, the 3D walls draw grid lines from the grid list).
-// Kept apart from ChartTools.cs because the axis types are not in the real csproj yet.
 using System.Collections.Generic;
 using ElvaRo.WPF.BindableCharting.Axes;
 

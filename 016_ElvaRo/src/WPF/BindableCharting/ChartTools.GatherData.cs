@@ -1,5 +1,4 @@
-// ChartTools.GatherDataOptions and GatherData, which ChartException calls. Kept apart
-// from ChartTools.cs because the chart and ErrorHandlingClasses are not in the real csproj yet.
+// ChartTools.GatherDataOptions and GatherData, which ChartException calls.
 using System;
 
 namespace ElvaRo.WPF.BindableCharting

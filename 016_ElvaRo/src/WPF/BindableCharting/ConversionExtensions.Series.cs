@@ -1,5 +1,5 @@
 // Series list conversions of ConversionExtensions: one generic ToBlockSeriesList for the view's four series
-// collections. Kept apart from ConversionExtensions.cs because the series types are not in the real csproj yet.
+// collections.
 using System.Collections.Generic;
 using ElvaRo.WPF.BindableCharting.SeriesXY;
 

@@ -729,7 +729,7 @@ namespace ElvaRo.WPF.BindableCharting
                     }
                 }
 
-                // The credit annotation is made on first use, as in DrawMapPoweredByText (no part creates it elsewhere).
+                // The credit annotation is made on first use, as in DrawMapPoweredByText; nothing else creates it.
                 if (m_annotationMapPowered == null)
                     m_annotationMapPowered = new Annotations.AnnotationXY(m_viewXY, m_viewXY.m_listXAxes != null && m_viewXY.m_listXAxes.Count > 0 ? m_viewXY.m_listXAxes[0] : null, m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0 ? m_viewXY.m_listYAxes[0] : null);
                 m_annotationMapPowered.m_strText = strPoweredBy;

@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.BindableCharting
                 if (!string.IsNullOrEmpty(copyrightInformation.Item3))
                     m_listMapPoweredLinks.AddRange(copyrightInformation.Item3.Split('\n'));
 
-                // No part creates the credit annotation elsewhere: it is made on the first frame that shows licensed tiles.
+                // Nothing else creates the credit annotation: it is made on the first frame that shows licensed tiles.
                 if (m_annotationMapPowered == null)
                     m_annotationMapPowered = new Annotations.AnnotationXY(m_viewXY, m_viewXY.m_listXAxes != null && m_viewXY.m_listXAxes.Count > 0 ? m_viewXY.m_listXAxes[0] : null, m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0 ? m_viewXY.m_listYAxes[0] : null);
                 m_annotationMapPowered.m_strText = strMapPowered;
