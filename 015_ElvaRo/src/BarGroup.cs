@@ -17,7 +17,7 @@ internal class BarGroup
 	internal double BarWidth;
 	internal List<BarSeries> SeriesList = new List<BarSeries>();
 	// The chart's layout of the group: its centre pixel, the summed bar thickness and the summed
-	// absolute values (016's BarGroupData m_iCenterCoord, m_iBarsThicknessSum, m_dAbsValuesSum).
+	// absolute values.
 	internal int CenterCoord;
 	internal int TotalThickness;
 	internal double AbsSum;

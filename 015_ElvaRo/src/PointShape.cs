@@ -1,4 +1,3 @@
-// PointShape: joined from 017_ElvaRo/src/PointShape.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 [System.ComponentModel.Description("Point shape.")]
 internal enum PointShape
 {

@@ -1,4 +1,3 @@
-// PrimitiveType: joined from 017_ElvaRo/src/PrimitiveType.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 /// <summary>
 /// Numbers differ from DrawDataType for the same names, so cast between the two by name, not by
 /// value.

@@ -1,4 +1,3 @@
-// TextLabel: joined from 017_ElvaRo/src/TextLabel.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 
 /// <summary>

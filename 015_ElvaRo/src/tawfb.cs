@@ -1,7 +1,7 @@
-// Joined from 016 Printing/Preview.cs (the print preview dialog, declared in no 015/023 file), under the name
-// 015's printer helper tawfc calls (tawfb, its close-after-print flag rbohg), with tawfc's members: rboiz =
-// RenderPreview, rbhwb = Print, rboil = RenderFinishedOnChart, rbojo/rbojj/rbojk/rbojl/rbojq/rbojr/rbojm = the
-// render-as-bitmap, background fill, graph fill, double resolution, header, footer and aspect-ratio settings.
+// The print preview dialog, under the name the printer helper tawfc calls (tawfb, its close-after-print flag
+// rbohg), with tawfc's members: rboiz = RenderPreview, rbhwb = Print, rboil = RenderFinishedOnChart,
+// rbojo/rbojj/rbojk/rbojl/rbojq/rbojr/rbojm = the render-as-bitmap, background fill, graph fill, double resolution,
+// header, footer and aspect-ratio settings.
 using System;
 using System.Drawing.Printing;
 using System.Windows.Forms;

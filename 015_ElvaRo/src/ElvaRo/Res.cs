@@ -1,6 +1,5 @@
 // The chart's message resource class: LanneRen.20 reads these by plain property name when a constant line or band
-// has an invalid axis index, and no part holds the class. Written in its plainest form: the messages are worded as
-// 016's LanneRen.28 throws them at the same spots.
+// has an invalid axis index.
 namespace ElvaRo
 {
     internal static class Res

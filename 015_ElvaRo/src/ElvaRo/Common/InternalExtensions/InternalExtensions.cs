@@ -39,7 +39,7 @@ using PointShape3D = ElvaRo.RenderingDefinitions.PointShape3D;
 using FontsRenderingQuality = ElvaRo.RenderingDefinitions.FontsRenderingQuality;
 using Alignment = ElvaRo.WPF.Charting.Alignment;
 using SurfaceWireframeType3D = ElvaRo.WPF.Charting.SurfaceWireframeType3D;
-using SurfaceWireframeType = ElvaRo.WPF.Charting.SurfaceWireframeType; // the intensity series fields are the public flavour enum (To3DType); kept unambiguous beside the RD enum
+using SurfaceWireframeType = ElvaRo.WPF.Charting.SurfaceWireframeType; // the intensity series fields are the public enum (To3DType); kept unambiguous beside the RD enum
 using PointDouble3D = ElvaRo.WPF.Charting.PointDouble3D;
 using PointInt = ElvaRo.WPF.Charting.PointInt;
 using RendererDeviceType = ElvaRo.WPF.Charting.RendererDeviceType;
@@ -533,7 +533,7 @@ namespace ElvaRo.Common.InternalExtensions
             return dx * dx + dy * dy;
         }
 
-        // The flavour PointFloat's Length/DistanceTo/AngleToPoint/Rotate (023 Common.cs) for the engine
+        // The public PointFloat's Length/DistanceTo/AngleToPoint/Rotate for the engine
         // points that the Smith and polar code (GridLineTree, MathRoutines, AxisSmith, Sector) holds.
         static internal float Length(this RDPoint p)
         {
@@ -711,8 +711,7 @@ namespace ElvaRo.Common.InternalExtensions
             }
         }
 
-        // The form that 015's tawak.rbhti(true) and 023's rjokv(true) call (016's chart method
-        // EndUpdateInternal(bool enableRepaint)): the outermost end redraws when repaint is allowed.
+        // The form that tawak.rbhti(true) and rjokv(true) call: the outermost end redraws when repaint is allowed.
         static internal void EndUpdateInternal(this LightningChart chart, bool enableRepaint)
         {
             EndUpdateInternal(chart);
@@ -1847,7 +1846,7 @@ namespace ElvaRo.Common.InternalExtensions
 
         /// <summary>
         /// The dense variant swaps each pattern for a tighter engine pattern, and Dash becomes Dot.
-        /// Solid and SmallDot are unchanged. The core's LinePattern holds no DashDotDense/DotDense; 015's own DX11 engine draws them as DashDot/Dot (RenderingEngine11Triangulation.cs:765-771), so those are used.
+        /// Solid and SmallDot are unchanged. The core's LinePattern holds no DashDotDense/DotDense; the DX11 engine draws them as DashDot/Dot (RenderingEngine11Triangulation.cs:765-771), so those are used.
         /// </summary>
         internal static RDLinePattern ToRDLinePatternDense(this LinePattern linePattern)
         {

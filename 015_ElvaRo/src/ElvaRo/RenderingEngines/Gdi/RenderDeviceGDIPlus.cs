@@ -10,7 +10,7 @@ using ElvaRo.Common.InternalExtensions;
 using RD = ElvaRo.RenderingDefinitions;
 namespace ElvaRo.RenderingEngines.Gdi
 {
-    // The global namespace Graphics (015 src/Graphics vertex types) hides System.Drawing.Graphics at file level.
+    // The global namespace Graphics (the vertex types in src/Graphics) hides System.Drawing.Graphics at file level.
     using Graphics = System.Drawing.Graphics;
     /// <summary>
     /// Rendering device for GDI+. 

@@ -1,7 +1,3 @@
-// RenderingEngineGDI: joined from 016_ElvaRo/src/RenderingEngines/Gdi/RenderingEngineGDI.cs (the GDI engine of the 016 flavour, which takes its
-// own chart class); here it takes this flavour's LightningChart. 015's own copy (_RenderingEngineGDI.GDI.cs) is an older generation of the same
-// class that lacks 22 of the members the core's IRenderingEngine declares, so it stays out. Adapted: the chart-side types (LineStyle, LinePattern, ..., MarkerSymbolData) are this flavour's;
-// 015's RenderDeviceGDIPlus takes the rendering ArrowStyle (no cast) and this flavour's PointColoringTarget (same members).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -163,7 +159,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 // Print is the one destination that is re-initialised even when the same value is
                 // assigned again.
                 if (m_Context.m_destination != value
-                    ||                                                      //Do this also when re-asigning the same destination as Print rendering requires it. #1248
+                    ||                                                      //Do this also when re-asigning the same destination as Print rendering requires it.
                     m_Context.m_destination == Destination.Print)
                 {
                     m_Context.m_destination = value;

@@ -1,4 +1,3 @@
-// AfterRenderingEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/AfterRenderingEventArgs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 namespace ElvaRo.WPF.Charting
 {
     /// <summary>

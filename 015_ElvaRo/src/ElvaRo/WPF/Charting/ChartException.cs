@@ -1,5 +1,3 @@
-// ChartException of the chart: moved here from 023_ElvaRoWPFCharting/src/LightningChart.2.cs, whose other
-// classes (event args, collection lists) repeat 015's one-a-file copies and stay out; no 015 file held this class.
 using System;
 using System.ComponentModel;
 
@@ -54,7 +52,7 @@ namespace ElvaRo.WPF.Charting
 				GatherInfo(sender);
 		}
 		/// <summary>
-		/// The form most throw sites call: without the chart and system details (016 ChartException).
+		/// The form most throw sites call: without the chart and system details.
 		/// </summary>
 		internal ChartException(object sender, MessageType messageType, string details)
 			: this(sender, messageType, details, false)

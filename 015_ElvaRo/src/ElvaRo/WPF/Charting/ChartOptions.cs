@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.Charting {
 			set {
 				m_bFallbackWpfImagePresentation = value;
 
-				// Only a debug-capable renderer (IDebugRE, as 016 ChartNode FallbackWpfImagePresentation) reacts to this setting; with other renderers only
+				// Only a debug-capable renderer (IDebugRE) reacts to this setting; with other renderers only
 				// the flag changes.
 				if (m_Chart != null && m_Chart.m_rd != null && m_Chart.m_rd is global::ElvaRo.RenderingDefinitions.IDebugRE)
 				{

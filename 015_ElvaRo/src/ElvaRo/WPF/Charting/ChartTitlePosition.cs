@@ -1,7 +1,5 @@
-// ChartTitlePosition: joined from 016_ElvaRo/src/WPF/BindableCharting/ChartTitlePosition.cs (015 and 023 hold none; the chart's rbiyg caches it).
-// ChartTitlePosition: declared nowhere in the repository. The chart's CalculateTitlePosition and
-// CalculateTitlePositionGDI fill one, and the title drawing reads it (cached in m_titlePosition, null
-// when it must be worked out again); the fields are those that they set.
+// ChartTitlePosition: the chart's CalculateTitlePosition and CalculateTitlePositionGDI fill one, and the title
+// drawing reads it (cached in m_titlePosition, null when it must be worked out again).
 namespace ElvaRo.WPF.Charting
 {
     /// <summary>

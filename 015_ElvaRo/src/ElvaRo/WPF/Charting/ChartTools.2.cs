@@ -1,4 +1,3 @@
-// ChartTools: joined from 018_ElvaRoWPFChartingMVVM/src/ChartTools.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.Reflection;
 

@@ -1,4 +1,3 @@
-// ChartTools: joined from 018_ElvaRoWPFChartingMVVM/src/ChartTools.3.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -232,7 +231,7 @@ namespace ElvaRo.WPF.Charting
             wpfColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorRD);
         }
 
-        // SetColor and SetColorRD are the callers' other names for the two above (016 ChartTools.SetColor/SetColorRD).
+        // SetColor and SetColorRD are the callers' other names for the two above.
         internal static void SetColor(ref System.Windows.Media.Color wpfColor, System.Windows.Media.Color colorToSet, ref ColorRD colorRD) { SetColorAndUpdateColorRD(ref wpfColor, colorToSet, ref colorRD); }
 
         internal static void SetColor(ref ColorRD colorRD, ColorRD colorToSet, ref System.Windows.Media.Color wpfColor) { SetColorAndUpdateColorWPF(ref colorRD, colorToSet, ref wpfColor); }

@@ -1,9 +1,6 @@
-// 015 join: 016_ElvaRo/src/WPF/BindableCharting/ChartTools.CustomAxisTicks.cs (namespace and the class's
-// modifiers as 015 ChartTools.cs declares it) + FixDoubleValueToRange (016 ChartTools.cs:469; AxisBase.CoerceMajorDiv calls it).
-// ChartTools' custom axis tick helpers: AxisBase.UpdateSortedCustomAxisTickList calls these three (as 015 AxisBase:3899 and
-// 018 AxisBase:3861 do); no flavour declares them, so they are written from that caller and the lists' readers
-// (ChartDrawing.Draw3DAxis draws ticks from the tick list, the 3D walls draw grid lines from the grid list). Kept apart
-// from ChartTools.cs because the axis types are not in the real csproj yet.
+// ChartTools' custom axis tick helpers: AxisBase.UpdateSortedCustomAxisTickList calls these three, ChartDrawing.Draw3DAxis
+// draws ticks from the tick list and the 3D walls draw grid lines from the grid list. FixDoubleValueToRange is called
+// by AxisBase.CoerceMajorDiv.
 using System.Collections.Generic;
 using ElvaRo.WPF.Charting.Axes;
 

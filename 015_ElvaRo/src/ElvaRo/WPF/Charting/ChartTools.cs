@@ -1,4 +1,3 @@
-// ChartTools: joined from 018_ElvaRoWPFChartingMVVM/src/ChartTools.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -18,9 +17,9 @@ using Color = System.Windows.Media.Color;
 
 namespace ElvaRo.WPF.Charting
 {
-    // The global namespace Graphics (015 src/Graphics vertex types) hides System.Drawing.Graphics at file level.
+    // The global namespace Graphics (the vertex types in src/Graphics) hides System.Drawing.Graphics at file level.
     using Graphics = System.Drawing.Graphics;
-    // The image-provider names are the engine's bitmap data classes (016 ChartTools.VolumeSlices.cs join: IBaseProvider = IBitmapData,
+    // The image-provider names are the engine's bitmap data classes (IBaseProvider = IBitmapData,
     // AlignedProviderWPF/AlignedProviderForCS = BitmapDataWpf/BitmapDataWinForms, SimpleProvider = BitmapDataBase).
     using IBaseProvider = ElvaRo.RenderingDefinitions.IBitmapData;
     using AlignedProviderWPF = ElvaRo.RenderingEngine.BitmapDataWpf;
@@ -1276,7 +1275,7 @@ namespace ElvaRo.WPF.Charting
 
         /// <summary>
         /// Area in square pixels of a polygon (PolygonSeries' triangulation tests its sign). Overload of the one
-        /// above on the engine points PolygonSeries holds (016 ChartTools).
+        /// above on the engine points PolygonSeries holds.
         /// </summary>
         internal static double CalcPolygonArea(ElvaRo.RenderingDefinitions.PointFloat[] points)
         {
@@ -1293,7 +1292,7 @@ namespace ElvaRo.WPF.Charting
 
         /// <summary>
         /// Barycentric weights of a point in the grid cell (x0..x1, y0..y1) with screen corners A, B, C, D, and the
-        /// node indices of the triangle that holds it (-1 when neither does). Joined from the MVVM flavour's ChartTools.
+        /// node indices of the triangle that holds it (-1 when neither does).
         /// </summary>
         internal static void CalculateBarycentricCoordinates(int x0, int y0, int x1, int y1, float cornerAX, float cornerAY, float cornerBX, float cornerBY, float cornerCX, float cornerCY, float cornerDX, float cornerDY, float px, float py, out double weight0, out double weight1, out double weight2, out int nind0, out int nind1, out int nind2, out int nind3, out int nind4, out int nind5)
         {
@@ -1342,7 +1341,7 @@ namespace ElvaRo.WPF.Charting
         }
 
         /// <summary>
-        /// Deletes a file if it exists; a failing delete is ignored (joined from the MVVM flavour's ChartTools).
+        /// Deletes a file if it exists; a failing delete is ignored.
         /// </summary>
         internal static void DeleteFile(string fileName)
         {
@@ -1360,7 +1359,7 @@ namespace ElvaRo.WPF.Charting
 
         /// <summary>
         /// Polygon center of gravity (PolygonSeries passes its coordinates with the first point repeated
-        /// at the end). Engine-point overload (016 ChartTools).
+        /// at the end). Engine-point overload.
         /// </summary>
         internal static ElvaRo.RenderingDefinitions.PointFloat CalcPolygonCenterOfGravity(ElvaRo.RenderingDefinitions.PointFloat[] points)
         {
@@ -2192,7 +2191,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Fills a report template: each "{this.Member}" or "{this.Member.Member}" placeholder takes the value of that
         /// public field or property of obj (read by reflection, empty when a link is null), and each "{0}" becomes a line
-        /// break between entries. Written from its callers (ExceptionInfo's ToString overrides); no part declares it.
+        /// break between entries. ExceptionInfo's ToString overrides call it.
         /// </summary>
         internal static string Create(string template, object obj)
         {
@@ -2426,7 +2425,7 @@ namespace ElvaRo.WPF.Charting
         internal delegate bool CsvLineReader(string line);
 
         /// <summary>
-        /// The image as 32-bit bitmap data, the form that the engine makes textures from (016 ChartTools).
+        /// The image as 32-bit bitmap data, the form that the engine makes textures from.
         /// </summary>
         internal static ElvaRo.RenderingDefinitions.IBitmapData Make32BitBitmapData(System.Windows.Media.Imaging.BitmapFrame image)
         {

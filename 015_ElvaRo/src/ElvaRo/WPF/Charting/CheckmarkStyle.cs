@@ -4,8 +4,8 @@ namespace ElvaRo.WPF.Charting
 {
 	/// <summary>
 	/// The mark drawn in a checked legend box check box. The legend boxes' CheckMarkStyle holds it and
-	/// 015's engine copies draw it (RenderingEngineDX9.DrawCheckmark, tavum.2: Thin, ThickMark as the
-	/// default value, XMark); no part declares the enum.
+	/// the engines draw it (RenderingEngineDX9.DrawCheckmark, tavum.2: Thin, ThickMark as the
+	/// default value, XMark).
 	/// </summary>
 	[Description("Check mark style.")]
 	public enum CheckmarkStyle

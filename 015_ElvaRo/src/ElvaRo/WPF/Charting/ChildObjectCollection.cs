@@ -1,4 +1,3 @@
-// ChildObjectCollection: joined from 016_ElvaRo/src/WPF/BindableCharting/ChildObjectCollection.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -195,7 +194,7 @@ namespace ElvaRo.WPF.Charting
             { ChartNode item = obj as ChartNode; if ((item != null) && (item.m_Parent != owner) && !item.IsDisposed) { item.SetNewParent(owner); } }
         }
         /// <summary>
-        /// Disposes the items that are disposable and empties the collection (016 ChildObjectCollection.cs:179-191).
+        /// Disposes the items that are disposable and empties the collection.
         /// </summary>
         internal void DisposeAllAndClear()
         {

@@ -1,4 +1,3 @@
-// ClipDirection: joined from 018_ElvaRoWPFChartingMVVM/src/ClipDirection.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting
@@ -24,6 +23,6 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
         [DescriptionAttribute("Clip in Y direction.")]
 		Y = 2,
-		Horizontal = X, // alias: 021 drawing tools
+		Horizontal = X, // alias
 	}
 }

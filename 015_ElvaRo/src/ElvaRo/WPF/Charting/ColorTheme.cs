@@ -1,4 +1,3 @@
-// ColorTheme: joined from 018_ElvaRoWPFChartingMVVM/src/ColorTheme.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 namespace ElvaRo.WPF.Charting
 {
 	/// <summary>
@@ -50,6 +49,6 @@ namespace ElvaRo.WPF.Charting
 		/// Custom dynamic theme.
 		/// </summary>
 		CustomDynamicTheme,
-		CyberSpace = WorldCyberSpace, // alias: 021 TradingChart.4.cs:85, 014 TradingChart.9.cs:77 (same place in the theme list)
+		CyberSpace = WorldCyberSpace, // alias: same place in the theme list
 	}
 }

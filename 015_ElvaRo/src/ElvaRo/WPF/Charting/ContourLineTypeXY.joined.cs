@@ -1,6 +1,5 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/ContourLineTypeXY.cs, namespace ElvaRo.WPF.Charting: the public contour line
-// type of intensity series (021 Heatmap and 023 ZoomBar set IntensitySeriesBase.ContourLineType). Same members and values as the
-// internal ElvaRo.RenderingDefinitions.ContourLineTypeXY that the series stores.
+// The public contour line type of intensity series (IntensitySeriesBase.ContourLineType). Same members and values as
+// the internal ElvaRo.RenderingDefinitions.ContourLineTypeXY that the series stores.
 using System;
 using System.ComponentModel;
 

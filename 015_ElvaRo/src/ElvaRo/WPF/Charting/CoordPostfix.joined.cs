@@ -1,5 +1,4 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/CoordPostfix.cs (008 WinForms CoordPostfix.cs holds the same enum), namespace ElvaRo.WPF.Charting:
-// ChartTools.ConvertMapCoordDMSToDegrees (public) takes it; no 015/023 file declares it.
+// CoordPostfix: ChartTools.ConvertMapCoordDMSToDegrees (public) takes it.
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting

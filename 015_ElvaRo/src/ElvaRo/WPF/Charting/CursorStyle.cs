@@ -1,4 +1,3 @@
-// CursorStyle: joined from 018_ElvaRoWPFChartingMVVM/src/CursorStyle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.Linq;
 using System.ComponentModel;
 

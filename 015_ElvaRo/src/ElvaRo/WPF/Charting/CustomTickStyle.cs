@@ -1,4 +1,3 @@
-// CustomTickStyle: joined from 018_ElvaRoWPFChartingMVVM/src/CustomTickStyle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.Windows.Resources;
 using System.Windows;
 using System.ComponentModel;

@@ -1,4 +1,3 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/DefaultColors.cs (no copy in 015/023), namespace ElvaRo.WPF.Charting.
 using System.ComponentModel;
 using System.Windows.Media;
 using ElvaRo.RenderingDefinitions;
@@ -277,7 +276,7 @@ namespace ElvaRo.WPF.Charting
         public static ColorWPF LegendBoxBorderWpf = ColorWPF.FromArgb(40, 255, 255, 255);
         internal static ColorWPF LegendBoxBorder = ColorWPF.FromArgb(40, 255, 255, 255);
 
-        // Legend box surface scale border color (016 LegendBoxSurfaces:38 default).
+        // Legend box surface scale border color.
         internal static ColorWPF ScaleBorderColor = Colors.Black;
 
         [Description("Legend box text color")]

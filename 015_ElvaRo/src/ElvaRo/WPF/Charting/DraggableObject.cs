@@ -1,4 +1,3 @@
-// DraggableObject: joined from 016_ElvaRo/src/WPF/BindableCharting/DraggableObject.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Runtime.Serialization;
 using System.Windows;

@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.Charting
   }
 
   /// <summary>
-  /// An item that draws itself with the rendering engine (declared in no part; 023 RenderableUiSettingsNode
+  /// An item that draws itself with the rendering engine (RenderableUiSettingsNode
   /// implements the same single member as lnfcc.wgokw).
   /// </summary>
   internal interface IDrawable

@@ -1,4 +1,3 @@
-// ElvaRo.WPF.BindableCharting.NET.Main: joined from 016_ElvaRo/src/WPF/BindableCharting/ElvaRo.WPF.BindableCharting.NET.Main.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using System.Collections.Generic;
 using System.Collections;
 using System.Windows.Media.Media3D;
@@ -114,8 +113,8 @@ namespace ElvaRo.WPF.Charting
 		LeftThenRight,
 		RightThenLeft,
 		Explicit,
-		Manual = Off, // alias: 021 TradingChart.2.xaml.cs:78 (the axes are placed by hand)
-		PreferRightThenLeft = RightThenLeft, // alias: 021 TradingDataCursors/dataCursor.cs:842
+		Manual = Off, // alias: the axes are placed by hand
+		PreferRightThenLeft = RightThenLeft, // alias
 	}
 
 	// Enumerated type YAxisExplicitAutoPlacementSide.

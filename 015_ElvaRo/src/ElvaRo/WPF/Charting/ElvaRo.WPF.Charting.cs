@@ -19,8 +19,8 @@ namespace ElvaRo.WPF.Charting
 		internal double rbixk;
 		internal double rbixl;
 		internal int rbiyb;
-		// The nag overlays (016 _evaluationNag, _academicNag, _licensingNag, _subscriptionExpiredNag,
-		// _trialTimeAllmostOverNag; 015's tawfd..tawfi are the Nags classes under scrambled names).
+		// The nag overlays: evaluation, academic, licensing, subscription expired and trial almost over
+		// (tawfd..tawfi are the Nags classes under scrambled names).
 		internal Nags.EvaluationNag rbiyh;
 		internal Nags.AcademicNag rbiyi;
 		internal Nags.SubscriptionEndedNag rbiyj;
@@ -61,9 +61,7 @@ namespace ElvaRo.WPF.Charting
 		internal bool m_bTimeredErrorPending;
 		internal bool m_bTouchPanBegin;
 		internal bool m_bTouchPanStartPending;
-		// Touch pan/pinch state of LanneRen.8's touch helpers (016 m_fTouchMoveX/Y, m_fTouchDownX/Y, m_translationSum,
-		// m_aCurrentPoints/m_aLastZoomPoints: 016 LightningChartWPF PanOnViewXY/ZoomViewXY pairs; 023 ViewXY.6's follower pan
-		// reads the pan start and centre as 016 ViewXYPrivate.Pan:191-196 reads m_fTouchDownX/m_fTouchMoveX).
+		// Touch pan/pinch state of LanneRen.8's touch helpers; ViewXY.6's follower pan reads the pan start and centre.
 		internal float m_fTouchCenterX;
 		internal float m_fTouchCenterY;
 		internal float m_fTouchPanStartX;
@@ -72,7 +70,7 @@ namespace ElvaRo.WPF.Charting
 		internal global::ElvaRo.WPF.Charting.PointFloat[] m_currentTouchPoints;
 		internal global::ElvaRo.WPF.Charting.PointFloat[] m_previousTouchPoints;
 		// Set when the render options need the engine recreated; RenderFrameLocked recreates it on the next frame
-		// (016 m_bDeviceCreatePending: LanneRen.3:117 pair, RenderOptionsCommon:387/597 set it).
+		// (RenderOptionsCommon sets it).
 		internal bool m_bUpdateRenderOptions;
 		internal bool m_bTriggerGDIRender;
 		internal bool m_bTweakFlag;
@@ -117,9 +115,8 @@ namespace ElvaRo.WPF.Charting
 		internal int rbiyl;
 		internal int rbiym;
 		internal bool rbiyo;
-		// The lock of the licence error levels rbiyl/rbiym (016 _alfErrorLevelLock) and the tick count when the
-		// deployment callback enabled the licence (016 m_iLicenseWaitStarted), as the deployment callback and the
-		// frame loop use them.
+		// The lock of the licence error levels rbiyl/rbiym and the tick count when the deployment callback enabled
+		// the licence, as the deployment callback and the frame loop use them.
 		internal readonly object rbiyn = new object();
 		internal int rbiyq;
 		internal int rbiyu;

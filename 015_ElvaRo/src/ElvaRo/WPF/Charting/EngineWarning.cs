@@ -1,4 +1,3 @@
-// EngineWarning: joined from 018_ElvaRoWPFChartingMVVM/src/EngineWarning.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 
 namespace ElvaRo.WPF.Charting

@@ -1,7 +1,6 @@
-// ExtensionsClass: joined from 016_ElvaRo/src/WPF/BindableCharting/ExtensionsClass.cs (018 has the same copy), adapted to
-// ElvaRo.WPF.Charting; only the members that 015/023 call outside the excluded files: ToArray (LanneRen.5), ToCurrentPlat (LanneRen.7:37) and
-// RemoveAndDispose (public, from 008's copy, for 021), ToWpfColor (023 Common.cs:617 by class name; RenderEngineGDIExtensions:51, RenderingConversionExtensions:44 and
-// ExtensionsMethodsInternal:72 call it on the System.Drawing color, so here it takes `this`).
+// ExtensionsClass: ToArray (LanneRen.5), ToCurrentPlat (LanneRen.7:37), RemoveAndDispose (public) and ToWpfColor
+// (RenderEngineGDIExtensions:51, RenderingConversionExtensions:44 and ExtensionsMethodsInternal:72 call it on the
+// System.Drawing color, so it takes `this`).
 using System.ComponentModel;
 using System.Windows.Media;
 
@@ -14,8 +13,8 @@ namespace ElvaRo.WPF.Charting
 	public static class ExtensionsClass
 	{
 		/// <summary>
-		/// Removes the element at the specified index and disposes it (joined from 008 ExtensionsClass, the public list
-		/// extension that 021's TradingChart calls on ViewXY.AxisLayout.Segments).
+		/// Removes the element at the specified index and disposes it (the public list extension that the trader's
+		/// TradingChart calls on ViewXY.AxisLayout.Segments).
 		/// </summary>
 		/// <typeparam name="T">IDisposable interface type.</typeparam>
 		/// <param name="list">System.Collections.Generic.IList.</param>
@@ -32,7 +31,7 @@ namespace ElvaRo.WPF.Charting
 
 		/// <summary>
 		/// The colors in the rendering form, one for one (the theme code hands them to the engine; LanneRen.5's rbjog
-		/// calls it as rbhtq, 016 LanneRen.7:40 calls it as ToArray at the same line).
+		/// calls it as rbhtq).
 		/// </summary>
 		internal static ElvaRo.RenderingDefinitions.ColorRD[] ToArray(this Color[] colors)
 		{

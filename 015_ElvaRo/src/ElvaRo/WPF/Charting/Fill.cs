@@ -1,13 +1,10 @@
-// Fill: joined from 016_ElvaRo/src/WPF/BindableCharting/Fill.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Fill.cs (this flavour holds no copy), adapted to ElvaRo.WPF.Charting.
-// Fill: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/Fill.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Drawing;
 using Color = System.Windows.Media.Color;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
 using System.Runtime.Serialization;
-// 008 Fill.cs:6 alias: the fill's brush resources are the core DrawData (016 Fill holds DrawData m_ddFill/m_ddStencil at this spot).
+// The fill's brush resources are the core DrawData.
 using BrushResource = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WPF.Charting
@@ -40,7 +37,7 @@ namespace ElvaRo.WPF.Charting
 		#region disposables
 		[NonSerialized]internal BrushResource m_brush;
 		[NonSerialized]internal BrushResource m_brushGradient;
-		// Read by InternalSetBitmapFill (as in 008/018 Fill); set in no part, so a null bitmap fill stays null, as in 016 OnBitmapChanged.
+		// Read by InternalSetBitmapFill; nothing sets it, so a null bitmap fill stays null.
 		[NonSerialized]internal bool AddNewProperty;
 		#region Color field
 		/// <summary>
@@ -54,7 +51,7 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		[NonSerialized]internal ColorRD m_colorGradient = ColorRD.FromArgb(255, 140, 140, 140);
 		#endregion
-		/// <summary> Draw data of the fill, built by the chart when the fill is drawn (016 Fill). </summary>
+		/// <summary> Draw data of the fill, built by the chart when the fill is drawn. </summary>
 		[NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddFill;
 		/// <summary> Draw data of the stencil that clips the fill to its shape. </summary>
 		[NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddStencil;
@@ -101,7 +98,7 @@ namespace ElvaRo.WPF.Charting
 		}
 		#region ExtraDisposals
 		/// <summary>
-		/// Frees the draw data; the chart builds it again when the fill is drawn next (016 Fill).
+		/// Frees the draw data; the chart builds it again when the fill is drawn next.
 		/// </summary>
 		internal void FreeDrawData()
 		{

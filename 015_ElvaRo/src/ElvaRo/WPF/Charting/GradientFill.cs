@@ -1,4 +1,3 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/GradientFill.cs (this flavour holds no public copy; the core's is internal), adapted to ElvaRo.WPF.Charting.
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting
@@ -44,7 +43,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         [Description("Gradient is shaded towards area edges, stretched perpendicular to the gradient direction.")]
         RadialPerpendicularStretched,
-        // Names other flavours and the programs use for the same member (016 GradientFill.cs:19).
+        // Other names the programs use for the same member.
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)] None = Solid,
     }
 }

@@ -1,4 +1,3 @@
-// GridOptionsAngular: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/GridOptionsAngular.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 
 namespace ElvaRo.WPF.Charting

@@ -1,4 +1,3 @@
-// GridOptionsRound: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/GridOptionsRound.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Windows;
 using System.Windows.Media;

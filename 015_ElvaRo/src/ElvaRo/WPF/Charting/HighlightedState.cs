@@ -1,4 +1,3 @@
-// HighlightedState: joined from 018_ElvaRoWPFChartingMVVM/src/HighlightedState.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.ComponentModel;
 
@@ -26,7 +25,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         [Description("Highlight with blinking color, and possibly thicker object.")]
         Blink,
-        // Names other flavours and the programs use for the same member (016 HighlightedState.cs:36).
+        // Other names the programs use for the same member.
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)] Off = None,
     }
 

@@ -1,4 +1,3 @@
-// HintsVisible: joined from 018_ElvaRoWPFChartingMVVM/src/HintsVisible.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 namespace ElvaRo.WPF.Charting
 {
     /// <summary>
@@ -18,6 +17,6 @@ namespace ElvaRo.WPF.Charting
         /// Hints are visible always.
         /// </summary>
         Always,
-        No = Never, // alias: 021 TradingChart.2.xaml.cs:202
+        No = Never, // alias
     }
 }

@@ -1,4 +1,3 @@
-// IColoredPoint: joined from 018_ElvaRoWPFChartingMVVM/src/IColoredPoint.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.Windows.Media;
 
 namespace ElvaRo.WPF.Charting

@@ -1,4 +1,3 @@
-// IDDContainer: joined from 018_ElvaRoWPFChartingMVVM/src/IDDContainer.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.ComponentModel;
 using ElvaRo.WPF.Charting;
 

@@ -1,4 +1,3 @@
-// IGridOptions: joined from 018_ElvaRoWPFChartingMVVM/src/IGridOptions.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.ComponentModel;
 using System.Windows.Media;
 using ElvaRo.RenderingDefinitions;

@@ -1,5 +1,4 @@
-// ILegendBoxItem: declared nowhere in 015 and 023; the 008 flavour's interface of the same name, cut to
-// the members that this flavour's implementer (SeriesXY/BlockSeriesBase.cs) holds.
+// ILegendBoxItem: the legend box item members that SeriesXY/BlockSeriesBase.cs implements.
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingEngines.Gdi;
 using ElvaRo.WPF.Charting.Titles;

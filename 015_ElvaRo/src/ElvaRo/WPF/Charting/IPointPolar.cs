@@ -1,4 +1,3 @@
-// IPointPolar: joined from 018_ElvaRoWPFChartingMVVM/src/IPointPolar.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting

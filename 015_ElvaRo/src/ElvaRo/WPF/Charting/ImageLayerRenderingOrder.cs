@@ -1,5 +1,3 @@
-// ImageLayerRenderingOrder: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/ImageLayerRenderingOrder.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
-// ImageLayerRenderingOrder: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/LCEnums.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
 using System;
 
 namespace ElvaRo.WPF.Charting

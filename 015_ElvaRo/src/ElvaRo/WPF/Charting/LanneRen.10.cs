@@ -360,7 +360,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			return 1;
 		}
 
-		// Camera matrices of the previous volume draw (016 LightningChart.Fields); VolumeModelPreDraw compares against them.
+		// Camera matrices of the previous volume draw; VolumeModelPreDraw compares against them.
 		private SharpDX.Matrix m_oldView = SharpDX.Matrix.Identity;
 		private SharpDX.Matrix m_oldProjection = SharpDX.Matrix.Identity;
 

@@ -26,12 +26,12 @@ namespace ElvaRo.WPF.Charting
 	/// </summary>
 	public sealed partial class LightningChart : System.Windows.Controls.ContentControl,IWeakEventListener,IChartNode,IChartNodeInt, IDisposable
 	{
-        // Whether the mouse is over the chart (016 LanneRen.12:90 m_bMouseIsOver, set by the chart's mouse enter/leave
-        // handlers): the views' data cursors are drawn only while it holds (LanneRen.14:353, LightningChart.10:634 = 016 LanneRen.12:561/LanneRen.13:583).
+        // Whether the mouse is over the chart, set by the chart's mouse enter/leave handlers: the views' data cursors
+        // are drawn only while it holds (LanneRen.14:353, LightningChart.10:634).
         internal bool rbjdj;
-        // The Smith view's outer diameter kept for the frame (016 LanneRen.12:96 m_dSmithAvailableDiameter, written by DrawSmithInit = CacheViewSmithValue).
+        // The Smith view's outer diameter kept for the frame (written by DrawSmithInit = CacheViewSmithValue).
         internal double rbjec;
-        // The polar view's diameter kept for the frame (016 LanneRen.10:602-607 DrawPolarInit, LightningChart.Fields:143 m_dPolarAvailableDiameterPx; written by UpdateRoundViewCache).
+        // The polar view's diameter kept for the frame (written by UpdateRoundViewCache).
         internal double rbjdw;
         #region Private methods of render
         private void DrawLegendBoxItem(LegendBoxBase legendBox, Object series, String itemName, ElvaRo.RenderingDefinitions.ColorRD color, global::ElvaRo.RenderingDefinitions.SharedFont font, Int32 checkBoxX, Int32 checkBoxY, Int32 checkBoxSize, Int32 iconX, Int32 iconY, Int32 iconWidth, Int32 iconHeight, Int32 textX, Int32 textY, Boolean drawCheckBox, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> allElements)

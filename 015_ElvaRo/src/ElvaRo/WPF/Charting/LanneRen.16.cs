@@ -740,7 +740,7 @@ namespace ElvaRo.WPF.Charting
                       bb_fpsYCoordsSegments.Add(aa_Series.m_aBinPoints);
                       a_parameters.Add(a_parameter);
                       // The series keeps its bin types as OptimizedRectangleTypeEnum and the engine reads RectType: LeftEdge/MinY/MaxY/None
-                      // = Undefined/Low/High/LowHigh (016 DigitalLineSeries line pairs).
+                      // = Undefined/Low/High/LowHigh.
                       segmentInfos.Add(aa_Series.m_rectTypes == null ? null : System.Array.ConvertAll(aa_Series.m_rectTypes, t => t == ElvaRo.WPF.Charting.SeriesXY.OptimizedRectangleTypeEnum.LeftEdge ? global::ElvaRo.RenderingDefinitions.RectType.Undefined : t == ElvaRo.WPF.Charting.SeriesXY.OptimizedRectangleTypeEnum.MinY ? global::ElvaRo.RenderingDefinitions.RectType.Low : t == ElvaRo.WPF.Charting.SeriesXY.OptimizedRectangleTypeEnum.MaxY ? global::ElvaRo.RenderingDefinitions.RectType.High : global::ElvaRo.RenderingDefinitions.RectType.LowHigh));
                       colors.Add(colorToUse);
 

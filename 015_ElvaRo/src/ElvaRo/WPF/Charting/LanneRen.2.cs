@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.Charting
             float w = bounds.Width;
             float h = bounds.Height;
             PointFloat fillCenter = center;
-            // SUPPORT-64712 - apply white fill to make sure AAed pixels, have same intensiy, so when bitmap tranparency is applied, there would be no parts with too high alpha (seen as black borders)
+            // apply white fill to make sure AAed pixels, have same intensiy, so when bitmap tranparency is applied, there would be no parts with too high alpha (seen as black borders)
             if (displayWholeDirectXSurface)
             {
                 // entire data series area will be covered with a white fill
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            // SUPPORT-64712 - apply white fill to make sure AAed pixels, have same intensiy, so when bitmap tranparency is applied, there would be no parts with too high alpha (seen as black borders)
+            // apply white fill to make sure AAed pixels, have same intensiy, so when bitmap tranparency is applied, there would be no parts with too high alpha (seen as black borders)
             if (displayWholeDirectXSurface)
             {
                 // entire data series area will be covered with a white fill

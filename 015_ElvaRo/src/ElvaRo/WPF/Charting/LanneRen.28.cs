@@ -18,8 +18,8 @@ namespace ElvaRo.WPF.Charting
     /// </summary>
     public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
-        // The blink colour of high-low series fills (016 LightningChart.Fields:251 m_colorFillBlinkOnHighLowSeries, declared beside
-        // rbiwk/rbiwn/rbiwl; FillHighLowArea = 016 LightningChartContentControl:695 / ChartView.Draw.GDI:660 reads it for Highlight.Blink).
+        // The blink colour of high-low series fills, declared beside rbiwk/rbiwn/rbiwl; FillHighLowArea reads it for
+        // Highlight.Blink.
         internal ElvaRo.RenderingDefinitions.ColorRD rbiwj;
         /// <summary>
         /// Collects error bar line primitives for a PointLineSeries or FreeformPointLineSeries; any

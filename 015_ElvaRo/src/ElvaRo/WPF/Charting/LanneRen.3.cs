@@ -8,7 +8,7 @@ using ElvaRo.WPF.Charting.Series3D;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewRound;
 using ElvaRo.WPF.Charting.Titles;
-// This generation's legend text entry is the core's TextWithDimensions (same 3-argument ctor: text, rectangle, category flag).
+// The legend text entry is the core's TextWithDimensions (same 3-argument ctor: text, rectangle, category flag).
 using LegendText = ElvaRo.RenderingDefinitions.TextWithDimensions;
 
 namespace ElvaRo.WPF.Charting
@@ -288,8 +288,8 @@ namespace ElvaRo.WPF.Charting
         }
 
         /// <summary>
-        /// Compact variant of AddSurfaceTitle. The scale is drawn through rbkcm (016 DrawLegendBoxHorizontalScale),
-        /// and useCheckbox picks the GDI checkbox (rbkcf) or the render-device one (DrawLegendCheckBox = 016 DrawCheckBoxForSurfaceSeriesOnLegendBox).
+        /// Compact variant of AddSurfaceTitle. The scale is drawn through rbkcm,
+        /// and useCheckbox picks the GDI checkbox (rbkcf) or the render-device one (DrawLegendCheckBox).
         /// </summary>
         private void AddSurfaceTitleCompact(int x, int y, int checkboxX, int checkboxY, object series, global::ElvaRo.RenderingDefinitions.SharedFont font, bool scaleFlag, bool visible, double scaleValue, ColorRD scaleColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string subTitle, int scaleTop, int titleEndRow, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt subTitleOffset, List<LegendText> texts, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> drawItems, LegendBoxBase legendBox, bool useCheckbox)
         {

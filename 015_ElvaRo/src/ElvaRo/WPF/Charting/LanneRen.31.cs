@@ -687,8 +687,8 @@ namespace ElvaRo.WPF.Charting
         }
 
         /// <summary>
-        /// True if the rectangle overlaps the measured rectangle of any listed text (016's Intersect,
-        /// which the scale label placement above calls); an empty list gives false.
+        /// True if the rectangle overlaps the measured rectangle of any listed text (the scale label placement
+        /// above calls it); an empty list gives false.
         /// </summary>
         private bool Intersect(List<ElvaRo.RenderingDefinitions.TextWithDimensions> textItems, RectangleRD rect)
         {
@@ -703,9 +703,8 @@ namespace ElvaRo.WPF.Charting
         }
 
         /// <summary>
-        /// The title colour of a legend item (016's GetSeriesTitleColor, which the legend drawing
-        /// calls when UseSeriesTitlesColors is on): the series' own title colour, or colorText when
-        /// the item type has none.
+        /// The title colour of a legend item (the legend drawing calls it when UseSeriesTitlesColors is on):
+        /// the series' own title colour, or colorText when the item type has none.
         /// </summary>
         private ColorRD GetSeriesTitleColor(object series, ColorRD colorText)
         {

@@ -13,7 +13,7 @@ namespace ElvaRo.WPF.Charting;
 
 public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 {
-	// The DirectX version of an engine candidate (016 LightningChart.46:68 DxVersionEnum { DX9 = 9, DX11 = 11 }; rbkem/rbkel map to the D9/D11 device types below).
+	// The DirectX version of an engine candidate (rbkem/rbkel map to the D9/D11 device types below).
 	private enum dkalu { rbkem = 9, rbkel = 11 }
 
 	private struct RendererDeviceInfo

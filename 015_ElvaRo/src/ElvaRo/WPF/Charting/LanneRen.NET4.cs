@@ -1327,11 +1327,7 @@ namespace ElvaRo.WPF.Charting
       ((IChartNodeInt)this).OnPropertyChanged( this, this, 0, null );
     }
 
-    // Joined from 016 LightningChart.6 Export (the metafile export the SaveToFile/SaveToStream/CopyToClipboard
-    // paths call; declared in no 015/023 file), with this flavour's names: CheckDrawingReady =
-    // IsChartReadyForImageCapture, m_renderingStateLock/m_renderingState = rbizw/rbizv, m_iBeginEndUpdateCount =
-    // m_suppressUpdateMarginsEvent, m_bExporting = m_bRenderingViaDC, m_destinationGDI = rbiwq,
-    // m_strDestinationGDIFilename = m_FileNameToRenderEMFToOrNull (the BeginRenderViaDC/EndRenderViaDC line pairs).
+    // The metafile export that the SaveToFile/SaveToStream/CopyToClipboard paths call.
     private void Export( global::ElvaRo.Common.InternalEnums.Destination destination, string fileName )
     {
       if( !IsChartReadyForImageCapture() )
@@ -1361,8 +1357,7 @@ namespace ElvaRo.WPF.Charting
       }
     }
 
-    // Joined from 016 LanneRen.30 CaptureToFile (SaveToFile's bitmap branch; declared in no 015/023 file), under the
-    // caller's name; the caller passes the format it has already resolved from the file name, where 016 resolves it again.
+    // SaveToFile's bitmap branch; the caller passes the format it has already resolved from the file name.
     private bool SaveToFileUsingWriteableBitmap( string fileName, BitmapAntialiasOptions bao, TargetImageFormat tif )
     {
       // If capture returns null, the null frame is still added to the encoder.
@@ -1406,10 +1401,8 @@ namespace ElvaRo.WPF.Charting
       return true;
     }
 
-    // The export state these paths use and no 015/023 file declares, in 016's shape (016 LightningChart.Fields
-    // ImageDrawnHandler/ImageDrawnOnChart, m_changedSizeCaptureRestoreValues and LanneRen.30 ChangedSizeRenderingOldValues,
-    // whose ten fields the initializers below set in the same order). The frame loop raises the event after a
-    // frame drawn for an export (016 LanneRen.3:978) and finishes an unfinished export from the stored values.
+    // The export state these paths use. The frame loop raises the event after a frame drawn for an export and
+    // finishes an unfinished export from the stored values.
     internal delegate void ImageDrawnHandler();
     internal event ImageDrawnHandler m_RenderEngineImageExported;
     private AsynBitmapCaptureData m_saveImageDataNB;

@@ -1,4 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/LegendBoxLayout.cs (this flavour holds no public copy; 015 src/LegendBoxStructs.cs's LegendBoxLayout is the layout calculator), adapted to ElvaRo.WPF.Charting.
+// The public legend box layout; LegendBoxStructs.cs's LegendBoxLayout is the layout calculator.
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting
@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         [Description("Vertical, allow row spanning.")]
         VerticalColumnSpan,
-        // Names other flavours and the programs use for the same member (016 LegendBoxLayout.cs:42).
+        // Other names the programs use for the same member.
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)] Automatic = Horizontal,
     }
 }

@@ -1,5 +1,3 @@
-// LegendLabelShowMode: joined from 016_ElvaRo/src/WPF/BindableCharting/LegendLabelShowMode.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/LCEnums.cs (this flavour holds no copy), adapted to ElvaRo.WPF.Charting.
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;

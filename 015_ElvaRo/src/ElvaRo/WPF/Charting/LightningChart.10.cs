@@ -688,9 +688,7 @@ namespace ElvaRo.WPF.Charting
                 float segmentHeight;
                 axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                 // Each Y axis is sized from the height of its own graph segment, not from the
-                // whole graph height. (017 LightningChart.9:674 mtvon(height) = 017 AxisY:410, the label
-                // format cached for the segment height; 015 AxisY holds it as this method, which its
-                // CalculateMaxLabelHeight calls where 017's mudir calls mtvon, with the same start formats.)
+                // whole graph height.
                 string tickTextFormat = "0", timeFormat = axisY.m_strLabelsTimeFormat, autoLabelsFormat = axisY.m_strLabelsNumberFormat;
                 axisY.CalculateLabelTextFormatAndMajorGridValues(segmentHeight, ref tickTextFormat, ref timeFormat, ref autoLabelsFormat, this.rbjbe);
             }

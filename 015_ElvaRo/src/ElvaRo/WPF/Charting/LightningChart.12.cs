@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.Charting
 			int iOriginalMarginLeft = iMarginLeftToAdjust;
 			int iOriginalMarginRight = iMarginRightToAdjust;
 			this.rbjev.Clear();
-// Store each axis's positioning settings before the placement overwrites its alignments (016 LanneRen.16 / 011 LanneRen.19 pair)
+// Store each axis's positioning settings before the placement overwrites its alignments
 			foreach( ElvaRo.WPF.Charting.Axes.AxisY axY in this.rbjfn )
 			{
 				axY.StorePositioningSettings();
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting
 				float fMarginLeft = this.rbjfs;
 				int iMarginLeftTemp = 0;
 				int iMarginRightTemp = 0;
-				// Half the edge X axis label widths set a floor for both margins (016 LanneRen.16 pair).
+				// Half the edge X axis label widths set a floor for both margins.
 				this.EstimateXAxisSideMargins(
 									this.rbjfj,
 									ref iMarginLeftTemp, ref iMarginRightTemp );
@@ -372,8 +372,7 @@ namespace ElvaRo.WPF.Charting
 				if( ( addMargins && ( this.m_title != null ) && this.m_title.m_bVisible && ( this.m_title.m_enumAlign == ChartTitleAlignment.LeftCenter ) ) || ( addMargins && ( this.m_title != null ) && this.m_title.m_bVisible && ( this.m_title.m_enumAlign == ChartTitleAlignment.RightCenter ) ) )
 				{
 					float fTitleSpace = 0.0F;
-					// The title size is measured again only when the user has not dragged the title
-					// (016 LanneRen.16 left/right-centred title margin).
+					// The title size is measured again only when the user has not dragged the title.
 					if( ( ( this.m_title != null ) && this.m_title.m_bVisible ) && !this.m_title.m_bDraggedByUser )
 					{
 						this.m_title.rbnbf = ElvaRo.WPF.Charting.Axes.AxisBase.CalculateSizeOfString( this.m_title.m_strTitleText, this.m_title.m_font, this.m_title.m_dAngle, this.rbjbe ).ToRenderingType();
@@ -469,7 +468,7 @@ namespace ElvaRo.WPF.Charting
 			} 
 		}
 		/// <summary>
-		/// Marks each axis's label size unmeasured (-1) and measures its labels again (008 LanneRen.22 twin; 016 LanneRen.16 measures each Y axis so before its width).
+		/// Marks each axis's label size unmeasured (-1) and measures its labels again.
 		/// </summary>
 		private void SetAllMajorTickOffsets( bool vertical )
 		{
@@ -868,7 +867,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					this.m_listMapPoweredLinks.AddRange( osl.Item3.Split( '\n' ) );
 				} 
-				// No part creates the credit annotation elsewhere: it is made on the first frame that shows the footer (016 LightningChart.19:274-276).
+				// The credit annotation is made on the first frame that shows the footer.
 				if( this.m_annotationMapPowered == null ) this.m_annotationMapPowered = new Annotations.AnnotationXY( m_viewXY, m_viewXY.m_listXAxes != null && m_viewXY.m_listXAxes.Count > 0 ? m_viewXY.m_listXAxes[0] : null, m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0 ? m_viewXY.m_listYAxes[0] : null );
 				if( this.m_annotationMapPowered != null )
 				{
@@ -1002,7 +1001,7 @@ namespace ElvaRo.WPF.Charting
 			}
 		}
 
-		// Label widths of the visible Y axes in layout order (016's m_listYAxisWidth), filled by ArrangeAxesToTheirPlaces.
+		// Label widths of the visible Y axes in layout order, filled by ArrangeAxesToTheirPlaces.
 		internal List<float> rbjfo = new List<float>();
 	}
 }

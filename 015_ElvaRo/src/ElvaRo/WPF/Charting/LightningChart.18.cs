@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.Charting
                         bool setTextures = true;
 
                         // In pixel rendering, Toned and FromSurfacePoints still draw but skip the
-                        // default shader pass. None (016 Transparent) does not draw the fill at all.
+                        // default shader pass. None does not draw the fill at all.
                         if (series.m_fillStyle == IntensityFillStyle.Toned)
                         {
                             skipDefaultPass = true;
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else if (series.m_fillStyle == IntensityFillStyle.None)
                     {
-                        // A None (016 Transparent) fill is drawn only when one of the fast zone contour types
+                        // A None fill is drawn only when one of the fast zone contour types
                         // needs it; otherwise skipDraw stays true. skipDraw is never reset inside
                         // the loop, so it then also holds for later passes.
                         renderMode = IntensityEffectShaderIndex.TransparentFillNoContourLine;

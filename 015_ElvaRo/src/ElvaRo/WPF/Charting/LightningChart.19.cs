@@ -21,8 +21,8 @@ namespace ElvaRo.WPF.Charting
     public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         // The multi-colour line shader's entry index that SetPaletteEffectParameters (LightningChart.rbhta) hands the effect
-        // (016 LightningChart.46 LineSeriesShaderIndex, set the same way by 016 InitializeMultiColorPaletteShader; the values are the
-        // positions in 015 ShaderEffectMultiColorLine's pixel shader table: linear, linear reversed, log, log reversed, step, step reversed).
+        // (the values are the positions in ShaderEffectMultiColorLine's pixel shader table: linear, linear reversed, log,
+        // log reversed, step, step reversed).
         internal enum dkamd
         {
             Undefined = 0,

@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			if (notify == true)
 			{
-				// The licence message is drawn (016 DrawLicensingNagGdi) before the current graphics is released.
+				// The licence message is drawn before the current graphics is released.
 				this.RenderTextOverlay(global::tawgm.rbqwg(78359));
 			}
 
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.Charting
 			this.rbjzy();
 		}
 
-		// Whether the process is DPI aware (016 LightningChart.Fields m_bIsDPIAware; read by the DPI update in LanneRen.2 and the engine options).
+		// Whether the process is DPI aware (read by the DPI update in LanneRen.2 and the engine options).
 		internal bool rbjah;
 
 		private ElvaRo.RenderingDefinitions.RectangleRD rbjzx(ElvaRo.RenderingDefinitions.RectangleRD source)

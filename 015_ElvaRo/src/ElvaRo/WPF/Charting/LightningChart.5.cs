@@ -907,8 +907,7 @@ namespace ElvaRo.WPF.Charting
 			revision = "";
 		}
 
-		// Joined from 016 LanneRen.2.cs:111-121 (008 LanneRen.5:140 and 017 LightningChart.2:536 read the same chart property);
-		// 015's debug-info pass reads it (LanneRen_Legacy_WPF_CS.cs:719); no program reads it, so internal.
+		// The debug-info pass reads it (LanneRen_Legacy_WPF_CS.cs:719); no program reads it, so internal.
 		/// <summary>Version information about the product.</summary>
 		internal string Version
 		{

@@ -1,8 +1,6 @@
-// LightningChart.AnnotationNibs: joined from 016_ElvaRo/src/WPF/BindableCharting/LanneRen.5.cs (RenderAnnotationTargetNib,
-// RenderAnnotationAnchorNib, the 016_ElvaRo flavour's copies); 015 holds no copy. The annotation passes call them around the rotation and
-// resize nibs (LanneRen_Legacy_WPF_CS:1033/1039 and LightningChartBase:952/958 = 016 LanneRen.5:270/277 and LanneRen.22:476/482), whose
-// draw is 015's DrawAnnotationEndHandles (= 016 RenderAnnotationRotationAndResizeNibs). This flavour's names, as DrawAnnotationEndHandles
-// uses them: blink gradient rbiwi (016 m_colorBlinkGradient), active effect count rbixa (016 m_iActiveEffectCount).
+// The annotation target and anchor nibs (RenderAnnotationTargetNib, RenderAnnotationAnchorNib). The annotation passes
+// call them around the rotation and resize nibs, which DrawAnnotationEndHandles draws. Names as DrawAnnotationEndHandles
+// uses them: blink gradient rbiwi, active effect count rbixa.
 using ElvaRo.WPF.Charting.Annotations;
 
 namespace ElvaRo.WPF.Charting

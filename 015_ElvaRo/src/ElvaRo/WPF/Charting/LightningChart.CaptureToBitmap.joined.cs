@@ -1,6 +1,6 @@
-// CaptureToBitmap, joined from 016 BindableCharting LanneRen.30.cs:476 (the chart's public snapshot method; LiteZoomBar.xaml.cs:432/436 calls it and
-// no 015/023 file declares it). The engine takes the core's options type (ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions, as the GDI engine's
-// CaptureToBitmap does), so this flavour's public options are copied into it field by field, as 016 copies them.
+// CaptureToBitmap, the chart's public snapshot method (LiteZoomBar.xaml.cs:432/436 calls it). The engine takes the core's
+// options type (ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions, as the GDI engine's CaptureToBitmap does), so the
+// public options are copied into it field by field.
 using System.Windows.Media.Imaging;
 
 namespace ElvaRo.WPF.Charting

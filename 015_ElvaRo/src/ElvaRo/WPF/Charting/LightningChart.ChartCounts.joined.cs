@@ -1,14 +1,12 @@
-// 015 join: GetProcessorCountFromAffinity from 016_ElvaRo/src/WPF/BindableCharting/
-// LightningChart.ChartCounts.cs (the Bindable team's join of 018_ElvaRoWPFChartingMVVM/src/LanneRen.cs:651-720), the one member
-// 015's callers use (Maps/TileLayer.joined.cs:867, the tile loader count), and the flag m_bAllowBitmapSaveOnSVG (016
-// LightningChart.Fields.cs:115), read by Maps/TileLayer.joined.cs:2009 and RenderingEngines/Gdi/RenderDeviceGDIPlus.6.cs:292.
+// GetProcessorCountFromAffinity (Maps/TileLayer.joined.cs:867, the tile loader count) and the flag
+// m_bAllowBitmapSaveOnSVG, read by Maps/TileLayer.joined.cs:2009 and RenderingEngines/Gdi/RenderDeviceGDIPlus.6.cs:292.
 using System.Diagnostics;
 
 namespace ElvaRo.WPF.Charting
 {
     public sealed partial class LightningChart
     {
-        // Whether bitmaps (map tiles, bitmap fills) may be written into an SVG export (016 LightningChart.Fields.cs:115).
+        // Whether bitmaps (map tiles, bitmap fills) may be written into an SVG export.
         internal bool m_bAllowBitmapSaveOnSVG;
 
         internal static int GetProcessorCountFromAffinity()

@@ -1,7 +1,6 @@
-// 015 join: the chart's ChartManager link from 016 (GCF.LanneRen.cs:154 ChartManagerProperty,
-// :239 ChartManager property, LightningChart5NET.FileFormatVersion1.cs:933 ChartManagerChanged, LightningChart.Fields.cs:178
-// m_chartManager); the manager type written out in full (the property shares its name with the namespace). The manager's
-// AddChart/RemoveChart (015 ChartManager/ChartManager.cs:267/275) had no caller; 015 ViewXY and 023 ViewXY.3 read m_chartManager.
+// The chart's ChartManager link: ChartManagerProperty, the ChartManager property, ChartManagerChanged and
+// m_chartManager; the manager type is written out in full (the property shares its name with the namespace).
+// ViewXY reads m_chartManager.
 using System.Windows;
 
 namespace ElvaRo.WPF.Charting

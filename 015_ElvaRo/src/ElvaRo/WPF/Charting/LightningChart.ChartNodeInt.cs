@@ -1,9 +1,6 @@
-// The chart's IChartNodeInt side. LightningChart lists IChartNodeInt and every ChartNode's SetProperty/OnPropertyChanged
-// bubbles up to it, but no piece of 015 or 023 implements it. Joined from 016 LightningChart.ChartNodeInt.cs (itself
-// 011 LanneRen.5's ysris/ysrit): the chart is the root node, its own Chart and Parent, and OnPropertyChanged is where
-// every node's change arrives last. 015 names: RequestInvalidate (016 RequestRenderingWpf), 023 FreeDrawData(false)
-// (016 FreeAllDrawData(false), the same body). 016's title-position branch stays out: 015 holds no
-// ResetTitlePosition / m_bUpdateAutomaticMargins.
+// The chart's IChartNodeInt side. The chart lists IChartNodeInt and every ChartNode's SetProperty/OnPropertyChanged
+// bubbles up to it: the chart is the root node, its own Chart and Parent, and OnPropertyChanged is where
+// every node's change arrives last.
 namespace ElvaRo.WPF.Charting
 {
     public sealed partial class LightningChart

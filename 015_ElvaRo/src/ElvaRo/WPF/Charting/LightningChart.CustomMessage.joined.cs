@@ -1,9 +1,6 @@
-// LightningChart.CustomMessage: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/LightningChart.3.cs (RenderCustomMessage, the
-// 008_ElvaRo flavour's copy; 017_ElvaRo LanneRen.6.cs mtvhd holds the same body) and 016_ElvaRo/src/WPF/BindableCharting/LightningChart.6.cs
-// (MeasureTextInternal); 015 holds no copy. Each view's frame ends with this call (LightningChart.10:640, LanneRen.14, LightningChart.Render,
-// ElvaRo.WPF.Charting.cs, LightningChart.WPF.Charting.cs; 017 LightningChart.9:628 pair), drawing ViewBase.CustomMessage. This flavour's names:
-// the XY graph rectangle rblup (017 mtxxn: 015 LightningChart.15:765 = 017 LightningChart.11:697), the other views' area inside the
-// margins ViewBase.graphArea, the measure delegate rbjbe (016 m_measureString), the options' font m_fontData.
+// RenderCustomMessage and MeasureTextInternal. Each view's frame ends with this call, drawing ViewBase.CustomMessage.
+// Names: the XY graph rectangle rblup, the other views' area inside the margins ViewBase.graphArea, the measure
+// delegate rbjbe, the options' font m_fontData.
 using System;
 using ElvaRo.RenderingDefinitions;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
@@ -12,7 +9,7 @@ namespace ElvaRo.WPF.Charting
 {
     partial class LightningChart
     {
-        // The custom message options (008 LightningChart.Fields lmtgw, created in the 008 constructor).
+        // The custom message options.
         internal CustomMessageOptions m_customMessageOptions = new CustomMessageOptions();
 
         private void RenderCustomMessage(ElvaRo.WPF.Charting.Views.ViewBase view)

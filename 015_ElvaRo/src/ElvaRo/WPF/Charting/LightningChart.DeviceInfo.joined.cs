@@ -1,8 +1,6 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.6.cs GetRenderDeviceInfo/GetRenderDeviceInfoFromEngine (itself joined
-// from 018 LanneRen.5) and RendererDeviceTypeExtensions.cs (from 008 ExtensionsClass.cs); no 015/023 file declares them, while
-// ExceptionInfo, LanneRen_Legacy_WPF_CS (debug text) and the RenderingEngineChanged event (LightningChart.Engine.cs) call
-// GetRenderDeviceInfo. This flavour's names: m_currentDeviceType (016 m_deviceTypeCurrent), rbjah (016 m_bIsDPIAware). 016's
-// m_maxAntiAliasLevel is set by nothing; the engine's own MaxAntiAliasLevel() stands in its place here.
+// GetRenderDeviceInfo/GetRenderDeviceInfoFromEngine and RendererDeviceTypeExtensions: ExceptionInfo, LanneRen_Legacy_WPF_CS
+// (debug text) and the RenderingEngineChanged event call GetRenderDeviceInfo. rbjah tells whether the process is DPI aware;
+// the engine's own MaxAntiAliasLevel() gives the anti-alias limit.
 using ElvaRo.RenderingEngine;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 

@@ -1,11 +1,4 @@
-// DisposeCommon, the release work of the chart's Dispose(bool) (023 LanneRen.cs Dispose calls it last, as 016 LightningChart.5:104-138
-// calls it), joined from 016 LanneRen.6:428 on this flavour's members, in 016's order. Names: ReleaseTimer = 023 StopTimer, m_tDrawTimer /
-// DrawChartFromDealayedSystem = rbiwa / DelayedDraw, m_timerRenderDeviceRecreater = m_deviceRecreateTimer, m_timerErrorPending =
-// m_chartCountDownTimeRedErrorTimer, m_renderingStateLock / m_renderingState = rbizw / rbizv, FreeDeviceRecreateDirectXObjects =
-// ReleaseDrawResources, FreeAllDrawData = 023 FreeDrawData, m_fillBlinkOnMap / m_fillBlinkOnPolarSector / m_fillBlinkOnPolygon = rbiww / rbiwx / rbiwy, m_d3dImageWPF =
-// m_presentationTarget, DisposeDevices = DisposeRenderingEngines (023 LanneRen.cs). 016's pieces on members no 015/023 file declares
-// (the licence notices' own objects, the session-switch and window hooks, the annotation/axis/map layout lists, the chart manager,
-// m_scalingTimer, m_timerResizeUpdate, the GDI fill rectangles) are left out.
+// DisposeCommon, the release work of the chart's Dispose(bool), which calls it last.
 using System.Windows.Interop;
 
 namespace ElvaRo.WPF.Charting

@@ -1,5 +1,3 @@
-// LightningChart.Draw3DAxis: joined from 016_ElvaRo/src/WPF/BindableCharting/ChartDrawing.Draw3DAxis.cs (the 016_ElvaRo flavour's copy);
-// 015's own copy (LightningChart.7.cs GenerateAxisMesh3D), a rewrite on an engine API no file declares, stays out.
 using System;
 using System.Collections.Generic;
 using SharpDX;

@@ -1,7 +1,5 @@
-// LightningChart 3D object drawing: joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.9.cs (rectangles, polygons, walls,
-// lights through the core engine API: TransformState/RenderState/SamplerState); 015's LanneRen.WPF.Charting.cs, the same methods on
-// effect-parameter types no file declares (EffectMatrix/EffectParameter/ImageType/MaterialSource), stays out. DrawAnnotations3D is
-// 015's own (moved from that file). Method names are 015's, which the chart's callers use.
+// The chart's 3D object drawing: rectangles, polygons, walls and lights through the core engine API
+// (TransformState/RenderState/SamplerState), and DrawAnnotations3D. The method names are the ones the chart's callers use.
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions.InternalExtensions;
 using ElvaRo.RenderingEngine;
@@ -726,7 +724,7 @@ namespace ElvaRo.WPF.Charting
 
             global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(annotationObjects);
 
-            // Depth testing (016 LightningChart.10:131/157 pair) may have been switched on for a crosshair and is switched off in every
+            // Depth testing may have been switched on for a crosshair and is switched off in every
             // case.
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
         }

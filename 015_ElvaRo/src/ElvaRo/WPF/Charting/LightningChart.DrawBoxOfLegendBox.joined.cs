@@ -1,7 +1,5 @@
-// 015 join: 016 LanneRen.4.cs:138-226 DrawBoxOfLegendBox, the Direct3D twin of 015's GDI rbkcc (LanneRen.30:392,
-// same steps on m_rdGDI); LightningChart.3:1149 rbjkg(...) is this call (016 LanneRen.4:104 pair, same arguments). 016 -> 015 names:
-// DrawRectFill -> FillShape (4 arguments), DrawRectFillRotatedBordered -> FillShape (11 arguments; flavour PointFloat, so no
-// ToRenderingType), new Fill(null) -> new Fill((IChartNode)null) as rbkcc writes it.
+// DrawBoxOfLegendBox, the Direct3D counterpart of the GDI rbkcc (LanneRen.30:392, same steps on m_rdGDI);
+// LightningChart.3:1149 rbjkg(...) is this call.
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Views;

@@ -1,15 +1,5 @@
-// DrawLegendBox3D, joined from 016 BindableCharting LanneRen.9.cs:31 (the 3D view's legend box draw, called by RenderFinalObjectsForView3D;
-// no 015/023 file holds it), on this flavour's names. The layout is View3D.6 CalculateLegendBoxLayout's LegendBox3DLayout (= 016 View3D.7
-// CalculateLegendBoxRenderingSpecs, line pairs): iX/iY/iW/iH = X/Y/Width/Height, iBounds = Padding, iRowH/iRowCount/iColumnW/iColumnCount =
-// RowHeight/RowCount/ColumnWidth/ColumnCount, iItemTextH = TextHeight, iLegendBoxIconWidth/Height = OffsetX/OffsetY, iTitleBoxMinHeight = TitleHeight,
-// iTitleRowMaxCount = TextWidth, fontSeriesTitle/fontCategory = TitleFont/CategoryFont, pointTitleStartOffset/pointScaleBoxStartOffset/
-// pointUnitTextStartOffset = Origin/ContentOrigin/ItemOrigin, bShowSurfaceScales = HasPolygons, bHasOnlySurfaceSeries = rbkyi, the category flags
-// bShowLine/Bar/Waterfall/SurfaceGrid/SurfaceMeshSeriesCategory = HasPointSeries/HasBarSeries/HasWaterfallSeries/HasSurfaceSeries/HasMeshModels.
-// The helpers are this flavour's twins of 016's (same parameter order; LanneRen.13's polar legend = 016 LanneRen.11 pairs): DrawLegendBoxFrame =
-// DrawLegendBox, AddCategoryText = AddLegendEntryLabel, PrecalculateHorizontal/VerticalItemPositions = CalculateLegendEntryLayout/
-// CalculateLegendItemLayout, DrawLegendBox3DSeriesItem = DrawLegendBoxItem, DrawLegendBoxFilledItemHorizontal/Vertical = rbkcl/rbkck,
-// CalculateLegendBoxClientAreaRectangle = GetLegendContentRectangle; LegendBox3D category titles m_categoryText3/2/1/4/5 (View3D.6 pairs),
-// SeriesBase3D GetTitleText/GetTitleTextColor = GetDescriptionText/GetDefaultColor, m_toneColor = rbnnx, m_fDPIXCoeff = rbjaj.
+// DrawLegendBox3D, the 3D view's legend box draw, called by RenderFinalObjectsForView3D. The layout is
+// View3D.6 CalculateLegendBoxLayout's LegendBox3DLayout.
 namespace ElvaRo.WPF.Charting
 {
     using global::ElvaRo.RenderingDefinitions;

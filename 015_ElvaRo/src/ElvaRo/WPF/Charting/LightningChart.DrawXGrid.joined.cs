@@ -1,7 +1,4 @@
-// LightningChart.DrawXGrid: joined from 016_ElvaRo/src/WPF/BindableCharting/LanneRen.20.cs (the 016_ElvaRo flavour's DrawXGrid, which
-// 016 LanneRen.14/.15 call at the spots where 015 LanneRen.16 calls it); 015 holds no copy. This flavour's names: the X axis pass
-// RenderAxisX (LightningChartDefinitions.cs, = 016 DrawXAxis plus a trailing hardware flag), the view's graph rectangle rbluo
-// (= 016 m_drawRoundGraphRect).
+// DrawXGrid. Names: the X axis pass RenderAxisX (LightningChartDefinitions.cs), the view's graph rectangle rbluo.
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;

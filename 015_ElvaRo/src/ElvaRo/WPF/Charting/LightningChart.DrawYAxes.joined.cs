@@ -1,29 +1,13 @@
-// 015 join: copied from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.DrawYAxes.cs
-// for the Direct3D Y-axis pass LightningChart.10 called as rbjwf(drawTicksAndAxis, drawGrid, true) (LC.10:501/574/577 now call DrawYAxes(a, b)). 016 names -> 015 names, each by a line
-// pair with 015's own X pass (LightningChart.17 rbjwp = 016 DrawXAxes; LightningChartDefinitions RenderAxisX = 016 DrawXAxis):
-// m_iClientSizeW/H = rbixd/rbixc, chart margins = m_viewXY.m_iMargin*, m_measureString = rbjbe, m_listVisibleYAxes/m_iVisibleYAxisCount/
-// m_aYAxisPosition = rbjfn/rbjfp/rbjfq (LanneRen.15/LightningChart.12 layout), SetSubNodeOwners = SetNewParent, MakeMinorTicksFromMajorTick
-// ValuesLinear/CoordsLog = rbjzg/rbjzh, AddMinorTickText = rbjwq, MakeGridLinesFromTickCoords = rbjzj (LCDefinitions:448-645, RD points),
-// RemoveTicksOutOfAxisRangeByY = LimitPointsY (the Y twin of LimitPointsX = 016 RemoveTicksOutOfAxisRangeByX, LCDefinitions:935),
-// DrawRectFillRotatedBordered = FillShape, HandleChartMessage = OnChartMessage, m_drawRoundGraphRectInside = ViewXY.rblup (B),
-// CalcCenterPointOfBatchTextDrawItem = rbjol (LightningChart.TextCenter.cs, the same 016 body), ValueRangePalette m_listSortedScaledPaletteSteps/
-// UpdateSortedScaledPalette = rblhf/rblhk (015 ValueRangePalette.cs:43/107 = 016 ValueRangePalette.cs:45/109, same declaration order and body).
-// DrawYAxes, the Direct3D pass LanneRen.13 calls (grids behind or in front of the series, then ticks, labels and
-// titles): no part holds a body under this name (018_ElvaRoWPFChartingMVVM/src/LanneRen.18.cs:18 holds it under a
-// CalculateYAxisLabelDrawProperties = LightningChartAPI CalculateAxisMinScaleLength (same walk: format both limits, then every major
-// value, widest label in chars and rotated pixels, divider from the fitting count; its font/measure/rotation types were the rewrite's
-// TFontNET/MeasureTextDelegate/RotationMath.CalcRotWdHt = SharedFont/MeasureTextHandler/Tools3D.CalculateRectProjectionOnVector),
-// DrawMiniScale = LightningChartAPI DrawHorizAxisMiniScales (same 6 parameters, same opening: no X axis -> return, X axis 0, goal ranges
-// from m_preferredSize through PixelRangeToValueRange); both moved verbatim to LightningChartAPI.Built.cs.
-// AddYAxisTitleToTextBatch = rbkbo (LanneRen_2.cs:823, uncalled until now: the same title placement and shadow+title adds into one list;
-// 016's second list of pure titles is filled here by the caller with the returned item, as 016 LanneRen.21:383 does inside).
-// scrambled name). It is this flavour's GDI twin DrawYAxesGDI (LightningChart.40.cs, same two flags, same walk over
-// the visible Y axes) on the engine m_rd, with the Direct3D twins this flavour holds and nothing else calls:
-// AddYAxisTitleToTextBatch (its second list = the view's m_listMousedYAxisTitles, which 018 refills at the end of the
-// pass and the view hit-tests), DrawMiniScale, DrawRectFillRotatedBordered(.., false), MakeGridLinesFromTickCoords; the
-// lines are made as the X pass (LightningChart.21) and 018 make them, into the axis' own draw data m_ddMinorGrid/
-// m_ddMajorGrid/m_ddMinorTicks/m_ddMajorTicks (AxisY.FreeDrawData releases them).
-// The axis active-area lines (m_rectAxisActiveArea X/Width/Y/Height) that 016 DrawYAxes gained later are joined in (ChartManager drops, data cursor labels, ViewXY zoom-over-axis and SeriesEventMarker read it); DrawYAxes.joined also takes 016's Y scale-nib pass.
+// DrawYAxes, the Direct3D Y-axis pass that LanneRen.13 calls (grids behind or in front of the series, then ticks, labels
+// and titles), on the engine m_rd, walking the visible Y axes as DrawYAxesGDI does. The lines are made into the axis'
+// own draw data m_ddMinorGrid/m_ddMajorGrid/m_ddMinorTicks/m_ddMajorTicks (AxisY.FreeDrawData releases them).
+// AddYAxisTitleToTextBatch's second list is the view's m_listMousedYAxisTitles, which the view hit-tests. The pass also
+// sets the axis active area (m_rectAxisActiveArea; ChartManager drops, data cursor labels, ViewXY zoom-over-axis and
+// SeriesEventMarker read it) and draws the Y scale nibs.
+// Scrambled names: rbixd/rbixc the client width/height, rbjbe the text measurer, rbjfn/rbjfp/rbjfq the visible Y axes,
+// their count and positions, rbjzg/rbjzh the minor ticks from linear major tick values and log coords, rbjwq adds a
+// minor tick text, rbjzj makes grid lines from tick coords, rbjol the centre of a batch text item, rblhf/rblhk the
+// sorted scaled palette steps and their update, ViewXY.rblup the graph rectangle inside the margins.
 using System;
 using System.Collections.Generic;
 
@@ -38,7 +22,7 @@ namespace ElvaRo.WPF.Charting
 {
   public sealed partial class LightningChart
   {
-    // The Y axes' grid-strip rectangles of one frame (016 m_listGridFillRectsY; the X pass keeps its own in rbjeo).
+    // The Y axes' grid-strip rectangles of one frame (the X pass keeps its own in rbjeo).
     [NonSerialized]
     internal List<RectangleRD> m_listGridFillRectsY = new List<RectangleRD>();
 
@@ -343,7 +327,7 @@ namespace ElvaRo.WPF.Charting
                 }
               }
 
-              // The active area is as wide as ticks, gap and labels together, or the axis line if that is wider (016 DrawYAxes).
+              // The active area is as wide as ticks, gap and labels together, or the axis line if that is wider.
               if (drawItem.axisY.m_bLabelsVisible)
                 drawItem.axisY.m_rectAxisActiveArea.Width = (float)Math.Max(
                   iYAxisTickEnd + drawItem.axisY.m_dLabelTickGap + drawItem.axisY.m_fValueLabelMaxSize,
@@ -1151,8 +1135,7 @@ namespace ElvaRo.WPF.Charting
                     m_rd.DrawWithDrawData(drawItem.axisY.m_ddMajorTicks);
                   } // end of major ticks drawing
 
-                  // Scale nibs (016 DrawYAxes' nib pass; 015 names: m_color = m_colorRD, m_iActiveEffectCount =
-                  // rbixa, m_colorBlinkGradient = rbiwi): drawn at both segment ends while mouse scaling is allowed; the top one is
+                  // Scale nibs: drawn at both segment ends while mouse scaling is allowed; the top one is
                   // the maximum unless the axis is reversed. Their rectangles are where the axis takes a press to scale that end.
                   if (drawItem.axisY.AllowMouseScaling(this.m_viewXY))
                   {

@@ -1,13 +1,8 @@
-// 015 join: copied from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.40.cs DrawYAxesGDI (the GDI Y-axis pass,
-// 016's GDI twin of DrawYAxes) by a three-way merge onto LightningChart.DrawYAxes.joined.cs (base: 016 LightningChart.DrawYAxes.cs), so the
-// lines the two passes share carry its 016 -> 015 names (see the header of LightningChart.DrawYAxes.joined.cs); the GDI-only lines
-// (m_rdGDI draw data, LineStyle pens, the *GDI helpers) are 016's, in 015 names where noted. LanneRenNET called it as rbjwf(a, b, false).
-// 016 LightningChart.41 helpers -> 015: AddYAxisTitleToTextBatchGDI = rbkbo (LanneRen_2.cs:823: same signature with one list and the same three
-// locals pointY/pointX/alignment), DrawRectFillRotatedBorderedGDI = RenderBorderedFill (LanneRen_WPF_net40:426, same 10 parameters),
-// DrawMiniScaleGDI = RenderMiniScale (LanneRen_WPF_net40:184, same 6 parameters and opening line), GDIRectFEmpty = rbjgb (LanneRenNET:673 = 016
-// LightningChartWPFdotNET4:74, set to RectangleRD.Empty when the GDI device is made); MakeGridLinesFromTickCoordsGDI has no 015 copy and is
-// copied below. Call sites: LanneRenNET:879/926/929 = 016 LightningChartWPFdotNET4:334/382/386.
-// The axis active-area lines (m_rectAxisActiveArea X/Width/Y/Height) that 016 DrawYAxes gained later are joined in (ChartManager drops, data cursor labels, ViewXY zoom-over-axis and SeriesEventMarker read it); DrawYAxes.joined also takes 016's Y scale-nib pass.
+// DrawYAxesGDI, the GDI Y-axis pass: the GDI counterpart of DrawYAxes, sharing its lines and names; the GDI-only lines
+// use the m_rdGDI draw data, LineStyle pens and the *GDI helpers. Helpers: rbkbo adds a Y axis title to the text batch,
+// RenderBorderedFill draws a rotated bordered fill, RenderMiniScale the mini scale, and rbjgb is the empty GDI rectangle
+// (set to RectangleRD.Empty when the GDI device is made). As DrawYAxes does, it sets the axis active area and draws the
+// Y scale nibs.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -331,7 +326,7 @@ namespace ElvaRo.WPF.Charting
                 }
               }
 
-              // The active area is as wide as ticks, gap and labels together, or the axis line if that is wider (016 DrawYAxes).
+              // The active area is as wide as ticks, gap and labels together, or the axis line if that is wider.
               if (drawItem.axisY.m_bLabelsVisible)
                 drawItem.axisY.m_rectAxisActiveArea.Width = (float)Math.Max(
                   iYAxisTickEnd + drawItem.axisY.m_dLabelTickGap + drawItem.axisY.m_fValueLabelMaxSize,
@@ -1591,8 +1586,8 @@ namespace ElvaRo.WPF.Charting
     } // end of existing yaxes check
     #endregion draw yaxes gdi
 
-    // 016 LightningChart.41.cs:219 MakeGridLinesFromTickCoordsGDI (no 015/023 copy; the Direct3D twin is rbjzj): tick point pairs -> grid line
-    // point pairs across the graph (client size m_iClientSizeH/W = rbixc/rbixd, as in LightningChart.DrawYAxes.joined.cs).
+    // MakeGridLinesFromTickCoordsGDI (the Direct3D counterpart is rbjzj): tick point pairs -> grid line
+    // point pairs across the graph (client size rbixc/rbixd).
 		private PointFloat[] MakeGridLinesFromTickCoordsGDI(PointFloat[] tickPoints, bool isXAxis)
 		{
 			if(tickPoints == null)

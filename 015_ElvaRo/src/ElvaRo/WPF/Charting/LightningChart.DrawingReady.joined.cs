@@ -1,11 +1,6 @@
-// 015 join: 016 LightningChart.6.cs CheckDrawingReady (:177) under the name 015's callers use,
-// IsChartReadyForImageCapture (LanneRen.NET4:482/579/867: 015 SaveToStream's `false == IsChartReadyForImageCapture() || null ==
-// stream` = 016 LightningChart.4:329 `!CheckDrawingReady() || stream == null`), and 016 LightningChart.6.cs:394 MeasureText (D9
-// request; Maps/LanneRen.WPF.Charting.NET4, Nags/LanneRen_NAGS, 023 ViewXY.10 call it) with MeasureTextPX (:374, 021
-// SegmentIndicator calls it). 015 names: HandleChartMessage = OnChartMessage,
-// m_measureString = rbjbe, m_fDPIXCoeff/m_fDPIYCoeff = rbjaj/rbjak (016 LanneRen.10:548 / 015 ElvaRo.WPF.Charting.cs:371 pass them to
-// the legend layout the same way; 015 LanneRen.2:108 sets rbjak = DpiYFactor), font.ToSharedFont() = InternalExtensions.ToSharedFont(font)
-// (the form WpfFont.cs uses).
+// IsChartReadyForImageCapture (SaveToStream tests it), MeasureText (the maps, the nags and ViewXY.10 call it) and
+// MeasureTextPX (SegmentIndicator calls it). Names: rbjbe the text measurer, rbjaj/rbjak the DPI X/Y coefficients
+// (LanneRen.2:108 sets rbjak = DpiYFactor).
 using System.Diagnostics;
 using ElvaRo.RenderingDefinitions;
 

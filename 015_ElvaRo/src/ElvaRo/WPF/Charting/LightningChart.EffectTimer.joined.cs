@@ -1,11 +1,6 @@
-// The effect controller timer that animates the blink highlights, joined from 016 BindableCharting LanneRen.cs:402 CreateEffectControllerTimer
-// and :679 m_effectControllerTimer_Tick (fields 016 LightningChart.Fields m_effectControllerTimer/m_effectStopWatch, created in 016's
-// constructor LanneRen.cs:135/190), in this flavour's names: blink colours m_colorBlinkGradient/m_colorFillBlinkOnMap/
-// m_colorFillBlinkOnHighLowSeries/m_colorBlinkOnSeriesXY/m_colorFillBlinkOnPolarSector = rbiwi/rbiwk/rbiwj/rbiwn/rbiwl (LightningChart.Fields.cs,
-// LanneRen.28:704 = 016 LightningChartContentControl:695), SetupTimer = CreateTimer, m_renderingState = rbizv, DoDrawChart = RestrictView
-// (LightningChart.cs:245, same body as 016 LanneRen.2:468). 016's m_colorFillBlinkOnPolygonSeries is
-// written there and read nowhere in any part: left out. m_cursorStoredByEffectTimer is kept (ViewBase's repeated-move cursor restore reads it,
-// 016 ViewBase:1060 pair). The frame loop (LanneRen.cs:673-679) stops the timer when no blink was drawn.
+// The effect controller timer that animates the blink highlights. Blink colours: rbiwi the gradient, rbiwk map fills,
+// rbiwj high-low series fills, rbiwn XY series, rbiwl polar sectors. m_cursorStoredByEffectTimer is read by ViewBase's
+// repeated-move cursor restore. The frame loop (LanneRen.cs:673-679) stops the timer when no blink was drawn.
 namespace ElvaRo.WPF.Charting
 {
 	using ColorRD = ElvaRo.RenderingDefinitions.ColorRD;
@@ -63,7 +58,7 @@ namespace ElvaRo.WPF.Charting
 			rbiwn = ColorRD.FromArgb(128, rbiwn);
 			rbiwl = ColorRD.FromArgb(128, rbiwl);
 
-			// The cursor in use is kept for ViewBase, which puts it back after two mouse moves at one spot (016 LanneRen.cs:723-730).
+			// The cursor in use is kept for ViewBase, which puts it back after two mouse moves at one spot.
 			if (Cursor != MouseCursors.Default)
 			{
 				m_cursorStoredByEffectTimer = Cursor;

@@ -7,23 +7,21 @@ using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 namespace ElvaRo.WPF.Charting
 {
 	// The creation of the chart's engine (m_rd). InitializeRenderingDevice (LanneRen.8) and LanneRen
-	// call RecreateRenderDevice (016 calls it so too and holds none); LanneRen.8 compares
-	// m_currentDeviceType, GetLastEngineInitResults (LightningChart.5) copies rbjby and
-	// RenderOptionsCommon reads ActiveDeviceType; no copy of the chart declares them. The attempt
-	// follows the MVVM flavour's engineInit (018 LanneRen.5): the candidates in the order the device
-	// type gives, the first whose Initialize returns true is kept, each failed one is disposed, every
+	// call RecreateRenderDevice; LanneRen.8 compares m_currentDeviceType, GetLastEngineInitResults (LightningChart.5)
+	// copies rbjby and RenderOptionsCommon reads ActiveDeviceType. The attempt tries the candidates in the order the
+	// device type gives, the first whose Initialize returns true is kept, each failed one is disposed, every
 	// attempt is recorded, and a RenderDeviceCreateFailed message tells that none could be made. The
 	// engines are the core's: RenderingEngine11 (Direct3D 11, WARP for software) and RenderingEngine9;
 	// whether Direct3D is there is the core's Initialize's answer.
 	public sealed partial class LightningChart
 	{
 		/// <summary>
-		/// Raised when the chart has created its rendering engine (the round views subscribe to it; the delegate stands in
-		/// LightningChart.30; 016's copy of this file raises it the same way).
+		/// Raised when the chart has created its rendering engine (the round views subscribe to it; the delegate is
+		/// declared in LightningChart.30).
 		/// </summary>
 		public event RenderingEngineChangedHandler RenderingEngineChanged;
 
-		// The device type of the engine in m_rd (016's m_deviceTypeCurrent).
+		// The device type of the engine in m_rd.
 		internal RendererDeviceType m_currentDeviceType = RendererDeviceType.None;
 
 		// What the last creation tried and how each attempt ended.
@@ -37,8 +35,8 @@ namespace ElvaRo.WPF.Charting
 			get { return m_currentDeviceType; }
 		}
 
-		// Design mode (016 LightningChart.6:425, rbjoc here: LC.5:157 hands it to the engine options as 016 LanneRen.8:285 does,
-		// the evaluation nag halves its image and the design-time hints show under it): a call from another thread counts too.
+		// Design mode (rbjoc: LC.5:157 hands it to the engine options, the evaluation nag halves its image and the
+		// design-time hints show under it): a call from another thread counts too.
 		internal bool IsDesignMode()
 		{
 			return !Dispatcher.CheckAccess() || System.ComponentModel.DesignerProperties.GetIsInDesignMode(this);
@@ -60,8 +58,8 @@ namespace ElvaRo.WPF.Charting
 			}
 		}
 
-		// Whether the requested device type admits the engine's type (016's IsIncluded over this
-		// flavour's enum): None and the Auto types admit any engine, the others only their own.
+		// Whether the requested device type admits the engine's type: None and the Auto types admit any engine, the
+		// others only their own.
 		internal static bool IsDeviceTypeIncluded(RendererDeviceType requested, RendererDeviceType active)
 		{
 			if (requested == RendererDeviceType.None)
@@ -123,7 +121,7 @@ namespace ElvaRo.WPF.Charting
 				if (inited)
 				{
 					m_rd = engine;
-					// The chart hears the engine's messages (front buffer lost/back, device errors); 023 DisposeRenderingEngines unhooks it.
+					// The chart hears the engine's messages (front buffer lost/back, device errors); DisposeRenderingEngines unhooks it.
 					m_rd.EngineMessage += m_rd_OnEngineMessage;
 					m_currentDeviceType = candidate;
 					m_iRenderEngine = d11 ? 11 : 9;

@@ -4,9 +4,7 @@ using ElvaRo.WPF.Charting.Views.View3D;
 
 namespace ElvaRo.WPF.Charting
 {
-	// Fields of the chart that its files read and write and that none of them declares. The plain
-	// names are those of 016 BindableCharting's chart class (LightningChart.Fields.cs, LanneRen.12.cs,
-	// LightningChart.Node.cs, LanneRen.cs, LanneRenBack.cs), with the same initial values.
+	// Fields of the chart that its files read and write.
 	public sealed partial class LightningChart
 	{
 		internal RenderOptionsCommon m_renderOptions;
@@ -18,82 +16,76 @@ namespace ElvaRo.WPF.Charting
 		internal bool m_bDisposing;
 		private SharpDX.Matrix m_mtxIdentity = SharpDX.Matrix.Identity;
 		internal ScrollBarBase m_activeScrollBar;
-		// Frames are rendered but not presented while set (016 LightningChart.Fields m_bTweakPresentsDisabled; the frame loop reads it).
+		// Frames are rendered but not presented while set (the frame loop reads it).
 		internal bool m_bTweakPresentsDisabled;
 
 		// The 3D view being drawn (m_view3D or m_viewPie3D), set when the active view binds its renderers.
 		internal View3DBase rbiwc;
 
-		// The active view (016's m_activeView), set with the chart type.
+		// The active view, set with the chart type.
 		internal ViewBase rbiwd;
 
 		// Graph margins: left and top beside the declared right and bottom (rbjez, rbjfa).
 		internal int rbjex;
 		internal int rbjey;
 
-		// The text measurer that layout code hands on (016's m_measureString).
+		// The text measurer that layout code hands on.
 		internal MeasureTextHandler rbjbe;
 
-		// The XY legend box layout calculator (016's m_legendBoxLayoutCalculator, created with the chart).
+		// The XY legend box layout calculator, created with the chart.
 		internal taweo rbjct = new taweo();
 
-		// The colour spectrum that spectrum-coloured lines and dots step through (016's chart holds the same).
+		// The colour spectrum that spectrum-coloured lines and dots step through.
 		private static readonly ElvaRo.RenderingDefinitions.ColorRD[] ColorSpectrumArray =
 			new ElvaRo.RenderingDefinitions.ColorRD[] { ElvaRo.RenderingDefinitions.ColorRD.Red, ElvaRo.RenderingDefinitions.ColorRD.Yellow, ElvaRo.RenderingDefinitions.ColorRD.Green, ElvaRo.RenderingDefinitions.ColorRD.Blue, ElvaRo.RenderingDefinitions.ColorRD.Violet };
 
-		// Stencil clear colour (016's m_colorStencilClear) and the blink highlight colour (016's
-		// m_colorBlinkGradient) with its counter, which the blink colouring advances.
+		// Stencil clear colour and the blink highlight colour with its counter, which the blink colouring advances.
 		internal ElvaRo.RenderingDefinitions.ColorRD rbjad = new ElvaRo.RenderingDefinitions.ColorRD(0, 0, 0, 0);
 		internal ElvaRo.RenderingDefinitions.ColorRD rbiwi;
-		// The blink colour of XY series lines and bars (016 m_colorBlinkOnSeriesXY: half-opaque black/white, set beside
-		// the blink gradient; LanneRen.16:718 and LightningChart.13:92 draw blinking series with it).
+		// The blink colour of XY series lines and bars (half-opaque black/white, set beside the blink gradient;
+		// LanneRen.16:718 and LightningChart.13:92 draw blinking series with it).
 		internal ElvaRo.RenderingDefinitions.ColorRD rbiwn;
-		// The blink colour of polar sectors (016 m_colorFillBlinkOnPolarSector; LightningChart.9:328 = 016 LightningChart.18:635).
+		// The blink colour of polar sectors (LightningChart.9:328).
 		internal ElvaRo.RenderingDefinitions.ColorRD rbiwl;
-		// The hint text's font and colour and the rendering-info font (016 m_fontHintText, GCF.LanneRen:79 m_colorHintText,
-		// m_fontRenderType (the colour per instance: the hint pass reads this.rbizl); LanneRen_Legacy_WPF_CS:610-627 = 016 LanneRen.4:712-729, :640-753 = 016 :738-853).
+		// The hint text's font and colour and the rendering-info font (the colour per instance: the hint pass reads this.rbizl).
 		internal global::ElvaRo.RenderingDefinitions.SharedFont rbizk;
 		private ElvaRo.RenderingDefinitions.ColorRD rbizl = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, (int)247, (int)194, 0);
 		internal global::ElvaRo.RenderingDefinitions.SharedFont rbizi;
-		// The GDI engine of the round views' vector/print output (016 Fields:45; RenderingEngineGDI.joined.cs) and the Windows XP flag
-		// that both engines' ResetDevice take (016 m_bIsXP, set in the constructor; 023 LanneRen.cs:829/865 = 016 LightningChart.5:389/425).
+		// The GDI engine of the round views' vector/print output and the Windows XP flag that both engines' ResetDevice
+		// take (set in the constructor).
 		internal ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI m_reGDI;
 		internal bool m_bIsXP;
-		// Whether a bitmap fill was drawn in the frame (016 m_bContainsBitmaps: the bitmap fills and textured rects store their draw
-		// result in it, LC.16:70, LightningChartBase:873, LC.WPF.Charting.2:292/716/872 = 016 LanneRen.18:825, LanneRen.19:555/692/698).
+		// Whether a bitmap fill was drawn in the frame: the bitmap fills and textured rects store their draw result in it.
 		internal bool rbizs;
-		// Events raised while drawing with ChartOptions' raise-after-draw on, delivered after the frame (016 m_qDelegateEventsAfterDraw:
-		// RaiseChartEvent enqueues, the frame loop LanneRen.cs:817 dequeues, LanneRen.WPF.cs:191 locks it for the cursor value).
+		// Events raised while drawing with ChartOptions' raise-after-draw on, delivered after the frame (RaiseChartEvent
+		// enqueues, the frame loop LanneRen.cs:817 dequeues, LanneRen.WPF.cs:191 locks it for the cursor value).
 		internal System.Collections.Generic.Queue<ElvaRo.RenderingDefinitions.DelegateListEntry> rbixr = new System.Collections.Generic.Queue<ElvaRo.RenderingDefinitions.DelegateListEntry>();
 		internal int rbixa;
 
-		// Feature numbers the partial files compare (016 LightningChart.Fields): the function-key mapping
+		// Feature numbers the partial files compare: the function-key mapping
 		// gives F11 -> FeatureNumberViewPie3D, F12 -> FeatureNumberViewSmith, and the 3D passes compare
 		// the first with the engine's DirectX version (11).
 		private const int FeatureNumberViewPie3D = 11;
 		private const int FeatureNumberViewSmith = 12;
-		// FeatureNumberTraderPro: the licence result the frame loop waits 4000 ms on. Declared in no copy; its value is the
-		// literal that 015 ThemeBasics and 017 ChartApplicationPalettes have where 018 LightningChart.34 names it (254, 231, 21).
+		// FeatureNumberTraderPro: the licence result the frame loop waits 4000 ms on; ThemeBasics uses the same literal.
 		private const int FeatureNumberTraderPro = 21;
-		// The error level that the frame loop forces when a licence check fails, which draws the watermark (016
-		// LightningChart.Fields: the Win32 WM_PAINT value).
+		// The error level that the frame loop forces when a licence check fails, which draws the watermark (the Win32
+		// WM_PAINT value).
 		private const int WM_PAINT = 0x000F;
-		// The frame interval used while a licence problem is found (016 GCF.LanneRen.cs:94 m_iLicenseProblemFrameInterval; LanneRen.cs:351 =
-		// 016 LanneRen.3:407, LanneRen.NET4 = 016 LanneRen.5:782). It only slows frames; the licence check stays as it is.
+		// The frame interval used while a licence problem is found. It only slows frames; the licence check stays as it is.
 		private static readonly int m_iRestrictedFrameInterval = 800;
-		// Frame pacing modes: 016 m_eFpsLimitType (set by nothing: Off) and m_iLicenseProblemLimitType (016 GCF.LanneRen.cs:96);
-		// engine-failure notice limit = 016 m_iEngineInitFailCountLimit (GCF.LanneRen.cs:51).
+		// Frame pacing modes (the FPS limit is set by nothing: Off) and the engine-failure notice limit.
 		internal ElvaRo.Common.InternalEnums.FRLimitTypesInt m_frameWaitMode;
 		private static readonly ElvaRo.Common.InternalEnums.FRLimitTypesInt m_restrictedFrameWaitMode = ElvaRo.Common.InternalEnums.FRLimitTypesInt.AsyncTimer;
 		private static readonly int m_iEngineInitFailCountLimit = 10;
-		// Statistics auto-calculation level the point line series read (017/008 read it the same way, declared in no part): Off, no property sets it.
+		// Statistics auto-calculation level the point line series read: Off, no property sets it.
 		internal StatisticsAutoCalculationLevel m_enumStatAutoCalcLevel;
-		// Keyboard-shortcut help wanted in the debug overlay (LanneRen_Legacy DrawDebugInfo = 016 LanneRen.4:747 DrawDebugData's
-		// m_bDebugHelpReq): set by nothing in any part, so the overlay shows the render data, as 016.
+		// Keyboard-shortcut help wanted in the debug overlay (LanneRen_Legacy DrawDebugInfo): set by nothing, so the
+		// overlay shows the render data.
 		internal bool rbjcu;
 
-		// Starts the device-recreate timer; queued on the dispatcher by RestoreOriginalEngine (LanneRen_Legacy) so it starts on the
-		// UI thread (016 LanneRen.4:453 queues the same statements as a lambda).
+		// Starts the device-recreate timer; queued on the dispatcher by RestoreOriginalEngine (LanneRen_Legacy) so it starts
+		// on the UI thread.
 		private void rbkdt()
 		{
 			if (m_deviceRecreateTimer != null)
@@ -101,16 +93,16 @@ namespace ElvaRo.WPF.Charting
 				m_deviceRecreateTimer.Start();
 			}
 		}
-		// Win32 constants that LanneRen.5/LanneRen.7/LightningChart.WPF.Charting.2 name (window messages and a SetWindowPos flag;
-		// values per the Windows SDK, as 016 LightningChart.Fields declares them).
+		// Win32 constants that LanneRen.5/LanneRen.7/LightningChart.WPF.Charting.2 name (window messages and a SetWindowPos
+		// flag; values per the Windows SDK).
 		private const int WM_DISPLAYCHANGE = 0x007E;
 		private const int WM_NCMOUSEMOVE = 0x00A0;
 		private const int SWP_HIDEWINDOW = 0x0080;
 
-		// The blink fill of map regions and its colour (016's m_fillBlinkOnMap, m_colorFillBlinkOnMap).
+		// The blink fill of map regions and its colour.
 		internal Fill rbiww;
-		// The highlight fills of polygon series and polar sectors (016's m_fillBlinkOnPolygon, m_fillBlinkOnPolarSector:
-		// LightningChart.13:83-178 = 016 LightningChart.19:429-440, LightningChart.9:328-372 the polar sector pass).
+		// The highlight fills of polygon series and polar sectors (LightningChart.13:83-178, and LightningChart.9:328-372 the
+		// polar sector pass).
 		internal Fill rbiwy;
 		internal Fill rbiwx;
 		internal ElvaRo.RenderingDefinitions.ColorRD rbiwk;
@@ -121,48 +113,43 @@ namespace ElvaRo.WPF.Charting
 		// Left edge of the graph area, set from the left margin (rbjex).
 		internal int rbixo;
 
-		// Stencil of the graph area that series clip to (016's m_ddFillChartStencil).
+		// Stencil of the graph area that series clip to.
 		internal DrawData rbjem;
-		// 016's m_ddFillWholeArea (the white client-area rectangle the frame loop builds), m_ddBGRoundStencil
-		// (the round views' background sector stencil, rebuilt by RenderCachedShape) and m_ddDrawTestPattern;
-		// the chart's Dispose frees all four (016 LanneRen.6 order).
+		// The white client-area rectangle the frame loop builds, the round views' background sector stencil (rebuilt by
+		// RenderCachedShape) and the test pattern; the chart's Dispose frees them.
 		internal DrawData m_ddFillWholeArea;
 		internal DrawData rbjdx;
 		internal DrawData rbiwo;
 
-		// The rendering device state (016 m_deviceState) and the frame state with its lock (016
-		// m_renderingState, m_renderingStateLock); the enums are 016's, in the same order.
+		// The rendering device state and the frame state with its lock.
 		internal enum RenderingState { DrawingEnabled, DrawingDisabled, DrawingDisabledByResize, Drawing };
 		internal enum DeviceState { DeviceNotCreated, DeviceAvailable, DeviceAvailableOccluded, DeviceNotAvailableDrawError, DeviceNotAvailableWaitingCreationOnTimer, DeviceNotAvailableSessionValid, DeviceNotAvailableSessionInvalid }
 		internal DeviceState rbjac = DeviceState.DeviceNotCreated;
 		internal RenderingState rbizv = RenderingState.DrawingEnabled;
 		internal readonly object rbizw = new object();
-		// The cached title position (016 m_titlePosition; null when it must be worked out again) and
-		// the page settings of a vector print (016 m_pageSettingsForVectorPrint).
+		// The cached title position (null when it must be worked out again) and the page settings of a vector print.
 		internal ChartTitlePosition rbiyg;
 		internal System.Drawing.Printing.PageSettings rbiwt;
 
 		// The GDI render target being drawn (set with the GDI engine m_rdGDI) and its destination.
 		internal global::ElvaRo.RenderingEngines.Gdi.DeviceContext rbjfw;
 		internal ElvaRo.Common.InternalEnums.Destination rbiwq;
-		// Annotations drawn in the current frame, their batched texts (016 names), and the engine in use: 9 (RenderingEngine9), 11 (RenderingEngine11), -1 none.
+		// Annotations drawn in the current frame, their batched texts, and the engine in use: 9 (RenderingEngine9), 11 (RenderingEngine11), -1 none.
 		internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listDrawedAnnotations = new System.Collections.Generic.List<Annotations.AnnotationXY>();
 		internal System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listTextsDrawAnnotationsXY = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 		internal int m_iRenderEngine = -1;
 
 		// The clamp range for line end coordinates before they go to the engine: the GDI device's values
-		// (RenderDeviceGDIPlus MIN_/MAX_COORDINATE_ON_CLIP; 016's chart declares the same pair).
+		// (RenderDeviceGDIPlus MIN_/MAX_COORDINATE_ON_CLIP).
 		private const float MIN_COORDINATE_ON_CLIP = -1000000.0f;
 		private const float MAX_COORDINATE_ON_CLIP = 1000000.0f;
 
-		// The map's "powered by" footer annotation and the links that a click on it opens (016 names; the
-		// footer draw fills both, and stays away while the annotation is null).
+		// The map's "powered by" footer annotation and the links that a click on it opens (the footer draw fills both, and
+		// stays away while the annotation is null).
 		internal Annotations.AnnotationXY m_annotationMapPowered;
 		internal System.Collections.Generic.List<string> m_listMapPoweredLinks = new System.Collections.Generic.List<string>();
 
-		// The map's labels and city shapes of the current frame, parallel lists filled and cleared together
-		// (016 m_listMapItemNames, m_listMapItemNameRectangles, m_listMapItemNameRectangleAngles, m_listMapItemNameShadows,
-		// m_listMapItemNameRectangleLayers, m_listCityShapeDrawData, m_listMapItemTitles).
+		// The map's labels and city shapes of the current frame, parallel lists filled and cleared together.
 		internal System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rbjee = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 		internal System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.RectangleRD> rbjef = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.RectangleRD>();
 		internal System.Collections.Generic.List<double> rbjeg = new System.Collections.Generic.List<double>();
@@ -174,19 +161,16 @@ namespace ElvaRo.WPF.Charting
 		// The common properties of the multi-series (block) rendering, rebuilt when the series count changes.
 		internal ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties rbjft;
 
-		// The chart's scroll bars (016's m_listHorizontalScrollBars/m_listVerticalScrollBars), and the
-		// axis indices of each segment, rebuilt with the axis layout (016's m_dictAxisSegments).
+		// The chart's scroll bars, and the axis indices of each segment, rebuilt with the axis layout.
 		internal HorizontalScrollBarList m_listHorizontalScrollBars = new HorizontalScrollBarList();
 		internal VerticalScrollBarList m_listVerticalScrollBars = new VerticalScrollBarList();
 		internal System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>> rbjev = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>>();
 
-		// Heights of the visible X axes in layout order (016's m_listXAxisHeight) and the extra bottom
-		// margin that the axis layout collects from them.
+		// Heights of the visible X axes in layout order and the extra bottom margin that the axis layout collects from them.
 		internal System.Collections.Generic.List<float> rbjfc = new System.Collections.Generic.List<float>();
 		internal float rbjfm;
 
-		// The frame loop's starts (016's DrawChart/DrawChartDelayed/DrawChartFromDealayedSystem): the
-		// timer of a frame put off to its interval (016's m_tDrawTimer), the queued-frame guard and
+		// The frame loop's starts: the timer of a frame put off to its interval, the queued-frame guard and
 		// priority, and the delegate that thread-safe updates invoke on the dispatcher.
 		private System.Windows.Threading.DispatcherTimer rbiwa;
 		internal bool m_bInDelayedDraw;
@@ -195,12 +179,12 @@ namespace ElvaRo.WPF.Charting
 
 		internal delegate void NoArgumentEventHandler(object sender, System.EventArgs e);
 
-		// The paged Y solver the cursor tracking and marker passes take from a series (016 LightningChart.46).
+		// The paged Y solver the cursor tracking and marker passes take from a series.
 		internal delegate LineSeriesCoordinateSolveResult SolveYCoordAtXCoordDelegate(float x, int pageIndex, int resolvePage = -1);
 
 		// The frame loop's state (UpdateChartNow): the device state of the chart, the XY view's render
-		// state, the render lock (016's m_spinLockAllowRendering), the lock of the state, the frame
-		// timing. No other copy declares them. (016's begin/end-update count and export flag are m_iUpdateCount / m_bRenderingViaDC.)
+		// state, the render lock, the lock of the state, the frame timing. The begin/end-update count and
+		// the export flag are m_iUpdateCount / m_bRenderingViaDC.
 		internal enum ChartStatus { Null, Running, DeviceLost, DeviceResetPending, DeviceReset, RecreatePending, Disposed }
 		internal enum ViewXYRenderState { Idle, Rendering, Suspended, Stopped }
 		internal ChartStatus m_status = ChartStatus.Null;
@@ -208,10 +192,10 @@ namespace ElvaRo.WPF.Charting
 		internal System.Threading.SpinLock m_lockRender = new System.Threading.SpinLock(false);
 		internal readonly object m_renderStateLock = new object();
 		internal System.Diagnostics.Stopwatch m_swMeasureRenderTime = new System.Diagnostics.Stopwatch();
-		// The XY GDI pass's device context, rebuilt when the destination or file changes (016 m_dcGDI).
+		// The XY GDI pass's device context, rebuilt when the destination or file changes.
 		internal global::ElvaRo.RenderingEngines.Gdi.DeviceContext m_viewXYGDIRenderer;
 
-		// The update type of the render options; Sync without them (016's CurrentChartUpdateType).
+		// The update type of the render options; Sync without them.
 		private ChartUpdateTypes GetUpdateType()
 		{
 			if (m_renderOptions == null)
@@ -220,8 +204,7 @@ namespace ElvaRo.WPF.Charting
 		}
 
 		/// <summary>
-		/// A chart position in screen coordinates, truncated to whole pixels (016 LightningChart.4, the
-		/// chart manager's drag between charts).
+		/// A chart position in screen coordinates, truncated to whole pixels (the chart manager's drag between charts).
 		/// </summary>
 		internal PointFloatXY PositionToScreen(PointFloatXY position)
 		{
@@ -239,7 +222,7 @@ namespace ElvaRo.WPF.Charting
 		}
 
 		/// <summary>
-		/// Sets the control's cursor when it differs from the current one (016 LightningChart.4).
+		/// Sets the control's cursor when it differs from the current one.
 		/// </summary>
 		internal void SetCursor(System.Windows.Input.Cursor cursor)
 		{
@@ -259,11 +242,11 @@ namespace ElvaRo.WPF.Charting
 
 		/// <summary>
 		/// The chart's rectangle on the print page for vector (GDI/SVG) printing; drawing is offset by its position
-		/// (016 Fields m_rectForVectorPrint; the printer sets it, the client size is taken from it).
+		/// (the printer sets it, the client size is taken from it).
 		/// </summary>
 		internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rectForVectorPrint;
 
-		/// <summary> The canvas the engine-error notice is put on (016 Fields m_canvas; set by no file here, as in 016). </summary>
+		/// <summary> The canvas the engine-error notice is put on (nothing sets it). </summary>
 		internal System.Windows.Controls.Canvas m_canvas;
 
 		// CollectVisibleAnnotations (LightningChart.5) sorts the visible XY annotations into these two lists: behind the axes, and
@@ -275,7 +258,7 @@ namespace ElvaRo.WPF.Charting
 		internal System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.RectangleRD> rbjeo = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.RectangleRD>();
 
 		/// <summary>
-		/// The keyboard modifiers held now, as the chart's own flags (016 BindableCharting's GetModifierKeys).
+		/// The keyboard modifiers held now, as the chart's own flags.
 		/// </summary>
 		internal ElvaRo.Common.InternalEnums.ModKeys GetModifierKeys()
 		{
@@ -283,8 +266,8 @@ namespace ElvaRo.WPF.Charting
 		}
 
 		/// <summary>
-		/// Replaces the timer with a new dispatcher timer that calls the handler every intervalInMs
-		/// (016's SetupTimer); the old one is stopped. The caller starts it.
+		/// Replaces the timer with a new dispatcher timer that calls the handler every intervalInMs;
+		/// the old one is stopped. The caller starts it.
 		/// </summary>
 		private void CreateTimer(ref System.Windows.Threading.DispatcherTimer timer, NoArgumentEventHandler handler, int intervalInMs, bool runOnce)
 		{
@@ -297,7 +280,7 @@ namespace ElvaRo.WPF.Charting
 
 		/// <summary>
 		/// Points the text measurer at the active engine, or at the GDI engine when one is given; with
-		/// neither, the measurer is cleared (016 BindableCharting's UpdateEngineDelegates).
+		/// neither, the measurer is cleared.
 		/// </summary>
 		internal void rbjid(global::ElvaRo.RenderingEngines.Gdi.RenderDeviceGDIPlus gdi)
 		{

@@ -1,15 +1,12 @@
-// RenderFinalObjectsForView3D, joined from 016 BindableCharting LanneRen.8.cs:844 (the 3D pass's overlay objects, drawn after the scene; the
-// frame loop draws them in its second pass when the first used OIT blending), in this flavour's names by the 016 line pairs LanneRenBack.cs:483-525 =
-// LightningChart.WPF.Charting.cs:398-437 and LanneRen.3.cs:756-772 = LanneRen.cs:687-706: m_rectClipWithMarginsForView3D/m_rectOrigViewPortForView3D/
-// m_listSeriesTitlesForView3D/m_listAxisBtdisForView3D/m_legendBoxRenderingSpecsForView3D = rbjdr/rbjds/rbjdt/rbjdu/rbjdv, UpdateAspectRatio =
-// CalcCameraProjectionScaling, DrawMarginEdge = RenderMarginBorder(m_rd, false) (as the pie/polar/Smith passes end), m_bMouseIsOver = rbjdj,
-// m_d2UserInteractiveDeviceEventCoord = rjped, RenderDataCursor = UpdateDataCursor. DrawLegendBox3D (016 LanneRen.9:31) has no copy in this
-// flavour's generation: the call stays as 016 writes it.
+// RenderFinalObjectsForView3D: the 3D pass's overlay objects, drawn after the scene; the frame loop draws them in its
+// second pass when the first used OIT blending. Names: rbjdr/rbjds/rbjdt/rbjdu/rbjdv the clip rectangle with margins,
+// the original viewport, the series titles, the axis texts and the legend box layout of the 3D view, rbjdj the
+// mouse-over flag, rjped the device event coordinate.
 namespace ElvaRo.WPF.Charting
 {
 	public sealed partial class LightningChart
 	{
-		// The 3D legend box layout kept by the 3D pass for the overlay objects (016 m_legendBoxRenderingSpecsForView3D).
+		// The 3D legend box layout kept by the 3D pass for the overlay objects.
 		internal global::LegendBox3DLayout rbjdv;
 
 		void RenderFinalObjectsForView3D()

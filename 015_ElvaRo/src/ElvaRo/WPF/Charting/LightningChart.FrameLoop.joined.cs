@@ -1,26 +1,10 @@
-// Members the frame loop (LanneRen.cs UpdateChartNow / RenderFrameLocked) calls and no 015/023 file declares, joined from 016
-// BindableCharting's frame loop (LanneRen.3 DrawChartMain / FinishDrawChartMain) by its line pairs:
-// GetFramesPerSecond_PostRender = 016 RefreshAutoFitTimerStatusForViewXY (LightningChart.6:80; FinishDrawChartMain's last call, LanneRen.cs:83),
-// m_chartCountDownTimeRedErrorTimer / OnCountDownTimeRedErrorTimerTimerTick = 016 m_timerErrorPending / m_timerErrorPending_Tick
-// (LanneRen.3:958, LightningChart.6:108), m_iOutputFrameCount = 016 m_lFrameCount (LanneRen.3:1047), m_bConstructorRunning = 016's
-// flag of the same name (LanneRen.cs:88-90; read at LanneRen.cs:65 in 016 LanneRen.3:90's slot). DispatcherBarrier holds the
-// end-of-frame dispatcher sync that 016 LanneRen.3:941-947 writes as a lambda over a ManualResetEvent.
-// ConfigureChartDPIAfterRenderingIfNeeded = 016 CheckGDIEngine (LanneRen.2:34; called at LanneRen.3:359/1036 = LanneRen.cs:311/946) and
-// GenEngineInitSettings = 016's (LanneRen.8:276). CreateWpfImageAndSetControlContent = 016 LightningChart.WpfImage.cs (the Bindable team's,
-// written from its callers; 023 ResizeRenderingEngines calls it as rjqhl, the only size-change path = 016 ResizeOnDrawChartMain): the frames
-// reach the screen through the D3DImage m_presentationTarget (= 016 m_d3dImageWPF; LanneRen.cs:431 = 016 LanneRen.3:511) in an Image on
-// m_canvas, the control's Content. The frame loop's resize (LanneRen.cs:198/441) and client stencil (:495) are 023 LanneRen.cs's
-// ResizeRenderingEngines / DrawBackgroundRectangle (= 016 ResizeOnDrawChartMain / CreateChartFillStencil, same bodies).
-// ConfigureChartDPIBeforeRenderingIfNeeded = 016 CheckRenderingCondition (LanneRen.2:214; LanneRen.3:88 = LanneRen.cs:60) with its
-// m_swRenderingGap / m_bIsRenderGapWarningEmitted / m_iMaxRenderingGap (016 Fields, GCF.LanneRen.cs:119); 016's public BeginUpdate count
-// m_iBeginEndUpdateCountPublic = m_iUpdateCount here (BeginUpdate raises only that count in this flavour).
-// m_rd_OnEngineMessage = 016's (LanneRen.cs:563; 023 DisposeRenderingEngines unhooks it from the engine's EngineMessage as 016 DisposeDevices
-// does; no 016/017/018 line subscribes it, so LightningChart.Engine.cs hooks it where the engine is taken): m_deviceState DeviceAvailable /
-// DeviceNotAvailableSessionInvalid = ChartStatus.Running / Disposed, m_timerRenderDeviceRecreater = m_deviceRecreateTimer.
-// This flavour's names: AutoYFit.m_timerAutoFit = m_timer (023 ConstraintsViewXY.cs), HandleChartMessage = OnChartMessage, m_bUseGDI =
-// m_bDrawingContextUsedInRendering (LanneRen.cs:184/302 = 016 LanneRen.3:224/352), m_activeView = rbiwd, m_renderingState = rbizv,
-// FreeDeviceRecreateDirectXObjects = ReleaseDrawResources, FreeAllDrawData = 023 FreeDrawData (LanneRen.cs, the same body),
-// UpdateEngineDelegates = rbjid, RestoreRenderingProperties = UpdateMarginsLayout (LanneRen.2), m_bIsDPIAware = rbjah.
+// Members the frame loop (LanneRen.cs UpdateChartNow / RenderFrameLocked) calls. DispatcherBarrier holds the
+// end-of-frame dispatcher sync. CreateWpfImageAndSetControlContent (ResizeRenderingEngines calls it as rjqhl, the
+// only size-change path): the frames reach the screen through the D3DImage m_presentationTarget in an Image on
+// m_canvas, the control's Content. ConfigureChartDPIBeforeRenderingIfNeeded keeps m_swRenderingGap /
+// m_bIsRenderGapWarningEmitted / m_iMaxRenderingGap; BeginUpdate raises only m_iUpdateCount. m_rd_OnEngineMessage
+// is hooked where the engine is taken and unhooked by DisposeRenderingEngines. Names: rbiwd the active view, rbizv
+// the rendering state, rbjid updates the engine delegates, rbjah tells whether the process is DPI aware.
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting

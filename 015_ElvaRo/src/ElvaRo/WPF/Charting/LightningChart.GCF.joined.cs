@@ -1,12 +1,9 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/GCF.LanneRen.cs:108/125-131 (the same generation's chart fields): the deployment-key
-// storage that 015 LightningChart.5.cs SetDeploymentKey/HasDeploymentKeyChanges and LightningChart.cs StartLicenseCheck read and
-// write (declared in no 015/023 file). rbjbp is the 015 name of 016 m_iSetDeploymentKeyCount (SetDeploymentKey raises it on a
-// real change, HasDeploymentKeyChanges = 016 IsDeploymentKeyChanged tests it). Storage only: the key is still validated by
-// LicenseChecker.IsDeployable in SetDeploymentKey and by LicenseChecker.Validate in StartLicenseCheck.
-// Also the engine-error notice state LanneRen.2.cs UpdateEngineErrorNotice reads (= 016 LightningChart.cs CheckVisualErrorReport,
-// line for line): rbivx = 016 m_iEngineInitFailCount (LightningChart.Fields.cs:154; 016 sets it nowhere either), rbivy = 016
-// m_strEngineErrorMsg (GCF.LanneRen.cs:54, its twin literal); rbivz = 016 m_strLimitedFrameRate (GCF.LanneRen.cs:58, twin literal; LightningChart.cs
-// DrawError appends it where 016 LanneRen.2:713 does).
+// The deployment-key storage that SetDeploymentKey/HasDeploymentKeyChanges and StartLicenseCheck read and write.
+// rbjbp counts the key changes (SetDeploymentKey raises it on a real change, HasDeploymentKeyChanges tests it).
+// Storage only: the key is still validated by LicenseChecker.IsDeployable in SetDeploymentKey and by
+// LicenseChecker.Validate in StartLicenseCheck.
+// Also the engine-error notice state that LanneRen.2.cs UpdateEngineErrorNotice reads: rbivx the engine init fail
+// count (nothing sets it), rbivy the engine error message, rbivz the limited frame rate text (DrawError appends it).
 namespace ElvaRo.WPF.Charting
 {
     public sealed partial class LightningChart

@@ -1,6 +1,5 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.HitPointVisible.cs (written there from its callers, the joined
-// PointLineSeries3D hit tests; declared in no other part), on this flavour's names: the chart's copy of the view's clip setting
-// is rbjdq (LightningChart.WPF.Charting.cs sets it from m_view3D.m_bClipDrawingOnAxesRange before the 3D pass). With drawing
+// The PointLineSeries3D hit tests call it. The chart's copy of the view's clip setting is rbjdq (set from
+// m_view3D.m_bClipDrawingOnAxesRange before the 3D pass). With drawing
 // clipped to the axes range, only the box of the view's dimensions centred at the origin is drawn, so a world point outside
 // it is not hit.
 using System;

@@ -1,8 +1,6 @@
-// LightningChart.IntensityGDI: joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart5NET.FileFormatVersion1.cs (the 016_ElvaRo
-// flavour's DrawIntensitySeriesGDI, which 016 LanneRen.25/LightningChart.31 call where 015 LanneRen.25 and LightningChart.26 call it);
-// 015 holds no copy. This flavour's names: client size rbixd/rbixc, device context rbjfw, the GPU intensity pass rbjxa (= 016
-// DrawIntensitySeries, same 7 leading parameters). The SVG branch uses SvgGraphics.DrawImage(image, dest, source, unit), the core's
-// only overload taking a source rectangle (016's three-argument DrawBitmap is declared nowhere).
+// DrawIntensitySeriesGDI, called from LanneRen.25 and LightningChart.26. Names: client size rbixd/rbixc, device context
+// rbjfw, the GPU intensity pass rbjxa (same 7 leading parameters). The SVG branch uses
+// SvgGraphics.DrawImage(image, dest, source, unit), the core's only overload taking a source rectangle.
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.Common.InternalExtensions;

@@ -1,7 +1,6 @@
-// LightningChart.LegendScaleDX: joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.LegendBox.cs (DrawWireframeLegendBoxVertical,
-// MakeWireframeLegendBoxVerticalScale) and LightningChart.3.cs (the vertical-scale wireframe/dot draw-data builders), the 016_ElvaRo flavour's
-// copies: the surface legend's vertical wireframe preview of the DirectX page, which 015 LanneRen.4 rbjjm calls as rbjjs at 016
-// LightningChart.WPF.ChartingBindable.NET4:171/288 (same 10 arguments); 015 holds no copy (its GDI twin is LightningChart.LegendScaleGDI.joined.cs).
+// DrawWireframeLegendBoxVertical and MakeWireframeLegendBoxVerticalScale with the vertical-scale wireframe/dot
+// draw-data builders: the surface legend's vertical wireframe preview of the DirectX page, which LanneRen.4 rbjjm
+// calls as rbjjs (its GDI counterpart is LightningChart.LegendScaleGDI.joined.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;

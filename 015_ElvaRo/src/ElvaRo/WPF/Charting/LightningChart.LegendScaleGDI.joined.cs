@@ -1,5 +1,4 @@
-// LightningChart.LegendScaleGDI: joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.44.cs (the 016_ElvaRo flavour's copy):
-// the horizontal legend-scale wireframe and fill pass of the GDI page; 015's own copy (LanneRen.32.cs), a rewrite on types no file declares, stays out.
+// The horizontal legend-scale wireframe and fill pass of the GDI page.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,13 +1,8 @@
-// The chart's control lifecycle handlers, joined from 016 BindableCharting where 016 declares and subscribes them (016 LanneRen.cs
-// constructor :108-110/:188-235; 023 LanneRen.cs Dispose(bool) unhooks the same handlers in 016 LightningChart.5:104-138's order, and no
-// 015/023 file declared or subscribed them): LanneRen_Initialized (016 LanneRen.cs:498), ControlLoadedWPF (016 LightningChart.Engine.cs:43,
-// the Bindable team's join of 017/018's Loaded handler), OnKeyDown/OnKeyUp (016 LightningChart.4:917/983), LanneRen_MouseWheel (016
-// LanneRen.6:27), the preview keyboard handlers (016 LightningChart.PreviewKeys.cs, the Bindable team's join of 017's) and the chart
-// counters (016 LightningChart.ChartCounts.cs / GCF.LanneRen.cs:102-106; 023's Dispose calls the count update through the type, so it is
-// static here, as this flavour's TotalChartCountChanged event is). This flavour's names: m_bDeviceCreatePending = m_bUpdateRenderOptions
-// (LanneRen.cs:93), RequestRenderingWpf = RequestInvalidate, m_drawRoundGsdi/m_drawRoundGraphRect/GetMarginsRectNonDPI = rblum/rbluo/
-// GetMarginsRectangle (LanneRen.15:234, LC.10:386), scroll bar KeyStateChanged = ScrollBarBase.HandleKey (key, event type, modifiers),
-// ScrollBarState.ScrollingWithWheel = m_changedByUser == ChangedByUser.wheelScrolled, ChildPropertyChanged = IChartNodeInt.OnPropertyChanged.
+// The chart's control lifecycle handlers: LanneRen_Initialized, ControlLoadedWPF, OnKeyDown/OnKeyUp,
+// LanneRen_MouseWheel, the preview keyboard handlers and the chart counters (Dispose calls the count update
+// through the type, so it is static here, as TotalChartCountChanged is). Dispose(bool) unhooks the same handlers.
+// Names: m_bUpdateRenderOptions the device-create-pending flag, rblum/rbluo the round graph rectangles,
+// GetMarginsRectangle (LanneRen.15:234, LC.10:386), ScrollBarBase.HandleKey (key, event type, modifiers).
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -18,10 +13,10 @@ namespace ElvaRo.WPF.Charting
 {
     public sealed partial class LightningChart
     {
-        // The last mouse event the chart took (016 LightningChart.Fields m_eLastMouseEvent; 023 OnMouseDown/OnMouseUp set it as 016 LanneRen.6 does).
+        // The last mouse event the chart took (OnMouseDown/OnMouseUp set it).
         internal global::ElvaRo.Common.InternalEnums.EnumLastMouseEvent m_eLastMouseEvent;
 
-        // The cursor the blink timer kept (016 LightningChart.Fields; Dispose clears it).
+        // The cursor the blink timer kept (Dispose clears it).
         internal System.Windows.Input.Cursor m_cursorStoredByEffectTimer;
 
         private static int m_iDisposedChartsCount = 0;
@@ -60,10 +55,10 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
-        // The chart's number: the total count when it was created (016 m_iID; ExceptionInfo reports it as chart.id).
+        // The chart's number: the total count when it was created (ExceptionInfo reports it as chart.id).
         internal int id;
 
-        // The constructor's part of 016 LanneRen.cs: the count and the handler subscriptions.
+        // The constructor's part: the count and the handler subscriptions.
         private void SubscribeLifecycleHandlers()
         {
             id = m_iTotalChartCount;
@@ -83,15 +78,13 @@ namespace ElvaRo.WPF.Charting
             this.PreviewKeyUp += new System.Windows.Input.KeyEventHandler(this.LanneRen_PreviewKeyUp);
         }
 
-        // The device recreation timer (016 m_timerRenderDeviceRecreater): the frame loop starts it while the status is RecreatePending.
+        // The device recreation timer: the frame loop starts it while the status is RecreatePending.
         internal System.Windows.Threading.DispatcherTimer m_deviceRecreateTimer;
 
         /// <summary>
-        /// The device recreation timer's tick (016 LightningChart.6:137 m_timerRenderDeviceRecreater_Tick): the recreation itself runs on
-        /// the UI thread here. 016's device states in this flavour's ChartStatus, by the frame loop pairs (LanneRen.cs:34-38/329/391-392 =
-        /// 016 LanneRen.3:60-68/387/457-458): DeviceNotAvailableWaitingCreationOnTimer = RecreatePending, DeviceNotAvailableSessionInvalid =
-        /// Disposed (016's DeviceNotAvailableSessionValid has no member here); m_bDeviceCreatePending = m_bUpdateRenderOptions, DisposeDevices =
-        /// DisposeRenderingEngines (023 LanneRen.cs).
+        /// The device recreation timer's tick: the recreation itself runs on the UI thread here. The device states are
+        /// ChartStatus values (LanneRen.cs:34-38/329/391-392): RecreatePending waits for the timer, Disposed means the
+        /// session is invalid.
         /// </summary>
         private void OnDeviceRecreateTimerTick(object sender, System.EventArgs e)
         {
@@ -122,10 +115,9 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
-        // FreeScrollBarDrawData / FreeAllFillDrawData (016 LightningChart.WpfImage.cs, the Bindable team's from FreeAllDrawData's calls; 023
-        // LanneRen.cs FreeDrawData calls them as rjprx/rjpry after rjpox = FreeViewsDrawData, 016 LightningChart.5:549-551 order): the chart's scroll
-        // bars' draw data (ScrollBarBase.ReleaseRenderResources = 016 ScrollBarBase.FreeDrawData) and the chart-held fills' (m_fillBackground and the
-        // blink fills rbiww/rbiwx/rbiwy = 016 m_fillBlinkOnMap/m_fillBlinkOnPolarSector/m_fillBlinkOnPolygon).
+        // FreeScrollBarDrawData / FreeAllFillDrawData (FreeDrawData calls them as rjprx/rjpry after rjpox = FreeViewsDrawData):
+        // the chart's scroll bars' draw data (ScrollBarBase.ReleaseRenderResources) and the chart-held fills' (m_fillBackground
+        // and the blink fills rbiww/rbiwx/rbiwy of maps, polar sectors and polygons).
         internal void FreeScrollBarDrawData()
         {
             if (m_listHorizontalScrollBars != null)
@@ -156,9 +148,9 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
-        // SizeChangedInt (016 LightningChart.5:450): the pending-resize flag and the active view's size. LanneRen.2:133
-        // UpdateRenderingLayout and LanneRen.NET4's WPF_RenderEngineResizeInternal call it as rbjnb. m_bResizePending = m_bResized (LanneRen.cs:104
-        // = 016 LanneRen.3:129), m_iResizeWidth/Height = rbixe/rbixf, m_activeView = rbiwd, ViewBase.SizeChanged = SetViewSize (same body).
+        // SizeChangedInt: the pending-resize flag and the active view's size. LanneRen.2:133 UpdateRenderingLayout and
+        // LanneRen.NET4's WPF_RenderEngineResizeInternal call it as rbjnb. Names: m_bResized the pending-resize flag,
+        // rbixe/rbixf the resize width/height, rbiwd the active view.
         private void rbjnb()
         {
             m_bResized = true;
@@ -335,15 +327,14 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
-        // Whether the pointer left the chart since it last entered, and the button states then (016 LightningChart.Fields
-        // m_mouseEventArgsAtLeave / m_mouseStateAtLeave; the latter is recorded in OnMouseLeave, as in 016).
+        // Whether the pointer left the chart since it last entered, and the button states then (the latter is recorded in
+        // OnMouseLeave).
         internal bool m_mouseEventArgsAtLeave;
         internal ElvaRo.WPF.Charting.Views.DeviceButtonStates m_mouseStateAtLeave;
 
-        // 016 LanneRen.6:82-146 (ResetMouseState, LanneRen_MouseLeave, OnMouseLeave, LanneRen_MouseEnter): m_bIsMouseDown/m_bMouseDoubleClicked/
-        // m_d2LastUserInteractiveObjectMovePos = 023's rjpkv/rjpkw/rjpcu (023 OnMouseDown/OnMouseDoubleClick/OnMouseMove pairs), m_activeView =
-        // rbiwd, ResetInteractedObjectState = ViewBase.ResetUserInteraction (same body), DrawChart = UpdateChartNow (016 DrawChartMain, same
-        // opening), m_bMouseIsOver = rbjdj, InteractiveDeviceButtonState/IsAnyButtonDown = Views.DeviceButtonStates/IsAnyButtonPressed.
+        // ResetMouseState, LanneRen_MouseLeave, OnMouseLeave, LanneRen_MouseEnter. Names: rjpkv/rjpkw/rjpcu the mouse-down and
+        // double-click flags and the last move position (OnMouseDown/OnMouseDoubleClick/OnMouseMove), rbiwd the active view,
+        // rbjdj the mouse-over flag.
         private void ResetMouseState()
         {
             rjpkv = false;

@@ -1,16 +1,10 @@
-// The chart's touch manipulation handlers, joined from 016 BindableCharting LanneRen.30.cs:107-420 (OnManipulationInertiaStarting, subscribed
-// in 016's constructor with IsManipulationEnabled, and the OnManipulationDelta override) and the Bindable team's LightningChart.Manipulation.cs
-// (UpdateManipulationPoints / UpdateManipulationStartPoint, their join of 018 LanneRen.34). No 015/023 file holds them, while LanneRen.8's touch
-// helpers (this flavour's twins of 016 LightningChartWPF's, same shapes) were called by nothing: PanOnViewXY/PanOnView3D/PanViewRoundBase/
-// ZoomViewXY/GetActualPoint/GetZoomAndPanEnableFromZoomPanOptions = HandleTouchPanXY/HandleTouchPan3D/HandleTouchPanRound/HandleTouchPinchXY/
-// GetTouchPosition/GetMultiTouchOptions. Names: m_bManipulationInertia/m_bManipulationHandled = 023's rjpkt/rjpks (023 OnMouseMove consumes
-// them as 016 LanneRen.6:186 does), m_translationSum = m_touchPanOffset, m_aCurrentPoints/m_aLastZoomPoints = m_currentTouchPoints/
-// m_previousTouchPoints, m_bStartPanning = m_bTouchPanStartPending, m_fTouchMoveX/Y = m_fTouchCenterX/Y, m_fTouchDownX/Y = m_fTouchPanStartX/Y,
-// m_fDPIXCoeff/Y = rbjaj/rbjak, m_iBeginEndUpdateCount/m_renderingStateLock = m_iUpdateCount/m_updateLock (LanneRen.8:921 pair), HandleChartMessage
-// = OnChartMessage, ChildPropertyChanged = IChartNodeInt.OnPropertyChanged, View3DBase.Zoom = ZoomCameraDistance (same body), ViewRoundBase
-// ZoomPanState = ZoomPanStateInternal (Idle = None), MathRoutines.DistanceOfPoints / sqrt of DistanceSquareTo = PointFloat.DistanceTo.
-// The gesture start (OnManipulationStarting/Started) is joined from 017 LanneRen.38 (below); it restarts the update-interval stopwatch, which
-// 016 creates unstarted and otherwise restarts only after an applied update.
+// The chart's touch manipulation handlers: OnManipulationInertiaStarting (subscribed with IsManipulationEnabled), the
+// OnManipulationDelta override, UpdateManipulationPoints / UpdateManipulationStartPoint and the gesture start below.
+// They use LanneRen.8's touch helpers HandleTouchPanXY/HandleTouchPan3D/HandleTouchPanRound/HandleTouchPinchXY/
+// GetTouchPosition/GetMultiTouchOptions. Names: rjpkt/rjpks the inertia and handled flags (OnMouseMove consumes them),
+// m_touchPanOffset the translation sum, m_currentTouchPoints/m_previousTouchPoints, m_bTouchPanStartPending,
+// m_fTouchCenterX/Y, m_fTouchPanStartX/Y, rbjaj/rbjak the DPI coefficients, m_iUpdateCount/m_updateLock.
+// The gesture start restarts the update-interval stopwatch, which is otherwise restarted only after an applied update.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -32,19 +26,16 @@ namespace ElvaRo.WPF.Charting
         internal float m_fFirstZoomOnManipulationViewRoundDistance;
         internal float m_fFirstZoomOnManipulationViewRoundScale;
 
-        // The constructor's part of 016 LanneRen.cs:217-218.
+        // The constructor's part: the manipulation handler subscriptions.
         private void SubscribeManipulationHandlers()
         {
             IsManipulationEnabled = true;
             ManipulationInertiaStarting += new System.EventHandler<System.Windows.Input.ManipulationInertiaStartingEventArgs>(OnManipulationInertiaStarting);
         }
 
-        // OnManipulationStarting / OnManipulationStarted, joined from 017 LanneRen.38:914-958 (no 015/016 copy; 016's OnManipulationDelta reads
-        // the per-gesture state they reset): the manipulation container is the chart; a gesture starts with the first-pan flag set (017 mtuwk =
-        // LanneRen.8's m_bTouchPanBegin, read the same way by 017 LightningChart.3:634/658), the handled/inertia flags cleared (mtvae/mtvaf =
-        // rjpks/rjpkt: 017 OnManipulationCompleted/InertiaStarting test and set them as 016 does these), the update stopwatch restarted
-        // (mtuwo), the scale product at (1,1) (mtvag) and the translation sum at 0 (mtuvw = m_touchPanOffset, 017 LightningChart.3:614). 017's
-        // other resets (mtuwl/mtuwm/mtuwn/mtuwh, written and read nowhere else in 017) and its XY-view call (mtyaq) have no pair here: left out.
+        // OnManipulationStarting / OnManipulationStarted: the manipulation container is the chart; a gesture starts with the
+        // first-pan flag set (LanneRen.8's m_bTouchPanBegin), the handled/inertia flags rjpks/rjpkt cleared, the update
+        // stopwatch restarted, the scale product at (1,1) and the translation sum m_touchPanOffset at 0.
         protected override void OnManipulationStarting(ManipulationStartingEventArgs e)
         {
             // Manipulation positions are reported relative to this control. This is set before the
@@ -67,9 +58,8 @@ namespace ElvaRo.WPF.Charting
             m_touchPanOffset.X = 0.0f; m_touchPanOffset.Y = 0.0f;
         }
 
-        // OnManipulationCompleted, joined from 017 LanneRen.38:976 (= 018 LanneRen.34:636; no 015/016 copy): a gesture that was not handled
-        // (mtvae = rjpks) is cancelled, a handled one goes to the base handler; the chart is then marked changed (017 mtvhi = ChildPropertyChanged
-        // = IChartNodeInt.OnPropertyChanged here). 017's mtvbl() / 018's amxjh() before the test is declared in neither: left out.
+        // OnManipulationCompleted: a gesture that was not handled (rjpks) is cancelled, a handled one goes to the base
+        // handler; the chart is then marked changed (IChartNodeInt.OnPropertyChanged).
         protected override void OnManipulationCompleted(ManipulationCompletedEventArgs e)
         {
             if (!rjpks)

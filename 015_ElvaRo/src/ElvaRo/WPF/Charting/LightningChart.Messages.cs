@@ -2,10 +2,9 @@ using System;
 
 namespace ElvaRo.WPF.Charting
 {
-	// The chart's message handling, which ChartNode.OnChartMessage and the chart's own pieces call
-	// (also under the names rbikp, mtucv, RaiseMessage and ShowMessage, now pointed here) and none of
-	// them declares. Written from those callers, as 016 BindableCharting's HandleChartMessage, with its
-	// last-message store (GetLastErrorHandled, read by ExceptionInfo) and RaiseChartMessage (frame end).
+	// The chart's message handling, which ChartNode.OnChartMessage and the chart's own files call
+	// (also under the names rbikp, mtucv, RaiseMessage and ShowMessage), with its last-message store
+	// (GetLastErrorHandled, read by ExceptionInfo) and RaiseChartMessage (frame end).
 	public sealed partial class LightningChart
 	{
 		/// <summary>
@@ -14,7 +13,7 @@ namespace ElvaRo.WPF.Charting
 		public event ChartMessageHandler ChartMessage;
 
 		// The last message, which the frame end (LanneRen.cs) passes on again while no handler has
-		// taken it (016 BindableCharting's store; 008's RaiseChartMessage signature).
+		// taken it.
 		internal MessageSeverity m_messageSeverityLast;
 		internal object m_objLastErrorSource;
 		internal string m_strLastErrorDetails;

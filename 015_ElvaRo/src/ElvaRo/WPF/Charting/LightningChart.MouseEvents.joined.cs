@@ -1,7 +1,5 @@
-// The chart's own MouseDown/MouseUp routed events and their raisers, joined from 016 BindableCharting: the events from GCF.LanneRen.cs:318-325
-// (the Bindable copy of this chart's static declarations), RaiseMouseDownEvent / RaiseMouseUpEvent from LightningChart.MouseEvents.cs (the
-// Bindable team's, written from 016 LanneRen.6's OnMouseDown/OnMouseUp, which raise them with the incoming arguments before marking those
-// handled). 023 LanneRen.cs OnMouseDown/OnMouseUp call them at the same statements (as rjqhd/rjqhe); no 015/023 file declares them. A routed
+// The chart's own MouseDown/MouseUp routed events and their raisers RaiseMouseDownEvent / RaiseMouseUpEvent:
+// OnMouseDown/OnMouseUp call them (as rjqhd/rjqhe) with the incoming arguments before marking those handled. A routed
 // event's arguments cannot be re-targeted while they are being routed, so each raise copies the mouse arguments.
 using System.Windows;
 using System.Windows.Input;

@@ -1,9 +1,7 @@
-// LightningChart.OverlayLabelGDI: joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart5NET.FileFormatVersion1.cs (DrawOverlayLabelGDI,
-// the 016_ElvaRo flavour's copy); 015 holds no copy. It is the software-page twin of LanneRen.18's DrawOverlayLabel (rbjwc, the same steps on
-// m_rd), and the GDI nags of LanneRen_Legacy_WPF_CS (Render*Overlay = 016 Draw*NagGdi) draw their labels with it. This flavour's names, as
-// rbjwc uses them: measure delegate rbjbe (016 m_measureString), the label font m_textStyle.rbgjr, graph rectangles rbluo/rblup (016
-// m_drawRoundGraphRect/m_drawRoundGraphRectInside), 016 DrawColoredFillGDI = LanneRen_WPF_net40 RenderFillBrush, 016
-// DrawRectFillRotatedBorderedGDI = LanneRen_WPF_net40 RenderBorderedFill.
+// DrawOverlayLabelGDI, the software-page counterpart of LanneRen.18's DrawOverlayLabel (rbjwc, the same steps on
+// m_rd); the GDI nags of LanneRen_Legacy_WPF_CS (Render*Overlay) draw their labels with it. Names, as rbjwc uses them:
+// measure delegate rbjbe, the label font m_textStyle.rbgjr, graph rectangles rbluo/rblup, RenderFillBrush and
+// RenderBorderedFill (LanneRen_WPF_net40).
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting

@@ -1,9 +1,6 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.4.cs:839 UpdatePixelOffset (called SetDpi in 015: LanneRen.cs:107
-// under `if (m_pixelALignmentNeedsUpdate)` = 016 LanneRen.3:131 `if (m_bPixelOffsetRequired) UpdatePixelOffset()`), LanneRen.2.cs:497
-// PixelAlignmentOffsetIsFinal (ExceptionInfo's chart report reads it) and LightningChart.Fields.cs:136/269 (m_bWasCorrectOnLastRun,
-// m_pfPixelAlignmentOffset). 016 names -> 015: m_bPixelOffsetRequired = m_pixelALignmentNeedsUpdate, m_pfPixelAlignmentOffset = rbjan
-// (LightningChart.cs PixelAlignmentOffset returns it), m_fDPIXCoeff/m_fDPIYCoeff = rbjaj/rbjak, HandleChartMessage = OnChartMessage;
-// 015's CalculatePixelAlignmentOffset already returns the flavour PointFloat. Declared in no 015/023 file.
+// UpdatePixelOffset (called SetDpi: LanneRen.cs:107 under `if (m_pixelALignmentNeedsUpdate)`),
+// PixelAlignmentOffsetIsFinal (ExceptionInfo's chart report reads it) and m_bWasCorrectOnLastRun. rbjan is the
+// pixel alignment offset (PixelAlignmentOffset returns it), rbjaj/rbjak the DPI coefficients.
 using System;
 using System.Diagnostics;
 using System.Windows.Media;

@@ -1,8 +1,7 @@
-// 015 join: 016 LightningChart.6.cs PRINTING (PrintPreview, Print, PrintWithPageSetup,
-// PrintWithPrinterSelection, ResetPageSettings, CurrentChartUpdateType, IsDrawTimerEnabled; no Print member stands in
-// 015/023) with the page and printer settings they keep (016 m_pageSettings, m_printerSettings = rbiwu, the name 015's
-// printer helper tawfc reads). 015 names: Printer = tawfc (Print = rbhwb), Preview = tawfb, CheckDrawingReady =
-// IsChartReadyForImageCapture, ImageDrawnOnChart = m_RenderEngineImageExported, m_tDrawTimer = rbiwa.
+// Printing (PrintPreview, Print, PrintWithPageSetup, PrintWithPrinterSelection, ResetPageSettings,
+// CurrentChartUpdateType, IsDrawTimerEnabled) with the page and printer settings they keep (m_pageSettings, and
+// rbiwu, the printer settings that the printer helper tawfc reads). Names: tawfc the printer (Print = rbhwb), tawfb
+// the preview, m_RenderEngineImageExported the image-drawn event, rbiwa the draw timer.
 using System.Drawing.Printing;
 using System.Windows;
 

@@ -1,5 +1,4 @@
-// 015 join: 016 LanneRen.cs RTK (the REST-API key query that 021's TradingChart calls; declared in no
-// 015/023 file; the WinForms and MVVM copies hold it too). 015 names: CheckLicense = StartLicenseCheck (same body: deployment
+// RTK, the REST-API key query that the trader's TradingChart calls. StartLicenseCheck does the check (deployment
 // key lock, salt, LicenseChecker.Validate), its error level = the feature number it reports. The licence gate stays: any
 // result other than 0, or a check that could not run, returns an empty string and makes no request.
 using System;

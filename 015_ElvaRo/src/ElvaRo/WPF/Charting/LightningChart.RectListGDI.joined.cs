@@ -1,7 +1,5 @@
-// LightningChart.RectListGDI: joined from 016_ElvaRo/src/WPF/BindableCharting/LanneRen.28.cs (the 016_ElvaRo flavour's
-// DrawRectListColorFilledGDI, which 016 LanneRen.28:291/439 call for the band fills where 015 LightningChartBase:248/469 call
-// rbkaz(rects, fills, 0, width, color, false)); 015 holds no copy. 016 DrawRectFillRotatedBorderedGDI = 015 RenderBorderedFill
-// (LanneRen_WPF_net40, same ten parameters).
+// DrawRectListColorFilledGDI: the band fills (LightningChartBase:248/469 call it as
+// rbkaz(rects, fills, 0, width, color, false)). RenderBorderedFill is in LanneRen_WPF_net40 (ten parameters).
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 

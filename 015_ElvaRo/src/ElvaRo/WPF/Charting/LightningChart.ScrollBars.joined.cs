@@ -1,11 +1,7 @@
-// DrawHorizontalScrollBar and DrawVerticalScrollBar (called by DrawError, LightningChart.cs), joined from 016 BindableCharting
-// LightningChart.5.cs DrawScrollBar and LightningChart.VerticalScrollBar.cs (the 008 RenderVerticalScrollBar join) under this flavour's
-// ScrollBarBase names (016 ScrollBarBase declaration order and IsPositionOver/FreeDrawData line pairs): m_rectBar = m_scrollBarBounds,
-// m_ddButton1/2 = m_upButtonGeometry/m_downButtonGeometry, m_ddButton1Icon/2Icon = m_upArrowGeometry/m_downArrowGeometry,
-// m_ddScrollThumb = m_thumbGeometry, m_ddFocusRect = m_focusGeometry, m_bFocused = m_bHasKeyFocus; 016's m_eState/m_eMouseOverItem
-// are views of m_changedByUser/m_buttonState (016 ScrollBarBase:64-90), read here directly; client size m_iClientSizeW/H = rbixd/rbixc;
-// PointShapeStyle m_color1/2, m_texture, m_bitmapData = m_color1RD/2RD, m_iBitmapResourceIndex, m_renderingBitmap (LanneRen.WPF:408-410
-// form); LineStyle m_enumJointMitering = m_dashStyle; DrawRectFillRotatedBordered = FillShape (11 arguments, flavour PointFloat).
+// DrawHorizontalScrollBar and DrawVerticalScrollBar (called by DrawError), on the ScrollBarBase names:
+// m_scrollBarBounds, m_upButtonGeometry/m_downButtonGeometry, m_upArrowGeometry/m_downArrowGeometry, m_thumbGeometry,
+// m_focusGeometry, m_bHasKeyFocus; the scroll bar state and the item under the mouse are read directly from
+// m_changedByUser/m_buttonState; client size rbixd/rbixc.
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

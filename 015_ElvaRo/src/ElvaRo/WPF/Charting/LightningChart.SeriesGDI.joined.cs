@@ -1,6 +1,5 @@
-// LightningChart.SeriesGDI: joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.33.cs and LanneRen.27.cs (the 016_ElvaRo flavour's copies):
-// the GDI page pass's line, block and stock series (016 AddErrorBarsDrawDataGDI left out: 015 LanneRen.28 CreateErrorBarPrimitives is that method) and the series event marker's Y-axis ticks; 015's own copy (LanneRen.27.cs),
-// a rewrite on types no file declares (SceneRenderPointFiguresData, BaseChartData, BlockSeriesSceneData), stays out.
+// The GDI page pass's line, block and stock series and the series event marker's Y-axis ticks (LanneRen.28
+// CreateErrorBarPrimitives builds the error bars).
 using System;
 using System.Collections;
 using System.Collections.Generic;

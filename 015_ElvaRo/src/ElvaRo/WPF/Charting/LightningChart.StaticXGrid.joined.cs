@@ -1,9 +1,6 @@
-// LightningChart.StaticXGrid: joined from 016_ElvaRo/src/WPF/BindableCharting/LanneRen.20.cs (the 016_ElvaRo flavour's
-// DrawStaticXGridMinor/DrawStaticXGridMajor, the triggering axis' static X grids that 016 LanneRen.13:387-390/492-495 draw where
-// 015 LightningChart.10:477/479/565/567 call rbjwn/rbjwo); 015 holds no copy outside the excluded LightningChartAPI variant. This
-// flavour's names: Triggering's cached grid draw data rblgv/rblgw (declared minor then major, as 016's m_ddMinorGrid/m_ddMajorGrid),
-// LightningChart.25 rbjzi = 016 MakeGridLinesFromTickCoords (same body, RD points), AxisX.m_segments = 016 m_drawingSettings,
-// client width rbixd. The empty GDI pair: 016 LightningChart.41.cs.
+// DrawStaticXGridMinor/DrawStaticXGridMajor, the triggering axis' static X grids (LightningChart.10:477/479/565/567 call
+// rbjwn/rbjwo). Names: Triggering's cached grid draw data rblgv/rblgw (minor, then major), LightningChart.25 rbjzi makes
+// grid lines from tick coords (RD points), AxisX.m_segments, client width rbixd.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;
 
@@ -107,8 +104,7 @@ namespace ElvaRo.WPF.Charting
             m_rd.DrawWithDrawData(axisX.m_triggering.rblgw);
         }
 
-        // The GDI pass' static X grids (016 LightningChart.41.cs:667-673, empty there as well; LanneRenNET:849/853/914/918 call them
-        // where 016 LightningChartWPFdotNET4:306/309/372/375 do).
+        // The GDI pass' static X grids, empty (LanneRenNET:849/853/914/918 call them).
         private void DrawStaticXGridMajorGDI(AxisX axisX)
         {
         }

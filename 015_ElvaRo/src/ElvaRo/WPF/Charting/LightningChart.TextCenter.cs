@@ -2,8 +2,7 @@ using System;
 
 namespace ElvaRo.WPF.Charting
 {
-  // Joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.8.cs (CalcCenterPointOfBatchTextDrawItem),
-  // under the name this flavour's callers use (rbjol: axis, unit and series title placement).
+  // CalcCenterPointOfBatchTextDrawItem, under the name its callers use (rbjol: axis, unit and series title placement).
   public sealed partial class LightningChart
   {
     internal ElvaRo.RenderingDefinitions.PointFloat rbjol(

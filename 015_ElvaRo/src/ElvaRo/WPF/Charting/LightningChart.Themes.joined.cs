@@ -1,9 +1,5 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.Themes.cs (the Bindable team's join of 011 LanneRen.2's built-in dynamic
-// themes), namespace ElvaRo.WPF.Charting: LanneRen.5's rbjog (= 016 LanneRen.7 SetTheme, line pairs) reads them; no 015/023 file declares them. With them the
-// CustomDynamicTheme property and its two theme objects (016 LightningChart.6:502, LanneRen.cs:112-113).
-// The chart's built-in dynamic themes (LightningChart.6 GetTheme*, LanneRen.7 SetDynamicTheme read them),
-// declared in no file of this flavour: joined from the WinForms twin (011 LanneRen.2.cs, the same fields,
-// properties and values; 018 LanneRen.cs declares the same set). Colour strings carry the '#' that the WPF
+// The chart's built-in dynamic themes (LightningChart.6 GetTheme*, LanneRen.7 SetDynamicTheme and LanneRen.5's rbjog read
+// them), with the CustomDynamicTheme property and its two theme objects. Colour strings carry the '#' that the WPF
 // ColorConverter behind ChartTools.ConvertFromString needs.
 using System.Windows.Media;
 
@@ -11,8 +7,7 @@ namespace ElvaRo.WPF.Charting
 {
     public sealed partial class LightningChart
     {
-        // The user's dynamic theme and the applied one (016 LanneRen.cs:112-113 creates both in the constructor; 016 LightningChart.6:502
-        // CustomDynamicTheme; ThemeBasics.tag = colorTheme here).
+        // The user's dynamic theme and the applied one, both created with the chart (ThemeBasics.tag = colorTheme here).
         internal ThemeBasics m_CustomDynamicTheme = new ThemeBasics();
         internal ThemeBasics m_DynamicTheme = new ThemeBasics();
 

@@ -1,9 +1,7 @@
-// LightningChart.TitlePositionGDI: joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart5NET.FileFormatVersion1.cs (the 016_ElvaRo
-// flavour's CalculateTitlePositionGDI, whose result 016 LightningChart.31:791 caches where 015 LanneRen.25:738 caches rbkcy(view));
-// 015 holds no copy. This flavour's names, as its own DirectX twin rbjwd (LanneRen.18 = 016 CalculateTitlePosition) uses them:
-// text measure rbjbe, client size rbixd/rbixc, top X axes height rbjfm, label dimension rbqar, title size rbnbf.Height, the sample
-// label string StringTable.rbqwg(81392); 016 CalculateDraggedTitleLocationGDI = 015 CalculateTitlePosition (LanneRen_WPF_net40, same
-// body; LanneRen.26:469 = 016 LightningChart.32:617).
+// CalculateTitlePositionGDI (LanneRen.25:738 caches its result, rbkcy(view)). Names, as its DirectX counterpart rbjwd
+// (LanneRen.18) uses them: text measure rbjbe, client size rbixd/rbixc, top X axes height rbjfm, label dimension
+// rbqar, title size rbnbf.Height, the sample label string StringTable.rbqwg(81392); CalculateTitlePosition
+// (LanneRen_WPF_net40) places a dragged title.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Views.ViewXY;

@@ -1,5 +1,5 @@
 // The chart's views, its public view properties and BeginUpdate/EndUpdate: the programs, the custom
-// controls and the chart's own pieces call them, and no piece of 015 or 023 holds them.
+// controls and the chart's own files call them.
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.Charting.Views.View3D;
 using ElvaRo.WPF.Charting.Views.ViewPie3D;
@@ -25,11 +25,11 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		public LightningChart()
 		{
-			// Frames asked for while the constructor runs are skipped (016 LanneRen.cs:88-90).
+			// Frames asked for while the constructor runs are skipped.
 			m_bConstructorRunning = true;
-			// Whether the process is DPI aware (016 LanneRen.cs:101 m_bIsDPIAware; LanneRen.2 hands it to DpiHelper and the engine).
+			// Whether the process is DPI aware (LanneRen.2 hands it to DpiHelper and the engine).
 			rbjah = ElvaRo.WPF.BindableCharting.DpiHelper.CheckIsProcessDPIAware();
-			// Windows XP (5.1) or Server 2003 (5.2), as 016's constructor works it out (LanneRen.cs:103-104).
+			// Windows XP (5.1) or Server 2003 (5.2).
 			System.OperatingSystem os = System.Environment.OSVersion;
 			m_bIsXP = os.Version.Major == 5 && (os.Version.Minor == 1 || os.Version.Minor == 2);
 			m_viewXY = new Views.ViewXY.ViewXY(this);
@@ -40,15 +40,15 @@ namespace ElvaRo.WPF.Charting
 			m_renderOptions = new Views.RenderOptionsCommon(this);
 			m_chartOptions = new ChartOptions(this);
 			m_fillBackground = new Fill(this);
-			// The blink fill of map regions (016's m_fillBlinkOnMap), solid as 016 creates it.
+			// The blink fill of map regions, solid.
 			rbiww = new Fill(null);
 			rbiww.m_enumGradientFillType = GradientFill.Solid;
-			// The polygon and polar sector highlight fills, created as 016 creates them (016 LanneRen.cs:160/201-205).
+			// The polygon and polar sector highlight fills.
 			rbiwy = new Fill(null);
 			rbiwx = new Fill(null);
 			rbiwx.m_enumGradientFillType = GradientFill.Solid;
 			m_title = new Titles.ChartTitle(this);
-			// The X-axis layout lists that ApplyXAxisAutoPlacement clears each XY frame, created as 008 creates them (008 LanneRen.cs:564-578).
+			// The X-axis layout lists that ApplyXAxisAutoPlacement clears each XY frame.
 			rbjfb = new AxisXList();
 			rbjfd = new System.Collections.Generic.List<Alignment>();
 			rbjfe = new System.Collections.Generic.List<XAxisTitleAlignmentVertical>();
@@ -56,20 +56,20 @@ namespace ElvaRo.WPF.Charting
 			rbjfg = new System.Collections.Generic.List<AlignmentVertical>();
 			rbjfh = new System.Collections.Generic.List<Alignment>();
 			rbjfi = new System.Collections.Generic.List<Alignment>();
-			// The custom message options, parented as 008 parents them (008 LanneRen.2:101-102).
+			// The custom message options, parented to the chart.
 			m_customMessageOptions.SetNewParent(this);
-			// The blink effect clock and its timer, created as 016's constructor creates them (016 LanneRen.cs:135-136/190).
+			// The blink effect clock and its timer.
 			m_effectStopWatch = new System.Diagnostics.Stopwatch();
 			m_effectStopWatch.Start();
 			CreateEffectControllerTimer();
-			// The chart count and the control's lifecycle handlers (016 LanneRen.cs:108-110/188-235; LightningChart.Lifecycle.joined.cs).
+			// The chart count and the control's lifecycle handlers.
 			SubscribeLifecycleHandlers();
 			SetActiveView(m_chartType);
 			m_bConstructorRunning = false;
 		}
 
 		/// <summary>
-		/// Custom message options (008 LanneRen.43:78): the options RenderCustomMessage draws the views' custom messages with.
+		/// Custom message options: the options RenderCustomMessage draws the views' custom messages with.
 		/// </summary>
 		[System.ComponentModel.Category("Chart"), System.ComponentModel.Description("Custom message options.")]
 		public CustomMessageOptions CustomMessageOptions
@@ -98,8 +98,8 @@ namespace ElvaRo.WPF.Charting
 			get { return m_listVerticalScrollBars; }
 		}
 
-		// Makes the chart title be placed and measured again on the next frame (016 LanneRen.2:245 ResetTitlePosition; 023 LanneRen.cs's
-		// resize, free-all and full-repaint paths call it as rjpmt, 016 LightningChart.5:427/553/613 pairs): rbiyg is the cached position.
+		// Makes the chart title be placed and measured again on the next frame (the resize, free-all and full-repaint paths
+		// call it as rjpmt): rbiyg is the cached position.
 		internal void ResetTitlePosition()
 		{
 			rbiyg = null;
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.Charting
 			}
 		}
 
-		// The view objects of the chart type (016's SetActiveView): rbiwd the active view, rbiwc the 3D view
+		// The view objects of the chart type: rbiwd the active view, rbiwc the 3D view
 		// that 3D drawing uses (the 3D view itself for the 2D views).
 		private void SetActiveView(ActiveView value)
 		{
@@ -189,8 +189,8 @@ namespace ElvaRo.WPF.Charting
 		public string ChartName { get; set; }
 
 		/// <summary>
-		/// The colour theme; a new theme is applied to every view (as 016's ColorThemeChanged:
-		/// setting the same theme again keeps colours set by hand).
+		/// The colour theme; a new theme is applied to every view (setting the same theme again keeps colours
+		/// set by hand).
 		/// </summary>
 		public ColorTheme ColorTheme
 		{

@@ -12,7 +12,7 @@ using ElvaRo.WPF.Charting.Primitives;
 
 namespace ElvaRo.WPF.Charting {
 public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable {
-        // Print target read by the GDI device at Destination.Print (016 LightningChart.Fields.cs:181); the printer helper tawfc sets it.
+        // Print target read by the GDI device at Destination.Print; the printer helper tawfc sets it.
         internal System.Drawing.Graphics m_destinationGraphicsPrintGDI;
 
     /// <summary>

@@ -1,6 +1,5 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.8.cs SetWallMaterials (line for line), under the name 015 LanneRen.7's
-// theme pass calls (ApplyWallColors; the same 8 arguments as 016 LightningChart.cs.cs:675, whose 6th is the back wall's current
-// specular power). No 015/023 file declares it. 015's View3D walls (WallXY/WallYZ/WallXZ.joined) and Material3D.joined hold the same DPs.
+// SetWallMaterials, under the name the theme pass of LanneRen.7 calls (ApplyWallColors; the 6th of the 8 arguments
+// is the back wall's current specular power). The View3D walls and Material3D hold the same DPs.
 using System.Windows.Media;
 using ElvaRo.WPF.Charting.Views.View3D;
 

@@ -1,10 +1,8 @@
-// LightningChart.XAxisGapGDI: joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.38.cs (the 016_ElvaRo flavour's
-// DrawXAxisGapGDI, the software-path twin of DrawXAxisGap = 015 LanneRen.19 RenderScaleBreakGapX); 015 holds no copy. 015 calls it as
-// rbkbh(axis, segment, scaleBreak) beside rbjwt (LightningChartDefinitions:1105, LightningChart.17:354 = 016 LightningChart.21:971).
-// This flavour's names, as RenderScaleBreakGapX uses them: graph rectangle rbluo, ValueToCoordPx, the line style's colour/mitering
-// m_iColorCached/m_dashStyle, 016 DrawRectFillGDI = 015 RenderFill (LanneRen_WPF_net40), HandleChartMessage = OnChartMessage; the
-// no-draw style is AxisRangeGapStyle.None (016's own enum calls it Jump). RenderDeviceGDIPlus.DrawWithDrawData disposes by default,
-// so the call passes false and the following Dispose stays as in 016.
+// DrawXAxisGapGDI, the software-path counterpart of RenderScaleBreakGapX (LanneRen.19), called as
+// rbkbh(axis, segment, scaleBreak) beside rbjwt. Names, as RenderScaleBreakGapX uses them: graph rectangle rbluo,
+// ValueToCoordPx, the line style's colour/mitering m_iColorCached/m_dashStyle, RenderFill (LanneRen_WPF_net40); the
+// no-draw style is AxisRangeGapStyle.None. RenderDeviceGDIPlus.DrawWithDrawData disposes by default, so the call
+// passes false and the following Dispose stays.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;
 

@@ -1,9 +1,8 @@
 // YAxisDrawItem, the per-axis label state of the Y-axis pass DrawYAxesGDI (LightningChart.40.cs), which
-// declares it, fills its fields and calls DrawEndLabel for the axis minimum and maximum. No part holds it
-// under this name; its body is joined from 011_ElvaRoWinFormsCharting/src/LanneRen.37.cs YAxisLabelBuilder
-// .AddMajorTickLabel (the same 4-argument end-label form with a 2-argument overlap delegate, a ref layout and
-// a ref label list), under the names of this flavour: the pixel from ValueToCoordNonDPI, the text from
-// DoFormatLabelValue or the end-point format, the label made as DrawYAxesGDI makes its major tick labels.
+// declares it, fills its fields and calls DrawEndLabel for the axis minimum and maximum: the 4-argument end-label
+// form with a 2-argument overlap delegate, a ref layout and a ref label list. The pixel comes from
+// ValueToCoordNonDPI, the text from DoFormatLabelValue or the end-point format, and the label is made as
+// DrawYAxesGDI makes its major tick labels.
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;

@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.Charting
 
         /// <summary>
         /// Renderer will adapt itself to the pixel alignment offset and center measures to the middle of a pixel.
-        /// (Joined from 016 LanneRen.2.cs IsPixelAlignmentOn; ExceptionInfo's chart report reads it.)
+        /// (ExceptionInfo's chart report reads it.)
         /// </summary>
         internal bool IsPixelAlignmentOn()
         {
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.Charting
                     break;
             } // E.O. Error.
 
-            // The hint texts are drawn last (016 LanneRen.2 DrawHintTexts).
+            // The hint texts are drawn last.
             DrawHintText();
         }
     }

@@ -982,8 +982,7 @@ namespace ElvaRo.WPF.Charting
             return bounds;
         }
 
-        // The band's stack segment (declared in no part; written from the three band-clip callers above and 016
-        // LightningChart.27:83-100, which reads the band's Y axis segment with GetGraphSegmentTopAndHeight): the segment
+        // The band's stack segment (the three band-clip callers above use it): the segment
         // of the band's own Y axis, as Band's mouse drag reads it; with no axis the full graph values stay.
         private void rbkdy(ElvaRo.WPF.Charting.SeriesXY.Band band, ref float segmentTop, ref float segmentHeight)
         {

@@ -1246,10 +1246,8 @@ namespace ElvaRo.WPF.Charting
             axis.rbqkp(global::tawgm.rbqwg(81178));
         }
 
-        // RenderAxisX's label-pass state, declared in no part: the locals its end-point label step (rbkly) reads and writes,
-        // typed as RenderAxisX uses them. 016 holds the same pass as LightningChart.fn (LightningChart.fn.cs fields,
-        // LightningChart.46.cs AddEndPointLabel/EstimateLabelWidth, called from LightningChart.21.cs DrawXAxis); 017's twin
-        // (LightningChart.16.cs XAxisRenderState/XAxisTickLabelsInfo) is undeclared too.
+        // RenderAxisX's label-pass state: the locals its end-point label step (rbkly) reads and writes,
+        // typed as RenderAxisX uses them.
         internal struct dkamf
         {
             internal AxisX rbklc;    // axis
@@ -1278,13 +1276,12 @@ namespace ElvaRo.WPF.Charting
             internal global::ElvaRo.RenderingDefinitions.ColorRD rbklu;      // label colour
             internal global::ElvaRo.RenderingDefinitions.RectangleRD rbklv;  // measured rectangle
 
-            // The overlap tests handed to rbkly (016 LightningChart.21 DrawXAxis lambdas): the minimum's label must lie before
+            // The overlap tests handed to rbkly: the minimum's label must lie before
             // the first tick label, the maximum's after the last.
             internal bool rbklw(double v, double v0, double v1, double v2) { return v > v0; }
             internal bool rbklx(double v, double v0, double v1, double v2) { return v < v0; }
 
-            // End-point label at endPointValue = 016 LightningChart.46 AddEndPointLabel, on RenderAxisX's names
-            // (its ValueToCoordInSegment for 016's ValueToCoordNonDPId).
+            // End-point label at endPointValue, on RenderAxisX's names.
             internal void rbkly(double endPointValue, global::ElvaRo.RenderingDefinitions.BatchTextDrawItem nearestVisibleMajorTick, int iNearestVisibleMajorTickIndex, Func<double, double, double, double, bool> doValuesOverlap, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listBatchAxisLabels, ref dkamf state)
             {
                 AxisX axis = state.rbklc;

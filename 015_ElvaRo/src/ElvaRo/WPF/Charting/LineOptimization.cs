@@ -1,4 +1,3 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/LineOptimization.cs (this flavour holds no public copy; the core's is internal), adapted to ElvaRo.WPF.Charting.
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting

@@ -1,6 +1,5 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/MapCoordinate.cs (015/023 hold no copy), namespace ElvaRo.WPF.Charting.
-// MapCoordinate: declared nowhere in the repository. Written from its callers in ChartTools (the
-// great-circle and sphere routines): a geographic position in degrees, built latitude first.
+// MapCoordinate: a geographic position in degrees, built latitude first, used by ChartTools' great-circle and
+// sphere routines.
 using System;
 using System.ComponentModel;
 

@@ -1,4 +1,3 @@
-// MathRoutines: joined from 016_ElvaRo/src/WPF/BindableCharting/MathRoutines.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -1868,15 +1867,15 @@ namespace ElvaRo.WPF.Charting
           return 1 * Math.Exp(-(input - mean) * (input - mean) / (2 * std * std));
         }
 
-        // The whole-pixel cut the chart's and the series' pixel snapping calls (008's HighLowSeriesBase
-        // twin names it Truncate): callers add +-0.5 first to round half away from zero.
+        // The whole-pixel cut the chart's and the series' pixel snapping calls: callers add +-0.5 first to round half
+        // away from zero.
         internal static double rblfn(double value)
         {
           return Math.Truncate(value);
         }
 
-        // The value limited to min..max (declared in no part; written from the bar passes, LightningChart.4 and
-        // LanneRen.8, which keep bar ends within -50..size+50 pixels).
+        // The value limited to min..max (the bar passes, LightningChart.4 and LanneRen.8, keep bar ends within
+        // -50..size+50 pixels with it).
         internal static T Clamp<T>(T value, T min, T max) where T : IComparable<T>
         {
           if (value.CompareTo(min) < 0)

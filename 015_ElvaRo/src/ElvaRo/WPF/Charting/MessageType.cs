@@ -1,7 +1,3 @@
-// MessageType: joined from 016_ElvaRo/src/WPF/BindableCharting/MessageType.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/MessageType.cs (this flavour holds no copy), adapted to ElvaRo.WPF.Charting.
-// MessageType: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/MessageType.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
-// MessageType: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using DrawingColor = System.Drawing.Color;
 using ElvaRo.WPF.Charting.Annotations;
 using Microsoft.Win32;
@@ -318,7 +314,7 @@ namespace ElvaRo.WPF.Charting
         CantCompleteOperation,
 
         /// <summary>
-        /// Problems initializing D3DImage (017 MessageType.D3DImageInitFailed = 48, the member after CantCompleteOperation).
+        /// Problems initializing D3DImage.
         /// </summary>
         [Description("Problems initializing D3DImage.")]
         D3DImageInitFailed,

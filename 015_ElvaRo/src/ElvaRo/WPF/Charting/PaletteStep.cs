@@ -1,4 +1,3 @@
-// PaletteStep: joined from 016_ElvaRo/src/WPF/BindableCharting/PaletteStep.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Windows;
 using System.Windows.Markup;
@@ -79,7 +78,7 @@ namespace ElvaRo.WPF.Charting
         /// properties agree before any change.
         /// </summary>
         internal bool m_bShowLegendLabel = true;
-        // Legend label text of the step; null labels the step with its value (008 PaletteStep m_sCustomLegendLabelText; no WPF surface sets it).
+        // Legend label text of the step; null labels the step with its value (no WPF surface sets it).
         internal string m_sCustomLegendLabelText = null;
 
         #region Dependency property accessors

@@ -1,4 +1,3 @@
-// PointColoringTarget: joined from 016_ElvaRo/src/RenderingEngine/PointColoringTarget.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting

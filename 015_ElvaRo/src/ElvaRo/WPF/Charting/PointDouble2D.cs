@@ -1,4 +1,3 @@
-// PointDouble2D: joined from 018_ElvaRoWPFChartingMVVM/src/PointDouble2D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.ComponentModel;
 

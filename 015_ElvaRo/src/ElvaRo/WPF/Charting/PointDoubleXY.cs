@@ -1,4 +1,3 @@
-// PointDoubleXY: joined from 016_ElvaRo/src/WPF/BindableCharting/PointDoubleXY.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using ElvaRo.WPF.Charting.TypeConverters;
 using ElvaRo.RenderingDefinitions;
 using System;

@@ -1,4 +1,3 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/PointFloat3D.cs (this flavour holds no public copy; the core's is internal), adapted to ElvaRo.WPF.Charting.
 using System;
 using System.ComponentModel;
 

@@ -1,4 +1,3 @@
-// PointFloatXY: joined from 018_ElvaRoWPFChartingMVVM/src/PointFloatXY.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.ComponentModel;
 using System.Windows;

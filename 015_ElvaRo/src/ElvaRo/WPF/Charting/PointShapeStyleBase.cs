@@ -1,4 +1,3 @@
-// PointShapeStyleBase: joined from 018_ElvaRoWPFChartingMVVM/src/PointShapeStyleBase.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

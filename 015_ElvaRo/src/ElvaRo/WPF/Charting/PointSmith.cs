@@ -1,4 +1,3 @@
-// PointSmith: joined from 018_ElvaRoWPFChartingMVVM/src/PointSmith.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.Windows;
 using System.Windows.Media.Media3D;

@@ -1,5 +1,3 @@
-// PointsRenderOptimization: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/PointsRenderOptimization.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
-// PointsRenderOptimization: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using DrawingColor = System.Drawing.Color;
 using ElvaRo.WPF.Charting.Annotations;
 using Microsoft.Win32;

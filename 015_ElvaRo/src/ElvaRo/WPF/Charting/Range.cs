@@ -1,4 +1,3 @@
-// Range: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Range.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Windows;
 using static StringTable;
@@ -17,8 +16,7 @@ namespace ElvaRo.WPF.Charting
         #region Internal Fields
 
         /// <summary>
-        /// Read by the owner hand-over below and set by no file, so the ends always get this range as owner
-        /// (016 Range.SetSubNodeOwners does so without a flag).
+        /// Read by the owner hand-over below and set by no file, so the ends always get this range as owner.
         /// </summary>
         internal bool SuppressOwnerAssignment;
 

@@ -1,4 +1,3 @@
-// RayFunction: joined from 016_ElvaRo/src/RenderingEngine/RayFunction.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting

@@ -1,7 +1,3 @@
-// RectFillStyle: joined from 016_ElvaRo/src/WPF/BindableCharting/RectFillStyle.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/RectFillStyle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.Charting.
-// RectFillStyle: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/RectFillStyle.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
-// RectFillStyle: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using DrawingColor = System.Drawing.Color;
 using ElvaRo.WPF.Charting.Annotations;
 using Microsoft.Win32;
@@ -46,9 +42,9 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         [Description("Gradient color is drawn on top of the Bitmap.")]
         ColorOverBitmap,
-        // Names other flavours and the programs use for the same member (008 LanneRen.17 / 018 LightningChart.9 NoFill = 015 LightningChart.10 None).
+        // Other names the programs use for the same member.
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)] NoFill = None,
-        Off = None, // alias: 021 TradingChart.2.xaml.cs:178
-        Color = ColorOnly, // alias: 021 indicators and drawing tools
+        Off = None, // alias
+        Color = ColorOnly, // alias
     }
 }

@@ -1,4 +1,3 @@
-// ScrollBarBase: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ScrollBarBase.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,4 +1,3 @@
-// SeriesErrorPoint: joined from 018_ElvaRoWPFChartingMVVM/src/SeriesErrorPoint.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.Windows.Media;
 using System.ComponentModel;

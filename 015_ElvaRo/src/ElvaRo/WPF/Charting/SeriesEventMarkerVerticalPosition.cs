@@ -1,7 +1,3 @@
-// SeriesEventMarkerVerticalPosition: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesEventMarkerVerticalPosition.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesEventMarkerVerticalPosition.cs (this flavour holds no copy), adapted to ElvaRo.WPF.Charting.
-// SeriesEventMarkerVerticalPosition: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesEventMarkerVerticalPosition.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
-// SeriesEventMarkerVerticalPosition: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using DrawingColor = System.Drawing.Color;
 using ElvaRo.WPF.Charting.Annotations;
 using Microsoft.Win32;
@@ -58,6 +54,6 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         [Description("Position at Y-axis bottom.")]
         YAxisBottom,
-        Top = YAxisTop, // alias: 021 indicators
+        Top = YAxisTop, // alias
     }
 }

@@ -1,4 +1,3 @@
-// SeriesPoint: joined from 018_ElvaRoWPFChartingMVVM/src/SeriesPoint.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.Windows.Media;
 using System.ComponentModel;

@@ -1,7 +1,5 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/SizeDoubleXYZ.cs: the dependency-property form that the 015 3D views call
-// (SetCurrentValue(SizeDoubleXYZ.WidthProperty, ...) in PointStyle3D, PointStyleBasic3D, View3DBase); 015's SizeDoubleXYZ.cs
-// (the CLR-property generation) stays out as a repeat. 018 names adapted to this flavour's ChartNode:
-// DefineDependencyProperty -> RegisterDependencyProperty, OnItemChanged -> OnPropertyChanged / SetProperty.
+// SizeDoubleXYZ: the dependency-property form that the 3D views call (SetCurrentValue(SizeDoubleXYZ.WidthProperty,
+// ...) in PointStyle3D, PointStyleBasic3D, View3DBase).
 using ElvaRo.WPF.Charting.TypeConverters;
 using System;
 using System.ComponentModel;

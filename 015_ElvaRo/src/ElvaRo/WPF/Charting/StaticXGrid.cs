@@ -1,4 +1,3 @@
-// StaticXGrid: joined from 018_ElvaRoWPFChartingMVVM/src/StaticXGrid.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using ElvaRo.WPF.Charting.TypeConverters;
 using System;
 using System.ComponentModel;

@@ -1,4 +1,3 @@
-// StockSeriesData: joined from 018_ElvaRoWPFChartingMVVM/src/StockSeriesData.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.ComponentModel;
 

@@ -1,4 +1,3 @@
-// Structs: joined from 018_ElvaRoWPFChartingMVVM/src/Structs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 namespace ElvaRo.WPF.Charting
 {
 	using ElvaRo.WPF.Charting.Axes;

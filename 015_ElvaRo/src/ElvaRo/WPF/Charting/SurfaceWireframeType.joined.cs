@@ -1,5 +1,4 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (008 WinForms SurfaceWireframeType.cs holds the same enum), namespace
-// ElvaRo.WPF.Charting: the public wireframe type of intensity series (021 Heatmap and 023 ZoomBar set
+// The public wireframe type of intensity series (the trader's Heatmap and ZoomBar set
 // IntensitySeriesBase.WireframeType). Same members and values as the internal ElvaRo.RenderingDefinitions.SurfaceWireframeType.
 using System.ComponentModel;
 

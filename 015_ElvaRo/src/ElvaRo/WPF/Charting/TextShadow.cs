@@ -68,8 +68,8 @@ namespace ElvaRo.WPF.Charting
 			set { SetDropOffset(value); OnPropertyChanged(this, this, 0u, ""); }
 		}
 
-		// The dependency properties that the titles push their shadow defaults through (SetCurrentValue, as
-		// 016's TextShadow): each change runs the property's own setter.
+		// The dependency properties that the titles push their shadow defaults through (SetCurrentValue): each change
+		// runs the property's own setter.
 		public static readonly System.Windows.DependencyProperty DropColorProperty =
 			RegisterDependencyProperty<System.Windows.Media.Color, TextShadow>("DropColor", System.Windows.Media.Color.FromArgb(160, 0, 0, 0),
 				(d, e) => ((TextShadow)d).DropColor = (System.Windows.Media.Color)e.NewValue);
@@ -201,8 +201,7 @@ namespace ElvaRo.WPF.Charting
 		}
 
 		/// <summary>
-		/// The shadow items of a master text item under 016's name (MakeShadowBatchTextDrawItems), which the
-		/// chart's title and label passes call: Generate builds them.
+		/// The shadow items of a master text item, which the chart's title and label passes call: Generate builds them.
 		/// </summary>
 		internal BatchTextDrawItem[] MakeShadowBatchTextDrawItems(BatchTextDrawItem masterItem)
 		{

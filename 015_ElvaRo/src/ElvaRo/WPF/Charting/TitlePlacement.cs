@@ -1,8 +1,7 @@
 namespace ElvaRo.WPF.Charting
 {
 	/// <summary>
-	/// How a series or axis title is placed in the XY view: the chart's title layout chooses it
-	/// (written from those callers; 017's chart code names the same members).
+	/// How a series or axis title is placed in the XY view: the chart's title layout chooses it.
 	/// </summary>
 	internal enum TitlePlacement
 	{

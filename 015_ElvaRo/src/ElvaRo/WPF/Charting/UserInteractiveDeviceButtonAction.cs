@@ -1,5 +1,3 @@
-// UserInteractiveDeviceButtonAction: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/UserInteractiveDeviceButtonAction.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
-// UserInteractiveDeviceButtonAction: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -22,6 +20,6 @@ namespace ElvaRo.WPF.Charting
         Pan = 1,
         [Description("Zoom.")]
         Zoom = 2,
-        Off = None, // alias: 021 TradingChart.2.xaml.cs:214,217
+        Off = None, // alias
     }
 }

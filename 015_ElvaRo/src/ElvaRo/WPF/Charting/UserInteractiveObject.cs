@@ -1,4 +1,4 @@
-// UserInteractiveObject: joined from 018_ElvaRoWPFChartingMVVM/src/UserInteractiveObject.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none. Its state fields carry the names that the flavour's callers read (m_interactionState, m_enumPrevState, as in 016).
+// UserInteractiveObject. Its state fields carry the names the callers read (m_interactionState, m_enumPrevState).
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;
@@ -125,8 +125,8 @@ namespace ElvaRo.WPF.Charting
         internal float _itemDragOffsetX0 = float.NaN;
         [NonSerialized]
         internal float _itemDragOffsetY0 = float.NaN;
-        // Where the dragged item's drop point lies against the graph's main viewport (016 UserInteractiveObject:76-80, beside
-        // the two ratios above; the legend box and title drop code sets and reads them).
+        // Where the dragged item's drop point lies against the graph's main viewport (beside the two ratios above; the
+        // legend box and title drop code sets and reads them).
         [NonSerialized]
         internal bool m_bMouseXAtLeftOfGraph;
         [NonSerialized]
@@ -255,8 +255,8 @@ namespace ElvaRo.WPF.Charting
             y = (int)DpiHelper.DipToPx(y, false);
         }
 
-        // The change callback of the series' read-only PointCount property (SeriesBasePolar:957 names it here, as 008/017 do):
-        // a read-only count has nothing to apply (017 PointLineSeries3D:348 body).
+        // The change callback of the series' read-only PointCount property (SeriesBasePolar:957 names it): a read-only
+        // count has nothing to apply.
         internal static void OnPointCountPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
         }

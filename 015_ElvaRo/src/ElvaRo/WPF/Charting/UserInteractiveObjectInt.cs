@@ -71,8 +71,8 @@ namespace ElvaRo.WPF.Charting
 
 		/// <summary>
 		/// Raises the item's user interactive device events. Forwards to the hovered item when it is itself a
-		/// wrapper; false when nothing handles it (016 UserInteractiveObjectInt.RaiseUserInteractiveDeviceEvent;
-		/// ViewBase calls it, UserInteractiveObject and DraggableObject override it).
+		/// wrapper; false when nothing handles it (ViewBase calls it, UserInteractiveObject and DraggableObject
+		/// override it).
 		/// </summary>
 		internal virtual bool InvokeEvent()
 		{

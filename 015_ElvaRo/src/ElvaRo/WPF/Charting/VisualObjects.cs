@@ -1,4 +1,3 @@
-// VisualObjects: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/VisualObjects.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.ComponentModel;
 using System.Windows;

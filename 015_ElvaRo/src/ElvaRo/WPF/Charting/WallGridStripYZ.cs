@@ -1,5 +1,3 @@
-// WallGridStripYZ: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/WallGridStripYZ.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
-// WallGridStripYZ: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

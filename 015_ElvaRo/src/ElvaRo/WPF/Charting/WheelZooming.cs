@@ -1,5 +1,3 @@
-// WheelZooming: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/WheelZooming.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
-// WheelZooming: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -21,6 +19,6 @@ namespace ElvaRo.WPF.Charting
         Vertical = 2,
         [Description("Zoom in horizontal and vertical direction.")]
         HorizontalAndVertical = 3,
-        Both = HorizontalAndVertical, // alias: 021 TradingChart.6.cs:277
+        Both = HorizontalAndVertical, // alias
     }
 }

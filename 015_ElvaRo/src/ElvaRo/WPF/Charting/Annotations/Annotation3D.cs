@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         internal bool[] m_invalidProperties;
 
         internal PointDoubleXYZ m_locationAxisValues;
-        // The location when the user grabbed the resize nib (016 Annotation3DBase m_locationAxisValuesOnMouseDown).
+        // The location when the user grabbed the resize nib.
         internal PointDoubleXYZ m_pnLocationAxisValueDownByUser = new PointDoubleXYZ(null, 0, 0, 0);
         internal Axis3DBinding m_xAxisBinding;
         internal Axis3DBinding m_yAxisBinding;

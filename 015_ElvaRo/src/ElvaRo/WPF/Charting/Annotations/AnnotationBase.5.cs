@@ -1,5 +1,3 @@
-// AnnotationBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Annotations/AnnotationBase.5.cs (016 holds the base in nine pieces;
-// 015 and 023 hold none).
 using ElvaRo.RenderingEngine;
 using System;
 using System.Windows;
@@ -11,7 +9,7 @@ using ElvaRo.WPF.Charting.TypeConverters;
 
 namespace ElvaRo.WPF.Charting.Annotations
 {
-    // The engine-side point and size types, as the 016 pieces were written against them.
+    // The engine-side point and size types.
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
 	/// <summary>

@@ -1,5 +1,3 @@
-// AnnotationBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Annotations/AnnotationBase.6.cs (016 holds the base in nine pieces;
-// 015 and 023 hold none).
 using SharpDX; 
 using System; 
 using ElvaRo.RenderingDefinitions; 
@@ -9,7 +7,7 @@ using ElvaRo.WPF.Charting.TypeConverters;
 
 namespace ElvaRo.WPF.Charting.Annotations
 {
-    // The engine-side point and size types, as the 016 pieces were written against them.
+    // The engine-side point and size types.
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     using Matrix = SharpDX.Matrix;

@@ -1,5 +1,3 @@
-// AnnotationBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Annotations/AnnotationBase.8.cs (016 holds the base in nine pieces;
-// 015 and 023 hold none).
 using ElvaRo;
 using ElvaRo.Common;
 using ElvaRo.Common.InternalExtensions;
@@ -17,7 +15,7 @@ using RectangleRD = ElvaRo.RenderingDefinitions.RectangleRD;
 
 namespace ElvaRo.WPF.Charting.Annotations
 {
-    // The engine-side point and size types, as the 016 pieces were written against them.
+    // The engine-side point and size types.
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     using ArrowStyle = ElvaRo.RenderingDefinitions.ArrowStyle;

@@ -1,7 +1,5 @@
-// AnnotationBase: the dependency properties that the 016 pieces beside this file read and write (SetCurrentValue,
-// the *Changed callbacks in AnnotationBase.8.cs) and that none of them registers; the properties, types and
-// descriptions are the ones 008_ElvaRo's AnnotationBase declares, each wired to its 016 callback. Size is the
-// rendered size, as 008 gives it.
+// AnnotationBase: the dependency properties that the other AnnotationBase files read and write (SetCurrentValue,
+// the *Changed callbacks in AnnotationBase.8.cs), each wired to its callback. Size is the rendered size.
 using System.ComponentModel;
 using System.Windows;
 

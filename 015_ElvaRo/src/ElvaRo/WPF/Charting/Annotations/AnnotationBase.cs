@@ -1,9 +1,7 @@
-// AnnotationBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Annotations/AnnotationBase.cs (016 holds the base in nine pieces;
-// 015 and 023 hold none).
 using ViewBase = ElvaRo.WPF.Charting.Views.ViewBase;
 namespace ElvaRo.WPF.Charting.Annotations
 {
-    // The engine-side point and size types, as the 016 pieces were written against them.
+    // The engine-side point and size types.
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     using GradientFill = ElvaRo.WPF.Charting.GradientFill;

@@ -1,4 +1,3 @@
-// AnnotationStyle: joined from 018_ElvaRoWPFChartingMVVM/src/AnnotationStyle.cs (015 and 023 hold no copy; their annotations use it).
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting
@@ -64,8 +63,8 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		[DescriptionAttribute("Triangle with arrow.")]
 		TriangleArrow,
-		RectangleWithArrow = RectangleArrow, // alias for 021 dataCursor.cs:1104 (rectangle with arrow)
-		SingleArrow = Arrow, // alias: 021 ValueLabelLine.cs:59
-		BoxFlatCorners = Rectangle, // alias: 021 SegmentIndicator close button
+		RectangleWithArrow = RectangleArrow, // alias: rectangle with arrow
+		SingleArrow = Arrow, // alias
+		BoxFlatCorners = Rectangle, // alias: the segment indicator's close button
 	}
 }

@@ -1,4 +1,3 @@
-// AnnotationTargetCoordinates: joined from 018_ElvaRoWPFChartingMVVM/src/AnnotationTargetCoordinates.cs (015 and 023 hold no copy; their annotations use it).
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting

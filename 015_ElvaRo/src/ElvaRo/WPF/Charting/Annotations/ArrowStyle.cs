@@ -1,4 +1,4 @@
-// ArrowStyle: joined from 018_ElvaRoWPFChartingMVVM/src/ArrowStyle.cs, the public arrow style of the annotations' API (the core's
+// ArrowStyle: the public arrow style of the annotations' API (the core's
 // ElvaRo.RenderingDefinitions.ArrowStyle is internal; same members and values).
 using System.ComponentModel;
 

@@ -1,5 +1,5 @@
-// LocText: declared in no part (written here). Its only caller, AnnotationPolar.SetAxisIndex, passes the plain
-// message and a lookup key; no localised text table ships with any part, so the message itself is returned.
+// LocText: its only caller, AnnotationPolar.SetAxisIndex, passes the plain message and a lookup key;
+// no localised text table ships, so the message itself is returned.
 namespace ElvaRo.WPF.Charting.Annotations
 {
     internal static class LocText

@@ -1,4 +1,3 @@
-// AxisBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisBase.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 namespace ElvaRo.WPF.Charting.Axes
@@ -185,7 +184,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
         internal double m_dZeroLogClamp = 1e-50;
 
-        // Draw data must be rebuilt (016 Axis3DBase m_bIsDrawDataDirty, 008 AxisBase:179-181 at this slot); the chart clears it after a frame.
+        // Draw data must be rebuilt; the chart clears it after a frame.
         [NonSerialized]
         internal bool rbmdm = true;
 
@@ -2840,8 +2839,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
         /// <summary>
         /// True for the map coordinate value types (degrees, degrees-minutes-seconds), the value types
-        /// that are neither numbers nor times. AxisX's auto division spacing keeps their label format
-        /// (written from that caller: no flavour declares it).
+        /// that are neither numbers nor times. AxisX's auto division spacing keeps their label format.
         /// </summary>
         internal bool rbqcx()
         {
@@ -2851,7 +2849,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// <summary>
         /// Axis 'layout changed' query that the XY frame ORs into its relayout test (LanneRen.15).
         /// </summary>
-        // No axis field records a layout-affecting change (no set-never-read flag in any flavour), so it reports none.
+        // No axis field records a layout-affecting change, so it reports none.
         internal bool rbqci()
         {
             return false;
@@ -2865,8 +2863,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
         }
 
-        // Render-step marker at entry and exit of RenderAxisX (LightningChartDefinitions:31/:1245; 017 LightningChart.16 MarkRenderStep,
-        // declared in no part): no field or list in any flavour records the steps, so it records nothing.
+        // Render-step marker at entry and exit of RenderAxisX: no field or list records the steps, so it records nothing.
         internal void rbqkp(string step)
         {
         }
@@ -3854,7 +3851,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Snaps a raw division step up to 1, 2 or 5 times a power of ten. magnitude is the rounded
         /// decade of the step (AxisX's auto division spacing passes Math.Round(Math.Log10(step))).
         /// The result is never smaller than the step, so the labels the step was measured for still
-        /// fit. Example: 37 with magnitude 2 gives 50. Written from AxisX's calls: no flavour declares it.
+        /// fit. Example: 37 with magnitude 2 gives 50.
         /// </summary>
         internal double rbqdh(double step, int magnitude)
         {
@@ -4343,9 +4340,8 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
-        /// The FormatValueLabel handler's text, or without a handler the value in the given formats
-        /// (008's DoFormatLabelValue, under the name AxisX calls). needsFallback tells that the
-        /// handler gave no text.
+        /// The FormatValueLabel handler's text, or without a handler the value in the given formats.
+        /// needsFallback tells that the handler gave no text.
         /// </summary>
         internal string FormatAxisValue(double value, string formatStringTime, string formatStringValue, out bool needsFallback)
         {
@@ -4444,7 +4440,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// step is below 1 or neighbouring labels still print alike. A numeric format gets one more "0"
         /// after the decimal point ("0" gives "0.0", "0.0" gives "0.00"); a format without a digit
         /// placeholder stays as it is. A time format gets one more fraction-of-second digit, starting
-        /// from the visible range's time format. Written from AxisX's calls: no flavour declares it.
+        /// from the visible range's time format.
         /// </summary>
         internal string rbqdt(string format, double range)
         {

@@ -1,4 +1,3 @@
-// AxisDragNib3D: joined from 018_ElvaRoWPFChartingMVVM/src/Axes/AxisDragNib3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 #pragma warning disable 612, 1591
 
 using System;

@@ -1,5 +1,4 @@
-// AxisPageSettings: joined from 016_ElvaRo/src/WPF/BindableCharting/PagedDrawing.cs (the class alone); 015 and 023
-// name it only under a scrambled name (the X axis's label format and scale of one page).
+// AxisPageSettings: the X axis's label format and scale of one page.
 namespace ElvaRo.WPF.Charting
 {
 	/// <summary>

@@ -1,5 +1,4 @@
-// AxisPositioningSettings: joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisPositioningSettings.cs (the joined
-// 016 AxisY stores and restores its placement with it); 015 and 023 hold none.
+// AxisPositioningSettings: AxisY stores and restores its placement with it.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting;
 

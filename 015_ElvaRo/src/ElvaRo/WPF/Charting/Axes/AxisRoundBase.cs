@@ -985,14 +985,14 @@ namespace ElvaRo.WPF.Charting.Axes
         internal RectangleRD m_scaleNibRect2;
 
         /// <summary>
-        /// The amplitude axis line rectangle (016 AxisRoundBase m_rectAxisLine), stored by the chart when the axis is drawn.
+        /// The amplitude axis line rectangle, stored by the chart when the axis is drawn.
         /// </summary>
         [NonSerialized]
         internal RectangleRD m_rectAxisLine;
 
         internal bool m_bReversed;
 
-        /// <summary>Set when the chart creates the axis itself (as on AxisXYBase; 016 AxisRoundBase).</summary>
+        /// <summary>Set when the chart creates the axis itself (as on AxisXYBase).</summary>
         internal bool m_bCreatedInternally;
 
         internal AxisDragNib m_scaleNib;
@@ -1005,7 +1005,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
         /// <summary>
         /// Applies a new value of the diameter axis line visibility (change callback of AxisSmithBase's RealAxisLineVisible
-        /// dependency property; 016 AxisRoundBase's, same body).
+        /// dependency property).
         /// </summary>
         internal static void DiamAxisLineVisibleChanged(System.Windows.DependencyObject dependencyObject, System.Windows.DependencyPropertyChangedEventArgs e)
         {

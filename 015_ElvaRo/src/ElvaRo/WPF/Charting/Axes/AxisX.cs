@@ -62,8 +62,8 @@ namespace ElvaRo.WPF.Charting.Axes
         internal RectangleRD m_rectSecondaryRange;
         [NonSerialized()]
         internal bool m_bScrolled;
-        // Minimum label height that the chart's forced-fit X margin pass (LightningChart.11) keeps for the axis: the X twin of
-        // AxisY.m_fLabelWidthMinimum. Declared in no part and set by no surface, so it stays 0 and the measured heights are used.
+        // Minimum label height that the chart's forced-fit X margin pass (LightningChart.11) keeps for the axis: the X counterpart of
+        // AxisY.m_fLabelWidthMinimum. Nothing sets it, so it stays 0 and the measured heights are used.
         [NonSerialized()]
         internal float rbqjf;
         [NonSerialized()]
@@ -1486,8 +1486,8 @@ namespace ElvaRo.WPF.Charting.Axes
             return CoordToValue(coord, out value, rangeValidation, false);
         }
 
-        // CoordToValueWithBreaks and GetSweepPageIndexFromCoordinate: joined from the 016 flavour's AxisX
-        // (CoordToValueWithScaleBreaks there); Band and AnnotationXY call them on scale-break and sweeping axes.
+        // CoordToValueWithBreaks and GetSweepPageIndexFromCoordinate: Band and AnnotationXY call them on scale-break and
+        // sweeping axes.
         internal double CoordToValueWithBreaks(int xCoord)
         {
             double xValue;
@@ -4892,7 +4892,7 @@ namespace ElvaRo.WPF.Charting.Axes
         }
         #endregion
 
-        // GetGridLineColors: joined from 016_ElvaRo BindableCharting Axes/AxisX.cs (the X-axis twin of AxisY.CalculateGridColors).
+        // GetGridLineColors: the X-axis counterpart of AxisY.CalculateGridColors.
         /// <summary>
         /// Gives each grid line one color per pattern segment end, so dashed patterns get many
         /// segments. Example: a 100 px height with dash scale 1 gives 20 segments, so 40 entries

@@ -1,6 +1,5 @@
-// AxisXYBase: the base that AxisX and AxisY name; declared nowhere in 015/023. It sits on AxisBase and
-// holds the members that the views reach through it, joined from 016's AxisXYBase where the callers use them
-// (Reversed: the setter of m_bReversed, which AxisX, the views and the map read).
+// AxisXYBase: the base that AxisX and AxisY name. It sits on AxisBase and holds the members that the views
+// reach through it (Reversed: the setter of m_bReversed, which AxisX, the views and the map read).
 namespace ElvaRo.WPF.Charting.Axes
 {
     using RectangleRD = ElvaRo.RenderingDefinitions.RectangleRD;
@@ -30,7 +29,7 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
-        /// What the user interactive device is doing with the axis (as 016's AxisXYBase).
+        /// What the user interactive device is doing with the axis.
         /// </summary>
         internal enum AxisAction
         {
@@ -216,7 +215,7 @@ namespace ElvaRo.WPF.Charting.Axes
             axis.SetProperty(0u, null);
         }
 
-        // Interaction state that ViewXY keeps on each axis; joined from 016's AxisXYBase.
+        // Interaction state that ViewXY keeps on each axis.
         internal bool m_bAllowMouseScaling = true;
         internal bool m_bAllowMouseScrolling = true;
 
@@ -233,8 +232,8 @@ namespace ElvaRo.WPF.Charting.Axes
         internal bool m_bAllowSeriesDragDrop;
 
         /// <summary>
-        /// Series dragged with the user interactive device can be dropped on the axis (the name ChartManager reads in 017;
-        /// no part declares it, and nothing else sets m_bAllowSeriesDragDrop). This is a dependency property.
+        /// Series dragged with the user interactive device can be dropped on the axis (nothing else sets
+        /// m_bAllowSeriesDragDrop). This is a dependency property.
         /// </summary>
         public static readonly System.Windows.DependencyProperty AllowSeriesDragDropProperty = System.Windows.DependencyProperty.Register("AllowSeriesDragDrop",
             typeof(bool), typeof(AxisXYBase), new System.Windows.PropertyMetadata(false, AllowSeriesDragDropChanged));
@@ -273,19 +272,19 @@ namespace ElvaRo.WPF.Charting.Axes
         internal double m_dPanStartMax;
 
         /// <summary>
-        /// Device position where the pan started (016 UserInteractiveObject m_iMouseDownX/Y).
+        /// Device position where the pan started.
         /// </summary>
         internal int m_iMouseDownX;
         internal int m_iMouseDownY;
 
         /// <summary>
-        /// Value of the first major tick that the grid fill starts from (016 AxisXYBase).
+        /// Value of the first major tick that the grid fill starts from.
         /// </summary>
         [System.NonSerialized]
         internal double m_dGridFillStartValue;
 
         /// <summary>
-        /// Grid strip fill colour read by the chart's grid fill pass (016 AxisX/AxisY); no property sets it, so the strips draw transparent.
+        /// Grid strip fill colour read by the chart's grid fill pass; no property sets it, so the strips draw transparent.
         /// </summary>
         [System.NonSerialized]
         internal ElvaRo.RenderingDefinitions.ColorRD m_colorGrid;
@@ -297,7 +296,7 @@ namespace ElvaRo.WPF.Charting.Axes
         internal int m_iLastValidDiff;
 
         /// <summary>
-        /// Set when a logarithmic pan is held at the zero clamp value (016 AxisXYBase m_bDontUpdateOnPan).
+        /// Set when a logarithmic pan is held at the zero clamp value.
         /// </summary>
         [System.NonSerialized]
         internal bool m_bMinOverMaxLog;
@@ -374,7 +373,7 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
-        /// Creates the scale nib; the X and Y axes set its size after this (as 016's AxisXYBase does).
+        /// Creates the scale nib; the X and Y axes set its size after this.
         /// </summary>
         protected virtual void CreateScaleNib()
         {
@@ -382,7 +381,7 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
-        /// True when the position is on the axis with its ticks and labels (016 AxisXYBase).
+        /// True when the position is on the axis with its ticks and labels.
         /// </summary>
         internal bool IsPositionOverActiveArea(double x, double y)
         {
@@ -390,7 +389,7 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
-        /// True when the position is on the axis line (016 AxisXYBase).
+        /// True when the position is on the axis line.
         /// </summary>
         internal bool IsCoordOverAxis(double x, double y)
         {
@@ -399,9 +398,9 @@ namespace ElvaRo.WPF.Charting.Axes
 
         /// <summary>
         /// True when the position is on the axis line or, while mouse scaling is allowed, on a scale nib: the rectangles
-        /// that the chart stores when it draws the axis. No part declares the XY axes' own hit test and device handler;
-        /// both are written from their readers (the axis highlight and nib passes, ViewXY's press, move and release
-        /// handlers and the series drop), in the polar axis' form (AxisPolarBase.InteractiveDeviceStateChanged).
+        /// that the chart stores when it draws the axis. The hit test and the device handler serve the axis highlight and
+        /// nib passes, ViewXY's press, move and release handlers and the series drop, in the polar axis' form
+        /// (AxisPolarBase.InteractiveDeviceStateChanged).
         /// </summary>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
@@ -499,7 +498,7 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
-        /// Clears the touch points of the last gesture (016 AxisXYBase.ResetTouchState; ViewXY.ResetKeepInsideGraph calls it).
+        /// Clears the touch points of the last gesture (ViewXY.ResetKeepInsideGraph calls it).
         /// </summary>
         internal void ResetTouchState()
         {
@@ -509,7 +508,7 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
-        /// Scaling by the user interactive device (the axis drag nibs) is allowed (016 AxisXYBase).
+        /// Scaling by the user interactive device (the axis drag nibs) is allowed.
         /// </summary>
         internal virtual bool AllowMouseScaling(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view)
         {

@@ -1,5 +1,3 @@
-// AxisY: joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisY.cs (the 016 flavour's copy; its base AxisBase is joined
-// from 016 too); 015 and 023 hold none.
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting;
@@ -208,8 +206,8 @@ namespace ElvaRo.WPF.Charting.Axes
         internal float m_fUnitsWidth;
         [NonSerialized]
         internal float m_fNibTickGap;
-        // Minimum label width that the chart's forced-fit margin pass (ArrangeAxesToTheirPlaces) keeps for the axis; declared
-        // in no part and set by no surface (as the grid-strip colour), so it stays 0 and the measured widths are used.
+        // Minimum label width that the chart's forced-fit margin pass (ArrangeAxesToTheirPlaces) keeps for the axis; nothing
+        // sets it (as the grid-strip colour), so it stays 0 and the measured widths are used.
         [NonSerialized]
         internal float m_fLabelWidthMinimum;
         [NonSerialized]

@@ -1,5 +1,3 @@
-// CustomAxisTickCollection: joined from 018_ElvaRoWPFChartingMVVM/src/Axes/CustomAxisTickCollection.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
-
 namespace ElvaRo.WPF.Charting.Axes;
 
 /// <summary>

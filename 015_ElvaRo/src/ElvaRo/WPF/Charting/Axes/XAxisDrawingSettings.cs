@@ -1,5 +1,4 @@
-// XAxisDrawingSettings: joined from 016_ElvaRo/src/WPF/BindableCharting/XAxisDrawingSettings.cs; 015 and 023
-// name it only under a scrambled name (the X axis's m_segments).
+// XAxisDrawingSettings: the type of the X axis's m_segments.
 using System.Collections.Generic;
 
 namespace ElvaRo.WPF.Charting

@@ -1,4 +1,3 @@
-// CoordinateConverters: joined from 018_ElvaRoWPFChartingMVVM/src/CoordinateConverters/CoordinateConverters.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.Linq;
 
 namespace ElvaRo.WPF.Charting.CoordinateConverters

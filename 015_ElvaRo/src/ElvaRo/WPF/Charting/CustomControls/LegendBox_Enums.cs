@@ -1,4 +1,3 @@
-// LegendBox_Enums: joined from 018_ElvaRoWPFChartingMVVM/src/CustomControls/LegendBox_Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 namespace ElvaRo.WPF.Charting.CustomControls
 {
     /// <summary>

@@ -1,5 +1,3 @@
-// ZoomBarOptions: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/CustomControls/ZoomBarOptions.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
-// ZoomBarOptions: joined from 011_ElvaRoWinFormsCharting/src/CustomControls/CustomControls.cs (the 011_ElvaRoWinFormsCharting flavour's copy); 008 and 011 hold none.
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting;

@@ -1,6 +1,5 @@
-// BuiltInStrings: declared in no flavour (015, 018 and 008 DataCursorXY read it by name). The data cursor's result-table
-// row labels (X, Y, value, colour, and the stock series' date, open, low, high, close, volume and transaction rows),
-// written from the property names in their plainest form.
+// BuiltInStrings: the data cursor's result-table row labels (X, Y, value, colour, and the stock series' date, open,
+// low, high, close, volume and transaction rows), named after the properties. DataCursorXY reads them by name.
 namespace ElvaRo.WPF.Charting.DataCursor
 {
     internal static class BuiltInStrings

@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         }
 
 		/// <summary>
-		/// Change callback of the derived cursors' TrackingPointStyle dependency properties (016 DataCursor's, same body):
+		/// Change callback of the derived cursors' TrackingPointStyle dependency properties:
 		/// the same instance again is ignored while a style exists.
 		/// </summary>
 		internal static void TrackingPointStyleChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)

@@ -1,6 +1,5 @@
-// tawed: written from its callers in DataCursor3D.cs (field rbpjl); no flavour declares it (018's twin type tasqx and
-// 017's DataCursorDrawData3D are undeclared as well). It holds the 3D cursor's tracking state: the tracked node and
-// value, the three axis label texts with their measured rectangles, and the three axis indicator triangles.
+// tawed: the 3D cursor's tracking state (DataCursor3D.cs, field rbpjl): the tracked node and value, the three
+// axis label texts with their measured rectangles, and the three axis indicator triangles.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 

@@ -1,4 +1,3 @@
-// DataCursorXY: joined from 018_ElvaRoWPFChartingMVVM/src/DataCursor/DataCursorXY.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

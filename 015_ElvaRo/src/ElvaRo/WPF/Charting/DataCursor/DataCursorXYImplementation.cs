@@ -1,10 +1,7 @@
-// DataCursorXYImplementation: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/DataCursor/DataCursorXYImplementation.cs
-// (the WinForms flavour's copy, written there from the same DataCursorXY callers); 015 and 023 hold none.
-// DataCursorXYImplementation: the frame state of an XY data cursor's axis labels, declared in no
-// part. Written from its callers in DataCursorXY.cs: the series the cursor is attached to, the X,
-// Y and tag label texts, the label rectangles and text colour, the outline (12 points) and fill
-// fan (9 points, three triangles) of each axis label's frame, and the engine caches built from
-// them. Dispose frees the caches.
+// DataCursorXYImplementation: the frame state of an XY data cursor's axis labels, used by DataCursorXY.cs:
+// the series the cursor is attached to, the X, Y and tag label texts, the label rectangles and text colour,
+// the outline (12 points) and fill fan (9 points, three triangles) of each axis label's frame, and the engine
+// caches built from them. Dispose frees the caches.
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

@@ -1,5 +1,5 @@
-// IntensitySeriesCursorData: joined from 018_ElvaRoWPFChartingMVVM/src/IntensitySeriesCursorData.cs (015/023 declare none; DataCursorXY's
-// result-table rows of intensity series test its flags). Internal here: no public member of this flavour carries it.
+// IntensitySeriesCursorData: DataCursorXY's result-table rows of intensity series test its flags. Internal:
+// no public member carries it.
 using System;
 
 namespace ElvaRo.WPF.Charting

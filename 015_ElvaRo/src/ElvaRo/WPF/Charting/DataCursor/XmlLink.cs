@@ -1,6 +1,6 @@
-// XmlLink: declared in no part (written here). It is only the parameter type of the four data cursor
-// configurations' XmlLinkResolved(XmlLink) handlers (ConfigureXY, Configure3D, ConfigurePolar, ConfigureSmith):
-// their bodies are empty, nothing calls them and no member of it is read, so the type has no members.
+// XmlLink: only the parameter type of the four data cursor configurations' XmlLinkResolved(XmlLink) handlers
+// (ConfigureXY, Configure3D, ConfigurePolar, ConfigureSmith): their bodies are empty, nothing calls them and
+// no member of it is read, so the type has no members.
 namespace ElvaRo.WPF.Charting.DataCursor
 {
     /// <summary>

@@ -1,4 +1,3 @@
-// SeriesEventMarker: joined from 016_ElvaRo/src/WPF/BindableCharting/EventMarkers/SeriesEventMarker.cs (the 016_ElvaRo flavour's copy); 015's own copy, a rewrite on APIs no file declares, stays out.
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;

@@ -1,4 +1,4 @@
-// FieldSelector: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/FieldSelector.cs (015 and 023 hold none; the joined Maps/ShapefileReader opens this dialog).
+// FieldSelector: the dialog that Maps/ShapefileReader opens.
 using System;
 using System.Windows.Forms;
 using System.Collections.Generic;

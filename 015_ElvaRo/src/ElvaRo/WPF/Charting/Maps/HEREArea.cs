@@ -1,4 +1,3 @@
-// HEREArea: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HEREArea.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 

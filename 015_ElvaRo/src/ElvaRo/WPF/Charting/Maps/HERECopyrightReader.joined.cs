@@ -1,10 +1,9 @@
-// HERECopyrightReader: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HERECopyrightReader.cs (the Bindable flavour's copy, same generation as this chart's TileLayer.joined/FieldSelector.joined); namespace changed; GetStyleName maps this flavour's five LayerType members as 015's own reader does.
-// HERECopyrightReader: written from its callers (TileLayer.GetCopyright: new HERECopyrightReader(this), AreaMatch, Clear,
-// ReadCopyright; TileLayer.OnDeserialized drops it; Map.GetCopyrightForAllLayers reads HEREProvider Name/Text/Link), joining
-// 015 Maps/HERECopyrightReader.cs (fetch of Map.MapHttpRequestPrefix + its copyright URI with the HERE api key, JSON parse,
-// zoom/style/view filter) and the JSON classes of 017 Maps/HereApiClasses.cs and Resources.cs (nested below, the members read)
-// into this flavour's HEREArea (label, boxes) and HEREScheme (area type, copyright text, zoom range). The request is made as
-// this flavour's Tile fetch makes its own (WebRequest). Any failure gives an empty list.
+// HERECopyrightReader: TileLayer.GetCopyright creates it (new HERECopyrightReader(this)) and calls AreaMatch, Clear
+// and ReadCopyright; TileLayer.OnDeserialized drops it; Map.GetCopyrightForAllLayers reads HEREProvider Name/Text/Link.
+// It fetches Map.MapHttpRequestPrefix + its copyright URI with the HERE api key, parses the JSON (the classes nested
+// below hold the members read) and filters by zoom/style/view into HEREArea (label, boxes) and HEREScheme (area
+// type, copyright text, zoom range). The request is made as the Tile fetch makes its own (WebRequest). Any failure
+// gives an empty list. GetStyleName maps the five LayerType members.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -101,8 +100,8 @@ namespace ElvaRo.WPF.Charting.Maps
 			return m_listProviders;
 		}
 
-		// Style of the response's resources that each layer type draws (015 HasValidLayerType; this flavour's
-		// LayerType has the night and terrain-day/-night members that 015's reader maps).
+		// Style of the response's resources that each layer type draws (LayerType has the night and terrain-day/-night
+		// members).
 		private static string GetStyleName(TileLayer.LayerType layerType)
 		{
 			switch (layerType)

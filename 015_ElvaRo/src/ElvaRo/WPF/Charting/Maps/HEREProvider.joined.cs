@@ -1,4 +1,4 @@
-// HEREProvider: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HEREProvider.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none (TileLayer.joined GetCopyright and 023 Map.GetTileAttributions use it).
+// HEREProvider: TileLayer GetCopyright and Map.GetTileAttributions use it.
 namespace ElvaRo.WPF.Charting.Maps
 {
 	internal struct HEREProvider

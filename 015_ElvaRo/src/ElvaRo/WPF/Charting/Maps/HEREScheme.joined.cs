@@ -1,4 +1,3 @@
-// HEREScheme: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HEREScheme.cs (the Bindable flavour's copy, same generation as this chart's TileLayer.joined/FieldSelector.joined); namespace only changed.
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.Maps

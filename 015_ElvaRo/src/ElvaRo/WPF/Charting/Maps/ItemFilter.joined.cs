@@ -1,6 +1,5 @@
-// ItemFilter: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/ItemFilter.cs (the Bindable flavour's copy, same generation as this chart's TileLayer.joined/FieldSelector.joined); namespace only changed.
-// Written from its only caller, FieldSelector.buttonSelectItemFilter_Click (declared in no part):
-// a dialog that picks one field of the shape records and the values of that field to filter by.
+// ItemFilter: a dialog that picks one field of the shape records and the values of that field to filter by;
+// FieldSelector.buttonSelectItemFilter_Click opens it.
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

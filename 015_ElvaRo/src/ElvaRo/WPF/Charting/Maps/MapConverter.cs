@@ -1,4 +1,3 @@
-// MapConverter: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Maps/MapConverter.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -1,4 +1,4 @@
-// RecordEncodingSelector: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/RecordEncodingSelector.cs (015 and 023 hold none; the joined Maps/ShapefileReader opens this dialog).
+// RecordEncodingSelector: the dialog that Maps/ShapefileReader opens.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,4 +1,3 @@
-// Resources: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Maps/Resources.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

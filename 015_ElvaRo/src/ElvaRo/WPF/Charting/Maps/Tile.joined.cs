@@ -1,4 +1,3 @@
-// Tile: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Tile.cs (the 016_ElvaRo flavour's copy); 015's own copy, a rewrite on APIs no file declares, stays out.
 using System;
 using System.IO;
 using System.Net;

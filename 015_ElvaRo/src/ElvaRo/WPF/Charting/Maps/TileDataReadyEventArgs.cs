@@ -1,5 +1,5 @@
-// TileDataReadyEventArgs: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/EventsArgsMaps.cs (the 016_ElvaRo flavour's copy);
-// Tile raises its TileReady event with it and TileProvider.tile_TileReady reads AddToCache and Tile. 015 and 023 hold none.
+// TileDataReadyEventArgs: Tile raises its TileReady event with it and TileProvider.tile_TileReady reads AddToCache
+// and Tile.
 namespace ElvaRo.WPF.Charting.Maps
 {
     /// <summary>

@@ -1,4 +1,3 @@
-// TileLayer: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/TileLayer.cs (the 016_ElvaRo flavour's copy); 015's own copy, a rewrite on APIs no file declares, stays out.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -51,7 +50,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			/// </summary>
 			Satellite,
 			/// <summary>
-			/// Street night mode (015's own TileLayer enum, as TileDiskCache reads it).
+			/// Street night mode (TileDiskCache reads it).
 			/// </summary>
 			StreetNight,
 			/// <summary>
@@ -63,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			/// </summary>
 			TerrainNight,
 			/// <summary>
-			/// Satellite image with labels (declared in no part; TileDiskCache keeps it in a provider subfolder as Satellite).
+			/// Satellite image with labels (TileDiskCache keeps it in a provider subfolder as Satellite).
 			/// </summary>
 			SatelliteAndLabels
 		}

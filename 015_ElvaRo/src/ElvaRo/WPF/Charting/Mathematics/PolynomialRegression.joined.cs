@@ -1,7 +1,6 @@
-// PolynomialRegression: joined from 016_ElvaRo/src/WPF/BindableCharting/Mathematics/PolynomialRegression.cs, which is 016's
-// adaptation of 015's own class in Maps/LanneRen.WPF.Charting.NET4.cs (namespace .Maps, Evaluate, no Factors; it stays there for
-// the map overlays). MathRoutines.PolynomialRegression calls this namespace's class with the names it holds (Factors for the
-// coefficients, Fit for the evaluation at many x) on this folder's Matrix (GetColumnVector, Solve, Transpose).
+// PolynomialRegression: MathRoutines.PolynomialRegression calls this class with the names it holds (Factors for the
+// coefficients, Fit for the evaluation at many x) on this folder's Matrix (GetColumnVector, Solve, Transpose). The
+// similar class in Maps/LanneRen.WPF.Charting.NET4.cs (namespace .Maps, Evaluate, no Factors) serves the map overlays.
 namespace ElvaRo.WPF.Charting.Mathematics
 {
 	using System;

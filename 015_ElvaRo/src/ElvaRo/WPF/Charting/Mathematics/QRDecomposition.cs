@@ -1,4 +1,3 @@
-// QRDecomposition: joined from 016_ElvaRo/src/WPF/BindableCharting/Mathematics/QRDecomposition.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 namespace ElvaRo.WPF.Charting.Mathematics
 {
 	using System;

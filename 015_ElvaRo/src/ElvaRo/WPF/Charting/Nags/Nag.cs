@@ -1,4 +1,3 @@
-// Nag: joined from 016_ElvaRo/src/WPF/BindableCharting/Nags/Nag.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using ElvaRo.RenderingEngine;
 #region disable StyleCop doc warnings
 // disable StyleCop warnings for documentation

@@ -1,6 +1,6 @@
-// DataChangedEvent: declared nowhere in the repository. Written from its callers, the property setters of
-// SurfaceGridSeries3D and SurfaceMeshSeries3D; the values are the change flags that WaterfallSeries3D's
-// setters pass for the same kinds of change (lighting and geometry 0x20, wireframe and contour styles 0x40).
+// DataChangedEvent: the change flags that the property setters of SurfaceGridSeries3D and SurfaceMeshSeries3D
+// pass, as WaterfallSeries3D's setters do for the same kinds of change (lighting and geometry 0x20, wireframe and
+// contour styles 0x40).
 using System;
 
 namespace ElvaRo.WPF.Charting.Series3D

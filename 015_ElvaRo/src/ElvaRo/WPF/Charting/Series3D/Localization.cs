@@ -1,8 +1,5 @@
 // Missing resource, filled in its plainest working form: PointLineSeries3D reads its message texts and its
-// title text through Localization.GetString(key), a lookup no part declares. Each value is the literal that
-// the twin line of another flavour's PointLineSeries3D writes at the same spot (017 PointLineSeries3D
-// messages :345 (both point-colour keys; :365, the IndividualPointColors twin, says "sizes"), :727/762/812/848/894/930/2214;
-// 008 PointLineSeries3D:323 for the title text); an unknown key gives the key itself.
+// title text through Localization.GetString(key); an unknown key gives the key itself.
 
 namespace ElvaRo.WPF.Charting.Series3D
 {

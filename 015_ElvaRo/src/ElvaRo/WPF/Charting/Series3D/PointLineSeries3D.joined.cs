@@ -1,5 +1,5 @@
-// Joined from the WinForms flavour's first-commit PointLineSeries3D (the DrawData generation that this flavour's engine and chart draw:
-// LanneRen.10/.12, View3DBase.PointAxesValuesObjectToCoordW), as the Bindable flavour joins it; its members carry the names 015's callers read.
+// PointLineSeries3D in the DrawData form that the engine and the chart draw (LanneRen.10/.12,
+// View3DBase.PointAxesValuesObjectToCoordW); its members carry the names the callers read.
 using System;
 using System.Collections;
 using System.ComponentModel;

@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         [NonSerialized]
         internal LegendBoxObject m_legendBoxObject;
         /// <summary>
-        /// Set when the draw data must be built again before the next draw (016 m_bIsDrawDataDirty).
+        /// Set when the draw data must be built again before the next draw.
         /// </summary>
         [NonSerialized]
         internal bool rbmdm = true;

@@ -1,7 +1,6 @@
 // Missing resource, filled in its plainest working form: BarSeries3D reads these three texts from a class
-// Strings that no part declares. BarSeries3D_Value and BarSeries3D_Title take 016 BarSeries3D's twin
-// literals ("-" and "Bar series"); BarSeries3D_AddPointsFailed has no twin and says what its one use
-// (the OutOfMemoryException while growing the values buffer in AddValues) reports.
+// Strings. BarSeries3D_AddPointsFailed says what its one use (the OutOfMemoryException while growing the
+// values buffer in AddValues) reports.
 
 namespace ElvaRo.WPF.Charting.Series3D
 {

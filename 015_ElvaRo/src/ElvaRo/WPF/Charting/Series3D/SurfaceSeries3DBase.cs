@@ -1,8 +1,6 @@
-// SurfaceSeries3DBase: declared nowhere in the repository (008's WinForms copy and 016's bindable
-// copy were written there from their callers). Written from this flavour's subclasses
-// (SurfaceGridSeries3D, SurfaceMeshSeries3D, WaterfallSeries3D) and callers (LanneRen.11's surface
-// drawing, LightningChart.8/.Render, View3D, the legend box code), with their names; the defaults
-// follow 016's copy and the subclasses' dependency properties in 016/017/018.
+// SurfaceSeries3DBase: the base of SurfaceGridSeries3D, SurfaceMeshSeries3D and WaterfallSeries3D, with the
+// names that they and its callers (LanneRen.11's surface drawing, LightningChart.8/.Render, View3D, the legend
+// box code) use.
 using System;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
@@ -80,10 +78,9 @@ namespace ElvaRo.WPF.Charting.Series3D
         [NonSerialized]
         internal ColorRD rbogc = ColorRD.Black;
         [NonSerialized]
-        internal ColorRD rbnnx = ColorRD.Green;	// m_toneColor (016 SurfaceSeries3DBase; the chart's "SolidFillColor", LanneRen.11)
+        internal ColorRD rbnnx = ColorRD.Green;	// the tone colour (the chart's "SolidFillColor", LanneRen.11)
         /// <summary>Contour line meshes, the marker mesh drawn where contour lines cross and its world
-        /// matrices per contour line (016 m_ddContourLines, m_meshContourLineIntersectionPoint,
-        /// m_aWTMatricesForContourLineIntersectionPoints); the chart draws them when set.</summary>
+        /// matrices per contour line; the chart draws them when set.</summary>
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData[] rbofi;
         [NonSerialized]
@@ -91,7 +88,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         [NonSerialized]
         internal Matrix[][] rbofk;
         /// <summary>Grid size the cached surface (rbofn) and its static index buffer (rbofm) were built for; the scrolling
-        /// inserts reuse the index buffer only at this size (016 SurfaceSeries3DBase m_iCacheSurfaceSizeX/Z).</summary>
+        /// inserts reuse the index buffer only at this size.</summary>
         [NonSerialized]
         internal int m_iCacheSurfaceSizeX;
         [NonSerialized]
@@ -101,20 +98,18 @@ namespace ElvaRo.WPF.Charting.Series3D
         private const int MaxSurfaceVerticesForGPU = 65536;
 
         /// <summary>
-        /// True when a surface of this size fits one static vertex buffer, so the GPU can shade it
-        /// (the Bindable flavour's SurfaceSeries3DBase.CheckSurfaceSizeForGPU, written from the same callers).
+        /// True when a surface of this size fits one static vertex buffer, so the GPU can shade it.
         /// </summary>
         internal static bool CheckSurfaceSizeForGPU(int sizeX, int sizeZ)
         {
             return (long)sizeX * sizeZ <= MaxSurfaceVerticesForGPU;
         }
 
-        /// <summary>Maps the waterfall's IntensityFillStyle onto the surface fill styles (016
-        /// GetSurfaceFillStyle); Paletted colours by Y.</summary>
+        /// <summary>Maps the waterfall's IntensityFillStyle onto the surface fill styles; Paletted colours by Y.</summary>
         /// <summary>
-        /// Refreshes the palette after the Y axis range changed and drops the contour lines built for the old range.
-        /// Joined from 016 SurfaceSeries3DBase.UpdatePaletteRange with its FreeContourLineDrawData (rbofi = m_ddContourLines,
-        /// rbofk = m_aWTMatricesForContourLineIntersectionPoints, rbmdm = m_bIsDrawDataDirty); View3D.2 calls it by this name.
+        /// Refreshes the palette after the Y axis range changed and drops the contour lines built for the old range
+        /// (rbofi and rbofk are the contour line meshes and their intersection matrices, rbmdm the rebuild flag);
+        /// View3D.2 calls it by this name.
         /// </summary>
         internal void UpdateRangeYAxis()
         {
@@ -125,8 +120,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         }
 
         /// <summary>
-        /// Drops the contour line meshes after a contour setting changed, so they are rebuilt (016
-        /// SurfaceSeries3DBase.FreeContourLineDrawData, which 016's ContourLineWidth/ContourLineType callbacks call at this spot).
+        /// Drops the contour line meshes after a contour setting changed, so they are rebuilt.
         /// </summary>
         internal void contourLineSetting_changed()
         {
@@ -314,8 +308,8 @@ namespace ElvaRo.WPF.Charting.Series3D
         }
 
         /// <summary>
-        /// Releases the static surface vertex/index buffers and the static wireframe vertex buffer
-        /// (016 SurfaceSeries3DBase.DisposeStaticBuffers); the engine frees them while the chart has one.
+        /// Releases the static surface vertex/index buffers and the static wireframe vertex buffer;
+        /// the engine frees them while the chart has one.
         /// </summary>
         internal void DisposeStaticBuffers(bool surfaceVertices, bool surfaceIndices, bool wireframeVertices)
         {
@@ -348,9 +342,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         /// <summary>
         /// Builds the surface fill (rbofg, with its cache rbofn and static buffers rbofl/rbofm/rbofq) and the
         /// wireframe (rbofh) from the data through the owning view's world coordinates; the chart calls it when
-        /// rbmdm is set or the fill is missing (LanneRen.11). Same steps as the Bindable flavour's
-        /// SurfaceSeries3DBase.RebuildDrawData (written there from the same callers; no part holds a body);
-        /// the waterfall builds its own.
+        /// rbmdm is set or the fill is missing (LanneRen.11). The waterfall builds its own.
         /// </summary>
         internal virtual void rbmkd()
         {

@@ -1,6 +1,5 @@
 // Missing resource, filled in its plainest working form: Sector reads these two texts from a class SR
-// that no part declares. Both take 016 Sector's twin literals ("Sector" as the default title text,
-// "Invalid polar axis index" for the AssignPolarAxisIndex range check).
+// ("Sector" as the default title text, "Invalid polar axis index" for the AssignPolarAxisIndex range check).
 
 namespace ElvaRo.WPF.Charting.SeriesPolar
 {

@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		[NonSerialized] internal RectangleRD m_rectBoundingBox;
 		[NonSerialized] internal PointFloat m_pointTitle;
 		[NonSerialized] internal bool m_bAxisAngleXformChanged = true;
-		[NonSerialized] internal bool rbmdm = true;	// draw data must be rebuilt (016 m_bIsDrawDataDirty)
+		[NonSerialized] internal bool rbmdm = true;	// draw data must be rebuilt
 		[NonSerialized] private PointFloat m_pointOldCenter = new PointFloat(-1, -1);
 		[NonSerialized] private double m_dOldRadiusMax = -1.0;
 		[NonSerialized] private double m_dOldRadiusMin = -1.0;

@@ -1,4 +1,3 @@
-// SeriesBasePolar: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesPolar/SeriesBasePolar.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.ComponentModel;
 using System.IO;

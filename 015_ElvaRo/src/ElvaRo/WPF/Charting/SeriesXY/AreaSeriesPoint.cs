@@ -1,4 +1,3 @@
-// AreaSeriesPoint: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/AreaSeriesPoint.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using System.Windows;
 using System.Windows.Media;
 
@@ -36,7 +35,7 @@ new PropertyMetadata(0.0));
     {
     }
 
-    // The form 021's SecondarySymbol constructs (no flavour declares it; written from that caller).
+    // The form the trader's SecondarySymbol constructs.
     public AreaSeriesPoint(double x, double y)
     {
       this.X = x;

@@ -1276,7 +1276,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[NonSerialized]
 		internal XYBarRenderingData m_BarSeriesDrawData;
 		[NonSerialized]
-		internal global::ElvaRo.RenderingEngine.DrawData rbncc;	// bar shadows (016 m_ddBarShadows): the chart builds, draws and frees it
+		internal global::ElvaRo.RenderingEngine.DrawData rbncc;	// bar shadows: the chart builds, draws and frees it
 		internal Fill m_fillLegendIcon;
 		#endregion
 	}

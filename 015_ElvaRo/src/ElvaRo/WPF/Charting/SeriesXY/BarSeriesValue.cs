@@ -1,4 +1,3 @@
-// BarSeriesValue: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BarSeriesValue.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.ComponentModel;
 
@@ -23,7 +22,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [Description("Label text of the bar.")]
         public string Text;
 
-        // Label measure cache the chart keeps per value (016 m_rectText, m_fLastFontHeight): the measured
+        // Label measure cache the chart keeps per value: the measured
         // text rectangle and the font size it was measured with.
         [NonSerialized]
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rbkue;
@@ -33,7 +32,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [NonSerialized]
         internal global::ElvaRo.RenderingDefinitions.RectangleRD m_rectDataCursor;
         /// <summary>Squared distance of the nearest highlight point; -1 until measured (BarSeries.LoadFromCSV resets it with
-        /// m_rectDataCursor, as 008/017 reset their second per-value cache field to -1 there).</summary>
+        /// m_rectDataCursor).</summary>
         [NonSerialized]
         internal float m_fNearestHighlightPointSq;
     }

@@ -1,4 +1,3 @@
-// BlockSeriesBase: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BlockSeriesBase.NonGeneric.cs (the 016_ElvaRo flavour's WPF copy of the block series base; 015 and 023 hold none), with this flavour's names for its members.
 using System;
 using System.Runtime.CompilerServices;
 using ElvaRo.RenderingEngine;

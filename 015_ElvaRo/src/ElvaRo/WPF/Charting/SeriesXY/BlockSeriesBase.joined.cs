@@ -1,4 +1,3 @@
-// BlockSeriesBase<BLOCKDATATYPE>: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BlockSeriesBase.cs (the 016_ElvaRo flavour's copy, the typed base that SampleDataBlockSeries, joined from there, is written on); 015 and 023 hold none.
 using ElvaRo.Common;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.Charting.Axes;
@@ -213,8 +212,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             throw new NotSupportedException();
         }
 
-        // The oldest-block hooks of DigitalLineSeries' generation (017's BlockSeriesBase<T>:
-        // GetBlockLastX, GetOldestBlockPointCount, ReindexAfterDrop).
+        // The oldest-block hooks of DigitalLineSeries (GetBlockLastX, GetOldestBlockPointCount, ReindexAfterDrop).
         internal virtual double rbrlo(int blockIndex)
         {
             throw new NotSupportedException();

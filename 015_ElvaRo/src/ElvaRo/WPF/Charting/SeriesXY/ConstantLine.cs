@@ -1,4 +1,3 @@
-// ConstantLine: joined from 018_ElvaRoWPFChartingMVVM/src/SeriesXY/BlockSeriesBase.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy, where it stands in the block series file); 015 and 023 hold none.
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -72,7 +71,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [NonSerialized]
         internal bool m_bUpdateDIP = true;
 
-        // Draw state the chart builds and reads (016 m_ddLine, m_ddLegendIconLine, m_bFirstRender, m_fLastRenderRectEndX).
+        // Draw state the chart builds and reads (in order: the line, the legend icon line, the first-render flag and the
+        // last render rectangle's end X).
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData rbnfn;
         [NonSerialized]

@@ -1,4 +1,4 @@
-// ContourLineLabels: joined from 016_ElvaRo/src/WPF/BindableCharting/ContourLineLabels.cs (the 016_ElvaRo flavour's copy); no 015 or 023 file declares the class. IntensitySeriesBase holds one (m_contourLabelsOptions, as in 016) that the chart reads (LightningChart.18).
+// ContourLineLabels: IntensitySeriesBase holds one (m_contourLabelsOptions) that the chart reads (LightningChart.18).
 using ElvaRo.Common.InternalExtensions;
 namespace ElvaRo.WPF.Charting
 {

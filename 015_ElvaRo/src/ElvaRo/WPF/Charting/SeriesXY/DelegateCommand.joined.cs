@@ -1,5 +1,4 @@
-// DelegateCommand: the ICommand behind PointLineSeries.SaveToCsv, declared in no 015/023 file.
-// Joined from 020_ElvaRoWPFSignalProcessing/src/DelegateCommand.cs (the same ElvaRo command class; 016 joined it the same way), namespace adapted.
+// DelegateCommand: the ICommand behind PointLineSeries.SaveToCsv.
 using System;
 using System.Windows.Input;
 

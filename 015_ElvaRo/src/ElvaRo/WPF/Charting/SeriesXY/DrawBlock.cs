@@ -1,5 +1,5 @@
-// DrawBlock: declared nowhere in the repository. Written from its caller, PointLineSeriesBase, which
-// keeps the drawn line of each sweep sheet as a list of blocks and shifts them when the view scrolls.
+// DrawBlock: PointLineSeriesBase keeps the drawn line of each sweep sheet as a list of blocks and shifts them
+// when the view scrolls.
 using System;
 
 namespace ElvaRo.WPF.Charting.SeriesXY

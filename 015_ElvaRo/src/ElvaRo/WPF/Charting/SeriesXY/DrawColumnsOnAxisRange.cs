@@ -1,4 +1,4 @@
-// DrawColumnsOnAxisRange: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/DrawColumnsOnAxisRange.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none (015's scrambled name: tawdd).
+// DrawColumnsOnAxisRange (scrambled name: tawdd).
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
     /// <summary>

@@ -1,5 +1,5 @@
-// DrawPoint: declared nowhere in the repository. Written from its caller, PointLineSeriesBase's
-// cursor hit search (CheckSegment, CheckBlock, BinarySearchX), which reads the drawn line per screen X.
+// DrawPoint: the drawn line per screen X that PointLineSeriesBase's cursor hit search (CheckSegment, CheckBlock,
+// BinarySearchX) reads.
 using System;
 
 namespace ElvaRo.WPF.Charting.SeriesXY

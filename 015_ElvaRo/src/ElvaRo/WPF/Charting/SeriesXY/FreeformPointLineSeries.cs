@@ -1,5 +1,4 @@
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
-// FreeformPointLineSeries: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/FreeformPointLineSeries.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
     using PointFloat = ElvaRo.WPF.Charting.PointFloat;
@@ -32,7 +31,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	{
 		// Fields that this class reads and writes and that none of its files declared.
 		internal int m_iOverflowCount;
-		// Error bar draw data per X-axis page, built and merged by the chart (016 m_ddErrorBarsX0/X1/Y0/Y1).
+		// Error bar draw data per X-axis page, built and merged by the chart.
 		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnib = new List<global::ElvaRo.RenderingEngine.DrawData>();
 		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnic = new List<global::ElvaRo.RenderingEngine.DrawData>();
 		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnid = new List<global::ElvaRo.RenderingEngine.DrawData>();
@@ -3118,7 +3117,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return yCoordinate;
 		}
 
-		// The line's multisample modes (m_linePen) are read by nothing: field and writer moved to FreeformPointLineSeries.Uncalled.cs.
+		// The line's multisample modes (m_linePen) are read by nothing.
 		internal void UpdateLinePen() { }
 
 		// No regression or other point-derived cache in this series; the draw data is invalidated by the SetProperty(32u) that follows.

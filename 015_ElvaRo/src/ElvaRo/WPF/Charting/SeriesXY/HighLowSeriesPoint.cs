@@ -1,4 +1,3 @@
-// HighLowSeriesPoint: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/HighLowSeriesPoint.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using System.Windows;
 using System.Windows.Media;
 
@@ -12,7 +11,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
         }
 
-        // The form 021's indicators and drawing tools construct (no flavour declares it; written from those callers).
+        // The form the trader's indicators and drawing tools construct.
         public HighLowSeriesPoint(double x, double yHigh, double yLow)
         {
             X = x;

@@ -1,5 +1,4 @@
-// ImageLayer (series): joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/ImageLayer.cs (015 and 023 hold no ImageLayer series; AxisX/AxisY/ViewXY and the chart's
-// image-layer pass name ElvaRo.WPF.Charting.SeriesXY.ImageLayer), namespaces adapted to ElvaRo.WPF.Charting.
+// ImageLayer (series): AxisX/AxisY/ViewXY and the chart's image-layer pass name ElvaRo.WPF.Charting.SeriesXY.ImageLayer.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -279,7 +278,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [NonSerialized]
         internal LRE.DrawData m_ddLegendBoxIcon;
 
-        // 016 declares it on UserInteractiveObject; in this flavour only the image layer reads it.
+        // Only the image layer reads it.
         [NonSerialized]
         internal bool m_bRefreshDraw = true;
 

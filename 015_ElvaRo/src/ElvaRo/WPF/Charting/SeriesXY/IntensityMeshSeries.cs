@@ -1,4 +1,3 @@
-// IntensityMeshSeries: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/IntensityMeshSeries.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -160,7 +159,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// projected onto the grid's outer edge when the cursor is outside the mesh. Every early
         /// exit returns NaN coordinates and float.MaxValue distance.
         /// </summary>
-        // IDataCursor takes the flavour's PointFloat; the search (rbrkjRD) works in the engine's.
+        // IDataCursor takes the public PointFloat; the search (rbrkjRD) works in the engine's.
         PointDouble2D IDataCursor<PointDouble2D>.rbrkj(PointFloat pos, DataCursor.DataCursor cursor, out PointFloat screenCoordinates, out float distance)
         {
             PointDouble2D value = rbrkjRD(pos.ToRenderingType(), cursor, out RenderingDefinitions.PointFloat coord, out distance);
@@ -170,7 +169,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         /// <summary>
         /// Barycentric weights of point p in the triangle (x1,y1), (x2,y2), (x3,y3): p = w0*P1 + w1*P2 + w2*P3,
-        /// all three non-negative when p lies inside or on the triangle (written from the cursor search below).
+        /// all three non-negative when p lies inside or on the triangle (the cursor search below uses it).
         /// </summary>
         private static void CalculateBarycentricWeights(RenderingDefinitions.PointFloat p,
             double x1, double y1, double x2, double y2, double x3, double y3,

@@ -1,5 +1,3 @@
-// IntensitySeriesBase: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/IntensitySeriesBase.cs (the 016_ElvaRo flavour's copy,
-// written there from the intensity series and their callers); 015 and 023 hold none.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -67,9 +65,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal string m_strUnitsText = "Units";
 		internal string m_strLegendBoxValuesFormat = "0.0";
 		internal AxisValueType m_valueType = AxisValueType.Number;
-		internal bool m_bFullInterpolation; // set by 023 ZoomBar; no part reads it
-		internal bool m_bShowNodes; // set by 023 ZoomBar; no part reads it
-		internal IntensitySeriesOptimization m_optimization; // set by 023 ZoomBar; no part reads it
+		internal bool m_bFullInterpolation; // set by ZoomBar; nothing reads it
+		internal bool m_bShowNodes; // set by ZoomBar; nothing reads it
+		internal IntensitySeriesOptimization m_optimization; // set by ZoomBar; nothing reads it
 
 		#endregion
 
@@ -97,15 +95,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal int m_iCursoredRow = -1;
 		internal double m_dCursoredValue;
 		internal ColorRD m_colorCursored;
-		// Which values the data cursor lists for this series (DataCursorXY's result rows test its flags; 017/018 DataCursorXY the
-		// same). Declared and set in no part: an internal field with no public property, as for the axes'
-		// m_colorGrid; it holds the enum's own Default (X, Y, value and colour). Serialized, so a loaded series keeps it.
+		// Which values the data cursor lists for this series (DataCursorXY's result rows test its flags). Nothing sets it:
+		// an internal field with no public property, as for the axes' m_colorGrid; it holds the enum's own Default (X, Y,
+		// value and colour). Serialized, so a loaded series keeps it.
 		internal IntensitySeriesCursorData m_IntensitySeriesCursorData = IntensitySeriesCursorData.Default;
 		internal bool m_bColorInterpolation;
 		internal bool m_intensityGridIsTooBig;
 
-		// The chart's draw state on the series (LightningChart.18, LanneRen.30), matched by use and order to
-		// the Bindable copy's fields (names in the comments). Page 0 lists hold one PagedDrawData per X-axis range.
+		// The chart's draw state on the series (LightningChart.18, LanneRen.30), with the plain names in the comments.
+		// Page 0 lists hold one PagedDrawData per X-axis range.
 		internal ColorRD rbnnx = ColorRD.Green;	// m_toneColor
 		[NonSerialized] internal bool[] rbnem = new bool[] { true, true };	// m_aHasPointsChangedSinceLastDrawdataUpdate
 		[NonSerialized] internal List<PagedDrawData> rbnny = new List<PagedDrawData>();	// m_ddIntensity0
@@ -127,7 +125,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[NonSerialized] internal List<BatchTextDrawItem> rbnox, rbnoy;	// m_aDDContourLabels0/1
 
 		/// <summary>
-		/// Page whose axis range holds the active X range (016 GetAndAddActivePageIndex); if none does, a
+		/// Page whose axis range holds the active X range; if none does, a
 		/// page is appended to every page list, so one index is valid in each.
 		/// </summary>
 		internal int rbnps()
@@ -194,8 +192,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		/// <summary>
-		/// Creates a new, empty data array of the given size. The base of IntensityGridSeries' override,
-		/// written from that caller, as SurfaceSeries3DBase.CreateNewDataArray does for the surfaces.
+		/// Creates a new, empty data array of the given size. IntensityGridSeries overrides it;
+		/// SurfaceSeries3DBase.CreateNewDataArray does the same for the surfaces.
 		/// </summary>
 		public virtual void CreateNewDataArray(int sizeX, int sizeY)
 		{
@@ -205,9 +203,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			FreeDrawData(false);
 		}
 
-		// The public data surface that the 023 ZoomBar (copies Data, SizeX, SizeY and Fill from series to series, then calls
-		// InvalidateData) and the 021 trading Heatmap (SetSize with the array's dimensions, Data, InvalidateData) use; declared
-		// in no part. Written from those callers over the fields above, keeping size and data in step as CreateNewDataArray does.
+		// The public data surface that the ZoomBar (copies Data, SizeX, SizeY and Fill from series to series, then calls
+		// InvalidateData) and the trading Heatmap (SetSize with the array's dimensions, Data, InvalidateData) use, over the
+		// fields above, keeping size and data in step as CreateNewDataArray does.
 
 		/// <summary>Number of data columns (X).</summary>
 		[Description("Number of data columns (X).")]
@@ -246,8 +244,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 		}
 
-		// Set by the 023 ZoomBar (copies them from series to series) and the 021 trading Heatmap; declared in no part.
-		// Written from those callers over the fields above (the public flavour enums), in the form of Fill.
+		// Set by the ZoomBar (copies them from series to series) and the trading Heatmap, over the fields above (the
+		// public enums), in the form of Fill.
 
 		/// <summary>Wireframe type.</summary>
 		[Description("Wireframe type.")]
@@ -320,7 +318,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		/// <summary>
-		/// Value of the data point at column (X) i, row (Y) j. Read by the 021 trading data cursor; declared in no part.
+		/// Value of the data point at column (X) i, row (Y) j. Read by the trading data cursor.
 		/// </summary>
 		public double GetDataValue(int i, int j)
 		{
@@ -328,7 +326,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		/// <summary>
-		/// Series title. Read by the 021 trading Heatmap; declared in no part (the field is created by CreateTitle).
+		/// Series title. Read by the trading Heatmap (the field is created by CreateTitle).
 		/// </summary>
 		[Description("Series title.")]
 		public SeriesTitle Title
@@ -391,7 +389,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		/// <summary>
 		/// True when the fill or the contour lines are drawn by the intensity effect: paletted or
-		/// toned fill, or the fast contour zones (016 IntensitySeriesBase.NeedsAnEffect).
+		/// toned fill, or the fast contour zones.
 		/// </summary>
 		internal bool NeedsAnEffect()
 		{

@@ -1,5 +1,4 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/IntensitySeriesOptimization.cs, namespace ElvaRo.WPF.Charting: the public type of
-// IntensitySeriesBase.Optimization (set by 023 ZoomBar). Same members and order as the internal
+// The public type of IntensitySeriesBase.Optimization (set by ZoomBar). Same members and order as the internal
 // ElvaRo.RenderingDefinitions.IntensitySeriesOptimization that the engines' MakeIntensityDrawData takes.
 using System.ComponentModel;
 

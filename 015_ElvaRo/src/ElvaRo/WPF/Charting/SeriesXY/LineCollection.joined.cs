@@ -1,5 +1,3 @@
-// LineCollection: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/LineCollection.cs (the 016_ElvaRo flavour's copy); 015's own copy, a rewrite on APIs no file declares, stays out.
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/LineCollection.cs (this flavour holds no copy), adapted to ElvaRo.WPF.Charting.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -399,7 +397,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             ChartTools.SetColorRD(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_dWidth = 2;
             m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
-            // (this flavour's LineStyle keeps colour, width and anti-aliasing in the fields set above; it has no DPs to sync)
+            // (LineStyle keeps colour, width and anti-aliasing in the fields set above; it has no DPs to sync)
 
             SetCurrentValue(LineStyleProperty, m_lineStyle);
         }
@@ -753,7 +751,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <summary>
         /// Finds the data point nearest to the given position.
         /// </summary>
-        // IDataCursor takes the flavour's PointFloat; the search (GetNearestDataPointRD) works in the engine's.
+        // IDataCursor takes the public PointFloat; the search (GetNearestDataPointRD) works in the engine's.
         PointDouble2D IDataCursor<PointDouble2D>.rbrkj(ElvaRo.WPF.Charting.PointFloat pos, global::ElvaRo.WPF.Charting.DataCursor.DataCursor cursor, out ElvaRo.WPF.Charting.PointFloat screenCoordinates, out float distance)
         {
             PointDouble2D value = GetNearestDataPointRD(pos.ToRenderingType(), cursor, out ElvaRo.RenderingDefinitions.PointFloat coord, out distance);
@@ -853,7 +851,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 else
                 {
                     bool isOver;
-                    // SeriesBaseXY solves in the flavour's PointFloat; this search keeps the engine's.
+                    // SeriesBaseXY solves in the public PointFloat; this search keeps the engine's.
                     ElvaRo.WPF.Charting.PointFloat nearestC = nearest.ToChartType();
                     SolveNearestPointOnLine(position.ToChartType(), ref minDistance, ref nearestC, ref nearestValue, ax, ay, bx, by, range, m_bLimitYToStackSegment, out isOver, false);
                     nearest = nearestC.ToRenderingType();

@@ -1,5 +1,5 @@
-// LineSeriesAxisPoint: declared nowhere in the repository. Written from its caller, the cursor
-// solver of ProgressiveSingleLineSeriesBase (SolveYCoordAtXCoord, SolveNearestPoint, SkipInvalidPoints).
+// LineSeriesAxisPoint: a point of the cursor solver of ProgressiveSingleLineSeriesBase (SolveYCoordAtXCoord,
+// SolveNearestPoint, SkipInvalidPoints).
 using System;
 
 namespace ElvaRo.WPF.Charting.SeriesXY

@@ -1,5 +1,4 @@
-// LineSeriesLineSegment: declared nowhere in the repository. Written from its caller, the cursor
-// solver of ProgressiveSingleLineSeriesBase, which keeps one list of them for each X axis.
+// LineSeriesLineSegment: the cursor solver of ProgressiveSingleLineSeriesBase keeps one list of them for each X axis.
 using System;
 
 namespace ElvaRo.WPF.Charting.SeriesXY

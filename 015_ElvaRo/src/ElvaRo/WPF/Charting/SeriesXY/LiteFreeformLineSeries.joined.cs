@@ -1,4 +1,3 @@
-// LiteFreeformLineSeries: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/LiteFreeformLineSeries.cs (the 016_ElvaRo flavour's copy, written on the typed block base joined from there); 015's LiteFreeformLineSeries.cs is a rewrite with members no base or caller holds and stays out.
 using System;
 using System.Linq;
 using System.ComponentModel;

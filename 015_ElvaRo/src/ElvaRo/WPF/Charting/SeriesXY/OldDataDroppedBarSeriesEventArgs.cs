@@ -1,4 +1,3 @@
-// OldDataDroppedBarSeriesEventArgs: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/OldDataDroppedBarSeriesEventArgs.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 namespace ElvaRo.WPF.Charting.SeriesXY;
 
 /// <summary>

@@ -1,5 +1,5 @@
-// OptimizedRectangleTypeEnum: declared nowhere in the repository. Written from its caller,
-// DigitalLineSeries, which marks each optimized (merged) rectangle of its bins with the edge it follows.
+// OptimizedRectangleTypeEnum: DigitalLineSeries marks each optimized (merged) rectangle of its bins with the edge
+// it follows.
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
     /// <summary>

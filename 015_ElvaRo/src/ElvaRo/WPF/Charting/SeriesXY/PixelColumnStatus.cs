@@ -1,11 +1,9 @@
-// Joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesXY/PixelColumnStatus.cs (namespace changed), the entry only:
-// here PointLineSeries hands each finished X range to the cursor solver as a LineSeriesLineSegment<LineSeriesAxisPoint>.
-// PixelColumnStatus: PointLineSeries' points reduced to pixel columns
-// for the cursor resolver when only points are drawn, declared in no part. Written from its
-// writers in PointLineSeries.cs (UpdatePixelColumnStatus, which fills the entries through
-// pointers, so the entry is a plain struct, and GetDrawData, which collects the entries of
-// one X range): an entry holds the column's pixel X, the first, last, smallest and
-// largest pixel Y, the point count and the data index of the first point.
+// PixelColumnStatus: PointLineSeries' points reduced to pixel columns for the cursor resolver when only points
+// are drawn; PointLineSeries hands each finished X range to the cursor solver as a
+// LineSeriesLineSegment<LineSeriesAxisPoint>. Its writers in PointLineSeries.cs are UpdatePixelColumnStatus, which
+// fills the entries through pointers, so the entry is a plain struct, and GetDrawData, which collects the entries
+// of one X range. An entry holds the column's pixel X, the first, last, smallest and largest pixel Y, the point
+// count and the data index of the first point.
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
 	internal struct PixelColumnStatus

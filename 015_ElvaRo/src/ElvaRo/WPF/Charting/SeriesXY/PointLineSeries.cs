@@ -1,4 +1,3 @@
-// PointLineSeries: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/PointLineSeries.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -27,7 +26,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal double rbnsz;
 		internal int rbnta;
 		internal double rbntb;
-		// Error bar draw data per X-axis page, built and shifted by the chart (016 m_ddErrorBarsX0/X1/Y0/Y1).
+		// Error bar draw data per X-axis page, built and shifted by the chart.
 		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnib = new List<global::ElvaRo.RenderingEngine.DrawData>();
 		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnic = new List<global::ElvaRo.RenderingEngine.DrawData>();
 		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnid = new List<global::ElvaRo.RenderingEngine.DrawData>();

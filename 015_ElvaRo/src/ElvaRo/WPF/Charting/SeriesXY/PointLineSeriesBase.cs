@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal int m_iPreparedIndex;
 		internal bool m_isMouseHighlighted;
 		internal bool rbikn;
-		internal int rbneh { get { return m_iLastDrawnIndex; } set { m_iLastDrawnIndex = value; } }	// the line's resume index: the first commit's m_iLastDrawnIndex, which FreeDrawData resets
+		internal int rbneh { get { return m_iLastDrawnIndex; } set { m_iLastDrawnIndex = value; } }	// the line's resume index, which FreeDrawData resets
 		internal bool rbneo;
 		internal double rbntv;
 		internal double rbntx;
@@ -45,10 +45,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal int rbnuy;
 		internal int[] rbnva;
 		internal int[] rbnvb;
-		// The chart's draw state on the series (LightningChart.Core, LanneRen.24/.27/.28), matched by use to
-		// the Bindable copy's fields (names in the comments). Page 0 lists hold one PagedDrawData per X-axis range.
-		// The four draw data lists are this class's own hit-test lists under the chart's names (016 IsPositionOver
-		// and FreeDrawData read m_ddLineList0/1, m_ddPointsList0/1 where 015 reads m_aLineAreas/AreaRects, m_aPointAreas/AreaRects).
+		// The chart's draw state on the series (LightningChart.Core, LanneRen.24/.27/.28), with the plain names in the
+		// comments. Page 0 lists hold one PagedDrawData per X-axis range.
+		// The four draw data lists are this class's own hit-test lists (m_aLineAreas/AreaRects, m_aPointAreas/AreaRects)
+		// under the chart's names.
 		internal List<PagedDrawData> rbnug { get { return m_aLineAreas; } set { m_aLineAreas = value; } }	// m_ddLineList0
 		internal List<global::ElvaRo.RenderingEngine.DrawData> rbnuh { get { return m_aLineAreaRects; } set { m_aLineAreaRects = value; } }	// m_ddLineList1
 		internal List<PagedDrawData> rbnuk { get { return m_aPointAreas; } set { m_aPointAreas = value; } }	// m_ddPointsList0
@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData rbnuj;	// m_ddPoints
 		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData rbnek;	// m_ddLegendIconLine
 		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData rbnum;	// m_ddLegendIconPoint
-		internal double rbnuo { get { return m_dLastDrawnX; } set { m_dLastDrawnX = value; } }	// m_dLinePreviousUpdateLastPointX: the first commit's m_dLastDrawnX, which FreeDrawData resets
+		internal double rbnuo { get { return m_dLastDrawnX; } set { m_dLastDrawnX = value; } }	// m_dLinePreviousUpdateLastPointX, which FreeDrawData resets
 		[NonSerialized] internal double rbntw;	// m_dLineXAxisMaxPreviousRound
 		[NonSerialized] internal float rbnep;	// m_fLinePreviousUpdateCoordX
 		[NonSerialized] internal float rbnuq;	// m_fScrollModeShiftError
@@ -65,12 +65,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[NonSerialized] internal int rbnop;	// m_iVertexStrideSize
 		[NonSerialized] internal bool rbnvc;	// m_bAddedNaNPoints
 		[NonSerialized] internal bool rbnen;	// m_bPointsAddedSinceCursorResolverFullUpdate
-		[NonSerialized] internal float m_fHighlightedPointFraction;	// 016 PointLineSeriesBase.Fields:143 (read by the custom-colour highlight blend)
+		[NonSerialized] internal float m_fHighlightedPointFraction;	// read by the custom-colour highlight blend
 		[NonSerialized] internal bool m_bCancelRendering;	// set by RaiseBeforeSeriesRenderingEvent: skip the series in this pass
 		[NonSerialized] internal float rbnub, rbnuc, rbnud, rbnue;	// print extents (m_fPrintXMin/XMax/YMin/YMax)
 
 		/// <summary>
-		/// Index of the draw data page for the X axis' current range (016 GetActivePageIndex): the chart's
+		/// Index of the draw data page for the X axis' current range: the chart's
 		/// name of CreateDrawDataEntry (HighLowSeriesBase overrides it under this name).
 		/// </summary>
 		internal virtual int rbnlp()
@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		/// <summary>
-		/// True only after at least one point has been stored (joined from 008 PointLineSeriesBase.HasPoints).
+		/// True only after at least one point has been stored.
 		/// </summary>
 		internal virtual bool HasPoints()
 		{

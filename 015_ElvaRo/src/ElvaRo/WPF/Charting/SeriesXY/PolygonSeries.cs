@@ -1510,7 +1510,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	/// <param name="nearestPosition">Screen position of found value</param>
 	/// <param name="distance">Distance to found value</param>
 	/// <returns>Found value, or NaN values if not found</returns>
-	// IDataCursor takes the flavour's PointFloat; the search (rbrkjRD) works in the engine's.
+	// IDataCursor takes the public PointFloat; the search (rbrkjRD) works in the engine's.
 	PointDouble2D IDataCursor<PointDouble2D>.rbrkj(global::ElvaRo.WPF.Charting.PointFloat pos, DataCursor cursor, out global::ElvaRo.WPF.Charting.PointFloat nearestPos, out float distance)
 	{
 		PointDouble2D value = rbrkjRD(pos.ToRenderingType(), cursor, out PointFloat coord, out distance);
@@ -1609,7 +1609,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			for (int i = 1; i < rbnwt.Length; i++)
 			{
 				PointFloat current = rbnwt[i];
-				// The border search helpers of SeriesBaseXY take the flavour's PointFloat.
+				// The border search helpers of SeriesBaseXY take the public PointFloat.
 				var clippedPoints = ClipLineToVisibleAreas(previous.ToChartType(), current.ToChartType(), segmentRect, segment, iSegmentIndex);
 				var candidates = new List<global::ElvaRo.WPF.Charting.PointFloat>(rbnwt.Length);
 				if (clippedPoints != null && 0 < clippedPoints.Count)

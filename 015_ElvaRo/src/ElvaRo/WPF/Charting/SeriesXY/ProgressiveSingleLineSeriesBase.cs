@@ -22,8 +22,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         // Fields that this class reads and writes and that none of its files declared.
         internal double m_lfLastCursorY_InAxisDataCoordinates;
 
-        // Hook that PointLineSeries overrides (declared nowhere in this flavour; 008's copy of this class has the
-        // same empty virtual); the base does nothing.
+        // Hook that PointLineSeries overrides; the base does nothing.
         internal virtual void SetPointsOverridedChanges() { }
 
         // Fields that this class reads and writes and that none of its files declared.

@@ -1,4 +1,3 @@
-// RenderingDefinitions: joined from 018_ElvaRoWPFChartingMVVM/src/SeriesXY/RenderingDefinitions.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.ComponentModel;
 using System.Linq;
 using ElvaRo.WPF.Charting.Annotations;

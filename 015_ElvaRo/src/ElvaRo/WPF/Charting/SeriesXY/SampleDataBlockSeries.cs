@@ -1,4 +1,3 @@
-// SampleDataBlockSeries: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/SampleDataBlockSeries.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

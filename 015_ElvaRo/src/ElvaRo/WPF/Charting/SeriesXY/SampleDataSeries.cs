@@ -1,8 +1,7 @@
-// SampleDataSeries: declared nowhere in the repository. Written from its callers (the view's
-// SampleDataSeries list, ZoomBar, AxisX's scroll drop, SeriesEventMarker, LanneRenNET's cursor
-// solver, ProgressiveSingleLineSeriesBase, and the programs 002/005/009/025) on the pattern of
-// PointLineSeries and SampleDataBlockSeries: Y samples at even X steps of 1 / SamplingFrequency,
-// starting at FirstSampleTimeStamp, kept as double or float by SampleFormat.
+// SampleDataSeries: Y samples at even X steps of 1 / SamplingFrequency, starting at FirstSampleTimeStamp, kept as
+// double or float by SampleFormat, on the pattern of PointLineSeries and SampleDataBlockSeries. The view's
+// SampleDataSeries list, ZoomBar, AxisX's scroll drop, SeriesEventMarker, LanneRenNET's cursor solver,
+// ProgressiveSingleLineSeriesBase and the programs use it.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -55,7 +54,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                = DependencyProperty.Register("SamplingFrequency", typeof(double), typeof(SampleDataSeries),
                    new PropertyMetadata(1.0, SamplingFrequencyPropertyChanged));
 
-        // Set by the 002 program; declared in no part for this series. The form of PointLineSeries.CursorTrackEnabled:
+        // Set by the programs. The form of PointLineSeries.CursorTrackEnabled:
         // the callback keeps m_bEnableCursorTracking, which ProgressiveSingleLineSeriesBase's cursor tracking reads.
         public static readonly DependencyProperty CursorTrackEnabledProperty
                = DependencyProperty.Register("CursorTrackEnabled", typeof(bool), typeof(SampleDataSeries),
@@ -453,7 +452,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             return GetMinMax(out yMin, out yMax, xRangeMin, xRangeMax, ignoreZeros, false, 0);
         }
 
-        // The four-argument form the 002 program calls (declared in no XY part): zeros are not ignored.
+        // The four-argument form the programs call: zeros are not ignored.
         public bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax)
         {
             return GetMinMaxFromXRange(out yMin, out yMax, xRangeMin, xRangeMax, false);

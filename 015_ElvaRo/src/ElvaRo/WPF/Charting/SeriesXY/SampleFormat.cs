@@ -1,4 +1,3 @@
-// SampleFormat: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (015 and 023 hold no copy).
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting
@@ -20,6 +19,6 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         [Description("Double floating point number. Use this for better accuracy.")]
         DoubleFloat,
-        FastDouble = DoubleFloat, // alias: 002 ChartBase:536 sample storage format; the series stores double or float only (SampleDataSeries:271), 002 TestProfileViewModel:845 sets DoubleFloat on its other series
+        FastDouble = DoubleFloat, // alias: the series stores double or float only (SampleDataSeries:271)
     }
 }

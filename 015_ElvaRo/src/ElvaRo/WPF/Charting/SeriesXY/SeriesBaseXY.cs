@@ -451,8 +451,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			FreeLegendBoxIconData();
 		}
 
-		// Base of PointLineSeriesBase.ReleaseRenderObjects (declared on no series base in any flavour; the Bindable copy
-		// makes the PointLineSeriesBase one the virtual): nothing to release here.
+		// Base of PointLineSeriesBase.ReleaseRenderObjects: nothing to release here.
 		internal virtual void ReleaseRenderObjects() { }
 
         internal virtual void FreeLegendBoxIconData()
@@ -1111,8 +1110,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return	false;
 		}
 
-		// Joined from 016 SeriesBaseXY.GetNearestIndex (the series' nearest-index search; DigitalLineSeries, the
-		// lite series and the event markers call it).
+		// The series' nearest-index search; DigitalLineSeries, the lite series and the event markers call it.
 		/// <summary>
 		/// Finds the index of the data point whose x-value is nearest to the given x-value, skipping NaN values.
 		/// </summary>

@@ -1,6 +1,5 @@
-// ModifyFlags, ChartNodePropertyEvent, ChartNodeRenderFlag: declared nowhere in the repository. Written
-// from their callers (PointLineSeriesBase, PointLineSeries, BarSeries), which pass them to
-// OnPropertyChanged; the values are this flavour's change flags as SeriesBaseXY.OnPropertyChanged reads
+// ModifyFlags, ChartNodePropertyEvent, ChartNodeRenderFlag: PointLineSeriesBase, PointLineSeries and BarSeries pass
+// them to OnPropertyChanged; the values are the change flags as SeriesBaseXY.OnPropertyChanged reads
 // them: 32 rebuilds the series' geometry (points, lines), 64 redraws its look (fill, title, colours).
 using System;
 

@@ -1,6 +1,5 @@
-// StatisticsAutoCalculationLevel: declared in no part (015/017/008 PointLineSeries AddPoints compare the chart's
-// m_enumStatAutoCalcLevel with .Off, and nothing sets it in any flavour). Written from those callers: only the member
-// they name; the chart's field keeps its default, Off.
+// StatisticsAutoCalculationLevel: PointLineSeries AddPoints compares the chart's m_enumStatAutoCalcLevel with .Off,
+// and nothing sets it. Only that member is declared; the chart's field keeps its default, Off.
 namespace ElvaRo.WPF.Charting
 {
 	/// <summary>

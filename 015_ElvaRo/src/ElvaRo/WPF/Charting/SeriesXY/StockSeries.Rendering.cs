@@ -1,7 +1,5 @@
 // StockSeries, the drawing state that the chart keeps on the series (LanneRen.20 builds and draws it
-// per pass, LanneRen.24 the legend icon, LanneRen.27 the GDI/vector drawing): declared in no part.
-// Joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesXY/StockSeries.Rendering.cs (written
-// there from the same callers), with plain names and this flavour's PagedDrawData per X-axis area.
+// per pass, LanneRen.24 the legend icon, LanneRen.27 the GDI/vector drawing), with PagedDrawData per X-axis area.
 // Pass 0 is the axis's main page, pass 1 the sweeping page.
 using System;
 using System.Collections.Generic;
@@ -298,7 +296,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		/// <summary>
 		/// The chart's cursor resolver (SolveYCoordAtXCoordDelegate): the item nearest to the X coordinate,
-		/// with its stick's top and bottom. Joined from 008 StockSeries.Rendering.cs (same callers).
+		/// with its stick's top and bottom.
 		/// </summary>
 		internal LineSeriesCoordinateSolveResult rbnev(float coordinate, int seriesIndex, int pointIndex = -1)
 		{

@@ -1,6 +1,5 @@
-// StockSeries: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesXY/StockSeries.cs (written there from its
-// callers; no flavour holds an original), made to this flavour: WPF colours, this flavour's base members.
-// The drawing state that the chart keeps on the series (LanneRen.20/.24/.27) is in StockSeries.Rendering.cs.
+// StockSeries. The drawing state that the chart keeps on the series (LanneRen.20/.24/.27) is in
+// StockSeries.Rendering.cs.
 using System;
 using System.ComponentModel;
 using System.Windows.Media;

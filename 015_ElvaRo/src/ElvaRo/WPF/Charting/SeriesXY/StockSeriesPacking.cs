@@ -1,4 +1,3 @@
-// StockSeriesPacking: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (015 and 023 hold no copy).
 namespace ElvaRo.WPF.Charting
 {
     /// <summary>
@@ -9,7 +8,7 @@ namespace ElvaRo.WPF.Charting
     {
         On,
         Off,
-        Enabled = On, // alias: 021 TradingChart.6:385 (its comment at :379: false turns packing on)
-        Disabled = Off, // alias: 021 TradingChart.6:381 (true turns packing off)
+        Enabled = On, // alias
+        Disabled = Off, // alias
     }
 }

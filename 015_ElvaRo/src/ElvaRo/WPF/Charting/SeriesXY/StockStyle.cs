@@ -1,4 +1,3 @@
-// StockStyle: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (015 and 023 hold no copy).
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting
@@ -15,6 +14,6 @@ namespace ElvaRo.WPF.Charting
         OptimizedCandleStick = 1,
         [Description("Bars.")]
         Bars = 2,
-        Candlestick = CandleStick, // alias: 021 SecondarySymbol:452 (other spelling of CandleStick; the other branch of the same line is Bars)
+        Candlestick = CandleStick, // alias: other spelling of CandleStick
     }
 }

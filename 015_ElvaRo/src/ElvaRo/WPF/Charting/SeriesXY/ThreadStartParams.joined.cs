@@ -1,4 +1,4 @@
-// ThreadStartParams: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/ThreadStartParams.cs (the joined ImageLayer's conversion-thread argument; 015/023 hold none).
+// ThreadStartParams: the ImageLayer's conversion-thread argument.
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
     internal struct ThreadStartParams

@@ -1,6 +1,5 @@
-// ViewXYInvalidationFlags: declared in no part. Written from its caller (SampleDataBlockSeries' SamplingFrequency,
-// FirstSampleTimeStamp and Samples callbacks pass it to SetProperty), as the Bindable flavour writes it from the same
-// callers. The value is the change flag with which this flavour's ViewXY frees a series' draw data (023 ViewXY.9:158
+// ViewXYInvalidationFlags: SampleDataBlockSeries' SamplingFrequency, FirstSampleTimeStamp and Samples callbacks pass
+// it to SetProperty. The value is the change flag with which ViewXY frees a series' draw data (ViewXY.9:158
 // `(uCode & 32u) == 32u`, the flag SeriesBaseXY.OnPropertyChanged adds for style changes).
 namespace ElvaRo.WPF.Charting.SeriesXY
 {

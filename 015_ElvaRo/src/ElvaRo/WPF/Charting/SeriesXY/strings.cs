@@ -1,5 +1,5 @@
-// Missing resource, filled in its plainest working form: Band reads its default title text from a class
-// strings that no part declares. The value is 016 Band's twin literal (CreateTitle: "Band").
+// Missing resource, filled in its plainest working form: Band reads its default title text ("Band") from a class
+// strings.
 
 namespace ElvaRo.WPF.Charting.SeriesXY
 {

@@ -1,4 +1,3 @@
-// BarLabelsStyle: joined from 018_ElvaRoWPFChartingMVVM/src/Titles/BarLabelsStyle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.ComponentModel;
 using System.Windows;

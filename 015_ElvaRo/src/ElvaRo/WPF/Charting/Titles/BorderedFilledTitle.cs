@@ -1,4 +1,3 @@
-// BorderedFilledTitle: joined from 018_ElvaRoWPFChartingMVVM/src/Titles/BorderedFilledTitle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.Linq;
 using System.Windows;
@@ -14,7 +13,7 @@ namespace ElvaRo.WPF.Charting.Titles
     [System.ComponentModel.Description("Bordered, filled title. Used for creating titles with borders and fill.")]
     public class BorderedFilledTitle : TitleBase
     {
-        // Axis values of the title centre captured when a series title is locked (016 BorderedFilledTitle; SeriesTitle.SetLockAutoPosition writes it, the label locator reads it). NaN when unset.
+        // Axis values of the title centre captured when a series title is locked (SeriesTitle.SetLockAutoPosition writes it, the label locator reads it). NaN when unset.
         [NonSerialized] internal PointDouble m_pointLockedValuePosition = new PointDouble(double.NaN, double.NaN);
         // Fields that this class reads and writes and that none of its files declared.
         internal bool m_bColorCached;
@@ -23,13 +22,13 @@ namespace ElvaRo.WPF.Charting.Titles
         internal float m_fObjectAttachedHorizToViewRatio;
         internal float m_fObjectAttachedVertToViewRatio;
 
-        //Offset of the drag start from the title position, added to the placed position (016 UserInteractiveObject's field; series titles zero it when locked)
+        //Offset of the drag start from the title position, added to the placed position (series titles zero it when locked)
         [NonSerialized]
         internal int m_iDraggedOffsetStartX;
         [NonSerialized]
         internal int m_iDraggedOffsetStartY;
 
-        //Label that the automatic title placement (AutoLabelLocator) moves for this title (016's field)
+        //Label that the automatic title placement (AutoLabelLocator) moves for this title
         [NonSerialized]
         internal AutoLabelItem m_autoLabelItem;
 
@@ -158,7 +157,7 @@ namespace ElvaRo.WPF.Charting.Titles
             //Do not remove
             m_fill.Color = m_fill.m_colorUI;
             // These setters store each field again and notify, as the Fill dependency-property callbacks
-            // did (Fill is a plain class in this flavour).
+            // did (Fill is a plain class here).
             m_fill.GradientColor =
                 m_fill.m_colorGradientUI;
             m_fill.GradientDirection = m_fill.m_dGradientDirection;

@@ -1,5 +1,4 @@
-// ChartTitle: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Titles/ChartTitle.cs (of the 016/017/018 copies it fits this flavour's
-// Titles best); 015 and 023 hold none, while the chart's m_title and the programs' chart.Title use it.
+// ChartTitle: the chart's m_title and the programs' chart.Title use it.
 using System;
 using System.Windows;
 using System.ComponentModel;

@@ -1,4 +1,4 @@
-// ChartTitleAlignment: joined from 016_ElvaRo/src/WPF/BindableCharting/ChartTitleAlignment.cs (015 and 023 hold none; ChartTitle.Align uses it).
+// ChartTitleAlignment: ChartTitle.Align uses it.
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting
@@ -69,6 +69,6 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		[DescriptionAttribute("Align bottom-right.")]
 		BottomRight,
-		MiddleRight = RightCenter, // alias for 009 MainWindow.xaml.CS.cs:645 (right edge, vertical middle)
+		MiddleRight = RightCenter, // alias: right edge, vertical middle
 	}
 }

@@ -1,4 +1,4 @@
-// DefaultFonts: joined from 016_ElvaRo/src/WPF/BindableCharting/DefaultFonts.cs (015 and 023 hold none; the titles, nags, axes and legend boxes use it).
+// DefaultFonts: the titles, nags, axes and legend boxes use it.
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
 

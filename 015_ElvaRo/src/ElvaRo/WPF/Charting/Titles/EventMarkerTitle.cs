@@ -1,4 +1,3 @@
-// EventMarkerTitle: joined from 016_ElvaRo/src/WPF/BindableCharting/Titles/EventMarkerTitle.cs (the 016_ElvaRo flavour's copy; 015 and 023 hold none). It replaces an earlier join of 018's copy, written on a font API no file declares (FontRectD, ChartTools.CreateFont/CalcUIFont). 016 ChartTools.CalcUIColor/CalcColor = 015 ChartTools.SetColorRD / InternalExtensions.ToColorRD/ToPlatColor.
 using System;
 using System.Linq;
 using System.Windows;

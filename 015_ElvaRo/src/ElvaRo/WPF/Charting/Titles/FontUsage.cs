@@ -1,4 +1,4 @@
-// FontUsage: joined from 016_ElvaRo/src/WPF/BindableCharting/FontUsage.cs (015 and 023 hold none; the titles, nags, axes and legend boxes use it).
+// FontUsage: the titles, nags, axes and legend boxes use it.
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting

@@ -1,4 +1,4 @@
-// LegendBoxItemTitle: joined from 016_ElvaRo/src/WPF/BindableCharting/Titles/LegendBoxItemTitle.cs (the 016_ElvaRo flavour's copy; 015 and 023 hold none). It replaces an earlier join of 018's copy, written on a font API no file declares (FontRectD, ChartTools.CreateFont/CalcUIFont). Its inner title field carries 015's name m_titleInternal (016 m_borderedFilledTitle), which the chart reads.
+// LegendBoxItemTitle. Its inner title field is m_titleInternal, which the chart reads.
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;

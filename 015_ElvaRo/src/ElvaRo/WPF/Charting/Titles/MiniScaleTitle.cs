@@ -1,4 +1,3 @@
-// MiniScaleTitle: joined from 018_ElvaRoWPFChartingMVVM/src/Titles/MiniScaleTitle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.Linq;
 using System.Windows;

@@ -1,6 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/Titles/OverlayElementTextStyle.cs (declared in no 015/023 file; OverlayLabel.m_textStyle), namespace ElvaRo.WPF.BindableCharting -> ElvaRo.WPF.Charting.
-// Joined from 018_ElvaRoWPFChartingMVVM/src/Titles/OverlayElementTextStyle.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting
-// (018 FontUsage.amyvv = the overlay element title font, 011 ResourcesRD.OverlayElementTitle).
+// OverlayElementTextStyle: the text style of OverlayLabel.m_textStyle.
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -98,7 +96,7 @@ namespace ElvaRo.WPF.Charting.Titles
         {
             if(m_fontRef != null)
                 m_fontRef.Dispose();
-            m_font = DefaultFonts.Create(FontUsage.Default); // 015 FontUsage has no OverlayElementTitle; 016 DefaultFonts gives it the default font
+            m_font = DefaultFonts.Create(FontUsage.Default); // FontUsage has no OverlayElementTitle; DefaultFonts gives it the default font
             m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
         }
         #endregion --- [CreateFont] ---

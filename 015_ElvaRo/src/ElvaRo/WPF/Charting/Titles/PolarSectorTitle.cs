@@ -1,4 +1,3 @@
-// PolarSectorTitle: joined from 018_ElvaRoWPFChartingMVVM/src/Titles/PolarSectorTitle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.ComponentModel;
 using System.Windows;
 using System;

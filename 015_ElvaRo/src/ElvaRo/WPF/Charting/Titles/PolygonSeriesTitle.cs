@@ -1,4 +1,3 @@
-// PolygonSeriesTitle: joined from 018_ElvaRoWPFChartingMVVM/src/Titles/PolygonSeriesTitle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.ComponentModel;
 using System.Security;
@@ -98,7 +97,7 @@ namespace ElvaRo.WPF.Charting.Titles
         internal bool m_bLockAutoPosition = false;
         #endregion --- [internal MEMBER VARIABLES] ---
 
-        // 018's auto-label slot (tasrq anbyv) is BorderedFilledTitle.m_autoLabelItem here (016 PolygonSeriesTitle:101).
+        // The auto-label slot is BorderedFilledTitle.m_autoLabelItem.
 
         #region --- [MISC. FUNCTIONS] ---
         /// <summary>

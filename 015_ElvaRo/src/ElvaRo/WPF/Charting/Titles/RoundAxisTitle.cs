@@ -1,4 +1,3 @@
-// RoundAxisTitle: joined from 018_ElvaRoWPFChartingMVVM/src/Titles/RoundAxisTitle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.ComponentModel;
 using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Axes;

@@ -1,4 +1,3 @@
-// RoundSeriesTitle: joined from 018_ElvaRoWPFChartingMVVM/src/Titles/RoundSeriesTitle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.ComponentModel;
 using System.Windows;
 using System;

@@ -1,5 +1,4 @@
-// TitleBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Titles/TitleBase.cs (bindable form: dependency properties, WPF Color,
-// WpfFont, as this flavour's titles use them), adapted to ElvaRo.WPF.Charting and 015's ChartNode names.
+// TitleBase: the bindable form (dependency properties, WPF Color, WpfFont), as the titles use it.
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;

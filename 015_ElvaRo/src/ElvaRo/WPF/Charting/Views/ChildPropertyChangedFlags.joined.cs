@@ -1,9 +1,5 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/ChildPropertyChangedFlags.cs (declared in no 015/023 file; View3D.3 OnPropertyChanged
-// tests it = 016 View3D.4 ChildPropertyChanged, line for line). The member names are the ones 015's View3D.3 tests, each paired with the
-// 016 member tested at the same place: DrawingStructureChanged = ShouldFreeSeriesDrawData, View3DCameraMovedAutoInCertainBehaviour =
-// ShouldFreeSeriesDrawDataFull, InvalidateGraphicsOnPropertyChange = ShouldFreeSeriesDataList, Annotation_TextOrPointChanged =
-// ShouldChangeAnnotationOrder, LegendRefreshChildren = ShouldFreeIconData; View3DRotationAndOrZoomChanged = 0x200000 is also the value
-// Camera3D sends (Camera3D.ApplicationDataChanged). Namespace ElvaRo.WPF.BindableCharting -> ElvaRo.WPF.Charting.
+// ChildPropertyChangedFlags: View3D.3 OnPropertyChanged tests it. View3DRotationAndOrZoomChanged = 0x200000 is
+// also the value Camera3D sends (Camera3D.ApplicationDataChanged).
 using System;
 
 namespace ElvaRo.WPF.Charting

@@ -1,4 +1,3 @@
-// ILegendBoxObjectContainer: joined from 018_ElvaRoWPFChartingMVVM/src/Views/ILegendBoxObjectContainer.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.SeriesXY;
 

@@ -24,7 +24,7 @@ public class LegendBoxBase : DraggableObject
 	internal object m_obj;
 	internal object m_objMouseDown;
 	// The legend entry owner whose check box was released on (visibility to toggle) and whose title was
-	// clicked or hovered; set by LegendBoxObject's hit tests, read and reset by the views (016 names).
+	// clicked or hovered; set by LegendBoxObject's hit tests, read and reset by the views.
 	internal object m_seriesVisibleStateChanged;
 	internal object m_seriesTitleMouseStateChanged;
 
@@ -162,7 +162,7 @@ public class LegendBoxBase : DraggableObject
     /// Both horizontal and vertical scroll bars are visible.
     /// </summary>
     Both,
-    DoNotShow = None // alias for 021 dataCursor.cs:98 (no scroll bars shown)
+    DoNotShow = None // alias: no scroll bars shown
   };
 
   #endregion
@@ -190,7 +190,7 @@ public class LegendBoxBase : DraggableObject
   internal PointIntXY m_offset;
   internal LegendBoxPosition m_position = LegendBoxPosition.BottomRight;
   internal LegendBoxLayout m_layout;
-  // Measured layout of the box (015 src/LegendBoxStructs.cs; the 3D/XY/pie/polar views build its subclasses), read by the chart's legend drawing.
+  // Measured layout of the box (src/LegendBoxStructs.cs; the 3D/XY/pie/polar views build its subclasses), read by the chart's legend drawing.
   [NonSerialized] internal global::LegendBoxLayout m_layoutInfo;
   internal bool m_bUseSeriesTitlesColors;
   internal Fill m_fill;
@@ -241,19 +241,19 @@ public class LegendBoxBase : DraggableObject
   [NonSerialized]internal RectangleRD m_rectLegendBox;
   internal CheckmarkStyle m_checkMarkStyle;
 
-  // m_checkBoxObject / m_titleObject: the entries whose check box / title the pointer acted on = m_seriesVisibleStateChanged / m_seriesTitleMouseStateChanged (016 names, set by LegendBoxObject)
+  // m_checkBoxObject / m_titleObject: the entries whose check box / title the pointer acted on = m_seriesVisibleStateChanged / m_seriesTitleMouseStateChanged (set by LegendBoxObject)
 
   [NonSerialized] internal RectangleXY m_renderedRect;
   [NonSerialized] internal int m_iPositionY;
   [NonSerialized] internal int m_iPositionX;
   [NonSerialized] internal int m_iContentWidth;
   [NonSerialized] internal int m_iContentHeight;
-  // Box size at the last layout (016 LegendBoxBase m_iPreviousLegendBoxWidth/Height): a change frees the view's legend icon data.
+  // Box size at the last layout: a change frees the view's legend icon data.
   [NonSerialized] internal int m_iPreviousLegendBoxWidth;
   [NonSerialized] internal int m_iPreviousLegendBoxHeight;
   [NonSerialized] internal bool m_bWidthSet;
   [NonSerialized] internal bool m_bHeightSet;
-  // A series title in the box is highlighted by the pointer (016 LegendBoxBase m_bHasInternallyHighlightedTitle; ViewXY's move pass sets and reads it).
+  // A series title in the box is highlighted by the pointer (ViewXY's move pass sets and reads it).
   [NonSerialized] internal bool m_bHasInternallyHighlightedTitle;
   [NonSerialized] internal ResizeBorder m_resizeBorder;
   [NonSerialized] private int m_iResizeLastX;
@@ -1822,8 +1822,8 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
   #endregion
 
   #region PositionPropertyChangedCallback
-  // Joined from 016 LegendBoxBase.PositionChanged (the Position callback LegendBox3DBase registers); the 016 skip flag is
-  // LegendBox3DBase.m_setPosIgnoreCache here, and 016 InvalidateChart(0, null) is ChartNode.SetProperty(0, null); 015 has no m_bRefreshDraw.
+  // The Position callback that LegendBox3DBase registers; its skip flag is LegendBox3DBase.m_setPosIgnoreCache, and
+  // the chart is invalidated through ChartNode.SetProperty(0, null).
   internal static void PositionPropertyChangedCallback(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
     {
     LegendBoxBase box = (LegendBoxBase)d;

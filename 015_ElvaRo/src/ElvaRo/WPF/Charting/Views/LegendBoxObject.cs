@@ -1,4 +1,3 @@
-// LegendBoxObject: joined from 018_ElvaRoWPFChartingMVVM/src/Views/LegendBoxObject.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using RD1=ElvaRo.RenderingDefinitions;
 using C1=ElvaRo.WPF.Charting;
 using VwT=ElvaRo.WPF.Charting.Views;
@@ -76,7 +75,7 @@ namespace ElvaRo.WPF.Charting.Views
 		#endregion
 		
 		#region Mouse handling
-		// The legend entry hit tests the views call (016 LegendBoxObject; 018's uncalled OnMouse* handlers stood here).
+		// The legend entry hit tests the views call.
 		private static bool IsInside(RD1::RectangleRD rect, int x, int y)
 		{
 			return rect != RD1::RectangleRD.Empty && x >= rect.X && x <= rect.Right && y >= rect.Y && y <= rect.Bottom;
@@ -138,7 +137,7 @@ namespace ElvaRo.WPF.Charting.Views
 		internal bool HandlePositionMoveTitle(int xMouse, int yMouse, LegendBoxBase parElement, ViewBase view)
 		{
 			// The owner's title-hover flag follows the pointer: the views compare it before and after this call to raise
-			// their series title mouse-over events (016 LegendBoxObject.HandlePositionMoveTitle).
+			// their series title mouse-over events.
 			bool inside = IsInside(m_rectLegendBoxTitleText, xMouse, yMouse);
 			UserInteractiveObject owner = m_obj as UserInteractiveObject;
 			if (owner != null)

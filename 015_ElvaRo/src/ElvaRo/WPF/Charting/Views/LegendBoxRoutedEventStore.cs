@@ -1,7 +1,7 @@
-// Routed-event handler store of a legend box, written from LegendBoxBase's callers (declared in no part; 017's LegendBoxBase
-// uses the same store). Handlers added while the box has no chart are kept here; when the box gets a chart they are added
-// to it, and when the box is disposed they are removed from it again. The handlers stay listed after the hand-over, so the
-// removal on dispose also covers them (RemoveHandler ignores a handler that is not attached).
+// Routed-event handler store of a legend box. Handlers added while the box has no chart are kept here; when the
+// box gets a chart they are added to it, and when the box is disposed they are removed from it again. The handlers
+// stay listed after the hand-over, so the removal on dispose also covers them (RemoveHandler ignores a handler that
+// is not attached).
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,4 +1,3 @@
-// LegendBoxSurfaces: joined from 018_ElvaRoWPFChartingMVVM/src/Views/LegendBoxSurfaces.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.Windows;
 using System.Windows.Media;

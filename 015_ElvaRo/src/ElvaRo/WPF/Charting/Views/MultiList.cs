@@ -1,5 +1,4 @@
-// MultiList: joined from 016_ElvaRo/src/WPF/BindableCharting/MultiList.cs (the 016_ElvaRo flavour's copy); the round views' GetAnnotations
-// returns it (015 ViewRoundBase's 017 copy names it jjktp<T>, 015 ViewPolarBase PrioritizedShapes<T>, ViewSmithBase ReadOnlyEnumeratorGeneric<T>).
+// MultiList: the round views' GetAnnotations returns it.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// OrderChangeAction: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/OrderChangeAction.cs (itself 018's Enums.cs copy); 015 and 023 hold none (ViewBase and AnnotationBase use it).
+// OrderChangeAction: ViewBase and AnnotationBase use it.
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.Charting
@@ -32,6 +32,6 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         [Description("Move one step forward.")]
         MoveFront,
-        ToTop = BringToFront // alias for 009 MainWindow.12.xaml.cs:81 (bring the picked item to the top of the order)
+        ToTop = BringToFront // alias: bring the picked item to the top of the order
     }
 }

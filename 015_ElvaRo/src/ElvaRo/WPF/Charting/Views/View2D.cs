@@ -190,7 +190,6 @@ namespace ElvaRo.WPF.Charting.Views
 
 			return result;
 		}
-		// Joined from 016 View2D.
 		internal virtual void FreeAllBitmapFillTextures()
 		{
 			if (m_fillGraph != null && m_fillGraph.m_bitmapFill != null)

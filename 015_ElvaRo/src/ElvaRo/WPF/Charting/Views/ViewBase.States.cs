@@ -1,7 +1,7 @@
-// Written from the callers (ViewBase m_cachedValues / m_disposeState, FreeAllCachedValues / FreeDrawData; declared in no part): the
-// view's cached-value flags (FreeAllCachedValues marks them all stale) and its dispose state (FreeDrawData tells FreeDrawDataImpl
-// whether the application is closing). Nothing sets m_disposeState yet, so it stays None. DirtyObjectListMode: the one mode
-// View3DBase.CleanDirtyObjectList is called with (All); the method is an empty virtual that nothing overrides.
+// The view's cached-value flags (ViewBase m_cachedValues; FreeAllCachedValues marks them all stale) and its dispose
+// state (m_disposeState: FreeDrawData tells FreeDrawDataImpl whether the application is closing). Nothing sets
+// m_disposeState yet, so it stays None. DirtyObjectListMode: the one mode View3DBase.CleanDirtyObjectList is called
+// with (All); the method is an empty virtual that nothing overrides.
 using System;
 
 namespace ElvaRo.WPF.Charting.Views

@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// </summary>
         [NonSerialized]
         internal RectangleRD graphArea;
-        // Margin area less the zoom padding (016 ViewBase m_rectZoomPadArea): the round views' zoom-to-fit centres on it.
+        // Margin area less the zoom padding: the round views' zoom-to-fit centres on it.
         [NonSerialized] internal RectangleRD m_rectZoomPadArea;
         [NonSerialized]
         internal RectangleRD m_rectangleFullView;
@@ -1569,7 +1569,7 @@ namespace ElvaRo.WPF.Charting.Views
 
         }
 
-        // Per-view release steps that the chart runs on each view (joined from 016 ViewBase); the
+        // Per-view release steps that the chart runs on each view; the
         // views override the ones they hold data for.
         internal virtual void CreateDataCursor()
         {

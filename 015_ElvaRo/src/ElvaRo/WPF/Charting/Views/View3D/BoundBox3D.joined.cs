@@ -1,4 +1,4 @@
-// BoundBox3D: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/Views/View3D/BoundBox3D.cs (written there from the same callers: View3DBase.GetViewBoundBox and the 3D axis pass); declared in no 015/023 file.
+// BoundBox3D: View3DBase.GetViewBoundBox and the 3D axis pass use it.
 using SharpDX;
 
 namespace ElvaRo.WPF.Charting.Views.View3D

@@ -1,4 +1,3 @@
-// FrameBox: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/View3D/FrameBox.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using ElvaRo.WPF.Charting.Views.View3D;
 using System;
 using System.ComponentModel;

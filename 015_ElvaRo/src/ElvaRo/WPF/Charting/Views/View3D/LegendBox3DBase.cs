@@ -1,4 +1,3 @@
-// LegendBox3DBase: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/View3D/LegendBox3DBase.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -1,4 +1,3 @@
-// Light3D: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/Light3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using ElvaRo;
 using ElvaRo.RenderingDefinitions;
 using System;

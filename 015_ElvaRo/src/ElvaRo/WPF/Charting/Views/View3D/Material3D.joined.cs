@@ -1,4 +1,3 @@
-// Material3D: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/Material3D.cs (the 016_ElvaRo flavour's copy); 015's own copy, a rewrite on APIs no file declares, stays out.
 using System;
 using System.ComponentModel;
 using System.Windows;

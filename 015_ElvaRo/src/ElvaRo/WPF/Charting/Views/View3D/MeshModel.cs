@@ -1,4 +1,3 @@
-// MeshModel: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/MeshModel.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 namespace ElvaRo.WPF.Charting.Views.View3D
 {
     using System;

@@ -1,4 +1,3 @@
-// OrientationArrowsOptions3D: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/OrientationArrowsOptions3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.TypeConverters;
 using System;

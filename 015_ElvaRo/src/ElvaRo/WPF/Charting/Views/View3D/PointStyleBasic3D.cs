@@ -1,4 +1,3 @@
-// PointStyleBasic3D: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/PointStyleBasic3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System;
 using System.Windows;
 using System.ComponentModel;

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 	public class Rectangle3D : TransparencyRenderItem
 	{
 		// Fields that this class reads and writes and that none of its files declared.
-		[NonSerialized] internal bool rbmdm = true; // draw data must be rebuilt (016 m_bIsDrawDataDirty; the chart and the series read it under this name)
+		[NonSerialized] internal bool rbmdm = true; // draw data must be rebuilt (the chart and the series read it under this name)
 		internal bool m_bSizeChanged;
 
 		// Fields that this class reads and writes and that none of its files declared.

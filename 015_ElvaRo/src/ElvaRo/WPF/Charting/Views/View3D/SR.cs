@@ -1,5 +1,5 @@
-// Missing resource, filled in its plainest working form: Light3D's target setter reads its error text from a class SR with
-// GetString that no part declares (018 Light3D has the same line). The text is 016 Light3D's twin literal for the same check.
+// Missing resource, filled in its plainest working form: Light3D's target setter reads its error text from a
+// class SR with GetString.
 namespace ElvaRo.WPF.Charting.Views.View3D
 {
     internal static class SR

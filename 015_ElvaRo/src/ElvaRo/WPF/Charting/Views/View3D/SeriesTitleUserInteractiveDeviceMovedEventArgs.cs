@@ -1,4 +1,3 @@
-// SeriesTitleUserInteractiveDeviceMovedEventArgs: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/View3D/SeriesTitleUserInteractiveDeviceMovedEventArgs.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 namespace ElvaRo.WPF.Charting.Views.View3D
 {
     /// <summary>

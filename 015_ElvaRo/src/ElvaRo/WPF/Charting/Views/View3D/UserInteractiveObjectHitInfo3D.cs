@@ -1,5 +1,5 @@
-// UserInteractiveObjectHitInfo3D: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/UserInteractiveObjectHitInfo3D.cs (the 016_ElvaRo flavour's copy);
-// 015 names it global::tawdj (View3D.4's hit list: rbkvs object, rbkvt distance, rbkvu buttons, in this order).
+// UserInteractiveObjectHitInfo3D, also named global::tawdj (View3D.4's hit list: rbkvs object, rbkvt distance,
+// rbkvu buttons, in this order).
 namespace ElvaRo.WPF.Charting.Views.View3D
 {
 	/// <summary>

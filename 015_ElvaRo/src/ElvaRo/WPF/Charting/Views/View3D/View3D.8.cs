@@ -1,6 +1,5 @@
-// View3D: the zoom/pan plane intersections, joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.8.cs
-// (GetXYPlaneIntersectPoint, GetXZPlaneIntersectPoint, GetYZPlaneIntersectPoint) and View3D.cs (the zoom and move fields);
-// 015 and 023 call them and hold none.
+// View3D: the zoom/pan plane intersections (GetXYPlaneIntersectPoint, GetXZPlaneIntersectPoint,
+// GetYZPlaneIntersectPoint) and the zoom and move fields.
 using System;
 using SharpDX;
 

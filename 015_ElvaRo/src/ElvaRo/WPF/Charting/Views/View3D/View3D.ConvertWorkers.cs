@@ -1,10 +1,8 @@
-// Written from the callers: the per-call worker objects of View3D.3's parallel converters (ConvertPoints<T>,
+// The per-call worker objects of View3D.3's parallel converters (ConvertPoints<T>,
 // Convert3DWorldCoordsToScreenCoords, Convert3DWorldCoordToScreenCoords, Convert2DSurfaceTo3DWorldHeights,
-// Convert2DSurfaceTo3DWorldCoords), declared in no part (018 View3D.4 uses the same pattern with its *ClassLocalCopy
-// classes, also undeclared). Fields are the ones the callers set; the Func/Func2 bodies are the loop bodies of the
-// twins: 016 View3D.3 ConvertSeriesPointsToScreenCoordsInner / Convert3DWorldCoordsToScreenCoords (x2) and 011 View3D.3
-// ConvertSurfaceYValuesTo3DWorldCoords / ConvertSeriesPoints3DTo3DWorldCoords. The callers hand no Y axis to the
-// point worker (only XAxis/ZAxis), so a logarithmic Y value is placed from yMin and yAxisScale as 011 does.
+// Convert2DSurfaceTo3DWorldCoords). Fields are the ones the callers set; the Func/Func2 bodies are the loop bodies.
+// The callers hand no Y axis to the point worker (only XAxis/ZAxis), so a logarithmic Y value is placed from yMin
+// and yAxisScale.
 using System;
 using System.Collections.Generic;
 using ElvaRo.WPF.Charting.Axes;
@@ -15,7 +13,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 {
 	internal static class ScreenRounding
 	{
-		// Rounding away from zero, as the twins do for each screen coordinate.
+		// Rounding away from zero, for each screen coordinate.
 		internal static int Round(float v)
 		{
 			return v < 0 ? (int)(v - 0.5f) : (int)(v + 0.5f);
@@ -223,10 +221,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 	}
 
 	/// <summary>
-	/// Worker of View3D.GetCoords3D (series points to 3D world coordinates, one Parallel.For item per point); declared in
-	/// no part. Fields are the ones GetCoords3D sets; CalculateCoord is the loop body of the twin 016 View3D.3
-	/// ConvertSeriesPointsTo3DWorldCoordsInternal: a data-breaking gap becomes a NaN point (NaN test when the break value
-	/// is NaN, else exact equality), linear axes map around the view centre, other scales go through the axis log mapping.
+	/// Worker of View3D.GetCoords3D (series points to 3D world coordinates, one Parallel.For item per point).
+	/// Fields are the ones GetCoords3D sets; CalculateCoord is the loop body: a data-breaking gap becomes a NaN point
+	/// (NaN test when the break value is NaN, else exact equality), linear axes map around the view centre, other
+	/// scales go through the axis log mapping.
 	/// </summary>
 	internal sealed class CoordConversionState<T>
 	{

@@ -1,4 +1,3 @@
-// View3D: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/View3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Media.Media3D;

@@ -1,4 +1,3 @@
-// View3DBase: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/View3D/View3DBase.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -100,7 +99,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         [NonSerialized]
         internal int m_iLightCount;
 
-        // Camera target marker drawn by the chart while debugging the 3D camera (016 View3DBase).
+        // Camera target marker drawn by the chart while debugging the 3D camera.
         [NonSerialized]
         internal DrawData m_ddCamTargetPoint = null;
 
@@ -1614,7 +1613,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         #endregion
 
         /// <summary>
-        /// Adjusts the Z target of the selected annotation with Shift-Up / Shift-Down (the chart's key handler calls it; 016 View3DBase.KeyStateChanged).
+        /// Adjusts the Z target of the selected annotation with Shift-Up / Shift-Down (the chart's key handler calls it).
         /// </summary>
         /// <param name="keyCode">Key.</param>
         /// <param name="modifiers">Modifier keys.</param>

@@ -1,4 +1,3 @@
-// WallBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/WallBase.cs (the 016_ElvaRo flavour's copy); 015's own copy, a rewrite on APIs no file declares, stays out.
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;

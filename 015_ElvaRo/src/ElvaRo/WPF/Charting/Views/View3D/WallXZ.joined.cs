@@ -1,4 +1,3 @@
-// WallXZ: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/WallXZ.cs (the 016_ElvaRo flavour's copy); 015's own copy, a rewrite on APIs no file declares, stays out.
 using System.Windows;
 using InternalEnums = ElvaRo.Common.InternalEnums;
 

@@ -1,4 +1,3 @@
-// WallYZ: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/WallYZ.cs (the 016_ElvaRo flavour's copy); 015's own copy, a rewrite on APIs no file declares, stays out.
 #region Using directives
 
 using System;

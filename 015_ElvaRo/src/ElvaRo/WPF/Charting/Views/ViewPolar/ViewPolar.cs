@@ -922,7 +922,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       }
 
       var viewLayout = new global::LegendBoxPolarLayout(lb, graphics, legendBoxScaleSize, maxHeight);
-      // Units box size and palette item height: used only inside this measure (016 iUnitBoxMinWidth/Height, iSeriesLBHeight).
+      // Units box size and palette item height: used only inside this measure.
       int unitBoxMinWidth = 0, unitBoxMinHeight = 0, seriesItemHeight = 0;
       viewLayout.HasAxes = isPaletteLegendBox;
       viewLayout.ShowSeriesTitles = isAllPaletteSeries;

@@ -1,4 +1,3 @@
-// ViewRoundBase: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/ViewRound/ViewRoundBase.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Annotations;

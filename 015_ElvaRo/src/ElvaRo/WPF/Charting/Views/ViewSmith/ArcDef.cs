@@ -1,4 +1,3 @@
-// ArcDef: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewSmith/ArcDef.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.Views.ViewSmith

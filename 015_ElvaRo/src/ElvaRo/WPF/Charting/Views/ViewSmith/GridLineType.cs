@@ -1,4 +1,3 @@
-// GridLineType: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewSmith/GridLineType.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Views;
 

@@ -1,4 +1,3 @@
-// ViewSmithBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewSmith/ViewSmithBase.cs (the 016_ElvaRo flavour's copy); 015's own copy, a rewrite on APIs no file declares, stays out. 016 names pointed at 015's (B/S7b/vsb.py header lists them).
 using static ElvaRo.WPF.Charting.UserInteractiveObject; // nested InteractionState
 namespace ElvaRo.WPF.Charting.Views.ViewSmith
 {

@@ -1,4 +1,3 @@
-// AutoLabelLocator: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/AutoLabelLocator.cs (the 016_ElvaRo flavour's copy); 015's own copy, a rewrite on APIs no file declares, stays out.
 #region Using directives
 using System;
 using System.Collections;
@@ -1660,7 +1659,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				}
 				float top, height;
 				lineCollection.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
-				ElvaRo.RenderingDefinitions.PointFloat[] aCoords = null; // the view converts into the engine type (016 ViewXY.ValuesToCoords ref parameter)
+				ElvaRo.RenderingDefinitions.PointFloat[] aCoords = null; // the view converts into the engine type (ViewXY.ValuesToCoords ref parameter)
 				// LineCollection values are converted as endpoint pairs. Entries 2k and 2k+1 are
 				// one segment, so consumers step by 2.
 				m_Chart.m_viewXY.rjsih(0, aValues, top, height, lineCollection.m_axisX.m_dMinimum, lineCollection.m_axisX.m_dMaximum, lineCollection.m_axisX, lineCollection.m_axisY, ref aCoords);

@@ -1,5 +1,3 @@
-// LineSeriesCursor: joined from 018_ElvaRoWPFChartingMVVM/src/Views/ViewXY/LineSeriesCursor.cs (the 018 flavour's copy; 015 and 023 hold none), in the form
-// the 016 BindableCharting team mended it to (016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/LineSeriesCursor.cs), namespace ElvaRo.WPF.Charting.
 using ElvaRo.RenderingDefinitions;
 using System;
 using System.Collections.Generic;
