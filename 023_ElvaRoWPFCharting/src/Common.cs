@@ -19,7 +19,6 @@ namespace ElvaRo.WPF.Charting
     {
         Number = 1,
         DateTime = 2,
-        // The 016/018 copies also hold these (their numbering differs: Time = 2 there).
         Time = 3,
         MapCoordsDegrees = 4,
         MapCoordsDegNESW = 5,
@@ -352,8 +351,8 @@ namespace ElvaRo.WPF.Charting
             get { return NaN; }
         }
 
-        // The members below are those the chart's drawing code calls on its points (joined from
-        // 016 PointTypes.cs: ViewSmith, GridLine(Tree), AxisSmith, SmithEventMarker, MathRoutines).
+        // The members below are those the chart's drawing code calls on its points (ViewSmith, GridLine(Tree),
+        // AxisSmith, SmithEventMarker, MathRoutines).
 
         /// <summary>True when either coordinate is NaN.</summary>
         public bool IsNaN
@@ -480,7 +479,7 @@ namespace ElvaRo.WPF.Charting
             Y = y;
         }
 
-        // Value equality, as 016's PointDouble (016 PointDouble.cs:36-54); RenderOptionsCommon compares line offsets with it.
+        // Value equality; RenderOptionsCommon compares line offsets with it.
         public static bool operator ==(PointDouble a, PointDouble b)
         {
             return a.X == b.X && a.Y == b.Y;

@@ -11,7 +11,7 @@ namespace ElvaRo.WPF.Charting
     internal static class ConversionExtensions
     {
         /// <summary>
-        /// The color as a 32-bit ARGB value, alpha in the top byte (016 ExtensionsClass.ToArgb).
+        /// The color as a 32-bit ARGB value, alpha in the top byte.
         /// </summary>
         internal static int ToArgb(this System.Windows.Media.Color color)
         {
@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.Charting
         {
             return new SizeInt(value.Width, value.Height);
         }
-        // The platform size of a chart SizeInt (GetLastOutputStreamSize; 016 ConversionExtensions.ToPlatSize).
+        // The platform size of a chart SizeInt (GetLastOutputStreamSize).
         internal static System.Windows.Size ToPlatSize(this SizeInt size)
         {
             return new System.Windows.Size(size.Width, size.Height);
@@ -178,9 +178,9 @@ namespace ElvaRo.WPF.Charting
             return c;
         }
 
-        // The check box with a mark style, as 015's engine copy draws it (tavum.2.cs DrawCheckBox with
-        // CheckmarkStyle). The core's engines draw the frame and the ThickMark mark; the Thin and XMark
-        // marks are drawn here as four triangles at the fractions of the box size that 015's engine uses.
+        // The check box with a mark style (tavum.2.cs DrawCheckBox with CheckmarkStyle). The core's engines draw the
+        // frame and the ThickMark mark; the Thin and XMark marks are drawn here as four triangles at fractions of the
+        // box size.
         internal static void DrawCheckBox(this ElvaRo.RenderingEngine.IRenderingEngine rd, int x, int y, int size, int borderWidth, bool isChecked,
             ColorRD colorCheckBox, ColorRD colorCheckMark, CheckmarkStyle style)
         {

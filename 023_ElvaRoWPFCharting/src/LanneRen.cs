@@ -44,9 +44,8 @@ namespace ElvaRo.WPF.Charting
         internal bool rjpkt;
         internal bool rjpkv;
 
-        // The deferred resize's state (018 LanneRen.4's m_resizeState; a resize sets UpdateOnUiThreadWaitFlush,
-        // the resize timer WidthAndHeightUpdate, which applies the size) and the rendering thread's
-        // state (018's m_renUpdateThreadState). Neither flavour declares them.
+        // The deferred resize's state (a resize sets UpdateOnUiThreadWaitFlush, the resize timer WidthAndHeightUpdate,
+        // which applies the size) and the rendering thread's state.
         internal enum ResizeUpdateState { None, WidthAndHeightUpdate, RefreshRequestWaitFlush, UpdateOnUiThreadWaitFlush }
         internal enum RenderingUpdateThreadState { Idle, ResizeEventConsumptionRedepiction, InitialResizeEventConsumptionRedepiction }
         internal ResizeUpdateState m_resizeState;
@@ -148,8 +147,8 @@ namespace ElvaRo.WPF.Charting
 
 
 
-        // The engine's maximum antialias level, dropped with the engine (016 LightningChart.Fields:279 m_maxAntiAliasLevel, LanneRen.6:913
-        // pair); the device info reads the engine's MaxAntiAliasLevel() directly (LightningChart.DeviceInfo.joined).
+        // The engine's maximum antialias level, dropped with the engine; the device info reads the engine's
+        // MaxAntiAliasLevel() directly.
         internal System.Lazy<uint> rjpfs;
 
         protected override void OnMouseDown(MouseButtonEventArgs eventArgs)
@@ -794,8 +793,8 @@ namespace ElvaRo.WPF.Charting
 
         internal bool ResizeRenderingEngines(int width, int height)
         {
-            // ChartSizeChanging ("raises before new Size is drawn", LightningChart.5) was raised by nothing: it goes here,
-            // where the frame loop takes the new size before drawing it.
+            // ChartSizeChanging ("raises before new Size is drawn", LightningChart.5) is raised here, where the frame loop
+            // takes the new size before drawing it.
             this.RaiseChartEvent(this.rbjdn, this, System.EventArgs.Empty);
             this.rjpbg = true;
             this.FreeDrawData(false);
@@ -1020,8 +1019,7 @@ namespace ElvaRo.WPF.Charting
     }
 
     /// <summary>
-    /// The click handler's exit action (023 OnMouseLeftButtonClicked). No part holds a body for it; the handler's pair,
-    /// 016 LanneRen.6 OnMouseClick, runs nothing at those exits, so it does nothing.
+    /// The click handler's exit action (OnMouseLeftButtonClicked): it does nothing.
     /// </summary>
     internal static class PerformanceCounters
     {

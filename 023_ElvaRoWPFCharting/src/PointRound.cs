@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.Charting {
         #region virtual
         public abstract void SetValues(double X, double Y);
         /// <summary>
-        /// Pushes the stored coordinates to the dependency properties (018 PointRound: updatePropertyValues).
+        /// Pushes the stored coordinates to the dependency properties.
         /// </summary>
         internal abstract void SyncDependencyProperties();
         #endregion
@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.Charting {
         internal PointRound(double x, double y, IChartNode owner = null) : base(owner) {
             m_X = x;
             m_Y = y;
-            // The derived points push these to their properties (018 PointRound does the same here).
+            // The derived points push these to their properties.
             SyncDependencyProperties();
         }
         #endregion

@@ -2320,8 +2320,8 @@ namespace ElvaRo.WPF.Charting.Maps
 		internal static ElvaRo.RenderingDefinitions.ColorRD ColorOthersRegion2 = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 200, 200);
 
 		/// <summary>
-		/// Scheme and host of the map service that the HERE copyright request goes to (HERECopyrightReader.joined, as in
-		/// 016 Map); static so a run or test can point it at this machine.
+		/// Scheme and host of the map service that the HERE copyright request goes to (HERECopyrightReader);
+		/// static so a run or test can point it at this machine.
 		/// </summary>
 		internal static string MapHttpRequestPrefix = "https://image.maps.hereapi.com";
 

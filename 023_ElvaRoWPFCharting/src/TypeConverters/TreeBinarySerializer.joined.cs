@@ -1,8 +1,7 @@
-// TreeBinarySerializer: joined from 018_ElvaRoWPFChartingMVVM/src/Serialization/TreeBinarySerializer.cs (015's copy stands in its engine-side
-// RenderingDefinitions/Commands.cs beside classes the core holds, out with that folder; GeneralTypeConverter,
-// beside this file, is its only caller and imports ElvaRo.WPF.Charting.Serialization), namespace adapted. The caller's
-// SerializationSelectionEnum.AllPublicProperties is MemberKind.property here (Properties() serializes GetType().GetProperties(), the
-// public properties) and its ItemDataSet.Serialize(stream) is ItemDataSet.Load (018 GeneralTypeConverter:61, the same line).
+// TreeBinarySerializer: GeneralTypeConverter, beside this file, is its only caller and imports
+// ElvaRo.WPF.Charting.Serialization. The caller's SerializationSelectionEnum.AllPublicProperties is
+// MemberKind.property here (Properties() serializes GetType().GetProperties(), the public properties) and its
+// ItemDataSet.Serialize(stream) is ItemDataSet.Load.
 using System;
 using System.IO;
 using System.ComponentModel;
@@ -387,7 +386,7 @@ namespace ElvaRo.WPF.Charting.Serialization
     }
 }
 
-// ObjectReferenceAttribute: joined from 018_ElvaRoWPFChartingMVVM/src/ObjectReferenceAttribute.cs (used only by the serializer above).
+// ObjectReferenceAttribute: used only by the serializer above.
 /// <summary>
 /// Marks an object as already visited during one tree walk.
 /// </summary>

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 	public class RoundItemBase : HighlightingItemBase, ILegendBoxObjectContainer
 	{
 		#region --- Internal fields ---
-		[NonSerialized] internal bool rbmdm = true; // draw data must be rebuilt (016 m_bIsDrawDataDirty; the chart and the series read it under this name)
+		[NonSerialized] internal bool rbmdm = true; // draw data must be rebuilt (the chart and the series read it under this name)
 		
 		// Is the series drawn outside the graph area?
 		internal bool m_bDrawOutside;
@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		internal int m_iAssignPolarAxisIndex;
 		// Is the series shown in LegendBox?
 		internal bool m_bShowInLegendBox = true;
-		// Order in the legend box (017 RoundItemBase m_iLegendBoxOrderIndex, -1 = unsorted; the chart's polar legend sorts by it).
+		// Order in the legend box (-1 = unsorted; the chart's polar legend sorts by it).
 		internal int m_iLegendBoxOrderIndex = -1;
 		// Units text.
 		internal string m_strUnitsText = StringTable.Get(326);

@@ -1,4 +1,3 @@
-// ViewSmith: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewSmith/ViewSmith.cs (the 016_ElvaRo flavour's copy); 023's own copy, a rewrite on APIs no file declares, stays out.
 using System;
 using System.Windows;
 using ElvaRo.WPF.Charting.Axes;

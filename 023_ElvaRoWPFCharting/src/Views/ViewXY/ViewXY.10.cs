@@ -34,14 +34,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal bool rbluc;
         internal bool rblud;
         internal global::ElvaRo.WPF.Charting.GraphSegmentInfo rblum;
-        // Joined from 016 ViewXY.10:543 UpdateDrawRoundGraphSegmentInfo (rblum is 016's m_drawRoundGsdi; 023 FullRepaint calls
-        // it at the 016 LightningChart.5:605-607 spot).
+        // rblum is the round graph segment info; FullRepaint calls it.
         internal void UpdateDrawRoundGraphSegmentInfo()
         {
             rblum = GetGraphSegmentInfo();
         }
-        // Called in a pair around the GDI frame's static X-grid pass (LanneRenNET:839 true / :922 false); declared in no part, and
-        // 016 LightningChartWPFdotNET4 / 008 LightningChart.Joined (the same frame line for line) hold no statement there: nothing to do.
+        // Called in a pair around the GDI frame's static X-grid pass (LanneRenNET:839 true / :922 false): nothing to do.
         internal void rblot(object owner, bool begin)
         {
         }

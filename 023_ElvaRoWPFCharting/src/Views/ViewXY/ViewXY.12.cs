@@ -1,5 +1,4 @@
-// ViewXY: the rectangle-zoom gesture state and draw-item lists, joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/
-// ViewXY.14.cs (ZoomState, ZoomingInfo) and ViewXY.cs (the fields below); 023's ViewXY pieces use them and hold none.
+// ViewXY: the rectangle-zoom gesture state (ZoomState, ZoomingInfo) and draw-item lists.
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
@@ -11,7 +10,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 {
     public partial class ViewXY
     {
-        /// <summary>Frees the data cursor's item draw data (016 ViewXY.12 DisposeDataCursorItemsDD; ViewSmith holds the same helper).</summary>
+        /// <summary>Frees the data cursor's item draw data (ViewSmith holds the same helper).</summary>
         private void DisposeDataCursorItemsDD(bool disposing)
         {
             if (m_dataCursor != null)
@@ -22,16 +21,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         internal ViewXY.ZoomingInfo m_zoomingInfo;
 
-        // Interaction and drawing state joined from 016 ViewXY.cs.
+        // Interaction and drawing state.
         SeriesBaseXY m_seriesDragged;
         internal AxisY m_zoomedYAxis;
         internal AxisX m_zoomedXAxis;
-        // Axis label extents of the data cursor pass (016 ViewXY.cs:199-245; the chart's UpdateDataCursor raises the maxima).
+        // Axis label extents of the data cursor pass (the chart's UpdateDataCursor raises the maxima).
         [NonSerialized] internal int m_iLastXAxisLabelHeight;
         [NonSerialized] internal int m_iLastYAxisLabelWidth;
         [NonSerialized] internal int m_iLastXAxisLabelHeightMax = int.MinValue;
         [NonSerialized] internal int m_iLastYAxisLabelWidthMax = int.MinValue;
-        // The previous frame's copies of the two maxima (the chart compares them for a re-layout; no plain name in any part).
+        // The previous frame's copies of the two maxima (the chart compares them for a re-layout).
         [NonSerialized] internal int rblvj;
         [NonSerialized] internal int rblvk;
         // View size at the last SetViewSize; a width change resets the lite/sample-block series bitmaps.
@@ -53,7 +52,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         /// <summary>
         /// Rebinds every series and annotation to the axes of the current lists, after XAxes or
-        /// YAxes has been given a new list (as 016's XAxesChanged/YAxesChanged do).
+        /// YAxes has been given a new list.
         /// </summary>
         internal void UpdateAxes()
         {

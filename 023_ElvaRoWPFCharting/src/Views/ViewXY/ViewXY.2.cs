@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         }
 
         /// <summary>
-        /// Updates the zoom cursor on a key release or press, if zooming is enabled (the chart's key handler calls it; 016 ViewXY.KeyStateChanged).
+        /// Updates the zoom cursor on a key release or press, if zooming is enabled (the chart's key handler calls it).
         /// </summary>
         /// <param name="keyCode">Key.</param>
         /// <param name="modifiers">Modifier keys state.</param>

@@ -392,8 +392,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		}
 
 		/// <summary>
-		/// Frees only the series on this Y axis, then asks for a redraw and label recalculation
-		/// (joined from 015's ViewXY.cs, which 023's ViewXY parts replace).
+		/// Frees only the series on this Y axis, then asks for a redraw and label recalculation.
 		/// </summary>
 		private void FreeSeriesDrawDataOfAxisY(AxisY axisY)
 		{

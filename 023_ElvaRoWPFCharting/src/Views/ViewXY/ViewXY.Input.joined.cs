@@ -1,6 +1,5 @@
-// ViewXY pointer input, joined from 016 Views/ViewXY: DeviceButtonDown (ViewXY.3.cs), UserInteractiveDeviceMoved (ViewXY.4.cs) and
-// CheckMouseMoveXAxis (ViewXY.6.cs, the X twin of 023 HandleYAxesInteraction). 023 ViewXY held neither override, so nothing
-// started or moved a zoom or pan drag. 016 names are pointed at 023/015 members of the same body.
+// ViewXY pointer input: DeviceButtonDown, UserInteractiveDeviceMoved and CheckMouseMoveXAxis (the X counterpart of
+// HandleYAxesInteraction); they start and move a zoom or pan drag.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.3.cs (UpdatePanStartAxisMinMax, StartPanning): declared in no 015/023
-// file; ViewXY.5 Pan calls the first (016 ViewXY.6 Pan, same order), ViewXY.5 PanStart (= 016 PreparePan) the second. StartPanning's
-// chart fields: touch-down = m_fTouchPanStartX/Y (016 m_fTouchDownX/Y), pointer-down = rjpec (016 m_d2UserInteractiveDeviceDownEventCoord). Namespace ElvaRo.WPF.BindableCharting -> ElvaRo.WPF.Charting.
+// UpdatePanStartAxisMinMax and StartPanning: ViewXY.5 Pan calls the first, ViewXY.5 PanStart the second.
+// StartPanning's chart fields: touch-down = m_fTouchPanStartX/Y, pointer-down = rjpec.
 using System.Collections.Generic;
 using ElvaRo.WPF.Charting.Axes;
 
