@@ -5,10 +5,8 @@ namespace ElvaRo.WinForms.Trader
 {
     /// <summary>
     /// The search bar of the toolbar: a text box, a search button and a list of the matches.
-    /// Written from TradingChart's calls (textBox, OnSymbolSelected, OnSearchFailed) after the WPF
-    /// trader's SymbolSearch: the owner hands in the lookup through GetSymbolSearchResult, a picked
-    /// row is reported through OnSymbolSelected, and a lookup that finds nothing through
-    /// OnSearchFailed.
+    /// The owner hands in the lookup through GetSymbolSearchResult, a picked row is reported
+    /// through OnSymbolSelected, and a lookup that finds nothing through OnSearchFailed.
     /// </summary>
     [System.ComponentModel.ToolboxItem(false)]
     public class SymbolSearch : UserControl

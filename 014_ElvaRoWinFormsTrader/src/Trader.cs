@@ -94,14 +94,14 @@ namespace ElvaRo.WinForms.Trader
         Price,
         Percentage,
         Logarithmic,
-        Linear = Price, // alias: 021 TradingChart.5 ChangeAxisTypeInternal (the linear price axis)
+        Linear = Price, // alias: the linear price axis
     }
 
     public enum BollingerBandFillType
     {
         None,
         Solid,
-        Empty = None, // alias: 014 BollingerBand.cs (no fill)
+        Empty = None, // alias: no fill
     }
 
     /// <summary>
@@ -112,16 +112,16 @@ namespace ElvaRo.WinForms.Trader
         NewDataAndTimeRange,
         NewData,
         None,
-        Yes = NewDataAndTimeRange, // alias: 021 TradingChart.5 range-button click (clears on a new time range)
-        EnabledForTimeRange = NewDataAndTimeRange, // alias: 014 TradingChart.10 time-range handler (clears on a range change)
+        Yes = NewDataAndTimeRange, // alias: clears on a new time range
+        EnabledForTimeRange = NewDataAndTimeRange, // alias: clears on a range change
     }
 
     public enum DataAggregationMode
     {
         None,
         Auto,
-        Fixed = None, // alias: 021 TradingChart.2 GetIntervalSeconds (no aggregation: the data's own interval)
-        Off = None, // alias: 014 TradingChart.6 (no aggregation)
+        Fixed = None, // alias: no aggregation, the data's own interval
+        Off = None, // alias: no aggregation
     }
 
     /// <summary>
@@ -153,8 +153,8 @@ namespace ElvaRo.WinForms.Trader
         WorldTradingData,
         AlphaVantage,
         UserDefined,
-        TwelveData, // named by 021's licence-setting check; no part holds its provider
-        InteractiveBrokers = TwelveData, // alias: 014 TradingChart.13 DataProvider setter (021's twin tests TwelveData there)
+        TwelveData, // named by the licence-setting check; no provider is implemented for it
+        InteractiveBrokers = TwelveData, // alias: tested by the DataProvider setter
     }
 
     public enum DataRequestType
@@ -191,7 +191,7 @@ namespace ElvaRo.WinForms.Trader
         TripleComboWave,
         CorrectionWave,
         DoubleComboWave,
-        ZigZagWave = ElliotWave, // alias: 014 DrawingTool.cs 7th control point (021's twin tests ElliotWave there)
+        ZigZagWave = ElliotWave, // alias: tested for the drawing tool's 7th control point
     }
 
     /// <summary>
@@ -257,10 +257,10 @@ namespace ElvaRo.WinForms.Trader
         Bars,
         Line,
         Mountain,
-        Candlestick = CandleSticks, // alias: 021 TradingChart.2/.5 (other spelling)
-        Candle = CandleSticks, // alias: 021 TradingChart.3 and TradingChart.cs (other spelling)
-        CandleStick = CandleSticks, // alias: 014 SecondarySymbol.cs (candle drawing of the second symbol)
-        HighLowBar = CandleSticks, // alias: 014 TradingChart.5 OpenInterest pass (021's twin tests Candle there)
+        Candlestick = CandleSticks, // alias: other spelling
+        Candle = CandleSticks, // alias: other spelling
+        CandleStick = CandleSticks, // alias: candle drawing of the second symbol
+        HighLowBar = CandleSticks, // alias: tested in the OpenInterest pass
     }
 
     public enum ValueLabelType

@@ -909,9 +909,9 @@ namespace ElvaRo.WinForms.Trader
             _dataUpdated_new = false;
         }
 
-        // Written from its caller (YourData_Process, on a full load; no part holds it): the loads
-        // set _downsampleCount to 1, one source bar a bin, so nothing is merged and the price and
-        // volume series keep their own dates (_downsampled is what GetDataBinRangeByDataIndex reads).
+        // Called by YourData_Process on a full load. The loads set _downsampleCount to 1, one source
+        // bar a bin, so nothing is merged and the price and volume series keep their own dates
+        // (_downsampled is what GetDataBinRangeByDataIndex reads).
         private void DownSample()
         {
             _downsampled = _downsampleCount > 1;

@@ -905,15 +905,14 @@ namespace ElvaRo.WinForms.Trader
             }
         }
 
-        // Written from its subscription (the search bar's lookup found nothing): the chart's
-        // message line says so.
+        // The search bar's lookup found nothing: the chart's message line says so.
         private void symbolSearch_OnSearchFailed(object sender, EventArgs e)
         {
             ShowLicenseError(Localization.Strings.NoDataFound);
         }
 
-        // Written from its subscription: the search bar closes once the focus leaves it, as it
-        // does on a click in the chart (chart_MouseUp).
+        // The search bar closes once the focus leaves it, as it does on a click in the chart
+        // (chart_MouseUp).
         private void textBox_LostFocus(object sender, EventArgs e)
         {
             if (!_symbolSearch.ContainsFocus)
@@ -923,17 +922,17 @@ namespace ElvaRo.WinForms.Trader
             }
         }
 
-        // declared nowhere; no part holds a body (README). Called by the resize pass and the pan pass in Chart_Rendered.
+        // Called by the resize pass and the pan pass in Chart_Rendered.
         private void SetXAxisInterlaced()
         {
         }
 
-        // declared nowhere; no part holds a body (README). Called by XAxisRangeChanged unless the price axis is logarithmic.
+        // Called by XAxisRangeChanged unless the price axis is logarithmic.
         private void SetYAxesRanges()
         {
         }
 
-        // declared nowhere; no part holds a body (README). Called by the AxisOnRight setter after the axes are placed.
+        // Called by the AxisOnRight setter after the axes are placed.
         private void AdjustChartMargins()
         {
         }

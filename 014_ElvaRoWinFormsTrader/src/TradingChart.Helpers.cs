@@ -228,7 +228,7 @@ namespace ElvaRo.WinForms.Trader
                 _rangeEnd,
                 (data, type, message) =>
                 {
-                    // The other symbol's closes, as the WPF trader's twin (GetDataValues) returns them.
+                    // The other symbol's closes.
                     if (data != null)
                         returnData = Routines.OhlcDataRoutines.GetCloseValuesFromOhlcData(data);
                     // Only a non-empty message replaces the error text, so a call with no message

@@ -229,7 +229,6 @@ namespace ElvaRo.WinForms.Trader
 
 		internal ElvaRo.WinForms.Trader.TradingDataCursors.DataCursor _dataCursor;
 
-		// Used by TradingChart.3/.4/.6.cs under these names and declared nowhere else.
 		private bool updateDataCursor;
 		private bool updateIndicatorPositions;
 		private bool updateIndicatorAppearance;
@@ -259,7 +258,7 @@ namespace ElvaRo.WinForms.Trader
 		private DateTime _lastTime;
 		private DateTime _originDate;
 		private DateTime _undefinedDateTime;
-		// Declared nowhere: nothing sets it, so the pan pass in Chart_Rendered always re-runs SetXAxisInterlaced.
+		// Nothing sets it, so the pan pass in Chart_Rendered always re-runs SetXAxisInterlaced.
 		private bool timeScaleWasClicked;
 
 		#endregion Private Fields

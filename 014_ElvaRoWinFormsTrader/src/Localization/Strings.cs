@@ -104,9 +104,8 @@ namespace ElvaRo.WinForms.Trader.Localization
         internal const string menuitem_VerticalLine = "Vertical Line";
         internal const string menuitem_XABCDPattern = "XABCDPattern";
 
-        // Texts that the WPF trader's indicators and drawing tools name (021). Dependency property
-        // names are the properties' own names; the rest are plain texts from the member names (the
-        // original texts are not in the repo).
+        // Texts that the WPF trader's indicators and drawing tools name. Dependency property
+        // names are the properties' own names; the rest are plain texts made from the member names.
         internal const string CalculateFromDatasourceErr = "This indicator takes no data source.";
         internal const string Color = "Color";
         internal const string CoppockCurve = "Coppock Curve";
