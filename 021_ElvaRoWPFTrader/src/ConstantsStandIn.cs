@@ -1,6 +1,6 @@
 // Stand-in for the string table Constants that ChartRoutines, Heatmap and IchimokuCloud read
 // (GetString by StringID, the Y-axis label texts and the Ichimoku series names). The class is
-// missing from this part; this one takes its place. It decodes nothing: each text is a token made
+// missing; this one takes its place. It decodes nothing: each text is a token made
 // from its id or member name.
 namespace ElvaRo.WPF.Trader
 {

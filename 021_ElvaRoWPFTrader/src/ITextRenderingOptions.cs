@@ -2,8 +2,7 @@ namespace ElvaRo.WPF.Trader
 {
     /// <summary>
     /// Text rendering depth of an indicator, which the chart's appearance pass
-    /// (AddIndicatorsAndCommitChanges) reads and writes back. Written from that caller; no
-    /// indicator in this part implements it.
+    /// (AddIndicatorsAndCommitChanges) reads and writes back. No indicator implements it.
     /// </summary>
     internal interface ITextRenderingOptions
     {

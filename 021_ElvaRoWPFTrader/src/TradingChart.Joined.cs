@@ -1,6 +1,4 @@
-// TradingChart members that 021's callers name and no 021 file holds. Each is joined from 014's
-// TradingChart (the same API in WinForms; its names pointed at the fields declared in
-// TradingChart.xaml.cs), or, where its comment says so, written from its callers.
+// TradingChart members that the callers name, with the same API as the WinForms trader's TradingChart.
 using System;
 using System.Collections.Generic;
 using ElvaRo.WPF.Charting;
@@ -21,7 +19,7 @@ namespace ElvaRo.WPF.Trader
     public sealed partial class TradingChart : DataAwareControl
     {
         /// <summary>
-        /// Shows a status or error text in the info annotation (014's ShowLicenseError). Only an
+        /// Shows a status or error text in the info annotation. Only an
         /// empty message hides it regardless of ShowErrorMessages.
         /// </summary>
         internal void ShowLicenseError(string message)
@@ -203,7 +201,7 @@ namespace ElvaRo.WPF.Trader
         }
 
         /// <summary>
-        /// The data cursor and every drawing tool follow the mouse (014's chart_MouseMove).
+        /// The data cursor and every drawing tool follow the mouse.
         /// </summary>
         private void Chart_PreviewMouseMove(object sender, MouseEventArgs e)
         {
@@ -218,9 +216,8 @@ namespace ElvaRo.WPF.Trader
         }
 
         /// <summary>
-        /// Written from its callers: DrawingTool declares TraderChart_PreviewMouseLeftButtonUp for
-        /// this event of the chart and nothing else subscribes it, so the chart hands the release on
-        /// to each tool.
+        /// DrawingTool declares TraderChart_PreviewMouseLeftButtonUp for this event of the chart and nothing else
+        /// subscribes it, so the chart hands the release on to each tool.
         /// </summary>
         private void Chart_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
@@ -231,8 +228,8 @@ namespace ElvaRo.WPF.Trader
         }
 
         /// <summary>
-        /// A picked search result becomes the symbol, and its data is loaded for the current range
-        /// (014's iRetriever_SearchSelectionChanged). A cleared selection is ignored.
+        /// A picked search result becomes the symbol, and its data is loaded for the current range.
+        /// A cleared selection is ignored.
         /// </summary>
         private void SymbolSearch_SearchListSelectedIndexChanged(SearchGridSelectionChangedEventArgs searchResult)
         {
@@ -240,7 +237,7 @@ namespace ElvaRo.WPF.Trader
             {
                 SecurityInfo = searchResult.SelectedSearchResult;
                 Symbol = searchResult.SelectedSearchResult.Symbol;
-                // 014's usesMain/chartButton: the range buttons now reload this symbol from the provider.
+                // The range buttons now reload this symbol from the provider.
                 offlineSymbol = true;
                 chartLoadedOk = true;
                 UseSampleData(Symbol, firstTimestamp, lastTimestamp);
@@ -255,7 +252,7 @@ namespace ElvaRo.WPF.Trader
 
         /// <summary>
         /// Percentage mode replaces the price labels with percentage ticks around the first visible
-        /// close; off restores the automatic labels (014's SetYAxesToPercentage).
+        /// close; off restores the automatic labels.
         /// </summary>
         internal void SetYAxesToPercentage(bool enabled)
         {
@@ -386,14 +383,13 @@ namespace ElvaRo.WPF.Trader
 
         /// <summary>
         /// Set while Indicator.OnRemove removes an indicator that others take values from;
-        /// SignalDataChange then queues the dependents. Written from its callers.
+        /// SignalDataChange then queues the dependents.
         /// </summary>
         internal bool IsRemovingIndicator;
 
         /// <summary>
-        /// Written from its callers: a drawing tool switches the chart's own mouse clicks off while it
-        /// takes the clicks (StartDrawing) and on again when it is done; the left button then does
-        /// what ZoomPanLeftButtonAction says (014's SetZoomAndPanSettings switches the same option).
+        /// A drawing tool switches the chart's own mouse clicks off while it takes the clicks (StartDrawing) and on
+        /// again when it is done; the left button then does what ZoomPanLeftButtonAction says.
         /// </summary>
         internal void SetMouseClickState(bool enabled)
         {
@@ -403,8 +399,7 @@ namespace ElvaRo.WPF.Trader
         }
 
         /// <summary>
-        /// Written from its callers: drawing tools are drawn over the price series, on the price
-        /// axis.
+        /// Drawing tools are drawn over the price series, on the price axis.
         /// </summary>
         internal AxisY TraderYAxisFromDrawingTool(DrawingTool tool)
         {
@@ -413,7 +408,7 @@ namespace ElvaRo.WPF.Trader
 
         /// <summary>
         /// Places a segment divider at the midpoint between the bottom of the previous segment and
-        /// the top of its own (014's UpdateConstantLineYValue); only with more than one segment.
+        /// the top of its own; only with more than one segment.
         /// </summary>
         internal void AlignTimestampLine(ConstantLine line)
         {
@@ -428,25 +423,21 @@ namespace ElvaRo.WPF.Trader
             }
         }
 
-        // Called after a segment height changes (SegmentIndicator.SegmentHeight); no part holds a
-        // body for them (014 calls names it declares nowhere there), so they are written in their
-        // smallest form: the chart lays its axes out again when it next renders.
+        // Called after a segment height changes (SegmentIndicator.SegmentHeight); they do nothing, as the chart lays its
+        // axes out again when it next renders.
         internal void UpdateAxisLayout() { }
         internal void UpdateXAxisLayout() { }
         internal void Refresh() { }
 
         /// <summary>
-        /// The time labels follow the visible range (014's X-axis range handler rebuilds them the
-        /// same way); UpdateTimeScaleBins skips spans within 10% of the last one.
+        /// The time labels follow the visible range; UpdateTimeScaleBins skips spans within 10% of the last one.
         /// </summary>
         private void XAxisMain_RangeChanged(object sender, RangeChangedEventArgs e)
         {
             UpdateTimeScaleBins();
         }
 
-        // The constructor subscribes the handlers below; 021 holds no body for them. 014's twins
-        // (mouse, pointer, range, rendering, size and key handlers of its TradingChart.3/4/6.cs) rest
-        // on members only 014 has, so they are not joined here and stay in their smallest form.
+        // The constructor subscribes the handlers below; they are empty.
         private void YAxisMain_MouseDoubleClick(object sender, MouseEventArgs e) { }
         private void YAxisMain_RangeChanged(object sender, RangeChangedEventArgs e) { }
         private void XAxisMain_MouseDoubleClick(object sender, MouseEventArgs e) { }
@@ -456,9 +447,8 @@ namespace ElvaRo.WPF.Trader
         private void Chart_PreviewMouseRightButtonDown(object sender, MouseButtonEventArgs e) { }
         private void Chart_PreviewMouseRightButtonUp(object sender, MouseButtonEventArgs e) { }
         private void Chart_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e) { }
-        // Joined from 014's chart_ColorThemeChanged (TradingChart.3.cs): SetAppearance sets only ColorTheme for the
-        // themed appearances and leaves the trader colours to this callback. 014's third X axis and its
-        // `initiated` flag have no counterpart here; the WPF ColorTheme has no UltraDark (falls to Wall).
+        // SetAppearance sets only ColorTheme for the themed appearances and leaves the trader colours to this callback.
+        // The WPF ColorTheme has no UltraDark (falls to Wall).
         private void Chart_ThemeColorChanged(object sender, LightningChart.ColorThemeChangedEvent e)
         {
             LightningChart1.BeginUpdate();
@@ -501,13 +491,12 @@ namespace ElvaRo.WPF.Trader
 
         /// <summary>
         /// Rows of the time labels under the graph: as high as the label marker's symbol (15 px).
-        /// Written from its callers (014 names it and declares it nowhere).
         /// </summary>
         private const int TimeScaleRowHeight = 15;
 
         /// <summary>
         /// Rebuilds the day/month/year labels, week numbers and grid ticks of the time axis when the
-        /// visible span has changed by more than 10% or forceUpdate is set (014's UpdateTimeScaleBins).
+        /// visible span has changed by more than 10% or forceUpdate is set.
         /// </summary>
         private void UpdateTimeScaleBins(bool forceUpdate = false)
         {
@@ -760,7 +749,7 @@ namespace ElvaRo.WPF.Trader
             return new CustomAxisTick(xAxisMain, xValue, "", 0, true, Definitions.AppearanceSettings.GridLineColor, CustomTickStyle.Grid);
         }
 
-        // Written from its one caller (end of SetAppearance, TradingChart.4.cs); no part declares it.
+        // Called at the end of SetAppearance (TradingChart.4.cs).
         // The drawing tools' annotations: those in the view whose Tag is a tool of this chart (each tool tags its own).
         private List<ElvaRo.WPF.Charting.Annotations.AnnotationXY> GetDrawingToolAnnotationUIElements()
         {
@@ -769,8 +758,8 @@ namespace ElvaRo.WPF.Trader
 
         private readonly DrawToolManager _drawToolManager = new DrawToolManager();
 
-        // Written from its one caller (SetAppearance, TradingChart.4.cs); no part declares it or says what
-        // SetColors sets. The tools' colours are set by SetAppearance's loops before the call, so it sets nothing.
+        // Used by SetAppearance (TradingChart.4.cs). The tools' colours are set by SetAppearance's loops before the call,
+        // so SetColors sets nothing.
         private sealed class DrawToolManager
         {
             internal void SetColors(List<ElvaRo.WPF.Charting.Annotations.AnnotationXY> annotations)

@@ -1,5 +1,5 @@
 // Stand-in for the hidden-string lookup lhjoe.olsmo that the indicators, drawing tools and the
-// chart call. The class itself is missing from this part; this one takes its place. It decodes
+// chart call. The class itself is missing; this one takes its place. It decodes
 // nothing and returns a token made from the id, unique per id.
 
 /// <summary>

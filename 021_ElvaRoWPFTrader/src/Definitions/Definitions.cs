@@ -1,7 +1,7 @@
 using System.Windows.Media;
 using ElvaRo.WinForms.Trader.Routines;
 
-// Pieces of the Definitions class (014's Definitions.cs holds the rest): the callers name them
+// Parts of the Definitions class (the WinForms trader's Definitions.cs holds the rest): the callers name them
 // Definitions.DescriptionSettings and Definitions.StringsSettings.
 namespace ElvaRo.WinForms.Trader
 {

@@ -1,4 +1,3 @@
-// HighLowBands: joined from 014_ElvaRoWinFormsTrader/src/TechnicalIndicators/HighLowBands.cs (014's WinForms copy; 021 held none), made to the WPF chart and 021's base members.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

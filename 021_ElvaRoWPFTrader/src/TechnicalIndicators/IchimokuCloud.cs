@@ -1,4 +1,3 @@
-// IchimokuCloud: joined from 014_ElvaRoWinFormsTrader/src/TechnicalIndicators/IchimokuCloud.cs (014's WinForms copy; 021 held none), made to the WPF chart and 021's base members.
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using System;
 using System.ComponentModel;

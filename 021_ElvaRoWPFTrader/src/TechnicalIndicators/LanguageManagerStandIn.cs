@@ -1,5 +1,5 @@
 // Stand-in for the localization lookup LanguageManager that TwiggsMoneyFlow calls for its title.
-// The class is missing from this part; this one takes its place. It translates nothing and returns
+// The class is missing; this one takes its place. It translates nothing and returns
 // a token made from the key.
 
 namespace ElvaRo.WPF.Trader.TechnicalIndicators

@@ -1,4 +1,3 @@
-// MomentumOscillator: joined from 014_ElvaRoWinFormsTrader/src/TechnicalIndicators/MomentumOscillator.cs (014's WinForms copy; 021 held none), made to the WPF chart and 021's base members.
 using System.Windows;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using System.Windows.Input;

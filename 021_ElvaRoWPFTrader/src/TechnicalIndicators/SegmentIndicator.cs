@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		internal ConstantLine divLine;
 		internal bool autoModifyingContent;
 		private bool segmentSliding;
-		// Written from TradingChart.cs's LinearRegression pass, which copies them from the regression to its
+		// TradingChart.cs's LinearRegression pass copies them from the regression to its
 		// slope and intercept companions (0 when there is no data); no other member reads them.
 		internal int StackOrderNumeric;
 		internal int Visibility;

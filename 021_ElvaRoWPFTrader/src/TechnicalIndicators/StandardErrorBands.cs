@@ -1,4 +1,3 @@
-// StandardErrorBands: joined from 014_ElvaRoWinFormsTrader/src/TechnicalIndicators/StandardErrorBands.cs (014's WinForms copy; 021 held none), made to the WPF chart and 021's base members.
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using System.Windows.Media;
 using System.Windows;

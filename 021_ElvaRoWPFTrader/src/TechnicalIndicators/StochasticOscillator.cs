@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 {
     public class StochasticOscillator : SegmentIndicator
     {
-        // Title, tick texts (as in 014's copy) and the dependency property names (the properties' own names).
+        // Title, tick texts and the dependency property names (the properties' own names).
         private const string STOCH_OSCILLATOR = "Stochastic Oscillator";
         private const string STOCH_OSC_LOW = "0.00";
         private const string STOCH_OSC_HIGH = "100";

@@ -6,8 +6,8 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
     /// <summary>
     /// A custom data series that the data cursor tracks when a line collection carries one as its
     /// tag: the cursor asks whether it is grouped and for its sampled x values, y values and line
-    /// collections, and gives it the tracked line's colour and value as its title. Written from that caller, with only the members it calls; nothing in this part
-    /// creates one.
+    /// collections, and gives it the tracked line's colour and value as its title. Only the members the cursor
+    /// calls are declared; nothing creates one.
     /// </summary>
     internal class CustomSeries
     {
