@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       {
         rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
 
-        this.amxrm();
+        this.DrawRectangles3D();
 
         this.amxro();
       }
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
     // Body: 016's DrawRectangles3D (LightningChart.9.cs, same parameters and call shape), made to this flavour; the first-commit
     // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.11.Uncalled.cs.
-    private void amxrm()
+    private void DrawRectangles3D()
     {
 			int rectCount = 0;
 			var rectangles3DTransparent = new List<Rectangle3D>(m_view3D.m_listRectangles != null ? m_view3D.m_listRectangles.Count : 0);
