@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         this.DrawRectangles3D();
 
-        this.amxro();
+        this.DrawPolygons3D();
       }
 
       // Clipping is switched off here, so the second amxrx pass and the highlights are drawn
