@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         // Body: 016's DoComposeLineSeriesDD (LightningChart.22.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.23.Uncalled.cs.
-        private void amxye( PointLineSeriesBase series, int dataIndex, double xMin, double xMax, double position, int sweepPageCount, bool forceRefresh )
+        private void BuildLineSeriesDrawData( PointLineSeriesBase series, int dataIndex, double xMin, double xMax, double position, int sweepPageCount, bool forceRefresh )
 		{
                         // The flag is reset before the event so that a value left over from an
                         // earlier round cannot cancel this one. Only a handler that sets it during

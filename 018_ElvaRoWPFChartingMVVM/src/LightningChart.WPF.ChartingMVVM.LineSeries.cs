@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (count == 0) return;
             for (int i = 0; i < count; i++)
             {
-                amxye(seriesList[i], segmentIndex, destWidth, destHeight, offset, graphIndex, renderToCache);
+                BuildLineSeriesDrawData(seriesList[i], segmentIndex, destWidth, destHeight, offset, graphIndex, renderToCache);
 
             }
 
