@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					amxrs(false);
 
 					System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTitles = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-					amxsw((s3d as ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D), out listTitles, effectParam1, effectParam2, effectParam3);
+					DrawPointLineSeries3D((s3d as ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D), out listTitles, effectParam1, effectParam2, effectParam3);
 					renderers.AddRange(listTitles);
 
 					if (m_bClipDrawingOnAxesRange)

@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         // Body: 016's DrawPointLineSeries (LightningChart.16.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.xaml.Uncalled.cs.
-        private void amxsw(ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D series, out List<BatchTextDrawItem> titleTexts, int effectArg1, int effectArg2, int effectArg3)
+        private void DrawPointLineSeries3D(ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D series, out List<BatchTextDrawItem> titleTexts, int effectArg1, int effectArg2, int effectArg3)
         {
 			titleTexts = new List<BatchTextDrawItem>();
 
