@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 
 				UpdateBarSeriesLayout3D(seriesWithBars);
-				amxsy(seriesWithBars);
+				DrawBarSeries3D(seriesWithBars);
 
 				if (m_bClipDrawingOnAxesRange)
 				{

@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         // Body: 016's DrawBarSeries3D (LightningChart.16.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.xaml.Uncalled.cs.
-        private void amxsy(List<ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D> barSeriesList)
+        private void DrawBarSeries3D(List<ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D> barSeriesList)
         {
 			if (m_view3D == null)
 			{
