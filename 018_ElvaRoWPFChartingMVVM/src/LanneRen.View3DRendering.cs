@@ -340,12 +340,12 @@ namespace ElvaRo.WPF.ChartingMVVM
       // stays null and is kept as null at 387.
       if (this._featureNumbers[10] > 0)
       {
-        this.amxta(MeshModelRenderingOrder.BeforeSeries);
+        this.DrawMeshModels(MeshModelRenderingOrder.BeforeSeries);
 
         dle = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         this.Render3DSeries(out dle, i_max, nClassicLights, nDotLights);
 
-        this.amxta(MeshModelRenderingOrder.AfterSeries);
+        this.DrawMeshModels(MeshModelRenderingOrder.AfterSeries);
         rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
       }
 

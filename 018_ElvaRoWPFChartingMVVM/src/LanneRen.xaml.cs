@@ -625,7 +625,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         // Body: 016's DrawMeshModels (LightningChart.17.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.xaml.Uncalled.cs.
-        private void amxta(MeshModelRenderingOrder renderingOrder)
+        private void DrawMeshModels(MeshModelRenderingOrder renderingOrder)
         {
             // Two passes over the list: this first pass rebuilds stale draw data and counts models
             // of the requested order, so the shared effect, lighting and sampler setup below runs
