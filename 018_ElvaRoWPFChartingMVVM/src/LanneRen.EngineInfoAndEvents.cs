@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         // Body: 016's GetCursorDrawDataLinesPoints (LanneRen.8.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.10.Uncalled.cs.
-        private ElvaRo.RenderingDefinitions.PointFloat[] BuildYAxisTickLocations(MarkerSymbolData renderingContext, AxisY ay, int iX, out float top, out float height, out int[] tickCategories2)
+        private ElvaRo.RenderingDefinitions.PointFloat[] GetCursorDrawDataLinesPoints(MarkerSymbolData renderingContext, AxisY ay, int iX, out float top, out float height, out int[] tickCategories2)
         {
             ay.GetGraphSegmentTopAndHeight(out top, out height);
             int iColorData = renderingContext.m_color1.ToArgb();

@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			float fTop, fHeight;
 			int[] arrStripLineIndices;
-			global::ElvaRo.RenderingDefinitions.PointFloat[] arrStripLineCoordinates = BuildYAxisTickLocations(pointShapeStyle, yAxis, x, out fTop, out fHeight, out arrStripLineIndices);
+			global::ElvaRo.RenderingDefinitions.PointFloat[] arrStripLineCoordinates = GetCursorDrawDataLinesPoints(pointShapeStyle, yAxis, x, out fTop, out fHeight, out arrStripLineIndices);
 
 			// A single index is passed as a scalar. Otherwise the whole array is passed.
 			if (arrStripLineIndices != null && arrStripLineIndices.Length == 1)

@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 float clipTop;
                 float clipHeight;
                 int[] lineColors;
-                var pointFloatArray = BuildYAxisTickLocations(pointShapeStyle, axisY, markerXOnScreen, out clipTop, out clipHeight, out lineColors);
+                var pointFloatArray = GetCursorDrawDataLinesPoints(pointShapeStyle, axisY, markerXOnScreen, out clipTop, out clipHeight, out lineColors);
                 RenderPrimitive drawDataGdi = null;
                 // A single color gives a plain line; otherwise the overload that takes a color per
                 // point builds the draw data.
