@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         // Body: 016's DrawStockSeriesGDI (LanneRen.27.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.30.Uncalled.cs.
-        private void DrawTickMarks(AxisX axisX, double viewPortXMin, double viewPortXMax, int idx, double location, int drawnLabels, bool bDrawTicks)
+        private void DrawStockSeriesGDI(AxisX axisX, double viewPortXMin, double viewPortXMax, int idx, double location, int drawnLabels, bool bDrawTicks)
         {
             if (m_rdGDI == null)
             {

@@ -1002,7 +1002,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (_featureNumbers[8] > 0)
             {
                 DrawHighLowSeriesOfAxis(xAxis, minimum, maximum, part, startValue, partCount, false);
-                DrawTickMarks(xAxis, minimum, maximum, part, startValue, partCount, true);
+                DrawStockSeriesGDI(xAxis, minimum, maximum, part, startValue, partCount, true);
                 RenderPointLineSeries(xAxis, minimum, maximum, part, startValue, partCount);
                 // Series lists are drawn in this order, sample data blocks first and basic series
                 // last, so later lists are drawn over earlier ones.
@@ -1011,7 +1011,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RenderBlockSeries(SeriesListConverter.ToSeriesList(m_viewXY.m_listLiteFreeformLineSeries), xAxis, minimum, maximum, part,
                                                        partCount);
                 DoRenderingJobs_Series_Basic_Render(xAxis, minimum, maximum, part, partCount, true);
-                DrawTickMarks(xAxis, minimum, maximum, part, startValue, partCount, false);
+                DrawStockSeriesGDI(xAxis, minimum, maximum, part, startValue, partCount, false);
                 Draw2DLineCollections(xAxis, minimum, maximum, part, area, false, samearea);
                 amybr(xAxis, SeriesDrawingOrderFilter.OnFront, part, area);
                 // Same columns as the area but the full chart height, so axis values and series
