@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rdGDI.DrawPointShape(symbolData, xCoordAsInt, MathRoutines.RoundToInt(Y));
                     if (pMarker is SeriesEventMarker)
                     {
-                        DrawEventMarkerLine(pMarker as SeriesEventMarker, symbolData, pMarker.m_axisY, xCoordAsInt);
+                        DrawYAxisTicksOnMarkerGDI(pMarker as SeriesEventMarker, symbolData, pMarker.m_axisY, xCoordAsInt);
                     }
                     // Restores the colors saved before the highlight blend, so the stored symbol
                     // data is unchanged once drawing returns.
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rdGDI.DrawPointShape(symbolData, xCoordAsInt, MathRoutines.RoundToInt(Y));
                     if (pMarker is SeriesEventMarker)
                     {
-                        DrawEventMarkerLine(pMarker as SeriesEventMarker, symbolData, pMarker.m_axisY, xCoordAsInt);
+                        DrawYAxisTicksOnMarkerGDI(pMarker as SeriesEventMarker, symbolData, pMarker.m_axisY, xCoordAsInt);
                     }
                 }
             }
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <param name="markerXOnScreen">The marker x on screen.</param>
         // Body: 016's DrawYAxisTicksOnMarkerGDI (LanneRen.27.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.30.Uncalled.cs.
-        private void DrawEventMarkerLine(SeriesEventMarker markerEvent, MarkerSymbolData pointShapeStyle, AxisY axisY, int markerXOnScreen)
+        private void DrawYAxisTicksOnMarkerGDI(SeriesEventMarker markerEvent, MarkerSymbolData pointShapeStyle, AxisY axisY, int markerXOnScreen)
         {
             // -1000 marks that no cursor was drawn for this markerEvent; it is overwritten with the
             // drawn X only for cursored markers with a Y axis.
