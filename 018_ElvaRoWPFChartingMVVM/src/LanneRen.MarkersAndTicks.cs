@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     {
         // Body: 016's DrawChartEventMarkersGDI (LanneRen.27.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.30.Uncalled.cs.
-        private void DrawEventMarker(AxisX pAxisX, double viewPortXMin, double viewPortXMax, int idx)
+        private void DrawChartEventMarkersGDI(AxisX pAxisX, double viewPortXMin, double viewPortXMax, int idx)
         {
             if ((m_viewXY.m_listChartEventMarkers == null) || (m_viewXY.m_listChartEventMarkers.Count < 1))
             {

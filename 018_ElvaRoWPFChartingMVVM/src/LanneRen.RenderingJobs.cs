@@ -1026,7 +1026,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Draw2DPolygonTitle(area, overlay);
                 }
                 m_rdGDI.SetClipRect(fullHeightArea);
-                DrawEventMarker(xAxis, minimum, maximum, part);
+                DrawChartEventMarkersGDI(xAxis, minimum, maximum, part);
                 m_rdGDI.SetClipRect(fullHeightArea);
                 DrawCursors(xAxis, minimum, maximum, false, part);
                 WriteAnnotationsOfAxis(xAxis, minimum, maximum, part, partCount, area, true, false, data);
