@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         // Body: 016's Draw3DAxis (ChartDrawing.Draw3DAxis.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.13.Uncalled.cs.
-        private void MakeMinorAndMajorCells(Axes.Axis3DBase axis, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, out global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unitsShadows, out global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleShadows)
+        private void Draw3DAxis(Axes.Axis3DBase axis, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, out global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unitsShadows, out global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleShadows)
         {
             labels = null;
             unitsText = null;

@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // and null outputs are skipped.
                 if (m_view3D.m_XAxisPrimary3D.m_bVisible)
                 {
-                    MakeMinorAndMajorCells(m_view3D.m_XAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+                    Draw3DAxis(m_view3D.m_XAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
                         listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (m_view3D.m_XAxisSecondary3D.m_bVisible)
                 {
-                    MakeMinorAndMajorCells(m_view3D.m_XAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+                    Draw3DAxis(m_view3D.m_XAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
                         listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (m_view3D.m_YAxisPrimary3D.m_bVisible)
                 {
-                    MakeMinorAndMajorCells(m_view3D.m_YAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+                    Draw3DAxis(m_view3D.m_YAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
                         listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (m_view3D.m_YAxisSecondary3D.m_bVisible)
                 {
-                    MakeMinorAndMajorCells(m_view3D.m_YAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+                    Draw3DAxis(m_view3D.m_YAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
                         listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (m_view3D.m_ZAxisPrimary3D.m_bVisible)
                 {
-                    MakeMinorAndMajorCells(m_view3D.m_ZAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+                    Draw3DAxis(m_view3D.m_ZAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
                         listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (m_view3D.m_ZAxisSecondary3D.m_bVisible)
                 {
-                    MakeMinorAndMajorCells(m_view3D.m_ZAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
+                    Draw3DAxis(m_view3D.m_ZAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
                         listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
