@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         /// </summary>
         // Body: 016's DrawLineCollections (LanneRen.17.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.13.Uncalled.cs.
-        private void UpdateDataAndLabels(AxisX axisX0, double dXMinimum, double dXMaximum, int yIndex, RectangleRD rectATitle, Boolean noneBehind, bool useVisible) {
+        private void DrawLineCollections(AxisX axisX0, double dXMinimum, double dXMaximum, int yIndex, RectangleRD rectATitle, Boolean noneBehind, bool useVisible) {
             var listCount = m_viewXY.m_listLineCollections != null ? m_viewXY.m_listLineCollections.Count : 0;
             if (listCount < 1)
             {

@@ -8,7 +8,7 @@
 // (LanneRen.28 DoRenderingJobs_Annotations_Render / _Conditional_GridDraw / _Range) uses, and the
 // Direct3D callees to their 018 twins (same call shape, drawing through m_rd): DrawXGrid = amxxf,
 // DrawAnnotation = DrawAnnotationXY, ComposeLineSeriesDrawData = RenderSeries, ComposeHighLowSeriesDrawData = amxya,
-// DrawCursors = DrawCursorLine, DrawBands = amxyy, DrawConstantLines = amxyx, DrawLineCollections = UpdateDataAndLabels,
+// DrawCursors = DrawCursorLine, DrawBands = amxyy, DrawConstantLines = amxyx, DrawLineCollections = DrawLineCollections,
 // DrawBarSeries = RenderBarSeries, DrawIntensitySeries = RenderIntensity, DrawMapPoints = WriteMapCitiesForAxis,
 // DrawPersistentLineSeriesLayers = amxyo, DrawHighLowSeries = amyad, DrawStockSeries = amxyu,
 // DrawLineSeries = RenderLineSeriesOfAxisX, DrawChartEventMarkers = RenderChartEventMarkers,
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 Draw2DPolygons(axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage);
                 amxyy(true, axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
                 amxyx(axisX, SeriesDrawingOrderFilter.Behind, sweepPageIndex, rectClipPage);
-                UpdateDataAndLabels(axisX, minimum, maximum, sweepPageIndex, rectClipPage, true, scaleBreakEnabled);
+                DrawLineCollections(axisX, minimum, maximum, sweepPageIndex, rectClipPage, true, scaleBreakEnabled);
 
                 if (sweepPageIndex != 1 && sweepPageCount != 2)
                     RenderBarSeries(axisX, rectClipPage, scaleBreakEnabled, activeAxisRange);
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         licenseNag = "StockSeries is not allowed to use in this License. Please contact to sales to buy proper license";
                 }
 
-                UpdateDataAndLabels(axisX, minimum, maximum, sweepPageIndex, rectClipPage, false, scaleBreakEnabled);
+                DrawLineCollections(axisX, minimum, maximum, sweepPageIndex, rectClipPage, false, scaleBreakEnabled);
 
                 amxyx(axisX, SeriesDrawingOrderFilter.OnFront, sweepPageIndex, rectClipPage);
 
