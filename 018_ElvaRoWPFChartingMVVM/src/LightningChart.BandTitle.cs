@@ -299,7 +299,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // orientation draws no bars.
         if (m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Horizontal)
         {
-            ApplyLayoutForYAxesOfX(axisX, bounds, renderLabels, measurer);
+            DrawBarSeriesHorizontal(axisX, bounds, renderLabels, measurer);
             return;
         }
 

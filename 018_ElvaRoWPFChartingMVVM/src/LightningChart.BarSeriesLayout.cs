@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     {
         // Body: 016's DrawBarSeriesHorizontal (LightningChart.29.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.19.Uncalled.cs.
-        private void ApplyLayoutForYAxesOfX(AxisX axisX, RectangleRD rectDashBoard, bool bLimitYToStackSegment, global::tasqq yAxesSpace = null)
+        private void DrawBarSeriesHorizontal(AxisX axisX, RectangleRD rectDashBoard, bool bLimitYToStackSegment, global::tasqq yAxesSpace = null)
         {
       double dMin = axisX.m_dMinimum;
       double dMax = axisX.m_dMaximum;
