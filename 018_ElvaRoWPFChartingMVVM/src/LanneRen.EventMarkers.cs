@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Every index is passed, hidden boxes included.
 			for (int iIndex = 0; iIndex < m_viewXY.m_listLegendBoxes.Count; ++iIndex)
 			{
-				UpdateLegendBoxXY(iIndex);
+				DrawLegendBoxXY(iIndex);
 			}
 
 			if (rectOldGraphRect != m_viewXY.m_drawRoundGraphRectInside)

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		// Body: 016's DrawLegendBoxXY (ChartMethodsLegend.WPF.cs, same parameters and call shape), made to this flavour; the first-commit
 		// body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.20.Uncalled.cs.
-		private void UpdateLegendBoxXY(int iLegendBoxIndex)
+		private void DrawLegendBoxXY(int iLegendBoxIndex)
 		{
 			LegendBoxXY legendBoxXY = m_viewXY.m_listLegendBoxes[iLegendBoxIndex];
 
