@@ -249,7 +249,7 @@ public partial class LightningChart : IWeakEventListener
                                     // applied.
                                     if (isb.m_intensitySeriesStencil != null && isb.m_intensitySeriesStencil.m_listAdditiveStencilData != null && 0 < isb.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
                                     {
-                                        bStencilBufferEnabled = this.RenderIntensity_Holes_Render(isb);
+                                        bStencilBufferEnabled = this.EngageAdditiveStencilData(isb);
                                     }
 
                                     if (isb.m_intensitySeriesStencil != null && isb.m_intensitySeriesStencil.m_listSubtractiveStencilData != null && 0 < isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
@@ -785,7 +785,7 @@ public partial class LightningChart : IWeakEventListener
                                                 // with the stencil.
                                                 if (isb.m_intensitySeriesStencil != null && isb.m_intensitySeriesStencil.m_listAdditiveStencilData != null && 0 < isb.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
                                                 {
-                                                    bStencilBufferEnabled = this.RenderIntensity_Holes_Render(isb);
+                                                    bStencilBufferEnabled = this.EngageAdditiveStencilData(isb);
                                                     bStencil = true;
                                                 }
 
@@ -859,7 +859,7 @@ public partial class LightningChart : IWeakEventListener
                                                 bool bStencil = false;
                                                 if (isb.m_intensitySeriesStencil != null && isb.m_intensitySeriesStencil.m_listAdditiveStencilData != null && 0 < isb.m_intensitySeriesStencil.m_listAdditiveStencilData.Count)
                                                 {
-                                                    bStencilBufferEnabled = this.RenderIntensity_Holes_Render(isb);
+                                                    bStencilBufferEnabled = this.EngageAdditiveStencilData(isb);
                                                     bStencil = true;
                                                 }
 
@@ -933,7 +933,7 @@ public partial class LightningChart : IWeakEventListener
     /// </summary>
     // Body: 016's EngageAdditiveStencilData (LanneRen_.DrawIntensity.cs, same parameters and call shape), made to this flavour; the first-commit
     // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.22.Uncalled.cs.
-    private bool RenderIntensity_Holes_Render(ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries)
+    private bool EngageAdditiveStencilData(ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries)
     {
             bool bStencilBufferEnabled = false;
 
