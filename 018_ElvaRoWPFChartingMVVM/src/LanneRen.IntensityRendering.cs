@@ -254,7 +254,7 @@ public partial class LightningChart : IWeakEventListener
 
                                     if (isb.m_intensitySeriesStencil != null && isb.m_intensitySeriesStencil.m_listSubtractiveStencilData != null && 0 < isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
                                     {
-                                        this.RenderIntensity_HolesSub_Render(isb, bStencilBufferEnabled);
+                                        this.EngageSubtractiveStencilData(isb, bStencilBufferEnabled);
                                     }
 
                                     // Clip areas are cut out of the stencil. If no additive area
@@ -791,7 +791,7 @@ public partial class LightningChart : IWeakEventListener
 
                                                 if (isb.m_intensitySeriesStencil != null && isb.m_intensitySeriesStencil.m_listSubtractiveStencilData != null && 0 < isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
                                                 {
-                                                    this.RenderIntensity_HolesSub_Render(isb, bStencilBufferEnabled);
+                                                    this.EngageSubtractiveStencilData(isb, bStencilBufferEnabled);
                                                     bStencil = true;
                                                 }
 
@@ -865,7 +865,7 @@ public partial class LightningChart : IWeakEventListener
 
                                                 if (isb.m_intensitySeriesStencil != null && isb.m_intensitySeriesStencil.m_listSubtractiveStencilData != null && 0 < isb.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count)
                                                 {
-                                                    this.RenderIntensity_HolesSub_Render(isb, bStencilBufferEnabled);
+                                                    this.EngageSubtractiveStencilData(isb, bStencilBufferEnabled);
                                                     bStencil = true;
                                                 }
 
@@ -996,7 +996,7 @@ public partial class LightningChart : IWeakEventListener
     /// </summary>
     // Body: 016's EngageSubtractiveStencilData (LanneRen_.DrawIntensity.cs, same parameters and call shape), made to this flavour; the first-commit
     // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.22.Uncalled.cs.
-    private void RenderIntensity_HolesSub_Render(ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries, bool bSomethingHasBeenRenderedBefore)
+    private void EngageSubtractiveStencilData(ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries, bool bSomethingHasBeenRenderedBefore)
     {
             IList<ElvaRo.WPF.ChartingMVVM.Maps.StencilArea> listPAcrossTileData = intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData;
 
