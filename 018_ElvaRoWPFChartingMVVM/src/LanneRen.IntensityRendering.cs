@@ -501,7 +501,7 @@ public partial class LightningChart : IWeakEventListener
                                                 if (bUsePixelMapColors == false) this.m_rd.CurrentEffectBeginPass(0);
                                             }
 
-                                            this.Intensity_Render(isb, iLayer, jx, bPixelRendering);
+                                            this.DrawIntensitySeriesFill(isb, iLayer, jx, bPixelRendering);
 
                                             if (bSurfaceNeedsAnEffect == true)
                                             {
@@ -539,7 +539,7 @@ public partial class LightningChart : IWeakEventListener
                                                         this.m_rd.CurrentEffectBeginPass(iPass0);
                                                     }
 
-                                                    this.Intensity_Render(isb, iLayer, jx, bPixelRendering);
+                                                    this.DrawIntensitySeriesFill(isb, iLayer, jx, bPixelRendering);
 
                                                     if (bSurfaceNeedsAnEffect == true)
                                                     {
@@ -557,7 +557,7 @@ public partial class LightningChart : IWeakEventListener
                                                         this.m_rd.CurrentEffectBeginPass(iPass0);
                                                     }
 
-                                                    this.Intensity_Render(isb, iLayer, jx, bPixelRendering);
+                                                    this.DrawIntensitySeriesFill(isb, iLayer, jx, bPixelRendering);
 
                                                     if (bSurfaceNeedsAnEffect == true)
                                                     {
@@ -1073,7 +1073,7 @@ public partial class LightningChart : IWeakEventListener
     /// </summary>
     // Body: 016's DrawIntensitySeriesFill (LightningChart.Funcs.Render.cs, same parameters and call shape), made to this flavour; the first-commit
     // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.22.Uncalled.cs.
-    private void Intensity_Render(ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries, int iLayer, int iResolution, bool bPixelMeshGenerated)
+    private void DrawIntensitySeriesFill(ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries, int iLayer, int iResolution, bool bPixelMeshGenerated)
     {
             if (iLayer == 0)   //1st
             {
