@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             IList<HighLowSeriesBase> hlList = m_viewXY.GetHighLowSeriesOfAxisX(axisX);
 
             if (0 < hlList.Count) {
-                this.RenderBars(hlList, iSide, axisX, dMinX, dMaxX, false, iIndex);
+                this.DrawHighLowSeriesList(hlList, iSide, axisX, dMinX, dMaxX, false, iIndex);
             }
         }
 

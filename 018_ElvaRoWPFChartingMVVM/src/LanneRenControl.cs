@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         // Body: 016's DoDrawHighLowSeries (LightningChart.23.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRenControl.Uncalled.cs.
-        private void RenderBars(IList<HighLowSeriesBase> a_seriesList, int a_dataIndex, AxisX xAxis, double a_min, double a_max, bool a_bDrawToOffscreenBuffer, int a_renderBarIndex)
+        private void DrawHighLowSeriesList(IList<HighLowSeriesBase> a_seriesList, int a_dataIndex, AxisX xAxis, double a_min, double a_max, bool a_bDrawToOffscreenBuffer, int a_renderBarIndex)
         {
             bool bPrevAntiAlias = m_rd.AntiAliasActive();
 
@@ -794,6 +794,6 @@ namespace ElvaRo.WPF.ChartingMVVM
             // sweep page. Both are skipped by the early return above.
             m_rd.EnableAntiAlias(bPrevAntiAlias);
             m_rd.SetClipRect(rectClipSweepPage);
-        } // private void RenderBars(IList<HighLowSeriesBase> a_seriesList, int a_dataIndex, AxisX xAxis, double a_min, double a_max, bool a_bDrawToOffscreenBuffer, int a_renderBarIndex)
+        } // private void DrawHighLowSeriesList(IList<HighLowSeriesBase> a_seriesList, int a_dataIndex, AxisX xAxis, double a_min, double a_max, bool a_bDrawToOffscreenBuffer, int a_renderBarIndex)
     }
 }

@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (high_low_series_list.Count > 0)
                     {
                         ProcessHighLowSeriesList(high_low_series_list, 1, axisX.m_dMinimum, 0, axisX.m_dMinimum, axisX.m_dMaximum);
-                        RenderBars(high_low_series_list, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1);
+                        DrawHighLowSeriesList(high_low_series_list, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1);
                     }
                     if (others_list.Count > 0)
                     {
