@@ -532,7 +532,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         for (int regionIndex = regions.Length, iIndex1 = 0; iIndex1 < regionIndex; iIndex1++)
                         {
-                            WriteMapRegion(map, layer, bFilled, bDrawHatching, false, (regions[iIndex1] as ElvaRo.WPF.ChartingMVVM.Maps.Region));
+                            DrawRegionGDI(map, layer, bFilled, bDrawHatching, false, (regions[iIndex1] as ElvaRo.WPF.ChartingMVVM.Maps.Region));
                         }
                     }
                     else if (bDrawHatching && m_viewXY.m_aMapLines != null && m_viewXY.m_aMapLines[iIx] != null)
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         // Body: 016's DrawRegionGDI (LightningChart.31.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen_Internal.Uncalled.cs.
-        private void WriteMapRegion(ElvaRo.WPF.ChartingMVVM.Maps.Map map, ElvaRo.WPF.ChartingMVVM.Maps.MapLayer layer,
+        private void DrawRegionGDI(ElvaRo.WPF.ChartingMVVM.Maps.Map map, ElvaRo.WPF.ChartingMVVM.Maps.MapLayer layer,
              bool bFilled, bool bPaintHatching, bool bBorderVisible,
              ElvaRo.WPF.ChartingMVVM.Maps.Region region)
         {
