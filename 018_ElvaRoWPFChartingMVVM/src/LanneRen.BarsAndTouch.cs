@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 	{
 		// Body: 016's CalculateBarSeriesGroupDataHorizontal (LightningChartWPF.cs, same parameters and call shape), made to this flavour; the first-commit
 		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.9.Uncalled.cs.
-		private void setSeriesStackedHorizAxis(Axes.AxisX axisX, Axes.AxisY axisY, int nBarPositions, float minX, List<BarGroupData> stackItems, int nTotalItemThickness, tasqq tempListRects = null)
+		private void CalculateBarSeriesGroupDataHorizontal(Axes.AxisX axisX, Axes.AxisY axisY, int nBarPositions, float minX, List<BarGroupData> stackItems, int nTotalItemThickness, tasqq tempListRects = null)
 		{
             int groupI = 0;
             int barW = 0;

@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 axisY.m_stackGroups = barGroups;
                 int bottomY = m_iClientSizeH - m_viewXY.m_iMarginBottom;
                 int columnWidth = setBarGrouping(axisY, groupCount, barGroups, bottomY);
-                setSeriesStackedHorizAxis(xAxis, axisY, groupCount, zeroCoord, barGroups, columnWidth, viewport);
+                CalculateBarSeriesGroupDataHorizontal(xAxis, axisY, groupCount, zeroCoord, barGroups, columnWidth, viewport);
                 // Reset for every Y axis, so after the loop these hold the first and last group of
                 // the last Y axis only, or null if it produced no groups.
                 xAxis.mudcn = null;

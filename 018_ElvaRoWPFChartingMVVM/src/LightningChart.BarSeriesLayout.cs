@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         int nBarBottom = m_iClientSizeH - m_viewXY.m_iMarginBottom;
         int iGroupWidth0 = setBarGrouping(axisY, iGroupCount, barSeriesGroups, nBarBottom);
 
-        setSeriesStackedHorizAxis(axisX, axisY, iGroupCount, fZeroLinePos, barSeriesGroups, iGroupWidth0, yAxesSpace);
+        CalculateBarSeriesGroupDataHorizontal(axisX, axisY, iGroupCount, fZeroLinePos, barSeriesGroups, iGroupWidth0, yAxesSpace);
 
         axisX.mudcn = null;
         axisX.mudco = null;
