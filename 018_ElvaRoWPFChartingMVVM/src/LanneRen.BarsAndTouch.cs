@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		// Body: 016's GetBarSeriesGroupsHorizontal (LightningChartWPF.cs, same parameters and call shape), made to this flavour; the first-commit
 		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.9.Uncalled.cs.
-		private int getBarData(List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> listAllBarSeries, int nGroups, ref List<BarGroupData> barDataList)
+		private int GetBarSeriesGroupsHorizontal(List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> listAllBarSeries, int nGroups, ref List<BarGroupData> barDataList)
 		{
             if( m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation )
             {

@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 List<BarGroupData> barGroups = new List<BarGroupData>();
-                int groupCount = getBarData(seriesOnAxis, maxValueCount, ref barGroups);
+                int groupCount = GetBarSeriesGroupsHorizontal(seriesOnAxis, maxValueCount, ref barGroups);
                 axisY.m_stackGroups = barGroups;
                 int bottomY = m_iClientSizeH - m_viewXY.m_iMarginBottom;
                 int columnWidth = setBarGrouping(axisY, groupCount, barGroups, bottomY);

@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         var barSeriesGroups = new List<BarGroupData>();
-        int iGroupCount = getBarData(arrayBarSeries, iMaxValueCount, ref barSeriesGroups);
+        int iGroupCount = GetBarSeriesGroupsHorizontal(arrayBarSeries, iMaxValueCount, ref barSeriesGroups);
         // The groups are stored on the Y axis and the first and last groups on the X axis, where
         // code outside this method reads them. They are reset to null when there are no groups, so
         // stale groups from an earlier frame are never left behind.
