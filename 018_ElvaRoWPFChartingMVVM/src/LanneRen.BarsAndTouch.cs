@@ -710,7 +710,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		// Body: 016's GetBarSeriesGroupsVertical (LightningChartWPF.cs, same parameters and call shape), made to this flavour; the first-commit
 		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.9.Uncalled.cs.
-		private int getBarDataStretchToSum(List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> listAllBarSeries, int nGroups, ref List<BarGroupData> barDataList, double min, double max)
+		private int GetBarSeriesGroupsVertical(List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> listAllBarSeries, int nGroups, ref List<BarGroupData> barDataList, double min, double max)
 		{
             if( m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation )
             {

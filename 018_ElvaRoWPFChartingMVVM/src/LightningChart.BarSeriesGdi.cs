@@ -83,9 +83,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
                 List<BarGroupData> groups = new List<BarGroupData>();
-                // getBarDataStretchToSum fills groups and returns their count. maxValueCount is the longest
+                // GetBarSeriesGroupsVertical fills groups and returns their count. maxValueCount is the longest
                 // m_aValues among the gathered series.
-                int groupCount = getBarDataStretchToSum(axisSeries, maxValueCount, ref groups, rangeMin, rangeMax);
+                int groupCount = GetBarSeriesGroupsVertical(axisSeries, maxValueCount, ref groups, rangeMin, rangeMax);
                 // The Y axis keeps its groups along with the first and last group. Both ends are
                 // reset to null first, so an axis with no groups keeps nothing from an earlier
                 // render.

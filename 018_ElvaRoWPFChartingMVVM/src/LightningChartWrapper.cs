@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // amxqk fills tickPositionsForBars and returns validDataIndex. The same list
                 // object is then stored on the axis as anfmy, so later changes to the list are
                 // visible there.
-                int validDataIndex = getBarDataStretchToSum(barSeries, iMaxValueCountInSeries, ref tickPositionsForBars, dXMin, dXMax);
+                int validDataIndex = GetBarSeriesGroupsVertical(barSeries, iMaxValueCountInSeries, ref tickPositionsForBars, dXMin, dXMax);
                 currentAxisY.m_stackGroups = tickPositionsForBars;
                 //calculate x positions, widths, and shift -values (optional)
                 int overlappingOffset = CalculateBarGroupCenters(axisX, validDataIndex, tickPositionsForBars, stackedBarsGroup);
