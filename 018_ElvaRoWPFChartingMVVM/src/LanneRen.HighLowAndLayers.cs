@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         // Body: 016's DoComposeHighLowSeriesDD (LanneRenClass.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.24.Uncalled.cs.
-        private void mDrawSeriesHighLowMinMax(ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase series,
+        private void BuildHighLowSeriesDrawData(ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase series,
             int iDataSet, double dXMin, double dXMax, double dScale, int iIndex)
         {
 			// could be that series is not yet appended to chart. Normally

@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (count == 0) return;
             for (int i = 0; i < count; i++)
             {
-                mDrawSeriesHighLowMinMax(seriesList[i], segmentIndex, destWidth, destHeight, offset, graphIndex);
+                BuildHighLowSeriesDrawData(seriesList[i], segmentIndex, destWidth, destHeight, offset, graphIndex);
 
             }
 
