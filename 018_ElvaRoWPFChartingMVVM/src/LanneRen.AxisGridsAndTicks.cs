@@ -541,7 +541,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Renders grid lines over the full diagram (including data area).
         /// </summary>
         /// <param name="strip">Strip or empty, the context in which grids are rendered.</param>
-        private void amxxf(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis, int subWindowIndex, int subWindowCount,
+        private void DrawXGrid(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis, int subWindowIndex, int subWindowCount,
             double min, double max,
             int startIndex,
             tasqq strip)

@@ -6,7 +6,7 @@
 // LanneRen.28), with 018's page settings/range names (amznp/amznq, ListVisibleRangePage0/amzno: LightningChart.12/.16/.27).
 // Made to fit: 016's names mapped to 018's declared members, the same ones that 018's GDI twin
 // (LanneRen.28 DoRenderingJobs_Annotations_Render / _Conditional_GridDraw / _Range) uses, and the
-// Direct3D callees to their 018 twins (same call shape, drawing through m_rd): DrawXGrid = amxxf,
+// Direct3D callees to their 018 twins (same call shape, drawing through m_rd): DrawXGrid = DrawXGrid,
 // DrawAnnotation = DrawAnnotationXY, ComposeLineSeriesDrawData = RenderSeries, ComposeHighLowSeriesDrawData = amxya,
 // DrawCursors = DrawCursorLine, DrawBands = amxyy, DrawConstantLines = amxyx, DrawLineCollections = DrawLineCollections,
 // DrawBarSeries = RenderBarSeries, DrawIntensitySeries = RenderIntensity, DrawMapPoints = WriteMapCitiesForAxis,
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (drawAllXGridsInBackgroundOrFront == false)
             {
-                amxxf(axisX, sweepPageIndex, sweepPageCount, minimum, maximum, xAxisIndex, activeAxisRange);
+                DrawXGrid(axisX, sweepPageIndex, sweepPageCount, minimum, maximum, xAxisIndex, activeAxisRange);
 
                 m_rd.SetClipRect(rectClipPage);
             }
