@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// axis, and fills them through the list overload. This needs a rendering device and an
         /// iSide of 0 or 1, and nothing happens when the list is empty.
         /// </summary>
-        private void amxya(AxisX axisX, double dMinX, double dMaxX, int iSide, double dPosition, int iIndex) {
+        private void ComposeHighLowSeriesDrawData(AxisX axisX, double dMinX, double dMaxX, int iSide, double dPosition, int iIndex) {
             if (m_rd == null) {
                 return;
             }
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// Like amxya, but it takes the series list from the view and passes it to amxyg.
+        /// Like ComposeHighLowSeriesDrawData, but it takes the series list from the view and passes it to amxyg.
         /// </summary>
         private void amyad(AxisX axisX, double dMinX, double dMaxX, int iSide, double dPosition, int iIndex) {
             if (m_rd == null) {

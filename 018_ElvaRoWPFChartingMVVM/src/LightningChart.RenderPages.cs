@@ -7,7 +7,7 @@
 // Made to fit: 016's names mapped to 018's declared members, the same ones that 018's GDI twin
 // (LanneRen.28 DoRenderingJobs_Annotations_Render / _Conditional_GridDraw / _Range) uses, and the
 // Direct3D callees to their 018 twins (same call shape, drawing through m_rd): DrawXGrid = DrawXGrid,
-// DrawAnnotation = DrawAnnotationXY, ComposeLineSeriesDrawData = RenderSeries, ComposeHighLowSeriesDrawData = amxya,
+// DrawAnnotation = DrawAnnotationXY, ComposeLineSeriesDrawData = RenderSeries, ComposeHighLowSeriesDrawData = ComposeHighLowSeriesDrawData,
 // DrawCursors = DrawCursorLine, DrawBands = amxyy, DrawConstantLines = amxyx, DrawLineCollections = DrawLineCollections,
 // DrawBarSeries = RenderBarSeries, DrawIntensitySeries = RenderIntensity, DrawMapPoints = WriteMapCitiesForAxis,
 // DrawPersistentLineSeriesLayers = amxyo, DrawHighLowSeries = amyad, DrawStockSeries = amxyu,
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (_featureNumbers[8] > 0)
             {
                 RenderSeries(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, scaleBreakEnabled);
-                amxya(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount);
+                ComposeHighLowSeriesDrawData(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount);
 
                 m_rd.SetClipRect(rectClipPage);
 
