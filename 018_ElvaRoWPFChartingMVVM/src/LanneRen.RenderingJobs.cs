@@ -966,7 +966,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 DrawCursors(xAxis, minimum, maximum, true, part);
                 m_rdGDI.SetClipRect(area);
                 Draw2DPolygons(xAxis, SeriesDrawingOrderFilter.Behind, minimum, maximum, part, area);
-                amxyy(false, xAxis, SeriesDrawingOrderFilter.Behind, minimum, maximum,
+                DrawBands(false, xAxis, SeriesDrawingOrderFilter.Behind, minimum, maximum,
                                                part, area, rangeIndex);
                 amybr(xAxis, SeriesDrawingOrderFilter.Behind, part, area);
                 Draw2DLineCollections(xAxis, minimum, maximum, part, area, true, samearea);
@@ -1018,7 +1018,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // rulers outside the plot's vertical span are not cut.
                 RectangleRD fullHeightArea = new RectangleRD(area.X, 0f, area.Width, (float)m_iClientSizeH);
                 m_rdGDI.SetClipRect(area);
-                amxyy(false, xAxis, SeriesDrawingOrderFilter.OnFront, minimum, maximum,
+                DrawBands(false, xAxis, SeriesDrawingOrderFilter.OnFront, minimum, maximum,
                                                part, area, rangeIndex);
                 Draw2DPolygons(xAxis, SeriesDrawingOrderFilter.OnFront, minimum, maximum, part, area);
                 foreach (BatchTextDrawItem overlay in m_viewXY.m_listPolygonSeriesTitles)

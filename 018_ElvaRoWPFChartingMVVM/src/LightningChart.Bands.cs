@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// <param name="viewIndex">0 for the X view, otherwise the Y view.</param>
     /// <param name="rectClip">Clipping rectangle.</param>
     /// <param name="stackIndex">Index of the stacked axis info, or negative if none.</param>
-    private void amxyy(bool bRenderDirect, AxisX axisX, StackMode stackMode, double dMin, double dMax, int viewIndex, RectangleRD rectClip, int stackIndex = -1)
+    private void DrawBands(bool bRenderDirect, AxisX axisX, StackMode stackMode, double dMin, double dMax, int viewIndex, RectangleRD rectClip, int stackIndex = -1)
     {
       float segmentTop, segmentHeight, bottomY, topY, pixelRight, pixelLeft;
       bool bHidden = false;

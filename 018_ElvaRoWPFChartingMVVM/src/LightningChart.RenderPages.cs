@@ -8,7 +8,7 @@
 // (LanneRen.28 DoRenderingJobs_Annotations_Render / _Conditional_GridDraw / _Range) uses, and the
 // Direct3D callees to their 018 twins (same call shape, drawing through m_rd): DrawXGrid = DrawXGrid,
 // DrawAnnotation = DrawAnnotationXY, ComposeLineSeriesDrawData = RenderSeries, ComposeHighLowSeriesDrawData = ComposeHighLowSeriesDrawData,
-// DrawCursors = DrawCursorLine, DrawBands = amxyy, DrawConstantLines = amxyx, DrawLineCollections = DrawLineCollections,
+// DrawCursors = DrawCursorLine, DrawBands = DrawBands, DrawConstantLines = amxyx, DrawLineCollections = DrawLineCollections,
 // DrawBarSeries = RenderBarSeries, DrawIntensitySeries = RenderIntensity, DrawMapPoints = WriteMapCitiesForAxis,
 // DrawPersistentLineSeriesLayers = amxyo, DrawHighLowSeries = amyad, DrawStockSeries = amxyu,
 // DrawLineSeries = RenderLineSeriesOfAxisX, DrawChartEventMarkers = RenderChartEventMarkers,
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.SetClipRect(rectClipPage);
 
                 Draw2DPolygons(axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage);
-                amxyy(true, axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
+                DrawBands(true, axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
                 amxyx(axisX, SeriesDrawingOrderFilter.Behind, sweepPageIndex, rectClipPage);
                 DrawLineCollections(axisX, minimum, maximum, sweepPageIndex, rectClipPage, true, scaleBreakEnabled);
 
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD rectFullHeight = new RectangleRD(rectClipPage.X, 0, rectClipPage.Width, m_iClientSizeH);
                 m_rd.SetClipRect(rectClipPage);
 
-                amxyy(true, axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
+                DrawBands(true, axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
 
                 Draw2DPolygons(axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage);
                 foreach(BatchTextDrawItem item in m_viewXY.m_listPolygonSeriesTitles)
