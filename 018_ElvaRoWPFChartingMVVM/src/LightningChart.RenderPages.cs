@@ -8,7 +8,7 @@
 // (LanneRen.28 DoRenderingJobs_Annotations_Render / _Conditional_GridDraw / _Range) uses, and the
 // Direct3D callees to their 018 twins (same call shape, drawing through m_rd): DrawXGrid = DrawXGrid,
 // DrawAnnotation = DrawAnnotationXY, ComposeLineSeriesDrawData = RenderSeries, ComposeHighLowSeriesDrawData = ComposeHighLowSeriesDrawData,
-// DrawCursors = DrawCursorLine, DrawBands = DrawBands, DrawConstantLines = amxyx, DrawLineCollections = DrawLineCollections,
+// DrawCursors = DrawCursorLine, DrawBands = DrawBands, DrawConstantLines = DrawConstantLines, DrawLineCollections = DrawLineCollections,
 // DrawBarSeries = RenderBarSeries, DrawIntensitySeries = RenderIntensity, DrawMapPoints = WriteMapCitiesForAxis,
 // DrawPersistentLineSeriesLayers = amxyo, DrawHighLowSeries = amyad, DrawStockSeries = amxyu,
 // DrawLineSeries = RenderLineSeriesOfAxisX, DrawChartEventMarkers = RenderChartEventMarkers,
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 Draw2DPolygons(axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage);
                 DrawBands(true, axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
-                amxyx(axisX, SeriesDrawingOrderFilter.Behind, sweepPageIndex, rectClipPage);
+                DrawConstantLines(axisX, SeriesDrawingOrderFilter.Behind, sweepPageIndex, rectClipPage);
                 DrawLineCollections(axisX, minimum, maximum, sweepPageIndex, rectClipPage, true, scaleBreakEnabled);
 
                 if (sweepPageIndex != 1 && sweepPageCount != 2)
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 DrawLineCollections(axisX, minimum, maximum, sweepPageIndex, rectClipPage, false, scaleBreakEnabled);
 
-                amxyx(axisX, SeriesDrawingOrderFilter.OnFront, sweepPageIndex, rectClipPage);
+                DrawConstantLines(axisX, SeriesDrawingOrderFilter.OnFront, sweepPageIndex, rectClipPage);
 
                 RectangleRD rectFullHeight = new RectangleRD(rectClipPage.X, 0, rectClipPage.Width, m_iClientSizeH);
                 m_rd.SetClipRect(rectClipPage);

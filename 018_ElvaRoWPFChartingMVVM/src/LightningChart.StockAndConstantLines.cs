@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Draws the constant lines assigned to axisX for one layer and area. The antialias state
 		/// is restored at the end.
 		/// </summary>
-		private void amxyx(AxisX axisX, tasni layer, int areaIndex, RectangleRD clipRect)
+		private void DrawConstantLines(AxisX axisX, tasni layer, int areaIndex, RectangleRD clipRect)
 		{
 			if (m_viewXY.m_listConstantLineSeries == null || m_viewXY.m_listConstantLineSeries.Count < 1)
 			{
