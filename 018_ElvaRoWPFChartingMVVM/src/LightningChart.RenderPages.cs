@@ -10,7 +10,7 @@
 // DrawAnnotation = DrawAnnotationXY, ComposeLineSeriesDrawData = RenderSeries, ComposeHighLowSeriesDrawData = ComposeHighLowSeriesDrawData,
 // DrawCursors = DrawCursorLine, DrawBands = DrawBands, DrawConstantLines = DrawConstantLines, DrawLineCollections = DrawLineCollections,
 // DrawBarSeries = RenderBarSeries, DrawIntensitySeries = RenderIntensity, DrawMapPoints = WriteMapCitiesForAxis,
-// DrawPersistentLineSeriesLayers = amxyo, DrawHighLowSeries = amyad, DrawStockSeries = amxyu,
+// DrawPersistentLineSeriesLayers = DrawPersistentLineSeriesLayers, DrawHighLowSeries = amyad, DrawStockSeries = amxyu,
 // DrawLineSeries = RenderLineSeriesOfAxisX, DrawChartEventMarkers = RenderChartEventMarkers,
 // DrawLicensingNag = RenderCenterText, UpdateAxisSettingsAndActiveAxisRange = LayoutCheck_GetCurrentChartRectRD.
 using System.Collections.Generic;
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if(sweepPageIndex != 1 && sweepPageCount != 2)
                 {
-                    amxyo(axisX);
+                    DrawPersistentLineSeriesLayers(axisX);
                 }
 
                 amyad(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount);

@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             return i;
         }
 
-        private void amxyo(AxisX axisX)
+        private void DrawPersistentLineSeriesLayers(AxisX axisX)
         {
             if (m_viewXY.m_listPersistentRenderingLayers != null)
             {
