@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Like ComposeHighLowSeriesDrawData, but it takes the series list from the view and passes it to amxyg.
         /// </summary>
-        private void amyad(AxisX axisX, double dMinX, double dMaxX, int iSide, double dPosition, int iIndex) {
+        private void DrawHighLowSeries(AxisX axisX, double dMinX, double dMaxX, int iSide, double dPosition, int iIndex) {
             if (m_rd == null) {
                 return;
             }

@@ -10,7 +10,7 @@
 // DrawAnnotation = DrawAnnotationXY, ComposeLineSeriesDrawData = RenderSeries, ComposeHighLowSeriesDrawData = ComposeHighLowSeriesDrawData,
 // DrawCursors = DrawCursorLine, DrawBands = DrawBands, DrawConstantLines = DrawConstantLines, DrawLineCollections = DrawLineCollections,
 // DrawBarSeries = RenderBarSeries, DrawIntensitySeries = RenderIntensity, DrawMapPoints = WriteMapCitiesForAxis,
-// DrawPersistentLineSeriesLayers = DrawPersistentLineSeriesLayers, DrawHighLowSeries = amyad, DrawStockSeries = amxyu,
+// DrawPersistentLineSeriesLayers = DrawPersistentLineSeriesLayers, DrawHighLowSeries = DrawHighLowSeries, DrawStockSeries = amxyu,
 // DrawLineSeries = RenderLineSeriesOfAxisX, DrawChartEventMarkers = RenderChartEventMarkers,
 // DrawLicensingNag = RenderCenterText, UpdateAxisSettingsAndActiveAxisRange = LayoutCheck_GetCurrentChartRectRD.
 using System.Collections.Generic;
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     DrawPersistentLineSeriesLayers(axisX);
                 }
 
-                amyad(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount);
+                DrawHighLowSeries(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount);
 
                 if (m_viewXY.m_listStockStickSeries.Count > 0)
                 {
