@@ -10,7 +10,7 @@
 // DrawAnnotation = DrawAnnotationXY, ComposeLineSeriesDrawData = RenderSeries, ComposeHighLowSeriesDrawData = ComposeHighLowSeriesDrawData,
 // DrawCursors = DrawCursorLine, DrawBands = DrawBands, DrawConstantLines = DrawConstantLines, DrawLineCollections = DrawLineCollections,
 // DrawBarSeries = RenderBarSeries, DrawIntensitySeries = RenderIntensity, DrawMapPoints = WriteMapCitiesForAxis,
-// DrawPersistentLineSeriesLayers = DrawPersistentLineSeriesLayers, DrawHighLowSeries = DrawHighLowSeries, DrawStockSeries = amxyu,
+// DrawPersistentLineSeriesLayers = DrawPersistentLineSeriesLayers, DrawHighLowSeries = DrawHighLowSeries, DrawStockSeries = DrawStockSeries,
 // DrawLineSeries = RenderLineSeriesOfAxisX, DrawChartEventMarkers = RenderChartEventMarkers,
 // DrawLicensingNag = RenderCenterText, UpdateAxisSettingsAndActiveAxisRange = LayoutCheck_GetCurrentChartRectRD.
 using System.Collections.Generic;
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (m_viewXY.m_listStockStickSeries.Count > 0)
                 {
                     if (_featureNumbers[22] > 0)
-                        amxyu(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, true);
+                        DrawStockSeries(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, true);
                     else
                         licenseNag = "StockSeries is not allowed to use in this License. Please contact to sales to buy proper license";
                 }
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (m_viewXY.m_listStockStickSeries.Count > 0)
                 {
                     if (_featureNumbers[22] > 0)
-                        amxyu(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, false);
+                        DrawStockSeries(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, false);
                     else
                         licenseNag = "StockSeries is not allowed to use in this License. Please contact to sales to buy proper license";
                 }

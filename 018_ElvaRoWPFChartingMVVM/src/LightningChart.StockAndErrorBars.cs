@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Draws the stock series whose m_bBehindLineSeries matches behindLineSeries. This method
         /// is called separately for the layers behind and in front of the line series.
         /// </summary>
-        private void amxyu(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, double xMin, double xMax, int axisIndex, double origin, int extraIndex, bool behindLineSeries)
+        private void DrawStockSeries(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, double xMin, double xMax, int axisIndex, double origin, int extraIndex, bool behindLineSeries)
         {
             if (m_rd == null)
             {
