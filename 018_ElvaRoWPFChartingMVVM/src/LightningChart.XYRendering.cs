@@ -702,7 +702,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         /// <summary>
         /// Draws one X axis's series clipped to its area. A sweeping axis is split into at most two
-        /// parts, and glow selects amxux instead of amxva. Clipping is always off on return.
+        /// parts, and glow selects RenderAnnotations instead of amxva. Clipping is always off on return.
         /// </summary>
         private void amxuw(bool _bGroupRendered, bool _bLayeredAxesLayout, int i, AxisX x, bool _bSw, bool glow = false)
         {
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (glow == true)
                     {
-                        this.amxux(x, 0, 1, x.m_drawingSettings.ListVisibleRangePage0);//Glow
+                        this.RenderAnnotations(x, 0, 1, x.m_drawingSettings.ListVisibleRangePage0);//Glow
                     }
                     else
                     {
@@ -849,11 +849,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     x.mudcr = 0;
-                    // An empty or negative first part goes through amxux with its last argument
+                    // An empty or negative first part goes through RenderAnnotations with its last argument
                     // true instead of amxva.
                     if (glow == true || x.mudcp.Width <= 0)
                     {
-                        this.amxux(x, 0, 2, x.m_drawingSettings.ListVisibleRangePage0, false, !glow);//Glow
+                        this.RenderAnnotations(x, 0, 2, x.m_drawingSettings.ListVisibleRangePage0, false, !glow);//Glow
                     }
                     else
                     {
@@ -888,7 +888,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (glow == true || x.mudcq.Width <= 0)
                     {
-                        this.amxux(x, 1, 2, x.m_drawingSettings.ListVisibleRangePage1, false, !glow);//Glow
+                        this.RenderAnnotations(x, 1, 2, x.m_drawingSettings.ListVisibleRangePage1, false, !glow);//Glow
                     }
                     else if (x.mudcq.Width > 0)
                     {
@@ -925,7 +925,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (glow == true)
                     {
-                        this.amxux(x, 0, 1, x.m_drawingSettings.ListVisibleRangePage0);//Glow
+                        this.RenderAnnotations(x, 0, 1, x.m_drawingSettings.ListVisibleRangePage0);//Glow
                     }
                     else
                     {
