@@ -702,7 +702,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         /// <summary>
         /// Draws one X axis's series clipped to its area. A sweeping axis is split into at most two
-        /// parts, and glow selects RenderAnnotations instead of amxva. Clipping is always off on return.
+        /// parts, and glow selects RenderAnnotations instead of RenderPage. Clipping is always off on return.
         /// </summary>
         private void amxuw(bool _bGroupRendered, bool _bLayeredAxesLayout, int i, AxisX x, bool _bSw, bool glow = false)
         {
@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        this.amxva(0, 1, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.ListVisibleRangePage0);
+                        this.RenderPage(0, 1, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.ListVisibleRangePage0);
                     }
                 }
                 else
@@ -850,14 +850,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     x.mudcr = 0;
                     // An empty or negative first part goes through RenderAnnotations with its last argument
-                    // true instead of amxva.
+                    // true instead of RenderPage.
                     if (glow == true || x.mudcp.Width <= 0)
                     {
                         this.RenderAnnotations(x, 0, 2, x.m_drawingSettings.ListVisibleRangePage0, false, !glow);//Glow
                     }
                     else
                     {
-                        this.amxva(0, 2, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.ListVisibleRangePage0);
+                        this.RenderPage(0, 2, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.ListVisibleRangePage0);
                     }
 
                     // After the first part is drawn, its rectangle is reset to the full height
@@ -892,7 +892,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else if (x.mudcq.Width > 0)
                     {
-                        this.amxva(1, 2, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.ListVisibleRangePage1);
+                        this.RenderPage(1, 2, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.ListVisibleRangePage1);
                     }
 
                     x.mudcq.Height = m_iClientSizeH;
@@ -929,7 +929,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        this.amxva(0, 1, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.ListVisibleRangePage0);
+                        this.RenderPage(0, 1, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.ListVisibleRangePage0);
                     }
 
                     //Width, height and margins can change while rendering. They must be restored
