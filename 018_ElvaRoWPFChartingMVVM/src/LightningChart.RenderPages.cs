@@ -1,6 +1,6 @@
 // Joined at method level from 016_ElvaRo/src/WPF/BindableCharting/LanneRen.14.cs (RenderAnnotations(list),
 // RenderSweepPages, RenderPage) and LanneRen.15.cs (RenderAnnotations per page): the Direct3D per-page pass that
-// LightningChart.12 amxuw (016 RenderPages) calls as RenderAnnotations / RenderPage, declared in no 018 piece (017 holds them as
+// LightningChart.12 RenderPages (016 RenderPages) calls as RenderAnnotations / RenderPage, declared in no 018 piece (017 holds them as
 // LightningChart.10 RenderXAxisAnnotations / RenderXAxisSegments and LanneRen.19 RenderXAxisContent), and 016's
 // UpdateAxisSettingsAndActiveAxisRange under the name that 018 calls (LayoutCheck_GetCurrentChartRectRD, here and in
 // LanneRen.28), with 018's page settings/range names (amznp/amznq, ListVisibleRangePage0/amzno: LightningChart.12/.16/.27).

@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         anyScrollModeSet |= x.m_enumScrollMode != XAxisScrollMode.None;
 
-                        this.amxuw(groupRendered, layeredAxesLayout, ci, x, bSw);
+                        this.RenderPages(groupRendered, layeredAxesLayout, ci, x, bSw);
 
                         if (x.m_triggering != null && x.m_triggering.m_staticXGridMajorOptions != null && x.m_triggering.m_staticXGridMajorOptions.m_bVisible == true)
                         {
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int ci = 0; ci < countX; ci++)
                 {
                     AxisX x = this.m_viewXY.m_listXAxes[ci];
-                    this.amxuw(groupRendered, layeredAxesLayout, ci, x, x.m_enumScrollMode == XAxisScrollMode.Sweeping, true);
+                    this.RenderPages(groupRendered, layeredAxesLayout, ci, x, x.m_enumScrollMode == XAxisScrollMode.Sweeping, true);
                 }
 
                 if (this._featureNumbers[8] > 0)
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Draws one X axis's series clipped to its area. A sweeping axis is split into at most two
         /// parts, and glow selects RenderAnnotations instead of RenderPage. Clipping is always off on return.
         /// </summary>
-        private void amxuw(bool _bGroupRendered, bool _bLayeredAxesLayout, int i, AxisX x, bool _bSw, bool glow = false)
+        private void RenderPages(bool _bGroupRendered, bool _bLayeredAxesLayout, int i, AxisX x, bool _bSw, bool glow = false)
         {
             int parts = 1;
 
