@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			m_rd.SetTexture(0, -1);
 
-			polygons3DTransparent.Sort(amxrp);
+			polygons3DTransparent.Sort(ComparePolygonsByDistance);
 
 			int loopCount = 2;
 			// Two passes, opaque then transparent; transparent polygons are drawn back to front.
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// nearer, so an ascending sort puts the farthest first (back to front). Equal distances
 		/// return 0.
 		/// </summary>
-		private int amxrp(Polygon3D p1, Polygon3D p2)
+		private int ComparePolygonsByDistance(Polygon3D p1, Polygon3D p2)
 		{
 			float fD1 = 0.0f;
 			float fD2 = 0.0f;
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		}
 
 		/// <summary>
-		/// Same ordering rule as amxrp, applied to rectangle centres: nearer returns 1, farther
+		/// Same ordering rule as ComparePolygonsByDistance, applied to rectangle centres: nearer returns 1, farther
 		/// first after an ascending sort.
 		/// </summary>
 		private int amxrq(Rectangle3D r1, Rectangle3D r2)
