@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_rd.EnableAntiAlias(true);
 
 			// Sort the rectangles closest distance from camera to rectangle center.
-			var comparer = new Comparison<Rectangle3D>((rectangle1, rectangle2) => amxrq(rectangle1, rectangle2));
+			var comparer = new Comparison<Rectangle3D>((rectangle1, rectangle2) => CompareRectanglesByDistance(rectangle1, rectangle2));
 			// Farthest first: the comparer returns 1 when the first rectangle is nearer, so nearer
 			// transparent rectangles blend over farther ones.
 			rectangles3DTransparent.Sort(comparer);

@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Same ordering rule as ComparePolygonsByDistance, applied to rectangle centres: nearer returns 1, farther
 		/// first after an ascending sort.
 		/// </summary>
-		private int amxrq(Rectangle3D r1, Rectangle3D r2)
+		private int CompareRectanglesByDistance(Rectangle3D r1, Rectangle3D r2)
 		{
 			float p1x = (float)r1.m_XAxisBinding3D.AxisValueToCoord(r1.m_center.X, m_view3D.m_dimensions.m_dWidth);
 			float p1y = (float)r1.m_YAxisBinding3D.AxisValueToCoord(r1.m_center.Y, m_view3D.m_dimensions.m_dHeight);
