@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Calls to this method are removed at compile time unless DRAW_DEBUG_OBJECTS is defined.
 		/// </summary>
 		[Conditional("DRAW_DEBUG_OBJECTS")]
-		private void amxru()
+		private void DrawDebugObjects()
 		{
 		}
 		#endregion //Util
