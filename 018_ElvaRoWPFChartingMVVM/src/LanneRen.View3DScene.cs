@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		#region Draw Dorffle
 
-		private void amxrv() //Dorffle
+		private void DrawCameraTargetMarker() //Dorffle
 		{
 			// The marker is created once at the camera target of that moment and reused
 			// afterwards, so later target changes do not move it.
