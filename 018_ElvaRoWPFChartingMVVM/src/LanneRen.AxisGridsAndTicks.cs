@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// needs two slots from pointIndex. Both ends share the rounded screen Y of value, giving a
         /// horizontal segment. tickLengths is read only with custom ticks.
         /// </summary>
-        private static void amxxa(int left, int right, double[] tickLengths, ElvaRo.WPF.ChartingMVVM.Axes.AxisY axis, float screenMin, float screenMax, PointFloat[] points, int pointIndex, double value, int tickIndex)
+        private static void FillTickSegment(int left, int right, double[] tickLengths, ElvaRo.WPF.ChartingMVVM.Axes.AxisY axis, float screenMin, float screenMax, PointFloat[] points, int pointIndex, double value, int tickIndex)
         {
             points[pointIndex].Y = MathRoutines.RoundToInt(axis.ValueToCoordInternal(value, screenMin, screenMax));
             if (axis.m_bCustomTicksEnabled)

@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         for (y = 0; y < nGridTicks; y++)
                         {
                             double dm = values[y];
-                            amxxa(iTickStartYX, iTickEndYX, customValuesDummy, axisState.amykj, fTop, fHeight,
+                            FillTickSegment(iTickStartYX, iTickEndYX, customValuesDummy, axisState.amykj, fTop, fHeight,
                                 gridPoints, t, dm, y);
 
                             // A label counts toward nRealVisibleLabels when its value is within
