@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// swapped first. Empty input or no match returns an empty array, and the input array is
         /// not changed.
         /// </summary>
-        private PointFloat[] amxxb(PointFloat[] points, float min, float max)
+        private PointFloat[] FilterPointsByY(PointFloat[] points, float min, float max)
         {
             if (min > max)
             {
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// Same as amxxb, but filters on X.
+        /// Same as FilterPointsByY, but filters on X.
         /// </summary>
         private PointFloat[] amxxc(PointFloat[] points, float min, float max)
         {

@@ -693,9 +693,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                             }
 
-                            // Major grid lines and ticks use skippedPoints, built by amxxb from
+                            // Major grid lines and ticks use skippedPoints, built by FilterPointsByY from
                             // gridPoints and the segment bounds, not gridPoints itself.
-                            skippedPoints = amxxb(gridPoints, fTop, fTop + fHeight);
+                            skippedPoints = FilterPointsByY(gridPoints, fTop, fTop + fHeight);
 
                             // Draw.
                             if (bUpdateAxisGrid)
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (axisState.amykj.m_drawResource3 == null)
                                 {
                                     PointFloat[] skippedMinorPoints =
-                                        amxxb(axisState.amykj.m_tickPoints.ToChartType(), fTop, fTop + fHeight);
+                                        FilterPointsByY(axisState.amykj.m_tickPoints.ToChartType(), fTop, fTop + fHeight);
                                     this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.m_drawResource3,
                                         skippedMinorPoints.ToRenderingType(),
                                         true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,

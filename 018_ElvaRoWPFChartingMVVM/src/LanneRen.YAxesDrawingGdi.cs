@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										}
 									}
 								}
-								clippedTickPoints = amxxb(tickPoints.ToChartType(), segmentTop, segmentTop + segmentHeight).ToRenderingType();
+								clippedTickPoints = FilterPointsByY(tickPoints.ToChartType(), segmentTop, segmentTop + segmentHeight).ToRenderingType();
 								if (drawGrid)
 								{
 									global::ElvaRo.RenderingDefinitions.RectangleRD gridClip = m_rdGDI.GetClipRect();
@@ -680,7 +680,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										minorTickLineStyle.m_enumPattern = LinePattern.Solid;
 										minorTickLineStyle.m_iPatternScale = 1;
 										minorTickLineStyle.m_dWidth = 1.0;
-										global::ElvaRo.RenderingDefinitions.PointFloat[] minorTickPoints = amxxb(axisContext.amykj.m_tickPoints.ToChartType(), segmentTop, segmentTop + segmentHeight).ToRenderingType();
+										global::ElvaRo.RenderingDefinitions.PointFloat[] minorTickPoints = FilterPointsByY(axisContext.amykj.m_tickPoints.ToChartType(), segmentTop, segmentTop + segmentHeight).ToRenderingType();
 										RenderPrimitive minorTickShape = m_rdGDI.CreateLine(minorTickPoints, true, minorTickLineStyle, true);
 										m_rdGDI.DrawPrimitive(minorTickShape, true);
 										minorTickLineStyle.Dispose();
