@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Same as FilterPointsByY, but filters on X.
         /// </summary>
-        private PointFloat[] amxxc(PointFloat[] points, float min, float max)
+        private PointFloat[] FilterPointsByX(PointFloat[] points, float min, float max)
         {
             if (min > max)
             {

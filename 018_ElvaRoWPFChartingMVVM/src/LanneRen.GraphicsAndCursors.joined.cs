@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     styleMinorGrid.m_iPatternScale = axisX.m_minorGrid.m_iPatternScale;
                     styleMinorGrid.m_dWidth = 1.0d;
 
-                    RenderingDefinitions.PointFloat[] ticksWithin = amxxc(majorAndMinorCoords.ToChartType(), left_edge, right_edge).ToRenderingType();
+                    RenderingDefinitions.PointFloat[] ticksWithin = FilterPointsByX(majorAndMinorCoords.ToChartType(), left_edge, right_edge).ToRenderingType();
 
                     RenderPrimitive dd = m_rdGDI.CreateLine(CreateLines(ticksWithin.ToChartType(), true, axisX.m_minorGrid).ToRenderingType(), true, 1, RenderingDefinitions.LinePattern.Solid, 1, RenderingDefinitions.LineAntialias.None, axisX.m_minorGrid.m_color.ToArgb(),
                         RenderingDefinitions.LineJointMitering.Rounded, true, false);
@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (axisX.m_majorGrid != null && axisX.m_majorGrid.m_bVisible)
                 {
-                    RenderingDefinitions.PointFloat[] ticksWithin = amxxc(
+                    RenderingDefinitions.PointFloat[] ticksWithin = FilterPointsByX(
                         majorTickLocationsBeforeFilter.ToChartType(), left_edge - 0.5f, right_edge + 0.5f).ToRenderingType();//The gridline fudge factor is to ensure that we don't have major gridlines floaty off by 1 px before the last tick.
                     LineStyle styleMajorGrid = new LineStyle(null);
                     styleMajorGrid.m_enumAntiAliasing = LineAntialias.None;
@@ -868,7 +868,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Ticks are filtered by the plot margins, not by the range edges. Within a
                     // range, the stencil does the final clipping.
-                    RenderingDefinitions.PointFloat[] ticksWithin = amxxc(majorAndMinorCoords.ToChartType(), m_iMarginLeft, m_iClientSizeW - m_iMarginRight).ToRenderingType();
+                    RenderingDefinitions.PointFloat[] ticksWithin = FilterPointsByX(majorAndMinorCoords.ToChartType(), m_iMarginLeft, m_iClientSizeW - m_iMarginRight).ToRenderingType();
                     RenderPrimitive dd = m_rdGDI.CreateLine(ticksWithin, true, 1, RenderingDefinitions.LinePattern.Solid, 1, RenderingDefinitions.LineAntialias.None, axisX.m_minorTickStyle.m_colorRD.ToArgb(),
                         RenderingDefinitions.LineJointMitering.Rounded, true, false);
                     m_rdGDI.DrawPrimitive(dd, true);
@@ -886,7 +886,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     RenderPrimitive dd = null;
 
-                    RenderingDefinitions.PointFloat[] ticksWithin = amxxc(
+                    RenderingDefinitions.PointFloat[] ticksWithin = FilterPointsByX(
                         majorTickLocationsBeforeFilter.ToChartType(), m_iMarginLeft, m_iClientSizeW - m_iMarginRight).ToRenderingType();
 
                     if (axisX.m_bCustomTicksEnabled)

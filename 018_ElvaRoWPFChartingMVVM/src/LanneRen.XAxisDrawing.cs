@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (xAxis.m_minorGrid != null && xAxis.m_minorGrid.m_bVisible
                     && !xAxis.m_bCustomTicksEnabled)
                 {
-                    PointFloat[] divTicks = amxxc(minorDivTicks, fLeftEdge, fRightEdge);
+                    PointFloat[] divTicks = FilterPointsByX(minorDivTicks, fLeftEdge, fRightEdge);
 
                     // Minor div grid
 
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Half a pixel of tolerance keeps grid lines on ticks that were rounded onto
                     // the exact plot edge.
-                    PointFloat[] divTicks = amxxc(points, fLeftEdge - 0.5f, fRightEdge + 0.5f);
+                    PointFloat[] divTicks = FilterPointsByX(points, fLeftEdge - 0.5f, fRightEdge + 0.5f);
 
                     if (iPrintMode == 0 && xAxis.m_ddMajorGrid0 == null)
                     {
@@ -870,7 +870,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (d2[iLayoutIndex] == null || clip_params != null)
                     {
                         // add tips of border lines
-                        PointFloat[] divTicks = amxxc(minorDivTicks, fLeftEdge, fRightEdge);
+                        PointFloat[] divTicks = FilterPointsByX(minorDivTicks, fLeftEdge, fRightEdge);
 
                         if (d2[iLayoutIndex] != null)
                             DrawData.Dispose(d2[iLayoutIndex]);
@@ -897,7 +897,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (d1[iLayoutIndex] == null)
                     {
-                        PointFloat[] divTicks = amxxc(points, fLeftEdge, fRightEdge);
+                        PointFloat[] divTicks = FilterPointsByX(points, fLeftEdge, fRightEdge);
 
                         // Custom ticks are built as temporary draw data coloured per tick and
                         // disposed right after drawing, so they are not cached.
