@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// valueCount values. maxTextLength and maxTextHeight report the longest text and the
         /// tallest rotated extent.
         /// </summary>
-        private int amxxd(ElvaRo.WPF.ChartingMVVM.Axes.AxisBase axis, double min, double max, string customFormat, string format, double[] values, int valueCount, global::ElvaRo.RenderingDefinitions.SharedFont font,
+        private int CalculateLabelStep(ElvaRo.WPF.ChartingMVVM.Axes.AxisBase axis, double min, double max, string customFormat, string format, double[] values, int valueCount, global::ElvaRo.RenderingDefinitions.SharedFont font,
             LightningChart.TextMeasureHandler measureText,
             float availableSpace, ref int maxTextLength, ref int maxTextHeight)
         {

@@ -303,10 +303,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         int divisionReductionIfPositive = 0;
                         axisState.amyki = 0;
                         int nRealVisibleLabels = 0;
-                        // amxxd returns the label interval, and labels are drawn only on ticks
+                        // CalculateLabelStep returns the label interval, and labels are drawn only on ticks
                         // where y is a multiple of it. It also writes amyki, the gap used for
                         // custom-tick thinning, and divisionReductionIfPositive.
-                        int iLabelInterval = amxxd(axisState.amykj, axisState.amykj.m_dMinimum,
+                        int iLabelInterval = CalculateLabelStep(axisState.amykj, axisState.amykj.m_dMinimum,
                             axisState.amykj.m_dMaximum, formatLabelsNumber, labelState.amyjt, values, nGridTicks, axisState.amyjz, amxcp, fHeight,
                             ref divisionReductionIfPositive, ref axisState.amyki);
                         // int.MaxValue marks "nothing drawn yet", so the first custom label always

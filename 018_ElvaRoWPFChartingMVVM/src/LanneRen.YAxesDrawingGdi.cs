@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								int labelWidth = 0;
 								axisContext.amyki = 0;
 								int labelCount = 0;
-								int labelInterval = amxxd(axisContext.amykj, axisContext.amykj.m_dMinimum, axisContext.amykj.m_dMaximum, numberFormat, labelState.amyjt, tickValues, tickCount, axisContext.amyjz, amxcp, segmentHeight, ref labelWidth, ref axisContext.amyki);
+								int labelInterval = CalculateLabelStep(axisContext.amykj, axisContext.amykj.m_dMinimum, axisContext.amykj.m_dMaximum, numberFormat, labelState.amyjt, tickValues, tickCount, axisContext.amyjz, amxcp, segmentHeight, ref labelWidth, ref axisContext.amyki);
 								int lastLabelY = int.MaxValue;
 								bool endPointLabelsAllowed;
 								double[] minorTickValues;
