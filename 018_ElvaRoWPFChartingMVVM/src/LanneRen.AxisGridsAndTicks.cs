@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Draws the mini scale bar of yAxis, with the horizontal span measured on the first X
         /// axis, and appends its label items to texts. Nothing is drawn when there is no X axis.
         /// </summary>
-        private void amxxe(ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis, float top, float bottom, int offsetX, int offsetY, ref System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts
+        private void DrawYAxisMiniScale(ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis, float top, float bottom, int offsetX, int offsetY, ref System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts
 
             )
         {

@@ -1217,7 +1217,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                             }
                             // offsetVertical is always 0 here.
-                            amxxe(axisState.amykj, fTop, fTop + fHeight, offsetHorizontal, offsetVertical,
+                            DrawYAxisMiniScale(axisState.amykj, fTop, fTop + fHeight, offsetHorizontal, offsetVertical,
                                 ref listBehindNecks);
                             this.m_rd.SetClipRect(tempClippingRectangle);
                         }
