@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// 10 px apart. The geometry is built only while amzsn is null, so later changes to the
         /// division counts do not apply until it is cleared.
         /// </summary>
-        private void amxxg(Axes.AxisX axis)
+        private void DrawTriggeredMinorGrid(Axes.AxisX axis)
         {
             if (null == axis.m_triggering.m_oBmp_GridX_Minor)
             {
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// Same as amxxg for the major grid, with divCount + 1 lines cached in amzso. For example,
+        /// Same as DrawTriggeredMinorGrid for the major grid, with divCount + 1 lines cached in amzso. For example,
         /// 10 divisions give 11 lines and 22 points.
         /// </summary>
         private void amxxh(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis)

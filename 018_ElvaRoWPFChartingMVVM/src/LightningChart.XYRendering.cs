@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (x.m_triggering.m_staticXGridMinorOptions.m_bVisible == true && x.m_triggering.m_staticXGridMinorOptions.m_bBehind == true)
                                 {
-                                    amxxg(x);
+                                    DrawTriggeredMinorGrid(x);
                                 }
 
                                 if (x.m_triggering.m_staticXGridMajorOptions.m_bBehind == true)
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if (x.m_triggering.m_staticXGridMinorOptions.m_bVisible == true && x.m_triggering.m_staticXGridMinorOptions.m_bBehind == false)
                             {
-                                amxxg(x);
+                                DrawTriggeredMinorGrid(x);
                             }
 
                             if (x.m_triggering.m_staticXGridMajorOptions.m_bBehind == false)
