@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Same as DrawTriggeredMinorGrid for the major grid, with divCount + 1 lines cached in amzso. For example,
         /// 10 divisions give 11 lines and 22 points.
         /// </summary>
-        private void amxxh(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis)
+        private void DrawTriggeredMajorGrid(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis)
         {
             if (null == axis.m_triggering.m_oBmp_GridX_Major)
             {

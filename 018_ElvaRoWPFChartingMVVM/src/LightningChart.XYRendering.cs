@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 if (x.m_triggering.m_staticXGridMajorOptions.m_bBehind == true)
                                 {
-                                    amxxh(x);
+                                    DrawTriggeredMajorGrid(x);
                                 }
                             }
 
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (x.m_triggering.m_staticXGridMajorOptions.m_bBehind == false)
                             {
-                                amxxh(x);
+                                DrawTriggeredMajorGrid(x);
                             }
                         }
                     }
