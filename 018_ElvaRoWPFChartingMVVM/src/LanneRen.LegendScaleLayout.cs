@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         (series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
       }
       if ((scale != null) && scale.m_bVisible) {
-        this.amxlh(left, top, gap, series, topToBottom, contourLineWidth, baseColor, fillStyle, palette, legend, scaleOffset, textParts, renderers);
+        this.DrawValueRangeBar(left, top, gap, series, topToBottom, contourLineWidth, baseColor, fillStyle, palette, legend, scaleOffset, textParts, renderers);
         if (!string.IsNullOrEmpty(unitsText)) {
           string[] unitLines = unitsText.Split('\n');
           RectangleRD unitRect = amxcp.Invoke(unitLines[0], unitsFont);
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// Draws the value-range bar: one fill per palette step, optional separators, value labels at
     /// the boundaries, and a frame. topToBottom puts the minimum at the top instead of the bottom.
     /// </summary>
-    private void amxlh(int left, int top, int gap, object series, bool topToBottom, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend, PointInt scaleOffset, List<TextWithDimensions> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers) {
+    private void DrawValueRangeBar(int left, int top, int gap, object series, bool topToBottom, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend, PointInt scaleOffset, List<TextWithDimensions> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers) {
       ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = amxli(legend);
       ColorRD valueColor = legend.mtxfv;
       global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legend.m_fontValueText;
