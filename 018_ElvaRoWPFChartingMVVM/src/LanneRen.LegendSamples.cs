@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private void DrawHorizontalPaletteScale(int x, int y, int labelOffsetY, object series, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt origin, List<TextWithDimensions> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
 		{
-			LegendBoxSurfaces legendBoxSurfaces = amxli(legendBox);
+			LegendBoxSurfaces legendBoxSurfaces = GetSurfaceScaleLegend(legendBox);
 			float lineWidth = (float)contourLineWidth;
 			float borderWidth = (float)legendBoxSurfaces.m_iScaleBorderWidth;
 			float scaleWidth = (float)legendBoxSurfaces.m_iScaleSizeDim1;

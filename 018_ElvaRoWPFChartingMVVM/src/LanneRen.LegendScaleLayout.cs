@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// </summary>
     private void amxlf(int left, int top, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int requiredScaleLength, bool topToBottom, int checkboxX, int checkboxY, bool unusedFlag, bool visible, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int maxLineCount, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<TextWithDimensions> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
       if (!visible) return;
-      ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = amxli(legend);
+      ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = GetSurfaceScaleLegend(legend);
       string[] titleLines = title.m_strTitleText.Split('\n');
       global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legend.m_fontUnitsText;
       int valueTextHeight;
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// </summary>
     private void amxlg(int left, int top, int checkboxX, int checkboxY, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool unusedFlag, bool visible, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int maxLineCount, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<TextWithDimensions> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
       if (!visible) return;
-      ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = amxli(legend);
+      ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = GetSurfaceScaleLegend(legend);
       string[] titleLines = title.m_strTitleText.Split('\n');
       global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legend.m_fontUnitsText;
       int lineHeight = (int)(amxcp.Invoke(titleLines[0], titleFont).Height);
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// the boundaries, and a frame. topToBottom puts the minimum at the top instead of the bottom.
     /// </summary>
     private void DrawValueRangeBar(int left, int top, int gap, object series, bool topToBottom, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend, PointInt scaleOffset, List<TextWithDimensions> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers) {
-      ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = amxli(legend);
+      ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = GetSurfaceScaleLegend(legend);
       ColorRD valueColor = legend.mtxfv;
       global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legend.m_fontValueText;
       SizeDoubleXY gridSize = scale.m_sizeGrid;
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// <summary>
     /// Picks the colour-scale box of a 3D, XY or polar legend. Any other legend type gives null.
     /// </summary>
-    private ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces amxli(ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
+    private ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces GetSurfaceScaleLegend(ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
       ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = null;
       if ((object)legend is ElvaRo.WPF.ChartingMVVM.Views.View3D.LegendBox3D) {
         scale = ((object)legend as ElvaRo.WPF.ChartingMVVM.Views.View3D.LegendBox3D).m_legendBoxSurfaceScale;

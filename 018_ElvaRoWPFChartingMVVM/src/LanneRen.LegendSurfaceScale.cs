@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (!visible)
                 return;
-            Views.LegendBoxSurfaces surfaceLegend = amxli(legendBox);
+            Views.LegendBoxSurfaces surfaceLegend = GetSurfaceScaleLegend(legendBox);
             string[] titleLines = title.m_strTitleText.Split(new char[] { '\n' });
             global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
             RectangleRD measured = amxcp.Invoke("", legendBox.m_fontValueText);
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (!visible)
                 return;
-            Views.LegendBoxSurfaces surfaceLegend = amxli(legendBox);
+            Views.LegendBoxSurfaces surfaceLegend = GetSurfaceScaleLegend(legendBox);
             string[] titleLines = title.m_strTitleText.Split(new char[] { '\n' });
             global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
             int lineHeight = (int)amxcp.Invoke(titleLines[0], title.m_font).Height;
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Draws the paletted colour scale from left to right. Each palette step gets one
             // rectangle sized by its value range, with separators between steps, then the border
             // and the minimum, boundary and maximum value labels.
-            Views.LegendBoxSurfaces surfaceLegend = amxli(legendBox);
+            Views.LegendBoxSurfaces surfaceLegend = GetSurfaceScaleLegend(legendBox);
             float separatorWidth = (float)contourLineWidth;
             float borderWidth = (float)surfaceLegend.m_iScaleBorderWidth;
             float scaleLength = (float)surfaceLegend.m_iScaleSizeDim1;

@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             Object series, bool reversed, double bandGapWidth, ColorRD baseColor, SurfaceFillStyle fillStyle,
             ValueRangePalette palette, LegendBoxBase legendBox, PointInt position, List<TextWithDimensions> labelRects, List<BatchTextDrawItem> labels)
         {
-            LegendBoxSurfaces legendBoxSurfaces = amxli(legendBox);
+            LegendBoxSurfaces legendBoxSurfaces = GetSurfaceScaleLegend(legendBox);
             ColorRD textColor = legendBox.mtxfv;
             SharedFont font = legendBox.m_fontValueText;
             int scaleBorderWidth = legendBoxSurfaces.m_iScaleBorderWidth;

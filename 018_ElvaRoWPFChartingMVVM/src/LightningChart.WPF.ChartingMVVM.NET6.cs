@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     {
 		private void amydj(int left, int top, int labelOffset, object series, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox, double lineWidth, string valueFormat, RectangleRD scaleRect, ValueRangePalette palette, List<PaletteStep> steps, PointInt position, List<TextWithDimensions> labelAreas, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, List<RectangleRD> separatorRects, List<Fill> separatorFills)
 		{
-			ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces settings = this.amxli(legendBox);
+			ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces settings = this.GetSurfaceScaleLegend(legendBox);
 			float separatorWidth = (float)lineWidth;
 			float scaleHeight = (float)settings.m_iScaleSizeDim2;
 			ColorRD textColor = legendBox.mtxfv;
