@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// stores the title and check box areas on series.anbaz. It may rebuild and replace cached
         /// icon shapes and fills on the series.
         /// </summary>
-        private void amxzv(ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox, ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY series, string title, ElvaRo.RenderingDefinitions.ColorRD titleColor, global::ElvaRo.RenderingDefinitions.SharedFont font, int checkBoxX, int checkBoxY, int checkBoxSize, int iconX, int iconCenterY, int iconWidth, int iconHeight, int titleX, int titleY, bool showCheckBox, ref global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels)
+        private void DrawLegendEntry(ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox, ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY series, string title, ElvaRo.RenderingDefinitions.ColorRD titleColor, global::ElvaRo.RenderingDefinitions.SharedFont font, int checkBoxX, int checkBoxY, int checkBoxSize, int iconX, int iconCenterY, int iconWidth, int iconHeight, int titleX, int titleY, bool showCheckBox, ref global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels)
         {
             // With icons turned off, only the title and the check box are handled.
             if (legendBox.m_bShowIcons)

@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    amxzv( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].m_strText, baseColor,
+                                    DrawLegendEntry( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].m_strText, baseColor,
                                         legendBoxXY.m_layoutResult.m_fontSeriesTitle, itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, symbolX, symbolY,
                                         legendBoxXY.m_iIconSizeWidth, legendBoxXY.m_iIconSizeHeight, checkboxX, checkboxY, legendBoxXY.m_bShowCheckboxes, ref renderItems );
                                 }
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    amxzv( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].m_strText, baseColor,
+                                    DrawLegendEntry( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].m_strText, baseColor,
                                         legendBoxXY.m_layoutResult.m_fontSeriesTitle, itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, symbolX, symbolY,
                                         legendBoxXY.m_iIconSizeWidth, legendBoxXY.m_iIconSizeHeight, checkboxX, checkboxY, legendBoxXY.m_bShowCheckboxes, ref renderItems );
                                 }

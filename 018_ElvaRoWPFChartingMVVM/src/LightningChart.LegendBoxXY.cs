@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								} 
 								else 
 								{
-									amxzv( legendBoxXY, objectLegendBoxXY as SeriesBaseXY, listTextItems[iItemIndex].m_strText, titleTextColor,
+									DrawLegendEntry( legendBoxXY, objectLegendBoxXY as SeriesBaseXY, listTextItems[iItemIndex].m_strText, titleTextColor,
 										legendBoxXY.m_layoutResult.m_fontSeriesTitle,
 										itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, titleText_X, textHeight, legendBoxXY.m_iIconSizeWidth, legendBoxXY.m_iIconSizeHeight,
 										iItemColumn, iItemRow, legendBoxXY.m_bShowCheckboxes, ref listBatchItems );
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								{
 									// Row and column come from the vertical precalculation, which
 									// returns them in row-then-column order.
-									amxzv(
+									DrawLegendEntry(
 										legendBoxXY, objectLegendBoxXY as SeriesBaseXY, listTextItems[iItemIndex].m_strText, titleTextColor,
 										legendBoxXY.m_layoutResult.m_fontSeriesTitle,
 										itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, titleText_X, textHeight, legendBoxXY.m_iIconSizeWidth, legendBoxXY.m_iIconSizeHeight,
