@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             DigitalLineSeriesCoordinateSolveResult digitalSolveResult = new DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                                             // This records marker positions and keeps the closest
                                             // match found so far across series.
-                                            amyac(xAxis, dMin, dMax, cursor, scatterPointPositions,
+                                            TrackCursorOnSeries(xAxis, dMin, dMax, cursor, scatterPointPositions,
                                                 ref bHasOverlappingPoint, ref dBestMatchSqureDistance, dCursorXValue, ref dBestMatchValue, currentSeries, currentSeries.m_lineStyle.m_color,
                                                 ref currSeriesTargetVaLueCoord, ref lineSeriesSolveResult, ref digitalSolveResult, true);
                                         }

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// series. bNearestFound, dNearestValueX and dNearestDeltaX carry the nearest X across
         /// calls for several series, so they start with bNearestFound false.
         /// </summary>
-        private void amyac(
+        private void TrackCursorOnSeries(
             AxisX axisX, double dMinX, double dMaxX,
             LineSeriesCursor cursor, List<PointInt> listTrackPoints, ref bool bNearestFound,
             ref double dNearestValueX, double dCursorValueX, ref double dNearestDeltaX, SeriesBaseXY series,

@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 											{
 												bSnappedToSomething = true;
 												DigitalLineSeriesCoordinateSolveResult ssrDigital = new DigitalLineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
-												amyac( axisX, viewStart, viewEnd, cursor, listPointShapes, ref bSendCursorPosChangeEvent, ref dCursorPositionXNew, dCursorPositionXOld, ref dCursorPositionXDiff, pls, pls.m_lineStyle.m_color, ref xc, ref ssr, ref ssrDigital, true );
+												TrackCursorOnSeries( axisX, viewStart, viewEnd, cursor, listPointShapes, ref bSendCursorPosChangeEvent, ref dCursorPositionXNew, dCursorPositionXOld, ref dCursorPositionXDiff, pls, pls.m_lineStyle.m_color, ref xc, ref ssr, ref ssrDigital, true );
 											}
 										}
 
@@ -716,7 +716,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						ssr = srsxy.muahw ( nCoordX, -1 , false );
 
 				}
-				amyac( axisX, viewStart, viewEnd, cur, listPoints, ref valueUpdated, ref lastUpdatedValue, originalValue, ref oldestValue, srsxy, srsxy.m_color, ref xc, ref ssr, ref ssrDigital, validateCursor );
+				TrackCursorOnSeries( axisX, viewStart, viewEnd, cur, listPoints, ref valueUpdated, ref lastUpdatedValue, originalValue, ref oldestValue, srsxy, srsxy.m_color, ref xc, ref ssr, ref ssrDigital, validateCursor );
 
 			}
 
