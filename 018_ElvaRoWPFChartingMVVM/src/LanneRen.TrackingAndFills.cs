@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Paints the fill of one high/low or area series, with limit bands when enabled and a
         /// solid overlay while it is highlighted.
         /// </summary>
-        private void amyae(HighLowSeriesBase series, bool bLess) {
+        private void FillHighLowSeries(HighLowSeriesBase series, bool bLess) {
             float fTop = series.mtzyz;
             float fBottom = series.mtzyy;
             int iLeft = (int)this.m_viewXY.m_drawRoundGraphRect.Left;

@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_rd.ClearDataFromStencil(ddClipArea);
                             }
 
-                            this.amyae(highLowSeries, false);
+                            this.FillHighLowSeries(highLowSeries, false);
 
                             if (a_bDrawToOffscreenBuffer && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
                             {
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 m_rd.ClearDataFromStencil(ddClipArea);
                             }
-                            this.amyae(highLowSeries, true);
+                            this.FillHighLowSeries(highLowSeries, true);
 
                             if (a_bDrawToOffscreenBuffer && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
                             {
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             m_rd.ClearDataFromStencil(ddClipArea);
                         }
-                        this.amyae(highLowSeries, false);
+                        this.FillHighLowSeries(highLowSeries, false);
                     }
 
                     dd = m_rd.CombineDrawData(highLowSeries.mtzyn, false, true);
@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             m_rd.ClearDataFromStencil(ddClipArea);
                         }
-                        this.amyae(highLowSeries, true);
+                        this.FillHighLowSeries(highLowSeries, true);
                     }
 
                     // End palette use.
