@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         AdjustTransform(xAxes_count);
                     }
-                    amycj(false, true);
+                    DrawYAxesGDI(false, true);
                 }
 
                 // Bands and constant lines are flagged for this frame before any series are drawn.
@@ -398,12 +398,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (sweep_nontransient_is_absent)
                         AdjustTransform(xAxes_count);
-                    amycj(false, true);
+                    DrawYAxesGDI(false, true);
                 }
 
                 DrawGraphics();
 
-                amycj(true, false);
+                DrawYAxesGDI(true, false);
 
                 // Y axis visualization areas are restored once, and the flag is cleared so it does
                 // not repeat.

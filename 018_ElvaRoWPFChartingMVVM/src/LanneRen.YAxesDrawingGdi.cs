@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Draws every visible Y axis. drawAxes covers the axis line, ticks, labels, title, units
 		/// and mini scale; drawGrid covers grid lines and strips.
 		/// </summary>
-		private void amycj(bool drawAxes, bool drawGrid)
+		private void DrawYAxesGDI(bool drawAxes, bool drawGrid)
 		{
 			dcnek labelState = default;
 			dcnej axisState;
