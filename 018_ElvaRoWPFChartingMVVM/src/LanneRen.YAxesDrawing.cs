@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary> Draw Y axes that are different from the 'master' Y axis.</summary>
         /// <param name="bDrawAnnotations">Indicates whether annotations should be drawn.</param>
         /// <param name="bUpdateAxisGrid">Indicates whether axis grid should be updated.</param>
-        void amxwz(bool bDrawAnnotations, bool bUpdateAxisGrid)
+        void DrawYAxes(bool bDrawAnnotations, bool bUpdateAxisGrid)
         {
             LightningChart.dcnes labelState = default;
             LightningChart.dcner drawState = default;

@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     AdjustTransform(countX);
                 }
 
-                amxwz(false, true);  //AxisY Rings
+                DrawYAxes(false, true);  //AxisY Rings
             }
 
             var lines = this.m_viewXY.GetAllLineSeries();
@@ -601,12 +601,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (layeredAxesLayout)
                         AdjustTransform(countX);
 
-                    amxwz(false, true);  //AxisY Rings
+                    DrawYAxes(false, true);  //AxisY Rings
                 }
 
                 amxxi();
 
-                amxwz(true, false);  //AxisY Rings
+                DrawYAxes(true, false);  //AxisY Rings
 
                 // Clipping is off while texts are drawn.
                 this.m_rd.SetClipRect(RectangleRD.Empty);
