@@ -820,7 +820,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// highlight enabled. In that case it returns a new material with amwvw blended at 50.0.
         /// Modes other than Blink and Simple blend amwvw with itself.
         /// </summary>
-        private ElvaRo.RenderingEngine.RenderingEngineBase.Material amxtb(ElvaRo.RenderingEngine.RenderingEngineBase.Material material, ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel meshModel)
+        private ElvaRo.RenderingEngine.RenderingEngineBase.Material GetHighlightedMaterial(ElvaRo.RenderingEngine.RenderingEngineBase.Material material, ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel meshModel)
         {
             if (this.m_view3D.m_mousedObject.Item == meshModel && meshModel.m_mouseHighlight != Highlight.None)
             {
