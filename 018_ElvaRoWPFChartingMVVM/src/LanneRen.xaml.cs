@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					m_rd.SetViewPort(new RectangleRD(0, 0, this.m_iClientSizeW, this.m_iClientSizeH));
 					m_view3D.CalcCameraProjectionScaling();
 					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
-					this.amxtc(new PointFloat(vScreenBar.X, vScreenBar.Y), bs.m_valueLabelStyle);
+					this.DrawTitleBox3D(new PointFloat(vScreenBar.X, vScreenBar.Y), bs.m_valueLabelStyle);
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Flat.ToEngineShadeMode());
 
 					// After the label is drawn, the aspect ratio and the view-projection matrix
@@ -588,7 +588,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					m_rd.SetViewPort(new RectangleRD(0, 0, this.m_iClientSizeW, this.m_iClientSizeH));
 					m_view3D.CalcCameraProjectionScaling();
 					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
-					amxtc(new PointFloat(vScreenBar.X, vScreenBar.Y), item.Title);
+					DrawTitleBox3D(new PointFloat(vScreenBar.X, vScreenBar.Y), item.Title);
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Flat.ToEngineShadeMode());
 
 					m_view3D.CalcCameraProjectionScaling();
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Draws a 3D title box and its texts centred on a screen position. The title must have its
         /// fill, border and shadow set.
         /// </summary>
-        private void amxtc(PointFloat position, ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle3DBase title)
+        private void DrawTitleBox3D(PointFloat position, ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle3DBase title)
         {
             // Measures the title only when no size is cached yet.
             if ((title.m_rectTextMeasured == RectangleRD.Empty))

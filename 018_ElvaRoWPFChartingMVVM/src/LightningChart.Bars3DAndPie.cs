@@ -514,7 +514,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         Vector2 vector2_1 = this.m_activeView3D.Convert3DWorldCoordToScreenCoordVector(titlePosition, false);
         ElvaRo.WPF.ChartingMVVM.PointFloat pointFloat = new ElvaRo.WPF.ChartingMVVM.PointFloat(vector2_1.X, vector2_1.Y);
         string strTitleText = listPieItem.m_title.m_strTitleText;
-        // The title text is swapped for the formatted value or percent only while amxtc draws it,
+        // The title text is swapped for the formatted value or percent only while DrawTitleBox3D draws it,
         // then put back, so the title's own text is kept between frames.
         listPieItem.m_title.m_rectTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
         if (this.m_viewPie3D.m_titlesStyle == PieTitleStyle.Values)
@@ -525,7 +525,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
           double percent = listPieItem.m_dValue / this.m_viewPie3D.m_dPieSum * 100.0;
           listPieItem.m_title.m_strTitleText = percent.ToString(this.m_viewPie3D.m_strTitlesNumberFormat) + global::tastd.anfys(83572);
         }
-        this.amxtc(pointFloat, listPieItem.m_title);
+        this.DrawTitleBox3D(pointFloat, listPieItem.m_title);
         listPieItem.m_title.m_strTitleText = strTitleText;
       }
     }
