@@ -1046,7 +1046,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (intensityLayer.m_bUseEncodeEffect)
                     {
                         // Render the effect onto the current texture.
-                        int iPersistentDataArrowEffectNumber = amxyn();
+                        int iPersistentDataArrowEffectNumber = GetMaxPaletteStepCount();
 
                         m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[] { iPersistentDataArrowEffectNumber }));
                         // When the effect is not ready, the encode and the swap are skipped, so

@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Returns the largest palette step count across all intensity layers, or 0 when there are
         /// none or none has palette steps. Layers of other kinds are ignored.
         /// </summary>
-        private int amxyn()
+        private int GetMaxPaletteStepCount()
         {
             int i = 0;
             foreach (Views.ViewXY.PersistentSeriesRenderingLayerBase psrlb in m_viewXY.m_listPersistentRenderingLayers)
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // One shared size is computed for every layer, so all intensity layers on this
                 // axis ask for the same effect variant.
-                int paletteSize = amxyn();
+                int paletteSize = GetMaxPaletteStepCount();
 
                 foreach (Views.ViewXY.PersistentSeriesRenderingLayerBase psrlb in m_viewXY.m_listPersistentRenderingLayers)
                 {
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.Clear(psril.m_clearColorRD, 0.0f, 0);
                     }
 
-                    // paletteSize is the maximum over all layers (amxyn), not this layer's own
+                    // paletteSize is the maximum over all layers (GetMaxPaletteStepCount), not this layer's own
                     // step count.
                     m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[] { paletteSize }));
                     m_rd.CurrentEffectSetTechnique("f1");
