@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (psrlb.m_xAxis == axisX)
                     {
-                        amxyp(psrlb, paletteSize);
+                        DrawPersistentLayer(psrlb, paletteSize);
                     }
                 }
             }
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// pass and the plain draw can each be on or off. Decoding runs only for an intensity layer
         /// whose m_bUseDecodeEffect is set and whose anajy is non-negative.
         /// </summary>
-        private void amxyp(Views.ViewXY.PersistentSeriesRenderingLayerBase layer, int paletteSize)
+        private void DrawPersistentLayer(Views.ViewXY.PersistentSeriesRenderingLayerBase layer, int paletteSize)
         {
             try
             {
