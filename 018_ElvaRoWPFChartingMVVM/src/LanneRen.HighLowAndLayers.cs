@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						// Rounds the shift to whole pixels and keeps the fraction on the series
 						// for the next frame.
-						fShiftX = amxyr(series, fShiftX);
+						fShiftX = ShiftInWholePixels(series, fShiftX);
 					}
 
 					// Marks that the line pass already computed the shift, so the points pass does
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									- fPointsPreviousUpdateCoordXRestore;
 								if (series.m_bScrollModeShiftPixelRounding)
 								{
-									fShiftX = amxyr(series, fShiftX);
+									fShiftX = ShiftInWholePixels(series, fShiftX);
 								}
 							}
 
@@ -798,7 +798,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						series.m_fLinePreviousUpdateCoordX += fShiftX;
 						if (series.m_bScrollModeShiftPixelRounding)
 						{
-							fShiftX = amxyr(series, fShiftX);
+							fShiftX = ShiftInWholePixels(series, fShiftX);
 						}
 					}
 					// Tells the renderer to shift the old data instead of using new draw data.

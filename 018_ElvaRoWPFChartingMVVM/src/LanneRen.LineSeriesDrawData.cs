@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                                         if (series.m_bScrollModeShiftPixelRounding)
                                                         {
-                                                                shiftSeries = amxyr(series, shiftSeries);
+                                                                shiftSeries = ShiftInWholePixels(series, shiftSeries);
                                                         }
                                                 }
                                         }
@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                         shiftSeries = xAxis.mtyav(previousVisibleXMin) -
                                                                       xAxis.mtyav(xMin);
                                                         if (series.m_bScrollModeShiftPixelRounding) {
-                                                                shiftSeries = amxyr(series, shiftSeries);
+                                                                shiftSeries = ShiftInWholePixels(series, shiftSeries);
                                                         }
                                                 }
 
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                       xAxis.mtyav(xMax);
                                         series.m_fScrollModeShiftError = scrollModeShiftErrorPixles;
                                         if (series.m_bScrollModeShiftPixelRounding) {
-                                                shiftSeries = amxyr(series, shiftSeries);
+                                                shiftSeries = ShiftInWholePixels(series, shiftSeries);
                                         }
                                         series.m_fLinePreviousUpdateCoordX += shiftSeries;
                                         // With a single stored block, the last-point coordinate
@@ -819,7 +819,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                         shiftSeries = xAxis.mtyav(iPrevUpdateLastSampleValueX) -
                                                                       prevUpdateLastSampleX;
                                                         if (series.m_bScrollModeShiftPixelRounding) {
-                                                                shiftSeries = amxyr(series, shiftSeries);
+                                                                shiftSeries = ShiftInWholePixels(series, shiftSeries);
                                                         }
                                                 }
                                                 ElvaRo.WPF.BindableCharting.PointColoringTarget p = ElvaRo.WPF.BindableCharting.PointColoringTarget.Off;
@@ -955,7 +955,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                               xAxis.mtyav(xMin);
                                                 series.m_fPointsPreviousUpdateCoordX += shiftSeries;
                                                 if (series.m_bScrollModeShiftPixelRounding) {
-                                                        shiftSeries = amxyr(series, shiftSeries);
+                                                        shiftSeries = ShiftInWholePixels(series, shiftSeries);
                                                 }
                                                 useShift = true;
                                         }
@@ -974,7 +974,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         if (useShift) {
                                                 series.m_fScrollModeShiftError = scrollModeShiftErrorPixles;
                                         }
-                                        shiftSeries = amxyr(series, shiftSeries);
+                                        shiftSeries = ShiftInWholePixels(series, shiftSeries);
                                 }
                                 // Runs only when no point texture exists (a negative handle).
                                 // Texture-drawn points keep no draw data lists.

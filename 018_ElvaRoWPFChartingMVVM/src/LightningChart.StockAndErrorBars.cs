@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// keeps the carry within ±0.5. Example: a move of 2.3 with carry 0 returns 2 and stores
         /// 0.3. The next 2.3 gives 2.6, returns 3 and stores -0.4.
         /// </summary>
-        private float amxyr(ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase series, float move)
+        private float ShiftInWholePixels(ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase series, float move)
         {
             float ret = move + series.m_fScrollModeShiftError;
 
@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Same whole-pixel rounding with carry as the PointLineSeriesBase overload, but the carry
         /// is kept in the stock series' anctg.
         /// </summary>
-        private float amxyr(ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries series, float move)
+        private float ShiftInWholePixels(ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries series, float move)
         {
             float ret = move + series.m_fScrollModeShiftError;
 
@@ -897,7 +897,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Example: 500.0 to 497.6 gives -2.4, which becomes -2 with -0.4 carried.
                     fMove = axisX.mtyav(series.m_dLineXAxisMaxPreviousRound, false, null) - axisX.mtyav(xMax, false, null);
 
-                    fMove = amxyr(series, fMove);
+                    fMove = ShiftInWholePixels(series, fMove);
                 }
                 // zeroMove is set whenever the axis has mudct and no rebuild happened, even
                 // outside scrolling mode.
