@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                         // Adds error bars for the new samples on top of the
                                         // shifted old ones.
-                                        amxys(series, xMin, xMax, dataIndex, position, seriesYAxisIndex,
+                                        BuildErrorBars(series, xMin, xMax, dataIndex, position, seriesYAxisIndex,
                                                              badErrorbarPageIndex);
                                 }
                                 else

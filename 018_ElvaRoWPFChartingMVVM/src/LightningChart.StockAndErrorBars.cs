@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Any other series kind is left untouched, and nothing is built unless the points type is
         /// ErrorPoints. Index 0 uses the m_ddErrorBarsX0/Y0 lists and any other index uses m_ddErrorBarsX1/Y1.
         /// </summary>
-        private void amxys(ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase series, double xMin, double xMax, int axisIndex, double origin, int extraIndex, int option)
+        private void BuildErrorBars(ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase series, double xMin, double xMax, int axisIndex, double origin, int extraIndex, int option)
         {
             if ((series is ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries) || (series is SeriesXY.FreeformPointLineSeries))
             {
