@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Shifts the error-bar surfaces a series already has, instead of rebuilding them. Each new
         /// surface is appended to the list it came from.
         /// </summary>
-        private void amxyt(PointLineSeriesBase series, int axisIndex, float move, bool zeroMove)
+        private void ShiftErrorBars(PointLineSeriesBase series, int axisIndex, float move, bool zeroMove)
         {
             if (series != null)
             {

@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_rd.CurrentEffectBeginPass(0);
                             if (drawErrorBars)
                             {
-                                amxyt(series, graphIndex, 0.0f, false);
+                                ShiftErrorBars(series, graphIndex, 0.0f, false);
                             }
 
                             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
