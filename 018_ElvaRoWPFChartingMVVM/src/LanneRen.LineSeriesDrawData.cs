@@ -1100,7 +1100,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 			}
 
-			amxyv( series, xMin, xMax, dataIndex, position );
+			UpdateStockGeometry( series, xMin, xMax, dataIndex, position );
 		}
 		#endregion
 	}

@@ -766,7 +766,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// required, and otherwise shifts the cached surfaces by the pixel distance the X range has
         /// scrolled since the last call.
         /// </summary>
-        private void amxyv(SeriesXY.StockSeries series, double xMin, double xMax, int axisIndex, double origin)
+        private void UpdateStockGeometry(SeriesXY.StockSeries series, double xMin, double xMax, int axisIndex, double origin)
         {
             // Axes are resolved once through anglb. If either is still missing the series is
             // skipped.
