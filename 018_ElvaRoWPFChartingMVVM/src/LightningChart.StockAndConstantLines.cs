@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Draws one pass of a stock series. Pass 0 uses the entries at the current data index, and
 		/// pass 1 uses the first entry of the other lists.
 		/// </summary>
-		private void amxyw(int pass, StockSeries series, RectangleRD clipRect)
+		private void DrawStockSeriesPass(int pass, StockSeries series, RectangleRD clipRect)
 		{
 			if (series.m_bLimitYToStackSegment)
 			{

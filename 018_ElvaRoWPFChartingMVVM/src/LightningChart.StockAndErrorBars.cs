@@ -742,7 +742,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         stockseries.muanm = null;
                     }
 
-                    amxyw(axisIndex, stockseries, vecVolumeBars);
+                    DrawStockSeriesPass(axisIndex, stockseries, vecVolumeBars);
 
                     if (stockseries.m_aClipAreas != null)
                     {
