@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.ClearDataFromStencil(rgnBase);
                     }
                 } else if (rgnBase != null) {
-                    this.amxyz(annotation, rgnBase);
+                    this.BeginAnnotationClipping(annotation, rgnBase);
                 }
                 m_rd.DrawWithDrawData(rgnLine);
                 // Line, area and line border are drawn in this order, so each later one is painted
@@ -321,9 +321,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Draw: text.
                 if (!bClipRegion || annotation.m_bLocationInsideXRange) { // Annotations are displayed also when using Chart scale break clip feature
                     if (annotation.m_textStyle.m_bVisible) {
-                        // amxyz reports whether it changed state that amwbl must undo once the
+                        // BeginAnnotationClipping reports whether it changed state that amwbl must undo once the
                         // text is drawn.
-                        bool bDirectAntiAliasingSwitch = this.amxyz(annotation, rgnBase);
+                        bool bDirectAntiAliasingSwitch = this.BeginAnnotationClipping(annotation, rgnBase);
                         this.DrawAnnotationText(annotation, coordinateText, coordinateTextAlignment);
                         if (bDirectAntiAliasingSwitch) {
                             m_rd.DisableStencil();
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Drag helper lines.
                 if (annotation.m_bKeepCurrentState || annotation.m_eMouseOverState != 0) {
                     m_rd.EnableAntiAlias(true);
-                    bool bDirectAntiAliasingSwitch = this.amxyz(annotation, rgnBase);
+                    bool bDirectAntiAliasingSwitch = this.BeginAnnotationClipping(annotation, rgnBase);
                     m_rd.SetClipRect(areaXGraphMargins);
                     if (rgnArea != null) {
                         DrawEndDragHighlight(annotation, ref rgnArea, 50d);

@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                       bool bBandUsesPlotMatrix = oBand.m_aClipAreas != null;
 
-                      // This is the same open, apply and release sequence as amxyz. The clip
+                      // This is the same open, apply and release sequence as BeginAnnotationClipping. The clip
                       // opened here stays active through the fill and title and is closed after
                       // the title.
                       if (bBandUsesPlotMatrix == true)
@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// <param name="annotation"></param>
     /// <param name="geometry"></param>
     /// <returns>True if a geometry was applied.</returns>
-    private bool amxyz(AnnotationXY annotation, GeometryRD geometry)
+    private bool BeginAnnotationClipping(AnnotationXY annotation, GeometryRD geometry)
     {
       // Returns true only when a geometry was applied. The clip opened here stays active until
       // amxza releases it.
