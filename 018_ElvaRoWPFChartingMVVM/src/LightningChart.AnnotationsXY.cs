@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // over the earlier ones.
                 if (rgnArea_OLD != null) m_rd.DrawWithDrawData(rgnArea_OLD);
                 if (rgnLineBorder != null) m_rd.DrawWithDrawData(rgnLineBorder);
-                amxza(rgnBorder_OLD, rgnBase);
+                EndAnnotationClipping(rgnBorder_OLD, rgnBase);
 
                 if (bUseAntiAliasing) {
                     m_rd.EnableAntiAlias(false);

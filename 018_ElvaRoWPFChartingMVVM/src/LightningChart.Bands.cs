@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     private bool BeginAnnotationClipping(AnnotationXY annotation, GeometryRD geometry)
     {
       // Returns true only when a geometry was applied. The clip opened here stays active until
-      // amxza releases it.
+      // EndAnnotationClipping releases it.
       if (geometry != null)
       {
         m_rd.ClearStencil(m_colorStencilClear, 0);
@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// </summary>
     /// <param name="geometry1"></param>
     /// <param name="geometry2"></param>
-    private void amxza(GeometryRD geometry1, GeometryRD geometry2)
+    private void EndAnnotationClipping(GeometryRD geometry1, GeometryRD geometry2)
     {
       // A single amwbl is issued whether one or both geometries are non-null.
       if (geometry1 != null || geometry2 != null)
