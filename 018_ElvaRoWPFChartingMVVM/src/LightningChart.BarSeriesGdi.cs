@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// highlight colouring, and then draws value labels. Labels that cannot be drawn straight
         /// away are collected and drawn after all bars on the axis.
         /// </summary>
-        private void amybp(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, ElvaRo.RenderingDefinitions.RectangleRD graphRect, global::tasqq range = (global::tasqq)null)
+        private void DrawBarSeriesGDI(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, ElvaRo.RenderingDefinitions.RectangleRD graphRect, global::tasqq range = (global::tasqq)null)
         {
             float segmentTop = 0;
             float segmentHeight = 0;

@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Vertical)
             {
-                amybp(axisX, graphRect, scaleBreakSegment);
+                DrawBarSeriesGDI(axisX, graphRect, scaleBreakSegment);
             }
         }
     }
