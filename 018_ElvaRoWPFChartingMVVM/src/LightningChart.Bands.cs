@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       }
                       else
                       {
-                        amybq(listBandSections,
+                        FillRectanglesWithInnerBorder(listBandSections,
                                      listFills, 0, (float)oBand.m_dBorderWidth, oBand.m_colorBorder, false);
 
                       }
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       }
                       else
                       {
-                        amybq(listBandSections,
+                        FillRectanglesWithInnerBorder(listBandSections,
                                      listFills, 0, (float)oBand.m_dBorderWidth, oBand.m_colorBorder, false);
                       }
 

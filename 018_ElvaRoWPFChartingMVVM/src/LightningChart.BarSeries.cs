@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rdGDI.SetClipRect(barClip);
                         }
 
-                        amybq(series.m_barRenderingData.m_rectangles, series.m_barRenderingData.m_fills, 0, (float)series.m_dBorderWidth, series.mtwny, false);
+                        FillRectanglesWithInnerBorder(series.m_barRenderingData.m_rectangles, series.m_barRenderingData.m_fills, 0, (float)series.m_dBorderWidth, series.mtwny, false);
                         // Writes the saved colours back to both m_fill and every per-bar fill. The
                         // gradient type needs no restore because it was set to its own value.
                         if (highlighted)

@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (!clipFirst)
                                 m_rdGDI.SetClipRect(graphRect);
                         }
-                        amybq(barSeries.m_barRenderingData.m_rectangles, barSeries.m_barRenderingData.m_fills, 0, (float)barSeries.m_dBorderWidth, barSeries.mtwny, false);
+                        FillRectanglesWithInnerBorder(barSeries.m_barRenderingData.m_rectangles, barSeries.m_barRenderingData.m_fills, 0, (float)barSeries.m_dBorderWidth, barSeries.mtwny, false);
                         if (hasClip)
                             m_rdGDI.RestoreClipRect();
                         if (savedDirections != null)
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Draws each rectangle with the fill at the same index using an inner border under the
         /// current clip, so fills must have at least as many entries as rects.
         /// </summary>
-        private void amybq(List<ElvaRo.RenderingDefinitions.RectangleRD> rects, List<Fill> fills, int angle, float borderWidth, ElvaRo.RenderingDefinitions.ColorRD borderColor, bool inside)
+        private void FillRectanglesWithInnerBorder(List<ElvaRo.RenderingDefinitions.RectangleRD> rects, List<Fill> fills, int angle, float borderWidth, ElvaRo.RenderingDefinitions.ColorRD borderColor, bool inside)
         {
             int count = rects.Count;
             ElvaRo.RenderingDefinitions.RectangleRD clipRect = m_rdGDI.GetClipRect();
