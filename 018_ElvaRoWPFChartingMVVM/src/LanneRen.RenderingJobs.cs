@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (annotation.m_axisX == xAxis)
                                 {
-                                    amybt(annotation.m_axisX.m_dMinimum,
+                                    DrawAnnotationGDI(annotation.m_axisX.m_dMinimum,
                                                                                           annotation.m_axisX.m_dMaximum, part,
                                                                                           partCount, area, annotation, data);
                                 }
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // An annotation bound to no axis uses the first X axis's limits.
                                 // The axis check at the start of the frame guarantees that axis
                                 // exists. It gets no range data.
-                                amybt(m_viewXY.m_listXAxes[0].m_dMinimum,
+                                DrawAnnotationGDI(m_viewXY.m_listXAxes[0].m_dMinimum,
                                                                                       m_viewXY.m_listXAxes[0].m_dMaximum,
                                                                                       part, partCount, area, annotation, null);
                             }

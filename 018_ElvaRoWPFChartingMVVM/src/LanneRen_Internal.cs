@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     annotation.m_listBatchTexts.Clear();
                     // Only annotations that produced non-empty bounds and use layer grouping are
                     // collected. They are rendered together in one call after the loop.
-                    if (amybt(dMin, dMax, iSegmentIndex, iXIndex, rdClip, annotation, breakRange) != RectangleRD.Empty && annotation.m_bLayerGrouping)
+                    if (DrawAnnotationGDI(dMin, dMax, iSegmentIndex, iXIndex, rdClip, annotation, breakRange) != RectangleRD.Empty && annotation.m_bLayerGrouping)
                     {
                         listGrouped.AddRange(annotation.m_listBatchTexts);
                     }
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The screen position is marked as calculated because it is set directly here.
                 m_annotationMapPowered.m_aIsDrawDataDirty[0] = true;
 
-                amybt(
+                DrawAnnotationGDI(
                     m_annotationMapPowered.m_axisX.m_dMinimum, m_annotationMapPowered.m_axisX.m_dMaximum,
                     0, 1,
                     RectangleRD.Empty, m_annotationMapPowered, null);

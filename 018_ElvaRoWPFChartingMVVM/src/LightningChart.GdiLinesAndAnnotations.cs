@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// Draws one annotation for one part and returns bounds unchanged. Returns Empty when anfxm
 		/// rejects the annotation.
 		/// </summary>
-		private ElvaRo.RenderingDefinitions.RectangleRD amybt(double minimum, double maximum, int partIndex, int renderIndex, ElvaRo.RenderingDefinitions.RectangleRD bounds, Annotations.AnnotationXY annotation, tasqq section = null) {
+		private ElvaRo.RenderingDefinitions.RectangleRD DrawAnnotationGDI(double minimum, double maximum, int partIndex, int renderIndex, ElvaRo.RenderingDefinitions.RectangleRD bounds, Annotations.AnnotationXY annotation, tasqq section = null) {
 			if (!annotation.OwnerAndChartValid(m_viewXY)) {
 				annotation.SetSubNodeOwners(m_viewXY);
 			}
