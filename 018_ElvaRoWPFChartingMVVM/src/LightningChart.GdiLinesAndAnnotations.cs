@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				}
 				if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow) {
 					if (annotation.m_ddGDIBorder != null) {
-						amybu(partIndex, annotation, annotation.m_ddGDIBorder, clipGeometry);
+						DrawAnnotationBorderGDI(partIndex, annotation, annotation.m_ddGDIBorder, clipGeometry);
 					}
 				}
 				if (annotation.m_textStyle.m_bVisible) {
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// through m_fillBorder inside a block set up with the border path. m_fillBorder's colour
 		/// is overwritten with the border colour on every call.
 		/// </summary>
-		private void amybu(int partIndex, Annotations.AnnotationXY annotation, RenderPrimitive borderPath, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
+		private void DrawAnnotationBorderGDI(int partIndex, Annotations.AnnotationXY annotation, RenderPrimitive borderPath, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (annotation.m_lineStyleBorder.m_color.A == 255) {
 				if (clipGeometry != null) {
 					m_rdGDI.ResetClipPaths(m_colorStencilClear);
