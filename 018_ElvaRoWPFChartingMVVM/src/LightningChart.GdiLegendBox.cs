@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Renders the legend box.
         /// </summary>
         /// <param name="legendBoxIndex">The index of the legend box.</param>
-        private void amycx( int legendBoxIndex )
+        private void DrawLegendBoxGDI( int legendBoxIndex )
         {
             // An invisible box draws nothing at all, not even its frame.
             LegendBoxXY legendBoxXY = m_viewXY.m_listLegendBoxes[ legendBoxIndex ];

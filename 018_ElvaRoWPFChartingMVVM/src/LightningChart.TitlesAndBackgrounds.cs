@@ -758,7 +758,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			amxkz();
 			for (int index = 0; index < m_viewXY.m_listLegendBoxes.Count; index++)
 			{
-				amycx(index);
+				DrawLegendBoxGDI(index);
 			}
 			m_viewXY.m_drawRoundGraphRectInside = savedGraphRect;
 			m_rdGDI.SetClipRect(GDIRectFEmpty);
