@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			float stepWidth = (int)widthRemainder;
 			widthRemainder -= (double)stepWidth;
 			RectangleRD stepRect = new RectangleRD(scaleLeft, scaleTop, stepWidth, scaleHeight);
-			Fill fill = amxsh(fillStyle, palette, steps, baseColor, 0, true, false);
+			Fill fill = CreateScaleCellFill(fillStyle, palette, steps, baseColor, 0, true, false);
 			float gridWidth = (float)gridSize.Width;
 			float gridHeight = (float)gridSize.Height;
 			RectangleRD clipRect = stepRect;
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				stepRect = new RectangleRD((float)x + posX, (float)y + posY, stepWidth, scaleHeight);
 				fill?.Dispose();
-				fill = amxsh(fillStyle, palette, steps, baseColor, i, true, false);
+				fill = CreateScaleCellFill(fillStyle, palette, steps, baseColor, i, true, false);
 				clipRect = stepRect;
 				if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, false))
 				{

@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       float borderTopY = top + scaleTop;
       RectangleRD segmentRect = new RectangleRD(scaleX, top + offsetY, scaleWidth, segmentHeight);
       m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)(int)segmentRect.X, (float)(int)segmentRect.Y, (float)(int)segmentRect.Width, (float)(int)segmentRect.Height);
-      Fill fill = amxsh(fillStyle, palette, steps, baseColor, 0, false, topToBottom);
+      Fill fill = CreateScaleCellFill(fillStyle, palette, steps, baseColor, 0, false, topToBottom);
       float gridWidth = (float)(gridSize.Width);
       float gridHeight = (float)(gridSize.Height);
       ElvaRo.RenderingDefinitions.RectangleRD clipRect = segmentRect;
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         if ((object)(fill) != null) {
           fill.Dispose();
         }
-        fill = amxsh(fillStyle, palette, steps, baseColor, stepIndex, false, topToBottom);
+        fill = CreateScaleCellFill(fillStyle, palette, steps, baseColor, stepIndex, false, topToBottom);
         m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)(int)segmentRect.X, (float)(int)segmentRect.Y, (float)(int)segmentRect.Width, (float)(int)segmentRect.Height);
         clipRect = segmentRect;
         if (AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {

@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (stepFill != null)
                 stepFill.Dispose();
-            stepFill = amxsh(fillStyle, palette, steps, color, 0, true, false);
+            stepFill = CreateScaleCellFill(fillStyle, palette, steps, color, 0, true, false);
             RectangleRD clipRect = stepRect;
             if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, true))
             {
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 stepRect = new RectangleRD(stepLeft, top, stepWidth, scaleThickness);
                 if (stepFill != null)
                     stepFill.Dispose();
-                stepFill = amxsh(fillStyle, palette, steps, color, step, true, false);
+                stepFill = CreateScaleCellFill(fillStyle, palette, steps, color, step, true, false);
                 clipRect = stepRect;
                 if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, true))
                 {

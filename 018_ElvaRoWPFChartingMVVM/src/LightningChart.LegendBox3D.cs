@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Builds the fill for scale cell i. For paletted styles, i must lie in 0..Count-1 of
         /// step_palette, and palette must be non-null whenever step_palette has entries.
         /// </summary>
-        private static Fill amxsh(SurfaceFillStyle surfaceFillStyle, ValueRangePalette palette, System.Collections.Generic.List<PaletteStep> step_palette, ElvaRo.RenderingDefinitions.ColorRD colorSurface,
+        private static Fill CreateScaleCellFill(SurfaceFillStyle surfaceFillStyle, ValueRangePalette palette, System.Collections.Generic.List<PaletteStep> step_palette, ElvaRo.RenderingDefinitions.ColorRD colorSurface,
             int i, bool IsViewInterpolated, bool reversePalette)
         {
             Fill fill = new Fill(null);

@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
             RectangleRD bandRect = new RectangleRD((float)(int)scaleX, (float)(int)(offsetY + bandY), (float)(int)scaleWidth, (float)(int)bandHeight);
-            Fill fill = amxsh(fillStyle, palette, steps, baseColor, 0, false, reversed);
+            Fill fill = CreateScaleCellFill(fillStyle, palette, steps, baseColor, 0, false, reversed);
             float gridWidth = (float)sizeGrid.Width;
             float gridHeight = (float)sizeGrid.Height;
             
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     fill.Dispose();
                 }
-                fill = amxsh(fillStyle, palette, steps, baseColor, i, false, reversed);
+                fill = CreateScaleCellFill(fillStyle, palette, steps, baseColor, i, false, reversed);
 
                 clipRect = bandRect;
                 if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, true))
