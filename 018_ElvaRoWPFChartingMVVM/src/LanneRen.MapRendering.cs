@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
 				}
-				amxwi(map, Math.Max(0, seriesLayerIndex), (map.m_aLayers.Length - 1));
+				DrawMapLayers(map, Math.Max(0, seriesLayerIndex), (map.m_aLayers.Length - 1));
 				RenderHighlightedArea(map);
 			}
 		}
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 			}
 			amxwj(map);
-			amxwi(map, 0, (map.m_aLayers.Length - 1));
+			DrawMapLayers(map, 0, (map.m_aLayers.Length - 1));
 			RenderHighlightedArea(map);
 		}
 
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_viewXY.m_drawRoundGraphRect = quantityArea;
 			amxwj(map);
 			m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRect);
-			amxwi(map, firstLayerIndex, lastLayerIndex);
+			DrawMapLayers(map, firstLayerIndex, lastLayerIndex);
 			// Intensity series are drawn into the buffer only in CombinedLayers mode with index
 			// -1.
 			if ((map.m_drawOptimization == Map.RenderingOptimization.CombinedLayers && map.m_iRenderIntensitySeriesBeforeLayerIndex == -1))

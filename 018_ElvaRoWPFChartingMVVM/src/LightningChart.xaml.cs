@@ -12,7 +12,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     /// Draws map layers in priority order for the range firstIndex to lastIndex. Region layers go
     /// through amxwk; other layers go through their line objects.
     /// </summary>
-    private void amxwi(ElvaRo.WPF.ChartingMVVM.Maps.Map map, int firstIndex, int lastIndex)
+    private void DrawMapLayers(ElvaRo.WPF.ChartingMVVM.Maps.Map map, int firstIndex, int lastIndex)
     {
         // Nothing is drawn without an XY view, without its item table, or for an empty range.
         if (lastIndex < firstIndex || m_viewXY == null)
@@ -368,7 +368,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 m_fillBlinkOnMap.m_ddStencil.MarkVertexDataDirty();
             }
 
-            // Drawn only when the caller asks; the call in amxwi passes false.
+            // Drawn only when the caller asks; the call in DrawMapLayers passes false.
             if (map.m_mouseOverItem == region && map.m_mouseOverHighLight != 0 && drawHighlight)
             {
                 amxwp(regionRect, m_fillBlinkOnMap, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
