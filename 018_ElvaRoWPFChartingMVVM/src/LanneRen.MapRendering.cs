@@ -799,7 +799,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			amxwj(map);
+			DrawMapBackgroundImages(map);
 			DrawMapLayers(map, 0, (map.m_aLayers.Length - 1));
 			RenderHighlightedArea(map);
 		}
@@ -840,7 +840,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_viewXY.m_drawRoundGraphRect = new RectangleRD(m_viewXY.m_drawRoundGraphRect.X - 1f, m_viewXY.m_drawRoundGraphRect.Y - 1f, m_viewXY.m_drawRoundGraphRect.Width, m_viewXY.m_drawRoundGraphRect.Height);
 			DrawGraphBackground();
 			m_viewXY.m_drawRoundGraphRect = quantityArea;
-			amxwj(map);
+			DrawMapBackgroundImages(map);
 			m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRect);
 			DrawMapLayers(map, firstLayerIndex, lastLayerIndex);
 			// Intensity series are drawn into the buffer only in CombinedLayers mode with index

@@ -195,7 +195,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     /// Draws each visible map background image into the screen rectangle spanned by its longitude
     /// and latitude limits.
     /// </summary>
-    private void amxwj(ElvaRo.WPF.ChartingMVVM.Maps.Map map)
+    private void DrawMapBackgroundImages(ElvaRo.WPF.ChartingMVVM.Maps.Map map)
     {
         // Needs both map axes and at least one background.
         if (map == null || map.m_axisX == null || map.m_axisY == null || map.m_listBackground == null || map.m_listBackground.Count < 1)
