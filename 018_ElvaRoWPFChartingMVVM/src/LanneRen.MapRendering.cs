@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						m_fillBlinkOnMap.Color = map.m_colorSimpleHighlight;
 					}
-					this.amxwk(map, map.m_mouseOverLayer, false, map.m_bLayerLineVisible, true, map.m_mouseOverItem as Region);
+					this.DrawMapRegion(map, map.m_mouseOverLayer, false, map.m_bLayerLineVisible, true, map.m_mouseOverItem as Region);
 					return;
 				}
 				if (map.m_mouseOverItem is Line)

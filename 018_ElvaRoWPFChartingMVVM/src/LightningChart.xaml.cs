@@ -10,7 +10,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 {
     /// <summary>
     /// Draws map layers in priority order for the range firstIndex to lastIndex. Region layers go
-    /// through amxwk; other layers go through their line objects.
+    /// through DrawMapRegion; other layers go through their line objects.
     /// </summary>
     private void DrawMapLayers(ElvaRo.WPF.ChartingMVVM.Maps.Map map, int firstIndex, int lastIndex)
     {
@@ -132,14 +132,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             }
 
             ElvaRo.WPF.ChartingMVVM.Maps.MapItem[] array2 = m_viewXY.m_aaDrawMapAreas[num4];
-            // A layer whose first item is a Region is drawn whole through amxwk and never reaches
+            // A layer whose first item is a Region is drawn whole through DrawMapRegion and never reaches
             // the line path below. The highlight is not drawn from here.
             if (array2 != null && array2.Length != 0 && array2[0] is ElvaRo.WPF.ChartingMVVM.Maps.Region)
             {
                 int num6 = array2.Length;
                 for (int n = 0; n < num6; n++)
                 {
-                    amxwk(map, mapLayer, bFill, flag, drawHighlight: false, array2[n] as ElvaRo.WPF.ChartingMVVM.Maps.Region);
+                    DrawMapRegion(map, mapLayer, bFill, flag, drawHighlight: false, array2[n] as ElvaRo.WPF.ChartingMVVM.Maps.Region);
                 }
 
                 continue;
@@ -269,7 +269,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     /// <summary>
     /// Draws one region: the fill or highlight first, then its border lines.
     /// </summary>
-    private void amxwk(ElvaRo.WPF.ChartingMVVM.Maps.Map map, ElvaRo.WPF.ChartingMVVM.Maps.MapLayer layer, bool fillVisible, bool showLine, bool drawHighlight, ElvaRo.WPF.ChartingMVVM.Maps.Region region)
+    private void DrawMapRegion(ElvaRo.WPF.ChartingMVVM.Maps.Map map, ElvaRo.WPF.ChartingMVVM.Maps.MapLayer layer, bool fillVisible, bool showLine, bool drawHighlight, ElvaRo.WPF.ChartingMVVM.Maps.Region region)
     {
         // The fill block also runs for the region under the mouse (map.andth) when the fill is
         // hidden, so the highlight can still be painted.
