@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // shifted and shrunk by one pixel below.
             ElvaRo.RenderingDefinitions.RectangleRD originalMarginBoundary = this.m_viewXY.m_drawRoundGraphRect;
 
-            amxwo();
+            DrawMarginBorder();
 
             if (this.m_viewXY.m_tbMarginBorder.m_Visible == true)
             {

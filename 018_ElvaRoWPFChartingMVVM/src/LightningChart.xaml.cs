@@ -603,7 +603,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     /// <summary>
     /// Draws a one-pixel margin border around analx.
     /// </summary>
-    private void amxwo()
+    private void DrawMarginBorder()
     {
         if (m_viewXY.m_tbMarginBorder == null || !m_viewXY.m_tbMarginBorder.anglw())
         {
