@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::ElvaRo.RenderingDefinitions.BlendOption.Zero);
       }
 
-      this.amxrw();
+      this.DrawFrameBox();
 
       System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> tjw;
       this.amxrz(out tjw);

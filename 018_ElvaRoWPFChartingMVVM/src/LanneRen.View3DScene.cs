@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		#region Draw Walls
 
-		private void amxrw()
+		private void DrawFrameBox()
 		{
 			m_view3D?.amxrw();
 		}
