@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       if (this.m_view3D.m_orientationArrowsOptions.m_bArrowVisible)
       {
-        this.amxrj();
+        this.DrawOrientationArrows();
       }
 
       rd.SetViewPort(chartRectRD);
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       o3D.FireMarginChangeEvent();
     }
 
-    private void amxrj()
+    private void DrawOrientationArrows()
     {
       var rd = this.m_rd;
 
