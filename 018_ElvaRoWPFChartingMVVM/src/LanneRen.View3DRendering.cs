@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       if (this._featureNumbers[10] > 0)
       {
-        this.amxrk();
+        this.DrawZoomBox3D();
       }
 
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
     }
 
-    private void amxrk()
+    private void DrawZoomBox3D()
     {
       // No highlight when anbmg is 0.
       if (this.m_view3D == null || this.m_view3D.m_eZoomBoxStyle == 0)
