@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
 
-      this.amxrx(false);
+      this.DrawWalls(false);
 
       if (this.m_bClipDrawingOnAxesRange)
       {
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         this.DrawPolygons3D();
       }
 
-      // Clipping is switched off here, so the second amxrx pass and the highlights are drawn
+      // Clipping is switched off here, so the second DrawWalls pass and the highlights are drawn
       // outside the axis box as well.
       if (this.m_bClipDrawingOnAxesRange)
       {
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       }
 
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
-      this.amxrx(true);
+      this.DrawWalls(true);
 
       if (this._featureNumbers[10] > 0)
       {

@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_view3D?.amxrw();
 		}
 
-		private void amxrx(bool bBehindSeries)
+		private void DrawWalls(bool bBehindSeries)
 		{
 			if (m_view3D.m_listWalls == null || m_view3D.m_listWalls.Count < 1)
 				return;
