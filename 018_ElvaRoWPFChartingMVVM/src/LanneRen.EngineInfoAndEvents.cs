@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_listSeriesTitlesForView3D.DisposeAllAndClear();
             m_view3D.CalcCameraProjectionScaling();
             m_rd.SetClipRect(RectangleRD.Empty);
-            amxry(m_rectOrigViewPortForView3D);
+            DrawAnnotations3D(m_rectOrigViewPortForView3D);
             m_view3D.CalcCameraProjectionScaling();
             // Entry 10 of the feature numbers gates this step; zero or a negative value skips it.
             if (_featureNumbers[10] > 0)

@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		#region Draw Dimensions
 
-		private void amxry(RectangleRD rdViewportRect)
+		private void DrawAnnotations3D(RectangleRD rdViewportRect)
 		{
 			List<Annotation3DBase> listAnnotations = new List<Annotation3DBase>();
 			// Only the two known views have annotations. Any other current view logs a warning and

@@ -368,7 +368,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       this.m_rd.SetMargins(this.m_viewPie3D.m_iMarginLeft, this.m_viewPie3D.m_iMarginTop, this.m_viewPie3D.m_iMarginRight, this.m_viewPie3D.m_iMarginBottom);
       this.m_viewPie3D?.SetSubNodeOwners(this);
       ElvaRo.RenderingDefinitions.RectangleRD rectangleRd2 = this.m_viewPie3D.m_rectfMarginArea;
-      // The rectangle returned when switching to the pie viewport is handed to amxry after the
+      // The rectangle returned when switching to the pie viewport is handed to DrawAnnotations3D after the
       // slices are drawn.
       rectangleRd1 = this.m_rd.SetViewPort(rectangleRd2);
       this.m_rd.SetClipRect(rectangleRd2);
@@ -379,7 +379,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       this.RenderPieSlices();
       this.m_rd.InitializeXYDraw();
       this.m_viewPie3D.DrawMarginEdge();
-      this.amxry(rectangleRd1);
+      this.DrawAnnotations3D(rectangleRd1);
       this.m_rd.InitializeXYDraw();
       this.RenderPieLegendBox(viewportClipRect);
       this.m_viewPie3D.FireMarginChangeEvent();
