@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       this.DrawFrameBox();
 
       System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> tjw;
-      this.amxrz(out tjw);
+      this.DrawAxes3D(out tjw);
 
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);

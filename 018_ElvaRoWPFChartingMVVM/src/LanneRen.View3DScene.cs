@@ -537,7 +537,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// The returned list is grouped by kind across all axes: every major grid first, then minor
         /// grids and guides, then minor and major ticks.
         /// </summary>
-        private void amxrz(out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxes)
+        private void DrawAxes3D(out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxes)
         {
             m_rd.DisableLights();
             m_rd.SetTransform(TransformState.View, m_activeView3D.m_camera.matView);
