@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Resets only the four int fields of analn and its anarx. The points, axes and anary keep
         /// their values, unlike luxvr.anasa, which clears all of them.
         /// </summary>
-        private void anarp()
+        private void ResetZoomingState()
         {
             analn.amzjq = analn.anars = analn.amzjr = analn.anart = 0;
             analn.anarx = luxvq.amwmd;

@@ -163,26 +163,26 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 case RectangleZoomMode.AboutXYZoomOrigin:
                     if (analn.amysn == null || analn.anarw == null)
                     {
-                        anarp();
+                        ResetZoomingState();
                         return;
                     }
                     break;
                 case RectangleZoomMode.Horizontal:
                     if (analn.amysn == null)
                     {
-                        anarp();
+                        ResetZoomingState();
                         return;
                     }
                     break;
                 case RectangleZoomMode.Vertical:
                     if (analn.anarw == null)
                     {
-                        anarp();
+                        ResetZoomingState();
                         return;
                     }
                     break;
                 default:
-                    anarp();
+                    ResetZoomingState();
                     return;
             }
 
@@ -196,14 +196,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         if (!CalculateStartAndStopCoordinatesDependingOnZoomOrigin(stopX, bRectangleZoomLimitInsideGraph, out minX, out maxX)
                             || !CalculateStartAndStopCoordinatesDependingOnYZoomOrigin(stopY, bRectangleZoomLimitInsideGraph, out minY, out maxY))
                         {
-                            anarp();
+                            ResetZoomingState();
                             return;
                         }
                         break;
                     case RectangleZoomMode.AboutXAxisZoomOrigin:
                         if (!CalculateStartAndStopCoordinatesDependingOnZoomOrigin(stopX, bRectangleZoomLimitInsideGraph, out minX, out maxX))
                         {
-                            anarp();
+                            ResetZoomingState();
                             return;
                         }
                         LimitVerticalZoomRange(bRectangleZoomLimitInsideGraph, ref minY, ref maxY);
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     case RectangleZoomMode.AboutYAxisZoomOrigin:
                         if (!CalculateStartAndStopCoordinatesDependingOnYZoomOrigin(stopY, bRectangleZoomLimitInsideGraph, out minY, out maxY))
                         {
-                            anarp();
+                            ResetZoomingState();
                             return;
                         }
                         if (bRectangleZoomLimitInsideGraph)
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         LimitVerticalZoomRange(bRectangleZoomLimitInsideGraph, ref minY, ref maxY);
                         break;
                     default:
-                        anarp();
+                        ResetZoomingState();
                         return;
                 }
             }
