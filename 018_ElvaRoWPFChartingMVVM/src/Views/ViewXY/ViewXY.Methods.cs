@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// <summary>
         /// Forwards the flag to the data cursor and does nothing when there is no cursor.
         /// </summary>
-        private void anaqh(bool value)
+        private void UpdateDataCursorTracking(bool value)
         {
             if (m_dataCursor != null)
             {
