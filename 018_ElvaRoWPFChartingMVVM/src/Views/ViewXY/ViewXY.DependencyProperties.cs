@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 "IntensityGridSeries",
                 typeof(IntensityGridSeriesCollection),
                 typeof(ViewXY),
-                new PropertyMetadata(null, new PropertyChangedCallback(anaqz)));
+                new PropertyMetadata(null, new PropertyChangedCallback(OnIntensityGridSeriesChanged)));
         #endregion
         #region IntensityMeshSeriesProperty
         public static readonly DependencyProperty IntensityMeshSeriesProperty =

@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
         }
 
-        private static void anaqz(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnIntensityGridSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ViewXY view = d as ViewXY;
             IntensityGridSeriesCollection newCollection = e.NewValue as IntensityGridSeriesCollection;
