@@ -513,7 +513,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     "IntensityMeshSeries",
                     typeof(IntensityMeshSeriesCollection),
                     typeof(ViewXY),
-                    new PropertyMetadata(null, new PropertyChangedCallback(anara)));
+                    new PropertyMetadata(null, new PropertyChangedCallback(OnIntensityMeshSeriesChanged)));
         #endregion
 
         #region HighLowSeriesProperty

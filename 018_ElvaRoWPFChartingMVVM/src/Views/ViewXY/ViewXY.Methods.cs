@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
         }
 
-        private static void anara(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnIntensityMeshSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ViewXY view = d as ViewXY;
             IntensityMeshSeriesCollection newCollection = e.NewValue as IntensityMeshSeriesCollection;
