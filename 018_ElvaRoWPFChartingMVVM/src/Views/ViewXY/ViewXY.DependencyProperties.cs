@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 "Maps",
                 typeof(Map),
                 typeof(ViewXY),
-                new PropertyMetadata(null, new PropertyChangedCallback(anarj)));
+                new PropertyMetadata(null, new PropertyChangedCallback(OnMapsChanged)));
         #endregion
         #region TitlesAutoPlacementProperty
         public static readonly DependencyProperty TitlesAutoPlacementProperty =

@@ -846,7 +846,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// replacement is created right away. That replacement is built on the axes picked by the
         /// zoom-pan aspect-ratio indices when those exist.
         /// </summary>
-        private static void anarj(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnMapsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ViewXY view = (ViewXY)d;
             Maps.Map newMap = (Maps.Map)e.NewValue;
