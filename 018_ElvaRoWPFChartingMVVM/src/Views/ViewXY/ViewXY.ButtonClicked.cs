@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_prevMousedObject = dragTrgtCursor;
 
 
-            IList<SeriesBaseXY> seriesList = anaps();
+            IList<SeriesBaseXY> seriesList = BuildSeriesDrawOrder();
 
             int markerCount = m_listChartEventMarkers != null ? m_listChartEventMarkers.Count : 0;
             for (int i = markerCount - 1; i >= 0; i--)

@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     m_seriesDragged = null;
                 }
 
-                var listSeriesOver = anaps();
+                var listSeriesOver = BuildSeriesDrawOrder();
 
                 // Y axes come first, so index i below is a Y axis index only while i is below the
                 // Y axis count.

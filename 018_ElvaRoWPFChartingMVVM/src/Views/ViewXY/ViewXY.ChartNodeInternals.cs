@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// come first, then plain series, then the behind items in mirror order. Each list is
 		/// walked from last to first. Stock sticks appear twice, split by m_bBehindLineSeries.
 		/// </summary>
-		private List<SeriesBaseXY> anaps()
+		private List<SeriesBaseXY> BuildSeriesDrawOrder()
 		{
 			List<SeriesBaseXY> behinds = new List<SeriesBaseXY>();
 

@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // The same list of series is used for the event-marker pass and the series pass below.
-            IList<SeriesBaseXY> seriesVisible = this.anaps();
+            IList<SeriesBaseXY> seriesVisible = this.BuildSeriesDrawOrder();
 
             // series event markers
             foreach (SeriesBaseXY seriesBaseXY in seriesVisible)

@@ -886,7 +886,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // Series, Band is a little "special" as it can detect mouse events on it's fill-area as well as only either upper or lower "line", therefore the detect process is kept separate
-            List<SeriesBaseXY> seriesList = anaps();
+            List<SeriesBaseXY> seriesList = BuildSeriesDrawOrder();
             bool bSeriesDeviceMoveDetected = false;
             List<SeriesBaseXY> seriesInactive = new List<SeriesBaseXY>(seriesList.Count);
             Band bandToBeActivated = null;
