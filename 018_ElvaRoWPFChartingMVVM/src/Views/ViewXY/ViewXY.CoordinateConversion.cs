@@ -649,8 +649,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             else
             {
-                // Non-linear axes go through anaph, which also rounds.
-                anaph(points, height - 1, minX, maxX, axisX, axisY, pointsConv, dbXScale, dbYScale, fStartPointXX, startPointY);
+                // Non-linear axes go through ConvertPointsToScreen, which also rounds.
+                ConvertPointsToScreen(points, height - 1, minX, maxX, axisX, axisY, pointsConv, dbXScale, dbYScale, fStartPointXX, startPointY);
             }
         }
 
@@ -709,7 +709,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             else
             {
-                anaph(points, height - 1, minX, maxX, axisX, axisY, pointsConv, dbXScale, dbYScale, startPointX, startPointY, false);
+                ConvertPointsToScreen(points, height - 1, minX, maxX, axisX, axisY, pointsConv, dbXScale, dbYScale, startPointX, startPointY, false);
             }
             return pointsConv;
         }
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// placed by anezd between the axis limits. heightPixels is expected to be the height minus
         /// one.
         /// </summary>
-        private void anaph(PointDouble2D[] points, float heightPixels, double minX, double maxX, AxisX axisX, AxisY axisY, PointFloat[] pointsConv, double xScale, double yScale, float startPointX, float startPointY, bool bRound = true)
+        private void ConvertPointsToScreen(PointDouble2D[] points, float heightPixels, double minX, double maxX, AxisX axisX, AxisY axisY, PointFloat[] pointsConv, double xScale, double yScale, float startPointX, float startPointY, bool bRound = true)
         {
             // Calculate rescaling factors (from data values to pixels)
             float dbXLength = 0.0f;
