@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 // A true result means the data is locked, and the frame is abandoned.
-                if (amxvn())
+                if (UpdateAspectRatioAxisRanges())
                 {
                     DoRenderingJobs_Y_Horizontal_Flush_Resources();
                     return;

@@ -1,6 +1,6 @@
 // Joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.19.cs (first commit): UpdateAspectRatioAxisRanges and
 // DrawMapTileLayers, under the names this flavour's Direct3D frame calls them (LightningChart.12 amxuv, LightningChart.3:
-// `amxvn()` returning whether an axis range changed, `amxvo(bool above)`; declared in no 017/018 piece). They stand in
+// `UpdateAspectRatioAxisRanges()` returning whether an axis range changed, `amxvo(bool above)`; declared in no 017/018 piece). They stand in
 // 016 in the same order, right after MakeClipAreasDrawData/VerifyCoord (here amxvi/amxvj), as the scrambled names do.
 using System;
 using ElvaRo.RenderingDefinitions;
@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
     public sealed partial class LightningChart
     {
-        private bool amxvn()
+        private bool UpdateAspectRatioAxisRanges()
         {
             if (m_viewXY != null && m_viewXY.m_zoomPanOptions != null && m_viewXY.m_zoomPanOptions.m_aspectRatio != null)
             {

@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         {
                                             UpdateMapData();
                                             UpdateMapRenderingData();
-                                            m_viewXY.m_map.m_bRefreshDrawData |= amxvn();
+                                            m_viewXY.m_map.m_bRefreshDrawData |= UpdateAspectRatioAxisRanges();
 
                                             // *** Map fetcher scans the map content: ***
                                             bool bJustStarted = m_viewXY.m_map.CreateTiles(m_iClientSizeW, m_iClientSizeH);

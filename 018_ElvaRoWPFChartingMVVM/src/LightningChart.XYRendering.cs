@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // When data is needed but not available, the pass ends after text updates, with the
             // surface left empty.
-            if (this.amxvn() == true)
+            if (this.UpdateAspectRatioAxisRanges() == true)
             {
                 //Data needed but not available.
                 //Further drawing would cause an exception: not possible to draw anything, surface will be empty.
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (this.m_viewXY.m_map.m_mapType != Maps.Map.MapType.Off)
                         {
-                            this.m_viewXY.m_map.m_bRefreshDrawData |= this.amxvn();
+                            this.m_viewXY.m_map.m_bRefreshDrawData |= this.UpdateAspectRatioAxisRanges();
                             this.m_viewXY.m_map.UpdateBackgroundList();
                             UpdateMapData();
                             UpdateMapRenderingData();
