@@ -1,6 +1,6 @@
 // Joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.19.cs (first commit): UpdateAspectRatioAxisRanges and
 // DrawMapTileLayers, under the names this flavour's Direct3D frame calls them (LightningChart.12 amxuv, LightningChart.3:
-// `UpdateAspectRatioAxisRanges()` returning whether an axis range changed, `amxvo(bool above)`; declared in no 017/018 piece). They stand in
+// `UpdateAspectRatioAxisRanges()` returning whether an axis range changed, `DrawMapTileLayers(bool above)`; declared in no 017/018 piece). They stand in
 // 016 in the same order, right after MakeClipAreasDrawData/VerifyCoord (here amxvi/amxvj), as the scrambled names do.
 using System;
 using ElvaRo.RenderingDefinitions;
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             return false;
         }
 
-        private void amxvo(bool bAbove)
+        private void DrawMapTileLayers(bool bAbove)
         {
             if (m_viewXY != null && m_viewXY.m_map != null && m_viewXY.m_map.m_listTileLayers != null && m_viewXY.m_map.m_listTileLayers.Count > 0)
             {

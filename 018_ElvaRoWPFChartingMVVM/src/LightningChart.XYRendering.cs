@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.m_viewXY.m_map.CreateTiles(m_iClientSizeW, m_iClientSizeH);
 
 
-                        amxvo(false);
+                        DrawMapTileLayers(false);
 
                         if (this.m_viewXY.m_map.m_iRenderIntensitySeriesBeforeLayerIndex < 0)
                         {
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             RenderMapWithSeries(true);
                         }
 
-                        amxvo(true);
+                        DrawMapTileLayers(true);
 
                         amxvp();
                     }
