@@ -160,13 +160,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
         }
-            // amxvp: 016 LightningChart.19 :238 DrawMapPoweredByText (the next member after DrawMapTileLayers, called right after it at
+            // DrawMapPoweredByText: 016 LightningChart.19 :238 DrawMapPoweredByText (the next member after DrawMapTileLayers, called right after it at
         // LightningChart.12's statement as in 016 LanneRen.13 :374), in this flavour's form: the texts, tile attribution
         // (Map.GetTileAttributions) and annotation members are those of its GDI twin WriteLicenseString (LanneRen_Internal, first
         // commit); the annotation is drawn with the Direct3D pass DrawAnnotationXY (016 DrawAnnotation, same arguments). As in 016,
         // the credit annotation is made on the first frame that shows tiles (no part creates it elsewhere); the credit links are
         // collected for amxvq as 016 :268-270 does.
-        private void amxvp()
+        private void DrawMapPoweredByText()
         {
             bool bSatelliteTilesFound = false;
             bool bOSMTilesFound = false;
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
             // amxvq: the credit annotation's click handler ViewXY.2 calls (the member after DrawMapPoweredByText in 016's order);
         // declared in no 017/018 piece. Joined from 016 LightningChart.19 :320 m_annotationMapPowered_MouseClick and :329
-        // OpenDefaultBrowser (m_listMapPoweredLinks: 016 LightningChart.Fields, filled by amxvp).
+        // OpenDefaultBrowser (m_listMapPoweredLinks: 016 LightningChart.Fields, filled by DrawMapPoweredByText).
         internal System.Collections.Generic.List<string> m_listMapPoweredLinks = new System.Collections.Generic.List<string>();
 
         internal void amxvq(object sender, UserInteractiveDeviceEventArgs e)

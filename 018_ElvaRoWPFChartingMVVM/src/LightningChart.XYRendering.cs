@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         DrawMapTileLayers(true);
 
-                        amxvp();
+                        DrawMapPoweredByText();
                     }
                 }
 
