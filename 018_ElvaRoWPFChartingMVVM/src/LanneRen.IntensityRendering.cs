@@ -263,7 +263,7 @@ public partial class LightningChart : IWeakEventListener
                                     // empty mask.
                                     if (isb.m_aClipAreas != null && isb.m_aClipAreas.Count > 0)
                                     {
-                                        DrawData ddClipAreas = amxvi(isb, dFirstVisibleX, dLastVisibleX, graphSegmentTop, graphSegmentHeight);
+                                        DrawData ddClipAreas = MakeClipAreasDrawData(isb, dFirstVisibleX, dLastVisibleX, graphSegmentTop, graphSegmentHeight);
 
                                         if (bStencilBufferEnabled == false)
                                         {

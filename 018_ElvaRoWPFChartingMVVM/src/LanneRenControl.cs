@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (highLowSeries.m_aClipAreas != null)
                     {
                         //Make clip areas draw data...
-                        ddClipArea = this.amxvi(highLowSeries, a_min, a_max, fTop, fHeight);
+                        ddClipArea = this.MakeClipAreasDrawData(highLowSeries, a_min, a_max, fTop, fHeight);
                     }
                     else
                     {
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (highLowSeries.m_aClipAreas != null)
                     {
                         //Make clip areas draw data...
-                        ddClipArea = this.amxvi(highLowSeries, a_min, a_max, fTop, fHeight);
+                        ddClipArea = this.MakeClipAreasDrawData(highLowSeries, a_min, a_max, fTop, fHeight);
                     }
                     else
                     {

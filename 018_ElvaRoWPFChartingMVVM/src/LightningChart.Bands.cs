@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                           DrawData.Dispose(tempGeometry);
 
-                          GeometryRD firstSectionPlotMatrixGeometry = amxvi(oBand, dMin, dMax, segmentTop, segmentHeight);
+                          GeometryRD firstSectionPlotMatrixGeometry = MakeClipAreasDrawData(oBand, dMin, dMax, segmentTop, segmentHeight);
 
                           m_rd.ClearDataFromStencil(firstSectionPlotMatrixGeometry);
 
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                           m_rd.DrawDataAsStencil(tempGeometry);
 
                           DrawData.Dispose(tempGeometry);
-                          GeometryRD plotMatrixGeometry = amxvi(oBand, dMin, dMax, m_viewXY.m_drawRoundGraphRectInside.Top, m_viewXY.m_drawRoundGraphRectInside.Height);
+                          GeometryRD plotMatrixGeometry = MakeClipAreasDrawData(oBand, dMin, dMax, m_viewXY.m_drawRoundGraphRectInside.Top, m_viewXY.m_drawRoundGraphRectInside.Height);
 
                           m_rd.ClearDataFromStencil(plotMatrixGeometry);
 

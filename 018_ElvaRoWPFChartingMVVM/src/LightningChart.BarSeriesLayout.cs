@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The clip area geometry is rebuilt here and disposed again at the end of this
             // iteration. It is built once more in the bar pass, so a pass never reuses the other
             // pass's DrawData.
-            ddClip = amxvi(barSeries, dMin, dMax, dAxisTop, dAxisHeight);
+            ddClip = MakeClipAreasDrawData(barSeries, dMin, dMax, dAxisTop, dAxisHeight);
           }else
             barSeries.muanm = null;
           #endregion
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.ChartingMVVM
           bool hasClipArea = barSeries.m_aClipAreas != null;
           if (hasClipArea)
           {
-            ddClip = amxvi(barSeries, dMin, dMax, dYBarAxisTop, dAxisHeight);
+            ddClip = MakeClipAreasDrawData(barSeries, dMin, dMax, dYBarAxisTop, dAxisHeight);
           }
           else
             barSeries.muanm = null;

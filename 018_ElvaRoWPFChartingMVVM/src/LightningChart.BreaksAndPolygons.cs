@@ -846,12 +846,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         // Joined at method level from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/LanneRen.Methods.cs mtvoc / mtvod (= 016
         // LanneRen.15 MakeClipAreasDrawData / VerifyCoord, with 016 LightningChart.Fields.cs's two clip constants): the
-        // Direct3D twin of CreateClipAreaGeometry above, under the names that this flavour calls (amxvi, amxvj). 017's
+        // Direct3D twin of CreateClipAreaGeometry above, under the names that this flavour calls (MakeClipAreasDrawData, amxvj). 017's
         // names made to fit: m_axisX/m_axisY, m_viewXY.m_drawRoundGraphRect, MakeTriangleDrawData, DrawData.
         private const float MIN_COORDINATE_ON_CLIP = -1000000.0f;
         private const float MAX_COORDINATE_ON_CLIP = 1000000.0f;
 
-        private ElvaRo.RenderingEngine.DrawData amxvi(SeriesBaseXY series, double xMin, double xMax, float yStart, float yEnd)
+        private ElvaRo.RenderingEngine.DrawData MakeClipAreasDrawData(SeriesBaseXY series, double xMin, double xMax, float yStart, float yEnd)
         {
             series.muanx();
             if (series.muanm == null || series.m_axisX == null || series.m_axisY == null)

@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     m_rd.DrawDataAsStencil(m_ddFillChartStencil);
 
                     // remove the outside of the clip area
-                    DrawData ddClipArea = this.amxvi(lineCollections, dXMinimum, dXMaximum, segmentTop, segmentHeight);
+                    DrawData ddClipArea = this.MakeClipAreasDrawData(lineCollections, dXMinimum, dXMaximum, segmentTop, segmentHeight);
                     m_rd.ClearDataFromStencil(ddClipArea);
                     DrawData.Dispose(ddClipArea);
                 }

@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// the line is drawn.
 					m_rd.ClearStencil(m_colorStencilClear, 0);
 					m_rd.DrawDataAsStencil(m_ddFillChartStencil);
-					global::ElvaRo.RenderingEngine.DrawData clip = amxvi(line, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
+					global::ElvaRo.RenderingEngine.DrawData clip = MakeClipAreasDrawData(line, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
 					m_rd.ClearDataFromStencil(clip);
 					global::ElvaRo.RenderingEngine.DrawData.Dispose(clip);
 				}

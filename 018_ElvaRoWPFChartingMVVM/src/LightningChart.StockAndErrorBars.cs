@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         m_rd.ClearStencil(this.m_colorStencilClear, 0);
                         m_rd.DrawDataAsStencil(this.m_ddFillChartStencil);
-                        DrawData transaction = amxvi(stockseries, xMin, xMax, graphics_top, graphics_height);
+                        DrawData transaction = MakeClipAreasDrawData(stockseries, xMin, xMax, graphics_top, graphics_height);
                         m_rd.ClearDataFromStencil(transaction);
                         // The transaction surface is passed to SurfaceDX.amuzh as soon as it has
                         // been handed to amwcp.

@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 m_rd.ClearStencil(m_colorStencilClear, 0);
                                 m_rd.DrawDataAsStencil(m_ddFillChartStencil);
-                                global::ElvaRo.RenderingEngine.DrawData im = amxvi(series, destWidth, destHeight, y, height);
+                                global::ElvaRo.RenderingEngine.DrawData im = MakeClipAreasDrawData(series, destWidth, destHeight, y, height);
                                 m_rd.ClearDataFromStencil(im);
                                 global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref im);
                             }

@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     bool usingOnDeviceRenderingPlatform = currentBarSeries.m_aClipAreas != null;
                     if (usingOnDeviceRenderingPlatform)
                     {
-                        info = amxvi(currentBarSeries, dXMin, dXMax, yGraphTop, yGraphHeight);
+                        info = MakeClipAreasDrawData(currentBarSeries, dXMin, dXMax, yGraphTop, yGraphHeight);
 
                         // Ensure filled triangles for band strip under transform created
                         m_rd.ClearStencil(m_colorStencilClear, 0);
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     bool usingOnDeviceRenderingPlatform = currentBarSeries.m_aClipAreas != null;
                     if (usingOnDeviceRenderingPlatform)
                     {
-                        info = amxvi(currentBarSeries, dXMin, dXMax, yGraphTop, yGraphHeight);
+                        info = MakeClipAreasDrawData(currentBarSeries, dXMin, dXMax, yGraphTop, yGraphHeight);
                     }
                     else
                     {
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // The transform is rebuilt for each deferred label because the one
                             // from the bar pass was already disposed.
-                            info = amxvi(currentBarSeries, dXMin, dXMax, yGraphTop, yGraphHeight);
+                            info = MakeClipAreasDrawData(currentBarSeries, dXMin, dXMax, yGraphTop, yGraphHeight);
 
                             // Ensure filled triangles for band strip under transform created
                             m_rd.ClearStencil(m_colorStencilClear, 0);
