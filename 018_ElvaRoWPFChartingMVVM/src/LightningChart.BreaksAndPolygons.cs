@@ -791,7 +791,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         max = geometry[i];
                     }
 
-                    this.amxvj(ref min, ref max);
+                    this.ClampToClipCoordinates(ref min, ref max);
 
                     // Each X range becomes a full-height band stored as two corners: (min, top)
                     // and (max, bottom).
@@ -826,7 +826,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         max = geometry1[i];
                     }
 
-                    this.amxvj(ref min, ref max);
+                    this.ClampToClipCoordinates(ref min, ref max);
 
                     // Each Y range becomes a full-width band with corners (left, min) and (right,
                     // max).
@@ -846,7 +846,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         // Joined at method level from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/LanneRen.Methods.cs mtvoc / mtvod (= 016
         // LanneRen.15 MakeClipAreasDrawData / VerifyCoord, with 016 LightningChart.Fields.cs's two clip constants): the
-        // Direct3D twin of CreateClipAreaGeometry above, under the names that this flavour calls (MakeClipAreasDrawData, amxvj). 017's
+        // Direct3D twin of CreateClipAreaGeometry above, under the names that this flavour calls (MakeClipAreasDrawData, ClampToClipCoordinates). 017's
         // names made to fit: m_axisX/m_axisY, m_viewXY.m_drawRoundGraphRect, MakeTriangleDrawData, DrawData.
         private const float MIN_COORDINATE_ON_CLIP = -1000000.0f;
         private const float MAX_COORDINATE_ON_CLIP = 1000000.0f;
@@ -941,7 +941,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         end += margin;
                     }
 
-                    amxvj(ref start, ref end);
+                    ClampToClipCoordinates(ref start, ref end);
                     if (end > start)
                     {
                         points[pointIndex].X = start;
@@ -985,7 +985,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         end = yCoords[k] + margin;
                     }
 
-                    amxvj(ref start, ref end);
+                    ClampToClipCoordinates(ref start, ref end);
                     if (end > start)
                     {
                         points[pointIndex].X = graphLeft;
@@ -1014,7 +1014,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             return null;
         }
 
-        private void amxvj(ref float first, ref float second)
+        private void ClampToClipCoordinates(ref float first, ref float second)
         {
             if (first < MIN_COORDINATE_ON_CLIP)
             {
