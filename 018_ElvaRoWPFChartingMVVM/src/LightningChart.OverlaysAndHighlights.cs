@@ -166,14 +166,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Go into data recovery mode.
             if (m_deviceState == LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer)
             {
-                // Once in amygi mode, no further amyfh callback is queued. A repeated call only
+                // Once in amygi mode, no further StartDeviceRecreationTimer callback is queued. A repeated call only
                 // redoes the engine and state steps above.
                 return;
             }
 
-            // BeginInvoke returns without waiting, so amyfh runs later on the control's
+            // BeginInvoke returns without waiting, so StartDeviceRecreationTimer runs later on the control's
             // dispatcher, not inside this call.
-            base.Dispatcher.BeginInvoke(new Action(amyfh), Array.Empty<object>());
+            base.Dispatcher.BeginInvoke(new Action(StartDeviceRecreationTimer), Array.Empty<object>());
             m_deviceState = LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer;
         }
 
