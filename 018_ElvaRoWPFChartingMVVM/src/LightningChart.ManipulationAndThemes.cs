@@ -292,14 +292,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// A DPI change is delegated to amxit, which may set handled. A display change sets amxbm
+        /// A DPI change is delegated to HandleWMDPIChangedEvent, which may set handled. A display change sets amxbm
         /// and calls amxqt. The hook always returns zero.
         /// </summary>
         private nint WndProcHook(nint hwnd, int msg, nint wParam, nint lParam, ref bool handled)
         {
             if (msg == WM_DPICHANGED)
             {
-                amxit(hwnd, wParam, lParam, ref handled);
+                HandleWMDPIChangedEvent(hwnd, wParam, lParam, ref handled);
             }
             else if (msg == WM_DISPLAYCHANGE)
             {

@@ -1,4 +1,4 @@
-// amxit: the WM_DPICHANGED handler that WndProcHook (LightningChart.34) calls; declared in no 017/018 piece (017 LightningChart.32's hook
+// HandleWMDPIChangedEvent: the WM_DPICHANGED handler that WndProcHook (LightningChart.34) calls; declared in no 017/018 piece (017 LightningChart.32's hook
 // calls it CheckHandleNewDPI, declared nowhere either). Joined from 016 LanneRen.cs :19 HandleWMDPIChangedEvent with this flavour's names:
 // 016 UpdateDPI = amxku, m_fDPIXCoeff = amxbu (the factor amxku writes), FreeAllDrawData = ReleaseAssets, UpdatePixelOffset =
 // applyPixelAlignmentOffset, RequestRenderingWpf = requestUpdate (LanneRen.9, same body; LightningChart.34 calls it on WM_DISPLAYCHANGE
@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             return value & 0xFFFF;
         }
 
-        private unsafe void amxit(IntPtr hWnd, IntPtr wParam, IntPtr lParam, ref bool handled)
+        private unsafe void HandleWMDPIChangedEvent(IntPtr hWnd, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
             float oldDpi = amxbu;
             float oldMonitorDpi = m_fDPIFromMonitor;
