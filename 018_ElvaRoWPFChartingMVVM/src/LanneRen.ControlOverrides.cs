@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/LanneRen.30.cs InitializeWndProcHook (no piece of this flavour holds
         // it; OnChartLoaded calls it, and it is what installs the chart's window hook, LightningChart.34 WndProcHook).
-        private void amyfe()
+        private void InitializeWndProcHook()
         {
             // Without a window handle no hook can be installed yet; the method returns and can be
             // called again later.
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 this.requestUpdate();
                 return;
             }
-            this.amyfe();
+            this.InitializeWndProcHook();
             if (this.m_rd == null
                 || this.m_deviceState == LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer)
             {
