@@ -1387,14 +1387,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return false;
 		}
 
-        // Joined from 016 LanneRen.14.cs CalculateAutomaticMarginsForViewXY under its callers' name (LightningChart.12 amxuz, the
+        // Joined from 016 LanneRen.14.cs CalculateAutomaticMarginsForViewXY under its callers' name (LightningChart.12 CalculateAutomaticMarginsForViewXY, the
         // GDI path in LanneRen.28); declared in no file of this flavour. It calls UpdateAxesLayoutAndMargins (= 016 StoreAndUpdateViewXYMarginsFromAxes).
         /// <summary>
         /// Recomputes axis draw data and graph segment information when the number of visible axes
         /// or any view margin changed since the previous values. A further pass runs when
         /// m_bUpdateAutomaticMargins is set, either by earlier code or by the steps below.
         /// </summary>
-        private void amxuz(int iVisibleXAxisPrevCount, int iVisibleYAxisPrevCount, int iMarginL, int iMarginR, int iMarginT, int iMarginB, YAxesLayout yAxesLayout)
+        private void CalculateAutomaticMarginsForViewXY(int iVisibleXAxisPrevCount, int iVisibleYAxisPrevCount, int iMarginL, int iMarginR, int iMarginT, int iMarginB, YAxesLayout yAxesLayout)
         {
 	        // Margins are derived from the axes before the comparison, so the check is made
 	        // against the freshly computed values.

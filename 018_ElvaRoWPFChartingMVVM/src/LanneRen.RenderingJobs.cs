@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
 
-                amxuz(m_iVisibleXAxisCount, m_iVisibleYAxisCount, marginLeft, marginRight, marginTop, marginBottom, yAxesLayout);
+                CalculateAutomaticMarginsForViewXY(m_iVisibleXAxisCount, m_iVisibleYAxisCount, marginLeft, marginRight, marginTop, marginBottom, yAxesLayout);
 
                 m_bUpdateAutomaticMargins = true;
                 // Offscreen targets are translated by the render offset and keep their content.

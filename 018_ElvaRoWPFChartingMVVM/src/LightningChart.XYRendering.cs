@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             //Perform auto-adjust-margins if needed, This uses the number of axes and Y-axes layout to
             //determine how margins are added when they don't fit with current autoadjusted margins and gaps.
-            this.amxuz(iAllSeriesCount_Holder, iVisibleSeriesCount_Holder, il, ir, it, ib, yAxesLayout);
+            this.CalculateAutomaticMarginsForViewXY(iAllSeriesCount_Holder, iVisibleSeriesCount_Holder, il, ir, it, ib, yAxesLayout);
 
             //Clear rebuild flag as layout segmentation and axis margins are in their place.
             if (this.m_viewXY.m_listYAxes != null)
