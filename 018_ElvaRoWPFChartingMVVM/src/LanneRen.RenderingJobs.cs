@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     else
                     {
                         renderIntensitySeriesBefore = false;
-                        amyaw(true);
+                        DrawMapsGDI(true);
                     }
                     WriteMapTiles(true);
                     WriteLicenseString();

@@ -2,7 +2,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
 public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable, System.Windows.Markup.IComponentConnector
 {
-	private void amyaw(bool renderOption)
+	private void DrawMapsGDI(bool renderOption)
 	{
 		if (m_viewXY == null)
 		{
