@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (featureNumbers[8] > 0)
                 {
                     DrawSeriesTitles();
-                    amyax();
+                    DrawAutoPlacedLabelsGDI();
                 }
 
                 // The annotation pass runs per axis, with the same one-part or two-part split as

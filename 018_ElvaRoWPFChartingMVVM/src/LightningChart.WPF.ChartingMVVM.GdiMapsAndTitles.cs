@@ -170,7 +170,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 		}
 	}
 
-	private void amyax()
+	private void DrawAutoPlacedLabelsGDI()
 	{
 		if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && m_viewXY.m_autoLabelLocator.m_listItems.Count > 0)
 		{
