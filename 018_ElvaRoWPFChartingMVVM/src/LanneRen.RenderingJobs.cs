@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // arguments as during layout, and then updated.
                     m_legendBoxLayoutCalculator.CalculateLayout(m_viewXY, amxcp, m_iClientSizeW, m_iClientSizeH, 5, amxbu);
                     DrawLegendBoxes();
-                    amyay(m_viewXY);
+                    DrawChartTitleGDI(m_viewXY);
                 }
 
                 if (m_license.Status == 1)

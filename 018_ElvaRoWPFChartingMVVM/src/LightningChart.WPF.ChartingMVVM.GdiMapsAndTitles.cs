@@ -188,7 +188,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 		}
 	}
 
-	private void amyay(Views.ViewBase view)
+	private void DrawChartTitleGDI(Views.ViewBase view)
 	{
 		if (m_title != null && m_title.m_bVisible)
 		{
