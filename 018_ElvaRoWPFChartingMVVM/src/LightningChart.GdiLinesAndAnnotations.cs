@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				}
 				if (annotation.m_textStyle.m_bVisible) {
 					bool clipped = amybw(annotation, clipGeometry);
-					amybx(annotation, textLocation, textOrigin);
+					DrawAnnotationTextGDI(annotation, textLocation, textOrigin);
 					if (clipped) {
 						m_rdGDI.RestoreClipRect();
 					}

@@ -2,7 +2,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
     public sealed partial class LightningChart:System.Windows.Controls.ContentControl
     {
-        private void amybx(ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationXY annotation, ElvaRo.RenderingDefinitions.PointFloat location, ElvaRo.RenderingDefinitions.PointFloat alignment)
+        private void DrawAnnotationTextGDI(ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationXY annotation, ElvaRo.RenderingDefinitions.PointFloat location, ElvaRo.RenderingDefinitions.PointFloat alignment)
         {
             // Truncating to whole pixels keeps rows and the one-pixel outline offsets on the pixel
             // grid.
