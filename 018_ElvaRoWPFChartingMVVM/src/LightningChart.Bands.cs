@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                          amyby(oBand, rectClip);
+                          DrawBandTitleGDI(oBand, rectClip);
                         }
                       }
                       else
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                          amyby(oBand, rectClip);
+                          DrawBandTitleGDI(oBand, rectClip);
                         }
                       }
                       else

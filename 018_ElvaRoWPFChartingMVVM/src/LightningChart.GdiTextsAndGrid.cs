@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        private void amyby(ElvaRo.WPF.ChartingMVVM.SeriesXY.Band band, ElvaRo.RenderingDefinitions.RectangleRD bounds)
+        private void DrawBandTitleGDI(ElvaRo.WPF.ChartingMVVM.SeriesXY.Band band, ElvaRo.RenderingDefinitions.RectangleRD bounds)
         {
             int x = 0;
             int y = 0;
