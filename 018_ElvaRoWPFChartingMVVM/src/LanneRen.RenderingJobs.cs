@@ -943,7 +943,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // pass has already drawn it.
             if (gridRenderedSeparately == false)
             {
-                amybz(xAxis, part, partCount, minimum, maximum, axisIndex, data);
+                DrawXMajorGridGDI(xAxis, part, partCount, minimum, maximum, axisIndex, data);
                 m_rdGDI.SetClipRect(area);
             }
 

@@ -59,13 +59,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     for (int iBreak = 0; iBreak < axisX.m_drawingSettings.ListVisibleRangePage0.Count; iBreak++)
                     {
                         axisX.mudcr = iBreak;
-                        amybz(axisX, 0, 1, axisX.m_drawingSettings.ListVisibleRangePage0[iBreak].Minimum, axisX.m_drawingSettings.ListVisibleRangePage0[iBreak].Maximum, iXIndex, axisX.m_drawingSettings.ListVisibleRangePage0[iBreak]);
+                        DrawXMajorGridGDI(axisX, 0, 1, axisX.m_drawingSettings.ListVisibleRangePage0[iBreak].Minimum, axisX.m_drawingSettings.ListVisibleRangePage0[iBreak].Maximum, iXIndex, axisX.m_drawingSettings.ListVisibleRangePage0[iBreak]);
                     }
                 }
                 else
                 {
                     axisX.mudcr = 0;
-                    amybz(axisX, 0, 1, axisX.m_dMinimum, axisX.m_dMaximum, iXIndex, null);
+                    DrawXMajorGridGDI(axisX, 0, 1, axisX.m_dMinimum, axisX.m_dMaximum, iXIndex, null);
                 }
 
                 // The window is set back to Empty only when a segment window was set; otherwise

@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rdGDI.SetClipRect(savedClip);
         }
 
-        private void amybz(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis, int xStart, int xEnd, double minValue, double maxValue, int axisIndex, tasqq renderContext)
+        private void DrawXMajorGridGDI(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis, int xStart, int xEnd, double minValue, double maxValue, int axisIndex, tasqq renderContext)
         {
             // No grid, or an invisible one, means nothing is drawn and no lists are allocated.
             if (axis.m_majorGrid == null || !axis.m_majorGrid.m_bVisible)
