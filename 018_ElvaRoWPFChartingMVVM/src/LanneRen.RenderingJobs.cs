@@ -968,7 +968,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 Draw2DPolygons(xAxis, SeriesDrawingOrderFilter.Behind, minimum, maximum, part, area);
                 DrawBands(false, xAxis, SeriesDrawingOrderFilter.Behind, minimum, maximum,
                                                part, area, rangeIndex);
-                amybr(xAxis, SeriesDrawingOrderFilter.Behind, part, area);
+                DrawConstantLinesGDI(xAxis, SeriesDrawingOrderFilter.Behind, part, area);
                 Draw2DLineCollections(xAxis, minimum, maximum, part, area, true, samearea);
 
                 // Secondary margins are drawn only when partCount is not 2, so never for a
@@ -1013,7 +1013,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 DoRenderingJobs_Series_Basic_Render(xAxis, minimum, maximum, part, partCount, true);
                 DrawStockSeriesGDI(xAxis, minimum, maximum, part, startValue, partCount, false);
                 Draw2DLineCollections(xAxis, minimum, maximum, part, area, false, samearea);
-                amybr(xAxis, SeriesDrawingOrderFilter.OnFront, part, area);
+                DrawConstantLinesGDI(xAxis, SeriesDrawingOrderFilter.OnFront, part, area);
                 // Same columns as the area but the full chart height, so axis values and series
                 // rulers outside the plot's vertical span are not cut.
                 RectangleRD fullHeightArea = new RectangleRD(area.X, 0f, area.Width, (float)m_iClientSizeH);

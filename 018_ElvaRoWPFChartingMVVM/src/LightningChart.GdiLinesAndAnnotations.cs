@@ -7,7 +7,7 @@ using tasni = ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter;
 
 namespace ElvaRo.WPF.ChartingMVVM {
 	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector {
-		private void amybr(Axes.AxisX xAxis, tasni layer, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphArea) {
+		private void DrawConstantLinesGDI(Axes.AxisX xAxis, tasni layer, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphArea) {
 			// Nothing to draw when the list is null or empty.
 			if (m_viewXY.m_listConstantLineSeries == null || m_viewXY.m_listConstantLineSeries.Count < 1) {
 				return;
