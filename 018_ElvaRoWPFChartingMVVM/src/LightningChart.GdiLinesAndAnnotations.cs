@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				if (annotation.m_ddGDIArrowEndTip != null) {
 					m_rdGDI.DrawPrimitives(annotation.m_ddGDIArrowEndTip);
 				}
-				amybv(annotation.m_ddGDIFillStencil, clipGeometry);
+				ReleaseAnnotationClipGDI(annotation.m_ddGDIFillStencil, clipGeometry);
 			}
 			m_rdGDI.SetClipRect(clipRect);
 			// With scale-break clipping on, fill, border and text are drawn only when anfxe is
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					ElvaRo.RenderingDefinitions.ColorRD.Transparent);
 				m_rdGDI.RestoreClipRect();}
 		}
-		private void amybv(global::ElvaRo.RenderingEngine.DrawData shapeGeometry, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
+		private void ReleaseAnnotationClipGDI(global::ElvaRo.RenderingEngine.DrawData shapeGeometry, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (shapeGeometry != null || clipGeometry != null){
 				m_rdGDI.RestoreClipRect();
 			}
