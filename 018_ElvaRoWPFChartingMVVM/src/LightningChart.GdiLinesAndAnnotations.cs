@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					m_rdGDI.ExcludeRegion(clipGeometry);
 					m_rdGDI.ApplyClipPaths();
 				} else {
-					amybw(annotation, clipGeometry);
+					BeginAnnotationClipGDI(annotation, clipGeometry);
 				}
 				m_rdGDI.DrawPrimitives(annotation.m_ddGDIArrowLineDrawData);
 				if (annotation.m_ddGDIArrowBeginTip != null) {
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					}
 				}
 				if (annotation.m_textStyle.m_bVisible) {
-					bool clipped = amybw(annotation, clipGeometry);
+					bool clipped = BeginAnnotationClipGDI(annotation, clipGeometry);
 					DrawAnnotationTextGDI(annotation, textLocation, textOrigin);
 					if (clipped) {
 						m_rdGDI.RestoreClipRect();
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// Returns true only when it opened the amwbi/amwbj block. The caller then calls amwbl
 		/// exactly once.
 		/// </summary>
-		private bool amybw(Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
+		private bool BeginAnnotationClipGDI(Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (clipGeometry != null){
 				m_rdGDI.ResetClipPaths(m_colorStencilClear);
 				if (annotation.m_bLimitInsideGraphMargins) {
