@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (licenseToUse == ElvaRo.Common.InternalEnums.Destination.Print)
                             {
-                                amxkw();
+                                SaveViewMarginsForPrint();
                                 amxkv();
                             }
 
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             finally
                             {
-                                // amxkx is called only on the license kind for which amxkw and
+                                // amxkx is called only on the license kind for which SaveViewMarginsForPrint and
                                 // amxkv were called above. The GDI trigger is cleared whether or
                                 // not amyaf threw.
                                 if (licenseToUse == ElvaRo.Common.InternalEnums.Destination.Print)
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // path below. amxca records that m_reGDI was prepared in this pass.
                             if (licenseToUse == ElvaRo.Common.InternalEnums.Destination.Print)
                             {
-                                amxkw();
+                                SaveViewMarginsForPrint();
                                 amxkv();
                             }
                             // m_reGDI is created once. Later passes only update its fileName and

@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			NotifySizeChanged();
 		}
 
-		private void amxkw()
+		private void SaveViewMarginsForPrint()
 		{
 			// The four margins are kept as X, Y, Width and Height, because amxkx runs while the
 			// client size is still the print size.
