@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (licenseToUse == ElvaRo.Common.InternalEnums.Destination.Print)
                             {
                                 SaveViewMarginsForPrint();
-                                amxkv();
+                                UsePrintRectAsClientSize();
                             }
 
                             // amxhf is rebuilt only when the license kind or amwzu changes;
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             finally
                             {
                                 // amxkx is called only on the license kind for which SaveViewMarginsForPrint and
-                                // amxkv were called above. The GDI trigger is cleared whether or
+                                // UsePrintRectAsClientSize were called above. The GDI trigger is cleared whether or
                                 // not amyaf threw.
                                 if (licenseToUse == ElvaRo.Common.InternalEnums.Destination.Print)
                                 {
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (licenseToUse == ElvaRo.Common.InternalEnums.Destination.Print)
                             {
                                 SaveViewMarginsForPrint();
-                                amxkv();
+                                UsePrintRectAsClientSize();
                             }
                             // m_reGDI is created once. Later passes only update its fileName and
                             // its license kind.

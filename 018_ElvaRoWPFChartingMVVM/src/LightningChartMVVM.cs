@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_bIsDPIAwarenessHasChanged = true;
 		}
 
-		private void amxkv()
+		private void UsePrintRectAsClientSize()
 		{
 			m_iClientSizeW = (int)m_rectForVectorPrint.Width;
 			m_iClientSizeH = (int)m_rectForVectorPrint.Height;
