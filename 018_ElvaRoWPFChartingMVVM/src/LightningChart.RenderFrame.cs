@@ -285,12 +285,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             finally
                             {
-                                // amxkx is called only on the license kind for which SaveViewMarginsForPrint and
+                                // RestoreAfterPrint is called only on the license kind for which SaveViewMarginsForPrint and
                                 // UsePrintRectAsClientSize were called above. The GDI trigger is cleared whether or
                                 // not amyaf threw.
                                 if (licenseToUse == ElvaRo.Common.InternalEnums.Destination.Print)
                                 {
-                                    amxkx();
+                                    RestoreAfterPrint();
                                 }
                                 m_bTriggerGDIRender = false;
                                 if (m_bCaptureImage && amxdm != null) amxdm.Invoke();

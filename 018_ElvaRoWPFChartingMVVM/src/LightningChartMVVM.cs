@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			m_iClientSizeW = (int)m_rectForVectorPrint.Width;
 			m_iClientSizeH = (int)m_rectForVectorPrint.Height;
-			// amwzb/amwzc take the new size too, so the size-change check in amxkx sees no change
+			// amwzb/amwzc take the new size too, so the size-change check in RestoreAfterPrint sees no change
 			// right after this call.
 			m_iResizeWidth = m_iClientSizeW;
 			m_iResizeHeight = m_iClientSizeH;
@@ -43,12 +43,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private void SaveViewMarginsForPrint()
 		{
-			// The four margins are kept as X, Y, Width and Height, because amxkx runs while the
+			// The four margins are kept as X, Y, Width and Height, because RestoreAfterPrint runs while the
 			// client size is still the print size.
 			m_formPadding = new RectangleRD(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_viewXY.m_iMarginRight, m_viewXY.m_iMarginBottom);
 		}
 
-		private void amxkx()
+		private void RestoreAfterPrint()
 		{
 			// This is OR-ed in, so a pending amwyd is never cleared here. It turns true when the
 			// size differs from the last recorded size, and then the record is updated.

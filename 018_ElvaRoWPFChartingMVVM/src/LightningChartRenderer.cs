@@ -961,7 +961,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (m_reGDI.destination == ElvaRo.Common.InternalEnums.Destination.Print)
                         {
-                            amxkx();
+                            RestoreAfterPrint();
                         }
                         m_reGDI.destination = ElvaRo.Common.InternalEnums.Destination.Form;
                     }
