@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            amxla( legendBoxXY );
+            PositionLegendBoxInGraph( legendBoxXY );
             int left = legendBoxXY.m_layoutResult.m_iX;
             int top = legendBoxXY.m_layoutResult.m_iY;
             // The stored offset is applied only when amzco is false and an offset exists.

@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( !legendBoxXY.m_bVisible ) return;
 
 			// Calculate LegendBoxXY rectangle...
-			amxla( legendBoxXY );
+			PositionLegendBoxInGraph( legendBoxXY );
 
 			int legendBoxX = legendBoxXY.m_layoutResult.m_iX;
 			int legendBoxY = legendBoxXY.m_layoutResult.m_iY;

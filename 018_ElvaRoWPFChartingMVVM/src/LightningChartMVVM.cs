@@ -513,7 +513,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		private void amxla(LegendBoxXY legendBox)
+		private void PositionLegendBoxInGraph(LegendBoxXY legendBox)
 		{
 			// Only the Graph* positions from GraphTopLeft to GraphBottomRight are handled, relying
 			// on the enum order.
