@@ -542,15 +542,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					legendBox.m_layoutResult.m_iX = m_viewXY.m_iMarginLeft + 1;
 				}
-				amxlb(legendBox, segments, autoSpace, segmentIndex, layout);
+				PlaceLegendBoxAtSegmentTop(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphTopCenter:
 				legendBox.m_layoutResult.m_iX = (int)(m_viewXY.m_drawRoundGraphRectInside.X + m_viewXY.m_drawRoundGraphRectInside.Width / 2f - legendBox.m_layoutResult.Width / 2);
-				amxlb(legendBox, segments, autoSpace, segmentIndex, layout);
+				PlaceLegendBoxAtSegmentTop(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphTopRight:
 				legendBox.m_layoutResult.m_iX = (int)(m_viewXY.m_drawRoundGraphRectInside.Right - legendBox.m_layoutResult.Width);
-				amxlb(legendBox, segments, autoSpace, segmentIndex, layout);
+				PlaceLegendBoxAtSegmentTop(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphLeftMarginCenter:
 				// The box is centred on the segment's vertical middle. For example, top 100,
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		private void amxlb(LegendBoxXY legendBox, GraphSegmentInfo segments, bool autoSpace, int segmentIndex, YAxesLayout layout)
+		private void PlaceLegendBoxAtSegmentTop(LegendBoxXY legendBox, GraphSegmentInfo segments, bool autoSpace, int segmentIndex, YAxesLayout layout)
 		{
 			legendBox.m_layoutResult.m_iY = (int)segments.SegmentTops[segmentIndex];
 			if (autoSpace)
