@@ -566,15 +566,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					legendBox.m_layoutResult.m_iX = m_viewXY.m_iMarginLeft + 1;
 				}
-				amxlc(legendBox, segments, autoSpace, segmentIndex, layout);
+				PlaceLegendBoxAtSegmentBottom(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphBottomCenter:
 				legendBox.m_layoutResult.m_iX = (int)(m_viewXY.m_drawRoundGraphRectInside.X + m_viewXY.m_drawRoundGraphRectInside.Width / 2f - legendBox.m_layoutResult.Width / 2);
-				amxlc(legendBox, segments, autoSpace, segmentIndex, layout);
+				PlaceLegendBoxAtSegmentBottom(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphBottomRight:
 				legendBox.m_layoutResult.m_iX = (int)(m_viewXY.m_drawRoundGraphRectInside.Right - legendBox.m_layoutResult.Width);
-				amxlc(legendBox, segments, autoSpace, segmentIndex, layout);
+				PlaceLegendBoxAtSegmentBottom(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			}
 		}
@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		private void amxlc(LegendBoxXY legendBox, GraphSegmentInfo segments, bool autoSpace, int segmentIndex, YAxesLayout layout)
+		private void PlaceLegendBoxAtSegmentBottom(LegendBoxXY legendBox, GraphSegmentInfo segments, bool autoSpace, int segmentIndex, YAxesLayout layout)
 		{
 			legendBox.m_layoutResult.m_iY = (int)segments.SegmentBottoms[segmentIndex];
 			if (autoSpace)
