@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RenderImageLayers(ImageLayerRenderingOrder.BeforeAxisGrid);
 
             // Becomes false only when the map asks for the series to be drawn before a given
-            // layer. Then amxwl runs per X axis below instead of amxwd.
+            // layer. Then DrawMapLabelsOfAxis runs per X axis below instead of amxwd.
             bool groupRendered = true;
 
             {//Create the possible float resolution data to be lated floored to get screen locations.
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (groupRendered == false && 0 < this._featureNumbers[9])
                             {
-                                amxwl(x);
+                                DrawMapLabelsOfAxis(x);
                             }
                         }
                     }

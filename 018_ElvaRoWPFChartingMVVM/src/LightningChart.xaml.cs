@@ -463,7 +463,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
     }
 
-    private void amxwl(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX)
+    private void DrawMapLabelsOfAxis(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX)
     {
         ElvaRo.WPF.ChartingMVVM.Maps.Map m_map = m_viewXY.m_map;
         // Labels are drawn only for the X axis the map is bound to. The map type and optimisation
