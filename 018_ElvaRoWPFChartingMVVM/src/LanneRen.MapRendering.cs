@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// -1.
 			if ((map.m_drawOptimization == Map.RenderingOptimization.CombinedLayers && map.m_iRenderIntensitySeriesBeforeLayerIndex == -1))
 			{
-				amxwm(map);
+				DrawMapObjectsAndLabels(map);
 			}
 			// Queued drawing is flushed before switching targets so it lands in the buffer.
 			m_rd.EnableAntiAlias(false);

@@ -471,14 +471,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // other than -1.
         if (m_map != null && ((m_map.m_mapType != 0 && m_map.m_drawOptimization == 0) || m_map.m_iRenderIntensitySeriesBeforeLayerIndex != -1) && m_map.m_axisX == axisX)
         {
-            amxwm(m_map);
+            DrawMapObjectsAndLabels(m_map);
         }
     }
 
     /// <summary>
     /// Draws the amxfs objects, then the map labels, optionally dropping the overlapping ones.
     /// </summary>
-    private void amxwm(ElvaRo.WPF.ChartingMVVM.Maps.Map map)
+    private void DrawMapObjectsAndLabels(ElvaRo.WPF.ChartingMVVM.Maps.Map map)
     {
         // amxfs objects are drawn without smoothing. Smoothing is switched back on only if it was
         // on before.
