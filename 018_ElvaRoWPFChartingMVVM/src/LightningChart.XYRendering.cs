@@ -293,9 +293,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_viewXY.m_drawRoundGraphRectInside.Width = this.m_viewXY.m_drawRoundGraphRect.Width;
             this.m_viewXY.m_drawRoundGraphRectInside.Height = this.m_viewXY.m_drawRoundGraphRect.Height;
 
-            amxwn();
+            DrawGraphFill();
 
-            // Captured after amxwn and put back at the end of the drawing block, because analx is
+            // Captured after DrawGraphFill and put back at the end of the drawing block, because analx is
             // shifted and shrunk by one pixel below.
             ElvaRo.RenderingDefinitions.RectangleRD originalMarginBoundary = this.m_viewXY.m_drawRoundGraphRect;
 

@@ -588,7 +588,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         m_rd.EnableAntiAlias(false);
     }
 
-    private void amxwn()
+    private void DrawGraphFill()
     {
         if (m_viewXY != null)
         {
