@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // the icon height. Example: iconWidth 20 gives 14 pixels, from iconX + 3
                         // to iconX + 17. The iconRect passed last is the one returned through
                         // AltLegendBoxXY_CalcIntersectedRect.
-                        amxwp(new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + 3), (float)checkBoxY, (float)(iconWidth - 6), (float)checkBoxSize), barSeries.m_fillLegendIcon, true, iconRect);
+                        FillRectangleClipped(new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + 3), (float)checkBoxY, (float)(iconWidth - 6), (float)checkBoxSize), barSeries.m_fillLegendIcon, true, iconRect);
                         if (m_viewXY.BarViewOptions.Orientation == BarsOrientation.Vertical)
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD iconRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
                     if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref iconRect, false))
                     {
-                        amxwp(new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + 3), (float)checkBoxY, (float)(iconWidth - 6), (float)checkBoxSize), band.m_fillLegendIcon, true, iconRect);
+                        FillRectangleClipped(new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + 3), (float)checkBoxY, (float)(iconWidth - 6), (float)checkBoxSize), band.m_fillLegendIcon, true, iconRect);
                     }
                 }
                 else if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries)
@@ -372,13 +372,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // and spans three quarters of it. Example: iconHeight 12 gives a top
                             // at iconCenterY - 5 and a height of 9. The up fill goes on the left
                             // and the down fill on the right.
-                            amxwp(new ElvaRo.RenderingDefinitions.RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 3 - 1), (float)bodyWidth, (float)(3 * iconHeight / 4)), stockSeries.m_fillLegendIconUp, true, iconRect);
+                            FillRectangleClipped(new ElvaRo.RenderingDefinitions.RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 3 - 1), (float)bodyWidth, (float)(3 * iconHeight / 4)), stockSeries.m_fillLegendIconUp, true, iconRect);
                             stickRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + iconWidth - iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1), (float)(checkBoxY - 2), (float)stockSeries.m_iStickWidth, (float)(iconHeight - 1));
                             if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref stickRect, false))
                             {
                                 m_rd.DrawRect(stickRect, stockSeries.m_colorStickDown);
                             }
-                            amxwp(new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + iconWidth / 2), (float)(iconCenterY - iconHeight / 3 - 1), (float)bodyWidth, (float)(3 * iconHeight / 4)), stockSeries.m_fillLegendIconDown, true, iconRect);
+                            FillRectangleClipped(new ElvaRo.RenderingDefinitions.RectangleRD((float)(iconX + iconWidth / 2), (float)(iconCenterY - iconHeight / 3 - 1), (float)bodyWidth, (float)(3 * iconHeight / 4)), stockSeries.m_fillLegendIconDown, true, iconRect);
                         }
                         else
                         {

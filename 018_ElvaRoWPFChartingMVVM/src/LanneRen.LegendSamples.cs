@@ -27,13 +27,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 					RectangleRD bandRect = new RectangleRD(rect.X, bandY, rect.Width, bandHeight);
 					fill.m_color = ColorSpectrumArray[i + 1];
 					fill.m_colorGradient = ColorSpectrumArray[i];
-					amxwp(bandRect, fill, true, clipRect);
+					FillRectangleClipped(bandRect, fill, true, clipRect);
 					bandY += bandHeight;
 				}
 			}
 			else
 			{
-				amxwp(rect, fill, true, clipRect);
+				FillRectangleClipped(rect, fill, true, clipRect);
 			}
 		}
 
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				RectangleRD lineClipRect = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
 				if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref lineClipRect, false))
 				{
-					amxwp(stepRect, fill, true, lineClipRect);
+					FillRectangleClipped(stepRect, fill, true, lineClipRect);
 				}
 			}
 			// Labels sit below the scale, twice the border width away from it.
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					RectangleRD stepLineClipRect = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
 					if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref stepLineClipRect, false))
 					{
-						amxwp(stepRect, fill, true, stepLineClipRect);
+						FillRectangleClipped(stepRect, fill, true, stepLineClipRect);
 					}
 				}
 				posX += stepWidth + lineWidth;
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				RectangleRD lastLineClipRect = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
 				if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref lastLineClipRect, false))
 				{
-					amxwp(stepRect, fill, true, lastLineClipRect);
+					FillRectangleClipped(stepRect, fill, true, lastLineClipRect);
 				}
 			}
 			if (steps[count - 1].m_bShowLegendLabel)

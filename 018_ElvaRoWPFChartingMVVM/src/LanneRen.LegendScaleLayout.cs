@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         fill.m_enumStyle = RectFillStyle.ColorOnly;
         ElvaRo.RenderingDefinitions.RectangleRD separatorClip = new ElvaRo.RenderingDefinitions.RectangleRD(segmentRect.X, segmentRect.Y, segmentRect.Width, segmentRect.Height);
         if (AltLegendBoxXY_CalcIntersectedRect(legend, ref separatorClip, false)) {
-          amxwp(segmentRect, fill, true, separatorClip);
+          FillRectangleClipped(segmentRect, fill, true, separatorClip);
         }
         if (topToBottom) {
           offsetY += separatorHeight;
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           fill.m_enumGradientFillType = GradientFill.Solid;
           ElvaRo.RenderingDefinitions.RectangleRD stepSeparatorClip = new ElvaRo.RenderingDefinitions.RectangleRD(segmentRect.X, segmentRect.Y, segmentRect.Width, segmentRect.Height);
           if (AltLegendBoxXY_CalcIntersectedRect(legend, ref stepSeparatorClip, false)) {
-            amxwp(segmentRect, fill, true, stepSeparatorClip);
+            FillRectangleClipped(segmentRect, fill, true, stepSeparatorClip);
           }
         }
         posY = top + offsetY;
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         fill.m_enumGradientFillType = GradientFill.Solid;
         ElvaRo.RenderingDefinitions.RectangleRD lastSeparatorClip = new ElvaRo.RenderingDefinitions.RectangleRD(segmentRect.X, segmentRect.Y, segmentRect.Width, segmentRect.Height);
         if (AltLegendBoxXY_CalcIntersectedRect(legend, ref lastSeparatorClip, false)) {
-          amxwp(segmentRect, fill, true, lastSeparatorClip);
+          FillRectangleClipped(segmentRect, fill, true, lastSeparatorClip);
         }
       }
       if ((object)(fill) != null) {
@@ -532,11 +532,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
           RectangleRD segment = new RectangleRD(x, rect.Y, segmentWidth, rect.Height);
           fill.m_color = ColorSpectrumArray[index];
           fill.m_colorGradient = ColorSpectrumArray[index + 1];
-          amxwp(segment, fill, true, clip);
+          FillRectangleClipped(segment, fill, true, clip);
           x += segmentWidth;
         }
       } else {
-        amxwp(rect, fill, true, clip);
+        FillRectangleClipped(rect, fill, true, clip);
       }
     }
   }

@@ -519,11 +519,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // XOR selects the fill. It is m_fillReverse when exactly one of axis reversal and
                 // bLess is true, and m_fill when both or neither are.
                 if (series.m_axisY.m_bReversed ^ bLess) {
-                    amxwp(rect, series.m_fillReverse, false,//visRangeChanged
+                    FillRectangleClipped(rect, series.m_fillReverse, false,//visRangeChanged
                           this.m_viewXY.m_drawRoundGraphRectInside);
                 }
                 else {
-                    amxwp(rect, series.m_fill, false,//visRangeChanged
+                    FillRectangleClipped(rect, series.m_fill, false,//visRangeChanged
                           this.m_viewXY.m_drawRoundGraphRectInside);
                 }
 
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     tmpliteFillOverride.m_enumStyle = RectFillStyle.ColorOnly;
                     tmpliteFillOverride.m_enumGradientFillType = GradientFill.Solid;
 
-                    amxwp(this.m_viewXY.m_drawRoundGraphRect, tmpliteFillOverride, false,//visRangeChanged
+                    FillRectangleClipped(this.m_viewXY.m_drawRoundGraphRect, tmpliteFillOverride, false,//visRangeChanged
                           RectangleRD.Empty);
 
                     tmpliteFillOverride.Dispose();
@@ -581,11 +581,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD rect = new RectangleRD((float)iLeft, (float)iTop, (int)(iRight - iLeft), (int)(iBottom - iTop));
 
                 if (series.m_axisY.m_bReversed ^ bLess) {
-                    amxwp(rect, series.m_fillReverse, false,//visRangeChanged
+                    FillRectangleClipped(rect, series.m_fillReverse, false,//visRangeChanged
                           this.m_viewXY.m_drawRoundGraphRectInside);
                 }
                 else {
-                    amxwp(rect, series.m_fill, false,//visRangeChanged
+                    FillRectangleClipped(rect, series.m_fill, false,//visRangeChanged
                           this.m_viewXY.m_drawRoundGraphRectInside);
                 }
             }
@@ -596,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 tmpliteFillOverride.m_enumStyle = RectFillStyle.ColorOnly;
                 tmpliteFillOverride.m_enumGradientFillType = GradientFill.Solid;
 
-                amxwp(this.m_viewXY.m_drawRoundGraphRect, tmpliteFillOverride, false,//visRangeChanged
+                FillRectangleClipped(this.m_viewXY.m_drawRoundGraphRect, tmpliteFillOverride, false,//visRangeChanged
                       this.m_viewXY.m_drawRoundGraphRectInside);
 
                 tmpliteFillOverride.Dispose();

@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // to 800.
                 var boundsForBackgroundFill = new RectangleRD(-1f, -1f, (float)(m_iClientSizeW + 1), (float)(m_iClientSizeH + 1));
 
-                amxwp(boundsForBackgroundFill, m_fillBackground, false, RectangleRD.Empty);
+                FillRectangleClipped(boundsForBackgroundFill, m_fillBackground, false, RectangleRD.Empty);
             }
         }
 

@@ -122,10 +122,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 		                    RectangleRD drawingRect = new RectangleRD( (float)(int)sectorItem.muasy.X, (float)(int)sectorItem.muasy.Y, (float)(int)sectorItem.muasy.Width, (float)(int)sectorItem.muasy.Height );
                             // The highlight overlay is painted over the normal fill inside the
                             // same stencil.
-                            amxwp( sectorItem.muasy, sectorItem.m_fill, false, drawingRect );
+                            FillRectangleClipped( sectorItem.muasy, sectorItem.m_fill, false, drawingRect );
                             if ( sectorItem.IsHighlighted() )
                             {
-                                amxwp( sectorItem.muasy, m_fillBlinkOnPolarSector, false, drawingRect );
+                                FillRectangleClipped( sectorItem.muasy, m_fillBlinkOnPolarSector, false, drawingRect );
                             }
 		                    m_rd.DisableStencil();
 		                }
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (options.m_zoomRectFill.m_enumStyle != RectFillStyle.None)
                     {
-                        amxwp(viewRound.anabb, options.m_zoomRectFill, false, RectangleRD.Empty);
+                        FillRectangleClipped(viewRound.anabb, options.m_zoomRectFill, false, RectangleRD.Empty);
                     }
                     m_rd.DrawWithDrawData(viewRound.anabd);
                 }
@@ -760,7 +760,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (options.m_zoomOutRectFill.m_enumStyle != RectFillStyle.None)
                     {
-                        amxwp(viewRound.anabc, options.m_zoomOutRectFill,
+                        FillRectangleClipped(viewRound.anabc, options.m_zoomOutRectFill,
                                         false, RectangleRD.Empty);
                     }
                     m_rd.DrawWithDrawData(viewRound.anabd);
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 (float)(graphCenter.Y - graphDiameter / 2),
                                                 (float)graphDiameter,
                                                 (float)graphDiameter);
-            amxwp(rec, viewBase.m_fillGraph, false, viewBase.m_rectfMarginArea);
+            FillRectangleClipped(rec, viewBase.m_fillGraph, false, viewBase.m_rectfMarginArea);
             if (clipGraphCircle)
             {
                 m_rd.DisableStencil();

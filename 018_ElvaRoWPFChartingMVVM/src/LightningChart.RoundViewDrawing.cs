@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// The fill is inset 3 px on each side. With iconX 10 and iconWidth 20 it
 						// covers x 13 to 27, 14 wide. Y comes from the fitted rectangle, truncated
 						// to whole pixels.
-						amxwp(new RectangleRD((float)(iconX + 3), (float)(int)rectanglePointIcon.Y, (float)(iconWidth - 6), (float)iconHeight), sector.m_fillLegendIcon, true, rectanglePointIcon);
+						FillRectangleClipped(new RectangleRD((float)(iconX + 3), (float)(int)rectanglePointIcon.Y, (float)(iconWidth - 6), (float)iconHeight), sector.m_fillLegendIcon, true, rectanglePointIcon);
 					}
 				}
 			}

@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (this.m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != RectFillStyle.None)
                         {
-                            amxwp(this.m_viewXY.anabb, this.m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, this.m_viewXY.m_drawRoundGraphRect);
+                            FillRectangleClipped(this.m_viewXY.anabb, this.m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, this.m_viewXY.m_drawRoundGraphRect);
                         }
 
                         this.m_rd.DrawWithDrawData(this.m_viewXY.anabd);
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != RectFillStyle.None)
                         {
-                            amxwp(this.m_viewXY.anabc, this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, this.m_viewXY.m_drawRoundGraphRect);
+                            FillRectangleClipped(this.m_viewXY.anabc, this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, this.m_viewXY.m_drawRoundGraphRect);
                         }
 
                         this.m_rd.DrawWithDrawData(this.m_viewXY.anabd);

@@ -333,7 +333,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                         region.m_fillArea.m_ddStencil.MarkVertexDataDirty();
                     }
 
-                    amxwp(regionRect, region.m_fillArea, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                    FillRectangleClipped(regionRect, region.m_fillArea, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                 }
                 else if (regionLayer.m_drawStyleRegion == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Options)
                 {
@@ -347,7 +347,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                         fill.m_ddStencil.MarkVertexDataDirty();
                     }
 
-                    amxwp(regionRect, fill, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                    FillRectangleClipped(regionRect, fill, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                 }
             }
             else
@@ -371,7 +371,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             // Drawn only when the caller asks; the call in DrawMapLayers passes false.
             if (map.m_mouseOverItem == region && map.m_mouseOverHighLight != 0 && drawHighlight)
             {
-                amxwp(regionRect, m_fillBlinkOnMap, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                FillRectangleClipped(regionRect, m_fillBlinkOnMap, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
             }
 
             // This restore happens before the border step, so the highlight colour read further
@@ -595,7 +595,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             if (m_viewXY.m_fillGraph != null && m_viewXY.m_fillGraph.m_enumStyle != 0)
             {
                 // The fill covers analx but is clipped to analy.
-                amxwp(new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRect.X, m_viewXY.m_drawRoundGraphRect.Y, m_viewXY.m_drawRoundGraphRect.Width, m_viewXY.m_drawRoundGraphRect.Height), m_viewXY.m_fillGraph, clip: true, m_viewXY.m_drawRoundGraphRectInside);
+                FillRectangleClipped(new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRect.X, m_viewXY.m_drawRoundGraphRect.Y, m_viewXY.m_drawRoundGraphRect.Width, m_viewXY.m_drawRoundGraphRect.Height), m_viewXY.m_fillGraph, clip: true, m_viewXY.m_drawRoundGraphRectInside);
             }
         }
     }
@@ -636,7 +636,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     /// <summary>
     /// Fills rect with fill, optionally clipped to clipRect; bitmap styles also draw the image.
     /// </summary>
-    private void amxwp(ElvaRo.RenderingDefinitions.RectangleRD rect, ElvaRo.WPF.ChartingMVVM.Fill fill, bool clip, ElvaRo.RenderingDefinitions.RectangleRD clipRect)
+    private void FillRectangleClipped(ElvaRo.RenderingDefinitions.RectangleRD rect, ElvaRo.WPF.ChartingMVVM.Fill fill, bool clip, ElvaRo.RenderingDefinitions.RectangleRD clipRect)
     {
         if (m_rd == null || fill == null)
         {

@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // end lies at or before the plot's left edge.
                 if (0f < gapRect.Width)
                 {
-                    this.amxwp(gapRect, scaleBreak.m_fill, true, rect);
+                    this.FillRectangleClipped(gapRect, scaleBreak.m_fill, true, rect);
                 }
             }
             else
