@@ -1036,7 +1036,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Draws a stock series only when it is visible, has ancya not zero and belongs to the
 		/// given X axis.
 		/// </summary>
-		private void amxyf( StockSeries series, int dataIndex, AxisX axisX, double xMin, double xMax, double position, int pageCount )
+		private void BuildStockSeriesDrawData( StockSeries series, int dataIndex, AxisX axisX, double xMin, double xMax, double position, int pageCount )
 		{
 			if ( !series.muant( m_viewXY ) )
 			{

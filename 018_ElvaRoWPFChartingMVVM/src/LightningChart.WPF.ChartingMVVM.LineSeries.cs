@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (count == 0) return;
             for (int i = 0; i < count; i++)
             {
-                amxyf(seriesList[i], segmentIndex, axisX, destWidth, destHeight, offset, graphIndex);
+                BuildStockSeriesDrawData(seriesList[i], segmentIndex, axisX, destWidth, destHeight, offset, graphIndex);
             }
         }
 
