@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Checkboxes are drawn only when the legend box shows them.
             if (legendBox.m_bShowCheckboxes)
             {
-                amydb(series, checkboxX, checkboxY, gap, legendBox);
+                DrawSeriesVisibilityCheckbox(series, checkboxX, checkboxY, gap, legendBox);
             }
         }
 
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
             }
-            amydb(series, checkboxX, checkboxY, gap, legendBox);
+            DrawSeriesVisibilityCheckbox(series, checkboxX, checkboxY, gap, legendBox);
         }
 
         // paletted mode

@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// anbaz.amzza gets the square even when AltLegendBoxXY_CalcIntersectedRect stops the drawing. Series that are neither
         /// 3D nor XY store nothing and are drawn unchecked.
         /// </summary>
-        private void amydb(object series, int x, int y, int height, LegendBoxBase legendBox)
+        private void DrawSeriesVisibilityCheckbox(object series, int x, int y, int height, LegendBoxBase legendBox)
         {
             if (legendBox.m_bShowCheckboxes)
             {
