@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         // Body: 016's DrawSeriesTitles (LightningChart.20.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRenMVVM.Uncalled.cs.
-        private void amxws()
+        private void DrawSeriesAndLineTitles()
         {
 			float num;
 			float num2;

@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 this.m_rd.SetClipRect(rect);
                 if (this._featureNumbers[8] > 0)
                 {
-                    amxws();
+                    DrawSeriesAndLineTitles();
 
                     UpdateSeriesTitleAutoPlacement(anyScrollModeSet);
                 }
