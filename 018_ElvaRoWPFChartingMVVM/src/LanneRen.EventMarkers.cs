@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			m_rd.EnableAntiAlias(false);
 
-			amxkz();
+			AlignMarginLegendBoxes();
 
 			// Every index is passed, hidden boxes included.
 			for (int iIndex = 0; iIndex < m_viewXY.m_listLegendBoxes.Count; ++iIndex)

@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 			}
 			RectangleRD savedGraphRect = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.X, m_viewXY.m_drawRoundGraphRectInside.Y, m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Height);
-			amxkz();
+			AlignMarginLegendBoxes();
 			for (int index = 0; index < m_viewXY.m_listLegendBoxes.Count; index++)
 			{
 				DrawLegendBoxGDI(index);

@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		private void amxkz()
+		private void AlignMarginLegendBoxes()
 		{
 			// Left extents start at 0. rightStart starts at int.MaxValue so the first right box
 			// lowers it.
