@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rd.DrawWithDrawData(axis.m_triggering.m_oBmp_GridX_Major);
         }
 
-        private void amxxi()
+        private void DrawXAxes()
         {
             m_rd.EnableAntiAlias(true);
             m_rd.EnableAntiAlias(false);

@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     DrawYAxes(false, true);  //AxisY Rings
                 }
 
-                amxxi();
+                DrawXAxes();
 
                 DrawYAxes(true, false);  //AxisY Rings
 
