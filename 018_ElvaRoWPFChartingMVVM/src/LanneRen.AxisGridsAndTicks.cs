@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rd.EnableAntiAlias(true);
             m_rd.EnableAntiAlias(false);
 
-            fnDrawAxisX(
+            DrawXAxis(
                 axis,
                 subWindowIndex,
                 subWindowCount,
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> lst1 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-                        fnDrawAxisX(
+                        DrawXAxis(
                             xAxis,
                             0,
                             m,
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> lst = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
                             m_rd.SetClipRect(xAxis.mudcp);
-                            fnDrawAxisX(
+                            DrawXAxis(
                                 xAxis,
                                 0,
                                 m,
@@ -904,7 +904,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             xAxis.mudcs = 0;
 
                             m_rd.SetClipRect(xAxis.mudcq);
-                            fnDrawAxisX(
+                            DrawXAxis(
                                 xAxis,
                                 1,
                                 m,
@@ -978,7 +978,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // The strip index is stored on the axis before each strip is rendered
                             // with its own value range.
                             xAxis.mudcr = j;
-                            fnDrawAxisX(
+                            DrawXAxis(
                                 xAxis,
                                 0, 1,
                                 position,
@@ -1014,7 +1014,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        fnDrawAxisX(
+                        DrawXAxis(
                             xAxis,
                             0, 1,
                             position,

@@ -1,7 +1,7 @@
 // DrawAxisX: the GDI pass of one X axis that DrawGraphics (LanneRen.29.cs, first commit) calls five times and no
 // part of this flavour declares. Joined at method level from 016_ElvaRo/src/WPF/ChartingMVVM/LightningChart.37.cs
 // DrawXAxisGDI (same 17 parameters and call shape; 016 LanneRen.26 DrawXAxesGDI is DrawGraphics' twin), made to this
-// flavour: 016 names mapped to the members that 018's D3D twin fnDrawAxisX (LanneRen.21, 016's DrawXAxis) uses at
+// flavour: 016 names mapped to the members that 018's D3D twin DrawXAxis (LanneRen.21, 016's DrawXAxis) uses at
 // the same statements, 016's RenderDeviceGDIPlus calls to this flavour's GdiRenderer.
 using System;
 using System.Collections.Generic;

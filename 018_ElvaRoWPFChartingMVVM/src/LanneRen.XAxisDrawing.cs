@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		// Body: 016's DrawXAxis (same parameters, same call shape), made to this flavour; the first-commit
 		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.21.Uncalled.cs.
-		private void fnDrawAxisX(
+		private void DrawXAxis(
 			AxisX xAxis, int iPrintMode, int iLayoutCount, float fAxisYPosition,
 			float fAxisThicknessInPixels, int iLayoutIndex,
 			double dMin, double dMax, bool bAllowHighlight,

@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelItems = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             // Only grid lines are wanted here. The tick and label lists are filled to satisfy the
             // call and are not used afterwards.
-            fnDrawAxisX(axis, xStart, xEnd, m_viewXY.m_iMarginTop, m_viewXY.m_drawRoundGraphRect.Height, 0, minValue, maxValue, false, false, false, true, false, ref gridItems, ref tickItems, ref labelItems, renderContext);
+            DrawXAxis(axis, xStart, xEnd, m_viewXY.m_iMarginTop, m_viewXY.m_drawRoundGraphRect.Height, 0, minValue, maxValue, false, false, false, true, false, ref gridItems, ref tickItems, ref labelItems, renderContext);
         }
     }
 }

@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		[NonSerialized]
 		internal int mudcs = -1;
 
-		internal ColorRD m_colorGrid; // 016 AxisX: colour of the grid-strip rectangles fnDrawAxisX draws
+		internal ColorRD m_colorGrid; // 016 AxisX: colour of the grid-strip rectangles DrawXAxis draws
 		internal System.Windows.Input.Cursor m_cursorNibScaleDrag; // set by Construct; declared nowhere for AxisX (015 AxisX :26 declares it the same way)
 
 		[NonSerialized]
