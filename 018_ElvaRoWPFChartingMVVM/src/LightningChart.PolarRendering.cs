@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    Impl_DrawComponents_LegendBoxRound(m_viewPolar.m_legendBox, listSeriesEtc[iItemIndex], listItems[iBoxesAlreadyUsed].m_strText, seriesTitleColor, layout.ItemTextStyle, interim10, interim11, legend.m_iLegendBoxCheckBoxSize, squareSize, squareOffsetX,
+                                    DrawRoundLegendEntry(m_viewPolar.m_legendBox, listSeriesEtc[iItemIndex], listItems[iBoxesAlreadyUsed].m_strText, seriesTitleColor, layout.ItemTextStyle, interim10, interim11, legend.m_iLegendBoxCheckBoxSize, squareSize, squareOffsetX,
                                         legend.m_iIconSizeWidth, legend.m_iIconSizeHeight, interim8, interim9, legend.m_bShowCheckboxes,
                                         ref header);
                                 }
@@ -712,7 +712,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    Impl_DrawComponents_LegendBoxRound(m_viewPolar.m_legendBox, listSeriesEtc[iItemIndex], listItems[iBoxesAlreadyUsed].m_strText, seriesTitleColor, layout.ItemTextStyle, interim14, interim15, legend.m_iLegendBoxCheckBoxSize,
+                                    DrawRoundLegendEntry(m_viewPolar.m_legendBox, listSeriesEtc[iItemIndex], listItems[iBoxesAlreadyUsed].m_strText, seriesTitleColor, layout.ItemTextStyle, interim14, interim15, legend.m_iLegendBoxCheckBoxSize,
                                         squareSize, squareOffsetX, legend.m_iIconSizeWidth, legend.m_iIconSizeHeight, interim12, interim13,
                                         legend.m_bShowCheckboxes, ref header);
                                 }

@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
 	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt
 	{
-		private void Impl_DrawComponents_LegendBoxRound(LegendBoxBase p_legendBox, object o, string strTitleText, ColorRD backColor, SharedFont font, int checkBoxX, int checkBoxY, int checkBoxSize, int iconX, int iconCenterY, int iconWidth, int iconHeight, int textX, int textY, bool bBorder, ref List<BatchTextDrawItem> localItemLinkColl)
+		private void DrawRoundLegendEntry(LegendBoxBase p_legendBox, object o, string strTitleText, ColorRD backColor, SharedFont font, int checkBoxX, int checkBoxY, int checkBoxSize, int iconX, int iconCenterY, int iconWidth, int iconHeight, int textX, int textY, bool bBorder, ref List<BatchTextDrawItem> localItemLinkColl)
 		{
 			// Only round views have round legend entries. Other views return without drawing
 			// anything.

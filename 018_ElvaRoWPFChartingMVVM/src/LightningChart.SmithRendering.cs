@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     out rectLocationYInPixelCoordinates, out rectLocationX,
                                     out rectLocationY, out markLocationX, out markLocationY, out fsizeX,
                                     out fsizeY, ref intPnt);
-                                Impl_DrawComponents_LegendBoxRound(m_viewSmith.m_legendBox, listEntrySeries[nCurrentSeries],
+                                DrawRoundLegendEntry(m_viewSmith.m_legendBox, listEntrySeries[nCurrentSeries],
                                     listEntries[iLegendEntryIndex].m_strText, cTextColor, context.m_textStyle,
                                     rectLocationX, rectLocationY, lb.m_iLegendBoxCheckBoxSize, markLocationX, markLocationY,
                                     lb.m_iIconSizeWidth, lb.m_iIconSizeHeight, rectLocationXInPixelCoordinates,
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     out rectLocationY, out markLocationX, out markLocationY, out fsizeX,
                                     out fsizeY, ref intPnt);
 
-                                Impl_DrawComponents_LegendBoxRound(m_viewSmith.m_legendBox, listEntrySeries[nCurrentSeries],
+                                DrawRoundLegendEntry(m_viewSmith.m_legendBox, listEntrySeries[nCurrentSeries],
                                     listEntries[iLegendEntryIndex].m_strText, cTextColor, context.m_textStyle,
                                     rectLocationX, rectLocationY, lb.m_iLegendBoxCheckBoxSize, markLocationX, markLocationY,
                                     lb.m_iIconSizeWidth, lb.m_iIconSizeHeight, rectLocationXInPixelCoordinates,
