@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (ann.Visible && ann.m_axisPolar != null)
                 {
-                    Impl_DrawAnno(ann, ref vertexBuffers);
+                    DrawRoundViewAnnotation(ann, ref vertexBuffers);
                 }
             }
 

@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_rd.DrawRotatedStringBatch(localItemLinkColl, false);
 		}
 
-		private void Impl_DrawAnno(AnnotationBase anno, ref List<BatchTextDrawItem> localItemLinkColl)
+		private void DrawRoundViewAnnotation(AnnotationBase anno, ref List<BatchTextDrawItem> localItemLinkColl)
 		{
 			if (!anno.Visible)
 				return;

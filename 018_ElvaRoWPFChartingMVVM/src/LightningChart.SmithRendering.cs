@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     annotation.SetSubNodeOwners(m_viewSmith);
                 // Annotations with no axis are not drawn.
                 if (annotation.Visible && annotation.m_axisPolar != null)
-                    Impl_DrawAnno(annotation, ref arrayTexts);
+                    DrawRoundViewAnnotation(annotation, ref arrayTexts);
             }
             // All annotation texts are drawn in a single call without antialiasing.
             m_rd.DrawRotatedStringBatch(arrayTexts, false);
