@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         // (LightningChart.cs) over its delegate field amxdm, raised when a frame is drawn.
         internal delegate void TransformChangedEvent();
         private TransformChangedEvent amxdm;
-        // Smith frame's available diameter (LightningChart.10 Impl_SetImgTime writes it); declared nowhere, 016's chart
+        // Smith frame's available diameter (LightningChart.10 StoreSmithDiameter writes it); declared nowhere, 016's chart
         // declares it as LanneRen.12 m_dSmithAvailableDiameter (written at the same step, read by no 016 code either).
         internal double amxfl;
         // Polar frame's available diameter (LanneRen.15 UpdateLastSumPieWidth writes the view's diameter); declared nowhere,

@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				LegendBoxLayoutContext circleMeasureBuffer1 = m_viewSmith.DrawImgBuffers(amxbu, amxcp);
 
 				m_rd.SetMargins(m_viewSmith.m_iMarginLeft, m_viewSmith.m_iMarginTop, m_viewSmith.m_iMarginRight, m_viewSmith.m_iMarginBottom);
-				Impl_SetImgTime();
+				StoreSmithDiameter();
 
 				// The original rectangle is saved here and restored after the series, grid and
 				// image layers, which may change it.
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		private void Impl_SetImgTime()
+		private void StoreSmithDiameter()
 		{
 			amxfl = m_viewSmith.mtyiu;
 		}
