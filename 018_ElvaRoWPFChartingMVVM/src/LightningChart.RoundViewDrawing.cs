@@ -367,10 +367,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				RectangleRD circleTemp = m_viewSmith.mtyjz();
 				RenderRoundGraphArea(m_viewSmith);
 				// --- Grid Draw ---
-				Implim_DrawGridRound(true);
+				DrawSmithGrid(true);
 				renderSmithSeries();
 				renderSmithAxis();
-				Implim_DrawGridRound(false);
+				DrawSmithGrid(false);
 				RenderZoom(m_viewSmith);
 				Impl_DrawImg();
 				renderSmithEventMarkers();
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			amxfl = m_viewSmith.mtyiu;
 		}
 
-		private void Implim_DrawGridRound(bool bBehindSeries)
+		private void DrawSmithGrid(bool bBehindSeries)
 		{
 			AxisSmith axis = m_viewSmith.Axis;
 			if (!axis.m_bVisible)
