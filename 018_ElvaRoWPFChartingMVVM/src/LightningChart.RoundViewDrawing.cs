@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				renderSmithAxis();
 				DrawSmithGrid(false);
 				RenderZoom(m_viewSmith);
-				Impl_DrawImg();
+				DrawSmithAxis();
 				renderSmithEventMarkers();
 				m_viewSmith.mtyjz(circleTemp);
 				// For Smith datacursor:
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			polyLine.Dispose();
 		}
 
-		private void Impl_DrawImg()
+		private void DrawSmithAxis()
 		{
 			ViewSmith viewSmith = m_viewSmith;
 
