@@ -901,7 +901,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (series.m_title.m_bVisible & bDrawStar)
                         {
                             series.m_title?.SetSubNodeOwners(series);
-                            DrawColour_LegendBoxRound_m_dcolColourDraw(ampAxis, series);
+                            DrawSeriesTitleAtLastPoint(ampAxis, series);
                         }
 
                         //return colors.

@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		private void DrawColour_LegendBoxRound_m_dcolColourDraw(AxisRoundBase p_this_axis, SeriesBaseRound p_seriesBaseRound)
+		private void DrawSeriesTitleAtLastPoint(AxisRoundBase p_this_axis, SeriesBaseRound p_seriesBaseRound)
 		{
 			PointFloat pointFrom = p_seriesBaseRound.m_lastPointFloat.ToChartType();
 			if (p_seriesBaseRound.m_lastPointFloat != p_seriesBaseRound.m_lastPointFloat)

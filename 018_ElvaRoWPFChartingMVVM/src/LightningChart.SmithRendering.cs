@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (sr.m_title != null)
                             sr.m_title.SetSubNodeOwners(sr);
 
-                        DrawColour_LegendBoxRound_m_dcolColourDraw(theAxis, sr);
+                        DrawSeriesTitleAtLastPoint(theAxis, sr);
                     }
 
 
