@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty XAxisSecondary3DProperty = DependencyProperty.Register(
 			"XAxisSecondary3D", typeof(AxisX3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnXAxisSecondaryInstance1Changed)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnXAxisSecondary3DChanged)));
 
 		/// <summary>
 		/// YAxisPrimary3D property definition

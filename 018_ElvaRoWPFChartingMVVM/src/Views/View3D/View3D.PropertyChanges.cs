@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
-		static void OnXAxisSecondaryInstance1Changed(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnXAxisSecondary3DChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
 			View3D instance = (View3D)parameters;
 			AxisX3D axis = (AxisX3D)e.NewValue;
