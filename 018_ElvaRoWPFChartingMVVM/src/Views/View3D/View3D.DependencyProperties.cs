@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty YAxisPrimary3DProperty = DependencyProperty.Register(
 			"YAxisPrimary3D", typeof(AxisY3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnYAxisPrimaryInstance1Changed)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnYAxisPrimary3DChanged)));
 
 		/// <summary>
 		/// YAxisSecondary3D property definition

@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			instance.InvalidateChart(0u, null);
 		}
 
-		static void OnYAxisPrimaryInstance1Changed(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnYAxisPrimary3DChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
 			View3D instance = (View3D)parameters;
 			AxisY3D axis = (AxisY3D)e.NewValue;
