@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty YAxisSecondary3DProperty = DependencyProperty.Register(
 			"YAxisSecondary3D", typeof(AxisY3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnYAxisSecondaryInstance1Changed)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnYAxisSecondary3DChanged)));
 
 		/// <summary>
 		/// ZAxisPrimary3D property definition

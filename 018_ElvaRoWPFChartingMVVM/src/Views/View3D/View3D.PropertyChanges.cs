@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
-		static void OnYAxisSecondaryInstance1Changed(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnYAxisSecondary3DChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
 			View3D instance = (View3D)parameters;
 			AxisY3D axis = (AxisY3D)e.NewValue;
