@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty ZAxisPrimary3DProperty = DependencyProperty.Register(
 			"ZAxisPrimary3D", typeof(AxisZ3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnZAxisPrimaryInstance1Changed)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnZAxisPrimary3DChanged)));
 
 		/// <summary>
 		/// ZAxisSecondary3D property definition

@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			instance.InvalidateChart(0u, null);
 		}
 
-		static void OnZAxisPrimaryInstance1Changed(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnZAxisPrimary3DChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
 			View3D instance = (View3D)parameters;
 			AxisZ3D axis = (AxisZ3D)e.NewValue;
