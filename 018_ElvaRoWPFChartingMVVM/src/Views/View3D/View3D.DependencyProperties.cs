@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty ZAxisSecondary3DProperty = DependencyProperty.Register(
 			"ZAxisSecondary3D", typeof(AxisZ3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnZAxisSecondaryInstance1Changed)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnZAxisSecondary3DChanged)));
 
 		/// <summary>
 		/// WallOnLeft property definition

@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
-		static void OnZAxisSecondaryInstance1Changed(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnZAxisSecondary3DChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
 			View3D instance = (View3D)parameters;
 			AxisZ3D axis = (AxisZ3D)e.NewValue;
