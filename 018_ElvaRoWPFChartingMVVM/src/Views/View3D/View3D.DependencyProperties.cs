@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty WallOnLeftProperty = DependencyProperty.Register(
 			"WallOnLeft", typeof(WallYZ), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnWallYZInstanceOneChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnWallOnLeftChanged)));
 
 		/// <summary>
 		/// WallOnRight property definition

@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
-		static void OnWallYZInstanceOneChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnWallOnLeftChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
 			View3D instance = (View3D)parameters;
 			WallYZ wall = (WallYZ)e.NewValue;
