@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty WallOnRightProperty = DependencyProperty.Register(
 			"WallOnRight", typeof(WallYZ), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(s_OnWallYZRightChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnWallOnRightChanged)));
 
 		/// <summary>
 		/// WallOnBack property definition

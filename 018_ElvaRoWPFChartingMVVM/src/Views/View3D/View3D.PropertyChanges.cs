@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			instance.InvalidateChart(0u, null);
 		}
 
-		static void s_OnWallYZRightChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnWallOnRightChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
 			View3D instance = (View3D)parameters;
 			WallYZ wall = (WallYZ)e.NewValue;
