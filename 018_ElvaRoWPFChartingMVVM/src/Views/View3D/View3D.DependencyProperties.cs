@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty WallOnBottomProperty = DependencyProperty.Register(
 			"WallOnBottom", typeof(WallXZ), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(s_OnWallXZBottomChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnWallOnBottomChanged)));
 
 		/// <summary>
 		/// ClipContents property definition

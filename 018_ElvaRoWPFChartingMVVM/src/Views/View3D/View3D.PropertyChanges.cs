@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
-		static void s_OnWallXZBottomChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnWallOnBottomChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
 			View3D instance = (View3D)parameters;
 			WallXZ wall = (WallXZ)e.NewValue;
