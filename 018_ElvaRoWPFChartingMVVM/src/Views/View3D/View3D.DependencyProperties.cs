@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty AnnotationsProperty = DependencyProperty.Register(
 			"Annotations", typeof(Annotation3DCollection), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(s_OnCollectionChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnAnnotationsChanged)));
 
 		/// <summary>
 		/// Polygons property definition

@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			}
 		}
 
-		static void s_OnCollectionChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnAnnotationsChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
 			View3D instance = parameters as View3D;
 			Annotation3DCollection newAnnotationCollection = e.NewValue as Annotation3DCollection;
