@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty BarViewOptionsProperty = DependencyProperty.Register(
 			"BarViewOptions", typeof(BarViewOptions3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(s_OnDisplayOptionsTwoChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnBarViewOptionsChanged)));
 
 		/// <summary>
 		/// OrientationArrows property definition.

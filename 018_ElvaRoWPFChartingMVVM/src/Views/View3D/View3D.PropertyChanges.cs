@@ -491,7 +491,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			}
 		}
 
-		static void s_OnDisplayOptionsTwoChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnBarViewOptionsChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
 			View3D instance = (View3D)parameters;
 			BarViewOptions3D displayOptions = (BarViewOptions3D)e.NewValue;
