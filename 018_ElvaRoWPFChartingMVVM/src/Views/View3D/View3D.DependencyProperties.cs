@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty OrientationArrowsProperty = DependencyProperty.Register(
 			"OrientationArrows", typeof(OrientationArrowsOptions3D), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(s_OnDisplayOptionsThreeChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnOrientationArrowsChanged)));
 
 		/// <summary>
 		/// LegendBox3D property definition

@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			instance.ViewOptionsChanged(false);
 			instance.InvalidateChart(0u, null);
 		}
-		static void s_OnDisplayOptionsThreeChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnOrientationArrowsChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
 			View3D instance = (View3D)parameters;
 			OrientationArrowsOptions3D displayOptions = (OrientationArrowsOptions3D)e.NewValue;
