@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty MeshModelsProperty = DependencyProperty.Register(
 			"MeshModels", typeof(MeshModelCollection), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnModelsChanged)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnMeshModelsChanged)));
 
 		/// <summary>
 		/// Rectangles property definition

@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			}
 		}
 
-		static void OnModelsChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnMeshModelsChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
 			View3D instance = parameters as View3D;
 			MeshModelCollection newModelCollection = e.NewValue as MeshModelCollection;
