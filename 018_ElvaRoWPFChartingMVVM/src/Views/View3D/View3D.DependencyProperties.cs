@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		public static readonly DependencyProperty FrameBoxProperty = DependencyProperty.Register(
 			"FrameBox", typeof(FrameBox), typeof(View3D),
-			new PropertyMetadata(null, new PropertyChangedCallback(OnSeriesChanged2)));
+			new PropertyMetadata(null, new PropertyChangedCallback(OnFrameBoxChanged)));
 
 		/// <summary>
 		/// Runs when VolumeModels is replaced as a whole; changes to items inside the same

@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 
 
-		static void OnSeriesChanged2(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnFrameBoxChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
 			View3D instance = (View3D)parameters;
 			FrameBox seriesCollection = (FrameBox)e.NewValue;
