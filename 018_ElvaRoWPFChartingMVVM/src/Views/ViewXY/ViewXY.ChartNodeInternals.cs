@@ -723,10 +723,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 		}
 
-		// GetMinMaxValuesForAllAxes (getAxisMinMaxValues' aspect-ratio step; declared nowhere): joined from
+		// GetMinMaxValuesForAllAxes (CalculateZoomRectangle' aspect-ratio step; declared nowhere): joined from
 		// 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.8.cs (first commit) CalculateZoomRectValuesForAspectRatio, which
 		// 016 CalculateZoomingInformation calls at the same step with the same eleven arguments. 016 names mapped: the zooming
-		// info's ZoomStart/ZoomCurrent = analn.anaru/anarv (set from the press and current points in getAxisMinMaxValues), the X
+		// info's ZoomStart/ZoomCurrent = analn.anaru/anarv (set from the press and current points in CalculateZoomRectangle), the X
 		// axis' ValueToCoordNonDPI(v, false, null) = 017 AxisX mtyav(v, false), CoordToValueNonDPI = CoordToValue(.., useDIP false);
 		// 016's discarded GetMarginsRectNonDPI() call (a getter) is left out.
 		private void GetMinMaxValuesForAllAxes(int minX, int minY, int maxX, int maxY, out double dYMin, out double dYMax, out double dXMin, out double dXMax, bool zoomOut, out AxisX xAxis, out AxisY yAxis)

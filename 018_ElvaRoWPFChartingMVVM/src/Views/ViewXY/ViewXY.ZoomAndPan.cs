@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 return;
             // The drag coordinates are stored here; the rectangle values read later come from this
             // stored state, not from the parameters.
-            this.getAxisMinMaxValues(startX, startY, stopX, stopY);
+            this.CalculateZoomRectangle(startX, startY, stopX, stopY);
             IList<AxisX> xAxisList;
             IList<AxisY> yAxisList;
             //------------------------------------------

@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// <param name="startY">Rectangle start Y coordinate</param>
         /// <param name="stopX">Rectangle stop X coordinate</param>
         /// <param name="stopY">Rectangle stop Y coordinate</param>
-        private void getAxisMinMaxValues(int startX, int startY, int stopX, int stopY)
+        private void CalculateZoomRectangle(int startX, int startY, int stopX, int stopY)
         {
             RectangleZoomMode rectangleZoomMode = RectangleZoomMode.HorizontalAndVertical;
             ViewAspectRatio aspectRatio = ViewAspectRatio.Off;

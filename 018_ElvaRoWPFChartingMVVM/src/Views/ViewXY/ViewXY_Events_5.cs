@@ -745,7 +745,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         break;
                 }
 
-                this.getAxisMinMaxValues(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, iMouseX, iMouseY);
+                this.CalculateZoomRectangle(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, iMouseX, iMouseY);
                 // If SetRectangleZoomRectangle leaves the event type Idle, nothing is drawn and
                 // the move is still consumed.
                 if (analn.anarx == luxvq.amwmd)
