@@ -747,17 +747,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutXYZoomOrigin)
             {
-                sortA_About_B(startX, stopX, out minX, out maxX);
-                sortA_About_B(startY, stopY, out minY, out maxY, out foundYAxis);
+                MirrorAroundZoomOrigin(startX, stopX, out minX, out maxX);
+                MirrorAroundZoomOrigin(startY, stopY, out minY, out maxY, out foundYAxis);
             }
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutXAxisZoomOrigin)
             {
-                sortA_About_B(startX, stopX, out minX, out maxX);
+                MirrorAroundZoomOrigin(startX, stopX, out minX, out maxX);
                 ChartTools.SortPair(startY, stopY, out minY, out maxY);
             }
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutYAxisZoomOrigin)
             {
-                sortA_About_B(startY, stopY, out minY, out maxY, out foundYAxis);
+                MirrorAroundZoomOrigin(startY, stopY, out minY, out maxY, out foundYAxis);
                 ChartTools.SortPair(startX, stopX, out minX, out maxX);
             }
             else
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             return bStopBeforeStart;
         }
 
-        private void sortA_About_B(int startValue, int stopValue, out int firstStartValue, out int nextStopValue)
+        private void MirrorAroundZoomOrigin(int startValue, int stopValue, out int firstStartValue, out int nextStopValue)
         {
             AxisX axisX = GetFirstValidXAxisFromUserInteractiveWork();
             if (axisX != null)
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
         }
 
-        private void sortA_About_B(int startValue, int stopValue, out int firstStartValue, out int nextStopValue, out AxisY yAxisPreRendering)
+        private void MirrorAroundZoomOrigin(int startValue, int stopValue, out int firstStartValue, out int nextStopValue, out AxisY yAxisPreRendering)
         {
             // The Y axis is chosen by the start value and is also returned to the caller.
             yAxisPreRendering = GetFirstValidYAxisFromUserInteractiveWork(startValue);
