@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         [NonSerialized] internal BitmapFrame m_objImage;
         /// <summary>
-        /// -1 means no holder is held. Dispose, Init_HolderID and Destroy_HolderID release only
+        /// -1 means no holder is held. Dispose, ReplaceImage and Destroy_HolderID release only
         /// when the id is 0 or more.
         /// </summary>
         [NonSerialized] internal int m_nHolderID = -1;
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Order matters: the image is stored, then any current holder is released, then the pixel
         /// cache is refilled from the new frame. A null frame leaves m_pixels as it was.
         /// </summary>
-        void Init_HolderID(BitmapFrame value)
+        void ReplaceImage(BitmapFrame value)
         {
             this.m_objImage = value;
             if (0 <= m_nHolderID)
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             // The pixel cache is refreshed before the parent redraws, so the redraw sees the new
             // image.
-            fillEdit.Init_HolderID(objImage);
+            fillEdit.ReplaceImage(objImage);
             fillEdit.InvalidateChart(0u, null);
         }
 
