@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// An alpha change releases the holder. The mirror changes below keep the holder and only
         /// invalidate.
         /// </summary>
-        void indprivate_SetImageAlpha(int value)
+        void SetImageAlpha(int value)
         {
             if (value != m_iImageAlpha)
             {
@@ -231,9 +231,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 return;
             }
-            // Through the property, an alpha change always goes to indprivate_SetImageAlpha, which
+            // Through the property, an alpha change always goes to SetImageAlpha, which
             // releases the holder and invalidates.
-            fillEdit.indprivate_SetImageAlpha(nNewValue);
+            fillEdit.SetImageAlpha(nNewValue);
         }
 
         internal static void MirrorHorizontalChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
