@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
         }
 
-        void indprivate_ChangeMirrorHorizontal(bool value)
+        void SetMirrorHorizontal(bool value)
         {
             if (value != m_bMirrorHorizontal)
             {
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             // Mirror changes go through the Invalidate override, so they carry its extra layer
             // flags.
-            fillEdit.indprivate_ChangeMirrorHorizontal(bNewValue);
+            fillEdit.SetMirrorHorizontal(bNewValue);
         }
 
         internal static void MirrorVerticalChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
