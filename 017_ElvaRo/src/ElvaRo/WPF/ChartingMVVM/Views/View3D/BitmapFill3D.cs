@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
         }
 
-        void indprivate_ChangeMirrorVertical(bool value)
+        void SetMirrorVertical(bool value)
         {
             if (value != m_bMirrorVertical)
             {
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 return;
             }
-            fillEdit.indprivate_ChangeMirrorVertical(bNewValue);
+            fillEdit.SetMirrorVertical(bNewValue);
         }
 
         internal static void AntialiasChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
