@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 zoombar.ViewXY.Bands[0].ValuesChanged -= OpenGLChart1_BandValuesChanged;
                 zoombar.ViewXY.Bands[1].ValuesChanged -= OpenGLChart1_BandValuesChanged;
                 zoombar.PreviewMouseWheel -= new MouseWheelEventHandler(OpenGLChart1_PreviewMouseWheel);
-                zoombar.AfterRendering -= new LightningChart.AfterRenderingEventHandler(OpenGLChart1_AfterRendering);
+                zoombar.AfterRendering -= new LightningChart.AfterRenderingEventHandler(Zoombar_AfterRendering);
                 zoombar.ViewXY.ChartEventMarkers[0].DraggedByUser -= new MouseEventHandler(EventMarkers_DraggedByUser);
                 zoombar.ViewXY.ChartEventMarkers[1].DraggedByUser -= new MouseEventHandler(EventMarkers_DraggedByUser);
                 // Annotations[0] is read before the count is checked, so at least one annotation
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             masterchart.ViewXY.YAxes[annIndex].RangeChanged += OpenGLChart_Y_Axis_RangeChanged;
             masterchart.EndUpdate();
         }
-        private void OpenGLChart1_AfterRendering(object sender, AfterRenderingEventArgs e)
+        private void Zoombar_AfterRendering(object sender, AfterRenderingEventArgs e)
         {
             bool updateRequired = false;
             // The overview's shape: Bands[0] covers the axis minimum up to the selection start,
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             secondband.ValuesChanged += OpenGLChart1_BandValuesChanged;
             secondband.AllowUserInteraction = false;
             zoombar.ViewXY.Bands.Add(secondband);
-            zoombar.AfterRendering += new LightningChart.AfterRenderingEventHandler(OpenGLChart1_AfterRendering);
+            zoombar.AfterRendering += new LightningChart.AfterRenderingEventHandler(Zoombar_AfterRendering);
 
             // Add Annotations.
             for (int i = 0; i < masterchart.ViewXY.YAxes.Count; i++)
