@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 ZoomChartOptions.SeriesToUse.FreeformPointlineSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.PointsAndLines.PropertyChangedInOptions>(s_FreeformZoomSeriesPropertyChanged);
                 ZoomChartOptions.SeriesToUse.AreaSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(AreaSeries_ZoomSeriesPropertyChanged);
                 ZoomChartOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged -= new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(HighlowSeries_ZoomSeriesPropertyChanged);
-                ZoomChartOptions.ZoombarProperyChanged -= new EventHandler<ZoomBarOptions.PropertyChangedInOptions>(OpenGLChart1_ZoombarProperyChanged);
+                ZoomChartOptions.ZoombarProperyChanged -= new EventHandler<ZoomBarOptions.PropertyChangedInOptions>(ZoomChartOptions_ZoombarProperyChanged);
             }
         }
         private void remove_eventhandlers()
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             }
         }
 
-        private void OpenGLChart1_ZoombarProperyChanged(object sender, ZoomBarOptions.PropertyChangedInOptions e)
+        private void ZoomChartOptions_ZoombarProperyChanged(object sender, ZoomBarOptions.PropertyChangedInOptions e)
         {
             zoombar.BeginUpdate();
             if (e.PropertyToChange == PropertyToChange.ShowYAxisRange)
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 ZoomChartOptions.SeriesToUse.FreeformPointlineSeries.OptionsPropertyChanged += new EventHandler<ZoomBarOptions.PointsAndLines.PropertyChangedInOptions>(s_FreeformZoomSeriesPropertyChanged);
                 ZoomChartOptions.SeriesToUse.AreaSeries.OptionsPropertyChanged += new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(AreaSeries_ZoomSeriesPropertyChanged);
                 ZoomChartOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged += new EventHandler<ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions>(HighlowSeries_ZoomSeriesPropertyChanged);
-                ZoomChartOptions.ZoombarProperyChanged += new EventHandler<ZoomBarOptions.PropertyChangedInOptions>(OpenGLChart1_ZoombarProperyChanged);
+                ZoomChartOptions.ZoombarProperyChanged += new EventHandler<ZoomBarOptions.PropertyChangedInOptions>(ZoomChartOptions_ZoombarProperyChanged);
             }
         }
         private void HighlowSeries_ZoomSeriesPropertyChanged(object sender, ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions e)
