@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             {
                 zoombar.ViewXY.Bands[0].ValuesChanged -= OpenGLChart1_BandValuesChanged;
                 zoombar.ViewXY.Bands[1].ValuesChanged -= OpenGLChart1_BandValuesChanged;
-                zoombar.PreviewMouseWheel -= new MouseWheelEventHandler(OpenGLChart1_PreviewMouseWheel);
+                zoombar.PreviewMouseWheel -= new MouseWheelEventHandler(Zoombar_PreviewMouseWheel);
                 zoombar.AfterRendering -= new LightningChart.AfterRenderingEventHandler(Zoombar_AfterRendering);
                 zoombar.ViewXY.ChartEventMarkers[0].DraggedByUser -= new MouseEventHandler(EventMarkers_DraggedByUser);
                 zoombar.ViewXY.ChartEventMarkers[1].DraggedByUser -= new MouseEventHandler(EventMarkers_DraggedByUser);
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             ElvaRo.WPF.ChartingMVVM.SeriesXY.Band band = new ElvaRo.WPF.ChartingMVVM.SeriesXY.Band();
             band.Fill.Color = System.Windows.Media.Color.FromArgb(100, 199, 121, 8);
             band.Fill.GradientColor = System.Windows.Media.Color.FromArgb(100, 199, 121, 8);
-            zoombar.PreviewMouseWheel += new MouseWheelEventHandler(OpenGLChart1_PreviewMouseWheel);
+            zoombar.PreviewMouseWheel += new MouseWheelEventHandler(Zoombar_PreviewMouseWheel);
             band.ValuesChanged += OpenGLChart1_BandValuesChanged;
             band.AllowUserInteraction = false;
             zoombar.ViewXY.Bands.Add(band);
@@ -1356,7 +1356,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 AutoScaleZoombar();
         }
 
-        private void OpenGLChart1_PreviewMouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e)
+        private void Zoombar_PreviewMouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e)
         {
             masterchart.BeginUpdate();
             zoombar.BeginUpdate();
