@@ -101,8 +101,8 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             remove_optionhandlers();
             if (zoombar != null)
             {
-                zoombar.ViewXY.Bands[0].ValuesChanged -= OpenGLChart1_BandValuesChanged;
-                zoombar.ViewXY.Bands[1].ValuesChanged -= OpenGLChart1_BandValuesChanged;
+                zoombar.ViewXY.Bands[0].ValuesChanged -= Band_ValuesChanged;
+                zoombar.ViewXY.Bands[1].ValuesChanged -= Band_ValuesChanged;
                 zoombar.PreviewMouseWheel -= new MouseWheelEventHandler(Zoombar_PreviewMouseWheel);
                 zoombar.AfterRendering -= new LightningChart.AfterRenderingEventHandler(Zoombar_AfterRendering);
                 zoombar.ViewXY.ChartEventMarkers[0].DraggedByUser -= new MouseEventHandler(EventMarkers_DraggedByUser);
@@ -461,13 +461,13 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             band.Fill.Color = System.Windows.Media.Color.FromArgb(100, 199, 121, 8);
             band.Fill.GradientColor = System.Windows.Media.Color.FromArgb(100, 199, 121, 8);
             zoombar.PreviewMouseWheel += new MouseWheelEventHandler(Zoombar_PreviewMouseWheel);
-            band.ValuesChanged += OpenGLChart1_BandValuesChanged;
+            band.ValuesChanged += Band_ValuesChanged;
             band.AllowUserInteraction = false;
             zoombar.ViewXY.Bands.Add(band);
             ElvaRo.WPF.ChartingMVVM.SeriesXY.Band secondband = new ElvaRo.WPF.ChartingMVVM.SeriesXY.Band();
             secondband.Fill.Color = System.Windows.Media.Color.FromArgb(100, 199, 121, 8);
             secondband.Fill.GradientColor = System.Windows.Media.Color.FromArgb(100, 199, 121, 8);
-            secondband.ValuesChanged += OpenGLChart1_BandValuesChanged;
+            secondband.ValuesChanged += Band_ValuesChanged;
             secondband.AllowUserInteraction = false;
             zoombar.ViewXY.Bands.Add(secondband);
             zoombar.AfterRendering += new LightningChart.AfterRenderingEventHandler(Zoombar_AfterRendering);
@@ -1569,7 +1569,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             }
         }
 
-        private void OpenGLChart1_BandValuesChanged(object sender, ElvaRo.WPF.ChartingMVVM.SeriesXY.ValuesChangedEventArgs args)
+        private void Band_ValuesChanged(object sender, ElvaRo.WPF.ChartingMVVM.SeriesXY.ValuesChangedEventArgs args)
         {
             double minVal = args.NewBeginValue;
             double maxVal = args.NewEndValue;
@@ -1638,13 +1638,13 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 if (zoombar.ViewXY.Bands.Count > 0)
                 {
                     // Band ValuesChanged is muted while InvalidateRanges moves the bands.
-                    // Otherwise OpenGLChart1_BandValuesChanged would write the master axis again
+                    // Otherwise Band_ValuesChanged would write the master axis again
                     // during the master's own range change.
-                    zoombar.ViewXY.Bands[0].ValuesChanged -= OpenGLChart1_BandValuesChanged;
-                    zoombar.ViewXY.Bands[1].ValuesChanged -= OpenGLChart1_BandValuesChanged;
+                    zoombar.ViewXY.Bands[0].ValuesChanged -= Band_ValuesChanged;
+                    zoombar.ViewXY.Bands[1].ValuesChanged -= Band_ValuesChanged;
                     InvalidateRanges(e.NewMin, e.NewMax);
-                    zoombar.ViewXY.Bands[0].ValuesChanged += OpenGLChart1_BandValuesChanged;
-                    zoombar.ViewXY.Bands[1].ValuesChanged += OpenGLChart1_BandValuesChanged;
+                    zoombar.ViewXY.Bands[0].ValuesChanged += Band_ValuesChanged;
+                    zoombar.ViewXY.Bands[1].ValuesChanged += Band_ValuesChanged;
                 }
             }
         }
