@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             {
                 if (masterchart.ViewXY != null)
                     for (int i = 0; i < masterchart.ViewXY.YAxes.Count; i++)
-                        masterchart.ViewXY.YAxes[i].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
+                        masterchart.ViewXY.YAxes[i].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartYAxis_RangeChanged);
 
                 if (masterchart.ViewXY != null)
                     masterchart.ViewXY.XAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
@@ -151,9 +151,9 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             masterchart.ViewXY.XAxes[0].RangeChanged += OpenGLChart_X_Axis_RangeChanged;
             // annIndex is used as a Y axis index because one annotation is created per master Y
             // axis, in the same order.
-            masterchart.ViewXY.YAxes[annIndex].RangeChanged -= OpenGLChart_Y_Axis_RangeChanged;
+            masterchart.ViewXY.YAxes[annIndex].RangeChanged -= MasterChartYAxis_RangeChanged;
             masterchart.ViewXY.YAxes[annIndex].SetRange(zoombar.ViewXY.Annotations[annIndex].m_boundsAxisValues.m_dYMin, zoombar.ViewXY.Annotations[annIndex].m_boundsAxisValues.m_dYMax);
-            masterchart.ViewXY.YAxes[annIndex].RangeChanged += OpenGLChart_Y_Axis_RangeChanged;
+            masterchart.ViewXY.YAxes[annIndex].RangeChanged += MasterChartYAxis_RangeChanged;
             masterchart.EndUpdate();
         }
         private void Zoombar_AfterRendering(object sender, AfterRenderingEventArgs e)
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             if (masterchart.ViewXY.YAxes.Count == 1 && ZoomChartOptions.ShowYaxis)
             {
                 zoombar.ViewXY.Annotations[0].Visible = true;
-                masterchart.ViewXY.YAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
+                masterchart.ViewXY.YAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartYAxis_RangeChanged);
                 masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
             }
             else if (masterchart.ViewXY.YAxes.Count > 1 && ZoomChartOptions.ShowYaxis)
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 for (int i = 0; i < masterchart.ViewXY.YAxes.Count; i++)
                 {
                     zoombar.ViewXY.Annotations[i].Visible = true;
-                    masterchart.ViewXY.YAxes[i].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
+                    masterchart.ViewXY.YAxes[i].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartYAxis_RangeChanged);
                 }
                 masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
             }
@@ -703,13 +703,13 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             if (zoombar.ViewXY.Annotations.Count == 1 && masterchart.ViewXY.YAxes.Count == 1 && ZoomChartOptions.ShowYaxis)
             {
                 zoombar.ViewXY.Annotations[0].Visible = true;
-                masterchart.ViewXY.YAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
+                masterchart.ViewXY.YAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartYAxis_RangeChanged);
                 masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
             }
             else if (zoombar.ViewXY.Annotations.Count == 1)
             {
                 zoombar.ViewXY.Annotations[0].Visible = false;
-                masterchart.ViewXY.YAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
+                masterchart.ViewXY.YAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartYAxis_RangeChanged);
                 masterchart.ViewXY.XAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
             }
             else if (zoombar.ViewXY.Annotations.Count > 0 && ZoomChartOptions.ShowYaxis)
@@ -717,7 +717,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 for (int i = 0; i < zoombar.ViewXY.Annotations.Count; i++)
                 {
                     zoombar.ViewXY.Annotations[i].Visible = true;
-                    masterchart.ViewXY.YAxes[i].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
+                    masterchart.ViewXY.YAxes[i].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartYAxis_RangeChanged);
                 }
                 masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
             }
@@ -728,13 +728,13 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                     zoombar.ViewXY.Annotations[i].Visible = false;
                     // Unsubscribing uses the annotation count as a master Y axis index. That holds
                     // while both come from the same axis count.
-                    masterchart.ViewXY.YAxes[i].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_Y_Axis_RangeChanged);
+                    masterchart.ViewXY.YAxes[i].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartYAxis_RangeChanged);
                 }
                 masterchart.ViewXY.XAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
             }
         }
 
-        private void OpenGLChart_Y_Axis_RangeChanged(object sender, ElvaRo.WPF.ChartingMVVM.Axes.RangeChangedEventArgs e)
+        private void MasterChartYAxis_RangeChanged(object sender, ElvaRo.WPF.ChartingMVVM.Axes.RangeChangedEventArgs e)
         {
             int index = 0;
             // The sender is matched to a master Y axis index, which is also the index of its
