@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                         masterchart.ViewXY.YAxes[i].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartYAxis_RangeChanged);
 
                 if (masterchart.ViewXY != null)
-                    masterchart.ViewXY.XAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
+                    masterchart.ViewXY.XAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartXAxis_RangeChanged);
             }
         }
 
@@ -146,9 +146,9 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             masterchart.BeginUpdate();
             // The master X handler is detached around SetRange so that the range set from the
             // zoombar does not echo back into InvalidateRanges.
-            masterchart.ViewXY.XAxes[0].RangeChanged -= OpenGLChart_X_Axis_RangeChanged;
+            masterchart.ViewXY.XAxes[0].RangeChanged -= MasterChartXAxis_RangeChanged;
             masterchart.ViewXY.XAxes[0].SetRange(zoombar.ViewXY.Bands[0].ValueEnd, zoombar.ViewXY.Bands[1].ValueBegin);
-            masterchart.ViewXY.XAxes[0].RangeChanged += OpenGLChart_X_Axis_RangeChanged;
+            masterchart.ViewXY.XAxes[0].RangeChanged += MasterChartXAxis_RangeChanged;
             // annIndex is used as a Y axis index because one annotation is created per master Y
             // axis, in the same order.
             masterchart.ViewXY.YAxes[annIndex].RangeChanged -= MasterChartYAxis_RangeChanged;
@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             {
                 zoombar.ViewXY.Annotations[0].Visible = true;
                 masterchart.ViewXY.YAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartYAxis_RangeChanged);
-                masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
+                masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartXAxis_RangeChanged);
             }
             else if (masterchart.ViewXY.YAxes.Count > 1 && ZoomChartOptions.ShowYaxis)
             {
@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                     zoombar.ViewXY.Annotations[i].Visible = true;
                     masterchart.ViewXY.YAxes[i].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartYAxis_RangeChanged);
                 }
-                masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
+                masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartXAxis_RangeChanged);
             }
             else
             {
@@ -704,13 +704,13 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             {
                 zoombar.ViewXY.Annotations[0].Visible = true;
                 masterchart.ViewXY.YAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartYAxis_RangeChanged);
-                masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
+                masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartXAxis_RangeChanged);
             }
             else if (zoombar.ViewXY.Annotations.Count == 1)
             {
                 zoombar.ViewXY.Annotations[0].Visible = false;
                 masterchart.ViewXY.YAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartYAxis_RangeChanged);
-                masterchart.ViewXY.XAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
+                masterchart.ViewXY.XAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartXAxis_RangeChanged);
             }
             else if (zoombar.ViewXY.Annotations.Count > 0 && ZoomChartOptions.ShowYaxis)
             {
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                     zoombar.ViewXY.Annotations[i].Visible = true;
                     masterchart.ViewXY.YAxes[i].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartYAxis_RangeChanged);
                 }
-                masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
+                masterchart.ViewXY.XAxes[0].RangeChanged += new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartXAxis_RangeChanged);
             }
             else
             {
@@ -730,7 +730,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                     // while both come from the same axis count.
                     masterchart.ViewXY.YAxes[i].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartYAxis_RangeChanged);
                 }
-                masterchart.ViewXY.XAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(OpenGLChart_X_Axis_RangeChanged);
+                masterchart.ViewXY.XAxes[0].RangeChanged -= new ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.RangeChangedEventHandler(MasterChartXAxis_RangeChanged);
             }
         }
 
@@ -1376,9 +1376,9 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                     zoombar.ViewXY.Annotations[i].AxisValuesBoundaries.XMin = zoombar.ViewXY.Bands[0].m_dValueEnd;
                     zoombar.ViewXY.Annotations[i].AxisValuesBoundaries.XMax = zoombar.ViewXY.Bands[1].m_dValueBegin;
                 }
-                masterchart.ViewXY.XAxes[0].RangeChanged -= OpenGLChart_X_Axis_RangeChanged;
+                masterchart.ViewXY.XAxes[0].RangeChanged -= MasterChartXAxis_RangeChanged;
                 masterchart.ViewXY.XAxes[0].SetRange(zoombar.ViewXY.Bands[0].ValueEnd, zoombar.ViewXY.Bands[1].ValueBegin);
-                masterchart.ViewXY.XAxes[0].RangeChanged += OpenGLChart_X_Axis_RangeChanged;
+                masterchart.ViewXY.XAxes[0].RangeChanged += MasterChartXAxis_RangeChanged;
                 if (zoombar.ViewXY.ChartEventMarkers.Count > 0)
                 {
                     zoombar.ViewXY.ChartEventMarkers[0].m_dXValue = zoombar.ViewXY.Bands[0].m_dValueEnd;
@@ -1407,9 +1407,9 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                     zoombar.ViewXY.Annotations[i].AxisValuesBoundaries.XMin = zoombar.ViewXY.Bands[0].m_dValueEnd;
                     zoombar.ViewXY.Annotations[i].AxisValuesBoundaries.XMax = zoombar.ViewXY.Bands[1].m_dValueBegin;
                 }
-                masterchart.ViewXY.XAxes[0].RangeChanged -= OpenGLChart_X_Axis_RangeChanged;
+                masterchart.ViewXY.XAxes[0].RangeChanged -= MasterChartXAxis_RangeChanged;
                 masterchart.ViewXY.XAxes[0].SetRange(zoombar.ViewXY.Bands[0].ValueEnd, zoombar.ViewXY.Bands[1].ValueBegin);
-                masterchart.ViewXY.XAxes[0].RangeChanged += OpenGLChart_X_Axis_RangeChanged;
+                masterchart.ViewXY.XAxes[0].RangeChanged += MasterChartXAxis_RangeChanged;
                 if (zoombar.ViewXY.ChartEventMarkers.Count > 0)
                 {
                     zoombar.ViewXY.ChartEventMarkers[0].m_dXValue = zoombar.ViewXY.Bands[0].m_dValueEnd;
@@ -1584,10 +1584,10 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 this.masterchart.BeginUpdate();
                 zoombar.BeginUpdate();
                 // The master X RangeChanged handler is detached while its axis is written.
-                // Otherwise OpenGLChart_X_Axis_RangeChanged would push the range back into the
+                // Otherwise MasterChartXAxis_RangeChanged would push the range back into the
                 // bands and fire this handler again in a loop. It is re-attached only after both
                 // EndUpdate calls.
-                this.masterchart.ViewXY.XAxes[0].RangeChanged -= OpenGLChart_X_Axis_RangeChanged;
+                this.masterchart.ViewXY.XAxes[0].RangeChanged -= MasterChartXAxis_RangeChanged;
                 this.masterchart.ViewXY.XAxes[0].m_dMinimum = Math.Min(minVal, maxVal);
                 this.masterchart.ViewXY.XAxes[0].m_dMaximum = Math.Max(minVal, maxVal);
                 for (int i = 0; i < zoombar.ViewXY.Annotations.Count; i++)
@@ -1615,7 +1615,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 }
                 this.zoombar.EndUpdate();
                 this.masterchart.EndUpdate();
-                this.masterchart.ViewXY.XAxes[0].RangeChanged += OpenGLChart_X_Axis_RangeChanged;
+                this.masterchart.ViewXY.XAxes[0].RangeChanged += MasterChartXAxis_RangeChanged;
             }
         }
         /// <summary>
@@ -1631,7 +1631,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         /// </summary>
         /// <param name="sender">The chart sending the event.</param>
         /// <param name="e"> Event arguments containing the new min and max values.</param>
-        private void OpenGLChart_X_Axis_RangeChanged(object sender, ElvaRo.WPF.ChartingMVVM.Axes.RangeChangedEventArgs e)
+        private void MasterChartXAxis_RangeChanged(object sender, ElvaRo.WPF.ChartingMVVM.Axes.RangeChangedEventArgs e)
         {
             if (this.zoombar != null)
             {
