@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         {
             // Building order matters. The X value type is taken from the master so DateTime labels
             // match. InvalidateYAxis adds the extra Y axes that annotations and series later
-            // index. The bands are added before created_view_stuff, which reads Bands[0] and
+            // index. The bands are added before CreateHandleEventMarkers, which reads Bands[0] and
             // Bands[1].
             zoombar = new LightningChart() { ChartName = nameof(zoombar) };
             zoombar.BeginUpdate();
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
             // The markers are created after the series copy, unless CopyChartEventMarkers has
             // already cleared them and rebuilt them itself.
             if (zoombar.ViewXY.ChartEventMarkers.Count == 0)
-                created_view_stuff();
+                CreateHandleEventMarkers();
             // Auto scaling comes last so that ZoomToFit sees all copied data, then resets the
             // outer band edges to the fitted axis.
             AutoScaleZoombar();
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         /// <summary>
         /// Creates predefined eventmarkers
         /// </summary>
-        private void created_view_stuff()
+        private void CreateHandleEventMarkers()
         {
             zoombar.BeginUpdate();
             // Marker symbols are offset by half their width, inward from each side, so the handles
@@ -826,7 +826,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
         {
             if (masterchart.ViewXY.ChartEventMarkers.Count != zoombar.ViewXY.ChartEventMarkers.Count)
             {
-                // The handles are unsubscribed before being disposed, and created_view_stuff
+                // The handles are unsubscribed before being disposed, and CreateHandleEventMarkers
                 // recreates them with fresh handlers.
                 if (zoombar.ViewXY.ChartEventMarkers.Count > 1)
                 {
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                     zoombar.ViewXY.ChartEventMarkers[1].DraggedByUser -= new MouseEventHandler(EventMarkers_DraggedByUser);
                 }
                 zoombar.ViewXY.ChartEventMarkers.DisposeAllAndClear();
-                created_view_stuff();
+                CreateHandleEventMarkers();
             }
             // Markers 0 and 1 of the zoombar are the range handles; every master marker is copied
             // after them.
