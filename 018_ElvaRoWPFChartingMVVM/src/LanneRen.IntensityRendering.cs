@@ -1196,7 +1196,7 @@ public partial class LightningChart : IWeakEventListener
     /// Returns true when the series has at least one visible event marker. A null marker list
     /// counts as none.
     /// </summary>
-    private bool DeviceIndependent_Has(ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase seriesBase)
+    private bool HasVisibleSeriesEventMarker(ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase seriesBase)
     {
         int iChartOverlays = (null != seriesBase.m_listSeriesEventMarkers) ? seriesBase.m_listSeriesEventMarkers.Count : 0;
         for (int i = 0; i < iChartOverlays; i++)
@@ -1238,7 +1238,7 @@ public partial class LightningChart : IWeakEventListener
             {
                 lineSeries.Add(plsb);
             }
-            else if (true == DeviceIndependent_Has(plsb))
+            else if (true == HasVisibleSeriesEventMarker(plsb))
             {
                 lineSeries.Add(plsb);
             }

@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // && binds tighter than ||, so a series for which amxxw returns true is drawn even
                 // when it is hidden or angok fails.
-                if (s.m_bVisible && s.IsNeighbourCleaningNeeded() || DeviceIndependent_Has(s))
+                if (s.m_bVisible && s.IsNeighbourCleaningNeeded() || HasVisibleSeriesEventMarker(s))
                 {
                     validseries.Add(s);
                 }
