@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     HandleChartMessage(MessageSeverity.Warning, MessageType.DisposedObjectAction, this, "", strTrace_DispObjAct, false);
                     break;
                 }
-                RCandCN_CallEndOrBeginUpdate();
+                CheckBeginUpdateDuration();
                 if (m_bConstructorRunning)
                 {
                     break;

@@ -1057,7 +1057,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_renderingState = RenderingState.DrawingDisabled;
                 }
-                RCandCN_CallEndOrBeginUpdate();
+                CheckBeginUpdateDuration();
                 m_iBeginEndUpdateCount++;
             }
         }
@@ -1085,7 +1085,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_renderingState = RenderingState.DrawingEnabled;
                 }
             }
-            RCandCN_CallEndOrBeginUpdate();
+            CheckBeginUpdateDuration();
             if (m_iBeginEndUpdateCount < 0)
                 throw new ChartException(this, MessageType.BeginUpdateEndUpdateCallCountMismatch, StringTable.Get(9488), true);
             // Display resumes only after the last suspend is released and only when the caller
@@ -1103,7 +1103,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// example, with a max of 1000 and a nested call 1500 ms after the outer BeginUpdate, one
         /// warning is posted.
         /// </summary>
-        private void RCandCN_CallEndOrBeginUpdate()
+        private void CheckBeginUpdateDuration()
         {
             if (this.m_swRenderingGap == null)
             {
