@@ -30,14 +30,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			m_dataCursor = new DataCursor3D(this);
 		}
 
-		internal void m_dataCursorSet(DataCursor3D parameters)
+		internal void m_dataCursorSet(DataCursor3D dataCursor)
 		{
 			// The old cursor is disposed only when it is replaced by a different object. Setting
 			// the same cursor again keeps it alive. Passing null disposes the current cursor and
 			// leaves none.
-			if (m_dataCursor != null && m_dataCursor != parameters)
+			if (m_dataCursor != null && m_dataCursor != dataCursor)
 				m_dataCursor.Dispose();
-			m_dataCursor = parameters;
+			m_dataCursor = dataCursor;
 			// The new cursor is told its owner so that it can follow this view.
 			if (m_dataCursor != null)
 				m_dataCursor.SetSubNodeOwners(this);
@@ -48,11 +48,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			return m_dataCursor;
 		}
 
-		private void ViewOptionsChanged(bool parameters)
+		private void ViewOptionsChanged(bool trackingEnabled)
 		{
 			// Forwards view changes to the cursor, if there is one.
 			if (m_dataCursor != null)
-				m_dataCursor.UpdateTrackingState(parameters);
+				m_dataCursor.UpdateTrackingState(trackingEnabled);
 		}
 		#endregion Methods
 
@@ -60,11 +60,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		#region Properties
 
-		static void OnXAxisPrimaryChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnXAxisPrimaryChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			// Setting the same axis again is ignored and causes no redraw. Otherwise the axis is
 			// swapped and a redraw is requested.
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			AxisX3D axis = (AxisX3D)e.NewValue;
 			if (instance.m_XAxisPrimary3D == axis)
 				return;
@@ -73,9 +73,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
-		static void OnXAxisSecondary3DChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnXAxisSecondary3DChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			AxisX3D axis = (AxisX3D)e.NewValue;
 			if (instance.m_XAxisSecondary3D == axis)
 				return;
@@ -83,9 +83,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			instance.InvalidateChart(0u, null);
 		}
 
-		static void OnYAxisPrimary3DChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnYAxisPrimary3DChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			AxisY3D axis = (AxisY3D)e.NewValue;
 			if (instance.m_YAxisPrimary3D == axis)
 				return;
@@ -94,9 +94,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
-		static void OnYAxisSecondary3DChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnYAxisSecondary3DChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			AxisY3D axis = (AxisY3D)e.NewValue;
 			if (instance.m_YAxisSecondary3D == axis)
 				return;
@@ -104,9 +104,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			instance.InvalidateChart(0u, null);
 		}
 
-		static void OnZAxisPrimary3DChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnZAxisPrimary3DChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			AxisZ3D axis = (AxisZ3D)e.NewValue;
 			if (instance.m_ZAxisPrimary3D == axis)
 				return;
@@ -115,9 +115,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
-		static void OnZAxisSecondary3DChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnZAxisSecondary3DChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			AxisZ3D axis = (AxisZ3D)e.NewValue;
 			if (instance.m_ZAxisSecondary3D == axis)
 				return;
@@ -126,9 +126,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
-		static void OnWallOnLeftChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnWallOnLeftChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			WallYZ wall = (WallYZ)e.NewValue;
 			// A null wall is always processed, even when the stored wall is also null. Only an
 			// identical non-null wall is skipped.
@@ -138,9 +138,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			instance.InvalidateChart(0u, null);
 		}
 
-		static void OnWallOnRightChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnWallOnRightChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			WallYZ wall = (WallYZ)e.NewValue;
 			if (instance.m_wallRight == wall && wall != null)
 				return;
@@ -149,9 +149,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
-		static void OnWallXYBackChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnWallXYBackChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			WallXY wall = (WallXY)e.NewValue;
 			if (instance.m_wallBack == wall && wall != null)
 				return;
@@ -160,9 +160,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
-		static void OnWallXYFrontChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnWallXYFrontChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			WallXY wall = (WallXY)e.NewValue;
 			if (instance.m_wallFront == wall && wall != null)
 				return;
@@ -171,9 +171,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
-		static void OnWallXZTopChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnWallXZTopChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			WallXZ wall = (WallXZ)e.NewValue;
 			if (instance.m_wallTop == wall && wall != null)
 				return;
@@ -182,9 +182,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
-		static void OnWallOnBottomChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnWallOnBottomChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			WallXZ wall = (WallXZ)e.NewValue;
 			if (instance.m_wallBottom == wall && wall != null)
 				return;
@@ -200,9 +200,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		{
 		}
 
-		static void OnClipDrawingOnAxesRangeChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnClipDrawingOnAxesRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			bool clipOutsideRange = (bool)e.NewValue;
 			// The clip flag is stored before m_clipOutsideRangeModified runs, so that method sees
 			// the new value.
@@ -215,9 +215,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 
 
-		static void OnFrameBoxChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnFrameBoxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			FrameBox seriesCollection = (FrameBox)e.NewValue;
 			// Objects are compared by reference. Replacing the frame box stores it without
 			// requesting a redraw.
@@ -226,9 +226,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			instance.FrameBoxInternal = seriesCollection;
 		}
 
-		static void s_OnSurfaceMesh3DSeriesChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void s_OnSurfaceMesh3DSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = parameters as View3D;
+			View3D instance = d as View3D;
 			Series3D.SurfaceMeshSeries3DCollection newSeriesCollection = e.NewValue as Series3D.SurfaceMeshSeries3DCollection;
 			Series3D.SurfaceMeshSeries3DCollection oldSeriesCollection = e.OldValue as Series3D.SurfaceMeshSeries3DCollection;
 			// The replaced collection loses its owner and stops listening first, so its later
@@ -258,9 +258,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			}
 		}
 
-		static void s_OnSurfaceGrid3DSeriesChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void s_OnSurfaceGrid3DSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = parameters as View3D;
+			View3D instance = d as View3D;
 			Series3D.SurfaceGridSeries3DCollection newSeriesCollection = e.NewValue as Series3D.SurfaceGridSeries3DCollection;
 			Series3D.SurfaceGridSeries3DCollection oldSeriesCollection = e.OldValue as Series3D.SurfaceGridSeries3DCollection;
 			if ((object)oldSeriesCollection != (object)newSeriesCollection)
@@ -286,9 +286,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			}
 		}
 
-		static void s_OnWaterfallSeriesChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void s_OnWaterfallSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = parameters as View3D;
+			View3D instance = d as View3D;
 			Series3D.WaterfallSeries3DCollection newSeriesCollection = e.NewValue as Series3D.WaterfallSeries3DCollection;
 			Series3D.WaterfallSeries3DCollection oldSeriesCollection = e.OldValue as Series3D.WaterfallSeries3DCollection;
 			if ((object)oldSeriesCollection != (object)newSeriesCollection)
@@ -312,9 +312,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		}
 
 
-		static void s_OnPointLineSeriesChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void s_OnPointLineSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = parameters as View3D;
+			View3D instance = d as View3D;
 			Series3D.PointLineSeries3DCollection newSeriesCollection = e.NewValue as Series3D.PointLineSeries3DCollection;
 			Series3D.PointLineSeries3DCollection oldSeriesCollection = e.OldValue as Series3D.PointLineSeries3DCollection;
 			// Unlike the other collection handlers, this one also checks that the instance is not
@@ -338,9 +338,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			}
 		}
 
-		static void s_OnBarSeriesChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void s_OnBarSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = parameters as View3D;
+			View3D instance = d as View3D;
 			Series3D.BarSeries3DCollection newSeriesCollection = e.NewValue as Series3D.BarSeries3DCollection;
 			Series3D.BarSeries3DCollection oldSeriesCollection = e.OldValue as Series3D.BarSeries3DCollection;
 			if ((object)oldSeriesCollection != (object)newSeriesCollection)
@@ -363,9 +363,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			}
 		}
 
-		static void OnMeshModelsChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnMeshModelsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = parameters as View3D;
+			View3D instance = d as View3D;
 			MeshModelCollection newModelCollection = e.NewValue as MeshModelCollection;
 			MeshModelCollection oldModelCollection = e.OldValue as MeshModelCollection;
 			if ((object)oldModelCollection != (object)newModelCollection)
@@ -388,9 +388,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			}
 		}
 
-		static void s_OnRectanglesChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void s_OnRectanglesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = parameters as View3D;
+			View3D instance = d as View3D;
 			Rectangle3DCollection newRectangleCollection = e.NewValue as Rectangle3DCollection;
 			Rectangle3DCollection oldRectangleCollection = e.OldValue as Rectangle3DCollection;
 			if ((object)oldRectangleCollection != (object)newRectangleCollection)
@@ -413,9 +413,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			}
 		}
 
-		static void OnAnnotationsChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnAnnotationsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = parameters as View3D;
+			View3D instance = d as View3D;
 			Annotation3DCollection newAnnotationCollection = e.NewValue as Annotation3DCollection;
 			Annotation3DCollection oldAnnotationCollection = e.OldValue as Annotation3DCollection;
 			if ((object)oldAnnotationCollection != (object)newAnnotationCollection)
@@ -438,9 +438,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			}
 		}
 
-		static void OnPolygonsChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnPolygonsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = parameters as View3D;
+			View3D instance = d as View3D;
 			Polygon3DCollection newcollection = e.NewValue as Polygon3DCollection;
 			Polygon3DCollection oldParticipants = e.OldValue as Polygon3DCollection;
 			if ((object)oldParticipants != (object)newcollection)
@@ -463,9 +463,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			}
 		}
 
-		internal static void OnLightsChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		internal static void OnLightsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = parameters as View3D;
+			View3D instance = d as View3D;
 			Light3DCollection newCollection = e.NewValue as Light3DCollection;
 			Light3DCollection oldCollection = e.OldValue as Light3DCollection;
 			if ((object)oldCollection != (object)newCollection)
@@ -491,9 +491,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			}
 		}
 
-		static void OnBarViewOptionsChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnBarViewOptionsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			BarViewOptions3D displayOptions = (BarViewOptions3D)e.NewValue;
 			if (instance.m_barViewOptions == displayOptions)
 				return;
@@ -503,9 +503,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			instance.ViewOptionsChanged(false);
 			instance.InvalidateChart(0u, null);
 		}
-		static void OnOrientationArrowsChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnOrientationArrowsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			OrientationArrowsOptions3D displayOptions = (OrientationArrowsOptions3D)e.NewValue;
 			if (instance.m_orientationArrowsOptions == displayOptions)
 				return;
@@ -514,9 +514,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			instance.InvalidateChart(0u, null);
 		}
 
-		static void OnLegendBoxChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		static void OnLegendBoxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			LegendBox3D legendBox = (LegendBox3D)e.NewValue;
 			// The legend box is processed even when both the new and the stored value are null.
 			// Only setting the same non-null box again is skipped.
@@ -526,9 +526,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			instance.InvalidateChart(0u, null);
 		}
 
-		internal static void s_OnZoomPanOptionsChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
+		internal static void s_OnZoomPanOptionsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			View3D instance = (View3D)parameters;
+			View3D instance = (View3D)d;
 			ZoomPanOptions3D zoomBand = (ZoomPanOptions3D)e.NewValue;
 			// Zoom and pan options follow the same rule: null is always processed, and only the
 			// same non-null object is skipped.
