@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 }
 
                 #region Lighting
-                ElvaRo.WPF.BindableCharting.RDLight3DList lr_r3l = amxrn(m_view3D);
+                ElvaRo.WPF.BindableCharting.RDLight3DList sceneLights = amxrn(m_view3D);
 
                 ElvaRo.RenderingEngine.RenderingEngineBase.Material material = series.m_material.m_material;
                 if (series.IsHighlighted())
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 // Passing null lights suppresses lighting while still giving the camera position
                 // for specular lighting.
                 if (series.m_bSuppressLighting == false)
-                    m_rd.SetLighting(lr_r3l, m_view3D.m_camera.relativeViewPos);
+                    m_rd.SetLighting(sceneLights, m_view3D.m_camera.relativeViewPos);
                 else
                     m_rd.SetLighting(null, m_view3D.m_camera.relativeViewPos);
 
@@ -553,7 +553,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                         // Point-coloured lines then get the scene lights, and the lights are
                         // disabled again after the contours.
                         if (series.m_bSuppressLighting == false)
-                            m_rd.SetLighting(lr_r3l, m_view3D.m_camera.relativeViewPos);
+                            m_rd.SetLighting(sceneLights, m_view3D.m_camera.relativeViewPos);
 
 
                         m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);

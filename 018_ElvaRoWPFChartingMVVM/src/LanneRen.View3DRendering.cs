@@ -205,8 +205,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       this.DrawFrameBox();
 
-      System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> tjw;
-      this.DrawAxes3D(out tjw);
+      System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> axisTexts;
+      this.DrawAxes3D(out axisTexts);
 
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       this.m_rectClipWithMarginsForView3D = chartRectRD;
       this.m_rectOrigViewPortForView3D = windowViewRD;
       this.m_listSeriesTitlesForView3D = dle;
-      this.m_listAxisBtdisForView3D = tjw;
+      this.m_listAxisBtdisForView3D = axisTexts;
       this.m_legendBoxRenderingSpecsForView3D = chartPathMat;
 
       rd.InitializeXYDraw();

@@ -251,57 +251,57 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		private void DrawSeriesTitleAtLastPoint(AxisRoundBase p_this_axis, SeriesBaseRound p_seriesBaseRound)
+		private void DrawSeriesTitleAtLastPoint(AxisRoundBase axis, SeriesBaseRound series)
 		{
-			PointFloat pointFrom = p_seriesBaseRound.m_lastPointFloat.ToChartType();
-			if (p_seriesBaseRound.m_lastPointFloat != p_seriesBaseRound.m_lastPointFloat)
+			PointFloat pointFrom = series.m_lastPointFloat.ToChartType();
+			if (series.m_lastPointFloat != series.m_lastPointFloat)
 				return;
 
-			RoundSeriesTitle acd = p_seriesBaseRound.m_title;
-			ViewRoundBase viewRoundBase = p_this_axis.m_ViewBase;
+			RoundSeriesTitle title = series.m_title;
+			ViewRoundBase viewRoundBase = axis.m_ViewBase;
 
 			List<BatchTextDrawItem> localItemLinkColl = new List<BatchTextDrawItem>();
 
 			// Check & Extract size measurements
 			// ===============================================================
-			if (acd.m_rectTextMeasured == RectangleRD.Empty)
+			if (title.m_rectTextMeasured == RectangleRD.Empty)
 			{
 				// The text size is measured once and cached until it is reset to empty.
-				acd.m_rectTextMeasured = amxcp(acd.m_strTitleText, acd.m_font);
+				title.m_rectTextMeasured = amxcp(title.m_strTitleText, title.m_font);
 			}
 
-			PointFloat points = new PointFloat(pointFrom.X + acd.m_pointOffset.m_iX, pointFrom.Y + acd.m_pointOffset.m_iY);
+			PointFloat points = new PointFloat(pointFrom.X + title.m_pointOffset.m_iX, pointFrom.Y + title.m_pointOffset.m_iY);
 
 			Alignment drawPositionHorAlignment = Alignment.Center;
 			Alignment drawPositionVerAlignment = Alignment.Center;
-			if (acd.m_bDraggedByUser)
+			if (title.m_bDraggedByUser)
 			{
 				// A title placed in the legend box takes the axis's legend position instead of the
 				// anchor plus offset.
-				points = p_this_axis.GetTitlePosition(acd).ToChartType();
+				points = axis.GetTitlePosition(title).ToChartType();
 			}
-			BatchTextDrawItem localItem = new BatchTextDrawItem(acd, acd, acd.m_strTitleText, points.ToRenderingType(), acd.m_font, acd.m_color, drawPositionHorAlignment.ToRenderingType(), drawPositionVerAlignment.ToRenderingType(), acd.m_dAngle, ref acd.m_rectTextMeasured);
-			if (ReferenceEquals(viewRoundBase.m_mousedObject.Item, acd) && acd.m_mouseHighlight != Highlight.None)
+			BatchTextDrawItem localItem = new BatchTextDrawItem(title, title, title.m_strTitleText, points.ToRenderingType(), title.m_font, title.m_color, drawPositionHorAlignment.ToRenderingType(), drawPositionVerAlignment.ToRenderingType(), title.m_dAngle, ref title.m_rectTextMeasured);
+			if (ReferenceEquals(viewRoundBase.m_mousedObject.Item, title) && title.m_mouseHighlight != Highlight.None)
 			{
-				localItem.m_color = GetHighlightColor(acd);
+				localItem.m_color = GetHighlightColor(title);
 			}
 			// Shadow items are added to the list ahead of the title text itself.
-			localItemLinkColl.AddRange(acd.m_shadow.CreateShadowTexts(localItem));
+			localItemLinkColl.AddRange(title.m_shadow.CreateShadowTexts(localItem));
 			localItemLinkColl.Add(localItem);
 
 			PointFloat pt = GetLabelPosition(localItem, amxcp).ToChartType();
 			// The rectangle is centered on the aligned text center. A 40 x 12 text centered at
 			// (100, 50) gives (80, 44, 40, 12).
-			RectangleRD rFinalTextTotal = new RectangleRD(pt.X - acd.m_rectTextMeasured.Width / 2f, pt.Y - acd.m_rectTextMeasured.Height / 2f, acd.m_rectTextMeasured.Width, acd.m_rectTextMeasured.Height);
+			RectangleRD rFinalTextTotal = new RectangleRD(pt.X - title.m_rectTextMeasured.Width / 2f, pt.Y - title.m_rectTextMeasured.Height / 2f, title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
 			// --- Push adjusted coords to title object: ---
-			acd.m_rectDraw = new RectangleRD((float)(int)rFinalTextTotal.Left, (float)(int)rFinalTextTotal.Top, (float)(int)rFinalTextTotal.Width, (float)(int)rFinalTextTotal.Height);
-			acd.UpdateDrawRectWPF();
+			title.m_rectDraw = new RectangleRD((float)(int)rFinalTextTotal.Left, (float)(int)rFinalTextTotal.Top, (float)(int)rFinalTextTotal.Width, (float)(int)rFinalTextTotal.Height);
+			title.UpdateDrawRectWPF();
 
 			// Rendering
 			// =================================================================
-			m_PaintRectangle(rFinalTextTotal, new PointFloat(.5f, .5f), acd.m_fill, false, RectangleRD.Empty, acd.m_dAngle,
-				acd.m_border.m_style, (float)acd.m_border.m_dWidth,
-				acd.m_border.m_color1, acd.m_border.m_color2, false);
+			m_PaintRectangle(rFinalTextTotal, new PointFloat(.5f, .5f), title.m_fill, false, RectangleRD.Empty, title.m_dAngle,
+				title.m_border.m_style, (float)title.m_border.m_dWidth,
+				title.m_border.m_color1, title.m_border.m_color2, false);
 			viewRoundBase.mtyjg.AddRange(localItemLinkColl);
 
 			// String rendering
