@@ -723,7 +723,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 		}
 
-		// GetMinMaxValuesForAllAxes (CalculateZoomRectangle' aspect-ratio step; declared nowhere): joined from
+		// GetMinMaxValuesForAllAxes (CalculateZoomRectangle's aspect-ratio step; declared nowhere): joined from
 		// 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.8.cs (first commit) CalculateZoomRectValuesForAspectRatio, which
 		// 016 CalculateZoomingInformation calls at the same step with the same eleven arguments. 016 names mapped: the zooming
 		// info's ZoomStart/ZoomCurrent = analn.anaru/anarv (set from the press and current points in CalculateZoomRectangle), the X
