@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 if (series.m_axisY != null)
                     dFastContourZoneHeight = (m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange) / (series.m_axisY.m_dMaximum - series.m_axisY.m_dMinimum);
 
-                amxtd(series);
+                SetFadeAwayEffectParameters(series);
 
                 // Passing null lights suppresses lighting while still giving the camera position
                 // for specular lighting.

@@ -890,7 +890,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_rd.PrepareFor3D(this.m_view3D.m_bUseFlatShading);
         }
 
-        private void amxtd(ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase series)
+        private void SetFadeAwayEffectParameters(ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase series)
         {
             bool fadeAway = false;
             float fadeFactor = 0.0f;
