@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			// Order matters: segment info and analx are refreshed before the layout steps that
 			// follow.
 			FreeAxesDrawData();
-			anapu();
+			ResetValueLabelMaxSizes();
 			FreeBarSeriesDrawData();
 			FreeAllLegendBoxIconData();
 			FreeAllSeriesDrawData(false);
@@ -703,7 +703,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		}
 		#endregion
 
-		private void anapu()
+		private void ResetValueLabelMaxSizes()
 		{
 			if (m_listYAxes is object)
 			{
