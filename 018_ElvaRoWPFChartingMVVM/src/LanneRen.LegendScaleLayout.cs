@@ -10,7 +10,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// Lays out the legend title, then the palette bar and units text when the scale box is
     /// visible, then the checkbox. It also records the title rectangle on the series.
     /// </summary>
-    private void amxlf(int left, int top, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int requiredScaleLength, bool topToBottom, int checkboxX, int checkboxY, bool unusedFlag, bool visible, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int maxLineCount, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<TextWithDimensions> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
+    private void DrawScaleLegendEntry(int left, int top, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int requiredScaleLength, bool topToBottom, int checkboxX, int checkboxY, bool unusedFlag, bool visible, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int maxLineCount, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<TextWithDimensions> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
       if (!visible) return;
       ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = GetSurfaceScaleLegend(legend);
       string[] titleLines = title.m_strTitleText.Split('\n');
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       }
     }
     /// <summary>
-    /// The title and units layout matches amxlf, with these differences: the bar comes from amxll,
+    /// The title and units layout matches DrawScaleLegendEntry, with these differences: the bar comes from amxll,
     /// the units get no value-label offset, rotated titles get no half-line shift, and checkboxes
     /// are always placed.
     /// </summary>

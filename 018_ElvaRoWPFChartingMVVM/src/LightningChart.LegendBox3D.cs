@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 else if (listLegendBoxSeries[iSeries].m_axisY != null)
                                 {
                                     SurfaceSeries3DBase surfaceSeries = listLegendBoxSeries[iSeries] as SurfaceSeries3DBase;
-                                    amxlf(surfaceX, surfaceY, surfaceSeries, legendState.amzlx, legendState.amzln, surfaceSeries.m_axisY.m_bReversed, checkBoxX, checkBoxY,
+                                    DrawScaleLegendEntry(surfaceX, surfaceY, surfaceSeries, legendState.amzlx, legendState.amzln, surfaceSeries.m_axisY.m_bReversed, checkBoxX, checkBoxY,
                                         surfaceSeries.m_bVisible, surfaceSeries.m_bShowInLegendBox, surfaceSeries.m_dContourLineWidth, surfaceSeries.m_toneColor,
                                         surfaceSeries.m_fillStyle, surfaceSeries.m_title, surfaceSeries.m_palette, (((surfaceSeries.m_axisY.m_units != null) ? (surfaceSeries.m_axisY.m_units.m_strTitleText) : null))
                                         , 4, legendState.amzll, ref legendState.amzma, ref legendState.amzmb, ref legendState.amzmc, listBoxData, listToolTipAreas, m_legendBox3D);

@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								{
 									IntensitySeriesBase intensitySeries = objectLegendBoxXY as IntensitySeriesBase;
 
-									amxlf(textHeightFont, iconWidth, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2,
+									DrawScaleLegendEntry(textHeightFont, iconWidth, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2,
 											false, itemX, itemY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.m_toneColor,
 											IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ).ToChartType(), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4,
 											legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos,
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								{
 									PersistentSeriesRenderingIntensityLayer intensityLayer = objectLegendBoxXY as PersistentSeriesRenderingIntensityLayer;
 
-									amxlf(textHeightFont, iconWidth, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2,
+									DrawScaleLegendEntry(textHeightFont, iconWidth, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2,
 										false, itemX, itemY, true, intensityLayer.m_bShowTextInLegendBox, 0, ColorRD.White,
 										SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.m_titleInternal, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4,
 										legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos,

@@ -696,7 +696,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 if (drawSpectrum)
                                 {
-                                    amxlf(squareOffsetY, iSquareYpos, (PointLineSeriesPolar)series,
+                                    DrawScaleLegendEntry(squareOffsetY, iSquareYpos, (PointLineSeriesPolar)series,
                                                 layout.ItemTextStyle, layout.PaletteHeight, false, interim14, interim15, (series as PointLineSeriesPolar).m_bVisible, (series as PointLineSeriesPolar).m_bShowInLegendBox, 0.0, ColorRD.Transparent,
                                                 SurfaceFillStyle.PalettedByValue, (series as PointLineSeriesPolar).m_title, (series as PointLineSeriesPolar).m_palette,
                                                 (series as PointLineSeriesPolar).m_strUnitsText, 4, layout.PaletteWidth, ref layout.CurrentOffset, ref layout.PaletteOffsetX, ref layout.PaletteOffsetY,
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // 016 LanneRen.11 :418/:434: an intensity grid with palette steps is drawn as a palette scale.
                                     RoundItemBase grid = series as RoundItemBase;
-                                    amxlf(squareOffsetY, iSquareYpos, grid, layout.ItemTextStyle, layout.PaletteHeight, false, interim14, interim15, grid.m_bVisible, grid.m_bShowInLegendBox, 0.0, ColorRD.Transparent,
+                                    DrawScaleLegendEntry(squareOffsetY, iSquareYpos, grid, layout.ItemTextStyle, layout.PaletteHeight, false, interim14, interim15, grid.m_bVisible, grid.m_bShowInLegendBox, 0.0, ColorRD.Transparent,
                                         SurfaceFillStyle.PalettedByValue, grid.m_title, grid.m_palette, grid.m_strUnitsText, 4, layout.PaletteWidth, ref layout.CurrentOffset, ref layout.PaletteOffsetX, ref layout.PaletteOffsetY,
                                         listItems, header, legend);
                                 }
