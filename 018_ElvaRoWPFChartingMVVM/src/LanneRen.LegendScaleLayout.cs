@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// the units get no value-label offset, rotated titles get no half-line shift, and checkboxes
     /// are always placed.
     /// </summary>
-    private void amxlg(int left, int top, int checkboxX, int checkboxY, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool unusedFlag, bool visible, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int maxLineCount, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<TextWithDimensions> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
+    private void DrawScaleLegendEntryRowSpan(int left, int top, int checkboxX, int checkboxY, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool unusedFlag, bool visible, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int maxLineCount, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<TextWithDimensions> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
       if (!visible) return;
       ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = GetSurfaceScaleLegend(legend);
       string[] titleLines = title.m_strTitleText.Split('\n');

@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 // Only point line and bar series get an icon, title and checkbox
                                 // here. Every other entry whose m_axisY is set is handed to the
-                                // surface routine amxlg.
+                                // surface routine DrawScaleLegendEntryRowSpan.
                                 if (plSeries != null || bSeries != null)
                                 {
                                     DrawSeriesIconAndTitle(m_legendBox3D,
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 else if (listLegendBoxSeries[iSeries].m_axisY != null) //Must be surface series then
                                 {
                                     SurfaceSeries3DBase surfaceSeries = listLegendBoxSeries[iSeries] as SurfaceSeries3DBase;
-                                    amxlg(surfaceX, surfaceY, checkBoxX, checkBoxY, surfaceSeries, legendState.amzlx,
+                                    DrawScaleLegendEntryRowSpan(surfaceX, surfaceY, checkBoxX, checkBoxY, surfaceSeries, legendState.amzlx,
                                         surfaceSeries.m_bVisible, surfaceSeries.m_bShowInLegendBox, surfaceSeries.m_dContourLineWidth, surfaceSeries.m_toneColor,
                                         surfaceSeries.m_fillStyle, surfaceSeries.m_title, surfaceSeries.m_palette,
                                         (((surfaceSeries.m_axisY.m_units != null) ? (surfaceSeries.m_axisY.m_units.m_strTitleText) : null)),

@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									// through their shared IntensitySeriesBase members.
 									IntensitySeriesBase intensitySeries = objectLegendBoxXY as IntensitySeriesBase;
 
-									amxlg( textHeightFont, iconWidth, itemX, itemY, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, 
+									DrawScaleLegendEntryRowSpan( textHeightFont, iconWidth, itemX, itemY, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, 
 										intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.m_toneColor,
 										IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ).ToChartType(), intensitySeries.m_title, intensitySeries.m_palette,
 										intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos,
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 									// A layer is always drawn as visible, with zero contour width
 									// and paletted-by-Y fill.
-									amxlg( textHeightFont, iconWidth, itemX, itemY, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, 
+									DrawScaleLegendEntryRowSpan( textHeightFont, iconWidth, itemX, itemY, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, 
 										true, intensityLayer.m_bShowTextInLegendBox, 0, ColorRD.White,
 										SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.m_titleInternal, intensityLayer.m_palette,
 										intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos,

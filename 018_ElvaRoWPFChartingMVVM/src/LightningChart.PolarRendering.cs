@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 if (drawSpectrum)
                                 {
-                                    amxlg(squareOffsetY, iSquareYpos, interim10, interim11, (PointLineSeriesPolar)series,
+                                    DrawScaleLegendEntryRowSpan(squareOffsetY, iSquareYpos, interim10, interim11, (PointLineSeriesPolar)series,
                                                 layout.ItemTextStyle, (series as PointLineSeriesPolar).m_bVisible, (series as PointLineSeriesPolar).m_bShowInLegendBox, 0.0, ColorRD.Transparent,
                                                 SurfaceFillStyle.PalettedByValue, (series as PointLineSeriesPolar).m_title,
                                                 (series as PointLineSeriesPolar).m_palette,
@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // 016 LanneRen.11 :321/:336: an intensity grid with palette steps is drawn as a palette scale.
                                     RoundItemBase grid = series as RoundItemBase;
-                                    amxlg(squareOffsetY, iSquareYpos, interim10, interim11, grid, layout.ItemTextStyle, grid.m_bVisible, grid.m_bShowInLegendBox, 0.0, ColorRD.Transparent,
+                                    DrawScaleLegendEntryRowSpan(squareOffsetY, iSquareYpos, interim10, interim11, grid, layout.ItemTextStyle, grid.m_bVisible, grid.m_bShowInLegendBox, 0.0, ColorRD.Transparent,
                                         SurfaceFillStyle.PalettedByValue, grid.m_title, grid.m_palette, grid.m_strUnitsText, 4, layout.PaletteWidth, ref layout.CurrentOffset, ref layout.PaletteOffsetX, ref layout.PaletteOffsetY,
                                         listItems, header, legend);
                                 }
