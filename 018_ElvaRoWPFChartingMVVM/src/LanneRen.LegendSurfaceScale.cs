@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Lays out one series' legend entry with a surface scale: the title lines, the scale via
         /// amycz, the units lines and the checkbox. Nothing happens when the entry is not visible.
         /// </summary>
-        private void amydg(int x, int y, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int titleSize, bool scaleFlag, int checkboxX, int checkboxY, bool reserved, bool visible, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<TextWithDimensions> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts, Views.LegendBoxBase legendBox)
+        private void DrawScaleLegendEntryGDI(int x, int y, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int titleSize, bool scaleFlag, int checkboxX, int checkboxY, bool reserved, bool visible, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, Titles.BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int gap, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<TextWithDimensions> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts, Views.LegendBoxBase legendBox)
         {
             if (!visible)
                 return;

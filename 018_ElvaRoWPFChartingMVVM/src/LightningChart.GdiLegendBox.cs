@@ -350,13 +350,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     IntensitySeriesBase intensitySeries = source as IntensitySeriesBase;
                                     // The scale title is suppressed for entries in the horizontal
                                     // layout.
-                                    amydg( scaleX, scaleY, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2, false, itemX, itemY,
+                                    DrawScaleLegendEntryGDI( scaleX, scaleY, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2, false, itemX, itemY,
                                         intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.m_toneColor, IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ).ToChartType(), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
                                 }
                                 else if ( source is PersistentSeriesRenderingIntensityLayer )
                                 {
                                     PersistentSeriesRenderingIntensityLayer intensityLayer = source as PersistentSeriesRenderingIntensityLayer;
-                                    amydg( scaleX, scaleY, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2, false, itemX, itemY, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.m_titleInternal, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
+                                    DrawScaleLegendEntryGDI( scaleX, scaleY, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2, false, itemX, itemY, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.m_titleInternal, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
                                 }
                                 else
                                 {
