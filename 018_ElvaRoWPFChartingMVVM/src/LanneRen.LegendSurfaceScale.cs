@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// In this variant the scale is drawn by amydi with scaleText. It stores no title bounds
         /// and always draws the checkbox.
         /// </summary>
-        private void amydh(int x, int y, int checkboxX, int checkboxY, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool reserved, bool visible, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, Titles.BorderedFilledTitle title, ValueRangePalette palette, string scaleText, string unitsText, int gap, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<TextWithDimensions> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts, Views.LegendBoxBase legendBox)
+        private void DrawScaleLegendEntryRowSpanGDI(int x, int y, int checkboxX, int checkboxY, object series, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool reserved, bool visible, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, Titles.BorderedFilledTitle title, ValueRangePalette palette, string scaleText, string unitsText, int gap, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<TextWithDimensions> labels, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts, Views.LegendBoxBase legendBox)
         {
             if (!visible)
                 return;

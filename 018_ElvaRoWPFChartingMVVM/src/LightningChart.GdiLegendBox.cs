@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if ( source is IntensityGridSeries || source is IntensityMeshSeries )
                                 {
                                     IntensitySeriesBase intensitySeries = source as IntensitySeriesBase;
-                                    amydh( scaleX, scaleY, itemX, itemY, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.m_toneColor, IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ).ToChartType(), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strLegendBoxValuesFormat, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
+                                    DrawScaleLegendEntryRowSpanGDI( scaleX, scaleY, itemX, itemY, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.m_toneColor, IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ).ToChartType(), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strLegendBoxValuesFormat, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
                                 }
                                 else if ( source is PersistentSeriesRenderingIntensityLayer )
                                 {
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // Layers have no visibility flag, contour width or fill style
                                     // of their own, so fixed values stand in for those series
                                     // properties.
-                                    amydh( scaleX, scaleY, itemX, itemY, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.m_titleInternal, intensityLayer.m_palette, intensityLayer.m_strLegendBoxValuesFormat, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
+                                    DrawScaleLegendEntryRowSpanGDI( scaleX, scaleY, itemX, itemY, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.m_titleInternal, intensityLayer.m_palette, intensityLayer.m_strLegendBoxValuesFormat, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
                                 }
                                 else
                                 {
