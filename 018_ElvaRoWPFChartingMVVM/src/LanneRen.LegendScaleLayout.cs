@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       ElvaRo.RenderingDefinitions.RectangleRD clipRect = segmentRect;
       float labelX, posY, borderTop, borderLeft, borderRight, borderBottom;
       if (AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {
-        amxlj(fillStyle, segmentRect, fill, clipRect);
+        FillScaleCell(fillStyle, segmentRect, fill, clipRect);
         // The clip is saved and restored around the grid drawing so the narrowed clip does not
         // reach later drawing.
         ElvaRo.RenderingDefinitions.RectangleRD savedClip = this.m_rd.GetClipRect();
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)(int)segmentRect.X, (float)(int)segmentRect.Y, (float)(int)segmentRect.Width, (float)(int)segmentRect.Height);
         clipRect = segmentRect;
         if (AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {
-          amxlj(fillStyle, segmentRect, fill, clipRect);
+          FillScaleCell(fillStyle, segmentRect, fill, clipRect);
           RectangleRD savedStepClip = this.m_rd.GetClipRect();
           m_rd.SetClipRect(clipRect);
           this.DrawVerticalWireframeSample(series, scaleX, posY + segmentHeight, gridWidth, gridHeight, scaleWidth, (segmentHeight), steps, stepIndex, topToBottom);
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       }
       return scale;
     }
-    private void amxlj(SurfaceFillStyle fillStyle, RectangleRD rect, Fill fill, RectangleRD clip) {
+    private void FillScaleCell(SurfaceFillStyle fillStyle, RectangleRD rect, Fill fill, RectangleRD clip) {
       if (fillStyle == SurfaceFillStyle.FromSurfacePoints) {
         // The spectrum fill splits the rectangle into Length-1 strips across its width, each
         // shading between two neighbouring spectrum colours. With 5 colours and a 40 px width the
