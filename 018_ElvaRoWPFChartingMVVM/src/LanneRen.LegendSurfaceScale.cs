@@ -373,10 +373,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 RectangleRD oldView = m_viewXY.m_drawRoundGraphRectInside;
                 // m_viewXY.analy is swapped for the step's clip rectangle, truncated to whole
-                // pixels, only while amydq fills the step. It is restored before anything else
+                // pixels, only while FillScaleCellGDI fills the step. It is restored before anything else
                 // draws.
                 m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)((int)clipRect.X), (float)((int)clipRect.Y), (float)((int)clipRect.Width), (float)((int)clipRect.Height));
-                amydq(fillStyle, stepRect, stepFill, stepRect);
+                FillScaleCellGDI(fillStyle, stepRect, stepFill, stepRect);
                 m_viewXY.m_drawRoundGraphRectInside = oldView;
                 RectangleRD oldClip = m_rdGDI.GetClipRect();
                 m_rdGDI.SetClipRect(clipRect);
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     RectangleRD oldView = m_viewXY.m_drawRoundGraphRectInside;
                     m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)((int)clipRect.X), (float)((int)clipRect.Y), (float)((int)clipRect.Width), (float)((int)clipRect.Height));
-                    amydq(fillStyle, stepRect, stepFill, stepRect);
+                    FillScaleCellGDI(fillStyle, stepRect, stepFill, stepRect);
                     m_viewXY.m_drawRoundGraphRectInside = oldView;
                     RectangleRD oldClip = m_rdGDI.GetClipRect();
                     m_rdGDI.SetClipRect(clipRect);

@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			};
 		}
 
-		private void amydq(SurfaceFillStyle fillStyle, RectangleRD rect, Fill fill, RectangleRD bounds)
+		private void FillScaleCellGDI(SurfaceFillStyle fillStyle, RectangleRD rect, Fill fill, RectangleRD bounds)
 		{
 			// Every fill style except FromSurfacePoints draws the rectangle once with the fill
 			// unchanged.
