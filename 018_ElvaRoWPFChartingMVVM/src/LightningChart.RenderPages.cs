@@ -6,11 +6,10 @@
 // LanneRen.28), with 018's page settings/range names (amznp/amznq, ListVisibleRangePage0/amzno: LightningChart.12/.16/.27).
 // Made to fit: 016's names mapped to 018's declared members, the same ones that 018's GDI twin
 // (LanneRen.28 DoRenderingJobs_Annotations_Render / _Conditional_GridDraw / _Range) uses, and the
-// Direct3D callees to their 018 twins (same call shape, drawing through m_rd): DrawXGrid = DrawXGrid,
-// DrawAnnotation = DrawAnnotationXY, ComposeLineSeriesDrawData = RenderSeries, ComposeHighLowSeriesDrawData = ComposeHighLowSeriesDrawData,
-// DrawCursors = DrawCursorLine, DrawBands = DrawBands, DrawConstantLines = DrawConstantLines, DrawLineCollections = DrawLineCollections,
-// DrawBarSeries = RenderBarSeries, DrawIntensitySeries = RenderIntensity, DrawMapPoints = WriteMapCitiesForAxis,
-// DrawPersistentLineSeriesLayers = DrawPersistentLineSeriesLayers, DrawHighLowSeries = DrawHighLowSeries, DrawStockSeries = DrawStockSeries,
+// Direct3D callees to their 018 twins (same call shape, drawing through m_rd), under 016's own names where they bear them
+// (DrawXGrid, ComposeHighLowSeriesDrawData, DrawBands, DrawConstantLines, DrawLineCollections, DrawPersistentLineSeriesLayers,
+// DrawHighLowSeries, DrawStockSeries) and otherwise: DrawAnnotation = DrawAnnotationXY, ComposeLineSeriesDrawData = RenderSeries,
+// DrawCursors = DrawCursorLine, DrawBarSeries = RenderBarSeries, DrawIntensitySeries = RenderIntensity, DrawMapPoints = WriteMapCitiesForAxis,
 // DrawLineSeries = RenderLineSeriesOfAxisX, DrawChartEventMarkers = RenderChartEventMarkers,
 // DrawLicensingNag = RenderCenterText, UpdateAxisSettingsAndActiveAxisRange = LayoutCheck_GetCurrentChartRectRD.
 using System.Collections.Generic;
