@@ -1,5 +1,5 @@
-// LanneRen.18.joined.cs (written from its callers): the Y-axis label passes' state types, declared nowhere: 018 LanneRen.18 DrawYAxes (= 016 DrawYAxes) uses dcner/dcnes/dcnet and
-// LanneRen.31 DrawYAxesGDI (= 016 DrawYAxesGDI) the same three shapes as dcnej/dcnek/dcnel: a draw flag (amyjr), the label state (text
+// LanneRen.18.joined.cs (written from its callers): the Y-axis label passes' state types, declared nowhere: 018 LanneRen.18 DrawYAxes (016's name) uses dcner/dcnes/dcnet and
+// LanneRen.31 DrawYAxesGDI (016's name) the same three shapes as dcnej/dcnek/dcnel: a draw flag (amyjr), the label state (text
 // amyjs, time format amyjt, colour amyka, label X amykg, label list amykh) and the per-axis builder (label location amyjx, font
 // amyjz, measured rectangle amykb, label gap amyki, axis amykj) with its two overlap tests and its end-label step, which the
 // passes hand the other two by ref. Written from those callers in the form of the WinForms flavour's first-commit twin,

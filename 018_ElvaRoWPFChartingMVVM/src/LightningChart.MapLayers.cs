@@ -1,7 +1,7 @@
 // Joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.19.cs (first commit): UpdateAspectRatioAxisRanges and
-// DrawMapTileLayers, under the names this flavour's Direct3D frame calls them (LightningChart.12 amxuv, LightningChart.3:
+// DrawMapTileLayers, which this flavour's Direct3D frame calls (LightningChart.12 amxuv, LightningChart.3:
 // `UpdateAspectRatioAxisRanges()` returning whether an axis range changed, `DrawMapTileLayers(bool above)`; declared in no 017/018 piece). They stand in
-// 016 in the same order, right after MakeClipAreasDrawData/VerifyCoord (here MakeClipAreasDrawData/ClampToClipCoordinates), as the scrambled names do.
+// 016 in the same order, right after MakeClipAreasDrawData/VerifyCoord (here MakeClipAreasDrawData/ClampToClipCoordinates).
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         // Made to fit: 016's names mapped to the ones 018's block-series pass (LightningChart.23 RenderBlockSeries) uses:
         // PrepareSeriesForRendering = ViewXY.anapt, ToBlockSeriesList = SeriesListConverter.ToSeriesList,
         // m_rectClipSweepPage0/1 = mudcp/mudcq, m_iVisibleRangeIndex0 = mudcr, AxisRange = tasqq, RefreshRenderingData =
-        // DigitalLineSeries.muahu, IsAtLeastOneSeriesMarkerVisible = BlockSeriesBase.inhwj, MakeClipAreasDrawData = MakeClipAreasDrawData,
+        // DigitalLineSeries.muahu, IsAtLeastOneSeriesMarkerVisible = BlockSeriesBase.inhwj,
         // MakeClipAreasDrawDataGDI = CreateClipAreaGeometry, m_aCombinedClipAreas = muanm, m_bIsDrawnHighlighted =
         // m_bLastTranslation, DrawSeriesEventMarkers = RenderSeriesEventMarkers, m_dcGDI.m_destination = m_dcGDI.Item, and
         // the GDI device's calls to GdiRenderer's (EnableAntiAlias = SetMultisampling, ClearStencil = ResetClipPaths,
