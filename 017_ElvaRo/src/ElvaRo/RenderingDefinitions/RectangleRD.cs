@@ -272,7 +272,7 @@ namespace ElvaRo.RenderingDefinitions {
 		}
 
 		/// <summary>
-		/// Narrows this rectangle to the X span of the segment (016 BarSeries keeps only the bars' visible
+		/// Narrows this rectangle to the X span of the segment (BarSeries keeps only the bars' visible
 		/// part of a segment); Y and height are kept. Without overlap the width becomes 0.
 		/// </summary>
 		public void GetVisibleXSegment(RectangleRD segment) {

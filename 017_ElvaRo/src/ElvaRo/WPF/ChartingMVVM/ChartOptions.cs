@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// default.
         /// </summary>
         internal bool m_bAllowUserInteractionWithInteractionDevice = true;
-        internal bool m_bCaptureMouse; // declared nowhere; value as 016 LightningChart's mouse handlers behave (they never test it): false
+        internal bool m_bCaptureMouse;
         /// <summary>
         /// Left at the bool default of false, which matches the metadata default of
         /// AllowDPIChangeInduceWindowResizeProperty.

@@ -60,9 +60,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return converted;
 		}
 
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/ExtensionsClass.cs (ToWpfColor, as an extension the way
-		// 015 ExtensionsClass.joined.cs takes it): called here (AsColor) and by 018 RenderingConversionExtensions,
-		// declared in no 017/018 file.
 		/// <summary>
 		/// The System.Drawing color as a WPF color, channel by channel.
 		/// </summary>
@@ -84,14 +81,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			return Result;
 		}
-			// Joined from 016_ElvaRo/src/WPF/BindableCharting/ConversionExtensions.cs: the flavour's points, sizes and enums handed to the
-		// engine as the rendering core's types of the same names (enum pairs share members and values), and engine points back.
-		// The platform size of the flavour's SizeInt (GetLastOutputStreamSize); 016's same ConversionExtensions holds it.
+		// The chart's points, sizes and enums handed to the engine as the rendering core's types of the
+		// same names (enum pairs share members and values), and engine points back.
+		// The platform size of the chart's SizeInt (GetLastOutputStreamSize).
 		internal static System.Windows.Size ToPlatSize(this SizeInt size)
 		{
 			return new System.Windows.Size(size.Width, size.Height);
 		}
-		// Written from its caller (GetLastOutputStreamFormat): the engines' capture format at the chart's public boundary. Both
+		// The engines' capture format at the chart's public boundary (GetLastOutputStreamFormat). Both
 		// engines hand 32-bit rows in B,G,R,A byte order, which is Bgra32; None is Default.
 		internal static System.Windows.Media.PixelFormat ToMediaPixelFormat(this ElvaRo.WPF.BindableCharting.PixelFormat format)
 		{
@@ -167,7 +164,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			return new PointInt(value.X, value.Y);
 		}
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/ConversionExtensions.cs :99 (the legend's surface scale passes the engine fill style, LightningChart.20).
+		// The legend's surface scale passes the engine fill style (LightningChart.20).
 		internal static SurfaceFillStyle ToChartType(this ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle value)
 		{
 			return (SurfaceFillStyle)(int)value;

@@ -5,8 +5,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
 	/// <summary>
 	/// One piece of an annotation's cached geometry (body, border, arrow, shadow, text rows): the
-	/// engine draw data built for it. No file of this flavour declared it; AnnotationBase keeps its
-	/// pieces in these buffers and releases them one by one, or a whole row array with DisposeAll.
+	/// engine draw data built for it. AnnotationBase keeps its pieces in these buffers and releases
+	/// them one by one, or a whole row array with DisposeAll.
 	/// </summary>
 	internal sealed class DrawDataBuffer : IDisposable
 	{

@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             OutOfMemory,
             NoGraphicsDevice,
             Failed,
-            // The series' states (SeriesXY/ImageLayer), declared nowhere; by 016 ImageLayerImages.State's order (AddImages sets OK where 016 AddData sets LoadingImages).
+            // The series' states (SeriesXY/ImageLayer). AddImages sets OK.
             Adding = OK, Completed = OutOfMemory, Converting = NoGraphicsDevice, Uploaded = Failed,
         }
 

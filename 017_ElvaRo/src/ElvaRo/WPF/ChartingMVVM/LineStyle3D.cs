@@ -12,7 +12,6 @@ namespace ElvaRo.WPF.ChartingMVVM
     [System.ComponentModel.Description("Line drawing parameters.")]
     public class LineStyle3D : ChartNode
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/LineStyle3D.cs: fields this class reads and never declared.
         internal LineJointMitering m_enumJointMitering = LineJointMitering.Rounded;
         /// <summary>
         /// Passes a null owner; CreateInstanceCore builds its instance through here.

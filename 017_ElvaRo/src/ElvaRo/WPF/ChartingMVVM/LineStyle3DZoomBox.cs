@@ -12,7 +12,6 @@ namespace ElvaRo.WPF.ChartingMVVM
     [System.ComponentModel.Description("Line drawing parameters.")]
     public class LineStyle3DZoomBox : ChartNode
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/LineStyle3DZoomBox.cs: fields this class reads and never declared.
         internal int m_colorInt = DefaultColors.ZoomRectangle.ToArgb();
         /// <summary>
         /// Passes a null owner; CreateInstanceCore builds its instance through here.

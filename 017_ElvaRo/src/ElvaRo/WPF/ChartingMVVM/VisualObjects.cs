@@ -825,7 +825,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		[NonSerialized]
 		internal double m_limitedAmplitude;
-		// Joined from 016 Series3D/BarSeriesValue3D.cs (018 BarSeries3D lays the bar groups out through them; the group itself is m_status).
+		// BarSeries3D lays the bar groups out through these; the group itself is m_status.
 		/// <summary>Width of the bars placed before this one in its group.</summary>
 		[NonSerialized]
 		internal double m_dDrawCumulativeGroupWidth;
@@ -837,7 +837,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		internal double m_dDrawStartY;
 
 		/// <summary>
-		/// Bar group of this value (the chart's 3D bar pass sets it; 015's same field holds its BarGroup3D).
+		/// Bar group of this value (the chart's 3D bar pass sets it).
 		/// </summary>
 		[NonSerialized]
 		internal ElvaRo.WPF.ChartingMVVM.Series3D.BarGroupData3D m_status;

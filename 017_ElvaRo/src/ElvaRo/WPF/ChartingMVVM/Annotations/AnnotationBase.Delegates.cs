@@ -4,9 +4,8 @@ using System.ComponentModel;
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
 {
 	/// <summary>
-	/// The handler types of AnnotationBase's user-change events. No file of this flavour declared
-	/// them; AnnotationBase.5 raises each with the annotation and its event arguments (for example
-	/// RotatedByUserEventArgs), as the annotation classes of 018 declare theirs.
+	/// The handler types of AnnotationBase's user-change events. AnnotationBase.5 raises each with
+	/// the annotation and its event arguments (for example RotatedByUserEventArgs).
 	/// </summary>
 	public abstract partial class AnnotationBase
 	{

@@ -1,7 +1,6 @@
-// AnnotationBase dependency properties: declared in no part. The property-changed handlers, coerce and check callbacks
+// AnnotationBase dependency properties. The property-changed handlers, coerce and check callbacks
 // and the CLR wrappers of the first seventeen are in AnnotationBase.6.cs, the code that sets them in AnnotationBase.cs
-// (SetCurrentValue); the registrations that join them are written here, one per handler (as 016's
-// AnnotationBase.DependencyProperties.cs, with this flavour's handler names and the field defaults of AnnotationBase.cs).
+// (SetCurrentValue); the registrations are here, one per handler, with the field defaults of AnnotationBase.cs.
 // Size has no handler: AnnotationBase.2/.3 publish the measured size into it.
 using System.Windows;
 

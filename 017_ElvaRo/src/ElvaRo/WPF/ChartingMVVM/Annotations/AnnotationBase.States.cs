@@ -1,5 +1,3 @@
-// AnnotationBase.SelectedState and AnnotationBase.MouseOverState: joined from 016_ElvaRo/src/WPF/BindableCharting/
-// Annotations/AnnotationBase.States.cs (declared nowhere in 017/018), with this flavour's namespace.
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
 {
 	public abstract partial class AnnotationBase

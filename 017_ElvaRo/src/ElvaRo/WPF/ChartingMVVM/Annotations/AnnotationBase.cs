@@ -15,7 +15,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
     [System.ComponentModel.Description("Annotation base class.")]
     public abstract partial class AnnotationBase : DraggableObject, IDDContainer
     {
-	    // Joined from 016_ElvaRo/src/WPF/BindableCharting/Annotations/AnnotationBase.cs: fields this class reads and never declared.
 	    internal PointDoubleXY m_pnTargetLocationAsAxisValueForGDI;
 	    internal DrawData[] m_aSelectedStateResizeNibsDD1;
 	    internal double m_dAngleOnRotateStart;
@@ -63,7 +62,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 	    internal SizeFloat m_renderSizeBoxMouseDown0;
 	    internal SizeFloat m_renderSizeBoxMouseDown1;
 	    internal bool[] m_aIsDrawDataDirty = new bool[2];
-	    internal double m_dArrowEndSqrtAspectRatio = 1.0; // 016: m_dArrowEndAspectRatioSquareRooted
+	    internal double m_dArrowEndSqrtAspectRatio = 1.0;
 	    internal DrawData[] m_aSelectedStateResizeNibsDD0;
 	    internal DrawData m_ddArrowBeginTip0;
 	    internal DrawData m_ddArrowEndTip0;
@@ -76,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 	    internal DrawData m_ddSelectedStateTargetNib0;
 	    internal DrawData m_ddShadowFillStencil0;
 	    internal DrawData m_ddShadowFillStencil1;
-	    internal RectangleRD m_layoutState; // 016: m_rectBorderTemp (the border bounds MakeBorderFillRectangle writes)
+	    internal RectangleRD m_layoutState; // the border bounds MakeBorderFillRectangle writes
 	    internal MouseOverState m_eMouseOverState;
 	    internal SelectedState m_eSelectedState;
 	    internal List<BatchTextDrawItem> m_listBatchTexts = new List<BatchTextDrawItem>();

@@ -1,6 +1,5 @@
-// AnnotationNibStyle: joined from 016_ElvaRo/src/WPF/BindableCharting/Annotations/AnnotationNibStyle.cs (017 and 018 hold no
-// copy; 016's is itself 015's made to the bindable form: Color, Alpha and SizeFactor are dependency properties as in Shadow, and a
-// change invalidates the chart (015 InvalidateNode with no flags)), with this flavour's namespace.
+// AnnotationNibStyle: Color, Alpha and SizeFactor are dependency properties as in Shadow, and a
+// change invalidates the chart.
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;

@@ -1,5 +1,5 @@
-// HelperLineDash: declared nowhere in the repository; AnnotationBase.OnDeserialized sets
-// m_helperLineDash to HelperLineDash.Dot, the only member any file names.
+// HelperLineDash: AnnotationBase.OnDeserialized sets m_helperLineDash to HelperLineDash.Dot,
+// the only member any code names.
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
 {
     internal enum HelperLineDash

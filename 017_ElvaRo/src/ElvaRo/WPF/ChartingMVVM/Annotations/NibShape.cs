@@ -1,5 +1,5 @@
-// NibShape: declared nowhere in the repository; AnnotationBase.OnDeserialized sets m_nibShape to
-// NibShape.Triangle, the only member any file names.
+// NibShape: AnnotationBase.OnDeserialized sets m_nibShape to NibShape.Triangle, the only
+// member any code names.
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
 {
     internal enum NibShape

@@ -1,6 +1,5 @@
-// Tools2D: joined from 016_ElvaRo/src/WPF/BindableCharting/Tools2D.cs (the members AnnotationBase and SeriesBasePolar call, under
-// the scrambled names jjkve / AnnotationGeometry, and their helpers); namespace changed to this flavour's;
-// Triangle2D.IsPointInside is this flavour's Triangle2D.Contains; the point/size types are this flavour's (its callers').
+// Tools2D: the geometry members AnnotationBase and SeriesBasePolar call (under the scrambled
+// names jjkve / AnnotationGeometry), and their helpers.
 namespace ElvaRo.WPF.ChartingMVVM {
     using System;
     using LCDefinitions = ElvaRo.RenderingDefinitions;
@@ -287,7 +286,6 @@ namespace ElvaRo.WPF.ChartingMVVM {
         #endregion
         #endregion
 
-        // Joined from 016 Tools2D.cs :287-308 and :328-348 (SeriesBasePolar and the chart's line pass split a polyline into segments).
         /// <summary>
         /// Expands a polyline of N points into 2*(N-1) points as independent segment pairs. For
         /// example, A,B,C becomes A,B,B,C. A single point is returned as one point, not as a pair.

@@ -21,15 +21,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 	[Description("X axis class.")]
 	public class AxisX : AxisXYBase
 	{
-		// Fields this class reads and writes and that no 016/017/018 file declares; 015's AxisX (the same lineage) declares
-		// them as rbqar/rbqay/rbqby/rbqbz/rbqls/rbqlt: the estimated label width and the label formats last used.
+		// Fields this class reads and writes: the estimated label width and the label formats last used.
 		internal int mucri;
 		internal string mucrp;
 		internal string mucsm;
 		internal string mucsn;
 		internal string mudgg;
 		internal string mudgh;
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisX.cs: fields this class reads and never declared.
 		internal double m_dValuePerPixel;
 		[NonSerialized]
 		internal bool mudct;
@@ -64,8 +62,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		[NonSerialized]
 		internal int mudcs = -1;
 
-		internal ColorRD m_colorGrid; // 016 AxisX: colour of the grid-strip rectangles DrawXAxis draws
-		internal System.Windows.Input.Cursor m_cursorNibScaleDrag; // set by Construct; declared nowhere for AxisX (015 AxisX :26 declares it the same way)
+		internal ColorRD m_colorGrid; // colour of the grid-strip rectangles DrawXAxis draws
+		internal System.Windows.Input.Cursor m_cursorNibScaleDrag; // set by Construct
 
 		[NonSerialized]
 		internal List<global::ElvaRo.RenderingEngine.DrawData> mudcf = new List<global::ElvaRo.RenderingEngine.DrawData>();
@@ -467,8 +465,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return num4;
 		}
 
-		// Joined from 016 Axes/AxisX.cs :498-578 (018 LanneRen.21 and LanneRen.29.joined call it at 016's statements); the chart's
-		// measure delegate is amxcp (016 m_measureString).
+		// The chart's measure delegate is amxcp.
 		/// <summary>
 		/// Measures a sample label built from the axis maximum and returns its extent along the
 		/// horizontal direction at the label angle, rounded up.
@@ -5153,7 +5150,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return sizeFloat.Width;
 		}
 
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisX.cs (calculateGridColors): the chart's X grid drawing calls it; no 017/018 piece holds it.
 		/// <summary>
 		/// Gives each grid line one color per pattern segment end, so dashed patterns get many
 		/// segments. Example: a 100 px height with dash scale 1 gives 20 segments, so 40 entries
@@ -5234,8 +5230,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			internal bool IsValid;
 		}
 
-		// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Axes/AxisBase.cs rbqcx / rbqdh / rbqdt (written there from AxisX's
-		// calls; no flavour declares them), under the names this AxisX calls.
 		internal bool muctj()
 		{
 			return this.m_valueType != AxisValueType.Number && !IsLabelTimeFormat();

@@ -1,4 +1,4 @@
-// Stand-in for the hidden-string holder `_prj` that 017's AxisPolar reads (declared in no part): each member returns a
+// Stand-in for the hidden-string holder `_prj` that AxisPolar reads: each member returns a
 // token made from its own name ("[_prj._0x...]"); it decodes nothing (house rule for hidden strings).
 namespace ElvaRo.WPF.ChartingMVVM.Axes
 {

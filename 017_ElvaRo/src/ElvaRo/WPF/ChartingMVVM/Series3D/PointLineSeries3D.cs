@@ -24,7 +24,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
     [Description("3D Point line series. Allows drawing a line with points, or just line, or just points.")]
     public class PointLineSeries3D : SeriesBase3D, IDataCursor<PointDouble3D>
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Series3D/PointLineSeries3D.cs: fields this class reads and never declared.
         internal bool m_bShouldRecreate2DPoints = true;
         protected const int ciPointInitialSize = 0;
         [NonSerialized]

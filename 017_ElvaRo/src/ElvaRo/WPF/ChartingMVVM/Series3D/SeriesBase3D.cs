@@ -25,7 +25,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
     [Description("Base class for all 3D series.")]
     public abstract class SeriesBase3D : TransparencyRenderItem, ILegendBoxObjectContainer, IDataCursor<PointDouble3D>
     { 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Series3D/SeriesBase3D.cs: a field the 3D series read and this class never declared.
         internal bool m_bIsDrawDataDirty = true;
         //////////////////////////////
 
@@ -52,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData m_renderCache;
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Series3D/SeriesBase3D.cs:176: the legend-box icon (the chart and BarSeries3D read it).
+        // The legend-box icon (the chart and BarSeries3D read it).
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIcon = null;
 
@@ -715,8 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         #region internal abstract PointDouble3D GetPoint(int index)
 
-        // 016 SeriesBase3D.cs:387's form (first commit): series whose GetPointCount stays 0 (surfaces,
-        // waterfall) need no override.
+        // Series whose GetPointCount stays 0 (surfaces, waterfall) need no override.
         internal virtual PointDouble3D GetPoint(int index)
         {
             throw new NotImplementedException();

@@ -18,7 +18,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
     [Description("Area series for polar chart.")]
     public class AreaSeriesPolar : SeriesBasePolar
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesPolar/AreaSeriesPolar.cs: fields this class reads and never declared.
         internal ColorRD m_fillColor = ColorRD.FromArgb(120, ColorRD.SteelBlue);
         /// <summary>
         /// Only the UI colour is serialized. The render colour is derived from it in

@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using ElvaRo.Common.InternalExtensions; // DistanceTo (018 Extensions/InternalExtensions.cs)
+using ElvaRo.Common.InternalExtensions; // DistanceTo
 namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 {
 	/// <summary>
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		[global::System.NonSerialized]
 		internal int m_iCursorAmplitudeIndex;
 
-		// The data cursor hands this flavour's PointFloat (IDataCursor, as DataCursorXY/Polar/Smith call it); the search below works on the
+		// The data cursor hands the chart's PointFloat (IDataCursor, as DataCursorXY/Polar/Smith call it); the search below works on the
 		// engine point, so the interface member converts at the boundary (RDConv) and calls it.
 		PointDouble3D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble3D>.findNearestSourcePoint(ElvaRo.WPF.ChartingMVVM.PointFloat position, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.WPF.ChartingMVVM.PointFloat nearest, out float score)
 		{

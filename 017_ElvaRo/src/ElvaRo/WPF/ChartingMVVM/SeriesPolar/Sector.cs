@@ -8,7 +8,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF;
-using ElvaRo.Common.InternalExtensions; // DistanceTo (018 Extensions/InternalExtensions.cs)
+using ElvaRo.Common.InternalExtensions; // DistanceTo
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 {
@@ -19,7 +19,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
     [Description("Sector class.")]
     public class Sector : DraggableObject, IDDContainer, Views.ILegendBoxObjectContainer
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesPolar/Sector.cs: fields this class reads and never declared.
         internal LegendBoxObject m_lbMouseObject;
         /// <summary>
         /// Edge style.
@@ -86,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         [NonSerialized]
         internal RectangleRD muasy;
         [NonSerialized]
-        ElvaRo.RenderingDefinitions.PointFloat m_pointCenter = new ElvaRo.RenderingDefinitions.PointFloat(-1, -1); // the engine point, as 016 Sector.m_center (its readers hand it to the engine)
+        ElvaRo.RenderingDefinitions.PointFloat m_pointCenter = new ElvaRo.RenderingDefinitions.PointFloat(-1, -1); // the engine point (its readers hand it to the engine)
         [NonSerialized]
         internal PointFloat muasz;
         /// <summary>
@@ -319,9 +318,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             mtyin = true;
         }
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesPolar/Sector.cs FreeDrawData (no 017/018 piece holds it), under the
-        // name the polar views call; 016's m_ddSector/m_ddSectorBorderLine/m_bIsDrawDataDirty are this class's muatb/muatc/mtyin
-        // (same order; mtyin is the rebuild flag, 016's legend icons m_ddLegendIcon/Area are mtypq/muarq in FreeLegendBoxIconData).
+        // Frees the sector's draw data under the name the polar views call: muatb/muatc are the sector and
+        // its border line, and mtyin is the rebuild flag (the legend icons mtypq/muarq are freed in FreeLegendBoxIconData).
         internal void FreeAllDrawData()
         {
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref muatb);

@@ -143,8 +143,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// Converts the points to screen coordinates and rebuilds the area, line and point
         /// graphics. It also fills m_PreCalculatedPF, which the data cursor reads.
         /// </summary>
-        // Body: 016's RebuildDrawData (SeriesBasePolar.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in SeriesBasePolar.Uncalled.cs.
         internal override void updateValue(double zoomLevel)
         {
 			if (m_axisPolar == null || m_lineStyle == null || m_pointStyle == null || m_title == null)
@@ -246,7 +244,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 					indicesForPalettedColoring[i] = (float)pt.Value;
 			}
 
-			m_bPointsPrecalculated = true; // 016 SeriesBasePolar :241 (the chart's polar pass, 018 LanneRen.15, reads it)
+			m_bPointsPrecalculated = true; // the chart's polar pass (LanneRen.15) reads it
 
 			// m_iPointCount is at least 1 here, so this division cannot be by zero.
 			if (m_title.m_bVisible)
@@ -508,9 +506,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             return m_bShowInLegendBox;
         }
 
-        // The clipping value SetCenterClipping stores (016 SeriesBasePolar.cs:52 m_CenterClipping); no 017/018 piece declares it.
+        // The clipping value SetCenterClipping stores.
         private CenterClipping m_centerClipping = CenterClipping.Center;
-        // The index of the point the cursor solve last found, written and read only here (the same field as 015's SeriesBasePolar.cs:30); no 017/018 piece declared it.
+        // The index of the point the cursor solve last found, written and read only here.
         internal int m_iNearestIndex;
 
         /// <summary>
@@ -686,7 +684,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         }
 
 
-        // The data cursor hands this flavour's PointFloat (IDataCursor, as DataCursorXY/Polar/Smith call it); the search below works on the
+        // The data cursor hands the chart's PointFloat (IDataCursor, as DataCursorXY/Polar/Smith call it); the search below works on the
         // engine point, so the interface member converts at the boundary (RDConv) and calls it.
         PointDouble3D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble3D>.findNearestSourcePoint(ElvaRo.WPF.ChartingMVVM.PointFloat position, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.WPF.ChartingMVVM.PointFloat nearest, out float score)
         {

@@ -1,6 +1,5 @@
-// BarSeriesValue: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BarSeriesValue.cs; 017 and 018 hold none.
-// This flavour's bar series and chart also keep each value's measured label rectangle and the font it
-// was measured with (BarSeries, LightningChart.26), so those two fields stand here too.
+// BarSeriesValue. The bar series and chart also keep each value's measured label rectangle and
+// the font it was measured with (BarSeries, LightningChart.26), so those two fields stand here too.
 using System;
 using System.ComponentModel;
 
@@ -28,7 +27,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary>Measured label rectangle; Empty until the label is measured.</summary>
         internal ElvaRo.RenderingDefinitions.RectangleRD amzis;
 
-        /// <summary>Font size that amzis was measured with (016 BarSeriesValue.m_fLastFontHeight; the chart compares it with the label font's size).</summary>
+        /// <summary>Font size that amzis was measured with (the chart compares it with the label font's size).</summary>
         internal float amzit;
     }
 }

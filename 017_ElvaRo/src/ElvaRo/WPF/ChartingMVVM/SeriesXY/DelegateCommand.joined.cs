@@ -1,5 +1,4 @@
-// DelegateCommand: the ICommand behind PointLineSeries.SaveToCsv, declared in no 017/018 file.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/DelegateCommand.joined.cs (itself joined from 020_ElvaRoWPFSignalProcessing/src/DelegateCommand.cs), namespace adapted.
+// DelegateCommand: the ICommand behind PointLineSeries.SaveToCsv.
 using System;
 using System.Windows.Input;
 

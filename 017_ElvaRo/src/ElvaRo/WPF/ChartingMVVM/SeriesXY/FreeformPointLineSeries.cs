@@ -29,7 +29,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 	[Description("Freeform point-line series.")]
 	public class FreeformPointLineSeries : PointLineSeriesBase, IPerPointColoredSeries, IDataCursor<PointDouble2D>
 	{
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/FreeformPointLineSeries.cs: fields this class reads and never declared.
 		internal int m_iLineLastNonPointCountLimitedUpdateIndex0;
         #region Properties
 
@@ -40,7 +39,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary> Series points. This is a dependency property. </summary>
         [Description("Gets or sets series points. This is a dependency property.")]
 		public SeriesPoint[] Points { get { return (SeriesPoint[])GetValue(PointsProperty); } set { SetValue(PointsProperty, value); } }
-		// Point count, published after the points change (AddPoints sets it); declared in no 017/018 file. As 015's FreeformPointLineSeries.
+		// Point count, published after the points change (AddPoints sets it).
 		public static readonly DependencyProperty PointCountProperty = DependencyProperty.Register("PointCount", typeof(int), typeof(FreeformPointLineSeries), new PropertyMetadata(0));
 		public static readonly DependencyProperty PointsProperty = 
 			DependencyProperty.Register(
@@ -3093,8 +3092,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		internal void UpdateLinePen() => m_linePen = ChartTools.CalcPolyLineStyleDrawDataInfo(m_lineStyle);
 
-		// Declared in no 017/018 file; as 015's FreeformPointLineSeries.OnPointsChanged: no regression or other point-derived
-		// cache in this series, the draw data is invalidated by the property change that follows each call.
+		// No regression or other point-derived cache in this series; the draw data is invalidated by the
+		// property change that follows each call.
 		internal void OnPointsChanged() { }
 		
 		/// <summary>

@@ -16,10 +16,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     [System.ComponentModel.Description("HighLow series.")]
     public class HighLowSeriesBase : PointLineSeriesBase, ITrackable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader, ISingleLineSeriesSolveResultReturningSeries, ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>
     {
-        // Declared in no 017/018 file; as 015's HighLowSeriesBase.OnPointsChanged: no regression or other point-derived cache
-        // in this series, the stored indices are shifted by the caller.
+        // No regression or other point-derived cache in this series; the stored indices are shifted by
+        // the caller.
         internal void OnPointsChanged() { }
-        // Set by HighLowSeries whenever its points change (declared in no 017/018 file; nothing reads it). As 008's HighLowSeriesBase.
+        // Set by HighLowSeries whenever its points change; nothing reads it.
         [NonSerialized] internal bool m_bPointsChanged;
         public HighLowSeriesBase()
         {
@@ -2669,7 +2669,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return m_lineStyleLow.m_color;
         }
 
-        // The data cursor hands this flavour's PointFloat (IDataCursor, as DataCursorXY/Polar/Smith call it); the search below works on the
+        // The data cursor hands the chart's PointFloat (IDataCursor, as DataCursorXY/Polar/Smith call it); the search below works on the
         // engine point, so the interface member converts at the boundary (RDConv) and calls it.
         PointDouble2D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>.findNearestSourcePoint(ElvaRo.WPF.ChartingMVVM.PointFloat position, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.WPF.ChartingMVVM.PointFloat nearest, out float score)
         {
@@ -3304,10 +3304,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         ///   Points.</summary>
         internal HighLowSeriesPoint[] m_points = new HighLowSeriesPoint[0];
 
-        // Joined from 016 HighLowSeriesBase :2531 PointsToColumns (declared in no 017/018 file) under the
-        // name its first-commit callers use (017 LanneRen.25 :126, LanneRen.32 :441). Map: DrawColumnContainer
-        // = jmokf (Columns = muaag), m_iActualPointCount = m_iPointCount (mtzzr's count at the same step),
-        // AxisX.HasOverlappingEnabledScaleBreaks = mudds (016 PointsToCoords :1119 / 017 mtzzr :775, same statement).
+        // Splits the points into columns under the name its callers use (LanneRen.25 :126, LanneRen.32 :441): the column
+        // container is jmokf (Columns = muaag) and mudds tells whether the X axis has overlapping enabled scale breaks.
         internal List<jmokf> mtzzp(double xAxisMin, double xAxisMax, int chartWidth, int graphMarginLeft, int graphMarginRight,
             int sweepPageIndex, double firstValueToDraw, int seekStartPointsRewind, double oldShiftError = 0)
         {

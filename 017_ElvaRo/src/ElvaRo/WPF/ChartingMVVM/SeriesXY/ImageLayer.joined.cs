@@ -1,6 +1,4 @@
-// ConvertThreadFuncParams: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/ThreadStartParams.cs (the argument of the
-// sublayer conversion thread that ImageLayer.EndAddingImages starts; no 017/018 part holds it), under its callers' names
-// (Data -> dataArray, SubLevelCount -> subLayerCount).
+// ConvertThreadFuncParams: the argument of the sublayer conversion thread that ImageLayer.EndAddingImages starts.
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
     internal struct ConvertThreadFuncParams

@@ -1426,8 +1426,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
         }
 
-        // Legend box icon line, built and drawn by the chart (018 LanneRen.26). Declared nowhere; 016 LineCollection :1359-1365
-        // (the field and its DisposeAndNull in FreeLegendBoxIconData).
+        // Legend box icon line, built and drawn by the chart (LanneRen.26).
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendBoxIcon;
 

@@ -20,8 +20,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 	   "Point line series.")]
 	public class PointLineSeries : ProgressiveSingleLineSeriesBase, ITrackable, ILevelTriggable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader
 	{
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/PointLineSeries.cs: the error-bar draw data that the chart's
-        // point-line pass (LanneRen.23, 016 LightningChart.22) keeps on each series; no 017/018 piece declares it.
+        // The error-bar draw data that the chart's point-line pass (LanneRen.23) keeps on each series.
         [NonSerialized]
         internal double m_dEBPreviousUpdateLastPointX = 0;
         [NonSerialized]
@@ -35,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> m_ddErrorBarsY1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
         #region Variables
-        // Fields that this class reads and writes and that no 017/018 file declares (015's PointLineSeries declares the same).
+        // Fields that this class reads and writes.
         internal bool m_bDataRegisterSkipNextDrawdataUpdate;
         internal bool m_bHasPointsChangedSinceLastRegress;
         internal int m_iRegressionOldestPoint;
@@ -1190,8 +1189,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             return iLen;
         }
-        // Body: 016's FreeDrawDataBeforeX (PointLineSeries.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in PointLineSeries.Uncalled.cs.
         internal void ClipGeometriesAtX(Axes.AxisX axisX, double xValue)
         {
 			// Used in sweep mode with scrolling. Rendering data older than xValue is deleted from
@@ -1676,8 +1673,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             yMax= yMax0;
             return true;
         }
-        // Body: 016's GetDrawDataFirstXCoord (PointLineSeries.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in PointLineSeries.Uncalled.cs.
         internal bool GetCursorSnapYPos(Axes.AxisX axisX, out float snapY)
         {
 			// "First" means the smallest coordinate on a normal axis and the largest on a reversed
@@ -2316,8 +2311,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         #endregion
 
         #region Regression
-        // Declared in no 017/018 file; as 015's PointLineSeries.OnPointsChanged: the points changed, the regression
-        // coefficients are calculated again when next read.
+        // The points changed, so the regression coefficients are calculated again when next read.
         internal void OnPointsChanged()
         {
             m_bRegressionDataMustBeCalculated = true;

@@ -554,8 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 
 
-        // Moved back from PolygonSeries.Uncalled.cs: ChartManager.MoveSeries frees the bitmap fill texture through it
-        // (016 ChartManager frees it with PolygonSeries.FreeBitmapFillTexture, same body, at that step).
+        // ChartManager.MoveSeries frees the bitmap fill texture through this.
         /// <summary>
         /// Frees resources.
         /// </summary>

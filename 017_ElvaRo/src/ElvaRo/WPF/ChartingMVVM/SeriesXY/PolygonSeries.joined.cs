@@ -1,12 +1,7 @@
-// PolygonSeries draw data, hit test and input: joined at method level from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/PolygonSeries.cs
-// (RebuildDrawData, FreeDrawData(int), GetActivePageIndex, IsPositionOver, InteractiveDeviceStateChanged, FreeLegendBoxIconData and their draw data fields).
-// The first-commit bodies (PolygonSeries.Uncalled.cs) are written on an engine API no part declares (PrimitiveMdx, ViewportPrimitive,
-// AllocateLineStripMdx/AllocatePolygonMdx, HandleInput). Kept signatures and names are 017's; 016 names are mapped to this class's
-// fields: m_aCoordsEdges = m_apolygonPointsXY, m_aCoords = m_polygonTriangles, m_rectFill0/m_rectFill1 = m_rectBB/m_rectBB_MainThread,
-// m_pnCenterOfGravity = m_centerOfGravity, m_bDataVisible = m_bInsideStackSegment, m_iActualPointCount = lastNumberOfVertices.
-// Made to fit: points are the chart PointFloat (anapf's output) and go to the engine through ToRenderingType(); m_aPoints is an array,
-// so the closed outline is a copy; the first-commit FixPolygonTriangles step stays before the triangulation; a page's draw data is
-// replaced on rebuild (the first-commit SetData); the centre of gravity goes through the flavour's PointDouble2D[] ChartTools overload.
+// PolygonSeries draw data, hit test and input (RebuildDrawData, FreeDrawData(int), GetActivePageIndex, IsPositionOver,
+// InteractiveDeviceStateChanged, FreeLegendBoxIconData and their draw data fields). Points are the chart PointFloat
+// (anapf's output) and go to the engine through ToRenderingType(); m_aPoints is an array, so the closed outline is a copy;
+// the FixPolygonTriangles step stays before the triangulation; a page's draw data is replaced on rebuild.
 using System;
 using System.Collections.Generic;
 using ElvaRo.Common.InternalExtensions;
@@ -87,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 m_bInsideStackSegment = true;
                 // Closes the outline by repeating the first point at the end. m_aPoints is an array
-                // here, so the closed outline is a copy (016 appends to its point collection).
+                // here, so the closed outline is a copy.
                 PointDouble2D[] aPoints = m_aPoints;
                 if (aPoints[0].m_X != aPoints[actualPointCount - 1].m_X ||
                     aPoints[0].m_Y != aPoints[actualPointCount - 1].m_Y)
@@ -118,8 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     ElvaRo.RenderingDefinitions.PointFloat[] edges = m_apolygonPointsXY.ToRenderingType();
                     if (indexOfDrawingThread == 0)
                     {
-                        // The page's earlier draw data is replaced: the first-commit body set each page's
-                        // primitive (SetData), and Draw2DPolygons rebuilds on every frame.
+                        // The page's earlier draw data is replaced; Draw2DPolygons rebuilds on every frame.
                         m_ddBorder0[pageIndex].DisposeAndClear();
                         m_ddBorder0FillWidth1[pageIndex].DisposeAndClear();
                         DrawData dd = m_chart.m_rd.MakeLineDrawData(edges, false, (float)m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, colorint, m_lineStyle.m_lineState, true);

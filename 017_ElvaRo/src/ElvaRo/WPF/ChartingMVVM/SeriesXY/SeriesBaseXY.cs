@@ -258,8 +258,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return "";
 		}
 
-		// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/SeriesBaseXY.cs:512 (017/018 hold none; 017 PointLineSeries
-		// and 018 BlockSeriesBase override it, PointLineSeriesBase reads it).
+		// PointLineSeries and BlockSeriesBase override it, PointLineSeriesBase reads it.
 		/// <summary>
 		/// Gets the data point coordinate in screen coordinate scale.
 		/// </summary>

@@ -1,6 +1,5 @@
-// StatisticsAutoCalculationLevel: declared in no 017/018 file (PointLineSeries AddPoints compare the chart's
-// m_enumStatAutoCalcLevel with .Off, and nothing sets it in any flavour). Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/
-// StatisticsAutoCalculationLevel.cs (written there from the same callers), namespace adapted; the chart's field keeps its default, Off.
+// StatisticsAutoCalculationLevel: PointLineSeries AddPoints compare the chart's m_enumStatAutoCalcLevel with .Off,
+// and nothing sets it, so the chart's field keeps its default, Off.
 namespace ElvaRo.WPF.ChartingMVVM
 {
 	/// <summary>

@@ -1,5 +1,4 @@
-// XYBarRenderingData: joined from 016_ElvaRo/src/WPF/BindableCharting/XYBarRenderingData.cs (first commit); 017 BarSeries names it jjkuu and
-// the 018 chart reads its lists under 018's names, declared in no 017/018 piece. Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
+// XYBarRenderingData: BarSeries names it jjkuu, and the chart reads its lists under its own names.
 using System;
 using System.Collections.Generic;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;

@@ -16,7 +16,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
     [Description("LegendBox shows the series names and line/point styles in a box.")]
     public class LegendBoxBase : DraggableObject
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/LegendBoxBase.cs: fields this class reads and never declared.
         internal bool m_bSkipDependencyPropertyChangedCallback;
         internal RectangleRD m_borderRect = RectangleRD.Empty;
         internal ColorRD m_colorCheckBox = ColorRD.White;
@@ -26,8 +25,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         internal ColorRD m_colorUnits = ColorRD.White;
         internal int m_iLegendBoxCheckBoxBorderWidth = 1;
         internal int m_iLegendBoxCheckBoxSize = 15;
-        // Legend icon size, read by the 018 layout (LegendBoxLayoutCalculator/Utils, first commit: m_iIconSizeWidth) and the chart;
-        // declared in no 017/018 piece. 20 px as the WPF flavour's first-commit LegendBoxBase (015 m_iIconWidth = 20; 016 m_iLegendBoxIconWidth/Height).
+        // Legend icon size, read by the legend layout (LegendBoxLayoutCalculator/Utils) and the chart: 20 px.
         internal int m_iIconSizeWidth = 20;
         internal int m_iIconSizeHeight = 20;
         #region Enums
@@ -45,8 +43,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             Both = 3
         }
 
-        /// <summary>Check mark style of the legend box check boxes (declared nowhere; written from its
-        /// callers: CheckMarkStyleProperty's default is its only member that built code names).</summary>
+        /// <summary>Check mark style of the legend box check boxes (CheckMarkStyleProperty's default is
+        /// the only member that code names).</summary>
         public enum CheckmarkStyle
         {
             /// <summary>The default check mark</summary>
@@ -785,10 +783,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// </summary>
         [NonSerialized] internal object mtxgb;
         [NonSerialized] internal object mtxgc;
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/LegendBoxBase.cs:125/127 (LegendBoxObject reads them; declared nowhere here):
-        // series under the pointer, and whether the box must be drawn again.
+        // Series under the pointer, and whether the box must be drawn again (LegendBoxObject reads them).
         [NonSerialized] internal object m_obj;
-        // The entry pressed last (declared nowhere; written from LegendBoxObject's legend hit tests, as 016's session copy behaves).
+        // The entry pressed last (written by LegendBoxObject's legend hit tests).
         [NonSerialized] internal object m_objMouseDown;
         [NonSerialized] internal bool m_bNeedRedraw;
         /// <summary>Rendered bounds of the legend box.</summary>

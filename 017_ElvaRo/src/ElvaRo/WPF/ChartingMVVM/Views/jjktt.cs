@@ -1,7 +1,6 @@
-// Written from its callers (017 LegendBoxBase, its only user; declared in no part): the queue of routed-event handlers that
-// a legend box takes while no chart is attached. mtsgx / mtwpj add and remove a queued handler, mtwpk hands the queued
-// handlers to a newly attached chart (SetSubNodeOwners), mtwpl takes them off the chart again when the legend box is
-// disposed.
+// The queue of routed-event handlers that a legend box takes while no chart is attached (LegendBoxBase is its only
+// user). mtsgx / mtwpj add and remove a queued handler, mtwpk hands the queued handlers to a newly attached chart
+// (SetSubNodeOwners), mtwpl takes them off the chart again when the legend box is disposed.
 using System;
 using System.Collections.Generic;
 using System.Windows;

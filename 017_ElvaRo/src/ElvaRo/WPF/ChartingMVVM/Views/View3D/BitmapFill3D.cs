@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         [NonSerialized] internal int m_nHolderID = -1;
         // Private cache.
-        [NonSerialized] internal ElvaRo.RenderingDefinitions.IBitmapData m_pixels = null; // 016 BitmapFill3D.m_bitmapData (filled by Make32BitBitmapData); ARGBPixelMap is declared nowhere
+        [NonSerialized] internal ElvaRo.RenderingDefinitions.IBitmapData m_pixels = null; // filled by Make32BitBitmapData
 
         #region Public constructors
 

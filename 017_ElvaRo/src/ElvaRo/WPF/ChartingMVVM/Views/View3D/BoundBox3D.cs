@@ -1,6 +1,4 @@
-// BoundBox3D: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Views/View3D/BoundBox3D.joined.cs (017 and 018 hold none), with this
-// flavour's namespace; its caller here is View3DBase.GetViewBoundBox.
-// BoundBox3D: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/Views/View3D/BoundBox3D.cs (written there from the same callers: View3DBase.GetViewBoundBox and the 3D axis pass); declared in no 015/023 file.
+// BoundBox3D: its callers are View3DBase.GetViewBoundBox and the 3D axis pass.
 using SharpDX;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D

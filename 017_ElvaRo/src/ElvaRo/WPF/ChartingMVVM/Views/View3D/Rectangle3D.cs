@@ -809,9 +809,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			return (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) && m_chart.m_rd != null && m_chart.m_rd.IsPositionOverDrawData(m_drawData, x, y, RAY, m_pointsCache1R, m_pointsCache2R, out pDistance, out intersection, true));
 		}
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/Rectangle3D.cs InteractiveObjectStateChanged (the views call it
-        // under this name; the first-commit UserInteraction, a rewrite on members declared nowhere, is in Rectangle3D.Uncalled.cs).
-        // Fitted: m_userInteractiveDeviceEventArgs, m_bMouseIsOver (UserInteractiveObject's), UserInteractionRAY (016's ray IsPositionOver).
         /// <summary>
         /// Returns true only when the interaction state changed. With interaction off, the state is
         /// forced to Idle and false is returned.

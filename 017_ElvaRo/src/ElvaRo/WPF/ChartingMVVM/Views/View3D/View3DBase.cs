@@ -21,7 +21,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     [Serializable, Description("3D view base class.")]
     public abstract class View3DBase : ViewBase
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3DBase.cs: fields this class reads and never declared.
         internal DrawData m_ddCamTargetPoint = null;
         /// <summary>
         /// Width of 3D view.
@@ -557,9 +556,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             return result;
         }
 
-        // Back from View3DBase.Uncalled.cs (first commit): 017 PointLineSeries3D calls it for its points in world coordinates
-        // IsDataBreakingEnabled/ParallelSettings.Options mapped to DataBreakingEnabled (017 PointLineSeries3D :1024) and
-        // ElvaRo.SM.DefaultParallelOptions (016 View3DBase :395 same Parallel.For).
+        // PointLineSeries3D calls this for its points in world coordinates.
         internal PointFloat3DWithIndex[] PointAxesValuesObjectToCoordW(PointLineSeries3D series)
         {
             if (series == null)
@@ -1422,8 +1419,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             return true;
         }
 
-        // Body: 016's ZoomToFitOrthographic (View3DBase.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in View3DBase.Uncalled.cs.
         private void ZoomToFitOrthographic()
         {
 
@@ -1448,7 +1443,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             float[] distances;
             if (!TryCalcHitDistances(normals, out distances))
             {
-                HandleChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53572), null, false, null, null); // the first commit's hidden text id
+                HandleChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53572), null, false, null, null); // hidden text id
                 return;
             }
 
@@ -1617,9 +1612,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         #endregion
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3DBase.cs (KeyStateChanged; m_bRotatingCamera ->
-        // this class's m_bRotationInProgress): the chart forwards key presses to the 3D and pie views with it. The
-        // first-commit HandleDeviceWheelInput (View3DBase.Uncalled.cs) is the same step on undeclared device types.
+        // The chart forwards key presses to the 3D and pie views with this.
         internal void KeyStateChanged(ElvaRo.Common.InternalEnums.CommonKey keyCode, ElvaRo.Common.InternalEnums.ModKeys modifiers, ElvaRo.Common.InternalEnums.KeyEventType eventType)
         {
             // Keyboard nudges are ignored while the camera is rotating.
@@ -1666,7 +1659,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
         }
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3DBase.cs: the virtual that ViewPie3D overrides.
+        // The virtual that ViewPie3D overrides.
         internal virtual void FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged)
         {}
 

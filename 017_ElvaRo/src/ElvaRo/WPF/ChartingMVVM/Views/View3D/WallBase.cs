@@ -10,7 +10,7 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.RenderingEngine;
 using Color = System.Windows.Media.Color;
-using DriverResource = ElvaRo.RenderingEngine.DrawData; // the engine draw data (008 WallBase :12 the same)
+using DriverResource = ElvaRo.RenderingEngine.DrawData; // the engine draw data
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     [Description("Wall base class.")]
     public class WallBase : UserInteractiveObject
     {
-        // Back from WallBase.Uncalled.cs (first commit); DriverResource is the engine DrawData (using alias). Dim1 = X, Dim2 = Y.
+        // DriverResource is the engine DrawData (using alias). Dim1 = X, Dim2 = Y.
         [field: NonSerialized] internal DriverResource m_drWallMesh;
         [field: NonSerialized] internal DriverResource m_drWallXMajorGrid;
         [field: NonSerialized] internal DriverResource m_drWallXMinorGrid;
@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         internal WallGridStrip m_wallGridStrips = WallGridStrip.Both;
         [field: NonSerialized] internal ColorRD m_colorWallGridDim1 = ChartTools.CalcColor(DefaultColors.WallGridStrip1);
         [field: NonSerialized] internal ColorRD m_colorWallGridDim2 = ChartTools.CalcColor(DefaultColors.WallGridStrip2);
-        // Squared distance of the wall's closest vertex to the camera (016 WallBase m_fClosestVertexDistanceSq; declared in no 017/018 file, read under this name by LanneRen.12).
+        // Squared distance of the wall's closest vertex to the camera (LanneRen.12 reads it).
         [field: NonSerialized] internal float m_vDistanceCamera = float.MaxValue;
 
         public WallBase(IChartNode owner, WallType type)
@@ -156,8 +156,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
 
 
-        // Back from WallBase.Uncalled.cs (first commit; = 016 WallBase FreeDrawData, same statements); RenderAPIDriver.DisposeResource
-        // (declared nowhere) -> DriverResource.Dispose, as 008's built WallBase :160.
         /// <summary>
         /// Releasing the resources forces a rebuild on the next render pass.
         /// </summary>
@@ -176,9 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_bRecalculateRequired = true;
         }
 
-        // Body: 016's RebuildDrawData (WallBase.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in WallBase.Uncalled.cs. Fitted: m_vOffset (016 m_vWallCenter),
-        // m_wallBoundingBox, WallHideTest (016 IsAutoHiddenByViewPoint, same body).
+        // Uses m_vOffset (the wall centre), m_wallBoundingBox and WallHideTest.
         internal void Resources_Rebuild()
         {
 			try
@@ -467,8 +463,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
         }
 
-        // GetGridCatDimIndex and GetGridCatDimColors: first-commit members (back from WallBase.Uncalled.cs; = 016 CalcWallGrids and
-        // CalculateCustomGridColors, same shapes and bodies), called by the rebuild below.
+        // GetGridCatDimIndex and GetGridCatDimColors are called by the rebuild below.
         /// <summary>
         /// Gets custom tick indexes and grid start points of both wall dimensions.
         /// </summary>
@@ -810,8 +805,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             public float vEnd;
         }
 
-        // Back from WallBase.Uncalled.cs (first commit): 016 WallBase :1062 MakeWallDrawData's twin (same 7 parameters, same face/strip
-        // steps); RebuildDrawData :354 calls it where 016 :672 calls MakeWallDrawData. DriverResource is the engine DrawData (using alias).
+        // RebuildDrawData :354 calls this. DriverResource is the engine DrawData (using alias).
         /// <summary>
         /// Creates the wall box mesh together with the grid strip mesh of the wall's inner face.
         /// </summary>
@@ -1317,7 +1311,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // Only one strip mesh is produced because exactly one of the six face flags can be
             // true for a wall.
-            return m_chart.m_rd.MakeWallDrawDataFromTriangleList(points, gridPoints); // 016 MakeWallDrawData's engine call (008 WallBase :1306 the same)
+            return m_chart.m_rd.MakeWallDrawDataFromTriangleList(points, gridPoints);
         }
 
 

@@ -17,7 +17,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     [Description("Zoom, pan and rotation options for View3D.")]
     public class ZoomPanOptions3D : ZoomPanOptions3DBase
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/ZoomPanOptions3D.cs: fields this class reads and never declared.
         internal ColorRD m_colorZoomBox = ChartTools.CalcColor(DefaultColors.ZoomRectangleFill);
         #region 3D properties
 
@@ -130,8 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     return;
 
                 zoomPanOptionsObj.m_bAutoFit = value;
-                // The chart is invalidated with no flags, as 016's ZoomPanOptions3D does at the same callback
-                // (the first-commit flag enum ChartSurfaceObjectChange3D is declared in no part).
+                // The chart is invalidated with no flags.
                 zoomPanOptionsObj.InvalidateChart(0u, null);
             }));
 

@@ -30,7 +30,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
     [Description("Pie slice.")]
     public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewPie3D/ViewPie3D_PieSlice.cs: fields this class reads and never declared.
         internal SharpDX.Vector3 m_vMouseCollisionPoint;
 
         /// <summary>
@@ -149,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData m_mesh;
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewPie3D/ViewPie3D_PieSlice.cs:51: the legend-box icon (ViewPie3D and the chart read it).
+        // The legend-box icon (ViewPie3D and the chart read it).
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIcon;
         [NonSerialized]

@@ -1,6 +1,4 @@
-// IntensityGridSeriesPolarCollection: moved verbatim from 017 Views/ViewPolar/ViewPolarCollections.cs (first commit; that file stays
-// out of the build, 018 PolarOptionClasses.cs holds its other collections and PolarCollectionBase) for the polar view's
-// IntensityGridSeries property (moved from 017 ViewPolarBase into 018 ViewPolarBase).
+// IntensityGridSeriesPolarCollection: the polar view's IntensityGridSeries property holds it.
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 {
     /// <summary>

@@ -404,8 +404,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
         internal CenterClipping m_centerClipping;
         [NonSerialized]
         internal bool m_bChanged = true;
-        // 016 RoundItemBase.m_bIsDrawDataDirty (the rebuild flag), under the name 017's subclasses use (IntensityGridSeriesPolar
-        // clears it before rebuilding and FreeDrawData sets it, as 016 IntensityGridSeriesPolar :424-447); declared in no 017/018 piece.
+        // The rebuild flag: IntensityGridSeriesPolar clears it before rebuilding and FreeDrawData sets it.
         internal bool mtyin = true;
         #endregion Internal variables...
     }

@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using RD_DX=ElvaRo.RenderingDefinitions;
 using System.Collections;
 using ElvaRo.RenderingDefinitions;
-using FreeDrawDataReason = ElvaRo.Common.InternalEnums.FreeDrawDataReason; // 017 jjkru (its members by declaration order: mttnp None, mttnq EngineChanged, mttnt PropertyChanged, mttnw Resize)
+using FreeDrawDataReason = ElvaRo.Common.InternalEnums.FreeDrawDataReason; // jjkru (its members by declaration order: mttnp None, mttnq EngineChanged, mttnt PropertyChanged, mttnw Resize)
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 {

@@ -8,7 +8,7 @@ using Axes = ElvaRo.WPF.ChartingMVVM.Axes;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using ChartPointFloat = ElvaRo.WPF.ChartingMVVM.PointFloat;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith; // GridLineType, ArcDef (the grid tree below names them under scrambled names)
-using ElvaRo.Common.InternalExtensions; // DistanceTo/AngleToPoint (018 Extensions/InternalExtensions.cs)
+using ElvaRo.Common.InternalExtensions; // DistanceTo/AngleToPoint
 
 /// <summary>
 /// A node in the Smith chart grid tree. It holds the line's value, circle geometry, end points,

@@ -1,5 +1,4 @@
-// ImageLayerCollection: moved verbatim from 017 Views/ViewXY/ViewXYCollections.cs (first commit; that file stays out of the
-// build, the 018 view holds its other collections), for the XY view's ImageLayers property (017 ViewXY.14 :703).
+// ImageLayerCollection: for the XY view's ImageLayers property (ViewXY.14 :703).
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 {
     /// <summary>
