@@ -1,6 +1,5 @@
 // The colour strings of the dynamic themes (LanneRen.cs reads AxesTheme.<Theme>.<Colour> for each
-// ThemeBasics field), declared in no file of this flavour. The values are the WinForms twin's
-// (011 LanneRen.2.cs ThemeBasics initializers, same properties in the same order).
+// ThemeBasics field). The values match the WinForms chart's ThemeBasics initializers, same properties in the same order.
 namespace ElvaRo.WPF.ChartingMVVM
 {
 	internal static class AxesTheme

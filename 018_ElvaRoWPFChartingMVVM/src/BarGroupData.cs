@@ -1,4 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BarGroupData.cs (written there from the same callers): the bar group that 018 names taspz and 017 jjkuc (AxisY/AxisX first/last group, LanneRen.8 CalculateBarRectangles, LightningChart.25/.26); namespace made to fit.
+// The bar group, also named taspz and jjkuc (AxisY/AxisX first/last group, LanneRen.8 CalculateBarRectangles, LightningChart.25/.26).
 using System.Collections.Generic;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 

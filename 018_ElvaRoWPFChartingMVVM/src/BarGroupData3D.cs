@@ -1,6 +1,5 @@
-// BarGroupData3D: joined from 016_ElvaRo/src/WPF/BindableCharting/Series3D/BarGroupData3D.cs (016 wrote it from its callers), with this
-// flavour's namespace. 018 names it tasqa (LightningChart.8 CreateBarGroups3D builds the groups; BarSeries3D reads them through
-// BarSeriesValue3D.m_status, typed with this name in 017 VisualObjects).
+// BarGroupData3D, also named tasqa (LightningChart.8 CreateBarGroups3D builds the groups; BarSeries3D reads them through
+// BarSeriesValue3D.m_status).
 using System.Collections.Generic;
 
 namespace ElvaRo.WPF.ChartingMVVM.Series3D

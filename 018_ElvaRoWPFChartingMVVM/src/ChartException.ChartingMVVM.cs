@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 GatherExceptionInfo(sender);
             }
         }
-        // Joined from 016 ChartException.cs: the three-argument form that the throw sites call, without the chart and system details.
+        // The three-argument form that the throw sites call, without the chart and system details.
         internal ChartException(object sender, MessageType messageType, string details) : this(sender, messageType, details, false)
         {
         }

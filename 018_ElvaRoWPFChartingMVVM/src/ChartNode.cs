@@ -1,5 +1,3 @@
-// Written after 016_ElvaRo/src/WPF/BindableCharting/ChartNode.cs (this flavour holds no copy),
-// adapted to ElvaRo.WPF.ChartingMVVM and its IChartNodeInt.
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -43,8 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// Set by Dispose(true): the node was disposed by its owner's code, not by the finalizer
-        /// (after 023_ElvaRoWPFCharting's ChartNode).
+        /// Set by Dispose(true): the node was disposed by its owner's code, not by the finalizer.
         /// </summary>
         [NonSerialized]
         internal bool m_bIsDisposedByOwner;
@@ -114,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         /// <summary>
         /// Announces a change of this node with its dirty flags: the change travels up the owner
-        /// chain to the chart, whose change handler repaints (after 016's ChartNode.InvalidateChart).
+        /// chain to the chart, whose change handler repaints.
         /// </summary>
         internal virtual void InvalidateChart(uint flags, string param = null)
         {
@@ -131,8 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// The interface's fourth member is the owner setter in every flavour (SetNewParent,
-        /// ChangeParentChartNode, SetSubNodeOwners); 018's Tile implements it so. It forwards to anglb.
+        /// The interface's fourth member is the owner setter (Tile implements it so). It forwards to anglb.
         /// </summary>
         bool IChartNodeInt.IsCallFromChild(IChartNodeInt chartObject)
         {
@@ -262,10 +258,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         #endregion
         #region Invalid reference checks
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/ChartNode.cs (ObjectRefResult, CheckIfInvalidRef and the two
-        // CheckIfInvalidRefAndComplain overloads; 017/018 axes and annotations call them and no 017/018 piece holds them).
-        // Made to fit: the message goes to the chart's HandleChartMessage with this node as its source, as 016's
-        // node-level HandleChartMessage forwards it.
+        // ObjectRefResult, CheckIfInvalidRef and the two CheckIfInvalidRefAndComplain overloads, which the axes and
+        // annotations call. The message goes to the chart's HandleChartMessage with this node as its source.
         enum ObjectRefResult { OK, NullRef, DisposedObject };
 
         private ObjectRefResult CheckIfInvalidRef(object item)
@@ -325,9 +319,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
         #endregion
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/ChartNode.cs (the node-level HandleChartMessage that 018 Camera3D,
-        // TransparencyRenderItem and 017 View3DBase call): the message goes to the chart with this node as its source.
-        // Made to fit: with no chart it is not delivered (016 hands it to a development-only assert there).
+        // The node-level HandleChartMessage that Camera3D, TransparencyRenderItem and View3DBase call: the message goes to
+        // the chart with this node as its source. With no chart it is not delivered.
         internal bool HandleChartMessage(MessageSeverity severity, MessageType type, string details = "", string stackTrace = null
             , bool forceThrow = false, Exception exception = null, object source = null)
         {
@@ -344,8 +337,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
     
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/ChartNode.cs PrevOwnerCheck, under the name its caller uses
-        // (018 Maps/Tile.cs IsCallFromChild): warns through the chart when a node that has a parent is given another.
+        // PrevOwnerCheck, under the name its caller uses (Maps/Tile.cs IsCallFromChild): warns through the chart when a
+        // node that has a parent is given another.
         private static string m_sParentChangedErrorMsg = "Chart objects parent changed. This could indicate sharing chart's object between multiple parents, and that is not supported";
 
         internal static bool ChangeOwner(IChartNodeInt target, IChartNodeInt NewParent)

@@ -1,10 +1,8 @@
-// ChartPrintPreview: the print preview dialog, declared in no 017/018 file (LanneRen.5 names it ChartPrintPreview, 018
-// PrintAsyncUtil's first constructor argument PrintProgressDialog, 017 ChartPrinter PrintPreviewForm). Joined from 016
-// Printing/Preview.cs (itself written from its callers there; 015 builds it too), names mapped to this flavour: the
-// printer is PrintAsyncUtil (016 Printer), the capture handler OnChartPrintCaptured hands the captured frame to
-// PrintAsyncUtil.PrintRenderedPage (016 RenderFinishedOnChart), SetPageSettings renders the preview page (016
-// RenderPreview), and m_bOpen is what PrintAsyncUtil tests before closing the dialog after printing; the dialog is handed
-// to PrintAsyncUtil only when it is to close after printing (016 Printer tests the same flag before closing it).
+// ChartPrintPreview: the print preview dialog (LanneRen.5 names it ChartPrintPreview, PrintAsyncUtil's first
+// constructor argument PrintProgressDialog). The printer is PrintAsyncUtil, the capture handler OnChartPrintCaptured
+// hands the captured frame to PrintAsyncUtil.PrintRenderedPage, SetPageSettings renders the preview page, and m_bOpen
+// is what PrintAsyncUtil tests before closing the dialog after printing; the dialog is handed to PrintAsyncUtil only
+// when it is to close after printing.
 using System;
 using System.Drawing.Printing;
 using System.Windows.Forms;

@@ -1,5 +1,4 @@
-// ChartTitlePosition: joined from 016_ElvaRo/src/WPF/BindableCharting/ChartTitlePosition.cs (016 wrote it from its callers), with this
-// flavour's namespace. 018 names it tasqb (amwkk = Location, amzke = TextVertAlign, amzkf = TextHorizAlign: CalculateTitlePosition(title,
+// ChartTitlePosition, also named tasqb (amwkk = Location, amzke = TextVertAlign, amzkf = TextHorizAlign: CalculateTitlePosition(title,
 // ref vertical, ref horizontal) fills them in that order); the chart caches one in m_titlePosition. Location is the engine's point, as
 // the title's BatchTextDrawItem takes it.
 namespace ElvaRo.WPF.ChartingMVVM

@@ -228,8 +228,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             wpfColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorRD);
         }
 
-        // CalcColor (both directions) and Make32BitBitmapData: joined from 016_ElvaRo/src/WPF/BindableCharting/ChartTools.cs,
-        // with this flavour's colour conversions; the callers name them and no 017/018 file declares them.
+        // CalcColor (both directions) and Make32BitBitmapData, with the chart's colour conversions.
         internal static ColorRD CalcColor(System.Windows.Media.Color color) { return ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(color); }
 
         internal static System.Windows.Media.Color CalcColor(ColorRD color) { return ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(color); }
@@ -487,9 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         /// <summary>
         /// Barycentric weights of (px, py) in the quad ABCD split into triangles ABC and ADC, and the grid indices of the
-        /// three corners; -1 indices when the point lies in neither triangle.
-        /// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ChartTools.cs CalculateBarycentricCoordinates (first commit;
-        /// 016 ChartTools.CalculateBarycentricCoeffs), under its caller's name (017 IntensityGridSeriesPolar).
+        /// three corners; -1 indices when the point lies in neither triangle. Named for its caller (IntensityGridSeriesPolar).
         /// </summary>
         internal static void mtufy(int x0, int y0, int x1, int y1, float cornerAX, float cornerAY, float cornerBX, float cornerBY, float cornerCX, float cornerCY, float cornerDX, float cornerDY, float px, float py, out double weight0, out double weight1, out double weight2, out int nind0, out int nind1, out int nind2, out int nind3, out int nind4, out int nind5)
         {

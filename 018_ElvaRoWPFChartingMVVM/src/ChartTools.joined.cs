@@ -1,8 +1,6 @@
-// ChartTools members joined from 016_ElvaRo/src/WPF/BindableCharting (no 017/018 ChartTools piece holds them):
-// FixDoubleValueToRange from 016 ChartTools.cs (018 Axes/AxisBase.CoerceMajorDiv, joined from 016's AxisBase, clamps with it);
-// CalcPolyLineStyleDrawDataInfo(LineStyle) from 016 ChartTools.LineStyleInfo.cs (017 FreeformPointLineSeries.UpdateLinePen,
-// first commit ChartTools.mttva(m_lineStyle), takes the line style's engine line info from it; this flavour's LineStyle keeps
-// the joint mitering in m_lineState).
+// ChartTools members: FixDoubleValueToRange (Axes/AxisBase.CoerceMajorDiv clamps with it) and
+// CalcPolyLineStyleDrawDataInfo(LineStyle) (FreeformPointLineSeries.UpdateLinePen takes the line style's engine line
+// info from it; LineStyle keeps the joint mitering in m_lineState).
 namespace ElvaRo.WPF.ChartingMVVM
 {
     public partial class ChartTools

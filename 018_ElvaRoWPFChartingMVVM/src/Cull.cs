@@ -23,6 +23,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		[DescriptionAttribute("Cull counterclockwise defined triangles")]
 		CounterClockwise = 3,
-		Counterclockwise = CounterClockwise // alias: the name the chart's 3D passes use (016 Cull.cs has the same alias)
+		Counterclockwise = CounterClockwise // alias: the name the chart's 3D passes use
 	}
 }

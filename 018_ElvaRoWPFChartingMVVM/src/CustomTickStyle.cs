@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         [Description("Grid line only.")]
         Grid,
-        // Declared nowhere; AxisY reads it beside Tick (016 CustomTickStyle declares Both = TickAndGrid the same way).
+        // AxisY reads it beside Tick.
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
         Both = TickAndGrid,
     }

@@ -1,5 +1,5 @@
-// DebugStats: the chart's debug trace, declared in no part. Written from its callers (LanneRen.4 Log/LogTime; LanneRen.34
-// calls the same format-and-arguments form under the scrambled name tasre.amzuo): the message goes to the debugger output.
+// DebugStats: the chart's debug trace (LanneRen.4 Log/LogTime; LanneRen.34 calls the same format-and-arguments form
+// under the scrambled name tasre.amzuo): the message goes to the debugger output.
 namespace ElvaRo.WPF.ChartingMVVM
 {
     internal static class DebugStats

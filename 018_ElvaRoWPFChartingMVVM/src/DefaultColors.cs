@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// Dark grey (70, 70, 70) at alpha 200, about 78% opaque.
     /// </summary>
     internal static Color DataCursorTableBack = Color.FromArgb(200, 70, 70, 70);
-    // Joined from 016 DefaultColors.cs:477 (white): the data cursor result table text colour.
+    // White: the data cursor result table text colour.
     internal static Color DataCursorTableText = Color.FromArgb(255, 255, 255, 255);
     internal static Color DataCursorFill1 = Color.FromArgb(200, Colors.LightGray.R, Colors.LightGray.G, Colors.LightGray.B);
     internal static Color DataCursorFill2 = Colors.Green;

@@ -1,5 +1,3 @@
-// DraggableObject: joined from 016_ElvaRo/src/WPF/BindableCharting/DraggableObject.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglq).
 using System;
 using System.Runtime.Serialization;
 using System.Windows;

@@ -1,6 +1,3 @@
-// EngineInitResult: joined from 016_ElvaRo/src/WPF/BindableCharting/EngineInitResult.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/EngineInitResult.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
 using ElvaRo.RenderingDefinitions;
 using System;
 using System.Collections.Generic;

@@ -387,8 +387,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         Nearest = 1,
         [Description("Find nearest smaller.")]
         NearestSmaller = 2,
-        Enlarge = 3, // declared in no first-commit enum; 016's values
-        Shrink = 4 // declared in no first-commit enum; 016's values
+        Enlarge = 3,
+        Shrink = 4
     }
     /// <summary>
     /// Flags enum: each member is a separate bit, so several buttons combine with bitwise OR, for

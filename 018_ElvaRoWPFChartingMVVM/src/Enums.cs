@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         [Description("Requested operation was not finished.")]
         CantCompleteOperation,
-        // The name ChartNode's CheckIfInvalidRefAndComplain (joined from 016) reports a non-disposed null under (016 MessageType:321).
+        // The name ChartNode's CheckIfInvalidRefAndComplain reports a non-disposed null under.
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
         BugInternalChartCode = NullReference,
     }

@@ -1,5 +1,4 @@
-// ExtensionsClass: copied from 016_ElvaRo/src/WPF/BindableCharting/ExtensionsClass.cs, adapted to ElvaRo.WPF.ChartingMVVM (017 ConversionExtensions.2 names
-// ElvaRo.WPF.ChartingMVVM.ExtensionsClass.ToWpfColor); only the members that 017/018 call (ToArray has no caller here).
+// ExtensionsClass: only the members that are called (ToArray has no caller here).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,6 +1,5 @@
-// Fill: joined from 016_ElvaRo/src/WPF/BindableCharting/Fill.cs (the bindable WPF form: dependency properties, WPF Color),
-// with this flavour's namespace; the callers here set its dependency properties (SetCurrentValue(Fill.ColorProperty, ...))
-// and read m_ddFill/m_ddStencil. The copy that stood here before was the WinForms field set (System.Drawing.Color).
+// Fill: the bindable WPF form (dependency properties, WPF Color); the callers set its dependency properties
+// (SetCurrentValue(Fill.ColorProperty, ...)) and read m_ddFill/m_ddStencil.
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;
@@ -108,8 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		/// <summary>
 		/// Builds a new Fill with the same owner, a copy of the bitmap fill, the colours, the gradient
-		/// settings and the style (the chart's legend icon and bar fills); null gives null. Joined from
-		/// 015_ElvaRo/src/ElvaRo/WPF/Charting/Fill.cs (HandleFill, called at the same places).
+		/// settings and the style (the chart's legend icon and bar fills); null gives null.
 		/// </summary>
 		internal static Fill Clone(Fill fill, bool shareResources)
 		{

@@ -1,6 +1,3 @@
-// GridOptionsSmithExtraLine: joined from 016_ElvaRo/src/WPF/BindableCharting/GridOptionsSmithExtraLine.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (anglb).
-// Joined from 023_ElvaRoWPFCharting/src/GridOptionsSmithExtraLine.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
 #region Using directives
 
 using System;

@@ -46,8 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         bool InvokeHighlightedStateChangedEvent(HighlightStateSource reason);
 
 
-        // The legend box's highlight calls, which 017's first-commit HighlightingItemBase implements
-        // on this interface and the views call.
+        // The legend box's highlight calls, which HighlightingItemBase implements on this interface and the views call.
         void SetLegendBoxHighlight(bool highlight);
         void SetLegendBoxPermanentHighlight(bool highlight);
     }

@@ -1,5 +1,5 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/IPointRound.cs (declared nowhere else): the common marker of the round
-// views' points; the axes' ValueToCoord(IPointRound) cast it to the concrete point kind, so it has no members of its own.
+// The common marker of the round views' points; the axes' ValueToCoord(IPointRound) cast it to the concrete point
+// kind, so it has no members of its own.
 namespace ElvaRo.WPF.ChartingMVVM
 {
     /// <summary>

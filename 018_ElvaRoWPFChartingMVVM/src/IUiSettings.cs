@@ -3,8 +3,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
     internal interface IUiSettings
     {
-        // anglg/angli (declared nowhere): the listener register/unregister pair that UiSettings implements and
-        // UiSettingsDependentNode calls (015 IUiSettings rjxkd/rjxkf); the first-commit members are in IUiSettings.Uncalled.cs.
+        // anglg/angli: the listener register/unregister pair that UiSettings implements and UiSettingsDependentNode calls.
         void anglg(tasow listener);
         bool angli(tasow listener);
     }
@@ -12,7 +11,7 @@ namespace ElvaRo.WPF.ChartingMVVM
  
 }
 
-/// <summary> A node that follows an IUiSettings object (declared nowhere; written from UiSettingsDependentNode and UiSettings.NotifyListeners). </summary>
+/// <summary> A node that follows an IUiSettings object (UiSettingsDependentNode; UiSettings.NotifyListeners notifies it). </summary>
 internal interface tasow
 {
     void anglc(ElvaRo.WPF.ChartingMVVM.IUiSettings settings);

@@ -1,5 +1,3 @@
-// ImageLayerRenderingOrder: 017 LCEnums.cs's enum (the same text stands in 008, 015 and 016, each joined from it); LCEnums.cs stays out
-// because it repeats enums that 018 holds. Namespace ElvaRo.WPF.ChartingMVVM.
 using System;
 
 namespace ElvaRo.WPF.ChartingMVVM

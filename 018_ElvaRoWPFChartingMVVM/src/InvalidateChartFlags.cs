@@ -3,10 +3,9 @@ using System;
 namespace ElvaRo.WPF.ChartingMVVM
 {
 	/// <summary>
-	/// Change flags that chart nodes pass to InvalidateChart (declared nowhere in this flavour; the
-	/// values as in 016's copy of the enum). Data and Layout carry the bits that the round views'
-	/// ChildPropertyChanged tests; Default is the plain redraw of the parameterless InvalidateChart(),
-	/// which 016's Light3D and Material3D call where this flavour's pass Default.
+	/// Change flags that chart nodes pass to InvalidateChart. Data and Layout carry the bits that the
+	/// round views' ChildPropertyChanged tests; Default is the plain redraw of the parameterless
+	/// InvalidateChart().
 	/// </summary>
 	[Flags]
 	internal enum InvalidateChartFlags : uint
@@ -32,15 +31,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		CancelRendering = 32768,
 		/// <summary>
-		/// A 3D object's axis binding changed (joined from 016 InvalidateChartFlags; 017 Rectangle3D's handlers pass it).
+		/// A 3D object's axis binding changed (Rectangle3D's handlers pass it).
 		/// </summary>
 		InvalidateOwnership = 1u << 26,
 		/// <summary>
-		/// A 3D object's dimensions must be recalculated (016).
+		/// A 3D object's dimensions must be recalculated.
 		/// </summary>
 		RecalcDimensions = 1u << 27,
 		/// <summary>
-		/// A 3D object's logarithmic axis values must be recalculated (016).
+		/// A 3D object's logarithmic axis values must be recalculated.
 		/// </summary>
 		RecalcAxisLogarithmics = 1u << 28,
 	}

@@ -1387,8 +1387,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return false;
 		}
 
-        // Joined from 016 LanneRen.14.cs CalculateAutomaticMarginsForViewXY under its callers' name (LightningChart.12 CalculateAutomaticMarginsForViewXY, the
-        // GDI path in LanneRen.28); declared in no file of this flavour. It calls UpdateAxesLayoutAndMargins (= 016 StoreAndUpdateViewXYMarginsFromAxes).
+        // The automatic margins for the XY view, under its callers' name (LightningChart.12 amxuz, the GDI path in
+        // LanneRen.28). It calls UpdateAxesLayoutAndMargins.
         /// <summary>
         /// Recomputes axis draw data and graph segment information when the number of visible axes
         /// or any view margin changed since the previous values. A further pass runs when

@@ -1,7 +1,5 @@
-// AddYAxisToList: the step of the first-commit margin pass (LanneRen.16.cs :931/:952) that sets one Y axis's side
-// alignment, declared nowhere in this flavour. Joined at method level from 016_ElvaRo/src/WPF/BindableCharting/
-// LightningChart.19.cs UpdateAxisAlignSettings (016 LanneRen.16 :906/:925 calls it at the same two statements, same
-// three arguments), under the callers' name; 016's Alignment.ToDiv() (no 018 twin) is written out at its one use.
+// AddYAxisToList: the step of the margin pass (LanneRen.16.cs :931/:952) that sets one Y axis's side alignment.
+// Alignment.ToDiv() is written out at its one use.
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.Common.InternalExtensions;
@@ -25,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (axisY.m_minorTickStyle != null)
 					axisY.m_minorTickStyle.m_enumAlignment = alignment;
 
-				// 016 ToDiv: Center 0.5, Near 1.0, Far 0.0.
+				// ToDiv: Center 0.5, Near 1.0, Far 0.0.
 				axisY.m_dPositionInPercents = (1.0 - (alignment == Alignment.Center ? 0.5 : alignment == Alignment.Near ? 1.0 : 0.0)) * 100.0;
 				axisY.m_enumAlignment = (AlignmentHorizontal)alignment;
 				bAssignAlignmentForParts = true;

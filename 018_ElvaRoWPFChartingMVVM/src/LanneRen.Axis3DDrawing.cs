@@ -16,7 +16,7 @@ using BoundingBox = SharpDX.BoundingBox;
 using Plane = SharpDX.Plane;
 using Vector2 = SharpDX.Vector2;
 using Vector3 = SharpDX.Vector3;
-using ElvaRo.RenderingEngine; // 016 Draw3DAxis's usings (joined body)
+using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.Common.InternalExtensions;
 using BlendOption = ElvaRo.RenderingDefinitions.BlendOption;
@@ -36,8 +36,6 @@ namespace ElvaRo.WPF.ChartingMVVM
     {
         #region Methods: Internal: makeMinorAndMajorCells
 
-        // Body: 016's Draw3DAxis (ChartDrawing.Draw3DAxis.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.13.Uncalled.cs.
         private void Draw3DAxis(Axes.Axis3DBase axis, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, out global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unitsShadows, out global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleShadows)
         {
             labels = null;

@@ -1,7 +1,5 @@
-// LanneRen.13.joined.cs: a chart member joined from 016 (LanneRen.10.cs :41 CalculateLabelEllipseAlignedCenter). The 3D axis
-// label pass calls it (first commit as amxtl, declared nowhere; LanneRen.13's joined pass by the 016 name) and no 017/018 piece
-// holds it. Made to this flavour: the arithmetic runs on the engine point (this flavour's chart PointFloat has no operators or
-// Rotate), with MathRoutines.Rotate(engine point, angle) for 016's PointFloat.Rotate (same formula).
+// CalculateLabelEllipseAlignedCenter, which the 3D axis label pass calls (also as amxtl). The arithmetic runs on the
+// engine point (the chart's PointFloat has no operators or Rotate), with MathRoutines.Rotate(engine point, angle).
 using System;
 using ElvaRo.RenderingDefinitions;
 

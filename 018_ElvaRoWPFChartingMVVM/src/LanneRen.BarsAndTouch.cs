@@ -12,8 +12,8 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 
 using ElvaRo.RenderingEngine;
-using ElvaRo.Common.InternalExtensions; // 016 LightningChartWPF.cs's usings (joined bar bodies)
-using ElvaRo.RenderingDefinitions; using ElvaRo.WPF.ChartingMVVM.SeriesXY; // RectangleRD, BarSeries in the joined bar bodies
+using ElvaRo.Common.InternalExtensions;
+using ElvaRo.RenderingDefinitions; using ElvaRo.WPF.ChartingMVVM.SeriesXY; // RectangleRD, BarSeries in the bar bodies
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -23,8 +23,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 	/// </summary>
 	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode
 	{
-		// Body: 016's CalculateBarSeriesGroupDataHorizontal (LightningChartWPF.cs, same parameters and call shape), made to this flavour; the first-commit
-		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.9.Uncalled.cs.
 		private void CalculateBarSeriesGroupDataHorizontal(Axes.AxisX axisX, Axes.AxisY axisY, int nBarPositions, float minX, List<BarGroupData> stackItems, int nTotalItemThickness, tasqq tempListRects = null)
 		{
             int groupI = 0;
@@ -490,8 +488,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-		// Joined from 016 LightningChart.27.cs CompareBarGroupData (declared in no 017/018 piece; setBarGrouping sorts by
-		// it under this name): ascending location.
+		// setBarGrouping sorts by this: ascending location.
 		private int barDataSorterComparerByLocation(BarGroupData bgd1, BarGroupData bgd2) {
 			if (bgd1.m_dLocation < bgd2.m_dLocation)
 				return -1;
@@ -569,8 +566,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Builds one BarSeriesData per group, appends it to barDataList and returns the list's
 		/// total count, including entries already present.
 		/// </summary>
-		// Body: 016's GetBarSeriesGroupsHorizontal (LightningChartWPF.cs, same parameters and call shape), made to this flavour; the first-commit
-		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.9.Uncalled.cs.
 		private int GetBarSeriesGroupsHorizontal(List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> listAllBarSeries, int nGroups, ref List<BarGroupData> barDataList)
 		{
             if( m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation )
@@ -708,8 +703,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return new object[0];
 		}
 
-		// Body: 016's GetBarSeriesGroupsVertical (LightningChartWPF.cs, same parameters and call shape), made to this flavour; the first-commit
-		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.9.Uncalled.cs.
 		private int GetBarSeriesGroupsVertical(List<ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries> listAllBarSeries, int nGroups, ref List<BarGroupData> barDataList, double min, double max)
 		{
             if( m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation )

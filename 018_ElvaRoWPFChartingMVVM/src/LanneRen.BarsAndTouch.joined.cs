@@ -1,7 +1,4 @@
-// LanneRen.9.joined.cs: a chart member joined from 016 (Extensions/InternalExtensions.cs :889 IsIncluded(RendererDeviceType,
-// RendererDeviceType)) under the name its first-commit caller uses (LanneRen.9 InitializeRenderingDevice calls
-// DeviceTypeIsForcingCreation(requested type, current type), declared nowhere; 016 LanneRen.8 :95 tests IsIncluded at the same
-// statement). No 017/018 piece holds it.
+// DeviceTypeIsForcingCreation(requested type, current type), which LanneRen.9 InitializeRenderingDevice calls.
 using System;
 
 namespace ElvaRo.WPF.ChartingMVVM

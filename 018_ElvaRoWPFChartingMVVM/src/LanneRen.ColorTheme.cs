@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     ElvaRo.RenderingDefinitions.ColorRD areaColor = colorSet[i % colorSet.Length];
                     // The explicit cast turns the ColorRD into a System.Windows.Media.Color before
-                    // amxib (016 AddAlpha) and ToCurrentPlat convert it for FillColorProperty. The
+                    // amxib (AddAlpha) and ToCurrentPlat convert it for FillColorProperty. The
                     // other assignments go through ColorConversions.ToMediaColor instead.
                     listAreaSeriesPolar[i].SetCurrentValue(AreaSeriesPolar.FillColorProperty, ExtensionsClass.ToCurrentPlat(amxib((System.Windows.Media.Color)areaColor, areaSeriesAlpha)));
                     listAreaSeriesPolar[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(areaColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 30)));

@@ -70,13 +70,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         #endregion
         #endregion
 
-        // Control-layer state that the handlers below read and no piece of this chart declares (017's twin of this file,
-        // LanneRen.38, uses the same flags at the same lines and declares none either): amxeu = the redraw request that
-        // requestUpdate sets and OnRender clears, m_bControlLoaded = set by OnChartLoaded, amxho = the keep-focus flag of
-        // the key handlers, amxhl = the image the engine presents into (017: the core's D3DImageCopy), amxhq = inertia
-        // started for this gesture (LightningChart.34 reads it), isRunningRender3D_lockedState = the first-pan flag of a
-        // gesture (LanneRen.9 multiTouchPanView), amxdc/amxdd = the gesture centre (UpdateGestureCenter, read by
-        // LanneRen.9 and ViewXY SetPanStartReference).
+        // Control-layer state that the handlers below read: amxeu = the redraw request that requestUpdate sets and OnRender
+        // clears, m_bControlLoaded = set by OnChartLoaded, amxho = the keep-focus flag of the key handlers, amxhl = the image
+        // the engine presents into, amxhq = inertia started for this gesture (LightningChart.34 reads it),
+        // isRunningRender3D_lockedState = the first-pan flag of a gesture (LanneRen.9 multiTouchPanView), amxdc/amxdd = the
+        // gesture centre (UpdateGestureCenter, read by LanneRen.9 and ViewXY SetPanStartReference).
         internal bool amxeu;
         internal bool m_bControlLoaded;
         internal bool amxho;
@@ -87,8 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal System.Windows.Interop.HwndSource m_hWndSource;
         internal System.Windows.Interop.HwndSourceHook m_hookToWndProc;
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/LanneRen.30.cs InitializeWndProcHook (no piece of this flavour holds
-        // it; OnChartLoaded calls it, and it is what installs the chart's window hook, LightningChart.34 WndProcHook).
+        // OnChartLoaded calls this; it installs the chart's window hook (LightningChart.34 WndProcHook).
         private void InitializeWndProcHook()
         {
             // Without a window handle no hook can be installed yet; the method returns and can be

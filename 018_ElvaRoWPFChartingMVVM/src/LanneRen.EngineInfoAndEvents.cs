@@ -61,7 +61,6 @@ namespace ElvaRo.WPF.ChartingMVVM
             // software-only registry flag.
             return (isHardwareAvailableByAdapterInfo != DeviceTypeFlags.None && isSufficientLevelHardwareAvailableByTierTest && isHardwareEnabledByRegistryFlag);
         }
-        // Joined from 016 LanneRen.8.cs IsHardwareDisabledByWPFRegistryFlag (declared in no 017/018 piece).
         /// <summary>
         /// Check whether the Avalon.Graphics HardwareDisableartion flag is there. It is used by WPF to disable hardware rendering.
         /// </summary>
@@ -154,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // assigned afterwards, so they take precedence over anything the options produced.
             ElvaRo.RenderingDefinitions.EngineInitSettings retVal = ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineInitSettings(m_renderOptions);
             retVal.DpiAware = m_bIsDPIAware;
-            retVal.wpfControl = true; // amxcj (declared nowhere) = 016 m_bIsWpfControl, always true
+            retVal.wpfControl = true; // amxcj: always true
             retVal.sizeDPIFactor = new ElvaRo.RenderingDefinitions.SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
             retVal.designMode = DesignMode();
             return retVal;
@@ -267,8 +266,6 @@ namespace ElvaRo.WPF.ChartingMVVM
             return false;
         }
 
-        // Body: 016's GetCursorDrawDataLinesPoints (LanneRen.8.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.10.Uncalled.cs.
         private ElvaRo.RenderingDefinitions.PointFloat[] GetCursorDrawDataLinesPoints(MarkerSymbolData renderingContext, AxisY ay, int iX, out float top, out float height, out int[] tickCategories2)
         {
             ay.GetGraphSegmentTopAndHeight(out top, out height);
@@ -536,16 +533,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         public static event TotalChartCountChangedEventHandler TotalChartCountChanged;
-        // Backing fields of the four events below (declared in no piece; 016 declares these events field-like).
+        // Backing fields of the four events below.
         private AfterRenderingEventHandler amxev;
         private BeforeRenderingEventHandler amxew;
         private MouseButtonEventHandler amxex;
         private CaptureEventHandler amxey;
-        // Raised when the engine setup changes the rendering device (LanneRen.5; 016 LightningChart.Engine.cs declares it field-like,
-        // 017 ViewRoundBase subscribes to it).
+        // Raised when the engine setup changes the rendering device (LanneRen.5; ViewRoundBase subscribes to it).
         public event RenderingEngineChangedHandler RenderingEngineChanged;
-        // Annotations drawn behind / in front of the series, filled by UpdateAnnotations below (016 m_listAnnotationBehindSeries /
-        // m_listAnnotationFrontSeries; no piece of this flavour declares them).
+        // Annotations drawn behind / in front of the series, filled by UpdateAnnotations below.
         internal List<Annotations.AnnotationXY> amxfz = new List<Annotations.AnnotationXY>();
         internal List<Annotations.AnnotationXY> amxgb = new List<Annotations.AnnotationXY>();
         

@@ -1,16 +1,13 @@
-// DrawAxisX: the GDI pass of one X axis that DrawGraphics (LanneRen.29.cs, first commit) calls five times and no
-// part of this flavour declares. Joined at method level from 016_ElvaRo/src/WPF/ChartingMVVM/LightningChart.37.cs
-// DrawXAxisGDI (same 17 parameters and call shape; 016 LanneRen.26 DrawXAxesGDI is DrawGraphics' twin), made to this
-// flavour: 016 names mapped to the members that 018's D3D twin DrawXAxis (LanneRen.21, 016's DrawXAxis) uses at
-// the same statements, 016's RenderDeviceGDIPlus calls to this flavour's GdiRenderer.
+// DrawAxisX: the GDI pass of one X axis that DrawGraphics (LanneRen.29.cs) calls five times. It uses the members that
+// the Direct3D pass fnDrawAxisX (LanneRen.21) uses at the same statements, and draws through GdiRenderer.
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.Common.InternalExtensions;
-using TextFont = ElvaRo.RenderingDefinitions.SharedFont; // AxisBase.m_labelsFont's type (016's alias)
+using TextFont = ElvaRo.RenderingDefinitions.SharedFont; // AxisBase.m_labelsFont's type
 using ScaleBreakStyle = ElvaRo.WPF.ChartingMVVM.AxisRangeGapStyle;
-using AxisRange = global::tasqq; // this flavour's AxisRange
+using AxisRange = global::tasqq;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {

@@ -22,7 +22,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 
 using System.Runtime.Versioning;
-using ElvaRo.Common.InternalExtensions; // 016's usings for the joined body (ToPointShapeData, ToRenderingType...)
+using ElvaRo.Common.InternalExtensions;
 
 
 namespace ElvaRo.WPF.ChartingMVVM
@@ -35,8 +35,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// set appends to the low/high lists. At the end, the scroll step used at paint time is
         /// published.
         /// </summary>
-        // Body: 016's DoComposeHighLowSeriesDD (LanneRenClass.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.24.Uncalled.cs.
         private void BuildHighLowSeriesDrawData(ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase series,
             int iDataSet, double dXMin, double dXMax, double dScale, int iIndex)
         {

@@ -33,8 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 	using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
 	{
-		// Mouse state of the handlers below, declared in no piece; joined from 016 LightningChart.Fields.cs under the
-		// names these handlers use (016 m_bIsMouseDown, m_eLastMouseEvent, m_eventArgsForPointerPressed/Released).
+		// Mouse state of the handlers below.
 		internal bool m_bLcMouseDownHappened;
 		internal ElvaRo.Common.InternalEnums.EnumLastMouseEvent m_pointerPressState;
 		internal MouseButtonEventArgs m_meMouseLastDown;
@@ -481,8 +480,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		// Joined from 016 LightningChart.19.cs OpenDefaultBrowser (declared in no 017/018 piece): the evaluation
-		// notice's click opens the given page in the default browser.
+		// The evaluation notice's click opens the given page in the default browser.
 		private static void SpawnAxisTooltip(string target)
 		{
 			try
@@ -1181,9 +1179,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			InvalidateChart();
 		}
 
-		// FreeScrollBarDrawData and OnRenderingReleaseOldAccess (ReleaseAssets' calls, declared nowhere): 016's FreeScrollBarDrawData and
-		// FreeAllFillDrawData at the same steps (016 LightningChart.5 :551-552; written there from the same calls, LightningChart.WpfImage.cs).
-		// The scroll bars release as ViewBase.ResetScrollbarsDrawData does; the fills are the chart-held ones this flavour declares.
+		// FreeScrollBarDrawData and OnRenderingReleaseOldAccess, which ReleaseAssets calls. The scroll bars release as
+		// ViewBase.ResetScrollbarsDrawData does; the fills are the ones the chart holds.
 		internal void FreeScrollBarDrawData()
 		{
 			if (m_listHorizontalScrollBars != null)

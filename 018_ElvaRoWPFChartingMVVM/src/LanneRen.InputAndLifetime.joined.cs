@@ -1,19 +1,8 @@
-// LanneRen.4.joined.cs: a chart member joined from 016 (LanneRen.cs :563 m_rd_OnEngineMessage) under the name its first-commit
-// callers use: LanneRen.4's engine release unhooks `rd.EngineMessage -= this.EngineMessage` (declared nowhere). This flavour's
-// own handler (LightningChartRenderer.Uncalled.cs OnRE_IEMessage) is written on IApplicationMessage, which no part declares.
-// Made to this flavour: the core's message type (ElvaRo.WPF.BindableCharting.EngineMessageType, not the chart's enum of the same
-// name), CreateRenderImage for 016's CreateWpfImageAndSetControlContent and BeginDataRecovery for 016's
-// RecreateRenderDeviceWithTimer (same bodies).
-// DisposeContent, the release work of the chart's Dispose(bool) (LanneRen.4 calls it, declared nowhere, where 016 LightningChart.5
-// :132 calls DisposeCommon): joined from 016 LanneRen.6 :433 DisposeCommon in 016's order, single-statement braces dropped. Names:
-// ReleaseTimer = StopWatchdogTimer, DrawChartFromDealayedSystem / m_timerRenderDeviceRecreater_Tick / m_timerResizeUpdate_Tick /
-// m_timerErrorPending_Tick / m_effectControllerTimer_Tick / ScalingTimerTickEventHandler = ResizeTimerTimeout / timeFire_ResizeEnd /
-// OnChartResizeCompleted / fireScreenSaverPreventionTimer / OnEffectControllerTick / OnScalingTimer (the handlers this flavour's
-// CreateTimer calls hook), SystemEvents_SessionSwitch = OnSessionSwitch, m_listAnnotationBehindSeries / m_listAnnotationFrontSeries
-// = amxfz / amxgb (LanneRen.10), m_listGridFillRectsY = amxfy, FreeDeviceRecreateDirectXObjects = FreeUnmanagedResources,
-// FreeAllDrawData = ReleaseAssets, ResetTitlePosition = InvalidateTitleLayout, DisposeDevices = UnloadChart, DisposeMapData =
-// FreeContent. 016's pieces on members no 017/018 file declares (m_fillBlinkOnPolygon, the annotation string lists, the D3DImage,
-// m_delegateDrawChart, m_onResizeDelegate, m_randomizer) and the legend layout calculator's Dispose (it has none) are left out.
+// EngineMessage: the chart's handler of the engine's messages; LanneRen.4's engine release unhooks it
+// (`rd.EngineMessage -= this.EngineMessage`). It takes the core's message type (ElvaRo.WPF.BindableCharting.EngineMessageType,
+// not the chart's enum of the same name).
+// DisposeContent: the release work of the chart's Dispose(bool), which LanneRen.4 calls. The timer handlers it unhooks are
+// the ones CreateTimer hooks; amxfz / amxgb are the annotation lists (LanneRen.10) and amxfy the Y grid strip list.
 using System;
 using ElvaRo.Licensing;
 using ElvaRo.RenderingDefinitions;

@@ -5,7 +5,7 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM.Maps;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
-using ElvaRo.RenderingDefinitions; // 016 DrawIntensitySeries's usings (joined body)
+using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingDefinitions.InternalExtensions;
 using ElvaRo.Common.InternalExtensions;
 using DrawData = ElvaRo.RenderingEngine.DrawData;
@@ -14,8 +14,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
 public partial class LightningChart : IWeakEventListener
 {
-    // Joined from 016 LightningChart.46.cs (the intensity shader variants that RenderIntensity picks). In the joined
-    // bodies 016's enum aliases PaletteType.Step and IntensityFillStyle.Transparent are written as their values Uniform and None.
+        // The intensity shader variants that RenderIntensity picks. In the bodies below the enum aliases PaletteType.Step and
+        // IntensityFillStyle.Transparent are written as their values Uniform and None.
         /// <summary>
         /// Members take consecutive values from 0 in declaration order. Inserting or moving one
         /// renumbers every later entry.
@@ -46,8 +46,6 @@ public partial class LightningChart : IWeakEventListener
         }
 
     #region Methods
-    // Body: 016's DrawIntensitySeries (LanneRen_.DrawIntensity.cs, same parameters and call shape), made to this flavour; the first-commit
-    // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.22.Uncalled.cs.
     private void RenderIntensity(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, 
         double dFirstVisibleX, double dLastVisibleX, int iLayer, 
         double dThreeDShiftX, int iYAxisDataMatrixIndex, bool forceUpdateTransformationList)
@@ -931,8 +929,6 @@ public partial class LightningChart : IWeakEventListener
     /// subtractive-state array is read with the same index as its triangle array, so it must be at
     /// least as long.
     /// </summary>
-    // Body: 016's EngageAdditiveStencilData (LanneRen_.DrawIntensity.cs, same parameters and call shape), made to this flavour; the first-commit
-    // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.22.Uncalled.cs.
     private bool EngageAdditiveStencilData(ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries)
     {
             bool bStencilBufferEnabled = false;
@@ -994,8 +990,6 @@ public partial class LightningChart : IWeakEventListener
     /// Draws the subtractive hole stencils, swapping the roles used in the additive pass. What is
     /// drawn depends on whether the additive pass already put something into the stencil.
     /// </summary>
-    // Body: 016's EngageSubtractiveStencilData (LanneRen_.DrawIntensity.cs, same parameters and call shape), made to this flavour; the first-commit
-    // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.22.Uncalled.cs.
     private void EngageSubtractiveStencilData(ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries, bool bSomethingHasBeenRenderedBefore)
     {
             IList<ElvaRo.WPF.ChartingMVVM.Maps.StencilArea> listPAcrossTileData = intensitySeries.m_intensitySeriesStencil.m_listSubtractiveStencilData;
@@ -1071,8 +1065,6 @@ public partial class LightningChart : IWeakEventListener
     /// and 1 the oversampled mesh. Layer 0 uses the 3D data and layer 1 the 2D data. In pixel mode
     /// a series that is not a grid series draws nothing.
     /// </summary>
-    // Body: 016's DrawIntensitySeriesFill (LightningChart.Funcs.Render.cs, same parameters and call shape), made to this flavour; the first-commit
-    // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.22.Uncalled.cs.
     private void DrawIntensitySeriesFill(ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensitySeries, int iLayer, int iResolution, bool bPixelMeshGenerated)
     {
             if (iLayer == 0)   //1st

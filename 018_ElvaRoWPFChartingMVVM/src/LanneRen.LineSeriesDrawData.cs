@@ -20,7 +20,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Views;
-using ElvaRo.Common.InternalExtensions; // 016's usings for the joined body (ToPointShapeData, ToRenderingType...)
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -29,8 +29,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 		///////////////////////////////////////////////////////////////////
 		#region Private fields, methods, properties
 
-        // Body: 016's DoComposeLineSeriesDD (LightningChart.22.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.23.Uncalled.cs.
         private void BuildLineSeriesDrawData( PointLineSeriesBase series, int dataIndex, double xMin, double xMax, double position, int sweepPageCount, bool forceRefresh )
 		{
                         // The flag is reset before the event so that a value left over from an

@@ -20,8 +20,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// filled polygons. When no rebuild is required it shifts the cached shapes instead.
 		/// Visible regions are appended to visibleRegions.
 		/// </summary>
-		// Body: 016's RefreshRegionDrawData (LightningChart.RefreshRegion.cs, same parameters and call shape), made to this flavour; the first-commit
-		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.17.Uncalled.cs.
 		private void CreateRegionShapes(int layerIndex, Map map, AxisY axisY, float projectionX, float projectionY, double minX, double maxX, double minY, double maxY, List<Region> visibleRegions, ref bool reevaluateTooltips, Region region)
 		{
             System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> lineRenderables = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(200);

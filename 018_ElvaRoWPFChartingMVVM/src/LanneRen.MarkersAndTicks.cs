@@ -14,8 +14,6 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// </summary>
     public sealed partial class LightningChart
     {
-        // Body: 016's DrawChartEventMarkersGDI (LanneRen.27.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.30.Uncalled.cs.
         private void DrawChartEventMarkersGDI(AxisX pAxisX, double viewPortXMin, double viewPortXMax, int idx)
         {
             if ((m_viewXY.m_listChartEventMarkers == null) || (m_viewXY.m_listChartEventMarkers.Count < 1))
@@ -189,8 +187,6 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        // Body: 016's DrawEventMarkerGDI (LanneRen.27.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.30.Uncalled.cs.
         private void drawSingleEventMarker<d>(float X, float Y, EventMarkerCommonBase<d> pMarker, int markerIndex, ref List<BatchTextDrawItem> targetContainer, bool bClipInside) where d : ChartNode
         {
             // A NaN coordinate skips the whole pMarker, so its hit rectangle and label are not
@@ -367,8 +363,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <param name="pointShapeStyle">The point shape style.</param>
         /// <param name="axisY">The axis y.</param>
         /// <param name="markerXOnScreen">The marker x on screen.</param>
-        // Body: 016's DrawYAxisTicksOnMarkerGDI (LanneRen.27.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.30.Uncalled.cs.
         private void DrawYAxisTicksOnMarkerGDI(SeriesEventMarker markerEvent, MarkerSymbolData pointShapeStyle, AxisY axisY, int markerXOnScreen)
         {
             // -1000 marks that no cursor was drawn for this markerEvent; it is overwritten with the
@@ -409,8 +403,6 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        // Body: 016's DrawStockSeriesGDI (LanneRen.27.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.30.Uncalled.cs.
         private void DrawStockSeriesGDI(AxisX axisX, double viewPortXMin, double viewPortXMax, int idx, double location, int drawnLabels, bool bDrawTicks)
         {
             if (m_rdGDI == null)

@@ -1,19 +1,8 @@
-// LanneRen.15.joined.cs: the intensity grid part of the polar series pass, joined from 016
-// (016_ElvaRo/src/WPF/BindableCharting/LightningChart.18.cs :281 DrawPolarSeries, the round-item loop's statements for an
-// IntensityGridSeriesPolar, :298-590). 018's first-commit DrawPolarSeries (LanneRen.15) draws only SeriesBasePolar; the view
-// holds the grids in m_listIntensityGridSeries (017's IntensityGridSeries property) and 016's GetAllPolarSeries lists them first,
-// so DrawPolarSeries calls this at the top of each amplitude axis, before that axis' series (016's order). 017's own pass
-// (LanneRen.17 mtvmk) is written on an engine API no part declares (mudvq/mudvr, ShaderType.PolarIntensityGrid, DirectX12),
-// so 016's statements are taken, under this flavour's names: 016 IntensityGridSeriesPolar UpdatePositionAndDiameter /
-// RebuildDrawData / m_ddIntensity / m_fAngleStart / m_fAngleInc / m_dRadiusInnerPX / m_fAmplitudeInc = 017 UpdateGeometry /
-// SetPieSampledRadiusStart / m_renderData / m_fRenderBeginAngle / m_fAngleStep / m_dMinAmplitudeRadius / m_fAmplitudeStep;
-// m_bIsDrawDataDirty = mtyin, m_bIsDrawnHighlighted = m_bLastTranslation, MarkContentMaskDirty / GetContentAreaMask = mtyjw /
-// mtyjy, UpdateSortedScaledPalette / m_listSortedScaledPaletteSteps = rblhk / rblhf, GetPaletteValues = GetPaletteStepValues;
-// the effect parameter names 018's DrawPolarSeries passes at the same statements are its tastd.anfys tokens (technique,
-// ShaderIndex, entry count, entry value and colour names); the DirectX 9 "Intensity" technique parameters, which no 018
-// statement names, are 016's. 016's statements for SeriesBasePolar (line/area/point data, line colour highlight) stay in
-// DrawPolarSeries. Left out: the series title (016 DrawRoundSeriesTitle on RoundItemBase.m_titleLocation, which nothing writes
-// for an intensity grid; this flavour's round title drawer takes a SeriesBaseRound).
+// The intensity grid part of the polar series pass. DrawPolarSeries (LanneRen.15) draws only SeriesBasePolar; the view
+// holds the grids in m_listIntensityGridSeries (the IntensityGridSeries property), so DrawPolarSeries calls this at the
+// top of each amplitude axis, before that axis' series. The effect parameter names are tastd.anfys tokens (technique,
+// ShaderIndex, entry count, entry value and colour names). The series title is not drawn: RoundItemBase.m_titleLocation
+// is never written for an intensity grid, and the round title drawer takes a SeriesBaseRound.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Axes;
@@ -34,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            // A non-null moused item forces a rebuild this frame, as in 016's loop.
+            // A non-null moused item forces a rebuild this frame.
             RoundItemBase mousedRoundItem = m_viewPolar.m_mousedObject.Item as RoundItemBase;
 
             foreach (IntensityGridSeriesPolar ri in m_viewPolar.m_listIntensityGridSeries)
@@ -52,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axisHighlight = mouseOver;
                 ColorRD endColor = previousAxisColor;
 
-                // An intensity grid is no SeriesBasePolar: 016 marks it not drawn highlighted.
+                // An intensity grid is no SeriesBasePolar, so it is marked not drawn highlighted.
                 ri.m_bLastTranslation = false;
 
                 if (ri.mtyin || mousedRoundItem != null || axisHighlight)

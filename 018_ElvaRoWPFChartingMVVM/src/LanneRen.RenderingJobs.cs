@@ -1039,9 +1039,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_viewXY.m_iMarginLeft = m_iMarginLeft;
             m_viewXY.m_iMarginRight = m_iMarginRight;
         }
-        // Joined from 016 LanneRen.14.cs RestoreYAxisProperties (no 017/018 piece holds it; DoRenderingJobs calls it
-        // under this name at the lines where 016 DrawXYChartGDI calls RestoreYAxisProperties). 016 AxisY
-        // RestoreStoredPositioningSettings is 018 AxisY RestorePlacement.
+        // Restores the Y axes' stored positions (AxisY RestorePlacement); DoRenderingJobs calls it under this name.
         private void DoRenderingJobs_Y_Horizontal_Flush_Resources()
         {
             if (m_bRestoreYAxisProperties)
@@ -1052,9 +1050,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_listVisibleYAxes[nAxisIndex].RestorePlacement();
             }
         }
-        // Joined from 016 LanneRen.15.cs MakeInitialClippingRectangleForXAxis (no 017/018 piece holds it; the GDI passes call
-        // it as CalculateXAxisGridOutLine here and in LanneRen_Internal AdjustTransform): the inside graph area, grown by
-        // one pixel on each side when the margin border is drawn behind the series (ThinBorder anglv).
+        // The GDI passes call this as CalculateXAxisGridOutLine here and in LanneRen_Internal AdjustTransform: the inside
+        // graph area, grown by one pixel on each side when the margin border is drawn behind the series (ThinBorder anglv).
         private RectangleRD CalculateXAxisGridOutLine(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX)
         {
             RectangleRD gridRect = m_viewXY.m_drawRoundGraphRectInside;

@@ -14,7 +14,7 @@ using System.Collections.Concurrent;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using SharpDX.Mathematics.Interop;
-using ElvaRo.RenderingDefinitions.InternalExtensions; // ToRawColor4 (016 DrawSurfaceSeries3D's usings, joined body)
+using ElvaRo.RenderingDefinitions.InternalExtensions; // ToRawColor4
 
 namespace ElvaRo.WPF.ChartingMVVM {
 	/// <summary>
@@ -26,9 +26,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// never null: it stays empty when the series or its title is hidden. The cleanup at the
 		/// end runs whether or not the series is visible.
 		/// </summary>
-		// Body: 016's DrawSurfaceSeries3D (LightningChart.15.cs, same parameters and call shape), made to this flavour; the first-commit
-		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.14.Uncalled.cs.
-		// In the joined body 016's enum aliases PaletteType.Step and SurfaceFillStyle.NoFill are written as their values Uniform and None.
+		// The enum aliases PaletteType.Step and SurfaceFillStyle.NoFill are written here as their values Uniform and None.
 		void RenderSurfaceSeries(SurfaceSeries3DBase series, out List<BatchTextDrawItem> listFontParams) {
             listFontParams = new List<BatchTextDrawItem>();
             // Whether an effect is loaded is read once and decides between the shader paths and

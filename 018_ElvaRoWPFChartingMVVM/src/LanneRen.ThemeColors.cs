@@ -854,8 +854,8 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
     }
 
     #region Theme colour helpers (joined from 016 LanneRen.8.cs)
-    // The theme code (ApplyThemeColors above, ThemeBasics in LightningChart.34.cs) calls these under the names below,
-    // which no file of this flavour declares. Bodies are 016's (its names in brackets); Color is the WPF colour.
+    // The theme code (ApplyThemeColors above, ThemeBasics in LightningChart.34.cs) calls these under the names below
+    // (other names in brackets); Color is the WPF colour.
 
     // [ColorRGBA] A is a fraction from 0 to 1, truncated when scaled.
     internal static System.Windows.Media.Color amxhy(byte R, byte G, byte B, double A = 1.0)
@@ -889,7 +889,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         return System.Windows.Media.Color.FromArgb((byte)(color1.A + position * (color2.A - color1.A)), (byte)(color1.R + position * (color2.R - color1.R)), (byte)(color1.G + position * (color2.G - color1.G)), (byte)(color1.B + position * (color2.B - color1.B)));
     }
 
-    // [SeriesColors] 016's ChartTools.CalcGradient(a, b, 30) is ColorRD.CalculateGradient here (same per-channel blend).
+    // [SeriesColors] ColorRD.CalculateGradient(a, b, 30) blends per channel.
     internal System.Windows.Media.Color[] amxie(LightningChart.ThemeBasics TB, int count, ColorRD masterColor)
     {
         System.Windows.Media.Color[] c = new System.Windows.Media.Color[count];

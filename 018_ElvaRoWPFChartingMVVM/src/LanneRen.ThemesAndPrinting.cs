@@ -194,8 +194,6 @@ namespace ElvaRo.WPF.ChartingMVVM
             return LC_NAME;
         }
 
-        // Body: 016's RecreateRenderDevice (LightningChart.Engine.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.5.Uncalled.cs.
         internal void engineInit()
         {
             if (m_renderOptions == null)
@@ -242,11 +240,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (inited)
                 {
                     m_rd = engine;
-                    // The chart hears the engine's messages (LanneRen.4's release unhooks it; 015 LightningChart.Engine hooks it here).
+                    // The chart hears the engine's messages (LanneRen.4's release unhooks it).
                     m_rd.EngineMessage += this.EngineMessage;
                     m_rendererDeviceType = candidate;
                     m_iRenderEngine = d11 ? 11 : 9;
-                    // GetRenderDeviceInfo's MaxAntiAliasLevel (set nowhere else): the started engine's, as 018 LanneRen.5 keeps it here.
+                    // GetRenderDeviceInfo's MaxAntiAliasLevel (set nowhere else): the started engine's.
                     m_maxAntiAliasLevel = engine.MaxAntiAliasLevel();
                     // The string measurer is bound to one engine instance (LanneRen.2's engine swap rebinds it too).
                     setFontMeasurer(null);
@@ -271,8 +269,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        // The engine candidates for a requested device type (016 LightningChart.Engine.cs GetDeviceCandidates); engineInit hands each
-        // candidate the start settings of LanneRen.10 UpdateRenderParametersForThisFrame (= 016 LanneRen.8 GenEngineInitSettings).
+        // The engine candidates for a requested device type; engineInit hands each candidate the start settings of
+        // LanneRen.10 UpdateRenderParametersForThisFrame.
         private static RendererDeviceType[] GetDeviceCandidates(RendererDeviceType requested)
         {
             switch (requested)
@@ -320,8 +318,6 @@ namespace ElvaRo.WPF.ChartingMVVM
             return info;
         }
 
-        // Body: 016's GetRenderDeviceInfoFromEngine (LightningChart.6.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.5.Uncalled.cs.
         private RenderDeviceInfo GetCompleteRenderDeviceInfo()
         {
             ElvaRo.RenderingDefinitions.RenderDeviceInfo info = m_rd.GetRenderDeviceInfo();

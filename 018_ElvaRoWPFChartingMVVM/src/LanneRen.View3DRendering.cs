@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.ChartingMVVM
   public sealed partial class LightningChart : IWeakEventListener, IChartNode, IChartNodeInt
 
   {
-    [NonSerialized] internal bool m_bClipDrawingOnAxesRange = false; // 016 LanneRenBack.cs:42 (its joined 3D pass below copies View3D's flag into it)
+    [NonSerialized] internal bool m_bClipDrawingOnAxesRange = false; // the 3D pass below copies View3D's flag into it
     #region private-methods
 
 
@@ -635,8 +635,6 @@ namespace ElvaRo.WPF.ChartingMVVM
       }
     }
 
-    // Body: 016's DrawRectangles3D (LightningChart.9.cs, same parameters and call shape), made to this flavour; the first-commit
-    // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.11.Uncalled.cs.
     private void DrawRectangles3D()
     {
 			int rectCount = 0;

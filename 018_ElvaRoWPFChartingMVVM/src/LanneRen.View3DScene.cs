@@ -34,8 +34,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		#region Render Section
 
-		// Body: 016's DrawPolygons3D (LightningChart.9.cs, same parameters and call shape), made to this flavour; the first-commit
-		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.12.Uncalled.cs.
 		private void DrawPolygons3D()
 		{
 			var polygons3DTransparent = new List<Polygon3D>();

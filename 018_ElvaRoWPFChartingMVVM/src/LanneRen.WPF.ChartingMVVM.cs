@@ -374,8 +374,6 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        // Body: 016's DrawSeries3D (LightningChart.13.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.WPF.ChartingMVVM.Uncalled.cs.
         private void Render3DSeries(out List<BatchTextDrawItem> renderers,
             int effectParam1, int effectParam2, int effectParam3)
         {
@@ -491,8 +489,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-        // Body: 016's SetDefaultBlendProperties (LightningChart.14.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.WPF.ChartingMVVM.Uncalled.cs.
         private void ResetRenderStates()
         {
 			m_rd.PrepareRenderWithBlendOIT(

@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_PaintRectangle(new RectangleRD(
                            (float)(x + shadow.m_offset.m_iX),
                            (float)(y + shadow.m_offset.m_iY),
-                           (float)width, (float)height), new PointFloat(0.5f, 0.5f), shadowFill, true, rr, 0, BorderType.None, 0, shadowFill.m_color, shadowFill.m_color, false); // 016 DrawRectFill: fill only, clipped to rr
+                           (float)width, (float)height), new PointFloat(0.5f, 0.5f), shadowFill, true, rr, 0, BorderType.None, 0, shadowFill.m_color, shadowFill.m_color, false); // fill only, clipped to rr
                 shadowFill.Dispose();
             }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.Common.InternalExtensions;
-using TextFont = ElvaRo.RenderingDefinitions.SharedFont; // AxisBase.m_labelsFont's type (016's alias)
+using TextFont = ElvaRo.RenderingDefinitions.SharedFont; // AxisBase.m_labelsFont's type
 using ScaleBreakStyle = ElvaRo.WPF.ChartingMVVM.AxisRangeGapStyle;
 using DrawData = ElvaRo.RenderingEngine.DrawData;
 
@@ -18,8 +18,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// units to oTitleList. oOtherLabelList goes to title placement. The lists are only added
 		/// to. An invisible axis draws nothing.
 		/// </summary>
-		// Body: 016's DrawXAxis (same parameters, same call shape), made to this flavour; the first-commit
-		// body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.21.Uncalled.cs.
 		private void DrawXAxis(
 			AxisX xAxis, int iPrintMode, int iLayoutCount, float fAxisYPosition,
 			float fAxisThicknessInPixels, int iLayoutIndex,

@@ -1,12 +1,9 @@
-// LanneRen.18.joined.cs (written from its callers): the Y-axis label passes' state types, declared nowhere: 018 LanneRen.18 DrawYAxes (016's name) uses dcner/dcnes/dcnet and
-// LanneRen.31 DrawYAxesGDI (016's name) the same three shapes as dcnej/dcnek/dcnel: a draw flag (amyjr), the label state (text
-// amyjs, time format amyjt, colour amyka, label X amykg, label list amykh) and the per-axis builder (label location amyjx, font
-// amyjz, measured rectangle amykb, label gap amyki, axis amykj) with its two overlap tests and its end-label step, which the
-// passes hand the other two by ref. Written from those callers in the form of the WinForms flavour's first-commit twin,
-// 011 LanneRen.37 YAxisLabelBuilder (labelGap, axis, labelLocation, labelStyle, labelRect; Overlaps, OverlapsEndLabel,
-// AddMajorTickLabel(value, endLabel, endLabelIndex, overlaps, ref layout, ref state)), under this flavour's names: the pixel from
-// ValueToCoordNonDPI, the text from DoFormatLabelValue, else GetAxisEndPointLabelFormat + FormatAxisValue, the label made as the
-// passes make their major tick labels (016 YAxisDrawItem.DrawEndLabel does the same steps).
+// The Y-axis label passes' state types: LanneRen.18 amxwz uses dcner/dcnes/dcnet and LanneRen.31 amycj the same three
+// shapes as dcnej/dcnek/dcnel: a draw flag (amyjr), the label state (text amyjs, time format amyjt, colour amyka, label
+// X amykg, label list amykh) and the per-axis builder (label location amyjx, font amyjz, measured rectangle amykb,
+// label gap amyki, axis amykj) with its two overlap tests and its end-label step, which the passes hand the other two
+// by ref. The pixel comes from ValueToCoordNonDPI, the text from DoFormatLabelValue, else GetAxisEndPointLabelFormat +
+// FormatAxisValue, and the label is made as the passes make their major tick labels.
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
@@ -92,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        // The end-label step both builders share (011 YAxisLabelBuilder.AddMajorTickLabel's body).
+        // The end-label step both builders share.
         private static void YAxisEndLabel(ref ElvaRo.RenderingDefinitions.PointFloat labelLocation, SharedFont font, ref RectangleRD labelRect, AxisY axis, double value, BatchTextDrawItem endLabel, int endLabelIndex, Func<double, double, bool> overlaps, bool draw, ref string text, string timeFormat, ColorRD color, int labelX, List<BatchTextDrawItem> labels)
         {
             int tickPixel = MathRoutines.RoundToInt(axis.ValueToCoordNonDPI(value));

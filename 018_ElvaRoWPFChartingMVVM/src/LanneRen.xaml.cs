@@ -1,7 +1,7 @@
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using SharpDX.Mathematics.Interop;
-using ElvaRo.RenderingDefinitions.InternalExtensions; // 016 LightningChart.16/.17 usings (joined bodies)
+using ElvaRo.RenderingDefinitions.InternalExtensions;
 using ElvaRo.Common.InternalExtensions;
 using SharpDX;
 using SDX = SharpDX;
@@ -22,8 +22,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Draws points, then the line, then the title box. Title texts are only collected in
         /// titleTexts, not drawn here. The effect arguments are passed on to amxsx.
         /// </summary>
-        // Body: 016's DrawPointLineSeries (LightningChart.16.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.xaml.Uncalled.cs.
         private void DrawPointLineSeries3D(ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D series, out List<BatchTextDrawItem> titleTexts, int effectArg1, int effectArg2, int effectArg3)
         {
 			titleTexts = new List<BatchTextDrawItem>();
@@ -388,8 +386,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-        // Body: 016's SetupD9ForPLS3DPointRendering (LightningChart.16.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.xaml.Uncalled.cs.
         internal void amxsx(ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D series, int effectArg1, int effectArg2, int effectArg3, ElvaRo.RenderingEngine.RenderingEngineBase.Material material)
         {
 			if (m_rd.CurrentEffectLoaded() == false) m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BasicEffect, effectArg1, effectArg2, effectArg3, 0));
@@ -454,8 +450,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Collects the items of all visible bar series, gives each a depth key from the camera's
         /// anbdn, sorts them, and draws bars and labels in that order.
         /// </summary>
-        // Body: 016's DrawBarSeries3D (LightningChart.16.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.xaml.Uncalled.cs.
         private void DrawBarSeries3D(List<ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D> barSeriesList)
         {
 			if (m_view3D == null)
@@ -623,8 +617,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Draws the mesh models for one rendering order. When none is visible, it returns before
         /// any render state is changed.
         /// </summary>
-        // Body: 016's DrawMeshModels (LightningChart.17.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.xaml.Uncalled.cs.
         private void DrawMeshModels(MeshModelRenderingOrder renderingOrder)
         {
             // Two passes over the list: this first pass rebuilds stale draw data and counts models
@@ -930,8 +922,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 this.m_rd.CurrentEffectCommitChanges();
             }
         }
-        // Joined from 016 LanneRenBack.cs (called by the joined 3D series bodies above; declared in no file of this flavour).
-        // EnableOITRendering is this flavour's SetSeriesRenderTarget (LanneRen.WPF.ChartingMVVM.cs, same body).
+        // EnableOITRendering is SetSeriesRenderTarget (LanneRen.WPF.ChartingMVVM.cs, same body); the 3D series passes above call these.
         /// <summary>
         /// Prepares one transparent item for drawing. ShaderApproximation only sets
         /// usedOITBlending, so the caller must later call RestoreOITBlending. OrderingTriangles

@@ -20,8 +20,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// the horizontal rectangle and the horizontal and temp lists. Antialias and clip are
         /// restored only at the end, so the early return skips that restore.
         /// </summary>
-        // Body: 016's DoDrawHighLowSeries (LightningChart.23.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRenControl.Uncalled.cs.
         private void DrawHighLowSeriesList(IList<HighLowSeriesBase> a_seriesList, int a_dataIndex, AxisX xAxis, double a_min, double a_max, bool a_bDrawToOffscreenBuffer, int a_renderBarIndex)
         {
             bool bPrevAntiAlias = m_rd.AntiAliasActive();

@@ -12,7 +12,7 @@ using System.Windows.Controls;
 using pointf = ElvaRo.RenderingDefinitions.PointFloat;
 using pointdd = ElvaRo.RenderingDefinitions.PointDouble2D;
 using RenderTitleState = ElvaRo.Common.InternalEnums.RenderTitleState;
-using MouseHighlightStyle = ElvaRo.WPF.ChartingMVVM.Highlight; // 016 DrawSeriesTitles' alias (joined body)
+using MouseHighlightStyle = ElvaRo.WPF.ChartingMVVM.Highlight;
 using ElvaRo.Common.InternalExtensions;
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -24,8 +24,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// mouse interaction and auto placement. The drawn titles go out in three groups, each with
         /// its own clipping.
         /// </summary>
-        // Body: 016's DrawSeriesTitles (LightningChart.20.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRenMVVM.Uncalled.cs.
         private void DrawSeriesAndLineTitles()
         {
 			float num;

@@ -15,8 +15,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
     public sealed partial class LightningChart
     {
-        // The save handlers' state, declared in no part here: 016 LightningChart.Fields.cs's
-        // m_bSaveFileSuccess, m_streamOnSave and m_antialiasOptionsOnSave under the names this file uses.
+        // The save handlers' state.
         internal bool saveSucceeded;
         internal System.IO.Stream stream;
         internal BitmapAntialiasOptions antialiasOptions;
@@ -1177,7 +1176,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         // The last pixel alignment offset applied below (NaN after three unsettled passes); PixelAlignmentOffset
-        // (LightningChart.2) returns it. Declared in no piece (016 keeps it as m_pfPixelAlignmentOffset).
+        // (LightningChart.2) returns it.
         internal PointFloat amxby;
 
         /// <summary>

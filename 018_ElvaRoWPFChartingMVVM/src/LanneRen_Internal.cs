@@ -78,11 +78,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// Order matters here. With bStopCaching the centred licence nag is painted first (016
-        /// DrawChartGdiNagAndFinalization), then amxhg ends its drawing (the file target is written) and is disposed and left
-        /// null; WriteMap returns early while it is null. The
-        /// graph is recalculated for the new render state before proportions and title rotations
-        /// are reset.
+        /// Order matters here. With bStopCaching the centred licence nag is painted first, then amxhg
+        /// ends its drawing (the file target is written) and is disposed and left null; WriteMap returns
+        /// early while it is null. The graph is recalculated for the new render state before proportions
+        /// and title rotations are reset.
         /// </summary>
         private void AdjustPositionAndForceTransformToCurrent(Destination renderState, bool bStopCaching)
         {
@@ -91,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 PaintCenterText("");
             }
             setFontMeasurer(null);
-            m_rdGDI.EndDrawing(); // 016 Flushes the GDI device here: a file target's image, EMF/WMF or SVG is written before release
+            m_rdGDI.EndDrawing(); // flushes the GDI device: a file target's image, EMF/WMF or SVG is written before release
             m_rdGDI.Dispose();
 
             m_rdGDI = null;
@@ -615,8 +614,6 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        // Body: 016's DrawRegionGDI (LightningChart.31.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen_Internal.Uncalled.cs.
         private void DrawRegionGDI(ElvaRo.WPF.ChartingMVVM.Maps.Map map, ElvaRo.WPF.ChartingMVVM.Maps.MapLayer layer,
              bool bFilled, bool bPaintHatching, bool bBorderVisible,
              ElvaRo.WPF.ChartingMVVM.Maps.Region region)

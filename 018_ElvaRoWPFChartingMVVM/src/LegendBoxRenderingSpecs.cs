@@ -1,10 +1,6 @@
 // Legend-box layout of one frame for the 3D, pie-3D, polar and Smith legend passes: the views work it out
-// (anazk / DrawImgBuffers), the chart's legend passes read it. Declared in no first commit; joined from
-// 016_ElvaRo/src/WPF/BindableCharting/LegendBoxRenderingSpecsBase.cs, LegendBox3DRenderingSpecs.cs,
-// LegendBoxPie3DRenderingSpecs.cs and LegendBoxPolarRenderingSpecs.cs (016's classes at the same statements:
-// 016 LanneRen.9 DrawLegendBox3D, LanneRen.10 pie legend, LanneRen.11 DrawLegendBoxViewPolar,
-// LightningChart.SmithView), under the names the 018 chart reads (016's name beside each member);
-// only the members the chart passes read or the views write, and 016's constructor.
+// (anazk / DrawImgBuffers), the chart's legend passes read it. Only the members the chart passes read or the
+// views write are here (an alternative name beside some members).
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Views;
@@ -12,23 +8,23 @@ using ElvaRo.WPF.ChartingMVVM.Views;
 namespace ElvaRo.WPF.ChartingMVVM
 {
     /// <summary>
-    /// Layout of a 3D or pie-3D legend box (016 LegendBoxRenderingSpecsBase). The constructor takes the fonts and
-    /// the item sizes from the legend box, scaled by the DPI coefficient.
+    /// Layout of a 3D or pie-3D legend box. The constructor takes the fonts and the item sizes from the
+    /// legend box, scaled by the DPI coefficient.
     /// </summary>
     internal class LegendBoxRenderingSpecsBase
     {
         internal int amvmf, amzlc, amzld, amzle; // iX, iY, iW, iH
-        /// <summary> Space between the legend box edge and its items: the border and one gap (016 iBounds). </summary>
+        /// <summary> Space between the legend box edge and its items: the border and one gap. </summary>
         internal int amzlf;
         internal int amzlg, amzlh, amzli, amzlj; // iRowCount, iRowH, iColumnCount, iColumnW
-        /// <summary> Height of the tallest item text (016 iItemTextH). </summary>
+        /// <summary> Height of the tallest item text. </summary>
         internal int amzlk;
         internal int amzll; // iTitleRowMaxCount
         internal int amzln; // iTitleBoxMinHeight
         internal SharedFont amzlw, amzlx; // fontCategory, fontSeriesTitle
         internal PointInt amzma, amzmb, amzmc; // pointTitleStartOffset, pointScaleBoxStartOffset, pointUnitTextStartOffset
         internal int amzmd, amzme; // iLegendBoxIconWidth, iLegendBoxIconHeight
-        /// <summary> Sizes the views measure while laying the box out (016's names; ViewBase, ViewPie3D, View3D.8). </summary>
+        /// <summary> Sizes the views measure while laying the box out (ViewBase, ViewPie3D, View3D.8). </summary>
         internal float fSeriesLBWidth;
         internal int iSeriesLBHeight;
         internal int iCategoryWidthMax;
@@ -49,8 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// A row holds the text with a gap above and below, the checkbox and the icon (016's constructor;
-        /// 016 LegendBoxLayoutCalculator.ciSpace = 4).
+        /// A row holds the text with a gap above and below, the checkbox and the icon (LegendBoxLayoutCalculator.ciSpace = 4).
         /// </summary>
         internal static int RowHeight(LegendBoxBase legendBox, int iconHeight, int itemTextHeight)
         {
@@ -76,7 +71,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 }
 
 /// <summary>
-/// Layout of a 3D legend box (016 LegendBox3DRenderingSpecs): which series-type headings and surface scales it shows.
+/// Layout of a 3D legend box: which series-type headings and surface scales it shows.
 /// </summary>
 internal class tasqk : ElvaRo.WPF.ChartingMVVM.LegendBoxRenderingSpecsBase
 {
@@ -91,7 +86,7 @@ internal class tasqk : ElvaRo.WPF.ChartingMVVM.LegendBoxRenderingSpecsBase
 }
 
 /// <summary>
-/// Layout of a 3D pie legend box (016 LegendBoxPie3DRenderingSpecs).
+/// Layout of a 3D pie legend box.
 /// </summary>
 internal class tasql : ElvaRo.WPF.ChartingMVVM.LegendBoxRenderingSpecsBase
 {
@@ -104,8 +99,8 @@ internal class tasql : ElvaRo.WPF.ChartingMVVM.LegendBoxRenderingSpecsBase
 namespace ElvaRo.WPF.ChartingMVVM
 {
     /// <summary>
-    /// Layout of a polar legend box (016 LegendBoxPolarRenderingSpecs), under the names the chart's polar pass
-    /// (RenderLegendBoxPolar) reads; 016's member beside each. The pass keeps its own 5 px margin.
+    /// Layout of a polar legend box, under the names the chart's polar pass (RenderLegendBoxPolar)
+    /// reads. The pass keeps its own 5 px margin.
     /// </summary>
     internal class LegendBoxLayoutInfo
     {
@@ -129,8 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     }
 
     /// <summary>
-    /// Layout of a Smith legend box (016 ViewSmith.CalculateLegendBoxRenderingSpecs builds a LegendBoxRenderingSpecsBase),
-    /// under the names the chart's Smith pass (renderSmithLegendBox) reads; 016's member beside each.
+    /// Layout of a Smith legend box, under the names the chart's Smith pass (renderSmithLegendBox) reads.
     /// </summary>
     internal class LegendBoxLayoutContext
     {

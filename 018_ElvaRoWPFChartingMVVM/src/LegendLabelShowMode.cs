@@ -1,6 +1,3 @@
-// LegendLabelShowMode: joined from 016_ElvaRo/src/WPF/BindableCharting/LegendLabelShowMode.cs (017's copy, adapted there);
-// 017 holds it only inside LCEnums.cs beside enums that 018 holds, so that file stays out. Namespace ElvaRo.WPF.ChartingMVVM.
-// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/LCEnums.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;

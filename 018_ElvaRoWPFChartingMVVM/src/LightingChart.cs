@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		}
 
 		/// <summary>
-		/// Disposes the items that are disposable and empties the collection (joined from 016 ChildObjectCollection).
+		/// Disposes the items that are disposable and empties the collection.
 		/// </summary>
 		internal void DisposeAllAndClear()
 		{

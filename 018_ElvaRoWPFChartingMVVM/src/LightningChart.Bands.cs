@@ -11,7 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using StackMode = ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter;
 using GeometryRD = ElvaRo.RenderingEngine.DrawData;
-// 016 LightningChart.26 DrawBands' AxisRange (this flavour's tasqq) and its GDI clip-area geometry (MakeClipAreasDrawDataGDI = CreateClipAreaGeometry's RenderPrimitive).
+// DrawBands' AxisRange (tasqq) and its GDI clip-area geometry (CreateClipAreaGeometry's RenderPrimitive).
 using StackedYInfo = global::tasqq;
 using GeometryForCallback = global::RenderPrimitive;
 

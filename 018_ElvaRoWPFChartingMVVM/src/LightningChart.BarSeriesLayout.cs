@@ -18,8 +18,6 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// </summary>
     public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
-        // Body: 016's DrawBarSeriesHorizontal (LightningChart.29.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.19.Uncalled.cs.
         private void DrawBarSeriesHorizontal(AxisX axisX, RectangleRD rectDashBoard, bool bLimitYToStackSegment, global::tasqq yAxesSpace = null)
         {
       double dMin = axisX.m_dMinimum;

@@ -844,10 +844,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             return geom1;
         }
 
-        // Joined at method level from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/LanneRen.Methods.cs mtvoc / mtvod (= 016
-        // LanneRen.15 MakeClipAreasDrawData / VerifyCoord, with 016 LightningChart.Fields.cs's two clip constants): the
-        // Direct3D twin of CreateClipAreaGeometry above, under the names that this flavour calls (MakeClipAreasDrawData, ClampToClipCoordinates). 017's
-        // names made to fit: m_axisX/m_axisY, m_viewXY.m_drawRoundGraphRect, MakeTriangleDrawData, DrawData.
+        // The Direct3D twin of CreateClipAreaGeometry above, under the names this chart calls (amxvi, amxvj), with its two
+        // clip coordinate limits.
         private const float MIN_COORDINATE_ON_CLIP = -1000000.0f;
         private const float MAX_COORDINATE_ON_CLIP = 1000000.0f;
 

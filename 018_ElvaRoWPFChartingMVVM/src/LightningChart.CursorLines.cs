@@ -22,10 +22,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// isBehindSeries, so each cursor is drawn in only one of the two passes. It also rebuilds
 		/// each drawn cursor's marker hit rectangles.
 		/// </summary>
-		// Body: 016's DrawCursors (LanneRen_Rendering.cs, same parameters and call shape), made to this flavour; the first-commit
-		// body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.22.Uncalled.cs.
-		// 016's DigitalLineSeries names here are 017 DigitalLineSeries': m_lLastCursoredDataIndex = muahh, GetPointAtIndex = TryGetPoint, SolveYCoordAtXCoordInt = muahw;
-		// BlockSeriesBase.m_iLastCursoredDataIndex = naucr (008 LanneRen.34 :31/:95 test and store it at the same two statements).
+		// DigitalLineSeries members used here: muahh is the last cursored data index, TryGetPoint gets the point at an index,
+		// muahw solves the Y coordinate at an X coordinate; BlockSeriesBase.naucr is its last cursored data index.
 		private void DrawCursorLine(Axes.AxisX axisX, double viewStart, double viewEnd, bool isBehindSeries, int barRub)
 		{
 			int iCursorCount = m_viewXY.m_listCursors != null ? m_viewXY.m_listCursors.Count : 0;
@@ -568,8 +566,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Solves the series Y from the cursor's X value in data units first. It falls back to a
 		/// screen-coordinate solve when that fails or is skipped.
 		/// </summary>
-		// Body: 016's UpdateAndRenderBlockSeriesShapeAtCursor (LanneRen_Rendering.cs, same parameters and call shape), made to this flavour; the first-commit
-		// body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.22.Uncalled.cs.
 		private void DrawCursorHighlightPointFromBlockSeries(
 			Axes.AxisX axisX, double viewStart, double viewEnd,
 			Views.ViewXY.LineSeriesCursor cur,

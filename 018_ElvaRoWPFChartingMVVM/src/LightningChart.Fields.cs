@@ -1,5 +1,4 @@
-// Fields of the chart that its pieces read and none of them declares: joined from 016_ElvaRo
-// (016_ElvaRo/src/WPF/BindableCharting/GCF.LanneRen.cs, 016_ElvaRo/src/WPF/BindableCharting/LanneRen.12.cs, 016_ElvaRo/src/WPF/BindableCharting/LanneRenBack.cs, 016_ElvaRo/src/WPF/BindableCharting/LightningChart.25.cs, 016_ElvaRo/src/WPF/BindableCharting/LightningChart.Fields.cs), matched by the 016 method bodies that read them under these names.
+// Fields of the chart that its partial files read.
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
@@ -91,11 +90,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal int m_iVisibleYAxisCount;
         internal System.Windows.Controls.Image m_imageWPF;
         internal ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutCalculator m_legendBoxLayoutCalculator;
-        // The client size at the last aspect-ratio pass (016 LightningChart.Fields.cs; LightningChart.MapLayers UpdateAspectRatioAxisRanges keeps it).
+        // The client size at the last aspect-ratio pass (LightningChart.MapLayers amxvn keeps it).
         internal int m_iLastWidthOnAspectRatio;
         internal int m_iLastHeightOnAspectRatio;
         internal global::tasqk m_legendBoxRenderingSpecsForView3D;
-        /// <summary> The chart size when the dragged legend boxes were last placed (LegendBoxLayoutUtils.UpdateMouseActivePosition); declared nowhere; value as 016's LegendBoxLayoutCalculator :49-50 (m_dChartPreviousHeight/Width) behaves: double.MinValue until then. </summary>
+        /// <summary> The chart size when the dragged legend boxes were last placed (LegendBoxLayoutUtils.UpdateMouseActivePosition): double.MinValue until then. </summary>
         internal double m_dLastActualHeight = double.MinValue;
         internal double m_dLastActualWidth = double.MinValue;
         internal ElvaRo.Licensing.CustomLicense m_license;
@@ -148,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal ChartTitlePosition m_titlePosition;
         internal System.Windows.Vector m_translationSum;
         internal bool m_bUseGDI;
-        // 016 m_bRenderingDX (set around the Direct3D frame) and m_lFrameCount (frames drawn), under the names LightningChart.3 and LanneRen.5 use.
+        // amxec is set around the Direct3D frame and amxdn counts the frames drawn (LightningChart.3 and LanneRen.5 use them).
         internal bool amxec;
         internal long amxdn;
         internal ClipboardImageFormat m_clipboardImageformat;
@@ -158,11 +157,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal System.Drawing.Printing.PageSettings m_pageSettingsForVectorPrint;
         internal int m_iActiveEffectCount = 0;
         internal System.Collections.Generic.List<RectangleRD> m_listGridFillRectsX = new System.Collections.Generic.List<RectangleRD>();
-        internal System.Collections.Generic.List<RectangleRD> amxfy = new System.Collections.Generic.List<RectangleRD>(); // 016 m_listGridFillRectsY (Y-axis grid strips, LanneRen.18/.31)
-        // Joined from 016 (GCF.LanneRen.cs static members and dependency properties, LightningChart.Fields.cs,
-        // LanneRenBack.cs, LanneRen.12.cs): fields the pieces read under 016's names, or under 018 names
-        // matched to them by the 016 method bodies (notes in the README). The static ones that 018's static
-        // constructor (LightningChart.cs) assigns are declared without their 016 initializers.
+        internal System.Collections.Generic.List<RectangleRD> amxfy = new System.Collections.Generic.List<RectangleRD>(); // Y-axis grid strips, LanneRen.18/.31
+        // Fields and dependency properties the partial files read. The static ones that the static constructor
+        // (LightningChart.cs) assigns are declared without initializers.
         public static readonly System.Windows.DependencyProperty ActiveViewProperty;
         public static new readonly System.Windows.DependencyProperty BackgroundProperty;
         public static readonly System.Windows.DependencyProperty ChartBackgroundProperty;
@@ -195,8 +192,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal static readonly int m_iLicenseProblemFrameInterval;
         internal static readonly ElvaRo.Common.InternalEnums.FRLimitTypesInt m_iLicenseProblemLimitType;
         internal static int m_iSetDeploymentKeyCount;
-        // The modifier that keeps the pan start centre in round views (017 ViewRoundBase :1215 compares the pressed modifiers with it);
-        // 016 GCF.LanneRen.cs :46 / 015 LightningChart.Fields :253 declare it as ModKeys, value Alt, which the static constructor sets.
+        // The modifier that keeps the pan start centre in round views (ViewRoundBase :1215 compares the pressed modifiers with it);
+        // the static constructor sets it to Alt.
         internal static ElvaRo.Common.InternalEnums.ModKeys m_KeyDebugZoom;
         internal static int m_iSetUwpDeveloperKeyCount;
         internal static readonly string m_strLimitedFrameRate;
@@ -207,12 +204,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         private const int WM_DPICHANGED = 0x02E0;
         private const int WM_PAINT = 0x000F;
         internal int _iAlfUpdateErrorLevel;
-        // 016 _iAlfErrorLevel and _alfErrorLevelLock (LanneRen.2 CheckLicense/LicenseDeployed/ReceiveWeakEvent), under the names
-        // LightningChart.2/.3 read: the last licence error level and the lock its writers take.
+        // The last licence error level and the lock its writers take (LightningChart.2/.3 read them).
         internal int amxag;
         internal readonly object amxai = new object();
-        // Message texts LightningChart.3 formats at the licence-timeout, licence-failure and engine-reinitialization reports;
-        // declared nowhere, the texts are 016 LanneRen.3's at the same statements (:163/:182/:865).
+        // Message texts LightningChart.3 formats at the licence-timeout, licence-failure and engine-reinitialization reports.
         private const string C_LICERR_UNLICENSED = "Update timeout.";
         private const string C_LICERR_UNLICENSED_DURING_EXECUTION = "License check has failed with code {0}.";
         private const string C_ERROR_REINITIALIZATION = "Unhandled error on frame drawing causing engine reinitialization: ";
@@ -266,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal System.Windows.Controls.TextBlock m_tbEngineError;
         internal System.Windows.Threading.DispatcherTimer m_timerRenderDeviceRecreater;
         internal ElvaRo.Common.InternalEnums.FRLimitTypesInt m_eFpsLimitType;
-        // Statistics auto-calculation level the point line series read (017 PointLineSeries AddPoints; declared in no part, as 015 LightningChart.Fields.cs :89): Off, no property sets it.
+        // Statistics auto-calculation level the point line series read (PointLineSeries AddPoints): Off, no property sets it.
         internal StatisticsAutoCalculationLevel m_enumStatAutoCalcLevel;
         internal int m_iLastFrameTick;
         internal System.Diagnostics.Stopwatch m_effectStopWatch;
@@ -274,29 +269,26 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal ColorRD m_colorFillBlinkOnPolygonSeries;
         internal ColorRD m_colorBlinkOnSeriesXY;
         internal ColorRD m_colorFillBlinkOnPolarSector;
-        // Win32 SetWindowPos flag 0x0080; the effect tick (LightningChartRenderer.cs) uses it as the blink fills' alpha, where 016 writes 128.
+        // Win32 SetWindowPos flag 0x0080; the effect tick (LightningChartRenderer.cs) uses it as the blink fills' alpha (128).
         private const int SWP_HIDEWINDOW = 0x0080;
         // Win32 WM_SHOWWINDOW (0x0018) and SetWindowPos flag SWP_NOCOPYBITS (0x0100): LanneRen_Draw's image-size metadata
         // uses them as the 24-bit shift of a size's top byte and as the byte weight 256 when it reads a size back.
         private const int WM_SHOWWINDOW = 0x0018;
         private const int SWP_NOCOPYBITS = 0x0100;
-        // 016 LightningChart.46.cs: the render device and rendering states (NotCreated: LanneRen.cs's name for DeviceNotCreated).
+        // The render device and rendering states (NotCreated: LanneRen.cs's name for DeviceNotCreated).
         internal enum DeviceState { DeviceNotCreated, DeviceAvailable, DeviceAvailableOccluded, DeviceNotAvailableDrawError, DeviceNotAvailableWaitingCreationOnTimer, DeviceNotAvailableSessionValid, DeviceNotAvailableSessionInvalid, NotCreated = DeviceNotCreated }
         internal enum RenderingState { DrawingEnabled, DrawingDisabled, DrawingDisabledByResize, Drawing };
-        // 016 LightningChart.46.cs LineSeriesShaderIndex under the names this flavour's palette-shader setup (LightningChart.WPF.ChartingMVVM.2
-        // SetPaletteShaderParameters) uses; the value goes to the shader as its transformation type (016 "ShaderIndex").
+        // The palette axis scale that the palette-shader setup (LightningChart.WPF.ChartingMVVM.2 SetPaletteShaderParameters)
+        // uses; the value goes to the shader as its transformation type ("ShaderIndex").
         internal enum PaletteAxisScale { LinearAscending, LinearDescending, LogAscending, LogDescending, StepsAscending, StepsDescending }
-        // 016 LightningChart.Fields.cs ImageDrawnHandler / ImageDrawnOnChart: here the event TransformChanged
-        // (LightningChart.cs) over its delegate field amxdm, raised when a frame is drawn.
+        // The event TransformChanged (LightningChart.cs) over its delegate field amxdm, raised when a frame is drawn.
         internal delegate void TransformChangedEvent();
         private TransformChangedEvent amxdm;
-        // Smith frame's available diameter (LightningChart.10 StoreSmithDiameter writes it); declared nowhere, 016's chart
-        // declares it as LanneRen.12 m_dSmithAvailableDiameter (written at the same step, read by no 016 code either).
+        // Smith frame's available diameter (LightningChart.10 Impl_SetImgTime writes it; nothing reads it).
         internal double amxfl;
-        // Polar frame's available diameter (LanneRen.15 UpdateLastSumPieWidth writes the view's diameter); declared nowhere,
-        // 016's chart declares it as m_dPolarAvailableDiameterPx (LanneRen.10 DrawPolarInit, the same step; read by no 016 code either).
+        // Polar frame's available diameter (LanneRen.15 UpdateLastSumPieWidth writes the view's diameter; nothing reads it).
         internal double amxff;
-        // The chart's id, read by ChartInfo.GatherChartInfo (017 jjkuw.cs); declared nowhere, 016's chart declares it as m_iID.
+        // The chart's id, read by ChartInfo.GatherChartInfo.
         internal int m_id;
 }
 }

@@ -20,8 +20,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Draws one legend box of the XY view: background and border, then one cell per entry,
 		/// then the collected intensity titles. Invisible boxes draw nothing.
 		/// </summary>
-		// Body: 016's DrawLegendBoxXY (ChartMethodsLegend.WPF.cs, same parameters and call shape), made to this flavour; the first-commit
-		// body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.20.Uncalled.cs.
 		private void DrawLegendBoxXY(int iLegendBoxIndex)
 		{
 			LegendBoxXY legendBoxXY = m_viewXY.m_listLegendBoxes[iLegendBoxIndex];

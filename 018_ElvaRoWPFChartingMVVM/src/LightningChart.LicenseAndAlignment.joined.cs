@@ -1,12 +1,7 @@
-// HideChild(HorizontalScrollBar) / HideChild(VerticalScrollBar): the scroll-bar painters that ShowFloatingMessage (LightningChart.2, = 016
-// LanneRen.2 RenderCommonFinalObjects) calls for each bar, declared in no 017/018 piece (017 LanneRen.6 mtvhb/mtvhc, out of the build,
-// are the same methods on engine names declared nowhere). Joined from 016 BindableCharting LightningChart.5.cs DrawScrollBar and
-// LightningChart.VerticalScrollBar.cs DrawVerticalScrollBar, as 015's join of the same methods (015 LightningChart.ScrollBars.joined.cs)
-// maps them onto the ScrollBarBase names that 017's built ScrollBarBase shares (m_rectBar = m_scrollBarBounds, m_ddButton1/2 =
-// m_upButtonGeometry/m_downButtonGeometry, m_ddButton1Icon/2Icon = m_upArrowGeometry/m_downArrowGeometry, m_ddScrollThumb =
-// m_thumbGeometry, m_ddFocusRect = m_focusGeometry, m_bFocused = m_bHasKeyFocus); here the client size is m_iClientSizeW/H, the
-// sub-node owner call SetSubNodeOwners, 016's DrawRectFillRotatedBordered this chart's m_PaintRectangle (same 11 arguments), LineStyle
-// m_enumJointMitering = m_lineState (017 LineStyle) and the engine's PointColoringTarget is ElvaRo.WPF.BindableCharting's (core).
+// HideChild(HorizontalScrollBar) / HideChild(VerticalScrollBar): the scroll-bar painters that ShowFloatingMessage
+// (LightningChart.2) calls for each bar. They use the ScrollBarBase members (m_scrollBarBounds, the button, arrow,
+// thumb and focus geometries, m_bHasKeyFocus); the client size is m_iClientSizeW/H, and the bar is drawn with
+// m_PaintRectangle; LineStyle's joint mitering is m_lineState.
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

@@ -1,11 +1,8 @@
-// HandleWMDPIChangedEvent: the WM_DPICHANGED handler that WndProcHook (LightningChart.34) calls; declared in no 017/018 piece (017 LightningChart.32's hook
-// calls it CheckHandleNewDPI, declared nowhere either). Joined from 016 LanneRen.cs :19 HandleWMDPIChangedEvent with this flavour's names:
-// 016 UpdateDPI = amxku, m_fDPIXCoeff = amxbu (the factor amxku writes), FreeAllDrawData = ReleaseAssets, UpdatePixelOffset =
-// applyPixelAlignmentOffset, RequestRenderingWpf = requestUpdate (LanneRen.9, same body; LightningChart.34 calls it on WM_DISPLAYCHANGE
-// where 016 LanneRen.30 :462 calls RequestRenderingWpf). The pieces it reads that no part of this flavour declares are declared as 016
-// declares them: m_fDPIFromMonitor (016 LightningChart.Fields :85), the OnDPIChanged event of this flavour's public DPIChangedHandler
-// delegate (LightningChart.35; 016 LightningChart.Fields :286, 008 LanneRen.2 raises it at the same step), user32 SetWindowPos with the
-// SWP_* flags it passes and LoWord (016 LightningChart.Win32.cs; values as 008 LanneRen.2 declares them).
+// amxit: the WM_DPICHANGED handler that WndProcHook (LightningChart.34) calls. amxku updates the DPI and amxbu is the
+// factor it writes; ReleaseAssets frees the draw data, applyPixelAlignmentOffset updates the pixel offset and
+// requestUpdate (LanneRen.9) requests a render (LightningChart.34 also calls it on WM_DISPLAYCHANGE). It reads
+// m_fDPIFromMonitor, the OnDPIChanged event of the public DPIChangedHandler delegate (LightningChart.35), user32
+// SetWindowPos with the SWP_* flags it passes, and LoWord.
 using System;
 using System.Runtime.InteropServices;
 

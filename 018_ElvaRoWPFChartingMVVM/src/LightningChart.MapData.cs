@@ -18,8 +18,6 @@ namespace ElvaRo.WPF.ChartingMVVM {
         /// bound to axisX0 are drawn, and once FindClosestPoint3Distances sets drawTooltip, the
         /// rest are skipped.
         /// </summary>
-        // Body: 016's DrawLineCollections (LanneRen.17.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.13.Uncalled.cs.
         private void DrawLineCollections(AxisX axisX0, double dXMinimum, double dXMaximum, int yIndex, RectangleRD rectATitle, Boolean noneBehind, bool useVisible) {
             var listCount = m_viewXY.m_listLineCollections != null ? m_viewXY.m_listLineCollections.Count : 0;
             if (listCount < 1)
@@ -818,9 +816,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
             return lineVec.ToArray();
         }
 
-        // deleteMapRec (declared nowhere; the line pass above and the region pass in LanneRen.17 shift a layer's cached draw data
-        // with it by the map's panning amount): the body of 016's PanMapDrawData (016 LightningChart.RefreshRegion.cs), which the
-        // same two passes call there.
+        // deleteMapRec: the line pass above and the region pass in LanneRen.17 shift a layer's cached draw data with it by the
+        // map's panning amount.
         private void deleteMapRec(DrawData[] renderables, float dX, float dY)
         {
             if (renderables == null || m_rd == null)

@@ -1,7 +1,5 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.19.cs (first commit): UpdateAspectRatioAxisRanges and
-// DrawMapTileLayers, which this flavour's Direct3D frame calls (LightningChart.12 amxuv, LightningChart.3:
-// `UpdateAspectRatioAxisRanges()` returning whether an axis range changed, `DrawMapTileLayers(bool above)`; declared in no 017/018 piece). They stand in
-// 016 in the same order, right after MakeClipAreasDrawData/VerifyCoord (here MakeClipAreasDrawData/ClampToClipCoordinates).
+// UpdateAspectRatioAxisRanges and DrawMapTileLayers, under the names the Direct3D frame calls them (LightningChart.12 amxuv,
+// LightningChart.3: `amxvn()` returning whether an axis range changed, `amxvo(bool above)`).
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
@@ -160,12 +158,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
         }
-            // DrawMapPoweredByText: 016 LightningChart.19 :238 DrawMapPoweredByText (the next member after DrawMapTileLayers, called right after it at
-        // LightningChart.12's statement as in 016 LanneRen.13 :374), in this flavour's form: the texts, tile attribution
-        // (Map.GetTileAttributions) and annotation members are those of its GDI twin WriteLicenseString (LanneRen_Internal, first
-        // commit); the annotation is drawn with the Direct3D pass DrawAnnotationXY (016 DrawAnnotation, same arguments). As in 016,
-        // the credit annotation is made on the first frame that shows tiles (no part creates it elsewhere); the credit links are
-        // collected for amxvq as 016 :268-270 does.
+        // amxvp: draws the map credit text, called right after the tile layers at LightningChart.12's statement. The texts, tile
+        // attribution (Map.GetTileAttributions) and annotation members are those of its GDI twin WriteLicenseString
+        // (LanneRen_Internal); the annotation is drawn with the Direct3D pass DrawAnnotationXY. The credit annotation is made on
+        // the first frame that shows tiles, and the credit links are collected for amxvq.
         private void DrawMapPoweredByText()
         {
             bool bSatelliteTilesFound = false;
@@ -228,9 +224,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 DrawAnnotationXY(m_annotationMapPowered.m_axisX.m_dMinimum, m_annotationMapPowered.m_axisX.m_dMaximum, 0, 1, RectangleRD.Empty, m_annotationMapPowered, null);
             }
         }
-            // amxvq: the credit annotation's click handler ViewXY.2 calls (the member after DrawMapPoweredByText in 016's order);
-        // declared in no 017/018 piece. Joined from 016 LightningChart.19 :320 m_annotationMapPowered_MouseClick and :329
-        // OpenDefaultBrowser (m_listMapPoweredLinks: 016 LightningChart.Fields, filled by DrawMapPoweredByText).
+        // amxvq: the credit annotation's click handler that ViewXY.2 calls; it opens the link collected by amxvp
+        // (m_listMapPoweredLinks) in the default browser.
         internal System.Collections.Generic.List<string> m_listMapPoweredLinks = new System.Collections.Generic.List<string>();
 
         internal void amxvq(object sender, UserInteractiveDeviceEventArgs e)

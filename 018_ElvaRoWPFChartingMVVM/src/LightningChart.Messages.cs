@@ -1,8 +1,6 @@
-// The chart's message handling, which its pieces call and none of them declares: HandleChartMessage,
-// the ChartMessage event and ConstructChartMessageEvent. This flavour's own copy stands in the 017
-// chart half (017 LanneRen.6.cs mtucv/mtvhh), which does not compile here; joined from there with
-// this half's names. Its custom-message part (showing messages in the views) needs options that this
-// half lacks and stays there.
+// The chart's message handling, which its partial files call: HandleChartMessage, the ChartMessage event and
+// ConstructChartMessageEvent. The custom-message part (showing messages in the views) needs options that this
+// chart lacks and is left out.
 using System;
 
 namespace ElvaRo.WPF.ChartingMVVM

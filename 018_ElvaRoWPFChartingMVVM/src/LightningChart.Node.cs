@@ -1,9 +1,6 @@
-// The chart's own fields that its pieces set and read and none declares (m_rd, the views, the title,
-// the render options...), and the chart's IChartNodeInt side: the chart is the root node of its
-// tree, so it is its own Chart and Parent, and amxpc is the change handler that every node's change
-// reaches last. Written after the WinForms twin (011_ElvaRoWinFormsCharting/src/LanneRen.5.cs), with
-// this flavour's names; m_rdGDI is the chart's GDI renderer (018 GdiRenderer, the twin of 016's
-// RenderDeviceGDIPlus, which 016's chart keeps under the same name).
+// The chart's own fields that its partial files set and read (m_rd, the views, the title, the render options...),
+// and the chart's IChartNodeInt side: the chart is the root node of its tree, so it is its own Chart and Parent, and
+// amxpc is the change handler that every node's change reaches last. m_rdGDI is the chart's GDI renderer (GdiRenderer).
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views;
@@ -43,10 +40,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal string m_strDestinationGDIFilename;
         internal bool m_bDisposing;
         internal bool m_bDisposed;
-        // Feature numbers that the partial files compare (016 LightningChart.Fields has the same): 11 is the
-        // engine's DirectX version that LanneRen.xaml compares, 12 the Smith view's feature slot. FeatureNumberTraderPro
-        // is the licence result that the frame loop (LightningChart.3) waits 4000 ms on; its value is the literal that
-        // 015 ThemeBasics and 017 ChartApplicationPalettes have where LightningChart.34 names it (254, 231, 21).
+        // Feature numbers that the partial files compare: 11 is the engine's DirectX version that LanneRen.xaml compares,
+        // 12 the Smith view's feature slot. FeatureNumberTraderPro is the licence result that the frame loop (LightningChart.3)
+        // waits 4000 ms on; its value, 21, is the literal that LightningChart.34 names with it (254, 231, 21).
         private const int FeatureNumberViewPie3D = 11;
         private const int FeatureNumberViewSmith = 12;
         private const int FeatureNumberTraderPro = 21;
@@ -90,8 +86,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// Renders the chart and refreshes the screen (017 LanneRen.6.cs mtvhe); timer callbacks that
-        /// arrive during or after disposal are ignored.
+        /// Renders the chart and refreshes the screen; timer callbacks that arrive during or after
+        /// disposal are ignored.
         /// </summary>
         internal void InvalidateChart(object state = null)
         {
@@ -100,11 +96,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             requestUpdate();
         }
 
-        // The chart's text measurer (016 m_measureString): bound to the engine in use, or to the GDI
-        // renderer given, after every engine change (016 UpdateEngineDelegates); null without either.
+        // The chart's text measurer: bound to the engine in use, or to the GDI renderer given, after every engine change;
+        // null without either.
         internal TextMeasureHandler amxcp;
 
-        // The DPI coefficients, X and Y (016 m_fDPIXCoeff/m_fDPIYCoeff), set from DpiHelper in the constructor.
+        // The DPI coefficients, X and Y, set from DpiHelper in the constructor.
         internal float amxbu = 1f;
         internal float m_fDPIYCoeff;
 

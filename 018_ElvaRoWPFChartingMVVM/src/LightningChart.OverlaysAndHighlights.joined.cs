@@ -1,13 +1,11 @@
-// Chart members that LightningChart.4 reads and no part of this flavour declares.
-// StartDeviceRecreationTimer: the action RecreateRenderDeviceWithTimer's twin (FreeUnmanagedResources' device-recovery tail) queues on the dispatcher;
-// written from 016 LanneRen.4 :452-458, the lambda 016 queues at the same statement (starts the device-recreation timer if one exists).
-// amxee: 016 LightningChart.Fields.cs m_bDebugHelpReq, which 016 LanneRen.4 DrawDebugData :747 tests at the same statement (help text or
-// status line); 016 sets it nowhere either, so the status line is drawn.
-// amyds(OverlayLabel): the GDI overlay-label painter of the Paint* nag painters (= 016 Draw*NagGdi, which call DrawOverlayLabelGDI at the
-// same statement); declared in no 017/018 piece. Joined from 016 LightningChart5NET.FileFormatVersion1.cs :33 DrawOverlayLabelGDI with
-// this flavour's names, as its Direct3D twin RenderOverlayLabel (LightningChart.WPF.ChartingMVVM.cs :142, first commit) reads them:
-// m_measureString = amxcp, DrawColoredFillGDI = RenderFill and DrawRectFillRotatedBorderedGDI = DrawRectangle (LightningChart.30, same
-// arguments), m_rdGDI.DrawRotatedString = GdiRenderer.DrawText (same 7 parameters).
+// Chart members that LightningChart.4 reads.
+// amyfh: the action that FreeUnmanagedResources' device-recovery tail queues on the dispatcher (starts the
+// device-recreation timer if one exists).
+// amxee: the debug help request flag that DrawDebugData tests (help text or status line); nothing sets it, so the
+// status line is drawn.
+// amyds(OverlayLabel): the GDI overlay-label painter of the Paint* nag painters. Like its Direct3D twin
+// RenderOverlayLabel (LightningChart.WPF.ChartingMVVM.cs :142) it measures with amxcp, fills with RenderFill, draws the
+// rectangle with DrawRectangle (LightningChart.30) and the text with GdiRenderer.DrawText.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.OverlayElements;
 using ElvaRo.WPF.ChartingMVVM.Annotations;

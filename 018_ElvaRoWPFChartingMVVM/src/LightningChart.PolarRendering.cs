@@ -28,8 +28,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Draws the sectors whose m_bIsBehind equals behind, axis by axis in m_listAxesPolar
         /// order, each followed by its border and title.
         /// </summary>
-        // Body: 016's DrawPolarSectors (LightningChart.18.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.9.Uncalled.cs.
         private void RenderChartPolar(bool behind)
         {
             if ( m_viewPolar == null || m_viewPolar.m_listAxesPolar == null)
@@ -385,7 +383,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The same 5 px margin feeds both box positioning and item layout, so the two stay
             // aligned.
             int margin = 5;
-            List<RoundItemBase> listRealSeries = m_viewPolar.GetAllSeries(); // 016 LanneRen.11 :173 GetAllPolarSeries (intensity grids first)
+            List<RoundItemBase> listRealSeries = m_viewPolar.GetAllSeries(); // intensity grids first
 
             //this acts like method to situate legend box
             MakeLegendBox(legend, layout.LegendArea, layout.ContentSize, layout.TotalWidth, layout.TotalHeight, margin, false);
@@ -448,7 +446,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                         }
                     }
-                    // 016 LanneRen.11 :221-230: the intensity grids' category and items.
+                    // The intensity grids' category and items.
                     if (layout.HasIntensitySeries)
                     {
                         listItems.Add(new LegendBoxItemSeries(legend.IntensitySeriesHeader, RectangleRD.Empty, true));
@@ -478,7 +476,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 listSeriesEtc.Add(y);
                             }
                         }
-                        // 016 LanneRen.11 :240 GetSeriesOfAxis (016 ViewPolarBase :430): then the axis' intensity grids.
+                        // Then the axis' intensity grids.
                         foreach (IntensityGridSeriesPolar y in m_viewPolar.m_listIntensityGridSeries)
                         {
                             if (y.m_axisPolar == ax && y.m_bShowInLegendBox)
@@ -606,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else if (series is IntensityGridSeriesPolar && (series as RoundItemBase).m_palette != null && (series as RoundItemBase).m_palette.m_listSteps.Count > 0)
                                 {
-                                    // 016 LanneRen.11 :321/:336: an intensity grid with palette steps is drawn as a palette scale.
+                                    // An intensity grid with palette steps is drawn as a palette scale.
                                     RoundItemBase grid = series as RoundItemBase;
                                     DrawScaleLegendEntryRowSpan(squareOffsetY, iSquareYpos, interim10, interim11, grid, layout.ItemTextStyle, grid.m_bVisible, grid.m_bShowInLegendBox, 0.0, ColorRD.Transparent,
                                         SurfaceFillStyle.PalettedByValue, grid.m_title, grid.m_palette, grid.m_strUnitsText, 4, layout.PaletteWidth, ref layout.CurrentOffset, ref layout.PaletteOffsetX, ref layout.PaletteOffsetY,
@@ -704,7 +702,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else if (series is IntensityGridSeriesPolar && (series as RoundItemBase).m_palette != null && (series as RoundItemBase).m_palette.m_listSteps.Count > 0)
                                 {
-                                    // 016 LanneRen.11 :418/:434: an intensity grid with palette steps is drawn as a palette scale.
+                                    // An intensity grid with palette steps is drawn as a palette scale.
                                     RoundItemBase grid = series as RoundItemBase;
                                     DrawScaleLegendEntry(squareOffsetY, iSquareYpos, grid, layout.ItemTextStyle, layout.PaletteHeight, false, interim14, interim15, grid.m_bVisible, grid.m_bShowInLegendBox, 0.0, ColorRD.Transparent,
                                         SurfaceFillStyle.PalettedByValue, grid.m_title, grid.m_palette, grid.m_strUnitsText, 4, layout.PaletteWidth, ref layout.CurrentOffset, ref layout.PaletteOffsetX, ref layout.PaletteOffsetY,

@@ -1,17 +1,8 @@
-// Joined at method level from 016_ElvaRo/src/WPF/BindableCharting/LanneRen.14.cs (RenderAnnotations(list),
-// RenderSweepPages, RenderPage) and LanneRen.15.cs (RenderAnnotations per page): the Direct3D per-page pass that
-// LightningChart.12 RenderPages (016 RenderPages) calls as RenderAnnotations / RenderPage, declared in no 018 piece (017 holds them as
-// LightningChart.10 RenderXAxisAnnotations / RenderXAxisSegments and LanneRen.19 RenderXAxisContent), and 016's
-// UpdateAxisSettingsAndActiveAxisRange under the name that 018 calls (LayoutCheck_GetCurrentChartRectRD, here and in
-// LanneRen.28), with 018's page settings/range names (amznp/amznq, ListVisibleRangePage0/amzno: LightningChart.12/.16/.27).
-// Made to fit: 016's names mapped to 018's declared members, the same ones that 018's GDI twin
-// (LanneRen.28 DoRenderingJobs_Annotations_Render / _Conditional_GridDraw / _Range) uses, and the
-// Direct3D callees to their 018 twins (same call shape, drawing through m_rd), under 016's own names where they bear them
-// (DrawXGrid, ComposeHighLowSeriesDrawData, DrawBands, DrawConstantLines, DrawLineCollections, DrawPersistentLineSeriesLayers,
-// DrawHighLowSeries, DrawStockSeries) and otherwise: DrawAnnotation = DrawAnnotationXY, ComposeLineSeriesDrawData = RenderSeries,
-// DrawCursors = DrawCursorLine, DrawBarSeries = RenderBarSeries, DrawIntensitySeries = RenderIntensity, DrawMapPoints = WriteMapCitiesForAxis,
-// DrawLineSeries = RenderLineSeriesOfAxisX, DrawChartEventMarkers = RenderChartEventMarkers,
-// DrawLicensingNag = RenderCenterText, UpdateAxisSettingsAndActiveAxisRange = LayoutCheck_GetCurrentChartRectRD.
+// The Direct3D per-page pass that LightningChart.12 amxuw calls as amxux / amxva, and
+// LayoutCheck_GetCurrentChartRectRD (called here and in LanneRen.28), with the page settings/range names
+// amznp/amznq, ListVisibleRangePage0/amzno (LightningChart.12/.16/.27). It uses the same members as the GDI pass
+// (LanneRen.28 DoRenderingJobs_Annotations_Render / _Conditional_GridDraw / _Range), with the Direct3D callees
+// drawing through m_rd.
 using System.Collections.Generic;
 using System.Text;
 using ElvaRo.Common.InternalEnums;
@@ -348,19 +339,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             return activeAxisRange;
         }
 
-        // Joined at method level from 016_ElvaRo/src/WPF/BindableCharting/LanneRen.15.cs DrawDigitalLineSeries (and its
-        // helper CreateClipRectForBlockSeries), under the name that 018 calls (RenderPages above with the Direct3D engine,
-        // LanneRen.28 DoRenderingJobs with isGDI true); no 018 piece holds it, and 017's first-commit twin (LanneRen.19
-        // RenderDigitalLineSeries / GetBlockSeriesScissor) is written on 017 names that this flavour declares nowhere.
-        // Made to fit: 016's names mapped to the ones 018's block-series pass (LightningChart.23 RenderBlockSeries) uses:
-        // PrepareSeriesForRendering = ViewXY.anapt, ToBlockSeriesList = SeriesListConverter.ToSeriesList,
-        // m_rectClipSweepPage0/1 = mudcp/mudcq, m_iVisibleRangeIndex0 = mudcr, AxisRange = tasqq, RefreshRenderingData =
-        // DigitalLineSeries.muahu, IsAtLeastOneSeriesMarkerVisible = BlockSeriesBase.inhwj,
-        // MakeClipAreasDrawDataGDI = CreateClipAreaGeometry, m_aCombinedClipAreas = muanm, m_bIsDrawnHighlighted =
-        // m_bLastTranslation, DrawSeriesEventMarkers = RenderSeriesEventMarkers, m_dcGDI.m_destination = m_dcGDI.Item, and
-        // the GDI device's calls to GdiRenderer's (EnableAntiAlias = SetMultisampling, ClearStencil = ResetClipPaths,
-        // DrawDataAsStencil = SetClipRegion, ExcludeDrawDataFromStencil = AddExcludedRegion, ApplyStencil = ApplyClipPaths,
-        // DisableStencil = RestoreClipRect, RenderRectangles = DrawBarSeries).
+        // The digital line series pass, which RenderPages above (Direct3D engine) and LanneRen.28 DoRenderingJobs (isGDI
+        // true) call, with its clip rectangle helper. It uses the names of the block-series pass (LightningChart.23
+        // RenderBlockSeries): ViewXY.anapt prepares the series, mudcp/mudcq are the sweep page clip rectangles, mudcr the
+        // visible range index, DigitalLineSeries.muahu refreshes the rendering data, BlockSeriesBase.inhwj tells whether a
+        // series marker is visible, amxvi makes the clip areas and muanm holds the combined clip areas.
         private void DoRenderingJobs_Series_Basic_Render(AxisX axisX, double minimum, double maximum, int sweepPageIndex, int sweepPageCount, bool isGDI = false)
         {
             if (m_viewXY.m_listDigitalLineSeries == null)

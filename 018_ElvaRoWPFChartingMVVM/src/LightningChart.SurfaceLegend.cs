@@ -812,8 +812,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
         #endregion
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.LegendBox.cs:410 (the legend label overlap test that
-        // this file and LightningChart.WPF.ChartingMVVM.NET6 call; no 017/018 piece holds it).
+        // The legend label overlap test that this file and LightningChart.WPF.ChartingMVVM.NET6 call.
         private bool Intersect(List<TextWithDimensions> listItemTexts, RectangleRD rectValue) {
             foreach (var item in listItemTexts) {
                 if (item.m_rectTextMeasured.IntersectsWith(rectValue)) {

@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            // Image layers behind the axis grid (016 LanneRen.13 :342, same gate).
+            // Image layers behind the axis grid.
             if ((m_viewXY.m_listImageLayers != null) && _featureNumbers[8] > 0)
                 RenderImageLayers(ImageLayerRenderingOrder.BeforeAxisGrid);
 
@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 this.m_iOrigMarginLeft = m_iMarginLeft;
                 this.m_iOrigMarginRight = m_iMarginRight;
 
-                // Image layers over the axis grid (016 LanneRen.13 :476, same gate).
+                // Image layers over the axis grid.
                 if ((m_viewXY.m_listImageLayers != null) && _featureNumbers[8] > 0)
                     RenderImageLayers(ImageLayerRenderingOrder.AfterAxisGrid);
 
@@ -943,10 +943,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
         #endregion
 
-        // Moved from 017 LightningChart.10.cs (first commit; the XY image-layer pass = 016 LanneRen.13 DrawImageLayers/DrawImageLayer):
-        // ImageLayer mtyqa/mtztt = RegisterLayerBitmaps/Paint (017 SeriesXY/ImageLayer), engine mttdv = SetClipRect, ViewXY mtxxn =
-        // m_drawRoundGraphRectInside (016 :624-627 same statements), m_iRenderingOrder (declared nowhere) = the series' ZIndex backing m_iZIndex
-        // (017 SeriesBaseXY :85; the other ApplyZIndex passes of 017's chart order by it).
+        // The XY image-layer pass: ImageLayer mtyqa/mtztt = RegisterLayerBitmaps/Paint, engine mttdv = SetClipRect, ViewXY mtxxn =
+        // m_drawRoundGraphRectInside, m_iRenderingOrder = the series' ZIndex backing m_iZIndex (the other ApplyZIndex passes of the
+        // chart order by it).
         private void RenderImageLayers(ImageLayerRenderingOrder imageLayerRenderingOrder)
         {
             if (m_viewXY.m_listImageLayers != null)

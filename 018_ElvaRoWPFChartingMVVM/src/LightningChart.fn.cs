@@ -1,6 +1,5 @@
-// The X-axis label pass's end-point label step (DrawXAxis's ApplyMinMaxTickValues runs it): 016's nested class
-// LightningChart.fn, joined with DrawXAxis's 016 body - state from 016 LightningChart.fn.cs, methods from 016
-// LightningChart.46.cs (AddEndPointLabel, EstimateLabelWidth). Adapted: namespace ElvaRo.WPF.ChartingMVVM.
+// The X-axis label pass's end-point label step (fnDrawAxisX's ApplyMinMaxTickValues runs it): the nested class
+// LightningChart.fn, with its state and the methods AddEndPointLabel and EstimateLabelWidth.
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Axes;

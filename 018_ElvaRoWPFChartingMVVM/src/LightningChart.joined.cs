@@ -1,9 +1,6 @@
-// ChartPropertiesChanged: the Width/Height metadata override that the chart's static constructor (LightningChart.cs) registers;
-// declared in no part of this flavour, joined from 016 LanneRen.8.cs :114 SizePropertyChanged (registered at the same statements,
-// 016 GCF.LanneRen.cs :345-348), with 016's DoResize(width, height, paramsInDips) = this flavour's OnResizeInternal (LanneRen.4,
-// same (double, double, bool) shape and body).
-// mtvjh(int, bool): the static report 017 HighLowSeriesBase :450 calls when device data outlives the renderer (first commit; declared
-// nowhere); 016 LanneRen.8 :245 WarnNotDiposed(int SkipLevel = 1, bool files = true) at the same statement, whose first-commit body is empty.
+// ChartPropertiesChanged: the Width/Height metadata override that the chart's static constructor (LightningChart.cs)
+// registers; it resizes through OnResizeInternal (LanneRen.4).
+// mtvjh(int, bool): the static report HighLowSeriesBase :450 calls when device data outlives the renderer; it does nothing.
 using System;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 

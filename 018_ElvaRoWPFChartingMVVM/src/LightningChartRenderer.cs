@@ -40,17 +40,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Initialize the chart.
         /// </summary>
         /// <param name="settings">Rendering settings.</param>
-        // Joined at method level from 016 LanneRen.cs Construct (the first-commit body, written on members declared
-        // nowhere, stands verbatim in LightningChartRenderer.Uncalled.cs). 016's names mapped to this flavour's:
-        // UpdateTotalChartCount = SetTotalChartCount, SetupTimer = CreateTimer, m_timerRenderDeviceRecreater_Tick =
-        // timeFire_ResizeEnd (LanneRen.5, same body), SystemEvents_SessionSwitch = OnSessionSwitch, ResetTitlePosition =
-        // InvalidateTitleLayout, CreateFillBackground = SetDefaultProperties8, CreateView3D/XY/Polar/Smith/Pie3D =
-        // SetDefaultProperties..SetDefaultProperties5, CreateTitle = SetDefaultPropertiesTitle, ControlLoadedWPF =
-        // OnChartLoaded, CreateEffectControllerTimer = SetDefaultProperties6, LanneRen_Initialized = OnLVCheckerTick,
-        // OnManipulationInertiaStarting = OnInertiaStarting (LanneRen.34), m_timerResizeUpdate_Tick = OnChartResizeCompleted
-        // (LanneRen.4), ScalingTimerTickEventHandler = OnScalingTimer. 016's writes to fields that no 018 piece declares
-        // or reads (m_iID, m_iCoreCount, m_fillBlinkOnPolygon, the DrawChart/DoResize delegates, m_listTextsDrawAnnotationsXY,
-        // m_touchPointContainer) are left out.
         private void InitializeChart(RenderingSettings settings)
         {
             CustomWeakEventManager.AddListener(this);
@@ -62,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             OperatingSystem os = Environment.OSVersion;
             m_bIsXP = os.Version.Major == 5 && (os.Version.Minor == 1 || os.Version.Minor == 2);
 
-            m_id = m_iTotalChartCount; // the chart's id (ChartInfo reads it): 016's constructor sets m_iID from the count here
+            m_id = m_iTotalChartCount; // the chart's id (ChartInfo reads it), from the chart count
             SetTotalChartCount(m_iTotalChartCount = m_iTotalChartCount + 1, false);
             m_iCreatedChartsCount++;
 
@@ -956,7 +945,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (!m_bUseGDI && m_OrgEngine != null)
                 {
                     // A GDI engine retargeted away from the form is set back to it first; after a
-                    // print pass the saved rendering properties are restored (016 CheckGDIEngine).
+                    // print pass the saved rendering properties are restored.
                     if (m_reGDI.destination != ElvaRo.Common.InternalEnums.Destination.Form)
                     {
                         if (m_reGDI.destination == ElvaRo.Common.InternalEnums.Destination.Print)

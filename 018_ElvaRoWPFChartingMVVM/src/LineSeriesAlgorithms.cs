@@ -1,6 +1,3 @@
-// LineSeriesAlgorithms: joined from 016_ElvaRo/src/WPF/BindableCharting/LineSeriesAlgorithms.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/LineSeriesAlgorithms.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using System.Windows;
 

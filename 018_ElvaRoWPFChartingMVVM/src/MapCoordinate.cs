@@ -1,5 +1,5 @@
-// MapCoordinate: declared nowhere in the repository. Written from its callers in ChartTools (the
-// great-circle and sphere routines): a geographic position in degrees, built latitude first.
+// MapCoordinate: a geographic position in degrees, built latitude first (used by the great-circle and sphere
+// routines in ChartTools).
 using System;
 using System.ComponentModel;
 

@@ -1,6 +1,4 @@
-// MathRoutines: joined from 016_ElvaRo/src/WPF/BindableCharting/MathRoutines.cs (the bindable flavour's copy;
-// 015 and 008 hold the same class); 017 and 018 call it and hold none. Adapted to this flavour: namespace
-// ElvaRo.WPF.ChartingMVVM, and the series point type as this flavour names it (PointDouble2D).
+// MathRoutines. The series point type is PointDouble2D.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,7 +8,7 @@ using ElvaRo.RenderingDefinitions;
 using SharpDX;
 using ElvaRo.Common.InternalExtensions;
 using Vector3 = SharpDX.Vector3;
-using Asserts = ElvaRo.WPF.ChartingMVVM.Debug.Assert; // the first-commit 017 Debug/Assert (016 MathRoutines calls its Diag.Asserts twin)
+using Asserts = ElvaRo.WPF.ChartingMVVM.Debug.Assert; // the Debug/Assert helper
 using Ray = SharpDX.Ray;
 
 namespace ElvaRo.WPF.ChartingMVVM
@@ -1870,9 +1868,8 @@ namespace ElvaRo.WPF.ChartingMVVM
           return 1 * Math.Exp(-(input - mean) * (input - mean) / (2 * std * std));
         }
 
-        // mtwlf: declared nowhere; written from its callers (017 AxisX :2493 and LanneRen.Methods :911 take the widest measured
-        // label width from the list; 015 AxisX :2535 calls its rblfm<float>(m_listLabelWidths) at the same step, 015 MathRoutines
-        // :1887 the same body): the largest value of the list, the type's default for an empty list.
+        // mtwlf: the largest value of the list, the type's default for an empty list (AxisX :2493 and LanneRen.Methods :911
+        // take the widest measured label width from the list with it).
         internal static T mtwlf<T>(IEnumerable<T> values) where T : IComparable<T>
         {
           T max = default(T);

@@ -1,6 +1,5 @@
-// MouseEventIdentifier: joined from 016_ElvaRo/src/WPF/BindableCharting/InteractiveDeviceButtonState.cs (015's first-commit
-// Views/DeviceButtonStates.cs), under the name this flavour's mouse handlers use (LanneRen.4 OnMouseEnter/OnLostMouse); their
-// IsEmpty() stands where 016 calls IsAnyButtonDown() (016 LanneRen.6:118/:138, same tests).
+// MouseEventIdentifier: the button states that the mouse handlers use (LanneRen.4 OnMouseEnter/OnLostMouse); their
+// IsEmpty() tells that no button is down.
 namespace ElvaRo.WPF.ChartingMVVM
 {
 /// <summary>

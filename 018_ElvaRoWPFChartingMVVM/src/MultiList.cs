@@ -1,6 +1,5 @@
-// MultiList: joined from 016_ElvaRo/src/WPF/BindableCharting/MultiList.cs (the flavour holds it under no plain name;
-// the chart's cursor passes walk the block-series lists with it, 018 LanneRen.29 names it ConcurrentDrawEnumerable<T>,
-// 017 ViewRoundBase jjktp<T>).
+// MultiList: the chart's cursor passes walk the block-series lists with it (LanneRen.29 names it ConcurrentDrawEnumerable<T>,
+// ViewRoundBase jjktp<T>).
 using System;
 using System.Collections;
 using System.Collections.Generic;

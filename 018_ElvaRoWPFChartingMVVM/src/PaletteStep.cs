@@ -1,5 +1,3 @@
-// PaletteStep: joined from 016_ElvaRo/src/WPF/BindableCharting/PaletteStep.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (anglb).
 using System;
 using System.Windows;
 using System.Windows.Markup;

@@ -1,4 +1,3 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/PointDouble.cs (after 023_ElvaRoWPFCharting/src/Common.cs); this flavour holds no copy.
 using Colors = System.Windows.Media.Colors;
 using ElvaRo.RenderingDefinitions;
 using SharpDX.Direct3D;

@@ -1,5 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/PointDouble3D.cs (after this part's core copy in ElvaRo/RenderingDefinitions),
-// as the flavour's own public type. NaN and Empty are the "no point" value that the 3D cursors and series return.
+// The chart's own public 3D point type. NaN and Empty are the "no point" value that the 3D cursors and series return.
 using System;
 using System.ComponentModel;
 

@@ -1,6 +1,5 @@
-// PointFloat3D: this part's copy in ElvaRo/RenderingDefinitions is the core's internal struct; the chart's public
-// members (MeshModel.Create and others) take the flavour's own public type, as PointFloat and PointInt do. Joined from
-// 018_ElvaRoWPFChartingMVVM/src/ElvaRo/RenderingDefinitions/PointFloat3D.cs, namespace ElvaRo.WPF.ChartingMVVM.
+// PointFloat3D: the copy in ElvaRo/RenderingDefinitions is the core's internal struct; the chart's public members
+// (MeshModel.Create and others) take this public type, as PointFloat and PointInt do.
 using System;
 using System.ComponentModel;
 

@@ -1,5 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/PointTypes.cs (after 023_ElvaRoWPFCharting/src/Common.cs); this flavour holds no
-// copy. The flavour's own public point types: RenderingConversionExtensions converts them to and from the core's internal ones.
+// The chart's own public point types: RenderingConversionExtensions converts them to and from the core's internal ones.
 using System;
 using System.ComponentModel;
 
@@ -21,7 +20,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             Y = y;
         }
 
-        // DistanceTo and AngleToPoint: joined from 016 PointTypes.cs (017 Sector and ChartPane call them on this point).
+        // DistanceTo and AngleToPoint (Sector and ChartPane call them on this point).
         /// <summary>Distance to another point.</summary>
         public float DistanceTo(PointFloat other)
         {
@@ -41,8 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             return angle;
         }
 
-        /// <summary>True when both coordinates are within eps of zero (016 PointTypes.cs IsZero's body, under the name the
-        /// pixel-alignment loop LanneRen_Draw calls; 016 LightningChart.4 :868 tests IsZero at the same step).</summary>
+        /// <summary>True when both coordinates are within eps of zero (the pixel-alignment loop in LanneRen_Draw calls it).</summary>
         internal bool IsAlmostZero(float eps)
         {
             return Math.Abs(X) < eps && Math.Abs(Y) < eps;
@@ -79,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             Y = y;
         }
 
-        /// <summary>Initializes a new instance of the PointInt structure, rounding each coordinate (joined from 016 PointTypes.cs).</summary>
+        /// <summary>Initializes a new instance of the PointInt structure, rounding each coordinate.</summary>
         public PointInt(float x, float y)
         {
             X = (int)System.Math.Round(x, System.MidpointRounding.AwayFromZero);

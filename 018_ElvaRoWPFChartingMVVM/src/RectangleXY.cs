@@ -1,6 +1,3 @@
-// RectangleXY: joined from 016_ElvaRo/src/WPF/BindableCharting/RectangleXY.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
-// Joined from 011_ElvaRoWinFormsCharting/src/RectangleXY.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
 using System;
 using ElvaRo.RenderingDefinitions;
 

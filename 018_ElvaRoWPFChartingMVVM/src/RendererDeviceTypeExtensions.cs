@@ -1,5 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/RendererDeviceTypeExtensions.cs (itself 008_ElvaRo ExtensionsClass.cs's two
-// extensions; this flavour holds no copy and its GetRenderDeviceInfo calls them), adapted to ElvaRo.WPF.ChartingMVVM.
+// GetRenderDeviceInfo calls these two extensions.
 namespace ElvaRo.WPF.ChartingMVVM
 {
     /// <summary>

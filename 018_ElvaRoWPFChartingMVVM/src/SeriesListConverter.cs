@@ -1,6 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/ConversionExtensions.Series.cs ToBlockSeriesList (itself from 015
-// ConversionExtensions.cs), under the name that LanneRen.28 calls: the view's block series collections as one
-// List<BlockSeriesBase> for the block series pass.
+// The view's block series collections as one List<BlockSeriesBase> for the block series pass (LanneRen.28 calls it).
 using System.Collections.Generic;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 

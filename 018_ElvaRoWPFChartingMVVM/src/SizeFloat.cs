@@ -1,4 +1,3 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/SizeFloat.cs (after 015_ElvaRo DataTypesXY.cs); this flavour holds no copy.
 using System;
 using System.ComponentModel;
 

@@ -1,4 +1,4 @@
-// Stand-in for the hidden-string table StringTable that the 017 and 018 chart files call: it
+// Stand-in for the hidden-string table StringTable that the chart files call: it
 // decodes nothing and returns a token made from the id or the entry's name, unique per entry.
 
 namespace ElvaRo.WPF.ChartingMVVM

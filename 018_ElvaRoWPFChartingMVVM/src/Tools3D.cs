@@ -1,7 +1,5 @@
-// Joined at method level from 016_ElvaRo/src/WPF/BindableCharting/Tools3D.cs (CalculateRectProjectionOnVector,
-// CalcAngleBetweenVectors): the 3D helper that 018 LanneRen.13 calls as Tools3D and 017's first commit calls as jjkvf
-// (mtxdd = CalculateRectProjectionOnVector in Axis3DBase/AxisY, mttvr = CalcAngleBetweenVectors in View3D.7); no
-// 017/018 piece declares it. Only the called members.
+// Tools3D: the 3D helpers that LanneRen.13 calls as Tools3D and others call as jjkvf (mtxdd =
+// CalculateRectProjectionOnVector in Axis3DBase/AxisY, mttvr = CalcAngleBetweenVectors in View3D.7). Only the called members.
 namespace ElvaRo.WPF.ChartingMVVM {
     using LCDefinitions = ElvaRo.RenderingDefinitions;
 

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 	public class Triggering : ChartNode
 	{
 		#region Fields
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Triggering.cs: the static X grid line data the chart builds (LanneRen.19 amzsn/amzso).
+		// The static X grid line data the chart builds (LanneRen.19 amzsn/amzso).
 		[NonSerialized()] internal global::ElvaRo.RenderingEngine.DrawData m_ddMinorGrid;
 		[NonSerialized()] internal global::ElvaRo.RenderingEngine.DrawData m_ddMajorGrid;
 		[NonSerialized()] internal AxisX m_oAxisX;

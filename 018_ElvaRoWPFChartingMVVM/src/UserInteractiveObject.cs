@@ -18,7 +18,6 @@ namespace ElvaRo.WPF.ChartingMVVM
     [Description("User interaction base class, handles basic user interactions on some chart object.")]
     public class UserInteractiveObject : UserInteractiveObjectInt
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/UserInteractiveObject.cs: fields this class reads and never declared.
         internal bool m_bMoveOverTitle;
         /// <summary>
         /// These fields are serialized, unlike the interaction state below. m_bUserInteraction is
@@ -114,9 +113,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal float _itemDragOffsetX0 = float.NaN;
         [NonSerialized]
         internal float _itemDragOffsetY0 = float.NaN;
-        // Declared nowhere; the chart's title placement writes and reads them under these names (LightningChart_SamplePoints,
-        // LightningChart.30): the dragged title sits in the left / right margin (016 UserInteractiveObject m_bMouseXAtLeftOfGraph /
-        // m_bMouseXAtRightOfGraph; _itemDragOffsetX0 holds the fraction of that margin).
+        // The chart's title placement writes and reads them under these names (LightningChart_SamplePoints,
+        // LightningChart.30): the dragged title sits in the left / right margin (_itemDragOffsetX0 holds the fraction of
+        // that margin).
         [NonSerialized]
         internal bool amzcc;
         [NonSerialized]

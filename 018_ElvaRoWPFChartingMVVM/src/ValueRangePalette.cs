@@ -1,6 +1,3 @@
-// ValueRangePalette: joined from 016_ElvaRo/src/WPF/BindableCharting/ValueRangePalette.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglb).
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/ValueRangePalette.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;
@@ -388,8 +385,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			}
 		}
 
-		// TypeProperty/OnTypeChanged: joined from 016 ValueRangePalette.cs :390-402 (018/017 WaterfallSeries3D set the palette type
-		// with SetCurrentValue(ValueRangePalette.TypeProperty, m_type) after writing m_type).
+		// TypeProperty/OnTypeChanged: WaterfallSeries3D sets the palette type with SetCurrentValue(ValueRangePalette.TypeProperty,
+		// m_type) after writing m_type.
 		/// <summary> Palette coloring type as a dependency property: the bindable series set it with SetCurrentValue to keep it
 		/// in step with m_type (WaterfallSeries3D.CreatePalette); a change is taken into m_type and reported like the Type setter. </summary>
 		public static readonly System.Windows.DependencyProperty TypeProperty = System.Windows.DependencyProperty.Register("Type", typeof(PaletteType),

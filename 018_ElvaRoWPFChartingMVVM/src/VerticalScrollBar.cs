@@ -1,5 +1,3 @@
-// VerticalScrollBar: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/VerticalScrollBar.cs (the 015_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
 using System;
 using System.ComponentModel;
 

@@ -1,5 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/VerticalScrollBarCollection.cs (namespace made to fit): the chart's
-// VerticalScrollBars collection (LightningChart.cs registers its property with this type); no part of 017/018 declares it.
+// The chart's VerticalScrollBars collection (LightningChart.cs registers its property with this type).
 namespace ElvaRo.WPF.ChartingMVVM
 {
 	/// <summary>

@@ -1,10 +1,8 @@
-// tasqq: one horizontal segment of an X axis, declared by no file. The X axis splits its range at
-// scale breaks and, when sweeping, into pages; each piece is one of these. 018's chart reads it under
-// these names (LightningChart.23/24/26/27, AnnotationXY); 017's AxisX, whose copy is built, builds
-// it under 017's name jjkut (renamed here). It is 016's AxisRange: maximum (018 Maximum, 017 Max), the
-// scale-break index (018 ScaleBreakIndex, 017 mtwyn) and LogMinimum/LogMaximum carry AxisRange's names, as do
-// Minimum and DrawRectangle (018 amvfh, amzod; 017 reads LogMinimum/LogMaximum as mtwyl/mtwym, pointed here).
-// Fields only 017's AxisX uses keep 017's names: the sweep flag (mtwyp) and the major-grid values (mtwyq).
+// tasqq: one horizontal segment of an X axis (the axis range). The X axis splits its range at scale breaks and,
+// when sweeping, into pages; each piece is one of these. The chart reads it (LightningChart.23/24/26/27,
+// AnnotationXY) and AxisX builds it (also under the name jjkut): Maximum (also Max), the scale-break index
+// (ScaleBreakIndex, also mtwyn), LogMinimum/LogMaximum (also mtwyl/mtwym), Minimum (amvfh) and DrawRectangle (amzod).
+// The sweep flag (mtwyp) and the major-grid values (mtwyq) are used only by AxisX.
 using ElvaRo.RenderingDefinitions;
 
 /// <summary>
@@ -18,7 +16,7 @@ internal class tasqq
     /// <summary>Maximum value of the segment.</summary>
     internal double Maximum;
 
-    /// <summary>Logarithms of Minimum and Maximum, for logarithmic axes (016 AxisRange's names).</summary>
+    /// <summary>Logarithms of Minimum and Maximum, for logarithmic axes.</summary>
     internal double LogMinimum, LogMaximum;
 
     /// <summary>Screen rectangle of the segment.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the hidden-string lookup tastd that the 018 files call: it decodes nothing and
+// Stand-in for the hidden-string lookup tastd that the chart files call: it decodes nothing and
 // returns a token made from the id, unique per id.
 
 /// <summary>

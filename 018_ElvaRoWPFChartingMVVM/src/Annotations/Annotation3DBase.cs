@@ -18,14 +18,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
     [Description("Annotation base class for 3D views.")]
     public class Annotation3DBase : AnnotationBase
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Annotations/Annotation3DBase.cs: fields this class reads and never declared.
         internal ElvaRo.RenderingEngine.DrawData m_ddTargetProjection;
-        // Declared nowhere; the chart's 3D annotation pass (LanneRen.12 :495) reads it where 016 LightningChart.10 :118 reads
-        // m_bSelected, a flag this flavour's UserInteractiveObject never keeps: false, so Auto shows the crosshair while dragged,
+        // The chart's 3D annotation pass (LanneRen.12 :495) reads it: false, so Auto shows the crosshair while dragged,
         // selected or released only.
         [NonSerialized]
         internal bool m_bShowCrosshairOnIdle;
-        // Declared nowhere either; View3D.7 :604 reads it where 016 View3D.7 :143 reads m_bSelected (same reason): false.
+        // View3D.7 :604 reads it: false.
         [NonSerialized]
         internal bool m_bPinCalloutDragEnabled;
         #region >--- Member variables ---

@@ -65,8 +65,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             Initialize();
         }
-        // Declared nowhere (the comment below says the base creates it; no part does, so it stays null and the guarded line
-        // leaves the nibs as the base draws them; 015/016 AnnotationBase.Nibs hold the same null array as m_bNibsDefined).
+        // Nothing creates it, so it stays null and the guarded line leaves the nibs as the base draws them.
         [System.NonSerialized]
         internal bool[] m_abResizeNibsEnabled;
         private void Initialize()

@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
         #region offset
                 
-        // Declared nowhere; 016 AnnotationSmith.SetSubNodeOwners (:109) never tests a batch flag, so it is false.
+        // SetSubNodeOwners never tests a batch flag, so it is false.
         [NonSerialized]
         internal bool m_isBatchUpdating;
         internal override bool SetSubNodeOwners(IChartNodeInt sender)

@@ -6,7 +6,7 @@ using System.ComponentModel;
 
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.RenderingDefinitions;
-// The engine font of the style (016 AnnotationTextStyle m_font: DefaultFonts.Create / ToPlatFont / ToSharedFont at the same steps).
+// The engine font of the style.
 using FontIndexer = ElvaRo.RenderingDefinitions.SharedFont;
 using ElvaRo.Common.InternalExtensions;
 

@@ -1,8 +1,5 @@
-// Strings: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/Annotations/Strings.cs (written there from the same AnnotationXY
-// callers; 017 and 018 hold none), with this flavour's namespace; 018 AnnotationXY reads the same 13 members.
-// Written from its callers (AnnotationXY.cs): the names AnnotationXY registers its dependency properties under
-// and the text ToString gives for an annotation without text (016 AnnotationXY writes the same literals);
-// declared nowhere in any part.
+// Strings: the names AnnotationXY registers its dependency properties under and the text ToString
+// gives for an annotation without text.
 
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
 {

@@ -1,5 +1,3 @@
-// AxisBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisBase.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglb).
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 namespace ElvaRo.WPF.ChartingMVVM.Axes
@@ -4239,8 +4237,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
         }
 
-        // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Axes/AxisBase.cs (FormatAxisValue with needsFallback, written there
-        // from AxisX's calls): 017 AxisX calls it (as mucub and under this name); no 016/017/018 file declares it.
+        // FormatAxisValue with needsFallback: AxisX calls it (as mucub and under this name).
         internal string FormatAxisValue(double value, string formatStringTime, string formatStringValue, out bool needsFallback)
         {
             string text = FormatValueLabel != null ? DoFormatLabelValue(value) : FormatAxisValue(value, formatStringTime, formatStringValue, true);

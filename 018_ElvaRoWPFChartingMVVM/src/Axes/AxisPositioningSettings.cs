@@ -1,5 +1,4 @@
-// AxisPositioningSettings: joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisPositioningSettings.cs (first commit),
-// with this flavour's namespace. AxisY's CapturePlacement/ApplyPlacement store its six values (018 named the struct tastb).
+// AxisPositioningSettings: AxisY's CapturePlacement/ApplyPlacement store its six values (the struct is also named tastb).
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM;
 

@@ -965,14 +965,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		[NonSerialized]
 		internal PointFloatRD m_pointCenter;
 		/// <summary>
-		/// Largest grid diameter that the view lays out for the axis, in pixels (joined from 016 AxisRoundBase; 016's ViewPolar and ViewSmith set it).
+		/// Largest grid diameter that the view lays out for the axis, in pixels (ViewPolar and ViewSmith set it).
 		/// </summary>
 		internal double m_dGridDiameterMax;
 		internal double m_dAmplitudeAxisRenderedAngleRad;
 		internal double m_dAngularAxisRenderedAngleRad;
 		[NonSerialized]
 		internal bool m_bOwnedByPolarView;
-		/// <summary>Range-changed events are raised only while this is set (cleared while a range is set in steps); joined from 016 AxisRoundBase.</summary>
+		/// <summary>Range-changed events are raised only while this is set (cleared while a range is set in steps).</summary>
 		internal bool m_bAllowRangeChangedEvent = true;
 		internal WpfFont m_labelsFontRef;
 		internal SharedFont m_labelsFont;
@@ -1028,7 +1028,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			AmplitudeAxis,
 			ScaleNibMin,
 			ScaleNibMax,
-			// 016's names for the same states (AxisPolarBase/AxisSmithBase compare against them).
+			// Alternative names for the same states (AxisPolarBase/AxisSmithBase compare against them).
 			Free = Nothing, OverCircumference = AngularAxis, OverAxis = AmplitudeAxis, OverScaleNibMin = ScaleNibMin, OverScaleNibMax = ScaleNibMax,
 		}
 
@@ -1050,7 +1050,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal abstract PointFloatRD GetTitlePosition(BorderedFilledTitle title);
 		public abstract PointFloat ValueToCoord(IPointRound value, bool useDIP = true);
 		internal abstract AngularGridSettings GetSettingsForAngularGrid();
-		internal abstract int GetTickLineLengthPx(); // declared in no first commit; the Polar (016) and Smith (first-commit angpo) axes override it, 016 AxisRoundBase declares it here
+		internal abstract int GetTickLineLengthPx(); // the Polar and Smith (angpo) axes override it
 		protected abstract void SetGridDivCount(int NewCount);
 
 		/// <summary>
@@ -1621,9 +1621,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		/// <summary>
 		/// When limited to the view, both results are clamped to the view's perpendicular distance;
-		/// otherwise the inputs pass through unchanged.
-		/// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Axes/AxisRoundBase.cs mucyw (first commit; 016 UpdateRadius),
-		/// under its caller's name (017 Sector); the view's clip radius is 017 ViewRoundBase.mtyiw (016 m_fRadius).
+		/// otherwise the inputs pass through unchanged. Named for its caller (Sector); the view's clip
+		/// radius is ViewRoundBase.mtyiw.
 		/// </summary>
 		internal void mucyw(out double minResult, out double maxResult, double minValue, double maxValue, bool limitToView)
 		{
@@ -2218,9 +2217,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_bIsAngularGridDirty = false;
 		}
 
-		// Written from its caller (RebuildAngularGrid's label auto-hide, which called ChartTools.IntersectionOrPoint/IntersectWithRect,
-		// declared nowhere): where the line from 'from' (inside the rectangle) to 'to' leaves the rectangle; 'to' itself when it
-		// does not. 016's AxisRoundBase holds the same helper for the same statement.
+		// Used by RebuildAngularGrid's label auto-hide: where the line from 'from' (inside the rectangle) to 'to' leaves
+		// the rectangle; 'to' itself when it does not.
 		private static PointFloatRD IntersectWithRect(RectangleRD rect, PointFloatRD from, PointFloatRD to)
 		{
 			double dx = to.X - from.X, dy = to.Y - from.Y;

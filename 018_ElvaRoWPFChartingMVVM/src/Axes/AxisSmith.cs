@@ -1,4 +1,3 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisSmith.cs (namespace made to fit): 017's Axes/AxisSmith.cs is a rewrite on a drawing model no part declares (PolylineCacheItem, RendererText, GridInfo, FontInfo, Styles) and stays out as a repeat; 016's copy derives from the same AxisSmithBase as this flavour's.
 using System;
 using System.Collections.Generic;
 using ElvaRo.Common.InternalExtensions;
@@ -39,8 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		public AxisSmith(Views.ViewSmith.ViewSmithBase owner) : base(owner) { }
 
-		// Set when the chart creates the axis itself; declared nowhere in the flavour (016 AxisRoundBase :998; AxisXYBase holds
-		// the same flag for the XY axes).
+		// Set when the chart creates the axis itself (AxisXYBase holds the same flag for the XY axes).
 		internal bool m_bCreatedInternally;
 
 		internal AxisSmith(Views.ViewSmith.ViewSmithBase owner, bool createdInternally) : base(owner)

@@ -1,5 +1,3 @@
-// AxisXYBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisXYBase.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using System;
@@ -227,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         internal AxisPageSettings m_activePageSettings;
 
         [NonSerialized]
-        internal global::tasqq m_activeAxisRange; // 016's AxisRange is tasqq in this flavour
+        internal global::tasqq m_activeAxisRange; // AxisRange is tasqq
 
 
         [NonSerialized]

@@ -15,12 +15,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 	public class AxisY
 		: AxisXYBase
 	{
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisY.cs: fields this class reads and never declared.
 		internal bool m_bCachedTopAndHeight;
 		internal float m_fAxisWidth = -1;
 		internal float m_fCachedHeight;
-		// Grid strip fill colour read by the chart's Y grid-strip pass (first commit anflq); no property sets it, so the strips draw
-		// transparent (016 AxisY :27-29; 017 AxisX :70 holds the same for X).
+		// Grid strip fill colour read by the chart's Y grid-strip pass (anflq); no property sets it, so the strips draw
+		// transparent (AxisX holds the same for X).
 		[System.NonSerialized]
 		internal ElvaRo.RenderingDefinitions.ColorRD m_colorGrid;
 		internal float m_fCachedTop;

@@ -15,7 +15,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
     [Description("Exclude range")]
     public class ScaleBreak : ChartNode, IComparable<ScaleBreak>
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/Scalebreak.cs: fields this class reads and never declared.
         internal double m_dRange = 1;
         internal int m_iGapRenderingIndex;
         public static readonly DependencyProperty BeginProperty = DependencyProperty.Register(

@@ -1,10 +1,9 @@
-// XAxisDrawingSettings: joined from 016_ElvaRo/src/WPF/BindableCharting/XAxisDrawingSettings.cs (first commit);
-// 017 AxisX holds it under the scrambled names jjkur (the class) and jjkus (its page settings, this
-// flavour's AxisPageSettings), and the chart reads it as AxisX.m_drawingSettings. 016's Clone is left
-// out: nothing here calls it (and this flavour's AxisRange, tasqq, has no Clone).
+// XAxisDrawingSettings: AxisX holds it under the scrambled names jjkur (the class) and jjkus (its page
+// settings, AxisPageSettings), and the chart reads it as AxisX.m_drawingSettings. There is no Clone:
+// nothing calls it (and the AxisRange type, tasqq, has no Clone).
 using System.Collections.Generic;
 
-using AxisRange = global::tasqq; // this flavour's AxisRange
+using AxisRange = global::tasqq;
 namespace ElvaRo.WPF.ChartingMVVM
 {
     internal class XAxisDrawingSettings

@@ -1,7 +1,3 @@
-// ZoomBarOptions: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/CustomControls/ZoomBarOptions.cs (the 015_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
-// ZoomBarOptions: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/CustomControls/ZoomBarOptions.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
-// ZoomBarOptions: joined from 011_ElvaRoWinFormsCharting/src/CustomControls/CustomControls.cs (the 011_ElvaRoWinFormsCharting flavour's copy); 008 and 011 hold none.
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using ElvaRo.WPF.ChartingMVVM;

@@ -1,7 +1,6 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursor/BuiltInStrings.cs (this flavour holds no copy; 018 DataCursorXY reads it by name), adapted to ElvaRo.WPF.ChartingMVVM.
-// BuiltInStrings: declared in no flavour (015, 018 and 008 DataCursorXY read it by name; same form as 015 BuiltInStrings.cs). The data cursor's result-table
-// row labels (X, Y, value, colour, and the stock series' date, open, low, high, close, volume and transaction rows),
-// written from the property names in their plainest form.
+// BuiltInStrings: the data cursor's result-table row labels (X, Y, value, colour, and the stock series' date, open,
+// low, high, close, volume and transaction rows), taken from the property names in their plainest form. DataCursorXY
+// reads it by name.
 namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 {
     internal static class BuiltInStrings

@@ -35,7 +35,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
     [TypeConverter(typeof(GeneralTypeConverter))]
     [Description("DataCursor shows information about the closest data value to the mouse cursor.")]
     public class DataCursor : ChartNode {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursor/DataCursor.cs: fields this class reads and never declared.
         internal bool m_bCursorPointFound;
         #region Dependency Properties
         public DataCursor() : this(null) { }

@@ -1,6 +1,5 @@
-// DataCursorItems2D / DataCursorItems3D: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/DataCursorItems2D.cs (lines 1-141; its
-// DataCursorItemsPolar/DataCursorItemsSmith stay there: 018 DataCursor/DataCursorItemsPolar.cs holds them), with this
-// flavour's namespace. 017 and 018 hold neither; DataCursor3D keeps its per-frame label state in DataCursorItems3D.
+// DataCursorItems2D / DataCursorItems3D (DataCursorItemsPolar/DataCursorItemsSmith are in
+// DataCursor/DataCursorItemsPolar.cs); DataCursor3D keeps its per-frame label state in DataCursorItems3D.
 using System;
 
 using ElvaRo.RenderingEngine;

@@ -1,7 +1,6 @@
-// DataCursorItemsPolar / DataCursorItemsSmith: joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursorItemsPolar.cs.
-// 016 derives them from DataCursorItems2D, which is this flavour's DataCursorXYImplementation (the same label
-// state: attached series, label texts, rectangles, 12-point borders and 9-point fills, their draw data);
-// 016's ClosestItem is its m_refAttachedSeries.
+// DataCursorItemsPolar / DataCursorItemsSmith. They derive from DataCursorXYImplementation (the label state: attached
+// series, label texts, rectangles, 12-point borders and 9-point fills, their draw data); m_refAttachedSeries is the
+// closest item.
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.ChartingMVVM.DataCursor

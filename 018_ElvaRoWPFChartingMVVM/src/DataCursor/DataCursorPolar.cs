@@ -36,8 +36,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
     public class DataCursorPolar : DataCursor
     {
         #region Fields
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursor/DataCursorPolar.cs: the draw data and indicator
-        // state its methods (joined below, method by method) use; 018's rewrite held them in types declared nowhere.
+        // The draw data and indicator state the methods below use.
         [NonSerialized]
         internal DataCursorItemsPolar m_dataCursorItems;
         internal bool m_bShowPolarAxisIndicator;
@@ -66,8 +65,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
         #region Internal properties
 
-        // 016's GetFont (the label font the joined methods measure and draw with) in place of 018's
-        // m_polarFont, built on LabelFontInfo/m_chartContext that no part declares.
+        // The label font the methods below measure and draw with.
         internal SharedFont GetFont()
         {
             return new SharedFont(m_labelEngineFont.Family, m_labelEngineFont.Size, m_labelFont.Bold, m_labelFont.Italic);

@@ -35,8 +35,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 	[DescriptionAttribute("DataCursor shows information about the closest data value to the mouse cursor.")]//"DataCursor shows information about the closest data value to the mouse cursor."
 	public class DataCursorSmith : DataCursor
 	{
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursor/DataCursorSmith.cs: the draw data and indicator
-		// state its methods (joined below, method by method) use; 018's rewrite held them in types declared nowhere.
+		// The draw data and indicator state the methods below use.
 		[NonSerialized]
 		internal DataCursorItemsSmith m_dataCursorItems;
 		internal bool m_bShowSmithAxisIndicator;
@@ -71,8 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 		internal ConfigureSmith m_Configure;
 
 		#region ctor
-		// 016's GetFont (the label font the joined methods measure and draw with) in place of 018's GetHookedLines,
-		// built on HookedLines/m_labelFontRD that no part declares.
+		// The label font the methods below measure and draw with.
 		internal SharedFont GetFont()
 		{
 			return new SharedFont(m_labelEngineFont.Family, m_labelEngineFont.Size, m_labelFont.Bold, m_labelFont.Italic);

@@ -1,10 +1,7 @@
-// DataCursorXYImplementation: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/DataCursor/DataCursorXYImplementation.cs
-// (itself joined there from 008's copy, written from the same DataCursorXY callers); 017 and 018 hold none.
-// DataCursorXYImplementation: the frame state of an XY data cursor's axis labels, declared in no
-// part. Written from its callers in DataCursorXY.cs: the series the cursor is attached to, the X,
-// Y and tag label texts, the label rectangles and text colour, the outline (12 points) and fill
-// fan (9 points, three triangles) of each axis label's frame, and the engine caches built from
-// them. Dispose frees the caches.
+// DataCursorXYImplementation: the frame state of an XY data cursor's axis labels, as DataCursorXY.cs uses it:
+// the series the cursor is attached to, the X, Y and tag label texts, the label rectangles and text colour, the
+// outline (12 points) and fill fan (9 points, three triangles) of each axis label's frame, and the engine caches
+// built from them. Dispose frees the caches.
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

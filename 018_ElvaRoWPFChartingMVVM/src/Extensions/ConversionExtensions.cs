@@ -1010,8 +1010,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			}
 		}
 
-		// IsProcessed: declared nowhere; written from its callers (the chart's mouse handlers, LanneRen.4, test it per button
-		// while ChartOptions.m_bCaptureMouse is set): true when that button's state in the args is Pressed (the map above).
+		// IsProcessed: the chart's mouse handlers (LanneRen.4) test it per button while ChartOptions.m_bCaptureMouse is set:
+		// true when that button's state in the args is Pressed (the map above).
 		internal static bool IsProcessed(this MouseEventArgs this_, UserInteractiveDeviceButton button)
 		{
 			switch(button)

@@ -1,6 +1,4 @@
-// InternalExtensions: joined from 016_ElvaRo/src/WPF/BindableCharting/Extensions/InternalExtensions.cs (the 016_ElvaRo flavour's copy, after 015); 017 and 018 hold none.
-// Joined from 015_ElvaRo/src/ElvaRo/Common/InternalExtensions/InternalExtensions.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM:
-// its aliases point at this flavour's types, and the members that do not fit this flavour are left out.
+// InternalExtensions: its aliases point at this chart's types.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -248,7 +246,7 @@ namespace ElvaRo.Common.InternalExtensions
             return ToRD(pf);
         }
 
-        // DistanceCbSquareTo/Length joined from 016 Extensions/InternalExtensions.cs:423-452 (MathRoutines' circle tests and AxisSmith call them).
+        // DistanceCbSquareTo/Length: MathRoutines' circle tests and AxisSmith call them.
         static internal double DistanceCbSquareTo(this RDPoint a, RDPoint b)
         {
             double dx = (double)a.X - b.X, dy = (double)a.Y - b.Y;
@@ -266,9 +264,9 @@ namespace ElvaRo.Common.InternalExtensions
             return (float)Math.Sqrt((double)p.X * p.X + (double)p.Y * p.Y);
         }
 
-        // Distance and direction between two engine points, which the polar and Smith code (017 Sector,
-        // IntensityGridSeriesPolar, ChartPane) calls; joined from 016 Extensions/InternalExtensions.cs and
-        // 016 PointTypes.cs (the direction is Math.Atan2 of the difference, in [0, 2pi) when positive is set).
+        // Distance and direction between two engine points, which the polar and Smith code (Sector,
+        // IntensityGridSeriesPolar, ChartPane) calls (the direction is Math.Atan2 of the difference, in
+        // [0, 2pi) when positive is set).
         static internal float DistanceTo(this RDPoint a, RDPoint b)
         {
             float dx = b.X - a.X, dy = b.Y - a.Y;
@@ -285,7 +283,7 @@ namespace ElvaRo.Common.InternalExtensions
             return angle;
         }
 
-        // RDConv pair for the chart's PointDouble2D joined from 016 Extensions/InternalExtensions.cs:257-266 (MathRoutines' RD wrappers call it).
+        // RDConv pair for the chart's PointDouble2D (MathRoutines' RD wrappers call it).
         static internal ElvaRo.RenderingDefinitions.PointDouble2D RDConv(this ElvaRo.WPF.ChartingMVVM.PointDouble2D p)
         {
             return new ElvaRo.RenderingDefinitions.PointDouble2D(p.X, p.Y);
@@ -444,7 +442,7 @@ namespace ElvaRo.Common.InternalExtensions
 
         #region VectorRoutines
 
-        /// <summary> The flavour's public 3D point (MeshModel's Create arguments) as a SharpDX vector (joined from 016 InternalExtensions). </summary>
+        /// <summary> The chart's public 3D point (MeshModel's Create arguments) as a SharpDX vector. </summary>
         internal static Vector3 ToVector3(this ElvaRo.WPF.ChartingMVVM.PointFloat3D source)
         {
             return new Vector3(source.X, source.Y, source.Z);
@@ -797,8 +795,7 @@ namespace ElvaRo.Common.InternalExtensions
             return Math.Pow(a.m_X - b.m_X, 2.0) + Math.Pow(a.m_Y - b.m_Y, 2.0);
         }
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Extensions/InternalExtensions.cs: the squared length of one engine
-        // point (the polar sector pass tests a unit-circle point against 1 with it).
+        // The squared length of one engine point (the polar sector pass tests a unit-circle point against 1 with it).
         static internal double SqSum(this RDPoint a)
         {
             return (double)a.X * a.X + (double)a.Y * a.Y;
@@ -971,8 +968,7 @@ namespace ElvaRo.Common.InternalExtensions
             return new PointIntXY((int)point.X, (int)point.Y);
         }
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Extensions/InternalExtensions.cs:1056 (itself from 015's
-        // InternalExtensions): the views turn their Double2 device event positions into points with it.
+        // The views turn their Double2 device event positions into points with this.
         /// <summary>
         /// Only Closest and Direct are supported, and any other rounding type throws.
         /// </summary>

@@ -1,4 +1,4 @@
-// CacheDataHandler: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/TileDiskCache.cs (016's tile disk cache), under this flavour's name for the class (017 Maps/CacheDataHandler.cs). 017's CacheDataHandler.cs, a rewrite on a tile API no part declares, stays out. Its Terrain layer folder test reads TerrainDay or TerrainNight (this flavour's terrain types).
+// CacheDataHandler: the tile disk cache. Its Terrain layer folder test reads TerrainDay or TerrainNight.
 using System;
 using System.IO;
 using ElvaRo.RenderingEngine;

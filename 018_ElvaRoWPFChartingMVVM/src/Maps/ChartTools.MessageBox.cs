@@ -1,9 +1,7 @@
-// ChartTools.ShowMessageBox and the MessageButtons/MessageIcon/MessageResult it takes and returns, for 017 Maps/MapConverter
-// (conversion errors, "select a new file location?" retries; its only caller, hence this folder). ShowMessageBox is joined from
-// 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ChartTools.cs (out of the build; there on its ChartMessageBox* names, which this flavour
-// declares nowhere either), on the first-commit converters ToMessageBoxButtons/ToMessageBoxIcon/ToMessageResult of
-// Extensions/ConversionExtensions. No part's first commit declares the three enums: their members are the ones those converters
-// map, in the order of the WinForms types they stand for (as 016's ChartTools.MessageBox.cs has them).
+// ChartTools.ShowMessageBox and the MessageButtons/MessageIcon/MessageResult it takes and returns, for Maps/MapConverter
+// (conversion errors, "select a new file location?" retries; its only caller, hence this folder). It uses the converters
+// ToMessageBoxButtons/ToMessageBoxIcon/ToMessageResult of Extensions/ConversionExtensions; the enum members are the ones
+// those converters map, in the order of the WinForms types they stand for.
 using ElvaRo.WPF.ChartingMVVM.Extensions;
 using Forms = System.Windows.Forms;
 

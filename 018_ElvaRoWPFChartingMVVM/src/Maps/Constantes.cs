@@ -1,6 +1,5 @@
-// Constantes: the map tile server address formats, declared in no part. Written from its callers (Tile.GetMapUrl2/GetMapUrl:
-// string.Format(format, server, zoom, tileX, tileY, apiKey)); the two formats are the ones 016 Tile.GetHereAPIURI builds its
-// street (normal.day) and satellite tile requests with at the same statements.
+// Constantes: the map tile server address formats (Tile.GetMapUrl2/GetMapUrl: string.Format(format, server, zoom,
+// tileX, tileY, apiKey)) for the street (normal.day) and satellite tile requests.
 namespace ElvaRo.WPF.ChartingMVVM.Maps
 {
     internal static class Constantes

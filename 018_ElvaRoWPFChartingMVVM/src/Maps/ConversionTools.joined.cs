@@ -1,6 +1,5 @@
-// ConversionTools: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/Maps/ConversionTools.cs (written there from its callers; declared in no first commit), with this flavour's namespace, for the same
-// caller: 017 Maps/MapConverter (its shape-file conversion), which this flavour's Map.ImportNewLayer starts.
-// ConversionTools: written from its callers (MapConverter, joined from 017, calls it; declared in no part): only the two members they use.
+// ConversionTools: the shape-file conversion helpers that Maps/MapConverter uses (Map.ImportNewLayer starts it);
+// only the two members it calls.
 using System.IO;
 
 namespace ElvaRo.WPF.ChartingMVVM.Maps

@@ -1,4 +1,3 @@
-// HEREArea: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HEREArea.cs (first commit; no 017/018 file declares it), with this flavour's namespace.
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 

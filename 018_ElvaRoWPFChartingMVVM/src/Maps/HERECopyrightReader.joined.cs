@@ -1,8 +1,4 @@
-// HERECopyrightReader: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HERECopyrightReader.cs (016's reader, itself joined from
-// 015's first-commit reader), with this flavour's namespace. Made to fit: the response's JSON classes are this flavour's own
-// (017 Maps/HereApiClasses.cs, Resources.cs; 016 nests copies of them), and the style names of this flavour's layer types
-// are the ones 015's first-commit HasValidLayerType gives for the same enum. 017 Maps/CopyrightInfoProvider.cs (a map-wide
-// reader on types declared nowhere, called by nothing) stays out.
+// HERECopyrightReader. The response's JSON classes are in Maps/HereApiClasses.cs and Resources.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -99,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			return m_listProviders;
 		}
 
-		// Style of the response's resources that each layer type draws (015 HasValidLayerType).
+		// Style of the response's resources that each layer type draws.
 		private static string GetStyleName(TileLayer.LayerType layerType)
 		{
 			switch (layerType)

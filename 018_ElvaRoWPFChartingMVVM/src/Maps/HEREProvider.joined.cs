@@ -1,4 +1,3 @@
-// HEREProvider: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HEREProvider.cs (first commit; no 017/018 file declares it), with this flavour's namespace.
 namespace ElvaRo.WPF.ChartingMVVM.Maps
 {
 	internal struct HEREProvider

@@ -1,4 +1,3 @@
-// HEREScheme: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HEREScheme.cs (first commit; no 017/018 file declares it), with this flavour's namespace.
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.ChartingMVVM.Maps

@@ -1,5 +1,3 @@
-// Map: joined from 023_ElvaRoWPFCharting/src/Maps/Map.cs (the 023_ElvaRoWPFCharting flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglb).
 namespace ElvaRo.WPF.ChartingMVVM.Maps
 {
 	using ElvaRo.WPF.ChartingMVVM.Axes;
@@ -19,7 +17,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 	[System.ComponentModel.TypeConverter(typeof(ElvaRo.WPF.ChartingMVVM.TypeConverters.GeneralTypeConverter))] 
 	public class Map : ElvaRo.WPF.ChartingMVVM.ChartNode
 	{
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Map.cs: fields this class reads and never declared.
 		internal bool m_bLayerFillVisible;
 		internal bool m_bLayerLineVisible;
 		internal bool m_bRefreshDrawData;
@@ -2052,7 +2049,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			}
 		}
 
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Map.cs:2305 (the HERE copyright request base that HERECopyrightReader reads).
+		// The HERE copyright request base that HERECopyrightReader reads.
 		internal static string MapHttpRequestPrefix = "https://image.maps.hereapi.com";
 
 		/// <summary>
@@ -3068,8 +3065,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			get { return m_iMouseOverMapItemLayer; }
 		}
-		// Joined from 016 Maps/Map.cs :2657-2663: the views' hover code (018 ViewXY.5, 017 ViewXY.6, first commit) sets the layer index
-		// with SetCurrentValue(UserInteractiveDeviceOverMapItemLayerProperty, layer).
 		/// <summary> The view sets the layer index of the hovered item through this property (ViewXY.6 SetCurrentValue). </summary>
 		public static readonly System.Windows.DependencyProperty UserInteractiveDeviceOverMapItemLayerProperty =
 			System.Windows.DependencyProperty.Register("UserInteractiveDeviceOverMapItemLayer", typeof(int), typeof(Map), new System.Windows.PropertyMetadata(-1, UserInteractiveDeviceOverMapItemLayerChanged));

@@ -127,10 +127,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
         #region Events
 
-        // ChildPropertyChanged: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/MapBackground.cs (the same method); this
-        // file's first-commit body calls Map.ApplyBackgrounds, declared in no part, and stands verbatim in MapBackground.Uncalled.cs.
-        // The map picks up a changed background through the flag 16384 its ChildPropertyChanged adds, the texture the DP callbacks
-        // freed and the chart's per-frame Map.UpdateBackgroundList.
+        // The map picks up a changed background through the flag 16384 its ChildPropertyChanged adds, the texture the DP
+        // callbacks freed and the chart's per-frame Map.UpdateBackgroundList.
         /// <summary>
         /// Changes are forwarded only while attached; with no owner, the change is dropped. This
         /// background is passed on as the sender.

@@ -1,6 +1,3 @@
-// MapHeader: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/MapHeader.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
-// Joined from 023_ElvaRoWPFCharting/src/Maps/MapHeader.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
 using System;
 using System.ComponentModel;
 using System.IO;

@@ -1,5 +1,3 @@
-// MapItem: joined from 023_ElvaRoWPFCharting/src/Maps/MapItem.cs (the 023_ElvaRoWPFCharting flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
@@ -31,8 +29,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             get { return (m_strName); }
             set { m_strName = value; }
         }
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/MapItem.cs: the Name dependency property that City.Load, Line and
-        // Region push the name read from map data into (SetCurrentValue(MapItem.NameProperty, ...)); it keeps m_strName in step.
+        // The Name dependency property that City.Load, Line and Region push the name read from map data into
+        // (SetCurrentValue(MapItem.NameProperty, ...)); it keeps m_strName in step.
         public static readonly System.Windows.DependencyProperty NameProperty =
             RegisterDependencyProperty<String, MapItem>("Name", null, NameChanged);
         internal static void NameChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -50,9 +48,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
         [ NonSerialized ]
         internal Boolean m_bInView = false;
-        // Declared nowhere; Map's view test sets it when the item comes into view (first commit: rjvcn), the map passes
-        // (LightningChart.13 TestLines, LanneRen.17 CreateRegionShapes) when part of it lay outside the view; either way its draw
-        // data is rebuilt next time (016 MapItem m_bBecameVisible, the same field).
+        // Map's view test sets it when the item comes into view (rjvcn), the map passes (LightningChart.13 TestLines,
+        // LanneRen.17 CreateRegionShapes) when part of it lay outside the view; either way its draw data is rebuilt next time.
         [ NonSerialized ]
         internal Boolean m_bPartlyOutside = false;
 

@@ -1,5 +1,3 @@
-// MapItemTitle: joined from 023_ElvaRoWPFCharting/src/Maps/MapItemTitle.cs (the 023_ElvaRoWPFCharting flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
 using System;
 using System.ComponentModel;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
@@ -69,8 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 
         /// <summary>
-        /// Gives the title the font (CityOptions sets each default population category's title font with it; declared in no
-        /// part's first commit: written from that caller, as 016's copy of this class has it).
+        /// Gives the title the font (CityOptions sets each default population category's title font with it).
         /// </summary>
         internal void SetFont( ElvaRo.RenderingDefinitions.SharedFont font )
         {

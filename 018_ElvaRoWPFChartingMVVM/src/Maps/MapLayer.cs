@@ -1,5 +1,3 @@
-// MapLayer: joined from 023_ElvaRoWPFCharting/src/Maps/MapLayer.cs (the 023_ElvaRoWPFCharting flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (anglb).
 using System;
 using System.ComponentModel;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;

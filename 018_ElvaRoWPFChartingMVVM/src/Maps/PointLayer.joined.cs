@@ -1,4 +1,4 @@
-// PointLayer: joined from 023_ElvaRoWPFCharting/src/Maps/PointLayer.cs (first commit; no 017/018 file declares it; 018 Map's import and the map line pass name it), with this flavour's namespace; its change notice is this flavour's ChartNode.ChildPropertyChanged (as 016's copy of it calls).
+// PointLayer: Map's import and the map line pass name it; its change notice is ChartNode.ChildPropertyChanged.
 using System;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.RenderingDefinitions;

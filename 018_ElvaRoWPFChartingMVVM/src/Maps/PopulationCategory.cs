@@ -1,5 +1,3 @@
-// PopulationCategory: joined from 023_ElvaRoWPFCharting/src/Maps/PopulationCategory.cs (the 023_ElvaRoWPFCharting flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (anglb).
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
@@ -19,8 +17,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
     public class PopulationCategory : ChartNode
     {
         /// <summary>
-        /// CityOptions sets the default categories' point styles through this dependency property (declared in no part's first
-        /// commit; written from that caller, as 016's copy of this class has it): a change runs the PointStyle setter's steps.
+        /// CityOptions sets the default categories' point styles through this dependency property: a change runs the
+        /// PointStyle setter's steps.
         /// </summary>
         public static readonly System.Windows.DependencyProperty PointStyleProperty = System.Windows.DependencyProperty.Register( "PointStyle",
             typeof( PointShapeStyle ), typeof( PopulationCategory ), new System.Windows.PropertyMetadata( null, OnPointStyleChanged ) );

@@ -1,6 +1,6 @@
-// ProvidersTileURLs: declared nowhere in the repository. Written from its only caller, CountrySelection (the tile provider
-// picker): one entry of the provider list, the country names as keys and, at the same indices, each country's provider
-// text as raw bytes (CountrySelection decodes them as UTF-8).
+// ProvidersTileURLs: one entry of the tile provider list of CountrySelection (the tile provider picker, its only
+// user): the country names as keys and, at the same indices, each country's provider text as raw bytes
+// (CountrySelection decodes them as UTF-8).
 using System.Collections.Generic;
 
 namespace ElvaRo.WPF.ChartingMVVM.Maps

@@ -1,7 +1,4 @@
-// RecordEncodingSelector: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/RecordEncodingSelector.cs (first commit; no 017/018 file declares it): the record encoding and
-// name-field dialog 018 Maps/ShapeFileReader.ReadFiles shows (there under the name ShapeFileDBF, declared nowhere), with this flavour's
-// namespace and its reader's names: ShapefileReader -> ShapeFileReader, SHPRecord -> ShapeFileReader.Row (Keys -> rows, ValuesRaw -> bytesRecords),
-// ReadDBFData -> GetDbfTable, m_enc -> encodingToUse.
+// RecordEncodingSelector: the record encoding and name-field dialog that Maps/ShapeFileReader.ReadFiles shows.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,5 +1,3 @@
-// Region: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Region.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglb).
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;

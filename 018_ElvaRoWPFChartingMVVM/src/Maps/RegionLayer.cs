@@ -1,4 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/RegionLayer.cs (no 017/018 piece holds the region layer that Map.cs and the chart create and cast to).
+// The region layer that Map.cs and the chart create and cast to.
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -1,5 +1,3 @@
-// RegionOptions: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Maps/RegionOptions.cs (the 015_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglb).
 using System;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;

@@ -1001,7 +1001,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 binaryReader = null;
             }
             position = 0;
-            string path2 = path.Substring(0, path.LastIndexOf(".") + 1) + "dbf";    // the .shp or the .dbf path (ReadCachedShp hands the .shp), as 016 ReadDBFData
+            string path2 = path.Substring(0, path.LastIndexOf(".") + 1) + "dbf";    // the .shp or the .dbf path (ReadCachedShp hands the .shp)
             binaryReader = new BinaryReader(File.Open(path2, FileMode.Open));
             binaryReader.ReadByte();
             binaryReader.ReadByte();
@@ -1264,7 +1264,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             internal List<string> rows = new List<string>();
             internal List<string> fieldTypes = new List<string>();
             internal List<byte[]> bytesRecords = new List<byte[]>();
-            internal int indexOfAttribute;    // the layer colour the readers set on each item (016 SHPRecord.Color)
+            internal int indexOfAttribute;    // the layer colour the readers set on each item
         }
         internal class PointItem : Row
         {

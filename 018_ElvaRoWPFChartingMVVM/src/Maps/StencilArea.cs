@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     {
                         bool bClock = m_listbPolyClockwise[iCounter];
 
-                        PointFloat[] arPointsScreen = null;    // ViewXY.anapf fills the flavour's points; the engine call takes them converted
+                        PointFloat[] arPointsScreen = null;    // ViewXY.anapf fills the chart's points; the engine call takes them converted
 
                         lanneRen.m_viewXY.anapf(0, m_listPolygons[iCounter],
                             screenTop, screenHeight, ax.m_dMinimum, ax.m_dMaximum, ax, ay, ref arPointsScreen);

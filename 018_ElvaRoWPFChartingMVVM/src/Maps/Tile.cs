@@ -18,7 +18,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
-// TileBitmap/TileBitmapReader (declared nowhere) are the engine bitmap and its stream reader that 016 Tile uses at the same statements.
+// TileBitmap/TileBitmapReader are the engine bitmap and its stream reader.
 using TileBitmap = ElvaRo.RenderingDefinitions.IBitmapData;
 using TileBitmapReader = ElvaRo.RenderingEngine.BitmapDataWpf;
 

@@ -1,4 +1,4 @@
-// TileDataHandler: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/TileProvider.cs (016's tile request queue), under this flavour's name for the class (017 Maps/TileDataHandler.cs; 018's TileProvider is the provider-address form). 017's TileDataHandler.cs, a rewrite on a tile API no part declares, stays out.
+// TileDataHandler: the tile request queue (TileProvider is the provider-address form).
 using System;
 using System.Collections.Generic;
 using System.Threading;

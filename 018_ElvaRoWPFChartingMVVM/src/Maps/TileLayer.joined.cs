@@ -1,9 +1,4 @@
-// TileLayer: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/TileLayer.cs (the 016 flavour's copy), names mapped to this flavour's declared members; the layer-type enum is 017's (017 Maps/TileLayer.cs). 017's own Maps/TileLayer.cs, a rewrite on a tile API no part declares, stays out.
-// Names mapped: the tile is 018 Maps/Tile.cs (016's Tile member for member under other names: TileState/MapState, m_tileIndex_X/Y, m_zoom,
-// m_bitmap, m_bitmapId, GetId, GetMapAsync, GetTileIndexs, GetLonLat...); the request queue and disk cache are TileDataHandler/CacheDataHandler
-// (016's TileProvider/TileDiskCache, joined under 017's names); members that 018 Tile calls carry its names (ReleaseBitmap, IsValidRef,
-// RegisterRequest, m_randomPortNumber, m_htTilesInMemory, ReportStatusCode, m_bitmap = 016's AddTileTextureToToBeDisposedList, HasLicenseData,
-// IncServerNumber, m_iServerNumber, m_hashTiles, StopFetching, m_imageFetchFailed).
+// TileLayer: the tile is Maps/Tile.cs, and the request queue and disk cache are TileDataHandler/CacheDataHandler.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
-// ValueTypeCollection<T>: declared in no 017/018 file; written from its callers as 016's and 008's copies are (016
-// SeriesXY/ValueTypeCollection.cs, itself from 008 Maps/ValueTypeCollection.cs): an observable list of values that holds its
-// owner weakly, so Int32ObservableCollection can ask a live StencilArea to redraw on change. The owner reference is named as
-// the subclass reads it (m_wrParent); StencilArea's MapLayers setter sets it.
+// ValueTypeCollection<T>: an observable list of values that holds its owner weakly, so Int32ObservableCollection can
+// ask a live StencilArea to redraw on change. The owner reference is named as the subclass reads it (m_wrParent);
+// StencilArea's MapLayers setter sets it.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,7 +1,5 @@
-// WizFormNew2: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/Maps/WizFormNew2.cs (written there from its callers; declared in no first commit), with this flavour's namespace, for the same
-// caller: 017 Maps/MapConverter (its shape-file conversion), which this flavour's Map.ImportNewLayer starts.
-// WizFormNew2: the shape-file selection dialog MapConverter shows (SelectFilesAndConvert, ConvertWithUserInterface, which Map.ImportNewLayer
-// calls); declared in no part, so written from those callers in its plainest working form: the shape files with a layer name and type each,
+// WizFormNew2: the shape-file selection dialog MapConverter shows (SelectFilesAndConvert, ConvertWithUserInterface,
+// which Map.ImportNewLayer calls), in its plainest working form: the shape files with a layer name and type each,
 // the base (filter) layer, the text encoding and an optional stored definition file.
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
-// sealed_namespace: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/sealed_namespace.cs (017 and 018 hold none), with this
-// flavour's namespace; 018 MapLayer calls Library.Free and Library.FreeEx as 016's MapLayer does.
-// Written from its callers (MapLayer.Dispose / FreeDrawData): declared in no part; only the two members they call.
+// sealed_namespace: MapLayer.Dispose / FreeDrawData call Library.Free and Library.FreeEx; only those two members are here.
 using System;
 
 namespace ElvaRo.WPF.ChartingMVVM.Maps

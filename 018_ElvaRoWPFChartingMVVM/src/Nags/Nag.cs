@@ -1,4 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/Nags/Nag.cs: the chart's nag fields (LightningChart.Fields.cs) take this class; namespace and names made to fit this flavour.
+// The chart's nag fields (LightningChart.Fields.cs) take this class.
 using ElvaRo.RenderingEngine;
 #region disable StyleCop doc warnings
 // disable StyleCop warnings for documentation

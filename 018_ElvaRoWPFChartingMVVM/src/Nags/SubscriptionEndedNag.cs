@@ -1,4 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/Nags/SubscriptionEndedNag.cs: the chart's nag fields (LightningChart.Fields.cs) take this class; namespace and names made to fit this flavour.
+// The chart's nag fields (LightningChart.Fields.cs) take this class.
 namespace ElvaRo.WPF.ChartingMVVM.Nags
 {
 	using ElvaRo.Common.InternalExtensions;

@@ -1,10 +1,8 @@
 namespace ElvaRo.WPF.ChartingMVVM.Series3D
 {
 	/// <summary>
-	/// Flags that SurfaceGridSeries3D's property callbacks pass to InvalidateChart. Declared nowhere;
-	/// written from those callers, with the values that 017's SurfaceGridSeries3D passes at the same
-	/// callbacks (lighted side, contour line width, wireframe-through and ranges 32; contour line type
-	/// and wireframe type 64; smooth shading 96; fill and bitmap fill 0).
+	/// Flags that SurfaceGridSeries3D's property callbacks pass to InvalidateChart (lighted side, contour line width,
+	/// wireframe-through and ranges 32; contour line type and wireframe type 64; smooth shading 96; fill and bitmap fill 0).
 	/// </summary>
 	internal static class RefreshTargets
 	{

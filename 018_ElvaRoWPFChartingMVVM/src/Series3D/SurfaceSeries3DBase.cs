@@ -1,9 +1,5 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Series3D/SurfaceSeries3DBase.cs (this flavour holds no copy; namespace only).
-// SurfaceSeries3DBase: declared nowhere in the repository (008's WinForms copy and 016's bindable
-// copy were written there from their callers). Written from this flavour's subclasses
-// (SurfaceGridSeries3D, SurfaceMeshSeries3D, WaterfallSeries3D) and callers (LanneRen.11's surface
-// drawing, LightningChart.8/.Render, View3D, the legend box code), with their names; the defaults
-// follow 016's copy and the subclasses' dependency properties in 016/017/018.
+// SurfaceSeries3DBase: the base of SurfaceGridSeries3D, SurfaceMeshSeries3D and WaterfallSeries3D, with the members
+// that they and the chart (LanneRen.11's surface drawing, LightningChart.8/.Render, View3D, the legend box code) use.
 using System;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
@@ -22,20 +18,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
     [Description("Base class of the 3D surface series.")]
     public abstract class SurfaceSeries3DBase : SeriesBase3D
     {
-        // Read by View3D.3 GetAll3DSeriesCollectionCached (false: drawn before the point-line series), declared nowhere; value as
-        // 016's same list (View3D.2 :492 GetAll3DSeriesML, m_renderingOrder = BeforePointLineSeries by default) behaves.
+        // Read by View3D.3 GetAll3DSeriesCollectionCached: false, so surfaces are drawn before the point-line series.
         internal bool m_Interpolate;
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Series3D/SurfaceSeries3DBase.cs: fields this class reads and never declared.
         internal ColorRD m_colorContourLine = ColorRD.Black;
 
         /// <summary>
         /// Surface data dependency property: SurfaceGridSeries3D and SurfaceMeshSeries3D set it to the
-        /// data array after changing the array in place (declared nowhere; written from those callers).
+        /// data array after changing the array in place.
         /// </summary>
         public static readonly System.Windows.DependencyProperty DataProperty = System.Windows.DependencyProperty.Register("Data", typeof(SurfacePoint[,]), typeof(SurfaceSeries3DBase), new System.Windows.PropertyMetadata(null));
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Series3D/SurfaceSeries3DBase.cs (ContourPaletteProperty and
-        // OnContourPaletteChanged; UpdatePaletteRange -> InvalidateSurfaceRenderObjects, its name here; the rebuild flag is
+        // ContourPaletteProperty and OnContourPaletteChanged (InvalidateSurfaceRenderObjects rebuilds with the flag
         // RefreshTargets.InvalidateViews): the chart's theme code (LanneRen.7) sets the surfaces' palette through it.
         /// <summary> Contour palette dependency property. </summary>
         public static readonly System.Windows.DependencyProperty ContourPaletteProperty = System.Windows.DependencyProperty.Register("ContourPalette", typeof(ValueRangePalette), typeof(SurfaceSeries3DBase), new System.Windows.PropertyMetadata(null, OnContourPaletteChanged));
@@ -62,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         internal SurfacePoint[,] m_data;
         internal int m_iSizeX;
         internal int m_iSizeZ;
-        internal SeriesTitle3D m_title; // 016 SurfaceSeries3DBase types the surface title SeriesTitle3D (the chart reads m_worldOffset)
+        internal SeriesTitle3D m_title; // the surface title (the chart reads m_worldOffset)
         internal ValueRangePalette m_palette;
         internal LineStyle3D m_lineStyleWireframe;
         internal PointDoubleXYZ m_wireframeOffset;
@@ -113,21 +106,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// <summary>Contour line colour handed to the surface effect.</summary>
         [NonSerialized]
         internal ColorRD rbogc = ColorRD.Black;
-        /// <summary>Fill colour of the Toned fill style (016 SurfaceSeries3DBase.m_toneColor; no property sets it).</summary>
+        /// <summary>Fill colour of the Toned fill style (no property sets it).</summary>
         [NonSerialized]
         internal ColorRD m_toneColor = ColorRD.Green;
         /// <summary>Contour line meshes, the marker mesh drawn where contour lines cross and its world
-        /// matrices per contour line (016 m_ddContourLines, m_meshContourLineIntersectionPoint,
-        /// m_aWTMatricesForContourLineIntersectionPoints); the chart draws them when set.</summary>
+        /// matrices per contour line; the chart draws them when set.</summary>
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData[] rbofi;
         [NonSerialized]
         internal object rbofj;
         [NonSerialized]
         internal Matrix[][] rbofk;
-        // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Series3D/SurfaceSeries3DBase.cs (the source of this file):
         /// <summary>Grid size the cached surface (rbofn) and its static index buffer (rbofm) were built for; the scrolling
-        /// inserts reuse the index buffer only at this size (016 SurfaceSeries3DBase m_iCacheSurfaceSizeX/Z).</summary>
+        /// inserts reuse the index buffer only at this size.</summary>
         [NonSerialized]
         internal int m_iCacheSurfaceSizeX;
         [NonSerialized]
@@ -137,16 +128,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         private const int MaxSurfaceVerticesForGPU = 65536;
 
         /// <summary>
-        /// True when a surface of this size fits one static vertex buffer, so the GPU can shade it
-        /// (the Bindable flavour's SurfaceSeries3DBase.CheckSurfaceSizeForGPU, written from the same callers).
+        /// True when a surface of this size fits one static vertex buffer, so the GPU can shade it.
         /// </summary>
         internal static bool CheckSurfaceSizeForGPU(int sizeX, int sizeZ)
         {
             return (long)sizeX * sizeZ <= MaxSurfaceVerticesForGPU;
         }
 
-        /// <summary>Maps the waterfall's IntensityFillStyle onto the surface fill styles (016
-        /// GetSurfaceFillStyle); Paletted colours by Y.</summary>
+        /// <summary>Maps the waterfall's IntensityFillStyle onto the surface fill styles; Paletted colours by Y.</summary>
         internal static SurfaceFillStyle rbogl(IntensityFillStyle fill)
         {
             switch (fill)
@@ -322,8 +311,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         }
 
         /// <summary>
-        /// Rescales the palette to the Y axis and frees the contour line draw data (016
-        /// UpdatePaletteRange with its FreeContourLineDrawData, under the name View3D calls).
+        /// Rescales the palette to the Y axis and frees the contour line draw data (View3D calls it).
         /// </summary>
         internal void InvalidateSurfaceRenderObjects()
         {
@@ -333,8 +321,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         }
 
         /// <summary>
-        /// Frees the contour line draw data (016 SurfaceSeries3DBase.FreeContourLineDrawData); the contour
-        /// line width and type callbacks call it.
+        /// Frees the contour line draw data; the contour line width and type callbacks call it.
         /// </summary>
         internal void FreeContourLineDrawData()
         {

@@ -21,7 +21,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 	[Description("PolarSeries base class.")]
 	public abstract class SeriesBaseRound : RoundItemBase, IDisposable, IDDContainer, ILegendBoxObjectContainer
 	{
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesRound/SeriesBaseRound.cs: fields this class reads and never declared.
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconArea;
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconPoint;

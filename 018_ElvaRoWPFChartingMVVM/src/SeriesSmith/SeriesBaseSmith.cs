@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
     public abstract class SeriesBaseSmith : SeriesBaseRound, IDisposable, IDataCursor<PointDouble3D>
     {
         // The Smith pass's rebuild flag (LightningChart.11: rebuild the lines while or just after the series is
-        // highlighted). Declared nowhere; value as 016's RoundItemBase.m_bIsDrawDataDirty (:66), which 016's same pass uses.
+        // highlighted).
         internal bool m_bOverlayOverlap = true;
         protected SeriesBaseSmith()
             : base()
@@ -66,8 +66,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
             return bEvents;
         }
 
-        // Body: 016's RebuildDrawData (SeriesBaseSmith.cs, same parameters and call shape), made to this flavour; the first-commit
-        // body (a rewrite on members declared nowhere) is kept verbatim in SeriesBaseSmith.Uncalled.cs.
         internal override void updateValue(double value2DUNDAngle = 0)
         {
             // m_View is read before the null checks, so a series without a view throws here.
@@ -254,12 +252,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
 
 
         internal SmithSeriesPoint[] m_aPoints = new SmithSeriesPoint[] { };
-        // The series' Smith axis (set by the constructor and SetSubNodeOwners). Declared nowhere in the flavour; 016 SeriesBaseSmith :164-165.
+        // The series' Smith axis (set by the constructor and SetSubNodeOwners).
         [NonSerialized]
         internal AxisSmith m_axisSmith;
         internal PointFloat[] m_PreCalculatedPF = new PointFloat[] {};
        
-        // Joined from 016 SeriesBaseSmith.cs :318-328 (SeriesBaseRound's abstract member; 016's join of 023's body).
+        // SeriesBaseRound's abstract member.
         /// <summary>
         /// Finds minimum and maximum values from axis X range.
         /// </summary>

@@ -1,7 +1,4 @@
-// BlockSeriesBase (the non-generic base of BlockSeriesBase<BLOCKDATATYPE>): joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/BlockSeriesBase.cs (the 015_ElvaRo
-// flavour's copy, after 008); 017 and 018 hold only the generic half. Adapted to this flavour: namespace
-// ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use.
-// BlockSeriesBase: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesXY/BlockSeriesBase.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
+// BlockSeriesBase: the non-generic base of BlockSeriesBase<BLOCKDATATYPE>.
 using System;
 using System.Runtime.CompilerServices;
 using ElvaRo.RenderingEngine;
@@ -22,7 +19,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     [System.ComponentModel.Description("Base class for block series.")]
     public abstract class BlockSeriesBase : SeriesBaseXY, ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BlockSeriesBase.NonGeneric.cs: fields this class reads and never declared.
         internal bool m_bAddedPointsWithoutInvalidatingChart = false;
         internal bool m_bModifyingDataPoints;
         internal bool m_bPointsAddedSinceCursorResolverFullUpdate = true;
@@ -176,8 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 ChildPropertyChanged(this, this, 0u, "");
             }
         }
-        // SeriesEventMarkersProperty and its callback joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BlockSeriesBase.NonGeneric.cs:130-163
-        // (the WPF form of this property; SampleDataBlockSeries sets it with SetCurrentValue).
+        // SeriesEventMarkersProperty and its callback (the WPF form of this property; SampleDataBlockSeries sets it with SetCurrentValue).
         public static readonly System.Windows.DependencyProperty SeriesEventMarkersProperty =
             System.Windows.DependencyProperty.Register("SeriesEventMarkers", typeof(SeriesEventMarkerList), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata((SeriesEventMarkerList)null, SeriesEventMarkersChanged));
         internal static void SeriesEventMarkersChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -685,8 +680,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             get { return (System.Windows.Media.Color)GetValue(ColorProperty); }
             set { SetValue(ColorProperty, value); }
         }
-        // ColorProperty and its callback joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BlockSeriesBase.NonGeneric.cs:627-635
-        // (the WPF form of this property; the chart's theme and SampleDataBlockSeries set it).
+        // ColorProperty and its callback (the WPF form of this property; the chart's theme and SampleDataBlockSeries set it).
         public static readonly System.Windows.DependencyProperty ColorProperty =
             System.Windows.DependencyProperty.Register("Color", typeof(System.Windows.Media.Color), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(System.Windows.Media.Colors.Yellow, ColorChanged));
         internal static void ColorChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -1346,7 +1340,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_fLastAvailableWidth = graphWidth;
             }
         }
-        // 016 BlockSeriesBase.RefreshRenderingData (the name and 15 parameters 018 SampleDataBlockSeries overrides and calls as base).
+        // RefreshRenderingData (SampleDataBlockSeries overrides it and calls it as base).
         internal virtual void RefreshRenderingData(double minX, double maxX, int refreshLevel,
             int renderPass, ref ColorRD[] colors, ref float[][] transforms, ref double[][,] bins,
             ref float[][][] data, ref float[][][,] data2, ref double[][][,] data3,
@@ -1526,7 +1520,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Allocates the start-index table at the initial block capacity.
         /// </summary>
         /// <summary>
-        /// Pushes the point count into the subclass's bindable PointCount property (016 BlockSeriesBase; the generic half
+        /// Pushes the point count into the subclass's bindable PointCount property (the generic half
         /// calls it, DigitalLineSeries, LiteLineSeries, LiteFreeformLineSeries and SampleDataBlockSeries override it).
         /// </summary>
         internal virtual void UpdatePointCountBindableProperty()

@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             throw new NotImplementedException();
         }
 
-        // Joined from 017's copy of this class (DigitalLineSeries and LiteLineSeries override them).
+        // DigitalLineSeries and LiteLineSeries override these.
         internal virtual double GetBlockLastX(int blockIndex)
         {
             throw new NotImplementedException(jjkxj.mudtt(55172));
@@ -627,7 +627,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     [Serializable]
     public class ConstantLine : SeriesBaseXY
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/ConstantLine.cs: fields this class reads and never declared.
         internal global::ElvaRo.RenderingEngine.DrawData m_ddLine;
         internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
         internal bool m_bFirstRender = true;

@@ -1,6 +1,5 @@
-// DrawBlock: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/DrawBlock.cs (namespace changed; 016 holds the same join).
-// DrawBlock: declared nowhere in the repository. Written from its caller, PointLineSeriesBase, which
-// keeps the drawn line of each sweep sheet as a list of blocks and shifts them when the view scrolls.
+// DrawBlock: PointLineSeriesBase keeps the drawn line of each sweep sheet as a list of blocks and shifts them when
+// the view scrolls.
 using System;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY

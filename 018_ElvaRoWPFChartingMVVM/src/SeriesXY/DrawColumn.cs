@@ -1,5 +1,4 @@
-// DrawColumn: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/DrawColumn.cs (017 and 018 hold none; 018 ProgressiveSingleLineSeriesBase uses it).
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
+// DrawColumn: ProgressiveSingleLineSeriesBase uses it.
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
     /// <summary>

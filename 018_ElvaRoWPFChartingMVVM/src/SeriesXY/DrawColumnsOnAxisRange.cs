@@ -1,5 +1,4 @@
-// DrawColumnsOnAxisRange: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/DrawColumnsOnAxisRange.cs (017 and 018 hold none; 017 HighLowSeriesBase and 018 ProgressiveSingleLineSeriesBase use it).
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
+// DrawColumnsOnAxisRange: HighLowSeriesBase and ProgressiveSingleLineSeriesBase use it.
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
     /// <summary>

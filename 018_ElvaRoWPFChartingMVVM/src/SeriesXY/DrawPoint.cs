@@ -1,6 +1,5 @@
-// DrawPoint: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/DrawPoint.cs (namespace changed; written there by an earlier session from the same callers).
-// DrawPoint: declared nowhere in the repository. Written from its caller, PointLineSeriesBase's
-// cursor hit search (CheckSegment, CheckBlock, BinarySearchX), which reads the drawn line per screen X.
+// DrawPoint: PointLineSeriesBase's cursor hit search (CheckSegment, CheckBlock, BinarySearchX) reads the drawn line per
+// screen X through it.
 using System;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY

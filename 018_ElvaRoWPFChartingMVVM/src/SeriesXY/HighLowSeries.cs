@@ -952,8 +952,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
         }
 
-        // Point count, published after the points are cleared (Clear sets it); declared in no 017/018 file. In the form of
-        // 015's FreeformPointLineSeries.PointCountProperty.
+        // Point count, published after the points are cleared (Clear sets it).
         public static readonly DependencyProperty PointCountProperty = DependencyProperty.Register("PointCount", typeof(int), typeof(HighLowSeries), new PropertyMetadata(0));
         public static readonly DependencyProperty PointsProperty =
             DependencyProperty.Register(

@@ -1,7 +1,5 @@
-// IRealtimeShiftable: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesXY/IRealtimeShiftable.cs (the 008_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
-// IRealtimeShiftable: declared nowhere; written from its callers. The XY series whose data scroll with
-// the real-time X axis implement it; ViewXY leaves them out when it is told to (ViewXY.11.cs).
+// IRealtimeShiftable: the XY series whose data scroll with the real-time X axis implement it; ViewXY leaves them out
+// when it is told to (ViewXY.11.cs).
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
 	/// <summary>

@@ -1,8 +1,6 @@
-// ITrackable: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesXY/ITrackable.cs (the 008_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
-// ITrackable: declared nowhere; written from its callers. The XY series that a LineSeriesCursor can
-// track (line, sample, high-low series) implement it; the cursor's TrackLineSeries and SolveYValue
-// delegates receive a series through it, and a series that is not ITrackable is passed as null.
+// ITrackable: the XY series that a LineSeriesCursor can track (line, sample, high-low series) implement it; the
+// cursor's TrackLineSeries and SolveYValue delegates receive a series through it, and a series that is not
+// ITrackable is passed as null.
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
 	/// <summary>

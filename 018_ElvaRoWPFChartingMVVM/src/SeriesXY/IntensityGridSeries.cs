@@ -27,7 +27,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     public class IntensityGridSeries 
         : IntensitySeriesBase, IDataCursor<PointDouble2D>
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/IntensityGridSeries.cs: fields this class reads and never declared.
         internal DrawData m_ddPixelMap0;
         internal DrawData m_ddPixelMap1;
         #region --- declarations ---
@@ -56,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         [NonSerialized]
         private byte[]                          m_pixelBuffer = null;
-        // Paletted pixel-map value range, set by anclb and handed to the shader by the chart (015 IntensityGridSeries :43-44).
+        // Paletted pixel-map value range, set by anclb and handed to the shader by the chart.
         internal float m_fPixelMapMinValue;
         internal float m_fPixelMapMaxValue;
         
@@ -309,11 +308,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_bPixelRenderingChanged = false;
         }
 
-        // anclb, the pixel-rendering build RebuildDrawData calls (first commit; declared nowhere): joined from 015
-        // SeriesXY/ElvaRo.WPF.Charting.SeriesXY.IntensityGridSeries.cs :209-349 (rbnmd, on the same double[][] fast data; = 016
-        // RebuildPixelsDrawData), 015 names mapped to this flavour's (texture flags, pixel buffer, draw slots m_ddPixelMap0/1,
-        // data order, tone colour; AxisX.muddv/mudcx = 015 ValueToCoordInSegment/m_activePageSettings); its palette filler is the
-        // first-commit FillColorIndices below (= 015 FillPalettedPixels), moved back from IntensityGridSeries.Uncalled.cs.
+        // anclb: the pixel-rendering build that RebuildDrawData calls, on the double[][] fast data (texture flags, pixel
+        // buffer, draw slots m_ddPixelMap0/1, data order, tone colour; AxisX.muddv/mudcx place it in the segment); its
+        // palette filler is FillColorIndices below.
         internal unsafe void anclb(double positionX, double positionY, int drawIndex, float offsetX, float offsetY)
         {
             if (m_data == null && m_aFastValuesData == null && m_aFastColorsData == null || m_data != null && m_data.Length == 0 || (m_aFastValuesData != null && m_aFastValuesData.Length == 0 || m_aFastColorsData != null && m_aFastColorsData.Length == 0) || (m_chart == null || m_chart.m_rd == null || m_chart.m_viewXY == null))

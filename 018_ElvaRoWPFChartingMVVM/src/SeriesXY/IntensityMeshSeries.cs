@@ -1,5 +1,3 @@
-// IntensityMeshSeries: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/IntensityMeshSeries.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -15,7 +13,7 @@ using ElvaRo.WPF.ChartingMVVM.DataCursor;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using System.Threading.Tasks;
 
-using AxisRange = global::tasqq; // this flavour's AxisRange
+using AxisRange = global::tasqq;
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
@@ -159,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         /// <summary>
         /// Barycentric weights of point p in the triangle (x1,y1), (x2,y2), (x3,y3): p = w0*P1 + w1*P2 + w2*P3,
-        /// all three non-negative when p lies inside or on the triangle (joined from 015's IntensityMeshSeries, via 016's copy).
+        /// all three non-negative when p lies inside or on the triangle.
         /// </summary>
         private static void CalculateBarycentricWeights(RenderingDefinitions.PointFloat p,
             double x1, double y1, double x2, double y2, double x3, double y3,
@@ -178,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// projected onto the grid's outer edge when the cursor is outside the mesh. Every early
         /// exit returns NaN coordinates and float.MaxValue distance.
         /// </summary>
-        // IDataCursor takes this flavour's PointFloat; the search (FindNearestSourcePointRD) works on the engine's (as 016's copy).
+        // IDataCursor takes the chart's PointFloat; the search (FindNearestSourcePointRD) works on the engine's.
         PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(ElvaRo.WPF.ChartingMVVM.PointFloat position, DataCursor.DataCursor cursor, out ElvaRo.WPF.ChartingMVVM.PointFloat nearest, out float score)
         {
             RenderingDefinitions.PointFloat nearestRD;

@@ -1,7 +1,5 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/IntensitySeriesBase.cs (this flavour holds no copy; namespace only).
-// IntensitySeriesBase: written from its subclasses (IntensityGridSeries, IntensityMeshSeries) and
-// its callers (the intensity drawing, legend box and stencil code); no copy of it stands in any
-// flavour. Modelled on 008's WinForms IntensitySeriesBase and on the paged draw data of PolygonSeries.
+// IntensitySeriesBase: the base of IntensityGridSeries and IntensityMeshSeries, with the members that they and the
+// intensity drawing, legend box and stencil code use; it keeps paged draw data as PolygonSeries does.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -12,7 +10,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
-using AxisRange = global::tasqq; // this flavour's AxisRange
+using AxisRange = global::tasqq;
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
 	/// <summary>
@@ -40,11 +38,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set => SetValue(ValueRangePaletteProperty, value);
 		}
 
-		// The public settings and data surface that the first-commit ZoomBar (CustomControls/ZoomBar.xaml.cs :1793-1848; 017's
-		// ZoomBar twin the same) copies from the master chart's intensity series to its own; declared in no 017/018 file.
-		// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/IntensitySeriesBase.cs (written there from the 023 ZoomBar's
-		// same calls, which raise flag 32) over this class's fields; a change rebuilds the draw data (CachedDataMustBeRecalculated = 32). FullInterpolation,
-		// ShowNodes and Optimization are kept only (no part reads them, as in 015).
+		// The public settings and data surface that the ZoomBar (CustomControls/ZoomBar.xaml.cs :1793-1848) copies from the
+		// master chart's intensity series to its own; a change rebuilds the draw data (CachedDataMustBeRecalculated = 32).
+		// FullInterpolation, ShowNodes and Optimization are only kept (nothing reads them).
 		internal bool m_bFullInterpolation;
 		internal bool m_bShowNodes;
 		internal IntensitySeriesOptimization m_optimization;
@@ -128,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				return;
 			series.m_palette = newValue;
 			series.m_palette.SetSubNodeOwners(series);
-			series.InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null); // 016: ChartPropertyFlags.OwnerObjPropertyChanged, no such enum here; the palette is baked into the cached draw data
+			series.InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null); // the palette is baked into the cached draw data
 		}
 
 		#endregion
@@ -162,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <summary>
 		/// Fast data of the pixel rendering: values, and ARGB colours, one list or array a column or row.
 		/// </summary>
-		internal double[][] m_aFastValuesData; // 015 IntensitySeriesBase :85's type: IntensityGridSeries reads values as [col][row] doubles
+		internal double[][] m_aFastValuesData; // IntensityGridSeries reads values as [col][row] doubles
 		internal int[][] m_aFastColorsData;
 		internal IntensityGridValuesDataOrder m_fastDataOrder = IntensityGridValuesDataOrder.ColumnsRows;
 		internal int m_iSizeX;
@@ -180,9 +176,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal float m_fCursoredCellHeight;
 		internal double m_dCursoredValue;
 		internal ColorRD m_colorCursored;
-		// Which values the data cursor lists for this series (DataCursorXY's result rows test its flags). Declared and set
-		// in no part: an internal field with no public property, as 015's IntensitySeriesBase holds it; the enum's own
-		// Default (X, Y, value and colour).
+		// Which values the data cursor lists for this series (DataCursorXY's result rows test its flags): an internal field
+		// with no public property, holding the enum's own Default (X, Y, value and colour).
 		internal IntensitySeriesCursorData m_IntensitySeriesCursorData = IntensitySeriesCursorData.Default;
 		internal bool m_bColorInterpolation;
 		internal float m_fColorInterpolationOffsetX;

@@ -1,5 +1,4 @@
-// InvalidateFlags: joined from 016_ElvaRo/src/WPF/BindableCharting/InvalidateFlags.cs (017 and 018 hold none; 018 Band and ViewBase use it).
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM (the values follow 018 ViewXY.9's ChildPropertyChanged: 32 draw data, 64 legend box icon).
+// InvalidateFlags: Band and ViewBase use it (the values follow ViewXY.9's ChildPropertyChanged: 32 draw data, 64 legend box icon).
 namespace ElvaRo.WPF.ChartingMVVM
 {
 	/// <summary>

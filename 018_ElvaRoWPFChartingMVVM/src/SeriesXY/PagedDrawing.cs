@@ -1,11 +1,11 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/PagedDrawing.cs (this flavour holds no copy; IntensitySeriesBase and StockSeries keep their draw data in PagedDrawData), adapted to ElvaRo.WPF.ChartingMVVM.
+// IntensitySeriesBase and StockSeries keep their draw data in PagedDrawData.
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 
-using AxisRange = global::tasqq; // this flavour's AxisRange
+using AxisRange = global::tasqq;
 namespace ElvaRo.WPF.ChartingMVVM
 {
 	/// <summary>

@@ -1,12 +1,8 @@
-// PixelColumnStatus: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/PixelColumnStatus.cs (namespace changed; written there by an earlier session from the same callers).
-// Joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesXY/PixelColumnStatus.cs (namespace changed), the entry only:
-// here PointLineSeries hands each finished X range to the cursor solver as a DrawColumnsOnAxisRange<DrawColumn> (ToDrawColumn).
-// PixelColumnStatus: PointLineSeries' points reduced to pixel columns
-// for the cursor resolver when only points are drawn, declared in no part. Written from its
-// writers in PointLineSeries.cs (UpdatePixelColumnStatus, which fills the entries through
-// pointers, so the entry is a plain struct, and GetDrawData, which collects the entries of
-// one X range): an entry holds the column's pixel X, the first, last, smallest and
-// largest pixel Y, the point count and the data index of the first point.
+// PixelColumnStatus: PointLineSeries' points reduced to pixel columns for the cursor resolver when only points are
+// drawn. PointLineSeries.cs writes them (UpdatePixelColumnStatus, which fills the entries through pointers, so the
+// entry is a plain struct, and GetDrawData, which collects the entries of one X range and hands each finished X range
+// to the cursor solver as a DrawColumnsOnAxisRange<DrawColumn> through ToDrawColumn): an entry holds the column's
+// pixel X, the first, last, smallest and largest pixel Y, the point count and the data index of the first point.
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
 	internal struct PixelColumnStatus
@@ -32,8 +28,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <summary>Data index of the column's first point.</summary>
 		internal int m_iDataSetIndex;
 
-		// The cursor resolver (018 ProgressiveSingleLineSeriesBase, 016's DrawColumnsOnAxisRange<DrawColumn> lists
-		// m_aCursorResolverDataPage0/1) reads the same column as a DrawColumn: same seven values in the same order.
+		// The cursor resolver (ProgressiveSingleLineSeriesBase, lists m_aCursorResolverDataPage0/1) reads the same column
+		// as a DrawColumn: same seven values in the same order.
 		internal DrawColumn ToDrawColumn()
 		{
 			return new DrawColumn { iX = m_iOrgPixelVal, fFirstY = m_dActualMaxPixelVal, fLastY = m_dActualMinPixelVal, fMinY = m_dMinPixelVal, fMaxY = m_dMaxPixelVal, iPointsInColumn = m_iCount, iMinIndex = m_iDataSetIndex };

@@ -1,5 +1,3 @@
-// PointLineSeriesBase: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/PointLineSeriesBase.cs (the 015_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglb).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -23,7 +21,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 	[Serializable, Description("Base class for point line series.")]
 	public partial class PointLineSeriesBase : SeriesBaseXY, IDataReader, IDataCursor<PointDouble2D>
 	{
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/PointLineSeriesBase.Fields.cs: fields this class reads and never declared.
 		internal List<PagedDrawData> m_ddLineList0 = new List<PagedDrawData>();
 		internal List<global::ElvaRo.RenderingEngine.DrawData> m_ddLineList1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
 		internal List<PagedDrawData> m_ddPointsList0 = new List<PagedDrawData>();
@@ -31,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal bool m_bCancelRendering;
 		internal float m_fScrollModeShiftError;
 		internal PointFloat m_pointTextureTopLeft;
-		// The line's resume state is the first commit's m_dLastDrawnX / m_iLastDrawnIndex, which FreeDrawData resets.
+		// The line's resume state is m_dLastDrawnX / m_iLastDrawnIndex, which FreeDrawData resets.
 		internal double m_dLinePreviousUpdateLastPointX { get { return m_dLastDrawnX; } set { m_dLastDrawnX = value; } }
 		internal double m_dPointsPreviousUpdateLastPointX = double.MinValue;
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
@@ -43,8 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal int m_iPointsLastRangeSeekStartPointIndex1;
 		internal int m_iPointsPreviousUpdateLastSampleIndex = -1;
 		internal long m_lSolvedPointIndex;
-		// Joined from the same 016 file (and m_bForceDDCreationForAllData from 016 ChartNode.cs): the draw-data state that the chart's
-		// point-line pass (LanneRen.23, 016 LightningChart.22) keeps on each series.
+		// The draw-data state that the chart's point-line pass (LanneRen.23) keeps on each series.
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddLineNewData;
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddPoints;
 		internal object m_vbPage0;
@@ -74,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal PointFloat m_lastPointForContinous;
 		internal int m_iLastPointColor;
 		internal float m_fHighlightedPointFraction;
-		internal int m_iSeriesEventMarkersCountPrevious; // 016 PointLineSeriesBase.Fields :146 (the chart's series-status pass stores the marker count)
+		internal int m_iSeriesEventMarkersCountPrevious; // the chart's series-status pass stores the marker count
 		///<summary>
 		/// Delegate for handlers for CustomLinePointColoringAndShaping-event.
 		///</summary>
@@ -357,8 +353,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				ChildPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
 			}
 		}
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/PointLineSeriesBase.cs :294: the Title dependency
-		// property that HighLowSeries and HighLowSeriesBase set with SetCurrentValue.
 		/// <summary> Title as a dependency property (HighLowSeries(Base) set it with SetCurrentValue; BlockSeriesBase's form). </summary>
 		public static readonly System.Windows.DependencyProperty TitleProperty =
 			System.Windows.DependencyProperty.Register("Title", typeof(SeriesTitle), typeof(PointLineSeriesBase), new System.Windows.PropertyMetadata((SeriesTitle)null, TitleChanged));
@@ -419,8 +413,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				ChildPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/PointLineSeriesBase.cs :353: the ValueRangePalette dependency
-		// property that the chart's theme pass (LanneRen.7) sets with SetCurrentValue.
+		// The ValueRangePalette dependency property that the chart's theme pass (LanneRen.7) sets with SetCurrentValue.
 		/// <summary>
 		/// ValueRangePalette as a dependency property (the chart sets it with SetCurrentValue).
 		/// </summary>
@@ -2084,8 +2077,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			#endregion
 		}
 
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/PointLineSeriesBase.cs (PointLineSeries' scroll drop and the
-		// chart's point-line pass call them; no 017/018 piece holds them).
+		// PointLineSeries' scroll drop and the chart's point-line pass call these.
 		/// <summary>
 		/// Drops the page 0 cursor resolver ranges that start before xValue's coordinate (HighLowSeriesBase's
 		/// FreeDrawDataBeforeX does the same on its own lists) and clears page 1; PointLineSeries calls it after

@@ -1,5 +1,3 @@
-// ProgressiveSingleLineSeriesBase: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/ProgressiveSingleLineSeriesBase.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -12,7 +10,7 @@ using ElvaRo.WPF.ChartingMVVM.DataCursor;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.RenderingDefinitions;
 
-using AxisRange = global::tasqq; // this flavour's AxisRange
+using AxisRange = global::tasqq;
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
     using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;

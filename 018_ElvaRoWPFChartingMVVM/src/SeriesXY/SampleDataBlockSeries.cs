@@ -1,5 +1,3 @@
-// SampleDataBlockSeries: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/SampleDataBlockSeries.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,10 +1,7 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/SampleDataSeries.cs (this flavour holds no copy; namespace only).
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/SampleDataSeries.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
-// SampleDataSeries: declared nowhere in the repository. Written from its callers (the view's
-// SampleDataSeries list, ZoomBar, AxisX's scroll drop, SeriesEventMarker, LanneRenNET's cursor
-// solver, ProgressiveSingleLineSeriesBase, and the programs 002/005/009/025) on the pattern of
-// PointLineSeries and SampleDataBlockSeries: Y samples at even X steps of 1 / SamplingFrequency,
-// starting at FirstSampleTimeStamp, kept as double or float by SampleFormat.
+// SampleDataSeries: Y samples at even X steps of 1 / SamplingFrequency, starting at FirstSampleTimeStamp, kept as
+// double or float by SampleFormat. The view's SampleDataSeries list, ZoomBar, AxisX's scroll drop, SeriesEventMarker,
+// LanneRenNET's cursor solver and ProgressiveSingleLineSeriesBase use it; its pattern follows PointLineSeries and
+// SampleDataBlockSeries.
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -543,8 +540,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         #endregion
 
-        // Joined from 016 SeriesXY/SampleDataSeries.cs :579-660 (015 SampleDataSeries' scroll-drop and old-data-dropped regions): 017 AxisX's
-        // scroll pass calls them (first commit mtzzs / mtzss / mtzpp), as 016 AxisX :2070-2190 does.
+        // The scroll-drop and old-data-dropped members, which AxisX's scroll pass calls (mtzzs / mtzss / mtzpp).
         #region Scroll drop of draw data
 
         /// <summary>
@@ -586,7 +582,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal void FreeDrawDataBeforeX(AxisX axisX, double xValue)
         {
-            float coord = axisX.mtyav(xValue, false, null); // 017 AxisX.mtyav = 016 ValueToCoordNonDPI(value, allowInBreak, range)
+            float coord = axisX.mtyav(xValue, false, null); // AxisX.mtyav is ValueToCoordNonDPI(value, allowInBreak, range)
             System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> list = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>();
             if (m_ddLineList0 != null) foreach (var paged in m_ddLineList0) list.AddRange(paged.ListDrawData);
             if (m_ddLineList1 != null) list.AddRange(m_ddLineList1);

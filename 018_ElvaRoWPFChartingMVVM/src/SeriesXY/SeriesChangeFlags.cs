@@ -1,9 +1,6 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/SeriesChangeFlags.cs (this flavour holds no copy; 018 PointLineSeriesBase passes ModifyFlags/ChartNodeRenderFlag), adapted to ElvaRo.WPF.ChartingMVVM.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/SeriesChangeFlags.cs (namespace adapted).
-// ModifyFlags, ChartNodePropertyEvent, ChartNodeRenderFlag: declared nowhere in the repository. Written
-// from their callers (PointLineSeriesBase, PointLineSeries, BarSeries), which pass them to
-// OnPropertyChanged; the values are this flavour's change flags as SeriesBaseXY.OnPropertyChanged reads
-// them: 32 rebuilds the series' geometry (points, lines), 64 redraws its look (fill, title, colours).
+// ModifyFlags, ChartNodePropertyEvent, ChartNodeRenderFlag: PointLineSeriesBase, PointLineSeries and BarSeries pass
+// them to OnPropertyChanged; the values are the change flags as SeriesBaseXY.OnPropertyChanged reads them: 32
+// rebuilds the series' geometry (points, lines), 64 redraws its look (fill, title, colours).
 using System;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY

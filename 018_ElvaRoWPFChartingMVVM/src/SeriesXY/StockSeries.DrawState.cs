@@ -1,4 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/StockSeries.DrawState.cs (this flavour holds no StockSeries; 017/018 name it in ViewXY, the chart, DataCursorXY and the ZoomBar), adapted to ElvaRo.WPF.ChartingMVVM.
+// ViewXY, the chart, DataCursorXY and the ZoomBar name StockSeries.
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
@@ -13,8 +13,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 	/// <summary>
 	/// The drawing state that the chart keeps on a stock series (LightningChart.23/.24/.25 build and draw it,
-	/// LanneRen.27 the GDI drawing, the legend box its icons). Written from those callers: sweep page 0 keeps
-	/// one PagedDrawData per X axis range (GetAndAddActivePageIndex), sweep page 1 plain lists.
+	/// LanneRen.27 the GDI drawing, the legend box its icons): sweep page 0 keeps one PagedDrawData per X axis
+	/// range (GetAndAddActivePageIndex), sweep page 1 plain lists.
 	/// </summary>
 	public partial class StockSeries
 	{

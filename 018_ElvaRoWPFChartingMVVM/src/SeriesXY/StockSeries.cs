@@ -1,8 +1,5 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/StockSeries.cs (this flavour holds no StockSeries; 017/018 name it in ViewXY, the chart, DataCursorXY and the ZoomBar), adapted to ElvaRo.WPF.ChartingMVVM.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/StockSeries.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
-// StockSeries: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesXY/StockSeries.cs (written there from its
-// callers; no flavour holds an original), made to this flavour: WPF colours, this flavour's base members.
-// The drawing state that the chart keeps on the series (LanneRen.20/.24/.27) is in StockSeries.Rendering.cs.
+// StockSeries, with WPF colours. The drawing state that the chart keeps on the series (LanneRen.20/.24/.27) is in
+// StockSeries.Rendering.cs.
 using System;
 using System.ComponentModel;
 using System.Windows.Media;
@@ -533,7 +530,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		#endregion
 
-		// Joined from 015 StockSeries (its old-data-dropped region), for AxisX's scroll handling.
+		// The old-data-dropped region, for AxisX's scroll handling.
 		#region Old data dropped
 
 		/// <summary>The delegate to use for handlers that receive the OldDataDropped event.</summary>

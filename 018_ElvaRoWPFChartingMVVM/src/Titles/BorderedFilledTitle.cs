@@ -13,14 +13,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
     [System.ComponentModel.Description("Bordered, filled title. Used for creating titles with borders and fill.")]
     public class BorderedFilledTitle : TitleBase
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Titles/BorderedFilledTitle.cs: fields this class reads and never declared.
         internal PointDouble m_pointLockedValuePosition = new PointDouble(double.NaN, double.NaN);
         // The drag start offset the titles read under the scrambled names anbyn/anbyo (SeriesTitle, PolygonSeriesTitle,
-        // the chart's title placement): declared for no title; EventMarkerCommonBase declares the same pair, 016 UserInteractiveObject
-        // holds it as m_iDraggedOffsetStartX/Y.
+        // the chart's title placement); EventMarkerCommonBase declares the same pair.
         [NonSerialized] internal int anbyn;
         [NonSerialized] internal int anbyo;
-        // Written by SetItemDragStartPosition and the Border/Fill callbacks, declared nowhere and read by no part (015 BorderedFilledTitle declares m_bColorCached the same way).
+        // Written by SetItemDragStartPosition and the Border/Fill callbacks; nothing reads it.
         [NonSerialized] internal bool m_bColorCached;
         [NonSerialized] internal int m_iMouseStartX, m_iMouseStartY;
         #region DP
@@ -50,7 +48,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         [NonSerialized]
         internal int m_iMouseFromItemCenterY;
 
-        //Label that the automatic title placement (AutoLabelLocator) moves for this title (joined from 016 BorderedFilledTitle.cs)
+        //Label that the automatic title placement (AutoLabelLocator) moves for this title
         [NonSerialized]
         internal AutoLabelItem m_autoLabelItem;
 

@@ -1,4 +1,4 @@
-// DefaultFonts: copied from 016_ElvaRo/src/WPF/BindableCharting/DefaultFonts.cs (the fuller copy, with AxisXUnits), adapted to ElvaRo.WPF.ChartingMVVM; 017/018's titles and TitleBase use it.
+// DefaultFonts (with AxisXUnits); the titles and TitleBase use it.
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
 

@@ -1,4 +1,4 @@
-// FontUsage: copied from 016_ElvaRo/src/WPF/BindableCharting/FontUsage.cs (the fuller copy; 015's lacks AxisXUnits, OverlayElementTitle, BarLabel and MiniScaleTitle, which 018's titles name), adapted to ElvaRo.WPF.ChartingMVVM; 017/018's titles and TitleBase use it.
+// FontUsage; the titles and TitleBase use it.
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.ChartingMVVM

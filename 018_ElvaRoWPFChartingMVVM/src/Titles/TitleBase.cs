@@ -1,6 +1,4 @@
-// TitleBase: copied from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/TitleBase.cs (the WPF flavour's copy, joined there from
-// 016_ElvaRo's bindable TitleBase), adapted to ElvaRo.WPF.ChartingMVVM and this flavour's ChartNode names (SetSubNodeOwners,
-// InvalidateChart); 016's SetItemDragStartPosition override kept, as this flavour's UserInteractiveObject declares it.
+// TitleBase, with the SetItemDragStartPosition override that UserInteractiveObject declares.
 using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;
@@ -72,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// Cached layout value; -1 when it must be recalculated.
         /// </summary>
         [NonSerialized] internal float m_fCachedSize = -1;
-        // Joined from 015 TitleBase (its rbnbf): the measured title size that 017's AxisX/AxisY cache under this name (negative = not measured).
+        // The measured title size that AxisX/AxisY cache under this name (negative = not measured).
         [NonSerialized] internal ElvaRo.RenderingDefinitions.SizeFloat mtznu = new ElvaRo.RenderingDefinitions.SizeFloat(-1f, -1f);
         /// <summary>
         /// Measured title size that the chart lays the title out with; -1 when it must be measured again.

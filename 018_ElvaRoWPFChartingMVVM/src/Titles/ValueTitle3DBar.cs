@@ -1,8 +1,3 @@
-// ValueTitle3DBar: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/ValueTitle3DBar.cs (the 015_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
-// ValueTitle3DBar: joined from 016_ElvaRo/src/WPF/BindableCharting/Titles/ValueTitle3DBar.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/ValueTitle3DBar.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
-// ValueTitle3DBar: joined from 011_ElvaRoWinFormsCharting/src/Titles/ValueTitle3DBar.cs (the 011_ElvaRoWinFormsCharting flavour's copy); 015 and 023 hold none.
 using System;
 using System.ComponentModel;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;

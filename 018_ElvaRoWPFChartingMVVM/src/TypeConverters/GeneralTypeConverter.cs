@@ -1,4 +1,3 @@
-// Written after 016_ElvaRo/src/WPF/BindableCharting/TypeConverters/GeneralTypeConverter.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
 using System;
 using System.ComponentModel;
 using System.Globalization;

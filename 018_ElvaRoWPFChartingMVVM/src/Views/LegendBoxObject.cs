@@ -16,7 +16,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 	[Serializable()]
 	public class LegendBoxObject : IDisposable
 	{
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/LegendBoxObject.cs: fields this class reads and never declared.
 		internal RD1::RectangleRD m_rectLegendBoxTitleText = RD1::RectangleRD.Empty;
 		internal RD1::RectangleRD m_rectLegendCheckBox = RD1::RectangleRD.Empty;
 		[NonSerialized]
@@ -70,11 +69,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		#endregion
 
 		#region Legend mouse handling
-		// Declared nowhere (no part's first commit holds the entry's hit tests; 016's are
-		// written from callers too): written from the views' callers, as 016's copy behaves. The
-		// chart fills m_rectLegendCheckBox/m_rectLegendBoxTitleText when it draws the entry; the
-		// legend box's mtxgb (visibility changed) and mtxgc (title state changed) tell the views
-		// what the event did.
+		// The chart fills m_rectLegendCheckBox/m_rectLegendBoxTitleText when it draws the entry; the legend box's mtxgb
+		// (visibility changed) and mtxgc (title state changed) tell the views what the event did.
 		private static bool IsInside(RD1::RectangleRD rect, int x, int y)
 		{
 			return rect != RD1::RectangleRD.Empty && x >= rect.X && x <= rect.Right && y >= rect.Y && y <= rect.Bottom;

@@ -1,5 +1,3 @@
-// ViewBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewBase.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglq).
 using System;
 using System.Collections.Generic;
 using ElvaRo.WPF.ChartingMVVM.Views;
@@ -1178,7 +1176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             UserInteractiveDeviceEventType eventType,
             LightningChart chart)
         {
-            this.m_pnMouseDownCoord = new PointInt((int)this.m_chart.m_d2UserInteractiveDeviceEventCoord.X, (int)this.m_chart.m_d2UserInteractiveDeviceEventCoord.Y); // 016 Double2.ToPointInt() (Direct: truncates)
+            this.m_pnMouseDownCoord = new PointInt((int)this.m_chart.m_d2UserInteractiveDeviceEventCoord.X, (int)this.m_chart.m_d2UserInteractiveDeviceEventCoord.Y); // Direct: truncates
 
             m_mousedObject.Item = null;
 
@@ -1915,8 +1913,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
         /// <summary>
         /// Measures a legend box category caption in the layout's category font into the caption's
-        /// rectangle and counts it as an item (016 ViewBase.UpdateCategoryWidthMax in the form that this
-        /// flavour's LegendBoxLayoutCalculator calls).
+        /// rectangle and counts it as an item (in the form that LegendBoxLayoutCalculator calls).
         /// </summary>
         internal static void MeasureCategoryCaption(LightningChart.TextMeasureHandler measureText, string text, LegendBoxXYLayoutResult layout, ref RectangleRD captionRect, ref int iTextCount)
         {
@@ -1925,8 +1922,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             captionRect = measureText(text, layout.m_fontCategory);
         }
 
-        // The next two joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewBase.cs :1914/:1943 (the 3D and
-        // pie views' legend layout, anazk, calls them); m_iLegendBoxIconWidth is this flavour's m_iIconSizeWidth.
+        // The next two: the 3D and pie views' legend layout (anazk) calls them.
         internal static RectangleRD UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(LightningChart.TextMeasureHandler measureString, LegendBoxBase legendBox, LegendBoxRenderingSpecsBase specs, string text)
         {
             RectangleRD drawnRect = measureString(text, specs.amzlx);

@@ -15,7 +15,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
         public partial class ViewXY : View2D
         {
-            // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.cs: fields this class reads and never declared.
             internal MapItem[][] m_aaDrawMapAreas;
             internal bool m_bAllowRenderingAfterZoomEvent = true;
             internal bool m_bCancelPanning;

@@ -1,5 +1,3 @@
-// ZoomPanOptionsBase: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Views/ZoomPanOptionsBase.cs (the 015_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (anglb).
 using System;
 using System.Windows;
 
@@ -155,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		}
 
 		/// <summary>
-		/// Frees the draw data of the two zoom rectangle fills (016 ZoomPanOptionsBase.FreeDrawData; ViewXY.FreeDrawData calls it).
+		/// Frees the draw data of the two zoom rectangle fills (ViewXY.FreeDrawData calls it).
 		/// </summary>
 		internal void FreeDrawData()
 		{

@@ -1,5 +1,5 @@
-// PolygonConfiguration: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Configuration/PolygonConfiguration.cs (first commit; no 017/018 file declares it), with this flavour's namespace: the shape-file import's configuration
-// (017 Maps/MapConverter reads it from the definition XML, 018 Maps/ShapeFileReader.ReadCachedShp rebuilds the layers from it).
+// PolygonConfiguration: the shape-file import's configuration (Maps/MapConverter reads it from the definition XML,
+// Maps/ShapeFileReader.ReadCachedShp rebuilds the layers from it).
 using System.Xml;
 
 namespace ElvaRo.WPF.ChartingMVVM.Maps.Configuration

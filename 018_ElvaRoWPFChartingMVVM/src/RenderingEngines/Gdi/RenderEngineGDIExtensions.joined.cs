@@ -1,5 +1,5 @@
-// RenderEngineGDIExtensions: joined from 016_ElvaRo/src/RenderingEngines/Gdi/RenderEngineGDIExtensions.cs for this flavour's GDI engine
-// (RenderingEngineGDI.joined.cs beside it); only ToColor, the one member that engine calls, with this flavour's ExtensionsClass.
+// RenderEngineGDIExtensions for the GDI engine (RenderingEngineGDI.joined.cs beside it); only ToColor, the one member
+// that engine calls.
 namespace ElvaRo.RenderingEngines.Gdi
 {
 

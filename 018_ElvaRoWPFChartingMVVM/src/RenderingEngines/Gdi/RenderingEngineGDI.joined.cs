@@ -1,17 +1,6 @@
-// RenderingEngineGDI: joined from 016_ElvaRo/src/RenderingEngines/Gdi/RenderingEngineGDI.cs (the core's GDI engine, IRenderingEngine, which
-// takes the 016 chart class, so the core does not build it) for this flavour, as 015's RenderingEngineGDI.joined.cs was: the chart's GDI
-// engine m_reGDI (round-view, print and file frames). 017's jjkrd.cs stays out (written on types no part declares). Adapted: the chart-side
-// types (LightningChart, LineStyle, LineAntialias, LinePattern, BitmapFill, Shape, GradientFillPoint, Direction, PointShapeStyle,
-// MarkerSymbolData) are this flavour's; the device is this flavour's first-commit GdiRenderer (016's RenderDeviceGDIPlus under other names,
-// mapped by body and declaration order: ReInit = BeginDrawing, Flush = EndDrawing, Clear, ClearStencil = ResetClipPaths, ApplyStencil =
-// ApplyClipPaths, AddDrawDataToStencil = AddClipRegion, ExcludeDrawDataFromStencil = AddExcludedRegion, DisableStencil = RestoreClipRect,
-// DisposeDD = ReleasePrimitive, DrawWithDrawData = DrawPrimitive, DrawRotatedBorder = DrawBorder (the flavour's BorderType),
-// DrawRotatedTexturedRect = DrawBitmapFill, DrawRotatedString(Batch) = DrawText(s), MakeRectangle = CreateRectangle, MakeLineDrawData =
-// CreateLine, MakeLineAndArrowTips = CreateArrowLine, MakeShapeListDrawData = CreatePoints (the flavour's PointColoringTarget, same
-// members), MakeTriangleDrawData = CreateTriangles, MeasureString = MeasureText, m_graphicsSVG = m_vectorWriter, m_bAllowClipOptimization =
-// m_active); DeviceContext = ChartItemBinding (m_destination = Item, m_filename = Text); DrawDataGdi = RenderPrimitive (m_points = Points,
-// m_colors = Colors, m_pen = StrokePen, m_brush = FillBrush, m_bitmap = Picture, m_fBitmapAngle = Thickness, m_fPointWidth/Height =
-// ScaleX/Y, SetValues = SetPoint; DDType TriangleList/RectList/Texture/LineList = PrimitiveKind Triangles/Rectangles/Bitmap/Lines).
+// RenderingEngineGDI: the chart's GDI engine m_reGDI (round-view, print and file frames), an IRenderingEngine. It draws
+// through GdiRenderer; the device context is ChartItemBinding (the destination is Item, the file name Text) and the
+// draw data is RenderPrimitive.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -173,7 +162,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 // Print is the one destination that is re-initialised even when the same value is
                 // assigned again.
                 if (m_Context.Item != value
-                    ||                                                      //Do this also when re-asigning the same destination as Print rendering requires it. #1248
+                    ||                                                      //Do this also when re-asigning the same destination as Print rendering requires it.
                     m_Context.Item == Destination.Print)
                 {
                     m_Context.Item = value;

@@ -9,7 +9,7 @@ using SharpDX;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using static ElvaRo.WPF.ChartingMVVM.Extensions.Extensions;
-using VectorExtensions = ElvaRo.Common.InternalExtensions.InternalExtensions; // declared nowhere: the vector helpers 016 Camera3D calls there (ToNormalVector3, Normalized, ToVector3)
+using VectorExtensions = ElvaRo.Common.InternalExtensions.InternalExtensions; // the vector helpers Camera3D calls (ToNormalVector3, Normalized, ToVector3)
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {

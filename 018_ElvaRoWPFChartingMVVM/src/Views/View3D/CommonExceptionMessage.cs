@@ -1,5 +1,4 @@
-// Written from its caller (View3D.4 ConvertSeriesValueRangesTo3DWorldRanges), declared in no part: the exception
-// message class the first commit names, with the one message it reads; the text is 016 View3D.3's at the same throw.
+// The exception message class that View3D.4 ConvertSeriesValueRangesTo3DWorldRanges names, with the one message it reads.
 namespace ElvaRo.Common
 {
 	internal static class CommonExceptionMessage

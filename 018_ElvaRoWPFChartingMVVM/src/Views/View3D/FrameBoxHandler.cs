@@ -1,8 +1,6 @@
-// FrameBoxHandler: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/FrameBoxObject.cs (first commit) under the
-// name 018 View3D declares its frame box object with (View3D.2 :146 `_frameBoxHandler`, created with the view's FrameBox
-// where 016 View3D :621-622 creates its FrameBoxObject). The base is this flavour's UiSettingsDependentNode (016's
-// DrawableBGListenerNode without Draw: it follows the FrameBox settings and keeps the dirty flag). DirtySorting is what
-// 018 View3D.SortingDirty calls where 016 calls SetDirty: the box is built again at the next draw.
+// FrameBoxHandler: the frame box object of View3D (View3D.2 :146 `_frameBoxHandler`, created with the view's
+// FrameBox). The base is UiSettingsDependentNode: it follows the FrameBox settings and keeps the dirty flag.
+// DirtySorting is what View3D.SortingDirty calls: the box is built again at the next draw.
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

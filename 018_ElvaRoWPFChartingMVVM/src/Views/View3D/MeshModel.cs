@@ -1,5 +1,3 @@
-// MeshModel: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/MeshModel.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (angla, anglb, anglq).
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
     using System;
@@ -19,8 +17,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     using SharpDX;
     using PointFloat = ElvaRo.WPF.ChartingMVVM.PointFloat;
     using PointFloat3D = ElvaRo.WPF.ChartingMVVM.PointFloat3D;
-    using PointDouble3D = ElvaRo.WPF.ChartingMVVM.PointDouble3D; // the flavour's public point (as 016 MeshModel names it)
-    using Cull = ElvaRo.WPF.ChartingMVVM.Cull; // public Cull/ShadeMode properties: the flavour's public enums
+    using PointDouble3D = ElvaRo.WPF.ChartingMVVM.PointDouble3D; // the chart's public point
+    using Cull = ElvaRo.WPF.ChartingMVVM.Cull; // public Cull/ShadeMode properties: the chart's public enums
     using ShadeMode = ElvaRo.WPF.ChartingMVVM.ShadeMode;
     using MouseHighlight = ElvaRo.WPF.ChartingMVVM.Highlight; // another name of the item highlight enum
 

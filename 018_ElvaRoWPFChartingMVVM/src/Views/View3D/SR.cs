@@ -1,6 +1,4 @@
-// Missing resource, filled in its plainest working form: Light3D's target setter reads its error text from a class SR with
-// GetString that no part declares. Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Views/View3D/SR.cs (the text is 016 Light3D's
-// twin literal for the same check), namespace adapted.
+// Light3D's target setter reads its error text from SR.GetString; this holds that one text.
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
     internal static class SR

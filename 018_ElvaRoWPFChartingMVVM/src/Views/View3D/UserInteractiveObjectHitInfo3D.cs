@@ -1,5 +1,4 @@
-// UserInteractiveObjectHitInfo3D: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/UserInteractiveObjectHitInfo3D.cs
-// (017 and 018 hold none), with this flavour's namespace; its callers here are View3D (View3D.10.cs) and ViewPie3D.
+// UserInteractiveObjectHitInfo3D: its callers are View3D (View3D.10.cs) and ViewPie3D.
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
 	/// <summary>

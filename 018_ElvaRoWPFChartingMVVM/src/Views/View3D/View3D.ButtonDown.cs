@@ -754,8 +754,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
 
         /// <summary>
-        /// Adds one hit entry for each visible series under the pointer (016 View3D.6
-        /// UpdateListWithNearestSeries; SeriesBase3D here has no HandleRayCasting).
+        /// Adds one hit entry for each visible series under the pointer (SeriesBase3D has no HandleRayCasting).
         /// </summary>
         internal void HandleSeriesRayCastings(List<SeriesBase3D> listSeries, List<UserInteractiveObjectHitInfo3D> castedRays, int x, int y, Ray deviceRay, UserInteractiveDeviceEventArgs eventArgs)
         {

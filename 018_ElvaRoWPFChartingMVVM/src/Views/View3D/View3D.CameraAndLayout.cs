@@ -15,8 +15,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     /// </summary>
     public partial class View3D : View3DBase
     {
-        // Mouse-down ray, its hit point on the zoom/pan plane and the plane picked for a single-axis zoom (016 View3D.cs declares them;
-        // View3D.6 sets them, this file and View3D.7 read them).
+        // Mouse-down ray, its hit point on the zoom/pan plane and the plane picked for a single-axis zoom
+        // (View3D.6 sets them, this file and View3D.7 read them).
         [NonSerialized]
         SharpDX.Ray m_rayMouseDown;
         [NonSerialized]
@@ -658,12 +658,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             return plane.Intersects(ref hoverRay, out v3DGlobalPos);
         }
-        // Back from View3D.8.Uncalled.cs (first commit, its place between the hover-ray helpers and SizeChanged): the chart called
-        // it as anbps (LightningChart.4 FreeDrawData) = 016 View3D.8 :443 FreeAllDeviceRelatedTextures (same six steps in the same
-        // order; the session had joined that copy as anbps, now dropped). Names declared nowhere -> 016's same statements:
-        // BitmapFill.DisposeBitmap -> FreeResources, BitmapFill3D.DisposeBitmap -> Destroy_HolderID (016 DisposeTexture),
-        // Fill.Dispose -> FreeDrawData (016's call; ChartNode.Dispose would detach the user's fill from its owner),
-        // annoX3D.m_drawData -> m_fill (the fill tested one line up), LicenseManager.IsValidLicense -> IsValidRef (016 m_chart.IsValidRef).
+        // The chart calls this as anbps (LightningChart.4 FreeDrawData). A fill is freed with FreeDrawData, because
+        // ChartNode.Dispose would detach the user's fill from its owner.
         /// <summary>
         /// Despite the name, this frees device-related bitmaps so they can be rebuilt. Axis title and
         /// annotation fills have their bitmap resources and draw data freed; rectangle, surface and
@@ -787,11 +783,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             FreeDrawDataOfPolygons();
         }
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.8.cs (first commit) DrawFrameBox :537 under the name
-        // the 018 chart calls (LanneRen.12 :358 `m_view3D?.amxrw()`, between the camera-target and wall steps as 016 LightningChart.9
-        // calls DrawFrameBox), and MakeBoxBordersDrawData, which the frame box object builds its lines with. 016's m_frameBoxObject
-        // is this view's _frameBoxHandler, m_materialNone is 017 View3DBase's m_materialDefault (the plain material, first of the
-        // three in both), the chart's SuppressLightningFromEffect is 018 LanneRen.12 amxrs (same call forms).
+        // Draws the frame box under the name the chart calls (LanneRen.12 :358 `m_view3D?.amxrw()`, between the camera-target
+        // and wall steps), and MakeBoxBordersDrawData, which the frame box object builds its lines with. m_materialDefault is
+        // the plain material, and the chart's amxrs (LanneRen.12) suppresses the lighting.
         /// <summary>
         /// Draws the frame box unlit with standard alpha blending. Returns quietly when the chart
         /// or its rendering engine is missing.
@@ -918,20 +912,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         /// <summary>
         /// Lays out the legend box for the 3D series (the chart's 3D legend pass draws it). Returns null when the
-        /// owner is not a chart. Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.7.cs :727
-        /// CalculateLegendBoxRenderingSpecs (017's first-commit twin: View3D.8 mtynz, same steps) under the name the
-        /// 018 chart calls; 016's specs members under this flavour's names (iRowH amzlh, iRowCount amzlg, iColumnW amzlj,
-        /// iColumnCount amzli, iX/iY/iW/iH amvmf/amzlc/amzld/amzle, iBounds amzlf, iLegendBoxIconHeight amzme,
-        /// fontCategory amzlw, fontSeriesTitle amzlx, bHasOnlySurfaceSeries amzmw, bShowSurfaceScales amznc,
-        /// iTitleBoxMinHeight amzln, iTitleRowMaxCount amzll, title/scale/unit offsets amzma/amzmb/amzmc, category flags
-        /// point-line amzmy, bar amzmn, waterfall amzmz, grid amzna, mesh amznb with their captions m_categoryText3/2/1/4/5
-        /// as the chart's pass pairs them); 016's helpers under this flavour's names: UpdateViewItemCount =
-        /// Initialize3DTypeSeriesCounts, LegendBoxLayoutCalculator.CalculateLegendBoxItemSizesForIntensityAndPersistence /
-        /// CalculateLegendBoxOffsetForTitleScaleAndLabels / VisibleLabelsOnPalette = LegendBoxLayoutUtils.CalculateScaleBarSize /
-        /// CalculateScaleBarLayout / HaveDimColorPaletteLegendBoxTextOrValues, LightningChart.UpdateSeriesItemSizeOnLegendBox3D =
-        /// LightningChart.amxsf, CalculateNonViewXYLegendBoxLocationAndSize = LegendBoxLayoutUtils.UpdateMouseActivePosition;
-        /// surfaceSeries.m_yAxis = m_axisY. 018's first-commit twin (m_dLegendBox3DMarginSize5, on types declared nowhere)
-        /// stays in View3D.9.Uncalled.cs.
+        /// owner is not a chart. The layout members: row height amzlh, row count amzlg, column width amzlj, column
+        /// count amzli, position and size amvmf/amzlc/amzld/amzle, bounds amzlf, legend box icon height amzme,
+        /// category font amzlw, series title font amzlx, only-surface-series flag amzmw, show-surface-scales flag amznc,
+        /// title box minimum height amzln, title row maximum count amzll, title/scale/unit offsets amzma/amzmb/amzmc,
+        /// category flags point-line amzmy, bar amzmn, waterfall amzmz, grid amzna, mesh amznb with their captions
+        /// m_categoryText3/2/1/4/5 as the chart's pass pairs them. LightningChart.amxsf updates the series item size, and
+        /// LegendBoxLayoutUtils.UpdateMouseActivePosition places the box.
         /// </summary>
         internal global::tasqk anazk(float dpiCoeff, LightningChart.TextMeasureHandler measureString)
         {

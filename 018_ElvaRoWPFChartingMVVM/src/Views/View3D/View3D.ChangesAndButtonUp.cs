@@ -374,11 +374,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             base.FreeDrawData();
         }
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.2.cs (first commit:
-        // ResetRotationAndZoomStateOf3DTransparencyItems), under the name ChildPropertyChanged above
-        // calls at 016's same step (018's SurfacesIncludeTransparencyToRenderMode, in
-        // View3D.3.Uncalled.cs, resets the surfaces and point lines only). 016's volume-model loop is
-        // left out: this flavour's VolumeModel (HighlightingItemBase) has no triangle-ordering state.
+        // Resets the rotation and zoom state of the 3D transparency items, under the name ChildPropertyChanged above calls.
+        // Volume models are left out: VolumeModel (HighlightingItemBase) has no triangle-ordering state.
         internal void NotifyCameraRotationAndOrZoomChanged()
         {
             foreach (SeriesBase3D current in GetAll3DSeries())
@@ -1079,8 +1076,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             return (bFoundObjectForDevice == false) ? dragAction != m_eZoomBoxStyle : true;
         }
 
-        // ZoomOut: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.5.cs (ZoomOutByFactor, the same call
-        // shape); no 017/018 file holds a body for the ZoomOut(axis, factor) calls above.
+        // ZoomOut: the body of the ZoomOut(axis, factor) calls above.
         /// <summary>
         /// Zooms out an 3D axis by given factor.
         /// </summary>

@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>This is fully private.</summary>
         [NonSerialized]
         private FrameBoxHandler _frameBoxHandler = null;
-        // Declared nowhere; the Lights callback (View3D.9) sets it, nothing reads it (016's LightsChanged has no such statement).
+        // The Lights callback (View3D.9) sets it; nothing reads it.
         [NonSerialized] internal bool m_frameBox11UpToDate;
 
         #endregion for mouse
@@ -561,9 +561,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             _frameBoxHandler = new FrameBoxHandler(this, m_frameBoxInt);
             this.SetCurrentValue(FrameBoxProperty, m_frameBoxInt);
         }
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.cs :629 (first commit) DisposeDataCursorItemsDD under
-        // the caller's name (Dispose calls it where 016's View3D.Dispose :769 does); 016 DataCursor.DisposeDataCursorItems is this
-        // flavour's DataCursor.UpdateTrackingState(bool), as ViewXY.9's join of the same method reads it.
+        // Disposes the data cursor items' draw data under the name Dispose calls; DataCursor.UpdateTrackingState(bool)
+        // releases them, as ViewXY.9 does.
         private void DisposeBaseResources(bool disposing)
         {
             if (m_dataCursor != null)

@@ -1,8 +1,6 @@
-// Written from the caller: the per-call worker of View3D.4's ConvertSeriesPointsToScreenCoords<T>, declared in no
-// part (the first commit sets these fields and runs DoWork in Parallel.For). DoWork is the loop body of the twin
-// 016_ElvaRo View3D.3 ConvertSeriesPointsToScreenCoordsInner<T>, with the compact point lists the caller also hands in
-// (015 View3D.ConvertWorkers.cs does the same for its flavour). isDataBreakingXAxis carries
-// DataBreakingOptions.m_bValueIsNaN, which 016 reads at the same statement.
+// The per-call worker of View3D.4's ConvertSeriesPointsToScreenCoords<T>: the caller sets these fields and runs
+// DoWork in Parallel.For. DoWork is the loop body, with the compact point lists the caller also hands in.
+// isDataBreakingXAxis carries DataBreakingOptions.m_bValueIsNaN.
 using System;
 using System.Collections.Generic;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
@@ -87,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			Vector3 coordScreen = Vector3.TransformCoordinate(new Vector3(x, y, z), viewProj);
 			float vx = width / 2f * coordScreen.X + left + width / 2f;
 			float vy = height / 2f + top - coordScreen.Y * height / 2f;
-			// Rounding away from zero, as 016 does for each screen coordinate.
+			// Rounding away from zero for each screen coordinate.
 			arr[i].X = vx < 0 ? (int)(vx - 0.5f) : (int)(vx + 0.5f);
 			arr[i].Y = vy < 0 ? (int)(vy - 0.5f) : (int)(vy + 0.5f);
 		}

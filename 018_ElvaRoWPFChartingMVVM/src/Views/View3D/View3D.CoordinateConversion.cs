@@ -264,10 +264,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// <param name="series">A 3D series, which points' coordinate values are wanted to be converted.</param>
 		/// <param name="points">Coordinate values of the points.</param>
 		/// <returns>3D world coordinates of the points after conversion.</returns>
-		// Body joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.3.cs (first commit)
-		// ConvertSeriesPointsTo3DWorldCoordsInternal, the same method under 016's name; the first-commit body (on a closure class
-		// declared nowhere) is kept verbatim in View3D.4.Uncalled.cs. 016 names mapped: m_xAxis.. = m_axisX.., UpdateAxesFromOwner =
-		// UpdateAxis, IsDataBreakingEnabled = DataBreakingEnabled, LogAxisValueToCoordW = 017 Axis3DBase.LogAxisValueToCoord.
 		private CoordXYZ[] ConvertSeriesPointsTo3DWorldCoords<T>(Series3D.SeriesBase3D series, T[] points)
 		{
 			int pointsCount = points == null ? 0 : points.Length;
@@ -697,9 +693,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		#endregion
 
 		#region Convert3DWorldCoordsToScreenCoords
-		// Body joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.3.cs (first commit,
-		// same method): the first-commit body runs on a closure class declared nowhere and is kept
-		// verbatim in View3D.4.Uncalled.cs. 016's m_rectfMarginArea is the 018 body's Rect3D.
+		// The margin area is the body's Rect3D.
 		public PointInt[] Convert3DWorldCoordsToScreenCoords(CoordXYZ[] coordsW)
 		{
 			if (coordsW == null)
@@ -746,7 +740,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// Same projection as the CoordXYZ overload, with each point's index carried into the
 		/// result.
 		/// </summary>
-		// Body joined from 016 View3D.3.cs (first commit, same method), as the overload above.
 		internal PointWithIndex[] Convert3DWorldCoordsToScreenCoords(ElvaRo.RenderingDefinitions.PointFloat3DWithIndex[] fpnts)
 		{
 			if (fpnts == null)

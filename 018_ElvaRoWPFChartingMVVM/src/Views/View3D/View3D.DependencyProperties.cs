@@ -19,7 +19,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 	[Description("3D view class.")]
 	public partial class View3D : View3DBase
 	{
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.9.cs, 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.cs: fields this class reads and never declared.
 		internal DrawData m_ddZoomBox;
 		internal DrawData m_ddZoomBoxEdge;
 		internal ZoomBoxStyle m_eZoomBoxStyle;

@@ -193,9 +193,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
-		// Declared nowhere; written from its one caller below, smallest form. 016's same callback (View3D.Callbacks :156) only
-		// stores the flag and invalidates, and the clip is applied at render time (LanneRen.11 :159 hands the view's flag to the
-		// shader every frame), so nothing is left for it to do.
+		// Only its one caller below uses this, so it has the smallest form: the callback only stores the flag and
+		// invalidates, and the clip is applied at render time (LanneRen.11 :159 hands the view's flag to the shader every
+		// frame), so nothing is left for it to do.
 		internal void m_clipOutsideRangeModified()
 		{
 		}

@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallLeft.SetSubNodeOwners(this);
             }
 
-            // The set of walls taken into depth sorting changed (016 SetWallOn*: m_bSortingDirty).
+            // The set of walls taken into depth sorting changed.
             m_bSortingDirtyInternal = true;
         }
 
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallRight.SetSubNodeOwners(this);
             }
 
-            // The set of walls taken into depth sorting changed (016 SetWallOn*: m_bSortingDirty).
+            // The set of walls taken into depth sorting changed.
             m_bSortingDirtyInternal = true;
         }
 
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallBack.SetSubNodeOwners(this);
             }
 
-            // The set of walls taken into depth sorting changed (016 SetWallOn*: m_bSortingDirty).
+            // The set of walls taken into depth sorting changed.
             m_bSortingDirtyInternal = true;
         }
 
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallFront.SetSubNodeOwners(this);
             }
 
-            // The set of walls taken into depth sorting changed (016 SetWallOn*: m_bSortingDirty).
+            // The set of walls taken into depth sorting changed.
             m_bSortingDirtyInternal = true;
         }
 
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallTop.SetSubNodeOwners(this);
             }
 
-            // The set of walls taken into depth sorting changed (016 SetWallOn*: m_bSortingDirty).
+            // The set of walls taken into depth sorting changed.
             m_bSortingDirtyInternal = true;
         }
 
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallBottom.SetSubNodeOwners(this);
             }
 
-            // The set of walls taken into depth sorting changed (016 SetWallOn*: m_bSortingDirty).
+            // The set of walls taken into depth sorting changed.
             m_bSortingDirtyInternal = true;
         }
 
@@ -681,11 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         meshModel.FreeDrawData();
                     }
         }
-        // Back from View3D.3.Uncalled.cs (first commit): the chart called them anboh / anboi (LightningChart.4 :63/:68; the
-        // internal members of View3D.3 in order: GetAllBar3DSeries = anboc, GetAllMeshModelSeries = anbod, GetAllVolumeModelSeries =
-        // anboe (the chart's first-commit calls), FreeDrawDataOfMeshModels = anbof, ...2 = anbog, then these two) = 016
-        // FreeVolumeModelsDrawData / ResetMeshModels at the same steps of 016 LanneRen.4; VolumeModel.FreeVolumeModelDrawData /
-        // MeshModel.OnImageRerender (declared nowhere) = DisposeVolume / Reset, the members 016's same statements call.
+        // The chart calls these as anboh / anboi (LightningChart.4 :63/:68).
         /// <summary>
         /// Frees buffers of VolumeModels.
         /// </summary>
@@ -827,8 +823,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
         }
 
-        // Joined from 016 (View3D.3.cs:211-219 ConvertValueTo3DWorldCoord; View3DBase.cs:689-731
-        // ShiftTowardsCameraRemoveZFight, Vector3 overloads). 016's ValueToCoordW is 018's AxisValueToCoord.
+        // ConvertValueTo3DWorldCoord and the Vector3 overloads of ShiftTowardsCameraRemoveZFight; AxisValueToCoord converts
+        // the axis values.
         internal SharpDX.Vector3 ConvertValueTo3DWorldCoord(AxisX3D axisX, AxisY3D axisY, AxisZ3D axisZ, double x, double y, double z)
         {
             return new SharpDX.Vector3(axisX.AxisValueToCoord(x, m_dimensions.m_dWidth), axisY.AxisValueToCoord(y, m_dimensions.m_dHeight), axisZ.AxisValueToCoord(z, m_dimensions.m_dDepth));

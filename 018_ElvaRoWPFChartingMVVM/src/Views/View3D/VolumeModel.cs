@@ -7,7 +7,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     using System.Windows;
     using Axes;
     using RenderingDefinitions;
-    using VolumeShader = ElvaRo.RenderingEngine.VolumeData; // the volume draw data the core's CreateVolume/UpdateVolume* take (016 VolumeModel m_volume; 008 VolumeModel the same)
+    using VolumeShader = ElvaRo.RenderingEngine.VolumeData; // the volume draw data the core's CreateVolume/UpdateVolume* take
 
     [Serializable]
     [TypeConverter(typeof(TypeConverters.GeneralTypeConverter))]

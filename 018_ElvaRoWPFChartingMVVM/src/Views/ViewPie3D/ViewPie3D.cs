@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         internal const float PieDimensionsX = 150f;
         internal const float PieDimensionsY = 25f;
         internal const float PieDimensionsZ = 150f;
-        // Declared nowhere; 017 PieSlice.UpdateAngles reads it into a local it never uses (016's slice mesh has no quality factor).
+        // PieSlice.UpdateAngles reads it into a local it never uses.
         [NonSerialized] internal double RenderingQuality = 1.0;
 
         internal PieStyle3D m_enumPieStyle;
@@ -296,8 +296,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
         #endregion
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewPie3D/ViewPie3D.cs (FreeDrawData(reason)): the reason overload
-        // FreeAllSeriesDrawData calls; it records the reason (ViewBase.m_freeDrawDataReason) and frees as FreeDrawData().
+        // The reason overload that FreeAllSeriesDrawData calls; it records the reason (ViewBase.m_freeDrawDataReason) and
+        // frees as FreeDrawData().
         internal void FreeDrawData(FreeDrawDataReason reason)
         {
             m_freeDrawDataReason = reason;
@@ -1392,12 +1392,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
 
         /// <summary>
-        /// Lays out the pie legend box for one frame (the chart's pie pass draws it). Joined from 016_ElvaRo/src/WPF/
-        /// BindableCharting/Views/ViewPie3D.cs :1779 CalculateLegendBoxRenderingSpecs under the name the 018 chart calls;
-        /// 016's specs members under this flavour's names (iRowH amzlh, iRowCount amzlg, iColumnW amzlj, iColumnCount amzli,
-        /// iX/iY/iW/iH amvmf/amzlc/amzld/amzle, iBounds amzlf). 018's first-commit twin (_Process3DPieLegendItems, on types
-        /// declared nowhere) stays in ViewPie3D.Uncalled.cs; the box placement is the first-commit
-        /// LegendBoxLayoutUtils.UpdateMouseActivePosition (016 CalculateNonViewXYLegendBoxLocationAndSize).
+        /// Lays out the pie legend box for one frame (the chart's pie pass draws it). The layout members: row height
+        /// amzlh, row count amzlg, column width amzlj, column count amzli, position and size amvmf/amzlc/amzld/amzle,
+        /// bounds amzlf. LegendBoxLayoutUtils.UpdateMouseActivePosition places the box.
         /// </summary>
         internal global::tasql anazk(float dpiCoeff, LightningChart.TextMeasureHandler measureString)
         {
@@ -2109,9 +2106,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
         }
         #endregion
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewPie3D/ViewPie3D.cs :1754 FreeAllBitmapFillTextures under the
-        // chart's name for it (018 LightningChart.4 m_viewPie3D.anbcg(); View2D's anbcg is the same step, and ViewPie3D does not
-        // derive from View2D); a bitmap fill's texture is freed with BitmapFill.FreeResources, as View2D.anbcg does.
+        // Frees the bitmap fill textures under the chart's name for it (LightningChart.4 m_viewPie3D.anbcg(); View2D's anbcg
+        // is the same step, and ViewPie3D does not derive from View2D); a bitmap fill's texture is freed with
+        // BitmapFill.FreeResources, as View2D.anbcg does.
         internal void anbcg()
         {
             if (m_listAnnotations != null)

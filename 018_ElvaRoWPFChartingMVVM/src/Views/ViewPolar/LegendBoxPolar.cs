@@ -39,9 +39,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         [NonSerialized]
         internal string s_dllName = "LightningChart.WPF.ChartingMVVM.dll";
         /// <summary>
-        /// Category captions the chart's polar legend pass reads (LightningChart.9; 016 m_strAreaSeriesCategoryTitle,
-        /// m_strLineSeriesCategoryTitle, m_strSectorsCategoryTitle, m_strIntensitySeriesCategoryTitle). Declared nowhere in this flavour; empty, as this
-        /// flavour's first-commit 3D legend box keeps its category texts (017 LegendBox3D m_categoryText1..5).
+        /// Category captions the chart's polar legend pass reads (LightningChart.9): empty, as the 3D legend box keeps
+        /// its category texts (LegendBox3D m_categoryText1..5).
         /// </summary>
         internal string AreaSeriesHeader = "", LineSeriesHeader = "", SectorsHeader = "", IntensitySeriesHeader = "";
 

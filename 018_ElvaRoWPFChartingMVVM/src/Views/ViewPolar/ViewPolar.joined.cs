@@ -1,5 +1,5 @@
-// ViewPolar.joined.cs: the polar view's legend layout (anazk), joined from 016 ViewPolar.CalculateLegendBoxRenderingSpecs; see the
-// comment at the method. A piece of ViewPolar.cs's class, kept apart for its own using directives.
+// The polar view's legend layout (anazk); see the comment at the method. Part of ViewPolar.cs's class, kept apart
+// for its own using directives.
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
@@ -12,20 +12,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 {
     public partial class ViewPolar
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewPolar/ViewPolar.cs :976 CalculateLegendBoxRenderingSpecs (first
-        // commit) under the name the 018 chart calls (LanneRen.15 :202 `m_viewPolar.anazk(amxbu, amxcp)`), as View3D.8 / ViewPie3D
-        // anazk were joined: the layout is worked out on 016's LegendBoxRenderingSpecsBase under this flavour's member names (iRowH
-        // amzlh, iRowCount amzlg, iColumnW amzlj, iColumnCount amzli, iX/iY/iW/iH amvmf/amzlc/amzld/amzle, iBounds amzlf, iItemTextH
-        // amzlk, fontCategory amzlw (the polar box's m_fontFamilyCategoryRef, 016 LegendBoxPolarRenderingSpecs' constructor),
-        // fontSeriesTitle amzlx, iTitleRowMaxCount amzll, iTitleBoxMinHeight amzln, the three start offsets amzma/amzmb/amzmc); the
-        // polar-only flags of 016's LegendBoxPolarRenderingSpecs are locals, and the result is handed to the chart in its
-        // LegendBoxLayoutInfo. 016's helpers under this flavour's names: GetAllPolarSeries = GetAllSeries, LegendBoxLayoutCalculator
-        // CalculateLegendBoxItemSizesForIntensityAndPersistence / CalculateLegendBoxOffsetForTitleScaleAndLabels / VisibleLabelsOnPalette
-        // / CalculateLegendBoxItemWidthForIntensityOrSurfaceSeries / CalculateNonViewXYLegendBoxLocationAndSize = LegendBoxLayoutUtils
-        // CalculateScaleBarSize / CalculateScaleBarLayout / HaveDimColorPaletteLegendBoxTextOrValues / UpdateIntensityItemWidth /
-        // UpdateMouseActivePosition (View3D.8's map), the category captions m_str*CategoryTitle = LegendBoxPolar AreaSeriesHeader /
-        // LineSeriesHeader / SectorsHeader / IntensitySeriesHeader, m_iLegendBoxIconWidth = m_iIconSizeWidth,
-        // SeriesBasePolar.IsTitleShownInLegendBox = the helper below; bShowIntensitySeriesCategory = LegendBoxLayoutInfo.HasIntensitySeries.
+        // The polar legend layout, under the name the chart calls (LanneRen.15 :202 `m_viewPolar.anazk(amxbu, amxcp)`), as in
+        // View3D.8 / ViewPie3D. The layout members: row height amzlh, row count amzlg, column width amzlj, column count
+        // amzli, position and size amvmf/amzlc/amzld/amzle, bounds amzlf, item text height amzlk, category font amzlw (the
+        // polar box's m_fontFamilyCategoryRef), series title font amzlx, title row maximum count amzll, title box minimum
+        // height amzln, the three start offsets amzma/amzmb/amzmc. The polar-only flags are locals, and the result is handed
+        // to the chart in its LegendBoxLayoutInfo. The category captions are LegendBoxPolar AreaSeriesHeader /
+        // LineSeriesHeader / SectorsHeader / IntensitySeriesHeader.
         internal LegendBoxLayoutInfo anazk(float dpiCoeff, LightningChart.TextMeasureHandler measureString)
         {
             var chart = m_owner as LightningChart;
@@ -272,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     }
                 }
 
-                // 016 ViewPolar.cs :1222: the intensity-grid category.
+                // The intensity-grid category.
                 if (m_listIntensityGridSeries != null)
                 {
                     foreach (IntensityGridSeriesPolar intensityGridSeries in m_listIntensityGridSeries ?? System.Linq.Enumerable.Empty<IntensityGridSeriesPolar>())
@@ -470,7 +463,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     {
                         iCategoryTotalHeight += lbPolarSpecs.amzlh;
                     }
-                    // 016 ViewPolar.cs :1418.
                     if (m_listIntensityGridSeries != null && m_listIntensityGridSeries.Count > 0)
                     {
                         iCategoryTotalHeight += lbPolarSpecs.amzlh;
@@ -508,8 +500,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             // and rows worked out above.
             LegendBoxLayoutUtils.UpdateMouseActivePosition(chart, lbPolar, lbPolarSpecs.amzlj, lbPolarSpecs.amzli, lbPolarSpecs.amzlh, lbPolarSpecs.amzlg, out lbPolarSpecs.amvmf, out lbPolarSpecs.amzlc, out lbPolarSpecs.amzld, out lbPolarSpecs.amzle, lbPolarSpecs.amzlf);
 
-            // The chart's polar pass reads the layout under its own names (018 LegendBoxRenderingSpecs.cs
-            // LegendBoxLayoutInfo, 016's member beside each).
+            // The chart's polar pass reads the layout under its own names (LegendBoxRenderingSpecs.cs LegendBoxLayoutInfo).
             LegendBoxLayoutInfo layout = new LegendBoxLayoutInfo(lbPolar, measureString, dpiCoeff, iTitleRowHeight);
             layout.LegendArea = lbPolarSpecs.amvmf;
             layout.ContentSize = lbPolarSpecs.amzlc;
@@ -536,8 +527,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             return layout;
         }
 
-        // 016 SeriesBasePolar.IsTitleShownInLegendBox (the round series of this flavour do not declare it): the title text, and
-        // whether the series is shown in the legend box.
+        // The title text, and whether the series is shown in the legend box.
         private static bool IsPolarTitleShownInLegendBox(ElvaRo.WPF.ChartingMVVM.Views.ViewRound.RoundItemBase series, out string titleText)
         {
             if (series.m_title != null)

@@ -46,12 +46,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                                                                              new PropertyMetadata(null,
                                                                                                   OnSeriesPolarLineChanged));
 
-        // Polar intensity grid series: the DP, property, list, construction and change callback moved from 017
-        // Views/ViewPolar/ViewPolarBase.cs (first commit; the 017 view stays out of the build). The callback's 017 collection calls
-        // are mapped as this view's OnSeriesAreaPolarChanged maps 017's AreaSeries_Change at the same steps (parent.Target =
-        // Owner.Target, ClearUpdateMappingForRemovedItems = UnHookCollectionChangedHandler, UpdateIndices =
-        // HookCollectionChangedHandler, Attach = SetSubNodeOwners, UpdateDescriptions(false) = FreeAllSeriesDrawData(false),
-        // SetUpdateBits(0, null) = InvalidateChart(0u, null)).
+        // Polar intensity grid series: the DP, property, list, construction and change callback. The callback hooks the
+        // collection as OnSeriesAreaPolarChanged does.
         public static readonly DependencyProperty IntensityGridSeriesPolarProperty =
             DependencyProperty.Register("IntensityGridSeries", typeof(IntensityGridSeriesPolarCollection), typeof(ViewPolarBase),
             new PropertyMetadata(null, GridSeries_Change));
@@ -811,7 +807,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// Test if series/item lists have changed.
         /// </summary>
         /// <returns></returns>
-        internal override bool mtzeg() // 017 ViewRoundBase :2051 (lists changed -> legend icons freed); first commit ListsHaveChanged
+        internal override bool mtzeg() // lists changed -> legend icons freed
         {
             var bChanged = base.mtzeg();
 
@@ -870,12 +866,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             return enm;
         }
 
-        internal override List<RoundItemBase> GetAllSeries() // 017 ViewRoundBase :147; first commit GetSeriesCollection
+        internal override List<RoundItemBase> GetAllSeries()
         {
             // Line series come before area series in the returned list, in the order of
             // GetSeriesCollectionPolar.
             List<RoundItemBase> allSeries = new List<RoundItemBase>();
-            // Intensity grids first, as 016 GetAllPolarSeries and 017 GetPointLineSeriesRound list them.
+            // Intensity grids first.
             if (m_listIntensityGridSeries != null)
                 allSeries.AddRange(m_listIntensityGridSeries);
             allSeries.AddRange(GetSeriesCollectionPolar());
@@ -1063,8 +1059,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             return result;
         }
 
-        // 017 ViewRoundBase's abstract muehq (the form 017 SeriesBasePolar :410 calls: distance, angle, amplitude, and the
-        // nearest index as the result, -1 when none as 017 ViewSmithBase.muehq); polar points have no Z, so it stays local.
+        // The form SeriesBasePolar :410 calls: distance, angle, amplitude, and the nearest index as the result, -1 when
+        // none; polar points have no Z, so it stays local.
         internal override int muehq(ElvaRo.RenderingDefinitions.PointFloat locationInWCS, SeriesBaseRound series,
             out double distance, out double sampleValueX, out double sampleValueY)
         {

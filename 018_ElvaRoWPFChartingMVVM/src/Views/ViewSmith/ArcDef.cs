@@ -1,6 +1,5 @@
-// ArcDef: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewSmith/ArcDef.cs (namespace made to fit); 017's
-// ChartPane grid tree names it geometry_info_smith_line_circle with its fields in declaration order (mtylc..mtylg, Center);
-// Center is the engine point, the type ChartPane's grid code (first commit: PointFloat aliased to the core's) reads it as.
+// ArcDef: ChartPane's grid tree names it geometry_info_smith_line_circle with its fields in declaration order
+// (mtylc..mtylg, Center); Center is the engine point, the type ChartPane's grid code reads it as.
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith

@@ -1,5 +1,3 @@
-// GridLineType: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewSmith/GridLineType.cs (the 016_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Views;
 

@@ -133,8 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			}
 		}
 
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewSmith/ViewSmith.cs (first commit): ViewBase's abstract FreeAxesDrawData,
-		// which 018 ViewSmith did not implement; the Smith view frees its one axis.
+		// ViewBase's abstract FreeAxesDrawData: the Smith view frees its one axis.
 		internal override void FreeAxesDrawData()
 		{
 			if (m_Axis != null)
@@ -170,7 +169,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			if (sender == m_Axis)
 			{
 				// A bounds (1024) or Z (524288) change on the axis is handled here by refreshing the zoom center,
-				// so the Z flag is cleared before it is passed on (016 ViewSmith :293-295 uses the same two values).
+				// so the Z flag is cleared before it is passed on.
 				if(((changeFlags & 1024u) != 0) || ((changeFlags & 524288u) != 0))
 				{
 					changeFlags &= ~524288u;
@@ -710,12 +709,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 			return bounds;
 		}
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewSmith/ViewSmith.cs :754 CalculateLegendBoxRenderingSpecs (first
-		// commit) under the name the 018 chart's Smith pass calls (LightningChart.10 :360 `m_viewSmith.DrawImgBuffers(amxbu, amxcp)`).
-		// The layout is worked out on 016's LegendBoxRenderingSpecsBase (this flavour's names: iRowH amzlh, iRowCount amzlg,
-		// iColumnW amzlj, iColumnCount amzli, iX/iY/iW/iH amvmf/amzlc/amzld/amzle, iBounds amzlf, iItemTextH amzlk,
-		// fontSeriesTitle amzlx, as View3D.8 anazk) and handed to the pass in its LegendBoxLayoutContext; 016's
-		// CalculateNonViewXYLegendBoxLocationAndSize is LegendBoxLayoutUtils.UpdateMouseActivePosition (View3D.8 anazk's map).
+		// The Smith legend layout, under the name the chart's Smith pass calls (LightningChart.10 :360
+		// `m_viewSmith.DrawImgBuffers(amxbu, amxcp)`). The layout members are as in View3D.8 anazk (row height amzlh, row
+		// count amzlg, column width amzlj, column count amzli, position and size amvmf/amzlc/amzld/amzle, bounds amzlf, item
+		// text height amzlk, series title font amzlx); the result is handed to the pass in its LegendBoxLayoutContext, and
+		// LegendBoxLayoutUtils.UpdateMouseActivePosition places the box.
 		internal LegendBoxLayoutContext DrawImgBuffers(float dpiCoeff, LightningChart.TextMeasureHandler measureString)
 		{
 			LightningChart chart = m_owner as LightningChart;

@@ -1,4 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/AreaSeriesCollection.cs (this flavour holds no copy; ViewXY's AreaSeries list is of this type).
+// ViewXY's AreaSeries list is of this type.
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY

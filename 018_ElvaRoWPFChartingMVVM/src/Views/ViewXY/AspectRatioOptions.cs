@@ -394,8 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             return new AspectRatioOptions();
         }
 
-        // First commit (back from AspectRatioOptions.Uncalled.cs): ViewXY's resize calls it (anady); same body as 016 AspectRatioOptions :304 UpdateAspectRatio,
-        // with the chart's client size (016 m_chart.m_iClientSizeW/H) for m_baseaccess.m_iUserWidthPix/HeightPix and IsValidRef(m_chart) for ChartAccess.EnsureBase (declared nowhere).
+        // ViewXY's resize calls this (anady), with the chart's client size.
         internal void ViewManualARToCurrentARWH()
         {
             ViewXY ownview = null;

@@ -1,4 +1,3 @@
-// AutoLabelLocator: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/AutoLabelLocator.cs (the 016_ElvaRo flavour's copy); 017's own copy (017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/ViewXY/AutoLabelLocator.cs), a rewrite on types no file declares (ItemData, RenderParams, DrawPoint), stays out.
 #region Using directives
 using System;
 using System.Collections;
@@ -1724,7 +1723,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				int[] aIndices = null;
 				// High-low series give a high and a low polyline. The low coordinates are appended
 				// after the high ones, so the result is one array with high points first.
-				// 016's PointsToCoords is 017 HighLowSeriesBase.mtzzr (same 11 parameters; engine points, converted here).
+				// HighLowSeriesBase.mtzzr gives the coordinates (engine points, converted here).
 				ElvaRo.RenderingDefinitions.PointFloat[] aCoordsLowRD;
 				aResult = (plsBase as HighLowSeriesBase).mtzzr(plsBase.m_axisX.m_dMinimum, plsBase.m_axisX.m_dMaximum, m_chart.m_iClientSizeW, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, plsBase.m_axisX.m_dMinimum, 1, out aCoordsLowRD, 0.0, out aIndices).ToChartType();
 				aCoordsLow = aCoordsLowRD.ToChartType();

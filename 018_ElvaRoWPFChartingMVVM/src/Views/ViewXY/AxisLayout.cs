@@ -562,8 +562,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       int newValue = (int)e.NewValue;
       if (sender.m_iSegmentsGap == newValue) return;
       sender.m_iSegmentsGap = newValue;
-      // Series and axis draw data are dropped (016 AxisLayout does the same), only when an owner view
-      // exists.
+      // Series and axis draw data are dropped, only when an owner view exists.
       if (null != sender.m_owner)
       {
         (sender.m_owner as ViewXY).FreeAllSeriesDrawData(false);

@@ -16,7 +16,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 	[Description("Error bar settings.")]	
 	public class ErrorBarSettings : ChartNode
 	{
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ErrorBarSettings.cs: fields this class reads and never declared.
 		internal ColorRD m_colorX = DefaultColors.ErrorBars.ToColorRD();
 		internal ColorRD m_colorY = DefaultColors.ErrorBars.ToColorRD();
 		#region Constructor

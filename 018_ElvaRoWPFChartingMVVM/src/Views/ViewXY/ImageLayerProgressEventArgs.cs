@@ -1,5 +1,3 @@
-// ImageLayerProgressEventArgs: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ImageLayerProgressEventArgs.cs (the 016_ElvaRo flavour's copy); 017 holds it only inside ViewXYCallbacks.cs beside classes that 018 holds, so that file stays out.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM.
 using System.Windows;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY

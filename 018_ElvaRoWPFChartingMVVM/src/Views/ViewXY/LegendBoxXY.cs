@@ -27,8 +27,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 		internal int m_iSegmentIndex;
 
-		// Where a dragged box sits relative to the graph (declared nowhere; written from its
-		// callers: LegendBoxLayoutCalculator stores them while the box is dragged).
+		// Where a dragged box sits relative to the graph (LegendBoxLayoutCalculator stores them while the box is dragged).
 		[NonSerialized] internal float m_fDockingPosXRel;
 		[NonSerialized] internal float m_fDockingPosYRel;
 		[NonSerialized] internal bool m_bDockingOnLeftBorder;

@@ -8,7 +8,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 	/// Layout of an XY legend box for one frame, held in LegendBoxXY.m_layoutResult: the layout
 	/// calculator fills it (position, size, rows and columns, title and scale positions, the series
 	/// and intensity layers shown), the chart's legend drawing and the MVVM docking read it.
-	/// Declared nowhere in this flavour; the members are those that its callers set and read.
 	/// </summary>
 	internal struct LegendBoxXYLayoutResult
 	{
@@ -32,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			m_rectCaptionPolygons, m_rectCaptionStock, m_rectCaptionLineCollections, m_rectCaptionPersistenceLayers;
 		/// <summary>
 		/// Category headers the chart's legend pass shows (LightningChart.20): set where the calculator measures the
-		/// category caption (016 sets specs.bShow&lt;Type&gt;Category at the same steps); each layout result starts empty.
+		/// category caption; each layout result starts empty.
 		/// </summary>
 		internal bool m_bUseFreeformPointLineSerieses { get { return !m_rectCaptionFreeformLines.IsEmpty; } }
 		internal bool m_bUsePointLineSerieses { get { return !m_rectCaptionPointLines.IsEmpty; } }
@@ -59,8 +58,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 		/// <summary>
 		/// A fresh layout for the box (the calculator builds one for every box, hidden or not, and sets the sizes and
-		/// positions itself): the fonts and the item margin from the legend box, as 016's LegendBoxXYRenderingSpecs /
-		/// LegendBoxRenderingSpecsBase constructor takes them (016 LegendBoxLayoutCalculator :303; iBounds = border + 5).
+		/// positions itself): the fonts and the item margin from the legend box (bounds = border + 5).
 		/// </summary>
 		internal LegendBoxXYLayoutResult(LegendBoxXY legendBox, LightningChart.TextMeasureHandler measureText, float scaleFactor)
 			: this()

@@ -1,7 +1,6 @@
-// Written from the one caller (018 LineSeriesCursor, first commit: `using ec = ElvaRo.ErrorCheck.ErrorChecking;` and
-// `using gi = ElvaRo.Debugging;`), declared in no part. At the same statements 016's LineSeriesCursor tests
-// `m_owner != null` and throws the plain text "ViewXY.XAxes.Error.SetCursorAxisIndex": OwnerIsDefined answers the
-// same test (its flag is false at every call), Lit hands its text back unchanged.
+// Helpers for LineSeriesCursor (`using ec = ElvaRo.ErrorCheck.ErrorChecking;` and `using gi = ElvaRo.Debugging;`).
+// The cursor tests `m_owner != null` and throws the plain text "ViewXY.XAxes.Error.SetCursorAxisIndex":
+// OwnerIsDefined answers that test (its flag is false at every call), Lit hands its text back unchanged.
 namespace ElvaRo.ErrorCheck
 {
 	internal static class ErrorChecking

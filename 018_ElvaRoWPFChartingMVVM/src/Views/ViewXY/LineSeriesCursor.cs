@@ -17,7 +17,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
     [DescriptionAttribute("Line series cursor allows tracking and evaluating line series values.")]
     public class LineSeriesCursor : DraggableObject, IDisposable
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/LineSeriesCursor.cs: fields this class reads and never declared.
         internal bool m_bPositionSetByDrag;
         internal List<RectangleRD> m_listTrackPointRectangles = new List<RectangleRD>();
         internal ElvaRo.RenderingEngine.DrawData m_dd;
@@ -44,7 +43,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal int m_iLastMouseX;
 
         [NonSerialized]
-        internal IDisposable m_tooltip; // Tooltip in the first commit (declared nowhere); only disposed and cleared here, never set
+        internal IDisposable m_tooltip; // only disposed and cleared here, never set
 
         /// <summary>
         /// This mirrors ValueAtXAxis, is written by DMXValue, and is compared against new values to
@@ -417,9 +416,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             return isOver;
         }
 
-        // The drag step that DraggableObject calls while the cursor is dragged, as in 016's LineSeriesCursor:
-        // the pointer's X on the cursor's X axis becomes ValueAtXAxis. The first-commit ProcessMouseEvents
-        // (an override of a method no part declares, called by nothing) is kept in LineSeriesCursor.Uncalled.cs.
+        // The drag step that DraggableObject calls while the cursor is dragged: the pointer's X on the cursor's X axis
+        // becomes ValueAtXAxis.
         protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
         {
             if ((m_owner == null) || (m_chart.m_viewXY == null) || (!m_bUserInteraction) || (!m_bVisible))
@@ -455,9 +453,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         }
 
 
-        // Back from LineSeriesCursor.Uncalled.cs (first commit, its place before ToString): the chart's D3D cursor pass called it
-        // SetGpuDrawOperation (LightningChart.22; = 016 AddToEventList, same statements). Tasking.UITask (declared nowhere) is the
-        // chart's after-draw queue entry DelegateListEntry (listeners + argument array), the queue m_qDelegateEventsAfterDraw holds.
+        // The chart's D3D cursor pass calls this as SetGpuDrawOperation (LightningChart.22). The UI task is the chart's
+        // after-draw queue entry DelegateListEntry (listeners + argument array), the queue m_qDelegateEventsAfterDraw holds.
         /// <summary>
         /// Instead of calling listeners now, this queues one UI task that carries the delegate list
         /// as it is at this moment. Delegates are immutable, so handlers added later are not

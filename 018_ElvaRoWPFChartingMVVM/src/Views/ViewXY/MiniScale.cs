@@ -954,9 +954,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
         internal MiniScaleTitle m_labelY;
 
-        // Joined from 016 MiniScale.cs:960-967: the per-frame state that the chart's mini scale passes
-        // write and read (LanneRen.19, LightningChart.30): goal and rounded value ranges, their number
-        // formats, the top-left position in axis values (NaN until placed). No 017/018 piece declared it.
+        // The per-frame state that the chart's mini scale passes write and read (LanneRen.19, LightningChart.30): goal and
+        // rounded value ranges, their number formats, the top-left position in axis values (NaN until placed).
         [NonSerialized] internal double m_dXGoalValueRange, m_dYGoalValueRange;
         [NonSerialized] internal double m_dValueRangeX, m_dValueRangeY;
         [NonSerialized] internal string m_strXValueFormat = "", m_strYValueFormat = "";

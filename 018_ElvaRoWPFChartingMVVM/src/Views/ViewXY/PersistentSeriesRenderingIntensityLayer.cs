@@ -22,7 +22,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 	[Serializable]
 	public class PersistentSeriesRenderingIntensityLayer : PersistentSeriesRenderingLayerBase
 	{
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/PersistentSeriesRenderingIntensityLayer.cs: fields this class reads and never declared.
 		internal bool m_bAllowViewUpdateOnClear = true;
 		internal int m_renderTargetTextureCombined = -1;
 		internal int m_renderTargetTextureSeriesLines = -1;

@@ -1,6 +1,5 @@
-// ViewXY's series-axis check, which the chart calls under the scrambled names anapy/anapz and no piece of
-// this flavour's ViewXY declares: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.11.cs
-// (AxisCheckAndUpdateHelper, CheckAndUpdateSeriesXAxis/YAxis() and (series), in the same order), namespace adapted.
+// ViewXY's series-axis check, which the chart calls under the scrambled names anapy/anapz
+// (AxisCheckAndUpdateHelper, CheckAndUpdateSeriesXAxis/YAxis() and (series)).
 using System.Collections.Generic;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;

@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             for (int i = 0; i < digitalSeriesCount; i++)
                 list.Add(m_listDigitalLineSeries[i]);
 
-            // Image layers last, as 017 ViewXY.cs :247's series iterator and 016 ViewXY.2 :169 list them.
+            // Image layers last.
             int imageLayerCount = m_listImageLayers != null ? m_listImageLayers.Count : 0;
             for (int i = 0; i < imageLayerCount; i++)
                 list.Add(m_listImageLayers[i]);

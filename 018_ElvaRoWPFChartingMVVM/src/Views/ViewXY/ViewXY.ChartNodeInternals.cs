@@ -723,12 +723,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 		}
 
-		// GetMinMaxValuesForAllAxes (CalculateZoomRectangle's aspect-ratio step; declared nowhere): joined from
-		// 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.8.cs (first commit) CalculateZoomRectValuesForAspectRatio, which
-		// 016 CalculateZoomingInformation calls at the same step with the same eleven arguments. 016 names mapped: the zooming
-		// info's ZoomStart/ZoomCurrent = analn.anaru/anarv (set from the press and current points in CalculateZoomRectangle), the X
-		// axis' ValueToCoordNonDPI(v, false, null) = 017 AxisX mtyav(v, false), CoordToValueNonDPI = CoordToValue(.., useDIP false);
-		// 016's discarded GetMarginsRectNonDPI() call (a getter) is left out.
+		// GetMinMaxValuesForAllAxes: getAxisMinMaxValues' aspect-ratio step. The zooming info's ZoomStart/ZoomCurrent are
+		// analn.anaru/anarv (set from the press and current points in getAxisMinMaxValues).
 		private void GetMinMaxValuesForAllAxes(int minX, int minY, int maxX, int maxY, out double dYMin, out double dYMax, out double dXMin, out double dXMax, bool zoomOut, out AxisX xAxis, out AxisY yAxis)
 		{
 			xAxis = m_listXAxes != null ? m_listXAxes[m_zoomPanOptions.m_aspectRatio.m_iXAxisIndex] : null;
@@ -988,9 +984,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			yAxis.CoordToValue(maxY, out dYMax, false);
 		}
 
-		// anapj (the Resize override's last step): joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.9.cs
-		// (first commit) FreeStaticXGridDrawData, the member before FreeAxisDrawData (= anapk) in 018's declaration order;
-		// 016 ViewXY.11 Resize ends with the same call; the Triggering grid fields are joined from 016's.
+		// anapj: the Resize override's last step; frees the static X grid draw data.
 		internal void anapj()
 		{
 			if (m_listXAxes == null)
@@ -1005,13 +999,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 		}
 
-		// 016 ViewXY.7's SetAxisMinMaxAfterSuccessfullZoom / SetAxisMinMaxFromZoom / SetAxisMinMaxAfterSuccessfullPan (both forms) /
-		// SetAxisMinMaxFromPan and 016 ViewXY.8's InitializeBeforeZoomValuesOnAxes are the first-commit ApplyZoomedRanges /
-		// ApplyZoomedRange (ViewXY.6), the three RestoreDefaultRanges and ClearAxisSelections (Views/ViewXY.cs); 016's
-		// HandleAfterZoomChartUpdate is the first-commit UnlockChartIfLockedByThisView. 016 ViewXY.9's FreeAllBarSeriesDrawData /
-		// FreeAnnotationsDrawData / FreeSeriesDrawDataOfAxisY / FreeSeriesDrawDataOfAxisX are ViewXY.8's FreeBarSeriesDrawData /
-		// FreeAnnotationDrawData / FreeAxisDrawData(AxisY) / FreeAxisDrawData(AxisX, bool); 016 AdjustMouseCoordinatesInsideGraph and
-		// ZoomNoRefresh are ViewXY.4's SetupDrawAreaRestrictions and ViewXY.6's ZoomByMouse (joins of these dropped).
+		// The zoom and pan range steps are ApplyZoomedRanges / ApplyZoomedRange (ViewXY.6), the three RestoreDefaultRanges
+		// and ClearAxisSelections (Views/ViewXY.cs); UnlockChartIfLockedByThisView ends a zoom. The draw data frees are
+		// ViewXY.8's FreeBarSeriesDrawData / FreeAnnotationDrawData / FreeAxisDrawData(AxisY) / FreeAxisDrawData(AxisX, bool);
+		// ViewXY.4's SetupDrawAreaRestrictions keeps the mouse inside the graph and ViewXY.6's ZoomByMouse zooms.
 
 		/// <summary>
 		/// Cancels the ongoing rectangle zooming.
@@ -1028,9 +1019,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				ChildPropertyChanged(this, this, 0, "");
 			}
 		}
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.12.cs (first commit) DisposeDataCursorItemsDD under the
-		// callers' name (ViewXY.8 FreeDrawData and Dispose call it where 016 ViewXY.9 :590 / ViewXY.10 :129 call DisposeDataCursorItemsDD);
-		// 016 DataCursor.DisposeDataCursorItems is this flavour's DataCursor.UpdateTrackingState(bool) (same slot, DataCursor3D/Smith override it).
+		// Disposes the data cursor items' draw data under the callers' name (ViewXY.8 FreeDrawData and Dispose);
+		// DataCursor.UpdateTrackingState(bool) releases them (DataCursor3D/Smith override it).
 		private void FreeAndClearPersistentSeriesRenderingModificationLayers(bool disposing)
 		{
 			if (m_dataCursor != null)
@@ -1039,7 +1029,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 		}
 		#endregion
-		// Back from ViewXY.9.Uncalled.cs (first commit): called by ViewXY.Initialize as ResizeInnerBorders (= 016 ViewXY.11 :519 CreateDrawItemLists, which 016 ViewXY :336 Initialize calls at the same step); analq/analp = m_listMousedXAxisTitles/m_listMousedYAxisTitles (016's same statements, same order).
+		// ViewXY.Initialize calls this as ResizeInnerBorders; analq/analp are m_listMousedXAxisTitles/m_listMousedYAxisTitles.
 		/// <summary>
 		/// Each buffer list is disposed before it is replaced, so old items are not left
 		/// undisposed.

@@ -5,7 +5,7 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.DataCursor;
 using ElvaRo.WPF.ChartingMVVM.Maps;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
-using System.ComponentModel; // for the image-layer properties moved from 017 ViewXY.14
+using System.ComponentModel; // for the image-layer properties
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 {
@@ -22,8 +22,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         #endregion
 
         #region Class Luxvr
-        // Added: the zoom-rectangle state field and its operation enum, used by ViewXY.cs/.3/.4/.6/.10 and
-        // ViewXY.MouseEvents but declared in no file (016's ZoomingInfo/ZoomState: Idle, ZoomingIn, ZoomingOut).
+        // The zoom-rectangle state field and its operation enum, used by ViewXY.cs/.3/.4/.6/.10 and ViewXY.MouseEvents
+        // (states: Idle, ZoomingIn, ZoomingOut).
         internal luxvr analn = new luxvr();
         internal enum luxvq { amwmd, anarq, anarr }
         internal class luxvr
@@ -556,8 +556,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 typeof(ViewXY),
                 new PropertyMetadata(null, new PropertyChangedCallback(anarf)));
         #endregion
-        // XY image layers: moved from 017 Views/ViewXY/ViewXY.14.cs (first commit; the 017 view stays out of the build), 017's
-        // DP helper ChartNode.mtucz = ChartNode.RegisterDependencyProperty (same five arguments).
+        // XY image layers; ChartNode.RegisterDependencyProperty registers the property.
         /// <summary>
         /// ViewXY ImageLayers.
         /// </summary>

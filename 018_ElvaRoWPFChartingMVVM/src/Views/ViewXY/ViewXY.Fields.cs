@@ -1,6 +1,5 @@
-// ViewXY fields that the chart and the view set and read and no piece of ViewXY declares (018 calls
-// them by the scrambled names analv/analx/analy and by m_graphSegmentInfo/m_graphArea). Named as
-// 016's copy of the same class names them.
+// ViewXY fields that the chart and the view set and read (also called by the scrambled names analv/analx/analy
+// and by m_graphSegmentInfo/m_graphArea).
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 {
     public partial class ViewXY

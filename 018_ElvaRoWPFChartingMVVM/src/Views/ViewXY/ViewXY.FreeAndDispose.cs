@@ -413,10 +413,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_chart.m_bMapDataDirty = true;
             }
         }
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.9.cs :530 FreeDrawData(FreeDrawDataReason) (first commit):
-        // the chart's device-free pass (018 LightningChart.4 :41) calls it where 016 LanneRen.4 :304 does. 016's layer fields
-        // m_backBufferSurface / m_texture are this flavour's m_iOffscreenTextureRow / m_iOffscreenTexture (018 LanneRen.24 :862 and
-        // PersistentSeriesRenderingLayerBase.RenderSeries_Internal hold them at 016's same statements).
+        // The chart's device-free pass (LightningChart.4 :41) calls this. The layer's offscreen texture fields are
+        // m_iOffscreenTextureRow / m_iOffscreenTexture (LanneRen.24 :862 and
+        // PersistentSeriesRenderingLayerBase.RenderSeries_Internal hold them).
         internal void FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason)
         {
             m_freeDrawDataReason = reason;
@@ -776,7 +775,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     m_listStockStickSeries.DisposeAllAndClear();
                 }
-                // Moved from 017 ViewXY.9 Dispose (first commit); jjkrh.mttjq<T>(list) = the list's DisposeAllAndClear, as the lines above.
+                // The lists' DisposeAllAndClear, as the lines above.
                 if (this.m_listImageLayers != null)
                 {
                     m_listImageLayers.DisposeAllAndClear();

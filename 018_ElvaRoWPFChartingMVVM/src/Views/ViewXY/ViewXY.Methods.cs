@@ -708,10 +708,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
         }
 
-        // Moved from 017 Views/ViewXY/ViewXY.13.cs (first commit): the ImageLayers and ApplyZIndex callbacks. 017's
-        // ChartNode.mtudd (= 016 ChartNode.HandleCollectionChange, declared in no built part) is written out as this view's
-        // other collection callbacks do it (anarg below: set the list, unhook the old, hook the new and own its items,
-        // invalidate); mtvhe = InvalidateChart (View3D.9 :206 the same).
+        // The ImageLayers and ApplyZIndex callbacks, written as this view's other collection callbacks (anarg below: set the
+        // list, unhook the old, hook the new and own its items, invalidate).
         internal static void mtydj(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ViewXY ch = (ViewXY)d;

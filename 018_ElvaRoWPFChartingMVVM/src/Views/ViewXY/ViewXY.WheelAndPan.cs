@@ -465,9 +465,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
         }
-        // Back from ViewXY.5.Uncalled.cs (first commit): the map hover test the views call as anaoe (its scrambled name: the
-        // private member right before PanByTouch = anaof); = 016 ViewXY.6 GetItemUnderMouse. anamh/anami = m_aaDrawMapAreas/m_aMapLines,
-        // Map.m_mouseOverMapItem = m_mouseOverItem, Line.m_ddDrawData = m_drawData (the names the rest of the flavour reads).
+        // The map hover test the views call as anaoe. anamh/anami are the map areas and map lines.
         /// <summary>
         /// Calls MouseMove on map items if mouse is over them.
         /// </summary>

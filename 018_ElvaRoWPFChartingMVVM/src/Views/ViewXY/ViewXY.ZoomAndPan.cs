@@ -12,12 +12,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
     {
         #region Zooming and Panning
         #region Pan
-        // Back from ViewXY.6.Uncalled.cs (first commit, the first member of this file): ViewXY.5 Pan/PanByTouch and ViewXY_Events_5
-        // called it as anaoh (= 016 ViewXYPrivate.Pan DoPan, same steps; the session had joined that copy as anaoh in ViewXY.9, now
-        // dropped). Names declared nowhere -> the members the session copy reads at the same statements: the chart lock amxbh =
-        // m_renderingStateLock, aneyg = m_bDontUpdateOnPan, angpp = PanLinear, anflp = m_iLastValidDiff, the chart's amxay =
-        // m_d2UserInteractiveDeviceDownEventCoord, AutoLabelLocator.anaei = FullRecalculatePositions; the Y axis' 3-argument
-        // ValueToCoord/CoordToValue (declared with other parameters) = ValueToCoordInternal/CoordToValueInternal (016's same calls).
+        // ViewXY.5 Pan/PanByTouch and ViewXY_Events_5 call this as anaoh. The chart lock amxbh is m_renderingStateLock.
         /// <summary>
         /// Pan the view.
         /// </summary>
@@ -357,9 +352,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         }
         #endregion
         #region Zoom
-        // Back from ViewXY.6.Uncalled.cs (first commit, its place at the head of the Zoom region): ViewXY.3's rectangle-zoom release
-        // called it as HandleDeviceButtonUpActionZoom (= 016 ViewXYPrivate.Pan ZoomNoRefresh, same steps; the session had joined that
-        // copy under the call name, now dropped). The chart's lock amxbh is m_renderingStateLock (the lock every other counter step takes).
+        // ViewXY.3's rectangle-zoom release calls this as HandleDeviceButtonUpActionZoom. The chart's lock amxbh is
+        // m_renderingStateLock (the lock every other counter step takes).
         internal void ZoomByMouse(int startX, int startY, int stopX, int stopY, bool clippedLeft, bool clippedRight, bool clippedTop, bool clippedBottom) {
 			// Same counter pairing as in panning; ZoomRectangle runs inside it.
 			lock(this.m_chart.m_renderingStateLock) {

@@ -970,11 +970,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
         }
 
-        // Back from ViewXY.4.Uncalled.cs (first commit, its place after SetupDrawAreaRestrictions): ViewXY_Events_5 called it as
-        // HandleDeviceMoveActionForBand (= 016 ViewXY.5 :934 HandleBandResize, same steps; the session had joined that copy under the
-        // call name, now dropped). Names declared nowhere -> 016's same statements: m_userInteraction.m_UserInteractedObject =
-        // m_mousedObject.Item, m_eInteractionState = m_interactionState, bBandSelected = m_bMouseOverResizeEdge,
-        // m_UserInteractiveObjectForChartDrag = m_prevMousedObject, m_eSelectionState = m_enumPrevState.
+        // ViewXY_Events_5 calls this as HandleDeviceMoveActionForBand.
         /// <summary>
         /// Sets series to idle and makes the given band the user interacted object.
         /// </summary>
@@ -1024,15 +1020,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     seriesToBeSelected.m_enumPrevState = SelectedStateForSeries;
             }
         }
-        // Back from ViewXY.4.Uncalled.cs (first commit, its place after SetUserInteractiveSeriesToIdle): ViewXY_Events_5 called it as
-        // HandleDeviceMoveActionForAxisScroll (= 016 ViewXY.6 CheckMouseMoveYAxis, same steps; the session had joined that copy under
-        // the call name, now dropped). Names declared nowhere -> the names the built first-commit X twin HandleXAxesMouseInteraction
-        // (ViewXY.5) uses at the same statements (= 016's): m_UserInteractiveObjectForChartDrag = m_prevMousedObject,
-        // m_eInteractionState = m_interactionState, m_userInteraction.m_UserInteractedObject = m_mousedObject.Item, the axis'
-        // ProcessAxisUserInteraction(.., AxisInteractionContext.Default, ..) = InteractiveDeviceStateChanged(.., PositionOverStatus.Unknown, ..),
-        // m_ePositionInViewXY == AxisPosition.Left = m_eOverlapState == OverlapState.RectLine, m_destinationAxis = m_axisY,
-        // m_eMap != FormXYMap.No = m_enumMouseActionState != AxisAction.None, Map.bMapWillRender = m_bRefreshDrawData,
-        // pnlGraphics.LocationOnUIComponent/IsPositionOver/Cursor = the chart's m_d2UserInteractiveDeviceEventCoord/IsPositionOver/Cursor.
+        // ViewXY_Events_5 calls this as HandleDeviceMoveActionForAxisScroll; it is the Y twin of HandleXAxesMouseInteraction
+        // (ViewXY.5).
         private bool ProcessAxesUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType mouseInteraction, bool setInteractiveObject)
         {
             // Without a graphics panel no axis can be hit-tested, so the event is reported as not

@@ -64,9 +64,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
         //for preprocessing: these can be calculated in any order, and not in order of lists
         [NonSerialized] internal IList<SeriesBaseXY> m_listVisibleSeriesSorted;
-        // 016 ViewXY.cs:156 m_listAllSeries under the name Dispose (ViewXY.8) clears; declared in no 017/018 piece.
+        // The list of all series, which Dispose (ViewXY.8) clears.
         [NonSerialized] internal IList<SeriesBaseXY> m_renderDataCache;
-        // 016 ViewXY.cs:159/:162, the next two fields after m_listAllSeries (018 scrambles anamc/anamd); read and written only by the chart; declared in no 017/018 piece.
+        // Read and written only by the chart.
         [NonSerialized] internal int m_iLastYAxisCount, m_iLastXAxisCount;
         [NonSerialized]
         internal int m_iListVisibleSeriesSortedCount, m_iListVisibleSeriesSortedCountFirstAxisY;
@@ -150,7 +150,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal BandCollection m_listBands;
         internal BarSeriesCollection m_listBarSeries;
         internal PolygonSeriesCollection m_listPolygonSeries;
-        // Declared in no 017/018 file (017 ViewXY reads both); m_listImageLayers as 016 ViewXY.cs :125.
         internal ImageLayerCollection m_listImageLayers;
         internal bool m_bApplyZIndex;
         internal LineSeriesCursorCollection m_listCursors;

@@ -870,7 +870,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     FireBeforePanning();
                     // A cancel from a before-panning handler skips setting the axis ranges from the
-                    // pan and the Panned event (016 ViewXY.4 :858-864).
+                    // pan and the Panned event.
                     if (!m_bCancelPanning)
                     {
                         RestoreDefaultRanges();

@@ -14,7 +14,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
     Description("Y-axis segment.")]
     public class YAxisSegment : ChartNode
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/YAxisSegment.cs: fields this class reads and never declared.
         internal int m_iPixelHeight = 0;
         internal int m_iTop = 0;
 
