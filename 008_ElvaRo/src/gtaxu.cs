@@ -1,6 +1,5 @@
-// gtaxu: joined from 016_ElvaRo/src/WPF/BindableCharting/MultiList.cs (MultiList: several lists walked as one), under the name the
-// chart's cursor pass calls (LanneRen.37: new gtaxu(list), bwlsj(list) = Add, foreach); 008 and 011 hold none. Only the members
-// that pass calls; 016's MultiListEnumerator is this flavour's first-commit ListArrayEnumerator.
+// gtaxu: MultiList (several lists walked as one), under the name the chart's cursor pass calls (LanneRen.37: new gtaxu(list),
+// bwlsj(list) = Add, foreach). Only the members that pass calls; its enumerator is ListArrayEnumerator.
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
-// gtayc: a legend box text entry, declared in no part. Written from its callers in the chart's
-// legend drawing (LanneRen.13, .14, .15, LightningChart.9): the text, its rectangle (filled in
-// through a ref once the text is laid out; Empty until then), and whether the entry is a group
+// gtayc: a legend box text entry, used by the chart's legend drawing (LanneRen.13, .14, .15, LightningChart.9): the text, its
+// rectangle (filled in through a ref once the text is laid out; Empty until then), and whether the entry is a group
 // title rather than an item's name.
 using ElvaRo.RenderingDefinitions;
 

@@ -1,6 +1,5 @@
-// tastd: joined from 018_ElvaRoWPFChartingMVVM/src/tastd.cs (the MVVM flavour's copy); 008 holds none.
-// Stand-in for the hidden-string lookup tastd that the 018 files call: it decodes nothing and
-// returns a token made from the id, unique per id.
+// Stand-in for the hidden-string lookup tastd: it decodes nothing and returns a token made from the
+// id, unique per id.
 
 /// <summary>
 /// Lookup of the hidden strings by id.

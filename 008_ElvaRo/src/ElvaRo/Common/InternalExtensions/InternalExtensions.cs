@@ -1,6 +1,5 @@
-// Joined from 015_ElvaRo/src/ElvaRo/Common/InternalExtensions/InternalExtensions.cs (this flavour holds no copy), adapted to ElvaRo.WinForms.Charting:
-// its aliases point at this flavour's types, and the members that do not fit this flavour are left out (also the uncalled ones on WPF
-// Thickness/MouseButton/Color, which Mono's runtime cannot load).
+// Internal extensions: the aliases point at ElvaRo.WinForms.Charting's types; members on WPF Thickness/MouseButton/Color are left out
+// (Mono's runtime cannot load them).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -416,14 +415,14 @@ namespace ElvaRo.Common.InternalExtensions
             return cpt;
         }
 
-        // Joined from 016 Extensions/InternalExtensions.cs: the squared distance that Closest and the Smith axis compare.
+        // The squared distance that Closest and the Smith axis compare.
         static internal double DistanceCbSquareTo(this RDPoint a, RDPoint b)
         {
             double dx = (double)a.X - b.X, dy = (double)a.Y - b.Y;
             return dx * dx + dy * dy;
         }
 
-        // Joined from 016 Extensions/InternalExtensions.cs: the squared length of a point (the polar and Smith passes test a unit-circle point against 1).
+        // The squared length of a point (the polar and Smith passes test a unit-circle point against 1).
         static internal double SqSum(this RDPoint a)
         {
             return (double)a.X * a.X + (double)a.Y * a.Y;

@@ -1,5 +1,5 @@
-// DrawDataGdi, DrawDataMultiSeriesGdi, DrawDataFloatArrayOnePixelColumnGdi: joined from 015_ElvaRo/src/ElvaRo/RenderingEngines/Gdi/DrawData.cs
-// (the 015 flavour's copy); 008's GDI device (gtawf) draws them, ElvaRo.Core does not hold them.
+// DrawDataGdi, DrawDataMultiSeriesGdi, DrawDataFloatArrayOnePixelColumnGdi: the GDI device (gtawf) draws them; ElvaRo.Core does
+// not hold them.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,4 +1,3 @@
-// AlignmentVertical: joined from 018_ElvaRoWPFChartingMVVM/src/AlignmentVertical.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting

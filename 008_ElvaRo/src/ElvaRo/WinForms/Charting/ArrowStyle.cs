@@ -1,4 +1,4 @@
-// ArrowStyle: joined from 018_ElvaRoWPFChartingMVVM/src/ArrowStyle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+// ArrowStyle: the WinForms chart's public members take this type; the core's one is internal.
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting

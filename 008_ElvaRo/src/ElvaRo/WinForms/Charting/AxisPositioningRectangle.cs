@@ -1,4 +1,3 @@
-// Written from its callers (LanneRen.35.cs): declared nowhere in any part; only what they use.
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting

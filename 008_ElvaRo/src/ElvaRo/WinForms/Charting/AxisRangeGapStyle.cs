@@ -1,4 +1,3 @@
-// AxisRangeGapStyle: joined from 018_ElvaRoWPFChartingMVVM/src/AxisRangeGapStyle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting
@@ -28,7 +27,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		[DescriptionAttribute("Draw diagonal line up: /")]
 		DiagonalLineUp,
-		/// <summary>Alias of None ("Empty space."; LanneRen.41's style test, where 016 LanneRen.21:134 tests None).</summary>
+		/// <summary>Alias of None ("Empty space."; LanneRen.41's style test).</summary>
 		Empty = None,
 	}
 }

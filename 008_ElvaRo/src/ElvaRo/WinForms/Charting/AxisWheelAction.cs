@@ -1,4 +1,3 @@
-// AxisWheelAction: joined from 018_ElvaRoWPFChartingMVVM/src/AxisWheelAction.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting
@@ -29,7 +28,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Pan all axis in same direction (X or Y).
 		/// </summary>
 		PanAll,
-		// Alias of None: View3D.5 (first commit) tests NoAction.
+		// Alias of None: View3D.5 tests NoAction.
 		NoAction = None,
 	}
 }

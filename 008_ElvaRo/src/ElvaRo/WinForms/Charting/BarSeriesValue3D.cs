@@ -1,4 +1,3 @@
-// BarSeriesValue3D: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/VisualObjects.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -68,7 +67,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		[NonSerialized, Description("Series this value belongs to.")]
 		internal ElvaRo.WinForms.Charting.Series3D.BarSeries3D m_series;
-		// The chart's bar layout (LanneRen.13) writes these three as 016 BarSeriesValue3D declares them (016 LightningChart.17:373-463).
+		// The chart's bar layout (LanneRen.13) writes these three.
 		[NonSerialized]
 		internal double m_dDrawCumulativeGroupWidth;
 		[NonSerialized]

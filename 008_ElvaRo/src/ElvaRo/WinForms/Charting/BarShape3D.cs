@@ -1,4 +1,4 @@
-// BarShape3D: joined from 018_ElvaRoWPFChartingMVVM/src/BarShape3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+// BarShape3D: the WinForms chart's public members take this type; the core's one is internal.
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting

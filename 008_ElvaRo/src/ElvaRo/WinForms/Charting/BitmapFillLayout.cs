@@ -1,4 +1,4 @@
-// BitmapFillLayout: joined from 018_ElvaRoWPFChartingMVVM/src/BitmapFillLayout.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+// BitmapFillLayout: the WinForms chart's public members take this type; the core's one is internal.
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting

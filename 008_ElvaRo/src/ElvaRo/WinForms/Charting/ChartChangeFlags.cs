@@ -1,6 +1,6 @@
-// ChartChangeFlags: declared in no part; written from its callers (GridOptions, HighlightingItemBase, HorizontalScrollBar pass it to
-// ExecPropertyChanged). Values from 016's same setters: GridOptionsSmith CustomGridLines/LabelsVisible pass 0, HighlightingItemBase's
-// highlight change 32u, HorizontalScrollBar's alignment (and ScrollBarBase's visibility/value) 512u; a plain redraw is 0.
+// ChartChangeFlags: GridOptions, HighlightingItemBase and HorizontalScrollBar pass it to ExecPropertyChanged. GridOptionsSmith
+// CustomGridLines/LabelsVisible pass 0, HighlightingItemBase's highlight change 32u, HorizontalScrollBar's alignment (and
+// ScrollBarBase's visibility/value) 512u; a plain redraw is 0.
 using System;
 
 namespace ElvaRo.WinForms.Charting

@@ -38,7 +38,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-        // from 016 ChartException.cs: the three-argument form (the throw sites that pass no details flag), without the chart and system details.
+        // The three-argument form (the throw sites that pass no details flag), without the chart and system details.
 		internal ChartException(object src, MessageType messageType, string message) : this(src, messageType, message, false)
 		{
 		}

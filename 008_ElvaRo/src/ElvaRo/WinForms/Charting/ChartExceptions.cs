@@ -606,7 +606,7 @@ namespace ElvaRo.WinForms.Charting
         this.licenseStatus = chart.LicenseStatus;
         #endregion
         #region NagText
-        this.m_nagText = chart.GetLicenceNagTexts(); // 016 ErrorHandlingClasses:378, same statement
+        this.m_nagText = chart.GetLicenceNagTexts();
         #endregion
         #region try to get render device
         try

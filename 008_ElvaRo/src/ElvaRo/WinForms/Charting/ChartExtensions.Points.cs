@@ -1,5 +1,5 @@
-// Piece of ChartExtensions: its point, rectangle-corner and vector conversions, moved here verbatim from
-// ChartExtensions.cs so that MathRoutines (which calls them) builds without the chart's series and view types.
+// ChartExtensions' point, rectangle-corner and vector conversions, kept in their own file so that MathRoutines (which calls them)
+// builds without the chart's series and view types.
 using System;
 
 using ElvaRo.RenderingDefinitions;
@@ -24,7 +24,7 @@ namespace ElvaRo.WinForms.Charting
             return corners;
             }
 
-        // Joined from 016 InternalExtensions.EqualPosition(RDPoint, RDPoint) (called by PolygonSeries' intersection pass).
+        // EqualPosition(RDPoint, RDPoint) (called by PolygonSeries' intersection pass).
         static internal bool EqualPosition(this RenderingDefinitions.PointFloat a, RenderingDefinitions.PointFloat b)
             {
             return a.X == b.X && a.Y == b.Y;
@@ -39,9 +39,8 @@ namespace ElvaRo.WinForms.Charting
             return ((other.X - point.X) * (other.X - point.X)) + ((other.Y - point.Y) * (other.Y - point.Y));
             }
 
-        // Joined from 016 InternalExtensions (Length/DistanceTo/AngleToPoint on the engine point, which the
-        // Smith and polar code holds); the bodies are 016 PointTypes.cs PointFloat's, since 008's WinForms
-        // PointFloat has no DistanceTo/AngleToPoint to delegate to.
+        // Length/DistanceTo/AngleToPoint on the engine point, which the Smith and polar code holds; the
+        // WinForms PointFloat has no DistanceTo/AngleToPoint to delegate to.
         internal static float Length(this RenderingDefinitions.PointFloat p)
             {
             return (float)Math.Sqrt((double)p.X * p.X + (double)p.Y * p.Y);
@@ -100,8 +99,8 @@ namespace ElvaRo.WinForms.Charting
             return new Vector3(point.X, point.Y, point.Z);
             }
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Extensions/InternalExtensions.cs:464 (MathRoutines calls it; the other engine-point
-        // helpers it calls are ChartExtensions' own SquaredDistance/ToCorners/NormalizedCopy/Vector3ToPoint3DRD).
+        // MathRoutines calls it; the other engine-point helpers it calls are ChartExtensions' own
+        // SquaredDistance/ToCorners/NormalizedCopy/Vector3ToPoint3DRD.
         static internal void Rotate(this ref ElvaRo.RenderingDefinitions.PointFloat p, float sin, float cos)
             {
             float x = p.X, y = p.Y;
@@ -109,7 +108,7 @@ namespace ElvaRo.WinForms.Charting
             p.Y = x * sin + y * cos;
             }
 
-        // Written from its callers (SmithGridLine, AxisSmith, views: ChartExtensions.RadToDeg/DegToRad and x.RadToDeg()).
+        // Used by SmithGridLine, AxisSmith and the views (ChartExtensions.RadToDeg/DegToRad and x.RadToDeg()).
         internal static double RadToDeg(this double radians)
             {
             return radians * 180.0 / Math.PI;

@@ -29,9 +29,9 @@ namespace ElvaRo.WinForms.Charting
             return color;
             }
 
-        // Written from its callers (CaptureToByteArray, GetLastOutputStreamFormat): the engines' capture format at the
-        // chart's public boundary. Both engines hand 32-bit rows in B,G,R,A byte order (Direct3D 9 A8R8G8B8, Direct3D 11
-        // BGRA), which is System.Drawing's Format32bppArgb; None is Undefined.
+        // The engines' capture format at the chart's public boundary (used by CaptureToByteArray,
+        // GetLastOutputStreamFormat). Both engines hand 32-bit rows in B,G,R,A byte order (Direct3D 9 A8R8G8B8, Direct3D
+        // 11 BGRA), which is System.Drawing's Format32bppArgb; None is Undefined.
         internal static System.Drawing.Imaging.PixelFormat ToImagingPixelFormat(this ElvaRo.WPF.BindableCharting.PixelFormat format)
             {
             return format == ElvaRo.WPF.BindableCharting.PixelFormat.None ? System.Drawing.Imaging.PixelFormat.Undefined : System.Drawing.Imaging.PixelFormat.Format32bppArgb;
@@ -797,9 +797,8 @@ namespace ElvaRo.WinForms.Charting
 
         internal static bool IsCompatibleDevice(this RendererDeviceType deviceType, RendererDeviceType other)
             {
-            // Joined from 016 InternalExtensions.cs IsIncluded (same signature and use: LanneRen.9 InitializeRenderingDevice keeps the device while the
-            // configured type still admits it): None and the Auto types accept any device type except None, the explicit types only themselves.
-            // The first-commit body (on device names no part declares) is in ChartExtensions.Uncalled.cs.
+            // LanneRen.9 InitializeRenderingDevice keeps the device while the configured type still admits it: None and the Auto types accept any
+            // device type except None, the explicit types only themselves.
             switch(deviceType)
                 {
                 case RendererDeviceType.None:
@@ -1389,7 +1388,7 @@ namespace ElvaRo.WinForms.Charting
             // it.
             if(font.Strikeout) { style |= System.Drawing.FontStyle.Strikeout; }
             if(font.Underline) { style |= System.Drawing.FontStyle.Underline; }
-            // The core's SharedFontWeight has no heavier weight; the first commit also tested ioqlh (declared nowhere) twice here.
+            // The core's SharedFontWeight has no heavier weight.
             if(font.Weight == SharedFontWeight.Bold) { style |= System.Drawing.FontStyle.Bold; }
 
             return style;

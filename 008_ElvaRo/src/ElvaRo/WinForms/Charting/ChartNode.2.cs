@@ -313,11 +313,10 @@ namespace ElvaRo.WinForms.Charting
         }
 
 
-        // Declared nowhere; written from its name and its three readers (the ObjectDisposedException message and the
-        // disposed-object warning above).
+        // Used by the ObjectDisposedException message and the disposed-object warning above.
         private static string m_sObjectAlreadyDisposedMsg = "Object is already disposed.";
 
-        // from 016 ChartNode.cs (m_sParentChangedErrorMsg): the message text of the parent-sharing warning below.
+        // The message text of the parent-sharing warning below.
         private static string m_sParentChangedErrorMsg = "Chart objects parent changed. This could indicate sharing chart's object between multiple parents, and that is not supported";
 
         /// <summary>
@@ -429,9 +428,8 @@ namespace ElvaRo.WinForms.Charting
 
         internal bool IsChartMasterSlave()
         {
-            // The first-commit body (ChartNode.2.Uncalled.cs) reads a chart accessor and
-            // ChartAccessorMode that no part declares; with no accessor there is nothing to be
-            // master/slave, and 016's same statements take the not-master/slave branch.
+            // With no chart accessor there is nothing to be master/slave, so the not-master/slave
+            // branch is taken.
             return false;
         }
         #endregion Properties

@@ -1,5 +1,4 @@
-// ChartNode.RegisterDependencyProperty: joined from 016_ElvaRo/src/WPF/BindableCharting/ChartNode.cs (the
-// 016 flavour's copy), with InvalidateChart; 008's nodes call both and no 008/011 piece holds them on ChartNode.
+// ChartNode.RegisterDependencyProperty, with InvalidateChart: the nodes call both.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -36,11 +35,10 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// The nodes' property values. The WinForms flavour has no WPF property system (Mono's
+        /// The nodes' property values. WinForms has no WPF property system (Mono's
         /// WindowsBase stores values but runs no coerce or change callback, and has no
-        /// SetCurrentValue), so the nodes joined from the WPF flavours keep their values here, and
-        /// every set runs the registered coerce, validate and change callbacks, as those flavours'
-        /// nodes behave.
+        /// SetCurrentValue), so the nodes keep their values here, and every set runs the
+        /// registered coerce, validate and change callbacks, as WPF dependency properties behave.
         /// </summary>
         [NonSerialized]
         private Dictionary<DependencyProperty, object> m_propertyValues;
@@ -85,7 +83,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// Notifies the chart of a change of this node (016's ChartNode.InvalidateChart; here it
+        /// Notifies the chart of a change of this node (InvalidateChart; here it
         /// goes through this node's own change relay).
         /// </summary>
         internal void InvalidateChart(uint flags, string param = null)

@@ -1,5 +1,5 @@
-// ChartTools.CalculateBarycentricCoeffs, joined from 016_ElvaRo/src/WPF/BindableCharting/ChartTools.Barycentric.cs (itself the join of 015_ElvaRo/src/ElvaRo/WPF/Charting/ChartTools.cs CalculateBarycentricCoordinates,
-// the same 23 parameters) under the name the intensity grid series call (SeriesXY/IntensityGridSeries, SeriesPolar/IntensityGridSeriesPolar).
+// ChartTools.CalculateBarycentricCoeffs (CalculateBarycentricCoordinates, 23 parameters), under the name the intensity grid
+// series call (SeriesXY/IntensityGridSeries, SeriesPolar/IntensityGridSeriesPolar).
 namespace ElvaRo.WinForms.Charting
 {
     public partial class ChartTools

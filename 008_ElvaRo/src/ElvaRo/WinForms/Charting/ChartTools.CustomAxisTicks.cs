@@ -1,5 +1,4 @@
-// ChartTools' custom axis tick helpers that AxisBase.UpdateSortedCustomAxisTickList calls; declared in no 008/011 piece.
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/ChartTools.CustomAxisTicks.cs (written there from the same caller).
+// ChartTools' custom axis tick helpers that AxisBase.UpdateSortedCustomAxisTickList calls.
 using System.Collections.Generic;
 using ElvaRo.WinForms.Charting.Axes;
 

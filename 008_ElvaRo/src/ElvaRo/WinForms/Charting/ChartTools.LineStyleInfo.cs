@@ -1,6 +1,5 @@
-// ChartTools.GetCustomLineStyle: the name FreeformPointLineSeries (p_updateLineStyleCustomizationStatus) calls; declared in no 008/011
-// piece. Joined from 016_ElvaRo/src/WPF/BindableCharting/ChartTools.LineStyleInfo.cs CalcPolyLineStyleDrawDataInfo (016 SeriesBaseXY
-// calls it at the same step): the line-style form of the core's RenderingEngineBase.CalcPolyLineStyleDrawDataInfo. 008's LineStyle holds
+// ChartTools.GetCustomLineStyle: the name FreeformPointLineSeries (p_updateLineStyleCustomizationStatus) calls for
+// CalcPolyLineStyleDrawDataInfo, the line-style form of the core's RenderingEngineBase.CalcPolyLineStyleDrawDataInfo. LineStyle holds
 // the joint mitering as natjn (the engine's enum already).
 namespace ElvaRo.WinForms.Charting
 {

@@ -1,5 +1,4 @@
-// ChartTools' metre-to-degree helpers that the joined Maps/ShapefileReader calls with its layer offsets; declared in no 008/011 piece.
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/ChartTools.cs (region Maps, written there from the same callers).
+// ChartTools' metre-to-degree helpers that Maps/ShapefileReader calls with its layer offsets.
 using System;
 
 namespace ElvaRo.WinForms.Charting

@@ -1,6 +1,5 @@
-// ChartTools' engine-point polygon area and centre of gravity (PolygonSeries passes the engine's points), declared in no 008/011
-// piece: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ChartTools.cs (first commit, the same two overloads beside the
-// PointDouble2D ones that 008 ChartTools holds).
+// ChartTools' engine-point polygon area and centre of gravity (PolygonSeries passes the engine's points), beside the
+// PointDouble2D overloads.
 namespace ElvaRo.WinForms.Charting
 {
     public partial class ChartTools

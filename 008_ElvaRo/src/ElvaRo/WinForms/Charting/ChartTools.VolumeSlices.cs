@@ -1,8 +1,6 @@
-// ChartTools' volume-slice loaders that VolumeModel (joined from 018) calls; declared in no 008/011 piece.
-// Joined from 018_ElvaRoWPFChartingMVVM/src/ChartTools.cs (GetBaseProviders(Bitmap[]) :178, GetBaseProvidersFromFolder :578,
-// CreateMapForBaseProvider :1024) and ChartTools.3.cs (LoadMap :113, there a WPF frame of the file; here the file read as a
-// System.Drawing bitmap, the WinForms flavour's image type). 018's SimpleProvider is the core's BitmapDataBase; the bitmaps are
-// read at 4 bytes per pixel (force32Imaging), as the tile copy of CreateMapForBaseProvider takes them (016 ChartTools.VolumeSlices).
+// ChartTools' volume-slice loaders that VolumeModel calls: GetBaseProviders(Bitmap[]), GetBaseProvidersFromFolder,
+// CreateMapForBaseProvider and LoadMap (the file read as a System.Drawing bitmap). SimpleProvider is the core's BitmapDataBase; the
+// bitmaps are read at 4 bytes per pixel (force32Imaging), as the tile copy of CreateMapForBaseProvider takes them.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

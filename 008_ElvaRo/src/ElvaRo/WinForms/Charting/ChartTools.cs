@@ -1,4 +1,4 @@
-// ChartTools: joined from 018_ElvaRoWPFChartingMVVM/src/ChartTools.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none. Its WPF colours are System.Drawing.Color here, converted as 015 ChartTools' same methods do (ToArgb) or with ChartExtensions.ColorToRD/ToColor.
+// ChartTools. Its colours are System.Drawing.Color, converted with ToArgb or with ChartExtensions.ColorToRD/ToColor.
 using Color = System.Drawing.Color;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
@@ -706,7 +706,7 @@ namespace ElvaRo.WinForms.Charting
             return timer != null && timer.Enabled;
         }
 
-        // GetMinAndMaxFromValues (both) and LimitMinAndMaxToValues: joined from 016 ChartTools.cs (the view code orders and limits ranges with them).
+        // GetMinAndMaxFromValues (both) and LimitMinAndMaxToValues: the view code orders and limits ranges with them.
         /// <summary>
         /// Puts the two values in order: the smaller to min, the larger to max.
         /// </summary>
@@ -1686,7 +1686,7 @@ namespace ElvaRo.WinForms.Charting
 
 
         /// <summary>
-        /// Calculate point between two existing points (joined from 017's ChartTools; the 2D engine-point form AnnotationBase calls).
+        /// Calculate point between two existing points (the 2D engine-point form AnnotationBase calls).
         /// </summary>
         internal static ElvaRo.RenderingDefinitions.PointFloat SolvePointBetweenPoints(
             ElvaRo.RenderingDefinitions.PointFloat point1, ElvaRo.RenderingDefinitions.PointFloat point2, float fPercentFromP1)
@@ -2411,7 +2411,7 @@ namespace ElvaRo.WinForms.Charting
 
 
 
-        // Joined from 016 ChartTools.SaveFileCreateFolder (016 BarSeries.SaveToCSV calls it at the same line as 008's).
+        // BarSeries.SaveToCSV calls it.
         /// <summary>
         /// Creates the folder of the file if it does not exist yet.
         /// </summary>
@@ -2424,7 +2424,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // Joined from 016 ChartTools.FixDoubleValueToRange (AxisBase's coerce callbacks call it, as 016 AxisBase's do).
+        // AxisBase's coerce callbacks call it.
         internal static void FixDoubleValueToRange(ref double value, double min, double max)
         {
             if (value < min)
@@ -2433,7 +2433,7 @@ namespace ElvaRo.WinForms.Charting
                 value = max;
         }
 
-        // Joined from 016 ChartTools.DeleteFile (016 LightningChart.4 calls it at the same SaveToFile/EMF sites).
+        // Called at the SaveToFile/EMF sites.
         internal static void DeleteFile(string fileName)
         {
             if (File.Exists(fileName))

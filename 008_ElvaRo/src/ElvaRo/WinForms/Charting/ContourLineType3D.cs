@@ -1,4 +1,4 @@
-// ContourLineType3D: joined from 018_ElvaRoWPFChartingMVVM/src/ContourLineType3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+// ContourLineType3D: the WinForms chart's public members take this type; the core's one is internal.
 using System.ComponentModel;
 using System;
 

@@ -1,4 +1,4 @@
-// ContourLineTypeXY: joined from 018_ElvaRoWPFChartingMVVM/src/ContourLineTypeXY.cs (the flavour's public copy; the core's is internal); 008 and 011 hold none.
+// ContourLineTypeXY: the public type; the core's is internal.
 using System;
 using System.ComponentModel;
 

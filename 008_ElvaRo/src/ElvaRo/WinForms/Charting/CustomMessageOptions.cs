@@ -1,5 +1,5 @@
-// CustomMessageOptions: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ChartApplicationPalettes.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none. 017 helper names go to the plain ones as in 015 CustomMessageOptions.cs (mtucz = ChartNode.RegisterDependencyProperty, jjkrh.mttmd/mtqrg = InternalExtensions.ToSharedFont/ToPlatFont, jjktk.mttta = DefaultFonts.Create, jjkol = SharedFont, jjktj = FontUsage); colours are System.Drawing.Color.
-// Its font is the WinForms flavour's System.Drawing.Font (as 011 TitleBase's m_fontRef: SharedFont through ChartExtensions.ToFontInfo/ToFont); 017's WPF font type does not load under Mono.
+// CustomMessageOptions. Helpers by their plain names (ChartNode.RegisterDependencyProperty, InternalExtensions.ToSharedFont/ToPlatFont, DefaultFonts.Create, SharedFont, FontUsage); colours are System.Drawing.Color.
+// Its font is a System.Drawing.Font (as TitleBase's m_fontRef: SharedFont through ChartExtensions.ToFontInfo/ToFont); the WPF font type does not load under Mono.
 using ColorConverter = System.Windows.Media.ColorConverter;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting;
@@ -13,7 +13,7 @@ using System.Windows.Media;
 using System.Windows;
 using System;
 using ElvaRo.WPF.BindableCharting;
-// The WinForms flavour's UI colour (the chart converts it with ChartExtensions.ColorToRD).
+// The WinForms UI colour (the chart converts it with ChartExtensions.ColorToRD).
 using Color = System.Drawing.Color;
 
 namespace ElvaRo.WinForms.Charting

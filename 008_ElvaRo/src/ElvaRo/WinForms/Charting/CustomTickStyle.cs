@@ -1,4 +1,3 @@
-// CustomTickStyle: joined from 018_ElvaRoWPFChartingMVVM/src/CustomTickStyle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.ComponentModel;
 using System.Windows.Resources;
 using System.Windows;

@@ -1,4 +1,4 @@
-// DXFeatureLevel: joined from 018_ElvaRoWPFChartingMVVM/src/DXFeatureLevel.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+// DXFeatureLevel: the WinForms chart's public members take this type; the core's one is internal.
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting

@@ -1,4 +1,3 @@
-// DataBreakingOptions: joined from 011_ElvaRoWinFormsCharting/src/ElvaRo.WinForms.Charting.Legacy.cs (the 011_ElvaRoWinFormsCharting flavour's copy); 008 and 011 hold none.
 using ElvaRo;
 using System.ComponentModel;
 using System.Diagnostics;

@@ -1,4 +1,3 @@
-// DeviceTypeFlags: joined from 018_ElvaRoWPFChartingMVVM/src/DeviceTypeFlags.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System;
 
 namespace ElvaRo.WinForms.Charting

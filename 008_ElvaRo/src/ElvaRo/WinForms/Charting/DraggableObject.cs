@@ -81,9 +81,9 @@ namespace ElvaRo.WinForms.Charting
 		[NonSerialized]
 		internal bool m_bItemDragged = false;
 		internal bool m_bDraggedByUser;
-		// The polar axis of a polar item (016 DraggableObject.m_axisPolar).
+		// The polar axis of a polar item.
 		internal Axes.AxisPolar m_axisPolar = null;
-		// The Smith axis of a Smith item (011 DraggableObject.cs:58, first commit; 016 DraggableObject.m_axisSmith).
+		// The Smith axis of a Smith item.
 		[NonSerialized] internal Axes.AxisSmith m_axisSmith;
 		[NonSerialized]
 		internal AxisX m_axisX;

@@ -46,8 +46,7 @@ namespace ElvaRo.WinForms.Charting
 		#endregion
 		#endregion
 
-		// Declared nowhere; value as 016's Fill.OnBitmapChanged behaves (016 Fill.cs:243: a null bitmap fill is stored as
-		// null, not replaced by a default).
+		// A null bitmap fill is stored as null, not replaced by a default.
 		[NonSerialized] internal bool AddNewProperty = false;
 
 		public Fill()

@@ -1,4 +1,4 @@
-// FontsRenderingQuality: joined from 018_ElvaRoWPFChartingMVVM/src/FontsRenderingQuality.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+// FontsRenderingQuality: the WinForms chart's public members take this type; the core's one is internal.
 using System.ComponentModel;
 using System.Windows.Media;
 

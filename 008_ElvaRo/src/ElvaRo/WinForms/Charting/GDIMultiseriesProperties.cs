@@ -1,4 +1,4 @@
-// GDIMultiseriesProperties: joined from 016_ElvaRo/src/WPF/BindableCharting/GDIMultiseriesProperties.cs (the bindable flavour's copy); 008 calls it by a scrambled name and holds none. Its PointWithIndex struct is left out: 008 holds one.
+// GDIMultiseriesProperties (the chart calls it by a scrambled name). Its PointWithIndex struct is declared elsewhere.
 using System;
 using System.ComponentModel;
 using ElvaRo.WinForms.Charting.Axes;

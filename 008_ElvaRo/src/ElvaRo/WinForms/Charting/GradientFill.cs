@@ -1,4 +1,4 @@
-// GradientFill: joined from 018_ElvaRoWPFChartingMVVM/src/GradientFill.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+// GradientFill: the WinForms chart's public members take this type; the core's one is internal.
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting

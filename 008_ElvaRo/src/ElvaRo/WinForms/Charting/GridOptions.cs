@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting
 			// rebuilt on the next draw.
 			if (m_Parent != null && m_Parent is ElvaRo.WinForms.Charting.Axes.AxisPolarBase)
 			{
-				(m_Parent as ElvaRo.WinForms.Charting.Axes.AxisPolarBase).m_bIsGridDrawDataDirty = true; // 016 GridOptions:94 (same statement)
+				(m_Parent as ElvaRo.WinForms.Charting.Axes.AxisPolarBase).m_bIsGridDrawDataDirty = true;
 			}
 		
 			base.ExecPropertyChanged(this, node, chng, info);

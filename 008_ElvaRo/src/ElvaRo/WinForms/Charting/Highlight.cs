@@ -1,4 +1,3 @@
-// Highlight: joined from 018_ElvaRoWPFChartingMVVM/src/HighlightedState.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.ComponentModel;
 using System;
 

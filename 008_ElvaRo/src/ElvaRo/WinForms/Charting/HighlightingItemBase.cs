@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Charting
         [NonSerialized]
         internal bool m_mouseHighlightBool = false;
         /// <summary>
-        /// True while the item is drawn highlighted in the current frame (016 HighlightingItemBase.m_bIsDrawnHighlighted); the chart's
+        /// True while the item is drawn highlighted in the current frame; the chart's
         /// draw passes set and clear it.
         /// </summary>
         [NonSerialized]

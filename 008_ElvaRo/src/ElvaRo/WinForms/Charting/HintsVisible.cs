@@ -1,6 +1,3 @@
-// HintsVisible: joined from 018_ElvaRoWPFChartingMVVM/src/HintsVisible.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-
-
 namespace ElvaRo.WinForms.Charting
 {
     /// <summary>

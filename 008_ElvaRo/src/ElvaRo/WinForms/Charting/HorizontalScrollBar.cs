@@ -48,8 +48,8 @@ namespace ElvaRo.WinForms.Charting
 		internal override void ImplDispose(ChartNode node)
         {
             LightningChart ownr = this.m_Parent as LightningChart;
-            // The scroll bar is removed from the owner list only when the owner is a
-            // LightningChart and the bar is being disposed explicitly (016 VerticalScrollBar.ImplDispose tests m_bIsDisposedByOwner = 008 m_bDisposeCompleted).
+            // The scroll bar is removed from the owner list only when the owner is a LightningChart and the bar is being disposed explicitly
+            // (m_bDisposeCompleted).
             if (this.m_bDisposeCompleted && ownr != null && ownr.m_listHorizontalScrollBars != null)
             {
                 ownr.m_listHorizontalScrollBars.Remove((HorizontalScrollBar)node);

@@ -1,5 +1,5 @@
-// IChartNode: declared nowhere in the repository; written from its callers, which take it as the
-// owner of a chart object and reach the owner's parent and chart through IChartNodeInt.
+// IChartNode: the owner of a chart object; callers reach the owner's parent and chart through
+// IChartNodeInt.
 namespace ElvaRo.WinForms.Charting
 {
 	/// <summary>

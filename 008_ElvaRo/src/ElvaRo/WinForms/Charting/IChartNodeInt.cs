@@ -1,5 +1,4 @@
-// IChartNodeInt: declared nowhere in 008 or 011 (018's interface of that name has other members);
-// written from its implementer ChartNode (ChartNode.2.cs) and its callers.
+// IChartNodeInt, implemented by ChartNode (ChartNode.2.cs).
 namespace ElvaRo.WinForms.Charting
 {
 	/// <summary>

@@ -1,5 +1,4 @@
-// IColoredPoint: joined from 018_ElvaRoWPFChartingMVVM/src/IColoredPoint.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-// Its colour is System.Drawing.Color, the WinForms flavour's UI colour, as the first-commit SeriesPoint/SeriesErrorPoint that implement it declare.
+// IColoredPoint. Its colour is System.Drawing.Color, as SeriesPoint/SeriesErrorPoint that implement it declare.
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -1,5 +1,5 @@
 // IDDContainer: the chart objects' own draw-data container interface (the core's interface of that
-// name releases draw data and textures separately); written from its implementers' FreeDrawData.
+// name releases draw data and textures separately), as its implementers' FreeDrawData use it.
 namespace ElvaRo.WinForms.Charting
 {
 	/// <summary>

@@ -1,5 +1,4 @@
-// IDrawDataCreator: declared nowhere in the repository; written from its implementer
-// RenderableChartNode (ChartNode.cs).
+// IDrawDataCreator, implemented by RenderableChartNode (ChartNode.cs).
 using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WinForms.Charting

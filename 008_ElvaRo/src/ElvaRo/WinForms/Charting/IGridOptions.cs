@@ -1,4 +1,4 @@
-// IGridOptions: joined from 018_ElvaRoWPFChartingMVVM/src/IGridOptions.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none. The color type is System.Drawing.Color, as its WinForms implementers take.
+// IGridOptions. The color type is System.Drawing.Color, as its WinForms implementers take.
 using System.ComponentModel;
 using System.Drawing;
 using ElvaRo.RenderingDefinitions;

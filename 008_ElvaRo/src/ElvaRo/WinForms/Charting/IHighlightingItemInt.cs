@@ -1,5 +1,5 @@
-// IHighlightingItemInt: 018's interface of that name has other members; written from the callers
-// (UserInteractiveObject, UserInteractiveObjectInt, ViewBase) and the implementer HighlightingItemBase.
+// IHighlightingItemInt, used by UserInteractiveObject, UserInteractiveObjectInt and ViewBase,
+// implemented by HighlightingItemBase.
 namespace ElvaRo.WinForms.Charting
 {
     /// <summary>

@@ -1,5 +1,5 @@
-// ILegendBoxItem: declared nowhere in the repository; written from its callers (the chart's legend
-// box rendering and LegendBoxLayoutCalculator) and its implementers' explicit members.
+// ILegendBoxItem: the members the chart's legend box rendering and LegendBoxLayoutCalculator use, implemented explicitly by
+// the legend box items.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Titles;

@@ -1,4 +1,3 @@
-// Written from its callers (PolarSeriesPoint.cs, SmithSeriesPoint.cs): declared nowhere in any part; only what they use.
 namespace ElvaRo.WinForms.Charting
 {
     public interface IRoundSeriesPoint

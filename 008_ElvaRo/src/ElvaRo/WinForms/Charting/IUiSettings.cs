@@ -1,5 +1,4 @@
-// IUiSettings: 018_ElvaRoWPFChartingMVVM/src/IUiSettings.cs names it (008 and 011 hold none); its
-// members here are the ones that 008 calls (ChartNode's SettingsChartNode) and that UiSettings implements.
+// IUiSettings: the members that ChartNode's SettingsChartNode calls and that UiSettings implements.
 namespace ElvaRo.WinForms.Charting
 {
     internal interface IUiSettings

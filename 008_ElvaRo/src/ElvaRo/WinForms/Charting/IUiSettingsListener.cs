@@ -1,5 +1,4 @@
-// IUiSettingsListener: declared nowhere in the repository; written from its implementer
-// SettingsChartNode (ChartNode.cs).
+// IUiSettingsListener, implemented by SettingsChartNode (ChartNode.cs).
 namespace ElvaRo.WinForms.Charting
 {
 	/// <summary>

@@ -1,5 +1,5 @@
-// IVisible: declared nowhere in the repository; written from its implementers (SeriesBaseXY,
-// SeriesBase3D, Sector, PieSlice) and its callers (SeriesBaseXY, ViewBase).
+// IVisible, implemented by SeriesBaseXY, SeriesBase3D, Sector and PieSlice, and called by
+// SeriesBaseXY and ViewBase.
 namespace ElvaRo.WinForms.Charting
 {
 	/// <summary>

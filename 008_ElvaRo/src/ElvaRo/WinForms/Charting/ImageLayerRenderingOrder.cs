@@ -1,4 +1,3 @@
-// ImageLayerRenderingOrder: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/LCEnums.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
 using System;
 
 namespace ElvaRo.WinForms.Charting

@@ -1,4 +1,4 @@
-// IntensityFillStyle: joined from 018_ElvaRoWPFChartingMVVM/src/IntensityFillStyle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+// IntensityFillStyle: the WinForms chart's public members take this type; the core's one is internal.
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting

@@ -1,5 +1,4 @@
-// IntensityPoint: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/VisualObjects.cs (the 015 flavour's copy); 008 and 011 hold none.
-// The WinForms chart's intensity series and ChartTools take it publicly; Color is System.Drawing's here.
+// IntensityPoint. The WinForms chart's intensity series and ChartTools take it publicly; Color is System.Drawing's here.
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -1,4 +1,3 @@
-// InvalidateChartFlags: joined from 016_ElvaRo/src/WPF/BindableCharting/InvalidateChartFlags.cs (the 016 flavour's copy); 008 and 011 hold none.
 using System;
 
 namespace ElvaRo.WinForms.Charting

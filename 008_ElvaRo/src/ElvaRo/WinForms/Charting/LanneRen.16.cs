@@ -911,8 +911,7 @@ namespace ElvaRo.WinForms.Charting {
 			this.lmtjo = this.m_viewPolar.Diameter;
 		}
 
-		// lmtjo: the polar view's diameter kept for the frame; declared in no 008 piece (016 LightningChart.Fields.cs:143
-		// m_dPolarAvailableDiameterPx, written at the same statement, 016 LanneRen.10:606).
+		// lmtjo: the polar view's diameter kept for the frame (m_dPolarAvailableDiameterPx).
 		internal double lmtjo;
 
 		/// <summary>

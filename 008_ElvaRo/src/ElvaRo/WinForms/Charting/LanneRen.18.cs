@@ -50,8 +50,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // Joined from 016 LanneRen.10.cs (EnableRoundBGStencil and its cache fields, LightningChart.Fields.cs), under the
-        // name the round-view fill calls; the stencil clear colour is lmtfs (016 m_colorStencilClear).
+        // EnableRoundBGStencil and its cache fields, under the name the round-view fill calls; the stencil clear colour
+        // is lmtfs (m_colorStencilClear).
         private ElvaRo.RenderingEngine.DrawData m_ddBGRoundStencil;
         private RenderingDefinitions.PointFloat m_BGLastCenter;
         private float m_BGLastRadius;
@@ -320,8 +320,8 @@ namespace ElvaRo.WinForms.Charting
             lmtju = m_viewSmith.Diameter;
         }
 
-        // lmtju: the Smith view's diameter kept for the frame; declared in no 008 piece (016 LanneRen.12.cs:96 m_dSmithAvailableDiameter,
-        // written at the same step by DrawSmithInit; the polar twin lmtjo reads ViewRoundBase.Diameter so).
+        // lmtju: the Smith view's diameter kept for the frame (m_dSmithAvailableDiameter), written by DrawSmithInit; the polar
+        // counterpart lmtjo reads ViewRoundBase.Diameter so.
         internal double lmtju;
 
         /// <summary>

@@ -1,23 +1,15 @@
-// The chart's Y-axis pass ibivz(drawAxes, drawGrid, useRenderingEngine) and its helpers ibiwe (label step), ibiwf (mini
-// scale). 008's first commit calls them (LanneRen.19, and the GDI chart pass); their first-commit piece is LightningChart.13 (plain
-// names, declaration order ibiwa..ibiwi), whose bodies mostly run on names no part declares; its tick segment FillLinePoints (= 011
-// qbuet) and in-segment filter GetFilteredLinePointsY (= qbueu) are built and called here. Joined at method level from the WinForms twin 011_ElvaRoWinFormsCharting/src
-// LightningChart.18.cs RenderYAxes and LightningChart.19.cs qbuet/qbueu/qbuew/qbuex (first commit; the engine's mini scale qbuex
-// works on 008's first-commit MiniScale cache m_dOld*/m_strOldViewport*, as the GDI twin DrawYAxisMiniScale does): by the chart's declaration
-// order 011 qbuer..qbuex = 008 ibivz..ibiwf (011 qbuez/qbufa/qbufd = 008 ibiwh/ibiwi/ibiwl, same bodies). 011 names are mapped
-// to this flavour's members at the same statements of the X-axis twin ibiwl (LightningChart.14) and of 016 DrawYAxes.
-// The third argument selects the engine (true) or the GDI device lmtlq (false) step by step, as RenderXAxes/ibiwl do.
-// YAxisDrawItem (011's per-axis label state, a type no 008 piece declares) is 016 LightningChart.YAxisDrawItem.cs.
-// Main maps (011 -> 008): the Y axes oapkd/oapkf/oapkg = lmtlf/lmtlh/lmtli, the measure delegate oapfv = lmtgt; AxisY's four draw
-// data (minor/major grid, minor/major ticks) = lastGapTextRendererInstance/gridTextRenderer/gridTextRendererFontHash/m_renderData and
-// its minor tick points = customTickSymbol (016 AxisY's field order m_ddMinorGrid..m_aMinorTickPoints = 008 AxisY's first-commit
-// fields at the same places); the created major grid and its formats = m_aTickValuesMajor0/navcq/navcr/strSelectedAutoFormat (what
-// 008's CalculateMajorAxisLabels caches); the label height = CalculateAxisGap(true).Item2 (016 CalculateMaxLabelHeight, same cache
-// test); custom tick values = GetCustomTickValues; the palette series = PaletteSeries_, its shader = SetPaletteParameters; title
-// labels = CreateYAxisTitleItem, their frames = DrawRect(…, bUseGDI), their centre = ibimb, highlight colour = ibivs; log minor
-// ticks/labels = MakeMinorTicksFromMajorTickCoordsLog/AddEndPointLabel, linear = CreateMinorTickPoints; grid dashes =
-// GenerateDashedGridLinesData; the message = ReportChartMessage; the hit lists = m_listMousedYAxisTitles and the label locator's
-// AddNonMovableItems; the mini scale's view span = ViewXY.ValueCoordTransformationByLength.
+// The chart's Y-axis pass ibivz(drawAxes, drawGrid, useRenderingEngine) and its helpers ibiwe (label step), ibiwf (mini scale), in declaration order ibiwa..ibiwi; the
+// tick segment FillLinePoints and the in-segment filter GetFilteredLinePointsY are built and called here. The engine's mini scale works on the MiniScale cache
+// m_dOld*/m_strOldViewport*, as the GDI counterpart DrawYAxisMiniScale does. Names as at the same statements of the X-axis counterpart ibiwl (LightningChart.14). The
+// third argument selects the engine (true) or the GDI device lmtlq (false) step by step, as RenderXAxes/ibiwl do. YAxisDrawItem is the per-axis label state.
+// Main names: the Y axes = lmtlf/lmtlh/lmtli, the measure delegate = lmtgt; AxisY's four draw data (minor/major grid, minor/major ticks) =
+// lastGapTextRendererInstance/gridTextRenderer/gridTextRendererFontHash/m_renderData and its minor tick points = customTickSymbol (m_ddMinorGrid..m_aMinorTickPoints);
+// the created major grid and its formats = m_aTickValuesMajor0/navcq/navcr/strSelectedAutoFormat (what CalculateMajorAxisLabels caches); the label height =
+// CalculateAxisGap(true).Item2 (CalculateMaxLabelHeight, same cache test); custom tick values = GetCustomTickValues; the palette series = PaletteSeries_, its shader =
+// SetPaletteParameters; title labels = CreateYAxisTitleItem, their frames = DrawRect(..., bUseGDI), their centre = ibimb, highlight colour = ibivs; log minor
+// ticks/labels = MakeMinorTicksFromMajorTickCoordsLog/AddEndPointLabel, linear = CreateMinorTickPoints; grid dashes = GenerateDashedGridLinesData; the message =
+// ReportChartMessage; the hit lists = m_listMousedYAxisTitles and the label locator's AddNonMovableItems; the mini scale's view span =
+// ViewXY.ValueCoordTransformationByLength.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -940,7 +932,7 @@ namespace ElvaRo.WinForms.Charting
                                 miniScaleOffsetX = ownAxisIndex * (int)axisContext.axisY.m_miniScale.m_preferredSize.m_dWidth * 2 - sharedPositionCount * (int)axisContext.axisY.m_miniScale.m_preferredSize.m_dWidth * 2;
                             }
                         }
-                        // The engine's mini scale is ibiwf (011 qbuex); the GDI device's is the first-commit DrawYAxisMiniScale (LightningChart.24).
+                        // The engine's mini scale is ibiwf; the GDI device's is DrawYAxisMiniScale (LightningChart.24).
                         if (useRenderingEngine)
                         {
                             ibiwf(axisContext.axisY, segmentTop, segmentTop + segmentHeight, miniScaleOffsetX, miniScaleOffsetY, ref miniScaleLabels);
@@ -1305,7 +1297,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
 
-        // 016 LightningChart.Fields m_listGridFillRectsY (011 oapjf): the Y twin of m_listGridFillRectsX (LightningChart.Joined); declared in no 008 piece.
+        // m_listGridFillRectsY: the Y counterpart of m_listGridFillRectsX (LightningChart.Joined).
         internal List<RectangleRD> m_listGridFillRectsY = new List<RectangleRD>();
 
         // The device steps of the Y-axis pass: the engine, or the GDI device lmtlq when useRenderingEngine is false (the calls

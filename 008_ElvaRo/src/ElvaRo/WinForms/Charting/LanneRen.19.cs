@@ -759,11 +759,10 @@ namespace ElvaRo.WinForms.Charting
 		#endregion
 
 		#region Static X grids
-		// ibiwh/ibiwi (the triggering static X grids, minor and major; declared in no 008 piece) joined from
-		// 016 LanneRen.20.cs DrawStaticXGridMinor/DrawStaticXGridMajor on 008's names: the cached draw data is
-		// 011 Triggering's m_filledXGridMinor/Major (016 m_ddMinorGrid/m_ddMajorGrid), the grid points go through
-		// GenerateDashedGridLinesData (016 MakeGridLinesFromTickCoords), the visible ranges are navbq.yxkhn
-		// (016 m_drawingSettings.ListVisibleRangePage0), lmtct the client width (016 m_iClientSizeW).
+		// ibiwh/ibiwi: the triggering static X grids, minor and major
+		// (DrawStaticXGridMinor/DrawStaticXGridMajor). The cached draw data is Triggering's
+		// m_filledXGridMinor/Major, the grid points go through GenerateDashedGridLinesData, the visible ranges
+		// are navbq.yxkhn, lmtct the client width.
 		private void ibiwh(AxisX axisX)
 		{
 			if (axisX.m_triggering.m_filledXGridMinor == null)

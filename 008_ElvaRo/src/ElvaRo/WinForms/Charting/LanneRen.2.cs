@@ -95,8 +95,7 @@ namespace ElvaRo.WinForms.Charting
                 Invalidate();
         }
 
-        // ibile (the constructor's first step) and ibilg (the tick of the constructor's 1000 ms timer lmtbl): declared nowhere; no part
-        // holds a body (011's twins qbtxa/qbtxc at the same statements of 011 InitializeChart are declared nowhere either) (README).
+        // ibile (the constructor's first step) and ibilg (the tick of the constructor's 1000 ms timer lmtbl) have no body (README).
         private void ibile()
         {
         }
@@ -1033,9 +1032,8 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // lmthw: the licence-data handler (OnLicenseManagerCustomDataReceived) that CustomWeakEventAggregator holds only by weak
-        // reference, kept alive by this field; declared in no part, typed from Subscribe. lmtin: milliseconds BeginUpdate may hold
-        // rendering before the mismatch warning; declared in no part, 4000 as 016 GCF.LanneRen.cs:119 / 018 LightningChart.Fields.cs:85
-        // (m_iMaxRenderingGap, read at the same statement).
+        // reference, kept alive by this field; typed from Subscribe. lmtin: milliseconds BeginUpdate may hold rendering before the
+        // mismatch warning (m_iMaxRenderingGap), 4000.
         internal System.Action<object, CustomDataEventArgs> lmthw;
         internal static readonly int lmtin = 4000;
     }

@@ -9,10 +9,8 @@ using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 namespace ElvaRo.WinForms.Charting {
 	public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable	{
 
-        // DrawRect (the first commit's ibivo at its 29 call sites, 12 arguments): body joined from 016 at method level — 016 draws the same rotated,
-        // bordered fill with DrawRectFillRotatedBordered on the engine and DrawRectFillRotatedBorderedGDI on the GDI device (both joined in
-        // LightningChart.Joined.cs); bUseGDI picks the device as the first-commit body did. The first-commit body (on DrawRectImpl, DrawBitmapInRect,
-        // FillStyleBitmap, RenderBitmapLayout, declared nowhere) is in LanneRen.24.Uncalled.cs; its bEnableAA only chose pixel snapping there.
+        // DrawRect (ibivo, 12 arguments): draws the rotated, bordered fill with DrawRectFillRotatedBordered on the engine and
+        // DrawRectFillRotatedBorderedGDI on the GDI device (both in LightningChart.Joined.cs); bUseGDI picks the device.
         internal void DrawRect(RectangleRD rectRelative, RenderingDefinitions.PointFloat anchorPointRelative, Fill fill, bool useClip, RectangleRD rectClip, double rotateDegrees, BorderType borderType, float lineWidthDIP, ColorRD clLine, ColorRD clBorder, bool bEnableAA, bool bUseGDI = false)
         {
             if (bUseGDI)

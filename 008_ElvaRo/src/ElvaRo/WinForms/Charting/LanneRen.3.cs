@@ -1431,9 +1431,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // lmtbm/lmtbn: the failed engine-start count and the text ibihm (= 016 CheckVisualErrorReport) shows past the limit; declared in
-        // no 008 piece, joined from 016 LightningChart.Fields.cs:156 m_iEngineInitFailCount (the first commit counts it nowhere, as 016's)
-        // and GCF.LanneRen.cs:54 m_strEngineErrorMsg.
+        // lmtbm/lmtbn: the failed engine-start count (m_iEngineInitFailCount) and the text (m_strEngineErrorMsg) that ibihm
+        // (CheckVisualErrorReport) shows past the limit.
         internal int lmtbm;
         private static readonly string lmtbn = "LanneRen(tm) could not initialize any of the requested rendering devices.";
 
@@ -1451,11 +1450,10 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // The timer ticks that LanneRen.2/.3 hand to ibifo (declared in no 008/011 piece), joined from 016: ibilj = LightningChart.6.cs
-        // m_timerRenderDeviceRecreater_Tick, ibihd = LanneRen.2.cs DrawChartFromDealayedSystem, ibilh = LightningChart.6.cs m_timerErrorPending_Tick
-        // (with its three queued-error fields and timer lmtdv). 016 -> 008: m_deviceState/DeviceState -> lmtfr/dgjsz (same order: phltn = WaitingCreationOnTimer,
-        // phlto = SessionValid, phltp = SessionInvalid), ActualWidth/Height -> ClientSize, m_bDeviceCreatePending -> lmtfq (LanneRen.3:138),
-        // DisposeDevices -> DisposeInstanciatedObjectsForRendering, m_tDrawTimer/m_bWaitingForRefresh -> lmtbp/lmtfn, DrawChartMain -> ibihh,
+        // The timer ticks that LanneRen.2/.3 hand to ibifo: ibilj = m_timerRenderDeviceRecreater_Tick, ibihd = DrawChartFromDealayedSystem, ibilh =
+        // m_timerErrorPending_Tick (with its three queued-error fields and timer lmtdv). Names: m_deviceState/DeviceState -> lmtfr/dgjsz (phltn =
+        // WaitingCreationOnTimer, phlto = SessionValid, phltp = SessionInvalid), ActualWidth/Height -> ClientSize, m_bDeviceCreatePending -> lmtfq
+        // (LanneRen.3:138), DisposeDevices -> DisposeInstanciatedObjectsForRendering, m_tDrawTimer/m_bWaitingForRefresh -> lmtbp/lmtfn, DrawChartMain -> ibihh,
         // HandleChartMessage -> ReportChartMessage.
         internal System.Windows.Forms.Timer lmtdv;
         internal object m_objTimeredErrorSender;
@@ -1491,11 +1489,10 @@ namespace ElvaRo.WinForms.Charting
             this.ibihh();
         }
 
-        // from 016 LightningChart.cs (RestoreRenderingProperties), the pair of SaveRenderingProperties/SetPrintRenderingProperties (joined in
-        // LightningChart.Joined.cs); called where the first commit calls ibihu (LanneRen.2 engine swap back from GDI, LanneRen.3 print finally,
-        // both 016's RestoreRenderingProperties sites). 016 -> 008: m_bResizePending -> lmtbw (LanneRen.3:148 = 016 LanneRen.3:129),
-        // m_iResizeWidth/Height -> lmtcu/lmtcv and m_iClientSizeW/H -> lmtct/lmtcs (as SetPrintRenderingProperties), m_rdGDI -> lmtlq
-        // (its Graphics hjsyz, clip setter dycla).
+        // RestoreRenderingProperties, the pair of SaveRenderingProperties/SetPrintRenderingProperties (in LightningChart.Joined.cs); called as
+        // ibihu (LanneRen.2 engine swap back from GDI, LanneRen.3 print finally). Names: m_bResizePending -> lmtbw (LanneRen.3:148),
+        // m_iResizeWidth/Height -> lmtcu/lmtcv and m_iClientSizeW/H -> lmtct/lmtcs (as SetPrintRenderingProperties), m_rdGDI -> lmtlq (its
+        // Graphics hjsyz, clip setter dycla).
         private void RestoreRenderingProperties()
         {
             lmtbw |= (lmtcu != lmtct || lmtcv != lmtcs);
@@ -1533,9 +1530,9 @@ namespace ElvaRo.WinForms.Charting
             m_strTimeredErrorMsg = "";
         }
 
-        // ibikk: joined from 016 LightningChart.5.cs CreateChartFillStencil (declared in no 008 piece; 016 calls it at the same
-        // frame-start statement, after the whole-area rectangle). 016 m_deviceState/DeviceAvailable/DeviceAvailableOccluded →
-        // lmtfr/dgjsz.phltk/phltl, m_ddFillChartStencil → lmtke (LanneRen.19:320, = 016 LanneRen.13:467).
+        // ibikk: CreateChartFillStencil, called at the frame-start statement, after the whole-area rectangle. Names:
+        // m_deviceState/DeviceAvailable/DeviceAvailableOccluded -> lmtfr/dgjsz.phltk/phltl, m_ddFillChartStencil -> lmtke
+        // (LanneRen.19:320).
         void ibikk(int iWidth, int iHeight)
         {
             RectangleRD clientAreaRect = new RectangleRD(0, 0, iWidth, iHeight);
@@ -1547,7 +1544,7 @@ namespace ElvaRo.WinForms.Charting
                 }
         }
 
-        // lmtht: the frame counter (016 LightningChart.Fields.cs:277 m_lFrameCount, counted at the same end-of-frame statement); declared in no 008 piece.
+        // lmtht: the frame counter (m_lFrameCount), counted at the end-of-frame statement.
         internal long lmtht;
     }
 }

@@ -1,12 +1,9 @@
-// DrawBars: the kept signature of the first commit (its 4th parameter typed as the axis segment its caller, LightningChartNET4 ibiyo, passes;
-// the first commit named WindowXYAxisesMinMax there, declared nowhere) with the body joined from 016 LightningChart.29.cs
-// DrawBarSeriesHorizontal (016's parameters axisX/clipRect/hasOverlappingScaleBreak/axisRange = axis_x/paneR_inner/bPrepareCoords/
-// windowXYaxisesMinMax); the first-commit body is in LanneRen.33.Uncalled.cs. 016 names mapped to this flavour's as the vertical twin
-// ibiyp (LanneRen.32 = 016 DrawBarSeriesVertical) and the GDI twin ibjat (LanneRen.40 = 016 DrawBarSeriesHorizontalGDI) use them:
-// ibiml/ibimk/ibimj (group building, width, layout), nauan.fbhix/fbhja/fbhiz (rectangles, value indexes, fills), ReduceBarRectangles,
-// ibitv (clip areas), nauam (shadows), ibiyk (filled rectangle list), DrawRect (label background), ibimb (text centre), lmtgt (measure),
-// axis_x.navbj/navbk (first/last group), 011 AxisX.ValueToCoordF (= 016 ValueToCoordNonDPI), the segment's oqoio/oqoip/oqoit;
-// 016's BarsTitleVerticalAlign.Legacy is its alias of BarTop, written BarTop here (this flavour's enum has no Legacy).
+// DrawBars (DrawBarSeriesHorizontal): its 4th parameter is the axis segment its caller ibiyo passes. Names as the vertical counterpart ibiyp
+// (LanneRen.32) and the GDI counterpart ibjat (LanneRen.40) use them: ibiml/ibimk/ibimj (group building, width, layout),
+// nauan.fbhix/fbhja/fbhiz (rectangles, value indexes, fills), ReduceBarRectangles, ibitv (clip areas), nauam (shadows), ibiyk (filled
+// rectangle list), DrawRect (label background), ibimb (text centre), lmtgt (measure), axis_x.navbj/navbk (first/last group),
+// AxisX.ValueToCoordF (= ValueToCoordNonDPI), the segment's oqoio/oqoip/oqoit. The title alignment Legacy is an alias of BarTop, written
+// BarTop here (this enum has no Legacy).
 using System;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;

@@ -8,9 +8,9 @@ using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
-using LayeredItem = ElvaRo.RenderingDefinitions.BatchTextDrawItem; // the marker label lists ibjag fills and the GDI device draws (016: List<BatchTextDrawItem>)
+using LayeredItem = ElvaRo.RenderingDefinitions.BatchTextDrawItem; // the marker label lists ibjag fills and the GDI device draws
 using AxisSegment = global::Lcal;
-using Geometry = ElvaRo.RenderingEngines.Gdi.DrawDataGdi; // the GDI device's draw data (gtawf), as the first-commit DrawHighLowSeries below names it
+using Geometry = ElvaRo.RenderingEngines.Gdi.DrawDataGdi; // the GDI device's draw data (gtawf), as DrawHighLowSeries below names it
 using Cartesian3Graph = ElvaRo.RenderingDefinitions.DrawColumnForArea; // the high-low columns (gtawf's gtate), as DrawHighLowSeries names them
 using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
 
@@ -344,13 +344,12 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // DrawSeriesEventMarkers (5 arguments, the Direct3D pass LanneRen.30/.31 and LightningChart.16 call): declared in no 008 piece;
-        // joined from 016 LightningChart.30.cs:195 DrawSeriesEventMarkers, written on the names of the GDI twin above (016
-        // DrawSeriesEventMarkersGDI): OwnerAndChartValidAndAxesNotNull/SetSubNodeOwners → opjyo/ChangeParentChartNode,
-        // CheckAndUpdateSeriesX/YAxis → ContainsX/YAxisIndex, m_axisY/m_axisX → natkq/natkp, CalculateLocation → kyphc (016 passes
-        // pageCount where the GDI twin passes 1), DrawEventMarker → RenderMarkerShape (LightningChart.19), HandleChartMessage →
-        // ReportChartMessage (the GDI twin's arguments). Engine calls are 016's: m_rd.GetClipRect/SetClipRect/DrawRotatedStringBatch.
-        // Left out: 016's m_iNonBindXCoordinate/Y updates (no such field in 008's SeriesEventMarker).
+        // DrawSeriesEventMarkers (5 arguments, the Direct3D pass LanneRen.30/.31 and LightningChart.16 call), on the names of the GDI
+        // counterpart above (DrawSeriesEventMarkersGDI): OwnerAndChartValidAndAxesNotNull/SetSubNodeOwners ->
+        // opjyo/ChangeParentChartNode, CheckAndUpdateSeriesX/YAxis -> ContainsX/YAxisIndex, m_axisY/m_axisX -> natkq/natkp,
+        // CalculateLocation -> kyphc (this pass gives pageCount where the GDI counterpart passes 1), DrawEventMarker ->
+        // RenderMarkerShape (LightningChart.19), HandleChartMessage -> ReportChartMessage. Engine calls:
+        // m_rd.GetClipRect/SetClipRect/DrawRotatedStringBatch.
         private void DrawSeriesEventMarkers(double xMin, double xMax, SeriesBaseXY series, int segmentIndex, int pageCount)
         {
             if (!series.opjyo(this.m_viewXY))

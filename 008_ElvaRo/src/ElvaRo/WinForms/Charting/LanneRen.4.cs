@@ -62,10 +62,10 @@ namespace ElvaRo.WinForms.Charting
             m_rectGraph = new ElvaRo.RenderingDefinitions.RectangleRD(((float)m_viewXY.m_iMarginLeft), ((float)m_viewXY.m_iMarginTop), ((float)(m_iChartWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight)), ((float)(m_iChartHeight - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom)));
         }
 
-        // SaveLegendBoxDraggingInfoBeforeOnSize / UpdateLegendBoxDraggingInfoAfterOnSize (first commit; LanneRen.3 calls them as ibihs/ibiht
-        // around the GDI chart pass) are back from LanneRen.4.Uncalled.cs: their snapshot type gtays is the first-commit LegendBoxState
-        // (Droplets.cs, global namespace like gtays; ctor(legend box) saves layout, size, offset and column/row counts, dwixb = Restore(legend
-        // box) writes them back; called by no one else). m_legendBoxDraggingInfos is declared nowhere: declared here with that type.
+        // SaveLegendBoxDraggingInfoBeforeOnSize / UpdateLegendBoxDraggingInfoAfterOnSize (LanneRen.3 calls them as ibihs/ibiht around the GDI
+        // chart pass): their snapshot type gtays is LegendBoxState (Droplets.cs, global namespace like gtays; ctor(legend box) saves layout,
+        // size, offset and column/row counts, dwixb = Restore(legend box) writes them back; called by no one else). m_legendBoxDraggingInfos
+        // is declared here with that type.
         global::System.Collections.Generic.List<global::LegendBoxState> m_legendBoxDraggingInfos;
 
         /// <summary>
@@ -166,12 +166,11 @@ namespace ElvaRo.WinForms.Charting
                 m_viewSmith.InvalidateDrawData(false);
         }
 
-        // The first commit's ibiia, = 016 LanneRen.4:285 FreeDeviceRecreateDirectXObjects step for
-        // step. Names mapped: gtawy -> the core FreeDrawDataReason (jhwrh EngineChanged, jhwri Disposing), m_gpuDisposalState -> lmtds (the
-        // enhanced-AA target), wsnvx -> InvalidateDrawData (016 FreeAllSeriesDrawData), ChartEventMarker.natpf -> m_drawPoints, View3D dgndg/dgndh
-        // -> FreeAllVolumeModelBuffers/FreeAllMeshModelsData (016 FreeVolumeModelsDrawData/ResetMeshModels), pie wsnvs -> ResetAnnotationHitTest
-        // (016 FreeAllBitmapFillTextures), m_cachedBrush1/2 -> lmtke/lmtkf (016 m_ddFillChartStencil/m_ddFillWholeArea), m_backgroundResource
-        // -> m_ddBGRoundStencil (LanneRen.18).
+        // ibiia = FreeDeviceRecreateDirectXObjects. Names: gtawy -> the core FreeDrawDataReason (jhwrh EngineChanged, jhwri Disposing),
+        // m_gpuDisposalState -> lmtds (the enhanced-AA target), wsnvx -> InvalidateDrawData (FreeAllSeriesDrawData), ChartEventMarker.natpf ->
+        // m_drawPoints, View3D dgndg/dgndh -> FreeAllVolumeModelBuffers/FreeAllMeshModelsData, pie wsnvs -> ResetAnnotationHitTest
+        // (FreeAllBitmapFillTextures), m_cachedBrush1/2 -> lmtke/lmtkf (m_ddFillChartStencil/m_ddFillWholeArea), m_backgroundResource ->
+        // m_ddBGRoundStencil (LanneRen.18).
         /// <summary>
         /// Frees GPU-bound drawing data in every view. For the two result codes in reinitResources,
         /// event marker resources are released fully; otherwise they are only reset.

@@ -172,11 +172,9 @@ namespace ElvaRo.WinForms.Charting
                 lmtlq.dycla(rdOrigClip);
         }
 
-        // Body joined from 016 LightningChart5NET.FileFormatVersion1.cs DrawIntensitySeriesGDI (same 7 parameters in the same order: sweep page,
-        // first value, page count, overlapping-exclude flag): the intensity series of one X axis are drawn by the engine into a cleared render
-        // target and that image is copied onto the GDI/SVG export surface. 016 -> 008: m_iClientSizeW/H -> lmtct/lmtcs, DrawIntensitySeries ->
-        // DrawIntensitySeriesOfAxisX (LanneRen.29), m_dcGDI.m_destination -> m_dcGDI.botgm, m_rdGDI.m_graphicsSVG/m_graphics -> lmtlq.hjsza/hjsyz.
-        // The first-commit body (on engine calls no part declares: GetBitmapID, MaskBitmap, ClearBitmap, SetFrameMargin, GL5) is in LanneRen.42.Uncalled.cs.
+        // DrawIntensitySeriesGDI (sweep page, first value, page count, overlapping-exclude flag): the intensity series of one X axis are drawn by the engine
+        // into a cleared render target and that image is copied onto the GDI/SVG export surface. Names: m_iClientSizeW/H -> lmtct/lmtcs, DrawIntensitySeries
+        // -> DrawIntensitySeriesOfAxisX (LanneRen.29), m_dcGDI.m_destination -> m_dcGDI.botgm, m_rdGDI.m_graphicsSVG/m_graphics -> lmtlq.hjsza/hjsyz.
         private void ibjbw(Charting.Axes.AxisX axisX, double dX, double dY, int iIntensityPoint, double dIntensity, int iIValueIndex,
                                      bool bDrawIntensityMarker)
         {

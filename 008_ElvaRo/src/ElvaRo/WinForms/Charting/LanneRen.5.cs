@@ -16,8 +16,8 @@ namespace ElvaRo.WinForms.Charting
 	public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
 	{
 		#region Callbacks
-		// Chart fields that the hint and debug overlays below read, declared in no 008/011 piece (types from their uses; 016: m_fontHintText,
-		// m_colorHintText (016 GCF.LanneRen.cs:79, value joined), m_fontRenderType, and m_strRenderType = the text GetD2DDriverDescription builds).
+		// Chart fields that the hint and debug overlays below read (m_fontHintText, m_colorHintText, m_fontRenderType, and m_strRenderType = the
+		// text GetD2DDriverDescription builds).
 		internal ElvaRo.RenderingDefinitions.SharedFont lmtez;
 		private static ElvaRo.RenderingDefinitions.ColorRD lmtfa = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, (int)247, (int)194, 0);
 		internal ElvaRo.RenderingDefinitions.SharedFont lmtex;

@@ -1128,8 +1128,7 @@ namespace ElvaRo.WinForms.Charting
             return new List<EngineInitResult>(lmtho);
         }
 
-        // lmtho: the results of the last engine starts; declared in no 008 piece (016 LightningChart.Fields.cs:226 m_listEngineInitResults,
-        // which 016 LanneRen.8:258 copies out at the same statement).
+        // lmtho: the results of the last engine starts (m_listEngineInitResults).
         internal List<EngineInitResult> lmtho = new List<EngineInitResult>();
 
         /// <summary>

@@ -1,5 +1,5 @@
-// Stand-in for the chart's hidden string lookups SL and SLT (the first commit's LanneRen.2 calls SL(id) for its message and request
-// texts and SLT(id) for the Version format; declared in no part): they decode nothing and return a token made from the id, unique per id.
+// Stand-in for the chart's hidden string lookups SL and SLT (LanneRen.2 calls SL(id) for its message and request
+// texts and SLT(id) for the Version format): they decode nothing and return a token made from the id, unique per id.
 namespace ElvaRo.WinForms.Charting
 {
     public sealed partial class LightningChart

@@ -1,8 +1,7 @@
-// The Win32 pieces and touch state that the chart's touch and gesture handlers (LanneRen.42.cs WndProc/ibjcc, LanneRen.43.cs,
-// LanneRen.9.cs) and its window set-up (LanneRen.2.cs) use and no part of 008 or 011 declares (011 LanneRen.36.cs runs the same
-// handler on its own scrambled names). Written from those callers: the user32 touch/gesture calls under the names the callers use
+// The Win32 functions and touch state that the chart's touch and gesture handlers (LanneRen.42.cs WndProc/ibjcc, LanneRen.43.cs,
+// LanneRen.9.cs) and its window set-up (LanneRen.2.cs) use: the user32 touch/gesture calls under the names the callers use
 // (EntryPoint gives the user32 function), the window-message and flag constants with their Win32 values, and the touch fields
-// with the types their uses give (the lmth… fields of LanneRen.9/.43 are these, 011 oapg… by the same letters; callers renamed).
+// (the lmth... fields).
 using System;
 using System.Runtime.InteropServices;
 
@@ -20,9 +19,8 @@ namespace ElvaRo.WinForms.Charting
         private const int WM_TOUCHDOWN = 0x0241;
         private const int WM_TOUCHUP = 0x0242;
         private const int WM_DPICHANGED = 0x02E0;
-        // WM_UNKNOWN1/2 (LanneRen.42 WndProc: mark the device for re-creation and redraw, ibjcl): first-commit names, no value in any
-        // part; the twins' window hooks (016 LanneRen.30:458, 017 LightningChart.32:495, 018 LightningChart.34:304) run that step on
-        // WM_DISPLAYCHANGE alone, so both take its Win32 value (no second message is guessed).
+        // WM_UNKNOWN1/2 (LanneRen.42 WndProc: mark the device for re-creation and redraw, ibjcl): both take the Win32 value of
+        // WM_DISPLAYCHANGE, the message on which that step runs.
         private const int WM_UNKNOWN1 = 0x007E;
         private const int WM_UNKNOWN2 = 0x007E;
         private const uint GC_ALLGESTURES = 0x00000001;

@@ -219,8 +219,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // Joined from 011 LanneRen.6.cs:879 (GetUpdateType; = 016 LightningChart.6 CurrentChartUpdateType), under the name
-        // CheckNonActivatedHandling calls; no 008 piece holds it.
+        // GetUpdateType (CurrentChartUpdateType), under the name CheckNonActivatedHandling calls.
         private ChartUpdateTypes UpdateChartUpdateType()
         {
             if (m_renderOptions == null)

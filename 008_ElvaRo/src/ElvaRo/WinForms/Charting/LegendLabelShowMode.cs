@@ -1,5 +1,4 @@
-// LegendLabelShowMode: the palette legend's label allocation mode that the legend-box palette pass (LanneRen.14) switches on; declared
-// in no 008/011 piece. Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/LCEnums.cs (first commit).
+// LegendLabelShowMode: the palette legend's label allocation mode that the legend-box palette pass (LanneRen.14) switches on.
 namespace ElvaRo.WinForms.Charting
 {
     /// <summary>

@@ -211,13 +211,10 @@ namespace ElvaRo.WinForms.Charting
             return new Double2(px, mEvent.Position.Y);
         }
 
-        // Body: 016 LanneRen.6.cs DisposeCommon(bool) (the same step of Dispose(bool)), on this flavour's fields: the constructor's 1000 ms timer
-        // lmtbl/ibilg (in 016's m_timerErrorPending slot), the frame-delay timer lmtbp/ibihd and the device-recreate tick ibilj are the constructor's (LanneRen.2/.3 ibifo calls,
-        // 016 SetupTimer at the same places); the effect/rendering-gap/frame-limiter stopwatches lmtcl/lmtip/lmtiq, the map/polar-sector/polygon
-        // blink fills lmtcm/lmtcn/lmtco, the enhanced-AA target lmtds, the visible X axes lmtkt and the map-name rectangle lists lmtjx/lmtjy/lmtka
-        // are read at the statements where 016 reads its fields. Steps on WPF-only objects (window hook, D3DImage, canvas, Content) and on 016
-        // fields that this flavour has no twin of are not taken (016's LegendBoxLayoutCalculator.Dispose only drops its view reference; this
-        // flavour's calculator keeps none, so the field is just nulled). The first-commit body is in LightningChart.2.Uncalled.cs.
+        // The dispose steps on this control's fields: the constructor's 1000 ms timer lmtbl/ibilg, the frame-delay timer lmtbp/ibihd and the device-recreate tick ibilj (set up
+        // by the constructor's ibifo calls); the effect/rendering-gap/frame-limiter stopwatches lmtcl/lmtip/lmtiq, the map/polar-sector/polygon blink fills lmtcm/lmtcn/lmtco,
+        // the enhanced-AA target lmtds, the visible X axes lmtkt and the map-name rectangle lists lmtjx/lmtjy/lmtka. The legend-box layout calculator keeps no view reference, so
+        // the field is just nulled.
         private void PerformDisposeInstanciatedObjects(bool performClear)
         {
             if (performClear)
@@ -487,11 +484,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // Body: 016 LanneRen.6.cs DisposeDevices(bool) (DisposeCommon's device step), on this flavour's fields: device state lmtfr (dgjsz in
-        // 016 DeviceState's order: ibiga sets phltp/phlto where 016 sets SessionInvalid/SessionValid), chart stencil lmtke and whole-area fill lmtkf
-        // (made at 016's MakeRectangle statements), measure delegate lmtgt (set from m_rd's MeasureString as 016 sets m_measureString), engine
-        // message handler ibige. 016 fields with no twin here (test pattern, round stencil, engine index, AA level, WPF image) are not taken.
-        // The first-commit body is in LightningChart.2.Uncalled.cs.
+        // Device state lmtfr (dgjsz: ibiga sets phltp/phlto for SessionInvalid/SessionValid), chart stencil lmtke and whole-area fill lmtkf (made at
+        // the MakeRectangle statements), measure delegate lmtgt (set from m_rd's MeasureString), engine message handler ibige.
         private void DisposeInstanciatedObjectsForRendering(bool dispose = true)
         {
             lmtfr = dgjsz.phltj;
@@ -534,8 +528,7 @@ namespace ElvaRo.WinForms.Charting
             lmtkf = null;
         }
 
-        // Body: 016 LightningChart.5.cs DisposeMapData(bool) (same slot in the dispose path), on 008's map-label lists
-        // (lmtjw/lmtjz/lmtkb, LightningChart.Fields.cs); the first-commit body is in LightningChart.2.Uncalled.cs.
+        // Frees the map-label lists (lmtjw/lmtjz/lmtkb, LightningChart.Fields.cs).
         internal void DisposeTextResources(bool dispose)
         {
             // Owned map texts, shadows, shape data and titles are disposed only when disposing
@@ -628,8 +621,8 @@ namespace ElvaRo.WinForms.Charting
                 components.Dispose();
             m_isStartDispose = 0;
 
-            // The total chart count is decremented before base disposal, while the chart is
-            // still marked not disposed (016 Dispose: UpdateTotalChartCount(m_iTotalChartCount -= 1, Disposing) = ibifl/lmthe).
+            // The total chart count is decremented before base disposal, while the chart is still marked not disposed
+            // (UpdateTotalChartCount = ibifl/lmthe).
             if (!m_bDisposed)
                 ibifl(lmthe -= 1, disposing);
             base.Dispose(disposing);
@@ -664,9 +657,8 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         protected override void OnResize(EventArgs eventArgs)
         {
-            // Body of 016 LightningChart.5.cs HandleRenderSizeChanged(width, height) with the client size in pixels, then base.OnResize
-            // (016 → 008 as in t_BufferedRendering_Tick; BeginUpdateInternal → ibigs, DoResize → OnResizeInner, DrawChart → CheckNonActivatedHandling,
-            // InvalidateVisual → Invalidate; 016's DeviceState test has no 008 twin). First-commit body: LightningChart.2.Uncalled.cs.
+            // Handles the render size change with the client size in pixels, then base.OnResize (BeginUpdateInternal -> ibigs, DoResize ->
+            // OnResizeInner, DrawChart -> CheckNonActivatedHandling, InvalidateVisual -> Invalidate).
             double width = this.ClientSize.Width;
             double height = this.ClientSize.Height;
             if (!m_bDisposing)
@@ -718,10 +710,9 @@ namespace ElvaRo.WinForms.Charting
 
         private void t_BufferedRendering_Tick(object sender, EventArgs e)
         {
-            // Body of 016 LightningChart.5.cs m_timerResizeUpdate_Tick (016 → 008: m_renderingState → lmtfk, RenderingState → dgjsy
-            // (DrawingEnabled exluz, DrawingDisabled exlva, DrawingDisabledByResize exlvb), m_iBeginEndUpdateCount → lmtgx,
-            // DoResize(ActualWidth, ActualHeight) → OnResizeInner(ClientSize, pixels), m_resizeEventArgs → m_VisibleRangeRect).
-            // First-commit body: LightningChart.2.Uncalled.cs.
+            // The resize timer tick. Names: m_renderingState -> lmtfk, RenderingState -> dgjsy (DrawingEnabled exluz,
+            // DrawingDisabled exlva, DrawingDisabledByResize exlvb), m_iBeginEndUpdateCount -> lmtgx, DoResize(ActualWidth,
+            // ActualHeight) -> OnResizeInner(ClientSize, pixels), m_resizeEventArgs -> m_VisibleRangeRect.
             if (m_bDisposing)
             {
                 return;
@@ -745,12 +736,12 @@ namespace ElvaRo.WinForms.Charting
             m_VisibleRangeRect = RectangleRD.Empty;
         }
 
-        // from 016 LightningChart.Fields.cs (m_bEnableBeginUpdateCountOnResizeTimer): one BeginUpdate per burst of resizes.
+        // One BeginUpdate per burst of resizes.
         internal bool m_bEnableBeginUpdateCountOnResizeTimer;
 
         /// <summary>
-        /// Stores the client size in pixels after refreshing the DPI factors (joined from 011 LanneRen.4.cs, SetClientSize;
-        /// the frame entry in LanneRen.3.cs calls it when the stored size is 1 or less). Fractions are truncated.
+        /// Stores the client size in pixels after refreshing the DPI factors (the frame entry in LanneRen.3.cs
+        /// calls it when the stored size is 1 or less). Fractions are truncated.
         /// </summary>
         internal void SetClientSize(double width, double height)
         {
@@ -766,11 +757,11 @@ namespace ElvaRo.WinForms.Charting
 
         internal bool OnResizeInner(double width, double height, bool helperFlag1 = false)
         {
-            // Body of 016 LightningChart.5.cs DoResize(newWidth, newHeight, paramsInDips) (016 → 008: InitializeResize →
-            // BeforeTransformAnnotationPointCoordinates (same test and stores), m_iResizeWidth/Height → m_lClientWidth/Height,
-            // m_bRenderingPending → m_bIsRenderPending, m_bHeadlessMode → m_renderOptions.HeadlessMode, DoDrawChart →
-            // CheckNonActivatedHandling; 016's CreateWpfImageAndSetControlContent (the WPF image) and m_bCaptureImage have no
-            // WinForms twin). First-commit body: LightningChart.2.Uncalled.cs.
+            // DoResize(newWidth, newHeight, paramsInDips). Names: InitializeResize ->
+            // BeforeTransformAnnotationPointCoordinates (same test and stores), m_iResizeWidth/Height ->
+            // m_lClientWidth/Height, m_bRenderingPending -> m_bIsRenderPending, m_bHeadlessMode ->
+            // m_renderOptions.HeadlessMode, DoDrawChart -> CheckNonActivatedHandling. A WinForms control needs no WPF image to
+            // be created here.
             if (m_bDisposed)
             {
                 throw new ChartException(this, MessageType.DisposedObjectAction, "Resizing disposed chart.", true);
@@ -837,8 +828,7 @@ namespace ElvaRo.WinForms.Charting
 
         internal void GarbageCollectFreeObjectsAfterARenderPass(bool clearAllForResize = false)
         {
-            // Body of 016 LightningChart.5.cs FreeAllDrawData (joined in LightningChart.Joined.cs): the same per-pass/full release,
-            // clearAllForResize = its engineChanging (016 FullRepaint passes true where 008's passes true). First-commit body: LightningChart.2.Uncalled.cs.
+            // FreeAllDrawData (in LightningChart.Joined.cs): the per-pass/full release, clearAllForResize = its engineChanging.
             FreeAllDrawData(clearAllForResize);
         }
 
@@ -847,9 +837,8 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         public void FullRepaint()
         {
-            // Body of 016 LightningChart.5.cs FullRepaint (016 → 008: ActualWidth/Height → ClientSize, UpdateClientSizeFromDPI → SetClientSize,
-            // ViewXY.UpdateDrawRoundGraphSegmentInfo → UpdateGraphSegmentInfo, ResetTitlePosition → ibigv, DoDrawChart → CheckNonActivatedHandling).
-            // First-commit body: LightningChart.2.Uncalled.cs.
+            // FullRepaint. Names: ActualWidth/Height -> ClientSize, UpdateClientSizeFromDPI -> SetClientSize, ViewXY.UpdateDrawRoundGraphSegmentInfo
+            // -> UpdateGraphSegmentInfo, ResetTitlePosition -> ibigv, DoDrawChart -> CheckNonActivatedHandling.
             double newWidth = this.ClientSize.Width;
             double newHeight = this.ClientSize.Height;
             SetClientSize(newWidth, newHeight);

@@ -236,8 +236,6 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// The Direct3D cursor pass: draws each cursor on this X axis within [axisMinimum, axisMaximum] whose
         /// behind flag equals assignedCursorsAreRendered, with its series tracking, and stores its hit rectangles.
-        /// 016's DrawCursors (LanneRen_Rendering.cs) on this flavour's names; the first-commit body, on names
-        /// declared nowhere, stays in LightningChart.20.Uncalled.cs.
         /// </summary>
         private void RenderCursors(AxisX axis, double axisMinimum, double axisMaximum, bool assignedCursorsAreRendered, int cursorInsetPixels)
         {

@@ -26,10 +26,9 @@ namespace ElvaRo.WinForms.Charting
 	{
 		#region Bar series rendering
 
-		// Body: 016 LightningChart.35.cs DrawBarSeriesVerticalGDI (the vertical twin of ibjat = 016 DrawBarSeriesHorizontalGDI; DrawBarSeries,
-		// 016 DrawBarSeriesGDI, calls it for vertical bars), names mapped by aligning 016's horizontal method with ibjat (GDI device lmtlq's
-		// dyc… methods, BarSeries nauan/fbhix/fbhiz/fbhja, group helpers ibimm/ibimh/ibimd); the third parameter is the axis area (Lcal) that
-		// DrawBarSeries passes, 016's AxisRange. The first-commit body is in LightningChart.22.Uncalled.cs.
+		// DrawBarSeriesVerticalGDI: the vertical counterpart of ibjat (DrawBarSeriesHorizontalGDI); DrawBarSeries calls it for vertical bars.
+		// Names as in ibjat (GDI device lmtlq's dyc... methods, BarSeries nauan/fbhix/fbhiz/fbhja, group helpers ibimm/ibimh/ibimd); the third
+		// parameter is the axis area (Lcal) that DrawBarSeries passes.
 		private void RenderBarSeries(AxisX xAxis, RectangleRD fRect, Lcal segmentArea = null)
 		{
 			float fGraphSegmentTopLocal;
@@ -71,8 +70,8 @@ namespace ElvaRo.WinForms.Charting
 					BarSeries barSeries = m_viewXY.m_listBarSeries[i];
 					if (barSeries.m_bVisible)
 					{
-						// The series is reattached to the view before its axes are checked (unconditionally, as ibjat does: this
-						// flavour's series have no owner-and-axes test).
+						// The series is reattached to the view before its axes are checked (unconditionally, as ibjat does:
+						// these series have no owner-and-axes test).
 						barSeries.ChangeParentChartNode(m_viewXY);
 
 						// A bar series whose x-axis cannot be resolved stops the whole draw with
@@ -480,8 +479,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 
 									SharedFont fontFont = barSeries.m_labelStyle.m_font;
-									// 016 caches the measured size on the value; this flavour's values keep no text size, so it is
-									// measured here as ibjat does.
+									// The values keep no text size, so it is measured here as ibjat does.
 									RectangleRD rectTextUnrotated = lmtgt(barSeries.m_aValues[iDataPointIndex].Text, fontFont);
 									RectangleRD rectTextMeasured = rectTextUnrotated;
 
@@ -916,9 +914,8 @@ namespace ElvaRo.WinForms.Charting
 		/// Draws each rectangle with the fill at the same index, so fills needs at least as many
 		/// items as betRects. The clip bound is the current rotation rectangle.
 		/// </summary>
-		// Body: 016 LanneRen.28.cs DrawRectListColorFilledGDI (ibjat and RenderBarSeries call it at 016's call sites; the angle is matchInd,
-		// the clip flag matchOutside, 016's fixed BorderType.Inner is borderType's default). The first-commit body is in
-		// LightningChart.22.Uncalled.cs.
+		// DrawRectListColorFilledGDI (ibjat and RenderBarSeries call it; the angle is matchInd, the clip flag matchOutside, and
+		// BorderType.Inner is borderType's default).
 		private void DrawStacks(List<RectangleRD> betRects, List<Fill> fills, int matchInd, float borderWidth, ColorRD borderColor, bool matchOutside, 
 			BorderType borderType = BorderType.Inner)
 		{

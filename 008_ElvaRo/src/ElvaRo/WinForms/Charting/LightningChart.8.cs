@@ -2110,10 +2110,9 @@ namespace ElvaRo.WinForms.Charting
         }
         #endregion
 
-        // ibiqm: moved from LanneRen.13.Uncalled.cs (first commit, LanneRen.13) beside its caller; mended: the engine point,
-        // euocf -> MathRoutines.Rotate, npnze -> CalcEllipseClosestPointToLine (016 CalculateLabelEllipseAlignedCenter,
-        // LanneRen.10:41, same statements).
-        /// <summary> Zero threshold of ibiqm's angle test, declared nowhere; value as 016's chart constant cdDIT (AxisBase.m_cdDIT is the same). </summary>
+        // ibiqm (CalculateLabelEllipseAlignedCenter), beside its caller, on the engine point: euocf -> MathRoutines.Rotate,
+        // npnze -> CalcEllipseClosestPointToLine.
+        /// <summary> Zero threshold of ibiqm's angle test (the chart constant cdDIT; AxisBase.m_cdDIT is the same). </summary>
         private const double cdDIT = 1e-301;
 
         /// <summary>

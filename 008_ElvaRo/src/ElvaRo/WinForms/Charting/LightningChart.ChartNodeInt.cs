@@ -1,6 +1,4 @@
-// The chart's IChartNodeInt members: joined from 011_ElvaRoWinFormsCharting/src/LanneRen.5.cs, the
-// 011 twin of LightningChart.3.cs, whose 008 copy ends before them; the interface members carry
-// 008's names (ExecPropertyChanged, ChangeParentChartNode).
+// The chart's IChartNodeInt members (ExecPropertyChanged, ChangeParentChartNode).
 using System;
 using System.Windows.Forms;
 using ElvaRo.RenderingEngine;
@@ -12,17 +10,14 @@ namespace ElvaRo.WinForms.Charting
 {
 	public sealed partial class LightningChart
 	{
-		/// <summary> The chart's own pieces call the change relay by its member name. </summary>
+		/// <summary> The chart's own code calls the change relay by its member name. </summary>
 		internal void ExecPropertyChanged(object sender, object changedItem, uint transactionCode, string details)
 		{
 			((IChartNodeInt)this).ExecPropertyChanged(sender, changedItem, transactionCode, details);
 		}
 
-		// The body follows 016 LightningChart.ChartNodeInt.cs ChildPropertyChanged (016's own adaptation of the same 011 handler): the title
-		// reset is ibigv (016 ResetTitlePosition), the draw-data free FreeAllDrawData, the repaint the control's Invalidate (016
-		// RequestRenderingWpf) or, while exporting (lmtfo, set by Export as 016's m_bExporting), the draw OnPaint runs, CheckNonActivatedHandling
-		// (016 DrawChart/DoDrawChart; first commit ibiha). The 011 handler's other steps (effect-timer gate, scroll bar and auto-label refreshes, queued-effect check) name
-		// members no 008/011 piece declares and are not taken, as in 016; so is 016's automatic-margin flag, which has no twin found here.
+		// ChildPropertyChanged: the title reset is ibigv (ResetTitlePosition), the draw-data free FreeAllDrawData, the repaint the control's Invalidate or, while exporting
+		// (lmtfo, set by Export), the draw OnPaint runs, CheckNonActivatedHandling (ibiha).
 		void IChartNodeInt.ExecPropertyChanged(object sender, object changedItem, uint transactionCode, string details)
 		{
 			if (m_bDisposing || m_bDisposed)

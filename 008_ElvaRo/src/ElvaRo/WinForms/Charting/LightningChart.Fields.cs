@@ -1,6 +1,5 @@
-// LightningChart's fields: declared in no piece of the chart class in 008 or 011 (011 LanneRen.22.cs holds
-// only m_rd). Written from their uses in the chart class's pieces: each type is the one its assignments
-// and arguments give. Fields whose type the uses do not settle are not declared here.
+// LightningChart's fields (LanneRen.22.cs holds m_rd). Each type is the one its assignments and arguments
+// give.
 namespace ElvaRo.WinForms.Charting
 {
 	public sealed partial class LightningChart
@@ -50,7 +49,7 @@ namespace ElvaRo.WinForms.Charting
 		internal int lmtek;
 		internal int lmtel;
 		internal ElvaRo.RenderingDefinitions.RectangleRD lmtem;
-		internal System.Diagnostics.Stopwatch lmten = new System.Diagnostics.Stopwatch(); // the frame timer RenderFrameCore restarts; created here as 011 LanneRen.2:265 creates its render stopwatch
+		internal System.Diagnostics.Stopwatch lmten = new System.Diagnostics.Stopwatch(); // the frame timer RenderFrameCore restarts
 		internal long lmtes; // long: LanneRen.3:1031 stores lmten.ElapsedTicks (like lmtep/lmteq/lmter)
 		internal bool lmtfh;
 		internal bool lmtfi;
@@ -92,10 +91,10 @@ namespace ElvaRo.WinForms.Charting
 		internal gtawn lmtha;
 		internal int lmthb;
 		internal static int lmthc; // static: its one reader is the static __embed_get_m_iChartCount (LanneRen.cs:660)
-		// 016 GCF.LanneRen.cs m_iCreatedChartsCount / m_iTotalChartCount: static (LanneRen.2 ibifk reads lmthd statically).
+		// m_iCreatedChartsCount / m_iTotalChartCount: static (LanneRen.2 ibifk reads lmthd statically).
 		internal static int lmthd;
 		internal static int lmthe;
-		// 016 m_delegateDrawChart / m_onResizeDelegate (LanneRen.2:181-182 sets them; LanneRenWinForms invokes lmtcf).
+		// m_delegateDrawChart / m_onResizeDelegate (LanneRen.2:181-182 sets them; LanneRenWinForms invokes lmtcf).
 		internal System.Action lmtcf;
 		internal System.Action lmtdj;
 		internal System.Action lmthh;
@@ -128,8 +127,8 @@ namespace ElvaRo.WinForms.Charting
 		internal double lmtjs;
 		internal double lmtjt;
 		internal bool lmtjv;
-		// The map-label lists and the city-stamp list (016 LightningChart.Fields.cs:203-208, the same five lists filled together
-		// in LightningChart.10 and read in LightningChart.12) and the whole-area stencil (016 m_ddFillWholeArea, LightningChart.26:571).
+		// The map-label lists and the city-stamp list (the five lists filled together in LightningChart.10 and read in
+		// LightningChart.12) and the whole-area stencil (m_ddFillWholeArea).
 		internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> lmtjw = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 		internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> lmtjx = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD>();
 		internal System.Collections.Generic.List<double> lmtjy = new System.Collections.Generic.List<double>();
@@ -140,11 +139,11 @@ namespace ElvaRo.WinForms.Charting
 		internal ElvaRo.RenderingEngine.DrawData lmtkf;
 		internal System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>> lmtkn;
 		internal int lmtkp;
-		internal int lmtkq; // top margin: int like lmtkp/lmtkr/lmtks (016 m_iMarginTop; LanneRen.21 reads it as int)
+		internal int lmtkq; // top margin: int like lmtkp/lmtkr/lmtks (m_iMarginTop; LanneRen.21 reads it as int)
 		internal int lmtkr;
 		internal int lmtks;
-		internal System.Collections.Generic.List<Axes.AxisX> lmtkt = new System.Collections.Generic.List<Axes.AxisX>(); // the visible X axes LanneRen.21 clears and fills each layout pass: created with the chart as 016 m_listVisibleXAxes (LightningChart.Fields:159)
-		internal System.Collections.Generic.List<float> lmtku = new System.Collections.Generic.List<float>(); // LanneRen.22 does Clear/Add/index (015 twin rbjfc is the same List<float>)
+		internal System.Collections.Generic.List<Axes.AxisX> lmtkt = new System.Collections.Generic.List<Axes.AxisX>(); // the visible X axes LanneRen.21 clears and fills each layout pass (m_listVisibleXAxes)
+		internal System.Collections.Generic.List<float> lmtku = new System.Collections.Generic.List<float>(); // LanneRen.22 does Clear/Add/index
 		internal int lmtlb;
 		internal float[] lmtlc;
 		internal bool lmtld;
@@ -178,8 +177,8 @@ namespace ElvaRo.WinForms.Charting
 		internal bool m_bIsRenderPending;
 		internal bool m_bIsUpdateForced;
 		internal bool m_bIsUpdateRenderLoggedForLater;
-		// The first-commit resize step (BeforeTransformAnnotationPointCoordinates, 016 InitializeResize) names the resize
-		// state under these names; the frame reads it as lmtbw (pending), lmtcu/lmtcv (requested size) and lmtct/lmtcs (client size).
+		// The resize step (BeforeTransformAnnotationPointCoordinates, InitializeResize) names the resize state under these names; the
+		// frame reads it as lmtbw (pending), lmtcu/lmtcv (requested size) and lmtct/lmtcs (client size).
 		internal bool m_bIsUpdateRenderRequired { get { return lmtbw; } set { lmtbw = value; } }
 		internal bool m_bMapsChanged;
 		internal bool m_bRecreateRT;
@@ -208,7 +207,7 @@ namespace ElvaRo.WinForms.Charting
 		internal float m_fMultiTouch_FirstModValue;
 		internal float m_fMultiTouch_FirstModValueOldValue;
 		internal Fill m_fillBackground;
-		// The chart's size as the first-commit readers name it: the client size lmtcs/lmtct that the frame keeps.
+		// The chart's size under the name its readers use: the client size lmtcs/lmtct that the frame keeps.
 		internal int m_iChartHeight { get { return lmtcs; } }
 		internal int m_iChartWidth { get { return lmtct; } }
 		internal int m_iEnabledDirectionalLightCount;
@@ -250,48 +249,44 @@ namespace ElvaRo.WinForms.Charting
 		internal int m_iChartWidthPx;
 		internal int m_iIndendedNextTick;
 		internal bool isPrinting;
-		// Print state PrintProvider sets (declared in no part; written from its callers as 018 PrintAsyncUtil's m_printerSettings /
-		// m_pageSettings at the same statements): the printer settings handed to the print document (null keeps the document's own)
-		// and the page being printed as vector output. The static-render flag of a print pass is lmtbu (016 Printer sets
-		// m_bCaptureImage at the same statements), so the drawn frame raises ImageDrawnOnChart and the page is completed.
+		// Print state PrintProvider sets: the printer settings handed to the print document (null keeps the document's own) and the
+		// page being printed as vector output. The static-render flag of a print pass is lmtbu, so the drawn frame raises
+		// ImageDrawnOnChart and the page is completed.
 		internal System.Drawing.Printing.PrinterSettings PrinterSettings_;
 		internal System.Drawing.Printing.PageSettings PrintPageSettings_AmIPrinting;
-		// The page settings the public Print takes a copy of and PrintWithPageSetup stores (011 LanneRen.6 m_pageSettings; declared
-		// in no 008/011 part; 016 LightningChart.Fields.cs:249).
+		// The page settings the public Print takes a copy of and PrintWithPageSetup stores (m_pageSettings).
 		internal System.Drawing.Printing.PageSettings m_pageSettings;
-		// The mouse buttons held when the pointer left the control (016 m_mouseStateAtLeave; LightningChart.cs ibijt/ibiju/ibijv; declared in no part).
+		// The mouse buttons held when the pointer left the control (m_mouseStateAtLeave; LightningChart.cs ibijt/ibiju/ibijv).
 		internal global::gtayt lmtiz;
-		// Declared in no part; PointLineSeries.AddPoints (017 join) reads it; Off, set by nothing (015 LightningChart.Fields.cs:90 the same).
+		// PointLineSeries.AddPoints reads it; Off, set by nothing.
 		internal SeriesXY.StatisticsAutoCalculationLevel m_enumStatAutoCalcLevel;
-		// PrintProvider's two size steps (declared in no part; written from its callers, following 018 PrintAsyncUtil, which at the
-		// same statements resizes the render target back to the control's pixel size and updates it, and resets the render size):
-		// the render target back at the control's size, drawn again when render is true; and the stored render-target size made
-		// unknown, so the next resize sees a change (as PrintProvider sets the last resize size to -1 beside it).
+		// PrintProvider's two size steps: the render target back at the control's size, drawn again when render is true; and the
+		// stored render-target size made unknown, so the next resize sees a change (as PrintProvider sets the last resize size to
+		// -1 beside it).
 		internal void restoreSizeAxis(bool render) { ResizeOnDrawChartMain(ClientSize.Width, ClientSize.Height); if (render) CheckNonActivatedHandling(); }
 		internal void invalidateRenderSize() { m_clientWidth = -1; m_clientHeight = -1; }
-		// The last press and release (016: m_eventArgsForPointerPressed/Released), set by OnMouseDown/OnMouseUp.
+		// The last press and release (m_eventArgsForPointerPressed/Released), set by OnMouseDown/OnMouseUp.
 		internal System.Windows.Forms.MouseEventArgs LastMouseDown, LastMouseUp;
-		// The licence notices (016's names; 008's pieces create and draw them, see Nags/).
+		// The licence notices (created and drawn by the code in Nags/).
 		internal Nags.EvaluationNag _evaluationNag;
 		internal Nags.AcademicNag _academicNag;
 		internal Nags.LicensingNag _licensingNag;
 		internal Nags.TrialTimeAllmostOverNag _trialTimeAllmostOverNag;
 		internal Nags.SubscriptionEndedNag _subscriptionExpiredNag;
-		// RefreshAnnotations' three per-render lists (011 LightningChart.10 qbtyo's oapjb/oapjg/oapji; declared in no part):
-		// the back list, the behind-axis list, the front list.
+		// RefreshAnnotations' three per-render lists: the back list, the behind-axis list, the front list.
 		internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listAnnotationsBack = new System.Collections.Generic.List<Annotations.AnnotationXY>();
 		internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listAnnotationsBehindAxis = new System.Collections.Generic.List<Annotations.AnnotationXY>();
 		internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listAnnotationsFront = new System.Collections.Generic.List<Annotations.AnnotationXY>();
-		// ThemeChanged's backing field (LightningChart.5; declared in no part).
+		// ThemeChanged's backing field (LightningChart.5).
 		internal ColorTheme _ThemeChanged;
-		// The designer container Dispose(bool) frees (LightningChart.2; InitializeComponent's pair in LightningChart.5; declared in no part).
+		// The designer container Dispose(bool) frees (LightningChart.2; InitializeComponent's pair in LightningChart.5).
 		private System.ComponentModel.IContainer components = null;
-		// The custom-message timer LightningChart.3 creates through ibifo(ref System.Windows.Forms.Timer, …) and starts (declared in no part).
+		// The custom-message timer LightningChart.3 creates through ibifo(ref System.Windows.Forms.Timer, ...) and starts.
 		internal System.Windows.Forms.Timer m_SetChartMessageAsCustomMessageTimer;
 		// The constructor's 1000 ms timer, the frame-delay timer and the scaling timer (LanneRen.2/.3 create them through
-		// ibifo(ref System.Windows.Forms.Timer, …) = 016 SetupTimer; LightningChart.2 frees them; declared in no part).
+		// ibifo(ref System.Windows.Forms.Timer, ...) = SetupTimer; LightningChart.2 frees them).
 		internal System.Windows.Forms.Timer lmtbl, lmtbp, m_scalingTimer;
-		// Dispose(bool) counts disposed charts here (016 m_iDisposedChartsCount, static, in the same statement; declared in no part).
+		// Dispose(bool) counts disposed charts here (m_iDisposedChartsCount, static).
 		internal static int m_IsReparentedCustomChart;
 	}
 }

@@ -1,5 +1,4 @@
-// Pieces of the chart class that no 008 or 011 piece holds, joined from 016's copy of the same chart
-// (016_ElvaRo/src/WPF/BindableCharting, the file named above each member), names pointed at this flavour's.
+// More members of the chart class.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -34,20 +33,17 @@ namespace ElvaRo.WinForms.Charting
 {
     public sealed partial class LightningChart
     {
-        // from 016 GCF.LanneRen.cs:355 (018 LightningChart.cs:134 the same): the parameterless constructor the designer, the zoom bar's inner chart,
-        // HalfDonut and the programs use; LanneRen.cs's constructor takes null settings as defaults.
+        // The parameterless constructor the designer, the zoom bar's inner chart, HalfDonut and the programs use; LanneRen.cs's constructor takes
+        // null settings as defaults.
         public LightningChart()
             : this(null)
         {
         }
 
-        // from 016 LightningChart.Fields.cs (m_legendBoxLayoutCalculator)
         internal LegendBoxLayoutCalculator m_legendBoxLayoutCalculator;
 
-        // from 016 LightningChart.Fields.cs (m_dcGDI)
         internal global::gtawb m_dcGDI;
 
-        // from 016 LanneRen.19.cs (DrawRectFillRotatedBordered)
         /// <summary>
         /// The draw order here is the color fill, then the bitmap, then the color for
         /// ColorOverBitmap, and the border last so it lies on top. With useExternalStencil set,
@@ -202,15 +198,12 @@ namespace ElvaRo.WinForms.Charting
 
         }
 
-        // from 016 GCF.LanneRen.cs (ColorSpectrumArray)
         // cached color spectrum
         private static readonly ColorRD[] ColorSpectrumArray =
             new ColorRD[] { ColorRD.Red, ColorRD.Yellow, ColorRD.Green, ColorRD.Blue, ColorRD.Violet };
 
-        // from 016 LightningChart.Fields.cs (m_titlePosition)
         internal ChartTitlePosition m_titlePosition;
 
-        // from 016 LightningChart.5.cs (FreeAllDrawData)
 		/// <summary>
 		/// Called when chart, view, device or something similar needs DD updates.
 		/// </summary>
@@ -331,10 +324,9 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-        // from 016 LightningChart.Fields.cs (FeatureNumberViewPie3D)
         private const int FeatureNumberViewPie3D = 11;
 
-        // from 016 LightningChart.WpfImage.cs (FreeScrollBarDrawData); the scroll bar's draw-data free is ScrollBarBase.Reset here
+        // The scroll bar's draw-data free is ScrollBarBase.Reset here.
         internal void FreeScrollBarDrawData()
         {
             if (m_listHorizontalScrollBars != null)
@@ -353,8 +345,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.WpfImage.cs (FreeAllFillDrawData); 016's blink fills on map, polar sector and polygon are lmtcm/lmtcn/lmtco,
-        // Fill.FreeDrawData is Fill.DisposeBrushes here
+        // FreeAllFillDrawData: the blink fills on map, polar sector and polygon are lmtcm/lmtcn/lmtco, Fill.FreeDrawData is
+        // Fill.DisposeBrushes here.
         internal void FreeAllFillDrawData()
         {
             Fill[] fills = { m_fillBackground, lmtcm, lmtcn, lmtco };
@@ -367,10 +359,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.Fields.cs (m_renderingStateLock)
         internal readonly object m_renderingStateLock = new object();
 
-        // from 016 LanneRen.4.cs (RecreateRenderDeviceWithTimer)
         /// <summary>
         /// Initiates DeviceState to 'DeviceState.DeviceNotAvailableWaitingCreationOnTimer', initialize & enables privately owned m_timerRenderDeviceRecreater of LanneRen instance.
         /// </summary>
@@ -452,7 +442,6 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.41.cs (DrawRectFillRotatedBorderedGDI)
 		internal void DrawRectFillRotatedBorderedGDI(RenderingDefinitions.RectangleRD rect, RenderingDefinitions.PointFloat anchor, Fill fill, 
 			bool clip, RenderingDefinitions.RectangleRD rectClip, double angle, ElvaRo.RenderingDefinitions.BorderType borderType, float borderWidth, 
 			RenderingDefinitions.ColorRD colorBorderStart, RenderingDefinitions.ColorRD colorBorderStop)
@@ -545,19 +534,16 @@ namespace ElvaRo.WinForms.Charting
 
 		}
 
-        // from 016 LightningChart.Fields.cs (m_ddFillChartStencilGDI)
         internal DrawDataGdi m_ddFillChartStencilGDI;
 
-        // from 016 LightningChart.Fields.cs:235 (the whole-client stencil rectangle DrawXYChartGDI remakes each frame, beside m_ddFillChartStencilGDI)
+        // The whole-client stencil rectangle DrawXYChartGDI remakes each frame, beside m_ddFillChartStencilGDI.
         internal DrawDataGdi m_ddFillWholeAreaGDI;
 
-        // from 016 LightningChart.Fields.cs (m_iRenderEngine)
         internal int m_iRenderEngine;
 
-        // from 016 LightningChart.Fields.cs (m_timerRenderDeviceRecreater)
         private System.Windows.Forms.Timer m_timerRenderDeviceRecreater;
 
-        // from 016 LightningChart.4.cs (SetCursor; the WinForms control's cursor type)
+        // SetCursor; the WinForms control's cursor type.
 		internal void SetCursor(System.Windows.Forms.Cursor cursor)
 		{
 			// Assigning only when the value differs avoids needless cursor updates.
@@ -565,7 +551,6 @@ namespace ElvaRo.WinForms.Charting
 				Cursor = cursor;
 		}
 
-        // from 016 LightningChart.6.cs (CheckDrawingReady)
         private bool CheckDrawingReady()
         {
             if (m_renderOptions == null)
@@ -588,17 +573,13 @@ namespace ElvaRo.WinForms.Charting
             return true;
         }
 
-        // from 016 LightningChart.Fields.cs (ImageDrawnOnChart)
         /// <summary> Raised when a captured frame has been drawn; the save, copy and print paths take the image then. </summary>
-        // from 016 LightningChart.Fields.cs (ImageDrawnHandler)
         internal delegate void ImageDrawnHandler();
         internal event ImageDrawnHandler ImageDrawnOnChart;
 
-        // from 016 LightningChart.Fields.cs (m_qDelegateEventsAfterDraw)
         /// <summary> Event calls made after the frame is drawn, when RaiseEventsAfterDraw is on. </summary>
         internal System.Collections.Generic.Queue<DelegateListEntry> m_qDelegateEventsAfterDraw = new System.Collections.Generic.Queue<DelegateListEntry>();
 
-        // from 016 LightningChart.9.cs (CreateRELightsList)
 		/// <summary>
 		/// Builds the renderer light list from the enabled lights and recounts them on the chart:
 		/// SunLight counts as directional, every other type as a point light. Both counters are
@@ -630,19 +611,15 @@ namespace ElvaRo.WinForms.Charting
 			return list;
 		}
 
-        // from 016 LightningChart.Fields.cs (m_listGridFillRectsX)
         internal System.Collections.Generic.List<RectangleRD> m_listGridFillRectsX = new System.Collections.Generic.List<RectangleRD>();
 
-        // from 016 LightningChart.Fields.cs (m_rectForVectorPrint)
         internal RectangleRD m_rectForVectorPrint;
 
-        // from 016 LightningChart.6.cs (GetModifierKeys)
         internal ElvaRo.Common.InternalEnums.ModKeys GetModifierKeys()
         {
             return Control.ModifierKeys.KeysToModifiers();
         }
 
-        // from 016 LightningChart.6.cs (Export)
         private void Export(ElvaRo.Common.InternalEnums.Destination destination, string fileName)
         {
             if (!CheckDrawingReady())
@@ -685,21 +662,18 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.Fields.cs (m_listTextsDrawAnnotationsXY)
         internal System.Collections.Generic.List<RenderingDefinitions.BatchTextDrawItem> m_listTextsDrawAnnotationsXY;
 
-        // from 016 LightningChart.Fields.cs (m_listDrawedAnnotations)
         internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listDrawedAnnotations = new System.Collections.Generic.List<Annotations.AnnotationXY>();
 
-        // from 016 LightningChart.Messages.cs (ChartMessage)
         /// <summary>
         /// Chart message: information, warnings and errors that the chart handles itself.
         /// </summary>
         [Description("Chart message: information, warnings and errors that the chart handles itself.")]
         public event ChartMessageHandler ChartMessage;
 
-        // from 016 LanneRen.14.cs (RestoreYAxisProperties)
-        // (016 m_listVisibleYAxes / m_iVisibleYAxisCount / RestoreStoredPositioningSettings = lmtlf / lmtlh / AxisY.RestoreOriginalParameters, filled and backed up in LanneRen.19)
+        // RestoreYAxisProperties (m_listVisibleYAxes / m_iVisibleYAxisCount / RestoreStoredPositioningSettings = lmtlf / lmtlh / AxisY.RestoreOriginalParameters, filled and backed
+        // up in LanneRen.19).
         /// <summary>
         /// Runs only once per request: the flag is cleared before the visible Y axes restore their
         /// stored positioning settings.
@@ -715,11 +689,10 @@ namespace ElvaRo.WinForms.Charting
 	        }
         }
 
-        // from 016 LanneRen.8.cs (RenderDataCursor)
         void RenderDataCursor(ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor,  ElvaRo.RenderingDefinitions.PointFloat refLocation, bool isViewXY = false)
         {
-            // 016 keeps running maxima of the cursor label sizes on ViewXY here (isViewXY); this flavour's data cursors record
-            // no label sizes on the view, so that step is not taken.
+            // The data cursors record no label sizes on the view, so no running maxima of the cursor label sizes are kept
+            // here.
             
             if (cursor == null || !cursor.isVisible())
                 return;
@@ -732,7 +705,6 @@ namespace ElvaRo.WinForms.Charting
             cursor.DrawCursor(m_rd);
         }
 
-        // from 016 LanneRen.3.cs (FinishDrawChartMain)
         /// <summary>
         /// Resets the frame state flags and releases the rendering lock at the end of a frame.
         /// </summary>
@@ -753,7 +725,7 @@ namespace ElvaRo.WinForms.Charting
                 RefreshAutoFitTimerStatusForViewXY();
         }
 
-        // from 016 LightningChart.6.cs (RefreshAutoFitTimerStatusForViewXY); the auto-fit timer is AutoYFit.a_pTimerAutoYFit here
+        // RefreshAutoFitTimerStatusForViewXY; the auto-fit timer is AutoYFit.a_pTimerAutoYFit here.
         private void RefreshAutoFitTimerStatusForViewXY()
         {
             if (m_chartType == ActiveView.ViewXY && m_viewXY != null
@@ -768,19 +740,16 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 GCF.LanneRen.cs (DeploymentKey)
         /// <summary>
         /// DeploymentKey starts empty and HasDeploymentKeyChanged starts false. Every chart shares
         /// these two fields, so reads and writes of them should hold DeploymentKeyLock.
         /// </summary>
         private static string DeploymentKey = string.Empty;
-        // 016 GCF.LanneRen.cs:108 m_iSetDeploymentKeyCount (static; SetDeploymentKey counts real key changes, HasDeploymentKeyBeenSet reads it)
+        // m_iSetDeploymentKeyCount (static; SetDeploymentKey counts real key changes, HasDeploymentKeyBeenSet reads it)
         private static int nChangeDeploymentKeyCntr;
 
-        // from 016 LightningChart.Fields.cs (m_iLicenseWaitStarted)
         internal int m_iLicenseWaitStarted;
 
-        // from 016 LightningChart.19.cs (UpdateAspectRatioAxisRanges)
         private bool UpdateAspectRatioAxisRanges()
         {
             if (m_viewXY != null && m_viewXY.m_zoomPanOptions != null && m_viewXY.m_zoomPanOptions.m_aspectRatio != null)
@@ -873,17 +842,13 @@ namespace ElvaRo.WinForms.Charting
             return false;
         }
 
-        // from 016 GCF.LanneRen.cs (HasDeploymentKeyChanged)
         private static bool HasDeploymentKeyChanged = false;
 
-        // from 016 LightningChart.Fields.cs (m_iLastHeightOnAspectRatio)
         internal int m_iLastHeightOnAspectRatio;
 
-        // from 016 LightningChart.Fields.cs (m_iLastWidthOnAspectRatio)
         internal int m_iLastWidthOnAspectRatio;
 
 
-        // from 016 LanneRen.20.cs (DrawXGrid)
         /// <summary>
         /// Draws only the grid lines by calling the axis drawer with the label lists left null.
         /// Nothing is drawn when the major grid is hidden or missing.
@@ -919,7 +884,6 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LanneRen.17.cs (CheckMapDDFreeingStatus)
         private void CheckMapDDFreeingStatus()
         {
             // With no view yet, the map is only marked dirty so it gets handled once the view
@@ -942,7 +906,6 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.19.cs (DrawMapTileLayers)
         private void DrawMapTileLayers(bool bAbove)
         {
             if (m_viewXY != null && m_viewXY.m_map != null && m_viewXY.m_map.m_listTileLayers != null && m_viewXY.m_map.m_listTileLayers.Count > 0)
@@ -997,7 +960,6 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LanneRen.14.cs (RenderPages)
         private void RenderPages(bool bDrawIntensitySeries, bool bDrawAllXGridsInBackgroundOrFront, int iXIndex, AxisX axisX, bool bSweep, bool justRenderAnnotationsOnFront = false)
         {
 	        int nSweepingPages = 1;
@@ -1237,8 +1199,8 @@ namespace ElvaRo.WinForms.Charting
 	        m_rd.SetClipRect(RectangleRD.Empty);
         }
 
-        // from 016 LanneRen.25.cs (DrawMapTileLayersGDI): m_rdGDI = lmtlq (GetClipRect / SetClipRect = dyckz / dycla, m_graphicsSVG /
-        // m_graphics = hjsza / hjsyz), m_dcGDI.m_destination = m_dcGDI.botgm, the view's m_drawRoundGraphRectInside = natrc.
+        // DrawMapTileLayersGDI: m_rdGDI = lmtlq (GetClipRect / SetClipRect = dyckz / dycla, m_graphicsSVG / m_graphics = hjsza /
+        // hjsyz), m_dcGDI.m_destination = m_dcGDI.botgm, the view's m_drawRoundGraphRectInside = natrc.
         private void DrawMapTileLayersGDI(bool bAbove)
         {
             if (m_viewXY != null && m_viewXY.m_map != null && m_viewXY.m_map.m_listTileLayers != null)
@@ -1291,8 +1253,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.41.cs (DrawStaticXGridMajorGDI, DrawStaticXGridMinorGDI): empty in the first commit of the WPF copy too — the
-        // triggering static grids are drawn by the engine passes (LanneRen.19 ibiwh/ibiwi), not on the GDI export surface.
+        // DrawStaticXGridMajorGDI, DrawStaticXGridMinorGDI: empty; the triggering static grids are drawn by the engine passes (LanneRen.19
+        // ibiwh/ibiwi), not on the GDI export surface.
         private void DrawStaticXGridMajorGDI(AxisX axisX)
         {
         }
@@ -1301,11 +1263,11 @@ namespace ElvaRo.WinForms.Charting
         {
         }
 
-        // from 016 LanneRen.25.cs (DrawXAxisGridsInBatchGDI) and LightningChart.36.cs (DrawXGridGDI): the GDI twin of LanneRen.21 ibits and the
-        // Joined DrawXGrid. m_rdGDI.SetClipRect = lmtlq.dycla, GDIRectFEmpty = RectangleRD.Empty (016 sets it so each GDI frame),
-        // MakeInitialClippingRectangleForXAxis = ibitt, m_drawRoundGsdi = natqy, m_rectClipSweepPage0 = navbl, m_drawingSettings.ListVisibleRangePage0
-        // = navbq.yxkhn, m_iVisibleRangeIndex0 = navbn, AxisRange Minimum/Maximum = Lcal oqoio/oqoip (the names ibits uses at the same steps);
-        // DrawXAxisGDI = ibiwl with hardwareRendering false (the first-commit X-axis drawer's device flag), m_drawRoundGraphRect = natrb.
+        // DrawXAxisGridsInBatchGDI and DrawXGridGDI: the GDI counterparts of LanneRen.21 ibits and DrawXGrid. m_rdGDI.SetClipRect = lmtlq.dycla,
+        // GDIRectFEmpty = RectangleRD.Empty (set so each GDI frame), MakeInitialClippingRectangleForXAxis = ibitt, m_drawRoundGsdi = natqy,
+        // m_rectClipSweepPage0 = navbl, m_drawingSettings.ListVisibleRangePage0 = navbq.yxkhn, m_iVisibleRangeIndex0 = navbn, AxisRange
+        // Minimum/Maximum = Lcal oqoio/oqoip (the names ibits uses at the same steps); DrawXAxisGDI = ibiwl with hardwareRendering false (the X-axis
+        // drawer's device flag), m_drawRoundGraphRect = natrb.
         private void DrawXAxisGridsInBatchGDI(int axisCount)
         {
             for (int xAxisIndex = 0; xAxisIndex < axisCount; xAxisIndex++)
@@ -1349,10 +1311,9 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.6.cs (GetRenderDeviceInfoFromEngine, GetRenderDeviceInfo; 011 LanneRen.6:441 is the WinForms twin, same steps)
-        // and 016 LanneRen.8.cs (GetLicenceNagTexts); ChartExceptions and LanneRen.4 call them. 016 -> 008: m_maxAntiAliasLevel = the engine's
-        // MaxAntiAliasLevel() (016 caches that call at engine creation and nulls it without an engine), m_deviceTypeCurrent = m_rendererDeviceType
-        // (the chart's current device type LanneRen.9 and RenderOptionsCommon read), m_bIsDPIAware = lmtfw (handed to DpiHelper.DpiAware).
+        // GetRenderDeviceInfoFromEngine, GetRenderDeviceInfo and GetLicenceNagTexts; ChartExceptions and LanneRen.4 call them. m_maxAntiAliasLevel
+        // = the engine's MaxAntiAliasLevel(), m_deviceTypeCurrent = m_rendererDeviceType (the chart's current device type LanneRen.9 and
+        // RenderOptionsCommon read), m_bIsDPIAware = lmtfw (handed to DpiHelper.DpiAware).
         private RenderDeviceInfo GetRenderDeviceInfoFromEngine()
         {
             ElvaRo.RenderingDefinitions.RenderDeviceInfo info = m_rd.GetRenderDeviceInfo();
@@ -1416,13 +1377,11 @@ namespace ElvaRo.WinForms.Charting
                 +(_trialTimeAllmostOverNag != null ? _trialTimeAllmostOverNag._label.m_strText.ToString() : "");
         }
 
-        // from 016 LanneRen.14.cs (CalculateAutomaticMarginsForViewXY) under the name the first-commit LanneRen.19 calls (ibitl, the same six ints;
-        // LanneRen.20's DrawWithZAxis is the first commit's rewrite of it on names declared nowhere, with the same shape). Its seventh argument is
-        // the bool the first-commit margin pass ibiua (LanneRen.21:442, = 016 StoreAndUpdateViewXYMarginsFromAxes: same checks, margin snapshot and
-        // 5 px gap default) takes where 016 passes the Y-axes layout (ibiua reads the layout itself). 016 -> 008: m_iVisibleXAxisCount /
-        // m_iVisibleYAxisCount = lmtlb / lmtlh, ViewXY.FreeAxesDrawData = ClearAllPersistencyAreas (as the joined FreeAxesDrawData maps it), UpdateYAxisTopAndHeight =
-        // PreUpdateMargins, FreeAllSeriesDrawData(false) = InvalidateDrawData(false), m_bAutoSpaceLegendBoxes = m_bAutoSizeMargins (ViewXY.16),
-        // CalculateMarginsAndGaps = UpdateLegendMargins(view), m_bUpdateAutomaticMargins = lmtbx, m_drawRoundGsdi = natqy.
+        // CalculateAutomaticMarginsForViewXY under the name LanneRen.19 calls (ibitl, six ints). Its seventh argument is the bool the margin pass ibiua
+        // (LanneRen.21:442, StoreAndUpdateViewXYMarginsFromAxes: checks, margin snapshot and 5 px gap default) takes (ibiua reads the Y-axes layout itself). Names:
+        // m_iVisibleXAxisCount / m_iVisibleYAxisCount = lmtlb / lmtlh, ViewXY.FreeAxesDrawData = ClearAllPersistencyAreas, UpdateYAxisTopAndHeight = PreUpdateMargins,
+        // FreeAllSeriesDrawData(false) = InvalidateDrawData(false), m_bAutoSpaceLegendBoxes = m_bAutoSizeMargins (ViewXY.16), CalculateMarginsAndGaps =
+        // UpdateLegendMargins(view), m_bUpdateAutomaticMargins = lmtbx, m_drawRoundGsdi = natqy.
         private void ibitl(int iVisibleXAxisPrevCount, int iVisibleYAxisPrevCount, int iMarginL, int iMarginR, int iMarginT, int iMarginB, bool recalculate)
         {
             ibiua(recalculate);
@@ -1461,19 +1420,15 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LanneRen.25.cs (DrawMapGeometryGDI, DrawMapBackgroundGDI), LightningChart.31.cs (DrawMapToCurrentSurfaceGDI under the first-commit
-        // name LightningChart.21 calls, ibizw — same (map, first, last layer) shape; DrawRegionGDI), LightningChart.MapLineStyle.cs (GetLayerLineStyle = the first-commit
-        // LightningChart.11 AssignDrawingStyles, which it calls)
-        // and LightningChart.39.cs (MakePolygonAreaGDI, OptimizePolygon): the GDI twins of LightningChart.12 ibivi/ibivh/ibivj. The GDI device
-        // m_rdGDI = lmtlq with gtawh's member map (SetClipRect dycla, DrawWithDrawData dyckj, MakeLineDrawData dyckn, ClearStencil dyckd,
-        // AddDrawDataToStencil dyckc, ApplyStencil dycke, ExcludeDrawDataFromStencil dyckf, MakeRectangle dyckt, DrawRotatedTexturedRect dyclt);
-        // Map m_aLayers / m_xAxis / m_yAxis = naupq / natwa / natwb, the view's m_aaDrawMapAreas / m_aaLines / m_drawRoundGraphRectInside =
-        // natrm / natrn / natrc (the names ibivh and UpdateMapData use), Line m_aaLinePoints = naupi, ViewXY.ValuesToCoordsNonDPI =
-        // LocationToValueCoord (same seven parameters, value to pixel), m_iClientSizeW/H = lmtct/lmtcs, m_pageSettingsForVectorPrint =
-        // PrintPageSettings_AmIPrinting (PrintProvider sets it where 018 sets m_pageSettings), m_dcGDI.m_destination = botgm,
-        // DrawRectFillGDI(rect, fill, false) = ibivn(rect, fill, false, default, false, true) (its GDI branch, = 016 DrawRectFillGDI),
-        // ToWinFormsColor = ToDrawingColor, the border coordinates and the engine points converted with ToRenderPoints; the background image
-        // goes into the bitmap fill as the WinForms Image (016 wraps it in a WPF BitmapFrame).
+        // DrawMapGeometryGDI, DrawMapBackgroundGDI, DrawMapToCurrentSurfaceGDI (under the name LightningChart.21 calls, ibizw: (map, first, last layer)), DrawRegionGDI,
+        // GetLayerLineStyle (= LightningChart.11 AssignDrawingStyles, which it calls), MakePolygonAreaGDI and OptimizePolygon: the GDI counterparts of LightningChart.12
+        // ibivi/ibivh/ibivj. The GDI device m_rdGDI = lmtlq with gtawh's member map (SetClipRect dycla, DrawWithDrawData dyckj, MakeLineDrawData dyckn, ClearStencil
+        // dyckd, AddDrawDataToStencil dyckc, ApplyStencil dycke, ExcludeDrawDataFromStencil dyckf, MakeRectangle dyckt, DrawRotatedTexturedRect dyclt); Map m_aLayers /
+        // m_xAxis / m_yAxis = naupq / natwa / natwb, the view's m_aaDrawMapAreas / m_aaLines / m_drawRoundGraphRectInside = natrm / natrn / natrc (the names ibivh and
+        // UpdateMapData use), Line m_aaLinePoints = naupi, ViewXY.ValuesToCoordsNonDPI = LocationToValueCoord (same seven parameters, value to pixel), m_iClientSizeW/H =
+        // lmtct/lmtcs, m_pageSettingsForVectorPrint = PrintPageSettings_AmIPrinting (PrintProvider sets it), m_dcGDI.m_destination = botgm, DrawRectFillGDI(rect, fill,
+        // false) = ibivn(rect, fill, false, default, false, true) (its GDI branch), ToWinFormsColor = ToDrawingColor, the border coordinates and the engine points
+        // converted with ToRenderPoints; the background image goes into the bitmap fill as the WinForms Image.
         private void DrawMapGeometryGDI()
         {
             // Nothing is drawn when there is no view or no active GDI renderer.
@@ -2139,16 +2094,12 @@ namespace ElvaRo.WinForms.Charting
             return (points2.ToArray());
         }
 
-        // from 016 LightningChart.RefreshRegion.cs (RefreshRegionDrawData under the name the first-commit UpdateMapData (LightningChart.10)
-        // calls, HEREmapMeat98t2 — same twelve parameters; its path-in-range test IsMapPathInsideRange is the first-commit LightningChart.11
-        // UpdatePathGeometry_GeometryIntersectsWithRectangle (same six parameters and steps), which LightningChart.10's line pass calls too). The
-        // first-commit rewrite LightningChart.11 CreateMapRegion stays out (LightningChart.11.Uncalled.cs). 016 -> 008: the region's draw-data fields are the same names here (Region.cs); ValuesToCoordsNonDPI =
-        // ViewXY.LocationToValueCoord (value to pixel, engine points; region border/triangle points converted with ToRenderPoints and back
-        // with ToChartPoint into m_listADrawBorderCoords), Map m_xAxis / m_aLayers / m_iPanningAmountX/Y / m_bRefreshDrawData = natwa / naupq /
-        // nvkjv/nvkjw (LightningChart.10 pans the lines by them at 016's statement) / nvkjh, the map's owner view = m_viewXY (UpdateMapData
-        // parents the map to it and reads its zoom options so), ZoomPanState Zooming/Panning = anabi trkou.anabk/anabo, the view's
-        // m_drawRoundGraphRectInside = natrc, the chart's map-name lists = lmtjw/lmtjx/lmtjy/lmtka/lmtjz, m_measureString = lmtgt,
-        // LineStyle m_color / m_enumJointMitering = natja / natjn.
+        // RefreshRegionDrawData under the name UpdateMapData (LightningChart.10) calls, HEREmapMeat98t2 (twelve parameters); its path-in-range test IsMapPathInsideRange is LightningChart.11
+        // UpdatePathGeometry_GeometryIntersectsWithRectangle (six parameters), which LightningChart.10's line pass calls too. The region's draw-data fields are in Region.cs; ValuesToCoordsNonDPI =
+        // ViewXY.LocationToValueCoord (value to pixel, engine points; region border/triangle points converted with ToRenderPoints and back with ToChartPoint into m_listADrawBorderCoords), Map m_xAxis /
+        // m_aLayers / m_iPanningAmountX/Y / m_bRefreshDrawData = natwa / naupq / nvkjv/nvkjw (LightningChart.10 pans the lines by them) / nvkjh, the map's owner view = m_viewXY (UpdateMapData parents the map
+        // to it and reads its zoom options so), ZoomPanState Zooming/Panning = anabi trkou.anabk/anabo, the view's m_drawRoundGraphRectInside = natrc, the chart's map-name lists =
+        // lmtjw/lmtjx/lmtjy/lmtka/lmtjz, m_measureString = lmtgt, LineStyle m_color / m_enumJointMitering = natja / natjn.
         /// <summary>
         /// Prepares the title, border lines and fill of a map region for drawing.
         /// </summary>
@@ -2546,12 +2497,12 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.31.cs (DrawMapPointsGDI, DrawMapPointsToCurrentSurfaceGDI): the GDI twin of LightningChart.12 ibivl (011
-        // LanneRen.30:859 draws the cities so on its GDI device). m_rdGDI = lmtlq: SetClipRect / MakeShapeListDrawData / DrawWithDrawData(dd, true) /
-        // DrawRotatedStringBatch = dycla / dycld / dyckj / dyckv; the map's m_xAxis / m_aLayers / m_listCityShapeLocations / m_listNonOverlapping(Shadow)
-        // = natwa / naupq / nvkji / nauql (nauqm); the chart's map-name lists m_listMapItemNames / …Rectangles / …RectangleAngles / …RectangleLayers /
-        // m_listMapItemNameShadows = lmtjw / lmtjx / lmtjy / lmtka / lmtjz and m_bMapDataDirty = lmtjv (ibivl's names at the same steps);
-        // ToMarkerSymbolData = ChartExtensions.ToShapeStyleData, MakeShadowBatchTextDrawItems = CreateShadowStackItems; m_drawRoundGraphRectInside = natrc.
+        // DrawMapPointsGDI, DrawMapPointsToCurrentSurfaceGDI: the GDI counterpart of LightningChart.12 ibivl. m_rdGDI = lmtlq: SetClipRect /
+        // MakeShapeListDrawData / DrawWithDrawData(dd, true) / DrawRotatedStringBatch = dycla / dycld / dyckj / dyckv; the map's m_xAxis / m_aLayers /
+        // m_listCityShapeLocations / m_listNonOverlapping(Shadow) = natwa / naupq / nvkji / nauql (nauqm); the chart's map-name lists m_listMapItemNames /
+        // ...Rectangles / ...RectangleAngles / ...RectangleLayers / m_listMapItemNameShadows = lmtjw / lmtjx / lmtjy / lmtka / lmtjz and m_bMapDataDirty =
+        // lmtjv (ibivl's names at the same steps); ToMarkerSymbolData = ChartExtensions.ToShapeStyleData, MakeShadowBatchTextDrawItems =
+        // CreateShadowStackItems; m_drawRoundGraphRectInside = natrc.
         private void DrawMapPointsGDI(AxisX axisX)
         {
             Map map = m_viewXY.m_map;
@@ -2658,10 +2609,10 @@ namespace ElvaRo.WinForms.Charting
                 ref arrThin, ref arrLabel, ref arrBorder, false, axisRange);
         }
 
-        // from 016 LanneRen.25.cs (DrawChartGdiNagAndFinalization), LanneRen.2.cs (ResetTitlePosition), LanneRen.25.cs
-        // (ClearMarginSourceObjectData): DrawLicensingNagGdi = ibiio (LanneRen.5), UpdateEngineDelegates = ibigr, RenderDeviceGDIPlus.Flush =
-        // gtawf.dycjw, m_destinationGDI = lmtcg, ViewXY.FreeAllSeriesDrawData(false) = InvalidateDrawData(false) (the view call
-        // ClearMarkerData makes), a title's m_rectTextMeasured / m_fAxisTitleSize = m_rectText / natzw ((-1, -1) = not measured).
+        // DrawChartGdiNagAndFinalization, ResetTitlePosition, ClearMarginSourceObjectData: DrawLicensingNagGdi = ibiio (LanneRen.5),
+        // UpdateEngineDelegates = ibigr, RenderDeviceGDIPlus.Flush = gtawf.dycjw, m_destinationGDI = lmtcg,
+        // ViewXY.FreeAllSeriesDrawData(false) = InvalidateDrawData(false) (the view call ClearMarkerData makes), a title's m_rectTextMeasured
+        // / m_fAxisTitleSize = m_rectText / natzw ((-1, -1) = not measured).
         private void DrawChartGdiNagAndFinalization(Destination destination, bool nag)
         {
             if (nag)
@@ -2727,10 +2678,9 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LanneRen.17.cs (DrawPolygonSeriesTitle); the view's m_mousedObject.Item = m_mibMouseButtonDownMovedOrButtonClickedOverGraph
-        // .HighlightedItem, Highlight.Off = None, MouseTitleHighlightColor = ibivs, DrawRectFillRotatedBordered as joined here,
-        // AutoLabelLocator.AddNonMovableTitle(list) = AddNonMovableItems(list) (same body), m_iClientSizeH = lmtcs. The first-commit
-        // body (on names no part declares) is in LightningChart.23.Uncalled.cs.
+        // DrawPolygonSeriesTitle; the view's m_mousedObject.Item = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem,
+        // Highlight.Off = None, MouseTitleHighlightColor = ibivs, DrawRectFillRotatedBordered as here,
+        // AutoLabelLocator.AddNonMovableTitle(list) = AddNonMovableItems(list) (same body), m_iClientSizeH = lmtcs.
         private void DrawPolygonSeriesTitle(RectangleRD clipRect, BatchTextDrawItem btdiText)
         {
             var batch = new List<BatchTextDrawItem>(9);
@@ -2821,9 +2771,9 @@ namespace ElvaRo.WinForms.Charting
             m_viewXY.m_autoLabelLocator.AddNonMovableItems(batch);
         }
 
-        // from 016 LanneRen.4.cs (FreeAxesDrawData); the views' FreeAxesDrawData = this flavour's ViewXY.ClearAllPersistencyAreas
-        // (ViewXY.11:248, same body as 016 ViewXY.9:510), View3D.wsnvw (View3D.3:896, the six 3D axes and the move point, as 016
-        // View3D.4:601) and ViewRoundBase.UnscreenAxes (ViewPolar:261, the polar axes and sectors, as 016 ViewPolar:226).
+        // FreeAxesDrawData; the views' FreeAxesDrawData = ViewXY.ClearAllPersistencyAreas (ViewXY.11:248), View3D.wsnvw
+        // (View3D.3:896, the six 3D axes and the move point) and ViewRoundBase.UnscreenAxes (ViewPolar:261, the polar axes and
+        // sectors).
         private void FreeAxesDrawData()
         {
             if (m_viewXY != null)
@@ -2847,20 +2797,16 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LanneRen.14.cs (RenderSweepPages, RenderPage). Names as in RenderAnnotations below; FreeAllSeriesDrawData =
-        // ClearMarkerData (LanneRen.4:99), ViewXY FreeAllBarSeriesDrawData = FreeDrawDataBarViewPortionsX (ViewXY.11:362, same body),
-        // UpdateYAxisTopAndHeight = PreUpdateMargins (ViewXY.14, same body), m_ddMultiSeries* = natqk/natql/natqm (ViewXY.cs, disposed
-        // in ViewXY.11's Dispose where 016 disposes the m_ddMultiSeries* fields). RenderPage's passes, 016 → 008 (same
-        // parameters): RenderAnnotations(9) = ibitu, ComposeLineSeriesDrawData = DrawLineSeriesOfAxisX (LanneRen.29, 7 parameters),
-        // ComposeHighLowSeriesDrawData = RenderHighLowAndAreaSeries, DrawHighLowSeries = RenderHighLowSeriesOfAxis (LanneRen.34),
-        // DrawCursors = RenderCursors (LightningChart.20), DrawBarSeries = ibiyo (LightningChartNET4), DrawIntensitySeries = DrawIntensitySeriesOfAxisX
-        // (LanneRen.29), DrawMapPoints = ibivk, DrawPersistentLineSeriesLayers = ibixr, DrawStockSeries = ibixy (LanneRen.31),
-        // DrawLineSeries = DrawLineSeriesOfAxisX (LanneRen.30, 5 parameters), DrawChartEventMarkers = RenderChartEventMarkers
-        // (LightningChart.19), DrawLicensingNag = AddPointValueTipToCollection (LanneRen.4:185, same body); ToBlockSeriesList =
-        // ChartExtensions SampleDataToBlockSeries / LiteLineToBlockSeries / LiteFreeformToBlockSeries. DrawBands / DrawConstantLines /
-        // DrawDigitalLineSeries are called under this flavour's names ibiyc / ibiyb (LightningChart.18) / ibitr (LanneRen.21); DrawPolygonSeries, DrawLineCollections,
-        // DrawPolygonSeriesTitle (first-commit GDI bodies in LightningChart.23.Uncalled.cs) and DrawBlockSeries keep 016's names: not
-        // joined yet (README open list).
+        // RenderSweepPages, RenderPage. Names as in RenderAnnotations below; FreeAllSeriesDrawData = ClearMarkerData (LanneRen.4:99), ViewXY FreeAllBarSeriesDrawData
+        // = FreeDrawDataBarViewPortionsX (ViewXY.11:362, same body), UpdateYAxisTopAndHeight = PreUpdateMargins (ViewXY.14, same body), m_ddMultiSeries* =
+        // natqk/natql/natqm (ViewXY.cs, disposed in ViewXY.11's Dispose). RenderPage's passes (same parameters): RenderAnnotations(9) = ibitu,
+        // ComposeLineSeriesDrawData = DrawLineSeriesOfAxisX (LanneRen.29, 7 parameters), ComposeHighLowSeriesDrawData = RenderHighLowAndAreaSeries, DrawHighLowSeries
+        // = RenderHighLowSeriesOfAxis (LanneRen.34), DrawCursors = RenderCursors (LightningChart.20), DrawBarSeries = ibiyo (LightningChartNET4), DrawIntensitySeries
+        // = DrawIntensitySeriesOfAxisX (LanneRen.29), DrawMapPoints = ibivk, DrawPersistentLineSeriesLayers = ibixr, DrawStockSeries = ibixy (LanneRen.31),
+        // DrawLineSeries = DrawLineSeriesOfAxisX (LanneRen.30, 5 parameters), DrawChartEventMarkers = RenderChartEventMarkers (LightningChart.19), DrawLicensingNag =
+        // AddPointValueTipToCollection (LanneRen.4:185, same body); ToBlockSeriesList = ChartExtensions SampleDataToBlockSeries / LiteLineToBlockSeries /
+        // LiteFreeformToBlockSeries. DrawBands / DrawConstantLines / DrawDigitalLineSeries are called as ibiyc / ibiyb (LightningChart.18) / ibitr (LanneRen.21);
+        // DrawPolygonSeries, DrawLineCollections, DrawPolygonSeriesTitle and DrawBlockSeries keep their names (README open list).
         private void RenderSweepPages(int sweepPageIndex, int sweepPageCount, bool bDrawIntensitySeries, bool bDrawAllXGridsInBackgroundOrFront, int iXIndex, AxisX axisX,
 	        List<Lcal> listVisibleRange)
         {
@@ -3034,8 +2980,8 @@ namespace ElvaRo.WinForms.Charting
                 // Normal series
                 DrawLineSeriesOfAxisX(axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
 
-                // The first-commit block pass (LanneRen.38 DrawBlockSeries: its own caches, no draw-data argument; drawIndex/rangeMode =
-                // the page index/count it hands to the view's preparation as 016 does).
+                // The block pass (LanneRen.38 DrawBlockSeries: its own caches, no draw-data argument; drawIndex/rangeMode = the page
+                // index/count it hands to the view's preparation).
                 DrawBlockSeries(m_viewXY.m_listSampleDataBlockSeries.SampleDataToBlockSeries(),
                      axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
                 DrawBlockSeries(m_viewXY.m_listLiteLineSeries.LiteLineToBlockSeries(),
@@ -3104,10 +3050,10 @@ namespace ElvaRo.WinForms.Charting
             m_viewXY.m_iMarginRight = lmtkr;
         }
 
-        // from 016 LanneRen.14.cs (RenderAnnotations over the visible ranges of a sweep page; its per-range overload, 016 LanneRen.15,
-        // is this flavour's ibitu). m_iMarginLeft/Right / m_iClientSizeW = lmtkp/lmtkr/lmtct; AxisX HasOverlappingEnabledScaleBreaks =
-        // IsBrokenScale (011 AxisX:839, the same per-page test), m_rectClipSweepPage0/1 = navbl/navbm, m_iVisibleRangeIndex0/1 =
-        // navbn/navbo; annotation m_axisX = natkp; DrawAnnotation = DrawAnnotationXY.
+        // RenderAnnotations over the visible ranges of a sweep page (its per-range overload is ibitu). m_iMarginLeft/Right /
+        // m_iClientSizeW = lmtkp/lmtkr/lmtct; AxisX HasOverlappingEnabledScaleBreaks = IsBrokenScale (AxisX:839, the same per-page
+        // test), m_rectClipSweepPage0/1 = navbl/navbm, m_iVisibleRangeIndex0/1 = navbn/navbo; annotation m_axisX = natkp;
+        // DrawAnnotation = DrawAnnotationXY.
         private void RenderAnnotations(AxisX axisX, int sweepPageIndex, int sweepPageCount, List<Lcal> listVisibleRange,
             bool renderBehindSeries, bool renderBehindAxes)
         {
@@ -3183,8 +3129,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LanneRen.14.cs (UpdateAxisSettingsAndActiveAxisRange); page settings / visible range lists / m_activePageSettings /
-        // m_activeAxisRange = this flavour's navbq.vumtb/vumtc, navbq.vumsz/vumta, m_activeFormatInfo, navbu (011 AxisX).
+        // UpdateAxisSettingsAndActiveAxisRange; page settings / visible range lists / m_activePageSettings / m_activeAxisRange =
+        // navbq.vumtb/vumtc, navbq.vumsz/vumta, m_activeFormatInfo, navbu (AxisX).
         private static Lcal UpdateAxisSettingsAndActiveAxisRange(int sweepPageIndex, AxisX axisX, int rangeIndex)
         {
             Lcal activeAxisRange = null;
@@ -3214,7 +3160,6 @@ namespace ElvaRo.WinForms.Charting
             return activeAxisRange;
         }
 
-        // from 016 LanneRen.8.cs (GetSeriesXAxisProperties)
         internal static void GetSeriesXAxisProperties(
             ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY ls,
             double xAxisMin, double xAxisMax,
@@ -3232,7 +3177,7 @@ namespace ElvaRo.WinForms.Charting
                 dLogMax = axisX.LogClamp(xAxisMax);
             }
 
-            // (016 AxisPageSettings / XFactor = this flavour's per-page measure group / wpasf, pixels per axis value)
+            // (AxisPageSettings / XFactor = the per-page measure group / wpasf, pixels per axis value)
             TextMeasureInfo.MeasGroupFormatInfo ps;
             if (sweepPageIndex == 0)
                 ps = axisX.navbq.vumtb;
@@ -3252,9 +3197,9 @@ namespace ElvaRo.WinForms.Charting
             dXFactor = ps.wpasf;
         }
 
-        // from 016 LanneRen.8.cs (GetCursorDrawDataLinesPoints); AxisY CalculateTickMajor / CalculateLabelTextFormatAndMajorGridValues /
-        // m_aMinorTickPoints = this flavour's GetCustomTickValues / CalculateMajorAxisLabels (same parameters) / customTickSymbol (the
-        // point array after the created formats, cleared in FreeDrawData)
+        // GetCursorDrawDataLinesPoints; AxisY CalculateTickMajor / CalculateLabelTextFormatAndMajorGridValues / m_aMinorTickPoints =
+        // GetCustomTickValues / CalculateMajorAxisLabels (same parameters) / customTickSymbol (the point array after the created
+        // formats, cleared in FreeDrawData)
         ElvaRo.RenderingDefinitions.PointFloat[] GetCursorDrawDataLinesPoints(MarkerSymbolData symbolData, ElvaRo.WinForms.Charting.Axes.AxisY axisY, int x, out float fTopY, out float fSegmentHeight, out int[] aColor)
         {
             axisY.GetGraphSegmentTopAndHeight(out fTopY, out fSegmentHeight);
@@ -3403,17 +3348,16 @@ namespace ElvaRo.WinForms.Charting
             return pts;
         }
 
-        // from 016 LightningChart.5.cs (ResizeOnDrawChartMain)
 		internal bool ResizeOnDrawChartMain(int width, int height)
 		{
-			// (016 also sets m_bDrawingFirstTime here, a flag nothing in 016 reads; this flavour has none.)
 			FreeAllDrawData(
                 engineChanging: false);
 			//remember resized width and height
 			lmtct = width;
 			lmtcs = height;
 
-			// (016 recreates its WPF D3DImage content here; a WinForms control draws into its own window.)
+			// (A WinForms control draws into its own window; there is no WPF image content to recreate
+			// here.)
 
 			// The client size and the image are updated even while disposing or constructing, but
 			// the device is not touched in those states.
@@ -3509,7 +3453,6 @@ namespace ElvaRo.WinForms.Charting
 
 		}
 
-        // from 016 LightningChart.cs (DrawColoredFill)
         /// <summary>
         /// Draws the fill.
         /// </summary>
@@ -3761,7 +3704,6 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.cs (DrawColoredFill)
         /// <summary>
         /// Draws the fill.
         /// </summary>
@@ -3962,11 +3904,10 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.Fields.cs (m_formPadding; 016's System.Windows.Rect as the core rectangle: the left, top, right and bottom
-        // margins written here as X/Y/Width/Height, and read back so by RestoreRenderingProperties)
+        // m_formPadding: the core rectangle holds the left, top, right and bottom margins as X/Y/Width/Height, and
+        // RestoreRenderingProperties reads them back so.
         internal RectangleRD m_formPadding;
 
-        // from 016 LightningChart.cs (SaveRenderingProperties)
         /// <summary>
         /// Stores the current margins as a rectangle so RestoreRenderingProperties can put them
         /// back after printing changes the layout.
@@ -3979,7 +3920,6 @@ namespace ElvaRo.WinForms.Charting
             m_formPadding.Height = m_viewXY.m_iMarginBottom;
         }
 
-        // from 016 LightningChart.cs (SetPrintRenderingProperties)
         /// <summary>
         /// Printing uses the vector print rectangle as the client size. The resize target is set to
         /// the same values so that SizeChangedInt lays out for the print area.
@@ -3993,7 +3933,6 @@ namespace ElvaRo.WinForms.Charting
             SizeChangedInt();
         }
 
-        // from 016 LightningChart.cs (UpdateDPI)
         internal void UpdateDPI()
         {
             // Awareness must be set before reading the system DPI, because the factors depend on
@@ -4015,19 +3954,17 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 GCF.LanneRen.cs (m_strLimitedFrameRate)
         private static readonly string m_strLimitedFrameRate =
             "Framerate is seriously limited due to lack of development license. To run with full performance, run it outside Visual Studio and without debugger.";
 
-        // from 016 LightningChart.Fields.cs (m_iLastTickCountForEvalLicense, m_iLastRemainingUsageDaysForEvalLicense)
         internal int m_iLastTickCountForEvalLicense;
         internal int m_iLastRemainingUsageDaysForEvalLicense;
 
-        // from 016 LanneRen.8.cs GetLicenseStatus, under the name ChartExceptions.GatherChartInfo reads (chart.LicenseStatus): 0 without a licence object.
+        // GetLicenseStatus, under the name ChartExceptions.GatherChartInfo reads (chart.LicenseStatus): 0 without a licence object.
         internal int LicenseStatus { get { return lmthp == null ? 0 : lmthp.Status; } }
 
-        // from 016 LanneRen.23.cs (CheckRectangleAgainstLegendBoxClientArea), under the name and static form HighLowSeriesBase calls
-        // (LightningChart.IsSeriesLegendVisible); 016's CalculateLegendBoxClientAreaRectangle is ibiqr here (static)
+        // CheckRectangleAgainstLegendBoxClientArea, under the name and static form HighLowSeriesBase calls
+        // (LightningChart.IsSeriesLegendVisible); CalculateLegendBoxClientAreaRectangle is ibiqr here (static).
         internal static bool IsSeriesLegendVisible(LegendBoxBase legendBoxBase, ref RectangleRD rectangle, bool relativeToLegendBoxStart = false)
         {
             RectangleRD legendBoxClientRectangle = ibiqr(legendBoxBase, relativeToLegendBoxStart);
@@ -4063,30 +4000,24 @@ namespace ElvaRo.WinForms.Charting
                 return false;
         }
 
-        // from 016 LightningChart.Engine.cs (RenderingEngineChanged; 008 declares its delegate, LightningChart.25:225)
+        // RenderingEngineChanged (its delegate is declared in LightningChart.25:225).
         public event RenderingEngineChangedHandler RenderingEngineChanged;
 
-        // ibila (first commit LanneRen.2:171 constructor, LanneRen.3:170 "rebuilds the engine", LanneRen.3:748 `if (m_rd == null)`,
-        // LanneRen.9:1046 InitializeRenderingDevice; declared in no 008 piece) creates the chart's engine: joined from 016
-        // LightningChart.Engine.cs RecreateRenderDevice + GetDeviceCandidates (on the core engine API; 016 LanneRen.3:117 calls it at the
-        // same step; the WinForms twin 011 LanneRen.6:145 CreateRenderDevice runs the same per-device loop on its own engine API, and its
-        // two closing steps are taken here: the device state becomes available with an engine (011 EngineState.EngineActive at the same
-        // step) and the recreate-pending flag stays set only without one (011 m_bRenderDeviceNeedsRecreate = m_rd == null)).
-        // 016 -> 008: m_deviceTypeCurrent = m_rendererDeviceType, m_listEngineInitResults = lmtho, GenEngineInitSettings = ibimx,
-        // UpdateEngineDelegates = ibigr, m_iEngineInitFailCount = lmtbm, HandleChartMessage = ReportChartMessage, m_deviceState/
-        // DeviceState.DeviceAvailable = lmtfr/dgjsz.phltk, m_bDeviceCreatePending = lmtfq; 016's m_maxAntiAliasLevel cache is not kept
-        // (008's GetRenderDeviceInfo asks the engine).
-        // DrawPolygonSeries (Joined RenderPage calls it at 016 LanneRen.14's two statements): the first-commit body (LightningChart.23.Uncalled.cs,
-        // a rewrite on names no part declares: ros_validGeomList, m_aFillPolygone, gtawf.SetScissorRectangle/FillStencil, DrawMethod) is replaced
-        // at method level by 016 LightningChart.19:353 DrawPolygonSeries. 016 -> 008: PolygonSeries' page lists and page-1
-        // data pair alphabetically as in 016 (m_ddFillStencil0/1 = naujr/naujs "triangles", m_ddBorder0/1 = naujt/nauju "border",
-        // m_ddBorder0FillWidth1/m_ddBorder1FillWidth1 = naujv/naujw, m_rectFill0/1 = naujx/naujy), m_iActualPointCount = natwq, m_bDataVisible =
-        // naujz, m_pnCenterOfGravity = nauka, m_colorSimpleHighlight = naudu, RebuildDrawData = oswrq (same six parameters), GetActivePageIndex =
-        // oswsa, OwnerAndChartValidAndAxesNotNull = opjyo (LanneRen.30's same statement); m_fillBlinkOnPolygon / m_colorBlinkOnSeriesXY /
-        // m_iActiveEffectCount = lmtco / lmtcd / lmtcq (LanneRen.23's first-commit polygon pass, same statements); DrawRectFill = ibivn;
-        // CalculateDraggedTitleLocation = LanneRen.28 GetDataPositionedTitleLocation (same steps); CalcCenterPointOfBatchTextDrawItem = ibimb;
-        // AutoLabelLocator AddItem(new AutoLabelItem(t)) / RemoveTitle = AddSeriesTitle(new SeriesTitleLocation(t)) / HandleBorderedFilledTitleRemove
-        // (same body); title m_rectTextMeasured = m_rectText; the rest as DrawLineCollections below.
+        // ibila (called by the constructor, LanneRen.3:170 "rebuilds the engine", LanneRen.3:748 `if (m_rd == null)`, LanneRen.9:1046
+        // InitializeRenderingDevice) creates the chart's engine: RecreateRenderDevice + GetDeviceCandidates on the core engine API. After the
+        // per-device loop the device state becomes available with an engine and the recreate-pending flag stays set only without one. Names:
+        // m_deviceTypeCurrent = m_rendererDeviceType, m_listEngineInitResults = lmtho, GenEngineInitSettings = ibimx, UpdateEngineDelegates = ibigr,
+        // m_iEngineInitFailCount = lmtbm, HandleChartMessage = ReportChartMessage, m_deviceState/DeviceState.DeviceAvailable = lmtfr/dgjsz.phltk,
+        // m_bDeviceCreatePending = lmtfq; the maximum anti-alias level is not cached (GetRenderDeviceInfo asks the engine).
+        // DrawPolygonSeries (RenderPage calls it at two statements). Names: PolygonSeries' page lists and page-1 data pair alphabetically
+        // (m_ddFillStencil0/1 = naujr/naujs "triangles", m_ddBorder0/1 = naujt/nauju "border", m_ddBorder0FillWidth1/m_ddBorder1FillWidth1 =
+        // naujv/naujw, m_rectFill0/1 = naujx/naujy), m_iActualPointCount = natwq, m_bDataVisible = naujz, m_pnCenterOfGravity = nauka,
+        // m_colorSimpleHighlight = naudu, RebuildDrawData = oswrq (same six parameters), GetActivePageIndex = oswsa, OwnerAndChartValidAndAxesNotNull
+        // = opjyo (LanneRen.30's same statement); m_fillBlinkOnPolygon / m_colorBlinkOnSeriesXY / m_iActiveEffectCount = lmtco / lmtcd / lmtcq;
+        // DrawRectFill = ibivn; CalculateDraggedTitleLocation = LanneRen.28 GetDataPositionedTitleLocation (same steps);
+        // CalcCenterPointOfBatchTextDrawItem = ibimb; AutoLabelLocator AddItem(new AutoLabelItem(t)) / RemoveTitle = AddSeriesTitle(new
+        // SeriesTitleLocation(t)) / HandleBorderedFilledTitleRemove (same body); title m_rectTextMeasured = m_rectText; the rest as
+        // DrawLineCollections below.
         private void DrawPolygonSeries(AxisX axisX,
             SeriesDrawingOrderFilter filter,
     double xMinimum,
@@ -4413,15 +4344,12 @@ namespace ElvaRo.WinForms.Charting
             m_rd.EnableAntiAlias(bAntialiasEnabled);
         }
 
-        // DrawLineCollections (Joined RenderPage calls it at 016 LanneRen.14's two statements): the first-commit body (LightningChart.23.Uncalled.cs,
-        // a rewrite on a device API no part declares: RenderPrimitive, SetScissorRectangle/CutStencil/DrawPrimitive, m_primitiveInternal) is
-        // replaced at method level by 016 LanneRen.17:136 DrawLineCollections, same seven parameters. 016 -> 008 (LineCollection's
-        // fields follow 016's in the same order and types): m_ddLines0 / m_ddLines1 = muafu / m_bsMarkerData (the same dispose and hit-test
-        // statements), m_bDrawDataDirty0/1 = muaga/muagb, RebuildDrawData = mtyqa, FreeDrawData(int) = mtuov, PagedDrawData = gtayy (Contains =
-        // jdtso, ListDrawData = paodn), SetSubNodeOwners = ChangeParentChartNode, CheckAndUpdateSeriesX/YAxis = ContainsX/YAxisIndex,
-        // RaiseBeforeSeriesRenderingEvent = opjyy, m_bIsDrawnHighlighted = natjj, m_iActiveEffectCount = lmtcq (the first-commit body's blink
-        // count), AxisX m_iVisibleRangeIndex0 / m_activeAxisRange = navbn / navbu, m_colorStencilClear / m_ddFillChartStencil = lmtfs / lmtke,
-        // MakeClipAreasDrawData = ibitv (LanneRen.21), m_aCombinedClipAreas = naukf.
+        // DrawLineCollections (RenderPage calls it at two statements), seven parameters. LineCollection's fields, in the same order and types:
+        // m_ddLines0 / m_ddLines1 = muafu / m_bsMarkerData (the same dispose and hit-test statements), m_bDrawDataDirty0/1 = muaga/muagb,
+        // RebuildDrawData = mtyqa, FreeDrawData(int) = mtuov, PagedDrawData = gtayy (Contains = jdtso, ListDrawData = paodn), SetSubNodeOwners =
+        // ChangeParentChartNode, CheckAndUpdateSeriesX/YAxis = ContainsX/YAxisIndex, RaiseBeforeSeriesRenderingEvent = opjyy, m_bIsDrawnHighlighted =
+        // natjj, m_iActiveEffectCount = lmtcq (the blink count), AxisX m_iVisibleRangeIndex0 / m_activeAxisRange = navbn / navbu, m_colorStencilClear
+        // / m_ddFillChartStencil = lmtfs / lmtke, MakeClipAreasDrawData = ibitv (LanneRen.21), m_aCombinedClipAreas = naukf.
         private void DrawLineCollections(AxisX axisX,
                     double xMinimum, double xMaximum, int sweepPageIndex, ElvaRo.RenderingDefinitions.RectangleRD clipRect,
                     bool behind, bool hasOverlappingScaleBreak)
@@ -4629,10 +4557,10 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // The legend-box pass of the joined GDI XY frame (016 DrawXYChartGDI calls LegendBoxLayoutCalculator.CalculateLegendBoxesLayouts
-        // there: size every box, margins, place every box, margins again). 008's calculator has no such orchestrator; the first commit runs
-        // the same steps itself in LanneRen.19 (ibitd's ibiqo per box with the scaled padding, UpdateLegendMargins, UpdatePosition +
-        // SetPositionRelativeToGraph per box), here with ibiqo's secondary-renderer flag, as this frame draws on the GDI device lmtlq.
+        // The legend-box pass of the GDI XY frame: size every box, margins, place every box, margins again. The calculator has no such
+        // orchestrator; LanneRen.19 runs the same steps itself (ibitd's ibiqo per box with the scaled padding, UpdateLegendMargins,
+        // UpdatePosition + SetPositionRelativeToGraph per box), here with ibiqo's secondary-renderer flag, as this frame draws on the GDI
+        // device lmtlq.
         private void CalculateLegendBoxesLayoutsGDI()
         {
             int padding = GetScaledPadding();
@@ -4741,12 +4669,11 @@ namespace ElvaRo.WinForms.Charting
             lmtfq = m_rd == null;
         }
 
-        // from 016 LightningChart.Fields.cs:286 (LanneRen.2 raises it; 008 declares its delegate, LightningChart.25:80)
+        // LanneRen.2 raises it (its delegate is declared in LightningChart.25:80).
         public event DPIChangedHandler OnDPIChanged;
 
-        // from 011 LanneRen.6.cs:1051 (MeasureText(string, Font): the WinForms flavour's public form, which 014's trader calls; 016
-        // LightningChart.6 holds the WPF-font twin): HasRenderDevice = CheckDrawingReady, GetTextSize(text, SDFontConvert(font)) =
-        // m_rd.MeasureString(text, font.ToFontInfo()).
+        // MeasureText(string, Font): the WinForms public form, which the trader calls. HasRenderDevice = CheckDrawingReady,
+        // GetTextSize(text, SDFontConvert(font)) = m_rd.MeasureString(text, font.ToFontInfo()).
         /// <summary>
         /// Used to measure text string.
         /// </summary>
@@ -4759,23 +4686,19 @@ namespace ElvaRo.WinForms.Charting
             return new PointInt((int)size.Width, (int)size.Height);
         }
 
-        // from 016 GCF.LanneRen.cs (DeploymentKeyLock)
         /// <summary>
         /// Because this lock object is static, one lock guards the key for all chart instances in
         /// the process.
         /// </summary>
         private static object DeploymentKeyLock = new object();
 
-        // from 016 GCF.LanneRen.cs (m_iEngineInitFailCountLimit)
         /// <summary>
         /// Engine initialisation stops being retried after 10 failed attempts.
         /// </summary>
         private static readonly int m_iEngineInitFailCountLimit = 10;
 
-        // from 016 LightningChart.Fields.cs (m_fDPIYCoeff)
         internal float m_fDPIYCoeff;
 
-        // from 016 LanneRen.12.cs (m_fDPIXCoeff)
         /// <summary>
         /// X DPI coefficient to compensate scaling, e.g. 150px font should be 112px font in 96 DPI system.
         /// Interop cache.
@@ -4784,25 +4707,20 @@ namespace ElvaRo.WinForms.Charting
         [NonSerialized]
         internal float m_fDPIXCoeff = 1f;
 
-        // from 016 GCF.LanneRen.cs (m_KeyDebugZoom)
         /// <summary>
         /// The Alt key is the default modifier for debug zoom, and it is shared by all instances.
         /// </summary>
         internal static ModKeys m_KeyDebugZoom = ModKeys.Alt;
 
-        // from 016 LightningChart.Fields.cs (m_iID)
         internal int m_iID;
 
-        // from 016 LightningChart.Fields.cs (m_annotationMapPowered)
         internal Annotations.AnnotationXY m_annotationMapPowered;
 
-        // from 016 LightningChart.Fields.cs (m_touchPointContainer; its TouchPointContainer is 008 TouchPointCollection)
+        // m_touchPointContainer; its TouchPointContainer is TouchPointCollection.
         internal TouchPointCollection m_touchPointContainer;
 
-        // from 016 LightningChart.Fields.cs (m_timerResizeUpdate)
         internal System.Windows.Forms.Timer m_timerResizeUpdate;
 
-        // from 016 LightningChart.42.cs (DrawColoredFillGDI)
 		private void DrawColoredFillGDI(RectangleRD rect, RenderingDefinitions.PointFloat anchor, double objectAngle, Fill fill, bool bRectangle)
 		{
 			RenderingDefinitions.PointFloat pointRectCenter = new RenderingDefinitions.PointFloat(rect.X + rect.Width / 2.0f, rect.Y + rect.Height / 2.0f);
@@ -4855,7 +4773,6 @@ namespace ElvaRo.WinForms.Charting
 			lmtlq.dyckj(dataGdi, true);
 		}
 
-        // from 016 LightningChart.Markers.X.cs (MakeMinorTicksFromMajorTickCoordsLog)
         private RenderingDefinitions.PointFloat[] MakeMinorTicksFromMajorTickCoordsLog(RenderingDefinitions.PointFloat[] majorTickCoords, double[] majorTickValues, bool isXAxis, int minorDivCount,
             float edge1, float edge2, float segmentLimit1, float segmentLimit2, bool axisReversed, double logBase, Axes.AxisBase axis,
             out double[] minorTickValues)
@@ -5034,7 +4951,6 @@ namespace ElvaRo.WinForms.Charting
             return points;
         }
 
-        // from 016 LightningChart.Funcs.Render.cs (IsAtLeastOneSeriesMarkerVisible)
         /// <summary>
         /// A null marker list counts as no visible markers.
         /// </summary>
@@ -5047,7 +4963,6 @@ namespace ElvaRo.WinForms.Charting
             return false;
         }
 
-        // from 016 LightningChart.20.cs (DrawSeriesTitles)
 		/// <summary>
 		/// Builds, clips and draws the titles of every visible series, grouped per Y axis. It also
 		/// keeps the auto label locator in step: placed titles are registered as fixed obstacles,
@@ -5787,7 +5702,6 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-        // from 016 LanneRen.18.cs (DrawMapGeometryWithIntensitySeries)
         private void DrawMapGeometryWithIntensitySeries(bool hasOverlappingScaleBreak)
         {
             if (m_viewXY == null)
@@ -5995,7 +5909,6 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LanneRen.18.cs (DrawMapGeometry)
         private void DrawMapGeometry()
         {
             // Each early return sets the dirty flag so the map is built again once the missing
@@ -6092,12 +6005,11 @@ namespace ElvaRo.WinForms.Charting
             m_rd.SetRenderState(RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
         }
 
-        // from 016 LanneRen.18.cs (DrawMapAsNonOptimized, DrawMapAsCached, DrawHighlightedMapItem); 016 DrawMapBackground /
-        // DrawMapToCurrentSurface / DrawMapPointsToCurrentSurface / DrawGraphBackground / DrawRegion = this flavour's ibivi / ibivh /
-        // ibivl / ibivm / ibivj (LightningChart.12, same parameters and steps); m_iClientSizeW/H = lmtct/lmtcs; the view's
-        // m_drawRoundGraphRect(Inside) = natrb/natrc; Map m_surfaceGeometry / m_aLayers / m_mouseOverMapItem / m_mouseOverLayer =
-        // naupo / naupq / nvkjn / nvkjo, m_bLayerLineVisible = nvkjq; Line m_ddDrawData = naupl; m_fillBlinkOnMap / m_colorFillBlinkOnMap / m_iActiveEffectCount
-        // = lmtcm / lmtca / lmtcq; DisposeTexture(ref id) = ChartExtensions.ReleaseRendererObject(ref id).
+        // DrawMapAsNonOptimized, DrawMapAsCached, DrawHighlightedMapItem; DrawMapBackground / DrawMapToCurrentSurface / DrawMapPointsToCurrentSurface /
+        // DrawGraphBackground / DrawRegion = ibivi / ibivh / ibivl / ibivm / ibivj (LightningChart.12, same parameters and steps); m_iClientSizeW/H =
+        // lmtct/lmtcs; the view's m_drawRoundGraphRect(Inside) = natrb/natrc; Map m_surfaceGeometry / m_aLayers / m_mouseOverMapItem / m_mouseOverLayer = naupo
+        // / naupq / nvkjn / nvkjo, m_bLayerLineVisible = nvkjq; Line m_ddDrawData = naupl; m_fillBlinkOnMap / m_colorFillBlinkOnMap / m_iActiveEffectCount =
+        // lmtcm / lmtca / lmtcq; DisposeTexture(ref id) = ChartExtensions.ReleaseRendererObject(ref id).
         private void DrawMapAsNonOptimized(Map map)
         {
             if (m_viewXY == null)
@@ -6247,8 +6159,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.RefreshRegion.cs (PanMapDrawData): LightningChart.10's map-line refresh moves the kept line stamps by
-        // the map's pan step (011 Map nvkjv/nvkjw = 016 m_iPanningAmountX/Y, set by the same drag statements).
+        // PanMapDrawData: LightningChart.10's map-line refresh moves the kept line stamps by the map's pan step (Map nvkjv/nvkjw =
+        // m_iPanningAmountX/Y, set by the drag statements).
         private void PanMapDrawData(ElvaRo.RenderingEngine.DrawData[] renderables, float dX, float dY)
         {
             if (renderables == null || m_rd == null)
@@ -6262,10 +6174,10 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.38.cs:608 (MakeClipAreasDrawDataGDI), under the name the first-commit GDI passes call (ibjbf: LightningChart.22
-        // bars, LightningChartWin bands; its engine twin is LanneRen.21 ibitv). 016 → 008: CombineClipAreas / m_aCombinedClipAreas = DetermineClipAreas /
-        // naukf, the series' m_axisX / m_axisY = natkp / natkq, AxisX.ValuesToCoordsNonDPI = ValuesToCoordsPx (011 AxisX:1296), AxisY.ValuesToCoords
-        // = CreateCoordinates (AxisY:888, same four parameters), VerifyCoord = ibitw (LanneRen.21:270), the view's m_drawRoundGraphRect = natrb.
+        // MakeClipAreasDrawDataGDI, under the name the GDI passes call (ibjbf: LightningChart.22 bars, LightningChartWin bands; its engine counterpart is
+        // LanneRen.21 ibitv). CombineClipAreas / m_aCombinedClipAreas = DetermineClipAreas / naukf, the series' m_axisX / m_axisY = natkp / natkq,
+        // AxisX.ValuesToCoordsNonDPI = ValuesToCoordsPx (AxisX:1296), AxisY.ValuesToCoords = CreateCoordinates (AxisY:888, same four parameters),
+        // VerifyCoord = ibitw (LanneRen.21:270), the view's m_drawRoundGraphRect = natrb.
         private ElvaRo.RenderingEngines.Gdi.DrawDataGdi ibjbf(SeriesBaseXY series,
             double xMin, double xMax, float graphSegmentTop, float graphSegmentHeight)
         {
@@ -6402,16 +6314,15 @@ namespace ElvaRo.WinForms.Charting
             return dd;
         }
 
-        // from 016 GCF.LanneRen.cs:86 (m_fTriangleEdgeInc; the joined IntensityGridSeries reads it)
+        // m_fTriangleEdgeInc; IntensityGridSeries reads it.
         internal static float m_fTriangleEdgeInc = 1.0f;
 
-        // from 016 LightningChart.Fields.cs:210 (the tile layers' copyright links, filled below), under the first commit's name (LanneRen.23's
-        // ClickOnAttributionText opens them when the map credit is clicked)
+        // The tile layers' copyright links, filled below (LanneRen.23's ClickOnAttributionText opens them when the map credit is clicked).
         internal List<string> lmtln = new List<string>();
 
-        // from 016 LightningChart.19.cs (DrawMapPoweredByText); text style m_fontRef / m_color = this flavour's FontReference /
-        // m_colorRD, SharedFont.ToPlatFont = ChartExtensions.ToFont, annotation m_aIsDrawDataDirty = navfi (per sweep page),
-        // DrawAnnotation = DrawAnnotationXY (same seven parameters)
+        // DrawMapPoweredByText; text style m_fontRef / m_color = FontReference / m_colorRD, SharedFont.ToPlatFont =
+        // ChartExtensions.ToFont, annotation m_aIsDrawDataDirty = navfi (per sweep page), DrawAnnotation = DrawAnnotationXY
+        // (same seven parameters)
         private void DrawMapPoweredByText()
         {
             bool bSatelliteData = false, bStreetData = false;
@@ -6448,7 +6359,7 @@ namespace ElvaRo.WinForms.Charting
                 if (!string.IsNullOrEmpty(copyrightInformation.Item3))
                     lmtln.AddRange(copyrightInformation.Item3.Split('\n'));
 
-                // No part creates the credit annotation elsewhere: it is made on the first frame that shows licensed tiles (as 016's).
+                // Nothing else creates the credit annotation: it is made on the first frame that shows licensed tiles.
                 if (m_annotationMapPowered == null)
                     m_annotationMapPowered = new Annotations.AnnotationXY(m_viewXY, m_viewXY.m_listXAxes != null && m_viewXY.m_listXAxes.Count > 0 ? m_viewXY.m_listXAxes[0] : null, m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0 ? m_viewXY.m_listYAxes[0] : null);
                 m_annotationMapPowered.m_strText = strMapPowered;
@@ -6494,7 +6405,6 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LanneRen.15.cs (CreateClipRectForBlockSeries)
         /// <summary>
         /// Narrows the axis clip to the Y axis's segment when the series is limited to its segment
         /// and the layout is stacked or segmented. The segment spans either the inner graph width
@@ -6540,7 +6450,7 @@ namespace ElvaRo.WinForms.Charting
             return rectClip;
         }
 
-        // from 016 LightningChart.6.cs (MeasureTextInternal), under the name LightningChart.3's RenderCustomMessage calls (ibilq)
+        // MeasureTextInternal, under the name LightningChart.3's RenderCustomMessage calls (ibilq).
         internal PointInt ibilq(string text, ElvaRo.RenderingDefinitions.SharedFont font)
         {
             if (lmtgt == null)
@@ -6551,15 +6461,13 @@ namespace ElvaRo.WinForms.Charting
             return new PointInt((int)rRes.Width, (int)rRes.Height);
         }
 
-        // from 016 LightningChart.6.cs (IsDesignMode)
         internal bool IsDesignMode()
         {
-            // Any call from a thread other than the control's is treated as design mode as
-            // well (016's Dispatcher.CheckAccess / DesignerProperties test in WinForms terms).
+            // Any call from a thread other than the control's is treated as design mode as well
+            // (Dispatcher.CheckAccess / DesignerProperties in WinForms terms).
             return InvokeRequired || DesignMode;
         }
 
-        // from 016 LightningChart.5.cs (SizeChangedInt)
 		void SizeChangedInt()
 		{
 			lmtbw = true;
@@ -6567,22 +6475,16 @@ namespace ElvaRo.WinForms.Charting
 				lmtbt.SetControlSize(lmtcu, lmtcv);
 		}
 
-        // from 016 LightningChartWPFdotNET4.cs (DrawXYChartGDI); RenderDeviceGDIPlus = gtawf (its ctor takes the context and the chart), UpdateEngineDelegates(dev) = ibigr (LanneRen.2:909),
-        // m_bExportBitmapsWithSVG = gtawf.hjszj (the bool after the destination field, as in 016 RenderDeviceGDIPlus:44)
-        // ViewXY CalculateXAxisHeights(w, measure) / CalculateYAxisWidths(w, measure) / YAxisSegmentCheckAndUpdate = this flavour's
-        // StartBuildingRectAnglesYOffsetsScaleFactors(w, measure, true) (sums the visible X axes' heights into natra = 016 m_fTotalXAxisHeight,
-        // resetting their cached sizes first as 016 does) / StartBuildingRectAnglesYOffsetsScaleFactorsY(measure) (016's width argument is
-        // unused in its body) / FindLastUnsegmentedYAxis (same body) — the calls LanneRen.19's D3D layout makes at the same steps;
-        // m_iVisibleXAxisCount / m_iVisibleYAxisCount = lmtlb / lmtlh.
-        // DrawLegendBoxViewXYGDI = ibiqt(true) (LightningChart.9:171, the XY legend pass; its export flag selects the GDI device as LanneRen.19's
-        // ibiqt(false) calls select the engine).
-        // DrawGraphBorderGDI = DrawMarginBorder (LightningChart.24:548, the GDI outline of the graph rectangle in the margin border's colour, solid,
-        // mitered, no antialiasing, as 016's).
-        // DrawXAxesGDI() = RenderXAxes(false) (LanneRen.27:23, the X-axis pass with the GDI device when its flag is false; LanneRen.19 calls
-        // it with true for the engine); DrawYAxesGDI(axes, grid) = ibivz(axes, grid, false) (the first-commit Y-axis pass LanneRen.19 calls as
-        // ibivz(…, true) for the engine; declared in no part yet).
-        // The GDI notices DrawEvaluationNagGdi / DrawAcademicNagGdi / DrawSubscriptionEndedNagGdi = LanneRen.5 ibiin / ibiip / ibiir (same bodies on
-        // ibjbv = 016 DrawOverlayLabelGDI).
+        // DrawXYChartGDI; RenderDeviceGDIPlus = gtawf (its ctor takes the context and the chart), UpdateEngineDelegates(dev) = ibigr (LanneRen.2:909), m_bExportBitmapsWithSVG = gtawf.hjszj
+        // (the bool after the destination field). ViewXY CalculateXAxisHeights(w, measure) / CalculateYAxisWidths(w, measure) / YAxisSegmentCheckAndUpdate =
+        // StartBuildingRectAnglesYOffsetsScaleFactors(w, measure, true) (sums the visible X axes' heights into natra = m_fTotalXAxisHeight, resetting their cached sizes first) /
+        // StartBuildingRectAnglesYOffsetsScaleFactorsY(measure) / FindLastUnsegmentedYAxis (same body), the calls LanneRen.19's D3D layout makes at the same steps; m_iVisibleXAxisCount /
+        // m_iVisibleYAxisCount = lmtlb / lmtlh.
+        // DrawLegendBoxViewXYGDI = ibiqt(true) (LightningChart.9:171, the XY legend pass; its export flag selects the GDI device as LanneRen.19's ibiqt(false) calls select the engine).
+        // DrawGraphBorderGDI = DrawMarginBorder (LightningChart.24:548, the GDI outline of the graph rectangle in the margin border's colour, solid, mitered, no antialiasing).
+        // DrawXAxesGDI() = RenderXAxes(false) (LanneRen.27:23, the X-axis pass with the GDI device when its flag is false; LanneRen.19 calls it with true for the engine); DrawYAxesGDI(axes,
+        // grid) = ibivz(axes, grid, false) (the Y-axis pass LanneRen.19 calls as ibivz(..., true) for the engine).
+        // The GDI notices DrawEvaluationNagGdi / DrawAcademicNagGdi / DrawSubscriptionEndedNagGdi = LanneRen.5 ibiin / ibiip / ibiir (on ibjbv = DrawOverlayLabelGDI).
         /// <summary>
         /// Draws the XY view through the GDI+ render device for print, SVG export or bitmap
         /// targets. The order matters: layout (margins, axis sizes, legends), then clearing or
@@ -6631,9 +6533,9 @@ namespace ElvaRo.WinForms.Charting
 
                 ClearMarginSourceObjectData();
 
-                // The title height is measured once and cached. A negative value means it has not
-                // been measured yet. A title dragged by the user keeps its own placement.
-                // (016 m_fAxisTitleSize = the title's measured size natzw, (-1, -1) until measured; LanneRen.19:623 makes the same test)
+                // The title height is measured once and cached. A negative value means it has not been measured yet. A title dragged by
+                // the user keeps its own placement. (m_fAxisTitleSize = the title's measured size natzw, (-1, -1) until measured;
+                // LanneRen.19:623 makes the same test)
                 if (m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser && m_title.natzw.Height < 0.0f)
                     m_title.natzw = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt);
 
@@ -6667,7 +6569,7 @@ namespace ElvaRo.WinForms.Charting
                     enumYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
 
                 m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
-                ibitl(lmtlb, lmtlh, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, true); // 016 CalculateAutomaticMarginsForViewXY (its layout argument is the first-commit pass's flag, as LanneRen.19 passes)
+                ibitl(lmtlb, lmtlh, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, true); // CalculateAutomaticMarginsForViewXY (its layout argument is the margin pass's flag, as LanneRen.19 passes)
 
                 this.lmtbx = true;
 
@@ -6703,7 +6605,7 @@ namespace ElvaRo.WinForms.Charting
                         obj.navdt = false;
                         obj.m_iLabelsDimensionsOnAxis = -1;
 						if (!obj.m_bCustomTicksEnabled)
-							obj.nauya = null; // 016 m_aCreatedMajorGrid: the major values AxisY.CalculateMajorAxisLabels caches
+							obj.nauya = null; // m_aCreatedMajorGrid: the major values AxisY.CalculateMajorAxisLabels caches
 					}
 				}
 
@@ -6838,7 +6740,7 @@ namespace ElvaRo.WinForms.Charting
                     else
                     {
                         bDrawIntensitySeries = false;
-                        // 016 DrawMapGeometryWithIntensitySeriesGDI = this flavour's RenderMapAndXAxes (LightningChart.21, same bool and steps on the GDI device)
+                        // DrawMapGeometryWithIntensitySeriesGDI = RenderMapAndXAxes (LightningChart.21, same bool and steps on the GDI device)
                         RenderMapAndXAxes(true);
                     }
 
@@ -7014,14 +6916,14 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 GCF.LanneRen.cs (LC_NAME)
+        // LC_NAME
         // Internal field
 
 
         internal static string LC_NAME = "LanneRen® .NET";
 
-        // from 016 LanneRen.8.cs (AddAlpha, AddAlphaRD), under the name that 008's chart pieces call
-        // (LanneRen.7.cs ApplyTheme ...); ThemeBasics holds the same pair for the theme itself.
+        // AddAlpha, AddAlphaRD, under the name the chart calls (LanneRen.7.cs ApplyTheme ...);
+        // ThemeBasics holds the same pair for the theme itself.
         internal Color WithAlpha(Color color, int Alpha)
         {
             return Color.FromArgb((byte)Alpha, color.R, color.G, color.B);
@@ -7032,8 +6934,7 @@ namespace ElvaRo.WinForms.Charting
             return new ElvaRo.RenderingDefinitions.ColorRD((byte)alpha, color.R, color.G, color.B);
         }
 
-        // from 016 InternalEnums.cs (RenderTitleState), under the name and member names that 008's
-        // LanneRen.25.cs gives it; members in 016's order.
+        // RenderTitleState, under the name and member names that LanneRen.25.cs gives it.
         private enum _AutoPlacementStatus
         {
             NORM,               // Title state is set off
@@ -7043,7 +6944,6 @@ namespace ElvaRo.WinForms.Charting
             ON,                 // AutoLabel free
         }
 
-        // from 016 LightningChart.6.cs (CustomDynamicTheme)
         public ThemeBasics CustomDynamicTheme
         {
             set 
@@ -7060,11 +6960,11 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.39.cs:41 (DrawLineCollectionsGDI), the GDI twin of the joined DrawLineCollections (names as there). 016 -> 008:
-        // m_rdGDI = lmtlq with gtawf's member order (SetClipRect dycla, ExcludeDrawDataFromStencil dyckf, ApplyStencil dycke, DrawWithDrawData
-        // dyckj, DisableStencil dyckg: 016 RenderDeviceGDIPlus' ClearStencil/ApplyStencil/ExcludeDrawDataFromStencil/DisableStencil = dyckd..dyckg),
-        // GDIRectFEmpty = RectangleRD.Empty, m_dcGDI.m_destination = botgm, LineCollection FreeDrawData(int, bool) = mtuov, RebuildDrawDataGDI =
-        // muagh, m_ddLines0GDI/m_ddLines1GDI = muafx/muafy, m_iActiveEffectCount = lmtcq, MakeClipAreasDrawDataGDI = ibjbf.
+        // DrawLineCollectionsGDI, the GDI counterpart of DrawLineCollections (names as there). m_rdGDI = lmtlq with gtawf's member order
+        // (SetClipRect dycla, ExcludeDrawDataFromStencil dyckf, ApplyStencil dycke, DrawWithDrawData dyckj, DisableStencil dyckg:
+        // ClearStencil/ApplyStencil/ExcludeDrawDataFromStencil/DisableStencil = dyckd..dyckg), GDIRectFEmpty = RectangleRD.Empty,
+        // m_dcGDI.m_destination = botgm, LineCollection FreeDrawData(int, bool) = mtuov, RebuildDrawDataGDI = muagh, m_ddLines0GDI/m_ddLines1GDI =
+        // muafx/muafy, m_iActiveEffectCount = lmtcq, MakeClipAreasDrawDataGDI = ibjbf.
         private void DrawLineCollectionsGDI(AxisX axisX, double xMinimum,
 			double xMaximum, int sweepPageIndex, ElvaRo.RenderingDefinitions.RectangleRD clipRect, 
 			bool behind, bool hasOverlappingScaleBreak)
@@ -7218,16 +7118,16 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-        // from 016 LanneRen.28.cs:505 (DrawConstantLinesGDI), the GDI twin of the first-commit engine pass ibiyb (LightningChart.18), whose names
-        // it takes at the same statements: OwnerAndChartValidAndAxesNotNull = opjyo, SetSubNodeOwners = ChangeParentChartNode, CheckAndUpdateSeriesX/
-        // YAxis = ContainsX/YAxisIndex, RaiseBeforeSeriesRenderingEvent = opjyy, AxisX m_activeAxisRange (.ScaleBreakIndex, .DrawRectangle) = navbu
-        // (.oqois, .oqoit), m_listScaleBreaks = navcc, m_rectClipSweepPage0/1 = navbl/navbm, HasOverlappingEnabledScaleBreaks = IsBrokenScale,
-        // AxisY ValueToCoord = GetValueToCoordinatesConversionResult, ConstantLine m_bFirstRender / m_fLastRenderRectEndX / m_rectDraw /
-        // m_bIsDrawnHighlighted / m_ddLine = nauag / nauah / m_lineRect / natjj / m_lineDrawData, LineStyle m_color / m_enumJointMitering =
-        // natja / natjn, pattern and anti-alias as ibiyb converts them, m_colorBlinkGradient / m_iActiveEffectCount = lmtby / lmtcq,
-        // m_iOrigMarginLeft/Right = lmtde/lmtdf, m_iMarginLeft/Right / m_iClientSizeW = lmtkp/lmtkr/lmtct; GDI device m_rdGDI = lmtlq:
-        // MakeLineDrawData (10 parameters) = dycko, ClearStencil dyckd, DrawDataAsStencil(rect) dyckb, ExcludeDrawDataFromStencil dyckf,
-        // ApplyStencil dycke, SetClipRect dycla, DrawWithDrawData dyckj, DisableStencil dyckg; MakeClipAreasDrawDataGDI = ibjbf.
+        // DrawConstantLinesGDI, the GDI counterpart of the engine pass ibiyb (LightningChart.18), whose names it takes at the same statements:
+        // OwnerAndChartValidAndAxesNotNull = opjyo, SetSubNodeOwners = ChangeParentChartNode, CheckAndUpdateSeriesX/YAxis = ContainsX/YAxisIndex,
+        // RaiseBeforeSeriesRenderingEvent = opjyy, AxisX m_activeAxisRange (.ScaleBreakIndex, .DrawRectangle) = navbu (.oqois, .oqoit),
+        // m_listScaleBreaks = navcc, m_rectClipSweepPage0/1 = navbl/navbm, HasOverlappingEnabledScaleBreaks = IsBrokenScale, AxisY ValueToCoord =
+        // GetValueToCoordinatesConversionResult, ConstantLine m_bFirstRender / m_fLastRenderRectEndX / m_rectDraw / m_bIsDrawnHighlighted / m_ddLine
+        // = nauag / nauah / m_lineRect / natjj / m_lineDrawData, LineStyle m_color / m_enumJointMitering = natja / natjn, pattern and anti-alias as
+        // ibiyb converts them, m_colorBlinkGradient / m_iActiveEffectCount = lmtby / lmtcq, m_iOrigMarginLeft/Right = lmtde/lmtdf,
+        // m_iMarginLeft/Right / m_iClientSizeW = lmtkp/lmtkr/lmtct; GDI device m_rdGDI = lmtlq: MakeLineDrawData (10 parameters) = dycko,
+        // ClearStencil dyckd, DrawDataAsStencil(rect) dyckb, ExcludeDrawDataFromStencil dyckf, ApplyStencil dycke, SetClipRect dycla,
+        // DrawWithDrawData dyckj, DisableStencil dyckg; MakeClipAreasDrawDataGDI = ibjbf.
         void DrawConstantLinesGDI(Axes.AxisX axisX, SeriesDrawingOrderFilter seriesDrawingOrderFilter, int sweepPageIndex, RectangleRD clipRect)
         {
             if (m_viewXY.m_listConstantLineSeries == null || m_viewXY.m_listConstantLineSeries.Count <= 0)
@@ -7458,11 +7358,10 @@ namespace ElvaRo.WinForms.Charting
         }
     
 
-        // from 016 LightningChart.38.cs:278 (DrawPolygonSeriesGDI), the GDI twin of the joined DrawPolygonSeries (names as there: opjyo,
-        // ChangeParentChartNode, ContainsX/YAxisIndex, HandleBorderedFilledTitleRemove, opjyy, oswrq, natrc, oswsa, naujz, naujx, nauka,
-        // naukc = m_aCoordsEdges, ibjbf, ibimb); CalculateDraggedTitleLocationGDI = the first-commit LightningChart.24 CalculateTitlePosition
-        // (same steps); GDI device MakeRectangle dyckt, ClearStencil dyckd, AddDrawDataToStencil dyckc, MakeLineDrawData dyckn;
-        // m_fontGDIModified = PolygonSeriesTitle.m_scaledFont (the first commit's name, LightningChart.23.Uncalled.cs).
+        // DrawPolygonSeriesGDI, the GDI counterpart of DrawPolygonSeries (names as there: opjyo, ChangeParentChartNode, ContainsX/YAxisIndex,
+        // HandleBorderedFilledTitleRemove, opjyy, oswrq, natrc, oswsa, naujz, naujx, nauka, naukc = m_aCoordsEdges, ibjbf, ibimb);
+        // CalculateDraggedTitleLocationGDI = LightningChart.24 CalculateTitlePosition (same steps); GDI device MakeRectangle dyckt,
+        // ClearStencil dyckd, AddDrawDataToStencil dyckc, MakeLineDrawData dyckn; m_fontGDIModified = PolygonSeriesTitle.m_scaledFont.
         private void DrawPolygonSeriesGDI(AxisX axisX, SeriesDrawingOrderFilter filter,
             double xMinimum, double xMaximum, int sweepPageIndex, RectangleRD clipRect)
         {
@@ -7790,8 +7689,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.38.cs:765 (DrawPolygonSeriesTitleGDI): draws the titles queued by DrawPolygonSeriesGDI with their
-        // GDI font (PolygonSeriesTitle.m_scaledFont), names as in DrawPolygonSeriesGDI above.
+        // DrawPolygonSeriesTitleGDI: draws the titles queued by DrawPolygonSeriesGDI with their GDI font
+        // (PolygonSeriesTitle.m_scaledFont), names as in DrawPolygonSeriesGDI above.
         private void DrawPolygonSeriesTitleGDI(RectangleRD clipRect,
             BatchTextDrawItem btdiText)
         {
@@ -7869,23 +7768,16 @@ namespace ElvaRo.WinForms.Charting
             title.m_rectText = RectangleRD.Empty;
         }
 
-        // ibjax/ibjay/ibjaz/ibjba/ibjbb: the GDI annotation pass (first-commit bodies in LanneRen.41.Uncalled.cs, written on a
-        // GDI device API no part declares: ClipRegion_*, GPU_*, FillRegion, DrawRegion, TextOut, TextRendering) joined at method
-        // level from 016 LightningChart.36.cs:33-493 (DrawAnnotationGDI, DrawAnnotationBorderGDI, DisableAnnotationStencilGDI,
-        // ApplyStencilOnAnnotationGDI, DrawAnnotationTitleAndShadowGDI: the same five methods in the same order, with the same
-        // parameters; the first-commit names are kept, 016's parameter names). Names pointed at this flavour's (as the first-commit
-        // bodies and the engine pass DrawAnnotationXY read them): OwnerAndChartValid / SetSubNodeOwners / SetXAxisIndex /
-        // SetYAxisIndex / IsInsideGraph = pabli / ChangeParentChartNode / ancwu / ancwt / anfxm; RebuildDrawData(ar, page, true) /
-        // RebuildDrawDataGDI = anbbk / pablz; m_aIsDrawDataDirty = navfi; m_axisX = natkp; AxisRange Minimum/Maximum = Lcal oqoio/oqoip;
-        // HasOverlappingEnabledScaleBreaks = IsBrokenScale; m_rectClipSweepPage0 = navbl; PrepareAnnotationXYClipping = ibiyi;
-        // m_pnRenderLocationCoord0/1, m_renderFillSize0/1, m_pnTextLocation0/1, m_pnTextAnchor0/1, m_pnRenderFillAnchor = navgj/navgk,
-        // navgl/navgm, navfy/navfz, navga/navgb, navgn; m_ddGDIArrowLineDrawData/ArrowBeginTip/ArrowEndTip/Border/FillStencil/
-        // ShadowFillStencil = navfb/navfc/navfd/navfe/navff/navfg (AnnotationBase, 016's order); IsFilledStyle = pablr;
-        // m_bLocationInsideXRange = anfxe; m_rectTextMeasured = natzp; m_rectBorder0/1 = navge/navgf; MeasureAnnotation = pablk;
-        // m_listBatchTexts = navgu; RotateAround = AxisRoundBase.RotatePoint; text colour m_color = m_colorRD; m_iClientSizeW/H =
-        // lmtct/lmtcs; LineStyle m_color = natja; TextShadowStyle.None = Off; m_colorStencilClear = lmtfs; m_rdGDI = lmtlq (gtawf): GetClipRect/SetClipRect dyckz/dycla, ClearStencil()/(color)
-        // dyckd/dycmc, AddDrawDataToStencil(dd) dyckc, ClearDataFromStencil dycmd, ApplyStencil dycke, DisableStencil dyckg,
-        // DrawDataAsStencil(dd) dycka, DrawWithDrawData(list)/(dd, disposeAfter) dycjx/dyckj, DrawRotatedString dyckx.
+        // ibjax/ibjay/ibjaz/ibjba/ibjbb: the GDI annotation pass (DrawAnnotationGDI, DrawAnnotationBorderGDI, DisableAnnotationStencilGDI, ApplyStencilOnAnnotationGDI,
+        // DrawAnnotationTitleAndShadowGDI, in this order). Names as the engine pass DrawAnnotationXY reads them: OwnerAndChartValid / SetSubNodeOwners / SetXAxisIndex / SetYAxisIndex /
+        // IsInsideGraph = pabli / ChangeParentChartNode / ancwu / ancwt / anfxm; RebuildDrawData(ar, page, true) / RebuildDrawDataGDI = anbbk / pablz; m_aIsDrawDataDirty = navfi; m_axisX =
+        // natkp; AxisRange Minimum/Maximum = Lcal oqoio/oqoip; HasOverlappingEnabledScaleBreaks = IsBrokenScale; m_rectClipSweepPage0 = navbl; PrepareAnnotationXYClipping = ibiyi;
+        // m_pnRenderLocationCoord0/1, m_renderFillSize0/1, m_pnTextLocation0/1, m_pnTextAnchor0/1, m_pnRenderFillAnchor = navgj/navgk, navgl/navgm, navfy/navfz, navga/navgb, navgn;
+        // m_ddGDIArrowLineDrawData/ArrowBeginTip/ArrowEndTip/Border/FillStencil/ShadowFillStencil = navfb/navfc/navfd/navfe/navff/navfg (AnnotationBase); IsFilledStyle = pablr;
+        // m_bLocationInsideXRange = anfxe; m_rectTextMeasured = natzp; m_rectBorder0/1 = navge/navgf; MeasureAnnotation = pablk; m_listBatchTexts = navgu; RotateAround =
+        // AxisRoundBase.RotatePoint; text colour m_color = m_colorRD; m_iClientSizeW/H = lmtct/lmtcs; LineStyle m_color = natja; TextShadowStyle.None = Off; m_colorStencilClear = lmtfs;
+        // m_rdGDI = lmtlq (gtawf): GetClipRect/SetClipRect dyckz/dycla, ClearStencil()/(color) dyckd/dycmc, AddDrawDataToStencil(dd) dyckc, ClearDataFromStencil dycmd, ApplyStencil dycke,
+        // DisableStencil dyckg, DrawDataAsStencil(dd) dycka, DrawWithDrawData(list)/(dd, disposeAfter) dycjx/dyckj, DrawRotatedString dyckx.
         private RectangleRD ibjax(
             double xAxisMin, double xAxisMax, int sweepPageIndex, int sweepPageCount,
             RectangleRD rectClip, AnnotationXY annotation, Lcal ar = null)
@@ -8354,9 +8246,9 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LanneRen.25.cs:41 (RenderAnnotationsGDI, per visible range): names as the joined RenderAnnotations (lmtkp/lmtkr = the chart's
-        // m_iMarginLeft/Right, Lcal oqoit = DrawRectangle, navbn/navbo = m_iVisibleRangeIndex0/1, navbl/navbm = m_rectClipSweepPage0/1, natkp = m_axisX),
-        // HasOverlappingEnabledScaleBreaks = IsBrokenScale, m_rdGDI.GetClipRect/SetClipRect = lmtlq.dyckz/dycla, DrawAnnotationGDI = ibjax.
+        // RenderAnnotationsGDI, per visible range: names as RenderAnnotations (lmtkp/lmtkr = the chart's m_iMarginLeft/Right, Lcal oqoit = DrawRectangle,
+        // navbn/navbo = m_iVisibleRangeIndex0/1, navbl/navbm = m_rectClipSweepPage0/1, natkp = m_axisX), HasOverlappingEnabledScaleBreaks =
+        // IsBrokenScale, m_rdGDI.GetClipRect/SetClipRect = lmtlq.dyckz/dycla, DrawAnnotationGDI = ibjax.
         private void RenderAnnotationsGDI(AxisX axisX,
                                           int sweepPageIndex,
                                           int sweepPageCount,
@@ -8499,8 +8391,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LanneRen.25.cs:538 (RenderAnnotationsGDI, one range; the GDI twin of the engine pass ibitu, LanneRen.21): SetSubNodeOwners =
-        // ChangeParentChartNode, m_axisX = natkp, m_listBatchTexts = navgu, DrawAnnotationGDI = ibjax, m_rdGDI.DrawRotatedStringBatch = lmtlq.dyckv.
+        // RenderAnnotationsGDI, one range; the GDI counterpart of the engine pass ibitu (LanneRen.21): SetSubNodeOwners = ChangeParentChartNode,
+        // m_axisX = natkp, m_listBatchTexts = navgu, DrawAnnotationGDI = ibjax, m_rdGDI.DrawRotatedStringBatch = lmtlq.dyckv.
         private void RenderAnnotationsGDI(
             AxisX axisX,
             double xMin,
@@ -8549,12 +8441,11 @@ namespace ElvaRo.WinForms.Charting
             lmtlq.dyckv(unifiedBatchDrawList);
         }
 
-        // from 016 LanneRen.25.cs:672 (DrawMapPoweredByTextGDI; its first-commit WinForms twin is 011 LanneRen.30:245 qbuim, the same
-        // steps): the map credit on the GDI export surface, as the joined engine DrawMapPoweredByText with the device transform saved
-        // and restored around it. m_dcGDI.m_destination = m_dcGDI.botgm, m_rdGDI.m_graphicsSVG / m_graphics = lmtlq.hjsza / hjsyz,
-        // GetCopyrightForAllLayers = Map.sqsaa, text style m_fontRef / m_color = FontReference / m_colorRD, SharedFont.ToPlatFont =
-        // ChartExtensions.ToFont, arrow line m_color = natja, SetSubNodeOwners = ChangeParentChartNode, m_measureString = lmtgt,
-        // m_iClientSizeW/H = lmtct/lmtcs, m_aIsDrawDataDirty = navfi, DrawAnnotationGDI = ibjax.
+        // DrawMapPoweredByTextGDI: the map credit on the GDI export surface, as the engine DrawMapPoweredByText with the device
+        // transform saved and restored around it. m_dcGDI.m_destination = m_dcGDI.botgm, m_rdGDI.m_graphicsSVG / m_graphics =
+        // lmtlq.hjsza / hjsyz, GetCopyrightForAllLayers = Map.sqsaa, text style m_fontRef / m_color = FontReference / m_colorRD,
+        // SharedFont.ToPlatFont = ChartExtensions.ToFont, arrow line m_color = natja, SetSubNodeOwners = ChangeParentChartNode,
+        // m_measureString = lmtgt, m_iClientSizeW/H = lmtct/lmtcs, m_aIsDrawDataDirty = navfi, DrawAnnotationGDI = ibjax.
         private void DrawMapPoweredByTextGDI()
         {
             // The transform is saved here because annotation drawing may change it; it is restored
@@ -8616,7 +8507,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                 }
 
-                // The credit annotation is made on first use, as in DrawMapPoweredByText (no part creates it elsewhere).
+                // The credit annotation is made on first use, as in DrawMapPoweredByText (nothing else creates it).
                 if (m_annotationMapPowered == null)
                     m_annotationMapPowered = new Annotations.AnnotationXY(m_viewXY, m_viewXY.m_listXAxes != null && m_viewXY.m_listXAxes.Count > 0 ? m_viewXY.m_listXAxes[0] : null, m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0 ? m_viewXY.m_listYAxes[0] : null);
                 m_annotationMapPowered.m_strText = strPoweredBy;
@@ -8682,12 +8573,11 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChartWPFdotNET4.cs:465 (RenderPagesGDI; first-commit WinForms twin 011 LightningChart.31:402 qbuic, same 6 parameters,
-        // whose body runs on 011's own scrambled members and GDI target, which no 008 piece declares):
-        // m_rectClipSweepPage0/1 = navbl/navbm, m_drawRoundGraphRectInside / m_drawRoundGsdi = natrc / natqy, m_iClientSizeW/H = lmtct/lmtcs,
-        // RenderBehindSeriesEnabled = IsRenderedBehindSeries, ValueToCoordNonDPI(v, byScale, range) = ValueToCoordF, m_drawingSettings
-        // ListVisibleRangePage0/1 = navbq.vumsz/vumta, m_iVisibleRangeIndex0 = navbn, MakeInitialClippingRectangleForXAxis = ibitt,
-        // the chart's m_iMarginLeft/Right = lmtkp/lmtkr, FreeAllSeriesDrawData = ClearMarkerData, m_rdGDI.SetClipRect = lmtlq.dycla.
+        // RenderPagesGDI (6 parameters): m_rectClipSweepPage0/1 = navbl/navbm, m_drawRoundGraphRectInside / m_drawRoundGsdi = natrc / natqy,
+        // m_iClientSizeW/H = lmtct/lmtcs, RenderBehindSeriesEnabled = IsRenderedBehindSeries, ValueToCoordNonDPI(v, byScale, range) =
+        // ValueToCoordF, m_drawingSettings ListVisibleRangePage0/1 = navbq.vumsz/vumta, m_iVisibleRangeIndex0 = navbn,
+        // MakeInitialClippingRectangleForXAxis = ibitt, the chart's m_iMarginLeft/Right = lmtkp/lmtkr, FreeAllSeriesDrawData = ClearMarkerData,
+        // m_rdGDI.SetClipRect = lmtlq.dycla.
         private void RenderPagesGDI(
             bool bDrawIntensitySeries,
             bool bDrawAllXGridsInBackgroundOrFront,
@@ -8913,9 +8803,9 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LanneRen.25.cs:191 (RenderSweepPagesGDI); names as the joined RenderSweepPages (016 HasOverlappingEnabledScaleBreaks = IsBrokenScale,
-        // FreeAllSeriesDrawData = ClearMarkerData, UpdateYAxisTopAndHeight = PreUpdateMargins, Lcal oqoit/oqoio/oqoip = DrawRectangle/Minimum/Maximum,
-        // m_rectClipSweepPage0/1 = navbl/navbm, m_iVisibleRangeIndex0/1 = navbn/navbo, m_iMarginLeft/Right/m_iClientSizeW = lmtkp/lmtkr/lmtct).
+        // RenderSweepPagesGDI; names as RenderSweepPages (HasOverlappingEnabledScaleBreaks = IsBrokenScale, FreeAllSeriesDrawData = ClearMarkerData,
+        // UpdateYAxisTopAndHeight = PreUpdateMargins, Lcal oqoit/oqoio/oqoip = DrawRectangle/Minimum/Maximum, m_rectClipSweepPage0/1 = navbl/navbm,
+        // m_iVisibleRangeIndex0/1 = navbn/navbo, m_iMarginLeft/Right/m_iClientSizeW = lmtkp/lmtkr/lmtct).
         private void RenderSweepPagesGDI(int sweepPageIndex, int sweepPageCount, bool bDrawIntensitySeries, bool bDrawAllXGridsInBackgroundOrFront, int iXIndex, AxisX axisX,
             List<Lcal> listVisibleRange)
         {
@@ -8967,12 +8857,12 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LanneRen.25.cs:277 (RenderPageGDI). GDI passes by their first-commit twins (device per body): DrawCursorsGDI = ibjae (LanneRen.37, GDI device only),
-        // DrawBands(false, …) = ibiyc(false, …), DrawLineSeriesGDI / DrawStockSeriesGDI / DrawBlockSeriesGDI = LanneRen.38 DrawLineSeries / DrawStockSeries /
-        // DrawBlockSeries (GDI device only), DrawDigitalLineSeries(…, true) = ibitr(…, true), DrawMapPointsGDI (joined), ToBlockSeriesList = the
-        // ChartExtensions converters the engine page uses, DrawBarSeriesGDI = LanneRen.39 DrawBarSeries, DrawChartEventMarkersGDI = LanneRen.37 ibjaf,
-        // DrawIntensitySeriesGDI = LanneRen.42 ibjbw; DrawPolygonSeriesGDI / DrawPolygonSeriesTitleGDI / DrawLineCollectionsGDI / DrawConstantLinesGDI
-        // as joined; DrawHighLowSeriesGDI = LanneRen.39 DrawHighLowSeries (the first-commit GDI high-low pass, same 7 parameters).
+        // RenderPageGDI. GDI passes (device per body): DrawCursorsGDI = ibjae (LanneRen.37, GDI device only), DrawBands(false, ...) = ibiyc(false, ...),
+        // DrawLineSeriesGDI / DrawStockSeriesGDI / DrawBlockSeriesGDI = LanneRen.38 DrawLineSeries / DrawStockSeries / DrawBlockSeries (GDI device only),
+        // DrawDigitalLineSeries(..., true) = ibitr(..., true), DrawMapPointsGDI, ToBlockSeriesList = the ChartExtensions converters the engine page uses,
+        // DrawBarSeriesGDI = LanneRen.39 DrawBarSeries, DrawChartEventMarkersGDI = LanneRen.37 ibjaf, DrawIntensitySeriesGDI = LanneRen.42 ibjbw; DrawPolygonSeriesGDI
+        // / DrawPolygonSeriesTitleGDI / DrawLineCollectionsGDI / DrawConstantLinesGDI as here; DrawHighLowSeriesGDI = LanneRen.39 DrawHighLowSeries (the GDI high-low
+        // pass, same 7 parameters).
         private void RenderPageGDI(int sweepPageIndex, int sweepPageCount, bool drawIntensitySeries, bool drawAllXGridsInBackgroundOrFront, int xAxisIndex,
             double minimum, double maximum, double firstValueToDraw, RectangleRD rectClipPage, AxisX axisX, int rangeIndex)
         {
@@ -9071,23 +8961,19 @@ namespace ElvaRo.WinForms.Charting
     }
 }
 
-// DrawSeriesTitlesGDI, from 016 LightningChart.32.cs:41 (DrawSeriesTitlesGDI), the GDI series-title pass the joined
-// DrawXYChartGDI calls. 008's first-commit twin is LanneRen.36 LocateSeriesTitles() (same three lists, same per-type branches, same
-// 90 % font, same stack-segment/graph-margin clipping and auto-label bookkeeping), but it is written on names no part declares
-// (GraphicElement, CachedFont, AutoLabelPlacementDegree, TwoDObstacle, lmtlq.GetRenderingBounds/SetRenderingBounds/RenderLocalNonStacked/
-// RenderTitleText, m_focusTracker, m_customObstacles, …), so LanneRen.36.cs stays out and 016's body is joined here.
-// 016 -> 008 as the joined DirectX twin DrawSeriesTitles (016 LightningChart.20) maps them: OwnerAndChartValidAndAxesNotNull / SetSubNodeOwners
-// / CheckAndUpdateSeriesX/YAxis = opjyo / ChangeParentChartNode / ContainsX/YAxisIndex; RenderTitleState DoNotRender/MovedByUser/
-// AutolabelLocked/AutolabelFree/Location = _AutoPlacementStatus NORM/NORMAUTO/LOCKED/ON/OFF; m_iClientSizeW/H = lmtct/lmtcs; AxisY.ValueToCoord
-// = GetValueToCoordinatesConversionResult, AxisX.ValueToCoordNonDPI = ValueToCoordF; m_rectTextMeasured = m_rectText, m_measureString = lmtgt;
-// RemoveTitle = HandleBorderedFilledTitleRemove; m_pointLockedValuePosition = natzo; CalcCenterPointOfBatchTextDrawItem = ibimb;
-// m_mousedObject.Item = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem, MouseOverEffect.None = Highlight.None,
-// MouseTitleHighlightColor = ibivs; MakeShadowBatchTextDrawItems = CreateShadowStackItems; AutoLabelItem = SeriesTitleLocation (m_drawItem /
-// m_locationFormAsValues / m_aAvailableLocations = m_titleBorderedFilled / m_pointfAnchorCoord / m_pfLocationCandidates), AddItem =
-// AddSeriesTitle, AddNonMovableTitle = AddNonMovableItems; the view's m_drawRoundGraphRect(Inside) = natrb (natrc).
-// CalculateDraggedTitleLocationGDI = the first-commit LightningChart.24 CalculateTitlePosition (same steps; returns the engine point).
-// GDI device m_rdGDI = lmtlq (gtawf, 016 RenderDeviceGDIPlus order): GetClipRect dyckz, SetClipRect dycla, DrawRotatedStringBatch dyckv,
-// DrawRotatedString(text, location, anchor, font, color, angle, ref rect) dyckx; the title border style goes through ChartExtensions.ToBorderKind (as LanneRen.38/.40).
+// DrawSeriesTitlesGDI: the GDI series-title pass DrawXYChartGDI calls (three lists, per-type branches, 90 % font, stack-segment/graph-margin clipping and auto-label
+// bookkeeping).
+// Names as the engine pass DrawSeriesTitles maps them: OwnerAndChartValidAndAxesNotNull / SetSubNodeOwners / CheckAndUpdateSeriesX/YAxis = opjyo /
+// ChangeParentChartNode / ContainsX/YAxisIndex; RenderTitleState DoNotRender/MovedByUser/AutolabelLocked/AutolabelFree/Location = _AutoPlacementStatus
+// NORM/NORMAUTO/LOCKED/ON/OFF; m_iClientSizeW/H = lmtct/lmtcs; AxisY.ValueToCoord = GetValueToCoordinatesConversionResult, AxisX.ValueToCoordNonDPI = ValueToCoordF;
+// m_rectTextMeasured = m_rectText, m_measureString = lmtgt; RemoveTitle = HandleBorderedFilledTitleRemove; m_pointLockedValuePosition = natzo;
+// CalcCenterPointOfBatchTextDrawItem = ibimb; m_mousedObject.Item = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem, MouseOverEffect.None =
+// Highlight.None, MouseTitleHighlightColor = ibivs; MakeShadowBatchTextDrawItems = CreateShadowStackItems; AutoLabelItem = SeriesTitleLocation (m_drawItem /
+// m_locationFormAsValues / m_aAvailableLocations = m_titleBorderedFilled / m_pointfAnchorCoord / m_pfLocationCandidates), AddItem = AddSeriesTitle, AddNonMovableTitle
+// = AddNonMovableItems; the view's m_drawRoundGraphRect(Inside) = natrb (natrc).
+// CalculateDraggedTitleLocationGDI = LightningChart.24 CalculateTitlePosition (same steps; returns the engine point).
+// GDI device m_rdGDI = lmtlq (gtawf): GetClipRect dyckz, SetClipRect dycla, DrawRotatedStringBatch dyckv, DrawRotatedString(text, location, anchor, font, color, angle,
+// ref rect) dyckx; the title border style goes through ChartExtensions.ToBorderKind (as LanneRen.38/.40).
 namespace ElvaRo.WinForms.Charting
 {
     using System.Collections.Generic;
@@ -10007,17 +9893,15 @@ namespace ElvaRo.WinForms.Charting
     }
 }
 
-// The chart's public print members: joined at method level from 011_ElvaRoWinFormsCharting/src/LanneRen.6.cs:890-1118
-// (PrintPreview(), PrintPreview(header, footer, autoCloseAfterPrint), Print(), PrintWithPageSetup, PrintWithPrinterSelection,
-// ResetPageSettings, Print(8 arguments); that file, the chart half whose class piece 008's LanneRen.6.cs holds, stays out of
-// the build; 016 LightningChart.6.cs has the same steps). Names pointed at this flavour's: HasRenderDevice = CheckDrawingReady
-// (the same three checks), GetUpdateType = UpdateChartUpdateType (joined from it earlier), IsRenderingRunning() = the draw
-// timer's state ChartTools.IsTimerEnabled(lmtbp) (016 IsDrawTimerEnabled; the flag PrintProvider hands to ibiiy's timer
-// restart), PrintPreviewDialogWithHeaderAndFooter = Printing.Preview (the same constructor: chart, header, footer,
-// close-after-print, update type, timer state), PrintingService = PrintProvider (its 6th argument is the settings store the
-// preview also reads, where 011 passed the two texts; DoPrint sets the texts), PrintWithSelectedMethod = DoPrint,
-// PrintRequest/PrintRequestHandler = ImageDrawnOnChart/ImageDrawnHandler (raised when a captured frame is drawn),
-// OnPrintRequest of the print service = PrintProvider.CompletePrint, m_printerSettings = PrinterSettings_.
+// The chart's public print members: PrintPreview(), PrintPreview(header, footer, autoCloseAfterPrint), Print(),
+// PrintWithPageSetup, PrintWithPrinterSelection, ResetPageSettings, Print(8 arguments). HasRenderDevice = CheckDrawingReady
+// (the same three checks), GetUpdateType = UpdateChartUpdateType, IsRenderingRunning() = the draw timer's state
+// ChartTools.IsTimerEnabled(lmtbp) (the flag PrintProvider hands to ibiiy's timer restart),
+// PrintPreviewDialogWithHeaderAndFooter = Printing.Preview (the constructor takes chart, header, footer, close-after-print,
+// update type, timer state), PrintingService = PrintProvider (its 6th argument is the settings store the preview also reads;
+// DoPrint sets the texts), PrintWithSelectedMethod = DoPrint, PrintRequest/PrintRequestHandler =
+// ImageDrawnOnChart/ImageDrawnHandler (raised when a captured frame is drawn), OnPrintRequest of the print service =
+// PrintProvider.CompletePrint, m_printerSettings = PrinterSettings_.
 namespace ElvaRo.WinForms.Charting
 {
     using System.Drawing.Printing;

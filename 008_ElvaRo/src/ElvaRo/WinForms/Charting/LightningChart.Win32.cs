@@ -1,7 +1,6 @@
-// The Win32 pieces the chart's WM_DPICHANGED and touch handlers call (LanneRen.2.cs, LanneRen.42.cs, LanneRen.43.cs) and no
-// part of 008 or 011 declares: user32 SetWindowPos (LanneRen.2 passes the suggested window rectangle and its SWP_* flags) and
-// LoWord (the low word of a message's wParam; LanneRen.43's ibjch is its high-word twin). Written from those callers, as 016's
-// LightningChart.Win32.cs is for the same calls.
+// The Win32 functions the chart's WM_DPICHANGED and touch handlers call (LanneRen.2.cs, LanneRen.42.cs, LanneRen.43.cs): user32
+// SetWindowPos (LanneRen.2 passes the suggested window rectangle and its SWP_* flags) and LoWord (the low word of a
+// message's wParam; LanneRen.43's ibjch is its high-word counterpart).
 using System;
 using System.Runtime.InteropServices;
 

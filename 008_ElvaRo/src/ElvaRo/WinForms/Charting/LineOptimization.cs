@@ -1,4 +1,4 @@
-// LineOptimization: joined from 018_ElvaRoWPFChartingMVVM/src/LineOptimization.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+// LineOptimization: the WinForms chart's public members take this type; the core's one is internal.
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting
@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         [Description("Line as shaded with specified width.")]
         NormalWithShading,
-        // Alias of Normal: the surface wireframe pass (LanneRen.11) names it Simple where 016's same pass tests Normal.
+        // Alias of Normal: the surface wireframe pass (LanneRen.11) names it Simple.
         Simple = Normal
     }
 }

@@ -1,4 +1,4 @@
-// LinePattern: joined from 018_ElvaRoWPFChartingMVVM/src/LinePattern.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+// LinePattern: the WinForms chart's public members take this type; the core's one is internal.
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting

@@ -1,5 +1,5 @@
 // Stand-in for the chart's resource-string loader (LoaderString.GetString(section, key), which LightningChart.17's exception
-// messages read and no part declares): it returns a token made from its arguments, "[section.key]", and decodes or loads nothing.
+// messages read): it returns a token made from its arguments, "[section.key]", and decodes or loads nothing.
 namespace ElvaRo.WinForms.Charting
 {
     internal static class LoaderString

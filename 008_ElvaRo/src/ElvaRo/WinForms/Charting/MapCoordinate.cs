@@ -1,5 +1,5 @@
-// MapCoordinate: joined from 018_ElvaRoWPFChartingMVVM/src/MapCoordinate.cs (written there from the callers in ChartTools, the great-circle
-// and sphere routines): a geographic position in degrees, built latitude first. 008 and 011 hold none.
+// MapCoordinate: a geographic position in degrees, built latitude first (used by ChartTools, the great-circle and sphere
+// routines).
 using System;
 using System.ComponentModel;
 

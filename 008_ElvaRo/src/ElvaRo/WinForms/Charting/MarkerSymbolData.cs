@@ -1,5 +1,4 @@
-// MarkerSymbolData: joined from 016_ElvaRo/src/WPF/BindableCharting/MarkerSymbolData.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
-// Its UI colours are System.Drawing.Color here (the WinForms flavour's UI colour), from ColorRD through ChartExtensions.ToColor.
+// MarkerSymbolData. Its UI colours are System.Drawing.Color, from ColorRD through ChartExtensions.ToColor.
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.Common;
 using ElvaRo.RenderingDefinitions;

@@ -1,5 +1,4 @@
-// MathRoutines: joined from 016_ElvaRo/src/WPF/BindableCharting/MathRoutines.cs (the bindable flavour's copy); 008 and 011 hold none.
-// 016's point helpers are called by this flavour's names for the same bodies (ChartExtensions: SquaredDistance, ToCorners, NormalizedCopy, Vector3ToPoint3DRD).
+// MathRoutines. The point helpers are called by their names here (ChartExtensions: SquaredDistance, ToCorners, NormalizedCopy, Vector3ToPoint3DRD).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -1145,8 +1144,7 @@ namespace ElvaRo.WinForms.Charting
         /// <returns>Maximum distances for the each point </returns>
         internal static float[] GetMaxDistancesToVectors(Vector3[] vectors, IList<Vector3> coords)
         {
-          // Exactly four vectors and at least one point are required.
-          // 016 checks these with its flavour Diag.Asserts (AreEqual/IsTrue); this flavour has none, so the core's Diag.Asserts.IsTrue (the same conditional check).
+          // Exactly four vectors and at least one point are required (checked with the core's Diag.Asserts.IsTrue).
           ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(vectors.Length == 4, "Invalid number of normals delivered");
           ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(coords != null, "Null item given to maximum distance calculation. ");
           ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(coords.Count > 0, "No points given on maximum distance calculation.");
@@ -1870,8 +1868,7 @@ namespace ElvaRo.WinForms.Charting
           return 1 * Math.Exp(-(input - mean) * (input - mean) / (2 * std * std));
         }
 
-        // The value limited to min..max. Declared in no part: written from its callers (LanneRen.8:618/623, LanneRen.9:102/125
-        // keep bar ends within -50..size+50 pixels); the name is the first commit's call.
+        // The value limited to min..max (LanneRen.8:618/623, LanneRen.9:102/125 keep bar ends within -50..size+50 pixels).
         internal static T npnzx<T>(T value, T min, T max) where T : IComparable<T>
         {
           if (value.CompareTo(min) < 0)
@@ -1881,8 +1878,8 @@ namespace ElvaRo.WinForms.Charting
           return value;
         }
 
-        // The largest value of the list (default for an empty list). Declared in no part: written from its caller
-        // (LanneRen.22:280, the widest measured X label); the name is the first commit's call.
+        // The largest value of the list (default for an empty list); LanneRen.22:280 takes the widest measured X
+        // label with it.
         internal static T npnzw<T>(IEnumerable<T> values) where T : IComparable<T>
         {
           T max = default(T);

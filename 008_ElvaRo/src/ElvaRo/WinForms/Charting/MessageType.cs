@@ -1,4 +1,3 @@
-// MessageType: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using DrawingColor = System.Drawing.Color;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
@@ -315,13 +314,12 @@ namespace ElvaRo.WinForms.Charting
         [Description("Requested operation was not finished.")]
         CantCompleteOperation,
         /// <summary>
-        /// The engine's D3DImageInitFailed (LanneRen.2's engine-message switch); as in 017's first-commit copy of this enum
-        /// (LCEnums.cs), the member after CantCompleteOperation, value 48.
+        /// The engine's D3DImageInitFailed (LanneRen.2's engine-message switch): the member after CantCompleteOperation, value 48.
         /// </summary>
         [Description("Problems initializing D3DImage.")]
         D3DImageInitFailed = 48,
         DisposedObjectUsage = DisposedObjectAction,
-        /// <summary>Alias (ChartNode.2's invalid-reference report; 011 ChartNode reports the null case as a null-reference error).</summary>
+        /// <summary>Alias (ChartNode.2's invalid-reference report).</summary>
         InvalidReference = NullReference
     }
 }

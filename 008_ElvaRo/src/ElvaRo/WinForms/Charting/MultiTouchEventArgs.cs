@@ -1,4 +1,3 @@
-// Written from its callers (LightningChart.25.cs): declared nowhere in any part; only what they use.
 using System;
 
 namespace ElvaRo.WinForms.Charting

@@ -36,8 +36,8 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         [NonSerialized]
         internal ValueRangePalette oResultPalette;
-        // Declared nowhere; value as 016's PaletteStep behaves (016 never takes a disposed step out of its palette's list, and
-        // ValueRangePalette.ResetToDefaultSteps disposes the steps while it iterates that list).
+        // A disposed step is never taken out of its palette's list, and ValueRangePalette.ResetToDefaultSteps disposes the
+        // steps while it iterates that list.
         [NonSerialized] internal bool ownerPlaced = false;
         internal Color m_colorUI;
         /// <summary>

@@ -1,4 +1,3 @@
-// PieStyle3D: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using DrawingColor = System.Drawing.Color;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
@@ -33,7 +32,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("Donut.")]
         Donut,
 
-        // Alias of Pie: the pie branch beside Donut in PieSlice names it Normal (016 PieStyle3D has Pie/Donut).
+        // Alias of Pie: the pie branch beside Donut in PieSlice names it Normal.
         Normal = Pie
     }
 }

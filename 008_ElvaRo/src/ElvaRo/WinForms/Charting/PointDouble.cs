@@ -1,4 +1,3 @@
-// PointDouble: joined from 023_ElvaRoWPFCharting/src/Common.cs (the 023_ElvaRoWPFCharting flavour's copy); 008 and 011 hold none.
 using Colors = System.Windows.Media.Colors;
 using ElvaRo.RenderingDefinitions;
 using SharpDX.Direct3D;
@@ -31,7 +30,7 @@ namespace ElvaRo.WinForms.Charting
             Y = y;
         }
 
-        // Equality joined from 016_ElvaRo/src/WPF/BindableCharting/PointDouble.cs (RenderOptionsCommon compares line offsets with !=).
+        // Equality (RenderOptionsCommon compares line offsets with !=).
         /// <summary>Coordinate-wise equality.</summary>
         public static bool operator ==(PointDouble a, PointDouble b)
         {

@@ -1,4 +1,4 @@
-// PointFloat: joined from 018_ElvaRoWPFChartingMVVM/src/PointTypes.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+// PointFloat: the WinForms chart's public members take this type; the core's one is internal.
 using System.ComponentModel;
 using System;
 

@@ -1,4 +1,4 @@
-// PointShape3D: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+// PointShape3D: the WinForms chart's public members take this type; the core's one is internal.
 using Microsoft.Win32;
 using System.ComponentModel;
 using System.Linq;

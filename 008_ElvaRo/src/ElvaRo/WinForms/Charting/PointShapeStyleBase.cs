@@ -346,8 +346,8 @@ namespace ElvaRo.WinForms.Charting
             m_color1 = ChartExtensions.ColorToRD(m_color1UI);
             m_color2 = ChartExtensions.ColorToRD(m_color2UI);
             m_color3 = ChartExtensions.ColorToRD(m_color3UI);
-            // The tint is rebuilt from its serialized UI colour like the four above (ChartTools.FixColor,
-            // declared nowhere, was read on this non-serialized field, which is empty after deserialization).
+            // The tint is rebuilt from its serialized UI colour like the four above (this non-serialized
+            // field is empty after deserialization).
             m_colorBitmapImageTint = ChartExtensions.ColorToRD(m_colorBitmapImageTintUI);
             m_bAreColorResourcesValid = true;
             // Texture handles belong to the old session; -1 makes them be created again.

@@ -1,4 +1,3 @@
-// PointSmith: joined from 018_ElvaRoWPFChartingMVVM/src/PointSmith.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.WinForms.Charting.TypeConverters;
 using RenderingPointFloat=ElvaRo.RenderingDefinitions.PointFloat;
 using System.ComponentModel;

@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Charting
             m_X = src.m_X;
         }
 
-        // Joined from 016 PointUnitCircle.cs (ToPF): the round views' clip tests square it (unit circle = 1).
+        // The round views' clip tests square it (unit circle = 1).
         internal RD.PointFloat ToPF()
         {
             return new RD.PointFloat((float)m_X, (float)m_Y);

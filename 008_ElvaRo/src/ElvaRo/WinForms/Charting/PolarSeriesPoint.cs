@@ -1,11 +1,11 @@
-// PolarSeriesPoint: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/VisualObjects.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none. Colour: System.Drawing.Color; 017 mttmc = ChartExtensions.ToColor.
+// PolarSeriesPoint. Colour: System.Drawing.Color (ChartExtensions.ToColor).
 using ElvaRo.RenderingDefinitions;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Media;
 using System.Windows;
 using System;
-// The WinForms flavour's UI colour.
+// The WinForms UI colour.
 using Color = System.Drawing.Color;
 
 namespace ElvaRo.WinForms.Charting

@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Charting
 
         private void Dispose(bool disposing)
         {
-            // ScopeValidation.Assert (declared nowhere; 016 Asserts.IsTrue at the same checks) is the core's Diag.Asserts.IsTrue throughout this file.
+            // ScopeValidation.Assert is the core's Diag.Asserts.IsTrue throughout this file.
             ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(fillBackgroundTemp == null, StringTable.Get(57288));
             ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(fillGraphTemp == null, StringTable.Get(57288));
 
@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if(m_chart.m_rd != null)
                     {
-                        // (first commit: ChartUtils.ImageFromRawBitmap(m_rd.ExportRawBitmap(null)), declared nowhere; the rendered frame as the public CaptureToBitmap takes it)
+                        // (the rendered frame as the public CaptureToBitmap takes it)
                         chartImage = ChartExtensions.ToBitmap(m_chart.m_rd.CaptureToBitmap(null));
                         // The image is copied into a new Bitmap before the source is disposed, so
                         // the cached bmp does not depend on the exported image.

@@ -1,5 +1,4 @@
-// The WinForms flavour's own property-system types, written from the chart's callers: the nodes joined from the WPF
-// flavours register and read dependency properties, while the WinForms flavour's first-commit ChartNode is a plain class
+// The WinForms property-system types: the nodes register and read dependency properties, while ChartNode is a plain class
 // with no WPF base, and under Mono WindowsBase's DependencyObject throws from Equals and gives no metadata for derived
 // types. Declared in the chart's namespace, these names bind before System.Windows' for the chart's code. Values live
 // in ChartNode's own store (ChartNode.DependencyProperties.cs); nodes compare by reference.

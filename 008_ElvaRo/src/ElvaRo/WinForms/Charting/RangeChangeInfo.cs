@@ -1,4 +1,3 @@
-// RangeChangeInfo: joined from 018_ElvaRoWPFChartingMVVM/src/Structs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.WinForms.Charting.Axes;
 using System.Windows;
 using System;

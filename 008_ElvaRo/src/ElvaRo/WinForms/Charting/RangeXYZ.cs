@@ -1,4 +1,3 @@
-// RangeXYZ: joined from 018_ElvaRoWPFChartingMVVM/src/Range.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Windows.Media.Media3D;

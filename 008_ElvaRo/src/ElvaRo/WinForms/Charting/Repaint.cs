@@ -1,8 +1,7 @@
-// Repaint: the change-flag bits that the round and polar series' property setters pass with their change
-// notices (SeriesRound/SeriesBaseRound.cs, SeriesPolar/AreaSeriesPolar.cs); declared in no part. Written from
-// those setters: each value is the one 016's copy of the same setter passes (016_ElvaRo/src/WPF/BindableCharting/
-// SeriesRound/SeriesBaseRound.cs: LineVisible/LineStyle/ColorStyle 48u, ShowInLegendBox 16u, ClipInsideGraph 32u,
-// Title/Visible/CursorTrackEnabled 0u; its ChildPropertyChanged adds 32u|64u and 2u where 008 adds Data|View and Chart).
+// Repaint: the change-flag bits that the round and polar series' property setters pass with their change notices
+// (SeriesRound/SeriesBaseRound.cs, SeriesPolar/AreaSeriesPolar.cs): LineVisible/LineStyle/ColorStyle 48u,
+// ShowInLegendBox 16u, ClipInsideGraph 32u, Title/Visible/CursorTrackEnabled 0u; ChildPropertyChanged adds Data|View and
+// Chart.
 namespace ElvaRo.WinForms.Charting
 {
 	internal static class Repaint

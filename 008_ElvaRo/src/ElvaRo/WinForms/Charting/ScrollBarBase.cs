@@ -341,8 +341,8 @@ namespace ElvaRo.WinForms.Charting
 		internal LineStyle m_lineStyle = null;
 		internal bool m_bKeyControlEnabled = true;
 		internal SizeDoubleXY m_size = null;
-		// Design-time mode: the setters above fill a nulled sub-object with defaults only then (declared in no part; nothing in the library
-		// sets it, so at run time a nulled sub-object stays null, as those setters' comments say).
+		// Design-time mode: the setters above fill a nulled sub-object with defaults only then (nothing in the library sets it, so at run
+		// time a nulled sub-object stays null, as those setters' comments say).
 		internal bool m_designTimeMode;
 		internal PointIntXY m_offset = null;
 		internal Border m_border = null;
@@ -1307,10 +1307,9 @@ namespace ElvaRo.WinForms.Charting
             m_timer.Interval = m_iRepeatIntervalMs;
         }
 
-        // Joined from 016 ScrollBarBase.cs KeyStateChanged (the key handler the chart's OnKeyDown/OnKeyUp call, first-commit name bwkkc,
-        // with the core's CommonKey/ModKeys/KeyEventType). The first-commit HandleKey holds the same steps on key types the callers do not pass
-        // (ScrollBarBase.Uncalled.cs). 016 → 008: m_bFocused → m_bDrawKeyControlBorder (set by the same click statements), IsValidRef → ChartExtensions.IsValid,
-        // SetValueInternal → SetValue, ChildPropertyChanged → ExecPropertyChanged. As in 016, the key state (down/up) is not tested.
+        // KeyStateChanged: the key handler the chart's OnKeyDown/OnKeyUp call (bwkkc), with the core's CommonKey/ModKeys/KeyEventType. Names: m_bFocused ->
+        // m_bDrawKeyControlBorder (set by the same click statements), IsValidRef -> ChartExtensions.IsValid, SetValueInternal -> SetValue, ChildPropertyChanged
+        // -> ExecPropertyChanged. The key state (down/up) is not tested.
         internal void KeyStateChanged(ElvaRo.Common.InternalEnums.CommonKey key, ElvaRo.Common.InternalEnums.ModKeys modifiers, ElvaRo.Common.InternalEnums.KeyEventType keyState)
         {
             if (!m_bKeyControlEnabled || !m_bVisible || !m_bEnabled || !m_bDrawKeyControlBorder) return;

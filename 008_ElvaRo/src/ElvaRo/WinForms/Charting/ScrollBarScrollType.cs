@@ -1,4 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/ScrollBarScrollType.cs (no 008/011 file holds it; ScrollBarBase sets it on ScrollEventArgs), in ElvaRo.WinForms.Charting.
+// ScrollBarBase sets it on ScrollEventArgs.
 using System;
 using System.ComponentModel;
 

@@ -1,4 +1,3 @@
-// ScrollButtonStyle: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using DrawingColor = System.Drawing.Color;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;

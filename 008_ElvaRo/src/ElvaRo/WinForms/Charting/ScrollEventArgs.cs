@@ -1,4 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/ScrollEventArgs.cs (no 008/011 file holds it; ScrollBarBase raises it), in ElvaRo.WinForms.Charting.
+// ScrollBarBase raises it.
 namespace ElvaRo.WinForms.Charting
 {
 	/// <summary>

@@ -1,8 +1,7 @@
-// SeriesPoint3D: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/VisualObjects.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using System.ComponentModel;
 using System.Diagnostics;
-using Color = System.Drawing.Color; // the WinForms flavour's UI colour (joined WPF colours become System.Drawing.Color)
+using Color = System.Drawing.Color; // the WinForms UI colour
 using System.Windows;
 using System;
 

@@ -1,4 +1,3 @@
-// SeriesPointCompactColored3D: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/VisualObjects.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using System.ComponentModel;
 using System.Diagnostics;

@@ -1,4 +1,4 @@
-// ShadeMode: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+// ShadeMode: the WinForms chart's public members take this type; the core's one is internal.
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

@@ -1,4 +1,4 @@
-// ShapeType: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); the WinForms chart's public members take this type, the core's one is internal.
+// ShapeType: the WinForms chart's public members take this type; the core's one is internal.
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

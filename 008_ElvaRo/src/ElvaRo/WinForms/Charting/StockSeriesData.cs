@@ -1,4 +1,3 @@
-// StockSeriesData: joined from 018_ElvaRoWPFChartingMVVM/src/StockSeriesData.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.ComponentModel;
 using System;
 

@@ -1,5 +1,4 @@
-// SurfacePoint: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/VisualObjects.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
-// Color is System.Drawing's here (the WinForms flavour's UI colour, as IntensityPoint).
+// SurfacePoint. Color is System.Drawing's here (the WinForms UI colour, as IntensityPoint).
 using ElvaRo.RenderingDefinitions;
 using System.ComponentModel;
 using System.Diagnostics;

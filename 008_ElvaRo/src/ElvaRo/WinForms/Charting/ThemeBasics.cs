@@ -199,7 +199,7 @@ namespace ElvaRo.WinForms.Charting
         internal ColorTheme m_colorTheme;
 
         /// <summary>
-        /// The theme these settings belong to. Written from its callers (the chart's built-in themes in LanneRen.cs set it in their
+        /// The theme these settings belong to (the chart's built-in themes in LanneRen.cs set it in their
         /// initializers); it is the stored m_colorTheme.
         /// </summary>
         public ColorTheme Theme { get { return m_colorTheme; } set { m_colorTheme = value; } }

@@ -1,4 +1,3 @@
-// TriggeringEdge: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

@@ -1,4 +1,3 @@
-// UserFriendlyScaleCalcCondition: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -21,7 +20,7 @@ namespace ElvaRo.WinForms.Charting
         Nearest = 1,
         [Description("Find nearest smaller.")]
         NearestSmaller = 2,
-        /// <summary> CalculateUserFriendlyScaleRange returns its decade-scaled range for it before the 1-2-5 step selection (as 016's copy of this enum). </summary>
+        /// <summary> CalculateUserFriendlyScaleRange returns its decade-scaled range for it before the 1-2-5 step selection. </summary>
         [Description("Enlarge.")]
         Enlarge = 3,
         /// <summary> As Enlarge: the decade-scaled range, before the 1-2-5 step selection. </summary>

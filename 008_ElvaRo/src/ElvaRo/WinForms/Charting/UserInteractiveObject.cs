@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting
 			/// </summary>
 			[Description("Other user interactive device button up.")]
 			OtherUserInteractiveDeviceButtonRelease,
-			// Aliases: SeriesBaseXY (first commit) names Selected ("clicked once") ClickSelect and Open ("clicked twice") DoubleClickSelect.
+			// Aliases: SeriesBaseXY names Selected ("clicked once") ClickSelect and Open ("clicked twice") DoubleClickSelect.
 			ClickSelect = Selected,
 			DoubleClickSelect = Open
 		}
@@ -145,7 +145,7 @@ namespace ElvaRo.WinForms.Charting
 		internal bool m_bFireUserInteractiveEvent = true;
 		[NonSerialized]
 		internal bool m_bButtonEventOver;
-		// Whether the item is selected (016 UserInteractiveObject.m_bSelected).
+		// Whether the item is selected.
 		internal bool m_bSelected;
 		[NonSerialized]
 		internal UserInteractiveDeviceEventArgs m_tievent;
@@ -176,12 +176,12 @@ namespace ElvaRo.WinForms.Charting
 		internal int m_iStartItemPaddleXPos;
 		[NonSerialized]
 		internal int m_iStartItemPaddleYPos;
-		// Joined from 016 UserInteractiveObject (read by the joined polar/Smith axis interaction, ChartEventMarker's drag and the dragged-title position):
-		// the drag's start offset (016's redraw request m_bRefreshDraw is this class's m_bFireUserInteractiveEvent).
+		// The drag's start offset (read by the polar/Smith axis interaction, ChartEventMarker's drag and the dragged-title position); the redraw request
+		// m_bRefreshDraw is this class's m_bFireUserInteractiveEvent.
 		[NonSerialized] internal int m_iDraggedOffsetStartX;
 		[NonSerialized] internal int m_iDraggedOffsetStartY;
-		// The dragged title's place in a side margin (016 UserInteractiveObject:76/78/135/137): written by the chart's title drag
-		// (LanneRen.28 GetDataPositionedTitleLocation) and read by its title placement (LightningChart.24); declared in no 008 piece.
+		// The dragged title's place in a side margin: written by the chart's title drag (LanneRen.28 GetDataPositionedTitleLocation)
+		// and read by its title placement (LightningChart.24).
 		[NonSerialized] internal bool m_bMouseXAtLeftOfGraph;
 		[NonSerialized] internal bool m_bMouseXAtRightOfGraph;
 		[NonSerialized] internal float m_fMouseXRatioOutsideGraph = Single.NaN;
@@ -239,8 +239,8 @@ namespace ElvaRo.WinForms.Charting
 		internal bool m_bUserInteraction = true;
 		internal bool m_bEnableCursorTracking = true;
 
-		// The dependency-property callbacks that LineCollection/PointLineSeries register (CursorTrackEnabled, ReadOnly), joined from
-		// 016 UserInteractiveObject.cs (UpdateValue = 008 ChartNode.SetWhenVDiffers, InvalidateChart() = InvalidateChart(0)).
+		// The dependency-property callbacks that LineCollection/PointLineSeries register (CursorTrackEnabled, ReadOnly) (UpdateValue
+		// = ChartNode.SetWhenVDiffers, InvalidateChart() = InvalidateChart(0)).
 		internal static void CursorTrackEnabledChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			UserInteractiveObject obj = d as UserInteractiveObject;

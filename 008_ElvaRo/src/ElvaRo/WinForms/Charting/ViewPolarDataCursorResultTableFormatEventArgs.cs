@@ -1,4 +1,3 @@
-// ViewPolarDataCursorResultTableFormatEventArgs: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ViewXYDataCursorResultTableFormatEventArgs.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
 using System.Xml.Serialization;
 using System;
 

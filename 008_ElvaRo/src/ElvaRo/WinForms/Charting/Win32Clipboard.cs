@@ -1,5 +1,4 @@
-// Win32Clipboard: joined from 017_ElvaRo/src/ElvaRo/Win32Clipboard.cs (first commit; the MVVM flavour's copy, internal to that assembly). 008's
-// CopyToClipboardAsEmf calls it under a scrambled name (gtawa.agtyd, declared nowhere); no 008/011 piece holds it.
+// Win32Clipboard: CopyToClipboardAsEmf calls it under a scrambled name (gtawa.agtyd).
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using System.Windows;

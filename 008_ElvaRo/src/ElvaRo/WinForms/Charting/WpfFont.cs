@@ -1,4 +1,3 @@
-// WpfFont: joined from 018_ElvaRoWPFChartingMVVM/src/WpfFont.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Markup;
@@ -316,9 +315,8 @@ namespace ElvaRo.WinForms.Charting
 
         /// <summary>
         /// Rebuilds the cached render font on the parent that owns this font and has it measured and
-        /// drawn again (016 WpfFont.UpdateParentFonts). In this flavour only the axes hold a WpfFont
-        /// (titles, legends, annotation text, data cursors and result tables keep a
-        /// System.Drawing.Font), so 016's branches for those are left out. Parents of other types,
+        /// drawn again (UpdateParentFonts). Only the axes hold a WpfFont (titles, legends, annotation text,
+        /// data cursors and result tables keep a System.Drawing.Font). Parents of other types,
         /// or no parent, are left untouched.
         /// </summary>
         static private void UpdateParentFonts(WpfFont x)

@@ -1,6 +1,5 @@
-// The target of a GDI render pass (screen, bitmap, print, SVG or EMF file) that the chart hands its GDI
-// device gtawf: joined from 016's DeviceContext (016_ElvaRo/src/RenderingEngines/Gdi/RenderEngineGdi.cs),
-// which takes the WPF chart; names pointed at this flavour's (botgm/botgo as the chart reads them, m_chart as gtawf reads it).
+// The target of a GDI render pass (screen, bitmap, print, SVG or EMF file) that the chart hands its GDI device gtawf
+// (DeviceContext): botgm/botgo as the chart reads them, m_chart as gtawf reads it.
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.WinForms.Charting;
 

@@ -1,12 +1,11 @@
-// gtawh: the chart's GDI rendering engine (m_reGDI; round views and the vector/print exports draw through it), declared in no
-// 008 piece. Joined from 016_ElvaRo/src/RenderingEngines/Gdi/RenderingEngineGDI.cs (015 holds the same join for its flavour), on
-// 008's GDI device gtawf (016 RenderDeviceGDIPlus; its members by declaration order and signature: ReInit dycju, Flush dycjw,
-// AddDrawDataToStencil dyckc, ClearStencil dyckd, ApplyStencil dycke, ExcludeDrawDataFromStencil dyckf, DisableStencil dyckg,
-// DrawWithDrawData dyckj, DisposeDD dyckl, MakeLineDrawData dyckn, Clear dyckr, MakeRectangle dyckt, DrawRotatedStringBatch dyckv,
-// DrawRotatedString dyckx, GetClipRect dyckz, SetClipRect dycla, DrawRotatedBorder dyclc, MakeShapeListDrawData dycld,
-// MakeTriangleDrawData dyclm, MeasureString dyclq, MakeLineAndArrowTips dycls, DrawRotatedTexturedRect dyclt; m_graphics hjsyz,
-// m_graphicsSVG hjsza) and its target gtawb (016 DeviceContext: m_destination botgm, m_filename botgo). The class takes the
-// WinForms chart and stands in the global namespace under the name its callers use (LanneRen.3 `new global::gtawh(...)`).
+// gtawh: the chart's GDI rendering engine (m_reGDI; round views and the vector/print exports draw through it), on the GDI device
+// gtawf (RenderDeviceGDIPlus; its members by declaration order and signature: ReInit dycju, Flush dycjw, AddDrawDataToStencil
+// dyckc, ClearStencil dyckd, ApplyStencil dycke, ExcludeDrawDataFromStencil dyckf, DisableStencil dyckg, DrawWithDrawData dyckj,
+// DisposeDD dyckl, MakeLineDrawData dyckn, Clear dyckr, MakeRectangle dyckt, DrawRotatedStringBatch dyckv, DrawRotatedString
+// dyckx, GetClipRect dyckz, SetClipRect dycla, DrawRotatedBorder dyclc, MakeShapeListDrawData dycld, MakeTriangleDrawData dyclm,
+// MeasureString dyclq, MakeLineAndArrowTips dycls, DrawRotatedTexturedRect dyclt; m_graphics hjsyz, m_graphicsSVG hjsza) and its
+// target gtawb (DeviceContext: m_destination botgm, m_filename botgo). The class takes the WinForms chart and stands in the global
+// namespace under the name its callers use (LanneRen.3 `new global::gtawh(...)`).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -125,7 +124,7 @@ using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
 
                 m_bAllowClipOptimization = value;
 
-                // 016 also copied the flag into its device, which never read it; 008's device (gtawf) has no such field.
+                // The device (gtawf) has no copy of the flag.
             }
         }
 
@@ -166,7 +165,7 @@ using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
                 // Print is the one destination that is re-initialised even when the same value is
                 // assigned again.
                 if (m_Context.botgm != value
-                    ||                                                      //Do this also when re-asigning the same destination as Print rendering requires it. #1248
+                    ||                                                      // Do this also when re-asigning the same destination as Print rendering requires it.
                     m_Context.botgm == Destination.Print)
                 {
                     m_Context.botgm = value;
@@ -1847,7 +1846,7 @@ using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
             List<DrawDataGdi> endTip;
             List<DrawDataGdi> startTip;
             List<DrawDataGdi> listLine;
-            // 008's device (gtawf.dycls) takes the tips' scales and the end tip's aspect ratio: scale 1 (016's tips are three line widths) and this call's ratio.
+            // The device (gtawf.dycls) takes the tips' scales and the end tip's aspect ratio: scale 1 and this call's ratio.
             m_Device.dycls(coords, lineStyle, (ElvaRo.WinForms.Charting.ArrowStyle)beginArrowTip, 1f, (ElvaRo.WinForms.Charting.ArrowStyle)endArrowTip, 1f, endArrowAspectRatio, out listLine, out startTip, out endTip);
 
             DrawData.DisposeAndNull(ref ddLineDrawData);

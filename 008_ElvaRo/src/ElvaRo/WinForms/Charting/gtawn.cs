@@ -1,5 +1,5 @@
-// gtawn: declared nowhere; written from its callers (LanneRen.3), which name it in the
-// global namespace: how the render loop sleeps between frames. Only the members that they use.
+// gtawn: how the render loop sleeps between frames (LanneRen.3 names it in the global namespace).
+// Only the members used.
 internal enum gtawn
 {
 	nhujy,

@@ -1,4 +1,3 @@
-// Written from its callers: declared nowhere in any part; only what they use.
 /// <summary>
 /// Font presets: which default font a chart element takes (TitleBase and its subclasses take one in
 /// their constructors; gtaxq.uwaha turns it into a font).

@@ -1,8 +1,7 @@
-// Written from its callers: declared nowhere in any part; only what they use.
 using ElvaRo.RenderingDefinitions;
 
 /// <summary>
-/// Default fonts by preset (016 names the same table DefaultFonts.Create).
+/// Default fonts by preset (DefaultFonts.Create).
 /// </summary>
 internal static class gtaxq
 {

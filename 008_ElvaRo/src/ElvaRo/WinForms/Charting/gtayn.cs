@@ -1,5 +1,5 @@
-// Written from its callers (LanneRen.42.cs, LanneRen.43.cs): declared nowhere in any part. The gesture handler fills it through
-// GetGestureInfo (user32 GESTUREINFO), so it has that struct's layout; the fields the handler reads keep the names it uses.
+// Used by LanneRen.42.cs and LanneRen.43.cs. The gesture handler fills it through GetGestureInfo (user32 GESTUREINFO), so it
+// has that struct's layout; the fields the handler reads keep the names it uses.
 using System;
 using System.Runtime.InteropServices;
 

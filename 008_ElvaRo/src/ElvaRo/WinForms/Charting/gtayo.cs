@@ -1,5 +1,5 @@
-// Written from its caller (LanneRen.42.cs, WM_GESTURENOTIFY): declared nowhere in any part. Passed to SetGestureConfig
-// (user32 GESTURECONFIG), so it has that struct's layout; pnsin is the field the caller sets (the wanted gestures).
+// Used by LanneRen.42.cs (WM_GESTURENOTIFY). Passed to SetGestureConfig (user32 GESTURECONFIG), so it has that struct's layout;
+// pnsin is the field the caller sets (the wanted gestures).
 using System.Runtime.InteropServices;
 
 [StructLayout(LayoutKind.Sequential)]

@@ -1,5 +1,5 @@
-// Written from its callers (LanneRen.42.cs): declared nowhere in any part. The touch handler reads this struct through
-// GetTouchInputInfo (user32 TOUCHINPUT), so it has that struct's layout; the fields the handler reads keep the names it uses.
+// Used by LanneRen.42.cs. The touch handler reads this struct through GetTouchInputInfo (user32 TOUCHINPUT), so it has that
+// struct's layout; the fields the handler reads keep the names it uses.
 using System;
 using System.Runtime.InteropServices;
 

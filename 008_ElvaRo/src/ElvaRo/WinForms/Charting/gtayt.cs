@@ -1,7 +1,6 @@
-// gtayt: the mouse-button snapshot that the chart's pointer leave/enter handlers store and compare (LightningChart.cs ibijt/ibiju/ibijv,
-// first commit: lmtiz = gtayt.hevmo(), lmtiz.hevmp(), lmtiz == mouseMode); declared in no 008/011 part. Written from those callers on
-// 016's InteractiveDeviceButtonState (joined there from 015 Views/DeviceButtonStates.cs): hevmo() = the buttons held now (read from
-// Control.MouseButtons, as the first-commit line before the call does), hevmp() = IsAnyButtonDown, == / != compare every button.
+// gtayt: the mouse-button snapshot that the chart's pointer leave/enter handlers store and compare (LightningChart.cs ibijt/ibiju/ibijv:
+// lmtiz = gtayt.hevmo(), lmtiz.hevmp(), lmtiz == mouseMode), as InteractiveDeviceButtonState: hevmo() = the buttons held now (read from
+// Control.MouseButtons), hevmp() = IsAnyButtonDown, == / != compare every button.
 internal struct gtayt
 {
     private System.Windows.Forms.MouseButtons m_buttons;

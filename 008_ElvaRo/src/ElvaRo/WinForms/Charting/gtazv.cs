@@ -1,4 +1,3 @@
-// Written from its callers: declared nowhere in any part; only what they use.
 using ElvaRo.WinForms.Charting.Views.ViewPie3D;
 
 /// <summary>
@@ -6,8 +5,8 @@ using ElvaRo.WinForms.Charting.Views.ViewPie3D;
 /// </summary>
 internal class gtazv
 {
-    // The fields are 016 PieDrawData's in declaration order (lfyyk m_ddDrawData … lfyyp m_pieSlice; 016 LanneRen.10 ComparePieDrawData
-    // = LanneRen.16 ComparePieItems).
+    // The fields are PieDrawData's in declaration order (lfyyk m_ddDrawData ... lfyyp m_pieSlice; ComparePieDrawData = LanneRen.16
+    // ComparePieItems).
     internal ElvaRo.RenderingEngine.DrawData lfyyk;
     internal SharpDX.Vector3 lfyym;
     internal SharpDX.Vector3 lfyyn;

@@ -44,8 +44,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
         internal ElvaRo.WinForms.Charting.Axes.AxisX natkp;
         [NonSerialized]
         internal ElvaRo.WinForms.Charting.Axes.AxisY natkq;
-        // 018's names for the Y axis and for ExecPropertyChanged(this, this, flags, info), which the
-        // code joined from that flavour uses.
+        // Other names for the Y axis and for ExecPropertyChanged(this, this, flags, info), used by
+        // part of the code below.
         internal ElvaRo.WinForms.Charting.Axes.AxisY amzcq { get { return natkq; } set { natkq = value; } }
         internal void amxoy(uint flags, string info) { ExecPropertyChanged(this, this, flags, info); }
 
@@ -2012,7 +2012,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 RD.PointFloat[] borderPoints = CreateRectangleBorderPoints(corners, target, calloutStart, calloutEnd, onTop, onBottom, onLeft, onRight, found);
 
-                m_Chart.m_rd.MakeLineDrawData(RD.LineDrawDataType.Undefined, // 016 AnnotationBase.3 passes Undefined here
+                m_Chart.m_rd.MakeLineDrawData(RD.LineDrawDataType.Undefined,
                     ref borderItem,
                     borderPoints,
                     false,

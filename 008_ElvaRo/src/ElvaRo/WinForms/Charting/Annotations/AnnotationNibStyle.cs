@@ -1,4 +1,3 @@
-// AnnotationNibStyle: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Annotations/AnnotationNibStyle.cs (the 015_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Views.ViewXY;

@@ -1,4 +1,3 @@
-// AnnotationPolar: joined from 018_ElvaRoWPFChartingMVVM/src/Annotations/AnnotationPolar.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;

@@ -1,4 +1,3 @@
-// AnnotationRound: joined from 018_ElvaRoWPFChartingMVVM/src/Annotations/AnnotationRound.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
@@ -68,8 +67,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             Initialize();
         }
-        // declared nowhere (018 neither) and created by no part, so it stays null and Initialize enables no nib;
-        // 016's AnnotationRound has no such step.
+        // Created by nothing, so it stays null and Initialize enables no nib.
         internal bool[] m_abResizeNibsEnabled;
 
         private void Initialize()

@@ -1,4 +1,3 @@
-// AnnotationXY: joined from 018_ElvaRoWPFChartingMVVM/src/Annotations/AnnotationXY.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.TypeConverters;
@@ -258,8 +257,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         internal float anfxf = 0;
         [NonSerialized]
         internal float anfxg = 0;
-        // anakm: the view the annotation draws in, read and set by its drawing code and declared in no 008 piece
-        // (015 AnnotationXY rbltd, same place in the field list).
+        // anakm: the view the annotation draws in, read and set by its drawing code.
         [NonSerialized]
         internal ViewXY anakm;
         /// <summary>
@@ -1037,7 +1035,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             if (m_bAllowSecondaryDragging == default) return;
             if (natkp != null)
             {
-                // With enabled scale breaks the pixel is converted without range validation or DIP scaling (016 CoordToValueWithScaleBreaks).
+                // With enabled scale breaks the pixel is converted without range validation or DIP scaling (CoordToValueWithScaleBreaks).
                 if (natkp.HasScales())
                     natkp.CoordToValue((int)
                         (pnRenderLocationCoordOnButtonDown.X + (x - navfu.X)), out m_locationAxisValues.m_dX, false, false);

@@ -1,6 +1,5 @@
-// Written from its callers (AnnotationXY.cs): the names AnnotationXY registers its dependency properties under
-// and the text ToString gives for an annotation without text (016 AnnotationXY writes the same literals);
-// declared nowhere in any part.
+// The names AnnotationXY registers its dependency properties under and the text ToString gives for an annotation without
+// text.
 
 namespace ElvaRo.WinForms.Charting.Annotations
 {

@@ -1,4 +1,3 @@
-// Axis3DBase: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Axes/Axis3DBase.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
@@ -14,7 +13,7 @@ using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using System.Windows;
 using System;
-using jjkoa = ElvaRo.RenderingDefinitions.BatchTextDrawItem; // 017's text item (the labels, title and units lists below)
+using jjkoa = ElvaRo.RenderingDefinitions.BatchTextDrawItem; // the text item (the labels, title and units lists below)
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
@@ -26,11 +25,11 @@ namespace ElvaRo.WinForms.Charting.Axes
 	public class Axis3DBase : AxisBase
     {
         #region Fields
-		// Named as the first-commit 3D axis pass (LightningChart.8 RenderAxis3D) reads them; the 017 copy declares the same fields in
-		// the same order as m_drawObject1-5 (nauwu/nauwv nib draw data, nauww axis line, nauwx/nauwy major/minor ticks), m_drawItems
-		// (nauwz labels), m_cachedValues (nauxb minor tick values), m_drawItem1/2 (nauxc title, nauxd units), m_drawItemsA/B (nauxe/nauxf
-		// their shadows), the nib and pick boxes (nauxi, nauxj, nauxk) and the axis plane (nauxr); cakwe/cakwf are its label-width and
-		// division helpers. nauyi is the pass's name for AxisBase's custom-tick sort flag.
+		// Named as the 3D axis pass (LightningChart.8 RenderAxis3D) reads them: m_drawObject1-5 (nauwu/nauwv nib draw data, nauww axis
+		// line, nauwx/nauwy major/minor ticks), m_drawItems (nauwz labels), m_cachedValues (nauxb minor tick values), m_drawItem1/2
+		// (nauxc title, nauxd units), m_drawItemsA/B (nauxe/nauxf their shadows), the nib and pick boxes (nauxi, nauxj, nauxk) and the
+		// axis plane (nauxr); cakwe/cakwf are its label-width and division helpers. nauyi is the pass's name for AxisBase's custom-tick
+		// sort flag.
 		internal bool nauyi { get { return m_bCustomTicksSortPending; } }
 
 		[NonSerialized]

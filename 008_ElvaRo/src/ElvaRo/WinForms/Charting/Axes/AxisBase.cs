@@ -1,4 +1,3 @@
-// AxisBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisBase.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.Common;
 using System.Collections.Generic;
@@ -176,7 +175,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         internal double m_dZeroLogClamp = 1e-50;
 
-        // Draw data must be rebuilt (016 m_bIsDrawDataDirty); the chart clears it after the rebuild.
+        // Draw data must be rebuilt (m_bIsDrawDataDirty); the chart clears it after the rebuild.
         [NonSerialized]
         internal bool natsc = true;
 
@@ -235,13 +234,13 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         internal LogLabelsType m_logLabelsType;
 
-        // The WinForms axis colour is a System.Drawing.Color: the first-commit AxisY/AxisX Construct and the theme code assign Drawing colours to it, and 014 sets AxisColor from its System.Drawing settings.
+        // The WinForms axis colour is a System.Drawing.Color: AxisY/AxisX Construct and the theme code assign Drawing colours to it, and the trader sets AxisColor from its System.Drawing settings.
         internal System.Drawing.Color m_axisColorUI;
 
         // Like m_axisColorUI a System.Drawing.Color (the WinForms UI colour; the theme code in LanneRen.6/.7 assigns Drawing colours to it).
         internal System.Drawing.Color m_labelsFontColorUI;
 
-        // The WinForms labels font is a System.Drawing.Font, as 011's first-commit AxisRoundBase.LabelsFont and 014's readers (.Name/.Size) have it.
+        // The WinForms labels font is a System.Drawing.Font, as AxisRoundBase.LabelsFont and the trader's readers (.Name/.Size) have it.
         internal System.Drawing.Font m_labelsFontRef;
 
         private string m_strDateTimeRange = "2011-01-01T00:00:00.0000000-00:00;2011-01-01T00:00:10.0000000-00:00";
@@ -1831,7 +1830,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (axis is AxisY)
                 {
-                    axis.m_iLabelsDimensionsOnAxis = (axis as AxisY).CalculateAxisGap(true).Item2; // 016 AxisY.CalculateMaxLabelHeight = first-commit CalculateAxisGap (same cache test and fallback); Item2 = the label height
+                    axis.m_iLabelsDimensionsOnAxis = (axis as AxisY).CalculateAxisGap(true).Item2; // CalculateMaxLabelHeight = CalculateAxisGap (same cache test and fallback); Item2 = the label height
                 }
                 else
                 {
@@ -3193,20 +3192,18 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// and clamp 1e-50, 0 gives -50. With clamping off, Math.Log gives negative infinity for 0
         /// and NaN for negative values.
         /// </summary>
-        // The code joined from 016 invalidates through ChartNode.InvalidateChart(flags, param), which
-        // this flavour's ChartNode does not have; here it is the change notification it amounts to.
+        // Some of this code invalidates through ChartNode.InvalidateChart(flags, param), which
+        // ChartNode here does not have; here it is the change notification it amounts to.
         internal void InvalidateChart(uint flags, string param = null) { ExecPropertyChanged(this, this, flags, param); }
         internal void InvalidateChart() { ExecPropertyChanged(this, this, 0u, null); }
 
         // The axes and series read the clamped logarithm as nnmeo and GetLogValue too.
         internal double nnmeo(double value) { return LogClamp(value); }
         internal double GetLogValue(double value) { return LogClamp(value); }
-        // LightningChart.14 (first commit) asks nnmeg() which format slot the X labels take: true = the time format (navcr). = IsLabelTimeFormat
-        // (016 AxisBase declares it seven methods before LogClamp = nnmeo; same meaning).
+        // LightningChart.14 asks nnmeg() which format slot the X labels take: true = the time format (navcr). = IsLabelTimeFormat.
         internal bool nnmeg() { return IsLabelTimeFormat(); }
-        // The XY frame (LanneRen.19, first commit) ORs nnmdr() into its margin relayout test and calls nnmds() after the frame, beside
-        // natsc = false. Declared in no part and no twin has the step (016/011 test no per-axis term there); written from those callers:
-        // no axis member records a layout change, so nnmdr reports none (the relayout runs on 016's terms) and nnmds has nothing to reset.
+        // The XY frame (LanneRen.19) ORs nnmdr() into its margin relayout test and calls nnmds() after the frame, beside natsc = false. No
+        // axis member records a layout change, so nnmdr reports none and nnmds has nothing to reset.
         internal bool nnmdr() { return false; }
         internal void nnmds() { }
 

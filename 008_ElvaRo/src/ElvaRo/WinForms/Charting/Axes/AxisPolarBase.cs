@@ -1,4 +1,3 @@
-// AxisPolarBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisPolarBase.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
@@ -641,7 +640,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			return newAmplitude;
 		}
 
-		// Joined from 016 AxisRoundBase.ValidateDivCount: the MinorDivCount registration above names it.
+		// ValidateDivCount: the MinorDivCount registration above names it.
 		protected static bool ValidateDivCount(object count)
 		{
 			return count is int && (int)count > 0;

@@ -1,6 +1,5 @@
-// AxisSmith: joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisSmith.cs (replaces the earlier join of 017's AxisSmith, a rewrite on a
-// drawing model no part declares). 016's grid tree GridLineTree/GridLine is 011's first-commit SmithGridLineHandler/SmithGridLine
-// (ElvaRo.PrivateExtensions, same members in declaration order); 016's DrawGridLineType is DrawGridLineType, the name 011's DataCursorSmith calls.
+// AxisSmith. Its grid tree GridLineTree/GridLine is SmithGridLineHandler/SmithGridLine (ElvaRo.PrivateExtensions, same members in declaration
+// order); DrawGridLineType is the name DataCursorSmith calls.
 using System;
 using System.Collections.Generic;
 using ElvaRo.Common.InternalExtensions;
@@ -41,7 +40,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		public AxisSmith(Views.ViewSmith.ViewSmithBase owner) : base(owner) { }
 
-		// 016's internal AxisSmith(owner, createdInternally) is left out: nothing calls it, and no round axis declares m_bCreatedInternally.
+		// There is no internal AxisSmith(owner, createdInternally): nothing would call it, and no round axis declares m_bCreatedInternally.
 
 		public AxisSmith() { }
 		#endregion Constructor
@@ -260,7 +259,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 					// lines are read.
 					ct.UpdateLines(vr);
 
-					// 016 collects the line lists in a MultiList (declared in no WinForms part); one list in the same order does the same.
+					// One list in the same order holds the line lists (there is no MultiList here).
 					var gridLinesToDraw = new List<SmithGridLine>();
 
 					if (this.m_GridOptionsReal.Visible)
@@ -1047,7 +1046,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			Real,
 			Img,
 			Angular,
-			// 011 DataCursorSmith draws the imaginary marking arc under this name.
+			// DataCursorSmith draws the imaginary marking arc under this name.
 			Full = Img
 		}
 		#endregion Helpers

@@ -1,4 +1,3 @@
-// AxisSmithBase: joined from 018_ElvaRoWPFChartingMVVM/src/Axes/AxisSmithBase.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views.ViewSmith;

@@ -1,4 +1,3 @@
-// AxisTickStyle: joined from 018_ElvaRoWPFChartingMVVM/src/Axes/AxisTickStyle.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Windows.Media;
@@ -8,7 +7,7 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
-	// The WinForms tick colour is a System.Drawing.Color, as in this flavour's other styles (LineStyle, GridOptions) and its callers (014 TradingChart).
+	// The WinForms tick colour is a System.Drawing.Color, as in the other styles (LineStyle, GridOptions) and their callers (the trading chart).
 	using Color = System.Drawing.Color;
 	/// <summary>
 	/// Tick appearance for an axis. Each dependency property has a cached field that only its
@@ -20,7 +19,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 	[Description("Axis tick style class.")]
 	public class AxisTickStyle : ChartNode
 	{
-		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		// Draw state that the chart reads under these names; the comments give the descriptive names.
 		// The chart's code names the tick's engine colour both natja (LanneRen.6, LightningChart.8/.14) and m_colorRD (LanneRen.7):
 		// one field, m_colorRD, which SetColor keeps in step with m_colorUI; natja hands out a reference to it.
 		internal ref ElvaRo.RenderingDefinitions.ColorRD natja => ref m_colorRD;

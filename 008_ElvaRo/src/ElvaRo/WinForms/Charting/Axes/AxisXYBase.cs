@@ -1,4 +1,3 @@
-// AxisXYBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisXYBase.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using System;
@@ -254,7 +253,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal bool m_bScrollingNow;
         internal bool navbp { get { return m_bScrollingNow; } set { m_bScrollingNow = value; } }
 
-        // The tick text and time formats last created for the labels (AxisX and AxisY read them under 008's names).
+        // The tick text and time formats last created for the labels (AxisX and AxisY read them under these names).
         [NonSerialized] internal string navcq; // m_strCreatedTickTextFormat
         [NonSerialized] internal string navcr; // m_strCreatedTimeFormat
 
@@ -415,7 +414,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             set { SetValue(DragSnapToDivProperty, value); }
         }
 
-        // 014's trading chart sets these (as 015's AxisXYBase declares them); ViewXY's zoom and pan read the fields.
+        // The trading chart sets these; ViewXY's zoom and pan read the fields.
         /// <summary>Gets or sets if ViewXY zooming acts on the axis.</summary>
         public bool ZoomingEnabled
         {

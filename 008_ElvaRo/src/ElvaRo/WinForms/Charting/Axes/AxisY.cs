@@ -22,9 +22,9 @@ namespace ElvaRo.WinForms.Charting.Axes
     [Description("Y-axis class.")]
     public class AxisY : AxisXYBase
     {
-        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        // Draw state that the chart reads under these names; the comments give the descriptive names.
         [NonSerialized] internal bool navdt; // m_bCachedTopAndHeight
-        [NonSerialized] internal float navdy; // the forced-fit minimum label width LanneRen.22 reads (015 AxisY m_fLabelWidthMinimum; set by no surface, stays 0)
+        [NonSerialized] internal float navdy; // the forced-fit minimum label width LanneRen.22 reads (m_fLabelWidthMinimum; set by no surface, stays 0)
         // The label time and number formats in use (Construct_ starts them from the label formats).
         [NonSerialized] internal string nauzd;
         [NonSerialized] internal string nauzc;
@@ -32,8 +32,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         [NonSerialized] internal string navdw;
         // The bar groups of the chart's last bar layout on this axis.
         [NonSerialized] internal List<BarGroup> navde;
-        // The Y grid-strip anchor value and strip colour of the chart's Y-axis pass (016 AxisXYBase.m_dGridFillStartValue, 016 AxisY.m_colorGrid;
-        // the X twins are AxisX navcs/navcu); declared in no 008/011 piece. No property sets the colour (016 the same).
+        // The Y grid-strip anchor value and strip colour of the chart's Y-axis pass (m_dGridFillStartValue, m_colorGrid; the X counterparts are
+        // AxisX navcs/navcu). No property sets the colour.
         [NonSerialized] internal double m_dGridFillStartValue;
         [NonSerialized] internal ColorRD m_colorGrid;
         #region Public properties
@@ -1897,8 +1897,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         }
 
         /// <summary>
-        /// Pixel (not DIP) conversions under the names that AxisBase and the code joined from 018
-        /// use (016 names them ValueToCoordNonDPI and CoordToValueNonDPI).
+        /// Pixel (not DIP) conversions under the names that AxisBase and other callers use
+        /// (ValueToCoordNonDPI and CoordToValueNonDPI).
         /// </summary>
         internal float ValueToCoordNonDPI(double value) { return ValueToCoordPx(value); }
         internal float anapc(double value) { return ValueToCoordPx(value); }
@@ -2613,8 +2613,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             return values;
         }
 
-        // Joined from 016 AxisY.CalculateGridColors (same body; named as the X twin AxisX.GetGridLineColors): the per-line colours of
-        // custom-tick major grid lines that the chart's Y-axis pass reads (011 umqep); declared in no 008/011 piece.
+        // The per-line colours of custom-tick major grid lines that the chart's Y-axis pass reads (umqep); named as
+        // AxisX.GetGridLineColors.
         internal int[] GetGridLineColors(ElvaRo.RenderingDefinitions.PointFloat[] tickPoints, int[] aCustomTickColor, bool[] aVisible, Views.ViewXY.ViewXY viewXY, int iClientSizeH, int iClientSizeW, GridOptions gridOptions)
         {
             int[] gridPixelsColorInts = null;

@@ -1,4 +1,3 @@
-// AxisY3D: joined from 018_ElvaRoWPFChartingMVVM/src/Axes/AxisY3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.Linq;
 using System.Windows;
 using System;

@@ -1,11 +1,10 @@
-// CustomAxisTick: joined from 018_ElvaRoWPFChartingMVVM/src/Axes/CustomAxisTick.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.Windows.Media;
 using System.Windows;
 using System;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
-	// The WinForms tick colour is a System.Drawing.Color, as in AxisTickStyle and this flavour's other styles.
+	// The WinForms tick colour is a System.Drawing.Color, as in AxisTickStyle and the other styles.
 	using Color = System.Drawing.Color;
 	/// <summary>
 	/// Custom axis tick
@@ -15,7 +14,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 	[System.ComponentModel.Description("Custom axis tick")]
 	public class CustomAxisTick : ChartNode
 	{
-		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		// Draw state that the chart reads under these names; the comments give the descriptive names.
 		[NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD natja; // m_color
 		internal double m_dValue;
         internal CustomTickStyle m_style;
@@ -83,8 +82,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             #endregion
         }
 
-		// The form 014's trading chart constructs (no flavour declares it; written from those callers): the style stays
-		// at its default, as the three-argument form leaves it. 014 passes the axis' tick colour and its own System.Drawing colours.
+		// The form the trading chart constructs: the style stays at its default, as the three-argument form leaves it. The trading
+		// chart passes the axis' tick colour and its own System.Drawing colours.
 		public CustomAxisTick(AxisBase owner, double axisValue, string labelText, int tickLength, bool visible, Color color)
 			: this(owner, axisValue, labelText, tickLength, visible, color, default(CustomTickStyle))
 		{

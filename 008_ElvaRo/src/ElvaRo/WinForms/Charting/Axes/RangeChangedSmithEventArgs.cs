@@ -1,5 +1,3 @@
-// RangeChangedSmithEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/Axes/EventArgs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-
 namespace ElvaRo.WinForms.Charting.Axes
 {
 /// <summary>

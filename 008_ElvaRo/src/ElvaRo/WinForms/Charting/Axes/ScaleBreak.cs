@@ -1,4 +1,3 @@
-// ScaleBreak: joined from 018_ElvaRoWPFChartingMVVM/src/Axes/ScaleBreak.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Runtime.Serialization;

@@ -1,6 +1,3 @@
-// SupplyCustomAngleStringEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/Axes/SupplyCustomAngleStringEventArgs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-
-
 namespace ElvaRo.WinForms.Charting.Axes
 {
     /// <summary>

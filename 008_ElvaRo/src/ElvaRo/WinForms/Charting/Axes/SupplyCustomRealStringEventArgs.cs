@@ -1,4 +1,3 @@
-// SupplyCustomRealStringEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/Axes/SupplyCustomRealStringEventArgs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System;
 
 namespace ElvaRo.WinForms.Charting.Axes

@@ -1,5 +1,5 @@
-// gtbbn: declared nowhere; written from its only caller, AxisY (GetCurrentPlacementAsState,
-// FromObjectToParameters, originalPlacement), which names it in the global namespace.
+// gtbbn: used only by AxisY (GetCurrentPlacementAsState, FromObjectToParameters, originalPlacement), which names it in the
+// global namespace.
 using ElvaRo.WinForms.Charting;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// CylindricalPoint: joined from 018_ElvaRoWPFChartingMVVM/src/CoordinateConverters/CoordinateConverters.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.Linq;
 
 namespace ElvaRo.WinForms.Charting.CoordinateConverters

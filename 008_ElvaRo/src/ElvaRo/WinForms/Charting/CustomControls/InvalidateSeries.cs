@@ -1,6 +1,3 @@
-// InvalidateSeries: joined from 018_ElvaRoWPFChartingMVVM/src/CustomControls/LegendBox_Enums.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-
-
 namespace ElvaRo.WinForms.Charting.CustomControls
 {
     /// <summary>

@@ -1,4 +1,3 @@
-// ZoomBarOptions: joined from 011_ElvaRoWinFormsCharting/src/CustomControls/CustomControls.cs (the 011_ElvaRoWinFormsCharting flavour's copy); 008 and 011 hold none.
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting;

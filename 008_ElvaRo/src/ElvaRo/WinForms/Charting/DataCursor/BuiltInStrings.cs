@@ -1,6 +1,5 @@
-// BuiltInStrings: declared in no part (008 DataCursorXY reads it by name; same form as 015/016 BuiltInStrings.cs). The data cursor's result-table
-// row labels (X, Y, value, colour, and the stock series' date, open, low, high, close, volume and transaction rows),
-// written from the property names in their plainest form.
+// BuiltInStrings (DataCursorXY reads it by name): the data cursor's result-table row labels (X, Y, value, colour, and the stock series' date,
+// open, low, high, close, volume and transaction rows), from the property names in their plainest form.
 namespace ElvaRo.WinForms.Charting.DataCursor
 {
     internal static class BuiltInStrings

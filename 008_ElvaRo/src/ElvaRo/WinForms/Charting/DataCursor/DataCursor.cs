@@ -420,9 +420,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		/// <summary>
 		/// Finds the rotated placement of the result table that stays inside the drawing area.
 		/// </summary>
-		// Body joined from 016 DataCursor.CalculateAnchorAndRotationOrigin (the first-commit body, on a draw context declared
-		// nowhere, stands verbatim in DataCursor.Uncalled.cs): the first of four placements whose rotated corners all lie
-		// inside the owner view's graph area wins.
+		// The first of four placements whose rotated corners all lie inside the owner view's graph area wins.
 		private RenderingDefinitions.PointFloat ResultRectangle_FixRotate(double angleRad, ref RectangleRD rect, out RenderingDefinitions.PointFloat originAnchor, out RenderingDefinitions.PointFloat origin)
 		{
 			RectangleRD area = (m_Parent is Views.View2D) ? ((Views.View2D)m_Parent).anabg() : RectangleRD.Empty;
@@ -501,7 +499,6 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		}
 		#endregion DataCursorDrawing Rendering
 
-		// Body joined from 016 DataCursor.RenderTrackingPoint (the first-commit body stands in DataCursor.Uncalled.cs).
 		internal virtual void HaircrossDraw(IRenderingEngine iRenderer)
 		{
 			iRenderer.DrawWithDrawData(m_trackingPointImage);
@@ -554,8 +551,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		{
 		}
 
-		// Body joined from 016 DataCursor.Render (the first-commit body, on a draw context and rendering utilities declared
-		// nowhere, stands verbatim in DataCursor.Uncalled.cs): haircross, tracking point, labels, then the result table.
+		// Haircross, tracking point, labels, then the result table.
 		internal virtual void DrawCursor(IRenderingEngine iRenderer) {
 			if (!m_isShowed) {
 				return;
@@ -592,7 +588,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 					rectResult.Y += rectResult.Height / 2.0f;
 					rectResult.Location += shift;
 
-					// 016 branches to its GDI engine here; this build's engine is always the core's (016's RenderingEngineGDI is not in it).
+					// This build's engine is always the core's; there is no separate GDI engine branch.
 					m_Chart.DrawRectFillRotatedBordered(rectResult, pfAnchor
 						, m_results.m_backGround, false, RectangleRD.Empty
 						, rotateAngle, m_results.m_border.m_style, fBorderWidth, m_results.m_border.m_color1, m_results.m_border.m_color2, false);

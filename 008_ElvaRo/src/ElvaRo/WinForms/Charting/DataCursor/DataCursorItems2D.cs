@@ -1,6 +1,5 @@
-// DataCursorItems2D: joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursorItems.cs (the 2D class; 008 and 011 build none:
-// 008 NodeHighlightData.cs is this class under other names but on a RenderObject type declared nowhere and with 8-point fill
-// arrays where DataCursorXY writes 9, and stays out). The label frame points are the engine's points (PointFloat below).
+// DataCursorItems2D: the 2D data cursor items (DataCursorXY writes 9-point fill arrays). The label frame points are the
+// engine's points (PointFloat below).
 using System;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;

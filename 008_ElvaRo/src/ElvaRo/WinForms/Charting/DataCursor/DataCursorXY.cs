@@ -1,14 +1,13 @@
-// DataCursorXY: joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursor/DataCursorXY.cs (itself 017's DataCursorXY on 016's
-// DataCursor), in place of the earlier join of an older 018 copy that called engine members no part declares. 016 names -> 008's:
-// SetSubNodeOwners/DisposeDataCursorItems/FreeDrawData(reason)/GetLabelFillColor/GetLabelColor/UpdateHaircrossDD/UpdateRenderingData(engine,
-// point, snap)/UpdateTrackingPointDD/UpdateResultTableDD/RenderHaircross/RenderLabels/RefreshResultTableData = ChangeParentChartNode/yweea/
-// FreeDrawData(FreeDrawDataReason)/IndicatorDefinition/ForeColorDefinition/PrepareHaircrossAndLabels/GetNearestPointRD/HaircrossDraw/DrawResultTable/
-// DrawHaircross/DrawLabels/UpdateResultTable (008 DataCursor's same virtuals), m_ddHaircross = m_executeDrawingImage, m_labelFontShared =
-// m_nMappedLabelFont, series GetDataCursorLabelColor/GetTitleTextColor = GetSeriesColor/GetToneColor, AxisX HasEnabledScaleBreaks/
-// FindAxisRangeAtCoordinate/AxisRange.DrawRectangle = 011 AxisX HasScales/ConvertScreenToAxisValue/Lcal.oqoit, GetNearestDataPoint = IDataCursor
-// ycqvk (public point at the boundary), view m_drawRoundGraphRectInside = ViewXY.natrc, chart m_iClientSizeW/H = lmtct/lmtcs, StockSeries'
-// closest index = m_iClosestIndex. The dependency-property plumbing is this flavour's plain properties (as DataCursorPolar), and the view's
-// cursor label-size fields are not written (this flavour's chart reads none: LightningChart.Joined RenderDataCursor).
+// DataCursorXY. Names:
+// SetSubNodeOwners/DisposeDataCursorItems/FreeDrawData(reason)/GetLabelFillColor/GetLabelColor/UpdateHaircrossDD/UpdateRenderingData(engine, point,
+// snap)/UpdateTrackingPointDD/UpdateResultTableDD/RenderHaircross/RenderLabels/RefreshResultTableData =
+// ChangeParentChartNode/yweea/FreeDrawData(FreeDrawDataReason)/IndicatorDefinition/ForeColorDefinition/PrepareHaircrossAndLabels/GetNearestPointRD/HaircrossDraw/DrawResultTable/DrawHaircross/DrawLabels/UpdateResultTable
+// (DataCursor's virtuals), m_ddHaircross = m_executeDrawingImage, m_labelFontShared = m_nMappedLabelFont, series
+// GetDataCursorLabelColor/GetTitleTextColor = GetSeriesColor/GetToneColor, AxisX
+// HasEnabledScaleBreaks/FindAxisRangeAtCoordinate/AxisRange.DrawRectangle = AxisX HasScales/ConvertScreenToAxisValue/Lcal.oqoit, GetNearestDataPoint
+// = IDataCursor ycqvk (public point at the boundary), view m_drawRoundGraphRectInside = ViewXY.natrc, chart m_iClientSizeW/H = lmtct/lmtcs,
+// StockSeries' closest index = m_iClosestIndex. The properties are plain properties (as DataCursorPolar), and the view's cursor label-size fields are
+// not written (the chart reads none: LightningChart.Joined RenderDataCursor).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// IDataCursor: joined from 018_ElvaRoWPFChartingMVVM/src/DataCursor/IDataCursor.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none. Members renamed to the names that 008 calls.
+// IDataCursor, with the member names the chart calls.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.SeriesXY;

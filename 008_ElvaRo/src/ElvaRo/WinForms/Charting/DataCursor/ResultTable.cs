@@ -1,4 +1,3 @@
-// ResultTable: joined from 018_ElvaRoWPFChartingMVVM/src/DataCursor/ResultTable.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.WinForms.Charting.TypeConverters;
 using ElvaRo.WinForms.Charting;
 using System.Collections.Generic;
@@ -10,9 +9,9 @@ using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WinForms.Charting.DataCursor
 {
-    // The WinForms result table takes System.Drawing colours and fonts, as the data cursor (m_labelFont) and Border/Fill of this flavour do.
+    // The WinForms result table takes System.Drawing colours and fonts, as the data cursor (m_labelFont) and Border/Fill do.
     using Color = System.Drawing.Color;
-    // Its padding is the WinForms Padding (System.Windows.Forms), as the views' margins in this flavour (ViewBase.m_margins); WPF's Thickness is PresentationFramework's.
+    // Its padding is the WinForms Padding (System.Windows.Forms), as the views' margins (ViewBase.m_margins); WPF's Thickness is PresentationFramework's.
     using Thickness = System.Windows.Forms.Padding;
     /// <summary>
     /// Result table showing information about the closest data value to the mouse cursor.
@@ -96,8 +95,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         [NonSerialized]
         internal List<SeriesEntry> m_entries;
 
-        // nauwr: the custom result rows (series, text) that DataCursorPolar.de's ChangeResultContent pass adds and clears (first-commit
-        // name; 015 ResultTable m_textRows, List<Tuple<ChartNode, string>>); declared in no 008/011 piece.
+        // nauwr: the custom result rows (series, text) that DataCursorPolar.de's ChangeResultContent pass adds and clears (m_textRows,
+        // List<Tuple<ChartNode, string>>).
         [NonSerialized]
         internal List<Tuple<ChartNode, string>> nauwr = new List<Tuple<ChartNode, string>>();
 

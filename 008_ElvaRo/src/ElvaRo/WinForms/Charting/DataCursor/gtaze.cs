@@ -1,9 +1,7 @@
-// gtaze: the point and series that a polar data cursor tracks, declared in no part; 008's scrambled
-// name, kept because DataCursorPolar names it so in the global namespace. Written from its
-// callers in DataCursorPolar.de.cs: dnoel is the series under the cursor (null when none), dnofa
-// its nearest point (angle in X, amplitude in Y, the value in Z, and the point's tag); sqkmk
-// releases both when the renderer goes away. DataCursorSmith named the same class DataCursorData
-// (m_series, m_pointSmith, Release): pointed here.
+// gtaze: the point and series that a polar data cursor tracks; a scrambled name, kept because DataCursorPolar names it so
+// in the global namespace. Used in DataCursorPolar.de.cs: dnoel is the series under the cursor (null when none), dnofa
+// its nearest point (angle in X, amplitude in Y, the value in Z, and the point's tag); sqkmk releases both when the
+// renderer goes away. DataCursorSmith's DataCursorData (m_series, m_pointSmith, Release) is this class.
 using ElvaRo.WinForms.Charting;
 
 internal class gtaze

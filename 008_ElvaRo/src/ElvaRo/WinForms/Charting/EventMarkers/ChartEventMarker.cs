@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         internal bool m_bBindToXAxis = true;
         internal bool m_bClipInsideXRange = true;
         internal ChartEventMarkerVerticalPosition m_enumVertPosition = ChartEventMarkerVerticalPosition.GraphCenter;
-        // Declared in no part; written from its one writer (the XValue setter clears it): set once the marker's map position is computed.
+        // Set once the marker's map position is computed; the XValue setter clears it.
         [NonSerialized]
         internal bool m_bMapPositionSet;
 
@@ -151,9 +151,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         #endregion
 
-        // The marker's symbol data that LanneRen.37 (GDI) and LightningChart.19 (D3D) draw from (first commit srxrz); EventMarkerCommonBase returns
-        // null. Joined from 016 ChartEventMarker.SymbolData (:324: created once, refilled from the symbol on every read) in the form of 011
-        // RoundEventMarkerBase.UniformData (same symbol type, PointShapeStyle).
+        // The marker's symbol data that LanneRen.37 (GDI) and LightningChart.19 (D3D) draw from; EventMarkerCommonBase returns null. Created once
+        // and refilled from the symbol on every read, as RoundEventMarkerBase.UniformData (same symbol type, PointShapeStyle).
         internal override ElvaRo.WinForms.Charting.MarkerSymbolData UniformData
         {
             get

@@ -1,5 +1,5 @@
-// Written from its callers (ChartExtensions, InternalExtensions, AxisRoundBase, SmithGridLine, Views):
-// declared nowhere in this part; angle and DIP conversions, the DIP ones on the core's DPI factors (extensions on float, as 016 Extensions).
+// Angle and DIP conversions (used by ChartExtensions, InternalExtensions, AxisRoundBase, SmithGridLine, Views), the DIP ones
+// on the core's DPI factors (extensions on float).
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.Extensions

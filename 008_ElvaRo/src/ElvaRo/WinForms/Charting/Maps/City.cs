@@ -1,4 +1,3 @@
-// City: joined from 018_ElvaRoWPFChartingMVVM/src/Maps/T.CWAttachment.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF;
 using ElvaRo.WinForms.Charting;

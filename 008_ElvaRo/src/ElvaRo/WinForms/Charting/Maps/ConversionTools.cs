@@ -1,4 +1,4 @@
-// ConversionTools: written from its callers (MapConverter, joined from 017, calls it; declared in no part): only the two members they use.
+// ConversionTools: the two members MapConverter uses.
 using System.IO;
 
 namespace ElvaRo.WinForms.Charting.Maps

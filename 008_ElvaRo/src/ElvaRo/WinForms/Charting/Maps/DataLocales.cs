@@ -1,6 +1,5 @@
-// DataLocales: one entry of a map file's label data in several locales, declared in no part.
-// Written from its reader in DataLocaleSelectionForm.cs: the names of the locales, one per line,
-// and the encoded label text of each line (decoded by the form with the file's encoding).
+// DataLocales: one entry of a map file's label data in several locales, read in DataLocaleSelectionForm.cs: the names of the
+// locales, one per line, and the encoded label text of each line (decoded by the form with the file's encoding).
 using System.Collections.Generic;
 
 namespace ElvaRo.WinForms.Charting.Maps

@@ -1,4 +1,4 @@
-// HEREArea: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HEREArea.cs (TileLayer.GetCopyright reads it; 008 and 011 hold none).
+// HEREArea (TileLayer.GetCopyright reads it).
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 

@@ -1,10 +1,7 @@
-// HERECopyrightReader: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HERECopyrightReader.cs (TileLayer.GetCopyright reads it; 008 and 011 hold none).
-// HERECopyrightReader: written from its callers (TileLayer.GetCopyright: new HERECopyrightReader(this), AreaMatch, Clear,
-// ReadCopyright; TileLayer.OnDeserialized drops it; Map.GetCopyrightForAllLayers reads HEREProvider Name/Text/Link), joining
-// 015 Maps/HERECopyrightReader.cs (fetch of Map.MapHttpRequestPrefix + its copyright URI with the HERE api key, JSON parse,
-// zoom/style/view filter) and the JSON classes of 017 Maps/HereApiClasses.cs and Resources.cs (nested below, the members read)
-// into this flavour's HEREArea (label, boxes) and HEREScheme (area type, copyright text, zoom range). The request is made as
-// this flavour's Tile fetch makes its own (WebRequest). Any failure gives an empty list.
+// HERECopyrightReader, used by TileLayer.GetCopyright (new HERECopyrightReader(this), AreaMatch, Clear, ReadCopyright; TileLayer.OnDeserialized drops it;
+// Map.GetCopyrightForAllLayers reads HEREProvider Name/Text/Link): fetch of Map.MapHttpRequestPrefix + its copyright URI with the HERE api key, JSON parse
+// (the JSON classes nested below, the members read), zoom/style/view filter, into HEREArea (label, boxes) and HEREScheme (area type, copyright text, zoom
+// range). The request is made as Tile's fetch makes its own (WebRequest). Any failure gives an empty list.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -101,7 +98,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			return m_listProviders;
 		}
 
-		// Style of the response's resources that each layer type draws (015 HasValidLayerType).
+		// Style of the response's resources that each layer type draws (HasValidLayerType).
 		private static string GetStyleName(TileLayer.LayerType layerType)
 		{
 			switch (layerType)

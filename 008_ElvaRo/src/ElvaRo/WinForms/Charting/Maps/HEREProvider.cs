@@ -1,4 +1,4 @@
-// HEREProvider: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HEREProvider.cs (TileLayer.GetCopyright reads it; 008 and 011 hold none).
+// HEREProvider (TileLayer.GetCopyright reads it).
 namespace ElvaRo.WinForms.Charting.Maps
 {
 	internal struct HEREProvider

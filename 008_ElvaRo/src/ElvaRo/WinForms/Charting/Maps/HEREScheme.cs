@@ -1,4 +1,4 @@
-// HEREScheme: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HEREScheme.cs (TileLayer.GetCopyright reads it; 008 and 011 hold none).
+// HEREScheme (TileLayer.GetCopyright reads it).
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Maps

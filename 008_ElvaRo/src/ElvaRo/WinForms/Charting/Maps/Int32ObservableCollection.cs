@@ -1,4 +1,3 @@
-// Int32ObservableCollection: joined from 018_ElvaRoWPFChartingMVVM/src/Maps/Int32ObservableCollection.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.Collections.Specialized;
 using System.Windows.Threading;
 

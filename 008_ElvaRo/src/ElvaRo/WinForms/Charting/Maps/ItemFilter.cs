@@ -1,6 +1,5 @@
-// ItemFilter: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/ItemFilter.cs (the 016 flavour's copy; 008 holds none, 011's ShapeFileReader.cs is a rewrite on types no part declares) for MapConverter's shape-file conversion.
-// Written from its only caller, FieldSelector.buttonSelectItemFilter_Click (declared in no part):
-// a dialog that picks one field of the shape records and the values of that field to filter by.
+// ItemFilter, for MapConverter's shape-file conversion: a dialog that picks one field of the shape records and the values of
+// that field to filter by (FieldSelector.buttonSelectItemFilter_Click opens it).
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -169,8 +169,8 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         [NonSerialized()]
         internal DrawData[] naupl;
-        // Declared in no part; written from its callers (LightningChart.10's map-line pass, first commit): set when the last build culled some of
-        // the line's pieces, so the next pass rebuilds the stamps (false until a build has run).
+        // Set when the last build culled some of the line's pieces, so the next pass (LightningChart.10's map-line pass) rebuilds the stamps
+        // (false until a build has run).
         [NonSerialized()]
         internal bool m_HasRenderedStampRawLinesUpdated;
 

@@ -1,6 +1,5 @@
-// MapBackground: joined from 018_ElvaRoWPFChartingMVVM/src/Maps/MapBackground.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-// WinForms form: the image is a System.Drawing.Image (011 LanneRen.30's first-commit map-background pass clones it as one) and its texture data
-// the chart's ToImageResource; the WPF dependency properties became plain CLR properties with the callbacks' bodies.
+// MapBackground. The image is a System.Drawing.Image (the map-background pass clones it as one) and its texture data
+// the chart's ToImageResource; the properties are plain CLR properties.
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Drawing;
@@ -147,8 +146,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         #region Properties
 
-        // Plain CLR properties, as the WinForms flavour's first-commit nodes have them (no dependency properties): each setter stores the
-        // value and notifies the owner, with the bodies of 018's property-changed callbacks. 16384u is the same value
+        // Plain CLR properties (no dependency properties): each setter stores the value and notifies the owner. 16384u is the same value
         // MapBackgroundCollection uses as its event mask; setting the same value again raises no redraw.
 
         /// <summary>

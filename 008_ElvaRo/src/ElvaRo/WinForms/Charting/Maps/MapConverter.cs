@@ -1,8 +1,7 @@
-// MapConverter: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Maps/MapConverter.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
-// Its shape-file reader and configuration (MapConversion, LccXmlParser, LccXmlLayerDesc, XmlParserColumns/PolyLines/Polygons, declared in no part)
-// are 016's ShapefileReader and Maps.Configuration classes, joined beside it: BuildRepresentation = ReadFiles, Read_SHP = ReadFileAsync, the point/
-// line/area items = SHPPoint/LineRecord/AreaRecord (Name, Keys, ValuesRaw), their shapes = Polygon/PolyLine (BoundingBox, NumParts, Parts).
-// The encoder's unused owner is a WinForms Control here (017's is WPF's ContentControl, PresentationFramework).
+// MapConverter. Its shape-file reader and configuration (MapConversion, LccXmlParser, LccXmlLayerDesc, XmlParserColumns/PolyLines/Polygons) are the
+// ShapefileReader and Maps.Configuration classes beside it: BuildRepresentation = ReadFiles, Read_SHP = ReadFileAsync, the point/line/area items =
+// SHPPoint/LineRecord/AreaRecord (Name, Keys, ValuesRaw), their shapes = Polygon/PolyLine (BoundingBox, NumParts, Parts). The encoder's unused
+// owner is a WinForms Control.
 using ElvaRo.WinForms.Charting.Maps.Configuration;
 using System.Collections.Generic;
 using System.ComponentModel;

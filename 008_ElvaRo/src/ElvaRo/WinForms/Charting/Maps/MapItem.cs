@@ -1,4 +1,3 @@
-// MapItem: joined from 023_ElvaRoWPFCharting/src/Maps/MapItem.cs (the 023_ElvaRoWPFCharting flavour's copy); 008 and 011 hold none.
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -32,7 +31,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         [ NonSerialized ]
         internal Boolean m_bInView = false;
-        /// <summary> Set when the item came into view; Map's view test keeps it until the item data is updated (016 MapItem). </summary>
+        /// <summary> Set when the item came into view; Map's view test keeps it until the item data is updated. </summary>
         [ NonSerialized ]
         internal Boolean m_bBecameVisible = false;
 

@@ -1,4 +1,3 @@
-// MapItemTitle: joined from 023_ElvaRoWPFCharting/src/Maps/MapItemTitle.cs (the 023_ElvaRoWPFCharting flavour's copy); 008 and 011 hold none.
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
@@ -32,7 +31,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         { }
 
         /// <summary>
-        /// The title takes the default font usage (gtaxp.mytnx, TitleBase's default), as 016's MapItemTitle passes FontUsage.Default.
+        /// The title takes the default font usage (gtaxp.mytnx, TitleBase's default), FontUsage.Default.
         /// </summary>
         public MapItemTitle( IChartNode owner )
             : this( owner, global::gtaxp.mytnx )

@@ -1,4 +1,3 @@
-// MapLayer: joined from 023_ElvaRoWPFCharting/src/Maps/MapLayer.cs (the 023_ElvaRoWPFCharting flavour's copy); 008 and 011 hold none.
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System;

@@ -1,5 +1,4 @@
-// NotifyPropertyChanges: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/NotifyPropertyChanges.cs (the 016 flavour's copy; 008 holds none, 011's ShapeFileReader.cs is a rewrite on types no part declares) for MapConverter's shape-file conversion.
-// Joined from 023_ElvaRoWPFCharting/src/Maps/NotifyPropertyChanges.cs (this flavour holds no copy), adapted to ElvaRo.WinForms.Charting.
+// NotifyPropertyChanges, for MapConverter's shape-file conversion.
 using System;
 using System.ComponentModel;
 

@@ -1,5 +1,5 @@
-// PointLayer: joined from 023_ElvaRoWPFCharting/src/Maps/PointLayer.cs (008 and 011 hold none; 011 Map.cs creates it for city layers), its
-// colour a System.Drawing Color as this flavour's other map styles, the engine colour derived with ChartExtensions.ColorToRD.
+// PointLayer (Map.cs creates it for city layers); its colour is a System.Drawing Color as the other map styles, the engine colour
+// derived with ChartExtensions.ColorToRD.
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -1,4 +1,3 @@
-// PopulationCategory: joined from 023_ElvaRoWPFCharting/src/Maps/PopulationCategory.cs (the 023_ElvaRoWPFCharting flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;

@@ -1,6 +1,5 @@
-// PopulationCategoryCollection: the city options' population categories, declared in no part.
-// Written from its callers in CityOptions.cs: an observable list of PopulationCategory that holds
-// its city options weakly (m_cityOptions, set and cleared when the collection is assigned to or
+// PopulationCategoryCollection: the city options' population categories (used in CityOptions.cs): an observable list of
+// PopulationCategory that holds its city options weakly (m_cityOptions, set and cleared when the collection is assigned to or
 // taken off the options); RemoveAllChildren detaches the categories from the options, and
 // AddToPopulationCategoryList makes categories added later join the options too.
 using System;

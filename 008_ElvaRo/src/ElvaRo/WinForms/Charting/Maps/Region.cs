@@ -1,4 +1,3 @@
-// Region: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Region.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

@@ -1,5 +1,5 @@
-// RegionLayer: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/RegionLayer.cs (008 and 011 hold none; 011 Map.cs creates it for area
-// layers and the chart reads m_drawStyleRegion/m_lineDrawStyle). Its two dependency properties are this flavour's plain properties, as LineLayer's.
+// RegionLayer (Map.cs creates it for area layers and the chart reads m_drawStyleRegion/m_lineDrawStyle). Its two properties
+// are plain properties, as LineLayer's.
 using System;
 using System.ComponentModel;
 

@@ -1,4 +1,3 @@
-// RegionOptions: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Maps/RegionOptions.cs (the 015_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Maps;
 using System.ComponentModel;

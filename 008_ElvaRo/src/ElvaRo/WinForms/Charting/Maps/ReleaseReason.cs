@@ -1,5 +1,5 @@
-// ReleaseReason: why a tile layer releases its tiles' draw data, declared in no part. Written from
-// its callers in TileLayer.cs (on dispose, and when draw data is freed).
+// ReleaseReason: why a tile layer releases its tiles' draw data (TileLayer.cs: on dispose, and when
+// draw data is freed).
 namespace ElvaRo.WinForms.Charting.Maps
 {
 	internal enum ReleaseReason

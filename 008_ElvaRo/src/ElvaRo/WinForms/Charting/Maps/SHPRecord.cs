@@ -1,5 +1,4 @@
-// SHPRecord: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/SHPRecord.cs (the 016 flavour's copy; 008 holds none, 011's ShapeFileReader.cs is a rewrite on types no part declares) for MapConverter's shape-file conversion.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Maps/SHPRecord.cs (this flavour holds no copy), adapted to ElvaRo.WinForms.Charting.
+// SHPRecord, for MapConverter's shape-file conversion.
 using ElvaRo.WinForms.Charting.Maps.Interfaces;
 
 using System.Collections.Generic;

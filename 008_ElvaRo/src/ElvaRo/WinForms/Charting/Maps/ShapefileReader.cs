@@ -1,4 +1,4 @@
-// ShapefileReader: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/ShapefileReader.cs (the 016 flavour's copy; 008 holds none, 011's ShapeFileReader.cs is a rewrite on types no part declares) for MapConverter's shape-file conversion.
+// ShapefileReader, for MapConverter's shape-file conversion.
 using ElvaRo.WinForms.Charting.Maps;
 using ElvaRo.WinForms.Charting.Maps.Interfaces;
 using ElvaRo.WinForms.Charting.SeriesXY;

@@ -1,7 +1,6 @@
-// StencilArea: joined from 018_ElvaRoWPFChartingMVVM/src/Maps/StencilArea.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-// ProcessStencil/ClearStencil and the draw lists follow 016 BindableCharting Maps/StencilArea.cs (RefreshDrawData/ClearDrawData, m_listaDDArea/
-// m_listaIsAreaHole = naurp/naurq, which LanneRen.29 reads); owner = 011 IntensitySeriesStencil.IntensitySeriesBase, map layers = Map.naupq,
-// drawn map areas = ViewXY.natrm, ValuesToCoords = ViewXY.LocationToValueCoord.
+// StencilArea. ProcessStencil/ClearStencil (RefreshDrawData/ClearDrawData) and the draw lists m_listaDDArea/m_listaIsAreaHole = naurp/naurq, which
+// LanneRen.29 reads; owner = IntensitySeriesStencil.IntensitySeriesBase, map layers = Map.naupq, drawn map areas = ViewXY.natrm, ValuesToCoords =
+// ViewXY.LocationToValueCoord.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
@@ -21,7 +20,7 @@ namespace ElvaRo.WinForms.Charting.Maps
     [Description("Stencil area used to mask in/out areas when drawing data.")]
     public class StencilArea : ChartNode
     {
-        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        // Draw state that the chart reads under these names; the comments give the descriptive names.
         [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData[]> naurp = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData[]>(); // m_listaDDArea
         [NonSerialized] internal System.Collections.Generic.List<bool[]> naurq = new System.Collections.Generic.List<bool[]>(); // m_listaIsAreaHole
         /// <summary>

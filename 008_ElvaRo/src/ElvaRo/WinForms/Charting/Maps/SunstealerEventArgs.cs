@@ -1,5 +1,5 @@
-// SunstealerEventArgs: the arguments of a tile that is ready to be written to the cache, declared
-// in no part. Written from its handler in TileCacheWriter.cs (OnReadyToLoad): the tile.
+// SunstealerEventArgs: the arguments of a tile that is ready to be written to the cache (handled in TileCacheWriter.cs,
+// OnReadyToLoad): the tile.
 using System;
 
 namespace ElvaRo.WinForms.Charting.Maps

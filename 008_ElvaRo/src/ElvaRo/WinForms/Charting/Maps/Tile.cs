@@ -1,9 +1,7 @@
-// Tile: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Tile.cs (in place of an earlier join of 018's copy, on a tile layer and
-// fetcher no part declares), fitted to 008's first-commit TileCacheWorker (016's TileProvider), whose names the members take:
-// TileReady/TileDataReadyHandler/TileDataReadyEventArgs = DownLoadCompleted/LoadComplete/TileLoadEventArgs, FetchStatus/m_fetchStatus
-// (RequireRefresh, Fetched, DownloadFailed) = TileLoadStatus/m_tileLoadStatus (Empty, Loaded, Failed), DisposeInternal = FreeDrawData(bool),
-// Request = LoadTileAsync, m_texture = m_tileImage, HashKey = GetId; TileCacheWorker's m_x/m_y/m_id/DateTimeID read the tile X, Y,
-// zoom level and layer type (016 TileProvider.TileInList compares these four).
+// Tile, as TileCacheWorker uses it: TileReady/TileDataReadyHandler/TileDataReadyEventArgs =
+// DownLoadCompleted/LoadComplete/TileLoadEventArgs, FetchStatus/m_fetchStatus (RequireRefresh, Fetched, DownloadFailed) =
+// TileLoadStatus/m_tileLoadStatus (Empty, Loaded, Failed), DisposeInternal = FreeDrawData(bool), Request = LoadTileAsync, m_texture =
+// m_tileImage, HashKey = GetId; TileCacheWorker's m_x/m_y/m_id/DateTimeID read the tile X, Y, zoom level and layer type.
 using System;
 using System.IO;
 using System.Net;
@@ -113,7 +111,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal double m_sizeDegreesHorizontal, m_sizeDegreesVertical;
         [NonSerialized]
         internal int m_iTileX, m_iTileY, m_iZoomLevel;
-        // 008 TileCacheWorker reads tile X, Y, zoom level and layer type under these names (016 TileProvider.TileInList).
+        // TileCacheWorker reads tile X, Y, zoom level and layer type under these names.
         internal int m_x { get { return m_iTileX; } }
         internal int m_y { get { return m_iTileY; } }
         internal int m_id { get { return m_iZoomLevel; } }

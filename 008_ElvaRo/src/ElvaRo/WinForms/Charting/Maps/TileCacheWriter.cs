@@ -1,5 +1,4 @@
-// TileCacheWriter: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/TileCacheWriter.cs (in place of an earlier join of 017's
-// copy); Tile names as in Tile.cs.
+// TileCacheWriter; Tile names as in Tile.cs.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,5 +1,5 @@
-// TileDataReadyHandlerArgs: the arguments of Tile.TileDataReady, declared in no part. Written from
-// its sender in Tile.cs: the tile whose data is ready and whether its bitmap must be rebuilt.
+// TileDataReadyHandlerArgs: the arguments of Tile.TileDataReady (sent in Tile.cs): the tile whose data is ready and
+// whether its bitmap must be rebuilt.
 using System;
 
 namespace ElvaRo.WinForms.Charting.Maps

@@ -1,5 +1,5 @@
-// TileDiskCache: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/TileDiskCache.cs; its provider is 008's first-commit
-// TileCacheWorker (016 TileProvider; m_tpOwner = m_tileLayer), which sets the layer type as TimeNow. Tile names as in Tile.cs.
+// TileDiskCache; its provider is TileCacheWorker (m_tpOwner = m_tileLayer), which sets the layer type as TimeNow. Tile names
+// as in Tile.cs.
 using System;
 using System.IO;
 using ElvaRo.RenderingEngine;
@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         [NonSerialized]
         internal TileLayer.LayerType m_layerType;
-        // 008 TileCacheWorker sets the layer type under this name (016 TileProvider.AddTile: m_tileDiskCache.m_layerType = tile.m_layerType).
+        // TileCacheWorker sets the layer type under this name.
         internal TileLayer.LayerType TimeNow { get { return m_layerType; } set { m_layerType = value; } }
 
         [NonSerialized]
@@ -270,7 +270,6 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 							if (lastEx != null) // don't log normal cache reading
 							{
-                                // 016 logs the retry here through DbgOut.LogFormat, whose body is empty; this flavour has no DbgOut.
 							}
 
 						    return true;

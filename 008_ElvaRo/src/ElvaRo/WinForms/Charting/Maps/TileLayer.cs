@@ -1,9 +1,9 @@
-// TileLayer: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/TileLayer.cs (in place of an earlier join of 017's copy, whose
-// fetcher no part declares): its tile providers are 008's first-commit TileCacheWorker (016 TileProvider: AddTile/RemoveAllTiles/
-// ClearRequestTileList/StartRequesting/EndRequesting/UpdateDiskCacheFolder/GetTileRequestCount/TileFromCache/SetOwner/m_tpOwner =
-// AddUnique/ClearTiles/ClearTileList/SignalNewTile/StopWorker/ReBuildDiskCacheFolder/GetTilesRemaining/ReadCacheAvailability/SetLayer/
-// m_tileLayer), and the names TileCacheWorker calls here: m_iServerFetchCount = m_iTilesQueried, AddTileTextureToToBeDisposedList =
-// ReleaseTileImage, tile_TileReady(Tile) = OnTileFetched; 011 Map's m_listTileProviderTileLayers = nvkjk. Tile names as in Tile.cs.
+// TileLayer: its tile providers are TileCacheWorker
+// (AddTile/RemoveAllTiles/ClearRequestTileList/StartRequesting/EndRequesting/UpdateDiskCacheFolder/GetTileRequestCount/TileFromCache/SetOwner/m_tpOwner
+// =
+// AddUnique/ClearTiles/ClearTileList/SignalNewTile/StopWorker/ReBuildDiskCacheFolder/GetTilesRemaining/ReadCacheAvailability/SetLayer/m_tileLayer),
+// and the names TileCacheWorker calls here: m_iServerFetchCount = m_iTilesQueried, AddTileTextureToToBeDisposedList =
+// ReleaseTileImage, tile_TileReady(Tile) = OnTileFetched; Map's m_listTileProviderTileLayers = nvkjk. Tile names as in Tile.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -2233,7 +2233,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		{
 			return new TileLayer();
 		}
-		// 016's ClonePrivates override (a ChartNode clone hook) is not joined: this flavour's ChartNode declares no ClonePrivates.
+		// No ClonePrivates override: ChartNode here declares no ClonePrivates.
 		#endregion
 	}
 }

@@ -1,6 +1,5 @@
-// TileLoadEventArgs: the arguments of a finished tile download, declared in no part. Written from
-// its handler in TileCacheWorker.cs (t_LoadComplete): the loaded tile, and whether it is saved to
-// the disk cache (the handler clears it when the layer caches no images).
+// TileLoadEventArgs: the arguments of a finished tile download (handled in TileCacheWorker.cs, t_LoadComplete): the
+// loaded tile, and whether it is saved to the disk cache (the handler clears it when the layer caches no images).
 using System;
 
 namespace ElvaRo.WinForms.Charting.Maps

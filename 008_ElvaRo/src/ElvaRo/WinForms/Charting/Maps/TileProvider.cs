@@ -1,4 +1,3 @@
-// TileProvider: joined from 018_ElvaRoWPFChartingMVVM/src/Maps/TileProvider.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using System.Windows.Forms;
 using System;
 

@@ -1,6 +1,5 @@
-// ValueTypeCollection<T>: the base of Int32ObservableCollection (a stencil area's map layer
-// indices), declared in no part. Written from its subclass: an observable list of values that
-// holds its owner weakly in m_wrParent, so the subclass can ask a live owner to redraw on change.
+// ValueTypeCollection<T>: the base of Int32ObservableCollection (a stencil area's map layer indices): an observable list of
+// values that holds its owner weakly in m_wrParent, so the subclass can ask a live owner to redraw on change.
 using System;
 using System.Collections.ObjectModel;
 

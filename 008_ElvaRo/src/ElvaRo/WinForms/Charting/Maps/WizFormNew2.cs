@@ -1,6 +1,6 @@
-// WizFormNew2: the shape-file selection dialog MapConverter shows (SelectFilesAndConvert, ConvertWithUserInterface, which 011 Map.ImportNewLayer
-// calls); declared in no part, so written from those callers in its plainest working form: the shape files with a layer name and type each,
-// the base (filter) layer, the text encoding and an optional stored definition file.
+// WizFormNew2: the shape-file selection dialog MapConverter shows (SelectFilesAndConvert, ConvertWithUserInterface, which Map.ImportNewLayer
+// calls), in its plainest working form: the shape files with a layer name and type each, the base (filter) layer, the text
+// encoding and an optional stored definition file.
 using System;
 using System.Collections.Generic;
 using System.IO;

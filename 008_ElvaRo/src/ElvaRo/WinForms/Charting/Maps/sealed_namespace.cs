@@ -1,4 +1,3 @@
-// Written from its callers: declared nowhere in any part; only what they use.
 using System;
 using System.Collections;
 using ElvaRo.RenderingDefinitions;
@@ -15,7 +14,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal static class Library
         {
             /// <summary>
-            /// Disposes every item of the array (null entries are skipped). As 016's sealed_namespace.Library.
+            /// Disposes every item of the array (null entries are skipped).
             /// </summary>
             internal static void Free<T>(T[] items) where T : IDisposable
             {

@@ -1,4 +1,4 @@
-// Matrix: joined from 016_ElvaRo/src/WPF/BindableCharting/Mathematics/Matrix.cs (MathRoutines.PolynomialRegression's matrix solver; 008 and 011 hold none), namespace adapted.
+// Matrix: MathRoutines.PolynomialRegression's matrix solver.
 namespace ElvaRo.WinForms.Charting.Mathematics
 {
 	using System;

@@ -1,8 +1,5 @@
-// PolynomialRegression: joined from 016_ElvaRo/src/WPF/BindableCharting/Mathematics/PolynomialRegression.cs (the class MathRoutines.PolynomialRegression calls; 008 and 011 hold none),
-// namespace adapted. Its own header follows.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Maps/LanneRen.WPF.Charting.NET4.cs (class PolynomialRegression; this
-// flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.Mathematics: the names PointLineSeries and MathRoutines
-// use (Factors for the coefficients, Fit for the evaluation at many x) and this folder's Matrix (GetColumnVector).
+// PolynomialRegression: the class MathRoutines.PolynomialRegression calls, under the names PointLineSeries and MathRoutines
+// use (Factors for the coefficients, Fit for the evaluation at many x), on this folder's Matrix (GetColumnVector).
 namespace ElvaRo.WinForms.Charting.Mathematics
 {
 	using System;

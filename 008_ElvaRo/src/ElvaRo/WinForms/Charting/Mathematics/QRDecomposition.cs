@@ -1,4 +1,4 @@
-// QRDecomposition: joined from 016_ElvaRo/src/WPF/BindableCharting/Mathematics/QRDecomposition.cs (MathRoutines.PolynomialRegression's matrix solver; 008 and 011 hold none), namespace adapted.
+// QRDecomposition: MathRoutines.PolynomialRegression's matrix solver.
 namespace ElvaRo.WinForms.Charting.Mathematics
 {
 	using System;

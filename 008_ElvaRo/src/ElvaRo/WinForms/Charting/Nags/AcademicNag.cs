@@ -1,4 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/Nags/AcademicNag.cs, made to WinForms (008's gtbaf).
+// The WinForms academic notice (the chart names it gtbaf).
 using System;
 using System.IO;
 using System.Reflection;

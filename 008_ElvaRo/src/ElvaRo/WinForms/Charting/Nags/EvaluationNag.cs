@@ -1,4 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/Nags/EvaluationNag.cs, made to WinForms (008's gtbag).
+// The WinForms evaluation notice (the chart names it gtbag).
 using System.IO;
 using System.Reflection;
 

@@ -1,4 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/Nags/LicensingNag.cs, made to WinForms (008's gtbah).
+// The WinForms licensing notice (the chart names it gtbah).
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Nags

@@ -1,6 +1,5 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/Nags/Nag.cs, made to WinForms: the base of the licence notices
-// that 008's chart creates (under the scrambled names gtbaf, gtbag, gtbah, gtbaj, gtbak, label field ybddz) and
-// draws on its unlicensed, trial and subscription paths; no 008/011 piece declares them.
+// The WinForms base of the licence notices that the chart creates (under the scrambled names gtbaf, gtbag, gtbah, gtbaj,
+// gtbak, label field ybddz) and draws on its unlicensed, trial and subscription paths.
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

@@ -1,4 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/Nags/SubscriptionEndedNag.cs, made to WinForms (008's gtbaj).
+// The WinForms subscription-ended notice (the chart names it gtbaj).
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Nags

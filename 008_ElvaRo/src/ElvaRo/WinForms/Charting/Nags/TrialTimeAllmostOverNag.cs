@@ -1,4 +1,4 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/Nags/TrialTimeAllmostOverNag.cs, made to WinForms (008's gtbak).
+// The WinForms trial-almost-over notice (the chart names it gtbak).
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Nags

@@ -1,4 +1,3 @@
-// OverlayElement: joined from 018_ElvaRoWPFChartingMVVM/src/OverlayElements/OverlayElement.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using ElvaRo.WinForms.Charting;

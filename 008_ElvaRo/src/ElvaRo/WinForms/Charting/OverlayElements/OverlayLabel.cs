@@ -1,4 +1,3 @@
-// OverlayLabel: joined from 018_ElvaRoWPFChartingMVVM/src/OverlayElements/OverlayLabel.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.TypeConverters;

@@ -1,5 +1,5 @@
-// EnableState: declared nowhere; written from its one user, Preview.ApplySettings, which tests each
-// flag with HasFlag to set the preview dialog's check boxes and radio buttons.
+// EnableState: used by Preview.ApplySettings, which tests each flag with HasFlag to set the preview dialog's check boxes and
+// radio buttons.
 using System;
 
 namespace ElvaRo.WinForms.Charting.Printing

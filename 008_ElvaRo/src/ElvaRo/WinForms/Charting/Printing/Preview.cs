@@ -747,11 +747,11 @@ namespace ElvaRo.WinForms.Charting.Printing
             this.MarkChanged();
         }
 
-        // Whether the preview window is still shown (PrintProvider closes it after a real print; declared in no part).
+        // Whether the preview window is still shown (PrintProvider closes it after a real print).
         internal bool IsOpen { get { return !IsDisposed && Visible; } }
 
-        // The chart's PrintPreview hooks this to the chart's captured-frame event (011 LanneRen.6 dialog.OnPrintRequest; declared in no
-        // part; 016's preview hands the finished render to its printer the same way): the preview's printer finishes its page.
+        // The chart's PrintPreview hooks this to the chart's captured-frame event (dialog.OnPrintRequest): the preview's printer
+        // finishes its page.
         internal void OnPrintRequest()
         {
             if (this.printer != null)

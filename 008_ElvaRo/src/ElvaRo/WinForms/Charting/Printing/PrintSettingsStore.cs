@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Charting.Printing
         }
 
         // Page orientation chosen in the preview (Preview reads and writes it beside the other
-        // options; written from those callers, stored like them).
+        // options, stored like them).
         internal bool Landscape
         {
             get

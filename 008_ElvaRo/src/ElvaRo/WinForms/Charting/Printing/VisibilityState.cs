@@ -1,5 +1,5 @@
-// VisibilityState: declared nowhere; written from its one user, Preview.ApplySettings, which tests each
-// flag with HasFlag to show the preview dialog's orientation, margins, format and option groups.
+// VisibilityState: used by Preview.ApplySettings, which tests each flag with HasFlag to show the preview dialog's
+// orientation, margins, format and option groups.
 using System;
 
 namespace ElvaRo.WinForms.Charting.Printing

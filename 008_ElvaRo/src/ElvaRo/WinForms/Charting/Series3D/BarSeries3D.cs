@@ -1,5 +1,4 @@
-// BarSeries3D: joined from 018_ElvaRoWPFChartingMVVM/src/Series3D/BarSeries3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-// Its draw items are the flavour's BarItemDrawData (Views/View3D, which the chart's bar pass sorts and draws; 018's tasrn names mapped member by member).
+// BarSeries3D. Its draw items are BarItemDrawData (Views/View3D), which the chart's bar pass sorts and draws.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.WinForms.Charting.Titles;
@@ -19,7 +18,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     [DescriptionAttribute("3D Bar series.")]
     public class BarSeries3D : SeriesBase3D, IDataCursor<PointDouble3D>
     {
-        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        // Draw state that the chart reads under these names; the comments give the descriptive names.
         [NonSerialized] internal int nauna; // m_iDrawIndex
         [NonSerialized]
         internal List<Views.View3D.BarItemDrawData> andcf;
@@ -451,7 +450,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// </summary>
         private void CreateValueLabelStyle()
         {
-            m_valueLabelStyle = new ValueTitle3DBar(this); // 018 taspf.amyvw (016 FontUsage.BarSeries3DLabels): this ctor takes the flavour's bar-label preset gtaxp.mytni
+            m_valueLabelStyle = new ValueTitle3DBar(this); // FontUsage.BarSeries3DLabels: this ctor takes the bar-label preset gtaxp.mytni
             // The shadow is attached to m_title, which at construction time is still null because
             // CreateTitle runs after this method in Initialize.
             m_valueLabelStyle.m_shadow.ChangeParentChartNode(m_title);
@@ -474,7 +473,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// </summary>
         private void CreateTitle()
         {
-            m_title = new SeriesTitle3DBar(this); // 018 taspf.amyvx (016 FontUsage.BarSeries3DTitle): gtaxp has no bar-title preset; this ctor takes the title default
+            m_title = new SeriesTitle3DBar(this); // FontUsage.BarSeries3DTitle: gtaxp has no bar-title preset; this ctor takes the title default
             m_title.m_bVisible = false;
             m_title.m_dAngle = 0.0;
             ChartTools.AssignColor(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
@@ -872,7 +871,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             andcf.Clear();
             if (m_XAxis == null || m_YAxis == null || m_ZAxis == null)
             {
-                PullNodesViewInL(); // 016 UpdateAxesFromOwner
+                PullNodesViewInL(); // UpdateAxesFromOwner
             }
             if (!m_bVisible || m_aValues == null)
             {
@@ -1046,7 +1045,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 barDrawData3D2.m_bValueStringHasShadow = m_valueLabelStyle.m_shadow.m_style != TextShadowStyle.Off;
                 // The label's cached rectangle is cleared so its size is remeasured for the new
                 // text.
-                m_valueLabelStyle.m_rectText = RectangleRD.Empty; // TitleBase's cached text rectangle (016 m_rectTextMeasured)
+                m_valueLabelStyle.m_rectText = RectangleRD.Empty; // TitleBase's cached text rectangle (m_rectTextMeasured)
                 SupplyCustomValueStringEventArgs supplyCustomValueStringEventArgs = new SupplyCustomValueStringEventArgs();
                 supplyCustomValueStringEventArgs.Series = this;
                 supplyCustomValueStringEventArgs.Value = m_aValues[i].Y;
@@ -1177,7 +1176,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             natwd = null;
         }
 
-        internal override void whdfa() // the legend-icon free (016 FreeLegendBoxIconData; PointLineSeries3D overrides the same)
+        internal override void whdfa() // the legend-icon free (FreeLegendBoxIconData; PointLineSeries3D overrides the same)
         {
             base.whdfa();
             ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref nattm);
@@ -1217,7 +1216,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// Indexes above the count, or no values, give a point of double.MinValue coordinates; a
         /// negative index is not checked and a null entry throws.
         /// </summary>
-        internal override PointDouble3D whdfg(int valueIndex) // 016 GetPoint: the first-commit point getter PointLineSeries3D overrides too
+        internal override PointDouble3D whdfg(int valueIndex) // GetPoint: the point getter PointLineSeries3D overrides too
         {
             if (m_aValues != null && valueIndex < m_iActualPointCount)
             {
@@ -1257,7 +1256,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 return PointDouble3D.NaN;
             }
-            SharpDX.Ray ray = m_Chart.lmtbs.CreatePickRay(new SharpDX.Vector2(location.X, location.Y)); // 016 ConvertScreenCoordToRayFromCameraLocation
+            SharpDX.Ray ray = m_Chart.lmtbs.CreatePickRay(new SharpDX.Vector2(location.X, location.Y)); // ConvertScreenCoordToRayFromCameraLocation
             // Hit testing is forced on for the cursor search even when user interaction is off,
             // and the old setting is restored on both paths.
             bool userInteraction = m_bUserInteraction;

@@ -1224,7 +1224,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       m_lineTransforms = null;
       m_pointHitBoxes = null;
 
-      m_transparencyRenderpass = (this.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles); // natwy (declared nowhere) = TransparencyRenderItem.m_transparencyRenderpass, as Polygon3D/MeshModel set it (016 m_bRequireOrderingOfTriangles)
+      m_transparencyRenderpass = (this.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles); // natwy = TransparencyRenderItem.m_transparencyRenderpass, as Polygon3D/MeshModel set it (m_bRequireOrderingOfTriangles)
 
       // With both line and points hidden the graphics stay released, and natsc is not cleared, so
       // the rebuild is requested again.
@@ -3226,7 +3226,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           // recalculation path runs.
           global::ElvaRo.RenderingEngine.DrawData.Dispose(m_legendPointGraphics);
 
-          m_legendPointGraphics = renderingEngine.MakeShapeDrawData(new RenderingDefinitions.PointFloat(x + width / 2, y), // 016 LightningChart.13 legend point icon
+          m_legendPointGraphics = renderingEngine.MakeShapeDrawData(new RenderingDefinitions.PointFloat(x + width / 2, y), // legend point icon
             width,
             height,
             (ElvaRo.RenderingDefinitions.PointShape3D)this.m_pointStyle.m_shape,
@@ -3353,7 +3353,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         if (count > 3)
         {
           int color = int.Parse(values[3]);
-          point.Color = System.Drawing.Color.FromArgb(color); // ARGB int as saved by SaveToCSV (016 FromArgb(color).ToPlatColor())
+          point.Color = System.Drawing.Color.FromArgb(color); // ARGB int as saved by SaveToCSV
         }
 
         if (count > 4)

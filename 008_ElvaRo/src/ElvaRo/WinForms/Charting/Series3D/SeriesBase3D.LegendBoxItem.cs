@@ -1,6 +1,5 @@
-// The legend-box members of SeriesBase3D that ILegendBoxItem names and that only some of its subclasses
-// implement: declared nowhere for the base (the subclasses re-implement them explicitly). Written from
-// the interface and the base's own defaults (no palette, not paletted): an item without a title,
+// The legend-box members of SeriesBase3D that ILegendBoxItem names and that only some of its subclasses implement (the
+// subclasses re-implement them explicitly). The base's own defaults (no palette, not paletted): an item without a title,
 // units, wireframe or icon of its own.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

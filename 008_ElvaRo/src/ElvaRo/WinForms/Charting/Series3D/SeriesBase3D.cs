@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 	{
 		[NonSerialized] internal bool natsc = true; // m_bIsDrawDataDirty
 		// Hooks that the subclasses override; the base does nothing.
-		[NonSerialized] internal ElvaRo.RenderingEngine.DrawData nattm; // m_ddLegendIcon (016 SeriesBase3D:176), freed by the subclasses' whdfa
+		[NonSerialized] internal ElvaRo.RenderingEngine.DrawData nattm; // m_ddLegendIcon, freed by the subclasses' whdfa
 		internal virtual PointDouble3D whdfg(int index) { return default; }
 
 		private View3D OwnerViewDeSerialization = null;
@@ -50,9 +50,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		[ NonSerialized ]
 		internal bool	m_bValid = false;
 		internal Material3D m_material = null;
-		internal bool b_defaultConstruction = true; // declared nowhere; value as 016's SeriesBase3D.cs:802 behaves (a null material is replaced by a new default)
-		// Declared nowhere (only the CursorTrackEnabled setter calls it); written from that caller, smallest form: stores the
-		// value and tells whether it changed (016's CursorTrackEnabledChanged makes the same test).
+		internal bool b_defaultConstruction = true; // a null material is replaced by a new default
+		// Only the CursorTrackEnabled setter calls it: stores the value and tells whether it changed.
 		private static bool SetVariableValue<T>(ref T field, T value)
 		{
 			if (System.Collections.Generic.EqualityComparer<T>.Default.Equals(field, value))

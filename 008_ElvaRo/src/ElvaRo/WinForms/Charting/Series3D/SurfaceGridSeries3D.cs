@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             if (m_bitmapFill != null)
             {
-                m_bitmapFill.ChangeParentChartNode(this); // 016 SetSubNodeOwners
+                m_bitmapFill.ChangeParentChartNode(this);
             }
         }
 
@@ -877,7 +877,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_dContourLineWidth = value;
 
-                FreeContourLineDrawData(); // 016 contour-line callbacks: FreeContourLineDrawData()
+                FreeContourLineDrawData();
                 ExecPropertyChanged(this, this, 64, "");
             }
         }
@@ -895,7 +895,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_contourLineType = value;
 
-                FreeContourLineDrawData(); // 016 contour-line callbacks: FreeContourLineDrawData()
+                FreeContourLineDrawData();
                 ExecPropertyChanged(this, this, 64, "");
             }
         }

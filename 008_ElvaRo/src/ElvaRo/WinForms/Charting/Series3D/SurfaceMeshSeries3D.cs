@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             if (m_bitmapFill != null)
             {
-                m_bitmapFill.ChangeParentChartNode(this); // 016 SetSubNodeOwners
+                m_bitmapFill.ChangeParentChartNode(this);
             }
         }
 

@@ -1,6 +1,5 @@
-// SurfaceSeries3DBase: written from its subclasses (SurfaceGridSeries3D, SurfaceMeshSeries3D,
-// WaterfallSeries3D) and its callers; its settings fields and title/wireframe-offset creation are joined from
-// 016_ElvaRo/src/WPF/BindableCharting/Series3D/SurfaceSeries3DBase.cs.
+// SurfaceSeries3DBase: the base of SurfaceGridSeries3D, SurfaceMeshSeries3D and WaterfallSeries3D, with its settings fields and
+// title/wireframe-offset creation.
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views.View3D;
 using System;
@@ -16,8 +15,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
     [Description("Base class of the 3D surface series.")]
     public abstract class SurfaceSeries3DBase : SeriesBase3D
     {
-        internal SurfaceWireframeType3D m_wireframeType = SurfaceWireframeType3D.Wireframe; // as 016's SurfaceSeries3DBase
-        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        internal SurfaceWireframeType3D m_wireframeType = SurfaceWireframeType3D.Wireframe;
+        // Draw state that the chart reads under these names; the comments give the descriptive names.
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData nauoh; // m_ddSurface
         [NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD naupd; // m_colorContourLine
         [NonSerialized] internal object nauot; // m_vbStaticWireframe
@@ -25,22 +24,21 @@ namespace ElvaRo.WinForms.Charting.Series3D
         [NonSerialized] internal ElvaRo.RenderingDefinitions.DrawDataType3D nauou; // m_staticWireframeDrawDataType
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData[] nauoj; // m_ddContourLines
         // The surface's cached draw data and static engine buffers that SurfaceGridSeries3D's column/row insert hands
-        // to the engine (joined from 016 SurfaceSeries3DBase "Fields", same names).
+        // to the engine.
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddSurfaceCache;
         [NonSerialized] internal object m_vbStaticSurface;
         [NonSerialized] internal object m_ibStaticSurface;
         [NonSerialized] internal ElvaRo.RenderingDefinitions.DrawDataType3D m_staticSurfaceDrawDataType;
         [NonSerialized] internal int m_iCacheSurfaceSizeX;
         [NonSerialized] internal int m_iCacheSurfaceSizeZ;
-        // The marker mesh drawn where contour lines cross and its world matrices per contour line (016 SurfaceSeries3DBase :70/:71;
-        // first-commit LanneRen.11 read them as nauok/nauol), read by the chart's surface contour-label pass.
+        // The marker mesh drawn where contour lines cross and its world matrices per contour line (LanneRen.11 reads them as
+        // nauok/nauol), read by the chart's surface contour-label pass.
         [NonSerialized] internal object m_meshContourLineIntersectionPoint;
-        // When the surface is drawn relative to the point-line series (016 SurfaceSeries3DBase :52); View3D.2's
-        // depth-order walk reads it.
+        // When the surface is drawn relative to the point-line series; View3D.2's depth-order walk reads it.
         internal SurfaceRenderingOrder m_renderingOrder = SurfaceRenderingOrder.BeforePointLineSeries;
         [NonSerialized] internal SharpDX.Matrix[][] m_aWTMatricesForContourLineIntersectionPoints;
         private const int MaxSurfaceVerticesForGPU = 65536;
-        // Grid size in columns (X) and rows (Z), read by the subclasses (016 SurfaceSeries3DBase "Fields").
+        // Grid size in columns (X) and rows (Z), read by the subclasses.
         internal int m_iSizeX;
         internal int m_iSizeZ;
         /// <summary>
@@ -50,7 +48,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// <param name="xAxis">The X axis to which to bind the series.</param>
         /// <param name="yAxis">The Y axis to which to bind the series.</param>
         /// <param name="zAxis">The Z axis to which to bind the series.</param>
-        // Settings (joined from 016's SurfaceSeries3DBase, "Fields"; the subclasses and the chart's surface passes read them).
+        // Settings (the subclasses and the chart's surface passes read them).
         internal SeriesTitle3D m_title;
         internal LineStyle3D m_lineStyleWireframe;
         internal PointDoubleXYZ m_wireframeOffset;
@@ -60,7 +58,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         internal bool m_bPrimarySurfaceSideLit = true;
         internal bool m_bSuppressLighting;
         internal bool m_bDisableZTest;
-        internal bool b_attached = true; // declared nowhere (016 has no _onRemoveSeries, and nothing calls it): the series counts as attached while its owner is a View3D, the test beside it
+        internal bool b_attached = true; // the series counts as attached while its owner is a View3D, the test beside it
         internal double m_dColorSaturation = 80;
         internal double m_dContourLineWidth = 1;
         internal double m_dFadeAway;
@@ -91,8 +89,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
             FreeDrawData();
         }
 
-        // Joined from 016 SurfaceSeries3DBase.FreeDrawData (016 names: m_ddSurface = nauoh, m_ddWireframe = nauoi,
-        // m_bIsDrawDataDirty = natsc): the surface, cache and wireframe draw data, the contour lines and the static buffers go.
+        // FreeDrawData (m_ddSurface = nauoh, m_ddWireframe = nauoi, m_bIsDrawDataDirty = natsc): the surface, cache and
+        // wireframe draw data, the contour lines and the static buffers go.
         internal override void FreeDrawData()
         {
             if (nauoh != null) { nauoh.Dispose(); nauoh = null; }
@@ -103,8 +101,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
             natsc = true;
         }
 
-        // Joined from 016 SurfaceSeries3DBase.DisposeStaticBuffers (m_vbStaticWireframe = nauot): releases the static vertex
-        // and index buffers that the engine keeps for the surface.
+        // DisposeStaticBuffers (m_vbStaticWireframe = nauot): releases the static vertex and index buffers that the engine
+        // keeps for the surface.
         internal void DisposeStaticBuffers(bool surfaceVertices, bool surfaceIndices, bool wireframeVertices)
         {
             ElvaRo.RenderingEngine.IRenderingEngine rd = m_Chart != null ? m_Chart.m_rd : null;
@@ -125,8 +123,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
         }
 
-        // Joined from 016 SurfaceSeries3DBase.FreeContourLineDrawData (SurfaceGridSeries3D's contour-line setters call it
-        // where 016's callbacks do): the contour-line draw data (nauoj = 016 m_ddContourLines) and the label matrices are freed.
+        // FreeContourLineDrawData (SurfaceGridSeries3D's contour-line setters call it): the contour-line draw data (nauoj =
+        // m_ddContourLines) and the label matrices are freed.
         internal void FreeContourLineDrawData()
         {
             if (nauoj != null)
@@ -138,10 +136,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_aWTMatricesForContourLineIntersectionPoints = null;
         }
 
-        // Joined from 016 SurfaceSeries3DBase.UpdatePaletteRange (called by View3D when the Y axis or the
-        // dimensions change): the palette steps are re-scaled (011 ValueRangePalette.UpdateStepsActual =
-        // 016 UpdateSortedScaledPalette), the contour-line draw data (016 FreeContourLineDrawData) is freed
-        // and the draw data is marked dirty.
+        // UpdatePaletteRange (called by View3D when the Y axis or the dimensions change): the palette steps
+        // are re-scaled (ValueRangePalette.UpdateStepsActual = UpdateSortedScaledPalette), the contour-line
+        // draw data is freed and the draw data is marked dirty.
         internal void UpdatePaletteRange()
         {
             if (m_palette != null)
@@ -156,8 +153,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
         }
 
         /// <summary>
-        /// Maps the waterfall's IntensityFillStyle onto the surface fill styles; Paletted colours by Y (joined from 016
-        /// SurfaceSeries3DBase.GetSurfaceFillStyle; WaterfallSeries3D's fill callback calls it).
+        /// Maps the waterfall's IntensityFillStyle onto the surface fill styles; Paletted colours by Y (GetSurfaceFillStyle;
+        /// WaterfallSeries3D's fill callback calls it).
         /// </summary>
         internal static SurfaceFillStyle GetSurfaceFillStyle(IntensityFillStyle fill)
         {
@@ -171,8 +168,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         }
 
         /// <summary>
-        /// True when a surface of this size fits one static vertex buffer, so the GPU can shade it (joined from 016
-        /// SurfaceSeries3DBase.CheckSurfaceSizeForGPU).
+        /// True when a surface of this size fits one static vertex buffer, so the GPU can shade it (CheckSurfaceSizeForGPU).
         /// </summary>
         internal static bool CheckSurfaceSizeForGPU(int sizeX, int sizeZ)
         {
@@ -196,9 +192,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
         internal virtual string GetTitle() { return GetTitleText(); }
 
         internal virtual void _onRemoveSeries(ChartNode sender) { }
-        // The surface rebuild (the chart's surface pass calls it when natsc is set or no fill exists yet; the first-commit
-        // SurfaceGridSeries3D overrides it to refresh X/Z first, as 016 SurfaceGridSeries3D.RebuildDrawData does). Joined from
-        // 016 SurfaceSeries3DBase.RebuildDrawData, 016 names mapped: m_owner = m_Parent, UpdateAxesFromOwner = PullNodesViewInL,
+        // The surface rebuild (the chart's surface pass calls it when natsc is set or no fill exists yet; SurfaceGridSeries3D
+        // overrides it to refresh X/Z first). Names: m_owner = m_Parent, UpdateAxesFromOwner = PullNodesViewInL,
         // m_bMinMaxCalculated = m_bDataMinMaxValid, SurfacePoints3DToCoordsW = View3D.dgneb, m_bitmapData = m_colorTexture,
         // IsSmoothShading = hasSmoothEnabled, IsWireframeSourcePointColoring = hasVertexPointColors, LineStyle3D m_color = m_iARGB.
         internal virtual void _generateOglZValues()
@@ -250,7 +245,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             natsc = false;
         }
         internal virtual void UpdateStaticPosBuffersAll() { }
-        // As 016 SurfaceSeries3DBase.CreatePalette (the overrides, e.g. WaterfallSeries3D, set the new palette's type).
+        // CreatePalette (the overrides, e.g. WaterfallSeries3D, set the new palette's type).
         protected virtual void CreatePalette()
         {
             if (m_palette != null)

@@ -1,4 +1,3 @@
-// WaterfallSeries3D: joined from 018_ElvaRoWPFChartingMVVM/src/Series3D/WaterfallSeries3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Axes;
@@ -149,12 +148,11 @@ namespace ElvaRo.WinForms.Charting.Series3D
             dValueNextOut = dValueNextTopOut = p2.Value;
         }
 
-        // The waterfall's rebuild (the chart's surface pass calls it through SurfaceSeries3DBase). Joined from 016
-        // WaterfallSeries3D.RebuildDrawData (first commit there), 016 names mapped: m_chart = m_Chart, m_owner = m_Parent,
-        // the axes from the owning view = PullNodesViewInL, m_data[column][row] = m_data[column, row], m_bMinMaxCalculated =
-        // m_bDataMinMaxValid, SurfacePoints3DToCoordsW = View3D.dgneb, m_ddSurface/m_ddWireframe = nauoh/nauoi,
-        // IsRegularWireframeStyle/IsWireframeSourcePointColoring = AreWireframesUsed/AreSourcePointsUsed, LineStyle3D m_color =
-        // m_iARGB, m_bIsDrawDataDirty = natsc.
+        // The waterfall's rebuild (the chart's surface pass calls it through SurfaceSeries3DBase). Names: m_chart = m_Chart,
+        // m_owner = m_Parent, the axes from the owning view = PullNodesViewInL, m_data[column][row] = m_data[column, row],
+        // m_bMinMaxCalculated = m_bDataMinMaxValid, SurfacePoints3DToCoordsW = View3D.dgneb, m_ddSurface/m_ddWireframe =
+        // nauoh/nauoi, IsRegularWireframeStyle/IsWireframeSourcePointColoring = AreWireframesUsed/AreSourcePointsUsed,
+        // LineStyle3D m_color = m_iARGB, m_bIsDrawDataDirty = natsc.
         internal override void _generateOglZValues()
         {
             DisposeStaticBuffers(true, true, true);
@@ -332,7 +330,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             view.m_bPrimarySurfaceSideLit = isFrontSurfaceLit;
 
-            view.InvalidateChart(32u, null); // 016 WaterfallSeries3D: InvalidateChart(32u)
+            view.InvalidateChart(32u, null);
         }
 
         internal static void BaseLevelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -341,7 +339,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double value = (double)e.NewValue;
             if (view.m_dBaseLevel == value) return;
             view.m_dBaseLevel = value;
-            view.InvalidateChart(32u, null); // 016 WaterfallSeries3D: InvalidateChart(32u)
+            view.InvalidateChart(32u, null);
         }
 
         internal static void ContourLineTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -350,7 +348,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             WaterfallContourLineType value = (WaterfallContourLineType)e.NewValue;
             if (view.m_contourLineStyle == value) return;
             view.m_contourLineStyle = value;
-            view.InvalidateChart(64u, null); // 016: 64u
+            view.InvalidateChart(64u, null);
         }
 
         internal static void WireframeTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -363,7 +361,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             view.m_wireframeStyle = value;
 
-            view.InvalidateChart(64u, null); // 016: 64u
+            view.InvalidateChart(64u, null);
         }
 
         internal static void FillChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -376,7 +374,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             view.m_fillStyle = value;
 
-            view.InvalidateChart(96u, null); // 016: 96u
+            view.InvalidateChart(96u, null);
         }
 
         #endregion

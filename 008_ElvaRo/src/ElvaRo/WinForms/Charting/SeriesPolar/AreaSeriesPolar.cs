@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 	[Serializable, Description("Area series for polar chart.")]
 	public class AreaSeriesPolar : SeriesBasePolar, ILegendBoxItem
 	{
-		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		// Draw state that the chart reads under these names; the comments give the descriptive names.
 		[NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD naumd; // m_fillColor
 		#region Fields
 

@@ -25,8 +25,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		internal bool m_bClosedLine;
 		[NonSerialized]
 		private CustomLinePointColoringAndShapingEventHandler m_eventCustomLinePointColoringAndShaping;
-		// The last CustomLinePointColoringAndShaping result, stored by GetCustomLinePointColorsAndShaping (declared in no part; its
-		// only reader, ManipulateLineColorForColorStyle, is in PointLineSeriesPolar.Uncalled.cs).
+		// The last CustomLinePointColoringAndShaping result, stored by GetCustomLinePointColorsAndShaping.
 		[NonSerialized] internal PointFloat[] m_coordsAndColorSetByUser;
 		[NonSerialized] internal int[] m_colorsSetByUser;
 

@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
     [Description("Sector class.")]
     public class Sector : DraggableObject, IDDContainer, ILegendBoxObjectContainer, IVisible, ILegendBoxItem
     {
-        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        // Draw state that the chart reads under these names; the comments give the descriptive names.
         [NonSerialized] internal bool natsc; // m_bIsDrawDataDirty
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData naumt; // m_ddSector
         [NonSerialized] internal ElvaRo.RenderingDefinitions.RectangleRD naumq; // m_drawArea

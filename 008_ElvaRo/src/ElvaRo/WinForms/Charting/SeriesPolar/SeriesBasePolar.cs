@@ -1,4 +1,3 @@
-// SeriesBasePolar: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesPolar/SeriesBasePolar.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.DataCursor;
@@ -27,8 +26,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
     {
         // Hooks that the subclasses override; the base does nothing.
         internal virtual ColorRD ManipulateLineColorForColorStyle() { return default; }
-        [NonSerialized] internal RenderingDefinitions.PointFloat naukk; // the cursor's last tracking point, written by DataCursorPolar.de (first commit); declared nowhere, read by nothing (016 has no such write)
-        internal int m_iNearestIndex; // index of the last nearest-point search (declared as in 015 SeriesBasePolar; written by the searches below)
+        [NonSerialized] internal RenderingDefinitions.PointFloat naukk; // the cursor's last tracking point, written by DataCursorPolar.de; read by nothing
+        internal int m_iNearestIndex; // index of the last nearest-point search (written by the searches below)
 
         /// <summary>
         /// Backing storage for Points. It is replaced rather than resized in place, and access is
@@ -151,8 +150,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         /// Converts the points to screen coordinates and rebuilds the area, line and point
         /// graphics. It also fills m_PreCalculatedPF, which the data cursor reads.
         /// </summary>
-        // Body: 016's RebuildDrawData (SeriesBasePolar.cs, same parameter and call shape), made to 008's declared members; the
-        // first-commit body (a rewrite on members declared nowhere) is kept verbatim in SeriesBasePolar.Uncalled.cs.
+        // RebuildDrawData (same parameter and call shape).
         internal override void OnRangeChanged(double zoomLevel)
         {
             if (m_axisPolar == null || m_lineStyle == null || m_pointStyle == null || m_title == null)
@@ -882,8 +880,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 typeof(int),
                 typeof(SeriesBasePolar),
                 new PropertyMetadata(0));
-                // no callback: PointCount is read-only (017 PointLineSeries3D.OnPointCountPropertyChanged has no code)
-        // ==============
+                // no callback: PointCount is read-only
+                // ==============
 
 
         [Description("Gets or sets index of polar axis assigned to this series. Give -1 when you don't want to assign it yet to any axis. This is a dependency property.")]

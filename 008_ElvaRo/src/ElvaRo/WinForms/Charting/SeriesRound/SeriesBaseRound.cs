@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		[NonSerialized]
 		internal bool m_bStateFlag = false;
 		/// <summary>
-		/// A redraw of the series' data is due (011's copy of this class: SeriesRound/SeriesBaseRound.cs).
+		/// A redraw of the series' data is due.
 		/// </summary>
 		[NonSerialized]
 		internal bool m_fRedrawRequested = true;
@@ -82,13 +82,13 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		/// How to draw the connection between points.
 		/// </summary>
 		internal LineStyle m_lineStyle;
-		internal bool m_bRecreateDefaults = true; // declared nowhere; value as 016's SeriesBaseRound.cs:219 behaves (a null style/point/title is replaced by a new default)
+		internal bool m_bRecreateDefaults = true; // a null style/point/title is replaced by a new default
 
 		/// <summary>
 		/// Turn on/off lines connecting the points.
 		/// </summary>
 		internal bool m_bLineVisible = true;
-		/// <summary>The series title anchor, the average of the point values (011 SeriesBaseRound; 016 RoundItemBase.m_titleLocation).</summary>
+		/// <summary>The series title anchor, the average of the point values (m_titleLocation).</summary>
 		[NonSerialized]
 		internal PointFloat m_pointValueAverage;
 

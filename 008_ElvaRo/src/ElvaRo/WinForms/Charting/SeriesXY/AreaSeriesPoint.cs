@@ -1,7 +1,5 @@
-// AreaSeriesPoint: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/AreaSeriesPoint.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
-// In this WinForms flavour it is a struct with plain fields, as HighLowSeriesPoint and 008 SeriesPoint: the first-commit 008 ZoomBar fills a new array in
-// place (data[j].X = ...), and 011 AreaSeries.GetPoint hands one out; its colour is System.Drawing.Color (IColoredPoint). 016's Freezable/dependency-property
-// form is not taken (the WinForms flavour has no dependency properties).
+// AreaSeriesPoint: a struct with plain fields, as HighLowSeriesPoint and SeriesPoint: ZoomBar fills a new array in place (data[j].X = ...), and
+// AreaSeries.GetPoint hands one out; its colour is System.Drawing.Color (IColoredPoint). There are no dependency properties here.
 using Color = System.Drawing.Color;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
@@ -19,7 +17,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     /// </summary>
     private int m_iColor;
 
-    // The form 014's SecondarySymbol constructs (no flavour's first commit declares it; written from that caller, as 015's copy has it).
+    // The form the trader's SecondarySymbol constructs.
     public AreaSeriesPoint(double x, double y)
     {
       this.X = x;

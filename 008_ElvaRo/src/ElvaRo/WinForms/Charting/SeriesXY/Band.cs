@@ -19,11 +19,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         : SeriesBaseXY
         , ILegendBoxItem
     {
-        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        // Draw state that the chart reads under these names; the comments give the descriptive names.
         [NonSerialized] internal bool nauag; // m_bFirstRender
         [NonSerialized] internal float nauah = -1f; // m_fLastRenderRectEndX
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> natzy = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD>(); // m_rectBorderPage0 (created with the band, as in 016)
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> natzz = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD>(); // m_rectBorderPage1 (created with the band, as in 016)
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> natzy = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD>(); // m_rectBorderPage0 (created with the band)
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> natzz = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD>(); // m_rectBorderPage1 (created with the band)
         #region Constructors
 
         /// <summary>
@@ -1053,8 +1053,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 SetProperCursor();
             }
 
-            // A state change forces a redraw even when the values did not change (016 sets
-            // m_bRefreshDraw at this test, which is 008 UserInteractiveObject's m_bFireUserInteractiveEvent).
+            // A state change forces a redraw even when the values did not change
+            // (m_bFireUserInteractiveEvent).
             if (m_eInteractionPrev != m_eInteraction)
             {
                 m_bFireUserInteractiveEvent = true;

@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <summary>The chart's name for m_drawHelper (the bars of the last drawing).</summary>
         internal BarSeriesDrawHelper nauan { get { return m_drawHelper; } }
 
-        // Shadow rectangles of the bars (016 BarSeries.m_ddBarShadows): the chart's bar passes (LanneRen.32, LanneRen.40,
+        // Shadow rectangles of the bars (m_ddBarShadows): the chart's bar passes (LanneRen.32, LanneRen.40,
         // LightningChart.22) build, draw and drop it under the name nauam.
         [NonSerialized]
         internal DrawDataBuffer m_ddBarShadows;
@@ -441,7 +441,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
 
         /// <summary>
-        /// Removes count fills of the drawn bars from position on, disposing each (016 BarSeries.RemoveFills; the chart's
+        /// Removes count fills of the drawn bars from position on, disposing each (the chart's
         /// bar passes call it as rknub for the fills left over beyond the bar rectangles).
         /// </summary>
         /// <param name="position">Index of the first fill to remove</param>
@@ -450,7 +450,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             List<Fill> fills = m_drawHelper.m_listBarFills;
             int removedCount = count;
-            // The count is limited to the list length, but position is not checked (as in 016).
+            // The count is limited to the list length, but position is not checked.
             if (fills.Count < count) removedCount = fills.Count;
 
             int removedIndex = position;
@@ -1253,9 +1253,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return;
             }
 
-            // The cached icon fill is rebuilt when it is missing, while the legend box is dragged
-            // by the user (016's test), or when a reset is requested. Custom legend rendering always asks for
-            // a reset.
+            // The cached icon fill is rebuilt when it is missing, while the legend box is dragged by the
+            // user, or when a reset is requested. Custom legend rendering always asks for a reset.
             if ((m_fillLegendIcon == null || legendBox.m_bDraggedByUser) || resetStoredData)
             {
                 if (m_fillLegendIcon != null)

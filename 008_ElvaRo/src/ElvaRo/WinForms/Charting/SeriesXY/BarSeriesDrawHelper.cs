@@ -1,11 +1,11 @@
-// BarSeriesDrawHelper: the screen geometry of a bar series' last drawing, declared in no part.
-// Written from its readers in BarSeries.cs: the bar rectangles (for hit tests, the rectangles
-// handed out and the nearest-bar search), the value of each bar, the data index of each drawn bar
-// (the bars are reduced and sorted for drawing) and the per-bar pixel draw data that scrolling
-// drops from the front, and the fill of each bar. ClearData empties them (disposing the fills);
-// Dispose frees the draw data too. The chart fills the same lists through BarSeries.nauan under the
-// names fbhix (rectangles), fbhiy (values), fbhiz (fills) and fbhja (data indices); 016's copy of
-// the chart names that object XYBarRenderingData (m_rectangles, m_values, m_fills, m_dataIndexs).
+// BarSeriesDrawHelper: the screen geometry of a bar series' last drawing, read in BarSeries.cs: the
+// bar rectangles (for hit tests, the rectangles handed out and the nearest-bar search), the value
+// of each bar, the data index of each drawn bar (the bars are reduced and sorted for drawing) and
+// the per-bar pixel draw data that scrolling drops from the front, and the fill of each bar.
+// ClearData empties them (disposing the fills); Dispose frees the draw data too. The chart fills
+// the same lists through BarSeries.nauan under the names fbhix (rectangles), fbhiy (values), fbhiz
+// (fills) and fbhja (data indices) (XYBarRenderingData: m_rectangles, m_values, m_fills,
+// m_dataIndexs).
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;

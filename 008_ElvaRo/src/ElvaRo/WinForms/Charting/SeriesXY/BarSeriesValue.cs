@@ -1,6 +1,5 @@
-// BarSeriesValue: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BarSeriesValue.cs; 008 and 011 hold none.
-// This flavour's bar series also keeps each value's measured bar rectangle and its position in the
-// range (BarSeries.cs), so those two fields stand here too.
+// BarSeriesValue. The bar series also keeps each value's measured bar rectangle and its position in the range (BarSeries.cs),
+// so those two fields stand here too.
 using System;
 using System.ComponentModel;
 
@@ -31,7 +30,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <summary>Position of the rectangle in the X range; -1 before it is computed.</summary>
         internal int m_nRectAsRangeXPosition;
 
-        /// <summary>The label's measured rectangle and the font height it was measured with (= 016 m_rectText / m_fLastFontHeight; LanneRen.32 reads and writes them).</summary>
+        /// <summary>The label's measured rectangle and the font height it was measured with (m_rectText / m_fLastFontHeight; LanneRen.32 reads and writes them).</summary>
         [NonSerialized] internal ElvaRo.RenderingDefinitions.RectangleRD uuoqx;
         [NonSerialized] internal float uuoqy;
     }

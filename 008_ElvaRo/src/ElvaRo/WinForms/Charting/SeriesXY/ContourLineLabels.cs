@@ -1,6 +1,6 @@
-// ContourLineLabels: joined from 016_ElvaRo/src/WPF/BindableCharting/ContourLineLabels.cs (the 016 flavour's copy; 008 and 011 hold none): the
-// intensity series' contour label settings (IntensitySeriesBase.m_contourLabelsOptions, read by the intensity pass). On 008's ChartNode: SetSubNodeOwners = ChangeParentChartNode, m_owner = m_Parent, InvalidateChart() = InvalidateChart(0u).
-// Its font is the WinForms flavour's System.Drawing.Font (as 011 TitleBase's m_fontRef: SharedFont through ChartExtensions.ToFontInfo/ToFont); 016's WPF font type does not load under Mono.
+// ContourLineLabels: the intensity series' contour label settings (IntensitySeriesBase.m_contourLabelsOptions, read by the intensity pass). On ChartNode: SetSubNodeOwners = ChangeParentChartNode, m_owner = m_Parent, InvalidateChart() =
+// InvalidateChart(0u).
+// Its font is a System.Drawing.Font (as TitleBase's m_fontRef: SharedFont through ChartExtensions.ToFontInfo/ToFont); the WPF font type does not load under Mono.
 using ElvaRo.Common.InternalExtensions;
 using static ElvaRo.RenderingDefinitions.MediaColorExtensions;
 namespace ElvaRo.WinForms.Charting

@@ -1,6 +1,5 @@
-// CoordinateEntry and CoordinateBlock<T>: the screen coordinates of a high-low or area series kept
-// for cursor tracking, declared in no part. Written from their readers in HighLowSeriesBase.cs
-// (the nearest-value search and ApplyCoordinateEntry): an entry holds one X column with its four
+// CoordinateEntry and CoordinateBlock<T>: the screen coordinates of a high-low or area series kept for cursor tracking, read in
+// HighLowSeriesBase.cs (the nearest-value search and ApplyCoordinateEntry): an entry holds one X column with its four
 // corner Ys (Y0..Y3), the sign of its direction (high above low or not), the data index of its
 // first point and its point count; a block is a run of entries, sorted by X, between StartX and EndX.
 namespace ElvaRo.WinForms.Charting.SeriesXY

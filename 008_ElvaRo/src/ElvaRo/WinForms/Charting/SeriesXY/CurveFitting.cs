@@ -1,7 +1,6 @@
-// CurveFitting: the least-squares polynomial fit behind PointLineSeries' regression line, declared
-// in no part. Written from its caller in PointLineSeries.cs (CalculateRegression): made from the
-// X and Y values and the order (1 for a line fit), it leaves the fitted factors in m_aFactors,
-// m_aFactors[i] being the factor of x^i, which GetRegressionFactors hands out. The factors solve
+// CurveFitting: the least-squares polynomial fit behind PointLineSeries' regression line (PointLineSeries.cs,
+// CalculateRegression): made from the X and Y values and the order (1 for a line fit), it leaves the fitted factors in
+// m_aFactors, m_aFactors[i] being the factor of x^i, which GetRegressionFactors hands out. The factors solve
 // the normal equations by Gaussian elimination with partial pivoting; an order above the number
 // of points less one is lowered to it, and with no points or a singular system m_aFactors stays
 // null.

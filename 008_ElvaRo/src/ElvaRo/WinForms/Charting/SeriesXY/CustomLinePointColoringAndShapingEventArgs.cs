@@ -1,5 +1,3 @@
-// CustomLinePointColoringAndShapingEventArgs: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/CustomLinePointColoringAndShapingEventArgs.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
-
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
 /// <summary>

@@ -1,5 +1,4 @@
-// DelegateCommand: the ICommand behind PointLineSeries.SaveToCsv, declared in no charting part.
-// Joined from 020_ElvaRoWPFSignalProcessing/src/DelegateCommand.cs (the same ElvaRo command class).
+// DelegateCommand: the ICommand behind PointLineSeries.SaveToCsv.
 using System;
 using System.Windows.Input;
 

@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	[Description("Digital line series. Uses arrays of uints as input data: uint[], where each value corresponds to 32 bit of data. Can be only used with Linear axis and DirectX11 engine.")]
 	public class DigitalLineSeries : BlockSeriesBase<uint[]>, ILevelTriggable, ISingleLineSeriesSolveResultReturningSeries, IDataReader, IRealtimeShiftable, ITrackable, ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble2D>, ILegendBoxItem
 	{
-		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		// Draw state that the chart reads under these names; the comments give the descriptive names.
 		[NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD thaxx; // m_colorSimpleHighlight
 		internal const int RECT_LEFT = 0;
 		internal const int RECT_TOP = 1;
@@ -1787,7 +1787,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 		#endregion
 		#region [ DATA CURSOR ]
-		// The cursor interface takes the public point; the body (first commit) works on the engine's point.
+		// The cursor interface takes the public point; the body works on the engine's point.
 		PointDouble2D ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat position, ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat coordinate, out float distance)
 		{ ElvaRo.RenderingDefinitions.PointFloat c; PointDouble2D r = ycqvkRD(position.PointToPointRD(), cursor, out c, out distance); coordinate = c.PointRDToPoint(); return r; }
 		private PointDouble2D ycqvkRD(ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat coordinate, out float distance)

@@ -21,9 +21,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	[Description("Freeform point-line series.")]
 	public class FreeformPointLineSeries : PointLineSeriesBase, IPerPointColoredSeries, IDataCursor<PointDouble2D>
 	{
-		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
-		// The four error-bar draw-data lists start empty, as in 016 (the chart reads .Count and adds to them); naudp (m_ddErrorBarsY1) is
-		// declared here: LanneRen.31 reads it beside naudo, as 016 has m_ddErrorBarsY1 after m_ddErrorBarsY0.
+		// Draw state that the chart reads under these names; the comments give the descriptive names. The four error-bar draw-data lists
+		// start empty (the chart reads .Count and adds to them); naudp (m_ddErrorBarsY1) is read by LanneRen.31 beside naudo.
 		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudm = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX0
 		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudn = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX1
 		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudo = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY0
@@ -159,15 +158,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		internal List<LineRenderData> m_errorBarsY0 = new List<LineRenderData>();
 		[NonSerialized]
 		internal List<LineRenderData> m_errorBarsY1 = new List<LineRenderData>();
-		// Read and set by this class and declared in no part; 016's copy names them as in the comments.
+		// Read and set by this class; the comments give the descriptive names.
 		[NonSerialized] internal int m_iNormalPointCount; // m_iPointCountHolder
 		[NonSerialized] internal int m_iErrorPointCount; // m_iErrorPointCountHolder
 		[NonSerialized] internal int m_uiMinNewDataVersionChange; // m_iLineLastRangeSeekStartPointIndex0
 		[NonSerialized] internal int m_uiDataVersionPrecBrConv; // m_iLineLastRangeSeekStartPointIndex1
 		[NonSerialized] internal int m_iLastDrawnPointIndex; // m_iPointsLastRangeSeekStartPointIndex0
 		[NonSerialized] internal int m_iLastDrawnErrorPointIndex; // m_iPointsLastRangeSeekStartPointIndex1
-		[NonSerialized] internal bool m_bHasDataBreaks; // a data break split the line (no 016 counterpart)
-		[NonSerialized] internal bool m_NeedsUpdate; // IndividualPointColoring changed (no 016 counterpart)
+		[NonSerialized] internal bool m_bHasDataBreaks; // a data break split the line
+		[NonSerialized] internal bool m_NeedsUpdate; // IndividualPointColoring changed
 		#endregion
 
 		#region Constructor
@@ -323,9 +322,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         internal void p_CreateErrorPriceBandDataPoints() { }
 
-        // Declared nowhere; written from its three callers (end of the AddPoints/limit paths). 017 FreeformPointLineSeries.AddPoints holds
-        // at this step only SetValue(PointCountProperty/PointsProperty), the WPF property sync; the WinForms series keeps its fields as
-        // the store, so there is nothing to push.
+        // Called at the end of the AddPoints/limit paths. The WinForms series keeps its fields as the store, so there is no property to
+        // sync and nothing to push.
         internal void p_OnPointDataChanged() { }
 
         /// <summary> Gets the last added point. </summary>

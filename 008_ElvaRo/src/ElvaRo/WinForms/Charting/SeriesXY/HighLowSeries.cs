@@ -1,4 +1,3 @@
-// HighLowSeries: joined from 018_ElvaRoWPFChartingMVVM/src/SeriesXY/HighLowSeries.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Titles;
@@ -242,7 +241,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         // Native Set for LineStyleLow property.
         private void SetLineStyleLow(LineStyle value)
         {
-            // 016 ChartNode.SetMember: the old member is disposed when another replaces it; null creates the default.
+            // SetMember: the old member is disposed when another replaces it; null creates the default.
             if (m_lineStyleLow != null && !object.ReferenceEquals(m_lineStyleLow, value)) { m_lineStyleLow.Dispose(); }
             m_lineStyleLow = value;
             if (value != null) { value.ChangeParentChartNode(this); } else { CreateLineStyleLow(); }
@@ -251,7 +250,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         // Native Set for PointStyleLow property.
         private void SetPointStyleLow(PointShapeStyle value)
         {
-            // 016 ChartNode.SetMember: the old member is disposed when another replaces it; null creates the default.
+            // SetMember: the old member is disposed when another replaces it; null creates the default.
             if (m_pointStyleLow != null && !object.ReferenceEquals(m_pointStyleLow, value)) { m_pointStyleLow.Dispose(); }
             m_pointStyleLow = value;
             if (value != null) { value.ChangeParentChartNode(this); } else { CreatePointStyleLow(); }

@@ -21,13 +21,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	[TypeConverterAttribute(typeof(System.ComponentModel.ExpandableObjectConverter))]
 	public class HighLowSeriesBase : PointLineSeriesBase, ITrackable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader, ISingleLineSeriesSolveResultReturningSeries, ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble2D>, ILegendBoxItem
 	{
-        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        // Draw state that the chart reads under these names; the comments give the descriptive names.
         [NonSerialized] internal float naues; // m_fDeceedCoordinate
         [NonSerialized] internal float nauer; // m_fExceedCoordinate
         [NonSerialized] internal bool nauex; // m_bUseStencilFill
         [NonSerialized] internal bool nauey; // m_bLimitExceeded
         [NonSerialized] internal bool nauet; // m_bShiftOldData
-        // Set by HighLowSeries and AreaSeries whenever their points change (declared in no piece; nothing reads it).
+        // Set by HighLowSeries and AreaSeries whenever their points change (nothing reads it).
         [NonSerialized] internal bool m_bPointsChanged;
         [NonSerialized] internal float naueu; // m_fScrollModeOldShiftX
         [NonSerialized] internal object naueh; // m_vbPageLowLine0
@@ -59,8 +59,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal Fill m_fillLegendIcon;
         [NonSerialized]
         internal DrawData D2DPath_lowLineSegm_AlignedForLegend;
-        // The high-side twins of the legend-icon draw data (016 m_ddLegendIconLine / m_ddLegendIconPoint), which whdex/whdey and FreeDrawData
-        // use under these names; declared in no piece.
+        // The high-side counterparts of the legend-icon draw data (m_ddLegendIconLine / m_ddLegendIconPoint), which whdex/whdey and
+        // FreeDrawData use under these names.
         [NonSerialized]
         internal DrawData D2DPath_highLineSegm_AlignedForLegend;
         [NonSerialized]
@@ -76,14 +76,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal bool m_bPointsVisibleLow;
         internal bool m_bPointsVisibleHigh;
         internal LineStyle m_lineStyleLow;
-        // Read and set by this class's first-commit code and declared in no part; 016's copy names them as in the comments.
+        // Read and set by this class; the comments give the descriptive names.
         [NonSerialized] internal int m_iDrawStartIndex; // m_iPointsLastRangeSeekStartPointIndex0
         [NonSerialized] internal int m_iDrawStartIndexSecondary; // m_iPointsLastRangeSeekStartPointIndex1
         [NonSerialized] internal int m_iScrollSegmentIndex; // m_iLineLastRangeSeekStartPointIndex0
         [NonSerialized] internal int m_iScrollSegmentIndexSecondary; // m_iLineLastRangeSeekStartPointIndex1
         [NonSerialized] internal int m_iDrawnGraphSegmHash = -1; // m_iNextContinuousLinePointIndex
         [NonSerialized] internal object m_lock_access_to_coords = new object(); // m_lockCursorResolverData
-        [NonSerialized] internal bool mbPalettedMultiColoring; // IndividualPointColoring changed (no 016 counterpart)
+        [NonSerialized] internal bool mbPalettedMultiColoring; // IndividualPointColoring changed
         [NonSerialized]
         internal float m_fLastCursorX;
         [NonSerialized]
@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized]
         internal List<SegmentPathGroup> m_lowLineSegments = new List<SegmentPathGroup>();
         // Two more groups of paths (and their clipped paths) that FreeDrawData, the rebuild and the
-        // deserialization handle like the ones above; declared nowhere.
+        // deserialization handle like the ones above.
         [NonSerialized]
         internal List<SegmentPathGroup> m_auxSegments1 = new List<SegmentPathGroup>();
         [NonSerialized]
@@ -131,8 +131,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal List<SegmentPathGroup> m_auxSegments2 = new List<SegmentPathGroup>();
         [NonSerialized]
         internal List<DrawData> m_auxSegments2Clipped = new List<DrawData>();
-        // The chart builds these groups under other names (016's copy: m_ddLineListLow0/High0,
-        // m_ddAreaList0, m_ddAreaList0Reversed, m_ddPointsListLow0/High0).
+        // The chart builds these groups under other names (m_ddLineListLow0/High0, m_ddAreaList0,
+        // m_ddAreaList0Reversed, m_ddPointsListLow0/High0).
         internal List<SegmentPathGroup> naudz { get { return m_lowLineSegments; } }
         internal List<SegmentPathGroup> naueb { get { return m_highLineSegments; } }
         internal List<SegmentPathGroup> naued { get { return m_fillSegments; } }
@@ -996,16 +996,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return highPoints;
         }
 
-        // The chart's high-low area/line pass (LightningChart.17, first commit) calls atnta(...) and reads its runs as afpuv (rvxpk, rvxpl);
-        // declared in no part. Joined from 016 HighLowSeriesBase.PointsToColumns / DrawColumnContainer (016 LanneRenClass.cs:182 makes the
-        // same 9-argument call at the same step, with the same snapshot of the line state before and the same test after); 016's body is
-        // itself written from its callers. 016 names mapped to this class: m_iLinePreviousUpdateLastSampleIndex/m_dLinePreviousUpdateLastPointX/
-        // m_fLinePreviousUpdateCoordX/m_dLineXAxisMaxPreviousRound = nauci/nauiy/naucq/nauig (the line state the chart reads), m_axisX/m_axisY/
-        // m_iActualPointCount/m_lockDataPoints = axisXRef/axisYRef/m_iPointCount/m_lockPointsChanged, the scroll segment and the coordinate
-        // mapping as GetDrawGraphArray (this class's point pass) has them, the seek hints m_iDrawStartIndex(Secondary) (read only), and the
-        // cursor pages m_aCursorResolverDataPage0/1 = m_Drawarr_coordNearestValue/m_Drawarr2_coordNearestValue (lock m_lock_access_to_coords)
-        // with CoordinateEntry Y0..Y3 = fHighMaxY, fHighMinY, fLowMaxY, fLowMinY and Direction = iReverseCount (ApplyCoordinateEntry reads
-        // them where 016 SetLineSeriesSolveOK reads those column fields).
+        // PointsToColumns / DrawColumnContainer: the chart's high-low area/line pass (LightningChart.17) calls atnta(...) with 9 arguments and
+        // reads its runs as afpuv (rvxpk, rvxpl), with a snapshot of the line state before and a test after. Names:
+        // m_iLinePreviousUpdateLastSampleIndex/m_dLinePreviousUpdateLastPointX/m_fLinePreviousUpdateCoordX/m_dLineXAxisMaxPreviousRound =
+        // nauci/nauiy/naucq/nauig (the line state the chart reads), m_axisX/m_axisY/m_iActualPointCount/m_lockDataPoints =
+        // axisXRef/axisYRef/m_iPointCount/m_lockPointsChanged, the scroll segment and the coordinate mapping as GetDrawGraphArray (this class's
+        // point pass) has them, the seek hints m_iDrawStartIndex(Secondary) (read only), and the cursor pages m_aCursorResolverDataPage0/1 =
+        // m_Drawarr_coordNearestValue/m_Drawarr2_coordNearestValue (lock m_lock_access_to_coords) with CoordinateEntry Y0..Y3 = fHighMaxY,
+        // fHighMinY, fLowMaxY, fLowMinY and Direction = iReverseCount (ApplyCoordinateEntry reads them where SetLineSeriesSolveOK reads those
+        // column fields).
         internal struct afpuv
         {
             internal RenderingDefinitions.DrawColumnForArea[] rvxpk;
@@ -2177,9 +2176,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
         }
 
-        // InvalidatePointDrawData: declared in no part (015's and 017's first commits call an undeclared method at the same step of DeletePointsBeforeX;
-        // 016 none). Written from its one caller and its name: after the point array shrank, the point-shape draw data built on the old
-        // point indices is released, so the next pass builds it again.
+        // InvalidatePointDrawData: after the point array shrank (DeletePointsBeforeX), the point-shape draw data built on the old point indices is
+        // released, so the next pass builds it again.
         internal void InvalidatePointDrawData()
         {
             ExtensionsClass.DisposeAllAndClear(m_highPointSegments);
@@ -2499,8 +2497,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return m_lineStyleLow.natja;
         }
 
-        // 016 SeriesBaseXY.IsClipAreaOverlapping under the caller's name (no 008/011 piece holds it): true when the
-        // position's X or Y value lies in one of the series' clip areas.
+        // IsClipAreaOverlapping under the caller's name: true when the position's X or Y value lies in one of the
+        // series' clip areas.
         private bool IsCursorSuppressedAt(PointFloat point, out ClipArea clipArea)
         {
             double valueX;

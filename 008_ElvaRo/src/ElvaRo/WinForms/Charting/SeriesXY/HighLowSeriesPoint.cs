@@ -1,6 +1,6 @@
-// HighLowSeriesPoint: members joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/HighLowSeriesPoint.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
-// In this WinForms flavour it is a struct with plain fields, as 008 SeriesPoint: 008 ZoomBar and 014's trading chart fill new arrays in place (data[j].X = ...).
-using Color = System.Drawing.Color; // the WinForms flavour's UI colour (IColoredPoint)
+// HighLowSeriesPoint: a struct with plain fields, as SeriesPoint: ZoomBar and the trading chart fill new arrays in place
+// (data[j].X = ...).
+using Color = System.Drawing.Color; // the WinForms UI colour (IColoredPoint)
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         private int m_iColor;
 
-        // The form 014's trading chart constructs (no flavour declares it; written from those callers, as 015's copy).
+        // The form the trading chart constructs.
         public HighLowSeriesPoint(double x, double yHigh, double yLow)
         {
             X = x;

@@ -1,4 +1,4 @@
-// IDataReader: joined from 018_ElvaRoWPFChartingMVVM/src/SeriesXY/RenderingDefinitions.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none. Members renamed to the names that 008 calls.
+// IDataReader, with the member names the chart calls.
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views;

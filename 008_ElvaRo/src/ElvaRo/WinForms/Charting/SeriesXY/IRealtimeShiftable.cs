@@ -1,5 +1,5 @@
-// IRealtimeShiftable: declared nowhere; written from its callers. The XY series whose data scroll with
-// the real-time X axis implement it; ViewXY leaves them out when it is told to (ViewXY.11.cs).
+// IRealtimeShiftable: the XY series whose data scroll with the real-time X axis implement it; ViewXY leaves them out when it
+// is told to (ViewXY.11.cs).
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
 	/// <summary>

@@ -1,6 +1,5 @@
-// ITrackable: declared nowhere; written from its callers. The XY series that a LineSeriesCursor can
-// track (line, sample, high-low series) implement it; the cursor's TrackLineSeries and SolveYValue
-// delegates receive a series through it, and a series that is not ITrackable is passed as null.
+// ITrackable: the XY series that a LineSeriesCursor can track (line, sample, high-low series) implement it; the cursor's
+// TrackLineSeries and SolveYValue delegates receive a series through it, and a series that is not ITrackable is passed as null.
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
 	/// <summary>

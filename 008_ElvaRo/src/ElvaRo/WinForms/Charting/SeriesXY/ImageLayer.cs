@@ -1,11 +1,9 @@
-// ImageLayer (series): joined at method level from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/ImageLayer.cs, only the members
-// that 008's first-commit lines call (ViewXY.2/.11/.16 list, dispose and re-parent it as a SeriesBaseXY; AxisY calls GetMinMaxValues;
-// LanneRen.19 reads m_renderingOrder and calls rssno/rssnp = 016 RebuildDrawData/Render, same order and argument). 016's image list
-// ImageLayerImages is 008's first-commit ImageLayerDataManager (m_imageData/AveragePixelSize/Left..Bottom = m_images/m_unitsPerPixel/
-// m_minX..m_maxY; State LoadingImages/ConvertingImagesToTextures/TexturesConverted = ImagesAdded/Converting/Ready); 016's LayerImageData
-// m_bitmapData/m_texture = 008's m_texture/m_textureIndex; chart client size/active effect count = lmtct/lmtcs/lmtcq, margins on the view.
-// 016's image adding/conversion (StartAddingImages, AddImageData, EndAddingImages), title, legend icon and WPF properties are not joined:
-// no 008 line calls them.
+// ImageLayer (series): the members the chart calls (ViewXY.2/.11/.16 list, dispose and re-parent it as a SeriesBaseXY; AxisY calls
+// GetMinMaxValues; LanneRen.19 reads m_renderingOrder and calls rssno/rssnp = RebuildDrawData/Render). The image list ImageLayerImages is
+// ImageLayerDataManager (m_imageData/AveragePixelSize/Left..Bottom = m_images/m_unitsPerPixel/m_minX..m_maxY; State
+// LoadingImages/ConvertingImagesToTextures/TexturesConverted = ImagesAdded/Converting/Ready); LayerImageData m_bitmapData/m_texture =
+// m_texture/m_textureIndex; chart client size/active effect count = lmtct/lmtcs/lmtcq, margins on the view. Image adding/conversion
+// (StartAddingImages, AddImageData, EndAddingImages), title, legend icon and WPF properties are left out: nothing calls them.
 using System;
 using System.Collections.Generic;
 using ElvaRo.WinForms.Charting.Axes;
@@ -98,7 +96,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return iRenderingLayer;
         }
 
-        // 016 RebuildDrawData: creates the textures of the chosen layer's images.
+        // RebuildDrawData: creates the textures of the chosen layer's images.
         internal void rssno(LRE.IRenderingEngine engine)
         {
             int iRenderingLayer = GetRenderingLayer();
@@ -146,7 +144,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
         }
 
-        // 016 Render: draws the chosen layer's textures that fall inside the plot area.
+        // Render: draws the chosen layer's textures that fall inside the plot area.
         internal void rssnp(LRE.IRenderingEngine engine)
         {
             if (m_listLayerInfo == null || m_listLayerInfo.Count < 1)

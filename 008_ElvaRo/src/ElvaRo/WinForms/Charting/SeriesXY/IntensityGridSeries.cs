@@ -1,9 +1,8 @@
-// IntensityGridSeries: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/IntensityGridSeries.cs (first commit; 008 and 011 hold none; an earlier join of
-// 018's copy ran on 018 base-class names no part declares). On 008's names: m_Chart = m_Chart, ChildPropertyChanged = ExecPropertyChanged, AxisX m_activeAxisRange =
-// navbu (an Lcal: Minimum/Maximum/LogMinimum/LogMaximum/DrawRectangle = oqoio/oqoip/oqoiq/oqoir/oqoit), m_activePageSettings.XFactor = m_activeFormatInfo.wpasf,
-// ValueToCoordNonDPId = 011 AxisX.ValueToCoordConversion (same 8 arguments), m_iVisibleRangeIndex0 = navbn, CoordToValueNonDPI = AxisX.CoordToValuePx /
-// AxisY.CoordToValue, GetSweepPageIndexFromCoordinate = GetAreaIndexOfCoordF, IsClipAreaOverlapping / GetAxisRange = IsPointInClipArea /
-// TryGetScaleBreakPartInfo, m_aHasPointsChangedSinceLastDrawdataUpdate = naucn, GetEngine() = m_Chart.m_rd.
+// IntensityGridSeries. Names: ChildPropertyChanged = ExecPropertyChanged, AxisX m_activeAxisRange = navbu (an Lcal:
+// Minimum/Maximum/LogMinimum/LogMaximum/DrawRectangle = oqoio/oqoip/oqoiq/oqoir/oqoit), m_activePageSettings.XFactor = m_activeFormatInfo.wpasf, ValueToCoordNonDPId
+// = AxisX.ValueToCoordConversion (same 8 arguments), m_iVisibleRangeIndex0 = navbn, CoordToValueNonDPI = AxisX.CoordToValuePx / AxisY.CoordToValue,
+// GetSweepPageIndexFromCoordinate = GetAreaIndexOfCoordF, IsClipAreaOverlapping / GetAxisRange = IsPointInClipArea / TryGetScaleBreakPartInfo,
+// m_aHasPointsChangedSinceLastDrawdataUpdate = naucn, GetEngine() = m_Chart.m_rd.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -767,7 +766,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY {
 
 				if( sweepPageIndex == 1 ) {
 					var view = m_Parent;
-					float diff = m_Chart.lmtct - m_Chart.lmtkp - m_Chart.lmtkr; // 016 GraphWidth = client width less the margins
+					float diff = m_Chart.lmtct - m_Chart.lmtkp - m_Chart.lmtkr; // GraphWidth = client width less the margins
 					if( xReversed ) {
 						left += diff;
 						right += diff;

@@ -1,5 +1,4 @@
-// IntensityGridValuesDataOrder: joined from 018_ElvaRoWPFChartingMVVM/src/IntensityGridValuesDataOrder.cs (first commit; 008 and 011 hold none): the data order
-// of IntensityGridSeries' fast value arrays (IntensitySeriesBase.m_fastDataOrder).
+// IntensityGridValuesDataOrder: the data order of IntensityGridSeries' fast value arrays (IntensitySeriesBase.m_fastDataOrder).
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting

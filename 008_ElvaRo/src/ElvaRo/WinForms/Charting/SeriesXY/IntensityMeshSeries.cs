@@ -1,4 +1,3 @@
-// IntensityMeshSeries: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/IntensityMeshSeries.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF;
@@ -158,7 +157,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         PointDouble2D IDataCursor<PointDouble2D>.ycqvk(
             ElvaRo.WinForms.Charting.PointFloat pos, DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat screenCoordinates, out float closestDistance)
         {
-            // The cursor interface takes the flavour's point; the search works in the engine's (as 016's copy).
+            // The cursor interface takes the public point; the search works in the engine's.
             PointDouble2D value = GetNearestDataPointRD(pos.PointToPointRD(), cursor, out RenderingDefinitions.PointFloat coord, out closestDistance);
             screenCoordinates = coord.PointRDToPoint();
             return value;
@@ -166,7 +165,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         /// <summary>
         /// Barycentric weights of point p in the triangle (x1,y1), (x2,y2), (x3,y3): p = w0*P1 + w1*P2 + w2*P3,
-        /// all three non-negative when p lies inside or on the triangle (joined from 016's copy, there from 015's IntensityMeshSeries).
+        /// all three non-negative when p lies inside or on the triangle.
         /// </summary>
         private static void CalculateBarycentricWeights(RenderingDefinitions.PointFloat p,
             double x1, double y1, double x2, double y2, double x3, double y3,

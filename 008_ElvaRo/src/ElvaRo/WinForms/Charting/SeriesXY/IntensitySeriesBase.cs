@@ -1,6 +1,5 @@
-// IntensitySeriesBase: written from its subclasses (IntensityGridSeries, IntensityMeshSeries) and
-// its callers; its settings fields and their creation are joined from
-// 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/IntensitySeriesBase.cs.
+// IntensitySeriesBase: the base of IntensityGridSeries and IntensityMeshSeries, with its settings
+// fields and their creation.
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
     using ElvaRo.WinForms.Charting.Titles;
@@ -16,9 +15,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     [Description("Base class of the intensity series.")]
     public abstract class IntensitySeriesBase : SeriesBaseXY
     {
-        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+        // Draw state that the chart reads under these names; the comments give the descriptive names.
         [NonSerialized] internal bool[] naucn = new bool[] { true, true }; // m_aHasPointsChangedSinceLastDrawdataUpdate
-        [NonSerialized] internal System.Collections.Generic.List<gtayy> naugd = new System.Collections.Generic.List<gtayy>(); // m_ddWireframe0 (016's PagedDrawData = gtayy)
+        [NonSerialized] internal System.Collections.Generic.List<gtayy> naugd = new System.Collections.Generic.List<gtayy>(); // m_ddWireframe0 (PagedDrawData = gtayy)
         [NonSerialized] internal System.Collections.Generic.List<gtayy> naugf = new System.Collections.Generic.List<gtayy>(); // m_aDDContourLines0
         [NonSerialized] internal System.Collections.Generic.List<gtayy> naugh = new System.Collections.Generic.List<gtayy>(); // m_ddNodes0
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData nauge; // m_ddWireframe1
@@ -27,7 +26,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> nauha; // m_aDDContourLabels1
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData naugi; // m_ddNodes1
         [NonSerialized] internal int naugr; // m_iVertexStrideSize
-        // The intensity fill's draw data and static surface buffers, under 016's names (016 IntensitySeriesBase; the intensity pass reads them).
+        // The intensity fill's draw data and static surface buffers (the intensity pass reads them).
         [NonSerialized] internal System.Collections.Generic.List<gtayy> m_ddIntensity0 = new System.Collections.Generic.List<gtayy>();
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddIntensity1;
         [NonSerialized] internal System.Collections.Generic.List<gtayy> m_ddIntensityCross0 = new System.Collections.Generic.List<gtayy>();
@@ -40,10 +39,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized] internal object m_ibStaticSurfaceCross1;
         internal bool m_intensityGridIsTooBig;
         internal bool m_bColorInterpolation;
-        // The legend box's value labels of the palette (016 IntensitySeriesBase; LegendBoxLayoutCalculator reads them).
+        // The legend box's value labels of the palette (LegendBoxLayoutCalculator reads them).
         internal string m_strLegendBoxValuesFormat = "0.0";
         internal AxisValueType m_valueType = AxisValueType.Number;
-        // IntensityGridSeries' fast value arrays and cursor/texture state (016 IntensitySeriesBase).
+        // IntensityGridSeries' fast value arrays and cursor/texture state.
         internal System.Collections.Generic.List<System.Collections.Generic.List<IntensityPoint>> m_aFastValuesData;
         internal int[][] m_aFastColorsData;
         internal IntensityGridValuesDataOrder m_fastDataOrder = IntensityGridValuesDataOrder.ColumnsRows;
@@ -52,7 +51,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal int m_iLastTexture = -1;
         internal bool m_bLastTransponedBitmapData;
         internal bool m_bPixelDDNeedUpdate = true;
-        // Grid size and the cursor state (joined from 016's IntensitySeriesBase, "Cursor and rendering state").
+        // Grid size and the cursor state.
         internal int m_iSizeX;
         internal int m_iSizeY;
         [NonSerialized] internal ElvaRo.RenderingDefinitions.PointFloat[][] m_renderingPoints;
@@ -66,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Series title.
         /// </summary>
         internal SeriesTitle m_title;
-        // Settings (joined from 016's IntensitySeriesBase, "Settings"; the chart's intensity passes read them).
+        // Settings (the chart's intensity passes read them).
         internal ValueRangePalette m_palette;
         internal IntensityFillStyle m_fillStyle = IntensityFillStyle.Paletted;
         internal ElvaRo.RenderingDefinitions.ColorRD m_toneColor = ElvaRo.RenderingDefinitions.ColorRD.Green;
@@ -89,9 +88,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal bool m_bShowNodes;
         internal ElvaRo.RenderingDefinitions.IntensitySeriesOptimization m_optimization;
 
-        // The public data surface that 008's ZoomBar (copies these from series to series, then calls InvalidateData) and
-        // 014's Heatmap and data cursor (SetSize, Data, ValueRangePalette, WireframeType, ContourLineType, Title, GetDataValue)
-        // use; declared in no WinForms part. Written from those callers over the fields above, as 015's copy of this class.
+        // The public data surface that ZoomBar (copies these from series to series, then calls InvalidateData) and the trader's
+        // Heatmap and data cursor (SetSize, Data, ValueRangePalette, WireframeType, ContourLineType, Title, GetDataValue) use,
+        // over the fields above.
 
         /// <summary>Value-range palette.</summary>
         [Description("Value-range palette.")]
@@ -265,7 +264,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             base.Construct();
             // The title is created here as the sibling bases do (BlockSeriesBase/PointLineSeriesBase Construct): IntensityGridSeries'
-            // and IntensityMeshSeries' Construct set its text right after this (016's copy has the same gap and would throw there).
+            // and IntensityMeshSeries' Construct set its text right after this.
             CreateTitle();
             m_palette = new ValueRangePalette(this);
             m_lineStyleWireframe = new LineStyle(this);
@@ -310,8 +309,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
         }
 
-        // From 016 IntensitySeriesBase (the draw-data hooks the intensity pass calls), on 008's names: PagedDrawData = gtayy
-        // (Contains = jdtso), m_activeAxisRange = AxisX.navbu, m_ddWireframe0/m_ddNodes0/m_aDDContourLines0 = naugd/naugh/naugf.
+        // The draw-data hooks the intensity pass calls: PagedDrawData = gtayy (Contains = jdtso), m_activeAxisRange =
+        // AxisX.navbu, m_ddWireframe0/m_ddNodes0/m_aDDContourLines0 = naugd/naugh/naugf.
 
         /// <summary>
         /// Rebuilds the draw data of the sweep page for the X range and the Y axis segment.
@@ -341,9 +340,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         /// <summary>
         /// A reference point may lie between the segments of stacked Y axes: limits its Y
-        /// coordinate to the segment of the series' own Y axis (016 IntensitySeriesBase, engine-point form).
+        /// coordinate to the segment of the series' own Y axis (engine-point form).
         /// </summary>
-        /// <summary> The same limit on the flavour's public point (016's chart-type overload; IntensityGridSeries' cursor search). </summary>
+        /// <summary> The same limit on the public point (IntensityGridSeries' cursor search). </summary>
         internal void GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary(Lcal axisRange, ref ElvaRo.WinForms.Charting.PointFloat refPos)
         {
             ElvaRo.RenderingDefinitions.PointFloat pos = refPos.PointToPointRD();

@@ -1,4 +1,3 @@
-// LineCollection: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/LineCollection.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.DataCursor;
@@ -937,9 +936,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             ev.LocationToValueCoord(yAxisIndex, aPoints, topDIP, heightDIP,
               minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
-            // The line as 016 LineCollection.RebuildDrawData builds it: one draw data for all segments; a highlighted
-            // collection is drawn 2 wider, mixed 50% toward the simple highlight gradient or (Blink) the chart's blink
-            // colour, as PolygonSeries does.
+            // One draw data for all segments; a highlighted collection is drawn 2 wider, mixed 50% toward the simple
+            // highlight gradient or (Blink) the chart's blink colour, as PolygonSeries does.
             ColorRD color = m_lineStyle.natja;
             float width = (float)m_lineStyle.m_dWidth;
             if (IsHighlighted())

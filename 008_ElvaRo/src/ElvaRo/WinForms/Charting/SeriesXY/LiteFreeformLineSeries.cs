@@ -1,11 +1,10 @@
-// LiteFreeformLineSeries: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/LiteFreeformLineSeries.cs (first commit; 008 and 011 hold none; an earlier join of
-// 018's copy ran on names no part declares). On 008's block series base: 016 BlockSeriesBase fields = 008 BlockSeriesBase's in declaration order (m_iActualPointCount
-// natwq, m_iStartBlockIndexForAllData nauar, m_iBlockCapacity nauaq, m_iBlocksInUseCount nauat, m_aSampleIndex naucj, m_stat nauck, m_dXFactor nauce, …; m_aaSamples = 011
-// BlockSeriesBase<T>.lockedBlocks), its virtuals = 008's (GetPointAtIndex uwnvk, GetPointCountInBlock uwnvl, GetYValue uwnvm, CalculateXFactorNonPacked/
-// XOffsetNonPacked uwnvn/uwnvo, GetSeriesDataPointFromBlock uwnvp, UpdateGDIDrawDataAtEngine uwnvq, GetIndexBelowOrAtX uwnvu, UpdatePointsPerPixel uwnvv,
-// GetSeriesXFromIndex uwnvw, GetBlockLength uwnvy, CalculateIndexesXFactorAndOffset inhxw (008 puts the bool before the outs), SolveYCoordAtXCoordInt inhwv;
-// same shapes); SetSeriesData/AddBlockData/DeleteDataBeforeX = SetLockedBlocks/AddBlock/RemoveFromHead; chart m_iClientSizeW/m_iMarginLeft/Right = lmtct/lmtkp/lmtkr;
-// ViewXY.ValueToCoordNonDPI = LocationToValueCoord; UpdateClosestDistance = SeriesBaseXY.GetPointDistSq; IsDisposed = m_bDisposeCompleted.
+// LiteFreeformLineSeries, on the block series base: BlockSeriesBase's fields in declaration order (m_iActualPointCount natwq, m_iStartBlockIndexForAllData nauar,
+// m_iBlockCapacity nauaq, m_iBlocksInUseCount nauat, m_aSampleIndex naucj, m_stat nauck, m_dXFactor nauce, ...; m_aaSamples = BlockSeriesBase<T>.lockedBlocks), its
+// virtuals (GetPointAtIndex uwnvk, GetPointCountInBlock uwnvl, GetYValue uwnvm, CalculateXFactorNonPacked/XOffsetNonPacked uwnvn/uwnvo, GetSeriesDataPointFromBlock uwnvp,
+// UpdateGDIDrawDataAtEngine uwnvq, GetIndexBelowOrAtX uwnvu, UpdatePointsPerPixel uwnvv, GetSeriesXFromIndex uwnvw, GetBlockLength uwnvy, CalculateIndexesXFactorAndOffset
+// inhxw (the bool before the outs), SolveYCoordAtXCoordInt inhwv); SetSeriesData/AddBlockData/DeleteDataBeforeX = SetLockedBlocks/AddBlock/RemoveFromHead; chart
+// m_iClientSizeW/m_iMarginLeft/Right = lmtct/lmtkp/lmtkr; ViewXY.ValueToCoordNonDPI = LocationToValueCoord; UpdateClosestDistance = SeriesBaseXY.GetPointDistSq;
+// IsDisposed = m_bDisposeCompleted.
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 using System;
 using System.Linq;
@@ -1036,7 +1035,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <param name="closestDistance">Set to the maximum float value.</param>
         /// <returns>The data point if found, otherwise structure containing NaNs.</returns>
         /// 
-        // IDataCursor takes the flavour's PointFloat; the search below works in the engine's (IntensityMeshSeries' form).
+        // IDataCursor takes the public PointFloat; the search below works in the engine's (IntensityMeshSeries' form).
         PointDouble2D IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat pos, DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat screenCoordinates, out float closestDistance)
         {
             PointDouble2D value = GetNearestDataPointRD(pos.PointToPointRD(), cursor, out RC.PointFloat coord, out closestDistance);
@@ -1194,7 +1193,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         double currentY = c.m_Y;
                         bool rayCrossedRange;
 
-                        // SeriesBaseXY.GetPointDistSq (016 UpdateClosestDistance, same 12 arguments) keeps the data point as the engine's PointDouble2D.
+                        // SeriesBaseXY.GetPointDistSq (UpdateClosestDistance, 12 arguments) keeps the data point as the engine's PointDouble2D.
                         RenderingDefinitions.PointDouble2D closestRD = new RenderingDefinitions.PointDouble2D(closestPointInDataSpace.m_X, closestPointInDataSpace.m_Y);
                         GetPointDistSq(refPos, ref px, ref ss, ref closestRD, prevX, prevY, currentX, currentY, axisRange, limitYToSegment, out rayCrossedRange, false);
                         closestPointInDataSpace = new PointDouble2D(closestRD.X, closestRD.Y);

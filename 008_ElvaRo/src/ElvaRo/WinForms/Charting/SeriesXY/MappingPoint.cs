@@ -1,7 +1,6 @@
-// MappingPoint: one screen column of a progressive line series kept for cursor tracking, declared
-// in no part. Written from its readers in ProgressiveSingleLineSeriesBase.cs (SolveFromCoordBlock):
-// X, the Y of the line and the top Y of the column, the data index of its first point and its
-// point count.
+// MappingPoint: one screen column of a progressive line series kept for cursor tracking, read in
+// ProgressiveSingleLineSeriesBase.cs (SolveFromCoordBlock): X, the Y of the line and the top Y of the column, the data index
+// of its first point and its point count.
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
 	internal struct MappingPoint

@@ -1,9 +1,7 @@
-// NotifyPropertyFlags: the change flags that a series sends up with ExecPropertyChanged, declared in
-// no part (016's SeriesBaseXY names them and declares none either). Written from SeriesBaseXY's
-// callers and from the view's handler of the same flags (016 ViewXY.10.cs ChildPropertyChanged,
-// which tests the bits by value): 4 breaks a running zoom, 8 asks for an automatic Y fit of the
-// new values, 16 frees the icons of every legend box, 32 frees the series' draw data, 64 frees the
-// series' own legend box icon.
+// NotifyPropertyFlags: the change flags that a series sends up with ExecPropertyChanged, as the
+// view's handler of the same flags (ChildPropertyChanged) tests the bits by value: 4 breaks a
+// running zoom, 8 asks for an automatic Y fit of the new values, 16 frees the icons of every legend
+// box, 32 frees the series' draw data, 64 frees the series' own legend box icon.
 using System;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY

@@ -1,6 +1,3 @@
-// OldDataDroppedStockSeriesEventArgs: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/OldDataDroppedStockSeriesEventArgs.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
-
-
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
 /// <summary>

@@ -1,6 +1,5 @@
-// PixelColumn and ColumnGroup<T>: the line series' data reduced to screen pixel columns, declared in
-// no part. Written from their readers in PointLineSeriesBase.cs (ConvertColumnsToRenderData,
-// AddColumnPoints, the nearest-point search): each column keeps the first, last, top and bottom Y
+// PixelColumn and ColumnGroup<T>: the line series' data reduced to screen pixel columns, read in PointLineSeriesBase.cs
+// (ConvertColumnsToRenderData, AddColumnPoints, the nearest-point search): each column keeps the first, last, top and bottom Y
 // of the points that fall on its X, their count and the index of the first; a group is a run of
 // columns between its left and right X.
 namespace ElvaRo.WinForms.Charting.SeriesXY

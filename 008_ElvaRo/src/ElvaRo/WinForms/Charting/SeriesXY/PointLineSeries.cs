@@ -1,4 +1,3 @@
-// PointLineSeries: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/PointLineSeries.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting;
 using ElvaRo;
@@ -15,12 +14,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 {
 	public class PointLineSeries : ProgressiveSingleLineSeriesBase, ITrackable, ILevelTriggable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader
 	{
-        // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudm = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX0 (016 initialises it; LightningChart.15 reads .Count)
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudn = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX1 (016 initialises it; LightningChart.15 reads .Count)
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudo = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY0 (016 initialises it; LightningChart.15 reads .Count)
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudp = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY1 (016 PointLineSeries; LanneRen.31 reads it beside naudo, as on FreeformPointLineSeries)
-        [NonSerialized] internal int nauhr; // m_iEBLastRangeSeekStartPointIndex0 (016 LightningChart.33 AddErrorBarsDrawDataGDI; LanneRen.39 saves/zeroes/restores it)
+        // Draw state that the chart reads under these names; the comments give the descriptive names.
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudm = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX0 (LightningChart.15 reads .Count)
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudn = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX1 (LightningChart.15 reads .Count)
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudo = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY0 (LightningChart.15 reads .Count)
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudp = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY1 (LanneRen.31 reads it beside naudo, as on FreeformPointLineSeries)
+        [NonSerialized] internal int nauhr; // m_iEBLastRangeSeekStartPointIndex0 (AddErrorBarsDrawDataGDI; LanneRen.39 saves/zeroes/restores it)
         [NonSerialized] internal double nauhs; // m_dEBPreviousUpdateLastPointX
         [NonSerialized] internal int nauht; // m_iEBPreviousUpdateLastSampleIndex (the same statements)
         [NonSerialized] internal double nauhu; // m_dEBXAxisMaxPreviousRound
@@ -34,14 +33,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal Regression m_regressionFitting = Regression.None;
         internal int m_iRegressionPolyOrder = 3;
         internal int m_iScrollModePointsKeepLevel = 5;
-        // Fields of the same class in 015_ElvaRo's copy (this copy reads them and declares none).
+        // Fields the class reads.
         internal int m_iPointsArrayUsedSizeError;
         internal int m_iPointsArrayUsedSizePoints;
         internal bool m_bDataRegisterSkipNextDrawdataUpdate;
         internal bool m_bHasPointsChangedSinceLastRegress;
-        // 017's copy keeps its line and points progress in the base's fields (m_iLinePreviousUpdateLastSampleIndex,
-        // m_iPointsPreviousUpdateLastSampleIndex, m_dPointsPreviousUpdateLastPointX, m_fPointsPreviousUpdateCoordX), which the
-        // chart's passes reset under this flavour's names nauci, nauii, nauif, nauiz; these names stand for them.
+        // The line and points progress (m_iLinePreviousUpdateLastSampleIndex, m_iPointsPreviousUpdateLastSampleIndex,
+        // m_dPointsPreviousUpdateLastPointX, m_fPointsPreviousUpdateCoordX), which the chart's passes reset under the names
+        // nauci, nauii, nauif, nauiz; these names stand for them.
         internal double m_dLastProcessedX { get { return nauif; } set { nauif = value; } }
         internal float m_fLastProcessedXCoord { get { return nauiz; } set { nauiz = value; } }
         internal int m_iDrawDataStartIndex { get { return nauci; } set { nauci = value; } }
@@ -56,7 +55,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal int m_iVisibleRangeStartIndex;
         internal int m_iVisibleRangeStartIndexSecond;
         internal ElvaRo.RenderingDefinitions.PointFloat m_pendingFirstPoint; // engine point: GetRenderData's points go to the engine
-        /// <summary>Lock under which the points array and its used count are swapped; declared in no copy.</summary>
+        /// <summary>Lock under which the points array and its used count are swapped.</summary>
         [NonSerialized]
         internal object m_lockAxisTransformValues = new object();
         [NonSerialized]
@@ -2167,8 +2166,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         #endregion
 
         #region Regression
-        // OnPointsChanged: called by the joined 017 lines (points set, added, dropped) and declared in no part's first commit; written from
-        // those callers, as 015's PointLineSeries has it: changed points make the regression coefficients be calculated again when next read.
+        // OnPointsChanged: called when points are set, added or dropped: changed points make the regression coefficients be calculated again
+        // when next read.
         internal void OnPointsChanged()
         {
             m_bRegressionDataMustBeCalculated = true;
@@ -2311,9 +2310,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
 
         /// <summary>
-        /// The line's coordinates (the chart's uqrxm). No copy of this series in any part converts its line (only the
-        /// freeform series overrides this); the line runs through the points, so it is GetRenderData's conversion on the
-        /// line's progress (nauci, nauiy, naucq) in place of the points' (nauii, nauif, nauiz), as one segment.
+        /// The line's coordinates (the chart's uqrxm). Only the freeform series overrides this; the line runs
+        /// through the points, so it is GetRenderData's conversion on the line's progress (nauci, nauiy, naucq) in place
+        /// of the points' (nauii, nauif, nauiz), as one segment.
         /// </summary>
         internal override List<ElvaRo.RenderingDefinitions.PointFloat[]> CreateContinuousSeriesRenderData(double beginView, double endView, int totalWidth, int marginLeft,
             int marginRight, int callId, double drawFromX, int pointsBefore, double xOffset, out int[] pointIndices, bool storeIndices,

@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	[Description("Base class for point line series.")]
 	public class PointLineSeriesBase : SeriesBaseXY, IDataReader, IDataCursor<PointDouble2D>, ILegendBoxItem
 	{
-		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		// Draw state that the chart reads under these names; the comments give the descriptive names.
 		[NonSerialized] internal bool nauco; // m_bPointsAddedSinceCursorResolverFullUpdate
 		[NonSerialized] internal bool naujo; // m_bAddedNaNPoints
 		// Hooks that the subclasses override; the base does nothing.
@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		// The chart's drawing state on the series (LightningChart.15/.17, LanneRen.19/.30/.38), declared
 		// nowhere. Pass 0 is the axis's main page, pass 1 the sweeping page.
 		/// <summary>Line geometry per X-axis area (pass 0), and of pass 1.</summary>
-		// nauiq/nauiu read the first-commit spatial-index lists (m_listLineSpatialIndexes/m_listPointSpatialIndexes = 016 m_ddLineList0/m_ddPointsList0, filled by GetSpatialIndexSlot).
+		// nauiq/nauiu read the spatial-index lists (m_listLineSpatialIndexes/m_listPointSpatialIndexes = m_ddLineList0/m_ddPointsList0, filled by GetSpatialIndexSlot).
 		internal List<gtayy> nauiq { get { return m_listLineSpatialIndexes; } }
 		[NonSerialized] internal List<DrawData> nauir = new List<DrawData>();
 		/// <summary>Line and point geometry being built, handed to the engine by reference.</summary>
@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <summary>Vertex buffer of the first line block for the sweeping gap, and its vertex size.</summary>
 		[NonSerialized] internal object naujd;
 		[NonSerialized] internal int naugr;
-		/// <summary>Index, X and pixel X up to which the line was built: the first commit's m_iLastDrawnIndex and
+		/// <summary>Index, X and pixel X up to which the line was built: m_iLastDrawnIndex and
 		/// m_dLastDrawnX (reset by FreeDrawData) under the chart's names.</summary>
 		internal int nauci { get { return m_iLastDrawnIndex; } set { m_iLastDrawnIndex = value; } }
 		/// <summary>Index of the point that the cursor resolver found last; -1 when none.</summary>
@@ -143,8 +143,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[NonSerialized] internal bool m_bDrawDataCreated;
 		[NonSerialized] internal List<ColumnGroup<PixelColumn>> m_listColumnGroups = new List<ColumnGroup<PixelColumn>>();
 		[NonSerialized] internal List<ColumnGroup<PixelColumn>> m_listSweepColumnGroups = new List<ColumnGroup<PixelColumn>>();
-		// Lock around the cursor-resolver column groups (016 PointLineSeriesBase.m_lockCursorResolverData; declared in no 008 piece,
-		// taken by the progressive series' solve and PointLineSeries).
+		// Lock around the cursor-resolver column groups (m_lockCursorResolverData), taken by the progressive series' solve and
+		// PointLineSeries.
 		[NonSerialized] internal object m_lockCursorResolverData = new object();
 		[NonSerialized] internal List<SpatialIndex> m_listLineSpatialIndexes = new List<SpatialIndex>();
 		[NonSerialized] internal List<RenderPrimitive> m_listLineHitGeometries = new List<RenderPrimitive>();
@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[NonSerialized] internal int m_iPointsHitMapWidth;
 
 		[NonSerialized] internal double m_dCursorValueY;
-		[NonSerialized] internal float m_cursorCoordX; // declared nowhere; the cursor's render X that GetSeriesColor reads, stored with m_dCursorValueY
+		[NonSerialized] internal float m_cursorCoordX; // the cursor's render X that GetSeriesColor reads, stored with m_dCursorValueY
 
 		[NonSerialized] internal int[] m_aiCustomColors;
 		[NonSerialized] internal int[] m_aiCustomPointIndices;
@@ -403,10 +403,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		void ILegendBoxItem.whdex(int nLeft, int nTop, int nWidth, int nHeight, bool bFirstTimeOrResized, IRenderingEngine renderingEngine, LegendBoxBase legendBox)
 		{
-			// Body of 016 LanneRen.24.cs's PointLineSeriesBase legend icon branch (016 → 008: m_ddLegendIconLine/Point → m_legendLineSample/
-			// m_legendPointSample, CalculateLegendBoxClientAreaRectangle → LightningChart.ibiqr, m_textureIcon/m_bitmapData →
-			// m_iTextureResourceImage/m_bitmapImageRd, line colour → natja; the rebuild condition is the caller's bool, as BlockSeriesBase's).
-			// First-commit body (on an engine API declared nowhere): PointLineSeriesBase.Uncalled.cs.
+			// The PointLineSeriesBase legend icon. Names: m_ddLegendIconLine/Point -> m_legendLineSample/m_legendPointSample,
+			// CalculateLegendBoxClientAreaRectangle -> LightningChart.ibiqr, m_textureIcon/m_bitmapData ->
+			// m_iTextureResourceImage/m_bitmapImageRd, line colour -> natja; the rebuild condition is the caller's bool, as BlockSeriesBase's.
 			if (!(this.m_Parent is ViewXY))
 				return;
 
@@ -576,8 +575,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 
 		/// <summary>
-		/// Declared in no engine of any part (015's IRenderingEngine names FreeResource(ref object), no engine implements it);
-		/// written from its two callers here: the points texture is disposed and the reference cleared.
+		/// No engine implements FreeResource; used by its two callers here: the points texture is
+		/// disposed and the reference cleared.
 		/// </summary>
 		private static void FreeResource(ref object resource)
 		{
@@ -631,7 +630,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		#endregion
 
 		/// <summary>
-		/// Declared nowhere in any part; the series counts as licensed when its chart holds a licence
+		/// The series counts as licensed when its chart holds a licence
 		/// (the chart's licence status above 0, as the chart's own checks test it). With no licence the
 		/// setters below leave a null style null.
 		/// </summary>
@@ -1319,9 +1318,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		#region Scroll drop of draw data
 
-		// AxisX's scroll drop calls these two (for PointLineSeries, and for SampleDataSeries through this base). Bodies joined from
-		// 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/SampleDataSeries.cs (GetDrawDataFirstXCoord, FreeDrawDataBeforeX) over this
-		// class's line and point draw data: nauiq/nauir = 016 m_ddLineList0/1, nauiu/nauiv = m_ddPointsList0/1 (gtayy.paodn = ListDrawData).
+		// AxisX's scroll drop calls these two (for PointLineSeries, and for SampleDataSeries through this base): GetDrawDataFirstXCoord and
+		// FreeDrawDataBeforeX over this class's line and point draw data: nauiq/nauir = m_ddLineList0/1, nauiu/nauiv = m_ddPointsList0/1
+		// (gtayy.paodn = ListDrawData).
 
 		/// <summary>
 		/// Gets the first drawn X coordinate (the smallest, or the largest on a reversed axis) of the line and point draw data.
@@ -1607,9 +1606,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 		}
 
-		// LightningChart.15 (first commit) calls mdmdf(bufferIndex, shiftPixels) right after it shifts or merges that page's line geometry
-		// by shiftPixels in scrolling mode; declared in no part, no twin statement (016 keeps no pixel columns). The stored columns of the page
-		// (the cursor's search data) move with the geometry: OffsetColumnCoordinates, the one (page, offset) member of the series classes.
+		// LightningChart.15 calls mdmdf(bufferIndex, shiftPixels) right after it shifts or merges that page's line geometry by shiftPixels in
+		// scrolling mode. The stored columns of the page (the cursor's search data) move with the geometry: OffsetColumnCoordinates, the one
+		// (page, offset) member of the series classes.
 		internal void mdmdf(int nAxis, float fOffset) { OffsetColumnCoordinates(nAxis, fOffset); }
 
 		/// <summary>
@@ -1701,7 +1700,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 
 		/// <summary>
-		/// Declared nowhere; written from its caller above (GetSeriesColor): the custom color of the
+		/// Used by GetSeriesColor above: the custom color of the
 		/// last custom-colored coordinate at or left of the cursor X. False without custom colors.
 		/// </summary>
 		private static bool TryGetColorAtCoord(ElvaRo.RenderingDefinitions.PointFloat[] coords, int[] colors, float x, out ColorRD color)

@@ -30,11 +30,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
         }
 
-        // SolveYCoordAtXCoord, SolveFromMappingBlock, SolveFromCoordBlock and SkipToValidPointForSolveResult run 016
-        // ProgressiveSingleLineSeriesBase's SolveYCoordAtXCoord (both overloads), FindNearestPoint and CheckAndUpdateStartAndEndIndexes
-        // on 008's cursor-resolver columns (PointLineSeriesBase.m_listColumnGroups / m_listSweepColumnGroups of PixelColumn = 016
-        // m_aCursorResolverDataPage0/1 of DrawColumn, field for field); the first-commit bodies, a rewrite on mapping blocks
-        // declared nowhere, are kept verbatim in ProgressiveSingleLineSeriesBase.Uncalled.cs.
+        // SolveYCoordAtXCoord, SolveFromMappingBlock, SolveFromCoordBlock and SkipToValidPointForSolveResult do SolveYCoordAtXCoord
+        // (both overloads), FindNearestPoint and CheckAndUpdateStartAndEndIndexes on the cursor-resolver columns
+        // (PointLineSeriesBase.m_listColumnGroups / m_listSweepColumnGroups of PixelColumn = m_aCursorResolverDataPage0/1 of
+        // DrawColumn, field for field).
         /// <summary>
         /// Closestx X-coordinate search method.
         /// </summary>

@@ -1,7 +1,6 @@
 // PropLevels: the change-flag values that HighLowSeriesBase's property setters pass with their change notices
-// (ExecPropertyChanged); declared in no part. Written from those setters: each value is the one 016's copy of the
-// same setter passes (016_ElvaRo/src/WPF/BindableCharting/SeriesXY/HighLowSeriesBase.cs: Antialias, ScrollingStabilizing,
-// Fill, ExceedColor, DeceedColor, SimpleHighlightColor … InvalidateChart(32); CursorTrackEnabled, IndividualPointColoring 0).
+// (ExecPropertyChanged): Antialias, ScrollingStabilizing, Fill, ExceedColor, DeceedColor, SimpleHighlightColor ... 32;
+// CursorTrackEnabled, IndividualPointColoring 0.
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
 	internal static class PropLevels

@@ -1,9 +1,8 @@
-// RenderPrimitive: a polygon or quad list drawn with a solid brush, kept as engine draw data,
-// declared in no part. Joined from 018_ElvaRoWPFChartingMVVM/src/tasms.cs (that flavour's
-// RenderPrimitive, a DrawData with a point list, a kind and a brush), cut to the members that
-// this flavour calls: LightningChart.23.cs (clip polygons, new(PrimitiveKind.Polygon/Quads),
-// SetPoints, SolidBrush, Points), PointLineSeriesBase.cs and PointLineSeries.cs (hit geometries,
-// Free), ViewRoundBase.cs (SafeDispose).
+// RenderPrimitive: a polygon or quad list drawn with a solid brush, kept as engine draw data (a
+// DrawData with a point list, a kind and a brush), with the members these callers use:
+// LightningChart.23.cs (clip polygons, new(PrimitiveKind.Polygon/Quads), SetPoints, SolidBrush,
+// Points), PointLineSeriesBase.cs and PointLineSeries.cs (hit geometries, Free), ViewRoundBase.cs
+// (SafeDispose).
 using System.Collections.Generic;
 using System.Drawing;
 using ElvaRo.RenderingDefinitions;

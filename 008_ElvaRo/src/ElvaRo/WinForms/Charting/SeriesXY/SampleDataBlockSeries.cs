@@ -1,6 +1,5 @@
-// SampleDataBlockSeries: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/SampleDataBlockSeries.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
-// On 008's blocks: 016 BlockSeriesBase SetSeriesData/AddBlockData/DeleteDataBeforeX = 011 BlockSeriesBase<T> SetLockedBlocks/AddBlock/RemoveFromHead; the non-generic
-// base's GetPointAtIndex/GetValueAtIndex/FindBlockIndexes/SeekTriggerPosInt/SolveYCoordAtXCoordInt/UpdateBinPointsAndIncreaseIndex/GetYValue(block, sub) are 008
+// SampleDataBlockSeries, on the blocks: SetSeriesData/AddBlockData/DeleteDataBeforeX = BlockSeriesBase<T> SetLockedBlocks/AddBlock/RemoveFromHead; the non-generic
+// base's GetPointAtIndex/GetValueAtIndex/FindBlockIndexes/SeekTriggerPosInt/SolveYCoordAtXCoordInt/UpdateBinPointsAndIncreaseIndex/GetYValue(block, sub) are
 // BlockSeriesBase's uwnvk/inhwe/inhwf/inhwm/inhwv/inhwg/uwnvm (same order and shapes); m_lockDataPoints = m_lockPointsChanged; m_color = natja.
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.Common;
@@ -233,7 +232,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             base.Construct();
 
-            // (016 pushes the base colour and marker list into its bindable properties; the WinForms base holds them as plain properties.)
+            // (The WinForms base holds the base colour and marker list as plain properties.)
         }
 
         #endregion
@@ -310,7 +309,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override int uwnvy(float[] data) // the block length (016 GetBlockLength); BlockSeriesBase.AddBlock calls it
+        internal override int uwnvy(float[] data) // the block length (GetBlockLength); BlockSeriesBase.AddBlock calls it
         {
             // A null block counts as zero samples, so adding null is harmless for length
             // accounting.

@@ -1,9 +1,6 @@
-// SampleDataSeries: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/SampleDataSeries.cs (the 015_ElvaRo flavour's copy); 008 and 011 hold none.
-// SampleDataSeries: declared nowhere in the repository. Written from its callers (the view's
-// SampleDataSeries list, ZoomBar, AxisX's scroll drop, SeriesEventMarker, LanneRenNET's cursor
-// solver, ProgressiveSingleLineSeriesBase, and the programs 002/005/009/025) on the pattern of
-// PointLineSeries and SampleDataBlockSeries: Y samples at even X steps of 1 / SamplingFrequency,
-// starting at FirstSampleTimeStamp, kept as double or float by SampleFormat.
+// SampleDataSeries, used by the view's SampleDataSeries list, ZoomBar, AxisX's scroll drop, SeriesEventMarker, LanneRenNET's cursor solver,
+// ProgressiveSingleLineSeriesBase and the programs, on the pattern of PointLineSeries and SampleDataBlockSeries: Y samples at even X steps of 1 /
+// SamplingFrequency, starting at FirstSampleTimeStamp, kept as double or float by SampleFormat.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -20,8 +17,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     [Description("Sample data series. Y samples at a fixed sampling frequency.")]
     public class SampleDataSeries : ProgressiveSingleLineSeriesBase, ILevelTriggable, ITrackable, IRealtimeShiftable
     {
-        // The old-data-dropped event that AxisX's scroll drop raises for this series (as for SampleDataBlockSeries); declared in no
-        // WinForms part. Joined in SampleDataBlockSeries' form (016/015 SampleDataSeries hold the same event and raise method).
+        // The old-data-dropped event that AxisX's scroll drop raises for this series (as for SampleDataBlockSeries).
         /// <summary>
         /// The delegate to use for handlers that receive the OldDataDropped event.
         /// </summary>

@@ -1,4 +1,3 @@
-// SampleFormat: joined from 018_ElvaRoWPFChartingMVVM/src/Enums.cs (as 015 joined it); 008 and 011 hold none.
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting

@@ -1,6 +1,5 @@
-// The legend-box members of SeriesBaseXY that ILegendBoxItem names and that only some of its subclasses
-// implement: declared nowhere for the base (the subclasses re-implement them explicitly). Written from
-// the interface and the base's own defaults (no palette, not paletted): an item without
+// The legend-box members of SeriesBaseXY that ILegendBoxItem names and that only some of its subclasses implement (the
+// subclasses re-implement them explicitly). The base's own defaults (no palette, not paletted): an item without
 // units, wireframe or icon of its own; its title is the series' own (GetTitle).
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
@@ -13,8 +12,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	{
 		BorderedFilledTitle ILegendBoxItem.Title
 		{
-			// The series' own title (GetTitle = the first-commit GetSeriesTitle the subclasses override; 011's ConstantLine
-			// overrides it as GetTitle).
+			// The series' own title (GetTitle = GetSeriesTitle, which the subclasses override; ConstantLine overrides it as
+			// GetTitle).
 			get { return GetTitle(); }
 		}
 

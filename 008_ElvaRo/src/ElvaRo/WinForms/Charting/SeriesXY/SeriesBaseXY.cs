@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         // Hooks that the subclasses override; the base does nothing.
         internal virtual bool IsShownInLegendBox(out string title) { title = null; return false; }
         internal virtual ColorRD GetMainColor() { return default; }
-        internal virtual SeriesTitle GetTitle() { return GetSeriesTitle(); } // one method under two first-commit names: 011 ConstantLine overrides and AutoLabelLocator calls GetTitle, 008's PointLineSeriesBase overrode it where the base declares GetSeriesTitle
+        internal virtual SeriesTitle GetTitle() { return GetSeriesTitle(); } // one method under two names: ConstantLine overrides and AutoLabelLocator calls GetTitle, PointLineSeriesBase overrides it where the base declares GetSeriesTitle
         internal virtual void FreeLegendDrawData() { }
         internal virtual void FreeRenderResources() { }
         internal virtual void DisposeDataStatistics() { }
@@ -76,11 +76,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal int mouseStartX { get { return m_iMouseXClick; } }
         internal int mouseStartY { get { return m_iMouseYClick; } }
         internal InteractionState interactStateExit { get { return m_eInteractionPrev; } set { m_eInteractionPrev = value; } }
-        // Set by IVisible.SetVisible on a hidden-to-visible change (declared in no part; read by nothing).
+        // Set by IVisible.SetVisible on a hidden-to-visible change (read by nothing).
         [NonSerialized] internal bool becameVisible;
         internal bool m_bSendInteractionEvents { get { return m_bFireUserInteractiveEvent; } }
 
-        /// <summary>018's name (in the series joined from it) for ExecPropertyChanged(this, this, flags, info).</summary>
+        /// <summary>Another name for ExecPropertyChanged(this, this, flags, info), used by some of the series.</summary>
         internal void amxoy(uint flags, string info) { ExecPropertyChanged(this, this, flags, info); }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         /// <summary>
         /// Clip areas that the chart applies while drawing the series; null when none: the merged list that DetermineClipAreas
-        /// builds (tempClipAreas, 016 m_aCombinedClipAreas); the chart's clip-area pass (LanneRen.21) and its resets read it as naukf.
+        /// builds (tempClipAreas, m_aCombinedClipAreas); the chart's clip-area pass (LanneRen.21) and its resets read it as naukf.
         /// </summary>
         internal ClipAreaList naukf { get { return tempClipAreas; } set { tempClipAreas = value; } }
 
@@ -972,10 +972,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
 
         /// <summary>
-        /// Gets the data point coordinate in screen coordinate scale. (From 015's copy of this class;
-        /// PointLineSeriesBase calls it and the sample series override it.)
+        /// Gets the data point coordinate in screen coordinate scale. (PointLineSeriesBase calls it
+        /// and the sample series override it.)
         /// </summary>
-        /// <summary>Lock around changes of the points (from 015's copy of this class; the sample series take it).</summary>
+        /// <summary>Lock around changes of the points (the sample series take it).</summary>
         [NonSerialized]
         internal object m_lockPointsChanged = new object();
 
@@ -984,7 +984,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return new ElvaRo.WinForms.Charting.PointDouble2D(double.NaN, double.NaN);
         }
 
-        /// <summary>Y value of point index; NaN in the base. (From 015's copy of this class.)</summary>
+        /// <summary>Y value of point index; NaN in the base.</summary>
         internal virtual double GetYValue(int index)
         {
             return double.NaN;
@@ -1634,7 +1634,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
 
         /// <summary>
-        /// Stores the indices of the series' axes in the view's axis lists (joined from 015's SeriesBaseXY).
+        /// Stores the indices of the series' axes in the view's axis lists.
         /// </summary>
         internal void AssignHighlightingToProperAxis(Views.ViewXY.ViewXY v)
         {
@@ -1753,9 +1753,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             return b;
         }
-        // UpdateXAxisIndex/UpdateYAxisIndex: joined from 016 SeriesBaseXY.UpdateAxisIndex (one method there, per axis kind here): the index is
-        // the axis' position in the view's axis list, -1 once it was removed. First-commit bodies (on ViewXY.FindXAxis/FindYAxis, declared
-        // nowhere): SeriesBaseXY.Uncalled.cs.
+        // UpdateXAxisIndex/UpdateYAxisIndex: the index is the axis' position in the view's axis list, -1 once it was removed.
         private bool UpdateXAxisIndex(AxisX axisX, ref int index)
         {
             int temp = index;
@@ -1825,8 +1823,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 else if (origin == this)
                 {
-                    // 016 SeriesBaseXY.ChildPropertyChanged:962 (015/017 the same): a change of the series itself always invalidates its data.
-                    // The first-commit test on PointLineSeriesBase.pointShapesDirty / IsPointShapeDirty() (declared in no part) is in SeriesBaseXY.Uncalled.cs.
+                    // A change of the series itself always invalidates its data.
                     changes |= (uint)NotifyPropertyFlags.InvalidateData;
                 }
 
@@ -3023,7 +3020,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         #endregion
 
-        // CheckXAxisRenderingRequirements: first commit, moved back from SeriesBaseXY.Uncalled.cs (FreeformPointLineSeries calls it; = 015 CoordOfPointIsInRange).
+        // CheckXAxisRenderingRequirements (CoordOfPointIsInRange; FreeformPointLineSeries calls it).
         /// <summary>
         /// Checks is the render call ok to be started.
         /// </summary>
@@ -3059,7 +3056,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // On a scale break, rendering stops unless the series draws continuously over breaks.
             if (Disregarding_requirements == false && xAxis.HasScales())
             {
-                xAxis.CoordToValuePx(MathRoutines.RoundToInt(x), out double memory1, false); // 015 CoordToValueWithBreaks' body (011 AxisX has no 1-arg form)
+                xAxis.CoordToValuePx(MathRoutines.RoundToInt(x), out double memory1, false); // CoordToValueWithBreaks' body (AxisX has no 1-arg form)
 
                 // Checks results.
                 if (xAxis.GetScaleBreakByAxisValue(memory1) != null && m_bContinuousOverScaleBreak == false)

@@ -1,4 +1,3 @@
-// Written from its callers (LiteFreeformLineSeries.cs): declared nowhere in any part; only what they use.
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
     internal class SeriesRenderData

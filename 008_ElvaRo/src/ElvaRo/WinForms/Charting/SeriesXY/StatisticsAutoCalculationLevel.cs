@@ -1,6 +1,5 @@
-// StatisticsAutoCalculationLevel: declared in no part (PointLineSeries.AddPoints, joined from 017, compares the chart's
-// m_enumStatAutoCalcLevel with .Off, as 015's and 017's copies do, and nothing sets it in any flavour). Written from those callers,
-// as 015 SeriesXY/StatisticsAutoCalculationLevel.cs: only the member they name; the chart's field keeps its default, Off.
+// StatisticsAutoCalculationLevel: PointLineSeries.AddPoints compares the chart's m_enumStatAutoCalcLevel with .Off, and
+// nothing sets it. Only the member it names; the chart's field keeps its default, Off.
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
 	/// <summary>

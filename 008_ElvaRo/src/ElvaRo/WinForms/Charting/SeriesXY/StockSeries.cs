@@ -1,7 +1,7 @@
-// StockSeries: declared nowhere in the repository. Written from its callers (008's ViewXY, ZoomBar and
-// the stock drawing in LightningChart.18/.19, LanneRen.30/.31; 014's TradingChart, SecondarySymbol,
-// the Fibonacci tools and DataCursor), on the pattern of PolygonSeries, with only the members they use.
-// The drawing state that the engine keeps on the series (naukx.., evlxa..) is in StockSeries.Rendering.cs.
+// StockSeries, used by ViewXY, ZoomBar and the stock drawing in LightningChart.18/.19, LanneRen.30/.31,
+// and by the trader's TradingChart, SecondarySymbol, the Fibonacci tools and DataCursor; on the pattern of
+// PolygonSeries. The drawing state that the engine keeps on the series (naukx.., evlxa..) is in
+// StockSeries.Rendering.cs.
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -402,8 +402,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		/// <summary>
 		/// The item under the mouse position the series last received (within half the wider of ItemWidth and StickWidth of its X,
-		/// and between its low and high): declared in no part's first commit; written from its callers (014 and 021 DataCursor), as
-		/// 016's copy of this class has it, on this class's members.
+		/// and between its low and high), as the trader's data cursors ask for it.
 		/// </summary>
 		/// <param name="item">The item found, or an empty item.</param>
 		/// <returns>True when an item is under the position.</returns>

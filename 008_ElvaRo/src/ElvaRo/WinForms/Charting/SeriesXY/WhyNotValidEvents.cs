@@ -1,8 +1,7 @@
-// WhyNotValidEvents: the change reasons that IntensityGridSeries' setters pass (cast to the change flags) with their
-// change notices; declared in no part (018's IntensityGridSeries uses the same names, also undeclared). Written from those
-// callers: the values are the bits of the same names that ViewXY's change handler tests (Views/ViewXY/ChangeNotifyParam.cs:
-// DRAWDATA 32 rebuilds the series' draw data, VALUES 8 takes new values); Refresh is a plain redraw (0), as 016's copy of
-// the same setters passes InvalidateChart(32) after a range change with data and InvalidateChart(0) otherwise.
+// WhyNotValidEvents: the change reasons that IntensityGridSeries' setters pass (cast to the change flags) with their change
+// notices. The values are the bits of the same names that ViewXY's change handler tests (Views/ViewXY/ChangeNotifyParam.cs:
+// DRAWDATA 32 rebuilds the series' draw data, VALUES 8 takes new values); Refresh is a plain redraw (0): the setters pass
+// 32 after a range change with data and 0 otherwise.
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
 	[System.Flags]

@@ -1,12 +1,10 @@
-// gtayy: the draw data of a series for one X-axis state (scale state or axis area), with the
-// pointer hit test over it, declared in no part; 008's scrambled name, kept because its callers
-// name it so in the global namespace. Written from its callers: PolygonSeries.cs (one per axis
-// state, found again by jdtso, filled by jdtsm, cleared by jdtsl, hit-tested by jdtsp),
-// LightningChart.10.cs (draws paodn[0] of a line collection's group), and the same class under the
-// names VariableBufferGroup (LineCollection.cs: mtsnh, mtwti), SpatialIndex (PointLineSeriesBase.cs:
-// IsFor, HitTest) and SegmentPathGroup (HighLowSeriesBase.cs: one per X-axis area, Paths,
-// IsForSegment, IsPointNear, IsPathNear for triangles with a tolerance), whose callers point here
-// (016's copy of the chart calls it PagedDrawData). Disposing it frees the draw data.
+// gtayy: the draw data of a series for one X-axis state (scale state or axis area), with the pointer
+// hit test over it; a scrambled name, kept because its callers name it so in the global namespace
+// (PagedDrawData). Used by PolygonSeries.cs (one per axis state, found again by jdtso, filled by
+// jdtsm, cleared by jdtsl, hit-tested by jdtsp), LightningChart.10.cs (draws paodn[0] of a line
+// collection's group), LineCollection.cs (mtsnh, mtwti), PointLineSeriesBase.cs (IsFor, HitTest) and
+// HighLowSeriesBase.cs (one per X-axis area, Paths, IsForSegment, IsPointNear, IsPathNear for
+// triangles with a tolerance). Disposing it frees the draw data.
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingEngine;

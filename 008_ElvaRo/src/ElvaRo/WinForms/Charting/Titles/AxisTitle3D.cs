@@ -1,4 +1,3 @@
-// AxisTitle3D: joined from 011_ElvaRoWinFormsCharting/src/Titles/AxisTitle.2.cs (the 011_ElvaRoWinFormsCharting flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Collections;

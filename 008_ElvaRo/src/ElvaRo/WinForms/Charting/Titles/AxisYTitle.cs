@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             AxisY axisY = this.m_Parent as AxisY;
             if (axisY != null)
             {
-                // navdh/faozq (declared nowhere) = the saved original placement and its snapshot, as AxisY.PositionSet keeps it current.
+                // navdh/faozq = the saved original placement and its snapshot, as AxisY.PositionSet keeps it current.
                 axisY.originalPlacement = axisY.GetCurrentPlacementAsState();
             }
         }

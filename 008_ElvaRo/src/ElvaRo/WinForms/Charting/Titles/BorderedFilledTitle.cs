@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Charting.Titles
     {
         internal Border m_border;
         internal Fill m_fill;
-        internal bool m_bInitialized = true; // declared nowhere (read by the series titles' offset setters); value as 016's SeriesTitle.cs:129-145 / RoundSeriesTitle.cs:110 behave (a null offset is replaced by a new one)
+        internal bool m_bInitialized = true; // read by the series titles' offset setters: a null offset is replaced by a new one
         [NonSerialized]
         internal ElvaRo.RenderingDefinitions.PointDouble2D natzo = new ElvaRo.RenderingDefinitions.PointDouble2D(double.NaN, double.NaN);
         [NonSerialized]

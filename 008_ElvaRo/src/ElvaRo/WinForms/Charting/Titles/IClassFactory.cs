@@ -1,4 +1,3 @@
-// Written from its callers (AxisTitle3D.cs, AxisXTitle.cs, MiniScaleTitle.cs): declared nowhere in any part; only what they use.
 namespace ElvaRo.WinForms.Charting.Titles
 {
     internal interface IClassFactory

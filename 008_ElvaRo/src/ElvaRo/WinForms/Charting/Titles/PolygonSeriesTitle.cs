@@ -29,12 +29,12 @@ namespace ElvaRo.WinForms.Charting.Titles
 		internal bool m_bLockAutoPosition;
 		[NonSerialized]
 		internal TitleAutoPlacementState m_autoPlacementState;
-		/// <summary>The auto-placement entry of this title (016 BorderedFilledTitle.m_autoLabelItem; 011 SeriesTitleLocation = 016 AutoLabelItem).</summary>
+		/// <summary>The auto-placement entry of this title (m_autoLabelItem; SeriesTitleLocation = AutoLabelItem).</summary>
 		[NonSerialized]
 		internal ElvaRo.WinForms.Charting.Views.ViewXY.SeriesTitleLocation m_autoLabelItem;
 		internal PolygonTitleAlignmentVertical m_enumVertAlign = PolygonTitleAlignmentVertical.CenterOfGravity;
 		internal PolygonTitleAlignmentHorizontal m_enumHorizAlign = PolygonTitleAlignmentHorizontal.CenterOfGravity;
-		/// <summary>The GDI title font (90 % of m_font) that the GDI polygon pass stores and the GDI title pass draws with (016 m_fontGDIModified).</summary>
+		/// <summary>The GDI title font (90 % of m_font) that the GDI polygon pass stores and the GDI title pass draws with (m_fontGDIModified).</summary>
 		[NonSerialized]
 		internal ElvaRo.RenderingDefinitions.SharedFont m_scaledFont;
 

@@ -1,4 +1,3 @@
-// Written from its callers (PolygonSeriesTitle.cs): declared nowhere in any part; only what they use.
 namespace ElvaRo.WinForms.Charting.Titles
 {
     internal class PolygonTitleGeometry

@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		internal bool m_bLockAutoPosition;
 		[NonSerialized]
 		internal TitleAutoPlacementState m_autoPlacementState;
-		/// <summary>The auto-placement entry of this title (016 BorderedFilledTitle.m_autoLabelItem; 011 SeriesTitleLocation = 016 AutoLabelItem).</summary>
+		/// <summary>The auto-placement entry of this title (m_autoLabelItem; SeriesTitleLocation = AutoLabelItem).</summary>
 		[NonSerialized]
 		internal ElvaRo.WinForms.Charting.Views.ViewXY.SeriesTitleLocation m_autoLabelItem;
 		/// <summary>

@@ -1,4 +1,3 @@
-// WpfFontTypeConverter: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/TypeConverters/WpfFontTypeConverter.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.WinForms.Charting.Titles;
 using System.ComponentModel;
 using System.Globalization;

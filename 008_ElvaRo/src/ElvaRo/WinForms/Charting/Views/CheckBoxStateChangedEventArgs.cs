@@ -1,6 +1,3 @@
-// CheckBoxStateChangedEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/Views/CheckBoxStateChangedEventArgs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-
-
 namespace ElvaRo.WinForms.Charting.Views
 {
     /// <summary>

@@ -1,7 +1,5 @@
-// Joined from 016_ElvaRo/src/WPF/BindableCharting/ChildPropertyChangedFlags.cs (declared in no 008 piece): View3D.3's
-// ExecPropertyChanged tests it as 016 View3D.4 ChildPropertyChanged does; 0x200000 is the flag Camera3D sends on a rotation
-// or zoom (Camera3D.UpdateFlagNotDescendant). Only the member that 008 tests; namespace ElvaRo.WPF.BindableCharting ->
-// ElvaRo.WinForms.Charting.
+// ChildPropertyChangedFlags: View3D.3's ExecPropertyChanged tests it; 0x200000 is the flag Camera3D sends on a rotation or zoom
+// (Camera3D.UpdateFlagNotDescendant). Only the member that is tested.
 using System;
 
 namespace ElvaRo.WinForms.Charting

@@ -1,4 +1,4 @@
-// ILegendBoxObjectContainer: joined from 018_ElvaRoWPFChartingMVVM/src/Views/ILegendBoxObjectContainer.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none. Members renamed to the names that 008 calls.
+// ILegendBoxObjectContainer, with the member names the chart calls.
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.SeriesXY;
 

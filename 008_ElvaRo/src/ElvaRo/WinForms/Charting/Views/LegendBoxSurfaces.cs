@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Charting.Views
         internal Color m_scaleBorderColorUI;
         internal int m_iScaleBorderWidth = 1;
         internal SizeDoubleXY m_sizeGrid;
-        internal bool m_bDesigning = false; // declared nowhere; a designer flag that 016's SetSizeGrid (LegendBoxSurfaces.cs:286) never tests
+        internal bool m_bDesigning = false; // a designer flag that SetSizeGrid never tests
         internal SurfaceLegendBoxTitlePosition m_surfaceScaleTitlePosition = SurfaceLegendBoxTitlePosition.Top;
         internal bool m_bVisible = true;
         #endregion

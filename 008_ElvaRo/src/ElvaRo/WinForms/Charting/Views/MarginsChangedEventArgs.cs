@@ -1,6 +1,3 @@
-// MarginsChangedEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/Views/MarginsChangedEventArgs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-
-
 namespace ElvaRo.WinForms.Charting.Views
 {
     /// <summary>

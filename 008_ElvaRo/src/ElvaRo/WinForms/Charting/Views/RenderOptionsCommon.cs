@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Charting.Views
         internal int m_iUpdateOnResizeTimeInterval = 1000;
         internal int m_iRemoteDesktopVendorId = 0;
         internal RenderOptionsViewXY m_renderOptionsViewXY;
-        internal bool m_bDesigning = false; // declared nowhere; a designer flag that 016's RenderOptionsCommon never tests (no designer runs here)
+        internal bool m_bDesigning = false; // a designer flag that RenderOptionsCommon never tests (no designer runs here)
         internal RendererDeviceType m_deviceType;
         private bool m_bHeadlessMode = false;
         /// <summary>
@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Charting.Views
 				if (uiOldLevel != this.m_uiAntiAliasLevel && ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.m_rd != null)
 				{
 					this.m_Chart.FreeAllDrawData(false);
-					this.m_Chart.Dispose3DSeriesGpuResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged); // ResetChart(Full) = 016 FreeDeviceRecreateDirectXObjects(EngineChanged)
+					this.m_Chart.Dispose3DSeriesGpuResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged); // ResetChart(Full) = FreeDeviceRecreateDirectXObjects(EngineChanged)
 					this.m_Chart.m_rd.SetAntiAliasFactor(ref this.m_uiAntiAliasLevel);
 					this.m_Chart.Invalidate();
 				}
@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             if (bOldVSync != this.m_bVSync)
             {
-                this.m_Chart.ClearMarkerData(); // 016 FreeAllSeriesDrawData() (ClearMarkerData, LanneRen.4:99)
+                this.m_Chart.ClearMarkerData(); // FreeAllSeriesDrawData() (ClearMarkerData, LanneRen.4:99)
                 this.m_Chart.m_rd.SetVSync(this.m_bVSync);
                 this.m_Chart.CheckNonActivatedHandling();
             }

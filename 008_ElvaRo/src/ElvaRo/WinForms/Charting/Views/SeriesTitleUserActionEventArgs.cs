@@ -1,6 +1,3 @@
-// SeriesTitleUserActionEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/Views/SeriesTitleUserActionEventArgs.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-
-
 namespace ElvaRo.WinForms.Charting.Views
 {
     /// <summary>

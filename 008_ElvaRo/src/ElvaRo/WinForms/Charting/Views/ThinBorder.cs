@@ -1,4 +1,3 @@
-// ThinBorder: joined from 018_ElvaRoWPFChartingMVVM/src/Views/ThinBorder.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.WinForms.Charting.TypeConverters;
 using Media = System.Windows.Media;
 using System.ComponentModel;
@@ -17,7 +16,7 @@ namespace ElvaRo.WinForms.Charting.Views
 		internal virtual bool IsRenderedBehindSeries() { return false; }
 
 		internal System.Drawing.Color m_ColorUI;
-		internal int m_iWidth = 1; // declared nowhere (LightningChart.24 DrawMarginBorder reads the width); value as 016 LightningChart.41:682 behaves (the margin border is 1 px wide)
+		internal int m_iWidth = 1; // LightningChart.24 DrawMarginBorder reads the width: the margin border is 1 px wide
 		
 
 

@@ -1,4 +1,3 @@
-// View2D: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View2D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using Drawing = System.Drawing;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using Media = System.Windows.Media;
@@ -18,8 +17,7 @@ namespace ElvaRo.WinForms.Charting.Views
 	{
 		// Hooks that the subclasses override; the base does nothing.
 		internal virtual void FreeAxisRecs(bool creatingDeviceOrDisposing = false) { }
-		// Frees the axes' draw data (016 ViewBase.FreeAxesDrawData; ViewPolar overrides it with 016 ViewPolar's body; called by
-		// View2D.FreeDrawData and ViewRoundBase).
+		// Frees the axes' draw data (ViewPolar overrides it; called by View2D.FreeDrawData and ViewRoundBase).
 		internal virtual void UnscreenAxes() { }
 		internal virtual void InvalidateAllGpuData() { }
 		internal virtual void HandleItemsLayoutChanged() { }
@@ -210,7 +208,7 @@ namespace ElvaRo.WinForms.Charting.Views
 		}
 
 		[Description( "Gets a rectangle defining the area inside margins in DIPs." )]
-		public Drawing.Rectangle GetMarginsRect( bool useDIP = true ) // the WinForms flavour's rectangle (014's callers read int Width/Right/Bottom)
+		public Drawing.Rectangle GetMarginsRect( bool useDIP = true ) // the WinForms rectangle (the trader's callers read int Width/Right/Bottom)
 		{
 			Drawing.Rectangle rect = new Drawing.Rectangle();
 			if ( useDIP )

@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
         internal abstract void InvalidateDrawData(bool bAll = false);
         
-        // The series-title draw items (016 ViewBase.m_listSeriesTitles).
+        // The series-title draw items (m_listSeriesTitles).
         [NonSerialized]
         internal List<BatchTextDrawItem> m_listSeriesTitles =
             new List<BatchTextDrawItem>(50);
@@ -356,10 +356,8 @@ namespace ElvaRo.WinForms.Charting.Views
             base.Dispose(disposing);
         }
 
-        // Joined from 016 ViewBase.DrawMarginEdge (the chart's draw passes call it; 008's own DrawMarginBorder, a rewrite on
-        // engine members declared nowhere, is in ViewBase.Uncalled.cs): a one-pixel frame along the margins, in the border's
-        // colour, drawn with anti-aliasing off. 016 names: m_chart.m_iClientSizeW/H -> lmtct/lmtcs, ThinBorderVisible -> anglw,
-        // m_Color -> anaba.
+        // DrawMarginEdge (the chart's draw passes call it): a one-pixel frame along the margins, in the border's colour, drawn
+        // with anti-aliasing off. Names: m_chart.m_iClientSizeW/H -> lmtct/lmtcs, ThinBorderVisible -> anglw, m_Color -> anaba.
         internal void DrawMarginEdge()
         {
             if (m_tbMarginBorder != null && m_tbMarginBorder.anglw())
@@ -415,9 +413,9 @@ namespace ElvaRo.WinForms.Charting.Views
         {
         }
          
-        // Joined from 016 ViewBase (field, FreeAllLegendBoxIconData, PendingFreeLegendBoxIconData): the legend icon
-        // data is only marked for freeing here; the chart's render pass (LightningChart.Joined) frees it through
-        // PendingFreeLegendBoxIconData and clears the flag.
+        // FreeAllLegendBoxIconData, PendingFreeLegendBoxIconData: the legend icon data is only marked for freeing
+        // here; the chart's render pass (LightningChart.Joined) frees it through PendingFreeLegendBoxIconData and
+        // clears the flag.
         [NonSerialized] internal ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget m_enumFreeDrawDataTypeTarget;
 
         /// <summary>
@@ -2238,11 +2236,10 @@ namespace ElvaRo.WinForms.Charting.Views
             HandleMarginsChanged();
         }
 
-        // wsnvz: declared in no part; written from its callers (LanneRen.13 ibiqp draws, LegendBoxLayoutCalculator.MeasureLegendBox
-        // measures the item groups of the view's legend box number legendBoxIndex; a group of Kind 0 has no category title). Each view
-        // hands its lists in its legend's order (016 LanneRen.11/LegendBoxLayoutCalculator), in the form of View3D's first-commit
-        // GetLegendBoxLayouts: uncategorised, one untitled group of every shown item in LegendBoxOrderIndex order; categorised, one
-        // titled group per list that has a shown item. The base view has no legend items.
+        // wsnvz: the item groups of the view's legend box number legendBoxIndex (LanneRen.13 ibiqp draws them,
+        // LegendBoxLayoutCalculator.MeasureLegendBox measures them; a group of Kind 0 has no category title). Each view hands its
+        // lists in its legend's order: uncategorised, one untitled group of every shown item in LegendBoxOrderIndex order;
+        // categorised, one titled group per list that has a shown item. The base view has no legend items.
         internal virtual List<LegendItemGroup> wsnvz(int legendBoxIndex) { return null; }
 
         internal static List<LegendItemGroup> MakeLegendItemGroups(int legendBoxIndex, gtaxf kind, params Tuple<IEnumerable<ILegendBoxItem>, string>[] lists)

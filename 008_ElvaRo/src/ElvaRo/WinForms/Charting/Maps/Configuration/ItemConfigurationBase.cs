@@ -1,4 +1,4 @@
-// ItemConfigurationBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Configuration/ItemConfigurationBase.cs (the 016 flavour's copy; 008 holds none, 011's ShapeFileReader.cs is a rewrite on types no part declares) for MapConverter's shape-file conversion.
+// ItemConfigurationBase, for MapConverter's shape-file conversion.
 using System.Xml;
 using System.Collections.Generic;
 

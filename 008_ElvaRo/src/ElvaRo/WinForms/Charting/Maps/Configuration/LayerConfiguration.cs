@@ -1,4 +1,4 @@
-// LayerConfiguration: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Configuration/LayerConfiguration.cs (the 016 flavour's copy; 008 holds none, 011's ShapeFileReader.cs is a rewrite on types no part declares) for MapConverter's shape-file conversion.
+// LayerConfiguration, for MapConverter's shape-file conversion.
 using System.Text;
 
 namespace ElvaRo.WinForms.Charting.Maps.Configuration

@@ -1,4 +1,4 @@
-// PolygonConfiguration: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Configuration/PolygonConfiguration.cs (the 016 flavour's copy; 008 holds none, 011's ShapeFileReader.cs is a rewrite on types no part declares) for MapConverter's shape-file conversion.
+// PolygonConfiguration, for MapConverter's shape-file conversion.
 using System.Xml;
 
 namespace ElvaRo.WinForms.Charting.Maps.Configuration

@@ -1,4 +1,4 @@
-// BarItemDrawData: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/BarItemDrawData.cs (the bindable flavour's copy); 008 calls it by a scrambled name and holds none.
+// BarItemDrawData (the chart calls it by a scrambled name).
 using System;
 using System.ComponentModel;
 

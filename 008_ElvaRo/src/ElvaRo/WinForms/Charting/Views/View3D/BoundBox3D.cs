@@ -1,4 +1,3 @@
-// Written from its callers (View3DBase.cs): declared nowhere in any part; only what they use.
 using SharpDX;
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
@@ -13,7 +12,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal Vector3 RightBottomFar;
         internal Vector3 RightTopNear;
         internal Vector3 RightTopFar;
-        // The first-commit 3D axis pass (LightningChart.8 RenderAxis3D) reads the corners under these names, in the order
+        // The 3D axis pass (LightningChart.8 RenderAxis3D) reads the corners under these names, in the order
         // View3DBase.GetViewBoundBox sets them (its axis-location branches confirm each: TopFront X runs fkryy-fkryz, ...).
         internal Vector3 fkryy => LeftTopNear;
         internal Vector3 fkryz => RightTopNear;

@@ -1,4 +1,3 @@
-// Camera3D: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/Camera3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using Microsoft.Win32;
@@ -574,7 +573,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             c.AssignTarget(newVal);
             // The target is assigned first, so listeners see a camera that already follows the new
             // target.
-            c.InvalidateChart(0u, null); // 016 TargetChanged: InvalidateChart(0u)
+            c.InvalidateChart(0u, null);
         }
         /// <summary>
         /// True maps to OrthographicLegacy, false to Perspective. The guards avoid setting a value
@@ -777,7 +776,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (value < m_dMinViewDist)
             {
                 value = m_dMinViewDist;
-                SendChartMessageConditional( // = 016 HandleChartMessage, same argument order
+                SendChartMessageConditional( // = HandleChartMessage, same argument order
                     MessageSeverity.Information, MessageType.CameraPositioningFailed,
                     "Camera distance to target must be at least as much as MinimumViewDistance property. View distance will be set to minimum.",
                     null, false, null, null);
@@ -1452,7 +1451,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         return;
                     }
                 default:
-                    // An unknown mode leaves the up vector as it was (016 only asserts in debug builds).
+                    // An unknown mode leaves the up vector as it was.
                     return;
             }
         }
@@ -1645,7 +1644,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             double rotY = m_dRotationY.DegToRad();
             double rotX = m_dRotationX.DegToRad();
             double rotZ = m_dRotationZ.DegToRad();
-            Vector3 target = ChartExtensions.DoubleXYZToVector3(m_target); // 016 m_target.ToVector3()
+            Vector3 target = ChartExtensions.DoubleXYZToVector3(m_target); // m_target.ToVector3()
             MathRoutines.AnglesToCameraVectors(m_eOrientationMode, new double[] { rotX, rotY, rotZ }, out Vector3 dirVec, out Vector3 vecUp);
             // The camera sits behind the target along the view direction. For example, direction
             // (0,0,1), distance 200 and target (0,0,0) give the position (0,0,-200).

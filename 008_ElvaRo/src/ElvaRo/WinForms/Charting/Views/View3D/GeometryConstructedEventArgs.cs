@@ -1,4 +1,3 @@
-// GeometryConstructedEventArgs: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/View3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using System.Linq.Expressions;
 using System.Windows.Media.Media3D;

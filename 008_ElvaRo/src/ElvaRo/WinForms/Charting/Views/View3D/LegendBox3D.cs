@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		internal Color m_colorCategoryUI;
 
 		internal LegendBoxSurfaces m_legendBoxSurfaceScale;
-		internal bool m_isCreatedByContructor = true; // declared nowhere; value as 016's LegendBox3D.cs:122 behaves (a null surface scale is replaced by a new default)
+		internal bool m_isCreatedByContructor = true; // a null surface scale is replaced by a new default
 
 		// EVENT HANDLERS ***********************************************
 		[NonSerialized()]
@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		private SeriesTitleMouseMoveOverOffEventHandler m_onSeriesTitleMouseMoveOverOff;
 
 		internal Font m_fontCategoryRef;
-		[NonSerialized] internal ElvaRo.RenderingDefinitions.SharedFont m_fontCategory; // 016 LegendBox3D m_fontCategory (the rendering font derived from m_fontCategoryRef)
+		[NonSerialized] internal ElvaRo.RenderingDefinitions.SharedFont m_fontCategory; // the rendering font derived from m_fontCategoryRef
 
 		#endregion
 		#region Constructors and Init

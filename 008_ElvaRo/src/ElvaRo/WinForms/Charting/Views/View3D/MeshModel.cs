@@ -1,5 +1,4 @@
-// MeshModel: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/MeshModel.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
-// Its bitmaps are System.Drawing bitmaps (the WinForms flavour's image type), read through the core's BitmapDataWinForms (016: WPF BitmapFrame / BitmapDataWpf).
+// MeshModel. Its bitmaps are System.Drawing bitmaps, read through the core's BitmapDataWinForms.
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
@@ -1567,7 +1566,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The ray is stored, so the parameterless IsPositionOver overload can test the same
             // ray later.
             this.m_pickRay = pickRay;
-            bool result = ProcessUserInteraction(eventArgs, eventType, mouseOverStatus, true, false, false); // 016 InteractiveDeviceStateChanged
+            bool result = ProcessUserInteraction(eventArgs, eventType, mouseOverStatus, true, false, false);
             // TriangleTraced fires only on pointer moves while the pointer is over the model and
             // the model is idle-over or selected. The hit data comes from the last IsPositionOver
             // call.
@@ -1611,7 +1610,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             m_yAxis.World3DCoordToValue(p.Y),
                             m_zAxis.World3DCoordToValue(p.Z));
 
-                        m_Chart.RaiseChartEvent(TriangleTraced, new object[] { this, e }); // 016 RaiseEvent(TriangleTraced, this, e)
+                        m_Chart.RaiseChartEvent(TriangleTraced, new object[] { this, e }); // RaiseEvent(TriangleTraced, this, e)
                     }
                 }
             }

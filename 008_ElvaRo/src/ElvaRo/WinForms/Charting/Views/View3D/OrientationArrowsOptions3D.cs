@@ -1,10 +1,9 @@
-// OrientationArrowsOptions3D: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/OrientationArrowsOptions3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows.Media;
-using Color = System.Drawing.Color; // the WinForms flavour's UI colour
+using Color = System.Drawing.Color; // the WinForms UI colour
 using System.Windows;
 using System;
 

@@ -1,4 +1,3 @@
-// PointStyle3D: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/PointStyle3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Windows;

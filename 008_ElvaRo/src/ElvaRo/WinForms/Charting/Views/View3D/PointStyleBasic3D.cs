@@ -1,4 +1,3 @@
-// PointStyleBasic3D: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/PointStyleBasic3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
@@ -296,7 +295,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // A reference-equal value skips re-hosting and notification.
             if (target.m_size == newSize) return;
             target.SetPointSize(newSize);
-            target.InvalidateChart(0u, null); // 016 InvalidateChart()
+            target.InvalidateChart(0u, null); // InvalidateChart()
         }
         internal static void OnDetailLevelPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -305,7 +304,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (target.m_iDetailLevel == newDetailLevel) return;
             target.m_iDetailLevel = newDetailLevel;
-            target.InvalidateChart(0u, null); // 016 InvalidateChart()
+            target.InvalidateChart(0u, null); // InvalidateChart()
         }
         internal static void OnRotation3DPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -313,7 +312,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             var newRotation = (PointDoubleXYZ)e.NewValue;
             if (target.m_rotation == newRotation) return;
             target.SetRotation3D(newRotation);
-            target.InvalidateChart(0u, null); // 016 InvalidateChart()
+            target.InvalidateChart(0u, null); // InvalidateChart()
         }
         /// <summary>
         /// The detail level is clamped to at least 2, so 0 or -5 are stored as 2. The registered

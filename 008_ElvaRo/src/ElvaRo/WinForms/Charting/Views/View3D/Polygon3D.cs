@@ -1,4 +1,3 @@
-// Polygon3D: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/View3D/Polygon3D.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Axes;
@@ -580,7 +579,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             int colorArgb = m_material.m_3DMaterial.m_diffuseColor.ToArgb();
-            // 016 Polygon3D.RebuildDrawData: the material values are copied into the draw data.
+            // RebuildDrawData: the material values are copied into the draw data.
             RenderingEngineBase.Material materialParams = new RenderingEngineBase.Material();
             materialParams.m_ambientColor = m_material.m_3DMaterial.m_ambientColor;
             materialParams.m_diffuseColor = m_material.m_3DMaterial.m_diffuseColor;
@@ -588,7 +587,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             materialParams.m_specularColor = m_material.m_3DMaterial.m_specularColor;
             materialParams.m_fSpecularPower = (float)m_material.SpecularPower;
             mtqyh = m_Chart.m_rd.MakePolygon3DDrawData(vertices, colorArgb, materialParams, out mtyzm);
-            m_transparencyRenderpass = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles; // 016 m_bRequireOrderingOfTriangles
+            m_transparencyRenderpass = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles; // m_bRequireOrderingOfTriangles
             mtyin = false;
         }
         private void UpdateLocalPoints(View3DBase view)
@@ -712,7 +711,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             MapConverter mapConverter = new MapConverter(true);
             // Z is passed as the 2D Y coordinate and copied back into m_Z, so triangulation works
             // in the X-Z plane. mtyzn is a reused buffer and is emptied both before and after.
-            mapConverter.Triangulate(points2D, points, out flipped); // 015 Polygon3D TriangulatePolygon at the same step
+            mapConverter.Triangulate(points2D, points, out flipped); // TriangulatePolygon
             int count = points.Count;
             shapePoints = new Polygon3DPoint[count];
             for (int i = 0; i < count; i++)
@@ -839,7 +838,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 return false;
             }
-            if (ChartExtensions.IsValid(m_Chart, false)) // 016 IsValidRef(false)
+            if (ChartExtensions.IsValid(m_Chart, false)) // IsValidRef(false)
             {
                 if (m_Chart.m_rd != null && m_Chart.m_rd.IsPositionOverDrawData(mtqyh, x, y, ray, m_hitTestPositions, m_hitTestNormals, out distance, out hitPoint, false))
                 {
@@ -857,7 +856,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // miss further down returns a NaN point instead.
             if (m_iPointCount < 1 || !m_bVisible || !m_bEnableCursorTracking)
             {
-                return PointDouble3D.NaN; // 016 returns NaN here
+                return PointDouble3D.NaN;
             }
 
             View3D owner = m_Parent as View3D;

@@ -17,7 +17,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal PointDoubleXYZ m_center = null;
         internal PointDoubleXYZ m_rotation = null;        
         internal RectangleFill m_rectangleFill = null;
-        internal bool m_bCreateDefaultOnNull = true; // declared nowhere; value as 016's Rectangle3D.cs:260 behaves (a null sub-node is replaced by a new default)
+        internal bool m_bCreateDefaultOnNull = true; // a null sub-node is replaced by a new default
         internal SizeDoubleXY m_size = null;
         internal Axis3DBinding m_xAxisBinding = Axis3DBinding.Primary;
         internal Axis3DBinding m_yAxisBinding = Axis3DBinding.Primary;
@@ -692,7 +692,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal int m_idMaterialID = -1;
         #endregion NONSERIALIZED
         internal Material3D m_material = null;
-        internal bool m_bCreateDefaultOnNull = true; // declared nowhere; value as 016's RectangleFill.cs:156 behaves (a null material is replaced by a new default)
+        internal bool m_bCreateDefaultOnNull = true; // a null material is replaced by a new default
         internal FillLayout m_enumLayout;
         internal bool m_bUseImage = false;
         internal System.Drawing.Image m_image = null;
@@ -993,7 +993,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // caller gets true only when the mode actually changed.
                 if (m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles)
                 {
-                    SendChartMessageConditional(MessageSeverity.Information, MessageType.PerformanceWarning, "OrderingTriangles TransparencyRenderMode can cause severe performance drop when data amount is large.", null, false, null, null); // 016 TransparencyRenderItem's message
+                    SendChartMessageConditional(MessageSeverity.Information, MessageType.PerformanceWarning, "OrderingTriangles TransparencyRenderMode can cause severe performance drop when data amount is large.", null, false, null, null);
                 }
                 return true;
             }

@@ -1,4 +1,3 @@
-// Written from its callers (View3DBase.cs): declared nowhere in any part; only what they use.
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
     internal class SortedObjectsCache

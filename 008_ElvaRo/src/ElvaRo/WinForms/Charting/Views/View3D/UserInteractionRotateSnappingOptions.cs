@@ -1,4 +1,3 @@
-// UserInteractionRotateSnappingOptions: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/UserInteractionRotateSnappingOptions.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                 // With FrameBoxStyle.AllEdges, the frame box corners cover the full width, height
                 // and depth box at the default origin.
                 SizeFloat3D sizeF = new SizeFloat3D( ( float )m_dimensions.m_dWidth, ( float )m_dimensions.m_dHeight, ( float )m_dimensions.m_dDepth );
-                RectFloat3D frameBox = new RectFloat3D( default(ElvaRo.RenderingDefinitions.PointFloat3D), sizeF ); // 016 RectFloat3D.Corners
+                RectFloat3D frameBox = new RectFloat3D( default(ElvaRo.RenderingDefinitions.PointFloat3D), sizeF );
                 for(int i = 0; i < frameBox.Corners.Length; i++) {
 
                     preMarginCornerPoints.Add( new Vector3( frameBox.Corners[ i ].X, frameBox.Corners[ i ].Y, frameBox.Corners[ i ].Z ) );
@@ -442,13 +442,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
             if ( m_Chart != null ) {
 
-                this.CalcCameraProjectionScaling(); // 016 UpdateAspectRatio(): the aspect ratio affects the margins
+                this.CalcCameraProjectionScaling(); // UpdateAspectRatio(): the aspect ratio affects the margins
             }
         }
 
         /// <summary>
         /// Series draw data is always freed. The annotations are then freed with EngineChanged when
-        /// bitmapOnly is set, else NeedsUpdateData (016 FreeAllSeriesDrawData's engineChanged).
+        /// bitmapOnly is set, else NeedsUpdateData.
         /// </summary>
         internal override void InvalidateDrawData(bool bitmapOnly = false) {
 
@@ -901,7 +901,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
             if ( polygon.mtywy == null || polygon.mtywz == null || polygon.mtyxa == null ) {
 
-                return PointDouble3D.NaN; // 016 ConvertPolygonValueTo3DWorldCoord: NaN
+                return PointDouble3D.NaN;
             }
 
             double num = polygon.mtywy.AxisValueToCoord( point3D.X, m_dimensions.m_dWidth );
@@ -966,9 +966,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
         }
 
 
-        // Body: 016's View3D.ConvertSeriesPointsTo3DWorldCoordsInternal (the same three public callers), made to 008's declared members
-        // (m_XAxis/m_YAxis/m_ZAxis, PullNodesViewInL, LogAxisValueToCoord, DataBreakingOptions m_bEnabled/m_bNaNValue/m_dValue); the
-        // first-commit body (a rewrite on members declared nowhere) is kept verbatim in View3D.2.Uncalled.cs.
+        // ConvertSeriesPointsTo3DWorldCoordsInternal (the same three public callers), on m_XAxis/m_YAxis/m_ZAxis, PullNodesViewInL,
+        // LogAxisValueToCoord, DataBreakingOptions m_bEnabled/m_bNaNValue/m_dValue.
         private CoordXYZ[] FillPoints<T>(SeriesBase3D chartSeries, T[] points) {
 
             int pointsCount = points == null ? 0 : points.Length;

@@ -268,7 +268,7 @@ using ElvaRo.Common.InternalEnums;
       if (series as PointLineSeries3D != null)
       {
         PointLineSeries3D l = series as PointLineSeries3D;
-        b.tibwn = l.IsBreakingEnabled(); // 016 IsDataBreakingEnabled
+        b.tibwn = l.IsBreakingEnabled();
         if (b.tibwn)
         {
           b.tibwo = l.m_dataBreaking.m_bNaNValue;

@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             if (anno2 != anno && anno2.m_bSelected == true)
                             {
                                 anno2.m_bSelected = false;
-                                anno2.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None); // 016 View3D.4 deselect loop: FreeDrawData(None)
+                                anno2.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None); // deselect loop: FreeDrawData(None)
                                 otherAnnotationDeactivated = true;
                             }
                         }
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == tmpTitle)
                 {
                     // A clicked axis title stays recorded as the clicked object only while the
-                    // pointer is still over it (016 View3D.5: !titleAxis.m_bMouseOver).
+                    // pointer is still over it.
                     if (tmpTitle.m_bMouseOverItem == false)
                     {
                         m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
@@ -324,7 +324,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_pickRay = CreatePickRay(new Vector2(x, y));
             UserInteractiveObject idleObject = HitTest(eventArguments, m_pickRay) as UserInteractiveObject;
             // The camera's pointer drag (rotation) is ended on every ordinary button-up that
-            // reaches this point (016 View3D.5: m_camera.EndRotate()).
+            // reaches this point.
             m_camera.EndPointerDrag();
             bool mouseInside3DObject = false;
 
@@ -464,9 +464,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             var action = GetUserInteractionAction(shiftPressed, ctrlPressed, anyOtherPressed);
 
             // Rotation keeps the camera's target, location, view and projection matrices and three
-            // angles as they stood at press time (016 View3D.5 DeviceButtonDown, same statements).
-            // Later moves can then rotate relative to this start rather than accumulating
-            // per-event errors.
+            // angles as they stood at press time. Later moves can then rotate relative to this
+            // start rather than accumulating per-event errors.
             if (action == UserInteractiveDeviceButtonAction3D.Rotate)
             {
                 RotateCamera(mousePointParent, eventArguments.PointerId);

@@ -233,9 +233,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             return hitItem;
         }
 
-        // Joined from 016 View3D.6 UpdateListWithNearestSeries (the first-commit body, a rewrite on members declared nowhere, is in
-        // View3D.5.Uncalled.cs): one hit entry for each visible series under the pointer (nWidth/nHeight carry the pointer x/y, as
-        // 016's iMouseX/iMouseY); 016's temporary mouse-over flag has no 008 reader and is left out.
+        // UpdateListWithNearestSeries: one hit entry for each visible series under the pointer (nWidth/nHeight carry the pointer
+        // x/y).
         internal void HitTestSeries(List<Series3D.SeriesBase3D> seriesBase3Ds, List<_MouseOverDistance> mouseOverDistances, int nWidth, int nHeight, Ray ray, UserInteractiveDeviceEventArgs args)
         {
             object pLockObject = new object();
@@ -294,7 +293,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return false;
             }
 
-            if (m_Parent == null) // 016: chart == null || m_owner == null
+            if (m_Parent == null)
             {
                 return false;
             }
@@ -798,7 +797,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 if (bBlah)
                 {
-                    pInteractiveObject.ProcessUserInteraction(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, isOutside, false); // 016 InteractiveDeviceStateChanged
+                    pInteractiveObject.ProcessUserInteraction(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, isOutside, false);
 
                     // An object that stays active after the wheel claims the button-down, unless
                     // another object already holds it.
@@ -868,7 +867,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             axis.SetRange(dChange, dChange + nStep);
-            axis.CheckAndRestoreAxisRangeOnPan(m_dMinimum_OnWheelScrollStart, m_dMaximum_OnWheelScrollStart); // 016 View3D.7 MouseWheelPanOnAxis, same step
+            axis.CheckAndRestoreAxisRangeOnPan(m_dMinimum_OnWheelScrollStart, m_dMaximum_OnWheelScrollStart); // MouseWheelPanOnAxis
             viewInfo = m_Chart.m_renderingStateLock;
             _lockAcquired = false;
             try

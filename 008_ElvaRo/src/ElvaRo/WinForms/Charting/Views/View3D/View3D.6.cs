@@ -528,7 +528,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             
             if (natxl == ZoomBoxStyle.In)
             {
-                m_Chart.m_rd.Create3DBoxTube(ref natxj, ref natxk, natxl, // 016 View3D.8 zoom box
+                m_Chart.m_rd.Create3DBoxTube(ref natxj, ref natxk, natxl, // zoom box
                     m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight, 
                     m_zoomPanOptions.m_colorZoomBoxRD.ToArgb(), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern,
                     m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale, 
@@ -537,7 +537,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else
             {
-                m_Chart.m_rd.Create3DBoxTube(ref natxj, ref natxk, natxl, // 016 View3D.8 zoom box
+                m_Chart.m_rd.Create3DBoxTube(ref natxj, ref natxk, natxl, // zoom box
                     m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight,
                     m_zoomPanOptions.m_colorZoomBoxRD.ToArgb(), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern,
                     m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
@@ -620,7 +620,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_frameBoxInt = value;
                 // natxx is kept in step with the cached frame box. Assigning a new value requires
                 // natxx to be non-null.
-                natxx.UiSettings = value; // 016 m_frameBoxObject.Settings
+                natxx.UiSettings = value;
             }
         }
 
@@ -631,7 +631,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Depth sorting of natxx is invalidated before the base marks sorting as dirty.
             if (natxx != null)
             {
-                natxx.m_UiSettingsUpdate = true; // 016 m_frameBoxObject.SetDirty()
+                natxx.m_UiSettingsUpdate = true;
             }
             base.SortingDirty();
         }

@@ -261,13 +261,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 this.m_bClipDrawingOnAxesRange = value;
                 // Dependent series are updated before the refresh, so the next redraw uses the new
                 // clipping flag.
-                this.FreeAllPointLinedData(); // UpdateDependantSeries declared nowhere; 015 View3D.6 ClipContents frees the point-line draw data here
+                this.FreeAllPointLinedData(); // frees the point-line draw data here (ClipContents)
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
 
-        // The legend's item groups (ViewBase.wsnvz): the first-commit GetLegendBoxLayouts (View3D.7.Uncalled.cs, on a layout type
-        // declared nowhere) on the declared LegendItemGroup — every shown 3D series in one untitled group, or one titled group per series type.
+        // The legend's item groups (ViewBase.wsnvz) on LegendItemGroup: every shown 3D series in one untitled group, or one titled group per
+        // series type.
         internal override List<LegendItemGroup> wsnvz(int legendBoxIndex)
         {
             if (m_legendBox3D == null)
@@ -577,7 +577,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 this.SetValue_barViewOptions(value);
                 // The series state is reset before the refresh, so the redraw rebuilds the bars
                 // with the new options. The false argument is passed through unchanged.
-                this.InvalidateDrawData(false); // 016 FreeAllSeriesDrawData(false) in the options callbacks
+                this.InvalidateDrawData(false); // FreeAllSeriesDrawData(false) in the options callbacks
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
@@ -595,7 +595,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 this.SetValue_orientationArrowsOptions(value);
                 // As with bar options, the series state is reset ahead of the refresh.
-                this.InvalidateDrawData(false); // 016 FreeAllSeriesDrawData(false) in the options callbacks
+                this.InvalidateDrawData(false); // FreeAllSeriesDrawData(false) in the options callbacks
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
@@ -642,7 +642,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             get
             {
-                return FrameBoxGraphic3D; // 016 m_frameBox (the settings, m_frameBoxInt)
+                return FrameBoxGraphic3D; // m_frameBox (the settings, m_frameBoxInt)
             }
             // This setter only stores the value. It does not set the parent, refresh, or replace
             // null, so a change here shows only after some later redraw.

@@ -1,9 +1,8 @@
-// Written from the caller: the per-call worker object of View3D.3's parallel point converter dgndw<TPoint> (aebqk),
-// declared in no part. Its three sibling workers stand in the first commit's View3D.8 under plain names
-// (ScreenCoordProjector, IndexedPointProjector, SurfaceValueMapper; View3D.3 now names them); this one has no such
-// twin (011 View3D.3 writes the loop as a lambda). Fields are the ones dgndw sets; the loop body is that of 016 View3D.3
-// ConvertSeriesPointsToScreenCoordsInner (data-break marker int.MinValue, rounding away from zero as ScreenCoordProjector
-// does). dgndw keeps no Y axis (only its minimum and scale), so a logarithmic Y value is placed from them as 011's twin does.
+// The per-call worker object of View3D.3's parallel point converter dgndw<TPoint> (aebqk). Its three sibling workers are in
+// View3D.8 under plain names (ScreenCoordProjector, IndexedPointProjector, SurfaceValueMapper). Fields are the ones dgndw
+// sets; the loop body is ConvertSeriesPointsToScreenCoordsInner (data-break marker int.MinValue, rounding away from zero as
+// ScreenCoordProjector does). dgndw keeps no Y axis (only its minimum and scale), so a logarithmic Y value is placed from
+// them.
 using System;
 using System.Collections.Generic;
 using ElvaRo.WinForms.Charting.Axes;
@@ -14,7 +13,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 {
     public partial class View3D
     {
-        // Screen position of a projected world point, rounded away from zero (016's statements).
+        // Screen position of a projected world point, rounded away from zero.
         private static void ProjectToScreen(Matrix m, float x, float y, float z, float w, float h, float left, float top, out float vx, out float vy)
         {
             Vector3 coordScreen = Vector3.TransformCoordinate(new Vector3(x, y, z), m);

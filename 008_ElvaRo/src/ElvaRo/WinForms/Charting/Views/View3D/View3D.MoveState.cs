@@ -1,5 +1,5 @@
-// View3D's zoom and point-move state: 008's View3D pieces read these fields under scrambled names
-// (natxr; the others are View3D.cs's m_rayRayCastingStart … m_vec3InteractionStart) and no piece declares it; declared under 016's name.
+// View3D's zoom and point-move state: View3D's code reads these fields under scrambled names (natxr; the others are
+// View3D.cs's m_rayRayCastingStart ... m_vec3InteractionStart).
 // (The face-plane tests are View3D.6.cs's RayZoomPlaneIntersectionZ3D/Y3D/X3D.)
 using System;
 using SharpDX;
@@ -9,38 +9,36 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 {
     public partial class View3D
     {
-        // The zoom and point-move fields (016 m_rayMouseDown … m_pointIntersectStartW) are View3D.cs's first-commit
-        // m_rayRayCastingStart … m_vec3InteractionStart (same order and types); only m_movePointLast has no 008 declaration.
+        // The zoom and point-move fields (m_rayMouseDown ... m_pointIntersectStartW) are View3D.cs's m_rayRayCastingStart
+        // ... m_vec3InteractionStart (same order and types); only m_movePointLast is declared here.
         [NonSerialized]
         internal PointDouble3D m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
 
-        // natxj, natxk, natxl: the zoom box draw data and its style (016 View3D m_ddZoomBox,
-        // m_ddZoomBoxEdge, m_eZoomBoxStyle), set and read by View3D.4/.6 and LanneRen.10 and
-        // declared in no 008 piece.
+        // natxj, natxk, natxl: the zoom box draw data and its style (m_ddZoomBox, m_ddZoomBoxEdge,
+        // m_eZoomBoxStyle), set and read by View3D.4/.6 and LanneRen.10.
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData natxj;
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData natxk;
         [NonSerialized]
         internal ElvaRo.RenderingDefinitions.ZoomBoxStyle natxl;
-        // natyd: the camera-target marker's draw data (016 View3DBase m_ddCamTargetPoint), cleared by View3D.3 on camera and
-        // dimension changes and built by LanneRen.10's target-point drawing; declared in no 008 piece.
+        // natyd: the camera-target marker's draw data (m_ddCamTargetPoint), cleared by View3D.3 on camera and dimension
+        // changes and built by LanneRen.10's target-point drawing.
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData natyd;
-        // natol: the reason handed to the last FreeDrawData (016 ViewBase m_freeDrawDataReason), set by View3D.3's dgnec
-        // (016 View3D.4 FreeDrawData(reason)) and passed on to the annotations and the data cursor; declared in no 008 piece.
+        // natol: the reason handed to the last FreeDrawData (m_freeDrawDataReason), set by View3D.3's dgnec
+        // (FreeDrawData(reason)) and passed on to the annotations and the data cursor.
         [NonSerialized]
         internal ElvaRo.Common.InternalEnums.FreeDrawDataReason natol;
-        // natxx: the frame-box node (016 View3D m_frameBoxObject), freed by View3D.3, re-set and marked dirty by View3D.6,
-        // created by View3D.cs/View3D.5 (there named m_frameBox / m_3dClickTestRoutine); declared in no 008 piece.
+        // natxx: the frame-box node (m_frameBoxObject), freed by View3D.3, re-set and marked dirty by View3D.6, created by
+        // View3D.cs/View3D.5 (there named m_frameBox / m_3dClickTestRoutine).
         [NonSerialized]
         internal ElvaRo.WinForms.Charting.Components.ViewFrameBox natxx;
-        // declared nowhere (read by View3D.5's WheelScrolled); a "wheel already handled" flag that 016's WheelScrolled never tests, so false
+        // read by View3D.5's WheelScrolled; a "wheel already handled" flag that WheelScrolled never tests, so false
         [NonSerialized] internal bool m_mouseWheelEventHandled = false;
 
-        // Called by Dispose(bool) (View3D.cs) and declared nowhere; joined from 016 View3D.DisposeDataCursorItemsDD (same
-        // statement of Dispose): the cursor's items go through DataCursor.FreeResources, 008/011's name for 016's
-        // DisposeDataCursorItems (011 DataCursorSmith.FreeResources has its body).
+        // Called by Dispose(bool) (View3D.cs): the cursor's items go through DataCursor.FreeResources
+        // (DisposeDataCursorItems; DataCursorSmith.FreeResources has its body).
         private void ReleaseUnmanagedResources(bool disposing)
         {
             if (m_dataCursor != null)
@@ -48,8 +46,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_dataCursor.FreeResources(disposing);
             }
         }
-        // CompareObjectDistances: the nearest-first order ViewPie3D sorts its ray-cast hits in (first-commit ViewPie3D names
-        // View3D.CompareObjectDistances, declared in no 008 piece); joined from 016 View3D.6 CompareMousedObjectsNearestHitInfo.
+        // CompareObjectDistances: the nearest-first order ViewPie3D sorts its ray-cast hits in
+        // (CompareMousedObjectsNearestHitInfo).
         internal static int CompareObjectDistances(ElvaRo.WinForms.Charting.Views.ViewPie3D.ObjectDistance first, ElvaRo.WinForms.Charting.Views.ViewPie3D.ObjectDistance second)
         {
             if (first.m_distanceToCameraPoint < second.m_distanceToCameraPoint)
@@ -58,14 +56,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return 0;
             return 1;
         }
-        // Set by the wall setters after a wall is replaced and read nowhere (015 View3D rbmym, the same sets); declared in no 008 piece.
+        // Set by the wall setters after a wall is replaced and read nowhere.
         [NonSerialized]
         internal bool m_bForcePreRenderComplete;
 
-        // dgnex: the frame-box draw of the 3D pass (LanneRen.10 RefreshView3D, first commit; declared in no 008/011 piece): 016 View3D.8:537
-        // DrawFrameBox joined under the caller's name, on this flavour's frame-box node natxx (ViewFrameBox = 016 m_frameBoxObject) and
-        // default material (m_materialDefault = 016 m_materialNone); 016's chart SuppressLightningFromEffect(true/false) around the draw is
-        // written inline (its body: the effect's "SpecularEnabled" value while an effect is loaded).
+        // dgnex: the frame-box draw of the 3D pass (LanneRen.10 RefreshView3D): DrawFrameBox under the caller's name, on the frame-box node
+        // natxx (ViewFrameBox = m_frameBoxObject) and default material (m_materialDefault = m_materialNone); the chart's
+        // SuppressLightningFromEffect(true/false) around the draw is written inline (its body: the effect's "SpecularEnabled" value while an
+        // effect is loaded).
         internal void dgnex()
         {
             if (m_Chart == null)
@@ -95,8 +93,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 rd.CurrentEffectSetValue("SpecularEnabled", true);
         }
 
-        // The frame box edges as one hairline draw data (016 View3D.8:618 MakeBoxBordersDrawData): the two faces 0-3 and 4-7, then
-        // the four joining edges.
+        // The frame box edges as one hairline draw data (MakeBoxBordersDrawData): the two faces 0-3 and 4-7, then the four joining
+        // edges.
         internal ElvaRo.RenderingEngine.DrawData MakeBoxBordersDrawData(ElvaRo.RenderingDefinitions.RectFloat3D rect, int color)
         {
             ElvaRo.RenderingDefinitions.PointFloat3D[] corners = rect.Corners;
@@ -108,10 +106,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 ElvaRo.RenderingDefinitions.LineAntialias.Normal, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(color), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded);
         }
 
-        // dgnew: the device-texture release that the chart's device reset calls (LanneRen.4 Dispose3DSeriesGpuResources, first
-        // commit), declared in no 008/011 piece: 016 View3D.8:443 FreeAllDeviceRelatedTextures joined under the caller's name, on this
-        // flavour's members (016 DisposeTexture = BitmapFill/BitmapFill3D.ReleaseImage, Fill.FreeDrawData = Fill.DisposeBrushes;
-        // this flavour's RectangleFill holds its image as bits, not as a device texture, so 016's rectangle step has nothing to free).
+        // dgnew: the device-texture release that the chart's device reset calls (LanneRen.4 Dispose3DSeriesGpuResources):
+        // FreeAllDeviceRelatedTextures under the caller's name (DisposeTexture = BitmapFill/BitmapFill3D.ReleaseImage,
+        // Fill.FreeDrawData = Fill.DisposeBrushes; RectangleFill holds its image as bits, not as a device texture, so the rectangle
+        // step has nothing to free).
         internal void dgnew()
         {
             foreach (Axes.Axis3DBase axis in new Axes.Axis3DBase[] { m_XAxisPrimary3D, m_XAxisSecondary3D, m_YAxisPrimary3D, m_YAxisSecondary3D, m_ZAxisPrimary3D, m_ZAxisSecondary3D })
@@ -136,7 +134,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     }
                 }
             }
-            // A disposed view has no lists (016 tests each list for null).
+            // A disposed view has no lists.
             foreach (Series3D.SurfaceSeries3DBase surface in System.Linq.Enumerable.Concat(m_listSurfaceGridSeries3D ?? System.Linq.Enumerable.Empty<Series3D.SurfaceSeries3DBase>(),
                 m_listSurfaceMeshSeries3D ?? System.Linq.Enumerable.Empty<Series3D.SurfaceSeries3DBase>()))
             {

@@ -10,7 +10,7 @@ using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.WinForms.Charting.Series3D;
 using SharpDX;
 using ElvaRo.RenderingDefinitions;
-using WallGridStrip = ElvaRo.Common.InternalEnums.WallGridStrip; // the walls' grid-strip choice (016 View3D sets the same per wall)
+using WallGridStrip = ElvaRo.Common.InternalEnums.WallGridStrip; // the walls' grid-strip choice
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal bool m_bUseFlatShading;
 
         internal bool m_bClipDrawingOnAxesRange;
-        internal bool m_bInitComponents = true; // declared nowhere; value as 016's View3D.2.cs:38 behaves (a null axis/option is replaced by a new default)
+        internal bool m_bInitComponents = true; // a null axis/option is replaced by a new default
 
         internal OrientationArrowsOptions3D m_orientationArrowsOptions;
         internal BarViewOptions3D m_barViewOptions;
@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             View3D_ConstructFromEmpty_LegendBox();
             View3D_ConstructFromEmpty_ZoomPanOptions();
             View3D_ConstructFromEmpty_FrameBox();
-            CreateDataCursor(); // 016 Construct: CreateDataCursor after CreateFrameBox
+            CreateDataCursor(); // CreateDataCursor after CreateFrameBox
         }
 
         /// <summary>
@@ -549,7 +549,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (disposing)
             {
-                // All 3D series are disposed before any other owned part (016 GetAll3DSeriesML().TryDisposeAndClearLists()).
+                // All 3D series are disposed before any other owned part.
                 GetAll3DSeries().DisposeAllAndClear();
                 // Dispose of any managed resources
                 // Call Dispose(bool disposing) for all owned objects.

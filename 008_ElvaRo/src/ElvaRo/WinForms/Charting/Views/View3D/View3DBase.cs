@@ -1,4 +1,3 @@
-// View3DBase: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/View3D/View3DBase.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Annotations;
@@ -13,7 +12,7 @@ using System.Windows;
 using System;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
-using DeviceMoveContext = ElvaRo.Common.InternalEnums.PositionOverStatus; // 016 View3DBase passes the hit status here
+using DeviceMoveContext = ElvaRo.Common.InternalEnums.PositionOverStatus; // the hit status is passed here
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
@@ -175,7 +174,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         [NonSerialized]
         internal RenderingEngineBase.Material m_materialDiffuse;
 
-        internal Light3DList m_listLights; // the first-commit list type (ViewPie3D.Construct assigns a Light3DList; 011 a List<Light3D>)
+        internal Light3DList m_listLights; // the list type ViewPie3D.Construct assigns
 
         [NonSerialized]
         internal bool m_bSortingDirty = true;
@@ -306,7 +305,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_camera != null)
                 m_camera.Dispose();
             m_camera = new Camera3D(this);
-            m_camera.UpdateViewParameters(PredefinedCamera.Default); // 016 SetPredefinedCameraWithoutRefresh
+            m_camera.UpdateViewParameters(PredefinedCamera.Default); // SetPredefinedCameraWithoutRefresh
             SetCurrentValue(CameraProperty, m_camera);
         }
 
@@ -385,7 +384,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         internal void RotateCamera(Double2 delta, uint pointerIntPtr)
         {
-            if (m_camera != null) m_camera.SetHoriz_TargetCoordinate(delta * GetRotationRate(), pointerIntPtr); // 016 StartRotate
+            if (m_camera != null) m_camera.SetHoriz_TargetCoordinate(delta * GetRotationRate(), pointerIntPtr); // StartRotate
             m_bRotationInProgress = true;
         }
 
@@ -579,7 +578,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             double dDataBreakingValue = 0;
             if (bIsDataBreaking)
             {
-                bIsDataBreakingModeNan = series.m_dataBreaking.m_bNaNValue; // 016 m_bValueIsNaN
+                bIsDataBreakingModeNan = series.m_dataBreaking.m_bNaNValue; // m_bValueIsNaN
                 dDataBreakingValue = series.m_dataBreaking.m_dValue;
             }
 
@@ -831,7 +830,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             return point + tVector * distance;
         }
 
-        /// <summary>The first-commit 3D axis pass's name (LightningChart.8) for MoveTowardsCamera (016: ShiftTowardsCameraRemoveZFight).</summary>
+        /// <summary>The 3D axis pass's name (LightningChart.8) for MoveTowardsCamera (ShiftTowardsCameraRemoveZFight).</summary>
         internal Vector3 ysdap(Vector3 point, float distance) { return MoveTowardsCamera(point, distance); }
 
         /// <summary>Returns the point moved towards the camera by the given distance.</summary>
@@ -918,7 +917,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             return vScreenPoint;
         }
 
-        /// <summary>Converts 3D world coordinate to 2D screen coordinate (016's overload of this name; the first-commit 3D axis pass calls it).</summary>
+        /// <summary>Converts 3D world coordinate to 2D screen coordinate (the 3D axis pass calls this overload).</summary>
         internal Vector2 Convert3DWorldCoordToScreenCoord(Vector3 vPosition, bool bToDip) { return Convert3DWorldCoordToScreenCoordVector(vPosition, bToDip); }
 
         /// <summary>
@@ -958,9 +957,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_listLights == null)
                 return;
 
-            m_listLights.DisposeAllAndClear(); // as 016: a disposed light leaves the list, so a snapshot is disposed
+            m_listLights.DisposeAllAndClear(); // a disposed light leaves the list, so a snapshot is disposed
 
-            // Lights made with no chart or while the chart's constructor runs (lmtfu, 016
+            // Lights made with no chart or while the chart's constructor runs (lmtfu,
             // m_bConstructorRunning) are marked constructor-created. Otherwise chart updates are
             // suspended under the draw lock while the lights are added.
             bool bInFrameWorkStartupBlock = OwnerChart == null || (OwnerChart != null && OwnerChart.lmtfu);
@@ -1211,7 +1210,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             SetPredefinedLightingSchemeWithoutRefresh(scheme);
             if (OwnerChart == null)
                 return;
-            // A redraw is requested only when the view has an owner chart (016 DrawChart).
+            // A redraw is requested only when the view has an owner chart (DrawChart).
             OwnerChart.CheckNonActivatedHandling();
         }
 
@@ -1318,7 +1317,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         foreach (Rectangle3D rectangle in view3D.m_listRectangles)
                         {
                             rectangle.m_size.SetValues(rectangle.m_size.m_dWidth * scaleFactor, rectangle.m_size.m_dHeight * scaleFactor);
-                            rectangle.m_bDirty = true; // 016 m_bIsDrawDataDirty
+                            rectangle.m_bDirty = true; // m_bIsDrawDataDirty
                         }
                     }
                 }
@@ -1339,7 +1338,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         {
                             rectangle.m_size.m_dWidth /= scaleFactor;
                             rectangle.m_size.m_dHeight /= scaleFactor;
-                            rectangle.m_bDirty = true; // 016 m_bIsDrawDataDirty
+                            rectangle.m_bDirty = true; // m_bIsDrawDataDirty
                         }
                     }
                 }
@@ -1382,7 +1381,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 ZoomToDataAndLabels();
             else
             {
-                // 016 ZoomToFit: a warning through the node's chart message (SendChartMessageConditional = 016 HandleChartMessage).
+                // ZoomToFit: a warning through the node's chart message (SendChartMessageConditional = HandleChartMessage).
                 SendChartMessageConditional(MessageSeverity.Warning, MessageType.MissingImplementation, StringTable.Get(44566));
             }
         }
@@ -1493,9 +1492,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
             {
-                // 016 ZoomToFitOrthographic: the target is a 200x200 area widened to the margin
-                // area's aspect ratio. Legacy orthographic zoom works on the dimensions, so it is
-                // applied on top of the camera move.
+                // ZoomToFitOrthographic: the target is a 200x200 area widened to the margin area's
+                // aspect ratio. Legacy orthographic zoom works on the dimensions, so it is applied
+                // on top of the camera move.
                 float fAspectRatio = ChartExtensions.AspectRatio(MarginsRect);
                 RenderingDefinitions.PointFloat vTargetPixelScale = new RenderingDefinitions.PointFloat(200f, 200f);
                 MathRoutines.GrowAreaByAspectRatio(ref vTargetPixelScale, fAspectRatio);
@@ -1608,12 +1607,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         #endregion
 
-        // 016 View3DBase.FreeAnnotationsDrawData: the base frees nothing; View3D.2's override frees its 3D annotations.
+        // FreeAnnotationsDrawData: the base frees nothing; View3D.2's override frees its 3D annotations.
         internal virtual void FreeObjectsInternalBitmap(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged)
         { }
 
-        // Joined from 016 View3DBase.KeyStateChanged (the chart's key handlers call it for View3D and ViewPie3D);
-        // 016's m_bRotatingCamera is this piece's m_bRotationInProgress.
+        // KeyStateChanged (the chart's key handlers call it for View3D and ViewPie3D); m_bRotatingCamera is
+        // m_bRotationInProgress here.
         internal void KeyStateChanged(ElvaRo.Common.InternalEnums.CommonKey keyCode, ElvaRo.Common.InternalEnums.ModKeys modifiers, ElvaRo.Common.InternalEnums.KeyEventType eventType)
         {
             // Keyboard nudges are ignored while the camera is rotating.
@@ -1798,7 +1797,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // following pan starts from the current point.
             if (m_bRotationInProgress)
             {
-                m_camera.SetHoriz_TargetCoordinateAfterDrag(chart.lmtfd * GetRotationRate(), eventArguments.PointerId); // 016 ContinueRotate
+                m_camera.SetHoriz_TargetCoordinateAfterDrag(chart.lmtfd * GetRotationRate(), eventArguments.PointerId); // ContinueRotate
                 m_userInteractiveDeviceLastPositionForTouch.X = x;
                 m_userInteractiveDeviceLastPositionForTouch.Y = y;
                 return true;
@@ -1941,11 +1940,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     || interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Resize
                     || interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Rotate)
                 {
-                    interactiveObject.m_bFireUserInteractiveEvent = true; // 016 m_bRefreshDraw
+                    interactiveObject.m_bFireUserInteractiveEvent = true; // m_bRefreshDraw
                 }
                 bHandled = true;
             }
-            else if (interactiveObject.m_bMouseOverItem) // 016 m_bMouseOver
+            else if (interactiveObject.m_bMouseOverItem)
             {
                 bHandled = true;
             }

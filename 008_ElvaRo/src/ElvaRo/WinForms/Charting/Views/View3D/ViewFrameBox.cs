@@ -1,9 +1,7 @@
-// ViewFrameBox: the 3D view's frame-box node, declared in no part. 008's View3D creates it under this name
-// (View3D.cs, `new Components.ViewFrameBox(this, m_frameBoxInt)`) and as _3dClickTest (View3D.5's OnDeserialized), and
-// keeps it in natxx; it is 016's FrameBoxObject (View3D.cs CreateFrameBox / View3D.7 OnDeserialized, same constructor),
-// here on 008's first-commit SettingsChartNode (ChartNode.cs), which follows the FrameBox settings as 016's
-// DrawableBGListenerNode does. Its drawing is 016 FrameBoxObject's Draw/MakeDD (FrameBoxObject.cs), reached from the 3D pass through
-// View3D.dgnex (016 DrawFrameBox): the box edges as one line draw data, rebuilt while the settings are dirty.
+// ViewFrameBox: the 3D view's frame-box node. View3D creates it under this name (View3D.cs, `new Components.ViewFrameBox(this,
+// m_frameBoxInt)`) and as _3dClickTest (View3D.5's OnDeserialized), and keeps it in natxx (FrameBoxObject), on SettingsChartNode
+// (ChartNode.cs), which follows the FrameBox settings. Its drawing (Draw/MakeDD) is reached from the 3D pass through View3D.dgnex
+// (DrawFrameBox): the box edges as one line draw data, rebuilt while the settings are dirty.
 using ElvaRo.WinForms.Charting.Views.View3D;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

@@ -1,5 +1,4 @@
-// VolumeModel: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/VolumeModel.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-// Its slice images are System.Drawing bitmaps here (018: WPF BitmapFrame), read through ChartTools.VolumeSlices (018's loaders).
+// VolumeModel. Its slice images are System.Drawing bitmaps, read through ChartTools.VolumeSlices.
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Numerics;
@@ -7,14 +6,14 @@ using System.Windows;
 using System;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WinForms.Charting.Axes;
-using VolumeShader = ElvaRo.RenderingEngine.VolumeData; // the volume draw data the core's CreateVolume/UpdateVolume* take (016 VolumeModel m_volume)
+using VolumeShader = ElvaRo.RenderingEngine.VolumeData; // the volume draw data the core's CreateVolume/UpdateVolume* take (m_volume)
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
     [Serializable]
     [TypeConverter(typeof(TypeConverters.GeneralTypeConverter))]
     [Description("Volume model.")]
-    public class VolumeModel : TransparencyRenderItem // 016 VolumeModel's base: LanneRen.c2 and View3D.2 read its transparency mode
+    public class VolumeModel : TransparencyRenderItem // LanneRen.c2 and View3D.2 read its transparency mode
     {
         public VolumeModel() : base()
         {
@@ -110,7 +109,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (img != null)
             {
-                // The bitmap's 32-bit BGRA bytes (018 took them from its WPF frame converted to Bgra32).
+                // The bitmap's 32-bit BGRA bytes.
                 byte[] arr = new ElvaRo.RenderingEngine.BitmapDataWinForms(img, true).GetData(false);
                 LoadFromBytes(arr, img.Width, img.Height, AmountOfSlices);
             }
@@ -1493,7 +1492,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The ray is kept for IsPositionOver, which the base input processing can call with
             // only screen coordinates.
             this.m_mousePositionToPerform = mousePositionToPerform;
-            return ProcessUserInteraction(e, type, source, true, false, false); // 016 InteractiveDeviceStateChanged
+            return ProcessUserInteraction(e, type, source, true, false, false);
         }
 
         /// <summary>
@@ -1543,7 +1542,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The engine tests the shader's volume data, so picking reflects the rendered voxels,
             // not just the bounding box.
-            if (m_Chart.m_rd.IsMouseOverVolumeData(m_shader, x, y, transformedRay, null, null, out distanceInt, true)) // 016 IsMouseOverVolumeData, same arguments
+            if (m_Chart.m_rd.IsMouseOverVolumeData(m_shader, x, y, transformedRay, null, null, out distanceInt, true))
             {
                 distance = distanceInt;
                 return true;
@@ -1578,7 +1577,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     (float)((m_sliceRange.m_max.m_dX - m_sliceRange.m_min.m_dX) * m_size.m_dWidth),
                     (float)((m_sliceRange.m_max.m_dY - m_sliceRange.m_min.m_dY) * m_size.m_dHeight),
                     (float)((m_sliceRange.m_max.m_dZ - m_sliceRange.m_min.m_dZ) * m_size.m_dDepth));
-                ElvaRo.RenderingDefinitions.RectFloat3D box = new ElvaRo.RenderingDefinitions.RectFloat3D(new ElvaRo.RenderingDefinitions.PointFloat3D(offsetX, offsetY, offsetZ), boxSize); // 016 RectFloat3D
+                ElvaRo.RenderingDefinitions.RectFloat3D box = new ElvaRo.RenderingDefinitions.RectFloat3D(new ElvaRo.RenderingDefinitions.PointFloat3D(offsetX, offsetY, offsetZ), boxSize);
 
                 // Size is already applied to the box, so only rotation and translation are used
                 // here, in the same order as PerformModelMatrix.

@@ -1,5 +1,4 @@
-// WallBase: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/View3D/WallBase.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
-using Color = System.Drawing.Color; // the WinForms flavour's UI colour
+using Color = System.Drawing.Color; // the WinForms UI colour
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using SharpDX;
@@ -10,7 +9,7 @@ using System.Windows.Media;
 using System.Windows;
 using System;
 using DriverResource = ElvaRo.RenderingEngine.DrawData;
-using WallGridStrip = ElvaRo.Common.InternalEnums.WallGridStrip; // 016 WallBase m_wallGridStrips
+using WallGridStrip = ElvaRo.Common.InternalEnums.WallGridStrip; // m_wallGridStrips
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
@@ -50,7 +49,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal bool m_bAutoHide = true;
         internal double m_dThickness = 2d;
         internal WallGridStrip m_wallGridStrips = WallGridStrip.Both;
-        [field: NonSerialized] internal ColorRD m_colorWallGridDim1 = ChartExtensions.ColorToRD(DefaultColors.WallGridStrip1); // 016 DefaultColors.WallGridStrip1.ToColorRD()
+        [field: NonSerialized] internal ColorRD m_colorWallGridDim1 = ChartExtensions.ColorToRD(DefaultColors.WallGridStrip1); // DefaultColors.WallGridStrip1.ToColorRD()
         [field: NonSerialized] internal ColorRD m_colorWallGridDim2 = ChartExtensions.ColorToRD(DefaultColors.WallGridStrip2);
 
         public WallBase(IChartNode owner, WallType type)
@@ -91,7 +90,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void UpdateDefaultMaterial()
         {
             m_material = new Material3D(this);
-            m_material.SetDiffuseColorSilent(DefaultColors.Walls); // 016 SetDiffuseColorWithoutRefresh(DefaultColors.Walls)
+            m_material.SetDiffuseColorSilent(DefaultColors.Walls); // SetDiffuseColorWithoutRefresh(DefaultColors.Walls)
             SetCurrentValue(WallBase.MaterialProperty, m_material);
         }
 
@@ -488,7 +487,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 if (list.Count != axis.m_listSortedCustomAxisTicks.Count)
                 {
-                    axis.UpdateSortedCustomAxisTickList(); // 016 RecalculateCustomTicksVector
+                    axis.UpdateSortedCustomAxisTickList(); // RecalculateCustomTicksVector
                     list = axis.m_listSortedCustomAxisTicks;
                 }
 
@@ -573,7 +572,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         double prev = list[i].m_dValue;
                         if (axis.m_dMinimum <= prev && prev <= axis.m_dMaximum)
                         {
-                            customAxisTicks[count++] = list[i].natja; // CustomAxisTick m_color (016 ticks[i].m_color)
+                            customAxisTicks[count++] = list[i].natja; // CustomAxisTick m_color
                             customAxisTicks[count] = customAxisTicks[count - 1];
                             count++;
                         }
@@ -1303,7 +1302,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Only one strip mesh is produced because exactly one of the six face flags can be
             // true for a wall.
-            return m_Chart.m_rd.MakeWallDrawDataFromTriangleList(points, gridPoints); // 016 MakeWallDrawData's engine call
+            return m_Chart.m_rd.MakeWallDrawDataFromTriangleList(points, gridPoints); // MakeWallDrawData's engine call
         }
 
         /// <summary>
@@ -1324,7 +1323,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             int gridColor2 = m_colorWallGridDim2.ToArgb();
             // The blend of the two strip colors marks cells where strips of both dimensions
             // overlap.
-            int gridColor1and2 = m_colorWallGridDim1.CalculateGradient(m_colorWallGridDim2, 50.0d).ToArgb(); // 016 iCrossColor
+            int gridColor1and2 = m_colorWallGridDim1.CalculateGradient(m_colorWallGridDim2, 50.0d).ToArgb(); // iCrossColor
             int determinedColor = 0;
 
             // Each cell is two triangles of three vertices, so a 3 by 4 strip grid needs 72
@@ -1421,7 +1420,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             int meshColor = m_material.m_3DMaterial.m_diffuseColor.ToArgb();
             int gridColor1 = m_colorWallGridDim1.ToArgb();
             int gridColor2 = m_colorWallGridDim2.ToArgb();
-            int gridColor1and2 = m_colorWallGridDim1.CalculateGradient(m_colorWallGridDim2, 50.0d).ToArgb(); // 016 iCrossColor
+            int gridColor1and2 = m_colorWallGridDim1.CalculateGradient(m_colorWallGridDim2, 50.0d).ToArgb(); // iCrossColor
             int determinedColor = 0;
 
             PointFloat3DNormal[] points = new PointFloat3DNormal[lCount * wCount * 6];
@@ -1514,7 +1513,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             int meshColor = m_material.m_3DMaterial.m_diffuseColor.ToArgb();
             int gridColor1 = m_colorWallGridDim1.ToArgb();
             int gridColor2 = m_colorWallGridDim2.ToArgb();
-            int gridColor1and2 = m_colorWallGridDim1.CalculateGradient(m_colorWallGridDim2, 50.0d).ToArgb(); // 016 iCrossColor
+            int gridColor1and2 = m_colorWallGridDim1.CalculateGradient(m_colorWallGridDim2, 50.0d).ToArgb(); // iCrossColor
             int determinedColor = 0;
 
             PointFloat3DNormal[] points = new PointFloat3DNormal[lCount * wCount * 6];
@@ -1946,7 +1945,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The pick ray is stored here because IsPositionOver, called from the base test,
             // receives only screen coordinates.
             m_userInteractionPointerRay = pickRay;
-            return base.ProcessUserInteraction(e, type, overStatus, true, false, false); // 016 InteractiveDeviceStateChanged
+            return base.ProcessUserInteraction(e, type, overStatus, true, false, false);
         }
 
         /// <summary>
@@ -1971,7 +1970,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (useDIP)
             {
-                DipToPixels(ref x, ref y); // 016 ConvertDIPsToPixels
+                DipToPixels(ref x, ref y); // ConvertDIPsToPixels
             }
 
             return WallIsUserInteractionHit(x, y, m_userInteractionPointerRay, out fDistance);

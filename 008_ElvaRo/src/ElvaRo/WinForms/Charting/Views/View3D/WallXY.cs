@@ -1,4 +1,3 @@
-// WallXY: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/WallXY.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.TypeConverters;
@@ -9,7 +8,7 @@ using Color = System.Drawing.Color;
 using System.Windows;
 using System;
 
-using WallGridStrip = ElvaRo.Common.InternalEnums.WallGridStrip; // 016 walls' strip choice
+using WallGridStrip = ElvaRo.Common.InternalEnums.WallGridStrip; // the walls' strip choice
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
@@ -140,9 +139,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         #region --- Implementation ---
 
-        // Joined from 016 WallXY.CalcWallGrids (WallBase.Resources_Rebuild calls it as 016 RebuildDrawData does); 016 names
-        // mapped to 008's: GetCustomTickValues/GetMajorTickValues = GetValsFromCustomTicksList, SwitchGridFillColor =
-        // WallRecalculateGridLinePositions, m_bSwitchGridFillOnAxis1/2 = m_bWallInvertedNormalsX/Y, ValueToCoordW = AxisValueToCoord.
+        // CalcWallGrids (WallBase.Resources_Rebuild calls it). Names: GetCustomTickValues/GetMajorTickValues =
+        // GetValsFromCustomTicksList, SwitchGridFillColor = WallRecalculateGridLinePositions, m_bSwitchGridFillOnAxis1/2 =
+        // m_bWallInvertedNormalsX/Y, ValueToCoordW = AxisValueToCoord.
         internal override void GetGridCatDimIndex(out int[] aCatDimIndex1, out int[] aCatDimIndex2, out SharpDX.Vector3[] majorLineEndsDim1, out SharpDX.Vector3[] minorLineEndsDim1, out SharpDX.Vector3[] majorLineEndsDim2, out SharpDX.Vector3[] minorLineEndsDim2)
         {
             AxisX3D xa = null;

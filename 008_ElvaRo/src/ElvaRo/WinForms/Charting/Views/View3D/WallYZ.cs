@@ -1,5 +1,4 @@
-// WallYZ: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/WallYZ.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-using Color = System.Drawing.Color; // the WinForms flavour's UI colour, as WallXY/WallXZ (the DP defaults are DefaultColors' Drawing colours)
+using Color = System.Drawing.Color; // the WinForms UI colour, as WallXY/WallXZ (the DP defaults are DefaultColors' Drawing colours)
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.TypeConverters;
@@ -9,7 +8,7 @@ using System.Windows.Media;
 using System.Windows;
 using System;
 
-using WallGridStrip = ElvaRo.Common.InternalEnums.WallGridStrip; // 016 walls' strip choice
+using WallGridStrip = ElvaRo.Common.InternalEnums.WallGridStrip; // the walls' strip choice
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
@@ -166,9 +165,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="lines3">Lines (axis grid) (1)</param>
         /// <param name="lines4">Lines (custom grid) (1)</param>
         [Description("Calculate wall grids.")]
-        // Joined from 016 WallYZ.CalcWallGrids (WallBase.Resources_Rebuild calls it as 016 RebuildDrawData does); 016 names
-        // mapped to 008's: GetCustomTickValues/GetMajorTickValues = GetValsFromCustomTicksList, SwitchGridFillColor =
-        // WallRecalculateGridLinePositions, m_bSwitchGridFillOnAxis1/2 = m_bWallInvertedNormalsX/Y, ValueToCoordW = AxisValueToCoord.
+        // CalcWallGrids (WallBase.Resources_Rebuild calls it). Names: GetCustomTickValues/GetMajorTickValues =
+        // GetValsFromCustomTicksList, SwitchGridFillColor = WallRecalculateGridLinePositions, m_bSwitchGridFillOnAxis1/2 =
+        // m_bWallInvertedNormalsX/Y, ValueToCoordW = AxisValueToCoord.
         internal override void GetGridCatDimIndex(
             out int[]       aCatDimIndex1,
             out int[]       aCatDimIndex2,
@@ -520,7 +519,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Marks the wall for recalculation before observers are notified, so a refresh
             // triggered by the notification sees the new grid axis.
             wall.m_bRecalculateRequired = true;
-            wall.InvalidateChart(0u, null); // 016 InvalidateChart()
+            wall.InvalidateChart(0u, null); // InvalidateChart()
         }
 
         internal static void OnZGridAxisChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -534,7 +533,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             wall.m_zGridAxis = newVal;
             wall.m_bRecalculateRequired = true;
-            wall.InvalidateChart(0u, null); // 016 InvalidateChart()
+            wall.InvalidateChart(0u, null); // InvalidateChart()
         }
 
         internal static void OnGridStripsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -550,7 +549,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             wall.m_wallGridStrips = newVal;
             wall.m_bRecalculateRequired = true;
-            wall.InvalidateChart(0u, null); // 016 InvalidateChart()
+            wall.InvalidateChart(0u, null); // InvalidateChart()
         }
 
         internal static void OnGridStripColorYChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -568,7 +567,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // m_gridsInfo1 for the Y axis and m_gridsInfo2 for the Z axis.
             wall.m_colorWallGridDim1 = argb;
             wall.m_bRecalculateRequired = true;
-            wall.InvalidateChart(0u, null); // 016 InvalidateChart()
+            wall.InvalidateChart(0u, null); // InvalidateChart()
         }
 
         internal static void OnGridStripColorZChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -582,7 +581,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             wall.m_colorWallGridDim2 = argb;
             wall.m_bRecalculateRequired = true;
-            wall.InvalidateChart(0u, null); // 016 InvalidateChart()
+            wall.InvalidateChart(0u, null); // InvalidateChart()
         }
 
     }

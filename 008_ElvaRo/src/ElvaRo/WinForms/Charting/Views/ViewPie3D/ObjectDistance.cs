@@ -1,4 +1,3 @@
-// Written from its callers (ViewPie3D.cs): declared nowhere in any part; only what they use.
 namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 {
     internal class ObjectDistance

@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// Pie slice title.
         /// </summary>
         internal SeriesTitle3D m_title;
-        internal bool NeedsDispose = true; // declared nowhere; value as 016's ViewPie3D_PieSlice.cs:621 behaves (a null title is replaced by a new default)
+        internal bool NeedsDispose = true; // a null title is replaced by a new default
 
         /// <summary>
         /// Pie name alignment.
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         {
             // The default title uses resource text "PieSliceTitle" with white text and starts out
             // visible.
-            m_title = new SeriesTitle3D(this); // TitleAlignmentY.Center dropped: no declared constructor takes it (016 passes a font preset gtaxp lacks)
+            m_title = new SeriesTitle3D(this); // TitleAlignmentY.Center dropped: no constructor takes it
             m_title.m_strTitleText = Localization.Strings.PieSliceTitle;
             ChartTools.AssignColor(ref m_title.m_color, RenderingDefinitions.ColorRD.White, ref m_title.m_colorUI);
             m_title.m_bVisible = true;
@@ -593,7 +593,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             m_bPropertiesChanged = true;
 
             if (m_ownerDevice != null)
-                m_ownerDevice.FreePieImages(); // 016 m_ownerAsViewPie3D.FreeAllDrawData()
+                m_ownerDevice.FreePieImages(); // m_ownerAsViewPie3D.FreeAllDrawData()
         }
 
         /// <summary>
@@ -603,7 +603,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         {
             // The ray is stored before the base call handles the event.
             m_rayVolume = ray3D;
-            bool rtn = base.ProcessUserInteraction(uie, eventType, overStatus, true, false, false); // 016 InteractiveDeviceStateChanged
+            bool rtn = base.ProcessUserInteraction(uie, eventType, overStatus, true, false, false);
             return rtn;
         }
 
@@ -613,7 +613,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
             // Without an active 3D view there is no ray to test, so nothing is over the slice.
-            if (m_Chart == null || m_Chart.lmtbs == null) // 016 m_activeView3D
+            if (m_Chart == null || m_Chart.lmtbs == null) // m_activeView3D
             {
                 return false;
             }
@@ -625,7 +625,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
                 UserInteractiveObject.DipToPixels(ref x, ref y);
             }
 
-            SharpDX.Ray ray = m_Chart.lmtbs.CreatePickRay(new SharpDX.Vector2(x, y)); // 016 ConvertScreenCoordToRayFromCameraLocation
+            SharpDX.Ray ray = m_Chart.lmtbs.CreatePickRay(new SharpDX.Vector2(x, y)); // ConvertScreenCoordToRayFromCameraLocation
 
             return IsPositionOver(x, y, ray, out fakeCollisionDistance);
         }
@@ -915,7 +915,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             {
                 // The symbol bitmap is rebuilt only when it is missing or an update is requested.
                 // The same colour at both ends gives a solid fill.
-                rendeng.MakeRectangle( // 016 LanneRen.10 pie legend icon: MakeRectangle(anchor, position, w, h, 0, colour, colour, ref dd)
+                rendeng.MakeRectangle( // pie legend icon: MakeRectangle(anchor, position, w, h, 0, colour, colour, ref dd)
                     new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f),
                     new ElvaRo.RenderingDefinitions.PointFloat(LogoLeftX + LogoWidthX / 2, LogoTopY),
                     LogoWidthX, iLogoWidthY,

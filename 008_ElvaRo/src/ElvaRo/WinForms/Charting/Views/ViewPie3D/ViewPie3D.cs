@@ -9,7 +9,7 @@ using ElvaRo.WinForms.Charting.Views.View3D;
 using ElvaRo.WinForms.Charting.Views.ViewPie3D;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Titles;
-using FreeDrawDataReason = ElvaRo.Common.InternalEnums.FreeDrawDataReason; // 016 ViewPie3D frees with the core reason
+using FreeDrawDataReason = ElvaRo.Common.InternalEnums.FreeDrawDataReason; // the view frees with the core reason
 
 
 namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 	[Description("3D pie view class.")]
 	public class ViewPie3D : View3DBase
 	{
-		// The reason handed to the last SetFreeDrawDataLevel (016 ViewBase m_freeDrawDataReason); declared in no 008 piece.
+		// The reason handed to the last SetFreeDrawDataLevel (m_freeDrawDataReason).
 		[NonSerialized]
 		internal FreeDrawDataReason m_freeDrawDataLevel;
 
@@ -252,7 +252,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		{
 			base.CreateCamera();
 
-			this.m_camera.UpdateViewParameters(PredefinedCamera.PiePerspective); // 016 SetPredefinedCameraWithoutRefresh
+			this.m_camera.UpdateViewParameters(PredefinedCamera.PiePerspective); // SetPredefinedCameraWithoutRefresh
 		}
 
 		/// <summary>
@@ -728,8 +728,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			FreeDrawData();
 		}
 
-		// The legend's item groups (ViewBase.wsnvz): the first-commit GetLegendBoxItemGroups (ViewPie3D.Uncalled.cs, on a group kind
-		// declared nowhere) on the declared LegendItemGroup — the shown slices in one untitled group.
+		// The legend's item groups (ViewBase.wsnvz) on LegendItemGroup: the shown slices in one untitled group.
 		internal override List<LegendItemGroup> wsnvz(int legendBoxIndex)
 		{
 			return m_legendBox3DPie == null ? null : MakeLegendItemGroups(legendBoxIndex, 0, LegendList(m_listPieItems, string.Empty));
@@ -750,8 +749,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			{
 				foreach (PieSlice pieSlice in m_listPieItems)
 				{
-					// The slice's mesh is disposed but its holder is kept; the draw-data flag marks
-					// the slice for rebuilding (016 FreeAllDrawData: m_bDrawDataDirty, m_ddLegendIcon, m_pieDrawData).
+					// The slice's mesh is disposed but its holder is kept; the draw-data flag marks the slice for
+					// rebuilding (m_bDrawDataDirty, m_ddLegendIcon, m_pieDrawData).
 					pieSlice.m_bPropertiesChanged = true;
 					ElvaRo.RenderingEngine.DrawData.Dispose(pieSlice.__bitmap);
 					pieSlice.__bitmap = null;
@@ -773,7 +772,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		internal override void InvalidateDrawData(bool excludeAxisTicksAndLabels = false)
 		{
 			// Partial freeing maps to the full level unless axis ticks and labels are excluded.
-			FreeDrawData((excludeAxisTicksAndLabels) ? FreeDrawDataReason.RenderingEngineChanged : FreeDrawDataReason.SizeChanged); // 016 FreeAllSeriesDrawData
+			FreeDrawData((excludeAxisTicksAndLabels) ? FreeDrawDataReason.RenderingEngineChanged : FreeDrawDataReason.SizeChanged); // FreeAllSeriesDrawData
 		}
 
 		internal override void FreeDrawDataStackChanged()
@@ -783,7 +782,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 
 		internal void FreeDrawData(FreeDrawDataReason level = FreeDrawDataReason.PropertyChanged)
 		{
-			base.FreeObjectsInternalBitmap(level); // 016 base.FreeAnnotationsDrawData(reason)
+			base.FreeObjectsInternalBitmap(level); // base.FreeAnnotationsDrawData(reason)
 
 			if (this.m_listAnnotations != null)
 			{
@@ -817,8 +816,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			// survive if the legend doesn't claim the pointer again.
 			if (m_legendBox3DPie != null)
 			{
-				m_legendBox3DPie.nvjhw = null; // 016 m_seriesVisibleStateChanged (ViewBase clears the same pair)
-				m_legendBox3DPie.nvjhx = null; // 016 m_seriesTitleMouseStateChanged
+				m_legendBox3DPie.nvjhw = null; // m_seriesVisibleStateChanged (ViewBase clears the same pair)
+				m_legendBox3DPie.nvjhx = null; // m_seriesTitleMouseStateChanged
 			}
 			#endregion
 
@@ -1058,7 +1057,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				(rightButtonDown && m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction3DPie.Rotate) ||
 				(middleButtonDown && m_zoomPanOptions.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction3DPie.Rotate))
 			{
-				RotateCamera(new Double2(mouseX, mouseY), eventArguments.PointerId); // 016 StartRotate(new Double2(x, y), PointerId)
+				RotateCamera(new Double2(mouseX, mouseY), eventArguments.PointerId); // StartRotate(new Double2(x, y), PointerId)
 
 				m_userInteractiveDeviceLastPositionForTouch = new PointInt(mouseX, mouseY);
 				m_vPanZoomStartCamTarget = new SharpDX.Vector3((float)m_camera.Target.X, (float)m_camera.Target.Y, (float)m_camera.Target.Z);
@@ -1337,7 +1336,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				// it stays non-idle. Otherwise the base class scans for a target.
 				if (userInteractiveObject != null && userInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.IdleOver && userInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 				{
-					userInteractiveObject.ProcessUserInteraction(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, isOverMarginArea, false); // 016 InteractiveDeviceStateChanged
+					userInteractiveObject.ProcessUserInteraction(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, isOverMarginArea, false);
 					if (userInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 					{
 						return true;
@@ -1372,7 +1371,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			// becomes primary only if no other object already holds that role.
 			if ((((object)userInteractionObject == m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem) && userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver) || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Resize || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Rotate || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Selecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.ContextMenuSelecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Selected)
 			{
-				userInteractionObject.m_bFireUserInteractiveEvent = true; // 016 m_bRefreshDraw
+				userInteractionObject.m_bFireUserInteractiveEvent = true; // m_bRefreshDraw
 				moveWasDone = true;
 
 				if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
@@ -1643,7 +1642,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			base.HandleResize(width, height);
 			// The camera projection follows the new aspect ratio, and the slice images are rebuilt
 			// at the new size.
-			CalcCameraProjectionScaling(); // 016 UpdateAspectRatio()
+			CalcCameraProjectionScaling(); // UpdateAspectRatio()
 			FreePieImages();
 		}
 

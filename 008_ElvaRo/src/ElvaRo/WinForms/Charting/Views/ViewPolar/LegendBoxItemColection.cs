@@ -1,4 +1,3 @@
-// Written from its callers (ViewPolar.cs): declared nowhere in any part; only what they use.
 using System.Collections.Generic;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewPolar

@@ -33,7 +33,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 
         internal bool m_bAxisAutoPlacement = true;
         internal AxisPolarList m_listAxesPolar = new AxisPolarList();
-        internal bool isDeserializing = false; // declared nowhere; a deserialising flag that 016's AxesChanged (ViewPolar.cs:1472) never tests
+        internal bool isDeserializing = false; // a deserialising flag that AxesChanged never tests
 
         internal DataCursorPolar m_dataCursor;
 
@@ -207,9 +207,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             base.FreeMarkersDrawData(creatingDeviceOrDisposing);
         }
 
-        // The legend's item groups (ViewBase.wsnvz), as 016 LanneRen.11 DrawLegendBoxViewPolar lists them: by series type the area,
-        // line, sector and intensity lists under 016 LegendBoxPolar's category titles; by axis one group per axis under its title with
-        // that axis' series and sectors; otherwise the series, then the sectors, in one untitled group.
+        // The legend's item groups (ViewBase.wsnvz), as DrawLegendBoxViewPolar lists them: by series type the area, line, sector and
+        // intensity lists under LegendBoxPolar's category titles; by axis one group per axis under its title with that axis' series
+        // and sectors; otherwise the series, then the sectors, in one untitled group.
         internal override List<LegendItemGroup> wsnvz(int legendBoxIndex)
         {
             if (m_legendBox == null)
@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             {
                 bChange = true;
             }
-            // The hint refresh, as 016 ViewPolar.UpdateViewItemCount/OnAxisCountChanged do at these steps (m_chart.UpdateHintText()).
+            // The hint refresh, as UpdateViewItemCount/OnAxisCountChanged do at these steps (m_chart.UpdateHintText()).
             if (m_Chart != null)
             {
                 m_Chart.UpdateHintAndStatisticsCollection();
@@ -750,10 +750,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         /// <summary>
         /// Wrapper function to setup graph view area, when view is changed.
         /// </summary>
-        // Body: 016's ViewPolar.HandleViewChanged (same override), made to 008's declared members (ViewRoundBase m_fMinDrawDimension,
-        // m_dDiameter, m_dMarkerZoneRadius, m_dCircleDiameter, m_fScreenToUnitCircle = 016 m_fDiameterNaturalPx, m_dOuterDiameter,
-        // m_dOuterRadSq, m_dContentDiameter, m_fRadius, same order and types); the first-commit body (a rewrite on members declared
-        // nowhere) is kept verbatim in ViewPolar.Uncalled.cs.
+        // HandleViewChanged, on ViewRoundBase m_fMinDrawDimension, m_dDiameter, m_dMarkerZoneRadius, m_dCircleDiameter,
+        // m_fScreenToUnitCircle (= m_fDiameterNaturalPx, m_dOuterDiameter, m_dOuterRadSq, m_dContentDiameter, m_fRadius, same order
+        // and types).
         protected override void HandleViewChanged()
         {
             if (m_listAxesPolar != null)
@@ -797,7 +796,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                         axis.m_bIsAxisDrawDataDirty = true;
 
                         // The ring width is sized from the height of a sample label in the axis
-                        // label font (the sample 011 AxisPolar measures with the same font).
+                        // label font (the sample AxisPolar measures with the same font).
                         RectangleRD sz = chart.lmtgt("Sample", axis.m_labelsFont);
                         axis.InternalDefineScaleNib(sz.Height);
                         dPrevAxisDrawInc = axis.m_dDiameterInc;

@@ -1,6 +1,5 @@
-// GridList: declared nowhere; written from its callers: ViewRoundBase.GetAnnotations and its
-// users, ViewPolarBase (which names it TypedListEnumerable, with m_bReverse) and ViewSmithBase
-// (which names it GenericContainers.OuterContainer, with RemoveNulls).
+// GridList: used by ViewRoundBase.GetAnnotations and its users, ViewPolarBase (which names it TypedListEnumerable, with
+// m_bReverse) and ViewSmithBase (which names it GenericContainers.OuterContainer, with RemoveNulls).
 using System.Collections;
 using System.Collections.Generic;
 

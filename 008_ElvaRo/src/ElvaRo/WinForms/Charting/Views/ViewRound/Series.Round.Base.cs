@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		internal RoundSeriesTitle m_title = null;
 
 		internal ValueRangePalette		m_palette = null;
-		internal bool m_bInitialized = true; // declared nowhere; value as 016's RoundItemBase.cs:186 behaves (a null palette is replaced by a new default)
+		internal bool m_bInitialized = true; // a null palette is replaced by a new default
 
 		internal CenterClipping 		m_centerClipping = CenterClipping.None;
 

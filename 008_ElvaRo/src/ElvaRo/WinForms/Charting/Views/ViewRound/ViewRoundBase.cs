@@ -27,12 +27,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		// Hooks that the subclasses override; the base does nothing.
 		internal virtual void SetViewAxisInitialized() { }
 		internal virtual bool CheckSizeChange() { return false; }
-		// The marker update (ViewSmithBase's first-commit override recalculates the positions, then calls this) ends by clearing the
-		// flag that AxisLayoutDirty reports, as 016 ViewRoundBase.UpdateEventMarkerPositions does (= first-commit ClearAxisLayoutDirty).
+		// The marker update (ViewSmithBase's override recalculates the positions, then calls this) ends by clearing the flag that
+		// AxisLayoutDirty reports (= ClearAxisLayoutDirty).
 		internal virtual void UpdateEventMarkers() { ClearAxisLayoutDirty(); }
 
 		internal PointUnitCircle m_pucZoomCenter;
-		internal bool m_bLoading = false; // declared nowhere; a loading flag that 016's SettbMarginBorder (ViewRoundBase.cs:208) never tests
+		internal bool m_bLoading = false; // a loading flag that SettbMarginBorder never tests
 
 		internal double m_dZoomScale = 1.0;
 
@@ -344,7 +344,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             base.Dispose(disposing);
         }
 
-        // The reason the next FreeDrawData passes to the annotations (016 ViewBase.m_freeDrawDataReason; declared in no 008 piece).
+        // The reason the next FreeDrawData passes to the annotations (m_freeDrawDataReason).
         [NonSerialized] internal FreeDrawDataReason m_layersToClear;
 
         internal void SetLayersToClear(FreeDrawDataReason value)
@@ -1425,7 +1425,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             if (m_legendBox != null)
             {
                 // Prepares the series list before the legend reads it through enumSeries.
-                ChartExtensions.ToLegendBoxObjects<RoundItemBase>(GetSeriesPalAndTitle()); // PrepareList declared nowhere: the legend-list builder the next line uses
+                ChartExtensions.ToLegendBoxObjects<RoundItemBase>(GetSeriesPalAndTitle()); // the legend-list builder the next line uses
                 if (HandleMouseButtonDownOnLegend(coordX, coordY, m_legendBox, ChartExtensions.ToLegendBoxObjects(GetSeriesPalAndTitle()).GetEnumerator(), eventArguments, eventType, bIsOutsideGraphArea))
                 {
                     return true;
@@ -2354,9 +2354,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         [Description("The delegate to use for handlers that receive the Zoomed event.")]
         public delegate void ZoomedEventHandler(object sender, ZoomedRoundEventArgs e);
 
-        // Pre-render steps of the polar and Smith passes (LanneRen.16/.18, first commit ixkxl/ykdpm/…, declared nowhere):
-        // joined from 016 ViewRoundBase (:1999 UpdateViewItemCount, :2096/:2106 SetMarginClipping), which 016's
-        // DrawPolarChart/DrawSmithChart call at the same steps (016's MakePreRenderChecks/MarkDrawn are the first-commit
+        // Pre-render steps of the polar and Smith passes (LanneRen.16/.18, ixkxl/ykdpm/...): UpdateViewItemCount and
+        // SetMarginClipping, which DrawPolarChart/DrawSmithChart call at these steps (MakePreRenderChecks/MarkDrawn are
         // ProcessSizingDirty/ClearZoomScaleDirty above).
         internal virtual bool UpdateViewItemCount()
         {
@@ -2368,7 +2367,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             if (m_Chart == null || m_Chart.m_rd == null) { return RectangleRD.Empty; }
             // Returns the previous clip rectangle so the caller can restore it with the overload below.
             RectangleRD previous = m_Chart.m_rd.GetClipRect();
-            m_Chart.m_rd.SetClipRect(MarginsRect); // 016 m_rectfMarginArea = the first-commit MarginsRect (CalcMarginEffects)
+            m_Chart.m_rd.SetClipRect(MarginsRect); // m_rectfMarginArea = MarginsRect (CalcMarginEffects)
             return previous;
         }
 

@@ -148,9 +148,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
         /// Returns a new list on each call, so callers may filter or sort it without touching the
         /// series collection.
         /// </summary>
-        // The legend's item groups (ViewBase.wsnvz): the first-commit GetLegendEntries (ViewSmithBase.Uncalled.cs, on an item container
-        // declared nowhere) on the declared LegendItemGroup — the shown line series in one untitled group, or under "Smith Line Series"
-        // when categorised by series type; no groups for the categorizations it did not handle.
+        // The legend's item groups (ViewBase.wsnvz) on LegendItemGroup: the shown line series in one untitled group, or under "Smith
+        // Line Series" when categorised by series type; no groups for the other categorizations.
         internal override List<LegendItemGroup> wsnvz(int legendBoxIndex)
         {
             if (m_legendBox == null || m_legendBox.m_enumCategorization == PolarLegendBoxCategorization.Axes)

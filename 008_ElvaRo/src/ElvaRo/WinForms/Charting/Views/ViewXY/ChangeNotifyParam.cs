@@ -1,7 +1,5 @@
-// ChangeNotifyParam: the change-flag bits that ViewXY's change handler (ViewXY.12.cs) tests; declared in no
-// part. Written from that handler: each value is the bit that 016's copy of the same handler
-// (016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.10.cs, ChildPropertyChanged) tests at the same place.
-// APPEARANCE = 16u: 016 tests 16u at the same place (the bit that asks for the legend box icons to be freed).
+// ChangeNotifyParam: the change-flag bits that ViewXY's change handler (ViewXY.12.cs) tests.
+// APPEARANCE = 16u: the bit that asks for the legend box icons to be freed.
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
 	internal enum ChangeNotifyParam : uint

@@ -1,4 +1,3 @@
-// Written from its callers (LegendBoxXY.cs): DX is declared nowhere in any part; only what they use.
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
     internal static class DX

@@ -19,8 +19,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 	public class LegendBoxXY : LegendBoxBase
 	{
 		/// <summary>
-		/// Where SetPositionRelativeToGraph places the box and the size the box uses, in pixels: the first commit's names (declared
-		/// nowhere) for the box layout natnk (016 m_renderingSpecs iX/iY/iW/iH = MarginLeft/MarginTop/MarginRight/MarginBottom, which
+		/// Where SetPositionRelativeToGraph places the box and the size the box uses, in pixels: names
+		/// for the box layout natnk (m_renderingSpecs iX/iY/iW/iH = MarginLeft/MarginTop/MarginRight/MarginBottom, which
 		/// LegendBoxLayoutCalculator sets and LanneRen.13 draws at).
 		/// </summary>
 		internal class ActualPosition
@@ -55,12 +55,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 		internal LegendBoxCategorization m_enumCategorization;
 		internal Color m_colorCategoryUI;
-		// Category font: the font the user sets and the engine's font made from it (016 LegendBoxXY's pair, in the WinForms form
-		// of 011 LegendBoxPolar's m_fontCategoryRef / m_fontCategory); CategoryFont and the deserialization read and write them.
+		// Category font: the font the user sets and the engine's font made from it (as LegendBoxPolar's m_fontCategoryRef /
+		// m_fontCategory); CategoryFont and the deserialization read and write them.
 		internal Font m_fontCategoryRef;
 		[NonSerialized] internal ElvaRo.RenderingDefinitions.SharedFont m_fontCategory;
 		internal LegendBoxSurfaces m_legendBoxIntensityScale;
-		// declared nowhere; value as 016's LegendBoxXY.cs:264-265 (SetIntensityScales) behaves: null is always replaced by a default set.
+		// SetIntensityScales: null is always replaced by a default set.
 		[NonSerialized] internal bool m_bCreatedFromAPSX = true;
 
 		/// <summary>

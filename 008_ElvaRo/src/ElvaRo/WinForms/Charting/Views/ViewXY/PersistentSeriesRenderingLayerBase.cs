@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         [NonSerialized]
         internal AxisX m_xAxis_lightningChart;
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.IBitmapData m_memCanvas; // the layer read back as a bitmap (016 m_lastLayerAsBitmap)
+        internal ElvaRo.RenderingDefinitions.IBitmapData m_memCanvas; // the layer read back as a bitmap (m_lastLayerAsBitmap)
 
         internal int m_iWidth;
         internal int m_iHeight;
@@ -48,7 +48,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         internal float m_fAlphaFactor = 1.0f;
         [NonSerialized]
-        internal int natpx = -1; // back buffer kept while drawing into the layer (016 m_backBufferSurface)
+        internal int natpx = -1; // back buffer kept while drawing into the layer (m_backBufferSurface)
 
         internal bool m_bTextureRecreatingCloneFromOldTexture;
         internal bool m_bTexturePresentedOnBackbufferAtLeastOnce;
@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// Render data points from several point-line series to the off-screen buffer.
         /// </summary>
         /// <param name="seriesCollection"></param>
-        /// <returns>Returns Ok without drawing when the rendering device is not available (016 RenderSeriesList).</returns>
+        /// <returns>Returns Ok without drawing when the rendering device is not available.</returns>
         internal PersistentRenderingResult RenderSeries(List<PointLineSeriesBase> seriesCollection)
         {
             // A null machine passes this check; the owner-view test below then decides the result.

@@ -636,8 +636,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			return listGivenXaxisSeries;
 		}
 
-		// FreeDrawDataSegmentationAxisX/Y: joined from 016 ViewXY.9.cs FreeSeriesDrawDataOfAxisY/X (008 keeps its names; the
-		// zoom apply step in ViewXY2 calls them). First-commit bodies (on m_engine, declared nowhere): ViewXY.11.Uncalled.cs.
+		// FreeDrawDataSegmentationAxisX/Y (FreeSeriesDrawDataOfAxisY/X; the zoom apply step in ViewXY2 calls them).
 		private void FreeDrawDataSegmentationAxisX(AxisY dataSegmentationAxis)
 		{
 			foreach (SeriesBaseXY series in GetSeriesOfAxisY(dataSegmentationAxis))
@@ -666,8 +665,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				m_autoLabelLocator.m_bRecalculate = true;
 		}
 
-		// Joined from 016 ViewXY.9.cs FreeStaticXGridDrawData (the chart's FreeAllDrawData calls it): per X axis, the triggering
-		// static X grids' draw data goes. 011 keeps those grids as Triggering.m_filledXGridMajor/Minor and frees them in DisposeFilledGrids.
+		// FreeStaticXGridDrawData (the chart's FreeAllDrawData calls it): per X axis, the triggering static X grids' draw data goes. The
+		// grids are kept as Triggering.m_filledXGridMajor/Minor and freed in DisposeFilledGrids.
 		internal void FreeStaticXGridDrawData()
 		{
 			if (m_listXAxes == null)

@@ -131,7 +131,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			
 			// An appearance change (a font property) of any child asks for all legend box icons to be
-			// rebuilt (016 ViewXY.10 at the same place; the chart's render pass reads the flag).
+			// rebuilt (the chart's render pass reads the flag).
 			if((childParamID & (UInt32)ChangeNotifyParam.APPEARANCE) == (UInt32)ChangeNotifyParam.APPEARANCE)
 			{
 				m_enumFreeDrawDataTypeTarget |= ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon;

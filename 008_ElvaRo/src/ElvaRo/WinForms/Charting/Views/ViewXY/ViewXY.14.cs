@@ -76,8 +76,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                     hasSeriesChanged = true;
                                     seriesGotContent = true;
                                 }
-                                 // Data points are counted for every block series that gets this
-                                 // far, even when none of its event markers is visible (016 IsAtLeastOneSeriesMarkerVisible).
+                                 // Data points are counted for every block series that gets this far, even when none of its
+                                 // event markers is visible (IsAtLeastOneSeriesMarkerVisible).
                                  dataPointCount += ser.GetPointCount();
                             }
                             else { Debugger.Break(); }
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             int iYAxesFieldCount = m_listYAxes != null ? m_listYAxes.Count : 0;
             int iXAxesFieldCount = m_listXAxes != null ? m_listXAxes.Count : 0;
             // Axis count changes since the last call free the axes', legend icons' and series' draw
-            // data and refresh the chart's hint (016 SetSubNodeOwners).
+            // data and refresh the chart's hint (SetSubNodeOwners).
             if ((m_iPreviousTimerRoundYAxisCount != iYAxesFieldCount) || (m_iPreviousTimerRoundXAxisCount != iXAxesFieldCount))
             {
                 ClearAllPersistencyAreas();
@@ -344,8 +344,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             return new Padding();
         }
 
-        // The chart calls it as nihrx() (LanneRen.19:642) where 016 LanneRen.13:300 calls
-        // XAxisScaleBreakCountChanged(), which has this body.
+        // The chart calls it as nihrx() (LanneRen.19:642): XAxisScaleBreakCountChanged().
         /// <summary>
         /// Inspect a change in scale breaks and exit as true if found.
         /// </summary>
@@ -918,11 +917,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         #endregion
 
-        // Joined from 016 ViewXY.12.cs CalculateXAxisHeights(graphWidth, measureString) at method level: the chart's layout calls this
-        // method in its slot (nihrv; LanneRen.19, LightningChart.Joined's GDI layout) with the chart's measure delegate. The first-commit
-        // body (on AxisX members declared nowhere: m_fHeightRatio, PreUpdate, m_updateAxisX, m_labelingPositions) is in ViewXY.14.Uncalled.cs.
-        // 016 → 008/011: m_fTotalXAxisHeight = natra, AxisX m_fAxisHeight = m_clientSize (011 AxisX's cached height), CalculateAxisHeight =
-        // GetClientSize (same parameters); GraphWidthHeightSum (declared nowhere) = the measure delegate LightningChart.dgjsu.
+        // CalculateXAxisHeights(graphWidth, measureString): the chart's layout calls this method as nihrv (LanneRen.19,
+        // LightningChart.Joined's GDI layout) with the chart's measure delegate. Names: m_fTotalXAxisHeight = natra, AxisX m_fAxisHeight =
+        // m_clientSize (AxisX's cached height), CalculateAxisHeight = GetClientSize (same parameters); GraphWidthHeightSum = the measure
+        // delegate LightningChart.dgjsu.
         internal void StartBuildingRectAnglesYOffsetsScaleFactors(int clientZCount, LightningChart.dgjsu graphWidthHeightSum, bool full_reset_request = false)
         {
             natra = 0;
@@ -942,9 +940,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
         }
 
-        // Joined from 016 ViewXY.12.cs CalculateYAxisWidths(graphWidth, measureString) (slot nihrw; 016's width argument is unused in its
-        // body): AxisY.CalculateAxisWidth = GetGapForAdjusting (same parameters); 016 keeps the result in m_fAxisWidth, which nothing reads.
-        // The first-commit body is in ViewXY.14.Uncalled.cs.
+        // CalculateYAxisWidths(graphWidth, measureString) (nihrw; the width argument is unused): AxisY.CalculateAxisWidth =
+        // GetGapForAdjusting (same parameters); the result is not kept, nothing reads it.
         internal void StartBuildingRectAnglesYOffsetsScaleFactorsY(LightningChart.dgjsu graphWidthHeightSum)
         {
             if (m_listYAxes != null && 0 < m_listYAxes.Count)

@@ -339,7 +339,7 @@ public partial class ViewXY : View2D
    }
    icgfn();
   }
-  // 016 ZoomPanOptions.IsZoomingAroundOrigin under the caller's name (ViewXY.9 CalculateAspectRatio; declared in no 008/011 piece):
+  // ZoomPanOptions.IsZoomingAroundOrigin under the caller's name (ViewXY.9 CalculateAspectRatio):
   // true only for the three About...ZoomOrigin modes.
   internal bool UseFixedOrigin()
   {

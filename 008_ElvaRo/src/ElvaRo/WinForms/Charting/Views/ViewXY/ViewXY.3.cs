@@ -103,7 +103,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         #region Mouse Policy
 
         /// <summary>
-        /// Zoom cursor feedback follows key up/press events (016 KeyStateChanged), only when no object
+        /// Zoom cursor feedback follows key up/press events (KeyStateChanged), only when no object
         /// holds the interaction. It also requires that some button or the wheel is configured to
         /// zoom.
         /// </summary>
@@ -737,9 +737,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     }
                 }
 
-                // This is reached only when nothing above consumed the event. The map item under the
-                // mouse is found first (016 GetItemUnderMouse). A map item click is raised only for the primary button
-                // while an item is under the mouse.
+                // This is reached only when nothing above consumed the event. The map item under the mouse is found
+                // first (GetItemUnderMouse). A map item click is raised only for the primary button while an item is
+                // under the mouse.
                 HitTestMapItems(eventArguments);
                 if (m_map != null && m_map.nvkjn != null && eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary))
                 {

@@ -339,8 +339,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 foreach (ElvaRo.WinForms.Charting.Axes.AxisY ayh in m_listYAxes)
                 {
-                    // The last pan difference (016 m_iLastValidDiff) is reset just before each axis's hit test. Axes after
-                    // the one that takes the press keep their old count.
+                    // The last pan difference (m_iLastValidDiff) is reset just before each axis's hit test. Axes after the
+                    // one that takes the press keep their old count.
                     ayh.m_iLastValidDiff = 0;
                     if (HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverGraphNow, ayh))
                     {

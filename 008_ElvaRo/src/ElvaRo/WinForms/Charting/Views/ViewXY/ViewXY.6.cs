@@ -81,8 +81,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                     return true;
                                 }
 
-                                // The X-axis handler runs only when the Y-axis handler
-                                // does not take the move (016 CheckMouseMoveYAxis / CheckMouseMoveXAxis).
+                                // The X-axis handler runs only when the Y-axis handler does not take the
+                                // move (CheckMouseMoveYAxis / CheckMouseMoveXAxis).
                                 if (!HandleYAxesUserInteraction (eventArguments, eventType, bCursorIsOverPreviousObject))
                                 {
                                     HandleXAxesInteraction (eventArguments, eventType, bCursorIsOverPreviousObject);

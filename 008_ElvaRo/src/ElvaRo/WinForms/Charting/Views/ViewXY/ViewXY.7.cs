@@ -856,7 +856,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 		/// <summary>
 		/// The band takes over the moused object only if nothing is active, the band is resizing or
-		/// its resize edge is under the pointer (m_bIsOverBorder; 016 HandleBandResize). The series it replaces is added to dragReceivers first, so it is set idle below.
+		/// its resize edge is under the pointer (m_bIsOverBorder; HandleBandResize). The series it replaces is added to dragReceivers first, so it is set idle below.
 		/// </summary>
 		private void ActivateBandInteraction(List<SeriesBaseXY> dragReceivers, Band band, SeriesBaseXY dataPoinSel, UserInteractiveObject.InteractionState seriesSelState)
 		{
@@ -891,7 +891,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				}
 			}
 		}
-		// Same body as 016 ViewXY.6 CheckMouseMoveYAxis; ViewXY.6 calls it (there as HandleMouseMoveEnlargeMap) where 016 ViewXY.4 calls CheckMouseMoveYAxis.
+		// CheckMouseMoveYAxis; ViewXY.6 calls it as HandleMouseMoveEnlargeMap.
 		/// <summary>
 		/// Returns true when some Y axis is active or a dragged series can be dropped on one, and
 		/// returns false at once without natiy.

@@ -654,7 +654,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         #endregion
         #endregion
-        // Same body as 016 ViewXY.6 CheckMouseMoveXAxis; ViewXY.6 calls it (there as HandleMouseMoveAxisLabel) where 016 ViewXY.4 calls CheckMouseMoveXAxis.
+        // CheckMouseMoveXAxis; ViewXY.6 calls it as HandleMouseMoveAxisLabel.
         private bool HandleXAxesInteraction(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, bool flag)
         {
             if (m_Chart == null)
@@ -749,7 +749,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             return handled;
         }
 
-        // Same body as 016 ViewXY.6 GetItemUnderMouse; ViewXY.3/.6 call it (there as HandleAxisProportionResizing/HandleMouseMoveMap) where 016 ViewXY.3/.4 call GetItemUnderMouse.
+        // GetItemUnderMouse; ViewXY.3/.6 call it as HandleAxisProportionResizing/HandleMouseMoveMap.
         /// <summary>
         /// Records the map line or region under natiy.lmtfd on m_map. Returns true on any hit, or
         /// when the cursor has just left an item.

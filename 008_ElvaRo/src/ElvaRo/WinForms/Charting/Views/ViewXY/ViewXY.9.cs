@@ -849,10 +849,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             CalcMarginEffects();
         }
 
-        // CalculateGraphRectangleCornerCoordinates / InitDataRangesAndZoomRanges: declared in no part (AutoPadding and this handler are 008's
-        // alone, no twin). Written from HandlePaddingChange with the steps HandleMarginsChanged takes after a margin change: the graph
-        // rectangle in pixels (natrb; the one call passes false, pixels, as GetMarginsRect(false)) and its segment info (natqy) are taken
-        // again, and natqo marks the Y axes' ranges for the next layout pass (as the AutoSpaceLegendBoxes setter does before its 1024u change).
+        // CalculateGraphRectangleCornerCoordinates / InitDataRangesAndZoomRanges: HandlePaddingChange takes the steps HandleMarginsChanged
+        // takes after a margin change: the graph rectangle in pixels (natrb; the one call passes false, pixels, as GetMarginsRect(false)) and
+        // its segment info (natqy) are taken again, and natqo marks the Y axes' ranges for the next layout pass (as the AutoSpaceLegendBoxes
+        // setter does before its 1024u change).
         private void CalculateGraphRectangleCornerCoordinates(bool useDIP)
         {
             natrb = anabg();
@@ -870,7 +870,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         [Description("Zooms in by factor.")]
         public void ZoomByFactor(PointInt zoomCenterCoord, double zoomFactor, bool zoomX, bool zoomY, bool UseDIP = true)
         {
-            // 016/018 ZoomByFactor begin the update here when the chart is valid, and end it after the zoom (below).
+            // ZoomByFactor begins the update here when the chart is valid, and ends it after the zoom (below).
             if (ChartExtensions.IsValid(m_Chart, false)) m_Chart.ibigs();
             // Converts DIP to device pixels. With a scale of 1.5, (100, 40) becomes (150, 60), and
             // fractions are truncated.
@@ -880,7 +880,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_Chart.m_fDPIYCoeff);
             }
             Zoom(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
-            // After the zoom the view is in the zoomed state (016 ViewXY.8 ZoomByFactor: ZoomPanState2D.Zoomed) and the chart is rendered.
+            // After the zoom the view is in the zoomed state (ZoomPanState2D.Zoomed) and the chart is rendered.
             anabi = View2D.trkou.anabm;
             m_Chart.ibigt(true);
         }

@@ -1,6 +1,6 @@
-// ViewXY's legend item groups (ViewBase.wsnvz, declared in no part; see ViewBase.cs): written from the callers (LanneRen.13 ibiqp,
-// LegendBoxLayoutCalculator.MeasureLegendBox) in the form of the first-commit View3D/ViewSmithBase/ViewPie3D legend-entry methods,
-// with 016 LegendBoxLayoutCalculator's series-type order and category titles (016 Views/LegendBoxLayoutCalculator.cs:23-38).
+// ViewXY's legend item groups (ViewBase.wsnvz; see ViewBase.cs), for LanneRen.13 ibiqp and
+// LegendBoxLayoutCalculator.MeasureLegendBox, in the form of the View3D/ViewSmithBase/ViewPie3D legend-entry methods, with
+// the legend layout's series-type order and category titles.
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,13 +1,12 @@
-// ViewXY's drag-state field and the ZoomState enum, which 008's ViewXY pieces use (as natqq, itxdb) and no 008 file declares:
-// the field holds 008's own MouseTrackingState (ViewXY.16.cs); the enum is joined from 016's ViewXY.14.cs (ZoomState),
-// whose ZoomingInfo is MouseTrackingState under other names.
+// ViewXY's drag-state field and the ZoomState enum, which ViewXY's code uses (as natqq, itxdb): the field holds
+// MouseTrackingState (ViewXY.16.cs); ZoomingInfo is MouseTrackingState under other names.
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
     public partial class ViewXY
     {
         internal MouseTrackingState m_zoomingInfo;
 
-        // declared nowhere; ViewBase.cs:778 sets it when a visible data cursor takes the mouse move; no part reads it (016 has no such statement), so false.
+        // ViewBase.cs:778 sets it when a visible data cursor takes the mouse move; nothing reads it, so false.
         internal bool m_bMouseHandledByCrosshair;
 
         /// <summary>

@@ -114,8 +114,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal List<RenderItem> _renderItemsTop = new List<RenderItem>(50);
         [NonSerialized]
         internal List<RenderItem> _renderItemsBottom = new List<RenderItem>(50);
-        // The title draw-item lists of this slot in 016's ViewXY (ViewXY.cs), under the names the view's and
-        // chart's pieces use.
+        // The title draw-item lists, under the names the view's and chart's code uses.
         [NonSerialized] internal List<RD.BatchTextDrawItem> m_listPolygonSeriesTitles = new List<RD.BatchTextDrawItem>(50);
         [NonSerialized] internal List<RD.BatchTextDrawItem> m_listMousedYAxisTitles = new List<RD.BatchTextDrawItem>(50);
         [NonSerialized] internal List<RD.BatchTextDrawItem> m_listMousedXAxisTitles = new List<RD.BatchTextDrawItem>(50);
@@ -151,14 +150,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         [NonSerialized]
         internal IList<SeriesXY.SeriesBaseXY> natrf;
-        // natrg..natrl (natri aside): declared in no piece; written from their readers (LanneRen.19, ViewXY.4/.5/.6/.14) with the types and
-        // meaning of the fields that follow m_listAllSeries (natrf) in 016 ViewXY.cs: m_iLastYAxisCount, m_iLastXAxisCount, m_bPanThresholdExceeded,
-        // m_iChartEventMarkerCount, m_iCursorCount.
+        // natrg..natrl (natri aside): read by LanneRen.19, ViewXY.4/.5/.6/.14; the fields that follow m_listAllSeries (natrf): m_iLastYAxisCount,
+        // m_iLastXAxisCount, m_bPanThresholdExceeded, m_iChartEventMarkerCount, m_iCursorCount.
         internal int natrg;
         internal int natrh;
-        // natri: 015 ViewXY keeps a bool in this slot (rbluv, between the X-axis count and the pan flag rbluw = natrj): its
-        // FreeAxesDrawData twin skips the Y axes while it is set, and 015 LanneRen.15 sets it only around a scale-break page refresh. 008's
-        // renderer (joined from 016, which has no such flag) never sets it, so ClearAllPersistencyAreas frees the Y axes as 016 does.
+        // natri: a bool between the X-axis count and the pan flag (natrj); FreeAxesDrawData would skip the Y axes while it is set. The
+        // renderer never sets it, so ClearAllPersistencyAreas frees the Y axes.
         [NonSerialized] internal bool natri;
         internal bool natrj;
         internal int natrk;
@@ -222,9 +219,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         [NonSerialized]
         internal Maps.Line[][] natrn;
-        // natrw..natsa: read and set by LanneRen.19 and declared in no piece; types and meaning from 016 ViewXY.cs
-        // (m_iLastXAxisLabelHeightMax, m_iLastYAxisLabelWidthMax, both int.MinValue) and 015's twin (rblvj/rblvk: the previous frame's
-        // copies of the two; rblvl: the data cursor's visibility in the previous frame).
+        // natrw..natsa: read and set by LanneRen.19: m_iLastXAxisLabelHeightMax, m_iLastYAxisLabelWidthMax (both int.MinValue), the
+        // previous frame's copies of the two, and the data cursor's visibility in the previous frame.
         [NonSerialized] internal int natrw = int.MinValue;
         [NonSerialized] internal int natrx = int.MinValue;
         [NonSerialized] internal int natry;
@@ -296,10 +292,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal BarSeriesList m_listBarSeries = new BarSeriesList();
         internal PolygonSeriesList m_listPolygonSeries = new PolygonSeriesList();
         internal LineSeriesCursorList m_listCursors = new LineSeriesCursorList();
-        // Written from its callers (ViewXY.3 mouse handling; no part declares it): the line series cursor being dragged, null when none.
+        // The line series cursor being dragged (ViewXY.3 mouse handling), null when none.
         internal LineSeriesCursor m_oDraggedLineSeriesCursor;
-        // The reason of the last FreeDrawData(reason) call, which FreeDrawData() reads (ViewXY.11; 016 ViewXY m_freeDrawDataReason).
-        // Declared in no piece.
+        // The reason of the last FreeDrawData(reason) call, which FreeDrawData() reads (ViewXY.11; m_freeDrawDataReason).
         [NonSerialized]
         internal FreeDrawDataReason m_rrLast;
         internal LegendBoxXYList m_listLegendBoxes;
@@ -444,7 +439,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// Sync pattern used by all five syncronize... methods. The current object is disposed only
         /// when it differs from the incoming one, because disposing a shared instance would break
         /// the view that supplied it. The incoming object is then adopted and bound to this view
-        /// with ChangeParentChartNode. If null is passed, a default is created (016 ViewXY.cs Set…).
+        /// with ChangeParentChartNode. If null is passed, a default is created.
         /// </summary>
         private void syncronizeAxisLayout(AxisLayout dxsxw)
         {

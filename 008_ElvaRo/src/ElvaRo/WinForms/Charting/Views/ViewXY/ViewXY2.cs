@@ -18,14 +18,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// <param name="deltaY"></param>
 		/// <param name="axesX"></param>
 		/// <param name="axesY"></param>
-		/// <param name="bOnlyRange">Touch pan (016's useTouch).</param>
+		/// <param name="bOnlyRange">Touch pan.</param>
 		[Description("Pan the view.")]
 		internal void PanViewInroll(int deltaX, int deltaY, List<AxisX> axesX, List<AxisY> axesY, bool bOnlyRange = false)
 		{
-			// Body of 016 ViewXYPrivate.Pan.cs DoPan (016 → 008: m_iBeginEndUpdateCount → lmtgx, PanLinear → svngh, touch down/move X → globalTouchCenterXPrev/New,
-			// device down/move coordinates → m_currentMouseDownPosition/lmtfd, client size → lmtct/lmtcs, PixelRangeToValueRange → ValueCoordTransformationByLength,
-			// AxisY segment conversions → Get…ConversionResult, FreeAllSeriesDrawData → InvalidateDrawData, FullRecalculatePositions → AddGlobalSeriesTitles).
-			// First-commit body: ViewXY2.Uncalled.cs.
+			// DoPan. Names: m_iBeginEndUpdateCount -> lmtgx, PanLinear -> svngh, touch down/move X -> globalTouchCenterXPrev/New, device down/move coordinates ->
+			// m_currentMouseDownPosition/lmtfd, client size -> lmtct/lmtcs, PixelRangeToValueRange -> ValueCoordTransformationByLength, AxisY segment conversions ->
+			// Get...ConversionResult, FreeAllSeriesDrawData -> InvalidateDrawData, FullRecalculatePositions -> AddGlobalSeriesTitles.
 			if (m_Chart == null)
 				return;
 
@@ -360,7 +359,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			ZoomInroll(startX, startY, stopX, stopY, false, false, false, false);
 		}
 
-		// Called by ViewXY.4's rubber-band release (016 ZoomNoRefresh; counter and lock as 016's: lmtgx, m_renderingStateLock).
+		// Called by ViewXY.4's rubber-band release (ZoomNoRefresh; counter and lock: lmtgx, m_renderingStateLock).
 		internal void ZoomInrollIfNotCancelled(int mouseUpX, int mouseUpY, int mouseDownX, int mouseDownY, bool leftSideDrag, bool rightSideDrag, bool bottomDrag, bool topDrag)
 		{
 			lock (m_Chart.m_renderingStateLock)
@@ -1080,8 +1079,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 		}
 
-		// Declared in no 008/011 piece: joined from 016 ViewXY.9.cs FreeAxesDrawData (the rectangle zoom calls it after freeing
-		// the series draw data, where 016's DoZoom calls FreeAxesDrawData).
+		// FreeAxesDrawData: the rectangle zoom calls it after freeing the series draw data.
 		private void UpdateAutoLabelsIfHas()
 		{
 			if (m_listYAxes != null)

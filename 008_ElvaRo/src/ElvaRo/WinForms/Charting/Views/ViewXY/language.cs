@@ -1,6 +1,5 @@
-// Stand-in for the localisation table `language` that AutoYFit.cs (AxisLayout, first commit) reads and no part declares: only the three
-// messages it uses. The aspect-ratio pair is 016 AxisLayout.cs:462's text at the same message; no part words the segment-gap message,
-// so that one is a token made from its name.
+// Stand-in for the localisation table `language` that AutoYFit.cs (AxisLayout) reads: only the three messages it uses. The
+// segment-gap message is a token made from its name.
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
     internal static class language
