@@ -1,4 +1,3 @@
-// DefaultColors: moved from ElvaRo.WinForms.Charting.Legacy.cs, whose other types repeat 008's and stay out.
 using System;
 using System.Runtime.Serialization;
 using System.Runtime.InteropServices;

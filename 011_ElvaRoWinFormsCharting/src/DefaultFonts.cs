@@ -237,8 +237,8 @@ namespace ElvaRo.WinForms.Charting {
 		}
 
 		/// <summary>
-		/// The default font for where it is used (joined from 016's DefaultFonts.Create; the
-		/// axes, polar axes and the map notice ask for theirs by FontUsage).
+		/// The default font for where it is used (the axes, polar axes and the map notice ask for theirs
+		/// by FontUsage).
 		/// </summary>
 		internal static ElvaRo.RenderingDefinitions.SharedFont Create(FontUsage usage)
 		{

@@ -1,4 +1,3 @@
-// FontUsage: joined from 016_ElvaRo/src/WPF/BindableCharting/FontUsage.cs (the 016 flavour's copy); 008 and 011 hold none.
 using System.ComponentModel;
 
 namespace ElvaRo.WinForms.Charting

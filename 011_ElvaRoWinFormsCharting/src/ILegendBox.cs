@@ -1,4 +1,3 @@
-// Written from its callers (LegendBox.cs): declared nowhere in any part; only what they use.
 using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WinForms.Charting

@@ -1,4 +1,3 @@
-// Written from its callers: declared nowhere in any part; only what they use.
 internal struct gtaxl
 {
     internal double qckdw;

@@ -1,4 +1,4 @@
-// Written from its callers: declared nowhere in any part; only what they use. hhjsx joined from 016's Triangle2D.IsPointInside.
+// hhjsx: Triangle2D.IsPointInside.
 /// <summary>
 /// A 2D triangle (three corners).
 /// </summary>

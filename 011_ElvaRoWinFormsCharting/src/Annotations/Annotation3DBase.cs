@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData _crosshairRenderer;
         /// <summary>
-        /// Target projection draw data (016 m_ddTargetProjection); the chart's 3D annotation pass draws and frees it.
+        /// Target projection draw data (m_ddTargetProjection); the chart's 3D annotation pass draws and frees it.
         /// </summary>
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData navef;

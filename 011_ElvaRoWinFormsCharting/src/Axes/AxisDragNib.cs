@@ -17,7 +17,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 	[Serializable, TypeConverterAttribute(typeof(GeneralTypeConverter)), Description("Axis drag nib represents a dragging area on the end of X or Y axis.")]
 	public class AxisDragNib : ChartNode
 	{
-		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		// Draw state that the chart reads under these names; the comments give the descriptive names.
 		internal ref ElvaRo.RenderingDefinitions.ColorRD natja => ref m_colorFill; // m_color: the nib colour the X-axis pass draws with (CreateColor keeps it with m_colorUI)
 		public AxisDragNib() : this(null as IChartNode)
 		{ }
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 	[Serializable, TypeConverterAttribute(typeof(GeneralTypeConverter)), Description("Axis drag nib represents a dragging area on the both ends of axis.")]
 	public class AxisDragNib3D : ChartNode
 	{
-		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		// Draw state that the chart reads under these names; the comments give the descriptive names.
 		internal ref ColorRD natja => ref m_colorFill; // m_color: the nib's engine colour (CreateColor keeps it with m_colorUI); read by the 3D axis pass
 		public AxisDragNib3D() : this(null as Axis3DBase)
 		{ }

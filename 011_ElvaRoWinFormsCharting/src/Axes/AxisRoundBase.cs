@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		[NonSerialized]
 		internal double m_dAxisDiameter;
 		/// <summary>
-		/// Grid diameter in pixels (016's AxisRoundBase name, where the views set it; the axis circle, grid and ticks read it as
+		/// Grid diameter in pixels (where the views set it; the axis circle, grid and ticks read it as
 		/// m_dAxisDiameter, one state).
 		/// </summary>
 		internal double m_dGridDiameterMax { get { return m_dAxisDiameter; } set { m_dAxisDiameter = value; } }
@@ -151,10 +151,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 		internal RectangleRD m_rectAmplitudeTitle;
 
 		internal double m_dAngleScaleNib;
-		// 016 AxisRoundBase m_rectScaleNibMin/m_rectScaleNibMax under the names AxisPolar.CreateAngularAxis sets: the two scale-nib rectangles.
+		// m_rectScaleNibMin/m_rectScaleNibMax under the names AxisPolar.CreateAngularAxis sets: the two scale-nib rectangles.
 		[NonSerialized] internal RectangleRD m_scaleNibMinRect;
 		[NonSerialized] internal RectangleRD m_scaleNibMaxRect;
-		// 016 AxisRoundBase's range-event gate, which the joined AxisPolarBase/AxisSmithBase range code tests and sets.
+		// The range-event gate, which the AxisPolarBase/AxisSmithBase range code tests and sets.
 		internal bool m_bAllowRangeChangedEvent = true;
 		/// <remarks>Internal.</remarks>
 		internal PointFloatRD Center
@@ -352,9 +352,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			base.Dispose(disposing);
 		}
-		// RadiusAsRelAmplitudeRange: declared in no part under this name (Sector.cs:780 calls it); joined from 016 AxisRoundBase.UpdateRadius (016 Sector
-		// makes the same call with the same five arguments at the same step). The view's radius is ViewRoundBase.m_fScreenToUnitCircle (= 016 m_fRadius:
-		// ViewRoundBase divides by it where 016 divides by m_fRadius).
+		// RadiusAsRelAmplitudeRange (UpdateRadius; Sector.cs:780 calls it with five arguments). The view's radius is ViewRoundBase.m_fScreenToUnitCircle
+		// (m_fRadius).
 		internal void RadiusAsRelAmplitudeRange(out double first, out double second, double firstValue, double secondValue, bool limitToView)
 		{
 			if (limitToView)
@@ -625,8 +624,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 				CreateScaleNib();
 			}
 		}
-		// Joined from 016 AxisRoundBase.DiamAxisLineVisibleChanged (008 AxisSmithBase's RealAxisLineVisible
-		// registers it); 016's InvalidateChart(1024u, null) is this flavour's ExecPropertyChanged(this, this, 0x400, null).
+		// DiamAxisLineVisibleChanged (AxisSmithBase's RealAxisLineVisible registers it); InvalidateChart(1024u, null) is
+		// ExecPropertyChanged(this, this, 0x400, null) here.
 		internal static void DiamAxisLineVisibleChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
 			AxisRoundBase axisObj = (AxisRoundBase)dependencyObject;

@@ -68,7 +68,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal TextMeasureInfo.MeasGroupFormatInfo m_activeFormatInfo;
         [NonSerialized]
         internal Lcal m_mainArea;
-        // The nib-drag cursor Construct sets (declared in no XY axis piece; AxisRoundBase holds its own; read by nothing here).
+        // The nib-drag cursor Construct sets (AxisRoundBase holds its own; read by nothing here).
         [NonSerialized]
         internal System.Windows.Forms.Cursor m_cursorNibScaleDrag;
         [NonSerialized]
@@ -89,8 +89,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         // The chart sets the area being drawn under the name navbn and reads the measure info as navbq.
         internal int navbn { get { return m_layerIndex; } set { m_layerIndex = value; } }
         internal TextMeasureInfo navbq { get { return m_measureInfo; } }
-        // LightningChart.14 (first commit) derives a missing label format from nauyq with CalculateAutolabelsFormat: the main layer's division spacing
-        // (vumtb.wpase, which GetDivLabelValues sets and hands to CalculateTicksFromMinStep — the same call it makes; = 016 PageSettings0.MinStep).
+        // LightningChart.14 derives a missing label format from nauyq with CalculateAutolabelsFormat: the main layer's division spacing (vumtb.wpase,
+        // which GetDivLabelValues sets and hands to CalculateTicksFromMinStep, the same call it makes; = PageSettings0.MinStep).
         internal double nauyq { get { return m_measureInfo.vumtb.wpase; } }
         // The area being drawn (navbn of the measured areas; the main area when navbn is out of
         // range), which the series read as m_currentSegmentRect and m_currentSegment.
@@ -100,9 +100,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         }
         internal Lcal m_currentSegment { get { return m_currentSegmentRect; } }
         internal Lcal m_activeSegment { get { return m_currentSegmentRect; } }
-        // Set and read by 008's chart under these names; 016's copy of the chart names them
-        // m_rectClipSweepPage0, m_rectClipSweepPage1 (the clip rectangles of the two sweeping pages)
-        // and m_activeAxisRange (the area of the axis in use).
+        // Set and read by the chart under these names: m_rectClipSweepPage0, m_rectClipSweepPage1
+        // (the clip rectangles of the two sweeping pages) and m_activeAxisRange (the area of the
+        // axis in use).
         [NonSerialized]
         internal RectangleRD navbl;
         [NonSerialized]
@@ -161,22 +161,22 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal int m_mainLayerIndex = -1;
         [NonSerialized]
         internal int m_splitLayerIndex = -1;
-        // 008's chart reads the four tick draw-data lists (016 m_ddMinorTicksList0, m_ddMajorTicksList0, m_ddMinorTicksList1,
-        // m_ddMajorTicksList1) under these names, in declaration order; the page-1 visible range index (016 m_iVisibleRangeIndex1;
-        // navbn = m_layerIndex is page 0), the grid fill start value (016 AxisXYBase m_dGridFillStartValue) and the grid colour
-        // (016 AxisX m_colorGrid) are declared in no 011 piece.
+        // The chart reads the four tick draw-data lists (m_ddMinorTicksList0, m_ddMajorTicksList0, m_ddMinorTicksList1,
+        // m_ddMajorTicksList1) under these names, in declaration order; then the page-1 visible range index
+        // (m_iVisibleRangeIndex1; navbn = m_layerIndex is page 0), the grid fill start value (m_dGridFillStartValue) and the grid
+        // colour (m_colorGrid).
         internal List<Shape_TextBufferProxy> navbb { get { return m_listTextBuffers1; } }
         internal List<Shape_TextBufferProxy> navbc { get { return m_listTextBuffers2; } }
         internal List<Shape_TextBufferProxy> navbd { get { return m_listTextBuffers3; } }
         internal List<Shape_TextBufferProxy> navbe { get { return m_listTextBuffers4; } }
         [NonSerialized]
         internal int navbo;
-        // The forced-fit minimum label height LanneRen.22 reads (015 AxisX rbqjf; set by no surface, so it stays 0) and the user
-        // scale-break count at the last test that ViewXY.14 keeps (016 AxisX m_iLastScaleBreakCount); declared in no 011 piece.
+        // The forced-fit minimum label height LanneRen.22 reads (set by no surface, so it stays 0) and the user scale-break
+        // count at the last test that ViewXY.14 keeps (m_iLastScaleBreakCount).
         [NonSerialized]
         internal float navce;
         internal int m_iScaleBreaksCount;
-        // navcf: the occupied tick-label rectangles of the overlap test (LightningChart.14 adds/reads them, LanneRen.19 clears them per frame); declared nowhere.
+        // navcf: the occupied tick-label rectangles of the overlap test (LightningChart.14 adds/reads them, LanneRen.19 clears them per frame).
         [NonSerialized] internal List<RectangleRD> navcf = new List<RectangleRD>();
         [NonSerialized]
         internal double navcs;
@@ -604,9 +604,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             return (int)Math.Ceiling((double)Tools3D.MaxProjectedExtent(bounds, m_dLabelsAngle, direction));
         }
 
-        // MeasureMaxWidthLabelSizeInPixel: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Axes/AxisX.cs (first commit; 011 holds no twin, the
-        // chart's LanneRen.22 calls it at 015's statement): 015 rbqbz/rbqby (the page-0 time/number formats) = m_measureInfo.vumtb.wpasd/wpasc,
-        // m_Chart.rbjbe = m_Chart.lmtgt (the label measurer), Tools3D.CalculateRectProjectionOnVector = Tools3D.MaxProjectedExtent.
+        // MeasureMaxWidthLabelSizeInPixel (LanneRen.22 calls it): the page-0 time/number formats are m_measureInfo.vumtb.wpasd/wpasc,
+        // m_Chart.lmtgt is the label measurer, Tools3D.MaxProjectedExtent projects the rectangle on the vector.
         /// <summary>
         /// Returns the pixel size of one formatted label after rotation, rounded up. If no chart or
         /// renderer is attached yet, it returns a placeholder of 20 by 20, and it returns 0 by 0
@@ -676,13 +675,13 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// Same as GetAreaIndexOfCoord without the margin check, for float coordinates already
         /// known to be inside the graph.
         /// </summary>
-        // 008's chart and series call these methods by other names.
+        // The chart and series call these methods by other names.
         internal float xqrne(double xValue, bool byScale = false, Lcal scaleBreakAxisValueLcal = null) { return ValueToCoordF(xValue, byScale, scaleBreakAxisValueLcal); }
         internal float xqrng(double xValue, double minVal, double maxVal) { return ValueToCoordNoXRL(xValue, minVal, maxVal); }
         internal bool xqrnh(int xCoord, out double xValue, bool rangeValidation) { return CoordToValuePx(xCoord, out xValue, rangeValidation); }
         internal int xqrmz(float coord) { return GetAreaIndexOfCoordF(coord); }
-        // Pixel (not DIP) conversions under the names of AxisBase and the code joined from 018 (016:
-        // ValueToCoordNonDPI, CoordToValueNonDPI).
+        // Pixel (not DIP) conversions under the names AxisBase and other callers use
+        // (ValueToCoordNonDPI, CoordToValueNonDPI).
         internal float ValueToCoordNonDPI(double xValue) { return ValueToCoord(xValue, false); }
         internal float anapc(double xValue) { return ValueToCoord(xValue, false); }
         internal bool anfjc(int xCoord, out double xValue, bool rangeValidation) { return CoordToValuePx(xCoord, out xValue, rangeValidation); }
@@ -4181,8 +4180,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             return true;
         }
 
-        // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Axes/AxisX.cs (UpdateLabelFormat, first commit, empty there as well); the chart
-        // calls it (008 LightningChart.14, LanneRen.19) under the name xqroi.
+        // UpdateLabelFormat (empty); the chart calls it (LightningChart.14, LanneRen.19) under the name xqroi.
         internal void UpdateLabelFormat(string format)
         {
         }
@@ -4740,10 +4738,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         }
         #endregion
 
-        // LightningChart.14 (first commit) calls xqroh(tickValues, tickCache) when the per-tick label width list (m_listLabelWidths; 008 navca,
-        // whose largest entry LanneRen.22 takes) has no longer one entry per drawn tick. Declared in no part and no twin has it (016 fills the
-        // list only in GetClientSize); written from that caller with GetClientSize's own steps: one measured label width per tick value,
-        // formatted with the tick cache's formats.
+        // LightningChart.14 calls xqroh(tickValues, tickCache) when the per-tick label width list (m_listLabelWidths; navca, whose largest
+        // entry LanneRen.22 takes) has no longer one entry per drawn tick. It takes GetClientSize's own steps: one measured label width per
+        // tick value, formatted with the tick cache's formats.
         internal void xqroh(double[] tickValues, TextMeasureInfo.MeasGroupFormatInfo tickCache)
         {
             m_listLabelWidths.Clear();

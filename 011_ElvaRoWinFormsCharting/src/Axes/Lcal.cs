@@ -1,10 +1,7 @@
-// Lcal: one area (segment) of an X axis, declared in no part. Written from its callers: 011
-// AxisX.cs builds the areas (one for a plain axis, one per side of each scale break, and a second
-// layer for a split axis); 008's chart, series and markers read them (under the name gtayw,
-// renamed to this one; SeriesBaseXY.cs named it ScaleBreakPartInfo with xMin, xMax, graphRect for
-// oqoio, oqoip, oqoit, also renamed). 011 AxisX and LanneRen.23 stored the area's label values as
-// esqoq where 008 reads them as oqoiv; 008's name stands. AnnotationXY.cs named it tasqq (018's
-// name), renamed too.
+// Lcal: one area (segment) of an X axis. AxisX.cs builds the areas (one for a plain axis, one per
+// side of each scale break, and a second layer for a split axis); the chart, series and markers
+// read them (SeriesBaseXY.cs calls it ScaleBreakPartInfo; xMin, xMax, graphRect are oqoio, oqoip,
+// oqoit). The area's label values are oqoiv.
 using ElvaRo.RenderingDefinitions;
 
 internal class Lcal
@@ -27,7 +24,7 @@ internal class Lcal
 	/// <summary>The area's rectangle on screen.</summary>
 	internal RectangleRD oqoit;
 
-	/// <summary>018's names (LogMinimum, LogMaximum in 016) for the scaled start and end values.</summary>
+	/// <summary>Other names (LogMinimum, LogMaximum) for the scaled start and end values.</summary>
 	internal double amzoa { get { return oqoiq; } }
 	internal double amzob { get { return oqoir; } }
 

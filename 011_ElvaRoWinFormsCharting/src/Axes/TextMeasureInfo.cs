@@ -1,7 +1,7 @@
-// TextMeasureInfo: the X axis's measured layout, declared in no part. Written from its callers in
-// AxisX.cs (and 011 LanneRen.23, which reads it as nvkuc): the axis areas of the main layer and of a
-// split axis's second layer, the label format of each layer, and the pan state across scale breaks.
-// 008's chart (LightningChart.14, first commit) names the label-format type gtayv.
+// TextMeasureInfo: the X axis's measured layout, used in AxisX.cs (and LanneRen.23, which reads it
+// as nvkuc): the axis areas of the main layer and of a split axis's second layer, the label format
+// of each layer, and the pan state across scale breaks. The chart (LightningChart.14) names the
+// label-format type gtayv.
 global using gtayv = ElvaRo.WinForms.Charting.Axes.TextMeasureInfo.MeasGroupFormatInfo;
 using System.Collections.Generic;
 
@@ -14,10 +14,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         /// <summary>Areas of a split axis's second layer.</summary>
         internal List<Lcal> vumta = new List<Lcal>();
-        // 008's chart reads the two lists as yxkhn and yxkho.
+        // The chart reads the two lists as yxkhn and yxkho.
         internal List<Lcal> yxkhn { get { return vumsz; } }
         internal List<Lcal> yxkho { get { return vumta; } }
-        // ... and the main layer's label format as yxkhp (the member after the two lists; = 016 m_drawingSettings.PageSettings0).
+        // ... and the main layer's label format as yxkhp (the member after the two lists; PageSettings0).
         internal MeasGroupFormatInfo yxkhp { get { return vumtb; } }
 
         /// <summary>Label format of the main layer.</summary>
@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             /// <summary>Pixels per axis value.</summary>
             internal double wpasf;
-            // 008's chart reads the pixels per value as vuomg (LightningChart.14 hands it to ValueToCoordConversion; = 016 PageSettings0.XFactor).
+            // The chart reads the pixels per value as vuomg (LightningChart.14 hands it to ValueToCoordConversion; PageSettings0.XFactor).
             internal double vuomg { get { return wpasf; } }
         }
     }

@@ -419,7 +419,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             Ray ray = m_view3D.CreatePickRay(new Vector2(ptDevice.X, ptDevice.Y));
 
             List<SeriesBase3D> seriesList = m_view3D.GetAll3DSeries();
-            List<_MouseOverDistance> hittingNodeList = new List<_MouseOverDistance>(); // 016 UserInteractiveObjectHitInfo3D list
+            List<_MouseOverDistance> hittingNodeList = new List<_MouseOverDistance>(); // UserInteractiveObjectHitInfo3D list
             UserInteractiveDeviceEventArgs hitSearch = new UserInteractiveDeviceEventArgs(
                 UserInteractiveDeviceButton.None,
                 UserInteractiveDeviceButtonState.Pressed, 

@@ -1,7 +1,6 @@
-// HitTest3D: what a 3D data cursor found under the pointer and what it built to show it, declared
-// in no part. Written from its callers in DataCursor3D.cs and DataCursor3D.2.cs: the node and the
-// axis values hit, the three value strings and their title rectangles, the screen vertices of the
-// three value indicator lines, and the engine vertex data of those lines (freed by Dispose).
+// HitTest3D: what a 3D data cursor found under the pointer and what it built to show it (used in DataCursor3D.cs
+// and DataCursor3D.2.cs): the node and the axis values hit, the three value strings and their title rectangles, the screen
+// vertices of the three value indicator lines, and the engine vertex data of those lines (freed by Dispose).
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
     [Description("Polar axis event marker class.")]
     public class PolarEventMarker : RoundEventMarkerBase
     {
-        /// <summary>The polar axis the marker is assigned to (016's copy names it m_axisPolar); declared nowhere.</summary>
+        /// <summary>The polar axis the marker is assigned to (m_axisPolar).</summary>
         [NonSerialized] internal ElvaRo.WinForms.Charting.Axes.AxisPolar natkr;
         #region --Fields
         [NonSerialized]

@@ -174,7 +174,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             /// The markers amplitude is selected as per the closest point calculated from all series
             /// </summary>
             All = 2,
-            /// <summary>The name 008's SmithEventMarker tests for None (016's alias).</summary>
+            /// <summary>The name SmithEventMarker tests for None (an alias).</summary>
             Off = None
         }
         #endregion

@@ -27,11 +27,11 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 	public class SeriesEventMarker : EventMarkerCommonBase<SeriesMarkerPointShapeStyle>
     {
         // The X and Y axes of the owning series (copied when the marker is made or dragged), and the
-        // symbol data that UniformData builds; declared nowhere.
+        // symbol data that UniformData builds.
         [NonSerialized] internal ElvaRo.WinForms.Charting.Axes.AxisX natkp;
         [NonSerialized] internal ElvaRo.WinForms.Charting.Axes.AxisY nvjga;
         [NonSerialized] internal ElvaRo.WinForms.Charting.MarkerSymbolData nvkmv;
-		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		// Draw state that the chart reads under these names; the comments give the descriptive names.
 		[NonSerialized] internal int sqdeb; // m_iDrawCenterCursorX
 		#region Fields (19) 
 

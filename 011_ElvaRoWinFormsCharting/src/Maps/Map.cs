@@ -64,8 +64,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			string str = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
 			// The default map folder is under the shared application data folder. The load code
 			// appends a further "Map Files" part to it.
-			// Maps.Version and ConfigurationMethods.Suffix are declared in no part (the twins build this path from a hidden string): the version
-			// folder is this assembly's version, and the unknown configuration suffix is left out.
+			// The version folder is this assembly's version; no configuration suffix is added.
 			this.m_strPath = str + @"\LightningChart\" + typeof(Map).Assembly.GetName().Version + @"\" + @"Map Files\";
 			// Headers are read only for a map type other than Off. In a new instance the type is
 			// still Off, so this gives null.
@@ -615,8 +614,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		#region Variables
 		internal RenderingOptimization m_drawOptimization = RenderingOptimization.CombinedLayers;
 		internal string m_strTileDiskCacheFolder = System.IO.Path.GetTempPath();
-		// The HERE map server that 008 CopyrightManager and the joined HERECopyrightReader prefix their requests with (declared in
-		// no piece of this flavour; value as 023 Map.cs declares it).
+		// The HERE map server that CopyrightManager and HERECopyrightReader prefix their requests with.
 		internal static string MapHttpRequestPrefix = "https://image.maps.hereapi.com";
         #region Optimization
         /// <summary>
@@ -1379,7 +1377,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		#region Layers
 		[NonSerialized]
 		internal bool naupz = false;
-		// 016 Map.m_bZoomOut, written from its callers: the XY view's zoom-to-fit sets it (ViewXY.11), the chart's map pass reads it (LightningChart.Joined).
+		// m_bZoomOut: the XY view's zoom-to-fit sets it (ViewXY.11), the chart's map pass reads it (LightningChart.Joined).
 		internal bool m_bZoomOut;
 		#region Sorting
 		/// <summary>

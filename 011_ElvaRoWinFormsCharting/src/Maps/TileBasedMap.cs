@@ -1,6 +1,5 @@
-// TileBasedMap: a map that shows a tile layer, as a TileCache sees it, declared in no part.
-// Written from its callers in TileCache.cs, which read the map's tile layer (its type, owner and
-// view) to place the cache's folders and to find the layer that the cache serves.
+// TileBasedMap: a map that shows a tile layer, as a TileCache sees it. TileCache.cs reads the map's tile
+// layer (its type, owner and view) to place the cache's folders and to find the layer that the cache serves.
 namespace ElvaRo.WinForms.Charting.Maps
 {
 	public class TileBasedMap

@@ -32,7 +32,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
         /// </summary>
         internal SmithSeriesPoint[] m_aPoints = new SmithSeriesPoint[0];
         /// <summary>
-        /// Smith axis the series is bound to (joined from 016's SeriesBaseSmith).
+        /// Smith axis the series is bound to.
         /// </summary>
         internal AxisSmith m_axisSmith;
 

@@ -127,9 +127,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
         #endregion
 
-        // The length of one block, which each series overrides for its block type (008's series override uwnvy(double[,]) / uwnvy(uint[]);
-        // 016 BlockSeriesBase.GetBlockLength(BLOCKDATATYPE), which AddBlockData calls at the same two steps as AddBlock here). A type no
-        // series handles still ends in GetPointCount's "unknown block data type".
+        // The length of one block, which each series overrides for its block type (the series override uwnvy(double[,]) / uwnvy(uint[]);
+        // GetBlockLength(BLOCKDATATYPE), called at the two steps of AddBlock). A type no series handles still ends in GetPointCount's
+        // "unknown block data type".
         internal virtual int uwnvy(BLOCKDATATYPE data) { return GetPointCount(data); }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]

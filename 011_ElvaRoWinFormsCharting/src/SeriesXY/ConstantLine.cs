@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         [NonSerialized]
         internal float m_fDrawnPosition;
-        // Draw state that 008's chart reads under its names (016 ConstantLine m_bFirstRender, m_fLastRenderRectEndX).
+        // Draw state that the chart reads under these names (m_bFirstRender, m_fLastRenderRectEndX).
         [NonSerialized]
         internal bool nauag = true;
         [NonSerialized]

@@ -1,4 +1,3 @@
-// Written from its callers (TitleBase.cs, ValueTitle3DBar.cs): declared nowhere in any part; only what they use.
 namespace ElvaRo.WinForms.Charting.Titles
 {
     internal enum ComponentFont

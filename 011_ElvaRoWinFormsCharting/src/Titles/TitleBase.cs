@@ -32,8 +32,8 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// Same as m_rectDraw but as a serializable rectangle.
         /// </summary>
         internal RectangleXY m_rectDrawUI;
-        // Joined from 016 TitleBase (m_rectDrawDX, UpdateDrawRectWPF): the chart's title pass (LightningChart.Joined) keeps the
-        // title rectangle of the last Direct3D pass and refreshes m_rectDrawUI from m_rectDraw (the constructor's same conversion).
+        // m_rectDrawDX, UpdateDrawRectWPF: the chart's title pass (LightningChart.Joined) keeps the title rectangle of the last
+        // Direct3D pass and refreshes m_rectDrawUI from m_rectDraw (the constructor's same conversion).
         [NonSerialized] internal RectangleRD m_rectDrawDX = RectangleRD.Empty;
         internal void UpdateDrawRectWPF()
         {

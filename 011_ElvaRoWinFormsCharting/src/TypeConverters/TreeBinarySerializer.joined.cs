@@ -1,5 +1,4 @@
-// TreeBinarySerializer (with its ProcessedAttribute): joined from 016_ElvaRo/src/WPF/BindableCharting/Serialization/AssemblyInfo.cs
-// (the WinForms flavour holds no copy; GeneralTypeConverter beside this file is its caller), namespace adapted. The caller's
+// TreeBinarySerializer (with its ProcessedAttribute); GeneralTypeConverter beside this file is its caller. The caller's
 // ESerializationSelection is SerializedThings here (All = both kinds, one alias line), SerializeObject/DeserializeObject are
 // Serialize/Deserialize, and ItemDataSet.ToStream/FromStream are WriteTo/ReadFrom.
 using System;

@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Charting.Views
     {
         /// <summary>The layout the legend box layout calculator last computed (position, size, rows, columns).</summary>
         [NonSerialized] internal global::LegendBoxLayout natnk;
-        /// <summary>The category colour (016 m_colorCategory, which 016 declares on LegendBoxXY, LegendBox3D and LegendBoxRound
+        /// <summary>The category colour (m_colorCategory, the same on LegendBoxXY, LegendBox3D and LegendBoxRound
         /// with this default). Declared once here: the legend drawing (LanneRen.14) reads it through LegendBoxBase.</summary>
         [NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD natnl = ChartExtensions.ColorToRD(DefaultColors.LegendBoxCategory);
         // Hooks that the subclasses override; the base does nothing.
@@ -34,9 +34,9 @@ namespace ElvaRo.WinForms.Charting.Views
         internal virtual LegendBoxSurfaces GetLegendBoxIntensityScales() { return default; }
         internal virtual bool LegendBoxCategorizationIsShown() { return false; }
         internal virtual bool IsPositionBottomSideOfView() { return false; }
-        // Declared in no part; written from its callers (008 ViewBase's legend press/click/release handlers: false before the
-        // visibility test, true once the pointer is inside the box): the pointer-over state, and on entering, the per-event item
-        // marks cleared as 016 ViewRoundBase/ViewXY.3 do at that step (m_seriesVisibleStateChanged/m_seriesTitleMouseStateChanged).
+        // The pointer-over state (ViewBase's legend press/click/release handlers: false before the visibility test, true once the
+        // pointer is inside the box), and on entering, the per-event item marks cleared as ViewRoundBase/ViewXY.3 do at that step
+        // (m_seriesVisibleStateChanged/m_seriesTitleMouseStateChanged).
         internal void MouseMvedOverMe(bool bOver)
         {
             m_bMouseOverItem = bOver;
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting.Views
         internal Fill m_fill;
         internal Shadow m_shadow;
         internal int m_iBorderWidth = 1;
-        // declared nowhere (read by LegendBoxLayoutCalculator, LanneRen.13/.16); value as 016's LegendBoxLayoutCalculator:191 behaves (the box grows by its border width on each side)
+        // Read by LegendBoxLayoutCalculator, LanneRen.13/.16: the box grows by its border width on each side.
         [NonSerialized] internal ElvaRo.WinForms.Charting.BorderType m_borderType = ElvaRo.WinForms.Charting.BorderType.Outer;
         internal bool m_bMoveFromSeriesTitle = true;
         internal bool m_bShowIcons = true;
@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Charting.Views
         [NonSerialized]
         internal pegdv nvjif = pegdv.None;
         // The entry part (title, icon, check box) and the item under the pointer: written by LegendBoxObject (m_interactionMark,
-        // m_objLegendBoxSeries) and read by ViewBase's legend handling under these names; declared in no part.
+        // m_objLegendBoxSeries) and read by ViewBase's legend handling under these names.
         [NonSerialized] internal LegendBoxInteractionItem m_currentlyHighlightedIcon;
         [NonSerialized] internal object m_currentlyHighlightedItem;
         [NonSerialized]
@@ -125,10 +125,10 @@ namespace ElvaRo.WinForms.Charting.Views
         [NonSerialized]
         internal int nvjij = 15;
         // natmf, natmp, natms, natmt, natmm: the legend's DPI-scaled row gap, check-box border, icon width and height, and its category font,
-        // set by the chart's legend measuring (008 LanneRen.13) and read by its drawing and layout (LanneRen.14, LightningChart.9,
-        // LegendBoxLayoutCalculator, Droplets); declared in no part (016 draws with the unscaled sizes).
+        // set by the chart's legend measuring (LanneRen.13) and read by its drawing and layout (LanneRen.14, LightningChart.9,
+        // LegendBoxLayoutCalculator, Droplets).
         [NonSerialized] internal int natmf;
-        internal double m_dVerticalTitlesGapUI = 0; // declared nowhere: the row gap LanneRen.13 scales into natmf; 0 as 016 behaves (016 LegendBoxLayoutCalculator:515 stacks rows with no gap)
+        internal double m_dVerticalTitlesGapUI = 0; // the row gap LanneRen.13 scales into natmf; 0 stacks rows with no gap
         [NonSerialized] internal int natmp;
         [NonSerialized] internal int natms;
         [NonSerialized] internal int natmt;
@@ -1404,7 +1404,7 @@ namespace ElvaRo.WinForms.Charting.Views
             Horizontal,
             Vertical,
             Both,
-            /// <summary> Another name the trader (014 DataCursor.cs) uses for None (no scroll bar; same value). </summary>
+            /// <summary> Another name the trader's data cursor uses for None (no scroll bar; same value). </summary>
             Off = None,
         }
 

@@ -1,6 +1,6 @@
-// Written from its callers (SmithGridLine's m_transformParameters): declared nowhere in any part; only what they use.
-// A value type: SmithGridLine's copy constructor copies it and Transform mirrors the copy ("the source line is left untouched"),
-// and calcArcs writes it before any calcTransformParameters ran (while the axis has no view yet).
+// SmithGridLine's m_transformParameters. A value type: SmithGridLine's copy constructor copies it and Transform mirrors the copy
+// ("the source line is left untouched"), and calcArcs writes it before any calcTransformParameters ran (while the axis has
+// no view yet).
 namespace ElvaRo.PrivateExtensions
 {
     internal struct tcxau

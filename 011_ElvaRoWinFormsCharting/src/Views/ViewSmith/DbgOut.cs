@@ -1,6 +1,4 @@
-// DbgOut: joined from 016_ElvaRo/src/WPF/BindableCharting/Diag/DbgOut.cs (first commit), with only the members that this
-// flavour calls (Log, and LogFormat for ViewSmith.CalcRadius's trace, which named it DebugTrace.Write; 016 calls DbgOut.LogFormat at the same
-// statement). Its body is empty in 016 as well.
+// DbgOut, with only the members called (Log, and LogFormat for ViewSmith.CalcRadius's trace). Its body is empty.
 namespace ElvaRo.WinForms.Charting.Diag
 {
     internal static class DbgOut
@@ -9,7 +7,7 @@ namespace ElvaRo.WinForms.Charting.Diag
         {
         }
 
-        // 016 DbgOut.Log (Diag/DbgOut.cs:37, empty there too): ChartNode.2 and TouchPointCollection call it (016's same statements).
+        // DbgOut.Log (empty): ChartNode.2 and TouchPointCollection call it.
         internal static void Log(string msg)
         {
         }

@@ -1,4 +1,3 @@
-// Written from its callers (ViewSmith.cs): declared nowhere in any part; only what they use.
 namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 {
     internal class GlyphCreation

@@ -1,5 +1,3 @@
-// GridLineType: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewSmith/GridLineType.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
-
 namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 {
 	internal enum GridLineType

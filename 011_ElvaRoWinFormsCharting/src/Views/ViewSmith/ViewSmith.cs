@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 			base.FreeDrawData();
 		}
 
-		/// <summary>Drops the axis and series draw data so that the next frame rebuilds it (016 FreeAllSeriesDrawData; the base
+		/// <summary>Drops the axis and series draw data so that the next frame rebuilds it (FreeAllSeriesDrawData; the base
 		/// FreeDrawData calls this).</summary>
 		internal override void InvalidateDrawData(bool bAll = false)
 		{

@@ -2532,9 +2532,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					SeriesTitle newST = removeMe;
 
-					// 016 AutoLabelLocator.UpdateItemProperties is this body. By the first commit's own reuse of the names (its
-					// RenderProperty constructor and highlight line, mapped in this file to m_font, m_color), its AlignmentPoint here is the item's
-					// colour and its m_color the font: colour is always copied, and only a font or text change recalculates the candidates.
+					// UpdateItemProperties. Its AlignmentPoint here is the item's colour and its m_color the font (as the RenderProperty
+					// constructor and highlight line use the names): colour is always copied, and only a font or text change recalculates the
+					// candidates.
 					m_seriesTitleLocations[i].m_titleBorderedFilled.m_color = newST.m_color;
 
 					bool bChanged = ElvaRo.Common.InternalExtensions.InternalExtensions.SharedFontEquals(m_seriesTitleLocations[i].m_titleBorderedFilled.m_font, newST.m_font) == false

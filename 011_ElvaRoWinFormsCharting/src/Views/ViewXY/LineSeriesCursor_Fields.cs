@@ -28,7 +28,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		[NonSerialized]
 		internal List<RectangleRD> m_recMouseGrabAreas = new List<RectangleRD>();
 		/// <summary>
-		/// The cursor line's draw data (016 LineSeriesCursor.m_dd); ViewXY.FreeDrawData frees it. Declared in no 008/011 piece.
+		/// The cursor line's draw data (m_dd); ViewXY.FreeDrawData frees it.
 		/// </summary>
 		[NonSerialized]
 		internal ElvaRo.RenderingEngine.DrawData m_persistentGraphics;

@@ -26,8 +26,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal int m_iIntensityPixelBufferIndex = -1;
         [NonSerialized] 
         internal bool m_bPixelArrayDirty = true;
-        // 008's chart (LightningChart.17, first commit) clears it around Clear as natpt: it is 016's m_bAllowViewUpdateOnClear (default true, set true
-        // again after deserialization, read by Clear before the view update — the same three places as here).
+        // The chart (LightningChart.17) clears it around Clear as natpt: m_bAllowViewUpdateOnClear (default true, set true again after
+        // deserialization, read by Clear before the view update).
         internal bool natpt { get { return m_bPixelArrayDirty; } set { m_bPixelArrayDirty = value; } }
         internal ElvaRo.WinForms.Charting.Titles.LegendBoxItemTitle m_titleItem = null;
         internal bool m_bUseEncodeEffect=true;

@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 factor = 0;
             }
             m_fAlphaFactor = (float)factor;
-            // While the rendering device is unavailable the factor is just stored (016: m_deviceState != DeviceAvailable).
+            // While the rendering device is unavailable the factor is just stored.
             if (m_Chart != null && (m_Chart.lmtfr != LightningChart.dgjsz.phltk))
             {
                 return;

@@ -1,5 +1,5 @@
-// Written from its callers (AutoLabelLocator.cs): declared nowhere in any part; only what they use.
-// The methods follow 016's twin class AutoLabelItem (Titles/autolabelitem.cs), in this flavour's names.
+// SeriesTitleLocation: the auto-placement entry of a series title (AutoLabelItem), used by
+// AutoLabelLocator.cs.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal BatchTextDrawItem m_titleBorderedFilled;
         internal PointDouble2D m_currentLocationValue;
 
-        // 016 AutoLabelItem(BatchTextDrawItem): locations start as NaN (none yet).
+        // AutoLabelItem(BatchTextDrawItem): locations start as NaN (none yet).
         internal SeriesTitleLocation(BatchTextDrawItem drawItem)
         {
             m_titleBorderedFilled = drawItem;
@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             UpdateAxes();
         }
 
-        // 016 SetAxes: the axes of the XY series that the title belongs to.
+        // SetAxes: the axes of the XY series that the title belongs to.
         internal void UpdateAxes()
         {
             SeriesBaseXY series = m_titleBorderedFilled.m_objectRelated as SeriesBaseXY;
@@ -35,7 +35,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_yAxis = series != null ? series.m_yAxis : null;
         }
 
-        // 016 Overlap: the titles' rectangles at their current locations intersect.
+        // Overlap: the titles' rectangles at their current locations intersect.
         internal bool OverlapsWith(SeriesTitleLocation other)
         {
             TitleBase thisTitle = GetTitle(m_titleBorderedFilled.m_objectRelated);
@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             return null;
         }
 
-        // 016 ResetAvailableLocations.
+        // ResetAvailableLocations.
         internal void ResetCurrentLocation()
         {
             lock (this)
@@ -73,13 +73,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             m_indexInUse = 0;
         }
 
-        // 016 GetCenterAsDisplayCoords: the current location in screen coordinates.
+        // GetCenterAsDisplayCoords: the current location in screen coordinates.
         internal PointFloat GetCurrentAnchorLocation()
         {
             return new PointFloat(m_xAxis.ValueToCoord(m_currentLocationValue.X, true), m_yAxis.ValueToCoordNonDPI(m_currentLocationValue.Y));
         }
 
-        // 016 GetCenterAsDisplayCoords(index): a location candidate in screen coordinates.
+        // GetCenterAsDisplayCoords(index): a location candidate in screen coordinates.
         internal PointFloat GetCurrentAnchorLocation(int index)
         {
             if (m_pfLocationCandidatesValues == null)
