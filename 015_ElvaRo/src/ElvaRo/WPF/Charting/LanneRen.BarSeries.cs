@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // The clip geometry is built per series from the axis minimum and maximum,
                         // not from the optional range.
-                        clipGeometry = rbkbj(seriesShadow, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
+                        clipGeometry = MakeClipAreasDrawDataGDI(seriesShadow, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                     }
                     if (seriesShadow.m_shadow.m_bVisible)
                     {
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // A new clip geometry is built for the bar pass. It is disposed once this
                         // series' bars are drawn.
-                        clipGeometry = rbkbj(seriesBar, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
+                        clipGeometry = MakeClipAreasDrawDataGDI(seriesBar, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                     }
                     int rectCount = seriesBar.m_BarSeriesDrawData.m_rectangles.Count;
                     // The clip rectangle in effect before this series is saved, and restored after
@@ -905,7 +905,7 @@ namespace ElvaRo.WPF.Charting
                         bool hasClipAreas = seriesDeferred.m_aClipAreas != null;
                         if (hasClipAreas)
                         {
-                            clipGeometry = rbkbj(seriesDeferred,
+                            clipGeometry = MakeClipAreasDrawDataGDI(seriesDeferred,
                                 axisX.m_dMinimum, axisX.m_dMaximum,
                                 segmentTop, segmentHeight);
                             m_rdGDI.ClearStencil();

@@ -533,7 +533,7 @@ namespace ElvaRo.WPF.Charting
                             global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipAreaMask = null;
                             if (highLowSeriesBase.m_aClipAreas != null)
                             {
-                                clipAreaMask = this.rbkbj(highLowSeriesBase, minX, maxX, top, height);
+                                clipAreaMask = this.MakeClipAreasDrawDataGDI(highLowSeriesBase, minX, maxX, top, height);
                             }
                             // Any limit turns on the mask path: the fill shapes are drawn as a
                             // mask, the clip area mask is added, and then the area is filled

@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.Charting
 				List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> fillSurface = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>(count);
 				for (int iFill = 0; iFill < count; ++iFill)
 				{
-					element = this.rbkbm(region.rboxs[iFill].ToRenderingType(), fill2);
+					element = this.MakePolygonAreaGDI(region.rboxs[iFill].ToRenderingType(), fill2);
 					if (rbjfw.m_destination == ElvaRo.Common.InternalEnums.Destination.FileSVG)
 					{
 						fillSurface.Add(element);

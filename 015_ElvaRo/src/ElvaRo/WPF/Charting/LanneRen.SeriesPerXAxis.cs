@@ -58,10 +58,10 @@ namespace ElvaRo.WPF.Charting
         this.m_rd.SetClipRect(renderRect);
         this.rbjzl(xAxis, yMinView, yMaxView, true, dir);
         this.m_rd.SetClipRect(renderRect);
-        this.rbjuz(xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, yMinView, yMaxView, dir, renderRect, axisFlag);
+        this.DrawPolygonSeries(xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, yMinView, yMaxView, dir, renderRect, axisFlag);
         this.DrawBands(true, xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, yMinView, yMaxView, dir, renderRect, rangeIndex);
         this.DrawConstantLines(xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, dir, renderRect);
-        this.rbjvb(xAxis, yMinView, yMaxView, dir, renderRect, true, axisFlag);
+        this.DrawLineCollections(xAxis, yMinView, yMaxView, dir, renderRect, true, axisFlag);
         // This step is limited to direction 0 or phases other than 2; the same rule guards the
         // later clip reset and the step before the stock stick series.
         if (dir != 1 && phase != 2)
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.Charting
             message = tawgm.rbqwg(75775);
           }
         }
-        this.rbjvb(xAxis, yMinView, yMaxView, dir, renderRect, false, axisFlag);
+        this.DrawLineCollections(xAxis, yMinView, yMaxView, dir, renderRect, false, axisFlag);
         this.DrawConstantLines(xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, dir, renderRect);
         // This rectangle spans from the top of the control down to the stored offset, across the
         // render rectangle's width; the next two steps are clipped to it and not to the series
@@ -151,12 +151,12 @@ namespace ElvaRo.WPF.Charting
         RectangleRD topRect = new RectangleRD(renderRect.X, 0f, renderRect.Width, (float)this.rbixc);
         this.m_rd.SetClipRect(renderRect);
         this.DrawBands(true, xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, yMinView, yMaxView, dir, renderRect, rangeIndex);
-        this.rbjuz(xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, yMinView, yMaxView, dir, renderRect, axisFlag);
+        this.DrawPolygonSeries(xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, yMinView, yMaxView, dir, renderRect, axisFlag);
         // Each layer in the view's layer list is drawn in list order, clipped to the render
         // rectangle.
         foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem layer in this.m_viewXY.m_listPolygonSeriesTitles)
         {
-          this.rbjva(renderRect, layer);
+          this.DrawPolygonSeriesTitle(renderRect, layer);
         }
         this.m_rd.SetClipRect(topRect);
         this.RenderChartEventMarkers(xAxis, yMinView, yMaxView, dir, rangeInfo);
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.Charting
                       if (aa_Series.m_aClipAreas != null)
                       {
                         if (aa_IsSelection)
-                          pg_Geo = rbkbj(aa_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
+                          pg_Geo = MakeClipAreasDrawDataGDI(aa_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
                         else
                           pg_Geo = CreateClipAreaData(aa_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
 

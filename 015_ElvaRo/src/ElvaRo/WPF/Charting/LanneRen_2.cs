@@ -6,7 +6,7 @@ namespace ElvaRo.WPF.Charting
     {
         #region private
 
-        private void rbkbi(ElvaRo.WPF.Charting.Axes.AxisX axisX, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter layer, double minX, double maxX, int pass, ElvaRo.RenderingDefinitions.RectangleRD graphArea)
+        private void DrawPolygonSeriesGDI(ElvaRo.WPF.Charting.Axes.AxisX axisX, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter layer, double minX, double maxX, int pass, ElvaRo.RenderingDefinitions.RectangleRD graphArea)
         {
             if (layer == global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind)
             {
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (series.m_aClipAreas != null)
                     {
-                        global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipShape = rbkbj(series, minX, maxX, topPix, heightPix);
+                        global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipShape = MakeClipAreasDrawDataGDI(series, minX, maxX, topPix, heightPix);
                         // The mask covers the whole control surface.
                         global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi maskRect = m_rdGDI.MakeRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, rbixd, rbixc), 0, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0);
                         // The rbhmh call below after the fill and border pairs with this one.
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.Charting
                         posY += title.m_offset.m_iY;
                         position = new ElvaRo.RenderingDefinitions.PointFloat(posX, posY);
                         global::ElvaRo.RenderingDefinitions.SharedFont font = title.m_font;
-                        // The size is measured only when it is empty. rbkbk resets it to empty
+                        // The size is measured only when it is empty. DrawPolygonSeriesTitleGDI resets it to empty
                         // after drawing, so each frame measures again.
                         if (title.m_rectTextMeasured == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
                         {
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
-        private global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi rbkbj(ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series, double minX, double maxX, float segmentTop, float segmentHeight)
+        private global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi MakeClipAreasDrawDataGDI(ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series, double minX, double maxX, float segmentTop, float segmentHeight)
         {
             // rbnxu is called before rbnxj is read.
             series.UpdateInternalClipAreaList();
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.Charting
             return outputFeedbackMode;
         }
 
-        private void rbkbk(ElvaRo.RenderingDefinitions.RectangleRD graphArea, global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText)
+        private void DrawPolygonSeriesTitleGDI(ElvaRo.RenderingDefinitions.RectangleRD graphArea, global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText)
         {
             // The capacity is 9: up to eight outline copies plus the title itself.
             System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.Charting
             title.m_rectTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
         }
 
-        private void rbkbl(ElvaRo.WPF.Charting.Axes.AxisX axisX, double minX, double maxX, int pass, ElvaRo.RenderingDefinitions.RectangleRD graphArea, bool behind, bool reserved)
+        private void DrawLineCollectionsGDI(ElvaRo.WPF.Charting.Axes.AxisX axisX, double minX, double maxX, int pass, ElvaRo.RenderingDefinitions.RectangleRD graphArea, bool behind, bool reserved)
         {
             // With no line collections, nothing is drawn.
             if ((m_viewXY.m_listLineCollections != null ? m_viewXY.m_listLineCollections.Count : 0) < 1)
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             // Clip strips use this collection's own Y axis segment.
                             collection.m_axisY.GetGraphSegmentTopAndHeight(out topPix, out heightPix);
-                            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipShape = rbkbj(collection, minX, maxX, topPix, heightPix);
+                            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipShape = MakeClipAreasDrawDataGDI(collection, minX, maxX, topPix, heightPix);
                             m_rdGDI.ExcludeDrawDataFromStencil(clipShape);
                             m_rdGDI.ApplyStencil();
                         }
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
-        private global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi rbkbm(ElvaRo.RenderingDefinitions.PointFloat[] points, Fill fill)
+        private global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi MakePolygonAreaGDI(ElvaRo.RenderingDefinitions.PointFloat[] points, Fill fill)
         {
             // A null or empty point array gives no shape.
             if (points == null || points.Length < 1)
@@ -624,13 +624,13 @@ namespace ElvaRo.WPF.Charting
             }
             global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi outputFeedbackMode = new global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi.DDType.Polygon);
             // The points are trimmed to the graph margins before they become the fill polygon.
-            ElvaRo.RenderingDefinitions.PointFloat[] new_pl = rbkbn(points);
+            ElvaRo.RenderingDefinitions.PointFloat[] new_pl = OptimizePolygon(points);
             outputFeedbackMode.AddPoints(new_pl);
             outputFeedbackMode.m_brush = new System.Drawing.SolidBrush(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(fill.m_color));
             return outputFeedbackMode;
         }
 
-        private ElvaRo.RenderingDefinitions.PointFloat[] rbkbn(ElvaRo.RenderingDefinitions.PointFloat[] points)
+        private ElvaRo.RenderingDefinitions.PointFloat[] OptimizePolygon(ElvaRo.RenderingDefinitions.PointFloat[] points)
         {
             int last = points.Length - 1;
             // The last point is the fallback reference, for when the polygon starts with points
@@ -825,7 +825,7 @@ namespace ElvaRo.WPF.Charting
             return result.ToArray();
         }
 
-        private global::ElvaRo.RenderingDefinitions.BatchTextDrawItem rbkbo(ElvaRo.WPF.Charting.Axes.AxisY axisY, ElvaRo.WPF.Charting.Titles.AxisYTitle title, int axisPosX, float top, float bottom, ref System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
+        private global::ElvaRo.RenderingDefinitions.BatchTextDrawItem AddYAxisTitleToTextBatch(ElvaRo.WPF.Charting.Axes.AxisY axisY, ElvaRo.WPF.Charting.Titles.AxisYTitle title, int axisPosX, float top, float bottom, ref System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
         {
             float posY;
             int posX;

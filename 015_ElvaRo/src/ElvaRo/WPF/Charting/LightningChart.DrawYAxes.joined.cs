@@ -1245,7 +1245,7 @@ namespace ElvaRo.WPF.Charting
 
 
                     RD.BatchTextDrawItem batchItem =
-                    rbkbo(
+                    AddYAxisTitleToTextBatch(
                       drawItem.axisY,
                       drawItem.axisY.m_title,
                       titlePos,
@@ -1367,7 +1367,7 @@ namespace ElvaRo.WPF.Charting
                           new RD.SharedFont(drawItem.axisY.m_units.m_font, drawItem.axisY.m_units.m_font.Size * 0.9f);
 
                     RD.BatchTextDrawItem batchItem =
-                    rbkbo(
+                    AddYAxisTitleToTextBatch(
                       drawItem.axisY
                       , drawItem.axisY.m_units
                       , titleX

@@ -1,5 +1,5 @@
 // DrawYAxesGDI, the GDI Y-axis pass: the GDI counterpart of DrawYAxes, sharing its lines and names; the GDI-only lines
-// use the m_rdGDI draw data, LineStyle pens and the *GDI helpers. Helpers: rbkbo adds a Y axis title to the text batch,
+// use the m_rdGDI draw data, LineStyle pens and the *GDI helpers. Helpers: AddYAxisTitleToTextBatch adds a Y axis title to the text batch,
 // RenderBorderedFill draws a rotated bordered fill, RenderMiniScale the mini scale, and rbjgb is the empty GDI rectangle
 // (set to RectangleRD.Empty when the GDI device is made). As DrawYAxes does, it sets the axis active area and draws the
 // Y scale nibs.
@@ -1263,7 +1263,7 @@ namespace ElvaRo.WPF.Charting
 
 
                     RD.BatchTextDrawItem batchItem =
-                    rbkbo(
+                    AddYAxisTitleToTextBatch(
                       drawItem.axisY,
                       drawItem.axisY.m_title,
                       titlePos,
@@ -1383,7 +1383,7 @@ namespace ElvaRo.WPF.Charting
                           new RD.SharedFont(drawItem.axisY.m_units.m_font, drawItem.axisY.m_units.m_font.Size * 0.9f);
 
                     RD.BatchTextDrawItem batchItem =
-                    rbkbo(
+                    AddYAxisTitleToTextBatch(
                       drawItem.axisY
                       , drawItem.axisY.m_units
                       , titleX

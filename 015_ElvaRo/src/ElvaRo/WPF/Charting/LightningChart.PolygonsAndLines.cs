@@ -3,7 +3,7 @@ namespace ElvaRo.WPF.Charting
 {
 	public sealed partial class LightningChart : global::System.Windows.Controls.ContentControl, global::System.Windows.IWeakEventListener, global::ElvaRo.WPF.Charting.IChartNode, global::ElvaRo.WPF.Charting.IChartNodeInt, global::System.IDisposable
 	{
-		private void rbjuz(global::ElvaRo.WPF.Charting.Axes.AxisX axisX, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter layer, double minX, double maxX, int mode, global::ElvaRo.RenderingDefinitions.RectangleRD graphArea, bool segmented)
+		private void DrawPolygonSeries(global::ElvaRo.WPF.Charting.Axes.AxisX axisX, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter layer, double minX, double maxX, int mode, global::ElvaRo.RenderingDefinitions.RectangleRD graphArea, bool segmented)
 		{
 			// The label list is cleared only on the Behind pass. A later pass on the same frame
 			// adds to it instead of clearing it.
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.Charting
 		/// Draws one polygon title: the background and border, then any shadow copies, then the
 		/// text. The shadows are added to the list first so the text is drawn over them.
 		/// </summary>
-		private void rbjva(global::ElvaRo.RenderingDefinitions.RectangleRD graphArea, global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label)
+		private void DrawPolygonSeriesTitle(global::ElvaRo.RenderingDefinitions.RectangleRD graphArea, global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label)
 		{
 			System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
 			// The label's owner is cast with "as", so the label must belong to a PolygonSeries.
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.Charting
 		/// Draws line collections for one X axis. Only collections whose m_bBehind equals behind
 		/// are drawn, so the renderer calls this once per layer.
 		/// </summary>
-		private void rbjvb(global::ElvaRo.WPF.Charting.Axes.AxisX axisX, double minX, double maxX, int mode, global::ElvaRo.RenderingDefinitions.RectangleRD graphArea, bool behind, bool segmented)
+		private void DrawLineCollections(global::ElvaRo.WPF.Charting.Axes.AxisX axisX, double minX, double maxX, int mode, global::ElvaRo.RenderingDefinitions.RectangleRD graphArea, bool behind, bool segmented)
 		{
 			if (((this.m_viewXY.m_listLineCollections != null) ? this.m_viewXY.m_listLineCollections.Count : 0) < 1)
 			{

@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Charting
 							Gdi.DrawDataGdi ddStencil = null;
 							if (ls.m_aClipAreas != null)
 							{
-								ddStencil = rbkbj(ls, xAxisMin, xAxisMax, segmentTop, segmentHeight);
+								ddStencil = MakeClipAreasDrawDataGDI(ls, xAxisMin, xAxisMax, segmentTop, segmentHeight);
 							}
 
 							bool bErrorBarsEnabled = false;
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.Charting
 					Gdi.DrawDataGdi ddStencil = null;
 					if (bs.m_aClipAreas != null)
 					{
-						ddStencil = rbkbj(bs, minimum, maximum, segmentTop, segmentHeight);
+						ddStencil = MakeClipAreasDrawDataGDI(bs, minimum, maximum, segmentTop, segmentHeight);
 
 						// Batched draw data is cached, so the clip-area stencil is applied to the
 						// renderer now and its draw data is freed immediately. In bulk mode the
@@ -729,7 +729,7 @@ namespace ElvaRo.WPF.Charting
                     DrawDataGdi clipAreasDrawData = null;
                     if (stockSeries.m_aClipAreas != null)
                     {
-                        clipAreasDrawData = rbkbj(stockSeries, xAxisMin, xAxisMax, graphSegTop, segmentHeight);
+                        clipAreasDrawData = MakeClipAreasDrawDataGDI(stockSeries, xAxisMin, xAxisMax, graphSegTop, segmentHeight);
                     }
                     for (int i = 0; i < stockSeriesPointCoordinatesArray.Length; i++)
                     {

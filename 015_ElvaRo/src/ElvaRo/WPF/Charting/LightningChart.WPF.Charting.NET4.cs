@@ -194,7 +194,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             if (constantLine.m_aClipAreas != null) {
                                 this.m_rdGDI.ClearStencil();
                                 this.m_rdGDI.DrawDataAsStencil(clipRect);
-                                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipPath = this.rbkbj(constantLine, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
+                                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipPath = this.MakeClipAreasDrawDataGDI(constantLine, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                                 this.m_rdGDI.ExcludeDrawDataFromStencil(clipPath);
                                 this.m_rdGDI.ApplyStencil();
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(clipPath);

@@ -512,12 +512,12 @@ namespace ElvaRo.WPF.Charting
                 this.rbkak(axis, min, max, true, part);
                 
                 this.m_rdGDI.SetClipRect(area);
-                this.rbkbi(axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, min, max, part, area);
+                this.DrawPolygonSeriesGDI(axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, min, max, part, area);
                 this.DrawBands(false, axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, min, max, part, area, segmentIndex);
                 
                 this.RenderConstantLines(axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, part, area);
 
-                this.rbkbl(axis, min, max, part, area, true, isSplitAreaActive);
+                this.DrawLineCollectionsGDI(axis, min, max, part, area, true, isSplitAreaActive);
 
                 // This call runs only when the axis is drawn as a single part, never for either
                 // half of a wrapped sweep.
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.Charting
 
                 this.DrawStockSeriesGDI(axis, min, max, part, origin, partCount, false);
 
-                this.rbkbl(axis, min, max, part, area, false, isSplitAreaActive);
+                this.DrawLineCollectionsGDI(axis, min, max, part, area, false, isSplitAreaActive);
 
                 this.RenderConstantLines(axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, part, area);
 
@@ -574,10 +574,10 @@ namespace ElvaRo.WPF.Charting
                 //Set full XAxis Area
                 this.m_rdGDI.SetClipRect(area);
                 this.DrawBands(false, axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, min, max, part, area, segmentIndex);
-                this.rbkbi(axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, min, max, part, area);
+                this.DrawPolygonSeriesGDI(axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, min, max, part, area);
                 foreach (var imageDesignBackground in this.m_viewXY.m_listPolygonSeriesTitles)
                 {
-                    this.rbkbk(area, imageDesignBackground);
+                    this.DrawPolygonSeriesTitleGDI(area, imageDesignBackground);
                 }
                 //Reset
                 this.m_rdGDI.SetClipRect(upperRec);

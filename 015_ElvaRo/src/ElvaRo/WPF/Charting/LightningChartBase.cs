@@ -220,9 +220,9 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    // The tooltip path builds its clip with rbkbj instead of rbjue. Its open/close
+                    // The tooltip path builds its clip with MakeClipAreasDrawDataGDI instead of rbjue. Its open/close
                     // pair is on m_rdGDI, not m_rd.
-                    var tmpClip = rbkbj(band, minimum, maximum, segTop, segHeight);
+                    var tmpClip = MakeClipAreasDrawDataGDI(band, minimum, maximum, segTop, segHeight);
                     m_rdGDI.ClearStencil();
                     m_rdGDI.AddDrawDataToStencil(rbjfz);
                     m_rdGDI.ExcludeDrawDataFromStencil(tmpClip);
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     rbkdy(band, ref seg_top, ref seg_height);
 
-                    var tmpClip = rbkbj(band, minimum, maximum, seg_top, seg_height);
+                    var tmpClip = MakeClipAreasDrawDataGDI(band, minimum, maximum, seg_top, seg_height);
                     m_rdGDI.ClearStencil();
                     m_rdGDI.AddDrawDataToStencil(rbjfz);
                     m_rdGDI.ExcludeDrawDataFromStencil(tmpClip);
