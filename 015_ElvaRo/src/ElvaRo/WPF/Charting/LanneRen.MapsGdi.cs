@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Charting
 		/// <summary>
 		/// Renders the map layers whose position in the drawing order is within the given range.
 		/// </summary>
-		private void rbkac(Map map, int firstLayer, int lastLayer)
+		private void DrawMapToCurrentSurfaceGDI(Map map, int firstLayer, int lastLayer)
 		{
 			if (lastLayer < firstLayer || m_viewXY == null)
 			{
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting
 						int count = layerItems.Length;
 						for (int j2 = 0; j2 < count; ++j2)
 						{
-							this.rbkad(map, mapLayer, fillVisible, lineVisible, false, layerItems[j2] as Region);
+							this.DrawRegionGDI(map, mapLayer, fillVisible, lineVisible, false, layerItems[j2] as Region);
 						}
 					}
 					else if (lineVisible && m_viewXY.m_aaLines != null && m_viewXY.m_aaLines[fillLayer] != null)
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.Charting
 		/// <summary>
 		/// Renders a map region's fill and outline.
 		/// </summary>
-		private void rbkad(Map map, MapLayer layer, bool fillVisible, bool lineVisible, bool unused, Region region)
+		private void DrawRegionGDI(Map map, MapLayer layer, bool fillVisible, bool lineVisible, bool unused, Region region)
 		{
 			if (region.rboxs == null || region.rboxs.Count == 0) {
 				return;
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.Charting
 				return;
 			}
 
-			// Outlines are drawn only for region layers; line features are drawn in rbkac.
+			// Outlines are drawn only for region layers; line features are drawn in DrawMapToCurrentSurfaceGDI.
 			if (!(layer is RegionLayer))
 			{
 				return;
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.Charting
 		}
 
 
-		private void rbkae(AxisX axis)
+		private void DrawMapPointsGDI(AxisX axis)
 		{
 			Map map = this.m_viewXY.m_map;
 			// When the map is off or draw optimization is on, cities are drawn here only if an
@@ -420,12 +420,12 @@ namespace ElvaRo.WPF.Charting
 			}
 			if (map.m_axisX == axis)
 			{
-				this.rbkaf(map);
+				this.DrawMapPointsToCurrentSurfaceGDI(map);
 			}
 		}
 
 
-		private void rbkaf(Map map)
+		private void DrawMapPointsToCurrentSurfaceGDI(Map map)
 		{
 			m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 			int categoryCount = this.m_viewXY.m_map.m_cityOptions.m_listPopulationCategories.Count;
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.Charting
 			if (flag2)
 			{
 				m_rdGDI.SetClipRect(this.m_viewXY.rblup);
-				this.rbkac(map, 0, layerIndex - 1);
+				this.DrawMapToCurrentSurfaceGDI(map, 0, layerIndex - 1);
 				this.m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 				int width = rbixd;
 				int height = rbixc;
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.Charting
 			m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 			rbjed = true;
 			this.rbjvd();
-			this.rbkac(map, Math.Max(0, layerIndex), map.m_aLayers.Length - 1);
+			this.DrawMapToCurrentSurfaceGDI(map, Math.Max(0, layerIndex), map.m_aLayers.Length - 1);
 		}
 
 
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.Charting
 		}
 
 
-		private void rbkai(Views.ViewBase view)
+		private void DrawTitleGDI(Views.ViewBase view)
 		{
 			if (this.m_title == null || !this.m_title.m_bVisible)
 			{

@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.Charting
       }
       // The first annotation pass draws annotations marked to render behind the axes and behind
       // series; the second pass draws those behind series but not behind the axes.
-      this.rbjtt(xAxis, yMinView, yMaxView, dir, phase, renderRect, true, true, rangeInfo);
+      this.DrawAnnotationsOnAxis(xAxis, yMinView, yMaxView, dir, phase, renderRect, true, true, rangeInfo);
       // A render rectangle under one pixel wide has no room for series; only the first annotation
       // pass above runs, then the saved margins are restored and the method returns.
       if (renderRect.Width < 1f)
@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.Charting
         this.m_viewXY.m_iMarginRight = this.rbjez;
         return;
       }
-      this.rbjtt(xAxis, yMinView, yMaxView, dir, phase, renderRect, false, true, rangeInfo);
+      this.DrawAnnotationsOnAxis(xAxis, yMinView, yMaxView, dir, phase, renderRect, false, true, rangeInfo);
       // Everything inside this block runs only when feature slot 8 is enabled; with it off, only
       // the annotation passes and the optional slot 9 step run.
       if (this._featureNumbers[8] > 0)
@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.Charting
         this.RenderPointLineSeries(xAxis, yMinView, yMaxView, dir, viewValue, phase, axisFlag);
         this.DrawHighLowAndAreaSeries(xAxis, yMinView, yMaxView, dir, viewValue, phase);
         this.m_rd.SetClipRect(renderRect);
-        this.rbjzl(xAxis, yMinView, yMaxView, true, dir);
+        this.DrawCursors(xAxis, yMinView, yMaxView, true, dir);
         this.m_rd.SetClipRect(renderRect);
         this.DrawPolygonSeries(xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, yMinView, yMaxView, dir, renderRect, axisFlag);
         this.DrawBands(true, xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, yMinView, yMaxView, dir, renderRect, rangeIndex);
@@ -161,10 +161,10 @@ namespace ElvaRo.WPF.Charting
         this.m_rd.SetClipRect(topRect);
         this.RenderChartEventMarkers(xAxis, yMinView, yMaxView, dir, rangeInfo);
         this.m_rd.SetClipRect(topRect);
-        this.rbjzl(xAxis, yMinView, yMaxView, false, dir);
+        this.DrawCursors(xAxis, yMinView, yMaxView, false, dir);
         // The last annotation pass draws annotations marked to render behind the axes but not
         // behind series, so they sit above the series.
-        this.rbjtt(xAxis, yMinView, yMaxView, dir, phase, renderRect, true, false, rangeInfo);
+        this.DrawAnnotationsOnAxis(xAxis, yMinView, yMaxView, dir, phase, renderRect, true, false, rangeInfo);
       }
       if (message != "")
       {
@@ -868,7 +868,7 @@ namespace ElvaRo.WPF.Charting
     /// grouped-layer list is cleared on each call, while the other annotation list only grows and
     /// never holds duplicates.
     /// </summary>
-    private void rbjtt(AxisX xAxis, double yMinView, double yMaxView, int dir, int phase, RectangleRD renderRect, bool renderBehindAxes, bool behind, AxisRange rangeInfo = null)
+    private void DrawAnnotationsOnAxis(AxisX xAxis, double yMinView, double yMaxView, int dir, int phase, RectangleRD renderRect, bool renderBehindAxes, bool behind, AxisRange rangeInfo = null)
     {
       this.m_listTextsDrawAnnotationsXY.Clear();
       foreach (AnnotationXY annotationXY in this.m_viewXY.m_listAnnotations)

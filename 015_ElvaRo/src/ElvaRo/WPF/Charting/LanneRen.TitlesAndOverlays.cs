@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.Charting
         /// text with an optional drop or outline shadow. All parts rotate around the label anchor
         /// by the label angle.
         /// </summary>
-        private void rbjwc(Charting.OverlayElements.OverlayLabel label)
+        private void DrawOverlayLabel(Charting.OverlayElements.OverlayLabel label)
           {
               if (label.m_bVisible)
               {

@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.Charting
         /// front. Only cursors bound to axisX are drawn, but hit areas are rebuilt for every cursor
         /// in range.
         /// </summary>
-        private void rbjzl(ElvaRo.WPF.Charting.Axes.AxisX axisX, double minimum, double maximum, bool behind, int pass)
+        private void DrawCursors(ElvaRo.WPF.Charting.Axes.AxisX axisX, double minimum, double maximum, bool behind, int pass)
         {
             int cursorCount = (this.m_viewXY.m_listCursors != null) ? this.m_viewXY.m_listCursors.Count : 0;
             if (cursorCount < 1)

@@ -866,7 +866,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (!intensityRendered && _featureNumbers[9] > 0)
                         {
-                            rbkae(axis);
+                            DrawMapPointsGDI(axis);
                         }
                     }
                 }
@@ -917,7 +917,7 @@ namespace ElvaRo.WPF.Charting
                         axis.SetNewParent(m_viewXY);
                     }
                     bool sweeping = axis.m_enumScrollMode == XAxisScrollMode.Sweeping;
-                    rbjzr(intensityRendered, noSweeping, index, axis, sweeping, false);
+                    RenderPagesGDI(intensityRendered, noSweeping, index, axis, sweeping, false);
                     if (axis.m_triggering != null && axis.m_triggering.m_staticXGridMajorOptions != null && axis.m_triggering.m_staticXGridMajorOptions.m_bVisible)
                     {
                         if (axis.m_triggering.m_staticXGridMinorOptions.m_bVisible && axis.m_triggering.m_staticXGridMinorOptions.m_bBehind == false)
@@ -970,7 +970,7 @@ namespace ElvaRo.WPF.Charting
                 for (int index = 0; index < xAxisCount; index++)
                 {
                     AxisX axis = m_viewXY.m_listXAxes[index];
-                    rbjzr(intensityRendered, noSweeping, index, axis, axis.m_enumScrollMode == XAxisScrollMode.Sweeping, true);
+                    RenderPagesGDI(intensityRendered, noSweeping, index, axis, axis.m_enumScrollMode == XAxisScrollMode.Sweeping, true);
                 }
                 if (m_viewXY.m_listPolygonSeries != null)
                 {
@@ -983,7 +983,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     rbjct.rbllo(m_viewXY, rbjbe, rbixd, rbixc, 5, rbjaj);
                     RenderLegendBoxes();
-                    rbkai(m_viewXY);
+                    DrawTitleGDI(m_viewXY);
                 }
                 if (rbjbz.Status == 1)
                 {

@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.Charting
 			this.rbiyk._label.m_strText = text;
 			this.rbiyk._label.m_pnLocation.m_dX = this.rbixd / 2.0;
 			this.rbiyk._label.m_pnLocation.m_dY = this.rbixc / 2.0;
-			this.rbjwc(this.rbiyk._label);
+			this.DrawOverlayLabel(this.rbiyk._label);
 		}
 
 		private void DrawCenterOverlay()
@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.Charting
 				int num2 = this.rbiyh._label.m_fill.Bitmap.m_iImageWidth / 2;
 				this.rbiyh._label.m_fill.Bitmap.m_iImageWidth = num2;
 			}
-			this.rbjwc(this.rbiyh._label);
+			this.DrawOverlayLabel(this.rbiyh._label);
 		}
 
 		private void DrawStatusOverlay(string text, bool option)
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.Charting
 			// by the DPI factor.
 			this.rbiyt._label.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip(this.rbixd - this.rbiwd.m_iMarginRight - this.rbiyt._label.m_size.m_dWidth / 2.0 - 10.0, true);
 			this.rbiyt._label.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip(this.rbixc - this.rbiwd.m_iMarginBottom - this.rbiyt._label.m_size.m_dHeight / 2.0 - 10.0, true);
-			this.rbjwc(this.rbiyt._label);
+			this.DrawOverlayLabel(this.rbiyt._label);
 		}
 
 		private void DrawInfoOverlay()
@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			this.rbiyi._label.m_pnLocation.m_dX = this.rbixd / 2.0;
 			this.rbiyi._label.m_pnLocation.m_dY = this.rbixc / 2.0;
-			this.rbjwc(this.rbiyi._label);
+			this.DrawOverlayLabel(this.rbiyi._label);
 		}
 
 		private void DrawCornerOverlay()
@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.Charting
 			// the corner.
 			this.rbiyj._label.m_pnLocation.m_dX = this.rbixd - this.rbiyj._label.m_size.m_dWidth / 2.0;
 			this.rbiyj._label.m_pnLocation.m_dY = this.rbixc - this.rbiyj._label.m_size.m_dHeight / 2.0;
-			this.rbjwc(this.rbiyj._label);
+			this.DrawOverlayLabel(this.rbiyj._label);
 		}
 
 		private void UpdateDeviceInfoText()

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Charting
 		/// behind flag matches the requested pass. Each cursor's line, any tracking crosshairs or
 		/// points, and the hit rectangles of its tracking points are rebuilt on every call.
 		/// </summary>
-		private void rbkak(ElvaRo.WPF.Charting.Axes.AxisX xAxis, double coordArgA, double coordArgB, bool behind, int segment)
+		private void DrawCursorsGDI(ElvaRo.WPF.Charting.Axes.AxisX xAxis, double coordArgA, double coordArgB, bool behind, int segment)
 		{
 			// A null cursor list counts as empty, so the method returns before anything else is
 			// touched.
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.Charting
 		/// three clip modes, and their labels are collected into matching lists. The labels are
 		/// drawn after all markers, so they sit on top of every marker.
 		/// </summary>
-		private void rbkal(ElvaRo.WPF.Charting.Axes.AxisX xAxis, double coordArgA, double coordArgB, int drawPass)
+		private void DrawChartEventMarkersGDI(ElvaRo.WPF.Charting.Axes.AxisX xAxis, double coordArgA, double coordArgB, int drawPass)
 		{
 			if (this.m_viewXY.m_listChartEventMarkers == null || this.m_viewXY.m_listChartEventMarkers.Count < 1)
 			{

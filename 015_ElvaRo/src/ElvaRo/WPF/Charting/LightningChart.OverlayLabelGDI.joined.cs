@@ -1,5 +1,5 @@
-// DrawOverlayLabelGDI, the software-page counterpart of LanneRen.18's DrawOverlayLabel (rbjwc, the same steps on
-// m_rd); the GDI nags of LanneRen_Legacy_WPF_CS (Render*Overlay) draw their labels with it. Names, as rbjwc uses them:
+// DrawOverlayLabelGDI, the software-page counterpart of LanneRen.18's DrawOverlayLabel (DrawOverlayLabel, the same steps on
+// m_rd); the GDI nags of LanneRen_Legacy_WPF_CS (Render*Overlay) draw their labels with it. Names, as DrawOverlayLabel uses them:
 // measure delegate rbjbe, the label font m_textStyle.rbgjr, graph rectangles rbluo/rblup, RenderFillBrush and
 // RenderBorderedFill (LanneRen_WPF_net40).
 using ElvaRo.RenderingDefinitions;

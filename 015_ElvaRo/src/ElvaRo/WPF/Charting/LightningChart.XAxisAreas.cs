@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.Charting
         /// <param name="axis">X-axis to render.</param>
         /// <param name="sweeping">Axis is in sweeping mode.</param>
         /// <param name="annotationsOnly">Render only the annotations.</param>
-        private void rbjzr(bool renderOverlays, bool skipScaleRendering, int axisIndex, ElvaRo.WPF.Charting.Axes.AxisX axis, bool sweeping, bool annotationsOnly = false)
+        private void RenderPagesGDI(bool renderOverlays, bool skipScaleRendering, int axisIndex, ElvaRo.WPF.Charting.Axes.AxisX axis, bool sweeping, bool annotationsOnly = false)
         {
             int i = 1;
             if (sweeping)
@@ -77,11 +77,11 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (annotationsOnly)
                     {
-                        this.rbjzs(axis, 0, 1, axis.m_segments.ListVisibleRangePage0, false, false);
+                        this.RenderAnnotationsGDI(axis, 0, 1, axis.m_segments.ListVisibleRangePage0, false, false);
                     }
                     else
                     {
-						this.rbjzt(0, 1, renderOverlays, skipScaleRendering, axisIndex, axis, axis.m_segments.ListVisibleRangePage0);
+						this.RenderSweepPagesGDI(0, 1, renderOverlays, skipScaleRendering, axisIndex, axis, axis.m_segments.ListVisibleRangePage0);
                     }
                 }
                 else
@@ -188,11 +188,11 @@ namespace ElvaRo.WPF.Charting
                     // annotationsOnly.
                     if (annotationsOnly || axis.m_rectPrimaryRange.Width <= 0)
                     {
-                        this.rbjzs(axis, 0, 2, axis.m_segments.ListVisibleRangePage0, false, !annotationsOnly);
+                        this.RenderAnnotationsGDI(axis, 0, 2, axis.m_segments.ListVisibleRangePage0, false, !annotationsOnly);
                     }
                     else
                     {
-						this.rbjzt(0, 2, renderOverlays, skipScaleRendering, axisIndex, axis, axis.m_segments.ListVisibleRangePage0);
+						this.RenderSweepPagesGDI(0, 2, renderOverlays, skipScaleRendering, axisIndex, axis, axis.m_segments.ListVisibleRangePage0);
                     }
 
                     // Part 1 is given back the full control height after drawing, so later users
@@ -220,11 +220,11 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (annotationsOnly || axis.m_rectSecondaryRange.Width <= 0)
                         {
-                            this.rbjzs(axis, 1, 2, axis.m_segments.ListVisibleRangePage1, false, !annotationsOnly);
+                            this.RenderAnnotationsGDI(axis, 1, 2, axis.m_segments.ListVisibleRangePage1, false, !annotationsOnly);
                         }
                         else
                         {
-							this.rbjzt(1, 2, renderOverlays, skipScaleRendering, axisIndex, axis, axis.m_segments.ListVisibleRangePage1);
+							this.RenderSweepPagesGDI(1, 2, renderOverlays, skipScaleRendering, axisIndex, axis, axis.m_segments.ListVisibleRangePage1);
                         }
                         // Like part 1, part 2 goes back to the full control height once it has
                         // been drawn.
@@ -267,11 +267,11 @@ namespace ElvaRo.WPF.Charting
 
                     if (annotationsOnly)
                     {
-                        this.rbjzs(axis, 0, 1, axis.m_segments.ListVisibleRangePage0, false, false);
+                        this.RenderAnnotationsGDI(axis, 0, 1, axis.m_segments.ListVisibleRangePage0, false, false);
                     }
                     else
                     {
-						this.rbjzt(0, 1, renderOverlays, skipScaleRendering, axisIndex, axis, axis.m_segments.ListVisibleRangePage0);
+						this.RenderSweepPagesGDI(0, 1, renderOverlays, skipScaleRendering, axisIndex, axis, axis.m_segments.ListVisibleRangePage0);
                     }
 
                     // Restore the status prior to X-axis segments check.
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="segments">Segments of the axis part.</param>
 		/// <param name="behind">Render annotations set behind.</param>
 		/// <param name="behindAxes">Render annotations set behind the axes.</param>
-		private void rbjzs(ElvaRo.WPF.Charting.Axes.AxisX axis, int part, int partCount, System.Collections.Generic.List<AxisRange> segments, bool behind, bool behindAxes)
+		private void RenderAnnotationsGDI(ElvaRo.WPF.Charting.Axes.AxisX axis, int part, int partCount, System.Collections.Generic.List<AxisRange> segments, bool behind, bool behindAxes)
 		{
 			if (segments != null && 0 < segments.Count)
 			{
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="axisIndex">Index of the axis.</param>
 		/// <param name="axis">X-axis.</param>
 		/// <param name="segments">Segments of the axis part.</param>
-		private void rbjzt(int part, int partCount, bool renderOverlays, bool skipScaleRendering, int axisIndex, ElvaRo.WPF.Charting.Axes.AxisX axis, System.Collections.Generic.List<AxisRange> segments)
+		private void RenderSweepPagesGDI(int part, int partCount, bool renderOverlays, bool skipScaleRendering, int axisIndex, ElvaRo.WPF.Charting.Axes.AxisX axis, System.Collections.Generic.List<AxisRange> segments)
 		{
 			if (segments != null && 0 < segments.Count)
 			{
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					
 					// The segment minimum is passed twice, as both the minimum and the origin.
-					this.rbjzu(part, partCount, renderOverlays, skipScaleRendering, axisIndex, seg.Minimum, seg.Maximum, seg.Minimum, rect, axis, i);
+					this.RenderPageGDI(part, partCount, renderOverlays, skipScaleRendering, axisIndex, seg.Minimum, seg.Maximum, seg.Minimum, rect, axis, i);
 				}
 				
 				// Restore the status prior to X-axis segments check.
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.Charting
 		/// <param name="area">Rendering area of the segment.</param>
 		/// <param name="axis">X-axis.</param>
 		/// <param name="segmentIndex">Index of the segment.</param>
-		private void rbjzu(int part, int partCount, bool renderOverlays, bool skipScaleRendering, int axisIndex, double min, double max, double origin, ElvaRo.RenderingDefinitions.RectangleRD area, ElvaRo.WPF.Charting.Axes.AxisX axis, int segmentIndex)
+		private void RenderPageGDI(int part, int partCount, bool renderOverlays, bool skipScaleRendering, int axisIndex, double min, double max, double origin, ElvaRo.RenderingDefinitions.RectangleRD area, ElvaRo.WPF.Charting.Axes.AxisX axis, int segmentIndex)
 		{
 			// These fields are changed while the segment is drawn. They are saved here and
 			// restored on both exit paths.
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.Charting
 
 			// Annotations flagged both behind and behind-axes are drawn before the width check, so
 			// they appear even for a segment too narrow to draw.
-			this.rbjzs(axis, min, max, part, partCount, area, true, true, activeSeg);
+			this.RenderAnnotationsGDI(axis, min, max, part, partCount, area, true, true, activeSeg);
 			// A segment under 1 px wide skips the features and series. The margins are restored
 			// from the saved values before returning, as at the normal end.
 			if (area.Width < 1)
@@ -503,13 +503,13 @@ namespace ElvaRo.WPF.Charting
 				this.m_viewXY.m_iMarginRight = this.rbjez;
 				return;
 			}
-			this.rbjzs(axis, min, max, part, partCount, area, false, true, activeSeg);
+			this.RenderAnnotationsGDI(axis, min, max, part, partCount, area, false, true, activeSeg);
 
             // Feature slot 8 gates all of the grid, band, line and series drawing below.
             if (this._featureNumbers[8] > 0)
             {
                 this.m_rdGDI.SetClipRect(area);
-                this.rbkak(axis, min, max, true, part);
+                this.DrawCursorsGDI(axis, min, max, true, part);
                 
                 this.m_rdGDI.SetClipRect(area);
                 this.DrawPolygonSeriesGDI(axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, min, max, part, area);
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (this._featureNumbers[9] > 0)
                 {
-                    this.rbkae(axis);
+                    this.DrawMapPointsGDI(axis);
                 }
                 if (part != 1 && partCount != 2)
                 {
@@ -582,15 +582,15 @@ namespace ElvaRo.WPF.Charting
                 //Reset
                 this.m_rdGDI.SetClipRect(upperRec);
 
-                this.rbkal(axis, min, max, part);
+                this.DrawChartEventMarkersGDI(axis, min, max, part);
                 //Reset
                 this.m_rdGDI.SetClipRect(upperRec);
 
-                this.rbkak(axis, min, max, false, part);
+                this.DrawCursorsGDI(axis, min, max, false, part);
 
                 // Annotations in front of the series, with behind-axes set and behind cleared, are
                 // drawn last.
-                this.rbjzs(axis, min, max, part, partCount, area, true, false, activeSeg);
+                this.RenderAnnotationsGDI(axis, min, max, part, partCount, area, true, false, activeSeg);
             }
 
             #endregion
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.Charting
         /// <param name="behindAxes">Render annotations set behind the axes.</param>
         /// <param name="behind">Render annotations set behind.</param>
         /// <param name="segment">Active segment.</param>
-        private void rbjzs(ElvaRo.WPF.Charting.Axes.AxisX axis, double min, double max, int part, int partCount, ElvaRo.RenderingDefinitions.RectangleRD area, bool behindAxes, bool behind, AxisRange segment = null)
+        private void RenderAnnotationsGDI(ElvaRo.WPF.Charting.Axes.AxisX axis, double min, double max, int part, int partCount, ElvaRo.RenderingDefinitions.RectangleRD area, bool behindAxes, bool behind, AxisRange segment = null)
 		{
 			var listBackAndFore = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			var listAnnotations = this.m_viewXY.m_listAnnotations;
@@ -841,22 +841,22 @@ namespace ElvaRo.WPF.Charting
 			}
 
 			//Render the Background for Map
-			this.rbkab(map);
+			this.DrawMapBackgroundGDI(map);
 
 			// Render the chart and its objects.
 			this.m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 			// The map is drawn over the whole index range of rborv, clipped to the graph area.
-			this.rbkac(map, 0, map.m_aLayers.Length - 1);
+			this.DrawMapToCurrentSurfaceGDI(map, 0, map.m_aLayers.Length - 1);
 
 			// Draw map scale renderable.
-			this.rbkaf(map);
+			this.DrawMapPointsToCurrentSurfaceGDI(map);
 		}
 
 		/// <summary>
 		/// Renders map background if any.
 		/// </summary>
 		/// <param name="map">Map.</param>
-		private void rbkab(ElvaRo.WPF.Charting.Maps.Map map)
+		private void DrawMapBackgroundGDI(ElvaRo.WPF.Charting.Maps.Map map)
 		{
 			#region drawing background of map
 			ElvaRo.WPF.Charting.Axes.AxisX axis = map.m_axisX;
