@@ -148,10 +148,10 @@ namespace ElvaRo.WPF.Charting
                                                 }
                                             }
                                         }
-                                        // rbjzn is called only when rbjzk rejects nothing about
+                                        // rbjzn is called only when IsOutsideGraphX rejects nothing about
                                         // trackCoord. It receives the cursor's original X so it
                                         // can compare deltas and decide whether to snap.
-                                        if (!this.rbjzk(trackCoord))
+                                        if (!this.IsOutsideGraphX(trackCoord))
                                         {
                                             anyTracked = true;
                                             DigitalLineSeriesCoordinateSolveResult digitalLineSeriesCoordinateSolveResult = new DigitalLineSeriesCoordinateSolveResult
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             singlePoint = true;
                                         }
-                                        if (!this.rbjzk(highLowCoord))
+                                        if (!this.IsOutsideGraphX(highLowCoord))
                                         {
                                             anyTracked = true;
                                             float bottomCoord = 0f;
@@ -375,11 +375,11 @@ namespace ElvaRo.WPF.Charting
                                     }
                                 }
                             }
-                            // If no series was tracked and lineCoord fails rbjzk, the cursor is
+                            // If no series was tracked and lineCoord fails IsOutsideGraphX, the cursor is
                             // skipped without clearing its hit areas; the clip is restored first.
                             if (!anyTracked)
                             {
-                                if (this.rbjzk(lineCoord))
+                                if (this.IsOutsideGraphX(lineCoord))
                                 {
                                     this.m_rd.SetClipRect(oldClip);
                                     continue;

@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.Charting
                         rbjzv(xAxisCount);
                     DrawYAxesGDI(false, true);
                 }
-                rbjwp(false);
+                DrawXAxes(false);
                 DrawYAxesGDI(true, false);
                 // rbjfr is a one-shot flag; it is cleared before rbqog runs on each Y axis.
                 if (rbjfr)

@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting
 										// The nearest-point search state is passed by reference to
 										// the per-series helper, so every series shares one
 										// running nearest distance and value.
-										if (!this.rbjzk(seriesCoord))
+										if (!this.IsOutsideGraphX(seriesCoord))
 										{
 											anyTracked = true;
 											DigitalLineSeriesCoordinateSolveResult digitalLineSeriesCoordinateSolveResult = new DigitalLineSeriesCoordinateSolveResult
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.Charting
 											{
 												singlePoint = true;
 											}
-											if (!this.rbjzk(seriesX))
+											if (!this.IsOutsideGraphX(seriesX))
 											{
 												anyTracked = true;
 												_ = highLowSeriesBase.m_axisY;
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Charting
 								// The clip is put back; when nothing was tracked and the
 								// coordinate fails the check, the cursor is then skipped.
 								this.m_rdGDI.SetClipRect(previousClip);
-								if (!anyTracked && this.rbjzk(xCoord))
+								if (!anyTracked && this.IsOutsideGraphX(xCoord))
 								{
 									continue;
 								}

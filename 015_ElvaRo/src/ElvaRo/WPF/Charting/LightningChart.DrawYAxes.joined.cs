@@ -5,8 +5,8 @@
 // sets the axis active area (m_rectAxisActiveArea; ChartManager drops, data cursor labels, ViewXY zoom-over-axis and
 // SeriesEventMarker read it) and draws the Y scale nibs.
 // Scrambled names: rbixd/rbixc the client width/height, rbjbe the text measurer, rbjfn/rbjfp/rbjfq the visible Y axes,
-// their count and positions, rbjzg/rbjzh the minor ticks from linear major tick values and log coords, rbjwq adds a
-// minor tick text, rbjzj makes grid lines from tick coords, rbjol the centre of a batch text item, rblhf/rblhk the
+// their count and positions, MakeMinorTicksFromMajorTickValuesLinear/MakeMinorTicksFromMajorTickCoordsLog the minor ticks from linear major tick values and log coords, AddMinorTickText adds a
+// minor tick text, GenerateSolidGridLinesData makes grid lines from tick coords, rbjol the centre of a batch text item, rblhf/rblhk the
 // sorted scaled palette steps and their update, ViewXY.rblup the graph rectangle inside the margins.
 using System;
 using System.Collections.Generic;
@@ -665,7 +665,7 @@ namespace ElvaRo.WPF.Charting
                     if (!bLogScale)
                     {
                       drawItem.axisY.m_aMinorTickPoints =
-                        rbjzg(
+                        MakeMinorTicksFromMajorTickValuesLinear(
                           aCustomTickValues, drawItem.axisY,
                           drawItem.axisY.m_dMinimum, drawItem.axisY.m_dMaximum, 1, 1
                           , iYAxisMinorTickStart, iYAxisMinorTickStartNext
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.Charting
                     else
                     {
                       drawItem.axisY.m_aMinorTickPoints =
-                        rbjzh(
+                        MakeMinorTicksFromMajorTickCoordsLog(
                           tickPoints, aCustomTickValues, false
                           , drawItem.axisY.m_iMinorDivCount
                           , iYAxisMinorTickStart
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.Charting
                   // points (Length / 2). This happens only when the number of batched labels does
                   // not exceed the end-point threshold.
                   drawItem.labelLocation.Y = drawItem.axisY.m_aMinorTickPoints[drawItem.axisY.m_aMinorTickPoints.Length / middleTickIndex].Y;
-                  this.rbjwq(strTimeFormat, drawItem.labelLocation.ToChartType(),
+                  this.AddMinorTickText(strTimeFormat, drawItem.labelLocation.ToChartType(),
                     drawItem.font, drawItem.colorLabels, drawItem.rectUnknownDim,
                     middleTickIndex, tickPoints.ToChartType(),
                     drawItem.axisY.m_aMinorTickPoints, // start and end points of minor tick
@@ -999,7 +999,7 @@ namespace ElvaRo.WPF.Charting
                       && !drawItem.axisY.m_bCustomTicksEnabled)
                   {
                     m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref drawItem.axisY.m_ddMinorGrid,
-                      rbjzj(drawItem.axisY.m_aMinorTickPoints.ToRenderingType(), false, drawItem.axisY.m_minorGrid),
+                      GenerateSolidGridLinesData(drawItem.axisY.m_aMinorTickPoints.ToRenderingType(), false, drawItem.axisY.m_minorGrid),
                       true, 1.0f, RD.LinePattern.Solid, 1, RD.LineAntialias.None, drawItem.axisY.m_minorGrid.m_color.ToArgb(), RD.LineJointMitering.Rounded, true);
                     m_rd.DrawWithDrawData(drawItem.axisY.m_ddMinorGrid);
                   }
@@ -1021,13 +1021,13 @@ namespace ElvaRo.WPF.Charting
                         this.rbixd,
                         drawItem.axisY.m_majorGrid);
                       m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref drawItem.axisY.m_ddMajorGrid,
-                        rbjzj(drawPoints, false, drawItem.axisY.m_majorGrid),
+                        GenerateSolidGridLinesData(drawPoints, false, drawItem.axisY.m_majorGrid),
                         true, 1.0f, RD.LinePattern.Solid, 1, RD.LineAntialias.None, 0, RD.LineJointMitering.Rounded, true, false, colors);
                     }
                     else
                     {
                       m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref drawItem.axisY.m_ddMajorGrid,
-                        rbjzj(drawPoints, false, drawItem.axisY.m_majorGrid),
+                        GenerateSolidGridLinesData(drawPoints, false, drawItem.axisY.m_majorGrid),
                         true, 1.0f, RD.LinePattern.Solid, 1, RD.LineAntialias.None, drawItem.axisY.m_majorGrid.m_color.ToArgb(), RD.LineJointMitering.Rounded, true);
                     }
 

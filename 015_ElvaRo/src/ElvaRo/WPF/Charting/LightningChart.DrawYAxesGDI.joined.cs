@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.Charting
                     if (!bLogScale)
                     {
                       drawItem.axisY.m_aMinorTickPoints =
-                        rbjzg(
+                        MakeMinorTicksFromMajorTickValuesLinear(
                           aCustomTickValues, drawItem.axisY,
                           drawItem.axisY.m_dMinimum, drawItem.axisY.m_dMaximum, 1, 1
                           , iYAxisMinorTickStart, iYAxisMinorTickStartNext
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Charting
                     else
                     {
                       drawItem.axisY.m_aMinorTickPoints =
-                        rbjzh(
+                        MakeMinorTicksFromMajorTickCoordsLog(
                           tickPoints, aCustomTickValues, false
                           , drawItem.axisY.m_iMinorDivCount
                           , iYAxisMinorTickStart
@@ -710,7 +710,7 @@ namespace ElvaRo.WPF.Charting
                   // points (Length / 2). This happens only when the number of batched labels does
                   // not exceed the end-point threshold.
                   drawItem.labelLocation.Y = drawItem.axisY.m_aMinorTickPoints[drawItem.axisY.m_aMinorTickPoints.Length / middleTickIndex].Y;
-                  this.rbjwq(strTimeFormat, drawItem.labelLocation.ToChartType(),
+                  this.AddMinorTickText(strTimeFormat, drawItem.labelLocation.ToChartType(),
                     drawItem.font, drawItem.colorLabels, drawItem.rectUnknownDim,
                     middleTickIndex, tickPoints.ToChartType(),
                     drawItem.axisY.m_aMinorTickPoints, // start and end points of minor tick
@@ -1586,7 +1586,7 @@ namespace ElvaRo.WPF.Charting
     } // end of existing yaxes check
     #endregion draw yaxes gdi
 
-    // MakeGridLinesFromTickCoordsGDI (the Direct3D counterpart is rbjzj): tick point pairs -> grid line
+    // MakeGridLinesFromTickCoordsGDI (the Direct3D counterpart is GenerateSolidGridLinesData): tick point pairs -> grid line
     // point pairs across the graph (client size rbixc/rbixd).
 		private PointFloat[] MakeGridLinesFromTickCoordsGDI(PointFloat[] tickPoints, bool isXAxis)
 		{

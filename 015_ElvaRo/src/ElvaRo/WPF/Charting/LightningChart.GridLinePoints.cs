@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.Charting
 	{
 		#region private methods
 
-		private ElvaRo.RenderingDefinitions.PointFloat[] rbjzg(System.Double[] majorValues, ElvaRo.WPF.Charting.Axes.AxisXYBase axis, System.Double conversionArg, System.Double unusedArg, System.Double rangeArg1, System.Double rangeArg2, System.Single lineStart, System.Single lineEnd, System.Single plotMin, System.Single plotMax)
+		private ElvaRo.RenderingDefinitions.PointFloat[] MakeMinorTicksFromMajorTickValuesLinear(System.Double[] majorValues, ElvaRo.WPF.Charting.Axes.AxisXYBase axis, System.Double conversionArg, System.Double unusedArg, System.Double rangeArg1, System.Double rangeArg2, System.Single lineStart, System.Single lineEnd, System.Single plotMin, System.Single plotMax)
 		{
 			ElvaRo.WPF.Charting.Axes.AxisX axisX = (axis as ElvaRo.WPF.Charting.Axes.AxisX);
 			ElvaRo.WPF.Charting.Axes.AxisY axisY = (axis as ElvaRo.WPF.Charting.Axes.AxisY);
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting
 			}
 		}
 
-		private ElvaRo.RenderingDefinitions.PointFloat[] rbjzh(ElvaRo.RenderingDefinitions.PointFloat[] majorPoints, System.Double[] majorValues, System.Boolean isXAxis, System.Int32 minorDivCount, System.Single lineStart, System.Single lineEnd, System.Single plotStart, System.Single plotEnd, System.Boolean unusedFlag, System.Double logBase, ElvaRo.WPF.Charting.Axes.AxisBase axis, out System.Double[] minorValues)
+		private ElvaRo.RenderingDefinitions.PointFloat[] MakeMinorTicksFromMajorTickCoordsLog(ElvaRo.RenderingDefinitions.PointFloat[] majorPoints, System.Double[] majorValues, System.Boolean isXAxis, System.Int32 minorDivCount, System.Single lineStart, System.Single lineEnd, System.Single plotStart, System.Single plotEnd, System.Boolean unusedFlag, System.Double logBase, ElvaRo.WPF.Charting.Axes.AxisBase axis, out System.Double[] minorValues)
 		{
 			// Supplements the major ticks of the axis with minor ticks.
 			System.Int32 tickCount = (majorPoints.Length) / 2; // Number of ticks.
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.Charting
 			return points;
 		}
 
-		private ElvaRo.RenderingDefinitions.PointFloat[] rbjzi(ElvaRo.RenderingDefinitions.PointFloat[] linePoints, System.Boolean isXAxis, GridOptions gridOptions)
+		private ElvaRo.RenderingDefinitions.PointFloat[] GenerateDashedGridLinesData(ElvaRo.RenderingDefinitions.PointFloat[] linePoints, System.Boolean isXAxis, GridOptions gridOptions)
 		{
 			// Returns null when the control has no size, because the plot span cannot be measured.
 			if (linePoints == null || rbixd <= 0 || rbixc <= 0)
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.Charting
 			return parts;
 		}
 
-		private ElvaRo.RenderingDefinitions.PointFloat[] rbjzj(ElvaRo.RenderingDefinitions.PointFloat[] linePoints, bool isXAxis, GridOptions gridOptions)
+		private ElvaRo.RenderingDefinitions.PointFloat[] GenerateSolidGridLinesData(ElvaRo.RenderingDefinitions.PointFloat[] linePoints, bool isXAxis, GridOptions gridOptions)
 		{
 			// Fills two points.. each...
 			if (linePoints == null || rbixd <= 0 || rbixc <= 0)
@@ -532,7 +532,7 @@ namespace ElvaRo.WPF.Charting
 			return newPoints;
 		}
 
-		private System.Boolean rbjzk(System.Single coordinate)
+		private System.Boolean IsOutsideGraphX(System.Single coordinate)
 		{
 			// True when an X pixel lies left of the left margin or right of the right margin; the
 			// margin edges count as inside.

@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.Charting
                                 this.rbjuc(xAxisCount);
                             this.DrawYAxes(false, true);
                         }
-                        this.rbjwp(true);
+                        this.DrawXAxes(true);
                         this.DrawYAxes(true, false);
                         this.m_rd.SetClipRect(RectangleRD.Empty);
                         this.RefreshYAxes();

@@ -1,5 +1,5 @@
 // DrawStaticXGridMinor/DrawStaticXGridMajor, the triggering axis' static X grids (LightningChart.10:477/479/565/567 call
-// rbjwn/rbjwo). Names: Triggering's cached grid draw data rblgv/rblgw (minor, then major), LightningChart.25 rbjzi makes
+// rbjwn/rbjwo). Names: Triggering's cached grid draw data rblgv/rblgw (minor, then major), LightningChart.25 GenerateDashedGridLinesData makes
 // grid lines from tick coords (RD points), AxisX.m_segments, client width rbixd.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;
@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisX.m_triggering.rblgv,
-                    rbjzi(points.ToRenderingType(), true, axisX.m_triggering.m_staticXGridMinorOptions),
+                    GenerateDashedGridLinesData(points.ToRenderingType(), true, axisX.m_triggering.m_staticXGridMinorOptions),
                     true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
                     axisX.m_triggering.m_staticXGridMinorOptions.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
             }
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisX.m_triggering.rblgw,
-                    rbjzi(points.ToRenderingType(), true, axisX.m_triggering.m_staticXGridMajorOptions),
+                    GenerateDashedGridLinesData(points.ToRenderingType(), true, axisX.m_triggering.m_staticXGridMajorOptions),
                     true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
                     axisX.m_triggering.m_staticXGridMajorOptions.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
             }

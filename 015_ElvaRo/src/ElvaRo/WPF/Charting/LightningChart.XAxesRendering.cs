@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.Charting
 
         // Chart views
         internal ElvaRo.WPF.Charting.Views.ViewXY.ViewXY m_viewXY;
-        #region rbjwp
+        #region DrawXAxes
 
         /// <summary>
         /// Draws every X axis of the XY view, through the rendering engine or, with
@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Charting
         /// clipping of their own are collected in commonLabels and drawn once after all axes, so no
         /// axis clip rectangle cuts them.
         /// </summary>
-        private void rbjwp(bool useRenderingEngine = true)
+        private void DrawXAxes(bool useRenderingEngine = true)
         {
             // Stays empty in rendering-engine mode until the end of the method. In device mode it
             // holds the device clip, which is restored after the common labels are drawn.
@@ -448,12 +448,12 @@ namespace ElvaRo.WPF.Charting
         }
         #endregion
 
-        #region rbjwq
+        #region AddMinorTickText
         /// <summary>
         /// Adds one end-point label for the tick at index Length / divisor. It is added only while
         /// fewer than three labels exist and only if it overlaps none of them.
         /// </summary>
-        private void rbjwq(string valueFormat, PointFloat position, global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD color, RectangleRD bounds, int divisor, PointFloat[] points, PointFloat[] tickPoints, double[] tickValues, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, AxisBase axis, AxisTitle title, global::ElvaRo.RenderingDefinitions.Alignment firstStyle, global::ElvaRo.RenderingDefinitions.Alignment secondStyle)
+        private void AddMinorTickText(string valueFormat, PointFloat position, global::ElvaRo.RenderingDefinitions.SharedFont font, ColorRD color, RectangleRD bounds, int divisor, PointFloat[] points, PointFloat[] tickPoints, double[] tickValues, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, AxisBase axis, AxisTitle title, global::ElvaRo.RenderingDefinitions.Alignment firstStyle, global::ElvaRo.RenderingDefinitions.Alignment secondStyle)
         {
             if (labels != null && labels.Count < 3 && axis.m_bEndPointLabelsVisible && tickPoints != null && tickPoints.Length != 0 && tickValues != null && tickValues.Length != 0)
             {

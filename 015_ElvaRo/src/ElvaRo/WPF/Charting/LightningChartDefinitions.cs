@@ -445,18 +445,18 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (isLogarithmic)
                         {
-                            minorTickPoints = rbjzh(majorTickPoints.ToRenderingType(), tickValues, true, axis.m_iMinorDivCount, (float)minorTickTop, (float)minorTickBottom, state.rbklg, state.rbklh, reversed, axis.m_dLogBase, axis, out logMinorValues).ToChartType();
+                            minorTickPoints = MakeMinorTicksFromMajorTickCoordsLog(majorTickPoints.ToRenderingType(), tickValues, true, axis.m_iMinorDivCount, (float)minorTickTop, (float)minorTickBottom, state.rbklg, state.rbklh, reversed, axis.m_dLogBase, axis, out logMinorValues).ToChartType();
                         }
                         else
                         {
-                            minorTickPoints = rbjzg(tickValues, axis, state.rbkld, state.rbkle, labelState.rbklo, state.rbklf, (float)minorTickTop, (float)minorTickBottom, state.rbklg, state.rbklh).ToChartType();
+                            minorTickPoints = MakeMinorTicksFromMajorTickValuesLinear(tickValues, axis, state.rbkld, state.rbkle, labelState.rbklo, state.rbklf, (float)minorTickTop, (float)minorTickBottom, state.rbklg, state.rbklh).ToChartType();
                         }
                     }
                 }
                 if (state.rbkli & isLogarithmic && minorTickPoints != null && minorTickPoints.Length != 0 && labels.Count <= axis.m_iEndPointMajorTickThreshold && axis.m_bEndPointLabelsVisible)
                 {
                     labelState.rbkls.Y = state.rbklm;
-                    rbjwq(state.rbklk, labelState.rbkls.ToChartType(), labelState.rbklt, labelState.rbklu, labelState.rbklv, 2, majorTickPoints, minorTickPoints, logMinorValues, labels, axis, axis.m_title, global::ElvaRo.RenderingDefinitions.Alignment.Center, (global::ElvaRo.RenderingDefinitions.Alignment)axis.m_enumLabelsPos);
+                    AddMinorTickText(state.rbklk, labelState.rbkls.ToChartType(), labelState.rbklt, labelState.rbklu, labelState.rbklv, 2, majorTickPoints, minorTickPoints, logMinorValues, labels, axis, axis.m_title, global::ElvaRo.RenderingDefinitions.Alignment.Center, (global::ElvaRo.RenderingDefinitions.Alignment)axis.m_enumLabelsPos);
                 }
 
                 int majorPointCount = majorTickPoints.Length;
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (axis.m_ddMinorGrid0 == null)
                                 {
-                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMinorGrid0, rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
+                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMinorGrid0, GenerateSolidGridLinesData(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                                 }
                                 // The segment clip pushed here stays active through drawing and is
                                 // popped at 580-590.
@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi minorGrid = m_rdGDI.MakeLineDrawData(rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi minorGrid = m_rdGDI.MakeLineDrawData(GenerateSolidGridLinesData(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                 if (segment != null)
                                 {
                                     global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clip = m_rdGDI.MakeRectangle(segment.DrawRectangle, 0d, ColorRD.White, ColorRD.White, 0d);
@@ -674,13 +674,13 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (axis.m_ddMinorGrid1 == null)
                                 {
-                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMinorGrid1, rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
+                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMinorGrid1, GenerateSolidGridLinesData(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                                 }
                                 m_rd.DrawWithDrawData(axis.m_ddMinorGrid1);
                             }
                             else
                             {
-                                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi minorGrid = m_rdGDI.MakeLineDrawData(rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi minorGrid = m_rdGDI.MakeLineDrawData(GenerateSolidGridLinesData(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                 m_rdGDI.DrawWithDrawData(minorGrid, true);
                                 minorGrid.Dispose();
                             }
@@ -721,11 +721,11 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             gridColors = axis.GetGridLineColors(majorGridPoints, customTickColors, customTickFlags, m_viewXY, rbixc, rbixd, axis.m_majorGrid);
                                         }
-                                        m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMajorGrid0, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, gridColors);
+                                        m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMajorGrid0, GenerateSolidGridLinesData(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, gridColors);
                                     }
                                     else
                                     {
-                                        m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMajorGrid0, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                                        m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMajorGrid0, GenerateSolidGridLinesData(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                     }
                                 }
                                 if (segment != null)
@@ -783,7 +783,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (axis.m_ddMajorGrid1 == null)
                                 {
-                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMajorGrid1, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
+                                    m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMajorGrid1, GenerateSolidGridLinesData(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                                 }
                                 if (segment != null)
                                 {
