@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.Charting
 		}
 
 		/// <summary>
-		/// The colors in the rendering form, one for one (the theme code hands them to the engine; LanneRen.5's rbjog
+		/// The colors in the rendering form, one for one (the theme code hands them to the engine; LanneRen.5's SetTheme
 		/// calls it as rbhtq).
 		/// </summary>
 		internal static ElvaRo.RenderingDefinitions.ColorRD[] ToArray(this Color[] colors)

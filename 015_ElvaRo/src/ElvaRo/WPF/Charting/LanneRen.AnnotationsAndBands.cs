@@ -561,11 +561,11 @@ namespace ElvaRo.WPF.Charting {
                 return;
             }
             if (m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Horizontal) {
-                rbjyu(axisX, graphRect, render, segment);
+                DrawBarSeriesHorizontal(axisX, graphRect, render, segment);
                 return;
             }
             if (m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Vertical) {
-                rbjyt(axisX, graphRect, render, segment);
+                DrawBarSeriesVertical(axisX, graphRect, render, segment);
             }
         }
     }

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting
 		/// palette built here: the defaults, then overrides for SkyBlue or LightGray. Only the
 		/// palette path stores the theme in rbked; the early returns leave rbked unchanged.
 		/// </summary>
-		void rbjog(ElvaRo.WPF.Charting.ColorTheme theme)
+		void SetTheme(ElvaRo.WPF.Charting.ColorTheme theme)
 		{
 			// Each preset returns straight after rbjoj. None of the palette code below runs for
 			// these themes, and rbked is not written for them.

@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.Charting {
             }
             return 0;
         }
-        private void rbjrq(MeshModelRenderingOrder renderingOrder) {
+        private void DrawMeshModels(MeshModelRenderingOrder renderingOrder) {
             List<MeshModel> models = m_view3D.GetAllMeshModels();
             int count = 0;
             foreach (MeshModel model in models) {

@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Charting
       {
         if (this._featureNumbers[8] > 0)
         {
-          this.rbjxa(xAxis, yMinView, yMaxView, dir, viewValue, phase, axisFlag, false);
+          this.DrawIntensitySeriesOfAxisX(xAxis, yMinView, yMaxView, dir, viewValue, phase, axisFlag, false);
         }
         if (this._featureNumbers[9] > 0)
         {
@@ -114,24 +114,24 @@ namespace ElvaRo.WPF.Charting
         {
           // Each block series kind uses its own geometry cache, passed by reference so the draw
           // call can replace it.
-          this.rbjtz((from x in this.m_viewXY.m_listSampleDataBlockSeries
+          this.DrawBlockSeries((from x in this.m_viewXY.m_listSampleDataBlockSeries
                       orderby x.m_iZIndex
                       select x).ToList<SampleDataBlockSeries>().ConvertAll<BlockSeriesBase>((SampleDataBlockSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesSampleDataBlockSeries, xAxis, yMinView, yMaxView, dir, phase);
-          this.rbjtz((from x in this.m_viewXY.m_listLiteLineSeries
+          this.DrawBlockSeries((from x in this.m_viewXY.m_listLiteLineSeries
                       orderby x.m_iZIndex
                       select x).ToList<LiteLineSeries>().ConvertAll<BlockSeriesBase>((LiteLineSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesLiteLineSeries, xAxis, yMinView, yMaxView, dir, phase);
-          this.rbjtz((from x in this.m_viewXY.m_listLiteFreeformLineSeries
+          this.DrawBlockSeries((from x in this.m_viewXY.m_listLiteFreeformLineSeries
                       orderby x.m_iZIndex
                       select x).ToList<LiteFreeformLineSeries>().ConvertAll<BlockSeriesBase>((LiteFreeformLineSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesFreeformLiteLineSeries, xAxis, yMinView, yMaxView, dir, phase);
         }
         else
         {
-          this.rbjtz(this.m_viewXY.m_listSampleDataBlockSeries.ConvertAll<BlockSeriesBase>((SampleDataBlockSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesSampleDataBlockSeries, xAxis, yMinView, yMaxView, dir, phase);
-          this.rbjtz(this.m_viewXY.m_listLiteLineSeries.ConvertAll<BlockSeriesBase>((LiteLineSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesLiteLineSeries, xAxis, yMinView, yMaxView, dir, phase);
-          this.rbjtz(this.m_viewXY.m_listLiteFreeformLineSeries.ConvertAll<BlockSeriesBase>((LiteFreeformLineSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesFreeformLiteLineSeries, xAxis, yMinView, yMaxView, dir, phase);
+          this.DrawBlockSeries(this.m_viewXY.m_listSampleDataBlockSeries.ConvertAll<BlockSeriesBase>((SampleDataBlockSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesSampleDataBlockSeries, xAxis, yMinView, yMaxView, dir, phase);
+          this.DrawBlockSeries(this.m_viewXY.m_listLiteLineSeries.ConvertAll<BlockSeriesBase>((LiteLineSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesLiteLineSeries, xAxis, yMinView, yMaxView, dir, phase);
+          this.DrawBlockSeries(this.m_viewXY.m_listLiteFreeformLineSeries.ConvertAll<BlockSeriesBase>((LiteFreeformLineSeries x) => x), ref this.m_viewXY.m_ddMultiSeriesFreeformLiteLineSeries, xAxis, yMinView, yMaxView, dir, phase);
         }
         // Digital line series are drawn after the block series, so they appear on top of them.
-        this.rbjub(xAxis, yMinView, yMaxView, dir, phase, false);
+        this.DrawDigitalLineSeries(xAxis, yMinView, yMaxView, dir, phase, false);
         if (this.m_viewXY.m_listStockStickSeries.Count > 0)
         {
           if (this._featureNumbers[22] > 0)
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting
     /// indexed by position in the list, serially or in parallel, then uploaded and drawn series by
     /// series or in one batch, depending on the render flag returned by the view.
     /// </summary>
-    private void rbjtz(List<BlockSeriesBase> seriesList, ref global::ElvaRo.RenderingEngine.DrawData geometry, AxisX xAxis, double yMinView, double yMaxView, int dir, int phase)
+    private void DrawBlockSeries(List<BlockSeriesBase> seriesList, ref global::ElvaRo.RenderingEngine.DrawData geometry, AxisX xAxis, double yMinView, double yMaxView, int dir, int phase)
     {
       #region ClosureFields
       var aa_List = seriesList;
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.Charting
                         float rangeTop;
                         float rangeHeight;
                         bb_yAxis.GetGraphSegmentTopAndHeight(out rangeTop, out rangeHeight);
-                        var xRenderingRect = this.rbjua(aa_EventData, aa_iDir, yAxisRenderingInfo,
+                        var xRenderingRect = this.CreateClipRectForBlockSeries(aa_EventData, aa_iDir, yAxisRenderingInfo,
                           yAxesLayout, a_Series, dataRange_, ci, rangeTop, rangeHeight
                           );
                         // A series whose clip rectangle has no width is skipped, so it gets no
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting
     /// behind series. In direction 0, a valid range index further combines the result with the
     /// range rectangle.
     /// </summary>
-    private RectangleRD rbjua(AxisX aa_EventData, int aa_iDir, RectangleRD bb_xYRenderingRectCopy, YAxesLayout aa_YAxesLayout, BlockSeriesBase aa_Series, AxisRange aa_xRenderingInformation, int aa_xAxisIndexCount, float aa_RangeTop, float aa_RangeHeight)
+    private RectangleRD CreateClipRectForBlockSeries(AxisX aa_EventData, int aa_iDir, RectangleRD bb_xYRenderingRectCopy, YAxesLayout aa_YAxesLayout, BlockSeriesBase aa_Series, AxisRange aa_xRenderingInformation, int aa_xAxisIndexCount, float aa_RangeTop, float aa_RangeHeight)
     {
       var xRenderingRect = bb_xYRenderingRectCopy;
       if (aa_Series.m_eLimitYToSegment == LimitYToSegment.Clip || aa_Series.m_bLimitYToStackSegment)
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.Charting
     /// selection, to the selection renderer; the two paths use different clip-geometry builders and
     /// stencil values.
     /// </summary>
-    private void rbjub(AxisX aa_EventData, double aa_dYMinView, double aa_dYMaxView, int aa_iDir, int aa_iPhase, bool aa_IsSelection = false)
+    private void DrawDigitalLineSeries(AxisX aa_EventData, double aa_dYMinView, double aa_dYMaxView, int aa_iDir, int aa_iPhase, bool aa_IsSelection = false)
     {
       if (m_viewXY.m_listDigitalLineSeries == null)
         return;
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.Charting
                       float rangeTop;
                       float rangeHeight;
                       bb_yAxis.GetGraphSegmentTopAndHeight(out rangeTop, out rangeHeight);
-                      var xRenderingRect = this.rbjua(aa_EventData, aa_iDir, yAxisRenderingInfo,
+                      var xRenderingRect = this.CreateClipRectForBlockSeries(aa_EventData, aa_iDir, yAxisRenderingInfo,
                         yAxesLayout, aa_Series, dataRange_, subSegmentCount, rangeTop, rangeHeight
                         );
                       if (xRenderingRect.Width <= 0f)

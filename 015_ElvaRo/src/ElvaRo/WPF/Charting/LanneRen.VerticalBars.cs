@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting
 		/// Labels for any stacking mode other than Default are deferred until every series of the
 		/// axis has its fill drawn.
 		/// </summary>
-		private void rbjyt(AxisX axisXSecondary, RectangleRD rectGraphBounds, Boolean bFillValuesXToRangeValues, AxisRange segment = null)
+		private void DrawBarSeriesVertical(AxisX axisXSecondary, RectangleRD rectGraphBounds, Boolean bFillValuesXToRangeValues, AxisRange segment = null)
 		{
 			Single fStackingGraphPartTop = 0F;
 			Single fStackingGraphPartHeight = 0F;

@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.Charting
         /// without touching draw data, when the series check sets rbnuf, when m_rd is null or when
         /// either axis index is negative.
         /// </summary>
-        private void rbjxm(global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase series, int segment, double visibleXMin, double visibleXMax, double auxValue, int pageCount, bool forceUpdate)
+        private void UpdatePointLineSeriesDrawData(global::ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase series, int segment, double visibleXMin, double visibleXMax, double auxValue, int pageCount, bool forceUpdate)
         {
             // The flag is cleared first because rbnxy only ever sets it through the ref, so a true
             // value left from an earlier pass would otherwise skip this series for good.
@@ -1008,7 +1008,7 @@ namespace ElvaRo.WPF.Charting
         /// on another X axis and series where rbnyt is 0 are skipped, and an invalid axis index
         /// throws.
         /// </summary>
-        private void rbjxn(global::ElvaRo.WPF.Charting.SeriesXY.StockSeries series, int segment, global::ElvaRo.WPF.Charting.Axes.AxisX xAxis, double visibleXMin, double visibleXMax, double auxValue, int pageCount)
+        private void UpdateStockSeriesDrawData(global::ElvaRo.WPF.Charting.SeriesXY.StockSeries series, int segment, global::ElvaRo.WPF.Charting.Axes.AxisX xAxis, double visibleXMin, double visibleXMax, double auxValue, int pageCount)
         {
             if (!series.CanHighlight(m_viewXY))
             {

@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.Charting
         /// computed here is stored on the series at the end, including on early-out paths that
         /// reach the bottom.
         /// </summary>
-        private void rbjxp(HighLowSeriesBase series, int segmentIndex, double xMin, double xMax, double resolution, int reserved)
+        private void UpdateHighLowSeriesDrawData(HighLowSeriesBase series, int segmentIndex, double xMin, double xMax, double resolution, int reserved)
         {
             if (!series.CanHighlight(m_viewXY))
             {

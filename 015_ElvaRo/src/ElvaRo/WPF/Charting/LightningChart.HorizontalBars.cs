@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.Charting
 {
     public sealed partial class LightningChart
     {
-        private void rbjyu(AxisX axisX, RectangleRD graphRect, bool clearRectangles, AxisRange zoomArea = null)
+        private void DrawBarSeriesHorizontal(AxisX axisX, RectangleRD graphRect, bool clearRectangles, AxisRange zoomArea = null)
         {
             float segmentTop = (float)graphRect.Left;
             double axisMin = axisX.m_dMinimum;

@@ -1,5 +1,5 @@
 // DrawIntensitySeriesGDI, called from LanneRen.25 and LightningChart.26. Names: client size rbixd/rbixc, device context
-// rbjfw, the GPU intensity pass rbjxa (same 7 leading parameters). The SVG branch uses
+// rbjfw, the GPU intensity pass DrawIntensitySeriesOfAxisX (same 7 leading parameters). The SVG branch uses
 // SvgGraphics.DrawImage(image, dest, source, unit), the core's only overload taking a source rectangle.
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting
                 intensitySeries.m_axisY.m_bCachedTopAndHeight = false;
             }
 
-            rbjxa(
+            DrawIntensitySeriesOfAxisX(
                 axisX,
                 xAxisMin,
                 xAxisMax,

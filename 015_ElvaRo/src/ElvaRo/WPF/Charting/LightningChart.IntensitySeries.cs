@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.Charting
         /// zero, the renderer or the XY view is missing, targetIndex is out of range, or no series
         /// on this axis is visible. unusedValue and unusedIndex are never read here.
         /// </summary>
-        private void rbjxa(Axes.AxisX axisX, double rangeMin, double rangeMax, int targetIndex, double unusedValue, int unusedIndex, bool forceUpdate, bool freeDrawData = false)
+        private void DrawIntensitySeriesOfAxisX(Axes.AxisX axisX, double rangeMin, double rangeMax, int targetIndex, double unusedValue, int unusedIndex, bool forceUpdate, bool freeDrawData = false)
         {
             if (_featureNumbers[8] == 0)
             {
@@ -243,12 +243,12 @@ namespace ElvaRo.WPF.Charting
                 // stencilUsed, whether an additive mask already exists.
                 if ((series.m_intensitySeriesStencil != null) && (series.m_intensitySeriesStencil.m_listAdditiveStencilData != null) && (0 < series.m_intensitySeriesStencil.m_listAdditiveStencilData.Count))
                 {
-                    stencilUsed = rbjxb(series);
+                    stencilUsed = DrawAdditiveStencils(series);
                 }
 
                 if ((series.m_intensitySeriesStencil != null) && (series.m_intensitySeriesStencil.m_listSubtractiveStencilData != null) && (0 < series.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count))
                 {
-                    rbjxc(series, stencilUsed);
+                    DrawSubtractiveStencils(series, stencilUsed);
                 }
 
                 // Clip areas are rendered into a temporary target and subtracted with rbhnq. When
@@ -745,13 +745,13 @@ namespace ElvaRo.WPF.Charting
                             // to rbrbc tells it whether any stencil was applied.
                             if ((series.m_intensitySeriesStencil != null) && (series.m_intensitySeriesStencil.m_listAdditiveStencilData != null) && (0 < series.m_intensitySeriesStencil.m_listAdditiveStencilData.Count))
                             {
-                                stencilUsed = rbjxb(series);
+                                stencilUsed = DrawAdditiveStencils(series);
                                 stencilApplied = true;
                             }
 
                             if ((series.m_intensitySeriesStencil != null) && (series.m_intensitySeriesStencil.m_listSubtractiveStencilData != null) && (0 < series.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count))
                             {
-                                rbjxc(series, stencilUsed);
+                                DrawSubtractiveStencils(series, stencilUsed);
                                 stencilApplied = true;
                             }
 
@@ -825,13 +825,13 @@ namespace ElvaRo.WPF.Charting
 
                             if ((series.m_intensitySeriesStencil != null) && (series.m_intensitySeriesStencil.m_listAdditiveStencilData != null) && (0 < series.m_intensitySeriesStencil.m_listAdditiveStencilData.Count))
                             {
-                                stencilUsed = rbjxb(series);
+                                stencilUsed = DrawAdditiveStencils(series);
                                 stencilApplied = true;
                             }
 
                             if ((series.m_intensitySeriesStencil != null) && (series.m_intensitySeriesStencil.m_listSubtractiveStencilData != null) && (0 < series.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count))
                             {
-                                rbjxc(series, stencilUsed);
+                                DrawSubtractiveStencils(series, stencilUsed);
                                 stencilApplied = true;
                             }
 
@@ -884,7 +884,7 @@ namespace ElvaRo.WPF.Charting
         /// Draws every additive stencil polygon and returns true if at least one polygon had render
         /// targets. An empty list or all-null polygons return false.
         /// </summary>
-        private bool rbjxb(IntensitySeriesBase series)
+        private bool DrawAdditiveStencils(IntensitySeriesBase series)
         {
             bool anyDrawn = false;
 
@@ -944,10 +944,10 @@ namespace ElvaRo.WPF.Charting
         }
 
         /// <summary>
-        /// Applies the subtractive stencil areas, the inverse of rbjxb: outer rings are subtracted
+        /// Applies the subtractive stencil areas, the inverse of DrawAdditiveStencils: outer rings are subtracted
         /// with rbhnq and holes are added back with rbhmg.
         /// </summary>
-        private void rbjxc(IntensitySeriesBase series, bool additiveStencilUsed)
+        private void DrawSubtractiveStencils(IntensitySeriesBase series, bool additiveStencilUsed)
         {
             IList<StencilArea> stencilAreas = series.m_intensitySeriesStencil.m_listSubtractiveStencilData;
             int areaCount = stencilAreas.Count;
@@ -1163,7 +1163,7 @@ namespace ElvaRo.WPF.Charting
         /// Returns true if the series has at least one visible event marker. A null or empty marker
         /// list returns false.
         /// </summary>
-        private bool rbjxe(PointLineSeriesBase series)
+        private bool HasVisibleEventMarkers(PointLineSeriesBase series)
         {
             int markerCount = series.m_listSeriesEventMarkers != null ? series.m_listSeriesEventMarkers.Count : 0;
 

@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.Charting
         /// <param name="drawnRegions">List of drawn regions. The region is added when it is drawn.</param>
         /// <param name="bTitlesChanged">Have the titles changed? When true, the title area is measured again.</param>
         /// <param name="region">Region to be handled.</param>
-        private void rbjvf(int iLayerIndex, global::ElvaRo.WPF.Charting.Maps.Map map, global::ElvaRo.WPF.Charting.Axes.AxisY axisY, global::System.Single renderDimensionX, global::System.Single renderDimensionY, global::System.Double dX1, global::System.Double dX2, global::System.Double dY1, global::System.Double dY2, global::System.Collections.Generic.List<global::ElvaRo.WPF.Charting.Maps.Region> drawnRegions, ref global::System.Boolean bTitlesChanged, global::ElvaRo.WPF.Charting.Maps.Region region)
+        private void RefreshRegionDrawData(int iLayerIndex, global::ElvaRo.WPF.Charting.Maps.Map map, global::ElvaRo.WPF.Charting.Axes.AxisY axisY, global::System.Single renderDimensionX, global::System.Single renderDimensionY, global::System.Double dX1, global::System.Double dX2, global::System.Double dY1, global::System.Double dY2, global::System.Collections.Generic.List<global::ElvaRo.WPF.Charting.Maps.Region> drawnRegions, ref global::System.Boolean bTitlesChanged, global::ElvaRo.WPF.Charting.Maps.Region region)
         {
             global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> lineRenderables = new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(200);
             global::System.Single minX = global::System.Single.MaxValue;
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.Charting
                             global::ElvaRo.RenderingDefinitions.PointFloat firstPoint = linePoints[0];
                             // A path is kept when its first point is inside the visible range or
                             // any of its segments reaches the range.
-                            if (xMin <= firstPoint.X && firstPoint.X <= xMax && yMin <= firstPoint.Y && firstPoint.Y <= yMax || rbjvi(linePoints, firstPoint, xMin, yMax, xMax, yMin))
+                            if (xMin <= firstPoint.X && firstPoint.X <= xMax && yMin <= firstPoint.Y && firstPoint.Y <= yMax || IsMapPathInsideRange(linePoints, firstPoint, xMin, yMax, xMax, yMin))
                             {
                                 global::ElvaRo.RenderingDefinitions.PointFloat[] screenPoints = null;
                                 // Screen points are computed only when no cached lines exist.
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting
                         global::ElvaRo.RenderingDefinitions.PointFloat firstPoint = polygon[0];
                         if (!(xMin <= firstPoint.X && firstPoint.X <= xMax && yMin <= firstPoint.Y && firstPoint.Y <= yMax))
                         {
-                            if (!rbjvi(polygon, firstPoint, xMin, yMax, xMax, yMin))
+                            if (!IsMapPathInsideRange(polygon, firstPoint, xMin, yMax, xMax, yMin))
                             {
                                 // The polygon is outside the visible range. The region is marked
                                 // so the next call rebuilds it, because the polygon may come into
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.Charting
         /// <param name="xMax">Visible X axis maximum.</param>
         /// <param name="yMin">Visible Y axis minimum.</param>
         /// <returns>Whether the region is seen or not.</returns>
-        private static global::System.Boolean rbjvi(global::ElvaRo.RenderingDefinitions.PointFloat[] points2D, global::ElvaRo.RenderingDefinitions.PointFloat prevPoint, global::System.Single xMin, global::System.Single yMax, global::System.Single xMax, global::System.Single yMin)
+        private static global::System.Boolean IsMapPathInsideRange(global::ElvaRo.RenderingDefinitions.PointFloat[] points2D, global::ElvaRo.RenderingDefinitions.PointFloat prevPoint, global::System.Single xMin, global::System.Single yMax, global::System.Single xMax, global::System.Single yMin)
         {
             var intersect = false;
             var p1 = new global::ElvaRo.RenderingDefinitions.PointFloat(xMin, yMax);
@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         axisX.m_rectPrimaryRange = m_viewXY.rblup;
                         m_rd.SetClipRect(axisX.m_rectPrimaryRange);
-                        rbjxa(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, axisX.m_dMinimum, 1, bRender, false);
+                        DrawIntensitySeriesOfAxisX(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, axisX.m_dMinimum, 1, bRender, false);
                         m_rd.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                         continue;
                     }
@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         axisX.m_rectPrimaryRange = m_viewXY.rblup;
                         m_rd.SetClipRect(axisX.m_rectPrimaryRange);
-                        rbjxa(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, axisX.m_dMinimum, sweepPass, bRender, false);
+                        DrawIntensitySeriesOfAxisX(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, axisX.m_dMinimum, sweepPass, bRender, false);
                         m_rd.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                         continue;
                     }
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.Charting
                     if (axisX.m_rectPrimaryRange.Width > 0.0f)
                     {
                         m_rd.SetClipRect(axisX.m_rectPrimaryRange);
-                        rbjxa(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, sweepStart, sweepPass, bRender, false);
+                        DrawIntensitySeriesOfAxisX(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, sweepStart, sweepPass, bRender, false);
                         // After drawing, the clip rectangle is stretched to the full control
                         // height and to the right edge.
                         axisX.m_rectPrimaryRange.Y = 0.0f;
@@ -826,7 +826,7 @@ namespace ElvaRo.WPF.Charting
                     if (axisX.m_rectSecondaryRange.Width > 0f)
                     {
                         m_rd.SetClipRect(axisX.m_rectSecondaryRange);
-                        rbjxa(axisX, axisX.m_dMinimum + range, axisX.m_dMaximum + range, 1, axisX.m_dMinimum + range, sweepPass, bRender, false);
+                        DrawIntensitySeriesOfAxisX(axisX, axisX.m_dMinimum + range, axisX.m_dMaximum + range, 1, axisX.m_dMinimum + range, sweepPass, bRender, false);
                         axisX.m_rectSecondaryRange.Height = rbixc;
                         m_rd.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                     }

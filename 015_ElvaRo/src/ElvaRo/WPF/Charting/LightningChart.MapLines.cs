@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting
                     MapItem mapItem = mapItemsVisible[k][i];
                     if (mapItem is Region)
                     {
-                        rbjvf(k, map, axY, y0, height, min_longitude_abs, max_longitude_abs, min_latitude_abs, max_latitude_abs, listRegions, ref valid, mapItem as Region);
+                        RefreshRegionDrawData(k, map, axY, y0, height, min_longitude_abs, max_longitude_abs, min_latitude_abs, max_latitude_abs, listRegions, ref valid, mapItem as Region);
                         continue;
                     }
 
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 m_viewXY.m_aaDrawMapAreas[k] = listRegions.ToArray();
-                m_viewXY.m_aaLines[k] = rbjve(k, map, axY, y0, height, min_longitude_abs, max_longitude_abs, min_latitude_abs, max_latitude_abs, filledLines, ref valid);
+                m_viewXY.m_aaLines[k] = RefreshMapLineDrawData(k, map, axY, y0, height, min_longitude_abs, max_longitude_abs, min_latitude_abs, max_latitude_abs, filledLines, ref valid);
                 if (map.m_cityOptions.m_cityType != CityOptions.CityType.Off && 0 < listCities.Count)
                 {
                     int cityAmount = listCities.Count;
@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.Charting
         /// Builds label nodes and geometry for the lines of one layer and returns them, or null
         /// when the layer is a point layer, has no lines, or draws its lines Off.
         /// </summary>
-        private Line[] rbjve(int layerIndex, Map map, AxisY axisY, float y0, float height, double min_longitude_abs, double max_longitude_abs, double min_latitude_abs, double max_latitude_abs, List<Line> filledLines, ref bool valid)
+        private Line[] RefreshMapLineDrawData(int layerIndex, Map map, AxisY axisY, float y0, float height, double min_longitude_abs, double max_longitude_abs, double min_latitude_abs, double max_latitude_abs, List<Line> filledLines, ref bool valid)
         {
             if (filledLines == null || filledLines.Count == 0 || map.m_aLayers[layerIndex] is PointLayer)
             {
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting
                         // Protection against calculations for fills which are not within the
                         // rendering area.
                         if ((min_longitude <= mapPoint0.X && mapPoint0.X <= max_longitude && min_latitude <= mapPoint0.Y && mapPoint0.Y <= max_latitude) ||
-                            rbjvi(mapPoints.ToRenderingType(), mapPoint0.ToRenderingType(), min_longitude, max_latitude, max_longitude, min_latitude))
+                            IsMapPathInsideRange(mapPoints.ToRenderingType(), mapPoint0.ToRenderingType(), min_longitude, max_latitude, max_longitude, min_latitude))
                         {
                             PointFloat[] drawingPoints = this.m_viewXY.ValuesToCoordsNonDPI(line.rboro[j].ToChartType(), y0, height, min_longitude_abs, max_longitude_abs, axisX, axisY).ToChartType();
                             list.Add(drawingPoints);

@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.Charting
                     if (marker.m_axisPolar == axis && marker.m_bVisible)
                     {
                         List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> markerTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-                        this.rbjsq(marker, markerTexts);
+                        this.DrawPolarChartAxisEventMarker(marker, markerTexts);
                         texts.AddRange(markerTexts);
                     }
                 }
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.Charting
                 text.Dispose();
         }
 
-        private void rbjsq(ElvaRo.WPF.Charting.EventMarkers.PolarEventMarker marker, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
+        private void DrawPolarChartAxisEventMarker(ElvaRo.WPF.Charting.EventMarkers.PolarEventMarker marker, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts)
         {
             AxisPolar axis = marker.m_axisPolar;
             if (axis != null)

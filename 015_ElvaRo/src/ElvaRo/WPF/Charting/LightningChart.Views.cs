@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.Charting
 				if (rbked != value)
 				{
 					rbked = value;
-					rbjog(value);
+					SetTheme(value);
 					RequestInvalidate();
 				}
 			}

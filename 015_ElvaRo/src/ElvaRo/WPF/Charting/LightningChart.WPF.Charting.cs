@@ -335,12 +335,12 @@ namespace ElvaRo.WPF.Charting
 			{
 				// Mesh models are drawn in two groups around the series pass, so the BeforeSeries
 				// and AfterSeries order follows the enum.
-				this.rbjrq(MeshModelRenderingOrder.BeforeSeries);
+				this.DrawMeshModels(MeshModelRenderingOrder.BeforeSeries);
 				// Needs separate list for labels in order to allow point-line series labels always to be rendered over graphics layer.
 				listTempPointLineLabels_MMOES = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 				this.RenderSeries(out listTempPointLineLabels_MMOES, iPalettedRenderablesCount, iDirectionalLightCount, iPointLightCount);
 
-				this.rbjrq(MeshModelRenderingOrder.AfterSeries);
+				this.DrawMeshModels(MeshModelRenderingOrder.AfterSeries);
 				this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 			}
 

@@ -559,7 +559,7 @@ namespace ElvaRo.WPF.Charting
                 this.DrawBlockSeriesGDI(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBlockSeriesList(this.m_viewXY.m_listSampleDataBlockSeries), axis, min, max, part, partCount);
                 this.DrawBlockSeriesGDI(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBlockSeriesList(this.m_viewXY.m_listLiteLineSeries), axis, min, max, part, partCount);
                 this.DrawBlockSeriesGDI(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBlockSeriesList(this.m_viewXY.m_listLiteFreeformLineSeries), axis, min, max, part, partCount);
-                this.rbjub(axis, min, max, part, partCount, true);
+                this.DrawDigitalLineSeries(axis, min, max, part, partCount, true);
 
                 this.DrawStockSeriesGDI(axis, min, max, part, origin, partCount, false);
 

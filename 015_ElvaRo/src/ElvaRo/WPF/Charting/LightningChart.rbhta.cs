@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.Charting
    System.Collections.Generic.List<PointLineSeriesBase> listPLS2 = new System.Collections.Generic.List<PointLineSeriesBase>();
    for (int i = 0; i < listPLS.Count; i++)//each series
    {
-    if ((listPLS[i].m_bVisible && listPLS[i].HasPoints()) || rbjxe(listPLS[i]))
+    if ((listPLS[i].m_bVisible && listPLS[i].HasPoints()) || HasVisibleEventMarkers(listPLS[i]))
      listPLS2.Add(listPLS[i]);
     listPLS[i]?.SetNewParent(this.m_viewXY);
    }
@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Charting
    System.Collections.Generic.List<PointLineSeriesBase> plsTobeDrawn = new System.Collections.Generic.List<PointLineSeriesBase>();
    for (int i = 0; i < listPLS.Count; i++)//each series
    {
-    if ((listPLS[i].m_bVisible && listPLS[i].HasPoints()) || rbjxe(listPLS[i]))
+    if ((listPLS[i].m_bVisible && listPLS[i].HasPoints()) || HasVisibleEventMarkers(listPLS[i]))
      plsTobeDrawn.Add(listPLS[i]);
     listPLS[i]?.SetNewParent(this.m_viewXY);
    }
@@ -171,18 +171,18 @@ namespace ElvaRo.WPF.Charting
   {
    int sCount = customTargetSeries.Count;
    if (sCount == 0) return;
-   // Several series are rendered on parallel workers, so rbjxm must be safe to call concurrently
+   // Several series are rendered on parallel workers, so UpdatePointLineSeriesDrawData must be safe to call concurrently
    // for different series. A single series runs on the calling thread.
    if (1 < sCount)
    {
     System.Threading.Tasks.Parallel.For(0, sCount, global::ElvaRo.LCMultiThreading.Options,
-     index => this.rbjxm(customTargetSeries[index], mode, y0, y1, graphY, pass, bypassInvisibility));
+     index => this.UpdatePointLineSeriesDrawData(customTargetSeries[index], mode, y0, y1, graphY, pass, bypassInvisibility));
    }
    else
    {
     for (int i = 0; i < sCount; i++)
     {
-     this.rbjxm(customTargetSeries[i], mode, y0, y1, graphY, pass, bypassInvisibility);
+     this.UpdatePointLineSeriesDrawData(customTargetSeries[i], mode, y0, y1, graphY, pass, bypassInvisibility);
     }
    }
   }
@@ -196,16 +196,16 @@ namespace ElvaRo.WPF.Charting
    if (sCount == 0) return;
    if (1 < sCount)
    {
-    // Each high-low series is handed to rbjxp on its own worker; the same rule about concurrent
+    // Each high-low series is handed to UpdateHighLowSeriesDrawData on its own worker; the same rule about concurrent
     // calls applies as for point line series.
     System.Threading.Tasks.Parallel.For(0, sCount, global::ElvaRo.LCMultiThreading.Options,
-     index => this.rbjxp(customTargetSeries[index], mode, y0, y1, graphY, pass));
+     index => this.UpdateHighLowSeriesDrawData(customTargetSeries[index], mode, y0, y1, graphY, pass));
    }
    else
    {
     for (int i = 0; i < sCount; i++)
     {
-     this.rbjxp(customTargetSeries[i], mode, y0, y1, graphY, pass);
+     this.UpdateHighLowSeriesDrawData(customTargetSeries[i], mode, y0, y1, graphY, pass);
     }
    }
   }
@@ -219,16 +219,16 @@ namespace ElvaRo.WPF.Charting
    if (sCount == 0) return;
    if (1 < sCount)
    {
-    // Each stock series is handed to rbjxn on its own worker; the same rule about concurrent calls
+    // Each stock series is handed to UpdateStockSeriesDrawData on its own worker; the same rule about concurrent calls
     // applies.
     System.Threading.Tasks.Parallel.For(0, sCount, global::ElvaRo.LCMultiThreading.Options,
-     index => this.rbjxn(customTargetSeries[index], mode, axisX, y0, y1, graphY, pass));
+     index => this.UpdateStockSeriesDrawData(customTargetSeries[index], mode, axisX, y0, y1, graphY, pass));
    }
    else
    {
     for (int i = 0; i < sCount; i++)
     {
-     this.rbjxn(customTargetSeries[i], mode, axisX, y0, y1, graphY, pass);
+     this.UpdateStockSeriesDrawData(customTargetSeries[i], mode, axisX, y0, y1, graphY, pass);
     }
    }
   }
