@@ -22,13 +22,13 @@ namespace ElvaRo.WPF.Charting
         /// entry is not visible. Text goes into textItems and textEntries, which are filled
         /// together so each global::ElvaRo.RenderingDefinitions.BatchTextDrawItem can hold a ref to the matching ElvaRo.RenderingDefinitions.TextWithDimensions's rbgwz.
         /// </summary>
-        private void rbkck(int left, int top, object item, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int requiredScaleWidth, bool scaleOption, int checkboxX, int checkboxY, bool unusedFlag, bool visible, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int labelSpacing, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<ElvaRo.RenderingDefinitions.TextWithDimensions> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries, LegendBoxBase legendBox)
+        private void DrawLegendBoxFilledItemVertical(int left, int top, object item, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int requiredScaleWidth, bool scaleOption, int checkboxX, int checkboxY, bool unusedFlag, bool visible, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int labelSpacing, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<ElvaRo.RenderingDefinitions.TextWithDimensions> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries, LegendBoxBase legendBox)
         {
             if (!visible)
             {
                 return;
             }
-            LegendBoxSurfaces surfaces = rbjjn(legendBox);
+            LegendBoxSurfaces surfaces = GetLegendBoxScale(legendBox);
             // Lines are split on LF only. Split always returns at least one element, so
             // titleLines[0] exists even for an empty title.
             string[] titleLines = title.m_strTitleText.Split(new char[1] { Convert.ToChar(10) });
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting
             // Add the surface scale and its units text.
             if (surfaces != null && surfaces.m_bVisible)
             {
-                rbkcd(left, top, labelSpacing, item, scaleOption, contourLineWidth, fillColor, fillStyle, palette, legendBox, scaleOffset, textItems, 
+                DrawLegendBoxVerticalScaleGDI(left, top, labelSpacing, item, scaleOption, contourLineWidth, fillColor, fillStyle, palette, legendBox, scaleOffset, textItems, 
                     textEntries);
                 if (!string.IsNullOrEmpty(unitsText))
                 {
@@ -186,21 +186,21 @@ namespace ElvaRo.WPF.Charting
             // Add checkboxes.
             if (legendBox.m_bShowCheckboxes)
             {
-                rbkcf(item, checkboxX, checkboxY, labelSpacing, legendBox);
+                DrawCheckBoxForSurfaceSeriesOnLegendBoxGDI(item, checkboxX, checkboxY, labelSpacing, legendBox);
             }
         }
         /// <summary>
-        /// Same layout as rbkck, with two differences: the title colour switches to the highlight
+        /// Same layout as DrawLegendBoxFilledItemVertical, with two differences: the title colour switches to the highlight
         /// colour on hover or highlight, and units lines stack upward. Checkboxes are always added
         /// here, without checking m_bShowCheckboxes.
         /// </summary>
-        private void rbkcl(int left, int top, int checkboxX, int checkboxY, object item, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool unusedFlag, bool visible, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int labelSpacing, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<ElvaRo.RenderingDefinitions.TextWithDimensions> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries, LegendBoxBase legendBox)
+        private void DrawLegendBoxFilledItemHorizontal(int left, int top, int checkboxX, int checkboxY, object item, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool unusedFlag, bool visible, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int labelSpacing, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<ElvaRo.RenderingDefinitions.TextWithDimensions> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries, LegendBoxBase legendBox)
         {
             if (!visible)
             {
                 return;
             }
-            LegendBoxSurfaces surfaces = rbjjn(legendBox);
+            LegendBoxSurfaces surfaces = GetLegendBoxScale(legendBox);
             string[] titleLines = title.m_strTitleText.Split(new char[1] { Convert.ToChar(10) });
             global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
             int lineHeight = (int)rbjbe(titleLines[0], title.m_font).Height;
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.Charting
                             rbjzb(ref line, titleFont, rbjbe, ref lineRect, boundsX);
                         }
                         textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(line, RectangleRD.Empty, false));
-                        // Here the width comes from the rectangle after clipping. rbkck measures
+                        // Here the width comes from the rectangle after clipping. DrawLegendBoxFilledItemVertical measures
                         // the shortened text instead.
                         int lineWidth = (int)lineRect.Width;
                         textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.Charting
             // Add the surface scale and its units text.
             if (surfaces != null && surfaces.m_bVisible)
             {
-                rbkcm(left, top, labelSpacing, item, contourLineWidth, fillColor, fillStyle, palette, legendBox, scaleOffset, textItems, 
+                DrawLegendBoxHorizontalScaleGDI(left, top, labelSpacing, item, contourLineWidth, fillColor, fillStyle, palette, legendBox, scaleOffset, textItems, 
                     textEntries);
                 if (!string.IsNullOrEmpty(unitsText))
                 {
@@ -326,16 +326,16 @@ namespace ElvaRo.WPF.Charting
                 }
             }
             // Add checkboxes.
-            rbkcf(item, checkboxX, checkboxY, labelSpacing, legendBox);
+            DrawCheckBoxForSurfaceSeriesOnLegendBoxGDI(item, checkboxX, checkboxY, labelSpacing, legendBox);
         }
         /// <summary>
         /// Draws the colour scale left to right, one band per palette step, with optional contour
         /// separators, grid, border and value labels. Band widths are whole pixels and the
         /// fractional remainder is carried forward, so the bands add up to the full scale length.
         /// </summary>
-        private void rbkcm(int left, int top, int labelSpacing, object item, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt scaleOffset, List<ElvaRo.RenderingDefinitions.TextWithDimensions> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries)
+        private void DrawLegendBoxHorizontalScaleGDI(int left, int top, int labelSpacing, object item, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt scaleOffset, List<ElvaRo.RenderingDefinitions.TextWithDimensions> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries)
         {
-            LegendBoxSurfaces surfaces = rbjjn(legendBox);
+            LegendBoxSurfaces surfaces = GetLegendBoxScale(legendBox);
             float contourWidth = (float)contourLineWidth;
             float borderWidth = surfaces.m_iScaleBorderWidth;
             float scaleLength = surfaces.m_iScaleSizeDim1;

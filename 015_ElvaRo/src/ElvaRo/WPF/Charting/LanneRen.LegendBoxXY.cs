@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     IntensitySeriesBase intensitySeries = item as IntensitySeriesBase;
 
-                                    rbkck(scaleX, scaleY, intensitySeries, legendBox.m_layoutInfo.TitleFont, legendBox.m_layoutInfo.TitleHeight, false, checkBoxX, checkBoxY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
+                                    DrawLegendBoxFilledItemVertical(scaleX, scaleY, intensitySeries, legendBox.m_layoutInfo.TitleFont, legendBox.m_layoutInfo.TitleHeight, false, checkBoxX, checkBoxY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
                                         intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, (SurfaceFillStyle)IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4,
                                         legendBox.m_layoutInfo.TextWidth, ref legendBox.m_layoutInfo.Origin, ref legendBox.m_layoutInfo.ContentOrigin, ref legendBox.m_layoutInfo.ItemOrigin, texts, textItems, legendBox);
 
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.Charting
                                 else if (item is PersistentSeriesRenderingIntensityLayer)
                                 {
                                     PersistentSeriesRenderingIntensityLayer layer = item as PersistentSeriesRenderingIntensityLayer;
-                                    rbkck(scaleX, scaleY, layer, legendBox.m_layoutInfo.TitleFont, legendBox.m_layoutInfo.TitleHeight, false, checkBoxX, checkBoxY, true, layer.m_bShowTextInLegendBox,
+                                    DrawLegendBoxFilledItemVertical(scaleX, scaleY, layer, legendBox.m_layoutInfo.TitleFont, legendBox.m_layoutInfo.TitleHeight, false, checkBoxX, checkBoxY, true, layer.m_bShowTextInLegendBox,
                                         0.0, ColorRD.White,
                                         SurfaceFillStyle.PalettedByY, layer.m_titleItem.m_titleInternal, layer.m_palette, layer.m_strUnitsText, 4,
                                         legendBox.m_layoutInfo.TextWidth, ref legendBox.m_layoutInfo.Origin, ref legendBox.m_layoutInfo.ContentOrigin, ref legendBox.m_layoutInfo.ItemOrigin, texts, textItems, legendBox);

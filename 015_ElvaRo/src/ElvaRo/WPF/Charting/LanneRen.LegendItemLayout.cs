@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            LegendBoxSurfaces lbs = rbjjn(legendBox);
+            LegendBoxSurfaces lbs = GetLegendBoxScale(legendBox);
 
             // One entry per line; a title with no '\n' gives one line. nTitlePos counts back from
             // titleEndRow so multi-line titles end on the same row.
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting
 
             if (lbs != null && lbs.m_bVisible)
             {
-                rbkcd(x, y, scaleTop, series, scaleFlag, scaleValue, scaleColor, fillStyle, palette, legendBox, scaleOffset, texts, drawItems);
+                DrawLegendBoxVerticalScaleGDI(x, y, scaleTop, series, scaleFlag, scaleValue, scaleColor, fillStyle, palette, legendBox, scaleOffset, texts, drawItems);
 
                 if (!string.IsNullOrEmpty(subTitle))
                 {
@@ -283,13 +283,13 @@ namespace ElvaRo.WPF.Charting
 
             if (legendBox.m_bShowCheckboxes)
             {
-                rbkcf(series, checkboxX, checkboxY, scaleTop, legendBox);
+                DrawCheckBoxForSurfaceSeriesOnLegendBoxGDI(series, checkboxX, checkboxY, scaleTop, legendBox);
             }
         }
 
         /// <summary>
-        /// Compact variant of AddSurfaceTitle. The scale is drawn through rbkcm,
-        /// and useCheckbox picks the GDI checkbox (rbkcf) or the render-device one (DrawLegendCheckBox).
+        /// Compact variant of AddSurfaceTitle. The scale is drawn through DrawLegendBoxHorizontalScaleGDI,
+        /// and useCheckbox picks the GDI checkbox (DrawCheckBoxForSurfaceSeriesOnLegendBoxGDI) or the render-device one (DrawLegendCheckBox).
         /// </summary>
         private void AddSurfaceTitleCompact(int x, int y, int checkboxX, int checkboxY, object series, global::ElvaRo.RenderingDefinitions.SharedFont font, bool scaleFlag, bool visible, double scaleValue, ColorRD scaleColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string subTitle, int scaleTop, int titleEndRow, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt subTitleOffset, List<LegendText> texts, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> drawItems, LegendBoxBase legendBox, bool useCheckbox)
         {
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            LegendBoxSurfaces lbs = rbjjn(legendBox);
+            LegendBoxSurfaces lbs = GetLegendBoxScale(legendBox);
 
             string[] strLInes = title.m_strTitleText.Split('\n');
 
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.Charting
 
             if (lbs != null && lbs.m_bVisible)
             {
-                rbkcm(x, y, scaleTop, series, scaleValue, scaleColor, fillStyle, palette, legendBox, scaleOffset, texts, drawItems);
+                DrawLegendBoxHorizontalScaleGDI(x, y, scaleTop, series, scaleValue, scaleColor, fillStyle, palette, legendBox, scaleOffset, texts, drawItems);
 
                 if (!string.IsNullOrEmpty(subTitle))
                 {
@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             if (useCheckbox)
-                rbkcf(series, checkboxX, checkboxY, scaleTop, legendBox);
+                DrawCheckBoxForSurfaceSeriesOnLegendBoxGDI(series, checkboxX, checkboxY, scaleTop, legendBox);
             else
                 DrawLegendCheckBox(series, checkboxX, checkboxY, scaleTop, legendBox);
         }

@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 if (usePalette)
                                 {
-                                    this.rbkck(paletteX, paletteY, roundItem, layoutInfo.TitleFont, layoutInfo.IconWidth, false, markerX, markerY, roundItem.m_bVisible, roundItem.m_bShowInLegendBox, 0.0, ColorRD.Transparent, SurfaceFillStyle.PalettedByValue, roundItem.m_title, roundItem.m_palette, roundItem.m_strUnitsText, 4, layoutInfo.TextWidth, ref layoutInfo.Origin, ref layoutInfo.ContentOrigin, ref layoutInfo.ItemOrigin, entries, texts, polar);
+                                    this.DrawLegendBoxFilledItemVertical(paletteX, paletteY, roundItem, layoutInfo.TitleFont, layoutInfo.IconWidth, false, markerX, markerY, roundItem.m_bVisible, roundItem.m_bShowInLegendBox, 0.0, ColorRD.Transparent, SurfaceFillStyle.PalettedByValue, roundItem.m_title, roundItem.m_palette, roundItem.m_strUnitsText, 4, layoutInfo.TextWidth, ref layoutInfo.Origin, ref layoutInfo.ContentOrigin, ref layoutInfo.ItemOrigin, entries, texts, polar);
                                 }
                                 else
                                 {

@@ -29,9 +29,9 @@ namespace ElvaRo.WPF.Charting
         /// scale that skip any that would overlap, and finally a frame around it. Labels are
         /// appended to labels and labelItems in step order.
         /// </summary>
-        private void rbjjm(int offsetX, int offsetY, int labelGap, object series, bool reversed, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt position, List<SeriesLabel> labels, List<RectLabelLinear> labelItems)
+        private void DrawLegendBoxVerticalScale(int offsetX, int offsetY, int labelGap, object series, bool reversed, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt position, List<SeriesLabel> labels, List<RectLabelLinear> labelItems)
         {
-            LegendBoxSurfaces scale = rbjjn(legendBox);
+            LegendBoxSurfaces scale = GetLegendBoxScale(legendBox);
             var labelColor = legendBox.m_colorSeriesValue;
             var labelFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(legendBox.m_fontValueText);
             var sizeDoubleXy = scale.m_sizeGrid;
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.Charting
             // outside is skipped, but the cursor still advances.
             if (ClipToLegendContent(legendBox, ref rect, false))
             {
-                rbjjo(fillStyle, rectangleRd1, fill, rect);
+                DrawLegendBoxVerticalScaleFill(fillStyle, rectangleRd1, fill, rect);
                 // Saves the current clip, narrows it to the band for the contour overlay, then
                 // restores it, so later drawing is not clipped to this band.
                 var rectangleRd2 = m_rd.GetClipRect();
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Charting
                 var rectangleRd2 = rectangleRd1;
                 if (ClipToLegendContent(legendBox, ref rectangleRd2, false))
                 {
-                    rbjjo(fillStyle, rectangleRd1, fill, rectangleRd2);
+                    DrawLegendBoxVerticalScaleFill(fillStyle, rectangleRd1, fill, rectangleRd2);
                     var rectangleRd3 = m_rd.GetClipRect();
                     m_rd.SetClipRect(rectangleRd2);
                     DrawWireframeLegendBoxVertical(series, num6, num15 + num17, width, height, scaleSizeDim2, (float)num17, steps, index, reversed);
@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.Charting
         /// Returns the scale settings for the legend box type, or null for any other type; the
         /// caller dereferences the result without a check.
         /// </summary>
-        private LegendBoxSurfaces rbjjn(LegendBoxBase legendBox)
+        private LegendBoxSurfaces GetLegendBoxScale(LegendBoxBase legendBox)
         {
             LegendBoxSurfaces legendBoxSurfaces = null;
             if (legendBox is LegendBox3D)
@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.Charting
             return legendBoxSurfaces;
         }
 
-        private void rbjjo(SurfaceFillStyle fillStyle, RectangleRd rect, Fill fill, RectangleRd clipRect)
+        private void DrawLegendBoxVerticalScaleFill(SurfaceFillStyle fillStyle, RectangleRd rect, Fill fill, RectangleRd clipRect)
         {
             // For this fill style the band is split into equal horizontal segments, each a
             // gradient between neighbouring spectrum colours, so the spectrum must hold at least
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.Charting
         /// Vertical counterpart: segments run top to bottom with the gradient ends swapped, so
         /// higher colours appear above lower ones.
         /// </summary>
-        private void rbjjp(SurfaceFillStyle fillStyle, RectangleRd rect, Fill fill, RectangleRd clipRect)
+        private void DrawLegendBoxHorizontalScaleFill(SurfaceFillStyle fillStyle, RectangleRd rect, Fill fill, RectangleRd clipRect)
         {
             if (fillStyle == SurfaceFillStyle.FromSurfacePoints)
             {

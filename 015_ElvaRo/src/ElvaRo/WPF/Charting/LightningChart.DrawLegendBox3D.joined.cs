@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting
                                     // is a SurfaceSeries3DBase with a y axis. A waterfall series
                                     // reaching here relies on that as well.
                                     if (seriesSurfaceBase.m_axisY.m_units != null)
-                                        rbkcl(iItemIconSX, iItemIconSY,
+                                        DrawLegendBoxFilledItemHorizontal(iItemIconSX, iItemIconSY,
                                             iItemTitleSX, iItemTitleSY,
                                             seriesSurfaceBase, layout.TitleFont, seriesSurfaceBase.m_bVisible, seriesSurfaceBase.m_bShowInLegendBox, seriesSurfaceBase.m_dContourLineWidth,
                                             seriesSurfaceBase.rbnnx, seriesSurfaceBase.m_fillStyle,
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Charting
                                             seriesTitleTexts,
                                             lb);
                                     else
-                                        rbkcl(iItemIconSX, iItemIconSY,
+                                        DrawLegendBoxFilledItemHorizontal(iItemIconSX, iItemIconSY,
                                                 iItemTitleSX, iItemTitleSY,
                                                 seriesSurfaceBase, layout.TitleFont, seriesSurfaceBase.m_bVisible, seriesSurfaceBase.m_bShowInLegendBox, seriesSurfaceBase.m_dContourLineWidth,
                                                 seriesSurfaceBase.rbnnx, seriesSurfaceBase.m_fillStyle,
@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.Charting
                                     // A missing unit title is passed as null, which the drawing
                                     // call must accept. A surface series without a y axis draws
                                     // nothing, yet still takes its cell.
-                                    rbkck(iItemIconSX, iItemIconSY,
+                                    DrawLegendBoxFilledItemVertical(iItemIconSX, iItemIconSY,
                                         seriesSurfaceBase, layout.TitleFont,
                                         layout.TitleHeight, seriesSurfaceBase.m_axisY.m_bReversed,
                                         iItemTitleSX, iItemTitleSY,

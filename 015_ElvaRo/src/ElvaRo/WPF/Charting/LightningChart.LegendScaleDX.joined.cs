@@ -1,5 +1,5 @@
 // DrawWireframeLegendBoxVertical and MakeWireframeLegendBoxVerticalScale with the vertical-scale wireframe/dot
-// draw-data builders: the surface legend's vertical wireframe preview of the DirectX page, which LanneRen.4 rbjjm
+// draw-data builders: the surface legend's vertical wireframe preview of the DirectX page, which LanneRen.4 DrawLegendBoxVerticalScale
 // calls as rbjjs (its GDI counterpart is LightningChart.LegendScaleGDI.joined.cs).
 using System;
 using System.Collections.Generic;

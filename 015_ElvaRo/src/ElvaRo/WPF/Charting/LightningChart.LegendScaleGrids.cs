@@ -11,9 +11,9 @@ namespace ElvaRo.WPF.Charting
 {
     public sealed partial class LightningChart
     {
-        private void rbkcd(int offsetX, int offsetY, int spacing, object series, bool drawDownwards, double defaultSeparatorHeight, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt position, List<ElvaRo.RenderingDefinitions.TextWithDimensions> labelRects, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels)
+        private void DrawLegendBoxVerticalScaleGDI(int offsetX, int offsetY, int spacing, object series, bool drawDownwards, double defaultSeparatorHeight, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt position, List<ElvaRo.RenderingDefinitions.TextWithDimensions> labelRects, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels)
         {
-            LegendBoxSurfaces surfaces = rbjjn(legendBox);
+            LegendBoxSurfaces surfaces = GetLegendBoxScale(legendBox);
             ColorRD labelColor = legendBox.m_colorSeriesValue;
             global::ElvaRo.RenderingDefinitions.SharedFont labelFont = legendBox.m_fontValueText;
             int scaleBorderWidth = surfaces.m_iScaleBorderWidth;
@@ -131,14 +131,14 @@ namespace ElvaRo.WPF.Charting
             {
                 RectangleRD pixelRect = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
                 m_viewXY.rblup = pixelRect;
-                rbkcj(fillStyle, stepRect, fill, pixelRect);
+                DrawLegendBoxVerticalScaleFillGDI(fillStyle, stepRect, fill, pixelRect);
                 // The current clip is saved and restored around the wireframe preview, so later
                 // drawing isn't limited to this band.
                 RectangleRD previousClip = m_rdGDI.GetClipRect();
                 m_rdGDI.SetClipRect(clipRect);
                 // The preview is anchored at the band's bottom edge. It is drawn 1 px shorter than
                 // the band so it does not overlap the next separator.
-                rbkce(series, scaleLeft, offsetY + currentY + stepHeight, gridWidth, gridHeight, scaleWidth, stepHeight - 1f, steps, 0, drawDownwards);
+                DrawWireframeLegendBoxVerticalGDI(series, scaleLeft, offsetY + currentY + stepHeight, gridWidth, gridHeight, scaleWidth, stepHeight - 1f, steps, 0, drawDownwards);
                 m_rdGDI.SetClipRect(previousClip);
             }
             if (0f < separatorHeight)
@@ -240,10 +240,10 @@ namespace ElvaRo.WPF.Charting
                 {
                     RectangleRD stepPixelRect = new RectangleRD((float)(int)stepClip.X, (float)(int)stepClip.Y, (float)(int)stepClip.Width, (float)(int)stepClip.Height);
                     m_viewXY.rblup = stepPixelRect;
-                    rbkcj(fillStyle, stepRect, fill, stepPixelRect);
+                    DrawLegendBoxVerticalScaleFillGDI(fillStyle, stepRect, fill, stepPixelRect);
                     RectangleRD stepPreviousClip = m_rdGDI.GetClipRect();
                     m_rdGDI.SetClipRect(stepClip);
-                    rbkce(series, scaleLeft, labelY + stepHeight, gridWidth, gridHeight, scaleWidth, stepHeight - 1f, steps, i, drawDownwards);
+                    DrawWireframeLegendBoxVerticalGDI(series, scaleLeft, labelY + stepHeight, gridWidth, gridHeight, scaleWidth, stepHeight - 1f, steps, i, drawDownwards);
                     m_rdGDI.SetClipRect(stepPreviousClip);
                 }
                 if (!drawDownwards)
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.Charting
         /// Adds the series' wireframe or dot pattern inside one band, so the legend shows the same
         /// overlay as the surface. If the wireframe is off, nothing is drawn.
         /// </summary>
-        private void rbkce(object series, float x, float y, float gridWidth, float gridHeight, float width, float height, List<PaletteStep> steps, int stepIndex, bool reversed)
+        private void DrawWireframeLegendBoxVerticalGDI(object series, float x, float y, float gridWidth, float gridHeight, float width, float height, List<PaletteStep> steps, int stepIndex, bool reversed)
         {
             List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> primitives = null;
             if (series is SurfaceGridSeries3D)
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.Charting
                 SurfaceGridSeries3D surfaceGrid = series as SurfaceGridSeries3D;
                 if (surfaceGrid.m_wireframeType != 0)
                 {
-                    primitives = rbkcg(x, y, width, height, (LineStyle)surfaceGrid.m_lineStyleWireframe, surfaceGrid.m_wireframeType, steps, stepIndex, gridWidth, gridHeight, surfaceGrid.m_palette.m_type == PaletteType.Gradient, reversed);
+                    primitives = MakeWireframeLegendBoxVerticalScaleGDI(x, y, width, height, (LineStyle)surfaceGrid.m_lineStyleWireframe, surfaceGrid.m_wireframeType, steps, stepIndex, gridWidth, gridHeight, surfaceGrid.m_palette.m_type == PaletteType.Gradient, reversed);
                 }
             }
             else if (series is SurfaceMeshSeries3D)
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.Charting
                 SurfaceMeshSeries3D surfaceMesh = series as SurfaceMeshSeries3D;
                 if (surfaceMesh.m_wireframeType != 0)
                 {
-                    primitives = rbkcg(x, y, width, height, (LineStyle)surfaceMesh.m_lineStyleWireframe, surfaceMesh.m_wireframeType, steps, stepIndex, gridWidth, gridHeight, surfaceMesh.m_palette.m_type == PaletteType.Gradient, reversed);
+                    primitives = MakeWireframeLegendBoxVerticalScaleGDI(x, y, width, height, (LineStyle)surfaceMesh.m_lineStyleWireframe, surfaceMesh.m_wireframeType, steps, stepIndex, gridWidth, gridHeight, surfaceMesh.m_palette.m_type == PaletteType.Gradient, reversed);
                 }
             }
             else if (series is WaterfallSeries3D)
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.Charting
                 WaterfallSeries3D waterfall = series as WaterfallSeries3D;
                 if (waterfall.m_wireframeStyle != 0)
                 {
-                    primitives = rbkcg(x, y, width, height, gridWidth, gridHeight, (LineStyle)waterfall.m_lineStyleWireframe, waterfall.m_wireframeStyle, steps, stepIndex, gridWidth, gridHeight, waterfall.m_palette.m_type == PaletteType.Gradient, reversed);
+                    primitives = MakeWireframeLegendBoxVerticalScaleGDI(x, y, width, height, gridWidth, gridHeight, (LineStyle)waterfall.m_lineStyleWireframe, waterfall.m_wireframeStyle, steps, stepIndex, gridWidth, gridHeight, waterfall.m_palette.m_type == PaletteType.Gradient, reversed);
                 }
             }
             else if (series is IntensitySeriesBase)
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.Charting
                 IntensitySeriesBase intensity = series as IntensitySeriesBase;
                 if (intensity.m_wireframeType != 0)
                 {
-                    primitives = rbkcg(x, y, width, height, intensity.m_lineStyleWireframe, global::ElvaRo.Common.InternalExtensions.InternalExtensions.To3DType(intensity.m_wireframeType), steps, stepIndex, gridWidth, gridHeight, intensity.m_palette.m_type == PaletteType.Gradient, reversed);
+                    primitives = MakeWireframeLegendBoxVerticalScaleGDI(x, y, width, height, intensity.m_lineStyleWireframe, global::ElvaRo.Common.InternalExtensions.InternalExtensions.To3DType(intensity.m_wireframeType), steps, stepIndex, gridWidth, gridHeight, intensity.m_palette.m_type == PaletteType.Gradient, reversed);
                 }
             }
             if (primitives != null)
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.Charting
         /// Draws the visibility checkbox and records its rectangle on the series, so clicks can be
         /// matched to it. This is skipped entirely when checkboxes are hidden.
         /// </summary>
-        private void rbkcf(object series, int left, int top, int rowHeight, LegendBoxBase legendBox)
+        private void DrawCheckBoxForSurfaceSeriesOnLegendBoxGDI(object series, int left, int top, int rowHeight, LegendBoxBase legendBox)
         {
             if (!legendBox.m_bShowCheckboxes)
             {
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
-        private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> rbkcg(float x, float y, float width, float height, LineStyle wireframeStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, float gridWidth, float gridHeight, bool gradient, bool reversed)
+        private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> MakeWireframeLegendBoxVerticalScaleGDI(float x, float y, float width, float height, LineStyle wireframeStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, float gridWidth, float gridHeight, bool gradient, bool reversed)
         {
             LineStyle lineStyle = new LineStyle((IChartNode)null);
             lineStyle.m_color = wireframeStyle.m_color;
@@ -498,10 +498,10 @@ namespace ElvaRo.WPF.Charting
                 case SurfaceWireframeType3D.WireframePalettedByValue:
                 case SurfaceWireframeType3D.WireframePalettedByY:
                 case SurfaceWireframeType3D.Wireframe:
-                    result = rbkci(x, y, width, height, gridWidth, gridHeight, wireframeType, steps, stepIndex, lineStyle, gradient, reversed);
+                    result = MakeWireframeLegendBoxVerticalDDGDI(x, y, width, height, gridWidth, gridHeight, wireframeType, steps, stepIndex, lineStyle, gradient, reversed);
                     break;
                 case SurfaceWireframeType3D.WireframeSourcePointColored:
-                    result = rbkch(x, y, width, height, gridWidth, gridHeight, wireframeType, lineStyle);
+                    result = MakeWireframeLegendBoxVerticalDDSourcePointColoredGDI(x, y, width, height, gridWidth, gridHeight, wireframeType, lineStyle);
                     break;
                 case SurfaceWireframeType3D.DotsPalettedByValue:
                 case SurfaceWireframeType3D.DotsPalettedByY:
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.Charting
             return result;
         }
 
-        private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> rbkcg(float x, float y, float width, float height, float gridWidth, float gridHeight, LineStyle wireframeStyle, WaterfallWireframeType wireframeType, List<PaletteStep> steps, int stepIndex, float cellWidth, float cellHeight, bool gradient, bool reversed)
+        private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> MakeWireframeLegendBoxVerticalScaleGDI(float x, float y, float width, float height, float gridWidth, float gridHeight, LineStyle wireframeStyle, WaterfallWireframeType wireframeType, List<PaletteStep> steps, int stepIndex, float cellWidth, float cellHeight, bool gradient, bool reversed)
         {
             LineStyle lineStyle = new LineStyle((IChartNode)null);
             lineStyle.m_color = wireframeStyle.m_color;
@@ -535,13 +535,13 @@ namespace ElvaRo.WPF.Charting
             switch (wireframeType)
             {
                 case WaterfallWireframeType.Wireframe:
-                    result = rbkci(x, y, width, height, gridWidth, gridHeight, SurfaceWireframeType3D.Wireframe, steps, stepIndex, lineStyle, gradient, reversed);
+                    result = MakeWireframeLegendBoxVerticalDDGDI(x, y, width, height, gridWidth, gridHeight, SurfaceWireframeType3D.Wireframe, steps, stepIndex, lineStyle, gradient, reversed);
                     break;
                 case WaterfallWireframeType.WireframePalettedByY:
-                    result = rbkci(x, y, width, height, gridWidth, gridHeight, SurfaceWireframeType3D.WireframePalettedByY, steps, stepIndex, lineStyle, gradient, reversed);
+                    result = MakeWireframeLegendBoxVerticalDDGDI(x, y, width, height, gridWidth, gridHeight, SurfaceWireframeType3D.WireframePalettedByY, steps, stepIndex, lineStyle, gradient, reversed);
                     break;
                 case WaterfallWireframeType.WireframeSourcePointColored:
-                    result = rbkch(x, y, width, height, gridWidth, gridHeight, SurfaceWireframeType3D.WireframeSourcePointColored, lineStyle);
+                    result = MakeWireframeLegendBoxVerticalDDSourcePointColoredGDI(x, y, width, height, gridWidth, gridHeight, SurfaceWireframeType3D.WireframeSourcePointColored, lineStyle);
                     break;
             }
             lineStyle.Dispose();
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.Charting
         /// Draws a grid whose colour sweeps the spectrum from left to right, interpolated between
         /// neighbouring spectrum entries. The spectrum needs at least two colours.
         /// </summary>
-        private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> rbkch(float x, float y, float width, float height, float gridWidth, float gridHeight, SurfaceWireframeType3D wireframeType, LineStyle wireframeStyle)
+        private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> MakeWireframeLegendBoxVerticalDDSourcePointColoredGDI(float x, float y, float width, float height, float gridWidth, float gridHeight, SurfaceWireframeType3D wireframeType, LineStyle wireframeStyle)
         {
             List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> list = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
             PointFloat[] points = new PointFloat[2];
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.Charting
         /// Draws grid lines for one band. In gradient mode the colour blends from the previous
         /// step's colour to this one along the band height; reversed drawing swaps the ends.
         /// </summary>
-        private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> rbkci(float x, float y, float width, float height, float gridWidth, float gridHeight, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, LineStyle lineStyle, bool gradient, bool reversed)
+        private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> MakeWireframeLegendBoxVerticalDDGDI(float x, float y, float width, float height, float gridWidth, float gridHeight, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, LineStyle lineStyle, bool gradient, bool reversed)
         {
             List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> list = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
             ColorRD color = steps[stepIndex].m_color;
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.Charting
         /// For source-point colouring, the band is split into spectrum segments, each a gradient
         /// between neighbouring colours. Any other style is one fill over the whole rectangle.
         /// </summary>
-        private void rbkcj(SurfaceFillStyle fillStyle, RectangleRD rect, Fill fill, RectangleRD clipRect)
+        private void DrawLegendBoxVerticalScaleFillGDI(SurfaceFillStyle fillStyle, RectangleRD rect, Fill fill, RectangleRD clipRect)
         {
             if (fillStyle == SurfaceFillStyle.FromSurfacePoints)
             {
