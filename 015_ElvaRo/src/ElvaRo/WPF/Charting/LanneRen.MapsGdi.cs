@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.Charting
 			//
 			bool flag = false;
 			LineStyle lineStyle2 = null;
-			rbjvh(map, region, layer, ref flag, ref lineStyle2);
+			GetLayerLineStyle(map, region, layer, ref flag, ref lineStyle2);
 			if (!flag)
 			{
 				return;
@@ -553,13 +553,13 @@ namespace ElvaRo.WPF.Charting
 				return;
 			}
 			bool flag = false;
-			// If layers are missing, one rebuild through rbjvd is tried before giving up; flag
+			// If layers are missing, one rebuild through RefreshMap is tried before giving up; flag
 			// keeps the rebuild from running a second time further down.
 			if (map.m_aLayers == null)
 			{
 				this.rbjed = true;
 				flag = true;
-				this.rbjvd();
+				this.RefreshMap();
 			}
 			if (map.m_aLayers == null)
 			{
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.Charting
 			if (!flag)
 			{
 				this.rbjed = true;
-				this.rbjvd();
+				this.RefreshMap();
 			}
 
 			// Layers before this position in the drawing order are drawn under the axes and
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.Charting
 				this.m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 				int width = rbixd;
 				int height = rbixc;
-				// rbjvd may change the size fields, so they are saved, the layout is rebuilt, and
+				// RefreshMap may change the size fields, so they are saved, the layout is rebuilt, and
 				// then the sizes and graph segment info are recomputed from the saved values.
 				this.rbixe = rbixd;
 				this.rbixf = rbixc;
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.Charting
 				this.m_viewXY.rbluo = m_viewXY.GetMarginsRectangle();
 				this.m_viewXY.rblum = m_viewXY.GetGraphSegmentInfo();
 				rbjed = true;
-				rbjvd();
+				RefreshMap();
 
 				rbixd = width;
 				rbixc = height;
@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 			rbjed = true;
-			this.rbjvd();
+			this.RefreshMap();
 			this.DrawMapToCurrentSurfaceGDI(map, Math.Max(0, layerIndex), map.m_aLayers.Length - 1);
 		}
 

@@ -470,8 +470,8 @@ namespace ElvaRo.WPF.Charting
                 // _featureNumbers is positive.
                 if (m_chartType == ActiveView.ViewXY && m_viewXY != null && m_viewXY.m_map != null && _featureNumbers != null && _featureNumbers[9] > 0 && m_viewXY.m_map.m_mapType == global::ElvaRo.WPF.Charting.Maps.Map.MapType.Off)
                 {
-                    rbjvc();
-                    rbjvd();
+                    CheckMapDDFreeingStatus();
+                    RefreshMap();
 
                     m_viewXY.m_map.rbose |= UpdateZoomPanAspectRatio();
 

@@ -820,13 +820,13 @@ namespace ElvaRo.WPF.Charting
                 bool intensityRendered = true;
                 if (m_viewXY.m_map != null && _featureNumbers[9] > 0)
                 {
-                    rbjvc();
+                    CheckMapDDFreeingStatus();
                     rbjed = true;
-                    rbjvd();
-                    rbjzz(false);
+                    RefreshMap();
+                    DrawMapTileLayersGDI(false);
                     if (m_viewXY.m_map.m_iRenderIntensitySeriesBeforeLayerIndex < 0)
                     {
-                        rbkaa();
+                        DrawMapGeometryGDI();
                     }
                     else
                     {
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.Charting
                         intensityRendered = false;
                         rbkag(true);
                     }
-                    rbjzz(true);
+                    DrawMapTileLayersGDI(true);
                     DrawMapFooter(false);
                     rbjed = true;
                 }
@@ -885,7 +885,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (noSweeping)
                     {
-                        rbjzv(xAxisCount);
+                        DrawXAxisGridsInBatchGDI(xAxisCount);
                     }
                     DrawYAxesGDI(false, true);
                 }
@@ -934,7 +934,7 @@ namespace ElvaRo.WPF.Charting
                 if (axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                 {
                     if (noSweeping)
-                        rbjzv(xAxisCount);
+                        DrawXAxisGridsInBatchGDI(xAxisCount);
                     DrawYAxesGDI(false, true);
                 }
                 DrawXAxes(false);

@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting
             LineStyle lineStyle = null;
             // lineStyle stays null when the layer's draw style is neither Options nor Individual.
             // In that case no border lines are built even if bShowLine is true.
-            rbjvh(map, region, layer, ref bShowLine, ref lineStyle);
+            GetLayerLineStyle(map, region, layer, ref bShowLine, ref lineStyle);
             global::ElvaRo.WPF.Charting.Maps.RegionLayer regionLayer = layer as global::ElvaRo.WPF.Charting.Maps.RegionLayer;
             // The list of screen paths is rebuilt on every call. It is cleared again below when
             // the fill is rebuilt.
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Charting
                 var lineRenderableCount = region.rboxo.Length;
                 for (var index = 0; index < lineRenderableCount; index++)
                 {
-                    rbjvg(region.rboxo[index], shiftX, shiftY);
+                    PanMapDrawData(region.rboxo[index], shiftX, shiftY);
                 }
             }
             // A missing fill, combined fill or bounds array forces the fill to be rebuilt, even
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.Charting
                 // In the shift path, the fills, their bounds and the draw extents are all moved by
                 // the same offset. The combined fill is rebuilt from the moved fills, and the
                 // region is always reported as drawn.
-                rbjvg(region.rboxp, (global::System.Single)map.m_iPanningAmountX, (global::System.Single)map.m_iPanningAmountY);
+                PanMapDrawData(region.rboxp, (global::System.Single)map.m_iPanningAmountX, (global::System.Single)map.m_iPanningAmountY);
                 if (region.rboxp != null)
                 {
                     global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.rboxp);
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.Charting
         /// <param name="renderables">The rendering entities to edit.</param>
         /// <param name="dX">Amount of horizontal movement.</param>
         /// <param name="dY">Amount of vertical movement.</param>
-        private void rbjvg(global::ElvaRo.RenderingEngine.DrawData[] renderables, global::System.Single dX, global::System.Single dY)
+        private void PanMapDrawData(global::ElvaRo.RenderingEngine.DrawData[] renderables, global::System.Single dX, global::System.Single dY)
         {
             if (renderables == null)
             {
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Charting
             for (var index = 0; index < renderablesLength; index++)
             {
                 // A null array is ignored, and each element is shifted on its own.
-                rbjvg(renderables[index], dX, dY);
+                PanMapDrawData(renderables[index], dX, dY);
             }
         }
 
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.Charting
         /// <param name="renderable">The rendering entity to edit.</param>
         /// <param name="dX">Amount of horizontal movement.</param>
         /// <param name="dY">Amount of vertical movement.</param>
-        private void rbjvg(global::ElvaRo.RenderingEngine.DrawData renderable, global::System.Single dX, global::System.Single dY)
+        private void PanMapDrawData(global::ElvaRo.RenderingEngine.DrawData renderable, global::System.Single dX, global::System.Single dY)
         {
             if (renderable == null || m_rd == null)
             {
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.Charting
         /// <param name="layer">Layer of the region.</param>
         /// <param name="bShowLine">Should we be drawing region border lines?</param>
         /// <param name="lineStyle">Region border line settings.</param>
-        private static void rbjvh(global::ElvaRo.WPF.Charting.Maps.Map map, global::ElvaRo.WPF.Charting.Maps.Region region, global::ElvaRo.WPF.Charting.Maps.MapLayer layer, ref global::System.Boolean bShowLine, ref LineStyle lineStyle)
+        private static void GetLayerLineStyle(global::ElvaRo.WPF.Charting.Maps.Map map, global::ElvaRo.WPF.Charting.Maps.Region region, global::ElvaRo.WPF.Charting.Maps.MapLayer layer, ref global::System.Boolean bShowLine, ref LineStyle lineStyle)
         {
             if (layer != null)
             {
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         /// <param name="lineStyle">Line style to be copied.</param>
         /// <returns>The copied line style.</returns>
-        private LineStyle rbjvj(LineStyle lineStyle)
+        private LineStyle CopyLineStyle(LineStyle lineStyle)
         {
             // The copy has no owner, so changes to it are not reported to a parent node.
             return new LineStyle((IChartNode)null)
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Start the actual drawing process for the map. What layer goes first, second etc..
         /// </summary>
-        private void rbjvk()
+        private void DrawMapGeometry()
         {
             if (m_viewXY == null)
             {
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.Charting
             if (map.m_aLayers == null)
             {
                 rbjed = true;
-                rbjvd();
+                RefreshMap();
             }
             if (map.m_aLayers == null)
             {
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.Charting
                 rbjed = true;
                 return;
             }
-            // Culling is switched off when exactly one axis is reversed, as in rbjvl.
+            // Culling is switched off when exactly one axis is reversed, as in DrawMapGeometryWithIntensitySeries.
             if (map.m_axisY.m_bReversed ^ map.m_axisX.m_bReversed)
             {
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
@@ -673,12 +673,12 @@ namespace ElvaRo.WPF.Charting
             if (map.m_drawOptimization == global::ElvaRo.WPF.Charting.Maps.Map.RenderingOptimization.CombinedLayers)
             {
                 m_rd.SetClipRect(m_viewXY.rbluo);
-                rbjvn(map, 0, map.m_aLayers.Length - 1);
+                DrawMapAsCached(map, 0, map.m_aLayers.Length - 1);
             }
             else
             {
                 m_rd.SetClipRect(m_viewXY.rblup);
-                rbjvm(map);
+                DrawMapAsNonOptimized(map);
             }
             // The renderer setting is restored to its default after drawing.
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.Charting
         /// Draws the map layers before and after the content of the X axes.
         /// </summary>
         /// <param name="bRender">Passed on to the drawing of the X axes' content.</param>
-        private void rbjvl(global::System.Boolean bRender)
+        private void DrawMapGeometryWithIntensitySeries(global::System.Boolean bRender)
         {
             if (m_viewXY == null)
             {
@@ -723,7 +723,7 @@ namespace ElvaRo.WPF.Charting
             if (map.m_aLayers == null)
             {
                 rbjed = true;
-                rbjvd();
+                RefreshMap();
             }
             if (map.m_aLayers == null)
             {
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                 }
-                rbjvn(map, 0, splitLayerIndex - 1);
+                DrawMapAsCached(map, 0, splitLayerIndex - 1);
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
             }
             if (m_viewXY.m_listXAxes != null)
@@ -844,7 +844,7 @@ namespace ElvaRo.WPF.Charting
                     m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                 }
                 DrawMap(map, global::System.Math.Max(0, splitLayerIndex), map.m_aLayers.Length - 1);
-                rbjvo(map);
+                DrawHighlightedMapItem(map);
             }
         }
 
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.Charting
         /// Draws all layers of the map and the highlighted item.
         /// </summary>
         /// <param name="map">Map that shall be drawn.</param>
-        private void rbjvm(global::ElvaRo.WPF.Charting.Maps.Map map)
+        private void DrawMapAsNonOptimized(global::ElvaRo.WPF.Charting.Maps.Map map)
         {
             if (m_viewXY == null)
             {
@@ -870,7 +870,7 @@ namespace ElvaRo.WPF.Charting
             // on top of the layers.
             DrawMapBackgroundLayers(map);
             DrawMap(map, 0, map.m_aLayers.Length - 1);
-            rbjvo(map);
+            DrawHighlightedMapItem(map);
         }
 
         /// <summary>
@@ -879,7 +879,7 @@ namespace ElvaRo.WPF.Charting
         /// <param name="map">Which map is wanted to be drawn.</param>
         /// <param name="overrideStartLayerIndex">Index of the first drawn layer.</param>
         /// <param name="overrideEndLayerIndex">Index of the last drawn layer.</param>
-        private void rbjvn(global::ElvaRo.WPF.Charting.Maps.Map map, global::System.Int32 overrideStartLayerIndex, global::System.Int32 overrideEndLayerIndex)
+        private void DrawMapAsCached(global::ElvaRo.WPF.Charting.Maps.Map map, global::System.Int32 overrideStartLayerIndex, global::System.Int32 overrideEndLayerIndex)
         {
             if (map == null)
             {
@@ -903,7 +903,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if (m_rd.DrawMapTexture(map.m_iWindowProcIndex, 0, 0, rbixd, rbixc, ref graphArea))
                 {
-                    rbjvo(map);
+                    DrawHighlightedMapItem(map);
                     return;
                 }
                 global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref map.m_iWindowProcIndex);
@@ -941,7 +941,7 @@ namespace ElvaRo.WPF.Charting
             m_rd.SetRenderTarget(0, ref previousTarget, true);
             if (m_rd.DrawMapTexture(map.m_iWindowProcIndex, 0, 0, rbixd, rbixc, ref graphArea))
             {
-                rbjvo(map);
+                DrawHighlightedMapItem(map);
                 return;
             }
             global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref map.m_iWindowProcIndex);
@@ -951,7 +951,7 @@ namespace ElvaRo.WPF.Charting
         /// Draws the region or line under the mouse with the highlight color.
         /// </summary>
         /// <param name="map">Map whose highlighted item is drawn.</param>
-        private void rbjvo(global::ElvaRo.WPF.Charting.Maps.Map map)
+        private void DrawHighlightedMapItem(global::ElvaRo.WPF.Charting.Maps.Map map)
         {
             if (map.m_mouseOverItem != null)
             {

@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.Charting
         /// map is on and the rebuild flag is set; without a view it sets the flag so the rebuild
         /// happens once a view exists.
         /// </summary>
-        private void rbjvd()
+        private void RefreshMap()
         {
             if (m_viewXY == null)
             {
@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.Charting
                 else if (line.rbmjj != null)
                 {
                     // Cached geometry is reused and only moved by the map's stored offsets.
-                    this.rbjvg(line.rbmjj, (float)map.m_iPanningAmountX, (float)map.m_iPanningAmountY);
+                    this.PanMapDrawData(line.rbmjj, (float)map.m_iPanningAmountX, (float)map.m_iPanningAmountY);
                 }
             }
 

@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.Charting
 				}
 			}
 		}
-		private void rbjvc()
+		private void CheckMapDDFreeingStatus()
 		{
 			// Without an XY view the request is kept in the rbjed flag and nothing is refreshed
 			// now.

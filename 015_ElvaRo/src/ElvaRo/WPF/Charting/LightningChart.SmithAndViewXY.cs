@@ -442,8 +442,8 @@ namespace ElvaRo.WPF.Charting
                             {
                                 this.m_viewXY.m_map.rbose |= this.UpdateZoomPanAspectRatio();
                                 this.m_viewXY.m_map.UpdateBackgroundList();
-                                this.rbjvc();
-                                this.rbjvd();
+                                this.CheckMapDDFreeingStatus();
+                                this.RefreshMap();
                             }
                             this.m_viewXY.m_map.CreateTiles(this.rbixd, this.rbixc);
                             this.DrawBackgroundTiledMaps(false);
@@ -451,11 +451,11 @@ namespace ElvaRo.WPF.Charting
                             // normal path. Otherwise they are drawn with the map layers, and the
                             // normal series drawing is turned off for this frame.
                             if (this.m_viewXY.m_map.m_iRenderIntensitySeriesBeforeLayerIndex < 0)
-                                this.rbjvk();
+                                this.DrawMapGeometry();
                             else
                             {
                                 renderSeriesNormally = false;
-                                this.rbjvl(true);
+                                this.DrawMapGeometryWithIntensitySeries(true);
                             }
                             this.DrawBackgroundTiledMaps(true);
                             this.DrawMapFooter(true);

@@ -609,7 +609,7 @@ namespace ElvaRo.WPF.Charting
 		/// Renders the scales of the given number of X-axes, segment by segment.
 		/// </summary>
 		/// <param name="axisCount">Number of X-axes to render.</param>
-		private void rbjzv(int axisCount)
+		private void DrawXAxisGridsInBatchGDI(int axisCount)
 		{
 			for (int i = 0; i < axisCount; i++)
 			{
@@ -670,13 +670,13 @@ namespace ElvaRo.WPF.Charting
 			this.m_viewXY.FreeAllSeriesDrawData(false);
 			this.ResetTitlePosition();
 			// A new graphics can measure text differently, so the cached title sizes are reset.
-			this.rbjzy();
+			this.ClearMarginSourceObjectData();
 		}
 
 		// Whether the process is DPI aware (read by the DPI update in LanneRen.2 and the engine options).
 		internal bool rbjah;
 
-		private ElvaRo.RenderingDefinitions.RectangleRD rbjzx(ElvaRo.RenderingDefinitions.RectangleRD source)
+		private ElvaRo.RenderingDefinitions.RectangleRD GetDPIRectangle(ElvaRo.RenderingDefinitions.RectangleRD source)
 		{
 			ElvaRo.RenderingDefinitions.RectangleRD rect = source;
 			if (this.rbjah == true)
@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.Charting
 		/// <summary>
 		/// Resets available title sizes.
 		/// </summary>
-		private void rbjzy()
+		private void ClearMarginSourceObjectData()
 		{
 			if (this.m_viewXY != null)
 			{
@@ -766,7 +766,7 @@ namespace ElvaRo.WPF.Charting
 		/// Renders the visible map tile layers.
 		/// </summary>
 		/// <param name="aboveVectorMap">Render the layers set above the vector map.</param>
-		private void rbjzz(bool aboveVectorMap)
+		private void DrawMapTileLayersGDI(bool aboveVectorMap)
 		{
 			if (this.m_viewXY != null && this.m_viewXY.m_map != null && this.m_viewXY.m_map.m_listTileLayers != null)
 			{
@@ -826,7 +826,7 @@ namespace ElvaRo.WPF.Charting
 		/// <summary>
 		/// Renders map background (if exists).
 		/// </summary>
-		private void rbkaa()
+		private void DrawMapGeometryGDI()
 		{
 			if (this.m_viewXY == null || this.m_rdGDI == null)
 			{
