@@ -390,17 +390,17 @@ namespace ElvaRo.WPF.Charting
 				// The axis grids switch rbhnn per axis, so the view-wide setting is applied again
 				// before the series.
 				m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
-				rbjso(true);
-				rbjsm();
+				DrawPolarSectors(true);
+				DrawPolarSeries();
 				RenderZoomRectanglesRound(m_viewPolar);
-				rbjso(false);
+				DrawPolarSectors(false);
 				RenderPolarAxisGrids(bAbovePlotArea: false);
 				RenderPolarAxes();
-				rbjsp();
+				DrawPolarChartAxisEventMarkers();
 				// This restores the rectangle saved before the series and axes were drawn.
 				m_viewPolar.SetMarginClipping(savedRect);
 				m_viewPolar.RenderMarginBorder(m_rd, false);
-				rbjsr();
+				DrawAnnotationsPolar();
 				RenderLegendBoxPolar(layoutInfo);
 				// The data cursor is drawn last, over everything else, and only when the renderer
 				// check, the cursor's visibility and rbjdj all hold.

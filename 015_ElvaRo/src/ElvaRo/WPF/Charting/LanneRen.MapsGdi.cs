@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.Charting
 		}
 
 
-		private void rbkag(bool renderOption)
+		private void DrawMapGeometryWithIntensitySeriesGDI(bool renderOption)
 		{
 			if (this.m_viewXY == null)
 			{
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.Charting
 		}
 
 
-		private void rbkah()
+		private void DrawAutoLocatedSeriesTitlesGDI()
 		{
 			if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && 0 < m_viewXY.m_autoLabelLocator.m_listItems.Count)
 			{

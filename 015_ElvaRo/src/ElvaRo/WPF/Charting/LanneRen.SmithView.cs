@@ -344,18 +344,18 @@ namespace ElvaRo.WPF.Charting
                 // The grid is drawn twice, before and after the series steps; DrawViewSmithGrid
                 // draws it only in the pass that matches the grid's order setting.
                 DrawViewSmithGrid(true);
-                rbjtf();
-                rbjtg();
+                DrawSmithSeries();
+                DrawGridLabels();
                 DrawViewSmithGrid(false);
                 RenderZoomRectanglesRound(m_viewSmith);
                 DrawViewSmithAxis();
-                rbjth();
+                DrawSmithChartAxisEventMarkers();
                 // The view bounds read before the series steps are restored, so steps between them
                 // can change the bounds only temporarily.
                 m_viewSmith.SetMarginClipping(viewBounds);
                 m_viewSmith.RenderMarginBorder(m_rd, false);
-                rbjtj();
-                rbjtk(saveViewMatrix);
+                DrawSmithAnnotations();
+                DrawSmithViewLegendBox(saveViewMatrix);
                 // The data cursor is drawn last so it lies over everything else.
                 if (m_rd != null && m_rd.IsValidDevice() && m_viewSmith != null && m_viewSmith.m_dataCursor != null && m_viewSmith.m_dataCursor.m_bVisible && rbjdj)
                 {

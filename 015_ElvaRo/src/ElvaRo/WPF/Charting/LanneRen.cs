@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.Charting
 
                                     if (b1[8] > 0 || b1[9] > 0)
                                     {
-                                        rbjtl();
+                                        DrawXYChart();
                                         m_viewXY.m_enumFreeDrawDataTypeTarget = ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.None;
                                         if (b1[8] < 1)
                                         {

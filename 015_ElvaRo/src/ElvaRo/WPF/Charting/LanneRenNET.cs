@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.Charting
                         // A non-negative layer index means intensity series are drawn between the
                         // map layers, not after them. The per-axis step then draws them instead.
                         intensityRendered = false;
-                        rbkag(true);
+                        DrawMapGeometryWithIntensitySeriesGDI(true);
                     }
                     DrawMapTileLayersGDI(true);
                     DrawMapFooter(false);
@@ -963,7 +963,7 @@ namespace ElvaRo.WPF.Charting
                 if (features[8] > 0)
                 {
                     DrawSeriesTitlesXY();
-                    rbkah();
+                    DrawAutoLocatedSeriesTitlesGDI();
                 }
                 // A second per-axis pass with the last argument true runs after the axes are
                 // drawn.

@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Renders all the polar axes, series, instruments and annotations on the view.
         /// </summary>
-        private void rbjsm()
+        private void DrawPolarSeries()
         {
             if (this.m_viewPolar == null || this.m_viewPolar.m_listAxesPolar == null)
                 return;
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting
                                 this.m_rd.CurrentEffectSetValue("colorStyle", item.m_palette.m_type == PaletteType.Gradient ? 6 : 7);
                             }
 
-                            float[] stepValues = rbjsn(item.m_palette);
+                            float[] stepValues = GetPaletteValues(item.m_palette);
                             this.m_rd.CurrentEffectSetValue("rbixs", item.m_palette.rblhf.Count);
                             // One value and one colour are set per palette step; stepValues has
                             // the same length as rblhf because both come from the same list.
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.Charting
         /// Returns each palette step's maximum value as a float, in step order; a null palette
         /// gives an empty array.
         /// </summary>
-        private float[] rbjsn(ValueRangePalette palette)
+        private float[] GetPaletteValues(ValueRangePalette palette)
         {
             if (palette == null)
                 return new float[0];
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting
         /// Renders the sectors. Sectors can be rendered both behind the charts or on top of the series.
         /// </summary>
         /// <param name="behind">True to render the sectors that are behind the series.</param>
-        private void rbjso(bool behind)
+        private void DrawPolarSectors(bool behind)
         {
             if (this.m_viewPolar == null || this.m_viewPolar.m_listAxesPolar == null)
                 return;
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
-        private void rbjsp()
+        private void DrawPolarChartAxisEventMarkers()
         {
             if (this.m_viewPolar.m_listAxesPolar == null)
                 return;
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
-        private void rbjsr()
+        private void DrawAnnotationsPolar()
         {
             if (this.m_viewPolar.m_listAnnotations == null)
                 return;

@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.Charting
       IChartNodeInt, 
       IDisposable
     {
-        private void rbjtf()
+        private void DrawSmithSeries()
         {
             SeriesBaseRound hoveredSeries = null;
             // Only round series count as hovered. Any other hovered object leaves this null.
@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
-        private void rbjtg()
+        private void DrawGridLabels()
         {
             AxisSmith axis = this.m_viewSmith.Axis;
             if (axis.m_listRealLabels != null)
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting
             this.m_rd.DrawRotatedStringBatch(axis.m_listImgLabels, false);
         }
 
-        private void rbjth()
+        private void DrawSmithChartAxisEventMarkers()
         {
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> allShapes = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             PointFloat center = new PointFloat(0.5f, 0.5f);
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> markerShapes = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     // A marker that is not a Smith event marker is passed on as null.
-                    this.rbjti(eventMarker as SmithEventMarker, markerShapes, center);
+                    this.DrawSmithChartAxisEventMarker(eventMarker as SmithEventMarker, markerShapes, center);
                     allShapes.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>) markerShapes);
                 }
             }
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting
             this.m_rd.DrawRotatedStringBatch(allShapes, false);
         }
 
-        private void rbjti(
+        private void DrawSmithChartAxisEventMarker(
           SmithEventMarker marker,
           List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> shapes,
           PointFloat center)
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.Charting
             marker.m_iY = (int) marker.m_rectSymbolPage0.Y;
         }
 
-        private void rbjtj()
+        private void DrawSmithAnnotations()
         {
             if (this.m_viewSmith.m_listAnnotations == null)
                 return;
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.Charting
             this.m_rd.DrawRotatedStringBatch(shapes, false);
         }
 
-        private void rbjtk(global::LegendBoxLayout layout)
+        private void DrawSmithViewLegendBox(global::LegendBoxLayout layout)
         {
             // Nothing is drawn, and no clip is changed, when there is no renderer or the legend
             // box is missing or hidden.
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.Charting
             this.m_rd.SetClipRect(RectangleRD.Empty);
         }
 
-        private void rbjtl()
+        private void DrawXYChart()
         {
             // Renderer state is reset, and the step after it runs, before the early returns below,
             // so they take effect even when the XY view is missing or has no axes.
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.Charting
             else
             {
                 int marginBefore = this.rbjex;
-                this.rbjtm(this.rbjfn, axisLayout);
+                this.UpdateYAxesLabelFormats(this.rbjfn, axisLayout);
                 // The lighter pass is expected to leave this margin unchanged. If it does change,
                 // execution breaks into an attached debugger.
                 if (marginBefore != this.rbjex)
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         // Y axes are laid out again only when at least one is hidden.
                         if (0 < this.rbjfn.Count && !this.rbjfn.TrueForAll((Predicate<AxisY>) (v => v.m_bVisible)))
-                            this.rbjtm(this.rbjfn, axisLayout);
+                            this.UpdateYAxesLabelFormats(this.rbjfn, axisLayout);
                         this.m_viewXY.m_autoLabelLocator.ClearNonMovableItems();
                         this.m_rd.SetClipRect(this.m_viewXY.rblup);
                         if (this.m_viewXY.m_listXAxes != null)
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
-        private void rbjtm(AxisYList yAxes, AxisLayout axisLayout)
+        private void UpdateYAxesLabelFormats(AxisYList yAxes, AxisLayout axisLayout)
         {
             foreach (AxisY axisY in yAxes)
             {
