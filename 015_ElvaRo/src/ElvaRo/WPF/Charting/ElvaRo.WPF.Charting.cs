@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.Charting
 				// shortened to fit the remaining width.
 				if (textRect.Width < textSize.Width)
 				{
-					rbjzb(ref text, font, rbjbe, ref textRect, textX);
+					TruncateTextToFit(ref text, font, rbjbe, ref textRect, textX);
 				}
 				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(slice.m_title, slice.m_title, text, new global::ElvaRo.RenderingDefinitions.PointFloat(textX, textY + textSize.Y / 2f), font, color, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textBounds));
 				slice.m_legendBoxObject.m_rectLegendBoxTitleText = textRect;

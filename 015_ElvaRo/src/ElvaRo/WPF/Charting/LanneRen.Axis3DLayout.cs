@@ -16,7 +16,7 @@ using ElvaRo.RenderingDefinitions;
 
 	public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
-		#region rbjqp
+		#region Draw3DAxes
 
 		/// <summary>
 		/// Builds the render list for every visible 3D axis, visited X, Y, Z with primary before
@@ -24,7 +24,7 @@ using ElvaRo.RenderingDefinitions;
 		/// items, then zoom-bar items and view titles. With no axis visible it is an empty list,
 		/// never null.
 		/// </summary>
-		private void rbjqp(out List<ItemInfo> items)
+		private void Draw3DAxes(out List<ItemInfo> items)
 		{
 			// The camera view and transform are handed to m_rd before any axis items are built,
 			// and culling stays off for the whole gathering pass, so lines and planes show from any angle.
@@ -188,7 +188,7 @@ using ElvaRo.RenderingDefinitions;
 
 		#endregion
 
-		#region rbjqq
+		#region ProjectAxisToPlane
 
 		/// <summary>
 		/// Computes, for one axis, its inner and outer edge lines, the four corners of a drag nib
@@ -196,7 +196,7 @@ using ElvaRo.RenderingDefinitions;
 		/// Y in XY, and Y or Z in YZ are handled. Any other pairing returns every output as the
 		/// zero vector.
 		/// </summary>
-		private void rbjqq(ElvaRo.WPF.Charting.Axes.Axis3DBase axis3D,
+		private void ProjectAxisToPlane(ElvaRo.WPF.Charting.Axes.Axis3DBase axis3D,
 			Vector3 axisStart, Vector3 axisEnd, Plane3D plane, float thickness, float offset, float majorTickLength, float majorTickOffset, float minorTickLength, float minorTickOffset,
 			out Vector3 lineStart, out Vector3 lineEnd, out Vector3 outerLineStart, out Vector3 outerLineEnd, out Vector3 startNib1, out Vector3 startNib2,
 			out Vector3 startNib3, out Vector3 startNib4, out Vector3 endNib1, out Vector3 endNib2, out Vector3 endNib3, out Vector3 endNib4,

@@ -316,19 +316,19 @@ namespace ElvaRo.WPF.Charting
                     if (!seriesEventMarker.m_bClipInsideGraph)
                     {
                         this.m_rdGDI.SetClipRect(RectangleRD.Empty);
-                        this.rbkam<SeriesMarkerPointShapeStyle>(markerX, markerY, seriesEventMarker, passIndex, ref unclippedMarkers, false);
+                        this.DrawEventMarkerGDI<SeriesMarkerPointShapeStyle>(markerX, markerY, seriesEventMarker, passIndex, ref unclippedMarkers, false);
                         if (canReverse)
                         {
-                            this.rbkam<SeriesMarkerPointShapeStyle>(markerX, centerY, seriesEventMarker, passIndex, ref unclippedMarkers, false);
+                            this.DrawEventMarkerGDI<SeriesMarkerPointShapeStyle>(markerX, centerY, seriesEventMarker, passIndex, ref unclippedMarkers, false);
                         }
                     }
                     else
                     {
                         this.m_rdGDI.SetClipRect(clipRectangle);
-                        this.rbkam<SeriesMarkerPointShapeStyle>(markerX, markerY, seriesEventMarker, passIndex, ref clippedMarkers, false);
+                        this.DrawEventMarkerGDI<SeriesMarkerPointShapeStyle>(markerX, markerY, seriesEventMarker, passIndex, ref clippedMarkers, false);
                         if (canReverse)
                         {
-                            this.rbkam<SeriesMarkerPointShapeStyle>(markerX, centerY, seriesEventMarker, passIndex, ref clippedMarkers, false);
+                            this.DrawEventMarkerGDI<SeriesMarkerPointShapeStyle>(markerX, centerY, seriesEventMarker, passIndex, ref clippedMarkers, false);
                         }
                     }
                 }

@@ -80,12 +80,12 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD lineRect = new RectangleRD((float)boundsX, (float)boundsY,
                         lineSize.Width, lineSize.Height);
                     // A line the legend box rejects is not added at all. A line whose rectangle
-                    // was narrowed is shortened by rbjzb to fit.
+                    // was narrowed is shortened by TruncateTextToFit to fit.
                     if (ClipToLegendContent(legendBox, ref lineRect, false))
                     {
                         if (lineRect.Width < lineSize.Width)
                         {
-                            rbjzb(ref line, titleFont, rbjbe, ref lineRect, boundsX);
+                            TruncateTextToFit(ref line, titleFont, rbjbe, ref lineRect, boundsX);
                         }
                         textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(line, RectangleRD.Empty, false));
                         textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (lineRect.Width < lineSize.Width)
                         {
-                            rbjzb(ref line, titleFont, rbjbe, ref lineRect, boundsX);
+                            TruncateTextToFit(ref line, titleFont, rbjbe, ref lineRect, boundsX);
                         }
                         textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(line, RectangleRD.Empty, false));
                         // Here the width comes from the rectangle after clipping. DrawLegendBoxFilledItemVertical measures

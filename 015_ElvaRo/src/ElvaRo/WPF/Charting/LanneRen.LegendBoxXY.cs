@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting
 	/// </summary>
     public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
-        private void rbkcb(int index)
+        private void DrawLegendBoxXYGDI(int index)
         {
             // The checkbox size is rescaled on every call, even when the box is hidden, so it
             // always matches the current scale factor.
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.Charting
                                 if (ClipToLegendContent(legendBox, ref titleRect, false))
                                 {
                                     if (titleRect.Width < textSize.Width)
-                                        rbjzb(ref titleText, legendBox.m_layoutInfo.CategoryFont, rbjbe, ref titleRect, titleX);
+                                        TruncateTextToFit(ref titleText, legendBox.m_layoutInfo.CategoryFont, rbjbe, ref titleRect, titleX);
                                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, titleText, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), legendBox.m_layoutInfo.CategoryFont, legendBox.m_colorCategory, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref texts[textIndex].m_rectTextMeasured);
                                     // The measured size is stored on the item even when the text
                                     // was shortened.

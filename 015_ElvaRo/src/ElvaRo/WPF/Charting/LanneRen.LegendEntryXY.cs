@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.Charting
         /// and checkbox hit rectangles are written back to the series, and are reset to empty when
         /// the clipped area leaves nothing to show.
         /// </summary>
-        private void rbjzf(Views.LegendBoxBase legendBox, SeriesBaseXY series, string title, ColorRD color, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int checkBoxX, int checkBoxY, int checkBoxSize, int iconX, int iconY, int iconWidth, int iconHeight, int titleX, int titleY, int reserved, bool showCheckBox, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items)
+        private void DrawLegendBoxSeriesItem(Views.LegendBoxBase legendBox, SeriesBaseXY series, string title, ColorRD color, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int checkBoxX, int checkBoxY, int checkBoxSize, int iconX, int iconY, int iconWidth, int iconHeight, int titleX, int titleY, int reserved, bool showCheckBox, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items)
         {
             if (legendBox.m_bShowIcons)
             {
@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.Charting
                 // A title clipped narrower than its measured width is shortened to fit.
                 if (titleRect.Width < titleSize.Width)
                 {
-                    rbjzb(ref title, titleFont, rbjbe, ref titleRect, titleX);
+                    TruncateTextToFit(ref title, titleFont, rbjbe, ref titleRect, titleX);
                 }
                 items.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, title, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY + titleSize.Y / 2), titleFont, color, global::ElvaRo.RenderingDefinitions.Alignment.Far,
                     global::ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref itemBounds));

@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
             }
-            // If rbjzd clips the caption rectangle narrower than the measured text, rbjzb shortens
+            // If rbjzd clips the caption rectangle narrower than the measured text, TruncateTextToFit shortens
             // the text through ref to fit.
             var labelTextSize = rbjbe(legendItemText, font);
             var labelRect = new RectangleRD(iTextX, iTextY, labelTextSize.Width, labelTextSize.Height);
@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if (labelRect.Width < labelTextSize.Width)
                 {
-                    rbjzb(ref legendItemText, font, rbjbe, ref labelRect, iTextX);
+                    TruncateTextToFit(ref legendItemText, font, rbjbe, ref labelRect, iTextX);
                 }
                 var textBounds = RectangleRD.Empty;
                 var hotSpot = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lgnBox, null, legendItemText,

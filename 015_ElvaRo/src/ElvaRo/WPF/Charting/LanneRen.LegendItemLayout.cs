@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // Must clip the text
                         if (measureBounds.Width < bounds.Width)
-                            rbjzb(ref sl, font, rbjbe, ref measureBounds, iTitleLeft);
+                            TruncateTextToFit(ref sl, font, rbjbe, ref measureBounds, iTitleLeft);
 
                         texts.Add(new LegendText(sl, RectangleRD.Empty, false));
 
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // Must clip the text
                         if (measureBounds.Width < bounds.Width)
-                            rbjzb(ref sl, font, rbjbe, ref measureBounds, iTitleLeft);
+                            TruncateTextToFit(ref sl, font, rbjbe, ref measureBounds, iTitleLeft);
 
                         texts.Add(new LegendText(sl, RectangleRD.Empty, false));
                         drawItems.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(lbs, null, sl, new ElvaRo.RenderingDefinitions.PointFloat(x + titleOffset.X, y + (i + nTitlePos) * iCharHgt + titleOffset.Y), font, m_colorTitleText, ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near, 0, ref texts[texts.Count - 1].m_rectTextMeasured));

@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.Charting {
         /// <summary>
         /// Renders a 3D point line series.
         /// </summary >
-        private void rbjrm(ElvaRo.WPF.Charting.Series3D.PointLineSeries3D series, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleDrawInfos, int shaderVariant, int directionalLightCount, int pointLightCount) {
+        private void DrawPointLineSeries3D(ElvaRo.WPF.Charting.Series3D.PointLineSeries3D series, out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleDrawInfos, int shaderVariant, int directionalLightCount, int pointLightCount) {
             // The list is always assigned, so an invisible series gives the caller an empty list.
             titleDrawInfos = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             if (series.m_bVisible) {
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Charting {
         /// <summary>
         /// Renders 3D bar series.
         /// </summary >
-        private void rbjro(List<ElvaRo.WPF.Charting.Series3D.BarSeries3D> barSeriesList) {
+        private void DrawBarSeries3D(List<ElvaRo.WPF.Charting.Series3D.BarSeries3D> barSeriesList) {
             // Without a 3D view, a recoverable error is reported and nothing is drawn.
             if (m_view3D == null) {
                 OnChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, m_rd, global::tawgm.rbqwg(53732), null, false, null);

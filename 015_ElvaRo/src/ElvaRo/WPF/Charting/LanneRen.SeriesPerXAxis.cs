@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.Charting
 
   public sealed partial class LightningChart : ContentControl, IChartNode, IChartNodeInt, IWeakEventListener
   {	
-    private void rbjtx(int dir, int phase, bool renderExtras, bool axisAlreadyRendered, int xAxisIndex, double yMinView, double yMaxView, double viewValue, RectangleRD renderRect, AxisX xAxis, int rangeIndex)
+    private void RenderPage(int dir, int phase, bool renderExtras, bool axisAlreadyRendered, int xAxisIndex, double yMinView, double yMaxView, double viewValue, RectangleRD renderRect, AxisX xAxis, int rangeIndex)
     {
       // The offset and both margins are saved here and written back on every exit, including the
       // early return for a too-narrow rectangle, so drawing for one axis range leaves no margin
@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.Charting
       int savedMarginLeft = this.rbjex;
       int savedMarginRight = this.rbjez;
       bool axisFlag = xAxis.HasScaleBreaksInRange(dir);
-      AxisRange rangeInfo = LightningChart.rbjty(dir, xAxis, rangeIndex);
+      AxisRange rangeInfo = LightningChart.UpdateAxisSettingsAndActiveAxisRange(dir, xAxis, rangeIndex);
       if (!axisAlreadyRendered)
       {
         // Axis drawing is skipped when the caller has already drawn this axis, so a second call
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.Charting
     /// other value reads the second. A negative index gives null. The result is also stored on the
     /// axis, and another axis field is reset from the range container first.
     /// </summary>
-    private static AxisRange rbjty(int dir, AxisX xAxis, int rangeIndex)
+    private static AxisRange UpdateAxisSettingsAndActiveAxisRange(int dir, AxisX xAxis, int rangeIndex)
     {
       AxisRange range = null;
       xAxis.m_activePageSettings = xAxis.m_segments.PageSettings0;
@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.Charting
     /// Draws each X axis once per range in its first range list, with direction 0 and phase 1,
     /// clipped to the axis's grid segment when that index is valid.
     /// </summary>
-    private void rbjuc(int xAxisCount)
+    private void DrawXAxisGridsInBatch(int xAxisCount)
     {
       for (int axisIndex = 0; axisIndex < xAxisCount; axisIndex++)
       {
@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.Charting
         bool clipSet = false;
         if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.rblum.SegmentCount)
         {
-          xAxis.m_rectPrimaryRange = this.rbjud(xAxis);
+          xAxis.m_rectPrimaryRange = this.MakeInitialClippingRectangleForXAxis(xAxis);
           RectangleRD segmentRect = new RectangleRD(xAxis.m_rectPrimaryRange.Left, this.m_viewXY.rblum.SegmentTops[segmentIndex], xAxis.m_rectPrimaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[segmentIndex] - this.m_viewXY.rblum.SegmentTops[segmentIndex]);
           this.m_rd.SetClipRect(segmentRect);
           clipSet = true;
@@ -858,7 +858,7 @@ namespace ElvaRo.WPF.Charting
       }
     }
     
-    private RectangleRD rbjud(AxisX xAxis)
+    private RectangleRD MakeInitialClippingRectangleForXAxis(AxisX xAxis)
     {
       return this.m_viewXY.rblup;
     }
@@ -882,7 +882,7 @@ namespace ElvaRo.WPF.Charting
         if (annotationXY.m_bVisible && ReferenceEquals(annotationXY.m_axisX, xAxis) && annotationXY.m_bBehind == behind && annotationXY.m_bRenderBehindAxes == renderBehindAxes)
         {
           annotationXY.m_listBatchTexts.Clear();
-          if (rbjyl(yMinView, yMaxView, dir, phase, renderRect, annotationXY, rangeInfo) != RectangleRD.Empty)
+          if (DrawAnnotationXY(yMinView, yMaxView, dir, phase, renderRect, annotationXY, rangeInfo) != RectangleRD.Empty)
           {
             if (annotationXY.m_bLayerGrouping)
             {

@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Creates series titles.
         /// </summary>
-        private void rbjvy()
+        private void DrawSeriesTitles()
         {
             // These position and alignment values are shared across every series in the loop. Each
             // series sets them only on paths that use them, so leftovers from a previous series

@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.Charting
                 // Text wider than the space left after clipping is shortened to fit.
                 if (textRect.Width < textSize.Width)
                 {
-                    rbjzb(ref itemName, font, rbjbe, ref textRect, textX);
+                    TruncateTextToFit(ref itemName, font, rbjbe, ref textRect, textX);
                 }
                 // The stored text rectangle is kept for hit testing on the legend; it is cleared
                 // to empty below when the text is not shown, so an item scrolled out of view

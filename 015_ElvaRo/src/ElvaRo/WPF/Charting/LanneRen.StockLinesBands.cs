@@ -571,8 +571,8 @@ namespace ElvaRo.WPF.Charting {
                                     // Without band clipping, the clip on the offscreen target is
                                     // reset to empty before drawing.
                                     if (!clipBands) m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-                                    if (band.m_enumBinding == AxisBinding.YAxis) rbjyh(band, clipBands, xAxis, layer, minimum, maximum, viewportIndex, clipArea, scale, useClipTarget, yAxis, clipRect);
-                                    else rbjyi(band, clipBands, xAxis, layer, minimum, maximum, viewportIndex, clipArea, scale, useClipTarget, clipRect);
+                                    if (band.m_enumBinding == AxisBinding.YAxis) DrawYAxisBand(band, clipBands, xAxis, layer, minimum, maximum, viewportIndex, clipArea, scale, useClipTarget, yAxis, clipRect);
+                                    else DrawXAxisBand(band, clipBands, xAxis, layer, minimum, maximum, viewportIndex, clipArea, scale, useClipTarget, clipRect);
                                     if (band.m_bIsDrawnHighlighted) {
                                         band.m_fill.m_color = oldColor;
                                         band.m_fill.m_colorGradient = oldGradientColor;

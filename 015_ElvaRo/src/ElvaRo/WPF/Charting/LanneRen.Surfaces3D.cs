@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Charting
 		/// Draws one 3D surface series: rebuild if needed, highlight, lighting, fill, wireframe,
 		/// contours, then title labels. Nothing is drawn when the series is hidden.
 		/// </summary>
-		private void rbjrl(ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase series, out System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleLabels)
+		private void DrawSurfaceSeries3D(ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase series, out System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleLabels)
 		{
 			// Created before the visibility check, so callers always get a list, empty for a
 			// hidden series.

@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting
                 // reused.
                 if (rbiyg == null || (view != null && m_title == view.mibMouseOn.Item))
                 {
-                    this.rbiyg = this.rbjwd(view, rbjbe);
+                    this.rbiyg = this.CalculateChartTitlePosition(view, rbjbe);
                 }
   
                 List<BatchTextDrawItem> listPaintCommands = new List<BatchTextDrawItem>();
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Calculates the locations of the automatically placed series titles and draws them.
         /// </summary>
-        private void rbjwb( bool xAxisScrolling)
+        private void DrawAutoLocatedSeriesTitles( bool xAxisScrolling)
         {
             // Series titles are placed automatically only when auto placement is enabled and at
             // least one title is registered.
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Calculates the location and alignment of the chart title.
         /// </summary>
-        private ChartTitlePosition rbjwd(Views.ViewBase view,
+        private ChartTitlePosition CalculateChartTitlePosition(Views.ViewBase view,
             MeasureTextHandler measureText)
         {
             ChartTitlePosition bounds = new ChartTitlePosition();
@@ -732,7 +732,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Calculates the origin for the chart title: <see cref="ChartTitle"/>
         /// </summary>
-        private PointFloat rbjwe(Alignment horizontalAlignment, Alignment verticalAlignment)
+        private PointFloat ConvertTextAlignmentToAnchor(Alignment horizontalAlignment, Alignment verticalAlignment)
         {
             PointFloat origin;
             origin = new PointFloat();

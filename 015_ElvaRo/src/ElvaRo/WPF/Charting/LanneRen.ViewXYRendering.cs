@@ -436,7 +436,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
         else
         {
-            xAxis.m_rectPrimaryRange = this.rbjud(xAxis);
+            xAxis.m_rectPrimaryRange = this.MakeInitialClippingRectangleForXAxis(xAxis);
             int gridSegmentIndex4 = xAxis.m_iGridSegmentIndex;
             if (gridSegmentIndex4 >= 0 && gridSegmentIndex4 < this.m_viewXY.rblum.SegmentCount)
             {
@@ -506,7 +506,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             }
             // The segment is taken again for this page and index after the area has been computed
             // from the list entry.
-            screenwiseAxisSegment = rbjty(pageIndex, xAxis, i);
+            screenwiseAxisSegment = UpdateAxisSettingsAndActiveAxisRange(pageIndex, xAxis, i);
             IList<AnnotationXY> listAnnotations = this.m_viewXY.m_listAnnotations;
             if (listAnnotations == null)
             {
@@ -522,14 +522,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                         {
                             // Annotations bound to an axis are drawn only in the pass for that
                             // axis.
-                            this.rbjyl(annotation.m_axisX.m_dMinimum, annotation.m_axisX.m_dMaximum, pageIndex, pageCount, segmentArea, annotation, screenwiseAxisSegment);
+                            this.DrawAnnotationXY(annotation.m_axisX.m_dMinimum, annotation.m_axisX.m_dMaximum, pageIndex, pageCount, segmentArea, annotation, screenwiseAxisSegment);
                         }
                     }
                     else
                     {
                         // Annotations with no axis use the range of the first X axis and get no
                         // segment. This requires m_listXAxes to hold at least one axis.
-                        this.rbjyl(this.m_viewXY.m_listXAxes[0].m_dMinimum, this.m_viewXY.m_listXAxes[0].m_dMaximum, pageIndex, pageCount, segmentArea, annotation, null);
+                        this.DrawAnnotationXY(this.m_viewXY.m_listXAxes[0].m_dMinimum, this.m_viewXY.m_listXAxes[0].m_dMaximum, pageIndex, pageCount, segmentArea, annotation, null);
                     }
                     // Every annotation drawn in this frame is recorded in m_listDrawedAnnotations, once each.
                     if (!this.m_listDrawedAnnotations.Contains(annotation))
@@ -628,7 +628,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             }
             // Each segment is drawn with its own range (rbgqo..rbgqp) and the area computed above.
             // The segment index is passed so each segment can be identified.
-            this.rbjtx(pageIndex, pageCount, renderOption1, renderOption2, renderStage, screenwiseAxisSegment.Minimum, screenwiseAxisSegment.Maximum, screenwiseAxisSegment.Minimum, segmentArea, xAxis, i);
+            this.RenderPage(pageIndex, pageCount, renderOption1, renderOption2, renderStage, screenwiseAxisSegment.Minimum, screenwiseAxisSegment.Maximum, screenwiseAxisSegment.Minimum, segmentArea, xAxis, i);
         }
         this.rbjex = savedLeft;
         this.rbjez = savedRight;

@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.Charting
                             blockSeries.Add(this.m_viewXY.m_listDigitalLineSeries);
                             foreach (ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase blockSeriesItem in blockSeries)
                             {
-                                this.rbjzm(axisX, minimum, maximum, lineSeriesCursor, trackPoints, lineCoord, ref snapped, ref snappedX, originalX, ref nearestDelta, blockSeriesItem, true);
+                                this.TrackSeriesCursor(axisX, minimum, maximum, lineSeriesCursor, trackPoints, lineCoord, ref snapped, ref snappedX, originalX, ref nearestDelta, blockSeriesItem, true);
                             }
                             // The cursor is moved only when snapping produced a different X than
                             // it started with. Setting the value again with the same X would
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.Charting
         /// This solves one block series at the cursor and forwards the result to rbjzn. Only
         /// visible series that allow cursor tracking and are bound to axisX take part.
         /// </summary>
-        private void rbjzm(ElvaRo.WPF.Charting.Axes.AxisX axisX, double minimum, double maximum, ElvaRo.WPF.Charting.Views.ViewXY.LineSeriesCursor cursor, List<ElvaRo.RenderingDefinitions.PointInt> trackPoints, float coord, ref bool snapped, ref double snappedX, double originalX, ref double nearestDelta, ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase series, bool track = true)
+        private void TrackSeriesCursor(ElvaRo.WPF.Charting.Axes.AxisX axisX, double minimum, double maximum, ElvaRo.WPF.Charting.Views.ViewXY.LineSeriesCursor cursor, List<ElvaRo.RenderingDefinitions.PointInt> trackPoints, float coord, ref bool snapped, ref double snappedX, double originalX, ref double nearestDelta, ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase series, bool track = true)
         {
             if (series.m_bVisible && series.m_bEnableCursorTracking && series.m_axisX == axisX)
             {

@@ -154,7 +154,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 				// Text that is clipped by the legend box is shortened to fit the visible width.
 				if (rcTextRectangle.Width < rcFontExtent.Width)
 				{
-					rbjzb(ref sText, font, rbjbe, ref rcTextRectangle, iX);
+					TruncateTextToFit(ref sText, font, rbjbe, ref rcTextRectangle, iX);
 				}
 				vecTextCache.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, sText, new ElvaRo.RenderingDefinitions.PointFloat(iX, iY + rcFontExtent.Y / 2), font, color,
 					global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref captionChange));
@@ -585,7 +585,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					SetUseDirectLightOnly(false);
 
 					List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> thisSeriesLegendBoxItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-					rbjrm(a as ElvaRo.WPF.Charting.Series3D.PointLineSeries3D, out thisSeriesLegendBoxItems, iDynamicBgOffsetX, iDynamicBgOffsetY, iDrawBufferHeight);
+					DrawPointLineSeries3D(a as ElvaRo.WPF.Charting.Series3D.PointLineSeries3D, out thisSeriesLegendBoxItems, iDynamicBgOffsetX, iDynamicBgOffsetY, iDrawBufferHeight);
 					lvct.AddRange(thisSeriesLegendBoxItems);
 					if (rbjdq)
 						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
@@ -635,7 +635,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 
 					SetUseDirectLightOnly(surf.m_bSuppressLighting);
 
-					rbjrl(surf, out thisSeriesLegendBoxItems);
+					DrawSurfaceSeries3D(surf, out thisSeriesLegendBoxItems);
 
 					//disable rendertarget
 					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
@@ -655,7 +655,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			{
 				if (rbjdq) m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
 				CalculateBarLayout(barlist);
-				rbjro(barlist);
+				DrawBarSeries3D(barlist);
 
 				if (rbjdq) m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 			}

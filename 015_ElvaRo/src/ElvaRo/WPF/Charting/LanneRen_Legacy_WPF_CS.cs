@@ -304,12 +304,12 @@ namespace ElvaRo.WPF.Charting
 						}
 					}
 					this.UpdateEngineErrorNotice();
-					// rbkdt is queued on the dispatcher at most once until rbjac leaves rbkev
+					// StartDeviceRecreateTimer is queued on the dispatcher at most once until rbjac leaves rbkev
 					// again, and the flag is set right after the queueing.
 					bool flag5 = this.rbjac == LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer;
 					if (!flag5)
 					{
-						this.Dispatcher.BeginInvoke(new Action(this.rbkdt));
+						this.Dispatcher.BeginInvoke(new Action(this.StartDeviceRecreateTimer));
 						this.rbjac = LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer;
 					}
 				}

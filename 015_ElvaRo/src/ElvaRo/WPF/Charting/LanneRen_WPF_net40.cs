@@ -708,11 +708,11 @@ namespace ElvaRo.WPF.Charting
             RectangleRD rectangle = new RectangleRD(m_viewXY.rblup.X, m_viewXY.rblup.Y, m_viewXY.rblup.Width, m_viewXY.rblup.Height);
 
 			this.DoLegendBoxAutoPositioning();
-			// rbkcb is called for every index, including hidden boxes. The visibility check above
+			// DrawLegendBoxXYGDI is called for every index, including hidden boxes. The visibility check above
 			// only decides whether the pass runs at all.
 			for (int i = 0; i < this.m_viewXY.m_listLegendBoxes.Count; i++)
 			{
-				this.rbkcb(i);
+				this.DrawLegendBoxXYGDI(i);
 			}
 
             m_viewXY.rblup = rectangle;

@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.Charting
 								blockSeriesList.Add(this.m_viewXY.m_listDigitalLineSeries);
 								foreach (ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase blockSeriesBase in blockSeriesList)
 								{
-									this.rbjzm(xAxis, coordArgA, coordArgB, lineSeriesCursor, trackPoints, xCoord, ref pointFound, ref nearestDistance, dXValue, ref nearestValue, blockSeriesBase, false);
+									this.TrackSeriesCursor(xAxis, coordArgA, coordArgB, lineSeriesCursor, trackPoints, xCoord, ref pointFound, ref nearestDistance, dXValue, ref nearestValue, blockSeriesBase, false);
 								}
 								// High-low and area series get their own pass. A hair-cross style
 								// draws their horizontal lines here, and a point-tracking style
@@ -593,19 +593,19 @@ namespace ElvaRo.WPF.Charting
 						if (chartEventMarker.m_bClipInsideGraph)
 						{
 							this.m_rdGDI.SetClipRect(graphClip);
-							this.rbkam<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref graphClippedLabels, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
+							this.DrawEventMarkerGDI<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref graphClippedLabels, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
 							this.m_rdGDI.SetClipRect(previousClip);
 						}
 						else if (!chartEventMarker.m_bClipInsideXRange)
 						{
 							this.m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-							this.rbkam<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref unclippedLabels, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
+							this.DrawEventMarkerGDI<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref unclippedLabels, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
 							this.m_rdGDI.SetClipRect(previousClip);
 						}
 						else
 						{
 							this.m_rdGDI.SetClipRect(previousClip);
-							this.rbkam<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref rangeClippedLabels, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
+							this.DrawEventMarkerGDI<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref rangeClippedLabels, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
 						}
 					}
 				}
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.Charting
 		/// marker's label, and the label's shadow ahead of it, into the given list. A non-finite X
 		/// or Y returns before anything is stored.
 		/// </summary>
-		private void rbkam<TStyle>(float x, float y, ElvaRo.WPF.Charting.EventMarkers.EventMarkerCommonBase<TStyle> marker, int pass, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, bool clipToRange) where TStyle : ChartNode
+		private void DrawEventMarkerGDI<TStyle>(float x, float y, ElvaRo.WPF.Charting.EventMarkers.EventMarkerCommonBase<TStyle> marker, int pass, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, bool clipToRange) where TStyle : ChartNode
 		{
 			if (ChartTools.IsNaN(x) || ChartTools.IsNaN(y))
 			{

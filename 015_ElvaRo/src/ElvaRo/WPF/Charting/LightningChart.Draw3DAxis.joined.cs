@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.Charting
 
 
                 // Setting of axis position drawing data / And calculating real positions while doing this
-                rbjqq(axis, vAxisLeft, vAxisRight, plane, fFontSize2, fTickOffsetX, fTickLabelOffsetLocal,
+                ProjectAxisToPlane(axis, vAxisLeft, vAxisRight, plane, fFontSize2, fTickOffsetX, fTickLabelOffsetLocal,
                     fTickOffsetZLong, fTickOffsetXLong, fTickOffsetZ,
                     out vMinTickParallel, out vMaxTickParallel, out vMinTickNormal, out vMaxTickNormal,
                     out vNibBegin1, out vNibBegin2, out vNibBegin3, out vNibBegin4,

@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.Charting
 			m_rd.EnableAntiAlias(false);
 			DoLegendBoxAutoPositioning();
 			for (int index = 0; index < m_viewXY.m_listLegendBoxes.Count; index++) {
-				rbjza(index);
+				DrawLegendBoxXY(index);
 			}
 			if (graphArea != m_viewXY.rblup) {
 				m_viewXY.rblup = graphArea;

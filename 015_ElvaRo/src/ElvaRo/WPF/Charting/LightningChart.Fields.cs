@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Charting
 
 		// Starts the device-recreate timer; queued on the dispatcher by RestoreOriginalEngine (LanneRen_Legacy) so it starts
 		// on the UI thread.
-		private void rbkdt()
+		private void StartDeviceRecreateTimer()
 		{
 			if (m_deviceRecreateTimer != null)
 			{

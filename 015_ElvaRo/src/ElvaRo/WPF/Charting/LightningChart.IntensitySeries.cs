@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.Charting
                             }
                         }
 
-                        rbjxd(series, targetIndex, pass, pixelRendering);
+                        DrawIntensitySeriesFill(series, targetIndex, pass, pixelRendering);
 
                         if (useEffect && !skipDefaultPass)
                         {
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.Charting
                                     m_rd.CurrentEffectBeginPass(highlightPass);
                                 }
 
-                                rbjxd(series, targetIndex, pass, pixelRendering);
+                                DrawIntensitySeriesFill(series, targetIndex, pass, pixelRendering);
 
                                 if (useEffect)
                                 {
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.Charting
                                     m_rd.CurrentEffectBeginPass(highlightPass);
                                 }
 
-                                rbjxd(series, targetIndex, pass, pixelRendering);
+                                DrawIntensitySeriesFill(series, targetIndex, pass, pixelRendering);
 
                                 if (useEffect)
                                 {
@@ -1023,7 +1023,7 @@ namespace ElvaRo.WPF.Charting
         /// Draws the fill for one pass. Pass 0 uses the primary buffers or the pixel texture; pass
         /// 1 uses the cross-triangulated buffers.
         /// </summary>
-        private void rbjxd(IntensitySeriesBase series, int targetIndex, int pass, bool pixelRendering)
+        private void DrawIntensitySeriesFill(IntensitySeriesBase series, int targetIndex, int pass, bool pixelRendering)
         {
             if (targetIndex == 0)
             {

@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Render given legend box.
         /// </summary>
-        private void rbjza(int index)
+        private void DrawLegendBoxXY(int index)
         {
             // Both legend-box render paths (row-wise and column-wise) share this setup. The
             // checkbox size is rescaled before the visibility check, so it stays current even
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.m_layoutInfo.TitleFont, titleX, titleY, legendBoxXY.m_iCheckBoxSize, checkBoxX, checkBoxY, legendBoxXY.m_iIconWidth, legendBoxXY.m_iIconHeight, itemX, itemY, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_bShowCheckboxes, ref drawItems);
+                                    this.DrawLegendBoxSeriesItem(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.m_layoutInfo.TitleFont, titleX, titleY, legendBoxXY.m_iCheckBoxSize, checkBoxX, checkBoxY, legendBoxXY.m_iIconWidth, legendBoxXY.m_iIconHeight, itemX, itemY, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_bShowCheckboxes, ref drawItems);
                                 }
                             }
                             if (advance)
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.m_layoutInfo.TitleFont, titleX, titleY, legendBoxXY.m_iCheckBoxSize, checkBoxX, checkBoxY, legendBoxXY.m_iIconWidth, legendBoxXY.m_iIconHeight, itemX, itemY, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_bShowCheckboxes, ref verticalDrawItems);
+                                this.DrawLegendBoxSeriesItem(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.m_layoutInfo.TitleFont, titleX, titleY, legendBoxXY.m_iCheckBoxSize, checkBoxX, checkBoxY, legendBoxXY.m_iIconWidth, legendBoxXY.m_iIconHeight, itemX, itemY, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_bShowCheckboxes, ref verticalDrawItems);
                             }
                         }
                         if (advance)
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Clip text if necessary
         /// </summary>
-        private void rbjzb(ref string text, global::ElvaRo.RenderingDefinitions.SharedFont textFormat, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, ref ElvaRo.RenderingDefinitions.RectangleRD bounds, int margin)
+        private void TruncateTextToFit(ref string text, global::ElvaRo.RenderingDefinitions.SharedFont textFormat, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, ref ElvaRo.RenderingDefinitions.RectangleRD bounds, int margin)
         {
             if (text != null)
             {

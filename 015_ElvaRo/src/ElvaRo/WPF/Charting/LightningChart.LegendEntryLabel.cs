@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.Charting
                 // leaves the text as it is.
                 if (newRect.Width < r.Width)
                 {
-                    rbjzb(ref sText, font, rbjbe, ref newRect, labelX);
+                    TruncateTextToFit(ref sText, font, rbjbe, ref newRect, labelX);
                 }
                 textLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legend, null, sText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref entries[index].m_rectTextMeasured));
             }

@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.Charting
                         if (this.m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.BehindSeries)
                         {
                             if (noSweeping)
-                                this.rbjuc(xAxisCount);
+                                this.DrawXAxisGridsInBatch(xAxisCount);
                             this.DrawYAxes(false, true);
                         }
                         IList<PointLineSeriesBase> allLineSeries = this.m_viewXY.GetAllLineSeries();
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.Charting
                         if (this.m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                         {
                             if (noSweeping)
-                                this.rbjuc(xAxisCount);
+                                this.DrawXAxisGridsInBatch(xAxisCount);
                             this.DrawYAxes(false, true);
                         }
                         this.DrawXAxes(true);
@@ -590,8 +590,8 @@ namespace ElvaRo.WPF.Charting
                         this.m_rd.SetClipRect(rectangleRd1);
                         if (this._featureNumbers[8] > (byte) 0)
                         {
-                            this.rbjvy();
-                            this.rbjwb(anyScrolling);
+                            this.DrawSeriesTitles();
+                            this.DrawAutoLocatedSeriesTitles(anyScrolling);
                         }
                         // Zoom and zoom-out rectangles are drawn only in the matching view state.
                         // The zoom-out rectangle is drawn only if a right-to-left zoom action is

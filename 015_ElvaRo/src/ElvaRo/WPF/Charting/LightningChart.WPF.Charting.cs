@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Charting
 			this.DrawTargets();
 
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTempPointLineLegendsGLOES;
-			this.rbjqp(out listTempPointLineLegendsGLOES);
+			this.Draw3DAxes(out listTempPointLineLegendsGLOES);
 
 			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
 			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);

@@ -236,8 +236,8 @@ namespace ElvaRo.WPF.Charting
             }
             else
             {
-                // Without sweeping there is one part, whose rectangle comes from rbjud.
-                axis.m_rectPrimaryRange = this.rbjud(axis);
+                // Without sweeping there is one part, whose rectangle comes from MakeInitialClippingRectangleForXAxis.
+                axis.m_rectPrimaryRange = this.MakeInitialClippingRectangleForXAxis(axis);
 
                 int c = axis.m_iGridSegmentIndex;
                 // Check if segmented grid was rendered and axis can be assigned on one segment.
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting
 							rect = axis.m_rectSecondaryRange;
 						}
 					}
-					AxisRange activeSeg = rbjty(part, axis, i);
+					AxisRange activeSeg = UpdateAxisSettingsAndActiveAxisRange(part, axis, i);
 					var listAnnotations = this.m_viewXY.m_listAnnotations;
 					if (listAnnotations != null)
 					{
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.Charting
 
             #region Advanced XAxis Features
 
-            var activeSeg = rbjty(part, axis, segmentIndex);
+            var activeSeg = UpdateAxisSettingsAndActiveAxisRange(part, axis, segmentIndex);
 			if (skipScaleRendering == false)
 			{
 				RenderXAxisMajorGrid(axis, part, partCount, min, max, axisIndex, activeSeg);
@@ -619,7 +619,7 @@ namespace ElvaRo.WPF.Charting
                 this.m_rdGDI.SetClipRect(this.rbjgb);
                 if (gridSegmentIndex >= 0 && gridSegmentIndex < this.m_viewXY.rblum.SegmentCount)
                 {
-                    a.m_rectPrimaryRange = this.rbjud(a);
+                    a.m_rectPrimaryRange = this.MakeInitialClippingRectangleForXAxis(a);
                     // Modify available rendering rectangle to fit grid segment area.
                     var rect = new ElvaRo.RenderingDefinitions.RectangleRD(a.m_rectPrimaryRange.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex], a.m_rectPrimaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex]);
                     this.m_rdGDI.SetClipRect(rect);

@@ -901,7 +901,7 @@ namespace ElvaRo.WPF.Charting
 					this.m_annotationMapPowered.m_aIsDrawDataDirty[0] = true;
 					if( bUpdateDrawCall )
 					{
-						rbjyl( this.m_annotationMapPowered.m_axisX.m_dMinimum, this.m_annotationMapPowered.m_axisX.m_dMaximum, 0, 1, ElvaRo.RenderingDefinitions.RectangleRD.Empty, this.m_annotationMapPowered, null );
+						DrawAnnotationXY( this.m_annotationMapPowered.m_axisX.m_dMinimum, this.m_annotationMapPowered.m_axisX.m_dMaximum, 0, 1, ElvaRo.RenderingDefinitions.RectangleRD.Empty, this.m_annotationMapPowered, null );
 					}
 					else
 					{

@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.Charting
         /// between two vertical positions. The same routine serves chart drawing (drawToChart true,
         /// through m_rd) and tooltip drawing (through m_rdGDI).
         /// </summary>
-        private void rbjyh(ElvaRo.WPF.Charting.SeriesXY.Band band, bool drawToChart, ElvaRo.WPF.Charting.Axes.AxisX xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter area, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphClip, AxisRange segment, bool setClipFirst, ElvaRo.WPF.Charting.Axes.AxisY yAxis, ElvaRo.RenderingDefinitions.RectangleRD tooltipClip)
+        private void DrawYAxisBand(ElvaRo.WPF.Charting.SeriesXY.Band band, bool drawToChart, ElvaRo.WPF.Charting.Axes.AxisX xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter area, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphClip, AxisRange segment, bool setClipFirst, ElvaRo.WPF.Charting.Axes.AxisY yAxis, ElvaRo.RenderingDefinitions.RectangleRD tooltipClip)
         {
             float segTop;
             float segHeight;
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting
         /// graph. It returns early, after handing the title to rblrf, when nothing would be
         /// visible.
         /// </summary>
-        private void rbjyi(ElvaRo.WPF.Charting.SeriesXY.Band band, bool drawToChart, ElvaRo.WPF.Charting.Axes.AxisX xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter area, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphClip, AxisRange segment, bool setClipFirst, ElvaRo.RenderingDefinitions.RectangleRD tooltipClip)
+        private void DrawXAxisBand(ElvaRo.WPF.Charting.SeriesXY.Band band, bool drawToChart, ElvaRo.WPF.Charting.Axes.AxisX xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter area, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphClip, AxisRange segment, bool setClipFirst, ElvaRo.RenderingDefinitions.RectangleRD tooltipClip)
         {
             var graphScale = xAxis.m_segments.PageSettings0.XFactor;
 
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.Charting
             float start;
             float end;
 
-            // By default the band covers the full rblup height. rbkdy narrows it only for bands
+            // By default the band covers the full rblup height. GetBandSegmentTopAndHeight narrows it only for bands
             // limited to a stack segment, and only when the Y axes exist and are not layered.
             float seg_top = m_viewXY.rblup.Top;
             float seg_height = m_viewXY.rblup.Height;
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if ((m_viewXY.AxisLayout.YAxesLayout != YAxesLayout.Layered) && m_viewXY.YAxes != null && m_viewXY.YAxes.Count > 0)
                 {
-                    rbkdy(band, ref seg_top, ref seg_height);
+                    GetBandSegmentTopAndHeight(band, ref seg_top, ref seg_height);
                 }
             }
 
@@ -431,10 +431,10 @@ namespace ElvaRo.WPF.Charting
                     m_rd.DrawDataAsStencil(titleClip);
                     global::ElvaRo.RenderingEngine.DrawData.Dispose(titleClip);
 
-                    // Inside the clip-area path, rbkdy runs whether or not the band is limited to
+                    // Inside the clip-area path, GetBandSegmentTopAndHeight runs whether or not the band is limited to
                     // its stack segment. The clip is therefore built from the segment-narrowed
                     // range.
-                    rbkdy(band, ref seg_top, ref seg_height);
+                    GetBandSegmentTopAndHeight(band, ref seg_top, ref seg_height);
 
                     var seriesClip = CreateClipAreaData(band, minimum, maximum, seg_top, seg_height);
                     m_rd.ClearDataFromStencil(seriesClip);
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    rbkdy(band, ref seg_top, ref seg_height);
+                    GetBandSegmentTopAndHeight(band, ref seg_top, ref seg_height);
 
                     var tmpClip = MakeClipAreasDrawDataGDI(band, minimum, maximum, seg_top, seg_height);
                     m_rdGDI.ClearStencil();
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.Charting
         /// otherwise rbjen, then the given clip. It returns true only when it opened one, and then
         /// the caller must close it with rbhmk.
         /// </summary>
-        bool rbjyj(ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData clip)
+        bool ApplyStencilOnAnnotation(ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData clip)
         {
             if (clip != null)
             {
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Closes the state once if either area or clip is non-null.
         /// </summary>
-        void rbjyk(global::ElvaRo.RenderingEngine.DrawData area, global::ElvaRo.RenderingEngine.DrawData clip)
+        void DisableAnnotationStencil(global::ElvaRo.RenderingEngine.DrawData area, global::ElvaRo.RenderingEngine.DrawData clip)
         {
             if (area != null || clip != null)
             {
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.Charting
         /// Draws one annotation for one part (0 or 1) and one draw pass. It returns Empty when
         /// nothing is drawn, otherwise bounds unchanged.
         /// </summary>
-        private ElvaRo.RenderingDefinitions.RectangleRD rbjyl(double xCoord, double yCoord, int partIndex, int drawPass, ElvaRo.RenderingDefinitions.RectangleRD bounds, ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, AxisRange segment = null)
+        private ElvaRo.RenderingDefinitions.RectangleRD DrawAnnotationXY(double xCoord, double yCoord, int partIndex, int drawPass, ElvaRo.RenderingDefinitions.RectangleRD bounds, ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, AxisRange segment = null)
         {
             if (!annotation.OwnerAndChartValid(m_viewXY))
                 annotation.SetNewParent(m_viewXY);
@@ -773,7 +773,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (fillClip != null)
                     {
-                        rbjyj(annotation, fillClip);
+                        ApplyStencilOnAnnotation(annotation, fillClip);
                     }
                 }
 
@@ -787,7 +787,7 @@ namespace ElvaRo.WPF.Charting
                     m_rd.DrawWithDrawData(arrowHead2);
                 }
 
-                rbjyk(fillArea, fillClip);
+                DisableAnnotationStencil(fillArea, fillClip);
 
                 if (arrowAntialiased)
                     m_rd.EnableAntiAlias(false);
@@ -930,7 +930,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (annotation.m_textStyle.m_bVisible)
                     {
-                        var textClipped = rbjyj(annotation, fillClip);
+                        var textClipped = ApplyStencilOnAnnotation(annotation, fillClip);
 
                         RenderAnnotationText(annotation, textPoint1, textPoint2);
 
@@ -945,7 +945,7 @@ namespace ElvaRo.WPF.Charting
                 if (annotation.m_bSelected || annotation.m_eMouseOverState != global::ElvaRo.WPF.Charting.Annotations.AnnotationBase.MouseOverState.None)
                 {
                     m_rd.EnableAntiAlias(true);
-                    var handlesClipped = rbjyj(annotation, fillClip);
+                    var handlesClipped = ApplyStencilOnAnnotation(annotation, fillClip);
                     m_rd.SetClipRect(drawArea);
                     if (firstHandle != null)
                     {
@@ -984,7 +984,7 @@ namespace ElvaRo.WPF.Charting
 
         // The band's stack segment (the three band-clip callers above use it): the segment
         // of the band's own Y axis, as Band's mouse drag reads it; with no axis the full graph values stay.
-        private void rbkdy(ElvaRo.WPF.Charting.SeriesXY.Band band, ref float segmentTop, ref float segmentHeight)
+        private void GetBandSegmentTopAndHeight(ElvaRo.WPF.Charting.SeriesXY.Band band, ref float segmentTop, ref float segmentHeight)
         {
             if (band.m_axisY != null)
             {
