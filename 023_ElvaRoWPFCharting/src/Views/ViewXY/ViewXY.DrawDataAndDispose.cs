@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
         }
 
-        void rjsip(AxisY axisY)
+        void FreeAxisYSeriesDrawData(AxisY axisY)
         {
             foreach (SeriesBaseXY se in GetSeriesOfAxisY(axisY))
             {
@@ -594,7 +594,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
         }
 
-        void rjsiq(AxisX axisX, bool noCadenceShifts)
+        void FreeAxisXSeriesDrawData(AxisX axisX, bool noCadenceShifts)
         {
             foreach (SeriesBaseXY se in GetSeriesOfAxisX(axisX))
             {
@@ -901,7 +901,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// <summary>
         /// A null list is ignored.
         /// </summary>
-        private static void rjsir(IList list)
+        private static void ClearList(IList list)
         {
             if (list != null)
             {

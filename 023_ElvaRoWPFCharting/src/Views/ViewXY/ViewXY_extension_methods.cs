@@ -716,9 +716,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             else
             {
-                // yHeight - 1 is passed, so rjsij treats its yHeight as the pixel span already.
+                // yHeight - 1 is passed, so ConvertPointsToLogScreenCoords treats its yHeight as the pixel span already.
                 PointFloat[] mixedPoints = new PointFloat[count];
-                rjsij(point, yHeight - 1, xMin, xMax, xAxis, yAxis, mixedPoints, xDiff, yDiff, xStart, yStart);
+                ConvertPointsToLogScreenCoords(point, yHeight - 1, xMin, xMax, xAxis, yAxis, mixedPoints, xDiff, yDiff, xStart, yStart);
                 outPoints = mixedPoints.ToRenderingType();
             }
         }
@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             else
             {
                 // round is false so the results keep sub-pixel positions.
-                rjsij(point, yHeight - 1, xMin, xMax, xAxis, yAxis, pointFloat, xDiff, yDiff, left, right, false);
+                ConvertPointsToLogScreenCoords(point, yHeight - 1, xMin, xMax, xAxis, yAxis, pointFloat, xDiff, yDiff, left, right, false);
             }
 
             return pointFloat.ToRenderingType();
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// chose: the bottom pixel, or the top pixel when reversed. xDiff and yDiff arrive with the
         /// reversal sign already applied.
         /// </summary>
-        private void rjsij(PointDouble2D[] point, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis, PointFloat[] output, double xDiff, double yDiff, float xLeft, float yTop, bool round = true)
+        private void ConvertPointsToLogScreenCoords(PointDouble2D[] point, float yHeight, double xMin, double xMax, AxisX xAxis, AxisY yAxis, PointFloat[] output, double xDiff, double yDiff, float xLeft, float yTop, bool round = true)
         {
             float segWidth = 0;
             if (xAxis.m_activeAxisRange != null)
