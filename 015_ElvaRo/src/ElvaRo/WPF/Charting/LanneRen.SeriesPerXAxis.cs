@@ -453,31 +453,31 @@ namespace ElvaRo.WPF.Charting
     /// behind series. In direction 0, a valid range index further combines the result with the
     /// range rectangle.
     /// </summary>
-    private RectangleRD CreateClipRectForBlockSeries(AxisX aa_EventData, int aa_iDir, RectangleRD bb_xYRenderingRectCopy, YAxesLayout aa_YAxesLayout, BlockSeriesBase aa_Series, AxisRange aa_xRenderingInformation, int aa_xAxisIndexCount, float aa_RangeTop, float aa_RangeHeight)
+    private RectangleRD CreateClipRectForBlockSeries(AxisX xAxis, int dir, RectangleRD clipRect, YAxesLayout yAxesLayout, BlockSeriesBase series, AxisRange axisRange, int visibleRangeCount, float segmentTop, float segmentHeight)
     {
-      var xRenderingRect = bb_xYRenderingRectCopy;
-      if (aa_Series.m_eLimitYToSegment == LimitYToSegment.Clip || aa_Series.m_bLimitYToStackSegment)
+      var xRenderingRect = clipRect;
+      if (series.m_eLimitYToSegment == LimitYToSegment.Clip || series.m_bLimitYToStackSegment)
       {
-        if ((aa_YAxesLayout == YAxesLayout.Stacked) || (aa_YAxesLayout == YAxesLayout.Segmented))
+        if ((yAxesLayout == YAxesLayout.Stacked) || (yAxesLayout == YAxesLayout.Segmented))
         {
           RectangleRD segmentRect;
           if (!m_viewXY.Border.m_RenderBehindSeries)
-            segmentRect = new RectangleRD(m_viewXY.rblup.Left, aa_RangeTop, m_viewXY.rblup.Width, aa_RangeHeight);
+            segmentRect = new RectangleRD(m_viewXY.rblup.Left, segmentTop, m_viewXY.rblup.Width, segmentHeight);
           else
-            segmentRect = new RectangleRD(aa_xRenderingInformation.DrawRectangle.X, aa_RangeTop, aa_xRenderingInformation.DrawRectangle.Width, aa_RangeHeight);
-          segmentRect.Intersect(bb_xYRenderingRectCopy);
+            segmentRect = new RectangleRD(axisRange.DrawRectangle.X, segmentTop, axisRange.DrawRectangle.Width, segmentHeight);
+          segmentRect.Intersect(clipRect);
           xRenderingRect = segmentRect;
         }
       }
-      if (aa_iDir == 0)
+      if (dir == 0)
       {
-        if (0 <= aa_EventData.m_iVisibleRangeIndex0)
+        if (0 <= xAxis.m_iVisibleRangeIndex0)
         {
-          if (aa_EventData.m_iVisibleRangeIndex0 < aa_xAxisIndexCount)
+          if (xAxis.m_iVisibleRangeIndex0 < visibleRangeCount)
           {
-            RectangleRD a_XYRendRect = aa_xRenderingInformation.DrawRectangle;
-            a_XYRendRect.Intersect(xRenderingRect);
-            xRenderingRect = a_XYRendRect;
+            RectangleRD rangeRect = axisRange.DrawRectangle;
+            rangeRect.Intersect(xRenderingRect);
+            xRenderingRect = rangeRect;
           }
         }
       }
@@ -490,36 +490,36 @@ namespace ElvaRo.WPF.Charting
     /// selection, to the selection renderer; the two paths use different clip-geometry builders and
     /// stencil values.
     /// </summary>
-    private void DrawDigitalLineSeries(AxisX aa_EventData, double aa_dYMinView, double aa_dYMaxView, int aa_iDir, int aa_iPhase, bool aa_IsSelection = false)
+    private void DrawDigitalLineSeries(AxisX xAxis, double yMinView, double yMaxView, int dir, int phase, bool isSelection = false)
     {
       if (m_viewXY.m_listDigitalLineSeries == null)
         return;
-      int bb_Count = 0;
-      for (int bc_i = 0; bc_i < m_viewXY.m_listDigitalLineSeries.Count; bc_i++)
+      int seriesCount = 0;
+      for (int i = 0; i < m_viewXY.m_listDigitalLineSeries.Count; i++)
       {
-        if (ReferenceEquals(m_viewXY.m_listDigitalLineSeries[bc_i].m_axisX, aa_EventData))
+        if (ReferenceEquals(m_viewXY.m_listDigitalLineSeries[i].m_axisX, xAxis))
         {
-          bb_Count++;
+          seriesCount++;
         }
       }
-      if (bb_Count == 0)
+      if (seriesCount == 0)
       {
         return;
       }
       bool render = false;
       long processedDataPointsCount;
-      if (!m_viewXY.PrepareSeriesForRendering(aa_dYMinView, aa_dYMaxView, aa_IsSelection ? (IDisposable)m_rdGDI : m_rd, aa_iDir, aa_iPhase, m_viewXY.m_listDigitalLineSeries.ConvertAll<BlockSeriesBase>((DigitalLineSeries x) => x), out render,
+      if (!m_viewXY.PrepareSeriesForRendering(yMinView, yMaxView, isSelection ? (IDisposable)m_rdGDI : m_rd, dir, phase, m_viewXY.m_listDigitalLineSeries.ConvertAll<BlockSeriesBase>((DigitalLineSeries x) => x), out render,
           out processedDataPointsCount))
         return;
 
-      var yAxisRenderingInfo = aa_EventData.m_activeAxisRange.DrawRectangle;
-      if (aa_iDir == 0)
+      var yAxisRenderingInfo = xAxis.m_activeAxisRange.DrawRectangle;
+      if (dir == 0)
       {
-        yAxisRenderingInfo.Intersect(aa_EventData.m_rectPrimaryRange);
+        yAxisRenderingInfo.Intersect(xAxis.m_rectPrimaryRange);
       }
       else
       {
-        yAxisRenderingInfo.Intersect(aa_EventData.m_rectSecondaryRange);
+        yAxisRenderingInfo.Intersect(xAxis.m_rectSecondaryRange);
       }
 
       var yAxesLayout = YAxesLayout.Layered;
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.Charting
       }
 
       #region CalculateDataOfSeries
-      if (aa_IsSelection)
+      if (isSelection)
       {
         m_rdGDI.EnableAntiAlias(true);
       }
@@ -540,107 +540,107 @@ namespace ElvaRo.WPF.Charting
 
       // The preparation loop covers the whole list, and each series is filtered by the same
       // conditions that the drawing loop checks.
-      bb_Count = m_viewXY.m_listDigitalLineSeries.Count;
+      seriesCount = m_viewXY.m_listDigitalLineSeries.Count;
 
-      if (m_viewXY.m_bUseMultithreadingForBlockSeries && 0 < bb_Count)
+      if (m_viewXY.m_bUseMultithreadingForBlockSeries && 0 < seriesCount)
       {
-        Parallel.For(0, bb_Count, global::ElvaRo.LCMultiThreading.Options,
-          bc_i =>
+        Parallel.For(0, seriesCount, global::ElvaRo.LCMultiThreading.Options,
+          i =>
             {
-              DigitalLineSeries aa_Series = m_viewXY.m_listDigitalLineSeries[bc_i];
+              DigitalLineSeries series = m_viewXY.m_listDigitalLineSeries[i];
               if (
-                  aa_Series.m_bVisible
-                  && (aa_Series.m_iAssignXAxisIndex >= 0)
-                  && (aa_Series.m_iAssignYAxisIndex >= 0)
-                  && (aa_Series.m_axisY != null)
-                  && (aa_Series.m_axisX != null)
-                && ReferenceEquals(aa_Series.m_axisX, aa_EventData)
+                  series.m_bVisible
+                  && (series.m_iAssignXAxisIndex >= 0)
+                  && (series.m_iAssignYAxisIndex >= 0)
+                  && (series.m_axisY != null)
+                  && (series.m_axisX != null)
+                && ReferenceEquals(series.m_axisX, xAxis)
                 )
               {
-                aa_Series.rbnsq(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase);
+                series.rbnsq(yMinView, yMaxView, dir, phase);
               }
             }
           );
       }
       else
       {
-        for (int bc_i = 0; bc_i < bb_Count; bc_i++)
+        for (int i = 0; i < seriesCount; i++)
         {
-          DigitalLineSeries aa_Series = m_viewXY.m_listDigitalLineSeries[bc_i];
+          DigitalLineSeries series = m_viewXY.m_listDigitalLineSeries[i];
           if (
-              aa_Series.m_bVisible
-              && (aa_Series.m_iAssignXAxisIndex >= 0)
-              && (aa_Series.m_iAssignYAxisIndex >= 0)
-              && (aa_Series.m_axisY != null)
-              && (aa_Series.m_axisX != null)
-            && ReferenceEquals(aa_Series.m_axisX, aa_EventData)
+              series.m_bVisible
+              && (series.m_iAssignXAxisIndex >= 0)
+              && (series.m_iAssignYAxisIndex >= 0)
+              && (series.m_axisY != null)
+              && (series.m_axisX != null)
+            && ReferenceEquals(series.m_axisX, xAxis)
             )
           {
-            aa_Series.rbnsq(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase);
+            series.rbnsq(yMinView, yMaxView, dir, phase);
           }
         }
       }
-      if (!aa_IsSelection)
+      if (!isSelection)
       {
         m_rd.PrepareRenderRectangles();
       }
       #endregion CalculateDataOfSeries
 
       #region RenderingOfSeries
-      List<double[,]> bb_fpsYCoordsSegments = new List<double[,]>(bb_Count);
-      List<ColorRD> colors = new List<ColorRD>(bb_Count);
-      List<double[]> a_parameters = new List<double[]>(bb_Count);
-      List<global::ElvaRo.RenderingDefinitions.RectType[]> segmentInfos = new List<global::ElvaRo.RenderingDefinitions.RectType[]>(bb_Count);
-      List<RectangleRD> xRenderingRects = new List<RectangleRD>(bb_Count);
-      List<global::ElvaRo.RenderingEngine.DrawData> pg_Geos = new List<global::ElvaRo.RenderingEngine.DrawData>(bb_Count);
+      List<double[,]> binPointSegments = new List<double[,]>(seriesCount);
+      List<ColorRD> colors = new List<ColorRD>(seriesCount);
+      List<double[]> segmentParameters = new List<double[]>(seriesCount);
+      List<global::ElvaRo.RenderingDefinitions.RectType[]> segmentInfos = new List<global::ElvaRo.RenderingDefinitions.RectType[]>(seriesCount);
+      List<RectangleRD> xRenderingRects = new List<RectangleRD>(seriesCount);
+      List<global::ElvaRo.RenderingEngine.DrawData> clipAreaList = new List<global::ElvaRo.RenderingEngine.DrawData>(seriesCount);
       // Rasterizing applies only to selection, when the selection renderer's mode is not the given
       // one; it decides whether the clip is set before or after the clip-area step.
-      bool rasterize = aa_IsSelection && (rbjfw.m_destination != ElvaRo.Common.InternalEnums.Destination.FileSVG);
+      bool rasterize = isSelection && (rbjfw.m_destination != ElvaRo.Common.InternalEnums.Destination.FileSVG);
       // The position counter counts every series in drawing order, including skipped ones, and is
       // passed to the immediate draw calls.
       int si = -1;
-      foreach (DigitalLineSeries aa_Series in
+      foreach (DigitalLineSeries series in
         m_viewXY.m_bApplyZIndex ?
           (from x in m_viewXY.m_listDigitalLineSeries orderby x.m_iZIndex select x).ToList() : m_viewXY.m_listDigitalLineSeries
           )
       {
         si++;
-        if (aa_Series.m_bVisible)
-          if (aa_Series.m_iAssignXAxisIndex >= 0)
-            if (aa_Series.m_iAssignYAxisIndex >= 0)
+        if (series.m_bVisible)
+          if (series.m_iAssignXAxisIndex >= 0)
+            if (series.m_iAssignYAxisIndex >= 0)
             {
-              AxisY bb_yAxis = aa_Series.m_axisY;
-              if (bb_yAxis != null)
-                if (aa_Series.m_axisX != null)
-                  if (ReferenceEquals(aa_Series.m_axisX, aa_EventData))
+              AxisY yAxis = series.m_axisY;
+              if (yAxis != null)
+                if (series.m_axisX != null)
+                  if (ReferenceEquals(series.m_axisX, xAxis))
                   {
-                    var isVisible = aa_Series.rbjxe(aa_dYMinView, aa_dYMaxView);
+                    var isVisible = series.rbjxe(yMinView, yMaxView);
                     // A digital series passes when it has at least one point, or when the helper
                     // reports it visible in the Y view range.
-                    if ((1 <= aa_Series.m_iBinCountToRender) || isVisible)
+                    if ((1 <= series.m_iBinCountToRender) || isVisible)
                     {
                       #region xSegmentAndRepeat
-                      AxisRange dataRange_ = aa_EventData.m_segments.ListVisibleRangePage0[aa_EventData.m_iVisibleRangeIndex0];
+                      AxisRange dataRange_ = xAxis.m_segments.ListVisibleRangePage0[xAxis.m_iVisibleRangeIndex0];
                       RectangleRD xYRenderingRectCopy_ = dataRange_.DrawRectangle;
 
-                      int subSegmentCount = aa_EventData.m_segments.ListVisibleRangePage0.Count;
-                      if (0 <= aa_EventData.m_iVisibleRangeIndex0 && aa_EventData.m_iVisibleRangeIndex0 < subSegmentCount)
+                      int subSegmentCount = xAxis.m_segments.ListVisibleRangePage0.Count;
+                      if (0 <= xAxis.m_iVisibleRangeIndex0 && xAxis.m_iVisibleRangeIndex0 < subSegmentCount)
                       {
                         xYRenderingRectCopy_.Intersect(yAxisRenderingInfo);
                       }
 
                       float rangeTop;
                       float rangeHeight;
-                      bb_yAxis.GetGraphSegmentTopAndHeight(out rangeTop, out rangeHeight);
-                      var xRenderingRect = this.CreateClipRectForBlockSeries(aa_EventData, aa_iDir, yAxisRenderingInfo,
-                        yAxesLayout, aa_Series, dataRange_, subSegmentCount, rangeTop, rangeHeight
+                      yAxis.GetGraphSegmentTopAndHeight(out rangeTop, out rangeHeight);
+                      var xRenderingRect = this.CreateClipRectForBlockSeries(xAxis, dir, yAxisRenderingInfo,
+                        yAxesLayout, series, dataRange_, subSegmentCount, rangeTop, rangeHeight
                         );
                       if (xRenderingRect.Width <= 0f)
                         continue;
 
                       if (render)
                       {
-                        if (!aa_IsSelection)
+                        if (!isSelection)
                           m_rd.SetClipRect(xRenderingRect);
                         else
                           m_rdGDI.SetClipRect(xRenderingRect);
@@ -655,21 +655,21 @@ namespace ElvaRo.WPF.Charting
                       }
 
                       #region CalculateClipAreaGeometry
-                      global::ElvaRo.RenderingEngine.DrawData pg_Geo = null;
-                      if (aa_Series.m_aClipAreas != null)
+                      global::ElvaRo.RenderingEngine.DrawData clipArea = null;
+                      if (series.m_aClipAreas != null)
                       {
-                        if (aa_IsSelection)
-                          pg_Geo = MakeClipAreasDrawDataGDI(aa_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
+                        if (isSelection)
+                          clipArea = MakeClipAreasDrawDataGDI(series, yMinView, yMaxView, rangeTop, rangeHeight);
                         else
-                          pg_Geo = CreateClipAreaData(aa_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
+                          clipArea = CreateClipAreaData(series, yMinView, yMaxView, rangeTop, rangeHeight);
 
                         if (render)
                         {
-                          if (!aa_IsSelection)
+                          if (!isSelection)
                           {
                             m_rd.ClearStencil(rbjad, 0);
                             m_rd.DrawDataAsStencil(rbjem);
-                            m_rd.ClearDataFromStencil(pg_Geo);
+                            m_rd.ClearDataFromStencil(clipArea);
                           }
                           else
                           {
@@ -677,23 +677,23 @@ namespace ElvaRo.WPF.Charting
                             m_rdGDI.DrawDataAsStencil(rbjfz);
                             // The selection renderer needs the clip geometry as the derived type;
                             // the cast gives null if it is another type.
-                            var clipGeometry = pg_Geo as global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
+                            var clipGeometry = clipArea as global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
                             m_rdGDI.ExcludeDrawDataFromStencil(clipGeometry);
                             m_rdGDI.ApplyStencil();
-                            object geometryObject = pg_Geo;
+                            object geometryObject = clipArea;
                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref geometryObject);
                           }
-                          global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pg_Geo);
+                          global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clipArea);
                         }
                         else
-                          pg_Geos.Add(pg_Geo);
+                          clipAreaList.Add(clipArea);
                       }
                       else
                       {
-                        aa_Series.m_aClipAreasInternal = null;
+                        series.m_aClipAreasInternal = null;
                         // A null is added so that the geometry list stays aligned with the other
                         // batch lists.
-                        pg_Geos.Add(null);
+                        clipAreaList.Add(null);
                       }
 
                       #endregion CalculateClipAreaGeometry
@@ -703,84 +703,84 @@ namespace ElvaRo.WPF.Charting
                         m_rdGDI.SetClipRect(xRenderingRect);
                       }
 
-                      ColorRD colorToUse = aa_Series.m_color;
-                      double lineWidthToUse = aa_Series.m_dLineWidth;
+                      ColorRD colorToUse = series.m_color;
+                      double lineWidthToUse = series.m_dLineWidth;
 
-                      if (aa_Series.IsHighlighted())
+                      if (series.IsHighlighted())
                       {
-                        if (aa_Series.m_mouseHighlight == ElvaRo.WPF.Charting.Highlight.Blink)
+                        if (series.m_mouseHighlight == ElvaRo.WPF.Charting.Highlight.Blink)
                         {
                           // Blink highlight flags the series and raises a shared counter, then
                           // draws with the control's blink colour in place of the series highlight
                           // colour.
-                          aa_Series.m_bIsDrawnHighlighted = true;
+                          series.m_bIsDrawnHighlighted = true;
                           rbixa++;
                           colorToUse = this.rbiwn;
                         }
                         else
                         {
-                          colorToUse = aa_Series.rbnjt;
+                          colorToUse = series.rbnjt;
                         }
                         lineWidthToUse = lineWidthToUse + 2;
                       }
 
                       // The order of these nine values is the order the renderer reads them; the
                       // fourth is the Y axis minimum minus the series offset.
-                      double[] a_parameter = new double[]{
-                            aa_dYMinView,
-                            aa_Series.rbned,
-                            aa_Series.rbndt,
-                            aa_Series.m_axisY.m_dMinimum - aa_Series.m_dOffset,
-                            aa_Series.rbnee,
-                            aa_Series.rbndu,
-                            aa_Series.rbncx,
-                            aa_Series.m_iBinCountToRender,
+                      double[] parameters = new double[]{
+                            yMinView,
+                            series.rbned,
+                            series.rbndt,
+                            series.m_axisY.m_dMinimum - series.m_dOffset,
+                            series.rbnee,
+                            series.rbndu,
+                            series.rbncx,
+                            series.m_iBinCountToRender,
                             lineWidthToUse
                           };
-                      bb_fpsYCoordsSegments.Add(aa_Series.m_aBinPoints);
-                      a_parameters.Add(a_parameter);
+                      binPointSegments.Add(series.m_aBinPoints);
+                      segmentParameters.Add(parameters);
                       // The series keeps its bin types as OptimizedRectangleTypeEnum and the engine reads RectType: LeftEdge/MinY/MaxY/None
                       // = Undefined/Low/High/LowHigh.
-                      segmentInfos.Add(aa_Series.m_rectTypes == null ? null : System.Array.ConvertAll(aa_Series.m_rectTypes, t => t == ElvaRo.WPF.Charting.SeriesXY.OptimizedRectangleTypeEnum.LeftEdge ? global::ElvaRo.RenderingDefinitions.RectType.Undefined : t == ElvaRo.WPF.Charting.SeriesXY.OptimizedRectangleTypeEnum.MinY ? global::ElvaRo.RenderingDefinitions.RectType.Low : t == ElvaRo.WPF.Charting.SeriesXY.OptimizedRectangleTypeEnum.MaxY ? global::ElvaRo.RenderingDefinitions.RectType.High : global::ElvaRo.RenderingDefinitions.RectType.LowHigh));
+                      segmentInfos.Add(series.m_rectTypes == null ? null : System.Array.ConvertAll(series.m_rectTypes, t => t == ElvaRo.WPF.Charting.SeriesXY.OptimizedRectangleTypeEnum.LeftEdge ? global::ElvaRo.RenderingDefinitions.RectType.Undefined : t == ElvaRo.WPF.Charting.SeriesXY.OptimizedRectangleTypeEnum.MinY ? global::ElvaRo.RenderingDefinitions.RectType.Low : t == ElvaRo.WPF.Charting.SeriesXY.OptimizedRectangleTypeEnum.MaxY ? global::ElvaRo.RenderingDefinitions.RectType.High : global::ElvaRo.RenderingDefinitions.RectType.LowHigh));
                       colors.Add(colorToUse);
 
                       if (render)
                       {
-                        if (aa_IsSelection)
+                        if (isSelection)
                         {
-                          m_rdGDI.RenderRectangles(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjfz,
+                          m_rdGDI.RenderRectangles(binPointSegments, colors, segmentParameters, segmentInfos, xRenderingRects, clipAreaList, rbjad, rbjfz,
                                     ref m_viewXY.m_ddLiteDigitalLineSeries,
                                     rasterize, si
                                     );
                           m_rdGDI.SetClipRect(yAxisRenderingInfo);
                           m_rdGDI.EnableAntiAlias(false);
-                          if (aa_Series.m_aClipAreas != null)
+                          if (series.m_aClipAreas != null)
                             m_rdGDI.DisableStencil();
                         }
                         else
                         {
-                          m_rd.RenderRectangles(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjem,
+                          m_rd.RenderRectangles(binPointSegments, colors, segmentParameters, segmentInfos, xRenderingRects, clipAreaList, rbjad, rbjem,
                             ref m_viewXY.m_ddLiteDigitalLineSeries,
                             si
                             );
                           m_rd.SetClipRect(yAxisRenderingInfo);
                           m_rd.EnableAntiAlias(false);
-                          if (aa_Series.m_aClipAreas != null)
+                          if (series.m_aClipAreas != null)
                             m_rd.DisableStencil();
                         }
 
                         #region AxisHighlighting
-                        RenderSeriesEventMarkers(aa_dYMinView, aa_dYMaxView, aa_Series, aa_iDir, aa_iPhase);
+                        RenderSeriesEventMarkers(yMinView, yMaxView, series, dir, phase);
                         #endregion AxisHighlighting
 
                         // In immediate mode the lists hold only the series just drawn and are
                         // emptied, so the next series starts with empty lists.
-                        bb_fpsYCoordsSegments.Clear();
+                        binPointSegments.Clear();
                         colors.Clear();
-                        a_parameters.Clear();
+                        segmentParameters.Clear();
                         segmentInfos.Clear();
                         xRenderingRects.Clear();
-                        pg_Geos.Clear();
+                        clipAreaList.Clear();
                       }
                     }
                   }
@@ -789,16 +789,16 @@ namespace ElvaRo.WPF.Charting
 
       if (!render)
       {
-        if (aa_IsSelection)
+        if (isSelection)
         {
-          m_rdGDI.RenderRectangles(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjfz,
+          m_rdGDI.RenderRectangles(binPointSegments, colors, segmentParameters, segmentInfos, xRenderingRects, clipAreaList, rbjad, rbjfz,
                     ref m_viewXY.m_ddLiteDigitalLineSeries,
                     rasterize, -1
                     );
         }
         else
         {
-          m_rd.RenderRectangles(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjem,
+          m_rd.RenderRectangles(binPointSegments, colors, segmentParameters, segmentInfos, xRenderingRects, clipAreaList, rbjad, rbjem,
             ref m_viewXY.m_ddLiteDigitalLineSeries,
             -1
             );
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.Charting
       }
       #endregion RenderingOfSeries
 
-      if (aa_IsSelection)
+      if (isSelection)
       {
         m_rdGDI.SetClipRect(RectangleRD.Empty);
         m_rdGDI.EnableAntiAlias(false);
