@@ -223,19 +223,19 @@ namespace ElvaRo.WPF.Charting
       #endregion ClosureFields
       // This count only decides whether the call returns early; afterward the full list length is
       // used, so array slots line up with list positions even for series on other axes.
-      int bb_Count = 0;
-      for (int bc_i = 0; bc_i < aa_List.Count; bc_i++)
+      int seriesCount = 0;
+      for (int i = 0; i < aa_List.Count; i++)
       {
-        if (ReferenceEquals(aa_List[bc_i].m_axisX, aa_EventData))
+        if (ReferenceEquals(aa_List[i].m_axisX, aa_EventData))
         {
-          bb_Count++;
+          seriesCount++;
         }
       }
-      if (bb_Count == 0)
+      if (seriesCount == 0)
       {
         return;
       }
-      bb_Count = aa_List.Count;
+      seriesCount = aa_List.Count;
       bool render = false;
       long processedDataPointsCount;
       // The view decides whether drawing goes ahead and, through its out values, whether series
@@ -262,109 +262,109 @@ namespace ElvaRo.WPF.Charting
         yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
       }
 
-      int f_int = this.GetGraphWidth();
-      bool b_Reversed = aa_EventData.m_bReversed;
+      int graphWidth = this.GetGraphWidth();
+      bool reversed = aa_EventData.m_bReversed;
       aa_This.m_rd.EnableAntiAlias(true);
       // The shared batch buffer is reused across calls and is rebuilt only when its first
       // dimension differs from the list length.
-      if (aa_This.rbjft == null || aa_This.rbjft.VbSpace.GetLength(0) != bb_Count)
+      if (aa_This.rbjft == null || aa_This.rbjft.VbSpace.GetLength(0) != seriesCount)
       {
-        aa_This.rbjft = new ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties(bb_Count);
+        aa_This.rbjft = new ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties(seriesCount);
       }
       aa_This.rbjft.Multithreading = m_viewXY.m_bUseMultithreadingForBlockSeries;
-      ColorRD[] a_Colors = new ColorRD[bb_Count];
-      float[][] bb_fpsSegments = new float[bb_Count][];
-      double[][,] bb_lfpsYCoords = new double[bb_Count][,];
-      float[][][] bb_fpsSegmentsGroupToGPU = new float[bb_Count][][];
-      float[][][,] bb_fpsSegmentsGroupToGPUWithMinMaxWithThresholdData = new float[bb_Count][][,];
-      double[][][,] bb_lfpsXYWithMinMaxLines = new double[bb_Count][][,];
+      ColorRD[] colors = new ColorRD[seriesCount];
+      float[][] segments = new float[seriesCount][];
+      double[][,] yCoords = new double[seriesCount][,];
+      float[][][] gpuSegmentGroups = new float[seriesCount][][];
+      float[][][,] gpuSegmentGroupsWithThresholds = new float[seriesCount][][,];
+      double[][][,] xyMinMaxLines = new double[seriesCount][][,];
       // Y data stacking turns on when the average number of points per series exceeds twice the
       // value from the helper. For example, a value of 500 with 3000 points over 2 series gives
       // 1500 > 1000, so stacking is on.
-      bool bApplyYDataStack = f_int * 2 < processedDataPointsCount / bb_Count;
+      bool bApplyYDataStack = graphWidth * 2 < processedDataPointsCount / seriesCount;
       // Parallel preparation is worth it only with more than one series. Each iteration writes
       // only its own index into the shared arrays, so no locking is needed.
-      if (m_viewXY.m_bUseMultithreadingForBlockSeries && 1 < bb_Count)
+      if (m_viewXY.m_bUseMultithreadingForBlockSeries && 1 < seriesCount)
       {
-        Parallel.For(0, bb_Count, global::ElvaRo.LCMultiThreading.Options,
-          bc_i =>
+        Parallel.For(0, seriesCount, global::ElvaRo.LCMultiThreading.Options,
+          i =>
         {
-          if (ReferenceEquals(aa_List[bc_i].m_axisX, aa_EventData))
+          if (ReferenceEquals(aa_List[i].m_axisX, aa_EventData))
           {
-            aa_List[bc_i].RefreshRenderingData(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase,
-              ref a_Colors, ref bb_fpsSegments, ref bb_lfpsYCoords,
-              ref bb_fpsSegmentsGroupToGPU, ref bb_fpsSegmentsGroupToGPUWithMinMaxWithThresholdData,
-              ref bb_lfpsXYWithMinMaxLines, f_int, b_Reversed, aa_This.rbjft, false, bc_i, bApplyYDataStack);
+            aa_List[i].RefreshRenderingData(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase,
+              ref colors, ref segments, ref yCoords,
+              ref gpuSegmentGroups, ref gpuSegmentGroupsWithThresholds,
+              ref xyMinMaxLines, graphWidth, reversed, aa_This.rbjft, false, i, bApplyYDataStack);
           }
           else
           {
             // Series on other axes still get a four-element segment array so that the upload below
             // finds a non-null entry at every index.
-            bb_fpsSegments[bc_i] = new float[4];
+            segments[i] = new float[4];
           }
         }
           );
       }
       else
       {
-        for (int bc_i = 0; bc_i < bb_Count; bc_i++)
+        for (int i = 0; i < seriesCount; i++)
         {
-          if (ReferenceEquals(aa_List[bc_i].m_axisX, aa_EventData))
-            aa_List[bc_i].RefreshRenderingData(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase,
-              ref a_Colors, ref bb_fpsSegments, ref bb_lfpsYCoords,
-              ref bb_fpsSegmentsGroupToGPU, ref bb_fpsSegmentsGroupToGPUWithMinMaxWithThresholdData,
-              ref bb_lfpsXYWithMinMaxLines, f_int, b_Reversed, aa_This.rbjft, false, bc_i, bApplyYDataStack);
+          if (ReferenceEquals(aa_List[i].m_axisX, aa_EventData))
+            aa_List[i].RefreshRenderingData(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase,
+              ref colors, ref segments, ref yCoords,
+              ref gpuSegmentGroups, ref gpuSegmentGroupsWithThresholds,
+              ref xyMinMaxLines, graphWidth, reversed, aa_This.rbjft, false, i, bApplyYDataStack);
           else
-            bb_fpsSegments[bc_i] = new float[4];
+            segments[i] = new float[4];
         }
       }
-      m_rd.UpdateColorOffsetAndFactorConstantBuffers(a_Colors, bb_fpsSegments);
-      m_rd.UpdateMultiSeriesDrawData(ref geometry, bb_lfpsYCoords, bb_fpsSegmentsGroupToGPU,
-        bb_lfpsXYWithMinMaxLines, rbjft);
-      for (int bc_i = 0; bc_i < bb_Count; bc_i++)
+      m_rd.UpdateColorOffsetAndFactorConstantBuffers(colors, segments);
+      m_rd.UpdateMultiSeriesDrawData(ref geometry, yCoords, gpuSegmentGroups,
+        xyMinMaxLines, rbjft);
+      for (int i = 0; i < seriesCount; i++)
       {
-        BlockSeriesBase a_Series = aa_List[bc_i];
-        bool is_Visible = a_Series.rbjxe(aa_dYMinView, aa_dYMaxView);
+        BlockSeriesBase series = aa_List[i];
+        bool isVisible = series.rbjxe(aa_dYMinView, aa_dYMaxView);
         // In batch mode the rectangle entry is cleared first, so series skipped below are left
         // with an empty rectangle and do not draw.
         if (!render)
-          aa_This.rbjft.ClipRects[bc_i] = RectangleRD.Empty;
-        if (a_Series.m_bVisible)
-          if (a_Series.m_iAssignXAxisIndex >= 0)
-            if (a_Series.m_iAssignYAxisIndex >= 0)
-              if (a_Series.rbncy >= 2 || is_Visible)
+          aa_This.rbjft.ClipRects[i] = RectangleRD.Empty;
+        if (series.m_bVisible)
+          if (series.m_iAssignXAxisIndex >= 0)
+            if (series.m_iAssignYAxisIndex >= 0)
+              if (series.rbncy >= 2 || isVisible)
               {
-                AxisY bb_yAxis = a_Series.m_axisY;
-                if (bb_yAxis != null)
-                  if (a_Series.m_axisX != null)
-                    if (ReferenceEquals(a_Series.m_axisX, aa_EventData))
+                AxisY yAxis = series.m_axisY;
+                if (yAxis != null)
+                  if (series.m_axisX != null)
+                    if (ReferenceEquals(series.m_axisX, aa_EventData))
                     {
-                      aa_This.rbjft.SetupState[bc_i] = is_Visible;
+                      aa_This.rbjft.SetupState[i] = isVisible;
                       // This indexes the range list with the axis's current range index before
                       // checking that index; the check below only decides whether the Y rectangle
                       // is combined in.
-                      AxisRange dataRange_ = aa_EventData.m_segments.ListVisibleRangePage0[aa_EventData.m_iVisibleRangeIndex0];
-                      RectangleRD bb_xYRenderingRectCopy = dataRange_.DrawRectangle;
+                      AxisRange dataRange = aa_EventData.m_segments.ListVisibleRangePage0[aa_EventData.m_iVisibleRangeIndex0];
+                      RectangleRD rangeDrawRect = dataRange.DrawRectangle;
 
                       int ci = aa_EventData.m_segments.ListVisibleRangePage0.Count;
                       if (0 <= aa_EventData.m_iVisibleRangeIndex0 && aa_EventData.m_iVisibleRangeIndex0 < ci)
                       {
-                        bb_xYRenderingRectCopy.Intersect(yAxisRenderingInfo);
+                        rangeDrawRect.Intersect(yAxisRenderingInfo);
                       }
 
-                      if (1 < a_Series.rbncy)
+                      if (1 < series.rbncy)
                       {
                         float rangeTop;
                         float rangeHeight;
-                        bb_yAxis.GetGraphSegmentTopAndHeight(out rangeTop, out rangeHeight);
+                        yAxis.GetGraphSegmentTopAndHeight(out rangeTop, out rangeHeight);
                         var xRenderingRect = this.CreateClipRectForBlockSeries(aa_EventData, aa_iDir, yAxisRenderingInfo,
-                          yAxesLayout, a_Series, dataRange_, ci, rangeTop, rangeHeight
+                          yAxesLayout, series, dataRange, ci, rangeTop, rangeHeight
                           );
                         // A series whose clip rectangle has no width is skipped, so it gets no
                         // line width and no axis highlight.
                         if (xRenderingRect.Width <= 0f)
                           continue;
-                        aa_This.rbjft.ClipRects[bc_i] = xRenderingRect;
+                        aa_This.rbjft.ClipRects[i] = xRenderingRect;
 
                         #region CalculateStencilMask
                         if (render)
@@ -374,50 +374,50 @@ namespace ElvaRo.WPF.Charting
                         #endregion CalculateStencilMask
 
                         #region CalculateClipAreaGeometry
-                        global::ElvaRo.RenderingEngine.DrawData pg_Geo = null;
+                        global::ElvaRo.RenderingEngine.DrawData clipArea = null;
                         // Clip-area geometry is applied through a stencil. In immediate mode it is
                         // released right after use; in batch mode it is kept in the batch buffer.
-                        if (a_Series.m_aClipAreas != null)
+                        if (series.m_aClipAreas != null)
                         {
-                          pg_Geo = CreateClipAreaData(a_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
+                          clipArea = CreateClipAreaData(series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
                           if (render)
                           {
                             m_rd.ClearStencil(rbjad, 0);
                             m_rd.DrawDataAsStencil(rbjem);
-                            m_rd.ClearDataFromStencil(pg_Geo);
-                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pg_Geo);
+                            m_rd.ClearDataFromStencil(clipArea);
+                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clipArea);
                           }
                         }
                         else
                         {
                           // Without clip areas, the cached clip geometry on the series is cleared.
-                          a_Series.m_aClipAreasInternal = null;
+                          series.m_aClipAreasInternal = null;
                         }
                         #endregion CalculateClipAreaGeometry
 
                         #region RenderingOfSeries
-                        float lineWidth = (float)a_Series.m_dLineWidth;
+                        float lineWidth = (float)series.m_dLineWidth;
                         // Highlighted series are drawn 2 pixels wider; for example, a 1.5 line
                         // width becomes 3.5.
-                        if (a_Series.IsHighlighted())
+                        if (series.IsHighlighted())
                         {
                           lineWidth += 2f;
                         }
-                        aa_This.rbjft.LineWidth[bc_i] = lineWidth;
+                        aa_This.rbjft.LineWidth[i] = lineWidth;
                         if (render)
                         {
-                          m_rd.RenderMultiSeriesDrawData(geometry, rbjft, bc_i);
+                          m_rd.RenderMultiSeriesDrawData(geometry, rbjft, i);
                         }
                         else
                         {
-                          aa_This.rbjft.ClipRects[bc_i] = xRenderingRect;
-                          aa_This.rbjft.ClipAreas[bc_i] = pg_Geo;
+                          aa_This.rbjft.ClipRects[i] = xRenderingRect;
+                          aa_This.rbjft.ClipAreas[i] = clipArea;
                           aa_This.rbjft.Fill = aa_This.rbjem;
                           aa_This.rbjft.StencilClearColor = aa_This.rbjad;
                         }
                         // The clip-area state set above is cleared after the series is drawn, but
                         // only when clip areas were set.
-                        if (render && a_Series.m_aClipAreas != null)
+                        if (render && series.m_aClipAreas != null)
                         {
                           m_rd.DisableStencil();
                         }
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.Charting
                       #region AxisHighlighting
                       if (render)
                       {
-                        RenderSeriesEventMarkers(aa_dYMinView, aa_dYMaxView, a_Series, aa_iDir, aa_iPhase);
+                        RenderSeriesEventMarkers(aa_dYMinView, aa_dYMaxView, series, aa_iDir, aa_iPhase);
                       }
                       #endregion AxisHighlighting
                     }
