@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.Charting
             double maxY = series.m_axisY.m_dMaximum;
             // This shape holds two corner points per visible clip area: X areas first, then Y
             // areas.
-            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi outputFeedbackMode = new global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi.DDType.RectList);
+            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi drawData = new global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi.DDType.RectList);
             double[] xClip = new double[clipCount * 2];
             double[] yClip = new double[clipCount * 2];
             int i_xclip = 0;
@@ -411,10 +411,10 @@ namespace ElvaRo.WPF.Charting
                     pointList[i_pnt++].Y = y2;
                 }
             }
-            outputFeedbackMode.m_points = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.PointFloat>(pointList);
+            drawData.m_points = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.PointFloat>(pointList);
             // The strip is filled white.
-            outputFeedbackMode.m_brush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
-            return outputFeedbackMode;
+            drawData.m_brush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
+            return drawData;
         }
 
         private void DrawPolygonSeriesTitleGDI(ElvaRo.RenderingDefinitions.RectangleRD graphArea, global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText)
@@ -622,12 +622,12 @@ namespace ElvaRo.WPF.Charting
             {
                 return null;
             }
-            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi outputFeedbackMode = new global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi.DDType.Polygon);
+            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi drawData = new global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi.DDType.Polygon);
             // The points are trimmed to the graph margins before they become the fill polygon.
-            ElvaRo.RenderingDefinitions.PointFloat[] new_pl = OptimizePolygon(points);
-            outputFeedbackMode.AddPoints(new_pl);
-            outputFeedbackMode.m_brush = new System.Drawing.SolidBrush(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(fill.m_color));
-            return outputFeedbackMode;
+            ElvaRo.RenderingDefinitions.PointFloat[] optimizedPoints = OptimizePolygon(points);
+            drawData.AddPoints(optimizedPoints);
+            drawData.m_brush = new System.Drawing.SolidBrush(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(fill.m_color));
+            return drawData;
         }
 
         private ElvaRo.RenderingDefinitions.PointFloat[] OptimizePolygon(ElvaRo.RenderingDefinitions.PointFloat[] points)
