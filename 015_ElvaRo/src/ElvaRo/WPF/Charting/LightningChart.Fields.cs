@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting
 		private System.Windows.Threading.DispatcherTimer rbiwa;
 		internal bool m_bInDelayedDraw;
 		private System.Windows.Threading.DispatcherPriority m_priorityTimer = System.Windows.Threading.DispatcherPriority.Normal;
-		private System.Action rbiwp => UpdateChartNow;
+		private System.Action UpdateChartNowAction => UpdateChartNow;
 
 		internal delegate void NoArgumentEventHandler(object sender, System.EventArgs e);
 

@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.Charting
 
                 if (m_renderOptions != null && m_renderOptions.m_bThreadSafeUpdates)
                 {
-                    Dispatcher.Invoke(rbiwp, null);
+                    Dispatcher.Invoke(UpdateChartNowAction, null);
                     return;
                 }
 
