@@ -1660,21 +1660,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 		internal override bool SetNewParent(IChartNodeInt owner)
 		{
-			bool flag = base.SetNewParent(owner);
+			bool changed = base.SetNewParent(owner);
 
 			if (m_zoomPanOptions != null)
 			{
-				flag |= m_zoomPanOptions.SetNewParent(this);
+				changed |= m_zoomPanOptions.SetNewParent(this);
 			}
 
 			if (m_material != null)
 			{
-				flag |= m_material.SetNewParent(this);
+				changed |= m_material.SetNewParent(this);
 			}
 
 			if (m_legendBox3DPie != null)
 			{
-				flag |= m_legendBox3DPie.SetNewParent(this);
+				changed |= m_legendBox3DPie.SetNewParent(this);
 			}
 
 			if (m_listPieItems != null)
@@ -1684,7 +1684,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				{
 					if (slice != null)
 					{
-						flag |= slice.SetNewParent(this);
+						changed |= slice.SetNewParent(this);
 					}
 				}
 			}
@@ -1696,7 +1696,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				{
 					if (annotation != null)
 					{
-						flag |= annotation.SetNewParent(this);
+						changed |= annotation.SetNewParent(this);
 					}
 				}
 			}
@@ -1706,16 +1706,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			// The slice count is only compared; UpdatePieItemCount is what stores it.
 			if (m_iAnnotationCount != num)
 			{
-				flag = true;
+				changed = true;
 				m_iAnnotationCount = num;
 			}
 
 			if (m_iPieItemCount != (m_listPieItems != null ? m_listPieItems.Count : 0))
 			{
-				flag = true;
+				changed = true;
 			}
 
-			return flag;
+			return changed;
 		}
 
 		protected override void RaiseCameraViewChangedEvent()

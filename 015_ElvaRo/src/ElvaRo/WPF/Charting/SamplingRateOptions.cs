@@ -53,10 +53,10 @@ namespace ElvaRo.WPF.Charting
     /// </summary>
     internal override bool SetNewParent(IChartNodeInt owner)
     {
-      bool flag = base.SetNewParent(owner);
+      bool changed = base.SetNewParent(owner);
       if (this.m_samplingRateRange != null)
-        flag |= this.m_samplingRateRange.SetNewParent((IChartNodeInt) this);
-      return flag;
+        changed |= this.m_samplingRateRange.SetNewParent((IChartNodeInt) this);
+      return changed;
     }
 
     public override string ToString() => "";

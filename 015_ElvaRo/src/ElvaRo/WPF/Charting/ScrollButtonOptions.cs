@@ -50,12 +50,12 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool flag = base.SetNewParent(owner);
+            bool changed = base.SetNewParent(owner);
             if (m_symbol != null)
             {
-                flag |= m_symbol.SetNewParent(this);
+                changed |= m_symbol.SetNewParent(this);
             }
-            return flag;
+            return changed;
         }
 
         protected override void Dispose(bool disposing)

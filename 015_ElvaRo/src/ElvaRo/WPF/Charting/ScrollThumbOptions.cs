@@ -121,17 +121,17 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool flag = base.SetNewParent(owner);
+            bool changed = base.SetNewParent(owner);
             m_scrollBar = m_Parent as ScrollBarBase;
-            bool flag2 = false;
+            bool isVertical = false;
             if (m_Parent is VerticalScrollBar)
             {
-                flag2 = true;
+                isVertical = true;
             }
-            flag |= m_buttonShape.SetNewParent(this);
+            changed |= m_buttonShape.SetNewParent(this);
             if (m_bAutoSize && m_scrollBar != null)
             {
-                if (flag2)
+                if (isVertical)
                 {
                     m_buttonShape.m_dWidth = m_scrollBar.m_size.Width;
                 }
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting
                 // is.
                 m_buttonShape.m_dHeight = m_dHeight;
             }
-            return flag;
+            return changed;
         }
 
         [System.ComponentModel.Description("Automatically size the scroll buttons. Height is set to match bar height.")]

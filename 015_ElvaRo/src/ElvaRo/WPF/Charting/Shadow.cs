@@ -83,12 +83,12 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool flag = base.SetNewParent(owner);
+            bool changed = base.SetNewParent(owner);
             if (m_offset != null)
             {
-                flag |= m_offset.SetNewParent((IChartNodeInt)this);
+                changed |= m_offset.SetNewParent((IChartNodeInt)this);
             }
-            return flag;
+            return changed;
         }
 
         public override string ToString()

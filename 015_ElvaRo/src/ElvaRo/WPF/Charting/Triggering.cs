@@ -326,16 +326,16 @@ namespace ElvaRo.WPF.Charting {
 		}
 
 		internal override bool SetNewParent(IChartNodeInt owner) {
-			bool flag = base.SetNewParent(owner);
+			bool changed = base.SetNewParent(owner);
 			// Only the first non-self owner is taken as the AxisX. A later owner does not replace
 			// it.
 			if( (owner != this) && (rblgu == null) ) {
 				rblgu = (AxisX)owner;
-				flag = true;
+				changed = true;
 			}
-			if( m_staticXGridMajorOptions != null ) { flag |= m_staticXGridMajorOptions.SetNewParent(this); }
-			if( m_staticXGridMinorOptions != null ) { flag |= m_staticXGridMinorOptions.SetNewParent(this); }
-			return flag;
+			if( m_staticXGridMajorOptions != null ) { changed |= m_staticXGridMajorOptions.SetNewParent(this); }
+			if( m_staticXGridMinorOptions != null ) { changed |= m_staticXGridMinorOptions.SetNewParent(this); }
+			return changed;
 		}
 
 		#endregion

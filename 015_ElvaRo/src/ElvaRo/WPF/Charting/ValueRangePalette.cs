@@ -290,20 +290,20 @@ namespace ElvaRo.WPF.Charting {
 		#region Methods, internal
 
 		internal override bool SetNewParent(IChartNodeInt owner) {
-			bool flag = base.SetNewParent(owner);
+			bool changed = base.SetNewParent(owner);
 			if( m_listSteps != null ) {
-				foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { flag |= ps.SetNewParent(this); } }
+				foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { changed |= ps.SetNewParent(this); } }
 			}
 
 			int listStepsCount = m_listSteps != null ? m_listSteps.Count : 0;
 
 			// A step count that differs from the prepared list forces a rebuild, even when no step
 			// reported a change.
-			if( rblhf != null ) { flag |= listStepsCount != rblhf.Count; }
+			if( rblhf != null ) { changed |= listStepsCount != rblhf.Count; }
 			m_iListStepLastCount = listStepsCount;
 
-			if( flag ) { rblhk(); }
-			return flag;
+			if( changed ) { rblhk(); }
+			return changed;
 		}
 
 		internal override void OnPropertyChanged(object sender, object source, uint changeFlags, string info) {

@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 return false;
             }
-            bool flag = base.SetNewParent(owner);
+            bool changed = base.SetNewParent(owner);
             // The axis is taken from the Smith view only when none was given to the constructor,
             // so an explicit axis wins.
             if ((this.m_axisScreenCoordSys == null) && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_Chart, false))
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
             // Non-short-circuit OR so the target point is always re-owned even when the base call
             // already reported a change.
-            return (flag | this.m_pnTargetAxisValues.SetNewParent(this));
+            return (changed | this.m_pnTargetAxisValues.SetNewParent(this));
         }
 
         internal override PointFloat GetTargetCoordinate(double width, double height, int sweepPageIndex = 0)

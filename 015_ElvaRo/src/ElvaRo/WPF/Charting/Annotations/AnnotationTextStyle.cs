@@ -171,14 +171,14 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool flag = base.SetNewParent(owner);
+            bool changed = base.SetNewParent(owner);
             if (this.m_shadow != null)
             {
                 // Shadow ownership follows this style's owner change, and its result joins the
                 // return value.
-                flag |= this.m_shadow.SetNewParent(this);
+                changed |= this.m_shadow.SetNewParent(this);
             }
-            return flag;
+            return changed;
         }
 
         public override string ToString() => 

@@ -2732,15 +2732,15 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         internal override bool SetNewParent(IChartNodeInt ownerNode)
         {
-            bool flag = base.SetNewParent(ownerNode);
+            bool changed = base.SetNewParent(ownerNode);
             if (this.m_majorTickStyle != null)
-                flag |= this.m_majorTickStyle.SetNewParent(this);
+                changed |= this.m_majorTickStyle.SetNewParent(this);
             if (this.m_minorTickStyle != null)
-                flag |= this.m_minorTickStyle.SetNewParent(this);
+                changed |= this.m_minorTickStyle.SetNewParent(this);
             if (this.m_majorGrid != null)
-                flag |= this.m_majorGrid.SetNewParent(this);
+                changed |= this.m_majorGrid.SetNewParent(this);
             if (this.m_minorGrid != null)
-                flag |= this.m_minorGrid.SetNewParent(this);
+                changed |= this.m_minorGrid.SetNewParent(this);
             if (this.m_listCustomAxisTicks != null && this.m_listSortedCustomAxisTicks != null)
             {
                 if (this.m_listCustomAxisTicks.Count != this.m_iListCustomTicksListLastCount)
@@ -2748,17 +2748,17 @@ namespace ElvaRo.WPF.Charting.Axes
                     foreach (CustomAxisTick customAxisTick in this.m_listCustomAxisTicks)
                     {
                         if (customAxisTick != null)
-                            flag |= customAxisTick.SetNewParent(this);
+                            changed |= customAxisTick.SetNewParent(this);
                     }
                     this.m_iListCustomTicksListLastCount = this.m_listCustomAxisTicks.Count;
                 }
-                if (flag || this.m_listCustomAxisTicks.Count != this.m_listSortedCustomAxisTicks.Count)
+                if (changed || this.m_listCustomAxisTicks.Count != this.m_listSortedCustomAxisTicks.Count)
                 {
                     this.UpdateSortedCustomAxisTickList();
                     this.FreeDrawData();
                 }
             }
-            return flag;
+            return changed;
         }
 
         #region Non-public

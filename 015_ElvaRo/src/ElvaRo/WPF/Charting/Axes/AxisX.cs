@@ -2919,19 +2919,19 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         internal override bool SetNewParent(IChartNodeInt owner)
         {
-            bool flag = base.SetNewParent(owner);
+            bool changed = base.SetNewParent(owner);
             if (m_title != null)
             {
-                flag |= m_title.SetNewParent(this);
+                changed |= m_title.SetNewParent(this);
             }
             if (m_units != null)
             {
-                flag |= m_units.SetNewParent(this);
+                changed |= m_units.SetNewParent(this);
             }
 
             if (m_triggering != null)
             {
-                flag |= m_triggering.SetNewParent(this);
+                changed |= m_triggering.SetNewParent(this);
             }
             if (m_listScaleBreaks != null)
             {
@@ -2941,13 +2941,13 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         if (scaleBreak != null)
                         {
-                            flag |= scaleBreak.SetNewParent(this);
+                            changed |= scaleBreak.SetNewParent(this);
                         }
                     }
                 }
             }
 
-            return flag;
+            return changed;
         }
         #endregion SetOwner
 

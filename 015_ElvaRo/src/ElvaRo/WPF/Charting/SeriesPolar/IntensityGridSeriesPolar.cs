@@ -211,15 +211,15 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			{
 				return false;
 			}
-			bool flag = base.SetNewParent(owner);
+			bool changed = base.SetNewParent(owner);
 			ViewPolar viewPolar = owner as ViewPolar;
 			// Binds to the polar axis by index only once, and only while no axis is assigned yet.
 			if (viewPolar != null && m_axis == null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && 0 <= m_iAssignPolarAxisIndex)
 			{
 				m_axis = viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
-				flag = true;
+				changed = true;
 			}
-			return flag;
+			return changed;
 		}
 		/// <summary>
 		/// Returns the interpolated value under the cursor as (angle in degrees, amplitude, value).

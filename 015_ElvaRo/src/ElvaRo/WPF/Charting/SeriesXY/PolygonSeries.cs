@@ -818,30 +818,30 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	[Description("Set subnode owners.")]
 	internal override bool SetNewParent(IChartNodeInt indicator)
 	{
-		bool flag = base.SetNewParent(indicator);
+		bool changed = base.SetNewParent(indicator);
 
 		// A series without a title has not been constructed yet, so the full construction runs and
 		// reports that a change happened.
 		if (this.m_title == null)
 		{
 			this.Construct();
-			flag = true;
+			changed = true;
 		}
 		else
 		{
-			flag |= this.m_title.SetNewParent(this);
+			changed |= this.m_title.SetNewParent(this);
 		}
 
 		if (this.m_fill != null)
 		{
-			flag |= this.m_fill.SetNewParent(this);
+			changed |= this.m_fill.SetNewParent(this);
 		}
 		if (this.m_lineStyle != null)
 		{
-			flag |= this.m_lineStyle.SetNewParent(this);
+			changed |= this.m_lineStyle.SetNewParent(this);
 		}
 
-		return flag;
+		return changed;
 	}
 
 	#endregion

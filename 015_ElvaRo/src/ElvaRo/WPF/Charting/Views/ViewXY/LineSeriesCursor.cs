@@ -337,16 +337,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // The result is true if the base or any child style reports a change, because the
             // flags are combined with OR.
-            bool flag = base.SetNewParent(superiorParentOwner);
+            bool changed = base.SetNewParent(superiorParentOwner);
 
             if (m_pointStyle != null)
             {
-                flag |= m_pointStyle.SetNewParent(this);
+                changed |= m_pointStyle.SetNewParent(this);
             }
 
             if (m_lineStyle != null)
             {
-                flag |= m_lineStyle.SetNewParent(this);
+                changed |= m_lineStyle.SetNewParent(this);
             }
 
             // Check that the point is on the view and that the axis of this cursor exists in the view.
@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            return flag;
+            return changed;
         }
 
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
