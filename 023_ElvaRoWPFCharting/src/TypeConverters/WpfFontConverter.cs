@@ -125,38 +125,38 @@ namespace ElvaRo.WPF.Charting.TypeConverters
       });
       if (1 < array.Length)
       {
-        int num = array.Length;
-        bool flag = false;
-        bool flag2 = false;
+        int partCount = array.Length;
+        bool isBold = false;
+        bool isItalic = false;
         string sizeText = null;
-        for (int i = 1; i < num; i++)
+        for (int i = 1; i < partCount; i++)
         {
-          string text2 = array[i].Trim();
-          if (text2.Contains('0') || text2.Contains('1') || text2.Contains('2') ||
-            text2.Contains('3') || text2.Contains('4') || text2.Contains('5') ||
-            text2.Contains('6') || text2.Contains('7') || text2.Contains('8') ||
-            text2.Contains('9'))
-            sizeText = text2;
-          else if (2 <= text2.Length)
+          string fontPart = array[i].Trim();
+          if (fontPart.Contains('0') || fontPart.Contains('1') || fontPart.Contains('2') ||
+            fontPart.Contains('3') || fontPart.Contains('4') || fontPart.Contains('5') ||
+            fontPart.Contains('6') || fontPart.Contains('7') || fontPart.Contains('8') ||
+            fontPart.Contains('9'))
+            sizeText = fontPart;
+          else if (2 <= fontPart.Length)
           {
             // Only the first two letters are checked, so "BOLD", "bo" and "Bogus" all set bold. A
             // one-letter part is skipped without error.
-            string prefix = text2.Substring(0, 2);
+            string prefix = fontPart.Substring(0, 2);
             if (prefix.Equals("IT", StringComparison.InvariantCultureIgnoreCase))
-              flag2 = true;
+              isItalic = true;
             else if (prefix.Equals("BO", StringComparison.InvariantCultureIgnoreCase))
-              flag = true;
+              isBold = true;
             else
               throw new NotSupportedException("unknown wpf font options: " + prefix + "; only 'ITALIC' and 'BOLD' options are currently supported.");
           }
         }
         // Without a size part the size stays 12. The raw size text is also passed on, or null when
         // there is none.
-        double num2 = 12.0;
+        double fontSize = 12.0;
         if (sizeText != null)
-          num2 = (double)new FontSizeConverter().ConvertFrom(null, culture, sizeText);
+          fontSize = (double)new FontSizeConverter().ConvertFrom(null, culture, sizeText);
         // The constructor takes italic before bold, which is the reverse of the text order.
-        return new ElvaRo.WPF.Charting.WpfFont(array[0], num2, sizeText, flag2, flag);
+        return new ElvaRo.WPF.Charting.WpfFont(array[0], fontSize, sizeText, isItalic, isBold);
       }
       else
         return new ElvaRo.WPF.Charting.WpfFont(text);

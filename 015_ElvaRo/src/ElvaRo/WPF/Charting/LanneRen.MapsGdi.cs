@@ -585,8 +585,8 @@ namespace ElvaRo.WPF.Charting
 			// Layers before this position in the drawing order are drawn under the axes and
 			// series; the remaining layers are drawn after them.
 			int layerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
-			bool flag2 = map.m_mapType != Map.MapType.Off && map.m_aLayers != null;
-			if (flag2)
+			bool mapHasLayers = map.m_mapType != Map.MapType.Off && map.m_aLayers != null;
+			if (mapHasLayers)
 			{
 				m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 				this.DrawMapToCurrentSurfaceGDI(map, 0, layerIndex - 1);
@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.Charting
 			}
 
 			// When no layers were drawn before the axes, none are drawn after them either.
-			if (!flag2)
+			if (!mapHasLayers)
 			{
 				return;
 			}

@@ -1493,13 +1493,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return;
             var rotationYawPitchRoll = SharpDX.Matrix.RotationYawPitchRoll((float)(System.Math.PI * m_rotation.m_dY / 180.0), (float)(System.Math.PI * m_rotation.m_dX / 180.0), (float)(System.Math.PI * m_rotation.m_dZ / 180.0));
             View3D owner = m_Parent as View3D;
-            var num1 = (float)m_xAxis.ValueToCoordinate(m_position.X, owner.m_dimensions.m_dWidth);
-            var num2 = (float)m_yAxis.ValueToCoordinate(m_position.Y, owner.m_dimensions.m_dHeight);
-            var num3 = (float)m_zAxis.ValueToCoordinate(m_position.Z, owner.m_dimensions.m_dDepth);
+            var translationX = (float)m_xAxis.ValueToCoordinate(m_position.X, owner.m_dimensions.m_dWidth);
+            var translationY = (float)m_yAxis.ValueToCoordinate(m_position.Y, owner.m_dimensions.m_dHeight);
+            var translationZ = (float)m_zAxis.ValueToCoordinate(m_position.Z, owner.m_dimensions.m_dDepth);
             var scale = SharpDX.Matrix.Scaling((float)m_size.m_dWidth, (float)m_size.m_dHeight, (float)m_size.m_dDepth);
             // This matrix places the axis position through ValueToCoordW and the view dimensions.
             // It is the matrix that IsPositionOver inverts for picking.
-            m_worldTransformMatrice = scale * rotationYawPitchRoll * SharpDX.Matrix.Translation(num1, num2, num3);
+            m_worldTransformMatrice = scale * rotationYawPitchRoll * SharpDX.Matrix.Translation(translationX, translationY, translationZ);
         }
 
         private void UpdateAxesFromOwner()

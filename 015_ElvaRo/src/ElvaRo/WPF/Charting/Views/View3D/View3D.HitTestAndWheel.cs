@@ -853,12 +853,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			if (!m_bRotationInProgress && m_mibSelected != null)
 			{
 				UserInteractiveObject item = m_mibSelected;
-				bool flag2 = item.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && item.m_interactionState != UserInteractiveObject.InteractionState.Idle;
+				bool isInteracting = item.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && item.m_interactionState != UserInteractiveObject.InteractionState.Idle;
 				if (item is Annotation3D)
 				{
-					flag2 = (flag2 || (item as Annotation3D).m_bSelected);
+					isInteracting = (isInteracting || (item as Annotation3D).m_bSelected);
 				}
-				if (flag2)
+				if (isInteracting)
 				{
 					item.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
 					if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle)

@@ -559,13 +559,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 // exponent is divided and a non-negative maximum exponent is multiplied; a negative
                 // exponent goes the other way, so both ends move outward. Example: base 10, range
                 // 10..1000, factor 2 gives exponents 0.5 and 6, so the new range is about 3.16..1e6.
-                double num1 = Math.Log(axis.m_dMinimum, axis.m_dLogBase);
-                num1 = num1 < 0 ? num1 * zoomFactor : num1 / zoomFactor;
-                double newMin = Math.Pow(axis.m_dLogBase, num1);
+                double logValue = Math.Log(axis.m_dMinimum, axis.m_dLogBase);
+                logValue = logValue < 0 ? logValue * zoomFactor : logValue / zoomFactor;
+                double newMin = Math.Pow(axis.m_dLogBase, logValue);
 
-                num1 = Math.Log(axis.m_dMaximum, axis.m_dLogBase);
-                num1 = num1 < 0 ? num1 / zoomFactor : num1 * zoomFactor;
-                double newMax = Math.Pow(axis.m_dLogBase, num1);
+                logValue = Math.Log(axis.m_dMaximum, axis.m_dLogBase);
+                logValue = logValue < 0 ? logValue / zoomFactor : logValue * zoomFactor;
+                double newMax = Math.Pow(axis.m_dLogBase, logValue);
 
                 // Round to infinity.
                 if (double.IsInfinity(newMax))
