@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Charting
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80024), false);
             }
-            int num = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes.IndexOf(series.m_axisY) : -1;
+            int yAxisIndex = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes.IndexOf(series.m_axisY) : -1;
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
             if (m_viewXY.m_axisLayout != null)
             {
@@ -44,9 +44,9 @@ namespace ElvaRo.WPF.Charting
             // (index -1) therefore stops drawing only in the other layouts.
             if (yAxesLayout == YAxesLayout.Layered)
             {
-                num = 0;
+                yAxisIndex = 0;
             }
-            if (num < 0)
+            if (yAxisIndex < 0)
             {
                 return;
             }
@@ -73,9 +73,9 @@ namespace ElvaRo.WPF.Charting
             {
                 return;
             }
-            bool flag = false;
-            bool flag2 = false;
-            bool flag3 = false;
+            bool fullUpdate = false;
+            bool appendUpdate = false;
+            bool scrolled = false;
             // This reads rbkqe, which at this point is the same axis as axisX, because the lookup
             // above stores into it.
             bool bReversed = series.m_axisX.m_bReversed;
@@ -87,59 +87,59 @@ namespace ElvaRo.WPF.Charting
             {
                 if (segmentIndex == 0)
                 {
-                    flag = true;
+                    fullUpdate = true;
                 }
                 else
                 {
-                    flag2 = true;
+                    appendUpdate = true;
                 }
             }
             // A scrolling axis forces a full rebuild when fewer points are shown than available,
-            // or when the last drawn xMax differs from the requested one. flag3 also makes every
+            // or when the last drawn xMax differs from the requested one. scrolled also makes every
             // sample list be re-emitted below.
             if ((series.rbneh < series.m_iPointCount - 1 && axisX.m_bScrolled) || (series.rbntw != xMax && axisX.m_bScrolled))
             {
-                flag = true;
-                flag3 = true;
+                fullUpdate = true;
+                scrolled = true;
             }
-            float num2 = 0f;
-            bool flag4 = false;
+            float pixelShift = 0f;
+            bool shiftOnly = false;
             float pointOffset = series.rbnuq;
-            bool flag5 = false;
-            if (flag || flag2)
+            bool shiftComputed = false;
+            if (fullUpdate || appendUpdate)
             {
                 int segment = series.rbnlp();
-                int num3 = 1;
+                int drawDataMode = 1;
                 // Both this branch and the default give 1. Only segment 1 with no stored fill data
                 // switches to 2.
                 if (segmentIndex == 0 && series.rbnkc[segment].ListDrawData.Count == 0 && !series.m_bContinuousOverScaleBreak)
                 {
-                    num3 = 1;
+                    drawDataMode = 1;
                 }
                 else if (segmentIndex == 1 && series.rbnkd.Count == 0)
                 {
-                    num3 = 2;
+                    drawDataMode = 2;
                 }
                 double previousX = series.rbnuo;
                 float previousShift = series.rbnep;
                 int previousCount = series.rbneh;
-                bool flag6 = false;
-                List<HighLowSeriesBase.yswbj> list = series.rbnlh(xMin, xMax, this.rbixd, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, segmentIndex, resolution, num3, pointOffset);
+                bool countChanged = false;
+                List<HighLowSeriesBase.yswbj> list = series.rbnlh(xMin, xMax, this.rbixd, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, segmentIndex, resolution, drawDataMode, pointOffset);
                 // A change in rbneh across rbnlh means the sample set changed size. That alone is
                 // enough to re-emit fill and lines.
-                flag6 = (previousCount != series.rbneh);
-                bool flag7 = series.IsDataBreakingEnabled();
+                countChanged = (previousCount != series.rbneh);
+                bool dataBreaking = series.IsDataBreakingEnabled();
                 // double.MinValue means no earlier X position was recorded, so there is no
                 // baseline to shift from. Otherwise the shift is the current pixel of the previous
                 // X minus the shift already applied. For example, 250.4 px minus 10.0 gives 240.4.
                 if (axisX.m_bScrolled && previousX != double.MinValue)
                 {
-                    num2 = axisX.ValueToCoordPx(previousX, false, null) - previousShift;
+                    pixelShift = axisX.ValueToCoordPx(previousX, false, null) - previousShift;
                     if (series.m_bScrollModeShiftPixelRounding)
                     {
-                        num2 = this.CorrectMarkerSizeNoVsync(series, num2);
+                        pixelShift = this.CorrectMarkerSizeNoVsync(series, pixelShift);
                     }
-                    flag5 = true;
+                    shiftComputed = true;
                 }
                 if (list != null && 0 < list.Count)
                 {
@@ -148,19 +148,19 @@ namespace ElvaRo.WPF.Charting
                         global::ElvaRo.RenderingDefinitions.DrawColumnForArea[] samples = list[i].rbnlr;
                         // Sample lists flagged rbnls always pass 0. Otherwise 1 is passed only
                         // when points exist and rbqjp is false for this segment.
-                        int flag8 = 0;
+                        int joinMode = 0;
                         if (list[i].rbnls)
                         {
-                            flag8 = 0;
+                            joinMode = 0;
                         }
                         else if (series.rbneh > 0 && !axisX.HasScaleBreaksInRange(segmentIndex))
                         {
-                            flag8 = 1;
+                            joinMode = 1;
                         }
                         // Fill and lines are rebuilt only when the point count changed, a rebuild
                         // was forced by scrolling, or rbnvk and rbnvc both hold. Otherwise the
                         // previous shift is restored, so the old draw data keeps its position.
-                        if (flag6 || flag3 || (flag7 && series.rbnvc))
+                        if (countChanged || scrolled || (dataBreaking && series.rbnvc))
                         {
                             if (samples != null)
                             {
@@ -237,14 +237,14 @@ namespace ElvaRo.WPF.Charting
                                         List<global::ElvaRo.RenderingEngine.DrawData> list2 = null;
                                         if (lineStyle2 != null)
                                         {
-                                            list2 = this.m_rd.MakeLineDrawData(samples, m_bLineVisibleLow, m_bLineVisible, flag7, (float)lineStyle2.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle2.m_enumPattern), lineStyle2.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle2.m_enumAntiAliasing, lineStyle2.m_dashStyle, lineStyle2.m_color.ToArgb(), (float)lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_dashStyle, lineStyle.m_color.ToArgb(), flag8);
+                                            list2 = this.m_rd.MakeLineDrawData(samples, m_bLineVisibleLow, m_bLineVisible, dataBreaking, (float)lineStyle2.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle2.m_enumPattern), lineStyle2.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle2.m_enumAntiAliasing, lineStyle2.m_dashStyle, lineStyle2.m_color.ToArgb(), (float)lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_dashStyle, lineStyle.m_color.ToArgb(), joinMode);
                                         }
                                         else
                                         {
                                             // Without a low line style, the low line is disabled
                                             // and filler style values are passed in its place.
                                             // Only the high line parameters matter here.
-                                            list2 = this.m_rd.MakeLineDrawData(samples, false, m_bLineVisible, flag7, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 0, (float)lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_dashStyle, lineStyle.m_color.ToArgb(), flag8);
+                                            list2 = this.m_rd.MakeLineDrawData(samples, false, m_bLineVisible, dataBreaking, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 0, (float)lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_dashStyle, lineStyle.m_color.ToArgb(), joinMode);
                                         }
                                         // The temporary highlight styles are needed only for this
                                         // rbqyq call and are disposed right after.
@@ -288,11 +288,11 @@ namespace ElvaRo.WPF.Charting
                                         List<global::ElvaRo.RenderingEngine.DrawData> list3 = null;
                                         if (series.m_lineStyleLow != null)
                                         {
-                                            list3 = this.m_rd.MakeLineDrawData(samples, m_bLineVisibleLow, m_bLineVisible, flag7, (float)series.m_lineStyleLow.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyleLow.m_enumPattern), series.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyleLow.m_enumAntiAliasing, series.m_lineStyleLow.m_dashStyle, series.m_lineStyleLow.m_color.ToArgb(), (float)series.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.m_dashStyle, series.m_lineStyle.m_color.ToArgb(), flag8);
+                                            list3 = this.m_rd.MakeLineDrawData(samples, m_bLineVisibleLow, m_bLineVisible, dataBreaking, (float)series.m_lineStyleLow.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyleLow.m_enumPattern), series.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyleLow.m_enumAntiAliasing, series.m_lineStyleLow.m_dashStyle, series.m_lineStyleLow.m_color.ToArgb(), (float)series.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.m_dashStyle, series.m_lineStyle.m_color.ToArgb(), joinMode);
                                         }
                                         else
                                         {
-                                            list3 = this.m_rd.MakeLineDrawData(samples, false, m_bLineVisible, flag7, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 0, (float)series.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.m_dashStyle, series.m_lineStyle.m_color.ToArgb(), flag8);
+                                            list3 = this.m_rd.MakeLineDrawData(samples, false, m_bLineVisible, dataBreaking, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 0, (float)series.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.m_dashStyle, series.m_lineStyle.m_color.ToArgb(), joinMode);
                                         }
                                         if (segmentIndex == 0)
                                         {
@@ -332,37 +332,37 @@ namespace ElvaRo.WPF.Charting
                         double previousPointX = series.rbntv;
                         float previousPointShift = series.rbnup;
                         int previousPointCount = series.rbnty;
-                        int num4 = 0;
+                        int pointMode = 0;
                         if (segmentIndex == 0)
                         {
-                            // Both outcomes leave num4 at 0. Only a non-zero segment with no
+                            // Both outcomes leave pointMode at 0. Only a non-zero segment with no
                             // stored point data uses 1.
                             if (0 < series.rbnuk.Count && series.rbnuk[segment].ListDrawData.Count == 0)
                             {
-                                num4 = 0;
+                                pointMode = 0;
                             }
                         }
                         else if (series.rbnul.Count == 0)
                         {
-                            num4 = 1;
+                            pointMode = 1;
                         }
                         PointFloat[] array6 = null;
                         int[] array8;
-                        PointFloat[] array = series.rbnlj(xMin, xMax, this.rbixd, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, segmentIndex, resolution, num4, out array6, pointOffset, out array8);
+                        PointFloat[] array = series.rbnlj(xMin, xMax, this.rbixd, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, segmentIndex, resolution, pointMode, out array6, pointOffset, out array8);
                         // Markers are rebuilt on their own count change, independently of the fill
                         // and lines.
-                        bool flag9 = series.rbnty != previousPointCount;
-                        if (flag9 || series.rbnvc)
+                        bool pointCountChanged = series.rbnty != previousPointCount;
+                        if (pointCountChanged || series.rbnvc)
                         {
                             // Point data has its own shift baseline, but it is used only when the
-                            // line pass did not already set one (flag5) and the axis is in
+                            // line pass did not already set one (shiftComputed) and the axis is in
                             // Scrolling mode. That way the shift is never taken twice in one call.
-                            if (axisX.m_bScrolled && previousX != double.MinValue && !flag5 && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                            if (axisX.m_bScrolled && previousX != double.MinValue && !shiftComputed && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                             {
-                                num2 = axisX.ValueToCoordPx(previousPointX, false, null) - previousPointShift;
+                                pixelShift = axisX.ValueToCoordPx(previousPointX, false, null) - previousPointShift;
                                 if (series.m_bScrollModeShiftPixelRounding)
                                 {
-                                    num2 = this.CorrectMarkerSizeNoVsync(series, num2);
+                                    pixelShift = this.CorrectMarkerSizeNoVsync(series, pixelShift);
                                 }
                             }
                             if (array != null)
@@ -575,23 +575,23 @@ namespace ElvaRo.WPF.Charting
                     // xMin. For example, if the old minimum maps to 120 px and xMin maps to 100
                     // px, the shift is 20. The shift is added to rbnep before rounding, so the
                     // stored running shift keeps its fractional part.
-                    num2 = axisX.ValueToCoordPx(series.m_stat.VisibleXMin, false, null) - axisX.ValueToCoordPx(xMin, false, null);
-                    series.rbnep += num2;
+                    pixelShift = axisX.ValueToCoordPx(series.m_stat.VisibleXMin, false, null) - axisX.ValueToCoordPx(xMin, false, null);
+                    series.rbnep += pixelShift;
                     if (series.m_bScrollModeShiftPixelRounding)
                     {
-                        num2 = this.CorrectMarkerSizeNoVsync(series, num2);
+                        pixelShift = this.CorrectMarkerSizeNoVsync(series, pixelShift);
                     }
                 }
-                flag4 = true;
+                shiftOnly = true;
             }
             // The new minimum is stored so the next call without a rebuild can compute its pixel
             // shift from it.
             series.m_stat.VisibleXMin = xMin;
             // The values are handed to the drawing pass: whether this was a shift-only update, and
             // the shift amount. The shift is 0 when no scrolling shift applied.
-            series.rbnks = flag4;
-            series.rbnkt = num2;
-            series.rbnku = num2;
+            series.rbnks = shiftOnly;
+            series.rbnkt = pixelShift;
+            series.rbnku = pixelShift;
         }
 
         /// <summary>
