@@ -198,15 +198,15 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (mapItemTitle != null && mapItemTitle.m_bVisible)
                         {
-                            float num3 = cityDrawingPoints[i].X;
-                            float num4 = cityDrawingPoints[i].Y;
+                            float cityX = cityDrawingPoints[i].X;
+                            float cityY = cityDrawingPoints[i].Y;
                             // Only cities whose point lies inside the drawing rectangle, edges
                             // included, get a label and marker.
-                            if (!(num3 < m_viewXY.rblup.Left) && !(m_viewXY.rblup.Right < num3) &&
-                                !(num4 < m_viewXY.rblup.Top) && !(m_viewXY.rblup.Bottom < num4))
+                            if (!(cityX < m_viewXY.rblup.Left) && !(m_viewXY.rblup.Right < cityX) &&
+                                !(cityY < m_viewXY.rblup.Top) && !(m_viewXY.rblup.Bottom < cityY))
                             {
                                 global::ElvaRo.RenderingDefinitions.SharedFont shadow = mapItemTitle.m_font;
-                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(city2, mapItemTitle, city2.m_strName, new ElvaRo.RenderingDefinitions.PointFloat(num3, num4), shadow, mapItemTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, mapItemTitle.m_dAngle, ref city2.m_rectBounds);
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(city2, mapItemTitle, city2.m_strName, new ElvaRo.RenderingDefinitions.PointFloat(cityX, cityY), shadow, mapItemTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, mapItemTitle.m_dAngle, ref city2.m_rectBounds);
                                 // The label size is measured once per city and cached; the shadow
                                 // widens it by the offset for a drop shadow or by 2 pixels for
                                 // high contrast.
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting
                                 city2.m_rectBounds.Location = new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f);
                                 // The label box is centred horizontally on the city and sits just
                                 // above it.
-                                city2.m_rectBounds.Translate(num3 - city2.m_rectBounds.Width / 2f, num4 - city2.m_rectBounds.Height);
+                                city2.m_rectBounds.Translate(cityX - city2.m_rectBounds.Width / 2f, cityY - city2.m_rectBounds.Height);
                                 viewNodeText.m_pnLocation.Y -= city2.m_rectBounds.Height / 2f;
                                 this.rbjee.Add(viewNodeText);
                                 this.rbjef.Add(city2.m_rectBounds);
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.Charting
                                 this.rbjei.Add(k);
                                 // The marker point is truncated to whole pixels and filed under
                                 // the category found above.
-                                lists_points[categoryIndex].Add(new PointFloat((int)num3, (int)num4));
+                                lists_points[categoryIndex].Add(new PointFloat((int)cityX, (int)cityY));
                                 this.rbjek.Add(mapItemTitle);
                             }
                         }
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting
             {
                 return null;
             }
-            bool flag1 = ((this.m_viewXY.ZoomPanStateInternal == View2D.ZoomPanState.RectangleZooming) || (this.m_viewXY.ZoomPanStateInternal == View2D.ZoomPanState.Panning) || (this.m_viewXY.m_bResizing) || (this.m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering) || (this.m_bTriggerGDIRender) || (aspectRatio == ViewAspectRatio.AutoLatitude) || (map.rbose));
+            bool forceRedraw = ((this.m_viewXY.ZoomPanStateInternal == View2D.ZoomPanState.RectangleZooming) || (this.m_viewXY.ZoomPanStateInternal == View2D.ZoomPanState.Panning) || (this.m_viewXY.m_bResizing) || (this.m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering) || (this.m_bTriggerGDIRender) || (aspectRatio == ViewAspectRatio.AutoLatitude) || (map.rbose));
             // Ratio of axis span over pixel span; label angles stored in map degrees are skewed by
             // it so they follow the line as drawn. For example a 2:1 degree span on a 1:1 viewport
             // gives ratio 2.
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting
                 // Geometry is rebuilt when the view changes as a whole, when the line has no
                 // cached geometry yet, or when the previous pass left parts of it outside the
                 // area; otherwise the cached geometry is only shifted.
-                bool mayDraw = (flag1) || (line.rbmjj == null) || line.rjvcn;
+                bool mayDraw = (forceRedraw) || (line.rbmjj == null) || line.rjvcn;
                 if (mayDraw)
                 {
                     line.rbmjj = null;
@@ -383,14 +383,14 @@ namespace ElvaRo.WPF.Charting
                             continue;
                     }
 
-                    bool flag4 = true;
+                    bool titleVisible = true;
                     if (title != null)
                     {
-                        flag4 = title.m_bVisible;
+                        titleVisible = title.m_bVisible;
                         itemText = title.m_font;
                         black = title.m_color;
                     }
-                    if ((flag4 && line.Name != null) && (0 < line.Name.Length))
+                    if ((titleVisible && line.Name != null) && (0 < line.Name.Length))
                     {
                         PointFloat[] pts = new PointFloat[] { line.rborp[j].ToChartType() };
                         PointFloat nodeAbsPosition = this.m_viewXY.ValuesToCoordsNonDPI(pts, y0, height, min_longitude_abs, max_longitude_abs, axisX, axisY)[0].ToChartType();
@@ -489,26 +489,26 @@ namespace ElvaRo.WPF.Charting
 
                     // Fixed coefficient unless auto-adjust is set; auto width then depends on the
                     // larger of the two visible spans.
-                    float num5 = (float)layer.m_dLineWidthCoeff;
+                    float lineWidthCoeff = (float)layer.m_dLineWidthCoeff;
                     if (layer.m_bAutoAdjustLineWidth)
                     {
-                        double num6 = max_latitude_abs - min_latitude_abs;
-                        if (num6 < (max_longitude_abs - min_longitude_abs))
+                        double visibleSpan = max_latitude_abs - min_latitude_abs;
+                        if (visibleSpan < (max_longitude_abs - min_longitude_abs))
                         {
-                            num6 = max_longitude_abs - min_longitude_abs;
+                            visibleSpan = max_longitude_abs - min_longitude_abs;
                         }
 
                         // Auto width shrinks as the view widens: a 36-degree span gives 18 / 36 =
                         // 0.5, a 3.6-degree span gives 5, and anything under 1.8 degrees is capped
                         // at 10.
-                        num5 = 18f / (float)num6;
-                        if (num5 < 0.5f)
+                        lineWidthCoeff = 18f / (float)visibleSpan;
+                        if (lineWidthCoeff < 0.5f)
                         {
-                            num5 = 0.5f;
+                            lineWidthCoeff = 0.5f;
                         }
-                        else if (10f < num5)
+                        else if (10f < lineWidthCoeff)
                         {
-                            num5 = 10f;
+                            lineWidthCoeff = 10f;
                         }
                     }
 
@@ -520,22 +520,22 @@ namespace ElvaRo.WPF.Charting
                     // The style's width is saved here and restored after the loop, because the
                     // shared options style is overwritten temporarily with the scaled width for
                     // this line only.
-                    float num7 = (float)style.m_dWidth;
+                    float savedWidth = (float)style.m_dWidth;
                     // A line with zero width in its own style falls back to the layer coefficient,
                     // so it still draws; the result is then capped at 10 pixels.
-                    float f = (float)(line.m_lineStyle.m_dWidth * num5);
-                    if (f == 0f)
+                    float scaledWidth = (float)(line.m_lineStyle.m_dWidth * lineWidthCoeff);
+                    if (scaledWidth == 0f)
                     {
-                        f = num5;
+                        scaledWidth = lineWidthCoeff;
                     }
-                    if (10f < f)
+                    if (10f < scaledWidth)
                     {
-                        f = 10f;
+                        scaledWidth = 10f;
                     }
 
-                    style.m_dWidth = f;
-                    int num9 = list.Count;
-                    for (int k = 0; k < num9; k++)
+                    style.m_dWidth = scaledWidth;
+                    int pointListCount = list.Count;
+                    for (int k = 0; k < pointListCount; k++)
                     {
                         line.rbmjj[k] = this.m_rd.MakeLineDrawData(list[k].ToRenderingType(), false, (float)style.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(style.m_enumPattern), 
                             style.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)style.m_enumAntiAliasing, style.m_color.ToArgb(), style.m_dashStyle, true, false);
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.Charting
 
                     // Restores the saved width so the next line, and later passes, scale from the
                     // unmodified value rather than compounding.
-                    style.m_dWidth = num7;
+                    style.m_dWidth = savedWidth;
                 }
                 else if (line.rbmjj != null)
                 {
