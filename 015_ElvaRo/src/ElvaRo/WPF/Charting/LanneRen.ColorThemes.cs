@@ -544,12 +544,12 @@ namespace ElvaRo.WPF.Charting
 			ElvaRo.RenderingDefinitions.ColorRD axisTextColorUI = annotationArrowColor;
 			ElvaRo.RenderingDefinitions.ColorRD annotationArrowColorUI2 = polarAxisTextColor;
 			// The polar and Smith grid strength values come from WM_NCMOUSEMOVE by integer
-			// halving. num is the full value, num2 and num3 are half, and num4 is a quarter. Polar
-			// major ticks use num, minor ticks num2, the major grid num3 and the minor grid num4.
-			int num = WM_NCMOUSEMOVE;
-			int num2 = num / 2;
-			int num3 = num2;
-			int num4 = num3 / 2;
+			// halving: majorTickAlpha is the full value, minorTickAlpha and majorGridAlpha are half,
+			// and minorGridAlpha is a quarter.
+			int majorTickAlpha = WM_NCMOUSEMOVE;
+			int minorTickAlpha = majorTickAlpha / 2;
+			int majorGridAlpha = minorTickAlpha;
+			int minorGridAlpha = majorGridAlpha / 2;
 			if (m_viewPolar != null)
 			{
 				ElvaRo.WPF.Charting.Views.ViewPolar.ViewPolar viewPolar1 = m_viewPolar;
@@ -593,20 +593,20 @@ namespace ElvaRo.WPF.Charting
 				{
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_axisColor, polarAxisTextColor, ref item.m_axisColorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_units.m_color, polarAxisTextColor, ref item.m_units.m_colorUI);
-					// Angular grid lines are polarAxisTextColor passed through rbiox with num3.
+					// Angular grid lines are polarAxisTextColor passed through rbiox with majorGridAlpha.
 					// Angular labels use annotationArrowColor.
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref item.m_gridOptionsAngular.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, majorGridAlpha), ref item.m_gridOptionsAngular.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.m_colLabelColor, annotationArrowColor, ref item.m_gridOptionsAngular.m_colLabelColorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_title.m_color, borderColor2, ref item.m_title.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_colorRD, polarAxisTextColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 30), ref item.m_scaleNib.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.m_colLabelColor, annotationArrowColor, ref item.m_majorGrid.m_colLabelColorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_colLabelColor, annotationArrowColor, ref item.m_minorGrid.m_colLabelColorUI);
 					// Ticks and grids run colors that are already alpha-scaled through rbiox once
-					// more, with the halved num values.
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)polarAxisColor, num), ref item.m_majorTickStyle.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)cartesianMajorTickColor, num2), ref item.m_minorTickStyle.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)cartesianMajorGridColor, num3), ref item.m_majorGrid.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)cartesianMinorGridColor, num4), ref item.m_minorGrid.m_colorUI);
+					// more, with the halved majorTickAlpha values.
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)polarAxisColor, majorTickAlpha), ref item.m_majorTickStyle.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)cartesianMajorTickColor, minorTickAlpha), ref item.m_minorTickStyle.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)cartesianMajorGridColor, majorGridAlpha), ref item.m_majorGrid.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)cartesianMinorGridColor, minorGridAlpha), ref item.m_minorGrid.m_colorUI);
 				}
 				// This i is scoped to the polar block and is separate from the XY counter. Polar
 				// line series again start from palette color 0.
@@ -676,14 +676,14 @@ namespace ElvaRo.WPF.Charting
 					}
 				}
 				// All Smith grids and the angular ticks are derived from polarAxisTextColor
-				// through rbiox. The grids use num3 and the ticks use the full num.
-				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsReal.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_GridOptionsReal.m_colorUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colorUI);
+				// through rbiox. The grids use majorGridAlpha and the ticks use the full majorTickAlpha.
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsReal.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, majorGridAlpha), ref viewSmith1.m_Axis.m_GridOptionsReal.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, majorGridAlpha), ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colLabelColor, axisTextColorUI, ref viewSmith1.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_AngularTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num), ref viewSmith1.m_Axis.m_AngularTickStyle.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_AngularTickStyle.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, majorTickAlpha), ref viewSmith1.m_Axis.m_AngularTickStyle.m_colorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsReal.m_colLabelColor, axisTextColorUI, ref viewSmith1.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsImg.m_colLabelColor, axisTextColorUI, ref viewSmith1.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsImg.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref viewSmith1.m_Axis.m_GridOptionsImg.m_colorUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_GridOptionsImg.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, majorGridAlpha), ref viewSmith1.m_Axis.m_GridOptionsImg.m_colorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_axisColor, annotationArrowColorUI, ref viewSmith1.m_Axis.m_axisColorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_Axis.m_units.m_color, annotationArrowColorUI, ref viewSmith1.m_Axis.m_units.m_colorUI);
 
