@@ -76,51 +76,51 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			}
 			if (m_customLinePointColoringAndShaping != null)
 			{
-				int num = points.Length;
-				int[] array = new int[num];
-				PointFloat[] array2 = new PointFloat[num];
-				float num2 = 1f;
-				float num3 = 1f;
+				int pointCount = points.Length;
+				int[] colors = new int[pointCount];
+				PointFloat[] dipCoords = new PointFloat[pointCount];
+				float dpiXFactor = 1f;
+				float dpiYFactor = 1f;
 				if (m_Chart != null)
 				{
 					// Handlers see coordinates divided by the DPI factors, in device-independent
 					// units. They are multiplied back afterwards. For example, at a factor of 1.5,
 					// a device X of 300 is shown as 200.
-					num2 = DpiHelper.DpiXFactor;
-					num3 = DpiHelper.DpiYFactor;
+					dpiXFactor = DpiHelper.DpiXFactor;
+					dpiYFactor = DpiHelper.DpiYFactor;
 				}
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < pointCount; i++)
 				{
-					array2[i].X = points[i].X / num2;
-					array2[i].Y = points[i].Y / num3;
+					dipCoords[i].X = points[i].X / dpiXFactor;
+					dipCoords[i].Y = points[i].Y / dpiYFactor;
 					// Every point starts with the line style color, so handlers only need to
 					// change the points they care about.
-					array[i] = this.LineStyle.m_iColorCached;
+					colors[i] = this.LineStyle.m_iColorCached;
 				}
-				CustomLinePointColoringAndShapingPolarEventArgs customLinePointColoringAndShapingPolarEventArgs = new CustomLinePointColoringAndShapingPolarEventArgs();
-				customLinePointColoringAndShapingPolarEventArgs.CanModifyColors = canModifyColors;
-				customLinePointColoringAndShapingPolarEventArgs.CanModifyCoords = canModifyCoords;
-				customLinePointColoringAndShapingPolarEventArgs.Colors = array;
-				customLinePointColoringAndShapingPolarEventArgs.Coords = array2;
-				customLinePointColoringAndShapingPolarEventArgs.Series = this;
-				customLinePointColoringAndShapingPolarEventArgs.DataPointIndices = dataPointIndices;
-				customLinePointColoringAndShapingPolarEventArgs.HasDataPointIndices = (dataPointIndices != null);
-				m_customLinePointColoringAndShaping(this, customLinePointColoringAndShapingPolarEventArgs);
-				array2 = customLinePointColoringAndShapingPolarEventArgs.Coords;
-				array = customLinePointColoringAndShapingPolarEventArgs.Colors;
-				int num4 = array2.Length;
-				// When handlers changed the point count, the caller's array is replaced by one of
+				CustomLinePointColoringAndShapingPolarEventArgs eventArgs = new CustomLinePointColoringAndShapingPolarEventArgs();
+				eventArgs.CanModifyColors = canModifyColors;
+				eventArgs.CanModifyCoords = canModifyCoords;
+				eventArgs.Colors = colors;
+				eventArgs.Coords = dipCoords;
+				eventArgs.Series = this;
+				eventArgs.DataPointIndices = dataPointIndices;
+				eventArgs.HasDataPointIndices = (dataPointIndices != null);
+				m_customLinePointColoringAndShaping(this, eventArgs);
+				dipCoords = eventArgs.Coords;
+				colors = eventArgs.Colors;
+				int newPointCount = dipCoords.Length;
+				// When handlers changed the point count, the caller's colors is replaced by one of
 				// the new length.
-				if (num != num4)
+				if (pointCount != newPointCount)
 				{
-					points = new RenderingDefinitions.PointFloat[num4];
+					points = new RenderingDefinitions.PointFloat[newPointCount];
 				}
-				for (int j = 0; j < num4; j++)
+				for (int j = 0; j < newPointCount; j++)
 				{
-					points[j].X = array2[j].X * num2;
-					points[j].Y = array2[j].Y * num3;
+					points[j].X = dipCoords[j].X * dpiXFactor;
+					points[j].Y = dipCoords[j].Y * dpiYFactor;
 				}
-				return array;
+				return colors;
 			}
 			return null;
 		}
