@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		// calculates sum for all the slices
 		internal void CalculateValueSum()
 		{
-			bool flag = false;
+			bool hasSlice = false;
 
 			// Only the sum is computed under the lock. Draw data is freed after the lock is
 			// released, and only if at least one non-null slice exists.
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 						if (slice != null)
 						{
 							slice.SetNewParent(this);
-							flag = true;
+							hasSlice = true;
 
 							if (!double.IsNaN(slice.m_dValue))
 							{
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				}
 			}
 
-			if (flag)
+			if (hasSlice)
 			{
 				FreePieDrawData();
 			}
@@ -1701,13 +1701,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				}
 			}
 
-			int num = m_listAnnotations != null ? m_listAnnotations.Count : 0;
+			int annotationCount = m_listAnnotations != null ? m_listAnnotations.Count : 0;
 			// A change in annotation count counts as a change and updates the stored count here.
 			// The slice count is only compared; UpdatePieItemCount is what stores it.
-			if (m_iAnnotationCount != num)
+			if (m_iAnnotationCount != annotationCount)
 			{
 				changed = true;
-				m_iAnnotationCount = num;
+				m_iAnnotationCount = annotationCount;
 			}
 
 			if (m_iPieItemCount != (m_listPieItems != null ? m_listPieItems.Count : 0))
@@ -1736,13 +1736,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 		internal bool UpdatePieItemCount()
 		{
-			int num = m_listPieItems != null ? m_listPieItems.Count : 0;
+			int pieItemCount = m_listPieItems != null ? m_listPieItems.Count : 0;
 			// Returns true when the slice count differs from the stored count, and always stores
 			// the current count.
-			bool flag = !(m_iPieItemCount == num);
-			m_iPieItemCount = num;
+			bool changed = !(m_iPieItemCount == pieItemCount);
+			m_iPieItemCount = pieItemCount;
 
-			return flag;
+			return changed;
 		}
 
 		internal void RefreshAnnotationBitmapFills()
@@ -1776,20 +1776,20 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				return null;
 			}
 			LegendBoxBase legendBox = this.m_legendBox3DPie;
-			int num = 0;
+			int maxTitleHeight = 0;
 			// This loop does not check m_listPieItems for null, unlike the loops below it.
 			foreach (PieSlice slice in m_listPieItems)
 			{
 				int width = global::LegendBoxLayout.MeasureTextHeight(m_legendBox3DPie.m_fontSeriesTitle, font);
-				if (num < width)
+				if (maxTitleHeight < width)
 				{
-					num = width;
+					maxTitleHeight = width;
 				}
 			}
-			global::LegendBoxPie3DLayout findShare = new global::LegendBoxPie3DLayout(m_legendBox3DPie, font, scale, num);
+			global::LegendBoxPie3DLayout layout = new global::LegendBoxPie3DLayout(m_legendBox3DPie, font, scale, maxTitleHeight);
 			if (legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
 			{
-				int num2 = 0;
+				int entryCount = 0;
 				if (m_listPieItems != null)
 				{
 					IList<PieSlice> items = m_listPieItems;
@@ -1799,39 +1799,39 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 						if (item.m_bShowInLegendBox)
 						{
-							num2++;
-							ViewBase.MeasureLegendEntry(font, legendBox, findShare, title.m_strTitleText);
+							entryCount++;
+							ViewBase.MeasureLegendEntry(font, legendBox, layout, title.m_strTitleText);
 						}
 					}
 				}
 
-				findShare.ColumnWidth = (int)findShare.Scale;
-				findShare.ColumnCount = num2;
-				findShare.RowCount = 1;
-				if (findShare.ColumnWidth * num2 > chart.rbixd && legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+				layout.ColumnWidth = (int)layout.Scale;
+				layout.ColumnCount = entryCount;
+				layout.RowCount = 1;
+				if (layout.ColumnWidth * entryCount > chart.rbixd && legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
 				{
 					// HorizontalRowSpan wraps entries into enough rows to fit the chart width.
 					// Example: 5 entries 100 wide with a width of 260 give ceil(500/260) = 2 rows.
 					// That gives floor(5/2) = 2 per row, and the loop raises the row count to 3 so
 					// 3 × 2 ≥ 5.
-					findShare.RowCount = (int)Math.Ceiling((float)findShare.ColumnWidth * (float)num2 / chart.rbixd);
-					if (findShare.RowCount > num2)
+					layout.RowCount = (int)Math.Ceiling((float)layout.ColumnWidth * (float)entryCount / chart.rbixd);
+					if (layout.RowCount > entryCount)
 					{
-						findShare.RowCount = num2;
+						layout.RowCount = entryCount;
 					}
-					findShare.ColumnCount = (int)Math.Floor((float)num2 / (float)findShare.RowCount);
-					if (0 < findShare.ColumnCount)
+					layout.ColumnCount = (int)Math.Floor((float)entryCount / (float)layout.RowCount);
+					if (0 < layout.ColumnCount)
 					{
-						while (findShare.ColumnCount * findShare.RowCount < num2)
+						while (layout.ColumnCount * layout.RowCount < entryCount)
 						{
-							findShare.RowCount++;
+							layout.RowCount++;
 						}
 					}
 				}
 			}
 			else if ((legendBox.m_layout == LegendBoxLayout.Vertical) || (legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan))
 			{
-				int num7 = 0;
+				int totalEntryHeight = 0;
 				if (m_listPieItems != null)
 				{
 					IList<PieSlice> items = m_listPieItems;
@@ -1841,8 +1841,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 						if (slice2.m_bShowInLegendBox)
 						{
-							ViewBase.MeasureLegendEntry(font, legendBox, findShare, title2.m_strTitleText);
-							num7 += findShare.RowHeight;
+							ViewBase.MeasureLegendEntry(font, legendBox, layout, title2.m_strTitleText);
+							totalEntryHeight += layout.RowHeight;
 						}
 					}
 				}
@@ -1850,29 +1850,29 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				{
 					// Checkboxes widen every entry by the checkbox size plus twice the stored
 					// spacing.
-					findShare.Scale += legendBox.m_iCheckBoxSize + legendBox.m_iCheckBoxBorderWidth * 2;
+					layout.Scale += legendBox.m_iCheckBoxSize + legendBox.m_iCheckBoxBorderWidth * 2;
 				}
-				int num3 = num7;
-				findShare.ColumnWidth = Math.Max((int)findShare.Scale, findShare.ScrollOffset);
-				findShare.RowCount = (int)((float)num3 / (float)findShare.RowHeight);
-				if (num3 > chart.rbixc && legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
+				int totalHeight = totalEntryHeight;
+				layout.ColumnWidth = Math.Max((int)layout.Scale, layout.ScrollOffset);
+				layout.RowCount = (int)((float)totalHeight / (float)layout.RowHeight);
+				if (totalHeight > chart.rbixc && legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
 				{
 					// VerticalColumnSpan splits the total entry height into columns that fit the
 					// chart height. The column count then grows until columns times rows cover
 					// every entry.
-					findShare.ColumnCount = (int)Math.Ceiling((float)num3 / (float)chart.rbixc);
-					findShare.RowCount = (int)((float)num3 / (float)findShare.ColumnCount / (float)findShare.RowHeight);
-					if (0 < findShare.RowCount)
+					layout.ColumnCount = (int)Math.Ceiling((float)totalHeight / (float)chart.rbixc);
+					layout.RowCount = (int)((float)totalHeight / (float)layout.ColumnCount / (float)layout.RowHeight);
+					if (0 < layout.RowCount)
 					{
-						while (findShare.ColumnCount * findShare.RowCount < num3 / findShare.RowHeight)
+						while (layout.ColumnCount * layout.RowCount < totalHeight / layout.RowHeight)
 						{
-							findShare.ColumnCount++;
+							layout.ColumnCount++;
 						}
 					}
 				}
 			}
-			taweo.rblmb(chart, m_legendBox3DPie, findShare.ColumnCount, findShare.ColumnWidth, findShare.RowCount, findShare.RowHeight, out findShare.X, out findShare.Y, out findShare.Width, out findShare.Height, findShare.Padding);
-			return findShare;
+			taweo.rblmb(chart, m_legendBox3DPie, layout.ColumnCount, layout.ColumnWidth, layout.RowCount, layout.RowHeight, out layout.X, out layout.Y, out layout.Width, out layout.Height, layout.Padding);
+			return layout;
 		}
 
 		public override string ToString()
