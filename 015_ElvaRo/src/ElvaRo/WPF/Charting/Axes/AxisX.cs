@@ -2145,15 +2145,15 @@ namespace ElvaRo.WPF.Charting.Axes
 
         void DropOldDataOfSeries(SeriesBaseXY series, double xLimit, float limitCoord)
         {
-            bool flag = false;
-            bool flag2 = false;
+            bool dropOldData = false;
+            bool trimGeometry = false;
             // In scrolling mode data is kept until its first point falls behind the minimum by
             // m_iScrollModePointsKeepLevel tenths of the span. For example, a level of 10 keeps
             // one full span of history.
             if (m_enumScrollMode == XAxisScrollMode.Scrolling)
             {
-                flag = false;
-                flag2 = false;
+                dropOldData = false;
+                trimGeometry = false;
                 if (m_Chart.m_viewXY.m_bDropOldSeriesData)
                 {
                     if (series is PointLineSeries)
@@ -2165,14 +2165,14 @@ namespace ElvaRo.WPF.Charting.Axes
                             {
                                 if (pointLineSeries.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * (pointLineSeries.m_iScrollModePointsKeepLevel / 10.0))
                                 {
-                                    flag = true;
-                                    flag2 = true;
+                                    dropOldData = true;
+                                    trimGeometry = true;
                                 }
                             }
                             else if (pointLineSeries.m_pointsWithErrors[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * (pointLineSeries.m_iScrollModePointsKeepLevel / 10.0))
                             {
-                                flag = true;
-                                flag2 = true;
+                                dropOldData = true;
+                                trimGeometry = true;
                             }
                         }
                     }
@@ -2181,8 +2181,8 @@ namespace ElvaRo.WPF.Charting.Axes
                         SampleDataSeries sampleDataSeries = series as SampleDataSeries;
                         if (sampleDataSeries.m_dFirstSampleTimeStamp < m_dMinimum - (m_dMaximum - m_dMinimum) * (sampleDataSeries.m_iScrollModePointsKeepLevel / 10.0))
                         {
-                            flag = true;
-                            flag2 = true;
+                            dropOldData = true;
+                            trimGeometry = true;
                         }
                     }
                     else if (series is BlockSeriesBase)
@@ -2191,8 +2191,8 @@ namespace ElvaRo.WPF.Charting.Axes
                         PointDouble2D pointDouble2D;
                         if (blockSeriesBase.GetPointAtIndex(0, out pointDouble2D) && m_Chart.m_viewXY.m_bDropOldSeriesData && pointDouble2D.X < m_dMinimum - (m_dMaximum - m_dMinimum) * (blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
                         {
-                            flag = true;
-                            flag2 = true;
+                            dropOldData = true;
+                            trimGeometry = true;
                         }
                     }
                     else if (series is HighLowSeriesBase)
@@ -2200,8 +2200,8 @@ namespace ElvaRo.WPF.Charting.Axes
                         HighLowSeriesBase highLowSeriesBase = series as HighLowSeriesBase;
                         if (highLowSeriesBase.m_iPointCount > 0 && highLowSeriesBase.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * (highLowSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
                         {
-                            flag = true;
-                            flag2 = true;
+                            dropOldData = true;
+                            trimGeometry = true;
                         }
                     }
                     else if (series is StockSeries)
@@ -2209,46 +2209,46 @@ namespace ElvaRo.WPF.Charting.Axes
                         StockSeries stockSeries = series as StockSeries;
                         if (0 < stockSeries.m_iDataCount && DateTimeToAxisValue(stockSeries.m_aDataPoints[0].Date) < m_dMinimum - (m_dMaximum - m_dMinimum) * stockSeries.m_iScrollModePointsKeepLevel / 10.0)
                         {
-                            flag = true;
-                            flag2 = true;
+                            dropOldData = true;
+                            trimGeometry = true;
                         }
                     }
                 }
                 // When dropping is off, the series is still trimmed if its first coordinate has
                 // gone past the offscreen limit.
-                if (!flag2 && !m_Chart.m_viewXY.m_bDropOldSeriesData)
+                if (!trimGeometry && !m_Chart.m_viewXY.m_bDropOldSeriesData)
                 {
                     float value = 0f;
-                    bool flag3 = false;
+                    bool hasFirstCoord = false;
                     if (series is PointLineSeries)
                     {
-                        flag3 = (series as PointLineSeries).GetCursorSnapYPos(this, out value);
+                        hasFirstCoord = (series as PointLineSeries).GetCursorSnapYPos(this, out value);
                     }
                     else if (series is SampleDataSeries)
                     {
-                        flag3 = (series as SampleDataSeries).rbnlk(this, out value);
+                        hasFirstCoord = (series as SampleDataSeries).rbnlk(this, out value);
                     }
                     else if (series is BlockSeriesBase)
                     {
-                        flag3 = false;
+                        hasFirstCoord = false;
                     }
                     else if (series is HighLowSeriesBase)
                     {
-                        flag3 = (series as HighLowSeriesBase).rbnlk(this, out value);
+                        hasFirstCoord = (series as HighLowSeriesBase).rbnlk(this, out value);
                     }
-                    if (flag3)
+                    if (hasFirstCoord)
                     {
                         if (m_bReversed && value > limitCoord)
                         {
-                            flag2 = true;
+                            trimGeometry = true;
                         }
                         else if (!m_bReversed && value < limitCoord)
                         {
-                            flag2 = true;
+                            trimGeometry = true;
                         }
                     }
                 }
-                if (flag2)
+                if (trimGeometry)
                 {
                     if (series is PointLineSeries)
                     {
@@ -2266,7 +2266,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else if (m_enumScrollMode == XAxisScrollMode.Triggering)
             {
-                flag = false;
+                dropOldData = false;
                 if (series is PointLineSeries)
                 {
                     PointLineSeries pointLineSeries2 = series as PointLineSeries;
@@ -2276,12 +2276,12 @@ namespace ElvaRo.WPF.Charting.Axes
                         {
                             if (pointLineSeries2.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
                             {
-                                flag = true;
+                                dropOldData = true;
                             }
                         }
                         else if (pointLineSeries2.m_pointsWithErrors[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
                         {
-                            flag = true;
+                            dropOldData = true;
                         }
                     }
                 }
@@ -2289,14 +2289,14 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     if ((series as SampleDataSeries).m_dFirstSampleTimeStamp < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
                     {
-                        flag = true;
+                        dropOldData = true;
                     }
                 }
                 else if (series is BlockSeriesBase)
                 {
                     if ((series as BlockSeriesBase).rbrkw() < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
                     {
-                        flag = true;
+                        dropOldData = true;
                     }
                 }
                 else if (series is HighLowSeriesBase)
@@ -2304,10 +2304,10 @@ namespace ElvaRo.WPF.Charting.Axes
                     HighLowSeriesBase highLowSeriesBase2 = series as HighLowSeriesBase;
                     if (highLowSeriesBase2.m_iPointCount > 0 && highLowSeriesBase2.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
                     {
-                        flag = true;
+                        dropOldData = true;
                     }
                 }
-                if (flag)
+                if (dropOldData)
                 {
                     xLimit = m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0;
                 }
@@ -2315,9 +2315,9 @@ namespace ElvaRo.WPF.Charting.Axes
             else
             {
                 // Stepping and sweeping always drop data before xLimit.
-                flag = true;
+                dropOldData = true;
             }
-            if (flag)
+            if (dropOldData)
             {
                 if (m_Chart.m_viewXY.m_bDropOldSeriesData)
                 {
