@@ -85,25 +85,25 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				{
 					m_data = data;
 				}
-				uint num = (uint)m_data.GetLength(0);
-				uint num2 = (uint)m_data.GetLength(1);
+				uint angleCount = (uint)m_data.GetLength(0);
+				uint amplitudeCount = (uint)m_data.GetLength(1);
 				if (m_data != data)
 				{
-					for (uint num3 = 0u; num3 < data.GetLength(0); num3 += 1u)
+					for (uint angleIndex = 0u; angleIndex < data.GetLength(0); angleIndex += 1u)
 					{
-						for (uint num4 = 0u; num4 < data.GetLength(1); num4 += 1u)
+						for (uint amplitudeIndex = 0u; amplitudeIndex < data.GetLength(1); amplitudeIndex += 1u)
 						{
-							uint num5 = ((uint)angleStart + num3) % num;
-							uint num6 = ((uint)amplitudeStart + num4) % num2;
+							uint targetAngle = ((uint)angleStart + angleIndex) % angleCount;
+							uint targetAmplitude = ((uint)amplitudeStart + amplitudeIndex) % amplitudeCount;
 							// Values pass through float before they are stored, so stored doubles
 							// keep only float precision.
-							m_data[(int)num5, (int)num6] = (float)data[(int)num3, (int)num4];
+							m_data[(int)targetAngle, (int)targetAmplitude] = (float)data[(int)angleIndex, (int)amplitudeIndex];
 						}
 					}
 				}
 				// The draw data is patched with the incoming block only, using the stored grid's
 				// dimensions for the wrap.
-				m_Chart.m_rd.UpdateIntensityPolarPartialDrawData(ref m_drawData, data, (uint)angleStart, (uint)amplitudeStart, num, num2);
+				m_Chart.m_rd.UpdateIntensityPolarPartialDrawData(ref m_drawData, data, (uint)angleStart, (uint)amplitudeStart, angleCount, amplitudeCount);
 				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
@@ -128,29 +128,29 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		{
 			m_centerPoint = m_axis.CenterPoint.ToChartType();
 			m_dHalfSize = m_axis.m_dGridDiameterMax / 2.0;
-			double num;
-			double num2;
+			double startAngle;
+			double endAngle;
 			if (m_axis.m_bReversed)
 			{
-				num = -m_dBeginAngleRad + m_axis.m_dAngularAxisRenderedAngleRad;
-				num2 = -m_dEndAngleRad + m_axis.m_dAngularAxisRenderedAngleRad;
+				startAngle = -m_dBeginAngleRad + m_axis.m_dAngularAxisRenderedAngleRad;
+				endAngle = -m_dEndAngleRad + m_axis.m_dAngularAxisRenderedAngleRad;
 			}
 			else
 			{
-				num = m_dBeginAngleRad + m_axis.m_dAngularAxisRenderedAngleRad;
-				num2 = m_dEndAngleRad + m_axis.m_dAngularAxisRenderedAngleRad;
+				startAngle = m_dBeginAngleRad + m_axis.m_dAngularAxisRenderedAngleRad;
+				endAngle = m_dEndAngleRad + m_axis.m_dAngularAxisRenderedAngleRad;
 			}
-			m_fStartAngleRad = (float)num;
-			m_dMinRadius = m_centerPoint.DistanceTo(m_axis.ValueToCoordDouble(num, m_dMinAmplitude, false));
-			m_dMaxRadius = m_centerPoint.DistanceTo(m_axis.ValueToCoordDouble(num, m_dMaxAmplitude, false));
+			m_fStartAngleRad = (float)startAngle;
+			m_dMinRadius = m_centerPoint.DistanceTo(m_axis.ValueToCoordDouble(startAngle, m_dMinAmplitude, false));
+			m_dMaxRadius = m_centerPoint.DistanceTo(m_axis.ValueToCoordDouble(startAngle, m_dMaxAmplitude, false));
 			if (m_data != null)
 			{
-				int num3 = m_data.GetLength(0) - 1;
-				int num4 = m_data.GetLength(1) - 1;
+				int lastAngleIndex = m_data.GetLength(0) - 1;
+				int lastAmplitudeIndex = m_data.GetLength(1) - 1;
 				// The angle step spans count - 1 intervals. For example, 0 to 2π with 361 rows
 				// gives π/180 per row.
-				m_fAngleInc = (float)((num2 - num) / (double)num3);
-				m_fAmplitudeInc = (float)((m_dMaxRadius - m_dMinRadius) / (double)num4);
+				m_fAngleInc = (float)((endAngle - startAngle) / (double)lastAngleIndex);
+				m_fAmplitudeInc = (float)((m_dMaxRadius - m_dMinRadius) / (double)lastAmplitudeIndex);
 			}
 		}
 		/// <summary>
@@ -242,57 +242,57 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			}
 			PointPolar pointPolar = m_axis.CoordToValue(coord, false);
 			double dAngularCoordRad = pointPolar.m_dY.DegToRad();
-			double rbkqv = pointPolar.m_dX;
-			if (m_data != null && m_dBeginAngleRad <= dAngularCoordRad && dAngularCoordRad <= m_dEndAngleRad && m_dMinAmplitude <= rbkqv && rbkqv <= m_dMaxAmplitude)
+			double amplitudeValue = pointPolar.m_dX;
+			if (m_data != null && m_dBeginAngleRad <= dAngularCoordRad && dAngularCoordRad <= m_dEndAngleRad && m_dMinAmplitude <= amplitudeValue && amplitudeValue <= m_dMaxAmplitude)
 			{
-				int num = m_data.GetLength(0);
-				int num2 = m_data.GetLength(1);
-				double num3 = m_dMaxAmplitude - m_dMinAmplitude;
-				double num4 = m_dEndAngleRad - m_dBeginAngleRad;
+				int angleCount = m_data.GetLength(0);
+				int amplitudeCount = m_data.GetLength(1);
+				double amplitudeRange = m_dMaxAmplitude - m_dMinAmplitude;
+				double angleRange = m_dEndAngleRad - m_dBeginAngleRad;
 				// The cell index is found by truncation. For example, with 361 rows over 0 to 2π,
 				// an angle of 1.5° lands at row 1 and the next row is 2.
-				int num5 = (int)((dAngularCoordRad - m_dBeginAngleRad) / num4 * (double)(num - 1));
-				int num6 = num5 + 1;
-				int num7 = (int)((rbkqv - m_dMinAmplitude) / num3 * (double)(num2 - 1));
-				int num8 = num7 + 1;
-				double num9 = m_dBeginAngleRad + num4 * (double)num5 / (double)(num - 1);
-				double num10 = m_dBeginAngleRad + num4 * (double)num6 / (double)(num - 1);
-				double num11 = m_dMinAmplitude + num3 * (double)num7 / (double)(num2 - 1);
-				double num12 = m_dMinAmplitude + num3 * (double)num8 / (double)(num2 - 1);
+				int angleIndex = (int)((dAngularCoordRad - m_dBeginAngleRad) / angleRange * (double)(angleCount - 1));
+				int nextAngleIndex = angleIndex + 1;
+				int amplitudeIndex = (int)((amplitudeValue - m_dMinAmplitude) / amplitudeRange * (double)(amplitudeCount - 1));
+				int nextAmplitudeIndex = amplitudeIndex + 1;
+				double cellAngleMin = m_dBeginAngleRad + angleRange * (double)angleIndex / (double)(angleCount - 1);
+				double cellAngleMax = m_dBeginAngleRad + angleRange * (double)nextAngleIndex / (double)(angleCount - 1);
+				double cellAmplitudeMin = m_dMinAmplitude + amplitudeRange * (double)amplitudeIndex / (double)(amplitudeCount - 1);
+				double cellAmplitudeMax = m_dMinAmplitude + amplitudeRange * (double)nextAmplitudeIndex / (double)(amplitudeCount - 1);
 				// If the point falls outside the computed cell bounds, the result is NaN but the
 				// cell indices are still recorded.
-				if (!(num9 <= dAngularCoordRad) || !(dAngularCoordRad <= num10) || !(num11 <= rbkqv) || !(rbkqv <= num12))
+				if (!(cellAngleMin <= dAngularCoordRad) || !(dAngularCoordRad <= cellAngleMax) || !(cellAmplitudeMin <= amplitudeValue) || !(amplitudeValue <= cellAmplitudeMax))
 				{
-					m_iCursorAngleIndex = num5;
-					m_iCursorAmplitudeIndex = num7;
+					m_iCursorAngleIndex = angleIndex;
+					m_iCursorAmplitudeIndex = amplitudeIndex;
 					return result;
 				}
 				// When the upper angle row runs past the last row, it wraps to row 0.
-				if (num <= num6)
+				if (angleCount <= nextAngleIndex)
 				{
-					num6 = 0;
-					num5 = num6 + 1;
+					nextAngleIndex = 0;
+					angleIndex = nextAngleIndex + 1;
 				}
 				// When the upper amplitude column runs past the last column, the pair is clamped
 				// to the last two columns.
-				if (num2 <= num8)
+				if (amplitudeCount <= nextAmplitudeIndex)
 				{
-					num8 = num2 - 1;
-					num7 = num8 - 1;
+					nextAmplitudeIndex = amplitudeCount - 1;
+					amplitudeIndex = nextAmplitudeIndex - 1;
 				}
-				ChartTools.CalculateBarycentricCoordinates(num5, num8, num6, num7, (float)num9, (float)num11, (float)num9, (float)num12, (float)num10, (float)num12, (float)num10, (float)num11, (float)dAngularCoordRad, (float)rbkqv, out double weight1, out double weight2, out double weight3, out int angleIndex1, out int angleIndex2, out int angleIndex3, out int amplitudeIndex1, out int amplitudeIndex2, out int amplitudeIndex3);
+				ChartTools.CalculateBarycentricCoordinates(angleIndex, nextAmplitudeIndex, nextAngleIndex, amplitudeIndex, (float)cellAngleMin, (float)cellAmplitudeMin, (float)cellAngleMin, (float)cellAmplitudeMax, (float)cellAngleMax, (float)cellAmplitudeMax, (float)cellAngleMax, (float)cellAmplitudeMin, (float)dAngularCoordRad, (float)amplitudeValue, out double weight1, out double weight2, out double weight3, out int angleIndex1, out int angleIndex2, out int angleIndex3, out int amplitudeIndex1, out int amplitudeIndex2, out int amplitudeIndex3);
 				// A negative index means no interpolation triangle was found, so the result stays
 				// NaN.
 				if (0 <= angleIndex1)
 				{
 					double z = weight1 * m_data[angleIndex1, amplitudeIndex1] + weight2 * m_data[angleIndex2, amplitudeIndex2] + weight3 * m_data[angleIndex3, amplitudeIndex3];
 					result.X = dAngularCoordRad.RadToDeg();
-					result.Y = rbkqv;
+					result.Y = amplitudeValue;
 					result.Z = z;
 					distance = 0f;
-					m_iCursorAngleIndex = num5;
-					m_iCursorAmplitudeIndex = num7;
-					nearestCoord = m_axis.ValueToCoordDouble(dAngularCoordRad, rbkqv, false);
+					m_iCursorAngleIndex = angleIndex;
+					m_iCursorAmplitudeIndex = amplitudeIndex;
+					nearestCoord = m_axis.ValueToCoordDouble(dAngularCoordRad, amplitudeValue, false);
 				}
 			}
 			return result;
