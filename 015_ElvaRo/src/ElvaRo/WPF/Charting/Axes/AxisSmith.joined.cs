@@ -951,9 +951,9 @@ namespace ElvaRo.WPF.Charting.Axes
 			// The decade of the division size decides how many decimals are shown. Example:
 			// divSize = 0.05 gives div = -1, so it becomes 1, plus 1 below unity, which gives
 			// "0.00".
-			double num0 = Math.Log10(divSize);
-			double num = num0 / 10;
-			int div = (int)num0;
+			double logDivSize = Math.Log10(divSize);
+			double divStep = logDivSize / 10;
+			int div = (int)logDivSize;
 			double divref = Math.Pow(10, div - 1);
 			bool isless = div < 0;
 			if (isless) { div = -div; }
@@ -968,19 +968,19 @@ namespace ElvaRo.WPF.Charting.Axes
 				{
 					if (divSize < (divref * 0.1))
 					{
-						num = divref * 0.1; break;
+						divStep = divref * 0.1; break;
 					}
 					else if (divSize < (divref * 0.2))
 					{
-						num = divref * 0.2; break;
+						divStep = divref * 0.2; break;
 					}
 					else if (divSize < (divref * 0.5))
 					{
-						num = divref * 0.5; break;
+						divStep = divref * 0.5; break;
 					}
 					else if (divSize < (divref * 1))
 					{
-						num = divref * 1; break;
+						divStep = divref * 1; break;
 					}
 
 
@@ -993,18 +993,18 @@ namespace ElvaRo.WPF.Charting.Axes
 			}
 			if (divSize < 1) { div += 1; }
 
-			double num2 = Math.Log10(Math.Abs(m_dMinRealVal));
-			double num3 = Math.Log10(Math.Abs(m_dMaxRealVal));
+			double logMin = Math.Log10(Math.Abs(m_dMinRealVal));
+			double logMax = Math.Log10(Math.Abs(m_dMaxRealVal));
 			// At a decade of 6 or more, for either the step or the value range, scientific format
 			// is used.
-			if (6 <= div || 6 <= num2 || 6 <= num3)
+			if (6 <= div || 6 <= logMin || 6 <= logMax)
 			{
 				format = "0.0E+0";
-				var frs = m_dMinRealVal + num;
-				frs -= frs % num;
-				var lend = (int)((m_dMaxRealVal - m_dMinRealVal) / num);
-				var fre = frs + (lend * num);
-				string s0 = frs.ToString(format), s1 = ((frs) + num).ToString(format), s2 = fre.ToString(format), s3 = ((fre) - num).ToString(format);
+				var frs = m_dMinRealVal + divStep;
+				frs -= frs % divStep;
+				var lend = (int)((m_dMaxRealVal - m_dMinRealVal) / divStep);
+				var fre = frs + (lend * divStep);
+				string s0 = frs.ToString(format), s1 = ((frs) + divStep).ToString(format), s2 = fre.ToString(format), s3 = ((fre) - divStep).ToString(format);
 
 				// When neighboring ticks would print the same, more mantissa digits are added, up
 				// to 12 more, until they differ.
@@ -1015,12 +1015,12 @@ namespace ElvaRo.WPF.Charting.Axes
 					for (int i = 0; i < 12; i++)
 					{
 						var t0 = frs.ToString(format + "E+0");
-						var t1 = ((frs) + num).ToString(format + "E+0");
+						var t1 = ((frs) + divStep).ToString(format + "E+0");
 						var t2 = fre.ToString(format + "E+0");
-						var t3 = ((fre) - num).ToString(format + "E+0");
+						var t3 = ((fre) - divStep).ToString(format + "E+0");
 						if (t0 != t1 && t2 != t3)
 						{
-							if (num2 < 0) { format += "0"; }
+							if (logMin < 0) { format += "0"; }
 							format += "E+0"; return format;
 						}
 						format += "0";

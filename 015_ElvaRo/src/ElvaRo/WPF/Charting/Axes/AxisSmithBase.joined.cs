@@ -863,9 +863,9 @@ namespace ElvaRo.WPF.Charting.Axes
             // lands on the real diameter at 1-2a. Negative x flips the sign of b and mirrors the
             // point below the axis.
             double value = 2 * Math.Atan2(b, a);
-            double num = Math.Cos(value) * a;
-            double num2 = Math.Sin(value) * a;
-            return new PointFloat((float) (1 - a + num), (float) num2);
+            double offsetX = Math.Cos(value) * a;
+            double offsetY = Math.Sin(value) * a;
+            return new PointFloat((float) (1 - a + offsetX), (float) offsetY);
 		}
 
 		internal PointSmith UCValueToNormedValue(PointFloat Coords)
@@ -874,14 +874,14 @@ namespace ElvaRo.WPF.Charting.Axes
             // by all resistance and reactance circles. The chord length divided by 2cos of its
             // angle gives the circle radius, which RadToNormReal and RadToNormImg turn back into r
             // and x.
-            double num = Coords.X - 1.0;
+            double dx = Coords.X - 1.0;
             double y = Coords.Y;
-            double radius = Math.Sqrt(Math.Pow(num, 2.0) + Math.Pow(y, 2.0));
-            double num2 = Math.Atan2(y, -num);
-            double normReal = radius / 2.0 / Math.Cos(num2);
+            double radius = Math.Sqrt(Math.Pow(dx, 2.0) + Math.Pow(y, 2.0));
+            double chordAngle = Math.Atan2(y, -dx);
+            double normReal = radius / 2.0 / Math.Cos(chordAngle);
             // The constant is pi/2. The reactance circle's centre lies on the vertical through (1,
             // 0), so its chord angle is measured from that vertical instead of the horizontal.
-            double value = 1.5707963267948966 - num2;
+            double value = 1.5707963267948966 - chordAngle;
             // On the real diameter y is 0, so this cosine is almost 0 and the imaginary part comes
             // out near 0 through a very large radius, not exactly 0.
             double normImaginary = radius / 2.0 / Math.Cos(value);

@@ -38,16 +38,16 @@ namespace ElvaRo.WPF.Charting.Primitives
             // longer be used for drawing after this call, so this method deletes the handle
             // itself.
             IntPtr metafileHandle = metafile.GetHenhmetafile();
-            bool flag = !metafileHandle.Equals(IntPtr.Zero);
-            if (flag)
+            bool hasMetafile = !metafileHandle.Equals(IntPtr.Zero);
+            if (hasMetafile)
             {
                 // The clipboard gets an independent copy and owns it once SetClipboardData
                 // succeeds; the source handle is deleted below whatever happens.
                 IntPtr copyHandle = tavzz.CopyEnhMetaFile(metafileHandle, IntPtr.Zero);
                 // Short-circuiting keeps the clipboard unopened when the copy fails, and
                 // EmptyClipboard runs only after a successful open.
-                bool flag2 = !copyHandle.Equals(IntPtr.Zero) && tavzz.OpenClipboard(windowHandle) && tavzz.EmptyClipboard();
-                if (flag2)
+                bool clipboardOpened = !copyHandle.Equals(IntPtr.Zero) && tavzz.OpenClipboard(windowHandle) && tavzz.EmptyClipboard();
+                if (clipboardOpened)
                 {
                     // SetClipboardData returns the handle it accepted, so comparing it with the
                     // copy confirms that the clipboard took ownership.
