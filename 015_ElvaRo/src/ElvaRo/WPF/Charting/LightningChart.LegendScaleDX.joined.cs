@@ -164,51 +164,51 @@ namespace ElvaRo.WPF.Charting
 			LineStyle lineStyle) {
 			List<DrawData> list = new List<DrawData>();
 			ColorRD color = ColorRD.Red;
-			ColorRD color2 = ColorRD.Violet;
-			PointFloat[] array = new PointFloat[2];
+			ColorRD nextColor = ColorRD.Violet;
+			PointFloat[] linePoints = new PointFloat[2];
 			// Moves the scale up by one unit so the bottom line lies inside the box.
 			fBottom -= 1f;
-			int num2 = ColorSpectrumArray.Length;
-			float num3 = fScaleWidth / (float) (num2 - 1);
-			float num4 = fLeft;
-			int num5 = 0;
-			for (float num6 = fLeft; num6 < fLeft + fScaleWidth; num6 += fXStep) {
+			int spectrumCount = ColorSpectrumArray.Length;
+			float segmentWidth = fScaleWidth / (float) (spectrumCount - 1);
+			float segmentStart = fLeft;
+			int segmentIndex = 0;
+			for (float lineX = fLeft; lineX < fLeft + fScaleWidth; lineX += fXStep) {
 				// Step to the next segment once x passes the current segment's end. Only one step
 				// is taken per x, so fXStep should not exceed the segment width.
-				if (num4 + num3 < num6) {
-					num4 += num3;
-					num5++;
+				if (segmentStart + segmentWidth < lineX) {
+					segmentStart += segmentWidth;
+					segmentIndex++;
 				}
 				// Position inside the current segment, from 0 to 100 percent, as CalculateGradient
 				// expects.
-				double gradientValue = (num6 - num4) / num3 * 100f;
-				color = ColorSpectrumArray[num5];
-				color2 = ColorSpectrumArray[num5 + 1];
-				array[0] = new PointFloat(num6, fBottom);
-				array[1] = new PointFloat(num6, fBottom - fScaleH);
-				list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), color.CalculateGradient(color2, gradientValue).ToArgb(), lineStyle.m_dashStyle, true, false));
+				double gradientValue = (lineX - segmentStart) / segmentWidth * 100f;
+				color = ColorSpectrumArray[segmentIndex];
+				nextColor = ColorSpectrumArray[segmentIndex + 1];
+				linePoints[0] = new PointFloat(lineX, fBottom);
+				linePoints[1] = new PointFloat(lineX, fBottom - fScaleH);
+				list.Add(m_rd.MakeLineDrawData(linePoints.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), color.CalculateGradient(nextColor, gradientValue).ToArgb(), lineStyle.m_dashStyle, true, false));
 			}
 			// The horizontal lines are split into pieces of one X step each, so every piece can
 			// have its own spectrum color.
-			for (float num8 = fBottom; fBottom - fScaleH < num8; num8 -= fYStep) {
-				num4 = fLeft;
-				num5 = 0;
-				for (float num9 = fLeft; num9 < fLeft + fScaleWidth; num9 += fXStep) {
+			for (float lineY = fBottom; fBottom - fScaleH < lineY; lineY -= fYStep) {
+				segmentStart = fLeft;
+				segmentIndex = 0;
+				for (float pieceX = fLeft; pieceX < fLeft + fScaleWidth; pieceX += fXStep) {
 					// The last piece is moved back so it ends exactly on the right edge instead of
 					// running past it.
-					if (fLeft + fScaleWidth < num9 + fXStep) {
-						num9 = fLeft + fScaleWidth - fXStep;
+					if (fLeft + fScaleWidth < pieceX + fXStep) {
+						pieceX = fLeft + fScaleWidth - fXStep;
 					}
-					if (num4 + num3 < num9) {
-						num4 += num3;
-						num5++;
+					if (segmentStart + segmentWidth < pieceX) {
+						segmentStart += segmentWidth;
+						segmentIndex++;
 					}
-					double gradientValue = (num9 - num4) / num3 * 100f;
-					color = ColorSpectrumArray[num5];
-					color2 = ColorSpectrumArray[num5 + 1];
-					array[0] = new PointFloat(num9, num8);
-					array[1] = new PointFloat(num9 + fXStep, num8);
-					list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), color.CalculateGradient(color2, gradientValue).ToArgb(), lineStyle.m_dashStyle, true, false));
+					double gradientValue = (pieceX - segmentStart) / segmentWidth * 100f;
+					color = ColorSpectrumArray[segmentIndex];
+					nextColor = ColorSpectrumArray[segmentIndex + 1];
+					linePoints[0] = new PointFloat(pieceX, lineY);
+					linePoints[1] = new PointFloat(pieceX + fXStep, lineY);
+					list.Add(m_rd.MakeLineDrawData(linePoints.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), color.CalculateGradient(nextColor, gradientValue).ToArgb(), lineStyle.m_dashStyle, true, false));
 				}
 			}
 			return list;
@@ -227,9 +227,9 @@ namespace ElvaRo.WPF.Charting
 			// The counts are truncated and the +1 covers the edge column and row. Example: width
 			// 50 and step 10 give 6 columns. Their product sizes the arrays. Max(1, ...) keeps the
 			// arrays from being empty.
-			float num = (int) (fScaleWidth / fXStep + 1f);
-			float num2 = (int) (fScaleHeight / fYStep + 1f);
-			int num3 = (int) (System.Math.Max(1f, num) * System.Math.Max(1f, num2));
+			float columnCount = (int) (fScaleWidth / fXStep + 1f);
+			float rowCount = (int) (fScaleHeight / fYStep + 1f);
+			int dotCount = (int) (System.Math.Max(1f, columnCount) * System.Math.Max(1f, rowCount));
 			// Only the paletted dot types may use a gradient. All other types draw in a single
 			// color.
 			switch (wireFrameStyle) {
@@ -241,61 +241,61 @@ namespace ElvaRo.WPF.Charting
 					gradient = false;
 					break;
 			}
-			PointFloat[] array = new PointFloat[num3];
-			ColorRD[] array2 = new ColorRD[num3];
-			ColorRD color2 = color;
+			PointFloat[] dots = new PointFloat[dotCount];
+			ColorRD[] dotColors = new ColorRD[dotCount];
+			ColorRD dotColor = color;
 			if (wireFrameStyle == SurfaceWireframeType3D.Dots) {
-				color2 = colorWireframeDots;
+				dotColor = colorWireframeDots;
 			}
-			double num4 = 0.0;
-			int num5 = 0;
+			double gradientStep = 0.0;
+			int dotIndex = 0;
 			if (horizontal) {
 				// Columns run from the far edge down to 0 inclusive, which is width/step + 1
 				// columns, matching the count above. For a horizontal scale the gradient advances
 				// per column.
-				for (float num6 = fScaleWidth; 0f <= num6; num6 -= fXStep) {
+				for (float dotX = fScaleWidth; 0f <= dotX; dotX -= fXStep) {
 					if (gradient) {
-						// num4 counts the columns already drawn, so the percent climbs in steps of
+						// gradientStep counts the columns already drawn, so the percent climbs in steps of
 						// 100 / column count.
-						double percent = 100.0 * num4 / (double) num;
-						color2 = second.CalculateGradient(color, percent);
-						num4 += 1.0;
+						double percent = 100.0 * gradientStep / (double) columnCount;
+						dotColor = second.CalculateGradient(color, percent);
+						gradientStep += 1.0;
 					}
-					for (float num7 = 0f; num7 < fScaleHeight; num7 += fYStep) {
-						array2[num5] = color2;
-						array[num5++] = new PointFloat(fLeft + num6 + fXStep / 2f, fTop + num7 + fYStep / 2f);
+					for (float dotY = 0f; dotY < fScaleHeight; dotY += fYStep) {
+						dotColors[dotIndex] = dotColor;
+						dots[dotIndex++] = new PointFloat(fLeft + dotX + fXStep / 2f, fTop + dotY + fYStep / 2f);
 					}
 				}
 			} else if (reversed) {
 				// Reversed scales fill rows from the top down, so the gradient runs the opposite
 				// way to the default branch below.
-				for (float num8 = 0f; num8 < fScaleHeight; num8 += fYStep) {
+				for (float rowY = 0f; rowY < fScaleHeight; rowY += fYStep) {
 					if (gradient) {
-						double percent = 100.0 * num4 / (double) num2;
-						color2 = second.CalculateGradient(color, percent);
-						num4 += 1.0;
+						double percent = 100.0 * gradientStep / (double) rowCount;
+						dotColor = second.CalculateGradient(color, percent);
+						gradientStep += 1.0;
 					}
-					for (float num9 = 0f; num9 < fScaleWidth; num9 += fXStep) {
-						array2[num5] = color2;
-						array[num5++] = new PointFloat(fLeft + num9 + fXStep / 2f, fTop + num8 + fYStep / 2f);
+					for (float columnX = 0f; columnX < fScaleWidth; columnX += fXStep) {
+						dotColors[dotIndex] = dotColor;
+						dots[dotIndex++] = new PointFloat(fLeft + columnX + fXStep / 2f, fTop + rowY + fYStep / 2f);
 					}
 				}
 			} else {
 				// Rows start at the bottom, and the loop stops once half a step would fall below
 				// the top.
-				for (float num10 = fScaleHeight; 0f < num10 - fYStep / 2f; num10 -= fYStep) {
+				for (float rowTop = fScaleHeight; 0f < rowTop - fYStep / 2f; rowTop -= fYStep) {
 					if (gradient) {
-						double percent = 100.0 * num4 / (double) num2;
-						color2 = second.CalculateGradient(color, percent);
-						num4 += 1.0;
+						double percent = 100.0 * gradientStep / (double) rowCount;
+						dotColor = second.CalculateGradient(color, percent);
+						gradientStep += 1.0;
 					}
-					for (float num11 = 0f; num11 < fScaleWidth; num11 += fXStep) {
-						array2[num5] = color2;
-						array[num5++] = new PointFloat(fLeft + num11 + fXStep / 2f, fTop + num10 - fYStep / 2f);
+					for (float dotColumnX = 0f; dotColumnX < fScaleWidth; dotColumnX += fXStep) {
+						dotColors[dotIndex] = dotColor;
+						dots[dotIndex++] = new PointFloat(fLeft + dotColumnX + fXStep / 2f, fTop + rowTop - fYStep / 2f);
 					}
 				}
 			}
-			list.Add(m_rd.MakePointDrawData(array.ToRenderingType(), array2));
+			list.Add(m_rd.MakePointDrawData(dots.ToRenderingType(), dotColors));
 			return list;
 		}
 
@@ -308,51 +308,51 @@ namespace ElvaRo.WPF.Charting
 			List<DrawData> list = new List<DrawData>();
 			ColorRD color = ColorRD.Red;
 			ColorRD second = ColorRD.Violet;
-			float num = (int) (fScaleWidth / fXStep + 1f);
-			float num2 = (int) (fScaleHeight / fYStep + 1f);
-			int num3 = (int) (System.Math.Max(1f, num) * System.Math.Max(1f, num2));
-			PointFloat[] array = new PointFloat[num3];
-			ColorRD[] array2 = new ColorRD[num3];
-			int num4 = 0;
-			int num5 = ColorSpectrumArray.Length;
+			float columnCount = (int) (fScaleWidth / fXStep + 1f);
+			float rowCount = (int) (fScaleHeight / fYStep + 1f);
+			int dotCount = (int) (System.Math.Max(1f, columnCount) * System.Math.Max(1f, rowCount));
+			PointFloat[] dots = new PointFloat[dotCount];
+			ColorRD[] dotColors = new ColorRD[dotCount];
+			int dotIndex = 0;
+			int spectrumCount = ColorSpectrumArray.Length;
 			if (horizontal) {
-				float num6 = fScaleHeight / (float) (num5 - 1);
-				for (float num7 = 0f; num7 < fScaleWidth; num7 += fXStep) {
-					float num8 = 0f;
-					int num9 = 0;
+				float segmentHeight = fScaleHeight / (float) (spectrumCount - 1);
+				for (float dotX = 0f; dotX < fScaleWidth; dotX += fXStep) {
+					float segmentStart = 0f;
+					int segmentIndex = 0;
 					// Rows stop half a step short so the dot centres, offset by half a step, stay
 					// inside the scale.
-					for (float num10 = 0f; num10 < fScaleHeight - fYStep / 2f; num10 += fYStep) {
-						if (num8 + num6 < num10) {
-							num8 += num6;
-							num9++;
+					for (float dotY = 0f; dotY < fScaleHeight - fYStep / 2f; dotY += fYStep) {
+						if (segmentStart + segmentHeight < dotY) {
+							segmentStart += segmentHeight;
+							segmentIndex++;
 						}
-						double percent = (num10 - num8) / num6 * 100f;
-						color = ColorSpectrumArray[num9];
-						second = ColorSpectrumArray[num9 + 1];
-						array2[num4] = color.CalculateGradient(second, percent);
-						array[num4++] = new PointFloat(fLeft + num7 + fXStep / 2f, fTop + num10 + fYStep / 2f);
+						double percent = (dotY - segmentStart) / segmentHeight * 100f;
+						color = ColorSpectrumArray[segmentIndex];
+						second = ColorSpectrumArray[segmentIndex + 1];
+						dotColors[dotIndex] = color.CalculateGradient(second, percent);
+						dots[dotIndex++] = new PointFloat(fLeft + dotX + fXStep / 2f, fTop + dotY + fYStep / 2f);
 					}
 				}
 			} else {
-				float num11 = fScaleWidth / (float) (num5 - 1);
-				for (float num12 = fScaleHeight; 0f < num12 - fYStep / 2f; num12 -= fYStep) {
-					float num13 = 0f;
-					int num14 = 0;
-					for (float num15 = 0f; num15 < fScaleWidth; num15 += fXStep) {
-						if (num13 + num11 < num15) {
-							num13 += num11;
-							num14++;
+				float segmentWidth = fScaleWidth / (float) (spectrumCount - 1);
+				for (float rowTop = fScaleHeight; 0f < rowTop - fYStep / 2f; rowTop -= fYStep) {
+					float columnSegmentStart = 0f;
+					int columnSegmentIndex = 0;
+					for (float columnX = 0f; columnX < fScaleWidth; columnX += fXStep) {
+						if (columnSegmentStart + segmentWidth < columnX) {
+							columnSegmentStart += segmentWidth;
+							columnSegmentIndex++;
 						}
-						double percent = (num15 - num13) / num11 * 100f;
-						color = ColorSpectrumArray[num14];
-						second = ColorSpectrumArray[num14 + 1];
-						array2[num4] = color.CalculateGradient(second, percent);
-						array[num4++] = new PointFloat(fLeft + num15 + fXStep / 2f, fTop + num12 - fYStep / 2f);
+						double percent = (columnX - columnSegmentStart) / segmentWidth * 100f;
+						color = ColorSpectrumArray[columnSegmentIndex];
+						second = ColorSpectrumArray[columnSegmentIndex + 1];
+						dotColors[dotIndex] = color.CalculateGradient(second, percent);
+						dots[dotIndex++] = new PointFloat(fLeft + columnX + fXStep / 2f, fTop + rowTop - fYStep / 2f);
 					}
 				}
 			}
-			list.Add(m_rd.MakePointDrawData(array.ToRenderingType(), array2));
+			list.Add(m_rd.MakePointDrawData(dots.ToRenderingType(), dotColors));
 			return list;
 		}
 
@@ -367,10 +367,10 @@ namespace ElvaRo.WPF.Charting
 			List<DrawData> list = new List<DrawData>();
 			ColorRD color = (listPalettes.Count <= palette) ? ColorRD.Red : listPalettes[palette].m_color;
 			ColorRD second = (1 <= palette) ? listPalettes[palette - 1].m_color : color;
-			double num = 0.0;
+			double gradientStep = 0.0;
 			// Used as the gradient divisor. Example: height 40 and step 10 give 4, so the pieces
 			// get 0, 25, 50 and 75 percent.
-			double num2 = fScaleH / fYStep;
+			double stepCount = fScaleH / fYStep;
 			switch (wireFrameStyle) {
 				case SurfaceWireframeType3D.Wireframe:
 					gradient = false;
@@ -391,50 +391,50 @@ namespace ElvaRo.WPF.Charting
 					}
 					break;
 			}
-			PointFloat[] array = new PointFloat[2];
+			PointFloat[] linePoints = new PointFloat[2];
 			fBottom -= 1f;
 			// Save the original Y step. The gradient branch may shrink fYStep, and the horizontal
 			// lines below need the original value.
-			float num3 = fYStep;
-			for (float num4 = fLeft; num4 < fLeft + fScaleWidth; num4 += fXStep) {
+			float savedYStep = fYStep;
+			for (float lineX = fLeft; lineX < fLeft + fScaleWidth; lineX += fXStep) {
 				if (gradient) {
-					num = 0.0;
+					gradientStep = 0.0;
 					// A scale shorter than one step is drawn as a single piece.
 					if (fScaleH < fYStep) {
 						fYStep = fScaleH;
 					}
-					bool flag = true;
-					for (float num5 = fBottom; fBottom - fScaleH < num5 & flag; num5 -= fYStep) {
-						// The last piece is moved so it ends exactly on the top edge. The flag
+					bool moreSegments = true;
+					for (float lineY = fBottom; fBottom - fScaleH < lineY & moreSegments; lineY -= fYStep) {
+						// The last piece is moved so it ends exactly on the top edge. The moreSegments
 						// then ends the loop after this piece.
-						if (num5 - fYStep < fBottom - fScaleH) {
-							num5 = fBottom - fScaleH + fYStep;
-							flag = false;
+						if (lineY - fYStep < fBottom - fScaleH) {
+							lineY = fBottom - fScaleH + fYStep;
+							moreSegments = false;
 						}
-						  double percent = 100.0 * num / num2;
-						array[0] = new PointFloat(num4, num5);
-						array[1] = new PointFloat(num4, num5 - fYStep);
-						list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_dashStyle, true, false));
-						num += 1.0;
+						  double percent = 100.0 * gradientStep / stepCount;
+						linePoints[0] = new PointFloat(lineX, lineY);
+						linePoints[1] = new PointFloat(lineX, lineY - fYStep);
+						list.Add(m_rd.MakeLineDrawData(linePoints.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_dashStyle, true, false));
+						gradientStep += 1.0;
 					}
 				} else {
-					array[0] = new PointFloat(num4, fBottom);
-					array[1] = new PointFloat(num4, fBottom - fScaleH);
-					list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), lineStyle.m_color.ToArgb(), lineStyle.m_dashStyle, true, false));
+					linePoints[0] = new PointFloat(lineX, fBottom);
+					linePoints[1] = new PointFloat(lineX, fBottom - fScaleH);
+					list.Add(m_rd.MakeLineDrawData(linePoints.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), lineStyle.m_color.ToArgb(), lineStyle.m_dashStyle, true, false));
 				}
 			}
-			num = 0.0;
+			gradientStep = 0.0;
 			// Restore the Y step so the horizontal lines keep their original spacing.
-			fYStep = num3;
-			for (float num5 = fBottom; fBottom - fScaleH < num5; num5 -= fYStep) {
-				array[0] = new PointFloat(fLeft, num5);
-				array[1] = new PointFloat(fLeft + fScaleWidth, num5);
+			fYStep = savedYStep;
+			for (float lineY = fBottom; fBottom - fScaleH < lineY; lineY -= fYStep) {
+				linePoints[0] = new PointFloat(fLeft, lineY);
+				linePoints[1] = new PointFloat(fLeft + fScaleWidth, lineY);
 				if (gradient) {
-					  double percent = 100.0 * num / num2;
-					list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_dashStyle, true, false));
-					num += 1.0;
+					  double percent = 100.0 * gradientStep / stepCount;
+					list.Add(m_rd.MakeLineDrawData(linePoints.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_dashStyle, true, false));
+					gradientStep += 1.0;
 				} else {
-					list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), lineStyle.m_color.ToArgb(), lineStyle.m_dashStyle, true, false));
+					list.Add(m_rd.MakeLineDrawData(linePoints.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), lineStyle.m_color.ToArgb(), lineStyle.m_dashStyle, true, false));
 				}
 			}
 			return list;
