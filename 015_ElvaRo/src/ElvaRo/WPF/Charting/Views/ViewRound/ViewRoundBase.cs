@@ -524,20 +524,20 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				return false;
 			}
-			bool flag=true;
+			bool accepted=true;
 			if (emitEvents)
 			{
-				flag=!this.FireBeforePanningEvent(newCenter);
+				accepted=!this.FireBeforePanningEvent(newCenter);
 			}
-			if (flag)
+			if (accepted)
 			{
 				this.m_pucZoomCenter.SetValues(newCenter);
 			}
-			if (emitEvents & flag)
+			if (emitEvents & accepted)
 			{
 				this.FirePannedEvent(pointUnitCircle);
 			}
-			return flag;
+			return accepted;
 		}
 
 		/// <summary>
@@ -553,13 +553,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			// The old scale is kept so that it can be passed to the Zoomed event after the field
 			// has changed.
-			double mDZoomScale=this.m_dZoomScale;
-			bool flag=true;
+			double oldZoomScale=this.m_dZoomScale;
+			bool accepted=true;
 			if (emitEvents)
 			{
-				flag=!this.FireBeforeZoomingEvent((float)newZoomScale);
+				accepted=!this.FireBeforeZoomingEvent((float)newZoomScale);
 			}
-			if (flag)
+			if (accepted)
 			{
 				if (newZoomScale < 0)
 				{
@@ -571,11 +571,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				this.SetValue(ViewRoundBase.ZoomScaleProperty, newZoomScale);
 				this.m_bZoomScaleDirty=true;
 			}
-			if (emitEvents & flag)
+			if (emitEvents & accepted)
 			{
-				this.FireAfterZoomingEvent((float)mDZoomScale);
+				this.FireAfterZoomingEvent((float)oldZoomScale);
 			}
-			return flag;
+			return accepted;
 		}
 
 		/// <summary>
@@ -778,15 +778,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				return false;
 			}
-			bool flag=false;
+			bool changed=false;
 			// The temporary center is disposed after its values have been copied into
 			// m_pucZoomCenter.
 			using (PointUnitCircle pointUnitCircle=new PointUnitCircle(0d, 0d, (IChartNode)null))
 			{
-				flag |= this.SetZoomCenter(pointUnitCircle, !silent);
+				changed |= this.SetZoomCenter(pointUnitCircle, !silent);
 			}
-			flag |= this.SetZoomScale((double)1, !silent);
-			return flag;
+			changed |= this.SetZoomScale((double)1, !silent);
+			return changed;
 		}
 
 		/// <summary>
@@ -826,9 +826,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				throw new ArgumentException("LightningChart has not engine yet");
 			}
 			RD_DX::PointFloat center=this.DrawingCenter;
-			double num=(double)this.mtyiw;
-			screenCoords.X=(float)(((double)screenCoords.X * (useDip ? this.m_Chart.rbjaj : (double)1) - (double)center.X) / num);
-			screenCoords.Y=(float)(((double)screenCoords.Y * (useDip ? this.m_Chart.rbjak : (double)1) - (double)center.Y) / (double)(-num));
+			double radiusPx=(double)this.mtyiw;
+			screenCoords.X=(float)(((double)screenCoords.X * (useDip ? this.m_Chart.rbjaj : (double)1) - (double)center.X) / radiusPx);
+			screenCoords.Y=(float)(((double)screenCoords.Y * (useDip ? this.m_Chart.rbjak : (double)1) - (double)center.Y) / (double)(-radiusPx));
 		}
 		internal void CoordsToUCValue(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
@@ -837,9 +837,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				throw new ArgumentException("LightningChart has not engine yet");
 			}
 			RD_DX::PointFloat center=this.DrawingCenter;
-			double num=(double)this.mtyiw;
-			coords.X=(float)(((double)coords.X * (useDip ? this.m_Chart.rbjaj : (double)1) - (double)center.X) / num);
-			coords.Y=(float)(((double)coords.Y * (useDip ? this.m_Chart.rbjak : (double)1) - (double)center.Y) / (double)(-num));
+			double radiusPx=(double)this.mtyiw;
+			coords.X=(float)(((double)coords.X * (useDip ? this.m_Chart.rbjaj : (double)1) - (double)center.X) / radiusPx);
+			coords.Y=(float)(((double)coords.Y * (useDip ? this.m_Chart.rbjak : (double)1) - (double)center.Y) / (double)(-radiusPx));
 		}
 
 		public PointUnitCircle CoordsToUCValue(PointFloat screenCoords, bool useDip=true)
@@ -862,17 +862,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		public void UCValueToCoord(ref PointFloat coords, bool useDip=true)
 		{
 			RD_DX::PointFloat center=this.DrawingCenter;
-			double num=(double)this.mtyiw;
-			coords.X=(float)(((double)coords.X * num + (double)center.X) / (useDip ? this.m_Chart.rbjaj : (double)1));
-			coords.Y=(float)((-(double)coords.Y * num + (double)center.Y) / (useDip ? this.m_Chart.rbjak : (double)1));
+			double radiusPx=(double)this.mtyiw;
+			coords.X=(float)(((double)coords.X * radiusPx + (double)center.X) / (useDip ? this.m_Chart.rbjaj : (double)1));
+			coords.Y=(float)((-(double)coords.Y * radiusPx + (double)center.Y) / (useDip ? this.m_Chart.rbjak : (double)1));
 		}
 
 		internal void UCValueToCoord(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
 			RD_DX::PointFloat center=this.DrawingCenter;
-			double num=(double)this.mtyiw;
-			coords.X=(float)(((double)coords.X * num + (double)center.X) / (useDip ? this.m_Chart.rbjaj : (double)1));
-			coords.Y=(float)((-(double)coords.Y * num + (double)center.Y) / (useDip ? this.m_Chart.rbjak : (double)1));
+			double radiusPx=(double)this.mtyiw;
+			coords.X=(float)(((double)coords.X * radiusPx + (double)center.X) / (useDip ? this.m_Chart.rbjaj : (double)1));
+			coords.Y=(float)((-(double)coords.Y * radiusPx + (double)center.Y) / (useDip ? this.m_Chart.rbjak : (double)1));
 		}
 
 		public PointFloat UCValueToCoord(PointFloat ucValue, bool useDip=true)
@@ -1032,8 +1032,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				return true;
 			}
 			RD_DX::PointFloat pointFloat=new RD_DX::PointFloat((float)coord.X, (float)coord.Y);
-			double num=this.m_dOuterRadSq;
-			return global::ElvaRo.Common.InternalExtensions.InternalExtensions.DistanceCbSquareTo(pointFloat, this.DrawingCenter) < num;
+			double outerRadiusSq=this.m_dOuterRadSq;
+			return global::ElvaRo.Common.InternalExtensions.InternalExtensions.DistanceCbSquareTo(pointFloat, this.DrawingCenter) < outerRadiusSq;
 		}
 
 		/// <summary>
