@@ -618,67 +618,67 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 		/// <summary>
 		/// Returns false without touching any series when the buffer is null, the render pass is
-		/// outside 0..1, or the list is empty. bBlockTrans is set only when a block series reports
+		/// outside 0..1, or the list is empty. blockSeriesChanged is set only when a block series reports
 		/// a change for the given shift.
 		/// </summary>
-		internal bool PrepareSeriesForRendering<g>(double dSX, double dSY, IDisposable tmpbuffcompat, int iRenderPass, int iRowMax, List<g> lstSer, out bool bBlockTrans, out long pointCount) where g : SeriesBaseXY
+		internal bool PrepareSeriesForRendering<TSeries>(double xMinimum, double xMaximum, IDisposable requiredObject, int sweepPageIndex, int sweepPageCount, List<TSeries> listSeries, out bool blockSeriesChanged, out long pointCount) where TSeries : SeriesBaseXY
 		{
-			bBlockTrans = false;
+			blockSeriesChanged = false;
 			pointCount = 0;
 
-			if (tmpbuffcompat == null)
+			if (requiredObject == null)
 			{
 				return false;
 			}
 
-			if (iRenderPass < 0 || iRenderPass > 1)
+			if (sweepPageIndex < 0 || sweepPageIndex > 1)
 			{
 				return false;
 			}
 
-			if (lstSer.Count < 1)
+			if (listSeries.Count < 1)
 			{
 				return false;
 			}
 
-			bool bres = false;
-			foreach (g sobx in lstSer)
+			bool result = false;
+			foreach (TSeries series in listSeries)
 			{
 				// Only series assigned to both an X and a Y axis are checked; a series with index
 				// -1 on either axis is skipped silently instead of raising an exception.
-				if (sobx.m_iAssignXAxisIndex >= 0
-					&& sobx.m_iAssignYAxisIndex >= 0)
+				if (series.m_iAssignXAxisIndex >= 0
+					&& series.m_iAssignYAxisIndex >= 0)
 				{
 					// Runs an update round on the series first if it needs one, so the axis
 					// references checked next match the current indexes.
-					if (!sobx.CanHighlight(this))
-						sobx.SetNewParent(this);
+					if (!series.CanHighlight(this))
+						series.SetNewParent(this);
 
-					if (!AssignSeriesXAxis(sobx))
+					if (!AssignSeriesXAxis(series))
 					{
 						throw new ChartException(this, MessageType.InvalidAxisIndexForSeries,
-							"Series \"" + sobx.ToString() + "\" has an invalid Y-axis index.", false);
+							"Series \"" + series.ToString() + "\" has an invalid Y-axis index.", false);
 					}
 
-					if (sobx.m_axisX != null
-						&& sobx.m_iAssignXAxisIndex >= 0)
+					if (series.m_axisX != null
+						&& series.m_iAssignXAxisIndex >= 0)
 					{
-						if (!AssignSeriesYAxis(sobx))
+						if (!AssignSeriesYAxis(series))
 						{
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries,
-								"Series \"" + sobx.ToString() + "\" has an invalid X-axis index.", false);
+								"Series \"" + series.ToString() + "\" has an invalid X-axis index.", false);
 						}
-						else if (sobx.m_axisY != null
-							&& sobx.m_iAssignYAxisIndex >= 0)
+						else if (series.m_axisY != null
+							&& series.m_iAssignYAxisIndex >= 0)
 						{
-							if (sobx is BlockSeriesBase)
+							if (series is BlockSeriesBase)
 							{
-								if ((sobx as BlockSeriesBase).rbjxe(dSX, dSY))
+								if ((series as BlockSeriesBase).rbjxe(xMinimum, xMaximum))
 								{
-									bBlockTrans = true;
-									bres = true;
+									blockSeriesChanged = true;
+									result = true;
 								}
-								pointCount += (sobx as BlockSeriesBase).GetPureDataPointCount();
+								pointCount += (series as BlockSeriesBase).GetPureDataPointCount();
 							}
 							else
 							{
@@ -687,17 +687,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 							// Also true for any visible series whose count from rjxly is above
 							// zero, even when no block transform applied.
-							bres |= (sobx.m_bVisible && 0 < sobx.GetPointCount());
-							if (sobx != null)
-								sobx.SetNewParent(this);
+							result |= (series.m_bVisible && 0 < series.GetPointCount());
+							if (series != null)
+								series.SetNewParent(this);
 						}
 					}
 				}
 			}
 
-			bres = bres || bBlockTrans;
+			result = result || blockSeriesChanged;
 
-			return bres;
+			return result;
 		}
 
 		internal override bool SetNewParent(IChartNodeInt oAdvisor)
