@@ -359,8 +359,8 @@ internal sealed class DeflateEncoder
 			else
 			{
 				bits.WriteBits(FixedBlockType, BlockTypeBits);
-				oylmf endCode = DeflateUtil.LiteralTable[256];
-				bits.WriteCodeReversed(endCode.vufwk, endCode.vufwl);
+				HuffmanCode endCode = DeflateUtil.LiteralTable[256];
+				bits.WriteCodeReversed(endCode.Value, endCode.Length);
 			}
 			if (isFinal)
 			{
@@ -429,8 +429,8 @@ internal sealed class DeflateEncoder
 			}
 			else
 			{
-				oylmf[] literalTree;
-				oylmf[] distanceTree;
+				HuffmanCode[] literalTree;
+				HuffmanCode[] distanceTree;
 				if (skipDynamic)
 				{
 					bits.WriteBits(FixedBlockType, BlockTypeBits);
@@ -457,7 +457,7 @@ internal sealed class DeflateEncoder
 			matcher = new LzMatcher();
 		}
 
-		private void WriteSymbols(SymbolBuffer symbols, oylmf[] literalTree, oylmf[] distanceTree)
+		private void WriteSymbols(SymbolBuffer symbols, HuffmanCode[] literalTree, HuffmanCode[] distanceTree)
 		{
 			int index = 0;
 			int extraIndex = 0;
@@ -466,13 +466,13 @@ internal sealed class DeflateEncoder
 				int symbol = (ushort)symbols.Symbols[index];
 				if (symbol <= 256)
 				{
-					oylmf literalCode = literalTree[symbol];
-					bits.WriteCodeReversed(literalCode.vufwk, literalCode.vufwl);
+					HuffmanCode literalCode = literalTree[symbol];
+					bits.WriteCodeReversed(literalCode.Value, literalCode.Length);
 					index++;
 					continue;
 				}
-				oylmf code = literalTree[symbol];
-				bits.WriteCodeReversed(code.vufwk, code.vufwl);
+				HuffmanCode code = literalTree[symbol];
+				bits.WriteCodeReversed(code.Value, code.Length);
 				if (symbols.ExtraBitCounts[extraIndex] > 0)
 				{
 					bits.WriteBits((ushort)symbols.Symbols[index + 1], symbols.ExtraBitCounts[extraIndex]);
@@ -480,7 +480,7 @@ internal sealed class DeflateEncoder
 				index += 2;
 				extraIndex++;
 				code = distanceTree[(ushort)symbols.Symbols[index]];
-				bits.WriteCodeReversed(code.vufwk, code.vufwl);
+				bits.WriteCodeReversed(code.Value, code.Length);
 				if (symbols.ExtraBitCounts[extraIndex] > 0)
 				{
 					bits.WriteBits((ushort)symbols.Symbols[index + 1], symbols.ExtraBitCounts[extraIndex]);
@@ -541,7 +541,7 @@ internal sealed class DeflateEncoder
 			int literalHeader = literalCount - 257;
 			int distanceHeader = distanceCount - 1;
 			int codeLengthHeader = codeLengthCount - 4;
-			oylmf[] codeLengthTree = DeflateUtil.CreateCodeTable(codeLengths);
+			HuffmanCode[] codeLengthTree = DeflateUtil.CreateCodeTable(codeLengths);
 			bits.WriteBits(literalHeader, 5);
 			bits.WriteBits(distanceHeader, 5);
 			bits.WriteBits(codeLengthHeader, 4);
@@ -552,8 +552,8 @@ internal sealed class DeflateEncoder
 			for (int i = 0; i < runs.Length; i++)
 			{
 				int run = runs[i];
-				oylmf code = codeLengthTree[run];
-				bits.WriteCodeReversed(code.vufwk, code.vufwl);
+				HuffmanCode code = codeLengthTree[run];
+				bits.WriteCodeReversed(code.Value, code.Length);
 				if (run >= 16)
 				{
 					i++;

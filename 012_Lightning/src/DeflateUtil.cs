@@ -26,11 +26,11 @@ namespace Lightning
         /// <summary>
         /// The fixed table for literal/length codes.
         /// </summary>
-        internal static oylmf[] LiteralTable;
+        internal static HuffmanCode[] LiteralTable;
         /// <summary>
         /// The fixed table for distance codes.
         /// </summary>
-        internal static oylmf[] DistanceTable;
+        internal static HuffmanCode[] DistanceTable;
 
         /// <summary>
         /// Extra bits for each length code (starting with 257).
@@ -65,8 +65,8 @@ namespace Lightning
         /// </summary>
         static DeflateUtil()
         {
-            LiteralTable = new oylmf[288];
-            DistanceTable = new oylmf[32];
+            LiteralTable = new HuffmanCode[288];
+            DistanceTable = new HuffmanCode[32];
 
             // extra bits of the length codes
             LengthExtraBits = new int[29];
@@ -95,30 +95,30 @@ namespace Lightning
             // Literals 0..143 get 8-bit codes 48..191.
             while (k <= 143)
             {
-                LiteralTable[k].vufwk = 48 + k;
-                LiteralTable[k++].vufwl = 8;
+                LiteralTable[k].Value = 48 + k;
+                LiteralTable[k++].Length = 8;
             }
             int l = 144;
             // Literals 144..255 get 9-bit codes 400..511.
             while (l <= 255)
             {
-                LiteralTable[l].vufwk = 400 + (l - 144);
-                LiteralTable[l++].vufwl = 9;
+                LiteralTable[l].Value = 400 + (l - 144);
+                LiteralTable[l++].Length = 9;
             }
             int l1 = 256;
             // Symbols 256..279 get 7-bit codes 0..23; 256 is end-of-block.
             while (l1 <= 279)
             {
-                LiteralTable[l1].vufwk = l1 - 256;
-                LiteralTable[l1++].vufwl = 7;
+                LiteralTable[l1].Value = l1 - 256;
+                LiteralTable[l1++].Length = 7;
             }
             int l2 = 280;
             // Symbols 280..287 get 8-bit codes 192..199, directly after the 7-bit range when
             // shifted.
             while (l2 <= 287)
             {
-                LiteralTable[l2].vufwk = 192 + (l2 - 280);
-                LiteralTable[l2++].vufwl = 8;
+                LiteralTable[l2].Value = 192 + (l2 - 280);
+                LiteralTable[l2++].Length = 8;
             }
 
             // distance (0..31) tables
@@ -127,8 +127,8 @@ namespace Lightning
             // unused ones.
             while (i1 <= 31)
             {
-                DistanceTable[i1].vufwk = i1;
-                DistanceTable[i1++].vufwl = 5;
+                DistanceTable[i1].Value = i1;
+                DistanceTable[i1++].Length = 5;
             }
 
             FixedTrees = CreateHuffmanTrees(LiteralTable, DistanceTable);
@@ -154,20 +154,20 @@ namespace Lightning
             // count array must be no longer than its fixed table (288 and 32).
             int sum = 0;
             for (int i = 0; i < literalCounts.Length; i++)
-                sum += literalCounts[i] * LiteralTable[i].vufwl;
+                sum += literalCounts[i] * LiteralTable[i].Length;
             for (int i = 0; i < distanceCounts.Length; i++)
-                sum += distanceCounts[i] * DistanceTable[i].vufwl;
+                sum += distanceCounts[i] * DistanceTable[i].Length;
             return sum;
         }
 
         /// <summary>
         /// Create the code table by the lengths of the codes.
         /// </summary>
-        internal static oylmf[] CreateCodeTable(int[] lengths)
+        internal static HuffmanCode[] CreateCodeTable(int[] lengths)
         {
-            oylmf[] res = new oylmf[lengths.Length];
+            HuffmanCode[] res = new HuffmanCode[lengths.Length];
             for (int i = 0; i < lengths.Length; i++)
-                res[i].vufwl = lengths[i];
+                res[i].Length = lengths[i];
             AssignCodes(res);
             return res;
         }
@@ -175,15 +175,15 @@ namespace Lightning
         /// <summary>
         /// Generating the code table by the lengths of the codes.
         /// </summary>
-        internal static void AssignCodes(oylmf[] table)
+        internal static void AssignCodes(HuffmanCode[] table)
         {
             // First get max bits count.
-            int max = table[0].vufwl;
+            int max = table[0].Length;
             for (int i = 1; i < table.Length; i++)
-                if (max < table[i].vufwl) max = table[i].vufwl;
+                if (max < table[i].Length) max = table[i].Length;
             int[] bitCount = new int[max + 1];
             for (int i = 0; i < table.Length; i++)
-                bitCount[table[i].vufwl]++;
+                bitCount[table[i].Length]++;
 
             int[] nextCode = new int[max + 1];
             int code = 0;
@@ -200,16 +200,16 @@ namespace Lightning
             }
             for (int i = 0; i < table.Length; i++)
             {
-                int bits = table[i].vufwl;
+                int bits = table[i].Length;
                 if (bits != 0)
-                    table[i].vufwk = nextCode[bits]++;
+                    table[i].Value = nextCode[bits]++;
             }
         }
 
         /// <summary>
         /// Generate Huffman trees by the codes.
         /// </summary>
-        internal static HuffmanTrees CreateHuffmanTrees(oylmf[] literals, oylmf[] distances)
+        internal static HuffmanTrees CreateHuffmanTrees(HuffmanCode[] literals, HuffmanCode[] distances)
         {
             HuffmanTrees table = new HuffmanTrees();
             table.LiteralTree = CreateTree(literals);
@@ -220,14 +220,14 @@ namespace Lightning
         /// <summary>
         /// Helper function for CreateHuffmanTrees.
         /// </summary>
-        internal static HuffmanNode CreateTree(oylmf[] table)
+        internal static HuffmanNode CreateTree(HuffmanCode[] table)
         {
             CodeEntry[] codes = new CodeEntry[table.Length];
             int count = 0;
             for (int i = 0; i < table.Length; i++)
             {
                 // Only create encoding prefices for the 'real' codes.
-                if (table[i].vufwl > 0)
+                if (table[i].Length > 0)
                 {
                     CodeEntry code = new CodeEntry();
                     code.Code = table[i];
@@ -259,8 +259,8 @@ namespace Lightning
                 CodeEntry code = entries[i];
                 // An entry ends here only when both its whole code value and its length match this
                 // node's prefix and depth.
-                if (code.Code.vufwk == prefix
-                    && code.Code.vufwl == depth)
+                if (code.Code.Value == prefix
+                    && code.Code.Length == depth)
                 {
                     // The code ends at this depth, so this node is a leaf.
                     res.IsLeaf = true;
@@ -269,8 +269,8 @@ namespace Lightning
                 else
                 {
                     // Relocate the code by the value of the depth'th bit.
-                    if ((code.Code.vufwk
-                        >> (code.Code.vufwl - depth - 1) & 1) != 0)
+                    if ((code.Code.Value
+                        >> (code.Code.Length - depth - 1) & 1) != 0)
                         right[r++] = code;
                     else
                         left[l++] = code;
@@ -563,7 +563,7 @@ namespace Lightning
         /// </summary>
         private struct CodeEntry
         {
-            internal oylmf Code;
+            internal HuffmanCode Code;
             internal ushort Symbol;
         }
     }

@@ -3,15 +3,15 @@ namespace Lightning
     /// <summary>
     /// An entry of a deflate code table: the code and its length in bits.
     /// </summary>
-    internal struct oylmf
+    internal struct HuffmanCode
     {
         /// <summary>
         /// The code, most significant bit first.
         /// </summary>
-        internal int vufwk;
+        internal int Value;
         /// <summary>
         /// Length of the code in bits; 0 for a symbol without code.
         /// </summary>
-        internal int vufwl;
+        internal int Length;
     }
 }
