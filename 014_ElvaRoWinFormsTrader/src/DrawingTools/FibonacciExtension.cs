@@ -33,11 +33,11 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     #region property backers
     internal bool ohiio;
     internal bool ohigm;
-    internal bool ohhre;
+    internal bool _limitYToStackSegment;
     internal bool ohiip = true;
-    internal Color ohhrc = Definitions.DeepYellow;
-    internal double ohhrd = DefaultLineWidth;
-    internal bool ohhur = true;
+    internal Color _lineColor = Definitions.DeepYellow;
+    internal double _lineWidth = DefaultLineWidth;
+    internal bool _fillEnabled = true;
     internal Color ohigy = Color.White;
     internal int ohihz = 10;
     #endregion property backers
@@ -490,10 +490,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     [Description("Gets or sets the color of the trend line and the retracements.")]
     public Color LineColor
     {
-      get { return ohhrc; }
+      get { return _lineColor; }
       set
       {
-        ohhrc = value;
+        _lineColor = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
           _beginConstruct(() =>
@@ -514,10 +514,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     [DefaultValue(DefaultLineWidth)]
     public double LineWidth
     {
-      get { return ohhrd; }
+      get { return _lineWidth; }
       set
       {
-        ohhrd = value;
+        _lineWidth = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
           _beginConstruct(() =>
@@ -535,15 +535,15 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     [DefaultValue(true)]
     public bool FillEnabled
     {
-      get { return ohhur; }
+      get { return _fillEnabled; }
       set
       {
-        ohhur = value;
+        _fillEnabled = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
           _beginConstruct(() =>
           {
-            if (ohhur == false)
+            if (_fillEnabled == false)
             {
               // Both Fill and ReverseFill are switched, so bands with a negative range follow the
               // setting too.
@@ -617,10 +617,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     [DefaultValue(false)]
     public bool LimitYToStackSegment
     {
-      get { return ohhre; }
+      get { return _limitYToStackSegment; }
       set
       {
-        ohhre = value;
+        _limitYToStackSegment = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
           _beginConstruct(() =>

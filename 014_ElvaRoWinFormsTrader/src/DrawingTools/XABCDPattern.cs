@@ -47,10 +47,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// points come only through djhjh.
         /// </summary>
         internal Boolean ohigm = false;
-        internal Boolean ohhre = false;
-        internal Color ohhrc = Definitions.AppearanceSettings.LineSeriesColor;
-        internal Double ohhrd = DefaultLineWidth;
-        internal Color ohhsy = Definitions.AppearanceSettings.DrawingToolFillColor;
+        internal Boolean _limitYToStackSegment = false;
+        internal Color _lineColor = Definitions.AppearanceSettings.LineSeriesColor;
+        internal Double _lineWidth = DefaultLineWidth;
+        internal Color _fillColor = Definitions.AppearanceSettings.DrawingToolFillColor;
         internal Color ohigy = Definitions.AppearanceSettings.AxisLabelsColor;
         internal Boolean ohild = true;
 
@@ -371,10 +371,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         [Description("Gets or sets the color of the XABCD pattern lines.")]
         public Color LineColor
         {
-            get { return ohhrc; }
+            get { return _lineColor; }
             set
             {
-                ohhrc = value;
+                _lineColor = value;
                 // Before the series exist, only the field is stored. CreateSeries reads it later.
                 if (_patternLine != null && _xdLine != null && _acLine != null)
                     _beginConstruct(() =>
@@ -394,10 +394,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         [DefaultValue(DefaultLineWidth)]
         public Double LineWidth
         {
-            get { return ohhrd; }
+            get { return _lineWidth; }
             set
             {
-                ohhrd = value;
+                _lineWidth = value;
                 if (_patternLine != null)
                     _beginConstruct(() =>
                     {
@@ -413,10 +413,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         [Description("Gets or sets the color of the XAB- and BCD-areas.")]
         public Color FillColor
         {
-            get { return ohhsy; }
+            get { return _fillColor; }
             set
             {
-                ohhsy = value;
+                _fillColor = value;
                 if (_xabArea != null && _bcdArea != null)
                     _beginConstruct(() =>
                     {
@@ -508,10 +508,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         [DefaultValue(false)]
         public Boolean LimitYToStackSegment
         {
-            get { return ohhre; }
+            get { return _limitYToStackSegment; }
             set
             {
-                ohhre = value;
+                _limitYToStackSegment = value;
                 // This guard checks _acRatioMarker instead of _acLine. Both are created together
                 // in CreateSeries, so _acLine is in practice also set when the body runs.
                 if (_patternLine != null && _xdLine != null && _acRatioMarker != null && _xabArea != null && _bcdArea != null)

@@ -19,11 +19,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhrc;
+                return _lineColor;
             }
             set
             {
-                ohhrc = value;
+                _lineColor = value;
                 //	update appearance if constructed
                 if (ohhqx != null)
                 {
@@ -45,11 +45,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhrd;
+                return _lineWidth;
             }
             set
             {
-                ohhrd = value;
+                _lineWidth = value;
 
                 //	update appearance if constructed
                 if (ohhqx != null)
@@ -69,11 +69,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhre;
+                return _limitYToStackSegment;
             }
             set
             {
-                ohhre = value;
+                _limitYToStackSegment = value;
                 //	update appearance if constructed
                 if (ohhqx != null)
                 {
@@ -313,9 +313,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal ValueLabel ohhqz;
         internal int ohhra;
         const string IndicatorName = "A/D";
-        internal Color ohhrc = Definitions.AppearanceSettings.IndicatorOrange;
-        internal double ohhrd = 2;
-        internal bool ohhre = true;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorOrange;
+        internal double _lineWidth = 2;
+        internal bool _limitYToStackSegment = true;
         #endregion
     }
 }

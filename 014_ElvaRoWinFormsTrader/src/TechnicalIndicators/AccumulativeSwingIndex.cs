@@ -50,11 +50,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhrc;
+                return _lineColor;
             }
             set
             {
-                ohhrc = value;
+                _lineColor = value;
                 //	update appearance if constructed
                 if (ohhrf != null)
                 {
@@ -74,11 +74,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhrd;
+                return _lineWidth;
             }
             set
             {
-                ohhrd = value;
+                _lineWidth = value;
 
                 //	update appearance if constructed
                 if (ohhrf != null)
@@ -136,11 +136,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhre;
+                return _limitYToStackSegment;
             }
             set
             {
-                ohhre = value;
+                _limitYToStackSegment = value;
                 //	update appearance if constructed
                 if (ohhrf != null)
                 {
@@ -359,11 +359,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal double ohhrh = 1.0;
         internal double ohhri = 10000;
-        internal Color ohhrc = Definitions.AppearanceSettings.IndicatorOrange;
-        internal double ohhrd = 2.0;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorOrange;
+        internal double _lineWidth = 2.0;
         internal SwingIndex ohhrg = null;
         internal bool ohhrj = true;
-        internal bool ohhre = true;
+        internal bool _limitYToStackSegment = true;
         #endregion
     }
 }

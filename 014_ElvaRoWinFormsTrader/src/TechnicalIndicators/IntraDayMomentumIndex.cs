@@ -32,11 +32,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		internal int ohhrp = 14;
 		internal double ohhxe = 70d;
 		internal double ohhxf = 30d;
-		internal double ohhrd = 2.0;
+		internal double _lineWidth = 2.0;
 		internal Color ohhxg = Definitions.AppearanceSettings.IndicatorPale;
 		internal Color ohhxh = Definitions.AppearanceSettings.LowerLine;
 		internal Color ohhxi = Definitions.AppearanceSettings.UpperLine;
-		internal bool ohhre = true;
+		internal bool _limitYToStackSegment = true;
 		public IntradayMomentumIndex()
             : base(null, null)
 		{
@@ -377,12 +377,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			get
 			{
-				return ohhrd;
+				return _lineWidth;
 			}
 			set
 			{
 				double val = value;
-				this.ohhrd = val;
+				this._lineWidth = val;
 				if (ohhwz != null)
 				{
 					// The value is captured now, so the queued action applies the width that was
@@ -462,12 +462,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			get
 			{
-				return ohhre;
+				return _limitYToStackSegment;
 			}
 			set
 			{
 				bool val = value;
-				this.ohhre = val;
+				this._limitYToStackSegment = val;
 				if (ohhwz != null)
 				{
 					this.ApplyIfConstructed(new Action(()=>

@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhxk;
+                return _periodCountEma;
             }
             set
             {
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     value = 1;
                 }
-                ohhxk = value;
+                _periodCountEma = value;
                 // Setters only store the value until the series exist. A recalculation is
                 // triggered only once they do.
                 if (ohhsr != null && ohhup != null)
@@ -62,7 +62,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal int ohhxk = 20;
+        internal int _periodCountEma = 20;
 
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhxl;
+                return _periodCountAtr;
             }
             set
             {
@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     value = 1;
                 }
-                ohhxl = value;
+                _periodCountAtr = value;
                 if (ohhsr != null && ohhup != null)
                 {
                     Update(IndicatorUpdateFlags.Data);
@@ -90,7 +90,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal int ohhxl = 10;
+        internal int _periodCountAtr = 10;
 
 
         /// <summary>
@@ -102,13 +102,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhxm;
+                return _multiplier;
             }
             set
             {
                 // The multiplier is not range-checked. Zero collapses the bands onto the middle
                 // line, and a negative value swaps the upper and lower bands.
-                ohhxm = value;
+                _multiplier = value;
                 if (ohhsr != null && ohhup != null)
                 {
                     Update(IndicatorUpdateFlags.Data);
@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal double ohhxm = DefaultMultiplier;
+        internal double _multiplier = DefaultMultiplier;
 
 
         /// <summary>
@@ -128,11 +128,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhur;
+                return _fillEnabled;
             }
             set
             {
-                ohhur = value;
+                _fillEnabled = value;
 
                 if (ohhsr != null)
                 {
@@ -156,7 +156,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal bool ohhur;
+        internal bool _fillEnabled;
 
 
         /// <summary>
@@ -167,11 +167,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhsy;
+                return _fillColor;
             }
             set
             {
-                ohhsy = value;
+                _fillColor = value;
 
                 if (ohhsr != null)
                 {
@@ -185,7 +185,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal Color ohhsy = Definitions.AppearanceSettings.BollingerBandFillColor;
+        internal Color _fillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
 
 
         /// <summary>
@@ -196,11 +196,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhrc;
+                return _lineColor;
             }
             set
             {
-                ohhrc = value;
+                _lineColor = value;
 
                 if (ohhup != null && ohhsr != null)
                 {
@@ -220,7 +220,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal System.Drawing.Color ohhrc = Definitions.AppearanceSettings.BollingerBandLineColor;
+        internal System.Drawing.Color _lineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
 
 
         /// <summary>
@@ -232,11 +232,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhrd;
+                return _lineWidth;
             }
             set
             {
-                ohhrd = value;
+                _lineWidth = value;
 
                 if (ohhsr != null && ohhup != null)
                 {
@@ -251,7 +251,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal double ohhrd = DefaultLineWidth;
+        internal double _lineWidth = DefaultLineWidth;
 
 
         /// <summary>
@@ -263,11 +263,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhui;
+                return _trackIndicator;
             }
             set
             {
-                ohhui = value;
+                _trackIndicator = value;
 
                 if (ohhsr != null && ohhup != null)
                 {
@@ -280,7 +280,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal bool ohhui = true;
+        internal bool _trackIndicator = true;
 
 
         /// <summary>
@@ -292,11 +292,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhre;
+                return _limitYToStackSegment;
             }
             set
             {
-                ohhre = value;
+                _limitYToStackSegment = value;
 
                 if (ohhsr != null && ohhup != null)
                 {
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal bool ohhre = true;
+        internal bool _limitYToStackSegment = true;
 
 
 

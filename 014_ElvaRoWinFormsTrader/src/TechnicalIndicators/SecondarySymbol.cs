@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal StockSeries ohibx;
         internal ValueLabel ohhqz;
         internal OhlcData[] ohibz;
-        internal bool ohhre;
+        internal bool _limitYToStackSegment;
         double[] _closeValues;
         /// <summary>
         /// Offset used to map the main price scale onto this symbol's scale; set by lmfci to the
@@ -31,11 +31,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal double ohiby = 1;
         internal PriceChartType ohicb = PriceChartType.Line;
-        internal Color ohhrc = Definitions.AppearanceSettings.IndicatorOrange;
+        internal Color _lineColor = Definitions.AppearanceSettings.IndicatorOrange;
         internal Color ohiaw = Definitions.AppearanceSettings.MacdHistogramPositiveStrong;
         internal Color ohiax = Definitions.AppearanceSettings.MacdHistogramNegativeStrong;
-        internal double ohhrd = 2;
-        internal bool ohhui = true;
+        internal double _lineWidth = 2;
+        internal bool _trackIndicator = true;
         protected AxisX _xAxis;
         /// <summary>
         /// Y Axis used for the Secondary Symbol.
@@ -425,10 +425,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [System.ComponentModel.Description("Gets or sets the color of the Secondary Symbol line. Affects also the area fill when series type is set to Mountain.")]
         public Color LineColor
         {
-            get { return ohhrc; }
+            get { return _lineColor; }
             set
             {
-                ohhrc = value;
+                _lineColor = value;
                 if ((ohibv != null) && (ohibw != null))
                 {
                     ApplyIfConstructed(() =>
@@ -512,10 +512,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [System.ComponentModel.DefaultValue(typeof(double), "2")]
         public double LineWidth
         {
-            get { return ohhrd; }
+            get { return _lineWidth; }
             set
             {
-                ohhrd = value;
+                _lineWidth = value;
                 if (ohibv != null)
                 {
                     ApplyIfConstructed(() =>
@@ -533,10 +533,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [System.ComponentModel.DefaultValue(true)]
         public bool TrackIndicator
         {
-            get { return ohhui; }
+            get { return _trackIndicator; }
             set
             {
-                ohhui = value;
+                _trackIndicator = value;
                 if ((ohibv != null) && (ohibw != null) && (ohibx != null))
                 {
                     // The area series is left out; its cursor tracking stays off from
@@ -554,10 +554,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [System.ComponentModel.Description("Secondary Symbol is clipped outside the main segment, and not shown on segment indicators.")]
         public bool LimitYToStackSegment
         {
-            get { return ohhre; }
+            get { return _limitYToStackSegment; }
             set
             {
-                ohhre = value;
+                _limitYToStackSegment = value;
                 // Only ohibv is checked, but ohibx and ohhqz are used as well; all are created
                 // together in CreateChartObjects.
                 if (ohibv != null)

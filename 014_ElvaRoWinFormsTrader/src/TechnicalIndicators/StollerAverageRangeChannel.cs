@@ -22,18 +22,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal ValueLabel ohhuq;
         internal ValueLabel ohhsw;
         
-        internal int ohhxk = 20;
-        internal int ohhxl = 10;
-        internal double ohhxm = 2d;
-        internal MovingAverageType ohhsq = MovingAverageType.SimpleMovingAverage;
-        internal Color ohhsy = Definitions.AppearanceSettings.BollingerBandFillColor;
-        internal Color ohhrc = Definitions.AppearanceSettings.BollingerBandLineColor;
-        internal double ohhrd = 1.5;
-        internal bool ohhui = true;
+        internal int _periodCountEma = 20;
+        internal int _periodCountAtr = 10;
+        internal double _multiplier = 2d;
+        internal MovingAverageType _movingAverageType = MovingAverageType.SimpleMovingAverage;
+        internal Color _fillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
+        internal Color _lineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
+        internal double _lineWidth = 1.5;
+        internal bool _trackIndicator = true;
         internal int ohhra;
         protected AxisX _xAxis;
         protected AxisY _yAxis;
-        internal bool ohhur, ohhre = true;
+        internal bool _fillEnabled, _limitYToStackSegment = true;
         #endregion
         #region Constructors.
         /// <summary>
@@ -312,12 +312,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [Description("The number of time periods used to calculate the moving average, set to 20 periods by default.")]
         public int PeriodCountEMA
         {
-            get { return ohhxk; }
+            get { return _periodCountEma; }
             set
             {
                 // Periods below 1 are raised to 1, so 0 or negatives behave as a period of 1.
                 if (value < 1) value = 1;
-                ohhxk = value;
+                _periodCountEma = value;
                 // Recalculation runs only after the series exist; setting the value before the
                 // indicator joins a chart only stores it.
                 if (ohhsr != null && ohhup != null) Update(IndicatorUpdateFlags.Data);
@@ -330,11 +330,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [Description("The number of time periods used to calculate the Average True Range (ATR), set to 10 periods by default.")]
         public int PeriodCountATR
         {
-            get { return ohhxl; }
+            get { return _periodCountAtr; }
             set
             {
                 if (value < 1) value = 1;
-                ohhxl = value;
+                _periodCountAtr = value;
                 if (ohhsr != null && ohhup != null) Update(IndicatorUpdateFlags.Data);
             }
         }
@@ -345,12 +345,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [Description("Multiplier for the Average True Range (ATR).")]
         public double Multiplier
         {
-            get { return ohhxm; }
+            get { return _multiplier; }
             set
             {
                 // No range check: a zero multiplier collapses both bands onto the middle line, and
                 // a negative one swaps upper and lower.
-                ohhxm = value;
+                _multiplier = value;
                 if (ohhsr != null && ohhup != null) Update(IndicatorUpdateFlags.Data);
             }
         }
@@ -361,10 +361,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [Description("Gets or sets which moving average is used during STARC calculations.")]
         public MovingAverageType MovingAverageType
         {
-            get { return ohhsq; }
+            get { return _movingAverageType; }
             set
             {
-                ohhsq = value;
+                _movingAverageType = value;
                 // Only the middle series is checked here, unlike the other setters, which check
                 // both.
                 if (ohhup != null) Update(IndicatorUpdateFlags.Data);
@@ -377,10 +377,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [Description("Gets or sets whether the channel area is colored.")]
         public bool FillEnabled
         {
-            get { return ohhur; }
+            get { return _fillEnabled; }
             set
             {
-                ohhur = value;
+                _fillEnabled = value;
                 // Visual changes go through qcipl, and only once the band series exists; earlier
                 // values are applied in ConstructSeries.
                 if (ohhsr != null) ApplyIfConstructed(delegate
@@ -407,10 +407,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [Description("The color of the channel area. Has effect only if FillEnabled is set true.")]
         public Color FillColor
         {
-            get { return ohhsy; }
+            get { return _fillColor; }
             set
             {
-                ohhsy = value;
+                _fillColor = value;
                 if (ohhsr != null) ApplyIfConstructed(delegate
                 {
                     ohhsr.Fill.Color = value;
@@ -425,8 +425,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [Description("Gets or sets the color for all the indicator lines.")]
         public Color LineColor
         {
-            get { return ohhrc; }
-            set { ohhrc = value; if (ohhup != null && ohhsr != null) ApplyIfConstructed(delegate
+            get { return _lineColor; }
+            set { _lineColor = value; if (ohhup != null && ohhsr != null) ApplyIfConstructed(delegate
                 {
                     ohhsr.LineStyleHigh.Color = value;
                     ohhsr.LineStyleLow.Color = value;
@@ -446,8 +446,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [Description("Gets or sets the width of all the indicator lines.")]
         public double LineWidth
         {
-            get { return ohhrd; }
-            set { ohhrd = value; if (ohhsr != null && ohhup != null) ApplyIfConstructed(delegate
+            get { return _lineWidth; }
+            set { _lineWidth = value; if (ohhsr != null && ohhup != null) ApplyIfConstructed(delegate
                 {
                     ohhsr.LineStyleHigh.Width = value;
                     ohhsr.LineStyleLow.Width = value;
@@ -465,10 +465,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [Description("Allow Data Cursor to track this indicator.")]
         public bool TrackIndicator
         {
-            get { return ohhui; }
+            get { return _trackIndicator; }
             set
             {
-                ohhui = value;
+                _trackIndicator = value;
                 if (ohhsr != null && ohhup != null) ApplyIfConstructed(delegate
                 {
                     // Only the middle line is tracked; the band series never has cursor tracking.
@@ -484,10 +484,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [Description("STARC are clipped outside the main segment, and not shown on segment indicators.")]
         public bool LimitYToStackSegment
         {
-            get { return ohhre; }
+            get { return _limitYToStackSegment; }
             set
             {
-                ohhre = value;
+                _limitYToStackSegment = value;
                 if (ohhsr != null && ohhup != null) ApplyIfConstructed(delegate
                 {
                     ohhsr.LimitYToStackSegment = value;

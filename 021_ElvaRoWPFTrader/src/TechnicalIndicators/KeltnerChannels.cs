@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhxk;
+                return _periodCountEma;
             }
             set
             {
@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     value = 1;
                 }
-                ohhxk = value;
+                _periodCountEma = value;
                 // Setters only store the value until the series exist. A recalculation is
                 // triggered only once they do.
                 if (ohhsr != null && ohhup != null)
@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
         }
 
-        internal int ohhxk = 20;
+        internal int _periodCountEma = 20;
 
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhxl;
+                return _periodCountAtr;
             }
             set
             {
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     value = 1;
                 }
-                ohhxl = value;
+                _periodCountAtr = value;
                 if (ohhsr != null && ohhup != null)
                 {
                     Update(IndicatorUpdateFlags.Data);
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
         }
 
-        internal int ohhxl = 10;
+        internal int _periodCountAtr = 10;
 
 
         /// <summary>
@@ -104,13 +104,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhxm;
+                return _multiplier;
             }
             set
             {
                 // The multiplier is not range-checked. Zero collapses the bands onto the middle
                 // line, and a negative value swaps the upper and lower bands.
-                ohhxm = value;
+                _multiplier = value;
                 if (ohhsr != null && ohhup != null)
                 {
                     Update(IndicatorUpdateFlags.Data);
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
         }
 
-        internal double ohhxm = DefaultMultiplier;
+        internal double _multiplier = DefaultMultiplier;
 
 
         /// <summary>
@@ -130,11 +130,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhur;
+                return _fillEnabled;
             }
             set
             {
-                ohhur = value;
+                _fillEnabled = value;
 
                 if (ohhsr != null)
                 {
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
         }
 
-        internal bool ohhur;
+        internal bool _fillEnabled;
 
 
         /// <summary>
@@ -169,11 +169,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhsy;
+                return _fillColor;
             }
             set
             {
-                ohhsy = value;
+                _fillColor = value;
 
                 if (ohhsr != null)
                 {
@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
         }
 
-        internal Color ohhsy = Definitions.AppearanceSettings.BollingerBandFillColor;
+        internal Color _fillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
 
 
         /// <summary>
@@ -198,11 +198,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhrc;
+                return _lineColor;
             }
             set
             {
-                ohhrc = value;
+                _lineColor = value;
 
                 if (ohhup != null && ohhsr != null)
                 {
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
         }
 
-        internal Color ohhrc = Definitions.AppearanceSettings.BollingerBandLineColor;
+        internal Color _lineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
 
 
         /// <summary>
@@ -234,11 +234,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhrd;
+                return _lineWidth;
             }
             set
             {
-                ohhrd = value;
+                _lineWidth = value;
 
                 if (ohhsr != null && ohhup != null)
                 {
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
         }
 
-        internal double ohhrd = DefaultLineWidth;
+        internal double _lineWidth = DefaultLineWidth;
 
 
         /// <summary>
@@ -265,11 +265,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhui;
+                return _trackIndicator;
             }
             set
             {
-                ohhui = value;
+                _trackIndicator = value;
 
                 if (ohhsr != null && ohhup != null)
                 {
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
         }
 
-        internal bool ohhui = true;
+        internal bool _trackIndicator = true;
 
 
         /// <summary>
@@ -294,11 +294,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhre;
+                return _limitYToStackSegment;
             }
             set
             {
-                ohhre = value;
+                _limitYToStackSegment = value;
 
                 if (ohhsr != null && ohhup != null)
                 {
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
         }
 
-        internal bool ohhre = true;
+        internal bool _limitYToStackSegment = true;
 
 
 
