@@ -166,7 +166,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal override int GetBufferSize(SeriesBaseXY series = null)
         {
             // Number of leading bars with no output, as set by jfmxz.
-            return ohhra;
+            return _bufferSize;
         }
 
         public override double[][] GetIndicatorValues()
@@ -199,7 +199,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // Close values are the default input; a source indicator or a source field replaces
             // them.
             double[] sourceValues = closeValues;
-            // Count is taken from the close array, not from the replacement source, so ohhra is
+            // Count is taken from the close array, not from the replacement source, so _bufferSize is
             // measured against the bar count.
             var count = sourceValues.Length;
             _offset = 0;
@@ -253,13 +253,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             if (accumulationDistribution != null)
             {
                 // calculate platform valid values offset
-                ohhra = count - accumulationDistribution.Length;
+                _bufferSize = count - accumulationDistribution.Length;
 
             }
             else
             {
                 // A null result means no values, so there is no shift.
-                ohhra = 0;
+                _bufferSize = 0;
             }
             return accumulationDistribution;
         }
@@ -277,8 +277,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 for (var i = 0; i < values.Length; i++)
                 {
                     // Each point is shifted by the leading bars with no output plus the source
-                    // offset; with ohhra 5 and _offset 2, value 0 sits at timeValues[0] + 7.
-                    xValues[i] = timeValues[i] + ohhra + _offset;
+                    // offset; with _bufferSize 5 and _offset 2, value 0 sits at timeValues[0] + 7.
+                    xValues[i] = timeValues[i] + _bufferSize + _offset;
                 }
                 // show data
                 ohhqx.AddPoints(xValues, values, false);
@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal PointLineSeries ohhqx;
         internal AxisX ohhqy;
         internal ValueLabel ohhqz;
-        internal int ohhra;
+        internal int _bufferSize;
         const string IndicatorName = "A/D";
         internal Color _lineColor = Definitions.AppearanceSettings.IndicatorOrange;
         internal double _lineWidth = 2;

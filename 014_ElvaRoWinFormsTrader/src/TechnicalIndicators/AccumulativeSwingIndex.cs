@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override int GetBufferSize(SeriesBaseXY series = null)
         {
-            return ohhra;
+            return _bufferSize;
         }
 
         public override double[][] GetIndicatorValues()
@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal double[] clgqa(double[] openValues, double[] highValues, double[] lowValues, double[] closeValues)
         {
             double[] sourceValues = closeValues;
-            // Count comes from the close array even when a source replaces it, so ohhra is
+            // Count comes from the close array even when a source replaces it, so _bufferSize is
             // relative to the bar count.
             var count = sourceValues.Length;
 
@@ -297,12 +297,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             if (accumulativeSwingIndex != null)
             {
                 // calculate platform valid values offset
-                ohhra = count - accumulativeSwingIndex.Length;
+                _bufferSize = count - accumulativeSwingIndex.Length;
 
             }
             else
             {
-                ohhra = 0;
+                _bufferSize = 0;
             }
             return accumulativeSwingIndex;
         }
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 var xValues = new double[values.Length];
                 for (var i = 0; i < values.Length; i++)
                 {
-                    // timeValues starts ohhra (one) bar in, at the bar of the first value, so each
+                    // timeValues starts _bufferSize (one) bar in, at the bar of the first value, so each
                     // value takes the X at its own index plus the source offset.
                     xValues[i] = timeValues[i + _offset];
                 }
@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal PointLineSeries ohhrf;
         internal AxisX ohhqy;
         internal ValueLabel ohhqz;
-        internal int ohhra;
+        internal int _bufferSize;
         private const string IndicatorName = "Accumulative Swing Index";
         /// <summary>
         /// Saved segment height of the swing index, restored when ShowSwingIndex turns true again.

@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 	public class IntradayMomentumIndex : SegmentIndicator
 	{
 		private const int DefaultPeriodCount = 14;
-		internal int ohhra;
+		internal int _bufferSize;
 		private AxisX _axisX;
 		internal PointLineSeries ohhwz;
 		private ConstantLine _topLine;
@@ -207,18 +207,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				// Counts the leading bars that get no value, measured against the close series
 				// length. For example, 100 closes and 87 results give 13.
-				ohhra = dataLength - result.Length;
+				_bufferSize = dataLength - result.Length;
 			}
 			else
 			{
-				ohhra = 0;
+				_bufferSize = 0;
 			}
 			return result;
 		}
 		
 		internal override int GetBufferSize(SeriesBaseXY series = null)
 		{
-			return ohhra;
+			return _bufferSize;
 		}
 		
 		public override double[][] GetIndicatorValues()
@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					// Each point takes the X past the leading bars without a value and the
 					// source offset. For example, value 0 with 13 missing bars and an offset of 5 is
 					// drawn at xValues[18].
-					array[i] = xValues[i + ohhra + _offset];
+					array[i] = xValues[i + _bufferSize + _offset];
 				}
 				ohhwz.AddPoints(array, yValues, false);
 				// The label shows the newest value, which is the last element.

@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         const double DefaultMultiplier = 2;
         const double DefaultLineWidth = 1.5;
 
-        internal int ohhra = 0;
+        internal int _bufferSize = 0;
 
         protected AxisX _xAxis = null;
         protected AxisY _yAxis = null;
@@ -441,7 +441,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override int GetBufferSize(SeriesBaseXY series = null)
         {
-            return ohhra;
+            return _bufferSize;
         }
 
         /// <summary>
@@ -483,7 +483,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Computes the middle, upper and lower bands. The high and low arrays always come from the
         /// caller, but the centre values may be replaced by a source indicator's output or an OHLC
-        /// field. The warm-up count stored in ohhra is measured against closeValues.Length, taken
+        /// field. The warm-up count stored in _bufferSize is measured against closeValues.Length, taken
         /// before that replacement.
         /// </summary>
         internal void tjsnu(double[] closeValues, double[] highValues, double[] lowValues, out double[] middleBand, out double[] upperBand, out double[] lowerBand)
@@ -564,16 +564,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // If the routine returns no middle band, the shift is 0.
             if (middleBand != null)
-                ohhra = count - middleBand.Length;
+                _bufferSize = count - middleBand.Length;
             else
-                ohhra = 0;
+                _bufferSize = 0;
         }
 
         /// <summary>
         /// Writes the computed bands into the series. The three arrays are indexed together with
         /// the same index, so upper and lower must be at least as long as middle. Each X is taken
-        /// ohhra, the warm-up count, plus _offset further on. For example, 100 source points with 80
-        /// middle values gives ohhra 20, so the first band point is drawn at xValues[20].
+        /// _bufferSize, the warm-up count, plus _offset further on. For example, 100 source points with 80
+        /// middle values gives _bufferSize 20, so the first band point is drawn at xValues[20].
         /// </summary>
         internal void tjsnv(double[] xValues, double[] middleValues, double[] upperValues, double[] lowerValues)
         {
@@ -585,7 +585,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] shiftedX = new double[middleValues.Length];
                 for (int i = 0; i < middleValues.Length; i++)
                 {
-                    shiftedX[i] = xValues[i + ohhra + _offset];
+                    shiftedX[i] = xValues[i + _bufferSize + _offset];
                 }
 
                 this.ohhup.AddPoints(shiftedX, middleValues, false);

@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal Color _lineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
         internal double _lineWidth = 1.5;
         internal bool _trackIndicator = true;
-        internal int ohhra;
+        internal int _bufferSize;
         protected AxisX _xAxis;
         protected AxisY _yAxis;
         internal bool _fillEnabled, _limitYToStackSegment = true;
@@ -130,7 +130,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal override int GetBufferSize(SeriesBaseXY series = null)
         {
-            return ohhra;
+            return _bufferSize;
         }
         #endregion
         #region Methods used internally by the TradingChart library.
@@ -241,12 +241,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             if (middle != null)
             {
                 // The count of leading points with no value. With 100 input points and 81 middle
-                // values, ohhra is 19, and the drawn series start 19 positions later.
-                ohhra = dataLength - middle.Length;
+                // values, _bufferSize is 19, and the drawn series start 19 positions later.
+                _bufferSize = dataLength - middle.Length;
             }
             else
             {
-                ohhra = 0;
+                _bufferSize = 0;
             }
         }
         internal void cafst(double[] xValues, double[] yMiddle, double[] yUpper, double[] yLower)
@@ -260,10 +260,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 for (int i = 0; i < yMiddle.Length; i++)
                 {
                     // Each computed value takes the X the warm-up count plus any offset
-                    // inherited from a source indicator further on. With ohhra 19 and _offset 0, value 0 sits
-                    // at xValues[19]. This needs xValues to hold at least ohhra + yMiddle.Length
+                    // inherited from a source indicator further on. With _bufferSize 19 and _offset 0, value 0 sits
+                    // at xValues[19]. This needs xValues to hold at least _bufferSize + yMiddle.Length
                     // entries.
-                    x[i] = xValues[i + ohhra + _offset]; // The calculated values are aligned to the end of the data
+                    x[i] = xValues[i + _bufferSize + _offset]; // The calculated values are aligned to the end of the data
                 }
                 ohhup.AddPoints(x, yMiddle, false);
                 // The band arrays are indexed with the same x as the middle line, so yUpper and

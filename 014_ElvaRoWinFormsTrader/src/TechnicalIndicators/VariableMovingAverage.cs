@@ -47,7 +47,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override double[] CalculateMovingAverage(double[] sourceValues, int count)
         {
-            // Taken from the caller's array before any source substitution, so ohhra is relative
+            // Taken from the caller's array before any source substitution, so _bufferSize is relative
             // to the chart data length.
             int lenBefore = sourceValues.Length;
 
@@ -107,7 +107,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             double[] outputValues = TechnicalAnalysisRoutines.CalculateVariableMovingAverage(sourceValues, count);
             if (outputValues != null)
             {
-                // Example: 100 bars and 91 values gives ohhra 9.
+                // Example: 100 bars and 91 values gives _bufferSize 9.
                 _bufferSize = lenBefore - outputValues.Length;
             }
             else
