@@ -18,11 +18,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// </summary>
     public class KeltnerChannels : Indicator
     {
-        internal HighLowSeries ohhsr;
-        internal PointLineSeries ohhup;
-        internal ValueLabel ohhsv;
-        internal ValueLabel ohhuq;
-        internal ValueLabel ohhsw;
+        internal HighLowSeries _bandSeries;
+        internal PointLineSeries _middleLine;
+        internal ValueLabel _upperValueLabel;
+        internal ValueLabel _middleValueLabel;
+        internal ValueLabel _lowerValueLabel;
 
         const double DefaultMultiplier = 2;
         const double DefaultLineWidth = 1.5;
@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _periodCountEma = value;
                 // Setters only store the value until the series exist. A recalculation is
                 // triggered only once they do.
-                if (ohhsr != null && ohhup != null)
+                if (_bandSeries != null && _middleLine != null)
                 {
                     Update(IndicatorUpdateFlags.Data);
                 }
@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     value = 1;
                 }
                 _periodCountAtr = value;
-                if (ohhsr != null && ohhup != null)
+                if (_bandSeries != null && _middleLine != null)
                 {
                     Update(IndicatorUpdateFlags.Data);
                 }
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // The multiplier is not range-checked. Zero collapses the bands onto the middle
                 // line, and a negative value swaps the upper and lower bands.
                 _multiplier = value;
-                if (ohhsr != null && ohhup != null)
+                if (_bandSeries != null && _middleLine != null)
                 {
                     Update(IndicatorUpdateFlags.Data);
                 }
@@ -134,20 +134,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _fillEnabled = value;
 
-                if (ohhsr != null)
+                if (_bandSeries != null)
                 {
                     // Appearance changes are passed through qcipl rather than applied directly.
                     ApplyIfConstructed(() =>
                     {
                         if (value == false)
                         {
-                            ohhsr.Fill.Style = RectFillStyle.None;
-                            ohhsr.ReverseFill.Style = RectFillStyle.None;
+                            _bandSeries.Fill.Style = RectFillStyle.None;
+                            _bandSeries.ReverseFill.Style = RectFillStyle.None;
                         }
                         else
                         {
-                            ohhsr.Fill.Style = RectFillStyle.ColorOnly;
-                            ohhsr.ReverseFill.Style = RectFillStyle.ColorOnly;
+                            _bandSeries.Fill.Style = RectFillStyle.ColorOnly;
+                            _bandSeries.ReverseFill.Style = RectFillStyle.ColorOnly;
                         }
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -173,12 +173,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _fillColor = value;
 
-                if (ohhsr != null)
+                if (_bandSeries != null)
                 {
                     ApplyIfConstructed(() =>
                     {
-                        ohhsr.Fill.Color = value;
-                        ohhsr.ReverseFill.Color = value;
+                        _bandSeries.Fill.Color = value;
+                        _bandSeries.ReverseFill.Color = value;
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -202,18 +202,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _lineColor = value;
 
-                if (ohhup != null && ohhsr != null)
+                if (_middleLine != null && _bandSeries != null)
                 {
                     ApplyIfConstructed(() =>
                     {
-                        ohhsr.LineStyleHigh.Color = value;
-                        ohhsr.LineStyleLow.Color = value;
+                        _bandSeries.LineStyleHigh.Color = value;
+                        _bandSeries.LineStyleLow.Color = value;
                         // The middle line takes width and colour together, so the width is passed
                         // back in unchanged here.
-                        ChartRoutines.UpdateLineAndPointStyle(ohhup, LineWidth, value);
-                        ohhsv.SetValueLabelColor(value);
-                        ohhuq.SetValueLabelColor(value);
-                        ohhsw.SetValueLabelColor(value);
+                        ChartRoutines.UpdateLineAndPointStyle(_middleLine, LineWidth, value);
+                        _upperValueLabel.SetValueLabelColor(value);
+                        _middleValueLabel.SetValueLabelColor(value);
+                        _lowerValueLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -238,13 +238,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _lineWidth = value;
 
-                if (ohhsr != null && ohhup != null)
+                if (_bandSeries != null && _middleLine != null)
                 {
                     ApplyIfConstructed(() =>
                     {
-                        ohhsr.LineStyleHigh.Width = value;
-                        ohhsr.LineStyleLow.Width = value;
-                        ChartRoutines.UpdateLineAndPointStyle(ohhup, value, LineColor);
+                        _bandSeries.LineStyleHigh.Width = value;
+                        _bandSeries.LineStyleLow.Width = value;
+                        ChartRoutines.UpdateLineAndPointStyle(_middleLine, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -269,11 +269,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _trackIndicator = value;
 
-                if (ohhsr != null && ohhup != null)
+                if (_bandSeries != null && _middleLine != null)
                 {
                     ApplyIfConstructed(() =>
                     {
-                        ohhup.CursorTrackEnabled = value;
+                        _middleLine.CursorTrackEnabled = value;
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -298,17 +298,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _limitYToStackSegment = value;
 
-                if (ohhsr != null && ohhup != null)
+                if (_bandSeries != null && _middleLine != null)
                 {
                     ApplyIfConstructed(() =>
                     {
                         // The stack-segment limit is applied to both series and all three labels
                         // so they clip consistently.
-                        ohhsr.LimitYToStackSegment = value;
-                        ohhup.LimitYToStackSegment = value;
-                        ohhsv.SetVisibilityOfYOutofBoundsValue(value);
-                        ohhuq.SetVisibilityOfYOutofBoundsValue(value);
-                        ohhsw.SetVisibilityOfYOutofBoundsValue(value);
+                        _bandSeries.LimitYToStackSegment = value;
+                        _middleLine.LimitYToStackSegment = value;
+                        _upperValueLabel.SetVisibilityOfYOutofBoundsValue(value);
+                        _middleValueLabel.SetVisibilityOfYOutofBoundsValue(value);
+                        _lowerValueLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -348,60 +348,60 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Builds the series and labels in a fixed order. ohhsr is the band area with its upper and
-        /// lower lines. ohhup is the middle line. ohhsv, ohhuq and ohhsw carry the upper, middle
+        /// Builds the series and labels in a fixed order. _bandSeries is the band area with its upper and
+        /// lower lines. _middleLine is the middle line. _upperValueLabel, _middleValueLabel and _lowerValueLabel carry the upper, middle
         /// and lower value labels, matching the values they receive in tjsnv. Property setters skip
-        /// their series updates while ohhsr or ohhup is null, so every current property value is
+        /// their series updates while _bandSeries or _middleLine is null, so every current property value is
         /// copied in here.
         /// </summary>
         private void CreateSeries()
         {
-            this.ohhsr = new HighLowSeries(_view, _xAxis, _yAxis);
-            this.ohhsr.Tag = this;
+            this._bandSeries = new HighLowSeries(_view, _xAxis, _yAxis);
+            this._bandSeries.Tag = this;
             // Only the band series takes mouse input, so right-click removal works on the channel
             // and not on the middle line.
-            this.ohhsr.AllowUserInteraction = true;
-            this.ohhsr.MouseDown += OnSeriesMouseDown;
-            this.ohhsr.Highlight = Highlight.None;
+            this._bandSeries.AllowUserInteraction = true;
+            this._bandSeries.MouseDown += OnSeriesMouseDown;
+            this._bandSeries.Highlight = Highlight.None;
             // Cursor tracking is turned on only for the middle line, through TrackIndicator.
-            this.ohhsr.CursorTrackEnabled = false;
-            this.ohhsr.Fill.Color = this.FillColor;
+            this._bandSeries.CursorTrackEnabled = false;
+            this._bandSeries.Fill.Color = this.FillColor;
             // Both Fill and ReverseFill are set, so the area is coloured even where the high and
             // low values cross.
-            this.ohhsr.Fill.GradientFill = Charting.GradientFill.Solid;
-            this.ohhsr.Fill.Style = (this.FillEnabled) ? RectFillStyle.ColorOnly : RectFillStyle.None;
-            this.ohhsr.ReverseFill.Color = this.FillColor;
-            this.ohhsr.ReverseFill.GradientFill = Charting.GradientFill.Solid;
-            this.ohhsr.ReverseFill.Style = (this.FillEnabled) ? RectFillStyle.ColorOnly : RectFillStyle.None;
-            this.ohhsr.LineStyleHigh.Color = this.LineColor;
-            this.ohhsr.LineStyleHigh.Width = this.LineWidth;
-            this.ohhsr.LineStyleLow.Color = this.LineColor;
-            this.ohhsr.LineStyleLow.Width = this.LineWidth;
-            _view.HighLowSeries.Add(this.ohhsr);
+            this._bandSeries.Fill.GradientFill = Charting.GradientFill.Solid;
+            this._bandSeries.Fill.Style = (this.FillEnabled) ? RectFillStyle.ColorOnly : RectFillStyle.None;
+            this._bandSeries.ReverseFill.Color = this.FillColor;
+            this._bandSeries.ReverseFill.GradientFill = Charting.GradientFill.Solid;
+            this._bandSeries.ReverseFill.Style = (this.FillEnabled) ? RectFillStyle.ColorOnly : RectFillStyle.None;
+            this._bandSeries.LineStyleHigh.Color = this.LineColor;
+            this._bandSeries.LineStyleHigh.Width = this.LineWidth;
+            this._bandSeries.LineStyleLow.Color = this.LineColor;
+            this._bandSeries.LineStyleLow.Width = this.LineWidth;
+            _view.HighLowSeries.Add(this._bandSeries);
 
-            this.ohhup = new PointLineSeries(_view, _xAxis, _yAxis);
-            this.ohhup.Tag = this;
-            this.ohhup.AllowUserInteraction = false;
-            this.ohhup.CursorTrackEnabled = TrackIndicator;
-            _view.PointLineSeries.Add(this.ohhup);
-            ChartRoutines.UpdateLineAndPointStyle(ohhup, this.LineWidth, this.LineColor);
+            this._middleLine = new PointLineSeries(_view, _xAxis, _yAxis);
+            this._middleLine.Tag = this;
+            this._middleLine.AllowUserInteraction = false;
+            this._middleLine.CursorTrackEnabled = TrackIndicator;
+            _view.PointLineSeries.Add(this._middleLine);
+            ChartRoutines.UpdateLineAndPointStyle(_middleLine, this.LineWidth, this.LineColor);
 
-            this.ohhsr.LimitYToStackSegment = this.ohhup.LimitYToStackSegment = this.LimitYToStackSegment;
+            this._bandSeries.LimitYToStackSegment = this._middleLine.LimitYToStackSegment = this.LimitYToStackSegment;
 
-            ohhsv = new ValueLabel(_owner, _xAxis, _yAxis);
-            ohhsv.SetValueLabelColor(LineColor);
-            ohhsv.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            _owner._indicatorPanes.Add(ohhsv);
+            _upperValueLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _upperValueLabel.SetValueLabelColor(LineColor);
+            _upperValueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_upperValueLabel);
 
-            ohhuq = new ValueLabel(_owner, _xAxis, _yAxis);
-            ohhuq.SetValueLabelColor(LineColor);
-            ohhuq.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            _owner._indicatorPanes.Add(ohhuq);
+            _middleValueLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _middleValueLabel.SetValueLabelColor(LineColor);
+            _middleValueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_middleValueLabel);
 
-            ohhsw = new ValueLabel(_owner, _xAxis, _yAxis);
-            ohhsw.SetValueLabelColor(LineColor);
-            ohhsw.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            _owner._indicatorPanes.Add(ohhsw);
+            _lowerValueLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _lowerValueLabel.SetValueLabelColor(LineColor);
+            _lowerValueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_lowerValueLabel);
 
             // Marks construction as complete for the base class.
             this._objectsConstructed = true;
@@ -450,32 +450,32 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         public override double[][] GetIndicatorValues()
         {
-            double[] yhighs = new double[ohhsr.PointCount];
-            double[] ylows = new double[ohhsr.PointCount];
-            for (var i = 0; i < ohhsr.PointCount; i++)
+            double[] yhighs = new double[_bandSeries.PointCount];
+            double[] ylows = new double[_bandSeries.PointCount];
+            for (var i = 0; i < _bandSeries.PointCount; i++)
             {
-                yhighs[i] = ohhsr.Points[i].YHigh;
-                ylows[i] = ohhsr.Points[i].YLow;
+                yhighs[i] = _bandSeries.Points[i].YHigh;
+                ylows[i] = _bandSeries.Points[i].YLow;
             }
 
-            return new double[][] { ohhup.GetYValues(), yhighs, ylows };
+            return new double[][] { _middleLine.GetYValues(), yhighs, ylows };
         }
 
         /// <summary>
         /// Removes both series from the view and disposes them before the base removal runs.
-        /// Callers must not touch ohhsr or ohhup afterwards.
+        /// Callers must not touch _bandSeries or _middleLine afterwards.
         /// </summary>
         internal override void RemoveIndicator()
         {
-            _view.HighLowSeries.Remove(this.ohhsr);
-            this.ohhsr.Dispose();
+            _view.HighLowSeries.Remove(this._bandSeries);
+            this._bandSeries.Dispose();
 
-            _view.PointLineSeries.Remove(ohhup);
-            ohhup.Dispose();
+            _view.PointLineSeries.Remove(_middleLine);
+            _middleLine.Dispose();
 
-            ohhsv.Dispose();
-            ohhuq.Dispose();
-            ohhsw.Dispose();
+            _upperValueLabel.Dispose();
+            _middleValueLabel.Dispose();
+            _lowerValueLabel.Dispose();
 
             base.RemoveIndicator();
         }
@@ -494,12 +494,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Axis assignments and _offset are reset to the main segment first, so an indicator
             // that was switched away from a segment source does not keep the old axis index.
-            this.ohhup.AssignYAxisIndex = 0;
-            this.ohhsr.AssignYAxisIndex = 0;
+            this._middleLine.AssignYAxisIndex = 0;
+            this._bandSeries.AssignYAxisIndex = 0;
 
-            ohhuq.SetAxis(0);
-            ohhsv.SetAxis(0);
-            ohhsw.SetAxis(0);
+            _middleValueLabel.SetAxis(0);
+            _upperValueLabel.SetAxis(0);
+            _lowerValueLabel.SetAxis(0);
 
             _offset = 0;
 
@@ -519,12 +519,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // segment's Y axis so the bands share its scale.
                 if (_sourceIndicator is SegmentIndicator)
                 {
-                    this.ohhup.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-                    this.ohhsr.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    this._middleLine.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    this._bandSeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
 
-                    ohhuq.SetAxis(_sourceIndicator.GetYAxisIndex());
-                    ohhsv.SetAxis(_sourceIndicator.GetYAxisIndex());
-                    ohhsw.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    _middleValueLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    _upperValueLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    _lowerValueLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
 
                 // The source's own offset is inherited so that these bands line up in X with the
@@ -577,8 +577,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal void tjsnv(double[] xValues, double[] middleValues, double[] upperValues, double[] lowerValues)
         {
-            this.ohhsr.Clear();
-            this.ohhup.Clear();
+            this._bandSeries.Clear();
+            this._middleLine.Clear();
 
             if (xValues != null && middleValues != null && upperValues != null && lowerValues != null)
             {
@@ -588,7 +588,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     shiftedX[i] = xValues[i + _bufferSize + _offset];
                 }
 
-                this.ohhup.AddPoints(shiftedX, middleValues, false);
+                this._middleLine.AddPoints(shiftedX, middleValues, false);
                 var points = new HighLowSeriesPoint[upperValues.Length];
                 for (int i = 0; i < upperValues.Length; i++)
                 {
@@ -596,21 +596,21 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     points[i].YHigh = upperValues[i];
                     points[i].YLow = lowerValues[i];
                 }
-                this.ohhsr.Points = points;
+                this._bandSeries.Points = points;
 
                 // Each value label shows the last element of its band, so the arrays must be
                 // non-empty here or indexing at Length - 1 fails.
-                ohhsv.SetValueLabelPositionAndText(upperValues[upperValues.Length - 1]);
-                ohhuq.SetValueLabelPositionAndText(middleValues[middleValues.Length - 1]);
-                ohhsw.SetValueLabelPositionAndText(lowerValues[lowerValues.Length - 1]);
+                _upperValueLabel.SetValueLabelPositionAndText(upperValues[upperValues.Length - 1]);
+                _middleValueLabel.SetValueLabelPositionAndText(middleValues[middleValues.Length - 1]);
+                _lowerValueLabel.SetValueLabelPositionAndText(lowerValues[lowerValues.Length - 1]);
             }
             else
             {
                 // When any input array is null, Double.MaxValue is passed to the labels in place
                 // of a value, and the series stay cleared.
-                ohhsv.SetValueLabelPositionAndText(Double.MaxValue);
-                ohhuq.SetValueLabelPositionAndText(Double.MaxValue);
-                ohhsw.SetValueLabelPositionAndText(Double.MaxValue);
+                _upperValueLabel.SetValueLabelPositionAndText(Double.MaxValue);
+                _middleValueLabel.SetValueLabelPositionAndText(Double.MaxValue);
+                _lowerValueLabel.SetValueLabelPositionAndText(Double.MaxValue);
             }
 
             // Other indicators are notified after this one is redrawn, so any indicator that uses
@@ -623,9 +623,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            ohhsv.SetValueLabelType(labelType);
-            ohhuq.SetValueLabelType(labelType);
-            ohhsw.SetValueLabelType(labelType);
+            _upperValueLabel.SetValueLabelType(labelType);
+            _middleValueLabel.SetValueLabelType(labelType);
+            _lowerValueLabel.SetValueLabelType(labelType);
         }
 
     }

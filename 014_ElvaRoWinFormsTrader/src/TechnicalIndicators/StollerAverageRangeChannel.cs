@@ -16,11 +16,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     public class StollerAverageRangeChannel : Indicator
     {
         #region Private fields.
-        internal HighLowSeries ohhsr;
-        internal PointLineSeries ohhup;
-        internal ValueLabel ohhsv;
-        internal ValueLabel ohhuq;
-        internal ValueLabel ohhsw;
+        internal HighLowSeries _bandSeries;
+        internal PointLineSeries _middleLine;
+        internal ValueLabel _upperValueLabel;
+        internal ValueLabel _middleValueLabel;
+        internal ValueLabel _lowerValueLabel;
         
         internal int _periodCountEma = 20;
         internal int _periodCountAtr = 10;
@@ -56,50 +56,50 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         private void ConstructSeries()
         {
-            ohhsr = new HighLowSeries(_view, _xAxis, _yAxis);
-            ohhsr.Tag = this;
-            ohhsr.AllowUserInteraction = true;
-            ohhsr.CursorTrackEnabled = false;
+            _bandSeries = new HighLowSeries(_view, _xAxis, _yAxis);
+            _bandSeries.Tag = this;
+            _bandSeries.AllowUserInteraction = true;
+            _bandSeries.CursorTrackEnabled = false;
             // Only the band series takes mouse input; the middle line has interaction off, so
             // right-click removal works on the band area.
-            ohhsr.MouseDown += DeleteIndicatorOnRightMouseClick;
-            ohhsr.Highlight = Highlight.None;
-            ohhsr.Fill.Color = FillColor;
-            ohhsr.Fill.GradientFill = GradientFill.Solid;
+            _bandSeries.MouseDown += DeleteIndicatorOnRightMouseClick;
+            _bandSeries.Highlight = Highlight.None;
+            _bandSeries.Fill.Color = FillColor;
+            _bandSeries.Fill.GradientFill = GradientFill.Solid;
             // Both fills are set because the band can cross itself; Fill covers high-above-low and
             // ReverseFill the opposite.
-            ohhsr.Fill.Style = (FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None);
-            ohhsr.ReverseFill.Color = FillColor;
-            ohhsr.ReverseFill.GradientFill = GradientFill.Solid;
-            ohhsr.ReverseFill.Style = (FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None);
-            ohhsr.LineStyleHigh.Color = LineColor;
-            ohhsr.LineStyleHigh.Width = LineWidth;
-            ohhsr.LineStyleLow.Color = LineColor;
-            ohhsr.LineStyleLow.Width = LineWidth;
+            _bandSeries.Fill.Style = (FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None);
+            _bandSeries.ReverseFill.Color = FillColor;
+            _bandSeries.ReverseFill.GradientFill = GradientFill.Solid;
+            _bandSeries.ReverseFill.Style = (FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None);
+            _bandSeries.LineStyleHigh.Color = LineColor;
+            _bandSeries.LineStyleHigh.Width = LineWidth;
+            _bandSeries.LineStyleLow.Color = LineColor;
+            _bandSeries.LineStyleLow.Width = LineWidth;
             List<HighLowSeries> listHL = _view.HighLowSeries;
-            listHL.Add(ohhsr);
-            ohhup = new PointLineSeries(_view, _xAxis, _yAxis);
-            ohhup.Tag = this;
-            ohhup.AllowUserInteraction = false;
-            ohhup.CursorTrackEnabled = TrackIndicator;
+            listHL.Add(_bandSeries);
+            _middleLine = new PointLineSeries(_view, _xAxis, _yAxis);
+            _middleLine.Tag = this;
+            _middleLine.AllowUserInteraction = false;
+            _middleLine.CursorTrackEnabled = TrackIndicator;
             List<PointLineSeries> listPL = _view.PointLineSeries;
-            listPL.Add(ohhup);
-            ChartRoutines.UpdateLineAndPointStyle(ohhup, LineWidth, LineColor);
+            listPL.Add(_middleLine);
+            ChartRoutines.UpdateLineAndPointStyle(_middleLine, LineWidth, LineColor);
             // Both series share the clipping setting so the band and the middle line are hidden
             // together.
-            ohhsr.LimitYToStackSegment = ohhup.LimitYToStackSegment = LimitYToStackSegment; // This is to keep the stack hidden along the series
-            ohhsv = new ValueLabel(_owner, _xAxis, _yAxis);
-            ohhsv.SetValueLabelColor(LineColor);
-            ohhsv.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            _owner._indicatorPanes.Add(ohhsv);
-            ohhuq = new ValueLabel(_owner, _xAxis, _yAxis);
-            ohhuq.SetValueLabelColor(LineColor);
-            ohhuq.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            _owner._indicatorPanes.Add(ohhuq);
-            ohhsw = new ValueLabel(_owner, _xAxis, _yAxis);
-            ohhsw.SetValueLabelColor(LineColor);
-            ohhsw.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            _owner._indicatorPanes.Add(ohhsw);
+            _bandSeries.LimitYToStackSegment = _middleLine.LimitYToStackSegment = LimitYToStackSegment; // This is to keep the stack hidden along the series
+            _upperValueLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _upperValueLabel.SetValueLabelColor(LineColor);
+            _upperValueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_upperValueLabel);
+            _middleValueLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _middleValueLabel.SetValueLabelColor(LineColor);
+            _middleValueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_middleValueLabel);
+            _lowerValueLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _lowerValueLabel.SetValueLabelColor(LineColor);
+            _lowerValueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_lowerValueLabel);
             // The property setters check the series for null rather than this flag before touching
             // them.
             _objectsConstructed = true;
@@ -140,14 +140,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <returns>Arrays of the middle line, upper band and lower band values</returns>
         public override double[][] GetIndicatorValues()
         {
-            double[] yHighs = new double[ohhsr.PointCount];
-            double[] yLows = new double[ohhsr.PointCount];
-            for (int i = 0; i < ohhsr.PointCount; i++)
+            double[] yHighs = new double[_bandSeries.PointCount];
+            double[] yLows = new double[_bandSeries.PointCount];
+            for (int i = 0; i < _bandSeries.PointCount; i++)
             {
-                yHighs[i] = ohhsr.Points[i].YHigh;
-                yLows[i] = ohhsr.Points[i].YLow;
+                yHighs[i] = _bandSeries.Points[i].YHigh;
+                yLows[i] = _bandSeries.Points[i].YLow;
             }            
-            return new double[][] { ohhup.GetYValues(), yHighs, yLows };
+            return new double[][] { _middleLine.GetYValues(), yHighs, yLows };
         }
         /// <summary>
         /// Series are taken out of the view's lists before being disposed, so the view never draws
@@ -155,15 +155,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal override void RemoveIndicator()
         {
-            _view.HighLowSeries.Remove(ohhsr);
-            ohhsr.Dispose();
+            _view.HighLowSeries.Remove(_bandSeries);
+            _bandSeries.Dispose();
 
-            _view.PointLineSeries.Remove(ohhup);
-            ohhup.Dispose();
+            _view.PointLineSeries.Remove(_middleLine);
+            _middleLine.Dispose();
 
-            ohhsv.Dispose();
-            ohhuq.Dispose();
-            ohhsw.Dispose();
+            _upperValueLabel.Dispose();
+            _middleValueLabel.Dispose();
+            _lowerValueLabel.Dispose();
             // The base cleanup runs last, after this indicator's own parts are gone.
             base.RemoveIndicator();
             
@@ -180,11 +180,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Axis assignments and offset are reset on every calculation so that a previous
             // segment source does not stick after the source changes.
-            ohhup.AssignYAxisIndex = 0;
-            ohhsr.AssignYAxisIndex = 0;
-            ohhuq.SetAxis(0);
-            ohhsv.SetAxis(0);
-            ohhsw.SetAxis(0);
+            _middleLine.AssignYAxisIndex = 0;
+            _bandSeries.AssignYAxisIndex = 0;
+            _middleValueLabel.SetAxis(0);
+            _upperValueLabel.SetAxis(0);
+            _lowerValueLabel.SetAxis(0);
             _offset = 0;
 
             if (_sourceIndicator != null)
@@ -198,11 +198,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // segment's Y axis so the channel overlays the source.
                 if (_sourceIndicator is SegmentIndicator)
                 {
-                    ohhup.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-                    ohhsr.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
-                    ohhuq.SetAxis(_sourceIndicator.GetYAxisIndex());
-                    ohhsv.SetAxis(_sourceIndicator.GetYAxisIndex());
-                    ohhsw.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    _middleLine.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    _bandSeries.AssignYAxisIndex = _sourceIndicator.GetYAxisIndex();
+                    _middleValueLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    _upperValueLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
+                    _lowerValueLabel.SetAxis(_sourceIndicator.GetYAxisIndex());
                 }
                 // The source's own shift is inherited so both indicators line up on the X axis.
                 _offset = _sourceIndicator._offset;
@@ -251,8 +251,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal void cafst(double[] xValues, double[] yMiddle, double[] yUpper, double[] yLower)
         {
-            ohhsr.Clear();
-            ohhup.Clear();
+            _bandSeries.Clear();
+            _middleLine.Clear();
 
             if (xValues != null && yMiddle != null && yUpper != null && yLower != null)
             {
@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     // entries.
                     x[i] = xValues[i + _bufferSize + _offset]; // The calculated values are aligned to the end of the data
                 }
-                ohhup.AddPoints(x, yMiddle, false);
+                _middleLine.AddPoints(x, yMiddle, false);
                 // The band arrays are indexed with the same x as the middle line, so yUpper and
                 // yLower must not be longer than yMiddle.
                 HighLowSeriesPoint[] points = new HighLowSeriesPoint[yUpper.Length];
@@ -275,20 +275,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     points[i].YHigh = yUpper[i];
                     points[i].YLow = yLower[i];
                 }
-                ohhsr.Points = points;
+                _bandSeries.Points = points;
                 // The highlighting lines mark the last value of each band. An empty but non-null
                 // array would fail here, so callers pass either null or at least one value.
-                ohhsv.SetValueLabelPositionAndText(yUpper[yUpper.Length - 1]);
-                ohhuq.SetValueLabelPositionAndText(yMiddle[yMiddle.Length - 1]);
-                ohhsw.SetValueLabelPositionAndText(yLower[yLower.Length - 1]);
+                _upperValueLabel.SetValueLabelPositionAndText(yUpper[yUpper.Length - 1]);
+                _middleValueLabel.SetValueLabelPositionAndText(yMiddle[yMiddle.Length - 1]);
+                _lowerValueLabel.SetValueLabelPositionAndText(yLower[yLower.Length - 1]);
             }
             else
             {
                 // MaxValue serves as the "nothing to show" level for the highlighting lines when
                 // there is no data.
-                ohhsv.SetValueLabelPositionAndText(double.MaxValue);
-                ohhuq.SetValueLabelPositionAndText(double.MaxValue);
-                ohhsw.SetValueLabelPositionAndText(double.MaxValue);
+                _upperValueLabel.SetValueLabelPositionAndText(double.MaxValue);
+                _middleValueLabel.SetValueLabelPositionAndText(double.MaxValue);
+                _lowerValueLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Every indicator is told this one changed, so indicators using it as a source can
             // recalculate.
@@ -299,9 +299,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         internal override void ApplyValueLabelStyle(ValueLabelType label)
         {
-            ohhsv.SetValueLabelType(label);
-            ohhuq.SetValueLabelType(label);
-            ohhsw.SetValueLabelType(label);
+            _upperValueLabel.SetValueLabelType(label);
+            _middleValueLabel.SetValueLabelType(label);
+            _lowerValueLabel.SetValueLabelType(label);
         }
         #endregion
         #region Properties.
@@ -320,7 +320,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _periodCountEma = value;
                 // Recalculation runs only after the series exist; setting the value before the
                 // indicator joins a chart only stores it.
-                if (ohhsr != null && ohhup != null) Update(IndicatorUpdateFlags.Data);
+                if (_bandSeries != null && _middleLine != null) Update(IndicatorUpdateFlags.Data);
             }
         }
         /// <summary>
@@ -335,7 +335,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 if (value < 1) value = 1;
                 _periodCountAtr = value;
-                if (ohhsr != null && ohhup != null) Update(IndicatorUpdateFlags.Data);
+                if (_bandSeries != null && _middleLine != null) Update(IndicatorUpdateFlags.Data);
             }
         }
         /// <summary>
@@ -351,7 +351,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // No range check: a zero multiplier collapses both bands onto the middle line, and
                 // a negative one swaps upper and lower.
                 _multiplier = value;
-                if (ohhsr != null && ohhup != null) Update(IndicatorUpdateFlags.Data);
+                if (_bandSeries != null && _middleLine != null) Update(IndicatorUpdateFlags.Data);
             }
         }
         /// <summary>
@@ -367,7 +367,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _movingAverageType = value;
                 // Only the middle series is checked here, unlike the other setters, which check
                 // both.
-                if (ohhup != null) Update(IndicatorUpdateFlags.Data);
+                if (_middleLine != null) Update(IndicatorUpdateFlags.Data);
             }
         }
         /// <summary>
@@ -383,19 +383,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _fillEnabled = value;
                 // Visual changes go through qcipl, and only once the band series exists; earlier
                 // values are applied in ConstructSeries.
-                if (ohhsr != null) ApplyIfConstructed(delegate
+                if (_bandSeries != null) ApplyIfConstructed(delegate
                 {
                     // The two fills are always switched together so both crossing directions look
                     // the same.
                     if (value == false)
                     {
-                        ohhsr.Fill.Style = RectFillStyle.None;
-                        ohhsr.ReverseFill.Style = RectFillStyle.None;
+                        _bandSeries.Fill.Style = RectFillStyle.None;
+                        _bandSeries.ReverseFill.Style = RectFillStyle.None;
                     }
                     else
                     {
-                        ohhsr.Fill.Style = RectFillStyle.ColorOnly;
-                        ohhsr.ReverseFill.Style = RectFillStyle.ColorOnly;
+                        _bandSeries.Fill.Style = RectFillStyle.ColorOnly;
+                        _bandSeries.ReverseFill.Style = RectFillStyle.ColorOnly;
                     }
                     Update(IndicatorUpdateFlags.Appearance);
                 }); 
@@ -411,10 +411,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _fillColor = value;
-                if (ohhsr != null) ApplyIfConstructed(delegate
+                if (_bandSeries != null) ApplyIfConstructed(delegate
                 {
-                    ohhsr.Fill.Color = value;
-                    ohhsr.ReverseFill.Color = value;
+                    _bandSeries.Fill.Color = value;
+                    _bandSeries.ReverseFill.Color = value;
                     Update(IndicatorUpdateFlags.Appearance);
                 });
             }
@@ -426,16 +426,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public Color LineColor
         {
             get { return _lineColor; }
-            set { _lineColor = value; if (ohhup != null && ohhsr != null) ApplyIfConstructed(delegate
+            set { _lineColor = value; if (_middleLine != null && _bandSeries != null) ApplyIfConstructed(delegate
                 {
-                    ohhsr.LineStyleHigh.Color = value;
-                    ohhsr.LineStyleLow.Color = value;
+                    _bandSeries.LineStyleHigh.Color = value;
+                    _bandSeries.LineStyleLow.Color = value;
                     // The middle line's color is changed through the shared routine so its points
                     // match its line.
-                    ChartRoutines.UpdateLineAndPointStyle(ohhup, LineWidth, value);
-                    ohhsv.SetValueLabelColor(value);
-                    ohhuq.SetValueLabelColor(value);
-                    ohhsw.SetValueLabelColor(value);
+                    ChartRoutines.UpdateLineAndPointStyle(_middleLine, LineWidth, value);
+                    _upperValueLabel.SetValueLabelColor(value);
+                    _middleValueLabel.SetValueLabelColor(value);
+                    _lowerValueLabel.SetValueLabelColor(value);
                     Update(IndicatorUpdateFlags.Appearance);
                 }); }
         }
@@ -447,13 +447,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public double LineWidth
         {
             get { return _lineWidth; }
-            set { _lineWidth = value; if (ohhsr != null && ohhup != null) ApplyIfConstructed(delegate
+            set { _lineWidth = value; if (_bandSeries != null && _middleLine != null) ApplyIfConstructed(delegate
                 {
-                    ohhsr.LineStyleHigh.Width = value;
-                    ohhsr.LineStyleLow.Width = value;
+                    _bandSeries.LineStyleHigh.Width = value;
+                    _bandSeries.LineStyleLow.Width = value;
                     // The current color is passed again because the routine sets width and color
                     // together.
-                    ChartRoutines.UpdateLineAndPointStyle(ohhup, value, LineColor);
+                    ChartRoutines.UpdateLineAndPointStyle(_middleLine, value, LineColor);
                     Update(IndicatorUpdateFlags.Appearance);
                     
                 }); }
@@ -469,10 +469,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _trackIndicator = value;
-                if (ohhsr != null && ohhup != null) ApplyIfConstructed(delegate
+                if (_bandSeries != null && _middleLine != null) ApplyIfConstructed(delegate
                 {
                     // Only the middle line is tracked; the band series never has cursor tracking.
-                    ohhup.CursorTrackEnabled = value;
+                    _middleLine.CursorTrackEnabled = value;
                     Update(IndicatorUpdateFlags.Appearance);
                 });
             }
@@ -488,15 +488,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _limitYToStackSegment = value;
-                if (ohhsr != null && ohhup != null) ApplyIfConstructed(delegate
+                if (_bandSeries != null && _middleLine != null) ApplyIfConstructed(delegate
                 {
-                    ohhsr.LimitYToStackSegment = value;
-                    ohhup.LimitYToStackSegment = value;
+                    _bandSeries.LimitYToStackSegment = value;
+                    _middleLine.LimitYToStackSegment = value;
                     // The highlighting lines follow the same clipping as the series so markers do
                     // not show outside the segment where the lines are hidden.
-                    ohhsv.SetVisibilityOfYOutofBoundsValue(value);
-                    ohhuq.SetVisibilityOfYOutofBoundsValue(value);
-                    ohhsw.SetVisibilityOfYOutofBoundsValue(value);
+                    _upperValueLabel.SetVisibilityOfYOutofBoundsValue(value);
+                    _middleValueLabel.SetVisibilityOfYOutofBoundsValue(value);
+                    _lowerValueLabel.SetVisibilityOfYOutofBoundsValue(value);
                     Update(IndicatorUpdateFlags.Appearance);
                 });
             }

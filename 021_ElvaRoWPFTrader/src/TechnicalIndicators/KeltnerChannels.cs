@@ -20,11 +20,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// </summary>
     public class KeltnerChannels : Indicator
     {
-        internal HighLowSeries ohhsr;
-        internal PointLineSeries ohhup;
-        internal ValueLabelLine ohhsv;
-        internal ValueLabelLine ohhuq;
-        internal ValueLabelLine ohhsw;
+        internal HighLowSeries _bandSeries;
+        internal PointLineSeries _middleLine;
+        internal ValueLabelLine _upperValueLabel;
+        internal ValueLabelLine _middleValueLabel;
+        internal ValueLabelLine _lowerValueLabel;
 
         const double DefaultMultiplier = 2;
         const double DefaultLineWidth = 1.5;
@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _periodCountEma = value;
                 // Setters only store the value until the series exist. A recalculation is
                 // triggered only once they do.
-                if (ohhsr != null && ohhup != null)
+                if (_bandSeries != null && _middleLine != null)
                 {
                     Update(IndicatorUpdateFlags.Data);
                 }
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     value = 1;
                 }
                 _periodCountAtr = value;
-                if (ohhsr != null && ohhup != null)
+                if (_bandSeries != null && _middleLine != null)
                 {
                     Update(IndicatorUpdateFlags.Data);
                 }
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // The multiplier is not range-checked. Zero collapses the bands onto the middle
                 // line, and a negative value swaps the upper and lower bands.
                 _multiplier = value;
-                if (ohhsr != null && ohhup != null)
+                if (_bandSeries != null && _middleLine != null)
                 {
                     Update(IndicatorUpdateFlags.Data);
                 }
@@ -136,20 +136,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 _fillEnabled = value;
 
-                if (ohhsr != null)
+                if (_bandSeries != null)
                 {
                     // Appearance changes are passed through qcipl rather than applied directly.
                     Begin_InternalChange(() =>
                     {
                         if (value == false)
                         {
-                            ohhsr.Fill.Style = RectFillStyle.None;
-                            ohhsr.ReverseFill.Style = RectFillStyle.None;
+                            _bandSeries.Fill.Style = RectFillStyle.None;
+                            _bandSeries.ReverseFill.Style = RectFillStyle.None;
                         }
                         else
                         {
-                            ohhsr.Fill.Style = RectFillStyle.ColorOnly;
-                            ohhsr.ReverseFill.Style = RectFillStyle.ColorOnly;
+                            _bandSeries.Fill.Style = RectFillStyle.ColorOnly;
+                            _bandSeries.ReverseFill.Style = RectFillStyle.ColorOnly;
                         }
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -175,12 +175,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 _fillColor = value;
 
-                if (ohhsr != null)
+                if (_bandSeries != null)
                 {
                     Begin_InternalChange(() =>
                     {
-                        ohhsr.Fill.Color = value;
-                        ohhsr.ReverseFill.Color = value;
+                        _bandSeries.Fill.Color = value;
+                        _bandSeries.ReverseFill.Color = value;
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -204,18 +204,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 _lineColor = value;
 
-                if (ohhup != null && ohhsr != null)
+                if (_middleLine != null && _bandSeries != null)
                 {
                     Begin_InternalChange(() =>
                     {
-                        ohhsr.LineStyleHigh.Color = value;
-                        ohhsr.LineStyleLow.Color = value;
+                        _bandSeries.LineStyleHigh.Color = value;
+                        _bandSeries.LineStyleLow.Color = value;
                         // The middle line takes width and colour together, so the width is passed
                         // back in unchanged here.
-                        ChartRoutines.UpdateLineAndPointStyle(ohhup, LineWidth, value);
-                        ohhsv.SetValueLabelStyle(value);
-                        ohhuq.SetValueLabelStyle(value);
-                        ohhsw.SetValueLabelStyle(value);
+                        ChartRoutines.UpdateLineAndPointStyle(_middleLine, LineWidth, value);
+                        _upperValueLabel.SetValueLabelStyle(value);
+                        _middleValueLabel.SetValueLabelStyle(value);
+                        _lowerValueLabel.SetValueLabelStyle(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -240,13 +240,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 _lineWidth = value;
 
-                if (ohhsr != null && ohhup != null)
+                if (_bandSeries != null && _middleLine != null)
                 {
                     Begin_InternalChange(() =>
                     {
-                        ohhsr.LineStyleHigh.Width = value;
-                        ohhsr.LineStyleLow.Width = value;
-                        ChartRoutines.UpdateLineAndPointStyle(ohhup, value, LineColor);
+                        _bandSeries.LineStyleHigh.Width = value;
+                        _bandSeries.LineStyleLow.Width = value;
+                        ChartRoutines.UpdateLineAndPointStyle(_middleLine, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -271,11 +271,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 _trackIndicator = value;
 
-                if (ohhsr != null && ohhup != null)
+                if (_bandSeries != null && _middleLine != null)
                 {
                     Begin_InternalChange(() =>
                     {
-                        ohhup.CursorTrackEnabled = value;
+                        _middleLine.CursorTrackEnabled = value;
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -300,17 +300,17 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 _limitYToStackSegment = value;
 
-                if (ohhsr != null && ohhup != null)
+                if (_bandSeries != null && _middleLine != null)
                 {
                     Begin_InternalChange(() =>
                     {
                         // The stack-segment limit is applied to both series and all three labels
                         // so they clip consistently.
-                        ohhsr.LimitYToStackSegment = value;
-                        ohhup.LimitYToStackSegment = value;
-                        ohhsv.SetHidden(value);
-                        ohhuq.SetHidden(value);
-                        ohhsw.SetHidden(value);
+                        _bandSeries.LimitYToStackSegment = value;
+                        _middleLine.LimitYToStackSegment = value;
+                        _upperValueLabel.SetHidden(value);
+                        _middleValueLabel.SetHidden(value);
+                        _lowerValueLabel.SetHidden(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -350,60 +350,60 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Builds the series and labels in a fixed order. ohhsr is the band area with its upper and
-        /// lower lines. ohhup is the middle line. ohhsv, ohhuq and ohhsw carry the upper, middle
+        /// Builds the series and labels in a fixed order. _bandSeries is the band area with its upper and
+        /// lower lines. _middleLine is the middle line. _upperValueLabel, _middleValueLabel and _lowerValueLabel carry the upper, middle
         /// and lower value labels, matching the values they receive in SetKeltnerChannelsData. Property setters skip
-        /// their series updates while ohhsr or ohhup is null, so every current property value is
+        /// their series updates while _bandSeries or _middleLine is null, so every current property value is
         /// copied in here.
         /// </summary>
         private void CreateSeries()
         {
-            this.ohhsr = new HighLowSeries(OwnerView, _xAxis, _yAxis);
-            this.ohhsr.Tag = this;
+            this._bandSeries = new HighLowSeries(OwnerView, _xAxis, _yAxis);
+            this._bandSeries.Tag = this;
             // Only the band series takes mouse input, so right-click removal works on the channel
             // and not on the middle line.
-            this.ohhsr.AllowUserInteraction = true;
-            this.ohhsr.MouseDown += OnSeriesMouseDown;
-            this.ohhsr.Highlight = Highlight.None;
+            this._bandSeries.AllowUserInteraction = true;
+            this._bandSeries.MouseDown += OnSeriesMouseDown;
+            this._bandSeries.Highlight = Highlight.None;
             // Cursor tracking is turned on only for the middle line, through TrackIndicator.
-            this.ohhsr.CursorTrackEnabled = false;
-            this.ohhsr.Fill.Color = this.FillColor;
+            this._bandSeries.CursorTrackEnabled = false;
+            this._bandSeries.Fill.Color = this.FillColor;
             // Both Fill and ReverseFill are set, so the area is coloured even where the high and
             // low values cross.
-            this.ohhsr.Fill.GradientFill = Charting.GradientFill.Solid;
-            this.ohhsr.Fill.Style = (this.FillEnabled) ? RectFillStyle.ColorOnly : RectFillStyle.None;
-            this.ohhsr.ReverseFill.Color = this.FillColor;
-            this.ohhsr.ReverseFill.GradientFill = Charting.GradientFill.Solid;
-            this.ohhsr.ReverseFill.Style = (this.FillEnabled) ? RectFillStyle.ColorOnly : RectFillStyle.None;
-            this.ohhsr.LineStyleHigh.Color = this.LineColor;
-            this.ohhsr.LineStyleHigh.Width = this.LineWidth;
-            this.ohhsr.LineStyleLow.Color = this.LineColor;
-            this.ohhsr.LineStyleLow.Width = this.LineWidth;
-            OwnerView.HighLowSeries.Add(this.ohhsr);
+            this._bandSeries.Fill.GradientFill = Charting.GradientFill.Solid;
+            this._bandSeries.Fill.Style = (this.FillEnabled) ? RectFillStyle.ColorOnly : RectFillStyle.None;
+            this._bandSeries.ReverseFill.Color = this.FillColor;
+            this._bandSeries.ReverseFill.GradientFill = Charting.GradientFill.Solid;
+            this._bandSeries.ReverseFill.Style = (this.FillEnabled) ? RectFillStyle.ColorOnly : RectFillStyle.None;
+            this._bandSeries.LineStyleHigh.Color = this.LineColor;
+            this._bandSeries.LineStyleHigh.Width = this.LineWidth;
+            this._bandSeries.LineStyleLow.Color = this.LineColor;
+            this._bandSeries.LineStyleLow.Width = this.LineWidth;
+            OwnerView.HighLowSeries.Add(this._bandSeries);
 
-            this.ohhup = new PointLineSeries(OwnerView, _xAxis, _yAxis);
-            this.ohhup.Tag = this;
-            this.ohhup.AllowUserInteraction = false;
-            this.ohhup.CursorTrackEnabled = TrackIndicator;
-            OwnerView.PointLineSeries.Add(this.ohhup);
-            ChartRoutines.UpdateLineAndPointStyle(ohhup, this.LineWidth, this.LineColor);
+            this._middleLine = new PointLineSeries(OwnerView, _xAxis, _yAxis);
+            this._middleLine.Tag = this;
+            this._middleLine.AllowUserInteraction = false;
+            this._middleLine.CursorTrackEnabled = TrackIndicator;
+            OwnerView.PointLineSeries.Add(this._middleLine);
+            ChartRoutines.UpdateLineAndPointStyle(_middleLine, this.LineWidth, this.LineColor);
 
-            this.ohhsr.LimitYToStackSegment = this.ohhup.LimitYToStackSegment = this.LimitYToStackSegment;
+            this._bandSeries.LimitYToStackSegment = this._middleLine.LimitYToStackSegment = this.LimitYToStackSegment;
 
-            ohhsv = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
-            ohhsv.SetValueLabelStyle(LineColor);
-            ohhsv.SetHidden(LimitYToStackSegment);
-            OwnerChart.volumeGridLines.Add(ohhsv);
+            _upperValueLabel = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            _upperValueLabel.SetValueLabelStyle(LineColor);
+            _upperValueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_upperValueLabel);
 
-            ohhuq = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
-            ohhuq.SetValueLabelStyle(LineColor);
-            ohhuq.SetHidden(LimitYToStackSegment);
-            OwnerChart.volumeGridLines.Add(ohhuq);
+            _middleValueLabel = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            _middleValueLabel.SetValueLabelStyle(LineColor);
+            _middleValueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_middleValueLabel);
 
-            ohhsw = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
-            ohhsw.SetValueLabelStyle(LineColor);
-            ohhsw.SetHidden(LimitYToStackSegment);
-            OwnerChart.volumeGridLines.Add(ohhsw);
+            _lowerValueLabel = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            _lowerValueLabel.SetValueLabelStyle(LineColor);
+            _lowerValueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_lowerValueLabel);
 
             // Marks construction as complete for the base class.
             this.IsInitialized = true;
@@ -452,32 +452,32 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         public override double[][] GetIndicatorValues()
         {
-            double[] yhighs = new double[ohhsr.PointCount];
-            double[] ylows = new double[ohhsr.PointCount];
-            for (var i = 0; i < ohhsr.PointCount; i++)
+            double[] yhighs = new double[_bandSeries.PointCount];
+            double[] ylows = new double[_bandSeries.PointCount];
+            for (var i = 0; i < _bandSeries.PointCount; i++)
             {
-                yhighs[i] = ohhsr.Points[i].YHigh;
-                ylows[i] = ohhsr.Points[i].YLow;
+                yhighs[i] = _bandSeries.Points[i].YHigh;
+                ylows[i] = _bandSeries.Points[i].YLow;
             }
 
-            return new double[][] { ohhup.GetYValues(), yhighs, ylows };
+            return new double[][] { _middleLine.GetYValues(), yhighs, ylows };
         }
 
         /// <summary>
         /// Removes both series from the view and disposes them before the base removal runs.
-        /// Callers must not touch ohhsr or ohhup afterwards.
+        /// Callers must not touch _bandSeries or _middleLine afterwards.
         /// </summary>
         internal override void OnRemove()
         {
-            OwnerView.HighLowSeries.Remove(this.ohhsr);
-            this.ohhsr.Dispose();
+            OwnerView.HighLowSeries.Remove(this._bandSeries);
+            this._bandSeries.Dispose();
 
-            OwnerView.PointLineSeries.Remove(ohhup);
-            ohhup.Dispose();
+            OwnerView.PointLineSeries.Remove(_middleLine);
+            _middleLine.Dispose();
 
-            ohhsv.Close();
-            ohhuq.Close();
-            ohhsw.Close();
+            _upperValueLabel.Close();
+            _middleValueLabel.Close();
+            _lowerValueLabel.Close();
 
             base.OnRemove();
         }
@@ -496,12 +496,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Axis assignments and indicatorOffset are reset to the main segment first, so an indicator
             // that was switched away from a segment source does not keep the old axis index.
-            this.ohhup.AssignYAxisIndex = 0;
-            this.ohhsr.AssignYAxisIndex = 0;
+            this._middleLine.AssignYAxisIndex = 0;
+            this._bandSeries.AssignYAxisIndex = 0;
 
-            ohhuq.SetSelectedYAxis(0);
-            ohhsv.SetSelectedYAxis(0);
-            ohhsw.SetSelectedYAxis(0);
+            _middleValueLabel.SetSelectedYAxis(0);
+            _upperValueLabel.SetSelectedYAxis(0);
+            _lowerValueLabel.SetSelectedYAxis(0);
 
             indicatorOffset = 0;
 
@@ -521,12 +521,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // segment's Y axis so the bands share its scale.
                 if (_source is SegmentIndicator)
                 {
-                    this.ohhup.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
-                    this.ohhsr.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
+                    this._middleLine.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
+                    this._bandSeries.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
 
-                    ohhuq.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
-                    ohhsv.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
-                    ohhsw.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                    _middleValueLabel.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                    _upperValueLabel.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                    _lowerValueLabel.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
                 }
 
                 // The source's own offset is inherited so that these bands line up in X with the
@@ -579,8 +579,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         internal void SetKeltnerChannelsData(double[] xValues, double[] middleValues, double[] upperValues, double[] lowerValues)
         {
-            this.ohhsr.Clear();
-            this.ohhup.Clear();
+            this._bandSeries.Clear();
+            this._middleLine.Clear();
 
             if (xValues != null && middleValues != null && upperValues != null && lowerValues != null)
             {
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     shiftedX[i] = xValues[i + _bufferSize + indicatorOffset];
                 }
 
-                this.ohhup.AddPoints(shiftedX, middleValues, false);
+                this._middleLine.AddPoints(shiftedX, middleValues, false);
                 var points = new HighLowSeriesPoint[upperValues.Length];
                 for (int i = 0; i < upperValues.Length; i++)
                 {
@@ -598,21 +598,21 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     points[i].YHigh = upperValues[i];
                     points[i].YLow = lowerValues[i];
                 }
-                this.ohhsr.Points = points;
+                this._bandSeries.Points = points;
 
                 // Each value label shows the last element of its band, so the arrays must be
                 // non-empty here or indexing at Length - 1 fails.
-                ohhsv.SetValue(upperValues[upperValues.Length - 1]);
-                ohhuq.SetValue(middleValues[middleValues.Length - 1]);
-                ohhsw.SetValue(lowerValues[lowerValues.Length - 1]);
+                _upperValueLabel.SetValue(upperValues[upperValues.Length - 1]);
+                _middleValueLabel.SetValue(middleValues[middleValues.Length - 1]);
+                _lowerValueLabel.SetValue(lowerValues[lowerValues.Length - 1]);
             }
             else
             {
                 // When any input array is null, Double.MaxValue is passed to the labels in place
                 // of a value, and the series stay cleared.
-                ohhsv.SetValue(Double.MaxValue);
-                ohhuq.SetValue(Double.MaxValue);
-                ohhsw.SetValue(Double.MaxValue);
+                _upperValueLabel.SetValue(Double.MaxValue);
+                _middleValueLabel.SetValue(Double.MaxValue);
+                _lowerValueLabel.SetValue(Double.MaxValue);
             }
 
             // Other indicators are notified after this one is redrawn, so any indicator that uses
@@ -625,9 +625,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal override void SetValueLabelStyle(ValueLabelType labelType)
         {
-            ohhsv.ConfigValueLabelType(labelType);
-            ohhuq.ConfigValueLabelType(labelType);
-            ohhsw.ConfigValueLabelType(labelType);
+            _upperValueLabel.ConfigValueLabelType(labelType);
+            _middleValueLabel.ConfigValueLabelType(labelType);
+            _lowerValueLabel.ConfigValueLabelType(labelType);
         }
 
     }

@@ -18,11 +18,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     public class StollerAverageRangeChannel : Indicator
     {
         #region Private fields.
-        internal HighLowSeries ohhsr;
-        internal PointLineSeries ohhup;
-        internal ValueLabelLine ohhsv;
-        internal ValueLabelLine ohhuq;
-        internal ValueLabelLine ohhsw;
+        internal HighLowSeries _bandSeries;
+        internal PointLineSeries _middleLine;
+        internal ValueLabelLine _upperValueLabel;
+        internal ValueLabelLine _middleValueLabel;
+        internal ValueLabelLine _lowerValueLabel;
         
         internal int _periodCountEma = 20;
         internal int _periodCountAtr = 10;
@@ -58,50 +58,50 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
         private void ConstructSeries()
         {
-            ohhsr = new HighLowSeries(OwnerView, _xAxis, _yAxis);
-            ohhsr.Tag = this;
-            ohhsr.AllowUserInteraction = true;
-            ohhsr.CursorTrackEnabled = false;
+            _bandSeries = new HighLowSeries(OwnerView, _xAxis, _yAxis);
+            _bandSeries.Tag = this;
+            _bandSeries.AllowUserInteraction = true;
+            _bandSeries.CursorTrackEnabled = false;
             // Only the band series takes mouse input; the middle line has interaction off, so
             // right-click removal works on the band area.
-            ohhsr.MouseDown += DeleteIndicatorOnRightMouseClick;
-            ohhsr.Highlight = Highlight.None;
-            ohhsr.Fill.Color = FillColor;
-            ohhsr.Fill.GradientFill = GradientFill.Solid;
+            _bandSeries.MouseDown += DeleteIndicatorOnRightMouseClick;
+            _bandSeries.Highlight = Highlight.None;
+            _bandSeries.Fill.Color = FillColor;
+            _bandSeries.Fill.GradientFill = GradientFill.Solid;
             // Both fills are set because the band can cross itself; Fill covers high-above-low and
             // ReverseFill the opposite.
-            ohhsr.Fill.Style = (FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None);
-            ohhsr.ReverseFill.Color = FillColor;
-            ohhsr.ReverseFill.GradientFill = GradientFill.Solid;
-            ohhsr.ReverseFill.Style = (FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None);
-            ohhsr.LineStyleHigh.Color = LineColor;
-            ohhsr.LineStyleHigh.Width = LineWidth;
-            ohhsr.LineStyleLow.Color = LineColor;
-            ohhsr.LineStyleLow.Width = LineWidth;
+            _bandSeries.Fill.Style = (FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None);
+            _bandSeries.ReverseFill.Color = FillColor;
+            _bandSeries.ReverseFill.GradientFill = GradientFill.Solid;
+            _bandSeries.ReverseFill.Style = (FillEnabled ? RectFillStyle.ColorOnly : RectFillStyle.None);
+            _bandSeries.LineStyleHigh.Color = LineColor;
+            _bandSeries.LineStyleHigh.Width = LineWidth;
+            _bandSeries.LineStyleLow.Color = LineColor;
+            _bandSeries.LineStyleLow.Width = LineWidth;
             List<HighLowSeries> listHL = OwnerView.HighLowSeries;
-            listHL.Add(ohhsr);
-            ohhup = new PointLineSeries(OwnerView, _xAxis, _yAxis);
-            ohhup.Tag = this;
-            ohhup.AllowUserInteraction = false;
-            ohhup.CursorTrackEnabled = TrackIndicator;
+            listHL.Add(_bandSeries);
+            _middleLine = new PointLineSeries(OwnerView, _xAxis, _yAxis);
+            _middleLine.Tag = this;
+            _middleLine.AllowUserInteraction = false;
+            _middleLine.CursorTrackEnabled = TrackIndicator;
             List<PointLineSeries> listPL = OwnerView.PointLineSeries;
-            listPL.Add(ohhup);
-            ChartRoutines.UpdateLineAndPointStyle(ohhup, LineWidth, LineColor);
+            listPL.Add(_middleLine);
+            ChartRoutines.UpdateLineAndPointStyle(_middleLine, LineWidth, LineColor);
             // Both series share the clipping setting so the band and the middle line are hidden
             // together.
-            ohhsr.LimitYToStackSegment = ohhup.LimitYToStackSegment = LimitYToStackSegment; // This is to keep the stack hidden along the series
-            ohhsv = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
-            ohhsv.SetValueLabelStyle(LineColor);
-            ohhsv.SetHidden(LimitYToStackSegment);
-            OwnerChart.volumeGridLines.Add(ohhsv);
-            ohhuq = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
-            ohhuq.SetValueLabelStyle(LineColor);
-            ohhuq.SetHidden(LimitYToStackSegment);
-            OwnerChart.volumeGridLines.Add(ohhuq);
-            ohhsw = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
-            ohhsw.SetValueLabelStyle(LineColor);
-            ohhsw.SetHidden(LimitYToStackSegment);
-            OwnerChart.volumeGridLines.Add(ohhsw);
+            _bandSeries.LimitYToStackSegment = _middleLine.LimitYToStackSegment = LimitYToStackSegment; // This is to keep the stack hidden along the series
+            _upperValueLabel = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            _upperValueLabel.SetValueLabelStyle(LineColor);
+            _upperValueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_upperValueLabel);
+            _middleValueLabel = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            _middleValueLabel.SetValueLabelStyle(LineColor);
+            _middleValueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_middleValueLabel);
+            _lowerValueLabel = new ValueLabelLine(OwnerChart, _xAxis, _yAxis);
+            _lowerValueLabel.SetValueLabelStyle(LineColor);
+            _lowerValueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_lowerValueLabel);
             // The property setters check the series for null rather than this flag before touching
             // them.
             IsInitialized = true;
@@ -142,14 +142,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <returns>Arrays of the middle line, upper band and lower band values</returns>
         public override double[][] GetIndicatorValues()
         {
-            double[] yHighs = new double[ohhsr.PointCount];
-            double[] yLows = new double[ohhsr.PointCount];
-            for (int i = 0; i < ohhsr.PointCount; i++)
+            double[] yHighs = new double[_bandSeries.PointCount];
+            double[] yLows = new double[_bandSeries.PointCount];
+            for (int i = 0; i < _bandSeries.PointCount; i++)
             {
-                yHighs[i] = ohhsr.Points[i].YHigh;
-                yLows[i] = ohhsr.Points[i].YLow;
+                yHighs[i] = _bandSeries.Points[i].YHigh;
+                yLows[i] = _bandSeries.Points[i].YLow;
             }            
-            return new double[][] { ohhup.GetYValues(), yHighs, yLows };
+            return new double[][] { _middleLine.GetYValues(), yHighs, yLows };
         }
         /// <summary>
         /// Series are taken out of the view's lists before being disposed, so the view never draws
@@ -157,15 +157,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         internal override void OnRemove()
         {
-            OwnerView.HighLowSeries.Remove(ohhsr);
-            ohhsr.Dispose();
+            OwnerView.HighLowSeries.Remove(_bandSeries);
+            _bandSeries.Dispose();
 
-            OwnerView.PointLineSeries.Remove(ohhup);
-            ohhup.Dispose();
+            OwnerView.PointLineSeries.Remove(_middleLine);
+            _middleLine.Dispose();
 
-            ohhsv.Close();
-            ohhuq.Close();
-            ohhsw.Close();
+            _upperValueLabel.Close();
+            _middleValueLabel.Close();
+            _lowerValueLabel.Close();
             // The base cleanup runs last, after this indicator's own parts are gone.
             base.OnRemove();
             
@@ -182,11 +182,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             // Axis assignments and offset are reset on every calculation so that a previous
             // segment source does not stick after the source changes.
-            ohhup.AssignYAxisIndex = 0;
-            ohhsr.AssignYAxisIndex = 0;
-            ohhuq.SetSelectedYAxis(0);
-            ohhsv.SetSelectedYAxis(0);
-            ohhsw.SetSelectedYAxis(0);
+            _middleLine.AssignYAxisIndex = 0;
+            _bandSeries.AssignYAxisIndex = 0;
+            _middleValueLabel.SetSelectedYAxis(0);
+            _upperValueLabel.SetSelectedYAxis(0);
+            _lowerValueLabel.SetSelectedYAxis(0);
             indicatorOffset = 0;
 
             if (_source != null)
@@ -200,11 +200,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // segment's Y axis so the channel overlays the source.
                 if (_source is SegmentIndicator)
                 {
-                    ohhup.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
-                    ohhsr.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
-                    ohhuq.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
-                    ohhsv.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
-                    ohhsw.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                    _middleLine.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
+                    _bandSeries.AssignYAxisIndex = _source.GetVisibleSegmentIndex();
+                    _middleValueLabel.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                    _upperValueLabel.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
+                    _lowerValueLabel.SetSelectedYAxis(_source.GetVisibleSegmentIndex());
                 }
                 // The source's own shift is inherited so both indicators line up on the X axis.
                 indicatorOffset = _source.indicatorOffset;
@@ -253,8 +253,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
         internal void SetStollerAverageRangeChannelData(double[] xValues, double[] yMiddle, double[] yUpper, double[] yLower)
         {
-            ohhsr.Clear();
-            ohhup.Clear();
+            _bandSeries.Clear();
+            _middleLine.Clear();
 
             if (xValues != null && yMiddle != null && yUpper != null && yLower != null)
             {
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // entries.
                     x[i] = xValues[i + _bufferSize + indicatorOffset]; // The calculated values are aligned to the end of the data
                 }
-                ohhup.AddPoints(x, yMiddle, false);
+                _middleLine.AddPoints(x, yMiddle, false);
                 // The band arrays are indexed with the same x as the middle line, so yUpper and
                 // yLower must not be longer than yMiddle.
                 HighLowSeriesPoint[] points = new HighLowSeriesPoint[yUpper.Length];
@@ -277,20 +277,20 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     points[i].YHigh = yUpper[i];
                     points[i].YLow = yLower[i];
                 }
-                ohhsr.Points = points;
+                _bandSeries.Points = points;
                 // The highlighting lines mark the last value of each band. An empty but non-null
                 // array would fail here, so callers pass either null or at least one value.
-                ohhsv.SetValue(yUpper[yUpper.Length - 1]);
-                ohhuq.SetValue(yMiddle[yMiddle.Length - 1]);
-                ohhsw.SetValue(yLower[yLower.Length - 1]);
+                _upperValueLabel.SetValue(yUpper[yUpper.Length - 1]);
+                _middleValueLabel.SetValue(yMiddle[yMiddle.Length - 1]);
+                _lowerValueLabel.SetValue(yLower[yLower.Length - 1]);
             }
             else
             {
                 // MaxValue serves as the "nothing to show" level for the highlighting lines when
                 // there is no data.
-                ohhsv.SetValue(double.MaxValue);
-                ohhuq.SetValue(double.MaxValue);
-                ohhsw.SetValue(double.MaxValue);
+                _upperValueLabel.SetValue(double.MaxValue);
+                _middleValueLabel.SetValue(double.MaxValue);
+                _lowerValueLabel.SetValue(double.MaxValue);
             }
             // Every indicator is told this one changed, so indicators using it as a source can
             // recalculate.
@@ -301,9 +301,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
         internal override void SetValueLabelStyle(ValueLabelType label)
         {
-            ohhsv.ConfigValueLabelType(label);
-            ohhuq.ConfigValueLabelType(label);
-            ohhsw.ConfigValueLabelType(label);
+            _upperValueLabel.ConfigValueLabelType(label);
+            _middleValueLabel.ConfigValueLabelType(label);
+            _lowerValueLabel.ConfigValueLabelType(label);
         }
         #endregion
         #region Properties.
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _periodCountEma = value;
                 // Recalculation runs only after the series exist; setting the value before the
                 // indicator joins a chart only stores it.
-                if (ohhsr != null && ohhup != null) Update(IndicatorUpdateFlags.Data);
+                if (_bandSeries != null && _middleLine != null) Update(IndicatorUpdateFlags.Data);
             }
         }
         /// <summary>
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 if (value < 1) value = 1;
                 _periodCountAtr = value;
-                if (ohhsr != null && ohhup != null) Update(IndicatorUpdateFlags.Data);
+                if (_bandSeries != null && _middleLine != null) Update(IndicatorUpdateFlags.Data);
             }
         }
         /// <summary>
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // No range check: a zero multiplier collapses both bands onto the middle line, and
                 // a negative one swaps upper and lower.
                 _multiplier = value;
-                if (ohhsr != null && ohhup != null) Update(IndicatorUpdateFlags.Data);
+                if (_bandSeries != null && _middleLine != null) Update(IndicatorUpdateFlags.Data);
             }
         }
         /// <summary>
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _movingAverageType = value;
                 // Only the middle series is checked here, unlike the other setters, which check
                 // both.
-                if (ohhup != null) Update(IndicatorUpdateFlags.Data);
+                if (_middleLine != null) Update(IndicatorUpdateFlags.Data);
             }
         }
         /// <summary>
@@ -385,19 +385,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _fillEnabled = value;
                 // Visual changes go through qcipl, and only once the band series exists; earlier
                 // values are applied in ConstructSeries.
-                if (ohhsr != null) Begin_InternalChange(delegate
+                if (_bandSeries != null) Begin_InternalChange(delegate
                 {
                     // The two fills are always switched together so both crossing directions look
                     // the same.
                     if (value == false)
                     {
-                        ohhsr.Fill.Style = RectFillStyle.None;
-                        ohhsr.ReverseFill.Style = RectFillStyle.None;
+                        _bandSeries.Fill.Style = RectFillStyle.None;
+                        _bandSeries.ReverseFill.Style = RectFillStyle.None;
                     }
                     else
                     {
-                        ohhsr.Fill.Style = RectFillStyle.ColorOnly;
-                        ohhsr.ReverseFill.Style = RectFillStyle.ColorOnly;
+                        _bandSeries.Fill.Style = RectFillStyle.ColorOnly;
+                        _bandSeries.ReverseFill.Style = RectFillStyle.ColorOnly;
                     }
                     Update(IndicatorUpdateFlags.Appearance);
                 }); 
@@ -413,10 +413,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             set
             {
                 _fillColor = value;
-                if (ohhsr != null) Begin_InternalChange(delegate
+                if (_bandSeries != null) Begin_InternalChange(delegate
                 {
-                    ohhsr.Fill.Color = value;
-                    ohhsr.ReverseFill.Color = value;
+                    _bandSeries.Fill.Color = value;
+                    _bandSeries.ReverseFill.Color = value;
                     Update(IndicatorUpdateFlags.Appearance);
                 });
             }
@@ -428,16 +428,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public Color LineColor
         {
             get { return _lineColor; }
-            set { _lineColor = value; if (ohhup != null && ohhsr != null) Begin_InternalChange(delegate
+            set { _lineColor = value; if (_middleLine != null && _bandSeries != null) Begin_InternalChange(delegate
                 {
-                    ohhsr.LineStyleHigh.Color = value;
-                    ohhsr.LineStyleLow.Color = value;
+                    _bandSeries.LineStyleHigh.Color = value;
+                    _bandSeries.LineStyleLow.Color = value;
                     // The middle line's color is changed through the shared routine so its points
                     // match its line.
-                    ChartRoutines.UpdateLineAndPointStyle(ohhup, LineWidth, value);
-                    ohhsv.SetValueLabelStyle(value);
-                    ohhuq.SetValueLabelStyle(value);
-                    ohhsw.SetValueLabelStyle(value);
+                    ChartRoutines.UpdateLineAndPointStyle(_middleLine, LineWidth, value);
+                    _upperValueLabel.SetValueLabelStyle(value);
+                    _middleValueLabel.SetValueLabelStyle(value);
+                    _lowerValueLabel.SetValueLabelStyle(value);
                     Update(IndicatorUpdateFlags.Appearance);
                 }); }
         }
@@ -449,13 +449,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public double LineWidth
         {
             get { return _lineWidth; }
-            set { _lineWidth = value; if (ohhsr != null && ohhup != null) Begin_InternalChange(delegate
+            set { _lineWidth = value; if (_bandSeries != null && _middleLine != null) Begin_InternalChange(delegate
                 {
-                    ohhsr.LineStyleHigh.Width = value;
-                    ohhsr.LineStyleLow.Width = value;
+                    _bandSeries.LineStyleHigh.Width = value;
+                    _bandSeries.LineStyleLow.Width = value;
                     // The current color is passed again because the routine sets width and color
                     // together.
-                    ChartRoutines.UpdateLineAndPointStyle(ohhup, value, LineColor);
+                    ChartRoutines.UpdateLineAndPointStyle(_middleLine, value, LineColor);
                     Update(IndicatorUpdateFlags.Appearance);
                     
                 }); }
@@ -471,10 +471,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             set
             {
                 _trackIndicator = value;
-                if (ohhsr != null && ohhup != null) Begin_InternalChange(delegate
+                if (_bandSeries != null && _middleLine != null) Begin_InternalChange(delegate
                 {
                     // Only the middle line is tracked; the band series never has cursor tracking.
-                    ohhup.CursorTrackEnabled = value;
+                    _middleLine.CursorTrackEnabled = value;
                     Update(IndicatorUpdateFlags.Appearance);
                 });
             }
@@ -490,15 +490,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             set
             {
                 _limitYToStackSegment = value;
-                if (ohhsr != null && ohhup != null) Begin_InternalChange(delegate
+                if (_bandSeries != null && _middleLine != null) Begin_InternalChange(delegate
                 {
-                    ohhsr.LimitYToStackSegment = value;
-                    ohhup.LimitYToStackSegment = value;
+                    _bandSeries.LimitYToStackSegment = value;
+                    _middleLine.LimitYToStackSegment = value;
                     // The highlighting lines follow the same clipping as the series so markers do
                     // not show outside the segment where the lines are hidden.
-                    ohhsv.SetHidden(value);
-                    ohhuq.SetHidden(value);
-                    ohhsw.SetHidden(value);
+                    _upperValueLabel.SetHidden(value);
+                    _middleValueLabel.SetHidden(value);
+                    _lowerValueLabel.SetHidden(value);
                     Update(IndicatorUpdateFlags.Appearance);
                 });
             }
