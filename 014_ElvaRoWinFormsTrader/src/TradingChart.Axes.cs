@@ -520,7 +520,7 @@ namespace ElvaRo.WinForms.Trader
                 {
                     if (ind is SecondarySymbol ss)
                     {
-                        ss.lmfci(true);
+                        ss.AlignToMainScale(true);
                     }
                 }
             }
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Trader
                 {
                     if (ind is SecondarySymbol ss)
                     {
-                        ss.lmfci(false);
+                        ss.AlignToMainScale(false);
                     }
                 }
             }

@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Trader
                     {
                         // Date range statistics need closes, dates and volumes taken from the same
                         // data set, so that index i refers to the same record in all three arrays.
-                        dateRange.tkcyv(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData), _timeStamps, OhlcDataRoutines.GetVolumeValuesFromOhlcData(_aggregatedOhlcData));
+                        dateRange.UpdateCalc(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData), _timeStamps, OhlcDataRoutines.GetVolumeValuesFromOhlcData(_aggregatedOhlcData));
                     }
                     else if (tool is DrawingTools.ElliotWave elliotWave)
                     {
@@ -71,9 +71,9 @@ namespace ElvaRo.WinForms.Trader
                     {
                         if (fibonacciExt.Magnetic)
                         {
-                            fibonacciExt.tpgaz(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
+                            fibonacciExt.CalculateMagneticPoints(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
-                        fibonacciExt.tpgba();
+                        fibonacciExt.UpdateLabelPositions();
                     }
                     else if (tool is DrawingTools.FibonacciFan fibonacciFan)
                     {
@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Trader
                     {
                         if (pitchFork.Magnetic)
                         {
-                            pitchFork.yqedw(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
+                            pitchFork.UpdatePitchforkMagnetic(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                     }
                     else if (tool is DrawingTools.PriceRange)
@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Trader
                     {
                         if (((DrawingTools.XABCDPattern)tool).Magnetic)
                         {
-                            ((DrawingTools.XABCDPattern)tool).djhjh(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
+                            ((DrawingTools.XABCDPattern)tool).SetDataMagnetic(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                     }
                     #endregion

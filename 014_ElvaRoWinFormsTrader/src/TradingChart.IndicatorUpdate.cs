@@ -157,13 +157,13 @@ namespace ElvaRo.WinForms.Trader
                         double[] center = null;
 
                         // There is no length guard before this call.
-                        highlow.wcccv(closevalues, out upper, out lower, out center);
+                        highlow.GetHighLowBands(closevalues, out upper, out lower, out center);
 
                         // If any of the three outputs is null, all three lines are cleared
                         // together.
                         if (upper != null && lower != null && center != null)
-                            highlow.wcccw(_values, upper, lower, center);
-                        else highlow.wcccw(null, null, null, null);
+                            highlow.SetHighLowBandsData(_values, upper, lower, center);
+                        else highlow.SetHighLowBandsData(null, null, null, null);
                     }
                     else if (indicator is IchimokuCloud)
                     {
@@ -205,13 +205,13 @@ namespace ElvaRo.WinForms.Trader
                         var lowvalues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
 
                         // There is no length guard before this call.
-                        keltner.tjsnu(closevalues, highvalues, lowvalues, out midline, out upperLine, out lowerLine);
+                        keltner.GetKeltnerChannels(closevalues, highvalues, lowvalues, out midline, out upperLine, out lowerLine);
 
                         // All three lines must be present to draw. Otherwise all three are
                         // cleared.
                         if (midline != null && upperLine != null && lowerLine != null)
-                            keltner.tjsnv(_values, midline, upperLine, lowerLine);
-                        else keltner.tjsnv(null, null, null, null);
+                            keltner.SetKeltnerChannelsData(_values, midline, upperLine, lowerLine);
+                        else keltner.SetKeltnerChannelsData(null, null, null, null);
                     }
                     else if (indicator is MedianPrice)
                     {
@@ -324,12 +324,12 @@ namespace ElvaRo.WinForms.Trader
                         var highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                         var lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                         // There is no length guard before this call.
-                        src.cafss(closevalues, highValues, lowValues, out midline, out upperLine, out lowerLine);
+                        src.GetStollerAverageRangeChannel(closevalues, highValues, lowValues, out midline, out upperLine, out lowerLine);
                         // All three outputs must be present to draw. Otherwise all three lines are
                         // cleared.
                         if (midline != null && upperLine != null && lowerLine != null)
-                            src.cafst(_values, midline, upperLine, lowerLine);
-                        else src.cafst(null, null, null, null);
+                            src.SetStollerAverageRangeChannelData(_values, midline, upperLine, lowerLine);
+                        else src.SetStollerAverageRangeChannelData(null, null, null, null);
                     }
                     else if (indicator is SuperTrend)
                     {
@@ -424,11 +424,11 @@ namespace ElvaRo.WinForms.Trader
                             var lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                             var volumeValues = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohlcData);
                             // There is no length guard before this call.
-                            accumulationDistribution = ad.jfmxz(closevalues, highValues, lowValues, volumeValues);
+                            accumulationDistribution = ad.CalculateOutputData(closevalues, highValues, lowValues, volumeValues);
                             // A null result clears the line.
                             if (accumulationDistribution != null)
-                                ad.jfmya(_values, accumulationDistribution);
-                            else ad.jfmya(null, null);
+                                ad.UpdateSeries(_values, accumulationDistribution);
+                            else ad.UpdateSeries(null, null);
                         }
                         else
                         {
@@ -443,7 +443,7 @@ namespace ElvaRo.WinForms.Trader
                                 var highValues = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                                 var lowValues = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                 // The result has one entry for each bar after the first.
-                                var swingIndices = asi.clgqa(openValues, highValues, lowValues, closevalues);
+                                var swingIndices = asi.CalculateOutputData(openValues, highValues, lowValues, closevalues);
                                 if (swingIndices != null)
                                 {
                                     // The time axis is aligned so that each swing value is plotted
@@ -457,9 +457,9 @@ namespace ElvaRo.WinForms.Trader
                                     Array.Copy(_values, 1, nonAdjustedTimeValues, 0, swingIndices.Length);
                                     // The shifted time array built above is passed in place of the
                                     // full time series.
-                                    asi.clgqb(nonAdjustedTimeValues, swingIndices);
+                                    asi.UpdateSeries(nonAdjustedTimeValues, swingIndices);
                                 }
-                                else asi.clgqb(null, null);
+                                else asi.UpdateSeries(null, null);
 
                             }
                             else
@@ -904,11 +904,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                 var high = OhlcDataRoutines.GetHighValuesFromOhlcData(ohlcData);
                                                                                                                                 var low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohlcData);
                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                var result = hml.mwwgp(high, low);
+                                                                                                                                var result = hml.CalculateValues(high, low);
                                                                                                                                 // A null result clears the line.
                                                                                                                                 if (result != null)
-                                                                                                                                    hml.mwwgq(_values, result);
-                                                                                                                                else hml.mwwgq(null, null);
+                                                                                                                                    hml.SetValues(_values, result);
+                                                                                                                                else hml.SetValues(null, null);
                                                                                                                             }
                                                                                                                             else
                                                                                                                             {
@@ -932,11 +932,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                     {
                                                                                                                                         var open = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
                                                                                                                                         // There is no length guard before this call.
-                                                                                                                                        var result = imi.bhoff(open, closevalues);
+                                                                                                                                        var result = imi.CalculateValues(open, closevalues);
                                                                                                                                         // A null result clears the line.
                                                                                                                                         if (result != null)
-                                                                                                                                            imi.bhofi(_values, result);
-                                                                                                                                        else imi.bhofi(null, null);
+                                                                                                                                            imi.UpdateIndicator(_values, result);
+                                                                                                                                        else imi.UpdateIndicator(null, null);
                                                                                                                                     }
                                                                                                                                     else
                                                                                                                                     {
@@ -970,11 +970,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                             if (ks != null)
                                                                                                                                             {
                                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                                var result = ks.ofqcg(closevalues);
+                                                                                                                                                var result = ks.CalculateKurtosisValues(closevalues);
                                                                                                                                                 // A null result clears the line.
                                                                                                                                                 if (result != null)
-                                                                                                                                                    ks.ofqch(_values, result);
-                                                                                                                                                else ks.ofqch(null, null);
+                                                                                                                                                    ks.UpdateData(_values, result);
+                                                                                                                                                else ks.UpdateData(null, null);
                                                                                                                                             }
                                                                                                                                             else
                                                                                                                                             {
@@ -992,7 +992,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                     double[] slope = null;
 
                                                                                                                                                     // There is no length guard before this call.
-                                                                                                                                                    lr.mwltz(closevalues, out offsetValues, out deviationValues, out regressionTrend, out slope);
+                                                                                                                                                    lr.CalculateLinearRegressionValues(closevalues, out offsetValues, out deviationValues, out regressionTrend, out slope);
 
                                                                                                                                                     // Only the offset output decides between drawing and
                                                                                                                                                     // clearing for all three parts.
@@ -1008,7 +1008,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                         lr._linearRegressionIF._period = lr._firstValidIndex;
 
                                                                                                                                                         // The slope line is drawn on the parent itself.
-                                                                                                                                                        lr.mwlua(_values, slope);
+                                                                                                                                                        lr.UpdateData(_values, slope);
                                                                                                                                                         // The offset line is drawn by the offset child.
                                                                                                                                                         lr._slopeIndicator._UpdateLindearRegressionValues(_values, offsetValues);
                                                                                                                                                         // The deviation child draws both the deviation and
@@ -1026,7 +1026,7 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                         lr._linearRegressionIF._period = 0;
 
                                                                                                                                                         // All three parts are cleared together.
-                                                                                                                                                        lr.mwlua(null, null);
+                                                                                                                                                        lr.UpdateData(null, null);
                                                                                                                                                         lr._slopeIndicator._UpdateLindearRegressionValues(null, null);
                                                                                                                                                         lr._linearRegressionIF._UpdateLindearRegressionValues(null, null, null);
                                                                                                                                                     }
@@ -1347,11 +1347,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                             if (pno != null)
                                                                                                                                                                                                             {
                                                                                                                                                                                                                 // There is no length guard before this call.
-                                                                                                                                                                                                                var result = pno.uujav(closevalues);
+                                                                                                                                                                                                                var result = pno.CalculateValues(closevalues);
                                                                                                                                                                                                                 // A null result clears the line.
                                                                                                                                                                                                                 if (result != null)
-                                                                                                                                                                                                                    pno.uujaw(_values, result);
-                                                                                                                                                                                                                else pno.uujaw(null, null);
+                                                                                                                                                                                                                    pno.ShowValues(_values, result);
+                                                                                                                                                                                                                else pno.ShowValues(null, null);
                                                                                                                                                                                                             }
                                                                                                                                                                                                             else
                                                                                                                                                                                                             {
@@ -1361,11 +1361,11 @@ namespace ElvaRo.WinForms.Trader
                                                                                                                                                                                                                 {
                                                                                                                                                                                                                     var openValues = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohlcData);
                                                                                                                                                                                                                     // There is no length guard before this call.
-                                                                                                                                                                                                                    var result = qst.vxsxs(openValues, closevalues);
+                                                                                                                                                                                                                    var result = qst.CalculateValues(openValues, closevalues);
                                                                                                                                                                                                                     // A null result clears the line.
                                                                                                                                                                                                                     if (result != null)
-                                                                                                                                                                                                                        qst.vxsxt(_values, result);
-                                                                                                                                                                                                                    else qst.vxsxt(null, null);
+                                                                                                                                                                                                                        qst.ShowValues(_values, result);
+                                                                                                                                                                                                                    else qst.ShowValues(null, null);
                                                                                                                                                                                                                 }
                                                                                                                                                                                                                 else
                                                                                                                                                                                                                 {

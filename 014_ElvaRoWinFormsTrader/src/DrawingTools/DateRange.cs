@@ -156,7 +156,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             this._beginConstruct(new System.Action(this.UpdateVisibility));
         }
 
-        internal void tkcyv(double[] values, System.DateTime[] dates, double[] volumes)
+        internal void UpdateCalc(double[] values, System.DateTime[] dates, double[] volumes)
         {
             // Control point X values are rounded to whole numbers so that they match bar indices.
             // All five shapes and the bar range below use these rounded values.

@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
       {
         // Each band fills between two neighbouring levels: YLow is the lower ratio and YHigh is
         // the next one. Labels read these values back, so the order of ratios here must match
-        // tpgba.
+        // UpdateLabelPositions.
         _bandTo236.Points = new HighLowSeriesPoint[] {
           new HighLowSeriesPoint(x2, y3 + (range * 0.236), y3), // "0%"
           ExtendLines ? new HighLowSeriesPoint(_xAxis.Maximum * 10, y3 + (range * 0.236), y3) : new HighLowSeriesPoint(x3, y3 + (range * 0.236), y3)
@@ -340,7 +340,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     /// point whose X lies outside 0..Length-1 keeps its own Y, and a null array leaves all three Y
     /// values unchanged.
     /// </summary>
-    internal void tpgaz(double[] values)
+    internal void CalculateMagneticPoints(double[] values)
     {
       ControlPoint p1 = _controlPoints[0], p2 = _controlPoints[1], p3 = _controlPoints[2];
       double y1 = p1.Y, y2 = p2.Y, y3 = p3.Y;
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     /// Places the level labels at point 2's X. It reads Y values from the band points, so it has to
     /// run after UpdateBands has filled them.
     /// </summary>
-    internal void tpgba()
+    internal void UpdateLabelPositions()
     {
       // The series has no points until a point has been set, and indexing Points[1] or Points[2]
       // would then throw.
@@ -414,7 +414,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     /// Puts back the fixed translucent fill colours given in InitSeries. Both the normal and
     /// reverse fills are set, so a band looks the same whichever of its edges is higher.
     /// </summary>
-    internal void tpgbb()
+    internal void ResetBandColors()
     {
       _bandTo236.Fill.Color = Color.FromArgb(40, 250, 50, 10);
       _bandTo236.ReverseFill.Color = Color.FromArgb(40, 250, 50, 10);
@@ -673,7 +673,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         }
         else
         {
-          // When Magnetic is on, this branch leaves points and bands alone. They come from tpgaz,
+          // When Magnetic is on, this branch leaves points and bands alone. They come from CalculateMagneticPoints,
           // which snaps to data values, after the calculation update below.
           if (this.Magnetic == false)
           {

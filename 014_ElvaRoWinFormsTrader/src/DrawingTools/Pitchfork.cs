@@ -118,7 +118,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             ControlPoint c2 = new ControlPoint();
             c2.Init(this, _medianLine);
             // The list order is the contract: index 0 is the handle, and indexes 1 and 2 are the
-            // tine points. UpdateShape and yqedw read them by index.
+            // tine points. UpdateShape and UpdatePitchforkMagnetic read them by index.
             _controlPoints.Add(c0);
             _controlPoints.Add(c1);
             _controlPoints.Add(c2);
@@ -346,7 +346,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             if (cp0.X != cp1.X || cp0.Y != cp1.Y)
             {
                 // When Magnetic is set, the point arrays are left as they are and only the
-                // Calculations update is requested. Snapped Y values are computed in yqedw.
+                // Calculations update is requested. Snapped Y values are computed in UpdatePitchforkMagnetic.
                 if (Magnetic == false)
                 {
                     CalculatePoints(cp0.X, cp1.X, cp2.X, cp0.Y, cp1.Y, cp2.Y);
@@ -488,10 +488,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             }
         }
         /// <summary>
-        /// Magnetic recalculation. Each control point's Y is replaced by the value in _closeMode at
+        /// Magnetic recalculation. Each control point's Y is replaced by the value in closeValues at
         /// its X rounded to the nearest index. For example, X = 3.6 reads index 4.
         /// </summary>
-        internal void yqedw(double[] _closeMode)
+        internal void UpdatePitchforkMagnetic(double[] closeValues)
         {
             ControlPoint cp0 = _controlPoints[0];
             ControlPoint cp1 = _controlPoints[1];
@@ -503,22 +503,22 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
             // A null array, or an X outside 0..Length-1, keeps that point's own Y. Only the drawn
             // shape snaps; the control points' stored values are not changed.
-            if (_closeMode != null)
+            if (closeValues != null)
             {
                 //For magnetic estimation
-                if (cp0.X >= 0 && cp0.X <= _closeMode.Length - 1)
+                if (cp0.X >= 0 && cp0.X <= closeValues.Length - 1)
                 {
                     // The range check happens before rounding. X = Length-0.6 fails the check, so
                     // the rounded index can never reach Length.
-                    _cp0Value = _closeMode[(int)Math.Round(cp0.X)];
+                    _cp0Value = closeValues[(int)Math.Round(cp0.X)];
                 }
-                if (cp1.X >= 0 && cp1.X <= _closeMode.Length - 1)
+                if (cp1.X >= 0 && cp1.X <= closeValues.Length - 1)
                 {
-                    _cp1Value = _closeMode[(int)Math.Round(cp1.X)];
+                    _cp1Value = closeValues[(int)Math.Round(cp1.X)];
                 }
-                if (cp2.X >= 0 && cp2.X <= _closeMode.Length - 1)
+                if (cp2.X >= 0 && cp2.X <= closeValues.Length - 1)
                 {
-                    _cp2Value = _closeMode[(int)Math.Round(cp2.X)];
+                    _cp2Value = closeValues[(int)Math.Round(cp2.X)];
                 }
             }
             // Uses the same geometry as the non-magnetic path, with only the Y inputs differing.

@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         const Double DefaultLineWidth = 2;
         /// <summary>
         /// Backing field for Magnetic. When true, UpdateVisuals skips SetPoints, so the drawn
-        /// points come only through djhjh.
+        /// points come only through SetDataMagnetic.
         /// </summary>
         internal Boolean ohigm = false;
         internal Boolean _limitYToStackSegment = false;
@@ -131,7 +131,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             _acRatioMarker = CreateRatioMarker();
             _bdRatioMarker = CreateRatioMarker();
 
-            // Control points are added in X, A, B, C, D order. SetPoints, djhjh and UpdateVisuals
+            // Control points are added in X, A, B, C, D order. SetPoints, SetDataMagnetic and UpdateVisuals
             // index _controlPoints[0..4] on that order.
             ControlPoint cp0 = new ControlPoint();
             cp0.Init(this, _patternLine);
@@ -335,7 +335,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// Magnetic path: each Y is replaced by ChartValues at the rounded X when X lies within [0,
         /// Length-1]. Otherwise the control point's own Y is kept. A null array keeps all five Ys.
         /// </summary>
-        internal void djhjh(Double[] ChartValues)
+        internal void SetDataMagnetic(Double[] ChartValues)
         {
             ControlPoint cp1 = _controlPoints[0];
             ControlPoint cp2 = _controlPoints[1];
@@ -596,7 +596,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _xdRatioMarker.Visible = true;
                 _bdRatioMarker.Visible = true;
             }
-            // When Magnetic is on, the points are expected to come from djhjh with price data
+            // When Magnetic is on, the points are expected to come from SetDataMagnetic with price data
             // instead of the raw control point Y values.
             if (!Magnetic)
                 SetPoints(cp1.X, cp2.X, cp3.X, cp4.X, cp5.X, cp1.Y, cp2.Y, cp3.Y, cp4.Y, cp5.Y);

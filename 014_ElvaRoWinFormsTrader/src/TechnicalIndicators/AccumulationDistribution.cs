@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override int GetBufferSize(SeriesBaseXY series = null)
         {
-            // Number of leading bars with no output, as set by jfmxz.
+            // Number of leading bars with no output, as set by CalculateOutputData.
             return _bufferSize;
         }
 
@@ -194,7 +194,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Recalculates and returns an accumulation/distribution data array.
         /// </summary>
-        internal double[] jfmxz(double[] closeValues, double[] highValues, double[] lowValues, double[] volumeValues)
+        internal double[] CalculateOutputData(double[] closeValues, double[] highValues, double[] lowValues, double[] volumeValues)
         {
             // Close values are the default input; a source indicator or a source field replaces
             // them.
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Updates Accumulation/Distribution line.
         /// </summary>
-        internal void jfmya(double[] timeValues, double[] values)
+        internal void UpdateSeries(double[] timeValues, double[] values)
         {
             ohhqx.Clear();
             if (timeValues != null && values != null)

@@ -240,7 +240,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Recalculates and returns an Accumulative Swing Index data array.
         /// </summary>
-        internal double[] clgqa(double[] openValues, double[] highValues, double[] lowValues, double[] closeValues)
+        internal double[] CalculateOutputData(double[] openValues, double[] highValues, double[] lowValues, double[] closeValues)
         {
             double[] sourceValues = closeValues;
             // Count comes from the close array even when a source replaces it, so _bufferSize is
@@ -310,7 +310,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Updates Accumulative Swing Index line.
         /// </summary>
-        internal void clgqb(double[] timeValues, double[] values)
+        internal void UpdateSeries(double[] timeValues, double[] values)
         {
             ohhrf.Clear();
             if (timeValues != null && values != null)

@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         /// <summary>
         /// Neither a source field nor a source indicator is set here, so until one is assigned the
-        /// calculation runs on the array passed to wcccv.
+        /// calculation runs on the array passed to GetHighLowBands.
         /// </summary>
         public HighLowBands() : base(null, null)
         {
@@ -377,7 +377,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Picks the input series, resets axis placement, then computes the three bands. The lag is
         /// measured against the length of the passed values, not the chosen source.
         /// </summary>
-        internal void wcccv(double[] values, out double[] middleBand, out double[] upperBand, out double[] lowerBand)
+        internal void GetHighLowBands(double[] values, out double[] middleBand, out double[] upperBand, out double[] lowerBand)
         {
             double[] array = values;
             int num = array.Length;
@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Rebuilds both series from the calculated bands, sets the labels to the last values, then
         /// notifies every indicator that this one changed, including any that use it as a source.
         /// </summary>
-        internal void wcccw(double[] xValues, double[] middleBand, double[] upperBand, double[] lowerBand)
+        internal void SetHighLowBandsData(double[] xValues, double[] middleBand, double[] upperBand, double[] lowerBand)
         {
             this._bandSeries.Clear();
             this._middleLine.Clear();

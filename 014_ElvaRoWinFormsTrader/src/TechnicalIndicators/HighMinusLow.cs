@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal int _firstValueIndex;
 
         /// <summary>
-        /// No source field or indicator is set, so by default the high values passed to mwwgp are
+        /// No source field or indicator is set, so by default the high values passed to CalculateValues are
         /// used.
         /// </summary>
         public HighMinusLow() : base(null, null)
@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// side is always the lowValues passed in. The lag is measured against the original high
         /// array length.
         /// </summary>
-        internal double[] mwwgp(double[] highValues, double[] lowValues)
+        internal double[] CalculateValues(double[] highValues, double[] lowValues)
         {
             double[] array = highValues;
             int num = array.Length;
@@ -221,7 +221,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             return array2;
         }
-        internal void mwwgq(double[] xValues, double[] values)
+        internal void SetValues(double[] xValues, double[] values)
         {
             this._line.Clear();
             if (xValues != null && values != null)

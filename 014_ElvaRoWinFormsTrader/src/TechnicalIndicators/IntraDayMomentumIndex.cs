@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			ohhwz.UsePalette = true;
 			ohhwz.AllowUserInteraction = false;
 			ohhwz.LineStyle.Width = (float)LineWidth;
-			ohhwz.ValueRangePalette = bhofe();
+			ohhwz.ValueRangePalette = InitPalette();
 			// NaN values break the line instead of being joined across.
 			ohhwz.DataBreaking.Value = double.NaN;
 			ohhwz.DataBreaking.Enabled = true;
@@ -90,13 +90,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_bottomLine.LimitYToStackSegment = limitY;
 			_topLine.LimitYToStackSegment = limitY;
 			ohhwz.LimitYToStackSegment = limitY;
-			bhofh();
+			UpdatePaletteSettings();
 			_segmentYAxis.CustomTicksEnabled = true;
 			_segmentYAxis.SetRange(0.0, 100.0);
 			_segmentYAxis.Title.Text = Title;
 			_view.PointLineSeries.Add(ohhwz);
 			ChartRoutines.UpdateLineAndPointStyle(ohhwz, LineWidth, Color);
-			bhofh();
+			UpdatePaletteSettings();
 			ohhqz = new ValueLabel(_owner, _axisX, _segmentYAxis);
 			ohhqz.SetValueLabelColor(Color);
 			ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
@@ -132,10 +132,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		
 		/// <summary>
 		/// Builds three steps in a fixed order: LowColor up to LowThreshold, Color up to
-		/// HighThreshold, and HighColor up to 100. bhofh updates them by index, so this order must
+		/// HighThreshold, and HighColor up to 100. UpdatePaletteSettings updates them by index, so this order must
 		/// not change.
 		/// </summary>
-		internal ValueRangePalette bhofe()
+		internal ValueRangePalette InitPalette()
 		{
 			ValueRangePalette valueRangePalette = new ValueRangePalette(ohhwz);
 			ChartRoutines.DisposeAllAndClear(valueRangePalette.Steps);
@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			return valueRangePalette;
 		}
 		
-		internal double[] bhoff(double[] openValues, double[] closeValues)
+		internal double[] CalculateValues(double[] openValues, double[] closeValues)
 		{
 			// Without a source indicator or a source field, closing prices are used against the
 			// opening prices.
@@ -229,16 +229,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			};
 		}
 		
-		internal Color bhofg(double value)
+		internal Color GetColorFromValue(double value)
 		{
 			Color result;
 			ohhwz.ValueRangePalette.GetColorByValue(value, out result);
 			return result;
 		}
 		
-		internal void bhofh()
+		internal void UpdatePaletteSettings()
 		{
-			// Relies on the three steps that bhofe created, in that order.
+			// Relies on the three steps that InitPalette created, in that order.
 			ohhwz.ValueRangePalette.Steps[0].Color = LowColor;
 			ohhwz.ValueRangePalette.Steps[0].MaxValue = LowThreshold;
 			ohhwz.ValueRangePalette.Steps[1].Color = Color;
@@ -254,7 +254,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_segmentYAxis.InvalidateCustomTicks();
 		}
 		
-		internal void bhofi(double[] xValues, double[] yValues)
+		internal void UpdateIndicator(double[] xValues, double[] yValues)
 		{
 			ohhwz.Clear();
 			if (xValues != null && yValues != null)
@@ -414,7 +414,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					this.ApplyIfConstructed(new Action(()=>
 					{
 						ChartRoutines.UpdateLineAndPointStyle(this.ohhwz, this.LineWidth, val);
-						this.bhofh();
+						this.UpdatePaletteSettings();
 						this.ohhqz.SetValueLabelColor(val);
 						this.Update(IndicatorUpdateFlags.Appearance);
 					}));
@@ -484,25 +484,25 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		
 		private void OnHighThresholdChanged()
 		{
-			bhofh();
+			UpdatePaletteSettings();
 			Update(IndicatorUpdateFlags.Appearance);
 		}
 		
 		private void OnLowThresholdChanged()
 		{
-			bhofh();
+			UpdatePaletteSettings();
 			Update(IndicatorUpdateFlags.Appearance);
 		}
 		
 		private void OnHighColorChanged()
 		{
-			bhofh();
+			UpdatePaletteSettings();
 			Update(IndicatorUpdateFlags.Appearance);
 		}
 		
 		private void OnLowColorChanged()
 		{
-			bhofh();
+			UpdatePaletteSettings();
 			Update(IndicatorUpdateFlags.Appearance);
 		}
 	}

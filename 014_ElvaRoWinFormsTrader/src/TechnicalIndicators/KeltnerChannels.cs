@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Builds the series and labels in a fixed order. _bandSeries is the band area with its upper and
         /// lower lines. _middleLine is the middle line. _upperValueLabel, _middleValueLabel and _lowerValueLabel carry the upper, middle
-        /// and lower value labels, matching the values they receive in tjsnv. Property setters skip
+        /// and lower value labels, matching the values they receive in SetKeltnerChannelsData. Property setters skip
         /// their series updates while _bandSeries or _middleLine is null, so every current property value is
         /// copied in here.
         /// </summary>
@@ -486,7 +486,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// field. The warm-up count stored in _bufferSize is measured against closeValues.Length, taken
         /// before that replacement.
         /// </summary>
-        internal void tjsnu(double[] closeValues, double[] highValues, double[] lowValues, out double[] middleBand, out double[] upperBand, out double[] lowerBand)
+        internal void GetKeltnerChannels(double[] closeValues, double[] highValues, double[] lowValues, out double[] middleBand, out double[] upperBand, out double[] lowerBand)
         {
             var values = closeValues;
 
@@ -575,7 +575,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// _bufferSize, the warm-up count, plus _offset further on. For example, 100 source points with 80
         /// middle values gives _bufferSize 20, so the first band point is drawn at xValues[20].
         /// </summary>
-        internal void tjsnv(double[] xValues, double[] middleValues, double[] upperValues, double[] lowerValues)
+        internal void SetKeltnerChannelsData(double[] xValues, double[] middleValues, double[] upperValues, double[] lowerValues)
         {
             this._bandSeries.Clear();
             this._middleLine.Clear();

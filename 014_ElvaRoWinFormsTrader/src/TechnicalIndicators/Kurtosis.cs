@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         // Input data values, outputs are indicator Kurtosis values.
-        internal double[] ofqcg(double[] values)
+        internal double[] CalculateKurtosisValues(double[] values)
         {
             // The count is taken before the source is swapped, so the first valid index is
             // measured against the chart's own sample count, not the length of a source
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         // Update indicator series with new data values.
-        internal void ofqch(double[] xValues, double[] yValues)
+        internal void UpdateData(double[] xValues, double[] yValues)
         {
             _kurtosisSeries.Clear();
             if (xValues != null && yValues != null)

@@ -118,7 +118,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         // Input data values, outputs are calculated linear regression related values.
-        internal void mwltz(double[] values, out double[] values1, out double[] values2, out double[] values3, out double[] values4)
+        internal void CalculateLinearRegressionValues(double[] values, out double[] values1, out double[] values2, out double[] values3, out double[] values4)
         {
             // The count is taken before the source is swapped, so the first valid index is
             // measured against the chart's own sample count.
@@ -185,7 +185,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         // Update indicator series with new data values.
-        internal void mwlua(double[] xValues, double[] yValues)
+        internal void UpdateData(double[] xValues, double[] yValues)
         {
             _r2Series.Clear();
             if (xValues != null && yValues != null)

@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// neither set, the values passed in are used. num is taken from the passed-in array before
         /// any replacement, so _resultOffset is measured against that length.
         /// </summary>
-        internal double[] uujav(double[] values)
+        internal double[] CalculateValues(double[] values)
         {
             int num = values.Length;
             base._offset = 0;
@@ -173,7 +173,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             else
             {
-                // A null result leaves no shift, and uujaw then shows the label as empty.
+                // A null result leaves no shift, and ShowValues then shows the label as empty.
                 _resultOffset = 0;
             }
             return result;
@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// offsets, so result i is drawn at the bar it was computed for. For example, X 0 with
         /// _resultOffset 10 and _offset 5 is drawn at 15.
         /// </summary>
-        internal void uujaw(double[] xValues, double[] yValues)
+        internal void ShowValues(double[] xValues, double[] yValues)
         {
             _oscillatorSeries.Clear();
             if (xValues != null && yValues != null)

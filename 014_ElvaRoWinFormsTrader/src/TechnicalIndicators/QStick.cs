@@ -113,7 +113,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// source indicator first or else a source field. num is the length of closeValues, so
         /// _resultOffset is relative to it even when the second series is replaced.
         /// </summary>
-        internal double[] vxsxs(double[] openValues, double[] closeValues)
+        internal double[] CalculateValues(double[] openValues, double[] closeValues)
         {
             double[] array = closeValues;
             int num = array.Length;
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// Each result's X is that of the bar _resultOffset plus the inherited _offset further on. xValues must
         /// hold that many more entries than yValues.
         /// </summary>
-        internal void vxsxt(double[] xValues, double[] yValues)
+        internal void ShowValues(double[] xValues, double[] yValues)
         {
             _qstickSeries.Clear();
             if (xValues != null && yValues != null)

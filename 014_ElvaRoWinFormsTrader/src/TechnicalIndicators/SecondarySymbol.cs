@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal bool _limitYToStackSegment;
         double[] _closeValues;
         /// <summary>
-        /// Offset used to map the main price scale onto this symbol's scale; set by lmfci to the
+        /// Offset used to map the main price scale onto this symbol's scale; set by AlignToMainScale to the
         /// close at the first visible bar, so it starts at 1 until data has been set.
         /// </summary>
         internal double ohiby = 1;
@@ -62,7 +62,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         private void CreateChartObjects()
         {
-            // The axis is hidden, fixed and transparent because its range is driven only by lmfci;
+            // The axis is hidden, fixed and transparent because its range is driven only by AlignToMainScale;
             // auto-fit, zooming or panning would break the alignment with the main price scale.
             _yAxis = new ElvaRo.WinForms.Charting.Axes.AxisY(_view)
             {
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ohhqz.Dispose();
             base.RemoveIndicator();
         }
-        internal void lmfci(bool assignOwnAxis)
+        internal void AlignToMainScale(bool assignOwnAxis)
         {
             if (assignOwnAxis)
             {
@@ -339,10 +339,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     ohhqz.SetValueLabelColor(LineColor);
                 }
-                // The close values are stored before lmfci runs because lmfci reads them to align
+                // The close values are stored before AlignToMainScale runs because AlignToMainScale reads them to align
                 // the axis.
                 _closeValues = yValues;
-                lmfci(true);
+                AlignToMainScale(true);
             }
             else
             {

@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <summary>
         /// Internal method for calculating STARC from data.
         /// </summary>
-        internal void cafss(double[] data, double[] highs, double[] lows, out double[] middle, out double[] upper, out double[] lower)
+        internal void GetStollerAverageRangeChannel(double[] data, double[] highs, double[] lows, out double[] middle, out double[] upper, out double[] lower)
         {
             // The length is captured before data may be replaced by a source indicator's or an
             // OHLC field's values, so the warm-up count is measured against the caller's data
@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _bufferSize = 0;
             }
         }
-        internal void cafst(double[] xValues, double[] yMiddle, double[] yUpper, double[] yLower)
+        internal void SetStollerAverageRangeChannelData(double[] xValues, double[] yMiddle, double[] yUpper, double[] yLower)
         {
             _bandSeries.Clear();
             _middleLine.Clear();
