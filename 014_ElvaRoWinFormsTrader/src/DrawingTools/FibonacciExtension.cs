@@ -31,15 +31,15 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     #endregion member
 
     #region property backers
-    internal bool ohiio;
-    internal bool ohigm;
+    internal bool _extendLines;
+    internal bool _magnetic;
     internal bool _limitYToStackSegment;
-    internal bool ohiip = true;
+    internal bool _showPrices = true;
     internal Color _lineColor = Definitions.DeepYellow;
     internal double _lineWidth = DefaultLineWidth;
     internal bool _fillEnabled = true;
-    internal Color ohigy = Color.White;
-    internal int ohihz = 10;
+    internal Color _labelColor = Color.White;
+    internal int _labelDistance = 10;
     #endregion property backers
 
 
@@ -441,10 +441,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     [DefaultValue(false)]
     public bool ExtendLines
     {
-      get { return ohiio; }
+      get { return _extendLines; }
       set
       {
-        ohiio = value;
+        _extendLines = value;
         // Setters only store the value until InitSeries has run. After that the change is also
         // applied to the series.
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
@@ -458,17 +458,17 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     [DefaultValue(true)]
     public bool ShowPrices
     {
-      get { return ohiip; }
+      get { return _showPrices; }
       set
       {
-        ohiip = value;
+        _showPrices = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
           _beginConstruct(() =>
           {
             // Plain texts are set only when prices are turned off. When they are turned on, _updateLayout
             // and the later label placement fill in the prices.
-            if (!ohiip)
+            if (!_showPrices)
             {
               _label0.Label.Text = xwjxh.xbuyj(9288);
               _label236.Label.Text = xwjxh.xbuyj(9294);
@@ -562,10 +562,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     [Description("Gets or sets the color of the labels.")]
     public Color LabelColor
     {
-      get { return ohigy; }
+      get { return _labelColor; }
       set
       {
-        ohigy = value;
+        _labelColor = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
           _beginConstruct(() =>
@@ -580,10 +580,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     [DefaultValue(typeof(int), "10")]
     public int LabelDistance
     {
-      get { return ohihz; }
+      get { return _labelDistance; }
       set
       {
-        ohihz = value;
+        _labelDistance = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
           _beginConstruct(() =>
@@ -602,10 +602,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
     [DefaultValue(false)]
     public bool Magnetic
     {
-      get { return ohigm; }
+      get { return _magnetic; }
       set
       {
-        ohigm = value;
+        _magnetic = value;
         if (_fiboBase != null && _bandTo236 != null && _bandTo500 != null && _bandTo618 != null && _bandTo786 != null)
         {
           _beginConstruct(this.UpdateMagnetic);

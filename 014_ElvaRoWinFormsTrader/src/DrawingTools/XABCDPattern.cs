@@ -46,13 +46,13 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// Backing field for Magnetic. When true, UpdateVisuals skips SetPoints, so the drawn
         /// points come only through SetDataMagnetic.
         /// </summary>
-        internal Boolean ohigm = false;
+        internal Boolean _magnetic = false;
         internal Boolean _limitYToStackSegment = false;
         internal Color _lineColor = Definitions.AppearanceSettings.LineSeriesColor;
         internal Double _lineWidth = DefaultLineWidth;
         internal Color _fillColor = Definitions.AppearanceSettings.DrawingToolFillColor;
-        internal Color ohigy = Definitions.AppearanceSettings.AxisLabelsColor;
-        internal Boolean ohild = true;
+        internal Color _labelColor = Definitions.AppearanceSettings.AxisLabelsColor;
+        internal Boolean _showRatios = true;
 
         /// <summary>
         /// Constructs new XABCD pattern drawing tool.
@@ -432,10 +432,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         [Description("Gets or sets the color of the labels")]
         public Color LabelColor
         {
-            get { return ohigy; }
+            get { return _labelColor; }
             set
             {
-                ohigy = value;
+                _labelColor = value;
                 // The color is applied only once all four markers exist, so before CreateSeries
                 // the control point labels are styled from the stored field inside CreateSeries.
                 if (_xbRatioMarker != null && _xdRatioMarker != null && _acRatioMarker != null && _bdRatioMarker != null)
@@ -461,10 +461,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         [DefaultValue(true)]
         public Boolean ShowRatios
         {
-            get { return ohild; }
+            get { return _showRatios; }
             set
             {
-                ohild = value;
+                _showRatios = value;
                 if (_xbRatioMarker != null && _xdRatioMarker != null && _acRatioMarker != null && _bdRatioMarker != null)
                     _beginConstruct(() =>
                     {
@@ -486,10 +486,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         [DefaultValue(false)]
         public Boolean Magnetic
         {
-            get { return ohigm; }
+            get { return _magnetic; }
             set
             {
-                ohigm = value;
+                _magnetic = value;
                 if (_patternLine != null && _xdLine != null && _acLine != null)
                     _beginConstruct(() =>
                     {

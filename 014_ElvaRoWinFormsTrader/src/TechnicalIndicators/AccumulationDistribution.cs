@@ -25,14 +25,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _lineColor = value;
                 //	update appearance if constructed
-                if (ohhqx != null)
+                if (_lineSeries != null)
                 {
                     // The change runs through qcipl after the backing field is stored, so the line
                     // and the value tool pick up the new color together.
                     ApplyIfConstructed(new System.Action(() =>
                     {
-                        ChartRoutines.UpdateLineAndPointStyle(ohhqx, LineWidth, value);
-                        ohhqz.SetValueLabelColor(value);
+                        ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, value);
+                        _valueLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -52,11 +52,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
 
                 //	update appearance if constructed
-                if (ohhqx != null)
+                if (_lineSeries != null)
                 {
                     ApplyIfConstructed(new System.Action(() =>
                     {
-                        ChartRoutines.UpdateLineAndPointStyle(ohhqx, value, LineColor);
+                        ChartRoutines.UpdateLineAndPointStyle(_lineSeries, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -75,12 +75,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _limitYToStackSegment = value;
                 //	update appearance if constructed
-                if (ohhqx != null)
+                if (_lineSeries != null)
                 {
                     ApplyIfConstructed(new System.Action(() =>
                     {
-                        ohhqx.LimitYToStackSegment = value;
-                        ohhqz.SetVisibilityOfYOutofBoundsValue(value);
+                        _lineSeries.LimitYToStackSegment = value;
+                        _valueLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -107,15 +107,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         private void CreateChartObjects()
         {
-            ohhqx = new PointLineSeries(_view, ohhqy, _segmentYAxis);
-            ohhqx.LineStyle.Width = LineWidth;
-            ohhqx.Title.Text = Title;
-            ohhqx.Tag = this;
+            _lineSeries = new PointLineSeries(_view, _xAxis, _segmentYAxis);
+            _lineSeries.LineStyle.Width = LineWidth;
+            _lineSeries.Title.Text = Title;
+            _lineSeries.Tag = this;
 
-            _view.PointLineSeries.Add(ohhqx);
+            _view.PointLineSeries.Add(_lineSeries);
 
-            ohhqx.LimitYToStackSegment = LimitYToStackSegment;
-            ChartRoutines.UpdateLineAndPointStyle(ohhqx, LineWidth, LineColor);
+            _lineSeries.LimitYToStackSegment = LimitYToStackSegment;
+            ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, LineColor);
 
             //  axis
             _segmentYAxis.Title.Text = Title;
@@ -125,10 +125,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _segmentYAxis.RangeChanged += ObjectAxis_RangeChanged;
 
             //  tools
-            ohhqz = new ValueLabel(_owner, ohhqy, _segmentYAxis);
-            ohhqz.SetValueLabelColor(LineColor);
-            ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            _owner._indicatorPanes.Add(ohhqz);
+            _valueLabel = new ValueLabel(_owner, _xAxis, _segmentYAxis);
+            _valueLabel.SetValueLabelColor(LineColor);
+            _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_valueLabel);
             _objectsConstructed = true;
         }
 
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.AttachToChart(chart);
             // The X axis must be taken from the owner before CreateChartObjects, which passes it
             // to both the series and the tool.
-            ohhqy = _owner._xAxis;
+            _xAxis = _owner._xAxis;
             CreateChartObjects();
         }
 
@@ -146,12 +146,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // The series is removed from the view before it is disposed, so the view never holds a
             // disposed series.
             _segmentYAxis.RangeChanged -= ObjectAxis_RangeChanged;
-            if (ohhqx != null)
+            if (_lineSeries != null)
             {
-                _view.PointLineSeries.Remove(ohhqx);
-                ohhqx.Dispose();
+                _view.PointLineSeries.Remove(_lineSeries);
+                _lineSeries.Dispose();
             }
-            ohhqz.Dispose();
+            _valueLabel.Dispose();
             base.RemoveIndicator();
         }
         #endregion
@@ -171,7 +171,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         public override double[][] GetIndicatorValues()
         {
-            return new[] { ohhqx.GetYValues() };
+            return new[] { _lineSeries.GetYValues() };
         }
         #endregion
 
@@ -269,7 +269,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal void UpdateSeries(double[] timeValues, double[] values)
         {
-            ohhqx.Clear();
+            _lineSeries.Clear();
             if (timeValues != null && values != null)
             {
                 // generate time values
@@ -281,15 +281,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     xValues[i] = timeValues[i] + _bufferSize + _offset;
                 }
                 // show data
-                ohhqx.AddPoints(xValues, values, false);
+                _lineSeries.AddPoints(xValues, values, false);
                 // An empty non-null array throws here, since the last element is read without a
                 // length check.
-                ohhqz.SetValueLabelPositionAndText(values[values.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(values[values.Length - 1]);
             }
             else
             {
                 // double.MaxValue is the value given to the tool when there is no data.
-                ohhqz.SetValueLabelPositionAndText(double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Every indicator on the owner is notified, so indicators using this one as a source
             // can recompute.
@@ -302,15 +302,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            ohhqz.SetValueLabelType(labelType);
+            _valueLabel.SetValueLabelType(labelType);
         }
         #endregion
 
         #region Private fields
 
-        internal PointLineSeries ohhqx;
-        internal AxisX ohhqy;
-        internal ValueLabel ohhqz;
+        internal PointLineSeries _lineSeries;
+        internal AxisX _xAxis;
+        internal ValueLabel _valueLabel;
         internal int _bufferSize;
         const string IndicatorName = "A/D";
         internal Color _lineColor = Definitions.AppearanceSettings.IndicatorOrange;

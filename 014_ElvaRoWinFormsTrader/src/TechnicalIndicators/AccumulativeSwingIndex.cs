@@ -26,14 +26,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             get
             {
-                return ohhri;
+                return _limitMoveValue;
             }
             set
             {
-                ohhri = value;
+                _limitMoveValue = value;
 
                 //	update data if constructed
-                if (ohhrf != null)
+                if (_lineSeries != null)
                 {
                     // The limit move is an input to the calculation, so a change needs a data
                     // update, not just an appearance update.
@@ -56,12 +56,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _lineColor = value;
                 //	update appearance if constructed
-                if (ohhrf != null)
+                if (_lineSeries != null)
                 {
                     ApplyIfConstructed(new System.Action(() =>
                     {
-                        ChartRoutines.UpdateLineAndPointStyle(ohhrf, LineWidth, value);
-                        ohhqz.SetValueLabelColor(value);
+                        ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, value);
+                        _valueLabel.SetValueLabelColor(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -81,11 +81,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
 
                 //	update appearance if constructed
-                if (ohhrf != null)
+                if (_lineSeries != null)
                 {
                     ApplyIfConstructed(new System.Action(() =>
                     {
-                        ChartRoutines.UpdateLineAndPointStyle(ohhrf, value, LineColor);
+                        ChartRoutines.UpdateLineAndPointStyle(_lineSeries, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -96,34 +96,34 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [DefaultValue(true)]
         public bool ShowSwingIndex
         {
-            get { return ohhrj; }
+            get { return _showSwingIndex; }
             set
             {
-                ohhrj = value;
+                _showSwingIndex = value;
                 //	update appearance if constructed
-                if (ohhrg != null)
+                if (_swingIndex != null)
                 {
                     ApplyIfConstructed(new System.Action(() =>
                     {
                         if (value)
                         {
-                            // The height stored at the last hide is restored; ohhrh starts at 1.0
+                            // The height stored at the last hide is restored; _savedSwingIndexHeight starts at 1.0
                             // so showing before any hide gives height 1.
-                            ohhrg.SegmentHeight = ohhrh;
-                            ohhrg._pointLineSeries.Visible = true;
-                            ohhrg._segmentYAxis.Visible = true;
+                            _swingIndex.SegmentHeight = _savedSwingIndexHeight;
+                            _swingIndex._pointLineSeries.Visible = true;
+                            _swingIndex._segmentYAxis.Visible = true;
                         }
                         else
                         {
                             // The current height is saved before it is set to 0, so showing again
                             // restores what the user had.
-                            ohhrh = ohhrg.SegmentHeight;
-                            ohhrg.SegmentHeight = 0;
-                            ohhrg._pointLineSeries.Visible = false;
-                            ohhrg._segmentYAxis.Visible = false;
+                            _savedSwingIndexHeight = _swingIndex.SegmentHeight;
+                            _swingIndex.SegmentHeight = 0;
+                            _swingIndex._pointLineSeries.Visible = false;
+                            _swingIndex._segmentYAxis.Visible = false;
                         }
                         // The sub-indicator's value tool is switched along with its segment.
-                        ohhrg._limitYController.SetVisiblity(value);
+                        _swingIndex._limitYController.SetVisiblity(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -142,12 +142,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 _limitYToStackSegment = value;
                 //	update appearance if constructed
-                if (ohhrf != null)
+                if (_lineSeries != null)
                 {
                     ApplyIfConstructed(new System.Action(() =>
                     {
-                        ohhrf.LimitYToStackSegment = value;
-                        ohhqz.SetVisibilityOfYOutofBoundsValue(value);
+                        _lineSeries.LimitYToStackSegment = value;
+                        _valueLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }
@@ -164,52 +164,52 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         private void CreateChartObjects()
         {
             //	chart objects
-            ohhrf = new PointLineSeries(_view, ohhqy, _segmentYAxis);
-            ohhrf.LineStyle.Width = LineWidth;
-            ohhrf.Title.Text = Title;
-            ohhrf.Tag = this;
+            _lineSeries = new PointLineSeries(_view, _xAxis, _segmentYAxis);
+            _lineSeries.LineStyle.Width = LineWidth;
+            _lineSeries.Title.Text = Title;
+            _lineSeries.Tag = this;
 
-            _view.PointLineSeries.Add(ohhrf);
+            _view.PointLineSeries.Add(_lineSeries);
 
-            ohhrf.LimitYToStackSegment = LimitYToStackSegment;
-            ChartRoutines.UpdateLineAndPointStyle(ohhrf, LineWidth, LineColor);
+            _lineSeries.LimitYToStackSegment = LimitYToStackSegment;
+            ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, LineColor);
 
             //  axis
             _segmentYAxis.Title.Text = Title;
 
             //	sub-indicator
-            ohhrg = new SwingIndex();
+            _swingIndex = new SwingIndex();
             // Added to the owner, so RemoveIndicator must remove and dispose it through the owner.
-            _owner.Indicators.Add(ohhrg);
+            _owner.Indicators.Add(_swingIndex);
             //  tools
-            ohhqz = new ValueLabel(_owner, ohhqy, _segmentYAxis);
-            ohhqz.SetValueLabelColor(LineColor);
-            ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            _owner._indicatorPanes.Add(ohhqz);
+            _valueLabel = new ValueLabel(_owner, _xAxis, _segmentYAxis);
+            _valueLabel.SetValueLabelColor(LineColor);
+            _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_valueLabel);
             _objectsConstructed = true;
         }
 
         internal override void AttachToChart(TradingChart chart)
         {
             base.AttachToChart(chart);
-            ohhqy = _owner._xAxis;
+            _xAxis = _owner._xAxis;
             CreateChartObjects();
         }
 
         internal override void RemoveIndicator()
         {
-            if (ohhrf != null)
+            if (_lineSeries != null)
             {
-                _view.PointLineSeries.Remove(ohhrf);
-                ohhrf.Dispose();
+                _view.PointLineSeries.Remove(_lineSeries);
+                _lineSeries.Dispose();
             }
-            if (ohhrg != null)
+            if (_swingIndex != null)
             {
                 // The sub-indicator is removed through the owner that holds it, along with this
                 // indicator.
-                _owner.RemoveAndDisposeIndicator(ohhrg);
+                _owner.RemoveAndDisposeIndicator(_swingIndex);
             }
-            ohhqz.Dispose();
+            _valueLabel.Dispose();
             base.RemoveIndicator();
         }
         #endregion
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             return new[]
                    {
-                       ohhrf.GetYValues(),
+                       _lineSeries.GetYValues(),
                    };
         }
         #endregion
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// </summary>
         internal void UpdateSeries(double[] timeValues, double[] values)
         {
-            ohhrf.Clear();
+            _lineSeries.Clear();
             if (timeValues != null && values != null)
             {
                 // generate time values
@@ -324,14 +324,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     xValues[i] = timeValues[i + _offset];
                 }
                 // show data
-                ohhrf.AddPoints(xValues, values, false);
+                _lineSeries.AddPoints(xValues, values, false);
                 // Throws on an empty non-null array, since the last element is read without a
                 // length check.
-                ohhqz.SetValueLabelPositionAndText(values[values.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(values[values.Length - 1]);
             }
             else
             {
-                ohhqz.SetValueLabelPositionAndText(double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(double.MaxValue);
             }
             // Dependants are notified after the points are replaced, so they read the new values.
             foreach (var indicator in _owner.Indicators)
@@ -343,26 +343,26 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            ohhqz.SetValueLabelType(labelType);
+            _valueLabel.SetValueLabelType(labelType);
         }
         #endregion
 
         #region Private fields
 
-        internal PointLineSeries ohhrf;
-        internal AxisX ohhqy;
-        internal ValueLabel ohhqz;
+        internal PointLineSeries _lineSeries;
+        internal AxisX _xAxis;
+        internal ValueLabel _valueLabel;
         internal int _bufferSize;
         private const string IndicatorName = "Accumulative Swing Index";
         /// <summary>
         /// Saved segment height of the swing index, restored when ShowSwingIndex turns true again.
         /// </summary>
-        internal double ohhrh = 1.0;
-        internal double ohhri = 10000;
+        internal double _savedSwingIndexHeight = 1.0;
+        internal double _limitMoveValue = 10000;
         internal Color _lineColor = Definitions.AppearanceSettings.IndicatorOrange;
         internal double _lineWidth = 2.0;
-        internal SwingIndex ohhrg = null;
-        internal bool ohhrj = true;
+        internal SwingIndex _swingIndex = null;
+        internal bool _showSwingIndex = true;
         internal bool _limitYToStackSegment = true;
         #endregion
     }

@@ -18,22 +18,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     /// </summary>
     public class SecondarySymbol : Indicator
     {
-        internal ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries ohibv;
-        internal AreaSeries ohibw;
-        internal StockSeries ohibx;
-        internal ValueLabel ohhqz;
-        internal OhlcData[] ohibz;
+        internal ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries _lineSeries;
+        internal AreaSeries _areaSeries;
+        internal StockSeries _stockSeries;
+        internal ValueLabel _valueLabel;
+        internal OhlcData[] _ohlcData;
         internal bool _limitYToStackSegment;
         double[] _closeValues;
         /// <summary>
         /// Offset used to map the main price scale onto this symbol's scale; set by AlignToMainScale to the
         /// close at the first visible bar, so it starts at 1 until data has been set.
         /// </summary>
-        internal double ohiby = 1;
-        internal PriceChartType ohicb = PriceChartType.Line;
+        internal double _firstVisibleClose = 1;
+        internal PriceChartType _seriesType = PriceChartType.Line;
         internal Color _lineColor = Definitions.AppearanceSettings.IndicatorOrange;
-        internal Color ohiaw = Definitions.AppearanceSettings.MacdHistogramPositiveStrong;
-        internal Color ohiax = Definitions.AppearanceSettings.MacdHistogramNegativeStrong;
+        internal Color _positiveColor = Definitions.AppearanceSettings.MacdHistogramPositiveStrong;
+        internal Color _negativeColor = Definitions.AppearanceSettings.MacdHistogramNegativeStrong;
         internal double _lineWidth = 2;
         internal bool _trackIndicator = true;
         protected AxisX _xAxis;
@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // The line, area and stock series are all built up front and share one Y axis;
             // SeriesType only toggles which are visible, so switching type needs no rebuild.
-            ohibv = new ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries(_view, _xAxis, _yAxis)
+            _lineSeries = new ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries(_view, _xAxis, _yAxis)
             {
                 Tag = this,
                 Title =
@@ -100,13 +100,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 LimitYToStackSegment = LimitYToStackSegment,
                 Visible = (SeriesType == PriceChartType.Line || SeriesType == PriceChartType.Mountain)
             };
-            ChartRoutines.UpdateLineAndPointStyle(ohibv, LineWidth, LineColor);
-            ohibv.MouseDown += Series_MouseDown;
-            _view.PointLineSeries.Add(ohibv);
+            ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, LineColor);
+            _lineSeries.MouseDown += Series_MouseDown;
+            _view.PointLineSeries.Add(_lineSeries);
 
             // The area has a transparent line and no points; it only supplies the Mountain fill
             // under the line series.
-            ohibw = new AreaSeries(_view, _xAxis, _yAxis)
+            _areaSeries = new AreaSeries(_view, _xAxis, _yAxis)
             {
                 Tag = this,
                 AllowUserInteraction = false,
@@ -119,20 +119,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 PointsVisible = false
             };
             // ReSharper disable once LocalizableElement
-            ohibw.Fill.Color = Color.FromArgb(100, LineColor.R, LineColor.G, LineColor.B);
-            ohibw.Fill.GradientFill = GradientFill.Solid;
-            ohibw.Fill.Style = RectFillStyle.ColorOnly;
-            ohibw.BaseValue = 0;
-            ohibw.CursorTrackEnabled = false;
-            ohibw.ShowInLegendBox = false;
+            _areaSeries.Fill.Color = Color.FromArgb(100, LineColor.R, LineColor.G, LineColor.B);
+            _areaSeries.Fill.GradientFill = GradientFill.Solid;
+            _areaSeries.Fill.Style = RectFillStyle.ColorOnly;
+            _areaSeries.BaseValue = 0;
+            _areaSeries.CursorTrackEnabled = false;
+            _areaSeries.ShowInLegendBox = false;
             // The area is always clipped to its segment, unlike the line and stock series, which
             // follow LimitYToStackSegment.
-            ohibw.LimitYToStackSegment = true;
-            ohibw.Visible = SeriesType == PriceChartType.Mountain;
-            ohibw.MouseDown += Series_MouseDown;
-            _view.AreaSeries.Add(ohibw);
+            _areaSeries.LimitYToStackSegment = true;
+            _areaSeries.Visible = SeriesType == PriceChartType.Mountain;
+            _areaSeries.MouseDown += Series_MouseDown;
+            _view.AreaSeries.Add(_areaSeries);
 
-            ohibx = new StockSeries(_view, _xAxis, _yAxis)
+            _stockSeries = new StockSeries(_view, _xAxis, _yAxis)
             {
                 Tag = this,
                 Title =
@@ -151,20 +151,20 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 FillDown = {GradientFill = GradientFill.Solid}
             };
             // ReSharper disable once LocalizableElement
-            ohibx.FillUp.Color = Color.FromArgb(150, ohibx.FillUp.Color.R, ohibx.FillUp.Color.G, ohibx.FillUp.Color.B);
+            _stockSeries.FillUp.Color = Color.FromArgb(150, _stockSeries.FillUp.Color.R, _stockSeries.FillUp.Color.G, _stockSeries.FillUp.Color.B);
             // ReSharper disable once LocalizableElement
-            ohibx.FillDown.Color = Color.FromArgb(150, ohibx.FillDown.Color.R, ohibx.FillDown.Color.G, ohibx.FillDown.Color.B);
+            _stockSeries.FillDown.Color = Color.FromArgb(150, _stockSeries.FillDown.Color.R, _stockSeries.FillDown.Color.G, _stockSeries.FillDown.Color.B);
             // ReSharper disable once LocalizableElement
-            ohibx.ColorStickUp = Color.FromArgb(150, ohibx.ColorStickUp.R, ohibx.ColorStickUp.G, ohibx.ColorStickUp.B);
+            _stockSeries.ColorStickUp = Color.FromArgb(150, _stockSeries.ColorStickUp.R, _stockSeries.ColorStickUp.G, _stockSeries.ColorStickUp.B);
             // ReSharper disable once LocalizableElement
-            ohibx.ColorStickDown = Color.FromArgb(150, ohibx.ColorStickDown.R, ohibx.ColorStickDown.G, ohibx.ColorStickDown.B);
-            ohibx.MouseDown += Series_MouseDown;
-            _view.StockSeries.Add(ohibx);
+            _stockSeries.ColorStickDown = Color.FromArgb(150, _stockSeries.ColorStickDown.R, _stockSeries.ColorStickDown.G, _stockSeries.ColorStickDown.B);
+            _stockSeries.MouseDown += Series_MouseDown;
+            _view.StockSeries.Add(_stockSeries);
 
-            ohhqz = new ValueLabel(_owner, _xAxis, _yAxis);
-            ohhqz.SetValueLabelColor(LineColor);
-            ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            _owner._indicatorPanes.Add(ohhqz);
+            _valueLabel = new ValueLabel(_owner, _xAxis, _yAxis);
+            _valueLabel.SetValueLabelColor(LineColor);
+            _valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            _owner._indicatorPanes.Add(_valueLabel);
             // Marks the objects as built; the property setters check the series for null so they
             // can run before this point.
             _objectsConstructed = true;
@@ -200,11 +200,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Reads from the last array given to SetData; all five arrays come from the same data,
             // so they line up index by index.
-            double[] open = OhlcDataRoutines.GetOpenValuesFromOhlcData(ohibz);
-            double[] high = OhlcDataRoutines.GetHighValuesFromOhlcData(ohibz);
-            double[] low = OhlcDataRoutines.GetLowValuesFromOhlcData(ohibz);
-            double[] close = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohibz);
-            double[] volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(ohibz);
+            double[] open = OhlcDataRoutines.GetOpenValuesFromOhlcData(_ohlcData);
+            double[] high = OhlcDataRoutines.GetHighValuesFromOhlcData(_ohlcData);
+            double[] low = OhlcDataRoutines.GetLowValuesFromOhlcData(_ohlcData);
+            double[] close = OhlcDataRoutines.GetCloseValuesFromOhlcData(_ohlcData);
+            double[] volume = OhlcDataRoutines.GetVolumeValuesFromOhlcData(_ohlcData);
             return new double[][] { open, high, low, close, volume };
         }
         /// <summary>
@@ -214,15 +214,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             // Each series and the axis is taken off the view before it is disposed, and the base
             // removal runs last, after this indicator's own objects are gone.
-            _view.PointLineSeries.Remove(ohibv);
-            ohibv.Dispose();
-            _view.AreaSeries.Remove(ohibw);
-            ohibw.Dispose();
-            _view.StockSeries.Remove(ohibx);
-            ohibx.Dispose();
+            _view.PointLineSeries.Remove(_lineSeries);
+            _lineSeries.Dispose();
+            _view.AreaSeries.Remove(_areaSeries);
+            _areaSeries.Dispose();
+            _view.StockSeries.Remove(_stockSeries);
+            _stockSeries.Dispose();
             _view.YAxes.Remove(_yAxis);
             _yAxis.Dispose();
-            ohhqz.Dispose();
+            _valueLabel.Dispose();
             base.RemoveIndicator();
         }
         internal void AlignToMainScale(bool assignOwnAxis)
@@ -232,44 +232,44 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // The hidden axis index is looked up on each call because YAxes can change as
                 // other axes are added or removed.
                 int i = _view.YAxes.IndexOf(_yAxis);
-                ohibv.AssignYAxisIndex = i;
-                ohibw.AssignYAxisIndex = i;
-                ohibx.AssignYAxisIndex = i;
-                // An empty close array leaves the previous range and ohiby unchanged.
+                _lineSeries.AssignYAxisIndex = i;
+                _areaSeries.AssignYAxisIndex = i;
+                _stockSeries.AssignYAxisIndex = i;
+                // An empty close array leaves the previous range and _firstVisibleClose unchanged.
                 if (_closeValues.Length > 0)
                 {
                     // The left edge as an index of this symbol's bars, which stand at their dates:
                     // the bars before the edge are counted.
-                    double min = ohibz.Count(o => _xAxis.DateTimeToAxisValue(o.DateTime) < _xAxis.Minimum);
-                    ohiby = _closeValues[0];
+                    double min = _ohlcData.Count(o => _xAxis.DateTimeToAxisValue(o.DateTime) < _xAxis.Minimum);
+                    _firstVisibleClose = _closeValues[0];
                     // A view starting past the last bar uses the last close, and one starting
                     // before bar 0 keeps the first close.
                     if (min > (_closeValues.Length - 1))
                     {
-                        ohiby = _closeValues[_closeValues.Length - 1];
+                        _firstVisibleClose = _closeValues[_closeValues.Length - 1];
                     }
                     else if (min > 0)
                     {
                         // The first bar at or after the left edge.
-                        ohiby = _closeValues[(int)Math.Ceiling(min)];
+                        _firstVisibleClose = _closeValues[(int)Math.Ceiling(min)];
                     }
-                    // Distances of the main Y axis bounds from edvwj, scaled by ohiby / edvwj so
+                    // Distances of the main Y axis bounds from symbolAutoInitial, scaled by _firstVisibleClose / symbolAutoInitial so
                     // both scales show the same relative move. Example: main axis 90..110 with
-                    // edvwj 100 and ohiby 50 gives factor 0.5 and a range of 45..55.
+                    // symbolAutoInitial 100 and _firstVisibleClose 50 gives factor 0.5 and a range of 45..55.
                     double i5 = _owner.symbolAutoInitial - _owner._priceAxis.Minimum;
                     double i6 = _owner._priceAxis.Maximum - _owner.symbolAutoInitial;
-                    double factor = ohiby / _owner.symbolAutoInitial;
+                    double factor = _firstVisibleClose / _owner.symbolAutoInitial;
                     // ReSharper disable once PossibleLossOfFraction
-                    _yAxis.SetRange(ohiby - (i5 * factor), ohiby + (i6 * factor));
+                    _yAxis.SetRange(_firstVisibleClose - (i5 * factor), _firstVisibleClose + (i6 * factor));
                 }
             }
             else
             {
                 // Index 0 puts all three series back on the first Y axis of the view, drawing them
                 // against that axis's scale.
-                ohibv.AssignYAxisIndex = 0;
-                ohibw.AssignYAxisIndex = 0;
-                ohibx.AssignYAxisIndex = 0;
+                _lineSeries.AssignYAxisIndex = 0;
+                _areaSeries.AssignYAxisIndex = 0;
+                _stockSeries.AssignYAxisIndex = 0;
             }
         }
         /// <summary>
@@ -278,12 +278,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         public void SetData(OhlcData[] ohlcValues)
         {
             // The array is kept by reference; GetIndicatorValues reads it later.
-            ohibz = ohlcValues;
+            _ohlcData = ohlcValues;
             // BeginUpdate and EndUpdate bracket the clear and refill so the chart redraws once.
             _owner.BeginUpdate();
-            ohibv.Clear();
-            ohibw.Clear();
-            ohibx.Clear();
+            _lineSeries.Clear();
+            _areaSeries.Clear();
+            _stockSeries.Clear();
             if ((ohlcValues != null) && (ohlcValues.Length > 0))
             {
                 // X values are the bars' own dates on the main chart's time axis, in seconds as the
@@ -295,13 +295,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 double[] yValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlcValues);
 
-                ohibv.AddPoints(xValues, yValues, true);
+                _lineSeries.AddPoints(xValues, yValues, true);
                 AreaSeriesPoint[] asp = new AreaSeriesPoint[xValues.Length];
                 for (int i = 0; i < xValues.Length; i++)
                 {
                     asp[i] = new AreaSeriesPoint(xValues[i], yValues[i]);
                 }
-                ohibw.AddValues(asp);
+                _areaSeries.AddValues(asp);
 
                 // Stock points need times: each bar keeps its own date, where the stock series
                 // places it.
@@ -320,24 +320,24 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         OpenInterest = ohlcValues[i].OpenInterest
                     };
                 }
-                ohibx.AddPoints(_owner.BarSeriesData_AddOhlcBars(ohlcValuesWithXAsTime), true);
+                _stockSeries.AddPoints(_owner.BarSeriesData_AddOhlcBars(ohlcValuesWithXAsTime), true);
                 // The label shows the last close; Double.MaxValue is passed when there is no data.
-                ohhqz.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
+                _valueLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
                 if ((SeriesType == PriceChartType.CandleStick) || (SeriesType == PriceChartType.Bars))
                 {
                     // An unchanged close (open equal to close) counts as positive.
                     if (ohlcValuesWithXAsTime[ohlcValuesWithXAsTime.Length - 1].Open <= ohlcValuesWithXAsTime[ohlcValuesWithXAsTime.Length - 1].Close)
                     {
-                        ohhqz.SetValueLabelColor(PositiveColor);
+                        _valueLabel.SetValueLabelColor(PositiveColor);
                     }
                     else
                     {
-                        ohhqz.SetValueLabelColor(NegativeColor);
+                        _valueLabel.SetValueLabelColor(NegativeColor);
                     }
                 }
                 else if ((SeriesType == PriceChartType.Line) || (SeriesType == PriceChartType.Mountain))
                 {
-                    ohhqz.SetValueLabelColor(LineColor);
+                    _valueLabel.SetValueLabelColor(LineColor);
                 }
                 // The close values are stored before AlignToMainScale runs because AlignToMainScale reads them to align
                 // the axis.
@@ -346,13 +346,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
             else
             {
-                ohhqz.SetValueLabelPositionAndText(Double.MaxValue);
+                _valueLabel.SetValueLabelPositionAndText(Double.MaxValue);
             }
             _owner.EndUpdate();
         }
         internal override void ApplyValueLabelStyle(ValueLabelType labelType)
         {
-            ohhqz.SetValueLabelType(labelType);
+            _valueLabel.SetValueLabelType(labelType);
         }
         /// <summary>
         /// Gets or sets the type of the Secondary Symbol (CandleSticks, Bars, Line etc.).
@@ -360,60 +360,60 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [System.ComponentModel.Description("Gets or sets the type of the Secondary Symbol (CandleSticks, Bars, Line etc.).")]
         public PriceChartType SeriesType
         {
-            get { return ohicb; }
+            get { return _seriesType; }
             set
             {
-                ohicb = value;
+                _seriesType = value;
                 // The setter only stores the value until CreateChartObjects has built the series.
-                if ((ohibv != null) && (ohibw != null) && (ohibx != null))
+                if ((_lineSeries != null) && (_areaSeries != null) && (_stockSeries != null))
                 {
                     ApplyIfConstructed(() =>
                     {
                         if (value == PriceChartType.CandleStick)
                         {
-                            ohibx.Style = StockStyle.CandleStick;
-                            ohibx.Visible = true;
-                            ohibv.Visible = false;
-                            ohibw.Visible = false;
+                            _stockSeries.Style = StockStyle.CandleStick;
+                            _stockSeries.Visible = true;
+                            _lineSeries.Visible = false;
+                            _areaSeries.Visible = false;
                             // The label keeps the up or down colour reported by cjuol rather than
                             // recomputing it from the data.
                             if (_owner.LastCandleColor() == PositiveColor)
                             {
-                                ohhqz.SetValueLabelColor(PositiveColor);
+                                _valueLabel.SetValueLabelColor(PositiveColor);
                             }
                             else
                             {
-                                ohhqz.SetValueLabelColor(NegativeColor);
+                                _valueLabel.SetValueLabelColor(NegativeColor);
                             }
                         }
                         else if (value == PriceChartType.Bars)
                         {
-                            ohibx.Style = StockStyle.Bars;
-                            ohibx.Visible = true;
-                            ohibv.Visible = false;
-                            ohibw.Visible = false;
+                            _stockSeries.Style = StockStyle.Bars;
+                            _stockSeries.Visible = true;
+                            _lineSeries.Visible = false;
+                            _areaSeries.Visible = false;
                             if (_owner.LastCandleColor() == PositiveColor)
                             {
-                                ohhqz.SetValueLabelColor(PositiveColor);
+                                _valueLabel.SetValueLabelColor(PositiveColor);
                             }
                             else
                             {
-                                ohhqz.SetValueLabelColor(NegativeColor);
+                                _valueLabel.SetValueLabelColor(NegativeColor);
                             }
                         }
                         else if (value == PriceChartType.Line)
                         {
-                            ohibx.Visible = false;
-                            ohibv.Visible = true;
-                            ohibw.Visible = false;
-                            ohhqz.SetValueLabelColor(LineColor);
+                            _stockSeries.Visible = false;
+                            _lineSeries.Visible = true;
+                            _areaSeries.Visible = false;
+                            _valueLabel.SetValueLabelColor(LineColor);
                         }
                         else if (value == PriceChartType.Mountain)
                         {
-                            ohibx.Visible = false;
-                            ohibv.Visible = true;
-                            ohibw.Visible = true;
-                            ohhqz.SetValueLabelColor(LineColor);
+                            _stockSeries.Visible = false;
+                            _lineSeries.Visible = true;
+                            _areaSeries.Visible = true;
+                            _valueLabel.SetValueLabelColor(LineColor);
                         }
                     });
                 }
@@ -429,17 +429,17 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _lineColor = value;
-                if ((ohibv != null) && (ohibw != null))
+                if ((_lineSeries != null) && (_areaSeries != null))
                 {
                     ApplyIfConstructed(() =>
                     {
-                        ChartRoutines.UpdateLineAndPointStyle(ohibv, LineWidth, value);
+                        ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, value);
                         // The area fill keeps alpha 100 with the new colour, as set at
                         // construction.
-                        ohibw.Fill.Color = Color.FromArgb(100, value);
+                        _areaSeries.Fill.Color = Color.FromArgb(100, value);
                         if ((SeriesType == PriceChartType.Line) || (SeriesType == PriceChartType.Mountain))
                         {
-                            ohhqz.SetValueLabelColor(value);
+                            _valueLabel.SetValueLabelColor(value);
                         }
                         Update(IndicatorUpdateFlags.Appearance);
                     });
@@ -452,25 +452,25 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [System.ComponentModel.Description("Gets or sets the color of the positive candles and bars, when the Secondary Symbol uses the respective series type.")]
         public Color PositiveColor
         {
-            get { return ohiaw; }
+            get { return _positiveColor; }
             set
             {
-                // The label colour is changed before ohiaw is overwritten, because the comparison
+                // The label colour is changed before _positiveColor is overwritten, because the comparison
                 // needs the old colour to tell whether the label currently shows it.
-                if ((ohhqz != null) && ((SeriesType == PriceChartType.CandleStick) || (SeriesType == PriceChartType.Bars)))
+                if ((_valueLabel != null) && ((SeriesType == PriceChartType.CandleStick) || (SeriesType == PriceChartType.Bars)))
                 {
-                    if (_owner.LastCandleColor() == ohiaw)
+                    if (_owner.LastCandleColor() == _positiveColor)
                     {
-                        ohhqz.SetValueLabelColor(value);
+                        _valueLabel.SetValueLabelColor(value);
                     }
                 }
-                ohiaw = value;
-                if (ohibx != null)
+                _positiveColor = value;
+                if (_stockSeries != null)
                 {
                     ApplyIfConstructed(() =>
                     {
-                        ohibx.ColorStickUp = Color.FromArgb(150, value);
-                        ohibx.FillUp.Color = Color.FromArgb(150, value);
+                        _stockSeries.ColorStickUp = Color.FromArgb(150, value);
+                        _stockSeries.FillUp.Color = Color.FromArgb(150, value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -482,24 +482,24 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         [System.ComponentModel.Description("Gets or sets the color of the negative candles and bars, when the Secondary Symbol uses the respective series type.")]
         public Color NegativeColor
         {
-            get { return ohiax; }
+            get { return _negativeColor; }
             set
             {
-                // Same order as PositiveColor: compare with the old ohiax first, then store.
-                if ((ohhqz != null) && ((SeriesType == PriceChartType.CandleStick) || (SeriesType == PriceChartType.Bars)))
+                // Same order as PositiveColor: compare with the old _negativeColor first, then store.
+                if ((_valueLabel != null) && ((SeriesType == PriceChartType.CandleStick) || (SeriesType == PriceChartType.Bars)))
                 {
-                    if (_owner.LastCandleColor() == ohiax)
+                    if (_owner.LastCandleColor() == _negativeColor)
                     {
-                        ohhqz.SetValueLabelColor(value);
+                        _valueLabel.SetValueLabelColor(value);
                     }
                 }
-                ohiax = value;
-                if (ohibx != null)
+                _negativeColor = value;
+                if (_stockSeries != null)
                 {
                     ApplyIfConstructed(() =>
                     {
-                        ohibx.ColorStickDown = Color.FromArgb(150, value);
-                        ohibx.FillDown.Color = Color.FromArgb(150, value);
+                        _stockSeries.ColorStickDown = Color.FromArgb(150, value);
+                        _stockSeries.FillDown.Color = Color.FromArgb(150, value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -516,11 +516,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _lineWidth = value;
-                if (ohibv != null)
+                if (_lineSeries != null)
                 {
                     ApplyIfConstructed(() =>
                     {
-                        ChartRoutines.UpdateLineAndPointStyle(ohibv, value, LineColor);
+                        ChartRoutines.UpdateLineAndPointStyle(_lineSeries, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }
@@ -537,12 +537,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _trackIndicator = value;
-                if ((ohibv != null) && (ohibw != null) && (ohibx != null))
+                if ((_lineSeries != null) && (_areaSeries != null) && (_stockSeries != null))
                 {
                     // The area series is left out; its cursor tracking stays off from
                     // construction.
-                    ohibv.CursorTrackEnabled = value;
-                    ohibx.CursorTrackEnabled = value;
+                    _lineSeries.CursorTrackEnabled = value;
+                    _stockSeries.CursorTrackEnabled = value;
                 }
             }
         }
@@ -558,16 +558,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _limitYToStackSegment = value;
-                // Only ohibv is checked, but ohibx and ohhqz are used as well; all are created
+                // Only _lineSeries is checked, but _stockSeries and _valueLabel are used as well; all are created
                 // together in CreateChartObjects.
-                if (ohibv != null)
+                if (_lineSeries != null)
                 {
                     ApplyIfConstructed(() =>
                     {
-                        ohibv.LimitYToStackSegment = value;
+                        _lineSeries.LimitYToStackSegment = value;
                         // The area series is left out and stays clipped whatever this value is.
-                        ohibx.LimitYToStackSegment = value;
-                        ohhqz.SetVisibilityOfYOutofBoundsValue(value);
+                        _stockSeries.LimitYToStackSegment = value;
+                        _valueLabel.SetVisibilityOfYOutofBoundsValue(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

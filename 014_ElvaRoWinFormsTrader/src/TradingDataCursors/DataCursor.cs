@@ -400,7 +400,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
                             // close of 0 makes the ratio infinite or NaN.
                             if (_owner.PriceAxisType == AxisType.Percentage)
                             {
-                                var previousTickClosePrice = (series.Tag as SecondarySymbol).ohiby;
+                                var previousTickClosePrice = (series.Tag as SecondarySymbol)._firstVisibleClose;
                                 var percentageChange = (y1Value - previousTickClosePrice) / previousTickClosePrice * 100;
                                 series.Title.Text = GetSeriesTagText(series, y1Value.ToString("0.00") + " " + percentageChange.ToString("0.00") + "%");
                             }
@@ -608,7 +608,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
                     {
                         if (_owner.PriceAxisType == AxisType.Percentage)
                         {
-                            var previousTickClosePrice = (series.Tag as SecondarySymbol).ohiby;
+                            var previousTickClosePrice = (series.Tag as SecondarySymbol)._firstVisibleClose;
                             var percentageChange = (series.DataPoints[(int)Math.Round(xVal)].Close - previousTickClosePrice) / previousTickClosePrice * 100;
                             series.Title.Text = GetSeriesTagText(series, series.DataPoints[(int)Math.Round(xVal)].Close.ToString("0.00") + " " + percentageChange.ToString("0.00") + "%");
                         }
@@ -805,7 +805,7 @@ namespace ElvaRo.WinForms.Trader.TradingDataCursors
                     }
                     else
                     {
-                        var prevTickClose = (nearestSeries.Tag as SecondarySymbol).ohiby;
+                        var prevTickClose = (nearestSeries.Tag as SecondarySymbol)._firstVisibleClose;
                         var percentageChange = (valueY - prevTickClose) / prevTickClose * 100;
                         _yLabel.Text = percentageChange.ToString("0.00") + "%";
                     }
