@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Trader
 
                 // The palette is rebuilt from the colours just assigned, so it has to come after
                 // them. Built earlier, it would keep the previous theme's colours.
-                indicator.ohhwz.ValueRangePalette = indicator.InitPalette();
+                indicator._lineSeries.ValueRangePalette = indicator.InitPalette();
             }
             foreach (KeltnerChannels indicator in Indicators.OfType<KeltnerChannels>())
             {

@@ -20,22 +20,22 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		private const int DefaultPeriodCount = 14;
 		internal int _bufferSize;
 		private AxisX _axisX;
-		internal PointLineSeries ohhwz;
+		internal PointLineSeries _lineSeries;
 		private ConstantLine _topLine;
 		private ConstantLine _bottomLine;
-		internal ValueLabel ohhqz;
+		internal ValueLabel _valueLabel;
 		
 		private const double DefaultHighThreshold = 70d;
 		
 		private const double DefaultLowThreshold = 30d;
 		private const string ShortName = "IMI";
-		internal int ohhrp = 14;
-		internal double ohhxe = 70d;
-		internal double ohhxf = 30d;
+		internal int _periodCount = DefaultPeriodCount;
+		internal double _highThreshold = DefaultHighThreshold;
+		internal double _lowThreshold = DefaultLowThreshold;
 		internal double _lineWidth = 2.0;
-		internal Color ohhxg = Definitions.AppearanceSettings.IndicatorPale;
-		internal Color ohhxh = Definitions.AppearanceSettings.LowerLine;
-		internal Color ohhxi = Definitions.AppearanceSettings.UpperLine;
+		internal Color _color = Definitions.AppearanceSettings.IndicatorPale;
+		internal Color _highColor = Definitions.AppearanceSettings.LowerLine;
+		internal Color _lowColor = Definitions.AppearanceSettings.UpperLine;
 		internal bool _limitYToStackSegment = true;
 		public IntradayMomentumIndex()
             : base(null, null)
@@ -48,19 +48,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		
 		private void CreateObjects()
 		{
-			ohhwz = new PointLineSeries(_view, _axisX, _segmentYAxis);
-			ohhwz.Tag = this;
-			ohhwz.Title.Text = Title;
-			ohhwz.Highlight = Highlight.Off;
-			ohhwz.IncludeInAutoFit = false;
-			ohhwz.UsePalette = true;
-			ohhwz.AllowUserInteraction = false;
-			ohhwz.LineStyle.Width = (float)LineWidth;
-			ohhwz.ValueRangePalette = InitPalette();
+			_lineSeries = new PointLineSeries(_view, _axisX, _segmentYAxis);
+			_lineSeries.Tag = this;
+			_lineSeries.Title.Text = Title;
+			_lineSeries.Highlight = Highlight.Off;
+			_lineSeries.IncludeInAutoFit = false;
+			_lineSeries.UsePalette = true;
+			_lineSeries.AllowUserInteraction = false;
+			_lineSeries.LineStyle.Width = (float)LineWidth;
+			_lineSeries.ValueRangePalette = InitPalette();
 			// NaN values break the line instead of being joined across.
-			ohhwz.DataBreaking.Value = double.NaN;
-			ohhwz.DataBreaking.Enabled = true;
-			_segmentYAxis.PaletteSeries = ohhwz;
+			_lineSeries.DataBreaking.Value = double.NaN;
+			_lineSeries.DataBreaking.Enabled = true;
+			_segmentYAxis.PaletteSeries = _lineSeries;
 			_segmentYAxis.UsePalette = true;
 			// The 0 and 100 lines are transparent but take part in autofit, so the fitted range
 			// always spans 0 to 100.
@@ -89,18 +89,18 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			bool limitY = LimitYToStackSegment;
 			_bottomLine.LimitYToStackSegment = limitY;
 			_topLine.LimitYToStackSegment = limitY;
-			ohhwz.LimitYToStackSegment = limitY;
+			_lineSeries.LimitYToStackSegment = limitY;
 			UpdatePaletteSettings();
 			_segmentYAxis.CustomTicksEnabled = true;
 			_segmentYAxis.SetRange(0.0, 100.0);
 			_segmentYAxis.Title.Text = Title;
-			_view.PointLineSeries.Add(ohhwz);
-			ChartRoutines.UpdateLineAndPointStyle(ohhwz, LineWidth, Color);
+			_view.PointLineSeries.Add(_lineSeries);
+			ChartRoutines.UpdateLineAndPointStyle(_lineSeries, LineWidth, Color);
 			UpdatePaletteSettings();
-			ohhqz = new ValueLabel(_owner, _axisX, _segmentYAxis);
-			ohhqz.SetValueLabelColor(Color);
-			ohhqz.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-			_owner._indicatorPanes.Add(ohhqz);
+			_valueLabel = new ValueLabel(_owner, _axisX, _segmentYAxis);
+			_valueLabel.SetValueLabelColor(Color);
+			_valueLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_owner._indicatorPanes.Add(_valueLabel);
 			_objectsConstructed = true;
 		}
 		
@@ -117,11 +117,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			// holds disposed objects.
 			_view.ConstantLines.Remove(_topLine);
 			_view.ConstantLines.Remove(_bottomLine);
-			_view.PointLineSeries.Remove(ohhwz);
-			ohhwz.Dispose();
+			_view.PointLineSeries.Remove(_lineSeries);
+			_lineSeries.Dispose();
 			_topLine.Dispose();
 			_bottomLine.Dispose();
-			ohhqz.Dispose();
+			_valueLabel.Dispose();
 			base.RemoveIndicator();
 		}
 		
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// </summary>
 		internal ValueRangePalette InitPalette()
 		{
-			ValueRangePalette valueRangePalette = new ValueRangePalette(ohhwz);
+			ValueRangePalette valueRangePalette = new ValueRangePalette(_lineSeries);
 			ChartRoutines.DisposeAllAndClear(valueRangePalette.Steps);
 			valueRangePalette.Steps.Add(new PaletteStep(valueRangePalette, LowColor, LowThreshold));
 			valueRangePalette.Steps.Add(new PaletteStep(valueRangePalette, Color, HighThreshold));
@@ -225,25 +225,25 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			return new double[][]
 			{
-				ohhwz.GetYValues()
+				_lineSeries.GetYValues()
 			};
 		}
 		
 		internal Color GetColorFromValue(double value)
 		{
 			Color result;
-			ohhwz.ValueRangePalette.GetColorByValue(value, out result);
+			_lineSeries.ValueRangePalette.GetColorByValue(value, out result);
 			return result;
 		}
 		
 		internal void UpdatePaletteSettings()
 		{
 			// Relies on the three steps that InitPalette created, in that order.
-			ohhwz.ValueRangePalette.Steps[0].Color = LowColor;
-			ohhwz.ValueRangePalette.Steps[0].MaxValue = LowThreshold;
-			ohhwz.ValueRangePalette.Steps[1].Color = Color;
-			ohhwz.ValueRangePalette.Steps[2].Color = HighColor;
-			ohhwz.ValueRangePalette.Steps[1].MaxValue = HighThreshold;
+			_lineSeries.ValueRangePalette.Steps[0].Color = LowColor;
+			_lineSeries.ValueRangePalette.Steps[0].MaxValue = LowThreshold;
+			_lineSeries.ValueRangePalette.Steps[1].Color = Color;
+			_lineSeries.ValueRangePalette.Steps[2].Color = HighColor;
+			_lineSeries.ValueRangePalette.Steps[1].MaxValue = HighThreshold;
 			// The old ticks are disposed and rebuilt. The two middle ticks follow the current
 			// thresholds and their colors.
 			ChartRoutines.DisposeAllAndClear(_segmentYAxis.CustomTicks);
@@ -256,7 +256,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		
 		internal void UpdateIndicator(double[] xValues, double[] yValues)
 		{
-			ohhwz.Clear();
+			_lineSeries.Clear();
 			if (xValues != null && yValues != null)
 			{
 				double[] array = new double[yValues.Length];
@@ -267,14 +267,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					// drawn at xValues[18].
 					array[i] = xValues[i + _bufferSize + _offset];
 				}
-				ohhwz.AddPoints(array, yValues, false);
+				_lineSeries.AddPoints(array, yValues, false);
 				// The label shows the newest value, which is the last element.
-				ohhqz.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
+				_valueLabel.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
 			}
 			else
 			{
 				// With no data, the label is given double.MaxValue instead of a real reading.
-				ohhqz.SetValueLabelPositionAndText(double.MaxValue);
+				_valueLabel.SetValueLabelPositionAndText(double.MaxValue);
 			}
 			// Every indicator is told this one changed, since another indicator may use this one
 			// as its source.
@@ -289,7 +289,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		
 		internal override void ApplyValueLabelStyle(ValueLabelType labelType)
 		{
-			ohhqz.SetValueLabelType(labelType);
+			_valueLabel.SetValueLabelType(labelType);
 		}
 		
 [System.ComponentModel.Description("The number of time periods used in IMI calculations, set to 14 periods by default.")]
@@ -298,7 +298,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			get
 			{
-				return ohhrp;
+				return _periodCount;
 			}
 			set
 			{
@@ -307,8 +307,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				{
 					value = 1;
 				}
-				ohhrp = value;
-				if (ohhwz != null)
+				_periodCount = value;
+				if (_lineSeries != null)
 				{
 					// Data is recalculated only after the series exists, that is, once the
 					// indicator is attached to a chart.
@@ -323,7 +323,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			get
 			{
-				return ohhxe;
+				return _highThreshold;
 			}
 			set
 			{
@@ -336,8 +336,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				{
 					value = 100.0;
 				}
-				ohhxe = value;
-				if (ohhwz != null)
+				_highThreshold = value;
+				if (_lineSeries != null)
 				{
 					ApplyIfConstructed(new Action(OnHighThresholdChanged));
 				}
@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			get
 			{
-				return ohhxf;
+				return _lowThreshold;
 			}
 			set
 			{
@@ -363,8 +363,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				{
 					value = 100.0;
 				}
-				ohhxf = value;
-				if (ohhwz != null)
+				_lowThreshold = value;
+				if (_lineSeries != null)
 				{
 					ApplyIfConstructed(new Action(OnLowThresholdChanged));
 				}
@@ -383,13 +383,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				double val = value;
 				this._lineWidth = val;
-				if (ohhwz != null)
+				if (_lineSeries != null)
 				{
 					// The value is captured now, so the queued action applies the width that was
 					// set.
 					this.ApplyIfConstructed(new Action(()=>
 					{
-						ChartRoutines.UpdateLineAndPointStyle(this.ohhwz, val, this.Color);
+						ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, val, this.Color);
 						this.Update(IndicatorUpdateFlags.Appearance);
 					}));
 				}
@@ -401,21 +401,21 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			get
 			{
-				return ohhxg;
+				return _color;
 			}
 			set
 			{
 				Color val = value;
-				this.ohhxg = val;
-				if (ohhwz != null)
+				this._color = val;
+				if (_lineSeries != null)
 				{
 					// Changing the middle color also affects the palette step, the axis ticks and
 					// the label, so all of them are refreshed.
 					this.ApplyIfConstructed(new Action(()=>
 					{
-						ChartRoutines.UpdateLineAndPointStyle(this.ohhwz, this.LineWidth, val);
+						ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, this.LineWidth, val);
 						this.UpdatePaletteSettings();
-						this.ohhqz.SetValueLabelColor(val);
+						this._valueLabel.SetValueLabelColor(val);
 						this.Update(IndicatorUpdateFlags.Appearance);
 					}));
 				}
@@ -427,12 +427,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			get
 			{
-				return ohhxh;
+				return _highColor;
 			}
 			set
 			{
-				ohhxh = value;
-				if (ohhwz != null)
+				_highColor = value;
+				if (_lineSeries != null)
 				{
 					ApplyIfConstructed(new Action(OnHighColorChanged));
 				}
@@ -444,12 +444,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		{
 			get
 			{
-				return ohhxi;
+				return _lowColor;
 			}
 			set
 			{
-				ohhxi = value;
-				if (ohhwz != null)
+				_lowColor = value;
+				if (_lineSeries != null)
 				{
 					ApplyIfConstructed(new Action(OnLowColorChanged));
 				}
@@ -468,14 +468,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				bool val = value;
 				this._limitYToStackSegment = val;
-				if (ohhwz != null)
+				if (_lineSeries != null)
 				{
 					this.ApplyIfConstructed(new Action(()=>
 					{
-						this.ohhwz.LimitYToStackSegment = val;
+						this._lineSeries.LimitYToStackSegment = val;
 						this._topLine.LimitYToStackSegment = val;
 						this._bottomLine.LimitYToStackSegment = val;
-						this.ohhqz.SetVisibilityOfYOutofBoundsValue(val);
+						this._valueLabel.SetVisibilityOfYOutofBoundsValue(val);
 						this.Update(IndicatorUpdateFlags.Appearance);
 					}));
 				}
