@@ -182,9 +182,9 @@ namespace ElvaRo.WinForms.Trader
                 _searchBarVisible = false;
                 _symbolSearch.Visible = false;
             }
-            if (edvxt)
+            if (_timeRangeBarVisible)
             {
-                edvxt = false;
+                _timeRangeBarVisible = false;
                 TimeRangeBar.Visible = false;
             }
         }

@@ -166,7 +166,7 @@ namespace ElvaRo.WinForms.Trader
                     _symbolSearch.Visible = false;
                     _searchBarVisible = false;
                     TimeRangeButton.Visible = false;
-                    edvxt = false;
+                    _timeRangeBarVisible = false;
                     // Hiding the toolbar also closes the time range bar and clears its open flag,
                     // so showing the toolbar again leaves the bar closed until the button is
                     // clicked.
@@ -707,14 +707,14 @@ namespace ElvaRo.WinForms.Trader
         /// </summary>
         private void TimeRangeButtonClick(object sender, EventArgs e)
         {
-            if (edvxt)
+            if (_timeRangeBarVisible)
             {
-                edvxt = false;
+                _timeRangeBarVisible = false;
                 TimeRangeBar.Visible = false;
             }
             else
             {
-                edvxt = true;
+                _timeRangeBarVisible = true;
                 TimeRangeBar.BringToFront();
                 TimeRangeBar.Visible = true;
             }

@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Trader
 		/// <summary>
 		/// Whether the time range bar is open (TimeRangeButtonClick and ShowToolbar keep it in step).
 		/// </summary>
-		private bool edvxt;
+		private bool _timeRangeBarVisible;
 		/// <summary>
 		/// SetData's default currency and title: a value equal to it leaves the legend's one as it is.
 		/// </summary>
