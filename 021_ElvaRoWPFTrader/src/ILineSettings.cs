@@ -1,7 +1,7 @@
 using System.Windows.Media;
 
 /// <summary>
-/// Width, colour and visibility of one line style, plus the ambjx that holds it.
+/// Width, colour and visibility of one line style, plus the LineCollectionData that holds it.
 /// </summary>
 internal interface ILineSettings
 {
@@ -13,5 +13,5 @@ internal interface ILineSettings
 
 	bool IsVisible();
 
-	ElvaRo.WPF.Charting.SeriesXY.ambjx GetOwner();
+	ElvaRo.WPF.Charting.SeriesXY.LineCollectionData GetOwner();
 }

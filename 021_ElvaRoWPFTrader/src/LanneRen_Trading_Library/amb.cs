@@ -44,7 +44,7 @@ namespace LanneRen_Trading_Library
         float GetValue();
         void SetValue(float value);
         bool IsEnabled();
-        ambjx GetOwner();
+        LineCollectionData GetOwner();
         void SetColor(System.Windows.Media.Color color, string text);
     }
 }

@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         //bars
         internal LineCollection _barSeries, _barSeries2;
         internal VerticalBarsStat _barsStat;
-        internal ambjx _barsData;
+        internal LineCollectionData _barsData;
 
         //histogram
         private BarSeries _histogram;
@@ -461,19 +461,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _barsStat.LastX = xValues[n - 1];
                 _barsStat.Count = n;
 
-                _barsData = new ambjx();
-                _barsData.bbiil = xValues;
-                _barsData.bbiim = values;
+                _barsData = new LineCollectionData();
+                _barsData.XValues = xValues;
+                _barsData.YValues = values;
 
                 // BarCollections holds one entry per bar, recording which of the two collections
                 // drew it, in step with XValues and YValues.
-                _barsData.bbiin = new LineCollection[values.Length];
+                _barsData.Lines = new LineCollection[values.Length];
                 Charting.SegmentLine[] bars = ChartRoutines.MakeLineCollectionVerticalBars(0, xValues, values);
                 System.Collections.Generic.List<Charting.SegmentLine> bars1 = new System.Collections.Generic.List<Charting.SegmentLine>();
                 // The first bar has no predecessor, so it always goes to the up collection and is
                 // recorded against _barSeries.
                 bars1.Add(bars[0]);
-                _barsData.bbiin[0] = _barSeries;
+                _barsData.Lines[0] = _barSeries;
                 System.Collections.Generic.List<Charting.SegmentLine> bars2 = new System.Collections.Generic.List<Charting.SegmentLine>();
                 for (int ind = 1; ind < xValues.Length; ind++)
                 {
@@ -483,12 +483,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     if (values[ind] >= values[ind - 1])
                     {
                         bars1.Add(bars[ind]);
-                        _barsData.bbiin[ind] = _barSeries;
+                        _barsData.Lines[ind] = _barSeries;
                     }
                     else
                     {
                         bars2.Add(bars[ind]);
-                        _barsData.bbiin[ind] = _barSeries2;
+                        _barsData.Lines[ind] = _barSeries2;
                     }
 
                     // Only the last bar decides the tracker color, using the same greater-or-equal
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return true;
         }
 
-        ambjx ILineSettings.GetOwner()
+        LineCollectionData ILineSettings.GetOwner()
         {
             // This is null until SetData has received valid data at least once.
             return _barsData;

@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		internal VerticalBarsStat
 			VBS;
 
-		internal ambjx
+		internal LineCollectionData
 			tll;
 
 		private ElvaRo.WPF.Charting.SeriesXY.BarSeries
@@ -338,10 +338,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 				// A new legend object is built on every call; ILegend.GetLineLegend hands out
 				// whichever one was built last, or null before the first call.
-				tll = new ambjx();
-				tll.bbiil = xvalues2;
-				tll.bbiim = allValues;
-				tll.bbiin = new LineCollection[allValues.Length];
+				tll = new LineCollectionData();
+				tll.XValues = xvalues2;
+				tll.YValues = allValues;
+				tll.Lines = new LineCollection[allValues.Length];
 
 				// array2 holds one vertical segment per bar, in the same order as xvalues2 and
 				// allValues, so index i in the loop below picks the matching segment.
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 						array2[0]
 					};
 
-				tll.bbiin[0] = upLine;
+				tll.Lines[0] = upLine;
 
 				List<SegmentLine> list2 = new List<SegmentLine>();
 				for (int i = 1; i < xvalues2.Length; i++)
@@ -361,12 +361,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 					if (yvalues[i] != 0 && yvalues2[i] == 0)
 					{
 						list.Add(array2[i]);
-						tll.bbiin[i] = upLine;
+						tll.Lines[i] = upLine;
 					}
 					else
 					{
 						list2.Add(array2[i]);
-						tll.bbiin[i] = downLine;
+						tll.Lines[i] = downLine;
 					}
 				}
 				upLine.Lines = list.ToArray();
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			return true;
 		}
 
-		ambjx ILineSettings.GetOwner()
+		LineCollectionData ILineSettings.GetOwner()
 		{
 			return this.tll;
 		}

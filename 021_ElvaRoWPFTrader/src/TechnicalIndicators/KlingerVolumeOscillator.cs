@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// <summary>
         /// Used to find member collapse when zooming.
         /// </summary>
-        internal ambjx FHistogramHitStat;
+        internal LineCollectionData FHistogramHitStat;
 
         // Chart items.
         /// <summary>
@@ -421,10 +421,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 List<PointDouble2D> histogramVerticalBarPoints = new List<PointDouble2D>();
                 // A fresh hit stat is made on each draw, so a holder of the previous one keeps the
                 // old positions and values.
-                FHistogramHitStat = new ambjx();
-                FHistogramHitStat.bbiil = histogramPositions;
-                FHistogramHitStat.bbiim = histogramValues;
-                FHistogramHitStat.bbiin = new LineCollection[histograms];
+                FHistogramHitStat = new LineCollectionData();
+                FHistogramHitStat.XValues = histogramPositions;
+                FHistogramHitStat.YValues = histogramValues;
+                FHistogramHitStat.Lines = new LineCollection[histograms];
                 for (int i = 0; i < histograms; i++)
                 {
                     double histValue = histogramValues[i];
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     histogramVerticalBarPoints.Add(histPoint1);
                     // Every bar maps to the same line collection, because the histogram is drawn
                     // as one collection of segments.
-                    FHistogramHitStat.bbiin[i] = histogramLine;
+                    FHistogramHitStat.Lines[i] = histogramLine;
                 }
 
                 // The bars are drawn as vertical segments from the 0 baseline up or down to each
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         // Actual vertical bar values and positions. It is used to find data that is closest to location where the mouse is pointed.
-        ambjx ILineSettings.GetOwner()
+        LineCollectionData ILineSettings.GetOwner()
         {
             return FHistogramHitStat;
         }

@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private double[] histogramData;
 
         private VerticalBarsStat barsStat;
-        private ambjx segmentsOfLines;
+        private LineCollectionData segmentsOfLines;
 
         internal ValueLabelLine macdLabel;
         internal ValueLabelLine signalLabel;
@@ -381,10 +381,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 // segmentsOfLines records, per bar, which of the four collections it was drawn in,
                 // so callers of GetSegmentsOfLines can match bars to colours.
-                segmentsOfLines = new ambjx();
-                segmentsOfLines.bbiil = histogramXValues;
-                segmentsOfLines.bbiim = histogramValues;
-                segmentsOfLines.bbiin = new LineCollection[histogramCount];
+                segmentsOfLines = new LineCollectionData();
+                segmentsOfLines.XValues = histogramXValues;
+                segmentsOfLines.YValues = histogramValues;
+                segmentsOfLines.Lines = new LineCollection[histogramCount];
 
                 for (int i = 0; i < histogramCount; i++)
                 {
@@ -399,12 +399,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         if (i > 0 && histVal < histogramValues[i - 1])
                         {
                             negativeStrongPoints.Add(inputp);
-                            segmentsOfLines.bbiin[i] = histogramNegativeStrong;
+                            segmentsOfLines.Lines[i] = histogramNegativeStrong;
                         }
                         else
                         {
                             negativeWeakPoints.Add(inputp);
-                            segmentsOfLines.bbiin[i] = histogramNegativeWeak;
+                            segmentsOfLines.Lines[i] = histogramNegativeWeak;
                         }
                     }
                     else
@@ -412,12 +412,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         if (i > 0 && histVal > histogramValues[i - 1])
                         {
                             positiveStrongPoints.Add(inputp);
-                            segmentsOfLines.bbiin[i] = histogramPositiveStrong;
+                            segmentsOfLines.Lines[i] = histogramPositiveStrong;
                         }
                         else
                         {
                             positiveWeakPoints.Add(inputp);
-                            segmentsOfLines.bbiin[i] = histogramPositiveWeak;
+                            segmentsOfLines.Lines[i] = histogramPositiveWeak;
                         }
                     }
                 }
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             return true;
         }
-        ambjx ILineSettings.GetOwner()
+        LineCollectionData ILineSettings.GetOwner()
         {
             return segmentsOfLines;
         }

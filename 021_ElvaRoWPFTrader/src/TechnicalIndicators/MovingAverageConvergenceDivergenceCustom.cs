@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// returned through IHistogramViewableIndicator.GetHistogramValues and stays null until
         /// UpdateUi first draws data.
         /// </summary>
-        internal ambjx HistogramBarValues;
+        internal LineCollectionData HistogramBarValues;
 
         private AxisX axisX;
 
@@ -539,13 +539,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var histPointsNeg1 = new List<PointDouble2D>();
                 var histPointsNeg2 = new List<PointDouble2D>();
 
-                HistogramBarValues = new ambjx();
-                HistogramBarValues.bbiil = histogramPoints;
-                HistogramBarValues.bbiim = histogram;
+                HistogramBarValues = new LineCollectionData();
+                HistogramBarValues.XValues = histogramPoints;
+                HistogramBarValues.YValues = histogram;
                 // This records, per bar index, which collection drew the bar. It is filled in the
                 // same order as histogramPoints, so index i in all three arrays refers to the same
                 // bar.
-                HistogramBarValues.bbiin = new LineCollection[histLength];
+                HistogramBarValues.Lines = new LineCollection[histLength];
 
                 for (var i = 0; i < histLength; i++)
                 {
@@ -562,23 +562,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         if (i > 0 && y < histogram[i - 1])
                         {
                             histPointsNeg1.Add(point);
-                            HistogramBarValues.bbiin[i] = seriesHistogramNegativeStrong;
+                            HistogramBarValues.Lines[i] = seriesHistogramNegativeStrong;
                         }
                         else
                         {
                             histPointsNeg2.Add(point);
-                            HistogramBarValues.bbiin[i] = seriesHistogramNegativeWeak;
+                            HistogramBarValues.Lines[i] = seriesHistogramNegativeWeak;
                         }
                     }
                     else if (i > 0 && y > histogram[i - 1])     // positive increasing
                     {
                         histPointsPos1.Add(point);
-                        HistogramBarValues.bbiin[i] = seriesHistogramPositiveStrong;
+                        HistogramBarValues.Lines[i] = seriesHistogramPositiveStrong;
                     }
                     else // positive decreasing
                     {
                         histPointsPos2.Add(point);
-                        HistogramBarValues.bbiin[i] = seriesHistogramPositiveWeak;
+                        HistogramBarValues.Lines[i] = seriesHistogramPositiveWeak;
                     }
                 }
 
@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return true;
         }
 
-        ambjx ILineSettings.GetOwner()
+        LineCollectionData ILineSettings.GetOwner()
         {
             return HistogramBarValues;
         }

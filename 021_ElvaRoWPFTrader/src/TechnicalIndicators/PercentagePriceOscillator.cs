@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         internal int histogramXShift = 0;
         internal VerticalBarsStat histogramVerticalBarsStat;
-        internal ambjx lineCollectionWSV;
+        internal LineCollectionData lineCollectionWSV;
         private AxisX axisX;
         private PointLineSeries ppoLine;
         private PointLineSeries signalLine;
@@ -498,18 +498,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 histogramVerticalBarsStat.LastX = histogramInputXArray[histogramWidth - 1];
                 histogramVerticalBarsStat.Count = histogramWidth;
                 List<PointDouble2D> positions = new List<PointDouble2D>();
-                lineCollectionWSV = new ambjx();
-                lineCollectionWSV.bbiil = histogramInputXArray;
-                lineCollectionWSV.bbiim = outputHistogram;
+                lineCollectionWSV = new LineCollectionData();
+                lineCollectionWSV.XValues = histogramInputXArray;
+                lineCollectionWSV.YValues = outputHistogram;
                 // Every entry refers to the same `LineCollection`. The array length matches
                 // `positions` and `values`, so consumers can index all three in parallel.
-                lineCollectionWSV.bbiin = new LineCollection[histogramWidth];
+                lineCollectionWSV.Lines = new LineCollection[histogramWidth];
                 for (int i = 0; i < histogramWidth; i++)
                 {
                     double posY = outputHistogram[i];
                     PointDouble2D pos = new PointDouble2D(histogramInputXArray[i], posY);
                     positions.Add(pos);
-                    lineCollectionWSV.bbiin[i] = lineCollection;
+                    lineCollectionWSV.Lines[i] = lineCollection;
                 }
 
                 // The bars are vertical segments from y = 0 up or down to each histogram value.
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return true;
         }
 
-        ambjx ILineSettings.GetOwner()
+        LineCollectionData ILineSettings.GetOwner()
         {
             // This is null until `UpdateGraphicsWithValues` has run with complete outputs.
             return lineCollectionWSV;

@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal Charting.SeriesXY.LineCollection _indicatorNegSeries;
         internal Charting.SeriesXY.HighLowSeries _indicatorLoSeries;
         internal VerticalBarsStat _myStat;
-        internal Charting.SeriesXY.ambjx _myVerticalBarsReconstruct;
+        internal Charting.SeriesXY.LineCollectionData _myVerticalBarsReconstruct;
 
         private Charting.SeriesXY.BarSeries _indicatorBarSeries = null;
 
@@ -332,18 +332,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _myStat.LastX = myX[myX.Length - 1];
                 _myStat.Count = myPoints;
 
-                _myVerticalBarsReconstruct = new Charting.SeriesXY.ambjx();
-                _myVerticalBarsReconstruct.bbiil = myX;
-                _myVerticalBarsReconstruct.bbiim = closeA;
+                _myVerticalBarsReconstruct = new Charting.SeriesXY.LineCollectionData();
+                _myVerticalBarsReconstruct.XValues = myX;
+                _myVerticalBarsReconstruct.YValues = closeA;
 
-                _myVerticalBarsReconstruct.bbiin = new Charting.SeriesXY.LineCollection[closeA.Length];
+                _myVerticalBarsReconstruct.Lines = new Charting.SeriesXY.LineCollection[closeA.Length];
 
                 // One vertical bar per point, starting from zero.
                 Charting.SegmentLine[] myLines = ChartRoutines.MakeLineCollectionVerticalBars(0, myX, closeA);
 
                 var buyLines = new List<Charting.SegmentLine>();
                 buyLines.Add(myLines[0]);
-                _myVerticalBarsReconstruct.bbiin[0] = _indicatorPosSeries;
+                _myVerticalBarsReconstruct.Lines[0] = _indicatorPosSeries;
 
                 var sellLines = new List<Charting.SegmentLine>();
                 for (int i = 1; i < myX.Length; i++)
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     if (closeA[i] >= 0)
                     {
                         buyLines.Add(myLines[i]);
-                        _myVerticalBarsReconstruct.bbiin[i] = _indicatorPosSeries;
+                        _myVerticalBarsReconstruct.Lines[i] = _indicatorPosSeries;
                         // The historical value slot takes the color of the newest bar only, so it
                         // tracks the sign of the last value.
                         if (i == myX.Length - 1)
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     else
                     {
                         sellLines.Add(myLines[i]);
-                        _myVerticalBarsReconstruct.bbiin[i] = _indicatorNegSeries;
+                        _myVerticalBarsReconstruct.Lines[i] = _indicatorNegSeries;
                         if (i == myX.Length - 1)
                         {
                             _historicalBarIndicSlot.SetValueLabelStyle(NegativeColor);
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return true;
         }
 
-        Charting.SeriesXY.ambjx ILineSettings.GetOwner()
+        Charting.SeriesXY.LineCollectionData ILineSettings.GetOwner()
         {
             return _myVerticalBarsReconstruct;
         }

@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal LineCollection olsbi;
         internal LineCollection olsbj;
         internal VerticalBarsStat olrhf;
-        internal ambjx olrhg;
+        internal LineCollectionData olrhg;
         private BarSeries _barSeries;
         internal int olrfi;
         internal double[] olsbk;
@@ -153,10 +153,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 this.olrhf.FirstX = xValues[0];
                 this.olrhf.LastX = xValues[count - 1];
                 this.olrhf.Count = count;
-                this.olrhg = new ambjx();
-                this.olrhg.bbiil = xValues;
-                this.olrhg.bbiim = scaled;
-                this.olrhg.bbiin = new LineCollection[scaled.Length];
+                this.olrhg = new LineCollectionData();
+                this.olrhg.XValues = xValues;
+                this.olrhg.YValues = scaled;
+                this.olrhg.Lines = new LineCollection[scaled.Length];
                 // Bars start at 0, or lower when the axis minimum is below zero, so they reach the
                 // bottom of the visible axis.
                 SegmentLine[] bars = ChartRoutines.MakeLineCollectionVerticalBars(Math.Min(0.0, this._yAxis.Minimum), xValues, scaled);
@@ -169,12 +169,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         upLines.Add(bars[k]);
                         // This records which collection holds the bar at each index, for later
                         // lookup by index.
-                        this.olrhg.bbiin[k] = this.olsbi;
+                        this.olrhg.Lines[k] = this.olsbi;
                     }
                     else
                     {
                         downLines.Add(bars[k]);
-                        this.olrhg.bbiin[k] = this.olsbj;
+                        this.olrhg.Lines[k] = this.olsbj;
                     }
                 }
                 this.olsbi.Lines = upLines.ToArray();
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
 
-        ambjx ILineSettings.GetOwner()
+        LineCollectionData ILineSettings.GetOwner()
         {
             return this.olrhg;
         }

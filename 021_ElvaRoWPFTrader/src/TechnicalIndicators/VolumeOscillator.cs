@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         #region Internal implementation
         internal ValueLabelLine volLineWithValueLabel, signalLineWithValueLabel;
         internal VerticalBarsStat verticalData;
-        internal ambjx verticalDataHistogram;
+        internal LineCollectionData verticalDataHistogram;
         internal int currentValueCount = 0;
         internal int currentSignalCount = 0;
         internal int currentHistogramCount = 0;
@@ -645,10 +645,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 List<PointDouble2D> lst = new List<PointDouble2D>();
                 // A new data object is built on each update, so GetVertBarsDataHistrogram returns
                 // the latest snapshot and never a half-filled one.
-                this.verticalDataHistogram = new ambjx();
-                this.verticalDataHistogram.bbiil = xValuesHistogram;
-                this.verticalDataHistogram.bbiim = histogramValues;
-                this.verticalDataHistogram.bbiin = new LineCollection[tmpHistogramCount];
+                this.verticalDataHistogram = new LineCollectionData();
+                this.verticalDataHistogram.XValues = xValuesHistogram;
+                this.verticalDataHistogram.YValues = histogramValues;
+                this.verticalDataHistogram.Lines = new LineCollection[tmpHistogramCount];
                 
                 for (int i = 0; i < tmpHistogramCount; i++)
                 {
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     lst.Add(p);
                     // Every bar points to the same single line collection, so colouring is done
                     // per collection rather than per bar.
-                    this.verticalDataHistogram.bbiin[i] = lineCollectionHistogram;
+                    this.verticalDataHistogram.Lines[i] = lineCollectionHistogram;
                 }
 
 
@@ -730,7 +730,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             return true;
         }
-        ambjx ILineSettings.GetOwner() 
+        LineCollectionData ILineSettings.GetOwner() 
         {
             return this.verticalDataHistogram;
         }

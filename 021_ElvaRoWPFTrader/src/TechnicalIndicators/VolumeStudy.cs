@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal ValueLabelLine _valueLabel;
         internal double[] results;
         internal VerticalBarsStat _stat;
-        internal ambjx _data;
+        internal LineCollectionData _data;
         private BarSeries extraSeries;
         private const string DefaultTitle = "Volume";
         private static Color AppColor = Definitions.DeepYellow;
@@ -168,12 +168,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _stat.LastX = xValues[newLength-1];
             _stat.Count = newLength;
 
-            _data = new ambjx();
-            _data.bbiil = xValues;
-            _data.bbiim = result;
+            _data = new LineCollectionData();
+            _data.XValues = xValues;
+            _data.YValues = result;
             // LcArray maps each bar index to the collection that draws it, so callers of
             // GetExtraData can find a bar's colour group.
-            _data.bbiin = new LineCollection[result.Length];
+            _data.Lines = new LineCollection[result.Length];
 
             var lines = ElvaRo.WPF.Trader.Routines.ChartRoutines.MakeLineCollectionVerticalBars(0d, xValues, result);
 
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     if (bools[i] == false)
                     {
                         downLines.Add(lines[i]);
-                        _data.bbiin[i] = _barSeries2;
+                        _data.Lines[i] = _barSeries2;
                         if (i == xValues.Length - 1)
                         {
                             _valueLabel.SetValueLabelStyle(Definitions.AppearanceSettings.CandleDownColor);
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     else
                     {
                         upLines.Add(lines[i]);
-                        _data.bbiin[i] = _barSeries;
+                        _data.Lines[i] = _barSeries;
                         if (i == xValues.Length - 1)
                         {
                             _valueLabel.SetValueLabelStyle(Definitions.AppearanceSettings.CandleUpColor);
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _barSeries.Lines = lines;
                 for (int i = 0; i < result.Length; i++)
                 {
-                    _data.bbiin[i] = _barSeries;
+                    _data.Lines[i] = _barSeries;
                 }
                 _valueLabel.SetValueLabelStyle(Color);
             }
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return true;
         }
 
-        ambjx ILineSettings.GetOwner()
+        LineCollectionData ILineSettings.GetOwner()
         {
             return _data;
         }

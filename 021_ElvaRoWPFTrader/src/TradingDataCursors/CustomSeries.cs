@@ -13,14 +13,14 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
     {
         private readonly bool group;
 
-        private readonly ambjx solveData = new ambjx();
+        private readonly LineCollectionData solveData = new LineCollectionData();
 
         internal bool IsGroup()
         {
             return group;
         }
 
-        internal ambjx GetSolveData()
+        internal LineCollectionData GetSolveData()
         {
             return solveData;
         }

@@ -942,43 +942,43 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 	  }
 
 	  /// <summary> Find the nearest line series. </summary>
-	  private bool solveY(double mouseAxisValueX, ElvaRo.WPF.Charting.SeriesXY.ambjx noBaseBaseAtAll, out int yeah, out double yvalatx, out double closestY, out LineCollection theseries)
+	  private bool solveY(double mouseAxisValueX, ElvaRo.WPF.Charting.SeriesXY.LineCollectionData samples, out int index, out double sampleX, out double closestY, out LineCollection theseries)
 	  {
-		yeah = -1;
+		index = -1;
 		theseries = null;
-		yvalatx = 0;
+		sampleX = 0;
 		closestY = 0;
-		if (noBaseBaseAtAll == null || noBaseBaseAtAll.bbiil.Length == 0)
+		if (samples == null || samples.XValues.Length == 0)
 		  return false;
 
 		double temporaryDistance = double.MaxValue;
 		//solve the Y value at a certain X value, with the result of S1
-		var smp = noBaseBaseAtAll.bbiil;
-		int count = smp.Length;
-		yeah = -1;
+		var sampleXValues = samples.XValues;
+		int count = sampleXValues.Length;
+		index = -1;
 		for (int i = 0; i < count; i++)
 		{
 		  // Takes the absolute distance between a sample x and the mouse x.
-		  var sampler = smp[i] - mouseAxisValueX;
-		  if (sampler < 0) { sampler *= -1; }
+		  var distance = sampleXValues[i] - mouseAxisValueX;
+		  if (distance < 0) { distance *= -1; }
 
 		  // The scan stops at the first sample that is farther away than the best one found so
 		  // far. This gives the nearest sample only when the x values are sorted; for equal
 		  // distances the first index wins.
-		  if (sampler < temporaryDistance)
+		  if (distance < temporaryDistance)
 		  {
-			temporaryDistance = sampler;
-			yeah = i;
+			temporaryDistance = distance;
+			index = i;
 		  }
-		  else if (sampler > temporaryDistance)
+		  else if (distance > temporaryDistance)
 		  { break; }
 		}
 
-		if (yeah >= 0)
+		if (index >= 0)
 		{
-		  yvalatx = smp[yeah];
-		  closestY = noBaseBaseAtAll.bbiim[yeah];
-		  theseries = noBaseBaseAtAll.bbiin[yeah];
+		  sampleX = sampleXValues[index];
+		  closestY = samples.YValues[index];
+		  theseries = samples.Lines[index];
 		  return true;
 		}
 		return false;

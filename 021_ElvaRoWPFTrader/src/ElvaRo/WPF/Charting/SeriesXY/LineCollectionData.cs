@@ -2,14 +2,14 @@ using ElvaRo.WPF.Charting.SeriesXY;
 
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
-    internal class ambjx
+    internal class LineCollectionData
     {
         /// <summary>
         /// All three arrays start null, and nothing in this class ties their lengths together.
         /// </summary>
-        internal double[] bbiil;
-        internal double[] bbiim;
+        internal double[] XValues;
+        internal double[] YValues;
 
-        internal LineCollection[] bbiin;
+        internal LineCollection[] Lines;
     }
 }
