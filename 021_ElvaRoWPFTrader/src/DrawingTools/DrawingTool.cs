@@ -165,17 +165,17 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 FlatTopBottom fl = this as FlatTopBottom;
                 if (fl != null)
                 {
-                    fl.olsiw = ControlPoints[2].Y;
-                    fl.olsix = ControlPoints[0].X;
-                    fl.olsiy = ControlPoints[1].X;
+                    fl._level = ControlPoints[2].Y;
+                    fl._startX = ControlPoints[0].X;
+                    fl._endX = ControlPoints[1].X;
                 }
                 else
                 {
                     ParallelChannel pc = this as ParallelChannel;
                     if (pc != null)
                     {
-                        pc.olsix = ControlPoints[0].X;
-                        pc.olsiy = ControlPoints[1].X;
+                        pc._startX = ControlPoints[0].X;
+                        pc._endX = ControlPoints[1].X;
 
                         ControlPoints[2].X = ControlPoints[0].X;
                         // Shifts the first point by the same vertical offset as the second, so the

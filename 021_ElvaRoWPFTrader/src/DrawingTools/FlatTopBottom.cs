@@ -12,12 +12,12 @@ namespace ElvaRo.WPF.Trader.DrawingTools
     /// <summary>Flat Top/Bottom is a tool that can be used to highlight consolidation areas on charts. Flat Top/Bottom is a Polyline defined by 4 points. The lines starting points may be at same/different level, even ending points may be at same/different level. Colored (with FillColor property you can set color) area is formed between the starting points and the ending points, so there should be at least two data points visible on the area between the starting points and the ending points. In addition the end points which are visible should reside at different level. Flat Top/Bottom can be thought as having upper and lower line. The end points consist of two points for upper line ((x1,y1), (y1,y2), and two point for lower line x1,y3), (x2,y4).</summary>
     public class FlatTopBottom : DrawingTool
     {
-        internal PolygonSeries olsit;
-        internal FreeformPointLineSeries olsiu;
-        internal FreeformPointLineSeries olsiv;
-        internal double olsiw;
-        internal double olsix;
-        internal double olsiy;
+        internal PolygonSeries _fillArea;
+        internal FreeformPointLineSeries _upperLine;
+        internal FreeformPointLineSeries _lowerLine;
+        internal double _level;
+        internal double _startX;
+        internal double _endX;
         private const double LineWidthDefaultValue = 2d;
         /// <summary>Gets or sets the color of the Flat Top/Bottom lines.</summary>
        [Description("Gets or sets the color of the Flat Top/Bottom lines.")]
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
             // Property changes made before the tool is attached only store the value; CreateSeries
             // reads it later.
-            if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
+            if (theFlatTopBottom._upperLine == null || theFlatTopBottom._lowerLine == null || theFlatTopBottom._fillArea == null)
                 return;
             theFlatTopBottom.PerformToolAction(
                delegate()
@@ -100,8 +100,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                        theFlatTopBottom.ControlPoints[1].eventMarker.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.defaultAlpha, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);                      
                        theFlatTopBottom.ControlPoints[2].eventMarker.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.defaultAlpha, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);                      
                        theFlatTopBottom.ControlPoints[3].eventMarker.Symbol.Color1 = System.Windows.Media.Color.FromArgb(Definitions.defaultAlpha, ((Color)e.NewValue).R, ((Color)e.NewValue).G, ((Color)e.NewValue).B);                      
-                      theFlatTopBottom.olsiu.LineStyle.Color = (Color)e.NewValue;
-                       theFlatTopBottom.olsiv.LineStyle.Color = (Color)e.NewValue;                                        
+                      theFlatTopBottom._upperLine.LineStyle.Color = (Color)e.NewValue;
+                       theFlatTopBottom._lowerLine.LineStyle.Color = (Color)e.NewValue;                                        
                });
         }
        /// <summary>Dependency Property for <see cref="LineWidth"/> Property.</summary>
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             DependencyPropertyChangedEventArgs e)
         {
             FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
-            if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
+            if (theFlatTopBottom._upperLine == null || theFlatTopBottom._lowerLine == null || theFlatTopBottom._fillArea == null)
                 return;
             theFlatTopBottom.PerformToolAction(
                delegate()
@@ -129,8 +129,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                      theFlatTopBottom.ControlPoints[1].eventMarker.Symbol.Width = theFlatTopBottom.ControlPoints[1].eventMarker.Symbol.Height = (double)e.NewValue + 2d;
                     theFlatTopBottom.ControlPoints[2].eventMarker.Symbol.Width = theFlatTopBottom.ControlPoints[2].eventMarker.Symbol.Height = (double)e.NewValue + 2d;
                     theFlatTopBottom.ControlPoints[3].eventMarker.Symbol.Width = theFlatTopBottom.ControlPoints[3].eventMarker.Symbol.Height = (double)e.NewValue + 2d;
-                      theFlatTopBottom.olsiu.LineStyle.Width = (double)e.NewValue;
-                       theFlatTopBottom.olsiv.LineStyle.Width = (double)e.NewValue;          
+                      theFlatTopBottom._upperLine.LineStyle.Width = (double)e.NewValue;
+                       theFlatTopBottom._lowerLine.LineStyle.Width = (double)e.NewValue;          
                });
         }
        /// <summary>Dependency Property for <see cref="FillColor"/> Property.</summary>
@@ -147,12 +147,12 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             DependencyPropertyChangedEventArgs e)
         {
             FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
-            if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
+            if (theFlatTopBottom._upperLine == null || theFlatTopBottom._lowerLine == null || theFlatTopBottom._fillArea == null)
                 return;
             theFlatTopBottom.PerformToolAction(
                delegate()
                {
-                     theFlatTopBottom.olsit.Fill.Color = (Color)e.NewValue;
+                     theFlatTopBottom._fillArea.Fill.Color = (Color)e.NewValue;
                });
         }
        /// <summary>Dependency Property for <see cref="FillEnabled"/> Property.</summary>
@@ -169,12 +169,12 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             DependencyPropertyChangedEventArgs e)
         {
             FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
-            if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
+            if (theFlatTopBottom._upperLine == null || theFlatTopBottom._lowerLine == null || theFlatTopBottom._fillArea == null)
                 return;
             theFlatTopBottom.PerformToolAction(
                delegate()
                {
-                     theFlatTopBottom.olsit.Visible = (bool)e.NewValue;
+                     theFlatTopBottom._fillArea.Visible = (bool)e.NewValue;
                });
         }
        /// <summary>Dependency Property for <see cref="ExtendLines"/> Property.</summary>
@@ -209,12 +209,12 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             DependencyPropertyChangedEventArgs e)
         {
             FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
-            if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
+            if (theFlatTopBottom._upperLine == null || theFlatTopBottom._lowerLine == null || theFlatTopBottom._fillArea == null)
                 return;
             theFlatTopBottom.PerformToolAction(
                delegate()
                {
-                    theFlatTopBottom.olsiv.LimitYToStackSegment = theFlatTopBottom.olsiu.LimitYToStackSegment = theFlatTopBottom.olsit.LimitYToStackSegment = (bool)e.NewValue;
+                    theFlatTopBottom._lowerLine.LimitYToStackSegment = theFlatTopBottom._upperLine.LimitYToStackSegment = theFlatTopBottom._fillArea.LimitYToStackSegment = (bool)e.NewValue;
                });
         }
        /// <summary>Initializes a new instance of the <see cref="FlatTopBottom"/> class.</summary>
@@ -235,37 +235,37 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             //===============
             // initialize lines
             //===============
-            olsiu = new FreeformPointLineSeries(_chart, _axisX, _axisY);
-            olsiu.Tag = this;
-            olsiu.AllowUserInteraction = false;
-            olsiu.ShowInLegendBox = false;
-            olsiu.IncludeInAutoFit = false;
-            olsiu.Visible = false;
-            _chart.FreeformPointLineSeries.Add(olsiu);
+            _upperLine = new FreeformPointLineSeries(_chart, _axisX, _axisY);
+            _upperLine.Tag = this;
+            _upperLine.AllowUserInteraction = false;
+            _upperLine.ShowInLegendBox = false;
+            _upperLine.IncludeInAutoFit = false;
+            _upperLine.Visible = false;
+            _chart.FreeformPointLineSeries.Add(_upperLine);
 
-            olsiv = new FreeformPointLineSeries(_chart, _axisX, _axisY);
-            olsiv.Tag = this;
-            olsiv.AllowUserInteraction = false;
-            olsiv.ShowInLegendBox = false;
-            olsiv.IncludeInAutoFit = false;
-            olsiv.Visible = false;
-            _chart.FreeformPointLineSeries.Add(olsiv);
+            _lowerLine = new FreeformPointLineSeries(_chart, _axisX, _axisY);
+            _lowerLine.Tag = this;
+            _lowerLine.AllowUserInteraction = false;
+            _lowerLine.ShowInLegendBox = false;
+            _lowerLine.IncludeInAutoFit = false;
+            _lowerLine.Visible = false;
+            _chart.FreeformPointLineSeries.Add(_lowerLine);
             // Set here because the LimitYToStackSegment callback returns early while the series
             // are still null.
-            olsiu.LimitYToStackSegment = olsiv.LimitYToStackSegment = LimitYToStackSegment;
-            olsit = new PolygonSeries(_chart, _axisX, _axisY);
-            olsit.Tag = this;
-            olsit.AllowUserInteraction = false;
-            olsit.BorderVisible = false;
-            olsit.Fill.GradientFill = GradientFill.Solid;
-            olsit.Fill.Color = FillColor;
+            _upperLine.LimitYToStackSegment = _lowerLine.LimitYToStackSegment = LimitYToStackSegment;
+            _fillArea = new PolygonSeries(_chart, _axisX, _axisY);
+            _fillArea.Tag = this;
+            _fillArea.AllowUserInteraction = false;
+            _fillArea.BorderVisible = false;
+            _fillArea.Fill.GradientFill = GradientFill.Solid;
+            _fillArea.Fill.Color = FillColor;
             // Allowed so that a crossing upper and lower line still draws a polygon.
-            olsit.IntersectionsAllowed = true;
-            olsit.ShowInLegendBox = false;
-            olsit.IncludeInAutoFit = false;
-            olsit.Visible = false;
-            olsit.LimitYToStackSegment = LimitYToStackSegment;
-            _chart.PolygonSeries.Add(olsit);
+            _fillArea.IntersectionsAllowed = true;
+            _fillArea.ShowInLegendBox = false;
+            _fillArea.IncludeInAutoFit = false;
+            _fillArea.Visible = false;
+            _fillArea.LimitYToStackSegment = LimitYToStackSegment;
+            _chart.PolygonSeries.Add(_fillArea);
             //===============
             // initialize control points
             //===============
@@ -273,23 +273,23 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ControlPoint cp = new ControlPoint();
             // All four handles are bound to the upper line series, the same series whose markers
             // GenerateMarkers returns.
-            cp.Init(this, olsiu);
+            cp.Init(this, _upperLine);
             ControlPoint cp1 = new ControlPoint();
-            cp1.Init(this, olsiu);
+            cp1.Init(this, _upperLine);
             ControlPoint cp2 = new ControlPoint();
-            cp2.Init(this, olsiu);
+            cp2.Init(this, _upperLine);
             ControlPoint cp3 = new ControlPoint();
-            cp3.Init(this, olsiu);
+            cp3.Init(this, _upperLine);
             ControlPoints.Add(cp);
             ControlPoints.Add(cp1);
             ControlPoints.Add(cp2);
             ControlPoints.Add(cp3);
             {
                 ChartRoutines.UpdateLineAndControlPointStyle(
-                    olsiu,
+                    _upperLine,
                     (float)LineWidth, LineColor);
                 ChartRoutines.UpdateLineAndControlPointStyle(
-                    olsiv,
+                    _lowerLine,
                     (float)LineWidth, LineColor);
 
             }
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         internal override List<SeriesEventMarker> GenerateMarkers()
         {
-            return olsiu.SeriesEventMarkers;
+            return _upperLine.SeriesEventMarkers;
         }
 
        /// <summary>
@@ -317,27 +317,27 @@ namespace ElvaRo.WPF.Trader.DrawingTools
        /// </summary>
        internal override void ResetDrawingTool()
        {
-          if (olsit != null)
+          if (_fillArea != null)
           {
-             _chart.PolygonSeries.Remove(olsit);
-             olsit.Dispose();
-             olsit = null;
+             _chart.PolygonSeries.Remove(_fillArea);
+             _fillArea.Dispose();
+             _fillArea = null;
           }
 
-          if (olsiu != null)
+          if (_upperLine != null)
           {
              // Markers live on the upper line series only, so only it is cleared.
-             olsiu.SeriesEventMarkers.Clear();
-             _chart.FreeformPointLineSeries.Remove(olsiu);
-             olsiu.Dispose();
-             olsiu = null;
+             _upperLine.SeriesEventMarkers.Clear();
+             _chart.FreeformPointLineSeries.Remove(_upperLine);
+             _upperLine.Dispose();
+             _upperLine = null;
           }
 
-          if (olsiv != null)
+          if (_lowerLine != null)
           {
-             _chart.FreeformPointLineSeries.Remove(olsiv);
-             olsiv.Dispose();
-             olsiv = null;
+             _chart.FreeformPointLineSeries.Remove(_lowerLine);
+             _lowerLine.Dispose();
+             _lowerLine = null;
           }
 
           base.ResetDrawingTool();
@@ -368,8 +368,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                     secondCp.Visible = true;
                     thirdCp.Visible = false;
                     fourthCp.Visible = false;
-                    olsiu.Visible = true;
-                    olsiv.Visible = true;
+                    _upperLine.Visible = true;
+                    _lowerLine.Visible = true;
                 }
                 else
                 {
@@ -385,18 +385,18 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                     // Keep the stored level unless the third handle moved away from it; in that
                     // case the third handle's Y becomes the shared level, otherwise the fourth's
                     // is taken, so dragging either lower handle moves both.
-                    olsiw = thirdCp.Y != olsiw ? thirdCp.Y : fourthCp.Y;
+                    _level = thirdCp.Y != _level ? thirdCp.Y : fourthCp.Y;
                     // The start X follows whichever of the first and third handles differs from
                     // the stored value, so moving either one shifts both lines' start together.
-                    olsix = firstCp.X != olsix ? firstCp.X : thirdCp.X;
+                    _startX = firstCp.X != _startX ? firstCp.X : thirdCp.X;
                     // The end X follows whichever of the second and fourth handles differs from
                     // the stored value, keeping both lines' end in step.
-                    olsiy = secondCp.X != olsiy ? secondCp.X : fourthCp.X;
+                    _endX = secondCp.X != _endX ? secondCp.X : fourthCp.X;
                     // When Magnetic is set, the points are not placed here; olsfj places them from
                     // snapped values after the Calculations update.
                     if (!Magnetic)
                     {
-                        UpdatePoints(olsix, olsiy, firstCp.Y, secondCp.Y, olsiw);
+                        UpdatePoints(_startX, _endX, firstCp.Y, secondCp.Y, _level);
                     }
                     Update(DrawingToolsUpdateFlags.Calculations);
                 }
@@ -429,31 +429,31 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 // edge; the later handle's Y is lost when extending.
                 if (startX < endX)
                 {
-                    olsit.Points = new PointDouble2D[] { new PointDouble2D(startX, startY), new PointDouble2D(extendedX, slope * (extendedX) + intercept), new PointDouble2D(extendedX, lowerStartY), new PointDouble2D(startX, lowerEndY) };
-                    olsiu.Points = new SeriesPoint[] { new SeriesPoint(startX, startY), new SeriesPoint(extendedX, slope * (extendedX) + intercept) };
-                    olsiv.Points = new SeriesPoint[] { new SeriesPoint(startX, lowerStartY), new SeriesPoint(extendedX, lowerEndY) };
+                    _fillArea.Points = new PointDouble2D[] { new PointDouble2D(startX, startY), new PointDouble2D(extendedX, slope * (extendedX) + intercept), new PointDouble2D(extendedX, lowerStartY), new PointDouble2D(startX, lowerEndY) };
+                    _upperLine.Points = new SeriesPoint[] { new SeriesPoint(startX, startY), new SeriesPoint(extendedX, slope * (extendedX) + intercept) };
+                    _lowerLine.Points = new SeriesPoint[] { new SeriesPoint(startX, lowerStartY), new SeriesPoint(extendedX, lowerEndY) };
                 }
                 else
                 {
-                    olsit.Points = new PointDouble2D[] { new PointDouble2D(endX, endY), new PointDouble2D(extendedX, slope * (extendedX) + intercept), new PointDouble2D(extendedX, lowerStartY), new PointDouble2D(endX, lowerEndY) };
-                    olsiu.Points = new SeriesPoint[] { new SeriesPoint(endX, endY), new SeriesPoint(extendedX, slope * (extendedX) + intercept) };
+                    _fillArea.Points = new PointDouble2D[] { new PointDouble2D(endX, endY), new PointDouble2D(extendedX, slope * (extendedX) + intercept), new PointDouble2D(extendedX, lowerStartY), new PointDouble2D(endX, lowerEndY) };
+                    _upperLine.Points = new SeriesPoint[] { new SeriesPoint(endX, endY), new SeriesPoint(extendedX, slope * (extendedX) + intercept) };
                     // In this branch the lower line's points are listed from the extended end back
                     // to the handle, the reverse of the branch above.
-                    olsiv.Points = new SeriesPoint[] { new SeriesPoint(extendedX, lowerStartY), new SeriesPoint(endX, lowerEndY) };
+                    _lowerLine.Points = new SeriesPoint[] { new SeriesPoint(extendedX, lowerStartY), new SeriesPoint(endX, lowerEndY) };
                 }
             }
             else
             {
                 // The polygon goes along the upper line and back along the lower line, so its
                 // corners stay in order and the fill does not cross itself.
-                olsit.Points = new PointDouble2D[] { new PointDouble2D(startX, startY), new PointDouble2D(endX, endY), new PointDouble2D(endX, lowerStartY), new PointDouble2D(startX, lowerEndY) };
-                olsiu.Points = new SeriesPoint[] { new SeriesPoint(startX, startY), new SeriesPoint(endX, endY) };
-                olsiv.Points = new SeriesPoint[] { new SeriesPoint(startX, lowerStartY), new SeriesPoint(endX, lowerEndY) };               
+                _fillArea.Points = new PointDouble2D[] { new PointDouble2D(startX, startY), new PointDouble2D(endX, endY), new PointDouble2D(endX, lowerStartY), new PointDouble2D(startX, lowerEndY) };
+                _upperLine.Points = new SeriesPoint[] { new SeriesPoint(startX, startY), new SeriesPoint(endX, endY) };
+                _lowerLine.Points = new SeriesPoint[] { new SeriesPoint(startX, lowerStartY), new SeriesPoint(endX, lowerEndY) };               
             }
             if (_drawinPhase != UserInputState.FIRST_LEFT_MOUSE && _drawinPhase != UserInputState.SENT_TWO_POINTS)
             {
                 // A zero-width range is hidden even when FillEnabled is true.
-                olsit.Visible = FillEnabled && !(startX == endX);              
+                _fillArea.Visible = FillEnabled && !(startX == endX);              
             }
             // Handles are written back after the series, so in the magnetic case they take the
             // snapped Y values; the third and fourth always share levelY.
@@ -479,22 +479,22 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (values != null)
             {
                 // The range check and the index both use the stored X, rounded to the nearest bar.
-                if (olsix >= 0 && olsix <= values.Length - 1)
+                if (_startX >= 0 && _startX <= values.Length - 1)
                 {
-                    y1 = values[(int)Math.Round(olsix)];
+                    y1 = values[(int)Math.Round(_startX)];
                 }
-                if (olsiy >= 0 && olsiy <= values.Length - 1)
+                if (_endX >= 0 && _endX <= values.Length - 1)
                 {
-                    y2 = values[(int)Math.Round(olsiy)];
+                    y2 = values[(int)Math.Round(_endX)];
                 }
             }
             // The lower level is not snapped; it stays at the stored level.
-            UpdatePoints(olsix, olsiy, y1, y2, olsiw);
+            UpdatePoints(_startX, _endX, y1, y2, _level);
         }
         private static void OnExtendLinesChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
-            if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
+            if (theFlatTopBottom._upperLine == null || theFlatTopBottom._lowerLine == null || theFlatTopBottom._fillArea == null)
                 return;
             // Extending changes the geometry, so the whole layout is recalculated rather than a
             // style updated.
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         private static void OnMagneticChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             FlatTopBottom theFlatTopBottom = (FlatTopBottom)obj;
-            if (theFlatTopBottom.olsiu == null || theFlatTopBottom.olsiv == null || theFlatTopBottom.olsit == null)
+            if (theFlatTopBottom._upperLine == null || theFlatTopBottom._lowerLine == null || theFlatTopBottom._fillArea == null)
                 return;
             // Recalculates so the handles either snap or stop snapping right away.
             theFlatTopBottom.SetDisplayPoints();

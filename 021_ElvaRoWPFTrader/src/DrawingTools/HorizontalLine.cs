@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
     {
         #region Fields (1)
 
-        internal ConstantLine olqvc;
+        internal ConstantLine _constantLine;
         /// <summary>
         /// Created by CreateLine and null after ResetDrawingTool; the property-changed callbacks skip their
         /// work while it is null.
@@ -83,23 +83,23 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // The axis fields passed here must be assigned before this call; ConfigureForTrader sets them just
             // before it.
-            this.olqvc = new ConstantLine(this._chart, _axisX, _axisY);
+            this._constantLine = new ConstantLine(this._chart, _axisX, _axisY);
             // Tag points back to this tool so chart events on the line can be mapped to the owning
             // tool.
-            this.olqvc.Tag = this;
-            this.olqvc.AllowUserInteraction = true;
-            this.olqvc.Highlight = Charting.Highlight.None;
+            this._constantLine.Tag = this;
+            this._constantLine.AllowUserInteraction = true;
+            this._constantLine.Highlight = Charting.Highlight.None;
             // The property is a double but LineStyle.Width is set as a float here; very large or
             // very precise widths lose precision.
-            this.olqvc.LineStyle.Width = (float)LineWidth;
-            this.olqvc.LineStyle.Color = LineColor;
-            this.olqvc.LimitYToStackSegment = LimitYToStackSegment;
-            this.olqvc.ShowInLegendBox = false;
+            this._constantLine.LineStyle.Width = (float)LineWidth;
+            this._constantLine.LineStyle.Color = LineColor;
+            this._constantLine.LimitYToStackSegment = LimitYToStackSegment;
+            this._constantLine.ShowInLegendBox = false;
             // Kept out of auto-fit so an extreme price level does not rescale the Y axis.
-            this.olqvc.IncludeInAutoFit = false;
+            this._constantLine.IncludeInAutoFit = false;
             // Starts hidden; SetDisplayPoints sets the real visibility once the tool state is known.
-            this.olqvc.Visible = false;
-            this._chart.ConstantLines.Add(this.olqvc);
+            this._constantLine.Visible = false;
+            this._chart.ConstantLines.Add(this._constantLine);
         }
 
 
@@ -125,11 +125,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // The null check makes a second call harmless; the line is removed from the chart
             // before it is disposed so the chart never holds a disposed object.
-            if (this.olqvc != null)
+            if (this._constantLine != null)
             {
-                this._chart.ConstantLines.Remove(this.olqvc);
-                this.olqvc.Dispose();
-                this.olqvc = null;
+                this._chart.ConstantLines.Remove(this._constantLine);
+                this._constantLine.Dispose();
+                this._constantLine = null;
             }
             // Base cleanup runs last, after the line no longer references the chart.
             base.ResetDrawingTool();
@@ -140,11 +140,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 if (_drawinPhase == UserInputState.DONE)
                 {
-                    this.olqvc.Visible = true;
+                    this._constantLine.Visible = true;
                 }
                 else
                 {
-                    this.olqvc.Visible = false;
+                    this._constantLine.Visible = false;
                 }
             });
         }
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         {
             // The line must exist: calling this before ConfigureForTrader or after ResetDrawingTool throws
             // NullReferenceException.
-            this.olqvc.Value = yValue;
+            this._constantLine.Value = yValue;
         }
 
         // DependencyProperty methods
@@ -167,36 +167,36 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             HorizontalLine instance = (HorizontalLine)d;
             // Before the line exists there is nothing to update; CreateLine reads the current
             // property values when it runs.
-            if (instance.olqvc == null)
+            if (instance._constantLine == null)
                 return;
 
             instance.PerformToolAction(() =>
             {
-                instance.olqvc.LineStyle.Color = (Color)e.NewValue;
+                instance._constantLine.LineStyle.Color = (Color)e.NewValue;
             });
         }
 
         private static void OnLineWidthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             HorizontalLine instance = (HorizontalLine)d;
-            if (instance.olqvc == null)
+            if (instance._constantLine == null)
                 return;
 
             instance.PerformToolAction(() =>
             {
-                instance.olqvc.LineStyle.Width = (double)e.NewValue;
+                instance._constantLine.LineStyle.Width = (double)e.NewValue;
             });
         }
 
         private static void OnLimitYToStackSegmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             HorizontalLine instance = (HorizontalLine)d;
-            if (instance.olqvc == null)
+            if (instance._constantLine == null)
                 return;
 
             instance.PerformToolAction(() =>
             {
-                instance.olqvc.LimitYToStackSegment = (bool)e.NewValue;
+                instance._constantLine.LimitYToStackSegment = (bool)e.NewValue;
             });
         }
         #endregion Methods

@@ -64,28 +64,28 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// <summary>
         /// Fill polygon for the channel area.
         /// </summary>
-        internal PolygonSeries olsit;
+        internal PolygonSeries _fillArea;
         /// <summary>
-        /// Upper line, the lower line and the dashed centre line, in that order.
+        /// Upper line, centre line and lower line, in that order.
         /// </summary>
-        internal FreeformPointLineSeries olskl;
-        internal FreeformPointLineSeries olsev;
-        internal FreeformPointLineSeries olskm;
+        internal FreeformPointLineSeries _upperLine;
+        internal FreeformPointLineSeries _centerLine;
+        internal FreeformPointLineSeries _lowerLine;
 
         /// <summary>
         /// Last applied Y of each handle in control point order. These are compared against the
         /// handles to find which one was dragged.
         /// </summary>
-        internal double olskn;
-        internal double olsko;
-        internal double olskp;
-        internal double olskq;
+        internal double _lastUpperStartY;
+        internal double _lastUpperEndY;
+        internal double _lastLowerStartY;
+        internal double _lastLowerEndY;
 
         /// <summary>
         /// Last applied start and end X of the channel.
         /// </summary>
-        internal double olsix;
-        internal double olsiy;
+        internal double _startX;
+        internal double _endX;
 
         /// <summary>
         /// Initializes a new Parallel Channel instance.
@@ -105,17 +105,17 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void CreateSeries()
         {
-            olskl = new FreeformPointLineSeries(_chart, _axisX, _axisY)
+            _upperLine = new FreeformPointLineSeries(_chart, _axisX, _axisY)
             {
                 Tag = this
             };
-            olskl.AllowUserInteraction = false;
-            olskl.ShowInLegendBox = false;
-            olskl.IncludeInAutoFit = false;
-            olskl.Visible = false;
-            _chart.FreeformPointLineSeries.Add(olskl);
+            _upperLine.AllowUserInteraction = false;
+            _upperLine.ShowInLegendBox = false;
+            _upperLine.IncludeInAutoFit = false;
+            _upperLine.Visible = false;
+            _chart.FreeformPointLineSeries.Add(_upperLine);
 
-            olsev = new FreeformPointLineSeries(_chart, _axisX, _axisY)
+            _centerLine = new FreeformPointLineSeries(_chart, _axisX, _axisY)
             {
                 Tag = this,
                 LineStyle = {Pattern = LinePattern.Solid},
@@ -124,9 +124,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 IncludeInAutoFit = false,
                 Visible = false
             };
-            _chart.FreeformPointLineSeries.Add(olsev);
+            _chart.FreeformPointLineSeries.Add(_centerLine);
 
-            olskm = new FreeformPointLineSeries(_chart, _axisX, _axisY)
+            _lowerLine = new FreeformPointLineSeries(_chart, _axisX, _axisY)
             {
                 Tag = this,
                 AllowUserInteraction = false,
@@ -134,13 +134,13 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 IncludeInAutoFit = false,
                 Visible = false
             };
-            _chart.FreeformPointLineSeries.Add(olskm);
+            _chart.FreeformPointLineSeries.Add(_lowerLine);
 
             // All three lines and the polygon must share the same clipping setting, or the fill
             // could be drawn where the lines are clipped.
-            olskl.LimitYToStackSegment = olsev.LimitYToStackSegment = olskm.LimitYToStackSegment = LimitYToStackSegment;
+            _upperLine.LimitYToStackSegment = _centerLine.LimitYToStackSegment = _lowerLine.LimitYToStackSegment = LimitYToStackSegment;
 
-            olsit = new PolygonSeries(_chart, _axisX, _axisY)
+            _fillArea = new PolygonSeries(_chart, _axisX, _axisY)
             {
                 Tag = this,
                 AllowUserInteraction = false,
@@ -151,29 +151,29 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 Visible = false,
                 LimitYToStackSegment = LimitYToStackSegment
             };
-            _chart.PolygonSeries.Add(olsit);
+            _chart.PolygonSeries.Add(_fillArea);
 
             // All four handles are attached to the centre line series, so GenerateMarkers returns markers
             // from that series.
             ControlPoint controlPoint1 = new ControlPoint();
-            controlPoint1.Init(this, olsev);
+            controlPoint1.Init(this, _centerLine);
             ControlPoint controlPoint2 = new ControlPoint();
-            controlPoint2.Init(this, olsev);
+            controlPoint2.Init(this, _centerLine);
             ControlPoint controlPoint3 = new ControlPoint();
-            controlPoint3.Init(this, olsev);
+            controlPoint3.Init(this, _centerLine);
             ControlPoint controlPoint4 = new ControlPoint();
-            controlPoint4.Init(this, olsev);
+            controlPoint4.Init(this, _centerLine);
 
             ControlPoints.Add(controlPoint1);
             ControlPoints.Add(controlPoint2);
             ControlPoints.Add(controlPoint3);
             ControlPoints.Add(controlPoint4);
 
-            ChartRoutines.UpdateLineAndControlPointStyle(olskl, (float) LineWidth, LineColor);
+            ChartRoutines.UpdateLineAndControlPointStyle(_upperLine, (float) LineWidth, LineColor);
             // The centre line is drawn at half the main line width. Every restyle keeps this
             // ratio.
-            ChartRoutines.UpdateLineAndControlPointStyle(olsev, (float) LineWidth / 2, LineColor);
-            ChartRoutines.UpdateLineAndControlPointStyle(olskm, (float) LineWidth, LineColor);
+            ChartRoutines.UpdateLineAndControlPointStyle(_centerLine, (float) LineWidth / 2, LineColor);
+            ChartRoutines.UpdateLineAndControlPointStyle(_lowerLine, (float) LineWidth, LineColor);
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         internal override List<SeriesEventMarker> GenerateMarkers()
         {
-            return olsev.SeriesEventMarkers;
+            return _centerLine.SeriesEventMarkers;
         }
 
         /// <summary>
@@ -199,32 +199,32 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         internal override void ResetDrawingTool()
         {
-            if (olsit != null)
+            if (_fillArea != null)
             {
-                _chart.PolygonSeries.Remove(olsit);
-                olsit.Dispose();
-                olsit = null;
+                _chart.PolygonSeries.Remove(_fillArea);
+                _fillArea.Dispose();
+                _fillArea = null;
             }
-            if (olskl != null)
+            if (_upperLine != null)
             {
-                _chart.FreeformPointLineSeries.Remove(olskl);
-                olskl.Dispose();
-                olskl = null;
+                _chart.FreeformPointLineSeries.Remove(_upperLine);
+                _upperLine.Dispose();
+                _upperLine = null;
             }
-            if (olsev != null)
+            if (_centerLine != null)
             {
                 // Markers are cleared before removal because GenerateMarkers exposes this series' marker
                 // list.
-                olsev.SeriesEventMarkers.Clear();
-                _chart.FreeformPointLineSeries.Remove(olsev);
-                olsev.Dispose();
-                olsev = null;
+                _centerLine.SeriesEventMarkers.Clear();
+                _chart.FreeformPointLineSeries.Remove(_centerLine);
+                _centerLine.Dispose();
+                _centerLine = null;
             }
-            if (olskm != null)
+            if (_lowerLine != null)
             {
-                _chart.FreeformPointLineSeries.Remove(olskm);
-                olskm.Dispose();
-                olskm = null;
+                _chart.FreeformPointLineSeries.Remove(_lowerLine);
+                _lowerLine.Dispose();
+                _lowerLine = null;
             }
             base.ResetDrawingTool();
         }
@@ -254,42 +254,42 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 // rightward regardless of the order the handles were placed in.
                 if (x1 < x2)
                 {
-                    olsit.Points = new[]
+                    _fillArea.Points = new[]
                     {
                         new PointDouble2D(x1, y1), new PointDouble2D(x, gradient*x + yIntercept),
                         new PointDouble2D(x, gradient*x + yIntercept - channelWidth),
                         new PointDouble2D(x1, y1 - channelWidth)
                     };
-                    olskl.Points = new[]
+                    _upperLine.Points = new[]
                     {
                         new SeriesPoint(x1, y1), new SeriesPoint(x, gradient*x + yIntercept)
                     };
-                    olsev.Points = new[]
+                    _centerLine.Points = new[]
                     {
                         new SeriesPoint(x1, y1 - channelWidth/2), new SeriesPoint(x, gradient*x + yIntercept - channelWidth/2)
                     };
-                    olskm.Points = new[]
+                    _lowerLine.Points = new[]
                     {
                         new SeriesPoint(x1, y1 - channelWidth), new SeriesPoint(x, gradient*x + yIntercept - channelWidth)
                     };
                 }
                 else
                 {
-                    olsit.Points = new[]
+                    _fillArea.Points = new[]
                     {
                         new PointDouble2D(x2, y2), new PointDouble2D(x, gradient*x + yIntercept),
                         new PointDouble2D(x, gradient*x + yIntercept - channelWidth),
                         new PointDouble2D(x2, y2 - channelWidth)
                     };
-                    olskl.Points = new[]
+                    _upperLine.Points = new[]
                     {
                         new SeriesPoint(x2, y2), new SeriesPoint(x, gradient*x + yIntercept)
                     };
-                    olsev.Points = new[]
+                    _centerLine.Points = new[]
                     {
                         new SeriesPoint(x2, y2 - channelWidth/2), new SeriesPoint(x, gradient*x + yIntercept - channelWidth/2)
                     };
-                    olskm.Points = new[]
+                    _lowerLine.Points = new[]
                     {
                         new SeriesPoint(x2, y2 - channelWidth), new SeriesPoint(x, gradient*x + yIntercept - channelWidth)
                     };
@@ -299,28 +299,28 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 // Fill polygon vertices go upper start, upper end, lower end, lower start, so the
                 // outline does not cross itself.
-                olsit.Points = new[]
+                _fillArea.Points = new[]
                 {
                     new PointDouble2D(x1, y1), new PointDouble2D(x2, y2),
                     new PointDouble2D(x2, y2 - channelWidth), new PointDouble2D(x1, y1 - channelWidth)
                 };
-                olskl.Points = new[]
+                _upperLine.Points = new[]
                 {
                     new SeriesPoint(x1, y1), new SeriesPoint(x2, y2)
                 };
                 // The dashed centre line sits exactly half the channel width below the upper line.
-                olsev.Points = new[]
+                _centerLine.Points = new[]
                 {
                     new SeriesPoint(x1, y1 - channelWidth/2), new SeriesPoint(x2, y2 - channelWidth/2)
                 };
-                olskm.Points = new[]
+                _lowerLine.Points = new[]
                 {
                     new SeriesPoint(x1, y1 - channelWidth), new SeriesPoint(x2, y2 - channelWidth)
                 };
             }
             // A zero-width channel has no area, so the fill is hidden even when FillEnabled is
             // true.
-            olsit.Visible = FillEnabled && (channelWidth != 0);
+            _fillArea.Visible = FillEnabled && (channelWidth != 0);
             // Control point order is fixed everywhere: 0 upper start, 1 upper end, 2 lower start,
             // 3 lower end. The lower handles sit channelWidth below the upper ones at the same X
             // values.
@@ -347,18 +347,18 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             double highOhlcY = item1.Y;
             if (values != null)
             {
-                if (olsix >= 0 && olsix <= values.Length - 1)
+                if (_startX >= 0 && _startX <= values.Length - 1)
                 {
-                    lowOhlcY = values[(int) Math.Round(olsix)];
+                    lowOhlcY = values[(int) Math.Round(_startX)];
                 }
-                if (olsiy >= 0 && olsiy <= values.Length - 1)
+                if (_endX >= 0 && _endX <= values.Length - 1)
                 {
-                    highOhlcY = values[(int) Math.Round(olsiy)];
+                    highOhlcY = values[(int) Math.Round(_endX)];
                 }
             }
             // Width is measured from the snapped upper end to the current lower end handle, so the
             // lower line stays where it was while the upper line snaps.
-            SetChannelPoints(olsix, olsiy, lowOhlcY, highOhlcY, highOhlcY - ControlPoints[3].Y);
+            SetChannelPoints(_startX, _endX, lowOhlcY, highOhlcY, highOhlcY - ControlPoints[3].Y);
         }
 
         /// <summary>
@@ -441,49 +441,49 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             ParallelChannel pc = (ParallelChannel) d;
             // Property changes that arrive before the chart is attached only store the value.
             // CreateSeries reads the stored values later.
-            if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
+            if (pc._fillArea == null || pc._upperLine == null || pc._centerLine == null || pc._lowerLine == null) return;
             pc.PerformToolAction(() =>
             {
                 // Restyling goes through PerformToolAction, with the centre line again at half width.
-                ChartRoutines.UpdateLineAndControlPointStyle(pc.olskl, pc.LineWidth, (Color) e.NewValue);
-                ChartRoutines.UpdateLineAndControlPointStyle(pc.olsev, pc.LineWidth/2, (Color) e.NewValue);
-                ChartRoutines.UpdateLineAndControlPointStyle(pc.olskm, pc.LineWidth, (Color) e.NewValue);
+                ChartRoutines.UpdateLineAndControlPointStyle(pc._upperLine, pc.LineWidth, (Color) e.NewValue);
+                ChartRoutines.UpdateLineAndControlPointStyle(pc._centerLine, pc.LineWidth/2, (Color) e.NewValue);
+                ChartRoutines.UpdateLineAndControlPointStyle(pc._lowerLine, pc.LineWidth, (Color) e.NewValue);
             });
         }
 
         private static void LineWidthPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ParallelChannel pc = (ParallelChannel) d;
-            if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
+            if (pc._fillArea == null || pc._upperLine == null || pc._centerLine == null || pc._lowerLine == null) return;
             pc.PerformToolAction(() =>
             {
-                ChartRoutines.UpdateLineAndControlPointStyle(pc.olskl, (double) e.NewValue, pc.LineColor);
-                ChartRoutines.UpdateLineAndControlPointStyle(pc.olsev, (double) e.NewValue/2, pc.LineColor);
-                ChartRoutines.UpdateLineAndControlPointStyle(pc.olskm, (double) e.NewValue, pc.LineColor);
+                ChartRoutines.UpdateLineAndControlPointStyle(pc._upperLine, (double) e.NewValue, pc.LineColor);
+                ChartRoutines.UpdateLineAndControlPointStyle(pc._centerLine, (double) e.NewValue/2, pc.LineColor);
+                ChartRoutines.UpdateLineAndControlPointStyle(pc._lowerLine, (double) e.NewValue, pc.LineColor);
             });
         }
 
         private static void FillColorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ParallelChannel pc = (ParallelChannel) d;
-            if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
+            if (pc._fillArea == null || pc._upperLine == null || pc._centerLine == null || pc._lowerLine == null) return;
             // Only the polygon colour changes here. The gradient stays Solid as set at creation.
-            pc.PerformToolAction(() => pc.olsit.Fill.Color = (Color) e.NewValue);
+            pc.PerformToolAction(() => pc._fillArea.Fill.Color = (Color) e.NewValue);
         }
 
         private static void FillEnabledPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ParallelChannel pc = (ParallelChannel) d;
-            if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
+            if (pc._fillArea == null || pc._upperLine == null || pc._centerLine == null || pc._lowerLine == null) return;
             // This shows the fill even when the channel width is zero. The next geometry update
             // applies the zero-width rule again.
-            pc.PerformToolAction(() => pc.olsit.Visible = (bool) e.NewValue);
+            pc.PerformToolAction(() => pc._fillArea.Visible = (bool) e.NewValue);
         }
 
         private static void ExtendLinesPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ParallelChannel pc = (ParallelChannel) d;
-            if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
+            if (pc._fillArea == null || pc._upperLine == null || pc._centerLine == null || pc._lowerLine == null) return;
             // Extension changes the point layout itself, so a full recalculation is needed rather
             // than a style change.
             pc.SetDisplayPoints();
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         private static void MagneticPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ParallelChannel pc = (ParallelChannel) d;
-            if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
+            if (pc._fillArea == null || pc._upperLine == null || pc._centerLine == null || pc._lowerLine == null) return;
             // Toggling Magnetic changes whether UpdateFromControlPoints lays out the channel, so
             // it is recalculated.
             pc.SetDisplayPoints();
@@ -501,19 +501,19 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         private static void LimitYToStackSegmentPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ParallelChannel pc = (ParallelChannel) d;
-            if (pc.olsit == null || pc.olskl == null || pc.olsev == null || pc.olskm == null) return;
+            if (pc._fillArea == null || pc._upperLine == null || pc._centerLine == null || pc._lowerLine == null) return;
             pc.PerformToolAction(() =>
             {
                 // The polygon and all three lines receive the same value, keeping the rule set in
                 // CreateSeries.
-                pc.olsit.LimitYToStackSegment = (bool) e.NewValue;
-                pc.olskl.LimitYToStackSegment = pc.olsev.LimitYToStackSegment = pc.olskm.LimitYToStackSegment = (bool) e.NewValue;
+                pc._fillArea.LimitYToStackSegment = (bool) e.NewValue;
+                pc._upperLine.LimitYToStackSegment = pc._centerLine.LimitYToStackSegment = pc._lowerLine.LimitYToStackSegment = (bool) e.NewValue;
             });
         }
 
         /// <summary>
         /// Rebuilds the channel after a handle drag. Which handle moved is found by comparing the
-        /// current handle positions with the values cached in olsix, olsiy and olskn to olskq.
+        /// current handle positions with the values cached in _startX, _endX and _lastUpperStartY to _lastLowerEndY.
         /// </summary>
         private void UpdateFromControlPoints()
         {
@@ -538,9 +538,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 upperEnd.Visible = true;
                 lowerStart.Visible = false;
                 lowerEnd.Visible = false;
-                olskl.Visible = true;
-                olsev.Visible = true;
-                olskm.Visible = true;
+                _upperLine.Visible = true;
+                _centerLine.Visible = true;
+                _lowerLine.Visible = true;
             }
             else
             {
@@ -559,9 +559,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             // A start X that differs from the cache means the upper handle was dragged. Otherwise
             // the lower start handle supplies the new X, so either handle of a pair moves both.
-            olsix = upperStart.X != olsix ? upperStart.X : lowerStart.X;
+            _startX = upperStart.X != _startX ? upperStart.X : lowerStart.X;
             // Same rule for the end X, using the upper end and lower end handles.
-            olsiy = upperEnd.X != olsiy ? upperEnd.X : lowerEnd.X;
+            _endX = upperEnd.X != _endX ? upperEnd.X : lowerEnd.X;
 
             // Width is taken from the handle pair on the side that did not move. Dragging one
             // upper handle tilts the upper line, and the lower line follows it in parallel.
@@ -570,24 +570,24 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             double channelWidth = upperEnd.Y - lowerEnd.Y;
             // Only the first changed Y is applied. The branches are checked in handle order, so if
             // several Y values differ, the later caches are updated on later calls.
-            if (upperStart.Y != olskn)
+            if (upperStart.Y != _lastUpperStartY)
             {
-                olskn = upperStart.Y;
+                _lastUpperStartY = upperStart.Y;
                 channelWidth = upperEnd.Y - lowerEnd.Y;
             }
-            else if (upperEnd.Y != olsko)
+            else if (upperEnd.Y != _lastUpperEndY)
             {
-                olsko = upperEnd.Y;
+                _lastUpperEndY = upperEnd.Y;
                 channelWidth = upperStart.Y - lowerStart.Y;
             }
-            else if (lowerStart.Y != olskp)
+            else if (lowerStart.Y != _lastLowerStartY)
             {
-                olskp = lowerStart.Y;
+                _lastLowerStartY = lowerStart.Y;
                 channelWidth = upperStart.Y - lowerStart.Y;
             }
-            else if (lowerEnd.Y != olskq)
+            else if (lowerEnd.Y != _lastLowerEndY)
             {
-                olskq = lowerEnd.Y;
+                _lastLowerEndY = lowerEnd.Y;
                 channelWidth = upperEnd.Y - lowerEnd.Y;
             }
 
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // update request is issued here.
             if (!Magnetic)
             {
-                SetChannelPoints(olsix, olsiy, upperStart.Y, upperEnd.Y, channelWidth);
+                SetChannelPoints(_startX, _endX, upperStart.Y, upperEnd.Y, channelWidth);
             }
             Update(DrawingToolsUpdateFlags.Calculations);
         }
