@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.Trader
                                         rising[j] = true;
                                     }
                                 }
-                                ((Volume)i).olrfm(xValues, rising, volumeValues);
+                                ((Volume)i).SetIndicatorValues(xValues, rising, volumeValues);
                             }
                         }
                         // This is a separate if, not part of the else-if chain above. It is not
@@ -524,14 +524,14 @@ namespace ElvaRo.WPF.Trader
                             {
                                 double[] top;
                                 double[] bottom;
-                                ((CenterOfGravity)i).olrfl(closeValues, out top, out bottom);
+                                ((CenterOfGravity)i).CalculateIndicator(closeValues, out top, out bottom);
                                 if (top != null && bottom != null)
                                 {
-                                    ((CenterOfGravity)i).olrfm(this.dataValues, top, bottom);
+                                    ((CenterOfGravity)i).UpdateValuesToSeries(this.dataValues, top, bottom);
                                 }
                                 else
                                 {
-                                    ((CenterOfGravity)i).olrfm(null, null, null);
+                                    ((CenterOfGravity)i).UpdateValuesToSeries(null, null, null);
                                 }
                             }
                             else if (i is ChaikinMoneyFlow)
@@ -635,14 +635,14 @@ namespace ElvaRo.WPF.Trader
                             else if (i is CoppockCurve)
                             {
                                 CoppockCurve com = (CoppockCurve)i;
-                                double[] maValues = com.olrfl(closeValues);
+                                double[] maValues = com.Calculate(closeValues);
                                 if (maValues != null)
                                 {
-                                    com.olrfm(this.dataValues, maValues);
+                                    com.AddIndicatorData(this.dataValues, maValues);
                                 }
                                 else
                                 {
-                                    com.olrfm(null, null);
+                                    com.AddIndicatorData(null, null);
                                 }
                             }
                             else if (i is CorrelationCoefficient)

@@ -125,9 +125,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // The tracker takes the new up color unless it currently shows ColorDown. This
                 // keeps a marker that reflects a falling last bar from being switched to the up
                 // color.
-                if (indicator.olrfh != null && indicator.olrfh.LineObject.LineStyle.Color != indicator.ColorDown)
+                if (indicator._valueLabel != null && indicator._valueLabel.LineObject.LineStyle.Color != indicator.ColorDown)
                 {
-                    indicator.olrfh.SetValueLabelStyle((Color)e.NewValue);
+                    indicator._valueLabel.SetValueLabelStyle((Color)e.NewValue);
                 }
                 indicator._barSeries.LineStyle.Color = (Color)e.NewValue;
                 indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -163,9 +163,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 // This mirrors the up-color handler. The tracker takes the new down color unless
                 // it currently shows ColorUp, so a marker for a rising last bar keeps its color.
-                if (indicator.olrfh != null && indicator.olrfh.LineObject.LineStyle.Color != indicator.ColorUp)
+                if (indicator._valueLabel != null && indicator._valueLabel.LineObject.LineStyle.Color != indicator.ColorUp)
                 {
-                    indicator.olrfh.SetValueLabelStyle((Color)e.NewValue);
+                    indicator._valueLabel.SetValueLabelStyle((Color)e.NewValue);
                 }
                 indicator._barSeries2.LineStyle.Color = (Color)e.NewValue;
                 indicator.Update(IndicatorUpdateFlags.Appearance);
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 indicator._barSeries.LimitYToStackSegment = indicator._barSeries2.LimitYToStackSegment = (bool)e.NewValue;
                 // Both collections and the tracker share the same clipping setting. The tracker is
                 // created in the same step as the collections, so it exists here.
-                indicator.olrfh.SetHidden((bool)e.NewValue);
+                indicator._valueLabel.SetHidden((bool)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         //histogram
         private BarSeries _histogram;
 
-        internal ValueLabelLine olrfh; //marker
+        internal ValueLabelLine _valueLabel; //marker
         internal double[] _values;
 
         #endregion //members
@@ -282,10 +282,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             OwnerView.BarSeries.Add(_histogram); //very important
 
             //tracker
-            olrfh = new ValueLabelLine(OwnerChart, _xAxis, yAxisSeg);
-            olrfh.SetValueLabelStyle(ColorUp);
-            olrfh.SetHidden(LimitYToStackSegment);
-            OwnerChart.volumeGridLines.Add(olrfh);
+            _valueLabel = new ValueLabelLine(OwnerChart, _xAxis, yAxisSeg);
+            _valueLabel.SetValueLabelStyle(ColorUp);
+            _valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_valueLabel);
 
             IsInitialized = true;
         }
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _histogram.Dispose();
 
             //tracker
-            olrfh.Close();
+            _valueLabel.Close();
 
             base.OnRemove();
         }
@@ -497,11 +497,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     {
                         if (values[ind] >= values[ind - 1])
                         {
-                            olrfh.SetValueLabelStyle(ColorUp);
+                            _valueLabel.SetValueLabelStyle(ColorUp);
                         }
                         else
                         {
-                            olrfh.SetValueLabelStyle(ColorDown);
+                            _valueLabel.SetValueLabelStyle(ColorDown);
                         }
                     }
 
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 _barSeries.Lines = bars1.ToArray();
                 _barSeries2.Lines = bars2.ToArray();
-                olrfh.SetValue(values[values.Length - 1]);
+                _valueLabel.SetValue(values[values.Length - 1]);
                 // This is an appearance update so the new bars get their styling. It is not a data
                 // update, which would start the calculation again.
                 Update(IndicatorUpdateFlags.Appearance);
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 // double.MaxValue is passed instead of a real value when there is no result to
                 // show.
-                olrfh.SetValue(double.MaxValue);
+                _valueLabel.SetValue(double.MaxValue);
             }
 
             foreach (Indicator indicator in OwnerChart.Indicators)
@@ -592,7 +592,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal override void SetValueLabelStyle(ValueLabelType labelType)
         {
-            olrfh.ConfigValueLabelType(labelType);
+            _valueLabel.ConfigValueLabelType(labelType);
         }
     }
 }

@@ -7,13 +7,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     // Center of Gravity
     public class CenterOfGravity : SegmentIndicator
     {
-        internal Charting.SeriesXY.PointLineSeries olrim;
-        internal Charting.SeriesXY.PointLineSeries olrin;
-        internal ValueLabelLine olrfh;
-        internal ValueLabelLine olrio;
+        internal Charting.SeriesXY.PointLineSeries _cogSeries;
+        internal Charting.SeriesXY.PointLineSeries _signalSeries;
+        internal ValueLabelLine _valueLabel;
+        internal ValueLabelLine _signalValueLabel;
 
-        internal new Charting.Axes.AxisX olquz;
-        internal int olrfi;
+        internal new Charting.Axes.AxisX _xAxis;
+        internal int _firstPointIndex;
 
         private const string ShortTitle = "COG";
 
@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             var indicator = (CenterOfGravity)sender;
             // Callbacks do nothing until the series exist, which is before the indicator is added
             // to a chart. The values are read when CreateSeries runs.
-            if (indicator.olrim == null || indicator.olrin == null)
+            if (indicator._cogSeries == null || indicator._signalSeries == null)
                 return;
 
             // Values below 1 are raised to 1. Setting the property again re-enters this callback,
@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OnSignalPeriodCountChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var indicator = (CenterOfGravity)sender;
-            if (indicator.olrim == null || indicator.olrin == null)
+            if (indicator._cogSeries == null || indicator._signalSeries == null)
                 return;
 
             if ((int)e.NewValue < 1)
@@ -66,13 +66,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OnLineColorChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var indicator = (CenterOfGravity)sender;
-            if (indicator.olrim == null || indicator.olrin == null)
+            if (indicator._cogSeries == null || indicator._signalSeries == null)
                 return;
 
             indicator.Begin_InternalChange(() =>
             {
-                Routines.ChartRoutines.UpdateLineAndPointStyle(indicator.olrim, indicator.LineWidth, (Color)e.NewValue);
-                indicator.olrfh.SetValueLabelStyle((Color)e.NewValue);
+                Routines.ChartRoutines.UpdateLineAndPointStyle(indicator._cogSeries, indicator.LineWidth, (Color)e.NewValue);
+                indicator._valueLabel.SetValueLabelStyle((Color)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -80,13 +80,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OnSignalLineColorChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var indicator = (CenterOfGravity)sender;
-            if (indicator.olrim == null || indicator.olrin == null)
+            if (indicator._cogSeries == null || indicator._signalSeries == null)
                 return;
 
             indicator.Begin_InternalChange(() =>
             {
-                Routines.ChartRoutines.UpdateLineAndPointStyle(indicator.olrin, indicator.LineWidth, (Color)e.NewValue);
-                indicator.olrio.SetValueLabelStyle((Color)e.NewValue);
+                Routines.ChartRoutines.UpdateLineAndPointStyle(indicator._signalSeries, indicator.LineWidth, (Color)e.NewValue);
+                indicator._signalValueLabel.SetValueLabelStyle((Color)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -94,15 +94,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OnLineWidthChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var indicator = (CenterOfGravity)sender;
-            if (indicator.olrim == null || indicator.olrin == null)
+            if (indicator._cogSeries == null || indicator._signalSeries == null)
                 return;
 
             indicator.Begin_InternalChange(() =>
             {
-                Routines.ChartRoutines.UpdateLineAndPointStyle(indicator.olrim, (double)e.NewValue, indicator.LineColor);
+                Routines.ChartRoutines.UpdateLineAndPointStyle(indicator._cogSeries, (double)e.NewValue, indicator.LineColor);
                 // The signal line keeps the fixed blend color here rather than SignalLineColor.
                 // Only its width follows the new value.
-                Routines.ChartRoutines.UpdateLineAndPointStyle(indicator.olrin, (double)e.NewValue, Definitions.AppearanceSettings.MovingAverageBlendColor);
+                Routines.ChartRoutines.UpdateLineAndPointStyle(indicator._signalSeries, (double)e.NewValue, Definitions.AppearanceSettings.MovingAverageBlendColor);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -110,14 +110,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OnShowSignalLineChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var indicator = (CenterOfGravity)sender;
-            if (indicator.olrim == null || indicator.olrin == null)
+            if (indicator._cogSeries == null || indicator._signalSeries == null)
                 return;
 
             indicator.Begin_InternalChange(() =>
             {
                 // Hides the signal series and its value label together, so the two never disagree.
-                indicator.olrin.Visible = (bool)e.NewValue;
-                indicator.olrio.SetEnabled((bool)e.NewValue);
+                indicator._signalSeries.Visible = (bool)e.NewValue;
+                indicator._signalValueLabel.SetEnabled((bool)e.NewValue);
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
         }
@@ -125,16 +125,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         private static void OnLimitYToStackSegmentChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var indicator = (CenterOfGravity)sender;
-            if (indicator.olrim == null || indicator.olrin == null)
+            if (indicator._cogSeries == null || indicator._signalSeries == null)
                 return;
 
             indicator.Begin_InternalChange(() =>
             {
-                indicator.olrim.LimitYToStackSegment = (bool)e.NewValue;
-                indicator.olrin.LimitYToStackSegment = (bool)e.NewValue;
+                indicator._cogSeries.LimitYToStackSegment = (bool)e.NewValue;
+                indicator._signalSeries.LimitYToStackSegment = (bool)e.NewValue;
 
-                indicator.olrfh.SetHidden((bool)e.NewValue);
-                indicator.olrio.SetHidden((bool)e.NewValue);
+                indicator._valueLabel.SetHidden((bool)e.NewValue);
+                indicator._signalValueLabel.SetHidden((bool)e.NewValue);
 
                 indicator.Update(IndicatorUpdateFlags.Appearance);
             });
@@ -214,37 +214,37 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         private void CreateSeries()
         {
-            olrim = new Charting.SeriesXY.PointLineSeries(OwnerView, olquz, yAxisSeg);
-            olrim.LineStyle.Width = LineWidth;
-            olrim.Title.Text = Title;
-            olrim.Tag = this;
-            OwnerView.PointLineSeries.Add(olrim);
+            _cogSeries = new Charting.SeriesXY.PointLineSeries(OwnerView, _xAxis, yAxisSeg);
+            _cogSeries.LineStyle.Width = LineWidth;
+            _cogSeries.Title.Text = Title;
+            _cogSeries.Tag = this;
+            OwnerView.PointLineSeries.Add(_cogSeries);
 
-            olrin = new Charting.SeriesXY.PointLineSeries(OwnerView, olquz, yAxisSeg);
-            olrin.LineStyle.Width = LineWidth;
-            olrin.Title.Text = Definitions.StringsSettings.SIGTitle;
-            olrin.Tag = this;
-            OwnerView.PointLineSeries.Add(olrin);
+            _signalSeries = new Charting.SeriesXY.PointLineSeries(OwnerView, _xAxis, yAxisSeg);
+            _signalSeries.LineStyle.Width = LineWidth;
+            _signalSeries.Title.Text = Definitions.StringsSettings.SIGTitle;
+            _signalSeries.Tag = this;
+            OwnerView.PointLineSeries.Add(_signalSeries);
 
             // Both series share the clipping setting, and the label styles below receive the same
             // value.
-            olrim.LimitYToStackSegment = olrin.LimitYToStackSegment = LimitYToStackSegment;
+            _cogSeries.LimitYToStackSegment = _signalSeries.LimitYToStackSegment = LimitYToStackSegment;
 
-            Routines.ChartRoutines.UpdateLineAndPointStyle(olrim, LineWidth, LineColor);
-            Routines.ChartRoutines.UpdateLineAndPointStyle(olrin, LineWidth, Definitions.AppearanceSettings.MovingAverageBlendColor);
+            Routines.ChartRoutines.UpdateLineAndPointStyle(_cogSeries, LineWidth, LineColor);
+            Routines.ChartRoutines.UpdateLineAndPointStyle(_signalSeries, LineWidth, Definitions.AppearanceSettings.MovingAverageBlendColor);
             // The Y axis is fixed to the range 0 to 100.
             yAxisSeg.SetRange(0, 100);
             yAxisSeg.Title.Text = Title;
 
-            olrfh = new ValueLabelLine(OwnerChart, olquz, yAxisSeg);
-            olrfh.SetValueLabelStyle(LineColor);
-            olrfh.SetHidden(LimitYToStackSegment);
-            OwnerChart.volumeGridLines.Add(olrfh);
+            _valueLabel = new ValueLabelLine(OwnerChart, _xAxis, yAxisSeg);
+            _valueLabel.SetValueLabelStyle(LineColor);
+            _valueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_valueLabel);
 
-            olrio = new ValueLabelLine(OwnerChart, olquz, yAxisSeg);
-            olrio.SetValueLabelStyle(SignalLineColor);
-            olrio.SetHidden(LimitYToStackSegment);
-            OwnerChart.volumeGridLines.Add(olrio);
+            _signalValueLabel = new ValueLabelLine(OwnerChart, _xAxis, yAxisSeg);
+            _signalValueLabel.SetValueLabelStyle(SignalLineColor);
+            _signalValueLabel.SetHidden(LimitYToStackSegment);
+            OwnerChart.volumeGridLines.Add(_signalValueLabel);
 
             // Marks the series as created. It is set last, after both series and both label styles
             // exist.
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             base.CompleteWithChart(chart);
 
-            olquz = OwnerChart.xAxisMain;
+            _xAxis = OwnerChart.xAxisMain;
 
 
             CreateSeries();
@@ -272,14 +272,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         internal override void OnRemove()
         {
-            OwnerView.PointLineSeries.Remove(olrim);
-            olrim.Dispose();
+            OwnerView.PointLineSeries.Remove(_cogSeries);
+            _cogSeries.Dispose();
 
-            OwnerView.PointLineSeries.Remove(olrin);
-            olrin.Dispose();
+            OwnerView.PointLineSeries.Remove(_signalSeries);
+            _signalSeries.Dispose();
 
-            olrfh.Close();
-            olrio.Close();
+            _valueLabel.Close();
+            _signalValueLabel.Close();
 
             base.OnRemove();
         }
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         internal override string GetSeriesTitle(Charting.SeriesXY.SeriesBaseXY series)
         {
-            if (series == olrin)
+            if (series == _signalSeries)
                 return Definitions.StringsSettings.PeriodsTitle;
 
             return Title;
@@ -305,13 +305,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         internal override int GetFirstPointIndex(Charting.SeriesXY.SeriesBaseXY series = null)
         {
-            if (series == olrin)
+            if (series == _signalSeries)
             {
-                return olrfi + SignalPeriodCount - 1;
+                return _firstPointIndex + SignalPeriodCount - 1;
             }
             else
             {
-                return olrfi;
+                return _firstPointIndex;
             }
         }
 
@@ -326,8 +326,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             return new double[][]
             {
-                olrim.GetYValues(),
-                olrin.GetYValues()
+                _cogSeries.GetYValues(),
+                _signalSeries.GetYValues()
             };
         }
 
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// the passed values. The count used for the offset is taken from the passed array before
         /// it is replaced, so the passed values must have the same length as the chart data.
         /// </summary>
-        internal void olrfl(double[] values, out double[] cogValues, out double[] signalValues)
+        internal void CalculateIndicator(double[] values, out double[] cogValues, out double[] signalValues)
         {
             int count = values.Length;
             indicatorOffset = 0;
@@ -396,9 +396,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // values and 91 results give 9, which shifts the series right so its last point lines
             // up with the last bar.
             if (cogValues != null)
-                olrfi = count - cogValues.Length;
+                _firstPointIndex = count - cogValues.Length;
             else
-                olrfi = 0;
+                _firstPointIndex = 0;
         }
 
 
@@ -406,18 +406,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Rebuilds both series from scratch and updates the value labels. If any input is null,
         /// both labels are set to double.MaxValue, which clears them.
         /// </summary>
-        internal void olrfm(double[] xValues, double[] cogValues, double[] signalValues)
+        internal void UpdateValuesToSeries(double[] xValues, double[] cogValues, double[] signalValues)
         {
-            olrim.Clear();
-            olrin.Clear();
+            _cogSeries.Clear();
+            _signalSeries.Clear();
 
             if (xValues != null && cogValues != null && signalValues != null)
             {
                 double[] shiftedX = new double[cogValues.Length];
                 for (int i = 0; i < cogValues.Length; i++)
-                    shiftedX[i] = xValues[i + olrfi + indicatorOffset];
+                    shiftedX[i] = xValues[i + _firstPointIndex + indicatorOffset];
 
-                olrim.AddPoints(shiftedX, cogValues, false);
+                _cogSeries.AddPoints(shiftedX, cogValues, false);
 
                 if (signalValues != null)
                 {
@@ -426,18 +426,18 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     // beginning at index 2. This assumes signalValues has exactly that length.
                     var signalX = new double[shiftedX.Length - SignalPeriodCount + 1];
                     Array.Copy(shiftedX, SignalPeriodCount - 1, signalX, 0, signalX.Length);
-                    olrin.AddPoints(signalX, signalValues, false);
-                    olrio.SetValue(signalValues[signalValues.Length - 1]);
+                    _signalSeries.AddPoints(signalX, signalValues, false);
+                    _signalValueLabel.SetValue(signalValues[signalValues.Length - 1]);
                 }
                 else
-                    olrio.SetValue(double.MaxValue);
+                    _signalValueLabel.SetValue(double.MaxValue);
 
-                olrfh.SetValue(cogValues[cogValues.Length - 1]);
+                _valueLabel.SetValue(cogValues[cogValues.Length - 1]);
             }
             else
             {
-                olrfh.SetValue(double.MaxValue);
-                olrio.SetValue(double.MaxValue);
+                _valueLabel.SetValue(double.MaxValue);
+                _signalValueLabel.SetValue(double.MaxValue);
             }
 
             // Every indicator in the chart is told that this one changed, so indicators built on
@@ -452,8 +452,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal override void SetValueLabelStyle(ValueLabelType labelType)
         {
-            olrfh.ConfigValueLabelType(labelType);
-            olrio.ConfigValueLabelType(labelType);
+            _valueLabel.ConfigValueLabelType(labelType);
+            _signalValueLabel.ConfigValueLabelType(labelType);
         }
     }
 }

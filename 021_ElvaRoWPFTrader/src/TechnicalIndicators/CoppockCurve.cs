@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         /// <param name="prices">Price values used when no source indicator or ohlc field is set.</param>
         /// <returns>Double[] value filled with the Y axis values.</returns>
-        internal double[] olrfl(double[] prices)
+        internal double[] Calculate(double[] prices)
         {
             int n = prices.Length;
             // Reset the inherited shift first, so a stale value from a former source indicator is
@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         /// <param name="prices">Values of the X axis.</param>
         /// <param name="results">Values of the Y axis.</param>
-        internal void olrfm(double[] prices, double[] results)
+        internal void AddIndicatorData(double[] prices, double[] results)
         {
             // Clear first so a recalculation never stacks new points on top of old ones, including
             // when there is no data.

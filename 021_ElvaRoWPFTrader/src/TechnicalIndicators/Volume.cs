@@ -14,13 +14,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 	/// </summary>
 	public class Volume : Indicator, ILineSettings
 	{
-        internal LineCollection olsbi;
-        internal LineCollection olsbj;
-        internal VerticalBarsStat olrhf;
-        internal LineCollectionData olrhg;
+        internal LineCollection _upLines;
+        internal LineCollection _downLines;
+        internal VerticalBarsStat _barsStat;
+        internal LineCollectionData _barsData;
         private BarSeries _barSeries;
-        internal int olrfi;
-        internal double[] olsbk;
+        internal int _firstPointIndex;
+        internal double[] _volumes;
         protected AxisX _xAxis;
         protected AxisY _yAxis;
 
@@ -42,28 +42,28 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         private void CreateSeries()
         {
-            this.olsbi = new LineCollection(this.OwnerView, this._xAxis, this._yAxis);
-            this.olsbi.Tag = this;
-            this.olsbi.Highlight = Highlight.Off;
+            this._upLines = new LineCollection(this.OwnerView, this._xAxis, this._yAxis);
+            this._upLines.Tag = this;
+            this._upLines.Highlight = Highlight.Off;
             // Alpha 150 makes the bars partly see-through so price data behind them stays visible.
-            this.olsbi.LineStyle.Color = Color.FromArgb(150, this.OwnerChart.stockSeries.FillUp.Color.R, this.OwnerChart.stockSeries.FillUp.Color.G, this.OwnerChart.stockSeries.FillUp.Color.B);
-            this.olsbi.Title.Text = this.Title;
-            this.olsbi.AllowUserInteraction = false;
+            this._upLines.LineStyle.Color = Color.FromArgb(150, this.OwnerChart.stockSeries.FillUp.Color.R, this.OwnerChart.stockSeries.FillUp.Color.G, this.OwnerChart.stockSeries.FillUp.Color.B);
+            this._upLines.Title.Text = this.Title;
+            this._upLines.AllowUserInteraction = false;
             // Bars are excluded from auto-fit, so their height never changes the price axis range.
-            this.olsbi.IncludeInAutoFit = false;
-            this.olsbi.ShowInLegendBox = false;
-            this.olsbi.LimitYToStackSegment = true;
-            this.OwnerView.LineCollections.Add(this.olsbi);
-            this.olsbj = new LineCollection(this.OwnerView, this._xAxis, this._yAxis);
-            this.olsbj.Tag = this;
-            this.olsbj.Highlight = Highlight.Off;
-            this.olsbj.LineStyle.Color = Color.FromArgb(150, this.OwnerChart.stockSeries.FillDown.Color.R, this.OwnerChart.stockSeries.FillDown.Color.G, this.OwnerChart.stockSeries.FillDown.Color.B);
-            this.olsbj.Title.Text = this.Title;
-            this.olsbj.AllowUserInteraction = false;
-            this.olsbj.IncludeInAutoFit = false;
-            this.olsbj.ShowInLegendBox = false;
-            this.olsbj.LimitYToStackSegment = true;
-            this.OwnerView.LineCollections.Add(this.olsbj);
+            this._upLines.IncludeInAutoFit = false;
+            this._upLines.ShowInLegendBox = false;
+            this._upLines.LimitYToStackSegment = true;
+            this.OwnerView.LineCollections.Add(this._upLines);
+            this._downLines = new LineCollection(this.OwnerView, this._xAxis, this._yAxis);
+            this._downLines.Tag = this;
+            this._downLines.Highlight = Highlight.Off;
+            this._downLines.LineStyle.Color = Color.FromArgb(150, this.OwnerChart.stockSeries.FillDown.Color.R, this.OwnerChart.stockSeries.FillDown.Color.G, this.OwnerChart.stockSeries.FillDown.Color.B);
+            this._downLines.Title.Text = this.Title;
+            this._downLines.AllowUserInteraction = false;
+            this._downLines.IncludeInAutoFit = false;
+            this._downLines.ShowInLegendBox = false;
+            this._downLines.LimitYToStackSegment = true;
+            this.OwnerView.LineCollections.Add(this._downLines);
             this._barSeries = new BarSeries(this.OwnerView, this._xAxis, this._yAxis);
             this._barSeries.Fill.Style = RectFillStyle.ColorOnly;
             this._barSeries.Fill.GradientFill = GradientFill.Solid;
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
-            return this.olrfi;
+            return this._firstPointIndex;
         }
 
 
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             return new double[][]
             {
-                this.olsbk
+                this._volumes
             };
         }
 
@@ -107,10 +107,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// </summary>
         internal override void OnRemove()
         {
-            this.OwnerView.LineCollections.Remove(this.olsbi);
-            this.olsbi.Dispose();
-            this.OwnerView.LineCollections.Remove(this.olsbj);
-            this.olsbj.Dispose();
+            this.OwnerView.LineCollections.Remove(this._upLines);
+            this._upLines.Dispose();
+            this.OwnerView.LineCollections.Remove(this._downLines);
+            this._downLines.Dispose();
             this.OwnerView.BarSeries.Remove(this._barSeries);
             this._barSeries.Dispose();
             base.OnRemove();
@@ -121,14 +121,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Each entry in rising decides the colour of the bar at the same index, so it must be at
         /// least as long as xValues.
         /// </summary>
-        internal void olrfm(double[] xValues, bool[] rising, double[] volumes)
+        internal void SetIndicatorValues(double[] xValues, bool[] rising, double[] volumes)
         {
-            this.olsbi.Clear();
-            this.olsbj.Clear();
+            this._upLines.Clear();
+            this._downLines.Clear();
             if (xValues != null && volumes != null)
             {
                 // Unscaled volumes are kept for GetIndicatorValues and for the title text.
-                this.olsbk = volumes;
+                this._volumes = volumes;
                 double maxVolume = 0.0;
                 for (int i = 0; i < volumes.Length; i++)
                 {
@@ -150,13 +150,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     scaled[j] = (volumes[j] == 0.0) ? 0.0 : (minimum + volumes[j] / maxVolume * range);
                 }
                 int count = xValues.Length;
-                this.olrhf.FirstX = xValues[0];
-                this.olrhf.LastX = xValues[count - 1];
-                this.olrhf.Count = count;
-                this.olrhg = new LineCollectionData();
-                this.olrhg.XValues = xValues;
-                this.olrhg.YValues = scaled;
-                this.olrhg.Lines = new LineCollection[scaled.Length];
+                this._barsStat.FirstX = xValues[0];
+                this._barsStat.LastX = xValues[count - 1];
+                this._barsStat.Count = count;
+                this._barsData = new LineCollectionData();
+                this._barsData.XValues = xValues;
+                this._barsData.YValues = scaled;
+                this._barsData.Lines = new LineCollection[scaled.Length];
                 // Bars start at 0, or lower when the axis minimum is below zero, so they reach the
                 // bottom of the visible axis.
                 SegmentLine[] bars = ChartRoutines.MakeLineCollectionVerticalBars(Math.Min(0.0, this._yAxis.Minimum), xValues, scaled);
@@ -169,16 +169,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                         upLines.Add(bars[k]);
                         // This records which collection holds the bar at each index, for later
                         // lookup by index.
-                        this.olrhg.Lines[k] = this.olsbi;
+                        this._barsData.Lines[k] = this._upLines;
                     }
                     else
                     {
                         downLines.Add(bars[k]);
-                        this.olrhg.Lines[k] = this.olsbj;
+                        this._barsData.Lines[k] = this._downLines;
                     }
                 }
-                this.olsbi.Lines = upLines.ToArray();
-                this.olsbj.Lines = downLines.ToArray();
+                this._upLines.Lines = upLines.ToArray();
+                this._downLines.Lines = downLines.ToArray();
                 this.Update(IndicatorUpdateFlags.Appearance);
                 // Other indicators are told about the new data after it is set, so they read the
                 // updated volumes.
@@ -194,31 +194,31 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// An index outside the data shows the first or last volume instead, so a cursor beyond
         /// either end still shows a value.
         /// </summary>
-        internal void olsbl(int index)
+        internal void RefreshTitle(int index)
         {
-            if (this.olsbk == null)
+            if (this._volumes == null)
             {
                 this._barSeries.Title.Text = this.Title;
                 return;
             }
             if (index < 0)
             {
-                this._barSeries.Title.Text = this.Title + Strings.StrLN641 + ChartRoutines.ToKMB(this.olsbk[0]);
+                this._barSeries.Title.Text = this.Title + Strings.StrLN641 + ChartRoutines.ToKMB(this._volumes[0]);
                 return;
             }
-            if (index >= this.olsbk.Length)
+            if (index >= this._volumes.Length)
             {
-                this._barSeries.Title.Text = this.Title + Strings.StrLN641 + ChartRoutines.ToKMB(this.olsbk[this.olsbk.Length - 1]);
+                this._barSeries.Title.Text = this.Title + Strings.StrLN641 + ChartRoutines.ToKMB(this._volumes[this._volumes.Length - 1]);
                 return;
             }
-            this._barSeries.Title.Text = this.Title + Strings.StrLN641 + ChartRoutines.ToKMB(this.olsbk[index]);
+            this._barSeries.Title.Text = this.Title + Strings.StrLN641 + ChartRoutines.ToKMB(this._volumes[index]);
         }
 
 
         public void SetColors(Color positiveColor, Color negativeColor)
         {
-            this.olsbi.LineStyle.Color = positiveColor;
-            this.olsbj.LineStyle.Color = negativeColor;
+            this._upLines.LineStyle.Color = positiveColor;
+            this._downLines.LineStyle.Color = negativeColor;
             this._barSeries.Fill.Color = positiveColor;
         }
 
@@ -231,9 +231,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         float ILineSettings.GetWidth()
         {
             float width = 10f;
-            if (this.olrhf.Count > 1)
+            if (this._barsStat.Count > 1)
             {
-                width = (float)Math.Floor((this._xAxis.ValueToCoord(this.olrhf.LastX, true) - this._xAxis.ValueToCoord(this.olrhf.FirstX, true)) / (double)(this.olrhf.Count - 1));
+                width = (float)Math.Floor((this._xAxis.ValueToCoord(this._barsStat.LastX, true) - this._xAxis.ValueToCoord(this._barsStat.FirstX, true)) / (double)(this._barsStat.Count - 1));
             }
             if (width > 10f)
             {
@@ -254,8 +254,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         void ILineSettings.SetWidth(float width)
         {
             // The width is floored before the 0.5 reduction, so 9.7 becomes 8.5.
-            this.olsbi.LineStyle.Width = Math.Floor(width) - 0.5;
-            this.olsbj.LineStyle.Width = Math.Floor(width) - 0.5;
+            this._upLines.LineStyle.Width = Math.Floor(width) - 0.5;
+            this._downLines.LineStyle.Width = Math.Floor(width) - 0.5;
         }
 
 
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         LineCollectionData ILineSettings.GetOwner()
         {
-            return this.olrhg;
+            return this._barsData;
         }
 
 

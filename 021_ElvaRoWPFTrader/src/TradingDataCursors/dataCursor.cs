@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 				// Volume Series
 				else if (series.Tag is Volume)
 				{
-			((Volume)series.Tag).olsbl((int)valueOfMouseX);
+			((Volume)series.Tag).RefreshTitle((int)valueOfMouseX);
 				}
 			}
 
