@@ -752,36 +752,36 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             return new double[][] { pointLineSeriesVO.GetYValues(), pointLineSeriesSignal.GetYValues(), hv };
         }
 
-        internal override int GetFirstPointIndex(SeriesBaseXY ssbxy = null)
+        internal override int GetFirstPointIndex(SeriesBaseXY series = null)
         {
             // Each series reports its own leading gap so hit-testing and labels can map points
             // back to bars.
-            if (ssbxy == lineCollectionHistogram)
+            if (series == lineCollectionHistogram)
             {
                 return currentHistogramCount;
             }
-            else if (ssbxy == pointLineSeriesSignal)
+            else if (series == pointLineSeriesSignal)
             {
                 return currentSignalCount;
             }
-            else if (ssbxy == pointLineSeriesVO)
+            else if (series == pointLineSeriesVO)
             {
                 return currentValueCount;
             }
             return 0;
         }
 
-        internal override string GetSeriesTitle(SeriesBaseXY ssbxy)
+        internal override string GetSeriesTitle(SeriesBaseXY series)
         {
-            if (ssbxy == lineCollectionHistogram)
+            if (series == lineCollectionHistogram)
             {
                 return HistogramTitle;
             }
-            else if (ssbxy == pointLineSeriesSignal)
+            else if (series == pointLineSeriesSignal)
             {
                 return SignalTitle;
             }
-            else if (ssbxy == pointLineSeriesVO)
+            else if (series == pointLineSeriesVO)
             {
                 return Title;
             }
