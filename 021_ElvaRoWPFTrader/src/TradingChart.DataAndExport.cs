@@ -51,7 +51,7 @@ public sealed partial class TradingChart
             {
                 if (elliotWave.Magnetic)
                 {
-                    elliotWave.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    elliotWave.UpdateMagneticMode(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
@@ -59,9 +59,9 @@ public sealed partial class TradingChart
             {
                 if (fibonacciArc.Magnetic)
                 {
-                    fibonacciArc.olsgv(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    fibonacciArc.CalculatePoints(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
-                fibonacciArc.olsgw();
+                fibonacciArc.UpdateArcs();
                 continue;
             }
             if (item is FibonacciExtension fibonacciExtension)
@@ -77,9 +77,9 @@ public sealed partial class TradingChart
             {
                 if (fibonacciFan.Magnetic)
                 {
-                    fibonacciFan.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    fibonacciFan.CalculateMagneticPoints(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
-                fibonacciFan.olsht();
+                fibonacciFan.UpdateLabelPositions();
                 continue;
             }
             if (item is FibonacciRetracement fibonacciRetracement)
@@ -100,7 +100,7 @@ public sealed partial class TradingChart
             {
                 if (flatTopBottom.Magnetic)
                 {
-                    flatTopBottom.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    flatTopBottom.UpdateMagneticMode(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
@@ -116,7 +116,7 @@ public sealed partial class TradingChart
             {
                 if (horizontalRay.Magnetic)
                 {
-                    horizontalRay.olsej(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    horizontalRay.CalculateMagneticPoints(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }
@@ -140,7 +140,7 @@ public sealed partial class TradingChart
             {
                 if (parallelChannel.Magnetic)
                 {
-                    parallelChannel.olsfj(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
+                    parallelChannel.UpdateMagneticMode(OhlcDataRoutines.GetCloseValuesFromOhlcData(loadedData));
                 }
                 continue;
             }

@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             string label4 = lhjoe.olsmo(44806);
             string label5 = lhjoe.olsmo(44800);
             // The first labels depend on the wave type at creation time; later type changes are
-            // relabelled through olsfk. Points 6 to 8 reuse the correction labels, whatever the
+            // relabelled through SetWaveType. Points 6 to 8 reuse the correction labels, whatever the
             // type.
             if(WaveType == ElliotWaveType.CorrectionWave || WaveType == ElliotWaveType.TriangleWave)
             {
@@ -137,8 +137,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 label5 = lhjoe.olsmo(44856);
             }
             // Exactly nine control points are created, and code elsewhere indexes ControlPoints[0] to
-            // ControlPoints[8] directly. Adding or removing one means changing SetSeriesPoints, olsfj,
-            // olsfk, UpdateControlPointVisibility and OnLabelColorChanged as well. Point 0 is the
+            // ControlPoints[8] directly. Adding or removing one means changing SetSeriesPoints, UpdateMagneticMode,
+            // SetWaveType, UpdateControlPointVisibility and OnLabelColorChanged as well. Point 0 is the
             // start and gets no label.
             ControlPoint cp0 = new ControlPoint();
             cp0.Init(this, waveSeries);
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if(ControlPoints[7].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x7, y7) }, false); }
             if(ControlPoints[8].Visible) { waveSeries.AddPoints(new SeriesPoint[1] { new SeriesPoint(x8, y8) }, false); }
         }
-        internal void olsfj(double[] values)
+        internal void UpdateMagneticMode(double[] values)
         {
             ControlPoint cp0 = ControlPoints[0];
             ControlPoint cp1 = ControlPoints[1];
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             }
             SetSeriesPoints(cp0.X, cp1.X, cp2.X, cp3.X, cp4.X, cp5.X, cp6.X, cp7.X, cp8.X, y0, y1, y2, y3, y4, y5, y6, y7, y8);
         }
-        internal void olsfk(ElliotWaveType waveType)
+        internal void SetWaveType(ElliotWaveType waveType)
         {
             ControlPoint cp0 = ControlPoints[0];
             ControlPoint cp1 = ControlPoints[1];
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                     break;
             }
             // In magnetic mode the points are not redrawn here; the snapped Y values come from
-            // olsfj, so redrawing with raw Y values here would undo the snapping.
+            // UpdateMagneticMode, so redrawing with raw Y values here would undo the snapping.
             if(!(Magnetic)) { SetSeriesPoints(cp0.X, cp1.X, cp2.X, cp3.X, cp4.X, cp5.X, cp6.X, cp7.X, cp8.X, cp0.Y, cp1.Y, cp2.Y, cp3.Y, cp4.Y, cp5.Y, cp6.Y, cp7.Y, cp8.Y); }
         }
         private static void OnWaveTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 // Relabels the points and sets their visibility first, then SetDisplayPoints recomputes
                 // visibility and redraws with the new set of points.
-                context.Wave.olsfk((ElliotWaveType)context.Args.NewValue);
+                context.Wave.SetWaveType((ElliotWaveType)context.Args.NewValue);
                 context.Wave.SetDisplayPoints();
             });
         }
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             else if(_drawinPhase == UserInputState.SENT_SEVEN_POINTS) { cp6.Visible = true; }
             else if(_drawinPhase == UserInputState.SENT_EIGHT_POINTS) { cp7.Visible = true; }
             else if(_drawinPhase == UserInputState.SENT_NINE_POINTS) { cp8.Visible = true; }
-            // Same rule as in olsfk: with Magnetic on, the line is left for olsfj so that snapped
+            // Same rule as in SetWaveType: with Magnetic on, the line is left for UpdateMagneticMode so that snapped
             // Y values are not overwritten by the raw control point Y values.
             if(!(Magnetic)) { SetSeriesPoints(cp0.X, cp1.X, cp2.X, cp3.X, cp4.X, cp5.X, cp6.X, cp7.X, cp8.X, cp0.Y, cp1.Y, cp2.Y, cp3.Y, cp4.Y, cp5.Y, cp6.Y, cp7.Y, cp8.Y); }
             // Runs after the points are reset so that the calculation pass sees the current

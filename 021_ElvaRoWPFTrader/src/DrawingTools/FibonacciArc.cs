@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             arc382.ShowInLegendBox = false;
             arc382.IncludeInAutoFit = false;
             // With fills on, the 38.2% arc's own interior is filled, and this forms the innermost
-            // band. With fills off, a fully transparent colour leaves only the border. olsgy and
+            // band. With fills off, a fully transparent colour leaves only the border. UpdateFibonacciColors and
             // OnFillEnabledChanged repeat this choice.
             arc382.PointStyle.Color1 = this.FillEnabled ? System.Windows.Media.Color.FromArgb((byte)40, (byte)250, (byte)200, (byte)50) : System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
             arc382.PointStyle.BorderColor = this.LineColor;
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             fillBand382 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(_chart, _axisX, _axisY);
             fillBand382.Tag = this;
             // Fill bands get no line colour or width of their own. They show only while fills are
-            // enabled, and their coloured borders are sized in olsgw.
+            // enabled, and their coloured borders are sized in UpdateArcs.
             fillBand382.Visible = this.FillEnabled;
             fillBand382.AllowUserInteraction = false;
             fillBand382.PointsVisible = true;
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// <param name="values">
         /// Vertical points in main segment data.
         /// </param>
-        internal void olsgv(double[] values)
+        internal void CalculatePoints(double[] values)
         {
             // This assumes CreateSeries has already added the two control points, with the start
             // at index 0 and the end at index 1.
@@ -416,12 +416,12 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             this.startX = this.ControlPoints[0].X;
             this.endX = this.ControlPoints[1].X; ;
             this.trendLine.Points = new ElvaRo.WPF.Charting.SeriesPoint[] { new ElvaRo.WPF.Charting.SeriesPoint(startX, startY), new ElvaRo.WPF.Charting.SeriesPoint(this.endX, this.endY) };
-            olsgw();
+            UpdateArcs();
         }
         /// <summary>
         /// Updates the Fibonacci arcs.
         /// </summary>
-        internal void olsgw()
+        internal void UpdateArcs()
         {
             // The update calls are paired so that all arc and label changes are drawn in one
             // refresh. BeginUpdate and EndUpdate must stay balanced, so an early return added
@@ -541,7 +541,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// <summary>
         /// Updates the fill and border colors of the arcs.
         /// </summary>
-        internal void olsgy()
+        internal void UpdateFibonacciColors()
         {
             arc382.PointStyle.Color1 = this.FillEnabled ? System.Windows.Media.Color.FromArgb((byte)40, (byte)250, (byte)200, (byte)50) : System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
             arc382.PointStyle.BorderColor = this.LineColor;
@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if (start.X != end.X || start.Y != end.Y)
             {
                 // In magnetic mode the trend line points are left alone here. The snapped Y values
-                // come from olsgv instead, and overwriting them with raw control point positions
+                // come from CalculatePoints instead, and overwriting them with raw control point positions
                 // would undo the snap.
                 if (!this.Magnetic)
                 {

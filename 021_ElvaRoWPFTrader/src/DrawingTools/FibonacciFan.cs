@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             fill100To618.AllowUserInteraction = false;
             fill100To618.BorderVisible = false;
             fill100To618.Fill.GradientFill = GradientFill.Solid;
-            // The fill colours are repeated in olshu, so both places must change together.
+            // The fill colours are repeated in UpdateFanFill, so both places must change together.
             fill100To618.Fill.Color = Color.FromArgb(40, 250, 200, 050);
 
             fill100To618.ShowInLegendBox = false;
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             mainLine.LimitYToStackSegment = line618.LimitYToStackSegment = line500.LimitYToStackSegment = line382.LimitYToStackSegment = LimitYToStackSegment;
 
-            // The start point must be added first and the end point second. UpdateTool and olsej
+            // The start point must be added first and the end point second. UpdateTool and CalculateMagneticPoints
             // read them by index 0 and 1.
             ControlPoint startPoint = new ControlPoint(); startPoint.Init(this, mainLine);
             ControlPoint endPoint = new ControlPoint(); endPoint.Init(this, mainLine);
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
             marker.Label.Text = text; marker.Label.Font.Size = 16.0; marker.Label.Color = LabelColor; marker.HorizontalPosition = SeriesEventMarkerHorizontalPosition.AtXValue;
             marker.VerticalPosition = SeriesEventMarkerVerticalPosition.AtYValue; marker.Label.Distance = -15; marker.Label.HorizontalAlign = AlignmentHorizontal.Right;
-            // Markers start hidden until olsht has valid coordinates for them.
+            // Markers start hidden until UpdateLabelPositions has valid coordinates for them.
             marker.Offset.Y = -LabelDistance; marker.AllowUserInteraction = false; marker.Label.AllowUserInteraction = false; marker.Visible = false;
             return marker;
         }
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 new PointDouble2D(x2, y1) };
         }
 
-        internal void olsej(double[] values)
+        internal void CalculateMagneticPoints(double[] values)
         {
             ControlPoint startPoint = ControlPoints[0]; ControlPoint endPoint = ControlPoints[1];
             List<double> rangeValues = new List<double>();
@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// stack all four labels on one point. This reads Points[1], so it relies on SetFanPoints
         /// always having set two points.
         /// </summary>
-        internal void olsht()
+        internal void UpdateLabelPositions()
         {
             if ((mainLine.PointCount > 0) && (mainLine.Points[0].X != mainLine.Points[1].X) && (mainLine.Points[0].Y != mainLine.Points[1].Y))
             {
@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             }
         }
 
-        internal void olshu()
+        internal void UpdateFanFill()
         {
             // These are the same four fill colours set in CreateSeries.
             fill100To618.Fill.Color = Color.FromArgb(40, 250, 200, 050);
@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             if ((startPoint.X != endPoint.X) || (startPoint.Y != endPoint.Y))
             {
                 // When Magnetic is on, the fan points are not set here from the raw control
-                // points. They are left to olsej, which snaps them to data.
+                // points. They are left to CalculateMagneticPoints, which snaps them to data.
                 if (!(Magnetic)) SetFanPoints(startPoint.X, endPoint.X, startPoint.Y, endPoint.Y);
                 Update(DrawingToolsUpdateFlags.Calculations);
             }

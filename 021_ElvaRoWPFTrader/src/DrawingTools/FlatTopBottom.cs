@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                     // The end X follows whichever of the second and fourth handles differs from
                     // the stored value, keeping both lines' end in step.
                     _endX = secondCp.X != _endX ? secondCp.X : fourthCp.X;
-                    // When Magnetic is set, the points are not placed here; olsfj places them from
+                    // When Magnetic is set, the points are not placed here; UpdateMagneticMode places them from
                     // snapped values after the Calculations update.
                     if (!Magnetic)
                     {
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// Places the upper line using Y values snapped from values, indexed by the rounded X of
         /// the first and second handles; handles outside the array keep their own Y.
         /// </summary>
-        internal void olsfj(double[] values)
+        internal void UpdateMagneticMode(double[] values)
         {
             ControlPoint cp1 = ControlPoints[0];
             ControlPoint cp2 = ControlPoints[1];

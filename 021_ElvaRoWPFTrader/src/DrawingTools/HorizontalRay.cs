@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             this.raySeries.LimitYToStackSegment = LimitYToStackSegment;
             this._chart.PointLineSeries.Add(this.raySeries);
 
-            // This control point becomes ControlPoints[0], which SetDisplayPoints and olsej index directly, so it
+            // This control point becomes ControlPoints[0], which SetDisplayPoints and CalculateMagneticPoints index directly, so it
             // must be added before either of them runs.
             ControlPoint point = new ControlPoint();
             point.Init(this, this.raySeries);
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                     this.raySeries.Visible = false;
                 }
 
-                // In magnetic mode the points are not set here; olsej sets them, using the snapped
+                // In magnetic mode the points are not set here; CalculateMagneticPoints sets them, using the snapped
                 // Y value.
                 if (!Magnetic)
                 {
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
         // Internal Methods (1) 
 
-        internal void olsej(double[] closestValues)
+        internal void CalculateMagneticPoints(double[] closestValues)
         {
             ControlPoint controlPoint = this.ControlPoints[0];
             double yValue = controlPoint.Y;
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             instance.PerformToolAction(() =>
             {
                 // Rerunning SetDisplayPoints rebuilds the points for the new mode; while magnetic it leaves
-                // them for olsej to set.
+                // them for CalculateMagneticPoints to set.
                 instance.SetDisplayPoints();
             });
         }

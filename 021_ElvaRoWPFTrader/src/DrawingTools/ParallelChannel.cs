@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// X 12.6 reads values[13]. A handle keeps its own Y when values is null or the stored X is
         /// outside the array.
         /// </summary>
-        internal void olsfj(double[] values)
+        internal void UpdateMagneticMode(double[] values)
         {
             ControlPoint item = ControlPoints[0];
             ControlPoint item1 = ControlPoints[1];
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 channelWidth = upperEnd.Y - lowerEnd.Y;
             }
 
-            // In magnetic mode the geometry is set by olsfj from the price data, so only the
+            // In magnetic mode the geometry is set by UpdateMagneticMode from the price data, so only the
             // update request is issued here.
             if (!Magnetic)
             {
