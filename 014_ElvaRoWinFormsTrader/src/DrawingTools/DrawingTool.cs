@@ -113,9 +113,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 				}
 				else
 				{
-					var ctrlp = _controlPoints[0];
-					ctrlp.X = point.X;
-					ctrlp.Y = point.Y;
+					var controlPoint = _controlPoints[0];
+					controlPoint.X = point.X;
+					controlPoint.Y = point.Y;
 				}
 
 				//Second control point exists
@@ -129,9 +129,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 					// Ellipse keeps its corners in its own fields, not in control points.
 					if (!(this is Ellipse))
 					{
-						var ctrlp = _controlPoints[1];
-						ctrlp.X = point.X;
-						ctrlp.Y = point.Y;
+						var controlPoint = _controlPoints[1];
+						controlPoint.X = point.X;
+						controlPoint.Y = point.Y;
 					}
 
 					_state = DrawingToolState.Resizing;
@@ -143,9 +143,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 			{
 				if (!(this is Ellipse))
 				{
-					var ctrlp = _controlPoints[1];
-					ctrlp.X = point.X;
-					ctrlp.Y = point.Y;
+					var controlPoint = _controlPoints[1];
+					controlPoint.X = point.X;
+					controlPoint.Y = point.Y;
 				}
 
 				//Third control point exists
@@ -191,9 +191,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 				}
 				else
 				{
-					var ctrlp = _controlPoints[2];
-					ctrlp.X = point.X;
-					ctrlp.Y = point.Y;
+					var controlPoint = _controlPoints[2];
+					controlPoint.X = point.X;
+					controlPoint.Y = point.Y;
 				}
 
 				//Fourth control point exists
@@ -213,9 +213,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 			}
 			else if (_state == DrawingToolState.Drawing4D)
 			{
-				var ctrlp = _controlPoints[3];
-				ctrlp.X = point.X;
-				ctrlp.Y = point.Y;
+				var controlPoint = _controlPoints[3];
+				controlPoint.X = point.X;
+				controlPoint.Y = point.Y;
 
 				//Fifth control point exists
 				if (this is ElliotWave)
@@ -243,9 +243,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 			}
 			else if (_state == DrawingToolState.Drawing5D)
 			{
-				var ctrlp = _controlPoints[4];
-				ctrlp.X = point.X;
-				ctrlp.Y = point.Y;
+				var controlPoint = _controlPoints[4];
+				controlPoint.X = point.X;
+				controlPoint.Y = point.Y;
 
 				//Sixth control point exists
 				if (this is HeadAndShoulders || this is ElliotWave)
@@ -263,9 +263,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 			}
 			else if (_state == DrawingToolState.Drawing6D)
 			{
-				var ctrlp = _controlPoints[5];
-				ctrlp.X = point.X;
-				ctrlp.Y = point.Y;
+				var controlPoint = _controlPoints[5];
+				controlPoint.X = point.X;
+				controlPoint.Y = point.Y;
 
 				//Seventh control point exists
 				if (this is ElliotWave)
@@ -293,9 +293,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 			}
 			else if (_state == DrawingToolState.Drawing7D)
 			{
-				var ctrlp = _controlPoints[6];
-				ctrlp.X = point.X;
-				ctrlp.Y = point.Y;
+				var controlPoint = _controlPoints[6];
+				controlPoint.X = point.X;
+				controlPoint.Y = point.Y;
 
 				if (this is ElliotWave)
 				{
@@ -313,9 +313,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 			}
 			else if (_state == DrawingToolState.Drawing8D)
 			{
-				var ctrlp = _controlPoints[7];
-				ctrlp.X = point.X;
-				ctrlp.Y = point.Y;
+				var controlPoint = _controlPoints[7];
+				controlPoint.X = point.X;
+				controlPoint.Y = point.Y;
 
 				//ninth control point exists
 				_controlPoints[8].X = point.X;
@@ -326,9 +326,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 			}
 			else if (_state == DrawingToolState.Drawing9D)
 			{
-				var ctrlp = _controlPoints[8];
-				ctrlp.X = point.X;
-				ctrlp.Y = point.Y;
+				var controlPoint = _controlPoints[8];
+				controlPoint.X = point.X;
+				controlPoint.Y = point.Y;
 
 				//Elliot tool was 9D
 				_state = DrawingToolState.Drawing;
@@ -369,9 +369,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 				}
 				else
 				{
-					var ctrlp = _controlPoints[1];
-					ctrlp.X = point.X;
-					ctrlp.Y = point.Y;
+					var controlPoint = _controlPoints[1];
+					controlPoint.X = point.X;
+					controlPoint.Y = point.Y;
 				}
 
 				// Points 2 and 3 start on the first line, so the channel has zero width until the
@@ -385,9 +385,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 				}
 				else if (this is Triangle || this is Pitchfork || this is XABCDPattern || this is HeadAndShoulders || this is ElliotWave || this is FibonacciExtension)
 				{
-					var ctrlp = _controlPoints[2];
-					ctrlp.X = point.X;
-					ctrlp.Y = point.Y;
+					var controlPoint = _controlPoints[2];
+					controlPoint.X = point.X;
+					controlPoint.Y = point.Y;
 
 				}
 				_updateLayout();
@@ -399,76 +399,76 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 				// points 0 and 1.
 				if (this is FlatTopBottom)
 				{
-					var ctrlp = _controlPoints[2];
-					ctrlp.X = _controlPoints[0].X;
-					ctrlp.Y = point.Y;
-					ctrlp = _controlPoints[3];
-					ctrlp.X = _controlPoints[1].X;
-					ctrlp.Y = point.Y;
+					var controlPoint = _controlPoints[2];
+					controlPoint.X = _controlPoints[0].X;
+					controlPoint.Y = point.Y;
+					controlPoint = _controlPoints[3];
+					controlPoint.X = _controlPoints[1].X;
+					controlPoint.Y = point.Y;
 				}
 				else if (this is ParallelChannel)
 				{
-					var ctrlp = _controlPoints[2];
-					ctrlp.X = _controlPoints[0].X;
-					ctrlp.Y = _controlPoints[0].Y - _controlPoints[1].Y + point.Y;
-					ctrlp = _controlPoints[3];
-					ctrlp.X = _controlPoints[1].X;
-					ctrlp.Y = point.Y;
+					var controlPoint = _controlPoints[2];
+					controlPoint.X = _controlPoints[0].X;
+					controlPoint.Y = _controlPoints[0].Y - _controlPoints[1].Y + point.Y;
+					controlPoint = _controlPoints[3];
+					controlPoint.X = _controlPoints[1].X;
+					controlPoint.Y = point.Y;
 				}
 				else
 				{
-					var ctrlp = _controlPoints[2];
-					ctrlp.X = point.X;
-					ctrlp.Y = point.Y;
+					var controlPoint = _controlPoints[2];
+					controlPoint.X = point.X;
+					controlPoint.Y = point.Y;
 				}
 				_updateLayout();
 				return;
 			}
 			if (_state == DrawingToolState.Drawing4D)
 			{
-				var ctrlp = _controlPoints[3];
-				ctrlp.X = point.X;
-				ctrlp.Y = point.Y;
+				var controlPoint = _controlPoints[3];
+				controlPoint.X = point.X;
+				controlPoint.Y = point.Y;
 				_updateLayout();
 				return;
 			}
 			if (_state == DrawingToolState.Drawing5D)
 			{
-				var ctrlp = _controlPoints[4];
-				ctrlp.X = point.X;
-				ctrlp.Y = point.Y;
+				var controlPoint = _controlPoints[4];
+				controlPoint.X = point.X;
+				controlPoint.Y = point.Y;
 				_updateLayout();
 				return;
 			}
 			if (_state == DrawingToolState.Drawing6D)
 			{
-				var ctrlp = _controlPoints[5];
-				ctrlp.X = point.X;
-				ctrlp.Y = point.Y;
+				var controlPoint = _controlPoints[5];
+				controlPoint.X = point.X;
+				controlPoint.Y = point.Y;
 				_updateLayout();
 				return;
 			}
 			if (_state == DrawingToolState.Drawing7D)
 			{
-				var ctrlp = _controlPoints[6];
-				ctrlp.X = point.X;
-				ctrlp.Y = point.Y;
+				var controlPoint = _controlPoints[6];
+				controlPoint.X = point.X;
+				controlPoint.Y = point.Y;
 				_updateLayout();
 				return;
 			}
 			if (_state == DrawingToolState.Drawing8D)
 			{
-				var ctrlp = _controlPoints[7];
-				ctrlp.X = point.X;
-				ctrlp.Y = point.Y;
+				var controlPoint = _controlPoints[7];
+				controlPoint.X = point.X;
+				controlPoint.Y = point.Y;
 				_updateLayout();
 				return;
 			}
 			if (_state == DrawingToolState.Drawing9D)
 			{
-				var ctrlp = _controlPoints[8];
-				ctrlp.X = point.X;
-				ctrlp.Y = point.Y;
+				var controlPoint = _controlPoints[8];
+				controlPoint.X = point.X;
+				controlPoint.Y = point.Y;
 				_updateLayout();
 			}
 		}
@@ -478,9 +478,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 		}
 		internal virtual void _dispose()
 		{
-			foreach (var ctrlp in _controlPoints)
+			foreach (var controlPoint in _controlPoints)
 			{
-				ctrlp.DeleteUIEntity();
+				controlPoint.DeleteUIEntity();
 			}
 			_controlPoints.Clear();
 		}
@@ -544,15 +544,15 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 			// Leaves the tool unchanged except for its state when it was never added to a chart.
 			if (_controlPoints != null)
 			{
-				var ctrlp = _controlPoints[0];
-				ctrlp.X = startPoint.X;
-				ctrlp.Y = startPoint.Y;
+				var controlPoint = _controlPoints[0];
+				controlPoint.X = startPoint.X;
+				controlPoint.Y = startPoint.Y;
 				// Arrow has only one control point, so the end point is ignored for it.
 				if (!(this is Arrow))
 				{
-					ctrlp = _controlPoints[1];
-					ctrlp.X = endPoint.X;
-					ctrlp.Y = endPoint.Y;
+					controlPoint = _controlPoints[1];
+					controlPoint.X = endPoint.X;
+					controlPoint.Y = endPoint.Y;
 				}
 				_state = DrawingToolState.Drawing;
 				_updateLayout();
