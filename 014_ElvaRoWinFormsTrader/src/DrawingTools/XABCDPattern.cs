@@ -192,9 +192,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         /// <summary>Internal.</summary>
         /// <exclude />
-        override internal void _addTo(TradingChart ehdmg)
+        override internal void _addTo(TradingChart chart)
         {
-            base._addTo(ehdmg);
+            base._addTo(chart);
             // The axes must be set before CreateSeries, because every series is constructed on
             // _xAxis and _yAxis.
             _xAxis = _owner._xAxis;

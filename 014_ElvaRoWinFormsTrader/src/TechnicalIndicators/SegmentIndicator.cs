@@ -70,9 +70,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
         }
 
-        internal override void AttachToChart(TradingChart ehdmg)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.AttachToChart(ehdmg);
+            base.AttachToChart(chart);
             CreateSegmentObjects();
         }
 

@@ -26,16 +26,16 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
 
-        internal override void AttachToChart(TradingChart ehdmg)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.AttachToChart(ehdmg);
+            base.AttachToChart(chart);
             CreateSeriesObjects();
         }
 
-        internal override double[] CalculateMovingAverage(double[] ehdmg, int ehdmh)
+        internal override double[] CalculateMovingAverage(double[] values, int periodCount)
         {
             //Get sourcevalues
-            int valuesCount = ehdmg.Length;
+            int valuesCount = values.Length;
 
             // Starts from the main Y axis and zero offset each time, so a source that changed
             // since the last run does not leave old settings behind.
@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     _sourceIndex = 0;
                 }
-                ehdmg = sourceValues[_sourceIndex];
+                values = sourceValues[_sourceIndex];
                 // A source in its own segment moves this average onto that segment's Y axis so
                 // both share a scale.
                 if (_sourceIndicator is SegmentIndicator)
@@ -68,21 +68,21 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 switch (_sourceField)
                 {
                     case OhlcField.Open:
-                        ehdmg = OhlcDataRoutines.GetOpenValuesFromOhlcData(data); break;
+                        values = OhlcDataRoutines.GetOpenValuesFromOhlcData(data); break;
                     case OhlcField.High:
-                        ehdmg = OhlcDataRoutines.GetHighValuesFromOhlcData(data); break;
+                        values = OhlcDataRoutines.GetHighValuesFromOhlcData(data); break;
                     case OhlcField.Low:
-                        ehdmg = OhlcDataRoutines.GetLowValuesFromOhlcData(data); break;
+                        values = OhlcDataRoutines.GetLowValuesFromOhlcData(data); break;
                     case OhlcField.Close:
-                        ehdmg = OhlcDataRoutines.GetCloseValuesFromOhlcData(data); break;
+                        values = OhlcDataRoutines.GetCloseValuesFromOhlcData(data); break;
                     case OhlcField.Volume:
-                        ehdmg = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data); break;
+                        values = OhlcDataRoutines.GetVolumeValuesFromOhlcData(data); break;
                     case OhlcField.OpenInterest:
-                        ehdmg = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data); break;
+                        values = OhlcDataRoutines.GetOpenInterestValuesFromOhlcData(data); break;
                 }
             }
             //Calculate indicator values
-            double[] result = TechnicalAnalysisRoutines.CalculateSimpleMovingAverage(ehdmg, ehdmh);
+            double[] result = TechnicalAnalysisRoutines.CalculateSimpleMovingAverage(values, periodCount);
             if (result != null)
             {
                 // The shift equals the input length minus the result length. valuesCount is taken
