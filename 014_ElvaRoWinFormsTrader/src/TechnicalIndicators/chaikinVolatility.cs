@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
   {
     internal PointLineSeries pls;
     internal ElvaRo.WinForms.Charting.Axes.AxisX _axisX;
-    internal ValueLabel ssnl;
+    internal ValueLabel _valueLabel;
     internal int valuesBeginAt;
 
     internal int periodCount = 10;
@@ -59,10 +59,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this._segmentYAxis.Title.Text = this.Title;
 
       // Setup Name Label.
-      this.ssnl = new ValueLabel(_owner, this._axisX, this._segmentYAxis);
-      this.ssnl.SetValueLabelColor(this.LineColor);
-      this.ssnl.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
-      this._owner._indicatorPanes.Add(this.ssnl);
+      this._valueLabel = new ValueLabel(_owner, this._axisX, this._segmentYAxis);
+      this._valueLabel.SetValueLabelColor(this.LineColor);
+      this._valueLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+      this._owner._indicatorPanes.Add(this._valueLabel);
 
       // Marks the series, axis setup and label as ready for later updates.
       this._objectsConstructed = true;
@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       // Removes from the view before disposal so the chart never holds a disposed series.
       this._view.PointLineSeries.Remove(this.pls);
       this.pls.Dispose();
-      this.ssnl.Dispose();
+      this._valueLabel.Dispose();
 
       base.RemoveIndicator();
     }
@@ -188,12 +188,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
         this.pls.AddPoints(recalXVals, xVals, false);
         // The name label tracks the last plotted y value.
-        this.ssnl.SetValueLabelPositionAndText(xVals[xVals.Length - 1]);
+        this._valueLabel.SetValueLabelPositionAndText(xVals[xVals.Length - 1]);
       }
       else
       {
         // With no data the label gets double.MaxValue, which places it out of the visible range.
-        this.ssnl.SetValueLabelPositionAndText(double.MaxValue);
+        this._valueLabel.SetValueLabelPositionAndText(double.MaxValue);
       }
 
       // Every indicator re-evaluates its z order against this one because valuesBeginAt, the value
@@ -207,7 +207,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
     {
-      this.ssnl.SetValueLabelType(valueLabelType);
+      this._valueLabel.SetValueLabelType(valueLabelType);
     }
 
     /// <summary>
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           this.ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(this.pls, this.LineWidth, colorVal);
-            this.ssnl.SetValueLabelColor(colorVal);
+            this._valueLabel.SetValueLabelColor(colorVal);
             this.Update(IndicatorUpdateFlags.Appearance);
           });
         }
@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.pls.LimitYToStackSegment = valueSet;
 
             // Name label.
-            this.ssnl.SetVisibilityOfYOutofBoundsValue(valueSet);
+            this._valueLabel.SetVisibilityOfYOutofBoundsValue(valueSet);
 
             // Refresh to get rid of disappeared line ends.
             this.Update(IndicatorUpdateFlags.Appearance);

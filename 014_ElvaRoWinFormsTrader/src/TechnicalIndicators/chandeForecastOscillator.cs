@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
     internal ConstantLine zeroline;
 
     internal ElvaRo.WinForms.Charting.Axes.AxisX _axisX;
-    internal ValueLabel ssnl;
+    internal ValueLabel _valueLabel;
     internal int valuesBeginAt;
 
     internal int periodCount = 14;
@@ -67,10 +67,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this._segmentYAxis.Title.Text = this.Title;
 
       // Setup Name Label.
-      this.ssnl = new ValueLabel(_owner, this._axisX, this._segmentYAxis);
-      this.ssnl.SetValueLabelColor(this.LineColor);
-      this.ssnl.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
-      this._owner._indicatorPanes.Add(this.ssnl);
+      this._valueLabel = new ValueLabel(_owner, this._axisX, this._segmentYAxis);
+      this._valueLabel.SetValueLabelColor(this.LineColor);
+      this._valueLabel.SetVisibilityOfYOutofBoundsValue(this.LimitYToStackSegment);
+      this._owner._indicatorPanes.Add(this._valueLabel);
 
       this._objectsConstructed = true;
     }
@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this._view.ConstantLines.Remove(this.zeroline);
       this.zeroline.Dispose();
 
-      this.ssnl.Dispose();
+      this._valueLabel.Dispose();
 
       base.RemoveIndicator();
     }
@@ -195,12 +195,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           recalXVals[i] = indVals[i + this.valuesBeginAt + this._offset];
         }
         this.pls.AddPoints(recalXVals, xVals, false);
-        this.ssnl.SetValueLabelPositionAndText(xVals[xVals.Length - 1]);
+        this._valueLabel.SetValueLabelPositionAndText(xVals[xVals.Length - 1]);
       }
       else
       {
         // With no data, double.MaxValue places the label out of view.
-        this.ssnl.SetValueLabelPositionAndText(double.MaxValue);
+        this._valueLabel.SetValueLabelPositionAndText(double.MaxValue);
       }
 
       // Every indicator updates its z order because this one's valuesBeginAt may have changed.
@@ -213,7 +213,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
     internal override void ApplyValueLabelStyle(ValueLabelType valueLabelType)
     {
-      this.ssnl.SetValueLabelType(valueLabelType);
+      this._valueLabel.SetValueLabelType(valueLabelType);
     }
 
     /// <summary>
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
           this.ApplyIfConstructed(() =>
           {
             ChartRoutines.UpdateLineAndPointStyle(this.pls, this.LineWidth, colorVal);
-            this.ssnl.SetValueLabelColor(colorVal);
+            this._valueLabel.SetValueLabelColor(colorVal);
             this.Update(IndicatorUpdateFlags.Appearance);
           });
         }
@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this.pls.LimitYToStackSegment = this.zeroline.LimitYToStackSegment = valueSet;
 
             // Name label.
-            this.ssnl.SetVisibilityOfYOutofBoundsValue(valueSet);
+            this._valueLabel.SetVisibilityOfYOutofBoundsValue(valueSet);
 
             // Refresh to get rid of disappeared line ends.
             this.Update(IndicatorUpdateFlags.Appearance);
