@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Trader
     {
         #region --- Shared Titles ---
 
-        #region --- Technital Indicators stirngs ---
+        #region --- Technical Indicators strings ---
 
         /// <summary>
         /// COG Title.
