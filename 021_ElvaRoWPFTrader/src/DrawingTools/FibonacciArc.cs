@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             // With fills on, the 38.2% arc's own interior is filled, and this forms the innermost
             // band. With fills off, a fully transparent colour leaves only the border. UpdateFibonacciColors and
             // OnFillEnabledChanged repeat this choice.
-            arc382.PointStyle.Color1 = this.FillEnabled ? System.Windows.Media.Color.FromArgb((byte)40, (byte)250, (byte)200, (byte)50) : System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
+            arc382.PointStyle.Color1 = this.FillEnabled ? System.Windows.Media.Color.FromArgb(40, 250, 200, 50) : System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
             arc382.PointStyle.BorderColor = this.LineColor;
             arc382.PointStyle.BorderWidth = (float)this.LineWidth;
             arc382.PointStyle.GradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid;
@@ -130,8 +130,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             fillBand382.LineVisible = false;
             fillBand382.ShowInLegendBox = false;
             fillBand382.IncludeInAutoFit = false;
-            fillBand382.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
-            fillBand382.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb((byte)40, (byte)100, (byte)250, (byte)50);
+            fillBand382.PointStyle.Color1 = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
+            fillBand382.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb(40, 100, 250, 50);
             fillBand382.PointStyle.GradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid;
             _chart.FreeformPointLineSeries.Add(fillBand382);
             fillBand500 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(_chart, _axisX, _axisY);
@@ -142,8 +142,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             fillBand500.LineVisible = false;
             fillBand500.ShowInLegendBox = false;
             fillBand500.IncludeInAutoFit = false;
-            fillBand500.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
-            fillBand500.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb((byte)40, (byte)50, (byte)250, (byte)250);
+            fillBand500.PointStyle.Color1 = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
+            fillBand500.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb(40, 50, 250, 250);
             fillBand500.PointStyle.GradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid;
             _chart.FreeformPointLineSeries.Add(fillBand500);
             fillBand618 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(_chart, _axisX, _axisY);
@@ -154,8 +154,8 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             fillBand618.LineVisible = false;
             fillBand618.ShowInLegendBox = false;
             fillBand618.IncludeInAutoFit = false;
-            fillBand618.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
-            fillBand618.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb((byte)40, (byte)50, (byte)100, (byte)250);
+            fillBand618.PointStyle.Color1 = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
+            fillBand618.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb(40, 50, 100, 250);
             fillBand618.PointStyle.GradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid;
             _chart.FreeformPointLineSeries.Add(fillBand618);
             arc500 = new ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries(_chart, _axisX, _axisY);
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             arc500.LineVisible = false;
             arc500.ShowInLegendBox = false;
             arc500.IncludeInAutoFit = false;
-            arc500.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
+            arc500.PointStyle.Color1 = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
             arc500.PointStyle.BorderColor = this.LineColor;
             arc500.PointStyle.BorderWidth = (float)this.LineWidth;
             arc500.PointStyle.GradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid;
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             arc618.LineVisible = false;
             arc618.ShowInLegendBox = false;
             arc618.IncludeInAutoFit = false;
-            arc618.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
+            arc618.PointStyle.Color1 = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
             arc618.PointStyle.BorderColor = this.LineColor;
             arc618.PointStyle.BorderWidth = (float)this.LineWidth;
             arc618.PointStyle.GradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid;
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             arc1000.LineVisible = false;
             arc1000.ShowInLegendBox = false;
             arc1000.IncludeInAutoFit = false;
-            arc1000.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
+            arc1000.PointStyle.Color1 = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
             arc1000.PointStyle.BorderColor = this.LineColor;
             arc1000.PointStyle.BorderWidth = (float)this.LineWidth;
             arc1000.PointStyle.GradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid;
@@ -543,19 +543,19 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         internal void UpdateFibonacciColors()
         {
-            arc382.PointStyle.Color1 = this.FillEnabled ? System.Windows.Media.Color.FromArgb((byte)40, (byte)250, (byte)200, (byte)50) : System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
+            arc382.PointStyle.Color1 = this.FillEnabled ? System.Windows.Media.Color.FromArgb(40, 250, 200, 50) : System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
             arc382.PointStyle.BorderColor = this.LineColor;
-            fillBand382.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
-            fillBand382.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb((byte)40, (byte)100, (byte)250, (byte)50);
-            fillBand500.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
-            fillBand500.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb((byte)40, (byte)50, (byte)250, (byte)250);
-            fillBand618.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
-            fillBand618.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb((byte)40, (byte)50, (byte)100, (byte)250);
-            arc500.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
+            fillBand382.PointStyle.Color1 = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
+            fillBand382.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb(40, 100, 250, 50);
+            fillBand500.PointStyle.Color1 = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
+            fillBand500.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb(40, 50, 250, 250);
+            fillBand618.PointStyle.Color1 = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
+            fillBand618.PointStyle.BorderColor = System.Windows.Media.Color.FromArgb(40, 50, 100, 250);
+            arc500.PointStyle.Color1 = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
             arc500.PointStyle.BorderColor = this.LineColor;
-            arc618.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
+            arc618.PointStyle.Color1 = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
             arc618.PointStyle.BorderColor = this.LineColor;
-            arc1000.PointStyle.Color1 = System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
+            arc1000.PointStyle.Color1 = System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
             arc1000.PointStyle.BorderColor = this.LineColor;
         }
         /// <summary>
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 return;
             arc.PerformToolAction(() =>
             {
-                arc.arc382.PointStyle.Color1 = (bool)e.NewValue ? System.Windows.Media.Color.FromArgb((byte)40, (byte)250, (byte)200, (byte)50) : System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0);
+                arc.arc382.PointStyle.Color1 = (bool)e.NewValue ? System.Windows.Media.Color.FromArgb(40, 250, 200, 50) : System.Windows.Media.Color.FromArgb(0, 0, 0, 0);
                 arc.fillBand382.Visible = arc.fillBand500.Visible = arc.fillBand618.Visible = (bool)e.NewValue;
             });
         }
