@@ -142,8 +142,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 		public override double[][] GetIndicatorValues()
 		{
-			double[][] returnValues = { _series.GetYValues() };
-            return returnValues;
+			return new double[][] { _series.GetYValues() };
 		}
 
 		// Deletes the objects of the Median Price

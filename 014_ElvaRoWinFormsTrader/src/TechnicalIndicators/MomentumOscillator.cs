@@ -113,8 +113,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 		public override double[][] GetIndicatorValues()
 		{
-			double[][] returnValues = { _series.GetYValues() };
-            return returnValues;
+			return new double[][] { _series.GetYValues() };
 		}
 		#endregion
 

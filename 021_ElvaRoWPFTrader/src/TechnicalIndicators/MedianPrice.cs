@@ -144,8 +144,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		public override double[][] GetIndicatorValues()
 		{
-			double[][] returnValues = { _series.GetYValues() };
-            return returnValues;
+			return new double[][] { _series.GetYValues() };
 		}
 
 		// Deletes the objects of the Median Price

@@ -116,8 +116,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		public override double[][] GetIndicatorValues()
 		{
-			double[][] returnValues = { _series.GetYValues() };
-            return returnValues;
+			return new double[][] { _series.GetYValues() };
 		}
 		#endregion
 

@@ -83,8 +83,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		{
 			// Exposes one value array, so index 0 is the only valid sourceValueIndex for
 			// consumers.
-			double[][] values = { lineSeries.GetYValues() };
-			return values;
+			return new double[][] { lineSeries.GetYValues() };
 		}
 						
 

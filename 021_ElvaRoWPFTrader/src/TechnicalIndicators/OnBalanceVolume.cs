@@ -86,8 +86,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		public override double[][] GetIndicatorValues()
 		{
-			double[][] values = { lineSeries.GetYValues() };
-			return values;
+			return new double[][] { lineSeries.GetYValues() };
 		}
 
 
