@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// <summary>
         /// (double). Value.
         /// </summary>
-        double _def_LineWidth_ = 2;
+        double _lineWidth = _def_LineWidth;
 
         bool _def_LimitYToStackSegment = true;
         #endregion
@@ -162,10 +162,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         [DefaultValue(_def_LineWidth)]
         public double LineWidth
         {
-            get { return _def_LineWidth_; }
+            get { return _lineWidth; }
             set
             {
-                _def_LineWidth_ = value;
+                _lineWidth = value;
                 if (_pointLineSeries != null && _lineSeriesCursor != null)
                 {
                     _beginConstruct(delegate
