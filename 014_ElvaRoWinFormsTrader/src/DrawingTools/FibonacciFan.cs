@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         private bool magnetic = false;
         private bool filledPolygons = false;
         private Color lineColor = Definitions.DeepYellow;
-        private double lineWidthP = 2.0;
+        private double lineWidthP = lineWidthD;
         /// <summary>
         /// This value feeds the DefaultValue attribute of LineWidth and must equal the initial
         /// lineWidthP.

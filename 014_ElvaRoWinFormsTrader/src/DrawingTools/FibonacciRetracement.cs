@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
 		internal Color _lineColor = Definitions.DeepYellow;
 
-		internal double _lineWidth = 2.0;
+		internal double _lineWidth = DefaultLineWidth;
 
 		internal Color _labelColor = Color.White;
 

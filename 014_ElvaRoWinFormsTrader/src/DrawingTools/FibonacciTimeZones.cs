@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal int _timeZoneCount = 12;
         internal System.Drawing.Color _lineColor = Definitions.AppearanceSettings.LineSeriesColor;
-        internal double _lineWidth = 2.0;
+        internal double _lineWidth = InternalLineWidth;
 
         internal bool _fillEnabled = true;
         internal System.Drawing.Color _fillColor = Definitions.AppearanceSettings.DrawingToolFillColor;

@@ -11,7 +11,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal bool limitYToStackSegment;
         internal System.Drawing.Color _fillColor = Definitions.DeepYellow;
         internal System.Drawing.Color _borderColor = Definitions.DeepYellow;
-        internal double _borderWidth = 2;
+        internal double _borderWidth = DefaultBorderWidth;
         internal bool _areaEnabled = true;
         internal bool _showText = true;
         internal string _text = "Annotation";

@@ -35,10 +35,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal bool _fillEnabled;
         internal bool _limitYToStackSegment = true;
         internal int _periodCount = 10;
-        internal double _percentage = 5d;
+        internal double _percentage = DefaultPercentage;
         internal Color _fillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
         internal Color _lineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
-        internal double _lineWidth = 1.5;
+        internal double _lineWidth = DefaultLineWidth;
         internal bool _trackIndicator = true;
         internal ValueLabel _middleValueLabel;
         internal ValueLabel _lowerValueLabel;

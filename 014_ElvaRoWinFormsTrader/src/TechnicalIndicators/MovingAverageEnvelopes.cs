@@ -32,10 +32,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         #region defaults
         internal MovingAverageType _movingAverageType = MovingAverageType.SimpleMovingAverage;
         internal int _periodCount = 10;
-        internal double _percentage = 5;
+        internal double _percentage = DEFAULT_BANDDIVERGENCE;
         internal Color _fillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
         internal Color _lineColor = Definitions.AppearanceSettings.BollingerBandLineColor;
-        internal double _lineWidth = 1.5;
+        internal double _lineWidth = DEFAULT_LINEWIDTH;
         internal bool _fillEnabled = false;
         internal bool _trackIndicator = true;
         internal bool _limitYToStackSegment = true;

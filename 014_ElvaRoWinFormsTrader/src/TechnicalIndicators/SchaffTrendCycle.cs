@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal int _secondStochDPeriods = 3;
 
-        internal double _lineWidth = 2;
+        internal double _lineWidth = DefaultLineWidth;
 
         internal System.Drawing.Color _lineColor = Definitions.AppearanceSettings.IndicatorPale;
         internal bool _limitYToStackSegment = true;

@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		internal double _accelerationFactor = 0.02;
 		internal double _maximumAccelerationFactor = 0.20;
 		internal Color _iColor = Definitions.AppearanceSettings.IndicatorBlue;
-		internal double _pointSize = 4;
+		internal double _pointSize = defaultPointSize;
 		internal bool _trackIndicator = true;
 
 		#endregion
