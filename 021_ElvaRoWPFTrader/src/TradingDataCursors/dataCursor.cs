@@ -379,11 +379,11 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 
 
 		// --- Which line series are close to the mouse location? Get the nearest ---
-		int temoprayIndex = 0;
+		int temporaryIndex = 0;
 		// MaxValue as the start means the first series that solves always becomes the nearest one.
-		double temoprayNearestDistance = double.MaxValue;
+		double temporaryNearestDistance = double.MaxValue;
 		SeriesBaseXY nearestSeries = null;
-		double nearesrX = 0, nearesrY = 0; bool isGreen = false;
+		double nearestX = 0, nearestY = 0; bool isGreen = false;
 		foreach (var series in customListSeries.OfType<PointLineSeries>())
 		{
 		  if (series.Visible && series.CursorTrackEnabled)
@@ -425,15 +425,15 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 				view.YAxes[series.AssignYAxisIndex].ValueToCoord(yAxisValue, true);
 			  // The distance is measured on screen in pixels, so series on different axes can be
 			  // compared with each other.
-			  double newDistance = Math.Sqrt((double)((xValueOnGraph - mouseDeviceX) * (xValueOnGraph - mouseDeviceX) + (yValueOnGraph - mouseDeviceY) * (yValueOnGraph - mouseDeviceY)));
+			  double newDistance = Math.Sqrt((xValueOnGraph - mouseDeviceX) * (xValueOnGraph - mouseDeviceX) + (yValueOnGraph - mouseDeviceY) * (yValueOnGraph - mouseDeviceY));
 
-			  if (newDistance < temoprayNearestDistance)
+			  if (newDistance < temporaryNearestDistance)
 			  {
-				temoprayNearestDistance = newDistance;
+				temporaryNearestDistance = newDistance;
 				nearestSeries = series;
-				nearesrX = xAxisValue;
-				nearesrY = yAxisValue;
-				temoprayIndex = index;
+				nearestX = xAxisValue;
+				nearestY = yAxisValue;
+				temporaryIndex = index;
 			  }
 					#region update legendbox
 						if (series.Tag is SecondarySymbol)
@@ -503,15 +503,15 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 
 
 			  float xValueOnGraph = view.XAxes[series.AssignXAxisIndex].ValueToCoord(xAxisValue, true);
-			  double newDistance = Math.Sqrt((double)((xValueOnGraph - mouseDeviceX) * (xValueOnGraph - mouseDeviceX) + (closestY - mouseDeviceY) * (closestY - mouseDeviceY)));
+			  double newDistance = Math.Sqrt((xValueOnGraph - mouseDeviceX) * (xValueOnGraph - mouseDeviceX) + (closestY - mouseDeviceY) * (closestY - mouseDeviceY));
 
-			  if (newDistance < temoprayNearestDistance)
+			  if (newDistance < temporaryNearestDistance)
 			  {
-				temoprayNearestDistance = newDistance;
+				temporaryNearestDistance = newDistance;
 				nearestSeries = series;
-				nearesrX = xAxisValue;
-				nearesrY = yAxisValue;
-				temoprayIndex = index;
+				nearestX = xAxisValue;
+				nearestY = yAxisValue;
+				temporaryIndex = index;
 			  }
 
 			  if (series.Tag is PrimeNumberBands)
@@ -552,28 +552,27 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 						if (grouped && doneGroups.Contains(lseries)) continue;
 						// Solves across the custom series' sampled x values and returns the
 						// nearest sample, its y value and the line collection that owns it.
-						bool succesfuldSample = solveY(valueOfMouseX, lseries.GetSolveData(), out bar, out double curYValAtX, out double closestYValue, out LineCollection theseries);
+						bool sampleFound = solveY(valueOfMouseX, lseries.GetSolveData(), out bar, out double sampleX, out double closestYValue, out LineCollection theseries);
 						#endregion
 
 
-						if (succesfuldSample)
+						if (sampleFound)
 						{
 							AxisY y = view.YAxes[series.AssignYAxisIndex];
 							AxisX x = view.XAxes[series.AssignXAxisIndex];
 
 							float curYValAtXCoordPx = y.ValueToCoord(closestYValue, true);
-							// curYValAtX holds the solved x value, despite its name.
-							float curXValAtXCoordPx = x.ValueToCoord((double)curYValAtX, true);
-							double newDistance = Math.Sqrt((double)((curXValAtXCoordPx - mouseDeviceX) * (curXValAtXCoordPx - mouseDeviceX) + (curYValAtXCoordPx - mouseDeviceY) * (curYValAtXCoordPx - mouseDeviceY)));
+							float curXValAtXCoordPx = x.ValueToCoord(sampleX, true);
+							double newDistance = Math.Sqrt((curXValAtXCoordPx - mouseDeviceX) * (curXValAtXCoordPx - mouseDeviceX) + (curYValAtXCoordPx - mouseDeviceY) * (curYValAtXCoordPx - mouseDeviceY));
 							// Using <= lets a custom series win a tie against a series found
 							// earlier.
-							if (newDistance <= temoprayNearestDistance)
+							if (newDistance <= temporaryNearestDistance)
 							{
-								temoprayNearestDistance = newDistance;
+								temporaryNearestDistance = newDistance;
 								nearestSeries = theseries;
-								nearesrY = closestYValue;
-								nearesrX = curYValAtX;
-								temoprayIndex = bar;
+								nearestY = closestYValue;
+								nearestX = sampleX;
+								temporaryIndex = bar;
 							}
 
 
@@ -588,7 +587,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 						  }
 									#endregion title
 					}
-					if (succesfuldSample)
+					if (sampleFound)
 					  nRelevantSerie++;
 					// A grouped custom series is handled only at its first collection. Since all
 					// collections of the group return the same solve data, one pass covers them.
@@ -613,13 +612,13 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 						  if (Math.Abs(xXAx - maxLeftTop.X) < distance){
 							distance = Math.Abs(xXAx - maxLeftTop.X);
 							index = i;
-							if (distance < temoprayNearestDistance)
+							if (distance < temporaryNearestDistance)
 						    {
-							  temoprayNearestDistance = distance;
+							  temporaryNearestDistance = distance;
 							  nearestSeries = series;
-							  nearesrX = series.Lines[i].BX;
-							  nearesrY = series.Lines[i].BY;
-							  temoprayIndex = index;
+							  nearestX = series.Lines[i].BX;
+							  nearestY = series.Lines[i].BY;
+							  temporaryIndex = index;
 						    }
 						  }
 						  else
@@ -679,16 +678,16 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 			  nearestSeries = stockSeries;
 			  // When the mouse is on a candle, that candle wins without a distance test and
 			  // replaces any nearer indicator found before.
-			  temoprayIndex = ((ElvaRo.WPF.Charting.Tools.SeriesIndex)sdata.Tag).Index;
-			  nearesrX = ((AxisBase)view.XAxes[stockSeries.AssignXAxisIndex]).DateTimeToAxisValue(sdata.Date);
-			  nearesrY = OhlcDataRoutines.GetOhlcValue(ref sdata, OhlcField);
+			  temporaryIndex = ((ElvaRo.WPF.Charting.Tools.SeriesIndex)sdata.Tag).Index;
+			  nearestX = ((AxisBase)view.XAxes[stockSeries.AssignXAxisIndex]).DateTimeToAxisValue(sdata.Date);
+			  nearestY = OhlcDataRoutines.GetOhlcValue(ref sdata, OhlcField);
 
 			  isGreen = sdata.Close > sdata.Open;
 
 							if (trader.PriceAxisType == AxisType.Percentage)
-								stockSeries.Title.Text = nearesrY.ToString("#,##0.00") + "[" + ((nearesrY - trader.SymbolStartValue) / (trader.SymbolStartValue) * 100d).ToString("#,##0.00") + "%]";
+								stockSeries.Title.Text = nearestY.ToString("#,##0.00") + "[" + ((nearestY - trader.SymbolStartValue) / (trader.SymbolStartValue) * 100d).ToString("#,##0.00") + "%]";
 							else
-								stockSeries.Title.Text = nearesrY.ToString(format) ;
+								stockSeries.Title.Text = nearestY.ToString(format) ;
 
 			}
 			else
@@ -713,14 +712,14 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 				double curXValAtXCoordVAl = selectedBarIndices[sampleIndex];
 				float curXValAtXCoordPx = x.ValueToCoord(curXValAtXCoordVAl, true);
 
-				double newDistance = Math.Sqrt((double)((curXValAtXCoordPx - mouseDeviceX) * (curXValAtXCoordPx - mouseDeviceX) + (curYValAtXCoordPx - mouseDeviceY) * (curYValAtXCoordPx - mouseDeviceY)));
-				if (newDistance <= temoprayNearestDistance)
+				double newDistance = Math.Sqrt((curXValAtXCoordPx - mouseDeviceX) * (curXValAtXCoordPx - mouseDeviceX) + (curYValAtXCoordPx - mouseDeviceY) * (curYValAtXCoordPx - mouseDeviceY));
+				if (newDistance <= temporaryNearestDistance)
 				{
-				  temoprayNearestDistance = newDistance;
+				  temporaryNearestDistance = newDistance;
 				  nearestSeries = stockSeries;
-				  temoprayIndex = sampleIndex;
-				  nearesrX = curXValAtXCoordVAl;
-				  nearesrY = yValAtXCoord;
+				  temporaryIndex = sampleIndex;
+				  nearestX = curXValAtXCoordVAl;
+				  nearestY = yValAtXCoord;
 				}
 
 				isGreen = sdata.Close > sdata.Open;
@@ -761,7 +760,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 		  AxisX theXAxis = view.XAxes[nearestSeries.AssignXAxisIndex];
 		  AxisY theYAxis = view.YAxes[nearestSeries.AssignYAxisIndex];
 
-			var color = GetColor(nearestSeries, isGreen, nearesrY);
+			var color = GetColor(nearestSeries, isGreen, nearestY);
 
 			#region order based on Intensity Grid
 			DateTimeRange range;
@@ -772,10 +771,10 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 					// If the nearest point falls inside a heatmap, the point is mapped to a grid
 					// cell. For example, halfway across a grid with SizeX 11 gives column 5. The
 					// cell value is then added to the heatmap's band title.
-					if (nearesrX >= heatmap.RangeMinX && nearesrX <= heatmap.RangeMaxX && nearesrY >= heatmap.RangeMinY && nearesrY <= heatmap.RangeMaxY)
+					if (nearestX >= heatmap.RangeMinX && nearestX <= heatmap.RangeMaxX && nearestY >= heatmap.RangeMinY && nearestY <= heatmap.RangeMaxY)
 					{
-						double aa = (nearesrX - heatmap.RangeMinX) / (heatmap.RangeMaxX - heatmap.RangeMinX);
-						double bb = (nearesrY - heatmap.RangeMinY) / (heatmap.RangeMaxY - heatmap.RangeMinY);
+						double aa = (nearestX - heatmap.RangeMinX) / (heatmap.RangeMaxX - heatmap.RangeMinX);
+						double bb = (nearestY - heatmap.RangeMinY) / (heatmap.RangeMaxY - heatmap.RangeMinY);
 
 						int _ib1 = (int)Math.Round(aa * (heatmap.SizeX - 1));
 						int _ib2 = (int)Math.Round(bb * (heatmap.SizeY - 1));
@@ -794,14 +793,14 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 			// bottom edge of the graph.
 			rangeAnn.AssignYAxisIndex = view.YAxes.Count - 1;
 			// Set value anchor here to avoid flickering with solid background.
-			rangeAnn.TargetAxisValues.SetValues(nearesrX, view.YAxes[view.YAxes.Count - 1].Minimum);
+			rangeAnn.TargetAxisValues.SetValues(nearestX, view.YAxes[view.YAxes.Count - 1].Minimum);
 
 			rangeAnn.BorderLineStyle.Color = color;
 			rangeAnn.ArrowLineStyle.Color = color;
 
 			// The delegate turns the winning data index into the time span of its bar. The index
 			// means different things depending on the kind of series that won.
-			bool rangeFound = getSelBarsDel(temoprayIndex, out range, out hasTime, nearestSeries);
+			bool rangeFound = getSelBarsDel(temporaryIndex, out range, out hasTime, nearestSeries);
 			string rng = "no sampling?";
 			if (rangeFound)
 			{
@@ -849,7 +848,7 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 
 			// Set value anchor here to avoid flickering with solid background.
 			// Now the X Value of the anchor is either the left or right axis.
-			valueAnn.TargetAxisValues.SetValues(X, nearesrY);
+			valueAnn.TargetAxisValues.SetValues(X, nearestY);
 		  
 					if(trader.PriceAxisType == AxisType.Percentage && nearestSeries.Tag is SecondarySymbol)
 					{
@@ -858,19 +857,19 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 						if (nearestSeries.AssignYAxisIndex == 0) // main symbol
 						{
 							double start = trader.SymbolStartValue;
-							valueAnn.Text = ((nearesrY - start) / (start) * 100d).ToString("#,##0.00") + " % ";
+							valueAnn.Text = ((nearestY - start) / (start) * 100d).ToString("#,##0.00") + " % ";
 						}
 						else {
 							double start = ((SecondarySymbol)nearestSeries.Tag)._trackingMultiple;
 
-							valueAnn.Text = ((nearesrY - start) / (start) * 100d).ToString("#,##0.00") + " % ";
+							valueAnn.Text = ((nearestY - start) / (start) * 100d).ToString("#,##0.00") + " % ";
 						}
 					}
 					else
 						if (axisMaxValue > 10000 || axisMinValue < -10000)
-							valueAnn.Text = nearesrY.ToKMB();
+							valueAnn.Text = nearestY.ToKMB();
 						else
-							valueAnn.Text = nearesrY.ToString(format);
+							valueAnn.Text = nearestY.ToString(format);
 
 			valueAnn.BorderLineStyle.Color = color;
 			valueAnn.ArrowLineStyle.Color = color;
@@ -879,13 +878,13 @@ namespace ElvaRo.WPF.Trader.TradingDataCursors
 
 			// Line cursor
 			lineCursor.AssignXAxisIndex = xaxisificator;
-			lineCursor.ValueAtXAxis = nearesrX;
+			lineCursor.ValueAtXAxis = nearestX;
 			lineCursor.Visible = true;
 
 			// Constant line to indicate value
 			constantLine.AssignXAxisIndex = xaxisificator;
 			constantLine.AssignYAxisIndex = yaxisificator;
-			constantLine.Value = nearesrY;
+			constantLine.Value = nearestY;
 			constantLine.Visible = true;
 			constantLine.ShowInLegendBox = false;
 
