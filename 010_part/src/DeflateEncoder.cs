@@ -120,10 +120,10 @@ internal sealed class DeflateEncoder
 			if (count >= 8192)
 			{
 				int written = 0;
-				while (count - written > 32768)
+				while (count - written > BlockWriter.MaxBlockSize)
 				{
-					writer.WriteBlock(buffer, offset + written, 32768, false);
-					written += 32768;
+					writer.WriteBlock(buffer, offset + written, BlockWriter.MaxBlockSize, false);
+					written += BlockWriter.MaxBlockSize;
 				}
 				writer.WriteBlock(buffer, offset + written, count - written, false);
 				return;
