@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         private void CreateChartObjects()
         {
-            // The Y axis is ohiev from the base class; the series, the zero line and the label all
+            // The Y axis is _segmentYAxis from the base class; the series, the zero line and the label all
             // share it with _axisX, so _axisX must be assigned before this runs.
             _oscillatorSeries = new PointLineSeries(base._view, _axisX, _segmentYAxis);
             _oscillatorSeries.LineStyle.Width = LineWidth;

@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base._view.PointLineSeries.Add(_qstickSeries);
             _qstickSeries.LimitYToStackSegment = LimitYToStackSegment;
             ChartRoutines.UpdateLineAndPointStyle(_qstickSeries, LineWidth, LineColor);
-            // Initial Y range of 0 to 100 for the segment axis ohiev, which the series and the
+            // Initial Y range of 0 to 100 for the segment axis _segmentYAxis, which the series and the
             // label share.
             _segmentYAxis.SetRange(0.0, 100.0);
             _segmentYAxis.Title.Text = Title;
