@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			VBS;
 
 		internal LineCollectionData
-			tll;
+			_barsData;
 
 		private ElvaRo.WPF.Charting.SeriesXY.BarSeries
 			barS;
@@ -338,10 +338,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 				// A new legend object is built on every call; ILegend.GetLineLegend hands out
 				// whichever one was built last, or null before the first call.
-				tll = new LineCollectionData();
-				tll.XValues = xvalues2;
-				tll.YValues = allValues;
-				tll.Lines = new LineCollection[allValues.Length];
+				_barsData = new LineCollectionData();
+				_barsData.XValues = xvalues2;
+				_barsData.YValues = allValues;
+				_barsData.Lines = new LineCollection[allValues.Length];
 
 				// array2 holds one vertical segment per bar, in the same order as xvalues2 and
 				// allValues, so index i in the loop below picks the matching segment.
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 						array2[0]
 					};
 
-				tll.Lines[0] = upLine;
+				_barsData.Lines[0] = upLine;
 
 				List<SegmentLine> list2 = new List<SegmentLine>();
 				for (int i = 1; i < xvalues2.Length; i++)
@@ -361,12 +361,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 					if (yvalues[i] != 0 && yvalues2[i] == 0)
 					{
 						list.Add(array2[i]);
-						tll.Lines[i] = upLine;
+						_barsData.Lines[i] = upLine;
 					}
 					else
 					{
 						list2.Add(array2[i]);
-						tll.Lines[i] = downLine;
+						_barsData.Lines[i] = downLine;
 					}
 				}
 				upLine.Lines = list.ToArray();
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 		LineCollectionData ILineSettings.GetOwner()
 		{
-			return this.tll;
+			return this._barsData;
 		}
 
 		/// <summary>

@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal LineCollection _priceDownVolumeDownLineCollection;
 
         internal VerticalBarsStat _verticalBarsStat;
-        internal LineCollectionData _colorRangeLegend;
+        internal LineCollectionData _barsData;
 
         private BarSeries _legend;
 
@@ -274,11 +274,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _verticalBarsStat.LastX = modTimes[n - 1];
                 _verticalBarsStat.Count = n;
 
-                _colorRangeLegend = new LineCollectionData();
-                _colorRangeLegend.XValues = modTimes;
-                _colorRangeLegend.YValues = highs;
+                _barsData = new LineCollectionData();
+                _barsData.XValues = modTimes;
+                _barsData.YValues = highs;
                 // The array holds one entry per bar, in the same order as XValues and YValues.
-                _colorRangeLegend.Lines = new LineCollection[highs.Length];
+                _barsData.Lines = new LineCollection[highs.Length];
 
                 var lines = ChartRoutines.MakeLineCollectionVerticalBars(0, modTimes, highs);
                 var up = new List<SegmentLine>();
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     if (typeId[i] == 1)
                     {
                         up.Add(lines[i]);
-                        _colorRangeLegend.Lines[i] = _priceUpVolumeUpLineCollection;
+                        _barsData.Lines[i] = _priceUpVolumeUpLineCollection;
 
                         // The value label takes the color of the last bar's category. A bar whose
                         // typeId is not 1 to 4 joins no collection, and its LineCollections entry
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     else if (typeId[i] == 2)
                     {
                         fake.Add(lines[i]);
-                        _colorRangeLegend.Lines[i] = _fakeSeries;
+                        _barsData.Lines[i] = _fakeSeries;
 
                         if (i == modTimes.Length - 1)
                         {
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     else if (typeId[i] == 3)
                     {
                         middle.Add(lines[i]);
-                        _colorRangeLegend.Lines[i] = _priceDownVolumeDownLineCollection;
+                        _barsData.Lines[i] = _priceDownVolumeDownLineCollection;
 
                         if (i == modTimes.Length - 1)
                         {
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                     else if (typeId[i] == 4)
                     {
                         down.Add(lines[i]);
-                        _colorRangeLegend.Lines[i] = _fadeSeries;
+                        _barsData.Lines[i] = _fadeSeries;
 
                         if (i == modTimes.Length - 1)
                         {
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         LineCollectionData ILineSettings.GetOwner()
         {
-            return _colorRangeLegend;
+            return _barsData;
         }
 
         /// <summary>
