@@ -576,18 +576,18 @@ namespace ElvaRo.WinForms.Trader.Routines
 
             for (int i = n - 1; i < dataValues.Length; i++)
             {
-                double temp0 = 0;
-                double temp1 = 0;
+                double weightedSum = 0;
+                double valueSum = 0;
 
                 for (int j = 0; j < n; j++)
                 {
                     // Weights run 1 for the newest point (j = 0) up to n for the oldest.
-                    temp0 += dataValues[i - j] * (j + 1);
-                    temp1 += dataValues[i - j];
+                    weightedSum += dataValues[i - j] * (j + 1);
+                    valueSum += dataValues[i - j];
                 }
                 // Weighted position of the window's mass, negated. A zero sum yields 0 instead of
                 // dividing by zero.
-                cogValues[i - n + 1] = temp1 == 0 ? 0 : (-1) * temp0 / temp1;
+                cogValues[i - n + 1] = valueSum == 0 ? 0 : (-1) * weightedSum / valueSum;
             }
 
             // Signal is an SMA of the COG values. It is null when signalPeriods is out of range
@@ -637,19 +637,19 @@ namespace ElvaRo.WinForms.Trader.Routines
 
             for (int i = 0; i < result.Length; i++)
             {
-                double temp0 = 0;
-                double temp1 = 0;
+                double moneyFlowSum = 0;
+                double volumeSum = 0;
 
                 for (int j = 0; j < periodCount; j++)
                 {
                     // The money-flow sum is indexed by close, while volumes need the ind offset to
                     // reach the same bar.
-                    temp0 += sumOfMoneyValues[i + j];
-                    temp1 += volumes[i + j + ind];
+                    moneyFlowSum += sumOfMoneyValues[i + j];
+                    volumeSum += volumes[i + j + ind];
                 }
                 // The ratio of summed money flow to summed volume lies in [-1, 1]. Zero total
                 // volume gives 0.
-                result[i] = temp1 == 0 ? 0 : temp0 / temp1;
+                result[i] = volumeSum == 0 ? 0 : moneyFlowSum / volumeSum;
             }
             return result;
         }
