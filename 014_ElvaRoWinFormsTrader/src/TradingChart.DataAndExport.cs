@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Trader
                     {
                         if (paraChannel.Magnetic)
                         {
-                            paraChannel.UpdateParallelChannelStyleFromDB(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
+                            paraChannel.UpdateMagneticMode(OhlcDataRoutines.GetCloseValuesFromOhlcData(_aggregatedOhlcData));
                         }
                     }
                     else if (tool is DrawingTools.Pitchfork pitchFork)

@@ -296,7 +296,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// Snaps the upper endpoints to close prices at their rounded X index, keeping the channel
         /// height measured on the right-hand pair.
         /// </summary>
-        internal void UpdateParallelChannelStyleFromDB(double[] chartClosePrices)
+        internal void UpdateMagneticMode(double[] chartClosePrices)
         {
             var controlPoint1 = _controlPoints[0];
             var controlPoint2 = _controlPoints[1];
@@ -565,7 +565,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
                 // With Magnetic on, geometry is not rebuilt here; the upper handles are expected
                 // to be snapped to price data and recalculated through
-                // UpdateParallelChannelStyleFromDB.
+                // UpdateMagneticMode.
                 if (!Magnetic)
                 {
                     Recalculate(oldX1, oldX2, controlPoint1.Y, controlPoint2.Y, deltaY);
