@@ -324,7 +324,7 @@ namespace ElvaRo.WinForms.Trader
                 // labels are hidden whatever each indicator's own setting is.
                 foreach (ValueLabel reference in _indicatorPanes)
                 {
-                    reference.SetVisiblity(value);
+                    reference.SetVisibility(value);
                 }
                 EndUpdate();
             }

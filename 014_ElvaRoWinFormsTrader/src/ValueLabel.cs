@@ -142,7 +142,7 @@ namespace ElvaRo.WinForms.Trader
         internal void SetValueLabelType(ValueLabelType labelType)
         {
             valueLabelType = labelType;
-            // When hidden, only the stored type changes; SetVisiblity applies it later.
+            // When hidden, only the stored type changes; SetVisibility applies it later.
             if (Visible)
             {
                 if (labelType == ValueLabelType.LabelAndLine)
@@ -273,7 +273,7 @@ namespace ElvaRo.WinForms.Trader
         /// Setting both visible first and then calling SetValueLabelType makes the stored type
         /// decide which part actually shows.
         /// </summary>
-        internal void SetVisiblity(bool value)
+        internal void SetVisibility(bool value)
         {
             Visible = value;
             valueLabel.Visible = value;

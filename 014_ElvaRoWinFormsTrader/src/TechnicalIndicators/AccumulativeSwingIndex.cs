@@ -123,7 +123,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                             _swingIndex._segmentYAxis.Visible = false;
                         }
                         // The sub-indicator's value tool is switched along with its segment.
-                        _swingIndex._limitYController.SetVisiblity(value);
+                        _swingIndex._limitYController.SetVisibility(value);
                         Update(IndicatorUpdateFlags.Appearance);
                     }));
                 }

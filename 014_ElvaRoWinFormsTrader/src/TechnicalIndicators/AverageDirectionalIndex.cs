@@ -416,8 +416,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // Hides or shows only the two DI lines and their labels. The ADX line
                         // itself is unaffected.
                         this._minusDiLineSeries.Visible = this._plusDiLineSeries.Visible = (value);
-                        this._minusDiLabel.SetVisiblity(value);
-                        this._plusDiLabel.SetVisiblity(value);
+                        this._minusDiLabel.SetVisibility(value);
+                        this._plusDiLabel.SetVisibility(value);
                         this.Update(IndicatorUpdateFlags.Appearance);
                     });
                 }

@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                         // Hiding only affects visibility; the signal line is still calculated and
                         // still returned by GetIndicatorValues.
                         m_signal_series.Visible = m_showSignalLine;
-                        m_signal.SetVisiblity(m_showSignalLine);
+                        m_signal.SetVisibility(m_showSignalLine);
                         Update(IndicatorUpdateFlags.Appearance);
                     }
                         );

@@ -448,7 +448,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					ApplyIfConstructed(new Action(delegate ()
 					{
 						_tenkanSenSeries.Visible = value;
-						_tenkanSenLabel.SetVisiblity(value);
+						_tenkanSenLabel.SetVisibility(value);
 						Update(IndicatorUpdateFlags.Appearance);
 					}));
 			}
@@ -468,7 +468,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					ApplyIfConstructed(new Action(delegate ()
 					{
 						_kijunSenSeries.Visible = value;
-						_kijunSenLabel.SetVisiblity(value);
+						_kijunSenLabel.SetVisibility(value);
 						Update(IndicatorUpdateFlags.Appearance);
 					}));
 			}
@@ -488,7 +488,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					ApplyIfConstructed(new Action(delegate ()
 					{
 						_chikouSpanSeries.Visible = value;
-						_chikouSpanLabel.SetVisiblity(value);
+						_chikouSpanLabel.SetVisibility(value);
 						Update(IndicatorUpdateFlags.Appearance);
 					}));
 			}

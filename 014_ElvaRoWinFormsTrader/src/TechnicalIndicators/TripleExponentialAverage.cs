@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// </summary>
 		[Description("Show signal line (9-day EMA) based on the Triple Exponential Average line.")]
 		[DefaultValue(true)]
-		public bool ShowSignalLine { get => _showSignalLine; set { _showSignalLine = value; if (_mainSeries != null && _signalSeries != null) ApplyIfConstructed(() => { _signalSeries.Visible = value; _signalMarker.SetVisiblity(value); Update(IndicatorUpdateFlags.Appearance); }); } }
+		public bool ShowSignalLine { get => _showSignalLine; set { _showSignalLine = value; if (_mainSeries != null && _signalSeries != null) ApplyIfConstructed(() => { _signalSeries.Visible = value; _signalMarker.SetVisibility(value); Update(IndicatorUpdateFlags.Appearance); }); } }
 		/// <summary>
 		/// Indicator is clipped outside the segment it belongs to.
 		/// </summary>

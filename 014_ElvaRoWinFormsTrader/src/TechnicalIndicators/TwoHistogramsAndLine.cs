@@ -115,19 +115,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			this.helperValues = new ValueLabel(_owner, _xAxis, _segmentYAxis);
 			this.helperValues.SetValueLabelColor(LineColor);
             this.helperValues.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            this.helperValues.SetVisiblity(false);
+            this.helperValues.SetVisibility(false);
 			this._owner._indicatorPanes.Add(this.helperValues);
 
             this.helperHistogramValues1 = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             this.helperHistogramValues1.SetValueLabelColor(LineColor);
 			this.helperHistogramValues1.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-			this.helperHistogramValues1.SetVisiblity(false);
+			this.helperHistogramValues1.SetVisibility(false);
 			this._owner._indicatorPanes.Add(this.helperHistogramValues1);
 
             this.helperHistogramValues2 = new ValueLabel(_owner, _xAxis, _segmentYAxis);
             this.helperHistogramValues2.SetValueLabelColor(LineColor);
 			this.helperHistogramValues2.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            this.helperHistogramValues2.SetVisiblity(false);
+            this.helperHistogramValues2.SetVisibility(false);
 			this._owner._indicatorPanes.Add(this.helperHistogramValues2);
 
 			_objectsConstructed = true;
@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					histogramValues1.Lines = ChartRoutines.MakeLineCollectionVerticalBars(0, xValuesTmp.ToArray(), yValues);
 					histogramValues1.LineStyle.Width = barWidth;
 					HistogramColor1 = color;
-                    helperHistogramValues1.SetVisiblity(true);
+                    helperHistogramValues1.SetVisibility(true);
                     // An empty yValues throws here, so at least one value is needed.
                     helperHistogramValues1.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
                     helperHistogramValues1.SetValueLabelColor(color);
@@ -252,7 +252,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					histogramValues2.Lines = ChartRoutines.MakeLineCollectionVerticalBars(0, xValuesTmp.ToArray(), yValues);
 					histogramValues2.LineStyle.Width = barWidth;
 					HistogramColor2 = color;
-                    helperHistogramValues2.SetVisiblity(true);
+                    helperHistogramValues2.SetVisibility(true);
                     helperHistogramValues2.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
                     helperHistogramValues2.SetValueLabelColor(color);
                 }
@@ -269,7 +269,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					histogramValues1.Lines = ChartRoutines.MakeLineCollectionVerticalBars(0, xAsDoubleValues, yValues);
 					histogramValues1.LineStyle.Width = barWidth;
 					HistogramColor1 = color;
-                    helperHistogramValues1.SetVisiblity(true);
+                    helperHistogramValues1.SetVisibility(true);
                     helperHistogramValues1.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
                     helperHistogramValues1.SetValueLabelColor(color);
 				}
@@ -280,7 +280,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 					histogramValues2.Lines = ChartRoutines.MakeLineCollectionVerticalBars(0, xAsDoubleValues, yValues);
 					histogramValues2.LineStyle.Width = barWidth;
 					HistogramColor2 = color;
-                    helperHistogramValues2.SetVisiblity(true);
+                    helperHistogramValues2.SetVisibility(true);
                     helperHistogramValues2.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
                     helperHistogramValues2.SetValueLabelColor(color);
                 }
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             
             ChartRoutines.UpdateLineAndPointStyle(indicatorLine, lineWidth, color);
 
-			helperValues.SetVisiblity(true);
+			helperValues.SetVisibility(true);
 			// An empty yValues throws here, so at least one value is needed.
 			helperValues.SetValueLabelPositionAndText(yValues[yValues.Length - 1]);
 			helperValues.SetValueLabelColor(color);
