@@ -113,7 +113,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       double[] inputVals = xVals;
       // Taken from the chart's own x values before any source swap, so valuesBeginAt measures the
       // shift against the chart's data length, not against the chained or field input.
-      double dataLenght = (double)inputVals.Length;
+      int dataLength = inputVals.Length;
       this._offset = 0;
 
       // If this indicator is chained to another, use that instead.
@@ -164,7 +164,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       {
         // The routine returns only the values it could compute, so the missing head is the shift
         // onto the input's index axis. Example: 100 inputs and 81 results give valuesBeginAt 19.
-        this.valuesBeginAt = (int)dataLenght - result.Length;
+        this.valuesBeginAt = dataLength - result.Length;
       }
       else
       {

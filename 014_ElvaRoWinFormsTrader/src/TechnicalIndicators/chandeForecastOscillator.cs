@@ -123,7 +123,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       double[] inputVals = vals;
       // Length of the chart's own x values, captured before a chained or field source may replace
       // the input.
-      double dataLenght = (double)inputVals.Length;
+      int dataLength = inputVals.Length;
       this._offset = 0;
 
       // If this indicator is chained to another, use that instead.
@@ -173,7 +173,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       {
         // Skipped leading inputs the oscillator cannot compute for, used to shift the line right.
         // Example: 50 inputs and 37 results give valuesBeginAt 13.
-        this.valuesBeginAt = (int)dataLenght - result.Length;
+        this.valuesBeginAt = dataLength - result.Length;
       }
       else
       {
