@@ -201,21 +201,21 @@ namespace ElvaRo.WinForms.Trader.DataProviders
                     // 2000. The first reply already holds the first page.
                     double n = Math.Ceiling(amountOfDataLines / 1000);
                     
-                    string strChunckdd = "";
+                    string chunkResponse = "";
                     string errorTemp = "";
                     for (int w = 1; w < n; w++)
                     {
                         drUrl = Definitions.MarketStackUrl + functionInterval + "?access_key=" + Definitions.sApiKey + "&symbols=" + symbol
                         + "&offset=" + (1000 * w).ToString() + "&date_from=" + begin.ToString("yyyy-MM-dd") + "&date_to=" + end.ToString("yyyy-MM-dd");
 
-                        if (QueryWebPage(drUrl, out strChunckdd, out errorTemp))
+                        if (QueryWebPage(drUrl, out chunkResponse, out errorTemp))
                         {
                             errorEx += errorTemp;
                             // Appends from the start of the page's data array onward, joined with
                             // a comma, so one split in ParseStringData covers all pages. A page
                             // whose request fails is left out without an error.
-                            string chunckData = strChunckdd.Substring(strChunckdd.IndexOf(":[{\"open"));
-                            data2 = data2 + "," + chunckData;
+                            string chunkData = chunkResponse.Substring(chunkResponse.IndexOf(":[{\"open"));
+                            data2 = data2 + "," + chunkData;
                         }
                     }
                 }

@@ -818,11 +818,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
 
             // Update all other indicators that may use this indicator as a base indicator for themselves
-            foreach (Indicator indicaor in OwnerChart.Indicators)
+            foreach (Indicator indicator in OwnerChart.Indicators)
             {
                 // Indicators that follow this one read its values, so they are told to refresh
                 // after the line data has been replaced.
-                indicaor.SignalDataChange(this);
+                indicator.SignalDataChange(this);
             }
 
             // Update the current value label position
