@@ -98,9 +98,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// The axes must be taken from the parent before ini() runs, because both series are built
         /// on xaxisref and yaxisref.
         /// </summary>
-        internal override void ConfigureForTrader(TradingChart objchart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
-            base.ConfigureForTrader(objchart);
+            base.ConfigureForTrader(chart);
             _axisX = _trader.xAxisMain;
             _axisY = _trader.TraderYAxisFromDrawingTool(this);
             ini();

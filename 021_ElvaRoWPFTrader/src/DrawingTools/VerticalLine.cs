@@ -126,10 +126,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// </summary>
         private void On_LinePointDraggedByUser(object sender, MouseEventArgs e)
         {
-            double dblx = (sender as LineSeriesCursor).ValueAtXAxis;
+            double cursorX = (sender as LineSeriesCursor).ValueAtXAxis;
             // The line runs from Y = -100000 to 100000 so it crosses the full visible price range.
             // Prices beyond that range would not be covered.
-            mobjverticalline.Points = new SeriesPoint[] { new SeriesPoint(dblx, -100000), new SeriesPoint(dblx, 100000), };
+            mobjverticalline.Points = new SeriesPoint[] { new SeriesPoint(cursorX, -100000), new SeriesPoint(cursorX, 100000), };
         }
 
         #endregion
