@@ -25,9 +25,9 @@ namespace ElvaRo.WinForms.Trader
       }
 
       // run indicator specific construction
-      internal override void AttachToChart(TradingChart parentView)
+      internal override void AttachToChart(TradingChart chart)
       {
-        base.AttachToChart(parentView);
+        base.AttachToChart(chart);
 
         // The base constructs the series and axes first; the value label needs them to exist.
         setupVisuals();

@@ -37,11 +37,11 @@ namespace ElvaRo.WinForms.Trader
       }
       
       // run indicator specific construction
-      internal override void AttachToChart(TradingChart parentView)
+      internal override void AttachToChart(TradingChart chart)
       {
         // The series and axes come from the base construction, and the value label is created
         // against them afterwards.
-        base.AttachToChart(parentView);
+        base.AttachToChart(chart);
         
         // visuals and calculations
         setupVisuals();

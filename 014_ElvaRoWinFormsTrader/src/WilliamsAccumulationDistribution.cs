@@ -158,9 +158,9 @@ namespace ElvaRo.WinForms.Trader
       }
 
       // run indicator specific construction
-      internal override void AttachToChart(TradingChart parentView)
+      internal override void AttachToChart(TradingChart chart)
       {
-        base.AttachToChart(parentView);
+        base.AttachToChart(chart);
         _xAxis = _owner._xAxis; // default to main axes
         
         // visuals and calculations

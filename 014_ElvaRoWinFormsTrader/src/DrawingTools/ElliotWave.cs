@@ -165,9 +165,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// The axes are read after base setup and before InitializeInteractionComponents, which
         /// needs them.
         /// </summary>
-        internal override void _addTo(TradingChart view)
+        internal override void _addTo(TradingChart chart)
         {
-            base._addTo(view);
+            base._addTo(chart);
             _xAxis = _owner._xAxis;
             _yAxis = _owner.GetIndicatorOwner(this);
 

@@ -130,9 +130,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         #region OVERRIDES
         //OVERRIDES
-        internal override void _addTo(TradingChart view)
+        internal override void _addTo(TradingChart chart)
         {
-            base._addTo(view);
+            base._addTo(chart);
             // The axes are resolved after base.AddToView and before InitPitchFork, because the
             // series constructors need them.
             _xAxis = _owner._xAxis;

@@ -71,9 +71,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         #region OVERRIDES
         //OVERRIDES
-        internal override void _addTo(TradingChart view)
+        internal override void _addTo(TradingChart chart)
         {
-            base._addTo(view);
+            base._addTo(chart);
             // The axes are resolved after base.AddToView and before InitText, which passes them to
             // the annotation.
             _xAxis = _owner._xAxis;

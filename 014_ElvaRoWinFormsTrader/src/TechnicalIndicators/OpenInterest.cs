@@ -106,11 +106,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             base.RemoveIndicator();
         }
 
-        internal override void AttachToChart(TradingChart view)
+        internal override void AttachToChart(TradingChart chart)
         {
             // The base call must come first because it sets up _owner, which supplies the main X
             // axis read on the next line.
-            base.AttachToChart(view);
+            base.AttachToChart(chart);
             m_axisX = _owner._xAxis;
             InitializeOpenInterest();
         }

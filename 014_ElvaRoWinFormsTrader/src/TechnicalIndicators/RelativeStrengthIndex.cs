@@ -183,9 +183,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             _objectsConstructed = true;
         }
-        internal override void AttachToChart(TradingChart view)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.AttachToChart(view);
+            base.AttachToChart(chart);
             m_axisX = _owner._xAxis;
             InitializeRelativeStrengthIndex();
         }

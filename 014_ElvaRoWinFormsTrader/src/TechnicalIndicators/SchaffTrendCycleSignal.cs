@@ -634,9 +634,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
 
 		//At chart initialize.
-		internal override void AttachToChart(TradingChart tChart)
+		internal override void AttachToChart(TradingChart chart)
 		{
-			base.AttachToChart(tChart);
+			base.AttachToChart(chart);
 
 			// The X axis is taken from the owner chart after base initialization, which supplies
 			// the owner, view and Y axis used below.

@@ -110,9 +110,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _segmentYAxis.InvalidateCustomTicks();
         }
 
-        internal override void AttachToChart(TradingChart view)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.AttachToChart(view);
+            base.AttachToChart(chart);
             // The indicator X axis must be taken from the owner before the series are built,
             // because the series are created on that axis.
             _indicatorAxisX = _owner._xAxis;

@@ -70,9 +70,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _objectsConstructed = true;
         }
         
-        internal override void AttachToChart(TradingChart pOwner)
+        internal override void AttachToChart(TradingChart chart)
         {
-            base.AttachToChart(pOwner);
+            base.AttachToChart(chart);
             // Must be assigned before ConstructObjects, which passes _segmentAxisX to the series
             // and the label.
             _segmentAxisX = _owner._xAxis;
