@@ -118,9 +118,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             pt1.eventMarker.Highlight = Highlight.Off;
         }
 
-        internal override void ConfigureForTrader(TradingChart tchart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
-            base.ConfigureForTrader(tchart);
+            base.ConfigureForTrader(chart);
 
             // Axes must be set before UpdateChartObjects, which builds the annotation and series
             // on them.

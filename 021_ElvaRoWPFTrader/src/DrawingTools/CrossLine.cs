@@ -183,11 +183,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             Routines.ChartRoutines.UpdateLineAndControlPointStyle(highlight, LineWidth, LineColor);
         }
 
-        internal override void ConfigureForTrader(TradingChart sourceChart)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
             // The base call runs first. The axes are then read from _trader before CreateLine
             // uses them.
-            base.ConfigureForTrader(sourceChart);
+            base.ConfigureForTrader(chart);
             _axisX = _trader.xAxisMain;
             _axisY = _trader.TraderYAxisFromDrawingTool(this);
             CreateLine();

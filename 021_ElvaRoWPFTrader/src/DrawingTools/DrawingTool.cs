@@ -482,20 +482,20 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
 
 
-        internal virtual void ConfigureForTrader(TradingChart t)
+        internal virtual void ConfigureForTrader(TradingChart chart)
         {
             // Without an internal chart the tool is left unconfigured: _trader stays unset and
             // ControlPoints stays uninitialized, so PerformToolAction skips its action.
-            if (t.ViewXY1 == null)
+            if (chart.ViewXY1 == null)
             {
                 return;
             }
-            _trader = t;
-            _chart = t.ViewXY1;
+            _trader = chart;
+            _chart = chart.ViewXY1;
             // The first X axis is used. Listing the axes throws if the chart has none.
             _axisX = _chart.XAxes.ToArray()[0];
             // The Y axis is chosen by the chart for this particular tool.
-            _axisY = t.TraderYAxisFromDrawingTool(this);
+            _axisY = chart.TraderYAxisFromDrawingTool(this);
             InitializeFields();
         }
 

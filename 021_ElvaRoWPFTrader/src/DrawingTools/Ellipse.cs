@@ -266,9 +266,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// Draws the ellipse.
         /// </summary>
         /// <param name="engine">The indicator engine.</param>
-        internal override void ConfigureForTrader(TradingChart engine)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
-            base.ConfigureForTrader(engine);
+            base.ConfigureForTrader(chart);
 
             // Start X comes from the engine's drawing start and Y from the engine's event marker
             // conversion; both must be set before CreateEllipse builds the annotation.

@@ -305,9 +305,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			ControlPoints.Add(clp2);
 		}
 		#endregion
-		internal override void ConfigureForTrader(TradingChart Chart)
+		internal override void ConfigureForTrader(TradingChart chart)
 		{
-			base.ConfigureForTrader(Chart);
+			base.ConfigureForTrader(chart);
 			_axisX = _trader.xAxisMain;
 			// The controller chooses the Y axis per tool. Both axes must be set before
 			// InitializeChart builds series on them.

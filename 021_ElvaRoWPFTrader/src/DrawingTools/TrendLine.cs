@@ -95,10 +95,10 @@ namespace ElvaRo.WPF.Trader.DrawingTools
         /// this code is also being used during initializing concrete drawing tool after deserializing
         /// </summary>
         /// <param name="chartBase"></param>
-        internal override void ConfigureForTrader(TradingChart chartBase)
+        internal override void ConfigureForTrader(TradingChart chart)
         {
             // Base initialization runs first because _trader is read just after it.
-            base.ConfigureForTrader(chartBase);
+            base.ConfigureForTrader(chart);
 
             // The axes must be assigned before InitInstance, because every series is constructed
             // with SeriesXAxis and SeriesYAxis.

@@ -95,11 +95,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 
         #region AttachToStackSegment
-        internal override void CompleteWithChart(TradingChart zStackSegment)
+        internal override void CompleteWithChart(TradingChart chart)
         {
             // The base call must come first: it sets m_stackSegment, which the next line and
             // Construct read.
-            base.CompleteWithChart(zStackSegment);
+            base.CompleteWithChart(chart);
             m_zMasterAxisX = OwnerChart.xAxisMain;
             Construct();
         }

@@ -105,10 +105,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 
         #region AttachToStackSegment
-        internal override void CompleteWithChart(TradingChart zStackSegment)
+        internal override void CompleteWithChart(TradingChart chart)
         {
             // The base call must come first: it sets m_stackSegment, which Construct uses.
-            base.CompleteWithChart(zStackSegment);
+            base.CompleteWithChart(chart);
             m_zMasterAxisX = OwnerChart.xAxisMain;
             // Construct runs on every attach.
             Construct();

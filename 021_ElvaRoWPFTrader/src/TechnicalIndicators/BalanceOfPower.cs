@@ -189,11 +189,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         #region internal methods
 
-        internal override void CompleteWithChart(TradingChart chartAdvanced)
+        internal override void CompleteWithChart(TradingChart chart)
         {
             // The base class must run first; it sets up bopChart and the y axes that
             // CreateBOPSeries uses.
-            base.CompleteWithChart(chartAdvanced);
+            base.CompleteWithChart(chart);
 
             bopAxisX = OwnerChart.xAxisMain;
             CreateBOPSeries();

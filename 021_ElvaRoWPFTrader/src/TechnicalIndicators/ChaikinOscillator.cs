@@ -46,9 +46,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Construct must run before any data update. UpdateIndicatorValues, Disable and the
         /// property callbacks all use the series, baseline and label created here.
         /// </summary>
-        internal override void CompleteWithChart(TradingChart view)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.CompleteWithChart(view);
+            base.CompleteWithChart(chart);
 
             xAxis = OwnerChart.xAxisMain;
 

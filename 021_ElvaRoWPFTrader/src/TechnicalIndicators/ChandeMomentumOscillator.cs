@@ -218,9 +218,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         #region Private Methods
 
-        internal override void CompleteWithChart(TradingChart value)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.CompleteWithChart(value);
+            base.CompleteWithChart(chart);
             // axisX must be assigned before InitializeSeriesAndAxes, because every visual is built
             // on this shared quotes X axis.
             axisX = OwnerChart.xAxisMain;

@@ -296,9 +296,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         #region Private Methods
 
-        internal override void CompleteWithChart(TradingChart value)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.CompleteWithChart(value);
+            base.CompleteWithChart(chart);
             // axisX must be set before InitializeSeriesAndAxes, because all visuals are created on
             // it.
             axisX = OwnerChart.xAxisMain;

@@ -187,9 +187,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         // Called when the indicator is added to the chart
-        internal override void CompleteWithChart(TradingChart Chart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.CompleteWithChart(Chart);
+            base.CompleteWithChart(chart);
             // The shared X axis is only available after base.Attach has linked the chart.
             axisX = OwnerChart.xAxisMain;
             AddIndicatorToChart();

@@ -198,9 +198,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// <summary>
 		/// Add indicator to chart.
 		/// </summary>
-		internal override void CompleteWithChart(TradingChart instance)
+		internal override void CompleteWithChart(TradingChart chart)
 		{
-			base.CompleteWithChart(instance);
+			base.CompleteWithChart(chart);
 
 			this.xAxis = OwnerChart.xAxisMain;
 			CreateComponents();

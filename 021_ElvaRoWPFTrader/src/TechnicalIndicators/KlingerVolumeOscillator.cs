@@ -134,9 +134,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// Initializes indicator.
         /// </summary>
         /// <param name="aChart">OwnerChart.</param>
-        internal override void CompleteWithChart(TradingChart aChart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.CompleteWithChart(aChart);
+            base.CompleteWithChart(chart);
 
             // The indicator shares the chart's X axis, so its points line up with the price bars.
             // The Y axis comes from the base segment.

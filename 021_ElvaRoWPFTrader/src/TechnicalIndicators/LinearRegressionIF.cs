@@ -85,9 +85,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// The base call must come first, because it provides stack, chView and axisY. axisX must
         /// be taken from the stack before CreateSeries uses it.
         /// </summary>
-        internal override void CompleteWithChart(TradingChart chartView)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.CompleteWithChart(chartView);
+            base.CompleteWithChart(chart);
 
             axisX = OwnerChart.xAxisMain;
 

@@ -72,9 +72,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         /// base.SetChartView must run first, because CreateSeries needs stack, chView and axisY.
         /// axisX must also be assigned before CreateSeries.
         /// </summary>
-        internal override void CompleteWithChart(TradingChart chartView)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.CompleteWithChart(chartView);
+            base.CompleteWithChart(chart);
 
             axisX = OwnerChart.xAxisMain;
 

@@ -61,9 +61,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             IsInitialized = true;
         }
 
-        internal override void CompleteWithChart(TradingChart concreteTrader)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.CompleteWithChart(concreteTrader);
+            base.CompleteWithChart(chart);
             _axisX = OwnerChart.xAxisMain;
             InternalDraw();
         }

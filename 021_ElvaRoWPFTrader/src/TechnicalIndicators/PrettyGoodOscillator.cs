@@ -150,11 +150,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             IsInitialized = true;
         }
 
-        internal override void CompleteWithChart(TradingChart ctrChart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
             // Base initialization has to come first; it sets m_ctrChart, which the next line
             // reads.
-            base.CompleteWithChart(ctrChart);
+            base.CompleteWithChart(chart);
             m_axX = OwnerChart.xAxisMain;
             AfterConstructor();
         }

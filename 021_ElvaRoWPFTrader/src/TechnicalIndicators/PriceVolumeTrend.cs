@@ -93,9 +93,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             IsInitialized = true;
         }
 
-        internal override void CompleteWithChart(TradingChart ctrChart)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.CompleteWithChart(ctrChart);
+            base.CompleteWithChart(chart);
             m_axX = OwnerChart.xAxisMain;
             AfterConstructor();
         }

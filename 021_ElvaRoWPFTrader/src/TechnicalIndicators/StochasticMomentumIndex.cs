@@ -395,9 +395,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             this.yAxisSeg.InvalidateCustomTicks();
         }
 
-        internal override void CompleteWithChart(TradingChart tc)
+        internal override void CompleteWithChart(TradingChart chart)
         {
-            base.CompleteWithChart(tc);
+            base.CompleteWithChart(chart);
             // The x axis has to be taken from the panel before AddChartObjects, because every
             // series is constructed with it.
             this.xAxisInternal = this.OwnerChart.xAxisMain;

@@ -115,9 +115,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
     /// <summary>
     /// axisX must be taken from the chart before CreateSeries, which builds every series on it.
     /// </summary>
-    internal override void CompleteWithChart(TradingChart mChart)
+    internal override void CompleteWithChart(TradingChart chart)
     {
-      base.CompleteWithChart(mChart);
+      base.CompleteWithChart(chart);
       axisX = OwnerChart.xAxisMain;
       CreateSeries();
     }

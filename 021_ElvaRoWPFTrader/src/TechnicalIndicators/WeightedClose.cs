@@ -143,9 +143,9 @@ namespace ElvaRo.WPF.Trader
       }
 
       // run indicator specific construction
-      internal override void CompleteWithChart(TradingChart parentView)
+      internal override void CompleteWithChart(TradingChart chart)
       {
-        base.CompleteWithChart(parentView);
+        base.CompleteWithChart(chart);
         _xAxis = OwnerChart.xAxisMain; // default to main axes
         _yAxis = OwnerChart.yAxisMain; // get input axis
 

@@ -27,9 +27,9 @@ namespace ElvaRo.WPF.Trader
       }
 
       // run indicator specific construction
-      internal override void CompleteWithChart(TradingChart parentView)
+      internal override void CompleteWithChart(TradingChart chart)
       {
-        base.CompleteWithChart(parentView);
+        base.CompleteWithChart(chart);
 
         // The base constructs the series and axes first; the value label needs them to exist.
         setupVisuals();

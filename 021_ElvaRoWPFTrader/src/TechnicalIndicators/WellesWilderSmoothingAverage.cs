@@ -39,11 +39,11 @@ namespace ElvaRo.WPF.Trader
       }
       
       // run indicator specific construction
-      internal override void CompleteWithChart(TradingChart parentView)
+      internal override void CompleteWithChart(TradingChart chart)
       {
         // The series and axes come from the base construction, and the value label is created
         // against them afterwards.
-        base.CompleteWithChart(parentView);
+        base.CompleteWithChart(chart);
         
         // visuals and calculations
         setupVisuals();

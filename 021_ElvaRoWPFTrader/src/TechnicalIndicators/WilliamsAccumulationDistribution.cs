@@ -192,11 +192,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         #region Protected methods
 
-        internal override void CompleteWithChart(TradingChart trace)
+        internal override void CompleteWithChart(TradingChart chart)
         {
             // The base call must come first: InitSeries uses the chart, segment and YAxis that it
             // sets up.
-            base.CompleteWithChart(trace);
+            base.CompleteWithChart(chart);
             
             XAxis = OwnerChart.xAxisMain;
 
