@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Charting
             }
             set
             {
-                ibigg(value);
+                SetBackgroundFill(value);
                 RefreshCallback(this);
                 
             }
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else
                 {                    
-                    ibifw();                    
+                    CreateTitle();                    
                 }
                 ibigv();
                 RefreshCallback(this);
@@ -258,7 +258,7 @@ namespace ElvaRo.WinForms.Charting
             }
             set
             {
-                ibigl(value);
+                SetView3D(value);
                 RefreshCallback(this);
             }
         }
@@ -275,7 +275,7 @@ namespace ElvaRo.WinForms.Charting
             }
             set
             {
-                ibigi(value);                
+                SetViewXY(value);                
                 RefreshCallback(this);
             }
         }
@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Charting
             }
             set
             {
-                ibigj(value);
+                SetViewPolar(value);
                 RefreshCallback(this);
 
             }
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting
             }
             set
             {
-                ibigk(value as ViewSmith);
+                SetViewSmith(value as ViewSmith);
                 RefreshCallback(this);
 
             }
@@ -330,7 +330,7 @@ namespace ElvaRo.WinForms.Charting
             }
             set
             {
-                ibigm(value);
+                SetViewPie3D(value);
                 RefreshCallback(this);
 
             }
@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Charting
             }
             set
             {
-                ibign(value);
+                SetActiveView(value);
                 RefreshCallback(this);
 
             }
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting
                 // Clearing the animator runs extra handling; assigning a new timer does not.
                 if (m_effectControllerTimer == null)
                 {
-                    ibifx();
+                    StartEffectTimer();
                 }
             }
         }
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting
 
             set
             {
-                ibigp(value);
+                SetRenderOptions(value);
                 ExecPropertyChanged(this, this, 0, "");
             }
         }
@@ -394,7 +394,7 @@ namespace ElvaRo.WinForms.Charting
 
             set
             {
-                ibigo(value);
+                SetChartOptions(value);
                 ExecPropertyChanged(this, this, 0, "");
             }
         }
@@ -609,7 +609,7 @@ namespace ElvaRo.WinForms.Charting
                     break;
                 case 2:
                     // GID_END, end of the sequence
-                    ibigb();
+                    ResetActiveViewInteraction();
                     break;
                 case 3:
                     // GID_ZOOM, zoom in or out

@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Charting
                 return true;
             }
 
-            ibigu();
+            WarnLongUpdateBatch();
             // lmtgx is nonzero while the BeforeRendering handler runs (see below). This check
             // keeps a handler that triggers rendering from starting a nested frame.
             if (lmtfu == true || lmtgx != 0)
@@ -512,7 +512,7 @@ namespace ElvaRo.WinForms.Charting
                 }
             }
 
-            ibigq();
+            SwapGdiEngine();
 
             // The frame start tick is the base for pacing below, for lmthb and for
             // m_iLastFrameTime.
@@ -548,7 +548,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (m_timerRenderDeviceRecreater == null)
                     {
-                        ibifo(ref m_timerRenderDeviceRecreater, ibilj, 500, true);
+                        SetupTimer(ref m_timerRenderDeviceRecreater, ibilj, 500, true);
                     }
                     if (!ChartTools.IsTimerEnabled(m_timerRenderDeviceRecreater))
                     {
@@ -600,7 +600,7 @@ namespace ElvaRo.WinForms.Charting
                         if (sleepType == global::gtawn.nhujy)
                         {
                             lmtfn = true;
-                            ibifo(ref lmtbp, ibihd, iSleepTime, false);
+                            SetupTimer(ref lmtbp, ibihd, iSleepTime, false);
                             lmtbp.Start();
                             ibihm();
                             return true;
@@ -739,7 +739,7 @@ namespace ElvaRo.WinForms.Charting
                         ibihi(rendererType);
                     }
 
-                    ibigq();
+                    SwapGdiEngine();
                 }
                 // A size of 1 or less is refreshed from ClientSize once. If it is still that small
                 // (for example while minimised), nothing is drawn.
@@ -1210,7 +1210,7 @@ namespace ElvaRo.WinForms.Charting
             if (m_bTimeredErrorPending)
             {
                 m_bTimeredErrorPending = false;
-                ibifo(ref lmtdv, ibilh, 1000, false);
+                SetupTimer(ref lmtdv, ibilh, 1000, false);
                 lmtdv.Start();
             }
 
@@ -1312,7 +1312,7 @@ namespace ElvaRo.WinForms.Charting
 
                 return false;
             }
-            ibigq();
+            SwapGdiEngine();
 
             if (lmtgl == false && ChartMessage != null)
             {
@@ -1450,7 +1450,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // The timer ticks that LanneRen.2/.3 hand to ibifo: ibilj = m_timerRenderDeviceRecreater_Tick, ibihd = DrawChartFromDealayedSystem, ibilh =
+        // The timer ticks that LanneRen.2/.3 hand to SetupTimer: ibilj = m_timerRenderDeviceRecreater_Tick, ibihd = DrawChartFromDealayedSystem, ibilh =
         // m_timerErrorPending_Tick (with its three queued-error fields and timer lmtdv). Names: m_deviceState/DeviceState -> lmtfr/dgjsz (phltn =
         // WaitingCreationOnTimer, phlto = SessionValid, phltp = SessionInvalid), ActualWidth/Height -> ClientSize, m_bDeviceCreatePending -> lmtfq
         // (LanneRen.3:138), DisposeDevices -> DisposeInstanciatedObjectsForRendering, m_tDrawTimer/m_bWaitingForRefresh -> lmtbp/lmtfn, DrawChartMain -> ibihh,

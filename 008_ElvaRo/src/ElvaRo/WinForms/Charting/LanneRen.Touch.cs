@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Charting
         [DllImport("user32.dll", EntryPoint = "UnregisterTouchWindow", SetLastError = true)]
         private static extern bool UnregisterTouchWindowNative(IntPtr hWnd);
 
-        // The view switch (LanneRen.2 ibign) calls these before it sizes the new view; a user32 without the touch calls (Mono's)
+        // The view switch (LanneRen.2 SetActiveView) calls these before it sizes the new view; a user32 without the touch calls (Mono's)
         // leaves the window unregistered instead of throwing past that step.
         private static bool ibiez(IntPtr hWnd, uint ulFlags)
         {

@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Charting
 	{
         internal static int ibifk() { return lmthd; }
 
-        private void ibifl(int count, bool raiseEvent)
+        private void SetTotalChartCount(int count, bool raiseEvent)
         {
             lmthe = count;
 
@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        private unsafe void ibifm(nint hwnd, IntPtr newDpi, nint suggestedRect, ref bool handled)
+        private unsafe void HandleDpiChanged(nint hwnd, IntPtr newDpi, nint suggestedRect, ref bool handled)
         {
             const int SWP_NOZORDER = 0x0004;
             const int SWP_NOACTIVATE = 0x0010;
@@ -119,13 +119,13 @@ namespace ElvaRo.WinForms.Charting
             // Records this control's index before the count is raised. The event is not raised
             // here because construction has not finished yet.
             m_iID = lmthe;
-            ibifl(lmthe + 1, false);
+            SetTotalChartCount(lmthe + 1, false);
             lmthd++;
 
             m_CustomDynamicTheme = new ThemeBasics();
             m_DynamicTheme = new ThemeBasics();
 
-            ibify(settings);
+            CreateRenderOptions(settings);
 
             Options = new ChartOptions();
 
@@ -136,13 +136,13 @@ namespace ElvaRo.WinForms.Charting
 
             // Timers are created stopped. Only lmtbl, the effect timer and the ones started later
             // run right after construction.
-            ibifo(ref m_timerRenderDeviceRecreater, ibilj, 500, false);
+            SetupTimer(ref m_timerRenderDeviceRecreater, ibilj, 500, false);
 
-            ibifo(ref lmtbl, ibilg, 1000, false);
+            SetupTimer(ref lmtbl, ibilg, 1000, false);
 
             this.SetStyle(ControlStyles.UserPaint | ControlStyles.Opaque | ControlStyles.AllPaintingInWmPaint, true);
 
-            SystemEvents.SessionSwitch += ibiga;
+            SystemEvents.SessionSwitch += SystemEvents_SessionSwitch;
             lmtcl = new Stopwatch();
             lmtcl.Start();
 
@@ -158,26 +158,26 @@ namespace ElvaRo.WinForms.Charting
             this.BackColor = DefaultColors.Background;
             this.Dock = DockStyle.None;
 
-            ibifz();
+            CreateBackgroundFill();
             m_iColorRenderDeviceClear = DefaultColors.Background.ToArgb();
 
             lmtco = new ElvaRo.WinForms.Charting.Fill((IChartNode)null);
 
-            ibifr();
-            ibifs();
-            ibift();
-            ibifu();
-            ibifv();
-            // The view selection must follow the creation of all views, because ibign assigns
+            CreateView3D();
+            CreateViewXY();
+            CreateViewPolar();
+            CreateViewSmith();
+            CreateViewPie3D();
+            // The view selection must follow the creation of all views, because SetActiveView assigns
             // lmtbs and lmtbt from those fields.
-            ibign(m_chartType);
+            SetActiveView(m_chartType);
 
             // default size
             this.MinimumSize = new Size(
                 m_viewXY.m_iMarginLeft + m_viewXY.m_iMarginRight,
                 m_viewXY.m_iMarginTop + m_viewXY.m_iMarginBottom);
 
-            ibifw();
+            CreateTitle();
 
             ibila();
 
@@ -185,7 +185,7 @@ namespace ElvaRo.WinForms.Charting
             if (m_rd != null)
                 m_rd.EnableAntiAlias(false);
 
-            ibifx();
+            StartEffectTimer();
 
             lmtcf = ibihh;
             lmtdj = OnResizeInner;
@@ -201,9 +201,9 @@ namespace ElvaRo.WinForms.Charting
             MouseEnter += ibijv;
             MouseLeave += ibijt;
 
-            this.HandleCreated += ibigc;
+            this.HandleCreated += Chart_HandleCreated;
 
-            ibifo(ref m_timerResizeUpdate, t_BufferedRendering_Tick, m_renderOptions != null ? m_renderOptions.m_iUpdateOnResizeTimeInterval : WM_ENABLE, false);
+            SetupTimer(ref m_timerResizeUpdate, t_BufferedRendering_Tick, m_renderOptions != null ? m_renderOptions.m_iUpdateOnResizeTimeInterval : WM_ENABLE, false);
 
             m_legendBoxLayoutCalculator = new LegendBoxLayoutCalculator();
 
@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Charting
 
             UpdateHintAndStatisticsCollection();
 
-            ibifo(ref m_scalingTimer, ibifq, 35, false);
+            SetupTimer(ref m_scalingTimer, ScalingTimer_Tick, 35, false);
 
             m_listTextsDrawAnnotationsXY = new();
             lmtkn = new Dictionary<int, List<int>>();
@@ -227,7 +227,7 @@ namespace ElvaRo.WinForms.Charting
         /// Rebuilds the timer. Any previous instance is stopped, unhooked and disposed. The start
         /// argument is not used, so callers start the timer themselves.
         /// </summary>
-        void ibifo(ref System.Windows.Forms.Timer timer, Action<object, EventArgs> handler, int interval, bool start = false)
+        void SetupTimer(ref System.Windows.Forms.Timer timer, Action<object, EventArgs> handler, int interval, bool start = false)
         {
             if (timer != null)
             {
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting
             timer.Interval = interval;
         }
 
-        void ibifp(ref System.Timers.Timer timer, System.Timers.ElapsedEventHandler handler, int interval, bool start = false)
+        void SetupElapsedTimer(ref System.Timers.Timer timer, System.Timers.ElapsedEventHandler handler, int interval, bool start = false)
         {
             if (timer != null)
             {
@@ -259,7 +259,7 @@ namespace ElvaRo.WinForms.Charting
         /// Keeps axes attached to the current XY view and pushes any pending scaling continuation
         /// on visible axes.
         /// </summary>
-        void ibifq(object sender, EventArgs e)
+        void ScalingTimer_Tick(object sender, EventArgs e)
         {
             if (m_viewXY == null)
                 return;
@@ -287,38 +287,38 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        void ibifr()
+        void CreateView3D()
         {
             if (m_view3D != null)
                 m_view3D.Dispose();
             m_view3D = new ElvaRo.WinForms.Charting.Views.View3D.View3D(this);
         }
-        void ibifs()
+        void CreateViewXY()
         {
             if (m_viewXY != null)
                 m_viewXY.Dispose();
             m_viewXY = new ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY(this);
         }
-        void ibift()
+        void CreateViewPolar()
         {
             if (m_viewPolar != null)
                 m_viewPolar.Dispose();
             m_viewPolar = new ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar(this);
         }
-        void ibifu()
+        void CreateViewSmith()
         {
             if (m_viewSmith != null)
                 m_viewSmith.Dispose();
             m_viewSmith = new ElvaRo.WinForms.Charting.Views.ViewSmith.ViewSmith(this);
         }
-        void ibifv()
+        void CreateViewPie3D()
         {
             if (m_viewPie3D != null)
                 m_viewPie3D.Dispose();
             m_viewPie3D = new ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D(this);
         }
 
-        void ibifw()
+        void CreateTitle()
         {
             if (m_title != null)
                 m_title.Dispose();
@@ -336,18 +336,18 @@ namespace ElvaRo.WinForms.Charting
             m_bTweakPresentsDisabled = false;
         }
 
-        void ibifx()
+        void StartEffectTimer()
         {
-            ibifo(ref m_effectControllerTimer, ibigf, WM_ENABLE, false);
+            SetupTimer(ref m_effectControllerTimer, EffectTimer_Tick, WM_ENABLE, false);
             m_effectControllerTimer.Start();
         }
-        void ibify(RenderingSettings settings)
+        void CreateRenderOptions(RenderingSettings settings)
         {
             m_renderOptions = new ElvaRo.WinForms.Charting.Views.RenderOptionsCommon((IChartNode)this, settings);
             ibims(m_renderOptions.HeadlessMode);
         }
 
-        void ibifz()
+        void CreateBackgroundFill()
         {
             if (m_fillBackground != null)
                 m_fillBackground.Dispose();
@@ -363,7 +363,7 @@ namespace ElvaRo.WinForms.Charting
         /// In headless mode session switches are ignored. Lock, logoff and disconnect stop the
         /// repaint timer; connect, logon and unlock resume through ibiib.
         /// </summary>
-        void ibiga(object sender, SessionSwitchEventArgs e)
+        void SystemEvents_SessionSwitch(object sender, SessionSwitchEventArgs e)
         {
             if (lmtga)
                 return;
@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        void ibigb()
+        void ResetActiveViewInteraction()
         {
             if (m_chartType == ActiveView.ViewXY)
             {
@@ -402,7 +402,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        void ibigc(object sender, EventArgs e)
+        void Chart_HandleCreated(object sender, EventArgs e)
         {
             // Force full chart update
             lmtfq = true;
@@ -582,7 +582,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		void ibigf(object sender, EventArgs e)
+		void EffectTimer_Tick(object sender, EventArgs e)
 		{
             if (m_bDisposing)
                     return;
@@ -638,7 +638,7 @@ namespace ElvaRo.WinForms.Charting
 
 		internal ElvaRo.RenderingEngine.IRenderingEngine ufqmy { get { return m_rd; } }
 
-		void ibigg(ElvaRo.WinForms.Charting.Fill fill)
+		void SetBackgroundFill(ElvaRo.WinForms.Charting.Fill fill)
 		{
 			if (m_fillBackground != null && m_fillBackground != fill)
 				m_fillBackground.Dispose();
@@ -647,7 +647,7 @@ namespace ElvaRo.WinForms.Charting
 				m_fillBackground.ChangeParentChartNode(this);
 		}
 
-		void ibigh(ElvaRo.WinForms.Charting.Titles.ChartTitle title)
+		void SetTitle(ElvaRo.WinForms.Charting.Titles.ChartTitle title)
 		{
 			if (m_title != null && m_title != title)
 				m_title.Dispose();
@@ -658,7 +658,7 @@ namespace ElvaRo.WinForms.Charting
 			ibigv();
 		}
 
-		void ibigi(ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY view)
+		void SetViewXY(ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY view)
 		{
 			// Setting the current view again is a no-op, so it is not disposed while it is still
 			// in use.
@@ -681,11 +681,11 @@ namespace ElvaRo.WinForms.Charting
 				}
 				catch {}
 
-				ibign(m_chartType);
+				SetActiveView(m_chartType);
 			}
 		}
 
-		void ibigj(ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar view)
+		void SetViewPolar(ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar view)
 		{
 			if (m_viewPolar != null && m_viewPolar != view)
 				m_viewPolar.Dispose();
@@ -700,11 +700,11 @@ namespace ElvaRo.WinForms.Charting
 				}
 				catch (Exception) {}
 
-				ibign(m_chartType);
+				SetActiveView(m_chartType);
 			}
 		}
 
-		void ibigk(ElvaRo.WinForms.Charting.Views.ViewSmith.ViewSmith view)
+		void SetViewSmith(ElvaRo.WinForms.Charting.Views.ViewSmith.ViewSmith view)
 		{
 			if (m_viewSmith != null && m_viewSmith != view)
 				m_viewSmith.Dispose();
@@ -719,11 +719,11 @@ namespace ElvaRo.WinForms.Charting
 				}
 				catch (Exception) {}
 
-				ibign(m_chartType);
+				SetActiveView(m_chartType);
 			}
 		}
 
-		void ibigl(ElvaRo.WinForms.Charting.Views.View3D.View3D view)
+		void SetView3D(ElvaRo.WinForms.Charting.Views.View3D.View3D view)
 		{
 			if (m_view3D != null && m_view3D != view)
 				m_view3D.Dispose();
@@ -738,11 +738,11 @@ namespace ElvaRo.WinForms.Charting
 				}
 				catch (Exception) {}
 
-				ibign(m_chartType);
+				SetActiveView(m_chartType);
 			}
 		}
 
-		void ibigm(ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D view)
+		void SetViewPie3D(ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D view)
 		{
 			if (m_viewPie3D != null && m_viewPie3D != view)
 				m_viewPie3D.Dispose();
@@ -757,7 +757,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				catch (Exception) {}
 
-				ibign(m_chartType);
+				SetActiveView(m_chartType);
 			}
 		}
 
@@ -766,7 +766,7 @@ namespace ElvaRo.WinForms.Charting
         /// stays balanced even when an exception is swallowed. XY, polar and Smith keep the 3D view
         /// in lmtbs and use ibiez; 3D and pie use ibifa.
         /// </summary>
-        void ibign(ActiveView view)
+        void SetActiveView(ActiveView view)
 		{
 			m_chartType = view;
 			ibigs();
@@ -829,7 +829,7 @@ namespace ElvaRo.WinForms.Charting
 		/// A null argument is replaced with new default options, so m_chartOptions is never left
 		/// null.
 		/// </summary>
-		void ibigo(ChartOptions options)
+		void SetChartOptions(ChartOptions options)
 		{
 			if (m_chartOptions != null && m_chartOptions != options)
 				m_chartOptions.Dispose();
@@ -840,10 +840,10 @@ namespace ElvaRo.WinForms.Charting
 				m_chartOptions.ChangeParentChartNode(this);
 		}
 
-		void ibigp(ElvaRo.WinForms.Charting.Views.RenderOptionsCommon options)
+		void SetRenderOptions(ElvaRo.WinForms.Charting.Views.RenderOptionsCommon options)
 		{
 			// Reassigning the same instance returns early, so the current options are not
-			// disposed. Null rebuilds the defaults through ibify.
+			// disposed. Null rebuilds the defaults through CreateRenderOptions.
 			if (options == m_renderOptions)
 				return;
 
@@ -861,7 +861,7 @@ namespace ElvaRo.WinForms.Charting
 				m_renderOptions.ChangeParentChartNode(this);
 			}
 			else
-				ibify(null);
+				CreateRenderOptions(null);
 		}
 
 		/// <summary>
@@ -869,7 +869,7 @@ namespace ElvaRo.WinForms.Charting
 		/// the previous engine in m_OrgEngine so it can be restored later. The update state is
 		/// preserved across the swap.
 		/// </summary>
-		void ibigq()
+		void SwapGdiEngine()
 		{
 	        lmtge = false;
 
@@ -887,7 +887,7 @@ namespace ElvaRo.WinForms.Charting
 
                 m_OrgEngine = m_rd;
 				m_rd = m_reGDI;
-				ibigr();
+				CreateMeasureDelegates();
 
 				lmtfk = eOldState;
 			}
@@ -907,7 +907,7 @@ namespace ElvaRo.WinForms.Charting
                 m_rd = m_OrgEngine;
 				m_OrgEngine = null;
 
-				ibigr();
+				CreateMeasureDelegates();
 			}
 		}
 
@@ -915,7 +915,7 @@ namespace ElvaRo.WinForms.Charting
 		/// With no argument, both wrappers are built from the current engine. With an engine
 		/// argument, both wrap the same dyclq. With neither, they are cleared.
 		/// </summary>
-		void ibigr(gtawf engine = null)
+		void CreateMeasureDelegates(gtawf engine = null)
 		{
 			if (engine == null && m_rd != null)
 			{
@@ -956,7 +956,7 @@ namespace ElvaRo.WinForms.Charting
 		public void ResetBeginUpdateCount() { lock (m_renderingStateLock) { lmtgx = 0; } }
 		/// <summary>
 		/// The public counter lmtgv is kept apart from the internal lmtgx so that internal batches
-		/// do not count toward the long-batch warning in ibigu.
+		/// do not count toward the long-batch warning in WarnLongUpdateBatch.
 		/// </summary>
 		public void BeginUpdate() { ibigs(); lmtgv++; }
 		/// <summary>
@@ -964,7 +964,7 @@ namespace ElvaRo.WinForms.Charting
 		/// moves lmtfk from exluz to exlva so timer-driven rendering is held off until the matching
 		/// ibigt.
 		/// </summary>
-		internal void ibigs() { lock (m_renderingStateLock) { if (lmtfk == dgjsy.exluz) { lmtfk = dgjsy.exlva; } ibigu(); lmtgx++; } }
+		internal void ibigs() { lock (m_renderingStateLock) { if (lmtfk == dgjsy.exluz) { lmtfk = dgjsy.exlva; } WarnLongUpdateBatch(); lmtgx++; } }
 		public void EndUpdate() { lmtgv--; ibigt(); }
 		/// <summary>
 		/// Closes one ibigs batch. The count drops under the lock and the state only returns to
@@ -980,8 +980,8 @@ namespace ElvaRo.WinForms.Charting
 				if (lmtfk == dgjsy.exlva)
 					lmtfk = dgjsy.exluz;
 			} 
-			ibigu(); 
-			// The counter is checked after the lock is released and after ibigu, so an unbalanced
+			WarnLongUpdateBatch(); 
+			// The counter is checked after the lock is released and after WarnLongUpdateBatch, so an unbalanced
 			// call has already changed the count and the state when the exception is raised.
 			if (lmtgx < 0)
 			{
@@ -996,7 +996,7 @@ namespace ElvaRo.WinForms.Charting
 		/// lmtio stops the warning from repeating until the public count returns to zero and the
 		/// stopwatch restarts.
 		/// </summary>
-		void ibigu()
+		void WarnLongUpdateBatch()
 		{
 			if (lmtip == null)
 				lmtip = new Stopwatch();

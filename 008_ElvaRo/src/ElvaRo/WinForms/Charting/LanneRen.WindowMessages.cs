@@ -327,7 +327,7 @@ namespace ElvaRo.WinForms.Charting
             else if (message.Msg == WM_DPICHANGED)
             {
                 bool _handled = false;
-                ibifm(message.HWnd, message.WParam, message.LParam, ref _handled);
+                HandleDpiChanged(message.HWnd, message.WParam, message.LParam, ref _handled);
                 message.Result = _handled ? new IntPtr(1) : new IntPtr(0);
             }
             else if (message.Msg == WM_GESTURE)
@@ -519,7 +519,7 @@ namespace ElvaRo.WinForms.Charting
 
                 if (!_isRealTouch)
                 {
-                    ibigb();
+                    ResetActiveViewInteraction();
                     if (lmtbs != null)
                         lmtbs.StopUserInteraction();
 

@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // The dispose steps on this control's fields: the constructor's 1000 ms timer lmtbl/ibilg, the frame-delay timer lmtbp/ibihd and the device-recreate tick ibilj (set up
-        // by the constructor's ibifo calls); the effect/rendering-gap/frame-limiter stopwatches lmtcl/lmtip/lmtiq, the map/polar-sector/polygon blink fills lmtcm/lmtcn/lmtco,
+        // by the constructor's SetupTimer calls); the effect/rendering-gap/frame-limiter stopwatches lmtcl/lmtip/lmtiq, the map/polar-sector/polygon blink fills lmtcm/lmtcn/lmtco,
         // the enhanced-AA target lmtds, the visible X axes lmtkt and the map-name rectangle lists lmtjx/lmtjy/lmtka. The legend-box layout calculator keeps no view reference, so
         // the field is just nulled.
         private void PerformDisposeInstanciatedObjects(bool performClear)
@@ -258,7 +258,7 @@ namespace ElvaRo.WinForms.Charting
                     _subscriptionExpiredNag.Dispose();
                     _subscriptionExpiredNag = null;
                 }
-                SystemEvents.SessionSwitch -= ibiga;
+                SystemEvents.SessionSwitch -= SystemEvents_SessionSwitch;
                 if (m_listDrawedAnnotations != null)
                 {
                     m_listDrawedAnnotations.DisposeAllAndClear();
@@ -267,8 +267,8 @@ namespace ElvaRo.WinForms.Charting
                 DeleteTimer(ref m_timerRenderDeviceRecreater, ibilj);
                 DeleteTimer(ref m_timerResizeUpdate, t_BufferedRendering_Tick);
                 DeleteTimer(ref lmtbl, ibilg);
-                DeleteTimer(ref m_effectControllerTimer, ibigf);
-                DeleteTimer(ref m_scalingTimer, ibifq);
+                DeleteTimer(ref m_effectControllerTimer, EffectTimer_Tick);
+                DeleteTimer(ref m_scalingTimer, ScalingTimer_Tick);
                 if (m_annotationMapPowered != null)
                 {
                     m_annotationMapPowered.Dispose();
@@ -484,7 +484,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // Device state lmtfr (dgjsz: ibiga sets phltp/phlto for SessionInvalid/SessionValid), chart stencil lmtke and whole-area fill lmtkf (made at
+        // Device state lmtfr (dgjsz: SystemEvents_SessionSwitch sets phltp/phlto for SessionInvalid/SessionValid), chart stencil lmtke and whole-area fill lmtkf (made at
         // the MakeRectangle statements), measure delegate lmtgt (set from m_rd's MeasureString), engine message handler ibige.
         private void DisposeInstanciatedObjectsForRendering(bool dispose = true)
         {
@@ -622,9 +622,9 @@ namespace ElvaRo.WinForms.Charting
             m_isStartDispose = 0;
 
             // The total chart count is decremented before base disposal, while the chart is still marked not disposed
-            // (UpdateTotalChartCount = ibifl/lmthe).
+            // (UpdateTotalChartCount = SetTotalChartCount/lmthe).
             if (!m_bDisposed)
-                ibifl(lmthe -= 1, disposing);
+                SetTotalChartCount(lmthe -= 1, disposing);
             base.Dispose(disposing);
             // The flag is set last. Input handlers use it to ignore events after this point.
             m_bDisposed = true;

@@ -281,10 +281,10 @@ namespace ElvaRo.WinForms.Charting
 		internal ColorTheme _ThemeChanged;
 		// The designer container Dispose(bool) frees (LightningChart.2; InitializeComponent's pair in LightningChart.5).
 		private System.ComponentModel.IContainer components = null;
-		// The custom-message timer LightningChart.3 creates through ibifo(ref System.Windows.Forms.Timer, ...) and starts.
+		// The custom-message timer LightningChart.3 creates through SetupTimer(ref System.Windows.Forms.Timer, ...) and starts.
 		internal System.Windows.Forms.Timer m_SetChartMessageAsCustomMessageTimer;
 		// The constructor's 1000 ms timer, the frame-delay timer and the scaling timer (LanneRen.2/.3 create them through
-		// ibifo(ref System.Windows.Forms.Timer, ...) = SetupTimer; LightningChart.2 frees them).
+		// SetupTimer(ref System.Windows.Forms.Timer, ...) = SetupTimer; LightningChart.2 frees them).
 		internal System.Windows.Forms.Timer lmtbl, lmtbp, m_scalingTimer;
 		// Dispose(bool) counts disposed charts here (m_iDisposedChartsCount, static).
 		internal static int m_IsReparentedCustomChart;

@@ -406,7 +406,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd = m_OrgEngine;
                     m_OrgEngine = null;
 
-                    ibigr(null);
+                    CreateMeasureDelegates(null);
 
                     TmpRD.Dispose();
                 }
@@ -2610,7 +2610,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // DrawChartGdiNagAndFinalization, ResetTitlePosition, ClearMarginSourceObjectData: DrawLicensingNagGdi = ibiio (LanneRen.5),
-        // UpdateEngineDelegates = ibigr, RenderDeviceGDIPlus.Flush = gtawf.dycjw, m_destinationGDI = lmtcg,
+        // UpdateEngineDelegates = CreateMeasureDelegates, RenderDeviceGDIPlus.Flush = gtawf.dycjw, m_destinationGDI = lmtcg,
         // ViewXY.FreeAllSeriesDrawData(false) = InvalidateDrawData(false) (the view call ClearMarkerData makes), a title's m_rectTextMeasured
         // / m_fAxisTitleSize = m_rectText / natzw ((-1, -1) = not measured).
         private void DrawChartGdiNagAndFinalization(Destination destination, bool nag)
@@ -2622,7 +2622,7 @@ namespace ElvaRo.WinForms.Charting
 
             // The engine delegates are cleared before the renderer reference is dropped, so no
             // callback can still reach the released renderer.
-            ibigr(null);
+            CreateMeasureDelegates(null);
 
             // finalization
             lmtlq.dycjw();
@@ -4006,7 +4006,7 @@ namespace ElvaRo.WinForms.Charting
         // ibila (called by the constructor, LanneRen.3:170 "rebuilds the engine", LanneRen.3:748 `if (m_rd == null)`, LanneRen.9:1046
         // InitializeRenderingDevice) creates the chart's engine: RecreateRenderDevice + GetDeviceCandidates on the core engine API. After the
         // per-device loop the device state becomes available with an engine and the recreate-pending flag stays set only without one. Names:
-        // m_deviceTypeCurrent = m_rendererDeviceType, m_listEngineInitResults = lmtho, GenEngineInitSettings = ibimx, UpdateEngineDelegates = ibigr,
+        // m_deviceTypeCurrent = m_rendererDeviceType, m_listEngineInitResults = lmtho, GenEngineInitSettings = ibimx, UpdateEngineDelegates = CreateMeasureDelegates,
         // m_iEngineInitFailCount = lmtbm, HandleChartMessage = ReportChartMessage, m_deviceState/DeviceState.DeviceAvailable = lmtfr/dgjsz.phltk,
         // m_bDeviceCreatePending = lmtfq; the maximum anti-alias level is not cached (GetRenderDeviceInfo asks the engine).
         // DrawPolygonSeries (RenderPage calls it at two statements). Names: PolygonSeries' page lists and page-1 data pair alphabetically
@@ -4643,7 +4643,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rendererDeviceType = candidate;
                     m_iRenderEngine = d11 ? 11 : 9;
                     // The string measurer is bound to one engine instance (LanneRen.2's engine swap rebinds it too).
-                    ibigr(null);
+                    CreateMeasureDelegates(null);
                     break;
                 }
                 if (engine != null)
@@ -6475,7 +6475,7 @@ namespace ElvaRo.WinForms.Charting
 				lmtbt.SetControlSize(lmtcu, lmtcv);
 		}
 
-        // DrawXYChartGDI; RenderDeviceGDIPlus = gtawf (its ctor takes the context and the chart), UpdateEngineDelegates(dev) = ibigr (LanneRen.2:909), m_bExportBitmapsWithSVG = gtawf.hjszj
+        // DrawXYChartGDI; RenderDeviceGDIPlus = gtawf (its ctor takes the context and the chart), UpdateEngineDelegates(dev) = CreateMeasureDelegates (LanneRen.2:909), m_bExportBitmapsWithSVG = gtawf.hjszj
         // (the bool after the destination field). ViewXY CalculateXAxisHeights(w, measure) / CalculateYAxisWidths(w, measure) / YAxisSegmentCheckAndUpdate =
         // StartBuildingRectAnglesYOffsetsScaleFactors(w, measure, true) (sums the visible X axes' heights into natra = m_fTotalXAxisHeight, resetting their cached sizes first) /
         // StartBuildingRectAnglesYOffsetsScaleFactorsY(measure) / FindLastUnsegmentedYAxis (same body), the calls LanneRen.19's D3D layout makes at the same steps; m_iVisibleXAxisCount /
@@ -6520,7 +6520,7 @@ namespace ElvaRo.WinForms.Charting
             try
             {
                 lmtlq = new gtawf(context, this);
-                ibigr(lmtlq);
+                CreateMeasureDelegates(lmtlq);
                 lmtcg = context.botgm;
 
                 if (m_viewXY.m_autoLabelLocator != null)

@@ -524,7 +524,7 @@ namespace ElvaRo.WinForms.Charting
 					// false for it. Each tick then removes one message per view.
 					if (!ChartTools.IsTimerEnabled(m_SetChartMessageAsCustomMessageTimer))
 					{
-						ibifo(ref m_SetChartMessageAsCustomMessageTimer, CustomMessageTimer_Tick, 10000, false);
+						SetupTimer(ref m_SetChartMessageAsCustomMessageTimer, CustomMessageTimer_Tick, 10000, false);
 						m_SetChartMessageAsCustomMessageTimer.Start();
 					}
 				}
