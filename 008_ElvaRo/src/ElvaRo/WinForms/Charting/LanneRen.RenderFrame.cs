@@ -479,7 +479,7 @@ namespace ElvaRo.WinForms.Charting
                                 // its target and renderer kind are updated.
                                 if (m_reGDI == null)
                                 {
-                                    ibihi(rendererType);
+                                    CreateGdiRenderer(rendererType);
                                 }
                                 else
                                 {
@@ -542,20 +542,20 @@ namespace ElvaRo.WinForms.Charting
                     }
                 }
 
-                // In state phltn no drawing happens. A 500 ms timer (ibilj) is created once and
+                // In state phltn no drawing happens. A 500 ms timer (RenderDeviceRecreaterTimer_Tick) is created once and
                 // started if it is not running, so recovery is polled.
                 if (lmtfr == dgjsz.phltn)
                 {
                     if (m_timerRenderDeviceRecreater == null)
                     {
-                        SetupTimer(ref m_timerRenderDeviceRecreater, ibilj, 500, true);
+                        SetupTimer(ref m_timerRenderDeviceRecreater, RenderDeviceRecreaterTimer_Tick, 500, true);
                     }
                     if (!ChartTools.IsTimerEnabled(m_timerRenderDeviceRecreater))
                     {
                         m_timerRenderDeviceRecreater.Start();
                     }
                     lmtcq = 0;
-                    ibihm();
+                    CheckVisualErrorReport();
                     return true;
                 }
 
@@ -594,15 +594,15 @@ namespace ElvaRo.WinForms.Charting
                     if (iSleepTime < 0) iSleepTime = iSleep;
                     if (iSleepTime <= iSleep)
                     {
-                        // nhujy defers the frame with a one-shot timer (ibihd) and returns. lmtfn
+                        // nhujy defers the frame with a one-shot timer (DelayedFrameTimer_Tick) and returns. lmtfn
                         // then blocks direct frames until the timer fires. nhujz blocks this
                         // thread for the remaining time instead.
                         if (sleepType == global::gtawn.nhujy)
                         {
                             lmtfn = true;
-                            SetupTimer(ref lmtbp, ibihd, iSleepTime, false);
+                            SetupTimer(ref lmtbp, DelayedFrameTimer_Tick, iSleepTime, false);
                             lmtbp.Start();
-                            ibihm();
+                            CheckVisualErrorReport();
                             return true;
                         }
                         else if (sleepType == global::gtawn.nhujz)
@@ -624,7 +624,7 @@ namespace ElvaRo.WinForms.Charting
                 if (lmtfk == dgjsy.exlva || lmtfk == dgjsy.exlvc || lmtfk == dgjsy.exlvb)
                 {
                     lmtcq = 0;
-                    ibihm();
+                    CheckVisualErrorReport();
                     return true;
                 }
 
@@ -632,27 +632,27 @@ namespace ElvaRo.WinForms.Charting
                 if (lmtfr == dgjsz.phltp || lmtfr == dgjsz.phltm)
                 {
                     lmtcq = 0;
-                    ibihm();
+                    CheckVisualErrorReport();
                     return true;
                 }
 
-                // Without options or with device type None there is nothing to draw to. ibihm then
+                // Without options or with device type None there is nothing to draw to. CheckVisualErrorReport then
                 // shows the failure label once the retry limit is exceeded.
                 if (m_renderOptions == null || m_renderOptions.m_deviceType == RendererDeviceType.None)
                 {
                     lmtcq = 0;
-                    ibihm();
+                    CheckVisualErrorReport();
                     return true;
                 }
 
                 if ((m_rd != null && m_rd.IsDisposing) || lmtgx > 0)
                 {
                     lmtcq = 0;
-                    ibihm();
+                    CheckVisualErrorReport();
                     return true;
                 }
 
-                ibihn();
+                RemoveEngineFailureLabel();
 
                 // Busy mark for this frame. It is set under lmtfl and cleared at the end or on
                 // each early exit.
@@ -736,7 +736,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (rendererType == global::ElvaRo.Common.InternalEnums.Destination.Print)
                     {
-                        ibihi(rendererType);
+                        CreateGdiRenderer(rendererType);
                     }
 
                     SwapGdiEngine();
@@ -812,7 +812,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_rd.MakeRectangle(new RectangleRD(0f, 0f, lmtct, lmtcs), 0d, ColorRD.White, ColorRD.White, ref lmtkf);
                 }
-                ibikk(lmtct, lmtcs);
+                CreateChartFillStencil(lmtct, lmtcs);
                 if (BeforeRendering != null)
                 {
                     BeforeRenderingEventArgs beforeRenderingArgs = new BeforeRenderingEventArgs();
@@ -1205,12 +1205,12 @@ namespace ElvaRo.WinForms.Charting
                 }
             }
 
-            // A pending error message is shown by a one-shot 1000 ms timer (ibilh) rather than
+            // A pending error message is shown by a one-shot 1000 ms timer (ErrorPendingTimer_Tick) rather than
             // inside the frame.
             if (m_bTimeredErrorPending)
             {
                 m_bTimeredErrorPending = false;
-                SetupTimer(ref lmtdv, ibilh, 1000, false);
+                SetupTimer(ref lmtdv, ErrorPendingTimer_Tick, 1000, false);
                 lmtdv.Start();
             }
 
@@ -1345,7 +1345,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Creates the GDI renderer. gkgky is false only for round views.
         /// </summary>
-        private void ibihi(global::ElvaRo.Common.InternalEnums.Destination rendererType)
+        private void CreateGdiRenderer(global::ElvaRo.Common.InternalEnums.Destination rendererType)
         {
             m_reGDI = new global::gtawh(this, rendererType, lmtdp);
 
@@ -1406,7 +1406,7 @@ namespace ElvaRo.WinForms.Charting
         /// Shows a docked label with lmtbn once engine start failures exceed
         /// m_iEngineInitFailCountLimit. Below the limit, any such label is removed.
         /// </summary>
-        private void ibihm()
+        private void CheckVisualErrorReport()
         {
             if (lmtbm > m_iEngineInitFailCountLimit)
             {
@@ -1427,11 +1427,11 @@ namespace ElvaRo.WinForms.Charting
             }
             else
             {
-                ibihn();
+                RemoveEngineFailureLabel();
             }
         }
 
-        // lmtbm/lmtbn: the failed engine-start count (m_iEngineInitFailCount) and the text (m_strEngineErrorMsg) that ibihm
+        // lmtbm/lmtbn: the failed engine-start count (m_iEngineInitFailCount) and the text (m_strEngineErrorMsg) that CheckVisualErrorReport
         // (CheckVisualErrorReport) shows past the limit.
         internal int lmtbm;
         private static readonly string lmtbn = "LanneRen(tm) could not initialize any of the requested rendering devices.";
@@ -1439,7 +1439,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Disposes the failure label and clears it so a later failure creates a new one.
         /// </summary>
-        private void ibihn()
+        private void RemoveEngineFailureLabel()
         {
             if (lmtbq != null)
             {
@@ -1450,7 +1450,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // The timer ticks that LanneRen.2/.3 hand to SetupTimer: ibilj = m_timerRenderDeviceRecreater_Tick, ibihd = DrawChartFromDealayedSystem, ibilh =
+        // The timer ticks that LanneRen.2/.3 hand to SetupTimer: RenderDeviceRecreaterTimer_Tick = m_timerRenderDeviceRecreater_Tick, DelayedFrameTimer_Tick = DrawChartFromDealayedSystem, ErrorPendingTimer_Tick =
         // m_timerErrorPending_Tick (with its three queued-error fields and timer lmtdv). Names: m_deviceState/DeviceState -> lmtfr/dgjsz (phltn =
         // WaitingCreationOnTimer, phlto = SessionValid, phltp = SessionInvalid), ActualWidth/Height -> ClientSize, m_bDeviceCreatePending -> lmtfq
         // (LanneRen.3:138), DisposeDevices -> DisposeInstanciatedObjectsForRendering, m_tDrawTimer/m_bWaitingForRefresh -> lmtbp/lmtfn, DrawChartMain -> ibihh,
@@ -1460,7 +1460,7 @@ namespace ElvaRo.WinForms.Charting
         internal string m_strTimeredErrorMsg;
         internal bool m_bThrowTimeredError;
 
-        void ibilj(object sender, EventArgs e)
+        void RenderDeviceRecreaterTimer_Tick(object sender, EventArgs e)
         {
             if (m_bDisposing)
                 return;
@@ -1482,7 +1482,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        void ibihd(object sender, EventArgs e)
+        void DelayedFrameTimer_Tick(object sender, EventArgs e)
         {
             this.lmtbp.Stop();
             this.lmtfn = false;
@@ -1516,7 +1516,7 @@ namespace ElvaRo.WinForms.Charting
             SizeChangedInt();
         }
 
-        void ibilh(object sender, EventArgs e)
+        void ErrorPendingTimer_Tick(object sender, EventArgs e)
         {
             if (m_bDisposing)
                 return;
@@ -1530,10 +1530,10 @@ namespace ElvaRo.WinForms.Charting
             m_strTimeredErrorMsg = "";
         }
 
-        // ibikk: CreateChartFillStencil, called at the frame-start statement, after the whole-area rectangle. Names:
+        // CreateChartFillStencil: CreateChartFillStencil, called at the frame-start statement, after the whole-area rectangle. Names:
         // m_deviceState/DeviceAvailable/DeviceAvailableOccluded -> lmtfr/dgjsz.phltk/phltl, m_ddFillChartStencil -> lmtke
         // (LanneRen.19:320).
-        void ibikk(int iWidth, int iHeight)
+        void CreateChartFillStencil(int iWidth, int iHeight)
         {
             RectangleRD clientAreaRect = new RectangleRD(0, 0, iWidth, iHeight);
             if (m_rd != null)

@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Timers are created stopped. Only lmtbl, the effect timer and the ones started later
             // run right after construction.
-            SetupTimer(ref m_timerRenderDeviceRecreater, ibilj, 500, false);
+            SetupTimer(ref m_timerRenderDeviceRecreater, RenderDeviceRecreaterTimer_Tick, 500, false);
 
             SetupTimer(ref lmtbl, ibilg, 1000, false);
 

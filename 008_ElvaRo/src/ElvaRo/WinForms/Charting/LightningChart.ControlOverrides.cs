@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Charting
             return new Double2(px, mEvent.Position.Y);
         }
 
-        // The dispose steps on this control's fields: the constructor's 1000 ms timer lmtbl/ibilg, the frame-delay timer lmtbp/ibihd and the device-recreate tick ibilj (set up
+        // The dispose steps on this control's fields: the constructor's 1000 ms timer lmtbl/ibilg, the frame-delay timer lmtbp/DelayedFrameTimer_Tick and the device-recreate tick RenderDeviceRecreaterTimer_Tick (set up
         // by the constructor's SetupTimer calls); the effect/rendering-gap/frame-limiter stopwatches lmtcl/lmtip/lmtiq, the map/polar-sector/polygon blink fills lmtcm/lmtcn/lmtco,
         // the enhanced-AA target lmtds, the visible X axes lmtkt and the map-name rectangle lists lmtjx/lmtjy/lmtka. The legend-box layout calculator keeps no view reference, so
         // the field is just nulled.
@@ -263,8 +263,8 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_listDrawedAnnotations.DisposeAllAndClear();
                 }
-                DeleteTimer(ref lmtbp, ibihd);
-                DeleteTimer(ref m_timerRenderDeviceRecreater, ibilj);
+                DeleteTimer(ref lmtbp, DelayedFrameTimer_Tick);
+                DeleteTimer(ref m_timerRenderDeviceRecreater, RenderDeviceRecreaterTimer_Tick);
                 DeleteTimer(ref m_timerResizeUpdate, t_BufferedRendering_Tick);
                 DeleteTimer(ref lmtbl, ibilg);
                 DeleteTimer(ref m_effectControllerTimer, EffectTimer_Tick);

@@ -422,7 +422,7 @@ namespace ElvaRo.WinForms.Charting
                 }
             }
 
-            ibihm();
+            CheckVisualErrorReport();
 
             // The timer is started only once per wait. The state change below stops repeated calls
             // from queuing more starts.
@@ -4656,7 +4656,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 RenderingEngineChanged(m_rendererDeviceType, GetRenderDeviceInfo(), this, DateTime.Now);
             }
-            // The failed-start count ibihm compares with its limit before it shows the engine error text; a started engine clears it.
+            // The failed-start count CheckVisualErrorReport compares with its limit before it shows the engine error text; a started engine clears it.
             lmtbm = m_rd == null ? lmtbm + 1 : 0;
             if (m_rd == null && candidates.Length > 0)
             {
