@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Draws the debug overlay only when m_bShowDebugData is set. lmtim selects the fixed
 		/// multi-line text instead of the live statistics.
 		/// </summary>
-		private void ibiim()
+		private void DrawDebugOverlay()
 		{
 			if (m_rd == null)
 				return;
@@ -214,7 +214,7 @@ namespace ElvaRo.WinForms.Charting
 			ibjbv(_subscriptionExpiredNag._label);
 		}
 
-		private void ibiis()
+		private void DrawChartBackgroundFill()
 		{
 			if (m_fillBackground != null)
 			{
@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Charting
 		/// xwzck, and every xwzdr(true) is matched by xwzdr(false). Keep these pairs balanced when
 		/// adding steps.
 		/// </summary>
-		private void ibiit(AnnotationBase annotation, List<BatchTextDrawItem> layerItems)
+		private void RenderAnnotation(AnnotationBase annotation, List<BatchTextDrawItem> layerItems)
 		{
 			DrawData arrowStartPath = annotation.navel;
 			DrawData arrowEndPath = annotation.naven;
@@ -398,7 +398,7 @@ namespace ElvaRo.WinForms.Charting
 				if (borderAntialiased)
 					m_rd.EnableAntiAlias(true);
 
-				ibiiu(0, annotation, borderPath);
+				DrawAnnotationBorder(0, annotation, borderPath);
 				borderPath = null;
 
 				if (borderAntialiased)
@@ -420,10 +420,10 @@ namespace ElvaRo.WinForms.Charting
 			{
 				m_rd.EnableAntiAlias(true);
 				if (firstHandlePath != null)
-					ibiiw(annotation, ref firstHandlePath, 50);
-				ibiiv(annotation, ref centerHandlePath, handlePaths, 50);
+					DrawFirstHandle(annotation, ref firstHandlePath, 50);
+				DrawCenterHandles(annotation, ref centerHandlePath, handlePaths, 50);
 				if (lastHandlePath != null)
-					ibiix(annotation, ref lastHandlePath, 50);
+					DrawLastHandle(annotation, ref lastHandlePath, 50);
 				m_rd.EnableAntiAlias(false);
 			}
 		}
@@ -433,7 +433,7 @@ namespace ElvaRo.WinForms.Charting
 		/// filling m_fillBorder, in the border color, clipped to the path. boundsIndex 0 selects
 		/// navge, and any other value selects navgf.
 		/// </summary>
-		private void ibiiu(int boundsIndex, AnnotationBase annotation, DrawData path,
+		private void DrawAnnotationBorder(int boundsIndex, AnnotationBase annotation, DrawData path,
 			DrawData clipPath = null)
 		{
 			if (annotation.m_lineStyleBorder.natja.A == 255)
@@ -477,7 +477,7 @@ namespace ElvaRo.WinForms.Charting
 		/// only for the handle that is hovered or selected, and it is disposed after drawing. When
 		/// no highlight is drawn, the caller's path reference is set to null.
 		/// </summary>
-		private void ibiiv(AnnotationBase annotation, ref DrawData path,
+		private void DrawCenterHandles(AnnotationBase annotation, ref DrawData path,
 			DrawData[] paths, double width)
 		{
 			if (path != null)
@@ -541,7 +541,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private void ibiiw(AnnotationBase annotation, ref DrawData path,
+		private void DrawFirstHandle(AnnotationBase annotation, ref DrawData path,
 			double width)
 		{
 			DrawData highlightPath = null;
@@ -566,7 +566,7 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.DrawWithDrawData(path);
 		}
 
-		private void ibiix(AnnotationBase annotation, ref DrawData path,
+		private void DrawLastHandle(AnnotationBase annotation, ref DrawData path,
 			double width)
 		{
 			DrawData highlightPath = null;
@@ -609,7 +609,7 @@ namespace ElvaRo.WinForms.Charting
 
 		#region internal
 		/// <summary>
-		/// Undoes the export setup: it restores margins, the title distances saved in ibija, the
+		/// Undoes the export setup: it restores margins, the title distances saved in PrepareExport, the
 		/// renderer size and the update type. It clears any pending export state in lmtiy.
 		/// </summary>
 		internal void ibiiy(int width, int height, Padding margins,
@@ -694,7 +694,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private Padding ibija(int width, int height, int currentWidth, int currentHeight,
+		private Padding PrepareExport(int width, int height, int currentWidth, int currentHeight,
 			bool allowScaling, string fileName, TargetImageFormat format,
 			out bool gdiRendering, out ChartUpdateTypes updateType, out bool timerWasRunning)
 		{
@@ -832,11 +832,11 @@ namespace ElvaRo.WinForms.Charting
 				m_renderOptions.UpdateType = ChartUpdateTypes.Sync;
 		}
 
-		private void ibijc()
+		private void OnImageDrawnCheckFile()
 		{
 			lmtbu = false;
 			m_bTriggerGDIRender = false;
-			ImageDrawnOnChart -= ibijc;
+			ImageDrawnOnChart -= OnImageDrawnCheckFile;
 			if (lmtfm.IsHeld)
 				lmtfm.Exit();
 
@@ -846,10 +846,10 @@ namespace ElvaRo.WinForms.Charting
 			lmtir.Set();
 		}
 
-		private void ibijd()
+		private void OnImageDrawnSaveToStream()
 		{
 			lmtbu = false;
-			ImageDrawnOnChart -= ibijd;
+			ImageDrawnOnChart -= OnImageDrawnSaveToStream;
 			if (lmtfm.IsHeld)
 				lmtfm.Exit();
 
@@ -868,10 +868,10 @@ namespace ElvaRo.WinForms.Charting
 			lmtir.Set();
 		}
 
-		private void ibije()
+		private void OnImageDrawnCopyToClipboard()
 		{
 			lmtbu = false;
-			ImageDrawnOnChart -= ibije;
+			ImageDrawnOnChart -= OnImageDrawnCopyToClipboard;
 			if (lmtfm.IsHeld)
 				lmtfm.Exit();
 
@@ -879,7 +879,7 @@ namespace ElvaRo.WinForms.Charting
 			lmtir.Set();
 		}
 
-		private TargetImageFormat ibijf(string fileName)
+		private TargetImageFormat GetImageFormatFromExtension(string fileName)
 		{
 			string extension = Path.GetExtension(fileName);
 			// Matching is case-insensitive. GetExtension keeps the leading dot. A name with no
@@ -914,7 +914,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <summary>
 		/// Exports at a given size by resizing the renderer, rendering, saving and then restoring
 		/// the size. An empty name or a non-positive size returns false. The same size as the
-		/// control falls through to the plain overload. An unknown extension throws from ibijf
+		/// control falls through to the plain overload. An unknown extension throws from GetImageFormatFromExtension
 		/// rather than returning false.
 		/// </summary>
 		public bool SaveToFile(string fileName,
@@ -933,7 +933,7 @@ namespace ElvaRo.WinForms.Charting
 			if (currentWidth == width && currentHeight == height)
 				return SaveToFile(fileName, antialiasOptions);
 
-			TargetImageFormat format = ibijf(fileName);
+			TargetImageFormat format = GetImageFormatFromExtension(fileName);
 			if (!ibijm(format))
 				return false;
 
@@ -941,7 +941,7 @@ namespace ElvaRo.WinForms.Charting
 			lmtgx++;
 			ChartUpdateTypes updateType = ChartUpdateTypes.Sync;
 			bool timerWasRunning = lmtfn;
-			Padding margins = ibija(width, height, currentWidth, currentHeight,
+			Padding margins = PrepareExport(width, height, currentWidth, currentHeight,
 										  AllowScreenCoordinateChanges, fileName,
 										  format, out gdiRendering, out updateType, out timerWasRunning);
 			lmtgx--;
@@ -955,9 +955,9 @@ namespace ElvaRo.WinForms.Charting
 			Map.RenderingOptimization drawOptimization = m_viewXY.m_map.m_drawOptimization;
 			m_viewXY.m_map.m_drawOptimization = Map.RenderingOptimization.None;
 
-			// ibijc removes itself from eqgiw, so it runs for this export only. It also sets
+			// OnImageDrawnCheckFile removes itself from eqgiw, so it runs for this export only. It also sets
 			// lmtir, which the wait below tests.
-			ImageDrawnOnChart += ibijc;
+			ImageDrawnOnChart += OnImageDrawnCheckFile;
 			m_rd.PrepareRenderTargetSurfaceForSave(width, height);
 			OnResizeInner(width, height, false);
 

@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Charting {
 			RectangleRD rd = RectangleRD.Empty;
 			m_rd.SetClipRect(rd);
 			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
-			this.ibiis();
+			this.DrawChartBackgroundFill();
 			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 			// The legend item count must be known before the legend box is set up and the axes
 			// rectangle is laid out, because both use it for sizing.
@@ -835,7 +835,7 @@ namespace ElvaRo.WinForms.Charting {
 				this.m_legendBoxLayoutCalculator.UpdatePosition(this,
 					this.m_viewPolar.m_legendBox, aLegendItemCount);
 
-				this.ibiis();
+				this.DrawChartBackgroundFill();
 
 				//Setup margins
 				m_rd.SetMargins(this.m_viewPolar.m_iMarginLeft, this.m_viewPolar.m_iMarginTop,

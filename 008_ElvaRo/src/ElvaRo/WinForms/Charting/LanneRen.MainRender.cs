@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting
 			// Renderer state is prepared before any early return, so a frame with no view or no
 			// axes still starts from the same renderer setup.
 			m_rd.InitializeXYDraw();
-			ibiis();
+			DrawChartBackgroundFill();
 			// If no ViewXY, no render at all.
 			if (m_viewXY == null)
 			{

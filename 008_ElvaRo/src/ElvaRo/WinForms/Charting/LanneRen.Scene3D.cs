@@ -687,7 +687,7 @@ namespace ElvaRo.WinForms.Charting
 						this.m_rd.InitializeXYDraw();
 					}
 				}
-				this.ibiit(annotation3DBase, renderItems);
+				this.RenderAnnotation(annotation3DBase, renderItems);
 			}
 			// All annotation items are drawn in one batch after the loop and then disposed, so
 			// none of them outlive this frame.

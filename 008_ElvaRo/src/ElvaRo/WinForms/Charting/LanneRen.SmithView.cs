@@ -209,7 +209,7 @@ namespace ElvaRo.WinForms.Charting
             }
             // The clipping region is reset before the annotation solids are built.
             m_rd.SetClipRect(RectangleRD.Empty);
-            ibiit(annotation, listSolids);
+            RenderAnnotation(annotation, listSolids);
         }
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace ElvaRo.WinForms.Charting
                 this.m_legendBoxLayoutCalculator.UpdatePosition(this, m_viewSmith.m_legendBox, measurementModeView);
 
 
-                this.ibiis();
+                this.DrawChartBackgroundFill();
 
                     // Margins are applied only after the legend and titles have set them.
                     m_rd.SetMargins(m_viewSmith.m_iMarginLeft, m_viewSmith.m_iMarginTop, m_viewSmith.m_iMarginRight, m_viewSmith.m_iMarginBottom);

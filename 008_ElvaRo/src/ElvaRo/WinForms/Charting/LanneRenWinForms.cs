@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (m_chartOptions.m_bShowDebugData)
             {
-                ibiim();
+                DrawDebugOverlay();
             }
 
             bool isAcademicLmKey = (lmthp != null && lmthp.IsAcademic);

@@ -354,7 +354,7 @@ namespace ElvaRo.WinForms.Charting
 
             ElvaRo.RenderingDefinitions.RectangleRD previousViewport = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
             m_rd.SetClipRect(previousViewport);
-            ibiis();
+            DrawChartBackgroundFill();
             m_rd.SetMargins(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 

@@ -61,9 +61,9 @@ namespace ElvaRo.WinForms.Charting
 
 			try
 			{
-				// ibijf takes the format from the file extension and may throw. The update type is
+				// GetImageFormatFromExtension takes the format from the file extension and may throw. The update type is
 				// restored before the failure is reported.
-				targetFormat = ibijf(fileName);
+				targetFormat = GetImageFormatFromExtension(fileName);
 			}
 			catch (Exception e)
 			{
@@ -626,17 +626,17 @@ namespace ElvaRo.WinForms.Charting
 
 			bool triggerGdiRender;
 
-			// lmtgx is raised only while ibija runs.
+			// lmtgx is raised only while PrepareExport runs.
 			lmtgx++;
 
 			//Set rendering quality to high and update all
 			var updateType = ChartUpdateTypes.Sync;
 			// originalUpdateType is what ibiiy restores at the end. The update type returned by
-			// ibija applies only during the capture.
+			// PrepareExport applies only during the capture.
 			var originalUpdateType = m_renderOptions.UpdateType;
 			var axesRenderingEnabled = lmtfn;
 
-			var originalPadding = ibija(width, height, originalWidth, originalHeight, AllowScreenCoordinateChanges, null, format, out triggerGdiRender, out updateType, out axesRenderingEnabled);
+			var originalPadding = PrepareExport(width, height, originalWidth, originalHeight, AllowScreenCoordinateChanges, null, format, out triggerGdiRender, out updateType, out axesRenderingEnabled);
 
 			lmtgx--;
 
@@ -660,9 +660,9 @@ namespace ElvaRo.WinForms.Charting
 			var drawOptimization = m_viewXY.m_map.m_drawOptimization;
 			m_viewXY.m_map.m_drawOptimization = Maps.Map.RenderingOptimization.None;
 
-			// ibijd is attached before the size change below, so it is in place for any render
+			// OnImageDrawnSaveToStream is attached before the size change below, so it is in place for any render
 			// that the change starts.
-			ImageDrawnOnChart += ibijd;
+			ImageDrawnOnChart += OnImageDrawnSaveToStream;
 
 			// xwzht and OnResizeInner both take the new size and run under lmtfl, so they are applied as
 			// one step with respect to other holders of that lock.
@@ -920,13 +920,13 @@ namespace ElvaRo.WinForms.Charting
 			var originalUpdateType = m_renderOptions.UpdateType;
 			var axesRenderingEnabled = lmtfn;
 
-			var originalPadding = ibija(width, height, originalWidth, originalHeight, AllowScreenCoordinateChanges, null, targetFormat, out triggerGdiRender, out updateType, out axesRenderingEnabled);
+			var originalPadding = PrepareExport(width, height, originalWidth, originalHeight, AllowScreenCoordinateChanges, null, targetFormat, out triggerGdiRender, out updateType, out axesRenderingEnabled);
 
 			string emfFileName = lmtdp;
 
 			m_bTriggerGDIRender = triggerGdiRender;
 
-			// lmtit is cleared before ibije is attached so that a result from an earlier capture
+			// lmtit is cleared before OnImageDrawnCopyToClipboard is attached so that a result from an earlier capture
 			// is not returned.
 			lmtit = false;
 
@@ -936,7 +936,7 @@ namespace ElvaRo.WinForms.Charting
 			var drawOptimization = m_viewXY.m_map.m_drawOptimization;
 			m_viewXY.m_map.m_drawOptimization = Maps.Map.RenderingOptimization.None;
 
-			ImageDrawnOnChart += ibije;
+			ImageDrawnOnChart += OnImageDrawnCopyToClipboard;
 
 			lock (m_renderingStateLock)
 			{

@@ -805,7 +805,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			{
 				bool borderAntialiased = annotation.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.None;
 				m_rd.EnableAntiAlias(borderAntialiased);
-				ibiiu(pass, annotation, borderGeometry, scaleBreakClip);
+				DrawAnnotationBorder(pass, annotation, borderGeometry, scaleBreakClip);
 				if (borderAntialiased)
 				{
 					m_rd.EnableAntiAlias(false);
@@ -827,13 +827,13 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				m_rd.SetClipRect(clipRect);
 				if (moveHandle != null)
 				{
-					ibiiw(annotation, ref moveHandle, 50.0);
+					DrawFirstHandle(annotation, ref moveHandle, 50.0);
 				}
 				m_rd.SetClipRect(clipRect);
-				ibiiv(annotation, ref resizeHandle, resizeHandles, 50.0);
+				DrawCenterHandles(annotation, ref resizeHandle, resizeHandles, 50.0);
 				if (rotateHandle != null)
 				{
-					ibiix(annotation, ref rotateHandle, 50.0);
+					DrawLastHandle(annotation, ref rotateHandle, 50.0);
 				}
 				if (handlesClipped)
 				{
