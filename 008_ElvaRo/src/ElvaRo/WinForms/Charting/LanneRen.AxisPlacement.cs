@@ -10,7 +10,7 @@ namespace ElvaRo.WinForms.Charting {
         /// true if any visible X axis reports navbp. Margins are passed by reference and get the
         /// padding added.
         /// </summary>
-        private bool ibiub(Views.ViewXY.AxisLayout layout, bool autoMargins, float axisSpacing, ref int marginLeft, ref int marginRight, ref int marginTop, ref int marginBottom, bool applyMinimumHeight) {
+        private bool CalculateXAxisMargins(Views.ViewXY.AxisLayout layout, bool autoMargins, float axisSpacing, ref int marginLeft, ref int marginRight, ref int marginTop, ref int marginBottom, bool applyMinimumHeight) {
             // Save old content side margins.
             int oldLeft;
             int oldRight;
@@ -28,10 +28,10 @@ namespace ElvaRo.WinForms.Charting {
                 lmtld = true;
                 enumXAxisAutoPlacement = layout.m_XAxisAutoPlacement;
             }
-            lmtlb = ibitz();
+            lmtlb = PrepareXAxesForPixelPlacement();
             lmtku.Clear();
             if (autoMargins) {
-                ibiuc(lmtlb, ref marginLeft, ref marginRight);
+                FitMarginsToXAxisLabels(lmtlb, ref marginLeft, ref marginRight);
             }
             bool result = false;
             for (int i = 0; i < lmtlb; i++) {
@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Charting {
             // Axis positions are laid out from the final bottom margin, after scroll bars and
             // padding are in.
             graphBottom = lmtcs - marginBottom;
-            ibiud(axisSpacing, enumXAxisAutoPlacement, graphTop, graphBottom);
+            SetXAxesPositions(axisSpacing, enumXAxisAutoPlacement, graphTop, graphBottom);
             ibivw(m_viewXY, oldLeft, oldRight, oldTop, oldBottom);
             return result;
         }
@@ -272,7 +272,7 @@ namespace ElvaRo.WinForms.Charting {
         /// past the graph ends, and half the axis line width always fit. Each side gets at least 1
         /// pixel.
         /// </summary>
-        private void ibiuc(int axisCount, ref int marginLeft, ref int marginRight) {
+        private void FitMarginsToXAxisLabels(int axisCount, ref int marginLeft, ref int marginRight) {
             int left = 0;
             int right = 0;
             for (int i = 0; i < axisCount; i++) {
@@ -302,7 +302,7 @@ namespace ElvaRo.WinForms.Charting {
         /// top axes stack upward from the top, each step being the axis size plus spacing. With
         /// placement Off every axis gets top + 1.
         /// </summary>
-        private void ibiud(float spacing, XAxisAutoPlacement placement, float top, float bottom) {
+        private void SetXAxesPositions(float spacing, XAxisAutoPlacement placement, float top, float bottom) {
             switch (placement) {
                 case XAxisAutoPlacement.Off:
                     for (int j = 0; j < lmtlb; j++) {
@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Charting {
         /// auto placement and layout, segmented or not. The content side margins are saved first
         /// and put back at the end.
         /// </summary>
-        private void ibiue(Views.ViewXY.AxisLayout layout, bool autoMargins, ref int marginLeft, ref int marginRight, bool applyMinimumWidth, bool updateFlag) {
+        private void CalculateYAxisMargins(Views.ViewXY.AxisLayout layout, bool autoMargins, ref int marginLeft, ref int marginRight, bool applyMinimumWidth, bool updateFlag) {
             // Save old content side margins.
             int oldLeft;
             int oldRight;
@@ -472,8 +472,8 @@ namespace ElvaRo.WinForms.Charting {
                 double[] rightOffsets = new double[this.lmtlf.Count];
                 double[] leftOffsets = new double[this.lmtlf.Count];
                 Dictionary<int, List<int>>.KeyCollection segmentKeys = null;
-                ibiuh(enumYAxesLayout, layout, ref segmentKeys);
-                // segmentKeys is filled by ibiuh only when the layout is Segmented. Any other
+                SetYAxesSides(enumYAxesLayout, layout, ref segmentKeys);
+                // segmentKeys is filled by SetYAxesSides only when the layout is Segmented. Any other
                 // layout leaves it null here.
                 foreach (int key in segmentKeys) {
                     if (enumYAxisAutoPlacement != YAxisAutoPlacement.Off) {
@@ -590,7 +590,7 @@ namespace ElvaRo.WinForms.Charting {
                 int axesLeft = 0;
                 int axesRight = 0;
                 // Y axis margins are never narrower than what the X-axis end labels need.
-                ibiuc(this.lmtlb, ref axesLeft, ref axesRight);
+                FitMarginsToXAxisLabels(this.lmtlb, ref axesLeft, ref axesRight);
                 if (leftExtent < axesLeft) {
                     marginLeft = axesLeft;
                 } else {
@@ -667,7 +667,7 @@ namespace ElvaRo.WinForms.Charting {
 
             ibivw(m_viewXY, oldLeft, oldRight, oldTop, oldBottom);
         }
-        private void ibiuf(bool recalculate) {
+        private void RecalculateYAxisGaps(bool recalculate) {
             for (int i = 0; i < lmtlh; i++) {
                 Axes.AxisY axis = lmtlf[i];
                 axis.nauyw = -1f;
@@ -679,7 +679,7 @@ namespace ElvaRo.WinForms.Charting {
         /// Resolves the label format for a Y axis once; a non-empty stored format skips all work.
         /// Auto formatting derives it from the value at the bottom of the axis's graph segment.
         /// </summary>
-        private void ibiug(Axes.AxisY axis) {
+        private void ResolveYAxisLabelFormat(Axes.AxisY axis) {
             if (!string.IsNullOrEmpty(axis.navdw))
                 return;
 
@@ -718,7 +718,7 @@ namespace ElvaRo.WinForms.Charting {
         /// Sets side and alignment for every Y axis. In segmented mode the alternation counts
         /// within each segment, so every segment starts on the same side.
         /// </summary>
-        private void ibiuh(YAxesLayout yAxesLayout, Views.ViewXY.AxisLayout layout, ref Dictionary<int, List<int>>.KeyCollection segmentKeys) {
+        private void SetYAxesSides(YAxesLayout yAxesLayout, Views.ViewXY.AxisLayout layout, ref Dictionary<int, List<int>>.KeyCollection segmentKeys) {
             YAxisAutoPlacement enumYAxisAutoPlacement = YAxisAutoPlacement.Off;
             bool segmented = false;
             if (layout != null) {
@@ -753,7 +753,7 @@ namespace ElvaRo.WinForms.Charting {
                             ((enumYAxisAutoPlacement == YAxisAutoPlacement.LeftThenRight) && ((j % 2) == 1)) ||
                             ((enumYAxisAutoPlacement == YAxisAutoPlacement.RightThenLeft) && ((j % 2) == 0)) ||
                             ((enumYAxisAutoPlacement == YAxisAutoPlacement.Explicit) && (axisy.m_eExplicitAutoPlacementSide == YAxisExplicitAutoPlacementSide.Right));
-                        ibiui(axisy, layout, placeRight);
+                        AlignAutoPlacedYAxis(axisy, layout, placeRight);
                     }
                 }
             } else {
@@ -764,7 +764,7 @@ namespace ElvaRo.WinForms.Charting {
                         ((enumYAxisAutoPlacement == YAxisAutoPlacement.LeftThenRight) && ((k % 2) == 1)) ||
                         ((enumYAxisAutoPlacement == YAxisAutoPlacement.RightThenLeft) && ((k % 2) == 0)) ||
                         ((enumYAxisAutoPlacement == YAxisAutoPlacement.Explicit) && (axis.m_eExplicitAutoPlacementSide == YAxisExplicitAutoPlacementSide.Right));
-                    ibiui(axis, layout, placeRight);
+                    AlignAutoPlacedYAxis(axis, layout, placeRight);
                 }
             }
         }
@@ -773,7 +773,7 @@ namespace ElvaRo.WinForms.Charting {
         /// and the rest get Right. Its percent position is then taken from that alignment. layout
         /// must not be null.
         /// </summary>
-        private void ibiui(Axes.AxisY axis, Views.ViewXY.AxisLayout layout, bool placeRight) {
+        private void AlignAutoPlacedYAxis(Axes.AxisY axis, Views.ViewXY.AxisLayout layout, bool placeRight) {
             ElvaRo.WinForms.Charting.Alignment alignment = ElvaRo.WinForms.Charting.Alignment.Center;
             bool hasAlignment = axis.m_majorTickStyle != null;
             if (layout.m_YAxisAutoPlacement != YAxisAutoPlacement.Off) {
@@ -803,7 +803,7 @@ namespace ElvaRo.WinForms.Charting {
         /// Clamps a segment index into the list's range. Too large gives the last index, and
         /// negative or an empty list gives 0.
         /// </summary>
-        private static int ibiuj(Views.ViewXY.AxisLayout layout, int segmentIndex) {
+        private static int ClampSegmentIndex(Views.ViewXY.AxisLayout layout, int segmentIndex) {
             if (layout.m_listYAxisSegments.Count <= segmentIndex) {
                 segmentIndex = layout.m_listYAxisSegments.Count - 1;
             }

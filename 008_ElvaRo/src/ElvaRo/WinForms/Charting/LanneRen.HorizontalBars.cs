@@ -1,6 +1,6 @@
 // DrawBars (DrawBarSeriesHorizontal): its 4th parameter is the axis segment its caller ibiyo passes. Names as the vertical counterpart ibiyp
 // (LanneRen.32) and the GDI counterpart ibjat (LanneRen.40) use them: ibiml/ibimk/ibimj (group building, width, layout),
-// nauan.fbhix/fbhja/fbhiz (rectangles, value indexes, fills), ReduceBarRectangles, ibitv (clip areas), nauam (shadows), ibiyk (filled
+// nauan.fbhix/fbhja/fbhiz (rectangles, value indexes, fills), ReduceBarRectangles, GetClipAreaForSeriesCache (clip areas), nauam (shadows), ibiyk (filled
 // rectangle list), DrawRect (label background), ibimb (text centre), lmtgt (measure), axis_x.navbj/navbk (first/last group),
 // AxisX.ValueToCoordF (= ValueToCoordNonDPI), the segment's oqoio/oqoip/oqoit. The title alignment Legacy is an alias of BarTop, written
 // BarTop here (this enum has no Legacy).
@@ -174,7 +174,7 @@ namespace ElvaRo.WinForms.Charting
             // The clip area geometry is rebuilt here and disposed again at the end of this
             // iteration. It is built once more in the bar pass, so a pass never reuses the other
             // pass's DrawData.
-            ddClip = ibitv(barSeries, dMin, dMax, dAxisTop, dAxisHeight);
+            ddClip = GetClipAreaForSeriesCache(barSeries, dMin, dMax, dAxisTop, dAxisHeight);
           }else
             barSeries.naukf = null;
           #endregion
@@ -302,7 +302,7 @@ namespace ElvaRo.WinForms.Charting
           bool hasClipArea = barSeries.m_aClipAreas != null;
           if (hasClipArea)
           {
-            ddClip = ibitv(barSeries, dMin, dMax, dYBarAxisTop, dAxisHeight);
+            ddClip = GetClipAreaForSeriesCache(barSeries, dMin, dMax, dYBarAxisTop, dAxisHeight);
           }
           else
             barSeries.naukf = null;

@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting {
 								// Without clip areas, naukf is cleared. With clip areas, the mesh
 								// built for them is drawn and released in this same step.
 								if (intensityGridSeries.m_aClipAreas != null && intensityGridSeries.m_aClipAreas.Count > 0) {
-									global::ElvaRo.RenderingEngine.DrawData oMesh = ibitv(intensityGridSeries, dMin, dMax, fTop, fBottom);
+									global::ElvaRo.RenderingEngine.DrawData oMesh = GetClipAreaForSeriesCache(intensityGridSeries, dMin, dMax, fTop, fBottom);
 									if (!bDrawedClipEnd) {
 										this.m_rd.DrawDataAsStencil(lmtke);
 									}

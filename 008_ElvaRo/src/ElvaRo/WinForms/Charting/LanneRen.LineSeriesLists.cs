@@ -369,7 +369,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_rd.ClearStencil(lmtfs, 0);
                     m_rd.DrawDataAsStencil(lmtke);
-                    DrawData clipGeometry = ibitv(series, xMin, xMax, segmentTop, segmentHeight);
+                    DrawData clipGeometry = GetClipAreaForSeriesCache(series, xMin, xMax, segmentTop, segmentHeight);
                     m_rd.ClearDataFromStencil(clipGeometry);
                     // The clip geometry is released by ref right after it is applied.
                     DrawData.DisposeAndNull(ref clipGeometry);

@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <summary>
 		/// Main render method for single chart.
 		/// </summary>
-		private void ibitb()
+		private void RenderViewXY()
 		{
 			// Renderer state is prepared before any early return, so a frame with no view or no
 			// axes still starts from the same renderer setup.
@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return;
 			}
-			// These hold the visible axis counts from the previous frame; ibitd resets and
+			// These hold the visible axis counts from the previous frame; PrepareAxesAndCheckLayout resets and
 			// recounts them, so they must be captured first.
 			int previousXAxisCount = lmtlb;
 			int previousYAxisCount = lmtlh;
@@ -56,21 +56,21 @@ namespace ElvaRo.WinForms.Charting
 			bool bAutoAdjustMargins;
 			bool wasAutomatic;
 			int maxYAxisCount = GetScaledPadding();
-			// ibitd returns recalculateStuff, which goes true when axes, series, visibility or the
+			// PrepareAxesAndCheckLayout returns recalculateStuff, which goes true when axes, series, visibility or the
 			// data cursor changed since the last frame.
-			ibitd(ref anyLogarithmic, ref recalculateStuff, previousXAxisCount, previousYAxisCount, maxYAxisCount, false, out gridLayout, out axisLayout, out bAutoAdjustMargins, out wasAutomatic);
+			PrepareAxesAndCheckLayout(ref anyLogarithmic, ref recalculateStuff, previousXAxisCount, previousYAxisCount, maxYAxisCount, false, out gridLayout, out axisLayout, out bAutoAdjustMargins, out wasAutomatic);
 			m_legendBoxLayoutCalculator.UpdateLegendMargins(m_viewXY);
 			// A full margin relayout runs only when something changed under auto margins, when the
 			// auto-margin mode itself toggled, or when the view flagged a change. Otherwise only
 			// the Y axis segment heights are refreshed.
 			if ((recalculateStuff && bAutoAdjustMargins) || wasAutomatic != bAutoAdjustMargins || m_viewXY.natqo || m_viewXY.natqp)
 			{
-				ibite(previousXAxisCount, previousYAxisCount, gridLayout, axisLayout, bAutoAdjustMargins, true);
+				RecalculateLayout(previousXAxisCount, previousYAxisCount, gridLayout, axisLayout, bAutoAdjustMargins, true);
 			}
 			else
 			{
 				int previousXAxesHeight = lmtkp;
-				ibitc(lmtlf, axisLayout);
+				UpdateYAxisFormats(lmtlf, axisLayout);
 				// The light refresh is expected to leave the X axes height unchanged; a change
 				// here breaks into an attached debugger.
 				if (previousXAxesHeight != lmtkp)
@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (m_viewXY.m_listImageLayers != null && _featureNumbers[1] > 0)
 			{
-				ibitg(ImageLayerRenderingOrder.BeforeAxisGrid);
+				RenderImageLayers(ImageLayerRenderingOrder.BeforeAxisGrid);
 			}
 
 			#endregion
@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Charting
 				// check, for example after the map pass.
 				if (!lmtlf.TrueForAll(v => v.m_bVisible))
 				{
-					ibitc(lmtlf, axisLayout);
+					UpdateYAxisFormats(lmtlf, axisLayout);
 				}
 			}
 			m_viewXY.m_autoLabelLocator.ClearNonMovableItems();
@@ -217,11 +217,11 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (xAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && xAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
 						{
-							ibiwh(xAxis);
+							DrawStaticXGridMinor(xAxis);
 						}
 						if (xAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
 						{
-							ibiwi(xAxis);
+							DrawStaticXGridMajor(xAxis);
 						}
 					}
 					if (!recalculateRectangleDataProjections && _featureNumbers[2] > 0)
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (noScrollingAxis)
 				{
-					ibits(xAxisCount);
+					RenderXGrids(xAxisCount);
 				}
 				ibivz(false, true, true);
 			}
@@ -321,7 +321,7 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.MakeRectangle(m_viewXY.natrc, 0.0, ColorRD.White, ColorRD.White, ref lmtke);
 			}
 			bool anyXAxisScrollEnabled = false;
-			// These are the same snapshots ibite takes. Here they are refreshed because ibite may
+			// These are the same snapshots RecalculateLayout takes. Here they are refreshed because RecalculateLayout may
 			// have been skipped.
 			lmtde = lmtkp;
 			lmtdf = lmtkr;
@@ -329,7 +329,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (m_viewXY.m_listImageLayers != null && _featureNumbers[1] > 0)
 			{
-				ibitg(ImageLayerRenderingOrder.AfterAxisGrid);
+				RenderImageLayers(ImageLayerRenderingOrder.AfterAxisGrid);
 			}
 
 			#endregion
@@ -346,11 +346,11 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (xAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && !xAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
 					{
-						ibiwh(xAxis);
+						DrawStaticXGridMinor(xAxis);
 					}
 					if (!xAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
 					{
-						ibiwi(xAxis);
+						DrawStaticXGridMajor(xAxis);
 					}
 				}
 			}
@@ -359,7 +359,7 @@ namespace ElvaRo.WinForms.Charting
 			if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
 			{
 				if (noScrollingAxis)
-					ibits(xAxisCount);
+					RenderXGrids(xAxisCount);
 				ibivz(false, true, true);
 			}
 			// These are drawn after the data and the front grid, so they appear on top of the
@@ -475,7 +475,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private void ibitc(AxisYList axes, AxisLayout axisLayout)
+		private void UpdateYAxisFormats(AxisYList axes, AxisLayout axisLayout)
 		{
 			foreach (AxisY axisY in axes)
 			{
@@ -493,7 +493,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private void ibitd(ref bool anyLogarithmic, ref bool recalculate, int previousXAxisCount, int previousYAxisCount, int maxYAxisCount, bool legendBoxFlag, out YAxesLayout yAxesLayout, out AxisLayout axisLayout, out bool autoAdjustMargins, out bool wasAutoAdjusted)
+		private void PrepareAxesAndCheckLayout(ref bool anyLogarithmic, ref bool recalculate, int previousXAxisCount, int previousYAxisCount, int maxYAxisCount, bool legendBoxFlag, out YAxesLayout yAxesLayout, out AxisLayout axisLayout, out bool autoAdjustMargins, out bool wasAutoAdjusted)
 		{
 			for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
 			{
@@ -569,7 +569,7 @@ namespace ElvaRo.WinForms.Charting
 					axisY.BackupPlacementParameters();
 				}
 				Dictionary<int, List<int>>.KeyCollection layerKeys = null;
-				ibiuh(yAxesLayout, axisLayout, ref layerKeys);
+				SetYAxesSides(yAxesLayout, axisLayout, ref layerKeys);
 				if (lmtlh != previousYAxisCount)
 				{
 					m_viewXY.natqp = true;
@@ -654,7 +654,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				FreeAllDrawData(false);
 			}
-			ibitz();
+			PrepareXAxesForPixelPlacement();
 			autoAdjustMargins = false;
 			wasAutoAdjusted = false;
 			if (axisLayout != null)
@@ -673,7 +673,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private void ibite(int previousXAxisCount, int previousYAxisCount, YAxesLayout yAxesLayout, AxisLayout axisLayout, bool autoAdjustMargins, bool marginOption)
+		private void RecalculateLayout(int previousXAxisCount, int previousYAxisCount, YAxesLayout yAxesLayout, AxisLayout axisLayout, bool autoAdjustMargins, bool marginOption)
 		{
 			int previousMarginLeft = m_viewXY.m_iMarginLeft;
 			int previousMarginRight = m_viewXY.m_iMarginRight;
@@ -711,7 +711,7 @@ namespace ElvaRo.WinForms.Charting
 			// margins.
 			int graphHeight = ibitf();
 			m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactors(graphHeight, lmtgt, true);
-			ibiud((float)m_viewXY.m_axisLayout.m_dAutoAdjustAxisGap, m_viewXY.m_axisLayout.m_XAxisAutoPlacement, lmtkq, lmtcs - lmtks);
+			SetXAxesPositions((float)m_viewXY.m_axisLayout.m_dAutoAdjustAxisGap, m_viewXY.m_axisLayout.m_XAxisAutoPlacement, lmtkq, lmtcs - lmtks);
 			if (0 < m_viewXY.XAxes.Count)
 			{
 				m_viewXY.XAxes[0].UpdateLabelFormat(global::gtbbp.ljpln(84569));
@@ -730,7 +730,7 @@ namespace ElvaRo.WinForms.Charting
 		#endregion
 
 		#region Image Layer Render
-		private void ibitg(ImageLayerRenderingOrder renderingOrder)
+		private void RenderImageLayers(ImageLayerRenderingOrder renderingOrder)
 		{
 			if (m_viewXY.m_listImageLayers != null)
 			{
@@ -743,11 +743,11 @@ namespace ElvaRo.WinForms.Charting
 					{
 						continue;
 					}
-					ibith(imgLayer);
+					RenderImageLayer(imgLayer);
 				}
 			}
 		}
-		private void ibith(ImageLayer imageLayer)
+		private void RenderImageLayer(ImageLayer imageLayer)
 		{
 			imageLayer.rssno(m_rd);
 			// The clip is applied only for the second call, then reset to empty so later drawing
@@ -759,11 +759,11 @@ namespace ElvaRo.WinForms.Charting
 		#endregion
 
 		#region Static X grids
-		// ibiwh/ibiwi: the triggering static X grids, minor and major
+		// DrawStaticXGridMinor/DrawStaticXGridMajor: the triggering static X grids, minor and major
 		// (DrawStaticXGridMinor/DrawStaticXGridMajor). The cached draw data is Triggering's
 		// m_filledXGridMinor/Major, the grid points go through GenerateDashedGridLinesData, the visible ranges
 		// are navbq.yxkhn, lmtct the client width.
-		private void ibiwh(AxisX axisX)
+		private void DrawStaticXGridMinor(AxisX axisX)
 		{
 			if (axisX.m_triggering.m_filledXGridMinor == null)
 			{
@@ -806,7 +806,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private void ibiwi(AxisX axisX)
+		private void DrawStaticXGridMajor(AxisX axisX)
 		{
 			if (axisX.m_triggering.m_filledXGridMajor == null)
 			{

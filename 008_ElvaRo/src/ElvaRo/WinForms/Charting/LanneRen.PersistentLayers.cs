@@ -713,7 +713,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						this.m_rd.ClearStencil(this.lmtfs, 0);
 						this.m_rd.DrawDataAsStencil(this.lmtke);
-						DrawData clipGeometry = this.ibitv(stockSeries3, minimum, maximum, top, height);
+						DrawData clipGeometry = this.GetClipAreaForSeriesCache(stockSeries3, minimum, maximum, top, height);
 						this.m_rd.ClearDataFromStencil(clipGeometry);
 						DrawData.Dispose(clipGeometry);
 					}

@@ -934,7 +934,7 @@ namespace ElvaRo.WinForms.Charting
                                 }
                                 if (staticFeatureNumbers[1] > 0 || staticFeatureNumbers[2] > 0)
                                 {
-                                    ibitb();
+                                    RenderViewXY();
                                     m_viewXY.m_enumFreeDrawDataTypeTarget = ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.None;
                                     if (staticFeatureNumbers[1] < 1)
                                     {

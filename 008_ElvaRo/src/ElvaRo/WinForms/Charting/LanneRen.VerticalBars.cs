@@ -186,7 +186,7 @@ namespace ElvaRo.WinForms.Charting
 					bool AreaClipHolder = serie.m_aClipAreas != null;
 					if (AreaClipHolder)
 					{
-						serieClipArea = ibitv(serie, dSegmentMinimumVal, dSegmentMaximumVal, SingleSegmentStart, SingleSegmentHeight);
+						serieClipArea = GetClipAreaForSeriesCache(serie, dSegmentMinimumVal, dSegmentMaximumVal, SingleSegmentStart, SingleSegmentHeight);
 						m_rd.ClearStencil(lmtfs, 0);
 						m_rd.DrawDataAsStencil(lmtke);
 					}
@@ -325,7 +325,7 @@ namespace ElvaRo.WinForms.Charting
 					bool AreaClipHolder = serie.m_aClipAreas != null;
 					if (AreaClipHolder)
 					{
-						serieClipArea = ibitv(serie, dSegmentMinimumVal, dSegmentMaximumVal, SingleSegmentStart, SingleSegmentHeight);
+						serieClipArea = GetClipAreaForSeriesCache(serie, dSegmentMinimumVal, dSegmentMaximumVal, SingleSegmentStart, SingleSegmentHeight);
 					}
 					else {
 						serie.naukf = null;
@@ -918,7 +918,7 @@ namespace ElvaRo.WinForms.Charting
 						bool AreaClipHolder = serie.m_aClipAreas != null;
 						if (AreaClipHolder)
 						{
-							serieClipArea = ibitv(serie, dSegmentMinimumVal, dSegmentMaximumVal, SingleSegmentStart, SingleSegmentHeight);
+							serieClipArea = GetClipAreaForSeriesCache(serie, dSegmentMinimumVal, dSegmentMaximumVal, SingleSegmentStart, SingleSegmentHeight);
 
 							m_rd.ClearStencil(lmtfs, 0);
 							m_rd.DrawDataAsStencil(lmtke);

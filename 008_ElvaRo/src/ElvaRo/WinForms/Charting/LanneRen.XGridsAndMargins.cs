@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Render X-axis grids.
 		/// </summary>
 		/// <param name="iXAxisCount">Count of X-axis objects.</param>
-		private void ibits(int iXAxisCount)
+		private void RenderXGrids(int iXAxisCount)
 		{
 			for (int i = 0; i < iXAxisCount; i++) {
 				AxisX axisX = m_viewXY.m_listXAxes[i];
@@ -39,7 +39,7 @@ namespace ElvaRo.WinForms.Charting
 				// The grid is clipped to one vertical segment only when the grid segment index is
 				// valid; otherwise it is drawn unclipped.
 				if (iGridSegmentIndex >= 0 && iGridSegmentIndex < m_viewXY.natqy.SegmentCount) {
-					axisX.navbl = ibitt(axisX);
+					axisX.navbl = GetXGridRectangle(axisX);
 					RectangleRD gridBounds = new RectangleRD(axisX.navbl.Left, m_viewXY.natqy.SegmentTops[iGridSegmentIndex], axisX.navbl.Width, m_viewXY.natqy.SegmentBottoms[iGridSegmentIndex] - m_viewXY.natqy.SegmentTops[iGridSegmentIndex]);
 					m_rd.SetClipRect(gridBounds);
 					bClipped = true;
@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		/// <param name="xAxis">Axis (X) </param>
 		/// <returns> Returns rectangle including grid area.</returns>
-		private RectangleRD ibitt(AxisX xAxis) {
+		private RectangleRD GetXGridRectangle(AxisX xAxis) {
 			return m_viewXY.natrc;
 		}
 		#endregion
@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <param name="bRenderBehindAxes">Render annotations that are behind axes.</param>
 		/// <param name="bBehind">Render annotations that are behind series.</param>
 		/// <param name="segment">Axis segment.</param>
-		private void ibitu(AxisX xAxis, double minimum, double maximum, int iType, int iIndex, RectangleRD rtBounds, bool bRenderBehindAxes, bool bBehind, Lcal segment = null)
+		private void RenderAnnotationsXY(AxisX xAxis, double minimum, double maximum, int iType, int iIndex, RectangleRD rtBounds, bool bRenderBehindAxes, bool bBehind, Lcal segment = null)
 		{
 			// Process Annotations in a special way for faster layer grouping.
 			m_listTextsDrawAnnotationsXY.Clear();
@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <param name="fTop">Top pixel position.</param>
 		/// <param name="fHeight">Height pixel count.</param>
 		/// <returns>Returns merged clip area array.</returns>
-		private DrawData ibitv(SeriesBaseXY series, double minimum, double maximum, float fTop, float fHeight) {
+		private DrawData GetClipAreaForSeriesCache(SeriesBaseXY series, double minimum, double maximum, float fTop, float fHeight) {
 			series.DetermineClipAreas();
 			if (series.naukf == null || series.natkp == null || series.natkq == null) {
 				return null;
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Charting
 						fRight = xCoords[j];
 						fRight += margin;
 					}
-					ibitw(ref fLeft, ref fRight);
+					ClampPixelRange(ref fLeft, ref fRight);
 					// After clamping, a pair with no positive width adds no vertices, so the array
 					// can end up with unused trailing entries.
 					if (fRight > fLeft) {
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting
 						fLow = yCoords[k + 1] - margin;
 						fHigh = yCoords[k] + margin;
 					}
-					ibitw(ref fLow, ref fHigh);
+					ClampPixelRange(ref fLow, ref fHigh);
 					if (fHigh > fLow) {
 						vertices[vertexIndex].X = fGraphLeft;
 						vertices[vertexIndex++].Y = fLow;
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.MakeTriangleDrawData(ref ttsp, vertices, -1, true);
 			return ttsp;
 		}
-		private void ibitw(ref float fStart, ref float fEnd) {
+		private void ClampPixelRange(ref float fStart, ref float fEnd) {
 			// Clamps both ends to plus or minus one million pixels so coordinates far outside the
 			// axis range stay finite; the order of start and end is not changed here.
 			if (fStart < -1E+06f) {
@@ -289,7 +289,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Places an axis at the bottom: labels and ticks on the far side, and titles above the
 		/// axis when title autoplacement is on.
 		/// </summary>
-		private void ibitx(AxisX xAxis, bool bTitleAutoplacement) {
+		private void PlaceAxisAtBottom(AxisX xAxis, bool bTitleAutoplacement) {
 			if (bTitleAutoplacement) {
 				if (xAxis.m_title != null) {
 					xAxis.m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Top;
@@ -313,7 +313,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Mirror of the bottom placement: labels and ticks on the near side, and titles below the
 		/// axis.
 		/// </summary>
-		private void ibity(AxisX xAxis, bool bTitleAutoplacement) {
+		private void PlaceAxisAtTop(AxisX xAxis, bool bTitleAutoplacement) {
 			if (bTitleAutoplacement) {
 				if (xAxis.m_title != null) {
 					xAxis.m_title.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Charting
 		}
 		#endregion
 		#region Method - Prepare X Axes For Pixel Placement
-		private int ibitz() {
+		private int PrepareXAxesForPixelPlacement() {
 			// Do some automatic pixel-level placement postprocessing for the axes if turned on.
 			bool bXAxisTitleAutoplacement = false;
 			XAxisAutoPlacement xaxisAutoPlacement = XAxisAutoPlacement.Off;
@@ -383,12 +383,12 @@ namespace ElvaRo.WinForms.Charting
 				break;
 			case XAxisAutoPlacement.AllBottom:
 				for (int j = 0; j < visibleCount; j++) {
-					ibitx(lmtkt[j], bXAxisTitleAutoplacement);
+					PlaceAxisAtBottom(lmtkt[j], bXAxisTitleAutoplacement);
 				}
 				break;
 			case XAxisAutoPlacement.AllTop:
 				for (int k = 0; k < visibleCount; k++) {
-					ibity(lmtkt[k], bXAxisTitleAutoplacement);
+					PlaceAxisAtTop(lmtkt[k], bXAxisTitleAutoplacement);
 				}
 				break;
 			// Alternates sides in the order of visible axes; hidden axes are skipped and do not
@@ -397,9 +397,9 @@ namespace ElvaRo.WinForms.Charting
 				bool bBottom = true;
 				for (int n = 0; n < visibleCount; n++) {
 					if (bBottom) {
-						ibitx(lmtkt[n], bXAxisTitleAutoplacement);
+						PlaceAxisAtBottom(lmtkt[n], bXAxisTitleAutoplacement);
 					} else {
-						ibity(lmtkt[n], bXAxisTitleAutoplacement);
+						PlaceAxisAtTop(lmtkt[n], bXAxisTitleAutoplacement);
 					}
 					bBottom = !bBottom;
 				}
@@ -409,9 +409,9 @@ namespace ElvaRo.WinForms.Charting
 				bool bBottom = false;
 				for (int l = 0; l < visibleCount; l++) {
 					if (bBottom) {
-						ibitx(lmtkt[l], bXAxisTitleAutoplacement);
+						PlaceAxisAtBottom(lmtkt[l], bXAxisTitleAutoplacement);
 					} else {
-						ibity(lmtkt[l], bXAxisTitleAutoplacement);
+						PlaceAxisAtTop(lmtkt[l], bXAxisTitleAutoplacement);
 					}
 					bBottom = !bBottom;
 				}
@@ -420,9 +420,9 @@ namespace ElvaRo.WinForms.Charting
 			case XAxisAutoPlacement.Explicit:
 				for (int m = 0; m < visibleCount; m++) {
 					if (lmtkt[m].m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Bottom) {
-						ibitx(lmtkt[m], bXAxisTitleAutoplacement);
+						PlaceAxisAtBottom(lmtkt[m], bXAxisTitleAutoplacement);
 					} else {
-						ibity(lmtkt[m], bXAxisTitleAutoplacement);
+						PlaceAxisAtTop(lmtkt[m], bXAxisTitleAutoplacement);
 					}
 				}
 				break;
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Changes of at most two pixels are ignored to avoid jitter.
 		/// </summary>
 		/// <returns>Returns true if margins changed and the view was updated</returns>
-		private bool ibiua(bool bFlag) {
+		private bool CalculateMarginsAndAxisPositions(bool bFlag) {
 			if (m_viewXY == null) {
 				return false;
 			}
@@ -474,7 +474,7 @@ namespace ElvaRo.WinForms.Charting
 			m_viewXY.m_iMarginTop = m_viewXY.m_margins.Top;
 			m_viewXY.m_iMarginRight = m_viewXY.m_margins.Right;
 			m_viewXY.m_iMarginBottom = m_viewXY.m_margins.Bottom;
-			bool bHorizontalAdjusted = ibiub(axisLayout, autoAdjustMargins, axisGap, ref iLeftMargin, ref iRightMargin, ref iTopMargin, ref iBottomMargin, autoAdjustVertical);
+			bool bHorizontalAdjusted = CalculateXAxisMargins(axisLayout, autoAdjustMargins, axisGap, ref iLeftMargin, ref iRightMargin, ref iTopMargin, ref iBottomMargin, autoAdjustVertical);
 			// Top and bottom are stored before the next steps, since those steps read the view's
 			// vertical margins.
 			lmtkq = iTopMargin;
@@ -482,8 +482,8 @@ namespace ElvaRo.WinForms.Charting
 			m_viewXY.m_iMarginTop = iTopMargin;
 			m_viewXY.m_iMarginBottom = iBottomMargin;
 			bool bRecalculateClippingBounds = m_viewXY.PreUpdateMargins();
-			ibiuf(bFlag);
-			ibiue(axisLayout, autoAdjustMargins, ref iLeftMargin, ref iRightMargin, autoAdjustVertical, false);
+			RecalculateYAxisGaps(bFlag);
+			CalculateYAxisMargins(axisLayout, autoAdjustMargins, ref iLeftMargin, ref iRightMargin, autoAdjustVertical, false);
 			if (bHorizontalAdjusted) {
 				int leftChange = iLeftMargin - iOldLeftMargin;
 				int rightChange = iRightMargin - iOldRightMargin;
@@ -530,7 +530,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <param name="iType">Type.</param>
 		/// <param name="iIndex">Index.</param>
 		/// <param name="bSecondary">Render with the secondary rendering context.</param>
-		private void ibitr(AxisX xAxis, double minimum, double maximum, int iType, int iIndex, bool bSecondary = false)
+		private void RenderDigitalLines(AxisX xAxis, double minimum, double maximum, int iType, int iIndex, bool bSecondary = false)
 		{
 			if (m_viewXY.m_listDigitalLineSeries == null) {
 				return;
@@ -640,7 +640,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				DrawData clipArea = null;
 				if (series.m_aClipAreas != null) {
-					clipArea = ((!bSecondary) ? ibitv(series, minimum, maximum, fTop, fHeight) : ibjbf(series, minimum, maximum, fTop, fHeight));
+					clipArea = ((!bSecondary) ? GetClipAreaForSeriesCache(series, minimum, maximum, fTop, fHeight) : ibjbf(series, minimum, maximum, fTop, fHeight));
 					if (bUsesVisibilityConnect) {
 						if (bSecondary) {
 							lmtlq.dycmc(lmtfs);

@@ -1,4 +1,4 @@
-// The chart's Y-axis pass ibivz(drawAxes, drawGrid, useRenderingEngine) and its helpers ibiwe (label step), ibiwf (mini scale), in declaration order ibiwa..ibiwi; the
+// The chart's Y-axis pass ibivz(drawAxes, drawGrid, useRenderingEngine) and its helpers ibiwe (label step), ibiwf (mini scale), in declaration order ibiwa..DrawStaticXGridMajor; the
 // tick segment FillLinePoints and the in-segment filter GetFilteredLinePointsY are built and called here. The engine's mini scale works on the MiniScale cache
 // m_dOld*/m_strOldViewport*, as the GDI counterpart DrawYAxisMiniScale does. Names as at the same statements of the X-axis counterpart ibiwl (LightningChart.14). The
 // third argument selects the engine (true) or the GDI device lmtlq (false) step by step, as RenderXAxes/ibiwl do. YAxisDrawItem is the per-axis label state.

@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     // When the series has no clip areas, its stored clip result is
                                     // cleared so a stale one from an earlier frame is not used.
-                                    clip = ibitv(series, rangeMin, rangeMax, segmentTop, segmentHeight);
+                                    clip = GetClipAreaForSeriesCache(series, rangeMin, rangeMax, segmentTop, segmentHeight);
                                 }
                                 else
                                 {
@@ -630,7 +630,7 @@ namespace ElvaRo.WinForms.Charting
                                 DrawData lineAnimationClipGeometry = null;
                                 if (series.m_aClipAreas != null)
                                 {
-                                    lineAnimationClipGeometry = ibitv(series, rangeMin, rangeMax, segmentTop, segmentHeight);
+                                    lineAnimationClipGeometry = GetClipAreaForSeriesCache(series, rangeMin, rangeMax, segmentTop, segmentHeight);
                                 }
                                 else
                                 {

@@ -1162,7 +1162,7 @@ namespace ElvaRo.WinForms.Charting
 	        {
 		        // Without sweeping there is one page, and its clip rectangle comes from the axis's
 		        // initial clipping rectangle.
-		        axisX.navbl = ibitt(axisX);
+		        axisX.navbl = GetXGridRectangle(axisX);
 
 		        int nSegInd = axisX.m_iGridSegmentIndex;
 		        // With a valid grid segment index, the clip is narrowed vertically to that
@@ -1254,7 +1254,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // DrawStaticXGridMajorGDI, DrawStaticXGridMinorGDI: empty; the triggering static grids are drawn by the engine passes (LanneRen.19
-        // ibiwh/ibiwi), not on the GDI export surface.
+        // DrawStaticXGridMinor/DrawStaticXGridMajor), not on the GDI export surface.
         private void DrawStaticXGridMajorGDI(AxisX axisX)
         {
         }
@@ -1263,10 +1263,10 @@ namespace ElvaRo.WinForms.Charting
         {
         }
 
-        // DrawXAxisGridsInBatchGDI and DrawXGridGDI: the GDI counterparts of LanneRen.21 ibits and DrawXGrid. m_rdGDI.SetClipRect = lmtlq.dycla,
-        // GDIRectFEmpty = RectangleRD.Empty (set so each GDI frame), MakeInitialClippingRectangleForXAxis = ibitt, m_drawRoundGsdi = natqy,
+        // DrawXAxisGridsInBatchGDI and DrawXGridGDI: the GDI counterparts of LanneRen.21 RenderXGrids and DrawXGrid. m_rdGDI.SetClipRect = lmtlq.dycla,
+        // GDIRectFEmpty = RectangleRD.Empty (set so each GDI frame), MakeInitialClippingRectangleForXAxis = GetXGridRectangle, m_drawRoundGsdi = natqy,
         // m_rectClipSweepPage0 = navbl, m_drawingSettings.ListVisibleRangePage0 = navbq.yxkhn, m_iVisibleRangeIndex0 = navbn, AxisRange
-        // Minimum/Maximum = Lcal oqoio/oqoip (the names ibits uses at the same steps); DrawXAxisGDI = ibiwl with hardwareRendering false (the X-axis
+        // Minimum/Maximum = Lcal oqoio/oqoip (the names RenderXGrids uses at the same steps); DrawXAxisGDI = ibiwl with hardwareRendering false (the X-axis
         // drawer's device flag), m_drawRoundGraphRect = natrb.
         private void DrawXAxisGridsInBatchGDI(int axisCount)
         {
@@ -1281,7 +1281,7 @@ namespace ElvaRo.WinForms.Charting
 
                 if (0 <= gridSegmentIndex && gridSegmentIndex < m_viewXY.natqy.SegmentCount)
                 {
-                    axisX.navbl = ibitt(axisX);
+                    axisX.navbl = GetXGridRectangle(axisX);
                     RectangleRD rectGridSegmentClip = new RectangleRD(
                                                                 axisX.navbl.Left,
                                                                 m_viewXY.natqy.SegmentTops[gridSegmentIndex],
@@ -1377,14 +1377,14 @@ namespace ElvaRo.WinForms.Charting
                 +(_trialTimeAllmostOverNag != null ? _trialTimeAllmostOverNag._label.m_strText.ToString() : "");
         }
 
-        // CalculateAutomaticMarginsForViewXY under the name LanneRen.19 calls (ibitl, six ints). Its seventh argument is the bool the margin pass ibiua
-        // (LanneRen.21:442, StoreAndUpdateViewXYMarginsFromAxes: checks, margin snapshot and 5 px gap default) takes (ibiua reads the Y-axes layout itself). Names:
+        // CalculateAutomaticMarginsForViewXY under the name LanneRen.19 calls (ibitl, six ints). Its seventh argument is the bool the margin pass CalculateMarginsAndAxisPositions
+        // (LanneRen.21:442, StoreAndUpdateViewXYMarginsFromAxes: checks, margin snapshot and 5 px gap default) takes (CalculateMarginsAndAxisPositions reads the Y-axes layout itself). Names:
         // m_iVisibleXAxisCount / m_iVisibleYAxisCount = lmtlb / lmtlh, ViewXY.FreeAxesDrawData = ClearAllPersistencyAreas, UpdateYAxisTopAndHeight = PreUpdateMargins,
         // FreeAllSeriesDrawData(false) = InvalidateDrawData(false), m_bAutoSpaceLegendBoxes = m_bAutoSizeMargins (ViewXY.16), CalculateMarginsAndGaps =
         // UpdateLegendMargins(view), m_bUpdateAutomaticMargins = lmtbx, m_drawRoundGsdi = natqy.
         private void ibitl(int iVisibleXAxisPrevCount, int iVisibleYAxisPrevCount, int iMarginL, int iMarginR, int iMarginT, int iMarginB, bool recalculate)
         {
-            ibiua(recalculate);
+            CalculateMarginsAndAxisPositions(recalculate);
 
             if ((lmtlb != iVisibleXAxisPrevCount) || (lmtlh != iVisibleYAxisPrevCount) ||
                 (iMarginL != m_viewXY.m_iMarginLeft) ||
@@ -1412,7 +1412,7 @@ namespace ElvaRo.WinForms.Charting
                 m_viewXY.ClearAllPersistencyAreas();
                 m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
 
-                ibiua(recalculate);
+                CalculateMarginsAndAxisPositions(recalculate);
 
                 m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
 
@@ -2799,13 +2799,13 @@ namespace ElvaRo.WinForms.Charting
 
         // RenderSweepPages, RenderPage. Names as in RenderAnnotations below; FreeAllSeriesDrawData = ClearMarkerData (LanneRen.4:99), ViewXY FreeAllBarSeriesDrawData
         // = FreeDrawDataBarViewPortionsX (ViewXY.11:362, same body), UpdateYAxisTopAndHeight = PreUpdateMargins (ViewXY.14, same body), m_ddMultiSeries* =
-        // natqk/natql/natqm (ViewXY.cs, disposed in ViewXY.11's Dispose). RenderPage's passes (same parameters): RenderAnnotations(9) = ibitu,
+        // natqk/natql/natqm (ViewXY.cs, disposed in ViewXY.11's Dispose). RenderPage's passes (same parameters): RenderAnnotations(9) = RenderAnnotationsXY,
         // ComposeLineSeriesDrawData = DrawLineSeriesOfAxisX (LanneRen.29, 7 parameters), ComposeHighLowSeriesDrawData = RenderHighLowAndAreaSeries, DrawHighLowSeries
         // = RenderHighLowSeriesOfAxis (LanneRen.34), DrawCursors = RenderCursors (LightningChart.20), DrawBarSeries = ibiyo (LightningChartNET4), DrawIntensitySeries
         // = DrawIntensitySeriesOfAxisX (LanneRen.29), DrawMapPoints = ibivk, DrawPersistentLineSeriesLayers = ibixr, DrawStockSeries = ibixy (LanneRen.31),
         // DrawLineSeries = DrawLineSeriesOfAxisX (LanneRen.30, 5 parameters), DrawChartEventMarkers = RenderChartEventMarkers (LightningChart.19), DrawLicensingNag =
         // AddPointValueTipToCollection (LanneRen.4:185, same body); ToBlockSeriesList = ChartExtensions SampleDataToBlockSeries / LiteLineToBlockSeries /
-        // LiteFreeformToBlockSeries. DrawBands / DrawConstantLines / DrawDigitalLineSeries are called as ibiyc / ibiyb (LightningChart.18) / ibitr (LanneRen.21);
+        // LiteFreeformToBlockSeries. DrawBands / DrawConstantLines / DrawDigitalLineSeries are called as ibiyc / ibiyb (LightningChart.18) / RenderDigitalLines (LanneRen.21);
         // DrawPolygonSeries, DrawLineCollections, DrawPolygonSeriesTitle and DrawBlockSeries keep their names (README open list).
         private void RenderSweepPages(int sweepPageIndex, int sweepPageCount, bool bDrawIntensitySeries, bool bDrawAllXGridsInBackgroundOrFront, int iXIndex, AxisX axisX,
 	        List<Lcal> listVisibleRange)
@@ -2897,7 +2897,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Annotations marked behind series and behind axes are drawn first. This happens even
             // when the page turns out to be empty.
-            ibitu(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, rectClipPage, true, true, activeAxisRange);
+            RenderAnnotationsXY(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, rectClipPage, true, true, activeAxisRange);
 
             //If we have nothing to show with this scale break page, then return without drawing anything
             if (rectClipPage.Width < 1)
@@ -2912,7 +2912,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Next come annotations that render behind the axes but in front of series.
             // Annotations in front of both are drawn at the very end, after the cursors.
-            ibitu(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, rectClipPage, false, true, activeAxisRange);
+            RenderAnnotationsXY(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, rectClipPage, false, true, activeAxisRange);
 
             if (_featureNumbers[8] > 0)
             {
@@ -2988,7 +2988,7 @@ namespace ElvaRo.WinForms.Charting
                      axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
                 DrawBlockSeries(m_viewXY.m_listLiteFreeformLineSeries.LiteFreeformToBlockSeries(),
                      axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
-                ibitr(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, false);
+                RenderDigitalLines(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, false);
 
 
 
@@ -3030,7 +3030,7 @@ namespace ElvaRo.WinForms.Charting
 
                     RenderCursors(axisX, minimum, maximum, false, sweepPageIndex);
 
-                    ibitu(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, rectClipPage, true, false, activeAxisRange);
+                    RenderAnnotationsXY(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, rectClipPage, true, false, activeAxisRange);
             }
             // The notice is drawn after all series so that nothing covers it.
             if (licenseNag != "")
@@ -3050,7 +3050,7 @@ namespace ElvaRo.WinForms.Charting
             m_viewXY.m_iMarginRight = lmtkr;
         }
 
-        // RenderAnnotations over the visible ranges of a sweep page (its per-range overload is ibitu). m_iMarginLeft/Right /
+        // RenderAnnotations over the visible ranges of a sweep page (its per-range overload is RenderAnnotationsXY). m_iMarginLeft/Right /
         // m_iClientSizeW = lmtkp/lmtkr/lmtct; AxisX HasOverlappingEnabledScaleBreaks = IsBrokenScale (AxisX:839, the same per-page
         // test), m_rectClipSweepPage0/1 = navbl/navbm, m_iVisibleRangeIndex0/1 = navbn/navbo; annotation m_axisX = natkp;
         // DrawAnnotation = DrawAnnotationXY.
@@ -4137,7 +4137,7 @@ namespace ElvaRo.WinForms.Charting
                         DrawData dd = null;
                         if (polygonSeries.m_aClipAreas != null)
                         {
-                            dd = ibitv(polygonSeries, xMinimum, xMaximum, fTopY, fSegmentHeightY);
+                            dd = GetClipAreaForSeriesCache(polygonSeries, xMinimum, xMaximum, fTopY, fSegmentHeightY);
                         }
                         else
                             polygonSeries.naukf = null;
@@ -4349,7 +4349,7 @@ namespace ElvaRo.WinForms.Charting
         // RebuildDrawData = mtyqa, FreeDrawData(int) = mtuov, PagedDrawData = gtayy (Contains = jdtso, ListDrawData = paodn), SetSubNodeOwners =
         // ChangeParentChartNode, CheckAndUpdateSeriesX/YAxis = ContainsX/YAxisIndex, RaiseBeforeSeriesRenderingEvent = opjyy, m_bIsDrawnHighlighted =
         // natjj, m_iActiveEffectCount = lmtcq (the blink count), AxisX m_iVisibleRangeIndex0 / m_activeAxisRange = navbn / navbu, m_colorStencilClear
-        // / m_ddFillChartStencil = lmtfs / lmtke, MakeClipAreasDrawData = ibitv (LanneRen.21), m_aCombinedClipAreas = naukf.
+        // / m_ddFillChartStencil = lmtfs / lmtke, MakeClipAreasDrawData = GetClipAreaForSeriesCache (LanneRen.21), m_aCombinedClipAreas = naukf.
         private void DrawLineCollections(AxisX axisX,
                     double xMinimum, double xMaximum, int sweepPageIndex, ElvaRo.RenderingDefinitions.RectangleRD clipRect,
                     bool behind, bool hasOverlappingScaleBreak)
@@ -4536,7 +4536,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.DrawDataAsStencil(lmtke);
 
                     // remove the outside of the clip area
-                    DrawData ddClipArea = this.ibitv(lineCollections, xMinimum, xMaximum, segmentTop, segmentHeight);
+                    DrawData ddClipArea = this.GetClipAreaForSeriesCache(lineCollections, xMinimum, xMaximum, segmentTop, segmentHeight);
                     m_rd.ClearDataFromStencil(ddClipArea);
                     DrawData.Dispose(ddClipArea);
                 }
@@ -4558,7 +4558,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // The legend-box pass of the GDI XY frame: size every box, margins, place every box, margins again. The calculator has no such
-        // orchestrator; LanneRen.19 runs the same steps itself (ibitd's ibiqo per box with the scaled padding, UpdateLegendMargins,
+        // orchestrator; LanneRen.19 runs the same steps itself (PrepareAxesAndCheckLayout's ibiqo per box with the scaled padding, UpdateLegendMargins,
         // UpdatePosition + SetPositionRelativeToGraph per box), here with ibiqo's secondary-renderer flag, as this frame draws on the GDI
         // device lmtlq.
         private void CalculateLegendBoxesLayoutsGDI()
@@ -6175,9 +6175,9 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // MakeClipAreasDrawDataGDI, under the name the GDI passes call (ibjbf: LightningChart.22 bars, LightningChartWin bands; its engine counterpart is
-        // LanneRen.21 ibitv). CombineClipAreas / m_aCombinedClipAreas = DetermineClipAreas / naukf, the series' m_axisX / m_axisY = natkp / natkq,
+        // LanneRen.21 GetClipAreaForSeriesCache). CombineClipAreas / m_aCombinedClipAreas = DetermineClipAreas / naukf, the series' m_axisX / m_axisY = natkp / natkq,
         // AxisX.ValuesToCoordsNonDPI = ValuesToCoordsPx (AxisX:1296), AxisY.ValuesToCoords = CreateCoordinates (AxisY:888, same four parameters),
-        // VerifyCoord = ibitw (LanneRen.21:270), the view's m_drawRoundGraphRect = natrb.
+        // VerifyCoord = ClampPixelRange (LanneRen.21:270), the view's m_drawRoundGraphRect = natrb.
         private ElvaRo.RenderingEngines.Gdi.DrawDataGdi ibjbf(SeriesBaseXY series,
             double xMin, double xMax, float graphSegmentTop, float graphSegmentHeight)
         {
@@ -6269,7 +6269,7 @@ namespace ElvaRo.WinForms.Charting
                         left = aCoordsX[xi + 1];
                         right = aCoordsX[xi];
                     }
-                    ibitw(ref left, ref right);
+                    ClampPixelRange(ref left, ref right);
                     v[vi].X = left;
                     // X areas reach one pixel past the top and bottom so no edge row is left uncovered.
                     v[vi++].Y = m_viewXY.natrb.Top - 1;
@@ -6300,7 +6300,7 @@ namespace ElvaRo.WinForms.Charting
                         top = aCoordsY[yi + 1];
                         bottom = aCoordsY[yi];
                     }
-                    ibitw(ref top, ref bottom);
+                    ClampPixelRange(ref top, ref bottom);
                     v[vi].X = m_viewXY.natrb.Left - 1;
                     v[vi++].Y = top;
                     v[vi].X = m_viewXY.natrb.Right + 1;
@@ -8391,7 +8391,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // RenderAnnotationsGDI, one range; the GDI counterpart of the engine pass ibitu (LanneRen.21): SetSubNodeOwners = ChangeParentChartNode,
+        // RenderAnnotationsGDI, one range; the GDI counterpart of the engine pass RenderAnnotationsXY (LanneRen.21): SetSubNodeOwners = ChangeParentChartNode,
         // m_axisX = natkp, m_listBatchTexts = navgu, DrawAnnotationGDI = ibjax, m_rdGDI.DrawRotatedStringBatch = lmtlq.dyckv.
         private void RenderAnnotationsGDI(
             AxisX axisX,
@@ -8576,7 +8576,7 @@ namespace ElvaRo.WinForms.Charting
         // RenderPagesGDI (6 parameters): m_rectClipSweepPage0/1 = navbl/navbm, m_drawRoundGraphRectInside / m_drawRoundGsdi = natrc / natqy,
         // m_iClientSizeW/H = lmtct/lmtcs, RenderBehindSeriesEnabled = IsRenderedBehindSeries, ValueToCoordNonDPI(v, byScale, range) =
         // ValueToCoordF, m_drawingSettings ListVisibleRangePage0/1 = navbq.vumsz/vumta, m_iVisibleRangeIndex0 = navbn,
-        // MakeInitialClippingRectangleForXAxis = ibitt, the chart's m_iMarginLeft/Right = lmtkp/lmtkr, FreeAllSeriesDrawData = ClearMarkerData,
+        // MakeInitialClippingRectangleForXAxis = GetXGridRectangle, the chart's m_iMarginLeft/Right = lmtkp/lmtkr, FreeAllSeriesDrawData = ClearMarkerData,
         // m_rdGDI.SetClipRect = lmtlq.dycla.
         private void RenderPagesGDI(
             bool bDrawIntensitySeries,
@@ -8762,7 +8762,7 @@ namespace ElvaRo.WinForms.Charting
             else
             {
                 // Non-sweeping axes use a clip rectangle derived from the axis itself.
-                axisX.navbl = ibitt(axisX);
+                axisX.navbl = GetXGridRectangle(axisX);
 
                 int iGridSegmentIndex = axisX.m_iGridSegmentIndex;
                 if (iGridSegmentIndex >= 0 && iGridSegmentIndex < m_viewXY.natqy.SegmentCount)
@@ -8859,7 +8859,7 @@ namespace ElvaRo.WinForms.Charting
 
         // RenderPageGDI. GDI passes (device per body): DrawCursorsGDI = ibjae (LanneRen.37, GDI device only), DrawBands(false, ...) = ibiyc(false, ...),
         // DrawLineSeriesGDI / DrawStockSeriesGDI / DrawBlockSeriesGDI = LanneRen.38 DrawLineSeries / DrawStockSeries / DrawBlockSeries (GDI device only),
-        // DrawDigitalLineSeries(..., true) = ibitr(..., true), DrawMapPointsGDI, ToBlockSeriesList = the ChartExtensions converters the engine page uses,
+        // DrawDigitalLineSeries(..., true) = RenderDigitalLines(..., true), DrawMapPointsGDI, ToBlockSeriesList = the ChartExtensions converters the engine page uses,
         // DrawBarSeriesGDI = LanneRen.39 DrawBarSeries, DrawChartEventMarkersGDI = LanneRen.37 ibjaf, DrawIntensitySeriesGDI = LanneRen.42 ibjbw; DrawPolygonSeriesGDI
         // / DrawPolygonSeriesTitleGDI / DrawLineCollectionsGDI / DrawConstantLinesGDI as here; DrawHighLowSeriesGDI = LanneRen.39 DrawHighLowSeries (the GDI high-low
         // pass, same 7 parameters).
@@ -8929,7 +8929,7 @@ namespace ElvaRo.WinForms.Charting
                 DrawBlockSeries(m_viewXY.m_listSampleDataBlockSeries.SampleDataToBlockSeries(), axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
                 DrawBlockSeries(m_viewXY.m_listLiteLineSeries.LiteLineToBlockSeries(), axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
                 DrawBlockSeries(m_viewXY.m_listLiteFreeformLineSeries.LiteFreeformToBlockSeries(), axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
-                ibitr(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, true);
+                RenderDigitalLines(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, true);
                 DrawStockSeries(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, false);
                 DrawLineCollectionsGDI(axisX, minimum, maximum, sweepPageIndex, rectClipPage, false, hasOverlappingEnabledScaleBreaks);
                 DrawConstantLinesGDI(axisX, SeriesDrawingOrderFilter.OnFront, sweepPageIndex, rectClipPage);

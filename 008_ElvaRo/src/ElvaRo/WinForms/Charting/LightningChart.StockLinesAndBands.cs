@@ -555,7 +555,7 @@ public sealed partial class LightningChart : UserControl
 			{
 				m_rd.ClearStencil(lmtfs, 0);
 				m_rd.DrawDataAsStencil(lmtke);
-				DrawData clipGeometry = ibitv(line, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
+				DrawData clipGeometry = GetClipAreaForSeriesCache(line, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
 				m_rd.ClearDataFromStencil(clipGeometry);
 				DrawData.Dispose(clipGeometry);
 			}

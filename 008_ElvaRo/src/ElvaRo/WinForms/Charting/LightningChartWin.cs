@@ -218,7 +218,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				DrawData regionContext = m_rd.MakeRectListDrawData(regionRects, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0f, ColorRD.White);
 				m_rd.DrawDataAsStencil(regionContext);
 				DrawData.Dispose(regionContext);
-				DrawData regionContext2 = ibitv(band, minimum, maximum, top, height);
+				DrawData regionContext2 = GetClipAreaForSeriesCache(band, minimum, maximum, top, height);
 				m_rd.ClearDataFromStencil(regionContext2);
 				DrawData.Dispose(regionContext2);
 			}
@@ -401,7 +401,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				// In the clip-area path, the segment limits are recomputed unconditionally, even
 				// for layered layouts, before the clip path is built.
 				ibjcv(band, ref top, ref height);
-				DrawData regionContext2 = ibitv(band, minimum, maximum, top, height);
+				DrawData regionContext2 = GetClipAreaForSeriesCache(band, minimum, maximum, top, height);
 				m_rd.ClearDataFromStencil(regionContext2);
 				DrawData.Dispose(regionContext2);
 			}
