@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Charting {
             int oldBottom;
             // The content side margins are saved here and put back at the end, so this pass
             // doesn't change them.
-            ibivv(m_viewXY, out oldLeft, out oldRight, out oldTop, out oldBottom);
+            UnscalePaddingsForDpi(m_viewXY, out oldLeft, out oldRight, out oldTop, out oldBottom);
             marginLeft = marginLeft + m_viewXY.m_iPaddingLeft;
             marginTop = marginTop + m_viewXY.m_iPaddingTop;
             marginRight = marginRight + m_viewXY.m_iPaddingRight;
@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Charting {
             // padding are in.
             graphBottom = lmtcs - marginBottom;
             SetXAxesPositions(axisSpacing, enumXAxisAutoPlacement, graphTop, graphBottom);
-            ibivw(m_viewXY, oldLeft, oldRight, oldTop, oldBottom);
+            RestorePaddings(m_viewXY, oldLeft, oldRight, oldTop, oldBottom);
             return result;
         }
 
@@ -372,7 +372,7 @@ namespace ElvaRo.WinForms.Charting {
             int oldRight;
             int oldTop;
             int oldBottom;
-            ibivv(m_viewXY, out oldLeft, out oldRight, out oldTop, out oldBottom);
+            UnscalePaddingsForDpi(m_viewXY, out oldLeft, out oldRight, out oldTop, out oldBottom);
             this.lmtlk = 0f;
             float rightExtent = 0f;
             double leftWidth = 0.0;
@@ -665,7 +665,7 @@ namespace ElvaRo.WinForms.Charting {
                 }
             }
 
-            ibivw(m_viewXY, oldLeft, oldRight, oldTop, oldBottom);
+            RestorePaddings(m_viewXY, oldLeft, oldRight, oldTop, oldBottom);
         }
         private void RecalculateYAxisGaps(bool recalculate) {
             for (int i = 0; i < lmtlh; i++) {

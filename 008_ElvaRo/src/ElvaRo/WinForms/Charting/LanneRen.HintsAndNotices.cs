@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Charting
             _licensingNag._label.m_strText = strText;
             _licensingNag._label.m_pnLocation.m_dX = m_iChartWidth / 2d;
             _licensingNag._label.m_pnLocation.m_dY = m_iChartHeight / 2d;
-            ibivu(_licensingNag._label);
+            DrawOverlayLabel(_licensingNag._label);
         }
 
         void AddMemoryUsageNoticeToCollection()
@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Charting
                 _evaluationNag._label.m_fill.Bitmap.m_iImageWidth = _evaluationNag._label.m_fill.Bitmap.m_iImageWidth / 2;
             }
 
-            ibivu(_evaluationNag._label);
+            DrawOverlayLabel(_evaluationNag._label);
         }
 
         void AddStatisticsOverlayToCollection(string strTextStatisticsHeader, bool bUsePerfChart)
@@ -367,7 +367,7 @@ namespace ElvaRo.WinForms.Charting
             _trialTimeAllmostOverNag._label.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip((m_iChartWidth - lmtbt.m_iMarginRight - _trialTimeAllmostOverNag._label.m_size.m_dWidth / 2.0 - 10.0), true);
             _trialTimeAllmostOverNag._label.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip((m_iChartHeight - lmtbt.m_iMarginBottom - _trialTimeAllmostOverNag._label.m_size.m_dHeight / 2.0 - 10.0), true);
 
-            ibivu(_trialTimeAllmostOverNag._label);
+            DrawOverlayLabel(_trialTimeAllmostOverNag._label);
         }
 
         void AddPrerelease3DSupportNoticeToCollection()
@@ -378,7 +378,7 @@ namespace ElvaRo.WinForms.Charting
             }
             _academicNag._label.m_pnLocation.m_dX = m_iChartWidth / 2d;
             _academicNag._label.m_pnLocation.m_dY = m_iChartHeight / 2d;
-            ibivu(_academicNag._label);
+            DrawOverlayLabel(_academicNag._label);
         }
 
         private void AddLicenseNoticeToCollection()
@@ -390,7 +390,7 @@ namespace ElvaRo.WinForms.Charting
             // Anchored so the notice's bottom-right corner meets the chart's bottom-right corner.
             _subscriptionExpiredNag._label.m_pnLocation.m_dX = m_iChartWidth - _subscriptionExpiredNag._label.m_size.m_dWidth / 2d;
             _subscriptionExpiredNag._label.m_pnLocation.m_dY = m_iChartHeight - _subscriptionExpiredNag._label.m_size.m_dHeight / 2d;
-            ibivu(_subscriptionExpiredNag._label);
+            DrawOverlayLabel(_subscriptionExpiredNag._label);
         }
 
         private void GetD2DDriverDescription()

@@ -247,7 +247,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					RenderXGrids(xAxisCount);
 				}
-				ibivz(false, true, true);
+				RenderYAxes(false, true, true);
 			}
 
 			#endregion
@@ -360,12 +360,12 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (noScrollingAxis)
 					RenderXGrids(xAxisCount);
-				ibivz(false, true, true);
+				RenderYAxes(false, true, true);
 			}
 			// These are drawn after the data and the front grid, so they appear on top of the
 			// series.
 			RenderXAxes(true);
-			ibivz(true, false, true);
+			RenderYAxes(true, false, true);
 
 			m_rd.SetClipRect(RectangleRD.Empty);
 
@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Charting
 			if (_featureNumbers[1] > 0)
 			{
 				DrawSeriesTitles();
-				ibivt(anyXAxisScrollEnabled);
+				RelocateSeriesTitles(anyXAxisScrollEnabled);
 			}
 
 			if (m_viewXY.anabi == ElvaRo.WinForms.Charting.Views.View2D.trkou.anabk)

@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Charting
         /// first and handed back to m_rd.xwzic at the end, so the title drawing leaves that m_rd
         /// state as it found it.
         /// </summary>
-        private void ibivr( ViewBase view )
+        private void DrawChartTitle( ViewBase view )
         {
             if (view != null && m_rd != null && m_title != null && m_title.m_bVisible)
             {
@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Charting
                 // title is the view's asmbq object. Otherwise the earlier layout is reused.
                 if (this.m_titlePosition == null || (view != null && ((object)m_title == view.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)))
                 {
-                    this.m_titlePosition = this.ibivx(view, this.lmtgt, false);
+                    this.m_titlePosition = this.GetChartTitlePosition(view, this.lmtgt, false);
                 }
                 List<BatchTextDrawItem> list = new List<BatchTextDrawItem>();
                 SharedFont     font = this.m_title.m_font;
@@ -142,7 +142,7 @@ namespace ElvaRo.WinForms.Charting
         /// Draws one overlay label, with its shadow box, fill and border, optional clipping, and
         /// text with an optional shadow.
         /// </summary>
-        private void ibivu( OverlayLabel label )
+        private void DrawOverlayLabel( OverlayLabel label )
         {
             if (label.m_bVisible)
             {
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Charting
         /// Re-places series titles, only when auto placement is on and there is at least one entry
         /// in m_seriesTitleLocations.
         /// </summary>
-        private void ibivt( bool xAxisScrolling )
+        private void RelocateSeriesTitles( bool xAxisScrolling )
         {
             if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && 0 < m_viewXY.m_autoLabelLocator.m_seriesTitleLocations.Count)
             {
@@ -293,10 +293,10 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Returns the view's current paddings through the out parameters. When bmtbz is true and
         /// the DPI factor is not 1, it also writes DPI-unscaled, rounded paddings into the view.
-        /// The caller must restore the returned values with ibivw. For example, a padding of 30 at
+        /// The caller must restore the returned values with RestorePaddings. For example, a padding of 30 at
         /// a factor of 1.5 is stored as 20.
         /// </summary>
-        private void ibivv( ViewXY view, out int left, out int top, out int right, out int bottom )
+        private void UnscalePaddingsForDpi( ViewXY view, out int left, out int top, out int right, out int bottom )
         {
             left = view.m_iPaddingLeft;
             top = view.m_iPaddingTop;
@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Charting
                 view.m_iPaddingBottom = (int) ((float) bottom / num + 0.5f);
             }
         }
-        private void ibivw( ViewXY view, int left, int top, int right, int bottom )
+        private void RestorePaddings( ViewXY view, int left, int top, int right, int bottom )
         {
             view.m_iPaddingLeft   = left;
             view.m_iPaddingTop    = top;
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting
         /// Works out where the title goes and how it aligns. The layout is left at its defaults
         /// when there is no view or title, or when an XY view has no axis layout.
         /// </summary>
-        private ChartTitlePosition ibivx( ViewBase view, dgjsu measure, bool useAlternate )
+        private ChartTitlePosition GetChartTitlePosition( ViewBase view, dgjsu measure, bool useAlternate )
         {
             ChartTitlePosition layout = new ChartTitlePosition();
             if (view == null || m_title == null)
@@ -362,12 +362,12 @@ namespace ElvaRo.WinForms.Charting
                     int iPaddingLeft, iPaddingTop, iPaddingRight, iPaddingBottom;
                     // The paddings are read while they are unscaled, then restored at once.
                     // Paddings only count when automatic margin adjustment is on.
-                    ibivv(viewXY, out iPaddingLeft, out iPaddingTop, out iPaddingRight, out iPaddingBottom);
+                    UnscalePaddingsForDpi(viewXY, out iPaddingLeft, out iPaddingTop, out iPaddingRight, out iPaddingBottom);
                     num4 = (float)(viewXY.m_axisLayout.m_bAutoAdjustMargins ? viewXY.m_iPaddingTop : 0);
                     num5 = (float)(viewXY.m_axisLayout.m_bAutoAdjustMargins ? viewXY.m_iPaddingBottom : 0);
                     num6 = (float)(viewXY.m_axisLayout.m_bAutoAdjustMargins ? viewXY.m_iPaddingLeft : 0);
                     num7 = (float)(viewXY.m_axisLayout.m_bAutoAdjustMargins ? viewXY.m_iPaddingRight : 0);
-                    ibivw(viewXY, iPaddingLeft, iPaddingTop, iPaddingRight, iPaddingBottom);
+                    RestorePaddings(viewXY, iPaddingLeft, iPaddingTop, iPaddingRight, iPaddingBottom);
                 }
                 else
                 {
@@ -487,7 +487,7 @@ namespace ElvaRo.WinForms.Charting
         /// Maps alignments to a fractional origin: Near gives 1, Far gives 0, and anything else
         /// gives 0.5, on each axis.
         /// </summary>
-        private PointFloat ibivy( Alignment horizontal, Alignment vertical )
+        private PointFloat AlignmentToOrigin( Alignment horizontal, Alignment vertical )
         {
             PointFloat origin = new PointFloat();
             if (horizontal == Alignment.Near)

@@ -1,4 +1,4 @@
-// The chart's Y-axis pass ibivz(drawAxes, drawGrid, useRenderingEngine) and its helpers ibiwe (label step), ibiwf (mini scale), in declaration order ibiwa..DrawStaticXGridMajor; the
+// The chart's Y-axis pass RenderYAxes(drawAxes, drawGrid, useRenderingEngine) and its helpers GetYLabelsStep (label step), RenderYAxisMiniScale (mini scale), in declaration order ibiwa..DrawStaticXGridMajor; the
 // tick segment FillLinePoints and the in-segment filter GetFilteredLinePointsY are built and called here. The engine's mini scale works on the MiniScale cache
 // m_dOld*/m_strOldViewport*, as the GDI counterpart DrawYAxisMiniScale does. Names as at the same statements of the X-axis counterpart ibiwl (LightningChart.14). The
 // third argument selects the engine (true) or the GDI device lmtlq (false) step by step, as RenderXAxes/ibiwl do. YAxisDrawItem is the per-axis label state.
@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting
 {
     public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt, IDisposable
     {
-        private void ibivz(bool drawAxes, bool drawGrid, bool useRenderingEngine)
+        private void RenderYAxes(bool drawAxes, bool drawGrid, bool useRenderingEngine)
         {
             string labelText = null;
             string timeFormat = null;
@@ -306,7 +306,7 @@ namespace ElvaRo.WinForms.Charting
                     int labelCount = 0;
                     axisContext.iHeightOfLastLabelInPixels = 0;
                     int visibleLabelCount = 0;
-                    int labelStep = ibiwe(axisContext.axisY, axisContext.axisY.m_dMinimum, axisContext.axisY.m_dMaximum, numberFormat, timeFormat, tickValues, tickCount, axisContext.font, lmtgt, segmentHeight, ref labelCount, ref axisContext.iHeightOfLastLabelInPixels);
+                    int labelStep = GetYLabelsStep(axisContext.axisY, axisContext.axisY.m_dMinimum, axisContext.axisY.m_dMaximum, numberFormat, timeFormat, tickValues, tickCount, axisContext.font, lmtgt, segmentHeight, ref labelCount, ref axisContext.iHeightOfLastLabelInPixels);
                     int lastLabelY = int.MaxValue;
                     for (int tickIndex = 0; tickIndex < tickCount; tickIndex++)
                     {
@@ -932,10 +932,10 @@ namespace ElvaRo.WinForms.Charting
                                 miniScaleOffsetX = ownAxisIndex * (int)axisContext.axisY.m_miniScale.m_preferredSize.m_dWidth * 2 - sharedPositionCount * (int)axisContext.axisY.m_miniScale.m_preferredSize.m_dWidth * 2;
                             }
                         }
-                        // The engine's mini scale is ibiwf; the GDI device's is DrawYAxisMiniScale (LightningChart.24).
+                        // The engine's mini scale is RenderYAxisMiniScale; the GDI device's is DrawYAxisMiniScale (LightningChart.24).
                         if (useRenderingEngine)
                         {
-                            ibiwf(axisContext.axisY, segmentTop, segmentTop + segmentHeight, miniScaleOffsetX, miniScaleOffsetY, ref miniScaleLabels);
+                            RenderYAxisMiniScale(axisContext.axisY, segmentTop, segmentTop + segmentHeight, miniScaleOffsetX, miniScaleOffsetY, ref miniScaleLabels);
                         }
                         else
                         {
@@ -984,7 +984,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        private int ibiwe(AxisBase axis, double minimum, double maximum, string formatSecondary, string formatPrimary, double[] tickValues, int tickCount, SharedFont font, LightningChart.dgjsu measureText, float availableSpace, ref int maxTextLength, ref int maxLabelExtent)
+        private int GetYLabelsStep(AxisBase axis, double minimum, double maximum, string formatSecondary, string formatPrimary, double[] tickValues, int tickCount, SharedFont font, LightningChart.dgjsu measureText, float availableSpace, ref int maxTextLength, ref int maxLabelExtent)
         {
             int step = 1;
             double value;
@@ -1052,7 +1052,7 @@ namespace ElvaRo.WinForms.Charting
             return step;
         }
 
-        private void ibiwf(AxisY axisY, float graphTop, float graphBottom, int offsetX, int offsetY, ref List<BatchTextDrawItem> labels)
+        private void RenderYAxisMiniScale(AxisY axisY, float graphTop, float graphBottom, int offsetX, int offsetY, ref List<BatchTextDrawItem> labels)
         {
             // The mini scale needs the first X axis; with none, nothing is drawn or added to
             // labels.

@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // Scroll bars are realigned and completion tasks reset only when the caller asks
                 // for a cache reset.
-                ibivr(lmtbt);
+                DrawChartTitle(lmtbt);
             }
 
             m_rd.ZoomRectEnabled = false;

@@ -6483,7 +6483,7 @@ namespace ElvaRo.WinForms.Charting
         // DrawLegendBoxViewXYGDI = ibiqt(true) (LightningChart.9:171, the XY legend pass; its export flag selects the GDI device as LanneRen.19's ibiqt(false) calls select the engine).
         // DrawGraphBorderGDI = DrawMarginBorder (LightningChart.24:548, the GDI outline of the graph rectangle in the margin border's colour, solid, mitered, no antialiasing).
         // DrawXAxesGDI() = RenderXAxes(false) (LanneRen.27:23, the X-axis pass with the GDI device when its flag is false; LanneRen.19 calls it with true for the engine); DrawYAxesGDI(axes,
-        // grid) = ibivz(axes, grid, false) (the Y-axis pass LanneRen.19 calls as ibivz(..., true) for the engine).
+        // grid) = RenderYAxes(axes, grid, false) (the Y-axis pass LanneRen.19 calls as RenderYAxes(..., true) for the engine).
         // The GDI notices DrawEvaluationNagGdi / DrawAcademicNagGdi / DrawSubscriptionEndedNagGdi = LanneRen.5 ibiin / ibiip / ibiir (on ibjbv = DrawOverlayLabelGDI).
         /// <summary>
         /// Draws the XY view through the GDI+ render device for print, SVG export or bitmap
@@ -6791,7 +6791,7 @@ namespace ElvaRo.WinForms.Charting
                     if (bDrawAllXGridsInBackgroundOrFront)
                         DrawXAxisGridsInBatchGDI(iXCount);
 
-                    ibivz(false, true, false);
+                    RenderYAxes(false, true, false);
                 }
 
                 // Bands and constant lines are marked as first-rendered again, because they may be
@@ -6840,11 +6840,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (bDrawAllXGridsInBackgroundOrFront)
                         DrawXAxisGridsInBatchGDI(iXCount);
-                    ibivz(false, true, false);
+                    RenderYAxes(false, true, false);
                 }
 
                 RenderXAxes(false);
-                ibivz(true, false, false);
+                RenderYAxes(true, false, false);
 
                 // Y axis positions that were changed temporarily for layout are restored once per
                 // frame.

@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 this.lmtlq.dycla(this.lmtlu);
                 var titlePosition = new ChartTitlePosition();
-                m_titlePosition = ibivx(view, lmtgt, true);
+                m_titlePosition = GetChartTitlePosition(view, lmtgt, true);
                 titlePosition.Location = new ElvaRo.RenderingDefinitions.PointFloat(m_titlePosition.Location.X, m_titlePosition.Location.Y);
                 titlePosition.TextHorizAlign = m_titlePosition.TextHorizAlign;
                 titlePosition.TextVertAlign = m_titlePosition.TextVertAlign;
