@@ -395,7 +395,7 @@ namespace ElvaRo.WinForms.Charting
                 // Error bars are drawn before the line, so the line ends up on top of them.
                 if (showErrorBars)
                 {
-                    ibixx(series, areaIndex, 0f, false);
+                    DrawErrorBars(series, areaIndex, 0f, false);
                 }
                 // Area 0 uses the buffer chosen by mdmek(). Area 1 always takes the first entry of
                 // nauir or nauiv.

@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						// The effect is requested with the largest step count among all intensity
 						// layers, not this layer's own count.
-						int stepCount = this.ibixq();
+						int stepCount = this.GetMaxPaletteStepCount();
 						this.m_rd.CurrentEffectSet(this.m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[]
 						{
 							stepCount
@@ -183,7 +183,7 @@ namespace ElvaRo.WinForms.Charting
 		/// palette or no step list count as 0, and the result is 0 when there are no intensity
 		/// layers. Step counts of 4 and 7 give 7.
 		/// </summary>
-		private int ibixq()
+		private int GetMaxPaletteStepCount()
 		{
 			int maxSteps = 0;
 			foreach (PersistentSeriesRenderingLayerBase persistentSeriesRenderingLayerBase in this.m_viewXY.natre)
@@ -204,23 +204,23 @@ namespace ElvaRo.WinForms.Charting
 			}
 			return maxSteps;
 		}
-		private void ibixr(AxisX axisX)
+		private void DrawPersistentLineSeriesLayers(AxisX axisX)
 		{
 			if (this.m_viewXY.natre != null)
 			{
-				int stepCount = this.ibixq();
+				int stepCount = this.GetMaxPaletteStepCount();
 				foreach (PersistentSeriesRenderingLayerBase persistentSeriesRenderingLayerBase in this.m_viewXY.natre)
 				{
 					// Only layers on this X axis are drawn, but the step count is taken across all
 					// layers.
 					if (persistentSeriesRenderingLayerBase.m_xAxis_lightningChart == axisX)
 					{
-						this.ibixs(persistentSeriesRenderingLayerBase, stepCount);
+						this.DrawPersistentLayer(persistentSeriesRenderingLayerBase, stepCount);
 					}
 				}
 			}
 		}
-		private void ibixs(PersistentSeriesRenderingLayerBase layer, int stepCount)
+		private void DrawPersistentLayer(PersistentSeriesRenderingLayerBase layer, int stepCount)
 		{
 			try
 			{
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 			}
 		}
-		private float ibixu(PointLineSeriesBase series, float value)
+		private float RoundWithCarry(PointLineSeriesBase series, float value)
 		{
 			// Rounds to the nearest whole value, half away from zero, because the int cast
 			// truncates toward zero after adding ±0.5. The part lost to rounding is kept in nauja
@@ -367,7 +367,7 @@ namespace ElvaRo.WinForms.Charting
 			series.nauja = sum - value;
 			return value;
 		}
-		private float ibixv(StockSeries series, float value)
+		private float RoundStockWithCarry(StockSeries series, float value)
 		{
 			// Same rounding with the remainder carried in nauja as for point-line series. For
 			// example, -1.5 gives -2 and leaves a remainder of 0.5.
@@ -383,7 +383,7 @@ namespace ElvaRo.WinForms.Charting
 			series.nauja = sum - value;
 			return value;
 		}
-		private void ibixw(PointLineSeriesBase series, double minimum, double maximum, int pass, double reference, int mode, int index)
+		private void CreateErrorBarDrawData(PointLineSeriesBase series, double minimum, double maximum, int pass, double reference, int mode, int index)
 		{
 			if (series is PointLineSeries || series is FreeformPointLineSeries)
 			{
@@ -398,7 +398,7 @@ namespace ElvaRo.WinForms.Charting
 					isErrorPoints = (pointLineSeries.m_pointsType == PointsType.ErrorPoints);
 					errorBarSettings = pointLineSeries.m_errorBarSettings;
 					// Pass 0 uses naudm and naudo, and every other pass uses naudn and naudp.
-					// ibixx reads the same lists.
+					// DrawErrorBars reads the same lists.
 					xErrorGeometries = ((pass == 0) ? pointLineSeries.naudm : pointLineSeries.naudn);
 					yErrorGeometries = ((pass == 0) ? pointLineSeries.naudo : pointLineSeries.naudp);
 				}
@@ -528,7 +528,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 			}
 		}
-		private void ibixx(PointLineSeriesBase series, int pass, float offset, bool incremental)
+		private void DrawErrorBars(PointLineSeriesBase series, int pass, float offset, bool incremental)
 		{
 			if (series != null)
 			{
@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Charting
 				this.m_rd.EnableAntiAlias(true);
 			}
 		}
-		private void ibixy(AxisX axisX, double minimum, double maximum, int pass, double reference, int mode, bool behindLineSeries)
+		private void DrawStockSeriesOfAxis(AxisX axisX, double minimum, double maximum, int pass, double reference, int mode, bool behindLineSeries)
 		{
 			if (this.m_rd == null)
 			{

@@ -154,12 +154,12 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // The shift is the current pixel of the old first visible X minus the
                         // shift stored at the last build. For example, if xqrne gives 120.0 and
-                        // fSShiftX was 100.0, the shift is 20.0. With pixel rounding on, ibixu
+                        // fSShiftX was 100.0, the shift is 20.0. With pixel rounding on, RoundWithCarry
                         // replaces it.
                         fScrollShiftX = xaxisObj.xqrne(dXMin, false, null) - fSShiftX;
                         if (series.m_bScrollModeShiftPixelRounding)
                         {
-                            fScrollShiftX = ibixu(series, fScrollShiftX);
+                            fScrollShiftX = RoundWithCarry(series, fScrollShiftX);
                         }
                         // This marks the shift as already computed, so the marker section does not
                         // overwrite it with a value from its own snapshot.
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting
                                         fScrollShiftX = xaxisObj.xqrne(dXMinTemp, false, null) - fSShiftXTemp;
                                         if (series.m_bScrollModeShiftPixelRounding)
                                         {
-                                            fScrollShiftX = ibixu(series, fScrollShiftX);
+                                            fScrollShiftX = RoundWithCarry(series, fScrollShiftX);
                                         }
                                     }
                                 }
@@ -627,7 +627,7 @@ namespace ElvaRo.WinForms.Charting
                         series.naucq += fScrollShiftX;
                         if (series.m_bScrollModeShiftPixelRounding)
                         {
-                            fScrollShiftX = ibixu(series, fScrollShiftX);
+                            fScrollShiftX = RoundWithCarry(series, fScrollShiftX);
                         }
                     }
                 }

@@ -2802,7 +2802,7 @@ namespace ElvaRo.WinForms.Charting
         // natqk/natql/natqm (ViewXY.cs, disposed in ViewXY.11's Dispose). RenderPage's passes (same parameters): RenderAnnotations(9) = RenderAnnotationsXY,
         // ComposeLineSeriesDrawData = DrawLineSeriesOfAxisX (LanneRen.29, 7 parameters), ComposeHighLowSeriesDrawData = RenderHighLowAndAreaSeries, DrawHighLowSeries
         // = RenderHighLowSeriesOfAxis (LanneRen.34), DrawCursors = RenderCursors (LightningChart.20), DrawBarSeries = ibiyo (LightningChartNET4), DrawIntensitySeries
-        // = DrawIntensitySeriesOfAxisX (LanneRen.29), DrawMapPoints = ibivk, DrawPersistentLineSeriesLayers = ibixr, DrawStockSeries = ibixy (LanneRen.31),
+        // = DrawIntensitySeriesOfAxisX (LanneRen.29), DrawMapPoints = ibivk, DrawPersistentLineSeriesLayers = DrawPersistentLineSeriesLayers, DrawStockSeries = DrawStockSeriesOfAxis (LanneRen.31),
         // DrawLineSeries = DrawLineSeriesOfAxisX (LanneRen.30, 5 parameters), DrawChartEventMarkers = RenderChartEventMarkers (LightningChart.19), DrawLicensingNag =
         // AddPointValueTipToCollection (LanneRen.4:185, same body); ToBlockSeriesList = ChartExtensions SampleDataToBlockSeries / LiteLineToBlockSeries /
         // LiteFreeformToBlockSeries. DrawBands / DrawConstantLines / DrawDigitalLineSeries are called as ibiyc / ibiyb (LightningChart.18) / RenderDigitalLines (LanneRen.21);
@@ -2961,7 +2961,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if(sweepPageIndex != 1 && sweepPageCount != 2)
                 {
-                    ibixr(axisX);
+                    DrawPersistentLineSeriesLayers(axisX);
                 }
 
                 RenderHighLowSeriesOfAxis(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount);
@@ -2972,7 +2972,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // Proper license for StockSeries.
                     if (_featureNumbers[22] > 0)
-                        ibixy(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, true);
+                        DrawStockSeriesOfAxis(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, true);
                     else
                         licenseNag = "StockSeries is not allowed to use in this License. Please contact to sales to buy proper license";
                 }
@@ -2996,7 +2996,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     //Proper license for StockSeries.
                     if (_featureNumbers[22] > 0)
-                        ibixy(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, false);
+                        DrawStockSeriesOfAxis(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, false);
                     else
                         licenseNag = "StockSeries is not allowed to use in this License. Please contact to sales to buy proper license";
                 }

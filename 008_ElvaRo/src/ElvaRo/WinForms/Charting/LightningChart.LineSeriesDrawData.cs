@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                     }
 
-                    this.ibixw(series, xMin, xMax, side, sweepX, yAxisIndex, errorInitMode);
+                    this.CreateErrorBarDrawData(series, xMin, xMax, side, sweepX, yAxisIndex, errorInitMode);
                 }
                 else
                 {
@@ -330,7 +330,7 @@ namespace ElvaRo.WinForms.Charting
                             // the current scale and its previously drawn pixel position.
                             shiftPixels = xAxis.xqrne(lastX, false, null) - previousEndX;
                             if (series.m_bScrollModeShiftPixelRounding)
-                                shiftPixels = this.ibixu(series, shiftPixels);
+                                shiftPixels = this.RoundWithCarry(series, shiftPixels);
                         }
                     }
                     continuous = series.naujo;
@@ -515,7 +515,7 @@ namespace ElvaRo.WinForms.Charting
                             // not from new data.
                             shiftPixels = xAxis.xqrne(previousVisibleXMin, false, null) - xAxis.xqrne(xMin, false, null);
                             if (series.m_bScrollModeShiftPixelRounding)
-                                shiftPixels = this.ibixu(series, shiftPixels);
+                                shiftPixels = this.RoundWithCarry(series, shiftPixels);
                         }
                         shift = 1;
                         shiftOnly = true;
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Charting
                         shiftPixels = xAxis.xqrne(series.nauig, false, null) - xAxis.xqrne(xMax, false, null);
                         series.nauja = pixelOffset;
                         if (series.m_bScrollModeShiftPixelRounding)
-                            shiftPixels = this.ibixu(series, shiftPixels);
+                            shiftPixels = this.RoundWithCarry(series, shiftPixels);
                         series.naucq += shiftPixels;
                         // With one cached block its last-end anchor also moves, so the next
                         // frame's first point still joins it.
@@ -683,7 +683,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 shiftPixels = xAxis.xqrne(lastX, false, null) - previousPointEndX;
                                 if (series.m_bScrollModeShiftPixelRounding)
-                                    shiftPixels = this.ibixu(series, shiftPixels);
+                                    shiftPixels = this.RoundWithCarry(series, shiftPixels);
                             }
                         }
 
@@ -805,7 +805,7 @@ namespace ElvaRo.WinForms.Charting
                                 shiftPixels = xAxis.xqrne(series.m_stat.VisibleXMin, false, null) - xAxis.xqrne(xMin, false, null);
                                 series.nauiz += shiftPixels;
                                 if (series.m_bScrollModeShiftPixelRounding)
-                                    shiftPixels = this.ibixu(series, shiftPixels);
+                                    shiftPixels = this.RoundWithCarry(series, shiftPixels);
                                 shiftedNow = true;
                             }
                         }
@@ -823,7 +823,7 @@ namespace ElvaRo.WinForms.Charting
                             series.nauja = pixelOffset;
                         // Rounding is always applied here, whatever
                         // m_bScrollModeShiftPixelRounding is set to.
-                        shiftPixels = this.ibixu(series, shiftPixels);
+                        shiftPixels = this.RoundWithCarry(series, shiftPixels);
                     }
 
                 }

@@ -104,9 +104,9 @@ public sealed partial class LightningChart : UserControl
 			if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
 			{
 				// When nothing needs rebuilding, the existing geometry is only shifted by this
-				// offset. ibixv may adjust the offset before it is used.
+				// offset. RoundStockWithCarry may adjust the offset before it is used.
 				scrollOffset = (float)axisX.xqrne(series.nauig) - (float)axisX.xqrne(rangeMax);
-				scrollOffset = ibixv(series, scrollOffset);
+				scrollOffset = RoundStockWithCarry(series, scrollOffset);
 			}
 			shiftExisting = true;
 		}
