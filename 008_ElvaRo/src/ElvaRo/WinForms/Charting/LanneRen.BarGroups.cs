@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Charting
     {
         #region Bar_Series
 
-		private void ibimj(Axes.AxisX axisX, Axes.AxisY axisY, int groupCount, float zeroPixel, List<BarGroup> barGroups, int groupWidth, Lcal axisSegment = null)
+		private void LayoutHorizontalBarGroups(Axes.AxisX axisX, Axes.AxisY axisY, int groupCount, float zeroPixel, List<BarGroup> barGroups, int groupWidth, Lcal axisSegment = null)
         {
             int bar_group_index = 0;
             int bars_bardrawingwidth = 0;
@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Charting
                         }
 
                         RectangleRD barsArea = new RectangleRD(area_x, bar_middle_y, bar_width, combined_bar_y);
-                        ibimi(ref barsArea);
+                        ClipRectHorizontally(ref barsArea);
                         bar_group.Series[bar_i].nauan.fbhix.Add(barsArea);
 
                         if (axisY.m_bReversed)
@@ -244,7 +244,7 @@ namespace ElvaRo.WinForms.Charting
                                 // where the previous one ended.
                                 bar_y_plus_pixel = (int)bar_y_plus_pixel;
                                 RectangleRD barsArea = new RectangleRD(init_zero_plus, bar_middle_y, bar_y_plus_pixel, combined_bar_y);
-                                ibimi(ref barsArea);
+                                ClipRectHorizontally(ref barsArea);
                                 bar_group.Series[i_bar].nauan.fbhix.Add(barsArea);
                                 init_zero_plus += bar_y_plus_pixel;
                             }
@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Charting
                                 init_zero_plus -= bar_y_plus_pixel;
 
                                 RectangleRD barsArea = new RectangleRD(init_zero_plus, bar_middle_y, bar_y_plus_pixel, combined_bar_y);
-                                ibimi(ref barsArea);
+                                ClipRectHorizontally(ref barsArea);
                                 bar_group.Series[i_bar].nauan.fbhix.Add(barsArea);
                             }
                         }
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting
                                 }
 
                                 RectangleRD barsArea = new RectangleRD(init_zero_minus, bar_middle_y, bar_y_minus_pixel, combined_bar_y);
-                                ibimi(ref barsArea);
+                                ClipRectHorizontally(ref barsArea);
                                 bar_group.Series[i_bar].nauan.fbhix.Add(barsArea);
                             }
                             else
@@ -340,7 +340,7 @@ namespace ElvaRo.WinForms.Charting
                                 bar_y_minus_pixel = (int)bar_y_minus_pixel;
                                 init_zero_minus = (int)init_zero_minus;
                                 RectangleRD barsArea = new RectangleRD(init_zero_minus, bar_middle_y, bar_y_minus_pixel, combined_bar_y);
-                                ibimi(ref barsArea);
+                                ClipRectHorizontally(ref barsArea);
                                 bar_group.Series[i_bar].nauan.fbhix.Add(barsArea);
                                 init_zero_minus += bar_y_minus_pixel;
                             }
@@ -414,7 +414,7 @@ namespace ElvaRo.WinForms.Charting
                                 }
                             }
                             RectangleRD barsArea = new RectangleRD(zero_value, bar_middle_y, bar_y_pixels, combined_bar_y);
-                            ibimi(ref barsArea);
+                            ClipRectHorizontally(ref barsArea);
                             bar_group.Series[i_bar].nauan.fbhix.Add(barsArea);
 
                             zero_value += bar_y_pixels;
@@ -440,7 +440,7 @@ namespace ElvaRo.WinForms.Charting
                             }
 
                             RectangleRD barsArea = new RectangleRD(zero_value, bar_middle_y, bar_y_pixels, combined_bar_y);
-                            ibimi(ref barsArea);
+                            ClipRectHorizontally(ref barsArea);
                             bar_group.Series[i_bar].nauan.fbhix.Add(barsArea);
                         }
 
@@ -459,7 +459,7 @@ namespace ElvaRo.WinForms.Charting
         /// Sets each group's centre pixel (FirstIndex) and returns the per-group drawing width. The
         /// width is -1 for location grouping, or when there are no groups to divide by.
         /// </summary>
-        private int ibimk(Axes.AxisY axisY, int groupCount, List<BarGroup> barGroups, int bottomPixel)
+        private int SetBarGroupCentersY(Axes.AxisY axisY, int groupCount, List<BarGroup> barGroups, int bottomPixel)
         {
             int drawing_combined_bar_width = -1;
             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
@@ -528,7 +528,7 @@ namespace ElvaRo.WinForms.Charting
         /// Builds one group per distinct location, or per value index, and appends to barGroups
         /// without clearing it. The returned count includes any groups the list already held.
         /// </summary>
-        private int ibiml(List<BarSeries> barSeriesList, int maxValueCount, ref List<BarGroup> barGroups)
+        private int BuildBarGroups(List<BarSeries> barSeriesList, int maxValueCount, ref List<BarGroup> barGroups)
         {
             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
             {
@@ -573,7 +573,7 @@ namespace ElvaRo.WinForms.Charting
                                     group.SeriesIndices.Add(valueIndex);
                                     group.Series.Add(series);
                                     // Location groups sum thicknesses, as index groups and
-                                    // location groups in ibimm do.
+                                    // location groups in BuildBarGroupsInRange do.
                                     group.LastIndex += series.m_iBarThickness;
                                     if (bar_y_value < 0)
                                     {
@@ -681,10 +681,10 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// Same grouping as ibiml, except that locations outside [minLocation, maxLocation] are
+        /// Same grouping as BuildBarGroups, except that locations outside [minLocation, maxLocation] are
         /// dropped. Both bounds are inclusive.
         /// </summary>
-        private int ibimm(List<BarSeries> barSeriesList, int maxValueCount, ref List<BarGroup> barGroups, double minLocation, double maxLocation)
+        private int BuildBarGroupsInRange(List<BarSeries> barSeriesList, int maxValueCount, ref List<BarGroup> barGroups, double minLocation, double maxLocation)
         {
             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
             {
@@ -818,7 +818,7 @@ namespace ElvaRo.WinForms.Charting
 
         #endregion
 
-		private void ibimn(int touchCount, ref bool updateStarted, float deltaX, float deltaY)
+		private void TouchPanViewXY(int touchCount, ref bool updateStarted, float deltaX, float deltaY)
 		{
 			// ibigs runs only once per gesture update; the caller carries updateStarted across
 			// calls.
@@ -856,7 +856,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private void ibimo(ref bool updateStarted, PointInt position, bool panning)
+		private void TouchPanView3D(ref bool updateStarted, PointInt position, bool panning)
 		{
 			if (!updateStarted)
 			{
@@ -882,7 +882,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-        private void ibimp(ref bool updateStarted, float deltaX, float deltaY)
+        private void TouchPanViewRound(ref bool updateStarted, float deltaX, float deltaY)
         {
             Views.ViewRound.ViewRoundBase view = null;
             // Chart types other than Smith use the polar view.
@@ -916,7 +916,7 @@ namespace ElvaRo.WinForms.Charting
             view.UpdatePan(deltaX, deltaY);
         }
 
-        private void ibimq(ref bool zoomed, double scale, ref bool pinchActive)
+        private void TouchZoomViewXY(ref bool zoomed, double scale, ref bool pinchActive)
         {
             if (!pinchActive)
             {
@@ -953,7 +953,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Returns false when the active view or its zoom/pan options are null. Polar and Smith
 		/// always enable both. Other chart types leave the flags untouched and return true.
 		/// </summary>
-		private bool ibimr(ref bool zoomEnabled, ref bool panEnabled)
+		private bool GetTouchZoomPanEnabled(ref bool zoomEnabled, ref bool panEnabled)
 		{
             switch (m_chartType)
             {
@@ -1052,7 +1052,7 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.HeadlessMode = headless;
 		}
 
-        private void ibimt()
+        private void WriteFrameToOutputStream()
         {
             int lastOutputW = 0;
             int lastOutputH = 0;
@@ -1103,14 +1103,14 @@ namespace ElvaRo.WinForms.Charting
         /// Sets the output stream for the stream rendering and writes the current frame to it when the stream changes.
         /// </summary>
         /// <param name="stream">The stream to write to.</param>
-        private void ibimv(Stream stream)
+        private void SetOutputStream(Stream stream)
         {
             // The current frame is written only when a different stream instance is set. Passing
             // the same stream again writes nothing, and passing null records an empty size.
             if (m_streamOutput != stream)
             {
                 m_streamOutput = stream;
-                ibimt();
+                WriteFrameToOutputStream();
             }
         }
 
@@ -1148,7 +1148,7 @@ namespace ElvaRo.WinForms.Charting
             return sb.ToString();
         }
 
-        private ElvaRo.RenderingDefinitions.EngineInitSettings ibimx()
+        private ElvaRo.RenderingDefinitions.EngineInitSettings CreateEngineInitSettings()
         {
             // Building device options needs render options; without them an ArgumentException is
             // thrown.

@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Charting
         /// Clips a rectangle vertically to 0 .. lmtcs. Example: Y -10 and height 30 with lmtcs 100
         /// give Y 0 and height 20.
         /// </summary>
-        private void ibimc(ref RenderingDefinitions.RectangleRD rect)
+        private void ClipRectVertically(ref RenderingDefinitions.RectangleRD rect)
         {
             if (rect.Top < 0.0f)
             {
@@ -216,10 +216,10 @@ namespace ElvaRo.WinForms.Charting
 
         /// <summary>
         /// Lays out the first groupCount groups with the chosen stacking. Only ByIndexFitWidth
-        /// computes a shared barWidth; the others leave it at 0, and ibimg uses each series
+        /// computes a shared barWidth; the others leave it at 0, and PlaceBarsSideBySide uses each series
         /// m_iBarThickness.
         /// </summary>
-        private void ibimd(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int groupWidth, int groupCount, float baseY, List<BarGroup> groups)
+        private void LayoutVerticalBarGroups(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int groupWidth, int groupCount, float baseY, List<BarGroup> groups)
         {
             int barWidth = 0;
 
@@ -242,15 +242,15 @@ namespace ElvaRo.WinForms.Charting
                 switch (stacking)
                 {
                     case BarsStacking.None:
-                        this.ibimg(axisX, rangeStart, rangeEnd, axisY, barWidth, baseY, group, grouping);
+                        this.PlaceBarsSideBySide(axisX, rangeStart, rangeEnd, axisY, barWidth, baseY, group, grouping);
                         break;
 
                     case BarsStacking.Stack:
-                        this.ibimf(axisX, rangeStart, rangeEnd, axisY, groupWidth, baseY, group);
+                        this.StackBars(axisX, rangeStart, rangeEnd, axisY, groupWidth, baseY, group);
                         break;
 
                     case BarsStacking.StackStretchToSum:
-                        this.ibime(axisX, rangeStart, rangeEnd, axisY, groupWidth, baseY, group);
+                        this.StackBarsToSum(axisX, rangeStart, rangeEnd, axisY, groupWidth, baseY, group);
                         break;
                 }
             }
@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Charting
         /// values 2, 3 and 5 with Width 10 and stack sum 100 put the bar ends at 20, 50 and 100 on
         /// the Y axis.
         /// </summary>
-        private void ibime(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int groupWidth, float baseY, BarGroup group)
+        private void StackBarsToSum(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int groupWidth, float baseY, BarGroup group)
         {
             // On a normal axis the stack starts one pixel below baseY; a reversed axis takes that
             // pixel back.
@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Charting
                     continue;
 
                 RenderingDefinitions.RectangleRD bar = new RenderingDefinitions.RectangleRD(x, top, width, height);
-                this.ibimc(ref bar);
+                this.ClipRectVertically(ref bar);
                 // fbhix, fbhiy and fbhja are appended together, so index i in each refers to the
                 // same bar.
                 group.Series[i].nauan.fbhix.Add(bar);
@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Charting
         /// round(baseY), so a mixed series stacks away from the base line in both directions. Zero
         /// counts as positive. Values are measured from the series m_dBaseLevel.
         /// </summary>
-        private void ibimf(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int groupWidth, float baseY, BarGroup group)
+        private void StackBars(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int groupWidth, float baseY, BarGroup group)
         {
             float positiveEdge = (float)MathRoutines.RoundToInt(baseY);
             float negativeEdge = (float)MathRoutines.RoundToInt(baseY);
@@ -550,7 +550,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     continue;
                 }
-                this.ibimc(ref bar);
+                this.ClipRectVertically(ref bar);
 
                 group.Series[i].nauan.fbhix.Add(bar);
 
@@ -564,7 +564,7 @@ namespace ElvaRo.WinForms.Charting
         /// Bars rise from each series' base level, or from the axis minimum when
         /// m_bBaseLevelKeepAxisAtMinimum is set.
         /// </summary>
-        private float ibimg(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int barWidth, float baseY, BarGroup group, BarsGrouping grouping)
+        private float PlaceBarsSideBySide(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int barWidth, float baseY, BarGroup group, BarsGrouping grouping)
         {
             float x, width;
             int barCount = group.Series.Count;
@@ -677,7 +677,7 @@ namespace ElvaRo.WinForms.Charting
                     continue;
                 }
 
-                this.ibimc(ref bar);
+                this.ClipRectVertically(ref bar);
 
                 group.Series[i].nauan.fbhix.Add(bar);
 
@@ -693,7 +693,7 @@ namespace ElvaRo.WinForms.Charting
         /// or when groupCount is 0. A given area's right edge replaces lmtct minus the right
         /// margin.
         /// </summary>
-        private int ibimh(Axes.AxisX axisX, int groupCount, List<BarGroup> groups, Lcal area = null)
+        private int SetBarGroupCentersX(Axes.AxisX axisX, int groupCount, List<BarGroup> groups, Lcal area = null)
         {
             int groupWidth = -1;
             int right = this.lmtct - this.m_viewXY.m_iMarginRight;
@@ -775,7 +775,7 @@ namespace ElvaRo.WinForms.Charting
             return groupWidth;
         }
 
-        private void ibimi(ref RenderingDefinitions.RectangleRD rect)
+        private void ClipRectHorizontally(ref RenderingDefinitions.RectangleRD rect)
         {
             if (rect.Left < -this.lmtct)
             {

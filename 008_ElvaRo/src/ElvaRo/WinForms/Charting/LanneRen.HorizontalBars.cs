@@ -1,5 +1,5 @@
 // DrawBars (DrawBarSeriesHorizontal): its 4th parameter is the axis segment its caller ibiyo passes. Names as the vertical counterpart ibiyp
-// (LanneRen.32) and the GDI counterpart ibjat (LanneRen.40) use them: ibiml/ibimk/ibimj (group building, width, layout),
+// (LanneRen.32) and the GDI counterpart ibjat (LanneRen.40) use them: BuildBarGroups/SetBarGroupCentersY/LayoutHorizontalBarGroups (group building, width, layout),
 // nauan.fbhix/fbhja/fbhiz (rectangles, value indexes, fills), ReduceBarRectangles, GetClipAreaForSeriesCache (clip areas), nauam (shadows), ibiyk (filled
 // rectangle list), DrawRect (label background), ibimb (text centre), lmtgt (measure), axis_x.navbj/navbk (first/last group),
 // AxisX.ValueToCoordF (= ValueToCoordNonDPI), the segment's oqoio/oqoip/oqoit. The title alignment Legacy is an alias of BarTop, written
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
         var barSeriesGroups = new List<BarGroup>();
-        int iGroupCount = ibiml(arrayBarSeries, iMaxValueCount, ref barSeriesGroups);
+        int iGroupCount = BuildBarGroups(arrayBarSeries, iMaxValueCount, ref barSeriesGroups);
         // The groups are stored on the Y axis and the first and last groups on the X axis, where
         // code outside this method reads them. They are reset to null when there are no groups, so
         // stale groups from an earlier frame are never left behind.
@@ -130,9 +130,9 @@ namespace ElvaRo.WinForms.Charting
         // The bar area ends at the bottom margin of the client area. This bottom edge is passed to
         // the group width calculation.
         int nBarBottom = lmtcs - m_viewXY.m_iMarginBottom;
-        int iGroupWidth0 = ibimk(axisY, iGroupCount, barSeriesGroups, nBarBottom);
+        int iGroupWidth0 = SetBarGroupCentersY(axisY, iGroupCount, barSeriesGroups, nBarBottom);
 
-        ibimj(axis_x, axisY, iGroupCount, fZeroLinePos, barSeriesGroups, iGroupWidth0, windowXYaxisesMinMax);
+        LayoutHorizontalBarGroups(axis_x, axisY, iGroupCount, fZeroLinePos, barSeriesGroups, iGroupWidth0, windowXYaxisesMinMax);
 
         axis_x.navbj = null;
         axis_x.navbk = null;

@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Charting
                 axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                 int maxValueCount = 0;
                 // This is the X coordinate of value 0, computed once per Y axis and passed to the
-                // ibimj layout.
+                // LayoutHorizontalBarGroups layout.
                 float zeroCoord = axisX.ValueToCoord(0.0, true);
                 // isEmpty is not reset between series. Each opjyy call receives whatever the
                 // previous series left in it.
@@ -100,9 +100,9 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 List<BarGroup> barGroups = new List<BarGroup>();
-                // When ibiml yields no groups, no layout runs and no rectangles are produced for
+                // When BuildBarGroups yields no groups, no layout runs and no rectangles are produced for
                 // this axis.
-                int groupCount = ibiml(seriesList, maxValueCount, ref barGroups);
+                int groupCount = BuildBarGroups(seriesList, maxValueCount, ref barGroups);
                 // navbj and navbk are cleared for each Y axis. After the outer loop they describe
                 // the last Y axis only, and stay null if that axis produced no groups.
                 axisX.navbj = null;
@@ -112,8 +112,8 @@ namespace ElvaRo.WinForms.Charting
                     axisY.navde = barGroups;
                     // bottomY is the control height lmtcs minus the bottom margin.
                     int bottomY = lmtcs - m_viewXY.m_iMarginBottom;
-                    int groupSize = ibimk(axisY, groupCount, barGroups, bottomY);
-                    ibimj(axisX, axisY, groupCount, zeroCoord, barGroups, groupSize, segmentArea);
+                    int groupSize = SetBarGroupCentersY(axisY, groupCount, barGroups, bottomY);
+                    LayoutHorizontalBarGroups(axisX, axisY, groupCount, zeroCoord, barGroups, groupSize, segmentArea);
                     axisX.navbj = barGroups[0];
                     axisX.navbk = barGroups[barGroups.Count - 1];
                 }

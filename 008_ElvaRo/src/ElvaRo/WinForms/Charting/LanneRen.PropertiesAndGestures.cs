@@ -409,7 +409,7 @@ namespace ElvaRo.WinForms.Charting
 
             set
             {
-                ibimv(value);
+                SetOutputStream(value);
             }
         }
         

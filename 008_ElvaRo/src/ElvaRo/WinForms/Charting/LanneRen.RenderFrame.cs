@@ -1234,7 +1234,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (m_streamOutput != null)
             {
-                ibimt();
+                WriteFrameToOutputStream();
             }
             // The frame monitor is released before AfterRendering, so a handler can request a new
             // frame.
@@ -1349,7 +1349,7 @@ namespace ElvaRo.WinForms.Charting
         {
             m_reGDI = new global::gtawh(this, rendererType, lmtdp);
 
-            ElvaRo.RenderingDefinitions.EngineInitSettings iabb = ibimx();
+            ElvaRo.RenderingDefinitions.EngineInitSettings iabb = CreateEngineInitSettings();
 
             m_reGDI.Initialize(this, iabb);
 

@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Charting
 				List<BarGroup> StackValues = new List<BarGroup>();
 				// When Count3 is zero, nothing is laid out and the axis keeps null first and last
 				// stack entries.
-				int Count3 = ibimm(Bars, Count2, ref StackValues, dSegmentMinimumVal, dSegmentMaximumVal);
+				int Count3 = BuildBarGroupsInRange(Bars, Count2, ref StackValues, dSegmentMinimumVal, dSegmentMaximumVal);
 
 
 				// These are cleared first so an axis that produces no stack values does not keep
@@ -152,8 +152,8 @@ namespace ElvaRo.WinForms.Charting
 				{
 					y.navde = StackValues;
 
-					int iWhichBar = ibimh(dxsxw, Count3, StackValues, dxsxz);
-					ibimd(dxsxw, SingleSegmentStart, SingleSegmentHeight, y, iWhichBar, Count3, ValueWhenReferenceIs0, StackValues);
+					int iWhichBar = SetBarGroupCentersX(dxsxw, Count3, StackValues, dxsxz);
+					LayoutVerticalBarGroups(dxsxw, SingleSegmentStart, SingleSegmentHeight, y, iWhichBar, Count3, ValueWhenReferenceIs0, StackValues);
 
 					y.navbj = StackValues[0];
 					y.navbk = StackValues[StackValues.Count - 1];

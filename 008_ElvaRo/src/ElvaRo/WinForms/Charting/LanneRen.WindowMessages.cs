@@ -632,7 +632,7 @@ namespace ElvaRo.WinForms.Charting
                 bool _handlePan = false;
                 int _mtFrameCountOld = globalTouchFrameCnt;
 
-                if (!ibimr(ref _handleZoom, ref _handlePan))
+                if (!GetTouchZoomPanEnabled(ref _handleZoom, ref _handlePan))
                 {
                     return true;
                 }
@@ -655,7 +655,7 @@ namespace ElvaRo.WinForms.Charting
 
                     if (m_chartType == ActiveView.ViewXY)
                     {
-                        ibimq(ref paint_enabled, _angle, ref _handlePan);
+                        TouchZoomViewXY(ref paint_enabled, _angle, ref _handlePan);
                     }
                     else if (m_chartType == ActiveView.View3D)
                     {
@@ -727,7 +727,7 @@ namespace ElvaRo.WinForms.Charting
                         // translate in x and y-axis
                         if (m_chartType == ActiveView.ViewXY)
                         {
-                            ibimn(_inputsCnt, ref paint_enabled, _forgetMe1, _forgetMe2);
+                            TouchPanViewXY(_inputsCnt, ref paint_enabled, _forgetMe1, _forgetMe2);
                         }
                         else if (m_chartType == ActiveView.View3D || m_chartType == ActiveView.ViewPie3D)
                         {
@@ -754,7 +754,7 @@ namespace ElvaRo.WinForms.Charting
                             if (dWeightnr < 2)
                                 bMakeTest = false;
 
-                            ibimo(ref paint_enabled, pMiddlePoint, bMakeTest);
+                            TouchPanView3D(ref paint_enabled, pMiddlePoint, bMakeTest);
 
                         }
                         else 
@@ -763,7 +763,7 @@ namespace ElvaRo.WinForms.Charting
                             // sums are reset on a multi-input down.
                             m_fMultiTouch_FirstModValue += _forgetMe1;
                             m_fMultiTouch_FirstModValueOldValue += _forgetMe2;
-                            ibimp(ref paint_enabled, m_fMultiTouch_FirstModValue, m_fMultiTouch_FirstModValueOldValue);
+                            TouchPanViewRound(ref paint_enabled, m_fMultiTouch_FirstModValue, m_fMultiTouch_FirstModValueOldValue);
                         }
                     }
 

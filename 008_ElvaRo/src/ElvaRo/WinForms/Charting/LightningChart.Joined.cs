@@ -4006,7 +4006,7 @@ namespace ElvaRo.WinForms.Charting
         // ibila (called by the constructor, LanneRen.3:170 "rebuilds the engine", LanneRen.3:748 `if (m_rd == null)`, LanneRen.9:1046
         // InitializeRenderingDevice) creates the chart's engine: RecreateRenderDevice + GetDeviceCandidates on the core engine API. After the
         // per-device loop the device state becomes available with an engine and the recreate-pending flag stays set only without one. Names:
-        // m_deviceTypeCurrent = m_rendererDeviceType, m_listEngineInitResults = lmtho, GenEngineInitSettings = ibimx, UpdateEngineDelegates = CreateMeasureDelegates,
+        // m_deviceTypeCurrent = m_rendererDeviceType, m_listEngineInitResults = lmtho, GenEngineInitSettings = CreateEngineInitSettings, UpdateEngineDelegates = CreateMeasureDelegates,
         // m_iEngineInitFailCount = lmtbm, HandleChartMessage = ReportChartMessage, m_deviceState/DeviceState.DeviceAvailable = lmtfr/dgjsz.phltk,
         // m_bDeviceCreatePending = lmtfq; the maximum anti-alias level is not cached (GetRenderDeviceInfo asks the engine).
         // DrawPolygonSeries (RenderPage calls it at two statements). Names: PolygonSeries' page lists and page-1 data pair alphabetically
@@ -4611,7 +4611,7 @@ namespace ElvaRo.WinForms.Charting
             m_iRenderEngine = -1;
             lmtho = new List<EngineInitResult>();
 
-            ElvaRo.RenderingDefinitions.EngineInitSettings settings = ibimx();
+            ElvaRo.RenderingDefinitions.EngineInitSettings settings = CreateEngineInitSettings();
 
             RendererDeviceType[] candidates = GetDeviceCandidates(m_renderOptions.m_deviceType);
             foreach (RendererDeviceType candidate in candidates)

@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Charting
 		#region Bar series rendering
 
 		// DrawBarSeriesVerticalGDI: the vertical counterpart of ibjat (DrawBarSeriesHorizontalGDI); DrawBarSeries calls it for vertical bars.
-		// Names as in ibjat (GDI device lmtlq's dyc... methods, BarSeries nauan/fbhix/fbhiz/fbhja, group helpers ibimm/ibimh/ibimd); the third
+		// Names as in ibjat (GDI device lmtlq's dyc... methods, BarSeries nauan/fbhix/fbhiz/fbhja, group helpers BuildBarGroupsInRange/SetBarGroupCentersX/LayoutVerticalBarGroups); the third
 		// parameter is the axis area (Lcal) that DrawBarSeries passes.
 		private void RenderBarSeries(AxisX xAxis, RectangleRD fRect, Lcal segmentArea = null)
 		{
@@ -113,14 +113,14 @@ namespace ElvaRo.WinForms.Charting
 				}
 
 				List<BarGroup> groupDataList = new List<BarGroup>();
-				Int32 iGroupCount = ibimm(listBarSeries, iMaximumValueCount, ref groupDataList, dMinimum, dMaximum);
+				Int32 iGroupCount = BuildBarGroupsInRange(listBarSeries, iMaximumValueCount, ref groupDataList, dMinimum, dMaximum);
 				// The group data is stored on the axis, together with the first and last groups
 				// below. When there are no groups, both end references are null, so code reading
 				// them has to handle null.
 				axisY.navde = groupDataList;
 
-				int fGroupWidth = ibimh(xAxis, iGroupCount, groupDataList, segmentArea);
-				ibimd(xAxis, fGraphSegmentTopLocal, fGraphSegmentHeightLocal, axisY, fGroupWidth, iGroupCount, fYCoordOfZero, groupDataList);
+				int fGroupWidth = SetBarGroupCentersX(xAxis, iGroupCount, groupDataList, segmentArea);
+				LayoutVerticalBarGroups(xAxis, fGraphSegmentTopLocal, fGraphSegmentHeightLocal, axisY, fGroupWidth, iGroupCount, fYCoordOfZero, groupDataList);
 
 				axisY.navbj = null;
 				axisY.navbk = null;
