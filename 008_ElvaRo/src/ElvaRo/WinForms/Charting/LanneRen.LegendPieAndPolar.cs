@@ -851,15 +851,15 @@ namespace ElvaRo.WinForms.Charting {
 
 				//Update metrics before making drawings, but after drawing the grid lines.
 				m_rd.EnableAntiAlias((1u < this.m_renderOptions.m_uiAntiAliasLevel));
-				this.ibish(true);
-				this.ibisf();
-				this.ibisl(this.m_viewPolar);
-				this.ibish(false);
+				this.DrawPolarSectors(true);
+				this.DrawPolarSeries();
+				this.DrawRoundZoomRectangles(this.m_viewPolar);
+				this.DrawPolarSectors(false);
 				//Grid
 				this.DrawPolarGrids(false);
 
-				this.ibise();
-				this.ibisi();
+				this.DrawPolarAxes();
+				this.DrawPolarEventMarkers();
 
 				//Reset plug-in values
 				this.m_viewPolar.SetMarginClipping(rdInner);
@@ -867,7 +867,7 @@ namespace ElvaRo.WinForms.Charting {
 
 				#region DRAW THE USER INTERFACE CONTROLS.
 
-				this.ibisk();
+				this.DrawPolarAnnotations();
 				this.ibiqp(this.m_viewPolar.m_legendBox,
 					this.m_viewPolar, 0, false);
 				#endregion

@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting
         /// Draws each visible polar axis: title, units, scale handles, diameter needle and grid,
         /// with the texts drawn last.
         /// </summary>
-        void ibise()
+        void DrawPolarAxes()
 		{
 			if (this.m_viewPolar.m_listAxesPolar == null || this.m_viewPolar.m_listAxesPolar.Count < 1)
 			{
@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Charting
         /// Draws the series and other round items axis by axis; an item is drawn only on the axis
         /// set in its natkr.
         /// </summary>
-        void ibisf()
+        void DrawPolarSeries()
 		{
 			if (this.m_viewPolar == null || this.m_viewPolar.m_listAxesPolar == null)
 			{
@@ -383,7 +383,7 @@ namespace ElvaRo.WinForms.Charting
 
 						// One threshold per step, in palette order; the array length equals
 						// natmd.Count, which the loop below relies on.
-						float[] valueThresholds = ibisg(item.m_palette);
+						float[] valueThresholds = GetPaletteStepValues(item.m_palette);
 						m_rd.CurrentEffectSetValue("CorrespondingValuesCount", item.m_palette.m_listSortedScaledPaletteSteps.Count);
 						for (int step = 0; step < item.m_palette.m_listSortedScaledPaletteSteps.Count; step++)
 						{
@@ -488,7 +488,7 @@ namespace ElvaRo.WinForms.Charting
         /// Returns the upper value of each palette step as float, in step order; a null palette
         /// gives an empty array.
         /// </summary>
-        private float[] ibisg(ValueRangePalette palette)
+        private float[] GetPaletteStepValues(ValueRangePalette palette)
         {
 			if (palette == null)
 				return new float[0];
@@ -502,7 +502,7 @@ namespace ElvaRo.WinForms.Charting
         /// Draws the sectors in front of or behind the series, chosen by bBehind, and is called
         /// once for each layer.
         /// </summary>
-        void ibish(bool bBehind)
+        void DrawPolarSectors(bool bBehind)
 		{
 			if (this.m_viewPolar == null || this.m_viewPolar.m_listAxesPolar == null)
 			{
@@ -696,7 +696,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Collects the texts of all event markers across all axes and draws them in one call.
         /// </summary>
-        void ibisi()
+        void DrawPolarEventMarkers()
 		{
 			if (this.m_viewPolar.m_listAxesPolar == null)
 			{
@@ -718,7 +718,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					{
 						List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> collTempText = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-						this.ibisj(polarEvent, collTempText);
+						this.DrawPolarEventMarker(polarEvent, collTempText);
 						listAllTexts.AddRange(collTempText);
                     }
 				}
@@ -735,7 +735,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-        void ibisj(ElvaRo.WinForms.Charting.EventMarkers.PolarEventMarker marker, List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTexts)
+        void DrawPolarEventMarker(ElvaRo.WinForms.Charting.EventMarkers.PolarEventMarker marker, List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTexts)
 		{
 			ElvaRo.WinForms.Charting.Axes.AxisPolar axPolar = marker.natkr;
 			if (axPolar != null)
@@ -761,7 +761,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		void ibisk()
+		void DrawPolarAnnotations()
 		{
 			if (this.m_viewPolar.m_listAnnotations == null)
 			{
@@ -785,7 +785,7 @@ namespace ElvaRo.WinForms.Charting
 			this.m_rd.DrawRotatedStringBatch(textHandles, false);
 		}
 
-        void ibisl(ElvaRo.WinForms.Charting.Views.ViewRound.ViewRoundBase view)
+        void DrawRoundZoomRectangles(ElvaRo.WinForms.Charting.Views.ViewRound.ViewRoundBase view)
 		{
 			// Zoom rectangles are drawn only in the pikeq state.
 			if (view.anabi == ElvaRo.WinForms.Charting.Views.View2D.trkou.anabk)

@@ -278,7 +278,7 @@ namespace ElvaRo.WinForms.Charting
 
                 this.DrawImage_ViewSmith_Extra();
                 this.DrawImage_ViewSmith_AxisLine(false);
-                this.ibisl(m_viewSmith);
+                this.DrawRoundZoomRectangles(m_viewSmith);
                 this.DrawImage_ViewSmith_CalculateScale();
                 this.DrawImage_AddEventMakers();
 
