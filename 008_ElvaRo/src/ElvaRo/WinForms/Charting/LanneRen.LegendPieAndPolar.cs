@@ -452,7 +452,7 @@ namespace ElvaRo.WinForms.Charting {
 			//Setup legendbox
 			//Before calling DrawLegendBox2(), legendbox must
 			//have been initialized
-			this.ibiqo(this.m_viewPie3D.m_legendBox3DPie,
+			this.LayoutLegendBox(this.m_viewPie3D.m_legendBox3DPie,
 				this.m_viewPie3D, aLegendItemCount, 0, false);
 
 			//Setup AxesRectangle with new dimensions.
@@ -493,7 +493,7 @@ namespace ElvaRo.WinForms.Charting {
 			this.m_viewPie3D.DrawMarginEdge();
 			this.RenderAnnotations3D(rd);
 			m_rd.InitializeXYDraw();
-			this.ibiqp(m_viewPie3D.m_legendBox3DPie, m_viewPie3D, 0, false);
+			this.DrawLegendBoxEntries(m_viewPie3D.m_legendBox3DPie, m_viewPie3D, 0, false);
 
 			//Release existing DirectX resources from memory.
 			this.m_viewPie3D.ProcessMarginsChanged();
@@ -728,7 +728,7 @@ namespace ElvaRo.WinForms.Charting {
 							this.m_viewPie3D.m_strTitlesNumberFormat) + global::gtbbp.ljpln(84791);
 					}
 
-					this.ibiqd(ptTitleLocation, item.m_title);
+					this.DrawSeriesTitle3D(ptTitleLocation, item.m_title);
 					item.m_title.m_strTitleText = temporaryTitle;
 				}
 			} // for(int i = 0; i < aLength; i++ )
@@ -823,7 +823,7 @@ namespace ElvaRo.WinForms.Charting {
 				//Setup legendbox
 				//Before calling DrawLegendBox2(), legendbox must
 				//have been initialized
-				this.ibiqo(this.m_viewPolar.m_legendBox,
+				this.LayoutLegendBox(this.m_viewPolar.m_legendBox,
 					this.m_viewPolar, aLegendItemCount, 0, false);
 
 				//Setup AxesRectangle.
@@ -868,7 +868,7 @@ namespace ElvaRo.WinForms.Charting {
 				#region DRAW THE USER INTERFACE CONTROLS.
 
 				this.DrawPolarAnnotations();
-				this.ibiqp(this.m_viewPolar.m_legendBox,
+				this.DrawLegendBoxEntries(this.m_viewPolar.m_legendBox,
 					this.m_viewPolar, 0, false);
 				#endregion
 

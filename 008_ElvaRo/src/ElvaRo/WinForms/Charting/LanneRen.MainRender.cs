@@ -499,7 +499,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				LegendBoxXY obj = m_viewXY.m_listLegendBoxes[i];
 				// Legend boxes are processed first, before the axis counts are reset.
-				ibiqo(obj, m_viewXY, maxYAxisCount, i, legendBoxFlag);
+				LayoutLegendBox(obj, m_viewXY, maxYAxisCount, i, legendBoxFlag);
 			}
 			lmtlb = 0;
 			recalculate |= m_viewXY.natqo;

@@ -432,7 +432,7 @@ namespace ElvaRo.WinForms.Charting
                         m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                     }
                     SetShaderSwitch(surfaceSeries.m_bSuppressLighting);
-                    ibipv(surfaceSeries, out list4);
+                    RenderSurfaceSeries3D(surfaceSeries, out list4);
                     m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                     renderItems.AddRange(list4);
                 }
@@ -449,7 +449,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
                 }
-                ibiqf(list2);
+                LayoutBarSeries3D(list2);
                 RenderBarSeries3D(list2);
                 if (lmtji)
                 {

@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Charting
 					};
 
 					bool shading = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
-					ibiqn(shading);
+					SetLightingEnabled(shading);
 
 					m_rd.SetMaterial(m_view3D.m_materialDefault);
 
@@ -514,7 +514,7 @@ namespace ElvaRo.WinForms.Charting
 					m_view3D.CalcCameraProjectionScaling();
 
 					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
-					ibiqd(new PointFloat(coord3d.X, coord3d.Y), series.m_valueLabelStyle);
+					DrawSeriesTitle3D(new PointFloat(coord3d.X, coord3d.Y), series.m_valueLabelStyle);
 
 					if (m_view3D.m_bUseFlatShading)
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Flat));
@@ -535,7 +535,7 @@ namespace ElvaRo.WinForms.Charting
 
 					m_view3D.CalcCameraProjectionScaling();
 					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
-					ibiqd(new PointFloat(coord3d.X, coord3d.Y), item.m_title);
+					DrawSeriesTitle3D(new PointFloat(coord3d.X, coord3d.Y), item.m_title);
 
 					if (m_view3D.m_bUseFlatShading)
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Flat));

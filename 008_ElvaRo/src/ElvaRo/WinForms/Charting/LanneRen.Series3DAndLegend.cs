@@ -17,7 +17,7 @@ namespace ElvaRo.WinForms.Charting
     {
         #region Private 3D-Engine functions
 
-        private RenderingEngine.RenderingEngineBase.Material ibiqc(RenderingEngine.RenderingEngineBase.Material material,
+        private RenderingEngine.RenderingEngineBase.Material GetHighlightedMaterial(RenderingEngine.RenderingEngineBase.Material material,
             MeshModel model)
         {
             // Only the model currently under the mouse, with highlighting turned on, gets a new
@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Charting
             return material;
         }
 
-        private void ibiqd(PointFloat position, SeriesTitle3DBase title)
+        private void DrawSeriesTitle3D(PointFloat position, SeriesTitle3DBase title)
         {
             // The title is measured once and cached in natzp; while the cached size is non-empty,
             // later calls reuse it instead of measuring again.
@@ -125,7 +125,7 @@ namespace ElvaRo.WinForms.Charting
         /// Sets up the depth fade for a surface series. The range always spans from -depth/2 to
         /// +depth/2 along the view depth; only the gradient start differs.
         /// </summary>
-        private void ibiqe(SurfaceSeries3DBase series)
+        private void SetSurfaceDepthFade(SurfaceSeries3DBase series)
         {
             bool IsFadeAwayEffectEnabled = false;
             float FadeAwayGradientStart = 0;
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting
         /// Recomputes the bar layout totals from the visible series, then assigns each value its
         /// slot or stack base according to the grouping mode.
         /// </summary>
-        private void ibiqf(
+        private void LayoutBarSeries3D(
             List<BarSeries3D> barSeries)
         {
             // An empty list returns before the totals are reset, so they keep the values from the
@@ -501,7 +501,7 @@ namespace ElvaRo.WinForms.Charting
         /// True for the plain wireframe and dot modes of grid and mesh surfaces, and for the plain
         /// wireframe mode of waterfalls.
         /// </summary>
-        private bool ibiqh(SurfaceSeries3DBase series)
+        private bool IsPlainWireframeMode(SurfaceSeries3DBase series)
         {
             if (series is SurfaceGridSeries3D)
             {
@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// True for the source-point-coloured wireframe and dot modes.
         /// </summary>
-        private bool ibiqi(SurfaceSeries3DBase series)
+        private bool IsSourcePointColoredWireframeMode(SurfaceSeries3DBase series)
         {
             if (series is SurfaceGridSeries3D)
             {
@@ -573,7 +573,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// True for the wireframe and dot modes that are paletted by Y.
         /// </summary>
-        private bool ibiqj(SurfaceSeries3DBase series)
+        private bool IsPalettedByYWireframeMode(SurfaceSeries3DBase series)
         {
             if (series is SurfaceGridSeries3D)
             {
@@ -608,7 +608,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// True for the wireframe and dot modes that are paletted by value.
         /// </summary>
-        private bool ibiqk(SurfaceSeries3DBase series)
+        private bool IsPalettedByValueWireframeMode(SurfaceSeries3DBase series)
         {
             if (series is SurfaceGridSeries3D)
             {
@@ -643,7 +643,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// True only for the dot modes. A waterfall series always gives false here.
         /// </summary>
-        private bool ibiql(SurfaceSeries3DBase series)
+        private bool IsDotsMode(SurfaceSeries3DBase series)
         {
             if (series is SurfaceGridSeries3D)
             {
@@ -677,7 +677,7 @@ namespace ElvaRo.WinForms.Charting
         /// Switches two render states together and sets the opposite value through ibiox; these
         /// must stay in step.
         /// </summary>
-        private void ibiqn(bool enable)
+        private void SetLightingEnabled(bool enable)
         {
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, enable);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, enable);
@@ -688,7 +688,7 @@ namespace ElvaRo.WinForms.Charting
         /// Scales the legend metrics, registers the fonts with the chosen renderer, and lays out
         /// the legend.
         /// </summary>
-        private void ibiqo(
+        private void LayoutLegendBox(
             LegendBoxBase legendBox,
             ViewBase view, int index, int offset,
             bool useSecondaryRenderer)
@@ -754,9 +754,9 @@ namespace ElvaRo.WinForms.Charting
 
         /// <summary>
         /// Draws the legend box entries and clips them to the legend area. natnk must already
-        /// exist, which ibiqo ensures.
+        /// exist, which LayoutLegendBox ensures.
         /// </summary>
-        private void ibiqp(
+        private void DrawLegendBoxEntries(
             LegendBoxBase legendBox, ViewBase view,
             int index = 0,
             bool useSecondaryRenderer = false)

@@ -252,7 +252,7 @@ namespace ElvaRo.WinForms.Charting
                 // The legend is first drawn in the measurement mode of the view, so its size is
                 // known before the title margins are set.
                 int measurementModeView = GetScaledPadding();
-                ibiqo(m_viewSmith.m_legendBox, m_viewSmith, measurementModeView, 0, false);
+                LayoutLegendBox(m_viewSmith.m_legendBox, m_viewSmith, measurementModeView, 0, false);
 
                 m_viewSmith.CalcAutoMargins(m_title, m_viewSmith.m_legendBox, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
                 this.m_legendBoxLayoutCalculator.UpdatePosition(this, m_viewSmith.m_legendBox, measurementModeView);
@@ -289,7 +289,7 @@ namespace ElvaRo.WinForms.Charting
 
 
                 // This second legend call draws the legend on top of the finished graph.
-                this.ibiqp(m_viewSmith.m_legendBox, m_viewSmith, 0, false);
+                this.DrawLegendBoxEntries(m_viewSmith.m_legendBox, m_viewSmith, 0, false);
                 if ((m_rd != null) && (m_rd.IsValidDevice() == true))
                 {
                     if ((m_viewSmith != null) && (m_viewSmith.m_dataCursor != null))

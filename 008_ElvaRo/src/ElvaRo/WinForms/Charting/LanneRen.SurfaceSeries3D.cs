@@ -30,7 +30,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
         /// Draws one 3D surface series in order: fill, wireframe, contours with labels, then the
         /// title. Title texts are returned for the caller to draw later.
         /// </summary>
-        private void ibipv(SurfaceSeries3DBase series, out List<BatchTextDrawItem> titleTexts)
+        private void RenderSurfaceSeries3D(SurfaceSeries3DBase series, out List<BatchTextDrawItem> titleTexts)
         {
             // Always non-null. The list stays empty when the series or its title is hidden.
             titleTexts = new List<BatchTextDrawItem>();
@@ -113,7 +113,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 double fastContourZoneHeight = 0;
                 if (series.m_YAxis != null)
                     fastContourZoneHeight = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.m_YAxis.m_dMaximum - series.m_YAxis.m_dMinimum);
-                ibiqe(series);
+                SetSurfaceDepthFade(series);
                 // With suppressed lighting, a null list is passed in place of the scene lights.
                 if (!series.m_bSuppressLighting)
                 {
@@ -451,7 +451,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 // The four wireframe kinds are exclusive, and the first test that holds wins. In
                 // each, lines wider than 1.0 with ksohs() go through the shader with
                 // WireThickness. All other lines take the plain draw.
-                if (ibiqh(series))
+                if (IsPlainWireframeMode(series))
                 {
                     if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.hasDotsMode())
                     {
@@ -476,7 +476,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             {
                                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
                             }
-                            ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+                            SetLightingEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                             m_rd.CurrentEffectBegin();
                             m_rd.CurrentEffectBeginPass(0);
                             SetTransparencyRenderTarget(series);
@@ -504,7 +504,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
                         }
-                        ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+                        SetLightingEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
@@ -520,7 +520,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                     }
                 }
-                else if (ibiqi(series))
+                else if (IsSourcePointColoredWireframeMode(series))
                 {
                     if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.hasDotsMode())
                     {
@@ -539,7 +539,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             {
                                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
                             }
-                            ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+                            SetLightingEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                             m_rd.CurrentEffectBegin();
                             m_rd.CurrentEffectBeginPass(0);
                             SetTransparencyRenderTarget(series);
@@ -573,7 +573,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
                         }
-                        ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+                        SetLightingEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
@@ -589,7 +589,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                     }
                 }
-                else if (ibiqj(series))
+                else if (IsPalettedByYWireframeMode(series))
                 {
                     if (directX11)
                     {
@@ -632,7 +632,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
                         }
-                        ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+                        SetLightingEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         m_rd.CurrentEffectCommitChanges();
                         m_rd.CurrentEffectBegin();
                         m_rd.CurrentEffectBeginPass(0);
@@ -665,7 +665,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                     }
                 }
-                else if (ibiqk(series))
+                else if (IsPalettedByValueWireframeMode(series))
                 {
                     if (directX11)
                     {
@@ -713,7 +713,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
                         }
-                        ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+                        SetLightingEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         m_rd.CurrentEffectCommitChanges();
                         m_rd.CurrentEffectBegin();
                         m_rd.CurrentEffectBeginPass(0);
@@ -735,7 +735,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     }
                     else
                     {
-                        ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+                        SetLightingEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
@@ -747,9 +747,9 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                     }
                 }
-                // The wireframe paths set ibiqn from the line optimisation. This puts it back to
+                // The wireframe paths set SetLightingEnabled from the line optimisation. This puts it back to
                 // true for the passes that follow.
-                ibiqn(true);
+                SetLightingEnabled(true);
                 if (switchBlendParamsToDefault)
                 {
                     m_rd.RestoreFromBlendOITRendering();
@@ -760,9 +760,9 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 {
                     m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
                     m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
-                    // Contour lines are drawn with ibiqn false, and the flag is set again before
+                    // Contour lines are drawn with SetLightingEnabled false, and the flag is set again before
                     // the next series.
-                    ibiqn(false);
+                    SetLightingEnabled(false);
                     SetTransparencyRenderTarget(series);
                     for (int i = 0; i < series.nauoj.Length; i++)
                     {
@@ -815,7 +815,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 }
                 // Same condition as the thin wireframe paths of the first two kinds. xwzcj runs
                 // only after those plain-line draws, not after the shader ones.
-                if ((ibiqh(series) || ibiqi(series)) && (!(series.m_lineStyleWireframe.m_dWidth > 1.0) || !series.hasDotsMode()))
+                if ((IsPlainWireframeMode(series) || IsSourcePointColoredWireframeMode(series)) && (!(series.m_lineStyleWireframe.m_dWidth > 1.0) || !series.hasDotsMode()))
                 {
                     m_rd.DisableAuxDepthStencilSurface();
                 }

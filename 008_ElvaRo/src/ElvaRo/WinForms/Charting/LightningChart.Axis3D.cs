@@ -2016,7 +2016,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
 
-            // Render state for the axis geometry. ibiqn(false) here is paired with ibiqn(true)
+            // Render state for the axis geometry. SetLightingEnabled(false) here is paired with SetLightingEnabled(true)
             // after the title and units boxes.
             m_rd.EnableAntiAlias(true);
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOperation>(ElvaRo.RenderingDefinitions.RenderState.BlendOperationAlpha, ElvaRo.RenderingDefinitions.BlendOperation.Add);
@@ -2025,7 +2025,7 @@ namespace ElvaRo.WinForms.Charting
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.SourceBlendAlpha, ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
-            ibiqn(false);
+            SetLightingEnabled(false);
 
             // The axis line is always drawn. Handles and minor ticks use the same conditions under
             // which their buffers were built. Major ticks also need their style to be visible.
@@ -2097,7 +2097,7 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
             }
 
-            ibiqn(true);
+            SetLightingEnabled(true);
 
             // The outputs are the objects cached on the axis, not copies. gtatd is a reference
             // type, since it can be assigned null. The label list in particular is cleared and

@@ -4558,15 +4558,15 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // The legend-box pass of the GDI XY frame: size every box, margins, place every box, margins again. The calculator has no such
-        // orchestrator; LanneRen.19 runs the same steps itself (PrepareAxesAndCheckLayout's ibiqo per box with the scaled padding, UpdateLegendMargins,
-        // UpdatePosition + SetPositionRelativeToGraph per box), here with ibiqo's secondary-renderer flag, as this frame draws on the GDI
+        // orchestrator; LanneRen.19 runs the same steps itself (PrepareAxesAndCheckLayout's LayoutLegendBox per box with the scaled padding, UpdateLegendMargins,
+        // UpdatePosition + SetPositionRelativeToGraph per box), here with LayoutLegendBox's secondary-renderer flag, as this frame draws on the GDI
         // device lmtlq.
         private void CalculateLegendBoxesLayoutsGDI()
         {
             int padding = GetScaledPadding();
             for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
             {
-                ibiqo(m_viewXY.m_listLegendBoxes[i], m_viewXY, padding, i, true);
+                LayoutLegendBox(m_viewXY.m_listLegendBoxes[i], m_viewXY, padding, i, true);
             }
             m_legendBoxLayoutCalculator.UpdateLegendMargins(m_viewXY);
             for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)

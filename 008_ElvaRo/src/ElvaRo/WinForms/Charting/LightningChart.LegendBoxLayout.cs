@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // Every box gets the same draw index before it is laid out.
                 this.m_viewXY.m_listLegendBoxes[index].SetPositionRelativeToGraph(drawIndex);
-                ibiqp(this.m_viewXY.m_listLegendBoxes[index], this.m_viewXY, index, export);
+                DrawLegendBoxEntries(this.m_viewXY.m_listLegendBoxes[index], this.m_viewXY, index, export);
             }
 
             // The clip is reset when drawing ends so the legends' clipping does not carry over

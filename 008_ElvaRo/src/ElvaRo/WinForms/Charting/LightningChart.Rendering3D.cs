@@ -288,7 +288,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (_featureNumbers[3] > 0)
             {
-                ibiqp(m_view3D.m_legendBox3D, m_view3D, 0, false);
+                DrawLegendBoxEntries(m_view3D.m_legendBox3D, m_view3D, 0, false);
             }
 
             if (m_rd != null && m_rd.IsValidDevice() && m_view3D != null && lmtjb)
@@ -345,7 +345,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             int legendOffset = GetScaledPadding();
-            ibiqo(m_view3D.m_legendBox3D, m_view3D, legendOffset, 0, false);
+            LayoutLegendBox(m_view3D.m_legendBox3D, m_view3D, legendOffset, 0, false);
             m_view3D.CalcAutoMargins(m_title, m_view3D.m_legendBox3D, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
             m_legendBoxLayoutCalculator.UpdatePosition(this, m_view3D.m_legendBox3D, legendOffset);
 
@@ -750,7 +750,7 @@ namespace ElvaRo.WinForms.Charting
 
             ElvaRo.WPF.BindableCharting.RDLight3DList lights = CreateRELightsList(lmtbs);
             m_rd.SetLighting(lights, lmtbs.m_camera.relativeViewPos);
-            ibiqn(false);
+            SetLightingEnabled(false);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
 
             float halfUnit = unit / 2f;
