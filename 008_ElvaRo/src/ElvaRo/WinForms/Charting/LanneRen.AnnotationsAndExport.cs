@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Charting
 				_evaluationNag = new Nags.EvaluationNag(this);
 			_evaluationNag._label.m_pnLocation.m_dX = lmtct / 2d;
 			_evaluationNag._label.m_pnLocation.m_dY = lmtcs / 2d;
-			ibjbv(_evaluationNag._label);
+			DrawOverlayLabelGdi(_evaluationNag._label);
 		}
 
 		private void ibiio(string text)
@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting
 			_licensingNag._label.m_strText = text;
 			_licensingNag._label.m_pnLocation.m_dX = lmtct / 2d;
 			_licensingNag._label.m_pnLocation.m_dY = lmtcs / 2d;
-			ibjbv(_licensingNag._label);
+			DrawOverlayLabelGdi(_licensingNag._label);
 		}
 
 		private void ibiip()
@@ -187,7 +187,7 @@ namespace ElvaRo.WinForms.Charting
 				_academicNag = new Nags.AcademicNag(this);
 			_academicNag._label.m_pnLocation.m_dX = lmtct / 2d;
 			_academicNag._label.m_pnLocation.m_dY = lmtcs / 2d;
-			ibjbv(_academicNag._label);
+			DrawOverlayLabelGdi(_academicNag._label);
 		}
 
 		private void ibiiq(string text, bool flag)
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting
 				_trialTimeAllmostOverNag = new Nags.TrialTimeAllmostOverNag(this, text, flag);
 			_trialTimeAllmostOverNag._label.m_pnLocation.m_dX = lmtct / 2d;
 			_trialTimeAllmostOverNag._label.m_pnLocation.m_dY = lmtcs / 2d;
-			ibjbv(_trialTimeAllmostOverNag._label);
+			DrawOverlayLabelGdi(_trialTimeAllmostOverNag._label);
 		}
 
 		/// <summary>
@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Charting
 				lmtct - _subscriptionExpiredNag._label.m_size.m_dWidth / 2d;
 			_subscriptionExpiredNag._label.m_pnLocation.m_dY =
 				lmtcs - _subscriptionExpiredNag._label.m_size.m_dHeight / 2d;
-			ibjbv(_subscriptionExpiredNag._label);
+			DrawOverlayLabelGdi(_subscriptionExpiredNag._label);
 		}
 
 		private void DrawChartBackgroundFill()

@@ -466,7 +466,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         /// <param name="touchPoints"></param>
         /// <returns></returns>
-        private bool ibjcd(global::gtayp[] touchPoints)
+        private bool StoreTouchPoints(global::gtayp[] touchPoints)
         {
             Int32 nbre = touchPoints.Length;
 
@@ -497,7 +497,7 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="keyArgs"></param>
         /// <param name="key"></param>
         /// <returns></returns>
-        private bool ibjce(KeyEventArgs keyArgs, ElvaRo.Common.InternalEnums.CommonKey key)
+        private bool IsKeyPressed(KeyEventArgs keyArgs, ElvaRo.Common.InternalEnums.CommonKey key)
         {
             switch (key)
             {
@@ -568,7 +568,7 @@ namespace ElvaRo.WinForms.Charting
         /// Handles zoom and pan gestures.
         /// </summary>
         /// <param name="gestureInfo"></param>
-        private void ibjck(global::gtayn gestureInfo)
+        private void HandleGesture(global::gtayn gestureInfo)
         {
             Point pt = PointToClient(new System.Drawing.Point((Int32)gestureInfo.ietsi.ahcqf, (Int32)gestureInfo.ietsi.ahcqg));
             
@@ -716,7 +716,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        private void ibjcl()
+        private void RequestDeviceRecreation()
         {
             // The state moves forward only from this one value, so repeated calls invalidate at
             // most once.
@@ -771,7 +771,7 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="aaOptions"></param>
         /// <param name="imageType"></param>
         /// <returns></returns>
-        private bool ibjcm(string filePath, BitmapAntialiasOptions aaOptions, TargetImageFormat imageType)
+        private bool SaveCaptureToFile(string filePath, BitmapAntialiasOptions aaOptions, TargetImageFormat imageType)
         {
             // Returns false when no bitmap could be captured. The bitmap is disposed only after a
             // successful save; if Save throws, it is not disposed.
@@ -790,7 +790,7 @@ namespace ElvaRo.WinForms.Charting
             CheckNonActivatedHandling();
         }
 
-        private void ibjcp()
+        private void StartRenderDeviceRecreaterTimer()
         {
             // The timer is not started while the control is disposing or after it has been
             // disposed.
@@ -805,7 +805,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         /// <param name="e"></param>
         [DebuggerHidden]
-        private void ibjcq(MouseEventArgs e)
+        private void BaseOnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
         }
@@ -815,7 +815,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         /// <param name="e"></param>
         [DebuggerHidden]
-        private void ibjcr(MouseEventArgs e)
+        private void BaseOnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
         }
@@ -825,7 +825,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         /// <param name="e"></param>
         [DebuggerHidden]
-        private void ibjcs(MouseEventArgs e)
+        private void BaseOnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
         }
@@ -835,7 +835,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         /// <param name="e"></param>
         [DebuggerHidden]
-        private void ibjct(MouseEventArgs e)
+        private void BaseOnMouseClick(MouseEventArgs e)
         {
 
             base.OnMouseClick(e);
@@ -846,7 +846,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         /// <param name="e"></param>
         [DebuggerHidden]
-        private void ibjcu(MouseEventArgs e)
+        private void BaseOnMouseDoubleClick(MouseEventArgs e)
         {
             base.OnMouseDoubleClick(e);
         }
@@ -858,7 +858,7 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="band"></param>
         /// <param name="bandTopY"></param>
         /// <param name="bandHeight"></param>
-        private void ibjcv(global::ElvaRo.WinForms.Charting.SeriesXY.Band band, ref float bandTopY, ref float bandHeight)
+        private void GetBandVerticalExtent(global::ElvaRo.WinForms.Charting.SeriesXY.Band band, ref float bandTopY, ref float bandHeight)
         {
             int yAxisIndex = 0;
            

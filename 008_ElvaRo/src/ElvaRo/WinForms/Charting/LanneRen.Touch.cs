@@ -1,4 +1,4 @@
-// The Win32 functions and touch state that the chart's touch and gesture handlers (LanneRen.42.cs WndProc/ibjcc, LanneRen.43.cs,
+// The Win32 functions and touch state that the chart's touch and gesture handlers (LanneRen.42.cs WndProc/ProcessTouchInput, LanneRen.43.cs,
 // LanneRen.9.cs) and its window set-up (LanneRen.2.cs) use: the user32 touch/gesture calls under the names the callers use
 // (EntryPoint gives the user32 function), the window-message and flag constants with their Win32 values, and the touch fields
 // (the lmth... fields).
@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Charting
         private const int WM_TOUCHDOWN = 0x0241;
         private const int WM_TOUCHUP = 0x0242;
         private const int WM_DPICHANGED = 0x02E0;
-        // WM_UNKNOWN1/2 (LanneRen.42 WndProc: mark the device for re-creation and redraw, ibjcl): both take the Win32 value of
+        // WM_UNKNOWN1/2 (LanneRen.42 WndProc: mark the device for re-creation and redraw, RequestDeviceRecreation): both take the Win32 value of
         // WM_DISPLAYCHANGE, the message on which that step runs.
         private const int WM_UNKNOWN1 = 0x007E;
         private const int WM_UNKNOWN2 = 0x007E;
@@ -45,32 +45,32 @@ namespace ElvaRo.WinForms.Charting
 
         // The view switch (LanneRen.2 SetActiveView) calls these before it sizes the new view; a user32 without the touch calls (Mono's)
         // leaves the window unregistered instead of throwing past that step.
-        private static bool ibiez(IntPtr hWnd, uint ulFlags)
+        private static bool TryRegisterTouchWindow(IntPtr hWnd, uint ulFlags)
         {
             try { return RegisterTouchWindowNative(hWnd, ulFlags); }
             catch (TypeLoadException) { return false; }
         }
 
-        private static bool ibifa(IntPtr hWnd)
+        private static bool TryUnregisterTouchWindow(IntPtr hWnd)
         {
             try { return UnregisterTouchWindowNative(hWnd); }
             catch (TypeLoadException) { return false; }
         }
 
         [DllImport("user32.dll", EntryPoint = "GetTouchInputInfo", SetLastError = true)]
-        private static extern bool ibifb(IntPtr hTouchInput, int cInputs, [In, Out] global::gtayp[] pInputs, int cbSize);
+        private static extern bool GetTouchInputInfo(IntPtr hTouchInput, int cInputs, [In, Out] global::gtayp[] pInputs, int cbSize);
 
         [DllImport("user32.dll", EntryPoint = "CloseTouchInputHandle", SetLastError = true)]
-        private static extern bool ibifc(IntPtr hTouchInput);
+        private static extern bool CloseTouchInputHandle(IntPtr hTouchInput);
 
         [DllImport("user32.dll", EntryPoint = "SetParent", SetLastError = true)]
-        private static extern IntPtr ibigd(IntPtr hWndChild, IntPtr hWndNewParent);
+        private static extern IntPtr SetParent(IntPtr hWndChild, IntPtr hWndNewParent);
 
         [DllImport("user32.dll", EntryPoint = "GetGestureInfo", SetLastError = true)]
-        private static extern bool ibjca(IntPtr hGestureInfo, ref global::gtayn pGestureInfo);
+        private static extern bool GetGestureInfo(IntPtr hGestureInfo, ref global::gtayn pGestureInfo);
 
         [DllImport("user32.dll", EntryPoint = "SetGestureConfig", SetLastError = true)]
-        private static extern bool ibjcb(IntPtr hWnd, uint dwReserved, uint cIDs, [In] global::gtayo[] pGestureConfig, uint cbSize);
+        private static extern bool SetGestureConfig(IntPtr hWnd, uint dwReserved, uint cIDs, [In] global::gtayo[] pGestureConfig, uint cbSize);
 
         [DllImport("user32.dll", EntryPoint = "CloseGestureInfoHandle", SetLastError = true)]
         private static extern bool CloseGestureInfoHandleNative(IntPtr hGestureInfo);

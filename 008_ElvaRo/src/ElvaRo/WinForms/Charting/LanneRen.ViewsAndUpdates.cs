@@ -446,7 +446,7 @@ namespace ElvaRo.WinForms.Charting
 
         public void SetParentWindow(IntPtr hwnd)
         {
-            ibigd(this.Handle, hwnd);
+            SetParent(this.Handle, hwnd);
             lmtdk = hwnd;
         }
         /// <summary>
@@ -764,7 +764,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Selects the active view inside a batch. The finally block always closes it, so lmtgx
         /// stays balanced even when an exception is swallowed. XY, polar and Smith keep the 3D view
-        /// in lmtbs and use ibiez; 3D and pie use ibifa.
+        /// in lmtbs and use TryRegisterTouchWindow; 3D and pie use TryUnregisterTouchWindow.
         /// </summary>
         void SetActiveView(ActiveView view)
 		{
@@ -778,27 +778,27 @@ namespace ElvaRo.WinForms.Charting
 					case ActiveView.View3D:
 						lmtbs = m_view3D;
 						lmtbt = m_view3D;
-						ibifa(this.Handle);
+						TryUnregisterTouchWindow(this.Handle);
 					break;
 					case ActiveView.ViewPie3D:
 						lmtbs = m_viewPie3D;
 						lmtbt = m_viewPie3D;
-						ibifa(this.Handle);
+						TryUnregisterTouchWindow(this.Handle);
 					break;
 					case ActiveView.ViewXY:
 						lmtbs = m_view3D;
 						lmtbt = m_viewXY;
-						ibiez(this.Handle, 0);
+						TryRegisterTouchWindow(this.Handle, 0);
 					break;
 					case ActiveView.ViewPolar:
 						lmtbs = m_view3D;
 						lmtbt = m_viewPolar;
-						ibiez(this.Handle, 0);
+						TryRegisterTouchWindow(this.Handle, 0);
 					break;
 					case ActiveView.ViewSmith:
 						lmtbs = m_view3D;
 						lmtbt = m_viewSmith;
-						ibiez(this.Handle, 0);
+						TryRegisterTouchWindow(this.Handle, 0);
 					break;
 					default:
 						lmtbs = m_view3D;

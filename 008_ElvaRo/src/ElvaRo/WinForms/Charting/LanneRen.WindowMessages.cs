@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting
         /// the order must stay. An invisible label is skipped before it is measured, so its stored
         /// size keeps its old value.
         /// </summary>
-        private void ibjbv(Charting.OverlayElements.OverlayLabel label)
+        private void DrawOverlayLabelGdi(Charting.OverlayElements.OverlayLabel label)
         {
             if (!label.m_bVisible)
                 return;
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Charting
         // DrawIntensitySeriesGDI (sweep page, first value, page count, overlapping-exclude flag): the intensity series of one X axis are drawn by the engine
         // into a cleared render target and that image is copied onto the GDI/SVG export surface. Names: m_iClientSizeW/H -> lmtct/lmtcs, DrawIntensitySeries
         // -> DrawIntensitySeriesOfAxisX (LanneRen.29), m_dcGDI.m_destination -> m_dcGDI.botgm, m_rdGDI.m_graphicsSVG/m_graphics -> lmtlq.hjsza/hjsyz.
-        private void ibjbw(Charting.Axes.AxisX axisX, double dX, double dY, int iIntensityPoint, double dIntensity, int iIValueIndex,
+        private void DrawIntensitySeriesGdi(Charting.Axes.AxisX axisX, double dX, double dY, int iIntensityPoint, double dIntensity, int iIValueIndex,
                                      bool bDrawIntensityMarker)
         {
             if (m_rd == null || m_viewXY == null)
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting
         {
             if (message.Msg == WM_NCPAINT)
             {
-                ibjcl();
+                RequestDeviceRecreation();
             }
             else if (message.Msg == WM_DPICHANGED)
             {
@@ -338,7 +338,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // The gesture info is read before the handle is closed. After it is closed, LParam
                 // must not be used again.
-                Boolean _retVal = ibjca(message.LParam, ref _info);
+                Boolean _retVal = GetGestureInfo(message.LParam, ref _info);
 
                 // message.LParam contains the IntPtr for the specific gesture
                 this.CloseGestureInfoHandle(message.LParam);
@@ -347,12 +347,12 @@ namespace ElvaRo.WinForms.Charting
                 {
                     int _hresult = Marshal.GetLastWin32Error();
 
-                    // A failed read throws, so no gesture with stale data reaches ibjck.
+                    // A failed read throws, so no gesture with stale data reaches HandleGesture.
                     throw new Exception(global::gtbbp.ljpln(89699));
                 }
                 else
                 {
-                    ibjck(_info);
+                    HandleGesture(_info);
                 }
 
                 return;
@@ -365,7 +365,7 @@ namespace ElvaRo.WinForms.Charting
 
                 uint _configCount = (uint)_configs.Length;
 
-                Boolean _retVal = ibjcb(message.HWnd, 0, _configCount, _configs, (uint)Marshal.SizeOf(typeof(global::gtayo)));
+                Boolean _retVal = SetGestureConfig(message.HWnd, 0, _configCount, _configs, (uint)Marshal.SizeOf(typeof(global::gtayo)));
                 this.CloseGestureInfoHandle(message.LParam);
 
                 if (!_retVal)
@@ -378,7 +378,7 @@ namespace ElvaRo.WinForms.Charting
             else if (message.Msg == WM_TOUCHDOWN || message.Msg == WM_TOUCHMOVE || message.Msg == WM_TOUCHUP)
             {
                 // Touch messages are always marked as handled and never reach the base handler.
-                ibjcc(ref message);
+                ProcessTouchInput(ref message);
 
                 try
                 {
@@ -391,7 +391,7 @@ namespace ElvaRo.WinForms.Charting
 
             else if (message.Msg == WM_UNKNOWN1 || message.Msg == WM_UNKNOWN2)
             {
-                ibjcl();
+                RequestDeviceRecreation();
             }
 
             int _msg = message.Msg;
@@ -404,7 +404,7 @@ namespace ElvaRo.WinForms.Charting
         /// handle is closed on every path, including a failed read. A single input only updates the
         /// first point.
         /// </summary>
-        private Boolean ibjcc(ref Message message)
+        private Boolean ProcessTouchInput(ref Message message)
         {
             int _inputCount = LoWord(message.WParam.ToInt32());
             global::gtayp[] _inputs;
@@ -414,16 +414,16 @@ namespace ElvaRo.WinForms.Charting
             }
             catch (Exception)
             {
-                ibifc(message.LParam);
+                CloseTouchInputHandle(message.LParam);
                 return false;
             }
-            if (!ibifb(message.LParam, _inputCount, _inputs, MessageSize))
+            if (!GetTouchInputInfo(message.LParam, _inputCount, _inputs, MessageSize))
             {
-                ibifc(message.LParam);
+                CloseTouchInputHandle(message.LParam);
                 return false;
             }
 
-            ibifc(message.LParam);
+            CloseTouchInputHandle(message.LParam);
 
             int _msg = message.Msg;
 
@@ -494,7 +494,7 @@ namespace ElvaRo.WinForms.Charting
                     m_viewXY.StopUserInteraction();
                 }
 
-                ibjcd(_inputs);
+                StoreTouchPoints(_inputs);
 
 
                 m_touchMoveRefreshTimer.Stop();
@@ -547,10 +547,10 @@ namespace ElvaRo.WinForms.Charting
             int _inputsCnt = 2;
             bool _dataUpdated = false;
 
-            bool _newFrame = ibjcd(_inputs);
+            bool _newFrame = StoreTouchPoints(_inputs);
 
             // Moves are limited to about 60 per second: 1000 / 60 is 16 ms in integer maths. A
-            // skipped move still updates the points in ibjcd.
+            // skipped move still updates the points in StoreTouchPoints.
             if (m_touchMoveRefreshTimer.ElapsedMilliseconds < 1000 / 60)
             {
                 return true;

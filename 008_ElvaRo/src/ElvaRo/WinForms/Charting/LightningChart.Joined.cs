@@ -6484,7 +6484,7 @@ namespace ElvaRo.WinForms.Charting
         // DrawGraphBorderGDI = DrawMarginBorder (LightningChart.24:548, the GDI outline of the graph rectangle in the margin border's colour, solid, mitered, no antialiasing).
         // DrawXAxesGDI() = RenderXAxes(false) (LanneRen.27:23, the X-axis pass with the GDI device when its flag is false; LanneRen.19 calls it with true for the engine); DrawYAxesGDI(axes,
         // grid) = RenderYAxes(axes, grid, false) (the Y-axis pass LanneRen.19 calls as RenderYAxes(..., true) for the engine).
-        // The GDI notices DrawEvaluationNagGdi / DrawAcademicNagGdi / DrawSubscriptionEndedNagGdi = LanneRen.5 ibiin / ibiip / ibiir (on ibjbv = DrawOverlayLabelGDI).
+        // The GDI notices DrawEvaluationNagGdi / DrawAcademicNagGdi / DrawSubscriptionEndedNagGdi = LanneRen.5 ibiin / ibiip / ibiir (on DrawOverlayLabelGdi = DrawOverlayLabelGDI).
         /// <summary>
         /// Draws the XY view through the GDI+ render device for print, SVG export or bitmap
         /// targets. The order matters: layout (margins, axis sizes, legends), then clearing or
@@ -8860,7 +8860,7 @@ namespace ElvaRo.WinForms.Charting
         // RenderPageGDI. GDI passes (device per body): DrawCursorsGDI = ibjae (LanneRen.37, GDI device only), DrawBands(false, ...) = ibiyc(false, ...),
         // DrawLineSeriesGDI / DrawStockSeriesGDI / DrawBlockSeriesGDI = LanneRen.38 DrawLineSeries / DrawStockSeries / DrawBlockSeries (GDI device only),
         // DrawDigitalLineSeries(..., true) = RenderDigitalLines(..., true), DrawMapPointsGDI, ToBlockSeriesList = the ChartExtensions converters the engine page uses,
-        // DrawBarSeriesGDI = LanneRen.39 DrawBarSeries, DrawChartEventMarkersGDI = LanneRen.37 ibjaf, DrawIntensitySeriesGDI = LanneRen.42 ibjbw; DrawPolygonSeriesGDI
+        // DrawBarSeriesGDI = LanneRen.39 DrawBarSeries, DrawChartEventMarkersGDI = LanneRen.37 ibjaf, DrawIntensitySeriesGDI = LanneRen.42 DrawIntensitySeriesGdi; DrawPolygonSeriesGDI
         // / DrawPolygonSeriesTitleGDI / DrawLineCollectionsGDI / DrawConstantLinesGDI as here; DrawHighLowSeriesGDI = LanneRen.39 DrawHighLowSeries (the GDI high-low
         // pass, same 7 parameters).
         private void RenderPageGDI(int sweepPageIndex, int sweepPageCount, bool drawIntensitySeries, bool drawAllXGridsInBackgroundOrFront, int xAxisIndex,
@@ -8913,7 +8913,7 @@ namespace ElvaRo.WinForms.Charting
             if (drawIntensitySeries)
             {
                 if (_featureNumbers[8] > 0)
-                    ibjbw(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, hasOverlappingEnabledScaleBreaks);
+                    DrawIntensitySeriesGdi(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, hasOverlappingEnabledScaleBreaks);
                 if (_featureNumbers[9] > 0)
                     DrawMapPointsGDI(axisX);
                 if (sweepPageIndex != 1 && sweepPageCount != 2)

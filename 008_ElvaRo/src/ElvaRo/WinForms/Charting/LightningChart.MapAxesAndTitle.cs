@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             xaxis.navbl = m_viewXY.natrc;
                             this.lmtlq.dycla(xaxis.navbl);
-                            ibjbw(xaxis, xaxis.m_dMinimum, xaxis.m_dMaximum, 0, xaxis.m_dMinimum, iidx, renderOption);
+                            DrawIntensitySeriesGdi(xaxis, xaxis.m_dMinimum, xaxis.m_dMaximum, 0, xaxis.m_dMinimum, iidx, renderOption);
                             this.lmtlq.dycla(this.lmtlu);
                         }
                         else
@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Charting
                             if (xaxis.navbl.Width > 0)
                             {
                                 this.lmtlq.dycla(xaxis.navbl);
-                                this.ibjbw(xaxis, xaxis.m_dMinimum, xaxis.m_dMaximum, 0, d0, iidx, renderOption);
+                                this.DrawIntensitySeriesGdi(xaxis, xaxis.m_dMinimum, xaxis.m_dMaximum, 0, d0, iidx, renderOption);
 
                                 // After drawing, the area is widened to the full control height
                                 // and out to the right edge.
@@ -186,7 +186,7 @@ namespace ElvaRo.WinForms.Charting
                                 this.lmtlq.dycla(xaxis.navbm);
                                 // The new sweep is drawn one full range ahead. Example: 0..100
                                 // becomes 100..200.
-                                this.ibjbw(xaxis, xaxis.m_dMinimum + w, xaxis.m_dMaximum + w, 1, xaxis.m_dMinimum + w, iidx, renderOption);
+                                this.DrawIntensitySeriesGdi(xaxis, xaxis.m_dMinimum + w, xaxis.m_dMaximum + w, 1, xaxis.m_dMinimum + w, iidx, renderOption);
                                 xaxis.navbm.Height = this.lmtcs;
                                 this.lmtlq.dycla(this.lmtlu);
                             }
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         xaxis.navbl = m_viewXY.natrc;
                         this.lmtlq.dycla(xaxis.navbl);
-                        ibjbw(xaxis, xaxis.m_dMinimum, xaxis.m_dMaximum, 0, xaxis.m_dMinimum, 1, renderOption);
+                        DrawIntensitySeriesGdi(xaxis, xaxis.m_dMinimum, xaxis.m_dMaximum, 0, xaxis.m_dMinimum, 1, renderOption);
                         this.lmtlq.dycla(this.lmtlu);
                     }
                 }

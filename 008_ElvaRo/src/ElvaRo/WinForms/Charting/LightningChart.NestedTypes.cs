@@ -636,7 +636,7 @@ namespace ElvaRo.WinForms.Charting
 
             internal void fsybt()
             {
-                this.vwbvo.ibjcq(this.vwbvp);
+                this.vwbvo.BaseOnMouseMove(this.vwbvp);
             }
         }
 
@@ -647,7 +647,7 @@ namespace ElvaRo.WinForms.Charting
 
             internal void belpd()
             {
-                this.krssk.ibjcr(this.krssl);
+                this.krssk.BaseOnMouseDown(this.krssl);
             }
         }
 
@@ -658,7 +658,7 @@ namespace ElvaRo.WinForms.Charting
 
             internal void rvqsz()
             {
-                this.qkmax.ibjcs(this.qkmay);
+                this.qkmax.BaseOnMouseUp(this.qkmay);
             }
         }
 
@@ -669,7 +669,7 @@ namespace ElvaRo.WinForms.Charting
 
             internal void hqkgj()
             {
-                this.wipuz.ibjct(this.wipva);
+                this.wipuz.BaseOnMouseClick(this.wipva);
             }
         }
 
@@ -680,7 +680,7 @@ namespace ElvaRo.WinForms.Charting
 
             internal void eiuyj()
             {
-                this.ffdcn.ibjcu(this.ffdco);
+                this.ffdcn.BaseOnMouseDoubleClick(this.ffdco);
             }
         }
 

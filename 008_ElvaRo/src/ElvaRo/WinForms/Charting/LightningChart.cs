@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting
 
 					if (targetFormat == TargetImageFormat.Bmp || targetFormat == TargetImageFormat.Png || targetFormat == TargetImageFormat.Jpg)
 					{
-						return ibjcm(fileName, antialiasOptions, targetFormat);
+						return SaveCaptureToFile(fileName, antialiasOptions, targetFormat);
 					}
 					else if (targetFormat == TargetImageFormat.Tif || targetFormat == TargetImageFormat.Gif)
 					{

@@ -305,7 +305,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		float height = m_viewXY.natrc.Height;
 		if (band.m_bLimitYToStackSegment && !(m_viewXY.AxisLayout.YAxesLayout == YAxesLayout.Layered) && m_viewXY.YAxes != null && m_viewXY.YAxes.Count > 0)
 		{
-			ibjcv(band, ref top, ref height);
+			GetBandVerticalExtent(band, ref top, ref height);
 		}
 		float bandRight;
 		float bandLeft;
@@ -400,14 +400,14 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				DrawData.Dispose(regionContext);
 				// In the clip-area path, the segment limits are recomputed unconditionally, even
 				// for layered layouts, before the clip path is built.
-				ibjcv(band, ref top, ref height);
+				GetBandVerticalExtent(band, ref top, ref height);
 				DrawData regionContext2 = GetClipAreaForSeriesCache(band, minimum, maximum, top, height);
 				m_rd.ClearDataFromStencil(regionContext2);
 				DrawData.Dispose(regionContext2);
 			}
 			else
 			{
-				ibjcv(band, ref top, ref height);
+				GetBandVerticalExtent(band, ref top, ref height);
 				DrawDataGdi clipPath = ibjbf(band, minimum, maximum, top, height);
 				lmtlq.dyckd();
 				lmtlq.dyckc(m_ddFillChartStencilGDI);
