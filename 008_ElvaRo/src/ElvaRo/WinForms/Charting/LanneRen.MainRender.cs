@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting
 				m_legendBoxLayoutCalculator.UpdatePosition(this, obj, maxYAxisCount);
 				obj.SetPositionRelativeToGraph(maxYAxisCount);
 			}
-			ibivm();
+			DrawGraphBackground();
 			RectangleRD bounds = m_viewXY.natrb;
 			m_viewXY.MarginsRect = bounds;
 			m_viewXY.DrawMarginEdge();
@@ -164,7 +164,7 @@ namespace ElvaRo.WinForms.Charting
 			#endregion
 
 			// This stays true unless a map draws the intensity series before a given layer. In
-			// that case the projections were already made, and ibivk runs per axis instead.
+			// that case the projections were already made, and DrawMapPoints runs per axis instead.
 			bool recalculateRectangleDataProjections = true;
 			if (m_viewXY.m_map != null && _featureNumbers[2] > 0)
 			{
@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					if (!recalculateRectangleDataProjections && _featureNumbers[2] > 0)
 					{
-						ibivk(xAxis);
+						DrawMapPoints(xAxis);
 					}
 				}
 			}

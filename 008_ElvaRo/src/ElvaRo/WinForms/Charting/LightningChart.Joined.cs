@@ -1422,9 +1422,9 @@ namespace ElvaRo.WinForms.Charting
 
         // DrawMapGeometryGDI, DrawMapBackgroundGDI, DrawMapToCurrentSurfaceGDI (under the name LightningChart.21 calls, ibizw: (map, first, last layer)), DrawRegionGDI,
         // GetLayerLineStyle (= LightningChart.11 AssignDrawingStyles, which it calls), MakePolygonAreaGDI and OptimizePolygon: the GDI counterparts of LightningChart.12
-        // ibivi/ibivh/ibivj. The GDI device m_rdGDI = lmtlq with gtawh's member map (SetClipRect dycla, DrawWithDrawData dyckj, MakeLineDrawData dyckn, ClearStencil
+        // DrawMapBackground/DrawMapToCurrentSurface/DrawRegion. The GDI device m_rdGDI = lmtlq with gtawh's member map (SetClipRect dycla, DrawWithDrawData dyckj, MakeLineDrawData dyckn, ClearStencil
         // dyckd, AddDrawDataToStencil dyckc, ApplyStencil dycke, ExcludeDrawDataFromStencil dyckf, MakeRectangle dyckt, DrawRotatedTexturedRect dyclt); Map m_aLayers /
-        // m_xAxis / m_yAxis = naupq / natwa / natwb, the view's m_aaDrawMapAreas / m_aaLines / m_drawRoundGraphRectInside = natrm / natrn / natrc (the names ibivh and
+        // m_xAxis / m_yAxis = naupq / natwa / natwb, the view's m_aaDrawMapAreas / m_aaLines / m_drawRoundGraphRectInside = natrm / natrn / natrc (the names DrawMapToCurrentSurface and
         // UpdateMapData use), Line m_aaLinePoints = naupi, ViewXY.ValuesToCoordsNonDPI = LocationToValueCoord (same seven parameters, value to pixel), m_iClientSizeW/H =
         // lmtct/lmtcs, m_pageSettingsForVectorPrint = PrintPageSettings_AmIPrinting (PrintProvider sets it), m_dcGDI.m_destination = botgm, DrawRectFillGDI(rect, fill,
         // false) = ibivn(rect, fill, false, default, false, true) (its GDI branch), ToWinFormsColor = ToDrawingColor, the border coordinates and the engine points
@@ -2497,11 +2497,11 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // DrawMapPointsGDI, DrawMapPointsToCurrentSurfaceGDI: the GDI counterpart of LightningChart.12 ibivl. m_rdGDI = lmtlq: SetClipRect /
+        // DrawMapPointsGDI, DrawMapPointsToCurrentSurfaceGDI: the GDI counterpart of LightningChart.12 DrawMapPointsToCurrentSurface. m_rdGDI = lmtlq: SetClipRect /
         // MakeShapeListDrawData / DrawWithDrawData(dd, true) / DrawRotatedStringBatch = dycla / dycld / dyckj / dyckv; the map's m_xAxis / m_aLayers /
         // m_listCityShapeLocations / m_listNonOverlapping(Shadow) = natwa / naupq / nvkji / nauql (nauqm); the chart's map-name lists m_listMapItemNames /
         // ...Rectangles / ...RectangleAngles / ...RectangleLayers / m_listMapItemNameShadows = lmtjw / lmtjx / lmtjy / lmtka / lmtjz and m_bMapDataDirty =
-        // lmtjv (ibivl's names at the same steps); ToMarkerSymbolData = ChartExtensions.ToShapeStyleData, MakeShadowBatchTextDrawItems =
+        // lmtjv (DrawMapPointsToCurrentSurface's names at the same steps); ToMarkerSymbolData = ChartExtensions.ToShapeStyleData, MakeShadowBatchTextDrawItems =
         // CreateShadowStackItems; m_drawRoundGraphRectInside = natrc.
         private void DrawMapPointsGDI(AxisX axisX)
         {
@@ -2802,7 +2802,7 @@ namespace ElvaRo.WinForms.Charting
         // natqk/natql/natqm (ViewXY.cs, disposed in ViewXY.11's Dispose). RenderPage's passes (same parameters): RenderAnnotations(9) = RenderAnnotationsXY,
         // ComposeLineSeriesDrawData = DrawLineSeriesOfAxisX (LanneRen.29, 7 parameters), ComposeHighLowSeriesDrawData = RenderHighLowAndAreaSeries, DrawHighLowSeries
         // = RenderHighLowSeriesOfAxis (LanneRen.34), DrawCursors = RenderCursors (LightningChart.20), DrawBarSeries = ibiyo (LightningChartNET4), DrawIntensitySeries
-        // = DrawIntensitySeriesOfAxisX (LanneRen.29), DrawMapPoints = ibivk, DrawPersistentLineSeriesLayers = DrawPersistentLineSeriesLayers, DrawStockSeries = DrawStockSeriesOfAxis (LanneRen.31),
+        // = DrawIntensitySeriesOfAxisX (LanneRen.29), DrawMapPoints = DrawMapPoints, DrawPersistentLineSeriesLayers = DrawPersistentLineSeriesLayers, DrawStockSeries = DrawStockSeriesOfAxis (LanneRen.31),
         // DrawLineSeries = DrawLineSeriesOfAxisX (LanneRen.30, 5 parameters), DrawChartEventMarkers = RenderChartEventMarkers (LightningChart.19), DrawLicensingNag =
         // AddPointValueTipToCollection (LanneRen.4:185, same body); ToBlockSeriesList = ChartExtensions SampleDataToBlockSeries / LiteLineToBlockSeries /
         // LiteFreeformToBlockSeries. DrawBands / DrawConstantLines / DrawDigitalLineSeries are called as ibiyc / ibiyb (LightningChart.18) / RenderDigitalLines (LanneRen.21);
@@ -2948,7 +2948,7 @@ namespace ElvaRo.WinForms.Charting
                     DrawIntensitySeriesOfAxisX(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, scaleBreakEnabled);
 
                 if(_featureNumbers[9] > 0)
-                    ibivk(axisX);
+                    DrawMapPoints(axisX);
 
                 if(sweepPageIndex != 1 && sweepPageCount != 2)
                     m_rd.SetClipRect(rectClipPage);
@@ -5904,7 +5904,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.SetRenderState(RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                 }
 
-                ibivh(map, intensitySeriesBeforeLayer, map.naupq.Length - 1);
+                DrawMapToCurrentSurface(map, intensitySeriesBeforeLayer, map.naupq.Length - 1);
                 DrawHighlightedMapItem(map);
             }
         }
@@ -6006,7 +6006,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // DrawMapAsNonOptimized, DrawMapAsCached, DrawHighlightedMapItem; DrawMapBackground / DrawMapToCurrentSurface / DrawMapPointsToCurrentSurface /
-        // DrawGraphBackground / DrawRegion = ibivi / ibivh / ibivl / ibivm / ibivj (LightningChart.12, same parameters and steps); m_iClientSizeW/H =
+        // DrawGraphBackground / DrawRegion = DrawMapBackground / DrawMapToCurrentSurface / DrawMapPointsToCurrentSurface / DrawGraphBackground / DrawRegion (LightningChart.12, same parameters and steps); m_iClientSizeW/H =
         // lmtct/lmtcs; the view's m_drawRoundGraphRect(Inside) = natrb/natrc; Map m_surfaceGeometry / m_aLayers / m_mouseOverMapItem / m_mouseOverLayer = naupo
         // / naupq / nvkjn / nvkjo, m_bLayerLineVisible = nvkjq; Line m_ddDrawData = naupl; m_fillBlinkOnMap / m_colorFillBlinkOnMap / m_iActiveEffectCount =
         // lmtcm / lmtca / lmtcq; DisposeTexture(ref id) = ChartExtensions.ReleaseRendererObject(ref id).
@@ -6028,8 +6028,8 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            ibivi(map);
-            ibivh(map, 0, map.naupq.Length - 1);
+            DrawMapBackground(map);
+            DrawMapToCurrentSurface(map, 0, map.naupq.Length - 1);
             DrawHighlightedMapItem(map);
         }
 
@@ -6079,21 +6079,21 @@ namespace ElvaRo.WinForms.Charting
                     m_viewXY.natrb.Width,
                     m_viewXY.natrb.Height);
 
-                ibivm();
+                DrawGraphBackground();
 
                 m_viewXY.natrb = rectTemp;
 
-                ibivi(map);
+                DrawMapBackground(map);
 
                 m_rd.SetClipRect(m_viewXY.natrb);
 
-                ibivh(map, startLayer, endLayer);
+                DrawMapToCurrentSurface(map, startLayer, endLayer);
 
                 // Map points go into the cache only when the whole map is cached with nothing
                 // drawn between layers.
                 if (map.m_drawOptimization == Map.RenderingOptimization.CombinedLayers && (map.m_iRenderIntensitySeriesBeforeLayerIndex == -1))
                 {
-                    ibivl(map);
+                    DrawMapPointsToCurrentSurface(map);
                 }
 
                 m_rd.EnableAntiAlias(false);
@@ -6134,7 +6134,7 @@ namespace ElvaRo.WinForms.Charting
                         lmtcm.m_color = map.m_colorSimpleHighlight;
                     }
 
-                    ibivj(map, map.nvkjo, false, map.nvkjq, true, map.nvkjn as ElvaRo.WinForms.Charting.Maps.Region);
+                    DrawRegion(map, map.nvkjo, false, map.nvkjq, true, map.nvkjn as ElvaRo.WinForms.Charting.Maps.Region);
                 }
                 else if (map.nvkjn is ElvaRo.WinForms.Charting.Maps.Line)
                 {

@@ -2,7 +2,7 @@ namespace ElvaRo.WinForms.Charting
 {
     public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt
     {
-        private void ibivh(ElvaRo.WinForms.Charting.Maps.Map map, int firstIndex, int lastIndex)
+        private void DrawMapToCurrentSurface(ElvaRo.WinForms.Charting.Maps.Map map, int firstIndex, int lastIndex)
         {
             // firstIndex and lastIndex index the priority-ordered array, not naupq, and must lie
             // within 0..mapLayers-1.
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting
                         int mapItems2 = mapItems.Length;
                         for (int tt2 = 0; tt2 < mapItems2; tt2++)
                         {
-                            ibivj(map, mapLyr, bFill, bLine, false, mapItems[tt2] as ElvaRo.WinForms.Charting.Maps.Region);
+                            DrawRegion(map, mapLyr, bFill, bLine, false, mapItems[tt2] as ElvaRo.WinForms.Charting.Maps.Region);
                         }
                     }
                     else if (bLine && (m_viewXY.natrn != null) && (m_viewXY.natrn[tMapLayer] != null))
@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting
 
 
 
-        private void ibivi(ElvaRo.WinForms.Charting.Maps.Map map)
+        private void DrawMapBackground(ElvaRo.WinForms.Charting.Maps.Map map)
         {
             //Draw background overlay images for the map
             if ((map == null)
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
 
-        private void ibivj(ElvaRo.WinForms.Charting.Maps.Map map, ElvaRo.WinForms.Charting.Maps.MapLayer mapLayer, bool fillVisible, bool lineVisible, bool highlight, ElvaRo.WinForms.Charting.Maps.Region region)
+        private void DrawRegion(ElvaRo.WinForms.Charting.Maps.Map map, ElvaRo.WinForms.Charting.Maps.MapLayer mapLayer, bool fillVisible, bool lineVisible, bool highlight, ElvaRo.WinForms.Charting.Maps.Region region)
         {
             // The hovered region (nauqh) is filled even when the layer fill is hidden, so it can
             // still show the highlight. Nothing is filled without naurm.
@@ -463,7 +463,7 @@ namespace ElvaRo.WinForms.Charting
 
 
 
-        private void ibivk(ElvaRo.WinForms.Charting.Axes.AxisX axisX)
+        private void DrawMapPoints(ElvaRo.WinForms.Charting.Axes.AxisX axisX)
         {
             ElvaRo.WinForms.Charting.Maps.Map map = m_viewXY.m_map;//sees if the provided axis is a map x-axis
 
@@ -482,14 +482,14 @@ namespace ElvaRo.WinForms.Charting
                 // several x-axes.
                 if (map.natwa == axisX)
                 {
-                    ibivl(map);//draw the map
+                    DrawMapPointsToCurrentSurface(map);//draw the map
                 }
             }
         }
 
 
 
-        private void ibivl(ElvaRo.WinForms.Charting.Maps.Map map)
+        private void DrawMapPointsToCurrentSurface(ElvaRo.WinForms.Charting.Maps.Map map)
         {
             // Emphasised regions are drawn without anti-aliasing. It is turned back on only if it
             // was on before.
@@ -599,7 +599,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
 
-        private void ibivm()
+        private void DrawGraphBackground()
         {
             if (m_viewXY != null)
             {
