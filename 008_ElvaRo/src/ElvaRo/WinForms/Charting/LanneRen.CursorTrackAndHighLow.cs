@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Charting
 			IList<HighLowSeriesBase> seriesList = m_viewXY.GetHighLowSeriesOfAxisX(axisX);
 
 			if (0 < seriesList.Count)
-				ibixj(seriesList, renderPass, axisX, minimum, maximum, false, drawIndex);
+				RenderHighLowSeriesPass(seriesList, renderPass, axisX, minimum, maximum, false, drawIndex);
 		}
 
 		private void RenderHighLowSeriesFill(HighLowSeriesBase series, bool reversed)

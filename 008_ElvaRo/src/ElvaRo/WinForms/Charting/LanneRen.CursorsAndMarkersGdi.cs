@@ -10,7 +10,7 @@ namespace ElvaRo.WinForms.Charting
 	public sealed partial class LightningChart
 	{
 		#region Event marker rendering
-		private void ibjae(ElvaRo.WinForms.Charting.Axes.AxisX axisX, double rangeMin, double rangeMax, bool behind, int segmentIndex)
+		private void DrawCursorsGdi(ElvaRo.WinForms.Charting.Axes.AxisX axisX, double rangeMin, double rangeMax, bool behind, int segmentIndex)
 		{
 			var cursorCount = (this.m_viewXY.m_listCursors != null) ? this.m_viewXY.m_listCursors.Count : 0;
 			if (cursorCount < 1)
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private void ibjaf(ElvaRo.WinForms.Charting.Axes.AxisX axisX, double rangeMin, double rangeMax, int segmentIndex)
+		private void DrawChartEventMarkersGdi(ElvaRo.WinForms.Charting.Axes.AxisX axisX, double rangeMin, double rangeMax, int segmentIndex)
 		{
 			if (this.m_viewXY.m_listChartEventMarkers == null || this.m_viewXY.m_listChartEventMarkers.Count < 1)
 				return;
@@ -597,7 +597,7 @@ namespace ElvaRo.WinForms.Charting
 						if (marker.m_bClipInsideGraph == true)
 						{
 							this.lmtlq.dycla(graphClip);
-							this.ibjag(markerX, markerY, marker, 0, ref graphClippedLabels, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
+							this.DrawMarkerShapeGdi(markerX, markerY, marker, 0, ref graphClippedLabels, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
 							this.lmtlq.dycla(savedClip);
 						}
 						else
@@ -605,13 +605,13 @@ namespace ElvaRo.WinForms.Charting
 							if (marker.m_bClipInsideXRange == false)
 							{
 								this.lmtlq.dycla(RenderingDefinitions.RectangleRD.Empty);
-								this.ibjag(markerX, markerY, marker, 0, ref unclippedLabels, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
+								this.DrawMarkerShapeGdi(markerX, markerY, marker, 0, ref unclippedLabels, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
 								this.lmtlq.dycla(savedClip);
 							}
 							else
 							{
 								this.lmtlq.dycla(savedClip);
-								this.ibjag(markerX, markerY, marker, 0, ref rangeClippedLabels, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
+								this.DrawMarkerShapeGdi(markerX, markerY, marker, 0, ref rangeClippedLabels, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
 							}
 						}
 					}
@@ -639,7 +639,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private void ibjag<T>(float x, float y, ElvaRo.WinForms.Charting.EventMarkers.EventMarkerCommonBase<T> marker,
+		private void DrawMarkerShapeGdi<T>(float x, float y, ElvaRo.WinForms.Charting.EventMarkers.EventMarkerCommonBase<T> marker,
 			int layer, ref System.Collections.Generic.List<BatchTextDrawItem> labels, bool clipToXRange) where T : ElvaRo.WinForms.Charting.ChartNode
 		{
 			// Returning here leaves the marker's hover rectangle and label untouched.
@@ -739,7 +739,7 @@ namespace ElvaRo.WinForms.Charting
 					break;
 			}
 			
-			// ibjaf always passes layer 0, so nauto is the rectangle it updates.
+			// DrawChartEventMarkersGdi always passes layer 0, so nauto is the rectangle it updates.
 			if (layer == 1)
 				marker.m_amplitudeRect = hoverRect;
 			else

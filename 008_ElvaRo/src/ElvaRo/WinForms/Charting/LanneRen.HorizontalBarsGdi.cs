@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting
         /// layout step, a shadow pass and a fill and label pass. Labels under stacking are
         /// collected and drawn last.
         /// </summary>
-        private void ibjat(AxisX axisX, RectangleRD graphArea, Lcal segmentArea = null)
+        private void DrawBarSeriesHorizontalGdi(AxisX axisX, RectangleRD graphArea, Lcal segmentArea = null)
         {
             float segmentTop = graphArea.Left;
 

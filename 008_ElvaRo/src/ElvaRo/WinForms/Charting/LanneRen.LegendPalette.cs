@@ -137,11 +137,11 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (!useOverlayRenderer)
                 {
-                    ibiqw(solidFillStyle, rctTone, fill, rc, false);
+                    DrawPaletteFillVertical(solidFillStyle, rctTone, fill, rc, false);
                 }
                 else
                 {
-                    ibiqw(solidFillStyle, rctTone, fill, rc, true);
+                    DrawPaletteFillVertical(solidFillStyle, rctTone, fill, rc, true);
                 }
 
                 //Draw Wireframe
@@ -269,9 +269,9 @@ namespace ElvaRo.WinForms.Charting
                 if (ibiqq(legendBox, ref rc, false))
                 {
                     if (!useOverlayRenderer)
-                        ibiqw(solidFillStyle, rctTone, fill, rc, false);
+                        DrawPaletteFillVertical(solidFillStyle, rctTone, fill, rc, false);
                     else
-                        ibiqw(solidFillStyle, rctTone, fill, rc, true);
+                        DrawPaletteFillVertical(solidFillStyle, rctTone, fill, rc, true);
 
                     //Draw Wireframe
                     RectangleRD rectClipping = RectangleRD.Empty;
@@ -753,7 +753,7 @@ namespace ElvaRo.WinForms.Charting
             if (horizontal)
                 DrawPaletteTonesHorizontal(x, y, labelOffsetY, item, legendBox, textRects, textLabels, useOverlayRenderer);
             else
-                ibiqu(x, y, labelOffsetY, item, legendBox, textRects, textLabels, useOverlayRenderer);
+                DrawPaletteScale(x, y, labelOffsetY, item, legendBox, textRects, textLabels, useOverlayRenderer);
 
             AddUnitsTextLabels(legendBox, x, y, item, textRects, textLabels, useOverlayRenderer);
             DrawLegendCheckbox(legendBox, checkboxX, checkboxY, item, useOverlayRenderer);

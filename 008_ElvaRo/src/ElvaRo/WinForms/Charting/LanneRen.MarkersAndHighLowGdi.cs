@@ -8,7 +8,7 @@ using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
-using LayeredItem = ElvaRo.RenderingDefinitions.BatchTextDrawItem; // the marker label lists ibjag fills and the GDI device draws
+using LayeredItem = ElvaRo.RenderingDefinitions.BatchTextDrawItem; // the marker label lists DrawMarkerShapeGdi fills and the GDI device draws
 using AxisSegment = global::Lcal;
 using Geometry = ElvaRo.RenderingEngines.Gdi.DrawDataGdi; // the GDI device's draw data (gtawf), as DrawHighLowSeries below names it
 using Cartesian3Graph = ElvaRo.RenderingDefinitions.DrawColumnForArea; // the high-low columns (gtawf's gtate), as DrawHighLowSeries names them
@@ -304,19 +304,19 @@ namespace ElvaRo.WinForms.Charting
                         if (!seriesEventMarker.m_bClipInsideGraph)
                         {
                             this.lmtlq.dycla(RectangleRD.Empty);
-                            this.ibjag<SeriesMarkerPointShapeStyle>(markerX, markerY, seriesEventMarker, segmentIndex, ref unclippedMarkers, false);
+                            this.DrawMarkerShapeGdi<SeriesMarkerPointShapeStyle>(markerX, markerY, seriesEventMarker, segmentIndex, ref unclippedMarkers, false);
                             if (drawSecondMarker)
                             {
-                                this.ibjag<SeriesMarkerPointShapeStyle>(markerX, secondMarkerY, seriesEventMarker, segmentIndex, ref unclippedMarkers, false);
+                                this.DrawMarkerShapeGdi<SeriesMarkerPointShapeStyle>(markerX, secondMarkerY, seriesEventMarker, segmentIndex, ref unclippedMarkers, false);
                             }
                         }
                         else
                         {
                             this.lmtlq.dycla(graphRect);
-                            this.ibjag<SeriesMarkerPointShapeStyle>(markerX, markerY, seriesEventMarker, segmentIndex, ref clippedMarkers, false);
+                            this.DrawMarkerShapeGdi<SeriesMarkerPointShapeStyle>(markerX, markerY, seriesEventMarker, segmentIndex, ref clippedMarkers, false);
                             if (drawSecondMarker)
                             {
-                                this.ibjag<SeriesMarkerPointShapeStyle>(markerX, secondMarkerY, seriesEventMarker, segmentIndex, ref clippedMarkers, false);
+                                this.DrawMarkerShapeGdi<SeriesMarkerPointShapeStyle>(markerX, secondMarkerY, seriesEventMarker, segmentIndex, ref clippedMarkers, false);
                             }
                         }
                     }
@@ -922,7 +922,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (this.m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Horizontal)
             {
-                this.ibjat(axisX, graphArea, axisSegment);
+                this.DrawBarSeriesHorizontalGdi(axisX, graphArea, axisSegment);
                 return;
             }
             if (this.m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Vertical)

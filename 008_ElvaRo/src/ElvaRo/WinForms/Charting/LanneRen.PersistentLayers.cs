@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Charting
 					// Each group is drawn in pass 1 with the axis minimum as reference, then in
 					// pass 0. High-low series come before the other series.
 					this.ProcessHighLowSeries(highLowSeries, 1, axisX.m_dMinimum, 0, axisX.m_dMinimum, axisX.m_dMaximum);
-					this.ibixj(highLowSeries, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1);
+					this.RenderHighLowSeriesPass(highLowSeries, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1);
 				}
 				if (otherSeries.Count > 0)
 				{
@@ -707,7 +707,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						this.m_rd.SetClipRect(seriesRect);
 					}
-					// xwzau, xwzcs and xwzat come before ibiya and are matched by xwzck after it.
+					// xwzau, xwzcs and xwzat come before DrawStockSeriesGeometry and are matched by xwzck after it.
 					// The clip geometry is passed to gtanv.cfduk right after it is applied.
 					if (stockSeries3.m_aClipAreas != null)
 					{
@@ -721,13 +721,13 @@ namespace ElvaRo.WinForms.Charting
 					{
 						stockSeries3.naukf = null;
 					}
-					this.ibiya(pass, stockSeries3, seriesRect);
+					this.DrawStockSeriesGeometry(pass, stockSeries3, seriesRect);
 					if (stockSeries3.m_aClipAreas != null)
 					{
 						this.m_rd.DisableStencil();
 					}
 					// ibiys gets clipRect, which stays the full graph rectangle unless the series
-					// is limited to its stack segment. The sub-rectangle applies only to ibiya.
+					// is limited to its stack segment. The sub-rectangle applies only to DrawStockSeriesGeometry.
 					this.m_rd.SetClipRect(clipRect);
 					this.DrawSeriesEventMarkers(minimum, maximum, stockSeries3, pass, mode);
 				}

@@ -39,7 +39,7 @@ namespace ElvaRo.WinForms.Charting
         /// lines. Without a bar, the gap spans from the graph edge to the break end. With a bar, it
         /// sits next to the bar on the side set by the axis direction.
         /// </summary>
-        void ibjbd(
+        void DrawScaleBreakGapGdi(
             AxisX delp_axis,            
             BarRD delq_bar,
             ScaleBreak delr_sb)

@@ -916,7 +916,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                         else
                         {
-                            ibiqs(legendBox, item, titleEntries[entryIndex].vflji,
+                            LayoutLegendEntry(legendBox, item, titleEntries[entryIndex].vflji,
                                 m_titleFontColor, fontHeight,
                                 itemLeft, itemTop, itemWidth,
                                 itemHeight, textLeft, textTop,

@@ -38,7 +38,7 @@ namespace ElvaRo.WinForms.Charting
 		/// axis minimum and maximum with its own range. When dxsxy is true, each gathered series is
 		/// reset with rknua and its stored rectangles and value indices are cleared.
 		/// </summary>
-		private void ibiyp(AxisX dxsxw, RectangleRD dxsxx, bool dxsxy, Lcal dxsxz = null)
+		private void DrawBarSeriesVertical(AxisX dxsxw, RectangleRD dxsxx, bool dxsxy, Lcal dxsxz = null)
 		{
 			// These are refilled for each Y axis with that axis's segment top and height.
 			float SingleSegmentStart = 0;

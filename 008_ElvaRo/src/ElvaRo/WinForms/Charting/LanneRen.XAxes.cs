@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             lmtlq.dycla(lmtlu);
                         }
-                        ibiwl(axisX, 0, visible, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.m_dMinimum, axisX.m_dMaximum, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref leftSweepingBackgroundScissorRects, useRenderingEngine, null);
+                        RenderXAxis(axisX, 0, visible, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.m_dMinimum, axisX.m_dMaximum, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref leftSweepingBackgroundScissorRects, useRenderingEngine, null);
                         if (ls_rd_list.Count > 0)
                         {
                             if (useRenderingEngine)
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 lmtlq.dycla(axisX.navbl);
                             }
-                            ibiwl(axisX, 0, visible, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.m_dMinimum, axisX.m_dMaximum, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref leftSweepingBackgroundScissorRects, useRenderingEngine, null);
+                            RenderXAxis(axisX, 0, visible, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.m_dMinimum, axisX.m_dMaximum, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref leftSweepingBackgroundScissorRects, useRenderingEngine, null);
                             if (ls_rd_list.Count > 0)
                             {
                                 int width2;
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                             // The second range is drawn with index 1 and limits shifted by one
                             // full range. Example: 0..100 becomes 100..200.
-                            ibiwl(axisX, 1, visible, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.m_dMinimum + timeRange, axisX.m_dMaximum + timeRange, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref rightSweepingBackgroundScissorRects, useRenderingEngine, null);
+                            RenderXAxis(axisX, 1, visible, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.m_dMinimum + timeRange, axisX.m_dMaximum + timeRange, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref rightSweepingBackgroundScissorRects, useRenderingEngine, null);
                             if (ls_rd_list.Count > 0)
                             {
                                 int width2;
@@ -326,7 +326,7 @@ namespace ElvaRo.WinForms.Charting
                         for (int s = 0; s < axisX.navbq.yxkhn.Count; s++)
                         {
                             axisX.navbn = s;
-                            ibiwl(axisX, 0, 1, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.navbq.yxkhn[s].oqoio, axisX.navbq.yxkhn[s].oqoip, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref rightSweepingBackgroundScissorRects, useRenderingEngine, axisX.navbq.yxkhn[s]);
+                            RenderXAxis(axisX, 0, 1, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.navbq.yxkhn[s].oqoio, axisX.navbq.yxkhn[s].oqoip, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref rightSweepingBackgroundScissorRects, useRenderingEngine, axisX.navbq.yxkhn[s]);
                         }
                         float firstPosition = 0.0f;
                         float secondPosition = 0.0f;
@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Charting
                                 }
                                 else
                                 {
-                                    ibjbd(axisX, null, firstBreak);
+                                    DrawScaleBreakGapGdi(axisX, null, firstBreak);
                                 }
                             }
                         }
@@ -351,7 +351,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Without breaks the axis is drawn once over its full minimum-to-maximum
                         // range.
-                        ibiwl(axisX, 0, 1, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.m_dMinimum, axisX.m_dMaximum, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref rightSweepingBackgroundScissorRects, useRenderingEngine, null);
+                        RenderXAxis(axisX, 0, 1, axisXScreenMargin, m_viewXY.natrb.Height, i, axisX.m_dMinimum, axisX.m_dMaximum, bIsFirstAxis, bIsAXLVisible, bFirstAxisX, bNextXAxisPositionRight, true, ref ls_rd_list, ref aXLScissorRects, ref rightSweepingBackgroundScissorRects, useRenderingEngine, null);
                     }
                     if (useRenderingEngine)
                     {

@@ -1,7 +1,7 @@
 // The chart's Y-axis pass RenderYAxes(drawAxes, drawGrid, useRenderingEngine) and its helpers GetYLabelsStep (label step), RenderYAxisMiniScale (mini scale), in declaration order ibiwa..DrawStaticXGridMajor; the
 // tick segment FillLinePoints and the in-segment filter GetFilteredLinePointsY are built and called here. The engine's mini scale works on the MiniScale cache
-// m_dOld*/m_strOldViewport*, as the GDI counterpart DrawYAxisMiniScale does. Names as at the same statements of the X-axis counterpart ibiwl (LightningChart.14). The
-// third argument selects the engine (true) or the GDI device lmtlq (false) step by step, as RenderXAxes/ibiwl do. YAxisDrawItem is the per-axis label state.
+// m_dOld*/m_strOldViewport*, as the GDI counterpart DrawYAxisMiniScale does. Names as at the same statements of the X-axis counterpart RenderXAxis (LightningChart.14). The
+// third argument selects the engine (true) or the GDI device lmtlq (false) step by step, as RenderXAxes/RenderXAxis do. YAxisDrawItem is the per-axis label state.
 // Main names: the Y axes = lmtlf/lmtlh/lmtli, the measure delegate = lmtgt; AxisY's four draw data (minor/major grid, minor/major ticks) =
 // lastGapTextRendererInstance/gridTextRenderer/gridTextRendererFontHash/m_renderData and its minor tick points = customTickSymbol (m_ddMinorGrid..m_aMinorTickPoints);
 // the created major grid and its formats = m_aTickValuesMajor0/navcq/navcr/strSelectedAutoFormat (what CalculateMajorAxisLabels caches); the label height =
@@ -1301,7 +1301,7 @@ namespace ElvaRo.WinForms.Charting
         internal List<RectangleRD> m_listGridFillRectsY = new List<RectangleRD>();
 
         // The device steps of the Y-axis pass: the engine, or the GDI device lmtlq when useRenderingEngine is false (the calls
-        // RenderXAxes and ibiwl make on each side).
+        // RenderXAxes and RenderXAxis make on each side).
         private RectangleRD GetClipYAxes(bool useRenderingEngine)
         {
             return useRenderingEngine ? m_rd.GetClipRect() : lmtlq.dyckz();

@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Charting
         /// axis's list2 entries, then its text lists and axis item, then its crosshair text and
         /// crosshair item. The result is never null. It is empty when no axis is visible.
         /// </summary>
-        private void ibipe(out System.Collections.Generic.List<BatchTextDrawItem> dxsxw)
+        private void RenderAxes3D(out System.Collections.Generic.List<BatchTextDrawItem> dxsxw)
         {
             m_rd.DisableAuxDepthStencilSurface();
             m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, lmtbs.m_camera.matView);

@@ -1730,10 +1730,10 @@ namespace ElvaRo.WinForms.Charting
 
                             RectangleRD Sizeii = lmtgt.Invoke(lstrCurrLabel, lfntLabelsFont);
 
-                            // ibiqm places the label using four inputs: the screen point beyond
+                            // CalculateLabelEllipseAlignedCenter places the label using four inputs: the screen point beyond
                             // the tick, the opposite tick end as anchor, the measured size, and
                             // the angle in radians.
-                            RenderingDefinitions.PointFloat labelcenter = ibiqm(pnt2, pnt1, Sizeii, larratan);
+                            RenderingDefinitions.PointFloat labelcenter = CalculateLabelEllipseAlignedCenter(pnt2, pnt1, Sizeii, larratan);
 
                             axis.nauwz.Add(new ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, null, lstrCurrLabel,
                                 labelcenter, lfntLabelsFont, axis.m_labelsFontColor, ElvaRo.RenderingDefinitions.Alignment.Center,
@@ -2110,16 +2110,16 @@ namespace ElvaRo.WinForms.Charting
         }
         #endregion
 
-        // ibiqm (CalculateLabelEllipseAlignedCenter), beside its caller, on the engine point: euocf -> MathRoutines.Rotate,
+        // CalculateLabelEllipseAlignedCenter (CalculateLabelEllipseAlignedCenter), beside its caller, on the engine point: euocf -> MathRoutines.Rotate,
         // npnze -> CalcEllipseClosestPointToLine.
-        /// <summary> Zero threshold of ibiqm's angle test (the chart constant cdDIT; AxisBase.m_cdDIT is the same). </summary>
+        /// <summary> Zero threshold of CalculateLabelEllipseAlignedCenter's angle test (the chart constant cdDIT; AxisBase.m_cdDIT is the same). </summary>
         private const double cdDIT = 1e-301;
 
         /// <summary>
         /// Returns the point where the line from center toward target meets the edge of rect,
         /// taking the rectangle's rotation into account.
         /// </summary>
-        private RenderingDefinitions.PointFloat ibiqm(RenderingDefinitions.PointFloat center,
+        private RenderingDefinitions.PointFloat CalculateLabelEllipseAlignedCenter(RenderingDefinitions.PointFloat center,
             RenderingDefinitions.PointFloat target, RectangleRD rect,
             double angle)
         {

@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Charting
         /// per-chunk data lists indexed by the series' current data index; any other pass draws
         /// from the flat lists and uses the second graph rectangle of the axis.
         /// </summary>
-        void ibixj(IList<HighLowSeriesBase> seriesList, int drawPass, AxisX xAxis, double rangeMin, double rangeMax, bool includeHidden, int sweepCount)
+        void RenderHighLowSeriesPass(IList<HighLowSeriesBase> seriesList, int drawPass, AxisX xAxis, double rangeMin, double rangeMax, bool includeHidden, int sweepCount)
         {
             bool prevAntialias = m_rd.AntiAliasActive();
             RectangleRD graphRect = xAxis.navbl;

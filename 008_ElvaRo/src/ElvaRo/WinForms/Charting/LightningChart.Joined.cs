@@ -864,7 +864,7 @@ namespace ElvaRo.WinForms.Charting
             // call still runs any side effect it has in the renderer.
             m_rd.EnableAntiAlias(true);
             m_rd.EnableAntiAlias(false);
-            ibiwl(axisX, pageIndex, pageCount, m_viewXY.m_iMarginTop, m_viewXY.natrb.Height,
+            RenderXAxis(axisX, pageIndex, pageCount, m_viewXY.m_iMarginTop, m_viewXY.natrb.Height,
                 axisIndex, xAxisMin, xAxisMax, false, false, applyStencilMinor, drawLines,
                 false, ref batchListLabels, ref batchListGuideText, ref batchListScaleBreakText, true, axisRange);
 
@@ -1266,7 +1266,7 @@ namespace ElvaRo.WinForms.Charting
         // DrawXAxisGridsInBatchGDI and DrawXGridGDI: the GDI counterparts of LanneRen.21 RenderXGrids and DrawXGrid. m_rdGDI.SetClipRect = lmtlq.dycla,
         // GDIRectFEmpty = RectangleRD.Empty (set so each GDI frame), MakeInitialClippingRectangleForXAxis = GetXGridRectangle, m_drawRoundGsdi = natqy,
         // m_rectClipSweepPage0 = navbl, m_drawingSettings.ListVisibleRangePage0 = navbq.yxkhn, m_iVisibleRangeIndex0 = navbn, AxisRange
-        // Minimum/Maximum = Lcal oqoio/oqoip (the names RenderXGrids uses at the same steps); DrawXAxisGDI = ibiwl with hardwareRendering false (the X-axis
+        // Minimum/Maximum = Lcal oqoio/oqoip (the names RenderXGrids uses at the same steps); DrawXAxisGDI = RenderXAxis with hardwareRendering false (the X-axis
         // drawer's device flag), m_drawRoundGraphRect = natrb.
         private void DrawXAxisGridsInBatchGDI(int axisCount)
         {
@@ -2604,7 +2604,7 @@ namespace ElvaRo.WinForms.Charting
             List<BatchTextDrawItem> arrThin = new List<BatchTextDrawItem>();
             List<BatchTextDrawItem> arrLabel = new List<BatchTextDrawItem>();
             List<BatchTextDrawItem> arrBorder = new List<BatchTextDrawItem>();
-            ibiwl(axisX, sweepPageIndex, sweepPageCount, m_viewXY.m_iMarginTop, m_viewXY.natrb.Height,
+            RenderXAxis(axisX, sweepPageIndex, sweepPageCount, m_viewXY.m_iMarginTop, m_viewXY.natrb.Height,
                 0, xAxisMin, xAxisMax, false, false, false, true, false,
                 ref arrThin, ref arrLabel, ref arrBorder, false, axisRange);
         }
@@ -2805,7 +2805,7 @@ namespace ElvaRo.WinForms.Charting
         // = DrawIntensitySeriesOfAxisX (LanneRen.29), DrawMapPoints = DrawMapPoints, DrawPersistentLineSeriesLayers = DrawPersistentLineSeriesLayers, DrawStockSeries = DrawStockSeriesOfAxis (LanneRen.31),
         // DrawLineSeries = DrawLineSeriesOfAxisX (LanneRen.30, 5 parameters), DrawChartEventMarkers = RenderChartEventMarkers (LightningChart.19), DrawLicensingNag =
         // AddPointValueTipToCollection (LanneRen.4:185, same body); ToBlockSeriesList = ChartExtensions SampleDataToBlockSeries / LiteLineToBlockSeries /
-        // LiteFreeformToBlockSeries. DrawBands / DrawConstantLines / DrawDigitalLineSeries are called as ibiyc / ibiyb (LightningChart.18) / RenderDigitalLines (LanneRen.21);
+        // LiteFreeformToBlockSeries. DrawBands / DrawConstantLines / DrawDigitalLineSeries are called as DrawBands / DrawConstantLines (LightningChart.18) / RenderDigitalLines (LanneRen.21);
         // DrawPolygonSeries, DrawLineCollections, DrawPolygonSeriesTitle and DrawBlockSeries keep their names (README open list).
         private void RenderSweepPages(int sweepPageIndex, int sweepPageCount, bool bDrawIntensitySeries, bool bDrawAllXGridsInBackgroundOrFront, int iXIndex, AxisX axisX,
 	        List<Lcal> listVisibleRange)
@@ -2930,8 +2930,8 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.SetClipRect(rectClipPage);
 
                 DrawPolygonSeries(axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage, scaleBreakEnabled);
-                ibiyc(true, axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
-                ibiyb(axisX, SeriesDrawingOrderFilter.Behind, sweepPageIndex, rectClipPage);
+                DrawBands(true, axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
+                DrawConstantLines(axisX, SeriesDrawingOrderFilter.Behind, sweepPageIndex, rectClipPage);
                 DrawLineCollections(axisX, minimum, maximum, sweepPageIndex, rectClipPage, true, scaleBreakEnabled);
 
                 //This series are overlapping which does not make sense to draw it too many times
@@ -3007,14 +3007,14 @@ namespace ElvaRo.WinForms.Charting
                     DrawLineCollections(axisX, minimum, maximum,sweepPageIndex, rectClipPage, false, scaleBreakEnabled);
 
                     //Constant lines render
-                    ibiyb(axisX, SeriesDrawingOrderFilter.OnFront, sweepPageIndex, rectClipPage);
+                    DrawConstantLines(axisX, SeriesDrawingOrderFilter.OnFront, sweepPageIndex, rectClipPage);
 
                     // Event markers and cursors are clipped to the page's horizontal extent but
                     // the full client height, so they can extend above and below the graph area.
                     RectangleRD rectFullHeight = new RectangleRD(rectClipPage.X, 0, rectClipPage.Width, lmtcs);
                     m_rd.SetClipRect(rectClipPage);
 
-                    ibiyc(true, axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
+                    DrawBands(true, axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
 
                     DrawPolygonSeries(axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage, scaleBreakEnabled);
                     foreach(BatchTextDrawItem item in m_viewXY.m_listPolygonSeriesTitles)
@@ -7118,13 +7118,13 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-        // DrawConstantLinesGDI, the GDI counterpart of the engine pass ibiyb (LightningChart.18), whose names it takes at the same statements:
+        // DrawConstantLinesGDI, the GDI counterpart of the engine pass DrawConstantLines (LightningChart.18), whose names it takes at the same statements:
         // OwnerAndChartValidAndAxesNotNull = opjyo, SetSubNodeOwners = ChangeParentChartNode, CheckAndUpdateSeriesX/YAxis = ContainsX/YAxisIndex,
         // RaiseBeforeSeriesRenderingEvent = opjyy, AxisX m_activeAxisRange (.ScaleBreakIndex, .DrawRectangle) = navbu (.oqois, .oqoit),
         // m_listScaleBreaks = navcc, m_rectClipSweepPage0/1 = navbl/navbm, HasOverlappingEnabledScaleBreaks = IsBrokenScale, AxisY ValueToCoord =
         // GetValueToCoordinatesConversionResult, ConstantLine m_bFirstRender / m_fLastRenderRectEndX / m_rectDraw / m_bIsDrawnHighlighted / m_ddLine
         // = nauag / nauah / m_lineRect / natjj / m_lineDrawData, LineStyle m_color / m_enumJointMitering = natja / natjn, pattern and anti-alias as
-        // ibiyb converts them, m_colorBlinkGradient / m_iActiveEffectCount = lmtby / lmtcq, m_iOrigMarginLeft/Right = lmtde/lmtdf,
+        // DrawConstantLines converts them, m_colorBlinkGradient / m_iActiveEffectCount = lmtby / lmtcq, m_iOrigMarginLeft/Right = lmtde/lmtdf,
         // m_iMarginLeft/Right / m_iClientSizeW = lmtkp/lmtkr/lmtct; GDI device m_rdGDI = lmtlq: MakeLineDrawData (10 parameters) = dycko,
         // ClearStencil dyckd, DrawDataAsStencil(rect) dyckb, ExcludeDrawDataFromStencil dyckf, ApplyStencil dycke, SetClipRect dycla,
         // DrawWithDrawData dyckj, DisableStencil dyckg; MakeClipAreasDrawDataGDI = ibjbf.
@@ -8857,10 +8857,10 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // RenderPageGDI. GDI passes (device per body): DrawCursorsGDI = ibjae (LanneRen.37, GDI device only), DrawBands(false, ...) = ibiyc(false, ...),
+        // RenderPageGDI. GDI passes (device per body): DrawCursorsGDI = DrawCursorsGdi (LanneRen.37, GDI device only), DrawBands(false, ...) = DrawBands(false, ...),
         // DrawLineSeriesGDI / DrawStockSeriesGDI / DrawBlockSeriesGDI = LanneRen.38 DrawLineSeries / DrawStockSeries / DrawBlockSeries (GDI device only),
         // DrawDigitalLineSeries(..., true) = RenderDigitalLines(..., true), DrawMapPointsGDI, ToBlockSeriesList = the ChartExtensions converters the engine page uses,
-        // DrawBarSeriesGDI = LanneRen.39 DrawBarSeries, DrawChartEventMarkersGDI = LanneRen.37 ibjaf, DrawIntensitySeriesGDI = LanneRen.42 DrawIntensitySeriesGdi; DrawPolygonSeriesGDI
+        // DrawBarSeriesGDI = LanneRen.39 DrawBarSeries, DrawChartEventMarkersGDI = LanneRen.37 DrawChartEventMarkersGdi, DrawIntensitySeriesGDI = LanneRen.42 DrawIntensitySeriesGdi; DrawPolygonSeriesGDI
         // / DrawPolygonSeriesTitleGDI / DrawLineCollectionsGDI / DrawConstantLinesGDI as here; DrawHighLowSeriesGDI = LanneRen.39 DrawHighLowSeries (the GDI high-low
         // pass, same 7 parameters).
         private void RenderPageGDI(int sweepPageIndex, int sweepPageCount, bool drawIntensitySeries, bool drawAllXGridsInBackgroundOrFront, int xAxisIndex,
@@ -8897,11 +8897,11 @@ namespace ElvaRo.WinForms.Charting
             if (_featureNumbers[8] > 0)
             {
                 lmtlq.dycla(rectClipPage);
-                ibjae(axisX, minimum, maximum, true, sweepPageIndex);
+                DrawCursorsGdi(axisX, minimum, maximum, true, sweepPageIndex);
 
                 lmtlq.dycla(rectClipPage);
                 DrawPolygonSeriesGDI(axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage);
-                ibiyc(false, axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
+                DrawBands(false, axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
                 DrawConstantLinesGDI(axisX, SeriesDrawingOrderFilter.Behind, sweepPageIndex, rectClipPage);
                 DrawLineCollectionsGDI(axisX, minimum, maximum, sweepPageIndex, rectClipPage, true, hasOverlappingEnabledScaleBreaks);
 
@@ -8937,15 +8937,15 @@ namespace ElvaRo.WinForms.Charting
                 RectangleRD rectClipPageNoSegmentHeight = new RectangleRD(rectClipPage.X, 0, rectClipPage.Width, lmtcs);
 
                 lmtlq.dycla(rectClipPage);
-                ibiyc(false, axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
+                DrawBands(false, axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
                 DrawPolygonSeriesGDI(axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage);
 
                 foreach (BatchTextDrawItem p in m_viewXY.m_listPolygonSeriesTitles)
                     DrawPolygonSeriesTitleGDI(rectClipPage, p);
                 lmtlq.dycla(rectClipPageNoSegmentHeight);
-                ibjaf(axisX, minimum, maximum, sweepPageIndex);
+                DrawChartEventMarkersGdi(axisX, minimum, maximum, sweepPageIndex);
                 lmtlq.dycla(rectClipPageNoSegmentHeight);
-                ibjae(axisX, minimum, maximum, false, sweepPageIndex);
+                DrawCursorsGdi(axisX, minimum, maximum, false, sweepPageIndex);
 
                 RenderAnnotationsGDI(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, rectClipPage, true, false, axisRange);
             }

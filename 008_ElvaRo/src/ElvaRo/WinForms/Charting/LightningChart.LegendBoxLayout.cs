@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Charting
         /// its checkbox. The text is not drawn here. It is added to texts so the caller can render
         /// all texts in one batch.
         /// </summary>
-        private void ibiqs(LegendBoxBase legendBox, ILegendBoxItem item, string text, ColorRD color, int itemIndex, int checkBoxX, int checkBoxY, int iconX, int iconY, int textX, int textY, ref List<BatchTextDrawItem> texts, bool export = false)
+        private void LayoutLegendEntry(LegendBoxBase legendBox, ILegendBoxItem item, string text, ColorRD color, int itemIndex, int checkBoxX, int checkBoxY, int iconX, int iconY, int textX, int textY, ref List<BatchTextDrawItem> texts, bool export = false)
         {
             SharedFont font = legendBox.nvjip;
             int iconWidth = legendBox.natms;
@@ -227,7 +227,7 @@ namespace ElvaRo.WinForms.Charting
         /// top. Rows are whole units, and the fractional remainder is carried from row to row so
         /// the total height is kept.
         /// </summary>
-        private void ibiqu(int left, int top, int labelOffset, ILegendBoxItem item, LegendBoxBase legendBox, List<gtayc> labels, List<BatchTextDrawItem> textItems, bool export = false)
+        private void DrawPaletteScale(int left, int top, int labelOffset, ILegendBoxItem item, LegendBoxBase legendBox, List<gtayc> labels, List<BatchTextDrawItem> textItems, bool export = false)
         {
             SeriesBase3D series3D = item as SeriesBase3D;
             bool reversed = series3D != null ? series3D.m_YAxis.m_bReversed : false;
@@ -345,7 +345,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // In export the clip is cut down to whole units before the fill is drawn.
                     RectangleRD roundedClip = new RectangleRD((int)clipRect.X, (int)clipRect.Y, (int)clipRect.Width, (int)clipRect.Height);
-                    ibiqv(fillStyle, rect, fill, roundedClip, true);
+                    DrawPaletteFillHorizontal(fillStyle, rect, fill, roundedClip, true);
                     RectangleRD previousClip = lmtlq.dyckz();
                     lmtlq.dycla(clipRect);
                     DrawToneWireframeVertical(item, barX, top + y + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, 0, reversed, export);
@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Charting
                 item.whdew(rect);
                 if (ibiqq(legendBox, ref clipRect, export))
                 {
-                    this.ibiqv(fillStyle, rect, fill, clipRect, false);
+                    this.DrawPaletteFillHorizontal(fillStyle, rect, fill, clipRect, false);
                     RectangleRD previousClip = m_rd.GetClipRect();
                     m_rd.SetClipRect(clipRect);
                     DrawToneWireframeVertical(item, barX, top + y + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, 0, reversed, false);
@@ -479,7 +479,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (ibiqq(legendBox, ref clipRect, export))
                     {
-                        this.ibiqv(fillStyle, rect, fill, clipRect, export);
+                        this.DrawPaletteFillHorizontal(fillStyle, rect, fill, clipRect, export);
                         RectangleRD previousClip = lmtlq.dyckz();
                         lmtlq.dycla(clipRect);
                         DrawToneWireframeVertical(item, barX, labelY + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, index, reversed, export);
@@ -490,7 +490,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (ibiqq(legendBox, ref clipRect, export))
                     {
-                        this.ibiqv(fillStyle, rect, fill, clipRect, false);
+                        this.DrawPaletteFillHorizontal(fillStyle, rect, fill, clipRect, false);
                         RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(clipRect);
                         DrawToneWireframeVertical(item, barX, labelY + rowHeight, gridWidth, gridHeight, barWidth, rowHeight - 1, index, reversed, false);
@@ -736,7 +736,7 @@ namespace ElvaRo.WinForms.Charting
         /// into equal segments, one between each pair of neighbouring spectrum colours, with a
         /// gradient across each segment. Any other style uses a single fill.
         /// </summary>
-        private void ibiqv(SurfaceFillStyle fillStyle, RectangleRD rect, Fill fill, RectangleRD clip, bool export = false)
+        private void DrawPaletteFillHorizontal(SurfaceFillStyle fillStyle, RectangleRD rect, Fill fill, RectangleRD clip, bool export = false)
         {
             if (fillStyle == SurfaceFillStyle.FromSurfacePoints)
             {
@@ -759,10 +759,10 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// Draws the vertical counterpart of ibiqv. The colour pairs are swapped compared with
-        /// ibiqv, so the gradient runs in the opposite direction along the axis.
+        /// Draws the vertical counterpart of DrawPaletteFillHorizontal. The colour pairs are swapped compared with
+        /// DrawPaletteFillHorizontal, so the gradient runs in the opposite direction along the axis.
         /// </summary>
-        private void ibiqw(SurfaceFillStyle fillStyle, RectangleRD rect, Fill fill, RectangleRD clip, bool export = false)
+        private void DrawPaletteFillVertical(SurfaceFillStyle fillStyle, RectangleRD rect, Fill fill, RectangleRD clip, bool export = false)
         {
             if (fillStyle == SurfaceFillStyle.FromSurfacePoints)
             {

@@ -925,7 +925,7 @@ namespace ElvaRo.WinForms.Charting
             if (series.nauip)
                 return;
 
-            this.ibixz(series, xMin, xMax, side, sweepX);
+            this.UpdateStockSeriesGeometry(series, xMin, xMax, side, sweepX);
         }
     }
 }

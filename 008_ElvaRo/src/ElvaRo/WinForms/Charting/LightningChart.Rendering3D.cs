@@ -485,7 +485,7 @@ namespace ElvaRo.WinForms.Charting
             RefreshView3D();
 
             List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> overlayPrimitives;
-            ibipe(out overlayPrimitives);
+            RenderAxes3D(out overlayPrimitives);
 
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);

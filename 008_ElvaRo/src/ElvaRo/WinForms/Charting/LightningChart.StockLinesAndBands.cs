@@ -10,7 +10,7 @@ namespace ElvaRo.WinForms.Charting;
 
 public sealed partial class LightningChart : UserControl
 {
-	private void ibixz(StockSeries series, double rangeMin, double rangeMax, int pass, double changeStart)
+	private void UpdateStockSeriesGeometry(StockSeries series, double rangeMin, double rangeMax, int pass, double changeStart)
 	{
 		if (series.natkp == null || series.natkq == null)
 		{
@@ -207,7 +207,7 @@ public sealed partial class LightningChart : UserControl
 		series.nauig = rangeMax;
 	}
 
-	private void ibiya(int pass, StockSeries series, RectangleRD clipRect)
+	private void DrawStockSeriesGeometry(int pass, StockSeries series, RectangleRD clipRect)
 	{
 		if (series.m_bLimitYToStackSegment)
 		{
@@ -380,7 +380,7 @@ public sealed partial class LightningChart : UserControl
 	}
 
 
-	private void ibiyb(ElvaRo.WinForms.Charting.Axes.AxisX axisX, ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter layer, int pass, RectangleRD clipRect)
+	private void DrawConstantLines(ElvaRo.WinForms.Charting.Axes.AxisX axisX, ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter layer, int pass, RectangleRD clipRect)
 	{
 		if (m_viewXY.m_listConstantLineSeries == null || m_viewXY.m_listConstantLineSeries.Count < 1)
 		{
@@ -579,7 +579,7 @@ public sealed partial class LightningChart : UserControl
 		m_rd.EnableAntiAlias(antialiasWas);
 	}
 
-	private void ibiyc(bool secondaryPass, ElvaRo.WinForms.Charting.Axes.AxisX axisX, ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter layer, double rangeMin, double rangeMax, int pass, RectangleRD clipRect, int segmentIndex = -1)
+	private void DrawBands(bool secondaryPass, ElvaRo.WinForms.Charting.Axes.AxisX axisX, ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter layer, double rangeMin, double rangeMax, int pass, RectangleRD clipRect, int segmentIndex = -1)
 	{
 		bool reverse = false;
 		// The width and margins are saved so they can be restored on every exit, including the

@@ -26,8 +26,8 @@ namespace ElvaRo.WinForms.Charting
 	{
 		#region Bar series rendering
 
-		// DrawBarSeriesVerticalGDI: the vertical counterpart of ibjat (DrawBarSeriesHorizontalGDI); DrawBarSeries calls it for vertical bars.
-		// Names as in ibjat (GDI device lmtlq's dyc... methods, BarSeries nauan/fbhix/fbhiz/fbhja, group helpers BuildBarGroupsInRange/SetBarGroupCentersX/LayoutVerticalBarGroups); the third
+		// DrawBarSeriesVerticalGDI: the vertical counterpart of DrawBarSeriesHorizontalGdi (DrawBarSeriesHorizontalGDI); DrawBarSeries calls it for vertical bars.
+		// Names as in DrawBarSeriesHorizontalGdi (GDI device lmtlq's dyc... methods, BarSeries nauan/fbhix/fbhiz/fbhja, group helpers BuildBarGroupsInRange/SetBarGroupCentersX/LayoutVerticalBarGroups); the third
 		// parameter is the axis area (Lcal) that DrawBarSeries passes.
 		private void RenderBarSeries(AxisX xAxis, RectangleRD fRect, Lcal segmentArea = null)
 		{
@@ -70,7 +70,7 @@ namespace ElvaRo.WinForms.Charting
 					BarSeries barSeries = m_viewXY.m_listBarSeries[i];
 					if (barSeries.m_bVisible)
 					{
-						// The series is reattached to the view before its axes are checked (unconditionally, as ibjat does:
+						// The series is reattached to the view before its axes are checked (unconditionally, as DrawBarSeriesHorizontalGdi does:
 						// these series have no owner-and-axes test).
 						barSeries.ChangeParentChartNode(m_viewXY);
 
@@ -479,7 +479,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 
 									SharedFont fontFont = barSeries.m_labelStyle.m_font;
-									// The values keep no text size, so it is measured here as ibjat does.
+									// The values keep no text size, so it is measured here as DrawBarSeriesHorizontalGdi does.
 									RectangleRD rectTextUnrotated = lmtgt(barSeries.m_aValues[iDataPointIndex].Text, fontFont);
 									RectangleRD rectTextMeasured = rectTextUnrotated;
 
@@ -914,7 +914,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Draws each rectangle with the fill at the same index, so fills needs at least as many
 		/// items as betRects. The clip bound is the current rotation rectangle.
 		/// </summary>
-		// DrawRectListColorFilledGDI (ibjat and RenderBarSeries call it; the angle is matchInd, the clip flag matchOutside, and
+		// DrawRectListColorFilledGDI (DrawBarSeriesHorizontalGdi and RenderBarSeries call it; the angle is matchInd, the clip flag matchOutside, and
 		// BorderType.Inner is borderType's default).
 		private void DrawStacks(List<RectangleRD> betRects, List<Fill> fills, int matchInd, float borderWidth, ColorRD borderColor, bool matchOutside, 
 			BorderType borderType = BorderType.Inner)

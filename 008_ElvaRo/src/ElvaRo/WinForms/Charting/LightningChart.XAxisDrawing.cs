@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Charting
 		/// to that segment's bounds. The labels, titleItems and renderedTitles lists are appended
 		/// to here, and the caller draws them later.
 		/// </summary>
-		private void ibiwl(Axes.AxisX axis, int cacheSet, int groupIndex, float graphTop, float graphHeight, int axisIndex, double minimum, double maximum, bool highlightEnabled, bool drawScaleNibs, bool drawAxis, bool drawGrid, bool drawTitles, ref List<BatchTextDrawItem> labels, ref List<BatchTextDrawItem> titleItems, ref List<BatchTextDrawItem> renderedTitles, bool hardwareRendering = true, Lcal segment = null)
+		private void RenderXAxis(Axes.AxisX axis, int cacheSet, int groupIndex, float graphTop, float graphHeight, int axisIndex, double minimum, double maximum, bool highlightEnabled, bool drawScaleNibs, bool drawAxis, bool drawGrid, bool drawTitles, ref List<BatchTextDrawItem> labels, ref List<BatchTextDrawItem> titleItems, ref List<BatchTextDrawItem> renderedTitles, bool hardwareRendering = true, Lcal segment = null)
 		{
 			var state = new dgjtm();
 			state.pwndr = axis;
@@ -1148,7 +1148,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						else
 						{
-							ibjbd(state.pwndr, segment, scaleBreak);
+							DrawScaleBreakGapGdi(state.pwndr, segment, scaleBreak);
 						}
 					}
 				}

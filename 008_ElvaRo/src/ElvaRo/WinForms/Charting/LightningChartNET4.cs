@@ -588,7 +588,7 @@ namespace ElvaRo.WinForms.Charting {
                     this.DrawBars(xAxis, area, draw, segment);
                     return;
                 case BarsOrientation.Vertical:
-                    this.ibiyp(xAxis, area, draw, segment);
+                    this.DrawBarSeriesVertical(xAxis, area, draw, segment);
                     return;
             }
         }

@@ -1,5 +1,5 @@
 // StockSeries, the drawing state that the chart keeps on the series, used by LightningChart.18.cs
-// (ibixz builds the geometry of each pass, ibiya draws it: per X-axis area the stick geometry of
+// (UpdateStockSeriesGeometry builds the geometry of each pass, DrawStockSeriesGeometry draws it: per X-axis area the stick geometry of
 // rising and falling items and the body geometry, the item coordinates, and the per-item widths and
 // colours of bars), LanneRen.38.cs (the vector and GDI drawing, which asks evlxa for the
 // coordinates of a range with naulj and naull overridden), LanneRen.31.cs (the scroll offset
