@@ -1031,7 +1031,7 @@ namespace ElvaRo.WinForms.Charting
             // Without force, the device is rebuilt only when ChartExtensions.IsCompatibleDevice rejects the configured
             // device type together with lmtgp.
             if (force || !ChartExtensions.IsCompatibleDevice(m_renderOptions.m_deviceType, m_rendererDeviceType))
-                ibila();
+                RecreateRenderDevice();
 
 
             // True only when a device exists afterwards and is a different object from the one

@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // The clip area is built from the series clip areas within the current X
                         // axis range and this segment.
-                        clipArea = ibjbf(series, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
+                        clipArea = MakeClipAreasDrawDataGdi(series, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                     }
 
                     if (series.m_shadow.m_bVisible)
@@ -227,7 +227,7 @@ namespace ElvaRo.WinForms.Charting
                     DrawDataGdi clipArea = null;
                     if (series.m_aClipAreas != null)
                     {
-                        clipArea = ibjbf(series, axisX.m_dMinimum, axisX.m_dMaximum, seriesTop, segmentHeight);
+                        clipArea = MakeClipAreasDrawDataGdi(series, axisX.m_dMinimum, axisX.m_dMaximum, seriesTop, segmentHeight);
                     }
 
                     RectangleRD previousClip = lmtlq.dyckz();

@@ -680,7 +680,7 @@ namespace ElvaRo.WinForms.Charting
 			int previousMarginTop = m_viewXY.m_iMarginTop;
 			int previousMarginBottom = m_viewXY.m_iMarginBottom;
 			// The effective margins are reset to the configured ones before the auto layout
-			// recomputes them. The old values are passed to ibitl.
+			// recomputes them. The old values are passed to CalculateAutomaticMarginsForViewXY.
 			m_viewXY.m_iMarginLeft = m_viewXY.m_margins.Left;
 			m_viewXY.m_iMarginRight = m_viewXY.m_margins.Right;
 			m_viewXY.m_iMarginTop = m_viewXY.m_margins.Top;
@@ -706,8 +706,8 @@ namespace ElvaRo.WinForms.Charting
 			}
 			m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
 			ibitf();
-			ibitl(previousXAxisCount, previousYAxisCount, previousMarginLeft, previousMarginRight, previousMarginTop, previousMarginBottom, marginOption);
-			// Y axes are sized twice. The second pass uses the height after ibitl changed the
+			CalculateAutomaticMarginsForViewXY(previousXAxisCount, previousYAxisCount, previousMarginLeft, previousMarginRight, previousMarginTop, previousMarginBottom, marginOption);
+			// Y axes are sized twice. The second pass uses the height after CalculateAutomaticMarginsForViewXY changed the
 			// margins.
 			int graphHeight = ibitf();
 			m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactors(graphHeight, lmtgt, true);

@@ -673,7 +673,7 @@ namespace ElvaRo.WinForms.Charting
                     Geometry clipGeometry = null;
                     if (highLowSeriesBase.m_aClipAreas != null)
                     {
-                        clipGeometry = this.ibjbf(highLowSeriesBase, xMin, xMax, segmentTop, segmentHeight);
+                        clipGeometry = this.MakeClipAreasDrawDataGdi(highLowSeriesBase, xMin, xMax, segmentTop, segmentHeight);
                     }
                     bool useLimitColoring = highLowSeriesBase.nauey || highLowSeriesBase.nauex;
                     // Limit coloring has two paths. When the level is not PolylineGraphics, the

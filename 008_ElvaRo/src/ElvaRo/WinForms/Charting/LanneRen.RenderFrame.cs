@@ -151,11 +151,11 @@ namespace ElvaRo.WinForms.Charting
             // scene build, present, 3D second pass) is timed separately into lmtep, lmteq, lmter
             // and lmtes.
             lmten.Restart();
-            // A requested reset, or a device in state phltj, rebuilds the engine through ibila. It
+            // A requested reset, or a device in state phltj, rebuilds the engine through RecreateRenderDevice. It
             // then forces the DPI and size refresh that follows.
             if (lmtfq || lmtfr == dgjsz.phltj)
             {
-                ibila();
+                RecreateRenderDevice();
                 lmtfx = true;
             }
             if (lmtfx)
@@ -732,7 +732,7 @@ namespace ElvaRo.WinForms.Charting
 
                     if (m_rd == null)
                     {
-                        ibila();
+                        RecreateRenderDevice();
                     }
                     if (rendererType == global::ElvaRo.Common.InternalEnums.Destination.Print)
                     {

@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 // A clip-area region is built only when the series defines clip
                                 // areas; otherwise only the rectangle clip applies.
-                                neClippingRegion = this.ibjbf( neSeries, minimum, maximum, maSegmentTop, maSegmentHeight );
+                                neClippingRegion = this.MakeClipAreasDrawDataGdi( neSeries, minimum, maximum, maSegmentTop, maSegmentHeight );
                             }
 
                             for ( int tick = 0 ; tick < rgndCoordinates.Length ; tick ++ )
@@ -447,7 +447,7 @@ namespace ElvaRo.WinForms.Charting
 							DrawDataGdi neClippingRegion = null;
 							if(series.m_aClipAreas != null)
 							{
-								neClippingRegion = this.ibjbf(series, minimum, maximum, maSegmentTop, maSegmentHeight);
+								neClippingRegion = this.MakeClipAreasDrawDataGdi(series, minimum, maximum, maSegmentTop, maSegmentHeight);
 							}
                             bool seriesHasErrorBars = false;
 							FreeformPointLineSeries freefromSeries = null;
@@ -883,7 +883,7 @@ namespace ElvaRo.WinForms.Charting
 								DrawDataGdi neClippingRegion = null;
 								if(ser.m_aClipAreas != null)
 								{
-									neClippingRegion = this.ibjbf( ser, minimum, maximum, maSegmentTop, maSegmentHeight);
+									neClippingRegion = this.MakeClipAreasDrawDataGdi( ser, minimum, maximum, maSegmentTop, maSegmentHeight);
 									if( needToInitializeRenderingElements )
 									{
                                         this.lmtlq.dycmc( this.lmtfs );

@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting
 
             CreateTitle();
 
-            ibila();
+            RecreateRenderDevice();
 
             lmtfq = false;
             if (m_rd != null)

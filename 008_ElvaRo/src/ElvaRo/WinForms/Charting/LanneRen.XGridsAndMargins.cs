@@ -640,7 +640,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				DrawData clipArea = null;
 				if (series.m_aClipAreas != null) {
-					clipArea = ((!bSecondary) ? GetClipAreaForSeriesCache(series, minimum, maximum, fTop, fHeight) : ibjbf(series, minimum, maximum, fTop, fHeight));
+					clipArea = ((!bSecondary) ? GetClipAreaForSeriesCache(series, minimum, maximum, fTop, fHeight) : MakeClipAreasDrawDataGdi(series, minimum, maximum, fTop, fHeight));
 					if (bUsesVisibilityConnect) {
 						if (bSecondary) {
 							lmtlq.dycmc(lmtfs);

@@ -1377,12 +1377,12 @@ namespace ElvaRo.WinForms.Charting
                 +(_trialTimeAllmostOverNag != null ? _trialTimeAllmostOverNag._label.m_strText.ToString() : "");
         }
 
-        // CalculateAutomaticMarginsForViewXY under the name LanneRen.19 calls (ibitl, six ints). Its seventh argument is the bool the margin pass CalculateMarginsAndAxisPositions
-        // (LanneRen.21:442, StoreAndUpdateViewXYMarginsFromAxes: checks, margin snapshot and 5 px gap default) takes (CalculateMarginsAndAxisPositions reads the Y-axes layout itself). Names:
+        // CalculateAutomaticMarginsForViewXY under named name LanneRen.19 calls (CalculateAutomaticMarginsForViewXY, six ints). Its seventh argument is named bool named margin pass CalculateMarginsAndAxisPositions
+        // (LanneRen.21:442, StoreAndUpdateViewXYMarginsFromAxes: checks, margin snapshot and 5 px gap default) takes (CalculateMarginsAndAxisPositions reads named Y-axes layout itself). Names:
         // m_iVisibleXAxisCount / m_iVisibleYAxisCount = lmtlb / lmtlh, ViewXY.FreeAxesDrawData = ClearAllPersistencyAreas, UpdateYAxisTopAndHeight = PreUpdateMargins,
         // FreeAllSeriesDrawData(false) = InvalidateDrawData(false), m_bAutoSpaceLegendBoxes = m_bAutoSizeMargins (ViewXY.16), CalculateMarginsAndGaps =
         // UpdateLegendMargins(view), m_bUpdateAutomaticMargins = lmtbx, m_drawRoundGsdi = natqy.
-        private void ibitl(int iVisibleXAxisPrevCount, int iVisibleYAxisPrevCount, int iMarginL, int iMarginR, int iMarginT, int iMarginB, bool recalculate)
+        private void CalculateAutomaticMarginsForViewXY(int iVisibleXAxisPrevCount, int iVisibleYAxisPrevCount, int iMarginL, int iMarginR, int iMarginT, int iMarginB, bool recalculate)
         {
             CalculateMarginsAndAxisPositions(recalculate);
 
@@ -1420,15 +1420,15 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // DrawMapGeometryGDI, DrawMapBackgroundGDI, DrawMapToCurrentSurfaceGDI (under the name LightningChart.21 calls, ibizw: (map, first, last layer)), DrawRegionGDI,
-        // GetLayerLineStyle (= LightningChart.11 AssignDrawingStyles, which it calls), MakePolygonAreaGDI and OptimizePolygon: the GDI counterparts of LightningChart.12
+        // DrawMapGeometryGDI, DrawMapBackgroundGDI, DrawMapToCurrentSurfaceGDI (under named name LightningChart.21 calls, DrawMapToCurrentSurfaceGdi: (map, as, last layer)), DrawRegionGDI,
+        // GetLayerLineStyle (= LightningChart.11 AssignDrawingStyles, which it calls), MakePolygonAreaGDI and OptimizePolygon: named GDI counterparts of LightningChart.12
         // DrawMapBackground/DrawMapToCurrentSurface/DrawRegion. The GDI device m_rdGDI = lmtlq with gtawh's member map (SetClipRect dycla, DrawWithDrawData dyckj, MakeLineDrawData dyckn, ClearStencil
         // dyckd, AddDrawDataToStencil dyckc, ApplyStencil dycke, ExcludeDrawDataFromStencil dyckf, MakeRectangle dyckt, DrawRotatedTexturedRect dyclt); Map m_aLayers /
-        // m_xAxis / m_yAxis = naupq / natwa / natwb, the view's m_aaDrawMapAreas / m_aaLines / m_drawRoundGraphRectInside = natrm / natrn / natrc (the names DrawMapToCurrentSurface and
+        // m_xAxis / m_yAxis = naupq / natwa / natwb, named view's m_aaDrawMapAreas / m_aaLines / m_drawRoundGraphRectInside = natrm / natrn / natrc (named names DrawMapToCurrentSurface and
         // UpdateMapData use), Line m_aaLinePoints = naupi, ViewXY.ValuesToCoordsNonDPI = LocationToValueCoord (same seven parameters, value to pixel), m_iClientSizeW/H =
         // lmtct/lmtcs, m_pageSettingsForVectorPrint = PrintPageSettings_AmIPrinting (PrintProvider sets it), m_dcGDI.m_destination = botgm, DrawRectFillGDI(rect, fill,
-        // false) = ibivn(rect, fill, false, default, false, true) (its GDI branch), ToWinFormsColor = ToDrawingColor, the border coordinates and the engine points
-        // converted with ToRenderPoints; the background image goes into the bitmap fill as the WinForms Image.
+        // false) = ibivn(rect, fill, false, default, false, true) (its GDI branch), ToWinFormsColor = ToDrawingColor, named border coordinates and named engine points
+        // converted with ToRenderPoints; named background image goes into named bitmap fill as named WinForms Image.
         private void DrawMapGeometryGDI()
         {
             // Nothing is drawn when there is no view or no active GDI renderer.
@@ -1448,7 +1448,7 @@ namespace ElvaRo.WinForms.Charting
 
             // All layers are drawn from index 0 to the last, after the background images, so the
             // vector map sits over them.
-            ibizw(map, 0, map.naupq.Length - 1);
+            DrawMapToCurrentSurfaceGdi(map, 0, map.naupq.Length - 1);
 
             DrawMapPointsToCurrentSurfaceGDI(map);
         }
@@ -1499,7 +1499,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-		private void ibizw(Map map, int startLayer, int endLayer)
+		private void DrawMapToCurrentSurfaceGdi(Map map, int startLayer, int endLayer)
 			{
 			if (endLayer < startLayer)
 				return;
@@ -4003,12 +4003,12 @@ namespace ElvaRo.WinForms.Charting
         // RenderingEngineChanged (its delegate is declared in LightningChart.25:225).
         public event RenderingEngineChangedHandler RenderingEngineChanged;
 
-        // ibila (called by the constructor, LanneRen.3:170 "rebuilds the engine", LanneRen.3:748 `if (m_rd == null)`, LanneRen.9:1046
-        // InitializeRenderingDevice) creates the chart's engine: RecreateRenderDevice + GetDeviceCandidates on the core engine API. After the
-        // per-device loop the device state becomes available with an engine and the recreate-pending flag stays set only without one. Names:
+        // RecreateRenderDevice (called by named constructor, LanneRen.3:170 "rebuilds named engine", LanneRen.3:748 `if (m_rd == null)`, LanneRen.9:1046
+        // InitializeRenderingDevice) creates named chart's engine: RecreateRenderDevice + GetDeviceCandidates on named core engine API. After named
+        // per-device loop named device state becomes available with an engine and named recreate-pending flag stays set only without one. Names:
         // m_deviceTypeCurrent = m_rendererDeviceType, m_listEngineInitResults = lmtho, GenEngineInitSettings = CreateEngineInitSettings, UpdateEngineDelegates = CreateMeasureDelegates,
         // m_iEngineInitFailCount = lmtbm, HandleChartMessage = ReportChartMessage, m_deviceState/DeviceState.DeviceAvailable = lmtfr/dgjsz.phltk,
-        // m_bDeviceCreatePending = lmtfq; the maximum anti-alias level is not cached (GetRenderDeviceInfo asks the engine).
+        // m_bDeviceCreatePending = lmtfq; named maximum anti-alias level is not cached (GetRenderDeviceInfo asks named engine).
         // DrawPolygonSeries (RenderPage calls it at two statements). Names: PolygonSeries' page lists and page-1 data pair alphabetically
         // (m_ddFillStencil0/1 = naujr/naujs "triangles", m_ddBorder0/1 = naujt/nauju "border", m_ddBorder0FillWidth1/m_ddBorder1FillWidth1 =
         // naujv/naujw, m_rectFill0/1 = naujx/naujy), m_iActualPointCount = natwq, m_bDataVisible = naujz, m_pnCenterOfGravity = nauka,
@@ -4016,7 +4016,7 @@ namespace ElvaRo.WinForms.Charting
         // = opjyo (LanneRen.30's same statement); m_fillBlinkOnPolygon / m_colorBlinkOnSeriesXY / m_iActiveEffectCount = lmtco / lmtcd / lmtcq;
         // DrawRectFill = ibivn; CalculateDraggedTitleLocation = LanneRen.28 GetDataPositionedTitleLocation (same steps);
         // CalcCenterPointOfBatchTextDrawItem = ibimb; AutoLabelLocator AddItem(new AutoLabelItem(t)) / RemoveTitle = AddSeriesTitle(new
-        // SeriesTitleLocation(t)) / HandleBorderedFilledTitleRemove (same body); title m_rectTextMeasured = m_rectText; the rest as
+        // SeriesTitleLocation(t)) / HandleBorderedFilledTitleRemove (same body); title m_rectTextMeasured = m_rectText; named rest as
         // DrawLineCollections below.
         private void DrawPolygonSeries(AxisX axisX,
             SeriesDrawingOrderFilter filter,
@@ -4594,7 +4594,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        private void ibila()
+        private void RecreateRenderDevice()
         {
             if (m_renderOptions == null)
             {
@@ -6174,11 +6174,11 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // MakeClipAreasDrawDataGDI, under the name the GDI passes call (ibjbf: LightningChart.22 bars, LightningChartWin bands; its engine counterpart is
-        // LanneRen.21 GetClipAreaForSeriesCache). CombineClipAreas / m_aCombinedClipAreas = DetermineClipAreas / naukf, the series' m_axisX / m_axisY = natkp / natkq,
+        // MakeClipAreasDrawDataGDI, under named name named GDI passes call (MakeClipAreasDrawDataGdi: LightningChart.22 bars, LightningChartWin bands; its engine counterpart is
+        // LanneRen.21 GetClipAreaForSeriesCache). CombineClipAreas / m_aCombinedClipAreas = DetermineClipAreas / naukf, named series' m_axisX / m_axisY = natkp / natkq,
         // AxisX.ValuesToCoordsNonDPI = ValuesToCoordsPx (AxisX:1296), AxisY.ValuesToCoords = CreateCoordinates (AxisY:888, same four parameters),
-        // VerifyCoord = ClampPixelRange (LanneRen.21:270), the view's m_drawRoundGraphRect = natrb.
-        private ElvaRo.RenderingEngines.Gdi.DrawDataGdi ibjbf(SeriesBaseXY series,
+        // VerifyCoord = ClampPixelRange (LanneRen.21:270), named view's m_drawRoundGraphRect = natrb.
+        private ElvaRo.RenderingEngines.Gdi.DrawDataGdi MakeClipAreasDrawDataGdi(SeriesBaseXY series,
             double xMin, double xMax, float graphSegmentTop, float graphSegmentHeight)
         {
             series.DetermineClipAreas();
@@ -6569,7 +6569,7 @@ namespace ElvaRo.WinForms.Charting
                     enumYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
 
                 m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
-                ibitl(lmtlb, lmtlh, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, true); // CalculateAutomaticMarginsForViewXY (its layout argument is the margin pass's flag, as LanneRen.19 passes)
+                CalculateAutomaticMarginsForViewXY(lmtlb, lmtlh, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, true); // CalculateAutomaticMarginsForViewXY (its layout argument is named margin pass's flag, as LanneRen.19 passes)
 
                 this.lmtbx = true;
 
@@ -6960,11 +6960,11 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // DrawLineCollectionsGDI, the GDI counterpart of DrawLineCollections (names as there). m_rdGDI = lmtlq with gtawf's member order
+        // DrawLineCollectionsGDI, named GDI counterpart of DrawLineCollections (names as there). m_rdGDI = lmtlq with gtawf's member order
         // (SetClipRect dycla, ExcludeDrawDataFromStencil dyckf, ApplyStencil dycke, DrawWithDrawData dyckj, DisableStencil dyckg:
         // ClearStencil/ApplyStencil/ExcludeDrawDataFromStencil/DisableStencil = dyckd..dyckg), GDIRectFEmpty = RectangleRD.Empty,
         // m_dcGDI.m_destination = botgm, LineCollection FreeDrawData(int, bool) = mtuov, RebuildDrawDataGDI = muagh, m_ddLines0GDI/m_ddLines1GDI =
-        // muafx/muafy, m_iActiveEffectCount = lmtcq, MakeClipAreasDrawDataGDI = ibjbf.
+        // muafx/muafy, m_iActiveEffectCount = lmtcq, MakeClipAreasDrawDataGDI = MakeClipAreasDrawDataGdi.
         private void DrawLineCollectionsGDI(AxisX axisX, double xMinimum,
 			double xMaximum, int sweepPageIndex, ElvaRo.RenderingDefinitions.RectangleRD clipRect, 
 			bool behind, bool hasOverlappingScaleBreak)
@@ -7093,7 +7093,7 @@ namespace ElvaRo.WinForms.Charting
                                         {
                                             float yTop2, yHeight2;
                                             lines.m_axisY.GetGraphSegmentTopAndHeight(out yTop2, out yHeight2);
-                                            ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipDData = ibjbf(lines, xMinimum, xMaximum, yTop2, yHeight2);
+                                            ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipDData = MakeClipAreasDrawDataGdi(lines, xMinimum, xMaximum, yTop2, yHeight2);
                                             lmtlq.dyckf(clipDData);
                                             lmtlq.dycke();
                                         }
@@ -7118,7 +7118,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-        // DrawConstantLinesGDI, the GDI counterpart of the engine pass DrawConstantLines (LightningChart.18), whose names it takes at the same statements:
+        // DrawConstantLinesGDI, named GDI counterpart of named engine pass DrawConstantLines (LightningChart.18), whose names it takes at named same statements:
         // OwnerAndChartValidAndAxesNotNull = opjyo, SetSubNodeOwners = ChangeParentChartNode, CheckAndUpdateSeriesX/YAxis = ContainsX/YAxisIndex,
         // RaiseBeforeSeriesRenderingEvent = opjyy, AxisX m_activeAxisRange (.ScaleBreakIndex, .DrawRectangle) = navbu (.oqois, .oqoit),
         // m_listScaleBreaks = navcc, m_rectClipSweepPage0/1 = navbl/navbm, HasOverlappingEnabledScaleBreaks = IsBrokenScale, AxisY ValueToCoord =
@@ -7127,7 +7127,7 @@ namespace ElvaRo.WinForms.Charting
         // DrawConstantLines converts them, m_colorBlinkGradient / m_iActiveEffectCount = lmtby / lmtcq, m_iOrigMarginLeft/Right = lmtde/lmtdf,
         // m_iMarginLeft/Right / m_iClientSizeW = lmtkp/lmtkr/lmtct; GDI device m_rdGDI = lmtlq: MakeLineDrawData (10 parameters) = dycko,
         // ClearStencil dyckd, DrawDataAsStencil(rect) dyckb, ExcludeDrawDataFromStencil dyckf, ApplyStencil dycke, SetClipRect dycla,
-        // DrawWithDrawData dyckj, DisableStencil dyckg; MakeClipAreasDrawDataGDI = ibjbf.
+        // DrawWithDrawData dyckj, DisableStencil dyckg; MakeClipAreasDrawDataGDI = MakeClipAreasDrawDataGdi.
         void DrawConstantLinesGDI(Axes.AxisX axisX, SeriesDrawingOrderFilter seriesDrawingOrderFilter, int sweepPageIndex, RectangleRD clipRect)
         {
             if (m_viewXY.m_listConstantLineSeries == null || m_viewXY.m_listConstantLineSeries.Count <= 0)
@@ -7331,7 +7331,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     lmtlq.dyckd();
                                     lmtlq.dyckb(drawClip);
-                                    ElvaRo.RenderingEngines.Gdi.DrawDataGdi DDClipArea = ibjbf(constantLineSeries, axisX.m_dMinimum, axisX.m_dMaximum, yGraphTop, yGraphHeight);
+                                    ElvaRo.RenderingEngines.Gdi.DrawDataGdi DDClipArea = MakeClipAreasDrawDataGdi(constantLineSeries, axisX.m_dMinimum, axisX.m_dMaximum, yGraphTop, yGraphHeight);
                                     lmtlq.dyckf(DDClipArea);
                                     lmtlq.dycke();
                                     DrawData.Dispose(DDClipArea);
@@ -7358,8 +7358,8 @@ namespace ElvaRo.WinForms.Charting
         }
     
 
-        // DrawPolygonSeriesGDI, the GDI counterpart of DrawPolygonSeries (names as there: opjyo, ChangeParentChartNode, ContainsX/YAxisIndex,
-        // HandleBorderedFilledTitleRemove, opjyy, oswrq, natrc, oswsa, naujz, naujx, nauka, naukc = m_aCoordsEdges, ibjbf, ibimb);
+        // DrawPolygonSeriesGDI, named GDI counterpart of DrawPolygonSeries (names as there: opjyo, ChangeParentChartNode, ContainsX/YAxisIndex,
+        // HandleBorderedFilledTitleRemove, opjyy, oswrq, natrc, oswsa, naujz, naujx, nauka, naukc = m_aCoordsEdges, MakeClipAreasDrawDataGdi, ibimb);
         // CalculateDraggedTitleLocationGDI = LightningChart.24 CalculateTitlePosition (same steps); GDI device MakeRectangle dyckt,
         // ClearStencil dyckd, AddDrawDataToStencil dyckc, MakeLineDrawData dyckn; m_fontGDIModified = PolygonSeriesTitle.m_scaledFont.
         private void DrawPolygonSeriesGDI(AxisX axisX, SeriesDrawingOrderFilter filter,
@@ -7486,7 +7486,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                             if (polygonSeries.m_aClipAreas != null)
                             {
-                                ElvaRo.RenderingEngines.Gdi.DrawDataGdi ddClipContent = ibjbf(polygonSeries,
+                                ElvaRo.RenderingEngines.Gdi.DrawDataGdi ddClipContent = MakeClipAreasDrawDataGdi(polygonSeries,
                                     xMinimum, xMaximum,
                                     graphSegmentTop, graphSegmentHeight);
 
@@ -7768,8 +7768,8 @@ namespace ElvaRo.WinForms.Charting
             title.m_rectText = RectangleRD.Empty;
         }
 
-        // ibjax/ibjay/ibjaz/ibjba/ibjbb: the GDI annotation pass (DrawAnnotationGDI, DrawAnnotationBorderGDI, DisableAnnotationStencilGDI, ApplyStencilOnAnnotationGDI,
-        // DrawAnnotationTitleAndShadowGDI, in this order). Names as the engine pass DrawAnnotationXY reads them: OwnerAndChartValid / SetSubNodeOwners / SetXAxisIndex / SetYAxisIndex /
+        // DrawAnnotationGdi/DrawAnnotationBorderGdi/DisableAnnotationStencilGdi/ApplyStencilOnAnnotationGdi/DrawAnnotationTitleAndShadowGdi: named GDI annotation pass (DrawAnnotationGDI, DrawAnnotationBorderGDI, DisableAnnotationStencilGDI, ApplyStencilOnAnnotationGDI,
+        // DrawAnnotationTitleAndShadowGDI, in this order). Names as named engine pass DrawAnnotationXY reads them: OwnerAndChartValid / SetSubNodeOwners / SetXAxisIndex / SetYAxisIndex /
         // IsInsideGraph = pabli / ChangeParentChartNode / ancwu / ancwt / anfxm; RebuildDrawData(ar, page, true) / RebuildDrawDataGDI = anbbk / pablz; m_aIsDrawDataDirty = navfi; m_axisX =
         // natkp; AxisRange Minimum/Maximum = Lcal oqoio/oqoip; HasOverlappingEnabledScaleBreaks = IsBrokenScale; m_rectClipSweepPage0 = navbl; PrepareAnnotationXYClipping = ibiyi;
         // m_pnRenderLocationCoord0/1, m_renderFillSize0/1, m_pnTextLocation0/1, m_pnTextAnchor0/1, m_pnRenderFillAnchor = navgj/navgk, navgl/navgm, navfy/navfz, navga/navgb, navgn;
@@ -7778,7 +7778,7 @@ namespace ElvaRo.WinForms.Charting
         // AxisRoundBase.RotatePoint; text colour m_color = m_colorRD; m_iClientSizeW/H = lmtct/lmtcs; LineStyle m_color = natja; TextShadowStyle.None = Off; m_colorStencilClear = lmtfs;
         // m_rdGDI = lmtlq (gtawf): GetClipRect/SetClipRect dyckz/dycla, ClearStencil()/(color) dyckd/dycmc, AddDrawDataToStencil(dd) dyckc, ClearDataFromStencil dycmd, ApplyStencil dycke,
         // DisableStencil dyckg, DrawDataAsStencil(dd) dycka, DrawWithDrawData(list)/(dd, disposeAfter) dycjx/dyckj, DrawRotatedString dyckx.
-        private RectangleRD ibjax(
+        private RectangleRD DrawAnnotationGdi(
             double xAxisMin, double xAxisMax, int sweepPageIndex, int sweepPageCount,
             RectangleRD rectClip, AnnotationXY annotation, Lcal ar = null)
         {
@@ -7938,7 +7938,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else
                 {
-                    ibjba(annotation, ddClear);
+                    ApplyStencilOnAnnotationGdi(annotation, ddClear);
                 }
                 lmtlq.dycjx(annotation.navfb);
                 if (annotation.navfc != null)
@@ -7946,7 +7946,7 @@ namespace ElvaRo.WinForms.Charting
                 if (annotation.navfd != null)
                     lmtlq.dycjx(annotation.navfd);
                 // This disables the stencil whenever either branch above could have enabled it.
-                ibjaz(annotation.navff, ddClear);
+                DisableAnnotationStencilGdi(annotation.navff, ddClear);
             }
             lmtlq.dycla(rectClipVisible);
             // When clipping on X, the fill, border and text are drawn only if the annotation's
@@ -7974,13 +7974,13 @@ namespace ElvaRo.WinForms.Charting
                     annotation.m_style != AnnotationStyle.Arrow && 
                     annotation.navfe != null)
                 {
-                    ibjay(sweepPageIndex, annotation, annotation.navfe, ddClear);
+                    DrawAnnotationBorderGdi(sweepPageIndex, annotation, annotation.navfe, ddClear);
                 }
 
                 if (annotation.m_textStyle.m_bVisible)
                 {
-                    bool bStencilting = ibjba(annotation, ddClear);
-                    ibjbb(annotation, pnTextLoc, pnTextAnchor);
+                    bool bStencilting = ApplyStencilOnAnnotationGdi(annotation, ddClear);
+                    DrawAnnotationTitleAndShadowGdi(annotation, pnTextLoc, pnTextAnchor);
                     if (bStencilting)
                     {
                         lmtlq.dyckg();
@@ -8000,7 +8000,7 @@ namespace ElvaRo.WinForms.Charting
             // The incoming clip rectangle is passed back unchanged.
             return rectClip;
         }
-        private void ibjay(int sweepPageIndex, AnnotationXY annotation, ElvaRo.RenderingEngines.Gdi.DrawDataGdi ddBorder, ElvaRo.RenderingEngine.DrawData ddCleared)
+        private void DrawAnnotationBorderGdi(int sweepPageIndex, AnnotationXY annotation, ElvaRo.RenderingEngines.Gdi.DrawDataGdi ddBorder, ElvaRo.RenderingEngine.DrawData ddCleared)
         {
             // An opaque border is drawn directly from its draw data. A translucent one takes the
             // else branch, where the border shape becomes a stencil and its rectangle is filled
@@ -8049,7 +8049,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        private void ibjaz(ElvaRo.RenderingEngine.DrawData ddFillStencil, ElvaRo.RenderingEngine.DrawData ddCleared)
+        private void DisableAnnotationStencilGdi(ElvaRo.RenderingEngine.DrawData ddFillStencil, ElvaRo.RenderingEngine.DrawData ddCleared)
         {
             // The stencil was enabled if either a fill stencil or clear data was present.
             if (ddFillStencil != null ||
@@ -8062,7 +8062,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Returns true only when a stencil was applied. The caller must then call DisableStencil.
         /// </summary>
-        private bool ibjba(AnnotationXY annotation, ElvaRo.RenderingEngine.DrawData ddCleared)
+        private bool ApplyStencilOnAnnotationGdi(AnnotationXY annotation, ElvaRo.RenderingEngine.DrawData ddCleared)
         {
             if (ddCleared != null)
             {
@@ -8078,7 +8078,7 @@ namespace ElvaRo.WinForms.Charting
             return false;
         }
 
-        private void ibjbb(AnnotationXY annotation, RenderingDefinitions.PointFloat pnTextLoc, RenderingDefinitions.PointFloat pnTextAnchor)
+        private void DrawAnnotationTitleAndShadowGdi(AnnotationXY annotation, RenderingDefinitions.PointFloat pnTextLoc, RenderingDefinitions.PointFloat pnTextAnchor)
         {
             // The text location is truncated to whole pixels, and rows rotate around this
             // truncated point.
@@ -8246,9 +8246,9 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // RenderAnnotationsGDI, per visible range: names as RenderAnnotations (lmtkp/lmtkr = the chart's m_iMarginLeft/Right, Lcal oqoit = DrawRectangle,
+        // RenderAnnotationsGDI, per visible range: names as RenderAnnotations (lmtkp/lmtkr = named chart's m_iMarginLeft/Right, Lcal oqoit = DrawRectangle,
         // navbn/navbo = m_iVisibleRangeIndex0/1, navbl/navbm = m_rectClipSweepPage0/1, natkp = m_axisX), HasOverlappingEnabledScaleBreaks =
-        // IsBrokenScale, m_rdGDI.GetClipRect/SetClipRect = lmtlq.dyckz/dycla, DrawAnnotationGDI = ibjax.
+        // IsBrokenScale, m_rdGDI.GetClipRect/SetClipRect = lmtlq.dyckz/dycla, DrawAnnotationGDI = DrawAnnotationGdi.
         private void RenderAnnotationsGDI(AxisX axisX,
                                           int sweepPageIndex,
                                           int sweepPageCount,
@@ -8350,7 +8350,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     if (annotation.natkp == axisX)
                                     {
-                                        ibjax(annotation.natkp.m_dMinimum,
+                                        DrawAnnotationGdi(annotation.natkp.m_dMinimum,
                                                         annotation.natkp.m_dMaximum,
                                                         sweepPageIndex,
                                                         sweepPageCount,
@@ -8364,7 +8364,7 @@ namespace ElvaRo.WinForms.Charting
                                     // An annotation with no X axis is positioned against the first
                                     // X axis, so this assumes at least one X axis exists. It is
                                     // drawn once per visible range and receives no axis range.
-                                    ibjax(m_viewXY.m_listXAxes[0].m_dMinimum,
+                                    DrawAnnotationGdi(m_viewXY.m_listXAxes[0].m_dMinimum,
                                                         m_viewXY.m_listXAxes[0].m_dMaximum,
                                                         sweepPageIndex,
                                                         sweepPageCount,
@@ -8391,8 +8391,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // RenderAnnotationsGDI, one range; the GDI counterpart of the engine pass RenderAnnotationsXY (LanneRen.21): SetSubNodeOwners = ChangeParentChartNode,
-        // m_axisX = natkp, m_listBatchTexts = navgu, DrawAnnotationGDI = ibjax, m_rdGDI.DrawRotatedStringBatch = lmtlq.dyckv.
+        // RenderAnnotationsGDI, one range; named GDI counterpart of named engine pass RenderAnnotationsXY (LanneRen.21): SetSubNodeOwners = ChangeParentChartNode,
+        // m_axisX = natkp, m_listBatchTexts = navgu, DrawAnnotationGDI = DrawAnnotationGdi, m_rdGDI.DrawRotatedStringBatch = lmtlq.dyckv.
         private void RenderAnnotationsGDI(
             AxisX axisX,
             double xMin,
@@ -8425,7 +8425,7 @@ namespace ElvaRo.WinForms.Charting
                     annotation.navgu.Clear();
                     // Batch text is collected only when the annotation reported a non-empty drawn
                     // rectangle.
-                    if (ibjax(xMin,
+                    if (DrawAnnotationGdi(xMin,
                                             xMax,
                                             sweepPageIndex,
                                             sweepPageCount,
@@ -8441,11 +8441,11 @@ namespace ElvaRo.WinForms.Charting
             lmtlq.dyckv(unifiedBatchDrawList);
         }
 
-        // DrawMapPoweredByTextGDI: the map credit on the GDI export surface, as the engine DrawMapPoweredByText with the device
+        // DrawMapPoweredByTextGDI: named map credit on named GDI export surface, as named engine DrawMapPoweredByText with named device
         // transform saved and restored around it. m_dcGDI.m_destination = m_dcGDI.botgm, m_rdGDI.m_graphicsSVG / m_graphics =
         // lmtlq.hjsza / hjsyz, GetCopyrightForAllLayers = Map.sqsaa, text style m_fontRef / m_color = FontReference / m_colorRD,
         // SharedFont.ToPlatFont = ChartExtensions.ToFont, arrow line m_color = natja, SetSubNodeOwners = ChangeParentChartNode,
-        // m_measureString = lmtgt, m_iClientSizeW/H = lmtct/lmtcs, m_aIsDrawDataDirty = navfi, DrawAnnotationGDI = ibjax.
+        // m_measureString = lmtgt, m_iClientSizeW/H = lmtct/lmtcs, m_aIsDrawDataDirty = navfi, DrawAnnotationGDI = DrawAnnotationGdi.
         private void DrawMapPoweredByTextGDI()
         {
             // The transform is saved here because annotation drawing may change it; it is restored
@@ -8554,7 +8554,7 @@ namespace ElvaRo.WinForms.Charting
                 m_annotationMapPowered.navfi[0] = true;
 
                 // draw
-                ibjax(m_annotationMapPowered.m_axisX.m_dMinimum,
+                DrawAnnotationGdi(m_annotationMapPowered.m_axisX.m_dMinimum,
                                   m_annotationMapPowered.m_axisX.m_dMaximum,
                                   0,
                                   1,

@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting
                 // Map layers below m_iRenderIntensitySeriesBeforeLayerIndex are drawn before the X
                 // axes' contents, and the rest after them. An index of 0 puts every layer after
                 // the axes.
-                this.ibizw(map, 0, iSerieseBeforeLayerIndex - 1);
+                this.DrawMapToCurrentSurfaceGdi(map, 0, iSerieseBeforeLayerIndex - 1);
                 this.lmtlq.dycla(this.m_viewXY.natrc);
                 // ibiuu runs again below with the flag set. These two values are saved first and
                 // written back afterwards, and natrb and natqy are then rebuilt from the restored
@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Charting
                 this.lmtlq.dycla(this.m_viewXY.natrc);
                 this.lmtjv = true;
                 this.UpdateMapData();
-                this.ibizw(map, iSerieseBeforeLayerIndex, map.naupq.Length - 1);
+                this.DrawMapToCurrentSurfaceGdi(map, iSerieseBeforeLayerIndex, map.naupq.Length - 1);
             }
         }
 

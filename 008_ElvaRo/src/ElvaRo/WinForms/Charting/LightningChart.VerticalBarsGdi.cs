@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting
 					if (bClipAreasExist)
 					{
 
-						drawDataClipAreas = ibjbf(barSeries, xAxis.m_dMinimum, xAxis.m_dMaximum, fGraphSegmentTopLocal, fGraphSegmentHeightLocal);
+						drawDataClipAreas = MakeClipAreasDrawDataGdi(barSeries, xAxis.m_dMinimum, xAxis.m_dMaximum, fGraphSegmentTopLocal, fGraphSegmentHeightLocal);
 					}
 
 					if (barSeries.m_shadow.m_bVisible)
@@ -273,7 +273,7 @@ namespace ElvaRo.WinForms.Charting
 					if (bClipAreasExist)
 					{
 
-						drawDataClipAreas = ibjbf(barSeries, xAxis.m_dMinimum, xAxis.m_dMaximum, fGraphSegmentTopLocal, fGraphSegmentHeightLocal);
+						drawDataClipAreas = MakeClipAreasDrawDataGdi(barSeries, xAxis.m_dMinimum, xAxis.m_dMaximum, fGraphSegmentTopLocal, fGraphSegmentHeightLocal);
 					}
 
 					int iVerticesCount = barSeries.nauan.fbhix.Count;
@@ -849,7 +849,7 @@ namespace ElvaRo.WinForms.Charting
 						if (bClipAreasExist)
 						{
 						   
-							drawDataClipAreas = ibjbf(barSeriesStacked, xAxis.m_dMinimum, xAxis.m_dMaximum, fGraphSegmentTopLocal, fGraphSegmentHeightLocal);
+							drawDataClipAreas = MakeClipAreasDrawDataGdi(barSeriesStacked, xAxis.m_dMinimum, xAxis.m_dMaximum, fGraphSegmentTopLocal, fGraphSegmentHeightLocal);
 
 							lmtlq.dyckd();
 							

@@ -224,7 +224,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			}
 			else
 			{
-				DrawDataGdi clipPath = ibjbf(band, minimum, maximum, top, height);
+				DrawDataGdi clipPath = MakeClipAreasDrawDataGdi(band, minimum, maximum, top, height);
 				lmtlq.dyckd();
 				lmtlq.dyckc(m_ddFillChartStencilGDI);
 				lmtlq.dyckf(clipPath);
@@ -408,7 +408,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			else
 			{
 				GetBandVerticalExtent(band, ref top, ref height);
-				DrawDataGdi clipPath = ibjbf(band, minimum, maximum, top, height);
+				DrawDataGdi clipPath = MakeClipAreasDrawDataGdi(band, minimum, maximum, top, height);
 				lmtlq.dyckd();
 				lmtlq.dyckc(m_ddFillChartStencilGDI);
 				lmtlq.dyckf(clipPath);
