@@ -408,7 +408,7 @@ namespace ElvaRo.WinForms.Charting
 			if (annotation.m_textStyle.m_bVisible)
 			{
 				annotation.navgu.Clear();
-				ibiyj(annotation, textLocation, textOffset);
+				DrawAnnotationText(annotation, textLocation, textOffset);
 
 				// Text items join layerItems only when layer grouping is on. navgu is cleared
 				// first so that items from an earlier frame aren't added again.
@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Charting
 			lmtbx = true;
 			ibigv();
 			ibigs();
-			ibijl(updateType);
+			RestoreUpdateType(updateType);
 
 			switch (m_chartType)
 			{
@@ -934,7 +934,7 @@ namespace ElvaRo.WinForms.Charting
 				return SaveToFile(fileName, antialiasOptions);
 
 			TargetImageFormat format = GetImageFormatFromExtension(fileName);
-			if (!ibijm(format))
+			if (!ConfirmExportFormat(format))
 				return false;
 
 			bool gdiRendering = false;
@@ -968,7 +968,7 @@ namespace ElvaRo.WinForms.Charting
 				if (!gdiRendering)
 					lmtit = SaveToFile(fileName, antialiasOptions);
 				else if (lmtcg == global::ElvaRo.Common.InternalEnums.Destination.FileEMF)
-					ibijj(fileName);
+					CorrectEmfHeader(fileName);
 
 				m_viewXY.m_map.m_drawOptimization = drawOptimization;
 

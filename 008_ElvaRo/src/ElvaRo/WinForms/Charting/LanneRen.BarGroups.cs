@@ -464,9 +464,9 @@ namespace ElvaRo.WinForms.Charting
             int drawing_combined_bar_width = -1;
             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
             {
-                Comparison<BarGroup> comparison = new Comparison<BarGroup>(ibiym);
+                Comparison<BarGroup> comparison = new Comparison<BarGroup>(CompareBarGroupsByPosition);
                 // Location groups are sorted before their centres are taken from the Y axis, so
-                // group order follows the comparer ibiym.
+                // group order follows the comparer CompareBarGroupsByPosition.
                 barGroups.Sort(comparison);
                 for (int groupIndex = 0; groupIndex < groupCount; groupIndex++)
                 {

@@ -703,8 +703,8 @@ namespace ElvaRo.WinForms.Charting
             }
             if (this.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
             {
-                Comparison<BarGroup> comparison = ibiym;
-                // The sort works in place, so callers see the groups in ibiym order afterwards.
+                Comparison<BarGroup> comparison = CompareBarGroupsByPosition;
+                // The sort works in place, so callers see the groups in CompareBarGroupsByPosition order afterwards.
                 groups.Sort(comparison);
                 if (area != null)
                 {

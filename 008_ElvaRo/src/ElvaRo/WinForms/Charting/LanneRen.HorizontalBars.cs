@@ -1,6 +1,6 @@
-// DrawBars (DrawBarSeriesHorizontal): its 4th parameter is the axis segment its caller ibiyo passes. Names as the vertical counterpart DrawBarSeriesVertical
+// DrawBars (DrawBarSeriesHorizontal): its 4th parameter is the axis segment its caller DrawBarSeriesOfAxis passes. Names as the vertical counterpart DrawBarSeriesVertical
 // (LanneRen.32) and the GDI counterpart DrawBarSeriesHorizontalGdi (LanneRen.40) use them: BuildBarGroups/SetBarGroupCentersY/LayoutHorizontalBarGroups (group building, width, layout),
-// nauan.fbhix/fbhja/fbhiz (rectangles, value indexes, fills), ReduceBarRectangles, GetClipAreaForSeriesCache (clip areas), nauam (shadows), ibiyk (filled
+// nauan.fbhix/fbhja/fbhiz (rectangles, value indexes, fills), ReduceBarRectangles, GetClipAreaForSeriesCache (clip areas), nauam (shadows), DrawRectListColorFilled (filled
 // rectangle list), DrawRect (label background), ibimb (text centre), lmtgt (measure), axis_x.navbj/navbk (first/last group),
 // AxisX.ValueToCoordF (= ValueToCoordNonDPI), the segment's oqoio/oqoip/oqoit. The title alignment Legacy is an alias of BarTop, written
 // BarTop here (this enum has no Legacy).
@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Charting
 
             // The hasClipArea flag tells the fill routine to test against the stencil prepared
             // above.
-            ibiyk(barSeries.nauan.fbhix,
+            DrawRectListColorFilled(barSeries.nauan.fbhix,
               barSeries.nauan.fbhiz,
               0, (float)barSeries.m_dBorderWidth,
               barSeries.m_clrBorderBuffered, hasClipArea);

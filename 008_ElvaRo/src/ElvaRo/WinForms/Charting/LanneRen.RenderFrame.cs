@@ -167,7 +167,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (lmtgb)
             {
-                ibijn();
+                CheckPixelAlignment();
             }
             // The GDI choice is read from the previous render options before anything changes them
             // this frame.
@@ -1280,7 +1280,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     else if (lmtcg == global::ElvaRo.Common.InternalEnums.Destination.FileEMF)
                     {
-                        ibijj(lmtiy.ydfwf);
+                        CorrectEmfHeader(lmtiy.ydfwf);
                     }
 
                     save_success = System.IO.File.Exists(lmtiy.ydfwf);

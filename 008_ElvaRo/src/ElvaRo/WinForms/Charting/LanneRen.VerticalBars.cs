@@ -485,7 +485,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 
 						// Bars are drawn with inner borders of the series border width.
-						ibiyk(serie.nauan.fbhix, serie.nauan.fbhiz, 0, (float)serie.m_dBorderWidth, serie.m_clrBorderBuffered, AreaClipHolder, BorderType.Inner);
+						DrawRectListColorFilled(serie.nauan.fbhix, serie.nauan.fbhiz, 0, (float)serie.m_dBorderWidth, serie.m_clrBorderBuffered, AreaClipHolder, BorderType.Inner);
 
 						if (AreaClipHolder)
 						{

@@ -66,7 +66,7 @@ namespace ElvaRo.WinForms.Charting
             bool queryResize = (lmtgq != oldDpi) || !(oldScale == lmtfy);
 
             FreeAllDrawData(true);
-            ibijn();
+            CheckPixelAlignment();
 
             bool invalidate = true;
             if (queryResize)
@@ -198,8 +198,8 @@ namespace ElvaRo.WinForms.Charting
                 lmtcn = new Fill((IChartNode)null);
             lmtcn.m_enumGradientFillType = GradientFill.Solid;
 
-            MouseEnter += ibijv;
-            MouseLeave += ibijt;
+            MouseEnter += Chart_MouseEnter;
+            MouseLeave += Chart_MouseLeave;
 
             this.HandleCreated += Chart_HandleCreated;
 
@@ -772,7 +772,7 @@ namespace ElvaRo.WinForms.Charting
 			ibigs();
 			try
 			{
-				ibijs();
+				CancelUserInteraction();
 				switch (m_chartType)
 				{
 					case ActiveView.View3D:

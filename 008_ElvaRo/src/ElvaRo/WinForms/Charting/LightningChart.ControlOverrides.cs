@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting
             // new point.
             lmtdl = lmtfd;
       
-            ibijw(se);
+            ForwardDeviceEventToView(se);
 
             performBaseAndCapture();
         }
@@ -105,7 +105,7 @@ namespace ElvaRo.WinForms.Charting
             // The down point goes to m_currentMouseDownPosition and leaves the current position
             // used for move comparison unchanged.
             ConvertToMinPointData(se, true);
-            ibijw(se);
+            ForwardDeviceEventToView(se);
             
             performBaseAndCapture();
         }
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             ConvertToMinPointData(se, false);
-            ibijw(se);
+            ForwardDeviceEventToView(se);
 
             performBaseAndCapture();
         }
@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Charting
 
             metaEvent = ChartExtensions.ToDeviceEventArgs(args, this, UserInteractiveDeviceEventType.ButtonClicked);
 
-            ibijw(metaEvent);
+            ForwardDeviceEventToView(metaEvent);
 
             performBaseAndCapture();
         }
@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             var se = ChartExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonDoubleClicked);
-            ibijw(se);
+            ForwardDeviceEventToView(se);
 
             func();
         }
@@ -597,8 +597,8 @@ namespace ElvaRo.WinForms.Charting
 
             if (disposing)
             {
-                MouseEnter -= ibijv;
-                MouseLeave -= ibijt;
+                MouseEnter -= Chart_MouseEnter;
+                MouseLeave -= Chart_MouseLeave;
                 // The old parent is laid out again when it differs from the stored keeper, so it
                 // closes the gap left by the chart.
                 if (this.Parent != m_parentKeeper)

@@ -256,7 +256,7 @@ namespace ElvaRo.WinForms.Charting
 		internal System.Drawing.Printing.PageSettings PrintPageSettings_AmIPrinting;
 		// The page settings the public Print takes a copy of and PrintWithPageSetup stores (m_pageSettings).
 		internal System.Drawing.Printing.PageSettings m_pageSettings;
-		// The mouse buttons held when the pointer left the control (m_mouseStateAtLeave; LightningChart.cs ibijt/ibiju/ibijv).
+		// The mouse buttons held when the pointer left the control (m_mouseStateAtLeave; LightningChart.cs Chart_MouseLeave/ResetAfterMouseLeave/Chart_MouseEnter).
 		internal global::gtayt lmtiz;
 		// PointLineSeries.AddPoints reads it; Off, set by nothing.
 		internal SeriesXY.StatisticsAutoCalculationLevel m_enumStatAutoCalcLevel;

@@ -2801,7 +2801,7 @@ namespace ElvaRo.WinForms.Charting
         // = FreeDrawDataBarViewPortionsX (ViewXY.11:362, same body), UpdateYAxisTopAndHeight = PreUpdateMargins (ViewXY.14, same body), m_ddMultiSeries* =
         // natqk/natql/natqm (ViewXY.cs, disposed in ViewXY.11's Dispose). RenderPage's passes (same parameters): RenderAnnotations(9) = RenderAnnotationsXY,
         // ComposeLineSeriesDrawData = DrawLineSeriesOfAxisX (LanneRen.29, 7 parameters), ComposeHighLowSeriesDrawData = RenderHighLowAndAreaSeries, DrawHighLowSeries
-        // = RenderHighLowSeriesOfAxis (LanneRen.34), DrawCursors = RenderCursors (LightningChart.20), DrawBarSeries = ibiyo (LightningChartNET4), DrawIntensitySeries
+        // = RenderHighLowSeriesOfAxis (LanneRen.34), DrawCursors = RenderCursors (LightningChart.20), DrawBarSeries = DrawBarSeriesOfAxis (LightningChartNET4), DrawIntensitySeries
         // = DrawIntensitySeriesOfAxisX (LanneRen.29), DrawMapPoints = DrawMapPoints, DrawPersistentLineSeriesLayers = DrawPersistentLineSeriesLayers, DrawStockSeries = DrawStockSeriesOfAxis (LanneRen.31),
         // DrawLineSeries = DrawLineSeriesOfAxisX (LanneRen.30, 5 parameters), DrawChartEventMarkers = RenderChartEventMarkers (LightningChart.19), DrawLicensingNag =
         // AddPointValueTipToCollection (LanneRen.4:185, same body); ToBlockSeriesList = ChartExtensions SampleDataToBlockSeries / LiteLineToBlockSeries /
@@ -2936,7 +2936,7 @@ namespace ElvaRo.WinForms.Charting
 
                 //This series are overlapping which does not make sense to draw it too many times
                 if (sweepPageIndex != 1 && sweepPageCount != 2)
-                    ibiyo(axisX, rectClipPage, scaleBreakEnabled, activeAxisRange);
+                    DrawBarSeriesOfAxis(axisX, rectClipPage, scaleBreakEnabled, activeAxisRange);
             }
 
 	        m_rd.SetClipRect(rectClipPage);
@@ -7771,7 +7771,7 @@ namespace ElvaRo.WinForms.Charting
         // DrawAnnotationGdi/DrawAnnotationBorderGdi/DisableAnnotationStencilGdi/ApplyStencilOnAnnotationGdi/DrawAnnotationTitleAndShadowGdi: named GDI annotation pass (DrawAnnotationGDI, DrawAnnotationBorderGDI, DisableAnnotationStencilGDI, ApplyStencilOnAnnotationGDI,
         // DrawAnnotationTitleAndShadowGDI, in this order). Names as named engine pass DrawAnnotationXY reads them: OwnerAndChartValid / SetSubNodeOwners / SetXAxisIndex / SetYAxisIndex /
         // IsInsideGraph = pabli / ChangeParentChartNode / ancwu / ancwt / anfxm; RebuildDrawData(ar, page, true) / RebuildDrawDataGDI = anbbk / pablz; m_aIsDrawDataDirty = navfi; m_axisX =
-        // natkp; AxisRange Minimum/Maximum = Lcal oqoio/oqoip; HasOverlappingEnabledScaleBreaks = IsBrokenScale; m_rectClipSweepPage0 = navbl; PrepareAnnotationXYClipping = ibiyi;
+        // natkp; AxisRange Minimum/Maximum = Lcal oqoio/oqoip; HasOverlappingEnabledScaleBreaks = IsBrokenScale; m_rectClipSweepPage0 = navbl; PrepareAnnotationXYClipping = PrepareAnnotationXYClipping;
         // m_pnRenderLocationCoord0/1, m_renderFillSize0/1, m_pnTextLocation0/1, m_pnTextAnchor0/1, m_pnRenderFillAnchor = navgj/navgk, navgl/navgm, navfy/navfz, navga/navgb, navgn;
         // m_ddGDIArrowLineDrawData/ArrowBeginTip/ArrowEndTip/Border/FillStencil/ShadowFillStencil = navfb/navfc/navfd/navfe/navff/navfg (AnnotationBase); IsFilledStyle = pablr;
         // m_bLocationInsideXRange = anfxe; m_rectTextMeasured = natzp; m_rectBorder0/1 = navge/navgf; MeasureAnnotation = pablk; m_listBatchTexts = navgu; RotateAround =
@@ -7839,21 +7839,21 @@ namespace ElvaRo.WinForms.Charting
                     if (!bClipOnX && annotation.m_bLimitInsideGraphMargins) { rectClipVisible = ax.navbl; rectClipOver = rectClipVisible; }
                     else
                     {
-                        ddClear = ibiyi(
+                        ddClear = PrepareAnnotationXYClipping(
                             sweepPageIndex, sweepPageCount, annotation, ar,
                             bClipOnX, ref rectClipVisible, ref rectClipOver, false);
                     }
                 }
                 else
                 {
-                    ddClear = ibiyi(
+                    ddClear = PrepareAnnotationXYClipping(
                         sweepPageIndex, sweepPageCount, annotation, ar,
                         bClipOnX, ref rectClipVisible, ref rectClipOver, false);
                 }
             }
             else
             {
-                ddClear = ibiyi(
+                ddClear = PrepareAnnotationXYClipping(
                     sweepPageIndex, sweepPageCount, annotation, ar,
                     bClipOnX, ref rectClipVisible, ref rectClipOver, false);
             }

@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Charting
 
 			ChartUpdateTypes previousUpdateType;
 
-			// After this call every exit must pass previousUpdateType to ibijl. The catch below
+			// After this call every exit must pass previousUpdateType to RestoreUpdateType. The catch below
 			// and the finally block further down do that.
 			ibijb(out previousUpdateType);
 
@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			catch (Exception e)
 			{
-				ibijl(previousUpdateType);
+				RestoreUpdateType(previousUpdateType);
 				ReportChartMessage(MessageSeverity.Warning, MessageType.SaveToFileFailed, this, global::gtbbp.ljpln(46860)/* "Save to file failed." */, e.StackTrace, true, e);
 				return false;
 			}
@@ -80,8 +80,8 @@ namespace ElvaRo.WinForms.Charting
 				if (targetFormat == TargetImageFormat.Emf ||
 					targetFormat == TargetImageFormat.Svg)
 				{
-					ibijl(previousUpdateType);
-					ibijg();
+					RestoreUpdateType(previousUpdateType);
+					ReportUnsupportedMetafileView();
 					return false;
 				}
 			}
@@ -142,8 +142,8 @@ namespace ElvaRo.WinForms.Charting
 
 						Export(global::ElvaRo.Common.InternalEnums.Destination.FileEMF, fileName);	//Emf
 
-						// ibijj has to run after ibilp so that it patches the finished file.
-						ibijj(fileName);
+						// CorrectEmfHeader has to run after ibilp so that it patches the finished file.
+						CorrectEmfHeader(fileName);
 
 						return true;
 					}
@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Charting
 						// The prompt is skipped when lmtfj is set. Cancel in it returns false
 						// before the SVG file is written, and the finally block still restores the
 						// update type.
-						if (!lmtfj && !ibijm(TargetImageFormat.Svg))
+						if (!lmtfj && !ConfirmExportFormat(TargetImageFormat.Svg))
 							return false;
 
 						ChartTools.DeleteFile(fileName);
@@ -170,14 +170,14 @@ namespace ElvaRo.WinForms.Charting
 			finally
 			{
 				// Runs on every exit from the try, including the early returns above.
-				ibijl(previousUpdateType);
+				RestoreUpdateType(previousUpdateType);
 			}
 
 			// Reached when m_rd is null, when an exception was caught, or when the format matched
 			// none of the branches.
 			return false;
 		}
-		void ibijg()
+		void ReportUnsupportedMetafileView()
 		{
 			// Only reports the problem, and the caller decides whether to stop.
 			ReportChartMessage
@@ -192,11 +192,11 @@ namespace ElvaRo.WinForms.Charting
 			);
 		}
 
-		bool ibijh(string fileName)
+		bool CopyMetafileToClipboard(string fileName)
 		{
 			// The header is patched first so the metafile loaded below carries the chart's own
 			// size.
-			ibijj(fileName);
+			CorrectEmfHeader(fileName);
 
 			// FromFile throws for files GDI+ cannot read. A readable image that is not a metafile
 			// gives null here, and the method returns false.
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Charting
 		///	TIFF/Word documents should use LC size for creating documents with correct aspect ratio. The resultant .emf output produced by coreEngine C++ output does not store LC width and height correctly into the .emf. This function reads the produced format and fixes the bad header parameters such that the LC size is written.
 		///	</remarks>
 		/// <param name="fileName">The .emf file where the header parameters are updated.</param>
-		void ibijj(string fileName)
+		void CorrectEmfHeader(string fileName)
 		{
 			// Exceptions while reading or writing are swallowed, and callers are not told when the
 			// header could not be patched.
@@ -240,8 +240,8 @@ namespace ElvaRo.WinForms.Charting
 					readStream.Read(bytes, 0, (int)length);
 				}
 
-				// ibiji leaves an array shorter than 40 bytes unchanged.
-				ibiji(ref bytes);
+				// CorrectEmfHeaderBytes leaves an array shorter than 40 bytes unchanged.
+				CorrectEmfHeaderBytes(ref bytes);
 
 				// File.OpenWrite does not truncate, but the patch never changes the array length,
 				// so writing back exactly the bytes that were read keeps the file whole.
@@ -260,7 +260,7 @@ namespace ElvaRo.WinForms.Charting
 		///	Inputs a byteArray represending the .emf root and corrects the .emf header.
 		///	</remarks>
 		/// <param name="header">Bytes of the .emf file.</param>
-		void ibiji(ref byte[] header)
+		void CorrectEmfHeaderBytes(ref byte[] header)
 		{
 			if (header.Length < 40)
 				return; //Not expected case, cannot do anything
@@ -295,10 +295,10 @@ namespace ElvaRo.WinForms.Charting
 			header[index++] = (byte)((height >> 24) & 0xff);
 
 			// determine size of the document. width and height
-			float deviceWidth = ibijk(header, 72 + 0);
-			float deviceHeight = ibijk(header, 72 + 4);
-			float millimetersWidth = ibijk(header, 72 + 8);
-			float millimetersHeight = ibijk(header, 72 + 12);
+			float deviceWidth = ReadInt32LittleEndian(header, 72 + 0);
+			float deviceHeight = ReadInt32LittleEndian(header, 72 + 4);
+			float millimetersWidth = ReadInt32LittleEndian(header, 72 + 8);
+			float millimetersHeight = ReadInt32LittleEndian(header, 72 + 12);
 
 			// The EMF frame rectangle is stored in hundredths of a millimetre, so pixels are
 			// turned into millimetres through the reference device size and then scaled by 100.
@@ -326,7 +326,7 @@ namespace ElvaRo.WinForms.Charting
 			header[index++] = (byte)((frameHeight >> 24) & 0xff);
 		}
 
-		int ibijk(byte[] bytes, int offset)
+		int ReadInt32LittleEndian(byte[] bytes, int offset)
 		{
 			// Reads a 32-bit little-endian value, so bytes 0x80, 0x07, 0x00, 0x00 give 1920. The
 			// arithmetic is unchecked int, so a top byte of 0x80 or more wraps to a negative
@@ -334,7 +334,7 @@ namespace ElvaRo.WinForms.Charting
 			return bytes[offset + 0] + bytes[offset + 1] * (0x100) + bytes[offset + 2] * (0x10000) + bytes[offset + 3] * (0x1000000);
 		}
 
-		void ibijl(ChartUpdateTypes updateType)
+		void RestoreUpdateType(ChartUpdateTypes updateType)
 		{
 			// Puts back the update type saved by ibijb when m_renderOptions exists, and restarts
 			// lmtiq if present.
@@ -481,7 +481,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 							finally
 							{
-								ibijl(previousUpdateType);
+								RestoreUpdateType(previousUpdateType);
 							}
 						}
 						else
@@ -489,7 +489,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else
 					{
-						ibijl(previousUpdateType);
+						RestoreUpdateType(previousUpdateType);
 						ReportChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, this, global::gtbbp.ljpln(47268), new System.Diagnostics.StackTrace().ToString(), false, null);
 						return false;
 					}
@@ -509,16 +509,16 @@ namespace ElvaRo.WinForms.Charting
 							// Emf.
 							Export(global::ElvaRo.Common.InternalEnums.Destination.FileEMF, tempFile);
 
-							ibijj(tempFile);
+							CorrectEmfHeader(tempFile);
 						}
 						else if (format == TargetImageFormat.Svg)
 						{
 							// Svg.
-							if (!lmtfj && !ibijm(format))
+							if (!lmtfj && !ConfirmExportFormat(format))
 							{
 								// A cancelled font prompt restores the update type and returns
 								// before the temporary SVG is written.
-								ibijl(previousUpdateType);
+								RestoreUpdateType(previousUpdateType);
 								return false;
 							}
 
@@ -542,7 +542,7 @@ namespace ElvaRo.WinForms.Charting
 
 							ChartTools.DeleteFile(tempFile);
 
-							ibijl(previousUpdateType);
+							RestoreUpdateType(previousUpdateType);
 							return true;
 						}
 					}
@@ -550,16 +550,16 @@ namespace ElvaRo.WinForms.Charting
 					{
 						// Views other than ViewXY, ViewSmith and ViewPolar get the format warning
 						// and false.
-						ibijl(previousUpdateType);
-						ibijg();
+						RestoreUpdateType(previousUpdateType);
+						ReportUnsupportedMetafileView();
 					}
 
-					ibijl(previousUpdateType);
+					RestoreUpdateType(previousUpdateType);
 					return false;
 				}
 			}
 
-			ibijl(previousUpdateType);
+			RestoreUpdateType(previousUpdateType);
 			return false;
 		}
 
@@ -610,7 +610,7 @@ namespace ElvaRo.WinForms.Charting
 
 			// For SVG this may show a modal prompt, and Cancel ends the call before any chart
 			// state is changed.
-			if (!ibijm(format))
+			if (!ConfirmExportFormat(format))
 				return false;
 
 			if (!CheckDrawingReady())
@@ -719,7 +719,7 @@ namespace ElvaRo.WinForms.Charting
 		}
 		#endregion
 
-		bool ibijm(TargetImageFormat format)
+		bool ConfirmExportFormat(TargetImageFormat format)
 		{
 			// Only SVG can prompt, and only when lmtfh is set and lmtfj is not. Yes clears lmtfi
 			// and No sets it. Cancel, or closing the box, clears lmtfi and returns false. Every
@@ -860,11 +860,11 @@ namespace ElvaRo.WinForms.Charting
 					string tempFile = System.IO.Path.GetTempFileName();
 					Export(global::ElvaRo.Common.InternalEnums.Destination.FileEMF, tempFile);
 
-					bool copied = ibijh(tempFile);
+					bool copied = CopyMetafileToClipboard(tempFile);
 
-					// ibijl runs whether or not ibijh succeeded, so the update type is put back in
+					// RestoreUpdateType runs whether or not CopyMetafileToClipboard succeeded, so the update type is put back in
 					// both cases.
-					ibijl(previousUpdateType);
+					RestoreUpdateType(previousUpdateType);
 
 					return copied;
 				}
@@ -944,10 +944,10 @@ namespace ElvaRo.WinForms.Charting
 				OnResizeInner(width, height, false);
 			}
 
-			// For EMF, the file named by lmtdp is passed to ibijh right after the resize and
+			// For EMF, the file named by lmtdp is passed to CopyMetafileToClipboard right after the resize and
 			// before the wait.
 			if (format == ClipboardImageFormat.Emf)
-				ibijh(emfFileName);
+				CopyMetafileToClipboard(emfFileName);
 
 			//Wait for render tick to capture image.
 			if (lmtir.WaitOne(1))
@@ -1001,7 +1001,7 @@ namespace ElvaRo.WinForms.Charting
 			ExecPropertyChanged(this, this, 0, null);
 		}
 
-		void ibijn()
+		void CheckPixelAlignment()
 		{
 			bool alignmentRequested = false, alignmentAllowed = false;
 
@@ -1188,7 +1188,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		int ibijo(ElvaRo.Common.InternalEnums.CommonKey key)
+		int GetFunctionKeyNumber(ElvaRo.Common.InternalEnums.CommonKey key)
 		{
 			// Twelve CommonKey values (F1 to F12) map to 1 through 12 in order, and any other key gives 0, so 0
 			// means no match.
@@ -1330,7 +1330,7 @@ namespace ElvaRo.WinForms.Charting
 		}
 		#endregion
 
-		void ibijs()
+		void CancelUserInteraction()
 		{
 			// Both coordinates are reset to Int32.MinValue, far outside any client position.
 			lmtdl = new ElvaRo.RenderingDefinitions.Double2(Int32.MinValue, Int32.MinValue);
@@ -1343,25 +1343,25 @@ namespace ElvaRo.WinForms.Charting
 			ibihh();
 		}
 
-		void ibijt(object sender, EventArgs e)
+		void Chart_MouseLeave(object sender, EventArgs e)
 		{
 			var buttons = Form.MouseButtons;
-			lmtiz = global::gtayt.hevmo(); ibiju();
+			lmtiz = global::gtayt.hevmo(); ResetAfterMouseLeave();
 		}
 
-		void ibiju()
+		void ResetAfterMouseLeave()
 		{
-			// Sets lmtja so that the next ibijv call compares the mode stored in lmtiz with the
-			// current one. ibijs runs right away when the stored mode's hevmp is false.
+			// Sets lmtja so that the next Chart_MouseEnter call compares the mode stored in lmtiz with the
+			// current one. CancelUserInteraction runs right away when the stored mode's hevmp is false.
 			lmtjb = false;
 			lmtja = true;
 			if (!lmtiz.hevmp())
-				ibijs();
+				CancelUserInteraction();
 
 			ClearAllLegendHighlighting();
 		}
 
-		void ibijv(object sender, EventArgs e)
+		void Chart_MouseEnter(object sender, EventArgs e)
 		{
 			var clientPoint = PointToClient(Form.MousePosition);
 			var position = new ElvaRo.RenderingDefinitions.PointFloat(clientPoint.X, clientPoint.Y);
@@ -1370,25 +1370,25 @@ namespace ElvaRo.WinForms.Charting
 
 			lmtjb = true;
 
-			// lmtja is consumed once, so only the first call after ibiju compares modes. A changed
-			// mode always runs ibijs, and an unchanged one does so only when hevmp is false.
+			// lmtja is consumed once, so only the first call after ResetAfterMouseLeave compares modes. A changed
+			// mode always runs CancelUserInteraction, and an unchanged one does so only when hevmp is false.
 			if (lmtja)
 			{
 				lmtja = false;
 				if (lmtiz == mouseMode)
 				{
 					if (!mouseMode.hevmp())
-						ibijs();
+						CancelUserInteraction();
 				}
 				else
 				{
-					ibijs();
+					CancelUserInteraction();
 					Diag.DbgOut.Log(global::gtbbp.ljpln(47630)/* "mouse mode changed from Smooth to Discrete, KeyboardCommands.MouseDragZoomToolPosition set to MinValue, 0 pixels" */);
 				}
 			}
 		}
 
-		void ibijw(UserInteractiveDeviceEventArgs deviceArgs)
+		void ForwardDeviceEventToView(UserInteractiveDeviceEventArgs deviceArgs)
 		{
 			// ConvertToMinPointData runs before the event reaches the active view, and view types without a case
 			// here drop the event.

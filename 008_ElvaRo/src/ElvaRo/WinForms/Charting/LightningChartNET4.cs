@@ -17,7 +17,7 @@ namespace ElvaRo.WinForms.Charting {
         /// Builds the clip region for an annotation drawing pass. It may also change bounds and
         /// clipBounds through ref, so callers must read them again after the call.
         /// </summary>
-        private DrawData ibiyi(int pass, int stage, AnnotationXY annotation, Lcal segment, bool clipSides, ref RectangleRD bounds, ref RectangleRD clipBounds, bool useRenderer) {
+        private DrawData PrepareAnnotationXYClipping(int pass, int stage, AnnotationXY annotation, Lcal segment, bool clipSides, ref RectangleRD bounds, ref RectangleRD clipBounds, bool useRenderer) {
             List<RectangleRD> clipRects = new List<RectangleRD>(WM_ENABLE);
 
             // These four strips cover everything outside the graph area, so the annotation is cut
@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Charting {
 
             return null;
         }
-        private void ibiyj(AnnotationBase annotation, RenderingDefinitions.PointFloat location, RenderingDefinitions.PointFloat anchor) {
+        private void DrawAnnotationText(AnnotationBase annotation, RenderingDefinitions.PointFloat location, RenderingDefinitions.PointFloat anchor) {
             SharedFont textFormat = annotation.m_textStyle.m_font;
 
             RenderingDefinitions.PointFloat origin = new RenderingDefinitions.PointFloat((int)location.X, (int)location.Y);
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Charting {
         /// Draws one filled rectangle per entry. The fills list is read by the same index, so it
         /// needs at least as many entries as rects.
         /// </summary>
-        private void ibiyk(List<RectangleRD> rects, List<Fill> fills, double angle, float borderWidth, ColorRD borderColor, bool bFillRect, BorderType borderType = BorderType.Inner) {
+        private void DrawRectListColorFilled(List<RectangleRD> rects, List<Fill> fills, double angle, float borderWidth, ColorRD borderColor, bool bFillRect, BorderType borderType = BorderType.Inner) {
             int count = rects.Count;
             RectangleRD clip = this.m_rd.GetClipRect();
             float left = clip.Left;
@@ -307,7 +307,7 @@ namespace ElvaRo.WinForms.Charting {
         /// Places a band's title and, when bDraw is set, draws it. n picks which of the band's two
         /// rect lists is used for Y-axis bound bands.
         /// </summary>
-        private void ibiyl(Band band, int n, RectangleRD clipArea, RectangleRD bandArea, bool bDraw) {
+        private void DrawBandTitle(Band band, int n, RectangleRD clipArea, RectangleRD bandArea, bool bDraw) {
             SeriesTitle m_title = band.m_title;
             bool autoPlace = m_title.m_bAutoPlacement && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement;
             int titleX = 0;
@@ -554,9 +554,9 @@ namespace ElvaRo.WinForms.Charting {
             }
         }
         /// <summary>
-        /// Sorts ascending by Position; ibiyn is the same with the order reversed.
+        /// Sorts ascending by Position; CompareBarGroupsByPositionDescending is the same with the order reversed.
         /// </summary>
-        private static int ibiym(BarGroup first, BarGroup second) {
+        private static int CompareBarGroupsByPosition(BarGroup first, BarGroup second) {
             if (first.Position < second.Position) {
                 return -1;
             }
@@ -565,7 +565,7 @@ namespace ElvaRo.WinForms.Charting {
             }
             return 1;
         }
-        private static int ibiyn(BarGroup first, BarGroup second) {
+        private static int CompareBarGroupsByPositionDescending(BarGroup first, BarGroup second) {
             if (first.Position > second.Position) {
                 return -1;
             }
@@ -578,7 +578,7 @@ namespace ElvaRo.WinForms.Charting {
         /// Sends bar drawing to the routine for the current orientation; with no bar series,
         /// nothing happens.
         /// </summary>
-        private void ibiyo(AxisX xAxis, RectangleRD area, bool draw, Lcal segment = null) {
+        private void DrawBarSeriesOfAxis(AxisX xAxis, RectangleRD area, bool draw, Lcal segment = null) {
             if (this.m_viewXY.m_listBarSeries == null || this.m_viewXY.m_listBarSeries.Count < 1) {
                 return;
             }

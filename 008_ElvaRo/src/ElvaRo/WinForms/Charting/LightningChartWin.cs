@@ -243,7 +243,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		if (renderDirect)
 		{
-			ibiyk(rects, fills, 0.0, borderWidth, band.m_colorBorder, hasClipAreas, band.m_borderType);
+			DrawRectListColorFilled(rects, fills, 0.0, borderWidth, band.m_colorBorder, hasClipAreas, band.m_borderType);
 		}
 		else
 		{
@@ -251,7 +251,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		if (band.m_title.m_bVisible)
 		{
-			ibiyl(band, pass, clipRect, fullBandRect, renderDirect);
+			DrawBandTitle(band, pass, clipRect, fullBandRect, renderDirect);
 		}
 		else
 		{
@@ -426,7 +426,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		if (renderDirect)
 		{
-			ibiyk(rects, fills, 0.0, (float)band.m_dBorderWidth, band.m_colorBorder, hasClipAreas, band.m_borderType);
+			DrawRectListColorFilled(rects, fills, 0.0, (float)band.m_dBorderWidth, band.m_colorBorder, hasClipAreas, band.m_borderType);
 		}
 		else
 		{
@@ -453,7 +453,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		if (band.m_title.m_bVisible)
 		{
-			ibiyl(band, pass, clipRect, titleRect, renderDirect);
+			DrawBandTitle(band, pass, clipRect, titleRect, renderDirect);
 		}
 		else
 		{
@@ -600,7 +600,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		else
 		{
-			scaleBreakClip = ibiyi(pass, segmentIndex, annotation, segment, clipOnScaleBreak, ref clipRect, ref arrowClipRect, true);
+			scaleBreakClip = PrepareAnnotationXYClipping(pass, segmentIndex, annotation, segment, clipOnScaleBreak, ref clipRect, ref arrowClipRect, true);
 		}
 		DrawData shadowRegion = null;
 		DrawData arrowLine = null;
@@ -814,7 +814,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			if (annotation.m_textStyle.m_bVisible)
 			{
 				bool textClipped = ApplyAnnotationClip(annotation, scaleBreakClip);
-				ibiyj(annotation, textStart, textEnd);
+				DrawAnnotationText(annotation, textStart, textEnd);
 				if (textClipped)
 				{
 					m_rd.DisableStencil();

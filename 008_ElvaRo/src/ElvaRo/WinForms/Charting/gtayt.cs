@@ -1,4 +1,4 @@
-// gtayt: the mouse-button snapshot that the chart's pointer leave/enter handlers store and compare (LightningChart.cs ibijt/ibiju/ibijv:
+// gtayt: the mouse-button snapshot that the chart's pointer leave/enter handlers store and compare (LightningChart.cs Chart_MouseLeave/ResetAfterMouseLeave/Chart_MouseEnter:
 // lmtiz = gtayt.hevmo(), lmtiz.hevmp(), lmtiz == mouseMode), as InteractiveDeviceButtonState: hevmo() = the buttons held now (read from
 // Control.MouseButtons), hevmp() = IsAnyButtonDown, == / != compare every button.
 internal struct gtayt
