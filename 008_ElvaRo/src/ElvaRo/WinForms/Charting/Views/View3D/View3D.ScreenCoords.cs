@@ -392,7 +392,7 @@ using ElvaRo.Common.InternalEnums;
     /// Waits until all the given events are set.
     /// </summary>
     /// <param name="events">Array of events.</param>
-    private void dgndz(object events)
+    private void WaitForAllEvents(object events)
     {
       // WaitAll accepts at most 64 handles. With more than one handle it throws on an STA thread,
       // so this must run on an MTA or thread-pool thread.
@@ -690,9 +690,9 @@ using ElvaRo.Common.InternalEnums;
         if ((propertyFlags & 2048U) == 2048 || (propertyFlags & 128U) == 128)
         {
           this.InvalidateSeriesForAxis((Axis3DBase) sender);
-          this.dgned((Axis3DBase) sender);
-          this.dgnee((Axis3DBase) sender);
-          this.dgnef((Axis3DBase) sender);
+          this.FreePolygonsOfAxis((Axis3DBase) sender);
+          this.FreeMeshModelsOfAxis((Axis3DBase) sender);
+          this.FreeVolumeModelsOfAxis((Axis3DBase) sender);
         }
 
         this.InvalidateGridWallsForAxis((Axis3DBase) sender);
@@ -909,7 +909,7 @@ using ElvaRo.Common.InternalEnums;
     /// Frees polygon cache when parent axis changes.
     /// </summary>
     /// <param name="axis">Axis.</param>
-    private void dgned(Axis3DBase axis)
+    private void FreePolygonsOfAxis(Axis3DBase axis)
     {
       if (this.m_listPolygons != null)
       {
@@ -937,7 +937,7 @@ using ElvaRo.Common.InternalEnums;
     /// Frees mesh model cache when parent axis changes.
     /// </summary>
     /// <param name="axis">Axis.</param>
-    private void dgnee(Axis3DBase axis)
+    private void FreeMeshModelsOfAxis(Axis3DBase axis)
     {
       if (this.m_listMeshModels != null)
       {
@@ -964,7 +964,7 @@ using ElvaRo.Common.InternalEnums;
     /// Frees volume model data when parent axis changes.
     /// </summary>
     /// <param name="axis">Axis.</param>
-    private void dgnef(Axis3DBase axis)
+    private void FreeVolumeModelsOfAxis(Axis3DBase axis)
     {
       if (this.m_listVolumeModels != null)
       {
@@ -995,19 +995,19 @@ using ElvaRo.Common.InternalEnums;
     internal override void wsnvw()
     {
       // Free 3D axes' draw data.
-      this.dgneg(this.m_XAxisPrimary3D);
-      // Null axes are skipped by dgneg, so unset secondary axes are allowed.
-      this.dgneg(this.m_XAxisSecondary3D);
-      this.dgneg(this.m_YAxisPrimary3D);
-      this.dgneg(this.m_YAxisSecondary3D);
-      this.dgneg(this.m_ZAxisPrimary3D);
-      this.dgneg(this.m_ZAxisSecondary3D);
+      this.FreeAxisDrawData(this.m_XAxisPrimary3D);
+      // Null axes are skipped by FreeAxisDrawData, so unset secondary axes are allowed.
+      this.FreeAxisDrawData(this.m_XAxisSecondary3D);
+      this.FreeAxisDrawData(this.m_YAxisPrimary3D);
+      this.FreeAxisDrawData(this.m_YAxisSecondary3D);
+      this.FreeAxisDrawData(this.m_ZAxisPrimary3D);
+      this.FreeAxisDrawData(this.m_ZAxisSecondary3D);
 
       // Reset data cursor camera control values.
       this.m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
     }
 
-    private void dgneg(Axis3DBase axis)
+    private void FreeAxisDrawData(Axis3DBase axis)
     {
       if (axis != null)
       {
