@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting
         /// m_colorUI, and natjn reset to nkutq.
         /// </summary>
         [OnDeserialized]
-        private void kwkes(StreamingContext context)
+        private void OnDeserialized(StreamingContext context)
         {
             this.kwker(this.m_colorUI);
             this.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Rounded;
