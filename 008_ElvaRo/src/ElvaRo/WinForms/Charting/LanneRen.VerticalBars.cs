@@ -34,23 +34,23 @@ namespace ElvaRo.WinForms.Charting
 	{
 		/// <summary>
 		/// For the given X axis, this walks every Y axis and draws the bar series mapped to that
-		/// pair in order: shadows, then fills, then value labels. A non-null dxsxz replaces the
-		/// axis minimum and maximum with its own range. When dxsxy is true, each gathered series is
+		/// pair in order: shadows, then fills, then value labels. A non-null segmentRange replaces the
+		/// axis minimum and maximum with its own range. When resetSeries is true, each gathered series is
 		/// reset with rknua and its stored rectangles and value indices are cleared.
 		/// </summary>
-		private void DrawBarSeriesVertical(AxisX dxsxw, RectangleRD dxsxx, bool dxsxy, Lcal dxsxz = null)
+		private void DrawBarSeriesVertical(AxisX axisX, RectangleRD graphArea, bool resetSeries, Lcal segmentRange = null)
 		{
 			// These are refilled for each Y axis with that axis's segment top and height.
 			float SingleSegmentStart = 0;
 			float SingleSegmentHeight = 0;
 
-			double dSegmentMinimumVal = dxsxw.m_dMinimum;
-			double dSegmentMaximumVal = dxsxw.m_dMaximum;
+			double dSegmentMinimumVal = axisX.m_dMinimum;
+			double dSegmentMaximumVal = axisX.m_dMaximum;
 
-			if (dxsxz != null)
+			if (segmentRange != null)
 			{
-				dSegmentMinimumVal = dxsxz.oqoio;
-				dSegmentMaximumVal = dxsxz.oqoip;
+				dSegmentMinimumVal = segmentRange.oqoio;
+				dSegmentMaximumVal = segmentRange.oqoip;
 			}
 
 
@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(87105), false);
 						}
 
-						if (s.natkp == dxsxw)
+						if (s.natkp == axisX)
 						{
 							if (!m_viewXY.ContainsYAxisIndex(s))
 							{
@@ -114,9 +114,9 @@ namespace ElvaRo.WinForms.Charting
 									{
 										Bars.Add(s);
 
-										if (dxsxy)
+										if (resetSeries)
 										{
-											s.ReduceBarRectangles(dxsxx);
+											s.ReduceBarRectangles(graphArea);
 
 											s.nauan.fbhix.Clear();
 											s.nauan.fbhja.Clear();
@@ -152,8 +152,8 @@ namespace ElvaRo.WinForms.Charting
 				{
 					y.navde = StackValues;
 
-					int iWhichBar = SetBarGroupCentersX(dxsxw, Count3, StackValues, dxsxz);
-					LayoutVerticalBarGroups(dxsxw, SingleSegmentStart, SingleSegmentHeight, y, iWhichBar, Count3, ValueWhenReferenceIs0, StackValues);
+					int iWhichBar = SetBarGroupCentersX(axisX, Count3, StackValues, segmentRange);
+					LayoutVerticalBarGroups(axisX, SingleSegmentStart, SingleSegmentHeight, y, iWhichBar, Count3, ValueWhenReferenceIs0, StackValues);
 
 					y.navbj = StackValues[0];
 					y.navbk = StackValues[StackValues.Count - 1];
@@ -161,10 +161,10 @@ namespace ElvaRo.WinForms.Charting
 
 
 				// Figure out cliping region
-				float DoubleSingleHolder = dxsxx.Left;
-				float Right = dxsxx.Right;
-				float Top = dxsxx.Top;
-				float Bottom = dxsxx.Bottom;
+				float DoubleSingleHolder = graphArea.Left;
+				float Right = graphArea.Right;
+				float Top = graphArea.Top;
+				float Bottom = graphArea.Bottom;
 
 
 				YAxesLayout ey = YAxesLayout.Layered;
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting
 
 				foreach (BarSeries serie in sorted_BarSeries)
 				{
-					serie.ReduceBarRectangles(dxsxx);
+					serie.ReduceBarRectangles(graphArea);
 
 					DrawData serieClipArea = null;
 					bool AreaClipHolder = serie.m_aClipAreas != null;
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting
 
 					if (serie.m_shadow.m_bVisible)
 					{
-						m_rd.SetClipRect(dxsxx);
+						m_rd.SetClipRect(graphArea);
 
 
 						if (serie.nauan == null)
@@ -247,8 +247,8 @@ namespace ElvaRo.WinForms.Charting
 						{
 							if (YAxesLayout.Stacked == ey || YAxesLayout.Segmented == ey)
 							{
-								RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
-								tmpRect.Intersect(dxsxx);
+								RectangleRD tmpRect = new RectangleRD(graphArea.Left, SingleSegmentStart, graphArea.Width, SingleSegmentHeight);
+								tmpRect.Intersect(graphArea);
 
 								m_rd.SetClipRect(tmpRect);
 								if (AreaClipHolder)
@@ -264,10 +264,10 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else
 							{
-								m_rd.SetClipRect(dxsxx);
+								m_rd.SetClipRect(graphArea);
 								if (AreaClipHolder)
 								{
-									DrawData InverseClip = m_rd.MakeRectListDrawData(new RectangleRD[] { dxsxx }, ColorRD.White,
+									DrawData InverseClip = m_rd.MakeRectListDrawData(new RectangleRD[] { graphArea }, ColorRD.White,
 										ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0, ColorRD.White);
 									m_rd.DrawDataAsStencil(InverseClip);
 									m_rd.ClearDataFromStencil(serieClipArea);
@@ -278,10 +278,10 @@ namespace ElvaRo.WinForms.Charting
 						}
 						else
 						{
-							m_rd.SetClipRect(dxsxx);
+							m_rd.SetClipRect(graphArea);
 							if (AreaClipHolder)
 							{
-								DrawData InverseClip = m_rd.MakeRectListDrawData(new RectangleRD[] { dxsxx }, ColorRD.White,
+								DrawData InverseClip = m_rd.MakeRectListDrawData(new RectangleRD[] { graphArea }, ColorRD.White,
 										ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0, ColorRD.White);
 								m_rd.DrawDataAsStencil(InverseClip);
 								m_rd.ClearDataFromStencil(serieClipArea);
@@ -444,8 +444,8 @@ namespace ElvaRo.WinForms.Charting
 						{
 							if (YAxesLayout.Stacked == ey || YAxesLayout.Segmented == ey)
 							{
-								RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
-								tmpRect.Intersect(dxsxx);
+								RectangleRD tmpRect = new RectangleRD(graphArea.Left, SingleSegmentStart, graphArea.Width, SingleSegmentHeight);
+								tmpRect.Intersect(graphArea);
 
 								m_rd.SetClipRect(tmpRect);
 
@@ -460,7 +460,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else
 							{
-								m_rd.SetClipRect(dxsxx);
+								m_rd.SetClipRect(graphArea);
 								if (AreaClipHolder)
 								{
 									m_rd.ClearStencil(lmtfs, 0);
@@ -473,7 +473,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						else
 						{
-							m_rd.SetClipRect(dxsxx);
+							m_rd.SetClipRect(graphArea);
 							if (AreaClipHolder)
 							{
 								m_rd.ClearStencil(lmtfs, 0);
@@ -784,7 +784,7 @@ namespace ElvaRo.WinForms.Charting
 								}
 								else
 								{
-									m_rd.SetClipRect(dxsxx);
+									m_rd.SetClipRect(graphArea);
 								}
 
 
@@ -829,7 +829,7 @@ namespace ElvaRo.WinForms.Charting
 										{
 											if (YAxesLayout.Stacked == ey || YAxesLayout.Segmented == ey)
 											{
-												RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
+												RectangleRD tmpRect = new RectangleRD(graphArea.Left, SingleSegmentStart, graphArea.Width, SingleSegmentHeight);
 												m_rd.SetClipRect(tmpRect);
 											}
 										}
@@ -856,8 +856,8 @@ namespace ElvaRo.WinForms.Charting
 										{
 											if (YAxesLayout.Stacked == ey || YAxesLayout.Segmented == ey)
 											{
-												RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
-												tmpRect.Intersect(dxsxx);
+												RectangleRD tmpRect = new RectangleRD(graphArea.Left, SingleSegmentStart, graphArea.Width, SingleSegmentHeight);
+												tmpRect.Intersect(graphArea);
 
 												m_rd.SetClipRect(tmpRect);
 											}
@@ -933,7 +933,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							if (YAxesLayout.Stacked == ey || YAxesLayout.Segmented == ey)
 							{
-								RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
+								RectangleRD tmpRect = new RectangleRD(graphArea.Left, SingleSegmentStart, graphArea.Width, SingleSegmentHeight);
 								m_rd.SetClipRect(tmpRect);
 							}
 							else
@@ -962,19 +962,19 @@ namespace ElvaRo.WinForms.Charting
 						{
 							if (YAxesLayout.Stacked == ey || YAxesLayout.Segmented == ey)
 							{
-								RectangleRD tmpRect = new RectangleRD(dxsxx.Left, SingleSegmentStart, dxsxx.Width, SingleSegmentHeight);
-								tmpRect.Intersect(dxsxx);
+								RectangleRD tmpRect = new RectangleRD(graphArea.Left, SingleSegmentStart, graphArea.Width, SingleSegmentHeight);
+								tmpRect.Intersect(graphArea);
 
 								m_rd.SetClipRect(tmpRect);
 							}
 							else
 							{
-								m_rd.SetClipRect(dxsxx);
+								m_rd.SetClipRect(graphArea);
 							}
 						}
 						else
 						{
-							m_rd.SetClipRect(dxsxx);
+							m_rd.SetClipRect(graphArea);
 						}
 
 						m_rd.DrawRotatedStringBatch(gradient_primitive, false);

@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Charting
         /// axis's list2 entries, then its text lists and axis item, then its crosshair text and
         /// crosshair item. The result is never null. It is empty when no axis is visible.
         /// </summary>
-        private void RenderAxes3D(out System.Collections.Generic.List<BatchTextDrawItem> dxsxw)
+        private void RenderAxes3D(out System.Collections.Generic.List<BatchTextDrawItem> drawItems)
         {
             m_rd.DisableAuxDepthStencilSurface();
             m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, lmtbs.m_camera.matView);
@@ -145,7 +145,7 @@ namespace ElvaRo.WinForms.Charting
             if (list4 != null)
                 list1.AddRange(list4);
 
-            dxsxw = list1;
+            drawItems = list1;
 
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
         }

@@ -441,11 +441,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// the view that supplied it. The incoming object is then adopted and bound to this view
         /// with ChangeParentChartNode. If null is passed, a default is created.
         /// </summary>
-        private void syncronizeAxisLayout(AxisLayout dxsxw)
+        private void syncronizeAxisLayout(AxisLayout value)
         {
-            if (m_axisLayout != null && m_axisLayout != dxsxw)
+            if (m_axisLayout != null && m_axisLayout != value)
                 m_axisLayout.Dispose();
-            m_axisLayout = dxsxw;
+            m_axisLayout = value;
             if (m_axisLayout != null)
                 m_axisLayout.ChangeParentChartNode(this);
             else
@@ -456,44 +456,44 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
         }
 
-        private void syncronizeBarViewOptions(BarViewOptions dxsxw)
+        private void syncronizeBarViewOptions(BarViewOptions value)
         {
-            if (m_barViewOptions != null && m_barViewOptions != dxsxw)
+            if (m_barViewOptions != null && m_barViewOptions != value)
                 m_barViewOptions.Dispose();
-            m_barViewOptions = dxsxw;
+            m_barViewOptions = value;
             if (m_barViewOptions != null)
                 m_barViewOptions.ChangeParentChartNode(this);
             else
                 CreateDefaultBarViewOptions();
         }
 
-        private void syncronizeThinBorderXY(ThinBorderXY dxsxw)
+        private void syncronizeThinBorderXY(ThinBorderXY value)
         {
-            if (m_tbMarginBorder != null && m_tbMarginBorder != dxsxw)
+            if (m_tbMarginBorder != null && m_tbMarginBorder != value)
                 m_tbMarginBorder.Dispose();
-            m_tbMarginBorder = dxsxw;
+            m_tbMarginBorder = value;
             if (m_tbMarginBorder != null)
                 m_tbMarginBorder.ChangeParentChartNode(this);
             else
                 CreateDefaultMarginBorder();
         }
 
-        private void syncronizeAutoLabelLocator(AutoLabelLocator dxsxw)
+        private void syncronizeAutoLabelLocator(AutoLabelLocator value)
         {
-            if (m_autoLabelLocator != null && m_autoLabelLocator != dxsxw)
+            if (m_autoLabelLocator != null && m_autoLabelLocator != value)
                 m_autoLabelLocator.Dispose();
-            m_autoLabelLocator = dxsxw;
+            m_autoLabelLocator = value;
             if (m_autoLabelLocator != null)
                 m_autoLabelLocator.ChangeParentChartNode(this);
             else
                 CreateDefaultAutoLabelLocator();
         }
 
-        private void syncronizeZoomPanOptions(ZoomPanOptions dxsxw)
+        private void syncronizeZoomPanOptions(ZoomPanOptions value)
         {
-            if (m_zoomPanOptions != null && m_zoomPanOptions != dxsxw)
+            if (m_zoomPanOptions != null && m_zoomPanOptions != value)
                 m_zoomPanOptions.Dispose();
-            m_zoomPanOptions = dxsxw;
+            m_zoomPanOptions = value;
             if (m_zoomPanOptions != null)
                 m_zoomPanOptions.ChangeParentChartNode(this);
             else
