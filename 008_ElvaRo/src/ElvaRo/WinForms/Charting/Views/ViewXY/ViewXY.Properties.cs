@@ -32,9 +32,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
         [Description("Bar view options")]
         public BarViewOptions BarViewOptions {
             get { return m_barViewOptions; }
-            // The getter returns m_barViewOptions, but assignment goes entirely through syncronizeBarViewOptions.
+            // The getter returns m_barViewOptions, but assignment goes entirely through SynchronizeBarViewOptions.
             // This setter makes no further call of its own.
-            set { syncronizeBarViewOptions(value); }
+            set { SynchronizeBarViewOptions(value); }
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
             // ThinBorderXY.
             get { return m_tbMarginBorder as ThinBorderXY; }
             set {
-                syncronizeThinBorderXY(value);
+                SynchronizeThinBorderXY(value);
                 ExecPropertyChanged(this, this, 0u, "");
             }
         }
@@ -122,9 +122,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
         [Description("Zoom, pan and auto-fit options")]
         public ZoomPanOptions ZoomPanOptions {
             get { return m_zoomPanOptions; }
-            // Assignment goes entirely through syncronizeZoomPanOptions. Unlike Border or AxisLayout, this setter
+            // Assignment goes entirely through SynchronizeZoomPanOptions. Unlike Border or AxisLayout, this setter
             // makes no further call.
-            set { syncronizeZoomPanOptions(value); }
+            set { SynchronizeZoomPanOptions(value); }
         }
 
         /// <summary>
@@ -162,8 +162,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
         public AxisLayout AxisLayout {
             get { return m_axisLayout; }
             set {
-                // syncronizeAxisLayout receives the value first, and the call after it runs on every set.
-                syncronizeAxisLayout(value);
+                // SynchronizeAxisLayout receives the value first, and the call after it runs on every set.
+                SynchronizeAxisLayout(value);
                 ExecPropertyChanged(this, this, 0u, "");
             }
         }
@@ -718,8 +718,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
         public AutoLabelLocator TitlesAutoPlacement {
             get { return m_autoLabelLocator; }
             set {
-                // syncronizeAutoLabelLocator receives the value first, and the call after it runs on every set.
-                syncronizeAutoLabelLocator(value);
+                // SynchronizeAutoLabelLocator receives the value first, and the call after it runs on every set.
+                SynchronizeAutoLabelLocator(value);
                 ExecPropertyChanged(this, this, 0u, "");
             }
 

@@ -436,12 +436,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         #region SyncMode
 
         /// <summary>
-        /// Sync pattern used by all five syncronize... methods. The current object is disposed only
+        /// Sync pattern used by all five Synchronize... methods. The current object is disposed only
         /// when it differs from the incoming one, because disposing a shared instance would break
         /// the view that supplied it. The incoming object is then adopted and bound to this view
         /// with ChangeParentChartNode. If null is passed, a default is created.
         /// </summary>
-        private void syncronizeAxisLayout(AxisLayout value)
+        private void SynchronizeAxisLayout(AxisLayout value)
         {
             if (m_axisLayout != null && m_axisLayout != value)
                 m_axisLayout.Dispose();
@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
         }
 
-        private void syncronizeBarViewOptions(BarViewOptions value)
+        private void SynchronizeBarViewOptions(BarViewOptions value)
         {
             if (m_barViewOptions != null && m_barViewOptions != value)
                 m_barViewOptions.Dispose();
@@ -467,7 +467,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 CreateDefaultBarViewOptions();
         }
 
-        private void syncronizeThinBorderXY(ThinBorderXY value)
+        private void SynchronizeThinBorderXY(ThinBorderXY value)
         {
             if (m_tbMarginBorder != null && m_tbMarginBorder != value)
                 m_tbMarginBorder.Dispose();
@@ -478,7 +478,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 CreateDefaultMarginBorder();
         }
 
-        private void syncronizeAutoLabelLocator(AutoLabelLocator value)
+        private void SynchronizeAutoLabelLocator(AutoLabelLocator value)
         {
             if (m_autoLabelLocator != null && m_autoLabelLocator != value)
                 m_autoLabelLocator.Dispose();
@@ -489,7 +489,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 CreateDefaultAutoLabelLocator();
         }
 
-        private void syncronizeZoomPanOptions(ZoomPanOptions value)
+        private void SynchronizeZoomPanOptions(ZoomPanOptions value)
         {
             if (m_zoomPanOptions != null && m_zoomPanOptions != value)
                 m_zoomPanOptions.Dispose();
