@@ -321,20 +321,20 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         #region ==================================== Хихецы для синхронизации редактирования свойств ====================================
 
-        internal override void ExecPropertyChanged(object dxsxw, object dxsxx, uint dxsxy, string dxsxz)
+        internal override void ExecPropertyChanged(object sender, object tag, uint childId, string propertyName)
         {
-            if (dxsxx == m_lineStyle)
+            if (tag == m_lineStyle)
             {
                 // Changes coming from the owned line style get flag 1024 added before being passed
                 // up.
-                dxsxy |= 1024u;
+                childId |= 1024u;
             }
-            base.ExecPropertyChanged(this, dxsxx, dxsxy, dxsxz);
+            base.ExecPropertyChanged(this, tag, childId, propertyName);
         }
 
-        internal override bool ChangeParentChartNode(IChartNodeInt dxsxw)
+        internal override bool ChangeParentChartNode(IChartNodeInt newParent)
         {
-            bool flag = base.ChangeParentChartNode(dxsxw);
+            bool flag = base.ChangeParentChartNode(newParent);
 
             // A missing line style, for example after deserializing, is recreated so the line
             // always has one after this call.

@@ -167,9 +167,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         #region ==================================== Хихецы для синхронизации редактирования свойств ====================================
 
-        internal override bool ChangeParentChartNode(IChartNodeInt dxsxw)
+        internal override bool ChangeParentChartNode(IChartNodeInt newParent)
         {
-            bool flag = base.ChangeParentChartNode(dxsxw);
+            bool flag = base.ChangeParentChartNode(newParent);
             // Missing styles are recreated before they are attached, so both are never null after
             // this call. The result is true if any part reported true.
             if (m_lineStyle == null)
