@@ -333,7 +333,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// In axis-value mode with no owner this returns (0, 0). Otherwise a screen-coordinate
         /// target is returned as stored, cast to float.
         /// </summary>
-        internal override PointFloat ywnjv(double vooav, double vooaw, int vooax = 0)
+        internal override PointFloat ywnjv(double rangeMin, double rangeMax, int sweepPageIndex = 0)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// stores the projected point in m_pnLocationScreenCoords, so switching to screen
         /// coordinates later keeps the annotation where it was drawn.
         /// </summary>
-        internal override PointFloat ywnjw(double vooav, double vooaw, int vooax = 0)
+        internal override PointFloat ywnjw(double rangeMin, double rangeMax, int sweepPageIndex = 0)
         {
             PointFloat result;
             result.X = 0;
@@ -403,18 +403,18 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Raises LocationAxisValuesChangedByUser. A handler can set CancelRendering, and the value
         /// is written back through the ref argument. With no handler the flag stays unchanged.
         /// </summary>
-        internal override void xqmdd(ref bool vooav)
+        internal override void xqmdd(ref bool cancelRendering)
         {
             if (LocationAxisValuesChangedByUser != null)
             {
                 LocationAxisValuesChangedByUser3DEventArgs args = new LocationAxisValuesChangedByUser3DEventArgs();
                 args.Annotation = this;
-                args.CancelRendering = vooav;
+                args.CancelRendering = cancelRendering;
                 args.XValue = m_locationAxisValues.X;
                 args.YValue = m_locationAxisValues.Y;
                 args.ZValue = m_locationAxisValues.Z;
                 LocationAxisValuesChangedByUser(this, args);
-                vooav = args.CancelRendering;
+                cancelRendering = args.CancelRendering;
             }
         }
 
@@ -422,33 +422,33 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// <summary>
         /// Releases the crosshair before the base data so that it is rebuilt on the next draw.
         /// </summary>
-        internal override void FreeDrawData(FreeDrawDataReason vooav = FreeDrawDataReason.None)
+        internal override void FreeDrawData(FreeDrawDataReason reason = FreeDrawDataReason.None)
         {
             if (navef != null)
             {
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref navef);
             }
-            base.FreeDrawData(vooav);
+            base.FreeDrawData(reason);
         }
 
-        internal override void ExecPropertyChanged(object vooav, object vooaw, uint vooax, string vooay)
+        internal override void ExecPropertyChanged(object sender, object tag, uint childId, string propertyName)
         {
             // A change coming from the crosshair line style drops the crosshair, so it is rebuilt
             // with the new style. The base always receives this annotation as the sender.
-            if (vooav == m_lineStyleTargetCrosshair)
+            if (sender == m_lineStyleTargetCrosshair)
             {
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref navef);
             }
-            base.ExecPropertyChanged(this, vooaw, vooax, vooay);
+            base.ExecPropertyChanged(this, tag, childId, propertyName);
         }
 
         /// <summary>
         /// Axes are read again from the owner even when the base call fails, so the axis references
         /// always match the current owner.
         /// </summary>
-        internal override bool ChangeParentChartNode(IChartNodeInt vooav)
+        internal override bool ChangeParentChartNode(IChartNodeInt newParent)
         {
-            bool result = base.ChangeParentChartNode(vooav);
+            bool result = base.ChangeParentChartNode(newParent);
             if (result)
             {
                 // An existing array gets its first flag set; a new array starts with both flags

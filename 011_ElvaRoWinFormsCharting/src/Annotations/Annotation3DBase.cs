@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         internal View3DBase m_owner;
         // Hooks that the subclasses override; the base does nothing.
         internal virtual void wpahl() { }
-        internal virtual void xqmdd(ref bool vooav) { }
+        internal virtual void xqmdd(ref bool cancelRendering) { }
 
         #region fields
         [NonSerialized]
