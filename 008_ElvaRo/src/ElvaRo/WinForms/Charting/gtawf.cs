@@ -1735,7 +1735,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		internal void dyckw(string text, PointFloatRD position, PointFloatRD dxsxy, ElvaRo.RenderingDefinitions.Alignment horizontalAlignment, ElvaRo.RenderingDefinitions.Alignment verticalAlignment, SharedFont font, ColorRD color, double angle, ref RectangleRD bounds)
+		internal void dyckw(string text, PointFloatRD position, PointFloatRD anchor, ElvaRo.RenderingDefinitions.Alignment horizontalAlignment, ElvaRo.RenderingDefinitions.Alignment verticalAlignment, SharedFont font, ColorRD color, double angle, ref RectangleRD bounds)
 		{
 			Brush brush = new SolidBrush(ChartExtensions.ToDrawingColor(color));
 			SharedFont fontCopy = ChartExtensions.CloneFont(font);
@@ -2898,7 +2898,7 @@ namespace ElvaRo.WinForms.Charting
 			geometry.m_colors = list;
 		}
 
-		internal DrawDataGdi dyclj(RectangleRD[] rects, ColorRD fillColor, ColorRD dxsxy, Direction direction, float borderWidth, ColorRD borderColor)
+		internal DrawDataGdi dyclj(RectangleRD[] rects, ColorRD fillColor, ColorRD colorGradient, Direction direction, float borderWidth, ColorRD borderColor)
 		{
 			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.RectList);
 			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(fillColor));
@@ -3146,7 +3146,7 @@ namespace ElvaRo.WinForms.Charting
 			return risingList;
 		}
 
-		internal void dycll(ref DrawData result, PointFloatRD[] points, ColorRD color, bool dxsxz)
+		internal void dycll(ref DrawData result, PointFloatRD[] points, ColorRD color, bool clockwise)
 		{
 			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.TriangleList);
 			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(color));
@@ -3155,10 +3155,10 @@ namespace ElvaRo.WinForms.Charting
 			result = geometry;
 		}
 
-		internal DrawDataGdi dyclm(PointFloatRD[] points, ColorRD color, bool dxsxy)
+		internal DrawDataGdi dyclm(PointFloatRD[] points, ColorRD color, bool clockwise)
 		{
 			DrawData result = null;
-			this.dycll(ref result, points, color, dxsxy);
+			this.dycll(ref result, points, color, clockwise);
 			return result as DrawDataGdi;
 		}
 
