@@ -1654,7 +1654,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return result;
 		}
 
-        private void CalculateValuesYofLinesWithinSegmentsY(int cdX, ref LineSeriesCoordinateSolveResult gsera, CoordinateEntry[] array)
+        private void CalculateValuesYofLinesWithinSegmentsY(int cdX, ref LineSeriesCoordinateSolveResult solveResult, CoordinateEntry[] array)
         {
             if (array != null)
 			{
@@ -1668,12 +1668,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     if (array[index].X <= cdX)
                     {
-                        ApplyCoordinateEntry(ref gsera, array[index]);
+                        ApplyCoordinateEntry(ref solveResult, array[index]);
                         return;
                     }
                     if (cdX <= array[finiteIndex].X)
                     {
-                        ApplyCoordinateEntry(ref gsera, array[finiteIndex]);
+                        ApplyCoordinateEntry(ref solveResult, array[finiteIndex]);
                         return;
                     }
                 }
@@ -1681,12 +1681,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     if (cdX <= array[index].X)
                     {
-                        ApplyCoordinateEntry(ref gsera, array[index]);
+                        ApplyCoordinateEntry(ref solveResult, array[index]);
                         return;
                     }
 					if (array[finiteIndex].X <= cdX)
 					{
-                        ApplyCoordinateEntry(ref gsera, array[finiteIndex]);
+                        ApplyCoordinateEntry(ref solveResult, array[finiteIndex]);
                         return;
                     }
                 }
@@ -1715,7 +1715,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                     else
                     {
-                        ApplyCoordinateEntry(ref gsera, f);
+                        ApplyCoordinateEntry(ref solveResult, f);
                         return;
                     }
                     if (finiteIndex - index < 2)
@@ -1724,11 +1724,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         // finiteIndex is used.
                         if (Math.Abs(array[index].X - cdX) < Math.Abs(array[finiteIndex].X - cdX))
                         {
-                            ApplyCoordinateEntry(ref gsera, array[index]);
+                            ApplyCoordinateEntry(ref solveResult, array[index]);
                         }
                         else
                         {
-                            ApplyCoordinateEntry(ref gsera, array[finiteIndex]);
+                            ApplyCoordinateEntry(ref solveResult, array[finiteIndex]);
                         }
                         return;
                     }
@@ -1737,15 +1737,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 			// Only a null array reaches this line. Every other path returns after an entry has
 			// been applied.
-			gsera.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
+			solveResult.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
 		}
 
-		private void ApplyCoordinateEntry(ref LineSeriesCoordinateSolveResult gsera, CoordinateEntry entry)
+		private void ApplyCoordinateEntry(ref LineSeriesCoordinateSolveResult solveResult, CoordinateEntry entry)
 		{
-			gsera.MinIndex = entry.MinIndex;
-			gsera.NearestX = entry.X;
-			gsera.PointCount = entry.PointCount;
-			gsera.SolveStatus = LineSeriesSolveStatus.OK;
+			solveResult.MinIndex = entry.MinIndex;
+			solveResult.NearestX = entry.X;
+			solveResult.PointCount = entry.PointCount;
+			solveResult.SolveStatus = LineSeriesSolveStatus.OK;
 			// On a reversed Y axis the corner entries swap their roles. The Direction sign chooses
 			// which pair of corners forms the top and bottom of the band. AreaSeries always uses
 			// Y0 and Y1 here.
@@ -1755,32 +1755,32 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     if(0 <= entry.Direction)
                     {
-                        gsera.CoordTop = entry.Y1;
-                        gsera.CoordBottom = entry.Y2;
+                        solveResult.CoordTop = entry.Y1;
+                        solveResult.CoordBottom = entry.Y2;
                     }
 					else
 					{
-                        gsera.CoordTop = entry.Y3;
-                        gsera.CoordBottom = entry.Y0;
+                        solveResult.CoordTop = entry.Y3;
+                        solveResult.CoordBottom = entry.Y0;
                     }
                 }
 				else
 				{
-                    gsera.CoordTop = entry.Y0;
-                    gsera.CoordBottom = entry.Y1;
+                    solveResult.CoordTop = entry.Y0;
+                    solveResult.CoordBottom = entry.Y1;
                 }
 			}
             else
 			{
 				if (0 <= entry.Direction)
 				{
-					gsera.CoordTop = entry.Y3;
-					gsera.CoordBottom = entry.Y0;
+					solveResult.CoordTop = entry.Y3;
+					solveResult.CoordBottom = entry.Y0;
 				}
 				else
 				{
-					gsera.CoordTop = entry.Y1;
-					gsera.CoordBottom = entry.Y2;
+					solveResult.CoordTop = entry.Y1;
+					solveResult.CoordBottom = entry.Y2;
 				}
 			}
 		}
