@@ -1,4 +1,4 @@
-// gtaxu: MultiList (several lists walked as one), under the name the chart's cursor pass calls (LanneRen.37: new gtaxu(list),
+// gtaxu: MultiList (several lists walked as one), under the name the chart's cursor pass calls (LanneRen.CursorsAndMarkersGdi: new gtaxu(list),
 // bwlsj(list) = Add, foreach). Only the members that pass calls; its enumerator is ListArrayEnumerator.
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// gtayc: a legend box text entry, used by the chart's legend drawing (LanneRen.13, .14, .15, LightningChart.9): the text, its
+// gtayc: a legend box text entry, used by the chart's legend drawing (LanneRen.Series3DAndLegend, .14, .15, LightningChart.LegendBoxLayout): the text, its
 // rectangle (filled in through a ref once the text is laid out; Empty until then), and whether the entry is a group
 // title rather than an item's name.
 using ElvaRo.RenderingDefinitions;

@@ -1,4 +1,4 @@
-// Uncalled member of TradingChart (014 TradingChart.4.cs), kept out of the build: nothing subscribes
+// Uncalled member of TradingChart (014 TradingChart.Axes.cs), kept out of the build: nothing subscribes
 // PictureBox_Click, and the snapshot preview it hides (_snapshotPreview) is declared by no part. Moved here verbatim.
 using System;
 

@@ -1,4 +1,4 @@
-// Uncalled member of TradingChart (014 TradingChart.3.cs), kept out of the build: the first commit subscribed the chart's
+// Uncalled member of TradingChart (014 TradingChart.Events.cs), kept out of the build: the first commit subscribed the chart's
 // BeforeRendering to _chart_BeforeRendering, which no part declares, and this handler loops over AudioChart2 / UpdateIndicators /
 // SoundChange, which no part declares either. Moved here verbatim.
 using ElvaRo.WinForms.Charting;

@@ -119,7 +119,7 @@ internal class LegendBoxXYLayout : LegendBoxLayout
 	public bool HasAnnotations;
 	public bool HasHeatMaps;
 	public bool HasCategories;
-	// Header flags of the series kinds the XY legend measure (taweo) and item pass (LanneRen.23) head with a category
+	// Header flags of the series kinds the XY legend measure (taweo) and item pass (LanneRen.LegendItemsXY) head with a category
 	// title, named as the flags above.
 	public bool HasSampleDataBlockSeries;
 	public bool HasImageLayers;
@@ -149,7 +149,7 @@ internal class LegendBox3DLayout : LegendBoxLayout
 	public bool HasWaterfallSeries;
 	public bool HasPolygons;
 	public bool HasSeriesTitles;
-	// All series shown in the legend are surface series (View3D.6 sets it).
+	// All series shown in the legend are surface series (View3D.LayoutAndProperties sets it).
 	public bool rbkyi;
 	public LegendBox3DLayout( ElvaRo.WPF.Charting.Views.View3D.LegendBox3D legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
 	{

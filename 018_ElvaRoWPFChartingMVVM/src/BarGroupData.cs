@@ -1,4 +1,4 @@
-// The bar group, also named taspz and jjkuc (AxisY/AxisX first/last group, LanneRen.8 CalculateBarRectangles, LightningChart.25/.26).
+// The bar group, also named taspz and jjkuc (AxisY/AxisX first/last group, LanneRen.BarLayout CalculateBarRectangles, LightningChart.BarSeries/.26).
 using System.Collections.Generic;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 

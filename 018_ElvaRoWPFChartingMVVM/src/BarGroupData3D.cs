@@ -1,4 +1,4 @@
-// BarGroupData3D, also named tasqa (LightningChart.8 CreateBarGroups3D builds the groups; BarSeries3D reads them through
+// BarGroupData3D, also named tasqa (LightningChart.Bars3DAndPie CreateBarGroups3D builds the groups; BarSeries3D reads them through
 // BarSeriesValue3D.m_status).
 using System.Collections.Generic;
 

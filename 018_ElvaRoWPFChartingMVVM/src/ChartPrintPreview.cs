@@ -1,4 +1,4 @@
-// ChartPrintPreview: the print preview dialog (LanneRen.5 names it ChartPrintPreview, PrintAsyncUtil's first
+// ChartPrintPreview: the print preview dialog (LanneRen.ThemesAndPrinting names it ChartPrintPreview, PrintAsyncUtil's first
 // constructor argument PrintProgressDialog). The printer is PrintAsyncUtil, the capture handler OnChartPrintCaptured
 // hands the captured frame to PrintAsyncUtil.PrintRenderedPage, SetPageSettings renders the preview page, and m_bOpen
 // is what PrintAsyncUtil tests before closing the dialog after printing; the dialog is handed to PrintAsyncUtil only

@@ -1,4 +1,4 @@
-// DebugStats: the chart's debug trace (LanneRen.4 Log/LogTime; LanneRen.34 calls the same format-and-arguments form
+// DebugStats: the chart's debug trace (LanneRen.InputAndLifetime Log/LogTime; LanneRen.ControlOverrides calls the same format-and-arguments form
 // under the scrambled name tasre.amzuo): the message goes to the debugger output.
 namespace ElvaRo.WPF.ChartingMVVM
 {

@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// buttons.
         /// </summary>
         NotRecognized = 0x40,
-        // The names the chart's button loops use (LanneRen.4): the middle and first extended mouse buttons.
+        // The names the chart's button loops use (LanneRen.InputAndLifetime): the middle and first extended mouse buttons.
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
         Middle = Tertiary,
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]

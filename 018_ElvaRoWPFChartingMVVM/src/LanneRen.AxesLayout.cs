@@ -1387,8 +1387,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return false;
 		}
 
-        // The automatic margins for the XY view, under its callers' name (LightningChart.12 amxuz, the GDI path in
-        // LanneRen.28). It calls UpdateAxesLayoutAndMargins.
+        // The automatic margins for the XY view, under its callers' name (LightningChart.XYRendering amxuz, the GDI path in
+        // LanneRen.RenderingJobs). It calls UpdateAxesLayoutAndMargins.
         /// <summary>
         /// Recomputes axis draw data and graph segment information when the number of visible axes
         /// or any view margin changed since the previous values. A further pass runs when

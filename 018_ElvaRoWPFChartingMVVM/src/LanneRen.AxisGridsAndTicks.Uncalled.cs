@@ -1,6 +1,6 @@
-// Out of the build: first-commit using aliases of LanneRen.19.cs, kept verbatim. Each names a type that no part declares
+// Out of the build: first-commit using aliases of LanneRen.AxisGridsAndTicks.cs, kept verbatim. Each names a type that no part declares
 // (ElvaRo.RenderingDefinitions.Point/Rectangle/Size/SizeConverter, ElvaRo.WPF.ChartingMVVM.Polygon/Fonts.Font/Fill.Brush,
-// Annotations.Label), and LanneRen.19.cs uses none of them (Label only in a comment), so they can't compile there.
+// Annotations.Label), and LanneRen.AxisGridsAndTicks.cs uses none of them (Label only in a comment), so they can't compile there.
 using Point = ElvaRo.RenderingDefinitions.Point;
 using Rectangle = ElvaRo.RenderingDefinitions.Rectangle;
 using Size = ElvaRo.RenderingDefinitions.Size;

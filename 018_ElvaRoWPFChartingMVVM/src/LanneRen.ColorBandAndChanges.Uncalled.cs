@@ -1,8 +1,8 @@
 // Out of the build: a repeat. RenderOverlayLabel(OverlayLabel) is declared twice in the chart class (CS0111);
 // the fuller copy in LightningChart.WPF.ChartingMVVM.cs (bitmap-only nag labels sized from the fill bitmap)
-// stays built, this LanneRen.33.cs copy is kept here verbatim.
+// stays built, this LanneRen.ColorBandAndChanges.cs copy is kept here verbatim.
 
-// Also out of the build, verbatim from LanneRen.33.cs: two using directives on types declared nowhere (no part declares
+// Also out of the build, verbatim from LanneRen.ColorBandAndChanges.cs: two using directives on types declared nowhere (no part declares
 // ToolBarNavigation or RenderingDefinitions.RenderingMode; nothing in the file uses either name) - inside the namespace below.
 namespace ElvaRo.WPF.ChartingMVVM
 {

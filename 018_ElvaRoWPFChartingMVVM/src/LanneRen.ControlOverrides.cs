@@ -72,9 +72,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         // Control-layer state that the handlers below read: amxeu = the redraw request that requestUpdate sets and OnRender
         // clears, m_bControlLoaded = set by OnChartLoaded, amxho = the keep-focus flag of the key handlers, amxhl = the image
-        // the engine presents into, amxhq = inertia started for this gesture (LightningChart.34 reads it),
-        // isRunningRender3D_lockedState = the first-pan flag of a gesture (LanneRen.9 multiTouchPanView), amxdc/amxdd = the
-        // gesture centre (UpdateGestureCenter, read by LanneRen.9 and ViewXY SetPanStartReference).
+        // the engine presents into, amxhq = inertia started for this gesture (LightningChart.ManipulationAndThemes reads it),
+        // isRunningRender3D_lockedState = the first-pan flag of a gesture (LanneRen.BarsAndTouch multiTouchPanView), amxdc/amxdd = the
+        // gesture centre (UpdateGestureCenter, read by LanneRen.BarsAndTouch and ViewXY SetPanStartReference).
         internal bool amxeu;
         internal bool m_bControlLoaded;
         internal bool amxho;
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal System.Windows.Interop.HwndSource m_hWndSource;
         internal System.Windows.Interop.HwndSourceHook m_hookToWndProc;
 
-        // OnChartLoaded calls this; it installs the chart's window hook (LightningChart.34 WndProcHook).
+        // OnChartLoaded calls this; it installs the chart's window hook (LightningChart.ManipulationAndThemes WndProcHook).
         private void InitializeWndProcHook()
         {
             // Without a window handle no hook can be installed yet; the method returns and can be

@@ -1,4 +1,4 @@
-// DeviceTypeIsForcingCreation(requested type, current type), which LanneRen.9 InitializeRenderingDevice calls.
+// DeviceTypeIsForcingCreation(requested type, current type), which LanneRen.BarsAndTouch InitializeRenderingDevice calls.
 using System;
 
 namespace ElvaRo.WPF.ChartingMVVM

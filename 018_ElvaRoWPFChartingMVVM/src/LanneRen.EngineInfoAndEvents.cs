@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private BeforeRenderingEventHandler amxew;
         private MouseButtonEventHandler amxex;
         private CaptureEventHandler amxey;
-        // Raised when the engine setup changes the rendering device (LanneRen.5; ViewRoundBase subscribes to it).
+        // Raised when the engine setup changes the rendering device (LanneRen.ThemesAndPrinting; ViewRoundBase subscribes to it).
         public event RenderingEngineChangedHandler RenderingEngineChanged;
         // Annotations drawn behind / in front of the series, filled by UpdateAnnotations below.
         internal List<Annotations.AnnotationXY> amxfz = new List<Annotations.AnnotationXY>();

@@ -1,8 +1,8 @@
-// EngineMessage: the chart's handler of the engine's messages; LanneRen.4's engine release unhooks it
+// EngineMessage: the chart's handler of the engine's messages; LanneRen.InputAndLifetime's engine release unhooks it
 // (`rd.EngineMessage -= this.EngineMessage`). It takes the core's message type (ElvaRo.WPF.BindableCharting.EngineMessageType,
 // not the chart's enum of the same name).
-// DisposeContent: the release work of the chart's Dispose(bool), which LanneRen.4 calls. The timer handlers it unhooks are
-// the ones CreateTimer hooks; amxfz / amxgb are the annotation lists (LanneRen.10) and amxfy the Y grid strip list.
+// DisposeContent: the release work of the chart's Dispose(bool), which LanneRen.InputAndLifetime calls. The timer handlers it unhooks are
+// the ones CreateTimer hooks; amxfz / amxgb are the annotation lists (LanneRen.EngineInfoAndEvents) and amxfy the Y grid strip list.
 using System;
 using ElvaRo.Licensing;
 using ElvaRo.RenderingDefinitions;

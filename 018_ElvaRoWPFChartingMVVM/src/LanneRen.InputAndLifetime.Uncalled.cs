@@ -1,4 +1,4 @@
-// Out of the build: uncalled first-commit members of LanneRen.4.cs, kept verbatim (no caller in 017/018; written on names
+// Out of the build: uncalled first-commit members of LanneRen.InputAndLifetime.cs, kept verbatim (no caller in 017/018; written on names
 // declared in no part): VerifyNewPosition.
 
 namespace ElvaRo.WPF.ChartingMVVM

@@ -1,3 +1,3 @@
-// Out of the build: a first-commit using directive of LanneRen.26.cs, kept verbatim. It aliases
-// ElvaRo.RenderingDefinitions.SweepDirection, which no part declares; LanneRen.26.cs uses no SweepDirection.
+// Out of the build: a first-commit using directive of LanneRen.LegendEntry.cs, kept verbatim. It aliases
+// ElvaRo.RenderingDefinitions.SweepDirection, which no part declares; LanneRen.LegendEntry.cs uses no SweepDirection.
 using SweepDirection = ElvaRo.RenderingDefinitions.SweepDirection;

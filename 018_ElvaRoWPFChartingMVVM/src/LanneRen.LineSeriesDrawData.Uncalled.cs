@@ -1,4 +1,4 @@
-// Out of the build: first-commit method bodies of LanneRen.23.cs replaced by 016's (method-level join), kept verbatim.
+// Out of the build: first-commit method bodies of LanneRen.LineSeriesDrawData.cs replaced by 016's (method-level join), kept verbatim.
 // Each is a rewrite on members declared nowhere; the built method of the same name takes 016's body.
 using System;
 using System.Collections.Generic;

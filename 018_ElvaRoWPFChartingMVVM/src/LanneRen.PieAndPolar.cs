@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             for (int ampAxisIndex = 0; ampAxisIndex < m_viewPolar.m_listAxesPolar.Count; ampAxisIndex++)
             {
                 AxisPolar ampAxis = m_viewPolar.m_listAxesPolar[ampAxisIndex];
-                DrawPolarIntensityGridSeries(ampAxis); // intensity grids first (LanneRen.15.joined.cs)
+                DrawPolarIntensityGridSeries(ampAxis); // intensity grids first (LanneRen.PolarIntensityGrid.cs)
 
                 for (int iSeriesIdx = 0; iSeriesIdx < listSeriesAll.Count; iSeriesIdx++)
                 {

@@ -1,4 +1,4 @@
-// The intensity grid part of the polar series pass. DrawPolarSeries (LanneRen.15) draws only SeriesBasePolar; the view
+// The intensity grid part of the polar series pass. DrawPolarSeries (LanneRen.PieAndPolar) draws only SeriesBasePolar; the view
 // holds the grids in m_listIntensityGridSeries (the IntensityGridSeries property), so DrawPolarSeries calls this at the
 // top of each amplitude axis, before that axis' series. The effect parameter names are tastd.anfys tokens (technique,
 // ShaderIndex, entry count, entry value and colour names). The series title is not drawn: RoundItemBase.m_titleLocation

@@ -854,7 +854,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
     }
 
     #region Theme colour helpers (joined from 016 LanneRen.8.cs)
-    // The theme code (ApplyThemeColors above, ThemeBasics in LightningChart.34.cs) calls these under the names below
+    // The theme code (ApplyThemeColors above, ThemeBasics in LightningChart.ManipulationAndThemes.cs) calls these under the names below
     // (other names in brackets); Color is the WPF colour.
 
     // [ColorRGBA] A is a fraction from 0 to 1, truncated when scaled.

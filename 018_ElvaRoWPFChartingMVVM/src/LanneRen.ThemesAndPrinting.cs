@@ -240,13 +240,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (inited)
                 {
                     m_rd = engine;
-                    // The chart hears the engine's messages (LanneRen.4's release unhooks it).
+                    // The chart hears the engine's messages (LanneRen.InputAndLifetime's release unhooks it).
                     m_rd.EngineMessage += this.EngineMessage;
                     m_rendererDeviceType = candidate;
                     m_iRenderEngine = d11 ? 11 : 9;
                     // GetRenderDeviceInfo's MaxAntiAliasLevel (set nowhere else): the started engine's.
                     m_maxAntiAliasLevel = engine.MaxAntiAliasLevel();
-                    // The string measurer is bound to one engine instance (LanneRen.2's engine swap rebinds it too).
+                    // The string measurer is bound to one engine instance (LanneRen.LegendScaleLayout's engine swap rebinds it too).
                     setFontMeasurer(null);
                     break;
                 }
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         // The engine candidates for a requested device type; engineInit hands each candidate the start settings of
-        // LanneRen.10 UpdateRenderParametersForThisFrame.
+        // LanneRen.EngineInfoAndEvents UpdateRenderParametersForThisFrame.
         private static RendererDeviceType[] GetDeviceCandidates(RendererDeviceType requested)
         {
             switch (requested)

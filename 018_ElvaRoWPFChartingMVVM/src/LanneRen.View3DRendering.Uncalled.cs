@@ -1,5 +1,5 @@
 // (also moved here verbatim, uncalled, on names declared nowhere: amxrl)
-// Out of the build: first-commit method bodies of LanneRen.11.cs replaced by 016's (method-level join), kept verbatim.
+// Out of the build: first-commit method bodies of LanneRen.View3DRendering.cs replaced by 016's (method-level join), kept verbatim.
 // Each is a rewrite on members declared nowhere; the built method of the same name takes 016's body.
 using System;
 using System.Collections.Generic;

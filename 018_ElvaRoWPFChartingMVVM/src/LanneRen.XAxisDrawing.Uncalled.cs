@@ -1,4 +1,4 @@
-// Out of the build: the first-commit body of fnDrawAxisX (LanneRen.21.cs), kept verbatim. It is a rewrite on
+// Out of the build: the first-commit body of fnDrawAxisX (LanneRen.XAxisDrawing.cs), kept verbatim. It is a rewrite on
 // members declared nowhere (AxisX.m_scaleNib/AxisArea/ScaleValue, RenderObject, IRenderingEngine.CreateLines ...);
 // the built fnDrawAxisX takes 016's DrawXAxis body (same parameters).
 using System;

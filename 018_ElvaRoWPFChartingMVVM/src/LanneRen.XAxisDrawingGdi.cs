@@ -1,5 +1,5 @@
-// DrawAxisX: the GDI pass of one X axis that DrawGraphics (LanneRen.29.cs) calls five times. It uses the members that
-// the Direct3D pass fnDrawAxisX (LanneRen.21) uses at the same statements, and draws through GdiRenderer.
+// DrawAxisX: the GDI pass of one X axis that DrawGraphics (LanneRen.GraphicsAndCursors.cs) calls five times. It uses the members that
+// the Direct3D pass fnDrawAxisX (LanneRen.XAxisDrawing) uses at the same statements, and draws through GdiRenderer.
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool allowEndPointLabels = (axisX.m_iEndPointMajorTickThreshold > -1) ? labelCounter < axisX.m_iEndPointMajorTickThreshold : true;
 
             // The end-point label step and its two overlap tests are this pass's local functions, as in the Direct3D twin DrawXAxis
-            // (LightningChart.21: ApplyMinMaxTickValues with the tests "v > v0" for the minimum and "v < v0" for the maximum); the
+            // (LightningChart.LegendBoxContent: ApplyMinMaxTickValues with the tests "v > v0" for the minimum and "v < v0" for the maximum); the
             // step's body stands compiled in LightningChart.46 (fn.AddEndPointLabel) and runs on this method's locals.
             bool DeltaFirst(double v, double v0, double v1, double v2) { return v > v0; }
             bool DeltaLast(double v, double v0, double v1, double v2) { return v < v0; }

@@ -1,4 +1,4 @@
-// AddYAxisToList: the step of the margin pass (LanneRen.16.cs :931/:952) that sets one Y axis's side alignment.
+// AddYAxisToList: the step of the margin pass (LanneRen.AxesLayout.cs :931/:952) that sets one Y axis's side alignment.
 // Alignment.ToDiv() is written out at its one use.
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;

@@ -1,4 +1,4 @@
-// The Y-axis label passes' state types: LanneRen.18 amxwz uses dcner/dcnes/dcnet and LanneRen.31 amycj the same three
+// The Y-axis label passes' state types: LanneRen.YAxesDrawing amxwz uses dcner/dcnes/dcnet and LanneRen.YAxesDrawingGdi amycj the same three
 // shapes as dcnej/dcnek/dcnel: a draw flag (amyjr), the label state (text amyjs, time format amyjt, colour amyka, label
 // X amykg, label list amykh) and the per-axis builder (label location amyjx, font amyjz, measured rectangle amykb,
 // label gap amyki, axis amykj) with its two overlap tests and its end-label step, which the passes hand the other two

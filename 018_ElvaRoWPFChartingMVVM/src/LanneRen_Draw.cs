@@ -1176,7 +1176,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         // The last pixel alignment offset applied below (NaN after three unsettled passes); PixelAlignmentOffset
-        // (LightningChart.2) returns it.
+        // (LightningChart.LicenseAndAlignment) returns it.
         internal PointFloat amxby;
 
         /// <summary>

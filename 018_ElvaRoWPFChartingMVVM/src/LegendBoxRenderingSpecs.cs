@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal SharedFont amzlw, amzlx; // fontCategory, fontSeriesTitle
         internal PointInt amzma, amzmb, amzmc; // pointTitleStartOffset, pointScaleBoxStartOffset, pointUnitTextStartOffset
         internal int amzmd, amzme; // iLegendBoxIconWidth, iLegendBoxIconHeight
-        /// <summary> Sizes the views measure while laying the box out (ViewBase, ViewPie3D, View3D.8). </summary>
+        /// <summary> Sizes the views measure while laying the box out (ViewBase, ViewPie3D, View3D.CameraAndLayout). </summary>
         internal float fSeriesLBWidth;
         internal int iSeriesLBHeight;
         internal int iCategoryWidthMax;

@@ -1,4 +1,4 @@
-// Out of the build: uncalled first-commit members of LightningChart.18.cs, kept verbatim. CompareAscending/CompareDescending
+// Out of the build: uncalled first-commit members of LightningChart.BandTitle.cs, kept verbatim. CompareAscending/CompareDescending
 // have no caller in 017/018 and take SortItem, declared in no part.
 
 namespace ElvaRo.WPF.ChartingMVVM;

@@ -1,4 +1,4 @@
-// Out of the build: uncalled first-commit members of LightningChart.8.cs, kept verbatim (no caller in 017/018; written on names
+// Out of the build: uncalled first-commit members of LightningChart.Bars3DAndPie.cs, kept verbatim (no caller in 017/018; written on names
 // declared in no part): GetEllipseEdgePoint.
 
 namespace ElvaRo.WPF.ChartingMVVM

@@ -1,5 +1,5 @@
 // The chart's IComponentConnector half, which the XAML compiler writes beside InitializeComponent
-// (LightningChart.34.cs): the chart's markup names no element and wires no event, so Connect only
+// (LightningChart.ManipulationAndThemes.cs): the chart's markup names no element and wires no event, so Connect only
 // records that the component is loaded, as the generated code does.
 using System.ComponentModel;
 using System.Windows.Markup;

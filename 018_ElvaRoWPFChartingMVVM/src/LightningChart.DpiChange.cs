@@ -1,7 +1,7 @@
-// amxit: the WM_DPICHANGED handler that WndProcHook (LightningChart.34) calls. amxku updates the DPI and amxbu is the
+// amxit: the WM_DPICHANGED handler that WndProcHook (LightningChart.ManipulationAndThemes) calls. amxku updates the DPI and amxbu is the
 // factor it writes; ReleaseAssets frees the draw data, applyPixelAlignmentOffset updates the pixel offset and
-// requestUpdate (LanneRen.9) requests a render (LightningChart.34 also calls it on WM_DISPLAYCHANGE). It reads
-// m_fDPIFromMonitor, the OnDPIChanged event of the public DPIChangedHandler delegate (LightningChart.35), user32
+// requestUpdate (LanneRen.BarsAndTouch) requests a render (LightningChart.ManipulationAndThemes also calls it on WM_DISPLAYCHANGE). It reads
+// m_fDPIFromMonitor, the OnDPIChanged event of the public DPIChangedHandler delegate (LightningChart.NestedTypes), user32
 // SetWindowPos with the SWP_* flags it passes, and LoWord.
 using System;
 using System.Runtime.InteropServices;

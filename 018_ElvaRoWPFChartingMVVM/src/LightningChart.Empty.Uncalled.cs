@@ -1,5 +1,5 @@
-// Out of the build: LegendBox_RenderBox of LightningChart.33.cs, a repeat of the legend-box XY item
-// that the chart calls as amxzv (LanneRen.26); nothing calls this copy, and its body needs FontRD / LegendToolTip,
+// Out of the build: LegendBox_RenderBox of LightningChart.Empty.cs, a repeat of the legend-box XY item
+// that the chart calls as amxzv (LanneRen.LegendEntry); nothing calls this copy, and its body needs FontRD / LegendToolTip,
 // declared nowhere. Moved here verbatim.
 using System;
 using System.Collections.Concurrent;

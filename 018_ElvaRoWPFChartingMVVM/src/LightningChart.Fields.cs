@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal ChartTitlePosition m_titlePosition;
         internal System.Windows.Vector m_translationSum;
         internal bool m_bUseGDI;
-        // amxec is set around the Direct3D frame and amxdn counts the frames drawn (LightningChart.3 and LanneRen.5 use them).
+        // amxec is set around the Direct3D frame and amxdn counts the frames drawn (LightningChart.RenderFrame and LanneRen.ThemesAndPrinting use them).
         internal bool amxec;
         internal long amxdn;
         internal ClipboardImageFormat m_clipboardImageformat;
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal System.Drawing.Printing.PageSettings m_pageSettingsForVectorPrint;
         internal int m_iActiveEffectCount = 0;
         internal System.Collections.Generic.List<RectangleRD> m_listGridFillRectsX = new System.Collections.Generic.List<RectangleRD>();
-        internal System.Collections.Generic.List<RectangleRD> amxfy = new System.Collections.Generic.List<RectangleRD>(); // Y-axis grid strips, LanneRen.18/.31
+        internal System.Collections.Generic.List<RectangleRD> amxfy = new System.Collections.Generic.List<RectangleRD>(); // Y-axis grid strips, LanneRen.YAxesDrawing/.31
         // Fields and dependency properties the partial files read. The static ones that the static constructor
         // (LightningChart.cs) assigns are declared without initializers.
         public static readonly System.Windows.DependencyProperty ActiveViewProperty;
@@ -204,10 +204,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         private const int WM_DPICHANGED = 0x02E0;
         private const int WM_PAINT = 0x000F;
         internal int _iAlfUpdateErrorLevel;
-        // The last licence error level and the lock its writers take (LightningChart.2/.3 read them).
+        // The last licence error level and the lock its writers take (LightningChart.LicenseAndAlignment/.3 read them).
         internal int amxag;
         internal readonly object amxai = new object();
-        // Message texts LightningChart.3 formats at the licence-timeout, licence-failure and engine-reinitialization reports.
+        // Message texts LightningChart.RenderFrame formats at the licence-timeout, licence-failure and engine-reinitialization reports.
         private const string C_LICERR_UNLICENSED = "Update timeout.";
         private const string C_LICERR_UNLICENSED_DURING_EXECUTION = "License check has failed with code {0}.";
         private const string C_ERROR_REINITIALIZATION = "Unhandled error on frame drawing causing engine reinitialization: ";
@@ -278,15 +278,15 @@ namespace ElvaRo.WPF.ChartingMVVM
         // The render device and rendering states (NotCreated: LanneRen.cs's name for DeviceNotCreated).
         internal enum DeviceState { DeviceNotCreated, DeviceAvailable, DeviceAvailableOccluded, DeviceNotAvailableDrawError, DeviceNotAvailableWaitingCreationOnTimer, DeviceNotAvailableSessionValid, DeviceNotAvailableSessionInvalid, NotCreated = DeviceNotCreated }
         internal enum RenderingState { DrawingEnabled, DrawingDisabled, DrawingDisabledByResize, Drawing };
-        // The palette axis scale that the palette-shader setup (LightningChart.WPF.ChartingMVVM.2 SetPaletteShaderParameters)
+        // The palette axis scale that the palette-shader setup (LightningChart.WPF.ChartingMVVM.LineSeries SetPaletteShaderParameters)
         // uses; the value goes to the shader as its transformation type ("ShaderIndex").
         internal enum PaletteAxisScale { LinearAscending, LinearDescending, LogAscending, LogDescending, StepsAscending, StepsDescending }
         // The event TransformChanged (LightningChart.cs) over its delegate field amxdm, raised when a frame is drawn.
         internal delegate void TransformChangedEvent();
         private TransformChangedEvent amxdm;
-        // Smith frame's available diameter (LightningChart.10 Impl_SetImgTime writes it; nothing reads it).
+        // Smith frame's available diameter (LightningChart.RoundViewDrawing Impl_SetImgTime writes it; nothing reads it).
         internal double amxfl;
-        // Polar frame's available diameter (LanneRen.15 UpdateLastSumPieWidth writes the view's diameter; nothing reads it).
+        // Polar frame's available diameter (LanneRen.PieAndPolar UpdateLastSumPieWidth writes the view's diameter; nothing reads it).
         internal double amxff;
         // The chart's id, read by ChartInfo.GatherChartInfo.
         internal int m_id;

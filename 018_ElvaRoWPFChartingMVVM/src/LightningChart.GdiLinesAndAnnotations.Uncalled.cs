@@ -1,4 +1,4 @@
-// Out of the build: uncalled first-commit members of LightningChart.27.cs, kept verbatim (no caller in 017/018; written on names
+// Out of the build: uncalled first-commit members of LightningChart.GdiLinesAndAnnotations.cs, kept verbatim (no caller in 017/018; written on names
 // declared in no part): amybs.
 
 namespace ElvaRo.WPF.ChartingMVVM

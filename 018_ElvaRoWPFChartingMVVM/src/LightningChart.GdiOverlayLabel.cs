@@ -1,11 +1,11 @@
-// Chart members that LightningChart.4 reads.
+// Chart members that LightningChart.OverlaysAndHighlights reads.
 // amyfh: the action that FreeUnmanagedResources' device-recovery tail queues on the dispatcher (starts the
 // device-recreation timer if one exists).
 // amxee: the debug help request flag that DrawDebugData tests (help text or status line); nothing sets it, so the
 // status line is drawn.
 // amyds(OverlayLabel): the GDI overlay-label painter of the Paint* nag painters. Like its Direct3D twin
 // RenderOverlayLabel (LightningChart.WPF.ChartingMVVM.cs :142) it measures with amxcp, fills with RenderFill, draws the
-// rectangle with DrawRectangle (LightningChart.30) and the text with GdiRenderer.DrawText.
+// rectangle with DrawRectangle (LightningChart.TitlesAndBackgrounds) and the text with GdiRenderer.DrawText.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.OverlayElements;
 using ElvaRo.WPF.ChartingMVVM.Annotations;

@@ -1,5 +1,5 @@
 // ChartPropertiesChanged: the Width/Height metadata override that the chart's static constructor (LightningChart.cs)
-// registers; it resizes through OnResizeInternal (LanneRen.4).
+// registers; it resizes through OnResizeInternal (LanneRen.InputAndLifetime).
 // mtvjh(int, bool): the static report HighLowSeriesBase :450 calls when device data outlives the renderer; it does nothing.
 using System;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;

@@ -1,5 +1,5 @@
-// Out of the build: uncalled first-commit members of LightningChart.2.cs, kept verbatim (no caller in 017/018; 016's twin
-// LanneRen.2 DrawTestPattern is uncalled too; written on names declared in no part: amwyl, CreatePolygonPrimitive, RenderPrimitive,
+// Out of the build: uncalled first-commit members of LightningChart.LicenseAndAlignment.cs, kept verbatim (no caller in 017/018; 016's twin
+// LanneRen.LegendScaleLayout DrawTestPattern is uncalled too; written on names declared in no part: amwyl, CreatePolygonPrimitive, RenderPrimitive,
 // LinePatternRD, LineJoinRD, ToPackedColor, AntiAliasingRD): _DrawPixelAlignmentTest.
 
 namespace ElvaRo.WPF.ChartingMVVM

@@ -1,5 +1,5 @@
 // (also moved here verbatim, uncalled, on names declared nowhere: RunDeferredUpdate)
-// Out of the build: an uncalled first-commit member of LightningChart.34.cs, kept verbatim. RendererChoice is used by
+// Out of the build: an uncalled first-commit member of LightningChart.ManipulationAndThemes.cs, kept verbatim. RendererChoice is used by
 // nothing in 017/018 and is written on LightningChart.dcndx (amyfy/amyfz), declared in no part.
 using System;
 

@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             return lineVec.ToArray();
         }
 
-        // deleteMapRec: the line pass above and the region pass in LanneRen.17 shift a layer's cached draw data with it by the
+        // deleteMapRec: the line pass above and the region pass in LanneRen.MapRendering shift a layer's cached draw data with it by the
         // map's panning amount.
         private void deleteMapRec(DrawData[] renderables, float dX, float dY)
         {

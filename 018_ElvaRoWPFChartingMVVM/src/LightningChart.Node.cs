@@ -41,8 +41,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal bool m_bDisposing;
         internal bool m_bDisposed;
         // Feature numbers that the partial files compare: 11 is the engine's DirectX version that LanneRen.xaml compares,
-        // 12 the Smith view's feature slot. FeatureNumberTraderPro is the licence result that the frame loop (LightningChart.3)
-        // waits 4000 ms on; its value, 21, is the literal that LightningChart.34 names with it (254, 231, 21).
+        // 12 the Smith view's feature slot. FeatureNumberTraderPro is the licence result that the frame loop (LightningChart.RenderFrame)
+        // waits 4000 ms on; its value, 21, is the literal that LightningChart.ManipulationAndThemes names with it (254, 231, 21).
         private const int FeatureNumberViewPie3D = 11;
         private const int FeatureNumberViewSmith = 12;
         private const int FeatureNumberTraderPro = 21;

@@ -1,4 +1,4 @@
-// Out of the build: uncalled first-commit members of LightningChart.2.xaml.cs, kept verbatim (no caller in 017/018; written on names
+// Out of the build: uncalled first-commit members of LightningChart.RectangleFill.cs, kept verbatim (no caller in 017/018; written on names
 // declared in no part): PaintRectangle_LGA_norotation.
 
 namespace ElvaRo.WPF.ChartingMVVM

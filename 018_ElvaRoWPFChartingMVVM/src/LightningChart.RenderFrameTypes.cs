@@ -1,9 +1,9 @@
-// Chart members that LightningChart.3 (RenderFrame's export and event passes) reads.
+// Chart members that LightningChart.RenderFrame (RenderFrame's export and event passes) reads.
 // ChangedSizeRenderingOldValues: the values an export at another size restores, under the names RenderFrame reads
 // (RenderingOptimization = amygo, Width/Height = amuts/amutt, Margin = amygp, UpdateType = amygq, NeedToStartDrawTimer =
 // amygr, SavingToFile = amygs, GDIRendering = amygt, FileName = amygu, AntialiasOptions = amygv); internal, as the chart's
 // field of this type is. (The save result RenderFrame writes is saveSucceeded, LanneRen_Draw.)
-// dcnem: the closure that LightningChart.3 :1018-1024 forms over a local ManualResetEvent for `() => mre.Set()`
+// dcnem: the closure that LightningChart.RenderFrame :1018-1024 forms over a local ManualResetEvent for `() => mre.Set()`
 // (amykn = the event, amyko = the action that sets it).
 using System.Windows;
 using BitmapAntialiasOptions = ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions;

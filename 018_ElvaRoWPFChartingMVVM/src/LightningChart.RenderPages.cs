@@ -1,7 +1,7 @@
-// The Direct3D per-page pass that LightningChart.12 amxuw calls as amxux / amxva, and
-// LayoutCheck_GetCurrentChartRectRD (called here and in LanneRen.28), with the page settings/range names
-// amznp/amznq, ListVisibleRangePage0/amzno (LightningChart.12/.16/.27). It uses the same members as the GDI pass
-// (LanneRen.28 DoRenderingJobs_Annotations_Render / _Conditional_GridDraw / _Range), with the Direct3D callees
+// The Direct3D per-page pass that LightningChart.XYRendering amxuw calls as amxux / amxva, and
+// LayoutCheck_GetCurrentChartRectRD (called here and in LanneRen.RenderingJobs), with the page settings/range names
+// amznp/amznq, ListVisibleRangePage0/amzno (LightningChart.XYRendering/.16/.27). It uses the same members as the GDI pass
+// (LanneRen.RenderingJobs DoRenderingJobs_Annotations_Render / _Conditional_GridDraw / _Range), with the Direct3D callees
 // drawing through m_rd.
 using System.Collections.Generic;
 using System.Text;
@@ -339,8 +339,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             return activeAxisRange;
         }
 
-        // The digital line series pass, which RenderPages above (Direct3D engine) and LanneRen.28 DoRenderingJobs (isGDI
-        // true) call, with its clip rectangle helper. It uses the names of the block-series pass (LightningChart.23
+        // The digital line series pass, which RenderPages above (Direct3D engine) and LanneRen.RenderingJobs DoRenderingJobs (isGDI
+        // true) call, with its clip rectangle helper. It uses the names of the block-series pass (LightningChart.LineAndBlockSeries
         // RenderBlockSeries): ViewXY.anapt prepares the series, mudcp/mudcq are the sweep page clip rectangles, mudcr the
         // visible range index, DigitalLineSeries.muahu refreshes the rendering data, BlockSeriesBase.inhwj tells whether a
         // series marker is visible, amxvi makes the clip areas and muanm holds the combined clip areas.

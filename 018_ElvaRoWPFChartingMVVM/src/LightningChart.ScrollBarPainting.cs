@@ -1,5 +1,5 @@
 // HideChild(HorizontalScrollBar) / HideChild(VerticalScrollBar): the scroll-bar painters that ShowFloatingMessage
-// (LightningChart.2) calls for each bar. They use the ScrollBarBase members (m_scrollBarBounds, the button, arrow,
+// (LightningChart.LicenseAndAlignment) calls for each bar. They use the ScrollBarBase members (m_scrollBarBounds, the button, arrow,
 // thumb and focus geometries, m_bHasKeyFocus); the client size is m_iClientSizeW/H, and the bar is drawn with
 // m_PaintRectangle; LineStyle's joint mitering is m_lineState.
 using ElvaRo.Common.InternalExtensions;

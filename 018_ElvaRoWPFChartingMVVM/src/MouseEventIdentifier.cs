@@ -1,4 +1,4 @@
-// MouseEventIdentifier: the button states that the mouse handlers use (LanneRen.4 OnMouseEnter/OnLostMouse); their
+// MouseEventIdentifier: the button states that the mouse handlers use (LanneRen.InputAndLifetime OnMouseEnter/OnLostMouse); their
 // IsEmpty() tells that no button is down.
 namespace ElvaRo.WPF.ChartingMVVM
 {

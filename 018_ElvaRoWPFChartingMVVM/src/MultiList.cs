@@ -1,4 +1,4 @@
-// MultiList: the chart's cursor passes walk the block-series lists with it (LanneRen.29 names it ConcurrentDrawEnumerable<T>,
+// MultiList: the chart's cursor passes walk the block-series lists with it (LanneRen.GraphicsAndCursors names it ConcurrentDrawEnumerable<T>,
 // ViewRoundBase jjktp<T>).
 using System;
 using System.Collections;

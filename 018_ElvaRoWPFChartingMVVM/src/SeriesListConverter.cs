@@ -1,4 +1,4 @@
-// The view's block series collections as one List<BlockSeriesBase> for the block series pass (LanneRen.28 calls it).
+// The view's block series collections as one List<BlockSeriesBase> for the block series pass (LanneRen.RenderingJobs calls it).
 using System.Collections.Generic;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 

@@ -1,5 +1,5 @@
-// Tools3D: the 3D helpers that LanneRen.13 calls as Tools3D and others call as jjkvf (mtxdd =
-// CalculateRectProjectionOnVector in Axis3DBase/AxisY, mttvr = CalcAngleBetweenVectors in View3D.7). Only the called members.
+// Tools3D: the 3D helpers that LanneRen.Axis3DDrawing calls as Tools3D and others call as jjkvf (mtxdd =
+// CalculateRectProjectionOnVector in Axis3DBase/AxisY, mttvr = CalcAngleBetweenVectors in View3D.MoveAndWheel). Only the called members.
 namespace ElvaRo.WPF.ChartingMVVM {
     using LCDefinitions = ElvaRo.RenderingDefinitions;
 

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 	public class Triggering : ChartNode
 	{
 		#region Fields
-		// The static X grid line data the chart builds (LanneRen.19 amzsn/amzso).
+		// The static X grid line data the chart builds (LanneRen.AxisGridsAndTicks amzsn/amzso).
 		[NonSerialized()] internal global::ElvaRo.RenderingEngine.DrawData m_ddMinorGrid;
 		[NonSerialized()] internal global::ElvaRo.RenderingEngine.DrawData m_ddMajorGrid;
 		[NonSerialized()] internal AxisX m_oAxisX;

@@ -1,5 +1,5 @@
 // Out of the build: DoAxisDrawingX of UserControl_ChartXY.xaml.cs, a repeat of the X-axis drawing
-// that the chart calls as fnDrawAxisX (LanneRen.21); nothing calls this copy, and its body needs TextDisplayable /
+// that the chart calls as fnDrawAxisX (LanneRen.XAxisDrawing); nothing calls this copy, and its body needs TextDisplayable /
 // ScaleBreakBins, declared nowhere. Moved here verbatim.
 
 namespace ElvaRo.WPF.ChartingMVVM

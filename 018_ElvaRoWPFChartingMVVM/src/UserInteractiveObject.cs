@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         [NonSerialized]
         internal float _itemDragOffsetY0 = float.NaN;
         // The chart's title placement writes and reads them under these names (LightningChart_SamplePoints,
-        // LightningChart.30): the dragged title sits in the left / right margin (_itemDragOffsetX0 holds the fraction of
+        // LightningChart.TitlesAndBackgrounds): the dragged title sits in the left / right margin (_itemDragOffsetX0 holds the fraction of
         // that margin).
         [NonSerialized]
         internal bool amzcc;

@@ -1,5 +1,5 @@
 // tasqq: one horizontal segment of an X axis (the axis range). The X axis splits its range at scale breaks and,
-// when sweeping, into pages; each piece is one of these. The chart reads it (LightningChart.23/24/26/27,
+// when sweeping, into pages; each piece is one of these. The chart reads it (LightningChart.LineAndBlockSeries/24/26/27,
 // AnnotationXY) and AxisX builds it (also under the name jjkut): Maximum (also Max), the scale-break index
 // (ScaleBreakIndex, also mtwyn), LogMinimum/LogMaximum (also mtwyl/mtwym), Minimum (amvfh) and DrawRectangle (amzod).
 // The sweep flag (mtwyp) and the major-grid values (mtwyq) are used only by AxisX.

@@ -749,7 +749,7 @@ namespace ElvaRo.WPF.Trader
             return new CustomAxisTick(xAxisMain, xValue, "", 0, true, Definitions.AppearanceSettings.GridLineColor, CustomTickStyle.Grid);
         }
 
-        // Called at the end of SetAppearance (TradingChart.4.cs).
+        // Called at the end of SetAppearance (TradingChart.Appearance.cs).
         // The drawing tools' annotations: those in the view whose Tag is a tool of this chart (each tool tags its own).
         private List<ElvaRo.WPF.Charting.Annotations.AnnotationXY> GetDrawingToolAnnotationUIElements()
         {
@@ -758,7 +758,7 @@ namespace ElvaRo.WPF.Trader
 
         private readonly DrawToolManager _drawToolManager = new DrawToolManager();
 
-        // Used by SetAppearance (TradingChart.4.cs). The tools' colours are set by SetAppearance's loops before the call,
+        // Used by SetAppearance (TradingChart.Appearance.cs). The tools' colours are set by SetAppearance's loops before the call,
         // so SetColors sets nothing.
         private sealed class DrawToolManager
         {

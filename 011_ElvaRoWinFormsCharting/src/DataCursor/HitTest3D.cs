@@ -1,5 +1,5 @@
 // HitTest3D: what a 3D data cursor found under the pointer and what it built to show it (used in DataCursor3D.cs
-// and DataCursor3D.2.cs): the node and the axis values hit, the three value strings and their title rectangles, the screen
+// and DataCursor3D.AxisIndicators.cs): the node and the axis values hit, the three value strings and their title rectangles, the screen
 // vertices of the three value indicator lines, and the engine vertex data of those lines (freed by Dispose).
 using System;
 using ElvaRo.RenderingDefinitions;

@@ -1,4 +1,4 @@
-// The chart's message resource class: LanneRen.20 reads these by plain property name when a constant line or band
+// The chart's message resource class: LanneRen.StockLinesBands reads these by plain property name when a constant line or band
 // has an invalid axis index.
 namespace ElvaRo
 {

@@ -19,11 +19,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
     public class Annotation3DBase : AnnotationBase
     {
         internal ElvaRo.RenderingEngine.DrawData m_ddTargetProjection;
-        // The chart's 3D annotation pass (LanneRen.12 :495) reads it: false, so Auto shows the crosshair while dragged,
+        // The chart's 3D annotation pass (LanneRen.View3DScene :495) reads it: false, so Auto shows the crosshair while dragged,
         // selected or released only.
         [NonSerialized]
         internal bool m_bShowCrosshairOnIdle;
-        // View3D.7 :604 reads it: false.
+        // View3D.MoveAndWheel :604 reads it: false.
         [NonSerialized]
         internal bool m_bPinCalloutDragEnabled;
         #region >--- Member variables ---

@@ -1010,7 +1010,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			}
 		}
 
-		// IsProcessed: the chart's mouse handlers (LanneRen.4) test it per button while ChartOptions.m_bCaptureMouse is set:
+		// IsProcessed: the chart's mouse handlers (LanneRen.InputAndLifetime) test it per button while ChartOptions.m_bCaptureMouse is set:
 		// true when that button's state in the args is Pressed (the map above).
 		internal static bool IsProcessed(this MouseEventArgs this_, UserInteractiveDeviceButton button)
 		{

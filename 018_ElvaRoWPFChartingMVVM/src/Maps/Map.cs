@@ -3065,7 +3065,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			get { return m_iMouseOverMapItemLayer; }
 		}
-		/// <summary> The view sets the layer index of the hovered item through this property (ViewXY.6 SetCurrentValue). </summary>
+		/// <summary> The view sets the layer index of the hovered item through this property (ViewXY.ZoomAndPan SetCurrentValue). </summary>
 		public static readonly System.Windows.DependencyProperty UserInteractiveDeviceOverMapItemLayerProperty =
 			System.Windows.DependencyProperty.Register("UserInteractiveDeviceOverMapItemLayer", typeof(int), typeof(Map), new System.Windows.PropertyMetadata(-1, UserInteractiveDeviceOverMapItemLayerChanged));
 		internal static void UserInteractiveDeviceOverMapItemLayerChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)

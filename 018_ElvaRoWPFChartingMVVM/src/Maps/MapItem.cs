@@ -48,8 +48,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
         [ NonSerialized ]
         internal Boolean m_bInView = false;
-        // Map's view test sets it when the item comes into view (rjvcn), the map passes (LightningChart.13 TestLines,
-        // LanneRen.17 CreateRegionShapes) when part of it lay outside the view; either way its draw data is rebuilt next time.
+        // Map's view test sets it when the item comes into view (rjvcn), the map passes (LightningChart.MapData TestLines,
+        // LanneRen.MapRendering CreateRegionShapes) when part of it lay outside the view; either way its draw data is rebuilt next time.
         [ NonSerialized ]
         internal Boolean m_bPartlyOutside = false;
 

@@ -1,5 +1,5 @@
 // SurfaceSeries3DBase: the base of SurfaceGridSeries3D, SurfaceMeshSeries3D and WaterfallSeries3D, with the members
-// that they and the chart (LanneRen.11's surface drawing, LightningChart.8/.Render, View3D, the legend box code) use.
+// that they and the chart (LanneRen.View3DRendering's surface drawing, LightningChart.Bars3DAndPie/.Render, View3D, the legend box code) use.
 using System;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
     [Description("Base class of the 3D surface series.")]
     public abstract class SurfaceSeries3DBase : SeriesBase3D
     {
-        // Read by View3D.3 GetAll3DSeriesCollectionCached: false, so surfaces are drawn before the point-line series.
+        // Read by View3D.SwitchesAndLists GetAll3DSeriesCollectionCached: false, so surfaces are drawn before the point-line series.
         internal bool m_Interpolate;
         internal ColorRD m_colorContourLine = ColorRD.Black;
 
@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         public static readonly System.Windows.DependencyProperty DataProperty = System.Windows.DependencyProperty.Register("Data", typeof(SurfacePoint[,]), typeof(SurfaceSeries3DBase), new System.Windows.PropertyMetadata(null));
 
         // ContourPaletteProperty and OnContourPaletteChanged (InvalidateSurfaceRenderObjects rebuilds with the flag
-        // RefreshTargets.InvalidateViews): the chart's theme code (LanneRen.7) sets the surfaces' palette through it.
+        // RefreshTargets.InvalidateViews): the chart's theme code (LanneRen.ThemeColors) sets the surfaces' palette through it.
         /// <summary> Contour palette dependency property. </summary>
         public static readonly System.Windows.DependencyProperty ContourPaletteProperty = System.Windows.DependencyProperty.Register("ContourPalette", typeof(ValueRangePalette), typeof(SurfaceSeries3DBase), new System.Windows.PropertyMetadata(null, OnContourPaletteChanged));
 

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
     [Description("PolarSeries base class.")]
     public abstract class SeriesBaseSmith : SeriesBaseRound, IDisposable, IDataCursor<PointDouble3D>
     {
-        // The Smith pass's rebuild flag (LightningChart.11: rebuild the lines while or just after the series is
+        // The Smith pass's rebuild flag (LightningChart.SmithRendering: rebuild the lines while or just after the series is
         // highlighted).
         internal bool m_bOverlayOverlap = true;
         protected SeriesBaseSmith()

@@ -1,4 +1,4 @@
-// InvalidateFlags: Band and ViewBase use it (the values follow ViewXY.9's ChildPropertyChanged: 32 draw data, 64 legend box icon).
+// InvalidateFlags: Band and ViewBase use it (the values follow ViewXY.ChartNodeInternals's ChildPropertyChanged: 32 draw data, 64 legend box icon).
 namespace ElvaRo.WPF.ChartingMVVM
 {
 	/// <summary>

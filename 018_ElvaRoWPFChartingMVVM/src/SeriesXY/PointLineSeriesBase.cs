@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal int m_iPointsLastRangeSeekStartPointIndex1;
 		internal int m_iPointsPreviousUpdateLastSampleIndex = -1;
 		internal long m_lSolvedPointIndex;
-		// The draw-data state that the chart's point-line pass (LanneRen.23) keeps on each series.
+		// The draw-data state that the chart's point-line pass (LanneRen.LineSeriesDrawData) keeps on each series.
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddLineNewData;
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddPoints;
 		internal object m_vbPage0;
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				ChildPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
-		// The ValueRangePalette dependency property that the chart's theme pass (LanneRen.7) sets with SetCurrentValue.
+		// The ValueRangePalette dependency property that the chart's theme pass (LanneRen.ThemeColors) sets with SetCurrentValue.
 		/// <summary>
 		/// ValueRangePalette as a dependency property (the chart sets it with SetCurrentValue).
 		/// </summary>

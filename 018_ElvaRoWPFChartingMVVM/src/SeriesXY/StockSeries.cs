@@ -1,4 +1,4 @@
-// StockSeries, with WPF colours. The drawing state that the chart keeps on the series (LanneRen.20/.24/.27) is in
+// StockSeries, with WPF colours. The drawing state that the chart keeps on the series (LanneRen.EndPointLabel/.24/.27) is in
 // StockSeries.Rendering.cs.
 using System;
 using System.ComponentModel;

@@ -227,7 +227,7 @@ namespace ElvaRo.Common.InternalEnums
         OnFront,
         // The name the GDI pass uses for Behind (its Direct3D twin passes Behind at the same place).
         OnlyBackgroundObjects = Behind,
-        // Other passes' names for the behind pass (LightningChart.19 / .25).
+        // Other passes' names for the behind pass (LightningChart.MapTilesAndPolygons / .25).
         Default = Behind,
         DrawFirst = Behind
     }

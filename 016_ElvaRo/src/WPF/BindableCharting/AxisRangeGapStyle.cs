@@ -27,8 +27,8 @@ namespace ElvaRo.WPF.BindableCharting
 		/// </summary>
 		[DescriptionAttribute("Draw diagonal line up: /")]
 		DiagonalLineUp,
-		/// <summary> Another name the GDI scale-break drawing (LightningChart.38) compares against for the empty gap;
-		/// its Direct3D twin in LanneRen.21 tests None at the same place (same value as None). </summary>
+		/// <summary> Another name the GDI scale-break drawing (LightningChart.PolygonSeriesGdi) compares against for the empty gap;
+		/// its Direct3D twin in LanneRen.AxisTitlesAndGaps tests None at the same place (same value as None). </summary>
 		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
 		Jump = None,
 		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]

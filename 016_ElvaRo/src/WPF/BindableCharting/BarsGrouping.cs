@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.BindableCharting
 		/// </summary>
 		[DescriptionAttribute("Bars are drawn grouped by their X values.")]
 		ByLocation,
-		/// <summary> The name LightningChart.8's group-width chain tests for evenly spaced index groups. </summary>
+		/// <summary> The name LightningChart.WallsAndBarGroups's group-width chain tests for evenly spaced index groups. </summary>
 		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
 		ByName = ByIndex
 	}

@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.BindableCharting
         #region internal translation
 
         /// <summary>
-        /// When the owner is an AxisPolarBase, its grid draw data is marked dirty (LanneRen.10 rebuilds it) before the change is forwarded.
+        /// When the owner is an AxisPolarBase, its grid draw data is marked dirty (LanneRen.PieAndPolar rebuilds it) before the change is forwarded.
         /// The change is forwarded with this object as sender, whoever raised it.
         /// </summary>
         internal override void ChildPropertyChanged(object sender, object e, uint change_type, string additionalData)

@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.BindableCharting
         [Description("Vertical, allow row spanning.")]
         VerticalColumnSpan,
 
-        /// <summary> The names the chart's horizontal-layout branches test beside HorizontalRowSpan (LanneRen.10, LightningChart.SmithView, LightningChart.42 "Horizontal layout"). </summary>
+        /// <summary> The names the chart's horizontal-layout branches test beside HorizontalRowSpan (LanneRen.PieAndPolar, LightningChart.SmithView, LightningChart.LegendBoxXYGdi "Horizontal layout"). </summary>
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
         HorizontalFlow = Horizontal,
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]

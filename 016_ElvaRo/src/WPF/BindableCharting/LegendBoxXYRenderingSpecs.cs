@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.BindableCharting
 			bShowStockSeriesCategory = AnyShown(view.m_listStockStickSeries, index);
 			bShowLineCollectionCategory = AnyShown(view.m_listLineCollections, index);
 			// Persistence layers and image layers are listed whatever the box index, as the item
-			// list (LanneRen.23) lists them.
+			// list (LanneRen.LegendBoxXYItems) lists them.
 			if (view.m_listPersistentRenderingLayers != null)
 				foreach (PersistentSeriesRenderingLayerBase layer in view.m_listPersistentRenderingLayers)
 					if (layer is PersistentSeriesRenderingIntensityLayer && ((PersistentSeriesRenderingIntensityLayer)layer).m_bShowTextInLegendBox)

@@ -2,7 +2,7 @@ namespace ElvaRo.WPF.BindableCharting
 {
     /// <summary>
     /// The values the chart compares with the int
-    /// CustomLicense.Status (LanneRen.2 licence notice switch, LanneRen.6 trial notice click).
+    /// CustomLicense.Status (LanneRen.DrawChart licence notice switch, LanneRen.MouseAndDispose trial notice click).
     /// No licence code produces a status, so these constants only name what the callers test; the
     /// licence check stays as it is.
     /// </summary>

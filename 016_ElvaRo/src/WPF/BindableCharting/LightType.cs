@@ -19,8 +19,8 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         [Description("Point of light, like sun.")]
         PointOfLight,
-        /// <summary> Names the chart tests for the directional light: LightningChart.9 counts SunLight lights as directional, LanneRenBack
-        /// passes its PointsLight count in the effect's directional-light slot (LightningChart.13/.16 pass the directional count there). </summary>
+        /// <summary> Names the chart tests for the directional light: LightningChart.Objects3D counts SunLight lights as directional, LanneRenBack
+        /// passes its PointsLight count in the effect's directional-light slot (LightningChart.Series3D/.16 pass the directional count there). </summary>
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
         SunLight = Directional,
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]

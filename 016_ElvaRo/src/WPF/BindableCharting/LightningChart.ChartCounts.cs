@@ -1,6 +1,6 @@
 // The chart counters' accessors: GetCreatedChartsCount/GetDisposedChartsCount (ErrorHandlingClasses),
 // GetProcessorCountFromAffinity (LanneRen.cs, Maps/TileLayer), UpdateTotalChartCount (LanneRen.cs constructor,
-// LightningChart.5 Dispose). Counters: GCF.LanneRen.cs.
+// LightningChart.DisposeAndResize Dispose). Counters: GCF.LanneRen.cs.
 using System.Diagnostics;
 
 namespace ElvaRo.WPF.BindableCharting

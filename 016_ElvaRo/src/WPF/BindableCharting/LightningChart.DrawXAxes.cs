@@ -1,5 +1,5 @@
-// DrawXAxes, the Direct3D pass LanneRen.13 calls: the same walk as the GDI twin DrawXAxesGDI (LanneRen.26): per
-// visible X axis, sweeping pages / visible ranges / plain, each through the 17-argument DrawXAxis (LightningChart.21),
+// DrawXAxes, the Direct3D pass LanneRen.DrawXYChart calls: the same walk as the GDI twin DrawXAxesGDI (LanneRen.AxesAndCursorsGdi): per
+// visible X axis, sweeping pages / visible ranges / plain, each through the 17-argument DrawXAxis (LightningChart.XAxis),
 // titles batched per page, vertical labels last, with the engine m_rd, DrawXAxis/DrawXAxisGap and
 // DrawRotatedStringBatch(list, false). The axes' draw data is kept between frames, so the GDI pass's per-axis
 // FreeDrawData is not done here.

@@ -1,9 +1,9 @@
-// DrawYAxes, the Direct3D pass LanneRen.13 calls (grids behind or in front of the series, then ticks, labels and
-// titles). It follows the GDI twin DrawYAxesGDI (LightningChart.40.cs, same two flags, same walk over the visible
+// DrawYAxes, the Direct3D pass LanneRen.DrawXYChart calls (grids behind or in front of the series, then ticks, labels and
+// titles). It follows the GDI twin DrawYAxesGDI (LightningChart.YAxesGdi.cs, same two flags, same walk over the visible
 // Y axes) on the engine m_rd, with the Direct3D helpers AddYAxisTitleToTextBatch (its second list is the view's
 // m_listMousedYAxisTitles, refilled at the end of the pass and hit-tested by the view), DrawMiniScale,
 // DrawRectFillRotatedBordered(.., false) and MakeGridLinesFromTickCoords; the lines are made as the X pass
-// (LightningChart.21) makes them, into the axis' own draw data m_ddMinorGrid/m_ddMajorGrid/m_ddMinorTicks/
+// (LightningChart.XAxis) makes them, into the axis' own draw data m_ddMinorGrid/m_ddMajorGrid/m_ddMinorTicks/
 // m_ddMajorTicks (AxisY.FreeDrawData releases them).
 // Beyond the GDI twin, this pass has the palette-axis effect, the custom-tick re-sort, the scale nibs, hidden major
 // ticks having no length, the axis active area (X and width per tick side), the label size measured for Direct3D
@@ -12,7 +12,7 @@
 // the segment top, title/units offsets (visible ticks + gap + labels), their cached measured size, hit rectangles
 // (m_rectDraw + UpdateDrawRectWPF), the label/mini scale/title lists handed to the auto label locator, the
 // highlighted axis-line inner rect (the X pass' colours) and the moused title/units colour
-// (MouseTitleHighlightColor, as LanneRen.11 does).
+// (MouseTitleHighlightColor, as LanneRen.PolarAndRound does).
 using System;
 using System.Collections.Generic;
 
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.BindableCharting
               }
 
               // Custom ticks are re-sorted before they are read when a change asked for it (the X pass,
-              // LightningChart.21, does this here too).
+              // LightningChart.XAxis, does this here too).
               if (drawItem.axisY.m_bCustomTicksEnabled && drawItem.axisY.m_bCustomTicksSortPending)
                 drawItem.axisY.UpdateSortedCustomAxisTickList();
 
@@ -1185,7 +1185,7 @@ namespace ElvaRo.WPF.BindableCharting
                     m_rd.DrawWithDrawData(drawItem.axisY.m_ddMajorTicks);
                   } // end of major ticks drawing
 
-                  // Scale nibs (in the X pass' names, LightningChart.21): drawn at both segment ends
+                  // Scale nibs (in the X pass' names, LightningChart.XAxis): drawn at both segment ends
                   // while mouse scaling is allowed; the top one is the maximum unless the axis is reversed.
                   if (drawItem.axisY.AllowMouseScaling(this.m_viewXY))
                   {
@@ -1348,7 +1348,7 @@ namespace ElvaRo.WPF.BindableCharting
                       , false
                     );
 
-                    // the moused title is drawn in its highlight colour (as LanneRen.11 does)
+                    // the moused title is drawn in its highlight colour (as LanneRen.PolarAndRound does)
                     if (this.m_viewXY.m_mousedObject.Item == drawItem.axisY.m_title
                         && drawItem.axisY.m_title.m_mouseHighlight != Highlight.None)
                       batchItem.m_color = MouseTitleHighlightColor(drawItem.axisY.m_title);
@@ -1460,7 +1460,7 @@ namespace ElvaRo.WPF.BindableCharting
                       , false
                     );
 
-                    // the moused title is drawn in its highlight colour (as LanneRen.11 does)
+                    // the moused title is drawn in its highlight colour (as LanneRen.PolarAndRound does)
                     if (this.m_viewXY.m_mousedObject.Item == drawItem.axisY.m_units
                         && drawItem.axisY.m_units.m_mouseHighlight != Highlight.None)
                       batchItem.m_color = MouseTitleHighlightColor(drawItem.axisY.m_units);

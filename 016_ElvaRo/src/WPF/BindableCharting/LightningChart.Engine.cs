@@ -1,4 +1,4 @@
-// The creation of the chart's engine: RecreateRenderDevice, which InitializeRenderingDevice (LanneRen.8, LanneRen.3)
+// The creation of the chart's engine: RecreateRenderDevice, which InitializeRenderingDevice (LanneRen.HardwareAndColors, LanneRen.DrawChartMain)
 // calls, with m_deviceTypeCurrent, m_listEngineInitResults (GetLastEngineInitResults), GenEngineInitSettings and
 // HandleChartMessage. ControlLoadedWPF is the Loaded handler LanneRen.cs registers.
 using System;
@@ -13,7 +13,7 @@ namespace ElvaRo.WPF.BindableCharting
     {
         /// <summary>
         /// Raised when the chart has created its rendering engine (the round views subscribe to it; the delegate stands in
-        /// LightningChart.46).
+        /// LightningChart.DelegatesAndEnums).
         /// </summary>
         public event RenderingEngineChangedHandler RenderingEngineChanged;
 
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.BindableCharting
                     m_iRenderEngine = d11 ? 11 : 9;
                     // GetRenderDeviceInfo's MaxAntiAliasLevel (set nowhere else): the started engine's.
                     m_maxAntiAliasLevel = engine.MaxAntiAliasLevel();
-                    // The string measurer is bound to one engine instance (LanneRen.2's engine swap rebinds it too).
+                    // The string measurer is bound to one engine instance (LanneRen.DrawChart's engine swap rebinds it too).
                     UpdateEngineDelegates(null);
                     break;
                 }

@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.BindableCharting
         internal double m_dChartPreviousWidth = double.MinValue;
         /// <summary> Zero threshold of the label-angle test (CalculateLabelEllipseAlignedCenter); the axes keep the same value as m_cdDIT. </summary>
         private const double cdDIT = 1e-301;
-        /// <summary> sqrt(2), the scale of the manipulation-delta threshold (LanneRen.30). </summary>
+        /// <summary> sqrt(2), the scale of the manipulation-delta threshold (LanneRen.ManipulationAndCapture). </summary>
         private static readonly double Sqrt2 = System.Math.Sqrt(2d);
         /// <summary> The theme, name and background brush the ColorTheme/ChartName/Background property callbacks store (ColorTheme's property default is Dark). </summary>
         internal ColorTheme m_colorTheme = ColorTheme.Dark;
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.BindableCharting
         internal string m_strLastErrorStackTrace;
         internal bool m_bDebugHelpReq;
         internal Double2 m_d2UserInteractiveDeviceDownEventCoord;
-        // This chart is a WPF control: GenEngineInitSettings (LanneRen.8) hands it to the engines as wpfControl, which picks their WPF
+        // This chart is a WPF control: GenEngineInitSettings (LanneRen.HardwareAndColors) hands it to the engines as wpfControl, which picks their WPF
         // presentation (hidden HwndSource, shared surface, D3DImage). Nothing else sets it.
         internal bool m_bIsWpfControl = true;
         internal int m_iID;
@@ -278,9 +278,9 @@ namespace ElvaRo.WPF.BindableCharting
         internal System.Random m_randomizer = new System.Random();
         internal System.Lazy<uint> m_maxAntiAliasLevel;
         internal RendererDeviceType m_deviceTypeCurrent;
-        /// <summary> Root of the visual tree that holds the chart, cached by the pixel-alignment walk (LanneRen.2). </summary>
+        /// <summary> Root of the visual tree that holds the chart, cached by the pixel-alignment walk (LanneRen.DrawChart). </summary>
         internal System.Windows.Media.Visual m_VisualRoot;
-        /// <summary> Tick count when the evaluation notice was last shown (LanneRen.2 shows it again after 12 hours). </summary>
+        /// <summary> Tick count when the evaluation notice was last shown (LanneRen.DrawChart shows it again after 12 hours). </summary>
         internal int m_iLastTickCountForEvalLicense;
         /// <summary> Raised when the monitor DPI changes (LanneRen.cs); a handler may refuse the window resize. </summary>
         public event DPIChangedHandler OnDPIChanged;
@@ -294,9 +294,9 @@ namespace ElvaRo.WPF.BindableCharting
         // GDI device's (RenderDeviceGDIPlus MIN_/MAX_COORDINATE_ON_CLIP).
         private const float MIN_COORDINATE_ON_CLIP = -1000000.0f;
         private const float MAX_COORDINATE_ON_CLIP = 1000000.0f;
-        // Feature numbers that the partial files compare and return; LightningChart.4's function-key
+        // Feature numbers that the partial files compare and return; LightningChart.SaveAndClipboard's function-key
         // mapping gives their values (F11 -> FeatureNumberViewPie3D, F12 -> FeatureNumberViewSmith),
-        // and LightningChart.5 compares the first with the engine's DirectX version (11).
+        // and LightningChart.DisposeAndResize compares the first with the engine's DirectX version (11).
         private const int FeatureNumberViewPie3D = 11;
         private const int FeatureNumberViewSmith = 12;
         // FeatureNumberTraderPro: the licence result the frame loop waits 4000 ms on.

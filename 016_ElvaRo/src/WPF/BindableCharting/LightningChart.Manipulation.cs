@@ -1,4 +1,4 @@
-// UpdateManipulationPoints / UpdateManipulationStartPoint (OnManipulationDelta in LanneRen.30 calls them): the
+// UpdateManipulationPoints / UpdateManipulationStartPoint (OnManipulationDelta in LanneRen.ManipulationAndCapture calls them): the
 // touch-point/rotation-angle helper (its result goes to ZoomViewXY as the angle of the touch points) and the
 // gesture-centre helper (its two fields are the touch pan anchor that ViewXY.StartPanning(.., touch) sets,
 // m_fTouchDownX/Y). The three point arrays are allocated nowhere else (Dispose nulls them); they are created here
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.BindableCharting
         }
 
         // The gesture start: the chart is the manipulation container, and each gesture starts with the state
-        // OnManipulationDelta (LanneRen.30) reads reset: first pan/round-zoom flags set, the round-zoom start distance 0 and
+        // OnManipulationDelta (LanneRen.ManipulationAndCapture) reads reset: first pan/round-zoom flags set, the round-zoom start distance 0 and
         // scale 1, handled/inertia cleared, the 20 ms update stopwatch restarted (created stopped, so the delta gate never opened),
         // scale product 1, translation sum 0, and the gesture not yet running (its start points are taken on the first update).
         protected override void OnManipulationStarting(ManipulationStartingEventArgs e)

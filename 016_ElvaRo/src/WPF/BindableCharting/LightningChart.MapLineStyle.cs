@@ -1,4 +1,4 @@
-// GetLayerLineStyle (DrawRegionGDI's helper, LightningChart.31): the flag tells whether border lines are shown (the
+// GetLayerLineStyle (DrawRegionGDI's helper, LightningChart.MapsGdi): the flag tells whether border lines are shown (the
 // layer type's options or the line layer's draw style), the style is the options style or, with DrawStyle.Individual,
 // the region's own border style.
 using ElvaRo.WPF.BindableCharting.Maps;

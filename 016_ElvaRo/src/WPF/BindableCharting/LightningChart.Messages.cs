@@ -1,6 +1,6 @@
 // The chart's message handling, which its partial files and ChartNode.HandleChartMessage call:
 // HandleChartMessage, the ChartMessage event, ConstructChartMessageEvent and the
-// last-message state that the frame end (LanneRen.3.cs) reports again.
+// last-message state that the frame end (LanneRen.DrawChartMain.cs) reports again.
 using System;
 using System.ComponentModel;
 using System.Diagnostics;

@@ -1,5 +1,5 @@
-// AddMinorTickText, a 14-parameter label helper that the X-axis passes LightningChart.21/.37 and the Y-axis pass
-// LightningChart.40 call: on a sparse logarithmic axis it labels the middle minor tick (labelPositions.Length / divisor)
+// AddMinorTickText, a 14-parameter label helper that the X-axis passes LightningChart.XAxis/.37 and the Y-axis pass
+// LightningChart.YAxesGdi call: on a sparse logarithmic axis it labels the middle minor tick (labelPositions.Length / divisor)
 // with the axis end-point format (GetAxisEndPointLabelFormat), unless the label would overlap one already batched.
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;

@@ -1,4 +1,4 @@
-// RaiseMouseDownEvent / RaiseMouseUpEvent (LanneRen.6: OnMouseDown / OnMouseUp raise them with the
+// RaiseMouseDownEvent / RaiseMouseUpEvent (LanneRen.MouseAndDispose: OnMouseDown / OnMouseUp raise them with the
 // incoming arguments before marking those handled): the chart registers its own bubbling routed events MouseDownEvent and
 // MouseUpEvent (GCF.LanneRen.cs, MouseButtonEventHandler, owner LightningChart) and nothing else raises them. A routed event's
 // arguments cannot be re-targeted while they are being routed, so each raise copies the mouse arguments.

@@ -1,6 +1,6 @@
-// OnRender / OnRenderSizeChanged: RequestRenderingWpf (LanneRen.8) sets m_bRequestRenderingPending and calls
+// OnRender / OnRenderSizeChanged: RequestRenderingWpf (LanneRen.HardwareAndColors) sets m_bRequestRenderingPending and calls
 // InvalidateVisual, which only OnRender answers. OnRenderSizeChanged passes the new size to HandleRenderSizeChanged
-// (LightningChart.5). OnRender clears the pending flag (nothing else does) and draws through DoDrawChart (LanneRen.2),
+// (LightningChart.DisposeAndResize). OnRender clears the pending flag (nothing else does) and draws through DoDrawChart (LanneRen.DrawChart),
 // the chart's draw entry.
 using System.Windows;
 using System.Windows.Media;

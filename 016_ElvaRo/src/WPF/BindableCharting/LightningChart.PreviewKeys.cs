@@ -1,5 +1,5 @@
 // LanneRen_PreviewKeyDown / LanneRen_PreviewKeyUp / LanneRen_PreviewLostKeyboardFocus (the ctor in LanneRen.cs subscribes
-// them, LightningChart.5 Dispose unhooks the first). One flag: a key-up of a key other than Tab or Alt
+// them, LightningChart.DisposeAndResize Dispose unhooks the first). One flag: a key-up of a key other than Tab or Alt
 // keeps the next focus loss from happening (the focus change is marked handled); any key-down clears it.
 using System.Windows.Input;
 

@@ -1,4 +1,4 @@
-// RefreshMapLineDrawData (LanneRen.17: the line layers' pass of the map draw-data rebuild, returning the layer's drawn
+// RefreshMapLineDrawData (LanneRen.LineCollectionsAndMap: the line layers' pass of the map draw-data rebuild, returning the layer's drawn
 // lines). Names as in LightningChart.RefreshRegion.cs; the line's polylines, label points and label angles are
 // Line.m_aaLinePoints/m_polylineLabelPoints/m_polylineLengths (filled by Line's reader in the same order), its cached
 // draw data Line.m_ddDrawData (Map.ClearMapItem frees it), its label rectangle and re-measure flag

@@ -1,7 +1,7 @@
-// RefreshRegionDrawData (LanneRen.17: the per-region pass of the map draw-data rebuild) and its path-in-range test.
+// RefreshRegionDrawData (LanneRen.LineCollectionsAndMap: the per-region pass of the map draw-data rebuild) and its path-in-range test.
 // It uses the region's draw data and border lists (m_ddDrawDataBorders/m_ddDrawDataArea/m_ddDrawDataAreaCombined/
 // m_listADrawBorderCoords, as Map.ClearMapItem frees them), the chart's five map-name lists (m_listMapItemNames ...
-// m_listMapItemNameRectangleLayers, read by LanneRen.17), GetLayerLineStyle, the engine's PanDrawData for the
+// m_listMapItemNameRectangleLayers, read by LanneRen.LineCollectionsAndMap), GetLayerLineStyle, the engine's PanDrawData for the
 // cached-data shift, and m_drawRoundGraphRectInside for the graph area.
 using System;
 using ElvaRo.RenderingDefinitions;

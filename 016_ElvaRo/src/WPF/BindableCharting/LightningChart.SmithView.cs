@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 }
 
                                 // The outs come as text, check box, icon and item position; the names are
-                                // crossed as at LanneRen.10's call, and each value reaches the matching
+                                // crossed as at LanneRen.PieAndPolar's call, and each value reaches the matching
                                 // DrawLegendBoxRoundSeriesItem parameter (check box, icon, text).
                                 PrecalculateVerticalItemPositions(legend,
                                     specs.iX, specs.iY,

@@ -1,5 +1,5 @@
 // The pass-throughs to the base control's mouse handlers (CallBaseOnMouseMove/Down/Up/DoubleClick) that
-// OnMouseMove/Down/Up/DoubleClick (LanneRen.6) call once the chart has sorted out its own handling of the event.
+// OnMouseMove/Down/Up/DoubleClick (LanneRen.MouseAndDispose) call once the chart has sorted out its own handling of the event.
 namespace ElvaRo.WPF.BindableCharting
 {
     public sealed partial class LightningChart

@@ -1,4 +1,4 @@
-// The chart's built-in dynamic themes (LightningChart.6 GetTheme*, LanneRen.7 SetDynamicTheme read them).
+// The chart's built-in dynamic themes (LightningChart.PrintAndThemes GetTheme*, LanneRen.SetTheme SetDynamicTheme read them).
 // Colour strings carry the '#' that the WPF ColorConverter behind ChartTools.ConvertFromString needs.
 using System.Windows.Media;
 

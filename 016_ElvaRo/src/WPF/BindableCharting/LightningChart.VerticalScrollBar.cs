@@ -1,6 +1,6 @@
-// DrawVerticalScrollBar, with the names the horizontal twin DrawScrollBar (LightningChart.5.cs) uses: m_rectBar,
+// DrawVerticalScrollBar, with the names the horizontal twin DrawScrollBar (LightningChart.DisposeAndResize.cs) uses: m_rectBar,
 // m_bFocused/m_ddFocusRect, m_ddButton1/2, m_ddButton1Icon/2Icon, m_ddScrollThumb, ScrollBarState/MouseOverItem, m_texture/m_bitmapData.
-// LanneRen.2 draws every chart-level vertical scroll bar with it.
+// LanneRen.DrawChart draws every chart-level vertical scroll bar with it.
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

@@ -1,9 +1,9 @@
 // CreateWpfImageAndSetControlContent: the chart shows the engine's
 // frames through a D3DImage (m_d3dImageWPF, handed to the engine with SetWPFImage, whose D3DImageCopy it takes) in an
-// Image (m_imageWPF) on the canvas (m_canvas) that is the control's Content (LightningChart.4 snaps m_canvas to pixels,
+// Image (m_imageWPF) on the canvas (m_canvas) that is the control's Content (LightningChart.SaveAndClipboard snaps m_canvas to pixels,
 // the engine-error TextBlock is added to it, Dispose clears all three). Called after a resize and when the front buffer
 // comes back: the image is made anew, the canvas and its other children stay.
-// FreeScrollBarDrawData / FreeAllFillDrawData, which FreeAllDrawData (LightningChart.5) calls: the chart's scroll
+// FreeScrollBarDrawData / FreeAllFillDrawData, which FreeAllDrawData (LightningChart.DisposeAndResize) calls: the chart's scroll
 // bars' draw data (ScrollBarBase.FreeDrawData, as ViewBase.ResetScrollbarsDrawData does for them) and the chart-held fills'.
 namespace ElvaRo.WPF.BindableCharting
 {

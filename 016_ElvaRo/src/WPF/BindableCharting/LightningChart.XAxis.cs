@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.BindableCharting
             // labels.
             bool draw_end_point_tick = axisX.m_iEndPointMajorTickThreshold > -1 ? iLabelIndex < axisX.m_iEndPointMajorTickThreshold : true;
 
-            // The end-point label step is this pass's local function; its body stands compiled in LightningChart.46 (fn.AddEndPointLabel,
+            // The end-point label step is this pass's local function; its body stands compiled in LightningChart.DelegatesAndEnums (fn.AddEndPointLabel,
             // state in LightningChart.fn.cs: this method's locals, labelBaseY as fLabelBaseY). It runs on them and hands back what it wrote.
             void ApplyMinMaxTickValues(double endPointValue, BatchTextDrawItem nearestVisibleMajorTick, int iNearestVisibleMajorTickIndex,
                 Func<double, double, double, double, bool> doValuesOverlap, ref List<BatchTextDrawItem> listBatchAxisLabels)

@@ -1,4 +1,4 @@
-// YAxisDrawItem, the per-axis label state of the Y-axis pass DrawYAxesGDI (LightningChart.40.cs), which
+// YAxisDrawItem, the per-axis label state of the Y-axis pass DrawYAxesGDI (LightningChart.YAxesGdi.cs), which
 // declares it, fills its fields and calls DrawEndLabel for the axis minimum and maximum (a 4-argument end-label
 // form with a 2-argument overlap delegate, a ref layout and a ref label list): the pixel from ValueToCoordNonDPI,
 // the text from DoFormatLabelValue or the end-point format, the label made as DrawYAxesGDI makes its major tick labels.

@@ -1,6 +1,6 @@
-// The state half of LightningChart.fn (LightningChart.46.cs holds its methods): the X-axis label
+// The state half of LightningChart.fn (LightningChart.DelegatesAndEnums.cs holds its methods): the X-axis label
 // pass's locals that AddEndPointLabel and EstimateLabelWidth read and write, typed as that pass
-// declares them (LightningChart.21.cs / LightningChart.37.cs).
+// declares them (LightningChart.XAxis.cs / LightningChart.XAxisGdi.cs).
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Axes;
 

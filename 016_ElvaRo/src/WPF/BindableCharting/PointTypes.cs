@@ -36,8 +36,8 @@ namespace ElvaRo.WPF.BindableCharting
             get { return NaN; }
         }
 
-        // The members below are those the chart's drawing code calls on its points (LanneRen.10,
-        // LanneRen.6, LightningChart.4, View3DBase, ViewSmith, GridLine(Tree), MathRoutines).
+        // The members below are those the chart's drawing code calls on its points (LanneRen.PieAndPolar,
+        // LanneRen.MouseAndDispose, LightningChart.SaveAndClipboard, View3DBase, ViewSmith, GridLine(Tree), MathRoutines).
 
         /// <summary>True when either coordinate is NaN.</summary>
         public bool IsNaN
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary>Integer Y coordinate</summary>
         public int Y;
 
-        /// <summary>The point (0, 0) (LanneRen.10 starts the legend box margins from it).</summary>
+        /// <summary>The point (0, 0) (LanneRen.PieAndPolar starts the legend box margins from it).</summary>
         public static readonly PointInt Empty = new PointInt(0, 0);
 
         /// <summary>Initializes a new instance of the PointInt structure.</summary>

@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         [Description("Allow values that are 5-based, like 5, 0.5, 0.05...")]
         Allow5 = 2,
-        /// <summary> The names that the mini scale's range calculation ORs (LanneRen.20): same values as Allow2 and Allow5. </summary>
+        /// <summary> The names that the mini scale's range calculation ORs (LanneRen.TicksAndGrids): same values as Allow2 and Allow5. </summary>
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
         Default = Allow2,
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]

@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.BindableCharting
         Off,
         Manual,
         AutoLatitude,
-        /// <summary> The name LightningChart.19 tests for "no aspect ratio constraint". </summary>
+        /// <summary> The name LightningChart.MapTilesAndPolygons tests for "no aspect ratio constraint". </summary>
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
         Unconstrained = Off
     }

@@ -1,4 +1,4 @@
-// RenderEngineGDIExtensions for the GDI engine (RenderingEngineGDI.joined.cs beside it); only ToColor, the one member
+// RenderEngineGDIExtensions for the GDI engine (RenderingEngineGDI.cs beside it); only ToColor, the one member
 // that engine calls.
 namespace ElvaRo.RenderingEngines.Gdi
 {

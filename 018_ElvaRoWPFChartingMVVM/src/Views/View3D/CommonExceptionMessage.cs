@@ -1,4 +1,4 @@
-// The exception message class that View3D.4 ConvertSeriesValueRangesTo3DWorldRanges names, with the one message it reads.
+// The exception message class that View3D.CoordinateConversion ConvertSeriesValueRangesTo3DWorldRanges names, with the one message it reads.
 namespace ElvaRo.Common
 {
 	internal static class CommonExceptionMessage

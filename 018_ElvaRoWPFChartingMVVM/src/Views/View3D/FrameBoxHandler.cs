@@ -1,4 +1,4 @@
-// FrameBoxHandler: the frame box object of View3D (View3D.2 :146 `_frameBoxHandler`, created with the view's
+// FrameBoxHandler: the frame box object of View3D (View3D.Construction :146 `_frameBoxHandler`, created with the view's
 // FrameBox). The base is UiSettingsDependentNode: it follows the FrameBox settings and keeps the dirty flag.
 // DirtySorting is what View3D.SortingDirty calls: the box is built again at the next draw.
 using System;

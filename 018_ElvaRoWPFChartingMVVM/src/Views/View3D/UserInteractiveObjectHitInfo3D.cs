@@ -1,4 +1,4 @@
-// UserInteractiveObjectHitInfo3D: its callers are View3D (View3D.10.cs) and ViewPie3D.
+// UserInteractiveObjectHitInfo3D: its callers are View3D (View3D.DependencyProperties.cs) and ViewPie3D.
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
 	/// <summary>

@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     public partial class View3D : View3DBase
     {
         // Mouse-down ray, its hit point on the zoom/pan plane and the plane picked for a single-axis zoom
-        // (View3D.6 sets them, this file and View3D.7 read them).
+        // (View3D.ButtonDown sets them, this file and View3D.MoveAndWheel read them).
         [NonSerialized]
         SharpDX.Ray m_rayMouseDown;
         [NonSerialized]
@@ -658,7 +658,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             return plane.Intersects(ref hoverRay, out v3DGlobalPos);
         }
-        // The chart calls this as anbps (LightningChart.4 FreeDrawData). A fill is freed with FreeDrawData, because
+        // The chart calls this as anbps (LightningChart.OverlaysAndHighlights FreeDrawData). A fill is freed with FreeDrawData, because
         // ChartNode.Dispose would detach the user's fill from its owner.
         /// <summary>
         /// Despite the name, this frees device-related bitmaps so they can be rebuilt. Axis title and
@@ -783,9 +783,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             FreeDrawDataOfPolygons();
         }
 
-        // Draws the frame box under the name the chart calls (LanneRen.12 :358 `m_view3D?.amxrw()`, between the camera-target
+        // Draws the frame box under the name the chart calls (LanneRen.View3DScene :358 `m_view3D?.amxrw()`, between the camera-target
         // and wall steps), and MakeBoxBordersDrawData, which the frame box object builds its lines with. m_materialDefault is
-        // the plain material, and the chart's amxrs (LanneRen.12) suppresses the lighting.
+        // the plain material, and the chart's amxrs (LanneRen.View3DScene) suppresses the lighting.
         /// <summary>
         /// Draws the frame box unlit with standard alpha blending. Returns quietly when the chart
         /// or its rendering engine is missing.

@@ -1,4 +1,4 @@
-// Out of the build: first-commit members of View3D.2.cs, kept verbatim. Uncalled (no caller in 015-018 under this or any name found); written on members declared nowhere.
+// Out of the build: first-commit members of View3D.Construction.cs, kept verbatim. Uncalled (no caller in 015-018 under this or any name found); written on members declared nowhere.
 using System;
 using System.Collections.Generic;
 using SharpDX;
@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
 	public partial class View3D
 	{
-        // Fields of View3D.2.cs on types declared nowhere (InteractionState3D, InteractionHelper3D,
+        // Fields of View3D.Construction.cs on types declared nowhere (InteractionState3D, InteractionHelper3D,
         // DimensionsCollection); read by no file.
         /// <summary>This is fully private.</summary>
         [NonSerialized]

@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>This is fully private.</summary>
         [NonSerialized]
         private FrameBoxHandler _frameBoxHandler = null;
-        // The Lights callback (View3D.9) sets it; nothing reads it.
+        // The Lights callback (View3D.PropertyChanges) sets it; nothing reads it.
         [NonSerialized] internal bool m_frameBox11UpToDate;
 
         #endregion for mouse
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             this.SetCurrentValue(FrameBoxProperty, m_frameBoxInt);
         }
         // Disposes the data cursor items' draw data under the name Dispose calls; DataCursor.UpdateTrackingState(bool)
-        // releases them, as ViewXY.9 does.
+        // releases them, as ViewXY.ChartNodeInternals does.
         private void DisposeBaseResources(bool disposing)
         {
             if (m_dataCursor != null)

@@ -1,4 +1,4 @@
-// The per-call worker of View3D.4's ConvertSeriesPointsToScreenCoords<T>: the caller sets these fields and runs
+// The per-call worker of View3D.CoordinateConversion's ConvertSeriesPointsToScreenCoords<T>: the caller sets these fields and runs
 // DoWork in Parallel.For. DoWork is the loop body, with the compact point lists the caller also hands in.
 // isDataBreakingXAxis carries DataBreakingOptions.m_bValueIsNaN.
 using System;

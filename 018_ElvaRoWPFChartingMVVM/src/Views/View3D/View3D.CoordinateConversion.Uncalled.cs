@@ -1,4 +1,4 @@
-// Out of the build: first-commit members of View3D.4.cs, kept verbatim. Uncalled (no caller in 015-018 under this or any name found); written on members declared nowhere.
+// Out of the build: first-commit members of View3D.CoordinateConversion.cs, kept verbatim. Uncalled (no caller in 015-018 under this or any name found); written on members declared nowhere.
 using System;
 using System.Collections.Generic;
 using System.Collections;
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			return local.arrayOfValue;
 		}
 
-		// First-commit bodies of the two Convert3DWorldCoordsToScreenCoords overloads (View3D.4.cs holds
+		// First-commit bodies of the two Convert3DWorldCoordsToScreenCoords overloads (View3D.CoordinateConversion.cs holds
 		// 016's bodies now; these run on closure classes declared nowhere).
 		public PointInt[] Convert3DWorldCoordsToScreenCoords(CoordXYZ[] coordsW)
 		{
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
 			return local.arrayOfPointWithIndex;
 		}
-		// First-commit body of ConvertSeriesPointsTo3DWorldCoords<T> (View3D.4.cs holds 016's body now; this one runs on a closure
+		// First-commit body of ConvertSeriesPointsTo3DWorldCoords<T> (View3D.CoordinateConversion.cs holds 016's body now; this one runs on a closure
 		// class declared nowhere).
 		private CoordXYZ[] ConvertSeriesPointsTo3DWorldCoords<T>(Series3D.SeriesBase3D series, T[] points)
 		{

@@ -1,4 +1,4 @@
-// Out of the build: first-commit members of View3D.9.cs, kept verbatim. Uncalled (no caller in 015-018 under this or any name found); written on members declared nowhere.
+// Out of the build: first-commit members of View3D.PropertyChanges.cs, kept verbatim. Uncalled (no caller in 015-018 under this or any name found); written on members declared nowhere.
 using System;
 using System.Collections.Generic;
 using System.Windows;

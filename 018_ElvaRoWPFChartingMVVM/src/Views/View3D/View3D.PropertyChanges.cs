@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		}
 
 		// Only its one caller below uses this, so it has the smallest form: the callback only stores the flag and
-		// invalidates, and the clip is applied at render time (LanneRen.11 :159 hands the view's flag to the shader every
+		// invalidates, and the clip is applied at render time (LanneRen.View3DRendering :159 hands the view's flag to the shader every
 		// frame), so nothing is left for it to do.
 		internal void m_clipOutsideRangeModified()
 		{

@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         meshModel.FreeDrawData();
                     }
         }
-        // The chart calls these as anboh / anboi (LightningChart.4 :63/:68).
+        // The chart calls these as anboh / anboi (LightningChart.OverlaysAndHighlights :63/:68).
         /// <summary>
         /// Frees buffers of VolumeModels.
         /// </summary>

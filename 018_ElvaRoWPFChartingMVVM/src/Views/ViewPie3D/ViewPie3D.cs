@@ -2106,7 +2106,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
         }
         #endregion
-        // Frees the bitmap fill textures under the chart's name for it (LightningChart.4 m_viewPie3D.anbcg(); View2D's anbcg
+        // Frees the bitmap fill textures under the chart's name for it (LightningChart.OverlaysAndHighlights m_viewPie3D.anbcg(); View2D's anbcg
         // is the same step, and ViewPie3D does not derive from View2D); a bitmap fill's texture is freed with
         // BitmapFill.FreeResources, as View2D.anbcg does.
         internal void anbcg()

@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         [NonSerialized]
         internal string s_dllName = "LightningChart.WPF.ChartingMVVM.dll";
         /// <summary>
-        /// Category captions the chart's polar legend pass reads (LightningChart.9): empty, as the 3D legend box keeps
+        /// Category captions the chart's polar legend pass reads (LightningChart.PolarRendering): empty, as the 3D legend box keeps
         /// its category texts (LegendBox3D m_categoryText1..5).
         /// </summary>
         internal string AreaSeriesHeader = "", LineSeriesHeader = "", SectorsHeader = "", IntensitySeriesHeader = "";

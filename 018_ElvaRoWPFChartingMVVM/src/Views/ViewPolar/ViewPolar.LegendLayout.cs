@@ -12,8 +12,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 {
     public partial class ViewPolar
     {
-        // The polar legend layout, under the name the chart calls (LanneRen.15 :202 `m_viewPolar.anazk(amxbu, amxcp)`), as in
-        // View3D.8 / ViewPie3D. The layout members: row height amzlh, row count amzlg, column width amzlj, column count
+        // The polar legend layout, under the name the chart calls (LanneRen.PieAndPolar :202 `m_viewPolar.anazk(amxbu, amxcp)`), as in
+        // View3D.CameraAndLayout / ViewPie3D. The layout members: row height amzlh, row count amzlg, column width amzlj, column count
         // amzli, position and size amvmf/amzlc/amzld/amzle, bounds amzlf, item text height amzlk, category font amzlw (the
         // polar box's m_fontFamilyCategoryRef), series title font amzlx, title row maximum count amzll, title box minimum
         // height amzln, the three start offsets amzma/amzmb/amzmc. The polar-only flags are locals, and the result is handed

@@ -709,8 +709,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 			return bounds;
 		}
-		// The Smith legend layout, under the name the chart's Smith pass calls (LightningChart.10 :360
-		// `m_viewSmith.DrawImgBuffers(amxbu, amxcp)`). The layout members are as in View3D.8 anazk (row height amzlh, row
+		// The Smith legend layout, under the name the chart's Smith pass calls (LightningChart.RoundViewDrawing :360
+		// `m_viewSmith.DrawImgBuffers(amxbu, amxcp)`). The layout members are as in View3D.CameraAndLayout anazk (row height amzlh, row
 		// count amzlg, column width amzlj, column count amzli, position and size amvmf/amzlc/amzld/amzle, bounds amzlf, item
 		// text height amzlk, series title font amzlx); the result is handed to the pass in its LegendBoxLayoutContext, and
 		// LegendBoxLayoutUtils.UpdateMouseActivePosition places the box.

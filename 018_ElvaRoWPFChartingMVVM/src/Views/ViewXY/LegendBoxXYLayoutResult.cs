@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			m_rectCaptionAreas, m_rectCaptionHighLows, m_rectCaptionIntensityGrids, m_rectCaptionIntensityMeshes,
 			m_rectCaptionPolygons, m_rectCaptionStock, m_rectCaptionLineCollections, m_rectCaptionPersistenceLayers;
 		/// <summary>
-		/// Category headers the chart's legend pass shows (LightningChart.20): set where the calculator measures the
+		/// Category headers the chart's legend pass shows (LightningChart.LegendBoxXY): set where the calculator measures the
 		/// category caption; each layout result starts empty.
 		/// </summary>
 		internal bool m_bUseFreeformPointLineSerieses { get { return !m_rectCaptionFreeformLines.IsEmpty; } }

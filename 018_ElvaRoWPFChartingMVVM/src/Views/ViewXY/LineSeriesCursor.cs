@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         }
 
 
-        // The chart's D3D cursor pass calls this as SetGpuDrawOperation (LightningChart.22). The UI task is the chart's
+        // The chart's D3D cursor pass calls this as SetGpuDrawOperation (LightningChart.CursorLines). The UI task is the chart's
         // after-draw queue entry DelegateListEntry (listeners + argument array), the queue m_qDelegateEventsAfterDraw holds.
         /// <summary>
         /// Instead of calling listeners now, this queues one UI task that carries the delegate list

@@ -954,7 +954,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
         internal MiniScaleTitle m_labelY;
 
-        // The per-frame state that the chart's mini scale passes write and read (LanneRen.19, LightningChart.30): goal and
+        // The per-frame state that the chart's mini scale passes write and read (LanneRen.AxisGridsAndTicks, LightningChart.TitlesAndBackgrounds): goal and
         // rounded value ranges, their number formats, the top-left position in axis values (NaN until placed).
         [NonSerialized] internal double m_dXGoalValueRange, m_dYGoalValueRange;
         [NonSerialized] internal double m_dValueRangeX, m_dValueRangeY;

@@ -999,10 +999,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 		}
 
-		// The zoom and pan range steps are ApplyZoomedRanges / ApplyZoomedRange (ViewXY.6), the three RestoreDefaultRanges
+		// The zoom and pan range steps are ApplyZoomedRanges / ApplyZoomedRange (ViewXY.ZoomAndPan), the three RestoreDefaultRanges
 		// and ClearAxisSelections (Views/ViewXY.cs); UnlockChartIfLockedByThisView ends a zoom. The draw data frees are
-		// ViewXY.8's FreeBarSeriesDrawData / FreeAnnotationDrawData / FreeAxisDrawData(AxisY) / FreeAxisDrawData(AxisX, bool);
-		// ViewXY.4's SetupDrawAreaRestrictions keeps the mouse inside the graph and ViewXY.6's ZoomByMouse zooms.
+		// ViewXY.FreeAndDispose's FreeBarSeriesDrawData / FreeAnnotationDrawData / FreeAxisDrawData(AxisY) / FreeAxisDrawData(AxisX, bool);
+		// ViewXY.ZoomAreaCalculation's SetupDrawAreaRestrictions keeps the mouse inside the graph and ViewXY.ZoomAndPan's ZoomByMouse zooms.
 
 		/// <summary>
 		/// Cancels the ongoing rectangle zooming.
@@ -1019,7 +1019,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				ChildPropertyChanged(this, this, 0, "");
 			}
 		}
-		// Disposes the data cursor items' draw data under the callers' name (ViewXY.8 FreeDrawData and Dispose);
+		// Disposes the data cursor items' draw data under the callers' name (ViewXY.FreeAndDispose FreeDrawData and Dispose);
 		// DataCursor.UpdateTrackingState(bool) releases them (DataCursor3D/Smith override it).
 		private void FreeAndClearPersistentSeriesRenderingModificationLayers(bool disposing)
 		{

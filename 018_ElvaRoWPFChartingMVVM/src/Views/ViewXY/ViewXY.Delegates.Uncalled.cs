@@ -1,5 +1,5 @@
-// Out of the build: first-commit members of ViewXY.11.cs, kept verbatim. Uncalled (the column fillers and the
-// luxvt half are used only by the uncalled anape in ViewXY.7.Uncalled.cs), written on taskb, declared nowhere.
+// Out of the build: first-commit members of ViewXY.Delegates.cs, kept verbatim. Uncalled (the column fillers and the
+// luxvt half are used only by the uncalled anape in ViewXY.CoordinateConversion.Uncalled.cs), written on taskb, declared nowhere.
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using System;
 using System.ComponentModel;

@@ -1,4 +1,4 @@
-// Out of the build: first-commit members of ViewXY.10.cs, kept verbatim. Uncalled (their names occur in no other line of 014-018/021-023), written on members declared nowhere.
+// Out of the build: first-commit members of ViewXY.DependencyProperties.cs, kept verbatim. Uncalled (their names occur in no other line of 014-018/021-023), written on members declared nowhere.
 using System;
 using System.Windows;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
@@ -39,8 +39,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				}
 			}
 	}
-	        // The rest of ViewXY.10.cs's row-state classes (luxvs, luxvt), used only by the uncalled anape
-        // (ViewXY.7.Uncalled.cs); on taskb, declared nowhere.
+	        // The rest of ViewXY.DependencyProperties.cs's row-state classes (luxvs, luxvt), used only by the uncalled anape
+        // (ViewXY.CoordinateConversion.Uncalled.cs); on taskb, declared nowhere.
         /// <summary>
         /// Holds the inputs shared by the row methods below. Each method touches only its own row
         /// of anasb, so rows can be filled independently.

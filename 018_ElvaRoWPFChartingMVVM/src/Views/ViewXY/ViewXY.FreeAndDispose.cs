@@ -413,8 +413,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_chart.m_bMapDataDirty = true;
             }
         }
-        // The chart's device-free pass (LightningChart.4 :41) calls this. The layer's offscreen texture fields are
-        // m_iOffscreenTextureRow / m_iOffscreenTexture (LanneRen.24 :862 and
+        // The chart's device-free pass (LightningChart.OverlaysAndHighlights :41) calls this. The layer's offscreen texture fields are
+        // m_iOffscreenTextureRow / m_iOffscreenTexture (LanneRen.HighLowAndLayers :862 and
         // PersistentSeriesRenderingLayerBase.RenderSeries_Internal hold them).
         internal void FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason)
         {

@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
     {
         #region Zooming and Panning
         #region Pan
-        // ViewXY.5 Pan/PanByTouch and ViewXY_Events_5 call this as anaoh. The chart lock amxbh is m_renderingStateLock.
+        // ViewXY.WheelAndPan Pan/PanByTouch and ViewXY_Events_5 call this as anaoh. The chart lock amxbh is m_renderingStateLock.
         /// <summary>
         /// Pan the view.
         /// </summary>
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         }
         #endregion
         #region Zoom
-        // ViewXY.3's rectangle-zoom release calls this as HandleDeviceButtonUpActionZoom. The chart's lock amxbh is
+        // ViewXY.ButtonUp's rectangle-zoom release calls this as HandleDeviceButtonUpActionZoom. The chart's lock amxbh is
         // m_renderingStateLock (the lock every other counter step takes).
         internal void ZoomByMouse(int startX, int startY, int stopX, int stopY, bool clippedLeft, bool clippedRight, bool clippedTop, bool clippedBottom) {
 			// Same counter pairing as in panning; ZoomRectangle runs inside it.

@@ -1021,7 +1021,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
         }
         // ViewXY_Events_5 calls this as HandleDeviceMoveActionForAxisScroll; it is the Y twin of HandleXAxesMouseInteraction
-        // (ViewXY.5).
+        // (ViewXY.WheelAndPan).
         private bool ProcessAxesUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType mouseInteraction, bool setInteractiveObject)
         {
             // Without a graphics panel no axis can be hit-tested, so the event is reported as not

@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
         //for preprocessing: these can be calculated in any order, and not in order of lists
         [NonSerialized] internal IList<SeriesBaseXY> m_listVisibleSeriesSorted;
-        // The list of all series, which Dispose (ViewXY.8) clears.
+        // The list of all series, which Dispose (ViewXY.FreeAndDispose) clears.
         [NonSerialized] internal IList<SeriesBaseXY> m_renderDataCache;
         // Read and written only by the chart.
         [NonSerialized] internal int m_iLastYAxisCount, m_iLastXAxisCount;

@@ -1,4 +1,4 @@
-// UpdatePanStartAxisMinMax and StartPanning: ViewXY.5 Pan calls the first, ViewXY.5 PanStart the second.
+// UpdatePanStartAxisMinMax and StartPanning: ViewXY.WheelAndPan Pan calls the first, ViewXY.WheelAndPan PanStart the second.
 // StartPanning's chart fields: touch-down = m_fTouchPanStartX/Y, pointer-down = rjpec.
 using System.Collections.Generic;
 using ElvaRo.WPF.Charting.Axes;

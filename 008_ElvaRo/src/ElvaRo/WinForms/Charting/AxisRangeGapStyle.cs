@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		[DescriptionAttribute("Draw diagonal line up: /")]
 		DiagonalLineUp,
-		/// <summary>Alias of None ("Empty space."; LanneRen.41's style test).</summary>
+		/// <summary>Alias of None ("Empty space."; LanneRen.ScaleBreakGapGdi's style test).</summary>
 		Empty = None,
 	}
 }

@@ -28,7 +28,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Pan all axis in same direction (X or Y).
 		/// </summary>
 		PanAll,
-		// Alias of None: View3D.5 tests NoAction.
+		// Alias of None: View3D.HitTestAndWheel tests NoAction.
 		NoAction = None,
 	}
 }

@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		[NonSerialized, Description("Series this value belongs to.")]
 		internal ElvaRo.WinForms.Charting.Series3D.BarSeries3D m_series;
-		// The chart's bar layout (LanneRen.13) writes these three.
+		// The chart's bar layout (LanneRen.Series3DAndLegend) writes these three.
 		[NonSerialized]
 		internal double m_dDrawCumulativeGroupWidth;
 		[NonSerialized]

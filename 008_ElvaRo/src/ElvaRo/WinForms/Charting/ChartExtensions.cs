@@ -797,7 +797,7 @@ namespace ElvaRo.WinForms.Charting
 
         internal static bool IsCompatibleDevice(this RendererDeviceType deviceType, RendererDeviceType other)
             {
-            // LanneRen.9 InitializeRenderingDevice keeps the device while the configured type still admits it: None and the Auto types accept any
+            // LanneRen.BarGroups InitializeRenderingDevice keeps the device while the configured type still admits it: None and the Auto types accept any
             // device type except None, the explicit types only themselves.
             switch(deviceType)
                 {

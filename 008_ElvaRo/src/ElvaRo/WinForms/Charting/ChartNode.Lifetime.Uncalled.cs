@@ -1,4 +1,4 @@
-// The first-commit body of ChartNode.IsChartMasterSlave (ChartNode.2.cs), moved here verbatim (kept out of the
+// The first-commit body of ChartNode.IsChartMasterSlave (ChartNode.Lifetime.cs), moved here verbatim (kept out of the
 // build): it reads m_Chart.m_chartAccessor and RenderingEngine.ChartAccessorMode, which no part declares. The
 // README lists this file.
 namespace ElvaRo.WinForms.Charting

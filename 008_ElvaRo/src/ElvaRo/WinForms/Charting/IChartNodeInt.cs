@@ -1,4 +1,4 @@
-// IChartNodeInt, implemented by ChartNode (ChartNode.2.cs).
+// IChartNodeInt, implemented by ChartNode (ChartNode.Lifetime.cs).
 namespace ElvaRo.WinForms.Charting
 {
 	/// <summary>

@@ -1,10 +1,10 @@
-// First-commit members of LanneRen.23.cs, moved here verbatim (kept out of the build): a rewrite of the aspect-ratio zoom
+// First-commit members of LanneRen.AttributionLink.cs, moved here verbatim (kept out of the build): a rewrite of the aspect-ratio zoom
 // (zoomViewAspectRatio), the map tile pass (RenderMapTiles), the map attribution pass (RenderMap with CheckMapLayers) and the
 // polygon series pass (RenderPolygonSeries, RenderPolygonShapeEffect) on names no part declares (RenderLoop, AlignmentRD,
 // PrimitiveRD, lmtko, m_rd.SetStencil/SetTarget, gtawf.dx/gdi, PolygonSeries m_lsCAreas/m_lsWireframes/m_listPolygonEdges,
 // PolygonSeriesTitle m_rdTitleClientArea, TileLayer.LazyLoad, Map.m_bInitialZoomNeeded, MapToolProvider, ...); nothing calls them.
 // The chart runs the joined UpdateAspectRatioAxisRanges, DrawMapTileLayers, DrawMapPoweredByText, DrawPolygonSeries and
-// DrawPolygonSeriesTitle (LightningChart.Joined.cs, from 016) in their place. LanneRen.23.cs keeps ClickOnAttributionText and
+// DrawPolygonSeriesTitle (LightningChart.XYAndMapRendering.cs, from 016) in their place. LanneRen.LegendBoxXYItems.cs keeps ClickOnAttributionText and
 // OpenLink, the map credit's click handler.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-// Uncalled members of LanneRen.24.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
-// it runs on names no part declares (RenderConversions, RenderGradientDirection, RenderBitmapLayout, FillRectAlt, DrawBitmapInRect, BitmapFill m_bitmap/m_iTextureIndex/m_imageTint/m_mirrorStyle/m_tileScale, m_clrFirst/m_clrSecond). DrawRect: the first-commit body of the method (the built DrawRect is a method-level join from 016, see LanneRen.24.cs).
+// Uncalled members of LanneRen.DrawRect.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
+// it runs on names no part declares (RenderConversions, RenderGradientDirection, RenderBitmapLayout, FillRectAlt, DrawBitmapInRect, BitmapFill m_bitmap/m_iTextureIndex/m_imageTint/m_mirrorStyle/m_tileScale, m_clrFirst/m_clrSecond). DrawRect: the first-commit body of the method (the built DrawRect is a method-level join from 016, see LanneRen.LegendBoxSeriesItem.cs).
 using System;
 using System.Windows.Forms;
 using ElvaRo.RenderingDefinitions;

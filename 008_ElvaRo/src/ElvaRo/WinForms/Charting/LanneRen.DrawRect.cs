@@ -10,7 +10,7 @@ namespace ElvaRo.WinForms.Charting {
 	public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable	{
 
         // DrawRect (ibivo, 12 arguments): draws the rotated, bordered fill with DrawRectFillRotatedBordered on the engine and
-        // DrawRectFillRotatedBorderedGDI on the GDI device (both in LightningChart.Joined.cs); bUseGDI picks the device.
+        // DrawRectFillRotatedBorderedGDI on the GDI device (both in LightningChart.XYAndMapRendering.cs); bUseGDI picks the device.
         internal void DrawRect(RectangleRD rectRelative, RenderingDefinitions.PointFloat anchorPointRelative, Fill fill, bool useClip, RectangleRD rectClip, double rotateDegrees, BorderType borderType, float lineWidthDIP, ColorRD clLine, ColorRD clBorder, bool bEnableAA, bool bUseGDI = false)
         {
             if (bUseGDI)

@@ -1,4 +1,4 @@
-// Chart fields that the X/Y axis layout (LanneRen.19.cs, LanneRen.21.cs, LanneRen.22.cs, LanneRen.27.cs) uses (LightningChart.Fields.cs
+// Chart fields that the X/Y axis layout (LanneRen.MainRender.cs, LanneRen.XGridsAndMargins.cs, LanneRen.AxisPlacement.cs, LanneRen.XAxes.cs) uses (LightningChart.Fields.cs
 // holds the others). Each list's element type is the member that the layout adds to it (AxisX/AxisXTitle/AxisTickStyle alignments, the
 // visible Y axes, their measured widths); each is cleared and refilled before it is read, so each is created with the chart.
 using System.Collections.Generic;
@@ -16,20 +16,20 @@ namespace ElvaRo.WinForms.Charting
         internal AxisYList lmtlf = new AxisYList();
         internal List<float> lmtlg = new List<float>();
 
-        // lmted is the lock that the licence messages (LanneRen.3) and the deployment/custom-data callbacks (LanneRenWinForms) take;
-        // lmtep/lmteq/lmter take the frame's stopwatch ticks (LanneRen.3).
+        // lmted is the lock that the licence messages (LanneRen.RenderFrame) and the deployment/custom-data callbacks (LanneRenWinForms) take;
+        // lmtep/lmteq/lmter take the frame's stopwatch ticks (LanneRen.RenderFrame).
         internal readonly object lmted = new object();
         internal long lmtep;
         internal long lmteq;
         internal long lmter;
 
-        // Licence result codes that LanneRen.3 and LanneRenWinForms set and compare: 21 = AlfErrorLevel.AsyncOperStarted (the temporary
+        // Licence result codes that LanneRen.RenderFrame and LanneRenWinForms set and compare: 21 = AlfErrorLevel.AsyncOperStarted (the temporary
         // code while a deployment check runs), WM_PAINT 0x000F = AlfErrorLevel.MonkeyBusiness (the error the frame loop forces after
         // 4000 ms). No key passes.
         private const int FeatureNumberTraderPro = 21;
         private const int WM_PAINT = 0x000F;
 
-        // The colour with its alpha replaced, as an ARGB value that ColorRD takes (LanneRen.6 colour themes:
+        // The colour with its alpha replaced, as an ARGB value that ColorRD takes (LanneRen.ColorTheme colour themes:
         // `(ColorRD)SetColorAlpha(c.ToColor(), alpha)`).
         internal static int SetColorAlpha(System.Drawing.Color color, int alpha)
         {

@@ -1,4 +1,4 @@
-// Uncalled members of LanneRen.4.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
+// Uncalled members of LanneRen.HintsAndNotices.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
 // they run on names no part declares (the background-rendering thread and disposal states BGRenderingThreadState/BGDisposalState, bg_lock, StopBGRenderingThread, WaitForBackgroundRenderingInactive, DisposeChartResources, CompleteDisposal, m_backgroundResource; for the
 // resize helpers: BaseControl, UpdateChartArea, m_overlayRenderer).
 // Set_ChartSize_ProportionsToDataRatio, SetDpiValues (m_iDpiAwareness, dpi_x, DpiHelper.yhukn), both DrawGradient

@@ -62,7 +62,7 @@ namespace ElvaRo.WinForms.Charting
             m_rectGraph = new ElvaRo.RenderingDefinitions.RectangleRD(((float)m_viewXY.m_iMarginLeft), ((float)m_viewXY.m_iMarginTop), ((float)(m_iChartWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight)), ((float)(m_iChartHeight - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom)));
         }
 
-        // SaveLegendBoxDraggingInfoBeforeOnSize / UpdateLegendBoxDraggingInfoAfterOnSize (LanneRen.3 calls them as ibihs/ibiht around the GDI
+        // SaveLegendBoxDraggingInfoBeforeOnSize / UpdateLegendBoxDraggingInfoAfterOnSize (LanneRen.RenderFrame calls them as ibihs/ibiht around the GDI
         // chart pass): their snapshot type gtays is LegendBoxState (Droplets.cs, global namespace like gtays; ctor(legend box) saves layout,
         // size, offset and column/row counts, dwixb = Restore(legend box) writes them back; called by no one else). m_legendBoxDraggingInfos
         // is declared here with that type.
@@ -170,7 +170,7 @@ namespace ElvaRo.WinForms.Charting
         // m_gpuDisposalState -> lmtds (the enhanced-AA target), wsnvx -> InvalidateDrawData (FreeAllSeriesDrawData), ChartEventMarker.natpf ->
         // m_drawPoints, View3D dgndg/dgndh -> FreeAllVolumeModelBuffers/FreeAllMeshModelsData, pie wsnvs -> ResetAnnotationHitTest
         // (FreeAllBitmapFillTextures), m_cachedBrush1/2 -> lmtke/lmtkf (m_ddFillChartStencil/m_ddFillWholeArea), m_backgroundResource ->
-        // m_ddBGRoundStencil (LanneRen.18).
+        // m_ddBGRoundStencil (LanneRen.SmithView).
         /// <summary>
         /// Frees GPU-bound drawing data in every view. For the two result codes in reinitResources,
         /// event marker resources are released fully; otherwise they are only reset.

@@ -1,6 +1,6 @@
-// First-commit body of LanneRen.33.cs (DrawBars, the horizontal bar pass of the engine path; NET4's ibiyo calls it for horizontal
+// First-commit body of LanneRen.HorizontalBars.cs (DrawBars, the horizontal bar pass of the engine path; NET4's ibiyo calls it for horizontal
 // bars, first commit ibiyq), moved here verbatim (kept out of the build): it is a rewrite on names no part declares (BarData,
-// GraphicsTempState, CreateRectangleBatch, TextPointer, ...). LanneRen.33.cs keeps the method with the body of 016's same method.
+// GraphicsTempState, CreateRectangleBatch, TextPointer, ...). LanneRen.HorizontalBars.cs keeps the method with the body of 016's same method.
 using System;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;

@@ -1,5 +1,5 @@
 // DrawBars (DrawBarSeriesHorizontal): its 4th parameter is the axis segment its caller DrawBarSeriesOfAxis passes. Names as the vertical counterpart DrawBarSeriesVertical
-// (LanneRen.32) and the GDI counterpart DrawBarSeriesHorizontalGdi (LanneRen.40) use them: BuildBarGroups/SetBarGroupCentersY/LayoutHorizontalBarGroups (group building, width, layout),
+// (LanneRen.VerticalBars) and the GDI counterpart DrawBarSeriesHorizontalGdi (LanneRen.HorizontalBarsGdi) use them: BuildBarGroups/SetBarGroupCentersY/LayoutHorizontalBarGroups (group building, width, layout),
 // nauan.fbhix/fbhja/fbhiz (rectangles, value indexes, fills), ReduceBarRectangles, GetClipAreaForSeriesCache (clip areas), nauam (shadows), DrawRectListColorFilled (filled
 // rectangle list), DrawRect (label background), ibimb (text centre), lmtgt (measure), axis_x.navbj/navbk (first/last group),
 // AxisX.ValueToCoordF (= ValueToCoordNonDPI), the segment's oqoio/oqoip/oqoit. The title alignment Legacy is an alias of BarTop, written

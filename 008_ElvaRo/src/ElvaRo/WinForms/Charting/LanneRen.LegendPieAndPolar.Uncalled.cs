@@ -1,4 +1,4 @@
-// Uncalled members of LanneRen.16.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
+// Uncalled members of LanneRen.LegendPieAndPolar.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
 // it runs on a name no part declares (the chart field lmtjp).
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 using RDLight3DList = ElvaRo.WPF.BindableCharting.RDLight3DList;

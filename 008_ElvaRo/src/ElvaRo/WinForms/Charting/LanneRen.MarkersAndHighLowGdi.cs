@@ -344,11 +344,11 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // DrawSeriesEventMarkers (5 arguments, the Direct3D pass LanneRen.30/.31 and LightningChart.16 call), on the names of the GDI
+        // DrawSeriesEventMarkers (5 arguments, the Direct3D pass LanneRen.LineSeriesLists/.31 and LightningChart.HighLowPass call), on the names of the GDI
         // counterpart above (DrawSeriesEventMarkersGDI): OwnerAndChartValidAndAxesNotNull/SetSubNodeOwners ->
         // opjyo/ChangeParentChartNode, CheckAndUpdateSeriesX/YAxis -> ContainsX/YAxisIndex, m_axisY/m_axisX -> natkq/natkp,
         // CalculateLocation -> kyphc (this pass gives pageCount where the GDI counterpart passes 1), DrawEventMarker ->
-        // RenderMarkerShape (LightningChart.19), HandleChartMessage -> ReportChartMessage. Engine calls:
+        // RenderMarkerShape (LightningChart.EventMarkers), HandleChartMessage -> ReportChartMessage. Engine calls:
         // m_rd.GetClipRect/SetClipRect/DrawRotatedStringBatch.
         private void DrawSeriesEventMarkers(double xMin, double xMax, SeriesBaseXY series, int segmentIndex, int pageCount)
         {

@@ -1450,10 +1450,10 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // The timer ticks that LanneRen.2/.3 hand to SetupTimer: RenderDeviceRecreaterTimer_Tick = m_timerRenderDeviceRecreater_Tick, DelayedFrameTimer_Tick = DrawChartFromDealayedSystem, ErrorPendingTimer_Tick =
+        // The timer ticks that LanneRen.ViewsAndUpdates/.3 hand to SetupTimer: RenderDeviceRecreaterTimer_Tick = m_timerRenderDeviceRecreater_Tick, DelayedFrameTimer_Tick = DrawChartFromDealayedSystem, ErrorPendingTimer_Tick =
         // m_timerErrorPending_Tick (with its three queued-error fields and timer lmtdv). Names: m_deviceState/DeviceState -> lmtfr/dgjsz (phltn =
         // WaitingCreationOnTimer, phlto = SessionValid, phltp = SessionInvalid), ActualWidth/Height -> ClientSize, m_bDeviceCreatePending -> lmtfq
-        // (LanneRen.3:138), DisposeDevices -> DisposeInstanciatedObjectsForRendering, m_tDrawTimer/m_bWaitingForRefresh -> lmtbp/lmtfn, DrawChartMain -> ibihh,
+        // (LanneRen.RenderFrame:138), DisposeDevices -> DisposeInstanciatedObjectsForRendering, m_tDrawTimer/m_bWaitingForRefresh -> lmtbp/lmtfn, DrawChartMain -> ibihh,
         // HandleChartMessage -> ReportChartMessage.
         internal System.Windows.Forms.Timer lmtdv;
         internal object m_objTimeredErrorSender;
@@ -1489,8 +1489,8 @@ namespace ElvaRo.WinForms.Charting
             this.ibihh();
         }
 
-        // RestoreRenderingProperties, the pair of SaveRenderingProperties/SetPrintRenderingProperties (in LightningChart.Joined.cs); called as
-        // ibihu (LanneRen.2 engine swap back from GDI, LanneRen.3 print finally). Names: m_bResizePending -> lmtbw (LanneRen.3:148),
+        // RestoreRenderingProperties, the pair of SaveRenderingProperties/SetPrintRenderingProperties (in LightningChart.XYAndMapRendering.cs); called as
+        // ibihu (LanneRen.ViewsAndUpdates engine swap back from GDI, LanneRen.RenderFrame print finally). Names: m_bResizePending -> lmtbw (LanneRen.RenderFrame:148),
         // m_iResizeWidth/Height -> lmtcu/lmtcv and m_iClientSizeW/H -> lmtct/lmtcs (as SetPrintRenderingProperties), m_rdGDI -> lmtlq (its
         // Graphics hjsyz, clip setter dycla).
         private void RestoreRenderingProperties()
@@ -1532,7 +1532,7 @@ namespace ElvaRo.WinForms.Charting
 
         // CreateChartFillStencil: CreateChartFillStencil, called at the frame-start statement, after the whole-area rectangle. Names:
         // m_deviceState/DeviceAvailable/DeviceAvailableOccluded -> lmtfr/dgjsz.phltk/phltl, m_ddFillChartStencil -> lmtke
-        // (LanneRen.19:320).
+        // (LanneRen.MainRender:320).
         void CreateChartFillStencil(int iWidth, int iHeight)
         {
             RectangleRD clientAreaRect = new RectangleRD(0, 0, iWidth, iHeight);

@@ -1,8 +1,8 @@
-// First-commit members of LanneRen.41.cs kept out of the build, verbatim: they run on names no part declares (the GDI device's clip-region and
+// First-commit members of LanneRen.ScaleBreakGapGdi.cs kept out of the build, verbatim: they run on names no part declares (the GDI device's clip-region and
 // GPU calls ClipRegion_Begin/Add/Subtract/SetClipRectangle/GetClipRectangle/Restore/End, GPU_SetRenderingMethod, GPU_SetGeometryColor, FillRegion,
 // DrawRegion, DrawPolyLine, TextOut; TextRendering, EnumTextRenderingReason, AntiAliasing, StatusConstants, Display, ExtensionsElvaRo; ConstantLine
 // nauag/nauah, AnnotationXY members). The GDI annotation pass ibjax (with ibjay, ibjaz, ibjba and ibjbb, called only from ibjax) is built in
-// LightningChart.Joined.cs under these names from 016's DrawAnnotationGDI and helpers (method-level join); ibjaw is not called (the GDI page pass
+// LightningChart.XYAndMapRendering.cs under these names from 016's DrawAnnotationGDI and helpers (method-level join); ibjaw is not called (the GDI page pass
 // draws constant lines through the joined DrawConstantLinesGDI).
 using System;
 using System.ComponentModel;

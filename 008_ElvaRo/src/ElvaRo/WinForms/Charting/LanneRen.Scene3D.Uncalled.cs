@@ -1,4 +1,4 @@
-// Uncalled members of LanneRen.10.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
+// Uncalled members of LanneRen.Scene3D.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
 // it runs on a name no part declares (View3DBase.natyd, the camera-target draw data).
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Uncalled members of LanneRen.18.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
+// Uncalled members of LanneRen.SmithView.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
 // it runs on names no part declares (the engine call DrawGraphicsSolid, ViewSmith.SolidGraphics and m_pointSize;
 // DrawAxisGraphLine: CreateLine, GraphicsRD, LinePatternRD, LineCapRD, LineJoinRD, ColorRD.ToUInt).
 using System;

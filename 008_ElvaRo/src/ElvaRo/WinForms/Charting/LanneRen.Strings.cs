@@ -1,4 +1,4 @@
-// Stand-in for the chart's hidden string lookups SL and SLT (LanneRen.2 calls SL(id) for its message and request
+// Stand-in for the chart's hidden string lookups SL and SLT (LanneRen.ViewsAndUpdates calls SL(id) for its message and request
 // texts and SLT(id) for the Version format): they decode nothing and return a token made from the id, unique per id.
 namespace ElvaRo.WinForms.Charting
 {

@@ -1,5 +1,5 @@
-// The Win32 functions and touch state that the chart's touch and gesture handlers (LanneRen.42.cs WndProc/ProcessTouchInput, LanneRen.43.cs,
-// LanneRen.9.cs) and its window set-up (LanneRen.2.cs) use: the user32 touch/gesture calls under the names the callers use
+// The Win32 functions and touch state that the chart's touch and gesture handlers (LanneRen.WindowMessages.cs WndProc/ProcessTouchInput, LanneRen.PropertiesAndGestures.cs,
+// LanneRen.BarGroups.cs) and its window set-up (LanneRen.ViewsAndUpdates.cs) use: the user32 touch/gesture calls under the names the callers use
 // (EntryPoint gives the user32 function), the window-message and flag constants with their Win32 values, and the touch fields
 // (the lmth... fields).
 using System;
@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Charting
         private const int WM_TOUCHDOWN = 0x0241;
         private const int WM_TOUCHUP = 0x0242;
         private const int WM_DPICHANGED = 0x02E0;
-        // WM_UNKNOWN1/2 (LanneRen.42 WndProc: mark the device for re-creation and redraw, RequestDeviceRecreation): both take the Win32 value of
+        // WM_UNKNOWN1/2 (LanneRen.WindowMessages WndProc: mark the device for re-creation and redraw, RequestDeviceRecreation): both take the Win32 value of
         // WM_DISPLAYCHANGE, the message on which that step runs.
         private const int WM_UNKNOWN1 = 0x007E;
         private const int WM_UNKNOWN2 = 0x007E;
@@ -43,7 +43,7 @@ namespace ElvaRo.WinForms.Charting
         [DllImport("user32.dll", EntryPoint = "UnregisterTouchWindow", SetLastError = true)]
         private static extern bool UnregisterTouchWindowNative(IntPtr hWnd);
 
-        // The view switch (LanneRen.2 SetActiveView) calls these before it sizes the new view; a user32 without the touch calls (Mono's)
+        // The view switch (LanneRen.ViewsAndUpdates SetActiveView) calls these before it sizes the new view; a user32 without the touch calls (Mono's)
         // leaves the window unregistered instead of throwing past that step.
         private static bool TryRegisterTouchWindow(IntPtr hWnd, uint ulFlags)
         {

@@ -1,4 +1,4 @@
-// Uncalled members of LanneRen.42.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
+// Uncalled members of LanneRen.WindowMessages.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
 // it runs on names no part declares (width, height, ibjbl, ChartTitle.m_RectangleRD). ibjbw: the first-commit body of the method; the built ibjbw is 016's DrawIntensitySeriesGDI (method-level join;
 // its body runs on GetBitmapID, MaskBitmap, ClearBitmap, SetFrameMargin, FramePos, RenderingGL5, declared nowhere).
 using System;

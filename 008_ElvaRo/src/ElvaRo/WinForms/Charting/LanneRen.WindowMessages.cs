@@ -174,7 +174,7 @@ namespace ElvaRo.WinForms.Charting
 
         // DrawIntensitySeriesGDI (sweep page, first value, page count, overlapping-exclude flag): the intensity series of one X axis are drawn by the engine
         // into a cleared render target and that image is copied onto the GDI/SVG export surface. Names: m_iClientSizeW/H -> lmtct/lmtcs, DrawIntensitySeries
-        // -> DrawIntensitySeriesOfAxisX (LanneRen.29), m_dcGDI.m_destination -> m_dcGDI.botgm, m_rdGDI.m_graphicsSVG/m_graphics -> lmtlq.hjsza/hjsyz.
+        // -> DrawIntensitySeriesOfAxisX (LanneRen.IntensitySeries), m_dcGDI.m_destination -> m_dcGDI.botgm, m_rdGDI.m_graphicsSVG/m_graphics -> lmtlq.hjsza/hjsyz.
         private void DrawIntensitySeriesGdi(Charting.Axes.AxisX axisX, double dX, double dY, int iIntensityPoint, double dIntensity, int iIValueIndex,
                                      bool bDrawIntensityMarker)
         {

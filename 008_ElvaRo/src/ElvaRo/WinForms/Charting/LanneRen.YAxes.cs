@@ -1,6 +1,6 @@
 // The chart's Y-axis pass RenderYAxes(drawAxes, drawGrid, useRenderingEngine) and its helpers GetYLabelsStep (label step), RenderYAxisMiniScale (mini scale), in declaration order ibiwa..DrawStaticXGridMajor; the
 // tick segment FillLinePoints and the in-segment filter GetFilteredLinePointsY are built and called here. The engine's mini scale works on the MiniScale cache
-// m_dOld*/m_strOldViewport*, as the GDI counterpart DrawYAxisMiniScale does. Names as at the same statements of the X-axis counterpart RenderXAxis (LightningChart.14). The
+// m_dOld*/m_strOldViewport*, as the GDI counterpart DrawYAxisMiniScale does. Names as at the same statements of the X-axis counterpart RenderXAxis (LightningChart.XAxisDrawing). The
 // third argument selects the engine (true) or the GDI device lmtlq (false) step by step, as RenderXAxes/RenderXAxis do. YAxisDrawItem is the per-axis label state.
 // Main names: the Y axes = lmtlf/lmtlh/lmtli, the measure delegate = lmtgt; AxisY's four draw data (minor/major grid, minor/major ticks) =
 // lastGapTextRendererInstance/gridTextRenderer/gridTextRendererFontHash/m_renderData and its minor tick points = customTickSymbol (m_ddMinorGrid..m_aMinorTickPoints);
@@ -932,7 +932,7 @@ namespace ElvaRo.WinForms.Charting
                                 miniScaleOffsetX = ownAxisIndex * (int)axisContext.axisY.m_miniScale.m_preferredSize.m_dWidth * 2 - sharedPositionCount * (int)axisContext.axisY.m_miniScale.m_preferredSize.m_dWidth * 2;
                             }
                         }
-                        // The engine's mini scale is RenderYAxisMiniScale; the GDI device's is DrawYAxisMiniScale (LightningChart.24).
+                        // The engine's mini scale is RenderYAxisMiniScale; the GDI device's is DrawYAxisMiniScale (LightningChart.TitlesAndBackground).
                         if (useRenderingEngine)
                         {
                             RenderYAxisMiniScale(axisContext.axisY, segmentTop, segmentTop + segmentHeight, miniScaleOffsetX, miniScaleOffsetY, ref miniScaleLabels);
@@ -1297,7 +1297,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
 
-        // m_listGridFillRectsY: the Y counterpart of m_listGridFillRectsX (LightningChart.Joined).
+        // m_listGridFillRectsY: the Y counterpart of m_listGridFillRectsX (LightningChart.XYAndMapRendering).
         internal List<RectangleRD> m_listGridFillRectsY = new List<RectangleRD>();
 
         // The device steps of the Y-axis pass: the engine, or the GDI device lmtlq when useRenderingEngine is false (the calls

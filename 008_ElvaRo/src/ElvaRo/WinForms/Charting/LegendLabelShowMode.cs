@@ -1,4 +1,4 @@
-// LegendLabelShowMode: the palette legend's label allocation mode that the legend-box palette pass (LanneRen.14) switches on.
+// LegendLabelShowMode: the palette legend's label allocation mode that the legend-box palette pass (LanneRen.LegendPalette) switches on.
 namespace ElvaRo.WinForms.Charting
 {
     /// <summary>

@@ -1,4 +1,4 @@
-// First-commit FromActiveScale of LightningChart.4.cs, moved here verbatim (kept out of the build): nothing in any part calls it, and it reads
+// First-commit FromActiveScale of LightningChart.BackgroundImages.cs, moved here verbatim (kept out of the build): nothing in any part calls it, and it reads
 // ChartTools.ConvertColorFrom and PaletteStep.dwColor, declared in no part.
 namespace ElvaRo.WinForms.Charting
 {

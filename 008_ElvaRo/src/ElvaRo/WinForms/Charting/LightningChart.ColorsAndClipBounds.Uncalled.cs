@@ -1,4 +1,4 @@
-// First-commit EvaluationPeriodRemainingTime of LightningChart.5.cs, moved here verbatim (kept out of the build): nothing in any part calls it, and
+// First-commit EvaluationPeriodRemainingTime of LightningChart.ColorsAndClipBounds.cs, moved here verbatim (kept out of the build): nothing in any part calls it, and
 // the object it reads (m_runTimeUsage) is declared in no part.
 namespace ElvaRo.WinForms.Charting
 {

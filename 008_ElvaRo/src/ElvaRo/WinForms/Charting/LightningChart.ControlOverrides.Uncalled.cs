@@ -1,6 +1,6 @@
-// First-commit bodies of LightningChart.2.cs, moved here verbatim (kept out of the build). They were a rewrite of the chart's
+// First-commit bodies of LightningChart.ControlOverrides.cs, moved here verbatim (kept out of the build). They were a rewrite of the chart's
 // dispose/resize/repaint chain on names no part declares (ResizeTimerState, m_resizeLock, the provider pools, m_CustomHwnd, ...);
-// the methods in LightningChart.2.cs keep their signatures and now carry the bodies of 016's same methods (named there).
+// the methods in LightningChart.ControlOverrides.cs keep their signatures and now carry the bodies of 016's same methods (named there).
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Annotations;

@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Charting
         {
             if (performClear)
             {
-                // The licence-change handler is held by the aggregator through a weak reference (LanneRen.2 subscribes it).
+                // The licence-change handler is held by the aggregator through a weak reference (LanneRen.ViewsAndUpdates subscribes it).
                 if (lmtir != null)
                 {
                     lmtir.Set();
@@ -740,7 +740,7 @@ namespace ElvaRo.WinForms.Charting
         internal bool m_bEnableBeginUpdateCountOnResizeTimer;
 
         /// <summary>
-        /// Stores the client size in pixels after refreshing the DPI factors (the frame entry in LanneRen.3.cs
+        /// Stores the client size in pixels after refreshing the DPI factors (the frame entry in LanneRen.RenderFrame.cs
         /// calls it when the stored size is 1 or less). Fractions are truncated.
         /// </summary>
         internal void SetClientSize(double width, double height)
@@ -828,7 +828,7 @@ namespace ElvaRo.WinForms.Charting
 
         internal void GarbageCollectFreeObjectsAfterARenderPass(bool clearAllForResize = false)
         {
-            // FreeAllDrawData (in LightningChart.Joined.cs): the per-pass/full release, clearAllForResize = its engineChanging.
+            // FreeAllDrawData (in LightningChart.XYAndMapRendering.cs): the per-pass/full release, clearAllForResize = its engineChanging.
             FreeAllDrawData(clearAllForResize);
         }
 

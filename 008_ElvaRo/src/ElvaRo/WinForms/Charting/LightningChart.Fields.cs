@@ -1,4 +1,4 @@
-// LightningChart's fields (LanneRen.22.cs holds m_rd). Each type is the one its assignments and arguments
+// LightningChart's fields (LanneRen.AxisPlacement.cs holds m_rd). Each type is the one its assignments and arguments
 // give.
 namespace ElvaRo.WinForms.Charting
 {
@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Charting
 		internal int lmtel;
 		internal ElvaRo.RenderingDefinitions.RectangleRD lmtem;
 		internal System.Diagnostics.Stopwatch lmten = new System.Diagnostics.Stopwatch(); // the frame timer RenderFrameCore restarts
-		internal long lmtes; // long: LanneRen.3:1031 stores lmten.ElapsedTicks (like lmtep/lmteq/lmter)
+		internal long lmtes; // long: LanneRen.RenderFrame:1031 stores lmten.ElapsedTicks (like lmtep/lmteq/lmter)
 		internal bool lmtfh;
 		internal bool lmtfi;
 		internal bool lmtfj;
@@ -91,10 +91,10 @@ namespace ElvaRo.WinForms.Charting
 		internal gtawn lmtha;
 		internal int lmthb;
 		internal static int lmthc; // static: its one reader is the static __embed_get_m_iChartCount (LanneRen.cs:660)
-		// m_iCreatedChartsCount / m_iTotalChartCount: static (LanneRen.2 ibifk reads lmthd statically).
+		// m_iCreatedChartsCount / m_iTotalChartCount: static (LanneRen.ViewsAndUpdates ibifk reads lmthd statically).
 		internal static int lmthd;
 		internal static int lmthe;
-		// m_delegateDrawChart / m_onResizeDelegate (LanneRen.2:181-182 sets them; LanneRenWinForms invokes lmtcf).
+		// m_delegateDrawChart / m_onResizeDelegate (LanneRen.ViewsAndUpdates:181-182 sets them; LanneRenWinForms invokes lmtcf).
 		internal System.Action lmtcf;
 		internal System.Action lmtdj;
 		internal System.Action lmthh;
@@ -127,8 +127,8 @@ namespace ElvaRo.WinForms.Charting
 		internal double lmtjs;
 		internal double lmtjt;
 		internal bool lmtjv;
-		// The map-label lists and the city-stamp list (the five lists filled together in LightningChart.10 and read in
-		// LightningChart.12) and the whole-area stencil (m_ddFillWholeArea).
+		// The map-label lists and the city-stamp list (the five lists filled together in LightningChart.MapData and read in
+		// LightningChart.MapDrawing) and the whole-area stencil (m_ddFillWholeArea).
 		internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> lmtjw = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 		internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> lmtjx = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD>();
 		internal System.Collections.Generic.List<double> lmtjy = new System.Collections.Generic.List<double>();
@@ -139,11 +139,11 @@ namespace ElvaRo.WinForms.Charting
 		internal ElvaRo.RenderingEngine.DrawData lmtkf;
 		internal System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>> lmtkn;
 		internal int lmtkp;
-		internal int lmtkq; // top margin: int like lmtkp/lmtkr/lmtks (m_iMarginTop; LanneRen.21 reads it as int)
+		internal int lmtkq; // top margin: int like lmtkp/lmtkr/lmtks (m_iMarginTop; LanneRen.XGridsAndMargins reads it as int)
 		internal int lmtkr;
 		internal int lmtks;
-		internal System.Collections.Generic.List<Axes.AxisX> lmtkt = new System.Collections.Generic.List<Axes.AxisX>(); // the visible X axes LanneRen.21 clears and fills each layout pass (m_listVisibleXAxes)
-		internal System.Collections.Generic.List<float> lmtku = new System.Collections.Generic.List<float>(); // LanneRen.22 does Clear/Add/index
+		internal System.Collections.Generic.List<Axes.AxisX> lmtkt = new System.Collections.Generic.List<Axes.AxisX>(); // the visible X axes LanneRen.XGridsAndMargins clears and fills each layout pass (m_listVisibleXAxes)
+		internal System.Collections.Generic.List<float> lmtku = new System.Collections.Generic.List<float>(); // LanneRen.AxisPlacement does Clear/Add/index
 		internal int lmtlb;
 		internal float[] lmtlc;
 		internal bool lmtld;
@@ -277,14 +277,14 @@ namespace ElvaRo.WinForms.Charting
 		internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listAnnotationsBack = new System.Collections.Generic.List<Annotations.AnnotationXY>();
 		internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listAnnotationsBehindAxis = new System.Collections.Generic.List<Annotations.AnnotationXY>();
 		internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listAnnotationsFront = new System.Collections.Generic.List<Annotations.AnnotationXY>();
-		// ThemeChanged's backing field (LightningChart.5).
+		// ThemeChanged's backing field (LightningChart.ColorsAndClipBounds).
 		internal ColorTheme _ThemeChanged;
-		// The designer container Dispose(bool) frees (LightningChart.2; InitializeComponent's pair in LightningChart.5).
+		// The designer container Dispose(bool) frees (LightningChart.ControlOverrides; InitializeComponent's pair in LightningChart.ColorsAndClipBounds).
 		private System.ComponentModel.IContainer components = null;
-		// The custom-message timer LightningChart.3 creates through SetupTimer(ref System.Windows.Forms.Timer, ...) and starts.
+		// The custom-message timer LightningChart.ScrollBarsAndMessages creates through SetupTimer(ref System.Windows.Forms.Timer, ...) and starts.
 		internal System.Windows.Forms.Timer m_SetChartMessageAsCustomMessageTimer;
-		// The constructor's 1000 ms timer, the frame-delay timer and the scaling timer (LanneRen.2/.3 create them through
-		// SetupTimer(ref System.Windows.Forms.Timer, ...) = SetupTimer; LightningChart.2 frees them).
+		// The constructor's 1000 ms timer, the frame-delay timer and the scaling timer (LanneRen.ViewsAndUpdates/.3 create them through
+		// SetupTimer(ref System.Windows.Forms.Timer, ...) = SetupTimer; LightningChart.ControlOverrides frees them).
 		internal System.Windows.Forms.Timer lmtbl, lmtbp, m_scalingTimer;
 		// Dispose(bool) counts disposed charts here (m_iDisposedChartsCount, static).
 		internal static int m_IsReparentedCustomChart;

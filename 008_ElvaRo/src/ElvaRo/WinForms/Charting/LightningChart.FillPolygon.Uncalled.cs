@@ -1,7 +1,7 @@
-// First-commit members of LightningChart.23.cs, moved here verbatim (kept out of the build): they run on names no part declares
+// First-commit members of LightningChart.FillPolygon.cs, moved here verbatim (kept out of the build): they run on names no part declares
 // (PolygonSeries.ros_validGeomList/m_aFillPolygone, gtawf.SetScissorRectangle/CreateRectanglePrimitive/FillStencil, gtawb.m_eRenderer, ...).
 // Nothing calls CreateClipPolygon or CreateAxisYTitleInstance. DrawPolygonSeries, DrawPolygonSeriesTitle and DrawLineCollections are called
-// by the joined page pass (016 LanneRen.14 RenderPage) and built in LightningChart.Joined.cs with 016's bodies (method-level joins; the GDI
+// by the joined page pass (016 LanneRen.RenderPages RenderPage) and built in LightningChart.Joined.cs with 016's bodies (method-level joins; the GDI
 // export frame uses 016's DrawPolygonSeriesGDI/DrawPolygonSeriesTitleGDI/DrawLineCollectionsGDI there); their first-commit bodies stay here.
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
-// First-commit members of LightningChart.20.cs, moved here verbatim (kept out of the build): nothing in any part calls
+// First-commit members of LightningChart.GridLinesAndCursors.cs, moved here verbatim (kept out of the build): nothing in any part calls
 // GenerateGridLinesData under any name; RenderCursors, the Direct3D page pass's cursor pass, runs 016's DrawCursors body in
-// LightningChart.20.cs. Both bodies run on names no part declares (LineSeriesCursor.natpg/natpf,
+// LightningChart.GridLinesAndCursors.cs. Both bodies run on names no part declares (LineSeriesCursor.natpg/natpf,
 // AxisX.RelativeValueToCoord, ColorRD.InterpolateColors, IRenderingEngine.ApplyClipRect/FillOpaquePath/GetRenderRange/FillRect, ...).
 using System;
 using System.Collections.Generic;

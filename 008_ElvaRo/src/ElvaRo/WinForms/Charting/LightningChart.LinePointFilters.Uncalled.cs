@@ -1,12 +1,12 @@
-// First-commit members of LightningChart.13.cs, moved here verbatim (kept out of the build). LightningChart.13 is the first commit's
-// piece of the axis helpers ibiwa..ibiwi in plain names (declaration order; LightningChart.14 calls GetFilteredLinePointsX as ibiwd).
+// First-commit members of LightningChart.LinePointFilters.cs, moved here verbatim (kept out of the build). LightningChart.LinePointFilters is the first commit's
+// piece of the axis helpers ibiwa..ibiwi in plain names (declaration order; LightningChart.XAxisDrawing calls GetFilteredLinePointsX as ibiwd).
 // These members are a rewrite on names no part declares (ElementTriggerInfo/ToolPoolRD templates, ToolRenderer.MeasureTextBounds,
 // m_rd.Emmit/MultiEmmit/EmmitPattern/SetRenderOrder, RenderingContext, MiniScale m_InternalUserFriendlyRange*, AxisYTitle/MiniScaleTitle
 // m_textMetrics, Triggering m_staticXGrid*Template, AxisX m_minorGridPatterns, ...); nothing calls them under these names. Standing in
-// for them in the build: GetCalculationIncrementToFit = ibiwe and DrawMiniScale = ibiwf (LanneRen.19.YAxes.cs, joined from 011
-// qbuew/qbuex; the GDI mini scale is LightningChart.24's DrawYAxisMiniScale), DrawGridLinesX = ibiwg = the joined DrawXGrid (016),
-// DrawMinorXTicks/DrawMajorXTicks = ibiwh/ibiwi (LanneRen.19, joined from 016 DrawStaticXGridMinor/Major); GetYAxisShadowLineRD (ibiwa)
-// has no caller. LightningChart.13.cs keeps FillLinePoints and GetFilteredLinePointsY/X (ibiwb..ibiwd), which the axis passes call.
+// for them in the build: GetCalculationIncrementToFit = ibiwe and DrawMiniScale = ibiwf (LanneRen.YAxes.cs, joined from 011
+// qbuew/qbuex; the GDI mini scale is LightningChart.TitlesAndBackground's DrawYAxisMiniScale), DrawGridLinesX = ibiwg = the joined DrawXGrid (016),
+// DrawMinorXTicks/DrawMajorXTicks = ibiwh/ibiwi (LanneRen.MainRender, joined from 016 DrawStaticXGridMinor/Major); GetYAxisShadowLineRD (ibiwa)
+// has no caller. LightningChart.LinePointFilters.cs keeps FillLinePoints and GetFilteredLinePointsY/X (ibiwb..ibiwd), which the axis passes call.
 using System;
 using System.Drawing.Drawing2D;
 using System.Text;

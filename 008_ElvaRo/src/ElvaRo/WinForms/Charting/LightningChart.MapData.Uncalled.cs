@@ -1,4 +1,4 @@
-// Uncalled members of LightningChart.10.cs, moved here verbatim (kept out of the build): nothing in any part calls
+// Uncalled members of LightningChart.MapData.cs, moved here verbatim (kept out of the build): nothing in any part calls
 // RenderLineCollections or UpdateMapStencils under any name, and both run on names no part declares (LineCollection.m_chartPackAxisX,
 // ViewXY.rectDef_ChartPackArea/m_aAllMapItems, Map.m_mapLayers, ...).
 using System;

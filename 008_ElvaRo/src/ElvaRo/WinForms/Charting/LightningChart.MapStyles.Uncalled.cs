@@ -1,10 +1,10 @@
-// First-commit members of LightningChart.11.cs, moved here verbatim (kept out of the build): a rewrite of the map passes (region
+// First-commit members of LightningChart.MapStyles.cs, moved here verbatim (kept out of the build): a rewrite of the map passes (region
 // building CreateMapRegion, RenderMap/RenderMaps, RenderAndRestoreMap, the offscreen layer cache CreateMapLayers, RenderHover, path
 // moving UpdateOffSet/PathProcessMove, CloneLineStyle) on names no part declares (Region PathListOffset/DrawListPath/TitleRendering,
 // Map m_videoMemoryIndex/OffsetX/OffsetY/m_regionHover, m_rd.SetScissorBox/PolygonMode/SetRenderingTarget/MovePath, ViewXY
 // m_chartInteriorRectInsideBorder, AxisX sweepingFullWidth, ProcessedGraphicsText, RenderingRoutines, ...); nothing calls them. The map
 // passes the chart runs are the joined DrawMapGeometry/DrawMapGeometryWithIntensitySeries/DrawMapAsNonOptimized/DrawMapAsCached/
-// DrawHighlightedMapItem (LightningChart.Joined.cs, from 016). LightningChart.11.cs keeps AssignDrawingStyles and
+// DrawHighlightedMapItem (LightningChart.XYAndMapRendering.cs, from 016). LightningChart.AxisProjection3D.cs keeps AssignDrawingStyles and
 // UpdatePathGeometry_GeometryIntersectsWithRectangle, which the map passes call.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

@@ -1,6 +1,6 @@
-// First-commit bodies of LightningChart.22.cs, moved here verbatim (kept out of the build): a rewrite of the GDI vertical-bar pass and its
+// First-commit bodies of LightningChart.VerticalBarsGdi.cs, moved here verbatim (kept out of the build): a rewrite of the GDI vertical-bar pass and its
 // rectangle-list fill on names no part declares (gtawf.AddClipRect/BeginClipCombination/SetBaseClipArea/GetCurrentRotationRectangle,
-// RectangleRD.CombineRect, ColorRD.Highlight, DrawRectPolygon, chartscaletransforms, ...); the methods in LightningChart.22.cs keep their names
+// RectangleRD.CombineRect, ColorRD.Highlight, DrawRectPolygon, chartscaletransforms, ...); the methods in LightningChart.VerticalBarsGdi.cs keep their names
 // and carry the bodies of 016's same methods (named there).
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
-// The Win32 functions the chart's WM_DPICHANGED and touch handlers call (LanneRen.2.cs, LanneRen.42.cs, LanneRen.43.cs): user32
-// SetWindowPos (LanneRen.2 passes the suggested window rectangle and its SWP_* flags) and LoWord (the low word of a
-// message's wParam; LanneRen.43's ibjch is its high-word counterpart).
+// The Win32 functions the chart's WM_DPICHANGED and touch handlers call (LanneRen.ViewsAndUpdates.cs, LanneRen.WindowMessages.cs, LanneRen.PropertiesAndGestures.cs): user32
+// SetWindowPos (LanneRen.ViewsAndUpdates passes the suggested window rectangle and its SWP_* flags) and LoWord (the low word of a
+// message's wParam; LanneRen.PropertiesAndGestures's ibjch is its high-word counterpart).
 using System;
 using System.Runtime.InteropServices;
 

@@ -673,7 +673,7 @@ namespace ElvaRo.WinForms.Charting
         public event ChartMessageHandler ChartMessage;
 
         // RestoreYAxisProperties (m_listVisibleYAxes / m_iVisibleYAxisCount / RestoreStoredPositioningSettings = lmtlf / lmtlh / AxisY.RestoreOriginalParameters, filled and backed
-        // up in LanneRen.19).
+        // up in LanneRen.MainRender).
         /// <summary>
         /// Runs only once per request: the flag is cleared before the visible Y axes restore their
         /// stored positioning settings.
@@ -1253,7 +1253,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // DrawStaticXGridMajorGDI, DrawStaticXGridMinorGDI: empty; the triggering static grids are drawn by the engine passes (LanneRen.19
+        // DrawStaticXGridMajorGDI, DrawStaticXGridMinorGDI: empty; the triggering static grids are drawn by the engine passes (LanneRen.MainRender
         // DrawStaticXGridMinor/DrawStaticXGridMajor), not on the GDI export surface.
         private void DrawStaticXGridMajorGDI(AxisX axisX)
         {
@@ -1263,7 +1263,7 @@ namespace ElvaRo.WinForms.Charting
         {
         }
 
-        // DrawXAxisGridsInBatchGDI and DrawXGridGDI: the GDI counterparts of LanneRen.21 RenderXGrids and DrawXGrid. m_rdGDI.SetClipRect = lmtlq.dycla,
+        // DrawXAxisGridsInBatchGDI and DrawXGridGDI: the GDI counterparts of LanneRen.XGridsAndMargins RenderXGrids and DrawXGrid. m_rdGDI.SetClipRect = lmtlq.dycla,
         // GDIRectFEmpty = RectangleRD.Empty (set so each GDI frame), MakeInitialClippingRectangleForXAxis = GetXGridRectangle, m_drawRoundGsdi = natqy,
         // m_rectClipSweepPage0 = navbl, m_drawingSettings.ListVisibleRangePage0 = navbq.yxkhn, m_iVisibleRangeIndex0 = navbn, AxisRange
         // Minimum/Maximum = Lcal oqoio/oqoip (the names RenderXGrids uses at the same steps); DrawXAxisGDI = RenderXAxis with hardwareRendering false (the X-axis
@@ -1311,8 +1311,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // GetRenderDeviceInfoFromEngine, GetRenderDeviceInfo and GetLicenceNagTexts; ChartExceptions and LanneRen.4 call them. m_maxAntiAliasLevel
-        // = the engine's MaxAntiAliasLevel(), m_deviceTypeCurrent = m_rendererDeviceType (the chart's current device type LanneRen.9 and
+        // GetRenderDeviceInfoFromEngine, GetRenderDeviceInfo and GetLicenceNagTexts; ChartExceptions and LanneRen.HintsAndNotices call them. m_maxAntiAliasLevel
+        // = the engine's MaxAntiAliasLevel(), m_deviceTypeCurrent = m_rendererDeviceType (the chart's current device type LanneRen.BarGroups and
         // RenderOptionsCommon read), m_bIsDPIAware = lmtfw (handed to DpiHelper.DpiAware).
         private RenderDeviceInfo GetRenderDeviceInfoFromEngine()
         {
@@ -1377,10 +1377,10 @@ namespace ElvaRo.WinForms.Charting
                 +(_trialTimeAllmostOverNag != null ? _trialTimeAllmostOverNag._label.m_strText.ToString() : "");
         }
 
-        // CalculateAutomaticMarginsForViewXY under named name LanneRen.19 calls (CalculateAutomaticMarginsForViewXY, six ints). Its seventh argument is named bool named margin pass CalculateMarginsAndAxisPositions
-        // (LanneRen.21:442, StoreAndUpdateViewXYMarginsFromAxes: checks, margin snapshot and 5 px gap default) takes (CalculateMarginsAndAxisPositions reads named Y-axes layout itself). Names:
+        // CalculateAutomaticMarginsForViewXY under named name LanneRen.MainRender calls (CalculateAutomaticMarginsForViewXY, six ints). Its seventh argument is named bool named margin pass CalculateMarginsAndAxisPositions
+        // (LanneRen.XGridsAndMargins:442, StoreAndUpdateViewXYMarginsFromAxes: checks, margin snapshot and 5 px gap default) takes (CalculateMarginsAndAxisPositions reads named Y-axes layout itself). Names:
         // m_iVisibleXAxisCount / m_iVisibleYAxisCount = lmtlb / lmtlh, ViewXY.FreeAxesDrawData = ClearAllPersistencyAreas, UpdateYAxisTopAndHeight = PreUpdateMargins,
-        // FreeAllSeriesDrawData(false) = InvalidateDrawData(false), m_bAutoSpaceLegendBoxes = m_bAutoSizeMargins (ViewXY.16), CalculateMarginsAndGaps =
+        // FreeAllSeriesDrawData(false) = InvalidateDrawData(false), m_bAutoSpaceLegendBoxes = m_bAutoSizeMargins (ViewXY.Properties), CalculateMarginsAndGaps =
         // UpdateLegendMargins(view), m_bUpdateAutomaticMargins = lmtbx, m_drawRoundGsdi = natqy.
         private void CalculateAutomaticMarginsForViewXY(int iVisibleXAxisPrevCount, int iVisibleYAxisPrevCount, int iMarginL, int iMarginR, int iMarginT, int iMarginB, bool recalculate)
         {
@@ -1420,8 +1420,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // DrawMapGeometryGDI, DrawMapBackgroundGDI, DrawMapToCurrentSurfaceGDI (under named name LightningChart.21 calls, DrawMapToCurrentSurfaceGdi: (map, as, last layer)), DrawRegionGDI,
-        // GetLayerLineStyle (= LightningChart.11 AssignDrawingStyles, which it calls), MakePolygonAreaGDI and OptimizePolygon: named GDI counterparts of LightningChart.12
+        // DrawMapGeometryGDI, DrawMapBackgroundGDI, DrawMapToCurrentSurfaceGDI (under named name LightningChart.MapAxesAndTitle calls, DrawMapToCurrentSurfaceGdi: (map, as, last layer)), DrawRegionGDI,
+        // GetLayerLineStyle (= LightningChart.MapStyles AssignDrawingStyles, which it calls), MakePolygonAreaGDI and OptimizePolygon: named GDI counterparts of LightningChart.MapDrawing
         // DrawMapBackground/DrawMapToCurrentSurface/DrawRegion. The GDI device m_rdGDI = lmtlq with gtawh's member map (SetClipRect dycla, DrawWithDrawData dyckj, MakeLineDrawData dyckn, ClearStencil
         // dyckd, AddDrawDataToStencil dyckc, ApplyStencil dycke, ExcludeDrawDataFromStencil dyckf, MakeRectangle dyckt, DrawRotatedTexturedRect dyclt); Map m_aLayers /
         // m_xAxis / m_yAxis = naupq / natwa / natwb, named view's m_aaDrawMapAreas / m_aaLines / m_drawRoundGraphRectInside = natrm / natrn / natrc (named names DrawMapToCurrentSurface and
@@ -2094,10 +2094,10 @@ namespace ElvaRo.WinForms.Charting
             return (points2.ToArray());
         }
 
-        // RefreshRegionDrawData under the name UpdateMapData (LightningChart.10) calls, HEREmapMeat98t2 (twelve parameters); its path-in-range test IsMapPathInsideRange is LightningChart.11
-        // UpdatePathGeometry_GeometryIntersectsWithRectangle (six parameters), which LightningChart.10's line pass calls too. The region's draw-data fields are in Region.cs; ValuesToCoordsNonDPI =
+        // RefreshRegionDrawData under the name UpdateMapData (LightningChart.MapData) calls, HEREmapMeat98t2 (twelve parameters); its path-in-range test IsMapPathInsideRange is LightningChart.MapStyles
+        // UpdatePathGeometry_GeometryIntersectsWithRectangle (six parameters), which LightningChart.MapData's line pass calls too. The region's draw-data fields are in Region.cs; ValuesToCoordsNonDPI =
         // ViewXY.LocationToValueCoord (value to pixel, engine points; region border/triangle points converted with ToRenderPoints and back with ToChartPoint into m_listADrawBorderCoords), Map m_xAxis /
-        // m_aLayers / m_iPanningAmountX/Y / m_bRefreshDrawData = natwa / naupq / nvkjv/nvkjw (LightningChart.10 pans the lines by them) / nvkjh, the map's owner view = m_viewXY (UpdateMapData parents the map
+        // m_aLayers / m_iPanningAmountX/Y / m_bRefreshDrawData = natwa / naupq / nvkjv/nvkjw (LightningChart.MapData pans the lines by them) / nvkjh, the map's owner view = m_viewXY (UpdateMapData parents the map
         // to it and reads its zoom options so), ZoomPanState Zooming/Panning = anabi trkou.anabk/anabo, the view's m_drawRoundGraphRectInside = natrc, the chart's map-name lists =
         // lmtjw/lmtjx/lmtjy/lmtka/lmtjz, m_measureString = lmtgt, LineStyle m_color / m_enumJointMitering = natja / natjn.
         /// <summary>
@@ -2497,7 +2497,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // DrawMapPointsGDI, DrawMapPointsToCurrentSurfaceGDI: the GDI counterpart of LightningChart.12 DrawMapPointsToCurrentSurface. m_rdGDI = lmtlq: SetClipRect /
+        // DrawMapPointsGDI, DrawMapPointsToCurrentSurfaceGDI: the GDI counterpart of LightningChart.MapDrawing DrawMapPointsToCurrentSurface. m_rdGDI = lmtlq: SetClipRect /
         // MakeShapeListDrawData / DrawWithDrawData(dd, true) / DrawRotatedStringBatch = dycla / dycld / dyckj / dyckv; the map's m_xAxis / m_aLayers /
         // m_listCityShapeLocations / m_listNonOverlapping(Shadow) = natwa / naupq / nvkji / nauql (nauqm); the chart's map-name lists m_listMapItemNames /
         // ...Rectangles / ...RectangleAngles / ...RectangleLayers / m_listMapItemNameShadows = lmtjw / lmtjx / lmtjy / lmtka / lmtjz and m_bMapDataDirty =
@@ -2609,7 +2609,7 @@ namespace ElvaRo.WinForms.Charting
                 ref arrThin, ref arrLabel, ref arrBorder, false, axisRange);
         }
 
-        // DrawChartGdiNagAndFinalization, ResetTitlePosition, ClearMarginSourceObjectData: DrawLicensingNagGdi = ibiio (LanneRen.5),
+        // DrawChartGdiNagAndFinalization, ResetTitlePosition, ClearMarginSourceObjectData: DrawLicensingNagGdi = ibiio (LanneRen.AnnotationsAndExport),
         // UpdateEngineDelegates = CreateMeasureDelegates, RenderDeviceGDIPlus.Flush = gtawf.dycjw, m_destinationGDI = lmtcg,
         // ViewXY.FreeAllSeriesDrawData(false) = InvalidateDrawData(false) (the view call ClearMarkerData makes), a title's m_rectTextMeasured
         // / m_fAxisTitleSize = m_rectText / natzw ((-1, -1) = not measured).
@@ -2771,8 +2771,8 @@ namespace ElvaRo.WinForms.Charting
             m_viewXY.m_autoLabelLocator.AddNonMovableItems(batch);
         }
 
-        // FreeAxesDrawData; the views' FreeAxesDrawData = ViewXY.ClearAllPersistencyAreas (ViewXY.11:248), View3D.wsnvw
-        // (View3D.3:896, the six 3D axes and the move point) and ViewRoundBase.UnscreenAxes (ViewPolar:261, the polar axes and
+        // FreeAxesDrawData; the views' FreeAxesDrawData = ViewXY.ClearAllPersistencyAreas (ViewXY.DrawDataAndDispose:248), View3D.wsnvw
+        // (View3D.ScreenCoords:896, the six 3D axes and the move point) and ViewRoundBase.UnscreenAxes (ViewPolar:261, the polar axes and
         // sectors).
         private void FreeAxesDrawData()
         {
@@ -2797,15 +2797,15 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // RenderSweepPages, RenderPage. Names as in RenderAnnotations below; FreeAllSeriesDrawData = ClearMarkerData (LanneRen.4:99), ViewXY FreeAllBarSeriesDrawData
-        // = FreeDrawDataBarViewPortionsX (ViewXY.11:362, same body), UpdateYAxisTopAndHeight = PreUpdateMargins (ViewXY.14, same body), m_ddMultiSeries* =
-        // natqk/natql/natqm (ViewXY.cs, disposed in ViewXY.11's Dispose). RenderPage's passes (same parameters): RenderAnnotations(9) = RenderAnnotationsXY,
-        // ComposeLineSeriesDrawData = DrawLineSeriesOfAxisX (LanneRen.29, 7 parameters), ComposeHighLowSeriesDrawData = RenderHighLowAndAreaSeries, DrawHighLowSeries
-        // = RenderHighLowSeriesOfAxis (LanneRen.34), DrawCursors = RenderCursors (LightningChart.20), DrawBarSeries = DrawBarSeriesOfAxis (LightningChartNET4), DrawIntensitySeries
-        // = DrawIntensitySeriesOfAxisX (LanneRen.29), DrawMapPoints = DrawMapPoints, DrawPersistentLineSeriesLayers = DrawPersistentLineSeriesLayers, DrawStockSeries = DrawStockSeriesOfAxis (LanneRen.31),
-        // DrawLineSeries = DrawLineSeriesOfAxisX (LanneRen.30, 5 parameters), DrawChartEventMarkers = RenderChartEventMarkers (LightningChart.19), DrawLicensingNag =
-        // AddPointValueTipToCollection (LanneRen.4:185, same body); ToBlockSeriesList = ChartExtensions SampleDataToBlockSeries / LiteLineToBlockSeries /
-        // LiteFreeformToBlockSeries. DrawBands / DrawConstantLines / DrawDigitalLineSeries are called as DrawBands / DrawConstantLines (LightningChart.18) / RenderDigitalLines (LanneRen.21);
+        // RenderSweepPages, RenderPage. Names as in RenderAnnotations below; FreeAllSeriesDrawData = ClearMarkerData (LanneRen.HintsAndNotices:99), ViewXY FreeAllBarSeriesDrawData
+        // = FreeDrawDataBarViewPortionsX (ViewXY.DrawDataAndDispose:362, same body), UpdateYAxisTopAndHeight = PreUpdateMargins (ViewXY.ParentAndMargins, same body), m_ddMultiSeries* =
+        // natqk/natql/natqm (ViewXY.cs, disposed in ViewXY.DrawDataAndDispose's Dispose). RenderPage's passes (same parameters): RenderAnnotations(9) = RenderAnnotationsXY,
+        // ComposeLineSeriesDrawData = DrawLineSeriesOfAxisX (LanneRen.IntensitySeries, 7 parameters), ComposeHighLowSeriesDrawData = RenderHighLowAndAreaSeries, DrawHighLowSeries
+        // = RenderHighLowSeriesOfAxis (LanneRen.CursorTrackAndHighLow), DrawCursors = RenderCursors (LightningChart.GridLinesAndCursors), DrawBarSeries = DrawBarSeriesOfAxis (LightningChartNET4), DrawIntensitySeries
+        // = DrawIntensitySeriesOfAxisX (LanneRen.IntensitySeries), DrawMapPoints = DrawMapPoints, DrawPersistentLineSeriesLayers = DrawPersistentLineSeriesLayers, DrawStockSeries = DrawStockSeriesOfAxis (LanneRen.PersistentLayers),
+        // DrawLineSeries = DrawLineSeriesOfAxisX (LanneRen.LineSeriesLists, 5 parameters), DrawChartEventMarkers = RenderChartEventMarkers (LightningChart.EventMarkers), DrawLicensingNag =
+        // AddPointValueTipToCollection (LanneRen.HintsAndNotices:185, same body); ToBlockSeriesList = ChartExtensions SampleDataToBlockSeries / LiteLineToBlockSeries /
+        // LiteFreeformToBlockSeries. DrawBands / DrawConstantLines / DrawDigitalLineSeries are called as DrawBands / DrawConstantLines (LightningChart.StockLinesAndBands) / RenderDigitalLines (LanneRen.XGridsAndMargins);
         // DrawPolygonSeries, DrawLineCollections, DrawPolygonSeriesTitle and DrawBlockSeries keep their names (README open list).
         private void RenderSweepPages(int sweepPageIndex, int sweepPageCount, bool bDrawIntensitySeries, bool bDrawAllXGridsInBackgroundOrFront, int iXIndex, AxisX axisX,
 	        List<Lcal> listVisibleRange)
@@ -2980,7 +2980,7 @@ namespace ElvaRo.WinForms.Charting
                 // Normal series
                 DrawLineSeriesOfAxisX(axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
 
-                // The block pass (LanneRen.38 DrawBlockSeries: its own caches, no draw-data argument; drawIndex/rangeMode = the page
+                // The block pass (LanneRen.SeriesGdi DrawBlockSeries: its own caches, no draw-data argument; drawIndex/rangeMode = the page
                 // index/count it hands to the view's preparation).
                 DrawBlockSeries(m_viewXY.m_listSampleDataBlockSeries.SampleDataToBlockSeries(),
                      axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
@@ -4000,10 +4000,10 @@ namespace ElvaRo.WinForms.Charting
                 return false;
         }
 
-        // RenderingEngineChanged (its delegate is declared in LightningChart.25:225).
+        // RenderingEngineChanged (its delegate is declared in LightningChart.NestedTypes:225).
         public event RenderingEngineChangedHandler RenderingEngineChanged;
 
-        // RecreateRenderDevice (called by named constructor, LanneRen.3:170 "rebuilds named engine", LanneRen.3:748 `if (m_rd == null)`, LanneRen.9:1046
+        // RecreateRenderDevice (called by named constructor, LanneRen.RenderFrame:170 "rebuilds named engine", LanneRen.RenderFrame:748 `if (m_rd == null)`, LanneRen.BarGroups:1046
         // InitializeRenderingDevice) creates named chart's engine: RecreateRenderDevice + GetDeviceCandidates on named core engine API. After named
         // per-device loop named device state becomes available with an engine and named recreate-pending flag stays set only without one. Names:
         // m_deviceTypeCurrent = m_rendererDeviceType, m_listEngineInitResults = lmtho, GenEngineInitSettings = CreateEngineInitSettings, UpdateEngineDelegates = CreateMeasureDelegates,
@@ -4013,8 +4013,8 @@ namespace ElvaRo.WinForms.Charting
         // (m_ddFillStencil0/1 = naujr/naujs "triangles", m_ddBorder0/1 = naujt/nauju "border", m_ddBorder0FillWidth1/m_ddBorder1FillWidth1 =
         // naujv/naujw, m_rectFill0/1 = naujx/naujy), m_iActualPointCount = natwq, m_bDataVisible = naujz, m_pnCenterOfGravity = nauka,
         // m_colorSimpleHighlight = naudu, RebuildDrawData = oswrq (same six parameters), GetActivePageIndex = oswsa, OwnerAndChartValidAndAxesNotNull
-        // = opjyo (LanneRen.30's same statement); m_fillBlinkOnPolygon / m_colorBlinkOnSeriesXY / m_iActiveEffectCount = lmtco / lmtcd / lmtcq;
-        // DrawRectFill = ibivn; CalculateDraggedTitleLocation = LanneRen.28 GetDataPositionedTitleLocation (same steps);
+        // = opjyo (LanneRen.LineSeriesLists's same statement); m_fillBlinkOnPolygon / m_colorBlinkOnSeriesXY / m_iActiveEffectCount = lmtco / lmtcd / lmtcq;
+        // DrawRectFill = ibivn; CalculateDraggedTitleLocation = LanneRen.AxisTitlesAndTicks GetDataPositionedTitleLocation (same steps);
         // CalcCenterPointOfBatchTextDrawItem = ibimb; AutoLabelLocator AddItem(new AutoLabelItem(t)) / RemoveTitle = AddSeriesTitle(new
         // SeriesTitleLocation(t)) / HandleBorderedFilledTitleRemove (same body); title m_rectTextMeasured = m_rectText; named rest as
         // DrawLineCollections below.
@@ -4349,7 +4349,7 @@ namespace ElvaRo.WinForms.Charting
         // RebuildDrawData = mtyqa, FreeDrawData(int) = mtuov, PagedDrawData = gtayy (Contains = jdtso, ListDrawData = paodn), SetSubNodeOwners =
         // ChangeParentChartNode, CheckAndUpdateSeriesX/YAxis = ContainsX/YAxisIndex, RaiseBeforeSeriesRenderingEvent = opjyy, m_bIsDrawnHighlighted =
         // natjj, m_iActiveEffectCount = lmtcq (the blink count), AxisX m_iVisibleRangeIndex0 / m_activeAxisRange = navbn / navbu, m_colorStencilClear
-        // / m_ddFillChartStencil = lmtfs / lmtke, MakeClipAreasDrawData = GetClipAreaForSeriesCache (LanneRen.21), m_aCombinedClipAreas = naukf.
+        // / m_ddFillChartStencil = lmtfs / lmtke, MakeClipAreasDrawData = GetClipAreaForSeriesCache (LanneRen.XGridsAndMargins), m_aCombinedClipAreas = naukf.
         private void DrawLineCollections(AxisX axisX,
                     double xMinimum, double xMaximum, int sweepPageIndex, ElvaRo.RenderingDefinitions.RectangleRD clipRect,
                     bool behind, bool hasOverlappingScaleBreak)
@@ -4558,7 +4558,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // The legend-box pass of the GDI XY frame: size every box, margins, place every box, margins again. The calculator has no such
-        // orchestrator; LanneRen.19 runs the same steps itself (PrepareAxesAndCheckLayout's LayoutLegendBox per box with the scaled padding, UpdateLegendMargins,
+        // orchestrator; LanneRen.MainRender runs the same steps itself (PrepareAxesAndCheckLayout's LayoutLegendBox per box with the scaled padding, UpdateLegendMargins,
         // UpdatePosition + SetPositionRelativeToGraph per box), here with LayoutLegendBox's secondary-renderer flag, as this frame draws on the GDI
         // device lmtlq.
         private void CalculateLegendBoxesLayoutsGDI()
@@ -4642,7 +4642,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd = engine;
                     m_rendererDeviceType = candidate;
                     m_iRenderEngine = d11 ? 11 : 9;
-                    // The string measurer is bound to one engine instance (LanneRen.2's engine swap rebinds it too).
+                    // The string measurer is bound to one engine instance (LanneRen.ViewsAndUpdates's engine swap rebinds it too).
                     CreateMeasureDelegates(null);
                     break;
                 }
@@ -4669,7 +4669,7 @@ namespace ElvaRo.WinForms.Charting
             lmtfq = m_rd == null;
         }
 
-        // LanneRen.2 raises it (its delegate is declared in LightningChart.25:80).
+        // LanneRen.ViewsAndUpdates raises it (its delegate is declared in LightningChart.NestedTypes:80).
         public event DPIChangedHandler OnDPIChanged;
 
         // MeasureText(string, Font): the WinForms public form, which the trader calls. HasRenderDevice = CheckDrawingReady,
@@ -6006,7 +6006,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // DrawMapAsNonOptimized, DrawMapAsCached, DrawHighlightedMapItem; DrawMapBackground / DrawMapToCurrentSurface / DrawMapPointsToCurrentSurface /
-        // DrawGraphBackground / DrawRegion = DrawMapBackground / DrawMapToCurrentSurface / DrawMapPointsToCurrentSurface / DrawGraphBackground / DrawRegion (LightningChart.12, same parameters and steps); m_iClientSizeW/H =
+        // DrawGraphBackground / DrawRegion = DrawMapBackground / DrawMapToCurrentSurface / DrawMapPointsToCurrentSurface / DrawGraphBackground / DrawRegion (LightningChart.MapDrawing, same parameters and steps); m_iClientSizeW/H =
         // lmtct/lmtcs; the view's m_drawRoundGraphRect(Inside) = natrb/natrc; Map m_surfaceGeometry / m_aLayers / m_mouseOverMapItem / m_mouseOverLayer = naupo
         // / naupq / nvkjn / nvkjo, m_bLayerLineVisible = nvkjq; Line m_ddDrawData = naupl; m_fillBlinkOnMap / m_colorFillBlinkOnMap / m_iActiveEffectCount =
         // lmtcm / lmtca / lmtcq; DisposeTexture(ref id) = ChartExtensions.ReleaseRendererObject(ref id).
@@ -6159,7 +6159,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // PanMapDrawData: LightningChart.10's map-line refresh moves the kept line stamps by the map's pan step (Map nvkjv/nvkjw =
+        // PanMapDrawData: LightningChart.MapData's map-line refresh moves the kept line stamps by the map's pan step (Map nvkjv/nvkjw =
         // m_iPanningAmountX/Y, set by the drag statements).
         private void PanMapDrawData(ElvaRo.RenderingEngine.DrawData[] renderables, float dX, float dY)
         {
@@ -6174,10 +6174,10 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // MakeClipAreasDrawDataGDI, under named name named GDI passes call (MakeClipAreasDrawDataGdi: LightningChart.22 bars, LightningChartWin bands; its engine counterpart is
-        // LanneRen.21 GetClipAreaForSeriesCache). CombineClipAreas / m_aCombinedClipAreas = DetermineClipAreas / naukf, named series' m_axisX / m_axisY = natkp / natkq,
+        // MakeClipAreasDrawDataGDI, under named name named GDI passes call (MakeClipAreasDrawDataGdi: LightningChart.VerticalBarsGdi bars, LightningChartWin bands; its engine counterpart is
+        // LanneRen.XGridsAndMargins GetClipAreaForSeriesCache). CombineClipAreas / m_aCombinedClipAreas = DetermineClipAreas / naukf, named series' m_axisX / m_axisY = natkp / natkq,
         // AxisX.ValuesToCoordsNonDPI = ValuesToCoordsPx (AxisX:1296), AxisY.ValuesToCoords = CreateCoordinates (AxisY:888, same four parameters),
-        // VerifyCoord = ClampPixelRange (LanneRen.21:270), named view's m_drawRoundGraphRect = natrb.
+        // VerifyCoord = ClampPixelRange (LanneRen.XGridsAndMargins:270), named view's m_drawRoundGraphRect = natrb.
         private ElvaRo.RenderingEngines.Gdi.DrawDataGdi MakeClipAreasDrawDataGdi(SeriesBaseXY series,
             double xMin, double xMax, float graphSegmentTop, float graphSegmentHeight)
         {
@@ -6317,7 +6317,7 @@ namespace ElvaRo.WinForms.Charting
         // m_fTriangleEdgeInc; IntensityGridSeries reads it.
         internal static float m_fTriangleEdgeInc = 1.0f;
 
-        // The tile layers' copyright links, filled below (LanneRen.23's ClickOnAttributionText opens them when the map credit is clicked).
+        // The tile layers' copyright links, filled below (LanneRen.AttributionLink's ClickOnAttributionText opens them when the map credit is clicked).
         internal List<string> lmtln = new List<string>();
 
         // DrawMapPoweredByText; text style m_fontRef / m_color = FontReference / m_colorRD, SharedFont.ToPlatFont =
@@ -6450,7 +6450,7 @@ namespace ElvaRo.WinForms.Charting
             return rectClip;
         }
 
-        // MeasureTextInternal, under the name LightningChart.3's RenderCustomMessage calls (ibilq).
+        // MeasureTextInternal, under the name LightningChart.ScrollBarsAndMessages's RenderCustomMessage calls (ibilq).
         internal PointInt ibilq(string text, ElvaRo.RenderingDefinitions.SharedFont font)
         {
             if (lmtgt == null)
@@ -6475,16 +6475,16 @@ namespace ElvaRo.WinForms.Charting
 				lmtbt.SetControlSize(lmtcu, lmtcv);
 		}
 
-        // DrawXYChartGDI; RenderDeviceGDIPlus = gtawf (its ctor takes the context and the chart), UpdateEngineDelegates(dev) = CreateMeasureDelegates (LanneRen.2:909), m_bExportBitmapsWithSVG = gtawf.hjszj
+        // DrawXYChartGDI; RenderDeviceGDIPlus = gtawf (its ctor takes the context and the chart), UpdateEngineDelegates(dev) = CreateMeasureDelegates (LanneRen.ViewsAndUpdates:909), m_bExportBitmapsWithSVG = gtawf.hjszj
         // (the bool after the destination field). ViewXY CalculateXAxisHeights(w, measure) / CalculateYAxisWidths(w, measure) / YAxisSegmentCheckAndUpdate =
         // StartBuildingRectAnglesYOffsetsScaleFactors(w, measure, true) (sums the visible X axes' heights into natra = m_fTotalXAxisHeight, resetting their cached sizes first) /
-        // StartBuildingRectAnglesYOffsetsScaleFactorsY(measure) / FindLastUnsegmentedYAxis (same body), the calls LanneRen.19's D3D layout makes at the same steps; m_iVisibleXAxisCount /
+        // StartBuildingRectAnglesYOffsetsScaleFactorsY(measure) / FindLastUnsegmentedYAxis (same body), the calls LanneRen.MainRender's D3D layout makes at the same steps; m_iVisibleXAxisCount /
         // m_iVisibleYAxisCount = lmtlb / lmtlh.
-        // DrawLegendBoxViewXYGDI = ibiqt(true) (LightningChart.9:171, the XY legend pass; its export flag selects the GDI device as LanneRen.19's ibiqt(false) calls select the engine).
-        // DrawGraphBorderGDI = DrawMarginBorder (LightningChart.24:548, the GDI outline of the graph rectangle in the margin border's colour, solid, mitered, no antialiasing).
-        // DrawXAxesGDI() = RenderXAxes(false) (LanneRen.27:23, the X-axis pass with the GDI device when its flag is false; LanneRen.19 calls it with true for the engine); DrawYAxesGDI(axes,
-        // grid) = RenderYAxes(axes, grid, false) (the Y-axis pass LanneRen.19 calls as RenderYAxes(..., true) for the engine).
-        // The GDI notices DrawEvaluationNagGdi / DrawAcademicNagGdi / DrawSubscriptionEndedNagGdi = LanneRen.5 ibiin / ibiip / ibiir (on DrawOverlayLabelGdi = DrawOverlayLabelGDI).
+        // DrawLegendBoxViewXYGDI = ibiqt(true) (LightningChart.LegendBoxLayout:171, the XY legend pass; its export flag selects the GDI device as LanneRen.MainRender's ibiqt(false) calls select the engine).
+        // DrawGraphBorderGDI = DrawMarginBorder (LightningChart.TitlesAndBackground:548, the GDI outline of the graph rectangle in the margin border's colour, solid, mitered, no antialiasing).
+        // DrawXAxesGDI() = RenderXAxes(false) (LanneRen.XAxes:23, the X-axis pass with the GDI device when its flag is false; LanneRen.MainRender calls it with true for the engine); DrawYAxesGDI(axes,
+        // grid) = RenderYAxes(axes, grid, false) (the Y-axis pass LanneRen.MainRender calls as RenderYAxes(..., true) for the engine).
+        // The GDI notices DrawEvaluationNagGdi / DrawAcademicNagGdi / DrawSubscriptionEndedNagGdi = LanneRen.AnnotationsAndExport ibiin / ibiip / ibiir (on DrawOverlayLabelGdi = DrawOverlayLabelGDI).
         /// <summary>
         /// Draws the XY view through the GDI+ render device for print, SVG export or bitmap
         /// targets. The order matters: layout (margins, axis sizes, legends), then clearing or
@@ -6535,7 +6535,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // The title height is measured once and cached. A negative value means it has not been measured yet. A title dragged by
                 // the user keeps its own placement. (m_fAxisTitleSize = the title's measured size natzw, (-1, -1) until measured;
-                // LanneRen.19:623 makes the same test)
+                // LanneRen.MainRender:623 makes the same test)
                 if (m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser && m_title.natzw.Height < 0.0f)
                     m_title.natzw = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt);
 
@@ -6569,7 +6569,7 @@ namespace ElvaRo.WinForms.Charting
                     enumYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
 
                 m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
-                CalculateAutomaticMarginsForViewXY(lmtlb, lmtlh, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, true); // CalculateAutomaticMarginsForViewXY (its layout argument is named margin pass's flag, as LanneRen.19 passes)
+                CalculateAutomaticMarginsForViewXY(lmtlb, lmtlh, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, true); // CalculateAutomaticMarginsForViewXY (its layout argument is named margin pass's flag, as LanneRen.MainRender passes)
 
                 this.lmtbx = true;
 
@@ -6740,7 +6740,7 @@ namespace ElvaRo.WinForms.Charting
                     else
                     {
                         bDrawIntensitySeries = false;
-                        // DrawMapGeometryWithIntensitySeriesGDI = RenderMapAndXAxes (LightningChart.21, same bool and steps on the GDI device)
+                        // DrawMapGeometryWithIntensitySeriesGDI = RenderMapAndXAxes (LightningChart.MapAxesAndTitle, same bool and steps on the GDI device)
                         RenderMapAndXAxes(true);
                     }
 
@@ -6922,7 +6922,7 @@ namespace ElvaRo.WinForms.Charting
 
         internal static string LC_NAME = "LanneRen® .NET";
 
-        // AddAlpha, AddAlphaRD, under the name the chart calls (LanneRen.7.cs ApplyTheme ...);
+        // AddAlpha, AddAlphaRD, under the name the chart calls (LanneRen.ApplyTheme.cs ApplyTheme ...);
         // ThemeBasics holds the same pair for the theme itself.
         internal Color WithAlpha(Color color, int Alpha)
         {
@@ -6934,7 +6934,7 @@ namespace ElvaRo.WinForms.Charting
             return new ElvaRo.RenderingDefinitions.ColorRD((byte)alpha, color.R, color.G, color.B);
         }
 
-        // RenderTitleState, under the name and member names that LanneRen.25.cs gives it.
+        // RenderTitleState, under the name and member names that LanneRen.SeriesTitles.Uncalled.cs gives it.
         private enum _AutoPlacementStatus
         {
             NORM,               // Title state is set off
@@ -7118,7 +7118,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-        // DrawConstantLinesGDI, named GDI counterpart of named engine pass DrawConstantLines (LightningChart.18), whose names it takes at named same statements:
+        // DrawConstantLinesGDI, named GDI counterpart of named engine pass DrawConstantLines (LightningChart.StockLinesAndBands), whose names it takes at named same statements:
         // OwnerAndChartValidAndAxesNotNull = opjyo, SetSubNodeOwners = ChangeParentChartNode, CheckAndUpdateSeriesX/YAxis = ContainsX/YAxisIndex,
         // RaiseBeforeSeriesRenderingEvent = opjyy, AxisX m_activeAxisRange (.ScaleBreakIndex, .DrawRectangle) = navbu (.oqois, .oqoit),
         // m_listScaleBreaks = navcc, m_rectClipSweepPage0/1 = navbl/navbm, HasOverlappingEnabledScaleBreaks = IsBrokenScale, AxisY ValueToCoord =
@@ -7360,7 +7360,7 @@ namespace ElvaRo.WinForms.Charting
 
         // DrawPolygonSeriesGDI, named GDI counterpart of DrawPolygonSeries (names as there: opjyo, ChangeParentChartNode, ContainsX/YAxisIndex,
         // HandleBorderedFilledTitleRemove, opjyy, oswrq, natrc, oswsa, naujz, naujx, nauka, naukc = m_aCoordsEdges, MakeClipAreasDrawDataGdi, ibimb);
-        // CalculateDraggedTitleLocationGDI = LightningChart.24 CalculateTitlePosition (same steps); GDI device MakeRectangle dyckt,
+        // CalculateDraggedTitleLocationGDI = LightningChart.TitlesAndBackground CalculateTitlePosition (same steps); GDI device MakeRectangle dyckt,
         // ClearStencil dyckd, AddDrawDataToStencil dyckc, MakeLineDrawData dyckn; m_fontGDIModified = PolygonSeriesTitle.m_scaledFont.
         private void DrawPolygonSeriesGDI(AxisX axisX, SeriesDrawingOrderFilter filter,
             double xMinimum, double xMaximum, int sweepPageIndex, RectangleRD clipRect)
@@ -8391,7 +8391,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // RenderAnnotationsGDI, one range; named GDI counterpart of named engine pass RenderAnnotationsXY (LanneRen.21): SetSubNodeOwners = ChangeParentChartNode,
+        // RenderAnnotationsGDI, one range; named GDI counterpart of named engine pass RenderAnnotationsXY (LanneRen.XGridsAndMargins): SetSubNodeOwners = ChangeParentChartNode,
         // m_axisX = natkp, m_listBatchTexts = navgu, DrawAnnotationGDI = DrawAnnotationGdi, m_rdGDI.DrawRotatedStringBatch = lmtlq.dyckv.
         private void RenderAnnotationsGDI(
             AxisX axisX,
@@ -8857,11 +8857,11 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // RenderPageGDI. GDI passes (device per body): DrawCursorsGDI = DrawCursorsGdi (LanneRen.37, GDI device only), DrawBands(false, ...) = DrawBands(false, ...),
-        // DrawLineSeriesGDI / DrawStockSeriesGDI / DrawBlockSeriesGDI = LanneRen.38 DrawLineSeries / DrawStockSeries / DrawBlockSeries (GDI device only),
+        // RenderPageGDI. GDI passes (device per body): DrawCursorsGDI = DrawCursorsGdi (LanneRen.CursorsAndMarkersGdi, GDI device only), DrawBands(false, ...) = DrawBands(false, ...),
+        // DrawLineSeriesGDI / DrawStockSeriesGDI / DrawBlockSeriesGDI = LanneRen.SeriesGdi DrawLineSeries / DrawStockSeries / DrawBlockSeries (GDI device only),
         // DrawDigitalLineSeries(..., true) = RenderDigitalLines(..., true), DrawMapPointsGDI, ToBlockSeriesList = the ChartExtensions converters the engine page uses,
-        // DrawBarSeriesGDI = LanneRen.39 DrawBarSeries, DrawChartEventMarkersGDI = LanneRen.37 DrawChartEventMarkersGdi, DrawIntensitySeriesGDI = LanneRen.42 DrawIntensitySeriesGdi; DrawPolygonSeriesGDI
-        // / DrawPolygonSeriesTitleGDI / DrawLineCollectionsGDI / DrawConstantLinesGDI as here; DrawHighLowSeriesGDI = LanneRen.39 DrawHighLowSeries (the GDI high-low
+        // DrawBarSeriesGDI = LanneRen.MarkersAndHighLowGdi DrawBarSeries, DrawChartEventMarkersGDI = LanneRen.CursorsAndMarkersGdi DrawChartEventMarkersGdi, DrawIntensitySeriesGDI = LanneRen.WindowMessages DrawIntensitySeriesGdi; DrawPolygonSeriesGDI
+        // / DrawPolygonSeriesTitleGDI / DrawLineCollectionsGDI / DrawConstantLinesGDI as here; DrawHighLowSeriesGDI = LanneRen.MarkersAndHighLowGdi DrawHighLowSeries (the GDI high-low
         // pass, same 7 parameters).
         private void RenderPageGDI(int sweepPageIndex, int sweepPageCount, bool drawIntensitySeries, bool drawAllXGridsInBackgroundOrFront, int xAxisIndex,
             double minimum, double maximum, double firstValueToDraw, RectangleRD rectClipPage, AxisX axisX, int rangeIndex)
@@ -8971,9 +8971,9 @@ namespace ElvaRo.WinForms.Charting
 // Highlight.None, MouseTitleHighlightColor = ibivs; MakeShadowBatchTextDrawItems = CreateShadowStackItems; AutoLabelItem = SeriesTitleLocation (m_drawItem /
 // m_locationFormAsValues / m_aAvailableLocations = m_titleBorderedFilled / m_pointfAnchorCoord / m_pfLocationCandidates), AddItem = AddSeriesTitle, AddNonMovableTitle
 // = AddNonMovableItems; the view's m_drawRoundGraphRect(Inside) = natrb (natrc).
-// CalculateDraggedTitleLocationGDI = LightningChart.24 CalculateTitlePosition (same steps; returns the engine point).
+// CalculateDraggedTitleLocationGDI = LightningChart.TitlesAndBackground CalculateTitlePosition (same steps; returns the engine point).
 // GDI device m_rdGDI = lmtlq (gtawf): GetClipRect dyckz, SetClipRect dycla, DrawRotatedStringBatch dyckv, DrawRotatedString(text, location, anchor, font, color, angle,
-// ref rect) dyckx; the title border style goes through ChartExtensions.ToBorderKind (as LanneRen.38/.40).
+// ref rect) dyckx; the title border style goes through ChartExtensions.ToBorderKind (as LanneRen.SeriesGdi/.40).
 namespace ElvaRo.WinForms.Charting
 {
     using System.Collections.Generic;

@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         [Description("Line as shaded with specified width.")]
         NormalWithShading,
-        // Alias of Normal: the surface wireframe pass (LanneRen.11) names it Simple.
+        // Alias of Normal: the surface wireframe pass (LanneRen.SurfaceSeries3D) names it Simple.
         Simple = Normal
     }
 }

@@ -1868,7 +1868,7 @@ namespace ElvaRo.WinForms.Charting
           return 1 * Math.Exp(-(input - mean) * (input - mean) / (2 * std * std));
         }
 
-        // The value limited to min..max (LanneRen.8:618/623, LanneRen.9:102/125 keep bar ends within -50..size+50 pixels).
+        // The value limited to min..max (LanneRen.BarStacking:618/623, LanneRen.BarGroups:102/125 keep bar ends within -50..size+50 pixels).
         internal static T npnzx<T>(T value, T min, T max) where T : IComparable<T>
         {
           if (value.CompareTo(min) < 0)
@@ -1878,7 +1878,7 @@ namespace ElvaRo.WinForms.Charting
           return value;
         }
 
-        // The largest value of the list (default for an empty list); LanneRen.22:280 takes the widest measured X
+        // The largest value of the list (default for an empty list); LanneRen.AxisPlacement:280 takes the widest measured X
         // label with it.
         internal static T npnzw<T>(IEnumerable<T> values) where T : IComparable<T>
         {

@@ -314,12 +314,12 @@ namespace ElvaRo.WinForms.Charting
         [Description("Requested operation was not finished.")]
         CantCompleteOperation,
         /// <summary>
-        /// The engine's D3DImageInitFailed (LanneRen.2's engine-message switch): the member after CantCompleteOperation, value 48.
+        /// The engine's D3DImageInitFailed (LanneRen.ViewsAndUpdates's engine-message switch): the member after CantCompleteOperation, value 48.
         /// </summary>
         [Description("Problems initializing D3DImage.")]
         D3DImageInitFailed = 48,
         DisposedObjectUsage = DisposedObjectAction,
-        /// <summary>Alias (ChartNode.2's invalid-reference report).</summary>
+        /// <summary>Alias (ChartNode.Lifetime's invalid-reference report).</summary>
         InvalidReference = NullReference
     }
 }

@@ -180,8 +180,8 @@ namespace ElvaRo.WinForms.Charting
 		// m_bRefreshDraw is this class's m_bFireUserInteractiveEvent.
 		[NonSerialized] internal int m_iDraggedOffsetStartX;
 		[NonSerialized] internal int m_iDraggedOffsetStartY;
-		// The dragged title's place in a side margin: written by the chart's title drag (LanneRen.28 GetDataPositionedTitleLocation)
-		// and read by its title placement (LightningChart.24).
+		// The dragged title's place in a side margin: written by the chart's title drag (LanneRen.AxisTitlesAndTicks GetDataPositionedTitleLocation)
+		// and read by its title placement (LightningChart.TitlesAndBackground).
 		[NonSerialized] internal bool m_bMouseXAtLeftOfGraph;
 		[NonSerialized] internal bool m_bMouseXAtRightOfGraph;
 		[NonSerialized] internal float m_fMouseXRatioOutsideGraph = Single.NaN;

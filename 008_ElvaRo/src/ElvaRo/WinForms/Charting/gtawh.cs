@@ -5,7 +5,7 @@
 // dyckx, GetClipRect dyckz, SetClipRect dycla, DrawRotatedBorder dyclc, MakeShapeListDrawData dycld, MakeTriangleDrawData dyclm,
 // MeasureString dyclq, MakeLineAndArrowTips dycls, DrawRotatedTexturedRect dyclt; m_graphics hjsyz, m_graphicsSVG hjsza) and its
 // target gtawb (DeviceContext: m_destination botgm, m_filename botgo). The class takes the WinForms chart and stands in the global
-// namespace under the name its callers use (LanneRen.3 `new global::gtawh(...)`).
+// namespace under the name its callers use (LanneRen.RenderFrame `new global::gtawh(...)`).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

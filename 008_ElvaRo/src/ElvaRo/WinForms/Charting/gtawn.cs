@@ -1,4 +1,4 @@
-// gtawn: how the render loop sleeps between frames (LanneRen.3 names it in the global namespace).
+// gtawn: how the render loop sleeps between frames (LanneRen.RenderFrame names it in the global namespace).
 // Only the members used.
 internal enum gtawn
 {

@@ -1,4 +1,4 @@
-// gtaww: how a point is rounded to whole pixels (ChartExtensions.ToPointInt, View3D.3, ViewXY.8 name it in the global
+// gtaww: how a point is rounded to whole pixels (ChartExtensions.ToPointInt, View3D.ScreenCoords, ViewXY.WheelAndPan name it in the global
 // namespace). Only the members used. rcjfg and rcjfi (ToPointInt's truncating case, RoundingType.Direct) stand for one member.
 internal enum gtaww
 {

@@ -6,9 +6,9 @@ internal enum gtaxp
 {
     /// <summary>Chart title (ChartTitle).</summary>
     mytmm,
-    /// <summary>Licence text drawn over the chart (LanneRen.5).</summary>
+    /// <summary>Licence text drawn over the chart (LanneRen.AnnotationsAndExport).</summary>
     mytmn,
-    /// <summary>Rendering debug info (LanneRen.5).</summary>
+    /// <summary>Rendering debug info (LanneRen.AnnotationsAndExport).</summary>
     mytmo,
     /// <summary>Event marker title.</summary>
     mytmt,

@@ -1,4 +1,4 @@
-// Used by LanneRen.42.cs and LanneRen.43.cs. The gesture handler fills it through GetGestureInfo (user32 GESTUREINFO), so it
+// Used by LanneRen.WindowMessages.cs and LanneRen.PropertiesAndGestures.cs. The gesture handler fills it through GetGestureInfo (user32 GESTUREINFO), so it
 // has that struct's layout; the fields the handler reads keep the names it uses.
 using System;
 using System.Runtime.InteropServices;

@@ -1,4 +1,4 @@
-// Used by LanneRen.42.cs (WM_GESTURENOTIFY). Passed to SetGestureConfig (user32 GESTURECONFIG), so it has that struct's layout;
+// Used by LanneRen.WindowMessages.cs (WM_GESTURENOTIFY). Passed to SetGestureConfig (user32 GESTURECONFIG), so it has that struct's layout;
 // pnsin is the field the caller sets (the wanted gestures).
 using System.Runtime.InteropServices;
 

@@ -1,4 +1,4 @@
-// Used by LanneRen.42.cs. The touch handler reads this struct through GetTouchInputInfo (user32 TOUCHINPUT), so it has that
+// Used by LanneRen.WindowMessages.cs. The touch handler reads this struct through GetTouchInputInfo (user32 TOUCHINPUT), so it has that
 // struct's layout; the fields the handler reads keep the names it uses.
 using System;
 using System.Runtime.InteropServices;

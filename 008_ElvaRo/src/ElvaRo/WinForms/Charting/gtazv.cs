@@ -5,7 +5,7 @@ using ElvaRo.WinForms.Charting.Views.ViewPie3D;
 /// </summary>
 internal class gtazv
 {
-    // The fields are PieDrawData's in declaration order (lfyyk m_ddDrawData ... lfyyp m_pieSlice; ComparePieDrawData = LanneRen.16
+    // The fields are PieDrawData's in declaration order (lfyyk m_ddDrawData ... lfyyp m_pieSlice; ComparePieDrawData = LanneRen.LegendPieAndPolar
     // ComparePieItems).
     internal ElvaRo.RenderingEngine.DrawData lfyyk;
     internal SharpDX.Vector3 lfyym;

@@ -1,4 +1,4 @@
-// Moved verbatim from RenderDeviceGDIPlus.5.cs (kept out of the build): the hexagon marker builder. Its only call was
+// Moved verbatim from RenderDeviceGDIPlus.RectListsAndAreas.cs (kept out of the build): the hexagon marker builder. Its only call was
 // the Shape.Hexagon branch of MakeShapeListDrawData, a shape the core Shape enum does not have; 016's GDI device has no
 // such branch, and the RenderingEngineBase helpers it calls (UpdateColors, UpdateVertexPosAndAngle, ...) are declared in no part.
 using System;

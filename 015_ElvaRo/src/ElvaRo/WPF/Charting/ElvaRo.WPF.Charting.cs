@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting
 		internal bool m_bTimeredErrorPending;
 		internal bool m_bTouchPanBegin;
 		internal bool m_bTouchPanStartPending;
-		// Touch pan/pinch state of LanneRen.8's touch helpers; ViewXY.6's follower pan reads the pan start and centre.
+		// Touch pan/pinch state of LanneRen.BarGroupsAndTouch's touch helpers; ViewXY.6's follower pan reads the pan start and centre.
 		internal float m_fTouchCenterX;
 		internal float m_fTouchCenterY;
 		internal float m_fTouchPanStartX;

@@ -1,4 +1,4 @@
-// ExtensionsClass: ToArray (LanneRen.5), ToCurrentPlat (LanneRen.7:37), RemoveAndDispose (public) and ToWpfColor
+// ExtensionsClass: ToArray (LanneRen.ColorThemes), ToCurrentPlat (LanneRen.ThemeBasics:37), RemoveAndDispose (public) and ToWpfColor
 // (RenderEngineGDIExtensions:51, RenderingConversionExtensions:44 and ExtensionsMethodsInternal:72 call it on the
 // System.Drawing color, so it takes `this`).
 using System.ComponentModel;
@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.Charting
 		}
 
 		/// <summary>
-		/// The colors in the rendering form, one for one (the theme code hands them to the engine; LanneRen.5's SetTheme
+		/// The colors in the rendering form, one for one (the theme code hands them to the engine; LanneRen.ColorThemes's SetTheme
 		/// calls it as rbhtq).
 		/// </summary>
 		internal static ElvaRo.RenderingDefinitions.ColorRD[] ToArray(this Color[] colors)

@@ -1,4 +1,4 @@
-// LightningChart: a member that nothing calls: moved verbatim from LanneRen.2.cs
+// LightningChart: a member that nothing calls: moved verbatim from LanneRen.LayoutAndGradients.cs
 // (DpiRaiseTextRenderMethodMode). Private, no override/handler/event use; no file in 015/023 (nor XAML) calls it, and
 // GraphicsTextRenderMethod, RenderOptionsCommon.rblnm and the chart's rbjbk/rbjbj are declared in no part. Kept out of the
 // build (exclude.txt); the README names it as an uncalled member on names no part declares.

@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.Charting
 	public sealed partial class LightningChart : System.Windows.Controls.ContentControl,IWeakEventListener,IChartNode,IChartNodeInt, IDisposable
 	{
         // Whether the mouse is over the chart, set by the chart's mouse enter/leave handlers: the views' data cursors
-        // are drawn only while it holds (LanneRen.14:353, LightningChart.10:634).
+        // are drawn only while it holds (LanneRen.SmithView:353, LightningChart.SmithAndViewXY:634).
         internal bool rbjdj;
         // The Smith view's outer diameter kept for the frame (written by DrawSmithInit = CacheViewSmithValue).
         internal double rbjec;

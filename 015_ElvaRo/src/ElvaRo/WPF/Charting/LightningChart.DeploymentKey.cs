@@ -2,7 +2,7 @@
 // rbjbp counts the key changes (SetDeploymentKey raises it on a real change, HasDeploymentKeyChanges tests it).
 // Storage only: the key is still validated by LicenseChecker.IsDeployable in SetDeploymentKey and by
 // LicenseChecker.Validate in StartLicenseCheck.
-// Also the engine-error notice state that LanneRen.2.cs UpdateEngineErrorNotice reads: rbivx the engine init fail
+// Also the engine-error notice state that LanneRen.LayoutAndGradients.cs UpdateEngineErrorNotice reads: rbivx the engine init fail
 // count (nothing sets it), rbivy the engine error message, rbivz the limited frame rate text (DrawError appends it).
 namespace ElvaRo.WPF.Charting
 {

@@ -1,5 +1,5 @@
-// DrawBoxOfLegendBox, the Direct3D counterpart of the GDI rbkcc (LanneRen.30:392, same steps on m_rdGDI);
-// LightningChart.3:1149 rbjkg(...) is this call.
+// DrawBoxOfLegendBox, the Direct3D counterpart of the GDI rbkcc (LanneRen.LegendBoxXY:392, same steps on m_rdGDI);
+// LightningChart.WireframesAndDots:1149 rbjkg(...) is this call.
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Views;

@@ -1,5 +1,5 @@
 // DrawLegendBox3D, the 3D view's legend box draw, called by RenderFinalObjectsForView3D. The layout is
-// View3D.6 CalculateLegendBoxLayout's LegendBox3DLayout.
+// View3D.LayoutAndProperties CalculateLegendBoxLayout's LegendBox3DLayout.
 namespace ElvaRo.WPF.Charting
 {
     using global::ElvaRo.RenderingDefinitions;

@@ -1,4 +1,4 @@
-// DrawYAxes, the Direct3D Y-axis pass that LanneRen.13 calls (grids behind or in front of the series, then ticks, labels
+// DrawYAxes, the Direct3D Y-axis pass that LanneRen.RoundViews calls (grids behind or in front of the series, then ticks, labels
 // and titles), on the engine m_rd, walking the visible Y axes as DrawYAxesGDI does. The lines are made into the axis'
 // own draw data m_ddMinorGrid/m_ddMajorGrid/m_ddMinorTicks/m_ddMajorTicks (AxisY.FreeDrawData releases them).
 // AddYAxisTitleToTextBatch's second list is the view's m_listMousedYAxisTitles, which the view hit-tests. The pass also

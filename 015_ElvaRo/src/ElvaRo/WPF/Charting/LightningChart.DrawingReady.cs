@@ -1,6 +1,6 @@
 // IsChartReadyForImageCapture (SaveToStream tests it), MeasureText (the maps, the nags and ViewXY.10 call it) and
 // MeasureTextPX (SegmentIndicator calls it). Names: rbjbe the text measurer, rbjaj/rbjak the DPI X/Y coefficients
-// (LanneRen.2:108 sets rbjak = DpiYFactor).
+// (LanneRen.LayoutAndGradients:108 sets rbjak = DpiYFactor).
 using System.Diagnostics;
 using ElvaRo.RenderingDefinitions;
 

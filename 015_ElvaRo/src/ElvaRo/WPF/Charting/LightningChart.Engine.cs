@@ -6,8 +6,8 @@ using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting
 {
-	// The creation of the chart's engine (m_rd). InitializeRenderingDevice (LanneRen.8) and LanneRen
-	// call RecreateRenderDevice; LanneRen.8 compares m_currentDeviceType, GetLastEngineInitResults (LightningChart.5)
+	// The creation of the chart's engine (m_rd). InitializeRenderingDevice (LanneRen.BarGroupsAndTouch) and LanneRen
+	// call RecreateRenderDevice; LanneRen.BarGroupsAndTouch compares m_currentDeviceType, GetLastEngineInitResults (LightningChart.EventsAndThemeColors)
 	// copies rbjby and RenderOptionsCommon reads ActiveDeviceType. The attempt tries the candidates in the order the
 	// device type gives, the first whose Initialize returns true is kept, each failed one is disposed, every
 	// attempt is recorded, and a RenderDeviceCreateFailed message tells that none could be made. The
@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.Charting
 	{
 		/// <summary>
 		/// Raised when the chart has created its rendering engine (the round views subscribe to it; the delegate is
-		/// declared in LightningChart.30).
+		/// declared in LightningChart.DelegatesAndEnums).
 		/// </summary>
 		public event RenderingEngineChangedHandler RenderingEngineChanged;
 

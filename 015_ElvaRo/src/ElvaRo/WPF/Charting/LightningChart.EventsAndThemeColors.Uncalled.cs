@@ -1,4 +1,4 @@
-// LightningChart: a member that nothing calls: moved verbatim from LightningChart.5.cs
+// LightningChart: a member that nothing calls: moved verbatim from LightningChart.EventsAndThemeColors.cs
 // (CreateEngineOptions). Private, no override/handler/event use; no file in 015/023 (nor XAML) calls it, and GraphWindowOptions,
 // GraphWindowOptionsFactory and the chart's rbjay are declared in no part. Kept out of the build (exclude.txt); the README
 // names it as an uncalled member on names no part declares.

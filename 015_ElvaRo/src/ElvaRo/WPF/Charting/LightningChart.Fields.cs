@@ -43,9 +43,9 @@ namespace ElvaRo.WPF.Charting
 		internal ElvaRo.RenderingDefinitions.ColorRD rbjad = new ElvaRo.RenderingDefinitions.ColorRD(0, 0, 0, 0);
 		internal ElvaRo.RenderingDefinitions.ColorRD rbiwi;
 		// The blink colour of XY series lines and bars (half-opaque black/white, set beside the blink gradient;
-		// LanneRen.16:718 and LightningChart.13:92 draw blinking series with it).
+		// LanneRen.SeriesPerXAxis:718 and LightningChart.PolygonsAndLines:92 draw blinking series with it).
 		internal ElvaRo.RenderingDefinitions.ColorRD rbiwn;
-		// The blink colour of polar sectors (LightningChart.9:328).
+		// The blink colour of polar sectors (LightningChart.PolarView:328).
 		internal ElvaRo.RenderingDefinitions.ColorRD rbiwl;
 		// The hint text's font and colour and the rendering-info font (the colour per instance: the hint pass reads this.rbizl).
 		internal global::ElvaRo.RenderingDefinitions.SharedFont rbizk;
@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting
 				m_deviceRecreateTimer.Start();
 			}
 		}
-		// Win32 constants that LanneRen.5/LanneRen.7/LightningChart.WPF.Charting.2 name (window messages and a SetWindowPos
+		// Win32 constants that LanneRen.ColorThemes/LanneRen.ThemeBasics/LightningChart.MapsAndFills name (window messages and a SetWindowPos
 		// flag; values per the Windows SDK).
 		private const int WM_DISPLAYCHANGE = 0x007E;
 		private const int WM_NCMOUSEMOVE = 0x00A0;
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting
 
 		// The blink fill of map regions and its colour.
 		internal Fill rbiww;
-		// The highlight fills of polygon series and polar sectors (LightningChart.13:83-178, and LightningChart.9:328-372 the
+		// The highlight fills of polygon series and polar sectors (LightningChart.PolygonsAndLines:83-178, and LightningChart.PolarView:328-372 the
 		// polar sector pass).
 		internal Fill rbiwy;
 		internal Fill rbiwx;
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting
 		/// <summary> The canvas the engine-error notice is put on (nothing sets it). </summary>
 		internal System.Windows.Controls.Canvas m_canvas;
 
-		// CollectVisibleAnnotations (LightningChart.5) sorts the visible XY annotations into these two lists: behind the axes, and
+		// CollectVisibleAnnotations (LightningChart.EventsAndThemeColors) sorts the visible XY annotations into these two lists: behind the axes, and
 		// all others; it clears and refills them each frame and reads them nowhere else.
 		internal System.Collections.Generic.List<Annotations.AnnotationXY> rbjeq = new System.Collections.Generic.List<Annotations.AnnotationXY>();
 		internal System.Collections.Generic.List<Annotations.AnnotationXY> rbjes = new System.Collections.Generic.List<Annotations.AnnotationXY>();

@@ -1,5 +1,5 @@
-// DrawGraphBackground, called between the margin rectangle and DrawGraphBorder (LightningChart.10:405 calls rbjvu()),
-// and again before the map layers (LightningChart.15:925). Names: graph rectangle rbluo, inner rectangle rblup.
+// DrawGraphBackground, called between the margin rectangle and DrawGraphBorder (LightningChart.SmithAndViewXY:405 calls rbjvu()),
+// and again before the map layers (LightningChart.MapLayers:925). Names: graph rectangle rbluo, inner rectangle rblup.
 using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting

@@ -1,4 +1,4 @@
-// DrawIntensitySeriesGDI, called from LanneRen.25 and LightningChart.26. Names: client size rbixd/rbixc, device context
+// DrawIntensitySeriesGDI, called from LanneRen.MapsGdi and LightningChart.XAxisAreas. Names: client size rbixd/rbixc, device context
 // rbjfw, the GPU intensity pass DrawIntensitySeriesOfAxisX (same 7 leading parameters). The SVG branch uses
 // SvgGraphics.DrawImage(image, dest, source, unit), the core's only overload taking a source rectangle.
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 // DrawWireframeLegendBoxVertical and MakeWireframeLegendBoxVerticalScale with the vertical-scale wireframe/dot
-// draw-data builders: the surface legend's vertical wireframe preview of the DirectX page, which LanneRen.4 DrawLegendBoxVerticalScale
-// calls as rbjjs (its GDI counterpart is LightningChart.LegendScaleGDI.joined.cs).
+// draw-data builders: the surface legend's vertical wireframe preview of the DirectX page, which LanneRen.VerticalColorScale DrawLegendBoxVerticalScale
+// calls as rbjjs (its GDI counterpart is LightningChart.LegendScaleGDI.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,7 @@
 // LanneRen_MouseWheel, the preview keyboard handlers and the chart counters (Dispose calls the count update
 // through the type, so it is static here, as TotalChartCountChanged is). Dispose(bool) unhooks the same handlers.
 // Names: m_bUpdateRenderOptions the device-create-pending flag, rblum/rbluo the round graph rectangles,
-// GetMarginsRectangle (LanneRen.15:234, LC.10:386), ScrollBarBase.HandleKey (key, event type, modifiers).
+// GetMarginsRectangle (LanneRen.ViewXYRendering:234, LC.10:386), ScrollBarBase.HandleKey (key, event type, modifiers).
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
-        // SizeChangedInt: the pending-resize flag and the active view's size. LanneRen.2:133 UpdateRenderingLayout and
+        // SizeChangedInt: the pending-resize flag and the active view's size. LanneRen.LayoutAndGradients:133 UpdateRenderingLayout and
         // LanneRen.NET4's WPF_RenderEngineResizeInternal call it as rbjnb. Names: m_bResized the pending-resize flag,
         // rbixe/rbixf the resize width/height, rbiwd the active view.
         private void rbjnb()

@@ -1,6 +1,6 @@
 // The chart's touch manipulation handlers: OnManipulationInertiaStarting (subscribed with IsManipulationEnabled), the
 // OnManipulationDelta override, UpdateManipulationPoints / UpdateManipulationStartPoint and the gesture start below.
-// They use LanneRen.8's touch helpers HandleTouchPanXY/HandleTouchPan3D/HandleTouchPanRound/HandleTouchPinchXY/
+// They use LanneRen.BarGroupsAndTouch's touch helpers HandleTouchPanXY/HandleTouchPan3D/HandleTouchPanRound/HandleTouchPinchXY/
 // GetTouchPosition/GetMultiTouchOptions. Names: rjpkt/rjpks the inertia and handled flags (OnMouseMove consumes them),
 // m_touchPanOffset the translation sum, m_currentTouchPoints/m_previousTouchPoints, m_bTouchPanStartPending,
 // m_fTouchCenterX/Y, m_fTouchPanStartX/Y, rbjaj/rbjak the DPI coefficients, m_iUpdateCount/m_updateLock.
@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Charting
         }
 
         // OnManipulationStarting / OnManipulationStarted: the manipulation container is the chart; a gesture starts with the
-        // first-pan flag set (LanneRen.8's m_bTouchPanBegin), the handled/inertia flags rjpks/rjpkt cleared, the update
+        // first-pan flag set (LanneRen.BarGroupsAndTouch's m_bTouchPanBegin), the handled/inertia flags rjpks/rjpkt cleared, the update
         // stopwatch restarted, the scale product at (1,1) and the translation sum m_touchPanOffset at 0.
         protected override void OnManipulationStarting(ManipulationStartingEventArgs e)
         {

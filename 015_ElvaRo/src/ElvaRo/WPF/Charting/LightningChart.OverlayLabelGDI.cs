@@ -1,4 +1,4 @@
-// DrawOverlayLabelGDI, the software-page counterpart of LanneRen.18's DrawOverlayLabel (DrawOverlayLabel, the same steps on
+// DrawOverlayLabelGDI, the software-page counterpart of LanneRen.TitlesAndOverlays's DrawOverlayLabel (DrawOverlayLabel, the same steps on
 // m_rd); the GDI nags of LanneRen_Legacy_WPF_CS (Render*Overlay) draw their labels with it. Names, as DrawOverlayLabel uses them:
 // measure delegate rbjbe, the label font m_textStyle.rbgjr, graph rectangles rbluo/rblup, RenderFillBrush and
 // RenderBorderedFill (LanneRen_WPF_net40).

@@ -1,5 +1,5 @@
-// GetProcessorCountFromAffinity (Maps/TileLayer.joined.cs:867, the tile loader count) and the flag
-// m_bAllowBitmapSaveOnSVG, read by Maps/TileLayer.joined.cs:2009 and RenderingEngines/Gdi/RenderDeviceGDIPlus.6.cs:292.
+// GetProcessorCountFromAffinity (Maps/TileLayer.TileFetching.cs:867, the tile loader count) and the flag
+// m_bAllowBitmapSaveOnSVG, read by Maps/TileLayer.TileFetching.cs:2009 and RenderingEngines/Gdi/RenderDeviceGDIPlus.ArrowsAndTextures.cs:292.
 using System.Diagnostics;
 
 namespace ElvaRo.WPF.Charting

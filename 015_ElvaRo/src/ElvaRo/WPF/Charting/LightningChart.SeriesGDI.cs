@@ -1,4 +1,4 @@
-// The GDI page pass's line, block and stock series and the series event marker's Y-axis ticks (LanneRen.28
+// The GDI page pass's line, block and stock series and the series event marker's Y-axis ticks (LanneRen.HighLowAndErrorBars
 // CreateErrorBarPrimitives builds the error bars).
 using System;
 using System.Collections;

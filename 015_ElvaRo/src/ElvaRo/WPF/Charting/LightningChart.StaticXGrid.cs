@@ -1,5 +1,5 @@
-// DrawStaticXGridMinor/DrawStaticXGridMajor, the triggering axis' static X grids (LightningChart.10:477/479/565/567 call
-// rbjwn/rbjwo). Names: Triggering's cached grid draw data rblgv/rblgw (minor, then major), LightningChart.25 GenerateDashedGridLinesData makes
+// DrawStaticXGridMinor/DrawStaticXGridMajor, the triggering axis' static X grids (LightningChart.SmithAndViewXY:477/479/565/567 call
+// rbjwn/rbjwo). Names: Triggering's cached grid draw data rblgv/rblgw (minor, then major), LightningChart.GridLinePoints GenerateDashedGridLinesData makes
 // grid lines from tick coords (RD points), AxisX.m_segments, client width rbixd.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.Axes;

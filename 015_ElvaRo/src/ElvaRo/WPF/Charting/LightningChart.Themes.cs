@@ -1,4 +1,4 @@
-// The chart's built-in dynamic themes (LightningChart.6 GetTheme*, LanneRen.7 SetDynamicTheme and LanneRen.5's SetTheme read
+// The chart's built-in dynamic themes (LightningChart.TickOffsets3D GetTheme*, LanneRen.ThemeBasics SetDynamicTheme and LanneRen.ColorThemes's SetTheme read
 // them), with the CustomDynamicTheme property and its two theme objects. Colour strings carry the '#' that the WPF
 // ColorConverter behind ChartTools.ConvertFromString needs.
 using System.Windows.Media;

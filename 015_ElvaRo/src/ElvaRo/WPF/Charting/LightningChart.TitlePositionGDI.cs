@@ -1,5 +1,5 @@
-// CalculateTitlePositionGDI (LanneRen.25:738 caches its result, rbkcy(view)). Names, as its DirectX counterpart CalculateChartTitlePosition
-// (LanneRen.18) uses them: text measure rbjbe, client size rbixd/rbixc, top X axes height rbjfm, label dimension
+// CalculateTitlePositionGDI (LanneRen.MapsGdi:738 caches its result, rbkcy(view)). Names, as its DirectX counterpart CalculateChartTitlePosition
+// (LanneRen.TitlesAndOverlays) uses them: text measure rbjbe, client size rbixd/rbixc, top X axes height rbjfm, label dimension
 // rbqar, title size rbnbf.Height, the sample label string StringTable.rbqwg(81392); CalculateTitlePosition
 // (LanneRen_WPF_net40) places a dragged title.
 using ElvaRo.RenderingDefinitions;

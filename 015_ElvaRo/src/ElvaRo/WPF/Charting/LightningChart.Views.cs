@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			// Frames asked for while the constructor runs are skipped.
 			m_bConstructorRunning = true;
-			// Whether the process is DPI aware (LanneRen.2 hands it to DpiHelper and the engine).
+			// Whether the process is DPI aware (LanneRen.LayoutAndGradients hands it to DpiHelper and the engine).
 			rbjah = ElvaRo.WPF.BindableCharting.DpiHelper.CheckIsProcessDPIAware();
 			// Windows XP (5.1) or Server 2003 (5.2).
 			System.OperatingSystem os = System.Environment.OSVersion;

@@ -1,4 +1,4 @@
-// SetWallMaterials, under the name the theme pass of LanneRen.7 calls (ApplyWallColors; the 6th of the 8 arguments
+// SetWallMaterials, under the name the theme pass of LanneRen.ThemeBasics calls (ApplyWallColors; the 6th of the 8 arguments
 // is the back wall's current specular power). The View3D walls and Material3D hold the same DPs.
 using System.Windows.Media;
 using ElvaRo.WPF.Charting.Views.View3D;

@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.Charting
 			this.ClearMarginSourceObjectData();
 		}
 
-		// Whether the process is DPI aware (read by the DPI update in LanneRen.2 and the engine options).
+		// Whether the process is DPI aware (read by the DPI update in LanneRen.LayoutAndGradients and the engine options).
 		internal bool rbjah;
 
 		private ElvaRo.RenderingDefinitions.RectangleRD GetDPIRectangle(ElvaRo.RenderingDefinitions.RectangleRD source)

@@ -1,4 +1,4 @@
-// DrawXAxisGapGDI, the software-path counterpart of RenderScaleBreakGapX (LanneRen.19), called as
+// DrawXAxisGapGDI, the software-path counterpart of RenderScaleBreakGapX (LanneRen.AxisTitlesAndTicks), called as
 // rbkbh(axis, segment, scaleBreak) beside rbjwt. Names, as RenderScaleBreakGapX uses them: graph rectangle rbluo,
 // ValueToCoordPx, the line style's colour/mitering m_iColorCached/m_dashStyle, RenderFill (LanneRen_WPF_net40); the
 // no-draw style is AxisRangeGapStyle.None. RenderDeviceGDIPlus.DrawWithDrawData disposes by default, so the call

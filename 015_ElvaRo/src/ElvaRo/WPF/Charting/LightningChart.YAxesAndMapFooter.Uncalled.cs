@@ -1,6 +1,6 @@
-// LightningChart: a member that nothing calls: moved verbatim from LightningChart.12.cs
+// LightningChart: a member that nothing calls: moved verbatim from LightningChart.YAxesAndMapFooter.cs
 // (UpdateYAxisFormatByRange). Private, no override/handler/event use; no file in 015/023 (nor XAML) calls it (008's twin
-// LanneRen.22 ibiug has no caller either), and AxisY.m_strFormatLabels*/CalculateTickDistanceInDataUnits/
+// LanneRen.VerticalBars ibiug has no caller either), and AxisY.m_strFormatLabels*/CalculateTickDistanceInDataUnits/
 // ApplyVariableAutoFormatter are declared in no part. Kept out of the build (exclude.txt); the README names them as
 // uncalled members on names no part declares.
 using System;

@@ -1874,7 +1874,7 @@ namespace ElvaRo.WPF.Charting
           return Math.Truncate(value);
         }
 
-        // The value limited to min..max (the bar passes, LightningChart.4 and LanneRen.8, keep bar ends within
+        // The value limited to min..max (the bar passes, LightningChart.BarRectangles and LanneRen.BarGroupsAndTouch, keep bar ends within
         // -50..size+50 pixels with it).
         internal static T Clamp<T>(T value, T min, T max) where T : IComparable<T>
         {

@@ -1,5 +1,5 @@
 // Tools2D: members that nothing calls: the two ContourPointXY converters moved verbatim from
-// Tools2D.2.cs. No file in 015/023 (nor XAML) calls them, and ContourPointXY is declared only in the excluded ContourCalculator.cs
+// Tools2D.Geometry.cs. No file in 015/023 (nor XAML) calls them, and ContourPointXY is declared only in the excluded ContourCalculator.cs
 // (called by nothing). Kept out of the build (exclude.txt); the README names them as uncalled members on names no part declares.
 using System;
 using ElvaRo.RenderingDefinitions;

@@ -1,6 +1,6 @@
-// AnnotationBase dependency properties. The property-changed handlers (AnnotationBase.8.cs), the
-// Construct code that sets them (AnnotationBase.cs SetCurrentValue) and four of the CLR wrappers (AnnotationBase.8.cs)
-// live elsewhere; here are the registrations, one per handler (with the coerce/validate callbacks of AnnotationBase.8.cs
+// AnnotationBase dependency properties. The property-changed handlers (AnnotationBase.HitTestAndCallbacks.cs), the
+// Construct code that sets them (AnnotationBase.cs SetCurrentValue) and four of the CLR wrappers (AnnotationBase.HitTestAndCallbacks.cs)
+// live elsewhere; here are the registrations, one per handler (with the coerce/validate callbacks of AnnotationBase.HitTestAndCallbacks.cs
 // where it holds them), with the field defaults of AnnotationBase.cs. ArrowStyle is the rendering definitions' type,
 // which the handlers and fields use.
 using System.ComponentModel;

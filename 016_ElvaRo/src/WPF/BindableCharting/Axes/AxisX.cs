@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         [NonSerialized]
         internal List<float> m_listLabelWidths = new List<float>();
         /// <summary>
-        /// Tick draw data the chart caches per sweep page and axis index (LightningChart.21 pads them with nulls up to
+        /// Tick draw data the chart caches per sweep page and axis index (LightningChart.XAxis pads them with nulls up to
         /// the axis index and rebuilds a slot when it is null).
         /// </summary>
         [NonSerialized]
@@ -2508,7 +2508,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
         /// <summary>
         /// Custom major ticks (or grid lines) of the X axis inside axisMin..axisMax: AxisY.CalculateTickMajor's body for the
-        /// range that the caller draws (LightningChart.21 passes the visible X range).
+        /// range that the caller draws (LightningChart.XAxis passes the visible X range).
         /// </summary>
         internal double[] CalculateTickMajor(double axisMin, double axisMax, ref bool[] aVisible, ref double[] aCustomTickLen, ref int[] aCustomTickColor, bool drawGrid, bool drawTicks, ref double iMaxTickLen)
         {

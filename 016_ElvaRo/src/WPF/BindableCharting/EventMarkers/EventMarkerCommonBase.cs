@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         internal int m_iY;
 
         /// <summary>
-        /// The name the chart's marker drawing (LanneRen.11, LightningChart.30/.SmithView) and
+        /// The name the chart's marker drawing (LanneRen.PolarAndRound, LightningChart.EventMarkers/.SmithView) and
         /// ChartEventMarker use for the marker's graph coordinates: the same fields as m_iX/m_iY.
         /// </summary>
         internal int m_iNonBindXCoordinate { get { return m_iX; } set { m_iX = value; } }

@@ -409,7 +409,7 @@ namespace ElvaRo.Common.InternalExtensions
         }
 
         /// <summary>
-        /// MathRoutines.RoundToInt in the method form that LightningChart.31 calls on coordinates.
+        /// MathRoutines.RoundToInt in the method form that LightningChart.MapsGdi calls on coordinates.
         /// </summary>
         static internal int RoundToInt(this double x) { return MathRoutines.RoundToInt(x); }
         static internal int RoundToInt(this float x) { return MathRoutines.RoundToInt(x); }
@@ -1049,7 +1049,7 @@ namespace ElvaRo.Common.InternalExtensions
         /// Only Closest and Direct are supported, and any other rounding type throws.
         /// </summary>
         // Direct is the default: every caller that names a rounding for the device event coordinate
-        // (ViewXY.6, View3D.5, ViewPolar) passes Direct; ViewBase's mouse-down/click copies name none.
+        // (ViewXY.WheelAndHitTest, View3D.MouseButtons, ViewPolar) passes Direct; ViewBase's mouse-down/click copies name none.
         internal static PointInt ToPointInt(this Double2 src, RoundingType roundType = RoundingType.Direct)
         {
             switch (roundType)

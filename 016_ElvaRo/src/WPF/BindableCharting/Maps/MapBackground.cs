@@ -1,4 +1,4 @@
-// The native background handle is the chart texture (LanneRen.18 creates it from m_imageData), freed through the chart.
+// The native background handle is the chart texture (LanneRen.MapDrawing creates it from m_imageData), freed through the chart.
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -1,4 +1,4 @@
-// Preview: LightningChart.PrintPreview (LightningChart.6) creates it with the
+// Preview: LightningChart.PrintPreview (LightningChart.PrintAndThemes) creates it with the
 // chart, header, footer, close-after-print flag, update type and draw-timer state, hooks RenderFinishedOnChart
 // to ImageDrawnOnChart and shows it as a dialog; Printer takes it with its preview control and closes it after
 // printing when m_bCloseAfterPrint is set. The print settings are the Printer's own defaults.

@@ -1,5 +1,5 @@
 // BarGroupData3D: the 3D counterpart of SeriesXY/BarGroupData, the values of all 3D bar series that stand at one
-// location (LightningChart.17 GetGroupedBarSeries3D builds it, BarSeries3D reads it).
+// location (LightningChart.MeshAndBars3D GetGroupedBarSeries3D builds it, BarSeries3D reads it).
 using System.Collections.Generic;
 
 namespace ElvaRo.WPF.BindableCharting.Series3D

@@ -1,6 +1,6 @@
 // BarSeriesValue3D in the bindable point form (a Freezable with dependency properties, as HighLowSeriesPoint) so that
 // BarSeriesValue3DCollection can hold it. The draw fields are the ones the chart and BarSeries3D use
-// (LightningChart.17 groups the values, BarSeries3D.RebuildDrawData reads the group placement).
+// (LightningChart.MeshAndBars3D groups the values, BarSeries3D.RebuildDrawData reads the group placement).
 using System;
 using System.ComponentModel;
 using System.Windows;

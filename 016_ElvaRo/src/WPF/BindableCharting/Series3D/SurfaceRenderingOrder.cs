@@ -1,4 +1,4 @@
-// View3D (Views/View3D/View3D.2.cs) splits the surface series by it.
+// View3D (Views/View3D/View3D.Components.cs) splits the surface series by it.
 namespace ElvaRo.WPF.BindableCharting
 {
     /// <summary>

@@ -45,9 +45,9 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
         internal bool m_bDisableZTest;
         internal double m_dColorSaturation = 80;
         internal double m_dContourLineWidth = 1;
-        /// <summary> Far-edge fade in percent for the chart's surface drawing (LightningChart.17); 0 = no fade. </summary>
+        /// <summary> Far-edge fade in percent for the chart's surface drawing (LightningChart.MeshAndBars3D); 0 = no fade. </summary>
         internal double m_dFadeAway;
-        /// <summary> Whether View3D draws this surface before or after the point-line series (View3D.2's series order); no setter, so the default. </summary>
+        /// <summary> Whether View3D draws this surface before or after the point-line series (View3D.Components's series order); no setter, so the default. </summary>
         internal SurfaceRenderingOrder m_renderingOrder = SurfaceRenderingOrder.BeforePointLineSeries;
         internal double m_dFastContourZoneRange = 5;
         [NonSerialized] internal ColorRD m_colorContourLine = ColorRD.Black;

@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
         }
 
         /// <summary>
-        /// Identifies FillColor dependency property (the chart's polar drawing reads it: LanneRen.7, LightningChart.cs).
+        /// Identifies FillColor dependency property (the chart's polar drawing reads it: LanneRen.SetTheme, LightningChart.cs).
         /// </summary>
         public static readonly System.Windows.DependencyProperty FillColorProperty = System.Windows.DependencyProperty.Register("FillColor", typeof(Color), typeof(AreaSeriesPolar),
             new System.Windows.PropertyMetadata(Color.FromArgb(120, System.Windows.Media.Colors.SteelBlue.R, System.Windows.Media.Colors.SteelBlue.G,

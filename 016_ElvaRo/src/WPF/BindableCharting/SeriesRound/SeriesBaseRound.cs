@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
         ///<summary>For drawing</summary>
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
-        /// <summary>Set when the series' screen points have been calculated from the axis (SeriesBasePolar; LightningChart.18 reads it).</summary>
+        /// <summary>Set when the series' screen points have been calculated from the axis (SeriesBasePolar; LightningChart.PolarDrawing reads it).</summary>
         [NonSerialized]
         internal bool m_bPointsPrecalculated;
         ///<summary>For drawing</summary>

@@ -1267,7 +1267,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		internal double m_dBaseLevel;
 		[NonSerialized]
 		internal XYBarRenderingData m_barRenderingData;
-		/// <summary>Shadow rectangles of the bars; built and drawn by the chart (LightningChart.28).</summary>
+		/// <summary>Shadow rectangles of the bars; built and drawn by the chart (LightningChart.BarSeriesVertical).</summary>
 		[NonSerialized]
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddBarShadows;
 		internal Fill m_fillLegendIcon;

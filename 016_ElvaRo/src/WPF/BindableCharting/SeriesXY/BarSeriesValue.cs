@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [Description("Label text of the bar.")]
         public string Text;
 
-        /// <summary>Measured label text (LightningChart.35 measures it again when the font size changes).</summary>
+        /// <summary>Measured label text (LightningChart.BarSeriesVerticalGdi measures it again when the font size changes).</summary>
         [NonSerialized]
         internal ElvaRo.RenderingDefinitions.RectangleRD m_rectText;
 

@@ -1933,7 +1933,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         internal int m_iBinIndexActive;
         [System.NonSerialized]
         internal int m_iBinCountToRender;
-        /// <summary>X and Y pixel edges the digital series' rectangles start from (DigitalLineSeries sets them, LanneRen.15 reads them).</summary>
+        /// <summary>X and Y pixel edges the digital series' rectangles start from (DigitalLineSeries sets them, LanneRen.BlockAndDigitalSeries reads them).</summary>
         internal float m_fEdgeHorizontal;
         internal float m_fEdgeVertical;
         /// <summary>Data index the data cursor was last solved to (LanneRen_Rendering), -1 for none.</summary>

@@ -154,11 +154,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [NonSerialized]
         internal int[] m_aCustomColorsFromUser;
 
-        /// <summary> Data point indexes handed back with m_aCustomColorsFromUser (LightningChart.22). </summary>
+        /// <summary> Data point indexes handed back with m_aCustomColorsFromUser (LightningChart.LineSeriesDrawData). </summary>
         [NonSerialized]
         internal int[] m_aDataIndexesForColorsFromUser;
 
-        /// <summary> On/off pixels of the point texture, row pitch m_iPitchInTexturePointPixelSurface (LightningChart.22). </summary>
+        /// <summary> On/off pixels of the point texture, row pitch m_iPitchInTexturePointPixelSurface (LightningChart.LineSeriesDrawData). </summary>
         [NonSerialized]
         internal bool[] m_aTexturePointPixels;
 
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         internal int m_texturePointsPixels;
 
         /// <summary>
-        /// Vertex buffer of the first line page; the chart stores and disposes it (LightningChart.22).
+        /// Vertex buffer of the first line page; the chart stores and disposes it (LightningChart.LineSeriesDrawData).
         /// </summary>
         [NonSerialized]
         internal object m_vbPage0;

@@ -11,8 +11,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 	using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
 
 	/// <summary>
-	/// The drawing state that the chart keeps on a stock series (LightningChart.23/.24/.25 build and draw it,
-	/// LanneRen.27 the GDI drawing, the legend box its icons). Sweep page 0 keeps
+	/// The drawing state that the chart keeps on a stock series (LightningChart.HighLowSeries/.24/.25 build and draw it,
+	/// LanneRen.MarkersAndStockGdi the GDI drawing, the legend box its icons). Sweep page 0 keeps
 	/// one PagedDrawData per X axis range (GetAndAddActivePageIndex), sweep page 1 plain lists.
 	/// </summary>
 	public partial class StockSeries
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		}
 
 		/// <summary>
-		/// Sub-pixel remainder of the scroll shift, carried to the next round (LightningChart.24).
+		/// Sub-pixel remainder of the scroll shift, carried to the next round (LightningChart.PersistentLayers).
 		/// </summary>
 		[NonSerialized] internal float m_fScrollModeShiftError;
 
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			return result;
 		}
 
-		// Called by the scroll pass (LightningChart.25); a stock series keeps no mouse data of its own (its hit test reads the candle coordinates that CombineCoordinates already shifts), so there is nothing to move.
+		// Called by the scroll pass (LightningChart.StockAndConstantLines); a stock series keeps no mouse data of its own (its hit test reads the candle coordinates that CombineCoordinates already shifts), so there is nothing to move.
 		internal void ShiftMouseData(float shiftX)
 		{
 		}

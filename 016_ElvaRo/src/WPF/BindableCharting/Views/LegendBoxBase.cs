@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
         #endregion
 
         // DrawHorizontalScrollBar / DrawVerticalScrollBar, with the ScrollBarBase draw-data and state names that the
-        // chart's own scroll-bar drawing uses (LightningChart.5 DrawScrollBar).
+        // chart's own scroll-bar drawing uses (LightningChart.DisposeAndResize DrawScrollBar).
         #region DrawHorizontalScrollBar
         internal void DrawHorizontalScrollBar(global::ElvaRo.RenderingEngine.IRenderingEngine renderEngine)
         {

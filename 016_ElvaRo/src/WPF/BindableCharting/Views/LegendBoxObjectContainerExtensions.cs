@@ -2,7 +2,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 {
 	/// <summary>
 	/// The views call the legend entry's mouse handlers on the series or slice itself (ViewXY, View3D,
-	/// ViewPie3D); ViewRoundBase and View3D.5 write the same calls through the LegendBoxObject cast.
+	/// ViewPie3D); ViewRoundBase and View3D.MouseButtons write the same calls through the LegendBoxObject cast.
 	/// These forward to the entry that the container hands out.
 	/// </summary>
 	internal static class LegendBoxObjectContainerExtensions

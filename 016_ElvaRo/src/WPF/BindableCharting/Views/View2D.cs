@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			BeforePan,
 			Panning,
 			Panned,
-			/// <summary> Another name ViewXY.4 uses for Idle (no zoom or pan in progress; same value). </summary>
+			/// <summary> Another name ViewXY.DeviceMoved uses for Idle (no zoom or pan in progress; same value). </summary>
 			None = Idle
 		}
 		#endregion

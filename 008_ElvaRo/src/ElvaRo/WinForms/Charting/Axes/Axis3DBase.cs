@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 	public class Axis3DBase : AxisBase
     {
         #region Fields
-		// Named as the 3D axis pass (LightningChart.8 RenderAxis3D) reads them: m_drawObject1-5 (nauwu/nauwv nib draw data, nauww axis
+		// Named as the 3D axis pass (LightningChart.Axis3D RenderAxis3D) reads them: m_drawObject1-5 (nauwu/nauwv nib draw data, nauww axis
 		// line, nauwx/nauwy major/minor ticks), m_drawItems (nauwz labels), m_cachedValues (nauxb minor tick values), m_drawItem1/2
 		// (nauxc title, nauxd units), m_drawItemsA/B (nauxe/nauxf their shadows), the nib and pick boxes (nauxi, nauxj, nauxk) and the
 		// axis plane (nauxr); cakwe/cakwf are its label-width and division helpers. nauyi is the pass's name for AxisBase's custom-tick

@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         // The WinForms axis colour is a System.Drawing.Color: AxisY/AxisX Construct and the theme code assign Drawing colours to it, and the trader sets AxisColor from its System.Drawing settings.
         internal System.Drawing.Color m_axisColorUI;
 
-        // Like m_axisColorUI a System.Drawing.Color (the WinForms UI colour; the theme code in LanneRen.6/.7 assigns Drawing colours to it).
+        // Like m_axisColorUI a System.Drawing.Color (the WinForms UI colour; the theme code in LanneRen.ColorTheme/.7 assigns Drawing colours to it).
         internal System.Drawing.Color m_labelsFontColorUI;
 
         // The WinForms labels font is a System.Drawing.Font, as AxisRoundBase.LabelsFont and the trader's readers (.Name/.Size) have it.
@@ -3200,9 +3200,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         // The axes and series read the clamped logarithm as nnmeo and GetLogValue too.
         internal double nnmeo(double value) { return LogClamp(value); }
         internal double GetLogValue(double value) { return LogClamp(value); }
-        // LightningChart.14 asks nnmeg() which format slot the X labels take: true = the time format (navcr). = IsLabelTimeFormat.
+        // LightningChart.XAxisDrawing asks nnmeg() which format slot the X labels take: true = the time format (navcr). = IsLabelTimeFormat.
         internal bool nnmeg() { return IsLabelTimeFormat(); }
-        // The XY frame (LanneRen.19) ORs nnmdr() into its margin relayout test and calls nnmds() after the frame, beside natsc = false. No
+        // The XY frame (LanneRen.MainRender) ORs nnmdr() into its margin relayout test and calls nnmds() after the frame, beside natsc = false. No
         // axis member records a layout change, so nnmdr reports none and nnmds has nothing to reset.
         internal bool nnmdr() { return false; }
         internal void nnmds() { }

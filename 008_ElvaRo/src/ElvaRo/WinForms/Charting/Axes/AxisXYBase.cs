@@ -167,7 +167,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData m_ddMajorGrid0, m_ddMajorGrid1, m_ddMinorGrid0, m_ddMinorGrid1;
-        // The X-axis pass (LightningChart.14) builds and draws the grid draw data under these names (minor/major grid, sweep page 0/1).
+        // The X-axis pass (LightningChart.XAxisDrawing) builds and draws the grid draw data under these names (minor/major grid, sweep page 0/1).
         internal ref ElvaRo.RenderingEngine.DrawData navbf => ref m_ddMinorGrid0;
         internal ref ElvaRo.RenderingEngine.DrawData navbh => ref m_ddMinorGrid1;
         internal ref ElvaRo.RenderingEngine.DrawData navbg => ref m_ddMajorGrid0;

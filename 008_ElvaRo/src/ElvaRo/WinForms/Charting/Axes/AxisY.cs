@@ -24,11 +24,11 @@ namespace ElvaRo.WinForms.Charting.Axes
     {
         // Draw state that the chart reads under these names; the comments give the descriptive names.
         [NonSerialized] internal bool navdt; // m_bCachedTopAndHeight
-        [NonSerialized] internal float navdy; // the forced-fit minimum label width LanneRen.22 reads (m_fLabelWidthMinimum; set by no surface, stays 0)
+        [NonSerialized] internal float navdy; // the forced-fit minimum label width LanneRen.AxisPlacement reads (m_fLabelWidthMinimum; set by no surface, stays 0)
         // The label time and number formats in use (Construct_ starts them from the label formats).
         [NonSerialized] internal string nauzd;
         [NonSerialized] internal string nauzc;
-        // The format that the chart picks for this axis's labels (LanneRen.22).
+        // The format that the chart picks for this axis's labels (LanneRen.AxisPlacement).
         [NonSerialized] internal string navdw;
         // The bar groups of the chart's last bar layout on this axis.
         [NonSerialized] internal List<BarGroup> navde;

@@ -7,7 +7,7 @@
 // HasEnabledScaleBreaks/FindAxisRangeAtCoordinate/AxisRange.DrawRectangle = AxisX HasScales/ConvertScreenToAxisValue/Lcal.oqoit, GetNearestDataPoint
 // = IDataCursor ycqvk (public point at the boundary), view m_drawRoundGraphRectInside = ViewXY.natrc, chart m_iClientSizeW/H = lmtct/lmtcs,
 // StockSeries' closest index = m_iClosestIndex. The properties are plain properties (as DataCursorPolar), and the view's cursor label-size fields are
-// not written (the chart reads none: LightningChart.Joined RenderDataCursor).
+// not written (the chart reads none: LightningChart.XYAndMapRendering RenderDataCursor).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

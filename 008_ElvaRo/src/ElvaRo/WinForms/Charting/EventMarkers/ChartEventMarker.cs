@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         #endregion
 
-        // The marker's symbol data that LanneRen.37 (GDI) and LightningChart.19 (D3D) draw from; EventMarkerCommonBase returns null. Created once
+        // The marker's symbol data that LanneRen.CursorsAndMarkersGdi (GDI) and LightningChart.EventMarkers (D3D) draw from; EventMarkerCommonBase returns null. Created once
         // and refilled from the symbol on every read, as RoundEventMarkerBase.UniformData (same symbol type, PointShapeStyle).
         internal override ElvaRo.WinForms.Charting.MarkerSymbolData UniformData
         {

@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         [NonSerialized()]
         internal DrawData[] naupl;
-        // Set when the last build culled some of the line's pieces, so the next pass (LightningChart.10's map-line pass) rebuilds the stamps
+        // Set when the last build culled some of the line's pieces, so the next pass (LightningChart.MapData's map-line pass) rebuilds the stamps
         // (false until a build has run).
         [NonSerialized()]
         internal bool m_HasRenderedStampRawLinesUpdated;

@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 if (m_resourceHandleMask >= 0)
                 {
-                    ChartExtensions.ReleaseRendererObject(m_Chart, ref m_resourceHandleMask); // the chart's texture release, as LightningChart.12 releases it
+                    ChartExtensions.ReleaseRendererObject(m_Chart, ref m_resourceHandleMask); // the chart's texture release, as LightningChart.MapDrawing releases it
                 }
             }
 

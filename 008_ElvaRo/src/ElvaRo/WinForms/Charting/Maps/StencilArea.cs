@@ -1,5 +1,5 @@
 // StencilArea. ProcessStencil/ClearStencil (RefreshDrawData/ClearDrawData) and the draw lists m_listaDDArea/m_listaIsAreaHole = naurp/naurq, which
-// LanneRen.29 reads; owner = IntensitySeriesStencil.IntensitySeriesBase, map layers = Map.naupq, drawn map areas = ViewXY.natrm, ValuesToCoords =
+// LanneRen.IntensitySeries reads; owner = IntensitySeriesStencil.IntensitySeriesBase, map layers = Map.naupq, drawn map areas = ViewXY.natrm, ValuesToCoords =
 // ViewXY.LocationToValueCoord.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;

@@ -31,10 +31,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
         [NonSerialized] internal ElvaRo.RenderingDefinitions.DrawDataType3D m_staticSurfaceDrawDataType;
         [NonSerialized] internal int m_iCacheSurfaceSizeX;
         [NonSerialized] internal int m_iCacheSurfaceSizeZ;
-        // The marker mesh drawn where contour lines cross and its world matrices per contour line (LanneRen.11 reads them as
+        // The marker mesh drawn where contour lines cross and its world matrices per contour line (LanneRen.SurfaceSeries3D reads them as
         // nauok/nauol), read by the chart's surface contour-label pass.
         [NonSerialized] internal object m_meshContourLineIntersectionPoint;
-        // When the surface is drawn relative to the point-line series; View3D.2's depth-order walk reads it.
+        // When the surface is drawn relative to the point-line series; View3D.SeriesAndWorldCoords's depth-order walk reads it.
         internal SurfaceRenderingOrder m_renderingOrder = SurfaceRenderingOrder.BeforePointLineSeries;
         [NonSerialized] internal SharpDX.Matrix[][] m_aWTMatricesForContourLineIntersectionPoints;
         private const int MaxSurfaceVerticesForGPU = 65536;

@@ -74,8 +74,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <summary>The chart's name for m_drawHelper (the bars of the last drawing).</summary>
         internal BarSeriesDrawHelper nauan { get { return m_drawHelper; } }
 
-        // Shadow rectangles of the bars (m_ddBarShadows): the chart's bar passes (LanneRen.32, LanneRen.40,
-        // LightningChart.22) build, draw and drop it under the name nauam.
+        // Shadow rectangles of the bars (m_ddBarShadows): the chart's bar passes (LanneRen.VerticalBars, LanneRen.HorizontalBarsGdi,
+        // LightningChart.VerticalBarsGdi) build, draw and drop it under the name nauam.
         [NonSerialized]
         internal DrawDataBuffer m_ddBarShadows;
         internal DrawDataBuffer nauam { get { return m_ddBarShadows; } set { m_ddBarShadows = value; } }

@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <summary>Position of the rectangle in the X range; -1 before it is computed.</summary>
         internal int m_nRectAsRangeXPosition;
 
-        /// <summary>The label's measured rectangle and the font height it was measured with (m_rectText / m_fLastFontHeight; LanneRen.32 reads and writes them).</summary>
+        /// <summary>The label's measured rectangle and the font height it was measured with (m_rectText / m_fLastFontHeight; LanneRen.VerticalBars reads and writes them).</summary>
         [NonSerialized] internal ElvaRo.RenderingDefinitions.RectangleRD uuoqx;
         [NonSerialized] internal float uuoqy;
     }

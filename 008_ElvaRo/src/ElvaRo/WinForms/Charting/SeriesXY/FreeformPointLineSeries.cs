@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	public class FreeformPointLineSeries : PointLineSeriesBase, IPerPointColoredSeries, IDataCursor<PointDouble2D>
 	{
 		// Draw state that the chart reads under these names; the comments give the descriptive names. The four error-bar draw-data lists
-		// start empty (the chart reads .Count and adds to them); naudp (m_ddErrorBarsY1) is read by LanneRen.31 beside naudo.
+		// start empty (the chart reads .Count and adds to them); naudp (m_ddErrorBarsY1) is read by LanneRen.PersistentLayers beside naudo.
 		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudm = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX0
 		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudn = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX1
 		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudo = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY0

@@ -996,7 +996,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return highPoints;
         }
 
-        // PointsToColumns / DrawColumnContainer: the chart's high-low area/line pass (LightningChart.17) calls atnta(...) with 9 arguments and
+        // PointsToColumns / DrawColumnContainer: the chart's high-low area/line pass (LightningChart.HighLowRenderData) calls atnta(...) with 9 arguments and
         // reads its runs as afpuv (rvxpk, rvxpl), with a snapshot of the line state before and a test after. Names:
         // m_iLinePreviousUpdateLastSampleIndex/m_dLinePreviousUpdateLastPointX/m_fLinePreviousUpdateCoordX/m_dLineXAxisMaxPreviousRound =
         // nauci/nauiy/naucq/nauig (the line state the chart reads), m_axisX/m_axisY/m_iActualPointCount/m_lockDataPoints =

@@ -1,5 +1,5 @@
-// ImageLayer (series): the members the chart calls (ViewXY.2/.11/.16 list, dispose and re-parent it as a SeriesBaseXY; AxisY calls
-// GetMinMaxValues; LanneRen.19 reads m_renderingOrder and calls rssno/rssnp = RebuildDrawData/Render). The image list ImageLayerImages is
+// ImageLayer (series): the members the chart calls (ViewXY.SeriesQueries/.11/.16 list, dispose and re-parent it as a SeriesBaseXY; AxisY calls
+// GetMinMaxValues; LanneRen.MainRender reads m_renderingOrder and calls rssno/rssnp = RebuildDrawData/Render). The image list ImageLayerImages is
 // ImageLayerDataManager (m_imageData/AveragePixelSize/Left..Bottom = m_images/m_unitsPerPixel/m_minX..m_maxY; State
 // LoadingImages/ConvertingImagesToTextures/TexturesConverted = ImagesAdded/Converting/Ready); LayerImageData m_bitmapData/m_texture =
 // m_texture/m_textureIndex; chart client size/active effect count = lmtct/lmtcs/lmtcq, margins on the view. Image adding/conversion

@@ -15,11 +15,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	public class PointLineSeries : ProgressiveSingleLineSeriesBase, ITrackable, ILevelTriggable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader
 	{
         // Draw state that the chart reads under these names; the comments give the descriptive names.
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudm = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX0 (LightningChart.15 reads .Count)
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudn = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX1 (LightningChart.15 reads .Count)
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudo = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY0 (LightningChart.15 reads .Count)
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudp = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY1 (LanneRen.31 reads it beside naudo, as on FreeformPointLineSeries)
-        [NonSerialized] internal int nauhr; // m_iEBLastRangeSeekStartPointIndex0 (AddErrorBarsDrawDataGDI; LanneRen.39 saves/zeroes/restores it)
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudm = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX0 (LightningChart.LineSeriesDrawData reads .Count)
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudn = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX1 (LightningChart.LineSeriesDrawData reads .Count)
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudo = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY0 (LightningChart.LineSeriesDrawData reads .Count)
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudp = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY1 (LanneRen.PersistentLayers reads it beside naudo, as on FreeformPointLineSeries)
+        [NonSerialized] internal int nauhr; // m_iEBLastRangeSeekStartPointIndex0 (AddErrorBarsDrawDataGDI; LanneRen.MarkersAndHighLowGdi saves/zeroes/restores it)
         [NonSerialized] internal double nauhs; // m_dEBPreviousUpdateLastPointX
         [NonSerialized] internal int nauht; // m_iEBPreviousUpdateLastSampleIndex (the same statements)
         [NonSerialized] internal double nauhu; // m_dEBXAxisMaxPreviousRound

@@ -1,5 +1,5 @@
 // First-commit bodies from PointLineSeriesBase.cs, moved here verbatim (kept out of the build):
-// ILegendBoxItem.whdex: its first-commit body (the legend icon on an engine API declared nowhere: CreateLineGeometry, SetSpaceAvailableForRendering, DrawPrimitive, RenderHelper…); PointLineSeriesBase.cs now runs 016 LanneRen.24's PointLineSeriesBase legend-icon branch on 008's members.
+// ILegendBoxItem.whdex: its first-commit body (the legend icon on an engine API declared nowhere: CreateLineGeometry, SetSpaceAvailableForRendering, DrawPrimitive, RenderHelper…); PointLineSeriesBase.cs now runs 016 LanneRen.LegendBoxSeriesItem's PointLineSeriesBase legend-icon branch on 008's members.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,6 +1,6 @@
 // RenderPrimitive: a polygon or quad list drawn with a solid brush, kept as engine draw data (a
 // DrawData with a point list, a kind and a brush), with the members these callers use:
-// LightningChart.23.cs (clip polygons, new(PrimitiveKind.Polygon/Quads), SetPoints, SolidBrush,
+// LightningChart.FillPolygon.cs (clip polygons, new(PrimitiveKind.Polygon/Quads), SetPoints, SolidBrush,
 // Points), PointLineSeriesBase.cs and PointLineSeries.cs (hit geometries, Free), ViewRoundBase.cs
 // (SafeDispose).
 using System.Collections.Generic;

@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         /// <summary>
         /// Clip areas that the chart applies while drawing the series; null when none: the merged list that DetermineClipAreas
-        /// builds (tempClipAreas, m_aCombinedClipAreas); the chart's clip-area pass (LanneRen.21) and its resets read it as naukf.
+        /// builds (tempClipAreas, m_aCombinedClipAreas); the chart's clip-area pass (LanneRen.XGridsAndMargins) and its resets read it as naukf.
         /// </summary>
         internal ClipAreaList naukf { get { return tempClipAreas; } set { tempClipAreas = value; } }
 

@@ -1,9 +1,9 @@
-// StockSeries, the drawing state that the chart keeps on the series, used by LightningChart.18.cs
+// StockSeries, the drawing state that the chart keeps on the series, used by LightningChart.StockLinesAndBands.cs
 // (UpdateStockSeriesGeometry builds the geometry of each pass, DrawStockSeriesGeometry draws it: per X-axis area the stick geometry of
 // rising and falling items and the body geometry, the item coordinates, and the per-item widths and
-// colours of bars), LanneRen.38.cs (the vector and GDI drawing, which asks evlxa for the
-// coordinates of a range with naulj and naull overridden), LanneRen.31.cs (the scroll offset
-// rounding remainder nauja), LightningChart.15.cs, the views (z-order, behind line series),
+// colours of bars), LanneRen.SeriesGdi.cs (the vector and GDI drawing, which asks evlxa for the
+// coordinates of a range with naulj and naull overridden), LanneRen.PersistentLayers.cs (the scroll offset
+// rounding remainder nauja), LightningChart.LineSeriesDrawData.cs, the views (z-order, behind line series),
 // AxisX/AxisY (statistics, X range, scrolling drops) and DataCursorXY (closest item). Pass 0 is the
 // axis's main page, pass 1 the sweeping page.
 using System;

@@ -1,7 +1,7 @@
 // gtayy: the draw data of a series for one X-axis state (scale state or axis area), with the pointer
 // hit test over it; a scrambled name, kept because its callers name it so in the global namespace
 // (PagedDrawData). Used by PolygonSeries.cs (one per axis state, found again by jdtso, filled by
-// jdtsm, cleared by jdtsl, hit-tested by jdtsp), LightningChart.10.cs (draws paodn[0] of a line
+// jdtsm, cleared by jdtsl, hit-tested by jdtsp), LightningChart.MapData.cs (draws paodn[0] of a line
 // collection's group), LineCollection.cs (mtsnh, mtwti), PointLineSeriesBase.cs (IsFor, HitTest) and
 // HighLowSeriesBase.cs (one per X-axis area, Paths, IsForSegment, IsPointNear, IsPathNear for
 // triangles with a tolerance). Disposing it frees the draw data.

@@ -1,4 +1,4 @@
-// ChildPropertyChangedFlags: View3D.3's ExecPropertyChanged tests it; 0x200000 is the flag Camera3D sends on a rotation or zoom
+// ChildPropertyChangedFlags: View3D.ScreenCoords's ExecPropertyChanged tests it; 0x200000 is the flag Camera3D sends on a rotation or zoom
 // (Camera3D.UpdateFlagNotDescendant). Only the member that is tested.
 using System;
 

@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             if (bOldVSync != this.m_bVSync)
             {
-                this.m_Chart.ClearMarkerData(); // FreeAllSeriesDrawData() (ClearMarkerData, LanneRen.4:99)
+                this.m_Chart.ClearMarkerData(); // FreeAllSeriesDrawData() (ClearMarkerData, LanneRen.HintsAndNotices:99)
                 this.m_Chart.m_rd.SetVSync(this.m_bVSync);
                 this.m_Chart.CheckNonActivatedHandling();
             }

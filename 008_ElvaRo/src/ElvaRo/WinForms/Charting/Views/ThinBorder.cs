@@ -16,7 +16,7 @@ namespace ElvaRo.WinForms.Charting.Views
 		internal virtual bool IsRenderedBehindSeries() { return false; }
 
 		internal System.Drawing.Color m_ColorUI;
-		internal int m_iWidth = 1; // LightningChart.24 DrawMarginBorder reads the width: the margin border is 1 px wide
+		internal int m_iWidth = 1; // LightningChart.TitlesAndBackground DrawMarginBorder reads the width: the margin border is 1 px wide
 		
 
 

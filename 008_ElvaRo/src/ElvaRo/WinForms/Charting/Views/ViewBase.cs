@@ -414,7 +414,7 @@ namespace ElvaRo.WinForms.Charting.Views
         }
          
         // FreeAllLegendBoxIconData, PendingFreeLegendBoxIconData: the legend icon data is only marked for freeing
-        // here; the chart's render pass (LightningChart.Joined) frees it through PendingFreeLegendBoxIconData and
+        // here; the chart's render pass (LightningChart.XYAndMapRendering) frees it through PendingFreeLegendBoxIconData and
         // clears the flag.
         [NonSerialized] internal ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget m_enumFreeDrawDataTypeTarget;
 
@@ -2236,7 +2236,7 @@ namespace ElvaRo.WinForms.Charting.Views
             HandleMarginsChanged();
         }
 
-        // wsnvz: the item groups of the view's legend box number legendBoxIndex (LanneRen.13 DrawLegendBoxEntries draws them,
+        // wsnvz: the item groups of the view's legend box number legendBoxIndex (LanneRen.Series3DAndLegend DrawLegendBoxEntries draws them,
         // LegendBoxLayoutCalculator.MeasureLegendBox measures them; a group of Kind 0 has no category title). Each view hands its
         // lists in its legend's order: uncategorised, one untitled group of every shown item in LegendBoxOrderIndex order;
         // categorised, one titled group per list that has a shown item. The base view has no legend items.

@@ -1,5 +1,5 @@
 // AnnotationBase: the dependency properties that the other AnnotationBase files read and write (SetCurrentValue,
-// the *Changed callbacks in AnnotationBase.8.cs), each wired to its callback. Size is the rendered size.
+// the *Changed callbacks in AnnotationBase.EventsAndCallbacks.cs), each wired to its callback. Size is the rendered size.
 using System.ComponentModel;
 using System.Windows;
 

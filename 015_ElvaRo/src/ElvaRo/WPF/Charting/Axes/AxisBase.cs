@@ -2847,7 +2847,7 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
-        /// Axis 'layout changed' query that the XY frame ORs into its relayout test (LanneRen.15).
+        /// Axis 'layout changed' query that the XY frame ORs into its relayout test (LanneRen.ViewXYRendering).
         /// </summary>
         // No axis field records a layout-affecting change, so it reports none.
         internal bool rbqci()
@@ -2856,7 +2856,7 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
-        /// Resets the 'layout changed' state after a frame (LightningChart.10, beside rbmdm = false).
+        /// Resets the 'layout changed' state after a frame (LightningChart.SmithAndViewXY, beside rbmdm = false).
         /// </summary>
         // Nothing to reset: rbqci keeps no state.
         internal void rbqcj()

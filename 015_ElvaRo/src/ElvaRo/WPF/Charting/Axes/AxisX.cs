@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Axes
         internal RectangleRD m_rectSecondaryRange;
         [NonSerialized()]
         internal bool m_bScrolled;
-        // Minimum label height that the chart's forced-fit X margin pass (LightningChart.11) keeps for the axis: the X counterpart of
+        // Minimum label height that the chart's forced-fit X margin pass (LightningChart.XAxisLayout) keeps for the axis: the X counterpart of
         // AxisY.m_fLabelWidthMinimum. Nothing sets it, so it stays 0 and the measured heights are used.
         [NonSerialized()]
         internal float rbqjf;

@@ -1,5 +1,5 @@
 // SurfaceSeries3DBase: the base of SurfaceGridSeries3D, SurfaceMeshSeries3D and WaterfallSeries3D, with the
-// names that they and its callers (LanneRen.11's surface drawing, LightningChart.8/.Render, View3D, the legend
+// names that they and its callers (LanneRen.Surfaces3D's surface drawing, LightningChart.8/.Render, View3D, the legend
 // box code) use.
 using System;
 using System.ComponentModel;
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         [NonSerialized]
         internal ColorRD rbogc = ColorRD.Black;
         [NonSerialized]
-        internal ColorRD rbnnx = ColorRD.Green;	// the tone colour (the chart's "SolidFillColor", LanneRen.11)
+        internal ColorRD rbnnx = ColorRD.Green;	// the tone colour (the chart's "SolidFillColor", LanneRen.Surfaces3D)
         /// <summary>Contour line meshes, the marker mesh drawn where contour lines cross and its world
         /// matrices per contour line; the chart draws them when set.</summary>
         [NonSerialized]
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         /// <summary>
         /// Refreshes the palette after the Y axis range changed and drops the contour lines built for the old range
         /// (rbofi and rbofk are the contour line meshes and their intersection matrices, rbmdm the rebuild flag);
-        /// View3D.2 calls it by this name.
+        /// View3D.SeriesAndWorldCoords calls it by this name.
         /// </summary>
         internal void UpdateRangeYAxis()
         {
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.Charting.Series3D
         /// <summary>
         /// Builds the surface fill (rbofg, with its cache rbofn and static buffers rbofl/rbofm/rbofq) and the
         /// wireframe (rbofh) from the data through the owning view's world coordinates; the chart calls it when
-        /// rbmdm is set or the fill is missing (LanneRen.11). The waterfall builds its own.
+        /// rbmdm is set or the fill is missing (LanneRen.Surfaces3D). The waterfall builds its own.
         /// </summary>
         internal virtual void rbmkd()
         {

@@ -1925,7 +1925,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal int m_iBinIndexActive;
         [System.NonSerialized]
         internal int m_iBinCountToRender;
-        /// <summary>X and Y pixel edges the digital series' rectangles start from (DigitalLineSeries sets them, LanneRen.15 reads them).</summary>
+        /// <summary>X and Y pixel edges the digital series' rectangles start from (DigitalLineSeries sets them, LanneRen.ViewXYRendering reads them).</summary>
         internal float m_fEdgeHorizontal;
         internal float m_fEdgeVertical;
         [System.NonSerialized]

@@ -1,4 +1,4 @@
-// ContourLineLabels: IntensitySeriesBase holds one (m_contourLabelsOptions) that the chart reads (LightningChart.18).
+// ContourLineLabels: IntensitySeriesBase holds one (m_contourLabelsOptions) that the chart reads (LightningChart.IntensitySeries).
 using ElvaRo.Common.InternalExtensions;
 namespace ElvaRo.WPF.Charting
 {

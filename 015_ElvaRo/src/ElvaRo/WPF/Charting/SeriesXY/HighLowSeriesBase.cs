@@ -1237,8 +1237,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		/// <summary>
-		/// The chart's column pass of the area fill and the high and low lines (LightningChart.20 and the GDI pass in
-		/// LanneRen.28 call it). It
+		/// The chart's column pass of the area fill and the high and low lines (LightningChart.HighLowAndLayers and the GDI pass in
+		/// LanneRen.HighLowAndErrorBars call it). It
 		/// converts the samples from the line pass' resume point on (rbneh, less pointsBack) into pixel columns,
 		/// as rbnlj does for the points, and moves the line resume state (rbneh, rbnuo, rbnep) forward. Samples
 		/// that land on the same X pixel merge into one column: first, last, smallest and largest Y of the high

@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal bool m_bColorInterpolation;
 		internal bool m_intensityGridIsTooBig;
 
-		// The chart's draw state on the series (LightningChart.18, LanneRen.30), with the plain names in the comments.
+		// The chart's draw state on the series (LightningChart.IntensitySeries, LanneRen.LegendBoxXY), with the plain names in the comments.
 		// Page 0 lists hold one PagedDrawData per X-axis range.
 		internal ColorRD rbnnx = ColorRD.Green;	// m_toneColor
 		[NonSerialized] internal bool[] rbnem = new bool[] { true, true };	// m_aHasPointsChangedSinceLastDrawdataUpdate

@@ -1358,7 +1358,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
         }
 
-        /// <summary>Legend box icon line; built and drawn by the chart (LanneRen.24), freed with the icon data.</summary>
+        /// <summary>Legend box icon line; built and drawn by the chart (LanneRen.LegendEntryXY), freed with the icon data.</summary>
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendBoxIcon;
 

@@ -1,5 +1,5 @@
 // ValueTypeCollection<T>: the base of Maps/Int32ObservableCollection. The owner reference is m_ownerWeakReference,
-// which Maps/StencilArea.joined.cs sets.
+// which Maps/StencilArea.Polygons.cs sets.
 // An observable list of values that holds its owner weakly, so a subclass can ask a live owner to redraw on change.
 using System;
 using System.Collections.ObjectModel;

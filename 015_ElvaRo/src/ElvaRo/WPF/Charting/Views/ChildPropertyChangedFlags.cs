@@ -1,4 +1,4 @@
-// ChildPropertyChangedFlags: View3D.3 OnPropertyChanged tests it. View3DRotationAndOrZoomChanged = 0x200000 is
+// ChildPropertyChangedFlags: View3D.ScreenCoords OnPropertyChanged tests it. View3DRotationAndOrZoomChanged = 0x200000 is
 // also the value Camera3D sends (Camera3D.ApplicationDataChanged).
 using System;
 

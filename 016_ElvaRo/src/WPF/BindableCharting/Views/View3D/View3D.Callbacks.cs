@@ -1,6 +1,6 @@
-// The change callbacks of View3D's axis, wall, clipping, collection and frame box dependency properties (View3D.9.cs
+// The change callbacks of View3D's axis, wall, clipping, collection and frame box dependency properties (View3D.DependencyProperties.cs
 // registers them), in this view's own form (BarViewOptionsChanged, LegendBoxChanged): an unchanged value returns at
-// once, otherwise the view's setter in View3D.2.cs takes the value and the chart is invalidated.
+// once, otherwise the view's setter in View3D.Components.cs takes the value and the chart is invalidated.
 using System.Windows;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Series3D;
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         }
 
         // The collection properties go through ChartNode.HandleCollectionChange, as ViewXY's do
-        // (ViewXY.13.cs): the old collection is unhooked, the new one hooked with its items owned
+        // (ViewXY.Properties.cs): the old collection is unhooked, the new one hooked with its items owned
         // by this view, the view's list field updated and the chart invalidated.
         private static void LightsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             }
         }
         /// <summary>
-        /// Frees the data cursor's item draw data (ViewXY.12 and ViewSmith hold the same helper).
+        /// Frees the data cursor's item draw data (ViewXY.LayoutAndCallbacks and ViewSmith hold the same helper).
         /// </summary>
         private void DisposeDataCursorItemsDD(bool disposing)
         {

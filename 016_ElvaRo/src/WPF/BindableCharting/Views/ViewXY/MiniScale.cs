@@ -956,9 +956,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         internal MiniScaleTitle m_labelY;
 
         /// <summary>
-        /// Per-frame state that the chart's mini scale pass writes (LanneRen.20: goal and rounded value
+        /// Per-frame state that the chart's mini scale pass writes (LanneRen.TicksAndGrids: goal and rounded value
         /// ranges, their number formats, the top-left position in axis values) and its GDI twin reads
-        /// (LightningChart.41). The position starts NaN, "not placed yet".
+        /// (LightningChart.TitlesAndMiniScaleGdi). The position starts NaN, "not placed yet".
         /// </summary>
         [NonSerialized] internal double m_dXGoalValueRange, m_dYGoalValueRange;
         [NonSerialized] internal double m_dValueRangeX, m_dValueRangeY;

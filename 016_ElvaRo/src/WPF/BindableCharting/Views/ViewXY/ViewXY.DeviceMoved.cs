@@ -1,5 +1,5 @@
 using AxisScaleType = ElvaRo.WPF.BindableCharting.ScaleType; // m_scaleType's enum under another name
-using AnnotationMapPowered = ElvaRo.WPF.BindableCharting.Annotations.AnnotationXY; // the chart's m_annotationMapPowered is an AnnotationXY (ViewXY.2/.3 declare it so)
+using AnnotationMapPowered = ElvaRo.WPF.BindableCharting.Annotations.AnnotationXY; // the chart's m_annotationMapPowered is an AnnotationXY (ViewXY.ClickAndKeys/.3 declare it so)
 using System;
 using System.Collections.Generic;
 using System.Linq;

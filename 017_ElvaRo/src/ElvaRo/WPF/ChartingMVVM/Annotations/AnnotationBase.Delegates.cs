@@ -4,7 +4,7 @@ using System.ComponentModel;
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
 {
 	/// <summary>
-	/// The handler types of AnnotationBase's user-change events. AnnotationBase.5 raises each with
+	/// The handler types of AnnotationBase's user-change events. AnnotationBase.MouseInteraction raises each with
 	/// the annotation and its event arguments (for example RotatedByUserEventArgs).
 	/// </summary>
 	public abstract partial class AnnotationBase

@@ -1,7 +1,7 @@
 // AnnotationBase dependency properties. The property-changed handlers, coerce and check callbacks
-// and the CLR wrappers of the first seventeen are in AnnotationBase.6.cs, the code that sets them in AnnotationBase.cs
+// and the CLR wrappers of the first seventeen are in AnnotationBase.Properties.cs, the code that sets them in AnnotationBase.cs
 // (SetCurrentValue); the registrations are here, one per handler, with the field defaults of AnnotationBase.cs.
-// Size has no handler: AnnotationBase.2/.3 publish the measured size into it.
+// Size has no handler: AnnotationBase.DrawData/.3 publish the measured size into it.
 using System.Windows;
 
 namespace ElvaRo.WPF.ChartingMVVM.Annotations

@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         // Moved here verbatim from PolygonSeries.cs: fields and methods written on an engine API no part declares
         // (PrimitiveMdx, ViewportPrimitive, AllocateLineStripMdx/AllocatePolygonMdx, UIKeyAndMouseKeyState/HandleInput). Their 016 twins
-        // are joined in PolygonSeries.joined.cs under these names.
+        // are joined in PolygonSeries.DrawDataAndHitTest.cs under these names.
         /// <summary>
         /// Polygon of the update thread.
         /// </summary>

@@ -12,7 +12,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal Vector3 RightBottomFar;
         internal Vector3 RightTopNear;
         internal Vector3 RightTopFar;
-        // The 3D axis pass (LightningChart.8 RenderAxis3D) reads the corners under these names, in the order
+        // The 3D axis pass (LightningChart.Axis3D RenderAxis3D) reads the corners under these names, in the order
         // View3DBase.GetViewBoundBox sets them (its axis-location branches confirm each: TopFront X runs fkryy-fkryz, ...).
         internal Vector3 fkryy => LeftTopNear;
         internal Vector3 fkryz => RightTopNear;

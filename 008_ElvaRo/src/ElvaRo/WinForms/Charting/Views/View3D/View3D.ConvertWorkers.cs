@@ -1,5 +1,5 @@
-// The per-call worker object of View3D.3's parallel point converter dgndw<TPoint> (aebqk). Its three sibling workers are in
-// View3D.8 under plain names (ScreenCoordProjector, IndexedPointProjector, SurfaceValueMapper). Fields are the ones dgndw
+// The per-call worker object of View3D.ScreenCoords's parallel point converter dgndw<TPoint> (aebqk). Its three sibling workers are in
+// View3D.CoordMappers under plain names (ScreenCoordProjector, IndexedPointProjector, SurfaceValueMapper). Fields are the ones dgndw
 // sets; the loop body is ConvertSeriesPointsToScreenCoordsInner (data-break marker int.MinValue, rounding away from zero as
 // ScreenCoordProjector does). dgndw keeps no Y axis (only its minimum and scale), so a logarithmic Y value is placed from
 // them.

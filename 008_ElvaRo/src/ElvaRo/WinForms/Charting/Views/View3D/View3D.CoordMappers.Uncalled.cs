@@ -1,5 +1,5 @@
-// First-commit nested class of View3D.8.cs, moved here verbatim (kept out of the build): a decompiled parallel series
-// hit-test worker (the job of View3D.5 HitTestSeries, which now runs 016's UpdateListWithNearestSeries); nothing uses it, and it is written on names declared nowhere (SeriesBase3D.nauoc, View3D.dgnen; gtayl is an empty
+// First-commit nested class of View3D.CoordMappers.cs, moved here verbatim (kept out of the build): a decompiled parallel series
+// hit-test worker (the job of View3D.HitTestAndWheel HitTestSeries, which now runs 016's UpdateListWithNearestSeries); nothing uses it, and it is written on names declared nowhere (SeriesBase3D.nauoc, View3D.dgnen; gtayl is an empty
 // session stub). The README lists this file.
 using System;
 using System.Collections.Generic;

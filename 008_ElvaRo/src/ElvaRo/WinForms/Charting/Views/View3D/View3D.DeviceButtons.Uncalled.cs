@@ -1,4 +1,4 @@
-// Uncalled members of View3D.4.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
+// Uncalled members of View3D.DeviceButtons.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
 // OnLanguageChanged overrides only a View3DBase hook declared in no first commit (dropped) and nothing calls it; m_zoomActiveOnAction/m_zoomStoredAction/m_bZoomActionPending are declared nowhere. The README lists this file.
 using System;
 using System.Collections;

@@ -1,5 +1,5 @@
-// First-commit body of View3D.5.cs HitTestSeries, moved here verbatim (kept out of the build): it is
-// replaced by 016 View3D.6 UpdateListWithNearestSeries (method-level join; SeriesClickTestOptions, SeriesBase3D.HitTest(ray, w, h, out d, out feature) and _MouseOverDistance.feature_object are declared nowhere). The README lists this file.
+// First-commit body of View3D.HitTestAndWheel.cs HitTestSeries, moved here verbatim (kept out of the build): it is
+// replaced by 016 View3D.PickingAndMoving UpdateListWithNearestSeries (method-level join; SeriesClickTestOptions, SeriesBase3D.HitTest(ray, w, h, out d, out feature) and _MouseOverDistance.feature_object are declared nowhere). The README lists this file.
     using System;
     using System.Collections.Generic;
     using System.Runtime.Serialization;

@@ -1,6 +1,6 @@
 // View3D's zoom and point-move state: View3D's code reads these fields under scrambled names (natxr; the others are
 // View3D.cs's m_rayRayCastingStart ... m_vec3InteractionStart).
-// (The face-plane tests are View3D.6.cs's RayZoomPlaneIntersectionZ3D/Y3D/X3D.)
+// (The face-plane tests are View3D.PanAndZoom.cs's RayZoomPlaneIntersectionZ3D/Y3D/X3D.)
 using System;
 using SharpDX;
 using ElvaRo.WinForms.Charting;
@@ -15,26 +15,26 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal PointDouble3D m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
 
         // natxj, natxk, natxl: the zoom box draw data and its style (m_ddZoomBox, m_ddZoomBoxEdge,
-        // m_eZoomBoxStyle), set and read by View3D.4/.6 and LanneRen.10.
+        // m_eZoomBoxStyle), set and read by View3D.DeviceButtons/.6 and LanneRen.Scene3D.
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData natxj;
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData natxk;
         [NonSerialized]
         internal ElvaRo.RenderingDefinitions.ZoomBoxStyle natxl;
-        // natyd: the camera-target marker's draw data (m_ddCamTargetPoint), cleared by View3D.3 on camera and dimension
-        // changes and built by LanneRen.10's target-point drawing.
+        // natyd: the camera-target marker's draw data (m_ddCamTargetPoint), cleared by View3D.ScreenCoords on camera and dimension
+        // changes and built by LanneRen.Scene3D's target-point drawing.
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData natyd;
-        // natol: the reason handed to the last FreeDrawData (m_freeDrawDataReason), set by View3D.3's dgnec
+        // natol: the reason handed to the last FreeDrawData (m_freeDrawDataReason), set by View3D.ScreenCoords's dgnec
         // (FreeDrawData(reason)) and passed on to the annotations and the data cursor.
         [NonSerialized]
         internal ElvaRo.Common.InternalEnums.FreeDrawDataReason natol;
-        // natxx: the frame-box node (m_frameBoxObject), freed by View3D.3, re-set and marked dirty by View3D.6, created by
-        // View3D.cs/View3D.5 (there named m_frameBox / m_3dClickTestRoutine).
+        // natxx: the frame-box node (m_frameBoxObject), freed by View3D.ScreenCoords, re-set and marked dirty by View3D.PanAndZoom, created by
+        // View3D.cs/View3D.HitTestAndWheel (there named m_frameBox / m_3dClickTestRoutine).
         [NonSerialized]
         internal ElvaRo.WinForms.Charting.Components.ViewFrameBox natxx;
-        // read by View3D.5's WheelScrolled; a "wheel already handled" flag that WheelScrolled never tests, so false
+        // read by View3D.HitTestAndWheel's WheelScrolled; a "wheel already handled" flag that WheelScrolled never tests, so false
         [NonSerialized] internal bool m_mouseWheelEventHandled = false;
 
         // Called by Dispose(bool) (View3D.cs): the cursor's items go through DataCursor.FreeResources
@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         [NonSerialized]
         internal bool m_bForcePreRenderComplete;
 
-        // dgnex: the frame-box draw of the 3D pass (LanneRen.10 RefreshView3D): DrawFrameBox under the caller's name, on the frame-box node
+        // dgnex: the frame-box draw of the 3D pass (LanneRen.Scene3D RefreshView3D): DrawFrameBox under the caller's name, on the frame-box node
         // natxx (ViewFrameBox = m_frameBoxObject) and default material (m_materialDefault = m_materialNone); the chart's
         // SuppressLightningFromEffect(true/false) around the draw is written inline (its body: the effect's "SpecularEnabled" value while an
         // effect is loaded).
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 ElvaRo.RenderingDefinitions.LineAntialias.Normal, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(color), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded);
         }
 
-        // dgnew: the device-texture release that the chart's device reset calls (LanneRen.4 Dispose3DSeriesGpuResources):
+        // dgnew: the device-texture release that the chart's device reset calls (LanneRen.HintsAndNotices Dispose3DSeriesGpuResources):
         // FreeAllDeviceRelatedTextures under the caller's name (DisposeTexture = BitmapFill/BitmapFill3D.ReleaseImage,
         // Fill.FreeDrawData = Fill.DisposeBrushes; RectangleFill holds its image as bits, not as a device texture, so the rectangle
         // step has nothing to free).

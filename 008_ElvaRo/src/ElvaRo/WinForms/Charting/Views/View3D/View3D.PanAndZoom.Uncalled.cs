@@ -1,4 +1,4 @@
-// Uncalled members of View3D.6.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
+// Uncalled members of View3D.PanAndZoom.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
 // they are a rewrite on engine members declared nowhere (the 3D frame graphics natxx, SetClearColor, RenderStateKey, RenderingGroup3D, Graphic3D2DViewPosition). The README lists this file. ChartLocationResize (overrides a hook declared in no first commit that nothing calls; DrawDimensions, UpdateCameraDefaultDistance, UpdateCameraFov, DrawGraphicResize, DrawGraphicFrameSize declared nowhere) is here too.
 using System;
 using System.Collections.Generic;

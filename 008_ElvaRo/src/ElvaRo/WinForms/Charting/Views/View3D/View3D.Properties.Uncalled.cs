@@ -1,4 +1,4 @@
-// Uncalled members of View3D.7.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
+// Uncalled members of View3D.Properties.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
 // SetParentViewSlotDataCursorPlottablesSeries calls a data-cursor member declared nowhere;
 // GetLegendBoxLayouts is a rewrite on a legend-layout type declared nowhere (LegendBoxLayout with m_Items/m_Location/m_strTitle, LegendBoxLayoutLocation; 008's LegendBoxLayout in Droplets.cs is another type) and overrode only a hook declared in no first commit. The README lists this file.
     using ElvaRo.WinForms.Charting;

@@ -830,7 +830,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             return point + tVector * distance;
         }
 
-        /// <summary>The 3D axis pass's name (LightningChart.8) for MoveTowardsCamera (ShiftTowardsCameraRemoveZFight).</summary>
+        /// <summary>The 3D axis pass's name (LightningChart.Axis3D) for MoveTowardsCamera (ShiftTowardsCameraRemoveZFight).</summary>
         internal Vector3 ysdap(Vector3 point, float distance) { return MoveTowardsCamera(point, distance); }
 
         /// <summary>Returns the point moved towards the camera by the given distance.</summary>
@@ -1607,7 +1607,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         #endregion
 
-        // FreeAnnotationsDrawData: the base frees nothing; View3D.2's override frees its 3D annotations.
+        // FreeAnnotationsDrawData: the base frees nothing; View3D.SeriesAndWorldCoords's override frees its 3D annotations.
         internal virtual void FreeObjectsInternalBitmap(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged)
         { }
 

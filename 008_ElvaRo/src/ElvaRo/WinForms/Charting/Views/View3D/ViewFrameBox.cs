@@ -1,5 +1,5 @@
 // ViewFrameBox: the 3D view's frame-box node. View3D creates it under this name (View3D.cs, `new Components.ViewFrameBox(this,
-// m_frameBoxInt)`) and as _3dClickTest (View3D.5's OnDeserialized), and keeps it in natxx (FrameBoxObject), on SettingsChartNode
+// m_frameBoxInt)`) and as _3dClickTest (View3D.HitTestAndWheel's OnDeserialized), and keeps it in natxx (FrameBoxObject), on SettingsChartNode
 // (ChartNode.cs), which follows the FrameBox settings. Its drawing (Draw/MakeDD) is reached from the 3D pass through View3D.dgnex
 // (DrawFrameBox): the box edges as one line draw data, rebuilt while the settings are dirty.
 using ElvaRo.WinForms.Charting.Views.View3D;

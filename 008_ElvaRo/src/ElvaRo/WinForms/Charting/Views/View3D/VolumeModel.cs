@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
     [Serializable]
     [TypeConverter(typeof(TypeConverters.GeneralTypeConverter))]
     [Description("Volume model.")]
-    public class VolumeModel : TransparencyRenderItem // LanneRen.c2 and View3D.2 read its transparency mode
+    public class VolumeModel : TransparencyRenderItem // LanneRen.Scene3DHelpers and View3D.SeriesAndWorldCoords read its transparency mode
     {
         public VolumeModel() : base()
         {

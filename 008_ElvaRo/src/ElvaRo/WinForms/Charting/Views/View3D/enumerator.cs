@@ -6,7 +6,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
     /// <summary>
     /// Series lists walked one after another.
     /// </summary>
-    internal class enumerator<T> : IEnumerable<T>, System.IDisposable // View3D.2.GetAll3DSeries walks it in a using block
+    internal class enumerator<T> : IEnumerable<T>, System.IDisposable // View3D.SeriesAndWorldCoords.GetAll3DSeries walks it in a using block
     {
         private readonly List<IEnumerable<T>> m_lists = new List<IEnumerable<T>>();
 

@@ -1035,7 +1035,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         {
             if (m_dataCursor != null)
             {
-                // The cursor's release hook, as ViewXY.16 UpdateDataCursorState at the same steps (ViewXY.11 dispose/free).
+                // The cursor's release hook, as ViewXY.Properties UpdateDataCursorState at the same steps (ViewXY.DrawDataAndDispose dispose/free).
                 m_dataCursor.yweea(bFull);
             }
         }

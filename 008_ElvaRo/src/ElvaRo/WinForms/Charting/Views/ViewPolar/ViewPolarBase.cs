@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 	{
 		// Hooks that the subclasses override; the base does nothing.
 		// One virtual under three names: ViewPolar.RefreshInternalDataStructures, this class' CheckSizeChange and the draw pass'
-		// UpdateViewItemCount (LanneRen.16) are UpdateViewItemCount, each calling the base's.
+		// UpdateViewItemCount (LanneRen.LegendPieAndPolar) are UpdateViewItemCount, each calling the base's.
 		internal virtual bool RefreshInternalDataStructures() { return CheckSizeChange(); }
 		internal override bool UpdateViewItemCount() { return RefreshInternalDataStructures(); }
 		internal virtual void CreateDataCursorPolar() { }

@@ -317,7 +317,7 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 	internal			YAxisSegmentList			m_listYAxisSegments = new YAxisSegmentList();
 	[NonSerialized]		internal RenderingDefinitions.RectangleRD	a_rectPrev;
 	[NonSerialized]		internal RenderingDefinitions.RectangleRD	a_rectPrevLayout;
-	// Read and set by LanneRen.19: the previous frame's auto-adjust-margins state.
+	// Read and set by LanneRen.MainRender: the previous frame's auto-adjust-margins state.
 	[NonSerialized]		internal bool					natoy;
 
 #endregion

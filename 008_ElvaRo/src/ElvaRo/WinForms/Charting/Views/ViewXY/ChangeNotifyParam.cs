@@ -1,4 +1,4 @@
-// ChangeNotifyParam: the change-flag bits that ViewXY's change handler (ViewXY.12.cs) tests.
+// ChangeNotifyParam: the change-flag bits that ViewXY's change handler (ViewXY.PropertyChanged.cs) tests.
 // APPEARANCE = 16u: the bit that asks for the legend box icons to be freed.
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {

@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// <summary>
 		/// Where SetPositionRelativeToGraph places the box and the size the box uses, in pixels: names
 		/// for the box layout natnk (m_renderingSpecs iX/iY/iW/iH = MarginLeft/MarginTop/MarginRight/MarginBottom, which
-		/// LegendBoxLayoutCalculator sets and LanneRen.13 draws at).
+		/// LegendBoxLayoutCalculator sets and LanneRen.Series3DAndLegend draws at).
 		/// </summary>
 		internal class ActualPosition
 		{

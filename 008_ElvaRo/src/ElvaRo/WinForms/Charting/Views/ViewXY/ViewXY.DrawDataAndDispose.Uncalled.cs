@@ -1,6 +1,6 @@
-// ViewXY.11: members that nothing in any part calls, on names declared nowhere, moved verbatim from ViewXY.11.cs
+// ViewXY.DrawDataAndDispose: members that nothing in any part calls, on names declared nowhere, moved verbatim from ViewXY.DrawDataAndDispose.cs
 // (nothing calls them by their names or by the nih** names that 008's callers use for ViewXY's methods in declaration order; they read members declared nowhere). Kept out of the build; the README lists this file.
-// FreeDrawDataSegmentationAxisX/Y stand in ViewXY.11.cs again with 016 ViewXY.9.cs FreeSeriesDrawDataOfAxisY/X bodies (the zoom apply step calls them); these are their first-commit bodies.
+// FreeDrawDataSegmentationAxisX/Y stand in ViewXY.DrawDataAndDispose.cs again with 016 ViewXY.DrawDataAndSegments.cs FreeSeriesDrawDataOfAxisY/X bodies (the zoom apply step calls them); these are their first-commit bodies.
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.DataCursor;

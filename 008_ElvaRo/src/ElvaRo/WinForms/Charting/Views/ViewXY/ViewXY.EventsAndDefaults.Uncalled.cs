@@ -1,4 +1,4 @@
-// ViewXY.15: members that nothing in any part calls, on names declared nowhere, moved verbatim from ViewXY.15.cs
+// ViewXY.EventsAndDefaults: members that nothing in any part calls, on names declared nowhere, moved verbatim from ViewXY.EventsAndDefaults.cs
 // (nothing calls them by their names or by the nih** names that 008's callers use for ViewXY's methods in declaration order; they read members declared nowhere). Kept out of the build; the README lists this file.
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY

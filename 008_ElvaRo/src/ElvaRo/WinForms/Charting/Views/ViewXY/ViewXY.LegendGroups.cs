@@ -1,4 +1,4 @@
-// ViewXY's legend item groups (ViewBase.wsnvz; see ViewBase.cs), for LanneRen.13 DrawLegendBoxEntries and
+// ViewXY's legend item groups (ViewBase.wsnvz; see ViewBase.cs), for LanneRen.Series3DAndLegend DrawLegendBoxEntries and
 // LegendBoxLayoutCalculator.MeasureLegendBox, in the form of the View3D/ViewSmithBase/ViewPie3D legend-entry methods, with
 // the legend layout's series-type order and category titles.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// ViewXY.14: members that nothing in any part calls, on names declared nowhere, moved verbatim from ViewXY.14.cs
+// ViewXY.ParentAndMargins: members that nothing in any part calls, on names declared nowhere, moved verbatim from ViewXY.ParentAndMargins.cs
 // (nothing calls them by their names or by the nih** names that 008's callers use for ViewXY's methods in declaration order; they read members declared nowhere). Kept out of the build; the README lists this file.
 using System;
 using System.Collections.Generic;
@@ -15,8 +15,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 public partial class ViewXY : View2D
 {
 // PreUpdatedEvent and InvalidateAllGpuData override View2D's empty virtuals, which nothing calls (bodies on names declared
-// nowhere); the two StartBuildingRectAnglesYOffsetsScaleFactors bodies below are the first commit's, replaced in ViewXY.14.cs by 016
-// ViewXY.12's CalculateXAxisHeights / CalculateYAxisWidths (method-level join; the chart calls them as nihrv/nihrw).
+// nowhere); the two StartBuildingRectAnglesYOffsetsScaleFactors bodies below are the first commit's, replaced in ViewXY.ParentAndMargins.cs by 016
+// ViewXY.PropertyChanged's CalculateXAxisHeights / CalculateYAxisWidths (method-level join; the chart calls them as nihrv/nihrw).
         internal override void PreUpdatedEvent()
         {
             base.PreUpdatedEvent();

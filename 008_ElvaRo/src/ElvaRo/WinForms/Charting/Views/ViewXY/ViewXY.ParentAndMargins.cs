@@ -344,7 +344,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             return new Padding();
         }
 
-        // The chart calls it as nihrx() (LanneRen.19:642): XAxisScaleBreakCountChanged().
+        // The chart calls it as nihrx() (LanneRen.MainRender:642): XAxisScaleBreakCountChanged().
         /// <summary>
         /// Inspect a change in scale breaks and exit as true if found.
         /// </summary>
@@ -917,8 +917,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         #endregion
 
-        // CalculateXAxisHeights(graphWidth, measureString): the chart's layout calls this method as nihrv (LanneRen.19,
-        // LightningChart.Joined's GDI layout) with the chart's measure delegate. Names: m_fTotalXAxisHeight = natra, AxisX m_fAxisHeight =
+        // CalculateXAxisHeights(graphWidth, measureString): the chart's layout calls this method as nihrv (LanneRen.MainRender,
+        // LightningChart.XYAndMapRendering's GDI layout) with the chart's measure delegate. Names: m_fTotalXAxisHeight = natra, AxisX m_fAxisHeight =
         // m_clientSize (AxisX's cached height), CalculateAxisHeight = GetClientSize (same parameters); GraphWidthHeightSum = the measure
         // delegate LightningChart.dgjsu.
         internal void StartBuildingRectAnglesYOffsetsScaleFactors(int clientZCount, LightningChart.dgjsu graphWidthHeightSum, bool full_reset_request = false)

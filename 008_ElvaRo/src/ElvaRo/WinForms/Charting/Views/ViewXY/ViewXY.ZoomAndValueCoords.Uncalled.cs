@@ -1,4 +1,4 @@
-// ViewXY.10: a member that nothing in any part calls, on names declared nowhere, moved verbatim from ViewXY.10.cs (kept out of the build; the README lists this file).
+// ViewXY.ZoomAndValueCoords: a member that nothing in any part calls, on names declared nowhere, moved verbatim from ViewXY.ZoomAndValueCoords.cs (kept out of the build; the README lists this file).
 // ChangeRenderingQuality overrides View2D's empty virtual, which nothing calls; it sets m_iNeedsRefreshingLevel / View2D.RefreshLevel, declared in no part and absent from 016.
 using System;
 using System.Collections.Generic;

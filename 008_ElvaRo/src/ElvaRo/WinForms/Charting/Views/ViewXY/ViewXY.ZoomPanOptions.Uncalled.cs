@@ -1,4 +1,4 @@
-// ViewXY.17: members that nothing in any part calls, on names declared nowhere, moved verbatim from ViewXY.17.cs
+// ViewXY.ZoomPanOptions: members that nothing in any part calls, on names declared nowhere, moved verbatim from ViewXY.ZoomPanOptions.cs
 // (the decompiled closure class of a Parallel.For row loop; its owner method is a rewrite that no longer uses it, and its fields nncto/nnctl/nnctm/nnctn are declared nowhere). Kept out of the build; the README lists this file.
 using System;
 using System.Collections.Generic;

@@ -339,7 +339,7 @@ public partial class ViewXY : View2D
    }
    icgfn();
   }
-  // ZoomPanOptions.IsZoomingAroundOrigin under the caller's name (ViewXY.9 CalculateAspectRatio):
+  // ZoomPanOptions.IsZoomingAroundOrigin under the caller's name (ViewXY.TouchZoomAndAspect CalculateAspectRatio):
   // true only for the three About...ZoomOrigin modes.
   internal bool UseFixedOrigin()
   {

@@ -891,7 +891,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				}
 			}
 		}
-		// CheckMouseMoveYAxis; ViewXY.6 calls it as HandleMouseMoveEnlargeMap.
+		// CheckMouseMoveYAxis; ViewXY.DeviceMoved calls it as HandleMouseMoveEnlargeMap.
 		/// <summary>
 		/// Returns true when some Y axis is active or a dragged series can be dropped on one, and
 		/// returns false at once without natiy.

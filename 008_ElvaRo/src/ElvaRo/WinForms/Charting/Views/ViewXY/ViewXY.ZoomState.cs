@@ -1,5 +1,5 @@
 // ViewXY's drag-state field and the ZoomState enum, which ViewXY's code uses (as natqq, itxdb): the field holds
-// MouseTrackingState (ViewXY.16.cs); ZoomingInfo is MouseTrackingState under other names.
+// MouseTrackingState (ViewXY.Properties.cs); ZoomingInfo is MouseTrackingState under other names.
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
     public partial class ViewXY

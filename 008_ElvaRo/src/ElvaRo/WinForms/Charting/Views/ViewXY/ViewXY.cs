@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         [NonSerialized]
         internal IList<SeriesXY.SeriesBaseXY> natrf;
-        // natrg..natrl (natri aside): read by LanneRen.19, ViewXY.4/.5/.6/.14; the fields that follow m_listAllSeries (natrf): m_iLastYAxisCount,
+        // natrg..natrl (natri aside): read by LanneRen.MainRender, ViewXY.ButtonUp/.5/.6/.14; the fields that follow m_listAllSeries (natrf): m_iLastYAxisCount,
         // m_iLastXAxisCount, m_bPanThresholdExceeded, m_iChartEventMarkerCount, m_iCursorCount.
         internal int natrg;
         internal int natrh;
@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         [NonSerialized]
         internal Maps.Line[][] natrn;
-        // natrw..natsa: read and set by LanneRen.19: m_iLastXAxisLabelHeightMax, m_iLastYAxisLabelWidthMax (both int.MinValue), the
+        // natrw..natsa: read and set by LanneRen.MainRender: m_iLastXAxisLabelHeightMax, m_iLastYAxisLabelWidthMax (both int.MinValue), the
         // previous frame's copies of the two, and the data cursor's visibility in the previous frame.
         [NonSerialized] internal int natrw = int.MinValue;
         [NonSerialized] internal int natrx = int.MinValue;
@@ -292,9 +292,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal BarSeriesList m_listBarSeries = new BarSeriesList();
         internal PolygonSeriesList m_listPolygonSeries = new PolygonSeriesList();
         internal LineSeriesCursorList m_listCursors = new LineSeriesCursorList();
-        // The line series cursor being dragged (ViewXY.3 mouse handling), null when none.
+        // The line series cursor being dragged (ViewXY.ButtonClicked mouse handling), null when none.
         internal LineSeriesCursor m_oDraggedLineSeriesCursor;
-        // The reason of the last FreeDrawData(reason) call, which FreeDrawData() reads (ViewXY.11; m_freeDrawDataReason).
+        // The reason of the last FreeDrawData(reason) call, which FreeDrawData() reads (ViewXY.DrawDataAndDispose; m_freeDrawDataReason).
         [NonSerialized]
         internal FreeDrawDataReason m_rrLast;
         internal LegendBoxXYList m_listLegendBoxes;

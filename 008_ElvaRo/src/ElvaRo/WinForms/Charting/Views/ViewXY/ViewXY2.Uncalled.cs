@@ -1,6 +1,6 @@
 // ViewXY2: members that nothing in any part calls, on names declared nowhere, moved verbatim from ViewXY2.cs
 // (nothing calls them by their names or by the nih** names that 008's callers use for ViewXY's methods in declaration order; they read members declared nowhere). Kept out of the build; the README lists this file.
-// ZoomInrollIfNotCancelled is back in ViewXY2.cs (ViewXY.4's rubber-band release calls it as HandleRectangleZoom = 016 ZoomNoRefresh).
+// ZoomInrollIfNotCancelled is back in ViewXY2.cs (ViewXY.ButtonUp's rubber-band release calls it as HandleRectangleZoom = 016 ZoomNoRefresh).
 // PanViewInroll's first-commit body (a rewrite on names declared nowhere: m_dFutureMinimum/Maximum, m_iShiftTotal, m_bLogSafeChange, GetPan, m_iAlternativeDimension…); ViewXY2.cs now runs 016 ViewXYPrivate.Pan.cs DoPan's body on 008's members.
 using System;
 using System.ComponentModel;

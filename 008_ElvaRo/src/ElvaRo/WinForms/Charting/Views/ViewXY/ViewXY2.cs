@@ -359,7 +359,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			ZoomInroll(startX, startY, stopX, stopY, false, false, false, false);
 		}
 
-		// Called by ViewXY.4's rubber-band release (ZoomNoRefresh; counter and lock: lmtgx, m_renderingStateLock).
+		// Called by ViewXY.ButtonUp's rubber-band release (ZoomNoRefresh; counter and lock: lmtgx, m_renderingStateLock).
 		internal void ZoomInrollIfNotCancelled(int mouseUpX, int mouseUpY, int mouseDownX, int mouseDownY, bool leftSideDrag, bool rightSideDrag, bool bottomDrag, bool topDrag)
 		{
 			lock (m_Chart.m_renderingStateLock)

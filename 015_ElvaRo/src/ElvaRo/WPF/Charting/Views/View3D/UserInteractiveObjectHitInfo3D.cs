@@ -1,4 +1,4 @@
-// UserInteractiveObjectHitInfo3D, also named global::tawdj (View3D.4's hit list: rbkvs object, rbkvt distance,
+// UserInteractiveObjectHitInfo3D, also named global::tawdj (View3D.HitTestAndWheel's hit list: rbkvs object, rbkvt distance,
 // rbkvu buttons, in this order).
 namespace ElvaRo.WPF.Charting.Views.View3D
 {

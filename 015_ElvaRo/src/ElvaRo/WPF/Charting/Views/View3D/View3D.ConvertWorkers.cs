@@ -1,4 +1,4 @@
-// The per-call worker objects of View3D.3's parallel converters (ConvertPoints<T>,
+// The per-call worker objects of View3D.ScreenCoords's parallel converters (ConvertPoints<T>,
 // Convert3DWorldCoordsToScreenCoords, Convert3DWorldCoordToScreenCoords, Convert2DSurfaceTo3DWorldHeights,
 // Convert2DSurfaceTo3DWorldCoords). Fields are the ones the callers set; the Func/Func2 bodies are the loop bodies.
 // The callers hand no Y axis to the point worker (only XAxis/ZAxis), so a logarithmic Y value is placed from yMin

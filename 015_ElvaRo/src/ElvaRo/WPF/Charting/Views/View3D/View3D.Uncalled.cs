@@ -1,4 +1,4 @@
-// View3D: members that nothing calls: moved verbatim from View3D.2.cs (FreeMemoryDynamic) and
+// View3D: members that nothing calls: moved verbatim from View3D.SeriesAndWorldCoords.cs (FreeMemoryDynamic) and
 // View3DMouse.cs (OnDrawOperationInprogress). Both override a base method that no View3DBase/ViewBase in any part declares,
 // and no file in any part calls either name. Kept out of the build (exclude.txt); the README names them as uncalled members
 // on names no part declares.
