@@ -1387,7 +1387,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return false;
 		}
 
-        // The automatic margins for the XY view, under its callers' name (LightningChart.XYRendering amxuz, the GDI path in
+        // The automatic margins for the XY view, under its callers' name (LightningChart.XYRendering CalculateAutomaticMarginsForViewXY, the GDI path in
         // LanneRen.RenderingJobs). It calls UpdateAxesLayoutAndMargins.
         /// <summary>
         /// Recomputes axis draw data and graph segment information when the number of visible axes

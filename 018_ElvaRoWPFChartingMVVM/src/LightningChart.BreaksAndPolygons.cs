@@ -844,7 +844,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             return geom1;
         }
 
-        // The Direct3D twin of CreateClipAreaGeometry above, under the names this chart calls (amxvi, amxvj), with its two
+        // The Direct3D twin of CreateClipAreaGeometry above, under the names this chart calls (MakeClipAreasDrawData, ClampToClipCoordinates), with its two
         // clip coordinate limits.
         private const float MIN_COORDINATE_ON_CLIP = -1000000.0f;
         private const float MAX_COORDINATE_ON_CLIP = 1000000.0f;

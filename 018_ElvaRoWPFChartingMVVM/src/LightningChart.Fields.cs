@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal int m_iVisibleYAxisCount;
         internal System.Windows.Controls.Image m_imageWPF;
         internal ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutCalculator m_legendBoxLayoutCalculator;
-        // The client size at the last aspect-ratio pass (LightningChart.MapLayers amxvn keeps it).
+        // The client size at the last aspect-ratio pass (LightningChart.MapLayers UpdateAspectRatioAxisRanges keeps it).
         internal int m_iLastWidthOnAspectRatio;
         internal int m_iLastHeightOnAspectRatio;
         internal global::tasqk m_legendBoxRenderingSpecsForView3D;

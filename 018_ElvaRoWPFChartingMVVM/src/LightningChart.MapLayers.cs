@@ -1,5 +1,5 @@
 // UpdateAspectRatioAxisRanges and DrawMapTileLayers, under the names the Direct3D frame calls them (LightningChart.XYRendering amxuv,
-// LightningChart.RenderFrame: `amxvn()` returning whether an axis range changed, `amxvo(bool above)`).
+// LightningChart.RenderFrame: `UpdateAspectRatioAxisRanges()` returning whether an axis range changed, `DrawMapTileLayers(bool above)`).
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
         }
-        // amxvp: draws the map credit text, called right after the tile layers at LightningChart.XYRendering's statement. The texts, tile
+        // DrawMapPoweredByText: draws the map credit text, called right after the tile layers at LightningChart.XYRendering's statement. The texts, tile
         // attribution (Map.GetTileAttributions) and annotation members are those of its GDI twin WriteLicenseString
         // (LanneRen_Internal); the annotation is drawn with the Direct3D pass DrawAnnotationXY. The credit annotation is made on
         // the first frame that shows tiles, and the credit links are collected for amxvq.
@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 DrawAnnotationXY(m_annotationMapPowered.m_axisX.m_dMinimum, m_annotationMapPowered.m_axisX.m_dMaximum, 0, 1, RectangleRD.Empty, m_annotationMapPowered, null);
             }
         }
-        // amxvq: the credit annotation's click handler that ViewXY.ButtonClicked calls; it opens the link collected by amxvp
+        // amxvq: the credit annotation's click handler that ViewXY.ButtonClicked calls; it opens the link collected by DrawMapPoweredByText
         // (m_listMapPoweredLinks) in the default browser.
         internal System.Collections.Generic.List<string> m_listMapPoweredLinks = new System.Collections.Generic.List<string>();
 

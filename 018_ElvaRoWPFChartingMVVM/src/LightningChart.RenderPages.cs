@@ -1,4 +1,4 @@
-// The Direct3D per-page pass that LightningChart.XYRendering amxuw calls as amxux / amxva, and
+// The Direct3D per-page pass that LightningChart.XYRendering RenderPages calls as RenderAnnotations / RenderPage, and
 // LayoutCheck_GetCurrentChartRectRD (called here and in LanneRen.RenderingJobs), with the page settings/range names
 // amznp/amznq, ListVisibleRangePage0/amzno (LightningChart.XYRendering/.16/.27). It uses the same members as the GDI pass
 // (LanneRen.RenderingJobs DoRenderingJobs_Annotations_Render / _Conditional_GridDraw / _Range), with the Direct3D callees
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         // true) call, with its clip rectangle helper. It uses the names of the block-series pass (LightningChart.LineAndBlockSeries
         // RenderBlockSeries): ViewXY.anapt prepares the series, mudcp/mudcq are the sweep page clip rectangles, mudcr the
         // visible range index, DigitalLineSeries.muahu refreshes the rendering data, BlockSeriesBase.inhwj tells whether a
-        // series marker is visible, amxvi makes the clip areas and muanm holds the combined clip areas.
+        // series marker is visible, MakeClipAreasDrawData makes the clip areas and muanm holds the combined clip areas.
         private void DoRenderingJobs_Series_Basic_Render(AxisX axisX, double minimum, double maximum, int sweepPageIndex, int sweepPageCount, bool isGDI = false)
         {
             if (m_viewXY.m_listDigitalLineSeries == null)
