@@ -3,7 +3,7 @@ using Xunit;
 
 namespace ElvaRo.WPF.ChartingMVVM.Tests
 {
-    // The Web Mercator tile grid the tile layer (TileLayer.joined.cs:786-798, 1098) and
+    // The Web Mercator tile grid the tile layer (TileLayer.cs:786-798, 1098) and
     // TileCacheWriter find their tiles by, and the tile's own corners (Tile.cs:347-348).
     public class MapTileTests
     {
