@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting {
                 }
                 // The graph top keeps the unrounded float margin when that is larger, so the
                 // integer cut doesn't shift the axes.
-                graphTop = System.Math.Max(topMargin, (float)marginTop);
+                graphTop = System.Math.Max(topMargin, marginTop);
                 graphTop += m_viewXY.m_iPaddingTop;
                 marginTop = marginTop + m_viewXY.m_iPaddingTop;
                 marginBottom = marginBottom + m_viewXY.m_iPaddingBottom;

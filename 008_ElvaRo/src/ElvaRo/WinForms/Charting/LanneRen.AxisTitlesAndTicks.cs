@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// Bottom places the title below the axis by the distance plus one pixel, and
 				// further by an outer border's width. The last branch mirrors this above the axis.
-				y = axisPosition + (float)title.m_iDistanceFromAxis + 1f;
+				y = axisPosition + title.m_iDistanceFromAxis + 1f;
 				align = Alignment.Far;
 				if (includeBorder && title.m_border != null && title.m_border.m_style == BorderType.Outer)
 				{
@@ -252,7 +252,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else
 			{
-				y = axisPosition - (float)title.m_iDistanceFromAxis - 1f;
+				y = axisPosition - title.m_iDistanceFromAxis - 1f;
 				align = Alignment.Near;
 				if (includeBorder && title.m_border != null && title.m_border.m_style == BorderType.Outer)
 				{
@@ -290,7 +290,7 @@ namespace ElvaRo.WinForms.Charting
 				x = (int)axis.xqrne(title.m_dAlignToValue, false, null);
 				horizAlign = Alignment.Center;
 			}
-			PointFloat pointFloat = new PointFloat((float)x, (float)MathRoutines.RoundToInt(y));
+			PointFloat pointFloat = new PointFloat(x, MathRoutines.RoundToInt(y));
 			if (title.m_bDraggedByUser)
 			{
 				if (useDataPosition)
@@ -321,7 +321,7 @@ namespace ElvaRo.WinForms.Charting
 				title.m_dragValue = new PointDouble2D(dValue, dValue2);
 			}
 			BatchTextDrawItem textItem = new BatchTextDrawItem(title, title, title.m_strTitleText, pointFloat.PointToPointRD(), title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.m_rectText);
-			if ((object)title == this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && title.m_mouseHighlight != Highlight.None)
+			if (title == this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && title.m_mouseHighlight != Highlight.None)
 			{
 				textItem.m_color = this.ibivs(title);
 			}
@@ -372,7 +372,7 @@ namespace ElvaRo.WinForms.Charting
 				x = axisPosition + title.m_iDistanceFromAxis;
 				alignment = Alignment.Far;
 			}
-			PointFloat pointFloat = new PointFloat((float)x, (float)MathRoutines.RoundToInt(y));
+			PointFloat pointFloat = new PointFloat(x, MathRoutines.RoundToInt(y));
 			if (title.m_bDraggedByUser)
 			{
 				if (useDataPosition)

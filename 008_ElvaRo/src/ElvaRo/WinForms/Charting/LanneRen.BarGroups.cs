@@ -839,7 +839,7 @@ namespace ElvaRo.WinForms.Charting
 					lmtib = false;
 					globalTouchCenterXPrev = globalTouchCenterXNew;
 					globalTouchCenterYPrev = globalTouchCenterYNew;
-                    m_viewXY.GetPanAxes(xAxes, yAxes, true, (int)globalTouchCenterXPrev, (int)globalTouchCenterYPrev);
+                    m_viewXY.GetPanAxes(xAxes, yAxes, true, globalTouchCenterXPrev, globalTouchCenterYPrev);
                     lmthn.X = 0f;
                     lmthn.Y = 0f;
 				}
@@ -851,7 +851,7 @@ namespace ElvaRo.WinForms.Charting
 				if (deltaX != 0f || deltaY != 0f)
 				{
                     // Deltas are truncated to whole pixels, so a move of 0.6 pixel pans by zero.
-                    m_viewXY.PanTouch((int)globalTouchCenterXPrev, (int)globalTouchCenterYPrev, (int)deltaX, (int)deltaY, false, xAxes, yAxes);
+                    m_viewXY.PanTouch(globalTouchCenterXPrev, globalTouchCenterYPrev, (int)deltaX, (int)deltaY, false, xAxes, yAxes);
                 }
 			}
 		}

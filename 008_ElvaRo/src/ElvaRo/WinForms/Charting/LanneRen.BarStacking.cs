@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // On a normal axis the stack starts one pixel below baseY; a reversed axis takes that
             // pixel back.
-            float stackEdge = (float)MathRoutines.RoundToInt(baseY + 1.0f);
+            float stackEdge = MathRoutines.RoundToInt(baseY + 1.0f);
             if (axisY.m_bReversed)
             {
                 stackEdge--;
@@ -320,8 +320,8 @@ namespace ElvaRo.WinForms.Charting
                 if (!axisY.m_bReversed)
                 {
                     float bottom = stackEdge;
-                    top = (float)MathRoutines.RoundToInt(axisY.GetValueToCoordinatesConversionResult(scaledSum, rangeStart, rangeEnd) + 0.5f);
-                    height = (float)MathRoutines.RoundToInt(bottom - top + 1);
+                    top = MathRoutines.RoundToInt(axisY.GetValueToCoordinatesConversionResult(scaledSum, rangeStart, rangeEnd) + 0.5f);
+                    height = MathRoutines.RoundToInt(bottom - top + 1);
 
                     if (!(0 <= bottom && (0 <= top && bottom <= this.lmtcs)))
                     {
@@ -345,7 +345,7 @@ namespace ElvaRo.WinForms.Charting
                 else
                 {
                     top = stackEdge;
-                    float bottom = (float)MathRoutines.RoundToInt(axisY.GetValueToCoordinatesConversionResult(scaledSum, rangeStart, rangeEnd));
+                    float bottom = MathRoutines.RoundToInt(axisY.GetValueToCoordinatesConversionResult(scaledSum, rangeStart, rangeEnd));
                     height = bottom - top;
                     if (!(0 <= top && bottom <= this.lmtcs))
                     {
@@ -390,8 +390,8 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private void StackBars(Axes.AxisX axisX, float rangeStart, float rangeEnd, AxisY axisY, int groupWidth, float baseY, BarGroup group)
         {
-            float positiveEdge = (float)MathRoutines.RoundToInt(baseY);
-            float negativeEdge = (float)MathRoutines.RoundToInt(baseY);
+            float positiveEdge = MathRoutines.RoundToInt(baseY);
+            float negativeEdge = MathRoutines.RoundToInt(baseY);
             double positiveSum = 0;
             double negativeSum = 0;
             for (int i = 0; i < group.Series.Count; i++)
@@ -429,7 +429,7 @@ namespace ElvaRo.WinForms.Charting
                     if (!axisY.m_bReversed)
                     {
                         top = negativeEdge;
-                        height = (float)MathRoutines.RoundToInt(sumY - top + 1);
+                        height = MathRoutines.RoundToInt(sumY - top + 1);
                         float bottom = sumY;
                         if (!(0 <= top && bottom <= this.lmtcs))
                         {
@@ -451,8 +451,8 @@ namespace ElvaRo.WinForms.Charting
                     }
                     else
                     {
-                        top = (float)MathRoutines.RoundToInt(sumY);
-                        height = (float)MathRoutines.RoundToInt(negativeEdge - top + 1);
+                        top = MathRoutines.RoundToInt(sumY);
+                        height = MathRoutines.RoundToInt(negativeEdge - top + 1);
                         float bottom = negativeEdge;
                         if (0 <= top && bottom <= this.lmtcs)
                         {
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting
                     if (!axisY.m_bReversed)
                     {
                         top = sumY - 0.5f;
-                        height = (float)MathRoutines.RoundToInt(positiveEdge - top + 1);
+                        height = MathRoutines.RoundToInt(positiveEdge - top + 1);
 
                         if (0 <= top && positiveEdge <= this.lmtcs)
                         {
@@ -506,7 +506,7 @@ namespace ElvaRo.WinForms.Charting
                     else
                     {
                         top = positiveEdge;
-                        height = (float)MathRoutines.RoundToInt(axisY.GetValueToCoordinatesConversionResult(positiveSum, rangeStart, rangeEnd) - top + 1);
+                        height = MathRoutines.RoundToInt(axisY.GetValueToCoordinatesConversionResult(positiveSum, rangeStart, rangeEnd) - top + 1);
                         float bottom = top + height;
 
                         if (!(0 <= top && bottom <= this.lmtcs))

@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Charting
 								if (isNotInSingleSeg)
 								{
 									digitalSolveResult.CoordTop = digitalSolveResult.CoordBottom = digitalSeries.natkq.faozf(digitalValue.YMin + digitalSeries.m_dOffset);
-									digitalSolveResult.NearestX = (float)axisX.xqrng(point.m_X, minimum, maximum);
+									digitalSolveResult.NearestX = axisX.xqrng(point.m_X, minimum, maximum);
 								}
 							}
 							else
@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Charting
 								if (isNotInSingleSeg)
 								{
 									digitalSolveResult.CoordTop = digitalSolveResult.CoordBottom = digitalSeries.natkq.faozf(previousPoint.m_Y + digitalSeries.m_dOffset);
-									digitalSolveResult.NearestX = (float)axisX.xqrng(previousPoint.m_X, minimum, maximum);
+									digitalSolveResult.NearestX = axisX.xqrng(previousPoint.m_X, minimum, maximum);
 								}
 							}
 							digitalSolveResult.SolveStatus = LineSeriesSolveStatus.OK;
@@ -102,14 +102,14 @@ namespace ElvaRo.WinForms.Charting
 							{
 								series.uwnvk(solveResult.MinIndex, out point);
 								solveResult.CoordTop = solveResult.CoordBottom = series.natkq.faozf(valueResult.YMin + series.m_dOffset);
-								solveResult.NearestX = (float)axisX.xqrng(point.m_X, minimum, maximum);
+								solveResult.NearestX = axisX.xqrng(point.m_X, minimum, maximum);
 							}
 							else
 							{
 								PointDouble2D previousPoint;
 								series.uwnvk(solveResult.MinIndex, out previousPoint);
 								solveResult.CoordTop = solveResult.CoordBottom = series.natkq.faozf(previousPoint.m_Y + series.m_dOffset);
-								solveResult.NearestX = (float)axisX.xqrng(previousPoint.m_X, minimum, maximum);
+								solveResult.NearestX = axisX.xqrng(previousPoint.m_X, minimum, maximum);
 							}
 							solveResult.SolveStatus = LineSeriesSolveStatus.OK;
 						}
@@ -630,7 +630,7 @@ namespace ElvaRo.WinForms.Charting
 					ibivn(fillRect, series.m_fill, false, m_viewXY.natrc, false, false);
 				if (highlighted)
 				{
-					Fill highlightFill = new Fill((IChartNode)null);
+					Fill highlightFill = new Fill(null);
 					highlightFill.m_color = highlightColor;
 					highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
 					highlightFill.m_enumGradientFillType = GradientFill.Solid;
@@ -663,7 +663,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (highlighted)
 			{
-				Fill highlightFill = new Fill((IChartNode)null);
+				Fill highlightFill = new Fill(null);
 				highlightFill.m_color = highlightColor;
 				highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
 				highlightFill.m_enumGradientFillType = GradientFill.Solid;

@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting
 								solveResult = customValue;
 
 								if (solveResult.SolveStatus == LineSeriesSolveStatus.Success)
-									trackCoord = (float)solveResult.NearestX;
+									trackCoord = solveResult.NearestX;
 							}
 							else if (lineSeries is ElvaRo.WinForms.Charting.SeriesXY.FreeformPointLineSeries)
 							{
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting
 								solveResult = customValue;
 
 								if (solveResult.SolveStatus == LineSeriesSolveStatus.Success)
-									trackCoord = (float)solveResult.NearestX;
+									trackCoord = solveResult.NearestX;
 							}
 							else
 							{
@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Charting
 							// snapping, a one-point result is drawn from singleTop and
 							// singleBottom.
 							if (cursor.m_bSnapToPoints == true)
-								trackCoord = (float)solveResult.NearestX;
+								trackCoord = solveResult.NearestX;
 							else
 							{
 								if (solveResult.PointCount == 1)
@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Charting
 
 						// This temporary copy of the cursor line style changes only the color and
 						// is disposed after drawing.
-						var highlightStyle = new ElvaRo.WinForms.Charting.LineStyle((IChartNode)null);
+						var highlightStyle = new ElvaRo.WinForms.Charting.LineStyle(null);
 						highlightStyle.natja = highlightColor;
 						highlightStyle.m_enumAntiAliasing = cursor.m_lineStyle.m_enumAntiAliasing;
 						highlightStyle.natjn = cursor.m_lineStyle.natjn;
@@ -656,7 +656,7 @@ namespace ElvaRo.WinForms.Charting
 				int symbolX = MathRoutines.RoundToInt(x);
 				if (symbol.m_enumShape == ElvaRo.WinForms.Charting.Shape.Bitmap && symbol.m_bitmapImage != null)
 				{
-					var bitmapFill = new BitmapFill((IChartNode)null);
+					var bitmapFill = new BitmapFill(null);
 					bitmapFill.m_IImageFileRef = symbol.m_bitmapImage;
 					bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
 					bitmapFill.m_imageTintColor = RenderingDefinitions.ColorRD.White;

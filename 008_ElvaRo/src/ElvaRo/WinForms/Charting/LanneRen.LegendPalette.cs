@@ -50,8 +50,8 @@ namespace ElvaRo.WinForms.Charting
             SharedFont flLegendTextLabelFont = legendBox.nvjiq;
             SizeDoubleXY szGrid = csurf.m_sizeGrid;
 
-            float fltLocalX = (float)x + fltLocX;
-            float fltLocalY = (float)y + fltLocY;
+            float fltLocalX = x + fltLocX;
+            float fltLocalY = y + fltLocY;
             // Round the contour width to whole pixels, so separators fall on the same integer grid
             // as the tones.
             fltFrameThickness = (int)(item.ContourLineWidth + 0.5);
@@ -528,7 +528,7 @@ namespace ElvaRo.WinForms.Charting
             int toneheight = Math.Max(toneHeight, legendBox.m_bShowCheckboxes ? cBoxSize : 0);
             int iy = alignToTone ? (top + row * rowHeight + ((int)(toneheight / 2.0f))) : top + row * rowHeight + (int)(rowHeight / 2.0f);
 
-            checkboxY = ((int)iy - cBoxSize / 2);
+            checkboxY = (iy - cBoxSize / 2);
             iconY = iy;
             // Subtract the text's measured X bearing, so the glyphs start exactly at textX.
             textX -= (int)rctTextDims.X;
@@ -662,7 +662,7 @@ namespace ElvaRo.WinForms.Charting
 
         List<DrawData> CreateWireframeVertical(float x, float y, float toneWidth, float toneHeight, ColorRD lineColor, LinePattern linePattern, double lineWidth, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, float gridWidth, float gridHeight, bool gradient, bool flip, bool useOverlayRenderer = false)
         {
-            LineStyle ls = new LineStyle((IChartNode)null);
+            LineStyle ls = new LineStyle(null);
 
             ls.natja = lineColor; ls.m_enumPattern = linePattern; ls.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered; ls.m_dWidth = lineWidth;
             // In WireframePalettedByY mode the line takes the step's colour. The index is checked
@@ -709,7 +709,7 @@ namespace ElvaRo.WinForms.Charting
 
         List<DrawData> CreateWireframeHorizontal(float x, float y, float toneWidth, float toneHeight, float gridWidth, float gridHeight, double lineWidth, LinePattern linePattern, ColorRD lineColor, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient, bool useOverlayRenderer = false)
         {
-            LineStyle ls = new LineStyle((IChartNode)null);
+            LineStyle ls = new LineStyle(null);
             List<DrawData> list = null;
             ls.natja = lineColor; ls.m_enumPattern = linePattern; ls.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered; ls.m_dWidth = lineWidth;
 

@@ -195,14 +195,14 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // A fresh LineStyle is built per segment so the caller's line keeps its
                     // colour; it is disposed once the copy renderer has been given it.
-                    LineStyle line2 = new LineStyle((IChartNode)null);
+                    LineStyle line2 = new LineStyle(null);
                     line2.natja = color1.CalculateGradient(color2, val);
                     line2.m_enumAntiAliasing = line.m_enumAntiAliasing;
                     line2.natjn = line.natjn;
                     line2.m_enumPattern = line.m_enumPattern;
                     line2.m_dWidth = line.m_dWidth;
                     line2.m_iPatternScale = line.m_iPatternScale;
-                    primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
+                    primitives.Add(this.lmtlq.dyckn(points, true, line2, false));
                     line2.Dispose();
                 }
                 else
@@ -241,14 +241,14 @@ namespace ElvaRo.WinForms.Charting
 
                     if (useCopy)
                     {
-                        LineStyle line2 = new LineStyle((IChartNode)null);
+                        LineStyle line2 = new LineStyle(null);
                         line2.natja = color1.CalculateGradient(color2, val);
                         line2.m_enumAntiAliasing = line.m_enumAntiAliasing;
                         line2.natjn = line.natjn;
                         line2.m_enumPattern = line.m_enumPattern;
                         line2.m_dWidth = line.m_dWidth;
                         line2.m_iPatternScale = line.m_iPatternScale;
-                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
+                        primitives.Add(this.lmtlq.dyckn(points, true, line2, false));
                         line2.Dispose();
                     }
                     else
@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Charting
             // All dots go into one primitive, either through the copy renderer or directly.
             if (useCopy)
             {
-                primitives.Add((DrawData)this.lmtlq.dyclw(points, colors));
+                primitives.Add(this.lmtlq.dyclw(points, colors));
             }
             else
             {
@@ -477,7 +477,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (useCopy)
             {
-                primitives.Add((DrawData)this.lmtlq.dyclw(positions, colors));
+                primitives.Add(this.lmtlq.dyclw(positions, colors));
             }
             else
             {
@@ -564,14 +564,14 @@ namespace ElvaRo.WinForms.Charting
 
                         if (useCopy)
                         {
-                            LineStyle line2 = new LineStyle((IChartNode)null);
+                            LineStyle line2 = new LineStyle(null);
                             line2.natja = color2.CalculateGradient(color1, val);
                             line2.m_enumAntiAliasing = line.m_enumAntiAliasing;
                             line2.natjn = line.natjn;
                             line2.m_enumPattern = line.m_enumPattern;
                             line2.m_dWidth = line.m_dWidth;
                             line2.m_iPatternScale = line.m_iPatternScale;
-                            primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
+                            primitives.Add(this.lmtlq.dyckn(points, true, line2, false));
                             line2.Dispose();
                         }
                         else
@@ -591,7 +591,7 @@ namespace ElvaRo.WinForms.Charting
 
                     if (useCopy)
                     {
-                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line, false));
+                        primitives.Add(this.lmtlq.dyckn(points, true, line, false));
                     }
                     else
                     {
@@ -613,7 +613,7 @@ namespace ElvaRo.WinForms.Charting
                 points[1] = new ElvaRo.RenderingDefinitions.PointFloat(left + width, z);
                 if (useCopy)
                 {
-                    LineStyle line2 = new LineStyle((IChartNode)null);
+                    LineStyle line2 = new LineStyle(null);
                     line2.m_enumAntiAliasing = line.m_enumAntiAliasing;
                     line2.natjn = line.natjn;
                     line2.m_enumPattern = line.m_enumPattern;
@@ -623,13 +623,13 @@ namespace ElvaRo.WinForms.Charting
                     {
                         double val = 100 * alpha / Steps;
                         line2.natja = color2.CalculateGradient(color1, val);
-                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
+                        primitives.Add(this.lmtlq.dyckn(points, true, line2, false));
                         alpha++;
                     }
                     else
                     {
                         line2.natja = line.natja;
-                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
+                        primitives.Add(this.lmtlq.dyckn(points, true, line2, false));
                     }
                     line2.Dispose();
                 }
@@ -715,14 +715,14 @@ namespace ElvaRo.WinForms.Charting
 
                         if (useCopy)
                         {
-                            LineStyle line2 = new LineStyle((IChartNode)null);
+                            LineStyle line2 = new LineStyle(null);
                             line2.natja = color2.CalculateGradient(color1, val);
                             line2.m_enumAntiAliasing = line.m_enumAntiAliasing;
                             line2.natjn = line.natjn;
                             line2.m_enumPattern = line.m_enumPattern;
                             line2.m_dWidth = line.m_dWidth;
                             line2.m_iPatternScale = line.m_iPatternScale;
-                            primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
+                            primitives.Add(this.lmtlq.dyckn(points, true, line2, false));
                             line2.Dispose();
                         }
                         else
@@ -741,7 +741,7 @@ namespace ElvaRo.WinForms.Charting
                     points[1] = new ElvaRo.RenderingDefinitions.PointFloat(left + width, z);
                     if (useCopy)
                     {
-                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line, false));
+                        primitives.Add(this.lmtlq.dyckn(points, true, line, false));
                     }
                     else
                     {
@@ -767,14 +767,14 @@ namespace ElvaRo.WinForms.Charting
                     double val = 100 * alpha / Steps;
                     if (useCopy)
                     {
-                        LineStyle line2 = new LineStyle((IChartNode)null);
+                        LineStyle line2 = new LineStyle(null);
                         line2.m_enumAntiAliasing = line.m_enumAntiAliasing;
                         line2.natjn = line.natjn;
                         line2.m_enumPattern = line.m_enumPattern;
                         line2.m_dWidth = line.m_dWidth;
                         line2.m_iPatternScale = line.m_iPatternScale;
                         line2.natja = color2.CalculateGradient(color1, val);
-                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
+                        primitives.Add(this.lmtlq.dyckn(points, true, line2, false));
                         line2.Dispose();
                     }
                     else
@@ -790,7 +790,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (useCopy)
                     {
-                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line, false));
+                        primitives.Add(this.lmtlq.dyckn(points, true, line, false));
                     }
                     else
                     {
@@ -871,14 +871,14 @@ namespace ElvaRo.WinForms.Charting
 
                 if (useCopy)
                 {
-                    LineStyle line2 = new LineStyle((IChartNode)null);
+                    LineStyle line2 = new LineStyle(null);
                     line2.natja = color1.CalculateGradient(color2, val);
                     line2.m_enumAntiAliasing = line.m_enumAntiAliasing;
                     line2.natjn = line.natjn;
                     line2.m_enumPattern = line.m_enumPattern;
                     line2.m_dWidth = line.m_dWidth;
                     line2.m_iPatternScale = line.m_iPatternScale;
-                    primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
+                    primitives.Add(this.lmtlq.dyckn(points, true, line2, false));
                     line2.Dispose();
                 }
                 else
@@ -920,14 +920,14 @@ namespace ElvaRo.WinForms.Charting
 
                     if (useCopy)
                     {
-                        LineStyle line2 = new LineStyle((IChartNode)null);
+                        LineStyle line2 = new LineStyle(null);
                         line2.natja = color1.CalculateGradient(color2, val);
                         line2.m_enumAntiAliasing = line.m_enumAntiAliasing;
                         line2.natjn = line.natjn;
                         line2.m_enumPattern = line.m_enumPattern;
                         line2.m_dWidth = line.m_dWidth;
                         line2.m_iPatternScale = line.m_iPatternScale;
-                        primitives.Add((DrawData)this.lmtlq.dyckn(points, true, line2, false));
+                        primitives.Add(this.lmtlq.dyckn(points, true, line2, false));
                         line2.Dispose();
                     }
                     else

@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Charting
                         // 100, errors 10 and thickness 4, the bar runs from 92 to 108 and the caps
                         // sit at 90 and 110.
                         ElvaRo.RenderingDefinitions.PointFloat[] xErrorPoints = new ElvaRo.RenderingDefinitions.PointFloat[pointCount * 6];
-                        float halfThickness = (float)errorBarSettings.m_iXThickness / 2f;
+                        float halfThickness = errorBarSettings.m_iXThickness / 2f;
                         for (int i = 0; i < pointCount; i++)
                         {
                             float xcoord = (float)errorPoints[i].X;
@@ -105,14 +105,14 @@ namespace ElvaRo.WinForms.Charting
                             // the cap runs from Y-2 to Y+3.
                             xErrorPoints[i * 6 + 2].Y = ycoord - iEndLength / 2;
                             xErrorPoints[i * 6 + 3].X = (float)((double)xcoord - errorPoints[i].ErrorXMinus);
-                            xErrorPoints[i * 6 + 3].Y = xErrorPoints[i * 6 + 2].Y + (float)iEndLength;
+                            xErrorPoints[i * 6 + 3].Y = xErrorPoints[i * 6 + 2].Y + iEndLength;
                             xErrorPoints[i * 6 + 4].X = (float)((double)xcoord + errorPoints[i].ErrorXPlus);
                             xErrorPoints[i * 6 + 4].Y = xErrorPoints[i * 6 + 2].Y;
                             xErrorPoints[i * 6 + 5].X = (float)((double)xcoord + errorPoints[i].ErrorXPlus);
                             xErrorPoints[i * 6 + 5].Y = xErrorPoints[i * 6 + 3].Y;
                         }
-                        LineStyle lineStyle = new LineStyle((IChartNode)null);
-                        lineStyle.m_dWidth = (double)errorBarSettings.m_iXThickness;
+                        LineStyle lineStyle = new LineStyle(null);
+                        lineStyle.m_dWidth = errorBarSettings.m_iXThickness;
                         lineStyle.natja = errorBarSettings.a_clrXErrorBarColor;
                         if (series.IsHighlighted())
                         {
@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting
                     if (errorBarSettings.m_bShowYError && errorPoints != null && 0 < pointCount)
                     {
                         ElvaRo.RenderingDefinitions.PointFloat[] yErrorPoints = new ElvaRo.RenderingDefinitions.PointFloat[pointCount * 6];
-                        float halfThickness = (float)errorBarSettings.m_iYThickness / 2f;
+                        float halfThickness = errorBarSettings.m_iYThickness / 2f;
                         // On a reversed Y axis the inset sign flips, so the bar ends move by half
                         // the thickness in the opposite screen direction.
                         if (series.natkq.m_bReversed)
@@ -153,15 +153,15 @@ namespace ElvaRo.WinForms.Charting
                             // X+3, and 5 spans X-2 to X+3.
                             yErrorPoints[j * 6 + 2].X = xcoord2 - iEndLength / 2;
                             yErrorPoints[j * 6 + 2].Y = (float)((double)ycoord2 + errorPoints[j].ErrorYPlus);
-                            yErrorPoints[j * 6 + 3].X = yErrorPoints[j * 6 + 2].X + (float)iEndLength;
+                            yErrorPoints[j * 6 + 3].X = yErrorPoints[j * 6 + 2].X + iEndLength;
                             yErrorPoints[j * 6 + 3].Y = (float)((double)ycoord2 + errorPoints[j].ErrorYPlus);
                             yErrorPoints[j * 6 + 4].X = yErrorPoints[j * 6 + 2].X;
                             yErrorPoints[j * 6 + 4].Y = (float)((double)ycoord2 - errorPoints[j].ErrorYMinus);
                             yErrorPoints[j * 6 + 5].X = yErrorPoints[j * 6 + 3].X;
                             yErrorPoints[j * 6 + 5].Y = (float)((double)ycoord2 - errorPoints[j].ErrorYMinus);
                         }
-                        LineStyle lineStyle = new LineStyle((IChartNode)null);
-                        lineStyle.m_dWidth = (double)errorBarSettings.m_iYThickness;
+                        LineStyle lineStyle = new LineStyle(null);
+                        lineStyle.m_dWidth = errorBarSettings.m_iYThickness;
                         lineStyle.natja = errorBarSettings.a_clrYErrorBarColor;
                         if (series.IsHighlighted())
                         {
@@ -860,7 +860,7 @@ namespace ElvaRo.WinForms.Charting
                 if (highlighted)
                 {
                     // This temporary Fill is disposed right after use.
-                    Fill fill = new Fill((IChartNode)null);
+                    Fill fill = new Fill(null);
                     fill.m_color = highlightColor;
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
                     fill.m_enumGradientFillType = GradientFill.Solid;

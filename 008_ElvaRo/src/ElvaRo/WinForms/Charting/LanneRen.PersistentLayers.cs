@@ -433,7 +433,7 @@ namespace ElvaRo.WinForms.Charting
 							// Each error point gives six points in three pairs: 0–1 is the bar,
 							// 2–3 is the minus end cap, and 4–5 is the plus end cap.
 							ElvaRo.RenderingDefinitions.PointFloat[] xPoints = new ElvaRo.RenderingDefinitions.PointFloat[pointCount * 6];
-							float halfXThickness = (float)errorBarSettings.m_iXThickness / 2f;
+							float halfXThickness = errorBarSettings.m_iXThickness / 2f;
 							for (int i = 0; i < pointCount; i++)
 							{
 								float px = (float)errorPoints[i].X;
@@ -451,7 +451,7 @@ namespace ElvaRo.WinForms.Charting
 								// cap from py-2 to py+3.
 								xPoints[i * 6 + 2].Y = py - iEndLength / 2;
 								xPoints[i * 6 + 3].X = (float)((double)px - errorPoints[i].ErrorXMinus);
-								xPoints[i * 6 + 3].Y = xPoints[i * 6 + 2].Y + (float)iEndLength;
+								xPoints[i * 6 + 3].Y = xPoints[i * 6 + 2].Y + iEndLength;
 								xPoints[i * 6 + 4].X = (float)((double)px + errorPoints[i].ErrorXPlus);
 								xPoints[i * 6 + 4].Y = xPoints[i * 6 + 2].Y;
 								xPoints[i * 6 + 5].X = (float)((double)px + errorPoints[i].ErrorXPlus);
@@ -474,12 +474,12 @@ namespace ElvaRo.WinForms.Charting
 									xColor = errorBarSettings.a_clrXErrorBarColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
 								}
 							}
-							xErrorGeometries.Add(this.m_rd.MakeLineDrawData(xPoints, true, (float)errorBarSettings.m_iXThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xColor.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true));
+							xErrorGeometries.Add(this.m_rd.MakeLineDrawData(xPoints, true, errorBarSettings.m_iXThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xColor.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true));
 						}
 						if (errorBarSettings.m_bShowYError && errorPoints != null && 0 < pointCount)
 						{
 							ElvaRo.RenderingDefinitions.PointFloat[] yPoints = new ElvaRo.RenderingDefinitions.PointFloat[pointCount * 6];
-							float halfYThickness = (float)errorBarSettings.m_iYThickness / 2f;
+							float halfYThickness = errorBarSettings.m_iYThickness / 2f;
 							if (series.natkq.m_bReversed)
 							{
 								halfYThickness = -halfYThickness;
@@ -496,7 +496,7 @@ namespace ElvaRo.WinForms.Charting
 								yPoints[j * 6 + 1].Y = (float)((double)py + errorPoints[j].ErrorYMinus);
 								yPoints[j * 6 + 2].X = px - iEndLength / 2;
 								yPoints[j * 6 + 2].Y = (float)((double)py - errorPoints[j].ErrorYPlus);
-								yPoints[j * 6 + 3].X = yPoints[j * 6 + 2].X + (float)iEndLength;
+								yPoints[j * 6 + 3].X = yPoints[j * 6 + 2].X + iEndLength;
 								yPoints[j * 6 + 3].Y = (float)((double)py - errorPoints[j].ErrorYPlus);
 								yPoints[j * 6 + 4].X = yPoints[j * 6 + 2].X;
 								yPoints[j * 6 + 4].Y = (float)((double)py + errorPoints[j].ErrorYMinus);
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								series.natjj = false;
 							}
-							yErrorGeometries.Add(this.m_rd.MakeLineDrawData(yPoints, true, (float)errorBarSettings.m_iYThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, yColor.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true));
+							yErrorGeometries.Add(this.m_rd.MakeLineDrawData(yPoints, true, errorBarSettings.m_iYThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, yColor.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true));
 						}
 					}
 				}

@@ -570,7 +570,7 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="gestureInfo"></param>
         private void HandleGesture(global::gtayn gestureInfo)
         {
-            Point pt = PointToClient(new System.Drawing.Point((Int32)gestureInfo.ietsi.ahcqf, (Int32)gestureInfo.ietsi.ahcqg));
+            Point pt = PointToClient(new System.Drawing.Point(gestureInfo.ietsi.ahcqf, gestureInfo.ietsi.ahcqg));
             
             switch (gestureInfo.ietsg)
             {
@@ -677,7 +677,7 @@ namespace ElvaRo.WinForms.Charting
                         // zero on the first step.
                         Size size = bFirstZoom ? new Size(0, 0) : new Size(pt.X - m_pointGestureLastLocation.X, pt.Y - m_pointGestureLastLocation.Y);
                         var panning = ibjcg(gestureInfo.ietsl);
-                        m_panVelocity = new Size((int)LoWord((int)panning), ibjch((int)panning));
+                        m_panVelocity = new Size(LoWord((int)panning), ibjch((int)panning));
 
                         if (global::ElvaRo.WinForms.Charting.ActiveView.ViewXY == m_chartType)
                         {
@@ -739,7 +739,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 return null;
             }
-            var m_currentRenderingEngine = (IRenderingEngine)m_rd;
+            var m_currentRenderingEngine = m_rd;
 
             if(m_currentRenderingEngine != null)
             {

@@ -474,7 +474,7 @@ namespace ElvaRo.WinForms.Charting
 
 		private void SetTransparencyRenderTarget( TransparencyRenderItem item)
 		{
-			ElvaRo.RenderingDefinitions.RectangleRD rectangle = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)lmtct, (float)lmtcs);
+			ElvaRo.RenderingDefinitions.RectangleRD rectangle = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, lmtct, lmtcs);
 			bool shaderApproximation = item.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation;
             m_rd.PrepareRenderWithBlendOIT(rectangle, shaderApproximation);
 			// A single ShaderApproximation item keeps lmtcr set, since it is only OR-ed.

@@ -509,7 +509,7 @@ namespace ElvaRo.WinForms.Charting
 
 					// Labels are drawn in a lmtct by lmtcs rectangle from the origin; 399 restores
 					// lastRect for the next bar.
-					m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, (float)lmtct, (float)lmtcs));
+					m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, lmtct, lmtcs));
 
 					m_view3D.CalcCameraProjectionScaling();
 
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Charting
 					if (m_view3D.m_bUseFlatShading)
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
 
-					m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, (float)lmtct, (float)lmtcs));
+					m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, lmtct, lmtcs));
 
 					m_view3D.CalcCameraProjectionScaling();
 					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);

@@ -57,7 +57,7 @@ namespace ElvaRo.WinForms.Charting
                 // Default clip is the marker's vertical band (top, height) across the graph width,
                 // starting one pixel right of the left edge value.
                 ElvaRo.RenderingDefinitions.RectangleRD clip = new ElvaRo.RenderingDefinitions.RectangleRD( (float) ( this.lmtkp + 1 ), top, (float) this.ibitf(), height );
-				if ( marker.natkp != null && marker.natkp.navbu != (Lcal) null )
+				if ( marker.natkp != null && marker.natkp.navbu != null)
 				{	//clip to axis segment
 					// When the marker's X axis has a current segment, only the horizontal extent
 					// is narrowed to that segment; top and height stay from the marker band.
@@ -142,9 +142,9 @@ namespace ElvaRo.WinForms.Charting
 			{
                 // Stacked series are skipped here, and so are series tied to another X axis
                 // (compared by reference) or with no Y axis.
-                if ( neSeries.m_bVisible && 
+                if ( neSeries.m_bVisible &&
 					(object) neSeries.natkp == (object) axisX && 
-					neSeries.natkq != (ElvaRo.WinForms.Charting.Axes.AxisY) null &&
+					neSeries.natkq != null &&
 					neSeries.m_bBehindLineSeries == behindLineSeries &&
                     neSeries.naukq != 0 )
 				{
@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Charting
 
 							// A single style object is reused for every tick; only its color and
 							// width change per tick, and it is disposed after the loop.
-							LineStyle lineStyle = new LineStyle((IChartNode)null);
+							LineStyle lineStyle = new LineStyle(null);
 
 							// Get y position and height.
 							if ( neSeries.m_bLimitYToStackSegment )
@@ -516,7 +516,7 @@ namespace ElvaRo.WinForms.Charting
 									// offset becomes 1.
 									if ( series.nauiq.Count == 0 )
 									{
-										dataIndexOffset = (int) 1;
+										dataIndexOffset = 1;
 									}
 								}
 								bool optimizationWasApplied = series.HasCustomColoringHandler() && ( ( series is FreeformPointLineSeries ) || ( series is PointLineSeries ) || ( series is SampleDataSeries ) );
@@ -565,7 +565,7 @@ namespace ElvaRo.WinForms.Charting
 											{
 												targetWidth = series.nauio - series.nauin;
 											}
-											series.m_lineStyle.m_dWidth = targetWidth / ((float)newClusterSource.Length / 2.0);
+											series.m_lineStyle.m_dWidth = targetWidth / (newClusterSource.Length / 2.0);
 											if(originalLineWidth < series.m_lineStyle.m_dWidth)
 											{
 												series.m_lineStyle.m_dWidth = originalLineWidth;
@@ -644,7 +644,7 @@ namespace ElvaRo.WinForms.Charting
 								int[] newPointsInsideAxis = null;
 								// Point generation uses a data index offset of 1, unlike the line,
 								// and reports which points are inside the axis.
-								ElvaRo.RenderingDefinitions.PointFloat[] pointsSource = series.GetRenderData(minimum, maximum, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, 0, minimum, 1, (double)series.nauja, out newPointsInsideAxis);
+								ElvaRo.RenderingDefinitions.PointFloat[] pointsSource = series.GetRenderData(minimum, maximum, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, 0, minimum, 1, series.nauja, out newPointsInsideAxis);
 
 								//Set clipping
 								if(clipAfter)

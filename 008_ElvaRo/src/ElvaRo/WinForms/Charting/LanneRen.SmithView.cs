@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Charting
             SolidRD solidTitle = new SolidRD(title, title, title.m_strTitleText, pointText, title.m_font, title.m_color, alignmentVertical, alignmentHorizontal, dAngle, ref title.m_rectText);
             // The highlight colour applies only while the mouse state refers to this exact title
             // object and highlighting is enabled for it.
-            if ((viewRound.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)title) && (title.m_mouseHighlight != Highlight.None))
+            if ((viewRound.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == title) && (title.m_mouseHighlight != Highlight.None))
             {
                 solidTitle.m_color = ibivs(title);
             }
@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             SolidRD solidTitle = new SolidRD(title, title, title.m_strTitleText, pointText.PointToPointRD(), title.m_font, title.m_color, alignmentVertical, alignmentHorizontal, title.m_dAngle, ref title.m_rectText);
-            if ((viewRound.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)title) && (title.m_mouseHighlight != Highlight.None))
+            if ((viewRound.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == title) && (title.m_mouseHighlight != Highlight.None))
             {
                 solidTitle.m_color = ibivs(title);
             }

@@ -47,7 +47,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // The cached layout in lmtdw is only rebuilt when there is none yet or when the
                 // title is the view's asmbq object. Otherwise the earlier layout is reused.
-                if (this.m_titlePosition == null || (view != null && ((object)m_title == view.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)))
+                if (this.m_titlePosition == null || (view != null && (m_title == view.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)))
                 {
                     this.m_titlePosition = this.GetChartTitlePosition(view, this.lmtgt, false);
                 }
@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     titleText.m_color = this.ibivs( m_title );
                 }
-                if (view != null && (object)view is ViewXY )
+                if (view != null && view is ViewXY )
                 {
                     ViewXY viewXY = (ViewXY)view;
                     AxisX  axisX = this.m_title.m_axisX;
@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Charting
                 return ColorRD.White;
             }
             // For example, (A, 200, 50, 10) becomes (A, 55, 205, 245).
-            return ColorRD.FromArgb( (int) title.m_color.A, 255 - num, 255 - num2, 255 - num3 );
+            return ColorRD.FromArgb(title.m_color.A, 255 - num, 255 - num2, 255 - num3 );
         }
         /// <summary>
         /// Draws one overlay label, with its shadow box, fill and border, optional clipping, and
@@ -155,7 +155,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else
                 {
-                    rectangleRD = new RectangleRD( 0f, 0f, (float)label.m_fill.Bitmap.m_iImageWidth, (float)label.m_fill.Bitmap.m_iImageHeight );
+                    rectangleRD = new RectangleRD( 0f, 0f, label.m_fill.Bitmap.m_iImageWidth, label.m_fill.Bitmap.m_iImageHeight);
                 }
                 label.m_size.Width = (double)rectangleRD.Width;
                 float num = (float)label.m_size.Width;
@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting
                 ElvaRo.RenderingDefinitions.PointFloat anchor = new ElvaRo.RenderingDefinitions.PointFloat( (float)label.m_pnAnchor.m_dX, (float)label.m_pnAnchor.m_dY );
                 if (label.m_shadow.m_bVisible)
                 {
-                    Fill fillStyle = new Fill( (IChartNode) null );
+                    Fill fillStyle = new Fill(null);
                     fillStyle.m_color = label.m_shadow.color;
                     fillStyle.m_enumGradientFillType = GradientFill.Solid;
                     // The shadow is a solid box the size of the label, moved by the shadow offset.
@@ -221,7 +221,7 @@ namespace ElvaRo.WinForms.Charting
                     // offset on top of that.
                     if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
                     {
-                        ElvaRo.RenderingDefinitions.PointFloat pointFloat3 = new ElvaRo.RenderingDefinitions.PointFloat( pointFloat.X + (float)label.m_textStyle.m_offset.m_iX + (float)label.m_textStyle.m_shadow.m_offset.m_iX, pointFloat.Y + (float)label.m_textStyle.m_offset.m_iY + (float)label.m_textStyle.m_shadow.m_offset.m_iY );
+                        ElvaRo.RenderingDefinitions.PointFloat pointFloat3 = new ElvaRo.RenderingDefinitions.PointFloat( pointFloat.X + label.m_textStyle.m_offset.m_iX + label.m_textStyle.m_shadow.m_offset.m_iX, pointFloat.Y + label.m_textStyle.m_offset.m_iY + label.m_textStyle.m_shadow.m_offset.m_iY);
                         m_rd.DrawRotatedString(label.m_strText, pointFloat3, pointFloat2, font, label.m_textStyle.m_shadow.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
                     }
                     else if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
@@ -253,13 +253,13 @@ namespace ElvaRo.WinForms.Charting
                         };
                         for (int i = 0; i < 8; i++)
                         {
-                            ElvaRo.RenderingDefinitions.PointFloat pointFloat4 = new ElvaRo.RenderingDefinitions.PointFloat( pointFloat.X + (float)label.m_textStyle.m_offset.m_iX + (float)array[i], pointFloat.Y + (float)label.m_textStyle.m_offset.m_iY + (float)array2[i] );
+                            ElvaRo.RenderingDefinitions.PointFloat pointFloat4 = new ElvaRo.RenderingDefinitions.PointFloat( pointFloat.X + label.m_textStyle.m_offset.m_iX + array[i], pointFloat.Y + label.m_textStyle.m_offset.m_iY + array2[i]);
                             m_rd.DrawRotatedString(label.m_strText, pointFloat4, pointFloat2, font, label.m_textStyle.m_shadow.m_contrastColor, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
                         }
                     }
                     // The main text is drawn last so that it covers its shadow. Its angle is the
                     // text angle plus the label angle.
-                    m_rd.DrawRotatedString(label.m_strText, new ElvaRo.RenderingDefinitions.PointFloat( pointFloat.X + (float)label.m_textStyle.m_offset.m_iX, pointFloat.Y + (float)label.m_textStyle.m_offset.m_iY ), pointFloat2, font, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
+                    m_rd.DrawRotatedString(label.m_strText, new ElvaRo.RenderingDefinitions.PointFloat( pointFloat.X + label.m_textStyle.m_offset.m_iX, pointFloat.Y + label.m_textStyle.m_offset.m_iY), pointFloat2, font, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref rectangleRD6);
                 }
                 if (label.m_bLimitInsideGraphMargins | flag)
                 {
@@ -305,10 +305,10 @@ namespace ElvaRo.WinForms.Charting
             float num = view.IsChartMasterSlave() ? DpiHelper.DpiXFactor : 1f;
             if (num != 1f)
             {
-                view.m_iPaddingLeft   = (int) ((float) left / num + 0.5f);
-                view.m_iPaddingTop    = (int) ((float) top / num + 0.5f);
-                view.m_iPaddingRight  = (int) ((float) right / num + 0.5f);
-                view.m_iPaddingBottom = (int) ((float) bottom / num + 0.5f);
+                view.m_iPaddingLeft   = (int) (left / num + 0.5f);
+                view.m_iPaddingTop    = (int) (top / num + 0.5f);
+                view.m_iPaddingRight  = (int) (right / num + 0.5f);
+                view.m_iPaddingBottom = (int) (bottom / num + 0.5f);
             }
         }
         private void RestorePaddings( ViewXY view, int left, int top, int right, int bottom )
@@ -354,9 +354,9 @@ namespace ElvaRo.WinForms.Charting
             if (view is ViewXY )
             {
                 ViewXY viewXY = (ViewXY) view;
-                num = (float) viewXY.m_iMarginTop;
-                num2 = (float) viewXY.m_iMarginLeft;
-                num3 = (float) viewXY.m_iMarginRight;
+                num = viewXY.m_iMarginTop;
+                num2 = viewXY.m_iMarginLeft;
+                num3 = viewXY.m_iMarginRight;
                 if (viewXY.m_axisLayout != null)
                 {
                     int iPaddingLeft, iPaddingTop, iPaddingRight, iPaddingBottom;
@@ -380,9 +380,9 @@ namespace ElvaRo.WinForms.Charting
             else if (view is ViewPolarBase )
             {
                 ViewPolarBase viewPolar = (ViewPolarBase) view;
-                num  = (float) viewPolar.m_iMarginTop;
-                num2 = (float) viewPolar.m_iMarginLeft;
-                num3 = (float) viewPolar.m_iMarginRight;
+                num  = viewPolar.m_iMarginTop;
+                num2 = viewPolar.m_iMarginLeft;
+                num3 = viewPolar.m_iMarginRight;
             }
             float y = 0f;
             SharedFont font = m_title.m_font;
@@ -414,67 +414,67 @@ namespace ElvaRo.WinForms.Charting
             switch( m_title.m_enumAlign )
             {
                 case ChartTitleAlignment.TopLeft:
-                    num9 = (float) m_title.m_offset.m_iX + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num6;
-                    y += g + (float)m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
+                    num9 = m_title.m_offset.m_iX + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num6;
+                    y += g + m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
                     // The text alignment is the mirror of the title position: left positions use
                     // Far, right positions use Near, and centre positions use Center.
                     layout.TextHorizAlign = Alignment.Far;
                     break;
                 case ChartTitleAlignment.BottomLeft:
-                    num9 = (float) m_title.m_offset.m_iX + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num6;
-                    y += (float) m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
+                    num9 = m_title.m_offset.m_iX + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num6;
+                    y += m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
                     layout.TextHorizAlign = Alignment.Far;
                     break;
                 case ChartTitleAlignment.TopLeftMargin:
-                    num9 = (float) num2 + (float) m_title.m_offset.m_iX + (float)((enumLineStyle == BorderType.Outer) ? g : 0f);
-                    y += g + (float)m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
+                    num9 = (float) num2 + m_title.m_offset.m_iX + (float)((enumLineStyle == BorderType.Outer) ? g : 0f);
+                    y += g + m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
                     layout.TextHorizAlign = Alignment.Far;
                     break;
                 case ChartTitleAlignment.BottomLeftMargin:
-                    num9 = (float) num2 + (float) m_title.m_offset.m_iX + (float)((enumLineStyle == BorderType.Outer) ? g : 0f);
-                    y += (float) m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
+                    num9 = (float) num2 + m_title.m_offset.m_iX + (float)((enumLineStyle == BorderType.Outer) ? g : 0f);
+                    y += m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
                     layout.TextHorizAlign = Alignment.Far;
                     break;
                 case ChartTitleAlignment.TopCenter:
                     // Centred titles move by half the difference between left and right padding.
                     // Padding values of 40 and 10 shift the title 15 to the right.
                     num9 = (float) this.lmtct / 2f + (float) m_title.m_offset.m_iX + num6 / 2f - num7 / 2f;
-                    y += g + (float)m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
+                    y += g + m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
                     layout.TextHorizAlign = Alignment.Center;
                     break;
                 case ChartTitleAlignment.BottomCenter:
                     num9 = (float) this.lmtct / 2f + (float) m_title.m_offset.m_iX + num6 / 2f - num7 / 2f;
-                    y += (float) m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
+                    y += m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
                     layout.TextHorizAlign = Alignment.Center;
                     break;
                 case ChartTitleAlignment.TopRightMargin:
                     num9 = (float) this.lmtct - (float) num3 + (float) m_title.m_offset.m_iX - (float)((enumLineStyle == BorderType.Outer) ? g : 0f);
-                    y += g + (float)m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
+                    y += g + m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
                     layout.TextHorizAlign = Alignment.Near;
                     break;
                 case ChartTitleAlignment.BottomRightMargin:
                     num9 = (float) this.lmtct - (float) num3 + (float) m_title.m_offset.m_iX - (float)((enumLineStyle == BorderType.Outer) ? g : 0f);
-                    y += (float) m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
+                    y += m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
                     layout.TextHorizAlign = Alignment.Near;
                     break;
                 case ChartTitleAlignment.TopRight:
                     num9 = (float) this.lmtct + (float) m_title.m_offset.m_iX - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num7;
-                    y += g + (float)m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
+                    y += g + m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
                     layout.TextHorizAlign = Alignment.Near;
                     break;
                 case ChartTitleAlignment.BottomRight:
                     num9 = (float) this.lmtct + (float) m_title.m_offset.m_iX - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num7;
-                    y += (float) m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
+                    y += m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
                     layout.TextHorizAlign = Alignment.Near;
                     break;
                 case ChartTitleAlignment.LeftCenter:
-                    num9 = (float) m_title.m_offset.m_iX + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num6;
-                    y += (float) m_title.m_offset.m_iY - num5 / 2f + num4 / 2f;
+                    num9 = m_title.m_offset.m_iX + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num6;
+                    y += m_title.m_offset.m_iY - num5 / 2f + num4 / 2f;
                     layout.TextHorizAlign = Alignment.Far;
                     break;
                 case ChartTitleAlignment.RightCenter:
                     num9 = (float) this.lmtct + (float) m_title.m_offset.m_iX - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num7;
-                    y += (float) m_title.m_offset.m_iY - num5 / 2f + num4 / 2f;
+                    y += m_title.m_offset.m_iY - num5 / 2f + num4 / 2f;
                     layout.TextHorizAlign = Alignment.Near;
                     break;
             }

@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Charting
             CreateBackgroundFill();
             m_iColorRenderDeviceClear = DefaultColors.Background.ToArgb();
 
-            lmtco = new ElvaRo.WinForms.Charting.Fill((IChartNode)null);
+            lmtco = new ElvaRo.WinForms.Charting.Fill(null);
 
             CreateView3D();
             CreateViewXY();
@@ -191,11 +191,11 @@ namespace ElvaRo.WinForms.Charting
             lmtdj = OnResizeInner;
 
             if (lmtcm == null)
-                lmtcm = new Fill((IChartNode)null);
+                lmtcm = new Fill(null);
             lmtcm.m_enumGradientFillType = GradientFill.Solid;
 
             if (lmtcn == null)
-                lmtcn = new Fill((IChartNode)null);
+                lmtcn = new Fill(null);
             lmtcn.m_enumGradientFillType = GradientFill.Solid;
 
             MouseEnter += Chart_MouseEnter;
@@ -234,11 +234,11 @@ namespace ElvaRo.WinForms.Charting
                 timer.Stop();
                 // This unsubscribe builds a new delegate from handler.Invoke, so it may not match
                 // the one that was added earlier.
-                timer.Tick -= (EventHandler)handler.Invoke;
+                timer.Tick -= handler.Invoke;
                 timer.Dispose();
             }
             timer = new System.Windows.Forms.Timer();
-            timer.Tick += (EventHandler)handler.Invoke;
+            timer.Tick += handler.Invoke;
             timer.Interval = interval;
         }
 
@@ -251,7 +251,7 @@ namespace ElvaRo.WinForms.Charting
                 timer.Dispose();
             }
             timer = new System.Timers.Timer();
-            timer.Elapsed += (System.Timers.ElapsedEventHandler)handler.Invoke;
+            timer.Elapsed += handler.Invoke;
             timer.Interval = interval;
         }
 
@@ -323,7 +323,7 @@ namespace ElvaRo.WinForms.Charting
             if (m_title != null)
                 m_title.Dispose();
 
-            m_title = new ElvaRo.WinForms.Charting.Titles.ChartTitle((IChartNode)this);
+            m_title = new ElvaRo.WinForms.Charting.Titles.ChartTitle(this);
             m_title.m_strTitleText = LC_NAME;
         }
 
@@ -343,7 +343,7 @@ namespace ElvaRo.WinForms.Charting
         }
         void CreateRenderOptions(RenderingSettings settings)
         {
-            m_renderOptions = new ElvaRo.WinForms.Charting.Views.RenderOptionsCommon((IChartNode)this, settings);
+            m_renderOptions = new ElvaRo.WinForms.Charting.Views.RenderOptionsCommon(this, settings);
             ibims(m_renderOptions.HeadlessMode);
         }
 
@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Charting
             if (m_fillBackground != null)
                 m_fillBackground.Dispose();
 
-            m_fillBackground = new ElvaRo.WinForms.Charting.Fill((IChartNode)this);
+            m_fillBackground = new ElvaRo.WinForms.Charting.Fill(this);
             ChartTools.AssignColorUI(ref m_fillBackground.m_colorUI, DefaultColors.Background, ref m_fillBackground.m_color);
             ChartTools.AssignColorUI(ref m_fillBackground.m_colorGradientUI, DefaultColors.BackgroundGradient, ref m_fillBackground.m_colorGradient);
             m_fillBackground.m_dGradientDirection = -45;
@@ -835,7 +835,7 @@ namespace ElvaRo.WinForms.Charting
 				m_chartOptions.Dispose();
 			m_chartOptions = options;
 			if (m_chartOptions == null)
-				m_chartOptions = new ChartOptions((IChartNode)this);
+				m_chartOptions = new ChartOptions(this);
 			else
 				m_chartOptions.ChangeParentChartNode(this);
 		}

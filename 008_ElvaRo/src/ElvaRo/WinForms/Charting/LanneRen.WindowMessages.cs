@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (label.m_shadow.m_bVisible)
             {
-                Charting.Fill ShadowFill = new Charting.Fill((IChartNode)null);
+                Charting.Fill ShadowFill = new Charting.Fill(null);
                 ShadowFill.m_color = label.m_shadow.color;
                 ShadowFill.m_enumGradientFillType = Charting.GradientFill.Solid;
 
@@ -593,7 +593,7 @@ namespace ElvaRo.WinForms.Charting
                     globalTouchCenterYPrev = (int)(globalTouchIntPoints[0].Y + globalTouchIntPoints[1].Y) / 2;
                     if (_zoomPanEnabledAndImplemented)
                     {
-                        m_viewXY.GetPanAxes(_axesX, _axesY, true, (int)globalTouchCenterXPrev, (int)globalTouchCenterYPrev);
+                        m_viewXY.GetPanAxes(_axesX, _axesY, true, globalTouchCenterXPrev, globalTouchCenterYPrev);
                     }
                 }
                 else
@@ -672,7 +672,7 @@ namespace ElvaRo.WinForms.Charting
                     else if (m_chartType == ActiveView.ViewPolar || m_chartType == ActiveView.ViewSmith)
                     {
                         Charting.Views.ViewRound.ViewRoundBase _view = m_chartType == ActiveView.ViewPolar ?
-                                                                            m_viewPolar : (Charting.Views.ViewRound.ViewRoundBase)m_viewSmith;
+                                                                            m_viewPolar : m_viewSmith;
 
                         float _newScale = Single.NaN;
                         PointInt _newScalingRefferencePoint = new PointInt();

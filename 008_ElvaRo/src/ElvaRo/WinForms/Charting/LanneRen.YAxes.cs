@@ -228,11 +228,11 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // m_rectAxisActiveArea is never narrower than the axis thickness. Example: tick 6, gap 4
                         // and m_fValueLabelMaxSize 30 give 40.
-                        axisContext.axisY.m_rectAxisActiveArea.Width = (float)System.Math.Max((double)majorTickLength + axisContext.axisY.m_dLabelTickGap + (double)axisContext.axisY.m_fValueLabelMaxSize, axisContext.axisY.m_dAxisThickness);
+                        axisContext.axisY.m_rectAxisActiveArea.Width = (float)System.Math.Max(majorTickLength + axisContext.axisY.m_dLabelTickGap + axisContext.axisY.m_fValueLabelMaxSize, axisContext.axisY.m_dAxisThickness);
                     }
                     else
                     {
-                        axisContext.axisY.m_rectAxisActiveArea.Width = (float)System.Math.Max((double)majorTickLength, axisContext.axisY.m_dAxisThickness);
+                        axisContext.axisY.m_rectAxisActiveArea.Width = (float)System.Math.Max(majorTickLength, axisContext.axisY.m_dAxisThickness);
                     }
                     axisContext.labelLocation.X = labelX;
                     if (axisContext.axisY.m_minorTickStyle != null)
@@ -370,7 +370,7 @@ namespace ElvaRo.WinForms.Charting
                                         // values.
                                         labelAlignment = (RenderingDefinitions.Alignment)axisContext.axisY.m_majorTickStyle.m_enumAlignment;
                                     }
-                                    labels.Add(new BatchTextDrawItem((object)axisContext.labelLocation, null, labelText, axisContext.labelLocation, axisContext.font, labelColor, labelAlignment, RenderingDefinitions.Alignment.Center, axisContext.axisY.m_dLabelsAngle, ref axisContext.rectUnknownDim));
+                                    labels.Add(new BatchTextDrawItem(axisContext.labelLocation, null, labelText, axisContext.labelLocation, axisContext.font, labelColor, labelAlignment, RenderingDefinitions.Alignment.Center, axisContext.axisY.m_dLabelsAngle, ref axisContext.rectUnknownDim));
                                 }
                             }
                         }
@@ -830,7 +830,7 @@ namespace ElvaRo.WinForms.Charting
                             axisContext.axisY.m_title.m_rectDraw = new RectangleRD((float)(int)titleRect.Location.X, (float)(int)titleRect.Location.Y, (float)(int)titleRect.Size.Width, (float)(int)titleRect.Size.Height);
                             DrawRect(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axisContext.axisY.m_title.m_fill, false, RectangleRD.Empty, axisContext.axisY.m_title.m_dAngle, axisContext.axisY.m_title.m_border.m_style, (float)axisContext.axisY.m_title.m_border.m_dWidth, axisContext.axisY.m_title.m_border.m_color1, axisContext.axisY.m_title.m_border.m_color2, false, !useRenderingEngine);
                             // Highlight applies only to the title held in m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem.
-                            if ((object)axisContext.axisY.m_title == m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && axisContext.axisY.m_title.m_mouseHighlight != Highlight.None)
+                            if (axisContext.axisY.m_title == m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && axisContext.axisY.m_title.m_mouseHighlight != Highlight.None)
                             {
                                 titleLabel.m_color = ibivs(axisContext.axisY.m_title);
                             }
@@ -878,7 +878,7 @@ namespace ElvaRo.WinForms.Charting
                             RectangleRD unitsRect = new RectangleRD(unitsCenter.X - axisContext.axisY.m_units.m_rectText.Width / 2f, unitsCenter.Y - axisContext.axisY.m_units.m_rectText.Height / 2f, axisContext.axisY.m_units.m_rectText.Width, axisContext.axisY.m_units.m_rectText.Height);
                             axisContext.axisY.m_units.m_rectDraw = new RectangleRD((float)(int)unitsRect.Location.X, (float)(int)unitsRect.Location.Y, (float)(int)unitsRect.Size.Width, (float)(int)unitsRect.Size.Height);
                             DrawRect(unitsRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axisContext.axisY.m_units.m_fill, false, RectangleRD.Empty, axisContext.axisY.m_units.m_dAngle, axisContext.axisY.m_units.m_border.m_style, (float)axisContext.axisY.m_units.m_border.m_dWidth, axisContext.axisY.m_units.m_border.m_color1, axisContext.axisY.m_units.m_border.m_color2, false, !useRenderingEngine);
-                            if ((object)axisContext.axisY.m_units == m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && axisContext.axisY.m_units.m_mouseHighlight != Highlight.None)
+                            if (axisContext.axisY.m_units == m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && axisContext.axisY.m_units.m_mouseHighlight != Highlight.None)
                             {
                                 unitsLabel.m_color = ibivs(axisContext.axisY.m_units);
                             }
@@ -897,7 +897,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             for (int yAxisCount = ((m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes.Count : 0), l = 0; l < yAxisCount; l++)
                             {
-                                if ((object)m_viewXY.m_listYAxes[l] != (object)axisContext.axisY)
+                                if (m_viewXY.m_listYAxes[l] != axisContext.axisY)
                                 {
                                     if (m_viewXY.m_listYAxes[l].m_miniScale.m_enumHorizAlign == axisContext.axisY.m_miniScale.m_enumHorizAlign && m_viewXY.m_listYAxes[l].m_miniScale.m_enumVertAlign == axisContext.axisY.m_miniScale.m_enumVertAlign)
                                     {
@@ -1074,8 +1074,8 @@ namespace ElvaRo.WinForms.Charting
             axisY.m_miniScale.m_dOldMaxY = ElvaRo.WinForms.Charting.Axes.AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.m_dOldMaxX, out axisY.m_miniScale.m_strOldViewportY, UserFriendlyScaleCalcCondition.Nearest, ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Allow5);
             // The preferred width is scaled by the ratio of the returned range to the raw one. For
             // example, 5 / 7.3 * 100 px ≈ 68 px. The height is computed the same way.
-            int scaleWidth = (int)System.Math.Round(axisY.m_miniScale.m_dOldMinY / axisY.m_miniScale.m_dOldMinX * (double)axisY.m_miniScale.m_preferredSize.m_dWidth);
-            int scaleHeight = (int)System.Math.Round(axisY.m_miniScale.m_dOldMaxY / axisY.m_miniScale.m_dOldMaxX * (double)axisY.m_miniScale.m_preferredSize.m_dHeight);
+            int scaleWidth = (int)System.Math.Round(axisY.m_miniScale.m_dOldMinY / axisY.m_miniScale.m_dOldMinX * axisY.m_miniScale.m_preferredSize.m_dWidth);
+            int scaleHeight = (int)System.Math.Round(axisY.m_miniScale.m_dOldMaxY / axisY.m_miniScale.m_dOldMaxX * axisY.m_miniScale.m_preferredSize.m_dHeight);
             // m_dOldMinX is not forced positive above, so the width may come out negative and is
             // mirrored here.
             if (scaleWidth < 0)
@@ -1104,7 +1104,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
             {
-                scaleTop = graphTop + (float)axisY.m_miniScale.m_offset.m_iY;
+                scaleTop = graphTop + axisY.m_miniScale.m_offset.m_iY;
             }
             else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
             {
@@ -1112,12 +1112,12 @@ namespace ElvaRo.WinForms.Charting
             }
             else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
             {
-                scaleTop = graphBottom + (float)axisY.m_miniScale.m_offset.m_iY - (float)scaleHeight;
+                scaleTop = graphBottom + axisY.m_miniScale.m_offset.m_iY - scaleHeight;
             }
             // Offsets are applied after alignment, so they shift the scale in every alignment
             // mode.
             scaleLeft += offsetX;
-            scaleTop += (float)offsetY;
+            scaleTop += offsetY;
             xAxis.CoordToValuePx(scaleLeft, out axisY.m_miniScale.m_dOldCenterPixelCoordX, false);
             axisY.CoordToValue(scaleTop, out axisY.m_miniScale.m_dOldCenterPixelCoordY);
             int lineWidth = 1;
@@ -1144,7 +1144,7 @@ namespace ElvaRo.WinForms.Charting
                         barHeight -= lineWidth;
                     }
                     m_rd.DrawRect(
-                        new ElvaRo.RenderingDefinitions.RectangleRD(scaleLeft, scaleTop + (float)lineWidth,
+                        new ElvaRo.RenderingDefinitions.RectangleRD(scaleLeft, scaleTop + lineWidth,
                         axisY.m_miniScale.m_iThickness, barHeight), axisY.m_miniScale.m_c);
                     // The top cap is centred on the bar. With thickness 6 and capSize 10, it
                     // starts 2 px left of scaleLeft.
@@ -1187,7 +1187,7 @@ namespace ElvaRo.WinForms.Charting
                         else if (axisY.m_miniScale.m_labelY.m_enumAlign == Alignment.Far)
                         {
                             alignment_text = Alignment.Near;
-                            labelY = scaleTop + (float)scaleHeight;
+                            labelY = scaleTop + scaleHeight;
                         }
                         var font = axisY.m_miniScale.m_labelY.m_font;
                         var label = new BatchTextDrawItem(axisY.m_miniScale.m_labelY,
@@ -1229,12 +1229,12 @@ namespace ElvaRo.WinForms.Charting
                     }
                     else if (axisY.m_miniScale.m_enumDirection == VerticalDirection.Down)
                     {
-                        barY = scaleTop + (float)scaleHeight - (float)axisY.m_miniScale.m_iThickness;
+                        barY = scaleTop + scaleHeight - axisY.m_miniScale.m_iThickness;
                     }
                     // The bar starts right of the Y bar and leaves one line for the right cap.
                     int barWidth = scaleWidth - axisY.m_miniScale.m_iThickness - lineWidth;
                     int barX = scaleLeft + axisY.m_miniScale.m_iThickness;
-                    float leftCapY = scaleTop + (float)scaleHeight;
+                    float leftCapY = scaleTop + scaleHeight;
                     int leftCapHeight = capLength;
                     // Without a Y bar, the bar sits between two cap lines, and the left cap is
                     // full size and centred on it.
@@ -1270,7 +1270,7 @@ namespace ElvaRo.WinForms.Charting
                         // it, and Far below it, each at m_iDistance.
                         if (axisY.m_miniScale.m_labelX.m_enumAlign == Alignment.Near)
                         {
-                            labelY = barY - (float)axisY.m_miniScale.m_labelX.m_iDistance;
+                            labelY = barY - axisY.m_miniScale.m_labelX.m_iDistance;
                         }
                         else if (axisY.m_miniScale.m_labelX.m_enumAlign == Alignment.Center)
                         {
@@ -1278,7 +1278,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                         else if (axisY.m_miniScale.m_labelX.m_enumAlign == Alignment.Far)
                         {
-                            labelY = barY + (float)axisY.m_miniScale.m_iThickness + (float)axisY.m_miniScale.m_labelX.m_iDistance;
+                            labelY = barY + axisY.m_miniScale.m_iThickness + axisY.m_miniScale.m_labelX.m_iDistance;
                         }
                         var font = axisY.m_miniScale.m_labelX.m_font;
                         var label = new BatchTextDrawItem(axisY.m_miniScale.m_labelX,

@@ -291,11 +291,11 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (legendBox.m_bShowCheckboxes)
 			{
-				rowHeight = Math.Max(rowHeight, (float)legendBox.nvjij);
+				rowHeight = Math.Max(rowHeight, legendBox.nvjij);
 			}
 			if (legendBox.m_bShowIcons)
 			{
-				rowHeight = Math.Max(rowHeight, (float)legendBox.natmt);
+				rowHeight = Math.Max(rowHeight, legendBox.natmt);
 			}
 
 			bool hasScaleItems = false;
@@ -580,7 +580,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						rows = itemCount;
 					}
-					columns = (int)Math.Floor((double)((float)itemCount / (float)rows));
+					columns = (int)Math.Floor((double)(itemCount / (float)rows));
 					while (columns > 0 && columns * rows < itemCount)
 					{
 						rows++;
@@ -733,12 +733,12 @@ namespace ElvaRo.WinForms.Charting
 				{
 					// In a vertical layout, half of a label sticks out past each end of the bar.
 					// The margin is therefore the larger of half the label height and the border.
-					float margin = Math.Max(hasLabels ? labelHeight / 2f : 0f, (float)surfaces.GetScaleBorderWidth(dpiFactor));
+					float margin = Math.Max(hasLabels ? labelHeight / 2f : 0f, surfaces.GetScaleBorderWidth(dpiFactor));
 					height = titleHeight + gap + margin + surfaces.Dim1Size_to_pixelSize(dpiFactor) + margin;
 				}
 				else
 				{
-					float margin = Math.Max((float)borderSize, hasLabels ? labelHeight : 0f);
+					float margin = Math.Max(borderSize, hasLabels ? labelHeight : 0f);
 					height = Math.Max(surfaces.Dim1Size_to_pixelSize(dpiFactor) + margin / 2f, titleHeight) + margin / 2f;
 				}
 				height += unitsHeight;
@@ -791,7 +791,7 @@ namespace ElvaRo.WinForms.Charting
 				scaleWidth = surfaces.Dim1Size_to_pixelSize(dpiFactor);
 				if (surfaces.m_surfaceScaleTitlePosition == SurfaceLegendBoxTitlePosition.Top)
 				{
-					scalePosition.X = (int)(titlePosition.X + Math.Max(firstLabelWidth / 2f, (float)halfBorder));
+					scalePosition.X = (int)(titlePosition.X + Math.Max(firstLabelWidth / 2f, halfBorder));
 					scalePosition.Y += (int)(titleHeight + gap);
 				}
 				else
@@ -804,17 +804,17 @@ namespace ElvaRo.WinForms.Charting
 					// A side title is anchored at the bottom of the item, since it is drawn
 					// rotated and rises from that point.
 					titlePosition.Y += (int)itemHeight;
-					scalePosition.X += (int)(titleWidth + gap + Math.Max(firstLabelWidth / 2f, (float)halfBorder) + gap);
+					scalePosition.X += (int)(titleWidth + gap + Math.Max(firstLabelWidth / 2f, halfBorder) + gap);
 				}
 				scalePosition.Y += halfBorder;
-				labelsPosition.X = (int)(scalePosition.X + scaleWidth + gap + Math.Max((float)halfBorder, lastLabelWidth / 2f));
+				labelsPosition.X = (int)(scalePosition.X + scaleWidth + gap + Math.Max(halfBorder, lastLabelWidth / 2f));
 				labelsPosition.Y = scalePosition.Y + scaleHeight + halfBorder + gap;
 			}
 			else
 			{
 				scaleHeight = surfaces.Dim1Size_to_pixelSize(dpiFactor);
 				scaleWidth = surfaces.Dim2Size_to_pixelSize(dpiFactor);
-				int labelMargin = (int)Math.Max((float)halfBorder, hasLabels ? halfLabelHeight : 0f);
+				int labelMargin = (int)Math.Max(halfBorder, hasLabels ? halfLabelHeight : 0f);
 				if (surfaces.m_surfaceScaleTitlePosition == SurfaceLegendBoxTitlePosition.Top)
 				{
 					scalePosition.X = titlePosition.X + halfBorder;
@@ -1136,7 +1136,7 @@ namespace ElvaRo.WinForms.Charting
 						// of each extends beyond it. The border is the least that is added. For
 						// example, labels 30 and 40 wide on a bar 100 long with a border of 2 take
 						// 15 + 100 + 20 = 135.
-						width += Math.Max((float)border, firstLabelWidth / 2f) + scaleLength + Math.Max((float)border, lastLabelWidth / 2f);
+						width += Math.Max(border, firstLabelWidth / 2f) + scaleLength + Math.Max(border, lastLabelWidth / 2f);
 					}
 					else
 					{
@@ -1167,7 +1167,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (hasLabels)
 					{
-						scaleAreaWidth = Math.Max(firstLabelWidth / 2f, (float)border) + scaleLength + Math.Max(lastLabelWidth / 2f, (float)border) + gap + unitsWidth;
+						scaleAreaWidth = Math.Max(firstLabelWidth / 2f, border) + scaleLength + Math.Max(lastLabelWidth / 2f, border) + gap + unitsWidth;
 					}
 					else
 					{

@@ -2004,7 +2004,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (axis.m_title != null && axis.nauxc != null)
                 {
-                    if (axis.m_title.m_mouseHighlight != Highlight.None && m_view3D.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)axis.m_title)
+                    if (axis.m_title.m_mouseHighlight != Highlight.None && m_view3D.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == axis.m_title)
                     {
                         axis.nauxc.m_color = ibivs(axis.m_title);
                     }

@@ -733,7 +733,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (axis.m_majorTickStyle != null)
 				{
-					majorL = (float)axis.m_majorTickStyle.m_iLineLength;
+					majorL = axis.m_majorTickStyle.m_iLineLength;
 
 					if (axis.m_majorTickStyle.m_enumAlignment == ElvaRo.WinForms.Charting.Alignment.Near)
 						tickLengthMajor = -majorL;
@@ -743,7 +743,7 @@ namespace ElvaRo.WinForms.Charting
 
 				if (axis.m_minorTickStyle != null)
 				{
-					minorL = (float)axis.m_minorTickStyle.m_iLineLength;
+					minorL = axis.m_minorTickStyle.m_iLineLength;
 
 					if (axis.m_minorTickStyle.m_enumAlignment == ElvaRo.WinForms.Charting.Alignment.Near)
 						tickLengthMinor = -minorL;
@@ -757,7 +757,7 @@ namespace ElvaRo.WinForms.Charting
 				// swap roles, so Far ticks move back by their whole length.
 				if (axis.m_majorTickStyle != null)
 				{
-					majorL = (float)axis.m_majorTickStyle.m_iLineLength;
+					majorL = axis.m_majorTickStyle.m_iLineLength;
 
 					if (axis.m_majorTickStyle.m_enumAlignment == ElvaRo.WinForms.Charting.Alignment.Far)	
 						tickLengthMajor = -majorL;	
@@ -767,7 +767,7 @@ namespace ElvaRo.WinForms.Charting
 
 				if (axis.m_minorTickStyle != null)
 				{
-					minorL = (float)axis.m_minorTickStyle.m_iLineLength;
+					minorL = axis.m_minorTickStyle.m_iLineLength;
 
 					if (axis.m_minorTickStyle.m_enumAlignment == ElvaRo.WinForms.Charting.Alignment.Far)	
 						tickLengthMinor = -minorL;	
@@ -796,7 +796,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (axis.m_majorTickStyle != null)
 				{
-					float majorL = (float)axis.m_majorTickStyle.m_iLineLength;
+					float majorL = axis.m_majorTickStyle.m_iLineLength;
 
 					if (axis.m_majorTickStyle.m_enumAlignment == ElvaRo.WinForms.Charting.Alignment.Near)
 						offsetMajor = axisThickness - majorL;
@@ -806,7 +806,7 @@ namespace ElvaRo.WinForms.Charting
 
 				if (axis.m_minorTickStyle != null)
 				{
-					float minorL = (float)axis.m_minorTickStyle.m_iLineLength;
+					float minorL = axis.m_minorTickStyle.m_iLineLength;
 
 					if (axis.m_minorTickStyle.m_enumAlignment == ElvaRo.WinForms.Charting.Alignment.Near)
 						offsetMinor = axisThickness - minorL;

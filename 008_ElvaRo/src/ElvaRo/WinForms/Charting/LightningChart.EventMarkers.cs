@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						// Each call renders only markers bound to this X axis that pass the IsValueInMainArea
 						// test, so with several X axes every marker is drawn once.
-						if ((object)item.m_axisX != (object)xAxis || ElvaRo.WinForms.Charting.Axes.AxisX.IsValueInMainArea(xAxis, 0, item.m_dXValue, item.m_bClipInsideXRange) == false)
+						if (item.m_axisX != xAxis || ElvaRo.WinForms.Charting.Axes.AxisX.IsValueInMainArea(xAxis, 0, item.m_dXValue, item.m_bClipInsideXRange) == false)
 							continue;
 						x = xAxis.xqrng(item.m_dXValue, minimum, maximum);
 					}
@@ -306,7 +306,7 @@ namespace ElvaRo.WinForms.Charting
 				// clipAroundThis is still null and series.natkp was checked above, so ibinc always
 				// runs here. It supplies the clip values, range and marker area shared by every
 				// marker.
-				if ((object)series.natkp != (object)clipAroundThis)
+				if (series.natkp != clipAroundThis)
 				{
 					GetSeriesXAxisProperties(series, minimum, maximum, renderPass, ref graphWidth, ref clipX, ref clipY, out clipAroundThis, ref min, ref max, out markerAreaX);
 				}

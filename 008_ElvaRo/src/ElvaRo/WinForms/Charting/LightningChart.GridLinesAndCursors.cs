@@ -324,7 +324,7 @@ namespace ElvaRo.WinForms.Charting
                         }
 
                         // Sample data block, lite line and digital line series are walked as one list of block series.
-                        gtaxu blockSeries = new gtaxu((System.Collections.IList)m_viewXY.m_listSampleDataBlockSeries);
+                        gtaxu blockSeries = new gtaxu(m_viewXY.m_listSampleDataBlockSeries);
                         blockSeries.bwlsj(m_viewXY.m_listLiteLineSeries);
                         blockSeries.bwlsj(m_viewXY.m_listDigitalLineSeries);
                         foreach (BlockSeriesBase series in blockSeries)
@@ -371,7 +371,7 @@ namespace ElvaRo.WinForms.Charting
                             // With snapping off and a single point found, the top and centre coordinates replace CoordTop/CoordBottom.
                             bool reduced = false;
                             if (cursor.m_bSnapToPoints)
-                                vc = (float)solveResult.NearestX;
+                                vc = solveResult.NearestX;
                             else if (solveResult.PointCount == 1)
                                 reduced = true;
                             if (CursorOutsideDrawingArea(vc))

@@ -224,7 +224,7 @@ namespace ElvaRo.WinForms.Charting
                                     if (series.IsHighlighted())
                                     {
                                         series.natjj = true;
-                                        LineStyle lsHighlight = new LineStyle((IChartNode)null);
+                                        LineStyle lsHighlight = new LineStyle(null);
                                         // The highlight line is 2 wider than the series line, for
                                         // example 1 becomes 3. Its pattern, scale, natjn and
                                         // antialiasing are kept, and its colour is blended 50 with
@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Charting
                                         LineStyle lsHighlightLow = null;
                                         if (series.m_lineStyleLow != null)
                                         {
-                                            lsHighlightLow = new LineStyle((IChartNode)null);
+                                            lsHighlightLow = new LineStyle(null);
                                             lsHighlightLow.m_dWidth = (series.m_lineStyleLow.m_dWidth + 2d);
                                             lsHighlightLow.m_enumPattern = series.m_lineStyleLow.m_enumPattern;
                                             lsHighlightLow.m_iPatternScale = series.m_lineStyleLow.m_iPatternScale;

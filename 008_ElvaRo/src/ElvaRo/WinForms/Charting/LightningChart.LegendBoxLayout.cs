@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 texts.Add(new BatchTextDrawItem(
-                    legendBox, null, text, new RenderingDefinitions.PointFloat((float)textX, (float)textY), font, color, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0D, ref textBounds));
+                    legendBox, null, text, new RenderingDefinitions.PointFloat(textX, textY), font, color, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0D, ref textBounds));
 
                 item.whdeu(textRect);
             }
@@ -672,7 +672,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (ibiqq(legendBox, ref rect, export))
                 {
-                    LineStyle frameLine = new LineStyle((IChartNode)null);
+                    LineStyle frameLine = new LineStyle(null);
                     frameLine.natja = surfaces.m_scaleBorderColor;
                     frameLine.m_dWidth = borderWidth;
                     frameLine.m_enumPattern = LinePattern.Solid;

@@ -653,7 +653,7 @@ namespace ElvaRo.WinForms.Charting
                 else if (line.naupl != null)
                 {
                     // Existing stamps are kept and only moved by the map's stored pan offsets.
-                    PanMapDrawData(line.naupl, (float)map.nvkjv, (float)map.nvkjw);
+                    PanMapDrawData(line.naupl, map.nvkjv, map.nvkjw);
                 }
             }
 

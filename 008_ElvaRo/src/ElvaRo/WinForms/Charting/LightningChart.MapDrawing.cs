@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // The hovered region (nauqh) is filled even when the layer fill is hidden, so it can
             // still show the highlight. Nothing is filled without naurm.
-            if ((fillVisible || ((map.nvkjn != null) && ((object)region == (object)map.nvkjn))) && (region.m_ddDrawDataAreaCombined != null))
+            if ((fillVisible || ((map.nvkjn != null) && (region == map.nvkjn))) && (region.m_ddDrawDataAreaCombined != null))
             {
                 //Fill and line are colored differentl for different layer types
                 Fill layerFill = null;
@@ -368,7 +368,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // The highlight fill is drawn only for the hovered region, with highlighting
                 // enabled and highlight passed as true. The layer loop passes false.
-                if (((object)map.nvkjn == (object)region) && (map.m_mouseOverHighLight != ElvaRo.WinForms.Charting.Highlight.None) && highlight)
+                if ((map.nvkjn == region) && (map.m_mouseOverHighLight != ElvaRo.WinForms.Charting.Highlight.None) && highlight)
                 {
                     ibivn(rect, lmtcm, false);
                 }
@@ -426,7 +426,7 @@ namespace ElvaRo.WinForms.Charting
                 // For the hovered region each outline is drawn in the layer option line colour.
                 // xwzaq sets the colour and returns the previous one, which is put back when it
                 // differed. Other layer types keep the lmtcm colour.
-                if (((object)map.nvkjn == (object)region) && (map.m_mouseOverHighLight != ElvaRo.WinForms.Charting.Highlight.None))
+                if ((map.nvkjn == region) && (map.m_mouseOverHighLight != ElvaRo.WinForms.Charting.Highlight.None))
                 {
                     int col = lmtcm.m_color.ToArgb();
                     if (mapLayer.m_layerType == ElvaRo.WinForms.Charting.Maps.MapLayer.LayerType.Lake)

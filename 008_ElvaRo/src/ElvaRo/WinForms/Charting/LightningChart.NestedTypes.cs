@@ -325,7 +325,7 @@ namespace ElvaRo.WinForms.Charting
                     bool overlapsPrevious;
                     if (previousLabel != null)
                     {
-                        overlapsPrevious = isTooClose((double) position, (double) previousLabel.m_pnLocation.Y);
+                        overlapsPrevious = isTooClose(position, previousLabel.m_pnLocation.Y);
                     }
                     else
                     {
@@ -346,14 +346,14 @@ namespace ElvaRo.WinForms.Charting
                         // fgvrc is reused for every label, so both coordinates are set fresh each
                         // time.
                         this.fgvrc.X = (float) this.fgvrd;
-                        this.fgvrc.Y = (float) position;
+                        this.fgvrc.Y = position;
                         BatchTextDrawItem label = new BatchTextDrawItem(this.fgvrc, null, labels.bjjuz, this.fgvrc, textFormat, labels.bjjva, alignment, ElvaRo.RenderingDefinitions.Alignment.Center, this.fgvra.m_dLabelsAngle, ref this.fgvrf);
                         // The first label is always kept.
                         if (previousLabel == null)
                         {
                             labels.bjjvb.Add(label);
                         }
-                        else if (isTooClose((double) position, (double) previousLabel.m_pnLocation.Y))
+                        else if (isTooClose(position, previousLabel.m_pnLocation.Y))
                         {
                             // On a clash the new label is dropped, unless the axis prefers
                             // end-point labels, in which case it replaces the previous one in its

@@ -81,8 +81,8 @@ namespace ElvaRo.WinForms.Charting
 				iMinThumbWidth = iThumbWidth; 
 				// The drawn thumb is never shorter than 10 pixels, even when the proportional size
 				// is only 1.
-				if(iMinThumbWidth < (int) 10)
-					iMinThumbWidth = (int) 10; 
+				if(iMinThumbWidth < 10)
+					iMinThumbWidth = 10; 
 								 
 				int lscrollThumb  = (int)scrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth;
 				// The thumb offset is the value's position in the track, clamped so the thumb
@@ -286,8 +286,8 @@ namespace ElvaRo.WinForms.Charting
 				int iMinThumbHeight = (int)(iTrackHeight * scrollBar.m_dLargeChange / (scrollBar.m_dMaximum - scrollBar.m_dMinimum) + 0.5);
 				if(iMinThumbHeight < 1) 
 					iMinThumbHeight = 1;
-				if(iMinThumbHeight < (int) 10) 
-					iThumbHeight = (int) 10; 
+				if(iMinThumbHeight < 10) 
+					iThumbHeight = 10; 
 				else
 					iThumbHeight = iMinThumbHeight;
 				// The thumb offset is clamped the same way, so the thumb's bottom stays above the

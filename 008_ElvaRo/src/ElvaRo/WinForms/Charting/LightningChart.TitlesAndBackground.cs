@@ -236,7 +236,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
 				{
-					y = top + (float)axis.m_miniScale.m_offset.Y;
+					y = top + axis.m_miniScale.m_offset.Y;
 				}
 				else if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
 				{
@@ -244,9 +244,9 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
 				{
-					y = bottom + (float)axis.m_miniScale.m_offset.Y - (float)scaleHeight;
+					y = bottom + axis.m_miniScale.m_offset.Y - scaleHeight;
 				}
-				y += (float)offsetY;
+				y += offsetY;
 			}
 			else
 			{
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						barLength -= lineWidth;
 					}
-					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)x, y + (float)lineWidth, (float)axis.m_miniScale.m_iThickness, (float)barLength), axis.m_miniScale.m_c);
+					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD(x, y + lineWidth, axis.m_miniScale.m_iThickness, barLength), axis.m_miniScale.m_c);
 					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)(x - tickSpan / 2 + axis.m_miniScale.m_iThickness / 2), y, (float)tickSpan, (float)lineWidth), axis.m_miniScale.m_c);
 					int endTickWidth = tickLength;
 					// The bottom tick is short where the X bar meets the Y bar at the corner. It
@@ -307,13 +307,13 @@ namespace ElvaRo.WinForms.Charting
 								if (axis.m_miniScale.m_labelY.m_enumAlign == Alignment.Far)
 								{
 									verticalAlignment = Alignment.Near;
-									labelY = y + (float)scaleHeight;
+									labelY = y + scaleHeight;
 								}
 							}
 						}
 						SharedFont font = axis.m_miniScale.m_labelY.m_font;
-						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelY, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelY.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelY.m_dAngle, ref axis.m_miniScale.m_labelY.m_rectText);
-						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelY.m_shadow.CreateShadowStackItems(item));
+						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelY, null, text, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, axis.m_miniScale.m_labelY.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelY.m_dAngle, ref axis.m_miniScale.m_labelY.m_rectText);
+						textItems.AddRange(axis.m_miniScale.m_labelY.m_shadow.CreateShadowStackItems(item));
 						textItems.Add(item);
 						// The label size is measured again after the text item is built, and the
 						// background box below uses this new size, centred on the point the item
@@ -347,13 +347,13 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (axis.m_miniScale.m_enumDirection == VerticalDirection.Up)
 						{
-							barY = y + (float)scaleHeight - (float)axis.m_miniScale.m_iThickness;
+							barY = y + scaleHeight - axis.m_miniScale.m_iThickness;
 						}
 					}
 					// When the Y bar is shown, the X bar starts after the Y bar's thickness.
 					int barLength = scaleWidth - axis.m_miniScale.m_iThickness - lineWidth;
 					int barX = x + axis.m_miniScale.m_iThickness;
-					float startTickY = y + (float)scaleHeight;
+					float startTickY = y + scaleHeight;
 					int startTickHeight = tickLength;
 					// Without a Y bar, the start tick becomes a full-span tick centred on the X
 					// bar.
@@ -364,10 +364,10 @@ namespace ElvaRo.WinForms.Charting
 						startTickY = barY - (float)(tickSpan / 2) + (float)(axis.m_miniScale.m_iThickness / 2);
 						startTickHeight = tickSpan;
 					}
-					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)barX, barY, (float)barLength, (float)axis.m_miniScale.m_iThickness), axis.m_miniScale.m_c);
+					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD(barX, barY, barLength, axis.m_miniScale.m_iThickness), axis.m_miniScale.m_c);
 					if (drawStartTick)
 					{
-						this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)x, startTickY, (float)lineWidth, (float)startTickHeight), axis.m_miniScale.m_c);
+						this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD(x, startTickY, lineWidth, startTickHeight), axis.m_miniScale.m_c);
 					}
 					this.lmtlq.dyclb(new ElvaRo.RenderingDefinitions.RectangleRD((float)(x + scaleWidth - lineWidth), barY - (float)(tickSpan / 2) + (float)(axis.m_miniScale.m_iThickness / 2), (float)lineWidth, (float)tickSpan), axis.m_miniScale.m_c);
 					if (axis.m_miniScale.m_labelX.m_bVisible)
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting
 						float labelY = 0f;
 						if (axis.m_miniScale.m_labelX.m_enumAlign == Alignment.Near)
 						{
-							labelY = barY - (float)axis.m_miniScale.m_labelX.m_iDistance;
+							labelY = barY - axis.m_miniScale.m_labelX.m_iDistance;
 						}
 						else
 						{
@@ -391,13 +391,13 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (axis.m_miniScale.m_labelX.m_enumAlign == Alignment.Far)
 								{
-									labelY = barY + (float)axis.m_miniScale.m_iThickness + (float)axis.m_miniScale.m_labelX.m_iDistance;
+									labelY = barY + axis.m_miniScale.m_iThickness + axis.m_miniScale.m_labelX.m_iDistance;
 								}
 							}
 						}
 						SharedFont font = axis.m_miniScale.m_labelX.m_font;
-						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelX, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelX.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelX.m_dAngle, ref axis.m_miniScale.m_labelX.m_rectText);
-						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelX.m_shadow.CreateShadowStackItems(item));
+						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelX, null, text, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, axis.m_miniScale.m_labelX.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelX.m_dAngle, ref axis.m_miniScale.m_labelX.m_rectText);
+						textItems.AddRange(axis.m_miniScale.m_labelX.m_shadow.CreateShadowStackItems(item));
 						textItems.Add(item);
 						axis.m_miniScale.m_labelX.m_rectText = this.lmtlq.dyclq(text, axis.m_miniScale.m_labelX.m_font);
 						ElvaRo.RenderingDefinitions.PointFloat center = this.ibimb(item, this.lmtgt);

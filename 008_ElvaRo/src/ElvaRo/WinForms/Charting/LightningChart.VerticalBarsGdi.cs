@@ -518,7 +518,7 @@ namespace ElvaRo.WinForms.Charting
 
 										bool bUseRectangleTop = false;
 
-										int iOffset = (int)barSeries.m_labelStyle.m_iDistance;
+										int iOffset = barSeries.m_labelStyle.m_iDistance;
 										float fOuterBorderWidth = (float)barSeries.m_labelStyle.m_border.m_dWidth;
 										// In Overlap and Stack modes, a negative bar grows the
 										// other way, so top and bottom swap with the sign of the
@@ -606,7 +606,7 @@ namespace ElvaRo.WinForms.Charting
 										{
 											enumAlignmentV = Alignment.Near;
 
-											fTextY -= (int)barSeries.m_labelStyle.m_iDistance;
+											fTextY -= barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												fTextY -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
@@ -616,7 +616,7 @@ namespace ElvaRo.WinForms.Charting
 										{
 											enumAlignmentV = Alignment.Far;
 
-											fTextY += (int)barSeries.m_labelStyle.m_iDistance;
+											fTextY += barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												fTextY += (float)barSeries.m_labelStyle.m_border.m_dWidth;
@@ -634,7 +634,7 @@ namespace ElvaRo.WinForms.Charting
 										{
 											enumAlignmentV = Alignment.Far;
 
-											fTextY += (int)barSeries.m_labelStyle.m_iDistance;
+											fTextY += barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												fTextY += (float)barSeries.m_labelStyle.m_border.m_dWidth;
@@ -644,7 +644,7 @@ namespace ElvaRo.WinForms.Charting
 										{
 											enumAlignmentV = Alignment.Near;
 
-											fTextY -= (int)barSeries.m_labelStyle.m_iDistance;
+											fTextY -= barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												fTextY -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
@@ -661,7 +661,7 @@ namespace ElvaRo.WinForms.Charting
 										{
 											enumAlignmentH = Alignment.Near;
 
-											iTextX -= (int)barSeries.m_labelStyle.m_iDistance;
+											iTextX -= barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												iTextX -= (int)barSeries.m_labelStyle.m_border.m_dWidth;
@@ -671,7 +671,7 @@ namespace ElvaRo.WinForms.Charting
 										{
 											enumAlignmentH = Alignment.Far;
 
-											iTextX += (int)barSeries.m_labelStyle.m_iDistance;
+											iTextX += barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												iTextX += (int)barSeries.m_labelStyle.m_border.m_dWidth;
@@ -692,7 +692,7 @@ namespace ElvaRo.WinForms.Charting
 										{
 											enumAlignmentH = Alignment.Far;
 
-											iTextX += (int)barSeries.m_labelStyle.m_iDistance;
+											iTextX += barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												iTextX += (int)barSeries.m_labelStyle.m_border.m_dWidth;
@@ -702,7 +702,7 @@ namespace ElvaRo.WinForms.Charting
 										{
 											enumAlignmentH = Alignment.Near;
 
-											iTextX -= (int)barSeries.m_labelStyle.m_iDistance;
+											iTextX -= barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												iTextX -= (int)barSeries.m_labelStyle.m_border.m_dWidth;

@@ -291,7 +291,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					var tickValue = tickValues[tickIndex];
 					labelState.txyvt = (float)state.pwndr.ValueToCoordConversion(state.pwnds, state.pwndr.nnmeo(state.pwnds), state.pwndr.nnmeo(state.pwndt), tickValue, labelState.txyvu, state.pwndu, state.pwndv, state.pwndw);
-					labelState.txyvv = (int)MathRoutines.RoundToInt(labelState.txyvt);
+					labelState.txyvv = MathRoutines.RoundToInt(labelState.txyvt);
 					majorTickPoints[pointIndex].X = labelState.txyvv;
 					majorTickPoints[pointIndex].Y = majorTickStart;
 					majorTickPoints[pointIndex + 1].X = labelState.txyvv;
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Charting
 							// 5 characters gives 48 px. This avoids measuring text for every tick.
 							if (0 < labelState.txyvw)
 							{
-								state.pwnea = (int)((float)state.pwndy.Length * (float)labelState.txyvx / labelState.txyvw);
+								state.pwnea = (int)(state.pwndy.Length * (float)labelState.txyvx / labelState.txyvw);
 							}
 							else
 							{
@@ -1181,7 +1181,7 @@ namespace ElvaRo.WinForms.Charting
 						// The title offset clears the largest of the axis thickness, the major
 						// tick, and the minor tick plus 2, then adds the title spacing, the label
 						// gap and the label height when labels are shown.
-						var offset = (int)(Math.Max(Math.Max(state.pwndr.m_dAxisThickness, (double)majorExtent), (double)minorExtent + 2) + state.pwndr.navbx);
+						var offset = (int)(Math.Max(Math.Max(state.pwndr.m_dAxisThickness, majorExtent), (double)minorExtent + 2) + state.pwndr.navbx);
 						var tickExtent = offset;
 						offset += (int)state.pwndr.m_dLabelTickGap;
 						var baseY = titleY;

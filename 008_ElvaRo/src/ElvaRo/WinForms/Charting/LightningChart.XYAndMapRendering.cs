@@ -1792,7 +1792,7 @@ namespace ElvaRo.WinForms.Charting
 				ddgListToStencil.Add(lmtlq.dyckt(rectLeftBackground, 0, ColorRD.White, ColorRD.White, 0));
 				ddgListToStencil.Add(lmtlq.dyckt(rectRightBackground, 0, ColorRD.White, ColorRD.White, 0));
 
-				Fill fillWhite = new Fill((IChartNode)null);
+				Fill fillWhite = new Fill(null);
 				fillWhite.m_color = ColorRD.White;
 				fillWhite.m_enumStyle = RectFillStyle.ColorOnly;
 
@@ -1848,7 +1848,7 @@ namespace ElvaRo.WinForms.Charting
 				// Filled area
 				lmtlq.dycke();
 				// The filter should be applied to this area
-				RectangleRD rd = new RectangleRD((float)region.DrawMinX,
+				RectangleRD rd = new RectangleRD(region.DrawMinX,
 												(float)region.DrawMinY,
 												(float)(region.DrawMaxX - region.DrawMinX),
 												(float)(region.DrawMaxY - region.DrawMinY));
@@ -2294,7 +2294,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     if (screenPoints != null)
                                     {
-                                        lineRenderables.Add(m_rd.MakeLineDrawData(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.natja.ToArgb(), (global::ElvaRo.RenderingDefinitions.LineJointMitering)lineStyle.natjn, true, false));
+                                        lineRenderables.Add(m_rd.MakeLineDrawData(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.natja.ToArgb(), lineStyle.natjn, true, false));
                                         region.m_listADrawBorderCoords.Add(Array.ConvertAll(screenPoints, point => point.ToChartPoint()));
                                     }
                                     bChanges |= true;
@@ -2473,7 +2473,7 @@ namespace ElvaRo.WinForms.Charting
                 // In the shift path, the fills, their bounds and the draw extents are all moved by
                 // the same offset. The combined fill is rebuilt from the moved fills, and the
                 // region is always reported as drawn.
-                PanMapDrawData(region.m_ddDrawDataArea, (global::System.Single)map.nvkjv, (global::System.Single)map.nvkjw);
+                PanMapDrawData(region.m_ddDrawDataArea, map.nvkjv, map.nvkjw);
                 if (region.m_ddDrawDataArea != null)
                 {
                     System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.m_ddDrawDataArea);
@@ -3106,9 +3106,9 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 // Annotations bound to an X axis are drawn only in the pass for
                                 // that same axis; unbound ones use the first X axis's range.
-                                if((object)ann.natkp != null)
+                                if(ann.natkp != null)
                                 {
-                                    if((object)ann.natkp == (object)axisX)
+                                    if(ann.natkp == axisX)
                                         this.DrawAnnotationXY(ann.natkp.m_dMinimum, ann.natkp.m_dMaximum, sweepPageIndex, sweepPageCount, rect, ann, activeAxisRange);
                                 }
                                 else
@@ -3254,11 +3254,11 @@ namespace ElvaRo.WinForms.Charting
 
                 if (axisY.m_bCustomTicksEnabled)
                     aColor[j] = iColorData;
-                pts[j].X = (float)x;
-                pts[j++].Y = (float)fTopY;
+                pts[j].X = x;
+                pts[j++].Y = fTopY;
                 if (axisY.m_bCustomTicksEnabled)
                     aColor[j] = iColorData;
-                pts[j].X = (float)x;
+                pts[j].X = x;
                 pts[j++].Y = (float)(fTopY + fSegmentHeight);
                 bTopAndBottomTickAdded = true;
                 for (int i = 0; i < dMajorValues.Length; i++)
@@ -3303,11 +3303,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (axisY.m_bCustomTicksEnabled)
                         aColor[j] = iColorData;
-                    pts[j].X = (float)x;
-                    pts[j++].Y = (float)fTopY;
+                    pts[j].X = x;
+                    pts[j++].Y = fTopY;
                     if (axisY.m_bCustomTicksEnabled)
                         aColor[j] = iColorData;
-                    pts[j].X = (float)x;
+                    pts[j].X = x;
                     pts[j++].Y = (float)(fTopY + fSegmentHeight);
                     bTopAndBottomTickAdded = true;
                 }
@@ -3317,12 +3317,12 @@ namespace ElvaRo.WinForms.Charting
                 // pair.
                 for (int i = 0; i < axisY.customTickSymbol.Length / 2; i++)
                 {
-                    pts[j].X = (float)iMinLeft;
+                    pts[j].X = iMinLeft;
                     pts[j].Y = axisY.customTickSymbol[i*2].Y;
                     if (axisY.m_bCustomTicksEnabled)
                         aColor[2 + j] = iColorData;
                     j++;
-                    pts[j].X = (float)iMinRight;
+                    pts[j].X = iMinRight;
                     pts[j].Y = axisY.customTickSymbol[i*2+1].Y;
                     if (axisY.m_bCustomTicksEnabled)
                         aColor[2 + j] = iColorData;
@@ -3336,11 +3336,11 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (axisY.m_bCustomTicksEnabled)
                     aColor[j] = iColorData;
-                pts[j].X = (float)x;
-                pts[j++].Y = (float)fTopY;
+                pts[j].X = x;
+                pts[j++].Y = fTopY;
                 if (axisY.m_bCustomTicksEnabled)
                     aColor[j] = iColorData;
-                pts[j].X = (float)x;
+                pts[j].X = x;
                 pts[j++].Y = (float)(fTopY + fSegmentHeight);
                 bTopAndBottomTickAdded = true;
             }
@@ -4623,7 +4623,7 @@ namespace ElvaRo.WinForms.Charting
                 List<Exception> exceptions = new List<Exception>();
                 try
                 {
-                    engine = d11 ? (IRenderingEngine)new global::ElvaRo.RenderingEngine11.RenderingEngine11() : new global::ElvaRo.RenderingEngine9.RenderingEngine9();
+                    engine = d11 ? new global::ElvaRo.RenderingEngine11.RenderingEngine11() : new global::ElvaRo.RenderingEngine9.RenderingEngine9();
                     settings.deviceType = hardware ? ElvaRo.RenderingDefinitions.DeviceType.Hardware : ElvaRo.RenderingDefinitions.DeviceType.Software;
                     inited = engine.Initialize(this, settings);
                 }
@@ -5199,11 +5199,11 @@ namespace ElvaRo.WinForms.Charting
 									}
 									// The user offset is applied after alignment, so it shifts the
 									// aligned anchor point rather than replacing it.
-									num2 += (float)seriesTitle.m_offset.m_iX;
-									num += (float)seriesTitle.m_offset.m_iY;
+									num2 += seriesTitle.m_offset.m_iX;
+									num += seriesTitle.m_offset.m_iY;
 									if (seriesTitle.m_shadow.m_style == TextShadowStyle.DropShadow)
 									{
-										new PointFloat(num2 + (float)seriesTitle.m_shadow.m_offset.m_iX, num + (float)seriesTitle.m_shadow.m_offset.m_iY);
+										new PointFloat(num2 + seriesTitle.m_shadow.m_offset.m_iX, num + seriesTitle.m_shadow.m_offset.m_iY);
 									}
 									else if (seriesTitle.m_shadow.m_style == TextShadowStyle.HighContrast)
 									{
@@ -5327,7 +5327,7 @@ namespace ElvaRo.WinForms.Charting
 									}
 									// The vertical anchor is the line's Y value converted to a
 									// pixel row within the segment, rounded to a whole pixel.
-									num = (float)MathRoutines.RoundToInt(constantLine.m_axisY.GetValueToCoordinatesConversionResult(constantLine.m_dValue, num3, num4));
+									num = MathRoutines.RoundToInt(constantLine.m_axisY.GetValueToCoordinatesConversionResult(constantLine.m_dValue, num3, num4));
 									if (title2.m_enumVertAlign == AlignmentVertical.Top)
 									{
 										// Near and Far are used the opposite way from the series
@@ -5369,11 +5369,11 @@ namespace ElvaRo.WinForms.Charting
 											continue;
 										}
 									}
-									num2 += (float)title2.m_offset.m_iX;
-									num += (float)title2.m_offset.m_iY;
+									num2 += title2.m_offset.m_iX;
+									num += title2.m_offset.m_iY;
 									if (title2.m_shadow.m_style == TextShadowStyle.DropShadow)
 									{
-										new PointFloat(num2 + (float)title2.m_shadow.m_offset.m_iX, num + (float)title2.m_shadow.m_offset.m_iY);
+										new PointFloat(num2 + title2.m_shadow.m_offset.m_iX, num + title2.m_shadow.m_offset.m_iY);
 									}
 									else if (title2.m_shadow.m_style == TextShadowStyle.HighContrast)
 									{
@@ -5453,7 +5453,7 @@ namespace ElvaRo.WinForms.Charting
 								if (renderTitleState == _AutoPlacementStatus.NORMAUTO)
 								{
 									pointFloat2 = this.GetDataPositionedTitleLocation(borderedFilledTitle, ref stringAlignmentBasedVert, ref stringAlignmentBasedHor);
-									new PointFloat(pointFloat2.X + (float)borderedFilledTitle.m_shadow.m_offset.m_iX, pointFloat2.Y + (float)borderedFilledTitle.m_shadow.m_offset.m_iY);
+									new PointFloat(pointFloat2.X + borderedFilledTitle.m_shadow.m_offset.m_iX, pointFloat2.Y + borderedFilledTitle.m_shadow.m_offset.m_iY);
 								}
 								else if (renderTitleState == _AutoPlacementStatus.LOCKED)
 								{
@@ -6542,10 +6542,10 @@ namespace ElvaRo.WinForms.Charting
 
                 // The margins are truncated to whole pixels and written to both the locals and the
                 // view, because the axis and margin code reads them from the view.
-                int iMarginLeft = m_viewXY.m_iMarginLeft = (int)m_viewXY.m_margins.Left;
-                int iMarginRight = m_viewXY.m_iMarginRight = (int)m_viewXY.m_margins.Right;
-                int iMarginTop = m_viewXY.m_iMarginTop = (int)m_viewXY.m_margins.Top;
-                int iMarginBottom = m_viewXY.m_iMarginBottom = (int)m_viewXY.m_margins.Bottom;
+                int iMarginLeft = m_viewXY.m_iMarginLeft = m_viewXY.m_margins.Left;
+                int iMarginRight = m_viewXY.m_iMarginRight = m_viewXY.m_margins.Right;
+                int iMarginTop = m_viewXY.m_iMarginTop = m_viewXY.m_margins.Top;
+                int iMarginBottom = m_viewXY.m_iMarginBottom = m_viewXY.m_margins.Bottom;
 
                 m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactors(lmtct - lmtkp - lmtkr, lmtgt, true);
                 // Y axis widths are computed here and again after the Y axis caches are reset
@@ -7900,7 +7900,7 @@ namespace ElvaRo.WinForms.Charting
                     // over them.
                     lmtlq.dycmd(ddClear);
                     lmtlq.dycke();
-                    Fill fShadow = new Fill((IChartNode)null);
+                    Fill fShadow = new Fill(null);
                     fShadow.m_color = annotation.m_shadow.color;
                     fShadow.m_enumGradientFillType = GradientFill.Solid;
 

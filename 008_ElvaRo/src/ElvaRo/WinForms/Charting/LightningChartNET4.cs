@@ -73,13 +73,13 @@ namespace ElvaRo.WinForms.Charting {
                     bool reversed = annotation.natkp.m_bReversed;
                     if (pass == 0) {
                         if (reversed) {
-                            if ((float)0 < annotation.natkp.navbl.Width) {
+                            if (0 < annotation.natkp.navbl.Width) {
                                 bounds.X = 0f;
                                 bounds.Width = annotation.natkp.navbm.Left;
                             } else {
                                 bounds = new RectangleRD(0f, 0f, (float)this.lmtct, (float)this.lmtcs);
                             }
-                        } else if ((float)0 < annotation.natkp.navbl.Width && (float)0 < annotation.natkp.navbm.Width) {
+                        } else if (0 < annotation.natkp.navbl.Width && 0 < annotation.natkp.navbm.Width) {
                             bounds.X = annotation.natkp.navbm.Right;
                             bounds.Width = (float)this.lmtct - bounds.X;
                         } else {

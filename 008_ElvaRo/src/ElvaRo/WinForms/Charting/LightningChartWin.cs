@@ -663,7 +663,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			m_rd.ClearStencil(lmtfs, 0);
 			m_rd.DrawDataAsStencil(shadowRegion);
 			m_rd.ClearDataFromStencil(scaleBreakClip);
-			Fill fill = new Fill((IChartNode)null);
+			Fill fill = new Fill(null);
 			fill.m_color = annotation.m_shadow.color;
 			fill.m_enumGradientFillType = GradientFill.Solid;
 			DrawRect(shadowRect, annotation.navgn, fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
@@ -784,7 +784,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 							{
 								highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 							}
-							Fill fill2 = new Fill((IChartNode)null);
+							Fill fill2 = new Fill(null);
 							// The highlight is drawn over the fill at alpha 100 of 255. Blink mode
 							// also advances the lmtcq counter on every draw.
 							fill2.m_color = ColorRD.FromArgb(100, highlightColor);

@@ -110,7 +110,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        public LineStyle() : this((IChartNode) null)
+        public LineStyle() : this(null)
         {
         }
 

@@ -120,7 +120,7 @@ namespace ElvaRo.WinForms.Charting
 
         #region constructor
         public PaletteStep()
-            : this((ValueRangePalette)null)
+            : this(null)
         {
 
         }

@@ -493,7 +493,7 @@ namespace ElvaRo.WinForms.Charting
                 // Round vector views keep the full printable area even when KeepAspectRatio is on.
                 if(RasterExport || !(m_chart.lmtbt is Views.ViewRound.ViewRoundBase))
                 {
-                    double renderRatio = (double)m_chart.lmtct / (double)m_chart.lmtcs;
+                    double renderRatio = m_chart.lmtct / (double)m_chart.lmtcs;
                     srcPrintHeight = srcPrintWidth / renderRatio;
 
                     if(printWidth < srcPrintWidth)

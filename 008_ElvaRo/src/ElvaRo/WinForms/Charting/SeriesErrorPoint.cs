@@ -68,7 +68,7 @@ namespace ElvaRo.WinForms.Charting
             get
             {
                 ElvaRo.RenderingDefinitions.ColorRD color = new ElvaRo.RenderingDefinitions.ColorRD( m_iColor );
-                return Color.FromArgb( (int)color.A, (int)color.R, (int)color.G, (int)color.B );
+                return Color.FromArgb(color.A, color.R, color.G, color.B);
             }
             // Stores only the ARGB value, so a named colour comes back as a plain ARGB colour.
             set { m_iColor = value.ToArgb(); }

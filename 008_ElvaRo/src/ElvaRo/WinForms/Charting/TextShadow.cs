@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting
         private void CreateDefaultOffset()
         {
             if (m_offset != null) m_offset.Dispose();
-            m_offset = new PointIntXY((IChartNode)this, 1, 1);
+            m_offset = new PointIntXY(this, 1, 1);
         }
 
         private void SetOffset(PointIntXY offset)

@@ -1087,11 +1087,11 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return;
 			}
-			if ((float)width < start.X && (float)width < end.X)
+			if (width < start.X && width < end.X)
 			{
 				return;
 			}
-			if ((float)height < start.Y && (float)height < end.Y)
+			if (height < start.Y && height < end.Y)
 			{
 				return;
 			}
@@ -1104,9 +1104,9 @@ namespace ElvaRo.WinForms.Charting
 				if (start.Y < 0f && start.Y < end.Y)
 				{
 					clippedStart = new PointF(start.X, 0f);
-					if ((float)height < end.Y)
+					if (height < end.Y)
 					{
-						clippedEnd = new PointF(end.X, (float)height);
+						clippedEnd = new PointF(end.X, height);
 					}
 					else
 					{
@@ -1116,18 +1116,18 @@ namespace ElvaRo.WinForms.Charting
 				else if (end.Y < 0f && end.Y < start.Y)
 				{
 					clippedEnd = new PointF(end.X, 0f);
-					if ((float)height < start.Y)
+					if (height < start.Y)
 					{
-						clippedStart = new PointF(start.X, (float)height);
+						clippedStart = new PointF(start.X, height);
 					}
 					else
 					{
 						clippedStart = new PointF(start.X, start.Y);
 					}
 				}
-				else if ((float)height < start.Y && end.Y < start.Y)
+				else if (height < start.Y && end.Y < start.Y)
 				{
-					clippedStart = new PointF(start.X, (float)height);
+					clippedStart = new PointF(start.X, height);
 					if (end.Y < 0f)
 					{
 						clippedEnd = new PointF(end.X, 0f);
@@ -1137,9 +1137,9 @@ namespace ElvaRo.WinForms.Charting
 						clippedEnd = new PointF(end.X, end.Y);
 					}
 				}
-				else if ((float)height < end.Y && start.Y < end.Y)
+				else if (height < end.Y && start.Y < end.Y)
 				{
-					clippedEnd = new PointF(end.X, (float)height);
+					clippedEnd = new PointF(end.X, height);
 					if (start.Y < 0f)
 					{
 						clippedStart = new PointF(start.X, 0f);
@@ -1163,9 +1163,9 @@ namespace ElvaRo.WinForms.Charting
 				if (start.X < 0f && start.X < end.X)
 				{
 					clippedStart = new PointF(0f, start.Y);
-					if ((float)width < end.X)
+					if (width < end.X)
 					{
-						clippedEnd = new PointF((float)width, end.Y);
+						clippedEnd = new PointF(width, end.Y);
 					}
 					else
 					{
@@ -1175,18 +1175,18 @@ namespace ElvaRo.WinForms.Charting
 				else if (end.X < 0f && end.X < start.X)
 				{
 					clippedEnd = new PointF(0f, end.Y);
-					if ((float)width < start.X)
+					if (width < start.X)
 					{
-						clippedStart = new PointF((float)width, start.Y);
+						clippedStart = new PointF(width, start.Y);
 					}
 					else
 					{
 						clippedStart = new PointF(start.X, start.Y);
 					}
 				}
-				else if ((float)width < start.X && end.Y < start.Y)
+				else if (width < start.X && end.Y < start.Y)
 				{
-					clippedStart = new PointF((float)width, start.Y);
+					clippedStart = new PointF(width, start.Y);
 					if (end.X < 0f)
 					{
 						clippedEnd = new PointF(0f, end.Y);
@@ -1196,9 +1196,9 @@ namespace ElvaRo.WinForms.Charting
 						clippedEnd = new PointF(end.X, end.Y);
 					}
 				}
-				else if ((float)width < end.X && start.X < end.X)
+				else if (width < end.X && start.X < end.X)
 				{
-					clippedEnd = new PointF((float)width, end.Y);
+					clippedEnd = new PointF(width, end.Y);
 					if (start.X < 0f)
 					{
 						clippedStart = new PointF(0f, start.Y);
@@ -1221,11 +1221,11 @@ namespace ElvaRo.WinForms.Charting
 			// four sides.
 			PointFloatRD[] border = new PointFloatRD[]
 			{
-				new PointFloatRD(0f, (float)height),
+				new PointFloatRD(0f, height),
 				new PointFloatRD(0f, 0f),
-				new PointFloatRD((float)width, 0f),
-				new PointFloatRD((float)width, (float)height),
-				new PointFloatRD(0f, (float)height)
+				new PointFloatRD(width, 0f),
+				new PointFloatRD(width, height),
+				new PointFloatRD(0f, height)
 			};
 			PointFloatRD startPoint = new PointFloatRD(start.X, start.Y);
 			PointFloatRD endPoint = new PointFloatRD(end.X, end.Y);
@@ -1266,7 +1266,7 @@ namespace ElvaRo.WinForms.Charting
 			if (1 == intersections.Count)
 			{
 				PointF intersectionPoint = new PointF(intersections[0].X, intersections[0].Y);
-				if (0f <= start.X && start.X <= (float)width && 0f <= start.Y && start.Y <= (float)height)
+				if (0f <= start.X && start.X <= width && 0f <= start.Y && start.Y <= height)
 				{
 					double startAngle = MathRoutines.CalcAngleOfLineVectorFloat(startPoint, intersections[0]);
 					if (Math.Abs(segmentAngle - startAngle) < 0.1)
@@ -1346,7 +1346,7 @@ namespace ElvaRo.WinForms.Charting
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)lineStyle.m_dWidth,
-					(float)lineStyle.m_dWidth * (float)lineStyle.m_iPatternScale
+					(float)lineStyle.m_dWidth * lineStyle.m_iPatternScale
 				};
 				break;
 			case LinePattern.SmallDot:
@@ -1412,7 +1412,7 @@ namespace ElvaRo.WinForms.Charting
 				geometry.m_pen.DashPattern = new float[]
 				{
 					width,
-					width * (float)patternScale
+					width * patternScale
 				};
 				break;
 			case ElvaRo.RenderingDefinitions.LinePattern.SmallDot:
@@ -1478,7 +1478,7 @@ namespace ElvaRo.WinForms.Charting
 				geometry.m_pen.DashPattern = new float[]
 				{
 					width,
-					width * (float)patternScale
+					width * patternScale
 				};
 				break;
 			case ElvaRo.RenderingDefinitions.LinePattern.SmallDot:
@@ -1554,7 +1554,7 @@ namespace ElvaRo.WinForms.Charting
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)lineStyle.m_dWidth,
-					(float)lineStyle.m_dWidth * (float)lineStyle.m_iPatternScale
+					(float)lineStyle.m_dWidth * lineStyle.m_iPatternScale
 				};
 				break;
 			case LinePattern.SmallDot:
@@ -1804,11 +1804,11 @@ namespace ElvaRo.WinForms.Charting
 			// Ascent and descent are converted from design units to font size and padded by 2
 			// pixels each; for a 12 point font with cell ascent 1854 of em height 2048 the ascent
 			// is (int)10.86 + 2 = 12.
-			int ascent = (int)(size * (float)cellAscent / (float)emHeight) + 2;
-			int descent = (int)(size * (float)cellDescent / (float)emHeight) + 2;
+			int ascent = (int)(size * cellAscent / emHeight) + 2;
+			int descent = (int)(size * cellDescent / emHeight) + 2;
 			if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
 			{
-				PointF point = new PointF(0f, (float)descent);
+				PointF point = new PointF(0f, descent);
 				Matrix transform = this.hjsza.Transform;
 				using (StringFormat stringFormat = (StringFormat)StringFormat.GenericTypographic.Clone())
 				{
@@ -1906,7 +1906,7 @@ namespace ElvaRo.WinForms.Charting
 			float y = position.Y;
 			float width = textBounds.Width;
 			float height = textBounds.Height;
-			PointF location = new PointF((float)MathRoutines.RoundToInt(-anchor.X * width), (float)MathRoutines.RoundToInt(-anchor.Y * height));
+			PointF location = new PointF(MathRoutines.RoundToInt(-anchor.X * width), MathRoutines.RoundToInt(-anchor.Y * height));
 			Brush brush = new SolidBrush(ChartExtensions.ToDrawingColor(color));
 			SharedFont fontCopy = ChartExtensions.CloneFont(font);
 			if (this.m_target == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
@@ -1917,7 +1917,7 @@ namespace ElvaRo.WinForms.Charting
 					// The baseline is cell ascent scaled by the font height over the line spacing,
 					// moving the text down so its top rather than its baseline sits at the
 					// location.
-					float baseline = (float)drawFont.FontFamily.GetCellAscent(drawFont.Style) * drawFont.GetHeight() / (float)drawFont.FontFamily.GetLineSpacing(drawFont.Style);
+					float baseline = drawFont.FontFamily.GetCellAscent(drawFont.Style) * drawFont.GetHeight() / drawFont.FontFamily.GetLineSpacing(drawFont.Style);
 					location.Y += baseline;
 					using (StringFormat stringFormat = (StringFormat)StringFormat.GenericTypographic.Clone())
 					{
@@ -2270,8 +2270,8 @@ namespace ElvaRo.WinForms.Charting
 					{
 						// Coordinates are truncated to integers so the border strips meet the
 						// inner rectangle without sub-pixel gaps.
-						int left = (int)(points[l].X - halfWidth - (float)border);
-						int top = (int)(points[l].Y - halfHeight - (float)border);
+						int left = (int)(points[l].X - halfWidth - border);
+						int top = (int)(points[l].Y - halfHeight - border);
 						int right = (int)((float)left + halfWidth * 2f + (float)(border * 2));
 						int bottom = (int)((float)top + halfHeight * 2f + (float)(border * 2));
 						int outerWidth = right - left;
@@ -2294,10 +2294,10 @@ namespace ElvaRo.WinForms.Charting
 						{
 							rectColors[0] = borderColors[l];
 							rectColors[1] = borderColors[l];
-							rectangleRD.X = (float)left;
-							rectangleRD.Y = (float)top;
-							rectangleRD.Width = (float)outerWidth;
-							rectangleRD.Height = (float)border;
+							rectangleRD.X = left;
+							rectangleRD.Y = top;
+							rectangleRD.Width = outerWidth;
+							rectangleRD.Height = border;
 							rectPoints = new PointFloatRD[]
 							{
 								new PointFloatRD(rectangleRD.Left, rectangleRD.Top),
@@ -2306,7 +2306,7 @@ namespace ElvaRo.WinForms.Charting
 							geometry.AddPoints(rectPoints, rectColors);
 							rectangleRD.X = (float)(right - border);
 							rectangleRD.Y = (float)(top + border);
-							rectangleRD.Width = (float)border;
+							rectangleRD.Width = border;
 							rectangleRD.Height = (float)(outerHeight - border * 2);
 							rectPoints = new PointFloatRD[]
 							{
@@ -2314,20 +2314,20 @@ namespace ElvaRo.WinForms.Charting
 								new PointFloatRD(rectangleRD.Right, rectangleRD.Bottom)
 							};
 							geometry.AddPoints(rectPoints, rectColors);
-							rectangleRD.X = (float)left;
+							rectangleRD.X = left;
 							rectangleRD.Y = (float)(bottom - border);
-							rectangleRD.Width = (float)outerWidth;
-							rectangleRD.Height = (float)border;
+							rectangleRD.Width = outerWidth;
+							rectangleRD.Height = border;
 							rectPoints = new PointFloatRD[]
 							{
 								new PointFloatRD(rectangleRD.Left, rectangleRD.Top),
 								new PointFloatRD(rectangleRD.Right, rectangleRD.Bottom)
 							};
 							geometry.AddPoints(rectPoints, rectColors);
-							rectangleRD.X = (float)left;
+							rectangleRD.X = left;
 							rectangleRD.Y = (float)(top + border);
-							rectangleRD.Width = (float)border;
-							rectangleRD.Height = (float)outerHeight - (float)border * 2f;
+							rectangleRD.Width = border;
+							rectangleRD.Height = outerHeight - border * 2f;
 							rectPoints = new PointFloatRD[]
 							{
 								new PointFloatRD(rectangleRD.Left, rectangleRD.Top),
@@ -3244,10 +3244,10 @@ namespace ElvaRo.WinForms.Charting
 			// four triangles, 12 vertices.
 			int boxVertexCount = 24;
 			int checkVertexCount = 12;
-			float left = (float)x;
-			float top = (float)y;
-			float boxSize = (float)size;
-			float borderSize = (float)border;
+			float left = x;
+			float top = y;
+			float boxSize = size;
+			float borderSize = border;
 			PointFloatRD[] vertices = new PointFloatRD[boxVertexCount];
 			int index = 0;
 			vertices[index].X = left;
@@ -3542,7 +3542,7 @@ namespace ElvaRo.WinForms.Charting
 						caliper.m_dAngle = (double)(float)MathRoutines.RadiansAsDegrees(-direction);
 						caliper.m_dBodyThickness = 1.0;
 						caliper.m_dBorderWidth = 0.0;
-						caliper.m_dHeight = (double)arrowWidth;
+						caliper.m_dHeight = arrowWidth;
 						caliper.m_dWidth = 1.0;
 						startGeometries.Add(this.dycld(new PointFloatRD[]
 						{
@@ -3659,7 +3659,7 @@ namespace ElvaRo.WinForms.Charting
 						caliper.m_dAngle = MathRoutines.RadiansAsDegrees(-direction) + 180.0;
 						caliper.m_dBodyThickness = 1.0;
 						caliper.m_dBorderWidth = 0.0;
-						caliper.m_dHeight = (double)arrowWidth;
+						caliper.m_dHeight = arrowWidth;
 						caliper.m_dWidth = 1.0;
 						endGeometries.Add(this.dycld(new PointFloatRD[]
 						{
@@ -3824,8 +3824,8 @@ namespace ElvaRo.WinForms.Charting
 					{
 						for (int j = 0; j < rows; j++)
 						{
-							float tileX = startX + imageWidth * (float)i;
-							float tileY = startY + imageHeight * (float)j;
+							float tileX = startX + imageWidth * i;
+							float tileY = startY + imageHeight * j;
 							tiles[tileIndex].X = tileX;
 							tiles[tileIndex++].Y = tileY;
 						}
@@ -4111,7 +4111,7 @@ namespace ElvaRo.WinForms.Charting
 				// Dash lengths follow the given length divided by a fixed count and the 2-pixel
 				// pen width, since GDI+ scales dash patterns by pen width. Example: length 60
 				// dashes give 60 / 3 / 2 = 10.
-				dashLength = (int)Math.Round((double)length / 3.0 / (double)geometry.m_pen.Width);
+				dashLength = (int)Math.Round(length / 3.0 / (double)geometry.m_pen.Width);
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)dashLength,
@@ -4119,7 +4119,7 @@ namespace ElvaRo.WinForms.Charting
 				};
 				break;
 			case LinePattern.DashDot:
-				dashLength = (int)Math.Round((double)length / 2.4 / (double)geometry.m_pen.Width);
+				dashLength = (int)Math.Round(length / 2.4 / (double)geometry.m_pen.Width);
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)dashLength,
@@ -4129,7 +4129,7 @@ namespace ElvaRo.WinForms.Charting
 				};
 				break;
 			case LinePattern.Dot:
-				dashLength = (int)Math.Round((double)length / 5.0 / (double)geometry.m_pen.Width);
+				dashLength = (int)Math.Round(length / 5.0 / (double)geometry.m_pen.Width);
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)dashLength,
@@ -4137,7 +4137,7 @@ namespace ElvaRo.WinForms.Charting
 				};
 				break;
 			case LinePattern.SmallDot:
-				dashLength = (int)Math.Round((double)length / 7.0 / (double)geometry.m_pen.Width);
+				dashLength = (int)Math.Round(length / 7.0 / (double)geometry.m_pen.Width);
 				geometry.m_pen.DashPattern = new float[]
 				{
 					(float)dashLength,
@@ -4423,7 +4423,7 @@ namespace ElvaRo.WinForms.Charting
 								// Sample x values are the first timestamp plus index over sampling
 								// frequency; at 1000 Hz the tenth sample lies 0.009 after the
 								// first.
-								samplePoints[pointIndex].X = (float)(firstTimeStamp + (double)pointIndex / samplingFrequency);
+								samplePoints[pointIndex].X = (float)(firstTimeStamp + pointIndex / samplingFrequency);
 								samplePoints[pointIndex].Y = sampleData[j][chunkIndex][l];
 								pointIndex++;
 							}
@@ -4509,7 +4509,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 			}
 			line.AddPoints(screenPoints);
-			line.m_pen = new Pen(Color.FromArgb(layout.Color[seriesIndex].Color), (float)layout.LineWidth[seriesIndex]);
+			line.m_pen = new Pen(Color.FromArgb(layout.Color[seriesIndex].Color), layout.LineWidth[seriesIndex]);
 			line.m_pen.LineJoin = LineJoin.Round;
 			segments.m_aDD[seriesIndex] = line;
 		}
@@ -4541,7 +4541,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 			}
 			line.AddPoints(screenPoints);
-			line.m_pen = new Pen(Color.FromArgb(layout.Color[seriesIndex].Color), (float)layout.LineWidth[seriesIndex]);
+			line.m_pen = new Pen(Color.FromArgb(layout.Color[seriesIndex].Color), layout.LineWidth[seriesIndex]);
 			line.m_pen.LineJoin = LineJoin.Round;
 			segments.m_aDD[seriesIndex] = line;
 		}
@@ -4559,8 +4559,8 @@ namespace ElvaRo.WinForms.Charting
 					float size = drawFont.Size;
 					int cellAscent = drawFont.FontFamily.GetCellAscent(drawFont.Style);
 					int cellDescent = drawFont.FontFamily.GetCellDescent(drawFont.Style);
-					font.Ascent = size * (float)cellAscent / (float)emHeight;
-					font.Descent = size * (float)cellDescent / (float)emHeight;
+					font.Ascent = size * cellAscent / emHeight;
+					font.Descent = size * cellDescent / emHeight;
 					font.MetricsStale = false;
 				}
 			}

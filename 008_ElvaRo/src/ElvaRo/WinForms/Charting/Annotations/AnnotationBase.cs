@@ -1901,8 +1901,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // Corners are rounded to whole pixels so that borders and nibs land on pixel
                 // boundaries. Every later use of the corners, including hit-testing and resize
                 // drags, sees these rounded values.
-                corners[i].X = (float)MathRoutines.RoundToInt(corners[i].X);
-                corners[i].Y = (float)MathRoutines.RoundToInt(corners[i].Y);
+                corners[i].X = MathRoutines.RoundToInt(corners[i].X);
+                corners[i].Y = MathRoutines.RoundToInt(corners[i].Y);
                 cornerPoints[i].X = corners[i].X;
                 cornerPoints[i].Y = corners[i].Y;
             }

@@ -481,7 +481,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // The angle and radius fields in the event arguments are always zero here. They are
             // kept so the argument type matches the other annotation kinds.
-            uint nStateFlags = (uint)0;
+            uint nStateFlags = 0;
             bool bCancelRendering = false;
             if (raiseEvent)
             {
@@ -1358,7 +1358,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {
                     natkp.anfjc((int)location.X, out x, false);
-                    amzcq.anfjc((float)location.Y, out y);
+                    amzcq.anfjc(location.Y, out y);
                     navhc.X = x;
                     navhc.Y = y;
                 }

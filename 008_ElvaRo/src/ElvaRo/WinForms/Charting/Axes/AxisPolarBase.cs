@@ -860,7 +860,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// </summary>
 		private void CreateMajorTickStyle()
 		{
-			m_majorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 8};
+			m_majorTickStyle = new AxisTickStyleRound(this) {m_iLineLength = 8};
 			ChartTools.AssignColorUI(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_colorRD);
 			m_majorTickStyle.m_enumAlignment = Alignment.Near;
 			m_majorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_majorTickStyle.m_iLineLength);
@@ -874,10 +874,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// </summary>
 		private void CreateMinorTickStyle()
 		{
-			m_minorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 6};
+			m_minorTickStyle = new AxisTickStyleRound(this) {m_iLineLength = 6};
 
 			// Minor ticks use the major tick colour at half alpha.
-			System.Drawing.Color halfAlphaColor = ChartExtensions.ToColor(RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.natja.A / 2, (int)m_majorTickStyle.natja.R, (int)m_majorTickStyle.natja.G, (int)m_majorTickStyle.natja.B));
+			System.Drawing.Color halfAlphaColor = ChartExtensions.ToColor(RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.natja.A / 2, m_majorTickStyle.natja.R, m_majorTickStyle.natja.G, m_majorTickStyle.natja.B));
 			ChartTools.AssignColorUI(ref m_minorTickStyle.m_colorUI, halfAlphaColor, ref m_minorTickStyle.m_colorRD);
 			m_minorTickStyle.m_enumAlignment = Alignment.Near;
 			m_minorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_minorTickStyle.m_iLineLength);
@@ -891,10 +891,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// </summary>
 		protected void CreateMajorGrid()
 		{
-			m_majorGrid = new GridOptionsRound((IChartNode) this);
+			m_majorGrid = new GridOptionsRound(this);
 
 			// The major grid uses the major tick colour at quarter alpha.
-			System.Drawing.Color halfAlphaColor = ChartExtensions.ToColor(RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.natja.A / 4, (int)m_majorTickStyle.natja.R, (int)m_majorTickStyle.natja.G, (int)m_majorTickStyle.natja.B));
+			System.Drawing.Color halfAlphaColor = ChartExtensions.ToColor(RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.natja.A / 4, m_majorTickStyle.natja.R, m_majorTickStyle.natja.G, m_majorTickStyle.natja.B));
 			ChartTools.AssignColorUI(ref m_majorGrid.m_colorUI, halfAlphaColor, ref m_majorGrid.m_color);
 			m_majorGrid.m_enumPattern = LinePattern.Dot;
 			m_majorGrid.m_iPatternScale = 2;
@@ -911,7 +911,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// </summary>
 		protected void CreateMinorGrid()
 		{
-			m_minorGrid = new GridOptionsRound((IChartNode) this);
+			m_minorGrid = new GridOptionsRound(this);
 
 			// The minor grid is derived from the minor tick colour, not the major one.
 			System.Drawing.Color halfAlphaColor = ChartExtensions.ToColor(new ColorRD((byte)(m_minorTickStyle.natja.A / 4), m_minorTickStyle.natja.R, m_minorTickStyle.natja.G, m_minorTickStyle.natja.B));
@@ -2050,7 +2050,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		{
 			// Takes radians and converts to degrees for PointPolar. DIPs are off by default here,
 			// unlike the public overloads.
-			return ValueToCoord((IPointPolar)new PointPolar(AngleRad.RadToDeg(), Amplitude, null), UseDip).ToRD();
+			return ValueToCoord(new PointPolar(AngleRad.RadToDeg(), Amplitude, null), UseDip).ToRD();
 		}
 
 		/// <summary>
@@ -2158,7 +2158,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				angle += sector.m_dBeginAngle;
 			}
 
-			RenderingDefinitions.PointFloat value = ValueToCoord((IPointPolar)new PointPolar(angle.RadToDeg(), title.m_dragValue.m_Y, null), false).RDConv();
+			RenderingDefinitions.PointFloat value = ValueToCoord(new PointPolar(angle.RadToDeg(), title.m_dragValue.m_Y, null), false).RDConv();
 			value.X += title.m_iDraggedOffsetStartX;
 			value.Y += title.m_iDraggedOffsetStartY;
 

@@ -748,7 +748,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (this.m_bAutoDivSpacing == true)
                 stepCount = (int)(height / (nauxv * (100d + m_dAutoDivSpacePercent) / 100d)) - 1;
             else
-                stepCount = (int)((double)height / (double)m_iGridDivCount) - 1;
+                stepCount = (int)((double)height / m_iGridDivCount) - 1;
 
             // With auto formatting the format depends on the step, and the label height depends on
             // the format, so the step count is estimated, remeasured with the new format, and
@@ -772,7 +772,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 if (this.m_bAutoDivSpacing)
                     newStepCount = (int)(height / (nauxv * (100d + m_dAutoDivSpacePercent) / 100d)) - 1;
                 else
-                    newStepCount = (int)((double)height / (double)nauxv) - 1;
+                    newStepCount = (int)((double)height / nauxv) - 1;
 
                 // The step count never drops below the number of labels already calculated, so a
                 // new pass cannot thin out labels that are already laid out.
@@ -1646,7 +1646,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
                     if (marginPixels != 0 && 2f * marginPixels < height)
                     {
-                        PointInt target = new PointInt((this._viewXY.natrb.Left + this._viewXY.natrb.Left + this._viewXY.natrb.Width) / 2f, (float)MathRoutines.RoundToInt(topY + height / 2f));
+                        PointInt target = new PointInt((this._viewXY.natrb.Left + this._viewXY.natrb.Left + this._viewXY.natrb.Width) / 2f, MathRoutines.RoundToInt(topY + height / 2f));
                         double newMax = (height - 2f * marginPixels) / height;
                         _viewXY.Zoom(target, newMax, false, true, true, false);
                         _viewXY.StopUserInteraction();

@@ -595,8 +595,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 					RenderingDefinitions.PointFloat startLocation = rect.Location;
 					startLocation.X -= pfAnchor.X * rect.Width;
 					startLocation.Y += (1f - pfAnchor.Y) * rect.Height;
-					startLocation.X += (float)m_results.m_padding.Left;
-					startLocation.Y += (float)m_results.m_padding.Top;
+					startLocation.X += m_results.m_padding.Left;
+					startLocation.Y += m_results.m_padding.Top;
 					RenderingDefinitions.PointFloat temLoc = startLocation;
 					AxisRoundBase.RotatePoint(pfRotationOrigin, ref temLoc, rotateAngleAsRads);
 
@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 							labelColor = m_results.m_textColor;
 						}
 						temLoc = rectTitle.Location + new RenderingDefinitions.PointFloat(rectTitle.Size.Width / 2, rectTitle.Size.Height / 2);
-						RenderingDefinitions.PointFloat pfRectAnchor = new RenderingDefinitions.PointFloat(temLoc.X, temLoc.Y - (float)m_results.m_padding.Top - rectTitle.Size.Height / 2f);
+						RenderingDefinitions.PointFloat pfRectAnchor = new RenderingDefinitions.PointFloat(temLoc.X, temLoc.Y - m_results.m_padding.Top - rectTitle.Size.Height / 2f);
 						AxisRoundBase.RotatePoint(pfRotationOrigin, ref temLoc, rotateAngleAsRads);
 						temLoc += shift;
 						if (m_bShowColorIndicator) {

@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             this.m_bShowPolarAxisIndicator = true;
 
-            this.m_Configure = new ConfigurePolar((IChartNode)this);
+            this.m_Configure = new ConfigurePolar(this);
 
             // The result table is off by default for polar cursors; AddResultTableRows does
             // nothing until it is enabled.

@@ -798,10 +798,10 @@ namespace ElvaRo.WinForms.Charting.Printing
             // PageSettings margins are in hundredths of an inch, and 0.254 converts them to
             // millimetres: 100 becomes 25.4 mm. NumericUpDown throws ArgumentOutOfRangeException
             // for values above its Maximum of 200.
-            this.bottomMarginUpDown.Value = (decimal)pageSettings.Margins.Bottom * new decimal(254, 0, 0, false, 3);
-            this.leftMarginUpDown.Value = (decimal)pageSettings.Margins.Left * new decimal(254, 0, 0, false, 3);
-            this.rightMarginUpDown.Value = (decimal)pageSettings.Margins.Right * new decimal(254, 0, 0, false, 3);
-            this.topMarginUpDown.Value = (decimal)pageSettings.Margins.Top * new decimal(254, 0, 0, false, 3);
+            this.bottomMarginUpDown.Value = pageSettings.Margins.Bottom * new decimal(254, 0, 0, false, 3);
+            this.leftMarginUpDown.Value = pageSettings.Margins.Left * new decimal(254, 0, 0, false, 3);
+            this.rightMarginUpDown.Value = pageSettings.Margins.Right * new decimal(254, 0, 0, false, 3);
+            this.topMarginUpDown.Value = pageSettings.Margins.Top * new decimal(254, 0, 0, false, 3);
             this.MarkChanged();
         }
 

@@ -818,7 +818,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         groupOffset = num8 + num7 / 2.0;
                         // Here the group is chosen by the value index itself, not by a stored
                         // group index.
-                        x = m_XAxis.m_dMinimum + groupOffset + (double)valueIndex * groupStep + barStep * m_aValues[valueIndex].m_dDrawGroupIndex;
+                        x = m_XAxis.m_dMinimum + groupOffset + valueIndex * groupStep + barStep * m_aValues[valueIndex].m_dDrawGroupIndex;
                         barWidth = (float)num4;
                         baseY = m_dBaseLevel;
                         break;
@@ -892,7 +892,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num7 = view3D.m_barViewOptions.m_iBarSeriesMaxValueCount;
             double num8 = (m_ZAxis.m_dMaximum - m_ZAxis.m_dMinimum) / num6;
             // World units per pixel along X, used to turn pixel layout values into axis units.
-            double num10 = num2 / (double)view3D.m_dimensions.m_dWidth;
+            double num10 = num2 / view3D.m_dimensions.m_dWidth;
             double num11 = view3D.m_barViewOptions.m_dBarSpacing;
             // Manhattan and stacked modes show one title per series; the grouped modes add one
             // title per bar inside the loop below.
@@ -903,7 +903,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     case BarViewGrouping3D.Manhattan:
                         {
                             Views.View3D.BarItemDrawData barDrawData3D4 = new Views.View3D.BarItemDrawData(this, BarDrawItemType3D.Title);
-                            SharpDX.Vector3 vector5 = view3D.Point3DToCoordW(m_XAxis.m_dMaximum, m_dBaseLevel, m_ZAxis.m_dMinimum + num8 / 2.0 + (double)andci * num8, this);
+                            SharpDX.Vector3 vector5 = view3D.Point3DToCoordW(m_XAxis.m_dMaximum, m_dBaseLevel, m_ZAxis.m_dMinimum + num8 / 2.0 + andci * num8, this);
                             SharpDX.Vector3 position = new SharpDX.Vector3((float)(vector5.X + m_title.m_worldOffset.X), (float)(vector5.Y + m_title.m_worldOffset.Y), (float)(vector5.Z + m_title.m_worldOffset.Z));
                             barDrawData3D4.m_boundingBox.Minimum = position;
                             barDrawData3D4.m_boundingBox.Maximum = position;
@@ -1272,7 +1272,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 double m_iBarSeriesVisibleCount = view3D.m_barViewOptions.m_iBarSeriesVisibleCount;
                 double m_iBarSeriesMaxValueCount = view3D.m_barViewOptions.m_iBarSeriesMaxValueCount;
                 double num2 = (m_ZAxis.m_dMaximum - m_ZAxis.m_dMinimum) / m_iBarSeriesVisibleCount;
-                double num3 = (m_XAxis.m_dMaximum - m_XAxis.m_dMinimum) / (double)view3D.m_dimensions.m_dWidth;
+                double num3 = (m_XAxis.m_dMaximum - m_XAxis.m_dMinimum) / view3D.m_dimensions.m_dWidth;
                 double m_dBarSpacing = view3D.m_barViewOptions.m_dBarSpacing;
                 double groupSpacing = 0.0;
                 double barStep = 0.0;

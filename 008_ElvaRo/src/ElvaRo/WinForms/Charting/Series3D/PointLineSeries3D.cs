@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         for (int i = 0; i < m_worldPositions.Length; ++i)
         {
-          int index = (int)m_worldPositions[i].Index;
+          int index = m_worldPositions[i].Index;
 
           m_renderColors[i] = RenderingDefinitions.ColorRD.FromArgb(m_points[index].Color.A,
             m_points[index].Color.R, m_points[index].Color.G, m_points[index].Color.B);
@@ -1145,7 +1145,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         m_bPositionsChanged = true;
       }
 
-      ExecPropertyChanged((object)this, (object)this, 0, "");
+      ExecPropertyChanged(this, this, 0, "");
     }
 
     #endregion
@@ -1317,7 +1317,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
               if (bBuildPointColors)
               {
-                int index = (int)m_worldPositions[i].Index;
+                int index = m_worldPositions[i].Index;
                 // The bound check guards against a world position whose Index lies outside the
                 // stored array. Such an entry keeps colour 0.
                 if (this.m_pointsType == PointsType3D.Points && m_points != null && index < m_points.Length)
@@ -1332,7 +1332,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
               if (bBuildPointSizes)
               {
-                int index = (int)m_worldPositions[i].Index;
+                int index = m_worldPositions[i].Index;
                 if (m_points != null && index < m_points.Length)
                 {
                   if (this.m_pointStyle.m_shapeType == ShapeType.Shape3D)
@@ -1346,9 +1346,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 }
               }
 
-              positions[i].X = (float)m_worldPositions[i].X;
-              positions[i].Y = (float)m_worldPositions[i].Y;
-              positions[i].Z = (float)m_worldPositions[i].Z;
+              positions[i].X = m_worldPositions[i].X;
+              positions[i].Y = m_worldPositions[i].Y;
+              positions[i].Z = m_worldPositions[i].Z;
 
               if (colors != null)
               {
@@ -1421,7 +1421,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             for (int i = 0; i < iPointCount; ++i)
             {
-              m_lineTransforms[i] = Matrix.Translation((float)m_worldPositions[i].X, (float)m_worldPositions[i].Y, (float)m_worldPositions[i].Z);
+              m_lineTransforms[i] = Matrix.Translation(m_worldPositions[i].X, m_worldPositions[i].Y, m_worldPositions[i].Z);
             }
           }
 
@@ -1444,9 +1444,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
               // to index 0, which closes the line.
               if (m_worldPositions[i].Index == m_worldPositions[i + 1].Index - 1 || m_worldPositions[i].Index == this.m_iPointCount - 1 && m_worldPositions[i + 1].Index == 0)
               {
-                verticesArray[iOut].X = (float)m_worldPositions[i].X;
-                verticesArray[iOut].Y = (float)m_worldPositions[i].Y;
-                verticesArray[iOut].Z = (float)m_worldPositions[i].Z;
+                verticesArray[iOut].X = m_worldPositions[i].X;
+                verticesArray[iOut].Y = m_worldPositions[i].Y;
+                verticesArray[iOut].Z = m_worldPositions[i].Z;
 
                 if (this.m_pointsType == PointsType3D.Points)
                 {
@@ -1458,9 +1458,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 }
                 iOut++;
 
-                verticesArray[iOut].X = (float)m_worldPositions[i + 1].X;
-                verticesArray[iOut].Y = (float)m_worldPositions[i + 1].Y;
-                verticesArray[iOut].Z = (float)m_worldPositions[i + 1].Z;
+                verticesArray[iOut].X = m_worldPositions[i + 1].X;
+                verticesArray[iOut].Y = m_worldPositions[i + 1].Y;
+                verticesArray[iOut].Z = m_worldPositions[i + 1].Z;
 
                 if (this.m_pointsType == PointsType3D.Points)
                 {
@@ -1490,9 +1490,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             for (int i = 0; i < iPointCount; ++i)
             {
-              verticesArray[i].X = (float)m_worldPositions[i].X;
-              verticesArray[i].Y = (float)m_worldPositions[i].Y;
-              verticesArray[i].Z = (float)m_worldPositions[i].Z;
+              verticesArray[i].X = m_worldPositions[i].X;
+              verticesArray[i].Y = m_worldPositions[i].Y;
+              verticesArray[i].Z = m_worldPositions[i].Z;
 
               if (this.m_pointsType == PointsType3D.Points)
               {
@@ -1562,7 +1562,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         end.Y = (float)(m_pointStyle.m_size.m_dHeight / 2);
         end.Z = (float)(m_pointStyle.m_size.m_dDepth / 2);
 
-        SharpDX.Vector3 translate = new SharpDX.Vector3((float)m_worldPositions[i].X, m_worldPositions[i].Y, m_worldPositions[i].Z);
+        SharpDX.Vector3 translate = new SharpDX.Vector3(m_worldPositions[i].X, m_worldPositions[i].Y, m_worldPositions[i].Z);
 
         // The size factor is read by loop position i, not by the world position's data index, and
         // the previous factor is carried over when individual sizes are off.
@@ -1833,8 +1833,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
           float distToRayMin = float.MaxValue;
           for (int i = 0; i < pointsWithIndex.Length - 1; ++i)
           {
-            start3d = new SharpDX.Vector3((float)pointsWithIndex[i].X, (float)pointsWithIndex[i].Y, (float)pointsWithIndex[i].Z);
-            end3d = new SharpDX.Vector3((float)pointsWithIndex[i + 1].X, (float)pointsWithIndex[i + 1].Y, (float)pointsWithIndex[i + 1].Z);
+            start3d = new SharpDX.Vector3(pointsWithIndex[i].X, pointsWithIndex[i].Y, pointsWithIndex[i].Z);
+            end3d = new SharpDX.Vector3(pointsWithIndex[i + 1].X, pointsWithIndex[i + 1].Y, pointsWithIndex[i + 1].Z);
 
             // Checks whether line segment is under the screen position, and hit point is visible.
             float fDistToRay;
@@ -1851,7 +1851,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 {
                   distToRayMin = fDistToRay;
                   HitInfo hi;
-                  hi.Index = (int)pointsWithIndex[i].Index;
+                  hi.Index = pointsWithIndex[i].Index;
                   hi.Distance = fDistToRay;
                   hi.HitPoint = vHit;
                   hi.RayOrigin = ray3D.Position;
@@ -1920,7 +1920,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
               // When no world positions are known, or i runs past them, the box is tested without
               // the visibility check.
-              if (points == null || i >= points.Length || m_Chart.IsInsideSectionClipBounds3D(this, new SharpDX.Vector3((float)points[i].X, (float)points[i].Y, (float)points[i].Z)))
+              if (points == null || i >= points.Length || m_Chart.IsInsideSectionClipBounds3D(this, new SharpDX.Vector3(points[i].X, points[i].Y, points[i].Z)))
               {
                 if (ray3D.Intersects(ref m_pointHitBoxes[i], out hit))
                 {
@@ -2351,7 +2351,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         if (m_bCursorOnLine && this.m_iCursorIndex < this.m_iPointCount - 1)
         {
           RenderingDefinitions.ColorRD cEnd = GetPointColor(this.m_iCursorIndex + 1);
-          return cStart.CalculateGradient(cEnd, (double)m_fCursorSegmentRatio * 100.0);
+          return cStart.CalculateGradient(cEnd, m_fCursorSegmentRatio * 100.0);
         }
         return cStart;
       }
@@ -3298,14 +3298,14 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       public SortedPoint(SeriesPointCompact3D point, int index)
       {
-        Value = new PointDouble3D((double)point.X, (double)point.Y, (double)point.Z);
+        Value = new PointDouble3D(point.X, point.Y, point.Z);
         ScreenPosition = new PointInt(-2147483647, -2147483647);
         Index = index;
       }
 
       public SortedPoint(SeriesPointCompactColored3D point, int index)
       {
-        Value = new PointDouble3D((double)point.X, (double)point.Y, (double)point.Z);
+        Value = new PointDouble3D(point.X, point.Y, point.Z);
         ScreenPosition = new PointInt(-2147483647, -2147483647);
         Index = index;
       }

@@ -188,8 +188,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 				// Cell sizes divide by rows minus one, since the first and last rows sit on the
 				// range edges. Example: 5 rows over 360 degrees give a 90 degree step. A single
 				// row or column divides by zero.
-				m_fDxCellSizeAngle = (float)((renderedEndAngle - renderedBeginAngle) / (double)angleSteps);
-				m_fDxCellSizeRadius = (float)((m_dMaxRadius - m_dMinRadius) / (double)amplitudeSteps);
+				m_fDxCellSizeAngle = (float)((renderedEndAngle - renderedBeginAngle) / angleSteps);
+				m_fDxCellSizeRadius = (float)((m_dMaxRadius - m_dMinRadius) / amplitudeSteps);
 			}
 		}
 
@@ -253,7 +253,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 				return new PointDouble3D(double.NaN, double.NaN, double.NaN);
 			}
 			PointDouble3D result = new PointDouble3D(double.NaN, double.NaN, double.NaN);
-			if (!((object)m_Parent is ViewPolar) || m_arrDataIntensities2Dim == null)
+			if (!(m_Parent is ViewPolar) || m_arrDataIntensities2Dim == null)
 			{
 				return result;
 			}

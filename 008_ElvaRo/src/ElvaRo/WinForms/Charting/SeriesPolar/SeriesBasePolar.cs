@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 else if (enumPlotStyle == PolarColorStyle.PalettedByAngle)
                     indicesForPalettedColoring[i] = (float)pt.Angle;
                 else if (enumPlotStyle == PolarColorStyle.PalettedByValue)
-                    indicesForPalettedColoring[i] = (float)pt.Value;
+                    indicesForPalettedColoring[i] = pt.Value;
             }
 
             m_bStateFlag = true;
@@ -708,7 +708,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 // result and the method returns immediately on success.
                 if(m_Chart.m_viewPolar.m_dataCursor.m_bSnapToNearestDataPoint)
                 {
-                    if(SolveNearestDataPointByCoord((double)ptScreenLocationParam.X, (double)ptScreenLocationParam.Y, out double newNearestRelativeX, out double newNearestRelativeY))
+                    if(SolveNearestDataPointByCoord(ptScreenLocationParam.X, ptScreenLocationParam.Y, out double newNearestRelativeX, out double newNearestRelativeY))
                     {
                         var scr = m_axisPolar.ValueToCoordDouble(newNearestRelativeX, newNearestRelativeY, false);
                         ptNearest = new RenderingDefinitions.PointFloat(scr.X, scr.Y);

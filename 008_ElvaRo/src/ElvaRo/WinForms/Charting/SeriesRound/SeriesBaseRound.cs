@@ -763,7 +763,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 				}
 				else if ((obj is RoundAxisTitle))
 				{
-					value |= (uint) Repaint.Chart;
+					value |= Repaint.Chart;
 				}
 			}
 

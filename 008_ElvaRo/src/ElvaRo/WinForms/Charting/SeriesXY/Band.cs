@@ -41,7 +41,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <param name="axisX"></param>
         /// <param name="axisY"></param>
         public Band(Views.ViewXY.ViewXY owner, Axes.AxisX axisX, Axes.AxisY axisY)
-            : base((IChartNode)owner)
+            : base(owner)
         {
             m_axisX = axisX;
             m_axisY = axisY;
@@ -1126,14 +1126,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         int minDist = (m_dBorderWidth / 2.0) > 5.0 ? (int)m_dBorderWidth / 2 : 5;
                         if (bIsOverBegin)
                         {
-                            if (Math.Abs((itmLeft.X + itmLeft.Width / 2.0f) - (float)x) <= (float)minDist)
+                            if (Math.Abs((itmLeft.X + itmLeft.Width / 2.0f) - x) <= minDist)
                             {
                                 bIsOverBegin = false;
                             }
                         }
                         else if (bIsOverEnd)
                         {
-                            if (Math.Abs((itmRight.X + itmRight.Width / 2.0f) - (float)x) <= (float)minDist)
+                            if (Math.Abs((itmRight.X + itmRight.Width / 2.0f) - x) <= minDist)
                             {
                                 bIsOverEnd = false;
                             }
@@ -1161,7 +1161,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     if (bIsOverBegin | bIsOverEnd)
                     {
                         int minDist = (m_dBorderWidth / 2.0) > 5.0 ? (int)m_dBorderWidth / 2 : 5;
-                        if (Math.Abs((m_rectBand.Top + m_rectBand.Height / 2.0f) - (float)y) <= (float)minDist)
+                        if (Math.Abs((m_rectBand.Top + m_rectBand.Height / 2.0f) - y) <= minDist)
                         {
                             bIsOverBegin = bIsOverEnd = false;
                         }

@@ -1729,7 +1729,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bool grabVisible, out float offsetX, out float scaleX)
         {
             offsetX = 0;
-            float widthRatio = (float)m_Chart.ibitf() / (float)m_Chart.lmtct;
+            float widthRatio = m_Chart.ibitf() / (float)m_Chart.lmtct;
             if (!nauch)
             {
                 scaleX = uwnvn(widthRatio, maxX - minX, m_Chart.lmtct);
@@ -2071,7 +2071,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if (!(m_Parent is ViewXY)) return;
             if (m_bVisible)
             {
-                LineStyle lineStyle = new LineStyle((IChartNode)null);
+                LineStyle lineStyle = new LineStyle(null);
                 lineStyle.Width = m_dLineWidth;
                 lineStyle.Pattern = LinePattern.Solid;
                 lineStyle.Color = natja.ToColor();

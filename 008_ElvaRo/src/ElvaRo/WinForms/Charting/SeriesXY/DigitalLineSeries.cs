@@ -1350,7 +1350,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		public override bool IsPositionOver(int x, int y, bool useDIP = true)
 		{
 			if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
-			if (useDIP) y = (int)DpiHelper.DipToPx((float)y, false);
+			if (useDIP) y = (int)DpiHelper.DipToPx(y, false);
 			double vX, vY;
 			if (this.m_Chart != null && this.natkp != null && this.natkq != null && 0 < this.natwq)
 			{

@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			base.Construct();
 			this.InstantiateErrorBarSettings();
 		}
-		private void InstantiateErrorBarSettings() { this.m_errorBarSettings = new ErrorBarSettings((ElvaRo.WinForms.Charting.IChartNode)this); }
+		private void InstantiateErrorBarSettings() { this.m_errorBarSettings = new ErrorBarSettings(this); }
 
 		#region Set methods
 		private void SetPoints(SeriesPoint [] aData)
@@ -2869,7 +2869,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             coordResultIndex = (int)(y2_Zoomed + (xCoord - x1) / dAngle * y2_y1Zoomed);
                             // If the far-end coordinate is outside int range, the Y is computed
                             // from the other end instead.
-                            if (y2_Zoomed < (float)int.MinValue || (float)int.MaxValue < y2_Zoomed)
+                            if (y2_Zoomed < int.MinValue || int.MaxValue < y2_Zoomed)
                             {
                                 coordResultIndex = (int)(y1_Zoomed - (x2 - xCoord) / dAngle * y2_y1Zoomed);
                             }

@@ -548,7 +548,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (m_pointStyle.m_enumShape == Shape.Flag || m_pointStyle.m_enumShape == Shape.FlagLightning)
 				{
 					float fAngle = (float)MathRoutines.DegreesAsRadians(m_pointStyle.m_dAngle);
-					Vector2 v1 = new Vector2(0.0f, (float)nHeight);
+					Vector2 v1 = new Vector2(0.0f, nHeight);
 					Vector4 v = Vector2.Transform(v1, Matrix.RotationZ(fAngle));
 					v1.X = v.X / 4.0f;
 					v1.Y = v.Y / 4.0f;

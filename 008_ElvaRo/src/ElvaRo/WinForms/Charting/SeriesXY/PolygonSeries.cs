@@ -300,7 +300,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <param name="axisY">Y axis.</param>
 		public PolygonSeries(Views.ViewXY.ViewXY owner, Axes.AxisX axisX, Axes.AxisY axisY)
 			:
-			base((IChartNode)owner)
+			base(owner)
 		{
 			this.natkq = axisY; this.natkp = axisX;
 
@@ -1509,7 +1509,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			int focusedGridKey = natkp.xqrmz(dataPointPx.X);
 			global::Lcal xa = natkp.xqrnz((int)dataPointPx.X, 0, focusedGridKey, true);
-			if (xa == (global::Lcal)null) return rt;
+			if (xa == null) return rt;
 
 			float nClosestDist = float.MaxValue;
 			int nClosestIndex = -1;

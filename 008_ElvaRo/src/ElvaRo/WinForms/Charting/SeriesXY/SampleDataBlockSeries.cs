@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             sds.m_eLimitYToSegment = eSeg;
             // Only a redraw is requested with no flags, because the segment limit does not change
             // the sample data.
-            sds.InvalidateChart((int)0);
+            sds.InvalidateChart(0);
         }
         #endregion
 
@@ -764,7 +764,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
             bool bAscending = !xAxis.m_bReversed;
-            double dValue = m_dFirstSampleTimeStamp + (double)nauay / m_dSamplingFrequency;
+            double dValue = m_dFirstSampleTimeStamp + nauay / m_dSamplingFrequency;
             firstX = xAxis.ValueToCoordNonDPI(dValue);
 
             if (bAscending)
@@ -1157,7 +1157,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // A full linear scan over every sample, so the cost grows with the point count.
                 for (int i = 0; i < maxpoints; i++)
                 {
-                    double dx = ((m_dFirstSampleTimeStamp + (double)i / m_dSamplingFrequency) - xValue) * xFactor;
+                    double dx = ((m_dFirstSampleTimeStamp + i / m_dSamplingFrequency) - xValue) * xFactor;
                     _y = GetSampleAtIndex(i);
                     float dy = (float)((_y - yValue) * yFactor);
                     nearestDist = dx * dx + dy * dy;
@@ -1180,7 +1180,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 nearestDistance = float.MaxValue;
                 for (int i = 0; i < maxpoints; i++)
                 {
-                    x = m_axisX.ValueToCoord(this.m_dFirstSampleTimeStamp + ((double)i / m_dSamplingFrequency), true);
+                    x = m_axisX.ValueToCoord(this.m_dFirstSampleTimeStamp + (i / m_dSamplingFrequency), true);
                     y = GetSampleAtIndex(i);
                     y = m_axisY.ValueToCoordNonDPI(y);
                     distanceX = x - xValueInCoords;

@@ -1842,7 +1842,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         for (int i = 0; i < barSeries.m_drawHelper.m_listBarFills.Count; ++i)
                         {
-                            barSeries.m_drawHelper.m_listBarFills[i] = new Fill((IChartNode)barSeries.m_fill);
+                            barSeries.m_drawHelper.m_listBarFills[i] = new Fill(barSeries.m_fill);
                         }
                         changes |= (uint)NotifyPropertyFlags.InvalidateData;
                         changes |= (uint)NotifyPropertyFlags.InteractionBreak;

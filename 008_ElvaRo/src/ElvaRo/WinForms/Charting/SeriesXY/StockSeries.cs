@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <param name="axisY">Y axis.</param>
 		public StockSeries(Views.ViewXY.ViewXY owner, Axes.AxisX axisX, Axes.AxisY axisY)
 			:
-			base((IChartNode)owner)
+			base(owner)
 		{
 			this.natkq = axisY; this.natkp = axisX;
 

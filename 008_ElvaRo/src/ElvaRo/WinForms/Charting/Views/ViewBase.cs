@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     MarginsChangedEventHandler combined = (MarginsChangedEventHandler)Delegate.Combine(original, value);
                     current = System.Threading.Interlocked.CompareExchange<MarginsChangedEventHandler>(ref this.MarginsChangedEvent, combined, original);
                 }
-                while ((object)current != (object)original);
+                while (current != (object)original);
             }
             remove
             {
@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     MarginsChangedEventHandler combined = (MarginsChangedEventHandler)Delegate.Remove(original, value);
                     current = System.Threading.Interlocked.CompareExchange<MarginsChangedEventHandler>(ref this.MarginsChangedEvent, combined, original);
                 }
-                while ((object)current != (object)original);
+                while (current != (object)original);
             }
         }
 
@@ -222,7 +222,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 // Only the first stored message is exposed; an empty list reads as an empty
                 // string.
                 if (this.m_customMessages.Count > 0)
-                    return (string)this.m_customMessages[0];
+                    return this.m_customMessages[0];
                 return "";
             }
             set
@@ -1760,7 +1760,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = item;
                 bHandled = true;
             }
-            else if (item.m_eInteraction == UserInteractiveObject.InteractionState.Idle && this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)item)
+            else if (item.m_eInteraction == UserInteractiveObject.InteractionState.Idle && this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == item)
             {
                 // A selected annotation stays captured even once it is idle.
                 if (item is AnnotationBase)
@@ -1915,7 +1915,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 // The exit flag is set when this item is the captured object, even if it does not
                 // handle the event.
-                bExit = bExit | this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)item;
+                bExit = bExit | this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == item;
                 if (item.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false))
                 {
                     if (!interactedObjectFirst)
@@ -2010,7 +2010,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                 for (int i = 0; i < countAnnotations; i++)
                 {
-                    annotationList.Add((AnnotationBase)viewXy.m_listAnnotations[i]);
+                    annotationList.Add(viewXy.m_listAnnotations[i]);
                 }
             }
             else if (views is ViewPolar.ViewPolarBase)
@@ -2021,7 +2021,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                 for (int i = 0; i < countAnnotations; i++)
                 {
-                    annotationList.Add((AnnotationBase)viewPolar.m_listAnnotations[i]);
+                    annotationList.Add(viewPolar.m_listAnnotations[i]);
                 }
             }
             else if (views is View3D.View3D)
@@ -2032,7 +2032,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                 for (int i = 0; i < countAnnotations; i++)
                 {
-                    annotationList.Add((AnnotationBase)view3D.m_listAnnotations[i]);
+                    annotationList.Add(view3D.m_listAnnotations[i]);
                 }
             }
             else if (views is ViewPie3D.ViewPie3D)
@@ -2043,7 +2043,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                 for (int i = 0; i < countAnnotations; i++)
                 {
-                    annotationList.Add((AnnotationBase)view3DPie.m_listAnnotations[i]);
+                    annotationList.Add(view3DPie.m_listAnnotations[i]);
                 }
             }
 

@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls.LiteZoomBar
                         // Zoom keeps the aspect ratio and centres the image. A 1200x320 bitmap in
                         // a 600x200 box gives scale 0.5, drawn as 600x160 with offsetY = (200 -
                         // 160) / 2 = 20.
-                        double scale = Math.Min((double)clientWidth / imageWidth, (double)clientHeight / imageHeight);
+                        double scale = Math.Min(clientWidth / imageWidth, clientHeight / imageHeight);
                         double drawnClientWidth = imageWidth * scale;
                         double drawnClientHeight = imageHeight * scale;
                         double offsetX = (clientWidth - drawnClientWidth) / 2.0;
@@ -41,7 +41,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls.LiteZoomBar
 
                 case PictureBoxSizeMode.StretchImage:
                     // Scales each axis independently, no centering offset.
-                    return ((double)clientWidth / imageWidth, (double)clientHeight / imageHeight, 0, 0);
+                    return (clientWidth / imageWidth, clientHeight / imageHeight, 0, 0);
 
                 case PictureBoxSizeMode.CenterImage:
                     return (1, 1, (clientWidth - imageWidth) / 2.0, (clientHeight - imageHeight) / 2.0);

@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				// The stored int is read back through ColorRD so each channel can be handed to
 				// Color.FromArgb. White by default.
 				ElvaRo.RenderingDefinitions.ColorRD temp = new ElvaRo.RenderingDefinitions.ColorRD(LineColorInt);
-				return Color.FromArgb((int)temp.A, (int)temp.R, (int)temp.G, (int)temp.B);
+				return Color.FromArgb(temp.A, temp.R, temp.G, temp.B);
 			}
 			set
 			{

@@ -107,7 +107,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		/// Constructor for default light.
 		/// </summary>
 		public Light3D()
-			: this((IChartNode)null)
+			: this(null)
 		{
 		}
 

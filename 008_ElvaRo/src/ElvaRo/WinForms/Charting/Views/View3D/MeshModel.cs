@@ -910,7 +910,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else m_aTextureCoordinates = null;
             if (bitmap != null)
-                m_bitmapData = (IBitmapData)new BitmapDataWinForms(bitmap, false);
+                m_bitmapData = new BitmapDataWinForms(bitmap, false);
             else
                 m_bitmapData = null;
             m_textureWrapMode = textureWrapMode;
@@ -1358,7 +1358,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         public void UpdateFillBitmap(System.Drawing.Bitmap bitmap)
         {
             IBitmapData updateBitmapData = null;
-            if (bitmap != null) updateBitmapData = (IBitmapData)new BitmapDataWinForms(bitmap, false);
+            if (bitmap != null) updateBitmapData = new BitmapDataWinForms(bitmap, false);
             // The new bitmap is accepted only when a bitmap already exists and both have the same
             // width and height. A null bitmap, a first bitmap or a different size is ignored
             // without notice.

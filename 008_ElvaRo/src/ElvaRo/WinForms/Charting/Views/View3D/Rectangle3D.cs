@@ -429,7 +429,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Rotation angles are stored in degrees and converted to radians here, e.g. 90 becomes
             // about 1.5708. Yaw takes the Y angle and pitch takes the X angle, so the X, Y and Z
             // order in the Rotation point does not match the argument order.
-            SharpDX.Matrix rot = SharpDX.Matrix.RotationYawPitchRoll((float)(Math.PI * (double)m_rotation.m_dY / 180.0), (float)(Math.PI * (double)m_rotation.m_dX / 180.0), (float)(Math.PI * (double)m_rotation.m_dZ / 180.0));
+            SharpDX.Matrix rot = SharpDX.Matrix.RotationYawPitchRoll((float)(Math.PI * m_rotation.m_dY / 180.0), (float)(Math.PI * m_rotation.m_dX / 180.0), (float)(Math.PI * m_rotation.m_dZ / 180.0));
             // The center is given in axis values and mapped to view space by the bound axis. These
             // calls throw if the axes are still unresolved, so CreateGraphics or ChildParentObject
             // must have run ResolveAxes first.

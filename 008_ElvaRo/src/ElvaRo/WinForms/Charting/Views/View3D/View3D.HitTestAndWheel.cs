@@ -1052,7 +1052,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_ptSeriesBoundingBoxMax = new PointDouble3D();
 
             // The click test routine is rebuilt with this view and the restored frame box.
-            natxx = new ElvaRo.WinForms.Charting.Components.ViewFrameBox((IChartNode)this, m_frameBoxInt);
+            natxx = new ElvaRo.WinForms.Charting.Components.ViewFrameBox(this, m_frameBoxInt);
 
             // All six walls are dereferenced without a null check, so a deserialized view must
             // contain every wall.

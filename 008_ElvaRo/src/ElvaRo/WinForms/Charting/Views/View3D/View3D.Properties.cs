@@ -708,7 +708,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The old data cursor is disposed only when a different object replaces it. Assigning
             // the same instance again must not dispose the cursor that stays in use. The casts to
             // object force a reference comparison, so any overloaded != on the type is bypassed.
-            if (m_dataCursor != null && (object)m_dataCursor != (object)dataCursor)
+            if (m_dataCursor != null && m_dataCursor != dataCursor)
             {
                 m_dataCursor.Dispose();
             }

@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 foreach ( Polygon3D polygon in m_listPolygons ) {
 
-                    objects.Add( ( UserInteractiveObject ) polygon );
+                    objects.Add(polygon);
                 }
             }
 
@@ -203,7 +203,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 foreach ( Rectangle3D rect in m_listRectangles ) {
 
-                    objects.Add( ( UserInteractiveObject ) rect );
+                    objects.Add(rect);
                 }
             }
 
@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 foreach ( MeshModel obj in m_listMeshModels ) {
 
-                    objects.Add( ( UserInteractiveObject ) obj );
+                    objects.Add(obj);
                 }
             }
 
@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                         list = new List<SeriesBase3D>();
                     }
 
-                    list.Add( ( SeriesBase3D ) series3D );
+                    list.Add(series3D);
                 }
             }
 
@@ -307,7 +307,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 foreach ( PointLineSeries3D series3D in m_listPointLineSeries3D ) {
 
-                    refs.Add( ( SeriesBase3D ) series3D );
+                    refs.Add(series3D);
                 }
             }
 
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 foreach ( BarSeries3D series3D in m_listBarSeries3D ) {
 
-                    refs.Add( ( SeriesBase3D ) series3D );
+                    refs.Add(series3D);
                 }
             }
 
@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 foreach ( WaterfallSeries3D series3D in m_listWaterfallSeries3D ) {
 
-                    list.Add( ( SurfaceSeries3DBase ) series3D );
+                    list.Add(series3D);
                 }
             }
 
@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 foreach ( SurfaceGridSeries3D series3D in m_listSurfaceGridSeries3D ) {
 
-                    list.Add( ( SurfaceSeries3DBase ) series3D );
+                    list.Add(series3D);
                 }
             }
 
@@ -374,7 +374,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 foreach ( SurfaceMeshSeries3D series3D in m_listSurfaceMeshSeries3D ) {
 
-                    list.Add( ( SurfaceSeries3DBase ) series3D );
+                    list.Add(series3D);
                 }
             }
 
@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                     if ( series.m_bIncludeInAutoFit ) {
 
-                        refs.Add( ( SeriesBase3D ) series );
+                        refs.Add(series);
                     }
                 }
             }
@@ -630,7 +630,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                     if ( series.m_bIncludeInAutoFit ) {
 
-                        refs.Add( ( SeriesBase3D ) series );
+                        refs.Add(series);
                     }
                 }
             }
@@ -640,7 +640,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 if ( series.m_bIncludeInAutoFit ) {
 
-                    refs.Add( ( SeriesBase3D ) series );
+                    refs.Add(series);
                 }
             }
 
@@ -648,7 +648,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 if ( series.m_bIncludeInAutoFit ) {
 
-                    refs.Add( ( SeriesBase3D ) series );
+                    refs.Add(series);
                 }
             }
 
@@ -656,7 +656,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 if ( series.m_bIncludeInAutoFit ) {
 
-                    refs.Add( ( SeriesBase3D ) series );
+                    refs.Add(series);
                 }
             }
 
@@ -717,7 +717,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                     if (series.m_XAxis == axis || series.m_YAxis == axis || series.m_ZAxis == axis)
                     {
-                        refs.Add((SeriesBase3D)series);
+                        refs.Add(series);
                     }
                 }
             }
@@ -734,7 +734,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                     if(series.m_XAxis == axis || series.m_YAxis == axis || series.m_ZAxis == axis ) {
 
-                        refs.Add( ( SeriesBase3D ) series );
+                        refs.Add(series);
                     }
                 }
             }
@@ -753,7 +753,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                     if(series.m_XAxis == axis || series.m_YAxis == axis || series.m_ZAxis == axis ) {
 
-                        refs.Add( ( SeriesBase3D ) series );
+                        refs.Add(series);
                     }
                 }
             }
@@ -769,7 +769,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                     if(series.m_XAxis == axis || series.m_YAxis == axis || series.m_ZAxis == axis) {
 
-                        refs.Add( ( SeriesBase3D ) series );
+                        refs.Add(series);
                     }
                 }
             }
@@ -787,7 +787,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                     if(series.m_XAxis == axis || series.m_YAxis == axis || series.m_ZAxis == axis ) {
 
-                        refs.Add( ( SeriesBase3D ) series );
+                        refs.Add(series);
                     }
                 }
             }

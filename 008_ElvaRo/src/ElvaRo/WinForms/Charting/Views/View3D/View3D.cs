@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <summary>
         /// Passes a null owner, so the view is built without an owning chart.
         /// </summary>
-        public View3D() : this((LightningChart)null)
+        public View3D() : this(null)
         {
         }
 

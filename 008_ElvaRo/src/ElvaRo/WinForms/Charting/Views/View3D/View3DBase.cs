@@ -1692,7 +1692,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_bSortingDirtyInternal = true;
                 RaiseCameraViewChangedEvent();
             }
-            if (source == (object)m_dimensions)
+            if (source == m_dimensions)
             {
                 m_sortedObjectsCache = null;
                 m_bSortingDirtyInternal = true;

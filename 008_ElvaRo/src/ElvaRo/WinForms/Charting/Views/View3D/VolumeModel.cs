@@ -1039,7 +1039,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             get
             {
-                return (double)m_opacity;
+                return m_opacity;
             }
             set
             {
@@ -1076,7 +1076,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             get
             {
-                return (double)m_smoothness;
+                return m_smoothness;
             }
             set
             {
@@ -1418,7 +1418,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         this.m_ClipColorRange
                         );
                     m_Chart.m_rd.UpdateVolumeOpacity(
-                        m_shader, 
+                        m_shader,
                         (float)this.m_opacity);
                     m_Chart.m_rd.UpdateVolumeSmoothness(
                         m_shader,

@@ -869,7 +869,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				#region Evaluate ViewPie3D native user interactions
 				// Each later candidate skips the already-tried primary object, so it is not sent
 				// the move twice.
-				if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction && (object)m_Chart.m_title != (object)userInteractionObject && HandleDeviceMoveAction(eventArguments, isOverMarginArea, m_Chart.m_title))
+				if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction && m_Chart.m_title != userInteractionObject && HandleDeviceMoveAction(eventArguments, isOverMarginArea, m_Chart.m_title))
 				{
 					return true;
 				}
@@ -901,7 +901,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				for (int z = ((m_listAnnotations != null) ? m_listAnnotations.Count : 0) - 1; z >= 0; z--)
 				{
 					Annotation3DPie annotation = m_listAnnotations[z];
-					if (annotation.m_bVisible && (object)annotation != (object)userInteractionObject && HandleDeviceMoveAction(eventArguments, isOverMarginArea, annotation))
+					if (annotation.m_bVisible && annotation != userInteractionObject && HandleDeviceMoveAction(eventArguments, isOverMarginArea, annotation))
 					{
 						return true;
 					}
@@ -938,7 +938,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				{
 					foreach (PieSlice userInteractionableObject in m_listPieItems)
 					{
-						if ((object)userInteractionableObject != (object)userInteractionObject && HandleDeviceMoveAction(eventArguments, eventType, userInteractionableObject, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown))
+						if (userInteractionableObject != userInteractionObject && HandleDeviceMoveAction(eventArguments, eventType, userInteractionableObject, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown))
 						{
 							return true;
 						}
@@ -1152,7 +1152,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 							bool somethingWasUnselected = false;
 							foreach (Annotation3DPie annotation2 in m_listAnnotations)
 							{
-								if ((object)annotation2 != (object)annotation && annotation2.m_bSelected)
+								if (annotation2 != annotation && annotation2.m_bSelected)
 								{
 									annotation2.m_bSelected = false;
 									annotation2.FreeDrawData(FreeDrawDataReason.None);
@@ -1369,7 +1369,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			// A slice stays captured when it is the current primary object and only hovered, or
 			// when it is in any active state (drag, resize, rotate, selecting or selected); it
 			// becomes primary only if no other object already holds that role.
-			if ((((object)userInteractionObject == m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem) && userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver) || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Resize || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Rotate || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Selecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.ContextMenuSelecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Selected)
+			if (((userInteractionObject == m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem) && userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver) || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Resize || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Rotate || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Selecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.ContextMenuSelecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Selected)
 			{
 				userInteractionObject.m_bFireUserInteractiveEvent = true; // m_bRefreshDraw
 				moveWasDone = true;
@@ -1387,7 +1387,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				}
 				moveWasDone = true;
 			}
-			else if (userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Idle && (object)userInteractionObject == m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)
+			else if (userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Idle && userInteractionObject == m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)
 			{
 				if (userInteractionObject is AnnotationBase)
 				{

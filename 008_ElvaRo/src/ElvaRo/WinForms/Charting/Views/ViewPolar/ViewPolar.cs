@@ -619,8 +619,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 bool bZoom = m_zoomPanOptions.m_axisMouseWheelAction == AxisWheelAction.Zoom;
                 // The pointer is rounded to the nearest pixel before axis hit tests.
                 PointInt pnt = ChartExtensions.ToPointInt(new Double2(eventArguments.Position.X, eventArguments.Position.Y), gtaww.rcjfj);
-                int xValue = (int)pnt.X;
-                int yValue = (int)pnt.Y;
+                int xValue = pnt.X;
+                int yValue = pnt.Y;
                 bool bAdd = (eventArguments.Delta > 0);
                 foreach (Axis ax in m_listAxesPolar)
                 {

@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		/// </summary>
 		/// <param name="owner">Owner Round view.</param>
 		[Description("Constructor.")]
-		public RoundItemBase(ViewRoundBase owner): base ((IChartNode)owner)
+		public RoundItemBase(ViewRoundBase owner): base (owner)
 		{
 			// The owner constructors use "f01" as the legend value format, while the parameterless
 			// constructor keeps the empty default.
@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		/// <param name="axis">Polar axis used.</param>
 		[Description("Constructor.")]
 		public RoundItemBase(ViewRoundBase owner, AxisPolar axis)
-			:base((IChartNode)owner)
+			:base(owner)
 		{
 			// The axis may be null; legend queries then report the item as invalid and return no
 			// units.
@@ -164,7 +164,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		{
 			// The default title is hidden, with the text "title", red colour and a one-pixel drop
 			// shadow at 200 alpha.
-			m_title = new RoundSeriesTitle((IChartNode)this);
+			m_title = new RoundSeriesTitle(this);
 			m_title.m_bVisible = false;
 			m_title.m_strTitleText = "title";
 			m_title.m_dAngle = 0.0;

@@ -1652,7 +1652,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     // The wheel factor grows linearly with delta. Example: ZoomFactor 2 and delta
                     // 120 give 1 + 2·120/1000 = 1.24. The cap of 8 bounds a single large wheel
                     // step.
-                    double ff3 = 1.0 + tmpZPO.m_dZoomFactor * (double)eventArguments.Delta / 1000.0;
+                    double ff3 = 1.0 + tmpZPO.m_dZoomFactor * eventArguments.Delta / 1000.0;
                     if (ff3 > 8.0)
                     {
                         ff3 = 8.0;

@@ -439,8 +439,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 				// The computed pixels are copied to the stored position, truncated to whole
 				// pixels.
-				m_actualPositionStored.xPixels = (int) m_actualPosition.xPixels;
-				m_actualPositionStored.yPixels = (int) m_actualPosition.yPixels;
+				m_actualPositionStored.xPixels = m_actualPosition.xPixels;
+				m_actualPositionStored.yPixels = m_actualPosition.yPixels;
 			}
 		}
 
@@ -633,7 +633,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					SeriesTitleDeviceMovedEventArgs sendingEvent = new SeriesTitleDeviceMovedEventArgs();
 					sendingEvent.Series = passSeriesBaseXY;
 
-					this.SeriesTitleMouseMoveOverOn((object) this, sendingEvent);
+					this.SeriesTitleMouseMoveOverOn(this, sendingEvent);
 				}
 			}
 			else
@@ -643,7 +643,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					SeriesTitleDeviceMovedEventArgs sendingEvent = new SeriesTitleDeviceMovedEventArgs();
 					sendingEvent.Series = passSeriesBaseXY;
 
-					this.SeriesTitleMouseMoveOverOff((object) this, sendingEvent);
+					this.SeriesTitleMouseMoveOverOff(this, sendingEvent);
 				}
 			}
 		}

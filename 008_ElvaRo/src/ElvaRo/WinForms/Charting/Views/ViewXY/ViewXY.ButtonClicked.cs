@@ -897,12 +897,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         {
                             SetInteractiveObjectToIdle(aaa);
                         }
-                        else if((object)aaa != m_oDraggedLineSeriesCursor)
+                        else if(aaa != m_oDraggedLineSeriesCursor)
                         {
                             SetInteractiveObjectToIdle(m_oDraggedLineSeriesCursor as UserInteractiveObject);
                         }
                     }
-                    else if ((object)aaa != m_oDraggedLineSeriesCursor)
+                    else if (aaa != m_oDraggedLineSeriesCursor)
                     {
                         SetInteractiveObjectToIdle(m_oDraggedLineSeriesCursor as UserInteractiveObject);
                     }

@@ -146,7 +146,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // && binds tighter than ||. An annotation is taken when it is visible and has
                     // neither behind flag, or when it is the current mouse-over source whatever
                     // its flags or visibility.
-                    if (annotationXY.m_bVisible && !annotationXY.m_bBehind && !annotationXY.m_bRenderBehindAxes || (object)annotationXY == (object)m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)
+                    if (annotationXY.m_bVisible && !annotationXY.m_bBehind && !annotationXY.m_bRenderBehindAxes || annotationXY == m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)
                     {
                         if (HandleDeviceMoveAction(eventArguments, false, annotationXY)) return true;
                     }
@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 // The title is skipped when it was already processed in the active-interaction
                 // step.
-                if(m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction && (object)objectToDiscard != (object)m_Chart.m_title )
+                if(m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction && objectToDiscard != m_Chart.m_title)
                 { 
                     if( HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, m_Chart.m_title) )                
                         return true;                            
@@ -218,7 +218,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 for (int i = 0; i < axyList.Count; i++)
                 {
                     ElvaRo.WinForms.Charting.Axes.AxisXYBase axy = axyList[i];
-                    if (axy != null && axy.m_bVisible && (object)axy != (object)objectToDiscard)
+                    if (axy != null && axy.m_bVisible && axy != objectToDiscard)
                     {
                         if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, axy))
                         {
@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // one exception is the mouse-over source, which the front pass always takes.
                     if (annotationXY.m_bVisible && (annotationXY.m_bBehind ^ annotationXY.m_bRenderBehindAxes))
                     {
-                        if ((object)annotationXY != (object)objectToDiscard)
+                        if (annotationXY != objectToDiscard)
                         {
                             if (HandleDeviceMoveAction(eventArguments, false, annotationXY)) return true;
                         }
@@ -260,7 +260,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         Titles.TitleBase title = m_listSeriesTitles[i].m_titleRelated as Titles.TitleBase;
 
-                        if (title.m_bVisible && (object)title != (object)objectToDiscard)
+                        if (title.m_bVisible && title != objectToDiscard)
                         {
                             if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, title))
                             {
@@ -277,7 +277,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         Titles.TitleBase title = m_listPolygonSeriesTitles[i].m_titleRelated as Titles.TitleBase;
 
-                        if (title.m_bVisible && (object)title != (object)objectToDiscard)
+                        if (title.m_bVisible && title != objectToDiscard)
                         {
                             if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, title))
                             {
@@ -294,7 +294,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         Titles.TitleBase title = m_listBandTitles[i].m_titleRelated as Titles.TitleBase;
 
-                        if (title.m_bVisible && (object)title != (object)objectToDiscard)
+                        if (title.m_bVisible && title != objectToDiscard)
                         {
                             if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, title))
                             {
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         Titles.TitleBase title = m_listYAxes[i].m_title;
 
-                        if (title.m_bVisible && title.m_bUserInteraction && (object)title != (object)objectToDiscard)
+                        if (title.m_bVisible && title.m_bUserInteraction && title != objectToDiscard)
                         {
                             if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, title))
                             {
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         Titles.TitleBase units = m_listYAxes[i].m_units;
 
-                        if (units.m_bVisible && units.m_bUserInteraction && (object)units != (object)objectToDiscard)
+                        if (units.m_bVisible && units.m_bUserInteraction && units != objectToDiscard)
                         {
                             if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, units))
                             {
@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         Titles.TitleBase title = m_listXAxes[i].m_title;
 
-                        if (title.m_bVisible && title.m_bUserInteraction && (object)title != (object)objectToDiscard)
+                        if (title.m_bVisible && title.m_bUserInteraction && title != objectToDiscard)
                         {
                             if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, title))
                             {
@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         Titles.TitleBase units = m_listXAxes[i].m_units;
 
-                        if (units.m_bVisible && units.m_bUserInteraction && (object)units != (object)objectToDiscard)
+                        if (units.m_bVisible && units.m_bUserInteraction && units != objectToDiscard)
                         {
                             if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, units))
                             {
@@ -383,7 +383,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     LineSeriesCursor cursor = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as LineSeriesCursor;
 
-                    if (cursor.m_bVisible && (object)cursor != (object)objectToDiscard && !cursor.m_bBehind)
+                    if (cursor.m_bVisible && cursor != objectToDiscard && !cursor.m_bBehind)
                     {
                         if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, cursor))
                         {
@@ -398,7 +398,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     for (int i = 0; i < iListCursorsCount; i++)
                     {
                         LineSeriesCursor cursor = m_listCursors[i];
-                        if (cursor.m_bVisible && (object)cursor != (object)objectToDiscard && !cursor.m_bBehind)
+                        if (cursor.m_bVisible && cursor != objectToDiscard && !cursor.m_bBehind)
                         {
                             if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, cursor))
                             {
@@ -418,7 +418,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // when the marker is visible, is not the discarded object, and its own body
                     // missed the pointer.
                     if (m_listChartEventMarkers[i].m_bVisible) // so that Marker label is not in action with invisible marker
-                        if ((object)m_listChartEventMarkers[i] != (object)objectToDiscard)
+                        if (m_listChartEventMarkers[i] != objectToDiscard)
                             if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, m_listChartEventMarkers[i]))
                                 return true;
                             else    // separate evaluation for the Marker label 
@@ -437,7 +437,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     for (int i = Count - 1; 0 <= i; i--) // reverse list order, latest added are in front
                     {
                         if (dlSeries.m_listSeriesEventMarkers[i].m_bVisible) // so that Marker label is not in action with invisible marker
-                            if ((object)dlSeries.m_listSeriesEventMarkers[i] != (object)objectToDiscard)
+                            if (dlSeries.m_listSeriesEventMarkers[i] != objectToDiscard)
                                 if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, dlSeries.m_listSeriesEventMarkers[i]))
                                     return true;
                                 else    // separate evaluation for the Marker label 
@@ -457,7 +457,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     for (int i = Count - 1; 0 <= i; i--) // reverse list order, latest added are in front
                     {
                         if (llSeries.m_listSeriesEventMarkers[i].m_bVisible) // so that Marker label is not in action with invisible marker
-                            if ((object)llSeries.m_listSeriesEventMarkers[i] != (object)objectToDiscard)
+                            if (llSeries.m_listSeriesEventMarkers[i] != objectToDiscard)
                                 if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, llSeries.m_listSeriesEventMarkers[i]))
                                     return true;
                                 else    // separate evaluation for the Marker label 
@@ -477,7 +477,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     for (int i = Count - 1; 0 <= i; i--) // reverse list order, latest added are in front
                     {
                         if (lSeries.m_listSeriesEventMarkers[i].m_bVisible) // so that Marker label is not in action with invisible marker
-                            if ((object)lSeries.m_listSeriesEventMarkers[i] != (object)objectToDiscard)
+                            if (lSeries.m_listSeriesEventMarkers[i] != objectToDiscard)
                                 if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, lSeries.m_listSeriesEventMarkers[i]))
                                     return true;
                                 else    // separate evaluation for the Marker label 
@@ -497,7 +497,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     for (int i = Count - 1; 0 <= i; i--) // reverse list order, latest added are in front
                     {
                         if (ssblock.m_listSeriesEventMarkers[i].m_bVisible) // so that Marker label is not in action with invisible marker
-                            if ((object)ssblock.m_listSeriesEventMarkers[i] != (object)objectToDiscard)
+                            if (ssblock.m_listSeriesEventMarkers[i] != objectToDiscard)
                                 if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, ssblock.m_listSeriesEventMarkers[i]))
                                     return true;
                                 else    // separate evaluation for the Marker label 
@@ -517,7 +517,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     for (int i = Count - 1; 0 <= i; i--) // reverse list order, latest added are in front
                     {
                         if (plSeries.m_listSeriesEventMarkers[i].m_bVisible) // so that Marker label is not in action with invisible marker
-                            if ((object)plSeries.m_listSeriesEventMarkers[i] != (object)objectToDiscard)
+                            if (plSeries.m_listSeriesEventMarkers[i] != objectToDiscard)
                                 if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, plSeries.m_listSeriesEventMarkers[i]))
                                     return true;
                                 else    // separate evaluation for the Marker label 
@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     for (int i = ss.m_listSeriesEventMarkers.Count - 1; 0 <= i; i--) // reverse list order, latest added are in front
                     {
                         if (ss.m_listSeriesEventMarkers[i].m_bVisible) // so that Marker label is not in action with invisible marker
-                            if ((object)ss.m_listSeriesEventMarkers[i] != (object)objectToDiscard)
+                            if (ss.m_listSeriesEventMarkers[i] != objectToDiscard)
                                 if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, ss.m_listSeriesEventMarkers[i]))
                                     return true;
                                 else    // separate evaluation for the Marker label 
@@ -553,7 +553,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     for (int i = Count - 1; 0 <= i; i--) // reverse list order, latest added are in front
                     {
                         if (hls.m_listSeriesEventMarkers[i].m_bVisible) // so that Marker label is not in action with invisible marker
-                            if ((object)hls.m_listSeriesEventMarkers[i] != (object)objectToDiscard)
+                            if (hls.m_listSeriesEventMarkers[i] != objectToDiscard)
                                 if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, hls.m_listSeriesEventMarkers[i]))
                                     return true;
                                 else    // separate evaluation for the Marker label 
@@ -760,7 +760,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 if (series.m_bVisible)
                 {
                     // The discarded series counts as hit without being tested again.
-                    if ((object)series == (object)objectToDiscard || (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, series)))
+                    if (series == objectToDiscard || (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, series)))
                     {
                         bAnyObjectChanged = true;
 
@@ -849,7 +849,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 LineSeriesCursor cursor = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as LineSeriesCursor;
 
-                if (cursor.m_bVisible && (object)cursor != (object)objectToDiscard && cursor.m_bBehind)
+                if (cursor.m_bVisible && cursor != objectToDiscard && cursor.m_bBehind)
                 {
                     if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, cursor))
                     {
@@ -864,7 +864,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 for (int i = 0; i < iListCursorsCount; i++)
                 {
                     LineSeriesCursor cursor = m_listCursors[i];
-                    if (cursor.m_bVisible && (object)cursor != (object)objectToDiscard && cursor.m_bBehind)
+                    if (cursor.m_bVisible && cursor != objectToDiscard && cursor.m_bBehind)
                     {
                         if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, cursor))
                         {
@@ -882,7 +882,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // after series and cursors.
                 if (annotationXY.m_bVisible && (annotationXY.m_bBehind && annotationXY.m_bRenderBehindAxes))
                 {
-                    if ((object)annotationXY != (object)objectToDiscard)
+                    if (annotationXY != objectToDiscard)
                     {
                         if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, annotationXY)) return true;
                     }
@@ -899,7 +899,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 if (m_map.nvkjn != null)
                 {
-                    if (mapToDiscard != null && (object)mapToDiscard != (object)m_map.nvkjn)
+                    if (mapToDiscard != null && mapToDiscard != m_map.nvkjn)
                     {
                         // The old item is cleared with the layer index as read after the map
                         // handler ran.

@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					{
 						// Comparison is by reference, so only annotations bound to this exact axis
 						// instance are freed.
-						if((object)notation.m_axisY == sender)
+						if(notation.m_axisY == sender)
 						{
 							notation.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.AxisPropertyChanged);
 						}
@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					foreach(AnnotationXY notation in this.m_listAnnotations)
 					{
-						if((object)notation.m_axisX == sender)
+						if(notation.m_axisX == sender)
 						{
 							notation.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.AxisPropertyChanged);
 						}
@@ -387,7 +387,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				}
 			}
 
-			if(sender == (object)m_fillGraph)
+			if(sender == m_fillGraph)
 			{
                 if(ChartExtensions.IsValid(m_Chart, false))
                 {

@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // The hit test takes doubles, but the scaled values have already been truncated to
             // whole pixels, so no fractional position reaches it.
-            return PositionOverGraph(new CoordXY((double)x, (double)y));            
+            return PositionOverGraph(new CoordXY(x, y));            
         }
 
 

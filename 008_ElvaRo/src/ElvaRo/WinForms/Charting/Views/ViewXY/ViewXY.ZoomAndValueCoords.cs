@@ -465,7 +465,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     for (int i = 0; i < length; ++i)
                     {
-                        p[i].X = (float)m_Chart.lmtct - (float)this.m_iMarginRight - (float)((pLoc[i].X - xMin) * fXScale);
+                        p[i].X = m_Chart.lmtct - (float)this.m_iMarginRight - (float)((pLoc[i].X - xMin) * fXScale);
                     }
                 }
                 else
@@ -618,8 +618,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 for (int i = length - 1; i >= 0; --i)
                 {
                     // Rounded to whole pixels.
-                    pCoords[i].X = (float)MathRoutines.RoundToInt(fXMin + (pLoc[i].m_X - fVisibleMin) * fXScale);
-                    pCoords[i].Y = (float)MathRoutines.RoundToInt(fYMin - (pLoc[i].m_Y - fYMin_s) * fYScale);
+                    pCoords[i].X = MathRoutines.RoundToInt(fXMin + (pLoc[i].m_X - fVisibleMin) * fXScale);
+                    pCoords[i].Y = MathRoutines.RoundToInt(fYMin - (pLoc[i].m_Y - fYMin_s) * fYScale);
                 }
                 return;
             }
@@ -744,8 +744,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 }
                 if (bRound)
                 {
-                    pCoords[x].X = (float)MathRoutines.RoundToInt(pCoords[x].X);
-                    pCoords[x].Y = (float)MathRoutines.RoundToInt(pCoords[x].Y);
+                    pCoords[x].X = MathRoutines.RoundToInt(pCoords[x].X);
+                    pCoords[x].Y = MathRoutines.RoundToInt(pCoords[x].Y);
                 }
             }
         }

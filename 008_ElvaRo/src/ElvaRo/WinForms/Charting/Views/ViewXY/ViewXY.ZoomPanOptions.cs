@@ -396,7 +396,7 @@ public partial class ViewXY : View2D
    get {return m_mouseWheelAction;}
    set {m_mouseWheelAction = value;}
   }
-  public ZoomPanOptions() : this((ViewXY)null)
+  public ZoomPanOptions() : this(null)
   {
   }
   /// <summary>Constructor.</summary>

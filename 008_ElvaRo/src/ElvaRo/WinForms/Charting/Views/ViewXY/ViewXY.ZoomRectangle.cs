@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							break;
 						}
 						axisY.GetGraphSegmentTopAndHeight(out var segmentTop, out var segmentHeight);
-						if (segmentTop <= (float)currentY && (float)currentY <= segmentTop + segmentHeight)
+						if (segmentTop <= currentY && currentY <= segmentTop + segmentHeight)
 						{
 							break;
 						}
@@ -485,7 +485,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						posOnDeviceXNew = m_iMarginLeft - 1;
 						int num8 = posOnDeviceX - posOnDeviceXNew;
 						posOnDeviceX2New = posOnDeviceX + num8;
-						int num9 = (int)((double)num8 / num3);
+						int num9 = (int)(num8 / num3);
 						posOnDeviceYNew = posOnDeviceY - num9;
 						posOnDeviceY2New = posOnDeviceY + num9;
 					}
@@ -494,7 +494,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						posOnDeviceX2New = m_Chart.lmtct - m_iMarginRight - 1;
 						int num10 = posOnDeviceX2New - posOnDeviceX;
 						posOnDeviceXNew = posOnDeviceX - num10;
-						int num11 = (int)((double)num10 / num3);
+						int num11 = (int)(num10 / num3);
 						posOnDeviceYNew = posOnDeviceY - num11;
 						posOnDeviceY2New = posOnDeviceY + num11;
 					}
@@ -503,7 +503,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						posOnDeviceYNew = m_iMarginTop + 1;
 						int num12 = posOnDeviceY - posOnDeviceYNew;
 						posOnDeviceY2New = posOnDeviceY + num12;
-						int num13 = (int)((double)num12 * num3);
+						int num13 = (int)(num12 * num3);
 						posOnDeviceXNew = posOnDeviceX - num13;
 						posOnDeviceX2New = posOnDeviceX + num13;
 					}
@@ -512,7 +512,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						posOnDeviceY2New = m_Chart.lmtcs - m_iMarginBottom - 1;
 						int num14 = posOnDeviceY2New - posOnDeviceY;
 						posOnDeviceYNew = posOnDeviceY - num14;
-						int num15 = (int)((double)num14 * num3);
+						int num15 = (int)(num14 * num3);
 						posOnDeviceXNew = posOnDeviceX - num15;
 						posOnDeviceX2New = posOnDeviceX + num15;
 					}
@@ -672,7 +672,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					minY = (int)segmentTop2;
 				}
-				if (segmentTop2 + segmentHeight < (float)maxY)
+				if (segmentTop2 + segmentHeight < maxY)
 				{
 					maxY = (int)(segmentTop2 + segmentHeight);
 				}
@@ -811,7 +811,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					else
 					{
 						listYAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-						if (segmentTop <= (float)posOnDeviceY && (float)posOnDeviceY <= segmentTop + segmentHeight)
+						if (segmentTop <= posOnDeviceY && posOnDeviceY <= segmentTop + segmentHeight)
 						{
 							return listYAxis;
 						}
@@ -910,7 +910,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				foreach (AxisY listYAxis in m_listYAxes)
 				{
 					// An axis is skipped only when it is the previously moused object and idle.
-					if (m_mouseOverUserInteractiveObject_LastTime != (object)listYAxis || listYAxis.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
+					if (m_mouseOverUserInteractiveObject_LastTime != listYAxis || listYAxis.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 					{
 						listYAxis.ProcessUserInteraction(deviceState, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, tracking, false);
 						if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is SeriesBaseXY)

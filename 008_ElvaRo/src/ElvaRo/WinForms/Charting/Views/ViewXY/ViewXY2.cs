@@ -54,11 +54,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						{
 							if (bOnlyRange)
 							{
-								int iTouchDownX = (int)m_Chart.globalTouchCenterXPrev;
+								int iTouchDownX = m_Chart.globalTouchCenterXPrev;
 								// The current touch X is passed for both move arguments, and
 								// PanLinear may adjust the touch-down X through ref; it is written
 								// back so the next move uses the adjusted anchor.
-								xAxis.svngh(this, deltaX, ref iTouchDownX, (int)m_Chart.globalTouchCenterXNew, (int)m_Chart.globalTouchCenterXNew, ref dStart, ref dStop, dRange);
+								xAxis.svngh(this, deltaX, ref iTouchDownX, m_Chart.globalTouchCenterXNew, m_Chart.globalTouchCenterXNew, ref dStart, ref dStop, dRange);
 								m_Chart.globalTouchCenterXPrev = iTouchDownX;
 							}
 							else
@@ -815,8 +815,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 					if (axisYAspectZoom.m_bZoomingEnabled)
 					{
-						axisYAspectZoom.CoordToValue((float)mouseY, out cziy1);
-						axisYAspectZoom.CoordToValue((float)mouseY2, out cziy2);
+						axisYAspectZoom.CoordToValue(mouseY, out cziy1);
+						axisYAspectZoom.CoordToValue(mouseY2, out cziy2);
 
 						if (cziy1 < cziy2)
 						{
