@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Charting {
 		/// Zoom rectangle border color
 		/// </summary>
 		[Description("Zoom rectangle border color")]
-		public static Color ZoomRectangle = Color.FromArgb(200, (int) Color.White.R, (int) Color.White.G, (int) Color.White.B);
+		public static Color ZoomRectangle = Color.FromArgb(200, Color.White.R, Color.White.G, Color.White.B);
 		/// <summary>
 		/// Zoom rectangle fill color
 		/// </summary>
@@ -265,12 +265,12 @@ namespace ElvaRo.WinForms.Charting {
 		/// Bar series color.
 		/// </summary>
 		[Description("Bar series color.")]
-		public static Color Bars = Color.FromArgb(180, (int) Color.Orange.R, (int) Color.Orange.G, (int) Color.Orange.B);
+		public static Color Bars = Color.FromArgb(180, Color.Orange.R, Color.Orange.G, Color.Orange.B);
 		/// <summary>
 		/// Bar series gradient color
 		/// </summary>
 		[Description("Bar series gradient color")]
-		public static Color BarsGradient = Color.FromArgb(180, (int)Color.OrangeRed.R, (int)Color.OrangeRed.G, (int)Color.OrangeRed.B);
+		public static Color BarsGradient = Color.FromArgb(180, Color.OrangeRed.R, Color.OrangeRed.G, Color.OrangeRed.B);
 		/// <summary>
 		/// Walls color
 		/// </summary>

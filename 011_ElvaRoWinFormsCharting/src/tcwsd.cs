@@ -41,11 +41,11 @@ using ElvaRo.RenderingDefinitions;
                 byte[] bytes = value as byte[];
                 switch (bytes.Length) {
                     case 1:
-                        return ColorRD.FromArgb((int)bytes[ 0 ]);
+                        return ColorRD.FromArgb(bytes[0]);
                     case 3:
-                        return ColorRD.FromArgb((int)bytes[ 0 ], (int)bytes[ 1 ], (int)bytes[ 2 ]);
+                        return ColorRD.FromArgb(bytes[0], bytes[1], bytes[2]);
                     case 4:
-                        return ColorRD.FromArgb((int)bytes[ 0 ], (int)bytes[ 1 ], (int)bytes[ 2 ], (int)bytes[ 3 ]);
+                        return ColorRD.FromArgb(bytes[0], bytes[1], bytes[2], bytes[3]);
                 }
                 return ColorRD.Empty;
             }
@@ -93,7 +93,7 @@ using ElvaRo.RenderingDefinitions;
                 byte[] bytes = value as byte[];
                 switch (bytes.Length) {
                     case 3:
-                        color = new ColorRD((byte)0xff, bytes[ 0 ], bytes[ 1 ], bytes[ 2 ]);
+                        color = new ColorRD(0xff, bytes[ 0 ], bytes[ 1 ], bytes[ 2 ]);
                         break;
                     case 4:
                         color = new ColorRD(bytes[ 0 ], bytes[ 1 ], bytes[ 2 ], bytes[ 3 ]);

@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // The direction is recomputed from the mouse position on every wheel step, so the
             // direction and length left by a previous drag have no effect here.
-            var ray = view3D.CreatePickRay(new SharpDX.Vector2((float)m_iMouseX, (float)m_iMouseY));
+            var ray = view3D.CreatePickRay(new SharpDX.Vector2(m_iMouseX, m_iMouseY));
             m_dragDirection = new SharpDX.Vector3(ray.Direction.X, ray.Direction.Y, ray.Direction.Z);
             m_dragDirection.Normalize();
 
@@ -326,7 +326,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref navef);
             }
 
-            navef = view3D.m_Chart.m_rd.MakeLineDrawData3D(crosshairPoints, true, (float)m_lineStyleTargetCrosshair.m_dWidth, ElvaRo.RenderingDefinitions.LineOptimization.Hairline, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.natja, (ElvaRo.RenderingDefinitions.LineJointMitering)m_lineStyleTargetCrosshair.natjn);
+            navef = view3D.m_Chart.m_rd.MakeLineDrawData3D(crosshairPoints, true, (float)m_lineStyleTargetCrosshair.m_dWidth, ElvaRo.RenderingDefinitions.LineOptimization.Hairline, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.natja, m_lineStyleTargetCrosshair.natjn);
         }
 
         /// <summary>

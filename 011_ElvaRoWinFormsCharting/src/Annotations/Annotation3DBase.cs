@@ -612,7 +612,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 pts, true, 
                 (float)this.m_lineStyleTargetCrosshair.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyleTargetCrosshair.m_enumPattern,
                 m_lineStyleTargetCrosshair.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyleTargetCrosshair.m_enumAntiAliasing,
-                this.m_lineStyleTargetCrosshair.natja.ToArgb(), (ElvaRo.RenderingDefinitions.LineJointMitering)m_lineStyleTargetCrosshair.natjn, false,
+                this.m_lineStyleTargetCrosshair.natja.ToArgb(), m_lineStyleTargetCrosshair.natjn, false,
                 false);
         }
         protected override void MoveTargetLocationByUser(float x, float y, Charting.PointFloat vButtonDownFromTargetRenderCenter)

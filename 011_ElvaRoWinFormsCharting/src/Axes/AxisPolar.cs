@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible == true)
 			{
 				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMajorAxisTicks);
-				m_ddMajorAxisTicks = m_Chart.m_rd.MakeLineDrawData(tickMarkPoints, true, (float)m_majorTickStyle.TickMarkWidth,
+				m_ddMajorAxisTicks = m_Chart.m_rd.MakeLineDrawData(tickMarkPoints, true, m_majorTickStyle.TickMarkWidth,
 														ElvaRo.RenderingDefinitions.LinePattern.Solid,
 														1,
 														ElvaRo.RenderingDefinitions.LineAntialias.None,

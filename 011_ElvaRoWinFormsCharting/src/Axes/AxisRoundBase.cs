@@ -1385,7 +1385,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				// widths, whichever is larger. This keeps labels from overlapping when the user
 				// asks for too many divisions.
 				int iMajorSep = (int)MathRoutines.RadiansAsDegrees(dStep0 * iMinorTickDiv) % 360;
-				double dMajorDivDesired = 360.0 / (double)m_iAngularAxisMajorDivCount;
+				double dMajorDivDesired = 360.0 / m_iAngularAxisMajorDivCount;
 				if (dMajorDivDesired > iMajorSep)
 				{
 					dMajorSteps = dMajorDivDesired;

@@ -538,7 +538,7 @@ namespace ElvaRo.WinForms.Charting.ChartManager
 			foreach (LightningChart ch in m_listCharts)
 			{
 				// Convert to pixel point
-				System.Drawing.Point point1 = chart.PointToScreen(new System.Drawing.Point((int)a.X, (int)a.Y));
+				System.Drawing.Point point1 = chart.PointToScreen(new System.Drawing.Point(a.X, a.Y));
 
 				// You can only drag and drop yaxis to another yaxis on a different chart
 				System.Drawing.Point pc = ch.PointToClient(point1);

@@ -218,7 +218,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             pb.color1 = m_trackingPointStyle.m_material.m_diffuseColorUI.ToArgb();
 
             renderingEngine.MakePointDrawData3D(ref m_vd_TrackingPoint, new Vector3[] { ptValue }
-                , new int[] { pb.color1 }, (Vector2[])null
+                , new int[] { pb.color1 }, null
                 , new Vector3[] { new Vector3(1.0f, 1.0f, 1.0f) }, pb, false);
         }
 
@@ -442,13 +442,13 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             foreach (Polygon3D polygon in m_view3D.m_listPolygons)
             {
                 if (polygon != null && polygon.m_bEnableCursorTracking && polygon.m_bVisible)
-                    dataCursorList.Add((IDataCursor<PointDouble3D>)polygon);
+                    dataCursorList.Add(polygon);
             }
 
             foreach (MeshModel meshModel in m_view3D.m_listMeshModels)
             {
                 if (meshModel != null && meshModel.m_bEnableCursorTracking && meshModel.m_bVisible)
-                    dataCursorList.Add((IDataCursor<PointDouble3D>)meshModel);
+                    dataCursorList.Add(meshModel);
             }
 
             // With no valid candidate these starting values survive: the returned point stays NaN,

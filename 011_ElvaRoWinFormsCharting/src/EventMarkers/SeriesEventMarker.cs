@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // A label or symbol created by the base constructor is replaced. It is disposed unless
             // it is the same object as the one passed in, which prevents disposing the incoming
             // argument.
-            if(m_label != null && (object)m_label != (object)label )
+            if(m_label != null && m_label != label)
             {
                 m_label.Dispose();
             }
@@ -153,7 +153,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 m_label.ChangeParentChartNode(this);
             }
 
-            if (m_symbol != null && (object)m_symbol != (object)symbol)
+            if (m_symbol != null && m_symbol != symbol)
             {
                 m_symbol.Dispose();
             }
@@ -966,7 +966,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     if (0 <= srcPointIndex)
                     {
                         solveResult.MinIndex = srcPointIndex;
-                        solveResult.NearestX = (float)xAxis.xqrng(xValue, xMin, xMax);
+                        solveResult.NearestX = xAxis.xqrng(xValue, xMin, xMax);
                         solveResult.PointCount = 1;
                         solveResult.SolveStatus = LineSeriesSolveStatus.OK;
                     }

@@ -2017,7 +2017,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 					var safeHandler = handler;
 					var handler2 = (OverOnMapItemEventHandler)Delegate.Combine(safeHandler, value);
 					handler = Interlocked.CompareExchange(ref this.m_handlerOverOnMapItem, handler2, safeHandler);
-					if ((object)handler == (object)safeHandler)
+					if (handler == (object)safeHandler)
 					{
 						break;
 					}
@@ -2031,7 +2031,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 					var safeHandler = handler;
 					var handler2 = (OverOnMapItemEventHandler)Delegate.Remove(safeHandler, value);
 					handler = Interlocked.CompareExchange(ref this.m_handlerOverOnMapItem, handler2, safeHandler);
-					if ((object)handler == (object)safeHandler)
+					if (handler == (object)safeHandler)
 					{
 						break;
 					}
@@ -2060,7 +2060,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 					var safeHandler = handler;
 					var handler2 = (OverOffMapItemEventHandler)Delegate.Combine(safeHandler, value);
 					handler = Interlocked.CompareExchange(ref this.m_handlerOverOffMapItem, handler2, safeHandler);
-					if ((object)handler == (object)safeHandler)
+					if (handler == (object)safeHandler)
 					{
 						break;
 					}
@@ -2074,7 +2074,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 					var safeHandler = handler;
 					var handler2 = (OverOffMapItemEventHandler)Delegate.Remove(safeHandler, value);
 					handler = Interlocked.CompareExchange(ref this.m_handlerOverOffMapItem, handler2, safeHandler);
-					if ((object)handler == (object)safeHandler)
+					if (handler == (object)safeHandler)
 					{
 						break;
 					}
@@ -2105,7 +2105,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 					var safeHandler = handler;
 					var handler2 = (ButtonDownOnMapItemEventHandler)Delegate.Combine(safeHandler, value);
 					handler = Interlocked.CompareExchange(ref this.m_handlerButtonDownOnMapItem, handler2, safeHandler);
-					if ((object)handler == (object)safeHandler)
+					if (handler == (object)safeHandler)
 					{
 						break;
 					}
@@ -2119,7 +2119,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 					var safeHandler = handler;
 					var handler2 = (ButtonDownOnMapItemEventHandler)Delegate.Remove(safeHandler, value);
 					handler = Interlocked.CompareExchange(ref this.m_handlerButtonDownOnMapItem, handler2, safeHandler);
-					if ((object)handler == (object)safeHandler)
+					if (handler == (object)safeHandler)
 					{
 						break;
 					}
@@ -2151,7 +2151,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     var safeHandler = handler;
                     var handler2 = (MapChangedEventHandler)Delegate.Combine(safeHandler, value);
                     handler = Interlocked.CompareExchange(ref this.m_handlerMapChanged, handler2, safeHandler);
-                    if ((object)handler == (object)safeHandler)
+                    if (handler == (object)safeHandler)
                     {
                         break;
                     }
@@ -2165,7 +2165,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     var safeHandler = handler;
                     var handler2 = (MapChangedEventHandler)Delegate.Remove(safeHandler, value);
                     handler = Interlocked.CompareExchange(ref this.m_handlerMapChanged, handler2, safeHandler);
-                    if ((object)handler == (object)safeHandler)
+                    if (handler == (object)safeHandler)
                     {
                         break;
                     }
@@ -2197,7 +2197,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     var safeHandler = handler;
                     var handler2 = (LoadErrorEventHandler)Delegate.Combine(safeHandler, value);
                     handler = Interlocked.CompareExchange(ref this.m_handlerLoadError, handler2, safeHandler);
-                    if ((object)handler == (object)safeHandler)
+                    if (handler == (object)safeHandler)
                     {
                         break;
                     }
@@ -2211,7 +2211,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     var safeHandler = handler;
                     var handler2 = (LoadErrorEventHandler)Delegate.Remove(safeHandler, value);
                     handler = Interlocked.CompareExchange(ref this.m_handlerLoadError, handler2, safeHandler);
-                    if ((object)handler == (object)safeHandler)
+                    if (handler == (object)safeHandler)
                     {
                         break;
                     }

@@ -166,7 +166,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
 
             if (m_bLineVisible)
             {
-                m_lineData = m_Chart.m_rd.MakeLineDrawData(coords, false, (float)m_lineStyle.m_dWidth + lineHighlightOffset, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja.ToArgb(), (ElvaRo.RenderingDefinitions.LineJointMitering)m_lineStyle.natjn, true, false);
+                m_lineData = m_Chart.m_rd.MakeLineDrawData(coords, false, (float)m_lineStyle.m_dWidth + lineHighlightOffset, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja.ToArgb(), m_lineStyle.natjn, true, false);
             }
 
             #endregion //LineStyle

@@ -297,7 +297,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         private void SetTitle(lcTitle.SeriesTitle value)
         {
-            if (this.m_title != null && (object)m_title != (object)value)
+            if (this.m_title != null && m_title != value)
             {
                 this.m_title.Dispose();
             }
@@ -318,7 +318,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         private void SetLineStyle(LineStyle value)
         {
-            if (m_lineStyle != null && (object)m_lineStyle != (object)value)
+            if (m_lineStyle != null && m_lineStyle != value)
             {
                 this.m_lineStyle.Dispose();
             }

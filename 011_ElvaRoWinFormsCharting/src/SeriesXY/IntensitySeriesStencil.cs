@@ -32,7 +32,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
 
         public IntensitySeriesStencil( IntensitySeriesBase owner )
-            : base( (IChartNode)owner )
+            : base(owner)
         {
             this.IntensitySeriesBase = owner;
 

@@ -79,7 +79,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			nvjtw.m_font = nvjet;
 			
 			// The cast to object forces a reference null check, avoiding any overloaded equality.
-			if((object)nvjtw.m_fontRef != null)
+			if(nvjtw.m_fontRef != null)
 				nvjtw.m_fontRef.Dispose();
 
 			nvjtw.m_fontRef = ChartExtensions.ToFont(nvjet, nvjtw);
@@ -143,7 +143,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			{
 				// A previous font is disposed unless the same one is assigned again. The assigned
 				// font is then owned here.
-				if((object)m_fontRef != null && (object)m_fontRef != (object)value)
+				if(m_fontRef != null && m_fontRef != value)
 				{
 					m_fontRef.Dispose();
 				}

@@ -114,7 +114,7 @@ namespace ElvaRo.WinForms.Charting.TypeConverters
                 if (ProcAttr.ProcessKey == ProcessKey) return true;
             }
             var procatts = new Attribute[] { new ProcessedAttribute(ProcessKey) };
-            System.ComponentModel.TypeDescriptor.AddAttributes((object)item, procatts);
+            System.ComponentModel.TypeDescriptor.AddAttributes(item, procatts);
             return false;
         }
 

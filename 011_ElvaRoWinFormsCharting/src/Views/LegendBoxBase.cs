@@ -1770,7 +1770,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 // Thumb length is in proportion to the page share of the range, rounded. Example:
                 // track 170, page 20, range 100 gives 34. The drawn width is then at least 10 px.
-                thumbLength = (int)((long)track * scrollBar.m_dLargeChange / (scrollBar.m_dMaximum - scrollBar.m_dMinimum) + .5);
+                thumbLength = (int)(track * scrollBar.m_dLargeChange / (scrollBar.m_dMaximum - scrollBar.m_dMinimum) + .5);
                 if (thumbLength < 1)
                 {
                     thumbLength = 1;
@@ -1783,7 +1783,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 int thumbBorder = (int)scrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth;
                 // The offset is clamped so the thumb never runs past the far button. The
                 // minimum-width rule can make the computed end go past the track.
-                int thumbOffset = (int)((scrollBar.m_dValue - scrollBar.m_dMinimum) * (long)track /
+                int thumbOffset = (int)((scrollBar.m_dValue - scrollBar.m_dMinimum) * track /
                 (scrollBar.m_dMaximum - scrollBar.m_dMinimum));
                 if (thumbOffset > track - thumbWidth)
                 {
@@ -1827,7 +1827,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
                 engine.MakeShapeListDrawData(ref scrollBar.rdoLabel_Down, new[]
                 {
-                new ElvaRo.RenderingDefinitions.PointFloat((float)left + (float)width - buttonWidth / 2f, buttonY + buttonHeight / 2f)
+                new ElvaRo.RenderingDefinitions.PointFloat(left + (float)width - buttonWidth / 2f, buttonY + buttonHeight / 2f)
                 }, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false,
                 null, PointColoringTarget.Off);
                 scrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
@@ -1871,7 +1871,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
                 engine.MakeShapeListDrawData(ref scrollBar.rdoModelQuality, new[]
                 {
-                new ElvaRo.RenderingDefinitions.PointFloat((float)left + (float)width - buttonWidth / 2f + pressOffsetX, buttonY + buttonHeight / 2f + pressOffsetY)
+                new ElvaRo.RenderingDefinitions.PointFloat(left + (float)width - buttonWidth / 2f + pressOffsetX, buttonY + buttonHeight / 2f + pressOffsetY)
                 }, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null,
                 PointColoringTarget.Off);
             }
@@ -1994,7 +1994,7 @@ namespace ElvaRo.WinForms.Charting.Views
             else
             {
                 int track = height - buttonHeight * 2;
-                int rawLength = (int)((long)track * m_verticalScrollBar.m_dLargeChange / (m_verticalScrollBar.m_dMaximum - m_verticalScrollBar.m_dMinimum) + .5);
+                int rawLength = (int)(track * m_verticalScrollBar.m_dLargeChange / (m_verticalScrollBar.m_dMaximum - m_verticalScrollBar.m_dMinimum) + .5);
                 if (rawLength < 1)
                 {
                     rawLength = 1;
@@ -2008,7 +2008,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 {
                     thumbLength = rawLength;
                 }
-                int thumbOffset = (int)((m_verticalScrollBar.m_dValue - m_verticalScrollBar.m_dMinimum) * (long)track / (m_verticalScrollBar.m_dMaximum - m_verticalScrollBar.m_dMinimum));
+                int thumbOffset = (int)((m_verticalScrollBar.m_dValue - m_verticalScrollBar.m_dMinimum) * track / (m_verticalScrollBar.m_dMaximum - m_verticalScrollBar.m_dMinimum));
                 if (thumbOffset > track - thumbLength)
                 {
                     thumbOffset = track - thumbLength;
@@ -2042,7 +2042,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         borderOffset = (float)m_verticalScrollBar.m_border.m_dWidth;
                     }
                     ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.rdoMesh);
-                    m_verticalScrollBar.rdoMesh = engine.MakeBorderRectDrawData(new ElvaRo.RenderingDefinitions.RectangleRD(left - halfLine, top - halfLine, (float)(width + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)m_verticalScrollBar.m_lineStyle.m_enumPattern, m_verticalScrollBar.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.natja.ToArgb(), (ElvaRo.RenderingDefinitions.LineJointMitering)m_verticalScrollBar.m_lineStyle.natjn);
+                    m_verticalScrollBar.rdoMesh = engine.MakeBorderRectDrawData(new ElvaRo.RenderingDefinitions.RectangleRD(left - halfLine, top - halfLine, (float)(width + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2.0 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)m_verticalScrollBar.m_lineStyle.m_enumPattern, m_verticalScrollBar.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.natja.ToArgb(), m_verticalScrollBar.m_lineStyle.natjn);
                 }
             }
             if (m_verticalScrollBar.rdoLabel_Up == null || m_verticalScrollBar.rdoLabel_Down == null)

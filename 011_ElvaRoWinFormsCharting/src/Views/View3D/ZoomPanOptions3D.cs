@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_lineStyleEdgeZoomIn != null)
             {
-                if ((object)m_lineStyleEdgeZoomIn == (object)newLineStyle) return false;
+                if (m_lineStyleEdgeZoomIn == newLineStyle) return false;
                 m_lineStyleEdgeZoomIn.Dispose();
             }
             m_lineStyleEdgeZoomIn = newLineStyle;
@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_lineStyleEdgeZoomOut != null)
             {
-                if ((object)m_lineStyleEdgeZoomOut == (object)newLineStyle) return false;
+                if (m_lineStyleEdgeZoomOut == newLineStyle) return false;
                 m_lineStyleEdgeZoomOut.Dispose();
             }
             m_lineStyleEdgeZoomOut = newLineStyle;

@@ -2347,7 +2347,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     bft.m_rectDrawDX = bft.m_rectDraw;
 
 
-                    if (m_Chart.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)bft)
+                    if (m_Chart.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == bft)
                     {
                         rt.m_color = m_Chart.ibivs(bft);
                     }
@@ -2506,7 +2506,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			for (int i = 0; i < m_iCountListItems; i++)
 			{
-				if( m_seriesTitleLocations[i].m_titleBorderedFilled.m_titleRelated == (object)removeMe )
+				if( m_seriesTitleLocations[i].m_titleBorderedFilled.m_titleRelated == removeMe)
 				{
 					// The working entry is disposed and removed, and the count is kept in step
 					// with the list.
@@ -2528,7 +2528,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			for (int i = 0; i < m_iCountListItems; i++)
 			{
-				if (m_seriesTitleLocations[i].m_titleBorderedFilled.m_titleRelated == (object)removeMe)
+				if (m_seriesTitleLocations[i].m_titleBorderedFilled.m_titleRelated == removeMe)
 				{
 					SeriesTitle newST = removeMe;
 
