@@ -750,7 +750,7 @@ namespace ElvaRo.WinForms.SignalProcessing {
                     break;
 
                 }
-                samplesDeInterlaced[channelIx][samplesCountRead] = (double)val * m_dFactor;
+                samplesDeInterlaced[channelIx][samplesCountRead] = val * m_dFactor;
                 channelIx++;
                 if (channelIx >= this.m_iChannelCount) {
                     channelIx = 0;
@@ -1005,7 +1005,7 @@ namespace ElvaRo.WinForms.SignalProcessing {
             }
         }
 
-        [Category("SignalReader"), Description("Output interval in ms."), DefaultValue((uint)10u)]
+        [Category("SignalReader"), Description("Output interval in ms."), DefaultValue(10u)]
         public int OutputInterval {
             get {
                 return (int)this.m_uiOutputInterval;
