@@ -26,8 +26,8 @@ namespace ElvaRo.WinForms.Trader
             Color bandLine = ChartTools.CalcGradient(baseColor, Color.White, 40d);
             // Bollinger fill and drawing tool fill reuse the band line's RGB with alpha 100 and
             // 50. Changing bandLine recolours all three.
-            Color bandFill = Color.FromArgb(100, (int)bandLine.R, (int)bandLine.G, (int)bandLine.B);
-            Color toolFill = Color.FromArgb(50, (int)bandLine.R, (int)bandLine.G, (int)bandLine.B);
+            Color bandFill = Color.FromArgb(100, bandLine.R, bandLine.G, bandLine.B);
+            Color toolFill = Color.FromArgb(50, bandLine.R, bandLine.G, bandLine.B);
 
             AppearanceSettings settings = new AppearanceSettings();
             // In the menu colours the light theme blends toward white and the dark theme toward
@@ -84,13 +84,13 @@ namespace ElvaRo.WinForms.Trader
             settings.AxisLabelsColor = ChartTools.CalcGradient(baseColor, Color.White, 80d);
             // Only the alpha comes from gridAlpha. The RGB is the theme-dependent gridBase
             // computed above.
-            settings.GridLineColor = Color.FromArgb(gridAlpha, (int)gridBase.R, (int)gridBase.G, (int)gridBase.B);
+            settings.GridLineColor = Color.FromArgb(gridAlpha, gridBase.R, gridBase.G, gridBase.B);
             // Major and minor ticks are the base colour itself, told apart only by alpha 180
             // against 100.
-            settings.AxisMajorTicksColor = Color.FromArgb(180, (int)baseColor.R, (int)baseColor.G, (int)baseColor.B);
-            settings.AxisMinorTicksColor = Color.FromArgb(100, (int)baseColor.R, (int)baseColor.G, (int)baseColor.B);
-            settings.CursorTrackingPointColor = Color.FromArgb(150, (int)Color.Magenta.R, (int)Color.Magenta.G,
-                (int)Color.Magenta.B);
+            settings.AxisMajorTicksColor = Color.FromArgb(180, baseColor.R, baseColor.G, baseColor.B);
+            settings.AxisMinorTicksColor = Color.FromArgb(100, baseColor.R, baseColor.G, baseColor.B);
+            settings.CursorTrackingPointColor = Color.FromArgb(150, Color.Magenta.R, Color.Magenta.G,
+                Color.Magenta.B);
             settings.AxisColor = ChartTools.CalcGradient(baseColor, Color.Black, 30d);
             settings.AxisTitleColor = ChartTools.CalcGradient(baseColor, Color.White, 30d);
             settings.GraphBorderColor = ChartTools.CalcGradient(baseColor, Color.White, 30d);

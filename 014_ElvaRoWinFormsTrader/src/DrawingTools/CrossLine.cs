@@ -54,7 +54,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         void CreateSeries()
         {
             //Create constant line
-            _constantLine = new ConstantLine(_view, (AxisX)_xAxis, (AxisY)_yAxis);
+            _constantLine = new ConstantLine(_view, _xAxis, _yAxis);
             _constantLine.Tag = this;
             _constantLine.AllowUserInteraction = false;
             _constantLine.LineStyle.Width = (float)LineWidth;
@@ -68,7 +68,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             _view.ConstantLines.Add(_constantLine);
 
             //Create FreeformPointLine
-            _lineSeries = new FreeformPointLineSeries(_view, (AxisX)_xAxis, (AxisY)_yAxis);
+            _lineSeries = new FreeformPointLineSeries(_view, _xAxis, _yAxis);
             _lineSeries.Tag = this;
             _lineSeries.AllowUserInteraction = false;
             _lineSeries.IncludeInAutoFit = false;

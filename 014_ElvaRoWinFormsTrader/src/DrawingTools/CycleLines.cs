@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         /// </summary>
         void CreateSeries()
         {
-            _lineSeries = new FreeformPointLineSeries(_view, (AxisX)_xAxis, (AxisY)_yAxis);
+            _lineSeries = new FreeformPointLineSeries(_view, _xAxis, _yAxis);
             _lineSeries.Tag = this;
             _lineSeries.AllowUserInteraction = false;
             _lineSeries.ShowInLegendBox = false;
@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             _lineSeries.LineVisible = false;
             _view.FreeformPointLineSeries.Add(_lineSeries);
 
-            _fillArea = new PolygonSeries(_view, (AxisX)_xAxis, (AxisY)_yAxis);
+            _fillArea = new PolygonSeries(_view, _xAxis, _yAxis);
             _fillArea.Tag = this;
             _fillArea.AllowUserInteraction = false;
             _fillArea.ShowInLegendBox = false;
@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             //Create a visual line for each cycle line
             for (int i = 0; i < CycleCount + 1; i++)
             {
-                FreeformPointLineSeries newLine = new FreeformPointLineSeries(_view, (AxisX)_xAxis, (AxisY)_yAxis);
+                FreeformPointLineSeries newLine = new FreeformPointLineSeries(_view, _xAxis, _yAxis);
                 newLine.Tag = this;
                 newLine.AllowUserInteraction = false;
                 newLine.IncludeInAutoFit = false;

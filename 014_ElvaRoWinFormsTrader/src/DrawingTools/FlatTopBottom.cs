@@ -306,10 +306,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                     {
                         // The handles use the line's RGB with a fixed control-point alpha, so they
                         // show as translucent versions of the line color.
-                        _controlPoints[0]._marker.Symbol.Color1 = Color.FromArgb((int)Definitions.defaultAlpha, value.R, value.G, value.B);
-                        _controlPoints[1]._marker.Symbol.Color1 = Color.FromArgb((int)Definitions.defaultAlpha, value.R, value.G, value.B);
-                        _controlPoints[2]._marker.Symbol.Color1 = Color.FromArgb((int)Definitions.defaultAlpha, value.R, value.G, value.B);
-                        _controlPoints[3]._marker.Symbol.Color1 = Color.FromArgb((int)Definitions.defaultAlpha, value.R, value.G, value.B);
+                        _controlPoints[0]._marker.Symbol.Color1 = Color.FromArgb(Definitions.defaultAlpha, value.R, value.G, value.B);
+                        _controlPoints[1]._marker.Symbol.Color1 = Color.FromArgb(Definitions.defaultAlpha, value.R, value.G, value.B);
+                        _controlPoints[2]._marker.Symbol.Color1 = Color.FromArgb(Definitions.defaultAlpha, value.R, value.G, value.B);
+                        _controlPoints[3]._marker.Symbol.Color1 = Color.FromArgb(Definitions.defaultAlpha, value.R, value.G, value.B);
                         _polyLine.LineStyle.Color = value;
                         _polyLine2.LineStyle.Color = value;
                     };

@@ -105,7 +105,7 @@ namespace ElvaRo.WinForms.Trader.Routines
             series.PointStyle.Height = (float)symbolWidth;
             // The fill keeps the line's RGB but takes its alpha from
             // Definitions.defaultAlpha.
-            series.PointStyle.Color1 = Color.FromArgb((int)Definitions.defaultAlpha, lineColor.R, lineColor.G, lineColor.B);
+            series.PointStyle.Color1 = Color.FromArgb(Definitions.defaultAlpha, lineColor.R, lineColor.G, lineColor.B);
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Trader.Routines
                 {
                     em.Symbol.Width = (float)symbolWidth;
                     em.Symbol.Height = (float)symbolWidth;
-                    em.Symbol.Color1 = Color.FromArgb((int)Definitions.defaultAlpha, lineColor.R, lineColor.G, lineColor.B);
+                    em.Symbol.Color1 = Color.FromArgb(Definitions.defaultAlpha, lineColor.R, lineColor.G, lineColor.B);
                     em.Symbol.BorderColor = Color.FromArgb(250, Color.Black);
                 }
             }

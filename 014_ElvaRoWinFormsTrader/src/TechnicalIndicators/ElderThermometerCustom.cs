@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         float IBarSeries_MACD.GetCorrentWidth()
         {
-            float gap = (float)10;
+            float gap = 10;
             if (StatisticsLines.Count > 1)
             {
                 // The gap is the pixel distance between the first and last bar divided by the
@@ -323,14 +323,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 gap = (float)Math.Floor((_y.ValueToCoord(StatisticsLines.LastX, true) - _y.ValueToCoord(StatisticsLines.FirstX, true)) / (double)(StatisticsLines.Count - 1));
             }
 
-            if (gap > (float)10)
+            if (gap > 10)
             {
-                gap = (float)10;
+                gap = 10;
             }
 
             // The result stays between 1 and 10; values from 1 up have half a pixel taken off, so
             // 10 becomes 9.5 and 1 becomes 0.5.
-            if (gap < (float)1)
+            if (gap < 1)
             {
                 gap = 1;
             }

@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // The chart update runs through qcipl, and the captured value is used rather
                     // than the field.
-                    ApplyIfConstructed((Action)delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_oscillatorSeries, LineWidth, value);
                         _valueLabel.SetValueLabelColor(value);
@@ -254,7 +254,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_oscillatorSeries != null)
                 {
-                    ApplyIfConstructed((Action)delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_oscillatorSeries, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_oscillatorSeries != null)
                 {
-                    ApplyIfConstructed((Action)delegate
+                    ApplyIfConstructed(delegate
                     {
                         _oscillatorSeries.LimitYToStackSegment = value;
                         _valueLabel.SetVisibilityOfYOutofBoundsValue(value);

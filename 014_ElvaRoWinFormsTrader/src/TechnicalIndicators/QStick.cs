@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     // Runs the style change through qcipl using the captured value; nothing is
                     // done before the chart objects exist.
-                    ApplyIfConstructed((Action)delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_qstickSeries, LineWidth, value);
                         _valueLabel.SetValueLabelColor(value);
@@ -289,7 +289,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineWidth = value;
                 if (_qstickSeries != null)
                 {
-                    ApplyIfConstructed((Action)delegate
+                    ApplyIfConstructed(delegate
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_qstickSeries, value, LineColor);
                         Update(IndicatorUpdateFlags.Appearance);
@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _limitYToStackSegment = value;
                 if (_qstickSeries != null)
                 {
-                    ApplyIfConstructed((Action)delegate
+                    ApplyIfConstructed(delegate
                     {
                         _qstickSeries.LimitYToStackSegment = value;
                         _valueLabel.SetVisibilityOfYOutofBoundsValue(value);
