@@ -35,7 +35,7 @@ class BarRenderData : IDisposable
   public void Dispose()
   {
     this.Dispose(true);
-    GC.SuppressFinalize((object) this);
+    GC.SuppressFinalize(this);
   }
 
   /// <summary>
@@ -55,10 +55,10 @@ class BarRenderData : IDisposable
       if (this.m_rectangles != null)
         this.m_rectangles.Clear();
     }
-    this.m_fills = (List<Fill>) null;
-    this.m_values = (List<double>) null;
-    this.m_indices = (List<int>) null;
-    this.m_rectangles = (List<RectangleRD>) null;
+    this.m_fills = null;
+    this.m_values = null;
+    this.m_indices = null;
+    this.m_rectangles = null;
   }
 
   public void Clear()

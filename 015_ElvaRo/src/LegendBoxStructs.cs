@@ -151,7 +151,7 @@ internal class LegendBox3DLayout : LegendBoxLayout
 	public bool HasSeriesTitles;
 	// All series shown in the legend are surface series (View3D.LayoutAndProperties sets it).
 	public bool rbkyi;
-	public LegendBox3DLayout( ElvaRo.WPF.Charting.Views.View3D.LegendBox3D legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
+	public LegendBox3DLayout( ElvaRo.WPF.Charting.Views.View3D.LegendBox3D legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base(legendBox, measureText , scale , textHeight )
 	{
 		CategoryFont = legendBox.m_fontCategory;
 		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.LegendBox3DCategorization.None )
@@ -166,7 +166,7 @@ internal class LegendBox3DLayout : LegendBoxLayout
 }
 internal class LegendBoxPie3DLayout : LegendBoxLayout
 {
-	public LegendBoxPie3DLayout( ElvaRo.WPF.Charting.Views.ViewPie3D.LegendBoxPie3D legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
+	public LegendBoxPie3DLayout( ElvaRo.WPF.Charting.Views.ViewPie3D.LegendBoxPie3D legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base(legendBox, measureText , scale , textHeight )
 	{
 		// The pie legend uses one row, one column and one group. CategoryFont is never assigned
 		// here, so it stays null.
@@ -186,7 +186,7 @@ internal class LegendBoxPolarLayout : LegendBoxLayout
 	/// </summary>
 	public bool ShowSeriesTitles = true;
 	public bool HasAxes;
-	public LegendBoxPolarLayout( ElvaRo.WPF.Charting.Views.ViewPolar.LegendBoxPolar legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
+	public LegendBoxPolarLayout( ElvaRo.WPF.Charting.Views.ViewPolar.LegendBoxPolar legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base(legendBox, measureText , scale , textHeight )
 	{
 		CategoryFont = legendBox.rblru;
 		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.PolarLegendBoxCategorization.None )

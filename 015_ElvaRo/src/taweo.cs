@@ -109,7 +109,7 @@ internal class taweo
             // The check box size is rescaled on every layout, so a DPI change takes effect without
             // rebuilding the box.
             if (((object)view.m_listLegendBoxes[i]) != null)
-                view.m_listLegendBoxes[i].m_iCheckBoxSize = (int)((float)view.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * scale);
+                view.m_listLegendBoxes[i].m_iCheckBoxSize = (int)(view.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * scale);
             // Every box is measured before any is positioned. Positioning and margin sums need the
             // final sizes of all boxes.
             MeasureLegendBox(i, measureText, width, height, padding, scale);
@@ -201,7 +201,7 @@ internal class taweo
             case ElvaRo.WPF.Charting.LegendBoxPosition.TopLeft:
             case ElvaRo.WPF.Charting.LegendBoxPosition.TopCenter:
             case ElvaRo.WPF.Charting.LegendBoxPosition.TopRight:
-                if (rbllh < (float)boxHeight)
+                if (rbllh < boxHeight)
                 {
                     rbllh = boxHeight;
                 }
@@ -209,31 +209,31 @@ internal class taweo
             case ElvaRo.WPF.Charting.LegendBoxPosition.BottomLeft:
             case ElvaRo.WPF.Charting.LegendBoxPosition.BottomCenter:
             case ElvaRo.WPF.Charting.LegendBoxPosition.BottomRight:
-                if (rbllj < (float)boxHeight)
+                if (rbllj < boxHeight)
                 {
                     rbllj = boxHeight;
                 }
                 continue;
             case ElvaRo.WPF.Charting.LegendBoxPosition.LeftCenter:
-                if (m_llMaxLeftLegendBoxWidth < (float)legendBox.m_layoutInfo.Width)
+                if (m_llMaxLeftLegendBoxWidth < legendBox.m_layoutInfo.Width)
                 {
                     m_llMaxLeftLegendBoxWidth = legendBox.m_layoutInfo.Width;
                 }
                 continue;
             case ElvaRo.WPF.Charting.LegendBoxPosition.GraphLeftMarginCenter:
-                if (hasGraphMargins && m_llMaxLeftLegendBoxWidth < (float)legendBox.m_layoutInfo.Width)
+                if (hasGraphMargins && m_llMaxLeftLegendBoxWidth < legendBox.m_layoutInfo.Width)
                 {
                     m_llMaxLeftLegendBoxWidth = legendBox.m_layoutInfo.Width;
                 }
                 continue;
             case ElvaRo.WPF.Charting.LegendBoxPosition.RightCenter:
-                if (m_llMaxRightLegendBoxWidth < (float)legendBox.m_layoutInfo.Width)
+                if (m_llMaxRightLegendBoxWidth < legendBox.m_layoutInfo.Width)
                 {
                     m_llMaxRightLegendBoxWidth = legendBox.m_layoutInfo.Width;
                 }
                 continue;
             case ElvaRo.WPF.Charting.LegendBoxPosition.GraphRightMarginCenter:
-                if (hasGraphMargins && m_llMaxRightLegendBoxWidth < (float)legendBox.m_layoutInfo.Width)
+                if (hasGraphMargins && m_llMaxRightLegendBoxWidth < legendBox.m_layoutInfo.Width)
                 {
                     m_llMaxRightLegendBoxWidth = legendBox.m_layoutInfo.Width;
                 }
@@ -246,7 +246,7 @@ internal class taweo
                     // The box's segment index picks which per-segment slot it pushes open. Layered
                     // always uses slot 0.
                     int segmentIndex = GetSegmentIndex(yAxesLayout, legendBox);
-                    if (rblll[segmentIndex] < (float)boxHeight)
+                    if (rblll[segmentIndex] < boxHeight)
                     {
                         rblll[segmentIndex] = boxHeight;
                     }
@@ -258,7 +258,7 @@ internal class taweo
                 if (hasGraphMargins)
                 {
                     int segmentIndex = GetSegmentIndex(yAxesLayout, legendBox);
-                    if (rbllm[segmentIndex] < (float)boxHeight)
+                    if (rbllm[segmentIndex] < boxHeight)
                     {
                         rbllm[segmentIndex] = boxHeight;
                     }
@@ -675,8 +675,8 @@ internal class taweo
                 // The drop point is stored as a fraction of the plot's right and bottom edges.
                 // Example: X 300 in an 800 px chart with a 100 px right margin gives 300 / 700 ≈
                 // 0.43.
-                legendBoxXY._itemDragOffsetX0 = (float)legendBoxXY.m_rectLegendBox.X / ((float)chartWidth - (float)view.m_iMarginRight);
-                legendBoxXY._itemDragOffsetY0 = (float)legendBoxXY.m_rectLegendBox.Y / ((float)chartHeight - (float)view.m_iMarginBottom);
+                legendBoxXY._itemDragOffsetX0 = (float)legendBoxXY.m_rectLegendBox.X / (chartWidth - (float)view.m_iMarginRight);
+                legendBoxXY._itemDragOffsetY0 = (float)legendBoxXY.m_rectLegendBox.Y / (chartHeight - (float)view.m_iMarginBottom);
                 // These flags record whether the drop landed left of the plot, right of it, or
                 // within its vertical range.
                 legendBoxXY.m_bMouseXAtLeftOfGraph = (legendBoxXY.m_rectLegendBox.X <= view.m_iMarginLeft);
@@ -734,7 +734,7 @@ internal class taweo
             axisY = ((view.m_listYAxes != null) ? view.m_listYAxes[0] : null);
         }
         axisX.CoordToValuePx(x, out double xValue, false);
-        axisY.CoordToValueNonDPI((float)y, out double yValue);
+        axisY.CoordToValueNonDPI(y, out double yValue);
         // The top-left corner is also stored in axis values.
         legendBoxXY.rbkqc = new ElvaRo.WPF.Charting.PointDouble2D(xValue, yValue);
 
@@ -1034,7 +1034,7 @@ internal class taweo
                         // label, and the scale length all lie side by side.
                         layerWidth += (int)titleSize.Height + minLabelWidth / 2 + scaleSize + maxLabelWidth / 2 + 4;
                     }
-                    if ((float)layerWidth > maxWidth)
+                    if (layerWidth > maxWidth)
                     {
                         maxWidth = layerWidth;
                     }
@@ -1087,7 +1087,7 @@ internal class taweo
                 // Columns per row come from flooring items over rows. In the example, floor(10 /
                 // 3) = 3 columns, which holds only 9 cells, so the loop below adds rows until
                 // every item has a cell (here 4 rows).
-                columnCount = (int)System.Math.Floor((float)state.ItemCount / (float)rowCount);
+                columnCount = (int)System.Math.Floor(state.ItemCount / (float)rowCount);
                 // The columnCount > 0 guard stops an endless loop: if flooring gives zero columns,
                 // adding rows can never make columnCount * rowCount reach the item count.
                 while (columnCount > 0 && columnCount * rowCount < state.ItemCount)
@@ -1131,7 +1131,7 @@ internal class taweo
                 {
                     entryWidth += legendBox.m_iIconWidth + 4;
                 }
-                if ((float)entryWidth > maxWidth)
+                if (entryWidth > maxWidth)
                 {
                     maxWidth = entryWidth;
                 }
@@ -1204,7 +1204,7 @@ internal class taweo
                         }
                         layerWidth += titleExtent + scaleSize + 4 + widestLabel + 4;
                     }
-                    if ((float)layerWidth > maxWidth)
+                    if (layerWidth > maxWidth)
                     {
                         maxWidth = layerWidth;
                     }
@@ -1264,20 +1264,20 @@ internal class taweo
             {
                 state.MaxCategoryWidth = legendBox.m_layoutInfo.ScrollOffset;
             }
-            columnWidth = (int)System.Math.Max((float)columnWidth, maxWidth);
+            columnWidth = (int)System.Math.Max(columnWidth, maxWidth);
             columnWidth = System.Math.Max(columnWidth, minItemWidth);
             columnWidth = System.Math.Max(columnWidth, state.MaxCategoryWidth + checkboxWidth);
             // In vertical layouts rowCount is found by dividing the summed pixel height by one
             // item height. Example: contentHeight 260 with ItemHeight 20 gives 13 rows. Each entry
             // and each category header adds exactly one ItemHeight, so the division is exact.
-            rowCount = (int)((float)contentHeight / (float)state.ItemHeight);
+            rowCount = (int)(contentHeight / (float)state.ItemHeight);
             if (contentHeight > availableHeight && legendBox.m_layout == ElvaRo.WPF.Charting.LegendBoxLayout.VerticalColumnSpan)
             {
                 // For VerticalColumnSpan, the columns needed is the content height over the
                 // available height, rounded up. Example: 260 over 100 gives 3 columns, then rows
                 // per column = 260 / 3 / 20, truncated to 4.
-                columnCount = (int)System.Math.Ceiling((float)contentHeight / (float)availableHeight);
-                rowCount = (int)((float)contentHeight / (float)columnCount / (float)state.ItemHeight);
+                columnCount = (int)System.Math.Ceiling(contentHeight / (float)availableHeight);
+                rowCount = (int)(contentHeight / (float)columnCount / state.ItemHeight);
                 // Adds columns until columns times rows covers every row of content. In the
                 // example 3 * 4 = 12 < 13, so the count goes to 4 columns. The rowCount > 0 guard
                 // prevents an endless loop when a column cannot hold even one item.
@@ -2082,16 +2082,16 @@ internal class taweo
             }
             // When the title is narrower than the scale, the scale and labels set the width.
             // Otherwise the title and scale compete, and the wider one wins.
-            if ((float)titleSize.Width < (float)scaleSize)
+            if ((float)titleSize.Width < scaleSize)
             {
                 if (hasLabels)
                 {
                     itemWidth += scaleSize;
-                    itemWidth = ((!horizontal) ? ((!((float)widestLabel < (float)unitsWidth)) ? (itemWidth + widestLabel) : (itemWidth + unitsWidth)) : (itemWidth + maxLabelWidth / 2 + spacing + unitsWidth));
+                    itemWidth = ((!horizontal) ? ((!(widestLabel < (float)unitsWidth)) ? (itemWidth + widestLabel) : (itemWidth + unitsWidth)) : (itemWidth + maxLabelWidth / 2 + spacing + unitsWidth));
                 }
                 else
                 {
-                    itemWidth = ((!horizontal) ? ((!((float)scaleSize < (float)unitsWidth)) ? (itemWidth + scaleSize) : (itemWidth + unitsWidth)) : (itemWidth + scaleSize + spacing + unitsWidth));
+                    itemWidth = ((!horizontal) ? ((!(scaleSize < (float)unitsWidth)) ? (itemWidth + scaleSize) : (itemWidth + unitsWidth)) : (itemWidth + scaleSize + spacing + unitsWidth));
                 }
             }
             else if (0 < scaleSize)
@@ -2100,11 +2100,11 @@ internal class taweo
                 {
                     int scaleWidth = scaleSize + spacing;
                     scaleWidth = ((!horizontal) ? (scaleWidth + ((widestLabel >= unitsWidth) ? widestLabel : unitsWidth)) : (scaleWidth + (maxLabelWidth / 2 + unitsWidth)));
-                    itemWidth = ((!((float)scaleWidth < titleSize.Width)) ? (itemWidth + scaleWidth) : (itemWidth + (int)titleSize.Width));
+                    itemWidth = ((!(scaleWidth < titleSize.Width)) ? (itemWidth + scaleWidth) : (itemWidth + (int)titleSize.Width));
                 }
                 else
                 {
-                    itemWidth = itemWidth + (titleSize.Width >= (float)scaleSize ? ((int)titleSize.Width) : scaleSize);
+                    itemWidth = itemWidth + (titleSize.Width >= scaleSize ? ((int)titleSize.Width) : scaleSize);
                 }
             }
             else
@@ -2119,7 +2119,7 @@ internal class taweo
             }
             itemWidth += spacing;
         }
-        if (maxItemWidth < (float)itemWidth)
+        if (maxItemWidth < itemWidth)
         {
             maxItemWidth = itemWidth;
         }

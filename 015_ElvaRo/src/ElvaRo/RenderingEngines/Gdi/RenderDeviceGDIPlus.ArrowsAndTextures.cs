@@ -292,8 +292,8 @@ namespace ElvaRo.RenderingEngines.Gdi
             if (m_dc.m_destination == Destination.FileSVG && !m_chart.m_bAllowBitmapSaveOnSVG) return;
             float fW = size.Width;
             float fH = size.Height;
-            float fImageWidth = (float)bitmapFill.m_image.PixelWidth;
-            float fImageHeight = (float)bitmapFill.m_image.PixelHeight;
+            float fImageWidth = bitmapFill.m_image.PixelWidth;
+            float fImageHeight = bitmapFill.m_image.PixelHeight;
             int numberOfNewTiles = 0;
             // A negative inset is treated as zero.
             if (borderInset < 0) borderInset = 0;

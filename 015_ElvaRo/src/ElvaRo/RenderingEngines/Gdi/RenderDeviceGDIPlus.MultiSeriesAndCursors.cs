@@ -687,7 +687,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             }
 
             ddGDIFloat.AddPoints(samples);
-            ddGDIFloat.m_pen = new Pen(System.Drawing.Color.FromArgb(properties.Color[iSeries].Color), (float)properties.LineWidth[iSeries]);
+            ddGDIFloat.m_pen = new Pen(System.Drawing.Color.FromArgb(properties.Color[iSeries].Color), properties.LineWidth[iSeries]);
             ddGDIFloat.m_pen.LineJoin = System.Drawing.Drawing2D.LineJoin.Round;
             ddGdi.m_aDD[iSeries] = ddGDIFloat;
         }
@@ -717,7 +717,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             }
 
             ddGDIFloat.AddPoints(samples);
-            ddGDIFloat.m_pen = new Pen(System.Drawing.Color.FromArgb(properties.Color[iSeries].Color), (float)properties.LineWidth[iSeries]);
+            ddGDIFloat.m_pen = new Pen(System.Drawing.Color.FromArgb(properties.Color[iSeries].Color), properties.LineWidth[iSeries]);
             ddGDIFloat.m_pen.LineJoin = System.Drawing.Drawing2D.LineJoin.Round;
             ddGdi.m_aDD[iSeries] = ddGDIFloat;
         }

@@ -112,14 +112,14 @@ namespace ElvaRo.RenderingEngines.Gdi
                 // The names deliberately cross over: "prevLow*" holds the high curve's values and
                 // "prevHigh*" holds the low curve's values, as the "low=high area" note below
                 // says. Keep this crossing when editing the comparisons.
-                float prevLowMinY = (float)aCoords[idx + 0].fHighMinY;
-                float prevLowMaxY = (float)aCoords[idx + 0].fHighMaxY;
-                float prevHighMinY = (float)aCoords[idx + 0].fLowMinY;
-                float prevHighMaxY = (float)aCoords[idx + 0].fLowMaxY;
-                float nextLowMinY = (float)aCoords[idx + 1].fHighMinY;
-                float nextLowMaxY = (float)aCoords[idx + 1].fHighMaxY;
-                float nextHighMinY = (float)aCoords[idx + 1].fLowMinY;
-                float nextHighMaxY = (float)aCoords[idx + 1].fLowMaxY;
+                float prevLowMinY = aCoords[idx + 0].fHighMinY;
+                float prevLowMaxY = aCoords[idx + 0].fHighMaxY;
+                float prevHighMinY = aCoords[idx + 0].fLowMinY;
+                float prevHighMaxY = aCoords[idx + 0].fLowMaxY;
+                float nextLowMinY = aCoords[idx + 1].fHighMinY;
+                float nextLowMaxY = aCoords[idx + 1].fHighMaxY;
+                float nextHighMinY = aCoords[idx + 1].fLowMinY;
+                float nextHighMaxY = aCoords[idx + 1].fLowMaxY;
 
                 // With a reversed X axis the previous and next columns swap roles, so all four of
                 // their values are exchanged.
@@ -181,8 +181,8 @@ namespace ElvaRo.RenderingEngines.Gdi
                     max = nextLowMinY;
 
 
-                float xLeft = (float)aCoords[idx].iX;
-                float xRight = (float)aCoords[idx + 1].iX;
+                float xLeft = aCoords[idx].iX;
+                float xRight = aCoords[idx + 1].iX;
                 // The 0.5 widening on each side of a reversed axis closes hairline gaps between
                 // neighboring segments.
                 if (xAxisReversed)
@@ -259,11 +259,11 @@ namespace ElvaRo.RenderingEngines.Gdi
                 else if (prevLowMinY == prevHighMinY)
                 {
                     //reversed or then not
-                    ip1.X = (float)xLeft;
+                    ip1.X = xLeft;
                     ip1.Y = min;
-                    ip3.X = (float)xRight;
+                    ip3.X = xRight;
                     ip3.Y = nextHigh;
-                    ip4.X = (float)xRight;
+                    ip4.X = xRight;
                     ip4.Y = max;
                     triangle2[0] = ip1;
                     triangle2[1] = ip4;
@@ -280,11 +280,11 @@ namespace ElvaRo.RenderingEngines.Gdi
                 else if (nextHighMinY == nextLowMinY)
                 {
                     //reversed or then not
-                    ip1.X = (float)xLeft;
+                    ip1.X = xLeft;
                     ip1.Y = min;
-                    ip2.X = (float)xLeft;
+                    ip2.X = xLeft;
                     ip2.Y = prevHigh;
-                    ip3.X = (float)xRight;
+                    ip3.X = xRight;
                     ip3.Y = nextHigh;
                     triangle2[0] = ip1;
                     triangle2[1] = ip2;
@@ -439,16 +439,16 @@ namespace ElvaRo.RenderingEngines.Gdi
             // example, with size 20 the lower tip is at (x+9, y+17).
             int aPointsCountCheckMark = 12;
 
-            float xf = (float)x;
-            float yf = (float)y;
-            float sizef = (float)size;
-            float borderWidthf = (float)borderWidth;
+            float xf = x;
+            float yf = y;
+            float sizef = size;
+            float borderWidthf = borderWidth;
 
             PointFloat[] aPoints = new PointFloat[aPointsCountBox];
             int i = 0;
 
-            int cb = (int)colorCheckBox.ToArgb();
-            int cm = (int)colorCheckMark.ToArgb();
+            int cb = colorCheckBox.ToArgb();
+            int cm = colorCheckMark.ToArgb();
 
             // top edge
             aPoints[i].X = xf; aPoints[i++].Y = yf;

@@ -31,10 +31,10 @@ namespace ElvaRo.WPF.Charting
 		public CustomMessageOptions()
 		{
 			// Default text colour is opaque bright green.
-			this._foregroundColor = System.Windows.Media.Color.FromArgb((byte)255, (byte)10, (byte)255, (byte)10);
+			this._foregroundColor = System.Windows.Media.Color.FromArgb(255, 10, 255, 10);
 			// Alpha 20 of 255 (about 8% opaque) gives a faint red tint, so the chart stays visible
 			// behind the message.
-			this._backgroundColor = System.Windows.Media.Color.FromArgb((byte)20, 255, 0, 0);
+			this._backgroundColor = System.Windows.Media.Color.FromArgb(20, 255, 0, 0);
 			this._SetChartMessageAsCustomMessage = false;
 			this._customMessageSeverity = MessageSeverity.Warning;
 

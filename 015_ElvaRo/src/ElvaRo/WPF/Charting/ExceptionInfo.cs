@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // Converts bytes to megabytes, for example 209715200 bytes / 1024 / 1024 gives 200
                 // MB.
-                usedRam = ((float)Process.GetCurrentProcess().WorkingSet64  / 1024f / 1024f).ToString() + " MB";
+                usedRam = (Process.GetCurrentProcess().WorkingSet64 / 1024f / 1024f).ToString() + " MB";
             }
             catch
             {

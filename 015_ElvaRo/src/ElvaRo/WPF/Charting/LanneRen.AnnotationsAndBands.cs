@@ -13,7 +13,7 @@ namespace ElvaRo.WPF.Charting {
             // margins. The left and right strips span the full control height, and the top and
             // bottom strips span only the graph width.
             if (annotation.m_bLimitInsideGraphMargins) {
-                ElvaRo.RenderingDefinitions.RectangleRD leftMargin = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_viewXY.rblup.Left, (float)rbixc);
+                ElvaRo.RenderingDefinitions.RectangleRD leftMargin = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_viewXY.rblup.Left, rbixc);
                 ElvaRo.RenderingDefinitions.RectangleRD topMargin = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.rblup.Left, 0f, m_viewXY.rblup.Width, m_viewXY.rblup.Top);
                 // The width runs from the graph's right edge to the control width rbixd. The
                 // height reuses the left strip's, which is the full height rbixc.
@@ -64,13 +64,13 @@ namespace ElvaRo.WPF.Charting {
                                 clipRect.X = 0f;
                                 clipRect.Width = annotation.m_axisX.m_rectSecondaryRange.Left;
                             } else {
-                                clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc);
+                                clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, rbixd, rbixc);
                             }
                         } else if (0f < annotation.m_axisX.m_rectPrimaryRange.Width && 0f < annotation.m_axisX.m_rectSecondaryRange.Width) {
                             clipRect.X = annotation.m_axisX.m_rectSecondaryRange.Right;
                             clipRect.Width = rbixd - clipRect.X;
                         } else {
-                            clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc);
+                            clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, rbixd, rbixc);
                         }
                     } else if (reversed) {
                         clipRect.X = annotation.m_axisX.m_rectSecondaryRange.Left;
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting {
                     if (segmentHeight == -1f && axisY != null) {
                         axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                     }
-                    bounds.Intersect(new ElvaRo.RenderingDefinitions.RectangleRD(0f, segmentTop, (float)rbixd, segmentHeight));
+                    bounds.Intersect(new ElvaRo.RenderingDefinitions.RectangleRD(0f, segmentTop, rbixd, segmentHeight));
                 }
             }
             switch (title.m_enumHorizAlign) {
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.Charting {
                             m_rd.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.X, graphArea.Y, graphRect.Width, graphArea.Height));
                         }
                     } else if (band.m_enumBinding == AxisBinding.XAxis) {
-                        m_rd.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.X, 0f, graphRect.Width, (float)rbixc));
+                        m_rd.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.X, 0f, graphRect.Width, rbixc));
                     } else {
                         // An empty rectangle is passed as the clip for a Y-bound title that is not
                         // limited to the graph margins.
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.Charting {
                             m_rdGDI.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.X, graphArea.Y, graphRect.Width, graphArea.Height));
                         }
                     } else if (band.m_enumBinding == AxisBinding.XAxis) {
-                        m_rdGDI.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.X, 0f, graphRect.Width, (float)rbixc));
+                        m_rdGDI.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.X, 0f, graphRect.Width, rbixc));
                     } else {
                         m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                     }

@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             // Y is rounded to a whole pixel to keep text sharp; X is already an integer.
-            PointFloat renderPos = new PointFloat((float)xPos, MathRoutines.RoundToInt(yPos));
+            PointFloat renderPos = new PointFloat(xPos, MathRoutines.RoundToInt(yPos));
             if (obj.m_bDraggedByUser)
             {
                 if (calculatePropagated)
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.Charting
                 textAlignHoriz = Alignment.Far;
             }
 
-            PointFloat renderPos = new PointFloat((float)xPos, MathRoutines.RoundToInt(yPos));
+            PointFloat renderPos = new PointFloat(xPos, MathRoutines.RoundToInt(yPos));
             if (obj.m_bDraggedByUser)
             {
                 if (calculatePropagated)

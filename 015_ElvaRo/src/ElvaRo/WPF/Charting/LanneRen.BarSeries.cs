@@ -685,7 +685,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 // labelX is an int, so the border width is cut to whole pixels. A
                                 // width of 1.5 shifts the label by 1.
-                                labelX = (int)MathRoutines.RoundToInt(rectBar.X);
+                                labelX = MathRoutines.RoundToInt(rectBar.X);
                                 if (seriesBar.m_labelStyle.m_bOutside)
                                 {
                                     alignHorizontal = Alignment.Near;
@@ -712,7 +712,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else if (seriesBar.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight)
                             {
-                                labelX = (int)MathRoutines.RoundToInt(rectBar.X + rectBar.Width);
+                                labelX = MathRoutines.RoundToInt(rectBar.X + rectBar.Width);
                                 if (seriesBar.m_labelStyle.m_bOutside)
                                 {
                                     alignHorizontal = Alignment.Far;

@@ -264,14 +264,14 @@ namespace ElvaRo.WPF.Charting
 			// division truncates. For alpha 200 this gives 100 for cartesianMajorTickColor, 50 for
 			// cartesianMajorGridColor, and 100 / 4 = 25 for cartesianMinorGridColor. These must be
 			// worked out after the theme branches so that they pick up the overridden alpha.
-			ElvaRo.RenderingDefinitions.ColorRD cartesianMajorTickColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(polarAxisColor.A / 2, (int)polarAxisColor.R, (int)polarAxisColor.G, (int)polarAxisColor.B);
-			ElvaRo.RenderingDefinitions.ColorRD cartesianMajorGridColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(polarAxisColor.A / 4, (int)polarAxisColor.R, (int)polarAxisColor.G, (int)polarAxisColor.B);
-			ElvaRo.RenderingDefinitions.ColorRD cartesianMinorGridColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(cartesianMajorTickColor.A / 4, (int)cartesianMajorTickColor.R, (int)cartesianMajorTickColor.G, (int)cartesianMajorTickColor.B);
+			ElvaRo.RenderingDefinitions.ColorRD cartesianMajorTickColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(polarAxisColor.A / 2, polarAxisColor.R, polarAxisColor.G, polarAxisColor.B);
+			ElvaRo.RenderingDefinitions.ColorRD cartesianMajorGridColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(polarAxisColor.A / 4, polarAxisColor.R, polarAxisColor.G, polarAxisColor.B);
+			ElvaRo.RenderingDefinitions.ColorRD cartesianMinorGridColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(cartesianMajorTickColor.A / 4, cartesianMajorTickColor.R, cartesianMajorTickColor.G, cartesianMajorTickColor.B);
 			// The same halving and quartering applied to annotationLineColor. For alpha 200 this
 			// gives 100, 50 and 25. These colors are used only for the 3D axis ticks and grids.
-			ElvaRo.RenderingDefinitions.ColorRD polarAnnularTickColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(annotationLineColor.A / 2, (int)annotationLineColor.R, (int)annotationLineColor.G, (int)annotationLineColor.B);
-			ElvaRo.RenderingDefinitions.ColorRD polarAnnularMajorGridColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(annotationLineColor.A / 4, (int)annotationLineColor.R, (int)annotationLineColor.G, (int)annotationLineColor.B);
-			ElvaRo.RenderingDefinitions.ColorRD polarAnnularMinorGridColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(polarAnnularTickColor.A / 4, (int)polarAnnularTickColor.R, (int)polarAnnularTickColor.G, (int)polarAnnularTickColor.B);
+			ElvaRo.RenderingDefinitions.ColorRD polarAnnularTickColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(annotationLineColor.A / 2, annotationLineColor.R, annotationLineColor.G, annotationLineColor.B);
+			ElvaRo.RenderingDefinitions.ColorRD polarAnnularMajorGridColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(annotationLineColor.A / 4, annotationLineColor.R, annotationLineColor.G, annotationLineColor.B);
+			ElvaRo.RenderingDefinitions.ColorRD polarAnnularMinorGridColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(polarAnnularTickColor.A / 4, polarAnnularTickColor.R, polarAnnularTickColor.G, polarAnnularTickColor.B);
 
 			// The chart title takes axisColor, not titleColor. The background fill gets the two
 			// background colors as its base and gradient.

@@ -111,14 +111,14 @@ namespace ElvaRo.WPF.Charting
                             // to Y + 3.
                             xLines[i * 6 + 2].Y = pointY - iEndLength / 2;
                             xLines[i * 6 + 3].X = (float)((double)pointX - errorPoints[i].ErrorXMinus);
-                            xLines[i * 6 + 3].Y = xLines[i * 6 + 2].Y + (float)iEndLength;
+                            xLines[i * 6 + 3].Y = xLines[i * 6 + 2].Y + iEndLength;
                             xLines[i * 6 + 4].X = (float)((double)pointX + errorPoints[i].ErrorXPlus);
                             xLines[i * 6 + 4].Y = xLines[i * 6 + 2].Y;
                             xLines[i * 6 + 5].X = (float)((double)pointX + errorPoints[i].ErrorXPlus);
                             xLines[i * 6 + 5].Y = xLines[i * 6 + 3].Y;
                         }
-                        LineStyle lineStyle = new LineStyle((IChartNode)null);
-                        lineStyle.m_dWidth = (double)errorBarSettings.m_iXThickness;
+                        LineStyle lineStyle = new LineStyle(null);
+                        lineStyle.m_dWidth = errorBarSettings.m_iXThickness;
                         lineStyle.m_color = errorBarSettings.m_colorX;
                         // A highlighted series blends the error bar color 50 percent toward either
                         // the blink color or the default highlight color.
@@ -164,15 +164,15 @@ namespace ElvaRo.WPF.Charting
                             // same integer halving of iEndLength.
                             yLines[j * 6 + 2].X = pointX - iEndLength / 2;
                             yLines[j * 6 + 2].Y = (float)((double)pointY + errorPoints[j].ErrorYPlus);
-                            yLines[j * 6 + 3].X = yLines[j * 6 + 2].X + (float)iEndLength;
+                            yLines[j * 6 + 3].X = yLines[j * 6 + 2].X + iEndLength;
                             yLines[j * 6 + 3].Y = (float)((double)pointY + errorPoints[j].ErrorYPlus);
                             yLines[j * 6 + 4].X = yLines[j * 6 + 2].X;
                             yLines[j * 6 + 4].Y = (float)((double)pointY - errorPoints[j].ErrorYMinus);
                             yLines[j * 6 + 5].X = yLines[j * 6 + 3].X;
                             yLines[j * 6 + 5].Y = (float)((double)pointY - errorPoints[j].ErrorYMinus);
                         }
-                        LineStyle lineStyle2 = new LineStyle((IChartNode)null);
-                        lineStyle2.m_dWidth = (double)errorBarSettings.m_iYThickness;
+                        LineStyle lineStyle2 = new LineStyle(null);
+                        lineStyle2.m_dWidth = errorBarSettings.m_iYThickness;
                         lineStyle2.m_color = errorBarSettings.m_colorY;
                         if (series.IsHighlighted())
                         {
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.Charting
                 // graph area on top of the band.
                 if (highlighted)
                 {
-                    Fill fill = new Fill((IChartNode)null);
+                    Fill fill = new Fill(null);
                     fill.m_color = highlightColor;
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
                     fill.m_enumGradientFillType = GradientFill.Solid;

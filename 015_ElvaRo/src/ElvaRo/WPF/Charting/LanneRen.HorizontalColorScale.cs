@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     string line = titleLines[lineIndex];
                     RectangleRD lineSize = rbjbe(line, titleFont);
-                    RectangleRD lineRect = new RectangleRD((float)boundsX, (float)boundsY,
+                    RectangleRD lineRect = new RectangleRD(boundsX, boundsY,
                         lineSize.Width, lineSize.Height);
                     // A line the legend box rejects is not added at all. A line whose rectangle
                     // was narrowed is shortened by TruncateTextToFit to fit.
@@ -140,20 +140,20 @@ namespace ElvaRo.WPF.Charting
             if (item is SeriesBaseXY)
             {
                 (item as SeriesBaseXY).m_legendBoxObject.m_rectLegendBoxTitleText
-                    = new RectangleRD((float)boundsX, (float)boundsY,
-                    (float)boundsWidth, (float)boundsHeight);
+                    = new RectangleRD(boundsX, boundsY,
+                    boundsWidth, boundsHeight);
             }
             else if (item is ElvaRo.WPF.Charting.Series3D.SeriesBase3D)
             {
                 (item as ElvaRo.WPF.Charting.Series3D.SeriesBase3D).m_legendBoxObject.m_rectLegendBoxTitleText
-                    = new RectangleRD((float)boundsX, (float)boundsY,
-                    (float)boundsWidth, (float)boundsHeight);
+                    = new RectangleRD(boundsX, boundsY,
+                    boundsWidth, boundsHeight);
             }
             else if (item is ElvaRo.WPF.Charting.SeriesPolar.PointLineSeriesPolar)
             {
                 (item as ElvaRo.WPF.Charting.SeriesPolar.PointLineSeriesPolar).rbmdn.m_rectLegendBoxTitleText
-                    = new RectangleRD((float)boundsX, (float)boundsY,
-                    (float)boundsWidth, (float)boundsHeight);
+                    = new RectangleRD(boundsX, boundsY,
+                    boundsWidth, boundsHeight);
             }
             // Add the surface scale and its units text.
             if (surfaces != null && surfaces.m_bVisible)
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     string line = titleLines[lineIndex];
                     RectangleRD lineSize = rbjbe(line, titleFont);
-                    RectangleRD lineRect = new RectangleRD((float)boundsX, (float)boundsY,
+                    RectangleRD lineRect = new RectangleRD(boundsX, boundsY,
                         lineSize.Width, lineSize.Height);
                     if (ClipToLegendContent(legendBox, ref lineRect, false))
                     {
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting
             // The full span runs from the palette minimum to the last step's maximum. Every band
             // width is its share of this span.
             double valueRange = steps[stepCount - 1].m_dMaxValue - palette.m_dMinValue;
-            double pixelLength = (double)surfaces.m_iScaleSizeDim1;
+            double pixelLength = surfaces.m_iScaleSizeDim1;
             string labelText = "";
             RectangleRD labelRect = RectangleRD.Empty;
             // A zero or negative scale length would give zero-width bands, so nothing is drawn.

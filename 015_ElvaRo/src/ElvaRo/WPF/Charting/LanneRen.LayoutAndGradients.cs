@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.Charting
 				PlaceLegendBoxAtSegmentTop(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphTopRight:
-				lbxy.m_layoutInfo.X = (int)(m_viewXY.rblup.Right - (float)lbxy.m_layoutInfo.Width);
+				lbxy.m_layoutInfo.X = (int)(m_viewXY.rblup.Right - lbxy.m_layoutInfo.Width);
 				PlaceLegendBoxAtSegmentTop(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphLeftMarginCenter:
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.Charting
 				PlaceLegendBoxAtSegmentBottom(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphBottomRight:
-				lbxy.m_layoutInfo.X = (int)(m_viewXY.rblup.Right - (float)lbxy.m_layoutInfo.Width);
+				lbxy.m_layoutInfo.X = (int)(m_viewXY.rblup.Right - lbxy.m_layoutInfo.Width);
 				PlaceLegendBoxAtSegmentBottom(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphRightMarginCenter:

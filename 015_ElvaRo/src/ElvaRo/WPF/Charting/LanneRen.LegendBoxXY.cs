@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.Charting
                                 int titleX = boxX + border + column * legendBox.m_layoutInfo.ColumnWidth - scrollX;
                                 int titleY = boxY + border + row * legendBox.m_layoutInfo.ItemHeight - scrollY + 1;
                                 RectangleRD textSize = rbjbe.Invoke(titleText, legendBox.m_layoutInfo.CategoryFont);
-                                RectangleRD titleRect = new RectangleRD((float)titleX, (float)titleY, textSize.Width, textSize.Height);
+                                RectangleRD titleRect = new RectangleRD(titleX, titleY, textSize.Width, textSize.Height);
 
                                 // The title is emitted only when rbjzd accepts the rectangle. When
                                 // rbjzd narrows it below the measured width, the text is shortened
@@ -420,24 +420,24 @@ namespace ElvaRo.WPF.Charting
             {
                 // A solid fill is built from the shadow color and disposed right after use, so it
                 // does not outlive this call.
-                Fill shadowFill = new Fill((IChartNode)null);
+                Fill shadowFill = new Fill(null);
                 shadowFill.m_color = shadow.m_color;
                 shadowFill.m_enumStyle = RectFillStyle.ColorOnly;
                 shadowFill.m_enumGradientFillType = GradientFill.Solid;
                 this.RenderFill(new RectangleRD((float)(x + shadow.m_offset.m_iX),
                     (float)(y + shadow.m_offset.m_iY),
-                    (float)width,
-                    (float)height), shadowFill, true);
+                    width,
+                    height), shadowFill, true);
                 shadowFill.Dispose();
             }
             // The center at (0.5, 0.5) places any gradient's focus in the middle of the rectangle.
             var center = new PointFloat(0.5f, 0.50f);
-            RectangleRD rect = new RectangleRD((float)x, (float)y, (float)width, (float)height);
+            RectangleRD rect = new RectangleRD(x, y, width, height);
             this.RenderBorderedFill(rect, center, fill, true,
                 RectangleRD.Empty, 0,
                 BorderType.Inner, borderWidth, borderColor, borderColor);
             this.m_viewXY.rblup = previousArea;
-            bounds = new RectangleRD((float)x, (float)y, (float)width, (float)height);
+            bounds = new RectangleRD(x, y, width, height);
             this.m_rdGDI.SetClipRect(bounds);
         }
     }

@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Charting
                                 || pointLineSeries.m_pointStyle.m_enumShape == Shape.FlagLightning)
                             {
                                 float angle = (float)MathRoutines.DegreesAsRadians(pointLineSeries.m_pointStyle.m_dAngle);
-                                Vector2 offset = new Vector2(0f, (float)iconHeight);
+                                Vector2 offset = new Vector2(0f, iconHeight);
                                 Vector4 rotated = Vector2.Transform(offset, Matrix.RotationZ(angle));
                                 offset.X = rotated.X / 4f;
                                 offset.Y = rotated.Y / 4f;
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.Charting
                                     || highLowSeries.m_pointStyleLow.m_enumShape == Shape.FlagLightning)
                                 {
                                     float angle = (float)MathRoutines.DegreesAsRadians(highLowSeries.m_pointStyleLow.m_dAngle);
-                                    Vector2 offset = new Vector2(0f, (float)iconHeight);
+                                    Vector2 offset = new Vector2(0f, iconHeight);
                                     Vector4 rotated = Vector2.Transform(offset, Matrix.RotationZ(angle));
                                     offset.X = rotated.X / 4f;
                                     offset.Y = rotated.Y / 4f;
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.Charting
                                     || highLowSeries.m_pointStyleHigh.m_enumShape == Shape.FlagLightning)
                                 {
                                     float angle = (float)MathRoutines.DegreesAsRadians(highLowSeries.m_pointStyleHigh.m_dAngle);
-                                    Vector2 offset = new Vector2(0f, (float)iconHeight);
+                                    Vector2 offset = new Vector2(0f, iconHeight);
                                     Vector4 rotated = Vector2.Transform(offset, Matrix.RotationZ(angle));
                                     offset.X = rotated.X / 4f;
                                     offset.Y = rotated.Y / 4f;

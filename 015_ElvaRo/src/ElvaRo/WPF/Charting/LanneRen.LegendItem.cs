@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.Charting
                     if (block.m_bVisible)
                     {
                         // This style is built only for the icon and is disposed after drawing.
-                        var style = new LineStyle((IChartNode)null);
+                        var style = new LineStyle(null);
                         style.Width = block.m_dLineWidth;
                         style.Pattern = LinePattern.Solid;
                         style.Color = (System.Windows.Media.Color)block.m_color;
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.Charting
                         // Candlestick style bars
                         else
                         {
-                            var cndlLineStyle = new LineStyle((IChartNode)null);
+                            var cndlLineStyle = new LineStyle(null);
                             cndlLineStyle.m_color = iStock.m_colorStickUp;
                             cndlLineStyle.m_dWidth = 2;
                             // Candlestick sticks are 2 px wide and sit at the same quarter

@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (fill == null)
 				{
-					fill = (ElvaRo.WPF.Charting.Fill)region.m_fillArea;
+					fill = region.m_fillArea;
 				}
 
 				m_rdGDI.ClearStencil();
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.Charting
 					ColorRD.White, ColorRD.White, 0.0));
 
 
-				Fill fill2 = new Fill((IChartNode)null);
+				Fill fill2 = new Fill(null);
 				fill2.m_color = ColorRD.White;
 				fill2.m_enumStyle = RectFillStyle.ColorOnly;
 				int count = region.rboxs.Count;
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.Charting
 						this.m_rdGDI.ExcludeDrawDataFromStencil(list[j3]);
 					}
 					this.m_rdGDI.ApplyStencil();
-					RectangleRD j4 = new RectangleRD((float)region.DrawMinX, (float)region.DrawMinY,
+					RectangleRD j4 = new RectangleRD(region.DrawMinX, region.DrawMinY,
 						(float)(region.DrawMaxX - region.DrawMinX), (float)(region.DrawMaxY - region.DrawMinY));
 					// The fill is painted over the region's bounding box only when the box has a
 					// positive size.
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.Charting
 							// margin, then the old part of the sweep shifted by one range into the
 							// clip between the left edge and the scroll position.
 							double sweepStart = current.m_dScrollPos - range + gap;
-							current.m_rectPrimaryRange.X = (float)MathRoutines.RoundToInt(current.ValueToCoord(sweepStart,
+							current.m_rectPrimaryRange.X = MathRoutines.RoundToInt(current.ValueToCoord(sweepStart,
 								true));
 							current.m_rectPrimaryRange.Y = this.m_viewXY.rblup.Y;
 							current.m_rectPrimaryRange.Height = this.m_viewXY.rblup.Height;

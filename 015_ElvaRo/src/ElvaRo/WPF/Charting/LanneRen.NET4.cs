@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting
 
       // Scaling factors between the target size and the saved size
       m_renderTargetScalingFactors_X_Y = AllowScreenCoordinateChanges ?
-        new PointFloat( (float)targetWidth / (float)savedWidth, ( (float)targetHeight / (float)savedHeight) ) :
+        new PointFloat(targetWidth / (float)savedWidth, (targetHeight / (float)savedHeight) ) :
         new PointFloat( 1, 1 ) ;
       
 

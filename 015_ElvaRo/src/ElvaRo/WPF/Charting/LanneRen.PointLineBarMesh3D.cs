@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.Charting {
                         m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
                     }
 
-                    m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
+                    m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, rbixd, rbixc));
                     m_view3D.CalcCameraProjectionScaling();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                     RenderTitle3D(new PointFloat(vector.X, vector.Y), series.m_valueLabelStyle);
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.Charting {
                     if (m_view3D.m_bUseFlatShading) {
                         m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
                     }
-                    m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
+                    m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, rbixd, rbixc));
                     m_view3D.CalcCameraProjectionScaling();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                     RenderTitle3D(new PointFloat(vector2.X, vector2.Y), bar.Title);

@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.Charting
             // Check box size follows the base size times the rbjaj scale; the cast truncates, so
             // base 12 at scale 1.5 gives 18 and at 1.3 gives 15.
             polar.m_iLegendBoxCheckBoxSize = (int)(polar.m_iLegendBoxCheckBoxSizeBase * this.rbjaj);
-            if ((object)polar != null)
+            if (polar != null)
             {
                 polar.SetNewParent(this.m_viewPolar);
             }
@@ -178,14 +178,14 @@ namespace ElvaRo.WPF.Charting
                                 // items that are neither round items nor sectors always keep it.
                                 if (polar.m_bUseSeriesTitlesColors)
                                 {
-                                    if ((object)roundItem != null)
+                                    if (roundItem != null)
                                     {
                                         color = roundItem.m_title.m_color;
                                     }
                                     else
                                     {
                                         ElvaRo.WPF.Charting.SeriesPolar.Sector sector = item as ElvaRo.WPF.Charting.SeriesPolar.Sector;
-                                        if ((object)sector != null)
+                                        if (sector != null)
                                         {
                                             color = sector.m_title.m_color;
                                         }
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 usePalette = false;
                                 ElvaRo.WPF.Charting.SeriesPolar.PointLineSeriesPolar lineSeries = item as ElvaRo.WPF.Charting.SeriesPolar.PointLineSeriesPolar;
-                                if ((object)lineSeries != null)
+                                if (lineSeries != null)
                                 {
                                     // A line series shows a palette instead of a marker only for a
                                     // non-fixed color style with at least one palette step; an
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     // Only intensity grid series other than line series can use a
                                     // palette, and they also need a non-empty one.
-                                    usePalette = (item is ElvaRo.WPF.Charting.SeriesPolar.IntensityGridSeriesPolar) && (((object)roundItem != null) && ((roundItem.m_palette != null) && (0 < roundItem.m_palette.rblhg.Count)));
+                                    usePalette = (item is ElvaRo.WPF.Charting.SeriesPolar.IntensityGridSeriesPolar) && ((roundItem != null) && ((roundItem.m_palette != null) && (0 < roundItem.m_palette.rblhg.Count)));
                                 }
                                 CalculateLegendEntryLayout(polar, layoutInfo.X, layoutInfo.Y, margin, scrollX, scrollY, row, column, layoutInfo.ItemHeight, layoutInfo.ColumnWidth, layoutInfo.TextHeight, layoutInfo.HasAxes, false, out int textX, out int textY, out int markerX, out int markerY, out int checkBoxX, out int checkBoxY, out int paletteX, out int paletteY, ref layoutInfo.Origin);
                                 if (gdiRender)
@@ -273,14 +273,14 @@ namespace ElvaRo.WPF.Charting
                                 ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase roundItem = item as ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase;
                                 if (polar.m_bUseSeriesTitlesColors)
                                 {
-                                    if ((object)roundItem != null)
+                                    if (roundItem != null)
                                     {
                                         color = roundItem.m_title.m_color;
                                     }
                                     else
                                     {
                                         ElvaRo.WPF.Charting.SeriesPolar.Sector sector = item as ElvaRo.WPF.Charting.SeriesPolar.Sector;
-                                        if ((object)sector != null)
+                                        if (sector != null)
                                         {
                                             color = sector.m_title.m_color;
                                         }
@@ -288,13 +288,13 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 usePalette = false;
                                 ElvaRo.WPF.Charting.SeriesPolar.PointLineSeriesPolar lineSeries = item as ElvaRo.WPF.Charting.SeriesPolar.PointLineSeriesPolar;
-                                if ((object)lineSeries != null)
+                                if (lineSeries != null)
                                 {
                                     usePalette = ((lineSeries.m_ColorStyle != PolarColorStyle.LineStyle) && ((lineSeries.m_palette != null) && (0 < lineSeries.m_palette.rblhg.Count)));
                                 }
                                 else
                                 {
-                                    usePalette = (item is ElvaRo.WPF.Charting.SeriesPolar.IntensityGridSeriesPolar) && (((object)roundItem != null) && ((roundItem.m_palette != null) && (0 < roundItem.m_palette.rblhg.Count)));
+                                    usePalette = (item is ElvaRo.WPF.Charting.SeriesPolar.IntensityGridSeriesPolar) && ((roundItem != null) && ((roundItem.m_palette != null) && (0 < roundItem.m_palette.rblhg.Count)));
                                 }
                                 CalculateLegendItemLayout(polar, layoutInfo.X, layoutInfo.Y, margin, scrollX, scrollY, row, column, layoutInfo.ItemHeight, layoutInfo.ColumnWidth, layoutInfo.TextHeight, layoutInfo.HasAxes, layoutInfo.ShowSeriesTitles, out int textX, out int textY, out int markerX, out int markerY, out int checkBoxX, out int checkBoxY, out int paletteX, out int paletteY, ref layoutInfo.Origin);
                                 if (gdiRender)
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location.ToRenderingType(), title.m_font, title.m_color, alignSecond, alignFirst, angleDeg, ref title.m_rectTextMeasured);
             // Highlight color applies only while this title is the object under the mouse and has
             // a highlight effect.
-            if (view.mibMouseOn.Item == (object)title && title.m_mouseHighlight != Highlight.None)
+            if (view.mibMouseOn.Item == title && title.m_mouseHighlight != Highlight.None)
             {
                 text.m_color = this.rbjwa(title);
             }

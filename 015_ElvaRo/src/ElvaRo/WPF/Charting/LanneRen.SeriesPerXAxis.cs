@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.Charting
       }
       bool render = false;
       long processedDataPointsCount;
-      if (!m_viewXY.PrepareSeriesForRendering(yMinView, yMaxView, isSelection ? (IDisposable)m_rdGDI : m_rd, dir, phase, m_viewXY.m_listDigitalLineSeries.ConvertAll<BlockSeriesBase>((DigitalLineSeries x) => x), out render,
+      if (!m_viewXY.PrepareSeriesForRendering(yMinView, yMaxView, isSelection ? m_rdGDI : m_rd, dir, phase, m_viewXY.m_listDigitalLineSeries.ConvertAll<BlockSeriesBase>((DigitalLineSeries x) => x), out render,
           out processedDataPointsCount))
         return;
 

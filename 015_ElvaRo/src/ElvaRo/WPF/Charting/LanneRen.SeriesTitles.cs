@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.Charting
                                             {
                                                 // This mirrors the left case: one pixel inside the
                                                 // right margin, and less the outer border width.
-                                                titleX = (float)rbixd - (float)m_viewXY.m_iMarginRight - 1;
+                                                titleX = rbixd - (float)m_viewXY.m_iMarginRight - 1;
 
                                                 if (outerBorder)
                                                 {//Round to outer border
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.Charting
                                         }
                                         else
                                         {
-                                            titleX = (float)rbixd - (float)m_viewXY.m_iMarginRight - 1;
+                                            titleX = rbixd - (float)m_viewXY.m_iMarginRight - 1;
 
                                             if (constantLineTitle.m_border.m_style == BorderType.Outer)
                                             {

@@ -229,13 +229,13 @@ namespace ElvaRo.WPF.Charting
 										}
 										vertAlignment = Alignment.Center;
 									}
-									titleX = titleX + (float)seriesTitle.m_offset.m_iX;
-									titleY = titleY + (float)seriesTitle.m_offset.m_iY;
+									titleX = titleX + seriesTitle.m_offset.m_iX;
+									titleY = titleY + seriesTitle.m_offset.m_iY;
 									if (seriesTitle.m_shadow.m_style == TextShadowStyle.DropShadow)
 									{
 										// These shadow points are built and then discarded. The
 										// shadow text itself comes from rblgf further down.
-										new PointFloat(titleX + (float)seriesTitle.m_shadow.m_offset.m_iX, titleY + (float)seriesTitle.m_shadow.m_offset.m_iY);
+										new PointFloat(titleX + seriesTitle.m_shadow.m_offset.m_iX, titleY + seriesTitle.m_shadow.m_offset.m_iY);
 									}
 									else if (seriesTitle.m_shadow.m_style == TextShadowStyle.HighContrast)
 									{
@@ -392,11 +392,11 @@ namespace ElvaRo.WPF.Charting
 											continue;
 										}
 									}
-									titleX = titleX + (float)lineTitle.m_offset.m_iX;
-									titleY = titleY + (float)lineTitle.m_offset.m_iY;
+									titleX = titleX + lineTitle.m_offset.m_iX;
+									titleY = titleY + lineTitle.m_offset.m_iY;
 									if (lineTitle.m_shadow.m_style == TextShadowStyle.DropShadow)
 									{
-										new PointFloat(titleX + (float)lineTitle.m_shadow.m_offset.m_iX, titleY + (float)lineTitle.m_shadow.m_offset.m_iY);
+										new PointFloat(titleX + lineTitle.m_shadow.m_offset.m_iX, titleY + lineTitle.m_shadow.m_offset.m_iY);
 									}
 									else if (lineTitle.m_shadow.m_style == TextShadowStyle.HighContrast)
 									{
@@ -467,14 +467,14 @@ namespace ElvaRo.WPF.Charting
 								if (placement == ElvaRo.WPF.Charting.TitlePlacement.UserPositioned)
 								{
 									pointFloat = this.CalculateTitlePosition(borderedFilledTitle, ref vertAlignment, ref horizAlignment);
-									new PointFloat(pointFloat.X + (float)borderedFilledTitle.m_shadow.m_offset.m_iX, pointFloat.Y + (float)borderedFilledTitle.m_shadow.m_offset.m_iY);
+									new PointFloat(pointFloat.X + borderedFilledTitle.m_shadow.m_offset.m_iX, pointFloat.Y + borderedFilledTitle.m_shadow.m_offset.m_iY);
 								}
 								else if (placement == ElvaRo.WPF.Charting.TitlePlacement.AutoLocked)
 								{
 									// A locked automatic position is stored in axis values and
 									// converted to pixels on each draw, so it follows zooming and
 									// panning. The result is truncated to whole pixels.
-									pointFloat.X = (int)seriesBaseXY.m_axisX.ValueToCoordPx(borderedFilledTitle.m_pointLockedValuePosition.X, false, (AxisRange)null);
+									pointFloat.X = (int)seriesBaseXY.m_axisX.ValueToCoordPx(borderedFilledTitle.m_pointLockedValuePosition.X, false, null);
 									pointFloat.Y = (int)seriesBaseXY.m_axisY.ValueToCoord(borderedFilledTitle.m_pointLockedValuePosition.Y, segmentTop, segmentHeight);
 									horizAlignment = Alignment.Center;
 									vertAlignment = Alignment.Center;

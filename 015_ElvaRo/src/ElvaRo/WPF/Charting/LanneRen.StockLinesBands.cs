@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting {
                 // graph area.
                 series.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                 YAxesLayout layout = YAxesLayout.Layered;
-                if ((object)m_viewXY.m_axisLayout != null) layout = m_viewXY.m_axisLayout.m_YAxesLayout;
+                if (m_viewXY.m_axisLayout != null) layout = m_viewXY.m_axisLayout.m_YAxesLayout;
                 if (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented) {
                     ElvaRo.RenderingDefinitions.RectangleRD segmentArea = new ElvaRo.RenderingDefinitions.RectangleRD(graphArea.Left, segmentTop, graphArea.Width, segmentHeight);
                     graphArea.Intersect(segmentArea);
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.Charting {
             float y;
             bool skip = false;
             YAxesLayout layout = YAxesLayout.Layered;
-            if ((object)m_viewXY.m_axisLayout != null) layout = m_viewXY.m_axisLayout.m_YAxesLayout;
+            if (m_viewXY.m_axisLayout != null) layout = m_viewXY.m_axisLayout.m_YAxesLayout;
             // With z-ordering enabled, a sorted copy is iterated so the stored list order is not
             // changed.
             foreach (ElvaRo.WPF.Charting.SeriesXY.ConstantLine line in (m_viewXY.m_bApplyZIndex ? m_viewXY.m_listConstantLineSeries.OrderBy(item => item.m_iZIndex).ToList() : m_viewXY.m_listConstantLineSeries)) {
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.Charting {
                 else scale = xAxis.m_segments.ListVisibleRangePage1[scaleIndex];
             }
             YAxesLayout layout = YAxesLayout.Layered;
-            if ((object)m_viewXY.m_axisLayout != null) layout = m_viewXY.m_axisLayout.m_YAxesLayout;
+            if (m_viewXY.m_axisLayout != null) layout = m_viewXY.m_axisLayout.m_YAxesLayout;
             // An offscreen clip target is used only when clipping is off and the target exists in
             // a usable state.
             bool useClipTarget = !clipBands && null != rbjfw && !(rbjfw.m_destination == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
@@ -537,7 +537,7 @@ namespace ElvaRo.WPF.Charting {
                                     if (band.m_enumBinding == AxisBinding.XAxis) area = clipArea;
                                     else area = m_viewXY.rblup;
                                     ElvaRo.RenderingDefinitions.RectangleRD clipRect;
-                                    if ((object)yAxis != null && band.m_bLimitYToStackSegment) {
+                                    if (yAxis != null && band.m_bLimitYToStackSegment) {
                                         float segmentTop = 0;
                                         float segmentHeight = 0;
                                         yAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);

@@ -35,15 +35,15 @@ namespace ElvaRo.WPF.Charting
 			if (series.m_bVisible)
 			{
 				// Any of these three being null forces the rebuild below through rbmdm.
-				if ((object)series.m_axisX == null)
+				if (series.m_axisX == null)
 				{
 					series.rbmdm = true;
 				}
-				if ((object)series.m_axisY == null)
+				if (series.m_axisY == null)
 				{
 					series.rbmdm = true;
 				}
-				if ((object)series.m_axisZ == null)
+				if (series.m_axisZ == null)
 				{
 					series.rbmdm = true;
 				}

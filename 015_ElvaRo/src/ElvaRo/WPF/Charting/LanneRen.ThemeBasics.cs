@@ -75,34 +75,34 @@ namespace ElvaRo.WPF.Charting {
             // AnnotationBorderColor, not from the axis colour. The axes build their grid colours
             // separately from axisColor.
             ColorRD colorViewMajorGrid = (ColorRD) theme.AnnotationBorderColor;
-            ColorRD colorViewMinorGrid = (ColorRD) ColorWithAlpha((Color) theme.AnnotationBorderColor, 150);
+            ColorRD colorViewMinorGrid = (ColorRD) ColorWithAlpha(theme.AnnotationBorderColor, 150);
             // The annotation fill is 30 alpha steps more transparent than the theme's annotation
             // border colour, clamped at 0. For example, A = 200 gives 170, and A = 20 gives 0
             // rather than a negative value that SetAlpha would have to deal with.
-            ColorRD colorAnnotationBorderColor = (ColorRD) ColorWithAlpha((Color) theme.AnnotationBorderColor, theme.AnnotationBorderColor.A - 30 > 0 ? theme.AnnotationBorderColor.A - 30 : 0);
-            ColorRD colorAnnotationBackgroundColor = (ColorRD) ColorWithAlpha((Color) theme.AnnotationBorderColor, 150);
+            ColorRD colorAnnotationBorderColor = (ColorRD) ColorWithAlpha(theme.AnnotationBorderColor, theme.AnnotationBorderColor.A - 30 > 0 ? theme.AnnotationBorderColor.A - 30 : 0);
+            ColorRD colorAnnotationBackgroundColor = (ColorRD) ColorWithAlpha(theme.AnnotationBorderColor, 150);
             ColorRD colorAnnotationTextColor = (ColorRD) theme.AnnotationTextColor;
             // Zoom and zoom-out rectangles share the same colours: lines at alpha 150 and fills at
             // alpha 50, all from the theme zoom rectangle colour.
-            ColorRD colorZoomRectLineColor = (ColorRD) ColorWithAlpha((Color) theme.ZoomRectcolor, 150);
-            ColorRD colorZoomOutRectLineColor = (ColorRD) ColorWithAlpha((Color) theme.ZoomRectcolor, 150);
-            ColorRD colorZoomRectFillColor = (ColorRD) ColorWithAlpha((Color) theme.ZoomRectcolor, 50);
-            ColorRD colorZoomOutRectFillColor = (ColorRD) ColorWithAlpha((Color) theme.ZoomRectcolor, 50);
+            ColorRD colorZoomRectLineColor = (ColorRD) ColorWithAlpha(theme.ZoomRectcolor, 150);
+            ColorRD colorZoomOutRectLineColor = (ColorRD) ColorWithAlpha(theme.ZoomRectcolor, 150);
+            ColorRD colorZoomRectFillColor = (ColorRD) ColorWithAlpha(theme.ZoomRectcolor, 50);
+            ColorRD colorZoomOutRectFillColor = (ColorRD) ColorWithAlpha(theme.ZoomRectcolor, 50);
             // Every scroll bar colour is an alpha variant of either the scroll bar background or
             // the scroll bar front fill colour. Only the alpha differs between the shades.
-            ColorRD allAxisBorderColor = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 150);
-            ColorRD tickFillColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 100);
-            ColorRD tickLineColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 255);
-            ColorRD nibFillColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 200);
-            ColorRD negativeTickFillColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarFrontFillColor, 240);
-            ColorRD negativeTickLineColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarFrontFillColor, WM_DISPLAYCHANGE);
-            ColorRD negativeTickShadowColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarFrontFillColor, 100);
-            ColorRD nibGripMarkerColors0 = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 230);
-            ColorRD nibBorderColor = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 180);
-            ColorRD nibFillColor = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarBackgroundFillColor, 175);
-            ColorRD scrollBarNibGripMarkerDarkColor = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarFrontFillColor, 255);
-            ColorRD scrollBarNibGripMarkerColor = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarFrontFillColor, 80);
-            ColorRD scrollBarNibGripMarkerLightColor = (ColorRD) ColorWithAlpha((Color) theme.ScrollBarFrontFillColor, 150);
+            ColorRD allAxisBorderColor = (ColorRD) ColorWithAlpha(theme.ScrollBarBackgroundFillColor, 150);
+            ColorRD tickFillColors0 = (ColorRD) ColorWithAlpha(theme.ScrollBarBackgroundFillColor, 100);
+            ColorRD tickLineColors0 = (ColorRD) ColorWithAlpha(theme.ScrollBarBackgroundFillColor, 255);
+            ColorRD nibFillColors0 = (ColorRD) ColorWithAlpha(theme.ScrollBarBackgroundFillColor, 200);
+            ColorRD negativeTickFillColors0 = (ColorRD) ColorWithAlpha(theme.ScrollBarFrontFillColor, 240);
+            ColorRD negativeTickLineColors0 = (ColorRD) ColorWithAlpha(theme.ScrollBarFrontFillColor, WM_DISPLAYCHANGE);
+            ColorRD negativeTickShadowColors0 = (ColorRD) ColorWithAlpha(theme.ScrollBarFrontFillColor, 100);
+            ColorRD nibGripMarkerColors0 = (ColorRD) ColorWithAlpha(theme.ScrollBarBackgroundFillColor, 230);
+            ColorRD nibBorderColor = (ColorRD) ColorWithAlpha(theme.ScrollBarBackgroundFillColor, 180);
+            ColorRD nibFillColor = (ColorRD) ColorWithAlpha(theme.ScrollBarBackgroundFillColor, 175);
+            ColorRD scrollBarNibGripMarkerDarkColor = (ColorRD) ColorWithAlpha(theme.ScrollBarFrontFillColor, 255);
+            ColorRD scrollBarNibGripMarkerColor = (ColorRD) ColorWithAlpha(theme.ScrollBarFrontFillColor, 80);
+            ColorRD scrollBarNibGripMarkerLightColor = (ColorRD) ColorWithAlpha(theme.ScrollBarFrontFillColor, 150);
             ColorRD colorPolarSectorColor = (ColorRD) theme.SectorSingleColor;
             ColorRD colorDataCursorResultTableFirstColumnFill = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor);
             // Only the legend gradient end is darkened by GradientStrength. The other legend
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Charting {
             // A non-zero background image choice loads the image and sets its layout and fill
             // style. Zero clears the image but leaves the previous layout and style values in
             // place.
-            if ((int) theme.DynamicBackgroundImage != 0) {
+            if (theme.DynamicBackgroundImage != 0) {
                 m_fillBackground.m_bitmapFill.Image = GetDynamicBackgroundImage(theme.DynamicBackgroundImage);
                 m_fillBackground.m_bitmapFill.m_enumLayout = theme.DynamicBackgroundLayout;
                 m_fillBackground.m_enumStyle = theme.DynamicBackgroundFillStyle;

@@ -165,9 +165,9 @@ namespace ElvaRo.WPF.Charting
         {
             // The colour channels are copied to int so that the differences and the inversion
             // below cannot wrap around as bytes would.
-            int internalR = (int)objChartTitle.m_color.R;
-            int internalG = (int)objChartTitle.m_color.G;
-            int internalB = (int)objChartTitle.m_color.B;
+            int internalR = objChartTitle.m_color.R;
+            int internalG = objChartTitle.m_color.G;
+            int internalB = objChartTitle.m_color.B;
 
             // In Blink mode, each call advances the blink counter rbixa and returns a colour
             // derived from rbiwi with the parameter 50. The inversion below is not used in this
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting
             }
             // Otherwise each channel is inverted and alpha is kept. For example, (A 255, 200, 50,
             // 0) becomes (255, 55, 205, 255).
-            return ColorRD.FromArgb((int)objChartTitle.m_color.A, (0xff - internalR), (0xff - internalG), (0xff - internalB));
+            return ColorRD.FromArgb(objChartTitle.m_color.A, (0xff - internalR), (0xff - internalG), (0xff - internalB));
         }
 
 
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.Charting
                       if (label.m_shadow.m_bVisible)
                       {
                           RenderingDefinitions.RectangleRD rdArea;
-                          Fill fill = new Fill((IChartNode)null);
+                          Fill fill = new Fill(null);
                           fill.m_color = label.m_shadow.m_color;
                           fill.m_enumGradientFillType = GradientFill.Solid;
                           // The shadow box is the label box moved by the shadow offset and filled

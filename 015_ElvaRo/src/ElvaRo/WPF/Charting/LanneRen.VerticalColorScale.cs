@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting
             if (series is WaterfallSeries3D)
             {
                 var waterfallSeries3D = series as WaterfallSeries3D;
-                if ((int)waterfallSeries3D.m_contourLineStyle == 0)
+                if (waterfallSeries3D.m_contourLineStyle == 0)
                     elementSpace = 0.0f;
                 else
                     elementSpace = (float)contourLineWidth;
@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Charting
             else if (series is SurfaceGridSeries3D)
             {
                 var surfaceGridSeries3D = series as SurfaceGridSeries3D;
-                if ((int)surfaceGridSeries3D.m_contourLineType == 0)
+                if (surfaceGridSeries3D.m_contourLineType == 0)
                     elementSpace = 0.0f;
                 else
                     elementSpace = (float)contourLineWidth;
@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting
             else if (series is SurfaceMeshSeries3D)
             {
                 var surfaceMeshSeries3D = series as SurfaceMeshSeries3D;
-                if ((int)surfaceMeshSeries3D.m_contourLineType == 0)
+                if (surfaceMeshSeries3D.m_contourLineType == 0)
                     elementSpace = 0.0f;
                 else
                     elementSpace = (float)contourLineWidth;
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Charting
             else if (series is IntensitySeriesBase)
             {
                 var intensitySeriesBase = series as IntensitySeriesBase;
-                if ((int)intensitySeriesBase.m_contourLineType == 0)
+                if (intensitySeriesBase.m_contourLineType == 0)
                     elementSpace = 0.0f;
                 else
                     elementSpace = (float)contourLineWidth;
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting
                     DrawLegendBoxVerticalScaleFill(fillStyle, rectangleRd1, fill, rectangleRd2);
                     var rectangleRd3 = m_rd.GetClipRect();
                     m_rd.SetClipRect(rectangleRd2);
-                    DrawWireframeLegendBoxVertical(series, scaleX, labelY + bandPixels, width, height, scaleSizeDim2, (float)bandPixels, steps, index, reversed);
+                    DrawWireframeLegendBoxVertical(series, scaleX, labelY + bandPixels, width, height, scaleSizeDim2, bandPixels, steps, index, reversed);
                     m_rd.SetClipRect(rectangleRd3);
                 }
 

@@ -344,7 +344,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 {
                     float x = this.m_viewXY.rblup.X;
                     xAxis.m_rectPrimaryRange.X = x;
-                    xAxis.m_rectPrimaryRange.Width = (float)MathRoutines.RoundToInt(xAxis.ValueToCoordPx(gapStart, false, null)) - x - 1f;
+                    xAxis.m_rectPrimaryRange.Width = MathRoutines.RoundToInt(xAxis.ValueToCoordPx(gapStart, false, null)) - x - 1f;
                 }
                 xAxis.m_rectPrimaryRange.Y = this.m_viewXY.rblup.Y;
                 xAxis.m_rectPrimaryRange.Height = this.m_viewXY.rblup.Height;
@@ -360,13 +360,13 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                     // In reversed mode page 1 grows from the position to the right edge. When the
                     // gap would cross the left edge, the width is capped at the plot width minus
                     // the gap.
-                    if ((float)reversedPosition - (float)gapWidth < graphArea.Left)
+                    if (reversedPosition - (float)gapWidth < graphArea.Left)
                     {
-                        xAxis.m_rectSecondaryRange.Width = graphArea.Right - graphArea.Left - (float)gapWidth;
+                        xAxis.m_rectSecondaryRange.Width = graphArea.Right - graphArea.Left - gapWidth;
                     }
                     else
                     {
-                        xAxis.m_rectSecondaryRange.Width = graphArea.Right - (float)reversedPosition;
+                        xAxis.m_rectSecondaryRange.Width = graphArea.Right - reversedPosition;
                     }
                 }
                 else
@@ -380,7 +380,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                     {
                         xAxis.m_rectSecondaryRange.X += (float)((float)position + (float)gapWidth - ((float)this.rbixd - (float)this.m_viewXY.m_iMarginRight));
                     }
-                    xAxis.m_rectSecondaryRange.Width = (float)position - xAxis.m_rectSecondaryRange.X;
+                    xAxis.m_rectSecondaryRange.Width = position - xAxis.m_rectSecondaryRange.X;
                 }
                 xAxis.m_rectSecondaryRange.Y = graphArea.Y;
                 xAxis.m_rectSecondaryRange.Height = graphArea.Height;

@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Charting
                                             // Otherwise, a solve that hit exactly one point is
                                             // marked so rbnle can supply top and bottom
                                             // coordinates.
-                                            highLowCoord = (float)solveResult.NearestX;
+                                            highLowCoord = solveResult.NearestX;
                                         }
                                         else if (solveResult.PointCount == 1L)
                                         {
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.Charting
                         // example, coord 100.3 with width 3 gives 100.3 − 1.5 + 0.5 = 99.3, which
                         // rounds to 99.
                         float left = MathRoutines.RoundToInt((double)lineCoord - lineSeriesCursor.m_lineStyle.m_dWidth / 2.0 + 0.5);
-                        lineSeriesCursor.m_rectVerticalLine = new ElvaRo.RenderingDefinitions.RectangleRD(left, (float)top, (float)lineSeriesCursor.m_lineStyle.m_dWidth, (float)height);
+                        lineSeriesCursor.m_rectVerticalLine = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, (float)lineSeriesCursor.m_lineStyle.m_dWidth, height);
                         // A bitmap marker is loaded into the renderer when it has no handle yet
                         // (negative) or when rbfzx reports that the existing handle needs
                         // reloading.
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.Charting
                             ElvaRo.RenderingDefinitions.ColorRD lineColor = lineSeriesCursor.m_lineStyle.m_color;
                             if (lineSeriesCursor.m_mouseHighlight == Highlight.Simple)
                             {
-                                lineColor = lineSeriesCursor.m_lineStyle.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_lineStyle.m_color.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+                                lineColor = lineSeriesCursor.m_lineStyle.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(lineSeriesCursor.m_lineStyle.m_color.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
                             }
                             else if (lineSeriesCursor.m_mouseHighlight == Highlight.Blink)
                             {
@@ -441,10 +441,10 @@ namespace ElvaRo.WPF.Charting
                                 ElvaRo.RenderingDefinitions.ColorRD savedColor3 = lineSeriesCursor.m_pointStyle.m_color3RD;
                                 ElvaRo.RenderingDefinitions.ColorRD savedColorA = lineSeriesCursor.m_pointStyle.m_colorBorderRD;
                                 ElvaRo.RenderingDefinitions.ColorRD savedColorB = lineSeriesCursor.m_pointStyle.rbkqz;
-                                lineSeriesCursor.m_pointStyle.m_color1RD = lineSeriesCursor.m_pointStyle.m_color1RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color1RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
-                                lineSeriesCursor.m_pointStyle.m_color2RD = lineSeriesCursor.m_pointStyle.m_color2RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color2RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
-                                lineSeriesCursor.m_pointStyle.m_color3RD = lineSeriesCursor.m_pointStyle.m_color3RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color3RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
-                                lineSeriesCursor.m_pointStyle.m_colorBorderRD = lineSeriesCursor.m_pointStyle.m_colorBorderRD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_colorBorderRD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+                                lineSeriesCursor.m_pointStyle.m_color1RD = lineSeriesCursor.m_pointStyle.m_color1RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(lineSeriesCursor.m_pointStyle.m_color1RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+                                lineSeriesCursor.m_pointStyle.m_color2RD = lineSeriesCursor.m_pointStyle.m_color2RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(lineSeriesCursor.m_pointStyle.m_color2RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+                                lineSeriesCursor.m_pointStyle.m_color3RD = lineSeriesCursor.m_pointStyle.m_color3RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(lineSeriesCursor.m_pointStyle.m_color3RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+                                lineSeriesCursor.m_pointStyle.m_colorBorderRD = lineSeriesCursor.m_pointStyle.m_colorBorderRD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(lineSeriesCursor.m_pointStyle.m_colorBorderRD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
                                 // The rbkqz colour is set to gray for the duration of the
                                 // highlight and restored afterwards.
                                 lineSeriesCursor.m_pointStyle.rbkqz = ElvaRo.RenderingDefinitions.ColorRD.Gray;
@@ -535,14 +535,14 @@ namespace ElvaRo.WPF.Charting
                         {
                             float offsetY = (float)(-(lineSeriesCursor.m_pointStyle.m_dHeight / 2.0));
                             float offsetX = (float)(lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 + lineSeriesCursor.m_pointStyle.m_dBodyThickness / 2.0);
-                            hitRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)trackPoint.X - lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 - (double)borderWidth + (double)offsetX), (float)((double)trackPoint.Y - lineSeriesCursor.m_pointStyle.m_dHeight / 2.0 - (double)borderWidth + (double)offsetY), (float)(lineSeriesCursor.m_pointStyle.m_dWidth + 2.0 * (double)borderWidth), (float)(lineSeriesCursor.m_pointStyle.m_dHeight + 2.0 * (double)borderWidth));
+                            hitRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(trackPoint.X - lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 - (double)borderWidth + (double)offsetX), (float)(trackPoint.Y - lineSeriesCursor.m_pointStyle.m_dHeight / 2.0 - (double)borderWidth + (double)offsetY), (float)(lineSeriesCursor.m_pointStyle.m_dWidth + 2.0 * (double)borderWidth), (float)(lineSeriesCursor.m_pointStyle.m_dHeight + 2.0 * (double)borderWidth));
                         }
                         else
                         {
                             // The hit rectangle is the marker size widened on each side by the
                             // border width. For example, an 8×8 marker with a 1-pixel border gives
                             // a 10×10 rectangle centred on the point.
-                            hitRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)trackPoint.X - lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 - (double)borderWidth), (float)((double)trackPoint.Y - lineSeriesCursor.m_pointStyle.m_dHeight / 2.0 - (double)borderWidth), (float)(lineSeriesCursor.m_pointStyle.m_dWidth + 2.0 * (double)borderWidth), (float)(lineSeriesCursor.m_pointStyle.m_dHeight + 2.0 * (double)borderWidth));
+                            hitRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(trackPoint.X - lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 - (double)borderWidth), (float)(trackPoint.Y - lineSeriesCursor.m_pointStyle.m_dHeight / 2.0 - (double)borderWidth), (float)(lineSeriesCursor.m_pointStyle.m_dWidth + 2.0 * (double)borderWidth), (float)(lineSeriesCursor.m_pointStyle.m_dHeight + 2.0 * (double)borderWidth));
                         }
                         lineSeriesCursor.m_listTrackPointRectangles.Add(hitRect);
                     }

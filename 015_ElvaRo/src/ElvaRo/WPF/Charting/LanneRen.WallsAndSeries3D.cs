@@ -175,7 +175,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 				RectangleRD rectangleRD2 = new RectangleRD(iCheckBoxIconX, iCheckBoxIconY, iCheckBoxIconSize, iCheckBoxIconSize);
 				if (ClipToLegendContent(legendBox, ref rectangleRD2, false))
 				{
-					if ((object)target2 != null)
+					if (target2 != null)
 					{
 						bIsVisible = target2.m_bVisible;
 						// Stored check box rectangle is what clicks are matched against; it is
@@ -188,7 +188,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					m_rd.DrawCheckBox(iCheckBoxIconX, iCheckBoxIconY, iCheckBoxIconSize, legendBox.m_iCheckBoxBorderWidth, bIsVisible, m_view3D.m_legendBox3D.m_colorCheckBox, m_view3D.m_legendBox3D.m_colorCheckMark);
 					m_rd.SetClipRect(rdRectangle);
 				}
-				else if ((object)target2 != null)
+				else if (target2 != null)
 				{
 					bIsVisible = target2.m_bVisible;
 					target2.m_legendBoxObject.m_rectLegendCheckBox = RectangleRD.Empty;
@@ -219,7 +219,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			int extremeMargin = 0;
 			// With visible major ticks the minor position that coincides with a major tick (m = 0)
 			// is skipped, so major ticks are not drawn twice.
-			if ((object)a.m_majorTickStyle != null && a.m_majorTickStyle.m_bVisible) extremeMargin = 1;
+			if (a.m_majorTickStyle != null && a.m_majorTickStyle.m_bVisible) extremeMargin = 1;
 			for (int i = 0; i < count - 1; i++)
 			{
 				dSum = dArrayPos[i];

@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.Charting
                 m_iLastRenderTick = iStartTick;
 
                 if (m_ddFillWholeArea == null)
-                    m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_ddFillWholeArea);
+                    m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, rbixd, rbixc), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_ddFillWholeArea);
 
                 DrawBackgroundRectangle(rbixd, rbixc);
 
@@ -861,7 +861,7 @@ namespace ElvaRo.WPF.Charting
                         // run. No signal within 10000 ms throws.
                         LightningChart.DispatcherBarrier barrier = new LightningChart.DispatcherBarrier();
                         barrier.m_mre = new global::System.Threading.ManualResetEvent(false);
-                        Dispatcher.BeginInvoke((Delegate)new Action(barrier.Signal), new object[0]);
+                        Dispatcher.BeginInvoke(new Action(barrier.Signal), new object[0]);
                         if (!barrier.m_mre.WaitOne(10000))
                         {
                             Dispatcher.BeginInvoke(new Action(barrier.m_mre.Dispose));

@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.Charting
                     // When the Y axis is reversed, the low coordinate is at the top edge, so the
                     // two outer areas swap sides. The +1 and +0.5 extend the fills to cover the
                     // edge pixel.
-                    m_rd.DrawRect(new RectangleRD((float)left, low, right - left, bottom - low + 1f), series.rbnju);
+                    m_rd.DrawRect(new RectangleRD(left, low, right - left, bottom - low + 1f), series.rbnju);
                     m_rd.DrawRect(new RectangleRD(left, top, right - left, high - top + 0.5f), series.rbnjv);
                 }
                 else

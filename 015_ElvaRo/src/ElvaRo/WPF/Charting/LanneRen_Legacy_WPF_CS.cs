@@ -95,13 +95,13 @@ namespace ElvaRo.WPF.Charting
 			this.m_rd.SetClipRect(rectangle);
 			// This offset of half a pixel is passed with the box rectangle to rbjvw.
 			ElvaRo.RenderingDefinitions.PointFloat point = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-			ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = new ElvaRo.RenderingDefinitions.RectangleRD((float)x, (float)y, (float)width, (float)height);
+			ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = new ElvaRo.RenderingDefinitions.RectangleRD(x, y, width, height);
 			bool flag5 = false;
 			ElvaRo.RenderingDefinitions.RectangleRD empty = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 			this.FillShape(rectangleRD, point.ToChartType(), fill, true, empty, 0.0, BorderType.Inner, borderWidth, borderColor, borderColor, flag5);
 			// boxRect always receives the clamped size. A caller that passed a smaller width or
 			// height gets back the minimum.
-			boxRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)x, (float)y, (float)width, (float)height);
+			boxRect = new ElvaRo.RenderingDefinitions.RectangleRD(x, y, width, height);
 			this.m_rd.SetClipRect(boxRect);
 		}
 
@@ -877,7 +877,7 @@ namespace ElvaRo.WPF.Charting
 					this.m_rd.DrawDataAsStencil(texture2);
 					// The shadow rectangle is the annotation rectangle, centred on point and moved
 					// by the shadow offset.
-					ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = new ElvaRo.RenderingDefinitions.RectangleRD(point.X - size.Width / 2f + (float)annotation.m_shadow.m_offset.m_iX, point.Y - size.Height / 2f + (float)annotation.m_shadow.m_offset.m_iY, size.Width, size.Height);
+					ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = new ElvaRo.RenderingDefinitions.RectangleRD(point.X - size.Width / 2f + annotation.m_shadow.m_offset.m_iX, point.Y - size.Height / 2f + annotation.m_shadow.m_offset.m_iY, size.Width, size.Height);
 					Fill fill = new Fill(null);
 					fill.m_color = annotation.m_shadow.m_color;
 					fill.m_enumGradientFillType = GradientFill.Solid;
@@ -957,7 +957,7 @@ namespace ElvaRo.WPF.Charting
 				this.FillShape(rectangleRD2, annotation.m_pnRenderFillAnchor.ToChartType(), annotation.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 				// The highlight is drawn when rbkpi is non-zero together with rbkpl, or when rbivs
 				// holds. It overlays the body with the highlight colour at alpha 100.
-				bool flag16 = (int)annotation.m_interactionState != 0 && annotation.m_bSelected || annotation.m_bIsHighlightedByCode;
+				bool flag16 = annotation.m_interactionState != 0 && annotation.m_bSelected || annotation.m_bIsHighlightedByCode;
 				if (flag16)
 				{
 					bool flag17 = annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple;

@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						barLength -= lineWidth;
 					}
-					this.m_rdGDI.DrawRect(new RectangleRD((float)scaleX, scaleY + (float)lineWidth, (float)axisY.m_miniScale.m_iThickness, (float)barLength), axisY.m_miniScale.m_color);
+					this.m_rdGDI.DrawRect(new RectangleRD(scaleX, scaleY + lineWidth, axisY.m_miniScale.m_iThickness, barLength), axisY.m_miniScale.m_color);
 					this.m_rdGDI.DrawRect(new RectangleRD((float)(scaleX - tickLength / 2 + axisY.m_miniScale.m_iThickness / 2), scaleY, (float)tickLength, (float)lineWidth), axisY.m_miniScale.m_color);
 					int bottomTickWidth = tickGap;
 					// A short bottom stub is used when the X bar is drawn and starts at this
@@ -313,10 +313,10 @@ namespace ElvaRo.WPF.Charting
 						else if (axisY.m_miniScale.m_labelY.m_enumAlign == Alignment.Far)
 						{
 							enumAlign = Alignment.Near;
-							yLabelPosY = scaleY + (float)scaleHeight;
+							yLabelPosY = scaleY + scaleHeight;
 						}
 						SharedFont fontY = axisY.m_miniScale.m_labelY.m_font;
-						BatchTextDrawItem item = new BatchTextDrawItem(axisY.m_miniScale.m_labelY, null, yLabelText, new PointFloat((float)yLabelPosX, yLabelPosY).ToRenderingType(), fontY, axisY.m_miniScale.m_labelY.m_color, enumAlign2.ToRenderingType(), enumAlign.ToRenderingType(), axisY.m_miniScale.m_labelY.m_dAngle, ref axisY.m_miniScale.m_labelY.m_rectTextMeasured);
+						BatchTextDrawItem item = new BatchTextDrawItem(axisY.m_miniScale.m_labelY, null, yLabelText, new PointFloat(yLabelPosX, yLabelPosY).ToRenderingType(), fontY, axisY.m_miniScale.m_labelY.m_color, enumAlign2.ToRenderingType(), enumAlign.ToRenderingType(), axisY.m_miniScale.m_labelY.m_dAngle, ref axisY.m_miniScale.m_labelY.m_rectTextMeasured);
 
                         labels.AddRange(axisY.m_miniScale.m_labelY.m_shadow.MakeShadowBatchTextDrawItems(item));
 						labels.Add(item);
@@ -350,11 +350,11 @@ namespace ElvaRo.WPF.Charting
 				}
 				else if (axisY.m_miniScale.m_enumDirection == VerticalDirection.Up)
 				{
-					barY = scaleY + (float)scaleHeight - (float)axisY.m_miniScale.m_iThickness;
+					barY = scaleY + scaleHeight - axisY.m_miniScale.m_iThickness;
 				}
 				int barWidth = scaleWidth - axisY.m_miniScale.m_iThickness - lineWidth;
 				int barX = scaleX + axisY.m_miniScale.m_iThickness;
-				float startTickY = scaleY + (float)scaleHeight;
+				float startTickY = scaleY + scaleHeight;
 				int startTickHeight = tickGap;
 				// When there is no Y bar, the X bar starts one line width in from scaleX and gets
 				// full-length ticks at both ends. Otherwise it starts after the Y bar thickness.
@@ -365,10 +365,10 @@ namespace ElvaRo.WPF.Charting
 					startTickY = barY - tickLength / 2 + axisY.m_miniScale.m_iThickness / 2;
 					startTickHeight = tickLength;
 				}
-				this.m_rdGDI.DrawRect(new RectangleRD((float)barX, barY, (float)barWidth, (float)axisY.m_miniScale.m_iThickness), axisY.m_miniScale.m_color);
+				this.m_rdGDI.DrawRect(new RectangleRD(barX, barY, barWidth, axisY.m_miniScale.m_iThickness), axisY.m_miniScale.m_color);
 				if (drawStartTick)
 				{
-					this.m_rdGDI.DrawRect(new RectangleRD((float)scaleX, startTickY, (float)lineWidth, (float)startTickHeight), axisY.m_miniScale.m_color);
+					this.m_rdGDI.DrawRect(new RectangleRD(scaleX, startTickY, lineWidth, startTickHeight), axisY.m_miniScale.m_color);
 				}
 				this.m_rdGDI.DrawRect(new RectangleRD((float)(scaleX + scaleWidth - lineWidth), barY - tickLength / 2 + axisY.m_miniScale.m_iThickness / 2, (float)lineWidth, (float)tickLength), axisY.m_miniScale.m_color);
 				if (axisY.m_miniScale.m_labelX.m_bVisible)
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Charting
 					float xLabelPosY = 0f;
 					if (axisY.m_miniScale.m_labelX.m_enumAlign == Alignment.Near)
 					{
-						xLabelPosY = barY - (float)axisY.m_miniScale.m_labelX.m_iDistance;
+						xLabelPosY = barY - axisY.m_miniScale.m_labelX.m_iDistance;
 					}
 					else if (axisY.m_miniScale.m_labelX.m_enumAlign == Alignment.Center)
 					{
@@ -388,10 +388,10 @@ namespace ElvaRo.WPF.Charting
 					}
 					else if (axisY.m_miniScale.m_labelX.m_enumAlign == Alignment.Far)
 					{
-						xLabelPosY = barY + (float)axisY.m_miniScale.m_iThickness + (float)axisY.m_miniScale.m_labelX.m_iDistance;
+						xLabelPosY = barY + axisY.m_miniScale.m_iThickness + axisY.m_miniScale.m_labelX.m_iDistance;
 					}
 					SharedFont fontX = axisY.m_miniScale.m_labelX.m_font;
-					BatchTextDrawItem item2 = new BatchTextDrawItem(axisY.m_miniScale.m_labelX, null, xLabelText, new PointFloat((float)xLabelPosX, xLabelPosY).ToRenderingType(), fontX, axisY.m_miniScale.m_labelX.m_color, enumAlign.ToRenderingType(), alignment.ToRenderingType(), axisY.m_miniScale.m_labelX.m_dAngle, ref axisY.m_miniScale.m_labelX.m_rectTextMeasured);
+					BatchTextDrawItem item2 = new BatchTextDrawItem(axisY.m_miniScale.m_labelX, null, xLabelText, new PointFloat(xLabelPosX, xLabelPosY).ToRenderingType(), fontX, axisY.m_miniScale.m_labelX.m_color, enumAlign.ToRenderingType(), alignment.ToRenderingType(), axisY.m_miniScale.m_labelX.m_dAngle, ref axisY.m_miniScale.m_labelX.m_rectTextMeasured);
 
                     labels.AddRange(axisY.m_miniScale.m_labelX.m_shadow.MakeShadowBatchTextDrawItems(item2));
 					labels.Add(item2);

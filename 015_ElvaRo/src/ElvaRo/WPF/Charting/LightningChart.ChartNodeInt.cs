@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Charting
         {
             if (m_bDisposing || m_bDisposed)
                 return;
-            if (propertyOwner != null && propertyOwner == (object)m_fillBackground)
+            if (propertyOwner != null && propertyOwner == m_fillBackground)
             {
                 m_iColorRenderDeviceClear = m_fillBackground.m_color.ToArgb();
                 HighqualityFontConflictCheck();

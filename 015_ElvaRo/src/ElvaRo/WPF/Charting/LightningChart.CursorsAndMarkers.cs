@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Charting
 											// result.
 											if (lineSeriesCursor.m_bSnapToPoints)
 											{
-												seriesX = (float)lineSeriesCoordinateSolveResult.NearestX;
+												seriesX = lineSeriesCoordinateSolveResult.NearestX;
 											}
 											else if (lineSeriesCoordinateSolveResult.PointCount == 1)
 											{
@@ -362,18 +362,18 @@ namespace ElvaRo.WPF.Charting
 							// left edge is RoundToInt(99.3), which gives 99. This rectangle is
 							// also stored on the cursor for hit testing.
 							float cursorLeft = MathRoutines.RoundToInt((double)xCoord - lineSeriesCursor.m_lineStyle.m_dWidth / 2.0 + 0.5);
-							lineSeriesCursor.m_rectVerticalLine = new ElvaRo.RenderingDefinitions.RectangleRD(cursorLeft, (float)cursorTop, (float)lineSeriesCursor.m_lineStyle.m_dWidth, (float)cursorHeight);
+							lineSeriesCursor.m_rectVerticalLine = new ElvaRo.RenderingDefinitions.RectangleRD(cursorLeft, cursorTop, (float)lineSeriesCursor.m_lineStyle.m_dWidth, cursorHeight);
 							if (lineSeriesCursor.IsHighlighted())
 							{
 								// The result of this call is thrown away, so it changes nothing.
-								ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255, (int)lineSeriesCursor.m_lineStyle.m_color.R, (int)lineSeriesCursor.m_lineStyle.m_color.G, (int)lineSeriesCursor.m_lineStyle.m_color.B);
+								ElvaRo.RenderingDefinitions.ColorRD.FromArgb(255, lineSeriesCursor.m_lineStyle.m_color.R, lineSeriesCursor.m_lineStyle.m_color.G, lineSeriesCursor.m_lineStyle.m_color.B);
 								ElvaRo.RenderingDefinitions.ColorRD lineColor = lineSeriesCursor.m_lineStyle.m_color;
 								if (lineSeriesCursor.m_mouseHighlight == Highlight.Simple)
 								{
 									// Simple highlight mixes the line colour 50% toward white
 									// while keeping its alpha. Blink mixes toward the control's
 									// blink colour and steps its blink counter on each draw.
-									lineColor = lineSeriesCursor.m_lineStyle.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_lineStyle.m_color.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+									lineColor = lineSeriesCursor.m_lineStyle.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(lineSeriesCursor.m_lineStyle.m_color.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
 								}
 								else if (lineSeriesCursor.m_mouseHighlight == Highlight.Blink)
 								{
@@ -411,10 +411,10 @@ namespace ElvaRo.WPF.Charting
 									ElvaRo.RenderingDefinitions.ColorRD savedColor3 = lineSeriesCursor.m_pointStyle.m_color3RD;
 									ElvaRo.RenderingDefinitions.ColorRD savedColor4 = lineSeriesCursor.m_pointStyle.m_colorBorderRD;
 									ElvaRo.RenderingDefinitions.ColorRD savedColor5 = lineSeriesCursor.m_pointStyle.rbkqz;
-									lineSeriesCursor.m_pointStyle.m_color1RD = lineSeriesCursor.m_pointStyle.m_color1RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color1RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
-									lineSeriesCursor.m_pointStyle.m_color2RD = lineSeriesCursor.m_pointStyle.m_color2RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color2RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
-									lineSeriesCursor.m_pointStyle.m_color3RD = lineSeriesCursor.m_pointStyle.m_color3RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color3RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
-									lineSeriesCursor.m_pointStyle.m_colorBorderRD = lineSeriesCursor.m_pointStyle.m_colorBorderRD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_colorBorderRD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+									lineSeriesCursor.m_pointStyle.m_color1RD = lineSeriesCursor.m_pointStyle.m_color1RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(lineSeriesCursor.m_pointStyle.m_color1RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+									lineSeriesCursor.m_pointStyle.m_color2RD = lineSeriesCursor.m_pointStyle.m_color2RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(lineSeriesCursor.m_pointStyle.m_color2RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+									lineSeriesCursor.m_pointStyle.m_color3RD = lineSeriesCursor.m_pointStyle.m_color3RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(lineSeriesCursor.m_pointStyle.m_color3RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+									lineSeriesCursor.m_pointStyle.m_colorBorderRD = lineSeriesCursor.m_pointStyle.m_colorBorderRD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(lineSeriesCursor.m_pointStyle.m_colorBorderRD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
 									lineSeriesCursor.m_pointStyle.rbkqz = ElvaRo.RenderingDefinitions.ColorRD.Gray;
 									foreach (ElvaRo.RenderingDefinitions.PointInt point in trackPoints)
 									{
@@ -462,13 +462,13 @@ namespace ElvaRo.WPF.Charting
 						ElvaRo.RenderingDefinitions.RectangleRD hitRect;
 						if (lineSeriesCursor.m_pointStyle.m_enumShape == Shape.Flag || lineSeriesCursor.m_pointStyle.m_enumShape == Shape.FlagLightning)
 						{
-							float offsetY = (float)(-(float)((double)lineSeriesCursor.m_pointStyle.m_dHeight / 2.0));
-							float offsetX = (float)((double)lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 + (double)lineSeriesCursor.m_pointStyle.m_dBodyThickness / 2.0);
-							hitRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)point3.X - (double)lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 - (double)borderWidth + (double)offsetX), (float)((double)point3.Y - (double)lineSeriesCursor.m_pointStyle.m_dHeight / 2.0 - (double)borderWidth + (double)offsetY), (float)((double)lineSeriesCursor.m_pointStyle.m_dWidth + 2.0 * (double)borderWidth), (float)((double)lineSeriesCursor.m_pointStyle.m_dHeight + 2.0 * (double)borderWidth));
+							float offsetY = (float)(-(float)(lineSeriesCursor.m_pointStyle.m_dHeight / 2.0));
+							float offsetX = (float)(lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 + lineSeriesCursor.m_pointStyle.m_dBodyThickness / 2.0);
+							hitRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(point3.X - lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 - (double)borderWidth + (double)offsetX), (float)(point3.Y - lineSeriesCursor.m_pointStyle.m_dHeight / 2.0 - (double)borderWidth + (double)offsetY), (float)(lineSeriesCursor.m_pointStyle.m_dWidth + 2.0 * (double)borderWidth), (float)(lineSeriesCursor.m_pointStyle.m_dHeight + 2.0 * (double)borderWidth));
 						}
 						else
 						{
-							hitRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)point3.X - (double)lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 - (double)borderWidth), (float)((double)point3.Y - (double)lineSeriesCursor.m_pointStyle.m_dHeight / 2.0 - (double)borderWidth), (float)((double)lineSeriesCursor.m_pointStyle.m_dWidth + 2.0 * (double)borderWidth), (float)((double)lineSeriesCursor.m_pointStyle.m_dHeight + 2.0 * (double)borderWidth));
+							hitRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(point3.X - lineSeriesCursor.m_pointStyle.m_dWidth / 2.0 - (double)borderWidth), (float)(point3.Y - lineSeriesCursor.m_pointStyle.m_dHeight / 2.0 - (double)borderWidth), (float)(lineSeriesCursor.m_pointStyle.m_dWidth + 2.0 * (double)borderWidth), (float)(lineSeriesCursor.m_pointStyle.m_dHeight + 2.0 * (double)borderWidth));
 						}
 						lineSeriesCursor.m_listTrackPointRectangles.Add(hitRect);
 					}
@@ -585,8 +585,8 @@ namespace ElvaRo.WPF.Charting
 								}
 							}
 						}
-						markerX += (float)chartEventMarker.m_offset.m_iX;
-						markerY += (float)chartEventMarker.m_offset.m_iY;
+						markerX += chartEventMarker.m_offset.m_iX;
+						markerY += chartEventMarker.m_offset.m_iY;
 						// The graph clip wins over the range clip. Markers that are not clipped
 						// are drawn with an empty clip rectangle and their labels go into a
 						// separate list. Each branch puts the previous clip back.
@@ -704,16 +704,16 @@ namespace ElvaRo.WPF.Charting
 			// A flag is anchored at its pole, so its hit rectangle and label are moved by half the
 			// width plus half the body thickness to the right, and by half the height upward.
 			int flagOffsetY = -(int)(shapeStyle.m_dHeight / 2.0);
-			int flagOffsetX = (int)((double)shapeStyle.m_dWidth / 2.0 + (double)bodyThickness / 2.0);
+			int flagOffsetX = (int)(shapeStyle.m_dWidth / 2.0 + (double)bodyThickness / 2.0);
 			float borderWidth = (float)shapeStyle.m_dBorderWidth;
 			ElvaRo.RenderingDefinitions.RectangleRD markerRect;
 			if (shapeStyle.m_enumShape == Shape.Flag || shapeStyle.m_enumShape == Shape.FlagLightning)
 			{
-				markerRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)x + (double)flagOffsetX - (double)shapeStyle.m_dWidth / 2.0 - (double)borderWidth), (float)((double)y + (double)flagOffsetY - (double)shapeStyle.m_dHeight / 2.0 - (double)borderWidth), (float)((double)shapeStyle.m_dWidth + 2.0 * (double)borderWidth), (float)((double)shapeStyle.m_dHeight + 2.0 * (double)borderWidth));
+				markerRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)x + flagOffsetX - shapeStyle.m_dWidth / 2.0 - (double)borderWidth), (float)((double)y + flagOffsetY - shapeStyle.m_dHeight / 2.0 - (double)borderWidth), (float)(shapeStyle.m_dWidth + 2.0 * (double)borderWidth), (float)(shapeStyle.m_dHeight + 2.0 * (double)borderWidth));
 			}
 			else
 			{
-				markerRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)x - (double)shapeStyle.m_dWidth / 2.0 - (double)borderWidth), (float)((double)y - (double)shapeStyle.m_dHeight / 2.0 - (double)borderWidth), (float)((double)shapeStyle.m_dWidth + 2.0 * (double)borderWidth), (float)((double)shapeStyle.m_dHeight + 2.0 * (double)borderWidth));
+				markerRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)x - shapeStyle.m_dWidth / 2.0 - (double)borderWidth), (float)((double)y - shapeStyle.m_dHeight / 2.0 - (double)borderWidth), (float)(shapeStyle.m_dWidth + 2.0 * (double)borderWidth), (float)(shapeStyle.m_dHeight + 2.0 * (double)borderWidth));
 			}
 			// Pass 1 stores the rectangle in a separate slot. All other passes, including the 0
 			// used here, write to the other slot.
@@ -766,9 +766,9 @@ namespace ElvaRo.WPF.Charting
 				if (shapeStyle.m_enumShape == Shape.Flag || shapeStyle.m_enumShape == Shape.FlagLightning)
 				{
 					flagOffsetY = -(int)(shapeStyle.m_dHeight / 2.0);
-					flagOffsetX = (int)((double)shapeStyle.m_dWidth / 2.0 + (double)bodyThickness / 2.0);
-					labelY += (float)flagOffsetY;
-					labelX += (float)flagOffsetX;
+					flagOffsetX = (int)(shapeStyle.m_dWidth / 2.0 + (double)bodyThickness / 2.0);
+					labelY += flagOffsetY;
+					labelX += flagOffsetX;
 				}
 				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.m_font, marker.m_label.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)enumHorizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)enumVerticalAlignment, marker.m_label.m_dAngle, ref marker.m_label.m_rectTextMeasured);
 				labelItem.m_rectFTextMeasured = this.rbjbe(marker.m_label.m_strTitleText, marker.m_label.m_font);
@@ -782,7 +782,7 @@ namespace ElvaRo.WPF.Charting
 				global::ElvaRo.RenderingDefinitions.SharedFont labelFont = new global::ElvaRo.RenderingDefinitions.SharedFont(marker.m_label.m_font, marker.m_label.m_font.Size * 0.9f);
 				marker.m_label.m_rectTextMeasured = this.rbjbe(marker.m_label.m_strTitleText, labelFont);
 				ElvaRo.RenderingDefinitions.PointFloat labelCenter = this.rbjol(labelItem, this.rbjbe);
-				ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)labelCenter.X - (double)marker.m_label.m_rectTextMeasured.Width / 2.0), (float)((double)labelCenter.Y - (double)marker.m_label.m_rectTextMeasured.Height / 2.0), marker.m_label.m_rectTextMeasured.Width, marker.m_label.m_rectTextMeasured.Height);
+				ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(labelCenter.X - (double)marker.m_label.m_rectTextMeasured.Width / 2.0), (float)(labelCenter.Y - (double)marker.m_label.m_rectTextMeasured.Height / 2.0), marker.m_label.m_rectTextMeasured.Width, marker.m_label.m_rectTextMeasured.Height);
 				this.RenderBorderedFill(labelRect, new ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), marker.m_label.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float)marker.m_label.m_border.m_dWidth, marker.m_label.m_border.m_color1, marker.m_label.m_border.m_color2);
 			}
 		}

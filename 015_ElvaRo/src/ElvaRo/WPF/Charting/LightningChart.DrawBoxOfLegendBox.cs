@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.Charting
             if (shadow.m_bVisible)
             {
                 // Constant colored for shadow
-                Fill fillShadow = new Fill((IChartNode)null)
+                Fill fillShadow = new Fill(null)
                 {
                     m_color = shadow.m_color,
                     m_enumStyle = RectFillStyle.ColorOnly,

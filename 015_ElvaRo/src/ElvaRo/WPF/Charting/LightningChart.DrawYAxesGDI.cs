@@ -732,7 +732,7 @@ namespace ElvaRo.WPF.Charting
 
                 RD.RectangleRD rdAxisClipRect =
                   new RD.RectangleRD(
-                    (float)m_viewXY.m_iMarginLeft
+                    m_viewXY.m_iMarginLeft
                     , fGraphSegmentTopFloat
                     , (float)(this.rbixd - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight)
                     , fGraphSegmentHeight

@@ -157,12 +157,12 @@ namespace ElvaRo.WPF.Charting
 				{
 					// Missing axis bindings are resolved from the stored axis indices before the
 					// visibility check.
-					if ((object)annotation.m_axisX == null)
+					if (annotation.m_axisX == null)
 					{
 						annotation.rbnxs(annotation.m_iAssignXAxisIndex);
 					}
 
-					if ((object)annotation.m_axisY == null)
+					if (annotation.m_axisY == null)
 					{
 						annotation.rbnxr(annotation.m_iAssignYAxisIndex);
 					}
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.Charting
 
 		private bool IsAnnotationInVisibleRange(AnnotationXY annotation)
 		{
-			if ((object)annotation.m_axisX != null && annotation.m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping)
+			if (annotation.m_axisX != null && annotation.m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping)
 			{
 				AxisX axisX = annotation.m_axisX;
 				double range = axisX.m_dMaximum - axisX.m_dMinimum;
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.Charting
                     compareHandler = handler;
                     AfterRenderingEventHandler resultHandler = (AfterRenderingEventHandler)Delegate.Combine(compareHandler, value);
                     handler = System.Threading.Interlocked.CompareExchange(ref rbjdl, resultHandler, compareHandler);
-                } while ((object)handler != (object)compareHandler);
+                } while (handler != (object)compareHandler);
             }
             remove
             {
@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.Charting
                     compareHandler = handler;
                     AfterRenderingEventHandler resultHandler = (AfterRenderingEventHandler)Delegate.Remove(compareHandler, value);
                     handler = System.Threading.Interlocked.CompareExchange(ref rbjdl, resultHandler, compareHandler);
-                } while ((object)handler != (object)compareHandler);
+                } while (handler != (object)compareHandler);
             }
         }
 		#endregion
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Charting
                     compareHandler = handler;
                     BeforeRenderingEventHandler resultHandler = (BeforeRenderingEventHandler)Delegate.Combine(compareHandler, value);
                     handler = System.Threading.Interlocked.CompareExchange(ref rbjdm, resultHandler, compareHandler);
-                } while ((object)handler != (object)compareHandler);
+                } while (handler != (object)compareHandler);
             }
             remove
             {
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.Charting
                     compareHandler = handler;
                     BeforeRenderingEventHandler resultHandler = (BeforeRenderingEventHandler)Delegate.Remove(compareHandler, value);
                     handler = System.Threading.Interlocked.CompareExchange(ref rbjdm, resultHandler, compareHandler);
-                } while ((object)handler != (object)compareHandler);
+                } while (handler != (object)compareHandler);
             }
         }
 		#endregion
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.Charting
 					compareHandler = handler;
 					System.EventHandler resultHandler = (System.EventHandler)Delegate.Combine(compareHandler, value);
 					handler = System.Threading.Interlocked.CompareExchange(ref rbjdn, resultHandler, compareHandler);
-				} while ((object)handler != (object)compareHandler);
+				} while (handler != (object)compareHandler);
 			}
 			remove
 			{
@@ -551,7 +551,7 @@ namespace ElvaRo.WPF.Charting
 					compareHandler = handler;
 					System.EventHandler resultHandler = (System.EventHandler)Delegate.Remove(compareHandler, value);
 					handler = System.Threading.Interlocked.CompareExchange(ref rbjdn, resultHandler, compareHandler);
-				} while ((object)handler != (object)compareHandler);
+				} while (handler != (object)compareHandler);
 			}
 		}
 		#endregion
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.Charting
 					compareHandler = handler;
 					System.Windows.Input.MouseButtonEventHandler resultHandler = (System.Windows.Input.MouseButtonEventHandler)System.Delegate.Combine(compareHandler, value);
 					handler = System.Threading.Interlocked.CompareExchange(ref rbjdo, resultHandler, compareHandler);
-				} while ((object)handler != (object)compareHandler);
+				} while (handler != (object)compareHandler);
 			}
 			remove
 			{
@@ -864,7 +864,7 @@ namespace ElvaRo.WPF.Charting
 			}
 
 			// Hidden or missing cursors are not updated.
-			if ((object)cursor == null || cursor.IsActive() == false)
+			if (cursor == null || cursor.IsActive() == false)
 			{
 				// Show cursor only if it is visible.
 				return;

@@ -401,11 +401,11 @@ namespace ElvaRo.WPF.Charting
                                 // an Outer border of width 2, an outside BarTop label is anchored
                                 // at 113 with Near alignment. An inside label is anchored at 127
                                 // with Far alignment.
-                                bottom = (float)MathRoutines.RoundToInt(barRect.Y);
+                                bottom = MathRoutines.RoundToInt(barRect.Y);
                                 if (series3.m_labelStyle.m_bOutside)
                                 {
                                     vertAlignment = Alignment.Near;
-                                    bottom -= (float)series3.m_labelStyle.m_iDistance;
+                                    bottom -= series3.m_labelStyle.m_iDistance;
                                     if (series3.m_labelStyle.m_border.m_style == BorderType.Outer)
                                     {
                                         bottom -= (float)series3.m_labelStyle.m_border.m_dWidth;
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.Charting
                                 else
                                 {
                                     vertAlignment = Alignment.Far;
-                                    bottom += (float)series3.m_labelStyle.m_iDistance;
+                                    bottom += series3.m_labelStyle.m_iDistance;
                                     if (series3.m_labelStyle.m_border.m_style == BorderType.Outer)
                                     {
                                         bottom += (float)series3.m_labelStyle.m_border.m_dWidth;
@@ -422,15 +422,15 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 break;
                             case BarsTitleVerticalAlign.BarCenter:
-                                bottom = (float)MathRoutines.RoundToInt(barRect.Y + barRect.Height / 2f);
+                                bottom = MathRoutines.RoundToInt(barRect.Y + barRect.Height / 2f);
                                 vertAlignment = Alignment.Center;
                                 break;
                             case BarsTitleVerticalAlign.BarBottom:
-                                bottom = (float)MathRoutines.RoundToInt(barRect.Y + barRect.Height);
+                                bottom = MathRoutines.RoundToInt(barRect.Y + barRect.Height);
                                 if (series3.m_labelStyle.m_bOutside)
                                 {
                                     vertAlignment = Alignment.Far;
-                                    bottom += (float)series3.m_labelStyle.m_iDistance;
+                                    bottom += series3.m_labelStyle.m_iDistance;
                                     if (series3.m_labelStyle.m_border.m_style == BorderType.Outer)
                                     {
                                         bottom += (float)series3.m_labelStyle.m_border.m_dWidth;
@@ -439,7 +439,7 @@ namespace ElvaRo.WPF.Charting
                                 else
                                 {
                                     vertAlignment = Alignment.Near;
-                                    bottom -= (float)series3.m_labelStyle.m_iDistance;
+                                    bottom -= series3.m_labelStyle.m_iDistance;
                                     if (series3.m_labelStyle.m_border.m_style == BorderType.Outer)
                                     {
                                         bottom -= (float)series3.m_labelStyle.m_border.m_dWidth;
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting
                                 if (series3.m_labelStyle.m_bOutside)
                                 {
                                     vertAlignment = Alignment.Near;
-                                    bottom -= (float)series3.m_labelStyle.m_iDistance;
+                                    bottom -= series3.m_labelStyle.m_iDistance;
                                     if (series3.m_labelStyle.m_border.m_style == BorderType.Outer)
                                     {
                                         bottom -= (float)series3.m_labelStyle.m_border.m_dWidth;
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.Charting
                                 else
                                 {
                                     vertAlignment = Alignment.Far;
-                                    bottom += (float)series3.m_labelStyle.m_iDistance;
+                                    bottom += series3.m_labelStyle.m_iDistance;
                                     if (series3.m_labelStyle.m_border.m_style == BorderType.Outer)
                                     {
                                         bottom += (float)series3.m_labelStyle.m_border.m_dWidth;
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.Charting
                                 if (series3.m_labelStyle.m_bOutside)
                                 {
                                     vertAlignment = Alignment.Far;
-                                    bottom += (float)series3.m_labelStyle.m_iDistance;
+                                    bottom += series3.m_labelStyle.m_iDistance;
                                     if (series3.m_labelStyle.m_border.m_style == BorderType.Outer)
                                     {
                                         bottom += (float)series3.m_labelStyle.m_border.m_dWidth;
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.Charting
                                 else
                                 {
                                     vertAlignment = Alignment.Near;
-                                    bottom -= (float)series3.m_labelStyle.m_iDistance;
+                                    bottom -= series3.m_labelStyle.m_iDistance;
                                     if (series3.m_labelStyle.m_border.m_style == BorderType.Outer)
                                     {
                                         bottom -= (float)series3.m_labelStyle.m_border.m_dWidth;

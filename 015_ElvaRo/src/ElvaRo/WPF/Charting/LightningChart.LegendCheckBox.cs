@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.Charting
                 int checkY = y;
 
 
-                ElvaRo.RenderingDefinitions.RectangleRD checkRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)checkX, (float)checkY, (float)legend.m_iCheckBoxSize, (float)legend.m_iCheckBoxSize);
+                ElvaRo.RenderingDefinitions.RectangleRD checkRect = new ElvaRo.RenderingDefinitions.RectangleRD(checkX, checkY, legend.m_iCheckBoxSize, legend.m_iCheckBoxSize);
                 if (ClipToLegendContent(legend, ref checkRect, false))
                 {
                     if (item is ElvaRo.WPF.Charting.Series3D.SeriesBase3D)

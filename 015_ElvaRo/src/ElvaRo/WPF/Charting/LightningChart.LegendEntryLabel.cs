@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting
             int labelY = y + margin + row * rowHeight - offsetY;
 
             RectangleRD r = rbjbe(sText, font);
-            RectangleRD newRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)labelX, (float)labelY, r.Width, r.Height);
+            RectangleRD newRect = new ElvaRo.RenderingDefinitions.RectangleRD(labelX, labelY, r.Width, r.Height);
             if (ClipToLegendContent(legend, ref newRect, false))
             {
                 // Text is shortened only when clipping made it narrower; clipping of height alone

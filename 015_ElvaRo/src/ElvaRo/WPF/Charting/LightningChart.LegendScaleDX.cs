@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting
 			List<PaletteStep> listPalettes, int palette, float fXStep, float fYStep, bool gradient, bool reversed) {
 			// A working copy is used so the series' own line style is never changed; it is
 			// disposed before returning.
-			LineStyle lineStyleTemp = new LineStyle((IChartNode)null);
+			LineStyle lineStyleTemp = new LineStyle(null);
 			lineStyleTemp.m_color = lineStyle.m_color;
 			lineStyleTemp.m_enumPattern = lineStyle.m_enumPattern;
 			lineStyleTemp.m_dashStyle = LineJointMitering.Mitered;

@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.Charting
         {
             // The wireframe style is copied into a local style so that setting the palette colour
             // below never changes the series' line style. The copy is disposed before returning.
-            LineStyle lineStyleWireframe = new LineStyle((IChartNode)null);
+            LineStyle lineStyleWireframe = new LineStyle(null);
             lineStyleWireframe.m_color = lineStyle.m_color;
             lineStyleWireframe.m_enumPattern = lineStyle.m_enumPattern;
             lineStyleWireframe.m_dWidth = lineStyle.m_dWidth;
@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.Charting
              List<PaletteStep> listPalettes, int palette,
             bool gradient)
         {
-            LineStyle lineStyleWireframe = new LineStyle((IChartNode)null);
+            LineStyle lineStyleWireframe = new LineStyle(null);
             lineStyleWireframe.m_color = lineStyle.m_color;
             lineStyleWireframe.m_enumPattern = lineStyle.m_enumPattern;
             // Joints are always mitered here, whatever the series line style says.
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.Charting
                 pointsStart[1] = new PointFloat(fLeft + fScaleW, y);
                 // Each segment gets its own short-lived style, which is disposed right after its
                 // draw data is made.
-                LineStyle lineStyleStart = new LineStyle((IChartNode)null);
+                LineStyle lineStyleStart = new LineStyle(null);
                 lineStyleStart.m_color = colorStart.CalculateGradient(colorEnd, fGradient);
                 lineStyleStart.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
                 lineStyleStart.m_dashStyle = lineStyle.m_dashStyle;
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.Charting
                     colorEnd = ColorSpectrumArray[iPalette + 1];
                     pointsStart[0] = new PointFloat(x, y);
                     pointsStart[1] = new PointFloat(x, y + fYStep);
-                    LineStyle lineStyleStart = new LineStyle((IChartNode)null);
+                    LineStyle lineStyleStart = new LineStyle(null);
                     lineStyleStart.m_color = colorStart.CalculateGradient(colorEnd, fGradient);
                     lineStyleStart.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
                     lineStyleStart.m_dashStyle = lineStyle.m_dashStyle;
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting
                         pointsFoLineDrawData[0] = new PointFloat(x, y);
                         pointsFoLineDrawData[1] = new PointFloat(x + fXStep, y);
 
-                        LineStyle lineStyleStart = new LineStyle((IChartNode)null);
+                        LineStyle lineStyleStart = new LineStyle(null);
                         lineStyleStart.m_color = colorPalettePrev.CalculateGradient(colorWireframe, pos);
                         lineStyleStart.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
                         lineStyleStart.m_dashStyle = lineStyle.m_dashStyle;
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.Charting
                 pointsFoLineDrawData[1] = new PointFloat(x, fTop + fScaleHeight);
                 if (gradient)
                 {
-                    LineStyle lineStyleStart = new LineStyle((IChartNode)null);
+                    LineStyle lineStyleStart = new LineStyle(null);
                     lineStyleStart.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
                     lineStyleStart.m_dashStyle = lineStyle.m_dashStyle;
                     lineStyleStart.m_enumPattern = lineStyle.m_enumPattern;

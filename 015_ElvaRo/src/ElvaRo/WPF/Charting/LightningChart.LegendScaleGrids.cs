@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.Charting
             RectangleRD frameRect = new RectangleRD(frameLeft, frameTop, frameRight - frameLeft + 1f, frameBottom - frameTop + 1f);
             if (ClipToLegendContent(legendBox, ref frameRect, true))
             {
-                LineStyle lineStyle = new LineStyle((IChartNode)null);
+                LineStyle lineStyle = new LineStyle(null);
                 lineStyle.m_color = surfaces.m_scaleBorderColor;
                 lineStyle.m_dWidth = frameWidth;
                 lineStyle.m_enumPattern = LinePattern.Solid;
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.Charting
 
         private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> MakeWireframeLegendBoxVerticalScaleGDI(float x, float y, float width, float height, LineStyle wireframeStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, float gridWidth, float gridHeight, bool gradient, bool reversed)
         {
-            LineStyle lineStyle = new LineStyle((IChartNode)null);
+            LineStyle lineStyle = new LineStyle(null);
             lineStyle.m_color = wireframeStyle.m_color;
             lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
             lineStyle.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.Charting
 
         private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> MakeWireframeLegendBoxVerticalScaleGDI(float x, float y, float width, float height, float gridWidth, float gridHeight, LineStyle wireframeStyle, WaterfallWireframeType wireframeType, List<PaletteStep> steps, int stepIndex, float cellWidth, float cellHeight, bool gradient, bool reversed)
         {
-            LineStyle lineStyle = new LineStyle((IChartNode)null);
+            LineStyle lineStyle = new LineStyle(null);
             lineStyle.m_color = wireframeStyle.m_color;
             lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
             lineStyle.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.Charting
                 ColorRD endColor = ColorSpectrumArray[colorIndex + 1];
                 points[0] = new PointFloat(lineX, y);
                 points[1] = new PointFloat(lineX, y - height);
-                LineStyle lineStyle = new LineStyle((IChartNode)null);
+                LineStyle lineStyle = new LineStyle(null);
                 lineStyle.m_color = startColor.CalculateGradient(endColor, percent);
                 lineStyle.m_enumAntiAliasing = wireframeStyle.m_enumAntiAliasing;
                 lineStyle.m_dashStyle = wireframeStyle.m_dashStyle;
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.Charting
                     ColorRD endColor = ColorSpectrumArray[colorIndex + 1];
                     points[0] = new PointFloat(segmentX, lineY);
                     points[1] = new PointFloat(segmentX + gridWidth, lineY);
-                    LineStyle segmentStyle = new LineStyle((IChartNode)null);
+                    LineStyle segmentStyle = new LineStyle(null);
                     segmentStyle.m_color = startColor.CalculateGradient(endColor, percent);
                     segmentStyle.m_enumAntiAliasing = wireframeStyle.m_enumAntiAliasing;
                     segmentStyle.m_dashStyle = wireframeStyle.m_dashStyle;
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.Charting
                         double percent = 100.0 * lineIndex / lineCount;
                         points[0] = new PointFloat(lineX, segmentY);
                         points[1] = new PointFloat(lineX, segmentY - gridHeight);
-                        LineStyle segmentStyle = new LineStyle((IChartNode)null);
+                        LineStyle segmentStyle = new LineStyle(null);
                         segmentStyle.m_color = previousColor.CalculateGradient(color, percent);
                         segmentStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
                         segmentStyle.m_dashStyle = lineStyle.m_dashStyle;
@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.Charting
             gridHeight = originalGridHeight;
             for (float lineY = y; y - height < lineY; lineY -= gridHeight)
             {
-                LineStyle rowStyle = new LineStyle((IChartNode)null);
+                LineStyle rowStyle = new LineStyle(null);
                 rowStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
                 rowStyle.m_dashStyle = lineStyle.m_dashStyle;
                 rowStyle.m_enumPattern = lineStyle.m_enumPattern;

@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.Charting
                 // In the shift path, the fills, their bounds and the draw extents are all moved by
                 // the same offset. The combined fill is rebuilt from the moved fills, and the
                 // region is always reported as drawn.
-                PanMapDrawData(region.rboxp, (global::System.Single)map.m_iPanningAmountX, (global::System.Single)map.m_iPanningAmountY);
+                PanMapDrawData(region.rboxp, map.m_iPanningAmountX, map.m_iPanningAmountY);
                 if (region.rboxp != null)
                 {
                     global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.rboxp);
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.Charting
         private LineStyle CopyLineStyle(LineStyle lineStyle)
         {
             // The copy has no owner, so changes to it are not reported to a parent node.
-            return new LineStyle((IChartNode)null)
+            return new LineStyle(null)
             {
                 m_color = lineStyle.m_color,
                 m_enumAntiAliasing = lineStyle.m_enumAntiAliasing,
@@ -793,7 +793,7 @@ namespace ElvaRo.WPF.Charting
                     // The first part covers the range from sweepStart to the right margin. For
                     // example, with scroll position 150, range 100 and gap 10, sweepStart is 60.
                     var sweepStart = axisX.m_dScrollPos - range + gap;
-                    axisX.m_rectPrimaryRange.X = (float)global::ElvaRo.WPF.Charting.MathRoutines.RoundToInt(axisX.ValueToCoordPx(sweepStart, false, (AxisRange)null));
+                    axisX.m_rectPrimaryRange.X = global::ElvaRo.WPF.Charting.MathRoutines.RoundToInt(axisX.ValueToCoordPx(sweepStart, false, null));
                     axisX.m_rectPrimaryRange.Y = m_viewXY.rblup.Y;
                     axisX.m_rectPrimaryRange.Height = m_viewXY.rblup.Height;
                     axisX.m_rectPrimaryRange.Width = rbixd - m_viewXY.m_iMarginRight - axisX.m_rectPrimaryRange.X;
@@ -814,7 +814,7 @@ namespace ElvaRo.WPF.Charting
                     axisX.m_rectSecondaryRange.Height = (float)graphArea.Height;
                     // The second part is drawn shifted by one range, from the graph's left edge up
                     // to the current scroll position in pixels.
-                    var scrollX = global::ElvaRo.WPF.Charting.MathRoutines.RoundToInt(axisX.ValueToCoordPx(axisX.m_dScrollPos - range, false, (AxisRange)null));
+                    var scrollX = global::ElvaRo.WPF.Charting.MathRoutines.RoundToInt(axisX.ValueToCoordPx(axisX.m_dScrollPos - range, false, null));
                     var gapWidth = global::ElvaRo.WPF.Charting.MathRoutines.RoundToInt((rbixd - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axisX.m_dSweepingGapPercents / 100.0);
                     // When the pixel gap would reach past the right margin, the left edge of the
                     // second part is pushed right by the overflow.

@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.Charting
                 else if (line.rbmjj != null)
                 {
                     // Cached geometry is reused and only moved by the map's stored offsets.
-                    this.PanMapDrawData(line.rbmjj, (float)map.m_iPanningAmountX, (float)map.m_iPanningAmountY);
+                    this.PanMapDrawData(line.rbmjj, map.m_iPanningAmountX, map.m_iPanningAmountY);
                 }
             }
 

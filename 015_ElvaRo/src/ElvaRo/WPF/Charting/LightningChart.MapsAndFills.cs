@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.Charting
                         }
                     }
 
-                    RectangleRD drawBounds = new RectangleRD((float)region.DrawMinX, (float)region.DrawMinY,
+                    RectangleRD drawBounds = new RectangleRD(region.DrawMinX, region.DrawMinY,
                         (float)(region.DrawMaxX - region.DrawMinX), (float)(region.DrawMaxY - region.DrawMinY));
 
                     m_rd.EnableAntiAlias(aaFill);

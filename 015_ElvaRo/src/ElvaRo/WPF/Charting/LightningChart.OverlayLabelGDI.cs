@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting
             {
                 // The shadow uses a temporary solid fill in the shadow color. It is disposed
                 // straight after drawing, so it must not be kept.
-                Fill shadowFill = new Fill((IChartNode)null);
+                Fill shadowFill = new Fill(null);
                 shadowFill.m_color = label.m_shadow.m_color;
                 shadowFill.m_enumGradientFillType = GradientFill.Solid;
 

@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Charting
 
                         if (intensityGrid != null)
                         {
-                            this.m_rd.RenderIntensityPolarDrawData(ref intensityGrid.m_drawData, intensityGrid.m_centerPoint.ToRenderingType(), (float)intensityGrid.m_fStartAngleRad, intensityGrid.m_fAngleInc, (float)intensityGrid.m_dMinRadius, intensityGrid.m_fAmplitudeInc);
+                            this.m_rd.RenderIntensityPolarDrawData(ref intensityGrid.m_drawData, intensityGrid.m_centerPoint.ToRenderingType(), intensityGrid.m_fStartAngleRad, intensityGrid.m_fAngleInc, (float)intensityGrid.m_dMinRadius, intensityGrid.m_fAmplitudeInc);
                         }
 
                         // Ends the multicolour state opened above, in the reverse order, before

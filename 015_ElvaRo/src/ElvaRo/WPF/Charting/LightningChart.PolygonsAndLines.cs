@@ -322,8 +322,8 @@ namespace ElvaRo.WPF.Charting
 											}
 											// The user offset is added after the segment clamp, so
 											// it can push the title back outside the segment.
-											titleX += (float)title.m_offset.m_iX;
-											titleY += (float)title.m_offset.m_iY;
+											titleX += title.m_offset.m_iX;
+											titleY += title.m_offset.m_iY;
 											titlePosition = new global::ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY);
 											if (title.m_bDraggedByUser)
 											{
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.Charting
 			this.FillShape(titleRect, new global::ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), title.m_fill, false, graphArea, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
 			if (title.m_shadow.m_style == global::ElvaRo.WPF.Charting.TextShadowStyle.DropShadow)
 			{
-				global::ElvaRo.RenderingDefinitions.PointFloat shadowPosition = new global::ElvaRo.RenderingDefinitions.PointFloat(x + (float)title.m_shadow.m_offset.m_iX, y + (float)title.m_shadow.m_offset.m_iY);
+				global::ElvaRo.RenderingDefinitions.PointFloat shadowPosition = new global::ElvaRo.RenderingDefinitions.PointFloat(x + title.m_shadow.m_offset.m_iX, y + title.m_shadow.m_offset.m_iY);
 				global::ElvaRo.RenderingDefinitions.RectangleRD shadowSize = default(global::ElvaRo.RenderingDefinitions.RectangleRD);
 				list.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, shadowPosition, font, title.m_shadow.m_color, vertAlign, horizAlign, title.m_dAngle, ref shadowSize));
 			}
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.Charting
 				};
 				for (int i = 0; i < 8; i++)
 				{
-					global::ElvaRo.RenderingDefinitions.PointFloat shadowPosition = new global::ElvaRo.RenderingDefinitions.PointFloat(x + (float)offsetsX[i], y + (float)offsetsY[i]);
+					global::ElvaRo.RenderingDefinitions.PointFloat shadowPosition = new global::ElvaRo.RenderingDefinitions.PointFloat(x + offsetsX[i], y + offsetsY[i]);
 					list.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, shadowPosition, font, title.m_shadow.m_contrastColor, vertAlign, horizAlign, title.m_dAngle, ref shadowSize));
 				}
 			}

@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.Charting
             bool bX,
             bool reversed)
         {
-            Fill fill = new Fill((IChartNode)null);
+            Fill fill = new Fill(null);
             if(fillStyle == SurfaceFillStyle.PalettedByY || fillStyle == SurfaceFillStyle.PalettedByValue)
             {
                 // The null check on the list must come before the index-based branches, which read

@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.Charting
                     List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> markerShapes = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     // A marker that is not a Smith event marker is passed on as null.
                     this.DrawSmithChartAxisEventMarker(eventMarker as SmithEventMarker, markerShapes, center);
-                    allShapes.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>) markerShapes);
+                    allShapes.AddRange(markerShapes);
                 }
             }
             // The renderer is not called at all when no marker produced shapes.
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Charting
                     if (item.IsDisposed)
                         return;
                     items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(item.m_title.m_strTitleText, RectangleRD.Empty, false));
-                    objectList.Add((object) item);
+                    objectList.Add(item);
                 }
                 PointInt legendPosition = new PointInt();
                 if (legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.Charting
                         if (this.m_viewXY.m_listImageLayers != null && this._featureNumbers[8] > (byte) 0)
                             this.RenderImageLayers(ImageLayerRenderingOrder.BeforeAxisGrid);
                         bool renderSeriesNormally = true;
-                        if (this.m_viewXY.m_map != null && this._featureNumbers[9] > (byte) 0)
+                        if (this.m_viewXY.m_map != null && this._featureNumbers[9] > 0)
                         {
                             if (this.m_viewXY.m_map.m_mapType != global::ElvaRo.WPF.Charting.Maps.Map.MapType.Off)
                             {
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.Charting
                                     if (listXAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
                                         this.DrawStaticXGridMajor(listXAxis);
                                 }
-                                if (!renderSeriesNormally && this._featureNumbers[9] > (byte) 0)
+                                if (!renderSeriesNormally && this._featureNumbers[9] > 0)
                                     this.DrawMapXAxisBeforeLayers(listXAxis);
                             }
                         }
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.Charting
                         bool anyScrolling = false;
                         this.rbixo = this.rbjex;
                         this.rbixp = this.rbjez;
-                        if (this.m_viewXY.m_listImageLayers != null && this._featureNumbers[8] > (byte) 0)
+                        if (this.m_viewXY.m_listImageLayers != null && this._featureNumbers[8] > 0)
                             this.RenderImageLayers(ImageLayerRenderingOrder.AfterAxisGrid);
                         for (int index = 0; index < xAxisCount; ++index)
                         {
@@ -588,7 +588,7 @@ namespace ElvaRo.WPF.Charting
                         // explicitly before the overlay passes.
                         RectangleRD rectangleRd1 = this.m_rd.GetClipRect();
                         this.m_rd.SetClipRect(rectangleRd1);
-                        if (this._featureNumbers[8] > (byte) 0)
+                        if (this._featureNumbers[8] > 0)
                         {
                             this.DrawSeriesTitles();
                             this.DrawAutoLocatedSeriesTitles(anyScrolling);
@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.Charting
                                 this.RenderXAxisArea(renderSeriesNormally, noSweeping, index, listXAxis, listXAxis.m_enumScrollMode == XAxisScrollMode.Sweeping, true);
                             }
                         }
-                        if (this._featureNumbers[8] > (byte) 0)
+                        if (this._featureNumbers[8] > 0)
                             this.rbjyz();
                         // The data cursor follows the last stored mouse position, and is drawn
                         // only when the renderer check and the chart flag both pass.
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.Charting
                 axisY.StorePositioningSettings();
                 // An axis with a negative value or a missing reference is rebuilt before it is
                 // measured.
-                if ((double) axisY.m_fValueLabelMaxSize < 0.0 || axisY.m_aCreatedMajorGrid == null)
+                if (axisY.m_fValueLabelMaxSize < 0.0 || axisY.m_aCreatedMajorGrid == null)
                     axisY.CalculateMaxLabelHeight(true);
                 axisY.m_bCachedTopAndHeight = false;
                 float segmentTop;

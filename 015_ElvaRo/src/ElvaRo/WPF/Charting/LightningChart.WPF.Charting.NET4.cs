@@ -340,7 +340,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion as global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi);
 
                         this.m_rdGDI.ApplyStencil();
-                        Fill shadowFill = new Fill((IChartNode)null);
+                        Fill shadowFill = new Fill(null);
                         shadowFill.m_color = annotation.m_shadow.m_color;
                         shadowFill.m_enumGradientFillType = GradientFill.Solid;
                         this.RenderBorderedFill(

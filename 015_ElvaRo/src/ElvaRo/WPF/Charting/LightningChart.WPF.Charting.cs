@@ -84,9 +84,9 @@ namespace ElvaRo.WPF.Charting
 			this.m_rd.EnableAntiAlias(true);
 
 			// Render scene
-			int iSurfaceGridSeriesCount = m_view3D.m_listSurfaceGridSeries3D != null ? (int)m_view3D.m_listSurfaceGridSeries3D.Count : 0;
-			int iSurfaceMeshSeriesCount = m_view3D.m_listSurfaceMeshSeries3D != null ? (int)m_view3D.m_listSurfaceMeshSeries3D.Count : 0;
-			int iWaterfallSeriesCount = m_view3D.m_listWaterfallSeries3D != null ? (int)m_view3D.m_listWaterfallSeries3D.Count : 0;
+			int iSurfaceGridSeriesCount = m_view3D.m_listSurfaceGridSeries3D != null ? m_view3D.m_listSurfaceGridSeries3D.Count : 0;
+			int iSurfaceMeshSeriesCount = m_view3D.m_listSurfaceMeshSeries3D != null ? m_view3D.m_listSurfaceMeshSeries3D.Count : 0;
+			int iWaterfallSeriesCount = m_view3D.m_listWaterfallSeries3D != null ? m_view3D.m_listWaterfallSeries3D.Count : 0;
 			// The effect is needed whenever any surface or waterfall series exists. Point-line
 			// series with compact colored points also enable it in the loop below.
 			Boolean bEffectEnabled = (iSurfaceGridSeriesCount > 0 || iSurfaceMeshSeriesCount > 0 || iWaterfallSeriesCount > 0);
@@ -504,18 +504,18 @@ namespace ElvaRo.WPF.Charting
 			#endregion
 			#region Calc 3D position
 			float arrowSize = (float)m_view3D.m_orientationArrowsOptions.m_dArrowLength;
-			float shaftWidthFitted = (float)10;
+			float shaftWidthFitted = 10;
 			// The arrow anchor sits arrowSize + 10 pixels in from the left and bottom margins.
 			// Screen Y grows downward, so it is measured from the control height.
 			Vector2 view2Center = new Vector2(arrowSize + shaftWidthFitted + m_view3D.m_iMarginLeft, (this.rbixc) - arrowSize - shaftWidthFitted - m_view3D.m_iMarginBottom);
-			Vector3 screenCenter = new Vector3(view2Center.X, view2Center.Y, (float)0);
-			Vector3 screenCenterForward = new Vector3(view2Center.X, view2Center.Y, (float)1);
+			Vector3 screenCenter = new Vector3(view2Center.X, view2Center.Y, 0);
+			Vector3 screenCenterForward = new Vector3(view2Center.X, view2Center.Y, 1);
 			Vector3 origin = Vector3.Unproject(screenCenter, (float)0, (float)0, (float)this.rbixd, (float)this.rbixc, (float)0, (float)1, m_view3D.m_camera.rbmls);
 			Vector3 dir = Vector3.Unproject(screenCenterForward, (float)0, (float)0, (float)this.rbixd, (float)this.rbixc, (float)0, (float)1, m_view3D.m_camera.rbmls) - origin;
 			dir.Normalize();
 			// The tip is placed 100 units along the unprojected view ray, starting from the
 			// near-plane point under the anchor.
-			Vector3 tip = origin + (dir * (float)100);
+			Vector3 tip = origin + (dir * 100);
 			#endregion
 
 			#region Lighting
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.Charting
 
 					// The fill renderable is drawn only when the fill color's alpha is nonzero.
 					// The outline renderable is always drawn.
-					if ((int)m_view3D.m_zoomPanOptions.m_colorZoomBox.A > 0)
+					if (m_view3D.m_zoomPanOptions.m_colorZoomBox.A > 0)
 					{
 						this.m_rd.DrawWith3DDrawData(m_view3D.m_ddZoomBox);
 					}

@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             axisX.m_rectPrimaryRange.X = graphArea.X - 1f;
                             axisX.m_rectPrimaryRange.Width =
-                                MathRoutines.RoundToInt(axisX.ValueToCoordPx(gapStart) - (float)m_viewXY.m_iMarginLeft);
+                                MathRoutines.RoundToInt(axisX.ValueToCoordPx(gapStart) - m_viewXY.m_iMarginLeft);
                         }
                         else
                         {
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting
                         if (axisX.m_rectPrimaryRange.Width > 0f)
                         {
                             axisX.m_rectPrimaryRange.Y = 0f;
-                            axisX.m_rectPrimaryRange.Height = (float)rbixc;
+                            axisX.m_rectPrimaryRange.Height = rbixc;
                             var firstPassItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                             if (useRenderingEngine)
                             {
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             var secondPassItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                             axisX.m_rectSecondaryRange.Y = 0f;
-                            axisX.m_rectSecondaryRange.Height = (float)rbixc;
+                            axisX.m_rectSecondaryRange.Height = rbixc;
                             // The second pass starts its own index count from zero.
                             axisX.m_iVisibleRangeIndex1 = 0;
                             if (useRenderingEngine)

@@ -47,11 +47,11 @@ namespace ElvaRo.WPF.Charting
 // Reserve room for the legend boxes in auto-spaced mode
 			if( this.m_viewXY.m_bAutoSpaceLegendBoxes )
 			{
-				if( ( (int) iMarginLeftToAdjust < (int) this.rbjct.m_llMaxLeftLegendBoxWidth ) )
+				if( (iMarginLeftToAdjust < (int) this.rbjct.m_llMaxLeftLegendBoxWidth ) )
 				{
 					iMarginLeftToAdjust = unchecked( (int) this.rbjct.m_llMaxLeftLegendBoxWidth );
 				} 
-				if( ( (int) iMarginRightToAdjust < (int) this.rbjct.m_llMaxRightLegendBoxWidth ) )
+				if( (iMarginRightToAdjust < (int) this.rbjct.m_llMaxRightLegendBoxWidth ) )
 				{
 					iMarginRightToAdjust = unchecked( (int) this.rbjct.m_llMaxRightLegendBoxWidth );
 				} 
@@ -432,11 +432,11 @@ namespace ElvaRo.WPF.Charting
 				iMarginRightToAdjust = unchecked( (int) this.m_viewXY.m_margins.Right );
 				if( this.m_viewXY.m_bAutoSpaceLegendBoxes )
 				{
-					if( ( (int) iMarginLeftToAdjust < (int) this.rbjct.m_llMaxLeftLegendBoxWidth ) )
+					if( (iMarginLeftToAdjust < (int) this.rbjct.m_llMaxLeftLegendBoxWidth ) )
 					{
 						iMarginLeftToAdjust = unchecked( (int) this.rbjct.m_llMaxLeftLegendBoxWidth );
 					} 
-					if( ( (int) iMarginRightToAdjust < (int) this.rbjct.m_llMaxRightLegendBoxWidth ) )
+					if( (iMarginRightToAdjust < (int) this.rbjct.m_llMaxRightLegendBoxWidth ) )
 					{
 						iMarginRightToAdjust = unchecked( (int) this.rbjct.m_llMaxRightLegendBoxWidth );
 					} 
@@ -457,13 +457,13 @@ namespace ElvaRo.WPF.Charting
 			if( addMargins )
 			{
 				// Margins never shrink below what the caller passed in.
-				if( ( (int) iMarginLeftToAdjust < (int) iOriginalMarginLeft ) )
+				if( (iMarginLeftToAdjust < iOriginalMarginLeft) )
 				{
-					iMarginLeftToAdjust = unchecked( (int) iOriginalMarginLeft );
+					iMarginLeftToAdjust = unchecked(iOriginalMarginLeft);
 				} 
-				if( ( (int) iMarginRightToAdjust < (int) iOriginalMarginRight ) )
+				if( (iMarginRightToAdjust < iOriginalMarginRight) )
 				{
-					iMarginRightToAdjust = unchecked( (int) iOriginalMarginRight );
+					iMarginRightToAdjust = unchecked(iOriginalMarginRight);
 				} 
 			} 
 		}

@@ -267,12 +267,12 @@ namespace ElvaRo.WPF.Charting
                     if (yAxis.m_miniScale.m_enumDirection == VerticalDirection.Center)
                         drawingHeight -= tickThickness;
 
-                    m_rd.DrawRect(new RectangleRD((float)offX, offY + tickThickness,
-                        (float)yAxis.m_miniScale.m_iThickness, (float)drawingHeight), yAxis.m_miniScale.m_color);
+                    m_rd.DrawRect(new RectangleRD(offX, offY + tickThickness,
+                        yAxis.m_miniScale.m_iThickness, drawingHeight), yAxis.m_miniScale.m_color);
 
                     m_rd.DrawRect(new RectangleRD(
                         (float)(offX - thicknessOffset / 2 + yAxis.m_miniScale.m_iThickness / 2),
-                        offY, (float)thicknessOffset, (float)tickThickness), yAxis.m_miniScale.m_color);
+                        offY, thicknessOffset, tickThickness), yAxis.m_miniScale.m_color);
 
                     int endThickness = endLineThickness;
                     // The bottom cap is drawn at full width when there is no horizontal bar to
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.Charting
 
                     m_rd.DrawRect(new RectangleRD(
                         (float)(offX - thicknessOffset / 2 + yAxis.m_miniScale.m_iThickness / 2),
-                        offY + drawLengthY - tickThickness, (float)endThickness, (float)tickThickness), yAxis.m_miniScale.m_color);
+                        offY + drawLengthY - tickThickness, endThickness, tickThickness), yAxis.m_miniScale.m_color);
 
                     if (yAxis.m_miniScale.m_labelY.m_bVisible)
                     {
@@ -377,11 +377,11 @@ namespace ElvaRo.WPF.Charting
                         endLineHeight = thicknessOffset;
                     }
 
-				    m_rd.DrawRect( new RectangleRD((float)xOffset, yOffset, (float)drawingLen, (float)yAxis.m_miniScale.m_iThickness), yAxis.m_miniScale.m_color);
+				    m_rd.DrawRect( new RectangleRD(xOffset, yOffset, drawingLen, yAxis.m_miniScale.m_iThickness), yAxis.m_miniScale.m_color);
 				    if (drawLeftEndLine)
-					    m_rd.DrawRect( new RectangleRD((float)offX, smallTicksY, (float)tickThickness, (float)endLineHeight), yAxis.m_miniScale.m_color);
+					    m_rd.DrawRect( new RectangleRD(offX, smallTicksY, tickThickness, endLineHeight), yAxis.m_miniScale.m_color);
                     m_rd.DrawRect( new RectangleRD((float)(offX + drawLengthX - tickThickness), yOffset - thicknessOffset / 2 +
-                        yAxis.m_miniScale.m_iThickness / 2, (float)tickThickness, (float)thicknessOffset), yAxis.m_miniScale.m_color);
+                        yAxis.m_miniScale.m_iThickness / 2, tickThickness, thicknessOffset), yAxis.m_miniScale.m_color);
 
                     if (yAxis.m_miniScale.m_labelX.m_bVisible)
                     {

@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.Charting
                 m_rd.DrawDataAsStencil(shadowArea);
                 m_rd.ClearDataFromStencil(fillClip);
 
-                ElvaRo.WPF.Charting.Fill fill = new ElvaRo.WPF.Charting.Fill((IChartNode)null);
+                ElvaRo.WPF.Charting.Fill fill = new ElvaRo.WPF.Charting.Fill(null);
 
                 fill.m_color = annotation.m_shadow.m_color;
                 fill.m_enumGradientFillType = ElvaRo.WPF.Charting.GradientFill.Solid;
@@ -746,7 +746,7 @@ namespace ElvaRo.WPF.Charting
             {
                 m_rd.SetClipRect(arrowArea);
 
-                var arrowAntialiased = (int)annotation.m_lineStyleArrow.m_enumAntiAliasing != (int)LineAntialias.None;
+                var arrowAntialiased = annotation.m_lineStyleArrow.m_enumAntiAliasing != (int)LineAntialias.None;
                 if (arrowAntialiased)
                     m_rd.EnableAntiAlias(true);
 
@@ -876,7 +876,7 @@ namespace ElvaRo.WPF.Charting
                         annotationFill.m_enumStyle = fillStyle;
 
 #pragma warning disable 618
-                        if ((((int)annotation.m_interactionState != (int)Highlight.None && annotation.m_bSelected) || annotation.m_bIsHighlightedByCode) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple))
+                        if (((annotation.m_interactionState != (int)Highlight.None && annotation.m_bSelected) || annotation.m_bIsHighlightedByCode) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple))
 #pragma warning restore 618
                         {
                             ElvaRo.RenderingDefinitions.ColorRD highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
@@ -893,7 +893,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             }
-                            ElvaRo.WPF.Charting.Fill highlightFill = new ElvaRo.WPF.Charting.Fill((IChartNode)null);
+                            ElvaRo.WPF.Charting.Fill highlightFill = new ElvaRo.WPF.Charting.Fill(null);
                             // An alpha of 100 out of 255 lets the fill show through the highlight.
                             highlightFill.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, highlightColor);
                             highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
@@ -916,7 +916,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (borderLine != null)
                     {
-                        var borderAntialiased = (int)annotation.m_lineStyleBorder.m_enumAntiAliasing != (int)LineAntialias.None;
+                        var borderAntialiased = annotation.m_lineStyleBorder.m_enumAntiAliasing != (int)LineAntialias.None;
                         m_rd.EnableAntiAlias(borderAntialiased);
 
                         DrawAnnotationBorder(partIndex, annotation, borderLine, fillClip);

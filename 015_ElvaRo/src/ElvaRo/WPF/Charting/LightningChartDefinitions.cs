@@ -116,8 +116,8 @@ namespace ElvaRo.WPF.Charting
             {
                 axis.m_rectAxisActiveArea.Height = (int)(axis.m_dAxisThickness + axis.m_dLabelTickGap);
             }
-            axis.m_rectAxisActiveArea.Height = Math.Max(axis.m_rectAxisActiveArea.Height, (float)majorTickLength);
-            axis.m_rectAxisActiveArea.Height = Math.Max(axis.m_rectAxisActiveArea.Height, (float)minorTickLength);
+            axis.m_rectAxisActiveArea.Height = Math.Max(axis.m_rectAxisActiveArea.Height, majorTickLength);
+            axis.m_rectAxisActiveArea.Height = Math.Max(axis.m_rectAxisActiveArea.Height, minorTickLength);
 
             float majorTickTop = axisY + alignmentOffset;
             if (axis.m_majorTickStyle != null)
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (0 < labelState.rbklq)
                             {
-                                state.rbkll = (int)((float)state.rbklj.Length * (float)labelState.rbklr / labelState.rbklq);
+                                state.rbkll = (int)(state.rbklj.Length * (float)labelState.rbklr / labelState.rbklq);
                             }
                             else
                             {
@@ -744,7 +744,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 // The software path builds the major grid every call and disposes
                                 // it, with no cache.
-                                LineStyle gridLineStyle = new LineStyle((IChartNode)null);
+                                LineStyle gridLineStyle = new LineStyle(null);
                                 gridLineStyle.m_enumAntiAliasing = LineAntialias.None;
                                 gridLineStyle.m_color = axis.m_majorGrid.m_color;
                                 gridLineStyle.m_enumPattern = axis.m_majorGrid.m_enumPattern;
@@ -956,7 +956,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        LineStyle tickLineStyle = new LineStyle((IChartNode)null);
+                        LineStyle tickLineStyle = new LineStyle(null);
                         tickLineStyle.m_enumAntiAliasing = LineAntialias.None;
                         tickLineStyle.m_color = axis.m_majorTickStyle.m_color;
                         tickLineStyle.m_enumPattern = LinePattern.Solid;
@@ -1173,7 +1173,7 @@ namespace ElvaRo.WPF.Charting
                         renderedTitles.Add(titleLabel);
                     }
                     axis.m_title.m_iDistanceFromAxis = savedDistance;
-                    if (m_viewXY.mibMouseOn.Item == (object)axis.m_title && axis.m_title.m_mouseHighlight != Highlight.None)
+                    if (m_viewXY.mibMouseOn.Item == axis.m_title && axis.m_title.m_mouseHighlight != Highlight.None)
                     {
                         titleLabel.m_color = rbjwa(axis.m_title);
                     }
@@ -1298,12 +1298,12 @@ namespace ElvaRo.WPF.Charting
                     if (!string.IsNullOrEmpty(state.rbklj))
                     {
                         if (0 < rbklq)
-                            state.rbkll = (int)((float)state.rbklj.Length * (float)rbklr / (float)rbklq);
+                            state.rbkll = (int)(state.rbklj.Length * (float)rbklr / rbklq);
                         else
                             state.rbkll = 0;
-                        if (0 < state.rbkll && state.rbklg <= ((float)rbklp + 1f) && ((float)rbklp - 1f) <= state.rbklh)
+                        if (0 < state.rbkll && state.rbklg <= (rbklp + 1f) && (rbklp - 1f) <= state.rbklh)
                         {
-                            rbkls.X = (float)rbklp;
+                            rbkls.X = rbklp;
                             rbkls.Y = MathRoutines.RoundToInt(state.rbklm);
                             var item = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_majorTickStyle, axis.m_title, state.rbklj, rbkls, rbklt, rbklu, global::ElvaRo.RenderingDefinitions.Alignment.Center, (global::ElvaRo.RenderingDefinitions.Alignment)axis.m_enumLabelsPos, axis.m_dLabelsAngle, ref rbklv);
                             if (nearestVisibleMajorTick == null)
@@ -1312,8 +1312,8 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                int neighbourWidth = (int)((float)nearestVisibleMajorTick.m_strText.Length * (float)rbklr / (float)rbklq);
-                                if (doValuesOverlap((double)rbklp, (double)state.rbkll, (double)nearestVisibleMajorTick.m_pnLocation.X, (double)neighbourWidth))
+                                int neighbourWidth = (int)(nearestVisibleMajorTick.m_strText.Length * (float)rbklr / rbklq);
+                                if (doValuesOverlap(rbklp, state.rbkll, nearestVisibleMajorTick.m_pnLocation.X, neighbourWidth))
                                 {
                                     if (axis.m_bPreferEndPointLabelsOverNearbyMajorTick)
                                         listBatchAxisLabels[iNearestVisibleMajorTickIndex] = item;

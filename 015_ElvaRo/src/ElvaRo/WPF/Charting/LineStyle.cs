@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			// Only the same instance compares as 0. Two separate styles with equal settings never
 			// do.
-			if ((object)this != (object)other) return -1;
+			if (this != other) return -1;
 			return 0;
 		}
 

@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Charting
         /// Constructor.
         /// </summary>
         public PointShapeStyle()
-            : this((IChartNode)null)
+            : this(null)
         {
             onConstruct();
         }

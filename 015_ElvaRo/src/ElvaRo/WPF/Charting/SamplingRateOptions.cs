@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting
     {
       bool changed = base.SetNewParent(owner);
       if (this.m_samplingRateRange != null)
-        changed |= this.m_samplingRateRange.SetNewParent((IChartNodeInt) this);
+        changed |= this.m_samplingRateRange.SetNewParent(this);
       return changed;
     }
 
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting
         this.m_enabled = value;
         // Every setter stores the value without range checks, then raises the same change
         // notification from this node.
-        this.OnPropertyChanged((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
+        this.OnPropertyChanged(this, this, 0U, "");
       }
     }
 
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Charting
       set
       {
         this.m_manualSamplingRate = value;
-        this.OnPropertyChanged((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
+        this.OnPropertyChanged(this, this, 0U, "");
       }
     }
 
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting
       set
       {
         this.m_targetFPS = value;
-        this.OnPropertyChanged((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
+        this.OnPropertyChanged(this, this, 0U, "");
       }
     }
 
@@ -106,8 +106,8 @@ namespace ElvaRo.WPF.Charting
         // A new range is given this node as owner before the change is announced; null is accepted
         // and skips that step.
         if (this.m_samplingRateRange != null)
-          this.m_samplingRateRange.SetNewParent((IChartNodeInt) this);
-        this.OnPropertyChanged((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
+          this.m_samplingRateRange.SetNewParent(this);
+        this.OnPropertyChanged(this, this, 0U, "");
       }
     }
 
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting
       set
       {
         this.m_inerthness = value;
-        this.OnPropertyChanged((IChartNodeInt) this, (IChartNodeInt) this, 0U, "");
+        this.OnPropertyChanged(this, this, 0U, "");
       }
     }
   }

@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     previous = current;
                     current = System.Threading.Interlocked.CompareExchange(ref m_scrollHandler, Delegate.Combine(previous, value) as ScrollEventHandler, previous);
-                } while ((object)current != (object)previous);
+                } while (current != (object)previous);
             }
             // Same retry loop as add, using Delegate.Remove. Removing a handler that was never
             // added leaves the list unchanged.
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     previous = current;
                     current = System.Threading.Interlocked.CompareExchange(ref m_scrollHandler, Delegate.Remove(previous, value) as ScrollEventHandler, previous);
-                } while ((object)current != (object)previous);
+                } while (current != (object)previous);
             }
         }
 
@@ -1993,7 +1993,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     previous = current;
                     current = System.Threading.Interlocked.CompareExchange(ref m_valueChangedHandler, Delegate.Combine(previous, value) as EventHandler, previous);
-                } while ((object)current != (object)previous);
+                } while (current != (object)previous);
             }
             remove
             {
@@ -2003,7 +2003,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     previous = current;
                     current = System.Threading.Interlocked.CompareExchange(ref m_valueChangedHandler, Delegate.Remove(previous, value) as EventHandler, previous);
-                } while ((object)current != (object)previous);
+                } while (current != (object)previous);
             }
         }
         #endregion

@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting
             m_symbol = symbol;
             if (m_symbol != null)
             {
-                m_symbol.SetNewParent((IChartNodeInt)this);
+                m_symbol.SetNewParent(this);
             }
             else
             {
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting
                     m_buttonShape.m_dWidth = (float)m_dWidth;
                     m_buttonShape.m_dHeight = (float)m_dHeight;
                 }
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.Charting
                         m_buttonShape.m_dWidth = m_dWidth;
                     }
                 }
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 SetSymbol(value);
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 

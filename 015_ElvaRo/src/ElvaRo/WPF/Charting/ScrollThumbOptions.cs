@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 SetAutoSize(value);
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     m_buttonShape.m_dHeight = m_dHeight;
                 }
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.Charting
                 // rendering color, converted back.
                 m_buttonShape.m_color1UI = value;
                 m_buttonShape.m_color1RD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(value);
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting
             {
                 m_buttonShape.m_color2UI = value;
                 m_buttonShape.m_color2RD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(value);
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 m_buttonShape.m_enumGradientFill = value;
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 m_buttonShape.m_enumLinearGradientDirection = value;
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.Charting
                     value = 0.0;
                 }
                 m_buttonShape.m_dBorderWidth = value;
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.Charting
                 // rbkqy.
                 m_buttonShape.m_colorBorderUI = value;
                 m_buttonShape.m_colorBorderRD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(value);
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 SetStyle(value);
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 

@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.Charting
         /// Builds an ownerless style with the Rectangle shape.
         /// </summary>
         public SeriesMarkerPointShapeStyle()
-            : this((IChartNode)null)
+            : this(null)
         {
         }
 

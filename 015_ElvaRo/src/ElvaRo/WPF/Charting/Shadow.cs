@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.Charting
     [System.ComponentModel.Description("Shadow class shows a shadow behind it's master object.")]
     public class Shadow : ChartNode
     {
-        public Shadow() : this((IChartNode)null)
+        public Shadow() : this(null)
         {
         }
 
@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.Charting
                     m_offset.Dispose();
                 }
             }
-            m_offset = (PointIntXY)null;
+            m_offset = null;
             base.Dispose(disposing);
         }
 
@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting
             {
                 m_offset.Dispose();
             }
-            m_offset = new PointIntXY((IChartNode)this, 1, 1);
+            m_offset = new PointIntXY(this, 1, 1);
         }
 
         private void SetOffset(PointIntXY offset)
@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.Charting
             m_offset = offset;
             if (m_offset != null)
             {
-                m_offset.SetNewParent((IChartNodeInt)this);
+                m_offset.SetNewParent(this);
             }
             else
             {
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Charting
             bool changed = base.SetNewParent(owner);
             if (m_offset != null)
             {
-                changed |= m_offset.SetNewParent((IChartNodeInt)this);
+                changed |= m_offset.SetNewParent(this);
             }
             return changed;
         }
@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 SetColor(value);
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 m_bVisible = value;
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting
             set
             {
                 SetOffset(value);
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 

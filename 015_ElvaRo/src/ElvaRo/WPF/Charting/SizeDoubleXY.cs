@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Charting
             }
             m_dHeight = height;
 
-            OnPropertyChanged(this, (IChartNode)this, 0U, "");
+            OnPropertyChanged(this, this, 0U, "");
         }
 
         public override string ToString()
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Charting
                     value = 0.0;
                 }
                 m_dWidth = value;
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.Charting
                     value = 0.0;
                 }
                 m_dHeight = value;
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 

@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
             m_fWidth = width;
             m_fHeight = height;
 
-            OnPropertyChanged(this, (IChartNode)this, 0U, "");
+            OnPropertyChanged(this, this, 0U, "");
         }
 
         public override string ToString()
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.Charting
                     value = 0.0f;
                 }
                 m_fWidth = value;
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.Charting
                     value = 0.0f;
                 }
                 m_fHeight = value;
-                OnPropertyChanged(this, (IChartNode)this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 

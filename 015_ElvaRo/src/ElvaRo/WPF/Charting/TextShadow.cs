@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			if (disposing)
 			{
-				if ((object)m_offset != null) m_offset.Dispose();
+				if (m_offset != null) m_offset.Dispose();
 			}
 			m_offset = null;
 			base.Dispose(disposing);
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting
 
 		private void InitDropOffset()
 		{
-			if ((object)m_offset != null) m_offset.Dispose();
+			if (m_offset != null) m_offset.Dispose();
 			m_offset = new PointIntXY(this, 1, 1);
 		}
 
@@ -126,10 +126,10 @@ namespace ElvaRo.WPF.Charting
 		{
 			// The old offset is disposed unless it is the very object being assigned, so assigning
 			// the current offset again keeps it alive. Assigning null creates a new (1, 1) offset.
-			if ((object)m_offset != null && (object)m_offset != (object)offset) m_offset.Dispose();
+			if (m_offset != null && m_offset != offset) m_offset.Dispose();
 			m_offset = offset;
 			// The assigned offset is re-parented to this shadow.
-			if ((object)m_offset != null) m_offset.SetNewParent(this);
+			if (m_offset != null) m_offset.SetNewParent(this);
 			else InitDropOffset();		
 		}
 
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Charting
 		internal override bool SetNewParent(IChartNodeInt owner)
 		{
 			bool bChanged = base.SetNewParent(owner);
-			if ((object)m_offset != null)
+			if (m_offset != null)
 			{
 				// The offset is re-attached together with the shadow, and the changed flags are
 				// combined.

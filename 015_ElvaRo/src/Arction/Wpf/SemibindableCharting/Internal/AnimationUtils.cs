@@ -54,9 +54,9 @@ namespace Arction.Wpf.SemibindableCharting.Internal
         {
             // Each Iterate call covers 1/durationMs of the remaining gap, so 10 ms gives t 0.1.
             if (durationMs > 0)
-                t = 1f / (float)durationMs;
+                t = 1f / durationMs;
             else
-                t = (float)durationMs;
+                t = durationMs;
         }
 
         float Lerp(float a, float b, float t)

@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
 
             //Text
-            if (m_textStyle.m_bVisible && this is AnnotationXY && Tools2D.CheckIfPointIsInsideRotatedRect(new ElvaRo.WPF.Charting.PointFloat((float)x, (float)y), pnBodyCenter.ToChartType(), pnBodyAnchor.ToChartType(), new ElvaRo.WPF.Charting.SizeFloat(m_rectTextMeasured.Width, m_rectTextMeasured.Height), m_dAngle))
+            if (m_textStyle.m_bVisible && this is AnnotationXY && Tools2D.CheckIfPointIsInsideRotatedRect(new ElvaRo.WPF.Charting.PointFloat(x, y), pnBodyCenter.ToChartType(), pnBodyAnchor.ToChartType(), new ElvaRo.WPF.Charting.SizeFloat(m_rectTextMeasured.Width, m_rectTextMeasured.Height), m_dAngle))
                 return (true);
 
             //Nothing

@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             m_pnTextAnchor1 = new PointFloat();
             // The border fill is built without an owner node and is not published through a
             // dependency property, so it holds default white solid styling that users cannot set.
-            m_fillBorder = new Fill((IChartNode)null);
+            m_fillBorder = new Fill(null);
             ChartTools.SetColorAndUpdateColorWPF(ref m_fillBorder.m_color, ColorRD.White, ref m_fillBorder.m_colorUI);
             m_fillBorder.m_enumStyle = RectFillStyle.ColorOnly;
             m_fillBorder.m_enumGradientFillType = GradientFill.Solid;

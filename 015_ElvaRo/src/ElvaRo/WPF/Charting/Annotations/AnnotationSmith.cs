@@ -238,12 +238,12 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
             // Both points start at real 0.2, imaginary 0.3 so a new annotation has a position
             // inside the chart.
-            this.m_locationAxisValues = new PointSmith(0.2, 0.3, (IChartNode) this);
+            this.m_locationAxisValues = new PointSmith(0.2, 0.3, this);
         }
 
         private void CreateTargetAxisValues()
         {
-            this.m_pnTargetAxisValues = new PointSmith(0.2, 0.3, (IChartNode) this);
+            this.m_pnTargetAxisValues = new PointSmith(0.2, 0.3, this);
         }
 
         internal override void RaiseTargetChangedByUserEvent(ref bool cancelRendering)

@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
         }
 
-        public AnnotationTextStyle() : this((AnnotationBase) null)
+        public AnnotationTextStyle() : this(null)
         {
         }
 

@@ -851,21 +851,21 @@ namespace ElvaRo.WPF.Charting.Annotations
 				// anchor offset added back so that the anchor, not the centre, gets repositioned.
 				// If the box is larger than the area, the right and bottom checks run last and
 				// win.
-				if (minX < (float)m_Chart.m_viewXY.m_iMarginLeft)
+				if (minX < m_Chart.m_viewXY.m_iMarginLeft)
 				{
-					location.X = (float)m_Chart.m_viewXY.m_iMarginLeft + width / 2f + 1f + anchorOffsetX;
+					location.X = m_Chart.m_viewXY.m_iMarginLeft + width / 2f + 1f + anchorOffsetX;
 				}
-				if ((float)m_Chart.rbixd - (float)m_Chart.m_viewXY.m_iMarginRight < maxX)
+				if (m_Chart.rbixd - (float)m_Chart.m_viewXY.m_iMarginRight < maxX)
 				{
-					location.X = (float)m_Chart.rbixd - (float)m_Chart.m_viewXY.m_iMarginRight - width / 2f - 1f + anchorOffsetX;
+					location.X = m_Chart.rbixd - (float)m_Chart.m_viewXY.m_iMarginRight - width / 2f - 1f + anchorOffsetX;
 				}
-				if (minY < (float)m_Chart.m_viewXY.m_iMarginTop)
+				if (minY < m_Chart.m_viewXY.m_iMarginTop)
 				{
-					location.Y = (float)m_Chart.m_viewXY.m_iMarginTop + height / 2f + 1f + anchorOffsetY;
+					location.Y = m_Chart.m_viewXY.m_iMarginTop + height / 2f + 1f + anchorOffsetY;
 				}
-				if ((float)m_Chart.rbixc - (float)m_Chart.m_viewXY.m_iMarginBottom < maxY)
+				if (m_Chart.rbixc - (float)m_Chart.m_viewXY.m_iMarginBottom < maxY)
 				{
-					location.Y = (float)m_Chart.rbixc - (float)m_Chart.m_viewXY.m_iMarginBottom - height / 2f - 1f + anchorOffsetY;
+					location.Y = m_Chart.rbixc - (float)m_Chart.m_viewXY.m_iMarginBottom - height / 2f - 1f + anchorOffsetY;
 				}
 				// In relative mode the clamped position is stored back as a new offset from the
 				// target, so the shift persists instead of being recomputed from the old offset
@@ -1000,8 +1000,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 				// pixel on each side.
 				if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
 				{
-					result.Width += (float)m_textStyle.m_shadow.m_offset.m_iX;
-					result.Height += (float)m_textStyle.m_shadow.m_offset.m_iY;
+					result.Width += m_textStyle.m_shadow.m_offset.m_iX;
+					result.Height += m_textStyle.m_shadow.m_offset.m_iY;
 				}
 				else if (m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
 				{
@@ -1060,8 +1060,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 				}
 				if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
 				{
-					result.Width += (float)m_textStyle.m_shadow.m_offset.m_iX;
-					result.Height += (float)m_textStyle.m_shadow.m_offset.m_iY;
+					result.Width += m_textStyle.m_shadow.m_offset.m_iX;
+					result.Height += m_textStyle.m_shadow.m_offset.m_iY;
 				}
 				else if (m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
 				{
@@ -1101,8 +1101,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 			float left = rbltd.m_iMarginLeft;
 			float top = rbltd.m_iMarginTop;
-			float right = (float)m_Chart.rbixd - (float)rbltd.m_iMarginRight;
-			float bottom = (float)m_Chart.rbixc - (float)rbltd.m_iMarginBottom;
+			float right = m_Chart.rbixd - (float)rbltd.m_iMarginRight;
+			float bottom = m_Chart.rbixc - (float)rbltd.m_iMarginBottom;
 			// Scroll mode 2 is the sweeping mode. Here the horizontal limits come from the current
 			// sweep page's area instead of the graph margins.
 			if (scrollMode == 2)

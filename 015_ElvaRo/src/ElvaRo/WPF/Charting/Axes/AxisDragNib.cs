@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// Default constructor.
         /// </summary>
         public AxisDragNib()
-            : this((IChartNode)null)
+            : this(null)
         {
         }
 

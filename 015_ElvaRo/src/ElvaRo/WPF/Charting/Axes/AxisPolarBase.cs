@@ -969,7 +969,7 @@ namespace ElvaRo.WPF.Charting.Axes
     internal ElvaRo.RenderingDefinitions.PointFloat FromPolarCoord(double angle, double Amplitude, bool toNewDpi = false)
     {
 
-      return ValueToCoord((IPointPolar)new PointPolar(Extensions.Extensions.RadToDeg(angle), Amplitude, null), toNewDpi).ToRenderingType();
+      return ValueToCoord(new PointPolar(Extensions.Extensions.RadToDeg(angle), Amplitude, null), toNewDpi).ToRenderingType();
 
     }
 
@@ -1082,7 +1082,7 @@ namespace ElvaRo.WPF.Charting.Axes
         // Sector titles are placed relative to the sector's begin angle.
         fTitlePA += sec.m_dBeginAngle;
       }
-      ElvaRo.RenderingDefinitions.PointFloat ptRet = global::ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(ValueToCoord((IPointPolar)new PointPolar(Extensions.Extensions.RadToDeg(fTitlePA), pobjTitle.m_pointMouseMoveValuePosition.m_Y, null), false));
+      ElvaRo.RenderingDefinitions.PointFloat ptRet = global::ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(ValueToCoord(new PointPolar(Extensions.Extensions.RadToDeg(fTitlePA), pobjTitle.m_pointMouseMoveValuePosition.m_Y, null), false));
       ptRet.X += pobjTitle.m_iDraggedOffsetStartX;
       ptRet.Y += pobjTitle.m_iDraggedOffsetStartY;
       if (sec != null)

@@ -901,12 +901,12 @@ namespace ElvaRo.WPF.Charting.Axes
                 double logWidth = (double)(right - 1 - left);
                 if (m_bReversed)
                 {
-                    double value = logMax - ((double)xCoord - (double)left) * (logMax - logMin) / logWidth;
+                    double value = logMax - (xCoord - (double)left) * (logMax - logMin) / logWidth;
                     xValue = Math.Pow(m_dLogBase, value);
                 }
                 else
                 {
-                    double value2 = logMin + ((double)xCoord - (double)left) * (logMax - logMin) / logWidth;
+                    double value2 = logMin + (xCoord - (double)left) * (logMax - logMin) / logWidth;
                     xValue = Math.Pow(m_dLogBase, value2);
                 }
             }
@@ -1197,12 +1197,12 @@ namespace ElvaRo.WPF.Charting.Axes
                                 logWidth = (double)(u2.DrawRectangle.Width - 1f);
                                 if (m_bReversed)
                                 {
-                                    double value = logMax - ((double)xCoords[l] - (double)left) * (logMax - logMin) / logWidth;
+                                    double value = logMax - (xCoords[l] - (double)left) * (logMax - logMin) / logWidth;
                                     xValues[l] = Math.Pow(m_dLogBase, value);
                                 }
                                 else
                                 {
-                                    double value2 = logMin + ((double)xCoords[l] - (double)left) * (logMax - logMin) / logWidth;
+                                    double value2 = logMin + (xCoords[l] - (double)left) * (logMax - logMin) / logWidth;
                                     xValues[l] = Math.Pow(m_dLogBase, value2);
                                 }
                                 if (xValues[l] < minimum)
@@ -1221,12 +1221,12 @@ namespace ElvaRo.WPF.Charting.Axes
                         }
                         else if (m_bReversed)
                         {
-                            double value3 = logMax - ((double)xCoords[l] - (double)left) * (logMax - logMin) / logWidth;
+                            double value3 = logMax - (xCoords[l] - (double)left) * (logMax - logMin) / logWidth;
                             xValues[l] = Math.Pow(m_dLogBase, value3);
                         }
                         else
                         {
-                            double value4 = logMin + ((double)xCoords[l] - (double)left) * (logMax - logMin) / logWidth;
+                            double value4 = logMin + (xCoords[l] - (double)left) * (logMax - logMin) / logWidth;
                             xValues[l] = Math.Pow(m_dLogBase, value4);
                         }
                     }
@@ -1238,7 +1238,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         for (int m = 0; m < count; m++)
                         {
-                            double value5 = logMax - ((double)xCoords[m] - (double)m_Chart.m_viewXY.m_iMarginLeft) * (logMax - logMin) / logWidth2;
+                            double value5 = logMax - (xCoords[m] - (double)m_Chart.m_viewXY.m_iMarginLeft) * (logMax - logMin) / logWidth2;
                             xValues[m] = Math.Pow(m_dLogBase, value5);
                         }
                     }
@@ -1246,7 +1246,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         for (int n = 0; n < count; n++)
                         {
-                            double value6 = logMin + ((double)xCoords[n] - (double)m_Chart.m_viewXY.m_iMarginLeft) * (logMax - logMin) / logWidth2;
+                            double value6 = logMin + (xCoords[n] - (double)m_Chart.m_viewXY.m_iMarginLeft) * (logMax - logMin) / logWidth2;
                             xValues[n] = Math.Pow(m_dLogBase, value6);
                         }
                     }
@@ -3087,7 +3087,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 AxisRange segment = new AxisRange();
                 segment.Minimum = m_dMinimum;
                 segment.Maximum = m_dMaximum;
-                segment.DrawRectangle = new RectangleRD((float)marginLeft, (float)marginTop, (float)graphWidth, (float)graphHeight);
+                segment.DrawRectangle = new RectangleRD(marginLeft, marginTop, graphWidth, graphHeight);
                 segment.LogMinimum = LogClamp(segment.Minimum);
                 segment.LogMaximum = LogClamp(segment.Maximum);
                 m_segments.ListVisibleRangePage0.Add(segment);
@@ -3251,7 +3251,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 singleSegment.Maximum = m_dMaximum;
                 singleSegment.LogMinimum = LogClamp(singleSegment.Minimum);
                 singleSegment.LogMaximum = LogClamp(singleSegment.Maximum);
-                singleSegment.DrawRectangle = new RectangleRD((float)marginLeft, (float)marginTop, (float)graphWidth, (float)graphHeight);
+                singleSegment.DrawRectangle = new RectangleRD(marginLeft, marginTop, graphWidth, graphHeight);
                 m_listSegmentRects.Add(singleSegment.DrawRectangle);
                 rbqar = -1;
                 double[] divValues = GetMajorDivValues(m_dMinimum, m_dMaximum, graphWidth, false);
@@ -3681,7 +3681,7 @@ namespace ElvaRo.WPF.Charting.Axes
                             }
                             return segment;
                         }
-                        if (segment.DrawRectangle.Contains((float)x, (float)y))
+                        if (segment.DrawRectangle.Contains(x, y))
                         {
                             return segment;
                         }
@@ -4564,8 +4564,8 @@ namespace ElvaRo.WPF.Charting.Axes
                             if (m_dScrollPos > m_dMinimum + range * 2.0)
                             {
                                 int sweeps = (int)((m_dScrollPos - m_dMaximum) / range);
-                                m_dMaximum += range * (double)sweeps;
-                                m_dMinimum += range * (double)sweeps;
+                                m_dMaximum += range * sweeps;
+                                m_dMinimum += range * sweeps;
                                 Dropold();
                                 bool hasChanged = false;
                                 RaiseRangeChangedEvent(ref hasChanged);

@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// This parameterless constructor creates an instance with no owner, which a serializer or
         /// designer can use.
         /// </summary>
-        public Configure3D() : this((IChartNode)null)
+        public Configure3D() : this(null)
         {
         }
         /// <summary>

@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// <summary>
         /// Constructor
         /// </summary>
-        public ConfigurePolar() : this((IChartNode)null)
+        public ConfigurePolar() : this(null)
         {
         }
         /// <summary>

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         /// <summary>
         /// Constructor
         /// </summary>
-        public ConfigureSmith() : this((IChartNode)null)
+        public ConfigureSmith() : this(null)
         {
         }
         /// <summary>

@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		{
 			if (null == m_Chart)
 				return;
-			ElvaRo.RenderingDefinitions.RectangleRD ChartRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)m_Chart.rbjex, (float)m_Chart.rbjey, m_Chart.RenderAreaWidth, m_Chart.RenderAreaHeight);
+			ElvaRo.RenderingDefinitions.RectangleRD ChartRect = new ElvaRo.RenderingDefinitions.RectangleRD(m_Chart.rbjex, m_Chart.rbjey, m_Chart.RenderAreaWidth, m_Chart.RenderAreaHeight);
 			m_results.ClearResults();
 			if (!ChartRect.Contains(point))
 			{

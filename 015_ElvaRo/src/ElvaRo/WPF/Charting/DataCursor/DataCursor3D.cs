@@ -598,14 +598,14 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				if (polygon == null)
 					continue;
 				if (polygon.m_bEnableCursorTracking == true && polygon.m_bVisible)
-					trackables.Add((IDataCursor<PointDouble3D>)polygon);
+					trackables.Add(polygon);
 			}
 			foreach (MeshModel mesh in m_view.m_listMeshModels)
 			{
 				if (mesh == null)
 					continue;
 				if (mesh.m_bEnableCursorTracking == true && mesh.m_bVisible)
-					trackables.Add((IDataCursor<PointDouble3D>)mesh);
+					trackables.Add(mesh);
 			}
 
 			// bestMatch stays NaN when nothing is hit. That NaN is what stops the haircross,

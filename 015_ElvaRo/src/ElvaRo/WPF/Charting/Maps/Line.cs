@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// <summary>
 		/// Line constructor.
 		/// </summary>
-		public Line() : base((ElvaRo.WPF.Charting.Maps.MapLayer) null, ElvaRo.WPF.Charting.Maps.MapLayer.LayerType.Other)
+		public Line() : base(null, ElvaRo.WPF.Charting.Maps.MapLayer.LayerType.Other)
 		{
 		}
 
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
 		private void CreateLineStyle()
 		{
-			this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.IChartNode) this);
+			this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle(this);
 		}
 
 		internal unsafe void rbolm(System.IO.BinaryReader reader)
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			// before the owner is set.
 			if (this.m_lineStyle == null)
 			{
-				this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.IChartNode) this);
+				this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle(this);
 			}
 
 			bChanged = bChanged | this.m_lineStyle.SetNewParent(this);

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		/// LineOptions constructor.
 		/// </summary>
 		/// <param name="owner">Owner</param>
-		public LineOptions(ElvaRo.WPF.Charting.Maps.Map owner) : base((ElvaRo.WPF.Charting.IChartNode) owner)
+		public LineOptions(ElvaRo.WPF.Charting.Maps.Map owner) : base(owner)
 		{
 			this.Construct();
 		}
@@ -137,12 +137,12 @@ namespace ElvaRo.WPF.Charting.Maps
 
 		private void CreateLineStyle()
 		{
-			this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.IChartNode) this);
+			this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle(this);
 		}
 
 		private void CreateLabelStyle()
 		{
-			this.m_itemNameTextStyle = new ElvaRo.WPF.Charting.Maps.MapItemTitle((ElvaRo.WPF.Charting.IChartNode) this, FontUsage.Default);
+			this.m_itemNameTextStyle = new ElvaRo.WPF.Charting.Maps.MapItemTitle(this, FontUsage.Default);
 		}
 
 		public override string ToString()
@@ -159,12 +159,12 @@ namespace ElvaRo.WPF.Charting.Maps
 			bool bChg = base.SetNewParent(owner);
 			if (this.m_lineStyle == null)
 			{
-				this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle((ElvaRo.WPF.Charting.IChartNode) this);
+				this.m_lineStyle = new ElvaRo.WPF.Charting.LineStyle(this);
 			}
 
 			if (this.m_itemNameTextStyle == null)
 			{
-				this.m_itemNameTextStyle = new ElvaRo.WPF.Charting.Maps.MapItemTitle((ElvaRo.WPF.Charting.IChartNode) this, FontUsage.Default);
+				this.m_itemNameTextStyle = new ElvaRo.WPF.Charting.Maps.MapItemTitle(this, FontUsage.Default);
 			}
 
 			// Uses the non-short-circuit | so both styles are always re-parented.

@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting.Maps
             Construct();
         }
 
-        public MapBackground(Map owner) : base((IChartNode)owner)
+        public MapBackground(Map owner) : base(owner)
         {
             this.m_map = owner;
 

@@ -266,13 +266,13 @@ namespace ElvaRo.WPF.Charting.Maps
             m_dLatMax = reader.ReadSingle();
 
             //Border count.
-            iBorderCount = (int)reader.ReadInt32();
+            iBorderCount = reader.ReadInt32();
 
             //Hole count.
-            iHoleCount = (int)reader.ReadInt32();
+            iHoleCount = reader.ReadInt32();
 
             //Item count
-            iItemCount = (int)reader.ReadInt32();
+            iItemCount = reader.ReadInt32();
 
             //Center point.
             float x = reader.ReadSingle();
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 throw new InvalidDataException("Negative count in map data.");
             // The product is taken in long so that a large count cannot wrap; for example
             // 300,000,000 items of 8 bytes is 2.4e9, which fails the int.MaxValue test.
-            long lBytes = (long)iCount * lBytesPerItem;
+            long lBytes = iCount * lBytesPerItem;
             if (lBytes > int.MaxValue)
                 throw new InvalidDataException("Count in map data is too large.");
             Stream stream = reader.BaseStream;
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.Charting.Maps
             int iReadCount = 0;
             for (int l = 0; l < iBorderCount; ++l)
             {
-                int iPointsCount = (int)reader.ReadInt32();
+                int iPointsCount = reader.ReadInt32();
                 // A border with zero points keeps a null slot in rboxn, so code that reads Points
                 // must accept null entries.
                 if(iPointsCount == 0) continue;
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Charting.Maps
             for (int l = 0; l < iRegionCount; ++l)
             {
                 //Region border points count.
-                int iPointsCount = (int)reader.ReadInt32();
+                int iPointsCount = reader.ReadInt32();
                 // One triangle takes 3 vertices of 8 bytes, so 24 bytes; 10 triangles need 240
                 // bytes and 30 array slots.
                 CheckCount(reader, iPointsCount, (long)iBytesInFloat * 2 * 3);
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Charting.Maps
                 m_aHoleIndexes = new int[iHoleCount];
                 for (int i = 0; i < iHoleCount; ++i)
                 {
-                    m_aHoleIndexes[i] = (int)reader.ReadInt32();
+                    m_aHoleIndexes[i] = reader.ReadInt32();
                 }
             }
             else m_aHoleIndexes = null;        

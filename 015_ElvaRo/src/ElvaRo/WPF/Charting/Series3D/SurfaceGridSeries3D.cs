@@ -942,7 +942,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_bDrawWireframeThrough = value;
-				OnPropertyChanged((object)this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
+				OnPropertyChanged(this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
 			}
 		}
 
@@ -959,7 +959,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_fillStyle = value;
-				OnPropertyChanged(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -976,7 +976,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				setBitmapFill(value);
-				OnPropertyChanged(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 		/// <summary>

@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_bDrawWireframeThrough = value;
-				OnPropertyChanged((object)this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
+				OnPropertyChanged(this, this, (uint)DataChangedEvent.RequiresDataProcess, "");
 			}
 		}
 
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				m_fillStyle = value;
-				OnPropertyChanged(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			set
 			{
 				setBitmapFill(value);
-				OnPropertyChanged(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 

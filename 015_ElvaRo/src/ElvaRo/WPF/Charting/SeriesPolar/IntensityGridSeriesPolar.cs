@@ -149,8 +149,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				int lastAmplitudeIndex = m_data.GetLength(1) - 1;
 				// The angle step spans count - 1 intervals. For example, 0 to 2π with 361 rows
 				// gives π/180 per row.
-				m_fAngleInc = (float)((endAngle - startAngle) / (double)lastAngleIndex);
-				m_fAmplitudeInc = (float)((m_dMaxRadius - m_dMinRadius) / (double)lastAmplitudeIndex);
+				m_fAngleInc = (float)((endAngle - startAngle) / lastAngleIndex);
+				m_fAmplitudeInc = (float)((m_dMaxRadius - m_dMinRadius) / lastAmplitudeIndex);
 			}
 		}
 		/// <summary>

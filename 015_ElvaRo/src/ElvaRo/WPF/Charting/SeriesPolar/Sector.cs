@@ -736,8 +736,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			// Calculate title offsets.
 			RectangleRD rectTitle = m_Chart.rbjbe(m_title.m_strTitleText, m_title.m_font);
 
-			float x = m_pointOldCenter.X + (int)(m_dOldRadiusMin * (double)m_title.m_iRadialOffsetPercentage / 100.0 * Math.Cos(dPositionAngle));
-			float y = m_pointOldCenter.Y - (int)(m_dOldRadiusMin * (double)m_title.m_iRadialOffsetPercentage / 100.0 * Math.Sin(dPositionAngle));
+			float x = m_pointOldCenter.X + (int)(m_dOldRadiusMin * m_title.m_iRadialOffsetPercentage / 100.0 * Math.Cos(dPositionAngle));
+			float y = m_pointOldCenter.Y - (int)(m_dOldRadiusMin * m_title.m_iRadialOffsetPercentage / 100.0 * Math.Sin(dPositionAngle));
 
 			if (dPositionAngle < 0) dPositionAngle += 2.0 * Math.PI;
 

@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                 else if(colorStyle == PolarColorStyle.PalettedByAngle)
                     colorMappingInfo[i] = (float)currentPoint.Angle;
                 else if(colorStyle == PolarColorStyle.PalettedByValue)
-                    colorMappingInfo[i] = (float)currentPoint.Value;
+                    colorMappingInfo[i] = currentPoint.Value;
 
                 i++;
             }
@@ -785,7 +785,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                 // result and the method returns immediately on success.
                 if(m_Chart.m_viewPolar.m_dataCursor.m_bSnapToNearestDataPoint)
                 {
-                    if(SolveNearestDataPointByCoord((double)ptScreenLocationParam.X, (double)ptScreenLocationParam.Y, out double newNearestRelativeX, out double newNearestRelativeY))
+                    if(SolveNearestDataPointByCoord(ptScreenLocationParam.X, ptScreenLocationParam.Y, out double newNearestRelativeX, out double newNearestRelativeY))
                     {
                         var scr = _axisPolar.ValueToCoordDouble(newNearestRelativeX, newNearestRelativeY, false);
                         ptNearestPixelLocation = new ElvaRo.WPF.Charting.PointFloat(scr.X, scr.Y);

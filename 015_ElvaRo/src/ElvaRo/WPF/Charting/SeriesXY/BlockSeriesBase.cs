@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             set { SetValue(SeriesEventMarkersProperty, value); }
         }
         public static readonly System.Windows.DependencyProperty SeriesEventMarkersProperty =
-            System.Windows.DependencyProperty.Register("SeriesEventMarkers", typeof(SeriesEventMarkerList), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata((SeriesEventMarkerList)null, SeriesEventMarkersChanged));
+            System.Windows.DependencyProperty.Register("SeriesEventMarkers", typeof(SeriesEventMarkerList), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(null, SeriesEventMarkersChanged));
         internal static void SeriesEventMarkersChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             var impl = (BlockSeriesBase)d;
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             set { SetValue(TitleProperty, value); }
         }
         public static readonly System.Windows.DependencyProperty TitleProperty =
-            System.Windows.DependencyProperty.Register("Title", typeof(SeriesTitle), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata((SeriesTitle)null, TitleChanged));
+            System.Windows.DependencyProperty.Register("Title", typeof(SeriesTitle), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(null, TitleChanged));
         internal static void TitleChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             var impl = (BlockSeriesBase)d;
@@ -1703,7 +1703,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             bool grabVisible, out float offsetX, out float scaleX)
         {
             offsetX = 0;
-            float widthRatio = (float)m_Chart.GetGraphWidth() / (float)m_Chart.rbixd;
+            float widthRatio = m_Chart.GetGraphWidth() / (float)m_Chart.rbixd;
             if (!rbneg)
             {
                 scaleX = CalculateXFactorNonPacked(widthRatio, maxX - minX, m_Chart.rbixd);

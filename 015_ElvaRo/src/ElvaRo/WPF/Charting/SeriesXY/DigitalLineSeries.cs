@@ -314,8 +314,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             GetPointAtIndex(index1, out point1);
             PointDouble2D point2;
             GetPointAtIndex(index2, out point2);
-            float coord2 = m_axisX.ValueToCoordPx(point2.X, false, (AxisRange)null);
-            float coord1 = m_axisX.ValueToCoordPx(point1.X, false, (AxisRange)null);
+            float coord2 = m_axisX.ValueToCoordPx(point2.X, false, null);
+            float coord1 = m_axisX.ValueToCoordPx(point1.X, false, null);
             // Gives samples per horizontal pixel. The sign is dropped because reversed axes give
             // negative coordinate spans.
             double count = (index2 - index1) / (coord2 - coord1);
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             // Sample n sits in bit n % 32 of its word, counting from the least significant bit.
             // For example, index 37 is bit 5 of word 1.
-            bool isHigh = ((uint)rbnff[blockIndex][wordIndex] & (1U << (int)(index % 32))) != 0;
+            bool isHigh = (rbnff[blockIndex][wordIndex] & (1U << (int)(index % 32))) != 0;
             return new PointDouble2D(rbnsg(index), isHigh ? m_dDigitalHigh : m_dDigitalLow);
         }
 
@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // divided by 32.
                     var sample = rbnff[dataArrayIndex][(index - blockStartBit) / 32L];
                     var bitIndex = (int)(index % 32);
-                    value = ((uint)sample & (1U << bitIndex)) != 0;
+                    value = (sample & (1U << bitIndex)) != 0;
                     return true;
                 }
                 blockStartBit += blockLengthInBits;
@@ -939,7 +939,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return;
             }
 
-            var centerCoord = (int)m_axisX.ValueToCoordPx((xMin + xMax) / 2d, false, (AxisRange)null);
+            var centerCoord = (int)m_axisX.ValueToCoordPx((xMin + xMax) / 2d, false, null);
             AxisRange gew;
             if (!m_axisX.HasEnabledScaleBreaks() || !m_axisX.FindSegmentAtCoord(centerCoord, segmentIndex, out gew))
             {
@@ -1105,7 +1105,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     if (!continuePrevious) {
                         // On a fresh walk, the level of the starting bit becomes the reference, so
                         // the first change is measured against it.
-                        mmLastSegmentValue = ((uint)rbnff[mmIndex][mmIndex2] & (1U << mmSampleIndex)) != 0;
+                        mmLastSegmentValue = (rbnff[mmIndex][mmIndex2] & (1U << mmSampleIndex)) != 0;
                     }
                     var lastValT = m_dFirstSampleTimeStamp + ((m_aSampleIndex[mmIndex] + mmIndex2) * 32L + mmSampleIndex) / m_dSamplingFrequency;
                     var dataEndReached = false;
@@ -1178,7 +1178,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                     {
                                         // Here allValuesSame holds the level of the single bit
                                         // being processed.
-                                        allValuesSame = ((uint)sample & (1U << timeOffsetCounter)) != 0;
+                                        allValuesSame = (sample & (1U << timeOffsetCounter)) != 0;
                                         var time = wordStartTime + timeOffsetCounter / m_dSamplingFrequency;
                                         m_dMMLastX = time;
                                         ProcessSample(ref mmLastSegmentValue, ref mmNextMMIndex, pixelValueDifference, time, allValuesSame);
@@ -1390,7 +1390,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
 
             if (useDIP)
-                y = (int)DpiHelper.DipToPx((float)y, false);
+                y = (int)DpiHelper.DipToPx(y, false);
 
 
             if (m_Chart != null && m_axisX != null && m_axisY != null && 0 < m_iPointCount &&
@@ -1611,7 +1611,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                 }
                 else {
-                    float nearestX = m_axisX.ValueToCoordPx(xy.X, false, (AxisRange)null);
+                    float nearestX = m_axisX.ValueToCoordPx(xy.X, false, null);
                     float coordY = m_axisY.ValueToCoordNonDPI(xy.Y + m_dOffset);
                     return new DigitalLineSeriesCoordinateSolveResult() {
                         SolveStatus = LineSeriesSolveStatus.OK,

@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     m_axisY.CoordToValueNonDPI(bottom - m_iCursoredRow * m_fCursoredCellHeight, out cellY);
                 // The node's axis value is converted back to screen coordinates, so the snapped
                 // cursor lands on that node's screen position.
-                cursorPoint.X = m_axisX.ValueToCoordPx(cellX, false, (AxisRange)null);
+                cursorPoint.X = m_axisX.ValueToCoordPx(cellX, false, null);
                 cursorPoint.Y = m_axisY.ValueToCoordNonDPI(cellY);
                 if (cursor.m_bSnapToNearestDataPoint)
                 {

@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		private void CreateErrorBarSettings()
 		{
-			m_errorBarSettings = new ErrorBarSettings((IChartNode)this);
+			m_errorBarSettings = new ErrorBarSettings(this);
 		}
 
 		private void SetPointsInternal(SeriesPoint[] points)

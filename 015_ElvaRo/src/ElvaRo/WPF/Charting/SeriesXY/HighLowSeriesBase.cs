@@ -2416,7 +2416,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (m_bLimitYToStackSegment && m_axisY != null)
 			{
 				m_axisY.GetGraphSegmentTopAndHeight(out var segmentTop, out var segmentHeight);
-				if ((float)y < segmentTop || segmentTop + segmentHeight < (float)y)
+				if (y < segmentTop || segmentTop + segmentHeight < y)
 				{
 					return false;
 				}
@@ -2790,7 +2790,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				while (low != high)
 				{
-					var middle = (int)Math.Ceiling(((double)low + (double)high) / 2.0);
+					var middle = (int)Math.Ceiling((low + (double)high) / 2.0);
 					if (coordX < blocks[middle].DrawColumns[blocks[middle].DrawColumns.Length - 1].iX)
 					{
 						low = middle;
@@ -2805,7 +2805,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				while (low != high)
 				{
-					var middle = (int)Math.Ceiling(((double)low + (double)high) / 2.0);
+					var middle = (int)Math.Ceiling((low + (double)high) / 2.0);
 					if (coordX < blocks[middle].DrawColumns[0].iX)
 					{
 						high = middle - 1;
@@ -2824,7 +2824,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				while (pointLow != pointHigh)
 				{
-					var middle = (int)Math.Ceiling(((double)pointLow + (double)pointHigh) / 2.0);
+					var middle = (int)Math.Ceiling((pointLow + (double)pointHigh) / 2.0);
 					if (coordX < points[middle].iX)
 					{
 						pointLow = middle;
@@ -2838,7 +2838,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			while (pointLow != pointHigh)
 			{
-				var middle = (int)Math.Ceiling(((double)pointLow + (double)pointHigh) / 2.0);
+				var middle = (int)Math.Ceiling((pointLow + (double)pointHigh) / 2.0);
 				if (coordX < points[middle].iX)
 				{
 					pointHigh = middle - 1;

@@ -1786,7 +1786,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				while (low != high)
 				{
-					int mid = (int)Math.Ceiling(((double)low + (double)high) / 2.0);
+					int mid = (int)Math.Ceiling((low + (double)high) / 2.0);
 					if (items[mid].X < x)
 						high = mid - 1;
 					else
@@ -1797,7 +1797,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				while (low != high)
 				{
-					int mid = (int)Math.Ceiling(((double)low + (double)high) / 2.0);
+					int mid = (int)Math.Ceiling((low + (double)high) / 2.0);
 					if (x < items[mid].X)
 						high = mid - 1;
 					else

@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                     // The pixel X is truncated to an int before conversion, so the
                                     // X value is that of the whole pixel.
                                     m_axisX.CoordToValuePx((int)pixel_location_x, out double result_x_axis, false);
-                                    this.m_axisY.CoordToValue((float)valueAt_atCursorLoc, out var result_y_axis_val);
+                                    this.m_axisY.CoordToValue(valueAt_atCursorLoc, out var result_y_axis_val);
                                     // Create result.
                                     PointDouble2D result_of_2dimensions = new PointDouble2D(result_x_axis, result_y_axis_val);
                                     this.m_lfLastCursorY_InAxisDataCoordinates = result_of_2dimensions.Y;

@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             sds.m_eLimitYToSegment = eSeg;
             // Only a redraw is requested with no flags, because the segment limit does not change
             // the sample data.
-            sds.SetProperty((int)0);
+            sds.SetProperty(0);
         }
         #endregion
 
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
 
             bool bAscending = !xAxis.m_bReversed;
-            double dValue = m_dFirstSampleTimeStamp + (double)rbncx / m_dSamplingFrequency;
+            double dValue = m_dFirstSampleTimeStamp + rbncx / m_dSamplingFrequency;
             firstX = xAxis.ValueToCoordPx(dValue);
 
             if (bAscending)
@@ -1170,7 +1170,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // A full linear scan over every sample, so the cost grows with the point count.
                 for (int i = 0; i < maxpoints; i++)
                 {
-                    double dx = ((m_dFirstSampleTimeStamp + (double)i / m_dSamplingFrequency) - xValue) * xFactor;
+                    double dx = ((m_dFirstSampleTimeStamp + i / m_dSamplingFrequency) - xValue) * xFactor;
                     _y = GetSampleAtIndex(i);
                     float dy = (float)((_y - yValue) * yFactor);
                     nearestDist = dx * dx + dy * dy;
@@ -1193,7 +1193,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 nearestDistance = float.MaxValue;
                 for (int i = 0; i < maxpoints; i++)
                 {
-                    x = m_axisX.ValueToCoord(this.m_dFirstSampleTimeStamp + ((double)i / m_dSamplingFrequency), true);
+                    x = m_axisX.ValueToCoord(this.m_dFirstSampleTimeStamp + (i / m_dSamplingFrequency), true);
                     y = GetSampleAtIndex(i);
                     y = m_axisY.ValueToCoordNonDPI(y);
                     distanceX = x - xValueInCoords;

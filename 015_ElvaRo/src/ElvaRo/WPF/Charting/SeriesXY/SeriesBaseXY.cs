@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		public virtual void  InvalidateData()
 		{
-			OnPropertyChanged( this, this, (uint) 65568, "" );
+			OnPropertyChanged( this, this, 65568, "" );
 		}
 
 		internal virtual void FreeDrawData( bool dispose = false )
@@ -817,7 +817,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		public void	SetClipAreas( ClipAreaList areas )
 		{
 			m_aClipAreas = areas;
-			OnPropertyChanged( this, this, (uint) 0, "" );
+			OnPropertyChanged( this, this, 0, "" );
 		}
 
 		public ClipAreaList GetClipAreas()
@@ -1408,7 +1408,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					flags |= 64;
 				}
-				else if ( changedObject == (object) this )
+				else if ( changedObject == this)
 				{
 					flags |= 32;
 				}
@@ -1419,7 +1419,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 					// When the bar fill changes, the cached fills are disposed and then rebuilt
 					// from the new fill, so every slot follows it.
-					if ( sender == (object) bar.m_fill )
+					if ( sender == bar.m_fill)
 					{
 						foreach ( Fill fill in bar.m_BarSeriesDrawData.m_fills )
 						{
@@ -1428,7 +1428,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 						for ( int p = 0; p < bar.m_BarSeriesDrawData.m_fills.Count; p++ )
 						{
-							bar.m_BarSeriesDrawData.m_fills[p] = new Fill( (IChartNode) bar.m_fill );
+							bar.m_BarSeriesDrawData.m_fills[p] = new Fill(bar.m_fill);
 						}
 
 						flags |= 32;
@@ -1439,7 +1439,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					Band	band = (Band) this;
 
-					if ( sender == (object) band.m_fill )
+					if ( sender == band.m_fill)
 					{
 						flags |= 32;
 						flags |= 64;

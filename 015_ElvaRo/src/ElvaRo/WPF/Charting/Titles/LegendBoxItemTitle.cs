@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.Charting.Titles
 		}
 
 		public LegendBoxItemTitle()
-			: this((IChartNode)null)
+			: this(null)
 		{
 		}
 
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting.Titles
 			bool flag = base.SetNewParent(ownerNode);
 			// m_font is null after Dispose. Construct then rebuilds the font, colour and renderer,
 			// and the result is reported as changed.
-			if (m_font == (SharedFont)null)
+			if (m_font == null)
 			{
 				Construct();
 				flag = true;
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting.Titles
 			// Construct calls CreateFont before the renderer exists, and CreateFont's
 			// SetCurrentValue passes the same instance just stored in m_fontRef. This early return
 			// keeps that call from reaching the null m_titleInternal.
-			if ((object)legendBoxItemTitle.m_fontRef == wpfFont && wpfFont != null)
+			if (legendBoxItemTitle.m_fontRef == wpfFont && wpfFont != null)
 			{
 				return;
 			}

@@ -301,7 +301,7 @@ public class LegendBoxBase : DraggableObject
           ref m_checkBoxStateChanged, 
           newCheckBoxStateChanged, 
           previousCheckBoxStateChanged);
-      } while ((object)checkBoxStateChanged != (object)previousCheckBoxStateChanged);
+      } while (checkBoxStateChanged != (object)previousCheckBoxStateChanged);
     }
     // Same retry loop as add, using Remove; removing a handler that is not subscribed leaves the
     // list as it was.
@@ -319,7 +319,7 @@ public class LegendBoxBase : DraggableObject
           ref m_checkBoxStateChanged, 
           newCheckBoxStateChanged, 
           previousCheckBoxStateChanged);
-      } while ((object)checkBoxStateChanged != (object)previousCheckBoxStateChanged);
+      } while (checkBoxStateChanged != (object)previousCheckBoxStateChanged);
     }
   }
   #endregion
@@ -1106,7 +1106,7 @@ public class LegendBoxBase : DraggableObject
     {
     // The previous font is disposed only when a different instance replaces it, so assigning the
     // same font again keeps it alive.
-    if (fontRef != null && (object)fontRef != (object)font)
+    if (fontRef != null && fontRef != font)
       fontRef.Dispose();
 
     fontRef = font;
@@ -1453,7 +1453,7 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
       var   axX= m_axisX;
       var   axY= m_axisY;
 
-      if ((int) m_Chart.m_chartType == (int) ActiveView.ViewXY)
+      if (m_Chart.m_chartType == (int) ActiveView.ViewXY)
         {
         var view= m_Chart.m_viewXY;
 

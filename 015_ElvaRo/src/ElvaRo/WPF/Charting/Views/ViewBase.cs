@@ -1690,7 +1690,7 @@ namespace ElvaRo.WPF.Charting.Views
                 // minus the top, not a real extent. With margins 80, 30, 30, 60 this gives (80,
                 // 30, -50, 30), and AssignNewTopMargin reads Right and Bottom back from this
                 // rectangle.
-                m_rectangleMargins = new RectangleRD((float)m_iMarginLeft, (float)m_iMarginTop,
+                m_rectangleMargins = new RectangleRD(m_iMarginLeft, m_iMarginTop,
                     m_iMarginRight - m_iMarginLeft, m_iMarginBottom - m_iMarginTop);
 
                 m_margins = new Thickness(m_iMarginLeft, m_iMarginTop, m_iMarginRight, m_iMarginBottom);

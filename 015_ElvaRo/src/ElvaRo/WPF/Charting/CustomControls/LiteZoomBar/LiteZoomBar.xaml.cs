@@ -988,7 +988,7 @@ namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
             // marshalled to it.
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.Invoke((Action)RefreshZoomBar);
+                Dispatcher.Invoke(RefreshZoomBar);
                 return;
             }
 

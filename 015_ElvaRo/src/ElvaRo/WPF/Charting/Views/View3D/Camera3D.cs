@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// Camera constructor.
         /// </summary>
         public Camera3D(View3DBase owner) :
-            base((IChartNode)owner)
+            base(owner)
         {
             // Until SetScreenMappingScales runs, all matrices assume aspect ratio 1.
             Init();
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// </summary>
         private void Init_target()
         {
-            m_target = new PointDoubleXYZ((IChartNode)this, 0, 0, 0);
+            m_target = new PointDoubleXYZ(this, 0, 0, 0);
         }
 
         #region Euler angle rotations
@@ -1176,7 +1176,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// <returns>View distance.</returns>
         public float OrthographicViewAreaToDistance(SizeFloat ViewArea)
         {
-            return OrthographicViewAreaToDistance(ViewArea, (double)_lastAspectRatio, Extensions.Extensions.DegToRad(m_dFovAngle));
+            return OrthographicViewAreaToDistance(ViewArea, _lastAspectRatio, Extensions.Extensions.DegToRad(m_dFovAngle));
         }
 
         /// <summary>
@@ -1334,7 +1334,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         public PointDouble3D GetLocationAs3DWorldCoord()
         {
             // This is the eye position from the last Init_viewMatrix that was not locked.
-            return new PointDouble3D((double)cameraLocation.X, (double)cameraLocation.Y, (double)cameraLocation.Z);
+            return new PointDouble3D(cameraLocation.X, cameraLocation.Y, cameraLocation.Z);
         }   
 
         #region Serialization routines:

@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				m_bEnableCursorTracking = value;
-				OnPropertyChanged(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				m_bVisible = value;
-				OnPropertyChanged(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				InternalSetRotation(value);
-				OnPropertyChanged(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				InternalSetXAxisBinding(value);
-				OnPropertyChanged(this, this, (uint)96, "");
+				OnPropertyChanged(this, this, 96, "");
 			}
 		}
 
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				InternalSetYAxisBinding(value);
-				OnPropertyChanged(this, this, (uint)4192, "");
+				OnPropertyChanged(this, this, 4192, "");
 			}
 		}
 
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				InternalSetZAxisBinding(value);
-				OnPropertyChanged(this, this, (uint)96, "");
+				OnPropertyChanged(this, this, 96, "");
 			}
 		}
 
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				InternalSetMaterial(value);
 				InvalidateDrawableObject();
-				OnPropertyChanged(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			set
 			{
 				InternalSetDataPolygon(value);
-				OnPropertyChanged(this, this, (uint)32, "");
+				OnPropertyChanged(this, this, 32, "");
 			}
 		}
 
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				m_dYMin = value;
 				InvalidateDrawableObject();
-				OnPropertyChanged(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				m_dYMax = value;
 				InvalidateDrawableObject();
-				OnPropertyChanged(this, this, (uint)0, "");
+				OnPropertyChanged(this, this, 0, "");
 			}
 		}
 

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			Construct();
 		}
 		
-		public Rectangle3D(View3D owner) : base((IChartNode)owner)
+		public Rectangle3D(View3D owner) : base(owner)
 		{
 			m_xAxisBinding = Axis3DBinding.Primary;
 			m_yAxisBinding = Axis3DBinding.Primary;
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			Construct();
 		}
 		
-		public Rectangle3D(View3D owner, Axis3DBinding xAxis, Axis3DBinding yAxis, Axis3DBinding zAxis) : base((IChartNode)owner)
+		public Rectangle3D(View3D owner, Axis3DBinding xAxis, Axis3DBinding yAxis, Axis3DBinding zAxis) : base(owner)
 		{
 			m_xAxisBinding = xAxis;
 			m_yAxisBinding = yAxis;
@@ -128,12 +128,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		
 		void CreateCenter()
 		{
-			m_center = new PointDoubleXYZ((IChartNode)this, 0, 0, 0);
+			m_center = new PointDoubleXYZ(this, 0, 0, 0);
 		}
 		
 		void CreateRotation()
 		{
-			m_rotation = new PointDoubleXYZ((IChartNode)this, 0, 0, 0);
+			m_rotation = new PointDoubleXYZ(this, 0, 0, 0);
 		}
 		
 		void CreateFill()
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		
 		void CreateSize()
 		{
-			m_size = new SizeDoubleXY((IChartNode)this, 10, 10);
+			m_size = new SizeDoubleXY(this, 10, 10);
 		}
 		
 		/// <summary>

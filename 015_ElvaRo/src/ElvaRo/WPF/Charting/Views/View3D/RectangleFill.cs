@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			Construct();
 		}
 		
-		public RectangleFill(Rectangle3D owner) : base((IChartNode)owner)
+		public RectangleFill(Rectangle3D owner) : base(owner)
 		{
 			Construct();
 		}
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		
 		protected virtual void CreateMaterial()
 		{
-			m_material = new Material3D((IChartNode)this);
+			m_material = new Material3D(this);
 		}
 		
 		/// <summary>

@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // The row count rounds the width ratio up. For example, 5 entries 100 wide
                         // in a 300 wide chart give ceil(500 / 300) = 2 rows.
                         legendBoxLayoutInfo.RowCount = (int)Math.Ceiling(
-                                    (double)((float)legendBoxLayoutInfo.ColumnWidth * (float)nEntryNo / chart.rbixd));
+                                    (double)(legendBoxLayoutInfo.ColumnWidth * (float)nEntryNo / chart.rbixd));
 
                         // There can never be more rows than entries, so each row holds at least
                         // one entry.
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // Entries per row is the floor of entries / rows. In the example that is
                         // floor(5 / 2) = 2, which leaves one entry uncovered.
                         legendBoxLayoutInfo.ColumnCount = (int)Math.Floor(
-                            (double)((float)nEntryNo / (float)legendBoxLayoutInfo.RowCount));
+                            (double)(nEntryNo / (float)legendBoxLayoutInfo.RowCount));
 
                         // Without this guard a zero entries-per-row value would make the loop
                         // below spin forever.
@@ -665,7 +665,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                     // The initial row count is the stacked height divided by the row height,
                     // truncated to an integer.
-                    legendBoxLayoutInfo.RowCount = (int)((float)nWholeHeight / (float)legendBoxLayoutInfo.RowHeight);
+                    legendBoxLayoutInfo.RowCount = (int)(nWholeHeight / (float)legendBoxLayoutInfo.RowHeight);
 
                     // Column spanning applies only in VerticalColumnSpan layout, and only when the
                     // stacked height exceeds chart.rbixc. Plain Vertical layout keeps a single
@@ -674,12 +674,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         // The column count rounds the height ratio up. For example, a stacked
                         // height of 500 in a 300 high chart gives ceil(500 / 300) = 2 columns.
-                        legendBoxLayoutInfo.ColumnCount = (int)Math.Ceiling((double)((float)nWholeHeight / (float)chart.rbixc));
+                        legendBoxLayoutInfo.ColumnCount = (int)Math.Ceiling((double)(nWholeHeight / (float)chart.rbixc));
 
                         // Rows per column is the height split across columns and then divided by
                         // the row height rbkwt. Both casts truncate, so the result can come out as
                         // 0.
-                        legendBoxLayoutInfo.RowCount = (int)((float)nWholeHeight / (float)legendBoxLayoutInfo.ColumnCount / legendBoxLayoutInfo.RowHeight);
+                        legendBoxLayoutInfo.RowCount = (int)(nWholeHeight / (float)legendBoxLayoutInfo.ColumnCount / legendBoxLayoutInfo.RowHeight);
 
                         // A zero row count would make the loop below spin forever, so the column
                         // adjustment is skipped in that case.

@@ -152,12 +152,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             _boundingBox = new FrameBoxObject( this, m_frameBoxInt );
 
             // Each cast throws InvalidCastException if a wall is not a WallBase.
-            rbmrc.Add( (WallBase)m_wallBottom );
-            rbmrc.Add( (WallBase)m_wallTop );
-            rbmrc.Add( (WallBase)m_wallLeft );
-            rbmrc.Add( (WallBase)m_wallRight );
-            rbmrc.Add( (WallBase)m_wallBack );
-            rbmrc.Add( (WallBase)m_wallFront );
+            rbmrc.Add(m_wallBottom);
+            rbmrc.Add(m_wallTop);
+            rbmrc.Add(m_wallLeft);
+            rbmrc.Add(m_wallRight);
+            rbmrc.Add(m_wallBack);
+            rbmrc.Add(m_wallFront);
 
             // Each wall gets this view passed back through rbrjb, as rbrjb does for every child on
             // each pass.

@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // only when the snapshot is still current.
                     h = rbmkj;
                     f = (CameraViewChangedHandler)Delegate.Combine(h, value);
-                } while ((object)System.Threading.Interlocked.CompareExchange(ref rbmkj, f, h) != (object)h);
+                } while (System.Threading.Interlocked.CompareExchange(ref rbmkj, f, h) != (object)h);
             }
             remove
             {
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // leaves the delegate unchanged, and the loop still ends.
                     h = rbmkj;
                     f = (CameraViewChangedHandler)Delegate.Remove(h, value);
-                } while ((object)System.Threading.Interlocked.CompareExchange(ref rbmkj, f, h) != (object)h);
+                } while (System.Threading.Interlocked.CompareExchange(ref rbmkj, f, h) != (object)h);
             }
         }
 
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // dimensions handler field.
                     h = rbmkk;
                     f = (DimensionsChangedHandler)Delegate.Combine(h, value);
-                } while ((object)System.Threading.Interlocked.CompareExchange(ref rbmkk, f, h) != (object)h);
+                } while (System.Threading.Interlocked.CompareExchange(ref rbmkk, f, h) != (object)h);
             }
             remove
             {
@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     h = rbmkk;
                     f = (DimensionsChangedHandler)Delegate.Remove(h, value);
-                } while ((object)System.Threading.Interlocked.CompareExchange(ref rbmkk, f, h) != (object)h);
+                } while (System.Threading.Interlocked.CompareExchange(ref rbmkk, f, h) != (object)h);
             }
         }
 

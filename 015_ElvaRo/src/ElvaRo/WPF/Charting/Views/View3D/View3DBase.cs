@@ -1699,7 +1699,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_bSortingDirtyInternal = true;
                 RaiseCameraViewChangedEvent();
             }
-            if (source == (object)m_dimensions)
+            if (source == m_dimensions)
             {
                 m_sortedObjectsCache = null;
                 m_bSortingDirtyInternal = true;

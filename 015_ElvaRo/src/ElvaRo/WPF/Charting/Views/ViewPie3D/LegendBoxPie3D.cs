@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
                     // The casts to object force a reference comparison, so the check asks "is it
                     // the same instance" rather than using delegate equality, which compares
                     // invocation lists.
-                    if ((object)Interlocked.CompareExchange(ref m_evSeriesTitleMouseMoveOverOn, newh, prev) == (object)prev)
+                    if (Interlocked.CompareExchange(ref m_evSeriesTitleMouseMoveOverOn, newh, prev) == (object)prev)
                         break;
                 } while (true);
             }
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
                 {
                     prev = m_evSeriesTitleMouseMoveOverOn;
                     SeriesTitleMouseMoveOverOnEventHandler newh = (SeriesTitleMouseMoveOverOnEventHandler)Delegate.Remove(prev, value);
-                    if ((object)Interlocked.CompareExchange(ref m_evSeriesTitleMouseMoveOverOn, newh, prev) == (object)prev)
+                    if (Interlocked.CompareExchange(ref m_evSeriesTitleMouseMoveOverOn, newh, prev) == (object)prev)
                         break;
                 } while (true);
             }
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
                 {
                     prev = m_evSeriesTitleMouseMoveOverOff;
                     SeriesTitleMouseMoveOverOffEventHandler newh = (SeriesTitleMouseMoveOverOffEventHandler)Delegate.Combine(prev, value);
-                    if ((object)Interlocked.CompareExchange(ref m_evSeriesTitleMouseMoveOverOff, newh, prev) == (object)prev)
+                    if (Interlocked.CompareExchange(ref m_evSeriesTitleMouseMoveOverOff, newh, prev) == (object)prev)
                         break;
                 } while (true);
             }
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
                 {
                     prev = m_evSeriesTitleMouseMoveOverOff;
                     SeriesTitleMouseMoveOverOffEventHandler newh = (SeriesTitleMouseMoveOverOffEventHandler)Delegate.Remove(prev, value);
-                    if ((object)Interlocked.CompareExchange(ref m_evSeriesTitleMouseMoveOverOff, newh, prev) == (object)prev)
+                    if (Interlocked.CompareExchange(ref m_evSeriesTitleMouseMoveOverOff, newh, prev) == (object)prev)
                         break;
                 } while (true);
             }

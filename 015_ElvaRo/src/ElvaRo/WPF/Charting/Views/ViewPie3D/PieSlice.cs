@@ -443,7 +443,7 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
 
         // The first call with a foreign owner only records the view and returns true; title
         // propagation happens on a later call.
-        if (m_pie3d == null && (IChartNodeInt)internalOwner != this)
+        if (m_pie3d == null && internalOwner != this)
         {
             m_pie3d = (ViewPie3D)internalOwner;
             return true;

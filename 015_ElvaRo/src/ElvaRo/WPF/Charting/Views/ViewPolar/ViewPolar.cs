@@ -1138,7 +1138,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           // width. Example: 10 items at 100 px on a 400 px canvas give ceil(1000/400) = 3 rows and
           // floor(10/3) = 3 columns. Rows are then increased until columns × rows is at least 10,
           // here 4, which gives 3 × 4 = 12.
-          viewLayout.RowCount = (int) Math.Ceiling(((float)viewLayout.ColumnWidth * (float)allCatItemCount / lc.rbixd));
+          viewLayout.RowCount = (int) Math.Ceiling((viewLayout.ColumnWidth * (float)allCatItemCount / lc.rbixd));
           if (viewLayout.RowCount > allCatItemCount)
             viewLayout.RowCount = allCatItemCount;
 
@@ -1245,7 +1245,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         viewLayout.ColumnWidth = Math.Max(viewLayout.ColumnWidth, viewLayout.ScrollOffset + lb.m_iCheckBoxSize);
 
         //fit items to columns
-        viewLayout.RowCount = (int)((float)allItemsHeight / (float)viewLayout.RowHeight);
+        viewLayout.RowCount = (int)(allItemsHeight / (float)viewLayout.RowHeight);
         if (allItemsHeight > lc.rbixc && lb.m_layout == LegendBoxLayout.VerticalColumnSpan)
         {
           // A vertical column span that is too tall is split into enough columns to fit the canvas

@@ -466,11 +466,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         {
             List<RoundItemBase> list = new List<RoundItemBase>();
             foreach (RoundItemBase series in m_listPolarLineSeries)
-                if (series.m_axis == (object)_axPolar) list.Add(series);
+                if (series.m_axis == _axPolar) list.Add(series);
             foreach (RoundItemBase rbSerie in m_listAreaSeriesPolar)
-                if (rbSerie.m_axis == (object)_axPolar) list.Add(rbSerie);
+                if (rbSerie.m_axis == _axPolar) list.Add(rbSerie);
             foreach (RoundItemBase rbSerie in m_listIntensityGridSeries)
-                if (rbSerie.m_axis == (object)_axPolar) list.Add(rbSerie);
+                if (rbSerie.m_axis == _axPolar) list.Add(rbSerie);
             return list;
         }
 

@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				this.m_Chart.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 			}
-			this.m_pucZoomCenter=new PointUnitCircle(0d, 0d, (IChartNode)this);
+			this.m_pucZoomCenter=new PointUnitCircle(0d, 0d, this);
 			// This keeps the same default as the metadata override in the static constructor.
 			this.Margins=new Thickness(10d, 30d, 10d, 10d);
 			this.CreateGraphFill();
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		protected virtual void CreatetbMarginBorder()
 		{
-			this.m_tbMarginBorder=new ThinBorder((IChartNode)this, false);
+			this.m_tbMarginBorder=new ThinBorder(this, false);
 			this.SetCurrentValue(ViewRoundBase.BorderProperty, this.m_tbMarginBorder);
 			this.m_tbMarginBorder.Visible = false;
 		}
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				this.m_fillGraph.Dispose();
 			}
-			this.m_fillGraph=new Fill((IChartNode)this);
+			this.m_fillGraph=new Fill(this);
 			ChartTools.SetColorAndUpdateColorRD(ref this.m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref this.m_fillGraph.m_color);
 			ChartTools.SetColorAndUpdateColorRD(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref this.m_fillGraph.m_colorGradient);
 			this.m_fillGraph.m_enumGradientFillType=GradientFill.Radial;
@@ -586,7 +586,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		private PointUnitCircle CoordToZoomCenter(RD_DX::PointFloat coord)
 		{
 			RD_DX::PointFloat ptMouseCurrent=(this.m_pfCenterViewPoint - coord) / this.mtyiw;
-			return new PointUnitCircle((double)ptMouseCurrent.X, (double)(-ptMouseCurrent.Y), (IChartNode)null);
+			return new PointUnitCircle(ptMouseCurrent.X, (double)(-ptMouseCurrent.Y), null);
 		}
 
 		/// <summary>
@@ -781,11 +781,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			bool changed=false;
 			// The temporary center is disposed after its values have been copied into
 			// m_pucZoomCenter.
-			using (PointUnitCircle pointUnitCircle=new PointUnitCircle(0d, 0d, (IChartNode)null))
+			using (PointUnitCircle pointUnitCircle=new PointUnitCircle(0d, 0d, null))
 			{
 				changed |= this.SetZoomCenter(pointUnitCircle, !silent);
 			}
-			changed |= this.SetZoomScale((double)1, !silent);
+			changed |= this.SetZoomScale(1, !silent);
 			return changed;
 		}
 
@@ -827,8 +827,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double radiusPx=(double)this.mtyiw;
-			screenCoords.X=(float)(((double)screenCoords.X * (useDip ? this.m_Chart.rbjaj : (double)1) - (double)center.X) / radiusPx);
-			screenCoords.Y=(float)(((double)screenCoords.Y * (useDip ? this.m_Chart.rbjak : (double)1) - (double)center.Y) / (double)(-radiusPx));
+			screenCoords.X=(float)((screenCoords.X * (useDip ? this.m_Chart.rbjaj : (double)1) - center.X) / radiusPx);
+			screenCoords.Y=(float)((screenCoords.Y * (useDip ? this.m_Chart.rbjak : (double)1) - center.Y) / (double)(-radiusPx));
 		}
 		internal void CoordsToUCValue(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
@@ -838,20 +838,20 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double radiusPx=(double)this.mtyiw;
-			coords.X=(float)(((double)coords.X * (useDip ? this.m_Chart.rbjaj : (double)1) - (double)center.X) / radiusPx);
-			coords.Y=(float)(((double)coords.Y * (useDip ? this.m_Chart.rbjak : (double)1) - (double)center.Y) / (double)(-radiusPx));
+			coords.X=(float)((coords.X * (useDip ? this.m_Chart.rbjaj : (double)1) - center.X) / radiusPx);
+			coords.Y=(float)((coords.Y * (useDip ? this.m_Chart.rbjak : (double)1) - center.Y) / (double)(-radiusPx));
 		}
 
 		public PointUnitCircle CoordsToUCValue(PointFloat screenCoords, bool useDip=true)
 		{
 			this.CoordsToUCValue(ref screenCoords, useDip);
-			return new PointUnitCircle((double)screenCoords.X, (double)screenCoords.Y, (IChartNode)null);
+			return new PointUnitCircle(screenCoords.X, screenCoords.Y, null);
 		}
 
 		internal PointUnitCircle CoordsToUCValue(RD_DX::PointFloat coords, bool useDip=true)
 		{
 			this.CoordsToUCValue(ref coords, useDip);
-			return new PointUnitCircle((double)coords.X, (double)coords.Y, (IChartNode)null);
+			return new PointUnitCircle(coords.X, coords.Y, null);
 		}
 
 		/// <summary>
@@ -863,16 +863,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double radiusPx=(double)this.mtyiw;
-			coords.X=(float)(((double)coords.X * radiusPx + (double)center.X) / (useDip ? this.m_Chart.rbjaj : (double)1));
-			coords.Y=(float)((-(double)coords.Y * radiusPx + (double)center.Y) / (useDip ? this.m_Chart.rbjak : (double)1));
+			coords.X=(float)((coords.X * radiusPx + center.X) / (useDip ? this.m_Chart.rbjaj : 1));
+			coords.Y=(float)((-(double)coords.Y * radiusPx + center.Y) / (useDip ? this.m_Chart.rbjak : 1));
 		}
 
 		internal void UCValueToCoord(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double radiusPx=(double)this.mtyiw;
-			coords.X=(float)(((double)coords.X * radiusPx + (double)center.X) / (useDip ? this.m_Chart.rbjaj : (double)1));
-			coords.Y=(float)((-(double)coords.Y * radiusPx + (double)center.Y) / (useDip ? this.m_Chart.rbjak : (double)1));
+			coords.X=(float)((coords.X * radiusPx + center.X) / (useDip ? this.m_Chart.rbjaj : 1));
+			coords.Y=(float)((-(double)coords.Y * radiusPx + center.Y) / (useDip ? this.m_Chart.rbjak : 1));
 		}
 
 		public PointFloat UCValueToCoord(PointFloat ucValue, bool useDip=true)
@@ -1198,7 +1198,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			if ((zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Pan & primaryPressed || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Pan & tertiaryPressed ? true : zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Pan & secondaryPressed))
 			{
 				this.mibMouseOn.Item=null;
-				this.m_pointPanStart=new RD_DX::PointFloat((float)x, (float)y);
+				this.m_pointPanStart=new RD_DX::PointFloat(x, y);
 				// The pan start center is captured only when the chart's debug zoom key is not
 				// active. With that key active, panning keeps the previous start center.
 				if (this.m_Chart.GetModifierKeys()!=LightningChart.m_KeyDebugZoom)
@@ -1353,7 +1353,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				PointInt position=ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(new RD_DX::Double2(eventArguments.Position.X, eventArguments.Position.Y), global::ElvaRo.Common.InternalEnums.RoundingType.Direct);
 				if (eventArguments.Delta > 0)
 				{
-					double factorIn=1 + zoomFactor * (double)eventArguments.Delta / 1000;
+					double factorIn=1 + zoomFactor * eventArguments.Delta / 1000;
 					if (factorIn > 8)
 					{
 						factorIn=8;
@@ -1530,7 +1530,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						}
 						if (deselected)
 						{
-							this.OnPropertyChanged(this, this, (uint)0, "");
+							this.OnPropertyChanged(this, this, 0, "");
 						}
 					}
 					return true;
@@ -1876,7 +1876,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			// the pan start center plus the cursor offset, converted to unit-circle values.
 			if (this.ZoomPanStateInternal==View2D.ZoomPanState.Panning)
 			{
-				RD_DX::PointFloat pointFloat=new RD_DX::PointFloat((float)x, (float)y) - this.m_pointPanStart;
+				RD_DX::PointFloat pointFloat=new RD_DX::PointFloat(x, y) - this.m_pointPanStart;
 				if (this.m_bPanning || System.Math.Abs(pointFloat.X) >= this.GetZoomPanOptions().m_iMousePanThreshold || System.Math.Abs(pointFloat.Y) >= this.GetZoomPanOptions().m_iMousePanThreshold)
 				{
 					this.m_bPanning=true;
@@ -2253,7 +2253,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 							{
 								this.m_Chart.m_iUpdateCount++;
 							}
-							if (this.SetZoomCenter(state.Center, false) | this.SetZoomScale((double)state.Scale, true))
+							if (this.SetZoomCenter(state.Center, false) | this.SetZoomScale(state.Scale, true))
 							{
 								this.HandleViewChanged();
 							}
@@ -2319,7 +2319,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			// The pixel point is converted to unit-circle values, and then the view zooms by the
 			// relative factor about it.
-			PointUnitCircle pointUnitCircle=this.CoordsToUCValue(new PointFloat((float)zoomCenterCoord.X, (float)zoomCenterCoord.Y), UseDIP);
+			PointUnitCircle pointUnitCircle=this.CoordsToUCValue(new PointFloat(zoomCenterCoord.X, zoomCenterCoord.Y), UseDIP);
 			this.ZoomRelative(pointUnitCircle, (double)zoomFactor);
 		}
 
@@ -2494,7 +2494,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			if (viewRoundBase.m_legendBox!=mNewValue || mNewValue==null)
 			{
 				viewRoundBase.SetLegendBox(mNewValue);
-				viewRoundBase.SetProperty((uint)0, null);
+				viewRoundBase.SetProperty(0, null);
 			}
 		}
 
@@ -2525,7 +2525,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				}
 				if (viewRoundBase.m_bViewDirty)
 				{
-					viewRoundBase.SetProperty((uint)0, null);
+					viewRoundBase.SetProperty(0, null);
 				}
 			}
 		}
@@ -2560,7 +2560,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			if (viewRoundBase.m_bViewDirty)
 			{
-				viewRoundBase.SetProperty((uint)0, null);
+				viewRoundBase.SetProperty(0, null);
 			}
 		}
 

@@ -1732,7 +1732,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			else
 			{
 				List<int[]> listIndices = null;
-				List<PointFloat[]> listCoords = plsBase.GetLineCoordinates(plsBase.m_axisX.m_dMinimum, plsBase.m_axisX.m_dMaximum, m_Chart.rbixd, m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, plsBase.m_axisX.m_dMinimum, 1, (double)plsBase.rbnuq, false, out listIndices, false);
+				List<PointFloat[]> listCoords = plsBase.GetLineCoordinates(plsBase.m_axisX.m_dMinimum, plsBase.m_axisX.m_dMaximum, m_Chart.rbixd, m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, plsBase.m_axisX.m_dMinimum, 1, plsBase.rbnuq, false, out listIndices, false);
 				List<PointFloat> listPoints = new List<PointFloat>();
 				if (listCoords != null)
 				{
