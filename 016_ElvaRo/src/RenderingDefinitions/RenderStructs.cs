@@ -244,7 +244,7 @@ namespace ElvaRo.RenderingDefinitions
         /// </summary>
         public bool Equals(PointShapeData obj)
         {
-            PointShapeData test = (PointShapeData) obj;
+            PointShapeData test = obj;
 
             return test.angle == this.angle && test.position2D.X == this.position2D.X && test.position2D.Y == this.position2D.Y &&
                 test.antialiasing == this.antialiasing && test.bodyThickness == this.bodyThickness &&
@@ -409,7 +409,7 @@ namespace ElvaRo.RenderingDefinitions
 		public static ColorRD FromArgb(int a, ColorRD color)
 		{
 			// Keeps the RGB channels of the given color and replaces only its alpha.
-			return new ColorRD((byte)a, (byte)color.R, (byte)color.G, (byte)color.B);
+			return new ColorRD((byte)a, color.R, color.G, color.B);
 		}
 
 		/// <summary>

@@ -119,7 +119,7 @@ namespace ElvaRo.RenderingDefinitions
 		public static bool operator ==(SharedFont font1, SharedFont font2)
 		{
 			// The same reference, including both being null, counts as equal.
-			if ((object)font1 == (object)font2)
+			if (font1 == (object)font2)
 			{
 				return true;
 			}

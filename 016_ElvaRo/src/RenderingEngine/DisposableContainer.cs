@@ -271,11 +271,11 @@ namespace ElvaRo.RenderingEngine
                 m_aItems[bi].RefCount++;
 
                 //Save index to item
-                m_aItems[bi].ID = (int)bi;
+                m_aItems[bi].ID = bi;
 
                 ReleaseAccessToItems();
 
-                return (int)bi;
+                return bi;
             }
 
             // -1 means the lock could not be taken and nothing was stored.

@@ -21,8 +21,8 @@ namespace ElvaRo.RenderingEngine
             {
                 IntPtr hDC = GetDC(handle);
                 int dpiX, dpiY;
-                dpiX = (int)GetDeviceCaps(hDC, 88).ToInt32();
-                dpiY = (int)GetDeviceCaps(hDC, 90).ToInt32();
+                dpiX = GetDeviceCaps(hDC, 88).ToInt32();
+                dpiY = GetDeviceCaps(hDC, 90).ToInt32();
                 ReleaseDC(System.IntPtr.Zero, hDC);
                 return new SRD.PointFloat(dpiX, dpiY);
             }
@@ -43,7 +43,7 @@ namespace ElvaRo.RenderingEngine
                     m_pToGetDpiForWindow = GetProcAddress(m_pToLibraryUser32, "GetDpiForWindow");
 
                 if (m_pToGetDpiForWindow != IntPtr.Zero)
-                    dpi = (float)GetDpiForWindow(handle);
+                    dpi = GetDpiForWindow(handle);
             }
 
             // A single value from GetDpiForWindow is used for both axes.
@@ -68,8 +68,8 @@ namespace ElvaRo.RenderingEngine
             // zero. Identical points land here and return −π/2.
             if (dx == 0f)
             {
-                if (y2 > y1) return (float)cfPI_Per2;
-                else return -(float)cfPI_Per2;
+                if (y2 > y1) return cfPI_Per2;
+                else return -cfPI_Per2;
             }
             // Horizontal lines return exactly 0 or π, with no rounding from the arctangent.
             if (dy == 0f)
@@ -121,15 +121,15 @@ namespace ElvaRo.RenderingEngine
             uint ct = (uint)colorTo;
             // The int is widened to long before masking, so the top byte (the alpha) is pulled out
             // as 0..255 even when colorFrom is negative.
-            int A1 = (int)(((long)cf & (long)4278190080) >> 24);
-            int R1 = (int)(((long)cf & (long)16711680) >> 16);
-            int G1 = (int)(((long)cf & (long)65280) >> 8);
-            int B1 = (int)((long)cf & (long)255);
+            int A1 = (int)((cf & 4278190080) >> 24);
+            int R1 = (int)((cf & (long)16711680) >> 16);
+            int G1 = (int)((cf & (long)65280) >> 8);
+            int B1 = (int)(cf & (long)255);
 
-            int A2 = (int)(((long)ct & (long)4278190080) >> 24);
-            int R2 = (int)(((long)ct & (long)16711680) >> 16);
-            int G2 = (int)(((long)ct & (long)65280) >> 8);
-            int B2 = (int)((long)ct & (long)255);
+            int A2 = (int)((ct & (long)4278190080) >> 24);
+            int R2 = (int)((ct & (long)16711680) >> 16);
+            int G2 = (int)((ct & (long)65280) >> 8);
+            int B2 = (int)(ct & (long)255);
 
             // Each result stays within 0..255 because kPercents lies strictly between 0 and 1. The
             // final shift then puts alpha back into the sign bit, as in the input.

@@ -55,7 +55,7 @@ namespace ElvaRo.RenderingEngine
                         ColorRD second = new ColorRD(secondColor);
                         // The average is taken per channel with integer division. For example,
                         // channels of 255 and 0 give 127.
-                        ColorRD average = new ColorRD((byte)(((int)first.A + (int)second.A) / 2), (byte)(((int)first.R + (int)second.R) / 2), (byte)(((int)first.G + (int)second.G) / 2), (byte)(((int)first.B + (int)second.B) / 2));
+                        ColorRD average = new ColorRD((byte)((first.A + second.A) / 2), (byte)((first.R + second.R) / 2), (byte)((first.G + second.G) / 2), (byte)((first.B + second.B) / 2));
                         centerColor = average.Color;
                         switch (direction)
                         {

@@ -902,8 +902,8 @@ namespace ElvaRo.RenderingEngine
             // Rounds each dimension up to the next power of two. For a width of 300 the scaled
             // width is 512, so fTuMax is 300/512, about 0.586, which limits sampling to the part
             // of the padded texture that holds the image.
-            int scaledWidth = (int)Math.Pow(2, (int)Math.Ceiling(Math.Log((double)width, 2)));
-            int scaledHeight = (int)Math.Pow(2, (int)Math.Ceiling(Math.Log((double)height, 2)));
+            int scaledWidth = (int)Math.Pow(2, (int)Math.Ceiling(Math.Log(width, 2)));
+            int scaledHeight = (int)Math.Pow(2, (int)Math.Ceiling(Math.Log(height, 2)));
 
             // Power-of-two sizes keep the full 0 to 1 range.
             if (scaledWidth != width ||

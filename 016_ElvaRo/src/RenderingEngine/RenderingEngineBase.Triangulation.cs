@@ -619,13 +619,13 @@ namespace ElvaRo.RenderingEngine
 
         )
         {
-            int iColorCenter = (int)color1.Color;
-            int iColorEdge = (int)color2.Color;
+            int iColorCenter = color1.Color;
+            int iColorEdge = color2.Color;
             if ((int)(gradientFill) == (int)ElvaRo.RenderingDefinitions.GradientFillPoint.MiddleToEdge)
             {
                 iColorEdge = iColorCenter;
             }
-            int iColorBorder = (int)colorBorder.Color;
+            int iColorBorder = colorBorder.Color;
 
             Int32 iPointCount = centerPoints.Length;
 

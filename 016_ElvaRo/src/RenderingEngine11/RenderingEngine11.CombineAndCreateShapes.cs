@@ -943,7 +943,7 @@ namespace ElvaRo.RenderingEngine11
 							// fractions 0, 0.5 and 1, and the upper edges are clamped to color1
 							// from fraction 1 on. With a single stack the colors stay color2 and
 							// color1.
-							float ci = (float)i / (float)(stacks - 1);
+							float ci = i / (float)(stacks - 1);
 							c0 = ColorLerp(color2, color1, ci);
 						}
 

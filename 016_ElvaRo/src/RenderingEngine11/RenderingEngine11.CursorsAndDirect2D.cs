@@ -54,7 +54,7 @@ namespace ElvaRo.RenderingEngine11
                 // pass uses none.
                 if (m_lastGS != null)
                 {
-                    m_context.GeometryShader.Set((GeometryShader)null);
+                    m_context.GeometryShader.Set(null);
                     m_lastGS = null;
                 }
 
@@ -674,7 +674,7 @@ namespace ElvaRo.RenderingEngine11
             if (vsccTexturedResultRay.HasErrors)
                 throw new Exception("Failed to compile the shader PSTextColor: '" + vsccTexturedResultRay.Message + "'. Got code " + vsccTexturedResultRay.ResultCode + ".");
             DisposeItem(ref m_pixelShaderText);
-            m_pixelShaderText = new PixelShader(m_device, vsccTexturedResultRay.Bytecode, (ClassLinkage)null);
+            m_pixelShaderText = new PixelShader(m_device, vsccTexturedResultRay.Bytecode, null);
 
             m_pixelShaderText.DebugName = "PSTextColor";
             DisposeItem(ref vsccTexturedResultRay);

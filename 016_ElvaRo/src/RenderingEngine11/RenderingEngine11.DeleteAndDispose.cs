@@ -464,10 +464,10 @@ namespace ElvaRo.RenderingEngine11
 			if (isChecked)
 				numberOfVertices += NUMBER_OF_CHECKMARK_VERTICES;
 
-			float fx = (float)x;
-			float fy = (float)y;
-			float fSize = (float)size;
-			float fbw = (float)borderWidth;
+			float fx = x;
+			float fy = y;
+			float fSize = size;
+			float fbw = borderWidth;
 			Vector2ColorInt[] vertices;
 
 			if (m_ddDrawCheckBox == null)

@@ -309,7 +309,7 @@ namespace ElvaRo.RenderingEngine11
 		private void SetTextureBytes(TextureUV texUV, byte[] bytes)
 		{
 			if (texUV.m_texture == null) return;
-			SharpDX.Direct3D11.Texture2D texture = (SharpDX.Direct3D11.Texture2D) texUV.m_texture;
+			SharpDX.Direct3D11.Texture2D texture = texUV.m_texture;
 			lock (m_context)
 			{
 				// WriteDiscard hands back a fresh buffer and drops the old contents, so every row

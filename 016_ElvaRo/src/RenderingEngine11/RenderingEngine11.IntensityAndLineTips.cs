@@ -101,7 +101,7 @@ namespace ElvaRo.RenderingEngine11
                             aTV2[index].Y = y;
                             // The intensity value travels in the texture Y channel, which leaves X
                             // and Y free for the screen position.
-                            aTV2[index].tex.Y = (float)p->Value;
+                            aTV2[index].tex.Y = p->Value;
                             // Fill styles not listed here leave the colour at its default of zero.
                             switch (fillStyle)
                             {

@@ -314,9 +314,9 @@ namespace ElvaRo.RenderingEngine11
     /// </summary>
     internal static void IncSizeToMod16(ref int size)
     {
-      float fConvert = (float)size / 16.0f;
+      float fConvert = size / 16.0f;
       int iConvert = (int)fConvert;
-      float fTruncated = (float)iConvert;
+      float fTruncated = iConvert;
 
       // Float division by 16 is exact for buffer-sized integers, so a mismatch means the size had
       // a remainder.

@@ -728,7 +728,7 @@ namespace ElvaRo.RenderingEngine11
 
                 tUV.m_fU = 1f; tUV.m_fV = 1f;
                 // Maps alphaLevel 0..255 onto 0..1; for example, 128 gives about 0.502.
-                tUV.m_alpha = (float)alphaLevel / 255f;
+                tUV.m_alpha = alphaLevel / 255f;
             }
             catch (SharpDXException sdxEx)
             {

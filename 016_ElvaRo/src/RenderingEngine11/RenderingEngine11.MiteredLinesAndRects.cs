@@ -579,7 +579,7 @@ namespace ElvaRo.RenderingEngine11
 
             // if RenderTargetWriteMask state is not set, then make sure to set it!
             // just in need - we write default (all colors enabled).
-            if (bssd.RenderTarget[0].RenderTargetWriteMask == (ColorWriteMaskFlags)0)
+            if (bssd.RenderTarget[0].RenderTargetWriteMask == 0)
                 bssd.RenderTarget[0].RenderTargetWriteMask = ColorWriteMaskFlags.All;
 
             // if SourceAlphaBlend state is not set, then make sure to set it!
@@ -911,8 +911,8 @@ namespace ElvaRo.RenderingEngine11
                     polyRectOrderedColored[verticesIndex].Color = startGradientColor;
                     verticesIndex++;
 
-                    polyRectOrderedColored[verticesIndex].X = centerPoint.X + (float)aSectorVectors[s].X;
-                    polyRectOrderedColored[verticesIndex].Y = centerPoint.Y + (float)aSectorVectors[s].Y;
+                    polyRectOrderedColored[verticesIndex].X = centerPoint.X + aSectorVectors[s].X;
+                    polyRectOrderedColored[verticesIndex].Y = centerPoint.Y + aSectorVectors[s].Y;
                     polyRectOrderedColored[verticesIndex].Color = endGradientColor;
                     verticesIndex++;
 
@@ -921,8 +921,8 @@ namespace ElvaRo.RenderingEngine11
                     if (s == nSectors - 1)
                         nextSector = 0;
 
-                    polyRectOrderedColored[verticesIndex].X = centerPoint.X + (float)aSectorVectors[nextSector].X;
-                    polyRectOrderedColored[verticesIndex].Y = centerPoint.Y + (float)aSectorVectors[nextSector].Y;
+                    polyRectOrderedColored[verticesIndex].X = centerPoint.X + aSectorVectors[nextSector].X;
+                    polyRectOrderedColored[verticesIndex].Y = centerPoint.Y + aSectorVectors[nextSector].Y;
                     polyRectOrderedColored[verticesIndex].Color = endGradientColor;
                     verticesIndex++;
                 }

@@ -418,16 +418,16 @@ namespace ElvaRo.RenderingEngine11
             rotatedPoint = Vector2.TransformCoordinate(rotatedPoint, m);
             // Y is subtracted because screen Y points down, which turns the math-style rotation
             // into a visual one.
-            aV[0] = new Vector2ColorInt(center.X + (float)rotatedPoint.X, center.Y - (float)rotatedPoint.Y, colorLeft.ToArgb());
+            aV[0] = new Vector2ColorInt(center.X + rotatedPoint.X, center.Y - rotatedPoint.Y, colorLeft.ToArgb());
             rotatedPoint = new SharpDX.Vector2(bottomRightX, topLeftY);
             rotatedPoint = Vector2.TransformCoordinate(rotatedPoint, m);
-            aV[2] = new Vector2ColorInt(center.X + (float)rotatedPoint.X, center.Y - (float)rotatedPoint.Y, colorRight.ToArgb());
+            aV[2] = new Vector2ColorInt(center.X + rotatedPoint.X, center.Y - rotatedPoint.Y, colorRight.ToArgb());
             rotatedPoint = new SharpDX.Vector2(topLeftX, bottomRightY);
             rotatedPoint = Vector2.TransformCoordinate(rotatedPoint, m);
             // Vertices 1 and 3 share the same corner, and vertices 2 and 5 share the other one, so
             // the two triangles join along that diagonal.
-            aV[1] = new Vector2ColorInt(center.X + (float)rotatedPoint.X, center.Y - (float)rotatedPoint.Y, colorLeft.ToArgb());
-            aV[3] = new Vector2ColorInt(center.X + (float)rotatedPoint.X, center.Y - (float)rotatedPoint.Y, colorLeft.ToArgb());
+            aV[1] = new Vector2ColorInt(center.X + rotatedPoint.X, center.Y - rotatedPoint.Y, colorLeft.ToArgb());
+            aV[3] = new Vector2ColorInt(center.X + rotatedPoint.X, center.Y - rotatedPoint.Y, colorLeft.ToArgb());
             rotatedPoint = new SharpDX.Vector2(bottomRightX, topLeftY);
             rotatedPoint = Vector2.TransformCoordinate(rotatedPoint, m);
             aV[5] = new Vector2ColorInt(center.X + rotatedPoint.X, center.Y - rotatedPoint.Y, colorRight.ToArgb());

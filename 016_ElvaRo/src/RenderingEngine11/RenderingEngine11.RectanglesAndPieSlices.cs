@@ -531,7 +531,7 @@ namespace ElvaRo.RenderingEngine11
 			triArray[triArrayPos++] = new Vector3Normal3ColorInt(v2T[pos - 1].X + x, v2T[pos - 1].Y, v2T[pos - 1].Z + z, ref argb);
 
 			#region sector Creation
-			double deltaAngle = (endAngle - startAngle) / (double)sectorCount;
+			double deltaAngle = (endAngle - startAngle) / sectorCount;
 			int triRow;
 			for (int j = 0; j < sectorCount; j++)
 			{

@@ -543,15 +543,15 @@ namespace ElvaRo.RenderingEngine11
                     float bottom = rectTarget.Bottom;
 
                     if (left < rectVisible.Left - srcImageWidth)
-                        left += srcImageWidth * (int)((rectVisible.Left - left) / (float)srcImageWidth);
+                        left += srcImageWidth * (int)((rectVisible.Left - left) / srcImageWidth);
                     if (top < rectVisible.Top - srcImageHeight)
-                        top += srcImageHeight * (int)((rectVisible.Top - top) / (float)srcImageHeight);
+                        top += srcImageHeight * (int)((rectVisible.Top - top) / srcImageHeight);
                     // The right and bottom edges shrink toward the visible edge the same way, also
                     // by whole tiles.
                     if (rectVisible.Right < right + srcImageWidth)
-                        right -= srcImageWidth * (int)((right - rectVisible.Right) / (float)srcImageWidth);
+                        right -= srcImageWidth * (int)((right - rectVisible.Right) / srcImageWidth);
                     if (rectVisible.Bottom < bottom + srcImageHeight)
-                        bottom -= srcImageHeight * (int)((bottom - rectVisible.Bottom) / (float)srcImageHeight);
+                        bottom -= srcImageHeight * (int)((bottom - rectVisible.Bottom) / srcImageHeight);
                     point = new PointFloat(left + (right - left) / 2, top + (bottom - top) / 2);
                     size = new SizeFloat(right - left, bottom - top);
                 }

@@ -607,7 +607,7 @@ namespace ElvaRo.RenderingEngine11
       else if (linePattern == LinePattern.SmallDot)
         linePatternScale = (int)Math.Round((double)iconWidth / 7);
       else if (linePattern == LinePattern.DashDot)
-        linePatternScale = (int)Math.Round((double)iconWidth / 2.4);
+        linePatternScale = (int)Math.Round(iconWidth / 2.4);
 
       RenderingEngine.DrawData dd = null;
 

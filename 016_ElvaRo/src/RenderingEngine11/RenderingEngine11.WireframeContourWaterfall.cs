@@ -49,7 +49,7 @@ namespace ElvaRo.RenderingEngine11
             else
             {
                 dd11 = new DrawData11(this);
-                ddWireframe = (DrawData)dd11;
+                ddWireframe = dd11;
             }
 
             // Normal optimization builds the vertex arrays directly here; any other setting
@@ -507,7 +507,7 @@ namespace ElvaRo.RenderingEngine11
                 else
                 {
                     dd11 = new DrawData11(this);
-                    ddContourLines = (DrawData)dd11;
+                    ddContourLines = dd11;
                 }
 
                 dd11.PrimitiveTopology = Direct3D.PrimitiveTopology.LineList;
@@ -604,7 +604,7 @@ namespace ElvaRo.RenderingEngine11
             {
                 dd11 = new DrawData11(this);
                 dd11.PrimitiveTopology = Direct3D.PrimitiveTopology.TriangleList;
-                dd = (DrawData)dd11;
+                dd = dd11;
             }
 
             // The vertex array is only reallocated when the grid size changes; otherwise it is
@@ -614,7 +614,7 @@ namespace ElvaRo.RenderingEngine11
                 dd11.V3NCI = new Vector3Normal3ColorInt[vertexCountWaterfallBody];
                 dd11.VertexCount = vertexCountWaterfallBody;
 
-                dd = (DrawData)dd11;
+                dd = dd11;
             }
 
             dd11.VertexStride = 28;
@@ -1011,7 +1011,7 @@ namespace ElvaRo.RenderingEngine11
                 dd11.PrimitiveTopology = Direct3D.PrimitiveTopology.TriangleList;
                 dd11.VertexStride = 28;
                 dd11.CurrentVectorSource = DrawData11.VectorSource.V3NCI;
-                dd = (DrawData)dd11;
+                dd = dd11;
             }
 
             DrawData11 ddEdge11 = null;
@@ -1030,7 +1030,7 @@ namespace ElvaRo.RenderingEngine11
                 ddEdge11.PrimitiveTopology = Direct3D.PrimitiveTopology.LineList;
                 ddEdge11.VertexStride = 16;
                 ddEdge11.CurrentVectorSource = DrawData11.VectorSource.V3CI;
-                ddEdge = (DrawData)ddEdge11;
+                ddEdge = ddEdge11;
             }
 
             Vector3[] aVertexArray = null;

@@ -586,7 +586,7 @@ namespace ElvaRo.RenderingEngine11
         }
         public override void Transform3DDrawDataPositions(RenderingEngine.DrawData mesh, ref SharpDX.Matrix scaling)
         {
-            if ((object)mesh is DrawData11)
+            if (mesh is DrawData11)
             {
                 DrawData11 dd = (object)mesh as DrawData11;
                 if (dd.V3NCI != null && 0 < dd.V3NCI.Length)
@@ -727,7 +727,7 @@ namespace ElvaRo.RenderingEngine11
         public override bool GetFirstXCoord(RenderingEngine.DrawData drawData, out float fX)
         {
             fX = float.MinValue;
-            if ((object)drawData is DrawData11)
+            if (drawData is DrawData11)
             {
                 DrawData11 dd11 = (object)drawData as DrawData11;
                 if (dd11.TV2 != null && 0 < dd11.TV2.Length)

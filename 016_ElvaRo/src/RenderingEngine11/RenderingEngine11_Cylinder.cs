@@ -142,19 +142,19 @@ namespace ElvaRo.RenderingEngine11
 				// Set top CAPS.
 
 				// 1st triangle.
-				vncis[curVert].Position.X = (float)prevVertices[0].X + centerx;
-				vncis[curVert].Position.Y = (float)prevVertices[0].Y;
-				vncis[curVert].Position.Z = (float)prevVertices[0].Z + centerz;
+				vncis[curVert].Position.X = prevVertices[0].X + centerx;
+				vncis[curVert].Position.Y = prevVertices[0].Y;
+				vncis[curVert].Position.Z = prevVertices[0].Z + centerz;
 				vncis[curVert++].Color = acolor;
 
-				vncis[curVert].Position.X = (float)currVertices[1].X + centerx;
-				vncis[curVert].Position.Y = (float)currVertices[1].Y;
-				vncis[curVert].Position.Z = (float)currVertices[1].Z + centerz;
+				vncis[curVert].Position.X = currVertices[1].X + centerx;
+				vncis[curVert].Position.Y = currVertices[1].Y;
+				vncis[curVert].Position.Z = currVertices[1].Z + centerz;
 				vncis[curVert++].Color = acolor;
 
-				vncis[curVert].Position.X = (float)prevVertices[1].X + centerx;
-				vncis[curVert].Position.Y = (float)prevVertices[1].Y;
-				vncis[curVert].Position.Z = (float)prevVertices[1].Z + centerz;
+				vncis[curVert].Position.X = prevVertices[1].X + centerx;
+				vncis[curVert].Position.Y = prevVertices[1].Y;
+				vncis[curVert].Position.Z = prevVertices[1].Z + centerz;
 				vncis[curVert++].Color = acolor;
 
 				int currIndex = 0;
@@ -162,35 +162,35 @@ namespace ElvaRo.RenderingEngine11
 				{
 					currIndex = i + 1;
 					// 1st triangle.
-					vncis[curVert].Position.X = (float)prevVertices[currIndex].X + centerx;
-					vncis[curVert].Position.Y = (float)prevVertices[currIndex].Y;
-					vncis[curVert].Position.Z = (float)prevVertices[currIndex].Z + centerz;
+					vncis[curVert].Position.X = prevVertices[currIndex].X + centerx;
+					vncis[curVert].Position.Y = prevVertices[currIndex].Y;
+					vncis[curVert].Position.Z = prevVertices[currIndex].Z + centerz;
 					vncis[curVert++].Color = acolor;
 
-					vncis[curVert].Position.X = (float)currVertices[currIndex].X + centerx;
-					vncis[curVert].Position.Y = (float)currVertices[currIndex].Y;
-					vncis[curVert].Position.Z = (float)currVertices[currIndex].Z + centerz;
+					vncis[curVert].Position.X = currVertices[currIndex].X + centerx;
+					vncis[curVert].Position.Y = currVertices[currIndex].Y;
+					vncis[curVert].Position.Z = currVertices[currIndex].Z + centerz;
 					vncis[curVert++].Color = acolor;
 
-					vncis[curVert].Position.X = (float)prevVertices[currIndex + 1].X + centerx;
-					vncis[curVert].Position.Y = (float)prevVertices[currIndex + 1].Y;
-					vncis[curVert].Position.Z = (float)prevVertices[currIndex + 1].Z + centerz;
+					vncis[curVert].Position.X = prevVertices[currIndex + 1].X + centerx;
+					vncis[curVert].Position.Y = prevVertices[currIndex + 1].Y;
+					vncis[curVert].Position.Z = prevVertices[currIndex + 1].Z + centerz;
 					vncis[curVert++].Color = acolor;
 
 					// 2nd triangle.
-					vncis[curVert].Position.X = (float)prevVertices[currIndex + 1].X + centerx;
-					vncis[curVert].Position.Y = (float)prevVertices[currIndex + 1].Y;
-					vncis[curVert].Position.Z = (float)prevVertices[currIndex + 1].Z + centerz;
+					vncis[curVert].Position.X = prevVertices[currIndex + 1].X + centerx;
+					vncis[curVert].Position.Y = prevVertices[currIndex + 1].Y;
+					vncis[curVert].Position.Z = prevVertices[currIndex + 1].Z + centerz;
 					vncis[curVert++].Color = acolor;
 
-					vncis[curVert].Position.X = (float)currVertices[currIndex].X + centerx;
-					vncis[curVert].Position.Y = (float)currVertices[currIndex].Y;
-					vncis[curVert].Position.Z = (float)currVertices[currIndex].Z + centerz;
+					vncis[curVert].Position.X = currVertices[currIndex].X + centerx;
+					vncis[curVert].Position.Y = currVertices[currIndex].Y;
+					vncis[curVert].Position.Z = currVertices[currIndex].Z + centerz;
 					vncis[curVert++].Color = acolor;
 
-					vncis[curVert].Position.X = (float)currVertices[currIndex + 1].X + centerx;
-					vncis[curVert].Position.Y = (float)currVertices[currIndex + 1].Y;
-					vncis[curVert].Position.Z = (float)currVertices[currIndex + 1].Z + centerz;
+					vncis[curVert].Position.X = currVertices[currIndex + 1].X + centerx;
+					vncis[curVert].Position.Y = currVertices[currIndex + 1].Y;
+					vncis[curVert].Position.Z = currVertices[currIndex + 1].Z + centerz;
 					vncis[curVert++].Color = acolor;
 				}
 				// currIndex now points to the last top arc point. The quad to the next point forms
@@ -198,34 +198,34 @@ namespace ElvaRo.RenderingEngine11
 				currIndex++;
 
 				// Last one.
-				vncis[curVert].Position.X = (float)prevVertices[currIndex + 0].X + centerx;
-				vncis[curVert].Position.Y = (float)prevVertices[currIndex + 0].Y;
-				vncis[curVert].Position.Z = (float)prevVertices[currIndex + 0].Z + centerz;
+				vncis[curVert].Position.X = prevVertices[currIndex + 0].X + centerx;
+				vncis[curVert].Position.Y = prevVertices[currIndex + 0].Y;
+				vncis[curVert].Position.Z = prevVertices[currIndex + 0].Z + centerz;
 				vncis[curVert++].Color = acolor;
 
-				vncis[curVert].Position.X = (float)currVertices[currIndex + 0].X + centerx;
-				vncis[curVert].Position.Y = (float)currVertices[currIndex + 0].Y;
-				vncis[curVert].Position.Z = (float)currVertices[currIndex + 0].Z + centerz;
+				vncis[curVert].Position.X = currVertices[currIndex + 0].X + centerx;
+				vncis[curVert].Position.Y = currVertices[currIndex + 0].Y;
+				vncis[curVert].Position.Z = currVertices[currIndex + 0].Z + centerz;
 				vncis[curVert++].Color = acolor;
 
-				vncis[curVert].Position.X = (float)prevVertices[currIndex + 1].X + centerx;
-				vncis[curVert].Position.Y = (float)prevVertices[currIndex + 1].Y;
-				vncis[curVert].Position.Z = (float)prevVertices[currIndex + 1].Z + centerz;
+				vncis[curVert].Position.X = prevVertices[currIndex + 1].X + centerx;
+				vncis[curVert].Position.Y = prevVertices[currIndex + 1].Y;
+				vncis[curVert].Position.Z = prevVertices[currIndex + 1].Z + centerz;
 				vncis[curVert++].Color = acolor;
 
-				vncis[curVert].Position.X = (float)prevVertices[currIndex + 1].X + centerx;
-				vncis[curVert].Position.Y = (float)prevVertices[currIndex + 1].Y;
-				vncis[curVert].Position.Z = (float)prevVertices[currIndex + 1].Z + centerz;
+				vncis[curVert].Position.X = prevVertices[currIndex + 1].X + centerx;
+				vncis[curVert].Position.Y = prevVertices[currIndex + 1].Y;
+				vncis[curVert].Position.Z = prevVertices[currIndex + 1].Z + centerz;
 				vncis[curVert++].Color = acolor;
 
-				vncis[curVert].Position.X = (float)currVertices[currIndex + 0].X + centerx;
-				vncis[curVert].Position.Y = (float)currVertices[currIndex + 0].Y;
-				vncis[curVert].Position.Z = (float)currVertices[currIndex + 0].Z + centerz;
+				vncis[curVert].Position.X = currVertices[currIndex + 0].X + centerx;
+				vncis[curVert].Position.Y = currVertices[currIndex + 0].Y;
+				vncis[curVert].Position.Z = currVertices[currIndex + 0].Z + centerz;
 				vncis[curVert++].Color = acolor;
 
-				vncis[curVert].Position.X = (float)currVertices[currIndex + 1].X + centerx;
-				vncis[curVert].Position.Y = (float)currVertices[currIndex + 1].Y;
-				vncis[curVert].Position.Z = (float)currVertices[currIndex + 1].Z + centerz;
+				vncis[curVert].Position.X = currVertices[currIndex + 1].X + centerx;
+				vncis[curVert].Position.Y = currVertices[currIndex + 1].Y;
+				vncis[curVert].Position.Z = currVertices[currIndex + 1].Z + centerz;
 				vncis[curVert++].Color = acolor;
 
 				// Set rounds.
@@ -233,35 +233,35 @@ namespace ElvaRo.RenderingEngine11
 				{
 					currIndex++;
 					// 1st triangle.
-					vncis[curVert].Position.X = (float)prevVertices[currIndex + 0].X + centerx;
-					vncis[curVert].Position.Y = (float)prevVertices[currIndex + 0].Y;
-					vncis[curVert].Position.Z = (float)prevVertices[currIndex + 0].Z + centerz;
+					vncis[curVert].Position.X = prevVertices[currIndex + 0].X + centerx;
+					vncis[curVert].Position.Y = prevVertices[currIndex + 0].Y;
+					vncis[curVert].Position.Z = prevVertices[currIndex + 0].Z + centerz;
 					vncis[curVert++].Color = acolor;
 
-					vncis[curVert].Position.X = (float)currVertices[currIndex + 0].X + centerx;
-					vncis[curVert].Position.Y = (float)currVertices[currIndex + 0].Y;
-					vncis[curVert].Position.Z = (float)currVertices[currIndex + 0].Z + centerz;
+					vncis[curVert].Position.X = currVertices[currIndex + 0].X + centerx;
+					vncis[curVert].Position.Y = currVertices[currIndex + 0].Y;
+					vncis[curVert].Position.Z = currVertices[currIndex + 0].Z + centerz;
 					vncis[curVert++].Color = acolor;
 
-					vncis[curVert].Position.X = (float)prevVertices[currIndex + 1].X + centerx;
-					vncis[curVert].Position.Y = (float)prevVertices[currIndex + 1].Y;
-					vncis[curVert].Position.Z = (float)prevVertices[currIndex + 1].Z + centerz;
+					vncis[curVert].Position.X = prevVertices[currIndex + 1].X + centerx;
+					vncis[curVert].Position.Y = prevVertices[currIndex + 1].Y;
+					vncis[curVert].Position.Z = prevVertices[currIndex + 1].Z + centerz;
 					vncis[curVert++].Color = acolor;
 
 					// 2nd triangle.
-					vncis[curVert].Position.X = (float)prevVertices[currIndex + 1].X + centerx;
-					vncis[curVert].Position.Y = (float)prevVertices[currIndex + 1].Y;
-					vncis[curVert].Position.Z = (float)prevVertices[currIndex + 1].Z + centerz;
+					vncis[curVert].Position.X = prevVertices[currIndex + 1].X + centerx;
+					vncis[curVert].Position.Y = prevVertices[currIndex + 1].Y;
+					vncis[curVert].Position.Z = prevVertices[currIndex + 1].Z + centerz;
 					vncis[curVert++].Color = acolor;
 
-					vncis[curVert].Position.X = (float)currVertices[currIndex + 0].X + centerx;
-					vncis[curVert].Position.Y = (float)currVertices[currIndex + 0].Y;
-					vncis[curVert].Position.Z = (float)currVertices[currIndex + 0].Z + centerz;
+					vncis[curVert].Position.X = currVertices[currIndex + 0].X + centerx;
+					vncis[curVert].Position.Y = currVertices[currIndex + 0].Y;
+					vncis[curVert].Position.Z = currVertices[currIndex + 0].Z + centerz;
 					vncis[curVert++].Color = acolor;
 
-					vncis[curVert].Position.X = (float)currVertices[currIndex + 1].X + centerx;
-					vncis[curVert].Position.Y = (float)currVertices[currIndex + 1].Y;
-					vncis[curVert].Position.Z = (float)currVertices[currIndex + 1].Z + centerz;
+					vncis[curVert].Position.X = currVertices[currIndex + 1].X + centerx;
+					vncis[curVert].Position.Y = currVertices[currIndex + 1].Y;
+					vncis[curVert].Position.Z = currVertices[currIndex + 1].Z + centerz;
 					vncis[curVert++].Color = acolor;
 				}
 
@@ -270,19 +270,19 @@ namespace ElvaRo.RenderingEngine11
 				currIndex++;
 
 				// 1st triangle.
-				vncis[curVert].Position.X = (float)prevVertices[currIndex + 1].X + centerx;
-				vncis[curVert].Position.Y = (float)prevVertices[currIndex + 1].Y;
-				vncis[curVert].Position.Z = (float)prevVertices[currIndex + 1].Z + centerz;
+				vncis[curVert].Position.X = prevVertices[currIndex + 1].X + centerx;
+				vncis[curVert].Position.Y = prevVertices[currIndex + 1].Y;
+				vncis[curVert].Position.Z = prevVertices[currIndex + 1].Z + centerz;
 				vncis[curVert++].Color = acolor;
 
-				vncis[curVert].Position.X = (float)prevVertices[currIndex + 0].X + centerx;
-				vncis[curVert].Position.Y = (float)prevVertices[currIndex + 0].Y;
-				vncis[curVert].Position.Z = (float)prevVertices[currIndex + 0].Z + centerz;
+				vncis[curVert].Position.X = prevVertices[currIndex + 0].X + centerx;
+				vncis[curVert].Position.Y = prevVertices[currIndex + 0].Y;
+				vncis[curVert].Position.Z = prevVertices[currIndex + 0].Z + centerz;
 				vncis[curVert++].Color = acolor;
 
-				vncis[curVert].Position.X = (float)currVertices[currIndex + 0].X + centerx;
-				vncis[curVert].Position.Y = (float)currVertices[currIndex + 0].Y;
-				vncis[curVert].Position.Z = (float)currVertices[currIndex + 0].Z + centerz;
+				vncis[curVert].Position.X = currVertices[currIndex + 0].X + centerx;
+				vncis[curVert].Position.Y = currVertices[currIndex + 0].Y;
+				vncis[curVert].Position.Z = currVertices[currIndex + 0].Z + centerz;
 				vncis[curVert++].Color = acolor;
 
 				// Exchange rotations.

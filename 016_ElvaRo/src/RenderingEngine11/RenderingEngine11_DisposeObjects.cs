@@ -225,7 +225,7 @@ namespace ElvaRo.RenderingEngine11
             // references the views and textures that are disposed next.
             if (m_context != null)
             {
-                m_context.OutputMerger.SetRenderTargets((DepthStencilView)null, (RenderTargetView)null);        // Clear render targets
+                m_context.OutputMerger.SetRenderTargets(null, (RenderTargetView)null);        // Clear render targets
             }
 
             DisposeItem(ref m_renderView);

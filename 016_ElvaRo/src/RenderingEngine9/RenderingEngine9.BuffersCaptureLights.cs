@@ -816,9 +816,9 @@ namespace ElvaRo.RenderingEngine9
                 }
                 // The direction is target minus position and is left unnormalized for the
                 // fixed-function light. The effect path below normalizes it.
-                li.Direction = new Vector3(((float)item.m_target.X - (float)li.Position.X),
-                                           ((float)item.m_target.Y - (float)li.Position.Y),
-                                           ((float)item.m_target.Z - (float)li.Position.Z));
+                li.Direction = new Vector3(((float)item.m_target.X - li.Position.X),
+                                           ((float)item.m_target.Y - li.Position.Y),
+                                           ((float)item.m_target.Z - li.Position.Z));
 
                 li.Falloff = (float)item.m_dSpotlightDistribution;
                 // The cone angle is given in degrees. Phi is the outer cone in radians and Theta

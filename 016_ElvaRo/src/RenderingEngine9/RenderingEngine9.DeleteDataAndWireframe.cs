@@ -74,21 +74,21 @@ namespace ElvaRo.RenderingEngine9
                 if (DD.Type == DrawDataType3D.TriangleListPrimitives)
                 {
                     // The cast gives the null literal a type, which selects the uint[] overload.
-                    DetectMouseHitCell(DD.PrimitiveVerticesWithNormals, (uint[])null, pickRay, iIndicesPerRow, out mouseHitColumn, out mouseHitRow, out distance);
+                    DetectMouseHitCell(DD.PrimitiveVerticesWithNormals, null, pickRay, iIndicesPerRow, out mouseHitColumn, out mouseHitRow, out distance);
                 }
             }
             else if (DD.PositionNormalTextured != null)
             {
                 if (DD.Type == DrawDataType3D.TexturedTriangleListPrimitives)
                 {
-                    DetectMouseHitCell(DD.PositionNormalTextured, (uint[])null, pickRay, iIndicesPerRow, out mouseHitColumn, out mouseHitRow, out distance);
+                    DetectMouseHitCell(DD.PositionNormalTextured, null, pickRay, iIndicesPerRow, out mouseHitColumn, out mouseHitRow, out distance);
                 }
             }
             else if (DD.PositionNormalValue != null)
             {
                 if (DD.Type == DrawDataType3D.TriangleListPrimitives)
                 {
-                    DetectMouseHitCell(DD.PositionNormalValue, (uint[])null, pickRay, iIndicesPerRow, out mouseHitColumn, out mouseHitRow, out distance);
+                    DetectMouseHitCell(DD.PositionNormalValue, null, pickRay, iIndicesPerRow, out mouseHitColumn, out mouseHitRow, out distance);
                 }
             }
         }

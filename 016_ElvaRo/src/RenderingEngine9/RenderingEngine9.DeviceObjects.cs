@@ -814,7 +814,7 @@ namespace ElvaRo.RenderingEngine9
 
             // Pixel and vertex shader effects
 
-            ShaderFlags shaderFlags = (ShaderFlags)0;
+            ShaderFlags shaderFlags = 0;
 
             // Backwards compatibility lets older compiled shaders load on the device.
             shaderFlags |= ShaderFlags.EnableBackwardsCompatibility;

@@ -99,7 +99,7 @@ namespace ElvaRo.RenderingEngine9
 								int nVertices = dxData.DxLineVertices.Length;
 								m_dxLine.Width = dxData.LineWidth;
 								m_dxLine.Pattern = (int) dxData.LinePattern;
-								m_dxLine.PatternScale = (float) dxData.LinePatternScale;
+								m_dxLine.PatternScale = dxData.LinePatternScale;
 								m_dxLine.Antialias = (RawBool) (m_AntiAliasState ==
 								                                ElvaRo.RenderingEngine.RenderingEngineBase.AntialiasState.Enabled);
 
@@ -150,7 +150,7 @@ namespace ElvaRo.RenderingEngine9
 							{
 								m_dxLine.Width = dxData.LineWidth;
 								m_dxLine.Pattern = (int) dxData.LinePattern;
-								m_dxLine.PatternScale = (float) dxData.LinePatternScale;
+								m_dxLine.PatternScale = dxData.LinePatternScale;
 								m_dxLine.Antialias = (RawBool) (m_AntiAliasState ==
 								                                ElvaRo.RenderingEngine.RenderingEngineBase.AntialiasState.Enabled);
 

@@ -540,7 +540,7 @@ namespace ElvaRo.RenderingEngine9
 						// this call.
 						m_dxLine.Width = dd.LineWidth;
 						m_dxLine.Pattern = (int)dd.LinePattern;
-						m_dxLine.PatternScale = (float)dd.LinePatternScale;
+						m_dxLine.PatternScale = dd.LinePatternScale;
 						m_dxLine.Antialias = dd.LineAntiAliasing != LineAntialias.None;
 
 						Vector3[] v = new Vector3[2];
@@ -619,7 +619,7 @@ namespace ElvaRo.RenderingEngine9
 					{
 						m_dxLine.Width = dd.LineWidth;
 						m_dxLine.Pattern = (int)dd.LinePattern;
-						m_dxLine.PatternScale = (float)dd.LinePatternScale;
+						m_dxLine.PatternScale = dd.LinePatternScale;
 						m_dxLine.Antialias = dd.LineAntiAliasing != LineAntialias.None;
 
 						SharpDX.Mathematics.Interop.RawColorBGRA clr;

@@ -109,7 +109,7 @@ namespace ElvaRo.RenderingEngine9
             ddi.TextureVertices[n].Rhw = 1;
             // The cell value goes into the texture V coordinate, so colour mapping is done by
             // texture lookup rather than per-vertex colour.
-            ddi.TextureVertices[n].Tv = (float)renderingPoints[i][j].Value;
+            ddi.TextureVertices[n].Tv = renderingPoints[i][j].Value;
 
             if (fromSurfacePoints)
               ddi.TextureVertices[n].Color = renderingPoints[i][j].Color;

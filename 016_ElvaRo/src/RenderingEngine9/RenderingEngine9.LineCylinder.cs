@@ -29,7 +29,7 @@ namespace ElvaRo.RenderingEngine9
             // current angle
             double angle = 0;
             // delta angle
-            double deltaAngle = (2 * Math.PI) / (double)slices;
+            double deltaAngle = (2 * Math.PI) / slices;
 
             // first cap vertices
             float currentColor = 0;
@@ -84,9 +84,9 @@ namespace ElvaRo.RenderingEngine9
                 // Radius and z advance in equal steps per stack, so the side tapers linearly from
                 // radius1 at the front cap to radius2 at the back cap. Example: radius1 2, radius2
                 // 1, stacks 4 gives radiusDelta -0.25.
-                float radiusDelta = (radius2 - radius1) / (float)stacks;
+                float radiusDelta = (radius2 - radius1) / stacks;
                 float radius = radius1;
-                float lengthDelta = length / (float)stacks;
+                float lengthDelta = length / stacks;
                 float l = -zmin;
                 float x1b = x2;
                 float y1b = y2;
@@ -128,7 +128,7 @@ namespace ElvaRo.RenderingEngine9
                         if (j == 0) color3 = color1;
                         else
                         {
-                            currentColor = (float)j / (float)(stacks - 1);
+                            currentColor = j / (float)(stacks - 1);
                             color3 = ColorLerp(color1, color2, currentColor);
                         }
                         // Colour fraction runs over stacks - 1, so with stacks 3 the stack edges

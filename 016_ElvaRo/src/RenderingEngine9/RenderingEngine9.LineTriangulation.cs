@@ -713,7 +713,7 @@ namespace ElvaRo.RenderingEngine9
 				bool addSegment = true;
 				while (fDist < fLenAll)
 				{
-					float fSlotLen = (float)pattern[state.iPatternSlotIndex];
+					float fSlotLen = pattern[state.iPatternSlotIndex];
 					float fRemainingInCurrentSlot = fSlotLen - state.fProcessedPatternLength;
 					state.fProcessedPatternLength = 0;
 					fDist += fRemainingInCurrentSlot;

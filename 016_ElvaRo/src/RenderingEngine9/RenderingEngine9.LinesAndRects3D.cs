@@ -630,8 +630,8 @@ namespace ElvaRo.RenderingEngine9
             {
             // Without the power-of-two limit, tiling is done by letting U and V run up to the tile
             // counts on a single quad. With 3×2 tiles, U runs 0..3 and V runs 0..2.
-            dMaxU = (float)tileCountWidth;
-            dMaxV = (float)tileCountHeight;
+            dMaxU = tileCountWidth;
+            dMaxV = tileCountHeight;
             }
           PointFloat[] a = new PointFloat[]
           {

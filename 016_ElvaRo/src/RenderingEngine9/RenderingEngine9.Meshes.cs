@@ -850,7 +850,7 @@ namespace ElvaRo.RenderingEngine9
                         }
                         else
                         {
-                            heightFraction = (float)j / (float)(stacks - 1);
+                            heightFraction = j / (float)(stacks - 1);
                             lc = ColorLerp(color2, color1, heightFraction);
                         }
 
@@ -919,7 +919,7 @@ namespace ElvaRo.RenderingEngine9
                         Vector3 edge2 = new Vector3(vertList[indList[indNro - 2]].Position.X - vertList[indList[indNro - 1]].Position.X,
                                                     vertList[indList[indNro - 2]].Position.Y - vertList[indList[indNro - 1]].Position.Y,
                                                     vertList[indList[indNro - 2]].Position.Z - vertList[indList[indNro - 1]].Position.Z);
-                        fNormal = (Vector3)Vector3.Normalize(Vector3.Cross(edge1, edge2));
+                        fNormal = Vector3.Normalize(Vector3.Cross(edge1, edge2));
                     }
                     for (uint k = vertNro - 4; k < vertNro; k++)
                         vertList[k].Normal = fNormal;

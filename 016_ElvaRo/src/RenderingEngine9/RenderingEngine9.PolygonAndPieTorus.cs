@@ -210,8 +210,8 @@ namespace ElvaRo.RenderingEngine9
 			// Fan hub points on the start and end planes. The top/right/bottom-right/bottom-left
 			// centre points become avNormalTextStart and the matching face points become
 			// avNormalTextEnd.
-			Vector3 edgeTopLeft = new Vector3((float)center.X + radiusInner + cornerRadiusOuter, edgeTop, z);
-			Vector3 edgeBottomLeft = new Vector3((float)center.X + radiusInner + cornerRadiusOuter, heightStart, z);
+			Vector3 edgeTopLeft = new Vector3(center.X + radiusInner + cornerRadiusOuter, edgeTop, z);
+			Vector3 edgeBottomLeft = new Vector3(center.X + radiusInner + cornerRadiusOuter, heightStart, z);
 
 			double angle2D = Math.PI;
 			for (int iterRound = 0; iterRound < (roundCount + 1);
@@ -231,8 +231,8 @@ namespace ElvaRo.RenderingEngine9
 				angle2D += angle2D_Step;
 			}
 
-			Vector3 edgeTopRight = new Vector3((float)center.X + radiusOuter - cornerRadiusOuter, edgeTop, z);
-			Vector3 edgeBottomRight = new Vector3((float)center.X + radiusOuter - cornerRadiusOuter, heightStart, z);
+			Vector3 edgeTopRight = new Vector3(center.X + radiusOuter - cornerRadiusOuter, edgeTop, z);
+			Vector3 edgeBottomRight = new Vector3(center.X + radiusOuter - cornerRadiusOuter, heightStart, z);
 
 			angle2D = Math.PI * 3.0 / 2.0;
 			for (int iterRound = 0; iterRound < (roundCount + 1);
@@ -253,8 +253,8 @@ namespace ElvaRo.RenderingEngine9
 			edgeTop = (float)(heightStart + cornerRadiusOuter);
 			edgeBottom = (float)(heightEnd - cornerRadiusOuter);
 
-			Vector3 edgeBottomRightTop = new Vector3((float)center.X + radiusOuter - cornerRadiusOuter, edgeBottom, z);
-			Vector3 edgeBottomRightBottom = new Vector3((float)center.X + radiusOuter - cornerRadiusOuter, heightEnd, z);
+			Vector3 edgeBottomRightTop = new Vector3(center.X + radiusOuter - cornerRadiusOuter, edgeBottom, z);
+			Vector3 edgeBottomRightBottom = new Vector3(center.X + radiusOuter - cornerRadiusOuter, heightEnd, z);
 
 			angle2D = 0;
 			for (int iterRound = 0; iterRound < (roundCount + 1);
@@ -272,8 +272,8 @@ namespace ElvaRo.RenderingEngine9
 				angle2D += angle2D_Step;
 			}
 
-			Vector3 edgeBottomLeftTop = new Vector3((float)center.X + radiusInner + cornerRadiusOuter, edgeBottom, z);
-			Vector3 edgeBottomLeftBottom = new Vector3((float)center.X + radiusInner + cornerRadiusOuter, heightEnd, z);
+			Vector3 edgeBottomLeftTop = new Vector3(center.X + radiusInner + cornerRadiusOuter, edgeBottom, z);
+			Vector3 edgeBottomLeftBottom = new Vector3(center.X + radiusInner + cornerRadiusOuter, heightEnd, z);
 
 			angle2D = PI_Per2Double;
 			for (int iterRound = 0; iterRound < (roundCount + 1);

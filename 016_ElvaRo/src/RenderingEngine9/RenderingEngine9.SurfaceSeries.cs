@@ -556,7 +556,7 @@ namespace ElvaRo.RenderingEngine9
 
 								float startValue = values[c, r];
 								float endValue = values[c + 1, r];
-								Vector3ColorInt[] patternedLineCoords = CreatePatterned3DHairLine(lineVertexPositions, (uint[])null, true, linePattern, linePatternScale, wireframeColorIndices);
+								Vector3ColorInt[] patternedLineCoords = CreatePatterned3DHairLine(lineVertexPositions, null, true, linePattern, linePatternScale, wireframeColorIndices);
 
 								for (int i = 0; i < patternedLineCoords.Length; i++)
 								{
@@ -564,7 +564,7 @@ namespace ElvaRo.RenderingEngine9
 									// their order in the list; e.g. 5 points from 10 to 30 give
 									// 10, 15, 20, 25, 30. A single returned point would divide by
 									// zero here.
-									float value = startValue + (float)i / (float)(patternedLineCoords.Length - 1) * (endValue - startValue);
+									float value = startValue + i / (float)(patternedLineCoords.Length - 1) * (endValue - startValue);
 									vertices.Add(new PositionValue(patternedLineCoords[i].Position, value));
 								}
 							}
@@ -575,11 +575,11 @@ namespace ElvaRo.RenderingEngine9
 
 								float startValue = values[c, r];
 								float endValue = values[c, r + 1];
-								Vector3ColorInt[] patternedLineCoords = CreatePatterned3DHairLine(lineVertexPositions, (uint[])null, true, linePattern, linePatternScale, wireframeColorIndices);
+								Vector3ColorInt[] patternedLineCoords = CreatePatterned3DHairLine(lineVertexPositions, null, true, linePattern, linePatternScale, wireframeColorIndices);
 
 								for (int i = 0; i < patternedLineCoords.Length; i++)
 								{
-									float value = startValue + (float)i / (float)(patternedLineCoords.Length - 1) * (endValue - startValue);
+									float value = startValue + i / (float)(patternedLineCoords.Length - 1) * (endValue - startValue);
 									vertices.Add(new PositionValue(patternedLineCoords[i].Position, value));
 								}
 							}
@@ -659,7 +659,7 @@ namespace ElvaRo.RenderingEngine9
 								wireframeColors[0] = lineColor;
 								wireframeColors[1] = lineColor;
 							}
-							Vector3ColorInt[] patternedLineCoords = CreatePatterned3DHairLine(lineVertexPositions, (uint[])null, true, linePattern, linePatternScale, wireframeColors);
+							Vector3ColorInt[] patternedLineCoords = CreatePatterned3DHairLine(lineVertexPositions, null, true, linePattern, linePatternScale, wireframeColors);
 
 							for (int i = 0; i < patternedLineCoords.Length; i++)
 							{
@@ -681,7 +681,7 @@ namespace ElvaRo.RenderingEngine9
 								wireframeColors[0] = lineColor;
 								wireframeColors[1] = lineColor;
 							}
-							Vector3ColorInt[] patternedLineCoords = CreatePatterned3DHairLine(lineVertexPositions, (uint[])null, true, linePattern, linePatternScale, wireframeColors);
+							Vector3ColorInt[] patternedLineCoords = CreatePatterned3DHairLine(lineVertexPositions, null, true, linePattern, linePatternScale, wireframeColors);
 
 							for (int i = 0; i < patternedLineCoords.Length; i++)
 							{

@@ -44,8 +44,8 @@ namespace ElvaRo.RenderingEngine9
 			m_dxDevice.VertexFormat = D3D.VertexFormat.PositionRhw | D3D.VertexFormat.Diffuse | D3D.VertexFormat.Texture1;
 			TransformedColoredTextured[] arrayOfVertecies = null;
 
-			float fImageWidth = (float)srcImageWidth;
-			float fImageHeight = (float)srcImageHeight;
+			float fImageWidth = srcImageWidth;
+			float fImageHeight = srcImageHeight;
 			int iDrawPrimCount = 0;
 			int iTintColor = bitmapTintColor.ToArgb();
 
@@ -204,11 +204,11 @@ namespace ElvaRo.RenderingEngine9
 
 						int iHorizDraws = 1;
 						if (srcImageWidth > 0)
-							iHorizDraws = (int)Math.Ceiling(fWidth / (float)srcImageWidth);
+							iHorizDraws = (int)Math.Ceiling(fWidth / srcImageWidth);
 
 						int iVertDraws = 1;
 						if (srcImageHeight > 0)
-							iVertDraws = (int)Math.Ceiling(fHeight / (float)srcImageHeight);
+							iVertDraws = (int)Math.Ceiling(fHeight / srcImageHeight);
 
 						iDrawPrimCount = iVertDraws * iHorizDraws * 2;
 						int iPrimCount = iHorizDraws * iVertDraws;
@@ -265,7 +265,7 @@ namespace ElvaRo.RenderingEngine9
 										// The last tile only shows the visible part of the image.
 										// For example, 250 wide in 100-pixel tiles leaves 50 for
 										// the last tile, so fur = 0.5 * m_fU.
-										fur = uvTemp.m_fU * (fise - fizx) / (float)srcImageWidth;
+										fur = uvTemp.m_fU * (fise - fizx) / srcImageWidth;
 									}
 									else
 									{
@@ -275,7 +275,7 @@ namespace ElvaRo.RenderingEngine9
 									if (rx == iVertDraws - 1)
 									{
 										fiye = fsy + fHeight;
-										fvb = uvTemp.m_fV * (fiye - fizy) / (float)srcImageHeight;
+										fvb = uvTemp.m_fV * (fiye - fizy) / srcImageHeight;
 									}
 									else
 									{
@@ -377,12 +377,12 @@ namespace ElvaRo.RenderingEngine9
 									// it. For example, width 40 on a 100-pixel image gives u1 0.4.
 									if (size.Width < srcImageWidth)
 									{
-										u1 = (size.Width / (float)srcImageWidth);
+										u1 = (size.Width / srcImageWidth);
 										x1 = x0 + size.Width;
 									}
 									if (size.Height < srcImageHeight)
 									{
-										v1 = (size.Height / (float)srcImageHeight);
+										v1 = (size.Height / srcImageHeight);
 										y1 = y0 + size.Height;
 									}
 									arrayOfVertecies[0].X = x0;
@@ -434,8 +434,8 @@ namespace ElvaRo.RenderingEngine9
 									arrayOfVertecies = new TransformedColoredTextured[4];
 									iVertexCount = 2;
 
-									iHorizDraws = (int)Math.Ceiling(fWidth / (float)srcImageWidth);
-									iVertDraws = (int)Math.Ceiling(fHeight / (float)srcImageHeight);
+									iHorizDraws = (int)Math.Ceiling(fWidth / srcImageWidth);
+									iVertDraws = (int)Math.Ceiling(fHeight / srcImageHeight);
 									arrayOfVertecies = new TransformedColoredTextured[4];
 									for (int i = 0; i < 4; i++)
 									{

@@ -196,8 +196,8 @@ namespace ElvaRo.RenderingEngine9 {
                 s.Dispose();
             }
             else if (m_surface != null && !m_surface.IsDisposed) {
-                m_iWidth = (int)m_surface.Description.Width;
-                m_iHeight = (int)m_surface.Description.Height;
+                m_iWidth = m_surface.Description.Width;
+                m_iHeight = m_surface.Description.Height;
             }
             else {
                 m_iWidth = 0;

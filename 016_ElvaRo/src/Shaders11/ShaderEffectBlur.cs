@@ -181,7 +181,7 @@ namespace ElvaRo.Shaders11
             
             // 16 bytes for this struct; that size is used both for the buffer's byte width and for
             // its structure stride.
-            int cbDataSize = (int)System.Runtime.InteropServices.Marshal.SizeOf(typeof(ConstantBuffer));
+            int cbDataSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(ConstantBuffer));
             
             // The buffer is created lazily on the first commit and then reused, since its size
             // never changes.

@@ -231,7 +231,7 @@ namespace ElvaRo.Shaders11
             GetVariableValue("ContourPaletteEntryCount", ref cbShader.ContourPaletteEntryCount);
 
             // 80 bytes for ConstantBufferIntensity.
-            int cbDataSize = (int)Marshal.SizeOf(typeof(ConstantBufferIntensity));
+            int cbDataSize = Marshal.SizeOf(typeof(ConstantBufferIntensity));
 
             // Always true for this struct; it only skips creation for a zero-size type.
             if (0 < cbDataSize)

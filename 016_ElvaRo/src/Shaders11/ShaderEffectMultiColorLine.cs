@@ -173,7 +173,7 @@ namespace ElvaRo.Shaders11
             GetVariableValue("PaletteMaxYCoordinate", ref cbData.PaletteMaxYCoordinate);
             GetVariableValue("MultiColorLinePaletteEntryCount", ref cbData.MultiColorLinePaletteEntryCount);
 
-            int cbDataSize = (int)Marshal.SizeOf(typeof(ConstantBuffer));
+            int cbDataSize = Marshal.SizeOf(typeof(ConstantBuffer));
 
             if (m_bufferCommon == null)
             {

@@ -31,7 +31,7 @@ namespace ElvaRo.RenderingDefinitions.InternalExtensions
 		{
 			// With X equal to zero, the division follows IEEE rules and gives an infinity or NaN
 			// instead of throwing.
-			return (double)src.Y / (double)src.X;
+			return src.Y / (double)src.X;
 		}
 
 

@@ -175,7 +175,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         // Bitmap export draws into an in-memory bitmap the size of the chart
                         // client area, which is saved in Flush.
                         m_bitmap = new Bitmap(m_dc.m_chart.m_iClientSizeW, m_dc.m_chart.m_iClientSizeH);
-                        m_graphics = System.Drawing.Graphics.FromImage((Image)m_bitmap);
+                        m_graphics = System.Drawing.Graphics.FromImage(m_bitmap);
                     }
                     else
                     {
@@ -199,7 +199,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         }
                         // A metafile needs a reference device context; a graphics on a bitmap of
                         // the client size supplies it, and it stays held until Flush releases it.
-                        m_g = System.Drawing.Graphics.FromImage((Image)m_bitmap);
+                        m_g = System.Drawing.Graphics.FromImage(m_bitmap);
 
                         if (m_mf != null)
                         {
@@ -210,7 +210,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         // EMF+ support can still show the file.
                         m_mf = new Metafile(m_fileName, m_g.GetHdc(), EmfType.EmfPlusDual);
 
-                        m_graphics = System.Drawing.Graphics.FromImage((Image)m_mf);
+                        m_graphics = System.Drawing.Graphics.FromImage(m_mf);
                     }
                     else
                     {
@@ -231,7 +231,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                             m_g.ReleaseHdc();
                             m_g.Dispose();
                         }
-                        m_g = System.Drawing.Graphics.FromImage((Image)m_bitmap);
+                        m_g = System.Drawing.Graphics.FromImage(m_bitmap);
 
                         if (m_mf != null)
                         {
@@ -244,7 +244,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         // EmfOnly writes plain EMF records, which the later conversion to WMF
                         // needs.
                         m_mf = new Metafile(m_strEmfTempFileForWMF, m_g.GetHdc(), EmfType.EmfOnly);
-                        m_graphics = System.Drawing.Graphics.FromImage((Image)m_mf);
+                        m_graphics = System.Drawing.Graphics.FromImage(m_mf);
                     }
                     else
                     {
@@ -279,7 +279,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                             view2D.m_bitmapForm = new Bitmap(m_dc.m_chart.m_iClientSizeW, m_dc.m_chart.m_iClientSizeH);
                         }
 
-                        m_graphics = System.Drawing.Graphics.FromImage((Image)view2D.m_bitmapForm);
+                        m_graphics = System.Drawing.Graphics.FromImage(view2D.m_bitmapForm);
                         // The resizing flag of the view is restored after the bitmap work.
                         view2D.m_bResizing = bResizing;
                     }
@@ -2460,7 +2460,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                     {
                         // Corners are spaced a third of a turn apart starting from straight up, so
                         // the triangle points upwards before the style angle applies.
-                        SharpDX.Matrix vertexMatrix = SharpDX.Matrix.RotationZ((float)((n11 + 1) * 2 * Math.PI / (float)count));
+                        SharpDX.Matrix vertexMatrix = SharpDX.Matrix.RotationZ((float)((n11 + 1) * 2 * Math.PI / count));
 
                         bNodes[n11] = SharpDX.Vector2.TransformCoordinate(start, vertexMatrix);
                         // The border triangle is scaled by the width plus two border widths and
@@ -4544,7 +4544,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             }
 
             ddGDIFloat.AddPoints(posCache);
-            ddGDIFloat.m_pen = new System.Drawing.Pen(System.Drawing.Color.FromArgb(properties.Color[iSeries].Color), (float)properties.LineWidth[iSeries]);
+            ddGDIFloat.m_pen = new System.Drawing.Pen(System.Drawing.Color.FromArgb(properties.Color[iSeries].Color), properties.LineWidth[iSeries]);
             // Round joins avoid miter spikes where steep segments meet.
             ddGDIFloat.m_pen.LineJoin = System.Drawing.Drawing2D.LineJoin.Round;
 
@@ -4587,7 +4587,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 }
             }
             ddGDIFloat.AddPoints(posCache);
-            ddGDIFloat.m_pen = new System.Drawing.Pen(System.Drawing.Color.FromArgb(properties.Color[iSeries].Color), (float)properties.LineWidth[iSeries]);
+            ddGDIFloat.m_pen = new System.Drawing.Pen(System.Drawing.Color.FromArgb(properties.Color[iSeries].Color), properties.LineWidth[iSeries]);
             ddGDIFloat.m_pen.LineJoin = System.Drawing.Drawing2D.LineJoin.Round;
 
             // Collect the DrawDataGdi to array.

@@ -1791,7 +1791,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 PointFloat[] aPoints = new PointFloat[dddgdi.m_points.Count];
                 for (int i = 0; i < iVertexCount; i++)
                 {
-                    aPoints[i] = new PointFloat((float)dddgdi.m_points[i].X, (float)dddgdi.m_points[i].Y);
+                    aPoints[i] = new PointFloat(dddgdi.m_points[i].X, dddgdi.m_points[i].Y);
                 }
 
                 // The highlight rebuilds the source's own triangle points in the highlight color.

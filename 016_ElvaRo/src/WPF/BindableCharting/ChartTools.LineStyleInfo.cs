@@ -10,7 +10,7 @@ namespace ElvaRo.WPF.BindableCharting
             return ElvaRo.RenderingEngine.RenderingEngineBase.CalcPolyLineStyleDrawDataInfo((float)lineStyle.m_dWidth,
                 (ElvaRo.RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
                 (ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
-                (ElvaRo.RenderingDefinitions.LineJointMitering)lineStyle.m_enumJointMitering);
+                lineStyle.m_enumJointMitering);
         }
     }
 }

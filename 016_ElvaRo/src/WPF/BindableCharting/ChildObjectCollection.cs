@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 // Removing at startIndex each time shifts the next item into that slot, so the
                 // same index walks the whole range.
-                removedItems[i] = (Freezable)this[startIndex];
+                removedItems[i] = this[startIndex];
                 RemoveAt(startIndex);
             }
             m_thisAsINotifyCollectionChanged.CollectionChanged += new NotifyCollectionChangedEventHandler(ChildObjectCollection_CollectionChanged);

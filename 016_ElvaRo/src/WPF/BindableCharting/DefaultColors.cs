@@ -418,8 +418,8 @@ namespace ElvaRo.WPF.BindableCharting
         /// FromArgb's byte parameters; the in-range constant 120 would convert without it.
         /// </summary>
         [Description("Line series cursor color")]
-        public static ColorWPF LineSeriesCursorWpf = ColorWPF.FromArgb((byte)120, Colors.Red.R, Colors.Red.G, Colors.Red.B);
-        internal static ColorWPF LineSeriesCursor = ColorWPF.FromArgb((byte)120, Colors.Red.R, Colors.Red.G, Colors.Red.B);
+        public static ColorWPF LineSeriesCursorWpf = ColorWPF.FromArgb(120, Colors.Red.R, Colors.Red.G, Colors.Red.B);
+        internal static ColorWPF LineSeriesCursor = ColorWPF.FromArgb(120, Colors.Red.R, Colors.Red.G, Colors.Red.B);
 
         #endregion
 

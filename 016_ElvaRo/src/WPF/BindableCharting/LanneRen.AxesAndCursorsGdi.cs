@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.BindableCharting
                             // top and bottom.
                             if (lineSeriesCursor.m_bSnapToPoints)
                             {
-                                trackX = (float)solveResult.NearestX;
+                                trackX = solveResult.NearestX;
                             }
                             else if (solveResult.PointCount == 1)
                             {
@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.BindableCharting
                         {
                             // The simple highlight is the line color mixed 50 percent toward
                             // white, with the alpha kept.
-                            highlightColor = lineSeriesCursor.m_lineStyle.m_color.CalculateGradient(ColorRD.FromArgb((int)lineSeriesCursor.m_lineStyle.m_color.A, ColorRD.White), 50.0);
+                            highlightColor = lineSeriesCursor.m_lineStyle.m_color.CalculateGradient(ColorRD.FromArgb(lineSeriesCursor.m_lineStyle.m_color.A, ColorRD.White), 50.0);
                         }
                         else if (lineSeriesCursor.m_mouseHighlight == Highlight.Blink)
                         {
@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                         // The highlight uses a temporary copy of the line style, so the cursor's
                         // own style is not changed. The copy is disposed right after drawing.
-                        LineStyle highlightLineStyle = new LineStyle((IChartNode)null);
+                        LineStyle highlightLineStyle = new LineStyle(null);
                         highlightLineStyle.m_color = highlightColor;
                         highlightLineStyle.m_enumAntiAliasing = lineSeriesCursor.m_lineStyle.m_enumAntiAliasing;
                         highlightLineStyle.m_enumJointMitering = lineSeriesCursor.m_lineStyle.m_enumJointMitering;
@@ -698,10 +698,10 @@ namespace ElvaRo.WPF.BindableCharting
                             ColorRD color3 = lineSeriesCursor.m_pointStyle.m_color3;
                             ColorRD colorBorder = lineSeriesCursor.m_pointStyle.m_colorBorder;
                             ColorRD colorBitmapImageTint = lineSeriesCursor.m_pointStyle.m_colorBitmapImageTint;
-                            lineSeriesCursor.m_pointStyle.m_color1 = lineSeriesCursor.m_pointStyle.m_color1.CalculateGradient(ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color1.A, ColorRD.White), 50.0);
-                            lineSeriesCursor.m_pointStyle.m_color2 = lineSeriesCursor.m_pointStyle.m_color2.CalculateGradient(ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color2.A, ColorRD.White), 50.0);
-                            lineSeriesCursor.m_pointStyle.m_color3 = lineSeriesCursor.m_pointStyle.m_color3.CalculateGradient(ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color3.A, ColorRD.White), 50.0);
-                            lineSeriesCursor.m_pointStyle.m_colorBorder = lineSeriesCursor.m_pointStyle.m_colorBorder.CalculateGradient(ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_colorBorder.A, ColorRD.White), 50.0);
+                            lineSeriesCursor.m_pointStyle.m_color1 = lineSeriesCursor.m_pointStyle.m_color1.CalculateGradient(ColorRD.FromArgb(lineSeriesCursor.m_pointStyle.m_color1.A, ColorRD.White), 50.0);
+                            lineSeriesCursor.m_pointStyle.m_color2 = lineSeriesCursor.m_pointStyle.m_color2.CalculateGradient(ColorRD.FromArgb(lineSeriesCursor.m_pointStyle.m_color2.A, ColorRD.White), 50.0);
+                            lineSeriesCursor.m_pointStyle.m_color3 = lineSeriesCursor.m_pointStyle.m_color3.CalculateGradient(ColorRD.FromArgb(lineSeriesCursor.m_pointStyle.m_color3.A, ColorRD.White), 50.0);
+                            lineSeriesCursor.m_pointStyle.m_colorBorder = lineSeriesCursor.m_pointStyle.m_colorBorder.CalculateGradient(ColorRD.FromArgb(lineSeriesCursor.m_pointStyle.m_colorBorder.A, ColorRD.White), 50.0);
                             lineSeriesCursor.m_pointStyle.m_colorBitmapImageTint = ColorRD.Gray;
                             foreach (var trackPoint in pointsInt)
                             {

@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.BindableCharting
       axisXtoUse.CoordToValueNonDPI((int)(textPosition.X + title.m_rectDraw.Width / 2), out axisVal, false);
 
       double valueY;
-      axisYtoUse.CoordToValueNonDPI((float)textPosition.Y, out valueY);
+      axisYtoUse.CoordToValueNonDPI(textPosition.Y, out valueY);
 
       title.m_pointMouseMoveValuePosition = new PointDouble2D(axisVal, valueY);
 
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.BindableCharting
       axisXtoUse.CoordToValueNonDPI((int)textPosition.X, out axisVal, false);
 
       double valueY;
-      axisYToUse.CoordToValueNonDPI((float)textPosition.Y, out valueY);
+      axisYToUse.CoordToValueNonDPI(textPosition.Y, out valueY);
 
       title.m_pointMouseMoveValuePosition = new PointDouble2D(axisVal, valueY);
 
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.BindableCharting
 
         if (position.X < m_viewXY.m_iMarginLeft)
         {
-          title.m_fMouseXRatioOutsideGraph = (float)position.X / (m_viewXY.m_iMarginLeft);
+          title.m_fMouseXRatioOutsideGraph = position.X / (m_viewXY.m_iMarginLeft);
           title.m_bMouseXAtLeftOfGraph = true;
 
           position = new PointFloat(title.m_fMouseXRatioOutsideGraph * m_viewXY.m_iMarginLeft - title.m_rectTextMeasured.Width / 2, position.Y);

@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.BindableCharting
             }
             
             bool _renderDepth = false;
-            if (!m_viewXY.PrepareSeriesForRendering(minimum, maximum, isGDI ? (IDisposable)m_rdGDI : (IDisposable)m_rd, sweepPageIndex, sweepPageCount, m_viewXY.m_listDigitalLineSeries.ToBlockSeriesList(), out _renderDepth))
+            if (!m_viewXY.PrepareSeriesForRendering(minimum, maximum, isGDI ? m_rdGDI : m_rd, sweepPageIndex, sweepPageCount, m_viewXY.m_listDigitalLineSeries.ToBlockSeriesList(), out _renderDepth))
             {
                 return;
             }

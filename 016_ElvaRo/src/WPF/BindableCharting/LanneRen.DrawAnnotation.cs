@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.BindableCharting
             ElvaRo.RenderingDefinitions.RectangleRD rectLeftMarginClip = new ElvaRo.RenderingDefinitions.RectangleRD(0,
                                                         0,
                                                         m_viewXY.m_drawRoundGraphRectInside.Left,
-                                                        (float)m_iClientSizeH);
+                                                        m_iClientSizeH);
 
             // The top and bottom strips are only as wide as the graph. The left and right strips
             // cover the full height, so the corners are still covered.

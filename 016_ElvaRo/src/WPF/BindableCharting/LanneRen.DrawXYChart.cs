@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.BindableCharting
             m_viewXY.CalculateYAxisWidths(m_iClientSizeW - m_iMarginLeft - m_iMarginRight, m_measureString);
 
             m_viewXY.UpdateYAxisTopAndHeight();
-            m_rd.SetMargins((int)m_viewXY.m_iMarginLeft, (int)m_viewXY.m_iMarginTop, (int)m_viewXY.m_iMarginRight, (int)m_viewXY.m_iMarginBottom);
+            m_rd.SetMargins(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_viewXY.m_iMarginRight, m_viewXY.m_iMarginBottom);
 
             m_viewXY.m_drawRoundGraphRect = m_viewXY.GetMarginsRectNonDPI();
 

@@ -423,11 +423,11 @@ namespace ElvaRo.WPF.BindableCharting
 
                 if (axisY.m_bCustomTicksEnabled)
                     aColor[j] = iColorData;
-                pts[j].X = (float)x;
-                pts[j++].Y = (float)fTopY;
+                pts[j].X = x;
+                pts[j++].Y = fTopY;
                 if (axisY.m_bCustomTicksEnabled)
                     aColor[j] = iColorData;
-                pts[j].X = (float)x;
+                pts[j].X = x;
                 pts[j++].Y = (float)(fTopY + fSegmentHeight);
                 bTopAndBottomTickAdded = true;
                 for (int i = 0; i < dMajorValues.Length; i++)
@@ -472,11 +472,11 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     if (axisY.m_bCustomTicksEnabled)
                         aColor[j] = iColorData;
-                    pts[j].X = (float)x;
-                    pts[j++].Y = (float)fTopY;
+                    pts[j].X = x;
+                    pts[j++].Y = fTopY;
                     if (axisY.m_bCustomTicksEnabled)
                         aColor[j] = iColorData;
-                    pts[j].X = (float)x;
+                    pts[j].X = x;
                     pts[j++].Y = (float)(fTopY + fSegmentHeight);
                     bTopAndBottomTickAdded = true;
                 }
@@ -486,12 +486,12 @@ namespace ElvaRo.WPF.BindableCharting
                 // pair.
                 for (int i = 0; i < axisY.m_aMinorTickPoints.Length / 2; i++)
                 {
-                    pts[j].X = (float)iMinLeft;
+                    pts[j].X = iMinLeft;
                     pts[j].Y = axisY.m_aMinorTickPoints[i*2].Y;
                     if (axisY.m_bCustomTicksEnabled)
                         aColor[2 + j] = iColorData;
                     j++;
-                    pts[j].X = (float)iMinRight;
+                    pts[j].X = iMinRight;
                     pts[j].Y = axisY.m_aMinorTickPoints[i*2+1].Y;
                     if (axisY.m_bCustomTicksEnabled)
                         aColor[2 + j] = iColorData;
@@ -505,11 +505,11 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 if (axisY.m_bCustomTicksEnabled)
                     aColor[j] = iColorData;
-                pts[j].X = (float)x;
-                pts[j++].Y = (float)fTopY;
+                pts[j].X = x;
+                pts[j++].Y = fTopY;
                 if (axisY.m_bCustomTicksEnabled)
                     aColor[j] = iColorData;
-                pts[j].X = (float)x;
+                pts[j].X = x;
                 pts[j++].Y = (float)(fTopY + fSegmentHeight);
                 bTopAndBottomTickAdded = true;
             }

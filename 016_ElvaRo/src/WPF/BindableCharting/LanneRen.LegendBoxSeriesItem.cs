@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.BindableCharting
                             // Each vertex is colored by its height above the icon bottom, from 0%
                             // at the bottom to 100% at the top, so the fill gradient runs
                             // vertically. For example, a vertex at the half row gets 50%.
-                            double dPercent = (100.0f * (((float)iY3 - HighLowArray[i].Y) / (float)iconHeight));
+                            double dPercent = (100.0f * ((iY3 - HighLowArray[i].Y) / iconHeight));
                             rdcLine[i] = psb.m_fill.m_color.CalculateGradient(psb.m_fill.m_colorGradient, dPercent);
                         }
 
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.BindableCharting
                         M.ColorRD[] rdcLine = new M.ColorRD[iLen];
                         for(int i = 0; i < iLen; i++)
                         {
-                            double dPercent = (100.0f * (((float)iY3 - HighLowArray[i].Y) / (float)iconHeight));
+                            double dPercent = (100.0f * ((iY3 - HighLowArray[i].Y) / iconHeight));
                             rdcLine[i] = psb.m_fill.m_color.CalculateGradient(psb.m_fill.m_colorGradient, dPercent);
                         }
 
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.BindableCharting
                             // A border with anti-aliasing value 0 is drawn with the renderer's
                             // current setting. Any other value turns anti-aliasing on. The saved
                             // state is restored below in either case.
-                            if((int)psb.m_lineStyle.m_enumAntiAliasing == 0)
+                            if(psb.m_lineStyle.m_enumAntiAliasing == 0)
                             {
                                 m_rd.DrawWithDrawData(psb.m_ddLegendBoxIconBorder);
                             }

@@ -272,8 +272,8 @@ namespace ElvaRo.WPF.BindableCharting
 		private static ElvaRo.RenderingDefinitions.RectangleRD CalculateLegendBoxClientAreaRectangle(ElvaRo.WPF.BindableCharting.Views.LegendBoxBase legendBoxBase, bool isGdi = false)
 		{
 			ElvaRo.RenderingDefinitions.RectangleRD legendBoxClientRectangle = legendBoxBase.m_borderRect;
-			legendBoxClientRectangle.X += (float)legendBoxBase.m_iBorderWidth;
-			legendBoxClientRectangle.Y += (float)legendBoxBase.m_iBorderWidth;
+			legendBoxClientRectangle.X += legendBoxBase.m_iBorderWidth;
+			legendBoxClientRectangle.Y += legendBoxBase.m_iBorderWidth;
 			legendBoxClientRectangle.Width -= (float)legendBoxBase.m_iBorderWidth * 2;
 			legendBoxClientRectangle.Height -= (float)legendBoxBase.m_iBorderWidth * 2;
 

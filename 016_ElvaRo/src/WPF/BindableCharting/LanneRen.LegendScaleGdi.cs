@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.BindableCharting
             // draw rectangles
             //------------------------------------------------
             RectangleRD rect1 = new RectangleRD(fBoxX, fBoxY, rStepWidth, scaleDim2);
-            LineStyle ls1 = new LineStyle((IChartNode)null);
+            LineStyle ls1 = new LineStyle(null);
             Fill f1 = null;
             float graphWidth = (float)sizeGrid.Width;
             float graphHeight = (float)sizeGrid.Height;
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.BindableCharting
                         ls1.Dispose();
                     }
 
-                    ls1 = new LineStyle((IChartNode)null);
+                    ls1 = new LineStyle(null);
                     ls1.m_color = bs.m_scaleBorderColor;
                     ls1.m_dWidth = scaleBorderWidth;
                     ls1.m_enumPattern = LinePattern.Solid;
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // not shift right because of it.
                 RectangleRD r = new RectangleRD(newLeft - contourLw, fBoxY, contourLw, scaleDim2);
                 listContourRect.Add(r);
-                Fill f = new Fill((IChartNode)null);
+                Fill f = new Fill(null);
                 f.m_color = GetLegendBoxSurfaceSeparatorColor(series, listPalettes, 0);
                 f.m_enumStyle = RectFillStyle.ColorOnly;
                 f.m_enumGradientFillType = GradientFill.Solid;
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     RectangleRD r = new RectangleRD(newLeft + rStepWidth - contourLw, fBoxY, contourLw, scaleDim2);
                     listContourRect.Add(r);
-                    Fill f = new Fill((IChartNode)null);
+                    Fill f = new Fill(null);
                     f.m_color = GetLegendBoxSurfaceSeparatorColor(series, listPalettes, idx);
                     f.m_enumStyle = RectFillStyle.ColorOnly;
                     f.m_enumGradientFillType = GradientFill.Solid;
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.BindableCharting
             if (0.0f < contourLw)
             {
                 RectangleRD rect2 = new RectangleRD(newLeft + rStepWidth, fBoxY, contourLw, scaleDim2);
-                Fill f = new Fill((IChartNode)null);
+                Fill f = new Fill(null);
                 f.m_color = GetLegendBoxSurfaceSeparatorColor(series, listPalettes, 0);
                 f.m_enumGradientFillType = GradientFill.Solid;
                 f.m_enumStyle = RectFillStyle.ColorOnly;
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.BindableCharting
                 if ((0.0f < contourLw) && (idx < cPalettes - 1))
                 {
                     RectangleRD r = new RectangleRD(iX + fLeft + rStepWidth, fBoxY, contourLw, scaleDim2);
-                    Fill f = new Fill((IChartNode)null);
+                    Fill f = new Fill(null);
                     f.m_color = GetLegendBoxSurfaceSeparatorColor(series, listPalettes, idx);
                     f.m_enumGradientFillType = GradientFill.Solid;
                     f.m_enumStyle = RectFillStyle.ColorOnly;

@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         private LineStyle CopyLineStyle(LineStyle lineStyle)
         {
-            return new LineStyle((IChartNode)null)
+            return new LineStyle(null)
                 {
                     m_color = lineStyle.m_color,
                     m_enumAntiAliasing = lineStyle.m_enumAntiAliasing,

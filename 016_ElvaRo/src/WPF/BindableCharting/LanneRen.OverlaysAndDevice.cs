@@ -118,11 +118,11 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 // The clip is set to the legend box area, so the legend contents drawn after this
                 // return are clipped to it.
-                m_rdGDI.SetClipRect(new RectangleRD((float)x, (float)y, (float)width, (float)height));
+                m_rdGDI.SetClipRect(new RectangleRD(x, y, width, height));
             }
             else
             {
-                m_rd.SetClipRect(new RectangleRD((float)x, (float)y, (float)width, (float)height));
+                m_rd.SetClipRect(new RectangleRD(x, y, width, height));
             }
 
             // Scroll bars are drawn only when the box does not size itself, and only on the

@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.BindableCharting
             // horizontal DPI factor. For example, a base of 13 at a factor of 1.5 gives 19. This
             // line reads legendBox before the null check on the next line, so that check does not
             // guard it.
-            legendBox.m_iLegendBoxCheckBoxSize = (int)((float)legendBox.m_iLegendBoxCheckBoxSizeBase * (float)m_fDPIXCoeff);
+            legendBox.m_iLegendBoxCheckBoxSize = (int)(legendBox.m_iLegendBoxCheckBoxSizeBase * m_fDPIXCoeff);
             if (legendBox != null) legendBox.SetSubNodeOwners(m_viewPolar);
 			const int iItemRowRightMargin = 5;
             List<RoundItemBase> listPolarSeries = m_viewPolar.GetAllPolarSeries();

@@ -314,9 +314,9 @@ namespace ElvaRo.WPF.BindableCharting
                                 // that same axis. Unbound annotations use the first X axis's
                                 // minimum and maximum and no active range, so they are drawn in
                                 // every axis pass.
-                                if((object)ann.m_axisX != null)
+                                if(ann.m_axisX != null)
                                 {
-                                    if((object)ann.m_axisX == (object)axisX)
+                                    if(ann.m_axisX == axisX)
                                         this.DrawAnnotation(ann.m_axisX.m_dMinimum, ann.m_axisX.m_dMaximum, sweepPageIndex, sweepPageCount, rect, ann, activeAxisRange);
                                 }
                                 else

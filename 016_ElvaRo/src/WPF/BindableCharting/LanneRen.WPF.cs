@@ -821,7 +821,7 @@ namespace ElvaRo.WPF.BindableCharting
                     break;
                 case ChartTitleAlignment.TopRightMargin:
                     fLeftMargin =
-                        (float)((float)m_iClientSizeW -
+                        (float)(m_iClientSizeW -
                         fRightMargin +
                         m_title.m_offset.m_iX -
                         (border == BorderType.Outer ? fPaddingY : 0));
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.BindableCharting
                     break;
                 case ChartTitleAlignment.BottomRightMargin:
                     fLeftMargin =
-                        (float)((float)m_iClientSizeW -
+                        (float)(m_iClientSizeW -
                         fRightMargin +
                         m_title.m_offset.m_iX -
                         (border == BorderType.Outer ? fPaddingY : 0));
@@ -844,7 +844,7 @@ namespace ElvaRo.WPF.BindableCharting
                     break;
                 case ChartTitleAlignment.TopRight:
                     fLeftMargin =
-                        (int)m_iClientSizeW +
+                        m_iClientSizeW +
                         m_title.m_offset.m_iX -
                         (border == BorderType.Outer ? fPaddingY : 0);
                     fTopMargin +=
@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.BindableCharting
                     break;
                 case ChartTitleAlignment.BottomRight:
                     fLeftMargin =
-                        (int)m_iClientSizeW +
+                        m_iClientSizeW +
                         m_title.m_offset.m_iX -
                         (border == BorderType.Outer ? fPaddingY : 0);
                     fTopMargin +=
@@ -873,7 +873,7 @@ namespace ElvaRo.WPF.BindableCharting
                     break;
                 case ChartTitleAlignment.RightCenter:
                     fLeftMargin =
-                        (int)m_iClientSizeW +
+                        m_iClientSizeW +
                         m_title.m_offset.m_iX -
                         (border == BorderType.Outer ? fPaddingY : 0);
                     fTopMargin +=

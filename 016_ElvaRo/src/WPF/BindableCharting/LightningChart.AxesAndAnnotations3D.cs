@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.BindableCharting
                     if (m_view3D.m_listAnnotations[nIndex] != null && m_view3D.m_listAnnotations[nIndex].m_bVisible)
                     {
                         listAnnotToDraw.Add(
-                            (Annotation3DBase)m_view3D.m_listAnnotations[nIndex]);
+                            m_view3D.m_listAnnotations[nIndex]);
                     }
                 }
             }
@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.BindableCharting
                     if (m_viewPie3D.m_listAnnotations[nIndex] != null && m_viewPie3D.m_listAnnotations[nIndex].m_bVisible)
                     {
                         listAnnotToDraw.Add(
-                            (Annotation3DBase)m_viewPie3D.m_listAnnotations[nIndex]);
+                            m_viewPie3D.m_listAnnotations[nIndex]);
                     }
                 }
             }

@@ -220,8 +220,8 @@ namespace ElvaRo.WPF.BindableCharting {
                       var gapDistance = 0F;
                       var hasOverlappingEnabledScaleBreaks = axisX.HasOverlappingEnabledScaleBreaks(sweepPageIndex);
                       // A range with no scale break, or a negative index, adds no gap.
-                      if (axisRange.ScaleBreakIndex != null && (int) axisRange.ScaleBreakIndex >= 0) {
-                        gapDistance = (float) axisX.m_listScaleBreaks[(int) axisRange.ScaleBreakIndex].m_dGap;
+                      if (axisRange.ScaleBreakIndex != null && axisRange.ScaleBreakIndex >= 0) {
+                        gapDistance = (float) axisX.m_listScaleBreaks[axisRange.ScaleBreakIndex].m_dGap;
                       }
                       // On every range after the first in a frame, the band starts at the edge
                       // where the previous range's band ended, so overlapping scale-break segments

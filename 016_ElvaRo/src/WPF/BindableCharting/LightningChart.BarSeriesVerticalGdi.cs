@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 										bool bUseRectangleTop = false;
 
-										int iOffset = (int)barSeries.m_labelStyle.m_iDistance;
+										int iOffset = barSeries.m_labelStyle.m_iDistance;
 										float fOuterBorderWidth = (float)barSeries.m_labelStyle.m_border.m_dWidth;
 										// In Overlap and Stack modes, a negative bar grows the
 										// other way, so top and bottom swap with the sign of the
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											enumAlignmentV = Alignment.Near;
 
-											fTextY -= (int)barSeries.m_labelStyle.m_iDistance;
+											fTextY -= barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												fTextY -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
@@ -627,7 +627,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											enumAlignmentV = Alignment.Far;
 
-											fTextY += (int)barSeries.m_labelStyle.m_iDistance;
+											fTextY += barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												fTextY += (float)barSeries.m_labelStyle.m_border.m_dWidth;
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											enumAlignmentV = Alignment.Far;
 
-											fTextY += (int)barSeries.m_labelStyle.m_iDistance;
+											fTextY += barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												fTextY += (float)barSeries.m_labelStyle.m_border.m_dWidth;
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											enumAlignmentV = Alignment.Near;
 
-											fTextY -= (int)barSeries.m_labelStyle.m_iDistance;
+											fTextY -= barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												fTextY -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											enumAlignmentH = Alignment.Near;
 
-											iTextX -= (int)barSeries.m_labelStyle.m_iDistance;
+											iTextX -= barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												iTextX -= (int)barSeries.m_labelStyle.m_border.m_dWidth;
@@ -682,7 +682,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											enumAlignmentH = Alignment.Far;
 
-											iTextX += (int)barSeries.m_labelStyle.m_iDistance;
+											iTextX += barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												iTextX += (int)barSeries.m_labelStyle.m_border.m_dWidth;
@@ -703,7 +703,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											enumAlignmentH = Alignment.Far;
 
-											iTextX += (int)barSeries.m_labelStyle.m_iDistance;
+											iTextX += barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												iTextX += (int)barSeries.m_labelStyle.m_border.m_dWidth;
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											enumAlignmentH = Alignment.Near;
 
-											iTextX -= (int)barSeries.m_labelStyle.m_iDistance;
+											iTextX -= barSeries.m_labelStyle.m_iDistance;
 											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
 											{
 												iTextX -= (int)barSeries.m_labelStyle.m_border.m_dWidth;

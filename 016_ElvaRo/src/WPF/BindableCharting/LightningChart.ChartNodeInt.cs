@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.BindableCharting
                     m_bUpdateAutomaticMargins = true;
                 }
             }
-            else if (changedItem != null && changedItem == (object)m_fillBackground)
+            else if (changedItem != null && changedItem == m_fillBackground)
             {
                 m_iColorRenderDeviceClear = m_fillBackground.m_color.ToArgb();
                 HighqualityFontConflictCheck();

@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.BindableCharting
 			int iBarH = (int)scrollBar.m_size.m_dHeight;
 			// Only the XY view adjusts the bar to the graph margins; other charts use the offset
 			// and size as given.
-			if ((int)m_chartType == (int)ChartType.ViewXY)
+			if (m_chartType == (int)ChartType.ViewXY)
 			{
 				switch (scrollBar.m_alignment)
 				{

@@ -110,8 +110,8 @@ namespace ElvaRo.WPF.BindableCharting
                             // When not dragging, the drawn position is converted back to axis
                             // values so a drag started later begins from the current point. The
                             // first X and Y axes are used as fallbacks.
-                            AxisX X = axisX; if (X == null) X = (this.m_viewXY.m_listXAxes != null) ? this.m_viewXY.m_listXAxes[0] : (AxisX)null;
-                            AxisY Y = em.m_axisY; if (Y == null) Y = (this.m_viewXY.m_listYAxes != null) ? this.m_viewXY.m_listYAxes[0] : (AxisY)null;
+                            AxisX X = axisX; if (X == null) X = (this.m_viewXY.m_listXAxes != null) ? this.m_viewXY.m_listXAxes[0] : null;
+                            AxisY Y = em.m_axisY; if (Y == null) Y = (this.m_viewXY.m_listYAxes != null) ? this.m_viewXY.m_listYAxes[0] : null;
                             double valx, valy;
                             X.CoordToValueNonDPI((int)xCoord + em.m_iDraggedOffsetStartX, out valx, em.m_bClipInsideGraph);
                             Y.CoordToValueNonDPI(yCoord, out valy);

@@ -49,9 +49,9 @@ namespace ElvaRo.WPF.BindableCharting
 			
 			float fContourLineWidth = (float)contourLineWidth;
 			
-			float fScaleBorderWidth = (float)lbaseSurface.m_iScaleBorderWidth;
-			float fScaleSizeDim1 = (float)lbaseSurface.m_iScaleSizeDim1;
-			float fScaleSizeDim2 = (float)lbaseSurface.m_iScaleSizeDim2;
+			float fScaleBorderWidth = lbaseSurface.m_iScaleBorderWidth;
+			float fScaleSizeDim1 = lbaseSurface.m_iScaleSizeDim1;
+			float fScaleSizeDim2 = lbaseSurface.m_iScaleSizeDim2;
 			float fLeft = (float)(pointScaleBoxStartOffset.X + fScaleBorderWidth);
 			float fTop = (float)(pointScaleBoxStartOffset.Y + fScaleBorderWidth);
 			ColorD colorText = legendBox.m_colorSeriesValue;
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.BindableCharting
 			List<PaletteStep> listPalettes, int palette, float fXStep, float fYStep, bool gradient, bool reversed) {
 			// A working copy is used so the series' own line style is never changed; it is
 			// disposed before returning.
-			LineStyle lineStyleTemp = new LineStyle((IChartNode)null);
+			LineStyle lineStyleTemp = new LineStyle(null);
 			lineStyleTemp.m_color = lineStyle.m_color;
 			lineStyleTemp.m_enumPattern = lineStyle.m_enumPattern;
 			lineStyleTemp.m_enumJointMitering = LineJointMitering.Mitered;

@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.BindableCharting
                         points[1] = new PointFloat(i, j - fYStep);
                         // A temporary style copies every appearance setting except colour. It is
                         // disposed once its draw data has been made.
-                        var ls = new LineStyle((IChartNode)null);
+                        var ls = new LineStyle(null);
                         ls.m_color = colorPrevious.CalculateGradient(color, Percent);
                         ls.m_enumAntiAliasing=lineStyle.m_enumAntiAliasing;
                         ls.m_enumJointMitering=lineStyle.m_enumJointMitering;
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.BindableCharting
             for (float j = fBottom; fBottom - fScaleH < j; j -= fYStep)    //starts  from the bottom  
             {
 
-                LineStyle ls = new LineStyle((IChartNode)null);
+                LineStyle ls = new LineStyle(null);
                 ls.m_enumAntiAliasing=lineStyle.m_enumAntiAliasing;
                 ls.m_enumJointMitering=lineStyle.m_enumJointMitering;
                 ls.m_enumPattern=lineStyle.m_enumPattern;
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.BindableCharting
                     checkBoxY +=  (int) (titleRowW - lbSurface.m_iScaleSizeDim1);
                 }
                 // Rotated rows are shifted left by half a row height.
-                iScaleX = posX + (int)(iRow * iRowHeightOnTitle + pointTitleStartOffset.X - iRowHeightOnTitle / 2);
+                iScaleX = posX + (iRow * iRowHeightOnTitle + pointTitleStartOffset.X - iRowHeightOnTitle / 2);
                 iScaleY = posY + pointTitleStartOffset.Y;
                 
                 for (int iMultipierIndex = 0; iMultipierIndex < strSeriesTitleArray.Length; iMultipierIndex++)
@@ -538,15 +538,15 @@ namespace ElvaRo.WPF.BindableCharting
             // The title rectangle is stored on the series for legend box mouse hit-testing.
             if (series is SeriesBaseXY)
             {
-                (series as SeriesBaseXY).m_lbMouseObject.m_rectLegendBoxTitleText = new Rectangle(iScaleX, iScaleY, iSeriesTitleMaxW, (int)iHeight);
+                (series as SeriesBaseXY).m_lbMouseObject.m_rectLegendBoxTitleText = new Rectangle(iScaleX, iScaleY, iSeriesTitleMaxW, iHeight);
             }
             else if (series is SeriesBase3D)
             {
-                (series as SeriesBase3D).m_lbMouseObject.m_rectLegendBoxTitleText = new Rectangle(iScaleX, iScaleY, iSeriesTitleMaxW, (int)iHeight);
+                (series as SeriesBase3D).m_lbMouseObject.m_rectLegendBoxTitleText = new Rectangle(iScaleX, iScaleY, iSeriesTitleMaxW, iHeight);
             }
             else if (series is PointLineSeriesPolar)
             {
-                (series as PointLineSeriesPolar).m_lbMouseObject.m_rectLegendBoxTitleText = new Rectangle(iScaleX, iScaleY, iSeriesTitleMaxW, (int)iHeight);
+                (series as PointLineSeriesPolar).m_lbMouseObject.m_rectLegendBoxTitleText = new Rectangle(iScaleX, iScaleY, iSeriesTitleMaxW, iHeight);
             }
 
             if (lbSurface != null && lbSurface.m_bVisible)

@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.BindableCharting
                     {
                         // Block series have no LineStyle of their own, so a temporary one is built
                         // from the block's width and colour and disposed after use.
-                        LineStyle ls = new LineStyle((IChartNode)null);
+                        LineStyle ls = new LineStyle(null);
                         ls.Width = block.m_dLineWidth;
                         ls.Pattern = LinePattern.Solid;
                         ls.Color = (System.Windows.Media.Color)block.m_color;
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.BindableCharting
                             // plus open/close ticks drawn as a polyline. The up ticks run from low
                             // on the left to high on the right; the down ticks are reversed. The
                             // temporary style is disposed at the end.
-                            LineStyle ls = new LineStyle((IChartNode)null);
+                            LineStyle ls = new LineStyle(null);
                             ls.m_color = ds.m_colorStickUp;
                             ls.m_dWidth = 2;
                             int iX = iconX + iconWidth / 4 - 2;

@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.BindableCharting
 									int iTextPositionY = iBoxY + iBoundsTotal + iRow * lb.m_renderingSpecs.iRowH - iScrollVertByV;
 
 									RectangleRD rectTextMeasured = m_measureString(strToDraw, lb.m_renderingSpecs.fontCategory);
-									RectangleRD rectAllocatedTextArea = new RectangleRD((float)iTextPositionX, (float)iTextPositionY, rectTextMeasured.Width, rectTextMeasured.Height);
+									RectangleRD rectAllocatedTextArea = new RectangleRD(iTextPositionX, iTextPositionY, rectTextMeasured.Width, rectTextMeasured.Height);
 
 									// Text outside the client area is skipped. When it is cut
 									// short horizontally, the string is shortened to fit the
@@ -732,7 +732,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 					if(shadow.m_bVisible)
 					{
-						Fill newFill = new Fill((IChartNode)null);
+						Fill newFill = new Fill(null);
 						newFill.m_color = shadow.m_color;
 						newFill.m_enumStyle = RectFillStyle.ColorOnly;
 						newFill.m_enumGradientFillType = GradientFill.Solid;

@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.BindableCharting
 												// with 20000 points gives 400 / 10000 = 0.04, which
 												// is below the 0.05 floor, so 0.05 is used. The
 												// width never exceeds the style's own width.
-												ls.m_lineStyle.m_dWidth = dimmetric / ((float)points.Length / 2d);
+												ls.m_lineStyle.m_dWidth = dimmetric / (points.Length / 2d);
 												if (dOrgLineWidth < ls.m_lineStyle.m_dWidth)
 												{
 													ls.m_lineStyle.m_dWidth = dOrgLineWidth;

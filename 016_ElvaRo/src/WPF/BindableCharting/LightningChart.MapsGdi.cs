@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.BindableCharting
 				ddgListToStencil.Add(m_rdGDI.MakeRectangle(rectLeftBackground, 0, ColorRD.White, ColorRD.White, 0));
 				ddgListToStencil.Add(m_rdGDI.MakeRectangle(rectRightBackground, 0, ColorRD.White, ColorRD.White, 0));
 
-				Fill fillWhite = new Fill((IChartNode)null);
+				Fill fillWhite = new Fill(null);
 				fillWhite.m_color = ColorRD.White;
 				fillWhite.m_enumStyle = RectFillStyle.ColorOnly;
 
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.BindableCharting
 				// Filled area
 				m_rdGDI.ApplyStencil();
 				// The filter should be applied to this area
-				RectangleRD rd = new RectangleRD((float)region.DrawMinX,
+				RectangleRD rd = new RectangleRD(region.DrawMinX,
 												(float)region.DrawMinY,
 												(float)(region.DrawMaxX - region.DrawMinX),
 												(float)(region.DrawMaxY - region.DrawMinY));

@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.BindableCharting {
         /// unchanged.
         /// </summary>
         private ElvaRo.RenderingEngine.RenderingEngineBase.Material AddHighlightingToMaterial(ElvaRo.RenderingEngine.RenderingEngineBase.Material defMat, MeshModel model) {
-            if (m_view3D.m_mousedObject.Item == (object)model && model.m_mouseHighlight != Highlight.None) {
+            if (m_view3D.m_mousedObject.Item == model && model.m_mouseHighlight != Highlight.None) {
                 ElvaRo.RenderingDefinitions.ColorRD endColor = defMat.m_emissiveColor;
 
                 if (model.m_mouseHighlight == Highlight.Blink) {
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.BindableCharting {
 
             // The highlight color is applied only when this title is the moused object in the
             // active view and its highlight mode is not None.
-            if ((object)title == m_activeView3D.m_mousedObject.Item && title.m_mouseHighlight != Highlight.None) {
+            if (title == m_activeView3D.m_mousedObject.Item && title.m_mouseHighlight != Highlight.None) {
                 textBatchItem.m_color = this.MouseTitleHighlightColor(title);
             }
 

@@ -199,19 +199,19 @@ namespace ElvaRo.WPF.BindableCharting
                             // 50 is the blend amount toward white for the hover colour. In the
                             // normal state the same amount blends toward black, which darkens the
                             // fill.
-                            enabledColor = axisItem.m_axisColor.CalculateGradient( ColorRD.White, (double)50 );
+                            enabledColor = axisItem.m_axisColor.CalculateGradient( ColorRD.White, 50);
                         }
                         else
                         {
                             // Counts a running blink animation. The counter is incremented every
                             // frame the effect is drawn.
                             m_iActiveEffectCount++;
-                            enabledColor = axisItem.m_axisColor.CalculateGradient( m_colorBlinkGradient, (double)50 );
+                            enabledColor = axisItem.m_axisColor.CalculateGradient( m_colorBlinkGradient, 50);
                         }
                     }
                     else
                     {
-                        enabledColor = axisItem.m_axisColor.CalculateGradient( ColorRD.Black, (double)50 );
+                        enabledColor = axisItem.m_axisColor.CalculateGradient( ColorRD.Black, 50);
                     }
 
                     // The axis bar uses the amplitude axis angle. The nibs below use their own
@@ -228,11 +228,11 @@ namespace ElvaRo.WPF.BindableCharting
                         // with no other interaction under way.
                         if( axisItem.m_bUserInteraction && ( axisItem.m_state == ElvaRo.WPF.BindableCharting.Axes.AxisRoundBase.State.DragScaleMin || ( axisItem.m_mouseOverState == ElvaRo.WPF.BindableCharting.Axes.AxisRoundBase.MouseOverState.OverScaleNibMin && axisItem.m_state == ElvaRo.WPF.BindableCharting.Axes.AxisRoundBase.State.None ) ) )
                         {
-                            enabledColor = axisItem.m_scaleNib.m_color.CalculateGradient(ColorRD.White, (double)50 );
+                            enabledColor = axisItem.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
                         }
                         else
                         {
-                            enabledColor = axisItem.m_scaleNib.m_color.CalculateGradient( ColorRD.Black, (double)50 );
+                            enabledColor = axisItem.m_scaleNib.m_color.CalculateGradient( ColorRD.Black, 50);
                         }
 
                         m_rd.DrawRotatedRectBordered( center.ToRenderingType(), position.ToRenderingType(), size.ToRenderingType(), enabledColor, enabledColor, Direction.None.ToRenderingType(), axisItem.m_dAngleScaleNib, BorderType.Outer.ToRenderingType(), 1f, axisItem.m_scaleNib.m_color, axisItem.m_scaleNib.m_color );
@@ -242,11 +242,11 @@ namespace ElvaRo.WPF.BindableCharting
 
                         if ( axisItem.m_bUserInteraction && ( axisItem.m_state == ElvaRo.WPF.BindableCharting.Axes.AxisRoundBase.State.DragScaleMax || ( axisItem.m_mouseOverState == ElvaRo.WPF.BindableCharting.Axes.AxisRoundBase.MouseOverState.OverScaleNibMax && axisItem.m_state == ElvaRo.WPF.BindableCharting.Axes.AxisRoundBase.State.None ) ) )
                         {
-                            enabledColor = axisItem.m_scaleNib.m_color.CalculateGradient( ColorRD.White, (double)50 );
+                            enabledColor = axisItem.m_scaleNib.m_color.CalculateGradient( ColorRD.White, 50);
                         }
                         else
                         {
-                            enabledColor = axisItem.m_scaleNib.m_color.CalculateGradient( ColorRD.Black, (double)50 );
+                            enabledColor = axisItem.m_scaleNib.m_color.CalculateGradient( ColorRD.Black, 50);
                         }
 
                         // Size is set after the colour is chosen, but before the draw call, so the
@@ -354,12 +354,12 @@ namespace ElvaRo.WPF.BindableCharting
                             // the line colour, and the fill is restored later.
                             previousAxisColor = (ri as SeriesPolar.AreaSeriesPolar).m_fillColor;
                             if ( ri.IsHighlighted() )
-                            	(ri as SeriesPolar.AreaSeriesPolar).m_fillColor = previousAxisColor.CalculateGradient( endColor, (double)50 );
+                            	(ri as SeriesPolar.AreaSeriesPolar).m_fillColor = previousAxisColor.CalculateGradient( endColor, 50);
                         }
                         else
                         {
                             if ( ri.IsHighlighted() )
-                                basePolarSeries.m_lineStyle.m_color = previousAxisColor.CalculateGradient( endColor, (double)50 );
+                                basePolarSeries.m_lineStyle.m_color = previousAxisColor.CalculateGradient( endColor, 50);
                         }
                     }	// if(mouseOver)
                     else
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.BindableCharting
                             m_rd.CurrentEffectSetTechnique( "Intensity" );
                             m_rd.CurrentEffectSetValue( "ShaderIndex", ri.m_palette.m_type == PaletteType.Gradient ? 0 : 1 );
                             //IntensityGridSeriesPolar param...
-                            m_rd.CurrentEffectSetValue( "WorldViewProjection", SharpDX.Matrix.OrthoOffCenterLH( 0, (float)m_iClientSizeW, (float)m_iClientSizeH, 0, 0, 1 ) );
+                            m_rd.CurrentEffectSetValue( "WorldViewProjection", SharpDX.Matrix.OrthoOffCenterLH( 0, m_iClientSizeW, m_iClientSizeH, 0, 0, 1 ) );
                             m_rd.CurrentEffectSetValue( "Offset", new SharpDX.Vector2( (float)( ri as SeriesPolar.IntensityGridSeriesPolar ).m_center.X, (float)( ri as SeriesPolar.IntensityGridSeriesPolar ).m_center.Y ) );
                             m_rd.CurrentEffectSetValue( "MinAngle", ( ri as SeriesPolar.IntensityGridSeriesPolar ).m_fAngleStart );
                             m_rd.CurrentEffectSetValue( "AngleInc", ( ri as SeriesPolar.IntensityGridSeriesPolar ).m_fAngleInc );
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.BindableCharting
                             // Highlighting tints the palette colours themselves, because a
                             // palette-coloured series ignores its line colour.
                             if ( axisHighlight )
-                                color = color.CalculateGradient( endColor, (double)50 );
+                                color = color.CalculateGradient( endColor, 50);
 
                             m_rd.CurrentEffectSetValue( "PaletteEntryColor[" + iPaletteEntry + "]", color.ToRawColor4() );
                         }
@@ -633,12 +633,12 @@ namespace ElvaRo.WPF.BindableCharting
                         if ( sectorItem.m_mouseHighlight == Highlight.Blink )
                         {
                             sectorItem.m_bIsDrawnHighlighted = true;
-                            m_fillBlinkOnPolarSector.m_color = sectorItem.Fill.m_color.CalculateGradient( m_colorFillBlinkOnPolarSector, (double)50 );
+                            m_fillBlinkOnPolarSector.m_color = sectorItem.Fill.m_color.CalculateGradient( m_colorFillBlinkOnPolarSector, 50);
                         }
                         else
                         {
                             sectorItem.m_bIsDrawnHighlighted = true;
-                            m_fillBlinkOnPolarSector.m_color = sectorItem.Fill.m_color.CalculateGradient( ColorRD.White, (double)50 );
+                            m_fillBlinkOnPolarSector.m_color = sectorItem.Fill.m_color.CalculateGradient( ColorRD.White, 50);
                         }
                     }
                     else

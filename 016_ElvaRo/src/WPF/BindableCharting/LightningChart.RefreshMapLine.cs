@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.BindableCharting
                     for (int k = 0; k < num9; k++)
                     {
                         line.m_ddDrawData[k] = this.m_rd.MakeLineDrawData(list[k].ToRenderingType(), false, (float)style.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(style.m_enumPattern), 
-                            style.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)style.m_enumAntiAliasing, style.m_color.ToArgb(), (ElvaRo.RenderingDefinitions.LineJointMitering)style.m_enumJointMitering, true, false);
+                            style.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)style.m_enumAntiAliasing, style.m_color.ToArgb(), style.m_enumJointMitering, true, false);
                     }
 
                     // Restores the saved width so the next line, and later passes, scale from the
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.BindableCharting
                 else if (line.m_ddDrawData != null)
                 {
                     // Cached geometry is reused and only moved by the map's stored offsets.
-                    this.PanMapDrawData(line.m_ddDrawData, (float)map.m_iPanningAmountX, (float)map.m_iPanningAmountY);
+                    this.PanMapDrawData(line.m_ddDrawData, map.m_iPanningAmountX, map.m_iPanningAmountY);
                 }
             }
 

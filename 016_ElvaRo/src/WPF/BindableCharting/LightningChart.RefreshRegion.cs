@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 {
                                     if (screenPoints != null)
                                     {
-                                        lineRenderables.Add(m_rd.MakeLineDrawData(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), (global::ElvaRo.RenderingDefinitions.LineJointMitering)lineStyle.m_enumJointMitering, true, false));
+                                        lineRenderables.Add(m_rd.MakeLineDrawData(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
                                         region.m_listADrawBorderCoords.Add(screenPoints.ToChartType());
                                     }
                                     bChanges |= true;
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // In the shift path, the fills, their bounds and the draw extents are all moved by
                 // the same offset. The combined fill is rebuilt from the moved fills, and the
                 // region is always reported as drawn.
-                PanMapDrawData(region.m_ddDrawDataArea, (global::System.Single)map.m_iPanningAmountX, (global::System.Single)map.m_iPanningAmountY);
+                PanMapDrawData(region.m_ddDrawDataArea, map.m_iPanningAmountX, map.m_iPanningAmountY);
                 if (region.m_ddDrawDataArea != null)
                 {
                     System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.m_ddDrawDataArea);

@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.BindableCharting
                     drawCenter = new PointFloat(0.5f, 0.5f);
                     // This size is replaced below by the size of the max nib before it is used, so
                     // the drawn nib always has the max nib's bounds.
-                    axisLineSize = new SizeFloat((float)smithAxis.m_rectScaleNibMin.Size.Width, (float)smithAxis.m_rectScaleNibMin.Size.Height);
+                    axisLineSize = new SizeFloat(smithAxis.m_rectScaleNibMin.Size.Width, smithAxis.m_rectScaleNibMin.Size.Height);
 
                     ColorRD col;
                     // The max scale nib brightens while it is being dragged or while the mouse

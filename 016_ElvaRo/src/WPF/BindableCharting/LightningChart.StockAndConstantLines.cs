@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.BindableCharting {
                                         // Draw to the right extremity of the rectangle
                                         fClipX = (int)(axisX.m_activeAxisRange.DrawRectangle.Left - fScaleBreakGap);
                                         // Store the end x coordinate
-                                        cn.m_fLastRenderRectEndX = (float)fClipX;
+                                        cn.m_fLastRenderRectEndX = fClipX;
                                     } else {
                                         if (!cn.m_bFirstRender) {
                                             // Start the line after the x of the previous page (the coordinates of the last line drawn on previous break-page)

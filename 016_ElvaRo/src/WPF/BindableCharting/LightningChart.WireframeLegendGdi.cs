@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.BindableCharting
         {
             // The wireframe style is copied into a local style so that setting the palette colour
             // below never changes the series' line style. The copy is disposed before returning.
-            LineStyle lineStyleWireframe = new LineStyle((IChartNode)null);
+            LineStyle lineStyleWireframe = new LineStyle(null);
             lineStyleWireframe.m_color = lineStyle.m_color;
             lineStyleWireframe.m_enumPattern = lineStyle.m_enumPattern;
             lineStyleWireframe.m_dWidth = lineStyle.m_dWidth;
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.BindableCharting
              List<PaletteStep> listPalettes, int palette,
             bool gradient)
         {
-            LineStyle lineStyleWireframe = new LineStyle((IChartNode)null);
+            LineStyle lineStyleWireframe = new LineStyle(null);
             lineStyleWireframe.m_color = lineStyle.m_color;
             lineStyleWireframe.m_enumPattern = lineStyle.m_enumPattern;
             // Joints are always mitered here, whatever the series line style says.
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.BindableCharting
                 pointsStart[1] = new PointFloat(fLeft + fScaleW, y);
                 // Each segment gets its own short-lived style, which is disposed right after its
                 // draw data is made.
-                LineStyle lineStyleStart = new LineStyle((IChartNode)null);
+                LineStyle lineStyleStart = new LineStyle(null);
                 lineStyleStart.m_color = colorStart.CalculateGradient(colorEnd, fGradient);
                 lineStyleStart.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
                 lineStyleStart.m_enumJointMitering = lineStyle.m_enumJointMitering;
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.BindableCharting
                     colorEnd = ColorSpectrumArray[iPalette + 1];
                     pointsStart[0] = new PointFloat(x, y);
                     pointsStart[1] = new PointFloat(x, y + fYStep);
-                    LineStyle lineStyleStart = new LineStyle((IChartNode)null);
+                    LineStyle lineStyleStart = new LineStyle(null);
                     lineStyleStart.m_color = colorStart.CalculateGradient(colorEnd, fGradient);
                     lineStyleStart.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
                     lineStyleStart.m_enumJointMitering = lineStyle.m_enumJointMitering;
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.BindableCharting
                         pointsFoLineDrawData[0] = new PointFloat(x, y);
                         pointsFoLineDrawData[1] = new PointFloat(x + fXStep, y);
 
-                        LineStyle lineStyleStart = new LineStyle((IChartNode)null);
+                        LineStyle lineStyleStart = new LineStyle(null);
                         lineStyleStart.m_color = colorPalettePrev.CalculateGradient(colorWireframe, pos);
                         lineStyleStart.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
                         lineStyleStart.m_enumJointMitering = lineStyle.m_enumJointMitering;
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.BindableCharting
                 pointsFoLineDrawData[1] = new PointFloat(x, fTop + fScaleHeight);
                 if (gradient)
                 {
-                    LineStyle lineStyleStart = new LineStyle((IChartNode)null);
+                    LineStyle lineStyleStart = new LineStyle(null);
                     lineStyleStart.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
                     lineStyleStart.m_enumJointMitering = lineStyle.m_enumJointMitering;
                     lineStyleStart.m_enumPattern = lineStyle.m_enumPattern;

@@ -520,14 +520,14 @@ namespace ElvaRo.WPF.BindableCharting
                             {
 
                                 float x1, x2, left, right;
-                                CustomAxisTick tick = (CustomAxisTick)axisX.m_listSortedCustomAxisTicks[i];
-                                x1 = (float)MathRoutines.RoundToInt((float)axisX.ValueToCoordNonDPId(xAxisMin, axisX.LogClamp(xAxisMin), axisX.LogClamp(xAxisMax), tick.m_dValue, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
+                                CustomAxisTick tick = axisX.m_listSortedCustomAxisTicks[i];
+                                x1 = MathRoutines.RoundToInt((float)axisX.ValueToCoordNonDPId(xAxisMin, axisX.LogClamp(xAxisMin), axisX.LogClamp(xAxisMax), tick.m_dValue, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
                                 i++;
                                 if (i < count)
                                 {
-                                    CustomAxisTick tickN = (CustomAxisTick)axisX.m_listSortedCustomAxisTicks[i];
+                                    CustomAxisTick tickN = axisX.m_listSortedCustomAxisTicks[i];
 
-                                    x2 = (float)MathRoutines.RoundToInt((float)axisX.ValueToCoordNonDPId(xAxisMin, axisX.LogClamp(xAxisMin), axisX.LogClamp(xAxisMax), tickN.m_dValue, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
+                                    x2 = MathRoutines.RoundToInt((float)axisX.ValueToCoordNonDPId(xAxisMin, axisX.LogClamp(xAxisMin), axisX.LogClamp(xAxisMax), tickN.m_dValue, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
                                     bool addrect = false;
                                     left = 0;
                                     right = 0;
@@ -1102,9 +1102,9 @@ namespace ElvaRo.WPF.BindableCharting
                         // adjust title distance
                         // Y-axis 0 is at the top.
                         if (axisX.m_units.m_enumVertAlign == XAxisTitleAlignmentVertical.Top)
-                            titlePosY += (int)titleDiffOffset;
+                            titlePosY += titleDiffOffset;
                         else if (axisX.m_units.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom)
-                            titlePosY -= (int)titleDiffOffset;
+                            titlePosY -= titleDiffOffset;
 
                         axisX.m_units.m_iDistanceFromAxis = 0;
                     }

@@ -715,7 +715,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                 RD.RectangleRD rdAxisClipRect =
                   new RD.RectangleRD(
-                    (float)m_iMarginLeft
+                    m_iMarginLeft
                     , fGraphSegmentTopFloat
                     , (float)(this.m_iClientSizeW - m_iMarginLeft - m_iMarginRight)
                     , fGraphSegmentHeight

@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     // The bar spans the plot width between the margins, and its height is
                     // hairCrossW.
-                    RectangleRD rect = new RectangleRD((int)m_viewXY.m_iMarginLeft,
+                    RectangleRD rect = new RectangleRD(m_viewXY.m_iMarginLeft,
                                                       coord,
                                                       (int)(m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight),
                                                       hairCrossW);
@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.BindableCharting
                         coord = s - hairCrossW / 2;
                     }
 
-                    RectangleRD rect = new RectangleRD((int)m_viewXY.m_iMarginLeft,
+                    RectangleRD rect = new RectangleRD(m_viewXY.m_iMarginLeft,
                                                       coord,
                                                       (int)(m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight),
                                                       hairCrossW);

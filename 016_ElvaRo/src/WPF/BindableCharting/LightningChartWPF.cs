@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.BindableCharting
                     barGroupData.m_iBarsThicknessSum = barW * barSeriesCount;
                 }
 
-                if( ( int )m_viewXY.m_barViewOptions.m_enumStacking == ( int )BarsStacking.Normal )
+                if(m_viewXY.m_barViewOptions.m_enumStacking == ( int )BarsStacking.Normal )
                 {
                     //Normal
                     //-------

@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// <param name="y">Y-value</param>
         /// <param name="z">Z-value</param>
         public PointFloatXYZ(float x, float y, float z)
-            : base((IChartNode)null)
+            : base(null)
         {
             // The null owner is cast so it binds to the IChartNode base constructor. Fields still
             // precede UpdateDPValues.

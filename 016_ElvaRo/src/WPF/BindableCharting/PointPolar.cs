@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 // Reads the cached degrees, not the dependency property. After Dispose this is
                 // NaN.
-                return (double)m_dAngleUI;
+                return m_dAngleUI;
             }
             set
             {

@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// Construct the default object.
         /// </summary>
         public PointShapeStyleBase()
-            : this((IChartNode)null)
+            : this(null)
         {
         }
 

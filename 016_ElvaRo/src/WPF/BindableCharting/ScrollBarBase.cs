@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     previous = current;
                     current = System.Threading.Interlocked.CompareExchange(ref m_scrollHandler, Delegate.Combine(previous, value) as ScrollEventHandler, previous);
-                } while ((object)current != (object)previous);
+                } while (current != (object)previous);
             }
             // Same retry loop as add, using Delegate.Remove. Removing a handler that was never
             // added leaves the list unchanged.
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     previous = current;
                     current = System.Threading.Interlocked.CompareExchange(ref m_scrollHandler, Delegate.Remove(previous, value) as ScrollEventHandler, previous);
-                } while ((object)current != (object)previous);
+                } while (current != (object)previous);
             }
         }
 
@@ -2017,7 +2017,7 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     previous = current;
                     current = System.Threading.Interlocked.CompareExchange(ref m_valueChangedHandler, Delegate.Combine(previous, value) as EventHandler, previous);
-                } while ((object)current != (object)previous);
+                } while (current != (object)previous);
             }
             remove
             {
@@ -2027,7 +2027,7 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     previous = current;
                     current = System.Threading.Interlocked.CompareExchange(ref m_valueChangedHandler, Delegate.Remove(previous, value) as EventHandler, previous);
-                } while ((object)current != (object)previous);
+                } while (current != (object)previous);
             }
         }
         #endregion

@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         public static readonly DependencyProperty
             DropColorProperty = DependencyProperty.Register("DropColor", typeof(System.Windows.Media.Color), typeof(TextShadow),
-                new PropertyMetadata(Color.FromArgb((byte)160, Colors.Black.R, Colors.Black.G, Colors.Black.B),
+                new PropertyMetadata(Color.FromArgb(160, Colors.Black.R, Colors.Black.G, Colors.Black.B),
                     new PropertyChangedCallback(DropColorChanged)));
         /// <summary>
         /// Keeps m_color, the render copy, in step with the bound Color; the equality check stops a
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         public static readonly DependencyProperty
             ContrastColorProperty = DependencyProperty.Register("ContrastColor", typeof(System.Windows.Media.Color), typeof(TextShadow),
-                new PropertyMetadata(Color.FromArgb((byte)160, Colors.White.R, Colors.White.G, Colors.White.B),
+                new PropertyMetadata(Color.FromArgb(160, Colors.White.R, Colors.White.G, Colors.White.B),
                     new PropertyChangedCallback(ContrastColorChanged)));
         /// <summary>
         /// Same pattern as DropColor; the property default is alpha 160 white while the field

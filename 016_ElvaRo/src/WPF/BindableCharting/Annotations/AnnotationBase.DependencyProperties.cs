@@ -12,21 +12,21 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
     {
         #region Dependency properties
         public static readonly DependencyProperty VisibleProperty =
-            DependencyProperty.Register("Visible", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, VisibleChanged));
+            DependencyProperty.Register("Visible", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(true, VisibleChanged));
         public static readonly DependencyProperty StyleProperty =
-            DependencyProperty.Register("Style", typeof(AnnotationStyle), typeof(AnnotationBase), new PropertyMetadata((object)AnnotationStyle.RectangleArrow, StyleChanged));
+            DependencyProperty.Register("Style", typeof(AnnotationStyle), typeof(AnnotationBase), new PropertyMetadata(AnnotationStyle.RectangleArrow, StyleChanged));
         public static readonly DependencyProperty NibStyleProperty =
             DependencyProperty.Register("NibStyle", typeof(AnnotationNibStyle), typeof(AnnotationBase), new PropertyMetadata(null, OnNibStyleChanged));
         public static readonly DependencyProperty AnchorProperty =
             DependencyProperty.Register("Anchor", typeof(PointDoubleXY), typeof(AnnotationBase), new PropertyMetadata(null, OnAnchorChanged));
         public static readonly DependencyProperty SelectedProperty =
-            DependencyProperty.Register("Selected", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)false, OnSelectedChanged));
+            DependencyProperty.Register("Selected", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(false, OnSelectedChanged));
         public static readonly DependencyProperty LocationScreenCoordsProperty =
             DependencyProperty.Register("LocationScreenCoords", typeof(PointDoubleXY), typeof(AnnotationBase), new PropertyMetadata(null, OnLocationScreenCoordsChanged));
         public static readonly DependencyProperty LocationCoordinateSystemProperty =
-            DependencyProperty.Register("LocationCoordinateSystem", typeof(CoordinateSystem), typeof(AnnotationBase), new PropertyMetadata((object)CoordinateSystem.ScreenCoordinates, OnLocationCoordinateSystemChanged));
+            DependencyProperty.Register("LocationCoordinateSystem", typeof(CoordinateSystem), typeof(AnnotationBase), new PropertyMetadata(CoordinateSystem.ScreenCoordinates, OnLocationCoordinateSystemChanged));
         public static readonly DependencyProperty TargetCoordinateSystemProperty =
-            DependencyProperty.Register("TargetCoordinateSystem", typeof(AnnotationTargetCoordinates), typeof(AnnotationBase), new PropertyMetadata((object)AnnotationTargetCoordinates.AxisValues, OnTargetCoordinateSystemChanged));
+            DependencyProperty.Register("TargetCoordinateSystem", typeof(AnnotationTargetCoordinates), typeof(AnnotationBase), new PropertyMetadata(AnnotationTargetCoordinates.AxisValues, OnTargetCoordinateSystemChanged));
         public static readonly DependencyProperty TargetScreenCoordsProperty =
             DependencyProperty.Register("TargetScreenCoords", typeof(PointDoubleXY), typeof(AnnotationBase), new PropertyMetadata(null, OnTargetScreenCoordsChanged));
         public static readonly DependencyProperty LocationRelativeOffsetProperty =
@@ -40,15 +40,15 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         public static readonly DependencyProperty ArrowStyleEndProperty =
             DependencyProperty.Register("ArrowStyleEnd", typeof(ElvaRo.RenderingDefinitions.ArrowStyle), typeof(AnnotationBase), new PropertyMetadata((object)ElvaRo.RenderingDefinitions.ArrowStyle.Arrow, OnArrowStyleEndChanged));
         public static readonly DependencyProperty ArrowEndAspectRatioProperty =
-            DependencyProperty.Register("ArrowEndAspectRatio", typeof(double), typeof(AnnotationBase), new PropertyMetadata((object)1.0, OnArrowEndAspectRatioChanged, CoerceArrowEndAspectRatio), ValidateArrowEndAspectRatio);
+            DependencyProperty.Register("ArrowEndAspectRatio", typeof(double), typeof(AnnotationBase), new PropertyMetadata(1.0, OnArrowEndAspectRatioChanged, CoerceArrowEndAspectRatio), ValidateArrowEndAspectRatio);
         public static readonly DependencyProperty AllowRotateProperty =
-            DependencyProperty.Register("AllowRotate", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, OnAllowRotateChanged, CoerceAllowRotate));
+            DependencyProperty.Register("AllowRotate", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(true, OnAllowRotateChanged, CoerceAllowRotate));
         public static readonly DependencyProperty AllowAnchorAdjustProperty =
-            DependencyProperty.Register("AllowAnchorAdjust", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, OnAnchorAdjustByMouseChanged));
+            DependencyProperty.Register("AllowAnchorAdjust", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(true, OnAnchorAdjustByMouseChanged));
         public static readonly DependencyProperty AllowResizeProperty =
-            DependencyProperty.Register("AllowResize", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, OnResizeByMouseChanged));
+            DependencyProperty.Register("AllowResize", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(true, OnResizeByMouseChanged));
         public static readonly DependencyProperty AllowTargetMoveProperty =
-            DependencyProperty.Register("AllowTargetMove", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, OnTargetMoveByMouseChanged));
+            DependencyProperty.Register("AllowTargetMove", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(true, OnTargetMoveByMouseChanged));
         public static readonly DependencyProperty FillProperty =
             DependencyProperty.Register("Fill", typeof(Fill), typeof(AnnotationBase), new PropertyMetadata(null, OnFillChanged));
         public static readonly DependencyProperty ShadowProperty =
@@ -56,19 +56,19 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         public static readonly DependencyProperty BorderLineStyleProperty =
             DependencyProperty.Register("BorderLineStyle", typeof(LineStyle), typeof(AnnotationBase), new PropertyMetadata(null, OnBorderLineStyleChanged));
         public static readonly DependencyProperty BorderVisibleProperty =
-            DependencyProperty.Register("BorderVisible", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, OnBorderVisibleChanged));
+            DependencyProperty.Register("BorderVisible", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(true, OnBorderVisibleChanged));
         public static readonly DependencyProperty ArrowLineStyleProperty =
             DependencyProperty.Register("ArrowLineStyle", typeof(LineStyle), typeof(AnnotationBase), new PropertyMetadata(null, OnArrowLineStyleChanged));
         public static readonly DependencyProperty TextProperty =
-            DependencyProperty.Register("Text", typeof(string), typeof(AnnotationBase), new PropertyMetadata((object)"Annotation", OnTextChanged));
+            DependencyProperty.Register("Text", typeof(string), typeof(AnnotationBase), new PropertyMetadata("Annotation", OnTextChanged));
         public static readonly DependencyProperty AutoSizePaddingProperty =
-            DependencyProperty.Register("AutoSizePadding", typeof(int), typeof(AnnotationBase), new PropertyMetadata((object)12, AutoSizePaddingChanged, CoerceAutoSizePadding), ValidateAutoSizePadding);
+            DependencyProperty.Register("AutoSizePadding", typeof(int), typeof(AnnotationBase), new PropertyMetadata(12, AutoSizePaddingChanged, CoerceAutoSizePadding), ValidateAutoSizePadding);
         public static readonly DependencyProperty RotateAngleProperty =
-            DependencyProperty.Register("RotateAngle", typeof(double), typeof(AnnotationBase), new PropertyMetadata((object)0.0, RotateAngleChanged, CoerceRotateAngle));
+            DependencyProperty.Register("RotateAngle", typeof(double), typeof(AnnotationBase), new PropertyMetadata(0.0, RotateAngleChanged, CoerceRotateAngle));
         public static readonly DependencyProperty CornerRoundRadiusProperty =
-            DependencyProperty.Register("CornerRoundRadius", typeof(int), typeof(AnnotationBase), new PropertyMetadata((object)10, CornerRoundRadiusChanged, CoerceCornerRoundRadius), ValidateCornerRoundRadius);
+            DependencyProperty.Register("CornerRoundRadius", typeof(int), typeof(AnnotationBase), new PropertyMetadata(10, CornerRoundRadiusChanged, CoerceCornerRoundRadius), ValidateCornerRoundRadius);
         public static readonly DependencyProperty LayerGroupingProperty =
-            DependencyProperty.Register("LayerGrouping", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)false, LayerGroupingChanged));
+            DependencyProperty.Register("LayerGrouping", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(false, LayerGroupingChanged));
         #endregion
 
         #region Properties

@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             }
 
             //Text
-            if (m_textStyle.m_bVisible && this is AnnotationXY && Tools2D.CheckIfPointIsInsideRotatedRect(new PointFloat((float)x, (float)y), pnBodyCenter, pnBodyAnchor, new SizeFloat(m_rectTextMeasured.Width, m_rectTextMeasured.Height), m_dAngle))
+            if (m_textStyle.m_bVisible && this is AnnotationXY && Tools2D.CheckIfPointIsInsideRotatedRect(new PointFloat(x, y), pnBodyCenter, pnBodyAnchor, new SizeFloat(m_rectTextMeasured.Width, m_rectTextMeasured.Height), m_dAngle))
                 return (true);
 
             //Nothing

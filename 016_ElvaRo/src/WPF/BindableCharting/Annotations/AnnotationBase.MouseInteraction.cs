@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 			pnEdgeBottomXC.Y = (aCornerVectors[2].Y + aCornerVectors[3].Y) / 2;
 			#endregion Calc pivot point locations
 
-			ColorRD crdB = (ColorRD) m_nibStyle.m_color;
+			ColorRD crdB = m_nibStyle.m_color;
 			ColorRD crdA = new ColorRD((byte) m_nibStyle.m_iAlpha, (byte) (m_nibStyle.m_color.R/2),
 				(byte) (m_nibStyle.m_color.G/2), (byte) (m_nibStyle.m_color.B/2));
 			ColorRD crdC = new ColorRD((byte) m_nibStyle.m_iAlpha, (byte) (m_nibStyle.m_color.R/10),

@@ -315,10 +315,10 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 mtRotate = Matrix.RotationZ((i + 1) * 2 * (float)Math.PI / number_of_points);
             }
 
-            Matrix mtResize = Matrix.Scaling((float)renderSizeBox.Width, (float)renderSizeBox.Height, 1f);
+            Matrix mtResize = Matrix.Scaling(renderSizeBox.Width, renderSizeBox.Height, 1f);
             // Shifting by half the size moves the ellipse from around the origin to the range
             // 0..size. Only after that is it transformed into place.
-            Matrix mtMove = Matrix.Translation(new Vector3((float)renderSizeBox.Width / 2f, (float)renderSizeBox.Height / 2f, 0));
+            Matrix mtMove = Matrix.Translation(new Vector3(renderSizeBox.Width / 2f, renderSizeBox.Height / 2f, 0));
 
             // The order matters: the ellipse is scaled, then moved into the box, then the caller's
             // transformation is applied.

@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             m_pnTextAnchor1 = new PointFloat();
             // The border fill is built without an owner node and is not published through a
             // dependency property, so it holds default white solid styling that users cannot set.
-            m_fillBorder = new Fill((IChartNode)null);
+            m_fillBorder = new Fill(null);
             ChartTools.SetColorRD(ref m_fillBorder.m_color, ColorRD.White, ref m_fillBorder.m_colorUI);
             m_fillBorder.m_enumStyle = RectFillStyle.ColorOnly;
             m_fillBorder.m_enumGradientFillType = GradientFill.Solid;

@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         [NonSerialized]
         internal FontUsage m_fontUsage = FontUsage.Default;
 
-        public AnnotationTextStyle() : this((AnnotationBase)null)
+        public AnnotationTextStyle() : this(null)
         {
         }
 
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             AnnotationTextStyle style = (AnnotationTextStyle)d;
             WpfFont font = (WpfFont)e.NewValue;
             // CreateFont passes the instance it has just stored.
-            if ((object)style.m_fontRef == font && font != null)
+            if (style.m_fontRef == font && font != null)
                 return;
             // An assigned font becomes owned by the style; null restores the default font for
             // m_fontUsage.

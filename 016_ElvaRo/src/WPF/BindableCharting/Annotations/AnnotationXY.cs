@@ -391,13 +391,13 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             m_axisY = axisY;
             if (owner != null && owner.m_listYAxes != null)
             {
-                SetValue(AssignYAxisIndexProperty, owner.m_listYAxes.IndexOf((AxisY)axisY));
+                SetValue(AssignYAxisIndexProperty, owner.m_listYAxes.IndexOf(axisY));
             }
 
             m_axisX = axisX;
             if (owner != null && owner.m_listXAxes != null)
             {
-                SetValue(AssignXAxisIndexProperty, owner.m_listXAxes.IndexOf((AxisX)axisX));
+                SetValue(AssignXAxisIndexProperty, owner.m_listXAxes.IndexOf(axisX));
             }
 
             Construct();
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 int iAxisCount = ((m_chart.m_viewXY.m_listYAxes != null) ? m_chart.m_viewXY.m_listYAxes.Count : 0);
                 if (value >= 0 && value < iAxisCount)
                 {
-                    m_axisY = (AxisY)m_chart.m_viewXY.m_listYAxes[value];
+                    m_axisY = m_chart.m_viewXY.m_listYAxes[value];
                 }
                 else
                 {
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 {
                     if (value >= 0 && value < ((m_chart.m_viewXY.m_listXAxes != null) ? m_chart.m_viewXY.m_listXAxes.Count : 0))
                     {
-                        m_axisX = (AxisX)m_chart.m_viewXY.m_listXAxes[value];
+                        m_axisX = m_chart.m_viewXY.m_listXAxes[value];
                     }
                     else
                     {
@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 {
                     float x = pnRenderLocationCoordOnMouseDown.X + vector.X;
                     float y = pnRenderLocationCoordOnMouseDown.Y + vector.Y;
-                    m_axisX.CoordToValueNonDPI((int)MathRoutines.RoundToInt(x), out m_locationAxisValues.m_dX, true);
+                    m_axisX.CoordToValueNonDPI(MathRoutines.RoundToInt(x), out m_locationAxisValues.m_dX, true);
                     m_axisY.CoordToValue(y, out m_locationAxisValues.m_dY, false);
                     m_locationAxisValues.UpdateDPValues();
                 }
@@ -795,7 +795,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 if (m_axisX != null && m_axisY != null && m_axisX.m_activePageSettings != null)
                 {
                     vLocation.X = CalculatePointXForAxisValue(xAxisMin, xAxisMax, m_locationAxisValues.m_dX, sweepPageIndex);
-                    vLocation.Y = (float)m_axisY.ValueToCoordNonDPI(m_locationAxisValues.m_dY);
+                    vLocation.Y = m_axisY.ValueToCoordNonDPI(m_locationAxisValues.m_dY);
                     // Only here is visibility tied to the X value lying within the given range.
                     // Screen and target-relative locations always count as inside.
                     m_bLocationInsideXRange = (xAxisMin <= m_locationAxisValues.m_dX && m_locationAxisValues.m_dX <= xAxisMax);
@@ -960,11 +960,11 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 AxisRange ar;
                 if (sweepPageIndex <= 0)
                 {
-                    ar = (AxisRange)m_axisX.m_drawingSettings.ListVisibleRangePage0[i];
+                    ar = m_axisX.m_drawingSettings.ListVisibleRangePage0[i];
                 }
                 else
                 {
-                    ar = (AxisRange)m_axisX.m_drawingSettings.ListVisibleRangePage1[i];
+                    ar = m_axisX.m_drawingSettings.ListVisibleRangePage1[i];
                 }
 
 
@@ -988,11 +988,11 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 {
                     if (sweepPageIndex <= 0)
                     {
-                        ar = (AxisRange)m_axisX.m_drawingSettings.ListVisibleRangePage0[iAxisRangeCount - i];
+                        ar = m_axisX.m_drawingSettings.ListVisibleRangePage0[iAxisRangeCount - i];
                     }
                     else
                     {
-                        ar = (AxisRange)m_axisX.m_drawingSettings.ListVisibleRangePage1[iAxisRangeCount - i];
+                        ar = m_axisX.m_drawingSettings.ListVisibleRangePage1[iAxisRangeCount - i];
                     }
                     if (ar.Maximum <= dValue)
                     {
@@ -1208,8 +1208,8 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             if (m_ownerView == null) //if still null -> can't do it
                 return false;
 
-            float fLeft = (float)m_ownerView.m_iMarginLeft;
-            float fTop = (float)m_ownerView.m_iMarginTop;
+            float fLeft = m_ownerView.m_iMarginLeft;
+            float fTop = m_ownerView.m_iMarginTop;
             float fRight = m_chart.m_iClientSizeW - m_ownerView.m_iMarginRight;
             float fBottom = m_chart.m_iClientSizeH - m_ownerView.m_iMarginBottom;
             // With two sweep pages only the horizontal limits come from that page's clip
@@ -1565,7 +1565,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 {
                     if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listXAxes != null)
                     {
-                        m_axisX = (AxisX)m_chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
+                        m_axisX = m_chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
                     }
                 }
             }
@@ -1942,8 +1942,8 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 {
                     if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                     {
-                        pnRenderLocationCoord.X = (float)m_axisX.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.X);
-                        pnRenderLocationCoord.Y = (float)m_axisY.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.Y);
+                        pnRenderLocationCoord.X = m_axisX.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.X);
+                        pnRenderLocationCoord.Y = m_axisY.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.Y);
                     }
                     else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                     {
@@ -1957,8 +1957,8 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                     if (m_targetCoordSystem == AnnotationTargetCoordinates.Screen)
                     {
                         // Recalculate after above
-                        pnRenderTargetCoord.X = (float)m_axisX.ValueToCoordNonDPI(m_pnTargetLocationAsAxisValueForGDI.X);
-                        pnRenderTargetCoord.Y = (float)m_axisY.ValueToCoordNonDPI(m_pnTargetLocationAsAxisValueForGDI.Y);
+                        pnRenderTargetCoord.X = m_axisX.ValueToCoordNonDPI(m_pnTargetLocationAsAxisValueForGDI.X);
+                        pnRenderTargetCoord.Y = m_axisY.ValueToCoordNonDPI(m_pnTargetLocationAsAxisValueForGDI.Y);
                     }
                 }
             }

@@ -1004,7 +1004,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else
             {
-                spacing = (m_dMaximum - m_dMinimum) / (double)count;
+                spacing = (m_dMaximum - m_dMinimum) / count;
             }
             spacing = Math.Max(Math.Abs(spacing), cdMinRange);
             divCount = count;
@@ -1025,11 +1025,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             View3D view3D = m_owner as View3D;
             foreach (WallBase wall in view3D.GetWalls())
             {
-                if ((object)wall.GetDim1Axis() == this)
+                if (wall.GetDim1Axis() == this)
                 {
                     list.Add(wall);
                 }
-                else if ((object)wall.GetDim2Axis() == this)
+                else if (wall.GetDim2Axis() == this)
                 {
                     list.Add(wall);
                 }
@@ -1585,11 +1585,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             if (m_scaleType == ScaleType.Linear)
             {
                 double[] array = new double[m_iGridDivCount + 1];
-                double step = (m_dMaximum - m_dMinimum) / (double)m_iGridDivCount;
+                double step = (m_dMaximum - m_dMinimum) / m_iGridDivCount;
                 array[0] = m_dMinimum;
                 for (int i = 1; i < m_iGridDivCount; i++)
                 {
-                    array[i] = m_dMinimum + (double)i * step;
+                    array[i] = m_dMinimum + i * step;
                 }
                 array[m_iGridDivCount] = m_dMaximum;
                 return array;

@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes {
                 // The ring spacing covers only the band between the inner circle and the outer
                 // diameter. The values are diameters, so each is halved when it is passed as a
                 // radius.
-                double rowDifference = (m_dGridDiameterMax - this.m_innerCircleRadiusPercentage * m_dGridDiameterMax / 100.0) / (double)m_iGridDivCount;
+                double rowDifference = (m_dGridDiameterMax - this.m_innerCircleRadiusPercentage * m_dGridDiameterMax / 100.0) / m_iGridDivCount;
                 for (int i = 0; i < m_iGridDivCount; i++) {
                     PointFloat[] transformedPoints = null;
                     RectangleRD bounds = new RectangleRD();
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes {
                     m_ddMajorGrid.Add(drawData);
 
                     if ((m_minorGrid != null) && (m_minorGrid.m_bVisible)) {
-                        double minorDivYDistancePx = (double)rowDifference / (double)m_iMinorDivCount;
+                        double minorDivYDistancePx = (double)rowDifference / m_iMinorDivCount;
                         for (int u = 1; u < m_iMinorDivCount; u++) {
                             double r = m_dGridDiameterMax - i * rowDifference - u * minorDivYDistancePx;
                             // Minor rings that reach zero or a negative diameter are skipped.
@@ -149,13 +149,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes {
             // given as a percentage of that radius, and spans the remaining radius.
             double dRadiusInner = (radiusPixels * m_innerCircleRadiusPercentage / (2.0 * 100.0));
             double dRadiusAxis = (radiusPixels / 2.0) - dRadiusInner;
-            double gap = dRadiusAxis / (double)m_iGridDivCount;
-            double dAmplitudeDiv = dAmplitudeRange / (double)m_iGridDivCount;
-            pfAxis[0] = new PointFloat((float)(m_drawCenter.X + dRadiusInner), (float)m_drawCenter.Y);
-            pfAxis[1] = new PointFloat((float)(m_drawCenter.X + dRadiusInner + dRadiusAxis), (float)m_drawCenter.Y);
+            double gap = dRadiusAxis / m_iGridDivCount;
+            double dAmplitudeDiv = dAmplitudeRange / m_iGridDivCount;
+            pfAxis[0] = new PointFloat((float)(m_drawCenter.X + dRadiusInner), m_drawCenter.Y);
+            pfAxis[1] = new PointFloat((float)(m_drawCenter.X + dRadiusInner + dRadiusAxis), m_drawCenter.Y);
             // This rectangle is offset by half the axis length, then only its location is rotated
             // about the center.
-            m_rectAxisLine = new RectangleRD(pfAxis[0].X + (float)dRadiusAxis / 2.0f, pfAxis[0].Y, (float)dRadiusAxis, (float)m_iAxisThickness);
+            m_rectAxisLine = new RectangleRD(pfAxis[0].X + (float)dRadiusAxis / 2.0f, pfAxis[0].Y, (float)dRadiusAxis, m_iAxisThickness);
 
             //Compute the axis rotation
             double angleRad = m_dAmplitudeAxisRenderedAngleRad;
@@ -360,12 +360,12 @@ namespace ElvaRo.WPF.BindableCharting.Axes {
             m_ddAxis = m_chart.m_rd.MakeLineDrawData(pfAxis, true, m_iAxisThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_axisColor.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
             if ((m_majorTickStyle != null) && (m_majorTickStyle.m_bVisible)) {
                 m_ddMajorAxisTicks.NullSafeDispose();
-                m_ddMajorAxisTicks = m_chart.m_rd.MakeLineDrawData(pfMajorTicks, true, (float)m_majorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_majorTickStyle.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
+                m_ddMajorAxisTicks = m_chart.m_rd.MakeLineDrawData(pfMajorTicks, true, m_majorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_majorTickStyle.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
             }
 
             if ((m_minorTickStyle != null) && (m_minorTickStyle.m_bVisible)) {
                 m_ddMinorTicks.NullSafeDispose();
-                m_ddMinorTicks = m_chart.m_rd.MakeLineDrawData(pfMinorTicks, true, (float)m_minorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_minorTickStyle.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
+                m_ddMinorTicks = m_chart.m_rd.MakeLineDrawData(pfMinorTicks, true, m_minorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_minorTickStyle.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
             }
 
             m_bIsAxisDrawDataDirty = false;

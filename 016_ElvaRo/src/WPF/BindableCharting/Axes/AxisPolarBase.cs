@@ -853,7 +853,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// </summary>
 		private void CreateMajorTickStyle()
 		{
-			m_majorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 8};
+			m_majorTickStyle = new AxisTickStyleRound(this) {m_iLineLength = 8};
 			ChartTools.SetColor(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_color);
 			m_majorTickStyle.m_enumAlignment = Alignment.Near;
 			m_majorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_majorTickStyle.m_iLineLength);
@@ -867,10 +867,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// </summary>
 		private void CreateMinorTickStyle()
 		{
-			m_minorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 6};
+			m_minorTickStyle = new AxisTickStyleRound(this) {m_iLineLength = 6};
 
 			// Minor ticks use the major tick colour at half alpha.
-			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_color.A / 2, (int)m_majorTickStyle.m_color.R, (int)m_majorTickStyle.m_color.G, (int)m_majorTickStyle.m_color.B)).ToPlatColor();
+			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_color.A / 2, m_majorTickStyle.m_color.R, m_majorTickStyle.m_color.G, m_majorTickStyle.m_color.B)).ToPlatColor();
 			ChartTools.SetColor(ref m_minorTickStyle.m_colorUI, halfAlphaColor, ref m_minorTickStyle.m_color);
 			m_minorTickStyle.m_enumAlignment = Alignment.Near;
 			m_minorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_minorTickStyle.m_iLineLength);
@@ -884,10 +884,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// </summary>
 		protected void CreateMajorGrid()
 		{
-			m_majorGrid = new GridOptionsRound((IChartNode) this);
+			m_majorGrid = new GridOptionsRound(this);
 
 			// The major grid uses the major tick colour at quarter alpha.
-			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_color.A / 4, (int)m_majorTickStyle.m_color.R, (int)m_majorTickStyle.m_color.G, (int)m_majorTickStyle.m_color.B)).ToPlatColor();
+			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_color.A / 4, m_majorTickStyle.m_color.R, m_majorTickStyle.m_color.G, m_majorTickStyle.m_color.B)).ToPlatColor();
 			ChartTools.SetColor(ref m_majorGrid.m_colorUI, halfAlphaColor, ref m_majorGrid.m_color);
 			m_majorGrid.m_enumPattern = LinePattern.Dot;
 			m_majorGrid.m_iPatternScale = 2;
@@ -904,7 +904,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// </summary>
 		protected void CreateMinorGrid()
 		{
-			m_minorGrid = new GridOptionsRound((IChartNode) this);
+			m_minorGrid = new GridOptionsRound(this);
 
 			// The minor grid is derived from the minor tick colour, not the major one.
 			Color halfAlphaColor = (new ColorRD((byte)(m_minorTickStyle.m_color.A / 4), m_minorTickStyle.m_color.R, m_minorTickStyle.m_color.G, m_minorTickStyle.m_color.B)).ToPlatColor();
@@ -2068,7 +2068,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		{
 			// Takes radians and converts to degrees for PointPolar. DIPs are off by default here,
 			// unlike the public overloads.
-			return ValueToCoord((IPointPolar)new PointPolar(AngleRad.RadToDeg(), Amplitude, null), UseDip).ToRD();
+			return ValueToCoord(new PointPolar(AngleRad.RadToDeg(), Amplitude, null), UseDip).ToRD();
 		}
 
 		/// <summary>
@@ -2176,7 +2176,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				angle += sector.m_dBeginAngle;
 			}
 
-			PointFloat value = ValueToCoord((IPointPolar)new PointPolar(angle.RadToDeg(), title.m_pointMouseMoveValuePosition.m_Y, null), false).RDConv().ToChartType();
+			PointFloat value = ValueToCoord(new PointPolar(angle.RadToDeg(), title.m_pointMouseMoveValuePosition.m_Y, null), false).RDConv().ToChartType();
 			value.X += title.m_iDraggedOffsetStartX;
 			value.Y += title.m_iDraggedOffsetStartY;
 

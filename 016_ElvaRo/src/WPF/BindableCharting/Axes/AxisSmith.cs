@@ -557,7 +557,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				fRadiusVal = NormRealToRad(Value, URad);
 				// Real circles all touch the rightmost point of the chart, so each center lies its
 				// radius to the left of that point.
-				tmpArcCenter = new PointFloatRD((float)(m_drawCenter.X + URad - fRadiusVal), (float)m_drawCenter.Y);
+				tmpArcCenter = new PointFloatRD((float)(m_drawCenter.X + URad - fRadiusVal), m_drawCenter.Y);
 				ptRealCenter2 = NormValueToUCValue(new PointSmith(Value, 0, false, null)) * (float)URad;
 
 				CircleRad = fRadiusVal;
@@ -922,9 +922,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			double fDiagonalDistance = 0;
 			// A zero div count makes the step infinite.
 			double fStep = fInnerViewDiameter / m_iGridDivCount;
-			pointsWhole[0] = new PointFloatRD((float)(m_drawCenter.X - fInnerViewDiameter / 2), (float)m_drawCenter.Y);
-			pointsWhole[1] = new PointFloatRD((float)(m_drawCenter.X + fInnerViewDiameter / 2), (float)m_drawCenter.Y);
-			m_rectAxisLine = new RectangleRD(pointsWhole[0].X + (float)(fInnerViewDiameter / 2), pointsWhole[0].Y, (float)fInnerViewDiameter, (float)m_iAxisThickness);
+			pointsWhole[0] = new PointFloatRD((float)(m_drawCenter.X - fInnerViewDiameter / 2), m_drawCenter.Y);
+			pointsWhole[1] = new PointFloatRD((float)(m_drawCenter.X + fInnerViewDiameter / 2), m_drawCenter.Y);
+			m_rectAxisLine = new RectangleRD(pointsWhole[0].X + (float)(fInnerViewDiameter / 2), pointsWhole[0].Y, (float)fInnerViewDiameter, m_iAxisThickness);
 			PointFloatRD lineStart = new PointFloatRD(m_rectAxisLine.X, m_rectAxisLine.Y);
 			// The rotation distance is always 0 here, so the rotation leaves the point unchanged.
 			AxisRoundBase.RotateAround(m_drawCenter, ref lineStart, fDiagonalDistance);
@@ -941,7 +941,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 			// The old axis draw data is released before it is replaced so it is not leaked.
 			m_ddAxis.NullSafeDispose();
-			m_ddAxis = m_chart.m_rd.MakeLineDrawData(pointsWhole, true, (float)m_iAxisThickness, LinePattern.Solid, 1, LineAntialias.None, m_axisColor.ToArgb(), LineJointMitering.Mitered, true, false);
+			m_ddAxis = m_chart.m_rd.MakeLineDrawData(pointsWhole, true, m_iAxisThickness, LinePattern.Solid, 1, LineAntialias.None, m_axisColor.ToArgb(), LineJointMitering.Mitered, true, false);
 
 			m_bIsAxisDrawDataDirty = false;
 		}

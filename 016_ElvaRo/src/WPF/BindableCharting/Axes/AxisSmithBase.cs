@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			if (m_AngularTickStyle != null)
 				m_AngularTickStyle.Dispose();
 
-			m_AngularTickStyle = new AxisTickStyleRound((IChartNode)this);
+			m_AngularTickStyle = new AxisTickStyleRound(this);
 			m_AngularTickStyle.m_iLineLength = 8;
 			ChartTools.SetColor(ref m_AngularTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_AngularTickStyle.m_color);
 			m_AngularTickStyle.m_enumAlignment = Alignment.Near;
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			if (m_GridOptionsReal != null)
 				m_GridOptionsReal.Dispose();
 
-			m_GridOptionsReal = new GridOptionsSmith((IChartNode) this);
+			m_GridOptionsReal = new GridOptionsSmith(this);
 			// The real grid uses the major tick colour at one third of its alpha.
 			ColorRD c = ColorRD.FromArgb(DefaultColors.AxisMajorDivTick.A / 3, DefaultColors.AxisMajorDivTick.R, DefaultColors.AxisMajorDivTick.G, DefaultColors.AxisMajorDivTick.B);
 			ChartTools.SetColorRD(ref m_GridOptionsReal.m_color, c, ref m_GridOptionsReal.m_colorUI);
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			if (m_GridOptionsImg != null)  
 				m_GridOptionsImg.Dispose();
 
-			m_GridOptionsImg = new GridOptionsSmith((IChartNode)this);
+			m_GridOptionsImg = new GridOptionsSmith(this);
 			ChartTools.SetColorRD(ref m_GridOptionsImg.m_color, m_GridOptionsReal.m_color, ref m_GridOptionsImg.m_colorUI);
 		}
 		protected override void CreateGridOptionsAngular()

@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// </summary>
         private void SetTriggering(Triggering triggering)
         {
-            if (m_triggering != null && (object)m_triggering != (object)triggering)
+            if (m_triggering != null && m_triggering != triggering)
             {
                 m_triggering.Dispose();
             }
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
         private void SetTitle(AxisXTitle title)
         {
-            if (m_title != null && (object)m_title != (object)title)
+            if (m_title != null && m_title != title)
             {
                 m_title.Dispose();
             }
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
         private void SetUnits(AxisXTitle units)
         {
-            if (m_units != null && (object)m_units != (object)units)
+            if (m_units != null && m_units != units)
             {
                 m_units.Dispose();
             }
@@ -4487,8 +4487,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             if (m_dScrollPos > m_dMinimum + range * 2.0)
                             {
                                 int steps = (int)((m_dScrollPos - m_dMaximum) / range);
-                                m_dMaximum += range * (double)steps;
-                                m_dMinimum += range * (double)steps;
+                                m_dMaximum += range * steps;
+                                m_dMinimum += range * steps;
                                 DropOldData();
                                 bool revivedFlag = false;
                                 RaiseRangeChangedEvent(ref revivedFlag);

@@ -1600,7 +1600,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     // gives a factor of 360 / 400 = 0.9.
                     if (0 != marginPixels && 2 * marginPixels < segmentHeight)
                     {
-                        PointInt ptZoomCenter = new PointInt((m_viewXY.m_drawRoundGraphRect.Left + m_viewXY.m_drawRoundGraphRect.Left + m_viewXY.m_drawRoundGraphRect.Width) / 2f, (float)MathRoutines.RoundToInt(segmentTop + segmentHeight / 2));
+                        PointInt ptZoomCenter = new PointInt((m_viewXY.m_drawRoundGraphRect.Left + m_viewXY.m_drawRoundGraphRect.Left + m_viewXY.m_drawRoundGraphRect.Width) / 2f, MathRoutines.RoundToInt(segmentTop + segmentHeight / 2));
 
                         double dFactor = (segmentHeight - 2 * marginPixels) / segmentHeight;
                         m_viewXY.DoZoomByFactor(ptZoomCenter, dFactor, false, true, true,false);

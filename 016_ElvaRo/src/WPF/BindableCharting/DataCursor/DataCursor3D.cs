@@ -255,15 +255,15 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         {
             m_cursorData = new DataCursorItems3D();
             m_axisTickGrid = new DataCursorAxisTickGrid(this);
-            m_lineStyle = new LineStyle((IChartNode)this) { m_enumPattern = LinePattern.Dot };
-            m_trackingPointStyle = new PointStyleBasic3D((IChartNode)this);
+            m_lineStyle = new LineStyle(this) { m_enumPattern = LinePattern.Dot };
+            m_trackingPointStyle = new PointStyleBasic3D(this);
             // The default tracking marker is a sphere of size 2 on each axis with detail level 20.
             // SetInitialPropertyValues copies these into the dependency properties.
             m_trackingPointStyle.m_shape = PointShape3D.Sphere;
             m_trackingPointStyle.m_iDetailLevel = 20;
             double size = 2.0;
             m_trackingPointStyle.m_size = new SizeDoubleXYZ(size, size, size);
-            m_configure = new Configure3D((IChartNode)this);
+            m_configure = new Configure3D(this);
             SetInitialPropertyValues();
         }
         #endregion
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             PointShapeData point3DDrawData = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_trackingPointStyle);
             point3DDrawData.color1 = ExtensionsClass.ToArgb(m_trackingPointStyle.m_material.m_diffuseColorUI);
             // A single instance: one position, one color and a unit scale.
-            engine.MakePointDrawData3D(ref m_ddPoint, new SharpDX.Vector3[] { position }, new int[] { point3DDrawData.color1 }, (SharpDX.Vector2[])null, new SharpDX.Vector3[]
+            engine.MakePointDrawData3D(ref m_ddPoint, new SharpDX.Vector3[] { position }, new int[] { point3DDrawData.color1 }, null, new SharpDX.Vector3[]
             {
                 new SharpDX.Vector3(1f, 1f, 1f)
             }, point3DDrawData, false);
@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             }
 
             SharpDX.Ray ray = m_view.ConvertScreenCoordToRayFromCameraLocation(new SharpDX.Vector2(mousePoint.X, mousePoint.Y));
-            UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs = new UserInteractiveDeviceEventArgs(UserInteractiveDeviceButton.None, UserInteractiveDeviceButtonState.Pressed, new CoordXY((double)mousePoint.X, (double)mousePoint.Y), 0, UserInteractiveDeviceEventType.Moved);
+            UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs = new UserInteractiveDeviceEventArgs(UserInteractiveDeviceButton.None, UserInteractiveDeviceButtonState.Pressed, new CoordXY(mousePoint.X, mousePoint.Y), 0, UserInteractiveDeviceEventType.Moved);
             List<SeriesBase3D> all3DSeries = m_view.GetAll3DSeries();
             List<UserInteractiveObjectHitInfo3D> combinedSortedSeriesPointsDuringRealTime = new List<UserInteractiveObjectHitInfo3D>();
             m_view.UpdateListWithNearestSeries(all3DSeries, combinedSortedSeriesPointsDuringRealTime, (int)mousePoint.X, (int)mousePoint.Y, ray, userInteractiveDeviceEventArgs);
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             {
                 if (polygon3D != null && polygon3D.m_bEnableCursorTracking && polygon3D.m_bVisible)
                 {
-                    trackables.Add((IDataCursor<PointDouble3D>)polygon3D);
+                    trackables.Add(polygon3D);
                 }
             }
 
@@ -696,7 +696,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             {
                 if (meshModel != null && meshModel.m_bEnableCursorTracking && meshModel.m_bVisible)
                 {
-                    trackables.Add((IDataCursor<PointDouble3D>)meshModel);
+                    trackables.Add(meshModel);
                 }
             }
 
@@ -1348,7 +1348,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         {
             // A change in the line style drops the cached haircross draw data. UpdateHaircrossDD then rebuilds
             // it with the new width, pattern and color.
-            if (source == (object)m_lineStyle)
+            if (source == m_lineStyle)
             {
                 ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddHaircross);
                 m_ddHaircross = null;

@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			// listBoxItemSelectionFilters
 			// 
 			this.listBoxItemSelectionFilters.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
-            | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Left)
             | System.Windows.Forms.AnchorStyles.Right)));
 			this.listBoxItemSelectionFilters.FormattingEnabled = true;
 			this.listBoxItemSelectionFilters.Location = new System.Drawing.Point(189, 48);
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 			// groupBoxStoredFields
 			// 
 			this.groupBoxStoredFields.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
-            | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Left)
             | System.Windows.Forms.AnchorStyles.Right)));
 			this.groupBoxStoredFields.Controls.Add(this.checkedListBoxStoredFields);
 			this.groupBoxStoredFields.Location = new System.Drawing.Point(445, 124);

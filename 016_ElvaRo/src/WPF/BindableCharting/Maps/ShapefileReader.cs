@@ -1500,7 +1500,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             this.m_binaryReader.ReadByte();
             // The capacity is capped by the bytes left in the file, so a corrupt record count
             // cannot force a huge allocation.
-            List<SHPRecord> listRecord = new List<SHPRecord>((int)Math.Max(0L, Math.Min((long)iRecords, this.RemainingBytes())));
+            List<SHPRecord> listRecord = new List<SHPRecord>((int)Math.Max(0L, Math.Min(iRecords, this.RemainingBytes())));
             for (int l = 0; l < iRecords; l++)
             {
                 // Every row begins with one flag byte. The fields of a deleted row are still read,

@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.BindableCharting.Printing
                     }
                 }
             }
-            return new RectangleRD((float)m_x, (float)m_y, (int)width, (int)height);
+            return new RectangleRD(m_x, m_y, (int)width, (int)height);
         }
 
         private void document_QueryPageSettings(object sender, QueryPageSettingsEventArgs e)

@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.BindableCharting.Serialization
             }
 
             var procatts = new Attribute[] { new ProcessedAttribute(ProcessKey) };
-            System.ComponentModel.TypeDescriptor.AddAttributes((object)item, procatts);
+            System.ComponentModel.TypeDescriptor.AddAttributes(item, procatts);
 
             string ns = type.Namespace ?? "";
 
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.BindableCharting.Serialization
                 if (ProcAttr.ProcessKey == ProcessKey) return true;
             }
             var procatts = new Attribute[] { new ProcessedAttribute(ProcessKey) };
-            System.ComponentModel.TypeDescriptor.AddAttributes((object)item, procatts);
+            System.ComponentModel.TypeDescriptor.AddAttributes(item, procatts);
             return false;
         }
 

@@ -61,12 +61,12 @@ namespace ElvaRo.WPF.BindableCharting.Series3D {
 		/// Using a DependencyProperty as the backing store for CornerPercentage.  This enables animation, styling, binding, etc...
 		/// Gets or sets corner percentage on roudend cylinder and beveled styles. This is a dependency property.
 		/// </summary>
-		public static readonly DependencyProperty CornerPercentageProperty = RegisterDependencyProperty<double, BarSeries3D>("CornerPercentage", (double)25, new PropertyChangedCallback(CornerPercentageChanged), CoerceCornerPercentage, ValidateCornerPercentage);
+		public static readonly DependencyProperty CornerPercentageProperty = RegisterDependencyProperty<double, BarSeries3D>("CornerPercentage", 25, new PropertyChangedCallback(CornerPercentageChanged), CoerceCornerPercentage, ValidateCornerPercentage);
 		/// <summary>
 		/// Using a DependencyProperty as the backing store for DetailLevel.  This enables animation, styling, binding, etc...
 		/// Gets or sets detail level on some draw styles. This is a dependency property.
 		/// </summary>
-		public static readonly DependencyProperty DetailLevelProperty = RegisterDependencyProperty<int, BarSeries3D>("DetailLevel", (int)60, new PropertyChangedCallback(DetailLevelChanged), CoerceDetailLevel, ValidateDetailLevel);
+		public static readonly DependencyProperty DetailLevelProperty = RegisterDependencyProperty<int, BarSeries3D>("DetailLevel", 60, new PropertyChangedCallback(DetailLevelChanged), CoerceDetailLevel, ValidateDetailLevel);
 
 		/// <summary>
 		/// Valid corner percentages are 1..50 inclusive. Values outside this range are rejected

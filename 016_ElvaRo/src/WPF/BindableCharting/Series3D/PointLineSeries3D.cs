@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
       {
         for (int i = 0; i < m_aCoordsW.Length; ++i)
         {
-          int index = (int)m_aCoordsW[i].Index;
+          int index = m_aCoordsW[i].Index;
 
           m_renderColors[i] = RenderingDefinitions.ColorRD.FromArgb(m_points[index].Color.A,
             m_points[index].Color.R, m_points[index].Color.G, m_points[index].Color.B);
@@ -1147,7 +1147,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
         m_bShouldRecreate2DPoints = true;
       }
 
-      ChildPropertyChanged((object)this, (object)this, 0, "");
+      ChildPropertyChanged(this, this, 0, "");
     }
 
     #endregion
@@ -1319,7 +1319,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
             {
               if (bBuildPointColors)
               {
-                int index = (int)m_aCoordsW[i].Index;
+                int index = m_aCoordsW[i].Index;
                 // The bound check guards against a world position whose Index lies outside the
                 // stored array. Such an entry keeps colour 0.
                 if (this.m_pointsType == PointsType3D.Points && m_points != null && index < m_points.Length)
@@ -1334,7 +1334,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 
               if (bBuildPointSizes)
               {
-                int index = (int)m_aCoordsW[i].Index;
+                int index = m_aCoordsW[i].Index;
                 if (m_points != null && index < m_points.Length)
                 {
                   if (this.m_pointStyle.m_shapeType == ShapeType.Shape3D)
@@ -1348,9 +1348,9 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
                 }
               }
 
-              positions[i].X = (float)m_aCoordsW[i].X;
-              positions[i].Y = (float)m_aCoordsW[i].Y;
-              positions[i].Z = (float)m_aCoordsW[i].Z;
+              positions[i].X = m_aCoordsW[i].X;
+              positions[i].Y = m_aCoordsW[i].Y;
+              positions[i].Z = m_aCoordsW[i].Z;
 
               if (colors != null)
               {
@@ -1423,7 +1423,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 
             for (int i = 0; i < iPointCount; ++i)
             {
-              m_aWorldTransformMatricesForLineIntersectionPoints[i] = Matrix.Translation((float)m_aCoordsW[i].X, (float)m_aCoordsW[i].Y, (float)m_aCoordsW[i].Z);
+              m_aWorldTransformMatricesForLineIntersectionPoints[i] = Matrix.Translation(m_aCoordsW[i].X, m_aCoordsW[i].Y, m_aCoordsW[i].Z);
             }
           }
 
@@ -1446,9 +1446,9 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
               // to index 0, which closes the line.
               if (m_aCoordsW[i].Index == m_aCoordsW[i + 1].Index - 1 || m_aCoordsW[i].Index == this.m_iActualPointCount - 1 && m_aCoordsW[i + 1].Index == 0)
               {
-                verticesArray[iOut].X = (float)m_aCoordsW[i].X;
-                verticesArray[iOut].Y = (float)m_aCoordsW[i].Y;
-                verticesArray[iOut].Z = (float)m_aCoordsW[i].Z;
+                verticesArray[iOut].X = m_aCoordsW[i].X;
+                verticesArray[iOut].Y = m_aCoordsW[i].Y;
+                verticesArray[iOut].Z = m_aCoordsW[i].Z;
 
                 if (this.m_pointsType == PointsType3D.Points)
                 {
@@ -1460,9 +1460,9 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
                 }
                 iOut++;
 
-                verticesArray[iOut].X = (float)m_aCoordsW[i + 1].X;
-                verticesArray[iOut].Y = (float)m_aCoordsW[i + 1].Y;
-                verticesArray[iOut].Z = (float)m_aCoordsW[i + 1].Z;
+                verticesArray[iOut].X = m_aCoordsW[i + 1].X;
+                verticesArray[iOut].Y = m_aCoordsW[i + 1].Y;
+                verticesArray[iOut].Z = m_aCoordsW[i + 1].Z;
 
                 if (this.m_pointsType == PointsType3D.Points)
                 {
@@ -1492,9 +1492,9 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 
             for (int i = 0; i < iPointCount; ++i)
             {
-              verticesArray[i].X = (float)m_aCoordsW[i].X;
-              verticesArray[i].Y = (float)m_aCoordsW[i].Y;
-              verticesArray[i].Z = (float)m_aCoordsW[i].Z;
+              verticesArray[i].X = m_aCoordsW[i].X;
+              verticesArray[i].Y = m_aCoordsW[i].Y;
+              verticesArray[i].Z = m_aCoordsW[i].Z;
 
               if (this.m_pointsType == PointsType3D.Points)
               {
@@ -1515,13 +1515,13 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
           {
             m_ddLine = m_chart.m_rd.MakeLineDrawData3D(verticesArray, bBuildColors,
               (float)m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LineOptimization)m_lineStyle.m_enumLineOptimization, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale,
-              (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_renderColors, (ElvaRo.RenderingDefinitions.LineJointMitering)m_lineStyle.m_enumJointMitering);
+              (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_renderColors, m_lineStyle.m_enumJointMitering);
           }
           else
           {
             m_ddLine = m_chart.m_rd.MakeLineDrawData3D(verticesArray, bBuildColors,
               (float)m_lineStyle.m_dWidth, (ElvaRo.RenderingDefinitions.LineOptimization)m_lineStyle.m_enumLineOptimization, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale,
-              (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color, (ElvaRo.RenderingDefinitions.LineJointMitering)m_lineStyle.m_enumJointMitering);
+              (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color, m_lineStyle.m_enumJointMitering);
           }
 
           // Restore line data
@@ -1564,7 +1564,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
         end.Y = (float)(m_pointStyle.m_size.m_dHeight / 2);
         end.Z = (float)(m_pointStyle.m_size.m_dDepth / 2);
 
-        SharpDX.Vector3 translate = new SharpDX.Vector3((float)m_aCoordsW[i].X, m_aCoordsW[i].Y, m_aCoordsW[i].Z);
+        SharpDX.Vector3 translate = new SharpDX.Vector3(m_aCoordsW[i].X, m_aCoordsW[i].Y, m_aCoordsW[i].Z);
 
         // The size factor is read by loop position i, not by the world position's data index, and
         // the previous factor is carried over when individual sizes are off.
@@ -1835,8 +1835,8 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
           float distToRayMin = float.MaxValue;
           for (int i = 0; i < pointsWithIndex.Length - 1; ++i)
           {
-            start3d = new SharpDX.Vector3((float)pointsWithIndex[i].X, (float)pointsWithIndex[i].Y, (float)pointsWithIndex[i].Z);
-            end3d = new SharpDX.Vector3((float)pointsWithIndex[i + 1].X, (float)pointsWithIndex[i + 1].Y, (float)pointsWithIndex[i + 1].Z);
+            start3d = new SharpDX.Vector3(pointsWithIndex[i].X, pointsWithIndex[i].Y, pointsWithIndex[i].Z);
+            end3d = new SharpDX.Vector3(pointsWithIndex[i + 1].X, pointsWithIndex[i + 1].Y, pointsWithIndex[i + 1].Z);
 
             // Checks whether line segment is under the screen position, and hit point is visible.
             float fDistToRay;
@@ -1853,7 +1853,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
                 {
                   distToRayMin = fDistToRay;
                   HitInfo hi;
-                  hi.Index = (int)pointsWithIndex[i].Index;
+                  hi.Index = pointsWithIndex[i].Index;
                   hi.Distance = fDistToRay;
                   hi.HitPoint = vHit;
                   hi.RayOrigin = ray3D.Position;
@@ -1922,7 +1922,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
             {
               // When no world positions are known, or i runs past them, the box is tested without
               // the visibility check.
-              if (points == null || i >= points.Length || m_chart.IsHitPointVisible(this, new SharpDX.Vector3((float)points[i].X, (float)points[i].Y, (float)points[i].Z)))
+              if (points == null || i >= points.Length || m_chart.IsHitPointVisible(this, new SharpDX.Vector3(points[i].X, points[i].Y, points[i].Z)))
               {
                 if (ray3D.Intersects(ref m_pointHitBoxes[i], out hit))
                 {
@@ -2131,7 +2131,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
       {
         SharpDX.Vector3 intermediateReal3D = SharpDX.Vector3.Lerp(start3d, end3d, Math.Max(0f, Math.Min(1f, fRatio)));
 
-        hitPoint = new SharpDX.Vector3((float)intermediateReal3D.X, (float)intermediateReal3D.Y, (float)intermediateReal3D.Z);
+        hitPoint = new SharpDX.Vector3(intermediateReal3D.X, intermediateReal3D.Y, intermediateReal3D.Z);
         distToRay = SharpDX.Vector3.Distance(hitPoint, rayPosition); // Distance to ray origin
 
         return true;
@@ -2351,7 +2351,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
         if (m_bCursorOnLine && this.m_iCursorIndex < this.m_iActualPointCount - 1)
         {
           RenderingDefinitions.ColorRD cEnd = GetPointColor(this.m_iCursorIndex + 1);
-          return cStart.CalculateGradient(cEnd, (double)m_fCursorSegmentRatio * 100.0);
+          return cStart.CalculateGradient(cEnd, m_fCursorSegmentRatio * 100.0);
         }
         return cStart;
       }

@@ -899,7 +899,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 	{
 		#region Attributes
 		public static readonly DependencyProperty XProperty = DependencyProperty.Register("X",
-			  typeof(double), typeof(SeriesPoint3D), new PropertyMetadata((double)0.0));
+			  typeof(double), typeof(SeriesPoint3D), new PropertyMetadata(0.0));
 		public double X
 		{
 			get
@@ -912,7 +912,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 			}
 		}
 		public static readonly DependencyProperty YProperty = DependencyProperty.Register("Y",
-			  typeof(double), typeof(SeriesPoint3D), new PropertyMetadata((double)0.0));
+			  typeof(double), typeof(SeriesPoint3D), new PropertyMetadata(0.0));
 		public double Y
 		{
 			get
@@ -925,7 +925,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 			}
 		}
 		public static readonly DependencyProperty ZProperty = DependencyProperty.Register("Z",
-			  typeof(double), typeof(SeriesPoint3D), new PropertyMetadata((double)0.0));
+			  typeof(double), typeof(SeriesPoint3D), new PropertyMetadata(0.0));
 		public double Z
 		{
 			get
@@ -970,7 +970,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 		{
 			get
 			{
-				return (object)GetValue(TagProperty);
+				return GetValue(TagProperty);
 			}
 			set
 			{
@@ -1003,7 +1003,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 	{
 		#region Attributes
 		public static readonly DependencyProperty XProperty = DependencyProperty.Register("X",
-			  typeof(double), typeof(SeriesPointCompact3D), new PropertyMetadata((double)0.0));
+			  typeof(double), typeof(SeriesPointCompact3D), new PropertyMetadata(0.0));
 		public double X
 		{
 			get
@@ -1016,7 +1016,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 			}
 		}
 		public static readonly DependencyProperty YProperty = DependencyProperty.Register("Y",
-			  typeof(double), typeof(SeriesPointCompact3D), new PropertyMetadata((double)0.0));
+			  typeof(double), typeof(SeriesPointCompact3D), new PropertyMetadata(0.0));
 		public double Y
 		{
 			get
@@ -1029,7 +1029,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
 			}
 		}
 		public static readonly DependencyProperty ZProperty = DependencyProperty.Register("Z",
-			  typeof(double), typeof(SeriesPointCompact3D), new PropertyMetadata((double)0.0));
+			  typeof(double), typeof(SeriesPointCompact3D), new PropertyMetadata(0.0));
 		public double Z
 		{
 			get

@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
             SetCurrentValue(RangeMaxZProperty, m_dZMax);
             RecalcXZValues();
             m_bIsDrawDataDirty = true;
-            ChildPropertyChanged(this, this, (uint)RefreshEventType.DrawDataRebuilding, "");
+            ChildPropertyChanged(this, this, RefreshEventType.DrawDataRebuilding, "");
         }
 
         #endregion Source data setting

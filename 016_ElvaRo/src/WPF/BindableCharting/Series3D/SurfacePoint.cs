@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.BindableCharting.Series3D
         /// Tag dependency property.
         /// </summary>
         public static readonly DependencyProperty TagProperty =
-            DependencyProperty.Register("Tag", typeof(object), typeof(SurfacePoint), new PropertyMetadata((PropertyChangedCallback)null));
+            DependencyProperty.Register("Tag", typeof(object), typeof(SurfacePoint), new PropertyMetadata(null));
 
 
         #endregion

@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
         }
 
         public static readonly DependencyProperty TagProperty =
-            DependencyProperty.Register("Tag", typeof(object), typeof(PolarSeriesPoint), new PropertyMetadata((PropertyChangedCallback)null));
+            DependencyProperty.Register("Tag", typeof(object), typeof(PolarSeriesPoint), new PropertyMetadata(null));
         public object Tag
         {
             get

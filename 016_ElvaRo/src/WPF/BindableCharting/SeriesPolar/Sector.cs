@@ -1091,8 +1091,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 			double dTitleAngle = (dBeginAngle + (dEndAngle - dBeginAngle) / 2) % (Math.PI * 2);
 			RectangleRD rectTitle;
 			rectTitle = this.m_chart.m_measureString(m_title.m_strTitleText, m_title.m_font);
-			float x = m_center.X + (int)(m_dRadiusOuterPX * (double)m_title.m_iRadialOffsetPercentage / 100 * Math.Cos(dTitleAngle));
-			float y = m_center.Y - (int)(m_dRadiusOuterPX * (double)m_title.m_iRadialOffsetPercentage / 100 * Math.Sin(dTitleAngle));
+			float x = m_center.X + (int)(m_dRadiusOuterPX * m_title.m_iRadialOffsetPercentage / 100 * Math.Cos(dTitleAngle));
+			float y = m_center.Y - (int)(m_dRadiusOuterPX * m_title.m_iRadialOffsetPercentage / 100 * Math.Sin(dTitleAngle));
 
 			// Cosine and sine are unchanged by adding a full turn, so this only normalizes the
 			// angle.

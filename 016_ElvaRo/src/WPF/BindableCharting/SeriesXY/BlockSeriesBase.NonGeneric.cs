@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             set { SetValue(SeriesEventMarkersProperty, value); }
         }
         public static readonly System.Windows.DependencyProperty SeriesEventMarkersProperty =
-            System.Windows.DependencyProperty.Register("SeriesEventMarkers", typeof(SeriesEventMarkerList), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata((SeriesEventMarkerList)null, SeriesEventMarkersChanged));
+            System.Windows.DependencyProperty.Register("SeriesEventMarkers", typeof(SeriesEventMarkerList), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(null, SeriesEventMarkersChanged));
         internal static void SeriesEventMarkersChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             var impl = (BlockSeriesBase)d;
@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             set { SetValue(TitleProperty, value); }
         }
         public static readonly System.Windows.DependencyProperty TitleProperty =
-            System.Windows.DependencyProperty.Register("Title", typeof(SeriesTitle), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata((SeriesTitle)null, TitleChanged));
+            System.Windows.DependencyProperty.Register("Title", typeof(SeriesTitle), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(null, TitleChanged));
         internal static void TitleChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             var impl = (BlockSeriesBase)d;
@@ -1709,7 +1709,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             out float offsetX, out float scaleX, bool grabVisible)
         {
             offsetX = 0;
-            float widthRatio = (float)m_chart.GraphWidth / (float)m_chart.m_iClientSizeW;
+            float widthRatio = (float)m_chart.GraphWidth / m_chart.m_iClientSizeW;
             if (!m_bRenderingDataPacked)
             {
                 scaleX = CalculateXFactorNonPacked(widthRatio, maxX - minX, m_chart.m_iClientSizeW);

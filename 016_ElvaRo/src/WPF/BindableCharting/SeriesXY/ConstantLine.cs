@@ -411,7 +411,7 @@ public class ConstantLine : SeriesBaseXY
 		base.SetItemDragStartPosition();
 		// The offset is taken between the hit rectangle top and the press Y position, so the line
 		// does not jump to the cursor during the drag.
-		m_dragOffsetY = (int)(m_rectDraw.Y - (float)m_iMouseDownY);
+		m_dragOffsetY = (int)(m_rectDraw.Y - m_iMouseDownY);
 	}
 
 	internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, ElvaRo.Common.InternalEnums.PositionOverStatus context, bool keepCursor, bool captured, bool processed)

@@ -1130,11 +1130,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 throw new ObjectDisposedException("DigitalLineSeries", "Calling IsPositionOver() on disposed item.");
 
             if (useDIP)
-                y = (int)DpiHelper.DipToPx((float)y, false);
+                y = (int)DpiHelper.DipToPx(y, false);
 
             double dX, dY;
             if (m_chart == null || m_axisX == null || m_axisY == null || m_iActualPointCount < 1
-                || !m_axisX.CoordToValue(x, out dX, false, useDIP) || !m_axisY.CoordToValue((float)y, out dY, false))
+                || !m_axisX.CoordToValue(x, out dX, false, useDIP) || !m_axisY.CoordToValue(y, out dY, false))
                 return false;
 
             int iBinIndex = GetBinIndex(dX);

@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // both.
             m_stat.XMax = Double.MinValue;
             m_stat.XMin = Double.MaxValue;
-            ChildPropertyChanged(this, this, (uint)ChangeTypes.PropertyChangedByUser, "");
+            ChildPropertyChanged(this, this, ChangeTypes.PropertyChangedByUser, "");
         }
 
         /// <summary>
@@ -1647,9 +1647,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             bool yReversed = m_axisY.m_bReversed;
             Double dYMin = m_axisY.m_dMinimum;
             Double dYMax = m_axisY.m_dMaximum;
-            Double fGraphLeft = (float)graphMarginLeft;
-            Double fGraphLeftMinusRight = (Double)chartWidth - (Double)graphMarginRight;
-            Double fGraphWidth = (Double)chartWidth - fGraphLeft - (Double)graphMarginRight;
+            Double fGraphLeft = graphMarginLeft;
+            Double fGraphLeftMinusRight = chartWidth - (Double)graphMarginRight;
+            Double fGraphWidth = chartWidth - fGraphLeft - graphMarginRight;
             Double fGraphBottomMinusTopMinus1 = m_fGraphBottomMinusTop - 1.0;
 
             bool drawOverlappingScaleBreakSeriesToFirstPageForPretty = false;
@@ -2027,11 +2027,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     // updated below.
                     if (tempXCoord < m_fPrintXMin)
                     {
-                        m_fPrintXMin = (float)tempXCoord;
+                        m_fPrintXMin = tempXCoord;
                     }
                     if (m_fPrintXMax < tempXCoord)
                     {
-                        m_fPrintXMax = (float)tempXCoord;
+                        m_fPrintXMax = tempXCoord;
                     }
                     if (tempYCoord < m_fPrintYMin)
                     {
@@ -2228,9 +2228,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 Double fYFactor = 1.0;
                 Double dYMin = m_axisY.m_dMinimum;
                 Double dYMax = m_axisY.m_dMaximum;
-                Double fGraphLeft = (Double)graphMarginLeft;
-                Double fGraphLeftMinusRight = (Double)chartWidth - (Double)graphMarginRight;
-                Double fGraphWidth = (Double)chartWidth - (Double)graphMarginLeft - (Double)graphMarginRight;
+                Double fGraphLeft = graphMarginLeft;
+                Double fGraphLeftMinusRight = chartWidth - (Double)graphMarginRight;
+                Double fGraphWidth = chartWidth - (Double)graphMarginLeft - graphMarginRight;
                 Double fGraphBottomMinusTopMinus1 = fGraphBottomMinusTop - 1.0;
 
                 if (xAxisMax - xAxisMin != 0)
@@ -2615,9 +2615,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             Double fYFactor = 1.0;
             Double dYMin = m_axisY.m_dMinimum;
             Double dYMax = m_axisY.m_dMaximum;
-            Double fGraphRight = (Double)chartWidth - (Double)graphMarginRight; // graphLeft is always left margin
-            Double fGraphLeft = (Double)graphMarginLeft;
-            Double fGraphWidth = (Double)chartWidth - fGraphLeft - (Double)graphMarginRight;
+            Double fGraphRight = chartWidth - (Double)graphMarginRight; // graphLeft is always left margin
+            Double fGraphLeft = graphMarginLeft;
+            Double fGraphWidth = chartWidth - fGraphLeft - graphMarginRight;
 
             if (xAxisMax - xAxisMin != 0)
             {
@@ -3505,7 +3505,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         public static readonly DependencyProperty OldestPointIndexProperty = DependencyProperty.Register("OldestPointIndex",
         typeof(Int32),
         typeof(FreeformPointLineSeries),
-        new PropertyMetadata((int)0, ReadOnlyChanged));
+        new PropertyMetadata(0, ReadOnlyChanged));
 
         /// <summary>
         /// This property controls individual data point coloring.

@@ -3260,7 +3260,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         {
           // The middle is rounded up so the left bound always moves when it is taken. Otherwise a
           // two-element range would loop forever.
-          int middlePage = (int)Math.Ceiling(((double)leftPageIndex + (double)rightPageIndex) / 2);
+          int middlePage = (int)Math.Ceiling((leftPageIndex + (double)rightPageIndex) / 2);
           if (xCoord < drawColumns[middlePage].DrawColumns[(drawColumns[middlePage].DrawColumns.Length - 1)].iX)
           {
             leftPageIndex = middlePage;
@@ -3275,7 +3275,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
       {
         while (leftPageIndex != rightPageIndex)
         {
-          int middlePage = (int)Math.Ceiling(((double)leftPageIndex + (double)rightPageIndex) / 2);
+          int middlePage = (int)Math.Ceiling((leftPageIndex + (double)rightPageIndex) / 2);
           if (xCoord < drawColumns[middlePage].DrawColumns[0].iX)
           {
             rightPageIndex = middlePage - 1;
@@ -3298,7 +3298,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
       {
         while (leftIndex != rightIndex)
         {
-          int middle = (int)Math.Ceiling(((double)leftIndex + (double)rightIndex) / 2);
+          int middle = (int)Math.Ceiling((leftIndex + (double)rightIndex) / 2);
           if (xCoord < drawPointColumns[middle].iX)
           {
             leftIndex = middle;
@@ -3313,7 +3313,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
       {
         while (leftIndex != rightIndex)
         {
-          int middle = (int)Math.Ceiling(((double)leftIndex + (double)rightIndex) / 2);
+          int middle = (int)Math.Ceiling((leftIndex + (double)rightIndex) / 2);
           if (xCoord < drawPointColumns[middle].iX)
           {
             rightIndex = middle - 1;
@@ -3778,16 +3778,16 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
     #region Static fields
 
     public static readonly DependencyProperty AntialiasProperty =
-       DependencyProperty.Register(@"Antialias", typeof(bool), typeof(HighLowSeriesBase), new PropertyMetadata((bool)false, new PropertyChangedCallback(AntialiasChanged)));
+       DependencyProperty.Register(@"Antialias", typeof(bool), typeof(HighLowSeriesBase), new PropertyMetadata(false, new PropertyChangedCallback(AntialiasChanged)));
 
     /// <summary>
     /// Backing store for the ScrollingStabilizing property.
     /// </summary>
     public static readonly DependencyProperty ScrollingStabilizingProperty =
-        DependencyProperty.Register(@"ScrollingStabilizing", typeof(bool), typeof(HighLowSeriesBase), new PropertyMetadata((bool)false, new PropertyChangedCallback(HighLowSeriesBase.ScrollingStabilizingChanged)));
+        DependencyProperty.Register(@"ScrollingStabilizing", typeof(bool), typeof(HighLowSeriesBase), new PropertyMetadata(false, new PropertyChangedCallback(HighLowSeriesBase.ScrollingStabilizingChanged)));
 
     public static readonly DependencyProperty FillProperty =
-       DependencyProperty.Register("Fill", typeof(Fill), typeof(HighLowSeriesBase), new PropertyMetadata((Fill)null, new PropertyChangedCallback(FillChanged)));
+       DependencyProperty.Register("Fill", typeof(Fill), typeof(HighLowSeriesBase), new PropertyMetadata(null, new PropertyChangedCallback(FillChanged)));
 
     public static readonly DependencyProperty ExceedColorProperty =
        DependencyProperty.Register(@"ExceedColor", typeof(System.Windows.Media.Color), typeof(HighLowSeriesBase), new PropertyMetadata((System.Windows.Media.Color)System.Windows.Media.Colors.Red, new PropertyChangedCallback(ExceedColorChanged)));
@@ -3796,29 +3796,29 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
        DependencyProperty.Register(@"DeceedColor", typeof(System.Windows.Media.Color), typeof(HighLowSeriesBase), new PropertyMetadata((System.Windows.Media.Color)System.Windows.Media.Colors.Green, new PropertyChangedCallback(DeceedColorChanged)));
 
     public static readonly DependencyProperty UseLimitsProperty =
-       DependencyProperty.Register(@"UseLimits", typeof(bool), typeof(HighLowSeriesBase), new PropertyMetadata((bool)false, new PropertyChangedCallback(UseLimitsChanged)));
+       DependencyProperty.Register(@"UseLimits", typeof(bool), typeof(HighLowSeriesBase), new PropertyMetadata(false, new PropertyChangedCallback(UseLimitsChanged)));
 
     public static readonly DependencyProperty ExceedLimitProperty =
-       DependencyProperty.Register("ExceedLimit", typeof(double), typeof(HighLowSeriesBase), new PropertyMetadata((double)100.0, new PropertyChangedCallback(ExceedLimitChanged)));
+       DependencyProperty.Register("ExceedLimit", typeof(double), typeof(HighLowSeriesBase), new PropertyMetadata(100.0, new PropertyChangedCallback(ExceedLimitChanged)));
 
     public static readonly DependencyProperty DeceedLimitProperty =
-       DependencyProperty.Register("DeceedLimit", typeof(double), typeof(HighLowSeriesBase), new PropertyMetadata((double)10.0, new PropertyChangedCallback(DeceedLimitChanged)));
+       DependencyProperty.Register("DeceedLimit", typeof(double), typeof(HighLowSeriesBase), new PropertyMetadata(10.0, new PropertyChangedCallback(DeceedLimitChanged)));
 
     public static readonly DependencyProperty SimpleHighlightColorProperty =
-       DependencyProperty.Register(@"SimpleHighlightColor", typeof(System.Windows.Media.Color), typeof(HighLowSeriesBase), new PropertyMetadata((System.Windows.Media.Color)System.Windows.Media.Color.FromArgb(128, System.Windows.Media.Colors.White.R, System.Windows.Media.Colors.White.G, System.Windows.Media.Colors.White.B), new PropertyChangedCallback(SimpleHighlightColorChanged)));
+       DependencyProperty.Register(@"SimpleHighlightColor", typeof(System.Windows.Media.Color), typeof(HighLowSeriesBase), new PropertyMetadata(System.Windows.Media.Color.FromArgb(128, System.Windows.Media.Colors.White.R, System.Windows.Media.Colors.White.G, System.Windows.Media.Colors.White.B), new PropertyChangedCallback(SimpleHighlightColorChanged)));
 
     public static readonly DependencyProperty ScrollModePointsKeepLevelProperty =
-      ChartNode.RegisterDependencyProperty<int, HighLowSeriesBase>("ScrollModePointsKeepLevel", (int)5, new PropertyChangedCallback(HighLowSeriesBase.ScrollModePointsKeepLevelChanged),
+      ChartNode.RegisterDependencyProperty<int, HighLowSeriesBase>("ScrollModePointsKeepLevel", 5, new PropertyChangedCallback(HighLowSeriesBase.ScrollModePointsKeepLevelChanged),
       new ChartNode.CoerceValueDelegate(HighLowSeriesBase.CoerceScrollModePointsKeepLevel), null);
 
     public static readonly DependencyProperty CursorTrackEnabledProperty =
-         DependencyProperty.Register(@"CursorTrackEnabled", typeof(bool), typeof(HighLowSeriesBase), new PropertyMetadata((bool)true, new PropertyChangedCallback(CursorTrackEnabledChanged)));
+         DependencyProperty.Register(@"CursorTrackEnabled", typeof(bool), typeof(HighLowSeriesBase), new PropertyMetadata(true, new PropertyChangedCallback(CursorTrackEnabledChanged)));
 
     public static readonly DependencyProperty IndividualPointColoringProperty =
-      DependencyProperty.Register(@"IndividualPointColoring", typeof(PointColoringTarget), typeof(HighLowSeriesBase), new PropertyMetadata((PointColoringTarget)PointColoringTarget.Off, new PropertyChangedCallback(IndividualPointColoringChanged)));
+      DependencyProperty.Register(@"IndividualPointColoring", typeof(PointColoringTarget), typeof(HighLowSeriesBase), new PropertyMetadata(PointColoringTarget.Off, new PropertyChangedCallback(IndividualPointColoringChanged)));
 
     public static readonly DependencyProperty ContinuousOverScaleBreakProperty =
-      DependencyProperty.Register(@"ContinuousOverScaleBreak", typeof(bool), typeof(HighLowSeriesBase), new PropertyMetadata((bool)false, new PropertyChangedCallback(HighLowSeriesBase.ContinuousOverScaleBreakChanged)));
+      DependencyProperty.Register(@"ContinuousOverScaleBreak", typeof(bool), typeof(HighLowSeriesBase), new PropertyMetadata(false, new PropertyChangedCallback(HighLowSeriesBase.ContinuousOverScaleBreakChanged)));
 
     #endregion
 

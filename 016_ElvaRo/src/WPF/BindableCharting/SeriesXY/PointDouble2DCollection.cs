@@ -8,7 +8,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 	{
 		public PointDouble2DCollection()
 		{
-			this.m_uiFlagsForCollectionChange = (uint)Events.EvtCmnFlags.IncSeriesSetupChange;
+			this.m_uiFlagsForCollectionChange = Events.EvtCmnFlags.IncSeriesSetupChange;
 		}
 
 		/// <summary>

@@ -973,7 +973,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			double yFrame = 1;
 			bool xReversed = m_axisX.m_bReversed;
 			bool yReversed = m_axisY.m_bReversed;
-			double xCoordZero = (double)graphMarginLeft;
+			double xCoordZero = graphMarginLeft;
 			double xCoordMax = (double)(chartWidth - graphMarginRight);
 			// A reversed axis is pulled in by one pixel so it spans the same columns as the
 			// forward mapping. The minimum lands on chartWidth - marginRight - 1 and the maximum
@@ -1205,7 +1205,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 									var xValue_ = (int)Math.Floor(this.m_axisX.ValueToCoordNonDPId(xAxisMin, xAxisMin, xAxisMax, xValue, xFrame, graphSegmentWidth, xCoordZero, xCoordMax));
 									var yValue_ = m_axisY.ValueToCoordNonDPI(yValue);
 
-									pf[drawDataPointCount].X = (int)xValue_;
+									pf[drawDataPointCount].X = xValue_;
 									pf[drawDataPointCount].Y = yValue_;
 
 									drawDataPointCount++;
@@ -1447,7 +1447,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			bool xReversed = m_axisX.m_bReversed;
 			bool yReversed = m_axisY.m_bReversed;
 			double xCoordMax = (double)(chartWidth - graphMarginRight);
-      double xCoordZero = (double)graphMarginLeft;
+      double xCoordZero = graphMarginLeft;
 			double graphSegmentWidth = chartWidth - xCoordZero - graphMarginRight;
 			double yMin = m_axisY.m_dMinimum;
 			double yMax = m_axisY.m_dMaximum;
@@ -1831,7 +1831,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			double xValue = 0;
 			bool statusX = m_axisX.CoordToValue(xCoordinate, out xValue, false, true);
 			double yValue = 0;
-			bool statusY = m_axisY.CoordToValue((float)yCoordinate, out yValue, true);
+			bool statusY = m_axisY.CoordToValue(yCoordinate, out yValue, true);
 			// Both the X and Y conversions must succeed; a coordinate outside the axes gives false
 			// with index -1.
 			if(!statusX || !statusY)
@@ -1990,8 +1990,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 						{
 							double currentX = 0;
 							double currentY = 0;
-							currentX = l_points[(int)currentIndex].X; 
-							currentY = l_points[(int)currentIndex].Y; 
+							currentX = l_points[currentIndex].X; 
+							currentY = l_points[currentIndex].Y; 
 							if(currentX < x)
 							{
 								x1 = currentX; 
@@ -2106,28 +2106,28 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			else
 			{
 				SeriesPointCollection l_points = this.Points;
-				double currentX = l_points[(int)iIndex].X;
+				double currentX = l_points[iIndex].X;
 				lsst.YMax = double.MinValue;
 				lsst.YMin = double.MaxValue;
 				//Look behind:
 				for(int i = iIndex;0 <= i;i--)
 				{
-					if(l_points[(int)i].X != currentX)
+					if(l_points[i].X != currentX)
 						break;
-					if(lsst.YMax < l_points[(int)i].Y)
-						lsst.YMax = l_points[(int)i].Y;
-					if(l_points[(int)i].Y < lsst.YMin)
-						lsst.YMin = l_points[(int)i].Y;
+					if(lsst.YMax < l_points[i].Y)
+						lsst.YMax = l_points[i].Y;
+					if(l_points[i].Y < lsst.YMin)
+						lsst.YMin = l_points[i].Y;
 				}//for
 				//Look forward:
 				for(int i = iIndex+1;i < m_iActualPointCount;i++)
 				{
-					if(l_points[(int)i].X != currentX)
+					if(l_points[i].X != currentX)
 						break;
-					if(lsst.YMax < l_points[(int)i].Y)
-						lsst.YMax = l_points[(int)i].Y;
-					if(l_points[(int)i].Y < lsst.YMin)
-						lsst.YMin = l_points[(int)i].Y;
+					if(lsst.YMax < l_points[i].Y)
+						lsst.YMax = l_points[i].Y;
+					if(l_points[i].Y < lsst.YMin)
+						lsst.YMin = l_points[i].Y;
 				}//for
 			}
 		}//UpdateYRangeOnValueSolveAtIndex
@@ -2302,8 +2302,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
       // found, the base result is used.
       if(this.SolveNearestDataPointByCoord(x, y, out nearestPointXValue, out nearestPointYValue, out nearestIndex))
       {
-        screenCoordinates.X = (float)this.m_axisX.ValueToCoordNonDPI(nearestPointXValue, false, null);
-        screenCoordinates.Y = (float)this.m_axisY.ValueToCoordNonDPI(nearestPointYValue);
+        screenCoordinates.X = this.m_axisX.ValueToCoordNonDPI(nearestPointXValue, false, null);
+        screenCoordinates.Y = this.m_axisY.ValueToCoordNonDPI(nearestPointYValue);
         return new PointDouble2D(nearestPointXValue, nearestPointYValue);
       }
       return base.GetNearestDataPoint(x, y, out screenCoordinates);

@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// The default is null with no change callback, so setting Tag triggers no extra handling.
         /// </summary>
         public static readonly DependencyProperty TagProperty = DependencyProperty.Register(
-            "Tag", typeof(object), typeof(SegmentLine), new PropertyMetadata((PropertyChangedCallback)null));
+            "Tag", typeof(object), typeof(SegmentLine), new PropertyMetadata(null));
         /// <summary>
         /// Generic tag property
         /// </summary>

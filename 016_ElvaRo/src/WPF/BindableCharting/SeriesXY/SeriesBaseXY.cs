@@ -971,7 +971,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
                             ((Fill)thisBarSeries.m_barRenderingData.m_fills[i]).Dispose();
                         }
                         for (int i = 0; i < thisBarSeries.m_barRenderingData.m_fills.Count; i++) {
-                            thisBarSeries.m_barRenderingData.m_fills[i] = new Fill((IChartNode)thisBarSeries.m_fill);
+                            thisBarSeries.m_barRenderingData.m_fills[i] = new Fill(thisBarSeries.m_fill);
                         }
                         flags |= 32u;
                         flags |= 64u;
@@ -1244,7 +1244,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
         /// </summary>
         public static readonly DependencyProperty DisableDragToAnotherAxisProperty =
             DependencyProperty.Register("DisableDragToAnotherAxis", typeof(System.Boolean), typeof(SeriesBaseXY),
-                                        new PropertyMetadata((bool)true, new PropertyChangedCallback(DisableDragToAnotherAxisChanged)));
+                                        new PropertyMetadata(true, new PropertyChangedCallback(DisableDragToAnotherAxisChanged)));
 
         /// <summary>
         /// Gets or sets if disable dragging from Y axis to another Y axis or from chart to another chart. This is a dependency property.
@@ -1274,7 +1274,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
 
         static SeriesBaseXY() {
             UserInteractiveObject.AllowUserInteractionProperty.OverrideMetadata(typeof(SeriesBaseXY),
-                new PropertyMetadata((bool)true, new PropertyChangedCallback(MouseInteractionOnSeriesBaseXYChanged)));
+                new PropertyMetadata(true, new PropertyChangedCallback(MouseInteractionOnSeriesBaseXYChanged)));
         }
 
         internal static void MouseInteractionOnSeriesBaseXYChanged(System.Windows.DependencyObject d, DependencyPropertyChangedEventArgs e) {
@@ -1303,7 +1303,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
         /// </summary>
         public static readonly DependencyProperty VisibleProperty =
             DependencyProperty.Register("Visible", typeof(System.Boolean), typeof(SeriesBaseXY),
-                                        new PropertyMetadata((bool)true, new PropertyChangedCallback(VisibleChanged)));
+                                        new PropertyMetadata(true, new PropertyChangedCallback(VisibleChanged)));
 
         /// <summary>
         /// Gets or sets series visible state. This is a dependency property.
@@ -1337,7 +1337,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
         /// </summary>
         public static readonly DependencyProperty ShowInLegendBoxProperty =
             DependencyProperty.Register("ShowInLegendBox", typeof(System.Boolean), typeof(SeriesBaseXY),
-                                        new PropertyMetadata((bool)true, new PropertyChangedCallback(ShowInLegendBoxChanged)));
+                                        new PropertyMetadata(true, new PropertyChangedCallback(ShowInLegendBoxChanged)));
 
         /// <summary>
         /// Gets or sets if enlists the series title text in Legend box of the chart. This is a dependency property.
@@ -1371,7 +1371,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
         /// </summary>
         public static readonly DependencyProperty IncludeInAutoFitProperty =
             DependencyProperty.Register("IncludeInAutoFit", typeof(System.Boolean), typeof(SeriesBaseXY),
-                                        new PropertyMetadata((bool)true, new PropertyChangedCallback(IncludeInAutoFitChanged)));
+                                        new PropertyMetadata(true, new PropertyChangedCallback(IncludeInAutoFitChanged)));
 
         /// <summary>
         /// Gets or sets if includes series values in automatic fit. This is a dependency property.
@@ -1404,7 +1404,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
         /// </summary>
         public static readonly DependencyProperty LimitYToStackSegmentProperty =
             DependencyProperty.Register("LimitYToStackSegment", typeof(System.Boolean), typeof(SeriesBaseXY),
-                                        new PropertyMetadata((bool)false, new PropertyChangedCallback(LimitYToStackSegmentChanged)));
+                                        new PropertyMetadata(false, new PropertyChangedCallback(LimitYToStackSegmentChanged)));
 
         /// <summary>
         /// Gets or sets if limit Y draw range to segment area when y-axes are stacked. This is a dependency property.
@@ -1438,7 +1438,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
         /// </summary>
         public static readonly DependencyProperty LegendBoxIndexProperty =
             DependencyProperty.Register("LegendBoxIndex", typeof(System.Int32), typeof(SeriesBaseXY),
-                                        new PropertyMetadata((int)0, new PropertyChangedCallback(LegendBoxIndexChanged)));
+                                        new PropertyMetadata(0, new PropertyChangedCallback(LegendBoxIndexChanged)));
 
         /// <summary>
         /// Gets or sets legendbox index. This is a dependency property.
@@ -1472,7 +1472,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
         /// </summary>
         public static readonly DependencyProperty ClipAreasProperty =
             DependencyProperty.Register("ClipAreas", typeof(ClipAreaList), typeof(SeriesBaseXY),
-                                        new PropertyMetadata((ClipAreaList)null, new PropertyChangedCallback(ClipAreasChanged)));
+                                        new PropertyMetadata(null, new PropertyChangedCallback(ClipAreasChanged)));
 
         /// <summary>
         /// Gets or sets Clip areas. Can be used to clip rendering of series data on axis x or y range. This is a dependency property.

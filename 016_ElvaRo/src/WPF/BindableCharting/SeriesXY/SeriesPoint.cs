@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// <summary>
         /// TagProperty dependency property.
         /// </summary>
-		public static readonly DependencyProperty TagProperty = DependencyProperty.Register("Tag", typeof(object), typeof(SeriesPoint), new PropertyMetadata((PropertyChangedCallback)null));
+		public static readonly DependencyProperty TagProperty = DependencyProperty.Register("Tag", typeof(object), typeof(SeriesPoint), new PropertyMetadata(null));
 
         /// <summary>
         /// PointColor dependency property.

@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         /// <summary>
         /// Title distance from axis.
         /// </summary>
-        public static readonly DependencyProperty DistanceToAxisProperty = DependencyProperty.Register("DistanceToAxis", typeof(int), typeof(AxisTitle), new PropertyMetadata((int)10, new PropertyChangedCallback(OnDistanceToAxisChanged)));
+        public static readonly DependencyProperty DistanceToAxisProperty = DependencyProperty.Register("DistanceToAxis", typeof(int), typeof(AxisTitle), new PropertyMetadata(10, new PropertyChangedCallback(OnDistanceToAxisChanged)));
     }
 }
 #pragma warning restore 1591

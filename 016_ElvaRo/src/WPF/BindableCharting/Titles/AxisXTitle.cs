@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             //Text, angle, font
             m_strTitleText = "X-Axis";
             // Zero angle keeps the X title horizontal. The Y title uses 90.
-            m_dAngle = (double)0.0;
+            m_dAngle = 0.0;
             // Dispose existing font reference.
             if (m_fontRef != null)
             {
@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_fontRef = m_font.ToPlatFont(this);
 
             //Shadow
-            ChartTools.SetColor(ref m_shadow.m_colorUI, (m_color.CalculateGradient(ColorRD.FromArgb((byte)200, 0, 0, 0), (double)90.0)).ToPlatColor(), ref m_shadow.m_color);
+            ChartTools.SetColor(ref m_shadow.m_colorUI, (m_color.CalculateGradient(ColorRD.FromArgb(200, 0, 0, 0), (double)90.0)).ToPlatColor(), ref m_shadow.m_color);
             // The drop shadow is offset one pixel right and one pixel down.
             m_shadow.m_style = TextShadowStyle.DropShadow;
             m_shadow.m_offset.m_iX = 1;

@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
             m_fontRef = m_font.ToPlatFont(this);
 
             //Shadow
-            ChartTools.SetColor(ref m_shadow.m_colorUI, (m_color.CalculateGradient(ColorRD.FromArgb((byte)200, 0, 0, 0), (double)90.0)).ToPlatColor(), ref m_shadow.m_color);
+            ChartTools.SetColor(ref m_shadow.m_colorUI, (m_color.CalculateGradient(ColorRD.FromArgb(200, 0, 0, 0), (double)90.0)).ToPlatColor(), ref m_shadow.m_color);
             // The drop shadow is offset one pixel right and one pixel down, the same as the X
             // title.
             m_shadow.m_style = TextShadowStyle.DropShadow;

@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 		}
 
 		public LegendBoxItemTitle()
-			: this((IChartNode)null)
+			: this(null)
 		{
 		}
 
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 			bool flag = base.SetSubNodeOwners(ownerNode);
 			// m_font is null after Dispose. Construct then rebuilds the font, colour and renderer,
 			// and the result is reported as changed.
-			if (m_font == (SharedFont)null)
+			if (m_font == null)
 			{
 				Construct();
 				flag = true;
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
 			// Construct calls CreateFont before the renderer exists, and CreateFont's
 			// SetCurrentValue passes the same instance just stored in m_fontRef. This early return
 			// keeps that call from reaching the null m_borderedFilledTitle.
-			if ((object)legendBoxItemTitle.m_fontRef == wpfFont && wpfFont != null)
+			if (legendBoxItemTitle.m_fontRef == wpfFont && wpfFont != null)
 			{
 				return;
 			}

@@ -1439,10 +1439,10 @@ namespace ElvaRo.WPF.BindableCharting.Views
 				{
 					// For example, columns of 100 with 7 items in a 300-wide client give 3 rows
 					// and 2 columns. That covers only 6, so rows grow to 4, which covers 8.
-					rowCount = (int)Math.Ceiling((float)columnWidth * (float)itemCount / clientSizeWidth);
+					rowCount = (int)Math.Ceiling(columnWidth * (float)itemCount / clientSizeWidth);
 					if (rowCount > itemCount)
 						rowCount = itemCount;
-					columnCount = (int)Math.Floor((float)itemCount / (float)rowCount);
+					columnCount = (int)Math.Floor(itemCount / (float)rowCount);
 					// If there are fewer items than rows, columnCount becomes 0, the loop does not
 					// run, and the width comes out as zero columns.
 					while (columnCount > 0)
@@ -2010,7 +2010,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 					// columns of 8 rows, which is 24 and short of 25. A fourth column is added,
 					// giving 32.
 					columnCount = (int)Math.Ceiling((float)single / clientSizeHeight);
-					rowCount = (int)(((float)single / (float)columnCount) / rowH);
+					rowCount = (int)((single / (float)columnCount) / rowH);
 					// When fewer rows than one per column result, rowCount is 0 and the loop is
 					// skipped.
 					while (rowCount > 0)

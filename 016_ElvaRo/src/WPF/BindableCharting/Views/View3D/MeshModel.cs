@@ -915,7 +915,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             }
             else m_aTextureCoordinates = null;
             if (bitmap != null)
-                m_bitmapData = (IBitmapData)new BitmapDataWpf(bitmap, false);
+                m_bitmapData = new BitmapDataWpf(bitmap, false);
             else
                 m_bitmapData = null;
             m_textureWrapMode = textureWrapMode;
@@ -1363,7 +1363,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         public void UpdateFillBitmap(System.Windows.Media.Imaging.BitmapFrame bitmap)
         {
             IBitmapData updateBitmapData = null;
-            if (bitmap != null) updateBitmapData = (IBitmapData)new BitmapDataWpf(bitmap, false);
+            if (bitmap != null) updateBitmapData = new BitmapDataWpf(bitmap, false);
             // The new bitmap is accepted only when a bitmap already exists and both have the same
             // width and height. A null bitmap, a first bitmap or a different size is ignored
             // without notice.

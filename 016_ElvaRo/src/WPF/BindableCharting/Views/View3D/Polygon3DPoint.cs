@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// </summary>
         public object Tag
         {
-            get { return (object)GetValue(TagProperty); }
+            get { return GetValue(TagProperty); }
             set { SetValue(TagProperty, value); }
         }
     }

@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.BindableCharting
 				for (int i = 0; i < m_listeners.Count; i++)
 				{
 					WeakReference reference = m_listeners[i];
-					if (reference.Target == (object)node)
+					if (reference.Target == node)
 					{
 						m_listeners.RemoveAt(i);
 						reference.Target = null;

@@ -495,11 +495,11 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             {
                 (System.Collections.IList)((m_listSurfaceGridSeries3D == null)?null:m_listSurfaceGridSeries3D.FindAll((SurfaceGridSeries3D series)=>{ return series.m_renderingOrder == SurfaceRenderingOrder.BeforePointLineSeries;})) ,
                 (System.Collections.IList)((m_listSurfaceMeshSeries3D == null)?null:m_listSurfaceMeshSeries3D.FindAll((SurfaceMeshSeries3D series) => { return series.m_renderingOrder == SurfaceRenderingOrder.BeforePointLineSeries;})),
-                (System.Collections.IList)m_listWaterfallSeries3D,
-                (System.Collections.IList)m_listPointLineSeries3D,
+                m_listWaterfallSeries3D,
+                m_listPointLineSeries3D,
                 (System.Collections.IList)((m_listSurfaceGridSeries3D == null)?null:m_listSurfaceGridSeries3D.FindAll((SurfaceGridSeries3D series) => { return series.m_renderingOrder == SurfaceRenderingOrder.AfterPointLineSeries;})),
                 (System.Collections.IList)((m_listSurfaceMeshSeries3D == null)?null:m_listSurfaceMeshSeries3D.FindAll((SurfaceMeshSeries3D series) => { return series.m_renderingOrder == SurfaceRenderingOrder.AfterPointLineSeries;})),
-                (System.Collections.IList)m_listBarSeries3D
+                m_listBarSeries3D
             };
 
             return lstAll;

@@ -927,7 +927,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 			double min = axisY.m_dMinimum;
 			double coeff = 0;
 			if (axisY.m_dMaximum - axisY.m_dMinimum != 0)
-				coeff = (double)m_dimensions.m_dHeight / (axisY.m_dMaximum - axisY.m_dMinimum);
+				coeff = m_dimensions.m_dHeight / (axisY.m_dMaximum - axisY.m_dMinimum);
 			bool isLinearY = axisY.m_scaleType == ScaleType.Linear;
 			float[,] convY = new float[rows, columns];
 			// A reversed Y axis is handled by negating both the height and the coefficient, so the

@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 
 			// The ray for the press point is stored for pan and zoom, which compute motion
 			// relative to where the button went down.
-			m_rayMouseDown = ConvertScreenCoordToRayFromCameraLocation(new Vector2((float)m_pnMouseDownCoord.X, (float)m_pnMouseDownCoord.Y));
+			m_rayMouseDown = ConvertScreenCoordToRayFromCameraLocation(new Vector2(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y));
 
 			bool bDeviceCoordIsOverGraph = !m_bUserInteractiveDeviceIsOverGraph;
 			Double2 eventOrActionCoord = m_chart.m_d2UserInteractiveDeviceEventCoord;

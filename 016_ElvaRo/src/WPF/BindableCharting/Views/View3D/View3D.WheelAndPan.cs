@@ -987,7 +987,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                     {
                         // The row count rounds the width ratio up. For example, 5 entries 100 wide
                         // in a 300 wide chart give ceil(500 / 300) = 2 rows.
-                        lrs.iRowCount = (int)Math.Ceiling((double)((float)lrs.iColumnW * (float)nEntryNo / chart.m_iClientSizeW));
+                        lrs.iRowCount = (int)Math.Ceiling((double)(lrs.iColumnW * (float)nEntryNo / chart.m_iClientSizeW));
 
                         // There can never be more rows than entries.
                         if (lrs.iRowCount > nEntryNo)
@@ -995,7 +995,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                             lrs.iRowCount = nEntryNo;
                         }
 
-                        lrs.iColumnCount = (int)Math.Floor((double)((float)nEntryNo / (float)lrs.iRowCount));
+                        lrs.iColumnCount = (int)Math.Floor((double)(nEntryNo / (float)lrs.iRowCount));
 
                         // Without this guard a zero entries-per-row value would make the loop
                         // below spin forever.
@@ -1090,7 +1090,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 
                     // The initial row count is the stacked height divided by the row height,
                     // truncated to an integer.
-                    lrs.iRowCount = (int)((float)nWholeHeight / (float)lrs.iRowH);
+                    lrs.iRowCount = (int)(nWholeHeight / (float)lrs.iRowH);
 
                     // Column spanning applies only in VerticalColumnSpan layout, and only when the
                     // stacked height exceeds the client height.
@@ -1098,9 +1098,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                     {
                         // The column count rounds the height ratio up. For example, a stacked
                         // height of 500 in a 300 high chart gives ceil(500 / 300) = 2 columns.
-                        lrs.iColumnCount = (int)Math.Ceiling((double)((float)nWholeHeight / (float)chart.m_iClientSizeH));
+                        lrs.iColumnCount = (int)Math.Ceiling((double)(nWholeHeight / (float)chart.m_iClientSizeH));
 
-                        lrs.iRowCount = (int)((float)nWholeHeight / (float)lrs.iColumnCount / lrs.iRowH);
+                        lrs.iRowCount = (int)(nWholeHeight / (float)lrs.iColumnCount / lrs.iRowH);
 
                         // A zero row count would make the loop below spin forever.
                         if (0 < lrs.iRowCount)

@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// </summary>
         private Boolean GetYZPlaneIntersectPoint( ref Ray rayCurrent, out Vector3 pointIntersectCurrentW )
         {
-            Plane planeLeft = new Plane( new Vector3( (float)( -m_dimensions.m_dWidth / 2 ), (float)0, (float)( -m_dimensions.m_dDepth / 2 ) ), new Vector3( -1, 0, 0 ) );
+            Plane planeLeft = new Plane( new Vector3( (float)( -m_dimensions.m_dWidth / 2 ), 0, (float)( -m_dimensions.m_dDepth / 2 ) ), new Vector3( -1, 0, 0 ) );
 
             Double dAngleDegrees = Tools3D.CalcAngleBetweenVectors( -m_rayMouseDown.Direction, planeLeft.Normal );
             if ( Math.PI / 2 < dAngleDegrees )

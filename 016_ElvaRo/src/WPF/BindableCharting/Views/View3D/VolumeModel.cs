@@ -1378,7 +1378,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             if (object.Equals(dpsc.m_emptySpaceSkipping, newVal))
                 return;
 
-            dpsc.m_emptySpaceSkipping = (int)newVal;
+            dpsc.m_emptySpaceSkipping = newVal;
 
             dpsc.m_bIsDrawDataDirty = true;
             dpsc.InvalidateChart();

@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
 		/// <param name="addToOwner">Add pie slice to owner</param>
 		public PieSlice(string title, System.Windows.Media.Color color,
 			double value, ViewPie3D owner, bool addToOwner)
-			: base((IChartNode)owner)
+			: base(owner)
 		{
 
 			// Title, draw data and legend object must exist before any property below is set.
@@ -559,7 +559,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPie3D
 			if (useDIP)
 				UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 
-			var pickRay = m_chart.m_activeView3D.ConvertScreenCoordToRayFromCameraLocation(new Vector2((float)x, (float)y));
+			var pickRay = m_chart.m_activeView3D.ConvertScreenCoordToRayFromCameraLocation(new Vector2(x, y));
 			var result = IsPositionOver(x, y, pickRay, out collisionDistance);
 			return result;
 		}

@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
         {
             // Any categorization value other than zero, whose default is None, counts as
             // categorized.
-            return (int)m_enumCategorization != 0;
+            return m_enumCategorization != 0;
         }
 
         #region Change callback functions

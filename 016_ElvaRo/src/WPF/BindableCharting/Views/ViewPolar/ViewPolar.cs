@@ -1300,7 +1300,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                 // columns, and then 4 rows to hold all 10.
                 if (lbPolarSpecs.iColumnW * numItems > chart.m_iClientSizeW && lbPolar.m_layout == LegendBoxLayout.HorizontalRowSpan)
                 {
-                    lbPolarSpecs.iRowCount = (int)Math.Ceiling(((float)lbPolarSpecs.iColumnW * (float)numItems) / chart.m_iClientSizeW);
+                    lbPolarSpecs.iRowCount = (int)Math.Ceiling((lbPolarSpecs.iColumnW * (float)numItems) / chart.m_iClientSizeW);
                     if (lbPolarSpecs.iRowCount > numItems) { lbPolarSpecs.iRowCount = numItems; }
                     lbPolarSpecs.iColumnCount = (int)Math.Floor(((float)numItems) / (float)lbPolarSpecs.iRowCount);
                     while (lbPolarSpecs.iColumnCount > 0)
@@ -1436,8 +1436,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                     // Column-span splits a legend that is too tall into columns. For example, a
                     // total of 900 px in 400 px gives 3 columns. Rows are then added until columns
                     // × rows covers all the rows.
-                    lbPolarSpecs.iColumnCount = (int)Math.Ceiling((float)totalHeight / (float)chart.m_iClientSizeH);
-                    lbPolarSpecs.iRowCount = (int)(totalHeight / (float)lbPolarSpecs.iColumnCount / (float)lbPolarSpecs.iRowH);
+                    lbPolarSpecs.iColumnCount = (int)Math.Ceiling(totalHeight / (float)chart.m_iClientSizeH);
+                    lbPolarSpecs.iRowCount = (int)(totalHeight / (float)lbPolarSpecs.iColumnCount / lbPolarSpecs.iRowH);
                     while (lbPolarSpecs.iRowCount > 0)
                     {
                         if (lbPolarSpecs.iColumnCount * lbPolarSpecs.iRowCount >= totalHeight / lbPolarSpecs.iRowH)

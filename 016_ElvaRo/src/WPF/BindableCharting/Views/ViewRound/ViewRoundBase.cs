@@ -1340,7 +1340,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 				if(eventArguments.Delta > 0.0) {
 					// Wheel zoom-in factor is 1 + ZoomFactor × delta / 1000, capped at 8. Example:
 					// delta 120 with ZoomFactor 1 gives 1.12.
-					double ZoomFactor = 1.0 + (zpo.m_dZoomFactor) * (double)eventArguments.Delta / 1000.0;
+					double ZoomFactor = 1.0 + (zpo.m_dZoomFactor) * eventArguments.Delta / 1000.0;
 
 					if(ZoomFactor > 8.0) { ZoomFactor = 8.0; }
 
@@ -1676,7 +1676,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 								// The legend becomes the tracked object only if nothing else is
 								// tracked already.
 								if(((UserInteractiveObject)m_mousedObject.Item) == null) {
-									m_mousedObject.Item = (UserInteractiveObject)m_legendBox;
+									m_mousedObject.Item = m_legendBox;
 								}
 								m_legendBox.m_bRefreshDraw = true;
 								return true;

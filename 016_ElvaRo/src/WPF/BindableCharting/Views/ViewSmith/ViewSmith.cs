@@ -804,10 +804,10 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
                     // When the columns overflow the client width, rows = ceil(total width / client
                     // width), capped at the item count; e.g. 10 items of 120 px in 500 px gives
                     // ceil(1200/500) = 3 rows and floor(10/3) = 3 columns.
-                    rs.iRowCount = (int)Math.Ceiling((float)rs.iColumnW * (float)col / chart.m_iClientSizeW);
+                    rs.iRowCount = (int)Math.Ceiling(rs.iColumnW * (float)col / chart.m_iClientSizeW);
                     if (rs.iRowCount > col)
                         rs.iRowCount = col;
-                    rs.iColumnCount = (int)Math.Floor((float)col / (float)rs.iRowCount);
+                    rs.iColumnCount = (int)Math.Floor(col / (float)rs.iRowCount);
 
                     if (0 < rs.iColumnCount)
                     {
@@ -843,7 +843,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
                     // When the stacked rows are taller than the client height, columns =
                     // ceil(total height / client height); e.g. 600 px of rows in 250 px gives 3
                     // columns.
-                    rs.iColumnCount = (int)Math.Ceiling((float)bottom / (float)chart.m_iClientSizeH);
+                    rs.iColumnCount = (int)Math.Ceiling(bottom / (float)chart.m_iClientSizeH);
                     rs.iRowCount = (int) (bottom / (float) rs.iColumnCount / rs.iRowH);
                     if (0 < rs.iRowCount)
                     {

@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             {
                 // Example: a 800 x 400 client area gives 2.0. With an X range of 0..10 and a Y
                 // range of 0..5, the ratio is 2.0 * 10 / 5 = 4.0.
-                double dWHRatio = (double)m_chart.m_iClientSizeW / (double)m_chart.m_iClientSizeH;
+                double dWHRatio = m_chart.m_iClientSizeW / (double)m_chart.m_iClientSizeH;
 
                 int iCountAxisX = (null != viewXY.m_listXAxes ? viewXY.m_listXAxes.Count : 0);
                 int iCountAxisY = (null != viewXY.m_listYAxes ? viewXY.m_listYAxes.Count : 0);

@@ -1735,7 +1735,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			else
 			{
 				List<int[]> listIndices = null;
-				List<PointFloat[]> listCoords = plsBase.LinePointsToCoords(plsBase.m_axisX.m_dMinimum, plsBase.m_axisX.m_dMaximum, m_chart.m_iClientSizeW, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, plsBase.m_axisX.m_dMinimum, 1, (double)plsBase.m_fScrollModeShiftError, false, out listIndices, false);
+				List<PointFloat[]> listCoords = plsBase.LinePointsToCoords(plsBase.m_axisX.m_dMinimum, plsBase.m_axisX.m_dMaximum, m_chart.m_iClientSizeW, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, plsBase.m_axisX.m_dMinimum, 1, plsBase.m_fScrollModeShiftError, false, out listIndices, false);
 				List<PointFloat> listPoints = new List<PointFloat>();
 				if (listCoords != null)
 				{

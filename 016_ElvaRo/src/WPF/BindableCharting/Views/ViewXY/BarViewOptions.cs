@@ -244,11 +244,11 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         /// </summary>
         public static readonly DependencyProperty StackSumProperty = RegisterDependencyProperty<double, BarViewOptions>("StackSum", 100d, StackSumChanged, CoerceStackSum);
 
-        public static readonly DependencyProperty BarSpacingProperty = DependencyProperty.Register("BarSpacing", typeof(int), typeof(BarViewOptions), new PropertyMetadata((int)0, BarSpacingChanged));
+        public static readonly DependencyProperty BarSpacingProperty = DependencyProperty.Register("BarSpacing", typeof(int), typeof(BarViewOptions), new PropertyMetadata(0, BarSpacingChanged));
 
-        public static readonly DependencyProperty IndexGroupingFitSideMarginsProperty = DependencyProperty.Register("IndexGroupingFitSideMargins", typeof(int), typeof(BarViewOptions), new PropertyMetadata((int)10, IndexGroupingFitSideMarginsChanged));
+        public static readonly DependencyProperty IndexGroupingFitSideMarginsProperty = DependencyProperty.Register("IndexGroupingFitSideMargins", typeof(int), typeof(BarViewOptions), new PropertyMetadata(10, IndexGroupingFitSideMarginsChanged));
 
-        public static readonly DependencyProperty IndexGroupingFitGroupDistanceProperty = DependencyProperty.Register("IndexGroupingFitGroupDistance", typeof(int), typeof(BarViewOptions), new PropertyMetadata((int)10, IndexGroupingFitGroupDistanceChanged));
+        public static readonly DependencyProperty IndexGroupingFitGroupDistanceProperty = DependencyProperty.Register("IndexGroupingFitGroupDistance", typeof(int), typeof(BarViewOptions), new PropertyMetadata(10, IndexGroupingFitGroupDistanceChanged));
 
         public static readonly DependencyProperty KeepBaseLevelAtAxisMinimumProperty = DependencyProperty.Register("KeepBaseLevelAtAxisMinimum", typeof(bool), typeof(BarViewOptions), new PropertyMetadata(false, KeepBaseLevelAtAxisMinimumChanged));
         #endregion

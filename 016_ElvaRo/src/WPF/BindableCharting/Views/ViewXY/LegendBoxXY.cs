@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			"CategoryFont", 
 			typeof(WpfFont), 
 			typeof(LegendBoxXY), 
-			new PropertyMetadata((WpfFont)null, 
+			new PropertyMetadata(null, 
 			new PropertyChangedCallback(CategoryFontChanged)));
 
 		public static readonly DependencyProperty CategoryColorProperty = DependencyProperty.Register(
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			"IntensityScales", 
 			typeof(LegendBoxSurfaces), 
 			typeof(LegendBoxXY), 
-			new PropertyMetadata((LegendBoxSurfaces)null, 
+			new PropertyMetadata(null, 
 			new PropertyChangedCallback(IntensityScalesChanged)));
 
 		public static readonly DependencyProperty SegmentIndexProperty = DependencyProperty.Register(

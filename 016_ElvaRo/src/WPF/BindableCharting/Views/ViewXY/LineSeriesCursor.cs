@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets index of X axis assigned to this cursor. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((int)0)]
+        [System.ComponentModel.DefaultValueAttribute(0)]
         public int AssignXAxisIndex
         {
             get
@@ -702,7 +702,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets if draw haircross horizontal line as 1px width, otherwise as wide as vertical. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((bool)false)]
+        [System.ComponentModel.DefaultValueAttribute(false)]
         public bool ThinHairCross
         {
             get
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets if use cursor and dataseries colors or just cursor color for haircross. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((bool)false)]
+        [System.ComponentModel.DefaultValueAttribute(false)]
         public bool HairCrossColorMixing
         {
             get
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets is use full cursor height. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((bool)false)]
+        [System.ComponentModel.DefaultValueAttribute(false)]
         public bool FullHeight
         {
             get
@@ -810,7 +810,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets if moving the cursor, jumps the cursor to neareast series point. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((bool)false)]
+        [System.ComponentModel.DefaultValueAttribute(false)]
         public bool SnapToPoints
         {
             get
@@ -829,7 +829,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets if cursor style is set to 'TrackSeries', and multiple series values hit on same cursor X position, adjusts series tracking horizontal line height to match the minimum and maximum value on current cursor position. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((bool)false)]
+        [System.ComponentModel.DefaultValueAttribute(false)]
         public bool IndicateTrackingYRange
         {
             get
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets if cursor is visible or not. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((bool)true)]
+        [System.ComponentModel.DefaultValueAttribute(true)]
         public bool Visible
         {
             get
@@ -865,7 +865,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets if cursor is behind series or front. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((bool)false)]
+        [System.ComponentModel.DefaultValueAttribute(false)]
         public bool Behind
         {
             get
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
         /// Identifies the AssignXAxisIndex dependency property
         /// </summary>
         public static readonly DependencyProperty AssignXAxisIndexProperty =
-            DependencyProperty.Register("AssignXAxisIndex", typeof(int), typeof(LineSeriesCursor), new PropertyMetadata((int)0, OnAssignXAxisIndexChanged));
+            DependencyProperty.Register("AssignXAxisIndex", typeof(int), typeof(LineSeriesCursor), new PropertyMetadata(0, OnAssignXAxisIndexChanged));
 
         /// <summary>
         /// Identifies the LineStyle dependency property 

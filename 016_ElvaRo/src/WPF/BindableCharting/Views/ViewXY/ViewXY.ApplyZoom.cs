@@ -318,16 +318,16 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 								if (axisYStarting.m_bReversed)
 								{
 									if (!bLimitTop)
-										axisYStarting.CoordToValue((float)Math.Min(iStartY, iStopY), out dAxisMinimum, false);
+										axisYStarting.CoordToValue(Math.Min(iStartY, iStopY), out dAxisMinimum, false);
 									if (!bLimitBottom)
-										axisYStarting.CoordToValue((float)Math.Max(iStartY, iStopY), out dAxisMaximum, false);
+										axisYStarting.CoordToValue(Math.Max(iStartY, iStopY), out dAxisMaximum, false);
 								}
 								else
 								{
 									if (!bLimitTop)
-										axisYStarting.CoordToValue((float)Math.Max(iStartY, iStopY), out dAxisMinimum, false);
+										axisYStarting.CoordToValue(Math.Max(iStartY, iStopY), out dAxisMinimum, false);
 									if (!bLimitBottom)
-										axisYStarting.CoordToValue((float)Math.Min(iStartY, iStopY), out dAxisMaximum, false);
+										axisYStarting.CoordToValue(Math.Min(iStartY, iStopY), out dAxisMaximum, false);
 								}
 
 								// Swap always to correct order.
@@ -578,16 +578,16 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			if (axisY.m_bReversed)
 			{
 				if (!bLimitTop)
-					axisY.CoordToValue((float)Math.Min(iMinY, iMaxY), out dAxisMinimum, false);
+					axisY.CoordToValue(Math.Min(iMinY, iMaxY), out dAxisMinimum, false);
 				if (!bLimitBottom)
-					axisY.CoordToValue((float)Math.Max(iMinY, iMaxY), out dAxisMaximum, false);
+					axisY.CoordToValue(Math.Max(iMinY, iMaxY), out dAxisMaximum, false);
 			}
 			else
 			{
 				if (!bLimitTop)
-					axisY.CoordToValue((float)Math.Max(iMinY, iMaxY), out dAxisMinimum, false);
+					axisY.CoordToValue(Math.Max(iMinY, iMaxY), out dAxisMinimum, false);
 				if (!bLimitBottom)
-					axisY.CoordToValue((float)Math.Min(iMinY, iMaxY), out dAxisMaximum, false);
+					axisY.CoordToValue(Math.Min(iMinY, iMaxY), out dAxisMaximum, false);
 			}
 
 			//No reason to sort min & max under ordinary top-to-bottom linear axis.

@@ -200,7 +200,7 @@ public partial class ViewXY : View2D
 		
 		if(m_drawRoundGraphRectInside.Height==0)
 		{
-			gsi.GraphHeight = (int)m_chart.m_iClientSizeH - m_iMarginBottom - m_iMarginTop - 2;
+			gsi.GraphHeight = m_chart.m_iClientSizeH - m_iMarginBottom - m_iMarginTop - 2;
 		}
 		else
 		{
@@ -280,7 +280,7 @@ public partial class ViewXY : View2D
 		{
 			// The loop indexes m_axisLayout.m_listYAxisSegments, so reaching this branch needs a
 			// non-null layout with at least two segments.
-			gsi.SegmentCount = (int)iCount;
+			gsi.SegmentCount = iCount;
 			gsi.SegmentTops = new float[iCount];
 			gsi.SegmentBottoms = new float[iCount];
 			for(int i=0; i<iCount; i++ )
@@ -382,7 +382,7 @@ public partial class ViewXY : View2D
 				double viewAspectRatio = fullWidth / fullHeight;
 				ViewAspectRatio eAspectRatio = aro.m_aspectRatio;
 				if( eAspectRatio == ViewAspectRatio.Manual )
-					viewAspectRatio = (double)aro.m_dManualAspectRatioWH * viewAspectRatio;
+					viewAspectRatio = aro.m_dManualAspectRatioWH * viewAspectRatio;
 				else if( eAspectRatio == ViewAspectRatio.AutoLatitude )
 					viewAspectRatio = Map.CalcAutolatitudeAspectRatio(viewAspectRatio, yCenter);	// uses center point
 				

@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 										{
 											if (yAxis.m_scaleType == ScaleType.Linear)
 											{
-												double center = yAxis.CoordToValue((float)zoomCenterCoord.Y, top, height);
+												double center = yAxis.CoordToValue(zoomCenterCoord.Y, top, height);
 												double scaleRange = (yAxis.m_dMaximum - yAxis.m_dMinimum);
 												double zoomFactorInverted = (1 / zoomFactor) * scaleRange;
 												double iMarginB = (zoomCenterCoord.Y - top);
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 
 												// This value is overwritten before it is used on the
 												// next lines.
-												tmpMaxLogValue = yAxis.CoordToValue((float)zoomCenterCoord.Y, top, height);
+												tmpMaxLogValue = yAxis.CoordToValue(zoomCenterCoord.Y, top, height);
 
 												double iMarginBottom = (zoomCenterCoord.Y - top);
 												double iMarginTop = (top + height - plusOne) - zoomCenterCoord.Y;
@@ -517,14 +517,14 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 				{
 					for (int i = 0; i < loopCount; ++i)
 					{
-						coords[i].X = (float)((float)m_chart.m_iClientSizeW - (float)m_iMarginRight - ((values[i].X - xAxisMin) * xFactor));
+						coords[i].X = (float)(m_chart.m_iClientSizeW - (float)m_iMarginRight - ((values[i].X - xAxisMin) * xFactor));
 					}
 				}
 				else
 				{
 					for (int i = 0; i < loopCount; ++i)
 					{
-						coords[i].X = (float)((float)m_iMarginLeft + ((values[i].X - xAxisMin) * xFactor));
+						coords[i].X = (float)(m_iMarginLeft + ((values[i].X - xAxisMin) * xFactor));
 					}
 				}
 			}
@@ -941,7 +941,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			}
 			else
 			{
-				renderXAtXMin = (float)m_iMarginLeft;
+				renderXAtXMin = m_iMarginLeft;
 				renderXAtXMax = m_chart.m_iClientSizeW - m_iMarginRight - 1;
 			}
 
@@ -1040,7 +1040,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			}
 
 
-			float renderXPosition = (float)m_iMarginLeft;
+			float renderXPosition = m_iMarginLeft;
 			float renderYPosition = (float)(graphSegmentTop + (graphSegmentHeight - 1));
 
 			if (xAxis.m_bReversed == true)

@@ -936,7 +936,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             {
                 // The series that was moused before is put back in the hit list so that it is also
                 // set to Idle below.
-                if (m_mousedObject.Item != (object)bandResize && m_mousedObject.Item is SeriesBaseXY && !listHitSeries.Contains(m_mousedObject.Item as SeriesBaseXY))
+                if (m_mousedObject.Item != bandResize && m_mousedObject.Item is SeriesBaseXY && !listHitSeries.Contains(m_mousedObject.Item as SeriesBaseXY))
                 {
                     listHitSeries.Add(m_mousedObject.Item as SeriesBaseXY);
                 }

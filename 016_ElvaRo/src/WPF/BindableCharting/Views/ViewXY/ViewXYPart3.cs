@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                     m_mousedObject.Item = pBand;
                     bMousedObjectFirst = false;
                 }
-                else if (m_mousedObject.Item != (object)pBand)
+                else if (m_mousedObject.Item != pBand)
                 {
                     if (m_mousedObject.Item is SeriesBaseXY)
                     {
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                     m_mousedObject.Item = pSeriesNonBand;
                     bMousedObjectFirst = false;
                 }
-                else if (m_mousedObject.Item != (object)pSeriesNonBand)
+                else if (m_mousedObject.Item != pSeriesNonBand)
                 {
                     if (m_mousedObject.Item is SeriesBaseXY)
                     {
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 
                 if (null == m_seriesDragged)
                 {
-                    for (int i = 0; i < (int)listAxes.Count; i++)
+                    for (int i = 0; i < listAxes.Count; i++)
                     {
                         var pAxisXYBase = listAxes[i];
                         if (null != pAxisXYBase && pAxisXYBase.m_bVisible)
