@@ -19,7 +19,7 @@ namespace LanneRenInit
         {
             // The mask 0x30000 limits the change to the precision-control bits, so rounding,
             // exception masks and other control-word settings keep their current values.
-            _controlfp((int)newPrecision, (int)0x30000);
+            _controlfp((int)newPrecision, 0x30000);
         }
 
         internal static int GetPrecision()

@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// The cast maps members by their numeric value, not by name, so both enums must keep
 			// the same underlying values for every border style.
-			return (ElvaRo.WPF.ChartingMVVM.BorderType)value;
+			return value;
 
 		}
 

@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         public int CompareTo(LineStyle other)
         {
-            return  ((object)this == (object)other) ? 0 : -1;
+            return  (this == other) ? 0 : -1;
         }
 
         /// <summary>

@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     previous = current;
                     current = System.Threading.Interlocked.CompareExchange(ref m_scrollHandler, Delegate.Combine(previous, value) as ScrollEventHandler, previous);
-                } while ((object)current != (object)previous);
+                } while (current != (object)previous);
             }
             // Same retry loop as add, using Delegate.Remove. Removing a handler that was never
             // added leaves the list unchanged.
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     previous = current;
                     current = System.Threading.Interlocked.CompareExchange(ref m_scrollHandler, Delegate.Remove(previous, value) as ScrollEventHandler, previous);
-                } while ((object)current != (object)previous);
+                } while (current != (object)previous);
             }
         }
 
@@ -1987,7 +1987,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     previous = current;
                     current = System.Threading.Interlocked.CompareExchange(ref m_valueChangedHandler, Delegate.Combine(previous, value) as EventHandler, previous);
-                } while ((object)current != (object)previous);
+                } while (current != (object)previous);
             }
             remove
             {
@@ -1997,7 +1997,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     previous = current;
                     current = System.Threading.Interlocked.CompareExchange(ref m_valueChangedHandler, Delegate.Remove(previous, value) as EventHandler, previous);
-                } while ((object)current != (object)previous);
+                } while (current != (object)previous);
             }
         }
         #endregion

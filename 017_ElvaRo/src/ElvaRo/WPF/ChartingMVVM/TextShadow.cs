@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				"DropColor",
 				typeof(System.Windows.Media.Color),
 				typeof(TextShadow),
-				new PropertyMetadata(System.Windows.Media.Color.FromArgb((byte)160, (byte)0, (byte)0, (byte)0),
+				new PropertyMetadata(System.Windows.Media.Color.FromArgb(160, 0, 0, 0),
 					new PropertyChangedCallback(OnDropColorPropertyChanged)));
 
 		/// <summary>
@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				"ContrastColor",
 				typeof(System.Windows.Media.Color),
 				typeof(TextShadow),
-				new PropertyMetadata(System.Windows.Media.Color.FromArgb((byte)160, (byte)255, (byte)255, (byte)255),
+				new PropertyMetadata(System.Windows.Media.Color.FromArgb(160, 255, 255, 255),
 					new PropertyChangedCallback(OnContrastColorPropertyChanged)));
 
 		/// <summary>

@@ -216,9 +216,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				if (intersect)
 				{
 					// Set real axis vals.
-					m_pnTargetAxisValues.m_dX = (double)vColPoint.X;
-					m_pnTargetAxisValues.m_dY = (double)vColPoint.Y;
-					m_pnTargetAxisValues.m_dZ = (double)vColPoint.Z;
+					m_pnTargetAxisValues.m_dX = vColPoint.X;
+					m_pnTargetAxisValues.m_dY = vColPoint.Y;
+					m_pnTargetAxisValues.m_dZ = vColPoint.Z;
 					m_pnTargetAxisValues.updatePropertyValues();
 
 					return;

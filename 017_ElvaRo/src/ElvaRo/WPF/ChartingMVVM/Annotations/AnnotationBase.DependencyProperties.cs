@@ -12,25 +12,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         public static readonly DependencyProperty SizeProperty =
             DependencyProperty.Register("Size", typeof(SizeFloat), typeof(AnnotationBase), new PropertyMetadata(new SizeFloat()));
         public static readonly DependencyProperty VisibleProperty =
-            DependencyProperty.Register("Visible", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, onVisibleChanged));
+            DependencyProperty.Register("Visible", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(true, onVisibleChanged));
         public static readonly DependencyProperty ArrowBeginWidthMultiplicatorProperty =
-            DependencyProperty.Register("ArrowBeginWidthMultiplicator", typeof(float), typeof(AnnotationBase), new PropertyMetadata((object)1.0f, onArrowBeginWidthMultiplicatorChanged));
+            DependencyProperty.Register("ArrowBeginWidthMultiplicator", typeof(float), typeof(AnnotationBase), new PropertyMetadata(1.0f, onArrowBeginWidthMultiplicatorChanged));
         public static readonly DependencyProperty ArrowEndWidthMultiplicatorProperty =
-            DependencyProperty.Register("ArrowEndWidthMultiplicator", typeof(float), typeof(AnnotationBase), new PropertyMetadata((object)1.0f, onArrowEndWidthMultiplicatorChanged));
+            DependencyProperty.Register("ArrowEndWidthMultiplicator", typeof(float), typeof(AnnotationBase), new PropertyMetadata(1.0f, onArrowEndWidthMultiplicatorChanged));
         public static readonly DependencyProperty StyleProperty =
-            DependencyProperty.Register("Style", typeof(AnnotationStyle), typeof(AnnotationBase), new PropertyMetadata((object)AnnotationStyle.RectangleArrow, onAnnotationStyleChanged));
+            DependencyProperty.Register("Style", typeof(AnnotationStyle), typeof(AnnotationBase), new PropertyMetadata(AnnotationStyle.RectangleArrow, onAnnotationStyleChanged));
         public static readonly DependencyProperty NibStyleProperty =
             DependencyProperty.Register("NibStyle", typeof(AnnotationNibStyle), typeof(AnnotationBase), new PropertyMetadata(null, onAnnotationNibStyleChanged));
         public static readonly DependencyProperty AnchorProperty =
             DependencyProperty.Register("Anchor", typeof(PointDoubleXY), typeof(AnnotationBase), new PropertyMetadata(null, onAnnotationAnchorChanged));
         public static readonly DependencyProperty SelectedProperty =
-            DependencyProperty.Register("Selected", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)false, onSelectedChanged));
+            DependencyProperty.Register("Selected", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(false, onSelectedChanged));
         public static readonly DependencyProperty LocationScreenCoordsProperty =
             DependencyProperty.Register("LocationScreenCoords", typeof(PointDoubleXY), typeof(AnnotationBase), new PropertyMetadata(null, onLocationScreenCoordsChanged));
         public static readonly DependencyProperty LocationCoordinateSystemProperty =
-            DependencyProperty.Register("LocationCoordinateSystem", typeof(CoordinateSystem), typeof(AnnotationBase), new PropertyMetadata((object)CoordinateSystem.ScreenCoordinates, onLocationCoordinateSystemChanged));
+            DependencyProperty.Register("LocationCoordinateSystem", typeof(CoordinateSystem), typeof(AnnotationBase), new PropertyMetadata(CoordinateSystem.ScreenCoordinates, onLocationCoordinateSystemChanged));
         public static readonly DependencyProperty TargetCoordinateSystemProperty =
-            DependencyProperty.Register("TargetCoordinateSystem", typeof(AnnotationTargetCoordinates), typeof(AnnotationBase), new PropertyMetadata((object)AnnotationTargetCoordinates.AxisValues, onTargetCoordinateSystemChanged));
+            DependencyProperty.Register("TargetCoordinateSystem", typeof(AnnotationTargetCoordinates), typeof(AnnotationBase), new PropertyMetadata(AnnotationTargetCoordinates.AxisValues, onTargetCoordinateSystemChanged));
         public static readonly DependencyProperty TargetScreenCoordsProperty =
             DependencyProperty.Register("TargetScreenCoords", typeof(PointDoubleXY), typeof(AnnotationBase), new PropertyMetadata(null, onTargetScreenCoordsChanged));
         public static readonly DependencyProperty LocationRelativeOffsetProperty =
@@ -40,19 +40,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         public static readonly DependencyProperty SizeScreenCoordsProperty =
             DependencyProperty.Register("SizeScreenCoords", typeof(SizeDoubleXY), typeof(AnnotationBase), new PropertyMetadata(null, onSizeScreenCoordsChanged));
         public static readonly DependencyProperty ArrowStyleBeginProperty =
-            DependencyProperty.Register("ArrowStyleBegin", typeof(ArrowStyle), typeof(AnnotationBase), new PropertyMetadata((object)ArrowStyle.None, onArrowStyleBeginChanged));
+            DependencyProperty.Register("ArrowStyleBegin", typeof(ArrowStyle), typeof(AnnotationBase), new PropertyMetadata(ArrowStyle.None, onArrowStyleBeginChanged));
         public static readonly DependencyProperty ArrowStyleEndProperty =
-            DependencyProperty.Register("ArrowStyleEnd", typeof(ArrowStyle), typeof(AnnotationBase), new PropertyMetadata((object)ArrowStyle.Arrow, onArrowStyleEndChanged));
+            DependencyProperty.Register("ArrowStyleEnd", typeof(ArrowStyle), typeof(AnnotationBase), new PropertyMetadata(ArrowStyle.Arrow, onArrowStyleEndChanged));
         public static readonly DependencyProperty ArrowEndAspectRatioProperty =
-            DependencyProperty.Register("ArrowEndAspectRatio", typeof(double), typeof(AnnotationBase), new PropertyMetadata((object)1.0, onArrowEndAspectRatioChanged, coerceToMinArrowWidthMultiplicator), isArrowWidthMultiplicatorCoercionCheck);
+            DependencyProperty.Register("ArrowEndAspectRatio", typeof(double), typeof(AnnotationBase), new PropertyMetadata(1.0, onArrowEndAspectRatioChanged, coerceToMinArrowWidthMultiplicator), isArrowWidthMultiplicatorCoercionCheck);
         public static readonly DependencyProperty AllowRotateProperty =
-            DependencyProperty.Register("AllowRotate", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, onAllowRotateByMouseChanged, coerceToAllowRotateByMouse));
+            DependencyProperty.Register("AllowRotate", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(true, onAllowRotateByMouseChanged, coerceToAllowRotateByMouse));
         public static readonly DependencyProperty AllowAnchorAdjustProperty =
-            DependencyProperty.Register("AllowAnchorAdjust", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, onAllowAnchorAdjustByMouseChanged));
+            DependencyProperty.Register("AllowAnchorAdjust", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(true, onAllowAnchorAdjustByMouseChanged));
         public static readonly DependencyProperty AllowResizeProperty =
-            DependencyProperty.Register("AllowResize", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, onAllowResizeByMouseChanged));
+            DependencyProperty.Register("AllowResize", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(true, onAllowResizeByMouseChanged));
         public static readonly DependencyProperty AllowTargetMoveProperty =
-            DependencyProperty.Register("AllowTargetMove", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, onAllowTargetMoveByMouseChanged));
+            DependencyProperty.Register("AllowTargetMove", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(true, onAllowTargetMoveByMouseChanged));
         public static readonly DependencyProperty FillProperty =
             DependencyProperty.Register("Fill", typeof(Fill), typeof(AnnotationBase), new PropertyMetadata(null, onFillChanged));
         public static readonly DependencyProperty ShadowProperty =
@@ -60,19 +60,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         public static readonly DependencyProperty BorderLineStyleProperty =
             DependencyProperty.Register("BorderLineStyle", typeof(LineStyle), typeof(AnnotationBase), new PropertyMetadata(null, onStyleBorderChanged));
         public static readonly DependencyProperty BorderVisibleProperty =
-            DependencyProperty.Register("BorderVisible", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)true, onBorderVisibleChanged));
+            DependencyProperty.Register("BorderVisible", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(true, onBorderVisibleChanged));
         public static readonly DependencyProperty ArrowLineStyleProperty =
             DependencyProperty.Register("ArrowLineStyle", typeof(LineStyle), typeof(AnnotationBase), new PropertyMetadata(null, onStyleArrowChanged));
         public static readonly DependencyProperty TextProperty =
-            DependencyProperty.Register("Text", typeof(string), typeof(AnnotationBase), new PropertyMetadata((object)"Text", onTextChanged));
+            DependencyProperty.Register("Text", typeof(string), typeof(AnnotationBase), new PropertyMetadata("Text", onTextChanged));
         public static readonly DependencyProperty AutoSizePaddingProperty =
-            DependencyProperty.Register("AutoSizePadding", typeof(int), typeof(AnnotationBase), new PropertyMetadata((object)12, onAutoSizePaddingChanged, coerceToMinZero), isOffsetCoercionCheck);
+            DependencyProperty.Register("AutoSizePadding", typeof(int), typeof(AnnotationBase), new PropertyMetadata(12, onAutoSizePaddingChanged, coerceToMinZero), isOffsetCoercionCheck);
         public static readonly DependencyProperty RotateAngleProperty =
-            DependencyProperty.Register("RotateAngle", typeof(double), typeof(AnnotationBase), new PropertyMetadata((object)0.0, onAngleChanged, coerceToZeroIfAxisValueSizing));
+            DependencyProperty.Register("RotateAngle", typeof(double), typeof(AnnotationBase), new PropertyMetadata(0.0, onAngleChanged, coerceToZeroIfAxisValueSizing));
         public static readonly DependencyProperty CornerRoundRadiusProperty =
-            DependencyProperty.Register("CornerRoundRadius", typeof(int), typeof(AnnotationBase), new PropertyMetadata((object)10, onCornerRoundRadiusChanged, coerceToMinOne), isMinLengthCoercionCheck);
+            DependencyProperty.Register("CornerRoundRadius", typeof(int), typeof(AnnotationBase), new PropertyMetadata(10, onCornerRoundRadiusChanged, coerceToMinOne), isMinLengthCoercionCheck);
         public static readonly DependencyProperty LayerGroupingProperty =
-            DependencyProperty.Register("LayerGrouping", typeof(bool), typeof(AnnotationBase), new PropertyMetadata((object)false, onLayerGroupingChanged));
+            DependencyProperty.Register("LayerGrouping", typeof(bool), typeof(AnnotationBase), new PropertyMetadata(false, onLayerGroupingChanged));
         #endregion
 
         #region Properties

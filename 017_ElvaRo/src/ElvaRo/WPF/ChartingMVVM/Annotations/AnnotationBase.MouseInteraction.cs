@@ -1040,8 +1040,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The press point's offset from the edge midpoint is removed, so at the press point
             // itself moved equals edgeDirection.
             SharpDX.Vector2 downOffset;
-            downOffset.X = (float)m_pnMouseDownCoord.X - edgeCenter.X;
-            downOffset.Y = (float)m_pnMouseDownCoord.Y - edgeCenter.Y;
+            downOffset.X = m_pnMouseDownCoord.X - edgeCenter.X;
+            downOffset.Y = m_pnMouseDownCoord.Y - edgeCenter.Y;
 
             SharpDX.Vector2 edgeDirection;
             edgeDirection.X = edgeCenter.X - center.X;
@@ -1068,8 +1068,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         private float CalcDiagonalDeltaFromCornerToCurrentMousePosition(global::ElvaRo.RenderingDefinitions.PointFloat corner, float x, float y, float halfDiagonal, global::ElvaRo.RenderingDefinitions.PointFloat center)
         {
             SharpDX.Vector2 downOffset;
-            downOffset.X = (float)m_pnMouseDownCoord.X - corner.X;
-            downOffset.Y = (float)m_pnMouseDownCoord.Y - corner.Y;
+            downOffset.X = m_pnMouseDownCoord.X - corner.X;
+            downOffset.Y = m_pnMouseDownCoord.Y - corner.Y;
 
             SharpDX.Vector2 cornerDirection;
             cornerDirection.X = corner.X - center.X;

@@ -774,7 +774,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The matrix first moves the anchor to the origin, then rotates about it, then moves
             // it to boxPoint. An anchor of (0.5, 0.5) on a 100 × 40 box shifts the box by (-50,
             // -20), so it rotates about its centre.
-            SharpDX.Matrix anchorTranslation = SharpDX.Matrix.Translation((float)(-m_pnAnchor.m_dX * (double)size.Width), (float)(-m_pnAnchor.m_dY * (double)size.Height), 0f);
+            SharpDX.Matrix anchorTranslation = SharpDX.Matrix.Translation((float)(-m_pnAnchor.m_dX * size.Width), (float)(-m_pnAnchor.m_dY * size.Height), 0f);
             SharpDX.Matrix rotation = SharpDX.Matrix.Identity;
             if (m_dAngle != 0.0)
             {
@@ -870,7 +870,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         // are zero.
                         if (renderedSize.Width != 0f)
                         {
-                            m_pnRenderFillAnchor.X = (float)(m_pnAnchor.m_dX * (double)size.Width / (double)renderedSize.Width);
+                            m_pnRenderFillAnchor.X = (float)(m_pnAnchor.m_dX * size.Width / renderedSize.Width);
                         }
                     }
                     else if (horizontalRatio < -1f)
@@ -879,7 +879,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         renderedSize.Width += (overshoot - 1f) * halfWidth;
                         if (renderedSize.Width != 0f)
                         {
-                            m_pnRenderFillAnchor.X = (float)(1.0 - (1.0 - m_pnAnchor.m_dX) * (double)size.Width / (double)renderedSize.Width);
+                            m_pnRenderFillAnchor.X = (float)(1.0 - (1.0 - m_pnAnchor.m_dX) * size.Width / renderedSize.Width);
                         }
                     }
                     float halfHeight = size.Height / 2f;
@@ -891,7 +891,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         renderedSize.Height += (verticalRatio - 1f) * halfHeight;
                         if (renderedSize.Height != 0f)
                         {
-                            m_pnRenderFillAnchor.Y = (float)(1.0 - (1.0 - m_pnAnchor.m_dY) * (double)size.Height / (double)renderedSize.Height);
+                            m_pnRenderFillAnchor.Y = (float)(1.0 - (1.0 - m_pnAnchor.m_dY) * size.Height / renderedSize.Height);
                         }
                     }
                     else if (verticalRatio < -1f)
@@ -900,7 +900,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         renderedSize.Height += (overshoot - 1f) * halfHeight;
                         if (renderedSize.Height != 0f)
                         {
-                            m_pnRenderFillAnchor.Y = (float)((double)size.Height * m_pnAnchor.m_dY / (double)renderedSize.Height);
+                            m_pnRenderFillAnchor.Y = (float)(size.Height * m_pnAnchor.m_dY / renderedSize.Height);
                         }
                     }
                     if (locationIndex == 0)

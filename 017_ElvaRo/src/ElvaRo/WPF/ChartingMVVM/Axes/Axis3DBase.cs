@@ -1001,7 +1001,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
             else
             {
-                spacing = (m_dMaximum - m_dMinimum) / (double)count;
+                spacing = (m_dMaximum - m_dMinimum) / count;
             }
             spacing = Math.Max(Math.Abs(spacing), cdMinRange);
             divCount = count;
@@ -1022,11 +1022,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             View3D view3D = m_owner as View3D;
             foreach (WallBase wall in view3D.GetWalls())
             {
-                if ((object)wall.GetAxisX() == this)
+                if (wall.GetAxisX() == this)
                 {
                     list.Add(wall);
                 }
-                else if ((object)wall.GetAxisY() == this)
+                else if (wall.GetAxisY() == this)
                 {
                     list.Add(wall);
                 }
@@ -1582,11 +1582,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (m_scaleType == ScaleType.Linear)
             {
                 double[] array = new double[m_iGridDivCount + 1];
-                double step = (m_dMaximum - m_dMinimum) / (double)m_iGridDivCount;
+                double step = (m_dMaximum - m_dMinimum) / m_iGridDivCount;
                 array[0] = m_dMinimum;
                 for (int i = 1; i < m_iGridDivCount; i++)
                 {
-                    array[i] = m_dMinimum + (double)i * step;
+                    array[i] = m_dMinimum + i * step;
                 }
                 array[m_iGridDivCount] = m_dMaximum;
                 return array;

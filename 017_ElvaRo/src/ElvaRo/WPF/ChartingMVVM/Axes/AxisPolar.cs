@@ -54,14 +54,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     global::ElvaRo.RenderingEngine.DrawData handle = null;
                     // The radius passed is half of the remaining diameter, so mucyh is treated as
                     // a diameter here.
-                    m_chart.m_rd.MakeArcSectorDrawData(this.m_pointCenter, 0d, Math.PI * 2.0, 0d, 0d, ((m_dGridDiameterMax - (double)divIndex * radiusProtion) / 2d), this.m_majorGrid.m_color, this.m_majorGrid.m_color, this.m_majorGrid.m_dLineWidth, false, this.m_majorGrid.Pattern.RDConv(), this.m_majorGrid.m_iPatternScale, ref p_tempPnts, ref rect, ref handle);
+                    m_chart.m_rd.MakeArcSectorDrawData(this.m_pointCenter, 0d, Math.PI * 2.0, 0d, 0d, ((m_dGridDiameterMax - divIndex * radiusProtion) / 2d), this.m_majorGrid.m_color, this.m_majorGrid.m_color, this.m_majorGrid.m_dLineWidth, false, this.m_majorGrid.Pattern.RDConv(), this.m_majorGrid.m_iPatternScale, ref p_tempPnts, ref rect, ref handle);
                     this.m_ddMajorGrid.Add(handle);
                     if (this.m_minorGrid != null && this.m_minorGrid.m_bVisible) {
                         double minorDivRadiusDiff = radiusProtion / (double)this.m_iMinorDivCount;
                         // Starts at 1 because minor index 0 would coincide with the major circle
                         // already drawn.
                         for (int minorDivIndex = 1; minorDivIndex < this.m_iMinorDivCount; ++minorDivIndex) {
-                            double tempRadius = m_dGridDiameterMax - (double)divIndex * radiusProtion - ((double)minorDivIndex * minorDivRadiusDiff);
+                            double tempRadius = m_dGridDiameterMax - divIndex * radiusProtion - (minorDivIndex * minorDivRadiusDiff);
                             // Minor circles with a non-positive radius are skipped.
                             if (0 < tempRadius) {
                                 ElvaRo.RenderingDefinitions.PointFloat[] p_tempPnts2 = null;
@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         internal void mucwm(float labelHeightFloat) {
             // Reserved size is counted on both sides of the axis, hence the factor of two.
             if (m_majorTickStyle != null)
-                this.m_dDiameterInc = (this.m_iMarginOuter + (float)labelHeightFloat + (float)m_majorTickStyle.m_iLineLength + this.m_iAxisThickness + this.m_iMarginInner) * 2;
+                this.m_dDiameterInc = (this.m_iMarginOuter + (float)labelHeightFloat + m_majorTickStyle.m_iLineLength + this.m_iAxisThickness + this.m_iMarginInner) * 2;
             else
                 this.m_dDiameterInc = (this.m_iMarginOuter + (float)labelHeightFloat + this.m_iAxisThickness + this.m_iMarginInner) * 2;
         }
@@ -115,8 +115,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             double innerRadius = axisLength / 2 - margin;
             double x = innerRadius / this.m_iGridDivCount;
             double yValue = total / this.m_iGridDivCount;
-            rawLinePnts[0] = new ElvaRo.RenderingDefinitions.PointFloat((float)(m_pointCenter.X + margin), (float)m_pointCenter.Y);
-            rawLinePnts[1] = new ElvaRo.RenderingDefinitions.PointFloat((float)(m_pointCenter.X + margin + innerRadius), (float)m_pointCenter.Y);
+            rawLinePnts[0] = new ElvaRo.RenderingDefinitions.PointFloat((float)(m_pointCenter.X + margin), m_pointCenter.Y);
+            rawLinePnts[1] = new ElvaRo.RenderingDefinitions.PointFloat((float)(m_pointCenter.X + margin + innerRadius), m_pointCenter.Y);
             m_rectAmplitudeAxis = new ElvaRo.RenderingDefinitions.RectangleRD(rawLinePnts[0].X + (float)innerRadius / 2, rawLinePnts[0].Y, (float)innerRadius, (float)this.m_iAxisThickness);
             double angle = this.m_dAmplitudeAxisRenderedAngleRad;
             ElvaRo.RenderingDefinitions.PointFloat scaleNibLoc = new ElvaRo.RenderingDefinitions.PointFloat(m_rectAmplitudeAxis.X, m_rectAmplitudeAxis.Y);
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                         float y_m = (float)(m_pointCenter.Y - offsetMinorT);
                         for (int minorIndex = 0; minorIndex < m_iMinorDivCount - 1; minorIndex++) {
                             rawMinorTickPnts[_minor_draw_serial * 2] = new ElvaRo.RenderingDefinitions.PointFloat(x_m, y_m);
-                            rawMinorTickPnts[_minor_draw_serial * 2 + 1] = new ElvaRo.RenderingDefinitions.PointFloat(x_m, y_m + (float)m_minorTickStyle.m_iLineLength);
+                            rawMinorTickPnts[_minor_draw_serial * 2 + 1] = new ElvaRo.RenderingDefinitions.PointFloat(x_m, y_m + m_minorTickStyle.m_iLineLength);
                             PointToOriginalRotation(m_pointCenter, ref rawMinorTickPnts[_minor_draw_serial * 2], angle);
                             PointToOriginalRotation(m_pointCenter, ref rawMinorTickPnts[_minor_draw_serial * 2 + 1], angle);
                             if (m_bAmplitudeReversed)

@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			mucri = (int)AxisBase.CalculateSizeOfString(new string('0', num2 + 3), m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width + 8;
 			// Divisions that fit: plot width divided by the padded label width. With 400 px, 40 px
 			// labels and 25% spacing, 400 / 50 gives 8.
-			int num3 = (int)((double)graphWidth / ((double)mucri * (100.0 + m_dAutoDivSpacePercent) / 100.0));
+			int num3 = (int)(graphWidth / (mucri * (100.0 + m_dAutoDivSpacePercent) / 100.0));
 			double num4;
 			if (num3 <= 1)
 			{
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				num4 = (maximum - minimum) / (double)num3;
+				num4 = (maximum - minimum) / num3;
 			}
 
 			// Spacing is kept at least m_cdDIT, so that a zero range cannot produce a zero step.
@@ -449,14 +449,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 
 				mucri = (int)AxisBase.CalculateSizeOfString(new string('0', num5 + 3), m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width + 8;
-				num3 = (int)((double)graphWidth / ((double)mucri * (100.0 + m_dAutoDivSpacePercent) / 100.0));
+				num3 = (int)(graphWidth / (mucri * (100.0 + m_dAutoDivSpacePercent) / 100.0));
 				if (num3 <= 1)
 				{
 					num4 = maximum - minimum;
 				}
 				else
 				{
-					num4 = (maximum - minimum) / (double)num3;
+					num4 = (maximum - minimum) / num3;
 				}
 
 				num4 = Math.Max(Math.Abs(num4), m_cdDIT);
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 
 			float width = AxisBase.CalculateSizeOfString((length < length2) ? val2 : val, m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width;
-			int num2 = (int)((double)graphWidth / ((double)width * (100.0 + m_dAutoDivSpacePercent) / 100.0));
+			int num2 = (int)(graphWidth / ((double)width * (100.0 + m_dAutoDivSpacePercent) / 100.0));
 			double num3 = 1E+12;
 			double num4;
 			if (num2 <= 1)
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				double num5 = (maximum - minimum) / (double)num2;
+				double num5 = (maximum - minimum) / num2;
 				int num6 = (int)Math.Round(Math.Log10(num5));
 				num4 = muctt(num5, num6);
 				double num7 = minimum % num4;
@@ -637,14 +637,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			// The number of divisions is how many padded labels fit. For example, 400 px / 80 px
 			// gives 5, so a range of 100 gets a spacing near 20 before rounding.
-			num2 = MathRoutines.RoundToInt((float)graphWidth / width);
+			num2 = MathRoutines.RoundToInt(graphWidth / width);
 			if (num2 <= 1)
 			{
 				num4 = maximum - minimum;
 			}
 			else
 			{
-				num4 = (maximum - minimum) / (double)num2;
+				num4 = (maximum - minimum) / num2;
 				int num17 = (int)Math.Round(Math.Log10(num4));
 				num4 = muctt(num4, num17);
 				// A spacing from 1 up to 1E+12 on a plain number axis switches back to the default
@@ -751,12 +751,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return -1;
 			}
 
-			if ((float)coord >= mudcp.X && (float)coord <= mudcp.Right)
+			if (coord >= mudcp.X && coord <= mudcp.Right)
 			{
 				return 0;
 			}
 
-			if ((float)coord >= mudcq.X && (float)coord <= mudcq.Right && !mudcq.IsEmpty)
+			if (coord >= mudcq.X && coord <= mudcq.Right && !mudcq.IsEmpty)
 			{
 				return 1;
 			}
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (UseDIP)
 			{
-				xCoord = (int)((float)xCoord * m_chart.amxbu);
+				xCoord = (int)(xCoord * m_chart.amxbu);
 			}
 
 			int num = m_chart.m_viewXY.m_iMarginLeft;
@@ -815,11 +815,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// 50 and width 500 give 399 steps.
 			double num3 = num2 - 1 - num;
 			int num4 = 0;
-			if ((float)xCoord >= mudcp.X && (float)xCoord <= mudcp.Right)
+			if (xCoord >= mudcp.X && xCoord <= mudcp.Right)
 			{
 				num4 = 0;
 			}
-			else if ((float)xCoord >= mudcq.X && (float)xCoord <= mudcq.Right && !mudcq.IsEmpty)
+			else if (xCoord >= mudcq.X && xCoord <= mudcq.Right && !mudcq.IsEmpty)
 			{
 				// Coordinates inside the second (sweep) rectangle map to the next range, shifted
 				// up by one full range length. Segment index 1 tells muddr to search the sweep
@@ -864,11 +864,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 				if (m_bReversed)
 				{
-					xValue = maxValue - ((double)xCoord - (double)num) * num6;
+					xValue = maxValue - (xCoord - (double)num) * num6;
 				}
 				else
 				{
-					xValue = minValue + ((double)xCoord - (double)num) * num6;
+					xValue = minValue + (xCoord - (double)num) * num6;
 				}
 			}
 			else
@@ -878,12 +878,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				double num9 = num2 - 1 - num;
 				if (m_bReversed)
 				{
-					double num10 = num8 - ((double)xCoord - (double)num) * (num8 - num7) / num9;
+					double num10 = num8 - (xCoord - (double)num) * (num8 - num7) / num9;
 					xValue = Math.Pow(m_dLogBase, num10);
 				}
 				else
 				{
-					double num11 = num7 + ((double)xCoord - (double)num) * (num8 - num7) / num9;
+					double num11 = num7 + (xCoord - (double)num) * (num8 - num7) / num9;
 					xValue = Math.Pow(m_dLogBase, num11);
 				}
 			}
@@ -930,13 +930,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					// reversed, the last segment sits on the left.
 					if (m_bReversed)
 					{
-						if ((float)coord < list[list.Count - 1].DrawRectangle.X)
+						if (coord < list[list.Count - 1].DrawRectangle.X)
 						{
 							segment = list[list.Count - 1];
 							return true;
 						}
 
-						if (list[0].DrawRectangle.Right < (float)coord)
+						if (list[0].DrawRectangle.Right < coord)
 						{
 							segment = list[0];
 							return true;
@@ -944,13 +944,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 					else
 					{
-						if ((float)coord < list[0].DrawRectangle.X)
+						if (coord < list[0].DrawRectangle.X)
 						{
 							segment = list[0];
 							return true;
 						}
 
-						if (list[list.Count - 1].DrawRectangle.Right < (float)coord)
+						if (list[list.Count - 1].DrawRectangle.Right < coord)
 						{
 							segment = list[list.Count - 1];
 							return true;
@@ -1035,7 +1035,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				float scale = m_chart.amxbu;
 				Parallel.For(0, num, global::ElvaRo.SM.DefaultParallelOptions, delegate (int index)
 				{
-					float num2 = scale * (float)coords[index];
+					float num2 = scale * coords[index];
 					if (num2 < 0f)
 					{
 						coords[index] = (int)(num2 - 0.5f);
@@ -1157,12 +1157,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								num14 = segment.DrawRectangle.Width - 1f;
 								if (m_bReversed)
 								{
-									double num15 = num13 - ((double)coords[num10] - (double)num6) * (num13 - num12) / num14;
+									double num15 = num13 - (coords[num10] - (double)num6) * (num13 - num12) / num14;
 									xValues[num10] = Math.Pow(m_dLogBase, num15);
 								}
 								else
 								{
-									double num16 = num12 + ((double)coords[num10] - (double)num6) * (num13 - num12) / num14;
+									double num16 = num12 + (coords[num10] - (double)num6) * (num13 - num12) / num14;
 									xValues[num10] = Math.Pow(m_dLogBase, num16);
 								}
 
@@ -1182,12 +1182,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						}
 						else if (m_bReversed)
 						{
-							double num17 = num13 - ((double)coords[num10] - (double)num6) * (num13 - num12) / num14;
+							double num17 = num13 - (coords[num10] - (double)num6) * (num13 - num12) / num14;
 							xValues[num10] = Math.Pow(m_dLogBase, num17);
 						}
 						else
 						{
-							double num18 = num12 + ((double)coords[num10] - (double)num6) * (num13 - num12) / num14;
+							double num18 = num12 + (coords[num10] - (double)num6) * (num13 - num12) / num14;
 							xValues[num10] = Math.Pow(m_dLogBase, num18);
 						}
 					}
@@ -1199,7 +1199,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						for (int num10 = 0; num10 < num3; num10++)
 						{
-							double num19 = num13 - ((double)coords[num10] - (double)m_chart.m_viewXY.m_iMarginLeft) * (num13 - num12) / num14;
+							double num19 = num13 - (coords[num10] - (double)m_chart.m_viewXY.m_iMarginLeft) * (num13 - num12) / num14;
 							xValues[num10] = Math.Pow(m_dLogBase, num19);
 						}
 
@@ -1208,7 +1208,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					for (int num10 = 0; num10 < num3; num10++)
 					{
-						double num20 = num12 + ((double)coords[num10] - (double)m_chart.m_viewXY.m_iMarginLeft) * (num13 - num12) / num14;
+						double num20 = num12 + (coords[num10] - (double)m_chart.m_viewXY.m_iMarginLeft) * (num13 - num12) / num14;
 						xValues[num10] = Math.Pow(m_dLogBase, num20);
 					}
 				}
@@ -1406,10 +1406,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				float num3 = (float)((value - minimum) * num);
 				if (m_bReversed)
 				{
-					return (float)m_chart.m_iClientSizeW - (float)m_chart.m_viewXY.m_iMarginRight - num3 - 1f;
+					return m_chart.m_iClientSizeW - (float)m_chart.m_viewXY.m_iMarginRight - num3 - 1f;
 				}
 
-				return (float)m_chart.m_viewXY.m_iMarginLeft + num3;
+				return m_chart.m_viewXY.m_iMarginLeft + num3;
 			}
 
 			double num4 = LogClamp(minimum);
@@ -1417,10 +1417,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			float num6 = (float)((LogClamp(value) - num4) * (float)(m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight) / (num5 - num4));
 			if (m_bReversed)
 			{
-				return (float)m_chart.m_iClientSizeW - (float)m_chart.m_viewXY.m_iMarginRight - num6 - 1f;
+				return m_chart.m_iClientSizeW - (float)m_chart.m_viewXY.m_iMarginRight - num6 - 1f;
 			}
 
-			return (float)m_chart.m_viewXY.m_iMarginLeft + num6;
+			return m_chart.m_viewXY.m_iMarginLeft + num6;
 		}
 
 		internal bool muddw(int coord, out double value, bool rangeValidation = false)
@@ -1486,11 +1486,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						float num4 = (float)((values[j] - minimum) * num2);
 						if (m_bReversed)
 						{
-							array[j] = (float)m_chart.m_iClientSizeW - (float)m_chart.m_viewXY.m_iMarginRight - num4 - 1f;
+							array[j] = m_chart.m_iClientSizeW - (float)m_chart.m_viewXY.m_iMarginRight - num4 - 1f;
 						}
 						else
 						{
-							array[j] = (float)m_chart.m_viewXY.m_iMarginLeft + num4;
+							array[j] = m_chart.m_viewXY.m_iMarginLeft + num4;
 						}
 
 						if (useDip)
@@ -1537,11 +1537,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					float num5 = (float)((LogClamp(values[l]) - logMinimum) * (float)(m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight) / (logMaximum - logMinimum));
 					if (m_bReversed)
 					{
-						array[l] = (float)m_chart.m_iClientSizeW - (float)m_chart.m_viewXY.m_iMarginRight - num5 - 1f;
+						array[l] = m_chart.m_iClientSizeW - (float)m_chart.m_viewXY.m_iMarginRight - num5 - 1f;
 					}
 					else
 					{
-						array[l] = (float)m_chart.m_viewXY.m_iMarginLeft + num5;
+						array[l] = m_chart.m_viewXY.m_iMarginLeft + num5;
 					}
 
 					if (useDip)
@@ -1823,7 +1823,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 							// A temporary axis with no owner is used only for the conversion and
 							// is disposed right after.
-							AxisX axisX = new AxisX((ViewXY)null);
+							AxisX axisX = new AxisX(null);
 							axisX.m_dMinimum = barMinimum;
 							axisX.m_dMaximum = barMaximum;
 							// Widens the bar bounds by the pixel width of the widest bar group,
@@ -2072,7 +2072,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			float num2 = (float)(-m_chart.m_iClientSizeW) / 2f;
 			if (m_bReversed)
 			{
-				num2 = 1.5f * (float)m_chart.m_iClientSizeW;
+				num2 = 1.5f * m_chart.m_iClientSizeW;
 			}
 
 			for (int i = 0; i < num; i++)
@@ -2106,13 +2106,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								// Scrolling keeps data back to KeepLevel/10 of a range before the
 								// minimum. For example, KeepLevel 5 with range 100 keeps points
 								// down to min - 50.
-								if (pointLineSeries.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * ((double)pointLineSeries.m_iScrollModePointsKeepLevel / 10.0))
+								if (pointLineSeries.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * (pointLineSeries.m_iScrollModePointsKeepLevel / 10.0))
 								{
 									flag = true;
 									flag2 = true;
 								}
 							}
-							else if (pointLineSeries.m_pointsWithErrors[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * ((double)pointLineSeries.m_iScrollModePointsKeepLevel / 10.0))
+							else if (pointLineSeries.m_pointsWithErrors[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * (pointLineSeries.m_iScrollModePointsKeepLevel / 10.0))
 							{
 								flag = true;
 								flag2 = true;
@@ -2122,7 +2122,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					else if (series is SampleDataSeries)
 					{
 						SampleDataSeries sampleDataSeries = series as SampleDataSeries;
-						if (sampleDataSeries.m_dFirstSampleTimeStamp < m_dMinimum - (m_dMaximum - m_dMinimum) * ((double)sampleDataSeries.m_iScrollModePointsKeepLevel / 10.0))
+						if (sampleDataSeries.m_dFirstSampleTimeStamp < m_dMinimum - (m_dMaximum - m_dMinimum) * (sampleDataSeries.m_iScrollModePointsKeepLevel / 10.0))
 						{
 							flag = true;
 							flag2 = true;
@@ -2132,7 +2132,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						BlockSeriesBase blockSeriesBase = series as BlockSeriesBase;
 						PointDouble2D value;
-						if (blockSeriesBase.TryGetPoint(0, out value) && m_chart.m_viewXY.m_bDropOldSeriesData && value.m_X < m_dMinimum - (m_dMaximum - m_dMinimum) * ((double)blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+						if (blockSeriesBase.TryGetPoint(0, out value) && m_chart.m_viewXY.m_bDropOldSeriesData && value.m_X < m_dMinimum - (m_dMaximum - m_dMinimum) * (blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
 						{
 							flag = true;
 							flag2 = true;
@@ -2141,7 +2141,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					else if (series is HighLowSeriesBase)
 					{
 						HighLowSeriesBase highLowSeriesBase = series as HighLowSeriesBase;
-						if (highLowSeriesBase.m_iPointCount > 0 && highLowSeriesBase.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * ((double)highLowSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+						if (highLowSeriesBase.m_iPointCount > 0 && highLowSeriesBase.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * (highLowSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
 						{
 							flag = true;
 							flag2 = true;
@@ -2150,7 +2150,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					else if (series is StockSeries)
 					{
 						StockSeries stockSeries = series as StockSeries;
-						if (0 < stockSeries.m_iActualDataCount && DateTimeToAxisValue(stockSeries.m_aDataPoints[0].Date) < m_dMinimum - (m_dMaximum - m_dMinimum) * (double)stockSeries.m_iScrollModePointsKeepLevel / 10.0)
+						if (0 < stockSeries.m_iActualDataCount && DateTimeToAxisValue(stockSeries.m_aDataPoints[0].Date) < m_dMinimum - (m_dMaximum - m_dMinimum) * stockSeries.m_iScrollModePointsKeepLevel / 10.0)
 						{
 							flag = true;
 							flag2 = true;
@@ -2563,9 +2563,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			// The line spacing is at least the minor tick length plus 2 px, so that long minor
 			// ticks are never clipped.
-			if (lineSpacing < (double)num4 + 2.0)
+			if (lineSpacing < num4 + 2.0)
 			{
-				lineSpacing = (double)num4 + 2.0;
+				lineSpacing = num4 + 2.0;
 			}
 
 			if (layout != null && !layout.m_bXAxisTitleAutoplacement)
@@ -2594,11 +2594,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						{
 							if (flag2)
 							{
-								lineSpacing = Math.Max(lineSpacing, (double)num3 + m_dLabelTickGap + (double)m_title.mtznu.Height / 2.0);
+								lineSpacing = Math.Max(lineSpacing, num3 + m_dLabelTickGap + m_title.mtznu.Height / 2.0);
 							}
 							else
 							{
-								lineSpacing = Math.Max(lineSpacing, (double)num3 + m_dLabelTickGap + (double)m_title.mtznu.Height);
+								lineSpacing = Math.Max(lineSpacing, num3 + m_dLabelTickGap + m_title.mtznu.Height);
 							}
 						}
 						else if (m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom && !flag2)
@@ -2620,11 +2620,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						{
 							if (flag3)
 							{
-								lineSpacing = Math.Max(lineSpacing, (double)num3 + m_dLabelTickGap + (double)m_title.mtznu.Height / 2.0);
+								lineSpacing = Math.Max(lineSpacing, num3 + m_dLabelTickGap + m_title.mtznu.Height / 2.0);
 							}
 							else
 							{
-								lineSpacing = Math.Max(lineSpacing, (double)num3 + m_dLabelTickGap + (double)m_title.mtznu.Height);
+								lineSpacing = Math.Max(lineSpacing, num3 + m_dLabelTickGap + m_title.mtznu.Height);
 							}
 						}
 						else if (m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom)
@@ -2762,13 +2762,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				double num8 = num5 / num4;
 				if (m_bReversed)
 				{
-					double num9 = (double)m_chart.m_iClientSizeW - (double)viewXY.m_iMarginRight - 1.0;
-					m_dBeforeZoomMin = ((!m_bReverseTouchMinMax) ? ((currentA.X - num9 + num8 * (double)m_dTouchV1) / num8) : ((currentB.X - num9 + num8 * (double)m_dTouchV2) / num8));
+					double num9 = m_chart.m_iClientSizeW - (double)viewXY.m_iMarginRight - 1.0;
+					m_dBeforeZoomMin = ((!m_bReverseTouchMinMax) ? ((currentA.X - num9 + num8 * m_dTouchV1) / num8) : ((currentB.X - num9 + num8 * m_dTouchV2) / num8));
 				}
 				else
 				{
-					double num10 = (double)viewXY.m_iMarginLeft + 1.0;
-					double num11 = (m_bReverseTouchMinMax ? (num10 + num8 * (double)m_dTouchV2) : (num10 + num8 * (double)m_dTouchV1));
+					double num10 = viewXY.m_iMarginLeft + 1.0;
+					double num11 = (m_bReverseTouchMinMax ? (num10 + num8 * m_dTouchV2) : (num10 + num8 * m_dTouchV1));
 					m_dBeforeZoomMin = (m_bReverseTouchMinMax ? ((num11 - currentB.X) / num8) : ((num11 - currentA.X) / num8));
 				}
 
@@ -2779,12 +2779,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				double num13;
 				if (m_bReversed)
 				{
-					double num12 = (double)m_chart.m_iClientSizeW - (double)viewXY.m_iMarginRight - 1.0;
+					double num12 = m_chart.m_iClientSizeW - (double)viewXY.m_iMarginRight - 1.0;
 					num13 = (m_bReverseTouchMinMax ? (num4 * ((currentB.X - num12 + num5 * Math.Log(m_dTouchV2, m_dLogBase) / num4) / num5)) : (num4 * ((currentA.X - num12 + num5 * Math.Log(m_dTouchV1, m_dLogBase) / num4) / num5)));
 				}
 				else
 				{
-					double num14 = (double)viewXY.m_iMarginLeft + 1.0;
+					double num14 = viewXY.m_iMarginLeft + 1.0;
 					num13 = (m_bReverseTouchMinMax ? (num4 * ((currentB.X - num14 - num5 * Math.Log(m_dTouchV2, m_dLogBase) / num4) / (0.0 - num5))) : (num4 * ((currentA.X - num14 - num5 * Math.Log(m_dTouchV1, m_dLogBase) / num4) / (0.0 - num5))));
 				}
 
@@ -3096,8 +3096,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					m_drawingSettings.PageSettings0.XFactor = (double)(width - 1 - totalGap - marginLeft - marginRight) / valueRange;
 				}
 
-				float left = startGap + (float)marginLeft;
-				float right = (float)width - endGap - (float)marginRight;
+				float left = startGap + marginLeft;
+				float right = width - endGap - marginRight;
 				float segmentHeight = height;
 				float segmentTop = 0f;
 				double segmentStart = m_dMinimum;
@@ -3619,7 +3619,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						if (xOnly)
 						{
-							if ((float)x >= item.DrawRectangle.X && (float)x <= item.DrawRectangle.Right)
+							if (x >= item.DrawRectangle.X && x <= item.DrawRectangle.Right)
 							{
 								return item;
 							}
@@ -3679,7 +3679,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				// mtybb converts 100 px to values, here using the plot width minus break gaps, so
 				// mudgb is the value per pixel.
 				m_dValuePerPixel = (double)view.anapi(this, 100, 100, (int)(m_chart.m_iClientSizeW - gapSum), valueRange) / 100.0;
-				num2 = m_dValuePerPixel * (double)num;
+				num2 = m_dValuePerPixel * num;
 				bool flag = false;
 				if (scaleBreak != null)
 				{
@@ -3715,7 +3715,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						num3 = 0f - num3;
 					}
 
-					double num4 = mudcz + (double)scaleBreak.m_dRange / (double)scaleBreak.m_dGap * (double)num3;
+					double num4 = mudcz + scaleBreak.m_dRange / scaleBreak.m_dGap * (double)num3;
 					newMinimum = m_dPanStartMin + num4;
 					newMinimum = mudel(newMinimum, scaleBreak, startGap);
 					if (m_bMouseDragSnapToDiv)
@@ -3783,7 +3783,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						num5 = 0f - num5;
 					}
 
-					double num6 = mudda + (double)scaleBreak2.m_dRange / (double)scaleBreak2.m_dGap * (double)num5;
+					double num6 = mudda + scaleBreak2.m_dRange / scaleBreak2.m_dGap * (double)num5;
 					newMaximum = m_dPanStartMax + num6;
 					newMaximum = mudem(newMaximum, scaleBreak2, endGap);
 					if (m_bMouseDragSnapToDiv)
@@ -3831,7 +3831,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			else
 			{
 				m_dValuePerPixel = (double)view.anapi(this, 100, 100, m_chart.m_iClientSizeW - 1 - m_chart.m_iMarginLeft - m_chart.m_iMarginRight, -1.0) / 100.0;
-				num2 = m_dValuePerPixel * (double)num;
+				num2 = m_dValuePerPixel * num;
 			}
 
 			if (scaleBreak == null && scaleBreak2 == null)
@@ -3925,21 +3925,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				for (int i = 0; i < m_drawingSettings.ListVisibleRangePage0.Count; i++)
 				{
 					global::tasqq current = m_drawingSettings.ListVisibleRangePage0[i];
-					if ((float)coord < current.DrawRectangle.X)
+					if (coord < current.DrawRectangle.X)
 					{
 						num4 = current.ScaleBreakIndex - 1;
 						break;
 					}
 
-					if (current.DrawRectangle.X <= (float)coord && (float)coord <= current.DrawRectangle.Right)
+					if (current.DrawRectangle.X <= coord && coord <= current.DrawRectangle.Right)
 					{
 						// Inside a segment, value = segment start + pixels / pixels-per-unit.
 						// Between segments, the coordinate falls in a gap and is scaled by the
 						// break's value-per-gap ratio.
-						return current.Minimum + ((double)coord - (double)current.DrawRectangle.X) / num3;
+						return current.Minimum + (coord - (double)current.DrawRectangle.X) / num3;
 					}
 
-					if (current.DrawRectangle.Right < (float)coord && (i == m_drawingSettings.ListVisibleRangePage0.Count - 1 || (i < m_drawingSettings.ListVisibleRangePage0.Count - 1 && (float)coord < m_drawingSettings.ListVisibleRangePage0[i + 1].DrawRectangle.X)))
+					if (current.DrawRectangle.Right < coord && (i == m_drawingSettings.ListVisibleRangePage0.Count - 1 || (i < m_drawingSettings.ListVisibleRangePage0.Count - 1 && coord < m_drawingSettings.ListVisibleRangePage0[i + 1].DrawRectangle.X)))
 					{
 						num4 = current.ScaleBreakIndex;
 						segment = current;
@@ -3955,10 +3955,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				ScaleBreak scaleBreak = muddg[num4];
 				if (segment != null)
 				{
-					return scaleBreak.m_dBegin + ((double)coord - (double)segment.DrawRectangle.Right) * scaleBreak.m_dRange / scaleBreak.m_dGap;
+					return scaleBreak.m_dBegin + (coord - (double)segment.DrawRectangle.Right) * scaleBreak.m_dRange / scaleBreak.m_dGap;
 				}
 
-				return m_drawingSettings.ListVisibleRangePage0[0].Minimum - (double)(m_drawingSettings.ListVisibleRangePage0[0].DrawRectangle.X - (float)coord) * scaleBreak.m_dRange / scaleBreak.m_dGap;
+				return m_drawingSettings.ListVisibleRangePage0[0].Minimum - (double)(m_drawingSettings.ListVisibleRangePage0[0].DrawRectangle.X - coord) * scaleBreak.m_dRange / scaleBreak.m_dGap;
 			}
 
 			if (coord < num)
@@ -3978,46 +3978,46 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					if (num4 < 0)
 					{
-						return segment.Minimum - ((double)segment.DrawRectangle.X - (double)coord) / num3;
+						return segment.Minimum - ((double)segment.DrawRectangle.X - coord) / num3;
 					}
 				}
 
 				ScaleBreak scaleBreak = muddg[num4];
 				double num6 = segment.DrawRectangle.X;
 				num6 -= (segment.Minimum - scaleBreak.m_dEnd) * num3;
-				if (num6 <= (double)coord)
+				if (num6 <= coord)
 				{
-					return scaleBreak.m_dEnd + ((double)coord - num6) / num3;
+					return scaleBreak.m_dEnd + (coord - num6) / num3;
 				}
 
 				// Left of the plot, walks back through earlier breaks, alternating real spans at
 				// ppu and gaps at mudkc/gap, so that zooming or panning off-screen still gets a
 				// consistent value.
-				while ((double)coord < num6 && 0 < num4)
+				while (coord < num6 && 0 < num4)
 				{
 					num6 -= scaleBreak.m_dGap;
-					if (num6 <= (double)coord)
+					if (num6 <= coord)
 					{
-						return scaleBreak.m_dBegin + ((double)coord - num6) * scaleBreak.m_dRange / scaleBreak.m_dGap;
+						return scaleBreak.m_dBegin + (coord - num6) * scaleBreak.m_dRange / scaleBreak.m_dGap;
 					}
 
 					num4--;
 					num6 -= (scaleBreak.m_dBegin - muddg[num4].m_dEnd) * num3;
-					if (num6 <= (double)coord)
+					if (num6 <= coord)
 					{
-						return muddg[num4].m_dEnd + ((double)coord - num6) / num3;
+						return muddg[num4].m_dEnd + (coord - num6) / num3;
 					}
 
 					scaleBreak = muddg[num4];
 				}
 
 				num6 -= scaleBreak.m_dGap;
-				if (num6 <= (double)coord)
+				if (num6 <= coord)
 				{
-					return scaleBreak.m_dBegin + ((double)coord - num6) * scaleBreak.m_dRange / scaleBreak.m_dGap;
+					return scaleBreak.m_dBegin + (coord - num6) * scaleBreak.m_dRange / scaleBreak.m_dGap;
 				}
 
-				return scaleBreak.m_dBegin - (num6 - (double)coord) / num3;
+				return scaleBreak.m_dBegin - (num6 - coord) / num3;
 			}
 
 			segment = m_drawingSettings.ListVisibleRangePage0[m_drawingSettings.ListVisibleRangePage0.Count - 1];
@@ -4036,43 +4036,43 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (num4 < 0)
 			{
-				return segment.Maximum + ((double)coord - (double)segment.DrawRectangle.Right) / num3;
+				return segment.Maximum + (coord - (double)segment.DrawRectangle.Right) / num3;
 			}
 
 			ScaleBreak nextBreak = muddg[num4];
 			double num7 = segment.DrawRectangle.Right;
 			num7 += (nextBreak.m_dBegin - segment.Maximum) * num3;
-			if ((double)coord < num7)
+			if (coord < num7)
 			{
-				return segment.Maximum + ((double)coord - (double)segment.DrawRectangle.Right) / num3;
+				return segment.Maximum + (coord - (double)segment.DrawRectangle.Right) / num3;
 			}
 
 			// Right of the plot, walks forward through later breaks in the same way.
-			while (num7 < (double)coord && num4 < muddg.Count - 1)
+			while (num7 < coord && num4 < muddg.Count - 1)
 			{
-				if ((double)coord <= num7 + nextBreak.m_dGap)
+				if (coord <= num7 + nextBreak.m_dGap)
 				{
-					return nextBreak.m_dBegin + ((double)coord - num7) * nextBreak.m_dRange / nextBreak.m_dGap;
+					return nextBreak.m_dBegin + (coord - num7) * nextBreak.m_dRange / nextBreak.m_dGap;
 				}
 
 				num7 += nextBreak.m_dGap;
 				num4++;
 				num7 += (muddg[num4].m_dBegin - nextBreak.m_dEnd) * num3;
-				if ((double)coord < num7)
+				if (coord < num7)
 				{
-					return muddg[num4].m_dBegin - (num7 - (double)coord) / num3;
+					return muddg[num4].m_dBegin - (num7 - coord) / num3;
 				}
 
 				nextBreak = muddg[num4];
 			}
 
-			if ((double)coord < num7 + nextBreak.m_dGap)
+			if (coord < num7 + nextBreak.m_dGap)
 			{
-				return nextBreak.m_dBegin + ((double)coord - num7) * nextBreak.m_dRange / nextBreak.m_dGap;
+				return nextBreak.m_dBegin + (coord - num7) * nextBreak.m_dRange / nextBreak.m_dGap;
 			}
 
 			num7 += nextBreak.m_dGap;
-			return nextBreak.m_dEnd + ((double)coord - num7) / num3;
+			return nextBreak.m_dEnd + (coord - num7) / num3;
 		}
 
 		/// <summary>
@@ -4090,12 +4090,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				for (int i = 0; i < m_drawingSettings.ListVisibleRangePage0.Count; i++)
 				{
 					global::tasqq current = m_drawingSettings.ListVisibleRangePage0[i];
-					if (current.DrawRectangle.X <= (float)coord && (float)coord <= current.DrawRectangle.Right)
+					if (current.DrawRectangle.X <= coord && coord <= current.DrawRectangle.Right)
 					{
-						return current.Minimum + ((double)current.DrawRectangle.Right - (double)coord) / num3;
+						return current.Minimum + ((double)current.DrawRectangle.Right - coord) / num3;
 					}
 
-					if (current.DrawRectangle.Right < (float)coord)
+					if (current.DrawRectangle.Right < coord)
 					{
 						num4 = current.ScaleBreakIndex - 1;
 						if (num4 < 0)
@@ -4119,11 +4119,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				num4 = segment.ScaleBreakIndex;
 				if (num4 < 0)
 				{
-					return segment.Maximum + ((double)coord - (double)segment.DrawRectangle.X) / num3;
+					return segment.Maximum + (coord - (double)segment.DrawRectangle.X) / num3;
 				}
 
 				ScaleBreak lastBreak = muddg[num4];
-				return lastBreak.m_dBegin + ((double)segment.DrawRectangle.Left - (double)coord) * lastBreak.m_dRange / lastBreak.m_dGap;
+				return lastBreak.m_dBegin + ((double)segment.DrawRectangle.Left - coord) * lastBreak.m_dRange / lastBreak.m_dGap;
 			}
 
 			if (coord < num)
@@ -4145,40 +4145,40 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 				if (num4 < 0)
 				{
-					return segment.Maximum + ((double)segment.DrawRectangle.X - (double)coord) / num3;
+					return segment.Maximum + ((double)segment.DrawRectangle.X - coord) / num3;
 				}
 
 				ScaleBreak scaleBreak2 = muddg[num4];
 				num6 -= (scaleBreak2.m_dBegin - segment.Maximum) * num3;
-				if (num6 <= (double)coord)
+				if (num6 <= coord)
 				{
-					return segment.Maximum + ((double)segment.DrawRectangle.X - (double)coord) / num3;
+					return segment.Maximum + ((double)segment.DrawRectangle.X - coord) / num3;
 				}
 
-				while ((double)coord < num6 && num4 < muddg.Count - 1)
+				while (coord < num6 && num4 < muddg.Count - 1)
 				{
 					num6 -= scaleBreak2.m_dGap;
-					if (num6 <= (double)coord)
+					if (num6 <= coord)
 					{
-						return scaleBreak2.m_dEnd - ((double)coord - num6) * scaleBreak2.m_dRange / scaleBreak2.m_dGap;
+						return scaleBreak2.m_dEnd - (coord - num6) * scaleBreak2.m_dRange / scaleBreak2.m_dGap;
 					}
 
 					num4++;
 					num6 -= (muddg[num4].m_dBegin - scaleBreak2.m_dEnd) * num3;
 					scaleBreak2 = muddg[num4];
-					if (num6 <= (double)coord)
+					if (num6 <= coord)
 					{
-						return scaleBreak2.m_dBegin - ((double)coord - num6) / num3;
+						return scaleBreak2.m_dBegin - (coord - num6) / num3;
 					}
 				}
 
 				num6 -= scaleBreak2.m_dGap;
-				if (num6 <= (double)coord)
+				if (num6 <= coord)
 				{
-					return scaleBreak2.m_dEnd - ((double)coord - num6) * scaleBreak2.m_dRange / scaleBreak2.m_dGap;
+					return scaleBreak2.m_dEnd - (coord - num6) * scaleBreak2.m_dRange / scaleBreak2.m_dGap;
 				}
 
-				return scaleBreak2.m_dEnd + (num6 - (double)coord) / num3;
+				return scaleBreak2.m_dEnd + (num6 - coord) / num3;
 			}
 
 			segment = m_drawingSettings.ListVisibleRangePage0[0];
@@ -4202,41 +4202,41 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (num4 < 0)
 			{
-				return segment.Minimum - ((double)coord - (double)segment.DrawRectangle.Right) / num3;
+				return segment.Minimum - (coord - (double)segment.DrawRectangle.Right) / num3;
 			}
 
 			ScaleBreak prevBreak = muddg[num4];
 			double num8 = segment.DrawRectangle.Right;
 			num8 += (segment.Minimum - prevBreak.m_dEnd) * num3;
-			if ((double)coord < num8)
+			if (coord < num8)
 			{
-				return segment.Minimum - ((double)coord - (double)segment.DrawRectangle.Right) / num3;
+				return segment.Minimum - (coord - (double)segment.DrawRectangle.Right) / num3;
 			}
 
-			while (num8 < (double)coord && 0 < num4)
+			while (num8 < coord && 0 < num4)
 			{
 				num8 += prevBreak.m_dGap;
-				if ((double)coord <= num8)
+				if (coord <= num8)
 				{
-					return prevBreak.m_dBegin + (num8 - (double)coord) * prevBreak.m_dRange / prevBreak.m_dGap;
+					return prevBreak.m_dBegin + (num8 - coord) * prevBreak.m_dRange / prevBreak.m_dGap;
 				}
 
 				num4--;
 				num8 += (prevBreak.m_dBegin - muddg[num4].m_dEnd) * num3;
 				prevBreak = muddg[num4];
-				if ((double)coord < num8)
+				if (coord < num8)
 				{
-					return prevBreak.m_dEnd + (num8 - (double)coord) / num3;
+					return prevBreak.m_dEnd + (num8 - coord) / num3;
 				}
 			}
 
 			num8 += prevBreak.m_dGap;
-			if ((double)coord < num8)
+			if (coord < num8)
 			{
-				return prevBreak.m_dBegin + (num8 - (double)coord) * prevBreak.m_dRange / prevBreak.m_dGap;
+				return prevBreak.m_dBegin + (num8 - coord) * prevBreak.m_dRange / prevBreak.m_dGap;
 			}
 
-			return prevBreak.m_dBegin - ((double)coord - num8) / num3;
+			return prevBreak.m_dBegin - (coord - num8) / num3;
 		}
 
 		internal static bool mudeq(AxisX axis, int sweepIndex, double value, bool mustBeInMainSegment = false)
@@ -4522,8 +4522,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							// position 35, (35 - 10) / 10 truncates to 2, so the range becomes
 							// 20..30 and the position falls in the next sweep pass.
 							int num9 = (int)((axisX.m_dScrollPos - axisX.m_dMaximum) / num8);
-							axisX.m_dMaximum += num8 * (double)num9;
-							axisX.m_dMinimum += num8 * (double)num9;
+							axisX.m_dMaximum += num8 * num9;
+							axisX.m_dMinimum += num8 * num9;
 							axisX.UpdateMinAndMaxProperties();
 							axisX.muddx();
 							bool aggregatedEventData9 = false;

@@ -588,8 +588,8 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 						{
 							if (_axisX.m_bAllowSeriesDragDrop == true)
 							{
-								if (_axisX.IsCoordOverAxis((int)_targetChartPos.X, (int)_targetChartPos.Y) == true ||
-									_axisX.IsPositionOverActiveArea((int)_targetChartPos.X, (int)_targetChartPos.Y) == true)
+								if (_axisX.IsCoordOverAxis(_targetChartPos.X, _targetChartPos.Y) == true ||
+									_axisX.IsPositionOverActiveArea(_targetChartPos.X, _targetChartPos.Y) == true)
 								{
 									if (series is Band == true)
 									{

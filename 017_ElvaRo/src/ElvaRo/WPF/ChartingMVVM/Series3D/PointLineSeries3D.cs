@@ -1245,7 +1245,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     }
                     for (int i = 0; i < iPointCountTemp; i++)
                     {
-                        m_lineWMatrices[i] = SharpDX.Matrix.Translation((float)m_pointsInPixels[i].X, (float)m_pointsInPixels[i].Y, (float)m_pointsInPixels[i].Z);
+                        m_lineWMatrices[i] = SharpDX.Matrix.Translation(m_pointsInPixels[i].X, m_pointsInPixels[i].Y, m_pointsInPixels[i].Z);
                     }
                 }
 
@@ -1362,14 +1362,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             for (int i = 0; i < indexCount; i++)
             {
-                minVector.X = (float)(-(double)m_pointStyle.m_size.m_dWidth / 2.0);
-                minVector.Y = (float)(-(double)m_pointStyle.m_size.m_dHeight / 2.0);
-                minVector.Z = (float)(-(double)m_pointStyle.m_size.m_dDepth / 2.0);
-                maxVector.X = (float)((double)m_pointStyle.m_size.m_dWidth / 2.0);
-                maxVector.Y = (float)((double)m_pointStyle.m_size.m_dHeight / 2.0);
-                maxVector.Z = (float)((double)m_pointStyle.m_size.m_dDepth / 2.0);
+                minVector.X = (float)(-m_pointStyle.m_size.m_dWidth / 2.0);
+                minVector.Y = (float)(-m_pointStyle.m_size.m_dHeight / 2.0);
+                minVector.Z = (float)(-m_pointStyle.m_size.m_dDepth / 2.0);
+                maxVector.X = (float)(m_pointStyle.m_size.m_dWidth / 2.0);
+                maxVector.Y = (float)(m_pointStyle.m_size.m_dHeight / 2.0);
+                maxVector.Z = (float)(m_pointStyle.m_size.m_dDepth / 2.0);
 
-                SharpDX.Vector3 translation = new SharpDX.Vector3((float)m_pointsInPixels[i].X, (float)m_pointsInPixels[i].Y, (float)m_pointsInPixels[i].Z);
+                SharpDX.Vector3 translation = new SharpDX.Vector3(m_pointsInPixels[i].X, m_pointsInPixels[i].Y, m_pointsInPixels[i].Z);
 
                 // m_points is indexed by the bounding-box index i, not by the pixel point's Index.
                 // The two match only when no points were dropped before projection.
@@ -1555,8 +1555,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
                     for (int i = 0; i < pointsInPixels.Length - 1; i++)
                     {
-                        pt1 = new Vector3((float)pointsInPixels[i].X, (float)pointsInPixels[i].Y, (float)pointsInPixels[i].Z);
-                        pt2 = new Vector3((float)pointsInPixels[i + 1].X, (float)pointsInPixels[i + 1].Y, (float)pointsInPixels[i + 1].Z);
+                        pt1 = new Vector3(pointsInPixels[i].X, pointsInPixels[i].Y, pointsInPixels[i].Z);
+                        pt2 = new Vector3(pointsInPixels[i + 1].X, pointsInPixels[i + 1].Y, pointsInPixels[i + 1].Z);
 
                         float distance = float.NaN;
                         Vector3 closest = new Vector3();
@@ -1654,7 +1654,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                             // The 2D shape is treated as an axis-aligned rectangle centred on the
                             // point's screen position. The loop stops at the first hit, so the hit
                             // follows the camera-distance order of the list.
-                            if (num5 <= x && (float)x <= num5 + totalPointWidth && num6 <= (float)y && (float)y <= num6 + totalPointHeight)
+                            if (num5 <= x && x <= num5 + totalPointWidth && num6 <= y && y <= num6 + totalPointHeight)
                             {
                                 PointDouble3D point = m_chart.m_view3D.ConvertSeriesValueTo3DWorldCoord(this, m_pointsInScreenCoord2D_3D[j].point3DCoord.X, m_pointsInScreenCoord2D_3D[j].point3DCoord.Y, m_pointsInScreenCoord2D_3D[j].point3DCoord.Z);
                                 closestDistance = Vector3.Distance(ray.Position, new Vector3((float)point.X, (float)point.Y, (float)point.Z));

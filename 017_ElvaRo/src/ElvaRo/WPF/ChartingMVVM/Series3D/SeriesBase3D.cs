@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return false;
             }
 
-            this.m_userInteractiveDeviceEventArgs = (UserInteractiveDeviceEventArgs)eventArgs;
+            this.m_userInteractiveDeviceEventArgs = eventArgs;
             m_userInteractiveDeviceEventType = eventType;
 
             // The mouse position is truncated to whole pixels.
@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             }
             // The inner call always gets useDIP false because x and y have already been converted.
-            return this.IsPositionOver(x, y, m_chart.m_activeView3D.CreatePickRay(new Vector2((float)x, (float)y)), out t, false);
+            return this.IsPositionOver(x, y, m_chart.m_activeView3D.CreatePickRay(new Vector2(x, y)), out t, false);
         }
         #endregion //public override bool IsPositionOver(int x, int y, bool useDIP = false)
 

@@ -178,10 +178,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 				// division gives an infinite or NaN step instead of throwing.
 				int angleSteps = this.m_aData.GetLength(0) - 1;
 				int amplitudeSteps = this.m_aData.GetLength(1) - 1;
-				this.m_fAngleStep = (float)((endAngle - beginAngle) / (double)angleSteps);
+				this.m_fAngleStep = (float)((endAngle - beginAngle) / angleSteps);
 				// The amplitude step is in the units of the two radius fields, not in amplitude
 				// units.
-				this.m_fAmplitudeStep = (float)((this.m_dMaxAmplitudeRadius - this.m_dMinAmplitudeRadius) / (double)amplitudeSteps);
+				this.m_fAmplitudeStep = (float)((this.m_dMaxAmplitudeRadius - this.m_dMinAmplitudeRadius) / amplitudeSteps);
 			}
 		}
 

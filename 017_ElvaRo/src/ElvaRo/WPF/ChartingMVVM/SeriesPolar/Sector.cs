@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// </summary>
         void SetTitle(Titles.PolarSectorTitle title)
         {
-            if ((object)m_title != null && (object)m_title != (object)title)
+            if (m_title != null && m_title != title)
                 m_title.Dispose();
             m_title = title;
             if (m_title != null)
@@ -382,9 +382,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// </summary>
         void SetFill(Fill fill)
         {
-            if ((object)m_fill == (object)fill)
+            if (m_fill == fill)
                 return;
-            if ((object)m_fill != null)
+            if (m_fill != null)
                 m_fill.Dispose();
             m_fill = fill;
             if (m_fill != null)
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         }
         void SetBorderlineStyle(LineStyle lineStyle)
         {
-            if ((object)m_lineStyleBorder != null && (object)m_lineStyleBorder != (object)lineStyle)
+            if (m_lineStyleBorder != null && m_lineStyleBorder != lineStyle)
                 m_lineStyleBorder.Dispose();
             m_lineStyleBorder = lineStyle;
             if (m_lineStyleBorder != null)

@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 				else if (enumPlotStyle == PolarColorStyle.PalettedByAngle)
 					indicesForPalettedColoring[i] = (float)pt.Angle;
 				else if (enumPlotStyle == PolarColorStyle.PalettedByValue)
-					indicesForPalettedColoring[i] = (float)pt.Value;
+					indicesForPalettedColoring[i] = pt.Value;
 			}
 
 			m_bPointsPrecalculated = true; // the chart's polar pass (LanneRen.15) reads it
@@ -726,7 +726,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 // result and the method returns immediately on success.
                 if(m_chart.m_viewPolar.m_dataCursor.m_bSnapToNearestDataPoint)
                 {
-                    if(SolveNearestDataPointByCoord((double)ptScreenLocationParam.X, (double)ptScreenLocationParam.Y, out double newNearestRelativeX, out double newNearestRelativeY))
+                    if(SolveNearestDataPointByCoord(ptScreenLocationParam.X, ptScreenLocationParam.Y, out double newNearestRelativeX, out double newNearestRelativeY))
                     {
                         var scr = m_axisPolar.ValueToCoordDouble(newNearestRelativeX, newNearestRelativeY, false);
                         ptNearestPixelLocation = new RenderingDefinitions.PointFloat(scr.X, scr.Y);

@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		private void CreateErrorBarSettings()
 		{
-			m_errorBarSettings = new ErrorBarSettings((IChartNode)this);
+			m_errorBarSettings = new ErrorBarSettings(this);
 		}
 
 		private void SetPointsInternal(SeriesPoint[] points)

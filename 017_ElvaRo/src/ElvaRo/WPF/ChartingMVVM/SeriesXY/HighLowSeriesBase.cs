@@ -484,15 +484,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 useSeparateDrawing = true;
             }
-            else if (this is AreaSeries && m_fill != null && !(m_fill.m_enumStyle == RectFillStyle.ColorOnly && (int)m_fill.m_enumGradientFillType == 0))
+            else if (this is AreaSeries && m_fill != null && !(m_fill.m_enumStyle == RectFillStyle.ColorOnly && m_fill.m_enumGradientFillType == 0))
             {
                 useSeparateDrawing = true;
             }
             else if (this is HighLowSeries && m_fill != null)
             {
-                if (m_fill.m_enumStyle == RectFillStyle.ColorOnly && ((int)m_fill.m_enumGradientFillType == 0 || m_fillReverse.m_enumStyle == RectFillStyle.ColorOnly))
+                if (m_fill.m_enumStyle == RectFillStyle.ColorOnly && (m_fill.m_enumGradientFillType == 0 || m_fillReverse.m_enumStyle == RectFillStyle.ColorOnly))
                 {
-                    useSeparateDrawing = (int)m_fillReverse.m_enumGradientFillType != 0;
+                    useSeparateDrawing = m_fillReverse.m_enumGradientFillType != 0;
                 }
                 else
                 {
@@ -2591,7 +2591,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 while (lowSection != highSection)
                 {
-                    int mid = (int)Math.Ceiling(((double)lowSection + (double)highSection) / 2);
+                    int mid = (int)Math.Ceiling((lowSection + (double)highSection) / 2);
                     if (x < sections[mid].DrawColumns[sections[mid].DrawColumns.Length - 1].iX)
                     {
                         lowSection = mid;
@@ -2606,7 +2606,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 while (lowSection != highSection)
                 {
-                    int mid = (int)Math.Ceiling(((double)lowSection + (double)highSection) / 2);
+                    int mid = (int)Math.Ceiling((lowSection + (double)highSection) / 2);
                     if (x < sections[mid].DrawColumns[0].iX)
                     {
                         highSection = mid - 1;
@@ -2627,7 +2627,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 while (low != high)
                 {
-                    int mid = (int)Math.Ceiling(((double)low + (double)high) / 2);
+                    int mid = (int)Math.Ceiling((low + (double)high) / 2);
                     if (x < sectionPoints[mid].iX)
                     {
                         low = mid;
@@ -2642,7 +2642,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 while (low != high)
                 {
-                    int mid = (int)Math.Ceiling(((double)low + (double)high) / 2);
+                    int mid = (int)Math.Ceiling((low + (double)high) / 2);
                     if (x < sectionPoints[mid].iX)
                     {
                         high = mid - 1;

@@ -911,7 +911,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             { m_palette = palette };
             // Sublayer images store the tile's top-left corner in PositionX/PositionY, not its
             // centre. Paint relies on this when rendInterval is not 0.
-            wrapper.AddImages(new LayerImageData(tileLeft, tileTop, tileRight - tileLeft, tileTop - tileBottom, (BitmapFrame)null)
+            wrapper.AddImages(new LayerImageData(tileLeft, tileTop, tileRight - tileLeft, tileTop - tileBottom, null)
             {
               m_regHolder = bitmap,
               m_id = -1
@@ -1214,7 +1214,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           renderingEngine.CurrentEffectBegin();
           // Orthographic projection maps the render area to pixel coordinates with Y pointing
           // down, which matches the Value2Pixel results passed to DrawImage.
-          renderingEngine.CurrentEffectSetValue("WorldViewProjection", SharpDX.Matrix.OrthoOffCenterLH(0f, (float)m_chart.m_iClientSizeW, (float)m_chart.m_iClientSizeH, 0f, 0f, 1f));
+          renderingEngine.CurrentEffectSetValue("WorldViewProjection", SharpDX.Matrix.OrthoOffCenterLH(0f, m_chart.m_iClientSizeW, m_chart.m_iClientSizeH, 0f, 0f, 1f));
           renderingEngine.CurrentEffectSetValue("ShaderIndex", 23);
           renderingEngine.CurrentEffectSetValue("VSShaderIndex", 8);
         }

@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       {
         // Rounded up for the same reason as in muaho: taking the upper middle guarantees progress
         // when i and high are adjacent.
-        var middle = (Int32)Math.Ceiling(((double)i + (double)high) / 2.0);
+        var middle = (Int32)Math.Ceiling((i + (double)high) / 2.0);
         if (x < array[middle, 0])
         {
           high = middle - 1;
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       {
         // The middle is rounded up so that low = middle always advances; with floor, low + 1 ==
         // high could loop forever.
-        var middle = (Int32)Math.Ceiling(((double)low + (double)high) / 2.0);
+        var middle = (Int32)Math.Ceiling((low + (double)high) / 2.0);
         if (x < this.m_blocks[middle][0, 0])
         {
           high = middle - 1;

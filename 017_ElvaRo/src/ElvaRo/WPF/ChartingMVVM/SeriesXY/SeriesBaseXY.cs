@@ -1340,7 +1340,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						for (int i = 0; i < bar.m_barRenderingData.m_fills.Count; i++)
 						{
 							//No copy paste. Apprearance changes depending on LegendBox orientation, if the same object instance used. WPF, Silverlight.
-							bar.m_barRenderingData.m_fills[i] = new Fill((IChartNode)bar.m_fill);
+							bar.m_barRenderingData.m_fills[i] = new Fill(bar.m_fill);
 						}
 						flags = flags | 32u;
 						flags = flags | 64u;

@@ -1004,7 +1004,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, DefaultColors.LegendBoxGradient, ref m_fill.m_colorGradient);
             m_fill.SetCurrentValue(Fill.ColorProperty, m_fill.m_colorUI);
             m_fill.SetCurrentValue(Fill.GradientColorProperty, m_fill.m_colorGradientUI);
-            this.SetCurrentValue(FillProperty, (object)m_fill);
+            this.SetCurrentValue(FillProperty, m_fill);
         }
 
         /// <summary>
@@ -1026,7 +1026,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_shadow.m_offset.m_iX);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_shadow.m_offset.m_iY);
             m_shadow.SetCurrentValue(Shadow.VisibleProperty, m_shadow.m_bVisible);
-            this.SetCurrentValue(ShadowProperty, (object)m_shadow);
+            this.SetCurrentValue(ShadowProperty, m_shadow);
         }
 
         /// <summary>Creates offset parameters.</summary>
@@ -1039,7 +1039,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 m_offset.Dispose();
             }
             m_offset = new PointIntXY(this, 0, 0);
-            this.SetCurrentValue(OffsetProperty, (object)m_offset);
+            this.SetCurrentValue(OffsetProperty, m_offset);
         }
 
         internal virtual bool muegx()
@@ -1964,7 +1964,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     scrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_buttonColor;
                 }
 
-                engine.MakeShapeListDrawData(ref scrollBar.m_downButtonGeometry, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat((float)xpos + (float)barWidth - buttonLength / 2f, buttonY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.m_downButtonGeometry, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(xpos + (float)barWidth - buttonLength / 2f, buttonY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
 
                 scrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
                 scrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_mouseOverColor;
@@ -2012,7 +2012,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     shiftX = 1; shiftY = 1;
                 }
 
-                engine.MakeShapeListDrawData(ref scrollBar.m_downArrowGeometry, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat((float)xpos + (float)barWidth - buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_symbol), false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.m_downArrowGeometry, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(xpos + (float)barWidth - buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_symbol), false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
             }
             // "thumb" -button refreshing
             if (scrollBar.m_thumbGeometry == null)

@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             LegendBox3D source = (LegendBox3D)d;
             LegendBoxSurfaces newValue = (LegendBoxSurfaces)e.NewValue;
             // Cast to object so the check is a plain reference comparison.
-            if ((object)source.m_legendBoxSurfaceScale == newValue)
+            if (source.m_legendBoxSurfaceScale == newValue)
                 return;
 
             // A null value is replaced by a fresh default, so SurfaceScales never stays null.

@@ -1696,7 +1696,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_bSortingDirtyInternal = true;
                 RaiseCameraViewChangedEvent();
             }
-            if (source == (object)m_dimensions)
+            if (source == m_dimensions)
             {
                 m_sortedObjectsCache = null;
                 m_bSortingDirtyInternal = true;

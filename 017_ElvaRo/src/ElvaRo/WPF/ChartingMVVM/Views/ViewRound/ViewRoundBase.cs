@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				this.m_chart.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 			}
-			this.m_pucZoomCenter=new PointUnitCircle(0d, 0d, (IChartNode)this);
+			this.m_pucZoomCenter=new PointUnitCircle(0d, 0d, this);
 			// This keeps the same default as the metadata override in the static constructor.
 			this.Margins=new Thickness(10d, 30d, 10d, 10d);
 			this.CreateGraphFill();
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		protected virtual void CreatetbMarginBorder()
 		{
-			this.m_tbMarginBorder=new ThinBorder((IChartNode)this, false);
+			this.m_tbMarginBorder=new ThinBorder(this, false);
 			this.SetCurrentValue(ViewRoundBase.BorderProperty, this.m_tbMarginBorder);
 			this.m_tbMarginBorder.SetCurrentValue(ThinBorder.VisibleProperty, false);
 		}
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				this.m_fillGraph.Dispose();
 			}
-			this.m_fillGraph=new Fill((IChartNode)this);
+			this.m_fillGraph=new Fill(this);
 			ChartTools.SetColorAndUpdateColorRD(ref this.m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref this.m_fillGraph.m_color);
 			ChartTools.SetColorAndUpdateColorRD(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref this.m_fillGraph.m_colorGradient);
 			this.m_fillGraph.m_enumGradientFillType=GradientFill.Radial;
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		private PointUnitCircle CoordToZoomCenter(RD_DX::PointFloat coord)
 		{
 			RD_DX::PointFloat ptMouseCurrent=(this.m_pfMarginCenter - coord) / this.mtyiw;
-			return new PointUnitCircle((double)ptMouseCurrent.X, (double)(-ptMouseCurrent.Y), (IChartNode)null);
+			return new PointUnitCircle(ptMouseCurrent.X, (double)(-ptMouseCurrent.Y), null);
 		}
 
 		/// <summary>
@@ -838,8 +838,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			screenCoords.X=(float)(((double)screenCoords.X * (useDip ? this.m_chart.amxbu : (double)1) - (double)center.X) / num);
-			screenCoords.Y=(float)(((double)screenCoords.Y * (useDip ? this.m_chart.m_fDPIYCoeff : (double)1) - (double)center.Y) / (double)(-num));
+			screenCoords.X=(float)((screenCoords.X * (useDip ? this.m_chart.amxbu : (double)1) - center.X) / num);
+			screenCoords.Y=(float)((screenCoords.Y * (useDip ? this.m_chart.m_fDPIYCoeff : (double)1) - center.Y) / (double)(-num));
 		}
 		internal void CoordsToUCValue(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
@@ -849,20 +849,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			coords.X=(float)(((double)coords.X * (useDip ? this.m_chart.amxbu : (double)1) - (double)center.X) / num);
-			coords.Y=(float)(((double)coords.Y * (useDip ? this.m_chart.m_fDPIYCoeff : (double)1) - (double)center.Y) / (double)(-num));
+			coords.X=(float)((coords.X * (useDip ? this.m_chart.amxbu : (double)1) - center.X) / num);
+			coords.Y=(float)((coords.Y * (useDip ? this.m_chart.m_fDPIYCoeff : (double)1) - center.Y) / (double)(-num));
 		}
 
 		public PointUnitCircle CoordsToUCValue(PointFloat screenCoords, bool useDip=true)
 		{
 			this.CoordsToUCValue(ref screenCoords, useDip);
-			return new PointUnitCircle((double)screenCoords.X, (double)screenCoords.Y, (IChartNode)null);
+			return new PointUnitCircle(screenCoords.X, screenCoords.Y, null);
 		}
 
 		internal PointUnitCircle CoordsToUCValue(RD_DX::PointFloat coords, bool useDip=true)
 		{
 			this.CoordsToUCValue(ref coords, useDip);
-			return new PointUnitCircle((double)coords.X, (double)coords.Y, (IChartNode)null);
+			return new PointUnitCircle(coords.X, coords.Y, null);
 		}
 
 		/// <summary>
@@ -874,16 +874,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			coords.X=(float)(((double)coords.X * num + (double)center.X) / (useDip ? this.m_chart.amxbu : (double)1));
-			coords.Y=(float)((-(double)coords.Y * num + (double)center.Y) / (useDip ? this.m_chart.m_fDPIYCoeff : (double)1));
+			coords.X=(float)((coords.X * num + center.X) / (useDip ? this.m_chart.amxbu : 1));
+			coords.Y=(float)((-(double)coords.Y * num + center.Y) / (useDip ? this.m_chart.m_fDPIYCoeff : 1));
 		}
 
 		internal void UCValueToCoord(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			coords.X=(float)(((double)coords.X * num + (double)center.X) / (useDip ? this.m_chart.amxbu : (double)1));
-			coords.Y=(float)((-(double)coords.Y * num + (double)center.Y) / (useDip ? this.m_chart.m_fDPIYCoeff : (double)1));
+			coords.X=(float)((coords.X * num + center.X) / (useDip ? this.m_chart.amxbu : 1));
+			coords.Y=(float)((-(double)coords.Y * num + center.Y) / (useDip ? this.m_chart.m_fDPIYCoeff : 1));
 		}
 
 		public PointFloat UCValueToCoord(PointFloat ucValue, bool useDip=true)
@@ -1209,7 +1209,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			if ((zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Pan & primaryPressed || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Pan & tertiaryPressed ? true : zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Pan & secondaryPressed))
 			{
 				this.m_mousedObject.Item=null;
-				this.mtyiy=new RD_DX::PointFloat((float)x, (float)y);
+				this.mtyiy=new RD_DX::PointFloat(x, y);
 				// The pan start center is captured only when the chart's debug zoom key is not
 				// active. With that key active, panning keeps the previous start center.
 				if (this.m_chart.getKeyboardModifiers()!=LightningChart.m_KeyDebugZoom)
@@ -1364,7 +1364,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				PointInt position=ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(new RD_DX::Double2(eventArguments.Position.X, eventArguments.Position.Y), ElvaRo.Common.InternalEnums.RoundingType.Direct);
 				if (eventArguments.Delta > 0)
 				{
-					double factorIn=1 + zoomFactor * (double)eventArguments.Delta / 1000;
+					double factorIn=1 + zoomFactor * eventArguments.Delta / 1000;
 					if (factorIn > 8)
 					{
 						factorIn=8;
@@ -1541,7 +1541,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						}
 						if (deselected)
 						{
-							this.ChildPropertyChanged(this, this, (uint)0, "");
+							this.ChildPropertyChanged(this, this, 0, "");
 						}
 					}
 					return true;
@@ -1887,7 +1887,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			// the pan start center plus the cursor offset, converted to unit-circle values.
 			if (this.ZoomPanState==View2D.ZoomPanState2D.Panning)
 			{
-				RD_DX::PointFloat pointFloat=new RD_DX::PointFloat((float)x, (float)y) - this.mtyiy;
+				RD_DX::PointFloat pointFloat=new RD_DX::PointFloat(x, y) - this.mtyiy;
 				if (this.m_bPanning || System.Math.Abs(pointFloat.X) >= this.GetZoomPanOptions().m_iMousePanThreshold || System.Math.Abs(pointFloat.Y) >= this.GetZoomPanOptions().m_iMousePanThreshold)
 				{
 					this.m_bPanning=true;
@@ -2264,7 +2264,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 							{
 								this.m_chart.m_iBeginEndUpdateCount++;
 							}
-							if (this.SetZoomCenter(state.Center, false) | this.SetZoomScale((double)state.Scale, true))
+							if (this.SetZoomCenter(state.Center, false) | this.SetZoomScale(state.Scale, true))
 							{
 								this.HandleViewChanged();
 							}
@@ -2330,7 +2330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			// The pixel point is converted to unit-circle values, and then the view zooms by the
 			// relative factor about it.
-			PointUnitCircle pointUnitCircle=this.CoordsToUCValue(new PointFloat((float)zoomCenterCoord.X, (float)zoomCenterCoord.Y), UseDIP);
+			PointUnitCircle pointUnitCircle=this.CoordsToUCValue(new PointFloat(zoomCenterCoord.X, zoomCenterCoord.Y), UseDIP);
 			this.ZoomRelative(pointUnitCircle, (double)zoomFactor);
 		}
 
@@ -2505,7 +2505,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			if (viewRoundBase.m_legendBox!=mNewValue || mNewValue==null)
 			{
 				viewRoundBase.SetLegendBox(mNewValue);
-				viewRoundBase.InvalidateChart((uint)0, null);
+				viewRoundBase.InvalidateChart(0, null);
 			}
 		}
 
@@ -2536,7 +2536,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				}
 				if (viewRoundBase.m_bViewDirty)
 				{
-					viewRoundBase.InvalidateChart((uint)0, null);
+					viewRoundBase.InvalidateChart(0, null);
 				}
 			}
 		}
@@ -2571,7 +2571,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			if (viewRoundBase.m_bViewDirty)
 			{
-				viewRoundBase.InvalidateChart((uint)0, null);
+				viewRoundBase.InvalidateChart(0, null);
 			}
 		}
 
