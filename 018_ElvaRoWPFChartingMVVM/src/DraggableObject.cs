@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						else
 							axisX.CoordToValue(x, out valueX, false, false);
 
-						axisY.CoordToValue((float)y, out valueY, false);
+						axisY.CoordToValue(y, out valueY, false);
 					}
 				}
 
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (axisSmith == null)
 						throw new ArgumentException("Drag position setting with invalid view.");
 
-					axisSmith.CoordToValue((float)x, (float)y, out valueX, out valueY, false);
+					axisSmith.CoordToValue(x, y, out valueX, out valueY, false);
 				}
 			}
 

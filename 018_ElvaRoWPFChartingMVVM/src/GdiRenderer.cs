@@ -1127,7 +1127,7 @@ internal class GdiRenderer : IDisposable
       line.SecondaryColors.Add(ColorRD.FromArgb(colors[i]));
     }
 
-    line.AddPoints((IList<PointFloat>)points, (IList<ColorRD>)line.SecondaryColors);
+    line.AddPoints(points, line.SecondaryColors);
   }
 
   internal RenderPrimitive CreateColoredLine(PointFloat[] points, bool asStrip, LineStyle style, bool roundCaps, int[] colors)
@@ -1161,7 +1161,7 @@ internal class GdiRenderer : IDisposable
     // Returns null when no colour array was supplied, even though a plain pen was created.
     if (line.SecondaryColors != null)
     {
-      line.AddPoints((IList<PointFloat>)points, (IList<ColorRD>)line.SecondaryColors);
+      line.AddPoints(points, line.SecondaryColors);
       return line;
     }
 
@@ -3476,7 +3476,7 @@ internal class GdiRenderer : IDisposable
     PointFloat[] screenPoints = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(m_chart.m_viewXY.anapd(points, segmentTop, segmentHeight, layout.m_valuesX[series], layout.m_valuesY[series], layout.m_axesX[series], layout.m_axesY[series]));
     ClampToSegment(layout, series, segmentTop, segmentHeight, screenPoints);
     line.AddPoints(screenPoints);
-    line.StrokePen = new Pen(Color.FromArgb(data.Color[series].Color), (float)data.LineWidth[series]);
+    line.StrokePen = new Pen(Color.FromArgb(data.Color[series].Color), data.LineWidth[series]);
     line.StrokePen.LineJoin = LineJoin.Round;
     seriesLines.SubPrimitives[series] = line;
   }
@@ -3490,7 +3490,7 @@ internal class GdiRenderer : IDisposable
     PointFloat[] screenPoints = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(chartPoints); // anapf fills the chart's point type; the primitive takes the engine's
     ClampToSegment(layout, series, segmentTop, segmentHeight, screenPoints);
     line.AddPoints(screenPoints);
-    line.StrokePen = new Pen(Color.FromArgb(data.Color[series].Color), (float)data.LineWidth[series]);
+    line.StrokePen = new Pen(Color.FromArgb(data.Color[series].Color), data.LineWidth[series]);
     line.StrokePen.LineJoin = LineJoin.Round;
     seriesLines.SubPrimitives[series] = line;
   }

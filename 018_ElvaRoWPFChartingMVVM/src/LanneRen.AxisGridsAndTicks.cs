@@ -65,24 +65,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else if (axis.m_majorTickStyle.m_enumAlignment == ElvaRo.WPF.ChartingMVVM.Alignment.Center)
                 {
-                    var centerX = ((float)right + (float)left) / 2;
+                    var centerX = (right + (float)left) / 2;
                     points[pointIndex].X = centerX - ((float)tickLengths[tickIndex] / 2);
                     points[(pointIndex + 1)].X = centerX + ((float)tickLengths[tickIndex] / 2);
                 }
                 else
                 {
-                    points[pointIndex].X = (float)left;
-                    points[(pointIndex + 1)].X = (float)left + (float)tickLengths[tickIndex];
+                    points[pointIndex].X = left;
+                    points[(pointIndex + 1)].X = left + (float)tickLengths[tickIndex];
                 }
             }
             else
             {
                 // Without custom ticks the segment spans the full width from left to right.
-                points[pointIndex].X = (float)left;
-                points[(pointIndex + 1)].X = (float)right;
+                points[pointIndex].X = left;
+                points[(pointIndex + 1)].X = right;
             }
             // Copied from the first point, so this must follow the Y assignment above.
-            points[(pointIndex + 1)].Y = (float)points[pointIndex].Y;
+            points[(pointIndex + 1)].Y = points[pointIndex].Y;
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     barGroupData.m_iBarsThicknessSum = barW * barSeriesCount;
                 }
 
-                if( ( int )m_viewXY.m_barViewOptions.m_enumStacking == ( int )BarsStacking.None )
+                if(m_viewXY.m_barViewOptions.m_enumStacking == ( int )BarsStacking.None )
                 {
                     //Normal
                     //-------

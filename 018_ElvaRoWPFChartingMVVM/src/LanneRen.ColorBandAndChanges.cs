@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			Bitmap bmpTemp = ElvaRo.RenderingEngine.BitmapDataWinForms.GetImage( m_rd.CaptureRenderTargetToBitmap( p_nSrc_height ) );
             // Only RGB is passed, so any pixel whose RGB matches the clear color becomes
             // transparent, whatever its alpha.
-            bmpTemp.MakeTransparent( global::System.Drawing.Color.FromArgb( ( int )EmptyColor.R, ( int )EmptyColor.G, ( int )EmptyColor.B ) );
+            bmpTemp.MakeTransparent( global::System.Drawing.Color.FromArgb(EmptyColor.R, EmptyColor.G, EmptyColor.B) );
 
 			ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture( this, ref p_nSrc_height );
             

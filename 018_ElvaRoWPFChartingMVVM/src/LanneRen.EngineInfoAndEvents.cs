@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (ann.m_axisX != null && ann.m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping)
             {
-                AxisX xAxis = (AxisX)ann.m_axisX;
+                AxisX xAxis = ann.m_axisX;
                 double viewRange = xAxis.m_dMaximum - xAxis.m_dMinimum;
                 // The gap is a percentage of the visible span. For example, minimum 0, maximum 100
                 // and 5 percent give a gap of 5, so a scroll position above 95 sets runFlag to 2.
@@ -320,11 +320,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (ay.m_bCustomTicksEnabled)
                     tickCategories2[j] = iColorData;
-                pts[j].X = (float)iX;
-                pts[j++].Y = (float)top;
+                pts[j].X = iX;
+                pts[j++].Y = top;
                 if (ay.m_bCustomTicksEnabled)
                     tickCategories2[j] = iColorData;
-                pts[j].X = (float)iX;
+                pts[j].X = iX;
                 pts[j++].Y = (float)(top + height);
                 bTopAndBottomTickAdded = true;
                 for (int i = 0; i < dMajorValues.Length; i++)
@@ -369,11 +369,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (ay.m_bCustomTicksEnabled)
                         tickCategories2[j] = iColorData;
-                    pts[j].X = (float)iX;
-                    pts[j++].Y = (float)top;
+                    pts[j].X = iX;
+                    pts[j++].Y = top;
                     if (ay.m_bCustomTicksEnabled)
                         tickCategories2[j] = iColorData;
-                    pts[j].X = (float)iX;
+                    pts[j].X = iX;
                     pts[j++].Y = (float)(top + height);
                     bTopAndBottomTickAdded = true;
                 }
@@ -383,12 +383,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // pair.
                 for (int i = 0; i < ay.m_tickPoints.Length / 2; i++)
                 {
-                    pts[j].X = (float)iMinLeft;
+                    pts[j].X = iMinLeft;
                     pts[j].Y = ay.m_tickPoints[i*2].Y;
                     if (ay.m_bCustomTicksEnabled)
                         tickCategories2[2 + j] = iColorData;
                     j++;
-                    pts[j].X = (float)iMinRight;
+                    pts[j].X = iMinRight;
                     pts[j].Y = ay.m_tickPoints[i*2+1].Y;
                     if (ay.m_bCustomTicksEnabled)
                         tickCategories2[2 + j] = iColorData;
@@ -402,11 +402,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (ay.m_bCustomTicksEnabled)
                     tickCategories2[j] = iColorData;
-                pts[j].X = (float)iX;
-                pts[j++].Y = (float)top;
+                pts[j].X = iX;
+                pts[j++].Y = top;
                 if (ay.m_bCustomTicksEnabled)
                     tickCategories2[j] = iColorData;
-                pts[j].X = (float)iX;
+                pts[j].X = iX;
                 pts[j++].Y = (float)(top + height);
                 bTopAndBottomTickAdded = true;
             }

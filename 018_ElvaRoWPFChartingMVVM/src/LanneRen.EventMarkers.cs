@@ -137,13 +137,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (marker.m_bBindToXAxis)
 						{
-							fX = xAxis.mtyav(marker.m_pointMouseMoveValuePosition.X, false, (global::tasqq)null) + (float)-marker.m_offset.m_iX;
+							fX = xAxis.mtyav(marker.m_pointMouseMoveValuePosition.X, false, null) + -marker.m_offset.m_iX;
 						}
 						else
 						{
-							fX = marker.m_iDragStartItemPositionX + marker.m_iMouseMoveOffsetFromDownX + (float)-marker.m_offset.m_iX + (float)marker.anbyn;
+							fX = marker.m_iDragStartItemPositionX + marker.m_iMouseMoveOffsetFromDownX + (float)-marker.m_offset.m_iX + marker.anbyn;
 						}
-						fY = marker.m_iDragStartItemPositionY + marker.m_iMouseMoveOffsetFromDownY + (float)-marker.m_offset.m_iY + (float)marker.anbyo;
+						fY = marker.m_iDragStartItemPositionY + marker.m_iMouseMoveOffsetFromDownY + (float)-marker.m_offset.m_iY + marker.anbyo;
 					}
 					else
 					{ // the marker remains at same position relative to values/coords
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// text is centered to tip/start
 				float fX = (float)x;
 				float fY = (float)y;
-				float iDistance = (float)marker.m_label.m_iDistance;
+				float iDistance = marker.m_label.m_iDistance;
 
 				// The vertical setting picks eHA and the horizontal one picks eVA. Center leaves
 				// that coordinate at the marker center. With amzos 10, distance 4 and y=50, Bottom

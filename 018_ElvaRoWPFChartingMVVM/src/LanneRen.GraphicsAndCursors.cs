@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // used only when exactly one point is in range.
                                         if (cursor.m_bSnapToPoints)
                                         {
-                                            currSeriesTargetVaLueCoord = (float)solveRes.NearestX;
+                                            currSeriesTargetVaLueCoord = solveRes.NearestX;
                                         }
                                         else if (solveRes.PointCount == 1)
                                         {

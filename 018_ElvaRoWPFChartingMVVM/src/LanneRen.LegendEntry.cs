@@ -107,13 +107,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             float aspectRatio = savedWidth / savedHeight;
                             if (aspectRatio < 1f)
                             {
-                                pointLineSeriesBase.m_pointStyle.m_dWidth = 0.5f * (float)iconWidth * aspectRatio;
-                                pointLineSeriesBase.m_pointStyle.m_dHeight = 0.5f * (float)iconHeight;
+                                pointLineSeriesBase.m_pointStyle.m_dWidth = 0.5f * iconWidth * aspectRatio;
+                                pointLineSeriesBase.m_pointStyle.m_dHeight = 0.5f * iconHeight;
                             }
                             else
                             {
-                                pointLineSeriesBase.m_pointStyle.m_dWidth = 0.5f * (float)iconWidth;
-                                pointLineSeriesBase.m_pointStyle.m_dHeight = 0.5f * (float)iconHeight / aspectRatio;
+                                pointLineSeriesBase.m_pointStyle.m_dWidth = 0.5f * iconWidth;
+                                pointLineSeriesBase.m_pointStyle.m_dHeight = 0.5f * iconHeight / aspectRatio;
                             }
                             if (0.0 < pointLineSeriesBase.m_pointStyle.m_dBorderWidth)
                             {
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // iconHeight 12, pointY moves down 3. At 90°, rotated.X is -12, so
                                 // pointX moves right 3. The int casts truncate toward zero.
                                 float angle = (float)MathRoutines.DegreesAsRadians(pointLineSeriesBase.m_pointStyle.m_dAngle);
-                                SharpDX.Vector2 offset = new SharpDX.Vector2(0f, (float)iconHeight);
+                                SharpDX.Vector2 offset = new SharpDX.Vector2(0f, iconHeight);
                                 SharpDX.Vector4 rotated = SharpDX.Vector2.Transform(offset, SharpDX.Matrix.RotationZ(angle));
                                 offset.X = rotated.X / 4f;
                                 offset.Y = rotated.Y / 4f;
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     new ElvaRo.RenderingDefinitions.PointFloat(right, lowerQuarter)
                                 }, false, (float)highLowSeriesBase.m_lineStyleLow.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyleLow.m_enumPattern, highLowSeriesBase.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyleLow.m_enumAntiAliasing, highLowSeriesBase.m_lineStyleLow.m_color.ToArgb(), highLowSeriesBase.m_lineStyleLow.m_lineState, true, false);
                                 highLowSeriesBase.m_lineStyleLow.m_lineState = savedMode;
-                                highLowSeriesBase.m_lineStyleLow.m_dWidth = (double)savedWidth;
+                                highLowSeriesBase.m_lineStyleLow.m_dWidth = savedWidth;
                             }
                             m_rd.DrawWithDrawData(highLowSeriesBase.mtzyq);
                         }
@@ -550,13 +550,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     new ElvaRo.RenderingDefinitions.PointFloat(right, center)
                                 }, false, (float)highLowSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyle.m_enumPattern, highLowSeriesBase.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyle.m_enumAntiAliasing, highLowSeriesBase.m_lineStyle.m_color.ToArgb(), highLowSeriesBase.m_lineStyle.m_lineState, true, false);
                                 highLowSeriesBase.m_lineStyle.m_lineState = savedMode;
-                                highLowSeriesBase.m_lineStyle.m_dWidth = (double)savedWidth;
+                                highLowSeriesBase.m_lineStyle.m_dWidth = savedWidth;
                             }
                             m_rd.DrawWithDrawData(highLowSeriesBase.m_ddLegendIconLine);
                         }
                         // Point icons here are half of pointSize on the longer side, which is a
                         // quarter of the icon width. Example: iconWidth 20 gives 5.
-                        float pointSize = (float)iconWidth / 2f;
+                        float pointSize = iconWidth / 2f;
                         if (highLowSeriesBase.m_bPointsVisibleLow)
                         {
                             if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.Bitmap && (highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex)))
@@ -588,7 +588,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.Flag || highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.FlagLightning)
                                 {
                                     float angle = (float)MathRoutines.DegreesAsRadians(highLowSeriesBase.m_pointStyleLow.m_dAngle);
-                                    SharpDX.Vector2 offset = new SharpDX.Vector2(0f, (float)iconHeight);
+                                    SharpDX.Vector2 offset = new SharpDX.Vector2(0f, iconHeight);
                                     SharpDX.Vector4 rotated = SharpDX.Vector2.Transform(offset, SharpDX.Matrix.RotationZ(angle));
                                     offset.X = rotated.X / 4f;
                                     offset.Y = rotated.Y / 4f;
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.Flag || highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.FlagLightning)
                                 {
                                     float angle = (float)MathRoutines.DegreesAsRadians(highLowSeriesBase.m_pointStyleHigh.m_dAngle);
-                                    SharpDX.Vector2 offset = new SharpDX.Vector2(0f, (float)iconHeight);
+                                    SharpDX.Vector2 offset = new SharpDX.Vector2(0f, iconHeight);
                                     SharpDX.Vector4 rotated = SharpDX.Vector2.Transform(offset, SharpDX.Matrix.RotationZ(angle));
                                     offset.X = rotated.X / 4f;
                                     offset.Y = rotated.Y / 4f;
@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, bottom)
                                 }, false, (float)polygonSeries.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)polygonSeries.m_lineStyle.m_enumPattern, polygonSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)polygonSeries.m_lineStyle.m_enumAntiAliasing, polygonSeries.m_lineStyle.m_color.ToArgb(), polygonSeries.m_lineStyle.m_lineState, true, false);
                                 polygonSeries.m_lineStyle.m_lineState = savedMode;
-                                polygonSeries.m_lineStyle.m_dWidth = (double)savedWidth;
+                                polygonSeries.m_lineStyle.m_dWidth = savedWidth;
                             }
                             // With the default anti-aliasing value the outline is drawn with the
                             // amwcm state already set for the fill; otherwise amwcm(true) is set
@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 titleColor = legendBoxXY.m_colorHighlightSeriesTitle;
             }
             ElvaRo.RenderingDefinitions.RectangleRD titleSize = amxcp(title, font);
-            ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)titleX, (float)titleY, titleSize.Width, titleSize.Height);
+            ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(titleX, titleY, titleSize.Width, titleSize.Height);
             if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref titleRect, false))
             {
                 // When AltLegendBoxXY_CalcIntersectedRect returns a rect narrower than the measured text, amxzr gets the title
@@ -790,7 +790,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // When showCheckBox is false, amzza keeps its previous value.
             if (showCheckBox)
             {
-                ElvaRo.RenderingDefinitions.RectangleRD checkBoxRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
+                ElvaRo.RenderingDefinitions.RectangleRD checkBoxRect = new ElvaRo.RenderingDefinitions.RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
                 if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref checkBoxRect, false))
                 {
                     ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();

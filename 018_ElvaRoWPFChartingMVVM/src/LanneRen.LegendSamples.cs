@@ -41,16 +41,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			LegendBoxSurfaces legendBoxSurfaces = GetSurfaceScaleLegend(legendBox);
 			float lineWidth = (float)contourLineWidth;
-			float borderWidth = (float)legendBoxSurfaces.m_iScaleBorderWidth;
-			float scaleWidth = (float)legendBoxSurfaces.m_iScaleSizeDim1;
-			float scaleHeight = (float)legendBoxSurfaces.m_iScaleSizeDim2;
-			float posX = (float)origin.X + borderWidth;
-			float posY = (float)origin.Y + borderWidth;
+			float borderWidth = legendBoxSurfaces.m_iScaleBorderWidth;
+			float scaleWidth = legendBoxSurfaces.m_iScaleSizeDim1;
+			float scaleHeight = legendBoxSurfaces.m_iScaleSizeDim2;
+			float posX = origin.X + borderWidth;
+			float posY = origin.Y + borderWidth;
 			ColorRD textColor = legendBox.mtxfv;
 			global::ElvaRo.RenderingDefinitions.SharedFont font = legendBox.m_fontValueText;
 			SizeDoubleXY gridSize = legendBoxSurfaces.m_sizeGrid;
-			float scaleLeft = (float)x + posX;
-			float scaleTop = (float)y + posY;
+			float scaleLeft = x + posX;
+			float scaleTop = y + posY;
 			if (series is WaterfallSeries3D)
 			{
 				lineWidth = (float)((((series as WaterfallSeries3D).m_contourLineStyle == WaterfallContourLineType.None) ? 0.0 : contourLineWidth));
@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				valueRange = steps[count - 1].m_dMaxValue - palette.m_dMinValue;
 				// Each step reserves one separator of lineWidth, so the bands share what remains
 				// of the scale width.
-				availableWidth -= (float)count * lineWidth;
+				availableWidth -= count * lineWidth;
 				stepRange = Math.Abs(steps[0].m_dMaxValue - palette.m_dMinValue);
 			}
 			string label = "";
@@ -149,8 +149,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (!string.IsNullOrEmpty(label))
 			{
 				labelRect = amxcp(label, font);
-				labelX = (float)x + posX - labelRect.Width / 2f;
-				labelY = ((float)y + (float)origin.Y + (float)labelOffsetY) + scaleHeight + (float)labelGap;
+				labelX = x + posX - labelRect.Width / 2f;
+				labelY = (y + (float)origin.Y + labelOffsetY) + scaleHeight + labelGap;
 				labelRect.Location = new global::ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
 				if (palette.m_bShowMinValueLegendLabel)
 				{
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					stepWidth++;
 					widthRemainder -= 1.0;
 				}
-				stepRect = new RectangleRD((float)x + posX, (float)y + posY, stepWidth, scaleHeight);
+				stepRect = new RectangleRD(x + posX, y + posY, stepWidth, scaleHeight);
 				fill?.Dispose();
 				fill = CreateScaleCellFill(fillStyle, palette, steps, baseColor, i, true, false);
 				clipRect = stepRect;
@@ -186,15 +186,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 					FillPaletteRect(fillStyle, stepRect, fill, clipRect);
 					RectangleRD scissorRect2 = m_rd.GetClipRect();
 					m_rd.SetClipRect(clipRect);
-					DrawHorizontalWireframeSample(series, (float)x + posX, (float)y + posY, gridWidth, gridHeight, stepWidth, scaleHeight, steps, i);
+					DrawHorizontalWireframeSample(series, x + posX, y + posY, gridWidth, gridHeight, stepWidth, scaleHeight, steps, i);
 					m_rd.SetClipRect(scissorRect2);
 				}
 				// The label for step i shows the boundary value of step i-1 and is centred on the
 				// left edge of step i.
 				label = ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, i - 1);
 				labelRect = amxcp(label, font);
-				labelX = (float)x + posX - labelRect.Width / 2f;
-				labelY = ((float)y + (float)origin.Y + (float)labelOffsetY) + scaleHeight + (float)labelGap;
+				labelX = x + posX - labelRect.Width / 2f;
+				labelY = (y + (float)origin.Y + labelOffsetY) + scaleHeight + labelGap;
 				labelRect.Location = new global::ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
 				// An inner boundary label is kept only if it overlaps no label placed so far and
 				// the step asks for it.
@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// below, once the loop ends.
 				if (lineWidth > 0f && i < count - 1)
 				{
-					stepRect = new RectangleRD((int)((float)x + posX + (float)stepWidth), (int)((float)y + posY), lineWidth, scaleHeight);
+					stepRect = new RectangleRD((int)(x + posX + (float)stepWidth), (int)(y + posY), lineWidth, scaleHeight);
 					fill.m_color = GetNominalColor(series, steps, i);
 					fill.m_enumStyle = RectFillStyle.ColorOnly;
 					fill.m_enumGradientFillType = GradientFill.Solid;
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				// posX has already moved past a separator slot, so stepping back by lineWidth puts
 				// this line right after the last band.
-				stepRect = new RectangleRD((int)((float)x + posX - lineWidth), (int)((float)y + posY), lineWidth, scaleHeight);
+				stepRect = new RectangleRD((int)(x + posX - lineWidth), (int)(y + posY), lineWidth, scaleHeight);
 				fill.m_color = GetNominalColor(series, steps, count - 1);
 				fill.m_enumStyle = RectFillStyle.ColorOnly;
 				fill.m_enumGradientFillType = GradientFill.Solid;
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// The rectangle starts empty and is filled through the ref passed to the text. The
 				// overlap test below therefore builds its own bounds from labelRect.
 				labels.Add(new TextWithDimensions(label, RectangleRD.Empty, false));
-				int lastLabelX = (int)((float)x + posX - labelRect.Width / 2f);
+				int lastLabelX = (int)(x + posX - labelRect.Width / 2f);
 				int lastLabelY = (int)(y + origin.Y + labelOffsetY + scaleHeight + labelGap);
 				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new global::ElvaRo.RenderingDefinitions.PointFloat(lastLabelX, lastLabelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].m_rectTextMeasured));
 				RectangleRD lastLabelBounds = labelRect;
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// on each side.
 			float frameLeft = (float)scaleLeft - borderWidth / 2f;
 			float frameTop = (float)scaleTop - borderWidth / 2f;
-			float frameRight = (float)x + posX + borderWidth / 2f;
+			float frameRight = x + posX + borderWidth / 2f;
 			float frameBottom = (float)scaleTop + scaleHeight + borderWidth / 2f;
 			clipRect = new RectangleRD((float)scaleLeft - borderWidth, (float)scaleTop - borderWidth, (float)scaleWidth + borderWidth * 2f, (float)scaleHeight + borderWidth * 2f);
 			if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref clipRect, false))

@@ -90,12 +90,12 @@ namespace ElvaRo.WPF.ChartingMVVM {
         if (scale.m_iScaleSizeDim1 < requiredScaleLength) {
           checkboxY += (int)(requiredScaleLength - scale.m_iScaleSizeDim1);
         }
-        titleX = left + lineOffset * lineHeight + (int)titleOffset.X - lineHeight / 2;
-        titleY = top + (int)titleOffset.Y;
+        titleX = left + lineOffset * lineHeight + titleOffset.X - lineHeight / 2;
+        titleY = top + titleOffset.Y;
         for (int lineIndex = 0; lineIndex < titleLines.Length; lineIndex++) {
           string line = titleLines[lineIndex];
           textParts.Add(new TextWithDimensions(line, RectangleRD.Empty, false));
-          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new global::ElvaRo.RenderingDefinitions.PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X - lineHeight / 2, top + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new global::ElvaRo.RenderingDefinitions.PointFloat(left + (lineIndex + lineOffset) * lineHeight + titleOffset.X - lineHeight / 2, top + titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
           RectangleRD lineSize = amxcp.Invoke(line, titleFont);
           // A rotated line is one line height wide, so the widths add up and the height is that of
           // the longest line.
@@ -110,11 +110,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
         titleY -= titleHeight;
       }
       if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY) {
-        (series as ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY).mtyio.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
+        (series as ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY).mtyio.m_rectLegendBoxTitleText = new RectangleRD(titleX, titleY, titleWidth, titleHeight);
       } else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D) {
-        (series as ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
+        (series as ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD(titleX, titleY, titleWidth, titleHeight);
       } else if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar) {
-        (series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
+        (series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD(titleX, titleY, titleWidth, titleHeight);
       }
       if ((scale != null) && scale.m_bVisible) {
         this.DrawValueRangeBar(left, top, gap, series, topToBottom, contourLineWidth, baseColor, fillStyle, palette, legend, scaleOffset, textParts, renderers);
@@ -175,8 +175,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
       titleWidth = 0;
       titleHeight = 0;
       if (!scale.m_bVisible || scale.m_bVisible && scale.m_surfaceScaleTitlePosition == SurfaceLegendBoxTitlePosition.Top) {
-        titleX = left + (int)titleOffset.X;
-        titleY = top + lineOffset * lineHeight + (int)titleOffset.Y;
+        titleX = left + titleOffset.X;
+        titleY = top + lineOffset * lineHeight + titleOffset.Y;
         for (int lineIndex = 0; lineIndex < titleLines.Length; lineIndex++) {
           string line = titleLines[lineIndex];
           RectangleRD lineSize = amxcp.Invoke(line, titleFont);
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
               AppendCategIfTextLength(ref line, titleFont, amxcp, ref clipRect, titleX);
             }
             textParts.Add(new TextWithDimensions(line, RectangleRD.Empty, false));
-            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new global::ElvaRo.RenderingDefinitions.PointFloat(left + (int)titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new global::ElvaRo.RenderingDefinitions.PointFloat(left + titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
             // Width comes from the clipped rectangle, not from measuring the shortened line again.
             int width = (int)(clipRect.Width);
             titleHeight += lineHeight;
@@ -196,12 +196,12 @@ namespace ElvaRo.WPF.ChartingMVVM {
           }
         }
       } else {
-        titleX = left + lineOffset * lineHeight + (int)titleOffset.X;
-        titleY = top + (int)titleOffset.Y;
+        titleX = left + lineOffset * lineHeight + titleOffset.X;
+        titleY = top + titleOffset.Y;
         for (int lineIndex = 0; lineIndex < titleLines.Length; lineIndex++) {
           string line = titleLines[lineIndex];
           textParts.Add(new TextWithDimensions(line, RectangleRD.Empty, false));
-          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new global::ElvaRo.RenderingDefinitions.PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X, top + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new global::ElvaRo.RenderingDefinitions.PointFloat(left + (lineIndex + lineOffset) * lineHeight + titleOffset.X, top + titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
           RectangleRD lineSize = amxcp.Invoke(line, titleFont);
           titleWidth += (int)(lineSize.Height);
           int width = (int)(lineSize.Width);
@@ -212,11 +212,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
         titleY -= titleHeight;
       }
       if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY) {
-        (series as ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY).mtyio.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
+        (series as ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY).mtyio.m_rectLegendBoxTitleText = new RectangleRD(titleX, titleY, titleWidth, titleHeight);
       } else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D) {
-        (series as ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
+        (series as ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD(titleX, titleY, titleWidth, titleHeight);
       } else if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar) {
-        (series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
+        (series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD(titleX, titleY, titleWidth, titleHeight);
       }
       if ((scale != null) && scale.m_bVisible) {
         this.DrawHorizontalPaletteScale(left, top, gap, series, contourLineWidth, baseColor, fillStyle, palette, legend, scaleOffset, textParts, renderers);
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         offsetY += scaleLength;
       }
       float scaleX = left + scaleLeft;
-      int stepCount = ((object)palette.m_listSteps != null) ? palette.m_listSteps.Count : 0;
+      int stepCount = (palette.m_listSteps != null) ? palette.m_listSteps.Count : 0;
       // The derived lists must match the step list in length. They are rebuilt before amztk is
       // read whenever they are missing or out of step.
       if (palette.rblhf == null || palette.rblhf.Count != stepCount || palette.rblhg == null || palette.rblhg.Count != stepCount) {
@@ -512,11 +512,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// </summary>
     private ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces GetSurfaceScaleLegend(ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend) {
       ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = null;
-      if ((object)legend is ElvaRo.WPF.ChartingMVVM.Views.View3D.LegendBox3D) {
+      if (legend is ElvaRo.WPF.ChartingMVVM.Views.View3D.LegendBox3D) {
         scale = ((object)legend as ElvaRo.WPF.ChartingMVVM.Views.View3D.LegendBox3D).m_legendBoxSurfaceScale;
-      } else if ((object)legend is ElvaRo.WPF.ChartingMVVM.Views.ViewXY.LegendBoxXY) {
+      } else if (legend is ElvaRo.WPF.ChartingMVVM.Views.ViewXY.LegendBoxXY) {
         scale = ((object)legend as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.LegendBoxXY).m_legendBoxIntensityScale;
-      } else if ((object)legend is ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.LegendBoxPolar) {
+      } else if (legend is ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.LegendBoxPolar) {
         scale = ((object)legend as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.LegendBoxPolar).m_scale;
       }
       return scale;

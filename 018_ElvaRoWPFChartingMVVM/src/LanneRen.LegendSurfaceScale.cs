@@ -242,11 +242,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             // and the minimum, boundary and maximum value labels.
             Views.LegendBoxSurfaces surfaceLegend = GetSurfaceScaleLegend(legendBox);
             float separatorWidth = (float)contourLineWidth;
-            float borderWidth = (float)surfaceLegend.m_iScaleBorderWidth;
-            float scaleLength = (float)surfaceLegend.m_iScaleSizeDim1;
-            float scaleThickness = (float)surfaceLegend.m_iScaleSizeDim2;
-            float offsetX = (float)offset.X;
-            float offsetY = (float)offset.Y;
+            float borderWidth = surfaceLegend.m_iScaleBorderWidth;
+            float scaleLength = surfaceLegend.m_iScaleSizeDim1;
+            float scaleThickness = surfaceLegend.m_iScaleSizeDim2;
+            float offsetX = offset.X;
+            float offsetY = offset.Y;
             ColorRD valueColor = legendBox.mtxfv;
             global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBox.m_fontValueText;
             SizeDoubleXY gridSize = surfaceLegend.m_sizeGrid;
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (stepCount < 1)
                 return;
             double valueRange = steps[stepCount - 1].m_dMaxValue - palette.m_dMinValue;
-            double scaleSize = (double)surfaceLegend.m_iScaleSizeDim1;
+            double scaleSize = surfaceLegend.m_iScaleSizeDim1;
             string labelText = "";
             RectangleRD labelRect = RectangleRD.Empty;
             if (scaleSize <= 0)
@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             float stepWidth = (int)remainder;
             remainder -= stepWidth;
             RectangleRD stepRect = new RectangleRD(left, top, stepWidth, scaleThickness);
-            LineStyle borderLine = new LineStyle((IChartNode)null);
+            LineStyle borderLine = new LineStyle(null);
             Fill stepFill = null;
             float gridWidth = (float)gridSize.Width;
             float gridHeight = (float)gridSize.Height;
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rdGDI.SetClipRect(oldClip);
                     if (borderLine != null)
                         borderLine.Dispose();
-                    borderLine = new LineStyle((IChartNode)null);
+                    borderLine = new LineStyle(null);
                     borderLine.m_color = surfaceLegend.m_scaleBorderColor;
                     borderLine.m_dWidth = borderWidth;
                     borderLine.m_enumPattern = LinePattern.Solid;
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 RectangleRD firstSeparator = new RectangleRD(stepLeft - separatorWidth, top, separatorWidth, scaleThickness);
                 separatorRects.Add(firstSeparator);
-                Fill firstSeparatorFill = new Fill((IChartNode)null);
+                Fill firstSeparatorFill = new Fill(null);
                 firstSeparatorFill.m_color = GetNominalColor(series, steps, 0);
                 firstSeparatorFill.m_enumStyle = RectFillStyle.ColorOnly;
                 firstSeparatorFill.m_enumGradientFillType = GradientFill.Solid;
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     RectangleRD separatorRect = new RectangleRD(stepLeft + stepWidth - separatorWidth, top, separatorWidth, scaleThickness);
                     separatorRects.Add(separatorRect);
-                    Fill separatorFill = new Fill((IChartNode)null);
+                    Fill separatorFill = new Fill(null);
                     separatorFill.m_color = GetNominalColor(series, steps, step);
                     separatorFill.m_enumStyle = RectFillStyle.ColorOnly;
                     separatorFill.m_enumGradientFillType = GradientFill.Solid;

@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     if (screenPoints != null)
                                     {
-                                        lineRenderables.Add(m_rd.MakeLineDrawData(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), (global::ElvaRo.RenderingDefinitions.LineJointMitering)lineStyle.m_enumJointMitering, true, false));
+                                        lineRenderables.Add(m_rd.MakeLineDrawData(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
                                         region.m_listADrawBorderCoords.Add(screenPoints.ToChartType());
                                     }
                                     bChanges |= true;
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // In the shift path, the fills, their bounds and the draw extents are all moved by
                 // the same offset. The combined fill is rebuilt from the moved fills, and the
                 // region is always reported as drawn.
-                deleteMapRec(region.m_ddDrawDataArea, (global::System.Single)map.m_iPanningAmountX, (global::System.Single)map.m_iPanningAmountY);
+                deleteMapRec(region.m_ddDrawDataArea, map.m_iPanningAmountX, map.m_iPanningAmountY);
                 if (region.m_ddDrawDataArea != null)
                 {
                     System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.m_ddDrawDataArea);
@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		private LineStyle CloneLineStyle(LineStyle lineStyle)
 		{
-			return new LineStyle((IChartNode)null) {
+			return new LineStyle(null) {
 				Color = lineStyle.Color,
 				m_enumAntiAliasing = lineStyle.m_enumAntiAliasing,
 				m_enumJointMitering = lineStyle.m_enumJointMitering,

@@ -150,8 +150,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 m_ddFillWholeAreaGDI = m_rdGDI.CreateRectangle(new RectangleRD(0f,
                                                                                   0f,
-                                                                                  (float)m_iClientSizeW,
-                                                                                  (float)m_iClientSizeH),
+                                                                                  m_iClientSizeW,
+                                                                                  m_iClientSizeH),
                                                                                   0d,
                                                                                   ColorRD.White,
                                                                                   ColorRD.White,
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int gapWidth = MathRoutines.RoundToInt((m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * xAxis.m_dSweepingGapPercents / 100.0);
                 if (xAxis.m_bReversed)
                 {
-                    int sweepCoord = MathRoutines.RoundToInt(xAxis.mtyav(xAxis.m_dScrollPos - total_axis_range, false, (global::tasqq)null));
+                    int sweepCoord = MathRoutines.RoundToInt(xAxis.mtyav(xAxis.m_dScrollPos - total_axis_range, false, null));
                     xAxis.mudcq.X = sweepCoord;
                     // When the gap would pass the inner left edge, the second part is the inner
                     // width minus the gap. Otherwise it runs from the sweep coordinate to the
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // the gap would pass the right plot edge, the start moves right by the
                     // overflow. For example, a right edge of 760, a sweep coordinate of 720 and a
                     // 70 px gap give 790, so the start moves 30 px right.
-                    int sweepCoord = MathRoutines.RoundToInt(xAxis.mtyav(xAxis.m_dScrollPos - total_axis_range, false, (global::tasqq)null));
+                    int sweepCoord = MathRoutines.RoundToInt(xAxis.mtyav(xAxis.m_dScrollPos - total_axis_range, false, null));
                     xAxis.mudcq.X = wh_gap.X;
                     if (sweepCoord + gapWidth > m_iClientSizeW - m_viewXY.m_iMarginRight)
                     {
@@ -1016,7 +1016,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 DrawConstantLinesGDI(xAxis, SeriesDrawingOrderFilter.OnFront, part, area);
                 // Same columns as the area but the full chart height, so axis values and series
                 // rulers outside the plot's vertical span are not cut.
-                RectangleRD fullHeightArea = new RectangleRD(area.X, 0f, area.Width, (float)m_iClientSizeH);
+                RectangleRD fullHeightArea = new RectangleRD(area.X, 0f, area.Width, m_iClientSizeH);
                 m_rdGDI.SetClipRect(area);
                 DrawBands(false, xAxis, SeriesDrawingOrderFilter.OnFront, minimum, maximum,
                                                part, area, rangeIndex);

@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 List<Exception> exceptions = new List<Exception>();
                 try
                 {
-                    engine = d11 ? (IRenderingEngine)new global::ElvaRo.RenderingEngine11.RenderingEngine11() : new global::ElvaRo.RenderingEngine9.RenderingEngine9();
+                    engine = d11 ? new global::ElvaRo.RenderingEngine11.RenderingEngine11() : new global::ElvaRo.RenderingEngine9.RenderingEngine9();
                     settings.deviceType = hardware ? DeviceType.Hardware : DeviceType.Software;
                     inited = engine.Initialize(this, settings);
                 }

@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if(series.m_axisY.m_bReversed) {//Redraw limit rectangles!
                     m_rd.DrawRect(
                         new RectangleRD(
-                            (float)iLeft,
+                            iLeft,
                             (float)fBottom,
                             (float)(iRight - iLeft),
                             (float)(iBottom - fBottom) + 1),
@@ -559,8 +559,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     //top limit rectangle
                     m_rd.DrawRect(
                         new RectangleRD(
-                            (float)iLeft, 
-                            (float)iTop, 
+                            iLeft,
+                            iTop,
                             (float)(iRight - iLeft), 
                             (float)(fBottom - iTop)),
                         series.m_colorExceed); 
@@ -568,8 +568,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     //bottom limit rectangle
                     m_rd.DrawRect(
                         new RectangleRD(
-                            (float)iLeft, 
-                            (float)fTop, 
+                            iLeft, 
+                            (float)fTop,
                             (float)(iRight - iLeft), 
                             (float)(iBottom - fTop) + 1), 
                         series.m_colorDeceed); 

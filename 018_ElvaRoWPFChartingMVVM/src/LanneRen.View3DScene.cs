@@ -565,13 +565,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Draw3DAxis(m_view3D.m_XAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
-                        listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
+                        listEngineAxesAdded.AddRange(listAxesMajorGrids);
                     if (listAxesMinorGrids != null)
-                        listEngineAxesForeground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMinorGrids);
+                        listEngineAxesForeground.AddRange(listAxesMinorGrids);
                     if (gmAxisGuides != null)
                         listEngineAxesForeground.Add(gmAxisGuides);
                     if (gmTempTickMinor != null)
-                        listEngineAxesBackground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)gmTempTickMinor);
+                        listEngineAxesBackground.AddRange(gmTempTickMinor);
                     if (gmTempTickMajor != null)
                         listEngineAxesBackground.Add(gmTempTickMajor);
                 }
@@ -585,13 +585,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Draw3DAxis(m_view3D.m_XAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
-                        listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
+                        listEngineAxesAdded.AddRange(listAxesMajorGrids);
                     if (listAxesMinorGrids != null)
-                        listEngineAxesForeground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMinorGrids);
+                        listEngineAxesForeground.AddRange(listAxesMinorGrids);
                     if (gmAxisGuides != null)
                         listEngineAxesForeground.Add(gmAxisGuides);
                     if (gmTempTickMinor != null)
-                        listEngineAxesBackground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)gmTempTickMinor);
+                        listEngineAxesBackground.AddRange(gmTempTickMinor);
                     if (gmTempTickMajor != null)
                         listEngineAxesBackground.Add(gmTempTickMajor);
                 }
@@ -605,13 +605,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Draw3DAxis(m_view3D.m_YAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
-                        listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
+                        listEngineAxesAdded.AddRange(listAxesMajorGrids);
                     if (listAxesMinorGrids != null)
-                        listEngineAxesForeground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMinorGrids);
+                        listEngineAxesForeground.AddRange(listAxesMinorGrids);
                     if (gmAxisGuides != null)
                         listEngineAxesForeground.Add(gmAxisGuides);
                     if (gmTempTickMinor != null)
-                        listEngineAxesBackground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)gmTempTickMinor);
+                        listEngineAxesBackground.AddRange(gmTempTickMinor);
                     if (gmTempTickMajor != null)
                         listEngineAxesBackground.Add(gmTempTickMajor);
                 }
@@ -625,13 +625,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Draw3DAxis(m_view3D.m_YAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
-                        listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
+                        listEngineAxesAdded.AddRange(listAxesMajorGrids);
                     if (listAxesMinorGrids != null)
-                        listEngineAxesForeground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMinorGrids);
+                        listEngineAxesForeground.AddRange(listAxesMinorGrids);
                     if (gmAxisGuides != null)
                         listEngineAxesForeground.Add(gmAxisGuides);
                     if (gmTempTickMinor != null)
-                        listEngineAxesBackground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)gmTempTickMinor);
+                        listEngineAxesBackground.AddRange(gmTempTickMinor);
                     if (gmTempTickMajor != null)
                         listEngineAxesBackground.Add(gmTempTickMajor);
                 }
@@ -645,13 +645,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Draw3DAxis(m_view3D.m_ZAxisPrimary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
-                        listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
+                        listEngineAxesAdded.AddRange(listAxesMajorGrids);
                     if (listAxesMinorGrids != null)
-                        listEngineAxesForeground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMinorGrids);
+                        listEngineAxesForeground.AddRange(listAxesMinorGrids);
                     if (gmAxisGuides != null)
                         listEngineAxesForeground.Add(gmAxisGuides);
                     if (gmTempTickMinor != null)
-                        listEngineAxesBackground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)gmTempTickMinor);
+                        listEngineAxesBackground.AddRange(gmTempTickMinor);
                     if (gmTempTickMajor != null)
                         listEngineAxesBackground.Add(gmTempTickMajor);
                 }
@@ -665,13 +665,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Draw3DAxis(m_view3D.m_ZAxisSecondary3D, out listAxesMajorGrids, out gmAxisGuides, out listAxesMinorGrids, out gmTempTickMajor, out gmTempTickMinor);
 
                     if (listAxesMajorGrids != null)
-                        listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMajorGrids);
+                        listEngineAxesAdded.AddRange(listAxesMajorGrids);
                     if (listAxesMinorGrids != null)
-                        listEngineAxesForeground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listAxesMinorGrids);
+                        listEngineAxesForeground.AddRange(listAxesMinorGrids);
                     if (gmAxisGuides != null)
                         listEngineAxesForeground.Add(gmAxisGuides);
                     if (gmTempTickMinor != null)
-                        listEngineAxesBackground.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)gmTempTickMinor);
+                        listEngineAxesBackground.AddRange(gmTempTickMinor);
                     if (gmTempTickMajor != null)
                         listEngineAxesBackground.Add(gmTempTickMajor);
                 }
@@ -680,9 +680,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             if (listEngineAxesForeground != null)
-                listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listEngineAxesForeground);
+                listEngineAxesAdded.AddRange(listEngineAxesForeground);
             if (listEngineAxesBackground != null)
-                listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listEngineAxesBackground);
+                listEngineAxesAdded.AddRange(listEngineAxesBackground);
 
             listEngineAxes = listEngineAxesAdded;
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);

@@ -714,12 +714,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (forScreenshot)
             {
                 m_rdGDI.SetClipRect(new RectangleRD(
-                    (float)x, (float)y, (float)iWidth, (float)iHeight));
+                    x, y, iWidth, iHeight));
             }
             else
             {
                 m_rd.SetClipRect(new RectangleRD(
-                    (float)x, (float)y, (float)iWidth, (float)iHeight));
+                    x, y, iWidth, iHeight));
             }
 
             // Events are linked and interaction started only for boxes with a fixed size drawn on
@@ -772,7 +772,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             RectangleRD rr = new RectangleRD(
                 (float)(modX - minBorderGap), (float)(modY - minBorderGap),
-                (float)wid, (float)hei);
+                wid, hei);
 
             // create shadow, if necessary
             if (shadow.m_bVisible)
@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_PaintRectangle(new RectangleRD(
                            (float)(x + shadow.m_offset.m_iX),
                            (float)(y + shadow.m_offset.m_iY),
-                           (float)width, (float)height), new PointFloat(0.5f, 0.5f), shadowFill, true, rr, 0, BorderType.None, 0, shadowFill.m_color, shadowFill.m_color, false); // fill only, clipped to rr
+                           width, height), new PointFloat(0.5f, 0.5f), shadowFill, true, rr, 0, BorderType.None, 0, shadowFill.m_color, shadowFill.m_color, false); // fill only, clipped to rr
                 shadowFill.Dispose();
             }
 
@@ -796,7 +796,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // create border, if necessary
             PointFloat alpha = new PointFloat(0.5f, 0.5f);
-            RectangleRD area = new RectangleRD((float)x, (float)y, (float)width, (float)height);
+            RectangleRD area = new RectangleRD(x, y, width, height);
             m_PaintRectangle(area, alpha, fill, true,
                 RectangleRD.Empty, 0, BorderType.Inner, borderWidth, borderColor,
                 borderColor, false);

@@ -530,14 +530,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
 
                                 float x1, x2, left, right;
-                                CustomAxisTick tick = (CustomAxisTick)xAxis.m_listSortedCustomAxisTicks[i];
-                                x1 = (float)MathRoutines.RoundToInt((float)xAxis.muddv(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), tick.m_dValue, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
+                                CustomAxisTick tick = xAxis.m_listSortedCustomAxisTicks[i];
+                                x1 = MathRoutines.RoundToInt((float)xAxis.muddv(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), tick.m_dValue, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
                                 i++;
                                 if (i < count)
                                 {
-                                    CustomAxisTick tickN = (CustomAxisTick)xAxis.m_listSortedCustomAxisTicks[i];
+                                    CustomAxisTick tickN = xAxis.m_listSortedCustomAxisTicks[i];
 
-                                    x2 = (float)MathRoutines.RoundToInt((float)xAxis.muddv(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), tickN.m_dValue, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
+                                    x2 = MathRoutines.RoundToInt((float)xAxis.muddv(dMin, xAxis.LogClamp(dMin), xAxis.LogClamp(dMax), tickN.m_dValue, dXFactor, iGraphWidth, fLeftEdge, fRightEdge));
                                     bool addrect = false;
                                     left = 0;
                                     right = 0;
@@ -1112,9 +1112,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // adjust title distance
                         // Y-axis 0 is at the top.
                         if (xAxis.m_units.m_enumVertAlign == XAxisTitleAlignmentVertical.Top)
-                            titlePosY += (int)titleDiffOffset;
+                            titlePosY += titleDiffOffset;
                         else if (xAxis.m_units.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom)
-                            titlePosY -= (int)titleDiffOffset;
+                            titlePosY -= titleDiffOffset;
 
                         xAxis.m_units.m_iDistanceFromAxis = 0;
                     }

@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool isLogAxis = axisX.m_scaleType == ScaleType.Logarithmic;
 
             int graphWidth = m_iClientSizeW - m_iMarginLeft - m_iMarginRight;
-            float left_edge = (float)m_iMarginLeft;
+            float left_edge = m_iMarginLeft;
             float right_edge = (float)(m_iClientSizeW - m_iMarginRight);
 
             // A range with its own draw rectangle, as with scale breaks, replaces the plot edges.
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             int numMajorTicks = 0;
             if (tickMajor != null)
             {
-                numMajorTicks = (int)tickMajor.Length;
+                numMajorTicks = tickMajor.Length;
             }
             // Each major tick takes two points, top and bottom. Tick i uses entries 2i and 2i+1,
             // which is why later steps move through the array in steps of 2 or 4.
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // to the character count. For example, if a 6-character sample
                                     // took 42 px, a 4-character label counts as 28 px. When there
                                     // is no sample, the width is 0 and the label is skipped.
-                                    iTextW = (int)((float)strValue.Length * (float)iLenOfLastLabelInPixels / (float)iLenOfLastLabelInChars);
+                                    iTextW = (int)(strValue.Length * (float)iLenOfLastLabelInPixels / iLenOfLastLabelInChars);
                                 }
                                 else
                                 {
@@ -987,7 +987,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // The auto offset is the larger of the axis thickness and the tick part,
                         // plus the gap, the title height, and the label height when labels are
                         // shown.
-                        int axisDist = (int)(System.Math.Max(axisX.m_dAxisThickness, (double)temp_tick_length) +
+                        int axisDist = (int)(System.Math.Max(axisX.m_dAxisThickness, temp_tick_length) +
                             axisX.m_dLabelTickGap + axisX.muddb);
 
                         if (axisX.m_bLabelsVisible)
@@ -1046,7 +1046,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     int originalDistance = axisX.m_units.m_iDistanceFromAxis;
                     if (fAutoTitlePlacement)
                     {
-                        int axisDist = (int)(System.Math.Max(axisX.m_dAxisThickness, (double)temp_tick_length) +
+                        int axisDist = (int)(System.Math.Max(axisX.m_dAxisThickness, temp_tick_length) +
                             axisX.m_dLabelTickGap + axisX.muddc);
                         if (axisX.m_bLabelsVisible)
                         {

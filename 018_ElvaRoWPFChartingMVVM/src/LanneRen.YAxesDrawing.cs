@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             // axisArea spans the plot horizontally over this axis's segment, and
                             // it is used as the clip for strips and grid lines.
-                            RectangleRD axisArea = new RectangleRD((float)m_iMarginLeft, fMainTop,
+                            RectangleRD axisArea = new RectangleRD(m_iMarginLeft, fMainTop,
                                 (float)(m_iClientSizeW - m_iMarginLeft - (m_iMarginRight)), fMainHeight);
                             axisArea.Intersect(m_viewXY.m_drawRoundGraphRectInside);
                             if (bUpdateAxisGrid)

@@ -849,11 +849,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             List<BatchTextDrawItem> textCreationParamsList = new List<BatchTextDrawItem>();
             ElvaRo.RenderingDefinitions.PointFloat pos = new ElvaRo.RenderingDefinitions.PointFloat(position.X, position.Y);
             BatchTextDrawItem creationParams = new BatchTextDrawItem(title, title, title.m_strTitleText, pos, title.m_font, title.m_color, 0.0f, 0.0f, title.m_dAngle, ref title.m_rectTextMeasured);
-            if (((object)title == this.m_activeView3D.m_mousedObject.Item && title.m_mouseHighlight != Highlight.None))
+            if ((title == this.m_activeView3D.m_mousedObject.Item && title.m_mouseHighlight != Highlight.None))
             {
                 creationParams.m_color = this.GetHighlightColor(title);
             }
-            textCreationParamsList.AddRange((IEnumerable<BatchTextDrawItem>)title.m_shadow.CreateShadowTexts(creationParams));
+            textCreationParamsList.AddRange(title.m_shadow.CreateShadowTexts(creationParams));
             textCreationParamsList.Add(creationParams);
             // The box is centred on the position amxqe returns for the text, not on the requested
             // position.

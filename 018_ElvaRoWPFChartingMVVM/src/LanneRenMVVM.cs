@@ -255,11 +255,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 									}
 									// The user offset is applied after alignment, so it shifts the
 									// aligned anchor point rather than replacing it.
-									num2 += (float)seriesTitle.m_offset.m_iX;
-									num += (float)seriesTitle.m_offset.m_iY;
+									num2 += seriesTitle.m_offset.m_iX;
+									num += seriesTitle.m_offset.m_iY;
 									if (seriesTitle.m_shadow.m_style == TextShadowStyle.DropShadow)
 									{
-										new PointFloat(num2 + (float)seriesTitle.m_shadow.m_offset.m_iX, num + (float)seriesTitle.m_shadow.m_offset.m_iY);
+										new PointFloat(num2 + seriesTitle.m_shadow.m_offset.m_iX, num + seriesTitle.m_shadow.m_offset.m_iY);
 									}
 									else if (seriesTitle.m_shadow.m_style == TextShadowStyle.HighContrast)
 									{
@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									}
 									// The vertical anchor is the line's Y value converted to a
 									// pixel row within the segment, rounded to a whole pixel.
-									num = (float)MathRoutines.RoundToInt(constantLine.m_axisY.ValueToCoordInternal(constantLine.m_dValue, num3, num4));
+									num = MathRoutines.RoundToInt(constantLine.m_axisY.ValueToCoordInternal(constantLine.m_dValue, num3, num4));
 									if (title2.m_enumVertAlign == AlignmentVertical.Top)
 									{
 										// Near and Far are used the opposite way from the series
@@ -425,11 +425,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 											continue;
 										}
 									}
-									num2 += (float)title2.m_offset.m_iX;
-									num += (float)title2.m_offset.m_iY;
+									num2 += title2.m_offset.m_iX;
+									num += title2.m_offset.m_iY;
 									if (title2.m_shadow.m_style == TextShadowStyle.DropShadow)
 									{
-										new PointFloat(num2 + (float)title2.m_shadow.m_offset.m_iX, num + (float)title2.m_shadow.m_offset.m_iY);
+										new PointFloat(num2 + title2.m_shadow.m_offset.m_iX, num + title2.m_shadow.m_offset.m_iY);
 									}
 									else if (title2.m_shadow.m_style == TextShadowStyle.HighContrast)
 									{
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								if (renderTitleState == RenderTitleState.MovedByUser)
 								{
 									pointFloat2 = this.CalculateTitlePosition(borderedFilledTitle, ref stringAlignmentBasedVert, ref stringAlignmentBasedHor);
-									new PointFloat(pointFloat2.X + (float)borderedFilledTitle.m_shadow.m_offset.m_iX, pointFloat2.Y + (float)borderedFilledTitle.m_shadow.m_offset.m_iY);
+									new PointFloat(pointFloat2.X + borderedFilledTitle.m_shadow.m_offset.m_iX, pointFloat2.Y + borderedFilledTitle.m_shadow.m_offset.m_iY);
 								}
 								else if (renderTitleState == RenderTitleState.AutolabelLocked)
 								{

@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // stored in anbyp. They are mapped through the series' X and Y
                                     // axes, truncated to whole pixels, and the text is centred on
                                     // that point.
-                                    position.X = (int)series.m_axisX.mtyav(title.m_pointLockedValuePosition.X, false, (tasqq)null);
+                                    position.X = (int)series.m_axisX.mtyav(title.m_pointLockedValuePosition.X, false, null);
                                     position.Y = (int)series.m_axisY.ValueToCoordInternal(title.m_pointLockedValuePosition.Y, segmentTop, segmentHeight);
                                     horizAlign = Alignment.Center;
                                     vertAlign = Alignment.Center;

@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Scale factors are target size over window size, for example 1600/800 = 2 and 600/400
             // = 1.5. Without screen coordinate changes the scale stays 1 and the chart is not
             // resized.
-            this.m_pointScaleFactor = AllowScreenCoordinateChanges ? new PointFloat((float)width / (float)windowWidth, (float)height / (float)windowHeight) : new PointFloat(1f, 1f);
+            this.m_pointScaleFactor = AllowScreenCoordinateChanges ? new PointFloat(width / (float)windowWidth, height / (float)windowHeight) : new PointFloat(1f, 1f);
 
             System.Windows.Thickness threadMargins = new System.Windows.Thickness();
 

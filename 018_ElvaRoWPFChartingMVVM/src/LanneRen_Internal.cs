@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				ddgListToStencil.Add(m_rdGDI.CreateRectangle(rectLeftBackground, 0, ColorRD.White, ColorRD.White, 0));
 				ddgListToStencil.Add(m_rdGDI.CreateRectangle(rectRightBackground, 0, ColorRD.White, ColorRD.White, 0));
 
-				Fill fillWhite = new Fill((IChartNode)null);
+				Fill fillWhite = new Fill(null);
 				fillWhite.m_color = ColorRD.White;
 				fillWhite.m_enumStyle = RectFillStyle.ColorOnly;
 
@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Filled area
 				m_rdGDI.ApplyClipPaths();
 				// The filter should be applied to this area
-				RectangleRD rd = new RectangleRD((float)region.DrawMinX,
+				RectangleRD rd = new RectangleRD(region.DrawMinX,
 												(float)region.DrawMinY,
 												(float)(region.DrawMaxX - region.DrawMinX),
 												(float)(region.DrawMaxY - region.DrawMinY));

@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // This is a temporary fill with no parent node that takes only the shadow
                     // colour. It is disposed right after the draw.
-                    Fill aFillGeneratedForShadow = new Fill((IChartNode)null);
+                    Fill aFillGeneratedForShadow = new Fill(null);
                     aFillGeneratedForShadow.m_color = annotation.m_shadow.m_color;
                     aFillGeneratedForShadow.m_enumGradientFillType = GradientFill.Solid;
 
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             } else if (annotation.m_mouseHighlight == Highlight.Simple) {
                                 aColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             }
-                            Fill aFillGenerated = new Fill((IChartNode)null);
+                            Fill aFillGenerated = new Fill(null);
                             // An alpha of 100 out of 255 lets the fill show through the overlay.
                             aFillGenerated.m_color = ColorRD.FromArgb(100, aColor); // Semi-transparent.
                             aFillGenerated.m_enumStyle = RectFillStyle.ColorOnly;

@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
       }
       YAxesLayout yAxesLayout = YAxesLayout.Layered;
-      if ((object)m_viewXY.m_axisLayout != null)
+      if (m_viewXY.m_axisLayout != null)
       {
         yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
       }
@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       // plot-band clip is set before the plot-matrix step; otherwise it is set just before the
       // fill.
       bool bSeparateClip = !bRenderDirect && (m_dcGDI != null) && m_dcGDI.Item != ElvaRo.Common.InternalEnums.Destination.FileSVG;
-      if ((object)m_viewXY.m_listBands != null)
+      if (m_viewXY.m_listBands != null)
       {
         System.Collections.Generic.IList<Band> listBands = m_viewXY.m_listBands;
         foreach (Band oBand in listBands != null ? listBands : new System.Collections.Generic.List<Band>())
@@ -74,9 +74,9 @@ namespace ElvaRo.WPF.ChartingMVVM
           {
             // Resolving the axis must come before the identity test below, otherwise a band whose
             // axis is not yet set would never match axisX.
-            if (((object)oBand.m_axisX == null && oBand.m_enumBinding == AxisBinding.XAxis) ||
+            if ((oBand.m_axisX == null && oBand.m_enumBinding == AxisBinding.XAxis) ||
 
-                ((object)oBand.m_axisY == null && oBand.m_enumBinding == AxisBinding.YAxis))
+                (oBand.m_axisY == null && oBand.m_enumBinding == AxisBinding.YAxis))
             {
               oBand.SetSubNodeOwners(m_viewXY);
             }
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
               if (oBand.m_enumBinding == AxisBinding.XAxis &&
 
-                  !(m_viewXY.CheckAndUpdateSeriesXAxis((SeriesBaseXY)oBand)))
+                  !(m_viewXY.CheckAndUpdateSeriesXAxis(oBand)))
               {
                 // Restore before throwing so a failed pass leaves width and margins as they were
                 // on entry.
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Check that the band is associated with a valid Y axis
                 if (oBand.m_enumBinding == AxisBinding.YAxis &&
 
-                    !(m_viewXY.CheckAndUpdateSeriesYAxis((SeriesBaseXY)oBand)))
+                    !(m_viewXY.CheckAndUpdateSeriesYAxis(oBand)))
                 {
                   m_iClientSizeW = iWidthBackup;
                   m_iMarginLeft = iMarginLeftBackup;

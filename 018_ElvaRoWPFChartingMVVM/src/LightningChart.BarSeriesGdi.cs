@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// highlight colouring, and then draws value labels. Labels that cannot be drawn straight
         /// away are collected and drawn after all bars on the axis.
         /// </summary>
-        private void DrawBarSeriesGDI(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, ElvaRo.RenderingDefinitions.RectangleRD graphRect, global::tasqq range = (global::tasqq)null)
+        private void DrawBarSeriesGDI(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, ElvaRo.RenderingDefinitions.RectangleRD graphRect, global::tasqq range = null)
         {
             float segmentTop = 0;
             float segmentHeight = 0;
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int shadowSeriesIndex = 0; shadowSeriesIndex < seriesCount; ++shadowSeriesIndex)
                 {
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries barSeries = axisSeries[shadowSeriesIndex];
-                    RenderPrimitive seriesClip = (RenderPrimitive)null;
+                    RenderPrimitive seriesClip = null;
                     bool hasClip = barSeries.m_aClipAreas != null;
                     if (hasClip)
                         seriesClip = CreateClipAreaGeometry(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int barSeriesIndex = 0; barSeriesIndex < seriesCount; ++barSeriesIndex)
                 {
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries barSeries = axisSeries[barSeriesIndex];
-                    RenderPrimitive seriesClip = (RenderPrimitive)null;
+                    RenderPrimitive seriesClip = null;
                     bool hasClip = barSeries.m_aClipAreas != null;
                     if (hasClip)
                         seriesClip = CreateClipAreaGeometry(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // per-bar directions are saved first and put back after drawing, so the
                         // mirroring never carries into the next frame.
                         int directionCount = barSeries.m_barRenderingData.m_fills.Count;
-                        List<double> savedDirections = (List<double>)null;
+                        List<double> savedDirections = null;
                         if (0 < directionCount)
                         {
                             savedDirections = new List<double>(directionCount);
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 // Shadow texts go into the list ahead of the label text, so amwbs
                                 // receives them first.
-                                if (barSeries.m_labelStyle.m_shadow != (object)null)
+                                if (barSeries.m_labelStyle.m_shadow != null)
                                     labelTexts.AddRange(barSeries.m_labelStyle.m_shadow.CreateShadowTexts(labelText));
                                 labelTexts.Add(labelText);
                                 if (deferLabel)
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = deferredLabels[deferredIndex];
                         bool restoreClip = deferredRestoreClip[deferredIndex];
                         ElvaRo.RenderingDefinitions.RectangleRD restoredClip = deferredSavedClips[deferredIndex];
-                        RenderPrimitive seriesClip = (RenderPrimitive)null;
+                        RenderPrimitive seriesClip = null;
                         bool hasClip = labelSeries.m_aClipAreas != null;
                         if (hasClip)
                         {

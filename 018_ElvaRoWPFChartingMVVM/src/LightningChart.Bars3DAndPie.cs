@@ -46,8 +46,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         ++this.m_view3D.m_barViewOptions.m_iBarSeriesVisibleCount;
         // A series spans its bars plus the gaps between them. E.g. bar width 2, 5 points and
         // spacing 1 give 2*5 + 4*1 = 14.
-        this.m_view3D.m_barViewOptions.m_dBarSeriesTotalWidth += (double) barSeries3D.m_dBarWidth * (double) barSeries3D.m_iActualPointCount + ((double) barSeries3D.m_iActualPointCount - 1.0) * this.m_view3D.m_barViewOptions.m_dBarSpacing;
-        this.m_view3D.m_barViewOptions.m_dBarSeriesTotalBarCount += (double) barSeries3D.m_iActualPointCount;
+        this.m_view3D.m_barViewOptions.m_dBarSeriesTotalWidth += barSeries3D.m_dBarWidth * barSeries3D.m_iActualPointCount + (barSeries3D.m_iActualPointCount - 1.0) * this.m_view3D.m_barViewOptions.m_dBarSpacing;
+        this.m_view3D.m_barViewOptions.m_dBarSeriesTotalBarCount += barSeries3D.m_iActualPointCount;
         if (this.m_view3D.m_barViewOptions.m_iBarSeriesMaxValueCount < barSeries3D.m_iActualPointCount)
           this.m_view3D.m_barViewOptions.m_iBarSeriesMaxValueCount = barSeries3D.m_iActualPointCount;
       }
@@ -86,10 +86,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             num += list[index1].m_dX;
             // Grouped bars stand side by side, so the slot is the index within the group and the
             // stacking base is zero.
-            list[index1].m_listSeriesValues[index3].m_dDrawGroupIndex = (double) index3;
+            list[index1].m_listSeriesValues[index3].m_dDrawGroupIndex = index3;
             list[index1].m_listSeriesValues[index3].m_dDrawStartY = 0.0;
           }
-          list[index1].m_dX = num / (double) list[index1].m_listSeriesValues.Count;
+          list[index1].m_dX = num / list[index1].m_listSeriesValues.Count;
         }
         break;
       case BarViewGrouping3D.StackedStretchedToSum:
@@ -153,7 +153,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             {
               // amzka is the group's ordinal among non-empty groups, so an index where no visible
               // series has a point leaves no gap.
-              group.m_dX = (double) num;
+              group.m_dX = num;
               // amziv is the running width offset within the group. E.g. bar widths 1, 2, 1 give
               // offsets 0, 1 and 3, and amzkd becomes 4.
               barSeries[index2].m_aValues[index1].m_dDrawCumulativeGroupWidth = d;
@@ -194,7 +194,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                   group.m_dYAbsValuesSum += Math.Abs(barSeries[index2].m_aValues[index1].Y);
                   // The slot is the number of values already in the group, so slots follow series
                   // order, then point order.
-                  barSeries[index2].m_aValues[index1].m_dDrawGroupIndex = (double) group.m_listSeriesValues.Count;
+                  barSeries[index2].m_aValues[index1].m_dDrawGroupIndex = group.m_listSeriesValues.Count;
                   barSeries[index2].m_aValues[index1].m_series = barSeries[index2];
                   group.m_listSeriesValues.Add(barSeries[index2].m_aValues[index1]);
                   group.m_dBarWidthSum += barSeries[index2].m_dBarWidth;
@@ -582,7 +582,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       if (this.m_viewPie3D.m_listPieItems != null)
       {
         IList<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice> listPieItems = (IList<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice>) this.m_viewPie3D.m_listPieItems;
-        foreach (ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice pieSlice in (IEnumerable<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice>) listPieItems ?? (IEnumerable<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice>) Array.Empty<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice>())
+        foreach (ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice pieSlice in (IEnumerable<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice>) listPieItems ?? Array.Empty<ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice>())
         {
           ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle3DBase title = pieSlice.m_title;
           // legendItems and pieSliceList grow together, so index2 points at the same slice in

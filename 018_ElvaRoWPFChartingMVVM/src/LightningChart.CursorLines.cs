@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 											{
 												// Snapping moves the mark to the nearest data
 												// point's coordinate.
-												cp = (float) ssrhl.NearestX;
+												cp = ssrhl.NearestX;
 											}
 											else if ( ssrhl.PointCount == 1 )
 											{

@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The highlight colour is laid over all of analx, not just the band.
                 if (highlighted)
                 {
-                    Fill highlightFill = new Fill((IChartNode)null);
+                    Fill highlightFill = new Fill(null);
                     highlightFill.m_color = highlightColor;
                     highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
                     highlightFill.m_enumGradientFillType = GradientFill.Solid;

@@ -145,12 +145,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 showErrorBars = false;
                                 freeformSeries = null;
-                                if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries)
+                                if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries)
                                 {
                                     ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries pointLineSeries = (object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries;
                                     showErrorBars = pointLineSeries.m_errorBarSettings.m_bShowXError || pointLineSeries.m_errorBarSettings.m_bShowYError;
                                 }
-                                else if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
+                                else if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
                                 {
                                     freeformSeries = (object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries;
                                     showErrorBars = freeformSeries.m_errorBarSettings.m_bShowXError || freeformSeries.m_errorBarSettings.m_bShowYError;
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     double savedStartX = series.m_dLinePreviousUpdateLastPointX;
                                     int savedStartIndex = series.m_iLinePreviousUpdateLastSampleIndex;
                                     int savedFreeformIndex = 0;
-                                    if ((object)freeformSeries != null)
+                                    if (freeformSeries != null)
                                     {
                                         savedFreeformIndex = freeformSeries.m_iLineLastNonPointCountLimitedUpdateIndex0;
                                         freeformSeries.m_iLineLastNonPointCountLimitedUpdateIndex0 = 0;
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // after the geometry is drawn.
                                             float originalWidth = (float)series.m_lineStyle.m_dWidth;
                                             RenderPrimitive lineGeometry;
-                                            if ((object)m_renderOptions != null && (object)m_renderOptions.m_renderOptionsViewXY != null && !m_renderOptions.m_renderOptionsViewXY.m_bGDILineSeriesCompression && m_bTriggerGDIRender && points.Length != 0)
+                                            if (m_renderOptions != null && m_renderOptions.m_renderOptionsViewXY != null && !m_renderOptions.m_renderOptionsViewXY.m_bGDILineSeriesCompression && m_bTriggerGDIRender && points.Length != 0)
                                             {
                                                 // In the GDI path without line compression, the
                                                 // width is scaled to the drawable span per point
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 {
                                                     availableWidth = series.m_fPrintYMax - series.m_fPrintYMin;
                                                 }
-                                                series.m_lineStyle.m_dWidth = (availableWidth / ((float)points.Length / 2d));
+                                                series.m_lineStyle.m_dWidth = (availableWidth / (points.Length / 2d));
                                                 if (originalWidth < series.m_lineStyle.m_dWidth)
                                                 {
                                                     series.m_lineStyle.m_dWidth = originalWidth;
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             {
                                                 series.m_dLinePreviousUpdateLastPointX = savedStartX;
                                                 series.m_iLinePreviousUpdateLastSampleIndex = savedStartIndex;
-                                                if ((object)freeformSeries != null)
+                                                if (freeformSeries != null)
                                                 {
                                                     freeformSeries.m_iLineLastNonPointCountLimitedUpdateIndex0 = savedFreeformIndex;
                                                 }
@@ -304,14 +304,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     int savedPointsIndex = series.m_iPointsPreviousUpdateLastSampleIndex;
                                     series.m_dPointsPreviousUpdateLastPointX = minX;
                                     series.m_iPointsPreviousUpdateLastSampleIndex = -1;
-                                    if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
+                                    if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
                                     {
                                         ((object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries).m_iPointStartIndexMain = 0;
                                     }
                                     int[] pointIndices = null;
                                     // Points are always extracted as pass 0 with minX as the pass
                                     // start and one extra point, whatever pass this call is for.
-                                    ElvaRo.RenderingDefinitions.PointFloat[] pointCoords = series.GetPointCoordinates(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minX, 1, (double)series.m_fScrollModeShiftError, out pointIndices).ToRenderingType();
+                                    ElvaRo.RenderingDefinitions.PointFloat[] pointCoords = series.GetPointCoordinates(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minX, 1, series.m_fScrollModeShiftError, out pointIndices).ToRenderingType();
                                     // Same clip and mask order as for the lines, so points get the
                                     // same clip and mask.
                                     if (clipBeforeMask)
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     // Per-point colouring applies only to IPerPointColoredSeries;
                                     // other series pass the default target.
-                                    PointColoringTarget coloringTarget = (object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries ? ((object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries).PointColoringTaget : default(PointColoringTarget);
+                                    PointColoringTarget coloringTarget = series is ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries ? ((object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries).PointColoringTaget : default(PointColoringTarget);
                                     m_rdGDI.DrawPrimitive(m_rdGDI.CreatePoints(pointCoords, ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(series.m_pointStyle), coloringTarget, pointIndices), true);
                                     series.m_iPointsPreviousUpdateLastSampleIndex = savedPointsIndex;
                                     series.m_dPointsPreviousUpdateLastPointX = savedPointsX;
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 graphRect = axisX.mudcq;
             }
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
-            if ((object)m_viewXY.m_axisLayout != null)
+            if (m_viewXY.m_axisLayout != null)
             {
                 yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
             }
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (series.m_iPointCountToRender >= 1 || series.inhwj(minX, maxX))
                     {
                         ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = series.m_axisY;
-                        if ((object)axisY != null && (object)series.m_axisX != null)
+                        if (axisY != null && series.m_axisX != null)
                         {
                             global::tasqq scaleBreakSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr];
                             ElvaRo.RenderingDefinitions.RectangleRD segmentArea = scaleBreakSegment.DrawRectangle;
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private System.Collections.Generic.List<RenderPrimitive> CreateErrorBarGeometries(ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase series, double minX, double maxX, int pass, double passStart, int passOption)
         {
             System.Collections.Generic.List<RenderPrimitive> result = new System.Collections.Generic.List<RenderPrimitive>();
-            if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries || (object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
+            if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries || series is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
             {
                 ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries pointLineSeries = (object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries;
                 ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries freeformSeries = (object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries;
@@ -584,24 +584,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                 System.Collections.Generic.List<RenderPrimitive> xErrorGeometries = new System.Collections.Generic.List<RenderPrimitive>();
                 System.Collections.Generic.List<RenderPrimitive> yErrorGeometries = new System.Collections.Generic.List<RenderPrimitive>();
                 bool isErrorPoints = false;
-                if ((object)pointLineSeries != null)
+                if (pointLineSeries != null)
                 {
                     errorBarSettings = pointLineSeries.m_errorBarSettings;
                     isErrorPoints = pointLineSeries.m_pointsType == PointsType.ErrorPoints;
                 }
-                else if ((object)freeformSeries != null)
+                else if (freeformSeries != null)
                 {
                     errorBarSettings = freeformSeries.m_errorBarSettings;
                     isErrorPoints = freeformSeries.m_pointsType == PointsType.ErrorPoints;
                 }
-                if ((object)errorBarSettings != null & isErrorPoints)
+                if (errorBarSettings != null & isErrorPoints)
                 {
                     if (errorBarSettings.m_bShowXError || errorBarSettings.m_bShowYError)
                     {
                         int endLength = errorBarSettings.m_iEndLength;
                         SeriesErrorPoint[] errorPoints = null;
                         int pointCount;
-                        if ((object)pointLineSeries != null)
+                        if (pointLineSeries != null)
                         {
                             // The scan position is saved, reset to the start of the range for
                             // angog, and restored at once, so line and point drawing do not see
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 xErrorPoints[index * 6 + 5].X = (float)(pointX + errorPoints[index].ErrorXPlus);
                                 xErrorPoints[index * 6 + 5].Y = xErrorPoints[index * 6 + 3].Y;
                             }
-                            xErrorLineStyle = new LineStyle((IChartNode)null);
+                            xErrorLineStyle = new LineStyle(null);
                             xErrorLineStyle.m_dWidth = errorBarSettings.m_iXThickness;
                             xErrorLineStyle.m_color = errorBarSettings.m_colorX;
                             if (series.IsHighlighted())
@@ -797,7 +797,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             else if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase)
             {
                 ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase blockSeries = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase;
-                if ((object)blockSeries.m_listSeriesEventMarkers != null)
+                if (blockSeries.m_listSeriesEventMarkers != null)
                 {
                     markerList = blockSeries.m_listSeriesEventMarkers;
                     markers = markerList ?? global::tasph<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>.amsyy;
@@ -805,10 +805,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 resolver = new LightningChart.CoordinateSolveHandler(blockSeries.inhwc);
                 seriesOption = blockSeries.m_bPointsAddedSinceCursorResolverFullUpdate;
             }
-            else if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries)
+            else if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries)
             {
                 ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries stockSeries = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries;
-                if ((object)stockSeries.m_listSeriesEventMarkers != null)
+                if (stockSeries.m_listSeriesEventMarkers != null)
                 {
                     markerList = stockSeries.m_listSeriesEventMarkers;
                     markers = markerList ?? global::tasph<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>.amsyy;
@@ -830,14 +830,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // axisX is still null and amzcp was checked non-null above, so amxrc always runs.
                 // It fills the X axis, graph width, left and right edges, range and factor used
                 // for every marker.
-                if ((object)series.m_axisX != (object)axisX)
+                if (series.m_axisX != axisX)
                 {
                     PrepareXAxisMeasurementParameters(series, minX, maxX, pass, ref graphWidth, ref left, ref right, out axisX, ref axisMin, ref axisMax, out axisFactor);
                 }
                 foreach (ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker marker in markers)
                 {
                     bool drawSecond = false;
-                    if ((object)marker != null)
+                    if (marker != null)
                     {
                         marker.SetSubNodeOwners(series);
                     }

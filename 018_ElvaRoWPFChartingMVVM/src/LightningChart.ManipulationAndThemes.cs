@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else if (m_chartType == ActiveView.ViewPolar || m_chartType == ActiveView.ViewSmith)
                 {
-                    ViewRoundBase roundView = m_chartType == ActiveView.ViewPolar ? (ViewRoundBase)m_viewPolar : m_viewSmith;
+                    ViewRoundBase roundView = m_chartType == ActiveView.ViewPolar ? m_viewPolar : m_viewSmith;
                     float zoomScale = float.NaN;
                     PointInt zoomCenter = default(PointInt);
 

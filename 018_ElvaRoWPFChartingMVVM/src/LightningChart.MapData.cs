@@ -794,7 +794,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                             lineStyle.m_iPatternScale,
                             (ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
                             lineStyle.m_color.ToArgb(),
-                            (ElvaRo.RenderingDefinitions.LineJointMitering)lineStyle.m_enumJointMitering,
+                            lineStyle.m_enumJointMitering,
                             true,
                             false);
                     }
@@ -807,7 +807,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     // deleteMapRec with the world data offsets.
                     if (null != line.m_drawData)
                     {
-                        this.deleteMapRec(line.m_drawData, (float)map.m_iPanningAmountX, (float)map.m_iPanningAmountY);
+                        this.deleteMapRec(line.m_drawData, map.m_iPanningAmountX, map.m_iPanningAmountY);
                     }
                 }
             }

@@ -1038,7 +1038,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         public bool SaveToFile(string fileName, int width, int height, bool AllowScreenCoordinateChanges = true)
         {
             // Null antialias options are passed on to the full overload.
-            return SaveToFile(fileName, (BitmapAntialiasOptions)null, width, height, AllowScreenCoordinateChanges);
+            return SaveToFile(fileName, null, width, height, AllowScreenCoordinateChanges);
         }
 
         /// <summary>
@@ -1046,7 +1046,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         public bool SaveToFile(string fileName)
         {
-            return SaveToFile(fileName, (BitmapAntialiasOptions)null);
+            return SaveToFile(fileName, null);
         }
 
         internal void RestoreAfterExport(int width, int height, Thickness margins, ChartUpdateTypes updateType, bool restartTimer)

@@ -70,12 +70,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if ( sectorItem.m_mouseHighlight == Highlight.Blink )
                         {
                             sectorItem.m_bLastTranslation = true;
-                            m_fillBlinkOnPolarSector.m_color = sectorItem.Fill.m_color.CalculateGradient( m_colorFillBlinkOnPolarSector, (double)50 );
+                            m_fillBlinkOnPolarSector.m_color = sectorItem.Fill.m_color.CalculateGradient( m_colorFillBlinkOnPolarSector, 50);
                         }
                         else
                         {
                             sectorItem.m_bLastTranslation = true;
-                            m_fillBlinkOnPolarSector.m_color = sectorItem.Fill.m_color.CalculateGradient( ColorRD.White, (double)50 );
+                            m_fillBlinkOnPolarSector.m_color = sectorItem.Fill.m_color.CalculateGradient( ColorRD.White, 50);
                         }
                     }
                     else
@@ -882,7 +882,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             title.m_color, vratiotemp, wratiotemp,
                                             titleAngleRad, ref title.m_rectTextMeasured);
 
-            if ((viewBase.m_mousedObject.Item == (object)title) && (title.m_mouseHighlight != Highlight.None))
+            if ((viewBase.m_mousedObject.Item == title) && (title.m_mouseHighlight != Highlight.None))
             {
                 vertexBuffer.m_color = GetHighlightColor(title);
             }

@@ -62,9 +62,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if(ann.m_bVisible && ann.m_bBehind == renderBehindSeries && ann.m_bRenderBehindAxes == renderBehindAxes)
                             {
-                                if((object)ann.m_axisX != null)
+                                if(ann.m_axisX != null)
                                 {
-                                    if((object)ann.m_axisX == (object)axisX)
+                                    if(ann.m_axisX == axisX)
                                         this.DrawAnnotationXY(ann.m_axisX.m_dMinimum, ann.m_axisX.m_dMaximum, sweepPageIndex, sweepPageCount, rect, ann, activeAxisRange);
                                 }
                                 else
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             
             bool _renderDepth = false;
-            if (!m_viewXY.anapt(minimum, maximum, isGDI ? (System.IDisposable)m_rdGDI : (System.IDisposable)m_rd, sweepPageIndex, sweepPageCount, SeriesListConverter.ToSeriesList(m_viewXY.m_listDigitalLineSeries), out _renderDepth))
+            if (!m_viewXY.anapt(minimum, maximum, isGDI ? m_rdGDI : m_rd, sweepPageIndex, sweepPageCount, SeriesListConverter.ToSeriesList(m_viewXY.m_listDigitalLineSeries), out _renderDepth))
             {
                 return;
             }

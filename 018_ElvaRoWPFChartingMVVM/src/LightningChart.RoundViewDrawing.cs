@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if ((seriesBaseRound.m_ddLegendIconArea == null || viewRoundBase.m_legendBox.m_bDraggedByUser) | bScrolling)
 						{
 							// Area icon
-							m_rd.MakeRectangle(new PointFloat(.5f, .5f).ToRenderingType(), new PointFloat(iconX + iconWidth / 2, iconCenterY).ToRenderingType(), (float)iconWidth, (float)iconHeight, 0f, (o as AreaSeriesPolar).m_fillColor, (o as AreaSeriesPolar).m_fillColor, ref seriesBaseRound.m_ddLegendIconArea);
+							m_rd.MakeRectangle(new PointFloat(.5f, .5f).ToRenderingType(), new PointFloat(iconX + iconWidth / 2, iconCenterY).ToRenderingType(), iconWidth, iconHeight, 0f, (o as AreaSeriesPolar).m_fillColor, (o as AreaSeriesPolar).m_fillColor, ref seriesBaseRound.m_ddLegendIconArea);
 						}
 
 						// Area icon rectangle:
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// --- Series title name ---
 			// ----------------------------------------------
 			RectangleRD actualSize = amxcp(strTitleText, font);
-			RectangleRD rectText = new RectangleRD((float)textX, (float)textY, actualSize.Width, actualSize.Height);
+			RectangleRD rectText = new RectangleRD(textX, textY, actualSize.Width, actualSize.Height);
 			if (AltLegendBoxXY_CalcIntersectedRect(p_legendBox, ref rectText, false))
 			{
 				// Text is trimmed only when fitting into the legend box made the rectangle
@@ -231,16 +231,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					bVisible = (o as SeriesBaseRound).m_bVisible;
 
-					(o as SeriesBaseRound).m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
+					(o as SeriesBaseRound).m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
 				}
 				else if (o is Sector)
 				{
 					bVisible = (o as Sector).m_bVisible;
 
-					(o as Sector).m_lbMouseObject.m_rectLegendCheckBox = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
+					(o as Sector).m_lbMouseObject.m_rectLegendCheckBox = new RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
 				}
 
-				RectangleRD rectangleBox = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
+				RectangleRD rectangleBox = new RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
 				if (AltLegendBoxXY_CalcIntersectedRect(p_legendBox, ref rectangleBox, false))
 				{
 					RectangleRD rectangle = m_rd.GetClipRect();

@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					// Centres the band on the rounded line Y. For example, lineY=100 with width 3
 					// gives Y=(int)98.5=98 and height 3.
-					line.m_rect = ((areaIndex != 0) ? new RectangleRD(m_iOrigMarginLeft, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - m_iOrigMarginLeft - m_iOrigMarginRight, (int)line.m_lineStyle.m_dWidth) : new RectangleRD(m_iOrigMarginLeft, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - m_iOrigMarginLeft - m_iOrigMarginRight, (int)line.m_lineStyle.m_dWidth));
+					line.m_rect = ((areaIndex != 0) ? new RectangleRD(m_iOrigMarginLeft, (int)(lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - m_iOrigMarginLeft - m_iOrigMarginRight, (int)line.m_lineStyle.m_dWidth) : new RectangleRD(m_iOrigMarginLeft, (int)(lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - m_iOrigMarginLeft - m_iOrigMarginRight, (int)line.m_lineStyle.m_dWidth));
 					if (line.IsHighlighted())
 					{
 						ColorRD highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);

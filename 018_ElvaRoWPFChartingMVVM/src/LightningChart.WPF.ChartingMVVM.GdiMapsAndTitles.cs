@@ -9,7 +9,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			m_bMapDataDirty = true;
 			return;
 		}
-		if (m_rdGDI == null || (object)m_rdGDI.m_graphics == null)
+		if (m_rdGDI == null || m_rdGDI.m_graphics == null)
 		{
 			m_bMapDataDirty = true;
 			return;

@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces settings = this.GetSurfaceScaleLegend(legendBox);
 			float separatorWidth = (float)lineWidth;
-			float scaleHeight = (float)settings.m_iScaleSizeDim2;
+			float scaleHeight = settings.m_iScaleSizeDim2;
 			ColorRD textColor = legendBox.mtxfv;
 			global::ElvaRo.RenderingDefinitions.SharedFont font = legendBox.m_fontValueText;
 			int borderOffset = settings.m_iScaleBorderWidth * 2;
@@ -63,10 +63,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			LinearGradientBrush gradientBrush = new LinearGradientBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToRectangle(scaleRect), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(steps[0].m_color), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(steps[count - 1].m_color), 0f);
 			gradientBrush.WrapMode = System.Drawing.Drawing2D.WrapMode.TileFlipX;
 			ColorBlend colorBlend = new ColorBlend(count);
-			float offsetX = (float)position.X;
-			float offsetY = (float)position.Y;
-			float startX = (float)left + offsetX;
-			float startY = (float)top + offsetY;
+			float offsetX = position.X;
+			float offsetY = position.Y;
+			float startX = left + offsetX;
+			float startY = top + offsetY;
 			// Step widths are proportional to value spans. Example: palette minimum 0, step maxima
 			// 10, 20, 40, scale width 200: the first step is 200*10/40 = 50 px wide, the next 50
 			// px and the last 100 px. Blend positions are 0 (forced), 0.5 and 1.
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (0f < separatorWidth)
 			{
 				RectangleRD firstSeparatorRect = new RectangleRD(startX + stepWidth, startY, separatorWidth, scaleHeight);
-				Fill firstSeparatorFill = new Fill((IChartNode)null);
+				Fill firstSeparatorFill = new Fill(null);
 				firstSeparatorFill.m_color = GetNominalColor(series, steps, 0);
 				firstSeparatorFill.m_enumGradientFillType = GradientFill.Solid;
 				firstSeparatorFill.m_enumStyle = RectFillStyle.ColorOnly;
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (0f < separatorWidth && i < count - 1)
 				{
 					RectangleRD separatorRect = new RectangleRD(left + offsetX + stepWidth, startY, separatorWidth, scaleHeight);
-					Fill separatorFill = new Fill((IChartNode)null);
+					Fill separatorFill = new Fill(null);
 					separatorFill.m_color = GetNominalColor(series, steps, i);
 					separatorFill.m_enumGradientFillType = GradientFill.Solid;
 					separatorFill.m_enumStyle = RectFillStyle.ColorOnly;
@@ -116,10 +116,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					separatorFills.Add(separatorFill);
 				}
 				RectangleRD textRect = this.amxcp(text, font);
-				float textX = (float)left + offsetX - textRect.Width / 2f;
+				float textX = left + offsetX - textRect.Width / 2f;
 				// Labels sit below the scale. The border width is doubled to cover the scale
 				// border on both sides.
-				float textY = (float)top + (float)position.Y + (float)labelOffset + scaleHeight + (float)borderOffset;
+				float textY = top + (float)position.Y + labelOffset + scaleHeight + borderOffset;
 				// The rectangle used for the amvlm check is truncated to whole pixels. The label
 				// itself is still placed at the unrounded textX, textY.
 				textRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((float)((int)textX), (float)((int)textY));
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				string maxText = Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, count - 1);
 				RectangleRD maxTextRect = this.amxcp(maxText, font);
 				labelAreas.Add(new TextWithDimensions(maxText, RectangleRD.Empty, false));
-				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, maxText, new PointFloat(left + offsetX - maxTextRect.Width / 2f, top + (float)position.Y + (float)labelOffset + scaleHeight + (float)borderOffset).RDConv(), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].m_rectTextMeasured)
+				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, maxText, new PointFloat(left + offsetX - maxTextRect.Width / 2f, top + (float)position.Y + labelOffset + scaleHeight + borderOffset).RDConv(), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].m_rectTextMeasured)
 				{
 					m_rectFTextMeasured = this.amxcp(maxText, font)
 				};
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// A new LineStyle is built so that the colour changes made here and in amydn do not
 			// touch the series' own wireframe style.
-			LineStyle lineStyle = new LineStyle((IChartNode)null);
+			LineStyle lineStyle = new LineStyle(null);
 			lineStyle.m_color = sourceLineStyle.m_color;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		private List<RenderPrimitive> amydl(float x, float y, float width, float height, float stepX, float stepY, LineStyle sourceLineStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient)
 		{
-			LineStyle lineStyle = new LineStyle((IChartNode)null);
+			LineStyle lineStyle = new LineStyle(null);
 			lineStyle.m_color = sourceLineStyle.m_color;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
 			lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				toColor = LightningChart.ColorSpectrumArray[band + 1];
 				points[0] = new PointFloat(x, lineY);
 				points[1] = new PointFloat(x + width, lineY);
-				LineStyle rowLineStyle = new LineStyle((IChartNode)null);
+				LineStyle rowLineStyle = new LineStyle(null);
 				rowLineStyle.m_color = fromColor.CalculateGradient(toColor, percent);
 				rowLineStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
 				rowLineStyle.m_lineState = lineStyle.m_lineState;
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					toColor = LightningChart.ColorSpectrumArray[band + 1];
 					points[0] = new PointFloat(lineX, segmentY);
 					points[1] = new PointFloat(lineX, segmentY + stepY);
-					LineStyle segmentLineStyle = new LineStyle((IChartNode)null);
+					LineStyle segmentLineStyle = new LineStyle(null);
 					segmentLineStyle.m_color = fromColor.CalculateGradient(toColor, segmentPercent);
 					segmentLineStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
 					segmentLineStyle.m_lineState = lineStyle.m_lineState;
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						double percent = (double)(100 * segment / segmentCount);
 						points[0] = new PointFloat(segmentX, lineY);
 						points[1] = new PointFloat(segmentX + stepX, lineY);
-						LineStyle segmentLineStyle = new LineStyle((IChartNode)null);
+						LineStyle segmentLineStyle = new LineStyle(null);
 						segmentLineStyle.m_color = startColor.CalculateGradient(endColor, percent);
 						segmentLineStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
 						segmentLineStyle.m_lineState = lineStyle.m_lineState;
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else
 				{
-					LineStyle columnLineStyle = new LineStyle((IChartNode)null);
+					LineStyle columnLineStyle = new LineStyle(null);
 					columnLineStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
 					columnLineStyle.m_lineState = lineStyle.m_lineState;
 					columnLineStyle.m_enumPattern = lineStyle.m_enumPattern;

@@ -221,7 +221,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 				}
 			}
 			// The text is rotated by the text style angle plus the label angle.
-			m_rd.DrawRotatedString(label.m_strText, new PointFloat(anchorAdjusted.X + (float)label.m_textStyle.m_offset.m_iX, anchorAdjusted.Y + (float)label.m_textStyle.m_offset.m_iY).RDConv(), labelAnchor.RDConv(), font, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
+			m_rd.DrawRotatedString(label.m_strText, new PointFloat(anchorAdjusted.X + label.m_textStyle.m_offset.m_iX, anchorAdjusted.Y + label.m_textStyle.m_offset.m_iY).RDConv(), labelAnchor.RDConv(), font, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
 		}
 		// When only edge cutting is active, previousClip is still Empty, so the clip is reset to
 		// Empty.
@@ -423,28 +423,28 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 						{
 							// A bottom margin of 60, an axis space of 20 and an amwyz of 400 give
 							// 390.
-							titleY = (float)m_iClientSizeH - marginBottom / 2f + (float)axisSpace;
+							titleY = m_iClientSizeH - marginBottom / 2f + axisSpace;
 						}
 					}
 					else
 					{
-						titleY = (float)m_iClientSizeH - marginBottom / 2f + (float)axisSpace;
+						titleY = m_iClientSizeH - marginBottom / 2f + axisSpace;
 					}
 				}
 				else
 				{
-					titleY = (float)m_iClientSizeH - marginBottom / 2f + (float)axisSpace;
+					titleY = m_iClientSizeH - marginBottom / 2f + axisSpace;
 				}
 			}
 			else
 			{
-				titleY = (float)m_iClientSizeH - m_title.m_rectTextMeasured.Height / 2f;
+				titleY = m_iClientSizeH - m_title.m_rectTextMeasured.Height / 2f;
 			}
 		}
 		else
 		{
 			// LeftCenter, RightCenter and any other value centre the title vertically.
-			titleY = (float)m_iClientSizeH / 2f;
+			titleY = m_iClientSizeH / 2f;
 		}
 		float titleX = 0f;
 		float borderWidth = 0f;
@@ -457,66 +457,66 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		switch (m_title.m_enumAlign)
 		{
 		case ChartTitleAlignment.TopLeft:
-			titleX = (float)m_title.m_offset.m_iX + ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = m_title.m_offset.m_iX + ((style == BorderType.Outer) ? borderWidth : 0f);
 			// Top positions always move down by one border width, and Outer borders move them down
 			// by a second one. Bottom positions move only for Outer borders.
-			titleY += borderWidth + (float)m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleY += borderWidth + m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
 			// Left positions set amzkf to Far, centred ones to Center and right ones to Near.
 			placement.TextHorizAlign = Alignment.Far;
 			break;
 		case ChartTitleAlignment.BottomLeft:
-			titleX = (float)m_title.m_offset.m_iX + ((style == BorderType.Outer) ? borderWidth : 0f);
-			titleY += (float)m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = m_title.m_offset.m_iX + ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleY += m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.TextHorizAlign = Alignment.Far;
 			break;
 		case ChartTitleAlignment.TopLeftMargin:
-			titleX = marginLeft + (float)m_title.m_offset.m_iX + ((style == BorderType.Outer) ? borderWidth : 0f);
-			titleY += borderWidth + (float)m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = marginLeft + m_title.m_offset.m_iX + ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleY += borderWidth + m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.TextHorizAlign = Alignment.Far;
 			break;
 		case ChartTitleAlignment.BottomLeftMargin:
-			titleX = marginLeft + (float)m_title.m_offset.m_iX + ((style == BorderType.Outer) ? borderWidth : 0f);
-			titleY += (float)m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = marginLeft + m_title.m_offset.m_iX + ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleY += m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.TextHorizAlign = Alignment.Far;
 			break;
 		case ChartTitleAlignment.TopCenter:
-			titleX = (float)m_iClientSizeW / 2f + (float)m_title.m_offset.m_iX;
-			titleY += borderWidth + (float)m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = m_iClientSizeW / 2f + m_title.m_offset.m_iX;
+			titleY += borderWidth + m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.TextHorizAlign = Alignment.Center;
 			break;
 		case ChartTitleAlignment.BottomCenter:
-			titleX = (float)m_iClientSizeW / 2f + (float)m_title.m_offset.m_iX;
-			titleY += (float)m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = m_iClientSizeW / 2f + m_title.m_offset.m_iX;
+			titleY += m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.TextHorizAlign = Alignment.Center;
 			break;
 		case ChartTitleAlignment.TopRightMargin:
-			titleX = (float)m_iClientSizeW - marginRight + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
-			titleY += borderWidth + (float)m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = m_iClientSizeW - marginRight + m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleY += borderWidth + m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.TextHorizAlign = Alignment.Near;
 			break;
 		case ChartTitleAlignment.BottomRightMargin:
-			titleX = (float)m_iClientSizeW - marginRight + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
-			titleY += (float)m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = m_iClientSizeW - marginRight + m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleY += m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.TextHorizAlign = Alignment.Near;
 			break;
 		case ChartTitleAlignment.TopRight:
-			titleX = (float)m_iClientSizeW + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
-			titleY += borderWidth + (float)m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = m_iClientSizeW + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleY += borderWidth + m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.TextHorizAlign = Alignment.Near;
 			break;
 		case ChartTitleAlignment.BottomRight:
-			titleX = (float)m_iClientSizeW + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
-			titleY += (float)m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleX = m_iClientSizeW + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleY += m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
 			placement.TextHorizAlign = Alignment.Near;
 			break;
 		case ChartTitleAlignment.LeftCenter:
-			titleX = (float)m_title.m_offset.m_iX + ((style == BorderType.Outer) ? borderWidth : 0f);
-			titleY += (float)m_title.m_offset.m_iY;
+			titleX = m_title.m_offset.m_iX + ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleY += m_title.m_offset.m_iY;
 			placement.TextHorizAlign = Alignment.Far;
 			break;
 		case ChartTitleAlignment.RightCenter:
-			titleX = (float)m_iClientSizeW + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
-			titleY += (float)m_title.m_offset.m_iY;
+			titleX = m_iClientSizeW + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
+			titleY += m_title.m_offset.m_iY;
 			placement.TextHorizAlign = Alignment.Near;
 			break;
 		}
@@ -527,9 +527,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		{
 			titleY = halfTitleHeight;
 		}
-		if ((float)m_iClientSizeH - halfTitleHeight < titleY)
+		if (m_iClientSizeH - halfTitleHeight < titleY)
 		{
-			titleY = (float)m_iClientSizeH - halfTitleHeight;
+			titleY = m_iClientSizeH - halfTitleHeight;
 		}
 		// The final position is truncated to whole pixels.
 		placement.Location.X = (int)titleX;

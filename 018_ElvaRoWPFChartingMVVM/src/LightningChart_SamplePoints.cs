@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
             // Y is rounded to a whole pixel. X is already an integer.
-            PointFloat location = new PointFloat((float)x, MathRoutines.RoundToInt(titleY));
+            PointFloat location = new PointFloat(x, MathRoutines.RoundToInt(titleY));
             // For a floating title, GetFloatingTitleLocation replaces the computed location and
             // can change both alignments.
             if (title.m_bDraggedByUser)
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 titleX = x + title.m_iDistanceFromAxis;
                 horizontal = Alignment.Far;
             }
-            PointFloat location = new PointFloat((float)titleX, MathRoutines.RoundToInt(y));
+            PointFloat location = new PointFloat(titleX, MathRoutines.RoundToInt(y));
             if (title.m_bDraggedByUser)
             {
                 PointFloat pointFloat = this.GetFloatingTitleLocation(title, ref vertical, ref horizontal);

@@ -225,8 +225,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         private static void _Hypotrochoid(int counter, double iStep, double[,] points,
       double _xMax, double _yMax, double _yMin, double _xMin, int _iDeliveredPoints)
         {
-            double w = (_xMax - _xMin) / (double)10;
-            double h = (_yMax - _yMin) / (double)10;
+            double w = (_xMax - _xMin) / 10;
+            double h = (_yMax - _yMin) / 10;
             double centerX = 5 * w;
             double centerY = 5 * h;
 

@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Constructor.
         /// </summary>
         public PointShapeStyle()
-            : this((IChartNode)null)
+            : this(null)
         {
             onConstruct();
         }

@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <returns>Textual representation of this PointShapeStyle.</returns>
         public override string ToString() => "";
 
-        public PointShapeStyleBase() : this((IChartNode)null)
+        public PointShapeStyleBase() : this(null)
         {
         }
 

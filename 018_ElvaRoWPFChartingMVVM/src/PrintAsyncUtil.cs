@@ -599,7 +599,7 @@ internal class PrintAsyncUtil : IDisposable
       // For vector round views, aspect ratio is handled during drawing, so the full area is used.
       if(m_bRaster || !(m_chart.m_activeView is ViewRoundBase))
       {
-        double dRatio = (double)m_chart.m_iClientSizeW / (double)m_chart.m_iClientSizeH;
+        double dRatio = m_chart.m_iClientSizeW / (double)m_chart.m_iClientSizeH;
         dFinalH = dFinalW / dRatio;
         // dFinalW is always equal to dWidth here, so only the height check can take effect.
         if(dWidth < dFinalW)
@@ -617,7 +617,7 @@ internal class PrintAsyncUtil : IDisposable
       }
     }
 
-    return new RectangleRD((float)m_iChartImageX, (float)m_iChartImageY, (int)dFinalW, (int)dFinalH);
+    return new RectangleRD(m_iChartImageX, m_iChartImageY, (int)dFinalW, (int)dFinalH);
   }
 
   private void PrintDocument_QueryPageSettings(object sender, QueryPageSettingsEventArgs e)

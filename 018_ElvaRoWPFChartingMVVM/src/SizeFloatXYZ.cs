@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         public double Width
         {
             get { return (double)GetValue(WidthProperty); }
-            set { SetValue(WidthProperty, (double)value); }
+            set { SetValue(WidthProperty, value); }
         }
         public static readonly DependencyProperty WidthProperty = RegisterDependencyProperty<double, SizeFloatXYZ>("Width", 0, WidthPropertyChanged, ValidateWidthValue);
         /// <summary>

@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		}
 
 		public Triggering(AxisX axisX)
-			: base((IChartNode)axisX)
+			: base(axisX)
 		{
 			this.m_oAxisX = axisX;
 			Constructor();
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							case TriggeringSeriesType.PointLineSeries:
 								if (newValue >= 0 && newValue < viewXY.m_listPointLineSeries.Count)
 								{
-									m_oTriggerLineSeries = (ILevelTriggable)viewXY.m_listPointLineSeries[newValue];
+									m_oTriggerLineSeries = viewXY.m_listPointLineSeries[newValue];
 									seriesFound = true;
 								}
 								break;
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							case TriggeringSeriesType.SampleDataSeries:
 								if (viewXY.m_listSampleDataSeries != null && newValue >= 0 && newValue < viewXY.m_listSampleDataSeries.Count)
 								{
-									m_oTriggerLineSeries = (ILevelTriggable)viewXY.m_listSampleDataSeries[newValue];
+									m_oTriggerLineSeries = viewXY.m_listSampleDataSeries[newValue];
 									seriesFound = true;
 								}
 								break;
@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							case TriggeringSeriesType.SampleDataBlockSeries:
 								if (viewXY.m_listSampleDataBlockSeries != null && newValue >= 0 && newValue < viewXY.m_listSampleDataBlockSeries.Count)
 								{
-									m_oTriggerLineSeries = (ILevelTriggable)viewXY.m_listSampleDataBlockSeries[newValue];
+									m_oTriggerLineSeries = viewXY.m_listSampleDataBlockSeries[newValue];
 									seriesFound = true;
 								}
 								break;
@@ -223,14 +223,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 							case TriggeringSeriesType.LiteLineSeries:
 								if (viewXY.m_listLiteLineSeries != null && newValue >= 0 && newValue < viewXY.m_listLiteLineSeries.Count)
 								{
-									m_oTriggerLineSeries = (ILevelTriggable)viewXY.m_listLiteLineSeries[newValue];
+									m_oTriggerLineSeries = viewXY.m_listLiteLineSeries[newValue];
 									seriesFound = true;
 								}
 								break;
 							case TriggeringSeriesType.DigitalLineSeries:
 								if (viewXY.m_listDigitalLineSeries != null && newValue >= 0 && newValue < viewXY.m_listDigitalLineSeries.Count)
 								{
-									m_oTriggerLineSeries = (ILevelTriggable)viewXY.m_listDigitalLineSeries[newValue];
+									m_oTriggerLineSeries = viewXY.m_listDigitalLineSeries[newValue];
 									seriesFound = true;
 								}
 								break;

@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					WeakReference reference = m_listeners[i];
 					// Compared by reference. An entry whose listener was collected has a null
 					// Target and never matches.
-					if (reference.Target == (object)listener)
+					if (reference.Target == listener)
 					{
 						m_listeners.RemoveAt(i);
 						reference.Target = null;

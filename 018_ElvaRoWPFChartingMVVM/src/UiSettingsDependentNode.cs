@@ -17,7 +17,7 @@ internal abstract class UiSettingsDependentNode : ChartNode, tasow, IDDContainer
 	/// <summary>
 	/// The casts pick the two-argument constructor with both parent and settings null.
 	/// </summary>
-	internal UiSettingsDependentNode() : this((IChartNode)null, (IUiSettings)null)
+	internal UiSettingsDependentNode() : this(null, null)
 	{
 	}
 

@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // The angle and radius fields in the event arguments are always zero here. They are
             // kept so the argument type matches the other annotation kinds.
-            uint nStateFlags = (uint)0;
+            uint nStateFlags = 0;
             bool bCancelRendering = false;
             if (raiseEvent)
             {
@@ -1413,7 +1413,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {
                     m_axisX.muddw((int)location.X, out x, false);
-                    m_axisY.CoordToValueInternal((float)location.Y, out y);
+                    m_axisY.CoordToValueInternal(location.Y, out y);
                     m_pnLocationAsAxisValueForGDI.X = x;
                     m_pnLocationAsAxisValueForGDI.Y = y;
                 }

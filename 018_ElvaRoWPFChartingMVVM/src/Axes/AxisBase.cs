@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region DivisionReduction
         /// <summary>Implementation of DivisionReduction dependency property.</summary>
         public static readonly DependencyProperty DivisionReductionProperty =
-            DependencyProperty.Register("DivisionReduction", typeof(bool), typeof(AxisBase), new PropertyMetadata(true, (PropertyChangedCallback) DivisionReductionChanged));
+            DependencyProperty.Register("DivisionReduction", typeof(bool), typeof(AxisBase), new PropertyMetadata(true, DivisionReductionChanged));
 
         /// <summary>
         /// Gets or sets if divisions are reduced, when Automatic division spacing is not set, and divisions get too close to
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region CustomTicks
         /// <summary>Implementation of CustomTicks dependency property.</summary>
         public static readonly DependencyProperty CustomTicksProperty =
-            DependencyProperty.Register("CustomTicks", typeof(CustomAxisTickCollection), typeof(AxisBase), new PropertyMetadata(null, (PropertyChangedCallback) CustomTicksChanged));
+            DependencyProperty.Register("CustomTicks", typeof(CustomAxisTickCollection), typeof(AxisBase), new PropertyMetadata(null, CustomTicksChanged));
 
         /// <summary>
         /// Gets or sets custom axis ticks. Allows uneven major division spacing and label text setting. This is a dependency property.
@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region CustomTicksEnabled
         /// <summary>Implementation of CustomTicksEnabled dependency property.</summary>
         public static readonly DependencyProperty CustomTicksEnabledProperty =
-            DependencyProperty.Register("CustomTicksEnabled", typeof(bool), typeof(AxisBase), new PropertyMetadata(false, (PropertyChangedCallback) CustomTicksEnabledChanged));
+            DependencyProperty.Register("CustomTicksEnabled", typeof(bool), typeof(AxisBase), new PropertyMetadata(false, CustomTicksEnabledChanged));
 
         /// <summary>
         /// Gets or sets custom ticks on/off. Uses the ticks defined in CustomTicks property. This is a dependency property.
@@ -532,7 +532,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region DateTimeRange
         /// <summary>Implementation of DateTimeRange dependency property.</summary>
         public static readonly DependencyProperty DateTimeRangeProperty =
-            DependencyProperty.Register("DateTimeRange", typeof(string), typeof(AxisBase), new PropertyMetadata(string.Empty, (PropertyChangedCallback) DateTimeRangeChanged));
+            DependencyProperty.Register("DateTimeRange", typeof(string), typeof(AxisBase), new PropertyMetadata(string.Empty, DateTimeRangeChanged));
 
         /// <summary>
         /// Gets or sets the string presentation of axis range. This property is affects when ValueType is DateTime. This is a dependency property.
@@ -559,7 +559,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region MinimumDateTime
         /// <summary>Implementation of MinimumDateTime dependency property.</summary>
         public static readonly DependencyProperty MinimumDateTimeProperty =
-            DependencyProperty.Register("MinimumDateTime", typeof(DateTime), typeof(AxisBase), new PropertyMetadata(new DateTime(2010, 1, 1), (PropertyChangedCallback) MinimumDateTimeChanged));
+            DependencyProperty.Register("MinimumDateTime", typeof(DateTime), typeof(AxisBase), new PropertyMetadata(new DateTime(2010, 1, 1), MinimumDateTimeChanged));
 
         /// <summary>
         /// Gets or sets the minimum axis value. Use this property when axis' ValueType is DateTime. This is a dependency property.
@@ -609,7 +609,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region MaximumDateTime
         /// <summary>Implementation of MaximumDateTime dependency property.</summary>
         public static readonly DependencyProperty MaximumDateTimeProperty =
-            DependencyProperty.Register("MaximumDateTime", typeof(DateTime), typeof(AxisBase), new PropertyMetadata(new DateTime(2010, 1, 1, 0, 0, 10), (PropertyChangedCallback) MaximumDateTimeChanged));
+            DependencyProperty.Register("MaximumDateTime", typeof(DateTime), typeof(AxisBase), new PropertyMetadata(new DateTime(2010, 1, 1, 0, 0, 10), MaximumDateTimeChanged));
 
         /// <summary>
         /// Gets or sets maximum axis value. Use this property when axis' ValueType is DateTime. This is a dependency property.
@@ -876,7 +876,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region ScaleType
         /// <summary>Implementation of ScaleType dependency property.</summary>
         public static readonly DependencyProperty ScaleTypeProperty =
-            DependencyProperty.Register("ScaleType", typeof(ScaleType), typeof(AxisBase), new PropertyMetadata(ScaleType.Linear, (PropertyChangedCallback) ScaleTypeChanged));
+            DependencyProperty.Register("ScaleType", typeof(ScaleType), typeof(AxisBase), new PropertyMetadata(ScaleType.Linear, ScaleTypeChanged));
 
         /// <summary>
         /// Gets or sets axis scale type. This is a dependency property.
@@ -997,7 +997,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region Visible
         /// <summary>Implementation of Visible dependency property.</summary>
         public static readonly DependencyProperty VisibleProperty =
-            DependencyProperty.Register("Visible", typeof(bool), typeof(AxisBase), new PropertyMetadata(true, (PropertyChangedCallback) VisibleChanged));
+            DependencyProperty.Register("Visible", typeof(bool), typeof(AxisBase), new PropertyMetadata(true, VisibleChanged));
 
         /// <summary>
         /// Gets or sets axis visibility. This is a dependency property.
@@ -1025,7 +1025,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region AutoDivSpacing
         /// <summary>Implementation of AutoDivSpacing dependency property.</summary>
         public static readonly DependencyProperty AutoDivSpacingProperty =
-            DependencyProperty.Register("AutoDivSpacing", typeof(bool), typeof(AxisBase), new PropertyMetadata(true, (PropertyChangedCallback) AutoDivSpacingChanged));
+            DependencyProperty.Register("AutoDivSpacing", typeof(bool), typeof(AxisBase), new PropertyMetadata(true, AutoDivSpacingChanged));
 
         /// <summary>
         /// Gets or sets automatic division spacing. This is a dependency property.
@@ -1056,7 +1056,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region AutoDivSeparationPercent
         /// <summary>Implementation of AutoDivSeparationPercent dependency property.</summary>
         public static readonly DependencyProperty AutoDivSeparationPercentProperty =
-            DependencyProperty.Register("AutoDivSeparationPercent", typeof(double), typeof(AxisBase), new PropertyMetadata(50d, (PropertyChangedCallback) AutoDivSeparationPercentChanged));
+            DependencyProperty.Register("AutoDivSeparationPercent", typeof(double), typeof(AxisBase), new PropertyMetadata(50d, AutoDivSeparationPercentChanged));
 
         /// <summary>
         /// Gets or sets labels gap in percents of their height when AutoDivSpacing is enabled. This is a dependency property.
@@ -1087,7 +1087,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region AutoFormatLabels
         /// <summary>Implementation of AutoFormatLabels dependency property.</summary>
         public static readonly DependencyProperty AutoFormatLabelsProperty =
-            DependencyProperty.Register("AutoFormatLabels", typeof(bool), typeof(AxisBase), new PropertyMetadata(true, (PropertyChangedCallback) AutoFormatLabelsChanged));
+            DependencyProperty.Register("AutoFormatLabels", typeof(bool), typeof(AxisBase), new PropertyMetadata(true, AutoFormatLabelsChanged));
 
         /// <summary>
         /// Gets or sets if automatically determines number of decimals or time format. This is a dependency property.
@@ -1118,7 +1118,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region AxisColor
         /// <summary>Implementation of AxisColor dependency property.</summary>
         public static readonly DependencyProperty AxisColorProperty =
-            DependencyProperty.Register("AxisColor", typeof(System.Windows.Media.Color), typeof(AxisBase), new PropertyMetadata(System.Windows.Media.Colors.Black, (PropertyChangedCallback) AxisColorChanged));
+            DependencyProperty.Register("AxisColor", typeof(System.Windows.Media.Color), typeof(AxisBase), new PropertyMetadata(System.Windows.Media.Colors.Black, AxisColorChanged));
 
         /// <summary>
         /// Gets or sets axis line color. This is a dependency property.
@@ -1208,7 +1208,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region LabelsVisible
         /// <summary>Implementation of LabelsVisible dependency property.</summary>
         public static readonly DependencyProperty LabelsVisibleProperty =
-            DependencyProperty.Register("LabelsVisible", typeof(bool), typeof(AxisBase), new PropertyMetadata(true, (PropertyChangedCallback) LabelsVisibleChanged));
+            DependencyProperty.Register("LabelsVisible", typeof(bool), typeof(AxisBase), new PropertyMetadata(true, LabelsVisibleChanged));
 
         /// <summary>
         /// Gets or sets labels visibility. This is a dependency property.
@@ -1286,7 +1286,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region MajorDivTickStyle
         /// <summary>Implementation of MajorDivTickStyle dependency property.</summary>
         public static readonly DependencyProperty MajorDivTickStyleProperty =
-            DependencyProperty.Register("MajorDivTickStyle", typeof(AxisTickStyle), typeof(AxisBase), new PropertyMetadata(null, (PropertyChangedCallback) MajorDivTickStyleChanged));
+            DependencyProperty.Register("MajorDivTickStyle", typeof(AxisTickStyle), typeof(AxisBase), new PropertyMetadata(null, MajorDivTickStyleChanged));
 
         /// <summary>
         /// Gets or sets major division ticks style. This is a dependency property.
@@ -1323,7 +1323,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region MinorDivTickStyle
         /// <summary>Implementation of MinorDivTickStyle dependency property.</summary>
         public static readonly DependencyProperty MinorDivTickStyleProperty =
-            DependencyProperty.Register("MinorDivTickStyle", typeof(AxisTickStyle), typeof(AxisBase), new PropertyMetadata(null, (PropertyChangedCallback) MinorDivTickStyleChanged));
+            DependencyProperty.Register("MinorDivTickStyle", typeof(AxisTickStyle), typeof(AxisBase), new PropertyMetadata(null, MinorDivTickStyleChanged));
 
         /// <summary>
         /// Gets or sets minor division ticks style. This is a dependency property.
@@ -1484,7 +1484,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region ValueType
         /// <summary>Implementation of ValueType dependency property.</summary>
         public static readonly DependencyProperty ValueTypeProperty =
-            DependencyProperty.Register("ValueType", typeof(AxisValueType), typeof(AxisBase), new PropertyMetadata(AxisValueType.Number, (PropertyChangedCallback) ValueTypeChanged));
+            DependencyProperty.Register("ValueType", typeof(AxisValueType), typeof(AxisBase), new PropertyMetadata(AxisValueType.Number, ValueTypeChanged));
 
         /// <summary>
         /// Gets or sets value type: time, numeric or coordinates. This is a dependency property.
@@ -1515,7 +1515,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region LabelsNumberFormat
         /// <summary>Implementation of LabelsNumberFormat dependency property.</summary>
         public static readonly DependencyProperty LabelsNumberFormatProperty =
-            DependencyProperty.Register("LabelsNumberFormat", typeof(string), typeof(AxisBase), new PropertyMetadata("0.0", (PropertyChangedCallback) LabelsNumberFormatChanged));
+            DependencyProperty.Register("LabelsNumberFormat", typeof(string), typeof(AxisBase), new PropertyMetadata("0.0", LabelsNumberFormatChanged));
 
         /// <summary>
         /// Gets or sets labels number format, used when ValueType is 'Number'. This is a dependency property.
@@ -1545,7 +1545,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region LabelsTimeFormat
         /// <summary>Implementation of LabelsTimeFormat dependency property.</summary>
         public static readonly DependencyProperty LabelsTimeFormatProperty =
-            DependencyProperty.Register("LabelsTimeFormat", typeof(string), typeof(AxisBase), new PropertyMetadata("HH:mm:ss", (PropertyChangedCallback) LabelsTimeFormatChanged));
+            DependencyProperty.Register("LabelsTimeFormat", typeof(string), typeof(AxisBase), new PropertyMetadata("HH:mm:ss", LabelsTimeFormatChanged));
 
         /// <summary>
         /// Gets or sets labels number format, used when ValueType is 'Time'. This is a dependency property.
@@ -1664,7 +1664,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region KeepDivCountOnRangeChange
         /// <summary>Implementation of KeepDivCountOnRangeChange dependency property.</summary>
         public static readonly DependencyProperty KeepDivCountOnRangeChangeProperty =
-            DependencyProperty.Register("KeepDivCountOnRangeChange", typeof(bool), typeof(AxisBase), new PropertyMetadata(true, (PropertyChangedCallback) KeepDivCountOnRangeChangeChanged));
+            DependencyProperty.Register("KeepDivCountOnRangeChange", typeof(bool), typeof(AxisBase), new PropertyMetadata(true, KeepDivCountOnRangeChangeChanged));
 
         /// <summary>
         /// Gets or sets if division count prefer magnitude. This is a dependency property.
@@ -1702,7 +1702,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region MajorGrid
         /// <summary>Implementation of MajorGrid dependency property.</summary>
         public static readonly DependencyProperty MajorGridProperty =
-            DependencyProperty.Register("MajorGrid", typeof(GridOptions), typeof(AxisBase), new PropertyMetadata(null, (PropertyChangedCallback) MajorGridChanged));
+            DependencyProperty.Register("MajorGrid", typeof(GridOptions), typeof(AxisBase), new PropertyMetadata(null, MajorGridChanged));
 
         /// <summary>
         /// Gets or sets grid at major divisions. This is a dependency property.
@@ -1740,7 +1740,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region MinorGrid
         /// <summary>Implementation of MinorGrid dependency property.</summary>
         public static readonly DependencyProperty MinorGridProperty =
-            DependencyProperty.Register("MinorGrid", typeof(GridOptions), typeof(AxisBase), new PropertyMetadata(null, (PropertyChangedCallback) MinorGridChanged));
+            DependencyProperty.Register("MinorGrid", typeof(GridOptions), typeof(AxisBase), new PropertyMetadata(null, MinorGridChanged));
 
         /// <summary>
         /// Gets or sets grid at minor divisions. This is a dependency property.
@@ -1779,7 +1779,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region LabelsFont
         /// <summary>Implementation of LabelsFont dependency property.</summary>
         public static readonly DependencyProperty LabelsFontProperty =
-            DependencyProperty.Register("LabelsFont", typeof(WpfFont), typeof(AxisBase), new PropertyMetadata(null, (PropertyChangedCallback) LabelsFontChanged));
+            DependencyProperty.Register("LabelsFont", typeof(WpfFont), typeof(AxisBase), new PropertyMetadata(null, LabelsFontChanged));
 
         /// <summary>
         /// Gets or sets labels font. This is a dependency property.
@@ -1834,7 +1834,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region LabelsAngle
         /// <summary>Implementation of LabelsAngle dependency property.</summary>
         public static readonly DependencyProperty LabelsAngleProperty =
-            DependencyProperty.Register("LabelsAngle", typeof(double), typeof(AxisBase), new PropertyMetadata(0.0d, (PropertyChangedCallback) LabelsAngleChanged));
+            DependencyProperty.Register("LabelsAngle", typeof(double), typeof(AxisBase), new PropertyMetadata(0.0d, LabelsAngleChanged));
 
         /// <summary>
         /// Gets or sets labels rotation angle, in degrees. This is a dependency property.
@@ -1864,7 +1864,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region LabelsColor
         /// <summary>Implementation of LabelsColor dependency property.</summary>
         public static readonly DependencyProperty LabelsColorProperty =
-            DependencyProperty.Register("LabelsColor", typeof(System.Windows.Media.Color), typeof(AxisBase), new PropertyMetadata(DefaultColors.AxisLabels, (PropertyChangedCallback) LabelsColorChanged));
+            DependencyProperty.Register("LabelsColor", typeof(System.Windows.Media.Color), typeof(AxisBase), new PropertyMetadata(DefaultColors.AxisLabels, LabelsColorChanged));
 
         /// <summary>
         /// Gets or sets labels color. This is a dependency property.
@@ -1893,7 +1893,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         #region LogLabelsType
         /// <summary>Implementation of LogLabelsType dependency property.</summary>
         public static readonly DependencyProperty LogLabelsTypeProperty =
-            DependencyProperty.Register("LogLabelsType", typeof(LogLabelsType), typeof(AxisBase), new PropertyMetadata(LogLabelsType.Regular, (PropertyChangedCallback) LogLabelsTypeChanged));
+            DependencyProperty.Register("LogLabelsType", typeof(LogLabelsType), typeof(AxisBase), new PropertyMetadata(LogLabelsType.Regular, LogLabelsTypeChanged));
 
         /// <summary>
         /// Gets or sets logarithmic axis labels special formatting type. This is a dependency property.
@@ -2282,10 +2282,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         {
             uint flags = 131072u;
             CallChildPropertyChangedWithFreeAllSeriesDrawDataOfAxis(flags | 32768u, dropOldData);
-            uint frameCountBefore = (m_chart != null && m_chart.m_rd != null) ? (uint)m_chart.m_rd.FrameCount : 0;
+            uint frameCountBefore = (m_chart != null && m_chart.m_rd != null) ? m_chart.m_rd.FrameCount : 0;
             bool cancelRendering = false;
             RaiseRangeChangedEvent(ref cancelRendering);
-            uint frameCountAfter = (m_chart != null && m_chart.m_rd != null) ? (uint)m_chart.m_rd.FrameCount : 0;
+            uint frameCountAfter = (m_chart != null && m_chart.m_rd != null) ? m_chart.m_rd.FrameCount : 0;
             // When the frame count is 0, nothing has been rendered yet and the second notice is
             // skipped.
             if (0 < frameCountAfter && frameCountBefore == frameCountAfter)
@@ -3106,14 +3106,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         internal double CalculateTickSpace(double minimum, double maximum, float dimensionLen, out int tickCount)
         {
             // Estimate the space available for labels with the number of maximum labels this dimensionpaint is configured to show.
-            int maxLabels = (int)((double)dimensionLen / (double)m_iLabelsDimensionsOnAxis);
+            int maxLabels = (int)((double)dimensionLen / m_iLabelsDimensionsOnAxis);
             
             // Based on the axis range, estimate how many ticks we might need to reach the maximum.
             double calcDiv = (maximum - minimum) / m_dMajorDivMagnitude;
             int maxTickCounts;
             // Very wide ranges relative to MajorDiv would overflow the cast to int, so the count
             // is capped.
-            if (calcDiv > (double)int.MaxValue)
+            if (calcDiv > int.MaxValue)
             {
                 maxTickCounts = int.MaxValue;
             }

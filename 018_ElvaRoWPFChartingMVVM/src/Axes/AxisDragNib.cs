@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// Default constructor.
         /// </summary>
         public AxisDragNib()
-            : this((IChartNode)null)
+            : this(null)
         {
         }
 

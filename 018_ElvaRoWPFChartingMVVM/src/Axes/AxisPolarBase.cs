@@ -854,7 +854,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// </summary>
 		private void CreateMajorTickStyle()
 		{
-			m_majorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 8};
+			m_majorTickStyle = new AxisTickStyleRound(this) {m_iLineLength = 8};
 			ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_colorRD);
 			m_majorTickStyle.m_enumAlignment = Alignment.Near;
 			m_majorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_majorTickStyle.m_iLineLength);
@@ -868,10 +868,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// </summary>
 		private void CreateMinorTickStyle()
 		{
-			m_minorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 6};
+			m_minorTickStyle = new AxisTickStyleRound(this) {m_iLineLength = 6};
 
 			// Minor ticks use the major tick colour at half alpha.
-			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_colorRD.A / 2, (int)m_majorTickStyle.m_colorRD.R, (int)m_majorTickStyle.m_colorRD.G, (int)m_majorTickStyle.m_colorRD.B)).ToPlatColor();
+			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_colorRD.A / 2, m_majorTickStyle.m_colorRD.R, m_majorTickStyle.m_colorRD.G, m_majorTickStyle.m_colorRD.B)).ToPlatColor();
 			ChartTools.SetColorAndUpdateColorRD(ref m_minorTickStyle.m_colorUI, halfAlphaColor, ref m_minorTickStyle.m_colorRD);
 			m_minorTickStyle.m_enumAlignment = Alignment.Near;
 			m_minorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_minorTickStyle.m_iLineLength);
@@ -885,10 +885,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// </summary>
 		protected void CreateMajorGrid()
 		{
-			m_majorGrid = new GridOptionsRound((IChartNode) this);
+			m_majorGrid = new GridOptionsRound(this);
 
 			// The major grid uses the major tick colour at quarter alpha.
-			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_colorRD.A / 4, (int)m_majorTickStyle.m_colorRD.R, (int)m_majorTickStyle.m_colorRD.G, (int)m_majorTickStyle.m_colorRD.B)).ToPlatColor();
+			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_colorRD.A / 4, m_majorTickStyle.m_colorRD.R, m_majorTickStyle.m_colorRD.G, m_majorTickStyle.m_colorRD.B)).ToPlatColor();
 			ChartTools.SetColorAndUpdateColorRD(ref m_majorGrid.m_colorUI, halfAlphaColor, ref m_majorGrid.m_color);
 			m_majorGrid.m_enumPattern = LinePattern.Dot;
 			m_majorGrid.m_iPatternScale = 2;
@@ -905,7 +905,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// </summary>
 		protected void CreateMinorGrid()
 		{
-			m_minorGrid = new GridOptionsRound((IChartNode) this);
+			m_minorGrid = new GridOptionsRound(this);
 
 			// The minor grid is derived from the minor tick colour, not the major one.
 			Color halfAlphaColor = (new ColorRD((byte)(m_minorTickStyle.m_colorRD.A / 4), m_minorTickStyle.m_colorRD.R, m_minorTickStyle.m_colorRD.G, m_minorTickStyle.m_colorRD.B)).ToPlatColor();
@@ -2069,7 +2069,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			// Takes radians and converts to degrees for PointPolar. DIPs are off by default here,
 			// unlike the public overloads.
-			return ElvaRo.Common.InternalExtensions.InternalExtensions.ToRD(ValueToCoord((IPointPolar)new PointPolar(AngleRad.RadToDeg(), Amplitude, null), UseDip));
+			return ElvaRo.Common.InternalExtensions.InternalExtensions.ToRD(ValueToCoord(new PointPolar(AngleRad.RadToDeg(), Amplitude, null), UseDip));
 		}
 
 		/// <summary>
@@ -2177,7 +2177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				angle += sector.m_dBeginAngle;
 			}
 
-			RenderingDefinitions.PointFloat value = ValueToCoord((IPointPolar)new PointPolar(angle.RadToDeg(), title.m_pointMouseMoveValuePosition.m_Y, null), false).RDConv();
+			RenderingDefinitions.PointFloat value = ValueToCoord(new PointPolar(angle.RadToDeg(), title.m_pointMouseMoveValuePosition.m_Y, null), false).RDConv();
 			value.X += title.anbyn;
 			value.Y += title.anbyo;
 

@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				fRadiusVal = anfgt(Value, URad);
 				// Real circles all touch the rightmost point of the chart, so each center lies its
 				// radius to the left of that point.
-				tmpArcCenter = new PointFloatRD((float)(m_pointCenter.X + URad - fRadiusVal), (float)m_pointCenter.Y);
+				tmpArcCenter = new PointFloatRD((float)(m_pointCenter.X + URad - fRadiusVal), m_pointCenter.Y);
 				ptRealCenter2 = NormValueToUCValue(new PointSmith(Value, 0, false, null)).RDConv() * (float)URad;
 
 				CircleRad = fRadiusVal;
@@ -925,9 +925,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			double fDiagonalDistance = 0;
 			// A zero div count makes the step infinite.
 			double fStep = fInnerViewDiameter / m_iGridDivCount;
-			pointsWhole[0] = new PointFloatRD((float)(m_pointCenter.X - fInnerViewDiameter / 2), (float)m_pointCenter.Y);
-			pointsWhole[1] = new PointFloatRD((float)(m_pointCenter.X + fInnerViewDiameter / 2), (float)m_pointCenter.Y);
-			m_rectAmplitudeAxis = new RectangleRD(pointsWhole[0].X + (float)(fInnerViewDiameter / 2), pointsWhole[0].Y, (float)fInnerViewDiameter, (float)m_iAxisThickness);
+			pointsWhole[0] = new PointFloatRD((float)(m_pointCenter.X - fInnerViewDiameter / 2), m_pointCenter.Y);
+			pointsWhole[1] = new PointFloatRD((float)(m_pointCenter.X + fInnerViewDiameter / 2), m_pointCenter.Y);
+			m_rectAmplitudeAxis = new RectangleRD(pointsWhole[0].X + (float)(fInnerViewDiameter / 2), pointsWhole[0].Y, (float)fInnerViewDiameter, m_iAxisThickness);
 			PointFloatRD lineStart = new PointFloatRD(m_rectAmplitudeAxis.X, m_rectAmplitudeAxis.Y);
 			// The rotation distance is always 0 here, so the rotation leaves the point unchanged.
 			AxisRoundBase.PointToOriginalRotation(m_pointCenter, ref lineStart, fDiagonalDistance);
@@ -944,7 +944,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			// The old axis draw data is released before it is replaced so it is not leaked.
 			m_vertexBufferAxisLine.NullSafeDispose();
-			m_vertexBufferAxisLine = m_chart.m_rd.MakeLineDrawData(pointsWhole, true, (float)m_iAxisThickness, LinePattern.Solid, 1, LineAntialias.None, m_axisColor.ToArgb(), LineJointMitering.Mitered, true, false);
+			m_vertexBufferAxisLine = m_chart.m_rd.MakeLineDrawData(pointsWhole, true, m_iAxisThickness, LinePattern.Solid, 1, LineAntialias.None, m_axisColor.ToArgb(), LineJointMitering.Mitered, true, false);
 
 			m_bIsAxisDirty = false;
 		}

@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_AngularTickStyle.m_iLineLength);
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_AngularTickStyle.m_colorUI);
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.AlignmentProperty, m_AngularTickStyle.m_enumAlignment);
-            SetCurrentValue(AxisSmithBase.AngularTickStyleProperty, (object)m_AngularTickStyle);
+            SetCurrentValue(AxisSmithBase.AngularTickStyleProperty, m_AngularTickStyle);
         }
 
         
@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             m_GridOptionsReal = new GridOptionsSmith(this);
             // The real grid uses the default axis colour at one third of its alpha.
-            ColorRD colorGrid = ColorRD.FromArgb(DefaultColors.AxisMajorDivTick.A / 3, (int)DefaultColors.AxisMajorDivTick.R, (int)DefaultColors.AxisMajorDivTick.G, (int)DefaultColors.AxisMajorDivTick.B);
+            ColorRD colorGrid = ColorRD.FromArgb(DefaultColors.AxisMajorDivTick.A / 3, DefaultColors.AxisMajorDivTick.R, DefaultColors.AxisMajorDivTick.G, DefaultColors.AxisMajorDivTick.B);
             ChartTools.SetColorAndUpdateColorWPF(ref m_GridOptionsReal.m_color, colorGrid, ref m_GridOptionsReal.m_colorUI);
         }
 
@@ -914,8 +914,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             // origin, and the real and imaginary circle diameters are recovered from the distance
             // and the angle. For example, coord (0, 0) gives temp 1 and angle 0, so realValue is
             // 0.5 and anfgv returns 1. The imaginary part comes out as scale/∞, which is 0.
-            double x = (double)coord.X - 1.0;
-            double y = (double)coord.Y;         
+            double x = coord.X - 1.0;
+            double y = coord.Y;         
             double temp = Math.Sqrt(Math.Pow(x, 2.0) + Math.Pow(y, 2.0));
         
             double angle = Math.Atan2(y, -x);

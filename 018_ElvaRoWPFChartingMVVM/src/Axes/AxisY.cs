@@ -766,7 +766,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					measureTextRect(m_dMaximum.ToString(m_strLabelsNumberFormat), m_labelsFont);
 				global::ElvaRo.RenderingDefinitions.RectangleRD rectMin =
 					measureTextRect(m_dMinimum.ToString(m_strLabelsNumberFormat), m_labelsFont);
-				float tmp = (float)0;
+				float tmp = 0;
 				if (rectMin.Height < rectMax.Height)
 				{
 					tmp = RenderUtility3D.RectMaxExtent(rectMax, m_dLabelsAngle, new SharpDX.Vector2(0.0f, 1.0f));
@@ -790,7 +790,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				divValue = (m_dMaximum - m_dMinimum) / (double)divCount;
+				divValue = (m_dMaximum - m_dMinimum) / divCount;
 			}
 
 			// If value is too small, it causes division by zero, add cdDIT

@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         /// the rectangle. Overrides signal "no value" by returning NaN in X.
         /// </summary>
         internal virtual void TrackPosition(IRenderingEngine engine, PointFloat point) {
-            var rectangleRD = new RectangleRD((float)m_chart.m_iMarginLeft, (float)m_chart.m_iMarginTop, m_chart.GetChartAreaHeight, m_chart.GetChartAreaWidth);
+            var rectangleRD = new RectangleRD(m_chart.m_iMarginLeft, m_chart.m_iMarginTop, m_chart.GetChartAreaHeight, m_chart.GetChartAreaWidth);
             m_results.ClearEntries();
             if(!rectangleRD.Contains(point)) {
                 m_bTrackingValid = false;

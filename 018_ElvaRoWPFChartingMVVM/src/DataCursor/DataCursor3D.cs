@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             PointShapeData point3DDrawData = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_trackingPointStyle);
             point3DDrawData.color1 = ExtensionsClass.ToArgb(m_trackingPointStyle.m_material.m_diffuseColorUI);
             // A single instance: one position, one color and a unit scale.
-            engine.MakePointDrawData3D(ref m_trackingPointDrawData, new SharpDX.Vector3[] { position }, new int[] { point3DDrawData.color1 }, (SharpDX.Vector2[])null, new SharpDX.Vector3[]
+            engine.MakePointDrawData3D(ref m_trackingPointDrawData, new SharpDX.Vector3[] { position }, new int[] { point3DDrawData.color1 }, null, new SharpDX.Vector3[]
             {
                 new SharpDX.Vector3(1f, 1f, 1f)
             }, point3DDrawData, false);
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
 
             SharpDX.Ray ray = m_view.CreatePickRay(new SharpDX.Vector2(mousePoint.X, mousePoint.Y));
-            UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs = new UserInteractiveDeviceEventArgs(UserInteractiveDeviceButton.None, UserInteractiveDeviceButtonState.Pressed, new CoordXY((double)mousePoint.X, (double)mousePoint.Y), 0, UserInteractiveDeviceEventType.Moved);
+            UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs = new UserInteractiveDeviceEventArgs(UserInteractiveDeviceButton.None, UserInteractiveDeviceButtonState.Pressed, new CoordXY(mousePoint.X, mousePoint.Y), 0, UserInteractiveDeviceEventType.Moved);
             List<SeriesBase3D> all3DSeries = m_view.GetAll3DSeries();
             List<UserInteractiveObjectHitInfo3D> combinedSortedSeriesPointsDuringRealTime = new List<UserInteractiveObjectHitInfo3D>();
             m_view.HandleSeriesRayCastings(all3DSeries, combinedSortedSeriesPointsDuringRealTime, (int)mousePoint.X, (int)mousePoint.Y, ray, userInteractiveDeviceEventArgs);
@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             {
                 if (polygon3D != null && polygon3D.m_bEnableCursorTracking && polygon3D.m_bVisible)
                 {
-                    trackables.Add((IDataCursor<PointDouble3D>)polygon3D);
+                    trackables.Add(polygon3D);
                 }
             }
 
@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             {
                 if (meshModel != null && meshModel.m_bEnableCursorTracking && meshModel.m_bVisible)
                 {
-                    trackables.Add((IDataCursor<PointDouble3D>)meshModel);
+                    trackables.Add(meshModel);
                 }
             }
 
@@ -897,7 +897,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 array[i] = m_axisTickGrid.GetPoint(list[i]);
             }
 
-            engine.UpdateLineDrawData3D(ref m_cursorDrawData, array, true, (float)m_lineStyle.m_dWidth, global::ElvaRo.RenderingDefinitions.LineOptimization.Hairline, (global::ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.m_color, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+            engine.UpdateLineDrawData3D(ref m_cursorDrawData, array, true, (float)m_lineStyle.m_dWidth, global::ElvaRo.RenderingDefinitions.LineOptimization.Hairline, (global::ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
         }
 
         /// <summary>
@@ -1269,7 +1269,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             // A change in the line style drops the cached haircross draw data. PrepareLabels then rebuilds
             // it with the new width, pattern and color.
-            if (source == (object)m_lineStyle)
+            if (source == m_lineStyle)
             {
                 ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_cursorDrawData);
                 m_cursorDrawData = null;

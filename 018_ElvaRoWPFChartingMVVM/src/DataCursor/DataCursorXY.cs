@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 // Values on a single, closest series are used; having two series in a place with ~ the same value is rare
                 // and some values might not appear, as it is not possible to go beyond 4,4 pixel spread
                 if (pr.X == bestPointResult.X && pr.Y == bestPointResult.Y) {  // TP are the same/overlapping  0-0; could be on different series
-                    overlaps.Add((IDataCursor<PointDouble2D>)dataCursor);
+                    overlaps.Add(dataCursor);
                     continue;
                 }
 

@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       /// <exclude />
       public static readonly DependencyProperty SymbolProperty =
          DependencyProperty.Register("Symbol", typeof(PointShapeStyle), typeof(ChartEventMarker),
-          new PropertyMetadata((PointShapeStyle)null, new PropertyChangedCallback(OnSymbolChanged)));
+          new PropertyMetadata(null, new PropertyChangedCallback(OnSymbolChanged)));
 
       #endregion
 

@@ -150,11 +150,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
         m_symbol.SetSubNodeOwners(this);
       }
-      base.SetCurrentValue(VerticalPositionProperty, (object)m_enumVertPosition);
-      base.SetCurrentValue(XValueProperty, (object)m_dXValue);
-      base.SetCurrentValue(YValueProperty, (object)m_dYValue);     
-      base.SetCurrentValue(LabelProperty, (object)m_label);
-      base.SetCurrentValue(SymbolProperty, (object)m_symbol);
+      base.SetCurrentValue(VerticalPositionProperty, m_enumVertPosition);
+      base.SetCurrentValue(XValueProperty, m_dXValue);
+      base.SetCurrentValue(YValueProperty, m_dYValue);     
+      base.SetCurrentValue(LabelProperty, m_label);
+      base.SetCurrentValue(SymbolProperty, m_symbol);
     }
     #endregion
 
@@ -343,13 +343,13 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       m_symbol.m_dHeight = 10;
       m_symbol.m_dWidth = 10;
 
-      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.Color1Property, (object)m_symbol.m_color1UI);
-      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.Color2Property, (object)m_symbol.m_color2UI);    
-      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.Color3Property, (object)m_symbol.m_color3UI);    
-      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.LinearGradientDirectionProperty, (object)m_symbol.m_enumLinearGradientDirection);
-      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.ShapeProperty, (object)m_symbol.m_enumShape);
-      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.HeightProperty, (object)m_symbol.m_dHeight);
-      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.WidthProperty, (object)m_symbol.m_dWidth);
+      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.Color1Property, m_symbol.m_color1UI);
+      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.Color2Property, m_symbol.m_color2UI);    
+      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.Color3Property, m_symbol.m_color3UI);    
+      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.LinearGradientDirectionProperty, m_symbol.m_enumLinearGradientDirection);
+      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.ShapeProperty, m_symbol.m_enumShape);
+      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.HeightProperty, m_symbol.m_dHeight);
+      m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.WidthProperty, m_symbol.m_dWidth);
       base.SetCurrentValue(SymbolProperty, m_symbol);
     }
     #endregion
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         double dx;
         m_axisX.muddw(x, out dx, m_bClipInsideGraph);
         double dy;
-        m_axisY.CoordToValue((float)y, out dy);
+        m_axisY.CoordToValue(y, out dy);
         m_pointMouseMoveValuePosition.X = dx;
         m_pointMouseMoveValuePosition.Y = dy;
         // In sweeping scroll mode, anfiv picks which record set the pointer is over: 0 looks in
@@ -651,11 +651,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       // second PositionChanged event is raised from here.
       if (prev_Xvalue != m_dXValue)
       {
-        base.SetCurrentValue(XValueProperty, (object)m_dXValue);
+        base.SetCurrentValue(XValueProperty, m_dXValue);
       }
       if (prev_YValue != m_dYValue)
       {
-          base.SetCurrentValue(YValueProperty, (object)m_dYValue);
+          base.SetCurrentValue(YValueProperty, m_dYValue);
       }
     }
     #endregion
@@ -813,7 +813,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           {
             double dX;
 
-            xAxis.muddw((int)x + anbyn, out dX, m_bClipInsideGraph);
+            xAxis.muddw(x + anbyn, out dX, m_bClipInsideGraph);
 
             double dY;
 
@@ -823,9 +823,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             int newpos_y = y + anbyo;
             if (m_bClipInsideGraph)
             {
-              if (newpos_y < (int)m_chart.m_viewXY.m_iMarginTop)
+              if (newpos_y < m_chart.m_viewXY.m_iMarginTop)
               {
-                newpos_y = (int)m_chart.m_viewXY.m_iMarginTop;
+                newpos_y = m_chart.m_viewXY.m_iMarginTop;
               }
               else
               {
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                 }
               }
             }
-            yAxis.CoordToValue((float)newpos_y, out dY);
+            yAxis.CoordToValue(newpos_y, out dY);
                        
             m_pointMouseMoveValuePosition = new PointDouble2D(dX, dY);
           }
@@ -933,7 +933,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             if (0 <= index)
             {              
               xValue = dataReader.getX(index);
-              lineSolvingResult.CoordTop = lineSolvingResult.CoordBottom = (float)m_axisY.ValueToCoordNonDPI(dataReader.getY(index));
+              lineSolvingResult.CoordTop = lineSolvingResult.CoordBottom = m_axisY.ValueToCoordNonDPI(dataReader.getY(index));
             }
             else
             {
@@ -944,7 +944,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           if (-1 < index)
           {
             lineSolvingResult.MinIndex = index;
-            lineSolvingResult.NearestX = (float)xAxis.mtyav(xValue, xMin, xMax);
+            lineSolvingResult.NearestX = xAxis.mtyav(xValue, xMin, xMax);
             lineSolvingResult.PointCount = 1;
             lineSolvingResult.SolveStatus = LineSeriesSolveStatus.OK;
           }
@@ -1130,7 +1130,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           break;
 
         case SeriesEventMarkerVerticalPosition.YAxisCenter:
-          markerY = graphTop + graphHeight / (float)2;
+          markerY = graphTop + graphHeight / 2;
           break;
 
         case SeriesEventMarkerVerticalPosition.YAxisBottom:
@@ -1138,7 +1138,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           break;
 
         default:
-          markerY = graphTop + graphHeight / (float)2;
+          markerY = graphTop + graphHeight / 2;
           break;
       }
 
@@ -1420,7 +1420,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       }
       set
       {
-        base.SetValue(XValueProperty, (double)value);
+        base.SetValue(XValueProperty, value);
       }
     }
     #endregion
@@ -1441,7 +1441,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       }
       set
       {
-        base.SetValue(YValueProperty, (double)value);
+        base.SetValue(YValueProperty, value);
       }
     }
     #endregion

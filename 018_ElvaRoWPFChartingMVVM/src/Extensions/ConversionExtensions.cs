@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 		internal static ColorRD RD(this System.Windows.Media.Color color)
 		{
 			// The channels are converted one to one, with alpha first, so no value is scaled.
-			return ColorRD.FromArgb((int)color.A, (int)color.R, (int)color.G, (int)color.B);
+			return ColorRD.FromArgb(color.A, color.R, color.G, color.B);
 		}
 
 		internal static ColorRD RD(this System.Drawing.Color color)
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			// Equals is called on valueIn, so a null valueIn throws, while null elements are
 			// allowed. Each element is compared in a linear scan.
 			foreach(T t in @this) {
-				if(valueIn.Equals((object)t))
+				if(valueIn.Equals(t))
 					return true;
 			}
 			return false;
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			// position of a pair throws.
 			for(int i = 0; i < @this.Count - 1; ++i)
 				for(int j = i + 1; j < @this.Count; ++j)
-					if(@this[i].Equals((object)@this[j]))
+					if(@this[i].Equals(@this[j]))
 						return true;
 			return false;
 		}
@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 
 		internal static Vector2 ToVector2(this PointInt this_)
 		{
-			return new Vector2((float) this_.X, (float) this_.Y);
+			return new Vector2(this_.X, this_.Y);
 		}
 
 		internal static Vector2 ToVector2(this ElvaRo.RenderingDefinitions.Double2 this_)
@@ -1110,7 +1110,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 
 		internal static System.Drawing.Color ToDrawingColor(this ColorRD this_)
 		{
-			return System.Drawing.Color.FromArgb((int) this_.A, (int) this_.R, (int) this_.G, (int) this_.B);
+			return System.Drawing.Color.FromArgb(this_.A, this_.R, this_.G, this_.B);
 		}
 
 		internal static System.Windows.Media.Color ToMediaColor(this ColorRD this_)

@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             // listBoxRecordNames
             // 
             this.listBoxRecordNames.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
-            | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Left)
             | System.Windows.Forms.AnchorStyles.Right)));
             this.listBoxRecordNames.FormattingEnabled = true;
             this.listBoxRecordNames.Location = new System.Drawing.Point(12, 127);

@@ -279,11 +279,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     for (int j = 0; j < polygonLayers[i].Length; j++)
                     {
                         PolygonItem polygonItem = polygonLayers[i][j];
-                        if (polygonItem.polygon.bounds[0] < (double)longitudeMin)
+                        if (polygonItem.polygon.bounds[0] < longitudeMin)
                         {
                             longitudeMin = (float)polygonItem.polygon.bounds[0];
                         }
-                        if (polygonItem.polygon.bounds[1] < (double)latitudeMin)
+                        if (polygonItem.polygon.bounds[1] < latitudeMin)
                         {
                             latitudeMin = (float)polygonItem.polygon.bounds[1];
                         }
@@ -309,11 +309,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     for (int l = 0; l < polylineLayers[k].Length; l++)
                     {
                         PolylineItem polylineItem = polylineLayers[k][l];
-                        if (polylineItem.polyline.bounds[0] < (double)longitudeMin)
+                        if (polylineItem.polyline.bounds[0] < longitudeMin)
                         {
                             longitudeMin = (float)polylineItem.polyline.bounds[0];
                         }
-                        if (polylineItem.polyline.bounds[1] < (double)latitudeMin)
+                        if (polylineItem.polyline.bounds[1] < latitudeMin)
                         {
                             latitudeMin = (float)polylineItem.polyline.bounds[1];
                         }

@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// </summary>
         internal static CoreInt64 GetId(CoreInt32 a, CoreInt32 b, CoreInt32 c)
         {
-            return a * (CoreInt64)10000000000 + (b * 100 + c);
+            return a * 10000000000 + (b * 100 + c);
         }
 
         internal CoreInt64 GetId()
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     if (!m_tileLayer.IsValidRef())
                         return;
 
-                    if ((int)m_tileLayer.m_mapProvider == 0)
+                    if (m_tileLayer.m_mapProvider == 0)
                     {
                         sResourceUri = GetMapUrl2(imageTypeLocal, mapTypes, imageFormats, imageSchemas);
                     }
@@ -898,7 +898,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         {
              PointInt pX = new PointInt();
  
-            CoreDouble divider = (CoreInt32)1 << iZoom;
+            CoreDouble divider = 1 << iZoom;
             CoreDouble radioLat = lat * Math.PI / 180;
  
             pX.X = (CoreInt32)(((lon + 180) / 360) * divider);
@@ -928,7 +928,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// <returns></returns>
         internal static PointDouble2D GetLonLat(CoreInt32 iIndex_X, CoreInt32 iIndex_Y, CoreInt32 iZoom)
         {
-            CoreDouble mapWidth = (CoreInt32)1 << iZoom;
+            CoreDouble mapWidth = 1 << iZoom;
             PointDouble2D pdLonLat = new PointDouble2D();
             CoreDouble n = Math.PI - ((2 * Math.PI * iIndex_Y) / mapWidth);
             pdLonLat.X = iIndex_X / mapWidth * 360.0 - 180.0;

@@ -243,48 +243,48 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// AlphaLevel Dependency Property
 		/// </summary>
 		public static readonly DependencyProperty AlphaLevelProperty =
-		    DependencyProperty.Register("AlphaLevel", typeof(int), typeof(TileLayer), new PropertyMetadata((int)255, new PropertyChangedCallback(AlphaLevelChanged)));
+		    DependencyProperty.Register("AlphaLevel", typeof(int), typeof(TileLayer), new PropertyMetadata(255, new PropertyChangedCallback(AlphaLevelChanged)));
 
 		/// <summary>
 		/// AboveVectorMap Dependency Property
 		/// </summary>
 		public static readonly DependencyProperty AboveVectorMapProperty =
-		    DependencyProperty.Register("AboveVectorMap", typeof(bool), typeof(TileLayer), new PropertyMetadata((bool)true, new PropertyChangedCallback(AboveVectorMapChanged)));
+		    DependencyProperty.Register("AboveVectorMap", typeof(bool), typeof(TileLayer), new PropertyMetadata(true, new PropertyChangedCallback(AboveVectorMapChanged)));
 
 		/// <summary>
 		/// Type Dependency Property
 		/// </summary>
 		public static readonly DependencyProperty TypeProperty =
-		    DependencyProperty.Register("Type", typeof(LayerType), typeof(TileLayer), new PropertyMetadata((LayerType)LayerType.Street, new PropertyChangedCallback(TypeChanged)));
+		    DependencyProperty.Register("Type", typeof(LayerType), typeof(TileLayer), new PropertyMetadata(LayerType.Street, new PropertyChangedCallback(TypeChanged)));
 		/// <summary>
 		/// MaxZoomLevel Dependency Property
 		/// </summary>
 		public static readonly DependencyProperty MaxZoomLevelProperty =
-		    DependencyProperty.Register("MaxZoomLevel", typeof(int), typeof(TileLayer), new PropertyMetadata((int)23, new PropertyChangedCallback(MaxZoomLevelChanged)));
+		    DependencyProperty.Register("MaxZoomLevel", typeof(int), typeof(TileLayer), new PropertyMetadata(23, new PropertyChangedCallback(MaxZoomLevelChanged)));
 
 		/// <summary>
 		/// Visible Dependency Property
 		/// </summary>
 		public static readonly DependencyProperty VisibleProperty =
-		    DependencyProperty.Register("Visible", typeof(bool), typeof(TileLayer), new PropertyMetadata((bool)true, new PropertyChangedCallback(VisibleChanged)));
+		    DependencyProperty.Register("Visible", typeof(bool), typeof(TileLayer), new PropertyMetadata(true, new PropertyChangedCallback(VisibleChanged)));
 				
 		/// <summary>
 		/// CacheImages Dependency Property
 		/// </summary>
 		public static readonly DependencyProperty CacheImagesProperty =
-		    DependencyProperty.Register("CacheImages", typeof(bool), typeof(TileLayer), new PropertyMetadata((bool)true, new PropertyChangedCallback(CacheImagesChanged)));
+		    DependencyProperty.Register("CacheImages", typeof(bool), typeof(TileLayer), new PropertyMetadata(true, new PropertyChangedCallback(CacheImagesChanged)));
 
 		/// <summary>
 		/// CacheFetchCount Dependency Property
 		/// </summary>
 		public static readonly DependencyProperty CacheFetchCountProperty =
-		    DependencyProperty.Register("CacheFetchCount", typeof(int), typeof(TileLayer), new PropertyMetadata((int)0, new PropertyChangedCallback(CacheFetchCountChanged)));
+		    DependencyProperty.Register("CacheFetchCount", typeof(int), typeof(TileLayer), new PropertyMetadata(0, new PropertyChangedCallback(CacheFetchCountChanged)));
 
 		/// <summary>
 		/// MapQuestServerCallCount Dependency Property
 		/// </summary>
 		public static readonly DependencyProperty MapQuestServerCallCountProperty =
-		    DependencyProperty.Register("MapQuestServerCallCount", typeof(int), typeof(TileLayer), new PropertyMetadata((int)0, new PropertyChangedCallback(MapQuestServerCallCountChanged)));
+		    DependencyProperty.Register("MapQuestServerCallCount", typeof(int), typeof(TileLayer), new PropertyMetadata(0, new PropertyChangedCallback(MapQuestServerCallCountChanged)));
 
 		/// <summary>
 		/// HEREApiKey Dependency Property
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// HEREUseProduction Dependency Property
 		/// </summary>
 		public static readonly DependencyProperty HEREUseProductionProperty =
-		    DependencyProperty.Register("HEREUseProduction", typeof(bool), typeof(TileLayer), new PropertyMetadata((bool)true, new PropertyChangedCallback(HEREUseProductionChanged)));
+		    DependencyProperty.Register("HEREUseProduction", typeof(bool), typeof(TileLayer), new PropertyMetadata(true, new PropertyChangedCallback(HEREUseProductionChanged)));
 
 
 		#endregion

@@ -837,7 +837,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         groupOffset = num8 + num7 / 2.0;
                         // Here the group is chosen by the value index itself, not by a stored
                         // group index.
-                        x = m_axisX.m_dMinimum + groupOffset + (double)valueIndex * groupStep + barStep * m_aValues[valueIndex].m_dDrawGroupIndex;
+                        x = m_axisX.m_dMinimum + groupOffset + valueIndex * groupStep + barStep * m_aValues[valueIndex].m_dDrawGroupIndex;
                         barWidth = (float)num4;
                         baseY = m_dBaseLevel;
                         break;
@@ -911,7 +911,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             double num7 = view3D.m_barViewOptions.m_iBarSeriesMaxValueCount;
             double num8 = (m_axisZ.m_dMaximum - m_axisZ.m_dMinimum) / num6;
             // World units per pixel along X, used to turn pixel layout values into axis units.
-            double num10 = num2 / (double)view3D.m_dimensions.m_dWidth;
+            double num10 = num2 / view3D.m_dimensions.m_dWidth;
             double num11 = view3D.m_barViewOptions.m_dBarSpacing;
             // Manhattan and stacked modes show one title per series; the grouped modes add one
             // title per bar inside the loop below.
@@ -922,7 +922,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     case BarViewGrouping3D.Manhattan:
                         {
                             BarDrawItemData3D barDrawData3D4 = new BarDrawItemData3D(this, BarDrawItemType3D.Title);
-                            SharpDX.Vector3 vector5 = view3D.Point3DToCoordW(m_axisX.m_dMaximum, m_dBaseLevel, m_axisZ.m_dMinimum + num8 / 2.0 + (double)andci * num8, this);
+                            SharpDX.Vector3 vector5 = view3D.Point3DToCoordW(m_axisX.m_dMaximum, m_dBaseLevel, m_axisZ.m_dMinimum + num8 / 2.0 + andci * num8, this);
                             SharpDX.Vector3 position = new SharpDX.Vector3((float)(vector5.X + m_title.m_worldOffset.X), (float)(vector5.Y + m_title.m_worldOffset.Y), (float)(vector5.Z + m_title.m_worldOffset.Z));
                             barDrawData3D4.Bounds.Minimum = position;
                             barDrawData3D4.Bounds.Maximum = position;
@@ -1291,7 +1291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 double m_iBarSeriesVisibleCount = view3D.m_barViewOptions.m_iBarSeriesVisibleCount;
                 double m_iBarSeriesMaxValueCount = view3D.m_barViewOptions.m_iBarSeriesMaxValueCount;
                 double num2 = (m_axisZ.m_dMaximum - m_axisZ.m_dMinimum) / m_iBarSeriesVisibleCount;
-                double num3 = (m_axisX.m_dMaximum - m_axisX.m_dMinimum) / (double)view3D.m_dimensions.m_dWidth;
+                double num3 = (m_axisX.m_dMaximum - m_axisX.m_dMinimum) / view3D.m_dimensions.m_dWidth;
                 double m_dBarSpacing = view3D.m_barViewOptions.m_dBarSpacing;
                 double groupSpacing = 0.0;
                 double barStep = 0.0;

@@ -1113,7 +1113,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             double dCoordToValue = 0.0;
                             // On a logarithmic axis the resized edge is placed at the value under
                             // the cursor, not offset from its press-time value.
-                            m_axisY.CoordToValue((float)m_iMouseY, out dCoordToValue, false);
+                            m_axisY.CoordToValue(m_iMouseY, out dCoordToValue, false);
                             if (m_bNowResizingBeginEdge)
                             {
                                 ValueBegin = dCoordToValue;

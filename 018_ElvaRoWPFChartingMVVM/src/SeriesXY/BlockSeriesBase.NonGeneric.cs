@@ -1771,7 +1771,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             bool grabVisible, out float offsetX, out float scaleX)
         {
             offsetX = 0;
-            float widthRatio = (float)m_chart.GetChartAreaHeight / (float)m_chart.m_iClientSizeW;
+            float widthRatio = (float)m_chart.GetChartAreaHeight / m_chart.m_iClientSizeW;
             if (!m_bRenderingDataPacked)
             {
                 scaleX = uwnvn(widthRatio, maxX - minX, m_chart.m_iClientSizeW);

@@ -814,7 +814,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 m_title.Dispose();
             }
-            m_title = new SeriesTitle((IChartNode)this, FontUsage.SeriesTitle);
+            m_title = new SeriesTitle(this, FontUsage.SeriesTitle);
             // The default title has no shadow, is aligned right and top, and is black. The
             // matching dependency properties are then set so they show the same state.
             m_title.m_shadow.m_style = TextShadowStyle.Off;

@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         #region Dependency possibilities for X, Y, tag and color
         public static readonly DependencyProperty XProperty =
 DependencyProperty.Register("X", typeof(double), typeof(HighLowSeriesPoint),
-  new PropertyMetadata((double)0.0));
+  new PropertyMetadata(0.0));
 
         public double X
         {
@@ -82,7 +82,7 @@ DependencyProperty.Register("X", typeof(double), typeof(HighLowSeriesPoint),
 
         public static readonly DependencyProperty YHighProperty =
 DependencyProperty.Register("YHigh", typeof(double), typeof(HighLowSeriesPoint),
-  new PropertyMetadata((double)0.0));
+  new PropertyMetadata(0.0));
 
         public double YHigh
         {
@@ -92,7 +92,7 @@ DependencyProperty.Register("YHigh", typeof(double), typeof(HighLowSeriesPoint),
 
         public static readonly DependencyProperty YLowProperty =
 DependencyProperty.Register("YLow", typeof(double), typeof(HighLowSeriesPoint),
-  new PropertyMetadata((double)0.0));
+  new PropertyMetadata(0.0));
 
         public double YLow
         {
@@ -106,7 +106,7 @@ DependencyProperty.Register("Tag", typeof(object), typeof(HighLowSeriesPoint),
 
         public object Tag
         {
-            get { return (object)GetValue(TagProperty); }
+            get { return GetValue(TagProperty); }
             set { SetValue(TagProperty, value); }
         }
 

@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary>
         /// Initializes a new instance of IntensitySeriesStencil that is owned by an intensity series.
         /// </summary>
-        public IntensitySeriesStencil(IntensitySeriesBase owner) : base((IChartNode)owner)
+        public IntensitySeriesStencil(IntensitySeriesBase owner) : base(owner)
         {
             // The owner is stored before Construct(), so the two initial lists are created with
             // the owner already known.

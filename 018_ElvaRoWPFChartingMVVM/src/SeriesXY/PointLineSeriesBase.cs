@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		}
 		/// <summary> Title as a dependency property (HighLowSeries(Base) set it with SetCurrentValue; BlockSeriesBase's form). </summary>
 		public static readonly System.Windows.DependencyProperty TitleProperty =
-			System.Windows.DependencyProperty.Register("Title", typeof(SeriesTitle), typeof(PointLineSeriesBase), new System.Windows.PropertyMetadata((SeriesTitle)null, TitleChanged));
+			System.Windows.DependencyProperty.Register("Title", typeof(SeriesTitle), typeof(PointLineSeriesBase), new System.Windows.PropertyMetadata(null, TitleChanged));
 		internal static void TitleChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
 		{
 			var series = (PointLineSeriesBase)d;
@@ -1785,7 +1785,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				while (low != high)
 				{
-					int mid = (int)Math.Ceiling(((double)low + (double)high) / 2.0);
+					int mid = (int)Math.Ceiling((low + (double)high) / 2.0);
 					if (items[mid].X < x)
 						high = mid - 1;
 					else
@@ -1796,7 +1796,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				while (low != high)
 				{
-					int mid = (int)Math.Ceiling(((double)low + (double)high) / 2.0);
+					int mid = (int)Math.Ceiling((low + (double)high) / 2.0);
 					if (x < items[mid].X)
 						high = mid - 1;
 					else

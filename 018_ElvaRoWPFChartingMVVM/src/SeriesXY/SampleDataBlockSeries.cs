@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             sds.m_eLimitYToSegment = eSeg;
             // Only a redraw is requested with no flags, because the segment limit does not change
             // the sample data.
-            sds.InvalidateChart((int)0);
+            sds.InvalidateChart(0);
         }
         #endregion
 
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             bool bAscending = !xAxis.m_bReversed;
-            double dValue = m_dFirstSampleTimeStamp + (double)m_iDrawStartIndex / m_dSamplingFrequency;
+            double dValue = m_dFirstSampleTimeStamp + m_iDrawStartIndex / m_dSamplingFrequency;
             firstX = xAxis.mtyav(dValue);
 
             if (bAscending)
@@ -1164,7 +1164,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // A full linear scan over every sample, so the cost grows with the point count.
                 for (int i = 0; i < maxpoints; i++)
                 {
-                    double dx = ((m_dFirstSampleTimeStamp + (double)i / m_dSamplingFrequency) - xValue) * xFactor;
+                    double dx = ((m_dFirstSampleTimeStamp + i / m_dSamplingFrequency) - xValue) * xFactor;
                     _y = GetSampleAtIndex(i);
                     float dy = (float)((_y - yValue) * yFactor);
                     nearestDist = dx * dx + dy * dy;
@@ -1187,7 +1187,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 nearestDistance = float.MaxValue;
                 for (int i = 0; i < maxpoints; i++)
                 {
-                    x = m_axisX.ValueToCoord(this.m_dFirstSampleTimeStamp + ((double)i / m_dSamplingFrequency), true);
+                    x = m_axisX.ValueToCoord(this.m_dFirstSampleTimeStamp + (i / m_dSamplingFrequency), true);
                     y = GetSampleAtIndex(i);
                     y = m_axisY.ValueToCoordNonDPI(y);
                     distanceX = x - xValueInCoords;

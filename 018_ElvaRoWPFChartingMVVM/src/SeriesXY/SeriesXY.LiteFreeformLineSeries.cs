@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 			if (useDIP)
 			{
-				y = (int)DpiHelper.DipToPx((float)y, useXDirection: true);
+				y = (int)DpiHelper.DipToPx(y, useXDirection: true);
 			}
 			if (m_chart != null && m_axisX != null && m_axisY != null && m_axisX.CoordToValue(x, out var value, false, useDIP) && 1 < m_iActualPointCount)
 			{

@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <param name="axisY">Y axis.</param>
 		public StockSeries(Views.ViewXY.ViewXY owner, Axes.AxisX axisX, Axes.AxisY axisY)
 			:
-			base((IChartNode)owner)
+			base(owner)
 		{
 			m_axisY = axisY;
 			m_axisX = axisX;

@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             TitleBase title = (TitleBase)d;
             WpfFont font = (WpfFont)e.NewValue;
             // CreateFont passes the instance it has just stored.
-            if ((object)title.m_fontRef == font && font != null)
+            if (title.m_fontRef == font && font != null)
                 return;
             // An assigned font becomes owned by the title; null restores the default font for
             // m_fontUsage.

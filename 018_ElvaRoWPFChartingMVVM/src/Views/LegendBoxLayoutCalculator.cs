@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // The top-left pixel position is converted to axis values, so the box can later be
             // docked in data coordinates.
             dockingXAxis.muddw(iLegendBoxX, out dDockingX, false);
-            dockingYAxis.CoordToValueInternal((float)iLegendBoxY, out dDockingY);
+            dockingYAxis.CoordToValueInternal(iLegendBoxY, out dDockingY);
             legendBox.m_pointMouseMoveValuePosition = new PointDouble2D(dDockingX, dDockingY);
 
             legendBox.m_layoutResult.m_iX = iLegendBoxX;
@@ -1070,14 +1070,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 if (iColumnWidth * iItemCount > iGraphWidth && legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
                 {
                     // A graph width of zero divides by zero here and gives an undefined row count.
-                    iRowCount = (int)System.Math.Ceiling((double)((float)iColumnWidth * (float)iItemCount / iGraphWidth));
+                    iRowCount = (int)System.Math.Ceiling((double)(iColumnWidth * (float)iItemCount / iGraphWidth));
                     if (iRowCount > iItemCount)
                     {
                         iRowCount = iItemCount;
                     }
                     // When the row count equals the item count, floor returns 1, so there is
                     // always at least one column.
-                    iColumnCount = (int)System.Math.Floor((double)((float)iItemCount / (float)iRowCount));
+                    iColumnCount = (int)System.Math.Floor((double)(iItemCount / (float)iRowCount));
                     while (iColumnCount > 0)
                     {
                         if (iColumnCount * iRowCount >= iItemCount)
@@ -1305,19 +1305,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     iMaxCategoryWidth = legendBox.m_layoutResult.m_iMinCategoryWidth;
                 }
-                iColumnWidth = (int)System.Math.Max((float)iColumnWidth, fMaxItemWidth);
+                iColumnWidth = (int)System.Math.Max(iColumnWidth, fMaxItemWidth);
                 iColumnWidth = System.Math.Max(iColumnWidth, iMinColumnWidth);
                 iColumnWidth = System.Math.Max(iColumnWidth, iMaxCategoryWidth + iCheckBoxSpace);
                 // The row count is the total height divided by the row height. Category rows count
                 // as rows.
-                iRowCount = (int)((float)iTotalHeight / (float)iRowHeight);
+                iRowCount = (int)(iTotalHeight / (float)iRowHeight);
                 if (iTotalHeight > iGraphHeight && legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
                 {
                     // Example: a total of 600 px on a 250 px graph gives 3 columns. With 20 px
                     // rows that is 600/3/20 = 10 rows, and 3*10 >= 30, so the loop stops. A graph
                     // height of zero divides by zero.
-                    iColumnCount = (int)System.Math.Ceiling((double)((float)iTotalHeight / (float)iGraphHeight));
-                    iRowCount = (int)((float)iTotalHeight / (float)iColumnCount / iRowHeight);
+                    iColumnCount = (int)System.Math.Ceiling((double)(iTotalHeight / (float)iGraphHeight));
+                    iRowCount = (int)(iTotalHeight / (float)iColumnCount / iRowHeight);
                     while (iRowCount > 0)
                     {
                         if (iColumnCount * iRowCount >= iTotalHeight / iRowHeight)

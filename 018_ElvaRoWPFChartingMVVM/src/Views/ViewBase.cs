@@ -1748,7 +1748,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 for (int i = 0; i < count; i++)
                 {
-                    list.Add((AnnotationBase)chartXY.m_listAnnotations[i]);
+                    list.Add(chartXY.m_listAnnotations[i]);
                 }
             }
             else if (view is ViewPolarBase)
@@ -1760,7 +1760,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 for (int i = 0; i < count; i++)
                 {
-                    list.Add((AnnotationBase)chartPolar.m_listAnnotations[i]);
+                    list.Add(chartPolar.m_listAnnotations[i]);
                 }
             }
             else if (view is View3D.View3D)
@@ -1772,7 +1772,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 for (int i = 0; i < count; i++)
                 {
-                    list.Add((AnnotationBase)view3d.m_listAnnotations[i]);
+                    list.Add(view3d.m_listAnnotations[i]);
                 }
             }
             else if (view is ViewPie3D.ViewPie3D)
@@ -1784,7 +1784,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 for (int i = 0; i < count; i++)
                 {
-                    list.Add((AnnotationBase)view3d.m_listAnnotations[i]);
+                    list.Add(view3d.m_listAnnotations[i]);
                 }
             }
 
@@ -2142,7 +2142,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             vb.m_iMarginRight = (int)vb.m_margins.Right;
             vb.m_iMarginTop = (int)vb.m_margins.Top;
             vb.m_iMarginBottom = (int)vb.m_margins.Bottom;
-            vb.m_marginsUI = new RectangleRD((float)vb.m_iMarginLeft, (float)vb.m_iMarginTop,
+            vb.m_marginsUI = new RectangleRD(vb.m_iMarginLeft, vb.m_iMarginTop,
                                              (float)(vb.m_iMarginRight - vb.m_iMarginLeft),
                                              (float)(vb.m_iMarginBottom - vb.m_iMarginTop));
             // m_margins is rebuilt from the truncated integers, so it holds whole pixels only. A

@@ -1794,7 +1794,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 PointFloat[] aPoints = new PointFloat[dddgdi.Points.Count];
                 for (int i = 0; i < iVertexCount; i++)
                 {
-                    aPoints[i] = new PointFloat((float)dddgdi.Points[i].X, (float)dddgdi.Points[i].Y);
+                    aPoints[i] = new PointFloat(dddgdi.Points[i].X, dddgdi.Points[i].Y);
                 }
 
                 // The highlight rebuilds the source's own triangle points in the highlight color.

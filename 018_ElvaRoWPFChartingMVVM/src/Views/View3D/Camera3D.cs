@@ -812,7 +812,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             double value = (double)baseValue;
             if (value > c.m_dRotationXMaximum) value = c.m_dRotationXMaximum;
             if (value < c.m_dRotationXMinimum) value = c.m_dRotationXMinimum;
-            return (double)value;
+            return value;
         }
         /// <summary>
         /// The minimum is kept at least 0.1 below the maximum. With a maximum of 720, a requested
@@ -966,7 +966,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <returns>Distance at which the view area is seen.</returns>
         public float OrthographicViewAreaToDistance(SizeFloat ViewArea)
         {
-            return OrthographicViewAreaToDistance(ViewArea, (double)perspX, m_dFovAngle.DegToRad());
+            return OrthographicViewAreaToDistance(ViewArea, perspX, m_dFovAngle.DegToRad());
         }
 
         /// <summary>

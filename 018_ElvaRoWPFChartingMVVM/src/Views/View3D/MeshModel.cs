@@ -916,7 +916,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else m_aTextureCoordinates = null;
             if (bitmap != null)
-                m_bitmapData = (IBitmapData)new BitmapDataWpf(bitmap, false);
+                m_bitmapData = new BitmapDataWpf(bitmap, false);
             else
                 m_bitmapData = null;
             m_textureWrapMode = textureWrapMode;
@@ -1364,7 +1364,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public void UpdateFillBitmap(System.Windows.Media.Imaging.BitmapFrame bitmap)
         {
             IBitmapData updateBitmapData = null;
-            if (bitmap != null) updateBitmapData = (IBitmapData)new BitmapDataWpf(bitmap, false);
+            if (bitmap != null) updateBitmapData = new BitmapDataWpf(bitmap, false);
             // The new bitmap is accepted only when a bitmap already exists and both have the same
             // width and height. A null bitmap, a first bitmap or a different size is ignored
             // without notice.

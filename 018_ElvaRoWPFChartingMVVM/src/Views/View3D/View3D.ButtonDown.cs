@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             base.DeviceButtonDown(eventArguments, eventType, chart);
 
             // Save "device ray", a "ray" projected from the point where the mouse was clicked downm into the direction of the camera's view direction
-            m_rayMouseDown = CreatePickRay(new Vector2((float)m_pnMouseDownCoord.X, (float)m_pnMouseDownCoord.Y));
+            m_rayMouseDown = CreatePickRay(new Vector2(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y));
 
             bool bMouseOutsideGraph = !m_bUserInteractiveDeviceIsOverGraph;
             Double2 chartMousePos = m_chart.m_d2UserInteractiveDeviceEventCoord;
@@ -557,7 +557,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Axes, 3D rectangles and polygons claim a press only when their computed cursor is
             // not the arrow. They also need that no other object has already been registered under
             // the cursor for the chart. All other items fall back to the base handling.
-            if ((UserInteractiveObject)item is Axis3DBase axis)
+            if (item is Axis3DBase axis)
             {
                 axis.HandleUserInteraction(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
 
@@ -580,7 +580,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     return false;
                 }
             }
-            else if ((UserInteractiveObject)item is Rectangle3D rect)
+            else if (item is Rectangle3D rect)
             {
                 rect.InteractiveObjectStateChanged(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
 
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     return false;
                 }
             }
-            else if ((UserInteractiveObject)item is Polygon3D polygon)
+            else if (item is Polygon3D polygon)
             {
                 polygon.mtyxw(eventArguments, UserInteractiveDeviceEventType.ButtonDown, this.m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
 

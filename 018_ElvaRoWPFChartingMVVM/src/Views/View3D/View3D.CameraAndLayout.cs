@@ -1183,7 +1183,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         // The row count rounds the width ratio up. For example, 5 entries 100 wide
                         // in a 300 wide chart give ceil(500 / 300) = 2 rows.
-                        lrs.amzlg = (int)Math.Ceiling((double)((float)lrs.amzlj * (float)nEntryNo / chart.m_iClientSizeW));
+                        lrs.amzlg = (int)Math.Ceiling((double)(lrs.amzlj * (float)nEntryNo / chart.m_iClientSizeW));
 
                         // There can never be more rows than entries.
                         if (lrs.amzlg > nEntryNo)
@@ -1191,7 +1191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             lrs.amzlg = nEntryNo;
                         }
 
-                        lrs.amzli = (int)Math.Floor((double)((float)nEntryNo / (float)lrs.amzlg));
+                        lrs.amzli = (int)Math.Floor((double)(nEntryNo / (float)lrs.amzlg));
 
                         // Without this guard a zero entries-per-row value would make the loop
                         // below spin forever.
@@ -1286,7 +1286,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                     // The initial row count is the stacked height divided by the row height,
                     // truncated to an integer.
-                    lrs.amzlg = (int)((float)nWholeHeight / (float)lrs.amzlh);
+                    lrs.amzlg = (int)(nWholeHeight / (float)lrs.amzlh);
 
                     // Column spanning applies only in VerticalColumnSpan layout, and only when the
                     // stacked height exceeds the client height.
@@ -1294,9 +1294,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         // The column count rounds the height ratio up. For example, a stacked
                         // height of 500 in a 300 high chart gives ceil(500 / 300) = 2 columns.
-                        lrs.amzli = (int)Math.Ceiling((double)((float)nWholeHeight / (float)chart.m_iClientSizeH));
+                        lrs.amzli = (int)Math.Ceiling((double)(nWholeHeight / (float)chart.m_iClientSizeH));
 
-                        lrs.amzlg = (int)((float)nWholeHeight / (float)lrs.amzli / lrs.amzlh);
+                        lrs.amzlg = (int)(nWholeHeight / (float)lrs.amzli / lrs.amzlh);
 
                         // A zero row count would make the loop below spin forever.
                         if (0 < lrs.amzlg)

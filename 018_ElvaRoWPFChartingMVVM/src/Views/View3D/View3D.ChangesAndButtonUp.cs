@@ -537,27 +537,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             List<WallBase> list = new List<WallBase>();
             if (m_wallBack != null)
             {
-                list.Add((WallBase)m_wallBack);
+                list.Add(m_wallBack);
             }
             if (m_wallFront != null)
             {
-                list.Add((WallBase)m_wallFront);
+                list.Add(m_wallFront);
             }
             if (m_wallBottom != null)
             {
-                list.Add((WallBase)m_wallBottom);
+                list.Add(m_wallBottom);
             }
             if (m_wallTop != null)
             {
-                list.Add((WallBase)m_wallTop);
+                list.Add(m_wallTop);
             }
             if (m_wallLeft != null)
             {
-                list.Add((WallBase)m_wallLeft);
+                list.Add(m_wallLeft);
             }
             if (m_wallRight != null)
             {
-                list.Add((WallBase)m_wallRight);
+                list.Add(m_wallRight);
             }
 
             return list;

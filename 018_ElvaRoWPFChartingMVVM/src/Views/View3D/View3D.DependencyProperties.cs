@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			VolumeModelCollection oldList = e.OldValue as VolumeModelCollection;
 			// Compared as objects so that only a change of instance counts. Setting the same
 			// collection again skips the owner and event work and does not trigger a redraw.
-			if ((object)oldList != (object)newList)
+			if (oldList != newList)
 			{
 				// The field is updated before the old list is released and the new one attached,
 				// so any code the event hooks reach already sees the new list.

@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             int y = (int)mouseLocation.Y;
             // The location is truncated to whole pixels and converted to 3D before the base call.
             // The base call and every handler below use this same point.
-            m_pickRay = CreatePickRay(new SharpDX.Vector2((float)x, (float)y));
+            m_pickRay = CreatePickRay(new SharpDX.Vector2(x, y));
             /// First check the base class.
             /// NOTE: Pointerevents are not triggered to other elements if scaling / panning is ongoing, in order to not animate them.
             if (base.UserInteractiveDeviceMoved(eventArguments, eventType, chart))
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 Double2 mouseLocation = m_chart.m_d2UserInteractiveDeviceEventCoord;
                 int x = (int)mouseLocation.X;
                 int y = (int)mouseLocation.Y;
-                m_pickRay = CreatePickRay(new SharpDX.Vector2((float)x, (float)y));
+                m_pickRay = CreatePickRay(new SharpDX.Vector2(x, y));
                 UserInteractiveObject uiObjectOver = FindObjectUnderMouseCursor(eventArguments, m_pickRay) as UserInteractiveObject;
                 if (uiObjectOver != null)
                 {
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_valueZoomStart = new ElvaRo.WPF.ChartingMVVM.PointDouble3D();
             m_valueZoomEnd = new ElvaRo.WPF.ChartingMVVM.PointDouble3D();
             // This is created from m_frameBoxInt, which has already been restored.
-            _frameBoxHandler = new FrameBoxHandler((IChartNode)this, m_frameBoxInt);
+            _frameBoxHandler = new FrameBoxHandler(this, m_frameBoxInt);
             // The walls are listed in the order bottom, top, left, right, back, front.
             m_listWalls.Add(m_wallBottom);
             m_listWalls.Add(m_wallTop);

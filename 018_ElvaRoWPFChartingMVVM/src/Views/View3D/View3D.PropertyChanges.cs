@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			FrameBox seriesCollection = (FrameBox)e.NewValue;
 			// Objects are compared by reference. Replacing the frame box stores it without
 			// requesting a redraw.
-			if ((object)instance.FrameBoxInternal == (object)seriesCollection)
+			if (instance.FrameBoxInternal == seriesCollection)
 				return;
 			instance.FrameBoxInternal = seriesCollection;
 		}
@@ -235,17 +235,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// changes no longer reach this view. The new collection then takes this view as owner,
 			// starts listening, and each of its items is given this owner. If old and new are the
 			// same object, nothing happens.
-			if ((object)oldSeriesCollection != (object)newSeriesCollection)
+			if (oldSeriesCollection != newSeriesCollection)
 			{
 				instance.m_listSurfaceMeshSeries3D = newSeriesCollection;
-				if ((object)oldSeriesCollection != null)
+				if (oldSeriesCollection != null)
 				{
 					oldSeriesCollection.Owner.Target = null;
 
 					oldSeriesCollection.UnHookCollectionChangedHandler();
 
 				}
-				if ((object)newSeriesCollection != null)
+				if (newSeriesCollection != null)
 				{
 					newSeriesCollection.Owner.Target = instance;
 
@@ -263,17 +263,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			View3D instance = d as View3D;
 			Series3D.SurfaceGridSeries3DCollection newSeriesCollection = e.NewValue as Series3D.SurfaceGridSeries3DCollection;
 			Series3D.SurfaceGridSeries3DCollection oldSeriesCollection = e.OldValue as Series3D.SurfaceGridSeries3DCollection;
-			if ((object)oldSeriesCollection != (object)newSeriesCollection)
+			if (oldSeriesCollection != newSeriesCollection)
 			{
 				instance.m_listSurfaceGridSeries3D = newSeriesCollection;
-				if ((object)oldSeriesCollection != null)
+				if (oldSeriesCollection != null)
 				{
 					oldSeriesCollection.Owner.Target = null;
 
 					oldSeriesCollection.UnHookCollectionChangedHandler();
 
 				}
-				if ((object)newSeriesCollection != null)
+				if (newSeriesCollection != null)
 				{
 					newSeriesCollection.Owner.Target = instance;
 
@@ -291,16 +291,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			View3D instance = d as View3D;
 			Series3D.WaterfallSeries3DCollection newSeriesCollection = e.NewValue as Series3D.WaterfallSeries3DCollection;
 			Series3D.WaterfallSeries3DCollection oldSeriesCollection = e.OldValue as Series3D.WaterfallSeries3DCollection;
-			if ((object)oldSeriesCollection != (object)newSeriesCollection)
+			if (oldSeriesCollection != newSeriesCollection)
 			{
 				instance.m_listWaterfallSeries3D = newSeriesCollection;
-				if ((object)oldSeriesCollection != null)
+				if (oldSeriesCollection != null)
 				{
 					oldSeriesCollection.Owner.Target = null;
 					oldSeriesCollection.UnHookCollectionChangedHandler();
 
 				}
-				if ((object)newSeriesCollection != null)
+				if (newSeriesCollection != null)
 				{
 					newSeriesCollection.Owner.Target = instance;
 					newSeriesCollection.HookCollectionChangedHandler();
@@ -319,15 +319,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			Series3D.PointLineSeries3DCollection oldSeriesCollection = e.OldValue as Series3D.PointLineSeries3DCollection;
 			// Unlike the other collection handlers, this one also checks that the instance is not
 			// null.
-			if ((object)oldSeriesCollection != (object)newSeriesCollection && instance != null)
+			if (oldSeriesCollection != newSeriesCollection && instance != null)
 			{
 				instance.m_listPointLineSeries3D = newSeriesCollection;
-				if ((object)oldSeriesCollection != null)
+				if (oldSeriesCollection != null)
 				{
 					oldSeriesCollection.Owner.Target = null;
 					oldSeriesCollection.UnHookCollectionChangedHandler();
 				}
-				if ((object)newSeriesCollection != null)
+				if (newSeriesCollection != null)
 				{
 					newSeriesCollection.Owner.Target = instance;
 					newSeriesCollection.HookCollectionChangedHandler();
@@ -343,16 +343,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			View3D instance = d as View3D;
 			Series3D.BarSeries3DCollection newSeriesCollection = e.NewValue as Series3D.BarSeries3DCollection;
 			Series3D.BarSeries3DCollection oldSeriesCollection = e.OldValue as Series3D.BarSeries3DCollection;
-			if ((object)oldSeriesCollection != (object)newSeriesCollection)
+			if (oldSeriesCollection != newSeriesCollection)
 			{
 				instance.m_listBarSeries3D = newSeriesCollection;
-				if ((object)oldSeriesCollection != null)
+				if (oldSeriesCollection != null)
 				{
 					oldSeriesCollection.Owner.Target = null;
 					oldSeriesCollection.UnHookCollectionChangedHandler();
 
 				}
-				if ((object)newSeriesCollection != null)
+				if (newSeriesCollection != null)
 				{
 					newSeriesCollection.Owner.Target = instance;
 					newSeriesCollection.HookCollectionChangedHandler();
@@ -368,16 +368,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			View3D instance = d as View3D;
 			MeshModelCollection newModelCollection = e.NewValue as MeshModelCollection;
 			MeshModelCollection oldModelCollection = e.OldValue as MeshModelCollection;
-			if ((object)oldModelCollection != (object)newModelCollection)
+			if (oldModelCollection != newModelCollection)
 			{
 				instance.m_listMeshModels = newModelCollection;
-				if ((object)oldModelCollection != null)
+				if (oldModelCollection != null)
 				{
 					oldModelCollection.Owner.Target = null;
 					oldModelCollection.UnHookCollectionChangedHandler();
 
 				}
-				if ((object)newModelCollection != null)
+				if (newModelCollection != null)
 				{
 					newModelCollection.Owner.Target = instance;
 					newModelCollection.HookCollectionChangedHandler();
@@ -393,16 +393,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			View3D instance = d as View3D;
 			Rectangle3DCollection newRectangleCollection = e.NewValue as Rectangle3DCollection;
 			Rectangle3DCollection oldRectangleCollection = e.OldValue as Rectangle3DCollection;
-			if ((object)oldRectangleCollection != (object)newRectangleCollection)
+			if (oldRectangleCollection != newRectangleCollection)
 			{
 				instance.m_listRectangles = newRectangleCollection;
-				if ((object)oldRectangleCollection != null)
+				if (oldRectangleCollection != null)
 				{
 					oldRectangleCollection.Owner.Target = null;
 					oldRectangleCollection.UnHookCollectionChangedHandler();
 
 				}
-				if ((object)newRectangleCollection != null)
+				if (newRectangleCollection != null)
 				{
 					newRectangleCollection.Owner.Target = instance;
 					newRectangleCollection.HookCollectionChangedHandler();
@@ -418,16 +418,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			View3D instance = d as View3D;
 			Annotation3DCollection newAnnotationCollection = e.NewValue as Annotation3DCollection;
 			Annotation3DCollection oldAnnotationCollection = e.OldValue as Annotation3DCollection;
-			if ((object)oldAnnotationCollection != (object)newAnnotationCollection)
+			if (oldAnnotationCollection != newAnnotationCollection)
 			{
 				instance.m_listAnnotations = newAnnotationCollection;
-				if ((object)oldAnnotationCollection != null)
+				if (oldAnnotationCollection != null)
 				{
 					oldAnnotationCollection.Owner.Target = null;
 					oldAnnotationCollection.UnHookCollectionChangedHandler();
 
 				}
-				if ((object)newAnnotationCollection != null)
+				if (newAnnotationCollection != null)
 				{
 					newAnnotationCollection.Owner.Target = instance;
 					newAnnotationCollection.HookCollectionChangedHandler();
@@ -443,16 +443,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			View3D instance = d as View3D;
 			Polygon3DCollection newcollection = e.NewValue as Polygon3DCollection;
 			Polygon3DCollection oldParticipants = e.OldValue as Polygon3DCollection;
-			if ((object)oldParticipants != (object)newcollection)
+			if (oldParticipants != newcollection)
 			{
 				instance.m_listPolygons = newcollection;
-				if ((object)oldParticipants != null)
+				if (oldParticipants != null)
 				{
 					oldParticipants.Owner.Target = null;
 					oldParticipants.UnHookCollectionChangedHandler();
 
 				}
-				if ((object)newcollection != null)
+				if (newcollection != null)
 				{
 					newcollection.Owner.Target = instance;
 					newcollection.HookCollectionChangedHandler();
@@ -468,16 +468,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			View3D instance = d as View3D;
 			Light3DCollection newCollection = e.NewValue as Light3DCollection;
 			Light3DCollection oldCollection = e.OldValue as Light3DCollection;
-			if ((object)oldCollection != (object)newCollection)
+			if (oldCollection != newCollection)
 			{
 				instance.m_listLights = newCollection;
-				if ((object)oldCollection != null)
+				if (oldCollection != null)
 				{
 					oldCollection.Owner.Target = null;
 					oldCollection.UnHookCollectionChangedHandler();
 
 				}
-				if ((object)newCollection != null)
+				if (newCollection != null)
 				{
 					newCollection.Owner.Target = instance;
 					newCollection.HookCollectionChangedHandler();

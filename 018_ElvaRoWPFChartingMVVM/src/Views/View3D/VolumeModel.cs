@@ -1038,7 +1038,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             get
             {
-                return (double)m_opacity;
+                return m_opacity;
             }
             set
             {
@@ -1075,7 +1075,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             get
             {
-                return (double)m_smoothness;
+                return m_smoothness;
             }
             set
             {
@@ -1409,7 +1409,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         this.m_ClipColorRange
                         );
                     m_chart.m_rd.UpdateVolumeOpacity(
-                        m_shader, 
+                        m_shader,
                         (float)this.m_opacity);
                     m_chart.m_rd.UpdateVolumeSmoothness(
                         m_shader,

@@ -1599,7 +1599,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             PieSliceCollection chartObjects = e.OldValue as PieSliceCollection;
             // Assigning the same collection instance is a no-op. Otherwise the old collection is
             // detached from this view before the new one is attached.
-            if ((object)chartObjects != pieSliceCollection)
+            if (chartObjects != pieSliceCollection)
             {
                 viewPie32.m_listPieItems = pieSliceCollection;
                 if (chartObjects != null)
@@ -1708,7 +1708,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             Annotation3DPieCollection chartObjects = e.OldValue as Annotation3DPieCollection;
             // Same detach-then-attach sequence as the slice collection. Annotations do not affect
             // the pie sum.
-            if ((object)chartObjects != annotation3DPieCollection)
+            if (chartObjects != annotation3DPieCollection)
             {
                 viewPie25.m_listAnnotations = annotation3DPieCollection;
                 if (chartObjects != null)

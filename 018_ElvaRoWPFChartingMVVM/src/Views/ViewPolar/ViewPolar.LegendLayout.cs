@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 // columns, and then 4 rows to hold all 10.
                 if (lbPolarSpecs.amzlj * numItems > chart.m_iClientSizeW && lbPolar.m_layout == LegendBoxLayout.HorizontalRowSpan)
                 {
-                    lbPolarSpecs.amzlg = (int)Math.Ceiling(((float)lbPolarSpecs.amzlj * (float)numItems) / chart.m_iClientSizeW);
+                    lbPolarSpecs.amzlg = (int)Math.Ceiling((lbPolarSpecs.amzlj * (float)numItems) / chart.m_iClientSizeW);
                     if (lbPolarSpecs.amzlg > numItems) { lbPolarSpecs.amzlg = numItems; }
                     lbPolarSpecs.amzli = (int)Math.Floor(((float)numItems) / (float)lbPolarSpecs.amzlg);
                     while (lbPolarSpecs.amzli > 0)
@@ -484,8 +484,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     // Column-span splits a legend that is too tall into columns. For example, a
                     // total of 900 px in 400 px gives 3 columns. Rows are then added until columns
                     // × rows covers all the rows.
-                    lbPolarSpecs.amzli = (int)Math.Ceiling((float)totalHeight / (float)chart.m_iClientSizeH);
-                    lbPolarSpecs.amzlg = (int)(totalHeight / (float)lbPolarSpecs.amzli / (float)lbPolarSpecs.amzlh);
+                    lbPolarSpecs.amzli = (int)Math.Ceiling(totalHeight / (float)chart.m_iClientSizeH);
+                    lbPolarSpecs.amzlg = (int)(totalHeight / (float)lbPolarSpecs.amzli / lbPolarSpecs.amzlh);
                     while (lbPolarSpecs.amzlg > 0)
                     {
                         if (lbPolarSpecs.amzli * lbPolarSpecs.amzlg >= totalHeight / lbPolarSpecs.amzlh)

@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             double firstAxAngleRad = 0.0;
             double angleRad = 0.0;
             if (m_bAxisAutoPlacement)
-                angleRad = -2.0 * Math.PI / (double)m_listAxesPolar.Count;
+                angleRad = -2.0 * Math.PI / m_listAxesPolar.Count;
             foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar in m_listAxesPolar)
             {
                 axisPolar.AngleAxisStart = firstAxAngleRad;

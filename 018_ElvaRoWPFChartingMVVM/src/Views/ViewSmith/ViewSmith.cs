@@ -765,10 +765,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				{
 					// When the columns overflow the client width, rows = ceil(total width / client
 					// width), capped at the item count.
-					rs.amzlg = (int)Math.Ceiling((float)rs.amzlj * (float)col / chart.m_iClientSizeW);
+					rs.amzlg = (int)Math.Ceiling(rs.amzlj * (float)col / chart.m_iClientSizeW);
 					if (rs.amzlg > col)
 						rs.amzlg = col;
-					rs.amzli = (int)Math.Floor((float)col / (float)rs.amzlg);
+					rs.amzli = (int)Math.Floor(col / (float)rs.amzlg);
 
 					if (0 < rs.amzli)
 					{
@@ -798,7 +798,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				{
 					// When the stacked rows are taller than the client height, columns =
 					// ceil(total height / client height).
-					rs.amzli = (int)Math.Ceiling((float)bottom / (float)chart.m_iClientSizeH);
+					rs.amzli = (int)Math.Ceiling(bottom / (float)chart.m_iClientSizeH);
 					rs.amzlg = (int)(bottom / (float)rs.amzli / rs.amzlh);
 					if (0 < rs.amzlg)
 					{

@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 typeof(double),
                                 typeof(AspectRatioOptions),
                                 new PropertyMetadata(
-                                    (double)1.2,
+                                    1.2,
                                     (DependencyObject depobj, DependencyPropertyChangedEventArgs eva) =>
                                     {
                                         AspectRatioOptions aspopt = (AspectRatioOptions)depobj;
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// <summary>
         /// Keep 1.2 in sync with the property metadata default and the DefaultValue attribute.
         /// </summary>
-        internal double m_dManualAspectRatioWH = (double)1.2;
+        internal double m_dManualAspectRatioWH = 1.2;
         #endregion
 
         #region XAxisIndex
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Gets or sets aspect ratio x-axis index. This is a dependency property.
         /// </summary>
         [Description("Gets or sets aspect ratio x-axis index. This is a dependency property.")]
-        [DefaultValue((int)0)]
+        [DefaultValue(0)]
         public int XAxisIndex
         {
             get
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Gets or sets aspect ratio y-axis index. This is a dependency property.
         /// </summary>
         [Description("Gets or sets aspect ratio y-axis index. This is a dependency property.")]
-        [DefaultValue((int)0)]
+        [DefaultValue(0)]
         public int YAxisIndex
         {
             get

@@ -1738,7 +1738,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			else
 			{
 				List<int[]> listIndices = null;
-				List<PointFloat[]> listCoords = plsBase.GetLineCoordinates(plsBase.m_axisX.m_dMinimum, plsBase.m_axisX.m_dMaximum, m_chart.m_iClientSizeW, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, plsBase.m_axisX.m_dMinimum, 1, (double)plsBase.m_fScrollModeShiftError, false, out listIndices, false);
+				List<PointFloat[]> listCoords = plsBase.GetLineCoordinates(plsBase.m_axisX.m_dMinimum, plsBase.m_axisX.m_dMaximum, m_chart.m_iClientSizeW, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, plsBase.m_axisX.m_dMinimum, 1, plsBase.m_fScrollModeShiftError, false, out listIndices, false);
 				List<PointFloat> listPoints = new List<PointFloat>();
 				if (listCoords != null)
 				{

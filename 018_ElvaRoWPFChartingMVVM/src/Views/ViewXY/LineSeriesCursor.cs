@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets index of X axis assigned to this cursor. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((int)0)]
+        [System.ComponentModel.DefaultValueAttribute(0)]
         public int AssignXAxisIndex
         {
             get
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets if draw haircross horizontal line as 1px width, otherwise as wide as vertical. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((bool)false)]
+        [System.ComponentModel.DefaultValueAttribute(false)]
         public bool ThinHairCross
         {
             get
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets if use cursor and dataseries colors or just cursor color for haircross. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((bool)false)]
+        [System.ComponentModel.DefaultValueAttribute(false)]
         public bool HairCrossColorMixing
         {
             get
@@ -796,7 +796,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets is use full cursor height. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((bool)false)]
+        [System.ComponentModel.DefaultValueAttribute(false)]
         public bool FullHeight
         {
             get
@@ -814,7 +814,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets if moving the cursor, jumps the cursor to neareast series point. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((bool)false)]
+        [System.ComponentModel.DefaultValueAttribute(false)]
         public bool SnapToPoints
         {
             get
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets if cursor style is set to 'TrackSeries', and multiple series values hit on same cursor X position, adjusts series tracking horizontal line height to match the minimum and maximum value on current cursor position. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((bool)false)]
+        [System.ComponentModel.DefaultValueAttribute(false)]
         public bool IndicateTrackingYRange
         {
             get
@@ -851,7 +851,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets if cursor is visible or not. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((bool)true)]
+        [System.ComponentModel.DefaultValueAttribute(true)]
         public bool Visible
         {
             get
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// This is a dependency property.
         /// </summary>
         [DescriptionAttribute("Gets or sets if cursor is behind series or front. This is a dependency property.")]
-        [System.ComponentModel.DefaultValueAttribute((bool)false)]
+        [System.ComponentModel.DefaultValueAttribute(false)]
         public bool Behind
         {
             get
@@ -914,7 +914,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Identifies the AssignXAxisIndex dependency property
         /// </summary>
         public static readonly DependencyProperty AssignXAxisIndexProperty =
-            DependencyProperty.Register("AssignXAxisIndex", typeof(int), typeof(LineSeriesCursor), new PropertyMetadata((int)0, OnAssignXAxisIndexChanged));
+            DependencyProperty.Register("AssignXAxisIndex", typeof(int), typeof(LineSeriesCursor), new PropertyMetadata(0, OnAssignXAxisIndexChanged));
 
         /// <summary>
         /// Identifies the LineStyle dependency property 

@@ -442,13 +442,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     fyScale = (height - 1) / (axisY.m_dMaximum - axisY.m_dMinimum); //Left To Right
                 }
-                float startPointX = (float)m_iMarginLeft;
+                float startPointX = m_iMarginLeft;
                 float startPointY = top + height - 1;
                 // A reversed X axis starts at the right margin, and the scale is negated so that
                 // values grow leftwards.
                 if (axisX.m_bReversed)
                 {
-                    startPointX = (float)m_chart.m_iClientSizeW - (float)m_iMarginRight;
+                    startPointX = m_chart.m_iClientSizeW - (float)m_iMarginRight;
                     fxScale = -fxScale;
                 }
                 if (axisY.m_bReversed)
@@ -480,14 +480,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         for (int i = 0; i < Length; ++i)
                         {
-                            pointsConv[i].X = (float)m_chart.m_iClientSizeW - (float)m_iMarginRight - (float)((points[i].X - minX) * fxScale);
+                            pointsConv[i].X = m_chart.m_iClientSizeW - (float)m_iMarginRight - (float)((points[i].X - minX) * fxScale);
                         }
                     }
                     else
                     {
                         for (int i = 0; i < Length; ++i)
                         {
-                            pointsConv[i].X = (float)m_iMarginLeft + (float)((points[i].X - minX) * fxScale);
+                            pointsConv[i].X = m_iMarginLeft + (float)((points[i].X - minX) * fxScale);
                         }
                     }
                 }

@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // In Segmented layout, axes are matched by their own segment index. A
                         // negative index gives an empty list.
-                        if (segmentIndex >= 0 && yaxis.m_iSegmentIndex == (Int32)segmentIndex)
+                        if (segmentIndex >= 0 && yaxis.m_iSegmentIndex == segmentIndex)
                         {
                             list.Add(yaxis);
                         }

@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             #region User interaction logic //////////////////////////////////
             // aspect ratio in use
-            bool bUseAspectRatio = ((int)m_zoomPanOptions.m_aspectRatio.m_aspectRatio != 0);
+            bool bUseAspectRatio = (m_zoomPanOptions.m_aspectRatio.m_aspectRatio != 0);
             // More than one button can be down at once; each branch below tests its own button.
             bool bLeftDown = eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool bMiddleDown = eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Tertiary);

@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // Example: m_dZoomFactor 2 and Delta 120 give 1 + 2 * 120 / 1000 = 1.24.
                         // Large deltas are capped at 8.
-                        double zoomIn = 1d + m_zoomPanOptions.m_dZoomFactor * (double)eventArguments.Delta / 1000d;
+                        double zoomIn = 1d + m_zoomPanOptions.m_dZoomFactor * eventArguments.Delta / 1000d;
                         if (zoomIn > 8d)
                         {
                             zoomIn = 8d;
@@ -502,8 +502,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Check lines and regions.
             if (m_map.m_mapType != Map.MapType.Off && m_aaDrawMapAreas != null)
             {
-                float fx = (float)x;
-                float fy = (float)y;
+                float fx = x;
+                float fy = y;
                 // Iterate through map layers.
                 for (int layer = 0; layer < m_aaDrawMapAreas.Length; layer++)
                 {

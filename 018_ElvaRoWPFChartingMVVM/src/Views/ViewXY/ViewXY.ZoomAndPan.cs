@@ -622,16 +622,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                     if (y_axis.m_bReversed)
                                                     {
                                                         if (!bottomBoundOfView)
-                                                            y_axis.CoordToValue((float)Math.Min(rectY1, rectY2), out currentMin);
+                                                            y_axis.CoordToValue(Math.Min(rectY1, rectY2), out currentMin);
                                                         if (!topBoundOfView)
-                                                            y_axis.CoordToValue((float)Math.Max(rectY1, rectY2), out currentMax);
+                                                            y_axis.CoordToValue(Math.Max(rectY1, rectY2), out currentMax);
                                                     }
                                                     else
                                                     {
                                                         if (!bottomBoundOfView)
-                                                            y_axis.CoordToValue((float)Math.Max(rectY1, rectY2), out currentMin);
+                                                            y_axis.CoordToValue(Math.Max(rectY1, rectY2), out currentMin);
                                                         if (!topBoundOfView)
-                                                            y_axis.CoordToValue((float)Math.Min(rectY1, rectY2), out currentMax);
+                                                            y_axis.CoordToValue(Math.Min(rectY1, rectY2), out currentMax);
                                                     }
                                                     //-------------------
                                                  
