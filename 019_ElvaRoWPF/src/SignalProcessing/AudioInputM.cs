@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.SignalProcessing
                     {
                         currentVolume = m_iVolume;
                         // Volume 100 gives a factor of 1.0, and 50 gives 0.5.
-                        m_dataBuffer.m_fFactor = (float)m_iVolume / 100f;
+                        m_dataBuffer.m_fFactor = m_iVolume / 100f;
                     }
                     if (hasNewValues)
                     {

@@ -880,7 +880,7 @@ namespace ElvaRo.WPF.SignalProcessing
                     {
                         status = SignalReader.ReadSampleBundlesStatus.Marker;
                         markerValue = int32value & 0xFF;
-                        markerType = (int)markerValue;
+                        markerType = markerValue;
                         m_binaryReader.BaseStream.Position = i64PositionStart + iSizeOfInt;
                         break;
                     }
