@@ -273,37 +273,37 @@ namespace ElvaRo.WPF.Trader
             object AxisRange = sender;
             //Part.1 time range checks
 
-            if (AxisRange == (object)ButtonRange50Y)
+            if (AxisRange == ButtonRange50Y)
                 TimeRange = TimeSpan.FromDays(50 * 365);
-            else if (AxisRange == (object)ButtonRange20Y)
+            else if (AxisRange == ButtonRange20Y)
                 TimeRange = TimeSpan.FromDays(20 * 365);
-            else if (AxisRange == (object)ButtonRange10Y)
+            else if (AxisRange == ButtonRange10Y)
                 TimeRange = TimeSpan.FromDays(10 * 365);
-            else if (AxisRange == (object)ButtonRange5Y)
+            else if (AxisRange == ButtonRange5Y)
                 TimeRange = TimeSpan.FromDays(5 * 365);
-            else if (AxisRange == (object)ButtonRange3Y)
+            else if (AxisRange == ButtonRange3Y)
                 TimeRange = TimeSpan.FromDays(3 * 365);
-            else if (AxisRange == (object)ButtonRange1Y)
+            else if (AxisRange == ButtonRange1Y)
                 TimeRange = TimeSpan.FromDays(1 * 365);
-            else if (AxisRange == (object)ButtonRange3M)
+            else if (AxisRange == ButtonRange3M)
                 TimeRange = TimeSpan.FromDays(3 * 30);
-            else if (AxisRange == (object)ButtonRange1M)
+            else if (AxisRange == ButtonRange1M)
                 TimeRange = TimeSpan.FromDays(1 * 30);
-            else if (AxisRange == (object)ButtonRange10D)
+            else if (AxisRange == ButtonRange10D)
                 TimeRange = TimeSpan.FromDays(10);
-            else if (AxisRange == (object)ButtonRange5D)
+            else if (AxisRange == ButtonRange5D)
                 TimeRange = TimeSpan.FromDays(5);
-            else if (AxisRange == (object)ButtonRange1D)
+            else if (AxisRange == ButtonRange1D)
                 TimeRange = TimeSpan.FromDays(1);
-            else if (AxisRange == (object)ButtonRange12H)
+            else if (AxisRange == ButtonRange12H)
                 TimeRange = TimeSpan.FromHours(12);
-            else if (AxisRange == (object)ButtonRange3H)
+            else if (AxisRange == ButtonRange3H)
                 TimeRange = TimeSpan.FromHours(3);
-            else if (AxisRange == (object)ButtonRange1H)
+            else if (AxisRange == ButtonRange1H)
                 TimeRange = TimeSpan.FromHours(1);
-            else if (AxisRange == (object)ButtonRange10m)
+            else if (AxisRange == ButtonRange10m)
                 TimeRange = TimeSpan.FromMinutes(10);
-            else if (AxisRange == (object)ButtonRange1m)
+            else if (AxisRange == ButtonRange1m)
                 TimeRange = TimeSpan.FromMinutes(1);
 
             //Part.1 drawing tools checks

@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
                 ChartRoutines.UpdateLineAndControlPointStyle(_this.CtrlSeries2, _this.LineWidth, (Color)e.NewValue);
             });
         }));
-        public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register("LineWidth", typeof(double), typeof(TrendLine), new PropertyMetadata((Double)2.0, (d, e) =>
+        public static readonly DependencyProperty LineWidthProperty = DependencyProperty.Register("LineWidth", typeof(double), typeof(TrendLine), new PropertyMetadata(2.0, (d, e) =>
         {
             TrendLine _this = (TrendLine)d;
 

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// DependencyProperty for <see cref="PeriodCount"/> property.
 		/// </summary>
 		public static readonly DependencyProperty PeriodCountProperty = DependencyProperty.Register(
-			"PeriodCount", typeof(int), typeof(EldersForceIndex), new PropertyMetadata((int) 13, PeriodCountChangedCallback)
+			"PeriodCount", typeof(int), typeof(EldersForceIndex), new PropertyMetadata(13, PeriodCountChangedCallback)
 		);
 
 		/// <summary>

@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public int PeriodCount
         {
             get { return (int)GetValue(PeriodCountProperty); }
-            set { SetValue(PeriodCountProperty, (int)value); }
+            set { SetValue(PeriodCountProperty, value); }
         }
         private static void PropertyChangedCallback_PeriodCount(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public MovingAverageType MovingAverageType
         {
             get { return (MovingAverageType)GetValue(MovingAverageTypeProperty); }
-            set { SetValue(MovingAverageTypeProperty, (MovingAverageType)value); }
+            set { SetValue(MovingAverageTypeProperty, value); }
         }
         private static void PropertyChangedCallback_MovingAverageType(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public Color LineColor
         {
             get { return (Color)GetValue(LineColorProperty); }
-            set { SetValue(LineColorProperty, (Color)value); }
+            set { SetValue(LineColorProperty, value); }
         }
         private static void PropertyChangedCallback_LineColor(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public double LineWidth
         {
             get { return (double)GetValue(LineWidthProperty); }
-            set { SetValue(LineWidthProperty, (double)value); }
+            set { SetValue(LineWidthProperty, value); }
         }
         private static void PropertyChangedCallback_LineWidth(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public bool ShowAsExcessKurtosis
         {
             get { return (bool)GetValue(ShowAsExcessKurtosisProperty); }
-            set { SetValue(ShowAsExcessKurtosisProperty, (bool)value); }
+            set { SetValue(ShowAsExcessKurtosisProperty, value); }
         }
         private static void PropertyChangedCallback_ShowAsExcessKurtosis(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public bool LimitYToStackSegment
         {
             get { return (bool)GetValue(LimitYToStackSegmentProperty); }
-            set { SetValue(LimitYToStackSegmentProperty, (bool)value); }
+            set { SetValue(LimitYToStackSegmentProperty, value); }
         }
         private static void PropertyChangedCallback_LimitYToStackSegment(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {

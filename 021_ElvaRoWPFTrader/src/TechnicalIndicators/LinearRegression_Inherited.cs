@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public int PeriodCount
         {
             get { return (int)GetValue(PeriodCountProperty); }
-            set { SetValue(PeriodCountProperty, (int)value); }
+            set { SetValue(PeriodCountProperty, value); }
         }
         private static void PropertyChangedCallback_PeriodCount(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public Color LineColor
         {
             get { return (Color)GetValue(LineColorProperty); }
-            set { SetValue(LineColorProperty, (Color)value); }
+            set { SetValue(LineColorProperty, value); }
         }
         private static void PropertyChangedCallback_LineColor(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public double LineWidth
         {
             get { return (double)GetValue(LineWidthProperty); }
-            set { SetValue(LineWidthProperty, (double)value); }
+            set { SetValue(LineWidthProperty, value); }
         }
         private static void PropertyChangedCallback_LineWidth(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         public bool LimitYToStackSegment
         {
             get { return (bool)GetValue(LimitYToStackSegmentProperty); }
-            set { SetValue(LimitYToStackSegmentProperty, (bool)value); }
+            set { SetValue(LimitYToStackSegmentProperty, value); }
         }
         private static void PropertyChangedCallback_LimitYToStackSegment(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {

@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _pointLineSeries = new PointLineSeries(OwnerView, _axisX, yAxisSeg);
 
             // The tag lets code holding only the series find the indicator that owns it.
-            _pointLineSeries.Tag = (object)this;
+            _pointLineSeries.Tag = this;
 
             _pointLineSeries.Title.Text = Title;
             _pointLineSeries.Highlight = Highlight.Off; //Indicator should not be visually highlighted if user interacts with something in the chart

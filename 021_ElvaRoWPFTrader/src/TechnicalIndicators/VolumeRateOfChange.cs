@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             var values = noResults;
             // totalCount comes from noResults, not from the chosen source, so the offset assumes
             // both have the same length.
-            int totalCount = (int)noResults.Length;
+            int totalCount = noResults.Length;
 
             // Reset on every run so a previous input indicator's shift does not carry over when
             // the input is switched to raw data.
