@@ -888,7 +888,7 @@ namespace ElvaRo.WPF.Charting
 
         private void DrawBackgroundRectangle(int width, int height)
         {
-            RectangleRD rectanglRD = new RectangleRD(0f, 0f, (float)width, (float)height);
+            RectangleRD rectanglRD = new RectangleRD(0f, 0f, width, height);
             // Nothing is drawn without an engine, or outside the two states ResizeEventConsumptionRedepiction and InitialResizeEventConsumptionRedepiction.
             if (this.m_rd != null && (this.m_status == LightningChart.ChartStatus.Running || this.m_status == LightningChart.ChartStatus.DeviceResetPending))
             {

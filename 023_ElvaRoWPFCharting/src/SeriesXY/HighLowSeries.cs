@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     HighLowSeriesPoint[] points = null;
                     try
                     {
-                        points = new HighLowSeriesPoint[(int) newLength];
+                        points = new HighLowSeriesPoint[newLength];
                     }
                     catch (OutOfMemoryException)
                     {
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         GC.Collect();
                         try
                         {
-                            points = new HighLowSeriesPoint[(int) newLength];
+                            points = new HighLowSeriesPoint[newLength];
                         }
                         catch (OutOfMemoryException ex)
                         {

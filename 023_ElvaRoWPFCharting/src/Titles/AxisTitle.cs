@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 m_dAlignToValue = value;
                 // Any change raises a change notification so the chart redraws the title with the
                 // new alignment.
-                OnPropertyChanged(this, this, (uint)0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
             get
             {
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 m_iDistanceFromAxis = value;
                 // The new distance is stored and announced even when automatic title placement
                 // will ignore it.
-                OnPropertyChanged(this, this, (uint)0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
             get
             {

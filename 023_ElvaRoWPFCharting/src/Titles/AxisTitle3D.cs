@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting.Titles
             {
                 m_alignment = value;
                 // Alignment changes notify the owner so the 3D view redoes its layout.
-                OnPropertyChanged(this, this, (uint)0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
             get
             {
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 // The distance is not range-checked, so zero and negative values are accepted and
                 // passed to the layout as they are.
                 m_dDistanceToAxis = value;
-                OnPropertyChanged(this, this, (uint)0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
             get
             {
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 m_bAllowUpsideDown = value;
                 // A change notification is raised so the title is laid out again with or without
                 // flipping.
-                OnPropertyChanged(this, this, (uint)0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
             get
             {

@@ -25,7 +25,7 @@ namespace WelveLio
             this.Bind = bind;
             this.CpuAccess = cpuAccess;
             this.Usage = usage;
-            this.Options = (ResourceOptionFlags)0;
+            this.Options = 0;
             this.IsDefault = false;
         }
 
@@ -38,7 +38,7 @@ namespace WelveLio
             Bind = 0,
             CpuAccess = 0,
             Usage = 0,
-            Options = (ResourceOptionFlags)0
+            Options = 0
         };
         /// <summary>
         /// CPU-writable dynamic vertex buffer, the settings used for every Upload.
@@ -49,7 +49,7 @@ namespace WelveLio
             Bind = BindFlags.VertexBuffer,
             CpuAccess = CpuAccessFlags.Write,
             Usage = ResourceUsage.Dynamic,
-            Options = (ResourceOptionFlags)0
+            Options = 0
         };
     }
 }

@@ -1814,12 +1814,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 					// Example: 5 entries 100 wide with a width of 260 give ceil(500/260) = 2 rows.
 					// That gives floor(5/2) = 2 per row, and the loop raises the row count to 3 so
 					// 3 × 2 ≥ 5.
-					layout.RowCount = (int)Math.Ceiling((float)layout.ColumnWidth * (float)entryCount / chart.rbixd);
+					layout.RowCount = (int)Math.Ceiling(layout.ColumnWidth * (float)entryCount / chart.rbixd);
 					if (layout.RowCount > entryCount)
 					{
 						layout.RowCount = entryCount;
 					}
-					layout.ColumnCount = (int)Math.Floor((float)entryCount / (float)layout.RowCount);
+					layout.ColumnCount = (int)Math.Floor(entryCount / (float)layout.RowCount);
 					if (0 < layout.ColumnCount)
 					{
 						while (layout.ColumnCount * layout.RowCount < entryCount)
@@ -1854,14 +1854,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				}
 				int totalHeight = totalEntryHeight;
 				layout.ColumnWidth = Math.Max((int)layout.Scale, layout.ScrollOffset);
-				layout.RowCount = (int)((float)totalHeight / (float)layout.RowHeight);
+				layout.RowCount = (int)(totalHeight / (float)layout.RowHeight);
 				if (totalHeight > chart.rbixc && legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
 				{
 					// VerticalColumnSpan splits the total entry height into columns that fit the
 					// chart height. The column count then grows until columns times rows cover
 					// every entry.
-					layout.ColumnCount = (int)Math.Ceiling((float)totalHeight / (float)chart.rbixc);
-					layout.RowCount = (int)((float)totalHeight / (float)layout.ColumnCount / (float)layout.RowHeight);
+					layout.ColumnCount = (int)Math.Ceiling(totalHeight / (float)chart.rbixc);
+					layout.RowCount = (int)(totalHeight / (float)layout.ColumnCount / layout.RowHeight);
 					if (0 < layout.RowCount)
 					{
 						while (layout.ColumnCount * layout.RowCount < totalHeight / layout.RowHeight)

@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 		/// </summary>
         [Description("Constructor.")]
         public ZoomPanOptionsPie3D(ViewPie3D owner)
-            : base((View3DBase)owner)
+            : base(owner)
 		{
             // Kept so the auto-fit range can read the owner's series list; the parameterless
             // constructor leaves it unset.

@@ -804,10 +804,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                     // When the columns overflow the client width, rows = ceil(total width / client
                     // width), capped at the item count; e.g. 10 items of 120 px in 500 px gives
                     // ceil(1200/500) = 3 rows and floor(10/3) = 3 columns.
-                    rs.RowCount = (int)Math.Ceiling((float)rs.ColumnWidth * (float)col / chart.rbixd);
+                    rs.RowCount = (int)Math.Ceiling(rs.ColumnWidth * (float)col / chart.rbixd);
                     if (rs.RowCount > col)
                         rs.RowCount = col;
-                    rs.ColumnCount = (int)Math.Floor((float)col / (float)rs.RowCount);
+                    rs.ColumnCount = (int)Math.Floor(col / (float)rs.RowCount);
 
                     if (0 < rs.ColumnCount)
                     {
@@ -843,7 +843,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                     // When the stacked rows are taller than the client height, columns =
                     // ceil(total height / client height); e.g. 600 px of rows in 250 px gives 3
                     // columns.
-                    rs.ColumnCount = (int)Math.Ceiling((float)bottom / (float)chart.rbixc);
+                    rs.ColumnCount = (int)Math.Ceiling(bottom / (float)chart.rbixc);
                     rs.RowCount = (int) (bottom / (float) rs.ColumnCount / rs.RowHeight);
                     if (0 < rs.RowCount)
                     {

@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				if (viewOwnerXY != null && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.rbixd > 0 && m_Chart.rbixc > 0)
 				{
-					double dAspectRatioRendering = (double) m_Chart.rbixd / (double) m_Chart.rbixc;
+					double dAspectRatioRendering = m_Chart.rbixd / (double) m_Chart.rbixc;
 
 					int iXAxisCount = viewOwnerXY.m_listXAxes != null ? viewOwnerXY.m_listXAxes.Count : 0;
 					int iYAxisCount = viewOwnerXY.m_listYAxes != null ? viewOwnerXY.m_listYAxes.Count : 0;

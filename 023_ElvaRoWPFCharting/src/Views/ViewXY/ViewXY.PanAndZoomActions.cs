@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								{
 									// The leading axis is already handled and is skipped by
 									// reference.
-									if ((object)axisY == (object)axisYY)
+									if (axisY == axisYY)
 										continue;
 									if (axisYY.m_bZoomingEnabled == false)
 										continue;
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							{
 								foreach (AxisY axisYY in this.m_listYAxes)
 								{
-									if ((object)axisYY == (object)axisY)
+									if (axisYY == axisY)
 										continue;
 									zoomYAxis(yLayout, bAltPressed, bWinPressed, gsr, gslr, iSegmentInd, axisYY);
 								}
@@ -825,8 +825,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					if (axisY.m_bZoomingEnabled)
 					{
-						axisY.CoordToValueNonDPI((float)gsr, out minYNew);
-						axisY.CoordToValueNonDPI((float)gslr, out maxYNew);
+						axisY.CoordToValueNonDPI(gsr, out minYNew);
+						axisY.CoordToValueNonDPI(gslr, out maxYNew);
 
 						if (minYNew < maxYNew)
 						{
@@ -860,7 +860,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					// unchanged.
 					foreach (AxisX axisXX in this.m_listXAxes)
 					{
-						if ((object)axisXX == (object)axisX)
+						if (axisXX == axisX)
 							continue;
 						if (axisXX.m_bZoomingEnabled)
 						{
@@ -871,7 +871,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					foreach (AxisY axisYY in this.m_listYAxes)
 					{
-						if ((object)axisYY == (object)axisY)
+						if (axisYY == axisY)
 							continue;
 						if (axisYY.m_bZoomingEnabled)
 						{

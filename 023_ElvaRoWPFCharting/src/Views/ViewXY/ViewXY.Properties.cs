@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 					// Both index lookups require the axis lists to contain those positions. For
 					// example, an aspect-ratio X index of 1 needs at least two X axes.
-					this.m_map = new Map((IChartNode)this, this.m_listXAxes[iAxisXIndex], this.m_listYAxes[iAxisYIndex]);
+					this.m_map = new Map(this, this.m_listXAxes[iAxisXIndex], this.m_listYAxes[iAxisYIndex]);
 				}
 
 				this.OnPropertyChanged(this, this, 0, "");

@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             AxisY axis = m_zoomingInfo.StartingYAxis;
             double value;
-            axis.CoordToValueNonDPI((float)y, out value);
+            axis.CoordToValueNonDPI(y, out value);
             double halfSpan = value - axis.m_dZoomOrigin;
             if (halfSpan < 0)
             {
