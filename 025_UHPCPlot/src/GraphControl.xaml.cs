@@ -1140,8 +1140,8 @@ namespace UHPC_Plot
                 pvm.Summary = !graphDetails.IsCellData;
                 if (!pvm.Summary) //Cell data
                 {
-                    pvm.SelectedXValue = (Enums.xDetails)Enums.GetEnumValueFromDescription<Enums.xDetails>(graphDetails.XAxis);
-                    pvm.SelectedYValue = (Enums.yDetails)Enums.GetEnumValueFromDescription<Enums.yDetails>(graphDetails.YAxis);
+                    pvm.SelectedXValue = Enums.GetEnumValueFromDescription<Enums.xDetails>(graphDetails.XAxis);
+                    pvm.SelectedYValue = Enums.GetEnumValueFromDescription<Enums.yDetails>(graphDetails.YAxis);
                     pvm.XAxis = UHPCFile.getXAxisTitle(pvm.Summary, (Enums.xDetails)pvm.SelectedXValue);
                     pvm.YAxis = UHPCFile.yAxisTitle(pvm.Summary, (Enums.yDetails)pvm.SelectedYValue);
                     pvm.pVMModel.XAxisUnit = graphDetails.XAxisUnit;
@@ -1184,8 +1184,8 @@ namespace UHPC_Plot
                 }
                 else
                 {
-                    pvm.SelectedXValue = (Enums.CycleSummaryAxisType)Enums.GetEnumValueFromDescription<Enums.CycleSummaryAxisType>(graphDetails.XAxis);
-                    pvm.SelectedYValue = (Enums.CycleSummaryAxisType)Enums.GetEnumValueFromDescription<Enums.CycleSummaryAxisType>(graphDetails.YAxis);
+                    pvm.SelectedXValue = Enums.GetEnumValueFromDescription<Enums.CycleSummaryAxisType>(graphDetails.XAxis);
+                    pvm.SelectedYValue = Enums.GetEnumValueFromDescription<Enums.CycleSummaryAxisType>(graphDetails.YAxis);
                     // In Summary mode the values are CycleSummaryAxisType and are cast to the
                     // xDetails/yDetails that the title helpers take; it is the Summary flag that selects summary
                     // titles.

@@ -590,7 +590,7 @@ namespace UHPC_Plot
         /// </summary>
         private void CopyGraphToClipboard()
         {
-            FrameworkElement shown = IsSinglePanel ? (FrameworkElement)HomeGrid : MultiGraphHost;
+            FrameworkElement shown = IsSinglePanel ? HomeGrid : MultiGraphHost;
             if (shown.ActualWidth < 1 || shown.ActualHeight < 1)
                 return;
             var bitmap = new System.Windows.Media.Imaging.RenderTargetBitmap((int)shown.ActualWidth, (int)shown.ActualHeight, 96, 96, PixelFormats.Pbgra32);
