@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Charting
 		internal List<PaletteStep> m_listSortedScaledPaletteSteps = new List<PaletteStep>();
 		internal List<PaletteStep> m_listSortedPaletteStepsForLegendBox = new List<PaletteStep>();
 
-		// The legend's label allocation mode and its limits test (the legend-box palette pass, LanneRen.14, reads both; sbqro is the
+		// The legend's label allocation mode and its limits test (the legend-box palette pass, LanneRen.LegendPalette, reads both; sbqro is the
 		// name it calls): no surface here sets the mode, so it stays ValueDepended.
 		internal LegendLabelShowMode m_LegendLabelShowMode;
 

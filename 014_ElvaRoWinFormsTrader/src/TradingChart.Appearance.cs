@@ -79,7 +79,7 @@ namespace ElvaRo.WinForms.Trader
             // The chosen value is recorded only on the full pass, never on the theme-only path
             // above.
             _appearance = appearance;
-            // _appearances is indexed directly by the enum's integer value. It therefore needs one
+            // _appearanceSettings is indexed directly by the enum's integer value. It therefore needs one
             // entry per Appearance value, in the same order, or this throws or picks the wrong
             // settings.
             AppearanceSettings settings = _appearanceSettings[(int)appearance];
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Trader
             _dataCursor._resultTable.BorderWidth = 1;
             _dataCursor._resultTable.SeriesTitleColor = settings.AxisLabelsColor;
 
-            // This is a reference comparison against fixed slots of _appearances. It holds because
+            // This is a reference comparison against fixed slots of _appearanceSettings. It holds because
             // settings was taken from the same array. These three slots get a dark zoom rectangle
             // and all others a white one, so reordering the array changes which themes these are.
             if (settings == _appearanceSettings[3] || settings == _appearanceSettings[5] || settings == _appearanceSettings[9])

@@ -853,7 +853,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         }
     }
 
-    #region Theme colour helpers (joined from 016 LanneRen.8.cs)
+    #region Theme colour helpers
     // The theme code (ApplyThemeColors above, ThemeBasics in LightningChart.ManipulationAndThemes.cs) calls these under the names below
     // (other names in brackets); Color is the WPF colour.
 

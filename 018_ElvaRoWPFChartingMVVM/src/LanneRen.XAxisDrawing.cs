@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // labels.
             bool draw_end_point_tick = xAxis.m_iEndPointMajorTickThreshold > -1 ? iLabelIndex < xAxis.m_iEndPointMajorTickThreshold : true;
 
-            // The end-point label step is this pass's local function; its body stands compiled in LightningChart.46 (fn.AddEndPointLabel,
+            // The end-point label step is this pass's local function; its body stands compiled in LightningChart.fn.cs (fn.AddEndPointLabel,
             // state in LightningChart.fn.cs: this method's locals, labelBaseY as fLabelBaseY). It runs on them and hands back what it wrote.
             void ApplyMinMaxTickValues(double endPointValue, BatchTextDrawItem nearestVisibleMajorTick, int iNearestVisibleMajorTickIndex,
                 Func<double, double, double, double, bool> doValuesOverlap, ref List<BatchTextDrawItem> listBatchAxisLabels)

@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The end-point label step and its two overlap tests are this pass's local functions, as in the Direct3D twin DrawXAxis
             // (LightningChart.LegendBoxContent: ApplyMinMaxTickValues with the tests "v > v0" for the minimum and "v < v0" for the maximum); the
-            // step's body stands compiled in LightningChart.46 (fn.AddEndPointLabel) and runs on this method's locals.
+            // step's body stands compiled in LightningChart.fn.cs (fn.AddEndPointLabel) and runs on this method's locals.
             bool DeltaFirst(double v, double v0, double v1, double v2) { return v > v0; }
             bool DeltaLast(double v, double v0, double v1, double v2) { return v < v0; }
             void ApplyMinMaxTickValues(double endPointValue, RenderingDefinitions.BatchTextDrawItem nearestVisibleMajorTick, int iNearestVisibleMajorTickIndex,

@@ -793,7 +793,7 @@ namespace ElvaRo.WPF.Charting
 
         internal bool ResizeRenderingEngines(int width, int height)
         {
-            // ChartSizeChanging ("raises before new Size is drawn", LightningChart.5) is raised here, where the frame loop
+            // ChartSizeChanging ("raises before new Size is drawn", LightningChart.EventsAndThemeColors) is raised here, where the frame loop
             // takes the new size before drawing it.
             this.RaiseChartEvent(this.rbjdn, this, System.EventArgs.Empty);
             this.rjpbg = true;

@@ -16,7 +16,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
     {
         internal PointDoubleXYZ m_locationAxisValues;
         internal PointDoubleXYZ m_pnLocationAxisValueDownByUser = new PointDoubleXYZ(null, 0, 0, 0);
-        // read by View3D.5's wheel routing; an "attaching" state that View3D.WheelScrolled never tests, so false
+        // read by View3D.HitTestAndWheel's wheel routing; an "attaching" state that View3D.WheelScrolled never tests, so false
         [NonSerialized] internal bool m_attaching = false;
         /// <summary>
         /// Wheel step being applied, in render units (set from the wheel delta, reset after the move).

@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         // The chart sets the area being drawn under the name navbn and reads the measure info as navbq.
         internal int navbn { get { return m_layerIndex; } set { m_layerIndex = value; } }
         internal TextMeasureInfo navbq { get { return m_measureInfo; } }
-        // LightningChart.14 derives a missing label format from nauyq with CalculateAutolabelsFormat: the main layer's division spacing (vumtb.wpase,
+        // LightningChart.XAxisDrawing derives a missing label format from nauyq with CalculateAutolabelsFormat: the main layer's division spacing (vumtb.wpase,
         // which GetDivLabelValues sets and hands to CalculateTicksFromMinStep, the same call it makes; = PageSettings0.MinStep).
         internal double nauyq { get { return m_measureInfo.vumtb.wpase; } }
         // The area being drawn (navbn of the measured areas; the main area when navbn is out of
@@ -171,12 +171,12 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal List<Shape_TextBufferProxy> navbe { get { return m_listTextBuffers4; } }
         [NonSerialized]
         internal int navbo;
-        // The forced-fit minimum label height LanneRen.22 reads (set by no surface, so it stays 0) and the user scale-break
-        // count at the last test that ViewXY.14 keeps (m_iLastScaleBreakCount).
+        // The forced-fit minimum label height LanneRen.AxisPlacement reads (set by no surface, so it stays 0) and the user scale-break
+        // count at the last test that ViewXY.ParentAndMargins keeps (m_iLastScaleBreakCount).
         [NonSerialized]
         internal float navce;
         internal int m_iScaleBreaksCount;
-        // navcf: the occupied tick-label rectangles of the overlap test (LightningChart.14 adds/reads them, LanneRen.19 clears them per frame).
+        // navcf: the occupied tick-label rectangles of the overlap test (LightningChart.XAxisDrawing adds/reads them, LanneRen.MainRender clears them per frame).
         [NonSerialized] internal List<RectangleRD> navcf = new List<RectangleRD>();
         [NonSerialized]
         internal double navcs;
@@ -604,7 +604,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             return (int)Math.Ceiling((double)Tools3D.MaxProjectedExtent(bounds, m_dLabelsAngle, direction));
         }
 
-        // MeasureMaxWidthLabelSizeInPixel (LanneRen.22 calls it): the page-0 time/number formats are m_measureInfo.vumtb.wpasd/wpasc,
+        // MeasureMaxWidthLabelSizeInPixel (LanneRen.AxisPlacement calls it): the page-0 time/number formats are m_measureInfo.vumtb.wpasd/wpasc,
         // m_Chart.lmtgt is the label measurer, Tools3D.MaxProjectedExtent projects the rectangle on the vector.
         /// <summary>
         /// Returns the pixel size of one formatted label after rotation, rounded up. If no chart or
@@ -4180,7 +4180,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             return true;
         }
 
-        // UpdateLabelFormat (empty); the chart calls it (LightningChart.14, LanneRen.19) under the name xqroi.
+        // UpdateLabelFormat (empty); the chart calls it (LightningChart.XAxisDrawing, LanneRen.MainRender).
         internal void UpdateLabelFormat(string format)
         {
         }
@@ -4738,8 +4738,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         }
         #endregion
 
-        // LightningChart.14 calls xqroh(tickValues, tickCache) when the per-tick label width list (m_listLabelWidths; navca, whose largest
-        // entry LanneRen.22 takes) has no longer one entry per drawn tick. It takes GetClientSize's own steps: one measured label width per
+        // LightningChart.XAxisDrawing calls xqroh(tickValues, tickCache) when the per-tick label width list (m_listLabelWidths; navca, whose largest
+        // entry LanneRen.AxisPlacement takes) has no longer one entry per drawn tick. It takes GetClientSize's own steps: one measured label width per
         // tick value, formatted with the tick cache's formats.
         internal void xqroh(double[] tickValues, TextMeasureInfo.MeasGroupFormatInfo tickCache)
         {

@@ -1,6 +1,6 @@
 // Lcal: one area (segment) of an X axis. AxisX.cs builds the areas (one for a plain axis, one per
 // side of each scale break, and a second layer for a split axis); the chart, series and markers
-// read them (SeriesBaseXY.cs calls it ScaleBreakPartInfo; xMin, xMax, graphRect are oqoio, oqoip,
+// read them (xMin, xMax, graphRect are oqoio, oqoip,
 // oqoit). The area's label values are oqoiv.
 using ElvaRo.RenderingDefinitions;
 

@@ -1,6 +1,6 @@
 // TextMeasureInfo: the X axis's measured layout, used in AxisX.cs (and LanneRen.23, which reads it
 // as nvkuc): the axis areas of the main layer and of a split axis's second layer, the label format
-// of each layer, and the pan state across scale breaks. The chart (LightningChart.14) names the
+// of each layer, and the pan state across scale breaks. The chart (LightningChart.XAxisDrawing) names the
 // label-format type gtayv.
 global using gtayv = ElvaRo.WinForms.Charting.Axes.TextMeasureInfo.MeasGroupFormatInfo;
 using System.Collections.Generic;
@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             /// <summary>Pixels per axis value.</summary>
             internal double wpasf;
-            // The chart reads the pixels per value as vuomg (LightningChart.14 hands it to ValueToCoordConversion; PageSettings0.XFactor).
+            // The chart reads the pixels per value as vuomg (LightningChart.XAxisDrawing hands it to ValueToCoordConversion; PageSettings0.XFactor).
             internal double vuomg { get { return wpasf; } }
         }
     }

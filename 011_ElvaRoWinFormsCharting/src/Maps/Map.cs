@@ -1377,7 +1377,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		#region Layers
 		[NonSerialized]
 		internal bool naupz = false;
-		// m_bZoomOut: the XY view's zoom-to-fit sets it (ViewXY.11), the chart's map pass reads it (LightningChart.Joined).
+		// m_bZoomOut: the XY view's zoom-to-fit sets it (ViewXY.DrawDataAndDispose), the chart's map pass reads it (LightningChart.XYAndMapRendering).
 		internal bool m_bZoomOut;
 		#region Sorting
 		/// <summary>

@@ -32,7 +32,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         /// Same as m_rectDraw but as a serializable rectangle.
         /// </summary>
         internal RectangleXY m_rectDrawUI;
-        // m_rectDrawDX, UpdateDrawRectWPF: the chart's title pass (LightningChart.Joined) keeps the title rectangle of the last
+        // m_rectDrawDX, UpdateDrawRectWPF: the chart's title pass (LightningChart.XYAndMapRendering) keeps the title rectangle of the last
         // Direct3D pass and refreshes m_rectDrawUI from m_rectDraw (the constructor's same conversion).
         [NonSerialized] internal RectangleRD m_rectDrawDX = RectangleRD.Empty;
         internal void UpdateDrawRectWPF()

@@ -1,6 +1,4 @@
-// TreeBinarySerializer (with its ProcessedAttribute); GeneralTypeConverter beside this file is its caller. The caller's
-// ESerializationSelection is SerializedThings here (All = both kinds, one alias line), SerializeObject/DeserializeObject are
-// Serialize/Deserialize, and ItemDataSet.ToStream/FromStream are WriteTo/ReadFrom.
+// TreeBinarySerializer (with its ProcessedAttribute); GeneralTypeConverter beside this file is its caller.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -24,7 +24,7 @@ namespace ElvaRo.WinForms.Charting.Views
         /// <summary>The layout the legend box layout calculator last computed (position, size, rows, columns).</summary>
         [NonSerialized] internal global::LegendBoxLayout natnk;
         /// <summary>The category colour (m_colorCategory, the same on LegendBoxXY, LegendBox3D and LegendBoxRound
-        /// with this default). Declared once here: the legend drawing (LanneRen.14) reads it through LegendBoxBase.</summary>
+        /// with this default). Declared once here: the legend drawing (LanneRen.LegendPalette) reads it through LegendBoxBase.</summary>
         [NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD natnl = ChartExtensions.ColorToRD(DefaultColors.LegendBoxCategory);
         // Hooks that the subclasses override; the base does nothing.
         internal virtual bool IsPositionUpperSideOfView() { return false; }
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting.Views
         internal Fill m_fill;
         internal Shadow m_shadow;
         internal int m_iBorderWidth = 1;
-        // Read by LegendBoxLayoutCalculator, LanneRen.13/.16: the box grows by its border width on each side.
+        // Read by LegendBoxLayoutCalculator, LanneRen.Series3DAndLegend/LegendPieAndPolar: the box grows by its border width on each side.
         [NonSerialized] internal ElvaRo.WinForms.Charting.BorderType m_borderType = ElvaRo.WinForms.Charting.BorderType.Outer;
         internal bool m_bMoveFromSeriesTitle = true;
         internal bool m_bShowIcons = true;
@@ -125,10 +125,10 @@ namespace ElvaRo.WinForms.Charting.Views
         [NonSerialized]
         internal int nvjij = 15;
         // natmf, natmp, natms, natmt, natmm: the legend's DPI-scaled row gap, check-box border, icon width and height, and its category font,
-        // set by the chart's legend measuring (LanneRen.13) and read by its drawing and layout (LanneRen.14, LightningChart.9,
+        // set by the chart's legend measuring (LanneRen.Series3DAndLegend) and read by its drawing and layout (LanneRen.LegendPalette, LightningChart.LegendBoxLayout,
         // LegendBoxLayoutCalculator, Droplets).
         [NonSerialized] internal int natmf;
-        internal double m_dVerticalTitlesGapUI = 0; // the row gap LanneRen.13 scales into natmf; 0 stacks rows with no gap
+        internal double m_dVerticalTitlesGapUI = 0; // the row gap LanneRen.Series3DAndLegend scales into natmf; 0 stacks rows with no gap
         [NonSerialized] internal int natmp;
         [NonSerialized] internal int natms;
         [NonSerialized] internal int natmt;

@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 //	update appearance if constructed
                 if (_lineSeries != null)
                 {
-                    // The change runs through qcipl after the backing field is stored, so the line
+                    // The change runs through ApplyIfConstructed after the backing field is stored, so the line
                     // and the value tool pick up the new color together.
                     ApplyIfConstructed(new System.Action(() =>
                     {

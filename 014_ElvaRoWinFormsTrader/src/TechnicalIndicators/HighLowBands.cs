@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 this._fillEnabled = value;
                 if (this._bandSeries != null)
                 {
-                    // Series changes are routed through qcipl instead of being applied directly;
+                    // Series changes are routed through ApplyIfConstructed instead of being applied directly;
                     // the same pattern is used by every appearance setter below.
                     this.ApplyIfConstructed(new Action(() =>
                     {

@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_bandSeries != null)
                 {
-                    // Appearance changes are passed through qcipl rather than applied directly.
+                    // Appearance changes are passed through ApplyIfConstructed rather than applied directly.
                     ApplyIfConstructed(() =>
                     {
                         if (value == false)

@@ -270,7 +270,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColor = value;
                 if (_kurtosisSeries != null)
                 {
-                    // Appearance changes are passed through qcipl as one action, so series, label
+                    // Appearance changes are passed through ApplyIfConstructed as one action, so series, label
                     // and redraw stay together.
                     ApplyIfConstructed(() =>
                     {

@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColor = value;
                 if (_oscillatorSeries != null)
                 {
-                    // The chart update runs through qcipl, and the captured value is used rather
+                    // The chart update runs through ApplyIfConstructed, and the captured value is used rather
                     // than the field.
                     ApplyIfConstructed(delegate
                     {

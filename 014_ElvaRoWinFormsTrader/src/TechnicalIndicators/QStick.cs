@@ -264,7 +264,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColor = value;
                 if (_qstickSeries != null)
                 {
-                    // Runs the style change through qcipl using the captured value; nothing is
+                    // Runs the style change through ApplyIfConstructed using the captured value; nothing is
                     // done before the chart objects exist.
                     ApplyIfConstructed(delegate
                     {

@@ -288,7 +288,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_series != null)
                 {
-                    // Style changes are queued through qcipl rather than applied in the setter,
+                    // Style changes are queued through ApplyIfConstructed rather than applied in the setter,
                     // and only once the series exists.
                     ApplyIfConstructed(() =>
                     {

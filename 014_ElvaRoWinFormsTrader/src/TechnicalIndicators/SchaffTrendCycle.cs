@@ -627,7 +627,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 if (_series != null)
                 {
-                    // Style changes are queued through qcipl and run only after the series and
+                    // Style changes are queued through ApplyIfConstructed and run only after the series and
                     // label exist.
                     ApplyIfConstructed(() =>
                     {

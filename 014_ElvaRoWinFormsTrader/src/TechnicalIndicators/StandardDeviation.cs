@@ -316,7 +316,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColor = value;
                 if (_series != null)
                 {
-                    // Style changes on a live series go through qcipl; colour, label and refresh
+                    // Style changes on a live series go through ApplyIfConstructed; colour, label and refresh
                     // are applied together in it.
                     ApplyIfConstructed(() =>
                     {

@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColor = value;
                 if (_series != null)
                 {
-                    // Line, label and refresh are applied together through qcipl.
+                    // Line, label and refresh are applied together through ApplyIfConstructed.
                     ApplyIfConstructed(() =>
                     {
                         ChartRoutines.UpdateLineAndPointStyle(_series, LineWidth, value);

@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             // Assigning through the properties runs their setters. The line setters do nothing yet
             // because no series exist, and the level colour setters queue a tick refresh through
-            // qcipl.
+            // ApplyIfConstructed.
             OscillatorLineColor = Definitions.AppearanceSettings.IndicatorBlue;
             MovingAverageLineColor = Definitions.AppearanceSettings.IndicatorCyan;
 
@@ -504,7 +504,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 overboughtRange = value;
                 // Both range levels are stored with no check against each other or against the 0
-                // to 100 axis. The ticks are rebuilt through qcipl.
+                // to 100 axis. The ticks are rebuilt through ApplyIfConstructed.
                 ApplyIfConstructed(new Action(OnOverboughtRangeChanged));
             }
         }

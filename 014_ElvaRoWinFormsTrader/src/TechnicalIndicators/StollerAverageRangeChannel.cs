@@ -381,7 +381,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _fillEnabled = value;
-                // Visual changes go through qcipl, and only once the band series exists; earlier
+                // Visual changes go through ApplyIfConstructed, and only once the band series exists; earlier
                 // values are applied in ConstructSeries.
                 if (_bandSeries != null) ApplyIfConstructed(delegate
                 {

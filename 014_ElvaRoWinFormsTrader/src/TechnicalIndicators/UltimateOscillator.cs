@@ -329,7 +329,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColor = value;
                 if (_lineSeries != null)
                 {
-                    // Appearance changes go through qcipl with the new value captured, so the line
+                    // Appearance changes go through ApplyIfConstructed with the new value captured, so the line
                     // and marker are restyled together.
                     ApplyIfConstructed(delegate
                     {

@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _lineColor = value;
                 if (_lineSeries != null)
                 {
-                    // Line style and marker colour are updated together inside qcipl using the
+                    // Line style and marker colour are updated together inside ApplyIfConstructed using the
                     // captured value.
                     ApplyIfConstructed(delegate
                     {

@@ -313,7 +313,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 _overboughtRange = value;
-                // The change goes through qcipl in the same way as the other appearance setters,
+                // The change goes through ApplyIfConstructed in the same way as the other appearance setters,
                 // and the tick rebuild reads the new value from the field.
                 ApplyIfConstructed(OnOverboughtRangeChanged);
             }

@@ -12,8 +12,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 	using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
 
 	/// <summary>
-	/// The drawing state that the chart keeps on a stock series (LightningChart.LineAndBlockSeries/.24/.25 build and draw it,
-	/// LanneRen.TrackingAndFills the GDI drawing, the legend box its icons): sweep page 0 keeps one PagedDrawData per X axis
+	/// The drawing state that the chart keeps on a stock series (LightningChart.StockAndConstantLines/StockAndErrorBars build and draw it,
+	/// LanneRen.MarkersAndTicks the GDI drawing, the legend box its icons): sweep page 0 keeps one PagedDrawData per X axis
 	/// range (GetAndAddActivePageIndex), sweep page 1 plain lists.
 	/// </summary>
 	public partial class StockSeries

@@ -1,5 +1,5 @@
-// StockSeries, with WPF colours. The drawing state that the chart keeps on the series (LanneRen.EndPointLabel/.24/.27) is in
-// StockSeries.Rendering.cs.
+// StockSeries, with WPF colours. The drawing state that the chart keeps on the series (LightningChart.StockAndConstantLines, LightningChart.StockAndErrorBars) is in
+// StockSeries.DrawState.cs.
 using System;
 using System.ComponentModel;
 using System.Windows.Media;

@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 if (_bandSeries != null)
                 {
-                    // Appearance changes are passed through qcipl rather than applied directly.
+                    // Appearance changes are passed through ApplyIfConstructed rather than applied directly.
                     Begin_InternalChange(() =>
                     {
                         if (value == false)

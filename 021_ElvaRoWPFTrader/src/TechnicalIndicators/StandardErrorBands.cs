@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 _fillEnabled = value;
                 if (_upperLowerBand != null)
                 {
-                    // Appearance changes go through qcipl, and the chart is refreshed inside the
+                    // Appearance changes go through ApplyIfConstructed, and the chart is refreshed inside the
                     // same delegate after the fill styles are set.
                     Begin_InternalChange(delegate
                     {

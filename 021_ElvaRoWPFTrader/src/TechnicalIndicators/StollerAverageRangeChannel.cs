@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             set
             {
                 _fillEnabled = value;
-                // Visual changes go through qcipl, and only once the band series exists; earlier
+                // Visual changes go through ApplyIfConstructed, and only once the band series exists; earlier
                 // values are applied in ConstructSeries.
                 if (_bandSeries != null) Begin_InternalChange(delegate
                 {

@@ -333,7 +333,7 @@ using System.Windows.Media;
                 _lineColor = value;
                 if (_lineSeries != null)
                 {
-                    // Appearance changes go through qcipl with the new value captured, so the line
+                    // Appearance changes go through ApplyIfConstructed with the new value captured, so the line
                     // and marker are restyled together.
                     Begin_InternalChange(delegate
                     {

@@ -7,7 +7,7 @@ namespace ElvaRo.WinForms.Charting.Diag
         {
         }
 
-        // DbgOut.Log (empty): ChartNode.2 and TouchPointCollection call it.
+        // DbgOut.Log (empty): ChartNode.Lifetime and TouchPointCollection call it.
         internal static void Log(string msg)
         {
         }

@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal int m_iIntensityPixelBufferIndex = -1;
         [NonSerialized] 
         internal bool m_bPixelArrayDirty = true;
-        // The chart (LightningChart.17) clears it around Clear as natpt: m_bAllowViewUpdateOnClear (default true, set true again after
+        // The chart (LightningChart.HighLowRenderData) clears it around Clear as natpt: m_bAllowViewUpdateOnClear (default true, set true again after
         // deserialization, read by Clear before the view update).
         internal bool natpt { get { return m_bPixelArrayDirty; } set { m_bPixelArrayDirty = value; } }
         internal ElvaRo.WinForms.Charting.Titles.LegendBoxItemTitle m_titleItem = null;

@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.BindableCharting
 		/// </summary>
 		[DescriptionAttribute("Bars are stacked and stretched to produce certain sum.")]
 		StackStretchToSum,
-		/// <summary> Names the chart's bar code tests for the side-by-side mode (LightningChart.WallsAndBarGroups/.35, LightningChartWPF). </summary>
+		/// <summary> Names the chart's bar code tests for the side-by-side mode (LightningChart.WallsAndBarGroups/BarSeriesVerticalGdi, LightningChartWPF). </summary>
 		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
 		Overlap = None,
 		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]

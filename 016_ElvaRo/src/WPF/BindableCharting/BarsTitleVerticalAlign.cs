@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.BindableCharting
 		/// </summary>
 		[DescriptionAttribute("Align to stack segment bottom (if multiple Y-axis segments are used, or graph bottom if not).")]
 		StackSegmentBottom = 4,
-		/// <summary> Names the chart's bar label code tests for the bar-top alignment: each of its chains (LightningChart.BarSeriesVertical/.29/.34) lists
+		/// <summary> Names the chart's bar label code tests for the bar-top alignment: each of its chains (LightningChart.BarSeriesVertical/BarSeriesHorizontal/BarSeriesHorizontalGdi) lists
 		/// the other four members and this one; LightningChart.BarSeriesVerticalGdi tests BarTop at the statements LightningChart.BarSeriesVertical tests BarAuto. </summary>
 		[System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		BarAuto = BarTop,

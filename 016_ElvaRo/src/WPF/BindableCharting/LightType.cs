@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.BindableCharting
         [Description("Point of light, like sun.")]
         PointOfLight,
         /// <summary> Names the chart tests for the directional light: LightningChart.Objects3D counts SunLight lights as directional, LanneRenBack
-        /// passes its PointsLight count in the effect's directional-light slot (LightningChart.Series3D/.16 pass the directional count there). </summary>
+        /// passes its PointsLight count in the effect's directional-light slot (LightningChart.Series3D/LineAndBarSeries3D pass the directional count there). </summary>
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
         SunLight = Directional,
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]

@@ -1,4 +1,4 @@
-// AddMinorTickText, a 14-parameter label helper that the X-axis passes LightningChart.XAxis/.37 and the Y-axis pass
+// AddMinorTickText, a 14-parameter label helper that the X-axis passes LightningChart.XAxis/XAxisGdi and the Y-axis pass
 // LightningChart.YAxesGdi call: on a sparse logarithmic axis it labels the middle minor tick (labelPositions.Length / divisor)
 // with the axis end-point format (GetAxisEndPointLabelFormat), unless the label would overlap one already batched.
 using System.Collections.Generic;

@@ -344,7 +344,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // DrawSeriesEventMarkers (5 arguments, the Direct3D pass LanneRen.LineSeriesLists/.31 and LightningChart.HighLowPass call), on the names of the GDI
+        // DrawSeriesEventMarkers (5 arguments, the Direct3D pass LanneRen.LineSeriesLists/PersistentLayers and LightningChart.HighLowPass call), on the names of the GDI
         // counterpart above (DrawSeriesEventMarkersGDI): OwnerAndChartValidAndAxesNotNull/SetSubNodeOwners ->
         // opjyo/ChangeParentChartNode, CheckAndUpdateSeriesX/YAxis -> ContainsX/YAxisIndex, m_axisY/m_axisX -> natkq/natkp,
         // CalculateLocation -> kyphc (this pass gives pageCount where the GDI counterpart passes 1), DrawEventMarker ->

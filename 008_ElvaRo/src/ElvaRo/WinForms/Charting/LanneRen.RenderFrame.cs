@@ -1450,7 +1450,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // The timer ticks that LanneRen.ViewsAndUpdates/.3 hand to SetupTimer: RenderDeviceRecreaterTimer_Tick = m_timerRenderDeviceRecreater_Tick, DelayedFrameTimer_Tick = DrawChartFromDealayedSystem, ErrorPendingTimer_Tick =
+        // The timer ticks that LanneRen.ViewsAndUpdates/RenderFrame hand to SetupTimer: RenderDeviceRecreaterTimer_Tick = m_timerRenderDeviceRecreater_Tick, DelayedFrameTimer_Tick = DrawChartFromDealayedSystem, ErrorPendingTimer_Tick =
         // m_timerErrorPending_Tick (with its three queued-error fields and timer lmtdv). Names: m_deviceState/DeviceState -> lmtfr/dgjsz (phltn =
         // WaitingCreationOnTimer, phlto = SessionValid, phltp = SessionInvalid), ActualWidth/Height -> ClientSize, m_bDeviceCreatePending -> lmtfq
         // (LanneRen.RenderFrame:138), DisposeDevices -> DisposeInstanciatedObjectsForRendering, m_tDrawTimer/m_bWaitingForRefresh -> lmtbp/lmtfn, DrawChartMain -> ibihh,

@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Charting
 		private System.ComponentModel.IContainer components = null;
 		// The custom-message timer LightningChart.ScrollBarsAndMessages creates through SetupTimer(ref System.Windows.Forms.Timer, ...) and starts.
 		internal System.Windows.Forms.Timer m_SetChartMessageAsCustomMessageTimer;
-		// The constructor's 1000 ms timer, the frame-delay timer and the scaling timer (LanneRen.ViewsAndUpdates/.3 create them through
+		// The constructor's 1000 ms timer, the frame-delay timer and the scaling timer (LanneRen.ViewsAndUpdates/RenderFrame create them through
 		// SetupTimer(ref System.Windows.Forms.Timer, ...) = SetupTimer; LightningChart.ControlOverrides frees them).
 		internal System.Windows.Forms.Timer lmtbl, lmtbp, m_scalingTimer;
 		// Dispose(bool) counts disposed charts here (m_iDisposedChartsCount, static).

@@ -1377,8 +1377,8 @@ namespace ElvaRo.WinForms.Charting
                 +(_trialTimeAllmostOverNag != null ? _trialTimeAllmostOverNag._label.m_strText.ToString() : "");
         }
 
-        // CalculateAutomaticMarginsForViewXY under named name LanneRen.MainRender calls (CalculateAutomaticMarginsForViewXY, six ints). Its seventh argument is named bool named margin pass CalculateMarginsAndAxisPositions
-        // (LanneRen.XGridsAndMargins:442, StoreAndUpdateViewXYMarginsFromAxes: checks, margin snapshot and 5 px gap default) takes (CalculateMarginsAndAxisPositions reads named Y-axes layout itself). Names:
+        // CalculateAutomaticMarginsForViewXY under the name LanneRen.MainRender calls (CalculateAutomaticMarginsForViewXY, six ints). Its seventh argument is the bool the margin pass CalculateMarginsAndAxisPositions
+        // (LanneRen.XGridsAndMargins:442, StoreAndUpdateViewXYMarginsFromAxes: checks, margin snapshot and 5 px gap default) takes (CalculateMarginsAndAxisPositions reads the Y-axes layout itself). Names:
         // m_iVisibleXAxisCount / m_iVisibleYAxisCount = lmtlb / lmtlh, ViewXY.FreeAxesDrawData = ClearAllPersistencyAreas, UpdateYAxisTopAndHeight = PreUpdateMargins,
         // FreeAllSeriesDrawData(false) = InvalidateDrawData(false), m_bAutoSpaceLegendBoxes = m_bAutoSizeMargins (ViewXY.Properties), CalculateMarginsAndGaps =
         // UpdateLegendMargins(view), m_bUpdateAutomaticMargins = lmtbx, m_drawRoundGsdi = natqy.
@@ -1420,15 +1420,15 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // DrawMapGeometryGDI, DrawMapBackgroundGDI, DrawMapToCurrentSurfaceGDI (under named name LightningChart.MapAxesAndTitle calls, DrawMapToCurrentSurfaceGdi: (map, as, last layer)), DrawRegionGDI,
-        // GetLayerLineStyle (= LightningChart.MapStyles AssignDrawingStyles, which it calls), MakePolygonAreaGDI and OptimizePolygon: named GDI counterparts of LightningChart.MapDrawing
+        // DrawMapGeometryGDI, DrawMapBackgroundGDI, DrawMapToCurrentSurfaceGDI (under the name LightningChart.MapAxesAndTitle calls, DrawMapToCurrentSurfaceGdi: (map, first, last layer)), DrawRegionGDI,
+        // GetLayerLineStyle (= LightningChart.MapStyles AssignDrawingStyles, which it calls), MakePolygonAreaGDI and OptimizePolygon: the GDI counterparts of LightningChart.MapDrawing
         // DrawMapBackground/DrawMapToCurrentSurface/DrawRegion. The GDI device m_rdGDI = lmtlq with gtawh's member map (SetClipRect dycla, DrawWithDrawData dyckj, MakeLineDrawData dyckn, ClearStencil
         // dyckd, AddDrawDataToStencil dyckc, ApplyStencil dycke, ExcludeDrawDataFromStencil dyckf, MakeRectangle dyckt, DrawRotatedTexturedRect dyclt); Map m_aLayers /
-        // m_xAxis / m_yAxis = naupq / natwa / natwb, named view's m_aaDrawMapAreas / m_aaLines / m_drawRoundGraphRectInside = natrm / natrn / natrc (named names DrawMapToCurrentSurface and
+        // m_xAxis / m_yAxis = naupq / natwa / natwb, the view's m_aaDrawMapAreas / m_aaLines / m_drawRoundGraphRectInside = natrm / natrn / natrc (the names DrawMapToCurrentSurface and
         // UpdateMapData use), Line m_aaLinePoints = naupi, ViewXY.ValuesToCoordsNonDPI = LocationToValueCoord (same seven parameters, value to pixel), m_iClientSizeW/H =
         // lmtct/lmtcs, m_pageSettingsForVectorPrint = PrintPageSettings_AmIPrinting (PrintProvider sets it), m_dcGDI.m_destination = botgm, DrawRectFillGDI(rect, fill,
-        // false) = ibivn(rect, fill, false, default, false, true) (its GDI branch), ToWinFormsColor = ToDrawingColor, named border coordinates and named engine points
-        // converted with ToRenderPoints; named background image goes into named bitmap fill as named WinForms Image.
+        // false) = ibivn(rect, fill, false, default, false, true) (its GDI branch), ToWinFormsColor = ToDrawingColor, the border coordinates and the engine points
+        // converted with ToRenderPoints; the background image goes into the bitmap fill as the WinForms Image.
         private void DrawMapGeometryGDI()
         {
             // Nothing is drawn when there is no view or no active GDI renderer.
@@ -4003,12 +4003,12 @@ namespace ElvaRo.WinForms.Charting
         // RenderingEngineChanged (its delegate is declared in LightningChart.NestedTypes:225).
         public event RenderingEngineChangedHandler RenderingEngineChanged;
 
-        // RecreateRenderDevice (called by named constructor, LanneRen.RenderFrame:170 "rebuilds named engine", LanneRen.RenderFrame:748 `if (m_rd == null)`, LanneRen.BarGroups:1046
-        // InitializeRenderingDevice) creates named chart's engine: RecreateRenderDevice + GetDeviceCandidates on named core engine API. After named
-        // per-device loop named device state becomes available with an engine and named recreate-pending flag stays set only without one. Names:
+        // RecreateRenderDevice (called by the constructor, LanneRen.RenderFrame:170 "rebuilds the engine", LanneRen.RenderFrame:748 `if (m_rd == null)`, LanneRen.BarGroups:1046
+        // InitializeRenderingDevice) creates the chart's engine: RecreateRenderDevice + GetDeviceCandidates on the core engine API. After the
+        // per-device loop the device state becomes available with an engine and the recreate-pending flag stays set only without one. Names:
         // m_deviceTypeCurrent = m_rendererDeviceType, m_listEngineInitResults = lmtho, GenEngineInitSettings = CreateEngineInitSettings, UpdateEngineDelegates = CreateMeasureDelegates,
         // m_iEngineInitFailCount = lmtbm, HandleChartMessage = ReportChartMessage, m_deviceState/DeviceState.DeviceAvailable = lmtfr/dgjsz.phltk,
-        // m_bDeviceCreatePending = lmtfq; named maximum anti-alias level is not cached (GetRenderDeviceInfo asks named engine).
+        // m_bDeviceCreatePending = lmtfq; the maximum anti-alias level is not cached (GetRenderDeviceInfo asks the engine).
         // DrawPolygonSeries (RenderPage calls it at two statements). Names: PolygonSeries' page lists and page-1 data pair alphabetically
         // (m_ddFillStencil0/1 = naujr/naujs "triangles", m_ddBorder0/1 = naujt/nauju "border", m_ddBorder0FillWidth1/m_ddBorder1FillWidth1 =
         // naujv/naujw, m_rectFill0/1 = naujx/naujy), m_iActualPointCount = natwq, m_bDataVisible = naujz, m_pnCenterOfGravity = nauka,
@@ -4016,7 +4016,7 @@ namespace ElvaRo.WinForms.Charting
         // = opjyo (LanneRen.LineSeriesLists's same statement); m_fillBlinkOnPolygon / m_colorBlinkOnSeriesXY / m_iActiveEffectCount = lmtco / lmtcd / lmtcq;
         // DrawRectFill = ibivn; CalculateDraggedTitleLocation = LanneRen.AxisTitlesAndTicks GetDataPositionedTitleLocation (same steps);
         // CalcCenterPointOfBatchTextDrawItem = ibimb; AutoLabelLocator AddItem(new AutoLabelItem(t)) / RemoveTitle = AddSeriesTitle(new
-        // SeriesTitleLocation(t)) / HandleBorderedFilledTitleRemove (same body); title m_rectTextMeasured = m_rectText; named rest as
+        // SeriesTitleLocation(t)) / HandleBorderedFilledTitleRemove (same body); title m_rectTextMeasured = m_rectText; the rest as
         // DrawLineCollections below.
         private void DrawPolygonSeries(AxisX axisX,
             SeriesDrawingOrderFilter filter,
@@ -6174,10 +6174,10 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // MakeClipAreasDrawDataGDI, under named name named GDI passes call (MakeClipAreasDrawDataGdi: LightningChart.VerticalBarsGdi bars, LightningChartWin bands; its engine counterpart is
-        // LanneRen.XGridsAndMargins GetClipAreaForSeriesCache). CombineClipAreas / m_aCombinedClipAreas = DetermineClipAreas / naukf, named series' m_axisX / m_axisY = natkp / natkq,
+        // MakeClipAreasDrawDataGDI, under the name the GDI passes call (MakeClipAreasDrawDataGdi: LightningChart.VerticalBarsGdi bars, LightningChartWin bands; its engine counterpart is
+        // LanneRen.XGridsAndMargins GetClipAreaForSeriesCache). CombineClipAreas / m_aCombinedClipAreas = DetermineClipAreas / naukf, the series' m_axisX / m_axisY = natkp / natkq,
         // AxisX.ValuesToCoordsNonDPI = ValuesToCoordsPx (AxisX:1296), AxisY.ValuesToCoords = CreateCoordinates (AxisY:888, same four parameters),
-        // VerifyCoord = ClampPixelRange (LanneRen.XGridsAndMargins:270), named view's m_drawRoundGraphRect = natrb.
+        // VerifyCoord = ClampPixelRange (LanneRen.XGridsAndMargins:270), the view's m_drawRoundGraphRect = natrb.
         private ElvaRo.RenderingEngines.Gdi.DrawDataGdi MakeClipAreasDrawDataGdi(SeriesBaseXY series,
             double xMin, double xMax, float graphSegmentTop, float graphSegmentHeight)
         {
@@ -6569,7 +6569,7 @@ namespace ElvaRo.WinForms.Charting
                     enumYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
 
                 m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
-                CalculateAutomaticMarginsForViewXY(lmtlb, lmtlh, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, true); // CalculateAutomaticMarginsForViewXY (its layout argument is named margin pass's flag, as LanneRen.MainRender passes)
+                CalculateAutomaticMarginsForViewXY(lmtlb, lmtlh, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, true); // CalculateAutomaticMarginsForViewXY (its layout argument is the margin pass's flag, as LanneRen.MainRender passes)
 
                 this.lmtbx = true;
 
@@ -6960,7 +6960,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // DrawLineCollectionsGDI, named GDI counterpart of DrawLineCollections (names as there). m_rdGDI = lmtlq with gtawf's member order
+        // DrawLineCollectionsGDI, the GDI counterpart of DrawLineCollections (names as there). m_rdGDI = lmtlq with gtawf's member order
         // (SetClipRect dycla, ExcludeDrawDataFromStencil dyckf, ApplyStencil dycke, DrawWithDrawData dyckj, DisableStencil dyckg:
         // ClearStencil/ApplyStencil/ExcludeDrawDataFromStencil/DisableStencil = dyckd..dyckg), GDIRectFEmpty = RectangleRD.Empty,
         // m_dcGDI.m_destination = botgm, LineCollection FreeDrawData(int, bool) = mtuov, RebuildDrawDataGDI = muagh, m_ddLines0GDI/m_ddLines1GDI =
@@ -7118,7 +7118,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-        // DrawConstantLinesGDI, named GDI counterpart of named engine pass DrawConstantLines (LightningChart.StockLinesAndBands), whose names it takes at named same statements:
+        // DrawConstantLinesGDI, the GDI counterpart of the engine pass DrawConstantLines (LightningChart.StockLinesAndBands), whose names it takes at the same statements:
         // OwnerAndChartValidAndAxesNotNull = opjyo, SetSubNodeOwners = ChangeParentChartNode, CheckAndUpdateSeriesX/YAxis = ContainsX/YAxisIndex,
         // RaiseBeforeSeriesRenderingEvent = opjyy, AxisX m_activeAxisRange (.ScaleBreakIndex, .DrawRectangle) = navbu (.oqois, .oqoit),
         // m_listScaleBreaks = navcc, m_rectClipSweepPage0/1 = navbl/navbm, HasOverlappingEnabledScaleBreaks = IsBrokenScale, AxisY ValueToCoord =
@@ -7358,7 +7358,7 @@ namespace ElvaRo.WinForms.Charting
         }
     
 
-        // DrawPolygonSeriesGDI, named GDI counterpart of DrawPolygonSeries (names as there: opjyo, ChangeParentChartNode, ContainsX/YAxisIndex,
+        // DrawPolygonSeriesGDI, the GDI counterpart of DrawPolygonSeries (names as there: opjyo, ChangeParentChartNode, ContainsX/YAxisIndex,
         // HandleBorderedFilledTitleRemove, opjyy, oswrq, natrc, oswsa, naujz, naujx, nauka, naukc = m_aCoordsEdges, MakeClipAreasDrawDataGdi, ibimb);
         // CalculateDraggedTitleLocationGDI = LightningChart.TitlesAndBackground CalculateTitlePosition (same steps); GDI device MakeRectangle dyckt,
         // ClearStencil dyckd, AddDrawDataToStencil dyckc, MakeLineDrawData dyckn; m_fontGDIModified = PolygonSeriesTitle.m_scaledFont.
@@ -7768,8 +7768,8 @@ namespace ElvaRo.WinForms.Charting
             title.m_rectText = RectangleRD.Empty;
         }
 
-        // DrawAnnotationGdi/DrawAnnotationBorderGdi/DisableAnnotationStencilGdi/ApplyStencilOnAnnotationGdi/DrawAnnotationTitleAndShadowGdi: named GDI annotation pass (DrawAnnotationGDI, DrawAnnotationBorderGDI, DisableAnnotationStencilGDI, ApplyStencilOnAnnotationGDI,
-        // DrawAnnotationTitleAndShadowGDI, in this order). Names as named engine pass DrawAnnotationXY reads them: OwnerAndChartValid / SetSubNodeOwners / SetXAxisIndex / SetYAxisIndex /
+        // DrawAnnotationGdi/DrawAnnotationBorderGdi/DisableAnnotationStencilGdi/ApplyStencilOnAnnotationGdi/DrawAnnotationTitleAndShadowGdi: the GDI annotation pass (DrawAnnotationGDI, DrawAnnotationBorderGDI, DisableAnnotationStencilGDI, ApplyStencilOnAnnotationGDI,
+        // DrawAnnotationTitleAndShadowGDI, in this order). Names as the engine pass DrawAnnotationXY reads them: OwnerAndChartValid / SetSubNodeOwners / SetXAxisIndex / SetYAxisIndex /
         // IsInsideGraph = pabli / ChangeParentChartNode / ancwu / ancwt / anfxm; RebuildDrawData(ar, page, true) / RebuildDrawDataGDI = anbbk / pablz; m_aIsDrawDataDirty = navfi; m_axisX =
         // natkp; AxisRange Minimum/Maximum = Lcal oqoio/oqoip; HasOverlappingEnabledScaleBreaks = IsBrokenScale; m_rectClipSweepPage0 = navbl; PrepareAnnotationXYClipping = PrepareAnnotationXYClipping;
         // m_pnRenderLocationCoord0/1, m_renderFillSize0/1, m_pnTextLocation0/1, m_pnTextAnchor0/1, m_pnRenderFillAnchor = navgj/navgk, navgl/navgm, navfy/navfz, navga/navgb, navgn;
@@ -8246,7 +8246,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // RenderAnnotationsGDI, per visible range: names as RenderAnnotations (lmtkp/lmtkr = named chart's m_iMarginLeft/Right, Lcal oqoit = DrawRectangle,
+        // RenderAnnotationsGDI, per visible range: names as RenderAnnotations (lmtkp/lmtkr = the chart's m_iMarginLeft/Right, Lcal oqoit = DrawRectangle,
         // navbn/navbo = m_iVisibleRangeIndex0/1, navbl/navbm = m_rectClipSweepPage0/1, natkp = m_axisX), HasOverlappingEnabledScaleBreaks =
         // IsBrokenScale, m_rdGDI.GetClipRect/SetClipRect = lmtlq.dyckz/dycla, DrawAnnotationGDI = DrawAnnotationGdi.
         private void RenderAnnotationsGDI(AxisX axisX,
@@ -8391,7 +8391,7 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // RenderAnnotationsGDI, one range; named GDI counterpart of named engine pass RenderAnnotationsXY (LanneRen.XGridsAndMargins): SetSubNodeOwners = ChangeParentChartNode,
+        // RenderAnnotationsGDI, one range; the GDI counterpart of the engine pass RenderAnnotationsXY (LanneRen.XGridsAndMargins): SetSubNodeOwners = ChangeParentChartNode,
         // m_axisX = natkp, m_listBatchTexts = navgu, DrawAnnotationGDI = DrawAnnotationGdi, m_rdGDI.DrawRotatedStringBatch = lmtlq.dyckv.
         private void RenderAnnotationsGDI(
             AxisX axisX,
@@ -8441,7 +8441,7 @@ namespace ElvaRo.WinForms.Charting
             lmtlq.dyckv(unifiedBatchDrawList);
         }
 
-        // DrawMapPoweredByTextGDI: named map credit on named GDI export surface, as named engine DrawMapPoweredByText with named device
+        // DrawMapPoweredByTextGDI: the map credit on the GDI export surface, as the engine DrawMapPoweredByText with the device
         // transform saved and restored around it. m_dcGDI.m_destination = m_dcGDI.botgm, m_rdGDI.m_graphicsSVG / m_graphics =
         // lmtlq.hjsza / hjsyz, GetCopyrightForAllLayers = Map.sqsaa, text style m_fontRef / m_color = FontReference / m_colorRD,
         // SharedFont.ToPlatFont = ChartExtensions.ToFont, arrow line m_color = natja, SetSubNodeOwners = ChangeParentChartNode,
@@ -8973,7 +8973,7 @@ namespace ElvaRo.WinForms.Charting
 // = AddNonMovableItems; the view's m_drawRoundGraphRect(Inside) = natrb (natrc).
 // CalculateDraggedTitleLocationGDI = LightningChart.TitlesAndBackground CalculateTitlePosition (same steps; returns the engine point).
 // GDI device m_rdGDI = lmtlq (gtawf): GetClipRect dyckz, SetClipRect dycla, DrawRotatedStringBatch dyckv, DrawRotatedString(text, location, anchor, font, color, angle,
-// ref rect) dyckx; the title border style goes through ChartExtensions.ToBorderKind (as LanneRen.SeriesGdi/.40).
+// ref rect) dyckx; the title border style goes through ChartExtensions.ToBorderKind (as LanneRen.SeriesGdi/HorizontalBarsGdi).
 namespace ElvaRo.WinForms.Charting
 {
     using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// ChartTools' custom axis tick helpers: AxisBase.UpdateSortedCustomAxisTickList calls these three, ChartDrawing.Draw3DAxis
+// ChartTools' custom axis tick helpers: AxisBase.UpdateSortedCustomAxisTickList calls these three, LightningChart.Draw3DAxis
 // draws ticks from the tick list and the 3D walls draw grid lines from the grid list. FixDoubleValueToRange is called
 // by AxisBase.CoerceMajorDiv.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// IsChartReadyForImageCapture (SaveToStream tests it), MeasureText (the maps, the nags and ViewXY.10 call it) and
+// IsChartReadyForImageCapture (SaveToStream tests it), MeasureText (the maps, the nags and ViewXY.AxesLayout call it) and
 // MeasureTextPX (SegmentIndicator calls it). Names: rbjbe the text measurer, rbjaj/rbjak the DPI X/Y coefficients
 // (LanneRen.LayoutAndGradients:108 sets rbjak = DpiYFactor).
 using System.Diagnostics;

@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.Charting
 			get { return m_currentDeviceType; }
 		}
 
-		// Design mode (rbjoc: LC.5:157 hands it to the engine options, the evaluation nag halves its image and the
+		// Design mode (rbjoc: LightningChart.Engine and LightningChart.FrameLoop hand it to the engine options, the evaluation nag halves its image and the
 		// design-time hints show under it): a call from another thread counts too.
 		internal bool IsDesignMode()
 		{

@@ -2,7 +2,7 @@
 // LanneRen_MouseWheel, the preview keyboard handlers and the chart counters (Dispose calls the count update
 // through the type, so it is static here, as TotalChartCountChanged is). Dispose(bool) unhooks the same handlers.
 // Names: m_bUpdateRenderOptions the device-create-pending flag, rblum/rbluo the round graph rectangles,
-// GetMarginsRectangle (LanneRen.ViewXYRendering:234, LC.10:386), ScrollBarBase.HandleKey (key, event type, modifiers).
+// GetMarginsRectangle (LanneRen.ViewXYRendering:234, LightningChart.SmithAndViewXY:386), ScrollBarBase.HandleKey (key, event type, modifiers).
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -1,4 +1,4 @@
-// YAxisDrawItem, the per-axis label state of the Y-axis pass DrawYAxesGDI (LightningChart.40.cs), which
+// YAxisDrawItem, the per-axis label state of the Y-axis pass DrawYAxesGDI (LightningChart.DrawYAxesGDI.cs), which
 // declares it, fills its fields and calls DrawEndLabel for the axis minimum and maximum: the 4-argument end-label
 // form with a 2-argument overlap delegate, a ref layout and a ref label list. The pixel comes from
 // ValueToCoordNonDPI, the text from DoFormatLabelValue or the end-point format, and the label is made as

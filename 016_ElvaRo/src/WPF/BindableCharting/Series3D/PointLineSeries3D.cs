@@ -1,5 +1,5 @@
 // PointLineSeries3D: the same 3D draw-data scheme as the engine, View3DBase.Point3DToCoordW
-// and LightningChart.Series3D/.16; its members carry the names those callers read.
+// and LightningChart.Series3D/LineAndBarSeries3D; its members carry the names those callers read.
 using System;
 using System.Collections;
 using System.ComponentModel;

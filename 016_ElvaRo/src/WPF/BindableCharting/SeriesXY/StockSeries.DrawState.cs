@@ -11,7 +11,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 	using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
 
 	/// <summary>
-	/// The drawing state that the chart keeps on a stock series (LightningChart.HighLowSeries/.24/.25 build and draw it,
+	/// The drawing state that the chart keeps on a stock series (LightningChart.HighLowSeries/StockAndConstantLines build and draw it,
 	/// LanneRen.MarkersAndStockGdi the GDI drawing, the legend box its icons). Sweep page 0 keeps
 	/// one PagedDrawData per X axis range (GetAndAddActivePageIndex), sweep page 1 plain lists.
 	/// </summary>

@@ -1,4 +1,4 @@
-// StockSeries, with WPF colours. The drawing state that the chart keeps on the series (LanneRen.TicksAndGrids/.24/.27) is in
+// StockSeries, with WPF colours. The drawing state that the chart keeps on the series (LightningChart.StockAndConstantLines) is in
 // StockSeries.DrawState.cs.
 using System;
 using System.ComponentModel;

@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         // The WinForms axis colour is a System.Drawing.Color: AxisY/AxisX Construct and the theme code assign Drawing colours to it, and the trader sets AxisColor from its System.Drawing settings.
         internal System.Drawing.Color m_axisColorUI;
 
-        // Like m_axisColorUI a System.Drawing.Color (the WinForms UI colour; the theme code in LanneRen.ColorTheme/.7 assigns Drawing colours to it).
+        // Like m_axisColorUI a System.Drawing.Color (the WinForms UI colour; the theme code in LanneRen.ColorTheme/ApplyTheme assigns Drawing colours to it).
         internal System.Drawing.Color m_labelsFontColorUI;
 
         // The WinForms labels font is a System.Drawing.Font, as AxisRoundBase.LabelsFont and the trader's readers (.Name/.Size) have it.

@@ -20,7 +20,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 	public class AxisTickStyle : ChartNode
 	{
 		// Draw state that the chart reads under these names; the comments give the descriptive names.
-		// The chart's code names the tick's engine colour both natja (LanneRen.ColorTheme, LightningChart.Axis3D/.14) and m_colorRD (LanneRen.ApplyTheme):
+		// The chart's code names the tick's engine colour both natja (LanneRen.ColorTheme, LightningChart.Axis3D/XAxisDrawing) and m_colorRD (LanneRen.ApplyTheme):
 		// one field, m_colorRD, which SetColor keeps in step with m_colorUI; natja hands out a reference to it.
 		internal ref ElvaRo.RenderingDefinitions.ColorRD natja => ref m_colorRD;
 		/// <summary>

@@ -1,4 +1,4 @@
-// ImageLayer (series): the members the chart calls (ViewXY.SeriesQueries/.11/.16 list, dispose and re-parent it as a SeriesBaseXY; AxisY calls
+// ImageLayer (series): the members the chart calls (ViewXY.SeriesQueries/DrawDataAndDispose/Properties list, dispose and re-parent it as a SeriesBaseXY; AxisY calls
 // GetMinMaxValues; LanneRen.MainRender reads m_renderingOrder and calls rssno/rssnp = RebuildDrawData/Render). The image list ImageLayerImages is
 // ImageLayerDataManager (m_imageData/AveragePixelSize/Left..Bottom = m_images/m_unitsPerPixel/m_minX..m_maxY; State
 // LoadingImages/ConvertingImagesToTextures/TexturesConverted = ImagesAdded/Converting/Ready); LayerImageData m_bitmapData/m_texture =

@@ -80,7 +80,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[NonSerialized] internal int m_iPointCount;
 		internal override int natwq { get { return m_iPointCount; } set { m_iPointCount = value; } }
 
-		// The chart's drawing state on the series (LightningChart.LineSeriesDrawData/.17, LanneRen.MainRender/.30/.38), declared
+		// The chart's drawing state on the series (LightningChart.LineSeriesDrawData/HighLowRenderData, LanneRen.MainRender/LineSeriesLists/SeriesGdi), declared
 		// nowhere. Pass 0 is the axis's main page, pass 1 the sweeping page.
 		/// <summary>Line geometry per X-axis area (pass 0), and of pass 1.</summary>
 		// nauiq/nauiu read the spatial-index lists (m_listLineSpatialIndexes/m_listPointSpatialIndexes = m_ddLineList0/m_ddPointsList0, filled by GetSpatialIndexSlot).

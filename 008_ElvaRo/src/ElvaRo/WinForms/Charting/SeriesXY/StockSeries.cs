@@ -1,4 +1,4 @@
-// StockSeries, used by ViewXY, ZoomBar and the stock drawing in LightningChart.StockLinesAndBands/.19, LanneRen.LineSeriesLists/.31,
+// StockSeries, used by ViewXY, ZoomBar and the stock drawing in LightningChart.StockLinesAndBands/EventMarkers, LanneRen.LineSeriesLists/PersistentLayers,
 // and by the trader's TradingChart, SecondarySymbol, the Fibonacci tools and DataCursor; on the pattern of
 // PolygonSeries. The drawing state that the engine keeps on the series (naukx.., evlxa..) is in
 // StockSeries.Rendering.cs.

@@ -1,4 +1,4 @@
-// PointLineSeries3D in the DrawData form that the engine and the chart draw (LanneRen.WallsAndSeries3D/.12,
+// PointLineSeries3D in the DrawData form that the engine and the chart draw (LanneRen.WallsAndSeries3D/PointLineBarMesh3D,
 // View3DBase.PointAxesValuesObjectToCoordW); its members carry the names the callers read.
 using System;
 using System.Collections;

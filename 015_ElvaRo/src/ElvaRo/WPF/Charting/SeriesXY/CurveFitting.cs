@@ -1,4 +1,4 @@
-// CurveFitting: the least-squares polynomial fit behind PointLineSeries' regression line (CalculateRegression):
+// CurveFitting: the least-squares polynomial fit behind PointLineSeries' regression line (PointLineSeries.CreateRegressionCoefficients):
 // made from the X and Y values and the order (1 for a line fit), it leaves the fitted factors in m_aFactors,
 // m_aFactors[i] being the factor of x^i, which GetRegressionFactors hands out. The factors solve
 // the normal equations by Gaussian elimination with partial pivoting; an order above the number

@@ -1,5 +1,5 @@
 // IRealtimeShiftable: the XY series whose data scroll with the real-time X axis implement it; ViewXY leaves them
-// out when it is told to (ViewXY.11.cs).
+// out when it is told to (ViewXY.PropertyChanged.cs, FreeSeriesDrawDataOfAxisX).
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
 	/// <summary>

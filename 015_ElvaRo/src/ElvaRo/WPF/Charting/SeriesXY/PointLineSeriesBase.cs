@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal int rbnuy;
 		internal int[] rbnva;
 		internal int[] rbnvb;
-		// The chart's draw state on the series (LightningChart.Core, LanneRen.LegendEntryXY/.27/.28), with the plain names in the
+		// The chart's draw state on the series (LightningChart.Core, LanneRen.LegendEntryXY/HighLowAndErrorBars), with the plain names in the
 		// comments. Page 0 lists hold one PagedDrawData per X-axis range.
 		// The four draw data lists are this class's own hit-test lists (m_aLineAreas/AreaRects, m_aPointAreas/AreaRects)
 		// under the chart's names.

@@ -1,5 +1,5 @@
 // StockSeries, the drawing state that the chart keeps on the series (LanneRen.StockLinesBands builds and draws it
-// per pass, LanneRen.LegendEntryXY the legend icon, LanneRen.27 the GDI/vector drawing), with PagedDrawData per X-axis area.
+// per pass, LanneRen.LegendEntryXY the legend icon, LightningChart.SeriesGDI the GDI/vector drawing), with PagedDrawData per X-axis area.
 // Pass 0 is the axis's main page, pass 1 the sweeping page.
 using System;
 using System.Collections.Generic;

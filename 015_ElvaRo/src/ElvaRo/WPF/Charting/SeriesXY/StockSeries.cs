@@ -1,4 +1,4 @@
-// StockSeries. The drawing state that the chart keeps on the series (LanneRen.StockLinesBands/.24/.27) is in
+// StockSeries. The drawing state that the chart keeps on the series (LanneRen.StockLinesBands/LegendEntryXY) is in
 // StockSeries.Rendering.cs.
 using System;
 using System.ComponentModel;

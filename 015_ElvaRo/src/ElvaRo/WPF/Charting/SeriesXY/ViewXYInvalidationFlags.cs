@@ -1,5 +1,5 @@
 // ViewXYInvalidationFlags: SampleDataBlockSeries' SamplingFrequency, FirstSampleTimeStamp and Samples callbacks pass
-// it to SetProperty. The value is the change flag with which ViewXY frees a series' draw data (ViewXY.9:158
+// it to SetProperty. The value is the change flag with which ViewXY frees a series' draw data (ViewXY.PropertyChanged.cs:158
 // `(uCode & 32u) == 32u`, the flag SeriesBaseXY.OnPropertyChanged adds for style changes).
 namespace ElvaRo.WPF.Charting.SeriesXY
 {

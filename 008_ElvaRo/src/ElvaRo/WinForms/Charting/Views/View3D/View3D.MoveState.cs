@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal PointDouble3D m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
 
         // natxj, natxk, natxl: the zoom box draw data and its style (m_ddZoomBox, m_ddZoomBoxEdge,
-        // m_eZoomBoxStyle), set and read by View3D.DeviceButtons/.6 and LanneRen.Scene3D.
+        // m_eZoomBoxStyle), set and read by View3D.DeviceButtons/PanAndZoom and LanneRen.Scene3D.
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData natxj;
         [NonSerialized]

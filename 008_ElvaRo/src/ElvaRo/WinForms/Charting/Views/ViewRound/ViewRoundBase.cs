@@ -2354,7 +2354,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         [Description("The delegate to use for handlers that receive the Zoomed event.")]
         public delegate void ZoomedEventHandler(object sender, ZoomedRoundEventArgs e);
 
-        // Pre-render steps of the polar and Smith passes (LanneRen.LegendPieAndPolar/.18, ixkxl/ykdpm/...): UpdateViewItemCount and
+        // Pre-render steps of the polar and Smith passes (LanneRen.LegendPieAndPolar/SmithView, ixkxl/ykdpm/...): UpdateViewItemCount and
         // SetMarginClipping, which DrawPolarChart/DrawSmithChart call at these steps (MakePreRenderChecks/MarkDrawn are
         // ProcessSizingDirty/ClearZoomScaleDirty above).
         internal virtual bool UpdateViewItemCount()

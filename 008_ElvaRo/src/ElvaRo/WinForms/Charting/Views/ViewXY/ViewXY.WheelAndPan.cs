@@ -654,7 +654,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         #endregion
         #endregion
-        // CheckMouseMoveXAxis; ViewXY.DeviceMoved calls it as HandleMouseMoveAxisLabel.
+        // ViewXY.DeviceMoved calls it.
         private bool HandleXAxesInteraction(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, bool flag)
         {
             if (m_Chart == null)
@@ -749,7 +749,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             return handled;
         }
 
-        // GetItemUnderMouse; ViewXY.ButtonClicked/.6 call it as HandleAxisProportionResizing/HandleMouseMoveMap.
+        // ViewXY.ButtonClicked, ButtonDown and DeviceMoved call it.
         /// <summary>
         /// Records the map line or region under natiy.lmtfd on m_map. Returns true on any hit, or
         /// when the cursor has just left an item.

@@ -891,7 +891,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				}
 			}
 		}
-		// CheckMouseMoveYAxis; ViewXY.DeviceMoved calls it as HandleMouseMoveEnlargeMap.
+		// ViewXY.DeviceMoved calls it.
 		/// <summary>
 		/// Returns true when some Y axis is active or a dragged series can be dropped on one, and
 		/// returns false at once without natiy.

@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         [NonSerialized]
         internal IList<SeriesXY.SeriesBaseXY> natrf;
-        // natrg..natrl (natri aside): read by LanneRen.MainRender, ViewXY.ButtonUp/.5/.6/.14; the fields that follow m_listAllSeries (natrf): m_iLastYAxisCount,
+        // natrg..natrl (natri aside): read by LanneRen.MainRender, ViewXY.ButtonUp/ButtonDown/DeviceMoved/ParentAndMargins; the fields that follow m_listAllSeries (natrf): m_iLastYAxisCount,
         // m_iLastXAxisCount, m_bPanThresholdExceeded, m_iChartEventMarkerCount, m_iCursorCount.
         internal int natrg;
         internal int natrh;
