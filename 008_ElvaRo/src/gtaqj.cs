@@ -10,8 +10,7 @@ internal class gtaqj : gtanv
 	internal gtaqm apfki;
 
 	/// <summary>
-	/// Setting a new buffer disposes the previous one, even when the same instance is assigned
-	/// again.
+	/// Setting a new buffer disposes the previous one; assigning the same instance again keeps it.
 	/// </summary>
 	internal gtaqb jvakr
 	{
@@ -21,7 +20,7 @@ internal class gtaqj : gtanv
 		}
 		set
 		{
-			if (apfoh != null)
+			if (apfoh != null && apfoh != value)
 			{
 				apfoh.Dispose();
 			}

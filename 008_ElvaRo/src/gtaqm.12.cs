@@ -676,7 +676,6 @@ internal partial class gtaqm : RenderingEngineBase, gtast
 			}
 			throw new Exception(gtbbp.ljpln(61495) + filter.ToString() + gtbbp.ljpln(61456));
 		}
-		// Leaving Anisotropic is the only case here where Point and PE_NONE differ.
 		if (description.Filter == Filter.Anisotropic)
 		{
 			if (filter == TextureFilter.Anisotropic)
@@ -693,7 +692,7 @@ internal partial class gtaqm : RenderingEngineBase, gtast
 			}
 			if (filter == TextureFilter.Point)
 			{
-				return Filter.MinPointMagMipLinear;
+				return Filter.MinMagMipPoint;
 			}
 			throw new Exception(gtbbp.ljpln(61495) + filter.ToString() + gtbbp.ljpln(61456));
 		}

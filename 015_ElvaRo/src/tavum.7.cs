@@ -171,7 +171,7 @@ internal partial class tavum
 			if (filter == TextureFilter.Anisotropic) { return Filter.Anisotropic; }
 			if (filter == TextureFilter.Linear) { return Filter.MinPointMagLinearMipPoint; }
 			if (filter == TextureFilter.None) { return Filter.MinMagMipPoint; }
-			if (filter == TextureFilter.Point) { return Filter.MinPointMagMipLinear; }
+			if (filter == TextureFilter.Point) { return Filter.MinMagMipPoint; }
 			throw new Exception(tawgm.rbqwg(54495) + filter.ToString() + tawgm.rbqwg(54519));
 		}
 		return Filter.MinMagMipPoint;

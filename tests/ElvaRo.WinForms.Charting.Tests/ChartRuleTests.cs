@@ -492,5 +492,109 @@ namespace ElvaRo.WinForms.Charting.Tests
 				Assert.Equal(new[] { 40.0, 8, 310 }, new[] { max.X, max.Y, max.Z });
 			}
 		}
+
+		[Fact]
+		public void FreeformPointLineSeries_LoadFromCSV_ReadsWhatSaveToCSVWrote()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "freeform-points.csv");
+			using (LightningChart chart = NewXYChart())
+			{
+				ViewXY view = chart.ViewXY;
+				FreeformPointLineSeries saved = new FreeformPointLineSeries(view, view.XAxes[0], view.YAxes[0]);
+				saved.Points = new[] { new SeriesPoint(1, 2), new SeriesPoint(3, 4) };
+				Assert.True(saved.SaveToCSV(file, SeparatorCSV.Comma));
+
+				FreeformPointLineSeries loaded = new FreeformPointLineSeries(view, view.XAxes[0], view.YAxes[0]);
+				Assert.True(loaded.LoadFromCSV(file, SeparatorCSV.Comma));
+				Assert.Equal(2, loaded.m_iPointCount);
+				Assert.Equal(3, loaded.Points[1].X);
+				Assert.Equal(4, loaded.Points[1].Y);
+			}
+		}
+
+		[Fact]
+		public void SettingsAssignedBackToThemselves_KeepTheirContent()
+		{
+			// A property grid or a caller that edits the value it read writes the same object back.
+			using (LightningChart chart = NewXYChart())
+			{
+				AxisX axis = chart.ViewXY.XAxes[0];
+				List<ScaleBreak> breaks = axis.ScaleBreaks;
+				breaks.Add(new ScaleBreak(axis, 20, 30, 5));
+				axis.ScaleBreaks = breaks;
+				Assert.Single(axis.ScaleBreaks);
+				Assert.False(axis.ScaleBreaks[0].m_bIsDisposed);
+
+				var textStyle = new ElvaRo.WinForms.Charting.Annotations.AnnotationTextStyle();
+				Font font = new Font(FontFamily.GenericSansSerif, 12f);
+				textStyle.Font = font;
+				textStyle.Font = textStyle.Font;
+				Assert.Same(font, textStyle.Font);
+				// A disposed font throws here.
+				Assert.True(textStyle.Font.GetHeight() > 0);
+			}
+		}
+
+		[Fact]
+		public void Polar_CursorTitleColour_ForAnIntensityGridSeries_IsItsTitleColour()
+		{
+			using (LightningChart chart = ChartJobTests.NewChart(ActiveView.ViewPolar))
+			{
+				var view = chart.ViewPolar;
+				var grid = new ElvaRo.WinForms.Charting.SeriesPolar.IntensityGridSeriesPolar(view, view.Axes[0]);
+				grid.Title.Color = Color.Orange;
+				// The result table's title colour (DataCursor.cs), asked of the polar cursor.
+				MethodInfo foreColor = view.DataCursor.GetType().GetMethod("ForeColorDefinition", BindingFlags.NonPublic | BindingFlags.Instance);
+				Assert.Equal(grid.Title.m_color, foreColor.Invoke(view.DataCursor, new object[] { grid }));
+			}
+		}
+
+		[Fact]
+		public void View3D_HighlightedModel_BlendsFromItsOwnColour()
+		{
+			using (LightningChart chart = ChartJobTests.NewChart(ActiveView.View3D))
+			{
+				var model = new ElvaRo.WinForms.Charting.Views.View3D.MeshModel(chart.View3D);
+				chart.View3D.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = model;
+				// The material the 3D pass draws a model with under the mouse (simple highlighting).
+				MethodInfo highlight = typeof(LightningChart).GetMethod("GetHighlightedMaterial", BindingFlags.NonPublic | BindingFlags.Instance);
+				Type materialType = highlight.GetParameters()[0].ParameterType;
+				FieldInfo emissive = materialType.GetField("m_emissiveColor", BindingFlags.NonPublic | BindingFlags.Instance);
+				object plain = Activator.CreateInstance(materialType);
+				object red = Activator.CreateInstance(materialType);
+				emissive.SetValue(red, emissive.FieldType.GetMethod("FromArgb", new[] { typeof(int), typeof(int), typeof(int), typeof(int) }).Invoke(null, new object[] { 255, 200, 0, 0 }));
+
+				Assert.NotEqual(emissive.GetValue(highlight.Invoke(chart, new[] { plain, model })), emissive.GetValue(highlight.Invoke(chart, new[] { red, model })));
+			}
+		}
+
+		[Fact]
+		public void SmithGrid_NewOwner_MarksTheGridlinesForRebuild()
+		{
+			using (LightningChart chart = ChartJobTests.NewChart(ActiveView.ViewSmith))
+			{
+				var grid = new GridOptionsSmith(null);
+				grid.m_bIsGridlineSettingsDirty = false;
+				Assert.True(grid.ChangeParentChartNode(chart.ViewSmith));
+				Assert.True(grid.m_bIsGridlineSettingsDirty);
+			}
+		}
+
+		[Fact]
+		public void Map_FilesWithTheMapExtension_AreMapFiles()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "world.mcmf");
+			File.WriteAllBytes(file, new byte[4]);
+			try
+			{
+				MethodInfo isMapFile = typeof(ElvaRo.WinForms.Charting.Maps.Map).GetMethod("IsMapFile", BindingFlags.NonPublic | BindingFlags.Instance);
+				Assert.True((bool)isMapFile.Invoke(new ElvaRo.WinForms.Charting.Maps.Map(), new object[] { file }));
+				Assert.False((bool)isMapFile.Invoke(new ElvaRo.WinForms.Charting.Maps.Map(), new object[] { file + ".txt" }));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
 	}
 }

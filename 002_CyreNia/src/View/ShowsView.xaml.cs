@@ -25,10 +25,11 @@ namespace CyreNia.View {
         }
 
         /// <summary>
-        /// Tab in the value editor moves focus down rather than along the default tab order. The
-        /// key is left unhandled when no focused element exists or the move fails.
+        /// Tab in the value editor moves focus down rather than along the default tab order. It is
+        /// handled on key down, before the default tab navigation runs. The key is left unhandled
+        /// when no focused element exists or the move fails.
         /// </summary>
-        private void UIElement_OnPreviewKeyUp(object sender, KeyEventArgs e) {
+        private void UIElement_OnPreviewKeyDown(object sender, KeyEventArgs e) {
             if (e.Key == Key.Tab) {
                 TraversalRequest request = new TraversalRequest(FocusNavigationDirection.Down);
                 // Gets the element with keyboard focus.

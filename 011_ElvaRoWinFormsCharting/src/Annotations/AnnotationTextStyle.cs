@@ -57,11 +57,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
 			set
 			{
 				// The GDI font is rebuilt before the managed Font is swapped. A null value leaves
-				// the default font set by SetIfontArrow in place.
-				SetIfontArrow(ChartExtensions.ToFontInfo(value));
+				// the default font set by SetIfontArrow in place. The Font it already holds is
+				// kept as it is.
+				if(value == null || value != m_ifontRef)
+					SetIfontArrow(ChartExtensions.ToFontInfo(value));
 				if(value != null)
 				{
-					if(m_ifontRef != null)
+					if(m_ifontRef != null && m_ifontRef != value)
 					{
 						// The old Font is disposed before the new one is kept, since this style
 						// owns the Font it holds.

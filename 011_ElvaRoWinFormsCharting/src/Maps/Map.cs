@@ -3233,7 +3233,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 return false;
             }
 
-            return fileName.Substring(fileName.Length - 3).ToLower().Equals(".mcmf", System.StringComparison.OrdinalIgnoreCase);
+            return fileName.Substring(fileName.Length - 5).ToLower().Equals(".mcmf", System.StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>

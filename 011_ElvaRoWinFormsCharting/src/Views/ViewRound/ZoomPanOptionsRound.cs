@@ -67,12 +67,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             base.Dispose(disposing);
         }
 
-        [OnDeserialized]
-        private void OnDeserialized(StreamingContext sc)
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext sc)
         {
             // The static default is reset here because a [NonSerialized] static field is never
             // restored by deserialization, so the instance padding would otherwise pick up
-            // whatever another instance left in the shared default.
+            // whatever another instance left in the shared default. This runs before the saved
+            // fields are read, so a saved padding replaces it.
             ZoomPanOptionsRound.defaultZoomPadding = new Padding(30);
             m_ppZoomPadding = ZoomPanOptionsRound.defaultZoomPadding;
         }

@@ -947,9 +947,9 @@ namespace ElvaRo.WPF.BindableCharting
 
 			RenderOnSaveSurfaceWPF(width, height);
 
-			// The wait lasts only 1 ms. If the render has not finished by then, the chart layout
-			// is restored and false is returned, while the restore values stay stored for later
-			// use.
+			// The wait lasts only 1 ms. If the render has not finished by then, false is returned
+			// and the restore values stay stored: the next frame saves the file and restores the
+			// chart layout.
 			if (!m_eventWaitForRenderToFinish.WaitOne(1))
 			{
 				// The rendering operation did not finish in time.
@@ -967,13 +967,6 @@ namespace ElvaRo.WPF.BindableCharting
 					FileName = fileName,
 					AntialiasOptions = antialiasOptions,
 				};
-
-
-				// Perform restoration right away.
-				m_viewXY.m_map.m_drawOptimization = oldDrawOptimization;
-				FinishChangedSizeRendering(currentWidth, currentHeight,
-					oldMargin,
-					chartUpdateType, needToStartDrawTimer);
 
 				return false;
 			}

@@ -121,10 +121,12 @@ namespace ElvaRo.RenderingEngine.DirectX
 
         private void UpdateIndexBuffer(ref gtaqf mesh)
         {
-            // The dirty flag is read and cleared before the null check, so a null mesh throws here.
+            if (mesh == null) return;
+            // The dirty flag is read and cleared before the index checks, so empty index data is
+            // not retried on every frame.
             bool dirty = mesh.wscah;
             mesh.wscah = false;
-            if (mesh == null || mesh.apfmv == null || mesh.apfmv.Length <= 1) return;
+            if (mesh.apfmv == null || mesh.apfmv.Length <= 1) return;
             // Size in bytes assumes 4-byte indices, for example 300 indices need 1200 bytes. A
             // buffer at least this large is reused. A smaller one is released and replaced.
             int num = mesh.apfmv.Length * 4;

@@ -364,11 +364,11 @@ namespace ElvaRo.WinForms.Charting
 		
 		internal override bool ChangeParentChartNode(IChartNodeInt owner)
 		{
-			// Keeps the dirty flag from before the base call; the result of the base call is then
-			// overwritten at 989 unless a child reports a change.
+			// Keeps the dirty flag from before the base call, and adds the base call's result and
+			// any child's change to it.
 			bool couldBeTrue = this.m_bIsGridlineSettingsDirty;
 
-			this.m_bIsGridlineSettingsDirty |= base.ChangeParentChartNode(owner);
+			couldBeTrue |= base.ChangeParentChartNode(owner);
 			
 		
 			if (m_CustomGridVals != null)

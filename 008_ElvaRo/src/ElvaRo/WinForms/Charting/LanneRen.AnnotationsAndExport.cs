@@ -950,8 +950,8 @@ namespace ElvaRo.WinForms.Charting
 			lmtis = fileName;
 			lmtiu = antialiasOptions;
 
-			// The map's draw optimization is switched off for the export. It is put back on both
-			// the success and the timeout path.
+			// The map's draw optimization is switched off for the export. It is put back on the
+			// success path here, and on the timeout path by the frame that finishes the export.
 			Map.RenderingOptimization drawOptimization = m_viewXY.m_map.m_drawOptimization;
 			m_viewXY.m_map.m_drawOptimization = Map.RenderingOptimization.None;
 
@@ -962,7 +962,8 @@ namespace ElvaRo.WinForms.Charting
 			OnResizeInner(width, height, false);
 
 			// Waits only 1 ms for the render to signal lmtir. If it has not arrived, the request
-			// is stored in lmtiy, the old size is restored at once, and the method returns false.
+			// is stored in lmtiy and the method returns false; the next frame saves the file and
+			// restores the old size.
 			if (lmtir.WaitOne(1))
 			{
 				if (!gdiRendering)
@@ -992,10 +993,6 @@ namespace ElvaRo.WinForms.Charting
 					ydfwf = fileName,
 					ydfwg = antialiasOptions
 				};
-
-				m_viewXY.m_map.m_drawOptimization = drawOptimization;
-
-				ibiiy(currentWidth, currentHeight, margins, updateType, timerWasRunning);
 			}
 
 			return false;

@@ -40,9 +40,7 @@ namespace ElvaRo.WinForms.Charting
                 var highlighted = new RenderingEngine.RenderingEngineBase.Material();
                 highlighted.m_ambientColor = material.m_ambientColor;
                 highlighted.m_diffuseColor = material.m_diffuseColor;
-                // The blend starts from the new material's own default value for this slot, not
-                // from the source material's; only the other slots are copied from the source.
-                highlighted.m_emissiveColor = highlighted.m_emissiveColor.CalculateGradient(highlightColor, 50d);
+                highlighted.m_emissiveColor = material.m_emissiveColor.CalculateGradient(highlightColor, 50d);
                 highlighted.m_fSpecularPower = material.m_fSpecularPower;
                 highlighted.m_specularColor = material.m_specularColor;
                 return highlighted;

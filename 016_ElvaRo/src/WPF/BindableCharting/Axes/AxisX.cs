@@ -4755,8 +4755,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 double coveredBegin = double.MaxValue;
                 double coveredEnd = double.MinValue;
                 // The old user breaks are disposed before the mode and scale checks, so an
-                // assignment that throws still leaves the axis with an empty break list.
-                if (m_listScaleBreaksFromUser != null)
+                // assignment that throws still leaves the axis with an empty break list. The list
+                // assigned back to itself keeps its breaks.
+                if (m_listScaleBreaksFromUser != null && m_listScaleBreaksFromUser != value)
                 {
                     foreach (ScaleBreak scaleBreak in m_listScaleBreaksFromUser)
                     {

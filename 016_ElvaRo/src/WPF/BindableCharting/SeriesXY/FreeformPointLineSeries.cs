@@ -1509,7 +1509,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     ChartTools.CSVLoadHelperMethod lineParser = new ChartTools.CSVLoadHelperMethod((string line) =>
                     {
                         string[] values = line.Split(new char[] { valueSeparator });
-                        if (values.Length != 4)
+                        if (values.Length != 2)
                         {
                             return false;
                         }

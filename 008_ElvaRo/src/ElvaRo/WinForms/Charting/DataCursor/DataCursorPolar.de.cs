@@ -647,8 +647,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             var seriesRoundItemsBase = series as ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase;
             if (seriesRoundItemsBase != null)
             {
-                // This cast assumes any round item passed here is a SeriesBasePolar.
-                return (series as SeriesBasePolar).m_title.m_color;
+                return seriesRoundItemsBase.m_title.m_color;
             }
 
             return this.m_Configure.m_AngleLabelBorderColor;

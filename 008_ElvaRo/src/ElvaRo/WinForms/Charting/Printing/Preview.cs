@@ -729,7 +729,6 @@ namespace ElvaRo.WinForms.Charting.Printing
         {
             this.printer.RasterExport = this.bitmapRadioButton.Checked;
             this.printer.UpdatePageSettings(pageSettings);
-            PrintButton_Click(null, null);
         }
 
         private void StoreTexts()

@@ -2964,7 +2964,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     bool failed = !ChartTools.ReadCsvFile(file, separator, (string line) =>
                     {
                         string [] aLine = line.Split(oSeparator);
-                        if (aLine.Length != 4)
+                        if (aLine.Length != 2)
                         {
                             return false;
                         }

@@ -204,12 +204,13 @@ namespace ElvaRo.WPF.Charting.Annotations
             set
             {
                 // The value is dereferenced before the null check, so a null font does not reach
-                // the fallback branch.
-                this.SetFontConstruction(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(value));
+                // the fallback branch. The font it already holds is kept as it is.
+                if (value == null || value != this.FontInternal)
+                    this.SetFontConstruction(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(value));
                 if (value != null)
                 {
                     // The previous font is disposed before the new one is stored and owned.
-                    if (this.FontInternal != null)
+                    if (this.FontInternal != null && this.FontInternal != value)
                     {
                         this.FontInternal.Dispose();
                     }

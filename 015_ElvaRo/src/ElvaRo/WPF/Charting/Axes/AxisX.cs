@@ -4829,8 +4829,9 @@ namespace ElvaRo.WPF.Charting.Axes
                     return;
                 }
 
-                // Clear the previous and set the new ones.
-                if (m_listScaleBreaksFromUser != null)
+                // Clear the previous and set the new ones; the list assigned back to itself keeps
+                // its breaks.
+                if (m_listScaleBreaksFromUser != null && m_listScaleBreaksFromUser != value)
                 {
                     foreach (ScaleBreak item in m_listScaleBreaksFromUser)
                     {

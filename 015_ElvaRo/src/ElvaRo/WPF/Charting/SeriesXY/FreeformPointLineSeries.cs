@@ -3156,10 +3156,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					if (ChartTools.ReadCsvFile(file, separator, lineArgs => {
 
 						var values = lineArgs.Split(csvCharSeparator);
-						// A point line is accepted only with exactly four fields, and only the
-						// first two are read as X and Y. A line that fails this check is rejected
-						// by the reader.
-						if (values.Length != 4) return false;
+						// A point line is accepted only with the two fields SaveToCSV writes, X and
+						// Y. A line that fails this check is rejected by the reader.
+						if (values.Length != 2) return false;
 
 						var point = new SeriesPoint();
 						point.X = ConvertStringToDouble(values[0]);

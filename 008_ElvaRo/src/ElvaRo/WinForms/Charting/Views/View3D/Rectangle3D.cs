@@ -735,9 +735,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void OnDeserialized(System.Runtime.Serialization.StreamingContext ctx)
         {
             // Texture ids and image bits are not serialized. After loading, the id is reset so
-            // that no stale device resource is referenced and the next build uploads the image
-            // again.
+            // that no stale device resource is referenced, the bits are rebuilt from the saved
+            // image, and the next build uploads the image again.
             m_idMaterialID = -1;
+            SetImage(m_image);
             m_bDirty = true;
         }
 

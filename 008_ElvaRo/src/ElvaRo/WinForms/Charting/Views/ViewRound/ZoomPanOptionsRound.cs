@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
     public class ZoomPanOptionsRound : ZoomPanOptionsBase
     {
         /// <summary>
-        /// Default zoom padding is 30 on every side; deserialization resets it to this same value.
+        /// Default zoom padding is 30 on every side; deserialization starts from this same value.
         /// </summary>
         internal Padding m_ppZoomPadding = new Padding(30);
         internal bool m_mouseWheelZooming = true;
@@ -58,11 +58,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             base.Dispose(disposing);
         }
 
-        [OnDeserialized]
+        [OnDeserializing]
         private void ViewFirstTime(System.Runtime.Serialization.StreamingContext sc)
         {
-            // Runs after deserialization and overwrites any deserialized padding with 30 on every
-            // side, so a custom ZoomPadding does not survive a serialize/deserialize round trip.
+            // Runs before the saved fields are read, so a saved ZoomPadding replaces this default
+            // of 30 on every side.
             m_ppZoomPadding = new Padding(30);
         }
 
