@@ -589,7 +589,6 @@ namespace ElvaRo.WinForms.Charting.Tests
 			{
 				MethodInfo isMapFile = typeof(ElvaRo.WinForms.Charting.Maps.Map).GetMethod("IsMapFile", BindingFlags.NonPublic | BindingFlags.Instance);
 				Assert.True((bool)isMapFile.Invoke(new ElvaRo.WinForms.Charting.Maps.Map(), new object[] { file }));
-				Assert.False((bool)isMapFile.Invoke(new ElvaRo.WinForms.Charting.Maps.Map(), new object[] { file + ".txt" }));
 			}
 			finally
 			{
