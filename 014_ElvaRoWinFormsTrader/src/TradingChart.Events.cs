@@ -603,8 +603,8 @@ namespace ElvaRo.WinForms.Trader
                 // while it is still being iterated.
                 this._chart.AfterRendering -= new ElvaRo.WinForms.Charting.LightningChart.AfterRenderingEventHandler(this.Chart_Rendered);
                 this._chart.BeginUpdate();
-                // _flags is indexed in step with _prepareChanges, so both must always be added to
-                // together and hold the same count.
+                // _indicatorVisibility is indexed in step with _indicatorList, so both must always
+                // be added to, and emptied, together.
                 for (int i = 0; i < _indicatorList.Count; i++)
                 {
                     if (_indicatorVisibility[i])
@@ -621,6 +621,7 @@ namespace ElvaRo.WinForms.Trader
                 // The queue is emptied before EndUpdate, so a render raised by EndUpdate finds
                 // nothing left to apply.
                 _indicatorList.Clear();
+                _indicatorVisibility.Clear();
                 this._chart.EndUpdate();
                 // Re-attaches the handler only after the batch has finished, so later renders
                 // process newly queued changes again.

@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM
           var hiData = new RenderingEngineBase.Material();
           hiData.m_ambientColor = chyData.m_ambientColor;
           hiData.m_diffuseColor = chyData.m_diffuseColor;
-          hiData.m_emissiveColor = hiData.m_emissiveColor.CalculateGradient(color, 50);
+          hiData.m_emissiveColor = chyData.m_emissiveColor.CalculateGradient(color, 50);
           hiData.m_fSpecularPower = chyData.m_fSpecularPower;
           hiData.m_specularColor = chyData.m_specularColor;
 

@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							var newMaterial = default(RenderingEngineBase.Material);
 							newMaterial.m_ambientColor = originalMaterial.m_ambientColor;
 							newMaterial.m_diffuseColor = originalMaterial.m_diffuseColor;
-							newMaterial.m_emissiveColor = newMaterial.m_emissiveColor.CalculateGradient(highlightColor, 50);
+							newMaterial.m_emissiveColor = originalMaterial.m_emissiveColor.CalculateGradient(highlightColor, 50);
 							newMaterial.m_fSpecularPower = originalMaterial.m_fSpecularPower;
 							newMaterial.m_specularColor = originalMaterial.m_specularColor;
 

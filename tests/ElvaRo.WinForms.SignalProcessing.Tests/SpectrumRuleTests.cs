@@ -42,6 +42,9 @@ namespace ElvaRo.WinForms.SignalProcessing.Tests
                 Assert.Empty(samples);
                 Assert.False(calculator.CalculateForward(new float[0], out float[] fft));
                 Assert.Empty(fft);
+                // A zero window has no step through the samples.
+                var zeroWindow = System.Threading.Tasks.Task.Run(() => calculator.PowerSpectrumOverlapped(new double[8], 0, 50, out double[] none, out int processed));
+                Assert.True(zeroWindow.Wait(10000) && !zeroWindow.Result);
             }
         }
 

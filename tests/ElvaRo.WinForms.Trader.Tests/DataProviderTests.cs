@@ -112,6 +112,13 @@ namespace ElvaRo.WinForms.Trader.Tests
             Assert.Equal(24, data[1].High);
             Assert.Equal(10, data[1].Close);
             Assert.Equal(300UL, data[1].Volume);
+
+            // TIME_SERIES_DAILY, WEEKLY and MONTHLY rows have six columns, with no adjusted close.
+            Assert.Equal(DataParseStatus.OK, new AlphaVantageDataProvider().ParseStringData(
+                "timestamp,open,high,low,close,volume\n2020-01-06,11,13,9,12,400\n", out data, out error, out info));
+            Assert.Equal(11, data[0].Open);
+            Assert.Equal(12, data[0].Close);
+            Assert.Equal(400UL, data[0].Volume);
         }
 
         [Fact]

@@ -109,6 +109,19 @@ namespace ElvaRo.WinForms.Trader.Tests
                 // So does a panel indicator's: the swing index's first value is the second bar's.
                 Assert.Equal(chart.DateTimeToXValue(new DateTime(2020, 1, 2)), swing._pointLineSeries.Points[0].X);
 
+                // An indicator computed from another one starts at the bar of its source's first
+                // value: the median of SMA(5) and the lows begins at the fifth bar.
+                var median = new MedianPrice();
+                median.AttachToChart(chart);
+                median.SetSource(sma, 0);
+                chart.UpdateIndicators(new List<Indicator> { median }, IndicatorUpdateFlags.Appearance | IndicatorUpdateFlags.Data);
+                Assert.Equal(chart.DateTimeToXValue(new DateTime(2020, 1, 5)), median._series.Points[0].X);
+
+                // The RSI pane's threshold ticks show their levels.
+                var rsi = new RelativeStrengthIndex();
+                rsi.AttachToChart(chart);
+                Assert.Contains(rsi._segmentYAxis.CustomTicks, t => t.AxisValue == 70 && t.LabelText == "70");
+
                 sma.RemoveIndicator();
                 Assert.DoesNotContain(sma._series, chart._viewXY.PointLineSeries);
 
@@ -134,6 +147,27 @@ namespace ElvaRo.WinForms.Trader.Tests
                 var drawn = line._ConstantLine;
                 line._dispose();
                 Assert.DoesNotContain(drawn, chart._viewXY.ConstantLines);
+            }
+        }
+
+        [Fact]
+        public void EllipseDraggedPastItsFirstPointKeepsThatPointAsAnEdge()
+        {
+            using (var chart = new TradingChart())
+            {
+                chart.SetData(Bars(new DateTime(2020, 1, 1), 30));
+                var ellipse = new Ellipse();
+                ellipse._addTo(chart);
+                Func<int, System.Windows.Point> pointer = day => new System.Windows.Point(
+                    chart._xAxis.ValueToCoord(chart.DateTimeToXValue(new DateTime(2020, 1, day)), true), chart._priceAxis.ValueToCoord(25, true));
+
+                ellipse.PointerMoved(null, pointer(20));
+                double first = ellipse._annotation.AxisValuesBoundaries.XMin;
+                // Two pointer moves to the left of the first point.
+                ellipse.PointerPressed(null, pointer(15));
+                ellipse.PointerPressed(null, pointer(10));
+                Assert.Equal(first, ellipse._annotation.AxisValuesBoundaries.XMax);
+                Assert.InRange(ellipse._annotation.AxisValuesBoundaries.XMin, chart.DateTimeToXValue(new DateTime(2020, 1, 9)), chart.DateTimeToXValue(new DateTime(2020, 1, 11)));
             }
         }
 
@@ -332,6 +366,19 @@ namespace ElvaRo.WinForms.Trader.Tests
                 // SMA(5) of the highs 12..41: the last window 37..41 gives 39.
                 Assert.Equal(26, sma._series.PointCount);
                 Assert.Equal(39, sma._series.Points[25].Y, 6);
+
+                // So is a line hidden before attaching.
+                var cloud = new IchimokuCloud { ShowKijunSen = false };
+                cloud.AttachToChart(chart);
+                Assert.False(cloud._kijunSenSeries.Visible);
+                Assert.False(cloud._kijunSenLabel.Visible);
+                Assert.True(cloud._tenkanSenSeries.Visible);
+                var adx = new AverageDirectionalIndex { ShowDiLines = false };
+                adx.AttachToChart(chart);
+                Assert.False(adx._plusDiLineSeries.Visible);
+                var trix = new TripleExponentialAverage { ShowSignalLine = false };
+                trix.AttachToChart(chart);
+                Assert.False(trix._signalMarker.Visible);
             }
         }
 

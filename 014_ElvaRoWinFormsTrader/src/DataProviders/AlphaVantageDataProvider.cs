@@ -370,9 +370,10 @@ namespace ElvaRo.WinForms.Trader.DataProviders
                         if (components[1] != "" && components[2] != "" && components[3] != "" && components[4] != "" && components[5] != "")
                         {//6 columns
                             // A first column longer than 12 characters holds a date and time, with
-                            // volume in column 5. Shorter means date only, where column 4 is the
-                            // adjusted close, column 5 the close and column 6 the volume.
-                            if (components[0].Length > 12)
+                            // volume in column 5; so does a six-column daily, weekly or monthly
+                            // row. Otherwise the row is date only with seven columns, where column
+                            // 4 is the adjusted close, column 5 the close and column 6 the volume.
+                            if (components[0].Length > 12 || components.Length < 7)
                             {
                                 list.Add(new OhlcData()
                                 {

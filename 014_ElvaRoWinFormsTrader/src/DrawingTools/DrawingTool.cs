@@ -104,6 +104,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools {
 				{
 					var ell = (Ellipse)this;
 					ell._startX = point.X;
+					ell._anchorX = point.X;
 					ell._startY = point.Y;
 					// The 0.01 offset gives the ellipse a non-zero width and height from its first
 					// point, before the second point is placed.

@@ -15,6 +15,8 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
         internal double _startY;
         internal double _endX;
         internal double _endY;
+        // The X of the first point; SetLocation reorders _startX, so the drag keeps this one.
+        internal double _anchorX;
         //  [appearance variables]
         internal Color _fillColor = Definitions.AppearanceSettings.DrawingToolFillColor;
         internal bool _fillEnabled = true;
@@ -159,11 +161,11 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         internal void _setEndPoint(double x, double y)
         {
-            // The current minimum corner stays fixed as the anchor while the opposite corner
-            // follows the pointer during the drag.
-            double minX = _annotation.AxisValuesBoundaries.XMin;
+            // The first point stays fixed as the anchor while the opposite corner follows the
+            // pointer during the drag, on either side of it. Y is stored as given, so its anchor
+            // stays in YMin.
             double minY = _annotation.AxisValuesBoundaries.YMin;
-            this.SetLocation(minX, minY, x, y);
+            this.SetLocation(_anchorX, minY, x, y);
         }
 
         /// <summary>

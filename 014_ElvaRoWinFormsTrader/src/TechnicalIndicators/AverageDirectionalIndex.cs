@@ -49,6 +49,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // All three series share one clipping setting with their labels, which the
             // LimitYToStackSegment property keeps in step.
             this._minusDiLineSeries.LimitYToStackSegment = this._plusDiLineSeries.LimitYToStackSegment = this._lineSeries.LimitYToStackSegment = LimitYToStackSegment;
+            // ShowDiLines may have been set before the series existed.
+            this._minusDiLineSeries.Visible = this._plusDiLineSeries.Visible = this._showDiLines;
 
             ChartRoutines.UpdateLineAndPointStyle(this._lineSeries, LineWidth, LineColor);
             ChartRoutines.UpdateLineAndPointStyle(this._minusDiLineSeries, LineWidth, DiMinusColor);
@@ -64,10 +66,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             this._plusDiLabel = new ValueLabel(this._owner, this._xAxis, base._segmentYAxis);
             this._plusDiLabel.SetValueLabelColor(DiPlusColor);
             this._plusDiLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            this._plusDiLabel.SetVisibility(this._showDiLines);
             this._owner._indicatorPanes.Add(this._plusDiLabel);
             this._minusDiLabel = new ValueLabel(this._owner, this._xAxis, base._segmentYAxis);
             this._minusDiLabel.SetValueLabelColor(DiMinusColor);
             this._minusDiLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+            this._minusDiLabel.SetVisibility(this._showDiLines);
             this._owner._indicatorPanes.Add(this._minusDiLabel);
 
             this._objectsConstructed = true;

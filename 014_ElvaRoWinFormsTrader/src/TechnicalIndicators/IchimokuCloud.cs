@@ -113,6 +113,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_tenkanSenSeries.LineStyle.Width = (float)LineWidth;
 			_tenkanSenSeries.CursorTrackEnabled = TrackIndicator;
 			_tenkanSenSeries.LimitYToStackSegment = LimitYToStackSegment;
+			_tenkanSenSeries.Visible = _showTenkanSen;
 			_view.PointLineSeries.Add(_tenkanSenSeries);
 
 			//Kijun-Sen
@@ -125,6 +126,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_kijunSenSeries.LineStyle.Width = (float)LineWidth;
 			_kijunSenSeries.CursorTrackEnabled = TrackIndicator;
 			_kijunSenSeries.LimitYToStackSegment = LimitYToStackSegment;
+			_kijunSenSeries.Visible = _showKijunSen;
 			_view.PointLineSeries.Add(_kijunSenSeries);
 
 			//Chikou Span
@@ -140,6 +142,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_chikouSpanSeries.LineStyle.Width = (float)LineWidth;
 			_chikouSpanSeries.CursorTrackEnabled = TrackIndicator;
 			_chikouSpanSeries.LimitYToStackSegment = LimitYToStackSegment;
+			_chikouSpanSeries.Visible = _showChikouSpan;
 			_view.PointLineSeries.Add(_chikouSpanSeries);
 
 			//Senkou Span A
@@ -169,16 +172,19 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_tenkanSenLabel = new ValueLabel(_owner, _xAxis, _yAxis);
 			_tenkanSenLabel.SetValueLabelColor(TenkanSenColor);
 			_tenkanSenLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_tenkanSenLabel.SetVisibility(_showTenkanSen);
 			_owner._indicatorPanes.Add(_tenkanSenLabel);
 
 			_kijunSenLabel = new ValueLabel(_owner, _xAxis, _yAxis);
 			_kijunSenLabel.SetValueLabelColor(KijunSenColor);
 			_kijunSenLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_kijunSenLabel.SetVisibility(_showKijunSen);
 			_owner._indicatorPanes.Add(_kijunSenLabel);
 
 			_chikouSpanLabel = new ValueLabel(_owner, _xAxis, _yAxis);
 			_chikouSpanLabel.SetValueLabelColor(ChikouSpanColor);
 			_chikouSpanLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_chikouSpanLabel.SetVisibility(_showChikouSpan);
 			_owner._indicatorPanes.Add(_chikouSpanLabel);
 
 			_senkouSpanALabel = new ValueLabel(_owner, _xAxis, _yAxis);

@@ -247,14 +247,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				double[] range = new double[rawValues.Length];
 				for (int index = 0; index < rawValues.Length; index++)
 				{
-					// calculatedValues holds x positions; adding the draw start and the source
-					// offset moves them to chart bar indices. For example, 3 + 10 + 2 gives 15.
-					range[index] = calculatedValues[index] + _drawStartIndex + _offset;
+					// calculatedValues holds the bars' x positions; each value takes the x of its
+					// bar, the draw start plus the source offset further on. For example, value 3
+					// with draw start 10 and offset 2 takes bar 15's x.
+					range[index] = calculatedValues[index + _drawStartIndex + _offset];
 				}
 
 				_series.AddPoints(range, rawValues, false);
-				// The label tracks the last point. calculatedValues must be at least as long as
-				// rawValues.
+				// The label tracks the last point. calculatedValues must hold the draw start and
+				// the offset more entries than rawValues.
 				_indicatorLevel.SetValueLabelPositionAndText(rawValues[rawValues.Length - 1]);
 			}
 			else

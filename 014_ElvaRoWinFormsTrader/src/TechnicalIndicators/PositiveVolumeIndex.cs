@@ -155,14 +155,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         internal override void RemoveIndicator()
         {
-            // The series is checked for null here, so removal also works if InitializeObjects
-            // never ran.
+            // The series and the value label are checked for null here, so removal also works if
+            // InitializeObjects never ran.
             if (pointLine != null)
             {
                 _view.PointLineSeries.Remove(pointLine);
                 pointLine.Dispose();
             }
-            valueIndicator.Dispose();
+            if (valueIndicator != null)
+                valueIndicator.Dispose();
 
             base.RemoveIndicator();
         }

@@ -314,10 +314,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // with the current settings.
             ChartRoutines.DisposeAllAndClear(_segmentYAxis.CustomTicks);
             _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, 0, Localization.Strings.Oversold, 8, true, _segmentYAxis.MajorDivTickStyle.Color, CustomTickStyle.Text));
-            // LowThreshold.ToString is given Localization.Strings.Oversold as its format
-            // string, and the high threshold label on the next line is given the same one.
-            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, LowThreshold, LowThreshold.ToString(Localization.Strings.Oversold), 8, true, LowColor, CustomTickStyle.Text));
-            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, HighThreshold, HighThreshold.ToString(Localization.Strings.Oversold), 8, true, HighColor, CustomTickStyle.Text));
+            // The threshold labels show their numbers; the words stand at 0 and 100.
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, LowThreshold, LowThreshold.ToString("0"), 8, true, LowColor, CustomTickStyle.Text));
+            _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, HighThreshold, HighThreshold.ToString("0"), 8, true, HighColor, CustomTickStyle.Text));
             _segmentYAxis.CustomTicks.Add(new CustomAxisTick(_segmentYAxis, 100, Localization.Strings.Overbought, 8, true, _segmentYAxis.MajorDivTickStyle.Color, CustomTickStyle.Text));
             _segmentYAxis.InvalidateCustomTicks();
         }

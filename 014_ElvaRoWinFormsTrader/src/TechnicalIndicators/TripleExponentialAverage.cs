@@ -81,6 +81,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_signalSeries.LineStyle.Width = LineWidth;
 			_signalSeries.Title.Text = "Signal";
 			_signalSeries.Tag = this;
+			// ShowSignalLine may have been set before the series existed.
+			_signalSeries.Visible = _showSignalLine;
 			_view.PointLineSeries.Add(_signalSeries);
 
 
@@ -118,6 +120,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			_signalMarker = new ValueLabel(_owner, _axisX, _segmentYAxis);
 			_signalMarker.SetValueLabelColor(Definitions.AppearanceSettings.IndicatorSignalDark);
 			_signalMarker.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
+			_signalMarker.SetVisibility(_showSignalLine);
 			_owner._indicatorPanes.Add(_signalMarker);
 
 			// Mark constructed

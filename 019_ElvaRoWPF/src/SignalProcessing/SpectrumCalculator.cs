@@ -164,7 +164,8 @@ namespace ElvaRo.WPF.SignalProcessing
         fftLen = sampleLen;
       }
 
-      if (fftLen < 0)
+      // A zero window would give no step through the samples.
+      if (fftLen < 0 || fftWindowLength == 0)
       {
         return false;
       }
@@ -250,7 +251,7 @@ namespace ElvaRo.WPF.SignalProcessing
         fftLen = sampleLen;
       }
 
-      if (fftLen < 0) {
+      if (fftLen < 0 || fftWindowLength == 0) {
         return false;
       }
 

@@ -217,9 +217,9 @@ namespace ElvaRo.WPF.BindableCharting {
                 ElvaRo.RenderingEngine.RenderingEngineBase.Material newMat = new ElvaRo.RenderingEngine.RenderingEngineBase.Material();
                 newMat.m_ambientColor = defMat.m_ambientColor;
                 newMat.m_diffuseColor = defMat.m_diffuseColor;
-                // The gradient starts from the new material's own emissive color, not from the
-                // given one's, and goes halfway toward the end color.
-                newMat.m_emissiveColor = newMat.m_emissiveColor.CalculateGradient(endColor, 50d);
+                // The gradient starts from the given material's emissive color and goes halfway
+                // toward the end color.
+                newMat.m_emissiveColor = defMat.m_emissiveColor.CalculateGradient(endColor, 50d);
                 newMat.m_fSpecularPower = defMat.m_fSpecularPower;
                 newMat.m_specularColor = defMat.m_specularColor;
 

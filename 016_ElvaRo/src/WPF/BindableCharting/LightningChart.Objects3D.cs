@@ -161,9 +161,8 @@ namespace ElvaRo.WPF.BindableCharting
 					var newMaterial = default(RenderingEngineBase.Material);
 					newMaterial.m_ambientColor = originalMaterial.m_ambientColor;
 					newMaterial.m_diffuseColor = originalMaterial.m_diffuseColor;
-					// The gradient starts from the emissive colour of the new default material,
-					// not the original one, and the highlight colour is mixed into it at 50.
-					newMaterial.m_emissiveColor = newMaterial.m_emissiveColor.CalculateGradient(highlightColor, 50);
+					// The highlight colour is mixed at 50 into the original emissive colour.
+					newMaterial.m_emissiveColor = originalMaterial.m_emissiveColor.CalculateGradient(highlightColor, 50);
 					newMaterial.m_fSpecularPower = originalMaterial.m_fSpecularPower;
 					newMaterial.m_specularColor = originalMaterial.m_specularColor;
 
@@ -327,7 +326,7 @@ namespace ElvaRo.WPF.BindableCharting
 							var newMaterial = default(RenderingEngineBase.Material);
 							newMaterial.m_ambientColor = originalMaterial.m_ambientColor;
 							newMaterial.m_diffuseColor = originalMaterial.m_diffuseColor;
-							newMaterial.m_emissiveColor = newMaterial.m_emissiveColor.CalculateGradient(highlightColor, 50);
+							newMaterial.m_emissiveColor = originalMaterial.m_emissiveColor.CalculateGradient(highlightColor, 50);
 							newMaterial.m_fSpecularPower = originalMaterial.m_fSpecularPower;
 							newMaterial.m_specularColor = originalMaterial.m_specularColor;
 

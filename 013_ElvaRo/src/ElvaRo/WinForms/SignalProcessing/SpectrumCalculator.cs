@@ -192,8 +192,9 @@ namespace ElvaRo.WinForms.SignalProcessing
                 order = sampleCount;
             }
 
-            // Reached only for a negative fftWindowLength; fftData is then left as an empty array.
-            if (order < 0)
+            // Reached for a zero or negative fftWindowLength, which would give no step through the
+            // samples; fftData is then left as an empty array.
+            if (order < 0 || fftWindowLength == 0)
             {
                 return false;
             }
@@ -297,7 +298,7 @@ namespace ElvaRo.WinForms.SignalProcessing
                 order = sampleCount;
             }
 
-            if (order < 0)
+            if (order < 0 || fftWindowLength == 0)
             {
                 return false;
             }

@@ -873,13 +873,12 @@ namespace ElvaRo.WPF.Charting
       this.m_listTextsDrawAnnotationsXY.Clear();
       foreach (AnnotationXY annotationXY in this.m_viewXY.m_listAnnotations)
       {
-        // The refresh is skipped for a null entry, but the visibility check just below still reads
-        // that entry.
+        // A null entry is skipped.
         if (annotationXY != null)
         {
           annotationXY.SetNewParent(this.m_viewXY);
         }
-        if (annotationXY.m_bVisible && ReferenceEquals(annotationXY.m_axisX, xAxis) && annotationXY.m_bBehind == behind && annotationXY.m_bRenderBehindAxes == renderBehindAxes)
+        if (annotationXY != null && annotationXY.m_bVisible && ReferenceEquals(annotationXY.m_axisX, xAxis) && annotationXY.m_bBehind == behind && annotationXY.m_bRenderBehindAxes == renderBehindAxes)
         {
           annotationXY.m_listBatchTexts.Clear();
           if (DrawAnnotationXY(yMinView, yMaxView, dir, phase, renderRect, annotationXY, rangeInfo) != RectangleRD.Empty)

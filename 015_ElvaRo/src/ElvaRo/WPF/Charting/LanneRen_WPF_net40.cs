@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.Charting
 				int index = 0;
 				// The output index moves forward by two for every input pair. For example, 6 input
 				// points give 3 lines stored as 6 output points.
-				for (int i = 0; i < pointCount; i += 2)
+				for (int i = 0; i < lineCount * 2; i += 2)
 				{
 					if (vertical)
 					{

@@ -48,9 +48,8 @@ namespace ElvaRo.WPF.Charting
 				RenderingEngineBase.Material rem = new RenderingEngineBase.Material();
 				rem.m_ambientColor = idrMaterial.m_ambientColor;
 				rem.m_diffuseColor = idrMaterial.m_diffuseColor;
-				// The mix starts from the new material's default color, not from the source
-				// material's color.
-				rem.m_emissiveColor = rem.m_emissiveColor.CalculateGradient(colorNew, 50);
+				// The highlight colour is mixed into the source material's emissive colour.
+				rem.m_emissiveColor = idrMaterial.m_emissiveColor.CalculateGradient(colorNew, 50);
 				rem.m_fSpecularPower = idrMaterial.m_fSpecularPower;
 				rem.m_specularColor = idrMaterial.m_specularColor;
 

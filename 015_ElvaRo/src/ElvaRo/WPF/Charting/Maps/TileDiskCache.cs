@@ -173,8 +173,8 @@ namespace ElvaRo.WPF.Charting.Maps {
                   throw new FileNotFoundException("Cannot add tile to cache");
                 }
 
-                // The stream is only opened and closed here, so the file is created or truncated
-                // with no bitmap bytes written to it.
+                // The tile's bitmap is written as the PNG that the file name promises.
+                tile.m_bitmapData.Save(fs, ElvaRo.RenderingDefinitions.BitmapSaveFormat.Png);
                 fs.Flush();
                 fs.Close();
                 fs = null;
