@@ -270,7 +270,7 @@ namespace ElvaRo.WinForms.Trader
             set
             {
                 this._dataPacking = value;
-                this._stockSeries.Packing = _dataPacking ? Charting.StockSeriesPacking.Off : Charting.StockSeriesPacking.On;
+                this._stockSeries.Packing = _dataPacking ? Charting.StockSeriesPacking.On : Charting.StockSeriesPacking.Off;
             }
         }
 

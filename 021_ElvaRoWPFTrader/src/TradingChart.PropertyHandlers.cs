@@ -376,13 +376,12 @@ namespace ElvaRo.WPF.Trader
             if (chart.LightningChart1 == null) return;
             if ((bool)e.NewValue)
             {
-                // The flag is inverted: true here turns packing off and false turns it on, so this
-                // must stay in step with whichever property this handler is registered for.
-                chart.stockSeries.Packing = StockSeriesPacking.Disabled;
+                // True turns packing on, as the chart's initialization does.
+                chart.stockSeries.Packing = StockSeriesPacking.Enabled;
             }
             else
             {
-                chart.stockSeries.Packing = StockSeriesPacking.Enabled;
+                chart.stockSeries.Packing = StockSeriesPacking.Disabled;
             }
         }
         private static void LimitOhlcDataToStackSegmentPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

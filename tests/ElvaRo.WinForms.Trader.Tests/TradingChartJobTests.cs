@@ -86,6 +86,10 @@ namespace ElvaRo.WinForms.Trader.Tests
 
                 chart.PriceChartType = PriceChartType.Line;
                 Assert.False(chart._stockSeries.Visible);
+
+                // DataPacking turns the series' packing on, as the chart's initialization does.
+                chart.DataPacking = true;
+                Assert.Equal(StockSeriesPacking.On, chart._stockSeries.Packing);
             }
         }
         [Fact]
