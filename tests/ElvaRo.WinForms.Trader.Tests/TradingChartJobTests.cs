@@ -356,7 +356,7 @@ namespace ElvaRo.WinForms.Trader.Tests
         }
 
         [Fact]
-        public void ASourceSetBeforeAttachingIsKeptAndUsed()
+        public void SettingsMadeBeforeAttachingAreKeptAndUsed()
         {
             using (var chart = new TradingChart())
             {
@@ -371,7 +371,7 @@ namespace ElvaRo.WinForms.Trader.Tests
                 Assert.Equal(26, sma._series.PointCount);
                 Assert.Equal(39, sma._series.Points[25].Y, 6);
 
-                // So is a line hidden before attaching.
+                // So are lines hidden before attaching.
                 var cloud = new IchimokuCloud { ShowKijunSen = false };
                 cloud.AttachToChart(chart);
                 Assert.False(cloud._kijunSenSeries.Visible);
