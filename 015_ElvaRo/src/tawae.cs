@@ -3810,7 +3810,7 @@ internal class tawae : IDisposable
             }
             if (seriesInfo.ClipAreas != null && seriesInfo.ClipAreas[i] != null)
             {
-                rbhmh(seriesInfo.StencilClearColor);
+                rbhmh();
                 rbhmg(seriesInfo.Fill as tawab);
                 rbhmj(seriesInfo.ClipAreas[i] as tawab);
                 rbhmi();

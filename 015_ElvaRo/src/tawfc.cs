@@ -325,7 +325,9 @@ internal class tawfc : IDisposable
     {
         this.m_chart.m_RenderOnceAndSaveImage = false;
         this.m_chart.m_bRenderingViaDC = false;
-        if (this.rboji || this.m_bitmap == null)
+        // Read once: the capture below clears rboji, and the restore further down rests on it.
+        bool bitmapRebuilt = this.rboji || this.m_bitmap == null;
+        if (bitmapRebuilt)
         {
             if (this.rbojo)
             {
@@ -371,7 +373,7 @@ internal class tawfc : IDisposable
             this.m_chart.m_fillBackground = this.m_savedBackgroundFill;
             this.m_savedBackgroundFill = null;
         }
-        if ((this.rboji || this.m_bitmap == null) && this.rbojo)
+        if (bitmapRebuilt && this.rbojo)
         {
             // After a raster capture the render device is set back to the chart's own size. If
             // double resolution was used, the chart is also resized back to the width and height

@@ -410,7 +410,10 @@ internal class ChartPrinter : IDisposable
         m_chart.m_isPrinting = false;
         m_chart.m_vectorPrint = false;
 
-        if ((m_needsRender) || (m_bitmap == null))
+        // Read once: the capture below clears m_needsRender, and the restore further down rests
+        // on it.
+        bool bitmapRebuilt = (m_needsRender) || (m_bitmap == null);
+        if (bitmapRebuilt)
         {
             if (m_raster)
             {
@@ -482,7 +485,7 @@ internal class ChartPrinter : IDisposable
 
         // For raster pages the device goes back to the normal render size. A doubled high
         // resolution render is also shrunk back to the view's own margins.
-        if (((m_needsRender) || (m_bitmap == null)) && m_raster)
+        if (bitmapRebuilt && m_raster)
         {
             m_chart.m_rd.ResizeDevice(m_chart.m_renderWidth, m_chart.m_renderHeight, m_chart.m_deviceAntialiasing);
 

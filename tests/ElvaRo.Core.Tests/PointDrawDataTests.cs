@@ -34,6 +34,24 @@ namespace ElvaRo.Core.Tests
         }
 
         [Fact]
+        public void UpdatePointShapeDrawData_RectangleLinearDownBlends_AndSolidKeepsOneColor()
+        {
+            var engine = new ElvaRo.RenderingEngine11.RenderingEngine11();
+            var psd = new PointShapeData(Shape.Rectangle, 20, 20, 111, 222, 0, 0, 0f, 0f);
+            psd.gradientFillPoint = GradientFillPoint.Linear;
+            psd.gradientDirection = Direction.Down;
+            DrawData dd = null;
+            engine.UpdatePointShapeDrawData(ref dd, 100, 100, psd);
+            foreach (Vector2ColorInt p in ((DrawData11)dd).V2CI)
+                Assert.Equal(p.Y < 100 ? 111 : 222, p.Color);
+
+            psd.gradientFillPoint = GradientFillPoint.Solid;
+            dd = null;
+            engine.UpdatePointShapeDrawData(ref dd, 100, 100, psd);
+            Assert.All(((DrawData11)dd).V2CI, p => Assert.Equal(111, p.Color));
+        }
+
+        [Fact]
         public void MakeShapeListDrawData_RebuiltAsDots_DropsTheEarlierInstances()
         {
             var engine = new ElvaRo.RenderingEngine11.RenderingEngine11();

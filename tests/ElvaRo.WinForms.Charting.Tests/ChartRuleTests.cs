@@ -8,6 +8,7 @@ using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Series3D;
 using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.Views.View3D;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using Xunit;
 
@@ -473,6 +474,26 @@ namespace ElvaRo.WinForms.Charting.Tests
 			double d;
 			Assert.False(ChartTools.TextToDoubleNumber("abc", '.', out d));
 			Assert.True(double.IsNaN(d));
+		}
+
+		[Fact]
+		public void View3D_PredefinedCamera_HorizontalDragTurnsAboutTheNewViewsUpAxis()
+		{
+			// Top view, then the default angled view (pitch 20), then a horizontal drag of 0.1 as
+			// View3D's mouse handler hands it to the camera: the turn is about the vertical axis, so
+			// the pitch stays.
+			using (LightningChart chart = ChartJobTests.NewChart(ActiveView.View3D))
+			{
+				Camera3D camera = chart.View3D.Camera;
+				camera.SetPredefinedCamera(PredefinedCamera.TopPerspectiveXZ);
+				camera.SetPredefinedCamera(PredefinedCamera.Default);
+				var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+				MethodInfo begin = typeof(Camera3D).GetMethod("SetHoriz_TargetCoordinate", flags);
+				Type double2 = begin.GetParameters()[0].ParameterType;
+				begin.Invoke(camera, new[] { Activator.CreateInstance(double2, 0.0, 0.0), (object)1u });
+				typeof(Camera3D).GetMethod("SetHoriz_TargetCoordinateAfterDrag", flags).Invoke(camera, new[] { Activator.CreateInstance(double2, 0.1, 0.0), (object)1u });
+				Assert.Equal(20, camera.RotationX, 3);
+			}
 		}
 
 		[Fact]

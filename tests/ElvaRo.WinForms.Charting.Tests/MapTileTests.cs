@@ -160,5 +160,40 @@ namespace ElvaRo.WinForms.Charting.Tests
 				File.Delete(dbf);
 			}
 		}
+
+		[Fact]
+		public void RecordEncodingSelector_ShowsTheNamesInTheChosenEncoding()
+		{
+			// The dialog ShapefileReader opens for a layer's .dbf: one record whose 4-byte NAME holds
+			// "Ab" in UTF-16, previewed after the user picks Unicode.
+			string dbf = Path.Combine(Path.GetTempPath(), "names-" + Guid.NewGuid().ToString("N") + ".dbf");
+			try
+			{
+				using (BinaryWriter w = new BinaryWriter(File.Create(dbf)))
+				{
+					w.Write((byte)3); w.Write((byte)124); w.Write((byte)1); w.Write((byte)1);
+					w.Write(1); w.Write((short)(32 + 32 + 1)); w.Write((short)(1 + 4));
+					w.Write(new byte[20]);
+					byte[] name = new byte[11];
+					System.Text.Encoding.ASCII.GetBytes("NAME").CopyTo(name, 0);
+					w.Write(name); w.Write((byte)'C'); w.Write(new byte[4]); w.Write((byte)4); w.Write(new byte[15]);
+					w.Write((byte)0x0D);
+					w.Write((byte)' '); w.Write(System.Text.Encoding.Unicode.GetBytes("Ab"));
+					w.Write((byte)0x1A);
+				}
+				using (var selector = new RecordEncodingSelector(Path.ChangeExtension(dbf, ".shp"), "names"))
+				{
+					var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+					var encodings = (ComboBox)typeof(RecordEncodingSelector).GetField("comboBoxNameEncoding", flags).GetValue(selector);
+					var names = (ListBox)typeof(RecordEncodingSelector).GetField("listBoxRecordNames", flags).GetValue(selector);
+					encodings.SelectedItem = "Unicode";
+					Assert.Equal("Ab", (string)names.Items[0]);
+				}
+			}
+			finally
+			{
+				File.Delete(dbf);
+			}
+		}
 	}
 }

@@ -472,12 +472,13 @@ namespace ElvaRo
 
                         // Progress
                         drawData.rbflj += m4.Length;
-
-                        // Only non-null arrays advance the ring index and the write position.
-                        nDataArrayIndex++;
-                        if (nIndexAmount <= nDataArrayIndex)
-                            nDataArrayIndex = 0;
                     }
+
+                    // Every slot advances the ring index; only non-null arrays advance the write
+                    // position.
+                    nDataArrayIndex++;
+                    if (nIndexAmount <= nDataArrayIndex)
+                        nDataArrayIndex = 0;
                 }
 
                 // Unmap VRAM data.

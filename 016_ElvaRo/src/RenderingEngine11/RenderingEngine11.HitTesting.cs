@@ -680,9 +680,10 @@ namespace ElvaRo.RenderingEngine11
                             vertexCount = ndexLen;
                         }
 
-                        // In the textured path, the loop breaks as soon as vNdex + 2 reaches
-                        // vertexCount - 3, so the final triangle is never tested. For example,
-                        // with 9 vertices only the triangles starting at 0 and 3 are checked.
+                        // In the textured path, the loop stops once a triangle's first point lies
+                        // past the last whole triangle, so a trailing partial triangle is skipped.
+                        // For example, with 9 vertices the triangles starting at 0, 3 and 6 are
+                        // checked.
                         var lastTrianglePointIndex = vertexCount - 3; // last index of triangle first point
 
                         //note: 3 indexes = One point of triangle. We go through points by offsetting by 3
@@ -692,7 +693,7 @@ namespace ElvaRo.RenderingEngine11
                             int vNdex1 = vNdex + 1;
                             int vNdex2 = vNdex + 2;
 
-                            if (lastTrianglePointIndex <= vNdex2)
+                            if (lastTrianglePointIndex < vNdex0)
                                 break;
 
                             //next triangle optimization

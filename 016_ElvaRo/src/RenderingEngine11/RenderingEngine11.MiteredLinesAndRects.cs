@@ -767,7 +767,7 @@ namespace ElvaRo.RenderingEngine11
         /// <summary>
         /// Fills the inside of a rectangle given its corner vectors relative to centerPoint.
         /// aSectorVectors must hold at least 4 corners in the order produced by
-        /// TriangulateRectBorderList. Linear and discrete fills give two triangles with directional
+        /// TriangulateRectBorderList. Linear and solid fills give two triangles with directional
         /// colours. Any other fill type with two different colours gives a four-triangle fan from
         /// the centre.
         /// </summary>
@@ -780,15 +780,16 @@ namespace ElvaRo.RenderingEngine11
             int nPoints = 4;
 
             Vector2ColorInt[] polyRectOrderedColored = null;
-            // A downward linear fill and any discrete fill collapse to a single colour, color1.
-            if ((gradientFill == GradientFillPoint.Linear && gradientDirection == Direction.Down) || gradientFill == GradientFillPoint.Discrete)
+            // A linear fill with no direction and any solid fill collapse to a single colour,
+            // color1.
+            if ((gradientFill == GradientFillPoint.Linear && gradientDirection == Direction.None) || gradientFill == GradientFillPoint.Solid)
             {
                 endColor = startColor;
             }
 
             // Equal colours take the two-triangle path even for radial fill types, because a fan
             // would look the same.
-            if (gradientFill == GradientFillPoint.Linear || gradientFill == GradientFillPoint.Discrete || color1 == color2)
+            if (gradientFill == GradientFillPoint.Linear || gradientFill == GradientFillPoint.Solid || color1 == color2)
             {
                 int v0color, v1color, v2color;
                 int v3color, v4color, v5color;

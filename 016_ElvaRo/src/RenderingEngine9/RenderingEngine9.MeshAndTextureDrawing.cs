@@ -194,11 +194,10 @@ namespace ElvaRo.RenderingEngine9
                 // colours.
                 SetRenderState(RenderState.Lighting, false);
                 EngineMesh em = meshWireframe;
-                // ddd is taken from the first wireframe part only, so every wire part is drawn
-                // with that part's texture ID.
-                DrawData3DDirectX ddd = em.DrawData as DrawData3DDirectX;
                 while(em != null)
                 {
+                    // Each wire part is drawn with its own texture ID.
+                    DrawData3DDirectX ddd = em.DrawData as DrawData3DDirectX;
                     em.Material.material.m_emissiveColor = HighlightColor;
                     SetMaterial(em.Material.material);
                     SetTexture(0, ddd.TextureID);

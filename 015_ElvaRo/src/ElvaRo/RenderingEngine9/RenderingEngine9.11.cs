@@ -711,12 +711,10 @@ namespace ElvaRo.RenderingEngine9
 
                 ElvaRo.RenderingEngine.EngineMesh MeshPart = meshWireframe;
 
-                // The texture is taken once from the first wireframe part and reused for every
-                // part in the chain.
-                DrawData3DDirectX dd = (MeshPart.DrawData as DrawData3DDirectX);
-
                 while (MeshPart != null)
                 {
+                    // Each part in the chain is drawn with its own texture.
+                    DrawData3DDirectX dd = (MeshPart.DrawData as DrawData3DDirectX);
                     MeshPart.Material.material.m_emissiveColor = HighlightColor;
 
                     SetMaterial(MeshPart.Material.material);

@@ -797,9 +797,10 @@ namespace ElvaRo.RenderingEngine9
 						}
 						catch { }
 
+						// The technique is cleared while the native effect still exists.
+						rbeoc.Technique = null;
 						rbeoc.Dispose();
 					}
-					rbeoc.Technique = null;
 				}
 				if (rbepo != null)
 				{

@@ -94,10 +94,10 @@ namespace ElvaRo.WPF.BindableCharting
                     if (legendBoxRenderingSpecs.bShowLineSeriesCategory)
                         titles.Add(new TextWithDimensions(lb.m_strPointLineSeriesCategoryTitle, RectangleRD.Empty, true));
 
-                    // Every type after point-line is also collected only inside this block, so
-                    // when there are no point-line series, no bar, waterfall or surface series are
-                    // listed either; only the point-line heading, if enabled, is added.
-                    if (this.m_view3D.m_listPointLineSeries3D != null && this.m_view3D.m_listPointLineSeries3D.Count > 0)
+                    // Every type is collected inside this block, which the view's constructor
+                    // makes run by creating the point-line list; bar, waterfall and surface series
+                    // are listed whether or not there are point-line series.
+                    if (this.m_view3D.m_listPointLineSeries3D != null)
                     {
                         if (this.m_view3D.m_listPointLineSeries3D != null)
                         {

@@ -48,8 +48,8 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 if (OnDPIChanged != null)
                 {
-                    // The handler gets the monitor DPI as both its old and its new value. It can
-                    // clear allowDpiChangeInduceWindowResize to stop the resize below.
+                    // The handler gets the monitor DPI as both its X and its Y DPI. It can clear
+                    // allowDpiChangeInduceWindowResize to stop the resize below.
                     OnDPIChanged(this, m_fDPIFromMonitor, m_fDPIFromMonitor, ref allowDpiChangeInduceWindowResize);
                 }
                 if (allowDpiChangeInduceWindowResize)

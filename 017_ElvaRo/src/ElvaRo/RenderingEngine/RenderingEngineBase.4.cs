@@ -710,8 +710,8 @@ namespace ElvaRo.RenderingEngine
             unIndex_out[nIndexIndex++] = (uint)(nVertexIndex - 3);
             unIndex_out[nIndexIndex++] = (uint)(nVertexIndex - 2);
             unIndex_out[nIndexIndex++] = (uint)(nVertexIndex - 2);
-            unIndex_out[nIndexIndex++] = (uint)(nVertexIndex - 4);
             unIndex_out[nIndexIndex++] = (uint)(nVertexIndex - 1);
+            unIndex_out[nIndexIndex++] = (uint)(nVertexIndex - 4);
 
             //Y+
             current = nVertexIndex;

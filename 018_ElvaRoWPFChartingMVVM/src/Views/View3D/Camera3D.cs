@@ -796,9 +796,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             m_eOrientationMode = value;
 
-            // The drag axis is relocked under the new mode before the orientation is rebuilt.
-            LockPointerDeviceHorizRotationAxis();
+            // The drag axis is relocked under the new mode after the orientation is rebuilt, as
+            // the ZXY_Extrinsic lock reads the new view.
             UpdateViewOrientationParameters();
+            LockPointerDeviceHorizRotationAxis();
             ChildPropertyChanged(this, this, 0u, "");
         }
         #endregion
@@ -1411,10 +1412,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // The projection is rebuilt before the orientation. UpdateViewOrientationParameters
             // then forms the view-projection products with the new projection, not the previous
-            // one.
-            LockPointerDeviceHorizRotationAxis();
+            // one. The drag axis is locked last, from the new view.
             UpdateFOV();
             UpdateViewOrientationParameters();
+            LockPointerDeviceHorizRotationAxis();
         }
 
         /// <summary>

@@ -410,10 +410,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             ZoomPanOptions zpo = (ZoomPanOptions)d;
             zpo.m_rectangleZoomMode = (RectangleZoomMode)e.NewValue;
             zpo.CheckAspectRatioAndZoomModeForConflicts();
-            // This writes the direction-only mode back into RectangleZoomModeProperty. An
-            // About...ZoomOrigin value therefore becomes its plain direction in the property, and
-            // the callback runs again with that value and overwrites m_rectangleZoomMode.
-            zpo.SetCurrentValue(ZoomPanOptions.RectangleZoomModeProperty, zpo.GetRectangleZoomDirectionFromRectangleZoomMode());
         }
         static void AltEnabledChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

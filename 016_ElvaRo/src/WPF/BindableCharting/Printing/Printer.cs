@@ -292,7 +292,10 @@ namespace ElvaRo.WPF.BindableCharting.Printing
             m_chart.m_bCaptureImage = false;
             m_chart.m_bExporting = false;
 
-            if ((m_bReloadImage || m_bitmap == null) && this.m_bRenderAsBitmap == true)
+            // Read once: the capture below clears m_bReloadImage, and the restore further down
+            // rests on it.
+            bool bitmapReloaded = m_bReloadImage || m_bitmap == null;
+            if (bitmapReloaded && this.m_bRenderAsBitmap == true)
             {
                 System.Drawing.Bitmap image = null;
                 if (m_bitmap != null) { m_bitmap.Dispose(); }
@@ -336,7 +339,7 @@ namespace ElvaRo.WPF.BindableCharting.Printing
             }
             
      
-            if (m_bReloadImage || m_bitmap == null)
+            if (bitmapReloaded)
             {
                 if (this.m_bRenderAsBitmap == true)
                 {

@@ -126,9 +126,9 @@ namespace ElvaRo.WPF.Charting.Maps
             {
                 for (int i = 0; i < m_iRecordCount; i++)
                 {
-                    // The raw bytes of the name field are decoded as UTF-8 here, whatever encoding
-                    // is selected. m_iNameIndex must be a valid index for every record.
-                    listBoxRecordNames.Items.Add(System.Text.Encoding.UTF8.GetString(m_listRecords[i].ValuesRaw[m_iNameIndex]));
+                    // The raw bytes of the name field are decoded with the selected encoding, as the
+                    // reader decodes names. m_iNameIndex must be a valid index for every record.
+                    listBoxRecordNames.Items.Add(m_enc.GetString(m_listRecords[i].ValuesRaw[m_iNameIndex]));
                 }
             }
         }

@@ -235,7 +235,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }//End if (cursor_to_cur_min < lfCurMin)
                     }//End for (int i = 0; i < m_lineSegments_XPrimary.Count; i++)
                 }//End if (resultType == ResultTypeNotDefined && iAxisLookup == PrimaryAxis)
-            }//End lock (m_lockCursorResolverData)
 
             // This catches both a secondary lookup with no containing segment and a primary list
             // in which every segment was skipped.
@@ -247,6 +246,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }//End if (resultType == ResultTypeNotDefined)
 
             return SolveYCoordAtXCoord_Internal(x, resultType, iSegmentList);
+            }//End lock (m_lockCursorResolverData)
         }//End LineSeriesCoordinateSolveResult SolveYCoordAtXCoord(float x, bool useDIP)
 
         /// <summary>

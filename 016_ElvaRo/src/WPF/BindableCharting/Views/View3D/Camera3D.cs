@@ -578,8 +578,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             }
 
             m_eOrientationMode = value;
-            LockPointerDeviceHorizRotationAxis();
             RebuildViewMatrix();
+            LockPointerDeviceHorizRotationAxis();
             ChildPropertyChanged(this, this, 0u, "");
         }
 
@@ -824,10 +824,11 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             this.SetCurrentValue(Camera3D.ProjectionProperty, this.m_eProjection);
 
             // The view matrix is rebuilt last, so the combined matrices end up built from both new
-            // matrices. The orthographic projection already sees the new distance.
-            LockPointerDeviceHorizRotationAxis();
+            // matrices. The orthographic projection already sees the new distance. The drag axis
+            // is locked last, from the new view.
             RebuildProjectionMatrix();
             RebuildViewMatrix();
+            LockPointerDeviceHorizRotationAxis();
 
         }
 

@@ -795,9 +795,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             m_eOrientationMode = value;
 
-            // The drag axis is relocked under the new mode before the orientation is rebuilt.
-            LockPointerDeviceHorizRotationAxis();
+            // The drag axis is relocked under the new mode after the orientation is rebuilt, as
+            // the ZXY_Extrinsic lock reads the new view.
             UpdateViewOrientationParameters();
+            LockPointerDeviceHorizRotationAxis();
             ExecPropertyChanged(this, this, 0u, "");
         }
         #endregion
@@ -1407,10 +1408,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The projection is rebuilt before the orientation. UpdateViewOrientationParameters
             // then forms the view-projection products with the new projection, not the previous
-            // one.
-            LockPointerDeviceHorizRotationAxis();
+            // one. The drag axis is locked last, from the new view.
             UpdateFOV();
             UpdateViewOrientationParameters();
+            LockPointerDeviceHorizRotationAxis();
         }
 
         /// <summary>

@@ -577,8 +577,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (m_eOrientationMode != value)
             {
                 m_eOrientationMode = value;
-                LockPointerDeviceHorizRotationAxis();
                 Init_viewMatrix();
+                LockPointerDeviceHorizRotationAxis();
                 OnPropertyChanged(this, this, 0, "");
             }
         }        
@@ -829,12 +829,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     break;
             }
             // Recalculate affine transform matrices:
-            LockPointerDeviceHorizRotationAxis();
             // The projection is built first so that Init_viewMatrix combines the new view with the
             // new projection. Init_projMatrix alone would pair the new projection with the old
             // view matrix.
             Init_projMatrix();
             Init_viewMatrix();
+            // The ZXY_Extrinsic axis is read from the new viewMatrix.
+            LockPointerDeviceHorizRotationAxis();
         }
         #endregion Camera initializers
 

@@ -1143,9 +1143,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             SetCurrentValue(ProjectionProperty, m_eProjection);
 
 
-            LockPointerDeviceHorizRotationAxis();
             UpdateProjectionMatrix();
             UpdateViewMatrix();
+            LockPointerDeviceHorizRotationAxis();
 
         }
         #endregion
@@ -1356,11 +1356,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             m_eOrientationMode = newOrientationMode;
 
-            LockPointerDeviceHorizRotationAxis();
-
             // The stored angles are kept and reinterpreted under the new mode, so the camera can
             // turn when the mode changes.
             UpdateViewMatrix();            
+            LockPointerDeviceHorizRotationAxis();
             NotifyChanged(this, this, 0u, "");
         }
 
