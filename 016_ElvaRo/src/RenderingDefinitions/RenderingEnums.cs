@@ -805,8 +805,7 @@ namespace ElvaRo.RenderingDefinitions
 
         // Names the engines use.
         Point = 3,
-        Wall = 4,
-        Discrete = 5
+        Wall = 4
     }
 
     /// <summary>
