@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     internal static Color SimpleHighlightGradient = Colors.White;
 
     [Description("Error bars color")]
-    public static Color ErrorBarsWpf = Color.FromArgb(200, ErrorBars.R, ErrorBars.G, ErrorBars.B);
+    public static Color ErrorBarsWpf = Color.FromArgb(200, Colors.Silver.R, Colors.Silver.G, Colors.Silver.B);
     internal static Color ErrorBars = Colors.Silver;
 
     [Description("X axis color")]
@@ -217,10 +217,10 @@ namespace ElvaRo.WPF.ChartingMVVM
     public static Color AxisMajorDivTickWpf = Color.FromArgb(200, 255, 255, 255);
     internal static Color AxisMajorDivTick = Color.FromArgb(200, 255, 255, 255);
     [Description("Bar series color.")]
-    public static Color BarsWpf = Color.FromArgb(180, Bars.R, Bars.G, Bars.B);
+    public static Color BarsWpf = Color.FromArgb(180, Colors.Orange.R, Colors.Orange.G, Colors.Orange.B);
     internal static Color Bars = Color.FromArgb(180, Colors.Orange.R, Colors.Orange.G, Colors.Orange.B);
     [Description("Bar series gradient color")]
-    public static Color BarsGradientWpf = Color.FromArgb(180, BarsGradient.R, BarsGradient.G, BarsGradient.B);
+    public static Color BarsGradientWpf = Color.FromArgb(180, Colors.OrangeRed.R, Colors.OrangeRed.G, Colors.OrangeRed.B);
     internal static Color BarsGradient = Color.FromArgb(180, Colors.OrangeRed.R, Colors.OrangeRed.G, Colors.OrangeRed.B);
     [Description("Walls color")]
     public static Color WallsWpf = Colors.White;

@@ -80,17 +80,17 @@ namespace ElvaRo.WPF.Charting
             // Start from the previous dirty state so a flag set by OnPropertyChanged since the
             // last update is still reported.
             bool bTmConfigRendered = m_bIsGridlineSettingsDirty;
-            // Folds the base result into the flag, but the return value is taken from
-            // bTmConfigRendered, so a base change alone does not make this call report true.
-            m_bIsGridlineSettingsDirty |= base.SetNewParent(node);
+            // The base result is folded in too, so a base change alone makes this call report
+            // true.
+            bTmConfigRendered |= base.SetNewParent(node);
             // Null entries in the list are skipped rather than failing the whole update.
             if (m_CustomGridVals != null)
                 foreach (var b in m_CustomGridVals)
                     if (null != b)
                         bTmConfigRendered |= b.SetNewParent(this);
                 
-            // The dirty flag is cleared here only when neither the old flag nor any extra line
-            // reported a change.
+            // The dirty flag is cleared here only when neither the old flag, the base nor any
+            // extra line reported a change.
             m_bIsGridlineSettingsDirty = bTmConfigRendered;
             return bTmConfigRendered;
         }

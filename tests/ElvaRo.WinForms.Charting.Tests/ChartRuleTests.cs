@@ -564,9 +564,36 @@ namespace ElvaRo.WinForms.Charting.Tests
 				var view = chart.ViewPolar;
 				var grid = new ElvaRo.WinForms.Charting.SeriesPolar.IntensityGridSeriesPolar(view, view.Axes[0]);
 				grid.Title.Color = Color.Orange;
-				// The result table's title colour (DataCursor.cs), asked of the polar cursor.
+				// The result table's title colour (DataCursor.cs), asked of the polar cursor, which
+				// the table takes by default (UseSeriesTitleColor's declared default).
 				MethodInfo foreColor = view.DataCursor.GetType().GetMethod("ForeColorDefinition", BindingFlags.NonPublic | BindingFlags.Instance);
 				Assert.Equal(grid.Title.m_color, foreColor.Invoke(view.DataCursor, new object[] { grid }));
+				Assert.True(view.DataCursor.Results.UseSeriesTitleColor);
+			}
+		}
+
+		[Fact]
+		public void SmithAxis_DragToEnlarge_GrowsAReferenceBelowOne()
+		{
+			// A reference of 0.5, then a drag over the axis line a tenth of the circle's diameter
+			// the enlarging way, as the axis's mouse handler measures it from the press point.
+			using (LightningChart chart = ChartJobTests.NewChart(ActiveView.ViewSmith))
+			{
+				AxisSmith axis = chart.ViewSmith.Axis;
+				axis.ReferenceValue = 0.5;
+				chart.ViewSmith.m_dCircleDiameter = 200;
+				var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+				typeof(AxisSmithBase).GetField("m_dRefValueAtDragStart", flags).SetValue(axis, 0.5);
+				axis.m_cursorState = AxisRoundBase.CursorState.OverAxis;
+				axis.m_eInteraction = UserInteractiveObject.InteractionState.Drag;
+				axis.m_iMouseXClick = 100;
+				FieldInfo pointer = typeof(LightningChart).GetField("lmtfd", flags);
+				pointer.SetValue(chart, Activator.CreateInstance(pointer.FieldType, 80.0, 0.0));
+				MethodInfo process = typeof(AxisSmithBase).GetMethod("ProcessUserInteraction", flags);
+				var moved = new UserInteractiveDeviceEventArgs(UserInteractiveDeviceButton.Primary, UserInteractiveDeviceButtonState.Pressed, new CoordXY(80, 0), 0, UserInteractiveDeviceEventType.Moved);
+				object notOver = Enum.ToObject(process.GetParameters()[2].ParameterType, 1);
+				process.Invoke(axis, new object[] { moved, UserInteractiveDeviceEventType.Moved, notOver, true, true, false });
+				Assert.Equal(0.55, axis.ReferenceValue, 6);
 			}
 		}
 

@@ -15,10 +15,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         internal override void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             // Read the owning view before the base call, so the layout can still be refreshed once
-            // the axis is closed.
+            // the axis is closed. A view that is gone has no layout to refresh, as in the base.
             var viewXY = Owner.Target as ViewXY;
             base.OnCollectionChanged(sender, e);
-            viewXY.CheckAndUpdateSeriesXAxis();
+            viewXY?.CheckAndUpdateSeriesXAxis();
         }
     }
 }

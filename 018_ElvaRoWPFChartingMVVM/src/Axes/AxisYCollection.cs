@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		#region NotifyCollection
 		/// <summary>
-		/// The owner must be a ViewXY, or the calls below throw. Axis positioning indexes are
+		/// A view that is gone has nothing to update, as in the base. Axis positioning indexes are
 		/// rebuilt only after the base has applied the change, and the location change is raised
 		/// last.
 		/// </summary>
@@ -24,8 +24,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			ViewXY viewXY = Owner.Target as ViewXY;
 			base.OnCollectionChanged(sender, e);
-			viewXY.CheckAndUpdateSeriesYAxis();
-			viewXY.UpdateAnnotationsAxisYValues();
+			viewXY?.CheckAndUpdateSeriesYAxis();
+			viewXY?.UpdateAnnotationsAxisYValues();
 		}
 		#endregion
 	}

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
         internal double m_dRotateAngle;
 
-        internal bool m_bUseSeriesTitleColor;
+        internal bool m_bUseSeriesTitleColor = true;
 
         internal Color m_textColorUI;
         /// <summary>

@@ -177,8 +177,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                                 createdFolder = true;
                                             }
 
-                                            // Creates or truncates the file. No bitmap data is
-                                            // written here, so the cached file is left empty.
+                                            // Creates or truncates the file; the bitmap is
+                                            // written below, after the retries.
                                             fileStream = new FileStream(filenameFull, FileMode.Create, FileAccess.Write, FileShare.None);
                                             break;
                                         }
@@ -198,6 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                     if (fileStream == null)
                                         throw new FileNotFoundException("Cannot add tile to cache");
 
+                                    tile.m_bitmap.Save(fileStream, BitmapSaveFormat.Png);
                                     fileStream.Flush();
                                     fileStream.Close();
                                     fileStream = null;

@@ -76,10 +76,10 @@ namespace ElvaRo.WPF.Charting
                     if (layout.HasPointSeries)
                         titles.Add(new TextWithDimensions(lb.m_categoryText3, RectangleRD.Empty, true));
 
-                    // Every type after point-line is also collected only inside this block, so
-                    // when there are no point-line series, no bar, waterfall or surface series are
-                    // listed either; only the point-line heading, if enabled, is added.
-                    if (this.m_view3D.m_listPointLineSeries3D != null && this.m_view3D.m_listPointLineSeries3D.Count > 0)
+                    // Every type is collected inside this block, which runs because the view
+                    // creates its point-line list with itself; bar, waterfall and surface series
+                    // are listed whether or not there are point-line series.
+                    if (this.m_view3D.m_listPointLineSeries3D != null)
                     {
                         if (this.m_view3D.m_listPointLineSeries3D != null)
                         {

@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
         internal System.Windows.Thickness m_padding;
         internal WpfFont m_titleFont;
         internal double m_dRotateAngle;
-        internal bool m_bUseSeriesTitleColor;
+        internal bool m_bUseSeriesTitleColor = true;
         internal System.Windows.Media.Color m_textColorUI; 
 
         [NonSerialized]

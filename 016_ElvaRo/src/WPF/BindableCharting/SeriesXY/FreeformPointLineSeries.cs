@@ -740,12 +740,12 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             retData.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
             if (ChartTools.IsNaN(x))
             {
-                m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "Can't solve value(s) with NaN input coordinate.");
+                m_chart?.HandleChartMessage(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "Can't solve value(s) with NaN input coordinate.");
                 return returnList;
             }
             if (m_chart == null)
             {
-                m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.NullReference, this, "Can't solve coordinate(s) from null chart.");
+                m_chart?.HandleChartMessage(MessageSeverity.Warning, MessageType.NullReference, this, "Can't solve coordinate(s) from null chart.");
                 return returnList;
             }
             if (m_axisX == null || m_axisY == null)
@@ -1084,12 +1084,12 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             retData.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
             if (ChartTools.IsNaN(x))
             {
-                m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "Can't solve value(s) with NaN input value.");
+                m_chart?.HandleChartMessage(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "Can't solve value(s) with NaN input value.");
                 return returnList;
             }
             if (m_chart == null)
             {
-                m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.NullReference, this, "Can't solve value(s) from null chart.");
+                m_chart?.HandleChartMessage(MessageSeverity.Warning, MessageType.NullReference, this, "Can't solve value(s) from null chart.");
                 return returnList;
             }
             if (m_axisX == null || m_axisY == null)

@@ -66,10 +66,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <returns>True if style is completely translated, false if not.</returns>
         internal override bool SetSubNodeOwners(IChartNodeInt xData)
         {
-            // The result is true when the settings were dirty or any custom line reports true. The
-            // result is also stored back as the new dirty flag.
+            // The result is true when the settings were dirty, the base or any custom line reports
+            // true. The result is also stored back as the new dirty flag.
             bool bRetVal = m_bIsGridlineSettingsDirty;
-            m_bIsGridlineSettingsDirty |= base.SetSubNodeOwners(xData);
+            bRetVal |= base.SetSubNodeOwners(xData);
 
             if (m_CustomGridVals != null)
             {

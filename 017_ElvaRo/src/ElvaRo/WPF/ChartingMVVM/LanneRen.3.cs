@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             LegendBoxSurfaces legendBoxSurfaces = this._GetLegendBoxScaleGeometry(graphics);
 
-            ColorRD colorForeground = graphics.m_BackColor;
+            ColorRD colorForeground = graphics.mtxfv;
 
             // font for Value Text Labels
             global::RenderFont fontValueText = global::RenderFontFactory.CreateFont(graphics.m_fontValueText);

@@ -87,8 +87,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         listTitles.Add(new TempTitles(box3D.mtyvh, ElvaRo.RenderingDefinitions.RectangleRD.Empty, true));
                     }
 
-                    // add point line series
-                    if (m_view3D.m_listPointLineSeries3D != null && m_view3D.m_listPointLineSeries3D.Count > 0)
+                    // add point line series; the view's constructor creates this list, so bar,
+                    // waterfall and surface series below are listed with or without point line series
+                    if (m_view3D.m_listPointLineSeries3D != null)
                     {
                         if (m_view3D.m_listPointLineSeries3D != null)
                         {

@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
         internal double m_dRotateAngle;
 
-        internal bool m_bUseSeriesTitleColor;
+        internal bool m_bUseSeriesTitleColor = true;
 
         internal Color m_textColorUI;
         /// <summary>

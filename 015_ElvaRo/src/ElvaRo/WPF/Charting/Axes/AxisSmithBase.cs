@@ -688,10 +688,9 @@ namespace ElvaRo.WPF.Charting.Axes
                             }
                             else
                             {
-                                // Dragging the other way grows the reference as a power of its
-                                // start value, so 50 dragged by 0.1 of anaug becomes 50^1.1 ≈
-                                // 73.8. A start value below 1 gets smaller instead of larger.
-                                ReferenceValue = Math.Pow(m_dRefValueAtDragStart, 1 + dNormalizedMouseDiff);
+                                // Dragging the other way grows the reference linearly by the same
+                                // ratio, so 50 dragged by 0.1 of anaug becomes 50 * 1.1 = 55.
+                                ReferenceValue = m_dRefValueAtDragStart * (1 + dNormalizedMouseDiff);
                             }
                         }
                         break;

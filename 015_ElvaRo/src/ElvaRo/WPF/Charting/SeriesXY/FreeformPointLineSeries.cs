@@ -1846,13 +1846,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// NaN or infinite X values are rejected before any lookup.
 			if (ChartTools.IsNaN(x))
 			{
-				m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "Value of x cannot be an invalid value (such as NaN or Infinity).", "", false, null);
+				m_Chart?.OnChartMessage(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "Value of x cannot be an invalid value (such as NaN or Infinity).", "", false, null);
 				return NormalsPointIndexes;
 			}
 
 			if (m_Chart == null)
 			{
-				m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when series chart reference is null.", "", false, null);
+				m_Chart?.OnChartMessage(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when series chart reference is null.", "", false, null);
 				return NormalsPointIndexes;
 			}
 			if (m_axisX == null || m_axisY == null)

@@ -787,8 +787,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                         {
                             // The ratio is the drag distance relative to the view's mtyiv extent.
                             // Dragging one way shrinks the reference value linearly, and dragging
-                            // the other way grows it as a power. Example: a start value of 50 and
-                            // a ratio of 0.1 give 50*0.9 = 45 or 50^1.1, about 73.7.
+                            // the other way grows it linearly. Example: a start value of 50 and a
+                            // ratio of 0.1 give 50*0.9 = 45 or 50*1.1 = 55.
                             double ratio = Math.Abs(delta / m_View.mtyiv);
                             if (delta < 0.0)
                             {
@@ -801,7 +801,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             {
                                 // Both formulas use the value saved at drag start, not the current
                                 // value, so repeated Moved events do not compound the change.
-                                ReferenceValue = Math.Pow(m_dRefValueAtDragStart, 1.0 + ratio);
+                                ReferenceValue = m_dRefValueAtDragStart * (1.0 + ratio);
                             }
                         }
                         break;

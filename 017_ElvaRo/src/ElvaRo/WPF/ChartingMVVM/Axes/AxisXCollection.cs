@@ -19,13 +19,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
         internal override void OnCollectionChangedCompleted(object s, NotifyCollectionChangedEventArgs args)
         {
-            // The owner is read before the base call; the cast yields null if the owner is not a
-            // ViewXY, and the next call would then throw.
+            // The owner is read before the base call; a view that is gone has no render flags.
             ViewXY owner = Owner.Target as ViewXY;
             base.OnCollectionChangedCompleted(s, args);
             // Render flags are recalculated only after the base handler has finished, so the added
             // or removed axes are included.
-            owner.RecalcRenderFlags();
+            owner?.RecalcRenderFlags();
         }
     }
 }

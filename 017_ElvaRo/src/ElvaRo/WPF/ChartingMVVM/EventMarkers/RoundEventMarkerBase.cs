@@ -89,14 +89,12 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
 		internal override float GetSymbolHeightForDrawing()
 		{
-			// Height returns the width field and width returns the height field; with the default
-			// 10 by 10 symbol both are 10.
-			return (float)m_symbol.m_dWidth;
+			return (float)m_symbol.m_dHeight;
 		}
 
 		internal override float GetSymbolWidthForDrawing()
 		{
-			return (float)m_symbol.m_dHeight;
+			return (float)m_symbol.m_dWidth;
 		}
 
 		internal override Shape GetSymbolShapeForDetectObjectsOnSurface()

@@ -188,6 +188,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                 // into a report and remembers the folder.
                                 throw new FileNotFoundException("File not found. Check the TileImageDiskCacheFolder");
                             }
+                            tile.LastUsedImage.Save(fs, ElvaRo.RenderingDefinitions.BitmapSaveFormat.Png);
                             fs.Flush();
                             fs.Close();
                             fs = null;

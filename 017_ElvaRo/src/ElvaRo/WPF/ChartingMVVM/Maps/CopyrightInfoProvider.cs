@@ -94,9 +94,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             if (string.IsNullOrEmpty(copyrightText)) return;
             var parsedResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<HereApiResponse>(copyrightText);
 
-            resources = parsedResponse.Resources;
-
             if (parsedResponse == null) return;
+
+            resources = parsedResponse.Resources;
             Copyrights cr = parsedResponse.Copyrights;
             if (cr == null) return;
 

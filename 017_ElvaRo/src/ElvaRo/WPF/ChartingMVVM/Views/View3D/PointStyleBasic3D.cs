@@ -143,30 +143,30 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 if (m_shape == PointShape3D.Cone || m_shape == PointShape3D.Cylinder)
                 {
-                    if (strName == "Width")
+                    if (strName == "Depth")
                     {
-                        // A reported Width change takes the Depth value, so width and depth stay
+                        // A reported Depth change is copied to Width, so width and depth stay
                         // equal.
                         m_size.m_dWidth = m_size.m_dDepth;
                         // SetCurrentValue updates the dependency property without replacing a
                         // local value or binding set on it.
                         m_size.SetCurrentValue(SizeDoubleXYZ.WidthProperty, m_size.m_dWidth);
                     }
-                    else if (strName == "Depth")
+                    else if (strName == "Width")
                     {
-                        // A reported Depth change takes the Width value.
+                        // A reported Width change is copied to Depth.
                         m_size.m_dDepth = m_size.m_dWidth;
                         m_size.SetCurrentValue(SizeDoubleXYZ.DepthProperty, m_size.m_dDepth);
                     }
                 }
                 else if (m_shape == PointShape3D.Sphere)
                 {
-                    // A sphere's sides all take one value: Depth after a Width change, Height
+                    // A sphere's sides all take one value: Depth after a Depth change, Height
                     // after a Height change, Width otherwise. Example: a 10×10×10 sphere whose
                     // height becomes 15 ends as 15×15×15.
                     double dValue = 1;
 
-                    if (strName == "Width")
+                    if (strName == "Depth")
                     {
                         dValue = m_size.m_dDepth;
                     }
