@@ -591,7 +591,7 @@ namespace ElvaRo.WinForms.Charting.Tests
 				pointer.SetValue(chart, Activator.CreateInstance(pointer.FieldType, 80.0, 0.0));
 				MethodInfo process = typeof(AxisSmithBase).GetMethod("ProcessUserInteraction", flags);
 				var moved = new UserInteractiveDeviceEventArgs(UserInteractiveDeviceButton.Primary, UserInteractiveDeviceButtonState.Pressed, new CoordXY(80, 0), 0, UserInteractiveDeviceEventType.Moved);
-				object notOver = Enum.ToObject(process.GetParameters()[2].ParameterType, 1);
+				object notOver = Enum.Parse(process.GetParameters()[2].ParameterType, "NotOver");
 				process.Invoke(axis, new object[] { moved, UserInteractiveDeviceEventType.Moved, notOver, true, true, false });
 				Assert.Equal(0.55, axis.ReferenceValue, 6);
 			}
